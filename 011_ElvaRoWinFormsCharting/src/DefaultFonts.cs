@@ -7,7 +7,7 @@ namespace ElvaRo.WinForms.Charting {
 	/// Default fonts.
 	/// </summary>
 	[Description("Default fonts.")]
-	internal static class DefaultFonts {
+	internal static partial class DefaultFonts {
 		/// <summary>
 		/// Every path assigns all four outputs. The family is always Tahoma. Bold and italic start
 		/// false, so each case sets only what differs from that. Any value without a case gets 10
@@ -234,24 +234,6 @@ namespace ElvaRo.WinForms.Charting {
 				fSize = 10;
 				break;
 			}
-		}
-		/// <summary>
-		/// A temporary GDI+ Font is built only to read its line height.
-		/// </summary>
-		internal static FontTemplate GetDefaultFont(Types types) {
-			string sFont;
-			float fSize;
-			bool bBold;
-			bool bItalic;
-			GetDefaultFontTemplate(types, out sFont, out fSize, out bBold, out bItalic);
-			// The Font is built in regular style, so the measured height ignores bold and italic.
-			// For example, Title gets the height of 13 pt regular Tahoma, not bold.
-			Font font = new Font(sFont, fSize);
-			FontTemplate ft = new FontTemplate(sFont, fSize, bItalic ? FontStyle.Italic : FontStyle.Normal, bBold ? FontWeight.Bold : FontWeight.Normal, font.GetHeight());
-			// The height has already been read. FontTemplate receives only that number, so the
-			// Font can be released here.
-			font.Dispose();
-			return ft;
 		}
 
 		/// <summary>

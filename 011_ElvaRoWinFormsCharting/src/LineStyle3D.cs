@@ -4,7 +4,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
-using RD_Object = ElvaRo.RenderingEngine.DrawData;
+using RD_Object = ElvaRo.Common.InternalEnums.LineJointMitering;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_colorRD = m_colorUI.ToColorRD();
             m_iARGB = m_colorRD.Color;
-            m_renderingObject = RD_Object.Empty;
+            m_renderingObject = RD_Object.Rounded;
         }
 
         #endregion
@@ -93,12 +93,12 @@ namespace ElvaRo.WinForms.Charting
         {
             
             LineStyle temp = new LineStyle();
-            ChartTools.CopyColor(ref temp.natja, s.m_colorRD, ref temp.m_colorUI);
+            ChartTools.AssignColor(ref temp.natja, s.m_colorRD, ref temp.m_colorUI);
             // ARGB is recomputed from the copied rendering color instead of copied from the source
             // cache.
-            temp.m_iARGB = temp.natja.Color;
+            temp.natjm = temp.natja.Color;
             temp.m_enumAntiAliasing = s.m_enumAntiAliasing;
-            temp.m_renderingObject = s.m_renderingObject;
+            temp.natjn = s.m_renderingObject;
             temp.m_enumPattern = s.m_enumPattern;
             temp.m_dWidth = s.m_dWidth;
             temp.m_iPatternScale = s.m_iPatternScale;

@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
 				m_staticXGridMajorOptions.m_enumPattern = LinePattern.Dot;
 				m_staticXGridMajorOptions.m_iPatternScale = 2;
 				m_staticXGridMajorOptions.m_bVisible = false;
-				ChartTools.AssignColorUI( ref m_staticXGridMajorOptions.m_colorRD, ColorRD.FromArgb(160, ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI );
+				ChartTools.AssignColorUI( ref m_staticXGridMajorOptions.m_color, ColorRD.FromArgb(160, ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI );
 			}
 			#endregion
 		}
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
 				m_staticXGridMinorOptions.m_enumPattern = LinePattern.Dot;
 				m_staticXGridMinorOptions.m_iPatternScale = 1;
 				m_staticXGridMinorOptions.m_bVisible = false;
-				ChartTools.AssignColorUI( ref m_staticXGridMinorOptions.m_colorRD, ColorRD.FromArgb(50, ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI );
+				ChartTools.AssignColorUI( ref m_staticXGridMinorOptions.m_color, ColorRD.FromArgb(50, ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI );
 			}
 			#endregion
 		}
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting
 			// reference is left as it was.
 			if( m_axisX != null && m_axisX.m_viewXY != null )
 			{
-				ViewXY viewXY = (ViewXY)m_axisX.m_viewXY;
+				ViewXY viewXY = (ViewXY)m_axisX.m_Parent;
 
 				ILevelTriggable previousSeries = m_triggerLineSeries;
 
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
 			// Assigning null restores the default grid options rather than leaving the grid
 			// without options.
 			if( m_staticXGridMajorOptions != null )
-				m_staticXGridMajorOptions.OnParentChanged( this );
+				m_staticXGridMajorOptions.ChangeParentChartNode( this );
 			else
 				SetDefaultStaticXGridMajor();
 		}
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
 			m_staticXGridMinorOptions = value;
 
 			if( m_staticXGridMinorOptions != null )
-				m_staticXGridMinorOptions.OnParentChanged( this );
+				m_staticXGridMinorOptions.ChangeParentChartNode( this );
 			else
 				SetDefaultStaticXGridMinor();
 		}
@@ -315,8 +315,8 @@ namespace ElvaRo.WinForms.Charting
 				m_axisX.m_dMinimum = triggeredXPosition - (m_dTrigXPos/100.0)*dVisibleWidth;
 
 				// Notify that view has been changed
-				m_axisX.m_chartControl.EnableInvoke
-					( TriggeringPositionChanged, new object[] { true, m_dTrigLevel, triggeredXPosition, m_triggerLineSeries, m_axisX.m_chartControl });
+				m_axisX.m_Chart.EnableInvoke
+					( TriggeringPositionChanged, new object[] { true, m_dTrigLevel, triggeredXPosition, m_triggerLineSeries, m_axisX.m_Chart });
 
 				// Maximum is set after the event is raised, so handlers run while the maximum
 				// still holds its old value.
@@ -328,8 +328,8 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The event is raised with false when no crossing is found; the axis range is left
 				// as it was.
-				m_axisX.m_chartControl.EnableInvoke
-					( TriggeringPositionChanged, new object[] { false, m_dTrigLevel, triggeredXPosition, m_triggerLineSeries, m_axisX.m_chartControl });
+				m_axisX.m_Chart.EnableInvoke
+					( TriggeringPositionChanged, new object[] { false, m_dTrigLevel, triggeredXPosition, m_triggerLineSeries, m_axisX.m_Chart });
 			}
 
 			return false;
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		internal override bool ChangeParentChartNode( IChartNodeInt newOwner )
 		{
-			bool bRet = base.OnParentChanged( newOwner );
+			bool bRet = base.ChangeParentChartNode( newOwner );
 
 			// The owner is taken as the axis only on the first attach; later owners do not replace
 			// an axis already set.
@@ -391,10 +391,10 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			if( m_staticXGridMajorOptions != null )
-				bRet |= m_staticXGridMajorOptions.OnParentChanged( this );
+				bRet |= m_staticXGridMajorOptions.ChangeParentChartNode( this );
 
 			if( m_staticXGridMinorOptions != null )
-				bRet |= m_staticXGridMinorOptions.OnParentChanged( this );
+				bRet |= m_staticXGridMinorOptions.ChangeParentChartNode( this );
 
 			return bRet;
 		}

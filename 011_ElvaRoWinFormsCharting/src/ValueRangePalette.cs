@@ -179,20 +179,20 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// connect
 					if( step != null )
-						step.OnParentChanged( this );
+						step.ChangeParentChartNode( this );
 
 					// The step's maximum value sits in Y so that it can be mapped through the 3D
 					// view's Y axis.
 					PointDouble3D ptPalDegToValue = new PointDouble3D( 0.0, step.m_dMaxValue, 0.0 );
 
 					// convert Y-axis to view 3d space
-					if( m_ownerSeries is SurfaceSeries3DBase )
+					if( m_Parent is SurfaceSeries3DBase )
 					{
 						SurfaceSeries3DBase surface = (m_ownerSeries as SurfaceSeries3DBase);
 
-						if( surface.m_viewXYZ != null )
+						if( surface.m_Parent != null )
 						{
-							PointDouble3D ptPalValueInViewSpace = (surface.m_viewXYZ as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( ptPalDegToValue.X, ptPalDegToValue.Y, ptPalDegToValue.Z, surface );
+							PointDouble3D ptPalValueInViewSpace = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( ptPalDegToValue.X, ptPalDegToValue.Y, ptPalDegToValue.Z, surface );
 							// set only Y component because it's the only one that is used by the caller
 							lastHeight = ptPalValueInViewSpace.Y;
 						}
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting
 				steps3d.Sort( comparison );
 
 				// add some special processing, if last step is expanded over value range
-				if( m_ownerSeries is SurfaceSeries3DBase )
+				if( m_Parent is SurfaceSeries3DBase )
 				{
 					SurfaceSeries3DBase surface = (m_ownerSeries as SurfaceSeries3DBase);
 					// When the Y axis is reversed, an extra step is added at the mapped minimum
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting
 					if( surface.m_axisY != null && surface.m_axisY.m_bReversed )
 					{
 						PointDouble3D ptPalValueBegin = new PointDouble3D( 0.0, m_dMinValue, 0.0 );
-						lastHeight = (surface.m_viewXYZ as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( ptPalValueBegin.X, ptPalValueBegin.Y, ptPalValueBegin.Z, surface ).Y;
+						lastHeight = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( ptPalValueBegin.X, ptPalValueBegin.Y, ptPalValueBegin.Z, surface ).Y;
 
 						PaletteStep step0 = new PaletteStep( this );
 						step0.m_dMaxValue = lastHeight;
@@ -336,12 +336,12 @@ namespace ElvaRo.WinForms.Charting
 				return true;
 			}
 
-			if( m_ownerSeries is SurfaceSeries3DBase )
+			if( m_Parent is SurfaceSeries3DBase )
 			{
 				SurfaceSeries3DBase surface = (SurfaceSeries3DBase)m_ownerSeries;
 				// The value goes through the same view mapping as the step heights so that both
 				// are compared in one space.
-				value = (surface.m_viewXYZ as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( 0.0, value, 0.0, surface ).Y;
+				value = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( 0.0, value, 0.0, surface ).Y;
 			}
 
 			if( m_type == PaletteType.Gradient )
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting
 							// Interpolate. Example: steps at 25 and 50 and value 30 give 20. The
 							// strictly rising order ensures the divisor is never zero.
 							double dUnits = (value-m_listStepsActual[i-1].m_dMaxValue) / (m_listStepsActual[i].m_dMaxValue-m_listStepsActual[i-1].m_dMaxValue) * 100.0;
-							color = ChartExtensions.ToColor( m_listStepsActual[i-1].m_colorRD.Interpolate( m_listStepsActual[i].m_colorRD, dUnits ) );
+							color = ChartExtensions.ToColor( m_listStepsActual[i-1].m_colorRD.CalculateGradient( m_listStepsActual[i].m_colorRD, dUnits ) );
 							return true;
 						}
 						else
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
 				color = m_listStepsActual[iSteps-1].m_colorUI;
 
 			}
-			else if( m_type == PaletteType.NonGradient )
+			else if( m_type == PaletteType.Uniform )
 			{
 				for( int i = 0; i < iSteps; i++ )
 				{
@@ -396,14 +396,14 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>true - ok, false - fail</returns>
 		internal override bool ChangeParentChartNode( IChartNodeInt newOwner )
 		{
-			bool bRet = base.OnParentChanged( newOwner );
+			bool bRet = base.ChangeParentChartNode( newOwner );
 
 			if( m_listSteps != null )
 			{
 				foreach( PaletteStep step in m_listSteps )
 				{
 					if( step != null )
-						bRet |= step.OnParentChanged( this );	
+						bRet |= step.ChangeParentChartNode( this );	
 				}		
 			}
 
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting
 					foreach( PaletteStep step in m_listSteps )
 					{
 						if( step != null )
-							step.OnParentChanged( this );
+							step.ChangeParentChartNode( this );
 					}
 				}
 				else

@@ -1,4 +1,4 @@
-// Written from its callers: declared nowhere in any part; only what they use.
+// Written from its callers: declared nowhere in any part; only what they use. hhjsx joined from 016's Triangle2D.IsPointInside.
 /// <summary>
 /// A 2D triangle (three corners).
 /// </summary>
@@ -10,4 +10,15 @@ internal struct gtaxz
     internal float caben;
     internal float cabeo;
     internal float cabep;
+
+    /// <summary>
+    /// Checks whether the point lies strictly inside the triangle.
+    /// </summary>
+    internal bool hhjsx(float x, float y)
+    {
+        float side1 = (x - cabek) * (caben - cabel) - (y - cabel) * (cabem - cabek);
+        float side2 = (x - cabem) * (cabep - caben) - (y - caben) * (cabeo - cabem);
+        float side3 = (x - cabeo) * (cabel - cabep) - (y - cabep) * (cabek - cabeo);
+        return side1 * side2 > 0f && side1 * side3 > 0f;
+    }
 }

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -19,6 +20,9 @@ namespace ElvaRo.WPF.ChartingMVVM
     [Description("Fill class that can be applied to a rectangle.")]
 	public class Fill	: ChartNode
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs: fields this class reads and never declared.
+        internal DrawData m_ddFill;
+        internal DrawData m_ddStencil;
         #region Fields
         #region Non-disposables
 		/// <summary>

@@ -2740,7 +2740,7 @@ internal class GdiRenderer : IDisposable
             m_vectorWriter.amvsf = new Matrix();
             m_vectorWriter.angir((float)(-angle));
             m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
-            m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), x, y, drawWidth, drawHeight);
+            m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, drawWidth, drawHeight);
             m_vectorWriter.amvsf = saved;
             return;
           }
@@ -2751,7 +2751,7 @@ internal class GdiRenderer : IDisposable
           m_graphics.Transform = new Matrix();
           m_graphics.RotateTransform((float)(-angle));
           m_graphics.TranslateTransform(position.X + graphicsOffsetX, position.Y + graphicsOffsetY, MatrixOrder.Append);
-          m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), x, y, drawWidth, drawHeight);
+          m_graphics.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, drawWidth, drawHeight);
           m_graphics.Transform = savedTransform;
           return;
         }
@@ -2773,11 +2773,11 @@ internal class GdiRenderer : IDisposable
             if (imageHeight < areaHeight || imageWidth < areaWidth)
             {
               m_vectorWriter.angiq(areaWidth / imageWidth, areaHeight / imageHeight);
-              m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), x, y, imageWidth, imageHeight);
+              m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, imageWidth, imageHeight);
             }
             else
             {
-              m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), x, y, areaWidth, areaHeight);
+              m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, areaWidth, areaHeight);
             }
 
             m_vectorWriter.amvsf = saved;
@@ -2793,11 +2793,11 @@ internal class GdiRenderer : IDisposable
           if (imageHeight < areaHeight || imageWidth < areaWidth)
           {
             m_graphics.ScaleTransform(areaWidth / imageWidth, areaHeight / imageHeight);
-            m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), x, y, imageWidth, imageHeight);
+            m_graphics.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, imageWidth, imageHeight);
           }
           else
           {
-            m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), x, y, areaWidth, areaHeight);
+            m_graphics.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, areaWidth, areaHeight);
           }
 
           m_graphics.Transform = savedTransform;
@@ -2861,7 +2861,7 @@ internal class GdiRenderer : IDisposable
               m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
               for (int i = 0; i < cellCount; i++)
               {
-                m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
+                m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
               }
 
               m_vectorWriter.amvsf = saved;
@@ -2876,7 +2876,7 @@ internal class GdiRenderer : IDisposable
             m_graphics.TranslateTransform(position.X + graphicsOffsetX, position.Y + graphicsOffsetY, MatrixOrder.Append);
             for (int i = 0; i < cellCount; i++)
             {
-              m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
+              m_graphics.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
             }
 
             m_graphics.Transform = savedTransform;
@@ -2899,7 +2899,7 @@ internal class GdiRenderer : IDisposable
           // Crops the source so that the image fills the area while keeping its aspect ratio.
           CalculateFitRange(areaWidth, areaHeight, ref left, ref top, ref right, ref bottom, imageWidth, imageHeight);
           RectangleF source = new RectangleF(left * imageWidth, top * imageHeight, (right - left) * imageWidth, (bottom - top) * imageHeight);
-          Image image = ConversionRoutines.amyrs(fill.m_image);
+          Image image = ConversionRoutines.ConvertToWinFormsImage(fill.m_image);
           RectangleF destination = new RectangleF(x, y, areaWidth, areaHeight);
           if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // A copy is returned, so callers can change the list without affecting the recorded
             // attempts.
-            return new List<EngineInitResult>(amxdi);
+            return new List<EngineInitResult>(m_listEngineInitResults);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A new parameter set is built from the options every frame, and the fields below are
             // assigned afterwards, so they take precedence over anything the options produced.
             RenderingParameters retVal = m_renderOptions.ToRenderingParameters();
-            retVal.UseSimpleRendering = amxbs;
+            retVal.UseSimpleRendering = m_bIsDPIAware;
             retVal.CaptureInProgress = amxcj;
             retVal.DpiFactors = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
             retVal.IsOutputStreamed = GetIsStreamingOutput();
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ann.UpdateYAxisReference(ann.m_iAssignYAxisIndex);
                     }
-                    if (ann.m_bVisible)
+                    if (ann.Visible)
                     {
                         // An annotation goes to the behind group only when both flags are set;
                         // every other visible annotation goes to the other group.
@@ -467,13 +467,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The mouse position is clamped to the graph minimums before the null and
                 // visibility check, so the clamp happens even when no cursor is drawn. Only the
                 // lower bounds are enforced.
-                if (m_viewXY.m_iCurrentMouseMoveX < m_viewXY.m_iGraphsMinX)
+                if (m_viewXY.m_iLastXAxisLabelHeightMax < m_viewXY.m_iLastXAxisLabelHeight)
                 {
-                    m_viewXY.m_iCurrentMouseMoveX = m_viewXY.m_iGraphsMinX;
+                    m_viewXY.m_iLastXAxisLabelHeightMax = m_viewXY.m_iLastXAxisLabelHeight;
                 }
-                if (m_viewXY.m_iCurrentMouseMoveY < m_viewXY.m_iGraphsMinY)
+                if (m_viewXY.m_iLastYAxisLabelWidthMax < m_viewXY.m_iLastYAxisLabelWidth)
                 {
-                    m_viewXY.m_iCurrentMouseMoveY = m_viewXY.m_iGraphsMinY;
+                    m_viewXY.m_iLastYAxisLabelWidthMax = m_viewXY.m_iLastYAxisLabelWidth;
                 }
             }
             if (cursor == null || !cursor.IsActive())
@@ -677,11 +677,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int GetLicenseStatus()
         {
             // Returns 0 when amxdj is not set.
-            if (amxdj == null)
+            if (m_license == null)
             {
                 return 0;
             }
-            return amxdj.Status;
+            return m_license.Status;
         }
 
         internal string GetReasonToHideChart()
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             retString += amxad != null ? amxad.m_textLabel.m_strText.ToString() : "";
             retString += amxae != null ? amxae.m_textLabel.m_strText.ToString() : "";
             retString += amxaf != null ? amxaf.m_textLabel.m_strText.ToString() : "";
-            retString += amxao != null ? amxao.m_textLabel.m_strText.ToString() : "";
+            retString += _trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag.m_textLabel.m_strText.ToString() : "";
             return retString;
         }
         
@@ -702,21 +702,21 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_view3D.DrawMarginEdge();
             m_view3D.RenderBackgroundAndSeries();
 
-            m_rd.SetClipRect(amxfa);
-            if (amxfc != null)
+            m_rd.SetClipRect(m_rectClipWithMarginsForView3D);
+            if (m_listSeriesTitlesForView3D != null)
             {
-                m_rd.DrawRotatedStringBatch(amxfc, false);
+                m_rd.DrawRotatedStringBatch(m_listSeriesTitlesForView3D, false);
             }
-            m_rd.DrawRotatedStringBatch(amxfd, false);
-            amxfc.DisposeAllAndClear();
+            m_rd.DrawRotatedStringBatch(m_listAxisBtdisForView3D, false);
+            m_listSeriesTitlesForView3D.DisposeAllAndClear();
             m_view3D.RenderBackgroundAndSeries();
             m_rd.SetClipRect(RectangleRD.Empty);
-            RenderAnnotations(amxfb);
+            RenderAnnotations(m_rectOrigViewPortForView3D);
             m_view3D.RenderBackgroundAndSeries();
             // Entry 10 of the feature numbers gates this step; zero or a negative value skips it.
             if (_featureNumbers[10] > 0)
             {
-                RenderReasonsAfterSetting(amxfe);
+                RenderReasonsAfterSetting(m_legendBoxRenderingSpecsForView3D);
             }
 
             // The data cursor is refreshed only when the output goes to the screen and amxet is

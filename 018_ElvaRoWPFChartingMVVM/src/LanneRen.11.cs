@@ -24,13 +24,13 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
       // Clearing the kept lists before the guard means a frame that returns early leaves them
       // empty rather than holding the previous frame's results.
-      if (this.amxfc != null)
+      if (this.m_listSeriesTitlesForView3D != null)
       {
-        this.amxfc.Clear();
+        this.m_listSeriesTitlesForView3D.Clear();
       }
-      if (this.amxfd != null)
+      if (this.m_listAxisBtdisForView3D != null)
       {
-        this.amxfd.Clear();
+        this.m_listAxisBtdisForView3D.Clear();
       }
       // Any missing view part, camera, option set, primary axis or feature table ends the frame
       // before any render state changes.
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
 
       RectangleRD windowViewRD = RectangleRD.Empty;
       rd.SetClipRect(windowViewRD);
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBack);
 
-          if (this.m_view3D.m_wallBack.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallBack.m_bChanged)
           {
             this.m_view3D.m_wallBack.RebuildDrawData();
           }
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallFront);
 
-          if (this.m_view3D.m_wallFront.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallFront.m_bChanged)
           {
             this.m_view3D.m_wallFront.RebuildDrawData();
           }
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBottom);
 
-          if (this.m_view3D.m_wallBottom.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallBottom.m_bChanged)
           {
             this.m_view3D.m_wallBottom.RebuildDrawData();
           }
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallTop);
 
-          if (this.m_view3D.m_wallTop.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallTop.m_bChanged)
           {
             this.m_view3D.m_wallTop.RebuildDrawData();
           }
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallLeft);
 
-          if (this.m_view3D.m_wallLeft.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallLeft.m_bChanged)
           {
             this.m_view3D.m_wallLeft.RebuildDrawData();
           }
@@ -296,13 +296,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallRight);
 
-          if (this.m_view3D.m_wallRight.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallRight.m_bChanged)
           {
             this.m_view3D.m_wallRight.RebuildDrawData();
           }
         }
 
-        this.m_view3D.anblu = this.amxsl(closestToCamAndVisiableWalls, this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+        this.m_view3D.m_listWallsSorted = this.SortWalls(closestToCamAndVisiableWalls, this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
         this.m_view3D.anbuj = false;
       }
 
@@ -416,11 +416,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // These kept values are read after the frame. amxfc and amxfd are cleared at the start of
       // the next call.
-      this.amxfa = chartRectRD;
-      this.amxfb = windowViewRD;
-      this.amxfc = dle;
-      this.amxfd = tjw;
-      this.amxfe = chartPathMat;
+      this.m_rectClipWithMarginsForView3D = chartRectRD;
+      this.m_rectOrigViewPortForView3D = windowViewRD;
+      this.m_listSeriesTitlesForView3D = dle;
+      this.m_listAxisBtdisForView3D = tjw;
+      this.m_legendBoxRenderingSpecsForView3D = chartPathMat;
 
       rd.InitializeXYDraw();
 
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         if (this.amxet)
         {
           PointFloat xy = new PointFloat((float)this.amxaz.X, (float)this.amxaz.Y);
-          o3D.m_dataCursor.aneoh(0, nClassicLights, nDotLights);
+          o3D.m_dataCursor.SetShaderProgramIds(0, nClassicLights, nDotLights);
           this.amxrd(o3D.m_dataCursor, xy, false);
         }
       }
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         return;
       }
 
-      if (this.m_view3D.anbme != null)
+      if (this.m_view3D.m_ddZoomBox != null)
       {
         var listDynamic = amxrn(this.m_view3D);
         this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.anbdn);
@@ -610,15 +610,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         var chyData = new RenderingEngineBase.Material();
         // highlight color
-        chyData.m_diffuseColor = this.m_view3D.m_zoomPanOptions.anbwt;
+        chyData.m_diffuseColor = this.m_view3D.m_zoomPanOptions.m_colorZoomBox;
         this.m_rd.SetMaterial(chyData);
 
         // anbme is drawn only when the highlight color has nonzero alpha. anbmf is always drawn.
-        if (0 < this.m_view3D.m_zoomPanOptions.anbwt.A)
+        if (0 < this.m_view3D.m_zoomPanOptions.m_colorZoomBox.A)
         {
-          this.m_rd.DrawWith3DDrawData(this.m_view3D.anbme);
+          this.m_rd.DrawWith3DDrawData(this.m_view3D.m_ddZoomBox);
         }
-        this.m_rd.DrawWith3DDrawData(this.m_view3D.anbmf);
+        this.m_rd.DrawWith3DDrawData(this.m_view3D.m_ddZoomBoxEdge);
 
         this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               vectorRectangleTransparentWhite.Add(rect);
             }
 
-            if (rect.m_bIsDrawDataDirty)
+            if (rect.m_bChanged)
             {
               rect?.SetSubNodeOwners(this.m_view3D);
 

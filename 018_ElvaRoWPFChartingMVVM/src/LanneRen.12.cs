@@ -179,8 +179,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
 
-			fD1 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec1);
-			fD2 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec2);
+			fD1 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec1);
+			fD2 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec2);
 
 			if (fD1 < fD2) return 1;
 			else if (fD1 == fD2) return 0;
@@ -203,8 +203,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
 
-			float fD1 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec1);
-			float fD2 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec2);
+			float fD1 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec1);
+			float fD2 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec2);
 
 			if (fD1 < fD2)
 				return 1;
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// When the light follows the camera, the eye position replaces the
 							// configured location as the source.
 							if (lgt.m_bLocationFromCamera)
-								vecSource = v3d.m_camera.m_vecEye;
+								vecSource = v3d.m_camera.m_vLocation;
 							// Direction runs from source to target and is normalised. Example:
 							// source (0,0,10), target (0,0,0) gives (0,0,-1).
 							Vector3 vec = new Vector3((float)lgt.m_target.X - vecSource.X, (float)lgt.m_target.Y - vecSource.Y, (float)lgt.m_target.Z - vecSource.Z);
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								(float)lgt.m_location.m_dZ);
 
 							if (lgt.m_bLocationFromCamera)
-								vecSourcePOL = v3d.m_camera.m_vecEye;
+								vecSourcePOL = v3d.m_camera.m_vLocation;
 
 							m_rd.CurrentEffectSetValue(tastd.anfys(45695)+ iPOLLight.ToString() + tastd.anfys(45624),vecSourcePOL );
 
@@ -337,8 +337,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The marker is created once at the camera target of that moment and reused
 			// afterwards, so later target changes do not move it.
-			if (m_activeView3D.m_poly3DCamera == null)
-				m_activeView3D.m_poly3DCamera = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)m_activeView3D.m_camera.m_target.m_dX, (float)m_activeView3D.m_camera.m_target.m_dY, (float)m_activeView3D.m_camera.m_target.m_dZ), ColorRD.Red);
+			if (m_activeView3D.m_ddCamTargetPoint == null)
+				m_activeView3D.m_ddCamTargetPoint = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)m_activeView3D.m_camera.m_target.m_dX, (float)m_activeView3D.m_camera.m_target.m_dY, (float)m_activeView3D.m_camera.m_target.m_dZ), ColorRD.Red);
 
 			List<global::taskd> listPol = amxrn(m_activeView3D);
 			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vecEye);
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.SetTransform(TransformState.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
 
 
-			m_rd.DrawWith3DDrawData(m_activeView3D.m_poly3DCamera);
+			m_rd.DrawWith3DDrawData(m_activeView3D.m_ddCamTargetPoint);
 			m_rd.DisableLights();
 		}
 		#endregion //Draw Dorffle
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_view3D.m_listAnnotations[k].SetSubNodeOwners(m_view3D);
 					}
 
-					if (m_view3D.m_listAnnotations[k].m_bVisible)
+					if (m_view3D.m_listAnnotations[k].Visible)
 						listAnnotations.Add(m_view3D.m_listAnnotations[k]);
 				}
 			}
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_viewPie3D.m_listAnnotations[k].SetSubNodeOwners(m_viewPie3D);
 					}
 
-					if (m_viewPie3D.m_listAnnotations[k].m_bVisible)
+					if (m_viewPie3D.m_listAnnotations[k].Visible)
 						listAnnotations.Add(m_viewPie3D.m_listAnnotations[k]);
 				}
 			}
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// angpr to rebuild it below each time.
 				if (ann.m_interactionState == UserInteractiveObject.InteractionState.Selected || ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.On)
 				{
-					ann.m_materialCrossHair = null;
+					ann.m_ddTargetProjection = null;
 				}
 				if (ann.m_bRenderMirrored[0])
 				{
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (ann.m_eTargetCrosshair != TargetCrossHair.Off && ann.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 				{
-					if (ann.m_materialCrossHair == null)
+					if (ann.m_ddTargetProjection == null)
 						ann.angpr();
 
 					// On always shows the crosshair. Auto shows it while dragging, selected or
@@ -503,16 +503,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 						RectangleRD rdOldViewport = v3d.m_rectfMarginArea;
 						v3d.anady();
 						m_rd.PrepareFor3D(false);
-						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_tdstViewRect3d);
+						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_viewAndProjMtx);
 						m_rd.SetTransform(TransformState.World, Matrix.Identity);
 						m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
 						m_rd.SetViewPort(rdOldViewport);
-						m_rd.DrawWithDrawData(ann.m_materialCrossHair);
+						m_rd.DrawWithDrawData(ann.m_ddTargetProjection);
 						m_rd.SetViewPort(rdViewportRect);
 
 						v3d.anady();
-						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_tdstViewRect3d);
+						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_viewAndProjMtx);
 						m_rd.InitializeXYDraw();
 					}
 				}
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // and null outputs are skipped.
                 if (m_view3D.m_XAxisPrimary3D.m_bVisible)
                 {
-                    amxsd(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    MakeMinorAndMajorCells(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_XAxisSecondary3D.m_bVisible)
                 {
-                    amxsd(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    MakeMinorAndMajorCells(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_YAxisPrimary3D.m_bVisible)
                 {
-                    amxsd(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    MakeMinorAndMajorCells(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_YAxisSecondary3D.m_bVisible)
                 {
-                    amxsd(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    MakeMinorAndMajorCells(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_ZAxisPrimary3D.m_bVisible)
                 {
-                    amxsd(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    MakeMinorAndMajorCells(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_ZAxisSecondary3D.m_bVisible)
                 {
-                    amxsd(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    MakeMinorAndMajorCells(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);

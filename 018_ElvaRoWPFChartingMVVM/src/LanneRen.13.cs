@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // axis in Blink mode, because the highlight colors are baked into the cells that angbf
             // creates, so a blinking axis must be rebuilt on every call.
             bool labelsChecker = true;
-            if (!axis.m_bIsDrawDataDirty && axis.anevc != null && (axis.m_title == null || !axis.m_title.amzbs))
+            if (!axis.m_bChanged && axis.anevc != null && (axis.m_title == null || !axis.m_title.amzbs))
             {
                 labelsChecker = axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink;
             }
@@ -114,9 +114,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // X and Y highlights are exclusive, and X wins. The Z highlight is checked on
                     // its own. The anexc value of anewa blocks the X and Y overrides, and the
                     // anexd and anexe values block the Z override.
-                    bool isXHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexa || axis.anewa == Axes.Axis3DBase.xxwpn.anexd;
-                    bool isYHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexb || axis.anewa == Axes.Axis3DBase.xxwpn.anexe;
-                    bool isZHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anewz || axis.anewa == Axes.Axis3DBase.xxwpn.anexc;
+                    bool isXHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexa || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexd;
+                    bool isYHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexb || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexe;
+                    bool isZHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anewz || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexc;
 
                     // Blink mode uses amwyf and counts rebuilds in amwyx. The other modes use the
                     // fixed DefaultColors.amysl.
@@ -125,32 +125,32 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amwyx++;
                         // The X match overrides the second color passed to angbf, the Y match
                         // overrides the third, and the Z match overrides the first.
-                        if(isXHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexc)
+                        if(isXHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
                         {
                             axisMouseHighlightColor = amwyf.amvqd();
                         }
-                        else if (isYHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexc)
+                        else if (isYHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
                         {
                             linearGridColor = amwyf.amvqd();
                         }
 
-                        if(isZHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexe && axis.anewa != Axes.Axis3DBase.xxwpn.anexd)
+                        if(isZHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexe && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexd)
                         {
                             axisColor = amwyf.amvqd();
                         }
                     }
                     else
                     {
-                        if (isXHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexc)
+                        if (isXHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
                         {
                             axisMouseHighlightColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
                         }
-                        else if (isYHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexc)
+                        else if (isYHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
                         {
                             linearGridColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
                         }
 
-                        if (isZHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexe && axis.anewa != Axes.Axis3DBase.xxwpn.anexd)
+                        if (isZHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexe && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexd)
                         {
                             axisColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
                         }
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Every quad, tick end and grid bound used below comes from this call, computed
                 // from the adjusted endpoints, plane, thickness, alignment and tick offsets.
-                amxsa(axis, activePoint, perpendicularPointAfter, clipPln0, axisThickness, alignmentOffset, majorTickBelowLine, ticksOffsetBelow,
+                CalculateAxisGeometry3D(axis, activePoint, perpendicularPointAfter, clipPln0, axisThickness, alignmentOffset, majorTickBelowLine, ticksOffsetBelow,
                     minorTickBelowLine, ticksOffsetAbove, out axisVertex1, out axisVertex2, out axisVertex3, out axisVertex4,
                     out nibAVertex1, out nibAVertex2, out nibAVertex3, out nibAVertex4,
                     out nibBVertex1, out nibBVertex2, out nibBVertex3, out nibBVertex4,
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // min/max range.
                 if (axis.m_bAutoDivSpacing && !isLogarithmic && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.anexo = axis.anewj(start, end, out format);
+                    axis.anexo = axis.CalculateDivisions(start, end, out format);
                     if (axis.m_bAutoFormatLabels == true)
                     {
                         // On the automatic path only the Time value type routes the format to
@@ -1586,7 +1586,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Clearing anbiq and amzbs means the next call reuses these cells unless something
                 // sets a flag again.
-                axis.m_bIsDrawDataDirty = false;
+                axis.m_bChanged = false;
 
                 // The old cells are released with amuzh before the axis takes ownership of the new
                 // ones.

@@ -81,8 +81,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.DrawCheckBox(iCheckboxX, iCheckboxY, iLegendSquareSize,
                         m_viewPie3D.m_legendBox3DPie.amzve,
                         pieSlice.m_bExplode,
-                        m_viewPie3D.m_legendBox3DPie.amzuy,
-                        m_viewPie3D.m_legendBox3DPie.amzuz);
+                        m_viewPie3D.m_legendBox3DPie.m_colorCheckBox,
+                        m_viewPie3D.m_legendBox3DPie.m_colorCheckMark);
 
                     m_rd.SetClipRect(rectClip);
                 }
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The clip path is cached in amxfg. It is rebuilt only when there is no path yet or
             // when the centre or any radius differs from the previous call. The comparisons are
             // exact, so any change in these float or double values triggers a rebuild.
-            if (amxfg == null || amxfh != midVPPoint
+            if (m_ddBGRoundStencil == null || amxfh != midVPPoint
                               || amxfi != outerRadP
                               || amxfj != innerRadPCurrent ||
                               amxfk != innerRadPOuter)
@@ -315,10 +315,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
             // The build may leave amxfg null; in that case the clip is not changed.
-            if (amxfg != null)
+            if (m_ddBGRoundStencil != null)
             {
-                m_rd.ClearStencil(amxbo, 0);
-                m_rd.DrawDataAsStencil(amxfg);
+                m_rd.ClearStencil(m_colorStencilClear, 0);
+                m_rd.DrawDataAsStencil(m_ddBGRoundStencil);
             }
         }
 
@@ -562,9 +562,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // amwyx, as blinking series do.
                         if (axisPolar.m_bUserInteraction &&
                             axisPolar.m_mouseHighlight != Highlight.None &&
-                            (axisPolar.m_state == AxisRoundBase.mbjve.DragAxis ||
+                            (axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.DragAxis ||
                              (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anewz &&
-                              axisPolar.m_state == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
+                              axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
                         {
                             if (axisPolar.m_mouseHighlight == Highlight.Simple)
                             {
@@ -601,9 +601,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             sizeF = new SizeFloat(axisPolar.anfdt.Size.Width, axisPolar.anfdt.Size.Height);
 
                             if (axisPolar.m_bUserInteraction &&
-                                (axisPolar.m_state == AxisPolar.mbjve.anffd ||
+                                (axisPolar.m_enumMouseActionState == AxisPolar.mbjve.anffd ||
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffg &&
-                                  axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
+                                  axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
                                 clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                             }
@@ -622,9 +622,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
 
                             if (axisPolar.m_bUserInteraction &&
-                                (axisPolar.m_state == AxisPolar.mbjve.anffe ||
+                                (axisPolar.m_enumMouseActionState == AxisPolar.mbjve.anffe ||
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffh &&
-                                  axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
+                                  axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
                                 clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                             }
@@ -730,10 +730,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (series is AreaSeriesPolar)
                             {
-                                currentColor = ((AreaSeriesPolar) series).andbc;
+                                currentColor = ((AreaSeriesPolar) series).m_fillColor;
                                 if (series.IsHighlighted())
                                 {
-                                    ((AreaSeriesPolar) series).andbc =
+                                    ((AreaSeriesPolar) series).m_fillColor =
                                         currentColor.CalculateGradient(currentdHighlightColor, 50);
                                 }
                             }
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                         //clip drawing if necessary
-                        if (((series.m_bIsDrawDataDirty || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
+                        if (((series.m_bChanged || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
                              bBlink))
                         {
                             series.RebuildDrawData(0);
@@ -769,14 +769,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.CenterClipping == CenterClipping.InnerCircle);
 
 
-                            m_rd.ClearStencil(amxbo, 0);
+                            m_rd.ClearStencil(m_colorStencilClear, 0);
                             if (series.ClipInsideGraph)
                             {
                                 m_rd.DrawDataAsStencil(shadowPathClip);
                             }
                             else //source - clip outside graph
                             {
-                                m_rd.DrawDataAsStencil(amxfw);
+                                m_rd.DrawDataAsStencil(m_ddFillWholeArea);
                                 m_rd.ClearDataFromStencil(shadowPathClip);
                             }
                         }
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (series is AreaSeriesPolar)
                             {
-                                ((AreaSeriesPolar) series).andbc = currentColor;
+                                ((AreaSeriesPolar) series).m_fillColor = currentColor;
                             }
                             else
                             {
@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // This frame's highlight state is kept in anbiq. The next frame's clipping
                         // check reads it, so a series highlighted last frame still goes through
                         // anbbk(0) once after the highlight ends.
-                        series.m_bIsDrawDataDirty = bHighlighted;
+                        series.m_bChanged = bHighlighted;
                     }
                 }
             }

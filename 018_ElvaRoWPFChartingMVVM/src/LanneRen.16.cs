@@ -62,13 +62,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			m_listVisibleXAxes.Clear ();
-			listXAxes_Height.Clear ();
-			listXAxes_Align_Labels.Clear ();
-			listXAxes_Align_Title.Clear ();
-			listXAxes_Align_Units.Clear ();
-			listXAxes_AlignmentVertical.Clear ();
-			listXAxes_AlignmentMajorTicks.Clear ();
-			listXAxes_AlignmentMinorTicks.Clear ();
+			m_listXAxisHeight.Clear ();
+			m_listXAxisOriginalLabelPos.Clear ();
+			m_listXAxisOriginalTitleVerticalAligns.Clear ();
+			m_listXAxisOriginalUnitsVerticalAligns.Clear ();
+			m_listXAxisOriginalVerticalAligns.Clear ();
+			m_listXAxisOriginalMajorTickStyleAlingments.Clear ();
+			m_listXAxisOriginalMinorTickStyleAlingments.Clear ();
 
 			int nXAxes = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
 			for ( int i = 0; i < nXAxes; i++ )
@@ -78,34 +78,34 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ( axx.m_bVisible )
 				{
 					m_listVisibleXAxes.Add( axx );
-					listXAxes_Height.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, l_cachedFont, m_iClientSizeW - m_iMarginLeft - s_iRightMargin, false ) );
-					listXAxes_Align_Labels.Add( axx.m_enumLabelsPos );
+					m_listXAxisHeight.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, m_measureString, m_iClientSizeW - m_iMarginLeft - s_iRightMargin, false ) );
+					m_listXAxisOriginalLabelPos.Add( axx.m_enumLabelsPos );
 
 					if ( axx.m_title != null )
 					{
-						listXAxes_Align_Title.Add( axx.m_title.m_enumVertAlign );
+						m_listXAxisOriginalTitleVerticalAligns.Add( axx.m_title.m_enumVertAlign );
 					}
 
 					if ( axx.m_units != null )
 					{
-						listXAxes_Align_Units.Add( axx.m_units.m_enumVertAlign );
+						m_listXAxisOriginalUnitsVerticalAligns.Add( axx.m_units.m_enumVertAlign );
 					}
 
-					listXAxes_AlignmentVertical.Add( axx.m_enumAlignment );
+					m_listXAxisOriginalVerticalAligns.Add( axx.m_enumAlignment );
 
 					if ( axx.m_majorTickStyle != null )
 					{
-						listXAxes_AlignmentMajorTicks.Add( axx.m_majorTickStyle.m_enumAlignment );
+						m_listXAxisOriginalMajorTickStyleAlingments.Add( axx.m_majorTickStyle.m_enumAlignment );
 					}
 					if ( axx.m_minorTickStyle != null )
 					{
-						listXAxes_AlignmentMinorTicks.Add( axx.m_minorTickStyle.m_enumAlignment );
+						m_listXAxisOriginalMinorTickStyleAlingments.Add( axx.m_minorTickStyle.m_enumAlignment );
 					}
 				}
 			}
 
 			iXAxesCount = m_listVisibleXAxes.Count;
-			fXAxesVerticalPositions = new float [ iXAxesCount ];
+			m_aXAxisPosition = new float [ iXAxesCount ];
 
 			// Variables to store top and bottom boundaries
 			float fTop, fBottom;
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if ( m_title.m_fAxisTitleSize < 0 )
 				{
-					m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, l_cachedFont ).Height;
+					m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, m_measureString ).Height;
 				}
 
 				// The range test relies on TopLeft..TopRight, and likewise
@@ -133,14 +133,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			float fTotalLength1 = 0;
-			fTotalLength2 = 0;
+			m_fTotalHeightOfXAxesOnTop = 0;
 
 			bool bXAxisTitleAutoplacement = false;
 			XAxisAutoPlacement xAutoPlacement = XAxisAutoPlacement.Off;
 
 			if ( axisLayout != null )
 			{
-				bXAxesAutoPlacementApplied = true;
+				m_bRestoreXAxisProperties = true;
 				xAutoPlacement = axisLayout.m_XAxisAutoPlacement;
 				bXAxisTitleAutoplacement = axisLayout.m_bXAxisTitleAutoplacement;
 			}
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case XAxisAutoPlacement.Off:
 					// With placement Off, the applied flag follows only the title autoplacement
 					// setting.
-					bXAxesAutoPlacementApplied = bXAxisTitleAutoplacement;
+					m_bRestoreXAxisProperties = bXAxisTitleAutoplacement;
 					for ( int i = 0; i < iXAxesCount; i++ )
 					{
 						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
@@ -186,19 +186,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 						float SetMaxBottom = m_viewXY.m_rectfMarginArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectfMarginArea.Height != 0 ?
 							m_viewXY.m_rectfMarginArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectfMarginArea.Height : 0;
 
-						fTotalLength1 = Math.Max ( fTotalLength1, listXAxes_Height [ i ] - SetMaxBottom );
+						fTotalLength1 = Math.Max ( fTotalLength1, m_listXAxisHeight [ i ] - SetMaxBottom );
 					}
 
-					if ( fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					if ( fTotalLength1 < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+						fTotalLength1 = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 					break;
 
 				case XAxisAutoPlacement.AllBottom:
 					for ( int i = 0; i < iXAxesCount; i++ )
 					{
-						fTotalLength1 += listXAxes_Height [ i ];
+						fTotalLength1 += m_listXAxisHeight [ i ];
 
 						if ( bXAxisTitleAutoplacement == true )
 						{
@@ -219,16 +219,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// minimum clamp below then lifts it.
 					fTotalLength1 += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
 
-					if ( fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					if ( fTotalLength1 < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+						fTotalLength1 = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 					break;
 
 				case XAxisAutoPlacement.AllTop:
 					for ( int i = 0; i < iXAxesCount; i++ )
 					{
-						fTotalLength2 += listXAxes_Height [ i ];
+						m_fTotalHeightOfXAxesOnTop += m_listXAxisHeight [ i ];
 
 						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
@@ -258,11 +258,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 					}
 
-					fTotalLength2 += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
+					m_fTotalHeightOfXAxesOnTop += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
 
-					if ( fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					if ( m_fTotalHeightOfXAxesOnTop < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+						m_fTotalHeightOfXAxesOnTop = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 
 					break;
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							++iCountBottom;
 
-							fTotalLength1 += listXAxes_Height [ i ];
+							fTotalLength1 += m_listXAxisHeight [ i ];
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							++iCountTop;
 
-							fTotalLength2 += listXAxes_Height [ i ];
+							m_fTotalHeightOfXAxesOnTop += m_listXAxisHeight [ i ];
 
 							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
@@ -343,17 +343,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if ( 0 < iCountTop )
 					{
-						fTotalLength2 += iCountTop * fSpaceBetweenAxes;
+						m_fTotalHeightOfXAxesOnTop += iCountTop * fSpaceBetweenAxes;
 					}
 
-					if ( 0 <= iCountBottom && fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					if ( 0 <= iCountBottom && fTotalLength1 < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+						fTotalLength1 = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 
-					if ( 0 <= iCountTop && fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					if ( 0 <= iCountTop && m_fTotalHeightOfXAxesOnTop < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+						m_fTotalHeightOfXAxesOnTop = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 					break;
 				case XAxisAutoPlacement.TopThenBottom:
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							++iCountTopTopThenBottom;
 
-							fTotalLength1 += listXAxes_Height [ i ];
+							fTotalLength1 += m_listXAxisHeight [ i ];
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							++iCountBottomTopThenBottom;
 
-							fTotalLength2 += listXAxes_Height [ i ];
+							m_fTotalHeightOfXAxesOnTop += m_listXAxisHeight [ i ];
 
 							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
@@ -427,16 +427,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					if ( 0 < iCountBottomTopThenBottom )
 					{
-						fTotalLength2 += iCountBottomTopThenBottom * fSpaceBetweenAxes;
+						m_fTotalHeightOfXAxesOnTop += iCountBottomTopThenBottom * fSpaceBetweenAxes;
 					}
 
-					if ( 0 <= iCountTopTopThenBottom && fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					if ( 0 <= iCountTopTopThenBottom && fTotalLength1 < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+						fTotalLength1 = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
-					if ( 0 <= iCountBottomTopThenBottom && fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					if ( 0 <= iCountBottomTopThenBottom && m_fTotalHeightOfXAxesOnTop < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+						m_fTotalHeightOfXAxesOnTop = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 					break;
 				case XAxisAutoPlacement.Explicit:
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
 						{
 							++iCountTop_Explicit;
-							fTotalLength1 += listXAxes_Height [ i ];
+							fTotalLength1 += m_listXAxisHeight [ i ];
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							++iCountBottom_Explicit;
-							fTotalLength2 += listXAxes_Height [ i ];
+							m_fTotalHeightOfXAxesOnTop += m_listXAxisHeight [ i ];
 
 							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
@@ -505,16 +505,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					if ( 0 < iCountBottom_Explicit )
 					{
-						fTotalLength2 += iCountBottom_Explicit * fSpaceBetweenAxes;
+						m_fTotalHeightOfXAxesOnTop += iCountBottom_Explicit * fSpaceBetweenAxes;
 					}
 
-					if ( 0 <= iCountTop_Explicit && fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					if ( 0 <= iCountTop_Explicit && fTotalLength1 < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+						fTotalLength1 = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
-					if ( 0 <= iCountBottom_Explicit && fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					if ( 0 <= iCountBottom_Explicit && m_fTotalHeightOfXAxesOnTop < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
-						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+						m_fTotalHeightOfXAxesOnTop = m_viewXY.m_iLastXAxisLabelHeightMax;
 					}
 					break;
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if ( m_title.m_fAxisTitleSize <= 0 )
 					{
-						m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, l_cachedFont ).Height;
+						m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, m_measureString ).Height;
 					}
 					fTitleHeight = m_title.m_fAxisTitleSize;
 
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// fTopMax to at least fTotalLength2, which includes gaps and the minimum.
 				if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllTop )
 				{
-					fTopMax += fTotalLength2;
+					fTopMax += m_fTotalHeightOfXAxesOnTop;
 				}
 				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom )
 				{
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( i % 2 == 0 )
 						{
-							fTopMax += listXAxes_Height [ i ];
+							fTopMax += m_listXAxisHeight [ i ];
 						}
 					}
 				}
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( i % 2 == 1 )
 						{
-							fTopMax += listXAxes_Height [ i ];
+							fTopMax += m_listXAxisHeight [ i ];
 						}
 					}
 				}
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Top )
 						{
-							fTopMax += listXAxes_Height [ i ];
+							fTopMax += m_listXAxisHeight [ i ];
 						}
 					}
 				}
@@ -583,19 +583,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// With a top title the legend space also has to clear the title height.
 					// Otherwise it only has to clear the top axes.
-					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null && fTopMax < m_legendBoxSpace.m_fTopMax + fTotalLength2 + fTitleHeight )
+					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop + fTitleHeight )
 					{
-						fTopMax = m_legendBoxSpace.m_fTopMax + fTotalLength2 + fTitleHeight;
+						fTopMax = m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop + fTitleHeight;
 					}
 				}
-				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null && fTopMax < m_legendBoxSpace.m_fTopMax + fTotalLength2 )
+				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop )
 				{
-					fTopMax = m_legendBoxSpace.m_fTopMax + fTotalLength2;
+					fTopMax = m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop;
 				}
 
-				if ( fTopMax < fTotalLength2 )
+				if ( fTopMax < m_fTotalHeightOfXAxesOnTop )
 				{
-					fTopMax = fTotalLength2;
+					fTopMax = m_fTotalHeightOfXAxesOnTop;
 				}
 
 				newTop = ( int )fTopMax;
@@ -650,18 +650,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( ay.m_bReversed == true )
 						{
 							fMaxTopLabel = Math.Max ( fMaxTopLabel,
-								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
 
 							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
-								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
 						}
 						else
 						{
 							fMaxTopLabel = Math.Max ( fMaxTopLabel,
-								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
 
 							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
-								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
 						}
 					}
 				}
@@ -697,9 +697,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 
-				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null && newBottom < m_legendBoxSpace.m_fBottomMax + fTotalLength1 )
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && newBottom < m_legendBoxLayoutCalculator.m_fBottomMax + fTotalLength1 )
 				{
-					newBottom = ( int )( m_legendBoxSpace.m_fBottomMax + fTotalLength1 );
+					newBottom = ( int )( m_legendBoxLayoutCalculator.m_fBottomMax + fTotalLength1 );
 				}
 
 				if ( m_title != null && m_title.m_bVisible
@@ -718,16 +718,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 				newBottom = m_viewXY.m_iMarginBottom;
 				fTop = newTop;
 
-				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null )
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null )
 				{
-					if ( newTop < m_legendBoxSpace.m_fTopMax )
+					if ( newTop < m_legendBoxLayoutCalculator.m_fTopMax )
 					{
-						newTop = ( int )m_legendBoxSpace.m_fTopMax;
+						newTop = ( int )m_legendBoxLayoutCalculator.m_fTopMax;
 					}
 
-					if ( newBottom < m_legendBoxSpace.m_fBottomMax )
+					if ( newBottom < m_legendBoxLayoutCalculator.m_fBottomMax )
 					{
-						newBottom = ( int )m_legendBoxSpace.m_fBottomMax;
+						newBottom = ( int )m_legendBoxLayoutCalculator.m_fBottomMax;
 					}
 				}
 			}
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case XAxisAutoPlacement.Off:
 					for ( int i = 0; i < iXAxesCount; ++i )
 					{
-						fXAxesVerticalPositions [ i ] = fTop + 1;
+						m_aXAxisPosition [ i ] = fTop + 1;
 					}
 					break;
 
@@ -751,8 +751,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					for ( int i = 0; i < iXAxesCount; ++i )
 					{
-						fXAxesVerticalPositions [ i ] = sumLength1;
-						sumLength1 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						m_aXAxisPosition [ i ] = sumLength1;
+						sumLength1 += m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 					}
 					break;
 
@@ -761,8 +761,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					for ( int i = 0; i < iXAxesCount; ++i )
 					{
-						fXAxesVerticalPositions [ i ] = sumLength2;
-						sumLength2 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						m_aXAxisPosition [ i ] = sumLength2;
+						sumLength2 -= m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 					}
 
 					break;
@@ -777,13 +777,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( bTop == true )
 						{
-							fXAxesVerticalPositions [ i ] = sumLength3;
-							sumLength3 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+							m_aXAxisPosition [ i ] = sumLength3;
+							sumLength3 += m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 						}
 						else
 						{
-							fXAxesVerticalPositions [ i ] = sumLength4;
-							sumLength4 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+							m_aXAxisPosition [ i ] = sumLength4;
+							sumLength4 -= m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 						}
 
 						bTop = !bTop;
@@ -800,13 +800,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( bBottomFirst == true )
 						{
-							fXAxesVerticalPositions [ i ] = sumLength5;
-							sumLength5 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+							m_aXAxisPosition [ i ] = sumLength5;
+							sumLength5 += m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 						}
 						else
 						{
-							fXAxesVerticalPositions [ i ] = sumLength6;
-							sumLength6 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+							m_aXAxisPosition [ i ] = sumLength6;
+							sumLength6 -= m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 						}
 
 						bBottomFirst = !bBottomFirst;
@@ -821,13 +821,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
 						{
-							fXAxesVerticalPositions [ i ] = sumLength7;
-							sumLength7 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+							m_aXAxisPosition [ i ] = sumLength7;
+							sumLength7 += m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 						}
 						else
 						{
-							fXAxesVerticalPositions [ i ] = sumLength8;
-							sumLength8 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+							m_aXAxisPosition [ i ] = sumLength8;
+							sumLength8 -= m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
 						}
 					}
 					break;
@@ -854,9 +854,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			m_listVisibleYAxes.Clear ();
-			listYAxes_Length.Clear ();
+			m_listYAxisWidth.Clear ();
 
-			fLeftLength = 0;
+			m_fTotalWidthOfYAxesOnLeft = 0;
 			float fRightLength = 0;
 
 			if ( m_viewXY != null && m_viewXY.m_listYAxes != null )
@@ -871,11 +871,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 
-			iYAxesCount = m_listVisibleYAxes.Count;
+			m_iVisibleYAxisCount = m_listVisibleYAxes.Count;
 
 			double fPhL1 = 0, fPhL2 = 0;
 
-			axSegmentLists.Clear ();
+			m_dictAxisSegments.Clear ();
 
 			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axy in m_listVisibleYAxes )
 			{
@@ -890,24 +890,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if ( bUseYAxesAsYSegments )
 				{
-					for ( int i = 0; i < iYAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleYAxisCount; ++i )
 					{
 						int iSegmentIndex = m_listVisibleYAxes [ i ].m_iSegmentIndex;
 
-						if ( !axSegmentLists.ContainsKey ( iSegmentIndex ) )
+						if ( !m_dictAxisSegments.ContainsKey ( iSegmentIndex ) )
 						{
-							axSegmentLists.Add ( iSegmentIndex, new List<int> () );
+							m_dictAxisSegments.Add ( iSegmentIndex, new List<int> () );
 						}
 
-						axSegmentLists [ iSegmentIndex ].Add ( i );
+						m_dictAxisSegments [ iSegmentIndex ].Add ( i );
 					}
 				}
 
-				keysList = axSegmentLists.Keys;
+				keysList = m_dictAxisSegments.Keys;
 				foreach ( int key in keysList )
 				{
 					List<int> lt;
-					axSegmentLists.TryGetValue ( key, out lt );
+					m_dictAxisSegments.TryGetValue ( key, out lt );
 					int cntlt = lt.Count;
 
 					for ( int i = 0; i < cntlt; ++i )
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			else
 			{
-				for ( int i = 0; i < iYAxesCount; ++i )
+				for ( int i = 0; i < m_iVisibleYAxisCount; ++i )
 				{
 					ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = m_listVisibleYAxes [ i ];
 
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 
-			bYAxesAutoPlacementApplied = true;
+			m_bRestoreYAxisProperties = true;
 
 			List<double> listCoeff = new List<double> (), listPos = new List<double> (), listValue = new List<double> ();
 
@@ -971,11 +971,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if ( m_viewXY.m_bAutoSpaceLegendBoxes )
 			{
-				if ( newLeft < m_legendBoxSpace.m_fLeftMax )
-					newLeft = ( int )m_legendBoxSpace.m_fLeftMax;
+				if ( newLeft < m_legendBoxLayoutCalculator.m_fLeftMax )
+					newLeft = ( int )m_legendBoxLayoutCalculator.m_fLeftMax;
 
-				if ( newRight < m_legendBoxSpace.m_fRightMax )
-					newRight = ( int )m_legendBoxSpace.m_fRightMax;
+				if ( newRight < m_legendBoxLayoutCalculator.m_fRightMax )
+					newRight = ( int )m_legendBoxLayoutCalculator.m_fRightMax;
 			}
 
 			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in m_listVisibleYAxes )
@@ -987,12 +987,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Going by the formulas below, coeff * force is how far an axis reaches to the
 				// left of its line and (1 - coeff) * force is how far it reaches to the right.
 				// Position is the axis percent turned into a 0..1 fraction of the width.
-				float force = axisY.CalculateForce ( axisLayout, l_cachedFont, out value );
+				float force = axisY.CalculateForce ( axisLayout, m_measureString, out value );
 				listCoeff.Add ( value );
 				listPos.Add ( force );
 				listValue.Add ( axisY.m_dPositionInPercents / 100.0 );
 
-				listYAxes_Length.Add ( force );
+				m_listYAxisWidth.Add ( force );
 			}
 
 			if ( yAutoPlacement == YAxisAutoPlacement.Off )
@@ -1056,9 +1056,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// The array is reused while the count of visible Y axes stays the same, so its entries
 			// keep old values until the loop below overwrites them.
-			if ( fYAxesHorizontalPositions == null || fYAxesHorizontalPositions.Length != iYAxesCount )
+			if ( m_aYAxisPosition == null || m_aYAxisPosition.Length != m_iVisibleYAxisCount )
 			{
-				fYAxesHorizontalPositions = new float [ iYAxesCount ];
+				m_aYAxisPosition = new float [ m_iVisibleYAxisCount ];
 			}
 
 			double[] diffY = new double [ m_listVisibleYAxes.Count ];
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if ( yAutoPlacement != YAxisAutoPlacement.Off )
 					{
 						List<int> lt;
-						axSegmentLists.TryGetValue ( key, out lt );
+						m_dictAxisSegments.TryGetValue ( key, out lt );
 
 						double dblCurDiffY = 0;
 						double dblCurDiffX = 0;
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						foreach ( int key in keysList )
 						{
 							List<int> lt;
-							axSegmentLists.TryGetValue ( key, out lt );
+							m_dictAxisSegments.TryGetValue ( key, out lt );
 
 							iStepMaxDiffX = iStepMinDiffY = 0;
 
@@ -1200,23 +1200,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 
-			fLeftLength = ( float )fPhL1;
+			m_fTotalWidthOfYAxesOnLeft = ( float )fPhL1;
 			// The minimum only applies when a side has some axis length. A side with zero length
 			// keeps a zero margin.
-			if ( 0 < fPhL1 && fLeftLength < m_viewXY.m_fMinMargin_Left )
+			if ( 0 < fPhL1 && m_fTotalWidthOfYAxesOnLeft < m_viewXY.m_iLastYAxisLabelWidthMax )
 			{
-				fLeftLength = m_viewXY.m_fMinMargin_Left;
+				m_fTotalWidthOfYAxesOnLeft = m_viewXY.m_iLastYAxisLabelWidthMax;
 			}
 
 			fRightLength = ( float )fPhL2;
-			if ( 0 < fPhL2 && fRightLength < m_viewXY.m_fMinMargin_Left )
+			if ( 0 < fPhL2 && fRightLength < m_viewXY.m_iLastYAxisLabelWidthMax )
 			{
-				fRightLength = m_viewXY.m_fMinMargin_Left;
+				fRightLength = m_viewXY.m_iLastYAxisLabelWidthMax;
 			}
 
 			if ( axisLayout != null && bAutoAdjustMargins )
 			{
-				float fLeftAutoMargin = fLeftLength;
+				float fLeftAutoMargin = m_fTotalWidthOfYAxesOnLeft;
 				float fRightAutoMargin = fRightLength;
 
 				float fMaxLeftLabel = 0;
@@ -1233,15 +1233,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// lengths decide how far labels hang past the plot sides.
 						axisX.m_drawingSettings.m_firstLabel.m_dValue = double.MinValue;
 						axisX.m_drawingSettings.m_lastLabel.m_dValue = double.MinValue;
-						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, l_cachedFont, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ), true );
+						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, m_measureString, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ), true );
 
 						float fFirstLabel = 0;
 						float fLastLabel = 0;
 
-						if ( 0 < axisX.m_listLabelsLengths.Count )
+						if ( 0 < axisX.m_listLabelWidths.Count )
 						{
-							fFirstLabel = axisX.m_listLabelsLengths [ 0 ];
-							fLastLabel = axisX.m_listLabelsLengths [ axisX.m_listLabelsLengths.Count - 1 ];
+							fFirstLabel = axisX.m_listLabelWidths [ 0 ];
+							fLastLabel = axisX.m_listLabelWidths [ axisX.m_listLabelWidths.Count - 1 ];
 						}
 
 						if ( axisX.m_bReversed )
@@ -1289,7 +1289,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// changed. Otherwise the stored height is used.
 						m_title.m_fAxisTitleSize =
 							AxisX.MeasureStringHeight ( m_title.m_strTitleText, m_title.m_font,
-							m_title.m_dAngle, l_cachedFont );
+							m_title.m_dAngle, m_measureString );
 					}
 					maxCurrentHeight = m_title.m_fAxisTitleSize;
 
@@ -1330,8 +1330,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// In auto mode the legend space is added on top of the axis margins. In manual
 					// mode it only acts as a lower bound.
-					newLeft += ( int )m_legendBoxSpace.m_fLeftMax;
-					newRight += ( int )m_legendBoxSpace.m_fRightMax;
+					newLeft += ( int )m_legendBoxLayoutCalculator.m_fLeftMax;
+					newRight += ( int )m_legendBoxLayoutCalculator.m_fRightMax;
 				}
 			}
 			else
@@ -1341,10 +1341,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if ( m_viewXY.m_bAutoSpaceLegendBoxes )
 				{
-					if ( newLeft < ( int )m_legendBoxSpace.m_fLeftMax )
-						newLeft = ( int )m_legendBoxSpace.m_fLeftMax;
-					if ( newRight < ( int )m_legendBoxSpace.m_fRightMax )
-						newRight = ( int )m_legendBoxSpace.m_fRightMax;
+					if ( newLeft < ( int )m_legendBoxLayoutCalculator.m_fLeftMax )
+						newLeft = ( int )m_legendBoxLayoutCalculator.m_fLeftMax;
+					if ( newRight < ( int )m_legendBoxLayoutCalculator.m_fRightMax )
+						newRight = ( int )m_legendBoxLayoutCalculator.m_fRightMax;
 				}
 
 				// With manual margins the stored last position of each visible axis is cleared,
@@ -1353,7 +1353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_listVisibleYAxes [ i ].ClearToBeenObjectLastPosition ();
 
-					bYAxesAutoPlacementApplied = false;
+					m_bRestoreYAxisProperties = false;
 				}
 			}
 
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				double dOffset = diffY [ i ];
 				// Left axes are drawn at newLeft minus their offset and right axes at the right
 				// plot edge plus their offset. An offset of 0 puts the axis on the plot border.
-				fYAxesHorizontalPositions [ i ] = ( float )( listValue [ i + 2 ] < 0.4 ? newLeft - dOffset : dRightEdge + dOffset );
+				m_aYAxisPosition [ i ] = ( float )( listValue [ i + 2 ] < 0.4 ? newLeft - dOffset : dRightEdge + dOffset );
 			}
 
 			m_iMarginLeft = newLeft;

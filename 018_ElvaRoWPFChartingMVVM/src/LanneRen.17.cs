@@ -110,10 +110,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				region.toolTipMapDimensions.Offset(titlePoint.X - (region.toolTipMapDimensions.Width / 2f), titlePoint.Y - (region.toolTipMapDimensions.Height / 2f));
 
 				// These five lists are appended together and must stay index-aligned.
-				amxfn.Add(tooltip);
-				amxfo.Add(region.toolTipMapDimensions);
-				amxfp.Add(titleAngle);
-				amxfq.Add(titleOptions.m_shadow);
+				m_listMapItemNames.Add(tooltip);
+				m_listMapItemNameRectangles.Add(region.toolTipMapDimensions);
+				m_listMapItemNameRectangleAngles.Add(titleAngle);
+				m_listMapItemNameShadows.Add(titleOptions.m_shadow);
 				amxfr.Add(layerIndex);
 				shapesCreated = true;
 			}
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									{
 										borderShapes.Add(this.m_rd.CreateShapeRDPolyline(screenPoints, false, (float)lineStyle.m_dWidth, (LinePatternRD)lineStyle.m_enumPattern,
 											lineStyle.m_iPatternScale,
-											(AntiAliasingRD)lineStyle.m_enumAntiAliasing, lineStyle.Color.ToArgb(), lineStyle.UseGradient, true, false));
+											(AntiAliasingRD)lineStyle.m_enumAntiAliasing, lineStyle.Color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
 										region.m_pointsFloatScreenCoords.Add(screenPoints);
 									}
 									shapesCreated = true;
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return new LineStyle((IChartNode)null) {
 				Color = lineStyle.Color,
 				m_enumAntiAliasing = lineStyle.m_enumAntiAliasing,
-				UseGradient = lineStyle.UseGradient,
+				m_enumJointMitering = lineStyle.m_enumJointMitering,
 				m_enumPattern = lineStyle.m_enumPattern,
 				m_dWidth = lineStyle.m_dWidth,
 				m_iPatternScale = lineStyle.m_iPatternScale
@@ -532,28 +532,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (m_viewXY == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			else if ((m_rd == null) || (!m_rd.IsValidDevice()))
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			else if (m_viewXY.m_listXAxes == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			else if (m_viewXY.m_listYAxes == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			Map map = m_viewXY.m_map;
 			if (map == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			if (map.m_mapType == MapType.None)
@@ -562,24 +562,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (map.m_aLayers == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				// Layers are created lazily and checked again, since creation may still leave them
 				// null.
 				CreateMapLayers();
 			}
 			if (map.m_aLayers == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			if (map.m_xAxis == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			if (map.m_yAxis == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			// A reversed Y axis renders in inverted screen coordinates. The state is reset to
@@ -615,28 +615,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (m_viewXY == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			else if ((m_rd == null) || (!m_rd.IsValidDevice()))
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			else if (m_viewXY.m_listXAxes == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			else if (m_viewXY.m_listYAxes == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			Map map = m_viewXY.m_map;
 			if (map == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			if (map.m_mapType == MapType.None)
@@ -645,22 +645,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (map.m_aLayers == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				CreateMapLayers();
 			}
 			if (map.m_aLayers == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			if (map.m_xAxis == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			if (map.m_yAxis == null)
 			{
-				amxfm = true;
+				m_bMapDataDirty = true;
 				return;
 			}
 			int seriesLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
@@ -798,21 +798,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD targetRectangle = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location, m_viewXY.m_drawRoundGraphRectInside.Size);
 			// An existing buffer is only redrawn. If drawing it fails, the buffer is disposed and
 			// nothing is drawn on this call.
-			if ((0 <= map.m_iBackBufferIndex))
+			if ((0 <= map.m_surfaceGeometry))
 			{
-				if (this.m_rd.DrawMapTexture(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
+				if (this.m_rd.DrawMapTexture(map.m_surfaceGeometry, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
 				{
 					this.RenderHighlightedArea(map);
 					return;
 				}
-				RenderRoutines.DisposeBackBuffer(this, ref map.m_iBackBufferIndex);
+				RenderRoutines.DisposeBackBuffer(this, ref map.m_surfaceGeometry);
 				return;
 			}
-			map.m_iBackBufferIndex = this.m_rd.CreateNewRenderTarget(m_iClientSizeW, m_iClientSizeH);
+			map.m_surfaceGeometry = this.m_rd.CreateNewRenderTarget(m_iClientSizeW, m_iClientSizeH);
 			// The current render target is saved so it can be restored after the layers are drawn
 			// into the buffer.
 			int previousRenderTarget = this.m_rd.GetRenderTarget();
-			this.m_rd.SetRenderTarget(0, ref map.m_iBackBufferIndex, false);
+			this.m_rd.SetRenderTarget(0, ref map.m_surfaceGeometry, false);
 			// A transparent clear lets uncovered areas show what lies beneath the buffer.
 			this.m_rd.Clear(ColorRD.Transparent, 0f, 0);
 			RectangleRD quantityArea = new RectangleRD(m_viewXY.m_drawRoundGraphRect.Location, m_viewXY.m_drawRoundGraphRect.Size);
@@ -833,20 +833,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Queued drawing is flushed before switching targets so it lands in the buffer.
 			m_rd.EnableAntiAlias(false);
 			m_rd.SetRenderTarget(0, ref previousRenderTarget, true);
-			if (m_rd.DrawMapTexture(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
+			if (m_rd.DrawMapTexture(map.m_surfaceGeometry, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
 			{
 				RenderHighlightedArea(map);
 				return;
 			}
-			RenderRoutines.DisposeBackBuffer(this, ref map.m_iBackBufferIndex);
+			RenderRoutines.DisposeBackBuffer(this, ref map.m_surfaceGeometry);
 		}
 
 		private void RenderHighlightedArea(Map map)
 		{
-			if (map.HighlightedArea != null)
+			if (map.m_mouseOverMapItem != null)
 			{
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-				if (map.HighlightedArea is Region)
+				if (map.m_mouseOverMapItem is Region)
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
 					{
@@ -859,26 +859,26 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						amwyt.Color = map.m_colorSimpleHighlight;
 					}
-					this.RenderRegion(map, map.m_mouseOverLayer, false, map.FrameColorArea, true, map.HighlightedArea as Region);
+					this.RenderRegion(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverMapItem as Region);
 					return;
 				}
-				if (map.HighlightedArea is Line)
+				if (map.m_mouseOverMapItem is Line)
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
 					{
 						amwyx++;
 					}
-					Line line = map.HighlightedArea as Line;
+					Line line = map.m_mouseOverMapItem as Line;
 					// Line shapes take amwyt's current colour.
-					int highlightColor = amwyt.Color.ToArgb();
-					int shapeCount = line.Shapes.Length;
+					int highlightColor = m_fillBlinkOnMap.Color.ToArgb();
+					int shapeCount = line.m_ddDrawData.Length;
 					for (int i = 0; i < shapeCount; i++)
 					{
 						// Each shape is recoloured only for this draw. Its original colour is
 						// restored so the cached shape keeps its normal look.
-						int originalColor = m_rd.ChangeVerticeColors2D(line.Shapes[i], highlightColor);
-						m_rd.DrawWithDrawData(line.Shapes[i]);
-						m_rd.ChangeVerticeColors2D(line.Shapes[i], originalColor);
+						int originalColor = m_rd.ChangeVerticeColors2D(line.m_ddDrawData[i], highlightColor);
+						m_rd.DrawWithDrawData(line.m_ddDrawData[i]);
+						m_rd.ChangeVerticeColors2D(line.m_ddDrawData[i], originalColor);
 					}
 				}
 			}

@@ -726,10 +726,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             int minorTickIndex = 0;
 
             // amxgk and amxgt are read in parallel by i, so both must hold at least amxgs entries.
-            for (int i = 0; i < amxgs; i++)
+            for (int i = 0; i < m_iVisibleXAxisCount; i++)
             {
                 Axes.AxisX xAxis = m_listVisibleXAxes[i];
-                float position = amxgt[i];
+                float position = m_aXAxisPosition[i];
 
                 if (null != xAxis)
                 {
@@ -1054,25 +1054,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Title, units and tick alignments use their own running indexes, which advance
                 // only for axes that have that element and a non-empty list. Label position and
                 // axis alignment are indexed by i directly.
-                if (amxgu)
+                if (m_bRestoreXAxisProperties)
                 {
-                    if (null != xAxis.m_title && 0 != amxgn.Count)
+                    if (null != xAxis.m_title && 0 != m_listXAxisOriginalTitleVerticalAligns.Count)
                     {
-                        xAxis.m_title.m_enumVertAlign = amxgn[titleIndex++];
+                        xAxis.m_title.m_enumVertAlign = m_listXAxisOriginalTitleVerticalAligns[titleIndex++];
                     }
-                    if (null != xAxis.m_units && 0 != amxgo.Count)
+                    if (null != xAxis.m_units && 0 != m_listXAxisOriginalUnitsVerticalAligns.Count)
                     {
-                        xAxis.m_units.m_enumVertAlign = amxgo[unitsIndex++];
+                        xAxis.m_units.m_enumVertAlign = m_listXAxisOriginalUnitsVerticalAligns[unitsIndex++];
                     }
-                    xAxis.m_enumLabelsPos = amxgm[i];
-                    xAxis.m_enumAlignment = amxgp[i];
-                    if (null != xAxis.m_majorTickStyle && 0 != amxgq.Count)
+                    xAxis.m_enumLabelsPos = m_listXAxisOriginalLabelPos[i];
+                    xAxis.m_enumAlignment = m_listXAxisOriginalVerticalAligns[i];
+                    if (null != xAxis.m_majorTickStyle && 0 != m_listXAxisOriginalMajorTickStyleAlingments.Count)
                     {
-                        xAxis.m_majorTickStyle.m_enumAlignment = amxgq[majorTickIndex++];
+                        xAxis.m_majorTickStyle.m_enumAlignment = m_listXAxisOriginalMajorTickStyleAlingments[majorTickIndex++];
                     }
-                    if (null != xAxis.m_minorTickStyle && 0 != amxgr.Count)
+                    if (null != xAxis.m_minorTickStyle && 0 != m_listXAxisOriginalMinorTickStyleAlingments.Count)
                     {
-                        xAxis.m_minorTickStyle.m_enumAlignment = amxgr[minorTickIndex++];
+                        xAxis.m_minorTickStyle.m_enumAlignment = m_listXAxisOriginalMinorTickStyleAlingments[minorTickIndex++];
                     }
                 }
             }

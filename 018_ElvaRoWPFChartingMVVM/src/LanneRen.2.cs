@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       // Titles with fewer lines than maxLineCount are shifted by the missing lines so their last
       // lines line up. With maxLineCount 3, a one-line title and 14 px lines, the shift is 28 px.
       lineOffset = (int)(maxLineCount - titleLines.Length);
-      titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.amzva) : legend.amzva;
+      titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.m_colorSeriesTitle) : legend.m_colorSeriesTitle;
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase) {
         ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensity = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase;
         // The highlight colour replaces the title colour while the series is highlighted. It also
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           for (int index = 0; index < unitLines.Length; index++) {
             string unitLine = unitLines[index];
             textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY += unitLineHeight;
           }
         }
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legend.m_fontUnitsText;
       int lineHeight = (int)(amxcp.Invoke(titleLines[0], titleFont).Height);
       int lineOffset = (int)(maxLineCount - titleLines.Length);
-      ColorRD titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.amzva) : legend.amzva;
+      ColorRD titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.m_colorSeriesTitle) : legend.m_colorSeriesTitle;
       int titleX;
       int titleY;
       int titleWidth;
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // 100, 88 and 76.
             string unitLine = unitLines[unitLines.Length - index - 1];
             textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY -= unitLineHeight;
           }
         }
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         // reach later drawing.
         ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.GetClipRect();
         m_rd.SetClipRect(clipRect);
-        this.amxln(series, scaleX, top + offsetY + segmentHeight, gridWidth, gridHeight, scaleWidth, segmentHeight - 1f, steps, 0, topToBottom);
+        this.DrawVerticalWireframeSample(series, scaleX, top + offsetY + segmentHeight, gridWidth, gridHeight, scaleWidth, segmentHeight - 1f, steps, 0, topToBottom);
         m_rd.SetClipRect(savedClip);
       }
       if (0f < separatorHeight) {
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           offsetY += segmentHeight;
         }
         segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)scaleX, (float)(int)(top + offsetY), scaleWidth, separatorHeight);
-        fill.m_color = amxly(series, steps, 0);
+        fill.m_color = GetNominalColor(series, steps, 0);
         fill.m_enumGradientFillType = GradientFill.Solid;
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         ElvaRo.RenderingDefinitions.RectangleRD separatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           amxlj(fillStyle, segmentRect, fill, clipRect);
           RectangleRD savedStepClip = this.m_rd.GetClipRect();
           m_rd.SetClipRect(clipRect);
-          this.amxln(series, scaleX, posY + segmentHeight, gridWidth, gridHeight, scaleWidth, (segmentHeight), steps, stepIndex, topToBottom);
+          this.DrawVerticalWireframeSample(series, scaleX, posY + segmentHeight, gridWidth, gridHeight, scaleWidth, (segmentHeight), steps, stepIndex, topToBottom);
           m_rd.SetClipRect(savedStepClip);
         }
         if (!topToBottom) {
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         posY = top + offsetY;
         if (separatorHeight > 0f && stepIndex < count - 1) {
           segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)scaleX, (float)(int)posY, scaleWidth, separatorHeight);
-          fill.m_color = amxly(series, steps, stepIndex);
+          fill.m_color = GetNominalColor(series, steps, stepIndex);
           fill.m_enumStyle = RectFillStyle.ColorOnly;
           fill.m_enumGradientFillType = GradientFill.Solid;
           ElvaRo.RenderingDefinitions.RectangleRD stepSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         } else {
           segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)scaleX, top + scaleTop + scaleLength, scaleWidth, separatorHeight);
         }
-        fill.m_color = amxly(series, steps, count - 1);
+        fill.m_color = GetNominalColor(series, steps, count - 1);
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         fill.m_enumGradientFillType = GradientFill.Solid;
         ElvaRo.RenderingDefinitions.RectangleRD lastSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);

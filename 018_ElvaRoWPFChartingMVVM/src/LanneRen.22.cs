@@ -105,9 +105,9 @@ public partial class LightningChart : IWeakEventListener
 
         // The full graph-area stencil is created once, from the graph area at that moment, and is
         // reused on later calls.
-        if (amxfv == null)
+        if (m_ddFillChartStencil == null)
         {
-            this.m_rd.CreateStencilState(this.m_viewXY.m_drawRoundGraphRectInside, 0.0, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref amxfv);
+            this.m_rd.CreateStencilState(this.m_viewXY.m_drawRoundGraphRectInside, 0.0, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref m_ddFillChartStencil);
         }
 
         foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries in listIntensitySeries)
@@ -215,7 +215,7 @@ public partial class LightningChart : IWeakEventListener
                             // The stencil function stays Equal until the loop ends and is set back
                             // to Always.
                             this.m_rd.SetWinScissorRect(rectLimitingArea);
-                            this.m_rd.SetStencilState(amxbo, 0);
+                            this.m_rd.SetStencilState(m_colorStencilClear, 0);
                             this.m_rd.UpdateStateConstants(RenderStateType.StencilFunction, StencilFunction.Equal);
 
                             // The stencil is invalidated before the dirty flag can be forced
@@ -266,7 +266,7 @@ public partial class LightningChart : IWeakEventListener
                                 // against.
                                 if (false == bSurfaceRendered)
                                 {
-                                    m_rd.DrawBufferStencil(amxfv);
+                                    m_rd.DrawBufferStencil(m_ddFillChartStencil);
                                 }
 
                                 m_rd.DrawBufferStencilForStencil(hWireframeMode3DVertices);
@@ -735,7 +735,7 @@ public partial class LightningChart : IWeakEventListener
                                                 null == intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData ||
                                                 0 >= intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                             {
-                                                m_rd.DrawBufferStencil(amxfv);
+                                                m_rd.DrawBufferStencil(m_ddFillChartStencil);
                                             }
                                         }
                                     }
@@ -819,7 +819,7 @@ public partial class LightningChart : IWeakEventListener
                                             null == intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData ||
                                             0 >= intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                         {
-                                            m_rd.DrawBufferStencil(amxfv);
+                                            m_rd.DrawBufferStencil(m_ddFillChartStencil);
                                         }
                                     }
                                 }

@@ -33,9 +33,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Builds or shifts the line, point and error-bar geometry of a point-line series for
             // one data index. ancsv is reset before ancxa so a value left from a previous call
             // cannot skip this draw.
-            series.ancsv = false;
-            series.ancxa(ref series.ancsv);
-			if ( series.ancsv )
+            series.m_bCancelRendering = false;
+            series.ancxa(ref series.m_bCancelRendering);
+			if ( series.m_bCancelRendering )
 			{
 				return;
 			}

@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.StartDrawingFrame(true);
                 }
 
-                amxhe = m_rd.GetViewport();
+                m_rectOldClipForPersistence = m_rd.GetViewport();
 
                 // The layer draws with an empty viewport until the end call restores amxhe.
                 m_rd.SetViewPort(RectangleRD.Empty);
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 m_rd.SetRenderTarget(0, ref layer.m_texture, false);
-                if (amxck == 9)
+                if (m_iRenderEngine == 9)
                 {
                     // Must call this again to enable custom view again.
                     m_rd.StartDrawingFrame(false);
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetRenderState(RenderState.Off, false);
                     // When amxck is 9 the copy is drawn to width-1 by height-1. For an 800x600
                     // layer the copy spans 0,0 to 799,599.
-                    if (amxck == 9)
+                    if (m_iRenderEngine == 9)
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iWidth - 1, iHeight - 1);
                     }
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetRenderState(RenderState.Off, false);
                     int iWidth = layer.m_iWidth;
                     int iHeight = layer.m_iHeight;
-                    if (amxck == 9)
+                    if (m_iRenderEngine == 9)
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iWidth - 1, iHeight - 1);
                     }
@@ -892,21 +892,21 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture))
             {
                 // Texture size has changed.
-                layer.m_bNotifyEnabled = false;
+                layer.m_bAllowViewUpdateOnClear = false;
                 layer.Clear();
-                layer.m_bNotifyEnabled = true;
+                layer.m_bAllowViewUpdateOnClear = true;
             }
 
             // A new-trace texture whose size no longer matches amwza by amwyz is released here and
             // recreated below at the current size.
-            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureDisposed(layer.m_iNewTraceTexture) && !m_rd.TextureSizeMatch(layer.m_iNewTraceTexture, m_iClientSizeW, m_iClientSizeH))
+            if (0 <= layer.m_renderTargetTextureSeriesLines && !m_rd.IsTextureDisposed(layer.m_renderTargetTextureSeriesLines) && !m_rd.TextureSizeMatch(layer.m_renderTargetTextureSeriesLines, m_iClientSizeW, m_iClientSizeH))
             {
-                ChartUtils.ReleaseTexture(this, ref layer.m_iNewTraceTexture);
+                ChartUtils.ReleaseTexture(this, ref layer.m_renderTargetTextureSeriesLines);
             }
 
-            if (layer.m_iNewTraceTexture == -1 || m_rd.IsTextureDisposed(layer.m_iNewTraceTexture))
+            if (layer.m_renderTargetTextureSeriesLines == -1 || m_rd.IsTextureDisposed(layer.m_renderTargetTextureSeriesLines))
             {
-                layer.m_iNewTraceTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
+                layer.m_renderTargetTextureSeriesLines = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
             }
 
             if (layer.m_backBufferSurface == -1 || m_rd.IsTextureDisposed(layer.m_backBufferSurface))
@@ -915,10 +915,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Switch to render onto this texture.
-            m_rd.SetRenderTarget(0, ref layer.m_iNewTraceTexture, false);
+            m_rd.SetRenderTarget(0, ref layer.m_renderTargetTextureSeriesLines, false);
 
             // Stored on the layer so the end call repeats the same view handling.
-            layer.m_bUseBeginSceneEndScene = (amxck == 9);
+            layer.m_bUseBeginSceneEndScene = (m_iRenderEngine == 9);
             if (layer.m_bUseBeginSceneEndScene)
             {
                 m_rd.StartDrawingFrame(false);
@@ -953,14 +953,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Resizes the encode target the same way as the new-trace texture in the begin
                     // call.
-                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureDisposed(intensityLayer.m_iRenderTargetTexture) && !m_rd.TextureSizeMatch(intensityLayer.m_iRenderTargetTexture, m_iClientSizeW, m_iClientSizeH))
+                    if (0 <= intensityLayer.m_renderTargetTextureCombined && !m_rd.IsTextureDisposed(intensityLayer.m_renderTargetTextureCombined) && !m_rd.TextureSizeMatch(intensityLayer.m_renderTargetTextureCombined, m_iClientSizeW, m_iClientSizeH))
                     {
-                        ChartUtils.ReleaseTexture(this, ref intensityLayer.m_iRenderTargetTexture);
+                        ChartUtils.ReleaseTexture(this, ref intensityLayer.m_renderTargetTextureCombined);
                     }
 
-                    if (intensityLayer.m_iRenderTargetTexture < 0 || m_rd.IsTextureDisposed(intensityLayer.m_iRenderTargetTexture))
+                    if (intensityLayer.m_renderTargetTextureCombined < 0 || m_rd.IsTextureDisposed(intensityLayer.m_renderTargetTextureCombined))
                     {
-                        intensityLayer.m_iRenderTargetTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
+                        intensityLayer.m_renderTargetTextureCombined = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
                     }
 
                     if (intensityLayer.m_bUseEncodeEffect)
@@ -974,15 +974,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // is still restored before leaving.
                         if (!m_rd.CurrentEffectLoaded())
                         {
-                            if (!m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface && amxck == 9)
+                            if (!m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface && m_iRenderEngine == 9)
                             {
                                 ChartUtils.ReleaseTexture(this, ref layer.m_backBufferSurface);
                             }
-                            m_rd.SetViewPort(amxhe);
+                            m_rd.SetViewPort(m_rectOldClipForPersistence);
                             return;
                         }
 
-                        m_rd.SetRenderTarget(0, ref intensityLayer.m_iRenderTargetTexture, false);
+                        m_rd.SetRenderTarget(0, ref intensityLayer.m_renderTargetTextureCombined, false);
 
                         if (intensityLayer.m_bUseBeginSceneEndScene)
                         {
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.CurrentEffectSetTexture("TraceIndexDataTex", intensityLayer.m_texture);
 
                         // new trace index texture.
-                        m_rd.CurrentEffectSetTexture("NewTraceIndexDataTex", intensityLayer.m_iNewTraceTexture);
+                        m_rd.CurrentEffectSetTexture("NewTraceIndexDataTex", intensityLayer.m_renderTargetTextureSeriesLines);
 
                         // Parameter settings of "EncodeConstant" and "EncodeFactor".
                         m_rd.CurrentEffectSetTechnique("EncodeConstant");
@@ -1034,7 +1034,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        m_rd.SetRenderTarget(0, ref intensityLayer.m_iRenderTargetTexture, false);
+                        m_rd.SetRenderTarget(0, ref intensityLayer.m_renderTargetTextureCombined, false);
 
                         if (intensityLayer.m_bUseBeginSceneEndScene)
                         {
@@ -1044,7 +1044,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.Clear(layer.m_clearColor, 0f, 0);
                     }
 
-                    if (amxck == 9)
+                    if (m_iRenderEngine == 9)
                     {
                         m_rd.DrawTexture(layer.m_texture, 0, 0, iWidth - 1, iHeight - 1);
                     }
@@ -1069,12 +1069,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // next frame reads as TraceIndexDataTex. The old history becomes the next
                     // render target.
                     int iTextureNumberTemp = intensityLayer.m_texture;
-                    intensityLayer.m_texture = intensityLayer.m_iRenderTargetTexture;
-                    intensityLayer.m_iRenderTargetTexture = iTextureNumberTemp;
+                    intensityLayer.m_texture = intensityLayer.m_renderTargetTextureCombined;
+                    intensityLayer.m_renderTargetTextureCombined = iTextureNumberTemp;
                 }
                 else
                 {
-                    if (amxck == 9)
+                    if (m_iRenderEngine == 9)
                     {
                         // Back to default view.
                         m_rd.EndScene();
@@ -1085,13 +1085,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // handle is then released, and the begin call fetches the current target again
                 // whenever the handle is negative or lost.
                 m_rd.SetRenderTarget(0, ref layer.m_backBufferSurface, false);
-                if (amxck == 9 && !m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface)
+                if (m_iRenderEngine == 9 && !m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface)
                 {
                     ChartUtils.ReleaseTexture(this, ref layer.m_backBufferSurface);
                 }
 
                 // Restores the viewport saved in mBeginPersistentLayerRendering.
-                m_rd.SetViewPort(amxhe);
+                m_rd.SetViewPort(m_rectOldClipForPersistence);
             }
         }
     }

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (rectOldGraphRect != m_viewXY.m_drawRoundGraphRectInside)
 			{
 				m_viewXY.m_drawRoundGraphRectInside = rectOldGraphRect;
-				m_rd.MakeRectangle(m_viewXY.m_drawRoundGraphRectInside, 0.0, ColorRD.White, ColorRD.White, ref amxfv);
+				m_rd.MakeRectangle(m_viewXY.m_drawRoundGraphRectInside, 0.0, ColorRD.White, ColorRD.White, ref m_ddFillChartStencil);
 			}
 			// This always ends with RectangleRD.Empty, whatever rectangle was set before.
 			m_rd.SetClipRect(RectangleRD.Empty);
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// runs and fills axisX and the value range.
 				if (series.m_axisX != axisX)
 				{
-					amxrc(series
+					PrepareXAxisMeasurementParameters(series
 					, startValue, endValue, renderIndex
 					, ref iNewHeight, ref fNewTop, ref fNewHeight
 					, out axisX

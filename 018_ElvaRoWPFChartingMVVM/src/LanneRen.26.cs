@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetClipRect(checkBoxRect);
                     // The check box is drawn clipped to its own rect and reflects
                     // series.m_bVisible.
-                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.amzve, series.m_bVisible, legendBox.amzuy, legendBox.amzuz);
+                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.amzve, series.m_bVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                     m_rd.SetClipRect(previousClip);
                     series.anbaz.amzza = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
                     // The early return skips clearing amzza, because it was just set.

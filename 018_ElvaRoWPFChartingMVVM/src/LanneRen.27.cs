@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             IList<HighLowSeriesBase> hlList = m_viewXY.GetHighLowSeriesOfAxisX(axisX);
 
             if (0 < hlList.Count) {
-                this.amxyg(hlList, iSide, axisX, dMinX, dMaxX, false, iIndex);
+                this.RenderBars(hlList, iSide, axisX, dMinX, dMaxX, false, iIndex);
             }
         }
 

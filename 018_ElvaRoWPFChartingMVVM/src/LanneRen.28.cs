@@ -33,20 +33,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             DoRenderingJobs_Begin();
             // The finally block restores the back buffer with this target on every exit after this
             // point, including exceptions and early returns. The returns above it need no restore.
-            Destination previousRenderTarget = m_renderTarget;
+            Destination previousRenderTarget = m_destinationGDI;
             try
             {
                 m_rdGDI = new GdiRenderer(updateRequest, this);
                 setFontMeasurer(m_rdGDI);
 
                 DoRenderingJobs_ChartUpdaterInfo_Create_Log(m_rdGDI);
-                m_renderTarget = updateRequest.Target;
+                m_destinationGDI = updateRequest.Target;
 
                 if (m_viewXY.m_autoLabelLocator != null)
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
 
                 m_rdGDI.m_bSaveScreenshot = false;
-                previousXRectangle = RectangleRD.Empty;
+                GDIRectFEmpty = RectangleRD.Empty;
                 DoRenderingJobs_XAxes_Calculate();
                 // A negative relative title size marks the title as not yet measured. Once
                 // measured, it is not measured again on later frames.
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (m_title.m_fAxisTitleSize < 0f))
                     m_title.m_fAxisTitleSize = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.CalculateSizeOfString(
                                                                m_title.m_strTitleText, m_title.m_font,
-                                                               m_title.m_dAngle, m_rendererContext).Height;
+                                                               m_title.m_dAngle, m_measureString).Height;
                 // Margins are truncated to whole pixels and written both to locals and to the
                 // view.
                 int marginLeft = m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
@@ -65,11 +65,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The layout width is the chart width minus both margins. For example, 800 - 60 -
                 // 40 = 700.
                 m_viewXY.YAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
-                                                m_rendererContext);
+                                                m_measureString);
                 m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
-                                                m_rendererContext);
+                                                m_measureString);
 
-                m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
+                m_autoLabelLocatorY.AttachXY(m_viewXY, m_measureString, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
                 // Segment info is fetched again after each layout change: here, after Y layout,
                 // and once the graph area is known.
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
@@ -86,25 +86,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 
-                DoRenderingJobs_Y_Horizontal_Calculate_Width(m_nXAxesCount, m_nYAxesCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
+                DoRenderingJobs_Y_Horizontal_Calculate_Width(m_iVisibleXAxisCount, m_iVisibleYAxisCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
 
                 m_timer_Rearmed = true;
                 // Offscreen targets are translated by the render offset and keep their content.
                 // On-screen targets are cleared and have both transforms reset.
-                if (m_renderTarget == Destination.Print)
+                if (m_destinationGDI == Destination.Print)
                 {
                     if (m_rdGDI.m_graphics != null)
                     {
-                        m_rdGDI.m_graphics.TranslateTransform(m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
+                        m_rdGDI.m_graphics.TranslateTransform(m_rectForVectorPrint.X, (float)(int)m_rectForVectorPrint.Y);
                     }
                     if (m_rdGDI.m_vectorWriter != null)
                     {
-                        m_rdGDI.m_vectorWriter.SetTranslate((float)(int)m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
+                        m_rdGDI.m_vectorWriter.SetTranslate((float)(int)m_rectForVectorPrint.X, (float)(int)m_rectForVectorPrint.Y);
                     }
                 }
                 else
                 {
-                    m_rdGDI.SetClipRect(previousXRectangle);
+                    m_rdGDI.SetClipRect(GDIRectFEmpty);
                     m_rdGDI.Clear(m_iColorRenderDeviceClear);
 
                     if (m_rdGDI.m_graphics != null)
@@ -123,33 +123,33 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Per-frame Y axis state is reset before layout is redone. Custom ticks
                         // are dropped unless custom ticks are enabled.
-                        yAxis.LogLabelsComplexity_UserOrdered = false;
+                        yAxis.m_bCachedTopAndHeight = false;
                         yAxis.m_iLabelsDimensionsOnAxis = -1;
                         if (yAxis.m_bCustomTicksEnabled == false)
-                            yAxis.m_customTicks = null;
+                            yAxis.m_aCreatedMajorGrid = null;
                     }
                 }
 
                 m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
-                                                m_rendererContext);
+                                                m_measureString);
                 m_viewXY.VisualizeAxisArea();
 
                 m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
 
                 // The previous frame's rectangles are disposed before being replaced, so each
                 // frame holds only one of each.
-                if (filledRectLayer != null)
+                if (m_ddFillChartStencilGDI != null)
                 {
-                    filledRectLayer.Dispose();
+                    m_ddFillChartStencilGDI.Dispose();
                 }
-                filledRectLayer = m_rdGDI.CreateRectangle(m_viewXY.m_drawRoundGraphRectInside, 0d,
+                m_ddFillChartStencilGDI = m_rdGDI.CreateRectangle(m_viewXY.m_drawRoundGraphRectInside, 0d,
                                                                  ColorRD.White, ColorRD.White, 0d);
 
-                if (filledRectWindow != null)
+                if (m_ddFillWholeAreaGDI != null)
                 {
-                    filledRectWindow.Dispose();
+                    m_ddFillWholeAreaGDI.Dispose();
                 }
-                filledRectWindow = m_rdGDI.CreateRectangle(new RectangleRD(0f,
+                m_ddFillWholeAreaGDI = m_rdGDI.CreateRectangle(new RectangleRD(0f,
                                                                                   0f,
                                                                                   (float)m_iClientSizeW,
                                                                                   (float)m_iClientSizeH),
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The transform is saved before the map and intensity layers and put back after
                 // them, so later layers start from the same transform.
                 Matrix savedTransform = null;
-                if (m_currentRenderRequest.Target == Destination.FileSVG)
+                if (m_dcGDI.Target == Destination.FileSVG)
                 {
                     savedTransform = m_rdGDI.m_vectorWriter.TransformMatrix;
                 }
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_bCheckAxesMinMaxBeforeRendering = true;
                 }
 
-                if (m_currentRenderRequest.Target == Destination.FileSVG)
+                if (m_dcGDI.Target == Destination.FileSVG)
                 {
                     m_rdGDI.m_vectorWriter.TransformMatrix = savedTransform;
                 }
@@ -369,8 +369,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 DoRenderingJobs_Y_Horizontal_SetColorMap();
 
-                previousAxisLayoutLeft = m_iMarginLeft;
-                previousAxisLayoutRight = m_iMarginRight;
+                m_iOrigMarginLeft = m_iMarginLeft;
+                m_iOrigMarginRight = m_iMarginRight;
 
                 // The first per-axis pass draws grids, series and rulers. The second pass, after
                 // series and legend, draws annotations only.
@@ -407,10 +407,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Y axis visualization areas are restored once, and the flag is cleared so it does
                 // not repeat.
-                if (m_bRestoreYAxesVisualizationArea)
+                if (m_bRestoreYAxisProperties)
                 {
-                    m_bRestoreYAxesVisualizationArea = false;
-                    for (int i = 0; i < m_nYAxesCount; i++)
+                    m_bRestoreYAxisProperties = false;
+                    for (int i = 0; i < m_iVisibleYAxisCount; i++)
                     {
                         m_arrayAxisY[i].VisualizationArea_Restore();
                     }
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rdGDI.ResetClip();
 
-                if (m_renderTarget == Destination.Print)
+                if (m_destinationGDI == Destination.Print)
                 {
                     m_viewXY.m_drawRoundGraphRectInside = previousGraphAreaRect;
                     if (m_activeView.m_tbMarginBorder.HasThickness())
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                m_rdGDI.SetClipRect(previousXRectangle);
+                m_rdGDI.SetClipRect(GDIRectFEmpty);
 
                 if (featureNumbers[8] > 0)
                 {
@@ -455,14 +455,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The label locator is attached again after everything is drawn, with the same
                     // arguments as during layout, and then updated.
-                    m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
+                    m_autoLabelLocatorY.AttachXY(m_viewXY, m_measureString, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
                     DoRenderingJobs_LabelLocator_Update();
                     DoRenderingJobs_UserdefinedLogs_Render(m_viewXY);
                 }
 
                 if (m_watermark.Status == Watermark.StatusType.Visible)
                 {
-                    if (m_bEnableTaskBarRenderingConsume)
+                    if (_drawSubscriptionEndedNag)
                     {
                         DoRenderingJobs_Watermark_TaskbarRegion_Handling();
                     }
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         foreach (AnnotationXY annotation in annotations)
                         {
-                            if (annotation.m_bVisible == false)
+                            if (annotation.Visible == false)
                                 continue;
 
                             if (annotation.m_bBehind != behind)

@@ -45,10 +45,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD rectPrevious = m_rdGDI.GetClipRect();
 
             // Axis drawing
-            for (int iAxisIndex = 0; iAxisIndex < amxgs; iAxisIndex++)
+            for (int iAxisIndex = 0; iAxisIndex < m_iVisibleXAxisCount; iAxisIndex++)
             {
                 AxisX axisX = m_listVisibleXAxes[iAxisIndex];
-                float fAxisCoordinate = amxgt[iAxisIndex];
+                float fAxisCoordinate = m_aXAxisPosition[iAxisIndex];
 
                 if (axisX != null)
                 {
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Only one view part
                         // Update scissors' rectangle
-                        m_rdGDI.SetClipRect(amxhk);
+                        m_rdGDI.SetClipRect(GDIRectFEmpty);
                         List<BatchTextDrawItem> firstGraphics = new List<BatchTextDrawItem>();
                         // Draw one view part
                         DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
@@ -319,34 +319,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The label, title, unit and tick alignments changed for synchronized views are
                 // put back from lists indexed by axis position. The two unguarded lists must hold
                 // an entry for every axis.
-                if (amxgu)
+                if (m_bRestoreXAxisProperties)
                 {
-                    if (amxgn.Count != 0 && axisX.m_title != null)
+                    if (m_listXAxisOriginalTitleVerticalAligns.Count != 0 && axisX.m_title != null)
                     {
                         // Set back after Synchronized view step
-                        axisX.m_title.m_enumVertAlign = amxgn[iAxisIndex];
+                        axisX.m_title.m_enumVertAlign = m_listXAxisOriginalTitleVerticalAligns[iAxisIndex];
                     }
-                    if (amxgo.Count != 0 && axisX.m_units != null)
+                    if (m_listXAxisOriginalUnitsVerticalAligns.Count != 0 && axisX.m_units != null)
                     {
                         // Set back after Synchronized view step
-                        axisX.m_units.m_enumVertAlign = amxgo[iAxisIndex];
+                        axisX.m_units.m_enumVertAlign = m_listXAxisOriginalUnitsVerticalAligns[iAxisIndex];
                     }
-                    axisX.m_enumLabelsPos = amxgm[iAxisIndex];
-                    axisX.m_enumAlignment = amxgp[iAxisIndex];
-                    if (amxgq.Count != 0 && axisX.m_majorTickStyle != null)
+                    axisX.m_enumLabelsPos = m_listXAxisOriginalLabelPos[iAxisIndex];
+                    axisX.m_enumAlignment = m_listXAxisOriginalVerticalAligns[iAxisIndex];
+                    if (m_listXAxisOriginalMajorTickStyleAlingments.Count != 0 && axisX.m_majorTickStyle != null)
                     {
-                        axisX.m_majorTickStyle.m_enumAlignment = amxgq[iAxisIndex];
+                        axisX.m_majorTickStyle.m_enumAlignment = m_listXAxisOriginalMajorTickStyleAlingments[iAxisIndex];
                     }
-                    if (amxgr.Count != 0 && axisX.m_minorTickStyle != null)
+                    if (m_listXAxisOriginalMinorTickStyleAlingments.Count != 0 && axisX.m_minorTickStyle != null)
                     {
-                        axisX.m_minorTickStyle.m_enumAlignment = amxgr[iAxisIndex];
+                        axisX.m_minorTickStyle.m_enumAlignment = m_listXAxisOriginalMinorTickStyleAlingments[iAxisIndex];
                     }
                 }
                 // Release draw list of current axis
                 axisX.FreeDrawData();
             }
             // Revert scissors rectangle to default
-            m_rdGDI.SetClipRect(amxhk);
+            m_rdGDI.SetClipRect(GDIRectFEmpty);
             // Upper-layer entities from all axes are added once, under the default scissors, after
             // every axis has been drawn.
             if (graphics3DEntityList.Count > 0)
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int iLeft = MathRoutines.RoundToInt(fCoord - cursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
                         // The rectangle stores the line's final position and size. The drawn
                         // line's X is taken from its left edge plus half the width.
-                        cursor.m_rdBoundaries = new RectangleRD(iLeft, cursorTop, (float)(cursor.m_lineStyle.m_dWidth), cursorHeight);
+                        cursor.m_rectVerticalLine = new RectangleRD(iLeft, cursorTop, (float)(cursor.m_lineStyle.m_dWidth), cursorHeight);
                         // Simple highlight mixes the line colour 50 % with white at the same
                         // alpha. Blink mixes it with amwyf and increments amwyx on every draw of a
                         // highlighted cursor.
@@ -703,11 +703,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // own style is left unchanged, and the copy is disposed once the line
                             // entity has been created.
                             LineStyle highlightCursorLineStyle = new LineStyle(null) { m_color = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_colorEllipseBackground = cursor.m_lineStyle.m_colorEllipseBackground, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
-                            float fLineXCoord = (float)(cursor.m_rdBoundaries.Left + cursor.m_lineStyle.m_dWidth / 2);
+                            float fLineXCoord = (float)(cursor.m_rectVerticalLine.Left + cursor.m_lineStyle.m_dWidth / 2);
                             BatchTextDrawItem drawLine = m_rdGDI.DrawLines(
                                 new PointFloat[] {
-                                new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Top),
-                                new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Bottom)
+                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Top),
+                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Bottom)
                                 }
                                 , true, highlightCursorLineStyle, false);
                             m_rdGDI.DrawWithDrawData(drawLine, true);
@@ -751,11 +751,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            float fLineXCoord = (float)(cursor.m_rdBoundaries.Left + cursor.m_lineStyle.m_dWidth / 2);
+                            float fLineXCoord = (float)(cursor.m_rectVerticalLine.Left + cursor.m_lineStyle.m_dWidth / 2);
                             BatchTextDrawItem drawLine = m_rdGDI.DrawLines(
                                 new PointFloat[] {
-                                new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Top),
-                                new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Bottom)
+                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Top),
+                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Bottom)
                                 }
                                 , true, cursor.m_lineStyle, false);
                             m_rdGDI.DrawWithDrawData(drawLine, true);
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
                     // Cursor's scatter point outlines
-                    cursor.m_scatterPointBoundaries.Clear();
+                    cursor.m_listTrackPointRectangles.Clear();
                     float fBorderWidth = (float)cursor.m_pointStyle.m_dBorderWidth;
                     foreach (PointInt pointPosition in scatterPointPositions)
                     {
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 (float)((cursor.m_pointStyle.m_dWidth + 2 * fBorderWidth)),
                                 (float)((cursor.m_pointStyle.m_dHeight + 2 * fBorderWidth)));
                         }
-                        cursor.m_scatterPointBoundaries.Add(rectPointOutline);
+                        cursor.m_listTrackPointRectangles.Add(rectPointOutline);
                     }
                 }
             }

@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// switches it to a solid colour, which is safe only because the loop disposes it
 				// and builds a fresh fill for the next step.
 				stepRect = new RectangleRD((int)(scaleLeft + stepWidth), (int)scaleTop, lineWidth, scaleHeight);
-				fill.m_color = amxly(series, steps, 0);
+				fill.m_color = GetNominalColor(series, steps, 0);
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				RectangleRD lineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (lineWidth > 0f && i < count - 1)
 				{
 					stepRect = new RectangleRD((int)((float)x + posX + (float)stepWidth), (int)((float)y + posY), lineWidth, scaleHeight);
-					fill.m_color = amxly(series, steps, i);
+					fill.m_color = GetNominalColor(series, steps, i);
 					fill.m_enumStyle = RectFillStyle.ColorOnly;
 					fill.m_enumGradientFillType = GradientFill.Solid;
 					RectangleRD stepLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// posX has already moved past a separator slot, so stepping back by lineWidth puts
 				// this line right after the last band.
 				stepRect = new RectangleRD((int)((float)x + posX - lineWidth), (int)((float)y + posY), lineWidth, scaleHeight);
-				fill.m_color = amxly(series, steps, count - 1);
+				fill.m_color = GetNominalColor(series, steps, count - 1);
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				RectangleRD lastLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				RectangleRD scissorRect = m_rd.GetClipRect();
 				m_rd.SetClipRect(boxRect);
-				m_rd.DrawCheckBox(boxX, boxY, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
+				m_rd.DrawCheckBox(boxX, boxY, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
 				m_rd.SetClipRect(scissorRect);
 			}
 			else
@@ -534,19 +534,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 			case SurfaceWireframeType3D.Dots:
 				// Vertical dot samples start at y - height, and their width is reduced by half a
 				// grid cell.
-				result = amxlu(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, flipped);
+				result = ShowDepthColoredFieldGridDotsWF(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, flipped);
 				break;
 			case SurfaceWireframeType3D.DotsPalettedByY:
 			case SurfaceWireframeType3D.DotsPalettedByValue:
-				result = amxlu(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, flipped);
+				result = ShowDepthColoredFieldGridDotsWF(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, flipped);
 				break;
 			case SurfaceWireframeType3D.DotsSourcePointColored:
-				result = amxlv(false, x, y - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
+				result = ShowDepthColoredFieldGridDots(false, x, y - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
 				break;
 			case SurfaceWireframeType3D.Wireframe:
 			case SurfaceWireframeType3D.WireframePalettedByY:
 			case SurfaceWireframeType3D.WireframePalettedByValue:
-				result = amxlw(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient, flipped);
+				result = ShowGridLinesTransWF(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient, flipped);
 				break;
 			case SurfaceWireframeType3D.WireframeSourcePointColored:
 				result = amxls(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
@@ -575,10 +575,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			switch (wireframeType)
 			{
 			case WaterfallWireframeType.Wireframe:
-				result = amxlw(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.Wireframe, steps, stepIndex, lineStyle, gradient, flipped);
+				result = ShowGridLinesTransWF(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.Wireframe, steps, stepIndex, lineStyle, gradient, flipped);
 				break;
 			case WaterfallWireframeType.WireframePalettedByY:
-				result = amxlw(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframePalettedByY, steps, stepIndex, lineStyle, gradient, flipped);
+				result = ShowGridLinesTransWF(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframePalettedByY, steps, stepIndex, lineStyle, gradient, flipped);
 				break;
 			case WaterfallWireframeType.WireframeSourcePointColored:
 				result = amxls(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle);
@@ -602,14 +602,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 			case SurfaceWireframeType3D.Dots:
 				// Horizontal dot samples have their height reduced by half a grid cell.
-				result = amxlu(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, false, false);
+				result = ShowDepthColoredFieldGridDotsWF(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, false, false);
 				break;
 			case SurfaceWireframeType3D.DotsPalettedByY:
 			case SurfaceWireframeType3D.DotsPalettedByValue:
-				result = amxlu(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, false);
+				result = ShowDepthColoredFieldGridDotsWF(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, false);
 				break;
 			case SurfaceWireframeType3D.DotsSourcePointColored:
-				result = amxlv(true, x, y, width, height, gridWidth, gridHeight);
+				result = ShowDepthColoredFieldGridDots(true, x, y, width, height, gridWidth, gridHeight);
 				break;
 			case SurfaceWireframeType3D.Wireframe:
 			case SurfaceWireframeType3D.WireframePalettedByY:

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // below is added in every case.
                     if (marker.m_bBind_XYScaled)
                     {
-                        if (amwyn == RenderingMode.Mode2d)
+                        if (m_destinationGDI == RenderingMode.Mode2d)
                         {
                             AxisY axy = marker.m_axisY;
                             if (axy == null)
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_viewXY.m_axisLayout != null)
                 layoutStyle = m_viewXY.m_axisLayout.m_YAxesLayout;
 
-            bool bFinalLayoutStyleConsidered = amxhf.m_renderingMode != RenderingMode.Classic;
+            bool bFinalLayoutStyleConsidered = m_dcGDI.m_renderingMode != RenderingMode.Classic;
 
             foreach (StockSeries series in m_viewXY.m_listStockStickSeries)
             {

@@ -66,11 +66,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					global::System.Collections.Generic.IList<Axes.AxisY> yAxes = m_viewXY.m_listYAxes;
 					foreach (Axes.AxisY yAxis in yAxes ?? global::System.Linq.Enumerable.Empty<Axes.AxisY>())
 					{
-						if (yAxis.m_bUsePalette && yAxis.m_series is not null && yAxis.m_series.m_palette is not null)
+						if (yAxis.m_bUsePalette && yAxis.m_lbmoOwner is not null && yAxis.m_lbmoOwner.m_palette is not null)
 						{
-							if ((yAxis.m_series.m_palette.m_listSteps is not null ? yAxis.m_series.m_palette.m_listSteps.Count : 0) > 0)
+							if ((yAxis.m_lbmoOwner.m_palette.m_listSteps is not null ? yAxis.m_lbmoOwner.m_palette.m_listSteps.Count : 0) > 0)
 							{
-								ValueRangePalette palette = yAxis.m_series.m_palette;
+								ValueRangePalette palette = yAxis.m_lbmoOwner.m_palette;
 								// The step list and amztj must have equal counts; any mismatch
 								// rebuilds amztj through amzto.
 								if (palette.m_listSteps.Count != palette.amztj.Count)
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// drawing.
 				m_rdGDI.DrawTexts(labelState.amykh);
 				savedClip = m_rdGDI.GetClipRect();
-				m_rdGDI.SetClipRect(amxhk);
+				m_rdGDI.SetClipRect(GDIRectFEmpty);
 				if (miniScaleLabels.Count > 0)
 				{
 					m_rdGDI.DrawTexts(miniScaleLabels);

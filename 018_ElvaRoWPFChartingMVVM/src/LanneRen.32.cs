@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Example: titleRows 3 and a two-line title give firstRow 1, so the first line is
             // drawn one line height below y + titleOffset.Y.
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.amzva) : legendBox.amzva;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             // When tasrh.amzyx rejects the series palette, the value text height counts as zero.
             // The units lines below are then not shifted down by half a value line.
             if (series is SeriesXY.IntensitySeriesBase)
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         string unitsLine = unitsLines[line];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY += unitsLineHeight;
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)amxcp.Invoke(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.amzva) : legendBox.amzva;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             if (series is SeriesXY.IntensitySeriesBase)
             {
                 SeriesXY.IntensitySeriesBase intensitySeries = (SeriesXY.IntensitySeriesBase)series;
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY -= unitsLineHeight;
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD firstSeparator = new RectangleRD(stepLeft - separatorWidth, top, separatorWidth, scaleThickness);
                 separatorRects.Add(firstSeparator);
                 Fill firstSeparatorFill = new Fill((IChartNode)null);
-                firstSeparatorFill.m_color = amxly(series, steps, 0);
+                firstSeparatorFill.m_color = GetNominalColor(series, steps, 0);
                 firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
                 firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
                 separatorFills.Add(firstSeparatorFill);
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD separatorRect = new RectangleRD(stepLeft + stepWidth - separatorWidth, top, separatorWidth, scaleThickness);
                     separatorRects.Add(separatorRect);
                     Fill separatorFill = new Fill((IChartNode)null);
-                    separatorFill.m_color = amxly(series, steps, step);
+                    separatorFill.m_color = GetNominalColor(series, steps, step);
                     separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
                     separatorFill.m_enumGradientFillType = GradientFill.Solid;
                     separatorFills.Add(separatorFill);

@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + arr_y[ i ] ) );
 						m_rdGDI.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
 							oOveralyLabel.m_textStyle.m_font,
-							oOveralyLabel.m_textStyle.m_shadow.amzrs,
+							oOveralyLabel.m_textStyle.m_shadow.m_contrastColor,
 							oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
 							ref rect );
 					}
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			rdMarginArea.Height = ( float )( iPrevSize_Y - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2 );
 
             // Adjust the drawing positions
-			if( amxhf.Item == ElvaRo.Common.InternalEnums.Destination.Print )
+			if( m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.Print )
 			{
 				// In this mode both rectangles start one pixel further out and are two pixels
 				// wider and taller, for example X 49 and Width 800 - 70 + 1 = 731 for the
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				rdMarginArea.Width = ( float )( iPrevSize_X - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight );
 				rdMarginArea.Height = ( float )( iPrevSize_Y - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom );
 			}
-            if( amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
+            if( m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
             {
                 m_rdGDI.m_vectorWriter.amvwe( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ) );
             }
@@ -674,8 +674,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.m_backgroundBrush = e.NewValue as Brush; // Set cached valued.
 
 			// Assign it to the chart as well
-            if( oLanneRen.amxhn != null)
-                ( ( Panel )oLanneRen.amxhn ).Background = oLanneRen.m_backgroundBrush;
+            if( oLanneRen.m_canvas != null)
+                ( ( Panel )oLanneRen.m_canvas ).Background = oLanneRen.m_backgroundBrush;
 		}
 
 		static void OnHorizontalScrollBarCollectionChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )

@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // so amxeu is cleared on this path too.
                 this.m_deviceState = dcndz.amyge;
                 this.amxeu = false;
-                this.amxbm = true;
+                this.m_bDeviceCreatePending = true;
                 this.amxkn();
                 return;
             }
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         return;
                     }
-                    this.amxbm = true;
+                    this.m_bDeviceCreatePending = true;
                 }
                 catch (Exception exception)
                 {
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 default:
                     {
-                        return key == ElvaRo.Common.InternalExtensions.InternalExtensions.amwjb(e.Key);
+                        return key == ElvaRo.Common.InternalExtensions.InternalExtensions.ToCommonKey(e.Key);
                     }
             }
         }
@@ -428,19 +428,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.amxhl;
             this.m_rd.angkb(
                 this.amxhl);
-            if (this.amxhn != null)
+            if (this.m_canvas != null)
             {
                 // The Image is removed before it is added again at the end, because a Panel cannot
                 // hold the same element twice.
-                if (this.amxhn.Children.Contains(this.amxhm))
+                if (this.m_canvas.Children.Contains(this.amxhm))
                 {
-                    this.amxhn.Children.Remove(this.amxhm);
+                    this.m_canvas.Children.Remove(this.amxhm);
                 }
-                if (this.amxhn.Children != null)
+                if (this.m_canvas.Children != null)
                 {
                     Image image1 = null;
                     // Only the first Image tagged "_tmp_export_canvas_" is removed in each call.
-                    foreach (object obj1 in this.amxhn.Children)
+                    foreach (object obj1 in this.m_canvas.Children)
                     {
                         if (obj1 is Image)
                         {
@@ -454,23 +454,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (image1 != null)
                     {
-                        this.amxhn.Children.Remove(image1);
+                        this.m_canvas.Children.Remove(image1);
                     }
                 }
             }
             else
             {
-                this.amxhn = new Canvas();
+                this.m_canvas = new Canvas();
             }
-            if (this.amxhn.Background != this.Background)
+            if (this.m_canvas.Background != this.Background)
             {
-                this.amxhn.Background = this.Background;
+                this.m_canvas.Background = this.Background;
             }
-            this.amxhn.Children.Add(this.amxhm);
+            this.m_canvas.Children.Add(this.amxhm);
 
             // Content is reassigned to the canvas every time, including when the canvas was
             // reused.
-            this.Content = this.amxhn;
+            this.Content = this.m_canvas;
         }
 
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (var twa in manipulators)
                 {
                     TouchPoint tpt = ((TouchDevice)twa).GetTouchPoint(this);
-                    PointDouble pt = amxql(tpt);
+                    PointDouble pt = getLocationAxisDataFromMousePoint(tpt);
                     afl.Add(new PointFloat((float)pt.X, (float)pt.Y));
                 }
             }
@@ -540,10 +540,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < count; i++)
                 {
                     TouchPoint tp = ((TouchDevice)mans[i]).GetTouchPoint(this);
-                    PointDouble pd = amxql(tp);
-                    amxdq[i].X =
+                    PointDouble pd = getLocationAxisDataFromMousePoint(tp);
+                    m_aCurrentPoints[i].X =
                         (float)pd.X;
-                    amxdq[i].Y =
+                    m_aCurrentPoints[i].Y =
                         (float)pd.Y;
                 }
                 if (2 == count)
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // second.
                     twd = MathRoutines.RadiansAsDegrees(
                         MathRoutines.CalcAngleOfLineVectorDouble(
-                        ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(amxdq[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(amxdq[1])));
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_aCurrentPoints[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_aCurrentPoints[1])));
 
                 }
             }
@@ -581,27 +581,27 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Per-gesture state is reset before the first delta arrives.
             this.amxdv =
                 true;
-            this.amxdw =
+            this.m_bFirstZoomOnManipulationViewRound =
                 true;
-            this.amxdx =
+            this.m_fFirstZoomOnManipulationViewRoundDistance =
                 0f;
-            this.amxdy =
+            this.m_fFirstZoomOnManipulationViewRoundScale =
                 1f;
-            this.amxhp =
+            this.m_bManipulationHandled =
                 false;
             this.amxhq =
                 false;
-            amxdz.Restart();
-            amxhr.X = 1;
-            amxhr.Y = 1;
-            this.amxdh.X = 0f;
-            this.amxdh.Y = 0f;
+            m_stopWatchUpdateManipulationDeltaInterval.Restart();
+            m_scaleProduct.X = 1;
+            m_scaleProduct.Y = 1;
+            this.m_translationSum.X = 0f;
+            this.m_translationSum.Y = 0f;
             PointFloat[] touch = GetTouchPoints(e);
             for (int i = 0; i < touch.Length; i++)
             {
                 tasre.amzuo("OnMStarted {0} [{1}] ({2})", new object[] { DateTime.Now.ToString(), i, touch[i] });
             }
-            this.amxds = false;
+            this.m_bManipulationRunning = false;
             // m_viewXY must be non-null whenever the XY view is active.
             if (this.m_chartType == ActiveView.ViewXY)
             {
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             amxjh();
             // When amxhp was never set, the completion is cancelled and the base handling is
             // skipped. amxpc runs in both cases.
-            if (!this.amxhp)
+            if (!this.m_bManipulationHandled)
             {
                 tasre.amzuo("OnManipulationCompleted (CANCELLED) {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
                 e.Cancel();
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Inertia is only allowed for gestures that set amxhp.
             if (
-                !this.amxhp)
+                !this.m_bManipulationHandled)
             {
                 e.Cancel();
                 return;
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            chart.amxqw(tat);
+            chart.SetStreamOutput(tat);
         }
         #endregion
         #endregion
@@ -982,14 +982,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             // amxcr stays raised under amxbh for the duration of the amxpc call, so code reached
             // from amxpc sees a nonzero count.
-            lock (amxbh)
+            lock (m_renderingStateLock)
             {
-                amxcr++;
+                m_iBeginEndUpdateCount++;
             }
             amxpc(this, this, source, null);
-            lock (amxbh)
+            lock (m_renderingStateLock)
             {
-                amxcr--;
+                m_iBeginEndUpdateCount--;
             }
             amxqt();
         }

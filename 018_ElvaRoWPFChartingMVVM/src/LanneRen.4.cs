@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bMouseDoubleClicked = false;
 			// Resets the last forwarded position to a far-off value so the next move is not taken
 			// as a repeat and is always forwarded.
-			m_reUnfilteredMouse = new Double2(-2147483648.0, -2147483648.0);
+			m_d2LastUserInteractiveObjectMovePos = new Double2(-2147483648.0, -2147483648.0);
 			if (m_activeView != null)
 			{
 				m_activeView.ResetInteractedObjectState();
@@ -191,8 +191,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void OnLostMouse()
 		{
 			m_bMouseIsOver = false;
-			m_bMouseHasLeft = true;
-			if (!lastMouseEvent.IsEmpty())
+			m_mouseEventArgsAtLeave = true;
+			if (!m_mouseStateAtLeave.IsEmpty())
 			{
 				OnLostFocus();
 			}
@@ -206,10 +206,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bMouseIsOver = true;
 			// On re-entry after a leave, the state is reset unless the entering event equals the
 			// last recorded one and that one is empty.
-			if (m_bMouseHasLeft)
+			if (m_mouseEventArgsAtLeave)
 			{
-				m_bMouseHasLeft = false;
-				if (lastMouseEvent == mouseEventIdentifier)
+				m_mouseEventArgsAtLeave = false;
+				if (m_mouseStateAtLeave == mouseEventIdentifier)
 				{
 					if (!mouseEventIdentifier.IsEmpty())
 					{
@@ -304,12 +304,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			PrepareForChartInteraction(mouseData, false);
 			// Moves are forwarded to the view only when the mirrored position differs from the
 			// last forwarded one, so repeated events at the same spot cause no work.
-			if (m_reFilteredMouse == m_reUnfilteredMouse)
+			if (m_d2UserInteractiveDeviceEventCoord == m_d2LastUserInteractiveObjectMovePos)
 			{
 				handleActions();
 				return;
 			}
-			m_reUnfilteredMouse = m_reFilteredMouse;
+			m_d2LastUserInteractiveObjectMovePos = m_d2UserInteractiveDeviceEventCoord;
 			OnInputActivity(mouseData);
 			handleActions();
 		}
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			UserInteractiveDeviceEventArgs mouseEventArgs = null;
 			// The event args built for the axis drag check are reused below so they are created
 			// only once.
-			if (m_leftAxisDragged != null && ((m_axisDragTracker != null) ? m_axisDragTracker.Status : 0) == 2)
+			if (_trialTimeAllmostOverNag != null && ((m_axisDragTracker != null) ? m_axisDragTracker.Status : 0) == 2)
 			{
 				mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
 				if (m_dmLeftAxisDragged.IsWithinArea((float)mouseEventArgs.Position.X, (float)mouseEventArgs.Position.Y))
@@ -576,11 +576,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (bMouseDownType)
 			{
-				m_mdvMouseDownDevice = new Double2(num, mouseArgs.Position.Y);
+				m_d2UserInteractiveDeviceDownEventCoord = new Double2(num, mouseArgs.Position.Y);
 			}
 			else
 			{
-				m_reFilteredMouse = new Double2(num, mouseArgs.Position.Y);
+				m_d2UserInteractiveDeviceEventCoord = new Double2(num, mouseArgs.Position.Y);
 			}
 			return new Double2(num, mouseArgs.Position.Y);
 		}
@@ -633,15 +633,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.Release);
 				ReleaseAssets(true);
-				DrawData.DisposeAndNull(ref m_ridImageHandle);
-				DrawData.DisposeAndNull(ref m_ridImageGlheHandle);
-				DrawData.DisposeAndNull(ref m_ridImageBorderHandle);
-				DrawData.DisposeAndNull(ref m_idPendingImageBackColorRDH);
-				m_bdwAreaActive = null;
+				DrawData.DisposeAndNull(ref m_ddFillChartStencil);
+				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+				DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
+				DrawData.DisposeAndNull(ref m_ddBGRoundStencil);
+				m_measureString = null;
 				m_rd = (m_OrgEngine = null);
-				if (m_imImage_StaticDisplay != null)
+				if (m_imageWPF != null)
 				{
-					m_imImage_StaticDisplay.Source = null;
+					m_imageWPF.Source = null;
 				}
 				if (m_reGDI != null)
 				{
@@ -662,16 +662,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// A rebuilt-id of -1 marks the assets as never built, so the next rendering pass has
 			// to create them again.
-			m_bdwAssetsRebuiltId = -1;
-			m_bdwAreaActive = null;
+			m_iRenderEngine = -1;
+			m_measureString = null;
 			m_OrgEngine = null;
 			m_reGDI = null;
 			m_rd = null;
-			m_ridImageHandle = null;
-			m_ridImageGlheHandle = null;
-			m_ridImageBorderHandle = null;
-			m_idPendingImageBackColorRDH = null;
-			m_bdwAreaPending = null;
+			m_ddFillChartStencil = null;
+			m_ddFillWholeArea = null;
+			m_ddDrawTestPattern = null;
+			m_ddBGRoundStencil = null;
+			m_maxAntiAliasLevel = null;
 		}
 
 		/// <summary>
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_tsTextShadows.Clear();
 				}
-				DrawData.Dispose(m_dsTexts11);
+				DrawData.Dispose(m_listCityShapeDrawData);
 				if (m_listMapItemTitle != null)
 				{
 					IList<MapItemTitle> listMapItemTitle = m_listMapItemTitle;
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			m_mllMapLabels = null;
 			m_tsTextShadows = null;
-			m_dsTexts11 = null;
+			m_listCityShapeDrawData = null;
 			m_listMapItemTitle = null;
 		}
 
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_iRfDispatchTime++;
 			}
 			m_rtLocalExpirableTransform = null;
-			m_rsMeasuredAxesInnerLayout = RectangleRD.Empty;
+			m_resizeEventArgs = RectangleRD.Empty;
 			DisposeContent(full);
 			if (!m_bDisposed)
 			{
@@ -801,37 +801,37 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Resize state is shared with work done under the same lock elsewhere, so it is
 				// only changed while holding it. A pending RefreshRequestWaitFlush is kept rather
 				// than overwritten.
-				lock (m_reWinformResBridge)
+				lock (m_renderingStateLock)
 				{
-					if (m_bNextResizeNoDelay)
+					if (m_bEnableBeginUpdateCountOnResizeTimer)
 					{
-						m_bNextResizeNoDelay = false;
+						m_bEnableBeginUpdateCountOnResizeTimer = false;
 						BeginUpdateInternal();
 					}
-					if (m_resizeState != ResizeUpdateState.RefreshRequestWaitFlush)
+					if (m_renderingState != ResizeUpdateState.RefreshRequestWaitFlush)
 					{
-						m_resizeState = ResizeUpdateState.UpdateOnUiThreadWaitFlush;
+						m_renderingState = ResizeUpdateState.UpdateOnUiThreadWaitFlush;
 					}
 				}
-				m_rsMeasuredAxesInnerLayout = new RectangleRD(0f, 0f, (float)wControl, (float)hControl);
+				m_resizeEventArgs = new RectangleRD(0f, 0f, (float)wControl, (float)hControl);
 				// The timer is created once and reused; Stop before Start restarts the countdown.
 				// With the default 1000 ms and resizes at 0, 300 and 600 ms,
 				// OnChartResizeCompleted runs once, near 1600 ms.
-				if (m_debounceReset == null)
+				if (m_timerResizeUpdate == null)
 				{
-					m_debounceReset = new DispatcherTimer();
-					m_debounceReset.Tick += this.OnChartResizeCompleted;
+					m_timerResizeUpdate = new DispatcherTimer();
+					m_timerResizeUpdate.Tick += this.OnChartResizeCompleted;
 				}
-				m_debounceReset.Stop();
+				m_timerResizeUpdate.Stop();
 				if (m_renderOptions != null)
 				{
-					m_debounceReset.Interval = new TimeSpan(0, 0, 0, 0, m_renderOptions.m_iUpdateOnResizeTimeInterval);
+					m_timerResizeUpdate.Interval = new TimeSpan(0, 0, 0, 0, m_renderOptions.m_iUpdateOnResizeTimeInterval);
 				}
 				else
 				{
-					m_debounceReset.Interval = new TimeSpan(0, 0, 0, 0, 1000);
+					m_timerResizeUpdate.Interval = new TimeSpan(0, 0, 0, 0, 1000);
 				}
-				m_debounceReset.Start();
+				m_timerResizeUpdate.Start();
 			}
 		}
 
@@ -845,30 +845,30 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			m_debounceReset.Stop();
+			m_timerResizeUpdate.Stop();
 			ReleaseAssets(false);
-			m_bNextResizeNoDelay = true;
-			lock (m_reWinformResBridge)
+			m_bEnableBeginUpdateCountOnResizeTimer = true;
+			lock (m_renderingStateLock)
 			{
 				m_iResizeRequestsPending--;
-				if (m_resizeState == ResizeUpdateState.UpdateOnUiThreadWaitFlush || m_resizeState == ResizeUpdateState.RefreshRequestWaitFlush)
+				if (m_renderingState == ResizeUpdateState.UpdateOnUiThreadWaitFlush || m_renderingState == ResizeUpdateState.RefreshRequestWaitFlush)
 				{
-					m_resizeState = ResizeUpdateState.WidthAndHeightUpdate;
+					m_renderingState = ResizeUpdateState.WidthAndHeightUpdate;
 				}
 			}
-			if (m_resizeState == ResizeUpdateState.WidthAndHeightUpdate)
+			if (m_renderingState == ResizeUpdateState.WidthAndHeightUpdate)
 			{
 				OnResizeInternal(base.ActualWidth, base.ActualHeight, true);
 				FullRepaint();
 			}
 			// Clears the size stored during the debounce; OnResizeInternal() with no arguments
 			// then sees zero width and height until the next resize.
-			m_rsMeasuredAxesInnerLayout = RectangleRD.Empty;
+			m_resizeEventArgs = RectangleRD.Empty;
 		}
 
 		internal void OnResizeInternal()
 		{
-			OnResizeInternal((double)m_rsMeasuredAxesInnerLayout.Width, (double)m_rsMeasuredAxesInnerLayout.Height, true);
+			OnResizeInternal((double)m_resizeEventArgs.Width, (double)m_resizeEventArgs.Height, true);
 		}
 
 		internal bool OnResizeInternal(double wControl, double hControl, bool bTranslateUnits = true)
@@ -888,10 +888,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				wControl = DpiHelper.DipToPx(wControl, false);
 				hControl = DpiHelper.DipToPx(hControl, true);
 			}
-			m_iControlViewAreaX = (int)wControl;
-			m_iControlViewAreaY = (int)hControl;
+			m_iResizeWidth = (int)wControl;
+			m_iResizeHeight = (int)hControl;
 			bool bRebuildFailed = false;
-			if (!m_bRenderingLossHappened || m_bFitToScreen || m_bHeadlessMode)
+			if (!m_bRenderingPending || m_bCaptureImage || m_bHeadlessMode)
 			{
 				if (m_bHeadlessMode && !bRebuildFailed)
 				{
@@ -920,11 +920,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				wControl = DpiHelper.DipToPx(wControl, false);
 				hControl = DpiHelper.DipToPx(hControl, true);
 			}
-			m_iControlViewAreaX = (int)wControl;
-			m_iControlViewAreaY = (int)hControl;
+			m_iResizeWidth = (int)wControl;
+			m_iResizeHeight = (int)hControl;
 			// The resize flag is OR-ed in, so it stays set until something clears it, even if a
 			// later call brings the size back.
-			m_bChartControlResized |= (m_iClientSizeW != m_iControlViewAreaX || m_iClientSizeH != m_iControlViewAreaY);
+			m_bResizePending |= (m_iClientSizeW != m_iResizeWidth || m_iClientSizeH != m_iResizeHeight);
 			return false;
 		}
 
@@ -935,12 +935,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		internal bool ResetToB0(int wControl, int hControl)
 		{
-			m_bSoftwareSizeChanging = true;
+			m_bDrawingFirstTime = true;
 			ReleaseAssets(false);
 			m_iClientSizeW = wControl;
 			m_iClientSizeH = hControl;
 			RaiseChartSizeChanged();
-			if (m_bDisposing || m_bRd_b0_fault)
+			if (m_bDisposing || m_bConstructorRunning)
 			{
 				return false;
 			}
@@ -948,9 +948,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (wControl != 0 && hControl != 0)
 			{
 				TitleDrawDataCleanup();
-				DrawData.DisposeAndNull(ref m_ridImageGlheHandle);
-				DrawData.DisposeAndNull(ref m_ridImageHandle);
-				InputUtils.HookupDpiDetector(this, ref m_idDpiCache);
+				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+				DrawData.DisposeAndNull(ref m_ddFillChartStencil);
+				InputUtils.HookupDpiDetector(this, ref m_renderTargetTextureEnhancedAA);
 				if (m_rd != null)
 				{
 					AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.ProcessorBlocking);
@@ -959,10 +959,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// A false result from Configure unloads the engine without falling back;
 						// thrown errors also switch over to the fallback path and count as a
 						// failed rebuild.
-						if (!m_rd.ResetDevice(wControl, hControl, m_bAntialias))
+						if (!m_rd.ResetDevice(wControl, hControl, m_bIsXP))
 						{
 							UnloadChart(true);
-							m_bRenderingConfigureFailed = true;
+							m_bDeviceCreatePending = true;
 						}
 						else
 						{
@@ -994,28 +994,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (m_reGDI != null)
 				{
-					m_reGDI.Configure(wControl, hControl, m_bAntialias);
+					m_reGDI.Configure(wControl, hControl, m_bIsXP);
 				}
 				InitializeRenderingDrawData();
 				if (m_viewXY != null)
 				{
-					m_bChartNeedsRepositioning = true;
+					m_bUpdateAutomaticMargins = true;
 					m_viewXY.Resize();
 				}
 				NotifySizeChanged();
 			}
 			// Overwrites any earlier resize flag with the failure state. The method returns true
 			// only after a successful rebuild while the update thread is consuming a resize.
-			m_bChartControlResized = flag;
+			m_bResizePending = flag;
 			return !flag && m_deviceState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
 		}
 
 		private void NotifySizeChanged()
 		{
-			m_bChartControlResized = true;
+			m_bResizePending = true;
 			if (m_activeView != null)
 			{
-				m_activeView.NotifySizeChanged(m_iControlViewAreaX, m_iControlViewAreaY);
+				m_activeView.NotifySizeChanged(m_iResizeWidth, m_iResizeHeight);
 			}
 		}
 
@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (m_deviceState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_deviceState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
 				{
-					m_rd.DrawFilledRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ridImageHandle);
+					m_rd.DrawFilledRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ddFillChartStencil);
 				}
 			}
 		}
@@ -1038,25 +1038,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		internal void ReleaseAssets(bool bIncludingNonRedrawableStuff = false)
 		{
-			if (m_interactionOverlay != null)
+			if (_licensingNag != null)
 			{
-				((IDDContainer)m_interactionOverlay).FreeDrawData();
+				((IDDContainer)_licensingNag).FreeDrawData();
 			}
-			if (m_captionOverlay != null)
+			if (_academicNag != null)
 			{
-				((IDDContainer)m_captionOverlay).FreeDrawData();
+				((IDDContainer)_academicNag).FreeDrawData();
 			}
-			if (m_legendOverlay != null)
+			if (_evaluationNag != null)
 			{
-				((IDDContainer)m_legendOverlay).FreeDrawData();
+				((IDDContainer)_evaluationNag).FreeDrawData();
 			}
-			if (m_cursorOverlay != null)
+			if (_subscriptionExpiredNag != null)
 			{
-				((IDDContainer)m_cursorOverlay).FreeDrawData();
+				((IDDContainer)_subscriptionExpiredNag).FreeDrawData();
 			}
-			if (m_leftAxisDragged != null)
+			if (_trialTimeAllmostOverNag != null)
 			{
-				((IDDContainer)m_leftAxisDragged).FreeDrawData();
+				((IDDContainer)_trialTimeAllmostOverNag).FreeDrawData();
 			}
 			if (m_view3D != null)
 			{
@@ -1072,9 +1072,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.AcquireLegendsFootprintSlow();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.FreeDrawData(true);
+					m_viewXY.m_map.FreeAllDrawData(true);
 				}
-				m_bMapDirtyRefreshBanner = true;
+				m_bMapDataDirty = true;
 				if (m_viewXY.m_listPersistentRenderingLayers != null)
 				{
 					IList<PersistentSeriesRenderingLayerBase> listPersistentRenderingLayers = m_viewXY.m_listPersistentRenderingLayers;
@@ -1110,24 +1110,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				m_title.FreeDrawData();
 			}
-			if (0 <= m_idDpiCache)
+			if (0 <= m_renderTargetTextureEnhancedAA)
 			{
-				InputUtils.HookupDpiDetector(this, ref m_idDpiCache);
+				InputUtils.HookupDpiDetector(this, ref m_renderTargetTextureEnhancedAA);
 			}
 			if (bIncludingNonRedrawableStuff)
 			{
-				DrawData.DisposeAndNull(ref m_ridImageGlheHandle);
-				DrawData.DisposeAndNull(ref m_ridImageHandle);
-				DrawData.DisposeAndNull(ref m_ridImageBorderHandle);
+				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+				DrawData.DisposeAndNull(ref m_ddFillChartStencil);
+				DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
 			}
-			DrawData.Dispose(m_dsTexts11);
-			if (m_legendOverlay != null && m_legendOverlay.m_olBox != null && m_legendOverlay.m_olBox.m_fill != null)
+			DrawData.Dispose(m_listCityShapeDrawData);
+			if (_evaluationNag != null && _evaluationNag.m_olBox != null && _evaluationNag.m_olBox.m_fill != null)
 			{
-				m_legendOverlay.m_olBox.m_fill.ReleaseAssets();
+				_evaluationNag.m_olBox.m_fill.ReleaseAssets();
 			}
-			if (m_dsActualAxesInnerLayout18Intl != null)
+			if (m_annotationMapPowered != null)
 			{
-				m_dsActualAxesInnerLayout18Intl.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.None);
+				m_annotationMapPowered.FreeAllDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.None);
 			}
 			// Model resources are released only when the engine reports the pie 3D feature number,
 			// which is when it is cast to Engine3D.

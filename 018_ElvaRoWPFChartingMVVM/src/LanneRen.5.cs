@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 hostElementSetNull(true);
                 // Checked under the same lock that printHook holds while rendering. A chart that
                 // is closing disposes its device and gets no engine.
-                lock (amxbh)
+                lock (m_renderingStateLock)
                 {
                     if (amxbg == ChartSynchronizationStatus.ChartIsClosing)
                     {
@@ -221,10 +221,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // A fresh list each call, so the results describe only this attempt.
-                amxdi = new List<EngineInitResult>();
+                m_listEngineInitResults = new List<EngineInitResult>();
 
                 RendererDeviceType engineTypeToUse = m_renderOptions.m_deviceType;
-                RendererDeviceType engine_previously = amxcl;
+                RendererDeviceType engine_previously = m_deviceTypeCurrent;
 
                 List<DeviceCandidate> engines = getEnginesList(engineTypeToUse);
 
@@ -303,14 +303,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         warnings.AddRange(TypeConverters.ConvertEngineWarnings(renderer.GetWarnings()));
                     }
 
-                    amxdi.Add(new EngineInitResult(device.GetRendererDeviceType(), hardwareEngineInited, exceptions, warnings));
+                    m_listEngineInitResults.Add(new EngineInitResult(device.GetRendererDeviceType(), hardwareEngineInited, exceptions, warnings));
 
                     if (hardwareEngineInited)
                     {
-                        amxcl = device.GetRendererDeviceType();
-                        amxck = device.multiSampling;
+                        m_deviceTypeCurrent = device.GetRendererDeviceType();
+                        m_iRenderEngine = device.multiSampling;
                         m_deviceState = EngineState.CpuGpu;
-                        amxco = renderer.GetSupportedSamplingLevels();
+                        m_maxAntiAliasLevel = renderer.GetSupportedSamplingLevels();
 
                         m_rd = renderer;
                         break;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // message is issued.
                     bool bCPUEngineFailedNoMemory = true;
 
-                    foreach (EngineInitResult result in amxdi)
+                    foreach (EngineInitResult result in m_listEngineInitResults)
                     {
                         foreach (Exception ex in result.Exceptions)
                         {
@@ -377,10 +377,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, null, EncodedStrings.Decode(48619), "", false, null);
                     }   
 
-                    amxck = -1;
+                    m_iRenderEngine = -1;
                     // amwxu counts failed attempts: it is raised here and in the catch, and reset
                     // to zero only when an attempt ends without a retry.
-                    amwxu++;
+                    m_iEngineInitFailCount++;
 
                     bRetry = true;
                 }
@@ -403,20 +403,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    amxck = 0;
-                    amxcl = RendererDeviceType.None;
+                    m_iRenderEngine = 0;
+                    m_deviceTypeCurrent = RendererDeviceType.None;
                 }
 
                 // Listeners are notified and the chart refreshed when a renderer exists or the
                 // device type changed. Repeated failures that leave the type at None raise no new
                 // notification.
-                bool bChange = m_rd != null || amxcl != engine_previously;
+                bool bChange = m_rd != null || m_deviceTypeCurrent != engine_previously;
                 if (bChange)
                 {
                     if (this.amxdl != null)
                     {
                         RenderDeviceInfo info = GetRenderDeviceInfo();
-                        this.amxdl(amxcl, info, this, DateTime.Now);
+                        this.amxdl(m_deviceTypeCurrent, info, this, DateTime.Now);
                     }
 
                     renderRefreshAllNew();
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Reached when a renderer was found, or when no renderer was requested because the
                 // device type is None.
-                amwxu = 0;
+                m_iEngineInitFailCount = 0;
             }
             catch (Exception e)
             {
@@ -445,13 +445,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 GetLastEngineInitResults();
 
-                amwxu++;
+                m_iEngineInitFailCount++;
                 deviceDispose();
             }
 
             // amxbm is true whenever initialization ended without a renderer; this also runs after
             // the catch.
-            amxbm = m_rd == null;
+            m_bDeviceCreatePending = m_rd == null;
             hostElementAdd();
         }
 
@@ -486,11 +486,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 info = GetCompleteRenderDeviceInfo();
             }
 
-            info.MaxAntiAliasLevel = amxco;
-            info.RendererDeviceType = amxcl;
+            info.MaxAntiAliasLevel = m_maxAntiAliasLevel;
+            info.RendererDeviceType = m_deviceTypeCurrent;
             info.EngineName = info.RendererDeviceType.ToLongString();
             info.EngineNameShort = info.RendererDeviceType.ToShortString();
-            info.DpiAware = amxbs;
+            info.DpiAware = m_bIsDPIAware;
             info.DpiXFactor = DpiHelper.DpiXFactor;
             info.DpiYFactor = DpiHelper.DpiYFactor;
             // DPI values are truncated, e.g. 143.9 becomes 143.
@@ -535,13 +535,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_autoYFit != null)
             {
                 bool bOldEn = m_viewXY.m_zoomPanOptions.m_autoYFit.m_bEnabled;
-                bool bOldTimerEn = ChartTools.IsTimerEnabled(m_viewXY.m_zoomPanOptions.m_autoYFit.calculationTimer);
+                bool bOldTimerEn = ChartTools.IsTimerEnabled(m_viewXY.m_zoomPanOptions.m_autoYFit.m_timerAutoFit);
 
                 // Brings the timer in line with the flag: it is stopped when the flag is off, and
                 // restarted through the Enabled property when the flag is on.
                 if (!bOldEn && bOldTimerEn)
                 {
-                    m_viewXY.m_zoomPanOptions.m_autoYFit.calculationTimer.Stop();
+                    m_viewXY.m_zoomPanOptions.m_autoYFit.m_timerAutoFit.Stop();
                 }
                 else if (!bOldTimerEn && bOldEn)
                 {
@@ -557,16 +557,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // With no pending message, the timer stops itself. Clearing the message after
             // reporting makes the next tick stop it.
-            if (amwzn == null)
+            if (m_objTimeredErrorSender == null)
             {
-                amxaa.Stop();
+                m_timerErrorPending.Stop();
                 return;
                 
             }
 
-            HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, amwzn, this.amwzv, "", this.m_bThrowTimeredError, null);
-            amwzn = null;
-            amwzv = "";
+            HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, m_objTimeredErrorSender, this.m_strTimeredErrorMsg, "", this.m_bThrowTimeredError, null);
+            m_objTimeredErrorSender = null;
+            m_strTimeredErrorMsg = "";
         }
 
         // attemps to trigger on resize the surface repaints so the view doesnt stay black
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (this.ActualWidth <= 0 || this.ActualHeight <= 0) return;
                     amwzy.Stop();
-                    amxbm = true;
+                    m_bDeviceCreatePending = true;
                     FullRepaint();
                 }
 
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>True if the timer is enabled, otherwise false.</returns>
         private bool isScreenCaptureTimerEnabled()
         {
-            return ChartTools.IsTimerEnabled(amwxx);
+            return ChartTools.IsTimerEnabled(m_tDrawTimer);
         }
 
         private ChartUpdateTypes getUpdateType()
@@ -719,12 +719,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             PrintDocument doc = new PrintDocument();
             // When amwyr is set, the dialog receives that same object rather than a copy.
             // Otherwise it gets a clone of the default printer's settings.
-            psd.PrinterSettings = amwyr != null ? amwyr : (PrinterSettings)doc.PrinterSettings.Clone();
+            psd.PrinterSettings = m_printerSettings != null ? m_printerSettings : (PrinterSettings)doc.PrinterSettings.Clone();
 
-            if (reset || amwyp == null)
+            if (reset || m_pageSettings == null)
                 psd.PageSettings = new PageSettings();
             else
-                psd.PageSettings = (PageSettings)amwyp.Clone();
+                psd.PageSettings = (PageSettings)m_pageSettings.Clone();
 
             psd.AllowPrinter = true;
             psd.EnableMetric = true;
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (System.Windows.Forms.DialogResult.OK == psd.ShowDialog())
             {
                 // Only the page settings are stored; Print then reads them from amwyp.
-                amwyp = (PageSettings)psd.PageSettings.Clone();
+                m_pageSettings = (PageSettings)psd.PageSettings.Clone();
                 if (print)
                 {
                     Print();
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             System.Windows.Forms.PrintDialog printerSelectionDlg = new System.Windows.Forms.PrintDialog();
             printerSelectionDlg.Document = new PrintDocument();
-            printerSelectionDlg.PrinterSettings = amwyr != null ? amwyr : new PrinterSettings();
+            printerSelectionDlg.PrinterSettings = m_printerSettings != null ? m_printerSettings : new PrinterSettings();
 
             printerSelectionDlg.UseEXDialog = true;
             printerSelectionDlg.AllowCurrentPage = true;
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // A clone of the chosen printer settings is kept for later dialogs. Printing
                 // always follows OK.
-                amwyr = (PrinterSettings)printerSelectionDlg.PrinterSettings.Clone();
+                m_printerSettings = (PrinterSettings)printerSelectionDlg.PrinterSettings.Clone();
                 Print();
             }
         }
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public void ResetPageSettings()
         {
             // The next print or page setup starts from new PageSettings.
-            amwyp = null;
+            m_pageSettings = null;
         }
 
         private void printHook(PrintMessageBoxCustom nephroid, string memo)
@@ -784,26 +784,26 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The whole capture render runs under the lock. Sync status, amxcr and the resize memo
             // are swapped for this one render and then restored.
-            lock (amxbh)
+            lock (m_renderingStateLock)
             {
                 ChartSynchronizationStatus s0 = amxbg;
-                int s1 = amxcr;
+                int s1 = m_iBeginEndUpdateCount;
 
                 amxbg = ChartSynchronizationStatus.CapturingToPrint;
-                amxcr = 0;
-                amxbk = true;
-                amwyn = nephroid;
+                m_iBeginEndUpdateCount = 0;
+                m_bExporting = true;
+                m_destinationGDI = nephroid;
 
                 string oldm_resizeMessage = m_strDestinationGDIFilename;
                 m_strDestinationGDIFilename = memo;
 
                 m_bTriggerGDIRender = true;
                 // m_bTriggerGDIRender is set just before this render call.
-                renderer_RenderDevice_Render(this, this, 1024u, "");
+                ChildPropertyChanged(this, this, 1024u, "");
 
-                amxbk = false;
+                m_bExporting = false;
                 amxbg = s0;
-                amxcr = s1;
+                m_iBeginEndUpdateCount = s1;
                 m_strDestinationGDIFilename = oldm_resizeMessage;
             }
         }
@@ -875,10 +875,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!verifyCanUseScreenCaptureFeatures())
                 return;
             PageSettings ps = null;
-            if (amwyp != null)
+            if (m_pageSettings != null)
             {
                 // A clone, so the margin overrides below never change the stored page settings.
-                ps = (PageSettings)amwyp.Clone();
+                ps = (PageSettings)m_pageSettings.Clone();
             }
             else
             {

@@ -115,7 +115,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         // style changes only when an image is set; otherwise the current style stays.
         if (theme.DynamicBackgroundImage != default)
         {
-            m_fillBackground.m_bitmapFill.SetCurrentValue(BitmapFill.ImageProperty, amxqa(theme.DynamicBackgroundImage));
+            m_fillBackground.m_bitmapFill.SetCurrentValue(BitmapFill.ImageProperty, GetDynamicBackgroundBitmap(theme.DynamicBackgroundImage));
             m_fillBackground.m_bitmapFill.SetCurrentValue(BitmapFill.ImageFillLayoutProperty, theme.DynamicBackgroundLayout);
             m_fillBackground.SetCurrentValue(Fill.StyleProperty, theme.DynamicBackgroundFillStyle);
         }
@@ -219,9 +219,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 {
                     item.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
                     item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
-                    item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
-                    item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    item.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    item.m_drawData.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    item.m_drawData.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
             }
             IList<IntensitySeriesBase> allIntensitySeries = viewXY.GetAllIntensitySeries();
@@ -275,7 +275,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             // Only intensity rendering layers carry a value-range palette; every other layer type
             // is skipped.
-            List<PersistentSeriesRenderingLayerBase> renderingLayers = viewXY.anama;
+            List<PersistentSeriesRenderingLayerBase> renderingLayers = viewXY.m_listPersistentRenderingLayers;
             for (int i = 0; i < renderingLayers.Count; i++)
             {
                 if (!(renderingLayers[i] is PersistentSeriesRenderingIntensityLayer))
@@ -558,9 +558,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             {
                 annotations3D[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
                 annotations3D[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
-                annotations3D[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
-                annotations3D[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                annotations3D[i].m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                annotations3D[i].m_drawData.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                annotations3D[i].m_drawData.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                annotations3D[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
             view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
@@ -652,9 +652,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             {
                 viewPolar.m_listAnnotations[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
                 viewPolar.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
-                viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
-                viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                viewPolar.m_listAnnotations[i].m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                viewPolar.m_listAnnotations[i].m_drawData.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                viewPolar.m_listAnnotations[i].m_drawData.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                viewPolar.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPolar.Axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPolar.Axes.Count, paletteBaseColor));
             // This loop runs to palette.Length, not Axes.Count. It relies on the generated palette
@@ -723,9 +723,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             {
                 viewSmith.m_listAnnotations[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
                 viewSmith.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
-                viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
-                viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                viewSmith.m_listAnnotations[i].m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                viewSmith.m_listAnnotations[i].m_drawData.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                viewSmith.m_listAnnotations[i].m_drawData.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             List<SeriesBaseRound> smithSeriesList = viewSmith.angmm();
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
@@ -790,9 +790,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 {
                     item.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
                     item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
-                    item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
-                    item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    item.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    item.m_drawData.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    item.m_drawData.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
             }
             if (viewPie3D.m_listPieItems != null)

@@ -872,11 +872,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Right-to-left layout mirrors X inside the window. Example: width 800, scale
 				// 1.25, touch at 100 gives 800 - 125 = 675.
-				normalizedLocation.X = m_iClientSizeW - p.Position.X * m_scaleCorrectionX;
+				normalizedLocation.X = m_iClientSizeW - p.Position.X * m_fDPIXCoeff;
 			}
 			else
 			{
-				normalizedLocation.X = p.Position.X * m_scaleCorrectionX;
+				normalizedLocation.X = p.Position.X * m_fDPIXCoeff;
 			}
 			normalizedLocation.Y = p.Position.Y * m_fDPIYCoeff;
 			return normalizedLocation;
@@ -1019,7 +1019,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_previousPointForZooming[1] = m_lastPointOnScrenToZoomWith[1];
 			// Once a fade control is selected on either side this stays false for the rest of the
 			// gesture.
-			allowTouchPoints = allowTouchPoints & (m_viewXY.currentFadeControlLeft == null && m_viewXY.currentFadeControlRight == null);
+			allowTouchPoints = allowTouchPoints & (m_viewXY.m_zoomedXAxis == null && m_viewXY.m_zoomedYAxis == null);
 			m_viewXY.hideFadeControlTips();
 		}
 

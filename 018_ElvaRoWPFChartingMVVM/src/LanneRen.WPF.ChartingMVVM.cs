@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // dropped afterwards.
             for (int i = 0; i < walls.Count; i++)
             {
-                m_rd.CalculateWallDistance(walls[i].anbvf, ref eye, ref walls[i].anbvk);
+                m_rd.CalculateWallDistance(walls[i].m_ddWall, ref eye, ref walls[i].anbvk);
             }
 
             List<WallBase> toRender = new List<WallBase>();
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         model.Darkness = new PointRGB(darkness.R - 0.1f, darkness.G - 0.1f, darkness.B - 0.1f);
                     }
                     // Rebuilds when the model is flagged by anbiq or has no anbuq yet.
-                    if (model.m_bIsDrawDataDirty || model.anbuq == null)
+                    if (model.m_bChanged || model.anbuq == null)
                     {
                         modelsUpdated = true;
                         model.SetSubNodeOwners(this.m_view3D);
@@ -262,13 +262,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     wall.SetSubNodeOwners(this.m_view3D);
                 }
-                if (wall.m_bIsDrawDataDirty)
+                if (wall.m_bChanged)
                 {
                     wall.RebuildDrawData();
                 }
 
                 m_rd.SetMaterial(wall.m_material.m_material);
-                m_rd.DrawWith3DDrawData(wall.anbvf);
+                m_rd.DrawWith3DDrawData(wall.m_ddWall);
             }
         }
 
@@ -282,20 +282,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 wall.SetSubNodeOwners(this.m_view3D);
             }
-            if (wall.m_bIsDrawDataDirty)
+            if (wall.m_bChanged)
             {
                 wall.RebuildDrawData();
             }
 
             // Each of the four grid line sets is optional and drawn only if it exists.
-            if (wall.anbvh != null)
-                m_rd.DrawWith3DDrawData(wall.anbvh);
-            if (wall.anbvj != null)
-                m_rd.DrawWith3DDrawData(wall.anbvj);
-            if (wall.anbvg != null)
-                m_rd.DrawWith3DDrawData(wall.anbvg);
-            if (wall.anbvi != null)
-                m_rd.DrawWith3DDrawData(wall.anbvi);
+            if (wall.m_ddMinorGridDim1 != null)
+                m_rd.DrawWith3DDrawData(wall.m_ddMinorGridDim1);
+            if (wall.m_ddMinorGridDim2 != null)
+                m_rd.DrawWith3DDrawData(wall.m_ddMinorGridDim2);
+            if (wall.m_ddMajorGridDim1 != null)
+                m_rd.DrawWith3DDrawData(wall.m_ddMajorGridDim1);
+            if (wall.m_ddMajorGridDim2 != null)
+                m_rd.DrawWith3DDrawData(wall.m_ddMajorGridDim2);
         }
 
         private void SetPaletteParameters(ValueRangePalette palette)
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
                 }
-                amxte(barSeries);
+                UpdateBarSeriesLayout3D(barSeries);
                 amxsy(barSeries);
                 if (m_bClipDrawingOnAxesRange)
                 {

@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (selObj is SurfaceMeshSeries3D)
             {
                 SurfaceMeshSeries3D sen = selObj as SurfaceMeshSeries3D;
-                c = (sen.ContourLineColor);
+                c = (sen.m_colorContourLine);
                 if (sen.IsContourLinePaletted())
                 {
                     // When the contour is paletted, iWaveformIndex must be a valid index into
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (selObj is SurfaceGridSeries3D)
             {
                 SurfaceGridSeries3D sen = selObj as SurfaceGridSeries3D;
-                c = sen.ContourLineColor;
+                c = sen.m_colorContourLine;
                 if (sen.IsContourLinePaletted())
                 {
                     c = itemColors[iWaveformIndex].m_color;
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (selObj is WaterfallSeries3D)
             {
                 WaterfallSeries3D sen = selObj as WaterfallSeries3D;
-                c = sen.ContourLineColor;
+                c = sen.m_colorContourLine;
                 if (sen.m_contourLineStyle == WaterfallContourLineType.FastPalettedZones)
                 {
                     c = itemColors[iWaveformIndex].m_color;
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else if (selObj is SurfaceSeries3DBase)
             {
-                c = (selObj as SurfaceSeries3DBase).ContourLineColor;
+                c = (selObj as SurfaceSeries3DBase).m_colorContourLine;
             }
             else if (selObj is IntensitySeriesBase)
             {
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 MakeScreenshotFramedBox(
                     x, y, iWidth, iHeight, iMinBorderGap,
-                    ref legendBox.m_legendBoxRect,
+                    ref legendBox.m_borderRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
                     legendBox.m_colorBorder, legendBox.m_fill);
             }
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 MakeFramedBox(
                     x, y, iWidth, iHeight, iMinBorderGap,
-                    ref legendBox.m_legendBoxRect,
+                    ref legendBox.m_borderRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
                     legendBox.m_colorBorder, legendBox.m_fill);
             }

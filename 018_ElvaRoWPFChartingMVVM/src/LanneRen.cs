@@ -639,9 +639,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // amxbq is true while InitializeChart runs and is cleared only once InitializeChart
             // returns.
-            amxbq = true;
+            m_bConstructorRunning = true;
             InitializeChart(renderingSettings);
-            amxbq = false;
+            m_bConstructorRunning = false;
         }
 
         /// <summary>
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public static int GetTotalChartCount()
         {
-            return amxcy;
+            return m_iTotalChartCount;
         }
 
         internal static int GetProcessorCount()
@@ -687,12 +687,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal static int GetCreatedChartCount()
         {
-            return amxcw;
+            return m_iCreatedChartsCount;
         }
 
         internal static int GetDisposedChartCount()
         {
-            return amxcx;
+            return m_iDisposedChartsCount;
         }
 
         /// <summary>
@@ -702,13 +702,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void SetTotalChartCount(int count, bool raiseEvent)
         {
-            amxcy = count;
+            m_iTotalChartCount = count;
             if (raiseEvent && TotalChartCountChanged != null)
             {
                 TotalChartCountChangedEventArgs args = new TotalChartCountChangedEventArgs();
                 // Reads back the stored field, so the event carries exactly the value
                 // GetTotalChartCount returns.
-                args.Count = amxcy;
+                args.Count = m_iTotalChartCount;
                 TotalChartCountChanged(this, args);
             }
         }

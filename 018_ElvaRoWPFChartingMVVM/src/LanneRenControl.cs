@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         // This state block stays open through RenderBarFill and is
                                         // closed by the StateEnd after this block.
-                                        this.m_rd.StateBegin(amxbo, 0);
+                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
                                         this.m_rd.StateSetData(rda);
                                         if (colorMat != null)
                                             this.m_rd.StateSetMaterial(colorMat);
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             this.m_rd.ResetRenderTarget();
                                         }
 
-                                        this.m_rd.StateBegin(amxbo, 0);
+                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
                                         this.m_rd.StateSetData(rda);
                                         if (colorMat != null)
                                             this.m_rd.StateSetMaterial(colorMat);
@@ -347,8 +347,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // and is closed after the high line.
                                             if (colorMat != null)
                                             {
-                                                this.m_rd.StateBegin(amxbo, 0);
-                                                this.m_rd.StateSetData(amxfv);
+                                                this.m_rd.StateBegin(m_colorStencilClear, 0);
+                                                this.m_rd.StateSetData(m_ddFillChartStencil);
                                                 this.m_rd.StateSetMaterial(colorMat);
                                             }
                                             
@@ -423,8 +423,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if (colorMat != null)
                                         {
-                                            this.m_rd.StateBegin(amxbo, 0);
-                                            this.m_rd.StateSetData(amxfv);
+                                            this.m_rd.StateBegin(m_colorStencilClear, 0);
+                                            this.m_rd.StateSetData(m_ddFillChartStencil);
                                             this.m_rd.StateSetMaterial(colorMat);
                                         }
 
@@ -533,8 +533,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     if (colorMat != null)
                                     {
-                                        this.m_rd.StateBegin(amxbo, 0);
-                                        this.m_rd.StateSetData(amxfv);
+                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
+                                        this.m_rd.StateSetData(m_ddFillChartStencil);
                                         this.m_rd.StateSetMaterial(colorMat);
                                     }
 
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The built data is appended to the list it was built from.
                                     series.m_listBarsDataHorizontal.Add(rda);
                                     this.m_rd.EnableAntiAlias(prevAntialiasing);
-                                    this.m_rd.StateBegin(amxbo, 0);
+                                    this.m_rd.StateBegin(m_colorStencilClear, 0);
                                     this.m_rd.StateSetData(rda);
                                     if (colorMat != null)
                                         this.m_rd.StateSetMaterial(colorMat);
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.m_listBarsDataHorizontal2.Add(rda);
                                     this.m_rd.EnableAntiAlias(prevAntialiasing);
-                                    this.m_rd.StateBegin(amxbo, 0);
+                                    this.m_rd.StateBegin(m_colorStencilClear, 0);
                                     this.m_rd.StateSetData(rda);
                                     if (colorMat != null)
                                         this.m_rd.StateSetMaterial(colorMat);
@@ -621,8 +621,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     rda = this.m_rd.RenderLineN(series.m_listTempLinesLow, false, true);
                                     if (colorMat != null)
                                     {
-                                        this.m_rd.StateBegin(amxbo, 0);
-                                        this.m_rd.StateSetData(amxfv);
+                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
+                                        this.m_rd.StateSetData(m_ddFillChartStencil);
                                         this.m_rd.StateSetMaterial(colorMat);
                                     }
                                     if (rda != null)
@@ -650,8 +650,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (colorMat != null)
                                     {
-                                        this.m_rd.StateBegin(amxbo, 0);
-                                        this.m_rd.StateSetData(amxfv);
+                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
+                                        this.m_rd.StateSetData(m_ddFillChartStencil);
                                         this.m_rd.StateSetMaterial(colorMat);
                                     }
 

@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anafp(currentTitleToDraw);
+                                            m_viewXY.m_autoLabelLocator.onTitleChange(currentTitleToDraw);
                                             if (currentSeries is PointLineSeriesBase)
                                             {
                                                 m_viewXY.m_autoLabelLocator.anaen(currentSeries as PointLineSeriesBase);
@@ -470,8 +470,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // point, converted through the series' X and Y axes into
                                         // this segment and truncated to whole pixels. They are
                                         // centered on that point both ways.
-                                        position.X = (int)currentSeries.m_axisX.mtyav(currentTitleToDraw.anbyp.amsyz);
-                                        position.Y = (int)currentSeries.m_axisY.ValueToCoord(currentTitleToDraw.anbyp.amsza, top, height);
+                                        position.X = (int)currentSeries.m_axisX.mtyav(currentTitleToDraw.m_pointLockedValuePosition.X);
+                                        position.Y = (int)currentSeries.m_axisY.ValueToCoord(currentTitleToDraw.m_pointLockedValuePosition.amsza, top, height);
 
                                         horizAlignment = Alignment.Center;
                                         alignment = Alignment.Center;
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (titleBase != null)
                             {
-                                m_viewXY.m_autoLabelLocator.anafp(titleBase);
+                                m_viewXY.m_autoLabelLocator.onTitleChange(titleBase);
                             }
                         }
                         #endregion // Series is not visible.

@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // amycl below in either case.
                                 if (placement == RenderTitleState.MovedByUser && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
-                                    m_viewXY.m_autoLabelLocator.anafp(title);
+                                    m_viewXY.m_autoLabelLocator.onTitleChange(title);
                                     if (series is PointLineSeriesBase)
                                     {
                                         m_viewXY.m_autoLabelLocator.anaen(series as PointLineSeriesBase);
@@ -484,8 +484,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // stored in anbyp. They are mapped through the series' X and Y
                                     // axes, truncated to whole pixels, and the text is centred on
                                     // that point.
-                                    position.X = (int)series.m_axisX.mtyav(title.anbyp.amsyz, false, (tasqq)null);
-                                    position.Y = (int)series.m_axisY.ValueToCoord(title.anbyp.amsza, segmentTop, segmentHeight);
+                                    position.X = (int)series.m_axisX.mtyav(title.m_pointLockedValuePosition.X, false, (tasqq)null);
+                                    position.Y = (int)series.m_axisY.ValueToCoord(title.m_pointLockedValuePosition.amsza, segmentTop, segmentHeight);
                                     horizAlign = Alignment.Center;
                                     vertAlign = Alignment.Center;
                                 }
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (hiddenTitle != null)
                             {
-                                m_viewXY.m_autoLabelLocator.anafp(hiddenTitle);
+                                m_viewXY.m_autoLabelLocator.onTitleChange(hiddenTitle);
                             }
                         }
                     }

@@ -32,21 +32,21 @@ namespace ElvaRo.WPF.ChartingMVVM
             // vector output.
             triggerGDIRenderTarget = false;
             m_bTriggerGDIRender = false;
-            vectorOutputFileName = null;
+            m_strDestinationGDIFilename = null;
 
-            renderingBackend = Destination.Bitmap;
+            renderingBackend = Destination.Form;
             if (format == TargetImageFormat.Svg)
             {
                 triggerGDIRenderTarget = true;
                 m_bTriggerGDIRender = true;
-                this.vectorOutputFileName = filename;
+                this.m_strDestinationGDIFilename = filename;
 
                 // Without a target file name, vector output goes to a new temp file. Its name
                 // stays in vectorOutputFileName for the stream and clipboard paths.
                 if (String.IsNullOrEmpty(filename))
                 {
                     String newTempFile = System.IO.Path.GetTempFileName();
-                    this.vectorOutputFileName = newTempFile;
+                    this.m_strDestinationGDIFilename = newTempFile;
                 }
                 renderingBackend = Destination.FileSVG;
             }
@@ -54,11 +54,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 triggerGDIRenderTarget = true;
                 m_bTriggerGDIRender = true;
-                this.vectorOutputFileName = filename;
+                this.m_strDestinationGDIFilename = filename;
                 if (String.IsNullOrEmpty(filename))
                 {
                     String newTempFile = System.IO.Path.GetTempFileName();
-                    this.vectorOutputFileName = newTempFile;
+                    this.m_strDestinationGDIFilename = newTempFile;
                 }
                 renderingBackend = Destination.FileEMF;
             }
@@ -66,12 +66,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 triggerGDIRenderTarget = true;
                 m_bTriggerGDIRender = true;
-                this.vectorOutputFileName = filename;
+                this.m_strDestinationGDIFilename = filename;
 
                 if (String.IsNullOrEmpty(filename))
                 {
                     String newTempFile = System.IO.Path.GetTempFileName();
-                    this.vectorOutputFileName = newTempFile;
+                    this.m_strDestinationGDIFilename = newTempFile;
                 }
 
                 renderingBackend = Destination.FileWMF;
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Frame-buffer copy for vector output is allowed only when the main timer was running;
             // the timer stays stopped until the dimensions are restored.
-            if (ChartTools.IsTimerRunning(main_Timer))
+            if (ChartTools.IsTimerEnabled(main_Timer))
             {
                 bAllowFrameBufferCopyForVectorOutput = true;
                 main_Timer.Stop();
@@ -96,8 +96,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The event is reused across exports and reset here, so a signal left from an earlier
             // save cannot release this one early.
-            if (this.windowLoadedEvent == null) this.windowLoadedEvent = new System.Threading.ManualResetEvent(false);
-            else this.windowLoadedEvent.Reset();
+            if (this.m_eventWaitForRenderToFinish == null) this.m_eventWaitForRenderToFinish = new System.Threading.ManualResetEvent(false);
+            else this.m_eventWaitForRenderToFinish.Reset();
 
             // Scale factors are target size over window size, for example 1600/800 = 2 and 600/400
             // = 1.5. Without screen coordinate changes the scale stays 1 and the chart is not
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Must be set before the render request, so the load callback knows a save or
             // clipboard copy is pending.
-            this.waitingSaveOrCopyToClipboard = true;
+            this.m_bCaptureImage = true;
             this.recalculateViewSize();
             this.requestRender(false);
 
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // try still runs the finally block, which restores the render options.
                     if (!m_rd.IsValidDevice())
                     {
-                        m_bRequestEngineReinitialization = true;
+                        m_bDeviceCreatePending = true;
                         this.fixEngine();
                         HandleChartMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
                         if (!m_rd.IsValidDevice())
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The SVG confirmation is skipped during the verification pass inside a
                         // load callback.
-                        if (!this.isLoadedForVerification && !notifySaveToFileUsingVectorGraphics(TargetImageFormat.Svg)) return false;
+                        if (!this.m_bAskedSVGBitmapSaveByRenderFinish && !notifySaveToFileUsingVectorGraphics(TargetImageFormat.Svg)) return false;
 
                         ChartTools.DeleteFileSafe(fileName);
                         createVectorFormat(Destination.FileSVG, fileName);
@@ -327,41 +327,41 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void onLoadSaveToFile()
         {
-            waitingSaveOrCopyToClipboard = false;
+            m_bCaptureImage = false;
             m_bTriggerGDIRender = false;
             chartOnLoaded -= this.onLoadSaveToFile;
-            if (m_renderLock.IsHeld) m_renderLock.Exit();
-            isLoadedForVerification = true;
+            if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
+            m_bAskedSVGBitmapSaveByRenderFinish = true;
             // Here success only means the target file exists.
-            saveSucceeded = File.Exists(saveFileName);
-            isLoadedForVerification = false;
-            windowLoadedEvent.Set();
+            saveSucceeded = File.Exists(m_strFileNameOnSave);
+            m_bAskedSVGBitmapSaveByRenderFinish = false;
+            m_eventWaitForRenderToFinish.Set();
         }
         private void onLoadSaveToStream()
         {
-            waitingSaveOrCopyToClipboard = false;
+            m_bCaptureImage = false;
             chartOnLoaded -= this.onLoadSaveToStream;
-            if (m_renderLock.IsHeld) m_renderLock.Exit();
+            if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
             // isLoadedForVerification suppresses the SVG dialog during this inner save.
-            isLoadedForVerification = true;
+            m_bAskedSVGBitmapSaveByRenderFinish = true;
             saveSucceeded = SaveToStream(stream, streamTargetFormat, antialiasOptions);
-            isLoadedForVerification = false;
+            m_bAskedSVGBitmapSaveByRenderFinish = false;
             // Deletes the temp vector file that saveToAltDimensions created when no file name was
             // given.
-            if (!String.IsNullOrEmpty(vectorOutputFileName))
+            if (!String.IsNullOrEmpty(m_strDestinationGDIFilename))
             {
-                ChartTools.DeleteFileSafe(vectorOutputFileName);
-                vectorOutputFileName = null;
+                ChartTools.DeleteFileSafe(m_strDestinationGDIFilename);
+                m_strDestinationGDIFilename = null;
             }
-            windowLoadedEvent.Set();
+            m_eventWaitForRenderToFinish.Set();
         }
         private void onLoadSaveToClipboard()
         {
-            waitingSaveOrCopyToClipboard = false;
+            m_bCaptureImage = false;
             chartOnLoaded -= this.onLoadSaveToClipboard;
-            if (m_renderLock.IsHeld) m_renderLock.Exit();
+            if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
             saveSucceeded = CopyToClipboard(clipboardCopyFormat, antialiasOptions);
-            windowLoadedEvent.Set();
+            m_eventWaitForRenderToFinish.Set();
         }
 
         /// <summary>
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_iUpdateSuspension--;
 
             saveSucceeded = false;
-            this.saveFileName = fileName;
+            this.m_strFileNameOnSave = fileName;
             this.antialiasOptions = antialiasOptions;
 
             // Draw optimization is switched off for the resized render and put back afterwards, on
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Waits only 1 ms. If the load callback has not fired yet, the restore state goes into
             // delayedSaveToDataContainer and the method returns false while the save finishes
             // later.
-            if (this.windowLoadedEvent.WaitOne(1))
+            if (this.m_eventWaitForRenderToFinish.WaitOne(1))
             {
                 // Bitmap output is written here at the new size. With a GDI render target the
                 // render pass has already produced the file, and only EMF still needs its header
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (m_renderOptions != null) m_renderOptions.UpdateType = updateType;
 
-            if (m_frameTimer != null) m_frameTimer.Restart();
+            if (m_stopWatchSaveFrameTimeLimiter != null) m_stopWatchSaveFrameTimeLimiter.Restart();
         }
 
 
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (!m_rd.IsValidDevice())
                 {
-                    m_bRequestEngineReinitialization = true;
+                    m_bDeviceCreatePending = true;
                     this.fixEngine();
                     HandleChartMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
                     if (!m_rd.IsValidDevice())
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (format == TargetImageFormat.Svg)
                         {
-                            if (!this.isLoadedForVerification && !notifySaveToFileUsingVectorGraphics(format))
+                            if (!this.m_bAskedSVGBitmapSaveByRenderFinish && !notifySaveToFileUsingVectorGraphics(format))
                             {
                                 // Restore graphics rendering with old update type.
                                 restoreRenderOptions(updateType);
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Blocks for up to 10 seconds. On timeout saveSucceeded is still false, and the view
             // is restored anyway.
-            this.windowLoadedEvent.WaitOne(10000);
+            this.m_eventWaitForRenderToFinish.WaitOne(10000);
 
             this.m_viewXY.m_map.m_drawOptimization = bufferOpt;
 
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private bool notifySaveToFileUsingVectorGraphics(TargetImageFormat format)
         {
-            if (format == TargetImageFormat.Svg && m_bConfirmSvgOutput && !isLoadedForVerification)
+            if (format == TargetImageFormat.Svg && m_bContainsBitmaps && !m_bAskedSVGBitmapSaveByRenderFinish)
             {
                 System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(
                     "Save chart in SVG format?",
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             System.Windows.Thickness threadMargins = saveToAltDimensions(width, height, rW, rH, AllowScreenCoordinateChanges, null, oFormat, out bUseGDIRenderTarget, out updateType, out bAllowFrameBufferCopyForVectorOutput);
 
-            String fileName = this.vectorOutputFileName;
+            String fileName = this.m_strDestinationGDIFilename;
 
             this.m_bTriggerGDIRender = bUseGDIRenderTarget;
 
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Same 1 ms wait as in the sized SaveToFile. If it is not signalled, completion is
             // deferred through delayedSaveToDataContainer.
-            if (this.windowLoadedEvent.WaitOne(1))
+            if (this.m_eventWaitForRenderToFinish.WaitOne(1))
             {
                 this.m_viewXY.m_map.m_drawOptimization = bufferOpt;
 
@@ -1148,8 +1148,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.PrepareRenderTargetSurfaceForSave((int)width, (int)height);
             else m_rd.setViewSize((int)width, (int)height);
 
-            virtualRenderView_Width = (int)width;
-            virtualRenderView_Height = (int)height;
+            m_iResizeWidth = (int)width;
+            m_iResizeHeight = (int)height;
 
             syncWindowSizeAndPanelSize();
             syncDataWithView();
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool wasReset = false;
             // Must run on the UI thread, and only while the transformation container is the
             // control's content.
-            if (!Dispatcher.CheckAccess() || viewBaseTransformationContainer == null || (object)viewBaseTransformationContainer != Content)
+            if (!Dispatcher.CheckAccess() || m_canvas == null || (object)m_canvas != Content)
             {
                 doPixelAlignmentOffset = true;
                 return;
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            System.Windows.Media.TranslateTransform translate = viewBaseTransformationContainer.RenderTransform as System.Windows.Media.TranslateTransform;
+            System.Windows.Media.TranslateTransform translate = m_canvas.RenderTransform as System.Windows.Media.TranslateTransform;
             PointFloat oldAlignment = new PointFloat();
 
             int retries = 0;
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // checked on a later pass.
                 if (translate == null)
                 {
-                    viewBaseTransformationContainer.RenderTransform = translate = new System.Windows.Media.TranslateTransform(-correction.X / PixelToDipFactorY % 1f, -correction.Y / PixelToDipFactorY % 1f);
+                    m_canvas.RenderTransform = translate = new System.Windows.Media.TranslateTransform(-correction.X / PixelToDipFactorY % 1f, -correction.Y / PixelToDipFactorY % 1f);
                     hasAppliedAlignmentOffset = true;
                     break;
                 }

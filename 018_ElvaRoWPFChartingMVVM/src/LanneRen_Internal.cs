@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool bTransformReset = false;
                 // The window is reset to amxhk for every axis, so a segment window set for the
                 // previous axis never carries over.
-                m_rdGDI.SetClipRect(amxhk);
+                m_rdGDI.SetClipRect(GDIRectFEmpty);
                 // An axis whose segment index is out of range keeps the amxhk window.
                 if (0 <= iIndex && iIndex < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rdGDI.Dispose();
 
             m_rdGDI = null;
-            amwyn = renderState;
+            m_destinationGDI = renderState;
             m_viewXY.FreeAllSeriesDrawData(false);
             ApplyProportionChange();
             ClearPositionOfTitles();
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         RectangleRD ApplyPrintingScaling(RectangleRD a_rdRect)
         {
             RectangleRD rdRect = a_rdRect;
-            if (amxbs == true)
+            if (m_bIsDPIAware == true)
             {
                 // Width and height are scaled separately and truncated by the int cast, while the
                 // position is kept. Example: a width of 301 with amxbu 0.5 becomes 150.
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Every non-null annotation is prepared, including those filtered out below.
                     annotation.SetSubNodeOwners(m_viewXY);
                 }
-                if (annotation != null && annotation.m_bVisible && annotation.m_axisX == axisX && annotation.m_bBehind == bBehind && annotation.m_bRenderBehindAxes == bBehindAxes)
+                if (annotation != null && annotation.Visible && annotation.m_axisX == axisX && annotation.m_bBehind == bBehind && annotation.m_bRenderBehindAxes == bBehindAxes)
                 {
                     // Elements from an earlier pass are cleared so they are not grouped twice.
                     annotation.m_listGraphicElements.Clear();
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
             System.Drawing.Drawing2D.Matrix matrix;
-            if (amxhf.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.m_renderState == Destination.FileSVG)
             {
                 matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
@@ -192,9 +192,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Outside paint-window state the current transform is set aside before tiles draw: it
             // is saved in buffer mode and reset otherwise. In paint-window state it is kept.
-            if (amxhf.m_renderState != Destination.Print)
+            if (m_dcGDI.m_renderState != Destination.Print)
             {
-                if (amxhf.m_renderState == Destination.FileSVG)
+                if (m_dcGDI.m_renderState == Destination.FileSVG)
                 {
                     m_rdGDI.m_bufferRenderingMode.SaveTransform();
                 }
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            if (amxhf.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.m_renderState == Destination.FileSVG)
             {
                 m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
 
             System.Drawing.Drawing2D.Matrix matrix = null;
-            if (amxhf.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.m_renderState == Destination.FileSVG)
             {
                 matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             bSatelliteTilesFound = true;
                         }
-                        else if (layer.m_layerType == TileLayer.LayerType.OSM)
+                        else if (layer.m_layerType == TileLayer.LayerType.Street)
                         {
                             bOSMTilesFound = true;
                         }
@@ -281,53 +281,53 @@ namespace ElvaRo.WPF.ChartingMVVM
                         strContent = "OSM TILES " + strLicense;
                     }
                 }
-                amxgf.m_strText = strContent;
-                if (amxgf != null)
+                m_annotationMapPowered.m_strText = strContent;
+                if (m_annotationMapPowered != null)
                 {
-                    if (amxgf.m_textStyle.m_font != null)
+                    if (m_annotationMapPowered.m_textStyle.m_font != null)
                     {
                         // The previous font is disposed before a new one is created on each call,
                         // so repeated renders do not pile up font objects.
-                        amxgf.m_textStyle.m_font.Dispose();
+                        m_annotationMapPowered.m_textStyle.m_font.Dispose();
                     }
                     System.Drawing.FontStyle fs = System.Drawing.FontStyle.Italic;
-                    amxgf.m_textStyle.m_fontStyle = GraphicsRoutines.MapFontStyle(fs);
-                    amxgf.m_textStyle.m_font = GraphicsConverter.GetFontSafe(amxgf.m_textStyle.m_fontStyle, amxgf.m_textStyle);
-                    amxgf.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
-                    amxgf.m_sizing = AnnotationXYSizing.ScreenCoordinates;
+                    m_annotationMapPowered.m_textStyle.m_fontStyle = DefaultFonts.MapFontStyle(fs);
+                    m_annotationMapPowered.m_textStyle.m_font = GraphicsConverter.GetFontSafe(m_annotationMapPowered.m_textStyle.m_fontStyle, m_annotationMapPowered.m_textStyle);
+                    m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
+                    m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
 
-                    amxgf.m_shadow.m_bVisible = false;
-                    amxgf.m_textStyle.m_color = ColorRD.Black;
-                    amxgf.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
-                    amxgf.m_textStyle.m_shadow.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
+                    m_annotationMapPowered.m_shadow.m_bVisible = false;
+                    m_annotationMapPowered.m_textStyle.m_color = ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
+                    m_annotationMapPowered.m_textStyle.m_shadow.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
 
-                    amxgf.m_bAllowDragging = false;
-                    amxgf.m_fill.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.None;
+                    m_annotationMapPowered.m_bAllowDragging = false;
+                    m_annotationMapPowered.m_drawData.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.None;
 
-                    amxgf.m_bBorderVisible = false;
-                    amxgf.m_lineStyleArrow.m_color = ColorRD.Transparent;
-                    amxgf.PrepareForRendering(m_viewXY);
+                    m_annotationMapPowered.m_bBorderVisible = false;
+                    m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
+                    m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
                 }
-                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(amxgf.m_strText, amxgf.m_textStyle.m_fontStyle);
+                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_fontStyle);
                 // 5 pixels of padding are added to the measured text size.
                 amxgf.m_sizeScreenCoords = new SizeDoubleXY(amxgf, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
                 // Example: with amwza 800, m_iMarginRight 10 and a 100 pixel wide box, the
                 // coordinate is 800 - 10 - 50 - 5 = 735.
-                float fPixelCoordLeft = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - amxgf.m_sizeScreenCoords.m_dWidth / 2 - 5);
+                float fPixelCoordLeft = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2 - 5);
                 float fPixelCoordBottom = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom - (recTextBounds.Height) / 2 - 5);
                 amxgf.m_pnLocationScreenCoords = new PointDoubleXY(amxgf, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
 
                 // The screen position is marked as calculated because it is set directly here.
-                amxgf.m_bPositionCalculated[0] = true;
+                m_annotationMapPowered.m_bPositionCalculated[0] = true;
 
                 WriteAnnotationXY(
-                    amxgf.m_axisX.m_dMinimum, amxgf.m_axisX.m_dMaximum,
+                    m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum,
                     0, 1,
-                    RectangleRD.Empty, amxgf, null);
+                    RectangleRD.Empty, m_annotationMapPowered, null);
             }
 
             // The transform read at the start is put back after the attribution is drawn.
-            if (amxhf.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.m_renderState == Destination.FileSVG)
             {
                 m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                             map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum,
                                                             map.m_axisX, map.m_axisY);
                                     m_rdGDI.DrawWithDrawData(
-                                        m_rdGDI.MakeLinesFromArray(points, false, lineStyle, true), true);
+                                        m_rdGDI.MakeLineDrawData(points, false, lineStyle, true), true);
                                 }
 
                                 lineStyle.m_dWidth = fOriginalWidth;
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // A region with no point rings draws nothing; the ring loops below rely on there being
             // at least one ring.
-            if (region.m_points == null || region.m_points.Count == 0)
+            if (region.m_listADrawBorderCoords == null || region.m_listADrawBorderCoords.Count == 0)
             {
                 return;
             }
@@ -660,10 +660,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     fillRegion = region.m_fillArea;
                 }
-                m_rdGDI.BeginGroup();
+                m_rdGDI.ClearStencil();
 
-                float fMarginX = -amwzs.Left;
-                float fMarginY = -amwzs.Top;
+                float fMarginX = -m_rectForVectorPrint.Left;
+                float fMarginY = -m_rectForVectorPrint.Top;
                 float width = m_iClientSizeW;
                 float height = m_iClientSizeH;
 
@@ -702,23 +702,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 listOut.Add(m_rdGDI.MakeRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
 
                 Fill fillHelper = new Fill(null);
-                fillHelper.m_colorPoint = ColorRD.White;
+                fillHelper.m_color = ColorRD.White;
                 fillHelper.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.ColorOnly;
-                int numGrups = region.m_points.Count;
+                int numGrups = region.m_listADrawBorderCoords.Count;
                 GraphicElement tempHole = null;
                 List<GraphicElement> listHolesTmp = new List<GraphicElement>(numGrups);
                 for (int iHoleIndex = 0; iHoleIndex < numGrups; iHoleIndex++)
                 {
-                    tempHole = MakeHoleForRegion(region.m_points[iHoleIndex], fillHelper);
+                    tempHole = MakeHoleForRegion(region.m_listADrawBorderCoords[iHoleIndex], fillHelper);
 
-                    if (amxhf.m_renderState == Destination.FileSVG)
+                    if (m_dcGDI.m_renderState == Destination.FileSVG)
                     {
                         listHolesTmp.Add(tempHole);
                     }
 
                     // Rings flagged false in m_aboveOrBelow are rendered at once. Rings flagged
                     // true join the margin bands and are rendered with the group.
-                    if (!region.m_aboveOrBelow[iHoleIndex])
+                    if (!region.m_drawDataAreaIsHole[iHoleIndex])
                     {
                         m_rdGDI.RenderGraphicElement(tempHole);
                     }
@@ -731,10 +731,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // brush in the region fill colour. The brush is created once and shared by all
                 // rings. In other modes the grouped margin bands and flagged rings are rendered,
                 // the group is closed, and a gradient fill is applied over the region bounds.
-                if (amxhf.m_renderState == Destination.FileSVG)
+                if (m_dcGDI.m_renderState == Destination.FileSVG)
                 {
                     m_rdGDI.EndGroup();
-                    System.Drawing.Brush sb = tempHole.m_solidBrush = new SolidBrush(GraphicsConverter.ColorRDToDrawingColor(region.m_fillArea.m_colorPoint));
+                    System.Drawing.Brush sb = tempHole.m_solidBrush = new SolidBrush(GraphicsConverter.ColorRDToDrawingColor(region.m_fillArea.m_color));
                     foreach (GraphicElement ge in listHolesTmp)
                     {
                         ge.m_solidBrush = sb;
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 < regionBounds.Width && 0 < regionBounds.Height)
                     {
                         FillGradient(regionBounds, fillRegion, false);
-                        m_rdGDI.BeginGroup();
+                        m_rdGDI.ClearStencil();
                     }
                 }
                 fillHelper.Dispose();
@@ -776,10 +776,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     return;
                 }
-                for (int iIndex = region.m_points.Count, ii = 0; ii < iIndex; ii++)
+                for (int iIndex = region.m_listADrawBorderCoords.Count, ii = 0; ii < iIndex; ii++)
                 {
                     m_rdGDI.DrawWithDrawData(
-                        m_rdGDI.MakeLinesFromArray(region.m_points[ii], false, lineHatching, true), true);
+                        m_rdGDI.MakeLineDrawData(region.m_listADrawBorderCoords[ii], false, lineHatching, true), true);
                 }
             }
         }
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
             int iIndex = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
-            if (m_viewXY.m_map.m_arrayPopulatedCities == null)
+            if (m_viewXY.m_map.m_listCityShapeLocations == null)
             {
                 iIndex = 0;
             }
@@ -816,19 +816,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             // city points are drawn.
             for (int i = 0; i < iIndex; i++)
             {
-                GraphicElement geCities = m_rdGDI.MakeShapeListDrawData(m_viewXY.m_map.m_arrayPopulatedCities[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
+                GraphicElement geCities = m_rdGDI.MakeShapeListDrawData(m_viewXY.m_map.m_listCityShapeLocations[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
                 m_rdGDI.DrawWithDrawData(geCities, true);
             }
 
-            int iAnnotationCount = amxfn.Count;
+            int iAnnotationCount = m_listMapItemNames.Count;
             if (!map.m_bOverlapLabels)
             {
                 // The label lists are rebuilt only when amxfm is set. Otherwise the lists from an
                 // earlier pass are drawn again unchanged.
-                if (amxfm)
+                if (m_bMapDataDirty)
                 {
-                    map.m_listCityAnnotations = new List<BatchTextDrawItem>(iAnnotationCount);
-                    map.m_listCityAnnotationText = new List<BatchTextDrawItem>(iAnnotationCount * 8);
+                    map.m_listNonOverlapping = new List<BatchTextDrawItem>(iAnnotationCount);
+                    map.m_listNonOverlappingShadow = new List<BatchTextDrawItem>(iAnnotationCount * 8);
                     List<ElvaRo.RenderingDefinitions.RectangleRD> listBounds = new List<ElvaRo.RenderingDefinitions.RectangleRD>(iAnnotationCount);
                     List<double> listAzimut = new List<double>(iAnnotationCount);
                     int iGenerated = 0;
@@ -836,9 +836,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // at least iAnnotationCount entries.
                     for (int i = 0; i < iAnnotationCount; i++)
                     {
-                        BatchTextDrawItem element = amxfn[i];
-                        ElvaRo.RenderingDefinitions.RectangleRD rdBounds = amxfo[i];
-                        double dAzimut = amxfp[i];
+                        BatchTextDrawItem element = m_listMapItemNames[i];
+                        ElvaRo.RenderingDefinitions.RectangleRD rdBounds = m_listMapItemNameRectangles[i];
+                        double dAzimut = m_listMapItemNameRectangleAngles[i];
 
                         bool bIntersects = false;
                         // Selection is greedy: a label is kept only if its rotated bounds miss
@@ -857,10 +857,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (!bIntersects)
                         {
-                            map.m_listCityAnnotations.Add(element);
+                            map.m_listNonOverlapping.Add(element);
                             listBounds.Add(rdBounds);
                             listAzimut.Add(dAzimut);
-                            map.m_listCityAnnotationText.AddRange(amxfq[i].MakeBufferedCopy(element));
+                            map.m_listNonOverlappingShadow.AddRange(m_listMapItemNameShadows[i].MakeBufferedCopy(element));
                             iGenerated++;
                         }
                     }
@@ -868,13 +868,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Text copies are rendered before the label elements, so the elements are drawn
                 // over the text.
-                if (map.m_listCityAnnotationText != null)
+                if (map.m_listNonOverlappingShadow != null)
                 {
-                    if (map.m_listCityAnnotationText.Count > 0)
+                    if (map.m_listNonOverlappingShadow.Count > 0)
                     {
-                        m_rdGDI.DrawRotatedStringBatch(map.m_listCityAnnotationText);
+                        m_rdGDI.DrawRotatedStringBatch(map.m_listNonOverlappingShadow);
                     }
-                    m_rdGDI.DrawRotatedStringBatch(map.m_listCityAnnotations);
+                    m_rdGDI.DrawRotatedStringBatch(map.m_listNonOverlapping);
                 }
 
             }
@@ -885,15 +885,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 for (int i = 0; i < iAnnotationCount; i++)
                 {
-                    BatchTextDrawItem element = amxfn[i];
-                    listOverlap.AddRange(amxfq[i].MakeBufferedCopy(element));
+                    BatchTextDrawItem element = m_listMapItemNames[i];
+                    listOverlap.AddRange(m_listMapItemNameShadows[i].MakeBufferedCopy(element));
                 }
 
                 if (0 < listOverlap.Count)
                 {
                     m_rdGDI.DrawRotatedStringBatch(listOverlap);
                 }
-                m_rdGDI.DrawRotatedStringBatch(amxfn);
+                m_rdGDI.DrawRotatedStringBatch(m_listMapItemNames);
             }
         }
 

@@ -51,10 +51,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The cached path is rebuilt when it does not exist yet, when the legend
 						// column layout changed, or while scrolling. Otherwise the previous path
 						// is reused.
-						if ((seriesBaseRound.m_areaIconPolygon == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						if ((seriesBaseRound.m_ddLegendIconArea == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
 						{
 							// Area icon
-							m_rd.SetPolyPath1(new PointFloat(.5f, .5f), new PointFloat(iconX + iconWidth / 2, iconCenterY), (float)iconWidth, (float)iconHeight, 0f, (o as AreaSeriesPolar).m_colIcon, (o as AreaSeriesPolar).m_colIcon, ref seriesBaseRound.m_areaIconPolygon);
+							m_rd.SetPolyPath1(new PointFloat(.5f, .5f), new PointFloat(iconX + iconWidth / 2, iconCenterY), (float)iconWidth, (float)iconHeight, 0f, (o as AreaSeriesPolar).m_fillColor, (o as AreaSeriesPolar).m_fillColor, ref seriesBaseRound.m_ddLegendIconArea);
 						}
 
 						// Area icon rectangle:
@@ -65,18 +65,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// draw, so later drawing is not clipped to the icon.
 							RectangleRD rectangle = m_rd.GetClipRect();
 							m_rd.SetClipRect(rectangleAreaIcon);
-							m_rd.DrawWithDrawData(seriesBaseRound.m_areaIconPolygon);
+							m_rd.DrawWithDrawData(seriesBaseRound.m_ddLegendIconArea);
 							m_rd.SetClipRect(rectangle);
 						}
 					}
 
 					if (seriesBaseRound.m_bLineVisible)
 					{
-						if ((seriesBaseRound.m_lineIconPath == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						if ((seriesBaseRound.m_ddLegendIconLine == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
 						{
 							// Line icon
-							DrawData.SafeDispose(ref seriesBaseRound.m_lineIconPath);
-							seriesBaseRound.m_lineIconPath = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (LinePattern)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (LineAntialias)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.Mitered, true, false);
+							DrawData.SafeDispose(ref seriesBaseRound.m_ddLegendIconLine);
+							seriesBaseRound.m_ddLegendIconLine = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (LinePattern)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (LineAntialias)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.Mitered, true, false);
 						}
 						// line icon rectangle:
 						RectangleRD rectangleLineIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							RectangleRD rectangle = m_rd.GetClipRect();
 							m_rd.SetClipRect(rectangleLineIcon);
-							m_rd.DrawWithDrawData(seriesBaseRound.m_lineIconPath);
+							m_rd.DrawWithDrawData(seriesBaseRound.m_ddLegendIconLine);
 							m_rd.SetClipRect(rectangle);
 						}
 					}
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 						}
 
-						if ((seriesBaseRound.m_pointIconPath == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						if ((seriesBaseRound.m_ddLegendIconPoint == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
 						{
 							float fw = (float)seriesBaseRound.m_pointStyle.m_dWidth;
 							float fh = (float)seriesBaseRound.m_pointStyle.m_dHeight;
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							seriesBaseRound.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
 							seriesBaseRound.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
 							// Point icon
-							m_rd.MakeShapeListDrawData(ref seriesBaseRound.m_pointIconPath, new PointFloat[1] { new PointFloat(iconX + iconWidth / 2, iconCenterY) }, PointStyleConverter.GetPointStyleParams(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false, null, PointColoringTarget.Off);
+							m_rd.MakeShapeListDrawData(ref seriesBaseRound.m_ddLegendIconPoint, new PointFloat[1] { new PointFloat(iconX + iconWidth / 2, iconCenterY) }, PointStyleConverter.GetPointStyleParams(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false, null, PointColoringTarget.Off);
 							seriesBaseRound.m_pointStyle.m_dWidth = fw;
 							seriesBaseRound.m_pointStyle.m_dHeight = fh;
 						}
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// Antialiasing is on only for the point icon and is switched off right
 							// after.
 							m_rd.EnableAntiAlias(true);
-							m_rd.DrawWithDrawData(seriesBaseRound.m_pointIconPath);
+							m_rd.DrawWithDrawData(seriesBaseRound.m_ddLegendIconPoint);
 							m_rd.EnableAntiAlias(false);
 							m_rd.SetClipRect(rectangle);
 						}
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// color, even when mouse-over highlighting is switched off.
 				if (seriesBaseRound.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || seriesBaseRound.IsHighlighted())
 				{
-					backColor = p_legendBox.m_ItemColorOnHighlight;
+					backColor = p_legendBox.m_colorHighlightSeriesTitle;
 				}
 			}
 			else if (o is Sector)
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				Sector sector = o as Sector;
 				if (sector.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
 				{
-					backColor = p_legendBox.m_ItemColorOnHighlight;
+					backColor = p_legendBox.m_colorHighlightSeriesTitle;
 				}
 			}
 			// ----------------------------------------------
@@ -197,11 +197,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// --- Push coords to series object: ---
 				if (o is SeriesBaseRound)
 				{
-					(o as SeriesBaseRound).m_legendItemInfo.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
+					(o as SeriesBaseRound).m_lbMouseObject.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
 				}
 				else if (o is Sector)
 				{
-					(o as Sector).m_legendItemInfo.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
+					(o as Sector).m_lbMouseObject.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
 				}
 
 				localItemLinkColl.Add(new ItemLinkColl(p_legendBox, null, strTitleText, new PointFloat(textX, textY), font, backColor, DrawAlignment.Left, DrawAlignment.Left, 0d, ref rectText));
@@ -212,11 +212,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// earlier frame remains on it.
 				if (o is SeriesBaseRound)
 				{
-					(o as SeriesBaseRound).m_legendItemInfo.TitleRect = RectangleRD.Empty;
+					(o as SeriesBaseRound).m_lbMouseObject.TitleRect = RectangleRD.Empty;
 				}
 				else if (o is Sector)
 				{
-					(o as Sector).m_legendItemInfo.TitleRect = RectangleRD.Empty;
+					(o as Sector).m_lbMouseObject.TitleRect = RectangleRD.Empty;
 				}
 			}
 
@@ -231,13 +231,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					bVisible = (o as SeriesBaseRound).m_bVisible;
 
-					(o as SeriesBaseRound).m_legendItemInfo.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+					(o as SeriesBaseRound).m_lbMouseObject.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
 				}
 				else if (o is Sector)
 				{
 					bVisible = (o as Sector).m_bVisible;
 
-					(o as Sector).m_legendItemInfo.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+					(o as Sector).m_lbMouseObject.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
 				}
 
 				RectangleRD rectangleBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD rectangle = m_rd.GetClipRect();
 					m_rd.SetClipRect(rectangleBox);
-					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_ActiveColor, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
+					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_iLegendBoxCheckBoxBorderWidth, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
 					m_rd.SetClipRect(rectangle);
 				}
 			}
@@ -310,11 +310,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void Impl_DrawAnno(AnnotationBase anno, ref List<BatchTextDrawItem> localItemLinkColl)
 		{
-			if (!anno.m_bVisible)
+			if (!anno.Visible)
 				return;
 
 			// The position is recomputed only while the first dirty flag is set.
-			if (anno.m_dirtyFlags[0])
+			if (anno.m_aIsDrawDataDirty[0])
 				anno.RebuildDrawData(-1d, -1d, 0);
 
 			// The clip rectangle is reset to empty before the annotation is drawn.

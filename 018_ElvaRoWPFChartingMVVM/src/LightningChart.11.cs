@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (sr.ClipInsideGraph)
                     {
                         var rect = ViewSmith.getGraphRectangle(theAxis, true, false);
-                        m_rd.RenderState_AntiAliasing(this.amxbo, 0);
+                        m_rd.RenderState_AntiAliasing(this.m_colorStencilClear, 0);
                         m_rd.RenderState_ClipRectangle(rect);
                     }
 
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // This is the marker's pixel location plus its own offset. Clipping and drawing both
             // use this combined point.
-            PointFloat location_in_graph_pixels = evt.m_evtLocation + evt.m_offset.ToPointFloat_Internal();
+            PointFloat location_in_graph_pixels = evt.m_evtLocation + evt.m_offset.ToPointFloat();
             // When ClipInsideGraph is set, a marker whose inverse graph offset has a distance
             // above 1.0 is not drawn at all. A distance of exactly 1.0 is still drawn.
             if (evt.ClipInsideGraph && ViewSmith.getInverseGraphRectPixelLocationOffset(location_in_graph_pixels,
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (annotation != null)
                     annotation.SetSubNodeOwners(m_viewSmith);
                 // Annotations with no axis are not drawn.
-                if (annotation.m_bVisible && annotation.m_axisPolar != null)
+                if (annotation.Visible && annotation.m_axisPolar != null)
                     renderAnnotation(annotation, ref arrayTexts);
             }
             // All annotation texts are drawn in a single call without antialiasing.

@@ -90,13 +90,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         isLogScale |= x.m_scaleType == ScaleType.Logarithmic;
                     }
 
-                    if (x.anfio != null)
+                    if (x.m_listScaleBreaks != null)
                     {
-                        ExtensionsClass.DisposeAllAndClear(x.anfio);
+                        ExtensionsClass.DisposeAllAndClear(x.m_listScaleBreaks);
                     }
                     // Rebuilt over the full double range on every pass. The previous contents are
                     // disposed first.
-                    x.anfio = x.anfjq(double.MinValue, double.MaxValue, out _, out _, true);
+                    x.m_listScaleBreaks = x.anfjq(double.MinValue, double.MaxValue, out _, out _, true);
                 }
             }
 
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_viewXY.m_zoomPanOptions.m_aspectRatio.SetCurrentValue(AspectRatioOptions.AspectRatioProperty, ViewAspectRatio.Off);
             }
 
-            int iAllSeriesCount_Holder = amxgs;
+            int iAllSeriesCount_Holder = m_iVisibleXAxisCount;
             int iVisibleSeriesCount_Holder = amxgy, VisibleSeriesCount = 0;
 
             var all = this.m_viewXY.GetAll2DSeries();
@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A rebuild is needed when the total or the visible series count differs from the
             // previous pass. The loop below also catches a list of the same size whose series were
             // replaced or reordered, because it compares them by reference.
-            bool rebuild = this.m_viewXY.anakx != sc || !(this.m_viewXY.m_iCountVisibleSeries == VisibleSeriesCount);
+            bool rebuild = this.m_viewXY.m_iPreviousSeriesCount != sc || !(this.m_viewXY.m_iCountVisibleSeries == VisibleSeriesCount);
 
-            this.m_viewXY.anakx = sc;
+            this.m_viewXY.m_iPreviousSeriesCount = sc;
             this.m_viewXY.m_iCountVisibleSeries = VisibleSeriesCount;
 
             if (this.m_viewXY.anamb != null &&
@@ -174,9 +174,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_viewXY.angma();
             }
 
-            this.m_viewXY.anaky = this.m_viewXY.m_listAnnotations != null ? this.m_viewXY.m_listAnnotations.Count : 0;
-            this.m_viewXY.anamg = this.m_viewXY.m_listCursors != null ? this.m_viewXY.m_listCursors.Count : 0;
-            this.m_viewXY.anamf = this.m_viewXY.m_listChartEventMarkers != null ? this.m_viewXY.m_listChartEventMarkers.Count : 0;
+            this.m_viewXY.m_iPreviousAnnotationCount = this.m_viewXY.m_listAnnotations != null ? this.m_viewXY.m_listAnnotations.Count : 0;
+            this.m_viewXY.m_iCursorCount = this.m_viewXY.m_listCursors != null ? this.m_viewXY.m_listCursors.Count : 0;
+            this.m_viewXY.m_iChartEventMarkerCount = this.m_viewXY.m_listChartEventMarkers != null ? this.m_viewXY.m_listChartEventMarkers.Count : 0;
 
             //Prepare for auto-adjust-margins
             int il = this.m_viewXY.m_iMarginLeft;
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            this.m_viewXY.analr.Clear();
+            this.m_viewXY.m_listBandTitles.Clear();
 
 
             if (this.m_viewXY.m_listBands != null)
@@ -548,9 +548,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxqz();
 
                 // Created once and reused through the ref argument on later passes.
-                if (this.amxfv == null)
+                if (this.m_ddFillChartStencil == null)
                 {
-                    this.m_rd.MakeRectangle(this.m_viewXY.m_drawRoundGraphRectInside, 0, ColorRD.White, ColorRD.White, ref this.amxfv);
+                    this.m_rd.MakeRectangle(this.m_viewXY.m_drawRoundGraphRectInside, 0, ColorRD.White, ColorRD.White, ref this.m_ddFillChartStencil);
                 }
 
                 bool anyScrollModeSet = false;
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_axisX != null &&
                     this.m_viewXY.m_map.m_axisY != null && this.m_viewXY.m_map.m_aLayers != null)
                 {
-                    this.amxfm = false;
+                    this.m_bMapDataDirty = false;
                     this.m_viewXY.m_map.andta = false;
                 }
 

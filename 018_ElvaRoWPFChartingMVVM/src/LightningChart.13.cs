@@ -126,8 +126,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                     // amwbi/amwbh before and amwbl after. The temporary rectangle
                                     // goes back through ReturnRD once amwcp has it.
                                     if (lineCollection.m_clippingArea != null) {
-                                        m_rd.ClearStencil(amxbo, 0);
-                                        m_rd.DrawDataAsStencil(amxfv);
+                                        m_rd.ClearStencil(m_colorStencilClear, 0);
+                                        m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                                         GPoint3DList rectF = ChartRDConvertIntoViewPortRD(lineCollection, dXMinimum, dXMaximum, graphSegementTop, graphSegmentHeight);
                                         m_rd.ClearDataFromStencil(rectF);
                                         GPoint3DList.ReturnRD(rectF);
@@ -153,17 +153,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // Setting amxfm makes UpdateMapRenderingData rebuild once a view is present.
             if (m_viewXY == null)
             {
-                amxfm = true;
+                m_bMapDataDirty = true;
                 return;
             }
 
             Map map = m_viewXY.m_map;
             // Resources are released once per new variant data, and clearing the flag stops a
             // repeat on the next update.
-            if (null != map && map.m_bNewVariantData)
+            if (null != map && map.m_bFreeAllDrawDataCalled)
             {
                 map.ReleaseMapResources();
-                map.m_bNewVariantData = false;
+                map.m_bFreeAllDrawDataCalled = false;
             }
         }
 
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         {
             if (m_viewXY == null)
             {
-                amxfm = true;
+                m_bMapDataDirty = true;
                 return;
             }
 
@@ -187,17 +187,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
             // The rebuild below runs only while amxfm is set. Both update methods set it when no
             // view exists.
-            if (!amxfm)
+            if (!m_bMapDataDirty)
                 return;
 
             // All title and rendering containers are emptied before any early return below. A
             // failed axis or item check therefore leaves no map rendering data.
             this.m_viewXY.m_mapRenderingData = null;
             map.m_mapVariantData = null;
-            amxfn.DisposeAllAndClear();
-            amxfo.Clear();
-            this.amxfp.Clear();
-            this.amxfq.DisposeAllAndClear();
+            m_listMapItemNames.DisposeAllAndClear();
+            m_listMapItemNameRectangles.Clear();
+            this.m_listMapItemNameRectangleAngles.Clear();
+            this.m_listMapItemNameShadows.DisposeAllAndClear();
             amxfr.Clear();
             amxfs.DisposeAllAndClear();
             amxft.Clear();
@@ -403,10 +403,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             mapItemTitle.m_anchorPointPred.Y -= city.m_rectText.Height / 2;
 
                             // All of these containers has related indices.
-                            amxfn.Add(mapItemTitle);
-                            amxfo.Add(city.m_rectText);
-                            this.amxfp.Add(0);
-                            amxfq.Add(divStyle.m_shadow);
+                            m_listMapItemNames.Add(mapItemTitle);
+                            m_listMapItemNameRectangles.Add(city.m_rectText);
+                            this.m_listMapItemNameRectangleAngles.Add(0);
+                            m_listMapItemNameShadows.Add(divStyle.m_shadow);
                             amxfr.Add(mapIdx);
 
                             // Point coordinates are truncated to whole pixels.
@@ -613,10 +613,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         line.m_rectText.SetLeftTop((int)(namePoint.X - line.m_rectText.Width / 2),
                                                    (int)(namePoint.Y - line.m_rectText.Height / 2));
 
-                        amxfn.Add(mapItemTitle);
-                        amxfo.Add(line.m_rectText);
-                        amxfp.Add(dAngle);
-                        amxfq.Add(nameStyle.m_shadow);
+                        m_listMapItemNames.Add(mapItemTitle);
+                        m_listMapItemNameRectangles.Add(line.m_rectText);
+                        m_listMapItemNameRectangleAngles.Add(dAngle);
+                        m_listMapItemNameShadows.Add(nameStyle.m_shadow);
                         amxfr.Add(iMapIndex);
                     }
                 }

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (high_low_series_list.Count > 0)
                     {
                         amxya(high_low_series_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
-                        amxyg(high_low_series_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
+                        RenderBars(high_low_series_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
                     }
                     if (others_list.Count > 0)
                     {
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private int amxyn()
         {
             int i = 0;
-            foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.anama)
+            foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
             {
                 if (psrlb is Views.ViewXY.PersistentSeriesRenderingIntensityLayer)
                 {
@@ -81,13 +81,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void amxyo(AxisX axisX)
         {
-            if (m_viewXY.anama != null)
+            if (m_viewXY.m_listPersistentRenderingLayers != null)
             {
                 // One shared size is computed for every layer, so all intensity layers on this
                 // axis ask for the same effect variant.
                 int paletteSize = amxyn();
 
-                foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.anama)
+                foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
                 {
                     if (psrlb.m_axisX == axisX)
                     {
@@ -136,20 +136,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // intermediate result has been written.
                         restoreArtBufferId = m_rd.GetRenderTarget();
 
-                        if (m_rd.TextureSizeMatch(psril.anajz, this.m_iClientSizeW, this.m_iClientSizeH) == false)
+                        if (m_rd.TextureSizeMatch(psril.m_renderTargetTextureCombined, this.m_iClientSizeW, this.m_iClientSizeH) == false)
                         {
-                            Utils.DisposeTexture(this, ref psril.anajz);
+                            Utils.DisposeTexture(this, ref psril.m_renderTargetTextureCombined);
 
                         }
                         // Builds the buffer at the current amwza × amwyz whenever it is missing
                         // (-1) or amuoj reports it for replacement.
-                        if (psril.anajz == -1 || m_rd.IsTextureDisposed(psril.anajz))
+                        if (psril.m_renderTargetTextureCombined == -1 || m_rd.IsTextureDisposed(psril.m_renderTargetTextureCombined))
                         {
-                            psril.anajz = m_rd.CreateRenderTargetTexture(this.m_iClientSizeW, this.m_iClientSizeH);
+                            psril.m_renderTargetTextureCombined = m_rd.CreateRenderTargetTexture(this.m_iClientSizeW, this.m_iClientSizeH);
                         }
 
                         //clear intensity result buffer
-                        m_rd.SetRenderTarget(0, ref psril.anajz, false);
+                        m_rd.SetRenderTarget(0, ref psril.m_renderTargetTextureCombined, false);
                         m_rd.Clear(psril.anako, 0.0f, 0);
                     }
 
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // When amxck is 9, the draw rectangle is one pixel smaller in each direction.
                     // Example: amwza 800 gives x 799.
-                    int correctionFactor = (amxck == 9) ? 1 : 0;
+                    int correctionFactor = (m_iRenderEngine == 9) ? 1 : 0;
                     int x = this.m_iClientSizeW - correctionFactor;
                     int y = this.m_iClientSizeH - correctionFactor;
 
@@ -220,14 +220,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // gets drawn, not the raw layer texture.
                 if (intResultNeedsMSAA)
                 {
-                    nextTextureId = ((Views.ViewXY.PersistentSeriesRenderingIntensityLayer)layer).anajz;
+                    nextTextureId = ((Views.ViewXY.PersistentSeriesRenderingIntensityLayer)layer).m_renderTargetTextureCombined;
                 }
 
                 // Decoding without anti-aliasing has already put its result on screen in the
                 // decode pass, so a second draw is skipped.
                 if (intResultNeedsMSAA || useDecode == false)
                 {
-                    int correctionFactor = (amxck == 9) ? 1 : 0;
+                    int correctionFactor = (m_iRenderEngine == 9) ? 1 : 0;
                     int x = this.m_iClientSizeW - correctionFactor;
                     int y = this.m_iClientSizeH - correctionFactor;
 
@@ -256,9 +256,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void amxyq()
         {
-            if ((m_viewXY != null) && (m_viewXY.anama != null))
+            if ((m_viewXY != null) && (m_viewXY.m_listPersistentRenderingLayers != null))
             {
-                foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.anama)
+                foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
                 {
                     psrlb.anakq();
                 }
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 vs[i * 6 + 5].Y = vs[i * 6 + 3].Y;
                             }
 
-                            ColorRD error_color = error_bar_settings.anahg;
+                            ColorRD error_color = error_bar_settings.m_colorX;
 
                             // A highlighted series gets its bar colour blended 50 with amwyf when
                             // blinking, and with DefaultColors.amysl otherwise. Blinking also
@@ -417,13 +417,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.amyys = true;
                                     amwyx++;
 
-                                    error_color = error_bar_settings.anahg.CalculateGradient(amwyf, 50);
+                                    error_color = error_bar_settings.m_colorX.CalculateGradient(amwyf, 50);
                                 }
                                 else
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_bar_settings.anahg.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    error_color = error_bar_settings.m_colorX.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
                             }
 
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 vs[i * 6 + 5].Y = (float)(posY + ser_points[i].ErrorYMinus);
                             }
 
-                            ColorRD error_color = error_bar_settings.anahh;
+                            ColorRD error_color = error_bar_settings.m_colorY;
 
                             if (series.IsHighlighted())
                             {
@@ -724,8 +724,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // paired.
                     if (stockseries.ancwk != null)
                     {
-                        m_rd.ClearStencil(this.amxbo, 0);
-                        m_rd.DrawDataAsStencil(this.amxfv);
+                        m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                        m_rd.DrawDataAsStencil(this.m_ddFillChartStencil);
                         DrawData transaction = amxvi(stockseries, xMin, xMax, graphics_top, graphics_height);
                         m_rd.ClearDataFromStencil(transaction);
                         // The transaction surface is passed to SurfaceDX.amuzh as soon as it has

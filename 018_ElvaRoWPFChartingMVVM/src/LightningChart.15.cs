@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				bool reversed = axisX.m_bReversed;
 				if (0 <= axisX.m_activeAxisRange.amzoc)
 				{
-					gap = (float)axisX.anfio[axisX.m_activeAxisRange.amzoc].m_dGap;
+					gap = (float)axisX.m_listScaleBreaks[axisX.m_activeAxisRange.amzoc].m_dGap;
 				}
 				float left = ((areaIndex == 0) ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left);
 				float right = ((areaIndex == 0) ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right);
@@ -351,8 +351,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// These calls are made only when ancwk is set, matching the amwbl call after
 					// the line is drawn.
-					m_rd.ClearStencil(amxbo, 0);
-					m_rd.DrawDataAsStencil(amxfv);
+					m_rd.ClearStencil(m_colorStencilClear, 0);
+					m_rd.DrawDataAsStencil(m_ddFillChartStencil);
 					global::ElvaRo.RenderingEngine.DrawData clip = amxvi(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
 					m_rd.ClearDataFromStencil(clip);
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(clip);

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // Applies only to callback rendering with amxhf present and not Visible. In that case the
       // plot-band clip is set before the plot-matrix step; otherwise it is set just before the
       // fill.
-      bool bSeparateClip = !bRenderDirect && (amxhf != null) && amxhf.amvzh != SurfaceVisibility.Visible;
+      bool bSeparateClip = !bRenderDirect && (m_dcGDI != null) && m_dcGDI.amvzh != SurfaceVisibility.Visible;
       if ((object)m_viewXY.m_listBands != null)
       {
         System.Collections.Generic.IList<Band> listBands = m_viewXY.m_listBands;
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // A negative amzoc means there is no entry in anfio, so the gap stays 0.
                         if (0 <= stackedInfo.amzoc)
                         {
-                          fGap = (float)axisX.anfio[stackedInfo.amzoc].m_dGap;
+                          fGap = (float)axisX.m_listScaleBreaks[stackedInfo.amzoc].m_dGap;
                         }
 
                         // With ancaa false on a stacked axis, the span runs from the edge kept in
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.ClearStencil(amxbo, 0);
+                          m_rd.ClearStencil(m_colorStencilClear, 0);
 
                           GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
 
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                           GeometryForCallback firstSectionPlotMatrixGeometry = amyce(oBand, dMin, dMax, segmentTop, segmentHeight);
 
                           m_rdGDI.ResetClipPaths();
-                          m_rdGDI.AddClipRegion(amxhi);
+                          m_rdGDI.AddClipRegion(m_ddFillChartStencilGDI);
                           m_rdGDI.AddExcludedRegion(firstSectionPlotMatrixGeometry);
                           m_rdGDI.ApplyClipPaths();
 
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         // Only direct rendering passes the plot-matrix flag; the callback path
                         // always passes false.
-                        amxze(listBandSections,
+                        DrawRectangleFills(listBandSections,
                                     listFills, 0d, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, bBandUsesPlotMatrix);
 
                       }
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          amxzf(oBand, viewIndex, rectClip);
+                          RenderBandTitle(oBand, viewIndex, rectClip);
                         }
                         else
                         {
@@ -449,14 +449,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         // The locator gets anafp for every band whose title is not drawn,
                         // including X bands skipped as out of view.
-                        m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
                       }
 
                       if (bBandUsesPlotMatrix == true)
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.ClearStencil(amxbo, 0);
+                          m_rd.ClearStencil(m_colorStencilClear, 0);
                           m_rd.DisableStencil();
 
                         }
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // The band lies fully left of the left margin or right of the right margin.
                       if (pixelRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < pixelLeft)
                       {
-                        m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
 
                         //revert highlight change
                         oBand.m_fill.m_color = colorRDBeforeHighlight;
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // band is skipped.
                       if (sectorCoverageRect1.Width <= 0f || sectorCoverageRect1.Height <= 0f)
                       {
-                        m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
 
                         //revert highlight change
                         oBand.m_fill.m_color = colorRDBeforeHighlight;
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.ClearStencil(amxbo, 0);
+                          m_rd.ClearStencil(m_colorStencilClear, 0);
 
                           GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
 
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                           GeometryForCallback listGeometriesForCallback0 = amyce(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                           m_rdGDI.ResetClipPaths();
-                          m_rdGDI.AddClipRegion(amxhi);
+                          m_rdGDI.AddClipRegion(m_ddFillChartStencilGDI);
                           m_rdGDI.AddExcludedRegion(listGeometriesForCallback0);
                           m_rdGDI.ApplyClipPaths();
 
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bRenderDirect == true)
                       {
-                        amxze(listBandSections,
+                        DrawRectangleFills(listBandSections,
                                     listFills, 0d, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, bBandUsesPlotMatrix);
 
                       }
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          amxzf(oBand, viewIndex, rectClip);
+                          RenderBandTitle(oBand, viewIndex, rectClip);
                         }
                         else
                         {
@@ -687,14 +687,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
                       }
 
                       if (bBandUsesPlotMatrix == true)
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.ClearStencil(amxbo, 0);
+                          m_rd.ClearStencil(m_colorStencilClear, 0);
                           m_rd.DisableStencil();
 
                         }
@@ -739,17 +739,17 @@ namespace ElvaRo.WPF.ChartingMVVM
       // amxza releases it.
       if (geometry != null)
       {
-        m_rd.ClearStencil(amxbo, 0);
+        m_rd.ClearStencil(m_colorStencilClear, 0);
 
         // The clip region is amxfv for annotations limited to the graph margins and amxfw
         // otherwise.
         if (annotation.m_bLimitInsideGraphMargins == true)
         {
-          m_rd.DrawDataAsStencil(amxfv);
+          m_rd.DrawDataAsStencil(m_ddFillChartStencil);
         }
         else
         {
-          m_rd.DrawDataAsStencil(amxfw);
+          m_rd.DrawDataAsStencil(m_ddFillWholeArea);
         }
 
         m_rd.ClearDataFromStencil(geometry);

@@ -17,8 +17,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 annotation.SetSubNodeOwners(m_viewXY);
             }
 
-            if (annotation.m_font != null) {
-                annotation.m_font.SetSubNodeOwners(annotation);
+            if (annotation.m_textStyle != null) {
+                annotation.m_textStyle.SetSubNodeOwners(annotation);
             }
 
             // The axis references are resolved from the assigned indices only while they are still
@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // size 40x20 gives the rectangle (80, 40, 40, 20).
                     RectangleRD rectPasted = new RectangleRD(ptPasted.X - sizePasted.Width / 2f, ptPasted.Y - sizePasted.Height / 2f, sizePasted.Width, sizePasted.Height);
                     if (annotation.m_axisX != null) {
-                        if (iSideIndex == 0 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcp, 0d)) {
+                        if (iSideIndex == 0 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_Angle, annotation.m_axisX.mudcp, 0d)) {
                             return RectangleRD.Empty;
                         }
-                        if (iSideIndex == 1 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcq, 0d)) {
+                        if (iSideIndex == 1 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_Angle, annotation.m_axisX.mudcq, 0d)) {
                             return RectangleRD.Empty;
                         }
                     }
@@ -117,21 +117,21 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Each side has its own cached geometry and regions. The drawing below uses only these
             // locals, so both sides share one code path.
             if (iSideIndex == 0) {
-                pointPosition = annotation.anfsk;
-                sizeRectText = annotation.anfsm;
-                coordinateText = annotation.anfrz;
-                coordinateTextAlignment = annotation.anfsb;
-                rgnShadow = annotation.anfqs;
-                rgnLine = annotation.anfqk;
-                rgnArea_OLD = annotation.anfqm;
-                rgnLineBorder = annotation.anfqo;
-                rgnBorder_OLD = annotation.ancve;
-                rgnLineMouseHighlight = annotation.ancvg;
-                rgnMouseHighlight = annotation.anfqq;
-                rgnArea = annotation.anfra;
-                rgnBorder = annotation.anfqw;
-                auxiliaryLineArrows = annotation.anfqu;
-                auxiliaryCricleMarker = annotation.anfqy;
+                pointPosition = annotation.m_pnRenderLocationCoord0;
+                sizeRectText = annotation.m_renderFillSize0;
+                coordinateText = annotation.m_pnTextLocation0;
+                coordinateTextAlignment = annotation.m_pnTextAnchor0;
+                rgnShadow = annotation.m_ddShadowFillStencil0;
+                rgnLine = annotation.m_ddArrowLineDrawData0;
+                rgnArea_OLD = annotation.m_ddArrowBeginTip0;
+                rgnLineBorder = annotation.m_ddArrowEndTip0;
+                rgnBorder_OLD = annotation.m_ddFillStencil0;
+                rgnLineMouseHighlight = annotation.m_ddBorder0;
+                rgnMouseHighlight = annotation.m_ddBorderFill0;
+                rgnArea = annotation.m_ddSelectedStateTargetNib0;
+                rgnBorder = annotation.m_ddSelectedStateRotationNib0;
+                auxiliaryLineArrows = annotation.m_aSelectedStateResizeNibsDD0;
+                auxiliaryCricleMarker = annotation.m_ddSelectedStateAnchorNib0;
             } else {
                 pointPosition = annotation.anfsl;
                 sizeRectText = annotation.anfsn;
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD rectangle = new RectangleRD(pointPosition.X - sizeRectText.Width / 2 + annotation.m_shadow.m_offset.m_iX, pointPosition.Y - sizeRectText.Height / 2 + annotation.m_shadow.m_offset.m_iY, sizeRectText.Width, sizeRectText.Height);
                     m_rd.SetClipRect(areaXGraphMargins);
                     m_rd.EnableAntiAlias(true);
-                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.ClearStencil(m_colorStencilClear, 0);
                     m_rd.DrawDataAsStencil(rgnShadow);
                     m_rd.ClearDataFromStencil(rgnBase);
 
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     aFillGeneratedForShadow.m_color = annotation.m_shadow.m_color;
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
-                    this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                    this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                     m_rd.DisableStencil();
                     m_rd.EnableAntiAlias(false);
                     aFillGeneratedForShadow.Dispose();
@@ -186,11 +186,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 if (annotation.anfuo() && rgnBorder_OLD != null) {
-                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.ClearStencil(m_colorStencilClear, 0);
                     if (annotation.m_bLimitInsideGraphMargins) {
-                        m_rd.DrawDataAsStencil(amxfv); // Client area.
+                        m_rd.DrawDataAsStencil(m_ddFillChartStencil); // Client area.
                     } else {
-                        m_rd.DrawDataAsStencil(amxfw);
+                        m_rd.DrawDataAsStencil(m_ddFillWholeArea);
                     }
 
                     m_rd.ClearDataFromStencil(rgnBorder_OLD);
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!bUsePredefinedBorder) {
                         m_rd.EnableAntiAlias(true);
                     }
-                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.ClearStencil(m_colorStencilClear, 0);
                     m_rd.DrawDataAsStencil(rgnBorder_OLD);
 
                     if (bUsePredefinedBorder && rgnMouseHighlight != null) {
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     // Rectangle area fill specification.
-                    Fill fillArea = annotation.m_fill;
+                    Fill fillArea = annotation.m_drawData;
                     // The style is saved because centred bitmaps temporarily switch the
                     // annotation's own fill to ColorOnly. Both branches restore it; otherwise the
                     // change would stay on m_fill.
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rd.ClearDataFromStencil(rgnBase);
-                        this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                        this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                         if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
                             RectangleRD oBBAABBpx;
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 fillArea.m_bitmapFill.m_texture = m_rd.CreateTexture(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
                             amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
-                                fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
+                                fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_Angle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
 
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;
                             aFillGenerated.m_enumGradientFillType = GradientFill.Solid;
 
-                            this.amxwq(rectangle, annotation.anfso, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
+                            this.amxwq(rectangle, annotation.anfso, aFillGenerated, true, areaXGraphMargins, annotation.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
                             aFillGenerated.Dispose();
                         }
                     } else {
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Draw: text.
                 if (!bClipRegion || annotation.m_bLocationInsideXRange) { // Annotations are displayed also when using Chart scale break clip feature
-                    if (annotation.m_font.m_bVisible) {
+                    if (annotation.m_textStyle.m_bVisible) {
                         // amxyz reports whether it changed state that amwbl must undo once the
                         // text is drawn.
                         bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Drag helper lines.
-                if (annotation.m_bSelected || annotation.anfro != 0) {
+                if (annotation.m_bSelected || annotation.m_eMouseOverState != 0) {
                     m_rd.EnableAntiAlias(true);
                     bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
                     m_rd.SetClipRect(areaXGraphMargins);
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// box, and the text is aligned inside that box by ptTextAlignment.
         /// </summary>
         private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
-            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_font.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_font;
             // The anchor is truncated to whole pixels, and rotation is applied around this
             // truncated point.
             PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float fXRightAlign = fXMiddleAlign + fHalfWidth;
 
             PointFloat ptAlignmentCenter = new PointFloat(0.5f, 0.5f);
-            float fAngleRadianValue = SharpDX.MathUtil.DegreesToRadians((float)annotation.m_dAngle);
+            float fAngleRadianValue = SharpDX.MathUtil.DegreesToRadians((float)annotation.m_Angle);
 
             RectangleRD oRectText;
 
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 oRectText = new RectangleRD(0, 0, 0, anchor.m_fRowHeight);
 
                 // Shadow drawing in a loop
-                if (annotation.m_font.m_shadow.m_style != TextShadowStyle.None) {
+                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
                     for (int ii = 0; ii < anchor.m_iRowCount; ii++) {
                         string sText = anchor.m_sRowStrings[ii];
                         oRectText.Width = anchor.m_fRowWidths[ii];
@@ -535,11 +535,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         float fX;
-                        if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
+                        if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
                             // With left alignment, a row's centre is the box's left edge plus half
                             // the row width. Right alignment mirrors this.
                             fX = fXLeftAlign + oRectText.Width / 2f;
-                        } else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
+                        } else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
                             fX = fXRightAlign - oRectText.Width / 2f;
                         } else {
                             fX = fXMiddleAlign;
@@ -551,28 +551,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (!string.IsNullOrWhiteSpace(sText)) {
                             // Origins are passed through anfdz only when the angle is not a whole
                             // turn; 0 or 720 skip it.
-                            if (annotation.m_dAngle % 360 != 0d) {
+                            if (annotation.m_Angle % 360 != 0d) {
                                 AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                             }
 
                             // Draw: shadow.
-                            if (annotation.m_font.m_shadow.m_style != TextShadowStyle.None) {
-                                TextShadow oShadow = annotation.m_font.m_shadow;
+                            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+                                TextShadow oShadow = annotation.m_textStyle.m_shadow;
 
-                                if (annotation.m_font.m_shadow.m_style == TextShadowStyle.DropShadow) {
+                                if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow) {
                                     PointFloat fptDSOriginAdjusted = new PointFloat(oPtTextOriginAdjusted.X + oShadow.m_offset.m_iX, oPtTextOriginAdjusted.Y + oShadow.m_offset.m_iY);
                                     RectangleRD oRectTextDS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                     // With layer grouping, draw items are queued in anfsv instead
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
-                                        annotation.anfsv.Add(oTDO); // Delayed drawing to save time
+                                        annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                     } else {
-                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_font.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
+                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_Angle, ref oRectTextDS);
                                     }
-                                } else if (annotation.m_font.m_shadow.m_style == TextShadowStyle.HighContrast) {
+                                } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     int[] iaOffsetX = new int[]
                                 {
                             1,
@@ -604,11 +604,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
-                                            annotation.anfsv.Add(oTDO); // Delayed drawing to save time
+                                            annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                         } else {
-                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_font.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
+                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_Angle, ref oRectTextHCS);
                                         }
                                     }
                                 }
@@ -627,9 +627,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     float fX;
-                    if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
+                    if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
                         fX = fXLeftAlign + oRectText.Width / 2f;
-                    } else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
+                    } else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
                         fX = fXRightAlign - oRectText.Width / 2f;
                     } else {
                         fX = fXMiddleAlign;
@@ -639,16 +639,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Draw: text.
                     if (!string.IsNullOrWhiteSpace(sText)) { // Draw, only if not an empty string
-                        if (annotation.m_dAngle % 360 != 0d) {
+                        if (annotation.m_Angle % 360 != 0d) {
                             AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
-                            annotation.anfsv.Add(oTDO); // Delayed drawing to save time
+                            annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_font.m_color, annotation.m_dAngle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_color, annotation.m_Angle, ref oRectText);
                         }
                     }
                 }

@@ -282,7 +282,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
 
             m_rd.DrawRotatedStringBatch(titlePrimitives, false);
-            m_viewXY.m_listTitlePrimitives.AddRange(titlePrimitives);
+            m_viewXY.m_listBandTitles.AddRange(titlePrimitives);
             m_rd.SetClipRect(previousClip);
         }
 

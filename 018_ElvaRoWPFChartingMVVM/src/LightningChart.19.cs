@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if(bWaterFall == true)
                             {
                                 // Create the bar gradient
-                                this.m_rd.AssignGradientColors(amxbo, 0);
+                                this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
 
                                 GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barCalculated.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(barGS);
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if(bWaterFall == true)
                             {
                                 // Create the bar gradient
-                                this.m_rd.AssignGradientColors(amxbo, 0);
+                                this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
 
                                 GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barCalculated.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(barGS);

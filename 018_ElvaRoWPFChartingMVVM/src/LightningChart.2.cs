@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Validation runs only while amxdj is still null, or once more after the deployment
             // key has changed.
-            if (this.amxdj == null || deploymentKeyChange)
+            if (this.m_license == null || deploymentKeyChange)
             {
                 // On the UI thread, before the control is loaded and outside headless mode, this
                 // returns false without validating.
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 DateTime LastChecked;
 
-                this.amxdj = ElvaRo.Licensing.LicenseChecker.Validate(
+                this.m_license = ElvaRo.Licensing.LicenseChecker.Validate(
                     this.GetType(),
                     new LicenseInstance(this, key, requireDeploymentKeyForWindowsFormsApp),
                     binaryData,
@@ -160,10 +160,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // amxcn is reset on every validation. It is set only when a Windows Forms
                 // deployment key is required and LastChecked is earlier than now.
-                this.amxcn = false;
+                this._drawSubscriptionEndedNag = false;
                 if (this._RequireDeploymentKeyForWindowsFormsApp() && LastChecked < DateTime.Now)
                 {
-                    this.amxcn = true;
+                    this._drawSubscriptionEndedNag = true;
                 }
 
                 // amxag is also written by DeploymentHandler and ReceiveWeakEvent, so every write
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The redraw is chosen by update mode: an async frame request, a synchronous Invoke of
             // amwym when thread-safe updates are on, or a direct draw.
-            if (this.amxcr >= 0)
+            if (this.m_iBeginEndUpdateCount >= 0)
             {
                 if (this.GetChartUpdateType() == ChartUpdateTypes.Async)
                 {
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal bool Are3DCalculationsDisabled()
         {
-            return !this.amxbx;
+            return !this.m_bPixelOffsetRequired;
         }
 
         internal bool IsOutsideDirectXViews()
@@ -274,9 +274,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             Visual v;
             // Measures from amxhn when it is the current Content, otherwise from the chart itself.
-            if (this.amxhn != null && this.amxhn == this.Content)
+            if (this.m_canvas != null && this.m_canvas == this.Content)
             {
-                v = this.amxhn;
+                v = this.m_canvas;
             }
             else
             {
@@ -286,18 +286,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             Visual visualTop;
             // With ReparseParent false, the cached top visual in amxas is reused, even if the
             // chart has since been moved to another tree.
-            if (ReparseParent || this.amxas == null)
+            if (ReparseParent || this.m_VisualRoot == null)
             {
                 visualTop = basicTransformation;
                 while (VisualTreeHelper.GetParent(visualTop) is Visual vParent)
                 {
                     visualTop = vParent;
                 }
-                this.amxas = visualTop;
+                this.m_VisualRoot = visualTop;
             }
             else
             {
-                visualTop = this.amxas;
+                visualTop = this.m_VisualRoot;
             }
 
             // NaN on both axes when the visual has no parent, because there is no ancestor
@@ -429,10 +429,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void ResizeTimerTimeout(object sender, EventArgs e)
         {
             // Make sure we aren't overrunning
-            this.amwxx.Stop();
+            this.m_tDrawTimer.Stop();
 
             // This means that we aren't in the middle of resizing anymore
-            this.amxbj = false;
+            this.m_bWaitingForRefresh = false;
 
             this._DrawImpl();
         }
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // A null amxdj counts as not academic.
-            bool isAcademic = this.amxdj == null ? false : this.amxdj.IsAcademic;
+            bool isAcademic = this.m_license == null ? false : this.m_license.IsAcademic;
             // 0 shows the no-licence text. 1 builds a message from the error, the details and the
             // persistent text, each on its own line. 2 shows the error or the trial note. Any
             // other value shows the no-errors notice.
@@ -503,8 +503,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The Designer level is dropped only when amxdj exists and allows running
                         // without a designer restriction.
                         if (iLevel != (int)AlfErrorLevel.Designer ||
-                            this.amxdj == null || 
-                            !(this.amxdj.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense))
+                            this.m_license == null || 
+                            !(this.m_license.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense))
                         {
                             sb = new StringBuilder();
                             sb.Append(Code2ErrorChooser((AlfErrorLevel)iLevel));
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         this._DrawMessage(sb.ToString());
                     }
-                    else if (this.amxcn)
+                    else if (this._drawSubscriptionEndedNag)
                     {
                         this._DrawMessageAcademicLicense();
                     }
@@ -567,25 +567,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                         var trialMinutes = GetTickCount();
                         // Remaining days are fetched again only when amxap is 0 or more than
                         // 43,200,000 units, as returned by TimeBetween, have passed.
-                        if (this.TimeBetween(trialMinutes, this.amxap) > 43200000
-                            || this.amxap == 0)
+                        if (this.TimeBetween(trialMinutes, this.m_iLastTickCountForEvalLicense) > 43200000
+                            || this.m_iLastTickCountForEvalLicense == 0)
                         {
-                            this.amxap = trialMinutes;
+                            this.m_iLastTickCountForEvalLicense = trialMinutes;
                             var licenceHandler = new LicenseHandler();
                             var info = licenceHandler.GetLicenseInfo();
-                            this.amxaq = info.RemainingUsageDays;
+                            this.m_iLastRemainingUsageDaysForEvalLicense = info.RemainingUsageDays;
                         }
 
 
                         // Five days or fewer passes true to the trial notice; the text is the same
                         // either way.
-                        if(this.amxaq <= 5)
+                        if(this.m_iLastRemainingUsageDaysForEvalLicense <= 5)
                         {
-                            this._DrawMessageTrialVersion1($"Note:, only {this.amxaq} days of test usage remains.", true);
+                            this._DrawMessageTrialVersion1($"Note:, only {this.m_iLastRemainingUsageDaysForEvalLicense} days of test usage remains.", true);
                         }
                         else
                         {
-                            this._DrawMessageTrialVersion1($"Note:, only {this.amxaq} days of test usage remains.", false);
+                            this._DrawMessageTrialVersion1($"Note:, only {this.m_iLastRemainingUsageDaysForEvalLicense} days of test usage remains.", false);
                         }
                     }
                     break;

@@ -187,11 +187,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (valueUpdated && oldestValue != originalValue)
 						{
 							cur.UpdateUserVisibleValue(oldestValue);
-							if (amwzm != null)
+							if (m_qDelegateEventsAfterDraw != null)
 							{
-								lock (amwzm)
+								lock (m_qDelegateEventsAfterDraw)
 								{
-									cur.SetGpuDrawOperation(amwzm, oldestValue);
+									cur.SetGpuDrawOperation(m_qDelegateEventsAfterDraw, oldestValue);
 								}
 							}
 						}

@@ -55,15 +55,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
             ElvaRo.RenderingDefinitions.RectangleRD graphRect = pass == 0 ? axisX.mudcp : axisX.mudcq;
-            m_rdGDI.SetClipRect(amxhk);
+            m_rdGDI.SetClipRect(GDIRectFEmpty);
             // This flag sets the order of state changes for every draw below. When amxhf.amvzh is
             // not tasnm.amwks, the clip rectangle is set before the mask is pushed; otherwise it
             // is set after the mask.
-            bool clipBeforeMask = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+            bool clipBeforeMask = !(m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series in lineSeries)
             {
                 // Skipped when hidden, when either axis index is negative, or when ancsv is set.
-                if (series.m_bVisible && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0 && !series.ancsv)
+                if (series.m_bVisible && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0 && !series.m_bCancelRendering)
                 {
                     // The series is bound to the view first, so the axis checks below test the
                     // current binding.
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // goes on the left instead. For a segment at X=100, W=200
                                         // with a 10 px gap, the clip is 100..310 normally and
                                         // 90..300 reversed.
-                                        float gap = (float)axisX.anfio[scaleBreakSegment.amzoc].m_dGap;
+                                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.amzoc].m_dGap;
                                         segmentArea.Width += gap;
                                         if (axisX.m_bReversed)
                                         {
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 segmentInfo.m_valuesX[index] = minX;
                 segmentInfo.m_valuesY[index] = maxX;
             }
-            clipBeforeMask = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+            clipBeforeMask = !(m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             batch = null;
             // The batch is built once from all series data before any series is drawn.
             m_rdGDI.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
@@ -497,8 +497,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // mask object is then passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by reference.
                                         if (renderPerSeries)
                                         {
-                                            m_rdGDI.ResetClipPaths(amxbo);
-                                            m_rdGDI.SetClipRegion(amxhi);
+                                            m_rdGDI.ResetClipPaths(m_colorStencilClear);
+                                            m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
                                             m_rdGDI.AddExcludedRegion(maskGeometry);
                                             m_rdGDI.ApplyClipPaths();
                                             maskObject = maskGeometry;
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         amxhc.amvne[seriesIndex] = seriesClip;
                                         amxhc.amvnf[seriesIndex] = maskGeometry;
-                                        amxhc.amvnj = amxfv;
-                                        amxhc.amvnk = amxbo;
+                                        amxhc.amvnj = m_ddFillChartStencil;
+                                        amxhc.amvnk = m_colorStencilClear;
                                     }
                                     // Paired with the mask: amwbl runs only when ancwk made a mask
                                     // possible.
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             xErrorLineStyle = new LineStyle((IChartNode)null);
                             xErrorLineStyle.m_dWidth = errorBarSettings.m_iXThickness;
-                            xErrorLineStyle.m_color = errorBarSettings.anahg;
+                            xErrorLineStyle.m_color = errorBarSettings.m_colorX;
                             if (series.IsHighlighted())
                             {
                                 // Blink highlighting tints with amwyf and increments amwyx for
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             yErrorLineStyle = new LineStyle((IChartNode)null);
                             yErrorLineStyle.m_dWidth = errorBarSettings.m_iYThickness;
-                            yErrorLineStyle.m_color = errorBarSettings.anahh;
+                            yErrorLineStyle.m_color = errorBarSettings.m_colorY;
                             if (series.IsHighlighted())
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // for every marker.
                 if ((object)series.m_axisX != (object)axisX)
                 {
-                    amxrc(series, minX, maxX, pass, ref graphWidth, ref left, ref right, out axisX, ref axisMin, ref axisMax, out axisFactor);
+                    PrepareXAxisMeasurementParameters(series, minX, maxX, pass, ref graphWidth, ref left, ref right, out axisX, ref axisMin, ref axisMax, out axisFactor);
                 }
                 foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker in markers)
                 {

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     continue;
                 }
-                if (series.m_axisY == null || series.ancsv)
+                if (series.m_axisY == null || series.m_bCancelRendering)
                 {
                     continue;
                 }
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // X moves to 90, so the extra width is on the left.
                     if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.amzoc)
                     {
-                        float gap = (float)axisX.anfio[scaleBreakSegment.amzoc].m_dGap;
+                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.amzoc].m_dGap;
                         segmentBounds.Width += gap;
                         if (axisX.m_bReversed)
                         {
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // This flag sets the step order. When it is true, the clip is applied before the
                 // mask and FillHighLowLimits paints through it. When it is false, the clip is
                 // applied after the mask and the fills are redrawn in plain colour.
-                bool clipBeforeMask = amxhf.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+                bool clipBeforeMask = m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
                 if (0 < fills.Count)
                 {
                     if (!limitFill)
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
             {
-                amybo(axisX, graphRect, scaleBreakSegment);
+                DrawBarSeriesOfAxis(axisX, graphRect, scaleBreakSegment);
                 return;
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)

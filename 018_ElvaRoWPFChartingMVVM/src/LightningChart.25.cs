@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Sets the order of clipping. When true, the clip rectangle is set before the clip
             // mask is applied; otherwise the mask goes first and the rectangle after it. Shadows
             // and bars both follow this rule.
-            bool clipFirst = amxhf.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+            bool clipFirst = m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
             for (int i = 0; i < yAxisCount; i++)
             {
                 AxisY axisY = m_viewXY.m_listYAxes[i];
@@ -544,11 +544,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             labelY += series.m_labelStyle.m_offset.m_iY;
                             // Defaults to amxhk; for segment alignments it is the clip current at
                             // this point, restored after the label.
-                            RectangleRD labelClip = amxhk;
+                            RectangleRD labelClip = GDIRectFEmpty;
                             if (useSegmentClip)
                             {
                                 labelClip = m_rdGDI.GetClipRect();
-                                _ = amxhk;
+                                _ = GDIRectFEmpty;
                             }
 
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This decides whether the rectangle clip is set before or after the series clip
             // geometry is pushed. The same ordering is repeated in the shadow pass and the bar
             // pass.
-            bool clipFirst = amxhf.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+            bool clipFirst = m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
             for (int yIndex = 0; yIndex < yAxisCount; ++yIndex)
             {
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis = m_viewXY.m_listYAxes[yIndex];
@@ -514,14 +514,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             labelX += barSeries.m_labelStyle.m_offset.m_iX;
                             labelY += barSeries.m_labelStyle.m_offset.m_iY;
-                            ElvaRo.RenderingDefinitions.RectangleRD labelSavedClip = amxhk;
+                            ElvaRo.RenderingDefinitions.RectangleRD labelSavedClip = GDIRectFEmpty;
                             // Segment-aligned labels clip to amxhk and remember the previous clip
                             // so it can be restored below. Other labels rely on the series-level
                             // restore at the end of the loop.
                             if (segmentAligned)
                             {
                                 labelSavedClip = m_rdGDI.GetClipRect();
-                                m_rdGDI.SetClipRect(amxhk);
+                                m_rdGDI.SetClipRect(GDIRectFEmpty);
                             }
                             else
                                 m_rdGDI.SetClipRect(graphRect);
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // past the graph area. Inside labels stay within
                                         // graphRect.
                                         if (barSeries.m_labelStyle.m_bOutside)
-                                            m_rdGDI.SetClipRect(amxhk);
+                                            m_rdGDI.SetClipRect(GDIRectFEmpty);
                                         else
                                             m_rdGDI.SetClipRect(graphRect);
                                     }
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             seriesClip = amyce(labelSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                             m_rdGDI.ResetClipPaths();
-                            m_rdGDI.SetClipRegion(amxhi);
+                            m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
                             m_rdGDI.AddExcludedRegion(seriesClip);
                             m_rdGDI.ApplyClipPaths();
                         }

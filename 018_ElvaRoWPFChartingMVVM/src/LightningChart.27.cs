@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									float gap = -1f;
 									bool reversed = xAxis.m_bReversed;
 									if (0 <= xAxis.m_activeAxisRange.amzoc) {
-										gap = (float) xAxis.anfio[xAxis.m_activeAxisRange.amzoc].m_dGap;
+										gap = (float) xAxis.m_listScaleBreaks[xAxis.m_activeAxisRange.amzoc].m_dGap;
 									}
 									float left = partIndex == 0 ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left, right = partIndex == 0 ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								// clipFirst decides whether the clip rectangle is set before or
 								// after the mask block. When amxhf.amvzh equals tasnm.amwks it is
 								// set after.
-								bool clipFirst = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+								bool clipFirst = !(m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
 								// Each band starts from an Empty clip, so the previous band's clip
 								// does not carry over.
 								m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										float borderMargin = (int) band.m_dBorderWidth + 1, gap = -1;
 										if (section != null) {
 											if (0 <= section.amzoc) {
-												gap = (float) xAxis.anfio[section.amzoc].m_dGap;
+												gap = (float) xAxis.m_listScaleBreaks[section.amzoc].m_dGap;
 											}
 											if (reversed) {
 												if (!band.ancaa) {
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (band.m_title.m_bVisible) {
 											amyby(band, graphArea);
 										} else {
-											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
 										}
 										if (hasMask) {
 											m_rdGDI.ResetClipPaths();
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// right margin is skipped. Its title still goes to anafp,
 										// and its fill colours are restored.
 										if (bandRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < bandLeft) {
-											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
 											band.m_fill.m_color = fillColor;
 											band.m_fill.m_colorGradient = gradientColor;
 											band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											bandRect.Intersect(graphArea);
 										}
 										if ((bandRect.Width <= 0) || (bandRect.Height <= 0)) {
-											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
 											band.m_fill.m_color = fillColor;
 											band.m_fill.m_colorGradient = gradientColor;
 											band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (band.m_title.m_bVisible) {
 											amyby(band, graphArea);
 										} else {
-											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
 										}
 										if (hasMask) {
 											m_rdGDI.ResetClipPaths();
@@ -454,8 +454,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (!annotation.anfuh(m_viewXY)) {
 				annotation.SetSubNodeOwners(m_viewXY);
 			}
-			if (annotation.m_font != null) {
-				annotation.m_font.SetSubNodeOwners(annotation);
+			if (annotation.m_textStyle != null) {
+				annotation.m_textStyle.SetSubNodeOwners(annotation);
 			}
 			if (annotation.m_axisX == null) {
 				annotation.ancwu(annotation.m_iAssignXAxisIndex);
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					Fill shadowFill = new Fill(null);
 					shadowFill.m_color = annotation.m_shadow.m_color;
 					shadowFill.m_enumGradientFillType = GradientFill.Solid;
-					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_Angle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 					shadowFill.Dispose();
 				}
@@ -542,11 +542,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (annotation.anfrc != null) {
 				m_rdGDI.SetClipRect(fillClipRect);
 				if (annotation.anfuo() && annotation.anfrg != null) {
-					m_rdGDI.ResetClipPaths(amxbo);
+					m_rdGDI.ResetClipPaths(m_colorStencilClear);
 					if (annotation.m_bLimitInsideGraphMargins) {
-						m_rdGDI.SetClipRegion(amxhi);
+						m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
 					} else {
-						m_rdGDI.SetClipRegion(amxhj);
+						m_rdGDI.SetClipRegion(m_ddFillWholeAreaGDI);
 					}
 					m_rdGDI.ExcludeRegion(annotation.anfrg);
 					m_rdGDI.ExcludeRegion(clipGeometry);
@@ -567,13 +567,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
 			// set.
 			if (!clipOnScaleBreak || annotation.m_bLocationInsideXRange) {
-				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.anfuo()) {
+				if (annotation.anfrg != null && annotation.m_drawData.m_enumStyle != RectFillStyle.None && annotation.anfuo()) {
 					m_rdGDI.ResetClipPaths();
 					amybm(annotation.anfrg);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
-					amyco(fillRect, annotation.anfso, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amyco(fillRect, annotation.anfso, annotation.m_drawData, false, clipRect, annotation.m_Angle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						amybu(partIndex, annotation, annotation.anfrf, clipGeometry);
 					}
 				}
-				if (annotation.m_font.m_bVisible) {
+				if (annotation.m_textStyle.m_bVisible) {
 					bool clipped = amybw(annotation, clipGeometry);
 					amybx(annotation, textLocation, textOrigin);
 					if (clipped) {
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		private void amybu(int partIndex, Annotations.AnnotationXY annotation, RenderPrimitive borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (annotation.m_lineStyleBorder.m_color.A == 255) {
 				if (clipGeometry != null) {
-					m_rdGDI.ResetClipPaths(amxbo);
+					m_rdGDI.ResetClipPaths(m_colorStencilClear);
 					m_rdGDI.SetClipRegion(borderPath);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rdGDI.RestoreClipRect();
 				}
 			} else {
-				m_rdGDI.ResetClipPaths(amxbo);
+				m_rdGDI.ResetClipPaths(m_colorStencilClear);
 				m_rdGDI.SetClipRegion(borderPath);
 				if (clipGeometry != null) {
 					m_rdGDI.ExcludeRegion(clipGeometry);
@@ -622,9 +622,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				m_rdGDI.ApplyClipPaths();
 				ElvaRo.RenderingDefinitions.RectangleRD borderRect;
 				if (partIndex == 0) {
-					borderRect = annotation.anfsf;
+					borderRect = annotation.m_rectBorder0;
 				} else {
-					borderRect = annotation.anfsg;
+					borderRect = annotation.m_rectBorder1;
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
 				amyco(borderRect, 
@@ -650,11 +650,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// </summary>
 		private bool amybw(Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (clipGeometry != null){
-				m_rdGDI.ResetClipPaths(amxbo);
+				m_rdGDI.ResetClipPaths(m_colorStencilClear);
 				if (annotation.m_bLimitInsideGraphMargins) {
-					m_rdGDI.SetClipRegion(amxhi);
+					m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
 				} else {
-					m_rdGDI.SetClipRegion(amxhj);
+					m_rdGDI.SetClipRegion(m_ddFillWholeAreaGDI);
 				}
 				m_rdGDI.ExcludeRegion(clipGeometry);
 				m_rdGDI.ApplyClipPaths();

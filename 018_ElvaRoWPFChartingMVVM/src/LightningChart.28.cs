@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_font.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
             annotation.anfuj(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float left = centerX - halfWidth;
             float right = centerX + halfWidth;
             ElvaRo.RenderingDefinitions.PointFloat pivot = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-            float angleRadians = SharpDX.MathUtil.DegreesToRadians((float) annotation.m_dAngle);
+            float angleRadians = SharpDX.MathUtil.DegreesToRadians((float) annotation.m_Angle);
 
             ElvaRo.RenderingDefinitions.RectangleRD rowRect;
             rowRect = new ElvaRo.RenderingDefinitions.RectangleRD();
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Shadows are emitted in their own pass before the text so that the text lands on
                 // top of them, both when drawn directly and when queued in order on the
                 // annotation.
-                if (annotation.m_font.m_shadow.m_style != TextShadowStyle.None) for (int row = 0; row < annotation.m_iRowCount; row++)
+                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) for (int row = 0; row < annotation.m_iRowCount; row++)
                     {
                         string rowText = annotation.m_sRowStrings[row];
                         rowRect.Width = annotation.m_fRowWidths[row];
@@ -46,11 +46,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             rowY += rowRect.Height / 2;
                         }
                         float rowX;
-                        if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
+                        if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
                         {
                             rowX = left + (rowRect.Width / 2);
                         }
-                        else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
+                        else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
                         {
                             rowX = right - (rowRect.Width / 2);
                         }
@@ -62,15 +62,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         rowPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowX, rowY);
                         rowY += rowRect.Height;
-                        if (annotation.m_dAngle % 360.0 != 0.0)
+                        if (annotation.m_Angle % 360.0 != 0.0)
                         {
                             // Rows rotate about the annotation origin, not about their own
                             // centres, so a multi-row block turns as one piece. Whole turns are
                             // skipped.
                             Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
                         }
-                        TextShadow shadow = annotation.m_font.m_shadow;
-                        if (annotation.m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
+                        TextShadow shadow = annotation.m_textStyle.m_shadow;
+                        if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                         {
                             ElvaRo.RenderingDefinitions.PointFloat shadowPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + shadow.m_offset.m_iX, rowPoint.Y + shadow.m_offset.m_iY);
                             // Each shadow call gets a fresh copy of the row rectangle, so whatever
@@ -78,17 +78,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref shadowRect);
                                 textItem.m_pnAnchor = pivot;
-                                annotation.anfsv.Add(textItem);
+                                annotation.m_listBatchTexts.Add(textItem);
                             }
                             else
                             {
-                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_font.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
+                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_Angle, ref shadowRect);
                             }
 
                         }
-                        else if (annotation.m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
+                        else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                         {
                             // One copy per neighbouring pixel in all eight directions, which rings
                             // the glyphs with a one-pixel outline.
@@ -100,13 +100,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref contrastRect);
                                     textItem.m_pnAnchor = pivot;
-                                    annotation.anfsv.Add(textItem);
+                                    annotation.m_listBatchTexts.Add(textItem);
                                 }
                                 else
                                 {
-                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_font.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
+                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_Angle, ref contrastRect);
                                 }
 
                             }
@@ -124,11 +124,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         rowY += rowRect.Height / 2;
                     }
                     float rowX;
-                    if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
+                    if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
                     {
                         rowX = left + (rowRect.Width / 2);
                     }
-                    else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
+                    else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
                     {
                         rowX = right - (rowRect.Width / 2);
                     }
@@ -144,19 +144,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the text pass.
                     if (!string.IsNullOrWhiteSpace(rowText))
                     {
-                        if (annotation.m_dAngle % 360.0 != 0.0)
+                        if (annotation.m_Angle % 360.0 != 0.0)
                         {
                             Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
                         }
                         if (annotation.m_bLayerGrouping)
                         {
-                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref rowRect);
                             textItem.m_pnAnchor = pivot;
-                            annotation.anfsv.Add(textItem);
+                            annotation.m_listBatchTexts.Add(textItem);
                         }
                         else
                         {
-                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_font.m_color, annotation.m_dAngle, ref rowRect);
+                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_color, annotation.m_Angle, ref rowRect);
                         }
 
                     }
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int y = 0;
             Alignment horizontalAlignment, verticalAlignment;
             ElvaRo.RenderingDefinitions.PointFloat titlePosition;
-            ElvaRo.RenderingDefinitions.RectangleRD bandRect = amxhk;
+            ElvaRo.RenderingDefinitions.RectangleRD bandRect = GDIRectFEmpty;
             global::ElvaRo.RenderingDefinitions.SharedFont font;
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items;
             ElvaRo.RenderingDefinitions.RectangleRD savedRect;
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                m_rdGDI.SetClipRect(amxhk);
+                m_rdGDI.SetClipRect(GDIRectFEmpty);
 
             }
 

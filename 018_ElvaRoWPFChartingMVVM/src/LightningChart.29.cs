@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Hidden series still hand their title to the label locator through anafp,
                         // as the other undrawn paths below do.
-                        this.m_viewXY.m_autoLabelLocator.anafp(ser.m_title);
+                        this.m_viewXY.m_autoLabelLocator.onTitleChange(ser.m_title);
                         continue;
                     }
 
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Draw only if the series is visible in clip area
 
-                        bool bClipCropping = !(this.amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+                        bool bClipCropping = !(this.m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
 
                         // bClipCropping decides whether the series rectangle becomes the clip
                         // before the clip-area geometry is applied or only after it.
@@ -667,12 +667,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Hidden titles and undrawn polygons are handed to anafp, as hidden
                             // series are.
-                            this.m_viewXY.m_autoLabelLocator.anafp(ser.m_title);
+                            this.m_viewXY.m_autoLabelLocator.onTitleChange(ser.m_title);
                         }
                     }
                     else
                     {
-                        this.m_viewXY.m_autoLabelLocator.anafp(ser.m_title);
+                        this.m_viewXY.m_autoLabelLocator.onTitleChange(ser.m_title);
                     }
                 }
             }
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the same amvlw as the title.
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowPt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title,
                         title.m_strTitleText, ptOffset,
-                        autofitFont, title.m_shadow.amzrs,
+                        autofitFont, title.m_shadow.m_contrastColor,
                         vAlignment,
                         hAlignment,
                         title.m_dAngle, ref measureRect);
@@ -985,10 +985,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 yLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
 
-            bool bClipCropping = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+            bool bClipCropping = !(m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // The clip starts at amxhk and is replaced per collection by axisRect. It is not
             // restored at the end.
-            this.m_rdGDI.SetClipRect(this.amxhk);
+            this.m_rdGDI.SetClipRect(this.GDIRectFEmpty);
 
             #region loop LineCollections
             for (int i = 0; i < setCount; i++, flagUnitChanged = false)

@@ -70,19 +70,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     break;
                 }
                 amxjy();
-                if (amxbq)
+                if (m_bConstructorRunning)
                 {
                     break;
                 }
                 // amxcr is nonzero while the amxew handler runs, so a render requested from inside
                 // that handler is dropped.
-                if (amxcr != 0)
+                if (m_iBeginEndUpdateCount != 0)
                 {
                     break;
                 }
-                if (amxbj) //another frame is waiting for display timer event
+                if (m_bWaitingForRefresh) //another frame is waiting for display timer event
                 {
-                    if (!amxbk)//wait until display timer tick
+                    if (!m_bExporting)//wait until display timer tick
                     {
                         break;
                     }
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxbm, or state amygg (set when angdg returns amvfl), forces full
                 // reinitialization. amwyd then makes the amxot size check run later in this pass,
                 // and it is cleared at the end.
-                if (amxbm || m_deviceState == dcndz.amygg)
+                if (m_bDeviceCreatePending || m_deviceState == dcndz.amygg)
                 {
                     amxpi();
                     amxbt = true;
@@ -107,9 +107,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxbt = false;
                     DpiHelper.UpdateDpiFromSystem();
                     amxku();
-                    amwyd = true;
+                    m_bResizePending = true;
                 }
-                if (amxbx) //Need to validate settings which are dependent from dll capabilities
+                if (m_bPixelOffsetRequired) //Need to validate settings which are dependent from dll capabilities
                 {
                     amxnt();
                 }
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else amxak = false;
 
                 // This is 0 when amxdj is null. The grace period below raises it to 1.
-                int m_iRenderingLicensePresent = amxdj != null ? amxdj.Status : 0;
+                int m_iRenderingLicensePresent = m_license != null ? m_license.Status : 0;
 
                 // Grace period. For the first 4000 ms after amxkb first fails, the pass runs as
                 // licensed, with status 0 and m_iRenderingLicensePresent 1. After that, status
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         status = 0;
                     }
                 }
-                licenseToUse = amwyn;
+                licenseToUse = m_destinationGDI;
                 // GDI rendering always uses license kind amwkn, whatever amwyn holds.
                 if (bWillUseGDIRendering)
                 {
@@ -204,14 +204,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (bWillUseGDIRendering || m_bTriggerGDIRender)
                 {
                     //Test rendering is licensed
-                    if (amxdj.Status > 0 && status <= 2 && m_activeView != null)
+                    if (m_license.Status > 0 && status <= 2 && m_activeView != null)
                     {
                         if (m_activeView.m_chart == null)
                         {
                             m_activeView.SetSubNodeOwners(this);
                         }
 
-                        if (amwyd && amxot(m_iResizeWidth, m_iResizeHeight) == false)
+                        if (m_bResizePending && amxot(m_iResizeWidth, m_iResizeHeight) == false)
                         {
                             break;
                         }
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 || m_viewXY.m_listYAxes == null || m_viewXY.m_listYAxes.Count < 1)
                             {
                                 m_bTriggerGDIRender = false;
-                                lock (amxbh)
+                                lock (m_renderingStateLock)
                                 {
                                     amxbg = dcndy.amyga;
                                 }
@@ -245,13 +245,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // amxhf is rebuilt only when the license kind or amwzu changes;
                             // otherwise it is reused across passes.
-                            if (amxhf == null || amxhf.Item != licenseToUse || amxhf.Text != m_strDestinationGDIFilename)
+                            if (m_dcGDI == null || m_dcGDI.Item != licenseToUse || m_dcGDI.Text != m_strDestinationGDIFilename)
                             {
-                                amxhf = new ChartItemBinding(this, licenseToUse, m_strDestinationGDIFilename);
+                                m_dcGDI = new ChartItemBinding(this, licenseToUse, m_strDestinationGDIFilename);
                             }
                             try
                             {
-                                amyaf(amxhf);
+                                amyaf(m_dcGDI);
                             }
                             catch (Exception ex)
                             {
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         amxpc(this, this, 0, "");
                                         ChartTools.TryDelete(m_strDestinationGDIFilename);
-                                        lock (amxbh)
+                                        lock (m_renderingStateLock)
                                         {
                                             amxbg = dcndy.amyga;
                                         }
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_reGDI.amwes = licenseToUse;
                             }
                             m_reGDI.amwet = m_iColorRenderDeviceClear;
-                            m_reGDI.amweu = new ElvaRo.RenderingDefinitions.PointFloat(amwzs.X, amwzs.Y);
+                            m_reGDI.amweu = new ElvaRo.RenderingDefinitions.PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
                             if (m_bTriggerGDIRender)
                             {
                                 m_reGDI.amwbe();
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxjw();
                 int iRenderDeviceUpdated = GetTickCount();
                 bool bEvaluationText = false;
-                lock (amxbh)
+                lock (m_renderingStateLock)
                 {
                     // In amygg the pass first calls ChartTools.amyow(10). A nonzero angdh code
                     // then keeps the state and ends the pass, while code 0 returns the state to
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         framelimiterChartSide = m_renderOptions.anaay;
                     }
                     //If running on evaluation, use the evaluation frame limiter:
-                    if (m_iRenderingLicensePresent == 1 && status == 2 && !amxdj.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                    if (m_iRenderingLicensePresent == 1 && status == 2 && !m_license.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
                     {
                         // Evaluation mode replaces both the wait method and the interval, with
                         // amxcu and amxct, even when the configured interval is longer. It also
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // tick has already passed; the frame renders at once.
                     if (!bTooFrequentRenderProhibited)
                     {
-                        if (!amxbk)
+                        if (!m_bExporting)
                         {
                             if (iTimeToWaitBeforeNextFrameStart < 0)
                             {
@@ -441,9 +441,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else if (frameWaitMethod == global::tasne.amwju)
                                 {
-                                    amxbj = true;
-                                    amxiv(ref amwxx, new global::taspk(amxkj), iTimeToWaitBeforeNextFrameStart, false);
-                                    amwxx.Start();
+                                    m_bWaitingForRefresh = true;
+                                    amxiv(ref m_tDrawTimer, new global::taspk(amxkj), iTimeToWaitBeforeNextFrameStart, false);
+                                    m_tDrawTimer.Start();
                                     ShowEngineErrorIfNeeded();
                                     break;
                                 }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Any of these conditions ends the pass without drawing. Otherwise amxbg
                     // becomes amygd under amxbh, which marks the pass as committed.
-                    if (amxbg == dcndy.amygb || amxbg == dcndy.amygd || amxbg == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < amxcr)
+                    if (amxbg == dcndy.amygb || amxbg == dcndy.amygd || amxbg == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < m_iBeginEndUpdateCount)
                     {
                         amwyx = 0;
                         ShowEngineErrorIfNeeded();
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (m_rd == null || false == m_rd.IsValidDevice())
                     {
                         amxmf(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
-                        lock (amxbh)
+                        lock (m_renderingStateLock)
                         {
                             amxbg = dcndy.amyga;
                             amwyx = 0;
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (amxhl == null || false == m_rd.IsReadyForDrawing())
                     {
-                        lock (amxbh)
+                        lock (m_renderingStateLock)
                         {
                             amxbg = dcndy.amyga;
                         }
@@ -494,9 +494,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         break;
                     }
 
-                    if (amwyd && amxot(m_iResizeWidth, m_iResizeHeight) == false)
+                    if (m_bResizePending && amxot(m_iResizeWidth, m_iResizeHeight) == false)
                     {
-                        lock (amxbh)
+                        lock (m_renderingStateLock)
                         {
                             amxbg = dcndy.amyga;
                         }
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (m_iClientSizeW <= 1 || m_iClientSizeH <= 1)
                     {
                         amwyx = 0;
-                        lock (amxbh)
+                        lock (m_renderingStateLock)
                         {
                             amxbg = dcndy.amyga;
                         }
@@ -548,12 +548,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // already running, the frame is drawn but marked
                                             // incomplete, which later reports a failed capture and
                                             // invalidates the visual.
-                                            if (m_viewXY.m_map.andwi && amxbk)
+                                            if (m_viewXY.m_map.andwi && m_bExporting)
                                             {
                                                 break;
                                             }
 
-                                            if (!bJustStarted && amxbk)
+                                            if (!bJustStarted && m_bExporting)
                                             {
                                                 bRenderDone = false;
                                             }
@@ -569,9 +569,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // amxfw is created once, at the size of the first frame that reaches this
                     // point. Later size changes do not recreate it here.
-                    if (amxfw == null)
+                    if (m_ddFillWholeArea == null)
                     {
-                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref amxfw);
+                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_ddFillWholeArea);
                     }
 
                     amxov(m_iClientSizeW, m_iClientSizeH);
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bres.Chart = this;
                         // amxcr is raised around the handler. Exceptions from the handler are
                         // swallowed, so the decrement always runs.
-                        amxcr++;
+                        m_iBeginEndUpdateCount++;
                         try
                         {
                             bres.Height = (int)base.ActualHeight;
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxew(this, bres);
                         }
                         catch { }
-                        amxcr--;
+                        m_iBeginEndUpdateCount--;
                     }
 
                     if (!m_rd.angem())
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        lock (amxbh)
+                        lock (m_renderingStateLock)
                         {
                             amxbg = dcndy.amyga;
                         }
@@ -636,9 +636,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // View content is drawn only inside this block in this method. A pass that
                     // fails these conditions presents the cleared background plus whatever amxkm
                     // draws.
-                    if (m_iRenderingLicensePresent > 0 && _featureNumbers != null && amxdj != null)
+                    if (m_iRenderingLicensePresent > 0 && _featureNumbers != null && m_license != null)
                     {
-                        if (status == 0 || bEvaluationText || amxdj.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                        if (status == 0 || bEvaluationText || m_license.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
                         {
                             bDrawMissingLic = true;
                             byte[] features = _featureNumbers;
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     m_activeView3D = m_view3D;
                                     amxri();
-                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
+                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                                     if (features[10] < 1)
                                     {
                                         if (bHas3DSeries)
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!amwyy || m_chartType != ActiveView.View3D)
                     {
                         m_rd.InitializeXYDraw();
-                        amxkm(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
+                        ShowFloatingMessage(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
                     }
 
                     // The effect timer runs only while some drawing step in this pass set amwyx to
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.DisableStencil(); // clear to black before overlay
                         //Draw the missing licence rendering bar
                         amxrh();
-                        amxkm(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
+                        ShowFloatingMessage(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
                         eReturn = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false);
                         amwyy = false;
                     }
@@ -964,18 +964,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 #region Event handling
-                if (amwzm != null) //only if loadviewint is done
+                if (m_qDelegateEventsAfterDraw != null) //only if loadviewint is done
                 {
-                    bool bQueueNotEmpty = (amwzm.Count != 0);
+                    bool bQueueNotEmpty = (m_qDelegateEventsAfterDraw.Count != 0);
                     if (bQueueNotEmpty)
                     {
                         bool bDispatcherAccess = base.Dispatcher.CheckAccess();
-                        while (amwzm.Count != 0)
+                        while (m_qDelegateEventsAfterDraw.Count != 0)
                         {
                             global::taspt removedEvent;
-                            lock (amwzm)
+                            lock (m_qDelegateEventsAfterDraw)
                             {
-                                removedEvent = amwzm.Dequeue();
+                                removedEvent = m_qDelegateEventsAfterDraw.Dequeue();
                             }
                             if (removedEvent.amvlo != null)
                             {
@@ -1031,12 +1031,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_bTimeredErrorPending = false;
                     // A pending timed error is passed to amxpm through amxaa after 1000 ms.
-                    amxiv(ref amxaa, new global::taspk(amxpm), 1000, false);
-                    amxaa.Start();
+                    amxiv(ref m_timerErrorPending, new global::taspk(amxpm), 1000, false);
+                    m_timerErrorPending.Start();
                 }
 
                 // Set/clear flags: 
-                lock (amxbh)
+                lock (m_renderingStateLock)
                 {
                     if (amxbg == dcndy.amygd)
                     {
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 #endregion
                 #region Exports
-                if (amxeq != null) // if export
+                if (m_changedSizeCaptureRestoreValues != null) // if export
                 {
                     if (amxbi.IsHeld)
                     {
@@ -1077,32 +1077,32 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool bFileFound = true;
                     // When amygs is false no file is checked, and bFileFound stays true, so the
                     // capture result depends only on bRenderDone.
-                    if (amxeq.amygs)
+                    if (m_changedSizeCaptureRestoreValues.amygs)
                     {
-                        if (!amxeq.amygt)
+                        if (!m_changedSizeCaptureRestoreValues.amygt)
                         {
-                            amxel = SaveToFile(amxeq.amygu, amxeq.amygv);
+                            amxel = SaveToFile(m_changedSizeCaptureRestoreValues.amygu, m_changedSizeCaptureRestoreValues.amygv);
                         }
                         else
                         {
                             // With amygt set, amxnm writes the file only for license kind amwkr.
                             // bFileFound then reports whether the file exists.
-                            if (amwyn == ElvaRo.Common.InternalEnums.Destination.FileEMF)
+                            if (m_destinationGDI == ElvaRo.Common.InternalEnums.Destination.FileEMF)
                             {
-                                amxnm(amxeq.amygu);
+                                amxnm(m_changedSizeCaptureRestoreValues.amygu);
                             }
                         }
-                        bFileFound = System.IO.File.Exists(amxeq.amygu);
+                        bFileFound = System.IO.File.Exists(m_changedSizeCaptureRestoreValues.amygu);
                     }
                     if (m_viewXY != null)
                     {
                         if (m_viewXY.m_map != null)
                         {
-                            m_viewXY.m_map.m_drawOptimization = amxeq.amygo;
+                            m_viewXY.m_map.m_drawOptimization = m_changedSizeCaptureRestoreValues.amygo;
                         }
                     }
-                    string savedFileNameForEventRaisal = amxeq.amygu;
-                    amxnc(amxeq.amuts, amxeq.amutt, amxeq.amygp, amxeq.amygq, amxeq.amygr);
+                    string savedFileNameForEventRaisal = m_changedSizeCaptureRestoreValues.amygu;
+                    amxnc(m_changedSizeCaptureRestoreValues.amuts, m_changedSizeCaptureRestoreValues.amutt, m_changedSizeCaptureRestoreValues.amygp, m_changedSizeCaptureRestoreValues.amygq, m_changedSizeCaptureRestoreValues.amygr);
                     if (amxey != null)
                     {
                         amxey(this, new CaptureEventArgs(bRenderDone && bFileFound, savedFileNameForEventRaisal, (bRenderDone ? null : "Chart render pass failed during export concluding.")));
@@ -1137,7 +1137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxbl = false; //new invalidatevisual can occur
             } while (false);
 
-            amwyd = false;
+            m_bResizePending = false;
             m_bWaitingForFrame = false;
 
             if (amxbg == dcndy.amygd) //prevent recursion,if last render threw an exception
@@ -1209,15 +1209,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void ShowEngineErrorIfNeeded()
         {
-            if (amwxu > m_iEngineInitFailCountLimit)
+            if (m_iEngineInitFailCount > m_iEngineInitFailCountLimit)
             {
                 if (m_tbEngineError == null)
                 {
                     m_tbEngineError = new TextBlock();
-                    m_tbEngineError.Text = amwxv;
-                    if (amxhn != null)
+                    m_tbEngineError.Text = m_strEngineErrorMsg;
+                    if (m_canvas != null)
                     {
-                        amxhn.Children.Add(m_tbEngineError);
+                        m_canvas.Children.Add(m_tbEngineError);
                         Canvas.SetLeft(m_tbEngineError, 10);
                         Canvas.SetTop(m_tbEngineError, 10);
                     }
@@ -1233,9 +1233,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (null != m_tbEngineError)
             {
-                if (amxhn != null)
+                if (m_canvas != null)
                 {
-                    amxhn.Children.Remove(m_tbEngineError);
+                    m_canvas.Children.Remove(m_tbEngineError);
                 }
                 m_tbEngineError = null;
             }
@@ -1247,17 +1247,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public void HighqualityFontConflictCheck()
         {
-            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.m_color.A == 0 && amxck == FeatureNumberViewPie3D)
+            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.m_color.A == 0 && m_iRenderEngine == FeatureNumberViewPie3D)
             {
-                if (!amxdo)
+                if (!m_bWarningCheckCounter)
                 {
                     HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Using 3D:s might cause errors with high quality font and transparent background.\r\nHigh quality font disabled automatically.", "", false);
-                    amxdo = true;
+                    m_bWarningCheckCounter = true;
                 }
             }
             else
             {
-                amxdo = false;
+                m_bWarningCheckCounter = false;
             }
         }
         /// <summary>

@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			RectangleRD previousClip = amxhk;
+			RectangleRD previousClip = GDIRectFEmpty;
 			if (useClip)
 			{
 				previousClip = m_rdGDI.GetClipRect();
@@ -658,11 +658,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD savedGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, m_viewXY.m_drawRoundGraphRectInside.Y, m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 				// In amwko mode the transform is reset, so amwzs is filled untransformed, and the
 				// transform is put back afterwards.
-				if (amwyn == ElvaRo.Common.InternalEnums.Destination.Print)
+				if (m_destinationGDI == ElvaRo.Common.InternalEnums.Destination.Print)
 				{
 					System.Drawing.Drawing2D.Matrix transform = m_rdGDI.m_graphics.Transform;
 					m_rdGDI.m_graphics.ResetTransform();
-					FillRectangle(amwzs, m_fillBackground, false);
+					FillRectangle(m_rectForVectorPrint, m_fillBackground, false);
 					m_rdGDI.m_graphics.Transform = transform;
 				}
 				else
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			RectangleRD previousClip = amxhk;
+			RectangleRD previousClip = GDIRectFEmpty;
 			if (clipToGraph)
 			{
 				previousClip = m_rdGDI.GetClipRect();
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amycx(index);
 			}
 			m_viewXY.m_drawRoundGraphRectInside = savedGraphRect;
-			m_rdGDI.SetClipRect(amxhk);
+			m_rdGDI.SetClipRect(GDIRectFEmpty);
 		}
     }
 }

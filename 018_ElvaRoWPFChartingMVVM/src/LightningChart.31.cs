@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Contents start this far inside the box edge, which is the border width plus amzlf.
             int inset = legendBoxXY.m_iBorderWidth + legendBoxXY.m_layoutResult.m_iTitlesMargin;
-            amxma( legendBoxXY, left, top, legendBoxXY.m_layoutResult.Width, legendBoxXY.m_layoutResult.Height, inset, true );
+            MakeLegendBox( legendBoxXY, left, top, legendBoxXY.m_layoutResult.Width, legendBoxXY.m_layoutResult.Height, inset, true );
             // With no series of either kind, only the frame drawn above appears.
             if ( ( legendBoxXY.m_layoutResult.m_listSeries != null && legendBoxXY.m_layoutResult.m_listSeries.Count > 0 )
                 || ( legendBoxXY.m_layoutResult.m_listIntensityLayers != null && legendBoxXY.m_layoutResult.m_listIntensityLayers.Count > 0 ) )
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Intensity layers are appended after all axis groups with no header of their
                     // own, each using the layer itself as its source.
-                    foreach ( PersistentSeriesRenderingLayerBase layer in m_viewXY.anama )
+                    foreach ( PersistentSeriesRenderingLayerBase layer in m_viewXY.m_listPersistentRenderingLayers )
                     {
                         if ( layer is PersistentSeriesRenderingIntensityLayer )
                         {
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    foreach ( PersistentSeriesRenderingLayerBase layer in m_viewXY.anama )
+                    foreach ( PersistentSeriesRenderingLayerBase layer in m_viewXY.m_listPersistentRenderingLayers )
                     {
                         if ( layer is PersistentSeriesRenderingIntensityLayer )
                         {
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 object source = itemSources[ sourceIndex ];
                                 // Entries default to the box's own colour. Series and intensity
                                 // layers override it only when m_bUseSeriesTitlesColors is set.
-                                ColorRD baseColor = legendBoxXY.amzva;
+                                ColorRD baseColor = legendBoxXY.m_colorSeriesTitle;
                                 if ( legendBoxXY.m_bUseSeriesTitlesColors )
                                 {
                                     if (source is SeriesBaseXY sourceSeries)
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 //LEGENDBOXITEM
                                 object source = itemSources[ sourceIndex ];
                                 advanceSource = true;
-                                ColorRD baseColor = legendBoxXY.amzva;
+                                ColorRD baseColor = legendBoxXY.m_colorSeriesTitle;
                                 // Here only series use their own title colour; intensity layers
                                 // keep the box default, unlike the vertical layout.
                                 if ( legendBoxXY.m_bUseSeriesTitlesColors && source is SeriesBaseXY )

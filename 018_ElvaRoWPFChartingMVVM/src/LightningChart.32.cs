@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bandRect = new RectangleRD((float)(int)scaleX, (float)(int)(offsetY + bandY), (float)(int)scaleWidth, (float)(int)bandGap);
                 // The gap reuses the band's Fill, switched to a solid block in the colour amxly
                 // gives for this step.
-                fill.m_color = amxly(series, steps, 0);
+                fill.m_color = GetNominalColor(series, steps, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 clipRect = new RectangleRD(bandRect.X, bandRect.Y, bandRect.Width, bandRect.Height);
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (0f < bandGap && i < count - 1)
                 {
                     bandRect = new RectangleRD((float)(int)scaleX, (float)(int)stepY, (float)(int)scaleWidth, (float)(int)bandGap);
-                    fill.m_color = amxly(series, steps, i);
+                    fill.m_color = GetNominalColor(series, steps, i);
 
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(checkboxRect);
-                    m_rdGDI.DrawCheckBox(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
+                    m_rdGDI.DrawCheckBox(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                     m_rdGDI.SetClipRect(oldClip);
                 }
             }

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A single non-inertial touch cancels the manipulation. Inertial deltas are passed on
             // uncancelled.
-            if (manipulatorCount < 2 && !amxhq && !amxhp)
+            if (manipulatorCount < 2 && !amxhq && !m_bManipulationHandled)
             {
                 if (!e.IsInertial)
                 {
@@ -50,25 +50,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Scale builds up by multiplication until an applied change resets it to 1. For
             // example, deltas of 1.1 and then 0.95 give 1.045.
-            amxhr.X *= e.DeltaManipulation.Scale.X;
-            amxhr.Y *= e.DeltaManipulation.Scale.Y;
+            m_scaleProduct.X *= e.DeltaManipulation.Scale.X;
+            m_scaleProduct.Y *= e.DeltaManipulation.Scale.Y;
 
             Vector translation = e.DeltaManipulation.Translation;
             // In right-to-left layout the X translation is negated.
             if (FlowDirection == FlowDirection.LeftToRight)
             {
-                amxdh.X += (float)(translation.X * amxbu);
+                m_translationSum.X += (float)(translation.X * amxbu);
             }
             else
             {
-                amxdh.X -= (float)(translation.X * amxbu);
+                m_translationSum.X -= (float)(translation.X * amxbu);
             }
-            amxdh.Y += (float)(translation.Y * m_fDPIYCoeff);
+            m_translationSum.Y += (float)(translation.Y * m_fDPIYCoeff);
 
             // Throttle so changes are applied at most every 20 ms. Scale and translation were
             // already accumulated above, so deltas skipped here carry into the next applied one.
             // amxdz is restarted only when something changed.
-            if (amxdz.ElapsedMilliseconds < 20L)
+            if (m_stopWatchUpdateManipulationDeltaInterval.ElapsedMilliseconds < 20L)
             {
                 base.OnManipulationDelta(e);
                 return;
@@ -76,34 +76,34 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Once set, this lets later single-manipulator deltas past the two-finger gate above
             // instead of being cancelled.
-            amxhp = true;
+            m_bManipulationHandled = true;
             bool changed = false;
-            int previousUpdateCounter = amxcr;
+            int previousUpdateCounter = m_iBeginEndUpdateCount;
             bool zoom = false;
             bool pan = false;
 
             // If the distance is NaN, the previous points are synced to the current ones, so the
             // next delta measures from here.
-            double distance = amyfb(e);
+            double distance = GetTouchRotationAngle(e);
             if (double.IsNaN(distance))
             {
-                amxdp[0] = amxdq[0];
-                amxdp[1] = amxdq[1];
+                m_aLastPoints[0] = m_aCurrentPoints[0];
+                m_aLastPoints[1] = m_aCurrentPoints[1];
                 base.OnManipulationDelta(e);
                 return;
             }
 
             // On the first applied delta of a gesture, the previous and reference points start at
             // the current points before amyfc runs.
-            if (!amxds)
+            if (!m_bManipulationRunning)
             {
-                amxds = true;
-                amxdt = true;
-                amxdp[0] = amxdq[0];
-                amxdp[1] = amxdq[1];
-                amxdr[0] = amxdq[0];
-                amxdr[1] = amxdq[1];
-                amyfc(amxdq);
+                m_bManipulationRunning = true;
+                m_bStartPanning = true;
+                m_aLastPoints[0] = m_aCurrentPoints[0];
+                m_aLastPoints[1] = m_aCurrentPoints[1];
+                m_aLastZoomPoints[0] = m_aCurrentPoints[0];
+                m_aLastZoomPoints[1] = m_aCurrentPoints[1];
+                UpdateGestureCenter(m_aCurrentPoints);
             }
 
             // The default of 2 applies to views other than XY, 3D and Pie3D.
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The summed movement of both points (as measured by amyzw) must reach amxdu times the
             // sensitivity. Below that the previous points stay put, so small moves build up across
             // deltas until they cross the threshold instead of being lost.
-            if (MathRoutines.DistanceOfPoints(amxdq[0], amxdp[0]) + MathRoutines.DistanceOfPoints(amxdq[1], amxdp[1]) < amxdu * sensitivity)
+            if (MathRoutines.DistanceOfPoints(m_aCurrentPoints[0], m_aLastPoints[0]) + MathRoutines.DistanceOfPoints(m_aCurrentPoints[1], m_aLastPoints[1]) < Sqrt2 * sensitivity)
             {
                 base.OnManipulationDelta(e);
                 return;
@@ -133,12 +133,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The signs of the two axes are opposite: panX is previous minus current, panY is
             // current minus previous. For example, if both fingers move right by 10 and down by 4,
             // then panX = -10 and panY = 4.
-            float panX = (amxdp[0].X - amxdq[0].X + amxdp[1].X - amxdq[1].X) / 2f;
-            float panY = (amxdq[0].Y - amxdp[0].Y + amxdq[1].Y - amxdp[1].Y) / 2f;
-            amxdp[0] = amxdq[0];
-            amxdp[1] = amxdq[1];
-            amxde = (amxdp[0].X + amxdp[1].X) / 2f;
-            amxdf = (amxdp[0].Y + amxdp[1].Y) / 2f;
+            float panX = (m_aLastPoints[0].X - m_aCurrentPoints[0].X + m_aLastPoints[1].X - m_aCurrentPoints[1].X) / 2f;
+            float panY = (m_aCurrentPoints[0].Y - m_aLastPoints[0].Y + m_aCurrentPoints[1].Y - m_aLastPoints[1].Y) / 2f;
+            m_aLastPoints[0] = m_aCurrentPoints[0];
+            m_aLastPoints[1] = m_aCurrentPoints[1];
+            m_fTouchMoveX = (m_aLastPoints[0].X + m_aLastPoints[1].X) / 2f;
+            m_fTouchMoveY = (m_aLastPoints[0].Y + m_aLastPoints[1].Y) / 2f;
 
             // amxqq decides whether this delta zooms, pans or does neither.
             if (!amxqq(ref zoom, ref pan))
@@ -149,19 +149,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (zoom)
             {
-                lock (amxbh)
+                lock (m_renderingStateLock)
                 {
-                    amxcr++;
+                    m_iBeginEndUpdateCount++;
                 }
 
                 // For 3D views only the direction of the combined scale is used. For example, 0.9
                 // × 1.0 = 0.9 gives -1 (zoom out).
-                double scale = amxhr.X * amxhr.Y;
+                double scale = m_scaleProduct.X * m_scaleProduct.Y;
                 if (m_chartType == ActiveView.ViewXY)
                 {
                     if (manipulatorCount > 1)
                     {
-                        amxqp(ref changed, distance, ref pan);
+                        multiTouchSingleTouchInTwoTouches(ref changed, distance, ref pan);
                     }
                 }
                 else if (m_chartType == ActiveView.View3D)
@@ -182,27 +182,27 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (manipulatorCount > 1)
                     {
-                        amxdr[0] = amxdq[0];
-                        amxdr[1] = amxdq[1];
+                        m_aLastZoomPoints[0] = m_aCurrentPoints[0];
+                        m_aLastZoomPoints[1] = m_aCurrentPoints[1];
                         // The first two-finger delta records a baseline: the span (the square root
                         // of amwgk between the two points) and the current zoom scale. Later
                         // deltas scale that baseline zoom by the ratio of the spans. For example,
                         // a baseline span of 100 at zoom 1.5 and a span of 150 give 2.25.
-                        if (amxdw)
+                        if (m_bFirstZoomOnManipulationViewRound)
                         {
-                            amxdw = false;
-                            amxdx = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(amxdr[0], amxdr[1]));
-                            amxdy = (float)roundView.m_dZoomScale;
+                            m_bFirstZoomOnManipulationViewRound = false;
+                            m_fFirstZoomOnManipulationViewRoundDistance = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(m_aLastZoomPoints[0], m_aLastZoomPoints[1]));
+                            m_fFirstZoomOnManipulationViewRoundScale = (float)roundView.m_dZoomScale;
                         }
                         else
                         {
-                            float span = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(amxdr[0], amxdr[1]));
+                            float span = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(m_aLastZoomPoints[0], m_aLastZoomPoints[1]));
                             // Span changes of 2 or less leave zoomScale as NaN, so the zoom is not
                             // touched.
-                            if (Math.Abs(span - amxdx) > 2f)
+                            if (Math.Abs(span - m_fFirstZoomOnManipulationViewRoundDistance) > 2f)
                             {
-                                zoomCenter = new PointInt((int)((amxdq[0].X + amxdq[1].X) / 2f), (int)((amxdq[0].Y + amxdq[1].Y) / 2f));
-                                zoomScale = span / amxdx * amxdy;
+                                zoomCenter = new PointInt((int)((m_aCurrentPoints[0].X + m_aCurrentPoints[1].X) / 2f), (int)((m_aCurrentPoints[0].Y + m_aCurrentPoints[1].Y) / 2f));
+                                zoomScale = span / m_fFirstZoomOnManipulationViewRoundDistance * m_fFirstZoomOnManipulationViewRoundScale;
                             }
                         }
                     }
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_chartType == ActiveView.ViewXY)
                 {
-                    amxqm(manipulatorCount, ref changed, panX, panY);
+                    multiTouchZoomView(manipulatorCount, ref changed, panX, panY);
                 }
                 else if (m_chartType == ActiveView.View3D || m_chartType == ActiveView.ViewPie3D)
                 {
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         foreach (IManipulator manipulator in manipulators)
                         {
                             TouchPoint touchPoint = ((TouchDevice)manipulator).GetTouchPoint(this);
-                            PointDouble point = amxql(touchPoint);
+                            PointDouble point = getLocationAxisDataFromMousePoint(touchPoint);
                             sumX += point.X;
                             sumY += point.Y;
                             count++;
@@ -256,13 +256,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         origin = new PointInt((int)e.ManipulationOrigin.X, (int)e.ManipulationOrigin.Y);
                     }
-                    amxqn(ref changed, origin, multiTouch);
+                    multiTouchPanView(ref changed, origin, multiTouch);
                 }
                 else
                 {
                     // Views other than XY and 3D get the accumulated translation rather than this
                     // delta's panX/panY.
-                    amxqo(ref changed, amxdh.X, amxdh.Y);
+                    amxqo(ref changed, m_translationSum.X, m_translationSum.Y);
                 }
             }
 
@@ -271,21 +271,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxpc(this, this, 0u, "");
                 // Undo the counter increment made for zoom by restoring the value captured before
                 // it. Zoom always sets changed, so the increment never outlives this delta.
-                lock (amxbh)
+                lock (m_renderingStateLock)
                 {
-                    amxcr = previousUpdateCounter;
+                    m_iBeginEndUpdateCount = previousUpdateCounter;
                 }
-                amxhr.X = 1d;
-                amxhr.Y = 1d;
+                m_scaleProduct.X = 1d;
+                m_scaleProduct.Y = 1d;
                 // Polar and Smith views keep their running translation across applied changes,
                 // because amxqo receives the total. Other views start again from zero.
                 if (m_chartType != ActiveView.ViewPolar && m_chartType != ActiveView.ViewSmith)
                 {
-                    amxdh.X = 0f;
-                    amxdh.Y = 0f;
+                    m_translationSum.X = 0f;
+                    m_translationSum.Y = 0f;
                 }
                 InvalidateVisual();
-                amxdz.Restart();
+                m_stopWatchUpdateManipulationDeltaInterval.Restart();
             }
 
             base.OnManipulationDelta(e);
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else if (msg == WM_DISPLAYCHANGE)
             {
-                amxbm = true;
+                m_bDeviceCreatePending = true;
                 amxqt();
             }
             return IntPtr.Zero;

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // are freed in every case.
             if (m_rd != null)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref amwzw);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref m_renderTargetTextureEnhancedAA);
 
                 // ViewXY.
                 bool bDeviceLost = cleanupMode == global::FreeDrawDataReason.amwky || cleanupMode == global::FreeDrawDataReason.amwkz;
@@ -87,25 +87,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_viewSmith.FreeAllSeriesDrawData(bDeviceLost);
                     m_viewSmith.FreeMarkersDrawData(bDeviceLost);
                 }
-                if (amxfv != null)
+                if (m_ddFillChartStencil != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amxfv);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddFillChartStencil);
                 }
-                if (amxfw != null)
+                if (m_ddFillWholeArea != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amxfw);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddFillWholeArea);
                 }
             }
 
             if (m_fillBackground != null)
             {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.amyxr);
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.amyxt);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_ddFill);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_ddStencil);
             }
 
-            if (amxfg != null)
+            if (m_ddBGRoundStencil != null)
             {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amxfg);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddBGRoundStencil);
             }
         }
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Update status. This prevents trying to use the rendering engine from main thread.
-            lock (amxbh)
+            lock (m_renderingStateLock)
             {
                 // Only the amygd state is moved to amyga; any other state is left as it is.
                 if (amxbg == LightningChart.dcndy.amygd)
@@ -189,11 +189,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // With raise-after-draw enabled, the event is only queued, under a lock on the queue.
             // True is returned although no handler has run yet.
-            if (m_chartOptions != null && m_chartOptions.m_bRaiseEventsAfterDraw && amwzm != null)
+            if (m_chartOptions != null && m_chartOptions.m_bRaiseEventsAfterDraw && m_qDelegateEventsAfterDraw != null)
             {
-                lock (amwzm)
+                lock (m_qDelegateEventsAfterDraw)
                 {
-                    amwzm.Enqueue(new global::taspt(eventDelegate, arguments));
+                    m_qDelegateEventsAfterDraw.Enqueue(new global::taspt(eventDelegate, arguments));
                 }
                 return true;
             }
@@ -295,19 +295,19 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void RenderWatermark(string customText, bool boldMainText)
         {
-            if (amxao == null)
+            if (_trialTimeAllmostOverNag == null)
             {
                 // customText and boldMainText take effect only when the watermark is first
                 // created. Later calls reuse the cached object with its original text.
-                amxao = new global::tassa(this, customText, boldMainText);
+                _trialTimeAllmostOverNag = new global::tassa(this, customText, boldMainText);
             }
             // The watermark's center sits half its size plus 10 in from the right and bottom
             // margins. Example: amwza 800, right margin 20, width 100 gives 800 - 20 - 50 - 10 =
             // 720 before PxToDip and the DPI factor.
-            amxao.andmj.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(m_iClientSizeW - m_activeView.m_iMarginRight - amxao.andmj.m_size.m_dWidth / 2.0 - 10.0, true);
-            amxao.andmj.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(m_iClientSizeH - m_activeView.m_iMarginBottom - amxao.andmj.m_size.m_dHeight / 2.0 - 10.0, true);
+            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(m_iClientSizeW - m_activeView.m_iMarginRight - _trialTimeAllmostOverNag.andmj.m_size.m_dWidth / 2.0 - 10.0, true);
+            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(m_iClientSizeH - m_activeView.m_iMarginBottom - _trialTimeAllmostOverNag.andmj.m_size.m_dHeight / 2.0 - 10.0, true);
 
-            amxww(amxao.andmj);
+            amxww(_trialTimeAllmostOverNag.andmj);
         }
 
         /// <summary>
@@ -345,10 +345,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             RenderDeviceInfo displayAdapterInfo = GetRenderDeviceInfo();
             // The result has the form "description - engine - feature level" and is shown first in
             // the debug status line.
-            amxax = displayAdapterInfo.Description + " - " + displayAdapterInfo.EngineName + " - " + displayAdapterInfo.RenderDeviceFeatureLevel.ToString();
+            m_strRenderType = displayAdapterInfo.Description + " - " + displayAdapterInfo.EngineName + " - " + displayAdapterInfo.RenderDeviceFeatureLevel.ToString();
             if (!displayAdapterInfo.D2Dv11Supported)
             {
-                amxax += " (2D Canvas lacks DirectX 11 support).";
+                m_strRenderType += " (2D Canvas lacks DirectX 11 support).";
             }
         }
 
@@ -358,21 +358,21 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // The text is reset only when options exist; with m_chartOptions null, the
                 // previous hint text is kept.
-                amxau = "";
+                m_strHint = "";
                 if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && amxpv()))
                 {
                     if (m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar)
                     {
                         if (m_viewPolar == null)
                         {
-                            amxau = "ViewPolar has not been created using public API.";
+                            m_strHint = "ViewPolar has not been created using public API.";
                         }
                         else
                         {
                             ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolarLocal = m_activeView as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
                             if ((viewPolarLocal.m_listAxesPolar != null ? viewPolarLocal.m_listAxesPolar.Count : 0) == 0)
                             {
-                                amxau = "ViewPolar has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, AxesPolar and Series Public classes.";
+                                m_strHint = "ViewPolar has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, AxesPolar and Series Public classes.";
                             }
                         }
                     }
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (m_viewXY == null)
                         {
-                            amxau = "ViewXY has not been created using public API.";
+                            m_strHint = "ViewXY has not been created using public API.";
                         }
                         else
                         {
@@ -394,12 +394,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // kind.
                                 if (bXaxesUndefined && bYaxesUndefined)
                                 {
-                                    amxau = "ViewXY has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, Axes and Series Public classes.";
+                                    m_strHint = "ViewXY has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, Axes and Series Public classes.";
                                 }
                                 else
                                 {
                                     string missing = bXaxesUndefined ? "X" : "Y";
-                                    amxau = "ViewXY has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, Axes and Series Public classes. \r\nView has no ( " + missing + " ) Axes defined. You shoud add one using\r\nChartXY.View" + missing + ".Axes.Add() metod.";
+                                    m_strHint = "ViewXY has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, Axes and Series Public classes. \r\nView has no ( " + missing + " ) Axes defined. You shoud add one using\r\nChartXY.View" + missing + ".Axes.Add() metod.";
                                 }
                             }
                         }
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void RenderHintText()
         {
-            if (amxdj == null || amxdj.Status == 0)
+            if (m_license == null || m_license.Status == 0)
             {
                 return;
             }
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The hint text is rebuilt every frame, so changes to axes or options show without a
             // separate update.
             UpdateHintText();
-            if (string.IsNullOrEmpty(amxau))
+            if (string.IsNullOrEmpty(m_strHint))
             {
                 return;
             }
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its height. Without a logo it sits at the canvas center.
                 location = new PointFloat((float)amxac.andmj.m_pnLocation.m_dX, (float)(amxac.andmj.m_pnLocation.m_dY + (amxac.andmj.Size.Height / 2.0)));
             }
-            m_rd.DrawString(amxau, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
+            m_rd.DrawString(m_strHint, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         private void RenderDebugData()
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     text5 += " CustomText=";
                 }
                 text5 += "\t";
-                s = amxax + text + str3 + str4 + str6 + text5 + text2 + str + str2 + arg2 + text2 + text3 + text4 + "\t" + str5 + text2 + m_activeView.m_DebugString;
+                s = m_strRenderType + text + str3 + str4 + str6 + text5 + text2 + str + str2 + arg2 + text2 + text3 + text4 + "\t" + str5 + text2 + m_activeView.m_DebugString;
             }
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
@@ -587,15 +587,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void PaintWatermark(string customText, bool boldMainText)
         {
-            if (amxao == null)
+            if (_trialTimeAllmostOverNag == null)
             {
-                amxao = new global::tassa(this, customText, boldMainText);
+                _trialTimeAllmostOverNag = new global::tassa(this, customText, boldMainText);
             }
             // Unlike RenderWatermark, this centers the watermark. It shares the cached amxao, so
             // its text comes from whichever call created it first.
-            amxao.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxao.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amyds(amxao.andmj);
+            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            amyds(_trialTimeAllmostOverNag.andmj);
         }
 
         /// <summary>
@@ -646,19 +646,19 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="an">Annotation.</param>
         private void DrawAnnotation(AnnotationBase an, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> grouping)
         {
-            global::ElvaRo.RenderingEngine.DrawData aSeg = an.anfqm;
-            global::ElvaRo.RenderingEngine.DrawData bSeg = an.anfqo;
-            global::ElvaRo.RenderingEngine.DrawData borderPath = an.ancvg;
-            global::ElvaRo.RenderingEngine.DrawData roundedFillPath = an.anfqq;
-            global::ElvaRo.RenderingEngine.DrawData fillPath = an.ancve;
-            global::ElvaRo.RenderingEngine.DrawData startDragPath = an.anfra;
-            global::ElvaRo.RenderingEngine.DrawData bodyDragPath = an.anfqw;
-            global::ElvaRo.RenderingEngine.DrawData endDragPath = an.anfqy;
-            global::ElvaRo.RenderingEngine.DrawData[] handlePaths = an.anfqu;
-            PointFloat lPosition = an.anfsk;
-            SizeFloat anSize = an.anfsm;
-            PointFloat arrowStartCoord = an.anfrz;
-            PointFloat arrowEndCoord = an.anfsb;
+            global::ElvaRo.RenderingEngine.DrawData aSeg = an.m_ddArrowBeginTip0;
+            global::ElvaRo.RenderingEngine.DrawData bSeg = an.m_ddArrowEndTip0;
+            global::ElvaRo.RenderingEngine.DrawData borderPath = an.m_ddBorder0;
+            global::ElvaRo.RenderingEngine.DrawData roundedFillPath = an.m_ddBorderFill0;
+            global::ElvaRo.RenderingEngine.DrawData fillPath = an.m_ddFillStencil0;
+            global::ElvaRo.RenderingEngine.DrawData startDragPath = an.m_ddSelectedStateTargetNib0;
+            global::ElvaRo.RenderingEngine.DrawData bodyDragPath = an.m_ddSelectedStateRotationNib0;
+            global::ElvaRo.RenderingEngine.DrawData endDragPath = an.m_ddSelectedStateAnchorNib0;
+            global::ElvaRo.RenderingEngine.DrawData[] handlePaths = an.m_aSelectedStateResizeNibsDD0;
+            PointFloat lPosition = an.m_pnRenderLocationCoord0;
+            SizeFloat anSize = an.m_renderFillSize0;
+            PointFloat arrowStartCoord = an.m_pnTextLocation0;
+            PointFloat arrowEndCoord = an.m_pnTextAnchor0;
 
             // The Arrow style never gets a border or a shadow here.
             bool renderBorders = borderPath != null && an.m_bBorderVisible && an.m_style != AnnotationStyle.Arrow;
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool renderFills = fillPath != null && an.anfuo();
 
             // Shadow.
-            var shadowA = an.anfqs;
+            var shadowA = an.m_ddShadowFillStencil0;
             // Parts are drawn in this order: shadow, outline, fill with highlight, border, text,
             // drag highlights. Each later part lands on top of the earlier ones.
             if (an.m_shadow.m_bVisible && shadowA != null && an.m_style != AnnotationStyle.Arrow)
@@ -689,10 +689,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.EnableAntiAlias(true);
                 }
 
-                m_rd.ClearStencil(amxbo, 0);
+                m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(shadowA);
 
-                amxwq(bounds, an.anfso, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                amxwq(bounds, an.anfso, f, false, RectangleRD.Empty, an.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
 
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 f.Dispose();
             }
 
-            global::ElvaRo.RenderingEngine.DrawData outlineA = an.anfqk;
+            global::ElvaRo.RenderingEngine.DrawData outlineA = an.m_ddArrowLineDrawData0;
             if (outlineA != null && an.anfun())
             {
                 bool forceAntialias = an.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
@@ -714,8 +714,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the same flag, so both conditions must stay identical.
                 if (renderFills)
                 {
-                    m_rd.ClearStencil(amxbo, 0);
-                    m_rd.DrawDataAsStencil(amxfv);
+                    m_rd.ClearStencil(m_colorStencilClear, 0);
+                    m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                     m_rd.ClearDataFromStencil(fillPath);
                 }
 
@@ -745,11 +745,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Anti-aliasing is forced on when the border is hidden, its anti-aliasing is not
                 // Normal, or the fill bitmap is smoothed.
-                if (!an.m_bBorderVisible || an.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || an.m_fill.m_bitmapSmoothingFilter != 0)
+                if (!an.m_bBorderVisible || an.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || an.m_drawData.m_bitmapSmoothingFilter != 0)
                 {
                     m_rd.EnableAntiAlias(true);
                 }
-                m_rd.ClearStencil(amxbo, 0);
+                m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(fillPath);
                 if (roundedFillPath != null)
                 {
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // It is switched off again before the fill is drawn, unless borders render and
                 // bitmap smoothing is set.
-                if (!renderBorders || an.m_fill.m_bitmapSmoothingFilter == 0)
+                if (!renderBorders || an.m_drawData.m_bitmapSmoothingFilter == 0)
                 {
                     m_rd.EnableAntiAlias(false);
                 }
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lPosition.X - anSize.Width / 2f,
                     lPosition.Y - anSize.Height / 2f,
                     anSize.Width, anSize.Height);
-                amxwq(bounds, an.anfso, an.m_fill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                amxwq(bounds, an.anfso, an.m_drawData, false, RectangleRD.Empty, an.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 #region Draw highlight fill
 
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                         highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                        amxwq(bounds, an.anfso, highlightFill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f,
+                        amxwq(bounds, an.anfso, highlightFill, false, RectangleRD.Empty, an.m_Angle, BorderType.None, 0f,
                              ColorRD.Transparent, ColorRD.Transparent, true);
 
                         highlightFill.Dispose();
@@ -827,20 +827,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            if (an.m_font.m_bVisible)
+            if (an.m_textStyle.m_bVisible)
             {
                 // anfsv is cleared first so items from an earlier frame are not drawn or grouped
                 // again. grouping must be non-null whenever m_bLayerGrouping is set.
-                an.anfsv.Clear();
+                an.m_listBatchTexts.Clear();
                 amxzd(an, arrowStartCoord, arrowEndCoord);
                 if (an.m_bLayerGrouping)
                 {
-                    grouping.AddRange(an.anfsv);
+                    grouping.AddRange(an.m_listBatchTexts);
                 }
             }
 
             // Annotation object drag'n'drop highlight.
-            if (an.m_bSelected || an.anfro != 0)
+            if (an.m_bSelected || an.m_eMouseOverState != 0)
             {
                 // Anti-aliasing stays on for all drag highlights, drawn at transparency 50.0, and
                 // is reset afterwards.
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (parc2 != null)
                 {
-                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.ClearStencil(m_colorStencilClear, 0);
                     m_rd.DrawDataAsStencil(parc);
                     m_rd.ClearDataFromStencil(parc2);
                 }
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                m_rd.ClearStencil(amxbo, 0);
+                m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(parc);
 
                 if (parc2 != null)
@@ -889,11 +889,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Layer 0 uses anfsf; any other layer number uses anfsg.
                 if (layerNumber == 0)
                 {
-                    rectF = an.anfsf;
+                    rectF = an.m_rectBorder0;
                 }
                 else
                 {
-                    rectF = an.anfsg;
+                    rectF = an.m_rectBorder1;
                 }
                 // m_fillBorder's color is overwritten with the border line color on every call.
                 an.m_fillBorder.m_color = an.m_lineStyleBorder.m_color;
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (parc != null)
             {
                 global::ElvaRo.RenderingEngine.DrawData prarc = null;
-                if (an.anfrk == AnnotationBase.iidxb.anfwr || an.anfro == AnnotationBase.MouseOverState.anfww)
+                if (an.m_eSelectedState == AnnotationBase.iidxb.anfwr || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfww)
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
-                    if (an.anfrk == AnnotationBase.iidxb.anfwq || (an.anfrm == num && an.anfro == AnnotationBase.MouseOverState.anfwv))
+                    if (an.m_eSelectedState == AnnotationBase.iidxb.anfwq || (an.anfrm == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwv))
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the body path, except that parc is never cleared here.
-            if (an.anfrk == AnnotationBase.iidxb.anfws || an.anfro == AnnotationBase.MouseOverState.anfwx)
+            if (an.m_eSelectedState == AnnotationBase.iidxb.anfws || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwx)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the start marker: the highlighted copy is released and parc is kept.
-            if (an.anfrk == AnnotationBase.iidxb.anfwp || an.anfro == AnnotationBase.MouseOverState.anfwu)
+            if (an.m_eSelectedState == AnnotationBase.iidxb.anfwp || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwu)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
@@ -1051,8 +1051,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Order matters: state is reset, then margins and axis title distances of the active
             // view are restored, and only then amxnr applies the original size to that layout.
-            amxeq = null;
-            amwye = true;
+            m_changedSizeCaptureRestoreValues = null;
+            m_bUpdateAutomaticMargins = true;
             amxjz();
             BeginUpdateInternal();
             amxno(updateType);
@@ -1092,13 +1092,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Debugger.Break();
                     break;
             }
-            amxbk = false;
+            m_bExporting = false;
             amxnr(width, height, false);
             EndUpdateInternal(true);
             // The timer restarts only when requested and when one exists.
-            if (restartTimer && amwxx != null)
+            if (restartTimer && m_tDrawTimer != null)
             {
-                amwxx.Start();
+                m_tDrawTimer.Start();
             }
         }
 

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // condition.
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
+                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
             }
             List<SurfaceSeries3DBase> all3DSurfaceSeries = m_view3D.GetAll3DSurfaceSeries();
             List<SeriesBase3D> all3DSeries = m_view3D.GetAll3DSeries();
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (all3DSeries.Count > 0)
             {
                 // Runs once per frame, before any entry is positioned.
-                amxma(m_legendBox3D, legendState.amvmf, legendState.amzlc, legendState.amzld, legendState.amzle, legendState.amzlf, false);
+                MakeLegendBox(m_legendBox3D, legendState.amvmf, legendState.amzlc, legendState.amzld, legendState.amzle, legendState.amzlf, false);
                 int iSeries = 0;
                 List<BoxData> listBoxData = new List<BoxData>();
                 List<SeriesBase3D> listLegendBoxSeries = new List<SeriesBase3D>();
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 object currentSeries = listLegendBoxSeries[iSeries];
 
-                                ElvaRo.RenderingDefinitions.ColorRD colorSeriesTitle = m_legendBox3D.amzva;
+                                ElvaRo.RenderingDefinitions.ColorRD colorSeriesTitle = m_legendBox3D.m_colorSeriesTitle;
 
                                 // In row-major layouts, any SeriesBase3D may supply its title
                                 // color through angmx. The column-major branch takes m_title.amvlw
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 bActualSeries = true;
 
-                                ElvaRo.RenderingDefinitions.ColorRD colorSeriesTitle = m_legendBox3D.amzva;
+                                ElvaRo.RenderingDefinitions.ColorRD colorSeriesTitle = m_legendBox3D.m_colorSeriesTitle;
                                 if (m_legendBox3D.m_bUseSeriesTitlesColors)
                                 {
                                     ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D plSeries = listLegendBoxSeries[iSeries] as ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D;
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Flat));
+                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
             }
             // The rectangle is reset to Empty before amwcm(true), so legend clipping state does
             // not carry over into later drawing.
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     RectangleRD oldRect = m_rd.GetClipRect();
                     m_rd.SetClipRect(rect);
-                    m_rd.DrawCheckBox(x, y, iCheckBoxSize, m_legendBox3D.amzve, seriesVisible, m_view3D.m_legendBox3D.amzuy, m_view3D.m_legendBox3D.amzuz);
+                    m_rd.DrawCheckBox(x, y, iCheckBoxSize, m_legendBox3D.amzve, seriesVisible, m_view3D.m_legendBox3D.m_colorCheckBox, m_view3D.m_legendBox3D.m_colorCheckMark);
                     m_rd.SetClipRect(oldRect);
                 }
                 else

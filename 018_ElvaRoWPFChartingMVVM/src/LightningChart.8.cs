@@ -416,7 +416,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     if (this.m_viewPie3D.anbcf())
       this.m_viewPie3D.amwib();
     this.m_viewPie3D.anbcc();
-    int sliceCount = this.m_viewPie3D.anbbq;
+    int sliceCount = this.m_viewPie3D.m_iPieItemCount;
     // Nothing is drawn when there are no slices or the total is zero or negative. This also keeps
     // the angle and percent divisions below from dividing by zero.
     if (sliceCount < 1 || this.m_viewPie3D.anbbr <= 0.0)
@@ -452,8 +452,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry, which is still added for sorting.
         if (listPieItem.anbbh)
           listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.m_fill.anbav(this.m_viewPie3D.m_camera.anbdn);
-        slices.Add(listPieItem.m_fill);
+        listPieItem.m_drawData.anbav(this.m_viewPie3D.m_camera.anbdn);
+        slices.Add(listPieItem.m_drawData);
         num = angle2;
       }
     }
@@ -593,7 +593,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     this.m_rd.EnableAntiAlias(false);
     ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox = this.m_viewPie3D.m_legendBox3DPie;
     legendBox?.SetSubNodeOwners(this.m_viewPie3D);
-    this.amxma(legendBox, layout.amvmf, layout.amzlc, layout.amzld, layout.amzle, layout.amzlf, false);
+    this.MakeLegendBox(legendBox, layout.amvmf, layout.amzlc, layout.amzld, layout.amzle, layout.amzlf, false);
     int num1 = this.m_viewPie3D.m_listPieItems != null ? this.m_viewPie3D.m_listPieItems.Count : 0;
     for (int index1 = 0; index1 < num1; ++index1)
     {
@@ -630,7 +630,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           for (int index4 = 0; index4 < layout.amzli && num2 < legendItems.Count; ++index4)
           {
-            ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.amzva;
+            ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.m_colorSeriesTitle;
             if (legendBox.m_bUseSeriesTitlesColors)
               copyFrom = pieSliceList[index2].m_title.m_color;
             int itemX;
@@ -666,7 +666,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           for (int index4 = 0; index4 < layout.amzlg && num2 < legendItems.Count; ++index4)
           {
-            ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.amzva;
+            ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.m_colorSeriesTitle;
             if (legendBox.m_bUseSeriesTitlesColors)
               copyFrom = pieSliceList[index2].m_title.m_color;
             int itemX;

@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    m_rd.ClearStencil(amxbo, 0);
+                                    m_rd.ClearStencil(m_colorStencilClear, 0);
                                     m_rd.DrawDataAsStencil(sector.m_fillGeometry);
 
                                     // The int casts truncate the bounds to whole pixels toward
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // border is cut to the current graph area.
                                     m_viewPolar.UpdateClipRegion();
                                     RegionD clipRegion = ViewPolar.GetAxisClipRegion(axPolar, true, false);
-                                    m_rd.ClearStencil(amxbo, 0);
+                                    m_rd.ClearStencil(m_colorStencilClear, 0);
                                     m_rd.DrawDataAsStencil(clipRegion);
                                 }
 
@@ -197,9 +197,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // give a threshold of 10/2/-5 + 100 = 99.
                                 bool titleClipped =
                                     (sector.ClipInsideGraph && !axPolar.m_bAmplitudeReversed &&
-                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp, yp), false).ToPointFloat_Internal().GetLength() > 1.0)
+                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp, yp), false).ToPointFloat_Internal().SqSum() > 1.0)
                                     || (sector.ClipInsideGraph && axPolar.m_bAmplitudeReversed &&
-                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp2, yp2), false).ToPointFloat_Internal().GetLength() > 1.0)
+                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp2, yp2), false).ToPointFloat_Internal().SqSum() > 1.0)
                                     || (sector.CenterClipping == CenterClipping.InnerCircle && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude)
                                     || (sector.CenterClipping == CenterClipping.InnerCircle && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude)
                                     || (sector.CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < (axPolar.m_dCenterOffset / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
@@ -333,15 +333,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 double pRadians, rgAngleRange;
                 axPolar.GetAngleInterval(out pRadians, out rgAngleRange);
                 float newX, newY;
-                axPolar.ValueToCoord(Extensions.Extensions.RadToDeg(x.m_dAngle), x.m_dAmplitude, pRadians, rgAngleRange, out newX, out newY, false);
+                axPolar.ValueToCoord(Extensions.Extensions.RadToDeg(x.m_Angle), x.m_dAmplitude, pRadians, rgAngleRange, out newX, out newY, false);
                 newbie.X = newX;
                 newbie.Y = newY;
-                PointFloat interim = newbie + x.m_offset.ToPointFloat_Internal();
+                PointFloat interim = newbie + x.m_offset.ToPointFloat();
 
                 if (x.ClipInsideGraph)
                 {
                     var p = axPolar.m_ViewBase.CoordsToUCValue(interim, false);
-                    if (p.ToPointFloat_Internal().GetLength() > 1.0)
+                    if (p.ToPointFloat_Internal().SqSum() > 1.0)
                     {
                         // Any early return leaves the hot spot from the previous draw in place.
                         return;
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ann.UpdateByView(m_viewPolar);
                 }
 
-                if (ann.m_bVisible && ann.m_axisPolar != null)
+                if (ann.Visible && ann.m_axisPolar != null)
                 {
                     RenderAnnotations(ann, ref vertexBuffers);
                 }

@@ -68,17 +68,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 var theirSampleHeight = m_iClientSizeH;
                 int destSamplext = m_rd.GetRenderTarget();
                 //Don't try to release textures if they are retained
-                if (0 <= amwzw && (!m_rd.TextureSizeMatch(amwzw, theirSampleWidth, theirSampleHeight)))
+                if (0 <= m_renderTargetTextureEnhancedAA && (!m_rd.TextureSizeMatch(m_renderTargetTextureEnhancedAA, theirSampleWidth, theirSampleHeight)))
                 {
-                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref amwzw);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref m_renderTargetTextureEnhancedAA);
                 }
                 // A negative amwzw means no sample texture is held, so one is created at the
                 // current sample size.
-                if (amwzw < 0)
+                if (m_renderTargetTextureEnhancedAA < 0)
                 {
-                    amwzw = m_rd.CreateRenderTargetTexture(theirSampleWidth, theirSampleHeight);
+                    m_renderTargetTextureEnhancedAA = m_rd.CreateRenderTargetTexture(theirSampleWidth, theirSampleHeight);
                 }
-                m_rd.SetRenderTarget(0, ref amwzw, false);
+                m_rd.SetRenderTarget(0, ref m_renderTargetTextureEnhancedAA, false);
                 if (m_viewXY.m_fillGraph != null)
                 {
                     // Alpha 0 keeps the fill color's channels but clears the sample texture to
@@ -116,8 +116,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.CurrentEffectBeginPass(0);
                 // When amxck is 9 the sample texture is drawn one pixel smaller in each dimension;
                 // otherwise it is drawn at full sample size.
-                if (amxck == 9) { m_rd.DrawTexture(amwzw, 0, 0, (int)(theirSampleWidth - 1), (int)(theirSampleHeight - 1)); }
-                else { m_rd.DrawTexture(amwzw, 0, 0, (int)theirSampleWidth, (int)theirSampleHeight); }
+                if (m_iRenderEngine == 9) { m_rd.DrawTexture(m_renderTargetTextureEnhancedAA, 0, 0, (int)(theirSampleWidth - 1), (int)(theirSampleHeight - 1)); }
+                else { m_rd.DrawTexture(m_renderTargetTextureEnhancedAA, 0, 0, (int)theirSampleWidth, (int)theirSampleHeight); }
                 m_rd.CurrentEffectEndPass();
                 m_rd.CurrentEffectEnd();
                 m_rd.SetClipRect(rectForClip);
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (count == 0) return;
             for (int i = 0; i < count; i++)
             {
-                amxyh(seriesList[i], segmentIndex, destWidth, destHeight, offset, graphIndex);
+                mDrawSeriesHighLowMinMax(seriesList[i], segmentIndex, destWidth, destHeight, offset, graphIndex);
 
             }
 
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yAxis = m_viewXY.m_listYAxes[series.m_iAssignYAxisIndex];
                         }
 
-                        if (series.m_axisX != null && !series.ancsv)
+                        if (series.m_axisX != null && !series.m_bCancelRendering)
                         {
                             // bPaletteExist is recomputed for each series here, so from this point
                             // it describes only the current series. The angam calls further down
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         //Find out which axis segment this stack segment is in
                                         if (stackSegment.amzoc >= 0)
                                         {
-                                            float gap = (float)(axisX.anfio[stackSegment.amzoc].m_dGap);
+                                            float gap = (float)(axisX.m_listScaleBreaks[stackSegment.amzoc].m_dGap);
                                             rdClipRect.Width += gap;
                                             if (axisX.m_bReversed)
                                             {
@@ -393,8 +393,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Render series component
                             if (series.m_aClipAreas != null)
                             {
-                                m_rd.ClearStencil(amxbo, 0);
-                                m_rd.DrawDataAsStencil(amxfv);
+                                m_rd.ClearStencil(m_colorStencilClear, 0);
+                                m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                                 global::ElvaRo.RenderingEngine.DrawData im = amxvi(series, destWidth, destHeight, y, height);
                                 m_rd.ClearDataFromStencil(im);
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref im);
@@ -495,13 +495,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             rdYAxe = RectangleRD.Intersect(axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside);
                                         }
 
-                                        series.ancti = new PointFloat(rdYAxe.X, rdYAxe.Y);
+                                        series.m_pointTextureTopLeft = new PointFloat(rdYAxe.X, rdYAxe.Y);
 
                                         amxbd = !m_rd.IsTextureDisposed(series.ancth);
                                         // When amxck is 9 the rectangle is used as is; otherwise
                                         // each dimension grows by one pixel after truncation. For
                                         // example a width of 400.6 becomes 401.
-                                        if (amxck == 9) { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width, (int)rdYAxe.Height); }
+                                        if (m_iRenderEngine == 9) { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width, (int)rdYAxe.Height); }
                                         else { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width + 1, (int)rdYAxe.Height + 1); }
                                     }
                                     else

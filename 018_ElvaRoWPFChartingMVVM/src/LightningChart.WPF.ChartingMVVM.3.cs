@@ -6,28 +6,28 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 	{
 		if (m_viewXY == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (m_rdGDI == null || (object)m_rdGDI.m_graphics == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (m_viewXY.m_listXAxes == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (m_viewXY.m_listYAxes == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		Maps.Map map = m_viewXY.m_map;
 		if (map == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off)
@@ -37,28 +37,28 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		bool mapsRefreshed = false;
 		if (map.m_aLayers == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			mapsRefreshed = true;
 			amxvw();
 		}
 		if (map.m_aLayers == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (map.m_axisX == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (map.m_axisY == null)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			return;
 		}
 		if (!mapsRefreshed)
 		{
-			amxfm = true;
+			m_bMapDataDirty = true;
 			amxvw();
 		}
 		int m_iRenderIntensitySeriesBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
@@ -78,7 +78,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_iResizeHeight = m_iClientSizeH;
 			m_viewXY.m_drawRoundGraphRect = m_viewXY.anabg();
 			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
-			amxfm = true;
+			m_bMapDataDirty = true;
 			amxvw();
 			m_iClientSizeW = savedWidth;
 			m_iClientSizeH = savedHeight;
@@ -109,7 +109,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 						axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
 						m_rdGDI.SetClipRect(axis.mudcp);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
-						m_rdGDI.SetClipRect(amxhk);
+						m_rdGDI.SetClipRect(GDIRectFEmpty);
 						continue;
 					}
 					// This is where the current sweep begins. With the numbers above it is 95 -
@@ -126,7 +126,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 						axis.mudcp.Y = 0f;
 						axis.mudcp.Height = m_iClientSizeH;
 						axis.mudcp.Width = m_iClientSizeW - axis.mudcp.X;
-						m_rdGDI.SetClipRect(amxhk);
+						m_rdGDI.SetClipRect(GDIRectFEmpty);
 					}
 					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.m_drawRoundGraphRectInside;
 					axis.mudcq.X = graphArea.X;
@@ -149,7 +149,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 						// older region.
 						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
 						axis.mudcq.Height = m_iClientSizeH;
-						m_rdGDI.SetClipRect(amxhk);
+						m_rdGDI.SetClipRect(GDIRectFEmpty);
 					}
 				}
 				else
@@ -157,14 +157,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
 					m_rdGDI.SetClipRect(axis.mudcp);
 					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
-					m_rdGDI.SetClipRect(amxhk);
+					m_rdGDI.SetClipRect(GDIRectFEmpty);
 				}
 			}
 		}
 		if (renderMap)
 		{
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-			amxfm = true;
+			m_bMapDataDirty = true;
 			amxvw();
 			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.m_aLayers.Length - 1);
 		}
@@ -192,22 +192,22 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 	{
 		if (m_title != null && m_title.m_bVisible)
 		{
-			m_rdGDI.SetClipRect(amxhk);
+			m_rdGDI.SetClipRect(GDIRectFEmpty);
 			// This copy of amxab is taken before drawing and put back as amxab at the end.
 			tasqb nextPlacement = new tasqb();
-			if (amxab == null)
+			if (m_titlePosition == null)
 			{
-				amxab = amydu(view);
+				m_titlePosition = amydu(view);
 			}
-			nextPlacement.amwkk = new RenderingDefinitions.PointFloat(amxab.amwkk.X, amxab.amwkk.Y);
-			nextPlacement.amzkf = amxab.amzkf;
-			nextPlacement.amzke = amxab.amzke;
+			nextPlacement.amwkk = new RenderingDefinitions.PointFloat(m_titlePosition.amwkk.X, m_titlePosition.amwkk.Y);
+			nextPlacement.amzkf = m_titlePosition.amzkf;
+			nextPlacement.amzke = m_titlePosition.amzke;
 			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.m_font, m_title.m_font.Size * 0.9f);
 			// amvlr is temporarily set to the measured text size and restored after drawing.
 			RenderingDefinitions.RectangleRD savedRect = m_title.m_rectTextMeasured;
 			m_title.m_rectTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
-			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.m_rectTextMeasured.Width / 2f, center.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
@@ -216,7 +216,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			textItems.Add(titleText);
 			m_rdGDI.DrawTexts(textItems);
 			m_title.m_rectTextMeasured = savedRect;
-			amxab = nextPlacement;
+			m_titlePosition = nextPlacement;
 		}
 	}
 }

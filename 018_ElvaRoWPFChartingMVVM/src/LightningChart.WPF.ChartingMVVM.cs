@@ -39,9 +39,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		// The placement is cached in amxab. It is recomputed only when none exists or when this
 		// title equals view.anaby.amuyx.
-		if (amxab == null || (view != null && m_title == view.m_mousedObject.Item))
+		if (m_titlePosition == null || (view != null && m_title == view.m_mousedObject.Item))
 		{
-			amxab = CalculateTitlePlacement(view, amxcp);
+			m_titlePosition = CalculateTitlePlacement(view, amxcp);
 		}
 		List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.m_font;
@@ -50,7 +50,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			m_title.m_rectTextMeasured = amxcp(m_title.m_strTitleText, font);
 		}
-		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 		PointFloat point = amxqe(titleItem, amxcp);
 		RectangleRD titleRect = new RectangleRD(point.X - m_title.m_rectTextMeasured.Width / 2f, point.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
@@ -83,8 +83,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (axisX != null && axisY != null)
 			{
 				// The centre is the placement point plus half the rounded size.
-				axisX.muddw((int)(amxab.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
-				axisY.CoordToValueNonDPI(amxab.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
+				axisX.muddw((int)(m_titlePosition.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
+				axisY.CoordToValueNonDPI(m_titlePosition.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
 				m_title.m_pointMouseMoveValuePosition = new PointDouble2D(x, y);
 			}
 		}
@@ -125,11 +125,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.m_listItems.Count)
 		{
 			// amwyn is switched to amwkn only while locations are computed, then restored.
-			ElvaRo.Common.InternalEnums.Destination previousState = amwyn;
-			amwyn = ElvaRo.Common.InternalEnums.Destination.Form;
+			ElvaRo.Common.InternalEnums.Destination previousState = m_destinationGDI;
+			m_destinationGDI = ElvaRo.Common.InternalEnums.Destination.Form;
 			m_viewXY.m_autoLabelLocator.m_bXAxisScrolling = xAxisScrolling;
 			m_viewXY.m_autoLabelLocator.CalculateLocations();
-			amwyn = previousState;
+			m_destinationGDI = previousState;
 			// The clip is limited to analy while anafn runs, then restored.
 			RectangleRD previousClip = m_rd.GetClipRect();
 			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);

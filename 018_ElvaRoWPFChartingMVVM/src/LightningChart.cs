@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       LightningChart.LC_NAME = "LightningChartV11_WPF_MVVM";
       LightningChart.m_KeyDebugZoom = WpfAPI.Keys.F20;
       LightningChart.m_iEngineInitFailCountLimit = 10;
-      LightningChart.amwxv = "{c51ee76b-aa81-4b32-a2bb-4cc48bf62d91}";
+      LightningChart.m_strEngineErrorMsg = "{c51ee76b-aa81-4b32-a2bb-4cc48bf62d91}";
       LightningChart.amwxw = "{2825d85d-b13a-41a5-bfd6-cb9d39b49caa}";
       LightningChart.amwxy = IntPtr.Zero;
       LightningChart.ColorSpectrumArray = new ColorRD[5]
@@ -73,9 +73,9 @@ namespace ElvaRo.WPF.ChartingMVVM
       LightningChart.amxbz = 1f;
       LightningChart.amxct = 800;
       LightningChart.amxcu = SilentMode.UseSilentMode;
-      LightningChart.amxcw = 0;
-      LightningChart.amxcx = 0;
-      LightningChart.amxcy = 0;
+      LightningChart.m_iCreatedChartsCount = 0;
+      LightningChart.m_iDisposedChartsCount = 0;
+      LightningChart.m_iTotalChartCount = 0;
       LightningChart.amxcz = 0;
       LightningChart.amxda = 0;
       LightningChart.amxef = 4000;

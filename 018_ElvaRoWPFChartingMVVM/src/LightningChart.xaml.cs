@@ -212,7 +212,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 continue;
             }
 
-            if (amxfm)
+            if (m_bMapDataDirty)
             {
                 ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref mapBackground.m_texture);
             }
@@ -272,7 +272,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
         // The fill block also runs for the region under the mouse (map.andth) when the fill is
         // hidden, so the highlight can still be painted.
-        if ((fillVisible || (map.andth != null && region == map.andth)) && region.m_ddDrawDataAreaCombined != null)
+        if ((fillVisible || (map.m_mouseOverMapItem != null && region == map.m_mouseOverMapItem)) && region.m_ddDrawDataAreaCombined != null)
         {
             ElvaRo.WPF.ChartingMVVM.Fill fill = null;
             bool b_bAntialiasFill = false;
@@ -293,7 +293,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
 
             m_rd.EnableAntiAlias(b_bAntialiasFill);
-            m_rd.ClearStencil(amxbo, 0);
+            m_rd.ClearStencil(m_colorStencilClear, 0);
             region.m_ddDrawDataAreaCombined.MarkVertexDataDirty();
             m_rd.DrawDataAsStencil(region.m_ddDrawDataAreaCombined);
             // andzl flags which entries of andzk are passed to amwcp. Both arrays are read with
@@ -315,35 +315,35 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             m_rd.EnableAntiAlias(b_bAntialiasFill);
             // The highlight fill's colour and gradient are saved before the gradient is forced to
             // solid.
-            ElvaRo.RenderingDefinitions.ColorRD m_color = amwyt.m_color;
-            GradientFill m_enumGradientFillType = amwyt.m_enumGradientFillType;
-            amwyt.m_enumGradientFillType = GradientFill.Solid;
+            ElvaRo.RenderingDefinitions.ColorRD m_color = m_fillBlinkOnMap.m_color;
+            GradientFill m_enumGradientFillType = m_fillBlinkOnMap.m_enumGradientFillType;
+            m_fillBlinkOnMap.m_enumGradientFillType = GradientFill.Solid;
             if (fillVisible)
             {
                 if (regionLayer.m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
                 {
-                    if (region.m_fillArea.amyxr != null)
+                    if (region.m_fillArea.m_ddFill != null)
                     {
-                        region.m_fillArea.amyxr.MarkVertexDataDirty();
+                        region.m_fillArea.m_ddFill.MarkVertexDataDirty();
                     }
 
-                    if (region.m_fillArea.amyxt != null)
+                    if (region.m_fillArea.m_ddStencil != null)
                     {
-                        region.m_fillArea.amyxt.MarkVertexDataDirty();
+                        region.m_fillArea.m_ddStencil.MarkVertexDataDirty();
                     }
 
                     amxwp(regionRect, region.m_fillArea, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 }
                 else if (regionLayer.m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
                 {
-                    if (fill.amyxr != null)
+                    if (fill.m_ddFill != null)
                     {
-                        fill.amyxr.MarkVertexDataDirty();
+                        fill.m_ddFill.MarkVertexDataDirty();
                     }
 
-                    if (fill.amyxt != null)
+                    if (fill.m_ddStencil != null)
                     {
-                        fill.amyxt.MarkVertexDataDirty();
+                        fill.m_ddStencil.MarkVertexDataDirty();
                     }
 
                     amxwp(regionRect, fill, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -353,32 +353,32 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 // With no regular fill, the highlight colour is drawn at alpha 128 over the bare
                 // region. The original colour and gradient are put back below.
-                amwyt.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, amwyt.m_color);
-                amwyt.m_enumGradientFillType = GradientFill.Solid;
+                m_fillBlinkOnMap.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, m_fillBlinkOnMap.m_color);
+                m_fillBlinkOnMap.m_enumGradientFillType = GradientFill.Solid;
             }
 
-            if (amwyt.amyxr != null)
+            if (m_fillBlinkOnMap.amyxr != null)
             {
-                amwyt.amyxr.MarkVertexDataDirty();
+                m_fillBlinkOnMap.amyxr.MarkVertexDataDirty();
             }
 
-            if (amwyt.amyxt != null)
+            if (m_fillBlinkOnMap.amyxt != null)
             {
-                amwyt.amyxt.MarkVertexDataDirty();
+                m_fillBlinkOnMap.amyxt.MarkVertexDataDirty();
             }
 
             // Drawn only when the caller asks; the call in amxwi passes false.
-            if (map.andth == region && map.m_mouseOverHighLight != 0 && drawHighlight)
+            if (map.m_mouseOverMapItem == region && map.m_mouseOverHighLight != 0 && drawHighlight)
             {
-                amxwp(regionRect, amwyt, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                amxwp(regionRect, m_fillBlinkOnMap, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
             }
 
             // This restore happens before the border step, so the highlight colour read further
             // down is the original, not the alpha-128 one.
             if (!fillVisible)
             {
-                amwyt.m_color = m_color;
-                amwyt.m_enumGradientFillType = m_enumGradientFillType;
+                m_fillBlinkOnMap.m_color = m_color;
+                m_fillBlinkOnMap.m_enumGradientFillType = m_enumGradientFillType;
             }
 
             m_rd.DisableStencil();
@@ -427,9 +427,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // and Other it is the layer's option line colour; otherwise it is the highlight colour.
         // angeh returns the previous colour, which is put back after each draw when it differed,
         // so the line objects keep their own colour.
-        if (map.andth == region && map.m_mouseOverHighLight != 0)
+        if (map.m_mouseOverMapItem == region && map.m_mouseOverHighLight != 0)
         {
-            int num7 = amwyt.m_color.amvqd();
+            int num7 = m_fillBlinkOnMap.m_color.ToArgb();
             if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake)
             {
                 num7 = map.m_lakeOptions.m_lineStyle.m_color.ToArgb();
@@ -494,12 +494,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             m_rd.EnableAntiAlias(b_smooth: true);
         }
 
-        count = amxfn.Count;
+        count = m_listMapItemNames.Count;
         // For non-overlapping labels, the kept set is rebuilt only when amxfm is set. Otherwise
         // the lists cached on the map from an earlier pass are drawn again.
         if (!map.m_bOverlapLabels)
         {
-            if (amxfm)
+            if (m_bMapDataDirty)
             {
                 map.andtl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count);
                 // The capacity allows eight amzru items per label; the list grows past that if
@@ -513,11 +513,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 // angle, intersects a kept one. The cost grows with the square of the label count.
                 for (int i = 0; i < count; i++)
                 {
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item = amxfn[i];
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item = m_listMapItemNames[i];
                     // amxfn, amxfo, amxfp, amxfr and amxfq are parallel lists read with the same
                     // index.
-                    ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = amxfo[i];
-                    double item2 = amxfp[i];
+                    ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = m_listMapItemNameRectangles[i];
+                    double item2 = m_listMapItemNameRectangleAngles[i];
                     int index = amxfr[i];
                     _ = map.m_aLayers[index];
                     bool flag2 = false;
@@ -540,7 +540,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     map.andtl.Add(item);
                     list.Add(rectangleRD);
                     list2.Add(item2);
-                    map.andtm.AddRange(amxfq[i].amzru(item));
+                    map.andtm.AddRange(m_listMapItemNameShadows[i].amzru(item));
                     num++;
                 }
             }
@@ -563,10 +563,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list3 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count * 8);
             for (int k = 0; k < count; k++)
             {
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item3 = amxfn[k];
-                _ = amxfo[k];
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item3 = m_listMapItemNames[k];
+                _ = m_listMapItemNameRectangles[k];
                 _ = amxfr[k];
-                list3.AddRange(amxfq[k].amzru(item3));
+                list3.AddRange(m_listMapItemNameShadows[k].amzru(item3));
             }
 
             if (0 < list3.Count)
@@ -577,7 +577,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             m_rd.DrawRotatedStringBatch(amxfn, b_Cull: false);
         }
 
-        if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.andth != null)
+        if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.m_mouseOverMapItem != null)
         {
             // Counts frames while a blinking highlight has a target.
             amwyx++;

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	{
 		internal void amxku()
 		{
-			DpiHelper.DpiAware = amxbs;
+			DpiHelper.DpiAware = m_bIsDPIAware;
 			DpiHelper.UpdateDpiFromSystem();
 			amxbu = DpiHelper.DpiXFactor;
 			m_fDPIYCoeff = DpiHelper.DpiYFactor;
@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// nothing is passed on.
 			if (m_rd != null)
 			{
-				m_rd.SetDpiFactor(amxbu, m_fDPIYCoeff, amxbs);
+				m_rd.SetDpiFactor(amxbu, m_fDPIYCoeff, m_bIsDPIAware);
 				return;
 			}
 			amxbt = true;
@@ -31,8 +31,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void amxkv()
 		{
-			m_iClientSizeW = (int)amwzs.Width;
-			m_iClientSizeH = (int)amwzs.Height;
+			m_iClientSizeW = (int)m_rectForVectorPrint.Width;
+			m_iClientSizeH = (int)m_rectForVectorPrint.Height;
 			// amwzb/amwzc take the new size too, so the size-change check in amxkx sees no change
 			// right after this call.
 			m_iResizeWidth = m_iClientSizeW;
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// This is OR-ed in, so a pending amwyd is never cleared here. It turns true when the
 			// size differs from the last recorded size, and then the record is updated.
-			amwyd |= m_iResizeWidth != m_iClientSizeW || m_iResizeHeight != m_iClientSizeH;
+			m_bResizePending |= m_iResizeWidth != m_iClientSizeW || m_iResizeHeight != m_iClientSizeH;
 			m_iResizeWidth = m_iClientSizeW;
 			m_iResizeHeight = m_iClientSizeH;
 			m_viewXY.m_iMarginLeft = (int)amwyw.Left;
@@ -102,11 +102,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// overload is used.
 					if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
 					{
-						m_rd.MakeRectangle(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(rect, angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
 					}
 					else
 					{
-						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
 					}
 				}
 				else
@@ -118,19 +118,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// the +1 absorbs rounding. For example, 100x60 becomes about 142.4x85.9.
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.amyxt);
+						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.m_ddStencil);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
 					}
 				}
 				// Masked drawing starts here and is closed by amwbl at the end. Both steps run
 				// only when useMask is true.
-				m_rd.ClearStencil(amxbo, 0);
-				m_rd.DrawDataAsStencil(fill.amyxt);
+				m_rd.ClearStencil(m_colorStencilClear, 0);
+				m_rd.DrawDataAsStencil(fill.m_ddStencil);
 			}
 			float fillWidth = rect.Width;
 			float fillHeight = rect.Height;
@@ -207,11 +207,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
 						// amyxs is passed on both sides of amvlw.
-						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
+						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
+						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else
 					{
@@ -226,29 +226,29 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.amyxr);
+							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.m_ddFill);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
 						}
 					}
 				}
 			}
 			else if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
 			{
-				m_rd.MakeRectangle(rect, angle, fill.m_color, fill.m_color, ref fill.amyxr);
+				m_rd.MakeRectangle(rect, angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
 			}
 			else
 			{
-				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.amyxr);
+				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
 			}
 			// amyxr is drawn whenever it is non-null, including when this call built no geometry.
-			if (fill.amyxr != null)
+			if (fill.m_ddFill != null)
 			{
-				m_rd.DrawWithDrawData(fill.amyxr);
+				m_rd.DrawWithDrawData(fill.m_ddFill);
 			}
 			if (useMask)
 			{
@@ -276,11 +276,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// With a fixed centred origin, only the angle decides the axis-aligned path.
 					if (angle % 90d == 0d)
 					{
-						m_rd.MakeRectangle(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(rect, angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
 					}
 					else
 					{
-						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
 					}
 				}
 				else
@@ -290,17 +290,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.amyxt);
+						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.m_ddStencil);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
 					}
 				}
-				m_rd.ClearStencil(amxbo, 0);
-				m_rd.DrawDataAsStencil(fill.amyxt);
+				m_rd.ClearStencil(m_colorStencilClear, 0);
+				m_rd.DrawDataAsStencil(fill.m_ddStencil);
 			}
 			float sideA = rect.Width;
 			float sideB = rect.Height;
@@ -358,11 +358,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					PointFloat origin = new PointFloat(0.5F, 0.5F);
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
-						m_rd.MakeCylinder(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
+						m_rd.MakeCylinder(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.MakeRectangle(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
+						m_rd.MakeRectangle(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else
 					{
@@ -375,29 +375,29 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.amyxr);
+							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.m_ddFill);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
 						}
 					}
 				}
 			}
 			else if (angle % 90d == 0d)
 			{
-				m_rd.MakeRectangle(rect, angle, fill.m_color, fill.m_color, ref fill.amyxr);
+				m_rd.MakeRectangle(rect, angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
 			}
 			else
 			{
 				PointFloat solidOrigin = new PointFloat(0.5F, 0.5F);
-				m_rd.MakeRectangle(solidOrigin, center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.amyxr);
+				m_rd.MakeRectangle(solidOrigin, center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
 			}
-			if (fill.amyxr != null)
+			if (fill.m_ddFill != null)
 			{
-				m_rd.DrawWithDrawData(fill.amyxr);
+				m_rd.DrawWithDrawData(fill.m_ddFill);
 			}
 			if (useMask)
 			{
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			switch (legendBox.m_position)
 			{
 			case LegendBoxPosition.GraphTopLeft:
-				legendBox.m_layoutResult.m_iX = (int)amxhb + 1;
+				legendBox.m_layoutResult.m_iX = (int)m_fTotalWidthOfYAxesOnLeft + 1;
 				// The box is never placed left of one pixel inside the left margin.
 				if (legendBox.m_layoutResult.m_iX < m_viewXY.m_iMarginLeft + 1)
 				{
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				legendBox.m_layoutResult.m_iY = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.m_layoutResult.Height / 2);
 				break;
 			case LegendBoxPosition.GraphBottomLeft:
-				legendBox.m_layoutResult.m_iX = (int)amxhb + 1;
+				legendBox.m_layoutResult.m_iX = (int)m_fTotalWidthOfYAxesOnLeft + 1;
 				if (legendBox.m_layoutResult.m_iX < m_viewXY.m_iMarginLeft + 1)
 				{
 					legendBox.m_layoutResult.m_iX = m_viewXY.m_iMarginLeft + 1;

@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_renderScheduler = new RenderScheduler();
             // The state is written under the same lock that BeginUpdateChange and EndUpdateChange
             // use.
-            lock (m_objThreadLock)
+            lock (m_renderingStateLock)
             {
                 m_updateState = LightningChart.UpdateState.Idle;
             }
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void OnLVCheckerTick(object sender, EventArgs e)
         {
             // The revalidation flag is set before the full repaint so that the repaint sees it.
-            m_bRevalidate = true;
+            m_bDeviceCreatePending = true;
             FullRepaint();
         }
 
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="hwnd">Parent window.</param>
         public void SetParentWindow(IntPtr hwnd)
         {
-            m_hwndParent = hwnd;
+            m_parentHwnd = hwnd;
         }
 
 
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // called.
             if (Parent == null)
             {
-                return m_hwndParent;
+                return m_parentHwnd;
             }
             else if (Parent is Window)
             {
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewXY.Initialize();
                     m_viewXY.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch
                 {
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPolar.Initialize();
                     m_viewPolar.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewSmith.Initialize();
                     m_viewSmith.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_view3D.Initialize();
                     m_view3D.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPie3D.Initialize();
                     m_viewPie3D.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             finally
             {
-                FreeDrawData(false);
+                FreeAllDrawData(false);
                 EndUpdateChange(true);
             }
         }
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the swap, so the switch leaves it unchanged.
                 var _state = m_updateState;
                 SehDisableRenderTrace(DisplayLockType.Downgrade);
-                FreeDrawData(true);
+                FreeAllDrawData(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
                 UpdateDataBoundaries();
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     SehDisableRenderTrace(DisplayLockType.Downgrade);
-                    FreeDrawData(true);
+                    FreeAllDrawData(true);
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
                     UpdateDataBoundaries();
@@ -1144,7 +1144,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // This counter includes internal brackets (e.g. from SetActiveView) as well as public
             // BeginUpdate calls.
-            return m_iBeginUpdateCount;
+            return m_iBeginEndUpdateCount;
         }
 
         /// <summary>
@@ -1152,7 +1152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public int GetBeginUpdateCountPublic()
         {
-            return m_iBeginUpdateCountPublic;
+            return m_iBeginEndUpdateCountPublic;
         }
 
         /// <summary>
@@ -1160,9 +1160,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public void ResetBeginUpdateCount()
         {
-            lock (m_objThreadLock)
+            lock (m_renderingStateLock)
             {
-                m_iBeginUpdateCount = 0;
+                m_iBeginEndUpdateCount = 0;
             }
         }
 
@@ -1172,7 +1172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public void BeginUpdate()
         {
             BeginUpdateChange();
-            m_iBeginUpdateCountPublic++;
+            m_iBeginEndUpdateCountPublic++;
         }
 
         /// <summary>
@@ -1181,14 +1181,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void BeginUpdateChange()
         {
-            lock (m_objThreadLock)
+            lock (m_renderingStateLock)
             {
                 if (m_updateState == LightningChart.UpdateState.ResumePending)
                 {
                     m_updateState = LightningChart.UpdateState.Updating;
                 }
                 RCandCN_CallEndOrBeginUpdate();
-                m_iBeginUpdateCount++;
+                m_iBeginEndUpdateCount++;
             }
         }
 
@@ -1199,24 +1199,24 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The public counter is decremented before EndUpdateChange because the duration
             // monitor reads it there.
-            m_iBeginUpdateCountPublic--;
+            m_iBeginEndUpdateCountPublic--;
             EndUpdateChange(true);
         }
 
         internal void EndUpdateChange(bool repaint = true)
         {
-            lock (m_objThreadLock)
+            lock (m_renderingStateLock)
             {
                 // The decrement and the state change happen before the mismatch check, so the
                 // counter is already negative when the exception is thrown.
-                m_iBeginUpdateCount--;
+                m_iBeginEndUpdateCount--;
                 if (m_updateState == LightningChart.UpdateState.Updating)
                 {
                     m_updateState = LightningChart.UpdateState.Idle;
                 }
             }
             RCandCN_CallEndOrBeginUpdate();
-            if (m_iBeginUpdateCount < 0)
+            if (m_iBeginEndUpdateCount < 0)
                 throw new ChartException(this, MessageType.BeginUpdateEndUpdateCallCountMismatch, global::EncodedStrings.Get(9488), true);
             // Display resumes only after the last suspend is released and only when the caller
             // asked for a repaint.
@@ -1235,24 +1235,24 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void RCandCN_CallEndOrBeginUpdate()
         {
-            if (this.m_sDurationMonitor == null)
+            if (this.m_swRenderingGap == null)
             {
-                this.m_sDurationMonitor = new System.Diagnostics.Stopwatch();
+                this.m_swRenderingGap = new System.Diagnostics.Stopwatch();
             }
-            if (m_iBeginUpdateCountPublic == 0)
+            if (m_iBeginEndUpdateCountPublic == 0)
             {
-                m_sDurationMonitor.Restart();
-                bCanDevMsgReadyPostToOwner = false;
+                m_swRenderingGap.Restart();
+                m_bIsRenderGapWarningEmitted = false;
             }
             else
             {
-                if (!bCanDevMsgReadyPostToOwner)
+                if (!m_bIsRenderGapWarningEmitted)
                 {
-                    long lDurationInMSec = m_sDurationMonitor.ElapsedMilliseconds;
-                    if (lDurationInMSec > m_lDurationInMSecMax)
+                    long lDurationInMSec = m_swRenderingGap.ElapsedMilliseconds;
+                    if (lDurationInMSec > m_iMaxRenderingGap)
                     {
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(global::EncodedStrings.Get(9588), m_iBeginUpdateCountPublic, lDurationInMSec), null, false, null);
-                        bCanDevMsgReadyPostToOwner = true;
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(global::EncodedStrings.Get(9588), m_iBeginEndUpdateCountPublic, lDurationInMSec), null, false, null);
+                        m_bIsRenderGapWarningEmitted = true;
                     }
                 }
             }

@@ -165,8 +165,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
 
                         // Ensure filled triangles for band strip under transform created
-                        m_rd.ClearStencil(amxbo, 0);
-                        m_rd.DrawDataAsStencil(amxfv);
+                        m_rd.ClearStencil(m_colorStencilClear, 0);
+                        m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                     }
                     else
                     {
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.SetClipRect(tmpRenderRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
-                                    m_rd.ClearStencil(amxbo, 0);
+                                    m_rd.ClearStencil(m_colorStencilClear, 0);
                                     // The temporary transform is built from all bar rects with the
                                     // series border width and disposed after amwcp. Only its
                                     // effect on the renderer is kept.
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.SetClipRect(plottingScreenRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
-                                    m_rd.ClearStencil(amxbo, 0);
+                                    m_rd.ClearStencil(m_colorStencilClear, 0);
                                     TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.SetClipRect(plottingScreenRect);
                             if (usingOnDeviceRenderingPlatform)
                             {
-                                m_rd.ClearStencil(amxbo, 0);
+                                m_rd.ClearStencil(m_colorStencilClear, 0);
                                 TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                 m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                 m_rd.ClearDataFromStencil(info);
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // Plot bar borders
-                        amxze(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.m_colorBorder, usingOnDeviceRenderingPlatform);
+                        DrawRectangleFills(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.m_colorBorder, usingOnDeviceRenderingPlatform);
 
                         // Finish (reset) rendering transform if used:
                         if (usingOnDeviceRenderingPlatform)
@@ -871,8 +871,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
 
                             // Ensure filled triangles for band strip under transform created
-                            m_rd.ClearStencil(amxbo, 0);
-                            m_rd.DrawDataAsStencil(amxfv);
+                            m_rd.ClearStencil(m_colorStencilClear, 0);
+                            m_rd.DrawDataAsStencil(m_ddFillChartStencil);
 
                             m_rd.ClearDataFromStencil(info);
                         }

@@ -17,6 +17,10 @@ namespace ElvaRo.WPF.ChartingMVVM
     [Description("User interaction base class, handles basic user interactions on some chart object.")]
     public class UserInteractiveObject : UserInteractiveObjectInt
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/UserInteractiveObject.cs: fields this class reads and never declared.
+        internal bool m_bMouseOver;
+        internal bool m_bMoveOverTitle;
+        internal bool m_bRefreshDraw = true;
         /// <summary>
         /// These fields are serialized, unlike the interaction state below. m_bUserInteraction is
         /// the value ProcessEvent checks and is kept in step with AllowUserInteraction.

@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (x.Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = x.Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTextStyle;
-                textstyle.LegendBoxXYCategory = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
+                textstyle.m_font = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (textstyle.Parent is Annotations.AnnotationBase)
@@ -422,13 +422,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 DataCursor.ResultTable table = x.Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.ResultTable;
                 // Both table fonts are rebuilt because the table cannot tell which one changed.
-                table.m_titleFont33 = RenderFontHelper.CreateRenderFont(table.m_titleFont);
-                table.m_dataRowFont33 = RenderFontHelper.CreateRenderFont(table.m_dataRowFont);
+                table.m_titleFontShared = RenderFontHelper.CreateRenderFont(table.m_titleFont);
+                table.m_dataRowFontShared = RenderFontHelper.CreateRenderFont(table.m_dataRowFont);
             }
             else if (x.Parent is DataCursor.DataCursor)
             {
                 DataCursor.DataCursor cursor = x.Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor;
-                cursor.m_labelFont33 = RenderFontHelper.CreateRenderFont(cursor.m_labelFont);
+                cursor.m_labelFontShared = RenderFontHelper.CreateRenderFont(cursor.m_labelFont);
             }
         }
 

@@ -4,6 +4,9 @@
 global using ElvaRo.WinForms.Trader;
 global using ElvaRo.WinForms.Trader.Routines;
 global using ElvaRo.WinForms.Trader.DataProviders;
+// The texts that 021's files name as Strings.X are 014's Localization/Strings.cs (the chart's internal
+// Strings would otherwise shadow it).
+global using Strings = ElvaRo.WinForms.Trader.Localization.Strings;
 // 014's TechnicalAnalysisRoutines (linked in) imports the WinForms chart's namespace for MathRoutines;
 // in this assembly it is the WPF chart's MathRoutines, and the namespace stays empty.
 global using MathRoutines = ElvaRo.WPF.Charting.MathRoutines;

@@ -129,10 +129,10 @@ public sealed partial class TradingChart
                 // array the channel keeps its previous state.
                 if (array != null && closeValuesFromOhlcData != null && array.Length == closeValuesFromOhlcData.Length)
                 {
-                    linearRegressionChannel.olskd(array, closeValuesFromOhlcData);
+                    linearRegressionChannel._SampleRelatedUpdate(array, closeValuesFromOhlcData);
                     if (linearRegressionChannel.ShowExtensions)
                     {
-                        linearRegressionChannel.olske(GetXValues().Max());
+                        linearRegressionChannel._ChartWidthBasedUpdate(GetXValues().Max());
                     }
                 }
                 continue;

@@ -8,7 +8,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Trader.DrawingTools;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
 using ElvaRo.WPF.Trader.TradingDataCursors;
-using ElvaRo.WinForms.Trader.Localization;
 
 namespace ElvaRo.WPF.Trader
 {

@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Trader
             BeginUpdate();
 
             // Percentage keeps a linear scale and differs only in the argument passed to
-            // ChangeAxisToNormal.
+            // SetYAxesToPercentage.
             if (axisType == AxisType.Linear)
             {
                 yAxisMain.ScaleType = Charting.ScaleType.Linear;

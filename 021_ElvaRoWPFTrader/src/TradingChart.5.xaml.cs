@@ -219,6 +219,11 @@ namespace ElvaRo.WPF.Trader
             MainGrid = new System.Windows.Controls.Grid { Name = "MainGrid" };
             Content = MainGrid;
 
+            // The chart type menu's styles that ChangeChartTypeInternal looks up with FindResource
+            // (which throws on a missing key), in their plainest form.
+            foreach (string key in new[] { "ChartTypeMenuPrice", "ChartTypeMenuBar", "ChartTypeMenuLine", "ChartTypeMenuMountain" })
+                Resources[key] = new Style(typeof(System.Windows.Controls.Menu));
+
             SettingsGrid = new System.Windows.Controls.Grid { Name = "SettingsGrid" };
             MainGrid.Children.Add(SettingsGrid);
 
@@ -379,7 +384,7 @@ namespace ElvaRo.WPF.Trader
             ChartTypeMenu.Items.Add(ChartTypeItem);
             for (int i = 0; i < 4; i++)
             {
-                MenuItem item = new MenuItem();
+                MenuItem item = new MenuItem { Header = ChartTypeHeaders[i] };
                 item.Click += OnChartTypeSelect;
                 ChartTypeItem.Items.Add(item);
             }
@@ -391,7 +396,7 @@ namespace ElvaRo.WPF.Trader
             SettingsMenu.Items.Add(settingsItem);
             for (int i = 0; i < 18; i++)
             {
-                MenuItem item = new MenuItem();
+                MenuItem item = new MenuItem { Header = AppearanceHeaders[i] };
                 item.Click += OnSelectAppearance;
                 settingsItem.Items.Add(item);
             }
@@ -433,14 +438,14 @@ namespace ElvaRo.WPF.Trader
 
         /// <summary>
         /// Creates one indicator entry under mainIndicatorItem and routes its click to the shared
-        /// IndicatorItem_Click.
+        /// OnAddIndicatorClick.
         /// </summary>
         private MenuItem CreateIndicatorItem(string name)
         {
             // Name must be a valid WPF element name, or setting it throws ArgumentException. The
             // leading underscore keeps names like "_STARC" valid. The shared handler can read Name
             // to see which entry raised the click.
-            MenuItem item = new MenuItem { Name = name };
+            MenuItem item = new MenuItem { Name = name, Header = IndicatorHeaders[name] };
             item.Click += OnAddIndicatorClick;
             // Items appear in the order of the calls, so reordering the calls reorders the menu.
             mainIndicatorItem.Items.Add(item);
@@ -449,26 +454,28 @@ namespace ElvaRo.WPF.Trader
 
         /// <summary>
         /// Creates one drawing tool entry under mainItem and wires it to the shared
-        /// DrawingToolItem_Click.
+        /// miAddDrawingTool.
         /// </summary>
         private MenuItem CreateDrawingToolItem(string name)
         {
             // The same naming rule applies here. "_LinearRegressionD" differs from the indicator
             // "_LinearRegression", so each entry keeps a distinct Name.
-            MenuItem item = new MenuItem { Name = name };
+            MenuItem item = new MenuItem { Name = name, Header = DrawingToolHeaders[name] };
             item.Click += miAddDrawingTool;
             mainItem.Items.Add(item);
             return item;
         }
 
         /// <summary>
-        /// Creates one toggle in TimeRangeBar that is handled by the shared RangeButton_Click.
+        /// Creates one toggle in TimeRangeBar that is handled by the shared buttonRange_Click.
         /// </summary>
         private ToggleButton CreateRangeButton(string name)
         {
             // A ToggleButton stays checked after a click. Whatever keeps only one range active has
             // to happen in the click handler, because nothing here groups the buttons.
-            ToggleButton button = new ToggleButton { Name = name };
+            // The caption is the range in the name ("ButtonRange50Y" shows "50Y"); the time range
+            // button shows the caption of the chosen one.
+            ToggleButton button = new ToggleButton { Name = name, Content = name.Substring("ButtonRange".Length) };
             button.Click += buttonRange_Click;
             // Order of the calls equals order in the bar.
             TimeRangeBar.Children.Add(button);

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using ElvaRo.WPF.Trader.DrawingTools;
 using ElvaRo.WPF.Trader.SpecialCharts;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
-using Strings = ElvaRo.WinForms.Trader.Localization.Strings;
 
 namespace ElvaRo.WPF.Trader
 {
@@ -26,6 +25,10 @@ namespace ElvaRo.WPF.Trader
         /// </summary>
         internal void ShowLicenseError(string message)
         {
+            // Without a licence the constructor creates no annotation (see its comment), and the
+            // data paths still report "No data" here.
+            if (infoAnnotation == null)
+                return;
             if (message == "")
             {
                 infoAnnotation.Visible = false;
@@ -373,6 +376,33 @@ namespace ElvaRo.WPF.Trader
             }
 
             EndUpdate();
+        }
+
+        /// <summary>
+        /// Set while Indicator.OnRemove removes an indicator that others take values from;
+        /// SignalDataChange then queues the dependents. Written from its callers.
+        /// </summary>
+        internal bool IsRemovingIndicator;
+
+        /// <summary>
+        /// Written from its callers: a drawing tool switches the chart's own mouse clicks off while it
+        /// takes the clicks (StartDrawing) and on again when it is done; the left button then does
+        /// what ZoomPanLeftButtonAction says (014's SetZoomAndPanSettings switches the same option).
+        /// </summary>
+        internal void SetMouseClickState(bool enabled)
+        {
+            ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = enabled
+                ? (UserInteractiveDeviceButtonAction)ZoomPanLeftButtonAction
+                : UserInteractiveDeviceButtonAction.None;
+        }
+
+        /// <summary>
+        /// Written from its callers: drawing tools are drawn over the price series, on the price
+        /// axis.
+        /// </summary>
+        internal AxisY TraderYAxisFromDrawingTool(DrawingTool tool)
+        {
+            return yAxisMain;
         }
 
         /// <summary>

@@ -65,17 +65,17 @@ namespace ElvaRo.WPF.Trader
                                 // cleared.
                                 if (periodCount > 0 && closeValues.Length >= periodCount) 
                                 {
-                                    bollinger.GetBollingerBands(closeValues, lowValues, highValues, bollinger.NumberOfStandardDeviations, periodCount, out bMean, out bTop, out bBottom);
+                                    bollinger.InternalCalculate(closeValues, lowValues, highValues, bollinger.NumberOfStandardDeviations, periodCount, out bMean, out bTop, out bBottom);
                                 }
                                 // Only the mean is checked. The top and bottom arrays are passed
                                 // on as returned.
                                 if (bMean != null)
                                 {
-                                    bollinger.SetBollingerBandsData(this.dataValues, bMean, bTop, bBottom);
+                                    bollinger.InternalSetValues(this.dataValues, bMean, bTop, bBottom);
                                 }
                                 else
                                 {
-                                    bollinger.SetBollingerBandsData(null, null, null, null);
+                                    bollinger.InternalSetValues(null, null, null, null);
                                 }
                             }
                             else if (i is DonchianChannels)
@@ -203,11 +203,11 @@ namespace ElvaRo.WPF.Trader
                                 if (i is VolumeWeightedMovingAverage)
                                 {
                                     double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                    maValues = ((VolumeWeightedMovingAverage)i).GetVolumeWeightedMovingAverage(closeValues, volumeValues, ((MovingAverage)i).PeriodCount);
+                                    maValues = ((VolumeWeightedMovingAverage)i).CalculateVWMA(closeValues, volumeValues, ((MovingAverage)i).PeriodCount);
                                 }
                                 else
                                 {
-                                    maValues = ((MovingAverage)i).GetMovingAverage(closeValues, ((MovingAverage)i).PeriodCount);
+                                    maValues = ((MovingAverage)i).Calculate(closeValues, ((MovingAverage)i).PeriodCount);
                                 }
                                 if (maValues != null)
                                 {
@@ -382,14 +382,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                adValues = ((AccumulationDistribution)i).GetAccumulationDistribution(closeValues, highValues, lowValues, volumeValues);
+                                adValues = ((AccumulationDistribution)i).CalculateOutputData(closeValues, highValues, lowValues, volumeValues);
                                 if (adValues != null)
                                 {
-                                    ((AccumulationDistribution)i).SetAccumulationDistributionData(this.dataValues, adValues);
+                                    ((AccumulationDistribution)i).UpdateSeries(this.dataValues, adValues);
                                 }
                                 else
                                 {
-                                    ((AccumulationDistribution)i).SetAccumulationDistributionData(null, null);
+                                    ((AccumulationDistribution)i).UpdateSeries(null, null);
                                 }
                             }
                             else if (i is AccumulativeSwingIndex)
@@ -397,14 +397,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] asiValues = ((AccumulativeSwingIndex)i).GetAccumulativeSwingIndex(openValues, highValues, lowValues, closeValues);
+                                double[] asiValues = ((AccumulativeSwingIndex)i).CalculateOutputData(openValues, highValues, lowValues, closeValues);
                                 if (asiValues != null)
                                 {
-                                    ((AccumulativeSwingIndex)i).SetAccumulativeSwingIndexData(this.dataValues, asiValues);
+                                    ((AccumulativeSwingIndex)i).UpdateSeries(this.dataValues, asiValues);
                                 }
                                 else
                                 {
-                                    ((AccumulativeSwingIndex)i).SetAccumulativeSwingIndexData(null, null);
+                                    ((AccumulativeSwingIndex)i).UpdateSeries(null, null);
                                 }
                             }
                             else if (i is Aroon)
@@ -414,28 +414,28 @@ namespace ElvaRo.WPF.Trader
                                 double[] down;
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                ((Aroon)i).GetAroon(highValues, lowValues, periodCount, out up, out down);
+                                ((Aroon)i).CalculateIndicatorValues(highValues, lowValues, periodCount, out up, out down);
                                 if (up != null && down != null)
                                 {
-                                    ((Aroon)i).SetAroonData(this.dataValues, up, down);
+                                    ((Aroon)i).Paint(this.dataValues, up, down);
                                 }
                                 else
                                 {
-                                    ((Aroon)i).SetAroonData(null, null, null);
+                                    ((Aroon)i).Paint(null, null, null);
                                 }
                             }
                             else if (i is AroonOscillator)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] aroonValues = ((AroonOscillator)i).GetAroonOscillator(highValues, lowValues);
+                                double[] aroonValues = ((AroonOscillator)i).CalculateIndicatorValues(highValues, lowValues);
                                 if (aroonValues != null)
                                 {
-                                    ((AroonOscillator)i).SetAroonOscillatorData(this.dataValues, aroonValues);
+                                    ((AroonOscillator)i).Paint(this.dataValues, aroonValues);
                                 }
                                 else
                                 {
-                                    ((AroonOscillator)i).SetAroonOscillatorData(null, null);
+                                    ((AroonOscillator)i).Paint(null, null);
                                 }
                             }
                             else if (i is AverageDirectionalIndex)
@@ -453,17 +453,17 @@ namespace ElvaRo.WPF.Trader
                                 // equal to the period.
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    ((AverageDirectionalIndex)i).GetAverageDirectionalIndex(closeValues, highValues, lowValues, periodCount, out top, out middle, out bottom);
+                                    ((AverageDirectionalIndex)i).Calculate(closeValues, highValues, lowValues, periodCount, out top, out middle, out bottom);
                                 }
                                 // Only the top line decides whether the indicator is set or
                                 // cleared.
                                 if (top != null)
                                 {
-                                    ((AverageDirectionalIndex)i).SetAverageDirectionalIndexData(this.dataValues, top, middle, bottom);
+                                    ((AverageDirectionalIndex)i).Paint(this.dataValues, top, middle, bottom);
                                 }
                                 else
                                 {
-                                    ((AverageDirectionalIndex)i).SetAverageDirectionalIndexData(null, null, null, null);
+                                    ((AverageDirectionalIndex)i).Paint(null, null, null, null);
                                 }
                             }
                             else if (i is AverageTrueRange)
@@ -474,15 +474,15 @@ namespace ElvaRo.WPF.Trader
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    maValues = ((AverageTrueRange)i).GetAverageTrueRange(closeValues, highValues, lowValues, periodCount);
+                                    maValues = ((AverageTrueRange)i).Calculate(closeValues, highValues, lowValues, periodCount);
                                 }
                                 if (maValues != null)
                                 {
-                                    ((AverageTrueRange)i).SetAverageTrueRangeData(this.dataValues, maValues);
+                                    ((AverageTrueRange)i).SetData(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    ((AverageTrueRange)i).SetAverageTrueRangeData(null, null);
+                                    ((AverageTrueRange)i).SetData(null, null);
                                 }
                             }
                             else if (i is AwesomeOscillator)
@@ -494,15 +494,15 @@ namespace ElvaRo.WPF.Trader
                                 // against the number of bars.
                                 if (((AwesomeOscillator)i).PeriodCountShort > 0 && ((AwesomeOscillator)i).PeriodCountLong > 0)
                                 {
-                                    aoValues = ((AwesomeOscillator)i).GetAwesomeOscillator(highValues, lowValues);
+                                    aoValues = ((AwesomeOscillator)i).Calculate(highValues, lowValues);
                                 }
                                 if (aoValues != null)
                                 {
-                                    ((AwesomeOscillator)i).SetAwesomeOscillatorData(this.dataValues, aoValues);
+                                    ((AwesomeOscillator)i).SetData(this.dataValues, aoValues);
                                 }
                                 else
                                 {
-                                    ((AwesomeOscillator)i).SetAwesomeOscillatorData(null, null);
+                                    ((AwesomeOscillator)i).SetData(null, null);
                                 }
                             }
                             else if (i is BalanceOfPower)
@@ -510,14 +510,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] bopValues = ((BalanceOfPower)i).GetBalanceOfPower(openValues, highValues, lowValues, closeValues);
+                                double[] bopValues = ((BalanceOfPower)i).CalculateIndicatorValues(openValues, highValues, lowValues, closeValues);
                                 if (bopValues != null)
                                 {
-                                    ((BalanceOfPower)i).SetBalanceOfPowerData(this.dataValues, bopValues);
+                                    ((BalanceOfPower)i).UpdateIndicatorAppearance(this.dataValues, bopValues);
                                 }
                                 else
                                 {
-                                    ((BalanceOfPower)i).SetBalanceOfPowerData(null, null);
+                                    ((BalanceOfPower)i).UpdateIndicatorAppearance(null, null);
                                 }
                             }
                             else if (i is CenterOfGravity)
@@ -542,15 +542,15 @@ namespace ElvaRo.WPF.Trader
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
                                 if (((ChaikinMoneyFlow)i).PeriodCount > 0 && closeValues.Length > ((ChaikinMoneyFlow)i).PeriodCount)
                                 {
-                                    cmfValues = ((ChaikinMoneyFlow)i).GetChaikinMoneyFlow(closeValues, highValues, lowValues, volumeValues, ((ChaikinMoneyFlow)i).PeriodCount);
+                                    cmfValues = ((ChaikinMoneyFlow)i).Calculate(closeValues, highValues, lowValues, volumeValues, ((ChaikinMoneyFlow)i).PeriodCount);
                                 }
                                 if (cmfValues != null)
                                 {
-                                    ((ChaikinMoneyFlow)i).SetChaikinMoneyFlowData(this.dataValues, cmfValues);
+                                    ((ChaikinMoneyFlow)i).UpdateIndicatorValues(this.dataValues, cmfValues);
                                 }
                                 else
                                 {
-                                    ((ChaikinMoneyFlow)i).SetChaikinMoneyFlowData(null, null);
+                                    ((ChaikinMoneyFlow)i).UpdateIndicatorValues(null, null);
                                 }
                             }
                             else if (i is ChaikinOscillator)
@@ -563,53 +563,53 @@ namespace ElvaRo.WPF.Trader
                                 if (((ChaikinOscillator)i).FastPeriodCount > 0 && ((ChaikinOscillator)i).SlowPeriodCount > 0 &&
                                     closeValues.Length > ((ChaikinOscillator)i).SlowPeriodCount)
                                 {
-                                    cOscillator = ((ChaikinOscillator)i).GetChaikinOscillator(closeValues, highValues, lowValues, volumeValues, ((ChaikinOscillator)i).FastPeriodCount, ((ChaikinOscillator)i).SlowPeriodCount);
+                                    cOscillator = ((ChaikinOscillator)i).Calculate(closeValues, highValues, lowValues, volumeValues, ((ChaikinOscillator)i).FastPeriodCount, ((ChaikinOscillator)i).SlowPeriodCount);
                                 }
                                 if (cOscillator != null)
                                 {
-                                    ((ChaikinOscillator)i).SetChaikinOscillatorData(this.dataValues, cOscillator);
+                                    ((ChaikinOscillator)i).UpdateIndicatorValues(this.dataValues, cOscillator);
                                 }
                                 else
                                 {
-                                    ((ChaikinOscillator)i).SetChaikinOscillatorData(null, null);
+                                    ((ChaikinOscillator)i).UpdateIndicatorValues(null, null);
                                 }
                             }
                             else if (i is ChaikinVolatility)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] cVolatility = ((ChaikinVolatility)i).GetChaikinVolatility(highValues, lowValues);
+                                double[] cVolatility = ((ChaikinVolatility)i).CalculateValues(highValues, lowValues);
                                 if (cVolatility != null)
                                 {
-                                    ((ChaikinVolatility)i).SetChaikinVolatilityData(this.dataValues, cVolatility);
+                                    ((ChaikinVolatility)i).UpdateSeriesPoints(this.dataValues, cVolatility);
                                 }
                                 else
                                 {
-                                    ((ChaikinVolatility)i).SetChaikinVolatilityData(null, null);
+                                    ((ChaikinVolatility)i).UpdateSeriesPoints(null, null);
                                 }
                             }
                             else if (i is ChandeForecastOscillator)
                             {
-                                double[] maValues = ((ChandeForecastOscillator)i).GetChandeForecastOscillator(closeValues);
+                                double[] maValues = ((ChandeForecastOscillator)i).CalculateValues(closeValues);
                                 if (maValues != null)
                                 {
-                                    ((ChandeForecastOscillator)i).SetChandeForecastOscillatorData(this.dataValues, maValues);
+                                    ((ChandeForecastOscillator)i).UpdateSeriesPoints(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    ((ChandeForecastOscillator)i).SetChandeForecastOscillatorData(null, null);
+                                    ((ChandeForecastOscillator)i).UpdateSeriesPoints(null, null);
                                 }
                             }
                             else if (i is ChandeMomentumOscillator)
                             {
-                                double[] maValues = ((ChandeMomentumOscillator)i).GetMomentumOscillator(closeValues, ((ChandeMomentumOscillator)i).PeriodCount);
+                                double[] maValues = ((ChandeMomentumOscillator)i).CalculateIndicator(closeValues, ((ChandeMomentumOscillator)i).PeriodCount);
                                 if (maValues != null)
                                 {
-                                    ((ChandeMomentumOscillator)i).SetChandeMomentumOscillatorData(this.dataValues, maValues);
+                                    ((ChandeMomentumOscillator)i).UpdateIndicatorSeries(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    ((ChandeMomentumOscillator)i).SetChandeMomentumOscillatorData(null, null);
+                                    ((ChandeMomentumOscillator)i).UpdateIndicatorSeries(null, null);
                                 }
                             }
                             else if (i is CommodityChannelIndex)
@@ -621,15 +621,15 @@ namespace ElvaRo.WPF.Trader
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    aPriceValues = comm.GetCommodityChannelIndex(closeValues, highValues, lowValues, periodCount);
+                                    aPriceValues = comm.CalculateIndicator(closeValues, highValues, lowValues, periodCount);
                                 }
                                 if (aPriceValues != null)
                                 {
-                                    comm.SetCommodityChannelIndexData(this.dataValues, aPriceValues);
+                                    comm.UpdateIndicatorSeries(this.dataValues, aPriceValues);
                                 }
                                 else
                                 {
-                                    comm.SetCommodityChannelIndexData(null, null);
+                                    comm.UpdateIndicatorSeries(null, null);
                                 }
                             }
                             else if (i is CoppockCurve)
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Trader
                                 // Close values for the comparison symbol come from a separate
                                 // lookup, and their alignment with the visible bars is left to the
                                 // correlation routine.
-                                double[] compareValues = GetCloseValuesForSignal(((CorrelationCoefficient)i).SymbolToCompare);
+                                double[] compareValues = GetDataValues(((CorrelationCoefficient)i).SymbolToCompare);
                                 double[] maValues = ((CorrelationCoefficient)i).GetCorrelationCoefficient(closeValues, compareValues);
                                 if (maValues != null)
                                 {
@@ -678,14 +678,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] eomValues = ((EaseOfMovement)i).GetEaseOfMovement(highValues, lowValues, volumeValues);
+                                double[] eomValues = ((EaseOfMovement)i).CalculateIndicatorValues(highValues, lowValues, volumeValues);
                                 if (eomValues != null)
                                 {
-                                    ((EaseOfMovement)i).SetEaseOfMovementData(this.dataValues, eomValues);
+                                    ((EaseOfMovement)i).UpdateValues(this.dataValues, eomValues);
                                 }
                                 else
                                 {
-                                    ((EaseOfMovement)i).SetEaseOfMovementData(null, null);
+                                    ((EaseOfMovement)i).UpdateValues(null, null);
                                 }
                             }
                             else if (i is EhlerFisherTransform)
@@ -694,14 +694,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] fTransform;
                                 double[] trigger;
-                                ((EhlerFisherTransform)i).GetEhlerFisherTransform(highValues, lowValues, out fTransform, out trigger);
+                                ((EhlerFisherTransform)i).CalculateValues(highValues, lowValues, out fTransform, out trigger);
                                 if (fTransform != null && trigger != null)
                                 {
-                                    ((EhlerFisherTransform)i).SetEhlerFisherTransformData(this.dataValues, fTransform, trigger);
+                                    ((EhlerFisherTransform)i).UpdateSeries(this.dataValues, fTransform, trigger);
                                 }
                                 else
                                 {
-                                    ((EhlerFisherTransform)i).SetEhlerFisherTransformData(null, null, null);
+                                    ((EhlerFisherTransform)i).UpdateSeries(null, null, null);
                                 }
                             }
                             else if (i is ElderRayIndex)
@@ -710,29 +710,29 @@ namespace ElvaRo.WPF.Trader
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] bullPower;
                                 double[] bearPower;
-                                ((ElderRayIndex)i).GetElderRayIndex(closeValues, highValues, lowValues, out bullPower, out bearPower);
+                                ((ElderRayIndex)i).Calculate(closeValues, highValues, lowValues, out bullPower, out bearPower);
                                 // This uses OR: the data is set when at least one of the two lines
                                 // exists, so a null line can be passed to SetElderRayIndexData.
                                 if (bullPower != null || bearPower != null)
                                 {
-                                    ((ElderRayIndex)i).SetElderRayIndexData(this.dataValues, bullPower, bearPower);
+                                    ((ElderRayIndex)i).SetData(this.dataValues, bullPower, bearPower);
                                 }
                                 else
                                 {
-                                    ((ElderRayIndex)i).SetElderRayIndexData(null, null, null);
+                                    ((ElderRayIndex)i).SetData(null, null, null);
                                 }
                             }
                             else if (i is EldersForceIndex)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] forceValues = ((EldersForceIndex)i).GetEldersForceIndex(closeValues, volumeValues, ((EldersForceIndex)i).PeriodCount);
+                                double[] forceValues = ((EldersForceIndex)i).CalculateIndicatorValues(closeValues, volumeValues, ((EldersForceIndex)i).PeriodCount);
                                 if (forceValues != null)
                                 {
-                                    ((EldersForceIndex)i).SetEldersForceIndexData(this.dataValues, forceValues);
+                                    ((EldersForceIndex)i).UpdateDeMarkersChartValues(this.dataValues, forceValues);
                                 }
                                 else
                                 {
-                                    ((EldersForceIndex)i).SetEldersForceIndexData(null, null);
+                                    ((EldersForceIndex)i).UpdateDeMarkersChartValues(null, null);
                                 }
                             }
                             else if (i is ElderThermometerCustom)
@@ -742,83 +742,83 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
 
-                                ((ElderThermometerCustom)i).GetElderThermometerIndex(highValues, lowValues, out us, out ds);
+                                ((ElderThermometerCustom)i).CalculateValues(highValues, lowValues, out us, out ds);
                                 // The non-short-circuit & gives the same result as && here, since
                                 // both operands are plain null tests.
                                 if (us != null & ds != null)
                                 {
-                                    ((ElderThermometerCustom)i).SetElderThermometerIndexData(this.dataValues, us, ds);
+                                    ((ElderThermometerCustom)i).SetValues(this.dataValues, us, ds);
                                 }
                                 else
                                 {
-                                    ((ElderThermometerCustom)i).SetElderThermometerIndexData(null, null, null);
+                                    ((ElderThermometerCustom)i).SetValues(null, null, null);
                                 }
                             }
                             else if (i is FractalChaosOscillator)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] fcOscillator = ((FractalChaosOscillator)i).GetFractalChaosOscillator(highValues, lowValues);
+                                double[] fcOscillator = ((FractalChaosOscillator)i).CalculateFractalChaosOscillator(highValues, lowValues);
                                 if (fcOscillator != null)
                                 {
-                                    ((FractalChaosOscillator)i).SetFractalChaosOscillatorData(this.dataValues, fcOscillator);
+                                    ((FractalChaosOscillator)i).AddFractalChaosOscillatorValues(this.dataValues, fcOscillator);
                                 }
                                 else
                                 {
-                                    ((FractalChaosOscillator)i).SetFractalChaosOscillatorData(null, null);
+                                    ((FractalChaosOscillator)i).AddFractalChaosOscillatorValues(null, null);
                                 }
                             }
                             else if (i is GopalakrishnanRangeIndex)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] griValues = ((GopalakrishnanRangeIndex)i).GetGopalakrishnanRangeIndex(highValues, lowValues);
+                                double[] griValues = ((GopalakrishnanRangeIndex)i).CalculateGopalakrishnanRangeIndex(highValues, lowValues);
                                 if (griValues != null)
                                 {
-                                    ((GopalakrishnanRangeIndex)i).SetGopalakrishnanRangeIndexData(this.dataValues, griValues);
+                                    ((GopalakrishnanRangeIndex)i).AddGopalakrishnanRangeIndexValues(this.dataValues, griValues);
                                 }
                                 else
                                 {
-                                    ((GopalakrishnanRangeIndex)i).SetGopalakrishnanRangeIndexData(null, null);
+                                    ((GopalakrishnanRangeIndex)i).AddGopalakrishnanRangeIndexValues(null, null);
                                 }
                             }
                             else if (i is HighMinusLow)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] hmlValues = ((HighMinusLow)i).GetHighMinusLow(highValues, lowValues);
+                                double[] hmlValues = ((HighMinusLow)i).CalculateValues(highValues, lowValues);
                                 if (hmlValues != null)
                                 {
-                                    ((HighMinusLow)i).SetHighMinusLowData(this.dataValues, hmlValues);
+                                    ((HighMinusLow)i).SetValues(this.dataValues, hmlValues);
                                 }
                                 else
                                 {
-                                    ((HighMinusLow)i).SetHighMinusLowData(null, null);
+                                    ((HighMinusLow)i).SetValues(null, null);
                                 }
                             }
                             else if (i is HistoricalVolatilityIndex)
                             {
-                                double[] hvIndexValues = ((HistoricalVolatilityIndex)i).GetHistoricalVolatilityIndex(closeValues);
+                                double[] hvIndexValues = ((HistoricalVolatilityIndex)i).CalculateValues(closeValues);
                                 if (hvIndexValues != null)
                                 {
-                                    ((HistoricalVolatilityIndex)i).SetHistoricalVolatilityIndexData(this.dataValues, hvIndexValues);
+                                    ((HistoricalVolatilityIndex)i).SetValues(this.dataValues, hvIndexValues);
                                 }
                                 else
                                 {
-                                    ((HistoricalVolatilityIndex)i).SetHistoricalVolatilityIndexData(null, null);
+                                    ((HistoricalVolatilityIndex)i).SetValues(null, null);
                                 }
                             }
                             else if (i is IntradayMomentumIndex)
                             {
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
-                                double[] imiValues = ((IntradayMomentumIndex)i).GetIntradayMomentumIndex(openValues, closeValues);
+                                double[] imiValues = ((IntradayMomentumIndex)i)._getIntradayMomentumIndex(openValues, closeValues);
                                 if (imiValues != null)
                                 {
-                                    ((IntradayMomentumIndex)i).SetIntradayMomentumIndexData(this.dataValues, imiValues);
+                                    ((IntradayMomentumIndex)i).UpdateIndicator(this.dataValues, imiValues);
                                 }
                                 else
                                 {
-                                    ((IntradayMomentumIndex)i).SetIntradayMomentumIndexData(null, null);
+                                    ((IntradayMomentumIndex)i).UpdateIndicator(null, null);
                                 }
                             }
                             else if (i is KlingerVolumeOscillator)
@@ -829,29 +829,29 @@ namespace ElvaRo.WPF.Trader
                                 double[] kVolumeOscillator;
                                 double[] kvoSignal;
                                 double[] kvoHistogram;
-                                ((KlingerVolumeOscillator)i).GetKlingerVolumeOscillator(closeValues, highValues, lowValues, volumeValues, out kVolumeOscillator, out kvoSignal, out kvoHistogram);
+                                ((KlingerVolumeOscillator)i).CalculateIndicatorsLine(closeValues, highValues, lowValues, volumeValues, out kVolumeOscillator, out kvoSignal, out kvoHistogram);
                                 // The signal and histogram arrays are passed on unchecked. The
                                 // trailing 1 is the same width value passed by the other
                                 // multi-line oscillators.
                                 if (kVolumeOscillator != null)
                                 {
-                                    ((KlingerVolumeOscillator)i).SetKlingerVolumeOscillatorData(this.dataValues, kVolumeOscillator, kvoSignal, kvoHistogram, 1);
+                                    ((KlingerVolumeOscillator)i).DrawLines(this.dataValues, kVolumeOscillator, kvoSignal, kvoHistogram, 1);
                                 }
                                 else
                                 {
-                                    ((KlingerVolumeOscillator)i).SetKlingerVolumeOscillatorData(null, null, null, null, 1);
+                                    ((KlingerVolumeOscillator)i).DrawLines(null, null, null, null, 1);
                                 }
                             }
                             else if (i is Kurtosis)
                             {
-                                double[] kTosis = ((Kurtosis)i).GetKurtosis(closeValues);
+                                double[] kTosis = ((Kurtosis)i).CalculateKurtosisValues(closeValues);
                                 if (kTosis != null)
                                 {
-                                    ((Kurtosis)i).SetKurtosisData(this.dataValues, kTosis);
+                                    ((Kurtosis)i).UpdateData(this.dataValues, kTosis);
                                 }
                                 else
                                 {
-                                    ((Kurtosis)i).SetKurtosisData(null, null);
+                                    ((Kurtosis)i).UpdateData(null, null);
                                 }
                             }
                             else if (i is LinearRegression)
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] ds;
                                 double[] us;
                                 double[] rsquared;
-                                ((LinearRegression)i).GetLinearRegression(closeValues, out lrValues, out ds, out us, out rsquared);
+                                ((LinearRegression)i).CalculateLinearRegressionValues(closeValues, out lrValues, out ds, out us, out rsquared);
                                 // Three series are fed together: the indicator itself receives the
                                 // r-squared values, rsquaredSeries receives the regression line,
                                 // and DeviationSeries receives the lower and upper bands. Stack
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.Trader
                                     ((LinearRegression)i).DeviationSeries.StackOrderNumeric = ((LinearRegression)i).StackOrderNumeric;
                                     ((LinearRegression)i).rsquaredSeries.Visibility = ((LinearRegression)i).Visibility;
                                     ((LinearRegression)i).DeviationSeries.Visibility = ((LinearRegression)i).Visibility;
-                                    ((LinearRegression)i).SetLinearRegressionData(this.dataValues, rsquared);
+                                    ((LinearRegression)i).UpdateData(this.dataValues, rsquared);
                                     ((LinearRegression)i).rsquaredSeries.SetLinearRegressionRsquaredData(this.dataValues, lrValues);
                                     ((LinearRegression)i).DeviationSeries.SetLinearRegressionDeviationData(this.dataValues, ds, us);
                                 }
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.Trader
                                     ((LinearRegression)i).DeviationSeries.StackOrderNumeric = 0;
                                     ((LinearRegression)i).rsquaredSeries.Visibility = 0;
                                     ((LinearRegression)i).DeviationSeries.Visibility = 0;
-                                    ((LinearRegression)i).SetLinearRegressionData(null, null);
+                                    ((LinearRegression)i).UpdateData(null, null);
                                     ((LinearRegression)i).rsquaredSeries.SetLinearRegressionRsquaredData(null, null);
                                     ((LinearRegression)i).DeviationSeries.SetLinearRegressionDeviationData(null, null, null);
                                 }
@@ -894,14 +894,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
                                 double[] mfiValues;
                                 int[] mfiCategories;
-                                ((MarketFacilitationIndex)i).GetMarketFacilitationIndex(highValues, lowValues, volumeValues, out mfiValues, out mfiCategories);
+                                ((MarketFacilitationIndex)i).Calculate(highValues, lowValues, volumeValues, out mfiValues, out mfiCategories);
                                 if (mfiValues != null && mfiCategories != null)
                                 {
-                                    ((MarketFacilitationIndex)i).SetMarketFacilitationIndexData(this.dataValues, mfiCategories, mfiValues);
+                                    ((MarketFacilitationIndex)i).ShowOnChart(this.dataValues, mfiCategories, mfiValues);
                                 }
                                 else
                                 {
-                                    ((MarketFacilitationIndex)i).SetMarketFacilitationIndexData(null, null, null);
+                                    ((MarketFacilitationIndex)i).ShowOnChart(null, null, null);
                                 }
                             }
                             else if (i is MassIndex)
@@ -914,15 +914,15 @@ namespace ElvaRo.WPF.Trader
                                 // does not use close prices.
                                 if (periodCount > 0 && highValues.Length > periodCount)
                                 {
-                                    maValues = ((MassIndex)i).GetMassIndex(highValues, lowValues, periodCount);
+                                    maValues = ((MassIndex)i).Calculate(highValues, lowValues, periodCount);
                                 }
                                 if (maValues != null)
                                 {
-                                    ((MassIndex)i).SetMassIndexData(this.dataValues, maValues);
+                                    ((MassIndex)i).ShowOnChart(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    ((MassIndex)i).SetMassIndexData(null, null);
+                                    ((MassIndex)i).ShowOnChart(null, null);
                                 }
                             }
                             else if (i is MomentumOscillator)
@@ -947,15 +947,15 @@ namespace ElvaRo.WPF.Trader
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    maValues = mIndex.GetMoneyFlowIndex(closeValues, highValues, lowValues, volumeValues, periodCount);
+                                    maValues = mIndex.Calculate(closeValues, highValues, lowValues, volumeValues, periodCount);
                                 }
                                 if (maValues != null)
                                 {
-                                    mIndex.SetMoneyFlowIndexData(this.dataValues, maValues);
+                                    mIndex.ShowOnChart(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    mIndex.SetMoneyFlowIndexData(null, null);
+                                    mIndex.ShowOnChart(null, null);
                                 }
                             }
                             else if (i is MovingAverageConvergenceDivergence)
@@ -970,17 +970,17 @@ namespace ElvaRo.WPF.Trader
 
                                 if (longPeriod > 0 && shortPeriod > 0 && signalPeriod > 0)
                                 {
-                                    anyResults = ((MovingAverageConvergenceDivergence)i).GetMovingAverageConvergenceDivergence(closeValues, longPeriod, shortPeriod, signalPeriod, out macdValues, out signalValues, out histogramValues);
+                                    anyResults = ((MovingAverageConvergenceDivergence)i).CalculateIndicatorValue(closeValues, longPeriod, shortPeriod, signalPeriod, out macdValues, out signalValues, out histogramValues);
                                 }
                                 // Requires a success result and a non-empty MACD series. An empty
                                 // array counts the same as no result.
                                 if (anyResults && macdValues != null && macdValues.Length > 0)
                                 {
-                                    ((MovingAverageConvergenceDivergence)i).SetMovingAverageConvergenceDivergenceData(this.dataValues, macdValues, signalValues, histogramValues, 1);
+                                    ((MovingAverageConvergenceDivergence)i).SetIndicatorValues(this.dataValues, macdValues, signalValues, histogramValues, 1);
                                 }
                                 else
                                 {
-                                    ((MovingAverageConvergenceDivergence)i).SetMovingAverageConvergenceDivergenceData(null, macdValues, signalValues, histogramValues, 1);
+                                    ((MovingAverageConvergenceDivergence)i).SetIndicatorValues(null, macdValues, signalValues, histogramValues, 1);
                                 }
                             }
                             else if (i is MovingAverageConvergenceDivergenceCustom)
@@ -989,39 +989,39 @@ namespace ElvaRo.WPF.Trader
                                 double[] signalValues = null;
                                 double[] histogramValues = null;
                                 MovingAverageConvergenceDivergenceCustom macdCustom = (MovingAverageConvergenceDivergenceCustom)i;
-                                if (macdCustom.GetMovingAverageConvergenceDivergenceCustom(closeValues, out macdValues, out signalValues, out histogramValues) && macdValues != null && macdValues.Length > 0)
+                                if (macdCustom.Recalculate(closeValues, out macdValues, out signalValues, out histogramValues) && macdValues != null && macdValues.Length > 0)
                                 {
-                                    macdCustom.SetMovingAverageConvergenceDivergenceCustomData(this.dataValues, macdValues, signalValues, histogramValues, 1);
+                                    macdCustom.UpdateUi(this.dataValues, macdValues, signalValues, histogramValues, 1);
                                 }
                                 else
                                 {
-                                    macdCustom.SetMovingAverageConvergenceDivergenceCustomData(null, macdValues, signalValues, histogramValues, 1);
+                                    macdCustom.UpdateUi(null, macdValues, signalValues, histogramValues, 1);
                                 }
                             }
                             else if (i is NegativeVolumeIndex)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] nviValues = ((NegativeVolumeIndex)i).GetNegativeVolumeIndex(closeValues, volumeValues);
+                                double[] nviValues = ((NegativeVolumeIndex)i).CalculateValues(closeValues, volumeValues);
                                 if (nviValues != null)
                                 {
-                                    ((NegativeVolumeIndex)i).SetNegativeVolumeIndexData(this.dataValues, nviValues);
+                                    ((NegativeVolumeIndex)i).UpdateSeries(this.dataValues, nviValues);
                                 }
                                 else
                                 {
-                                    ((NegativeVolumeIndex)i).SetNegativeVolumeIndexData(null, null);
+                                    ((NegativeVolumeIndex)i).UpdateSeries(null, null);
                                 }
                             }
                             else if (i is OnBalanceVolume)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] obvValues = ((OnBalanceVolume)i).GetOnBalanceVolume(closeValues, volumeValues);
+                                double[] obvValues = ((OnBalanceVolume)i).CalculateValues(closeValues, volumeValues);
                                 if (obvValues != null)
                                 {
-                                    ((OnBalanceVolume)i).SetOnBalanceVolumeData(this.dataValues, obvValues);
+                                    ((OnBalanceVolume)i).UpdateSeries(this.dataValues, obvValues);
                                 }
                                 else
                                 {
-                                    ((OnBalanceVolume)i).SetOnBalanceVolumeData(null, null);
+                                    ((OnBalanceVolume)i).UpdateSeries(null, null);
                                 }
                             }
                             else if (i is OpenInterest)
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.Trader
                                 // This is called even when no data source was chosen, so the
                                 // open-interest helper can receive null.
                                 double[] openInterestValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(dataValuesToUse);
-                                ((OpenInterest)i).SetOpenInterestData(xValuesToUse, openInterestValues, (float)((OpenInterest)i).LineWidth);
+                                ((OpenInterest)i).AddValues(xValuesToUse, openInterestValues, (float)((OpenInterest)i).LineWidth);
                             }
                             else if (i is PercentagePriceOscillator)
                             {
@@ -1061,94 +1061,94 @@ namespace ElvaRo.WPF.Trader
 
                                 if (longPeriod > 0 && shortPeriod > 0 && signal > 0)
                                 {
-                                    anyResults = ((PercentagePriceOscillator)i).GetPercentagePriceOscillator(closeValues, longPeriod, shortPeriod, signal, out ppoValues, out ppoSignal, out ppoHistogram);
+                                    anyResults = ((PercentagePriceOscillator)i).CalculateValues(closeValues, longPeriod, shortPeriod, signal, out ppoValues, out ppoSignal, out ppoHistogram);
                                 }
                                 if (anyResults && ppoValues != null && ppoValues.Length > 0)
                                 {
                                     // The line width is fixed at one pixel here.
                                     float width = 1f;
-                                    ((PercentagePriceOscillator)i).SetPercentagePriceOscillatorData(this.dataValues, ppoValues, ppoSignal, ppoHistogram, width);
+                                    ((PercentagePriceOscillator)i).UpdateGraphicsWithValues(this.dataValues, ppoValues, ppoSignal, ppoHistogram, width);
                                 }
                                 else
                                 {
-                                    ((PercentagePriceOscillator)i).SetPercentagePriceOscillatorData(null, ppoValues, ppoSignal, ppoHistogram, 1);
+                                    ((PercentagePriceOscillator)i).UpdateGraphicsWithValues(null, ppoValues, ppoSignal, ppoHistogram, 1);
                                 }
                             }
                             else if (i is PerformanceIndex)
                             {
-                                double[] pIndex = ((PerformanceIndex)i).GetPerformanceIndex(closeValues);
+                                double[] pIndex = ((PerformanceIndex)i).PerformanceIndex_Calculate(closeValues);
                                 if (pIndex != null)
                                 {
-                                    ((PerformanceIndex)i).SetPerformanceIndexData(this.dataValues, pIndex);
+                                    ((PerformanceIndex)i).RefreshIndicatorSeries(this.dataValues, pIndex);
                                 }
                                 else
                                 {
-                                    ((PerformanceIndex)i).SetPerformanceIndexData(null, null);
+                                    ((PerformanceIndex)i).RefreshIndicatorSeries(null, null);
                                 }
                             }
                             else if (i is PositiveVolumeIndex)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] pviValues = ((PositiveVolumeIndex)i).GetPositiveVolumeIndex(closeValues, volumeValues);
+                                double[] pviValues = ((PositiveVolumeIndex)i).PositiveVolumeIndex_Calculate(closeValues, volumeValues);
                                 if (pviValues != null)
                                 {
-                                    ((PositiveVolumeIndex)i).SetPositiveVolumeIndexData(this.dataValues, pviValues);
+                                    ((PositiveVolumeIndex)i).RefreshIndicatorSeries(this.dataValues, pviValues);
                                 }
                                 else
                                 {
-                                    ((PositiveVolumeIndex)i).SetPositiveVolumeIndexData(null, null);
+                                    ((PositiveVolumeIndex)i).RefreshIndicatorSeries(null, null);
                                 }
                             }
                             else if (i is PrettyGoodOscillator)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] pgoValues = ((PrettyGoodOscillator)i).GetPrettyGoodOscillator(closeValues, highValues, lowValues);
+                                double[] pgoValues = ((PrettyGoodOscillator)i).Calculate(closeValues, highValues, lowValues);
                                 if (pgoValues != null)
                                 {
-                                    ((PrettyGoodOscillator)i).SetPrettyGoodOscillatorData(this.dataValues, pgoValues);
+                                    ((PrettyGoodOscillator)i).AddDataPoints(this.dataValues, pgoValues);
                                 }
                                 else
                                 {
-                                    ((PrettyGoodOscillator)i).SetPrettyGoodOscillatorData(null, null);
+                                    ((PrettyGoodOscillator)i).AddDataPoints(null, null);
                                 }
                             }
                             else if (i is PriceVolumeTrend)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] pvtValues = ((PriceVolumeTrend)i).GetPriceVolumeTrend(closeValues, volumeValues);
+                                double[] pvtValues = ((PriceVolumeTrend)i).Calculate(closeValues, volumeValues);
                                 if (pvtValues != null)
                                 {
-                                    ((PriceVolumeTrend)i).SetPriceVolumeTrendData(this.dataValues, pvtValues);
+                                    ((PriceVolumeTrend)i).AddDataPoints(this.dataValues, pvtValues);
                                 }
                                 else
                                 {
-                                    ((PriceVolumeTrend)i).SetPriceVolumeTrendData(null, null);
+                                    ((PriceVolumeTrend)i).AddDataPoints(null, null);
                                 }
                             }
                             else if (i is PrimeNumberOscillator)
                             {
-                                double[] pnoValues = ((PrimeNumberOscillator)i).GetPrimeNumberOscillator(closeValues);
+                                double[] pnoValues = ((PrimeNumberOscillator)i).CalculateValues(closeValues);
                                 if (pnoValues != null)
                                 {
-                                    ((PrimeNumberOscillator)i).SetPrimeNumberOscillatorData(this.dataValues, pnoValues);
+                                    ((PrimeNumberOscillator)i).ShowValues(this.dataValues, pnoValues);
                                 }
                                 else
                                 {
-                                    ((PrimeNumberOscillator)i).SetPrimeNumberOscillatorData(null, null);
+                                    ((PrimeNumberOscillator)i).ShowValues(null, null);
                                 }
                             }
                             else if (i is QStick)
                             {
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
-                                double[] qstickValues = ((QStick)i).GetQStick(openValues, closeValues);
+                                double[] qstickValues = ((QStick)i).CalculateValues(openValues, closeValues);
                                 if (qstickValues != null)
                                 {
-                                    ((QStick)i).SetQStickData(this.dataValues, qstickValues);
+                                    ((QStick)i).ShowValues(this.dataValues, qstickValues);
                                 }
                                 else
                                 {
-                                    ((QStick)i).SetQStickData(null, null);
+                                    ((QStick)i).ShowValues(null, null);
                                 }
                             }
                             else if (i is RainbowOscillator)
@@ -1156,14 +1156,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] up;
                                 double[] middle;
                                 double[] down;
-                                ((RainbowOscillator)i).GetRainbowOscillator(closeValues, out up, out middle, out down);
+                                ((RainbowOscillator)i).prepareValuesForApply(closeValues, out up, out middle, out down);
                                 if (up != null && middle != null && down != null)
                                 {
-                                    ((RainbowOscillator)i).SetRainbowOscillatorData(this.dataValues, up, middle, down);
+                                    ((RainbowOscillator)i).applyValuesAfterPrepare(this.dataValues, up, middle, down);
                                 }
                                 else
                                 {
-                                    ((RainbowOscillator)i).SetRainbowOscillatorData(null, null, null, null);
+                                    ((RainbowOscillator)i).applyValuesAfterPrepare(null, null, null, null);
                                 }
                             }
                             else if (i is RandomWalkIndex)
@@ -1174,26 +1174,26 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
 
-                                ((RandomWalkIndex)i).GetRandomWalkIndex(closeValues, highValues, lowValues, out up, out down);
+                                ((RandomWalkIndex)i).calculateRandomWalkIndex(closeValues, highValues, lowValues, out up, out down);
                                 if (up != null && down != null)
                                 {
-                                    ((RandomWalkIndex)i).SetRandomWalkIndexData(this.dataValues, up, down);
+                                    ((RandomWalkIndex)i).updateRandomWalkIndexSeriesData(this.dataValues, up, down);
                                 }
                                 else
                                 {
-                                    ((RandomWalkIndex)i).SetRandomWalkIndexData(null, null, null);
+                                    ((RandomWalkIndex)i).updateRandomWalkIndexSeriesData(null, null, null);
                                 }
                             }
                             else if (i is RangeActionVerificationIndex)
                             {
-                                double[] raviValues = ((RangeActionVerificationIndex)i).GetRangeActionVerificationIndex(closeValues);
+                                double[] raviValues = ((RangeActionVerificationIndex)i).CalculateIndicator(closeValues);
                                 if (raviValues != null)
                                 {
-                                    ((RangeActionVerificationIndex)i).SetRangeActionVerificationIndexData(this.dataValues, raviValues);
+                                    ((RangeActionVerificationIndex)i).UpdateChartObjects(this.dataValues, raviValues);
                                 }
                                 else
                                 {
-                                    ((RangeActionVerificationIndex)i).SetRangeActionVerificationIndexData(null, null);
+                                    ((RangeActionVerificationIndex)i).UpdateChartObjects(null, null);
                                 }
                             }
                             else if (i is RateOfChange)
@@ -1205,16 +1205,16 @@ namespace ElvaRo.WPF.Trader
                                 // 10 is computed once 10 closes are visible.
                                 if (periodCount > 0 && closeValues.Length >= periodCount)
                                 {
-                                    maValues = rRate.GetRateOfChange(closeValues, periodCount);
+                                    maValues = rRate.CalculateIndicator(closeValues, periodCount);
                                 }
                                 if (maValues != null)
                                 {
-                                    rRate.SetRateOfChangeData(this.dataValues, maValues);
+                                    rRate.UpdateChartObjects(this.dataValues, maValues);
                                 }
                                 else
                                 {
 
-                                    rRate.SetRateOfChangeData(null, null);
+                                    rRate.UpdateChartObjects(null, null);
                                 }
                             }
                             else if (i is RelativeStrengthIndex)
@@ -1224,67 +1224,67 @@ namespace ElvaRo.WPF.Trader
                                 double[] rsiValues = null;
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    rsiValues = rsi.GetRelativeStrengthIndex(closeValues, periodCount);
+                                    rsiValues = rsi.CalculateRsi(closeValues, periodCount);
                                 }
                                 if (rsiValues != null)
                                 {
-                                    rsi.SetRelativeStrengthIndexData(this.dataValues, rsiValues);
+                                    rsi.SetData(this.dataValues, rsiValues);
                                 }
                                 else
                                 {
-                                    rsi.SetRelativeStrengthIndexData(null, null);
+                                    rsi.SetData(null, null);
                                 }
                             }
                             else if (i is SchaffTrendCycle)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] stcValues = ((SchaffTrendCycle)i).GetSchaffTrendCycle(closeValues, highValues, lowValues);
+                                double[] stcValues = ((SchaffTrendCycle)i).Calculate(closeValues, highValues, lowValues);
                                 if (stcValues != null)
                                 {
-                                    ((SchaffTrendCycle)i).SetSchaffTrendCycleData(this.dataValues, stcValues);
+                                    ((SchaffTrendCycle)i).UpdateValues(this.dataValues, stcValues);
                                 }
                                 else
                                 {
-                                    ((SchaffTrendCycle)i).SetSchaffTrendCycleData(null, null);
+                                    ((SchaffTrendCycle)i).UpdateValues(null, null);
                                 }
                             }
                             else if (i is SchaffTrendCycleSignal)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] stcsValues = ((SchaffTrendCycleSignal)i).GetSchaffTrendCycleSignal(closeValues, highValues, lowValues);
+                                double[] stcsValues = ((SchaffTrendCycleSignal)i).UpdateSchaffTrendCycleSignalValues(closeValues, highValues, lowValues);
                                 if (stcsValues != null)
                                 {
-                                    ((SchaffTrendCycleSignal)i).SetSchaffTrendCycleSignalData(this.dataValues, stcsValues);
+                                    ((SchaffTrendCycleSignal)i).UpdateIndicator(this.dataValues, stcsValues);
                                 }
                                 else
                                 {
-                                    ((SchaffTrendCycleSignal)i).SetSchaffTrendCycleSignalData(null, null);
+                                    ((SchaffTrendCycleSignal)i).UpdateIndicator(null, null);
                                 }
                             }
                             else if (i is Skewness)
                             {
-                                double[] skewValues = ((Skewness)i).GetSkewness(closeValues);
+                                double[] skewValues = ((Skewness)i).ProcessValues(closeValues);
                                 if (skewValues != null)
                                 {
-                                    ((Skewness)i).SetSkewnessData(this.dataValues, skewValues);
+                                    ((Skewness)i).Refresh(this.dataValues, skewValues);
                                 }
                                 else
                                 {
-                                    ((Skewness)i).SetSkewnessData(null, null);
+                                    ((Skewness)i).Refresh(null, null);
                                 }
                             }
                             else if (i is SQNTrend)
                             {
-                                double[] sqnValues = ((SQNTrend)i).GetSQNTrend(closeValues);
+                                double[] sqnValues = ((SQNTrend)i).ProcessValues(closeValues);
                                 if (sqnValues != null)
                                 {
-                                    ((SQNTrend)i).SetSQNTrendData(this.dataValues, sqnValues);
+                                    ((SQNTrend)i).Refresh(this.dataValues, sqnValues);
                                 }
                                 else
                                 {
-                                    ((SQNTrend)i).SetSQNTrendData(null, null);
+                                    ((SQNTrend)i).Refresh(null, null);
                                 }
                             }
                             else if (i is StandardDeviation)
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.Trader
                                 // cleared before any averaging is done.
                                 if (periodCount > closeValues.Length)
                                 {
-                                    stdDev.SetStandardDeviationData(null, null);
+                                    stdDev.SetCalculatedStandardDeviation(null, null);
                                 }
                                 else
                                 {
@@ -1309,28 +1309,28 @@ namespace ElvaRo.WPF.Trader
                                     // leaves the indicator cleared.
                                     if (periodCount > 0 && averaged.Length > periodCount)
                                     {
-                                        stdDevValues = stdDev.GetStandardDeviation(averaged, periodCount);
+                                        stdDevValues = stdDev.CalculateData(averaged, periodCount);
                                     }
                                     if (stdDevValues != null)
                                     {
-                                        stdDev.SetStandardDeviationData(this.dataValues, stdDevValues);
+                                        stdDev.SetCalculatedStandardDeviation(this.dataValues, stdDevValues);
                                     }
                                     else
                                     {
-                                        stdDev.SetStandardDeviationData(null, null);
+                                        stdDev.SetCalculatedStandardDeviation(null, null);
                                     }
                                 }
                             }
                             else if (i is StandardError)
                             {
-                                double[] errorValues = ((StandardError)i).GetStandardError(closeValues);
+                                double[] errorValues = ((StandardError)i).CalculateData(closeValues);
                                 if (errorValues != null)
                                 {
-                                    ((StandardError)i).SetStandardErrorData(this.dataValues, errorValues);
+                                    ((StandardError)i).SetCalculatedStandardError(this.dataValues, errorValues);
                                 }
                                 else
                                 {
-                                    ((StandardError)i).SetStandardErrorData(null, null);
+                                    ((StandardError)i).SetCalculatedStandardError(null, null);
                                 }
                             }
                             else if (i is StochasticMomentumIndex)
@@ -1340,14 +1340,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
 
-                                ((StochasticMomentumIndex)i).GetStochasticMomentumIndex(closeValues, highValues, lowValues, out sMomentum, out smiSignal);
+                                ((StochasticMomentumIndex)i).CalculateIndicatorValues(closeValues, highValues, lowValues, out sMomentum, out smiSignal);
                                 if (sMomentum != null && smiSignal != null)
                                 {
-                                    ((StochasticMomentumIndex)i).SetStochasticMomentumIndexData(this.dataValues, sMomentum, smiSignal);
+                                    ((StochasticMomentumIndex)i).CalculateIndicatorValuesAndDrawGraph(this.dataValues, sMomentum, smiSignal);
                                 }
                                 else
                                 {
-                                    ((StochasticMomentumIndex)i).SetStochasticMomentumIndexData(null, null, null);
+                                    ((StochasticMomentumIndex)i).CalculateIndicatorValuesAndDrawGraph(null, null, null);
                                 }
                             }
                             else if (i is StochasticOscillator)
@@ -1362,15 +1362,15 @@ namespace ElvaRo.WPF.Trader
                                 // may be null.
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    ((StochasticOscillator)i).GetStochasticOscillator(closeValues, highValues, lowValues, out stochOscill, out signalValues);
+                                    ((StochasticOscillator)i).GetStochOscData(closeValues, highValues, lowValues, out stochOscill, out signalValues);
                                 }
                                 if (stochOscill != null)
                                 {
-                                    ((StochasticOscillator)i).SetStochasticOscillatorData(this.dataValues, stochOscill, signalValues);
+                                    ((StochasticOscillator)i).UpdateOscillatorData(this.dataValues, stochOscill, signalValues);
                                 }
                                 else
                                 {
-                                    ((StochasticOscillator)i).SetStochasticOscillatorData(null, null, null);
+                                    ((StochasticOscillator)i).UpdateOscillatorData(null, null, null);
                                 }
                             }
                             else if (i is StochasticOscillatorSmoothed)
@@ -1380,14 +1380,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
 
-                                ((StochasticOscillatorSmoothed)i).GetStochasticOscillatorSmoothed(closeValues, highValues, lowValues, out stochValues, out stochSignal);
+                                ((StochasticOscillatorSmoothed)i).InternalCalculateStochasticOscillatorSmoothed(closeValues, highValues, lowValues, out stochValues, out stochSignal);
                                 if (stochValues != null && stochSignal != null)
                                 {
-                                    ((StochasticOscillatorSmoothed)i).SetStochasticOscillatorSmoothedData(this.dataValues, stochValues, stochSignal);
+                                    ((StochasticOscillatorSmoothed)i).AddCalculatedValuesToSeries(this.dataValues, stochValues, stochSignal);
                                 }
                                 else
                                 {
-                                    ((StochasticOscillatorSmoothed)i).SetStochasticOscillatorSmoothedData(null, null, null);
+                                    ((StochasticOscillatorSmoothed)i).AddCalculatedValuesToSeries(null, null, null);
                                 }
                             }
                             else if (i is SwingIndex)
@@ -1395,27 +1395,27 @@ namespace ElvaRo.WPF.Trader
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] siValues = ((SwingIndex)i).GetSwingIndex(openValues, highValues, lowValues, closeValues);
+                                double[] siValues = ((SwingIndex)i).CalculateIndicatorValues(openValues, highValues, lowValues, closeValues);
                                 if (siValues != null)
                                 {
-                                    ((SwingIndex)i).SetSwingIndexData(this.dataValues, siValues);
+                                    ((SwingIndex)i).UpdateIndicatorSeries(this.dataValues, siValues);
                                 }
                                 else
                                 {
-                                    ((SwingIndex)i).SetSwingIndexData(null, null);
+                                    ((SwingIndex)i).UpdateIndicatorSeries(null, null);
                                 }
                             }
                             else if (i is TradeVolumeIndex)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] tviValues = ((TradeVolumeIndex)i).GetTradeVolumeIndex(closeValues, volumeValues);
+                                double[] tviValues = ((TradeVolumeIndex)i).CalculateIndicatorValues(closeValues, volumeValues);
                                 if (tviValues != null)
                                 {
-                                    ((TradeVolumeIndex)i).SetTradeVolumeIndexData(this.dataValues, tviValues);
+                                    ((TradeVolumeIndex)i).UpdateIndicatorSeries(this.dataValues, tviValues);
                                 }
                                 else
                                 {
-                                    ((TradeVolumeIndex)i).SetTradeVolumeIndexData(null, null);
+                                    ((TradeVolumeIndex)i).UpdateIndicatorSeries(null, null);
                                 }
                             }
                             else if (i is TripleExponentialAverage)
@@ -1426,29 +1426,29 @@ namespace ElvaRo.WPF.Trader
                                 double[] us = null;
                                 if (periodCount > 0 && closeValues.Length > periodCount)
                                 {
-                                    trix.GetTripleExponentialAverage(closeValues, periodCount, out ds, out us);
+                                    trix.GetIndicatorValues(closeValues, periodCount, out ds, out us);
                                 }
                                 if (ds != null)
                                 {
-                                    trix.SetTripleExponentialAverageData(this.dataValues, ds, us);
+                                    trix.AddPoints(this.dataValues, ds, us);
                                 }
                                 else
                                 {
-                                    trix.SetTripleExponentialAverageData(null, null, null);
+                                    trix.AddPoints(null, null, null);
                                 }
                             }
                             else if (i is TrueStrengthIndex)
                             {
                                 double[] ds;
                                 double[] us;
-                                ((TrueStrengthIndex)i).GetTrueStrengthIndex(closeValues, out ds, out us);
+                                ((TrueStrengthIndex)i).CalculateIndicatorValues(closeValues, out ds, out us);
                                 if (ds != null && us != null)
                                 {
-                                    ((TrueStrengthIndex)i).SetTrueStrengthIndexData(this.dataValues, ds, us);
+                                    ((TrueStrengthIndex)i).UpdateSeriesData(this.dataValues, ds, us);
                                 }
                                 else
                                 {
-                                    ((TrueStrengthIndex)i).SetTrueStrengthIndexData(null, null, null);
+                                    ((TrueStrengthIndex)i).UpdateSeriesData(null, null, null);
                                 }
                             }
                             else if (i is TwiggsMoneyFlow)
@@ -1456,14 +1456,14 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] twIndexValues = ((TwiggsMoneyFlow)i).GetTwiggsMoneyFlow(closeValues, highValues, lowValues, volumeValues);
+                                double[] twIndexValues = ((TwiggsMoneyFlow)i).CalculateValuesFromOhlcData(closeValues, highValues, lowValues, volumeValues);
                                 if (twIndexValues != null)
                                 {
-                                    ((TwiggsMoneyFlow)i).SetTwiggsMoneyFlowData(this.dataValues, twIndexValues);
+                                    ((TwiggsMoneyFlow)i).UpdateSeries(this.dataValues, twIndexValues);
                                 }
                                 else
                                 {
-                                    ((TwiggsMoneyFlow)i).SetTwiggsMoneyFlowData(null, null);
+                                    ((TwiggsMoneyFlow)i).UpdateSeries(null, null);
                                 }
                             }
                             else if (i is UltimateOscillator)
@@ -1484,26 +1484,26 @@ namespace ElvaRo.WPF.Trader
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
-                                double[] uosValues = ((UltimateOscillatorSmoothed)i).GetUltimateOscillatorSmoothed(closeValues, highValues, lowValues);
+                                double[] uosValues = ((UltimateOscillatorSmoothed)i).CalculateValuesUOS(closeValues, highValues, lowValues);
                                 if (uosValues != null)
                                 {
-                                    ((UltimateOscillatorSmoothed)i).SetUltimateOscillatorSmoothedData(this.dataValues, uosValues);
+                                    ((UltimateOscillatorSmoothed)i).FinishValuesUOS(this.dataValues, uosValues);
                                 }
                                 else
                                 {
-                                    ((UltimateOscillatorSmoothed)i).SetUltimateOscillatorSmoothedData(null, null);
+                                    ((UltimateOscillatorSmoothed)i).FinishValuesUOS(null, null);
                                 }
                             }
                             else if (i is VerticalHorizontalFilter)
                             {
-                                double[] vhfValues = ((VerticalHorizontalFilter)i).GetVerticalHorizontalFilter(closeValues);
+                                double[] vhfValues = ((VerticalHorizontalFilter)i).CalculateValuesVHF(closeValues);
                                 if (vhfValues != null)
                                 {
-                                    ((VerticalHorizontalFilter)i).SetVerticalHorizontalFilterData(this.dataValues, vhfValues);
+                                    ((VerticalHorizontalFilter)i).FinishValuesVHF(this.dataValues, vhfValues);
                                 }
                                 else
                                 {
-                                    ((VerticalHorizontalFilter)i).SetVerticalHorizontalFilterData(null, null);
+                                    ((VerticalHorizontalFilter)i).FinishValuesVHF(null, null);
                                 }
                             }
                             else if (i is VolumeOscillator)
@@ -1512,29 +1512,29 @@ namespace ElvaRo.WPF.Trader
                                 double[] signalValues;
                                 double[] top;
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                ((VolumeOscillator)i).GetVolumeOscillator(volumeValues, out maValues, out signalValues, out top);
+                                ((VolumeOscillator)i).RecalculationHandler(volumeValues, out maValues, out signalValues, out top);
                                 // Only the main line is checked. The clearing call still passes
                                 // the computed arrays along with null x values.
                                 if (maValues != null)
                                 {
-                                    ((VolumeOscillator)i).SetVolumeOscillatorData(this.dataValues, maValues, signalValues, top, 1);
+                                    ((VolumeOscillator)i).UpdateIndicatorOutput(this.dataValues, maValues, signalValues, top, 1);
                                 }
                                 else
                                 {
-                                    ((VolumeOscillator)i).SetVolumeOscillatorData(null, maValues, signalValues, top, 1);
+                                    ((VolumeOscillator)i).UpdateIndicatorOutput(null, maValues, signalValues, top, 1);
                                 }
                             }
                             else if (i is VolumeRateOfChange)
                             {
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] maValues = ((VolumeRateOfChange)i).GetVolumeRateOfChange(volumeValues);
+                                double[] maValues = ((VolumeRateOfChange)i).Calculate(volumeValues);
                                 if (maValues != null)
                                 {
-                                    ((VolumeRateOfChange)i).SetVolumeRateOfChangeData(this.dataValues, maValues);
+                                    ((VolumeRateOfChange)i).CalculateComplete(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    ((VolumeRateOfChange)i).SetVolumeRateOfChangeData(null, null);
+                                    ((VolumeRateOfChange)i).CalculateComplete(null, null);
                                 }
                             }
                             else if (i is VolumeStudy)
@@ -1556,21 +1556,21 @@ namespace ElvaRo.WPF.Trader
                                         rising[j] = true;
                                     }
                                 }
-                                ((VolumeStudy)i).SetVolumeStudyData(xValues, rising, volumeValues);
+                                ((VolumeStudy)i).CalculateComplete(xValues, rising, volumeValues);
                             }
                             else if (i is WilliamsAccumulationDistribution)
                             {
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] widValues = ((WilliamsAccumulationDistribution)i).GetWilliamsAccumulationDistribution(closeValues, highValues, lowValues, volumeValues);
+                                double[] widValues = ((WilliamsAccumulationDistribution)i).CalculateValues(closeValues, highValues, lowValues, volumeValues);
                                 if (widValues != null)
                                 {
-                                    ((WilliamsAccumulationDistribution)i).SetWilliamsAccumulationDistributionData(this.dataValues, widValues);
+                                    ((WilliamsAccumulationDistribution)i).UpdatePointData(this.dataValues, widValues);
                                 }
                                 else
                                 {
-                                    ((WilliamsAccumulationDistribution)i).SetWilliamsAccumulationDistributionData(null, null);
+                                    ((WilliamsAccumulationDistribution)i).UpdatePointData(null, null);
                                 }
                             }
                             else if (i is WilliamsPercentRange)
@@ -1583,13 +1583,13 @@ namespace ElvaRo.WPF.Trader
                                 if (periodCount > 0 && closeValues.Length >= periodCount &&
                                     highValues.Length >= periodCount && lowValues.Length >= periodCount)
                                 {
-                                    wprValues = wpr.GetWilliamsPercentRange(closeValues, highValues, lowValues, periodCount);
+                                    wprValues = wpr.CalculateIndicatorValues(closeValues, highValues, lowValues, periodCount);
                                 }
                                 // When there is no result, the old series stays in place rather
                                 // than being cleared.
                                 if (wprValues != null)
                                 {
-                                    wpr.SetWilliamsPercentRangeData(this.dataValues, wprValues);
+                                    wpr.UpdateIndicator(this.dataValues, wprValues);
                                 }
                             }
                             else if (i is WilliamsVariableAccumulationDistribution)
@@ -1598,26 +1598,26 @@ namespace ElvaRo.WPF.Trader
                                 double[] highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(dataValues);
                                 double[] lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(dataValues);
                                 double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(dataValues);
-                                double[] wvList = ((WilliamsVariableAccumulationDistribution)i).GetWilliamsVariableAccumulationDistribution(openValues, closeValues, highValues, lowValues, volumeValues);
+                                double[] wvList = ((WilliamsVariableAccumulationDistribution)i).Calculate(openValues, closeValues, highValues, lowValues, volumeValues);
                                 if (wvList != null)
                                 {
-                                    ((WilliamsVariableAccumulationDistribution)i).SetWilliamsVariableAccumulationDistributionData(this.dataValues, wvList);
+                                    ((WilliamsVariableAccumulationDistribution)i).ShowData(this.dataValues, wvList);
                                 }
                                 else
                                 {
-                                    ((WilliamsVariableAccumulationDistribution)i).SetWilliamsVariableAccumulationDistributionData(null, null);
+                                    ((WilliamsVariableAccumulationDistribution)i).ShowData(null, null);
                                 }
                             }
                             else if (i is ZValue)
                             {
-                                double[] zValues = ((ZValue)i).GetZValue(closeValues);
+                                double[] zValues = ((ZValue)i).Calculate(closeValues);
                                 if (zValues != null)
                                 {
-                                    ((ZValue)i).SetZValueData(this.dataValues, zValues);
+                                    ((ZValue)i).ShowData(this.dataValues, zValues);
                                 }
                                 else
                                 {
-                                    ((ZValue)i).SetZValueData(null, null);
+                                    ((ZValue)i).ShowData(null, null);
                                 }
                             }
                         }

@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 var targetPoint = new SharpDX.Vector3(targetX, targetY, targetZ);
                 view3D.CalcCameraProjectionScaling();
-                var ray = view3D.kisow(new SharpDX.Vector2(x, y));
+                var ray = view3D.CreatePickRay(new SharpDX.Vector2(x, y));
                 view3D.CalcCameraProjectionScaling();
                 m_dragDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
                 var distance = SharpDX.Vector3.Distance(targetPoint, view3D.m_camera.nvjor);
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The direction is recomputed from the mouse position on every wheel step, so the
             // direction and length left by a previous drag have no effect here.
-            var ray = view3D.kisow(new SharpDX.Vector2((float)m_iMouseX, (float)m_iMouseY));
+            var ray = view3D.CreatePickRay(new SharpDX.Vector2((float)m_iMouseX, (float)m_iMouseY));
             m_dragDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
             m_dragDirection.Normalize();
 
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
 
-            navef = view3D.m_Chart.m_rd.xwzgk(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
+            navef = view3D.m_Chart.m_rd.MakeLineDrawData3D(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
         }
 
         /// <summary>

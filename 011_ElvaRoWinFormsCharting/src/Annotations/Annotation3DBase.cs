@@ -332,13 +332,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_sizing == Annotation3DSizing.Automatic)
             {
-                if (m_textStyle.Visible && m_szTextMeasured.IsEmpty)
+                if (m_textStyle.Visible && natzp.IsEmpty)
                 {
                     if (m_Chart.m_rd != null) m_szTextMeasured = m_Chart.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    this.updateTriangleXYSize(m_szTextMeasured, ref szFloatTot);
+                    this.updateTriangleXYSize(natzp, ref szFloatTot);
                 }
                 else
                 {
@@ -371,13 +371,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_sizing == Annotation3DSizing.Automatic)
             {
-                if (m_szTextMeasured.IsEmpty)
+                if (natzp.IsEmpty)
                 {
-                    if (m_Chart.m_rd != null) m_szTextMeasured = m_Chart.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
+                    if (m_Chart.m_rd != null) natzp = m_Chart.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    this.updateTriangleXYSize(m_szTextMeasured, ref szFloatTot);
+                    this.updateTriangleXYSize(natzp, ref szFloatTot);
                 }
                 else
                 {

@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			{
 				// The GDI font is rebuilt before the managed Font is swapped. A null value leaves
 				// the default font set by SetIfontArrow in place.
-				SetIfontArrow(Funcs.MyFontToIfont(value));
+				SetIfontArrow(ChartExtensions.ToFontInfo(value));
 				if(value != null)
 				{
 					if(m_ifontRef != null)
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			SetDefaultFont();
 			CreateTextShadow();
 			// The UI colour and the rendering colour are always set together, through SetColorUI.
-			SetColorUI(Funcs.RDColorToMyColor(ElvaRo.RenderingDefinitions.ColorRD.Black));
+			SetColorUI(ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.Black));
 		}
 
 		/// <summary>
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 				FontReference.Dispose();
 			}
 			// FontReference is built from the new GDI font, so both describe the same font.
-			FontReference = Funcs.IfontToMyFont(m_iFont, this);
+			FontReference = ChartExtensions.ToFont(m_iFont, this);
 		}
 
 		private void CreateTextShadow()
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			m_colorUI = k;
 			// The rendering colour is derived from the UI colour; it is not serialized and is
 			// rebuilt after deserialization.
-			m_colorRD = Funcs.MyColorToRDColor(m_colorUI);
+			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
 		}
 
 		private void SetIfontArrow(GDI32Fonts.IFont newArrow)
@@ -285,9 +285,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		protected void OnDeserialized(StreamingContext context)
 		{
 			//Set color object:
-			m_colorRD = Funcs.MyColorToRDColor(m_colorUI);
+			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
 			//Set font:
-			m_iFont = Funcs.MyFontToIfont(FontReference);
+			m_iFont = ChartExtensions.ToFontInfo(FontReference);
 		}
 		#endregion
 

@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// m_colorUI after deserialization, so the two must always be set together through
 		/// CreateColor.
 		/// </summary>
-		[NonSerialized] internal ColorRD m_colorFill = ColorRD.FromArgb(DefaultColors.AxisNibs2D);
+		[NonSerialized] internal ColorRD m_colorFill = ChartExtensions.ColorToRD(DefaultColors.AxisNibs2D);
 		/// <summary>Constructor.</summary>
 		public AxisDragNib(IChartNode owner) : base(owner)
 		{
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void Construct()
 		{
 			CreateDefaultSize();
-			CreateColor(Colors.ColorRD2ColorWF(m_colorFill));
+			CreateColor(ChartExtensions.ToColor(m_colorFill));
 		}
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void CreateColor(Color color)
 		{
 				this.m_colorUI = color; 
-				m_colorFill = Colors.ColorWF2ColorRD(m_colorUI);
+				m_colorFill = ChartExtensions.ColorToRD(m_colorUI);
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// The same colour pairing rule as the 2D nib applies; the default here comes from
 		/// AxisNibs3D.
 		/// </summary>
-		[NonSerialized] internal ColorRD m_colorFill = ColorRD.FromArgb(DefaultColors.AxisNibs3D);
+		[NonSerialized] internal ColorRD m_colorFill = ChartExtensions.ColorToRD(DefaultColors.AxisNibs3D);
 		/// <summary>Constructor.</summary>
 		public AxisDragNib3D(Axis3DBase owner) : base(owner)
 		{
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			// The default 3D nib is 2 by 1.
 			m_size = new SizeDoubleXY(this, 2, 1);
-			CreateColor(Colors.ColorRD2ColorWF(m_colorFill));
+			CreateColor(ChartExtensions.ToColor(m_colorFill));
 		}
 
 		protected override void Dispose(bool disposing)
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void CreateColor(Color color)
 		{
 				this.m_colorUI = color; 
-				m_colorFill = Colors.ColorWF2ColorRD(m_colorUI);
+				m_colorFill = ChartExtensions.ColorToRD(m_colorUI);
 		}
 
 		private void CreateSize()

@@ -47,8 +47,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (this.m_majorGrid != null && this.m_majorGrid.m_bVisible)
 			{
-				m_majorGridCircles = new List<IDisposable>();
-				m_minorGridCircles = new List<IDisposable>();
+				m_ddMajorGrid = new List<IDisposable>();
+				m_ddMinorGrid = new List<IDisposable>();
 				// Spacing between major circles, in full-diameter units. Example: radius 200,
 				// inner percentage 10 and 4 divisions give (200 - 20) / 4 = 45.
 				double dxInner = ((double)this.m_dRadius - this.m_innerCircleRadiusPercentage * this.m_dRadius / 100) / this.m_iGridDivCount;
@@ -61,9 +61,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 					// Circle i is drawn at half of (m_dRadius - i * dxInner), since m_dRadius is
 					// handled as a diameter. With the numbers above, the radii are 100, 77.5, 55
 					// and 32.5.
-					m_Chart.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, (this.m_dRadius - i * dxInner) / 2, this.m_majorGrid.m_ColorRd, this.m_majorGrid.m_ColorRd, this.m_majorGrid.m_dLineWidth,
+					m_Chart.m_rd.MakeArcSectorDrawData(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, (this.m_dRadius - i * dxInner) / 2, this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth,
 																				 false, DasPattern2pattern(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale, out dummy_, out Wrap, out ellipseGdiP);
-					m_majorGridCircles.Add(ellipseGdiP);
+					m_ddMajorGrid.Add(ellipseGdiP);
 
 					if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible)
 					{
@@ -84,10 +84,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 								RectangleRD Wrap2 = new RectangleRD();
 								IDisposable ellipseGdiP2 = null;
 
-								m_Chart.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_dLineWidth,
+								m_Chart.m_rd.MakeArcSectorDrawData(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth,
 																						  false, DasPattern2pattern(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale, out Get, out Wrap2, out ellipseGdiP2);
 
-								m_minorGridCircles.Add(ellipseGdiP2);
+								m_ddMinorGrid.Add(ellipseGdiP2);
 							}
 						}
 					}
@@ -105,28 +105,28 @@ namespace ElvaRo.WinForms.Charting.Axes
 				// The space reserved for the axis is symmetric about the axis line, so the
 				// one-sided sum is doubled. The major tick length counts only when a major tick
 				// style exists.
-				m_fAxisDrawnSize = (m_iMarginOuter + fOuterLablelHalfHeight + m_majorTickStyle.m_iLineLength + m_iAxisThickness + m_iMarginInner) * 2;
+				m_dDiameterInc = (m_iMarginOuter + fOuterLablelHalfHeight + m_majorTickStyle.m_iLineLength + m_iAxisThickness + m_iMarginInner) * 2;
 			}
 			else
 			{
-				m_fAxisDrawnSize = (m_iMarginOuter + fOuterLablelHalfHeight + m_iAxisThickness + m_iMarginInner) * 2;
+				m_dDiameterInc = (m_iMarginOuter + fOuterLablelHalfHeight + m_iAxisThickness + m_iMarginInner) * 2;
 			}
 		}
 
 		internal virtual void CreateAngularAxis()
 		{
 			MyDisposer.DisposeAndCleanAndMakeNull(ref m_axisLine);
-			MyDisposer.DisposeAndCleanAndMakeNull(ref m_majorTickLines);
-			MyDisposer.DisposeAndCleanAndMakeNull(ref m_minorTickLines);
+			MyDisposer.DisposeAndCleanAndMakeNull(ref m_ddMajorAxisTicks);
+			MyDisposer.DisposeAndCleanAndMakeNull(ref m_ddMinorTicks);
 
 			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
 				return;
 
 			// Label height is measured on fixed sample text so the reserved axis size does not
 			// depend on the actual label values.
-			m_sampleTextRect = m_Chart.m_defineTextSize("Sample", m_amplitudeLabelFont);
+			m_sampleTextRect = m_Chart.lmtgt("Sample", m_amplitudeLabelFont);
 
-			InternalDefineScaleNib(m_sampleTextRect.Height);
+			InternalDefineScaleNib(m_rectLabelMeasure.Height);
 
 			var Radius = m_dRadius;
 			if (false == m_bVisible || Radius < 1)
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			int itick = 0;
 
 			// Delete the tick mark labels
-			this.labelsList.DisposeAllAndClear();
+			this.m_textList.DisposeAllAndClear();
 
 			float x = 0;
 			float y = 0;
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				}
 			}
 
-			var currVR = m_View.vrToDraw;
+			var currVR = m_View.m_rectfMarginArea;
 
 			if (((this.m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible == true) ||
 				this.m_bAmplitudeLabelsVisible == true))
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						
 						//And finally, rotate the label as it need.
 						var angle = ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
-						label = m_Chart.m_rd.MatrixRotateRect(label.Size, angle, new PointFloat(.5f, .5f), pos);
+						label = m_Chart.m_rd.CalcRotatedRectBoundsRect(label.Size, angle, new PointFloat(.5f, .5f), pos);
 
 						// A label outside the visible area is pulled toward the center along its
 						// circle of radius r, and its angle is recomputed from the new position.
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 							angle = angle + 180;
 							angle = angle % 360;
 						}
-						var fColor = this.m_majorGrid.m_labelColor;
+						var fColor = this.m_majorGrid.m_colLabelColor;
 						var title = new Title(m_majorTickStyle, null, valueAsString, pos, label.Width, fColor, TickMarkAlignment.Center, TickMarkAlignment.Center, angle);
 						labelsList.Add(title);
 					}
@@ -385,17 +385,17 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Make a plot of this axis
 			MyDisposer.DisposeAndCleanAndMakeNull(ref m_axisLine);
 			m_axisLine =
-				m_Chart.m_rd.CreateLinesCap(m_axisLinePoints, true, this.m_iAxisThickness, LineCapRD.DefaultAnchor, 1, GradientDirection.LeftToRight,
+				m_Chart.m_rd.MakeLineDrawData(m_axisLinePoints, true, this.m_iAxisThickness, LineCapRD.DefaultAnchor, 1, GradientDirection.LeftToRight,
 											   this.m_colors.D3.GetColArrayOfLineCapBevel(), Transparency.Opaque, true, false);
 
 			if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible == true)
 			{
 				MyDisposer.DisposeAndCleanAndMakeNull(ref m_majorTickLines);
-				m_majorTickLines = m_Chart.m_rd.CreateLinesCap(tickMarkPoints, true, (float)m_majorTickStyle.TickMarkWidth,
+				m_ddMajorAxisTicks = m_Chart.m_rd.MakeLineDrawData(tickMarkPoints, true, (float)m_majorTickStyle.TickMarkWidth,
 														LineCapRD.DefaultAnchor,
 														1,
 														GradientDirection.LeftToRight,
-														this.m_majorTickStyle.m_Colors.D3.GetColArrayOfLineCapBevel(),
+														this.m_majorTickStyle.natja.D3.GetColArrayOfLineCapBevel(),
 														Transparency.Opaque,
 														true,
 														false
@@ -406,11 +406,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (this.m_minorTickStyle != null && this.m_minorTickStyle.m_bVisible)
 			{
 				MyDisposer.DisposeAndCleanAndMakeNull(ref m_minorTickLines);
-				m_minorTickLines = m_Chart.m_rd.CreateLinesCap(minorTickMarkPoints, true, (float)this.m_minorTickStyle.TickMarkWidth,
+				m_ddMinorTicks = m_Chart.m_rd.MakeLineDrawData(minorTickMarkPoints, true, (float)this.m_minorTickStyle.TickMarkWidth,
 																		LineCapRD.DefaultAnchor,
 																		1,
 																		GradientDirection.LeftToRight,
-																		this.m_minorTickStyle.m_Colors.D3.GetColArrayOfLineCapBevel(),
+																		this.m_minorTickStyle.natja.D3.GetColArrayOfLineCapBevel(),
 																		Transparency.Opaque,
 																		true,
 																		false

@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title.m_dAngle = 0;
 			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The title colour is derived from the default title colour with a dark tint applied.
-			Color cl=ChartExtensions.ToColor(m_title.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			Color cl=ChartExtensions.ToColor(m_title.m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), 50));
 			ChartTools.AssignColorUI(ref m_title.m_colorUI,cl, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -1517,7 +1517,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						// These bounds are taken around pt while pt is still at its default value,
 						// before the label position is set. Only their size matters for the clamp
 						// test.
-						RectangleRD textBounds = m_Chart.m_rd.mcrgb(textSize, dAngleTextDegrees, new PointFloatRD(0.5f, 0.5f), pt);
+						RectangleRD textBounds = m_Chart.m_rd.CalcRotatedRectBoundsRect(textSize, dAngleTextDegrees, new PointFloatRD(0.5f, 0.5f), pt);
 						bTmp = true;
 
 						double	dDistanceFromAxisCenter = dDiam3X;
@@ -1548,12 +1548,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 							// it fits, using a rectangle shrunk by half the text size on each
 							// side. If the pulled point ends up within the grid line length of the
 							// centre, the label is dropped.
-							if (!clampRect.jowio(textBounds))
+							if (!clampRect.Contains(textBounds))
 							{
 								clampRect=new RectangleRD(clampRect.X+textBounds.Width/2.0f,clampRect.Y+textBounds.Height/2.0f,
 									clampRect.Width-textBounds.Width, clampRect.Height-textBounds.Height);
 								
-								if (!clampRect.jowim(pt))
+								if (!clampRect.Contains(pt))
 								{
 									pt = ChartExtensions.Nearest(ChartExtensions.GetIntersections(clampRect, m_ptCenter, pt), pt);
 									bTmp = pt.dwlms(m_ptCenter) > Math.Pow(dDotlen, 2);
@@ -1564,7 +1564,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						
 			 			// Labels take the angular grid colour, so m_gridOptionsAngular must not be
 			 			// null when labels are visible.
-			 			ColorRD col = m_gridOptionsAngular.nvjey;
+			 			ColorRD col = m_gridOptionsAngular.m_colLabelColor;
 						if (bTmp)
 						{
 							ElvaRo.RenderingDefinitions.BatchTextDrawItem surfText = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strLabel, pt, ChartExtensions.CloneFont(labelsFont), col, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, dAngleTextDegrees, ref textRectSingle);
@@ -1576,7 +1576,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
+				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.MakeLineDrawData(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 				ElvaRo.RenderingEngine.DrawData pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
@@ -1586,7 +1586,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_gridLinesBuffer = m_Chart.m_rd.mcrmc(ptfBuffForTicks, true,
+				m_gridLinesBuffer = m_Chart.m_rd.MakeLineDrawData(ptfBuffForTicks, true,
 					(float)m_gridOptionsAngular.m_dLineWidth,
 					(LinePattern)m_gridOptionsAngular.m_enumPattern,
 					m_gridOptionsAngular.m_iPatternScale,

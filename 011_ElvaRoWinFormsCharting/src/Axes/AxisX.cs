@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // The units caption starts hidden, unrotated, without shadow, bottom-right aligned and
             // 25 pixels from the axis.
-            m_units = new AxisXTitle(this, UIElementType.AxisXUnits);
+            m_units = new AxisXTitle(this, global::gtaxp.mytnh);
             m_units.m_strTitleText = gtbbp.ljpln(50923);
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
@@ -423,9 +423,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                measGroupFormatInfo.wpase = rimya(valueMin, valueMax, lengthPx, out divCount);
+                measGroupFormatInfo.wpase = CalculateTickSpace(valueMin, valueMax, lengthPx, out divCount);
             }
-            return rimyc(measGroupFormatInfo.wpase, valueMin, valueMax, out label);
+            return CalculateTicksFromMinStep(measGroupFormatInfo.wpase, valueMin, valueMax, out label);
         }
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_triggering != null)
             {
-                m_triggering.lbogn();
+                m_triggering.FreeDrawData();
             }
             if (m_units != null)
             {
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             string text;
             if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
             {
-                string format = AxisBase.rimyg(m_dMaximum - m_dMinimum);
+                string format = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
                 // For time axes the maximum in seconds is shown as a DateTime; values that do not
                 // convert fall back to DateTime.MaxValue, so the sample stays as wide as the
                 // widest date.
@@ -568,13 +568,13 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = m_Chart.lmtgt.Invoke(text, m_labelsFontColor);
+                bounds = m_Chart.lmtgt.Invoke(text, m_labelsFont);
             }
             else
             {
-                bounds = m_Chart.lmtgt.Invoke(text, m_labelsFontColor);
+                bounds = m_Chart.lmtgt.Invoke(text, m_labelsFont);
             }
-            return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
+            return (int)Math.Ceiling((double)Tools3D.MaxProjectedExtent(bounds, m_dLabelsAngle, direction));
         }
 
         /// <summary>
@@ -1473,7 +1473,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     else if (series is BlockSeriesBase)
                     {
                         BlockSeriesBase blockSeries = series as BlockSeriesBase;
-                        if (thorough || !blockSeries.nvjwr.StatDataValid)
+                        if (thorough || !blockSeries.nauck.StatDataValid)
                         {
                             double xMin;
                             double xMax;
@@ -1486,8 +1486,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         else
                         {
-                            extrema[i].Max = blockSeries.nvjwr.XMax;
-                            extrema[i].Min = blockSeries.nvjwr.XMin;
+                            extrema[i].Max = blockSeries.nauck.XMax;
+                            extrema[i].Min = blockSeries.nauck.XMin;
                             extrema[i].Valid = true;
                         }
                     }
@@ -1599,7 +1599,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     else if (series is PolygonSeries)
                     {
                         PolygonSeries polygonSeries = series as PolygonSeries;
-                        if (thorough || !polygonSeries.nvjwr.StatDataValid)
+                        if (thorough || !polygonSeries.nauck.StatDataValid)
                         {
                             if (polygonSeries.GetMinMaxValues(out var xmin, out var xmax, out var _, out var _))
                             {
@@ -1609,8 +1609,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                             }
                             return;
                         }
-                        extrema[i].Max = polygonSeries.nvjwr.XMax;
-                        extrema[i].Min = polygonSeries.nvjwr.XMin;
+                        extrema[i].Max = polygonSeries.nauck.XMax;
+                        extrema[i].Min = polygonSeries.nauck.XMin;
                         extrema[i].Valid = true;
                     }
                     else if (series is LineCollection)
@@ -1618,7 +1618,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         LineCollection lineCollection = series as LineCollection;
                         if (!lineCollection.m_stat.StatDataValid)
                         {
-                            lineCollection.ntyod();
+                            lineCollection.muagi();
                         }
                         extrema[i].Max = lineCollection.m_stat.XMax;
                         extrema[i].Min = lineCollection.m_stat.XMin;
@@ -1639,7 +1639,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (m_Chart.m_viewXY.m_listYAxes != null)
                     {
                         IList<AxisY> yAxes = m_Chart.m_viewXY.m_listYAxes;
-                        foreach (AxisY axis in yAxes ?? Empty<AxisY>.Instance)
+                        foreach (AxisY axis in yAxes ?? Enumerable.Empty<AxisY>())
                         {
                             bool hasBarsetsInYaxis = false;
                             foreach (SeriesBaseXY serie in m_Chart.m_viewXY.GetSeriesOfAxisY(axis))
@@ -1656,7 +1656,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 if (axis.navbj != null)
                                 {
                                     int temp = 0;
-                                    if (barOptions.m_enumStacking == BarsStacking.SideBySide)
+                                    if (barOptions.m_enumStacking == BarsStacking.None)
                                     {
                                         temp = axis.navbj.LastIndex + (axis.navbj.Values.Count - 1) * barOptions.m_iBarSpacing;
                                     }
@@ -1672,7 +1672,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 if (axis.navbk != null)
                                 {
                                     int temp = 0;
-                                    if (barOptions.m_enumStacking == BarsStacking.SideBySide)
+                                    if (barOptions.m_enumStacking == BarsStacking.None)
                                     {
                                         temp = axis.navbk.LastIndex + (axis.navbk.Values.Count - 1) * barOptions.m_iBarSpacing;
                                     }
@@ -1870,7 +1870,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_Chart.m_viewXY.m_listBarSeries != null)
             {
                 IList<BarSeries> listBarSeries = m_Chart.m_viewXY.m_listBarSeries;
-                foreach (BarSeries barSeries in listBarSeries ?? Empty<BarSeries>.Instance)
+                foreach (BarSeries barSeries in listBarSeries ?? Enumerable.Empty<BarSeries>())
                 {
                     if (m_Chart.m_viewXY.m_bDropOldSeriesData && m_Chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
                     {
@@ -1894,7 +1894,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 firstLocation = barSeries.m_aValues[0].Location;
                             }
                             barSeries.DeleteValuesBeforeX(minValue);
-                            barSeries.dmxuf(firstLocation, minValue);
+                            barSeries.RaiseOldDataDropped(firstLocation, minValue);
                         }
                     }
                 }
@@ -1943,7 +1943,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         PointLineSeries pointLineSeries = series as PointLineSeries;
                         if (pointLineSeries.natwq > 0)
                         {
-                            if (pointLineSeries.m_pointsType == PointLineType.Double)
+                            if (pointLineSeries.m_pointsType == PointsType.Points)
                             {
                                 // The keep level is in tenths of the range. Example: level 10
                                 // keeps one whole range of old data before the minimum.
@@ -2006,7 +2006,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     bool hasFirstCoord = false;
                     if (series is PointLineSeries)
                     {
-                        hasFirstCoord = (series as PointLineSeries).lvucu(this, out firstCoord);
+                        hasFirstCoord = (series as PointLineSeries).GetCursorSnapYPos(this, out firstCoord);
                     }
                     else if (series is SampleDataSeries)
                     {
@@ -2018,7 +2018,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else if (series is HighLowSeriesBase)
                     {
-                        hasFirstCoord = (series as HighLowSeriesBase).bdpla(this, out firstCoord);
+                        hasFirstCoord = (series as HighLowSeriesBase).GetDrawDataEdgeCoordinate(this, out firstCoord);
                     }
                     if (hasFirstCoord)
                     {
@@ -2036,7 +2036,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     if (series is PointLineSeries)
                     {
-                        (series as PointLineSeries).lvucq(this, minValue);
+                        (series as PointLineSeries).ClipGeometriesAtX(this, minValue);
                     }
                     else if (series is SampleDataSeries)
                     {
@@ -2044,7 +2044,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else if (series is HighLowSeriesBase)
                     {
-                        (series as HighLowSeriesBase).bdplb(this, minValue);
+                        (series as HighLowSeriesBase).ShiftDrawDataToAxisPosition(this, minValue);
                     }
                 }
             }
@@ -2056,7 +2056,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     PointLineSeries pointLineSeries2 = series as PointLineSeries;
                     if (pointLineSeries2.natwq > 0)
                     {
-                        if (pointLineSeries2.m_pointsType == PointLineType.Double)
+                        if (pointLineSeries2.m_pointsType == PointsType.Points)
                         {
                             // Triggering keeps three ranges of history before the minimum and
                             // drops only past that.
@@ -2080,7 +2080,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else if (series is BlockSeriesBase)
                 {
-                    if ((series as BlockSeriesBase).ulace(0) < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+                    if ((series as BlockSeriesBase).uwnvw(0) < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
                         dropData = true;
                     }
@@ -2119,7 +2119,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         // The first X is saved before deleting and passed on with the cut point.
                         pointLineSeries3.DeletePointsBeforeX(minValue);
-                        pointLineSeries3.lvucp(firstX, minValue);
+                        pointLineSeries3.RaiseOldDataDropped(firstX, minValue);
                     }
                     else if (series is SampleDataSeries)
                     {
@@ -2133,14 +2133,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                         SampleDataBlockSeries sampleDataBlockSeries = series as SampleDataBlockSeries;
                         double firstX = sampleDataBlockSeries.m_dFirstSampleTimeStamp;
                         sampleDataBlockSeries.DeleteSamplesBeforeX(minValue, false);
-                        sampleDataBlockSeries.pxedp(firstX, minValue);
+                        sampleDataBlockSeries.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is LiteLineSeries)
                     {
                         LiteLineSeries liteLineSeries = series as LiteLineSeries;
-                        double firstX = liteLineSeries.ulace(0);
+                        double firstX = liteLineSeries.uwnvw(0);
                         liteLineSeries.DeletePointsBeforeX(minValue, false);
-                        liteLineSeries.ulabp(firstX, minValue);
+                        liteLineSeries.uwnvi(firstX, minValue);
                     }
                     else if (series is HighLowSeriesBase)
                     {
@@ -2151,7 +2151,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             firstX = highLowSeriesBase3.m_points[0].X;
                         }
                         highLowSeriesBase3.DeletePointsBeforeX(minValue);
-                        highLowSeriesBase3.bdpli(firstX, minValue);
+                        highLowSeriesBase3.RaiseOldDataDropped(firstX, minValue);
                     }
                     else if (series is StockSeries)
                     {
@@ -2229,7 +2229,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 return m_clientSize;
             }
-            TextBoxLook labelFont = m_labelsFontColor;
+            TextBoxLook labelFont = m_labelsFont;
             float labelsSize = 0f;
             if (m_bLabelsVisible)
             {
@@ -2565,11 +2565,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else if (isLogarithmic)
                 {
-                    result = rimxz();
+                    result = CalculateMajorTicksLog();
                 }
                 else
                 {
-                    result = rimxy(minValue, maxValue, lengthPx);
+                    result = CalculateMajorTicks(minValue, maxValue, lengthPx);
                 }
                 if (m_bAutoFormatLabels)
                 {
@@ -2598,7 +2598,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             divCount = 2;
                         }
                         double axisMin = 0.0;
-                        rimyd((maxValue - minValue) / (divCount - 1), ref measGroupFormatInfo.wpasb, ref axisMin, double.NaN);
+                        CalculateAutolabelsFormat((maxValue - minValue) / (divCount - 1), ref measGroupFormatInfo.wpasb, ref axisMin, double.NaN);
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
                             measGroupFormatInfo.wpasd = measGroupFormatInfo.wpasb;
@@ -2764,7 +2764,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_listScaleBreaks != null)
             {
                 IList<ScaleBreak> scaleBreaks = m_listScaleBreaks;
-                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Empty<ScaleBreak>.Instance)
+                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Enumerable.Empty<ScaleBreak>())
                 {
                     if (scaleBreak != null)
                     {
@@ -3012,7 +3012,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_listScaleBreaks != null)
             {
                 IList<ScaleBreak> scaleBreaks = m_listScaleBreaks;
-                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Empty<ScaleBreak>.Instance)
+                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Enumerable.Empty<ScaleBreak>())
                 {
                     if (scaleBreak != null)
                     {
@@ -3557,7 +3557,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_listScaleBreaks != null)
             {
                 IList<ScaleBreak> list = m_listScaleBreaks;
-                foreach (ScaleBreak scaleBreak in list ?? Empty<ScaleBreak>.Instance)
+                foreach (ScaleBreak scaleBreak in list ?? Enumerable.Empty<ScaleBreak>())
                     if (scaleBreak.m_dBegin <= value && value <= scaleBreak.m_dEnd)
                     {
                         return scaleBreak;
@@ -3810,7 +3810,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal double CoordToBeginAxisValue2(int coord)
         {
             int areaStart = m_Chart.lmtde + 1;
-            int areaEnd = m_Chart.lmtct - m_Chart.oapcs - 1;
+            int areaEnd = m_Chart.lmtct - m_Chart.lmtkr - 1;
             int idx = -1;     
             if (areaStart <= coord && coord <= areaEnd)
             {
@@ -3951,7 +3951,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal double CoordToEndAxisValue(int coord)
         {
             int areaStart = m_Chart.lmtde + 1;
-            int areaEnd = m_Chart.lmtct - m_Chart.oapcs - 1;
+            int areaEnd = m_Chart.lmtct - m_Chart.lmtkr - 1;
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             int idx = -1;
             if (areaStart <= coord && coord <= areaEnd)
@@ -4237,7 +4237,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 // then does data fall off the left side.
                                 DropOldData();
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4261,7 +4261,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 m_dMinimum = m_dScrollPos - scrollingGap;
                                 m_dMaximum = m_dMinimum + range;
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4301,7 +4301,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 m_dMinimum = m_dMaximum - range;
                                 DropOldData();
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4316,7 +4316,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 m_dMinimum -= m_dSteppingInterval;
                                 m_dMaximum = m_dMinimum + range;
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4342,7 +4342,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 m_dMinimum += range * (double)steps;
                                 DropOldData();
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4374,7 +4374,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 DropOldData();
                                 flags |= 128u;
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4632,7 +4632,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (m_listScaleBreaksFromUser != null)
                 {
                     IList<ScaleBreak> list = m_listScaleBreaksFromUser;
-                    foreach (ScaleBreak scaleBreak2 in list ?? Empty<ScaleBreak>.Instance)
+                    foreach (ScaleBreak scaleBreak2 in list ?? Enumerable.Empty<ScaleBreak>())
                     {
                         scaleBreak2?.ChangeParentChartNode(this);
                     }

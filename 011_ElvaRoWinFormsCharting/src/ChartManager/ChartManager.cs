@@ -292,13 +292,13 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 										else
 											series.AssignXAxisIndex = 0;
 
-										((IChartNodeInt)chart).BeingModified(this, this, 16u, "");
+										((IChartNodeInt)chart).ExecPropertyChanged(this, this, 16u, "");
 										// The finish event is raised after the axis indices are
 										// set, so handlers see the series already on its new owner
 										// chart and Y axis. Both charts are marked modified so
 										// each redraws.
 										OnSeriesDragFinished(chart, chart.m_viewXY, series);
-										((IChartNodeInt)ch).BeingModified(this, this, 16u, "");
+										((IChartNodeInt)ch).ExecPropertyChanged(this, this, 16u, "");
 										return;
 									}
 								}
@@ -333,9 +333,9 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 										else
 											series.AssignYAxisIndex = 0;
 
-										((IChartNodeInt)chart).BeingModified(this, this, 16u, "");
+										((IChartNodeInt)chart).ExecPropertyChanged(this, this, 16u, "");
 										OnSeriesDragFinished(chart, chart.m_viewXY, series);
-										((IChartNodeInt)ch).BeingModified(this, this, 16u, "");
+										((IChartNodeInt)ch).ExecPropertyChanged(this, this, 16u, "");
 										return;
 									}
 								}

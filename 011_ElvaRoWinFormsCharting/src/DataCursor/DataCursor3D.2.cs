@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             internal override bool ChangeParentChartNode(IChartNodeInt owner)
             {
-                bool bDirty = base.PreSerialize(owner);
+                bool bDirty = base.ChangeParentChartNode(owner);
 
                 PreSerialize((m_Parent as DataCursor3D).m_Parent as Views.View3D.View3D);
 

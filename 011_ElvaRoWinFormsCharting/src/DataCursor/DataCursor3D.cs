@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         }
         internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool bDirty = base.PreSerialize(owner);
+            bool bDirty = base.ChangeParentChartNode(owner);
 
             // m_view3D is NonSerialized and set only here. Hit testing and drawing need it, so
             // this must run with a View3D owner first.
@@ -90,11 +90,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             if (m_results != null)
             {
-                bDirty |= m_results.PreSerialize(this);
+                bDirty |= m_results.ChangeParentChartNode(this);
             }
             if (m_trackingPointStyle != null)
             {
-                bDirty |= m_trackingPointStyle.PreSerialize(this);
+                bDirty |= m_trackingPointStyle.ChangeParentChartNode(this);
             }
             if (m_axisIndicatorVertexing != null)
             {
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // Cleared before the search so a hit from an earlier mouse position is not kept when
             // nothing is found now.
             m_hitTestInfo.m_nodeInCursorHitTest = null;
-            PointDouble3D ptClosestDataPoint = PointDouble3D.ZERO;
+            PointDouble3D ptClosestDataPoint = PointDouble3D.Empty;
 
             List<IDataCursor<PointDouble3D>> dataCursorListTies = new List<IDataCursor<PointDouble3D>>(10);
 
@@ -977,7 +977,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             else
             {
-                format = axis.m_strFormat;
+                format = axis.m_strLabelsNumberFormat;
             }
             // Kept for the next call to fall back on.
             labelFormatPrevString = format;

@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // 90 otherwise.
             m_dRealLabelRotation = ((axis.m_bReversed)) ? 270 : 90;
 
-            m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelDynamicColor ? m_cPointColor : m_Configure.m_RealLabelForeground, TextAlignmentRD.Center, TextAlignmentRD.Center, m_dRealLabelRotation, ref render_labelText);
+            m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelUseSeriesColor ? m_cPointColor : m_Configure.m_RealLabelForeground, TextAlignmentRD.Center, TextAlignmentRD.Center, m_dRealLabelRotation, ref render_labelText);
 
 
             var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.RealValue, null), false).CoordToFloat();
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // edge of the diameter. Its radius is half of radius_default.
             var offestValue = (mRealLabelCoord_2.X - this.mRealLabelCoord.X) / 2f;
             var angleLocationTrans = new PointFloat((float)(mRealLabelCoord.X + offestValue), mRealLabelCoord_2.Y);
-            engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
+            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
 
             // The imaginary label point pairs img with the real value found far to the right of
             // the chart edge. The offset of 400 pixels plus half the label width pushes it toward
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // Angles in the left half, ±90 to ±180 degrees, are turned by 180 so the text never
             // reads upside down. The box in Draw keeps the unflipped angle.
-            this.m_ptextImgLabel = new TextPicture(this, null, imgLabelText, mImgLabelCoord, QFont, m_Configure.m_bImgLabelDynamicColor ? m_cPointColor : m_Configure.m_ImgLabelForeground, TextAlignmentRD.Center, TextAlignmentRD.Center, (m_dImgLabelRotation <= 180 && m_dImgLabelRotation >= 90) || (m_dImgLabelRotation >= -180 && m_dImgLabelRotation <= -90) ? m_dImgLabelRotation - 180 : m_dImgLabelRotation, ref render_labelText2);
+            this.m_ptextImgLabel = new TextPicture(this, null, imgLabelText, mImgLabelCoord, QFont, m_Configure.m_bImgLabelUseSeriesColor ? m_cPointColor : m_Configure.m_ImgLabelForeground, TextAlignmentRD.Center, TextAlignmentRD.Center, (m_dImgLabelRotation <= 180 && m_dImgLabelRotation >= 90) || (m_dImgLabelRotation >= -180 && m_dImgLabelRotation <= -90) ? m_dImgLabelRotation - 180 : m_dImgLabelRotation, ref render_labelText2);
 
 
             m_imgLabelSize.Width += 10;
@@ -369,10 +369,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var coordsbb = CalculateRotatedBoundingBoxCoordinatesOne(testas_m_imgLabelSize, m_dImgLabelRotation, mImgLabelCoord);
             // A three-point polyline links two corners of the rotated box, 0 and 3, to the label's
             // anchor on the axis.
-            engine.CreatePolyline(ref m_poindicator_TEST, new PointFloat[] { new PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgBorderColor, true);
-            engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
+            engine.CreatePolyline(ref m_poindicator_TEST, new PointFloat[] { new PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgLabelBorderColor, true);
+            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
 
-            var boundingArea_2 = m_Chart.m_viewSmith.m_viewportRD;
+            var boundingArea_2 = m_Chart.m_viewSmith.m_rectfMarginArea;
             TextPicture rFnt = null;
             double drawScale = 0.0f;
             PointFloat drawOrigin = default;
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 // The distance is computed here from the returned coordinates, replacing the
                 // distance the series reported, so all series are compared in the same pixel
                 // measure.
-                foundPointDistance = MathRoutines.GetDistance(foundPointCoordinates, ptMouse);
+                foundPointDistance = MathRoutines.RelativeDistanceOfPoints(foundPointCoordinates, ptMouse);
 
                 // Equal distances fall through to the else branch below; only a strictly closer
                 // point resets the interlaced list.
@@ -634,12 +634,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (m_bShowSmithAxisIndicator && mData.dnoel != null)
             {
                 ColorRD realBackground;
-                if (m_Configure.m_bRealLabelDynamicColor)
+                if (m_Configure.m_bRealLabelUseSeriesColor)
                     realBackground = ChartExtensions.ColorToRD(Color.FromArgb(100, m_cPointColor.R, m_cPointColor.G, m_cPointColor.B));
                 else
                     realBackground = m_Configure.m_RealLabelBackground;
                 ColorRD imgBackground;
-                if (m_Configure.m_bImgLabelDynamicColor)
+                if (m_Configure.m_bImgLabelUseSeriesColor)
                     imgBackground = ChartExtensions.ColorToRD(Color.FromArgb(100, m_cPointColor.R, m_cPointColor.G, m_cPointColor.B));
                 else
                     imgBackground = m_Configure.m_ImgLabelBackground;
@@ -649,30 +649,30 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 {
 
                     if (m_Configure.m_bImgLineVisible)
-                        engine.DrawRendering(m_pImgLine);
+                        engine.DrawWithDrawData(m_pImgLine);
                     if (m_Configure.m_bRealLineVisible)
-                        engine.DrawRendering(m_pRealLine);
+                        engine.DrawWithDrawData(m_pRealLine);
                 }
                 //Labels
                 if (ShowLabels)
                 {
                     if (m_Configure.m_bRealLabelVisible)
                     {
-                        engine.DrawCaptionPicture(new PointFloat() { X = 0.5f, Y = 0.5f }, mRealLabelCoord, m_realLabelSize, realBackground, realBackground,
+                        engine.DrawRotatedRectBordered(new PointFloat() { X = 0.5f, Y = 0.5f }, mRealLabelCoord, m_realLabelSize, realBackground, realBackground,
                             FillGradientOrientation.Horizontal, m_dRealLabelRotation,
-                            GradientStyle.Standart, 2, m_Configure.m_RealBorderColor, m_Configure.m_RealBorderColor);
-                        engine.DrawTextObject(m_ptextRealLabel);
+                            GradientStyle.Standart, 2, m_Configure.m_RealLabelBorderColor, m_Configure.m_RealLabelBorderColor);
+                        engine.DrawRotatedString(m_ptextRealLabel);
                     }
                     if (m_Configure.m_bImgLabelVisible)
                     {
-                        engine.DrawCaptionPicture(new PointFloat() { X = 0.5f, Y = 0.5f }, mImgLabelCoord, m_imgLabelSize, imgBackground, imgBackground,
+                        engine.DrawRotatedRectBordered(new PointFloat() { X = 0.5f, Y = 0.5f }, mImgLabelCoord, m_imgLabelSize, imgBackground, imgBackground,
                             FillGradientOrientation.Horizontal, m_dImgLabelRotation,
-                            GradientStyle.Standart, 2, m_Configure.m_ImgBorderColor, m_Configure.m_ImgBorderColor);
+                            GradientStyle.Standart, 2, m_Configure.m_ImgLabelBorderColor, m_Configure.m_ImgLabelBorderColor);
 
-                        engine.DrawTextObject(m_ptextImgLabel);
+                        engine.DrawRotatedString(m_ptextImgLabel);
                         // The connector is drawn only together with the imaginary label, after its
                         // text.
-                        engine.DrawRendering(m_poindicator_TEST);
+                        engine.DrawWithDrawData(m_poindicator_TEST);
                     }
                 }
             }

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallback used when a derived class does not override: reports an informational error and
         /// returns a bitmap shape.
         /// </summary>
-        internal virtual Shape GetShapeShape() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53328), new StackTrace().ToString()); return Shape.Bitmap; }
+        internal virtual Shape GetShapeShape() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53328), new StackTrace().ToString()); return Shape.Bitmap; }
 
         /// <summary>
         /// Backing index; the round marker override stores it on the symbol instead, so this field
@@ -314,9 +314,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallbacks used when a derived class does not override: each reports an informational
         /// error and returns false or zero.
         /// </summary>
-        internal virtual bool IsUseAmplitudeForScaling() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53415), new StackTrace().ToString()); return false; }
-        internal virtual float GetShapeWidth() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53482), new StackTrace().ToString()); return 0.0f; }
-        internal virtual float GetShapeHeight() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53561), new StackTrace().ToString()); return 0.0f; }
+        internal virtual bool IsUseAmplitudeForScaling() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53415), new StackTrace().ToString()); return false; }
+        internal virtual float GetShapeWidth() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53482), new StackTrace().ToString()); return 0.0f; }
+        internal virtual float GetShapeHeight() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53561), new StackTrace().ToString()); return 0.0f; }
 
         /// <summary>Checks if the given position is over the value or amplitude area of the marker.</summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
@@ -350,17 +350,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // The drag start offsets are measured from the symbol's anchor. Flag shapes are
             // anchored at the bottom-left, adding the full height; other shapes are anchored at
             // the centre. Example: with a 10x10 rectangle, the centre adds 5 to each offset.
-            natkb = natjz;
-            natkc = natka;
+            natkb = m_iMouseX;
+            natkc = m_iMouseY;
             if (IsUseAmplitudeForScaling())
             {
-                m_iDragOffsetX = m_iSymbolX - natjz;
-                m_iDragOffsetY = (int)(m_iSymbolY - natka + GetShapeHeight());
+                m_iDragOffsetX = m_iSymbolX - m_iMouseX;
+                m_iDragOffsetY = (int)(m_iSymbolY - m_iMouseY + GetShapeHeight());
             }
             else
             {
-                m_iDragOffsetX = (int)(m_iSymbolX - natjz + GetShapeWidth() / 2.0f);
-                m_iDragOffsetY = (int)(m_iSymbolY - natka + GetShapeHeight() / 2.0f);
+                m_iDragOffsetX = (int)(m_iSymbolX - m_iMouseX + GetShapeWidth() / 2.0f);
+                m_iDragOffsetY = (int)(m_iSymbolY - m_iMouseY + GetShapeHeight() / 2.0f);
             }
 
             // Clears cached points so the first drag frame is redrawn.

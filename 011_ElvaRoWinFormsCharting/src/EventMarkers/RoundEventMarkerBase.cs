@@ -48,12 +48,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             get
             {
                 // The index is kept on the symbol; it reads as -1 when there is no symbol.
-                if (m_symbol != null) { return m_symbol.nvjej; }
+                if (m_symbol != null) { return m_symbol.m_iTextureResourceImage; }
                 return -1;
             }
             set
             {
-                if (m_symbol != null) { m_symbol.nvjej = value; }
+                if (m_symbol != null) { m_symbol.m_iTextureResourceImage = value; }
             }
         }
 

@@ -198,29 +198,29 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     nvkmv = new ElvaRo.WinForms.Charting.MarkerSymbolData();
                 }
                 nvkmv.m_bAntialiasing = m_symbol.m_bAntialiasing;
-                nvkmv.m_bitmapImage = m_symbol.nvjek;
+                nvkmv.m_bitmapImage = m_symbol.m_bitmapImage;
                 nvkmv.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
-                nvkmv.qmgvf = m_symbol.m_bUseImageSize;
+                nvkmv.m_bUseImageSize = m_symbol.m_bUseImageSize;
                 nvkmv.m_color1 = m_symbol.m_color1;
-                nvkmv.qmgur = m_symbol.m_color1UI;
+                nvkmv.m_color1UI = m_symbol.m_color1UI;
                 nvkmv.m_color2 = m_symbol.m_color2;
-                nvkmv.qmgus = m_symbol.m_color2UI;
+                nvkmv.m_color2UI = m_symbol.m_color2UI;
                 nvkmv.m_color3 = m_symbol.m_color3;
-                nvkmv.qmgut = m_symbol.m_color3UI;
+                nvkmv.m_color3UI = m_symbol.m_color3UI;
                 nvkmv.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
-                nvkmv.qmgve = m_symbol.m_colorBitmapImageTintUI;
+                nvkmv.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
                 nvkmv.m_colorBorder = m_symbol.m_colorBorder;
-                nvkmv.qmguz = m_symbol.m_colorBorderUI;
-                nvkmv.qmguw = m_symbol.m_enumGradientFill;
-                nvkmv.qmguv = m_symbol.m_enumLinearGradientDirection;
-                nvkmv.qmguu = m_symbol.m_dAngle;
+                nvkmv.m_colorBorderUI = m_symbol.m_colorBorderUI;
+                nvkmv.m_enumGradientFill = m_symbol.m_enumGradientFill;
+                nvkmv.m_enumLinearGradientDirection = m_symbol.m_enumLinearGradientDirection;
+                nvkmv.m_dAngle = m_symbol.m_dAngle;
                 nvkmv.m_dBodyThickness = m_symbol.m_dBodyThickness;
-                nvkmv.qmgux = m_symbol.m_dBorderWidth;
+                nvkmv.m_dBorderWidth = m_symbol.m_dBorderWidth;
                 nvkmv.m_dHeight = m_symbol.m_dHeight;
                 nvkmv.m_dWidth = m_symbol.m_dWidth;
                 nvkmv.qmgvi = m_symbol.natkx;
                 nvkmv.qmgvj = m_symbol.natky;
-                nvkmv.qmgva = GetShapeShape();
+                nvkmv.m_enumShape = GetShapeShape();
                 return nvkmv;
             }
         }
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 if (m_symbol != null)
                 {
-                    return m_symbol.nvjej;
+                    return m_symbol.m_iTextureResourceImage;
                 }
                 return -1;
             }
@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 if (m_symbol != null)
                 {
-                    m_symbol.nvjej = value;
+                    m_symbol.m_iTextureResourceImage = value;
                 }
             }
         }
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 if (tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false) && (m_Chart.m_rd != null))
                 {
-                    return m_Chart.m_rd.xwzfa(sqddz, x, y);
+                    return m_Chart.m_rd.IsMouseOverDrawData(sqddz, x, y);
                 }
             }
             return false;
@@ -486,10 +486,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 rspvt(out x, out y);
 
                 double xTempValue;
-                natkp.ctlmm(x, out xTempValue, m_bClipInsideGraph);
+                natkp.CoordToValuePx(x, out xTempValue, m_bClipInsideGraph);
 
                 double yTempValue;
-                nvjga.umqdy(y, out yTempValue);
+                nvjga.anfjc(y, out yTempValue);
 
                 m_pointMouseMoveValuePosition.X = xTempValue;
                 m_pointMouseMoveValuePosition.Y = yTempValue;
@@ -504,13 +504,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 // only a state change triggers a redraw.
                 if (!natkp.ctlmf(x, iDataNo, out xAndYAxes))
                 {
-                    if (iDataNo == 0 && 0 < natkp.nvkuc.vumsz.Count)
+                    if (iDataNo == 0 && 0 < natkp.m_Parent.vumsz.Count)
                     {
-                        xAndYAxes = natkp.nvkuc.vumsz[0];
+                        xAndYAxes = natkp.m_Parent.vumsz[0];
                     }
-                    else if (iDataNo == 1 && 0 < natkp.nvkuc.vumta.Count)
+                    else if (iDataNo == 1 && 0 < natkp.m_Parent.vumta.Count)
                     {
-                        xAndYAxes = natkp.nvkuc.vumta[0];
+                        xAndYAxes = natkp.m_Parent.vumta[0];
                     }
                 }
 
@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             }
 
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints
-                || m_enumVertPosition == SeriesEventMarkerVerticalPosition.SnapToPoints)
+                || m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
             {
                 if (nvjep is FreeformPointLineSeries)
                 {
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             {
                                 m_dXValue = series.m_aPoints[solveResult.MinIndex].X;
                             }
-                            if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.SnapToPoints)
+                            if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
                             {
                                 m_dYValue = series.m_aPoints[solveResult.MinIndex].Y;
                             }
@@ -603,7 +603,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             {
                                 m_dXValue = series.m_aPointsWithErrors[solveResult.MinIndex].X;
                             }
-                            if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.SnapToPoints)
+                            if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
                             {
                                 m_dYValue = series.m_aPointsWithErrors[solveResult.MinIndex].Y;
                             }
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         {
                             m_dXValue = series[solveResult.MinIndex].X;
                         }
-                        if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.SnapToPoints)
+                        if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
                         {
                             m_dYValue = series[solveResult.MinIndex].Y;
                         }
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     if (nvjep is SampleDataSeries)
                     {
                         SampleDataSeries sampleDataSeries = nvjep as SampleDataSeries;
-                        srcPointIndex = sampleDataSeries.aiyui(m_pointMouseMoveValuePosition.X);
+                        srcPointIndex = sampleDataSeries.GetSampleIndex(m_pointMouseMoveValuePosition.X);
                         if ((srcPointIndex + 1) < sampleDataSeries.natwq
                             && (Math.Abs(m_pointMouseMoveValuePosition.X - dataSeries.ycjiy(srcPointIndex + 1))
                                 < Math.Abs(m_pointMouseMoveValuePosition.X - dataSeries.ycjiy(srcPointIndex))))
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         {
                             m_dXValue = dataSeries.ycjiy(srcPointIndex);
                         }
-                        if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.SnapToPoints)
+                        if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
                         {
                             m_dYValue = dataSeries.ycjiz(srcPointIndex);
                         }
@@ -824,7 +824,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 if (xAxis != null && yAxis != null)
                 {
-                    xAxis.ctlmm(x + nvjts, out xTempValue, m_bClipInsideGraph);
+                    xAxis.CoordToValuePx(x + nvjts, out xTempValue, m_bClipInsideGraph);
 
                     double yTempValue;
                     int yTemp = y + nvjtt;
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             yTemp = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom;
                         }
                     }
-                    yAxis.umqdy(yTemp, out yTempValue);
+                    yAxis.anfjc(yTemp, out yTempValue);
                     m_pointMouseMoveValuePosition = new PointDouble2D(xTempValue, yTempValue);
                 }
             }
@@ -931,7 +931,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         if (nvjep is SampleDataSeries)
                         {
                             SampleDataSeries sampleDataSeries = nvjep as SampleDataSeries;
-                            srcPointIndex = sampleDataSeries.aiyui(m_dXValue);
+                            srcPointIndex = sampleDataSeries.GetSampleIndex(m_dXValue);
                             // aiyui returns one index. The neighbour to its right is taken when it
                             // is strictly closer. For example, with samples at 1.0 and 2.0, X 1.6
                             // snaps to 2.0, while 1.5 stays at 1.0.
@@ -1211,7 +1211,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 // values and stored in nvjfx. A later drag then starts from where the marker was
                 // drawn, not from a stale point.
                 double xDragValue;
-                xAxis.ctlmm((int)coordX, out xDragValue, m_bClipInsideGraph);
+                xAxis.CoordToValuePx((int)coordX, out xDragValue, m_bClipInsideGraph);
 
                 double yDragValue;
                 nvjga.umqdy(coordY, out yDragValue);
@@ -1284,11 +1284,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 // SnapToPoints is refused for series that are neither trackable nor freeform. The
                 // chart is told through an information message, and the old mode is kept.
                 if (nvjep != null && !(nvjep is ITrackable) && !(nvjep is FreeformPointLineSeries)
-				    && value == SeriesEventMarkerVerticalPosition.SnapToPoints)
+				    && value == SeriesEventMarkerVerticalPosition.TrackSeries)
                 {
 					if(tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
 					{
-                        m_Chart.qbtwo(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
+                        m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
                             tcxcn.ljpln(53975));
 					}
                     return;

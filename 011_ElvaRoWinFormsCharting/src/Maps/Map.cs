@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                     map_changedEventArgs.NewMapName = this.m_strFileName;
                     map_changedEventArgs.OldMapName = strFN;
-                    _ = this.m_Chart.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
+                    _ = this.m_Chart.RaiseChartEvent(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
                 }
             }
         }
@@ -1126,7 +1126,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                         map_changedEventArgs.NewMapName = this.m_strFileName;
                         map_changedEventArgs.OldMapName = strMapname;
-                        _ = this.m_Chart.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
+                        _ = this.m_Chart.RaiseChartEvent(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
                     }
                 }
             }
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			{
 				return;
 			}
-			this.Fit(mapItem.naupv, mapItem.naupx, mapItem.naupw, mapItem.naupy);
+			this.Fit(mapItem.m_dLonMin, mapItem.m_dLatMin, mapItem.m_dLonMax, mapItem.m_dLatMax);
 		}
 
 		/// <summary>
@@ -1297,7 +1297,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             // Centers on the middle of the item's bounding box. A null item throws.
             double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - (mapItem.naupw + mapItem.naupv) / 2;
-            double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - (mapItem.naupy + mapItem.naupx) / 2;
+            double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - (mapItem.m_dLatMax + mapItem.m_dLatMin) / 2;
             this.natwa.m_dMaximum -= deltaX;
             this.natwa.m_dMinimum -= deltaX;
             this.natwb.m_dMaximum -= deltaY;
@@ -1516,7 +1516,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 						args.Description = longError;
 						args.MapName = strFileName;
 						args.ShortError = shortError;
-						_ = this.m_Chart.RuntimeInvoke(this.m_handlerLoadError, new object[] { this, args });
+						_ = this.m_Chart.RaiseChartEvent(this.m_handlerLoadError, new object[] { this, args });
 					}
 				}
 			}
@@ -1625,7 +1625,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     if (re != null)
                     {
-                        re.mcrii(mb.nvjej);
+                        re.DisposeTexture(mb.nvjej);
                     }
 
                     mb.nvjej = -1;
@@ -1712,9 +1712,9 @@ namespace ElvaRo.WinForms.Charting.Maps
                 ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkkp);
                 ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkkr);
                 ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkko);
-                region.nvkkp = null;
-                region.nvkkr = null;
-                region.nvkko = null;
+                region.m_ddDrawDataBorders = null;
+                region.m_ddDrawDataArea = null;
+                region.m_aTrianglePoints = null;
                 region.nvkkm = null;
                 region.nvkkn = null;
                 region.m_listADrawBorderCoords.Clear();
@@ -2352,7 +2352,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.m_Chart.RuntimeInvoke(this.m_handlerOverOnMapItem, new object[] { this, a });
+                _ = this.m_Chart.RaiseChartEvent(this.m_handlerOverOnMapItem, new object[] { this, a });
             }
         }
 
@@ -2364,7 +2364,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.m_Chart.RuntimeInvoke(this.m_handlerOverOffMapItem, new object[] { this, a });
+                _ = this.m_Chart.RaiseChartEvent(this.m_handlerOverOffMapItem, new object[] { this, a });
             }
         }
 
@@ -2376,7 +2376,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.m_Chart.RuntimeInvoke(this.m_handlerButtonDownOnMapItem, new object[] { this, a });
+                _ = this.m_Chart.RaiseChartEvent(this.m_handlerButtonDownOnMapItem, new object[] { this, a });
             }
         }
         #endregion

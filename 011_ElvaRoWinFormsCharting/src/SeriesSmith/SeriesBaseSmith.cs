@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                         {
                             if (ChartHelpers.IsValid(m_Chart, false))
                             {
-                                m_Chart.OnError(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Memory allocation error: Failed to expand array by " + iNewSize + " elements.", e.StackTrace, false, e);
+                                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Memory allocation error: Failed to expand array by " + iNewSize + " elements.", e.StackTrace, false, e);
                             }
                             return m_iPointCount;
                         }

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return natwq;
             }
 
-            lock (nvkeb)
+            lock (m_lockPointsChanged)
             {
                 // Expand storage size, if needed.
                 if (sendEvent && natwq + val.Length > m_points.Length)
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (m_Chart != null)
                             {
-                                m_Chart.qbtwo(MessageSeverity.RecoverableError,
+                                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
                 for (int i = natwq, n = val.Length; i < natwq + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.eudvc(val[i - natwq], 0);
+                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - natwq], 0);
                 }
 
                 natwq += val.Length;
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // position past the axis maximum; the second is always set.
                 m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !scrollCorrect;
                 m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-                nvjwv = true;
+                m_bPointsChanged = true;
             }
             // Send event
             ExecPropertyChanged(this, this, 0, null);
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             point = new AreaSeriesPoint();
             if (index >= 0 && index < natwq)
             {
-                point = AreaSeriesPoint.xvyfh(m_points[index]);
+                point = AreaSeriesPoint.FromHighLowPoint(m_points[index]);
                 return true;
             }
             return false;
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             char cFirst, cRest;
-            bool ret = ChartTools.whynq(file);
+            bool ret = ChartTools.FileExists(file);
             if (!ret)
             {
                 return false;
@@ -254,10 +254,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Points are gathered in a local list and assigned only when the whole read succeeds,
             // so a failed read keeps the current points.
             List<AreaSeriesPoint> points = new List<AreaSeriesPoint>();
-            ChartTools.cyjdr(separator, out cFirst, out cRest);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
             try
             {
-                bool success = ChartTools.whynt(file, separator, (s) =>
+                bool success = ChartTools.ReadCsvFile(file, separator, (s) =>
                 {
                     // Each line must split into exactly two fields on the separator; any other
                     // count makes the read fail.
@@ -268,8 +268,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         return false;
                     }
                     AreaSeriesPoint pt = new AreaSeriesPoint();
-                    pt.X = fofqe(tok[0]);
-                    pt.Y = fofqe(tok[1]);
+                    pt.X = SafeParse(tok[0]);
+                    pt.Y = SafeParse(tok[1]);
                     points.Add(pt);
                     return true;
                 }).Item1;
@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             bool bRet = false;
 
-            ChartTools.cyjen(file);
+            ChartTools.TryDelete(file);
             using (StreamWriter fs = File.CreateText(file))
             {
                 if (m_points != null)
@@ -302,14 +302,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     HighLowSeriesPoint pt;
                     char cFirst;
                     char cRest;
-                    ChartTools.cyjdr(separator, out cFirst, out cRest);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
                     fs.WriteLine("X Value" + cFirst.ToString() + " Y Value");
                     string line;
                     // Only the first nvjrc entries are written, with YHigh as the Y column.
                     for (int i = 0; i < natwq; i++)
                     {
                         pt = m_points[i];
-                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.whymw(pt.X, cRest), ChartTools.whymw(pt.YHigh, cRest));
+                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.DoubleValueToLineCSV(pt.X, cRest), ChartTools.DoubleValueToLineCSV(pt.YHigh, cRest));
                         fs.WriteLine(line);
                     }
                 }

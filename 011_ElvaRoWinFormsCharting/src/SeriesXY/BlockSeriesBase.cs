@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 nauco = true;
                 // Deferred invalidation is recorded only while the owner is alive and updates are
                 // not suspended.
-                if (global::ChartExtensions.IsValid(m_Chart, false) && m_Chart.lmtgv == 0)
+                if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.lmtgv == 0)
                 {
                     naucp = !invalidate;
                 }

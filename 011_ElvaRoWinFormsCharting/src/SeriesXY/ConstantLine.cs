@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns></returns>
         internal override lcRenderingDefinitions.ColorRD GetMainColor()
         {
-            return m_title.m_colorRD;
+            return m_title.m_color;
         }
         #endregion
 
@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Non-serialized draw state must be rebuilt after loading, and the render color is
             // derived again from the stored UI color.
             m_bNeedsUpdate = true;
-            m_title.m_colorRD = global::ChartExtensions.ColorToRD(m_title.m_colorUI);
+            m_title.m_color = global::ChartExtensions.ColorToRD(m_title.m_colorUI);
         }
         #endregion
 
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;
-            ChartTools.AssignColor(ref m_title.m_colorRD, lcRenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_color, lcRenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
         }
 
         private void ConstructLineStyle()
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The event is reported as unhandled when the pointer is neither interacting with nor
             // hovering over the line.
-            if (m_eInteraction == UserInteractiveObject.InteractionState.IdleOut && m_hoverState == UserInteractiveObject.InteractionState.IdleOut)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Idle && m_eInteractionPrev == UserInteractiveObject.InteractionState.Idle)
             {
                 return false;
             }
@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     bResult = true;
                 }
-                else if (m_hoverState != UserInteractiveObject.InteractionState.IdleOut && eventType == UserInteractiveDeviceEventType.ButtonUp)
+                else if (m_eInteractionPrev != UserInteractiveObject.InteractionState.Idle && eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
                     // Released over.
                     m_eInteraction = UserInteractiveObject.InteractionState.Release;
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The split cursor appears only when the line can be moved and the pointer is
             // interacting with it.
-            if (m_bUserInteraction && m_bMouseMove && m_eInteraction != UserInteractiveObject.InteractionState.IdleOut)
+            if (m_bUserInteraction && m_bMouseMove && m_eInteraction != UserInteractiveObject.InteractionState.Idle)
             {
                 cursor = MouseCursors.HSplit;
             }

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // The owner reference is rederived from the new node after base.SetChartNode; if the
             // new parent is not an IntensitySeriesBase the field becomes null rather than keeping
             // the old owner.
-            IntensitySeriesBase = ( oTSC as IntensitySeriesBase );
+            IntensitySeriesBase = ( m_Parent as IntensitySeriesBase );
 
             // "Send" to concrete stencil data.
             if ( m_listAdditiveStencilData != null )
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                 }
                 // The modified event is raised even when the list is null or the same one.
-                OnNodePropertyModifiedEvent( this, this, 0, "" );
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         oArea.ChangeParentChartNode( this );
                     }
                 }
-                OnNodePropertyModifiedEvent( this, this, 0, "" );
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			SetDefaults();
 		}
 
-		internal AxisTitle(IChartNode owner, FontRenderer fontRenderer) : base(owner, fontRenderer)
+		internal AxisTitle(IChartNode owner, global::gtaxp fontRenderer) : base(owner, fontRenderer)
 		{
 			SetDefaults();
 		}
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		private void SetDefaults()
 		{
 			// Sets the axis title default color and keeps the UI and rendering copies consistent.
-			ChartTools.ColorToUIandRenderingDefinitions(ref m_colorUI, DefaultColors.AxisTitle, ref m_colorRD);
+			ChartTools.AssignColorUI(ref m_colorUI, DefaultColors.AxisTitle, ref m_color);
 		}
 
 		#region OnDeserialized ---------
@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{
 			m_iDistanceFromAxisDefault = 10;
 			// The rendering color is rebuilt from the serialized UI color.
-			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
+			m_color = ChartExtensions.ColorToRD(m_colorUI);
 		}
 		#endregion
 

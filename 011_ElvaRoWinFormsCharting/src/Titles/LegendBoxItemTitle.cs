@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		[NonSerialized]
 		internal RectangleRD nvjtv = RectangleRD.Empty; //this is set when calculated
 		[NonSerialized]
-		internal ChartTextItem nvjet; //font in rendering form		
+		internal ElvaRo.RenderingDefinitions.SharedFont nvjet; //font in rendering form		
 		internal Font m_fontRef; //font in System.Drawing form
 
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			if((object)nvjtw.m_fontRef != null)
 				nvjtw.m_fontRef.Dispose();
 
-			nvjtw.m_fontRef = ChartTools.cwndl(nvjet, nvjtw);
+			nvjtw.m_fontRef = ChartExtensions.ToFont(nvjet, nvjtw);
 
 			ChartTools.AssignColor(ref nvjtw.m_color, natja, ref nvjtw.m_colorUI);
 		}
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 			if(m_fontRef != null)
 				m_fontRef.Dispose();
-			m_fontRef = ChartTools.cwndl(nvjet, this);
+			m_fontRef = ChartExtensions.ToFont(nvjet, this);
 		}
 		
 		//NOTE: DO NOT CALL m_colorUI = value in PROPETIES!!!
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		private void SetColor(Color value)
 		{
 			m_colorUI = value;
-			natja = ChartTools.cwndp(m_colorUI);
+			natja = ChartExtensions.ColorToRD(m_colorUI);
 		}
 
 		internal override bool ChangeParentChartNode(IChartNodeInt o)
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 	    {
 		    // Both rendering forms are rebuilt from the serialized System.Drawing color and font.
 		    SetColor(m_colorUI);
-		    nvjet = ChartTools.cwndj(m_fontRef);
+		    nvjet = ChartExtensions.ToFontInfo(m_fontRef);
 	    }
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 					m_fontRef.Dispose();
 				}
 				m_fontRef = value;
-				nvjet = ChartTools.cwndj(m_fontRef);
+				nvjet = ChartExtensions.ToFontInfo(m_fontRef);
 				// If the font cannot be converted, it falls back to the default legend font.
 				if(nvjet == null)
 				{

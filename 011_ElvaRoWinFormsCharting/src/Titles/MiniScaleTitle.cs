@@ -29,10 +29,10 @@ namespace ElvaRo.WinForms.Charting.Titles
 		public MiniScaleTitle() : this(null)
 		{}
 
-		public MiniScaleTitle(IChartNode owner) : base(owner, ClassFactory.IFactory)
+		public MiniScaleTitle(IChartNode owner) : base(owner, global::gtaxp.mytnx)
 		{InitMiniScaleTitle();}
 
-		internal MiniScaleTitle(IChartNode o, IClassFactory f) : base(o, f)
+		internal MiniScaleTitle(IChartNode o, global::gtaxp f) : base(o, f)
 		{InitMiniScaleTitle();}
 
 		void InitMiniScaleTitle()

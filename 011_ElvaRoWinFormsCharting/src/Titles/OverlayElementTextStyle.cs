@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         {
             // The default text colour is white, and the font comes from the base class through the
             // CreateFont override.
-            m_colorRD = ColorRD.White;
+            m_color = ColorRD.White;
             // default Font already done in base class
             m_dAngle = 0d;
 
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             }
             m_offset = null;
             m_fontRef = null;
-            m_fontDIP = null;
+            m_font = null;
 
             base.Dispose(disposing);
         }
@@ -75,8 +75,8 @@ namespace ElvaRo.WinForms.Charting.Titles
         protected override void CreateFont()
         {
             if (m_fontRef != null) m_fontRef.Dispose();
-            m_fontDIP = DIPRD.CreateFontFromDefaultsF(ResourcesRD.OverlayElementTitle);
-            m_fontRef = ChartUtils.CreateIndependentInstance(m_fontDIP, this);
+            m_font = global::gtaxq.uwaha(global::gtaxp.mytnx);
+            m_fontRef = ChartExtensions.ToFont(m_font, this);
         }
         protected override void CreateShadow()
         {

@@ -21,8 +21,8 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// defaults.
         /// </summary>
         public PolarSectorTitle() : this(null) { }
-        public PolarSectorTitle(IChartNode owner) : this(owner, ResourcesRD.PolarSectorTitle) { }
-        internal PolarSectorTitle(IChartNode owner, ResourcesRD res) : base(owner, res)
+        public PolarSectorTitle(IChartNode owner) : this(owner, global::gtaxp.mytnx) { }
+        internal PolarSectorTitle(IChartNode owner, global::gtaxp res) : base(owner, res)
         {
             PolarSectorTitleInit();
         }

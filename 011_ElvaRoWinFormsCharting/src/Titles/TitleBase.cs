@@ -77,22 +77,22 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// CreateFont derives the default font from this usage, so a null Font assignment falls
         /// back to the font for this usage.
         /// </summary>
-        internal ComponentFont m_fontUsage = ComponentFont.Default;
+        internal global::gtaxp m_fontUsage = global::gtaxp.mytnx;
         /// <summary>
         /// Dummy constructor.
         /// </summary>
-        public TitleBase() : this(null, ComponentFont.Default) { }
+        public TitleBase() : this(null, global::gtaxp.mytnx) { }
         /// <summary>
         /// Dummy constructor.
         /// </summary>
-        public TitleBase(IChartNode owner) : this(owner, ComponentFont.Default) { }
+        public TitleBase(IChartNode owner) : this(owner, global::gtaxp.mytnx) { }
         /// <summary>
         /// Constructor.
         /// </summary>
-        internal TitleBase(IChartNode owner, ComponentFont fontUsage) : base(owner)
+        internal TitleBase(IChartNode owner, global::gtaxp fontUsage) : base(owner)
         {
             this.m_colorUI = m_color.ToColor();
-            this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
+            this.m_rectDrawUI = ChartTools.FromRD(m_rectDraw);
             // Must be assigned before m_construct, because CreateFont reads it.
             m_fontUsage = fontUsage;
             m_construct();
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             CreateFont();
             // Refresh the serializable copies so they match m_rectDraw and m_color as they stand
             // after construction.
-            this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
+            this.m_rectDrawUI = ChartTools.FromRD(m_rectDraw);
             this.m_colorUI = m_color.ToColor();
         }
         /// <summary>
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         protected virtual void CreateFont()
         {
-            m_ioCreateFont(m_fontUsage.bnqlm());
+            m_ioCreateFont(global::gtaxq.uwaha(m_fontUsage));
         }
         /// <summary>
         /// Initialize with specified font.
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 m_fontRef = null;
             }
             m_font = newFont;
-            m_fontRef = m_font.cwndl(this);
+            m_fontRef = m_font.ToFont(this);
         }
         /// <summary>
         /// Sets the given color to member objects.
@@ -210,10 +210,10 @@ namespace ElvaRo.WinForms.Charting.Titles
             // recalculation, the font is derived from m_fontRef and both rectangles from
             // m_rectDrawUI.
             m_fCachedSize = -1.0f;
-            m_rectPlacement = ChartTools.cyjfi(m_rectDrawUI);
+            m_rectPlacement = ChartTools.FromWpf(m_rectDrawUI);
             m_rectText = RectangleRD.Empty;
-            m_font = m_fontRef.cwndj();
-            m_rectDraw = ChartTools.cyjfi(m_rectDrawUI);
+            m_font = m_fontRef.ToFontInfo();
+            m_rectDraw = ChartTools.FromWpf(m_rectDrawUI);
             // Passing the stored color back restores m_color, which is not serialized.
             m_ioSetColor(m_colorUI);
         }
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // Update coordinates as DIP - device independent pixels (96dpi)?
-            if (useDIP) UserInteractiveObject.eimbi(ref x, ref y);
+            if (useDIP) UserInteractiveObject.DipToPixels(ref x, ref y);
             // For a rotated title the point is rotated by the angle around the centre of
             // m_rectDraw, so the axis-aligned test below applies to the rotated text. An angle of
             // 0 skips this.
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // Move origin to the center of the text.
                 PointFloat center = new PointFloat(x - cx, y - cy);
                 // Rotate the origin by -Angle
-                PointFloat rotated = MathRoutines.kjldk(center, MathRoutines.DegreesAsRadians(m_dAngle));
+                PointFloat rotated = MathRoutines.Rotate(center, MathRoutines.DegreesAsRadians(m_dAngle));
                 // Restore the rotated origin (point) back
                 x = (int)(rotated.X + cx);
                 y = (int)(rotated.Y + cy);
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // Created from m_font on first read when no Font object is held.
                 if (m_fontRef == null)
                 {
-                    m_fontRef = m_font.cwndl(this);
+                    m_fontRef = m_font.ToFont(this);
                 }
                 return m_fontRef;
             }
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 }
                 else
                 {
-                    m_font = m_fontRef.cwndj();
+                    m_font = m_fontRef.ToFontInfo();
                 }
                 // Force re-layout of title and adjustments if needed
                 m_rectText = RectangleRD.Empty;
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// Returns drawing rectangle of title object (read only).
         /// </summary>
         [Description("Title draw rectangle (read only).")]
-        public RectangleXY DrawRectangle { get { return ChartTools.cyjfh(m_rectDraw); } }
+        public RectangleXY DrawRectangle { get { return ChartTools.FromRD(m_rectDraw); } }
 
         /// <summary>
         /// Gets and sets the title color.

@@ -38,12 +38,12 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// <summary>
         /// Constructor with owner information.
         /// </summary>
-        public ValueTitle3DBar(IChartNode owner) : this(owner, ComponentFont.PointValue) { }
+        public ValueTitle3DBar(IChartNode owner) : this(owner, global::gtaxp.mytni) { }
 
         /// <summary>
         /// Constructor with owner and component font information.
         /// </summary>
-        internal ValueTitle3DBar(IChartNode owner, ComponentFont fontUsage) : base(owner, fontUsage)
+        internal ValueTitle3DBar(IChartNode owner, global::gtaxp fontUsage) : base(owner, fontUsage)
         {
             // Runs after the base constructor, so m_worldOffset exists when construction ends.
             m_construct();

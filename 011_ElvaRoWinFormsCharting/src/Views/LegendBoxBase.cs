@@ -618,7 +618,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (m_fill != null)
             {
-                m_fill.twymq();
+                m_fill.Dispose();
             }
         }
 
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WinForms.Charting.Views
             args.Series = nvjhw as UserInteractiveObject;
             // The returned value comes from the owner's dispatch of the handler list, which may be
             // null when no one has subscribed.
-            return m_Chart.RuntimeInvoke(m_checkBoxStateChanged, new object[] { this, args });
+            return m_Chart.RaiseChartEvent(m_checkBoxStateChanged, new object[] { this, args });
         }
 
         internal bool xychq(UserInteractiveDeviceEventType eventType)
@@ -1219,19 +1219,19 @@ namespace ElvaRo.WinForms.Charting.Views
             args.Series = nvjhx as UserInteractiveObject;
             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
             {
-                return m_Chart.RuntimeInvoke(m_seriesTitleMouseDown, new object[] { this, args });
+                return m_Chart.RaiseChartEvent(m_seriesTitleMouseDown, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
             {
-                return m_Chart.RuntimeInvoke(m_seriesTitleMouseClick, new object[] { this, args });
+                return m_Chart.RaiseChartEvent(m_seriesTitleMouseClick, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
-                return m_Chart.RuntimeInvoke(m_seriesTitleMouseUp, new object[] { this, args });
+                return m_Chart.RaiseChartEvent(m_seriesTitleMouseUp, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
             {
-                return m_Chart.RuntimeInvoke(m_seriesTitleMouseDoubleClick, new object[] { this, args });
+                return m_Chart.RaiseChartEvent(m_seriesTitleMouseDoubleClick, new object[] { this, args });
             }
             // Event types not mapped above are ignored and return false.
             return false;
@@ -1651,7 +1651,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (changed)
                 {
-                    m_horizontalScrollBar.enlvp();
+                    m_horizontalScrollBar.Dispose();
                 }
             }
 
@@ -1659,7 +1659,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (changed)
                 {
-                    m_verticalScrollBar.enlvp();
+                    m_verticalScrollBar.Dispose();
                 }
             }
 
@@ -1687,7 +1687,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 return;
             }
-            m_horizontalScrollBar.enlvp();
+            m_horizontalScrollBar.Dispose();
             if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None ||
             m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
             {
@@ -1820,10 +1820,10 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 if (scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
                 {
-                    if (scrollBar.m_buttonOptions.m_symbol.nvjej < 0 ||
-                    engine.mcrla(scrollBar.m_buttonOptions.m_symbol.nvjej))
+                    if (scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 ||
+                    engine.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
                     {
-                        scrollBar.m_buttonOptions.m_symbol.nvjej =
+                        scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage =
                         engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.nvjek,
                         scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
@@ -1921,7 +1921,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 return;
             }
-            m_verticalScrollBar.enlvp();
+            m_verticalScrollBar.Dispose();
             if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None ||
             m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
             {
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                     }
                     ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.natlk);
-                    m_verticalScrollBar.natlk = engine.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
+                    m_verticalScrollBar.natlk = engine.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }
             if (m_verticalScrollBar.rdoLabel_Up == null || m_verticalScrollBar.rdoLabel_Down == null)
@@ -2059,9 +2059,9 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
                 {
-                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej < 0 || engine.mcrla(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej))
+                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 || engine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
                     {
-                        m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjek, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjek, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlh, new[]

@@ -50,25 +50,27 @@ namespace ElvaRo.WinForms.Trader.Localization
         internal static string GetSkewnessTitle() => "Skewness";
         internal static string GetSqnTitle() => "SQN Trend";
 
-        // Menu captions of the WPF trader's menus (constants: its handlers switch on them)
-        internal const string chartType_CandleSticks = "Candle Sticks";
-        internal const string chartType_Bars = "Bars";
+        // Menu captions of the WPF trader's menus (constants: its handlers switch on them). The chart
+        // type and appearance texts are the ones ChangeChartTypeInternal and SetAppearance match the
+        // menu headers against; the drawing tool texts are plain texts from the member names.
+        internal const string chartType_CandleSticks = "Candlestick";
+        internal const string chartType_Bars = "Bar";
         internal const string chartType_Line = "Line";
         internal const string chartType_Mountain = "Mountain";
-        internal const string appearance_Theme6 = "Theme 6";
-        internal const string appearance_Theme7 = "Theme 7";
-        internal const string appearance_Theme8 = "Theme 8";
-        internal const string appearance_Theme9 = "Theme 9";
-        internal const string appearance_Theme10 = "Theme 10";
-        internal const string appearance_Light = "Light";
-        internal const string appearance_Grey = "Grey";
-        internal const string appearance_Black = "Black";
-        internal const string appearance_Dark = "Dark";
+        internal const string appearance_Theme6 = "Brushed Metal";
+        internal const string appearance_Theme7 = "Red Carbon";
+        internal const string appearance_Theme8 = "Paper";
+        internal const string appearance_Theme9 = "CyberSpace";
+        internal const string appearance_Theme10 = "Wall";
+        internal const string appearance_Light = "User";
+        internal const string appearance_Grey = "Magma";
+        internal const string appearance_Black = "Dark";
+        internal const string appearance_Dark = "Auroras";
         internal const string appearance_White = "White";
         internal const string appearance_Turquoise = "Turquoise";
-        internal const string appearance_AcidGreen = "Acid Green";
+        internal const string appearance_AcidGreen = "AcidGreen";
         internal const string appearance_Red = "Red";
-        internal const string appearance_DeepYellow = "Deep Yellow";
+        internal const string appearance_DeepYellow = "DeepYellow";
         internal const string appearance_Blue = "Blue";
         internal const string appearance_Silver = "Silver";
         internal const string appearance_Emerald = "Emerald";

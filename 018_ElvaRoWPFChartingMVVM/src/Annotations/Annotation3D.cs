@@ -10,7 +10,6 @@ using System.ComponentModel;
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.Views.View2D;
 #pragma warning disable CS1591
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
@@ -116,21 +115,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// The crosshair and location point are released only when disposing, but the references
         /// are cleared in both cases.
         /// </summary>
-        protected override void Dispose(bool disposing)
+        protected override void DisposeAllAndClear(bool disposing)
         {
             if (disposing)
             {
                 
-                WelveLio.DisposeItAndNull(ref m_crossLocation);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
                 if (m_locationAxisValues != null)
                 {
                     m_locationAxisValues.Dispose();
                 }
             }
            
-            m_crossLocation = null;
+            m_ddTargetProjection = null;
             m_locationAxisValues = null;
-            base.Dispose(disposing);
+            base.DisposeAllAndClear(disposing);
         }
         #endregion
 
@@ -162,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_locationAxisValues = newVal;
 
             if (m_locationAxisValues != null)
-                m_locationAxisValues.SetOwner(this);
+                m_locationAxisValues.SetSubNodeOwners(this);
             else
                 InitLocationAxisValues();
         }
@@ -173,10 +172,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         protected virtual void UpdateAxesFromOwner()
         {
-            if (m_ownerView == null)
+            if (m_owner == null)
                 return;
 
-            View3D ov = m_ownerView as View3D;
+            View3D ov = m_owner as View3D;
 
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis3D = ov.m_XAxisPrimary3D;
@@ -202,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         [Description("Owner view.")]
         public View3D OwnerView
         {
-            get { return m_ownerView as View3D; }
+            get { return m_owner as View3D; }
         }
         #endregion
 
@@ -215,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                View3D ownerView = m_ownerView as View3D;
+                View3D ownerView = m_owner as View3D;
                 if (CheckIfInvalidRefAndComplain(ownerView))
                     return;
 
@@ -266,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // pixels.
                 m_targetScreenCoord.m_dX = x;
                 m_targetScreenCoord.m_dY = y;
-                m_targetScreenCoord.FireCoordinateChangedEvent();
+                m_targetScreenCoord.UpdateDPValues();
             }
         }
 
@@ -308,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             camTargetDir.Normalize();
 
-            View3D ownerView = m_ownerView as View3D;
+            View3D ownerView = m_owner as View3D;
             if (CheckIfInvalidRefAndComplain(ownerView))
                 return;
 
@@ -362,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal override void DrawTargetRelated()
         {
-            View3D ownerView = m_ownerView as View3D;
+            View3D ownerView = m_owner as View3D;
 
             var xValMin = m_xAxis3D.Get3DLocation(m_xAxis3D.m_dMinimum, ownerView.m_dimensions.m_dWidth);
             var xValMax = m_xAxis3D.Get3DLocation(m_xAxis3D.m_dMaximum, ownerView.m_dimensions.m_dWidth);
@@ -391,10 +390,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The old line strip is released before a new one is created so that each redraw holds
             // only one crosshair resource.
-            if (m_crossLocation != null)
-                WelveLio.DisposeItAndNull(ref m_crossLocation);
+            if (m_ddTargetProjection != null)
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            m_crossLocation = ownerView.m_internalComponents.m_rd.NewLineStrip3D(points, true, (float)m_lineStyleTargetCrosshair.m_dWidth,
+            m_ddTargetProjection = ownerView.m_internalComponents.m_rd.NewLineStrip3D(points, true, (float)m_lineStyleTargetCrosshair.m_dWidth,
                 WelveLio.INTERNAL_VISUAL_CIRCULAR_Z_INDEX, (enumLinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
                 m_lineStyleTargetCrosshair.m_iPatternScale, (enumAntiAliasing)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
                 m_lineStyleTargetCrosshair.m_semiColor,
@@ -410,10 +409,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (m_ownerView == null)
+                if (m_owner == null)
                     return new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
-                View3D ownerView = m_ownerView as View3D;
+                View3D ownerView = m_owner as View3D;
                 var targetAxisPosX = m_xAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
                 var targetAxisPosY = m_yAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
                 var targetAxisPosZ = m_zAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
@@ -437,12 +436,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             ElvaRo.RenderingDefinitions.PointFloat localLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
-            if (m_ownerView == null)
+            if (m_owner == null)
                 return default(ElvaRo.RenderingDefinitions.PointFloat);
 
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_ownerView is View3DBase)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_owner is View3DBase)
             {
-                View3DBase ownerView = m_ownerView as View3DBase;
+                View3DBase ownerView = m_owner as View3DBase;
                 var locationXVal = m_xAxis3D.Get3DLocation(m_locationAxisValues.X, ownerView.m_dimensions.m_dWidth);
                 var locationYVal = m_yAxis3D.Get3DLocation(m_locationAxisValues.Y, ownerView.m_dimensions.m_dHeight);
                 var locationZVal = m_zAxis3D.Get3DLocation(m_locationAxisValues.Z, ownerView.m_dimensions.m_dDepth);
@@ -496,10 +495,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void FreeDrawData(WelveLio.FreeDrawDataReason reason = WelveLio.FreeDrawDataReason.Unknown)
+        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
-            if (m_crossLocation != null)
-                WelveLio.DisposeItAndNull(ref m_crossLocation);
+            if (m_ddTargetProjection != null)
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
             base.FreeDrawData(reason);
         }
@@ -508,14 +507,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// A change to the crosshair line style drops the cached line strip so the next draw builds
         /// it with the new style. The event is then forwarded with this annotation as sender.
         /// </summary>
-        internal override void ChildPropertyChanged(Object sender, Object subSender, UInt32 modCode, String propName)
+        internal override void OnPropertyChanged(Object sender, Object subSender, UInt32 modCode, String propName)
         {
             if (sender == m_lineStyleTargetCrosshair)
             {
-                WelveLio.DisposeItAndNull(ref m_crossLocation);                
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);                
             }
 
-            base.ChildPropertyChanged(this, subSender, modCode, propName);
+            base.OnPropertyChanged(this, subSender, modCode, propName);
         }
 
         /// <summary>
@@ -529,13 +528,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (result)
             {
-                if (internalCoordFlags != null)
+                if (m_aIsDrawDataDirty != null)
                 {
-                    internalCoordFlags[0] = true;
+                    m_aIsDrawDataDirty[0] = true;
                 }
                 else
                 {
-                    internalCoordFlags = new bool[2];
+                    m_aIsDrawDataDirty = new bool[2];
                 }
             }
 
@@ -622,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             Annotation.m_xAxisBinding = evalue;
 
-            View3D ownerView = Annotation.m_ownerView as View3D;
+            View3D ownerView = Annotation.m_owner as View3D;
             if (ownerView != null)
             {
                 if (Annotation.m_xAxisBinding == Axis3DBinding.Primary)
@@ -643,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
 
             Annotation.m_yAxisBinding = evalue;
-            View3D ownerView = Annotation.m_ownerView as View3D;
+            View3D ownerView = Annotation.m_owner as View3D;
             if (ownerView != null)
             {
                 if (Annotation.m_yAxisBinding == Axis3DBinding.Primary)
@@ -663,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 
             annotation3D.m_zAxisBinding = evalue;
-            View3D ownerView = annotation3D.m_ownerView as View3D;
+            View3D ownerView = annotation3D.m_owner as View3D;
             if (ownerView != null)
             {
                 if (annotation3D.m_zAxisBinding == Axis3DBinding.Primary)

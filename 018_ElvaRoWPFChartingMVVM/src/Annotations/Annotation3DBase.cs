@@ -18,6 +18,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     [Description("Annotation base class for 3D views.")]
     public class Annotation3DBase : AnnotationBase
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/Annotation3DBase.cs: fields this class reads and never declared.
+        internal ElvaRo.RenderingEngine.DrawData m_ddTargetProjection;
         #region >--- Member variables ---
         internal double m_dWheelChangeStep = 1;
         [NonSerialized]
@@ -138,9 +140,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         private void Initialize ()
         {
             // anfrj may not exist yet. Only its first entry is set, and only when it does exist.
-            if( anfrj != null )
+            if( m_aIsDrawDataDirty != null )
             {
-                anfrj[0] = true;
+                m_aIsDrawDataDirty[0] = true;
             }
             // Both defaults are created in each constructor, so the target and crosshair style are
             // never null after construction.
@@ -152,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Dispose 3D annotation.
         /// </summary>
         /// <param name="disposing">Disposing.</param>
-        protected override void DisposeAllAndClear ( bool disposing )
+        protected override void Dispose ( bool disposing )
         {
             // Owned child objects are disposed only on explicit disposal. The references are
             // cleared in both paths before base disposal.
@@ -271,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal void UpdateLocationAndCrosshair ()
         {
             // Without anakm there is nothing to place the annotation in, so nothing is updated.
-            if (m_ownerView == null)
+            if (m_owner == null)
             {
                 return;
             }
@@ -334,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // The measured text size is cached in amvlr and measured only while it is
                     // empty. Text is measured only when it is visible and amtbt.m_rd exists.
-                    if( m_font.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null )
+                    if( m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null )
                     {
                         m_rectTextMeasured = m_chart.amxcp( m_strText, m_font.m_font );
                     }
@@ -349,14 +351,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         ret.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
                         ret.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                     }
-                    if( m_font.m_shadow.m_style == TextShadowStyle.DropShadow )
+                    if( m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
                     {
                         // A drop shadow adds its offset once. With offset (3, 4), 90 x 30 becomes
                         // 93 x 34. A negative offset shrinks the size.
-                        ret.Width += m_font.m_shadow.m_offset.m_iX;
-                        ret.Height += m_font.m_shadow.m_offset.m_iY;
+                        ret.Width += m_textStyle.m_shadow.m_offset.m_iX;
+                        ret.Height += m_textStyle.m_shadow.m_offset.m_iY;
                     }
-                    else if( m_font.m_shadow.m_style == TextShadowStyle.HighContrast )
+                    else if( m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast )
                     {
                         // A high contrast shadow adds 2 pixels to each dimension.
                         ret.Width += 2;
@@ -398,12 +400,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         ret.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
                         ret.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                     }
-                    if( m_font.m_shadow.m_style == TextShadowStyle.DropShadow )
+                    if( m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
                     {
-                        ret.Width += m_font.m_shadow.m_offset.m_iX;
-                        ret.Height += m_font.m_shadow.m_offset.m_iY;
+                        ret.Width += m_textStyle.m_shadow.m_offset.m_iX;
+                        ret.Height += m_textStyle.m_shadow.m_offset.m_iY;
                     }
-                    else if( m_font.m_shadow.m_style == TextShadowStyle.HighContrast )
+                    else if( m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast )
                     {
                         ret.Width += 2;
                         ret.Height += 2;
@@ -481,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 ( float )(m_pnAnchor.m_dY * bottomChange - ( 1 - m_pnAnchor.m_dY ) * topChange));
             // Rotates the shift by the negative of m_dAngle, converted from degrees to radians, so
             // it follows the annotation's rotated edges.
-            Matrix rotMatrix = Matrix.RotationZ( - ( float )( Math.PI * m_dAngle / 180 ) );
+            Matrix rotMatrix = Matrix.RotationZ( - ( float )( Math.PI * m_Angle / 180 ) );
             wh = Vector2.TransformCoordinate( wh, rotMatrix );
             // Annotation3DPie keeps its own location coordinate system field, which must be
             // switched as well. Otherwise it would keep reading its old coordinates.
@@ -522,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // value, angla is called in the normal way.
                 flags |= 32768u;
             }
-            ChildPropertyChanged( this, this, flags, "" );
+            OnPropertyChanged( this, this, flags, "" );
 
         }
 
@@ -620,22 +622,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 differs |= m_pnLocationScreenCoords.SetSubNodeOwners( this );
             }
             // anakm is filled only once. Later calls keep the first view even if p differs.
-            if (m_ownerView == null)
+            if (m_owner == null)
             {
-                m_ownerView = p as View3DBase;
+                m_owner = p as View3DBase;
                 differs = true;
             }
             if( differs )
             {
                 // When anfrj is null, it is created with two false entries instead of setting the
                 // first one.
-                if( anfrj != null )
+                if( m_aIsDrawDataDirty != null )
                 {
-                    anfrj[0] = true;
+                    m_aIsDrawDataDirty[0] = true;
                 }
                 else
                 {
-                    anfrj = new bool[2];
+                    m_aIsDrawDataDirty = new bool[2];
                 }
             }
             return differs;

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Owned points are disposed only on an explicit dispose, but the references are dropped on
         /// both paths so they are never used afterwards.
         /// </summary>
-        protected override void DisposeAllAndClear(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 // The out values come back in the order height then width, matching the argument
                 // order AxisValuesToCoord expects.
-                m_axisPolar.GetRenderArea(out double height, out double iWidth);
-                m_axisPolar.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetValueToCoordConversionValues(out double height, out double iWidth);
+                m_axisPolar.ValueToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -264,8 +264,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             coord.Y = 0;
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisPolar != null)
             {
-                m_axisPolar.GetRenderArea(out double height, out double iWidth);
-                m_axisPolar.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetValueToCoordConversionValues(out double height, out double iWidth);
+                m_axisPolar.ValueToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         protected override void SetLocationFromAxisValues(PointFloat Coords)
         {
             double iWidth = m_axisPolar.RenderWidth / 2;
-            m_axisPolar.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
+            m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
             m_locationAxisValues.m_dAngle = dAngle;
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                m_axisPolar.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_dAngle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.UpdateDPValues();
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 double iWidth = m_axisPolar.RenderWidth / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                m_axisPolar.CoordToAxisValues(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_dAngle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.UpdateDPValues();
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     double iWidth = m_axisPolar.RenderWidth / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
-                    m_axisPolar.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
+                    m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_dAngle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
                     m_pnTargetAxisValues.UpdateDPValues();

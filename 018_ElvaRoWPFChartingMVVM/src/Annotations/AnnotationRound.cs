@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_font.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.MeasureText != null)
+                if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.MeasureText != null)
                 {
                     m_rectTextMeasured = m_chart.MeasureText(m_strText, m_font.RenderFont);
                 }
@@ -127,14 +127,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
-                if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
+                if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
                     // A drop shadow widens the box by its offset, so a shadow offset of (3, 3)
                     // adds 3 on each axis.
-                    size.Width += m_font.m_shadow.m_offset.m_iX;
-                    size.Height += m_font.m_shadow.m_offset.m_iY;
+                    size.Width += m_textStyle.m_shadow.m_offset.m_iX;
+                    size.Height += m_textStyle.m_shadow.m_offset.m_iY;
                 }
-                else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
+                else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                 {
                     // High-contrast text adds 2 pixels on each axis.
                     size.Width += 2;
@@ -176,12 +176,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
-                if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
+                if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
-                    size.Width += m_font.m_shadow.m_offset.m_iX;
-                    size.Height += m_font.m_shadow.m_offset.m_iY;
+                    size.Width += m_textStyle.m_shadow.m_offset.m_iX;
+                    size.Height += m_textStyle.m_shadow.m_offset.m_iY;
                 }
-                else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
+                else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                 {
                     size.Width += 2;
                     size.Height += 2;
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 offset.Y = (float)((m_pnAnchor.m_dY * deltaBottom) - ((1 - m_pnAnchor.m_dY) * deltaTop));
                 // The offset is rotated by the negative of the annotation angle so it follows the
                 // note's rotated frame.
-                SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)((System.Math.PI * m_dAngle) / 180.0));
+                SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)((System.Math.PI * m_Angle) / 180.0));
                 offset = SharpDX.Vector2.TransformCoordinate(offset, rotation);
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {

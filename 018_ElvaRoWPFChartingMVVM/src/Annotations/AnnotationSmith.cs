@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Actual place for calling all dispose methods that dispose all children and also this instance.
         /// </summary>
         /// <param name="disposing">TRUE if Dispose method was called manually by user and FALSE if called by destructor.</param>
-        protected override void DisposeAllAndClear(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -115,9 +115,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
-            if (m_axisSmith == null && ChartUtils.IsChartValid(m_ownerChart, false))
+            if (m_axisSmith == null && m_chart.IsChartValid(m_chart, false))
             {
-                m_axisSmith = m_ownerChart.m_viewSmith.Axis;
+                m_axisSmith = m_chart.m_viewSmith.Axis;
             }
 
             // Non-short-circuit OR, so the target point is always re-linked even when the base

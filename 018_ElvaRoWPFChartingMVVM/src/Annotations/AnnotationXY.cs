@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             CreateAxisValuesBoundaries();
             CreateTargetAxisValues();
         }
-        protected override void DisposeAllAndClear(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 nStateFlags |= 0x00008000u;
             }
-            ChildPropertyChanged(this, this, nStateFlags, "");
+            OnPropertyChanged(this, this, nStateFlags, "");
         }
         /// <summary>
         /// Returns the target point in screen pixels. In axis-value mode it returns (0,0) when
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 case AnnotationXYSizing.Automatic:
                     // The text is measured only once, when the bounds are still empty and a
                     // renderer exists.
-                    if (m_font.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
+                    if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
                     {
                         anfuj(false);
                     }
@@ -836,12 +836,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                     // A drop shadow adds its offset on one side. A high-contrast outline adds 2
                     // pixels to each dimension.
-                    if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
+                    if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                     {
-                        size.Width += m_font.m_shadow.m_offset.m_iX;
-                        size.Height += m_font.m_shadow.m_offset.m_iY;
+                        size.Width += m_textStyle.m_shadow.m_offset.m_iX;
+                        size.Height += m_textStyle.m_shadow.m_offset.m_iY;
                     }
-                    else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
+                    else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                     {
                         size.Width += 2;
                         size.Height += 2;
@@ -891,12 +891,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
                     size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
-                if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
+                if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
-                    size.Width += m_font.m_shadow.m_offset.m_iX;
-                    size.Height += m_font.m_shadow.m_offset.m_iY;
+                    size.Width += m_textStyle.m_shadow.m_offset.m_iX;
+                    size.Height += m_textStyle.m_shadow.m_offset.m_iY;
                 }
-                else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
+                else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                 {
                     size.Width += 2;
                     size.Height += 2;
@@ -910,19 +910,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal bool anfxm(int sweepPageIndex, int clipMode, tasqq block = null)
         {
-            if (m_ownerView == null)
+            if (m_owner == null)
             {
                 if (m_chart != null) SetSubNodeOwners(m_chart.m_viewXY);
                 else return false;
-                if (m_ownerView == null)
-                    m_ownerView = m_chart.m_viewXY;
+                if (m_owner == null)
+                    m_owner = m_chart.m_viewXY;
             }
             if (m_axisX == null)
                 SetSubNodeOwners(m_chart.ViewXY);
-            if (m_ownerView == null)
+            if (m_owner == null)
                 return false;
-            float a = m_ownerView.m_iMarginLeft, b = m_ownerView.m_iMarginTop,
-                c = m_chart.m_iClientSizeW - m_ownerView.m_iMarginRight, d = m_chart.m_iClientSizeH - m_ownerView.m_iMarginBottom;
+            float a = m_owner.m_iMarginLeft, b = m_owner.m_iMarginTop,
+                c = m_chart.m_iClientSizeW - m_owner.m_iMarginRight, d = m_chart.m_iClientSizeH - m_owner.m_iMarginBottom;
             if (clipMode == 2)
             {
                 if (m_axisX == null)
@@ -1171,8 +1171,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_pnTargetAxisValues != null)
                 visiBle |= m_pnTargetAxisValues.SetSubNodeOwners(this);
 
-            if (m_font != null)
-                m_font.SetSubNodeOwners(this);
+            if (m_textStyle != null)
+                m_textStyle.SetSubNodeOwners(this);
 
             if (m_axisY == null)
             {

@@ -1261,7 +1261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		public override void SetProperCursor()
 		{
 			// The drag cursor is shown only while scrolling is allowed.
-			if (m_state == State.DragAxis)
+			if (m_enumMouseActionState == State.DragAxis)
 			{
 				if (m_bAllowMouseScrolling)
 				{
@@ -1822,7 +1822,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						case MouseOverState.OverAxis:
 							if (m_bAllowMouseScrolling)
 							{
-								m_state = State.DragAxis;
+								m_enumMouseActionState = State.DragAxis;
 								// The range is captured once at press time. Every move rebuilds
 								// the range from this snapshot, so coercion and snapping on one
 								// move do not add up over later moves.
@@ -1831,12 +1831,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 							break;
 						case MouseOverState.OverCircumference:
-							m_state = State.DragCircumference;
+							m_enumMouseActionState = State.DragCircumference;
 							break;
 						case MouseOverState.OverScaleNibMin:
 							if (m_bAllowMouseScaling)
 							{
-								m_state = State.DragScaleMin;
+								m_enumMouseActionState = State.DragScaleMin;
 								m_dMinAmplitudeOnStart = m_dMinAmplitude;
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
@@ -1844,14 +1844,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						case MouseOverState.OverScaleNibMax:
 							if (m_bAllowMouseScaling)
 							{
-								m_state = State.DragScaleMax;
+								m_enumMouseActionState = State.DragScaleMax;
 								m_dMinAmplitudeOnStart = m_dMinAmplitude;
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
 							break;
 						// A press on no interactive part leaves the axis idle.
 						default:
-							m_state = State.Idle;
+							m_enumMouseActionState = State.Idle;
 							m_interactionState = InteractionState.IdleOver;
 							break;
 					}
@@ -1899,7 +1899,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					dAmplDelta = ChartTools.RoundToNearestInterval(dAmplDelta, m_dMajorDivMagnitude);
 				}
 
-				switch (m_state)
+				switch (m_enumMouseActionState)
 				{
 					case State.DragAxis:
 						if (m_bAllowMouseScrolling)
@@ -1953,7 +1953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				// Any other state ends an active drag.
-				m_state = State.Idle;
+				m_enumMouseActionState = State.Idle;
 				if (m_mouseOverState == MouseOverState.Free)
 				{
 					m_interactionState = InteractionState.Idle;

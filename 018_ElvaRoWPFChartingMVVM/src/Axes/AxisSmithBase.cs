@@ -626,16 +626,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
                     switch (m_mouseOverState) {
                         case MouseOverState.anewz:                            
-                            if (m_bAllowMouseScaling) { m_state = mbjve.DragAxis; }
+                            if (m_bAllowMouseScaling) { m_enumMouseActionState = mbjve.DragAxis; }
                             break;
                         case MouseOverState.anffh:
-                            if (m_bAllowMouseScaling) { m_state = mbjve.anffe; }
+                            if (m_bAllowMouseScaling) { m_enumMouseActionState = mbjve.anffe; }
                             break;
                         default:
                             // Pressing outside a scalable part cancels the drag mode. It also
                             // drops back to IdleOver, so a later move cannot enter Drag from this
                             // press.
-                            m_state = mbjve.amwmd;
+                            m_enumMouseActionState = mbjve.amwmd;
                             m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                             break;
                     }
@@ -654,14 +654,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // therefore recomputes the reference from m_dRefValueAtDragStart instead of
                 // compounding step by step.
                 double dMouseDiff = m_iMouseDownX - m_iMouseX;
-                switch (m_state)  
+                switch (m_enumMouseActionState)  
                 {
                     case mbjve.DragAxis:
                     case mbjve.anffe:
                         // Only the anffe drag mode takes m_scaleNib.Reversed into account. Unless
                         // the nib is reversed, its direction is flipped so that it moves the
                         // opposite way to anffb.
-                        if (m_state != mbjve.DragAxis)
+                        if (m_enumMouseActionState != mbjve.DragAxis)
                         {
                             if (!m_scaleNib.Reversed) { dMouseDiff *= -1; }
                         }
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             if (m_interactionState != InteractionState.Release)
             {
-                m_state = mbjve.amwmd;
+                m_enumMouseActionState = mbjve.amwmd;
                 if (m_mouseOverState == MouseOverState.Free)
                 {
                     m_interactionState = InteractionState.Idle;

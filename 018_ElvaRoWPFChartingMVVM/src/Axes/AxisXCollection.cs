@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             // Read the owning view before the base call, so the layout can still be refreshed once
             // the axis is closed.
-            var viewXY = m_ownerView.Target as ViewXY;
+            var viewXY = m_owner.Target as ViewXY;
             base.OnCollectionChanged(sender, e);
             viewXY.UpdateViewLayout();
         }

@@ -12,6 +12,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     [Description("Base class of the X and Y axes of ViewXY.")]
     public class AxisXYBase : AxisBase
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisXYBase.cs: fields this class reads and never declared.
+        internal AxisAction m_enumMouseActionState = AxisAction.Idle;
         [NonSerialized]
         internal bool m_bReversed;
 

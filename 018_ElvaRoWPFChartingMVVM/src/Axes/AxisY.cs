@@ -15,6 +15,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 	public class AxisY
 		: AxisXYBase
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisY.cs: fields this class reads and never declared.
+		internal double[] m_aCreatedMajorGrid;
+		internal bool m_bCachedTopAndHeight;
+		internal BarGroupData m_barGroupDataFirst = null;
+		internal BarGroupData m_barGroupDataLast = null;
+		internal float m_fAxisWidth = -1;
+		internal float m_fCachedTop;
 		#region Dependency Property base references
 		/// <summary>  
 		/// The AllowAutoYFit dependency property register.<br></br>
@@ -1591,7 +1598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						m_ownerView.anapb(fitPoint, fitScaleRate, false, true, true, false);
 
-						m_ownerView.angme();
+						m_ownerView.ResetInteractedObjectState();
 					}
 
 					#endregion

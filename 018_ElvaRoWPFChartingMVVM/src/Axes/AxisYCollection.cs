@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		internal override void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
-			ViewXY viewXY = m_ownerView.Target as ViewXY;
+			ViewXY viewXY = m_owner.Target as ViewXY;
 			base.OnCollectionChanged(sender, e);
 			viewXY.SetAxisPositioningIndexs();
 			viewXY.OnAxisLocationChanged();

@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].m_bVisible = ZoomChartOptions.ShowYaxis;
+                    zoombar.ViewXY.Annotations[i].Visible = ZoomChartOptions.ShowYaxis;
                 }
             }
             if (e.PropertyToChange == PropertyToChange.AutoFit)
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             //Subscribe events on Y-Axes
             if (masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYaxis)
             {
-                zoombar.ViewXY.Annotations[0].m_bVisible = true;
+                zoombar.ViewXY.Annotations[0].Visible = true;
                 masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
@@ -493,14 +493,14 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 for (int i = 0; i < masterchart.ViewXY.YAxes.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].m_bVisible = true;
+                    zoombar.ViewXY.Annotations[i].Visible = true;
                     masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else
             {
-                zoombar.ViewXY.Annotations[0].m_bVisible = false;
+                zoombar.ViewXY.Annotations[0].Visible = false;
             }
             // Each series type is copied only if its options make something visible. Types left
             // off never get zoombar counterparts, and the AddDataTo methods then skip them.
@@ -681,13 +681,13 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             // branches that touch annotations match.
             if (zoombar.ViewXY.Annotations.Count == 1 && masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYaxis)
             {
-                zoombar.ViewXY.Annotations[0].m_bVisible = true;
+                zoombar.ViewXY.Annotations[0].Visible = true;
                 masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else if (zoombar.ViewXY.Annotations.Count == 1)
             {
-                zoombar.ViewXY.Annotations[0].m_bVisible = false;
+                zoombar.ViewXY.Annotations[0].Visible = false;
                 masterchart.ViewXY.YAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].m_bVisible = true;
+                    zoombar.ViewXY.Annotations[i].Visible = true;
                     masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].m_bVisible = false;
+                    zoombar.ViewXY.Annotations[i].Visible = false;
                     // Unsubscribing uses the annotation count as a master Y axis index. That holds
                     // while both come from the same axis count.
                     masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);

@@ -32,6 +32,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
     [TypeConverter(typeof(GeneralTypeConverter))]
     [Description("DataCursor shows information about the closest data value to the mouse cursor.")]
     public class DataCursor : ChartNode {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursor.cs: fields this class reads and never declared.
+        internal SharedFont m_labelFontShared;
         #region Dependency Properties
         public DataCursor() : this(null) { }
         public static readonly DependencyProperty SnapToNearestDataPointProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("SnapToNearestDataPoint", false, new PropertyChangedCallback(OnSnapToNearestDataPointChanged), null, null);
@@ -254,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_cursorDrawData = null;
                 m_trackingPointDrawData = null;
             }
-            if(m_results != null) m_results.FreeDrawData(scope);
+            if(m_results != null) m_results.FreeAllDrawData(scope);
         }
         #endregion
 
@@ -304,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// Needs m_results to be non-null.
         /// </summary>
         internal void AddResultRow(ChartNode series, string title, string key, List<string> values) {
-            m_results.anero(series, title, key, values);
+            m_results.SetSeriesValues(series, title, key, values);
         }
         #endregion
 
@@ -358,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         internal virtual void PrepareResultTable(IRenderingEngine engine, PointFloat point) {
             if(!m_bShowResultTable) return;
             m_results.SetSubNodeOwners(this);
-            m_results.anerq(engine);
+            m_results.MeasureSize(engine);
             SizeFloat aSize = m_results.amwnd;
             m_resultTableRect = new RectangleRD(point.X, point.Y - aSize.Height, aSize.Width, aSize.Height);
         }

@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 BarSeries3D barSeries3D = node as BarSeries3D;
                 if (barSeries3D != null)
                 {
-                    result = barSeries3D.angmx();
+                    result = barSeries3D.GetTitleTextColor();
                 }
                 else
                 {

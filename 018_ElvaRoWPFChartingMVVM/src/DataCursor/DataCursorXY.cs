@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             pdb = null;
         }
 
-        internal override void FreeDrawData(FreeDrawDataReason drawData)
+        internal override void FreeAllDrawData(FreeDrawDataReason drawData)
         {
             base.FreeDrawData(drawData);
         }
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_fill, new PointFloat[] {
+            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_drawData, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // and labels are drawn only when a point exists.
             if (!float.IsNaN(bestViewCoords.X)) {
                 if (m_bShowHaircross) {
-                    DrawDCHairCross(engine, bestViewCoords);
+                    PrepareLabels(engine, bestViewCoords);
                 }
                 if (m_bShowTrackingPoint) {
                     PrepareTrackingPoint(engine, bestViewCoords);
@@ -486,8 +486,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
 
             if (!m_bShowLabels) {
-                m_viewXY.m_yLabelReservedWidth = 0;
-                m_viewXY.m_xLabelReservedHeight = 0;
+                m_viewXY.m_iLastYAxisLabelWidth = 0;
+                m_viewXY.m_iLastXAxisLabelHeight = 0;
                 return;
             }
             pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, labelFont);
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 // under 30, which avoids flicker as labels change length.
                 if (m_xLabelHeight < m_xLabelHeightMax * 3 / 4) {
                     m_xLabelHeightMax = m_xLabelHeight;
-                    m_viewXY.m_xLabelReservedHeight = m_viewXY.m_xLabelMaximumHeight;
+                    m_viewXY.m_iLastXAxisLabelHeight = m_viewXY.m_xLabelMaximumHeight;
                 }
                 if (m_xLabelHeightMax < m_xLabelHeight) {
                     m_xLabelHeightMax = m_xLabelHeight;
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 m_viewXY.m_yLabelMaximumWidth = (int)(b_width * 2 + pdb.m_yLabelRect.Height * 1.5f + pdb.m_yLabelRect.Width + 4);
                 if (m_yLabelWidth < m_yLabelWidthMax * 3 / 4) {
                     m_yLabelWidthMax = m_yLabelWidth;
-                    m_viewXY.m_yLabelReservedWidth = m_viewXY.m_yLabelMaximumWidth;
+                    m_viewXY.m_iLastYAxisLabelWidth = m_viewXY.m_yLabelMaximumWidth;
                 }
                 if (m_yLabelWidthMax < m_yLabelWidth) {
                     m_yLabelWidthMax = m_yLabelWidth;
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
         {
-            engine.DrawWithDrawData(m_fill);
+            engine.DrawWithDrawData(m_drawData);
         }
 
         /// <summary>

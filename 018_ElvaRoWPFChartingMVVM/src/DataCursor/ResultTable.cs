@@ -6,6 +6,7 @@ using System.ComponentModel;
 
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.RenderingDefinitions;
 
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
@@ -18,6 +19,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     [System.ComponentModel.Description("Result table showing information about the closest data value to the mouse cursor.")]
     public class ResultTable : ChartNode
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/ResultTable.cs: fields this class reads and never declared.
+        internal SharedFont m_dataRowFontShared;
+        internal SharedFont m_titleFontShared;
         #region PRIVATE DATA
         /// <summary>
         /// Horizontal offset shared by value columns.
@@ -464,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             if (eventType == global::FreeDrawDataReason.amwky)
             {
-                m_backGround.FreeDrawData();
+                m_backGround.FreeAllDrawData();
             }
         }
 

@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             if(m_bVisible == true)
             {
                bRepaint = true;
-               m_bStateChanged = true;
+               m_bRefreshDraw = true;
                if(PositionChanged != null)
                {
                   PositionChangedChartEventMarkerEventArgs args = new PositionChangedChartEventMarkerEventArgs();
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                }
             }
          }
-         if(m_bStateChanged == true)
+         if(m_bRefreshDraw == true)
          {
             FreeDrawData(false);
          }

@@ -454,20 +454,20 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		protected override void SetItemDragStartPosition()
 		{
 			base.SetItemDragStartPosition();
-			amzbx = m_iMouseDownX;
-			amzby = amzbw;
+			m_iDragStartItemPositionX = m_iMouseDownX;
+			m_iDragStartItemPositionY = m_iMouseDownY;
 			// When angoy is true the vertical offset adds the full angpa value and the horizontal
 			// one adds no width term; otherwise half of each is added. For example, angoz 10 and
 			// angpa 6 add 5 and 3.
 			if (IsSymbolFlag())
 			{
 				anbyn = m_iX - m_iMouseDownX;
-				anbyo = (int)((float)(m_iY - amzbw) + SymbolHeight());
+				anbyo = (int)((float)(m_iY - m_iMouseDownY) + SymbolHeight());
 			}
 			else
 			{
 				anbyn = (int)((float)(m_iX - m_iMouseDownX) + SymbolWidth() / 2f);
-				anbyo = (int)((float)(m_iY - amzbw) + SymbolHeight() / 2f);
+				anbyo = (int)((float)(m_iY - m_iMouseDownY) + SymbolHeight() / 2f);
 			}
 			if (m_dd != null)
 			{

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // When no record lies under the pointer, nothing is snapped and no event fires. The
           // redraw flag is still raised when the interaction state changed (amzbr differs from
           // amzbq), so the chart can show the state change.
-          amzbs |= (m_enumPrevState != m_interactionState);
+          m_bRefreshDraw |= (m_enumPrevState != m_interactionState);
           return res;
         }
         SnapToSeriesPoint(rec.Minimum, rec.amvfi);
@@ -520,15 +520,15 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // A handler may suppress the redraw request through CancelRendering. However, while
           // dragging, amzbs is then forced to true anyway, and this branch is reached only during
           // a drag. So within this method, cancelling never prevents the flag from being set.
-          amzbs |= !bCancelRendering;
+          m_bRefreshDraw |= !bCancelRendering;
           if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
           {
-            amzbs = true;
+            m_bRefreshDraw = true;
           }
         }
         else
         {
-          amzbs |= (m_enumPrevState != m_interactionState);
+          m_bRefreshDraw |= (m_enumPrevState != m_interactionState);
         }
       }
 
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         else
         {
           x = m_iMouseDownX + m_iMouseMoveOffsetFromDownX;
-          y = amzbw + m_iMouseMoveOffsetFromDownY;
+          y = m_iMouseDownY + m_iMouseMoveOffsetFromDownY;
         }
       }
       else
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         else
         {
           x = m_iMouseDownX + m_iMouseMoveOffsetFromDownX;
-          y = amzbw + m_iMouseMoveOffsetFromDownY;
+          y = m_iMouseDownY + m_iMouseMoveOffsetFromDownY;
         }
       }
       else
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       if (m_bDraggedByUser)
       {
         x = (m_iMouseDownX + anbyn) + m_iMouseMoveOffsetFromDownX;
-        y = (amzbw + anbyo) + m_iMouseMoveOffsetFromDownY;
+        y = (m_iMouseDownY + anbyo) + m_iMouseMoveOffsetFromDownY;
       }
       else
       {
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
 
       // Rendering clears the pending-redraw flag that interaction code sets.
-      amzbs = false;
+      m_bRefreshDraw = false;
 
       return true;
     }

@@ -18,6 +18,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 	[System.ComponentModel.TypeConverter(typeof(ElvaRo.WPF.ChartingMVVM.TypeConverters.GeneralTypeConverter))] 
 	public class Map : ElvaRo.WPF.ChartingMVVM.ChartNode
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Map.cs: fields this class reads and never declared.
+		internal bool m_bFreeAllDrawDataCalled;
+		internal bool m_bLayerFillVisible;
+		internal bool m_bLayerLineVisible;
+		internal bool m_bRefreshDrawData;
+		internal bool m_bZoomOut;
+		internal global::System.Collections.Generic.List<global::ElvaRo.WPF.ChartingMVVM.PointFloat>[] m_listCityShapeLocations;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listNonOverlapping;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listNonOverlappingShadow;
+		internal MapItem m_mouseOverMapItem;
+		internal int m_surfaceGeometry = -1;
 		#region  fields
 
 		/// <summary>
@@ -658,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			// Road labels get a light, semi-transparent shadow and a stronger contrast color.
 			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
-			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.rjrrf, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
+			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColor, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
 		}
 
 		/// <summary>
@@ -2126,7 +2137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				bool loading = false;
 			if(m_listTileLayers!=null)
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					loading |= (tileLayer.rjrfw == TileLayer.State.rjvmq || tileLayer.rjrfw == TileLayer.State.rjvmp || 0 < tileLayer.rjvkz);
+					loading |= (tileLayer.m_eState == TileLayer.State.rjvmq || tileLayer.m_eState == TileLayer.State.rjvmp || 0 < tileLayer.m_iFetchCount);
 				return loading;
 			}
 		}

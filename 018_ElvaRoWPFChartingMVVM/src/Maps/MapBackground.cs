@@ -134,11 +134,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         internal override void ChildPropertyChanged(object sender, object sender2, uint flags, string propertyStr)
         {
-            if (Owner != null)
+            if (m_owner != null)
             {
                 // Re-read on every change, so m_owner follows the current Owner rather than the
                 // cached one.
-                m_owner = this.Owner as Map;
+                m_owner = this.m_owner as Map;
                 m_owner.ApplyBackgrounds(false);
 
                 base.ChildPropertyChanged(this, sender2, flags, propertyStr);
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (m_owner == null)
             {
                 bRet = true;
-                m_owner = this.Owner as Map;
+                m_owner = this.m_owner as Map;
             }
 
             return bRet;

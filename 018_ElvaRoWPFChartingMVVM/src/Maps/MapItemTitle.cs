@@ -39,14 +39,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         { }
 
         /// <summary>
-        /// The default owner flags are NodeFlags.MA, the same flags PopulationCategory uses when it
+        /// The default font usage is FontUsage.Default, the same one PopulationCategory uses when it
         /// creates its default title.
         /// </summary>
         public MapItemTitle( IChartNode owner )
-            : this( owner, FontUsage.NodeFlags.MA )
+            : this( owner, FontUsage.Default )
         { }
 
-        internal MapItemTitle( IChartNode owner, FontUsage.NodeFlags flags )
+        internal MapItemTitle( IChartNode owner, FontUsage flags )
             : base( owner, flags )
         {
             initialise( );

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 m_strName = value;
-                NotifyChange( this, this, 0, "" );
+                ChildPropertyChanged( this, this, 0, "" );
             }
         }
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 m_bVisible = value;
-                NotifyChange( this, this, 0, "" );
+                ChildPropertyChanged( this, this, 0, "" );
             }
         }
 
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 m_iPriority = value;
-                NotifyChange( this, this, 0, "" );
+                ChildPropertyChanged( this, this, 0, "" );
             }
         }
 

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 SetCityTitle( value );
-                NotifyChange( this, this, FontUsage.NodeFlags.MA, "" );
+                OnPropertyChanged( this, this, FontUsage.NodeFlags.MA, "" );
             }
         }
 
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 SetPointStyle( value );
-                NotifyChange( this, this, FontUsage.NodeFlags.MA, "" );
+                OnPropertyChanged( this, this, FontUsage.NodeFlags.MA, "" );
             }
         }
 
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 m_uiMinPopulation = value;
-                NotifyChange( this, this, FontUsage.NodeFlags.MA, "" );
+                OnPropertyChanged( this, this, FontUsage.NodeFlags.MA, "" );
             }
         }
 
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             if( m_cityTitle != null ) m_cityTitle.Dispose( );
 
-            m_cityTitle = new MapItemTitle( this, FontUsage.NodeFlags.MA );
+            m_cityTitle = new MapItemTitle( this, FontUsage.Default );
 
             ChartTools.SetColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }

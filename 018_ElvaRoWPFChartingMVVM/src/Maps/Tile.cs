@@ -29,6 +29,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     [Description("Map tile.")]
     internal class Tile : IChartNode, IDisposable, IChartNodeInt, IDDContainer
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Tile.cs: fields this class reads and never declared.
+        internal bool m_bRefreshTexture = true;
+        internal int m_iTileProviderIndex;
+        internal int m_iTileX;
+        internal int m_iTileY;
+        internal DateTime m_timeStampFetch;
         /// <summary>
         /// Download state of a tile. It is changed both from the request thread and from the
         /// response callback.

@@ -1275,7 +1275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return PointDouble3D.NaN;
             }
-            SharpDX.Ray ray = m_chart.m_activeView3D.anbty(new SharpDX.Vector2(location.X, location.Y));
+            SharpDX.Ray ray = m_chart.m_activeView3D.CreatePickRay(new SharpDX.Vector2(location.X, location.Y));
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

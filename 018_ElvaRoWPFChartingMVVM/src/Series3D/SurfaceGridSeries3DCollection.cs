@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 			m_bitmapFill = fill;
 			if (m_bitmapFill != null)
 			{
-				m_bitmapFill.SetOwner(this);
+				m_bitmapFill.SetSubNodeOwners(this);
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_bLightingFromTop = bTop;
-			s.NotifyChange(32u, null);
+			s.InvalidateChart(32u, null);
 		}
 
 		/// <summary>
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_dContourLineWidth = newVal;
-			s.NotifyChange(32u, null);
+			s.InvalidateChart(32u, null);
 		}
 
 		/// <summary>
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_contourLineType = newVal;
-			s.NotifyChange(64u, null);
+			s.InvalidateChart(64u, null);
 		}
 
 		/// <summary>
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_wireframeType = newVal;
-			s.NotifyChange(64u, null);
+			s.InvalidateChart(64u, null);
 		}
 
 		/// <summary>
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_bSmoothShading = newVal;
-			s.NotifyChange(96u, null);
+			s.InvalidateChart(96u, null);
 		}
 
 		/// <summary>
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_bWireframeThrough = newVal;
-			s.NotifyChange(32u, null);
+			s.InvalidateChart(32u, null);
 		}
 
 		/// <summary>
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.m_fillStyle = newVal;
-			s.NotifyChange(0u, null);
+			s.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				return;
 			}
 			s.SetBitmapFill(newVal);
-			s.NotifyChange(0u, null);
+			s.InvalidateChart(0u, null);
 		}
 
 

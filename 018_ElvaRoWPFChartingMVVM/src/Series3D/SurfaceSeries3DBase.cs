@@ -22,6 +22,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("Base class of the 3D surface series.")]
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs: fields this class reads and never declared.
+        internal ColorRD m_colorContourLine = ColorRD.Black;
         #region Fields
 
         /// <summary>

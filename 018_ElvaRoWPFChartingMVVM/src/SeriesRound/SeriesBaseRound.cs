@@ -20,6 +20,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 	[Description("PolarSeries base class.")]
 	public abstract class SeriesBaseRound : DraggableObject, IDisposable, IDDContainer, ILegendBoxObjectContainer
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesRound/SeriesBaseRound.cs: fields this class reads and never declared.
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconArea;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;
 		#region fields
 		/// <summary>
 		/// This is the inverse of ClipInsideGraph. Its default of false matches the property

@@ -22,6 +22,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [System.ComponentModel.Description("Base class for block series.")]
     public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs: fields this class reads and never declared.
+        internal bool m_bAddedPointsWithoutInvalidatingChart = false;
+        internal bool m_bModifyingDataPoints;
+        internal bool m_bPointsAddedSinceCursorResolverFullUpdate = true;
+        internal bool m_bRenderingDataPacked;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
+        internal int m_iLastXIndexOfHigh;
+        internal int m_iLastXIndexOfLow;
+        internal int m_iLinePreviousUpdateLastSampleIndex = -1;
+        internal string m_strUsingDataPointLastUpdate;
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the
         /// references are cleared either way.

@@ -161,10 +161,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal override void FreeLegendBoxIconData()
         {
-            if (m_pointHistory != null)
+            if (m_ddLegendIconLine != null)
             {
-                m_pointHistory.Dispose();
-                m_pointHistory = null;
+                m_ddLegendIconLine.Dispose();
+                m_ddLegendIconLine = null;
             }
         }
 
@@ -187,15 +187,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_blocks != null)
             {
                 PointDouble2D pointTemp;
-                bool bRenderingActive = m_bRenderingActive;
+                bool bRenderingActive = m_bModifyingDataPoints;
                 // The rendering flag is cleared while the last position is read and then restored
                 // to its earlier value, so the caller's rendering state does not change.
-                m_bRenderingActive = false;
+                m_bModifyingDataPoints = false;
                 if (GetPointAtIndex(GetPointCount() - 1, out pointTemp))
                 {
                     m_stat.XMax = pointTemp.X;
                 }
-                m_bRenderingActive = bRenderingActive;
+                m_bModifyingDataPoints = bRenderingActive;
             }
         }
 
@@ -259,19 +259,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The buffer offset moves back by the removed points. If it falls below zero, -1 marks
             // that there is no buffered position.
-            m_iBufferOffsetStart -= removedPointCount;
+            m_iLinePreviousUpdateLastSampleIndex -= removedPointCount;
 
-            if (m_iBufferOffsetStart < 0)
+            if (m_iLinePreviousUpdateLastSampleIndex < 0)
             {
-                m_iBufferOffsetStart = -1;
+                m_iLinePreviousUpdateLastSampleIndex = -1;
             }
 
             // The X-range update markers are in point indexes, so they shift by the same amount
             // when a range update is pending.
-            if (m_bUpdateXrange)
+            if (m_bRenderingDataPacked)
             {
-                m_iStateUpdateMinX -= removedPointCount;
-                m_iStateUpdateMaxX -= removedPointCount;
+                m_iLastXIndexOfLow -= removedPointCount;
+                m_iLastXIndexOfHigh -= removedPointCount;
             }
 
             // Keep also other indexes synced...
@@ -307,9 +307,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // Changing data while rendering is active is refused, because it would change
                 // counts that the renderer is reading.
-                if (m_bRenderingActive)
+                if (m_bModifyingDataPoints)
                 {
-                    throw new Exception("Adding of series point is not allowed with dynamic Y axis range during rendering. Called from [" + m_strRenderingStarter);
+                    throw new Exception("Adding of series point is not allowed with dynamic Y axis range during rendering. Called from [" + m_strUsingDataPointLastUpdate);
                 }
                 TraceSection("blockadd1", true);
 
@@ -419,13 +419,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
                 m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-                m_stateModAny = true;
+                m_bPointsAddedSinceCursorResolverFullUpdate = true;
 
                 // A redraw request is flagged only when the chart's fit view setting is 0, and
                 // only when the caller did not ask for an axis range update.
-                if (m_chart.IsValidRef(m_chart, false) && m_chart.m_enumFitView == 0)
+                if (m_chart.IsValidRef(m_chart, false) && m_chart.m_iBeginEndUpdateCount == 0)
                 {
-                    m_bReql = !updateAxisRange;
+                    m_bAddedPointsWithoutInvalidatingChart = !updateAxisRange;
                 }
                 UpdatePointCountBindableProperty();
                 TraceSection("blockadd1", false);
@@ -518,9 +518,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             lock (m_lockDataPoints)
             {
-                if (m_bRenderingActive)
+                if (m_bModifyingDataPoints)
                 {
-                    throw new Exception("Removing of data points is not allowed with dynamic Y axis range during rendering. Called from [" + m_strRenderingStarter);
+                    throw new Exception("Removing of data points is not allowed with dynamic Y axis range during rendering. Called from [" + m_strUsingDataPointLastUpdate);
                 }
 
                 // BEGIN to remove points...
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             block = 0;
                             m_iNextBlockAddIndex = 0;
                             removedPointCount = m_iActualPointCount;
-                            m_iBufferOffsetStart = -1;
+                            m_iLinePreviousUpdateLastSampleIndex = -1;
                             m_dRemoveX = x;
                             break;
                         }
@@ -591,9 +591,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     OnDataRemoved(block, removedPointCount);
 
                     // Update last data x-stop position.
-                    if (0 <= m_iBufferOffsetStart && !FindPointBlock(m_iBufferOffsetStart, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dataStopX))
+                    if (0 <= m_iLinePreviousUpdateLastSampleIndex && !FindPointBlock(m_iLinePreviousUpdateLastSampleIndex, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dataStopX))
                     {
-                        m_iBufferOffsetStart = -1;
+                        m_iLinePreviousUpdateLastSampleIndex = -1;
                     }
                 }
                 TraceSection("RemoveMany", false);

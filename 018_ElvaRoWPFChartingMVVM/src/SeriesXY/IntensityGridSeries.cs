@@ -27,6 +27,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     public class IntensityGridSeries 
         : IntensitySeriesBase, IDataCursor<PointDouble2D>
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityGridSeries.cs: fields this class reads and never declared.
+        internal DrawData m_ddPixelMap0;
+        internal DrawData m_ddPixelMap1;
         #region --- declarations ---
 
         [NonSerialized]

@@ -23,6 +23,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	[Serializable, Description("Base class for point line series.")]
 	public partial class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.Fields.cs: fields this class reads and never declared.
+		internal bool m_bCancelRendering;
+		internal float m_fScrollModeShiftError;
+		internal PointFloat m_pointTextureTopLeft;
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>

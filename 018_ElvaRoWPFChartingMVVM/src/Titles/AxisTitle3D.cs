@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			it.m_alignment = newValue;
 
 			// amzbs is set before amxoy runs; keep this order in all three callbacks.
-			it.amzbs = true;
+			it.m_bRefreshDraw = true;
 
 			it.InvalidateChart();
 		}
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_dDistanceToAxis = newValue;
 
-			it.amzbs = true;
+			it.m_bRefreshDraw = true;
 
 			it.InvalidateChart();
 		}
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_bAllowUpsideDown = newValue;
 
-			it.amzbs = true;
+			it.m_bRefreshDraw = true;
 
 			it.InvalidateChart();
 		}

@@ -13,6 +13,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     [System.ComponentModel.Description("Bordered, filled title. Used for creating titles with borders and fill.")]
     public class BorderedFilledTitle : TitleBase
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/BorderedFilledTitle.cs: fields this class reads and never declared.
+        internal PointDouble m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
         #region DP
         //BorderProperty
         public static readonly DependencyProperty BorderProperty =
@@ -223,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         internal override void FreeDrawData()
         {
             if (m_fill != null)
-                m_fill.FreeDrawData();
+                m_fill.FreeAllDrawData();
 
             base.FreeDrawData();
         }

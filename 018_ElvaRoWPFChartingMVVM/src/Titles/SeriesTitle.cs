@@ -159,14 +159,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                     // The horizontal centre is shifted one pixel right and truncated by the int
                     // cast. For X 100 and Width 50 this gives 100 + 1 + 25 = 126.
                     m_iMouseDownX = (int)(m_rectDraw.X + 1 + m_rectDraw.Width / 2);
-                    amzbw = (int)(m_rectDraw.Y + m_rectDraw.Height / 2);
+                    m_iDragStartItemPositionY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2);
                     double y = m_rectDraw.Y + m_rectDraw.Height / 2;
                     // This replaces the truncated value from the line above with a rounded one, so
                     // amzbw, and amzby copied from it, hold the rounded centre. For X 100, Width
                     // 50, Y 20 and Height 16 the locked point is (126, 28).
-                    amzbw = (int)Math.Round(y);
-                    amzbx = m_iMouseDownX;
-                    amzby = amzbw;
+                    m_iDragStartItemPositionY = (int)Math.Round(y);
+                    m_iMouseDownX = m_iMouseDownX;
+                    m_iMouseDownY = m_iDragStartItemPositionY;
                     // The screen centre is turned into axis values only for XY series. Other
                     // owners leave anbyp unchanged.
                     if (m_owner is SeriesBaseXY)
@@ -189,13 +189,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                         // first Y axis, otherwise 0.
                         if (series.m_axisY != null)
                         {
-                            series.m_axisY.CoordToValue(amzbw, out y2, false);
+                            series.m_axisY.CoordToValue(m_iDragStartItemPositionY, out y2, false);
                         }
                         else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                         {
-                            m_chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
+                            m_chart.m_viewXY.m_listYAxes[0].CoordToValue(m_iDragStartItemPositionY, out y2, false);
                         }
-                        anbyp = new PointDouble(x2, y2);
+                        m_pointLockedValuePosition = new PointDouble(x2, y2);
                     }
                 }
             }
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 // Unlocking clears amzco and marks the locked data point as unset with NaN in both
                 // coordinates.
                 m_bDraggedByUser = false;
-                anbyp = new PointDouble(double.NaN, double.NaN);
+                m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
             }
         }
         /// <summary> Set item drag position. </summary>

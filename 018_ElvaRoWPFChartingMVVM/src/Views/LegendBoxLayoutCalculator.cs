@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 // The base checkbox size is scaled by the DPI or zoom factor and truncated. For
                 // example, a base of 13 and a factor of 1.5 give 19.
-                this.m_viewXY.m_listLegendBoxes[i].m_iCheckBoxSize = (int)((float)this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * fScaleFactor);
+                this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)((float)this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * fScaleFactor);
                 this.PrepareLegendBoxXY(i, measureText, dGraphWidth, dGraphHeight, iTitlesMargin, fScaleFactor);
             }
 
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             if (legendBox.m_bShowCheckboxes == true)
             {
-                iRowHeight = System.Math.Max(iRowHeight, legendBox.m_iCheckBoxSize + 4);
+                iRowHeight = System.Math.Max(iRowHeight, legendBox.m_iLegendBoxCheckBoxSize + 4);
             }
             // The persistent layer list is created lazily so the code below can enumerate it
             // without null checks.
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     // With no scale, the title sits to the right of the checkbox, offset by 8 px,
                     // and is centered vertically in the row.
-                    ptTitlePos.X = legendBox.m_iCheckBoxSize + 8;
+                    ptTitlePos.X = legendBox.m_iLegendBoxCheckBoxSize + 8;
                     ptTitlePos.Y = iRowHeight / 2 - iTitleTextHeight / 2;
                 }
             }
@@ -535,9 +535,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     legendBox.m_layout = LegendBoxLayout.Vertical;
                 }
-                legendBox.m_bUpdatingInternally = true;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = true;
                 legendBox.SetCurrentValue(LegendBoxBase.LayoutProperty, legendBox.m_layout);
-                legendBox.m_bUpdatingInternally = false;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = false;
             }
 
             int iHeight;
@@ -651,10 +651,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             legendBox.m_iWidth = iWidth;
             // The internal-update flag keeps these WPF property writes from being handled as user
             // changes.
-            legendBox.m_bUpdatingInternally = true;
+            legendBox.m_bSkipDependencyPropertyChangedCallback = true;
             legendBox.SetCurrentValue(LegendBoxBase.HeightProperty, iHeight);
             legendBox.SetCurrentValue(LegendBoxBase.WidthProperty, iWidth);
-            legendBox.m_bUpdatingInternally = false;
+            legendBox.m_bSkipDependencyPropertyChangedCallback = false;
             legendBox.m_layoutResult.Width = iWidth;
             legendBox.m_layoutResult.Height = iHeight;
             legendBox.m_layoutResult.m_iColumnCount = iColumnCount;
@@ -710,8 +710,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_bDraggedByUser)
                 {
-                    iLegendBoxX = legendBox.m_iLastXPos;
-                    iLegendBoxY = legendBox.m_iLastYPos;
+                    iLegendBoxX = legendBox.m_iLeft;
+                    iLegendBoxY = legendBox.m_iTop;
                 }
                 else
                 {
@@ -763,16 +763,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 else
                 {
-                    iLegendBoxX = legendBox.m_iLastXPos;
-                    iLegendBoxY = legendBox.m_iLastYPos;
+                    iLegendBoxX = legendBox.m_iLeft;
+                    iLegendBoxY = legendBox.m_iTop;
                 }
 
                 legendBox.m_offset.m_iX = iLegendBoxX;
                 legendBox.m_offset.m_iY = iLegendBoxY;
-                legendBox.m_bUpdatingInternally = true;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = true;
                 legendBox.Offset.SetCurrentValue(PointIntXY.XProperty, iLegendBoxX);
                 legendBox.Offset.SetCurrentValue(PointIntXY.YProperty, iLegendBoxY);
-                legendBox.m_bUpdatingInternally = false;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = false;
             }
             else
             {
@@ -801,15 +801,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
             }
-            legendBox.m_iLastXPos = iLegendBoxX;
-            legendBox.m_iLastYPos = iLegendBoxY;
+            legendBox.m_iLeft = iLegendBoxX;
+            legendBox.m_iTop = iLegendBoxY;
             // Margins are recalculated only when this box changed size since the last pass, which
             // avoids relayout work on every frame.
-            if (legendBox.m_layoutResult.Width != legendBox.m_iLastWidth || legendBox.m_layoutResult.Height != legendBox.m_iLastHeight)
+            if (legendBox.m_layoutResult.Width != legendBox.m_iPreviousLegendBoxWidth || legendBox.m_layoutResult.Height != legendBox.m_iPreviousLegendBoxHeight)
             {
                 this.m_viewXY.FreeAllLegendBoxIconData();
-                legendBox.m_iLastWidth = legendBox.m_layoutResult.Width;
-                legendBox.m_iLastHeight = legendBox.m_layoutResult.Height;
+                legendBox.m_iPreviousLegendBoxWidth = legendBox.m_layoutResult.Width;
+                legendBox.m_iPreviousLegendBoxHeight = legendBox.m_layoutResult.Height;
             }
 
             AxisX dockingXAxis = legendBox.m_axisX;
@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             int iItemWidth = 4;
                             if (legendBox.m_bShowCheckboxes)
                             {
-                                iItemWidth += legendBox.m_iCheckBoxSize + 4;
+                                iItemWidth += legendBox.m_iLegendBoxCheckBoxSize + 4;
                             }
                             if (legendBox.m_bShowIcons)
                             {
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                 {
                                     // Assignment, not addition, so the 4 px padding is dropped
                                     // when a checkbox is shown.
-                                    iItemWidth = legendBox.m_iCheckBoxSize + 4;
+                                    iItemWidth = legendBox.m_iLegendBoxCheckBoxSize + 4;
                                 }
                                 if (rectTitle.Width < iScaleWidth + iMaxValueTextWidth)
                                 {
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             {
                                 if (legendBox.m_bShowCheckboxes)
                                 {
-                                    iItemWidth += legendBox.m_iCheckBoxSize;
+                                    iItemWidth += legendBox.m_iLegendBoxCheckBoxSize;
                                 }
                                 iItemWidth += (int)rectTitle.Height + iMinValueTextWidth / 2 + iScaleWidth + iLastValueTextWidth / 2 + 4;
                             }
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             }
                             if (legendBox.m_bShowCheckboxes)
                             {
-                                iItemWidth += legendBox.m_iCheckBoxSize + 4;
+                                iItemWidth += legendBox.m_iLegendBoxCheckBoxSize + 4;
                             }
                             if (legendBox.m_bShowIcons)
                             {
@@ -1168,7 +1168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             {
                                 if (legendBox.m_bShowCheckboxes)
                                 {
-                                    iItemWidth = System.Math.Max(legendBox.m_iCheckBoxSize, iMinValueTextWidth / 2) + 4;
+                                    iItemWidth = System.Math.Max(legendBox.m_iLegendBoxCheckBoxSize, iMinValueTextWidth / 2) + 4;
                                 }
                                 if (rectTitle.Width < iScaleWidth)
                                 {
@@ -1189,7 +1189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                 iTitleSpace = System.Math.Max(iTitleSpace, iMinValueTextWidth / 2);
                                 if (legendBox.m_bShowCheckboxes)
                                 {
-                                    iTitleSpace = System.Math.Max(iTitleSpace, legendBox.m_iCheckBoxSize);
+                                    iTitleSpace = System.Math.Max(iTitleSpace, legendBox.m_iLegendBoxCheckBoxSize);
                                 }
                                 iItemWidth += iTitleSpace + iScaleWidth + 4 + iMaxValueTextWidth + 4;
                             }
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // Checkbox room is added to the category width only when intensity items exist.
                 if (legendBox.m_bShowCheckboxes && 0 < listIntensityLayers.Count)
                 {
-                    iCheckBoxSpace = legendBox.m_iCheckBoxSize + 4;
+                    iCheckBoxSpace = legendBox.m_iLegendBoxCheckBoxSize + 4;
                 }
                 if (iMaxCategoryWidth < legendBox.m_layoutResult.m_iMinCategoryWidth)
                 {

@@ -317,9 +317,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             // The height is at least the checkbox plus a margin on each side.
-            if (legendBox.m_bShowCheckboxes == true && iRequiredHeight < legendBox.m_iCheckBoxSize + iMargin * 2)
+            if (legendBox.m_bShowCheckboxes == true && iRequiredHeight < legendBox.m_iLegendBoxCheckBoxSize + iMargin * 2)
             {
-                iRequiredHeight = legendBox.m_iCheckBoxSize + iMargin * 2;
+                iRequiredHeight = legendBox.m_iLegendBoxCheckBoxSize + iMargin * 2;
             }
         }
 
@@ -369,10 +369,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         // Whichever is wider, the checkbox or half the first value label, pushes
                         // the content right. This way neither the checkbox nor the label overlaps
                         // the scale start.
-                        if (iMinValueTextWidth / 2 < legendBox.m_iCheckBoxSize)
+                        if (iMinValueTextWidth / 2 < legendBox.m_iLegendBoxCheckBoxSize)
                         {
-                            ptPointLineTitlePos.X += legendBox.m_iCheckBoxSize + 4;
-                            ptCategoryPos.X += legendBox.m_iCheckBoxSize + 4;
+                            ptPointLineTitlePos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
+                            ptCategoryPos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
                             boolTopOrLeftMarginAtleastTitlesSize = true;
                         }
                         else
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                     if (legendBox.m_bShowIcons == true)
                     {
-                        if (iMinValueTextWidth / 2 < legendBox.m_iCheckBoxSize)
+                        if (iMinValueTextWidth / 2 < legendBox.m_iLegendBoxCheckBoxSize)
                         {
                             if (!boolTopOrLeftMarginAtleastTitlesSize && legendBox.m_bShowCheckboxes == true)
                             {
@@ -411,8 +411,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (legendBox.m_bShowCheckboxes == true && boolTopOrLeftMarginAtleastTitlesSize == false)
                     {
-                        ptPointLineTitlePos.X += legendBox.m_iCheckBoxSize + 4;
-                        ptCategoryPos.X += legendBox.m_iCheckBoxSize + 4;
+                        ptPointLineTitlePos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
+                        ptCategoryPos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
                     }
                     ptPersistenceTexts = new PointInt(ptCategoryPos.X + iRightOrBottomWhenNoSmallerThanScale + iMarginBetweenTextAndScale + 4, ptCategoryPos.Y);
                 }
@@ -441,8 +441,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     ptCategoryPos.X += 4;
                     if (legendBox.m_bShowCheckboxes == true)
                     {
-                        ptPointLineTitlePos.X += legendBox.m_iCheckBoxSize + 4;
-                        ptCategoryPos.X += legendBox.m_iCheckBoxSize + 4;
+                        ptPointLineTitlePos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
+                        ptCategoryPos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
                     }
                     if (legendBox.ScaleMoveBoxVisible())
                     {
@@ -456,8 +456,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     ptCategoryPos = new PointInt(4, 8);
                     if (legendBox.m_bShowCheckboxes == true)
                     {
-                        ptCategoryPos.X += legendBox.m_iCheckBoxSize + 8 + iTitleSizeDim1;
-                        ptPointLineTitlePos.X += legendBox.m_iCheckBoxSize + 4;
+                        ptCategoryPos.X += legendBox.m_iLegendBoxCheckBoxSize + 8 + iTitleSizeDim1;
+                        ptPointLineTitlePos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
                     }
                     else
                     {
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (legendBox.m_bShowCheckboxes)
                     {
-                        iItemWidth += legendBox.m_iCheckBoxSize + iMargin;
+                        iItemWidth += legendBox.m_iLegendBoxCheckBoxSize + iMargin;
                     }
                     // With the title on the left it is drawn rotated, so its height adds to the
                     // width.
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (legendBox.m_bShowCheckboxes)
                     {
-                        iItemWidth += legendBox.m_iCheckBoxSize + iMargin;
+                        iItemWidth += legendBox.m_iLegendBoxCheckBoxSize + iMargin;
                     }
                     iItemWidth += (int)rectTitle.Height + iMargin;
                     iItemWidth += iScaleSize + iMargin;
@@ -880,9 +880,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (legendBox.m_bShowCheckboxes)
                     {
-                        if (iMinValueTextWidth / 2 < legendBox.m_iCheckBoxSize)
+                        if (iMinValueTextWidth / 2 < legendBox.m_iLegendBoxCheckBoxSize)
                         {
-                            iItemWidth += legendBox.m_iCheckBoxSize + iMargin;
+                            iItemWidth += legendBox.m_iLegendBoxCheckBoxSize + iMargin;
                         }
                         else
                         {
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 else if (legendBox.m_bShowCheckboxes)
                 {
-                    iItemWidth += legendBox.m_iCheckBoxSize + iMargin;
+                    iItemWidth += legendBox.m_iLegendBoxCheckBoxSize + iMargin;
                 }
 
                 // With the title above the scale, the item takes the wider of the title and the
@@ -1165,9 +1165,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             else if (legendBox.m_bAllowMouseResize && legendBox.m_interactionState == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
             {
                 legendBox.m_bAutoSize = false;
-                legendBox.m_bUpdatingInternally = true;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = true;
                 legendBox.SetCurrentValue(LegendBoxBase.AutoSizeProperty, false);
-                legendBox.m_bUpdatingInternally = false;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = false;
                 legendBox.InvalidateBackground();
                 if (legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
@@ -1177,9 +1177,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     legendBox.m_layout = LegendBoxLayout.Vertical;
                 }
-                legendBox.m_bUpdatingInternally = true;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = true;
                 legendBox.SetCurrentValue(LegendBoxBase.LayoutProperty, legendBox.m_layout);
-                legendBox.m_bUpdatingInternally = false;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = false;
             }
 
             PointInt ptOutput;
@@ -1273,17 +1273,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             legendBox.m_iHeight = iLayoutHeight;
             legendBox.m_iWidth = iLayoutWidth;
-            legendBox.m_bUpdatingInternally = true;
+            legendBox.m_bSkipDependencyPropertyChangedCallback = true;
             legendBox.SetCurrentValue(LegendBoxBase.WidthProperty, iLayoutWidth);
             legendBox.SetCurrentValue(LegendBoxBase.HeightProperty, iLayoutHeight);
-            legendBox.m_bUpdatingInternally = false;
+            legendBox.m_bSkipDependencyPropertyChangedCallback = false;
 
             if (lightningChart.m_dLastActualHeight != lightningChart.ActualHeight || lightningChart.m_dLastActualWidth != lightningChart.ActualWidth)
             {
                 if (legendBox.m_bDraggedByUser)
                 {
-                    iLegendBoxX = legendBox.m_iLastXPos;
-                    iLegendBoxY = legendBox.m_iLastYPos;
+                    iLegendBoxX = legendBox.m_iLeft;
+                    iLegendBoxY = legendBox.m_iTop;
                 }
                 else
                 {
@@ -1320,16 +1320,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 else
                 {
-                    iLegendBoxX = legendBox.m_iLastXPos;
-                    iLegendBoxY = legendBox.m_iLastYPos;
+                    iLegendBoxX = legendBox.m_iLeft;
+                    iLegendBoxY = legendBox.m_iTop;
                 }
 
                 legendBox.m_offset.X = iLegendBoxX;
                 legendBox.m_offset.Y = iLegendBoxY;
-                legendBox.m_bUpdatingInternally = true;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = true;
                 legendBox.Offset.SetCurrentValue(PointIntXY.XProperty, iLegendBoxX);
                 legendBox.Offset.SetCurrentValue(PointIntXY.YProperty, iLegendBoxY);
-                legendBox.m_bUpdatingInternally = false;
+                legendBox.m_bSkipDependencyPropertyChangedCallback = false;
             }
             else
             {
@@ -1344,15 +1344,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 iLegendBoxX = ptOutput.X;
                 iLegendBoxY = ptOutput.Y;
             }
-            legendBox.m_iLastXPos = iLegendBoxX;
-            legendBox.m_iLastYPos = iLegendBoxY;
+            legendBox.m_iLeft = iLegendBoxX;
+            legendBox.m_iTop = iLegendBoxY;
             // Size-change handlers run only when the width or height actually differs from the
             // last pass.
-            if (iLayoutWidth != legendBox.m_iLastWidth || iLayoutHeight != legendBox.m_iLastHeight)
+            if (iLayoutWidth != legendBox.m_iPreviousLegendBoxWidth || iLayoutHeight != legendBox.m_iPreviousLegendBoxHeight)
             {
                 legendBox.OnSizeChanged();
-                legendBox.m_iLastWidth = iLayoutWidth;
-                legendBox.m_iLastHeight = iLayoutHeight;
+                legendBox.m_iPreviousLegendBoxWidth = iLayoutWidth;
+                legendBox.m_iPreviousLegendBoxHeight = iLayoutHeight;
             }
         }
     }

@@ -16,6 +16,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 	[Serializable()]
 	public class LegendBoxObject : IDisposable
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxObject.cs: fields this class reads and never declared.
+		internal object m_lbmoOwner;
+		internal RD1::RectangleRD m_rectLegendBoxTitleText = RD1::RectangleRD.Empty;
+		internal RD1::RectangleRD m_rectLegendCheckBox = RD1::RectangleRD.Empty;
 		[NonSerialized]
 		internal object m_obj;
 

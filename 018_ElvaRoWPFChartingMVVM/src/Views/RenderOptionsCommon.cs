@@ -535,7 +535,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
-            m_chart.FreeDrawData(false);
+            m_chart.FreeAllDrawData(false);
             m_chart.ResetDevice(FreeDrawDataReason.AntiAliasing);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.
@@ -717,7 +717,7 @@ public class RenderOptionsCommon : ChartNode
         // only when the stored value changed.
         if (m_bForceDeviceCreateOnResize != m_chart.m_rd.IsForcedForResize() || oldForceDeviceCreateOnResize != m_bForceDeviceCreateOnResize)
         {
-            m_chart.ChartNeedsToRebuildGraphicsDevice = true;
+            m_chart.m_bDeviceCreatePending = true;
             mustRedraw = true;
         }
 
@@ -857,7 +857,7 @@ public class RenderOptionsCommon : ChartNode
                 var IsForcedForResize = m_chart.m_rd.IsForcedForResize();
                 {
                     // Didn't have this kind of renderer.
-                    if (!Graphics11Device.IsEqual(m_deviceType, m_chart.m_CurrentDeviceType))
+                    if (!Graphics11Device.IsEqual(m_deviceType, m_chart.m_deviceTypeCurrent))
                     {
                         MustRebuild = true;
                     }
@@ -880,7 +880,7 @@ public class RenderOptionsCommon : ChartNode
                 // are not pushed separately on that path.
                 if (MustRebuild == true)
                 {
-                    m_chart.ChartNeedsToRebuildGraphicsDevice = true;
+                    m_chart.m_bDeviceCreatePending = true;
                     CheckedAnySubNodeChanged = true;
                 }
                 else
@@ -1152,7 +1152,7 @@ public class RenderOptionsCommon : ChartNode
         // defers the check to ApplyToNode.
         if (ro.m_chart != null)
         {
-            ro.m_chart.ChartNeedsToRebuildGraphicsDevice = true;
+            ro.m_chart.m_bDeviceCreatePending = true;
             ro.m_chart.FullRepaint();
         }
         else
@@ -1196,7 +1196,7 @@ public class RenderOptionsCommon : ChartNode
         // deferred through the flag.
         if (ro.m_chart != null)
         {
-            ro.m_chart.ChartNeedsToRebuildGraphicsDevice = true;
+            ro.m_chart.m_bDeviceCreatePending = true;
             ro.m_chart.FullRepaint();
         }
         else

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views
 {
@@ -11,6 +14,36 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         public partial class ViewXY : View2D
         {
+            // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.cs: fields this class reads and never declared.
+            internal MapItem[][] m_aaDrawMapAreas;
+            internal bool m_bAllowRenderingAfterZoomEvent = true;
+            internal bool m_bCancelPanning;
+            internal bool m_bCancelZooming;
+            internal bool m_bPanThresholdExceeded;
+            internal DrawData m_ddLiteDigitalLineSeries;
+            internal DrawData m_ddMultiSeriesFreeformLiteLineSeries;
+            internal DrawData m_ddMultiSeriesLiteLineSeries;
+            internal DrawData m_ddMultiSeriesSampleDataBlockSeries;
+            internal float m_fTotalXAxisHeight;
+            internal int m_iChartEventMarkerCount;
+            internal int m_iCursorCount;
+            internal int m_iLastXAxisLabelHeight;
+            internal int m_iLastXAxisLabelHeightMax = int.MinValue;
+            internal int m_iLastYAxisLabelWidth;
+            internal int m_iLastYAxisLabelWidthMax = int.MinValue;
+            internal int m_iPreviousAnnotationCount;
+            internal int m_iPreviousSeriesCount;
+            internal int m_iSegmentCount;
+            internal List<BatchTextDrawItem> m_listBandTitles = new List<BatchTextDrawItem>(50);
+            internal List<BatchTextDrawItem> m_listMousedXAxisTitles = new List<BatchTextDrawItem>(50);
+            internal List<BatchTextDrawItem> m_listMousedYAxisTitles = new List<BatchTextDrawItem>(50);
+            internal List<PersistentSeriesRenderingLayerBase> m_listPersistentRenderingLayers = new List<PersistentSeriesRenderingLayerBase>();
+            internal List<BatchTextDrawItem> m_listPolygonSeriesTitles = new List<BatchTextDrawItem>(50);
+            SeriesBaseXY m_seriesDragged;
+            Stack<List<RangeChangeInfo>> m_stackOfZoomAxisRanges = new Stack<List<RangeChangeInfo>>(10);
+            internal AxisX m_zoomedXAxis;
+            internal AxisY m_zoomedYAxis;
+            ViewXY.ZoomingInfo m_zoomingInfo;
             private void RestoreDefaultRanges()
             {
                 IList<AxisX> xAxes = this.m_listXAxes;

@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateChartObjects()
         {
-            annotation = new AnnotationXY(_chart, xAxis, verticalAxis);
+            annotation = new AnnotationXY(_chart, _axisX, _axisY);
             annotation.Tag = this;
             annotation.AllowUserInteraction = false;
             annotation.TextStyle.Visible = false;
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             annotation.Visible = false;
             _chart.Annotations.Add(annotation);
 
-            trackLine = new FreeformPointLineSeries(_chart, xAxis, verticalAxis);
+            trackLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             trackLine.Tag = this;
             trackLine.ShowInLegendBox = false;
             trackLine.IncludeInAutoFit = false;
@@ -124,8 +124,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Axes must be set before UpdateChartObjects, which builds the annotation and series
             // on them.
-            xAxis = tradingChart.xAxis;
-            verticalAxis = tradingChart.GetPriceAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             UpdateChartObjects();
         }
 
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint point = ControlPoints[0];
 
             // While disabled the point is hidden and the annotation's visibility is not changed.
-            if (UserInputState == DrawingToolUserInputStates.Disabled)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 point.Visible = false;
                 this.Update(DrawingToolsUpdateFlags.Calculations);

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             eventMarker = this.CreateEventMarker(series);
             // The marker goes into the tool's list rather than the series passed in; for Arrow
             // both are the same series.
-            tool.GetEventMarkers().Add(eventMarker);
+            tool.GenerateMarkers().Add(eventMarker);
         }
 
         internal void Delete()
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Drags arriving before Init has set the tool are ignored.
             if (tool != null)
-                tool.Redraw();
+                tool.SetDisplayPoints();
         }
 
         public void SetLabel(string labelText)

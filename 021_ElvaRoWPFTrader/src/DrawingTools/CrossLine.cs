@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // when it builds the series.
             if (l.lineS == null || l.highlight == null) { return; }
 
-            l.UIElement.Update(() =>
+            l.PerformToolAction(() =>
             {
                 l.lineS.LineStyle.Color = (Color)e.NewValue;
                 // The highlight and the control point take the same colour as the constant line,
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var l = (CrossLine)d;
             if (l.lineS == null || l.highlight == null) { return; }
-            l.UIElement.Update(() =>
+            l.PerformToolAction(() =>
             {
                 l.lineS.LineStyle.Width = (double)e.NewValue;
                 Routines.ChartRoutines.UpdateLineAndControlPointStyle(l.highlight, (double)e.NewValue, l.LineColor);
@@ -110,11 +110,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var l = (CrossLine)d;
             if (l.lineS == null || l.highlight == null) { return; }
-            l.UIElement.Update(() =>
+            l.PerformToolAction(() =>
             {
                 // The cross is re-laid out as if the control point had just been dragged, so the
                 // Magnetic check applies to the current point.
-                l.AfterControlPointDrag();
+                l.SetDisplayPoints();
             });
         }
 
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var l = (CrossLine)d;
             if (l.lineS == null || l.highlight == null) { return; }
-            l.UIElement.Update(() =>
+            l.PerformToolAction(() =>
             {
                 l.lineS.LimitYToStackSegment = (bool)e.NewValue;
                 l.highlight.LimitYToStackSegment = (bool)e.NewValue;
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The series is built with AllowUserInteraction off, so the user moves the tool
             // through its control point and not through the lines.
-            lineS = new ConstantLine(_chart, BaseAxisX, BaseAxisY)
+            lineS = new ConstantLine(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             _chart.ConstantLines.Add(lineS);
 
-            highlight = new FreeformPointLineSeries(_chart, BaseAxisX, BaseAxisY)
+            highlight = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -178,18 +178,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             var hCP = new ControlPoint();
             // This crosshair point must be ControlPoints[0], because SetLocation and
             // UpdateCrossAppearance index it directly.
-            hCP.CreateCrosshairControlPoint(this, highlight);
+            hCP.Init(this, highlight);
             ControlPoints.Add(hCP);
             Routines.ChartRoutines.UpdateLineAndControlPointStyle(highlight, LineWidth, LineColor);
         }
 
         internal override void ConfigureForTrader(TradingChart sourceChart)
         {
-            // The base call runs first. The axes are then read from ParentChart before CreateLine
+            // The base call runs first. The axes are then read from _trader before CreateLine
             // uses them.
             base.ConfigureForTrader(sourceChart);
-            BaseAxisX = ParentChart.BaseAxisX;
-            BaseAxisY = ParentChart.GetBaseAxisY(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateLine();
         }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override void SetDisplayPoints()
         {
-            UIElement.Update(UpdateCrossAppearance);
+            PerformToolAction(UpdateCrossAppearance);
         }
 
         #endregion Private Methods

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The main line is never drawn as a line. It only carries the two control points and
             // the event markers that GetEventMarkers returns.
-            mainLine = new FreeformPointLineSeries(_chart, xAxis, yAxis);
+            mainLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             mainLine.Tag = this;
             mainLine.AllowUserInteraction = false;
             mainLine.ShowInLegendBox = false;
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             mainLine.PointsVisible = false;
             mainLine.LineVisible = false;
             _chart.FreeformPointLineSeries.Add(mainLine);
-            fillArea = new PolygonSeries(_chart, xAxis, yAxis);
+            fillArea = new PolygonSeries(_chart, _axisX, _axisY);
             fillArea.Tag = this;
             fillArea.AllowUserInteraction = false;
             fillArea.ShowInLegendBox = false;
@@ -237,9 +237,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The order matters here: controlPoints[0] and [1] are read by index in
             // OnControlPointChangedInternal and UpdateCycleLines.
             ControlPoint pt1 = new ControlPoint();
-            pt1.SetPredefined(this, mainLine);
+            pt1.Init(this, mainLine);
             ControlPoint pt2 = new ControlPoint();
-            pt2.SetPredefined(this, mainLine);
+            pt2.Init(this, mainLine);
             ControlPoints.Add(pt1);
             ControlPoints.Add(pt2);
             ChartRoutines.UpdateLineAndControlPointStyle(mainLine, (float)LineWidth, LineColor);
@@ -250,8 +250,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The axes must be set before CreateLines, since every series is built on xAxis and
             // yAxis.
             base.ConfigureForTrader(chart);
-            xAxis = chart.xAxisMain;
-            yAxis = chart.GetYAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateLines();
         }
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // CycleCount of 1 therefore gives 2 lines.
             for (int i = 0; i < CycleCount + 1; i++)
             {
-                FreeformPointLineSeries lineSeries = new FreeformPointLineSeries(_chart, xAxis, yAxis);
+                FreeformPointLineSeries lineSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
                 lineSeries.Tag = this;
                 lineSeries.AllowUserInteraction = false;
                 lineSeries.IncludeInAutoFit = false;
@@ -371,13 +371,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The visibility of the control points and the guide line follows the drag state. Both
             // are hidden when idle, only the first point is shown during the first drag, and both
             // are shown otherwise.
-            if (CurrentMouseState == MouseState.None)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 point1.Visible = false;
                 point2.Visible = false;
                 mainLine.Visible = false;
             }
-            else if (CurrentMouseState == MouseState.FirstDrag)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 point1.Visible = true;
                 point2.Visible = false;

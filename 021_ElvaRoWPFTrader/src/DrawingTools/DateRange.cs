@@ -37,21 +37,21 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         // Initializes this drawing tool.
         private void initialiseDrawingTool()
         {
-            pointLineSeriesP = new FreeformPointLineSeries(_chart, xAxis, yAxis);
+            pointLineSeriesP = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             pointLineSeriesP.Tag = this;
             pointLineSeriesP.AllowUserInteraction = false;
             pointLineSeriesP.ShowInLegendBox = false;
             pointLineSeriesP.IncludeInAutoFit = false;
             _chart.FreeformPointLineSeries.Add(pointLineSeriesP);
 
-            pointLineSeriesQ = new FreeformPointLineSeries(_chart, xAxis, yAxis);
+            pointLineSeriesQ = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             pointLineSeriesQ.Tag = this;
             pointLineSeriesQ.AllowUserInteraction = false;
             pointLineSeriesQ.ShowInLegendBox = false;
             pointLineSeriesQ.IncludeInAutoFit = false;
             _chart.FreeformPointLineSeries.Add(pointLineSeriesQ);
 
-            pointLineSeriesR = new FreeformPointLineSeries(_chart, xAxis, yAxis);
+            pointLineSeriesR = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             pointLineSeriesR.Tag = this;
             pointLineSeriesR.AllowUserInteraction = false;
             pointLineSeriesR.ShowInLegendBox = false;
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // property-changed handler returns early because the series are still null.
             pointLineSeriesP.LimitYToStackSegment = pointLineSeriesQ.LimitYToStackSegment = pointLineSeriesR.LimitYToStackSegment
                                                   = this.LimitYToStackSegment;
-            polygonSeriesArea = new PolygonSeries(_chart, xAxis, yAxis);
+            polygonSeriesArea = new PolygonSeries(_chart, _axisX, _axisY);
             polygonSeriesArea.Tag = this;
             polygonSeriesArea.AllowUserInteraction = false;
             polygonSeriesArea.BorderVisible = false;
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             polygonSeriesArea.LimitYToStackSegment = this.LimitYToStackSegment;
             _chart.PolygonSeries.Add(polygonSeriesArea);
 
-            annotationCalc = new AnnotationXY(_chart, xAxis, yAxis);
+            annotationCalc = new AnnotationXY(_chart, _axisX, _axisY);
             annotationCalc.Tag = this;
             annotationCalc.AllowUserInteraction = false;
             annotationCalc.Shadow.Visible = false;
@@ -96,9 +96,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint p = new ControlPoint();
             // Both control points use series P, and the tool stores its markers through
             // GetPointLineSeries, which returns P's event markers.
-            p.SetOwnerControlPoint(this, pointLineSeriesP);
+            p.Init(this, pointLineSeriesP);
             ControlPoint q = new ControlPoint();
-            q.SetOwnerControlPoint(this, pointLineSeriesP);
+            q.Init(this, pointLineSeriesP);
             ControlPoints.Add(p);
             ControlPoints.Add(q);
 
@@ -113,10 +113,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void ConfigureForTrader(TradingChart tradingChart)
         {
             base.ConfigureForTrader(tradingChart);
-            xAxis = tradingChart.xAxisMain;
+            _axisX = tradingChart.xAxisMain;
             // Each tool asks for its own Y axis from the chart, and it must be set before
             // initialiseDrawingTool creates the series on it.
-            yAxis = tradingChart.GetNewYAxis(this);
+            _axisY = tradingChart.TraderYAxisFromDrawingTool(this);
             initialiseDrawingTool();
         }
 
@@ -449,9 +449,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             ControlPoint p = ControlPoints[0];
             ControlPoint q = ControlPoints[1];
-            switch (DrawingEnvironment)
+            switch (_drawinPhase)
             {
-                case DrawingEnvironment.Idle:
+                case UserInputState.FIRST_LEFT_MOUSE:
                     p.Visible = false;
                     q.Visible = false;
                     pointLineSeriesP.Visible = false;
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     polygonSeriesArea.Visible = false;
                     annotationCalc.Visible = false;
                     break;
-                case DrawingEnvironment.Drawing:
+                case UserInputState.SENT_TWO_POINTS:
                     p.Visible = true;
                     // While drawing, only the start point's marker is shown.
                     q.Visible = false;

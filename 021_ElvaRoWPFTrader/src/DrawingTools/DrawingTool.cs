@@ -89,13 +89,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 else if (this is Ellipse)
                 {
                     Ellipse ellipse = (Ellipse)this;
-                    ellipse.xActualStart = p.X;
-                    ellipse.yActualStart = p.Y;
+                    ellipse.drawingStartX = p.X;
+                    ellipse.drawingStartY = p.Y;
                     // Starts the ellipse with a small nonzero extent so it has a size before the
                     // mouse moves; the ellipse then follows the cursor through
                     // EllipseFirstLeftMouse rather than through ControlPoints[1].
-                    ellipse.xActualEnd = p.X + 0.01;
-                    ellipse.yActualEnd = p.Y + 0.01;
+                    ellipse.drawingStopX = p.X + 0.01;
+                    ellipse.drawingStopY = p.Y + 0.01;
                     ellipse.SetLocation(p.X, p.Y, p.X + 0.01, p.Y + 0.01);
                 }
                 else
@@ -165,17 +165,17 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 FlatTopBottom fl = this as FlatTopBottom;
                 if (fl != null)
                 {
-                    fl.xp1 = ControlPoints[2].Y;
-                    fl.xActualStart = ControlPoints[0].X;
-                    fl.xActualEnd = ControlPoints[1].X;
+                    fl.olsiw = ControlPoints[2].Y;
+                    fl.olsix = ControlPoints[0].X;
+                    fl.olsiy = ControlPoints[1].X;
                 }
                 else
                 {
                     ParallelChannel pc = this as ParallelChannel;
                     if (pc != null)
                     {
-                        pc.xActualStart = ControlPoints[0].X;
-                        pc.xActualEnd = ControlPoints[1].X;
+                        pc.olsix = ControlPoints[0].X;
+                        pc.olsiy = ControlPoints[1].X;
 
                         ControlPoints[2].X = ControlPoints[0].X;
                         // Shifts the first point by the same vertical offset as the second, so the
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 Ellipse ellipse = this as Ellipse;
                 if (ellipse != null)
                 {
-                    ellipse.EllipseFirstLeftMouse(p.X, p.Y);
+                    ellipse.ResizedElement(p.X, p.Y);
                 }
                 else
                 {
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal virtual void ResetDrawingTool()
         {
             foreach (ControlPoint c in ControlPoints)
-                c.ClearOwner();
+                c.Delete();
 
             ControlPoints.Clear();
         }
@@ -486,12 +486,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Without an internal chart the tool is left unconfigured: _trader stays unset and
             // ControlPoints stays uninitialized, so PerformToolAction skips its action.
-            if (t._chart == null)
+            if (t.ViewXY1 == null)
             {
                 return;
             }
             _trader = t;
-            _chart = t._chart;
+            _chart = t.ViewXY1;
             // The first X axis is used. Listing the axes throws if the chart has none.
             _axisX = _chart.XAxes.ToArray()[0];
             // The Y axis is chosen by the chart for this particular tool.

@@ -141,23 +141,23 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // olsfk, UpdateControlPointVisibility and OnLabelColorChanged as well. Point 0 is the
             // start and gets no label.
             ControlPoint cp0 = new ControlPoint();
-            cp0.olscp(this, waveSeries);
+            cp0.Init(this, waveSeries);
             ControlPoint cp1 = new ControlPoint();
-            cp1.olscp(this, waveSeries); cp1.SetLabel(label1); cp1.olseb.Label.Visible = true; cp1.SetLabelColor(LabelColor);
+            cp1.Init(this, waveSeries); cp1.SetLabel(label1); cp1.eventMarker.Label.Visible = true; cp1.SetLabelColor(LabelColor);
             ControlPoint cp2 = new ControlPoint();
-            cp2.olscp(this, waveSeries); cp2.SetLabel(label2); cp2.olseb.Label.Visible = true; cp2.SetLabelColor(LabelColor);
+            cp2.Init(this, waveSeries); cp2.SetLabel(label2); cp2.eventMarker.Label.Visible = true; cp2.SetLabelColor(LabelColor);
             ControlPoint cp3 = new ControlPoint();
-            cp3.olscp(this, waveSeries); cp3.SetLabel(label3); cp3.olseb.Label.Visible = true; cp3.SetLabelColor(LabelColor);
+            cp3.Init(this, waveSeries); cp3.SetLabel(label3); cp3.eventMarker.Label.Visible = true; cp3.SetLabelColor(LabelColor);
             ControlPoint cp4 = new ControlPoint();
-            cp4.olscp(this, waveSeries); cp4.SetLabel(label4); cp4.olseb.Label.Visible = true; cp4.SetLabelColor(LabelColor);
+            cp4.Init(this, waveSeries); cp4.SetLabel(label4); cp4.eventMarker.Label.Visible = true; cp4.SetLabelColor(LabelColor);
             ControlPoint cp5 = new ControlPoint();
-            cp5.olscp(this, waveSeries); cp5.SetLabel(label5); cp5.olseb.Label.Visible = true; cp5.SetLabelColor(LabelColor);
+            cp5.Init(this, waveSeries); cp5.SetLabel(label5); cp5.eventMarker.Label.Visible = true; cp5.SetLabelColor(LabelColor);
             ControlPoint cp6 = new ControlPoint();
-            cp6.olscp(this, waveSeries); cp6.SetLabel(lhjoe.olsmo(44825)); cp6.olseb.Label.Visible = true; cp6.SetLabelColor(LabelColor);
+            cp6.Init(this, waveSeries); cp6.SetLabel(lhjoe.olsmo(44825)); cp6.eventMarker.Label.Visible = true; cp6.SetLabelColor(LabelColor);
             ControlPoint cp7 = new ControlPoint();
-            cp7.olscp(this, waveSeries); cp7.SetLabel(lhjoe.olsmo(44842)); cp7.olseb.Label.Visible = true; cp7.SetLabelColor(LabelColor);
+            cp7.Init(this, waveSeries); cp7.SetLabel(lhjoe.olsmo(44842)); cp7.eventMarker.Label.Visible = true; cp7.SetLabelColor(LabelColor);
             ControlPoint cp8 = new ControlPoint();
-            cp8.olscp(this, waveSeries); cp8.SetLabel(lhjoe.olsmo(44836)); cp8.olseb.Label.Visible = true; cp8.SetLabelColor(LabelColor);
+            cp8.Init(this, waveSeries); cp8.SetLabel(lhjoe.olsmo(44836)); cp8.eventMarker.Label.Visible = true; cp8.SetLabelColor(LabelColor);
             // The order of insertion decides the index of each point in olsfe, and that index
             // fixes which X and Y each point feeds in SetSeriesPoints.
             ControlPoints.Add(cp0); ControlPoints.Add(cp1); ControlPoints.Add(cp2); ControlPoints.Add(cp3); ControlPoints.Add(cp4); ControlPoints.Add(cp5); ControlPoints.Add(cp6);
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // Relabels the points and sets their visibility first, then olsoa recomputes
                 // visibility and redraws with the new set of points.
                 context.Wave.olsfk((ElliotWaveType)context.Args.NewValue);
-                context.Wave.olsoa();
+                context.Wave.SetDisplayPoints();
             });
         }
         private static void OnLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -347,15 +347,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Applies the colour to all nine points, including hidden ones and point 0, so
                 // points shown later already have it.
-                context.Wave.olsfe[0].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[1].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[2].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[3].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[4].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[5].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[6].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[7].SetLabelColor((Color)context.Args.NewValue);
-                context.Wave.olsfe[8].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[0].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[1].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[2].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[3].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[4].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[5].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[6].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[7].SetLabelColor((Color)context.Args.NewValue);
+                context.Wave.ControlPoints[8].SetLabelColor((Color)context.Args.NewValue);
             });
         }
         private static void OnMagneticChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if(context.Wave.waveSeries == null) return;
             context.Wave.PerformToolAction(() =>
             {
-                context.Wave.olsoa();
+                context.Wave.SetDisplayPoints();
             });
         }
         private static void OnLimitYToStackSegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

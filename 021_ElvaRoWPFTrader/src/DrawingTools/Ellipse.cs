@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Every property handler returns early while no annotation exists yet; CreateEllipse
             // reads the current property values, so changes made before drawing are not lost.
-            tool.RunUiCommand(delegate
+            tool.PerformToolAction(delegate
             {
                 tool.ellipse.Fill.Color = (System.Windows.Media.Color)e.NewValue;
             });
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             }
 
-            tool.RunUiCommand(delegate
+            tool.PerformToolAction(delegate
             {
                 // Fill on and off is expressed by switching the fill style, keeping FillColor
                 // intact for when fill is turned back on.
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             }
 
-            tool.RunUiCommand(delegate
+            tool.PerformToolAction(delegate
             {
                 tool.ellipse.BorderLineStyle.Color = (System.Windows.Media.Color)e.NewValue;
             });
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             }
 
-            tool.RunUiCommand(delegate
+            tool.PerformToolAction(delegate
             {
                 tool.ellipse.BorderLineStyle.Width = (double)e.NewValue;
             });
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateEllipse()
         {
-            // Requires series, positionX and positionY to be set first; DrawTool sets the
+            // Requires series, _axisX and _axisY to be set first; DrawTool sets the
             // positions just before calling this.
             this.ellipse = new AnnotationXY(this._chart, this.positionX, this.positionY);
             // Tag links the annotation back to this tool.
@@ -272,8 +272,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Start X comes from the engine's drawing start and Y from the engine's event marker
             // conversion; both must be set before CreateEllipse builds the annotation.
-            this.positionX = this.Engine.drawingStartX;
-            this.positionY = this.Engine.ChangeEventMarkerYFormat(this);
+            this._axisX = _trader.xAxisMain;
+            this._axisY = _trader.TraderYAxisFromDrawingTool(this);
             this.CreateEllipse();
         }
 
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Visibility is changed through RunUiCommand, the same way the property handlers apply
             // their changes.
-            this.RunUiCommand(this.SetVisibility);
+            this.PerformToolAction(this.SetVisibility);
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // A tool in state None is hidden; any other state shows it. This assumes the
             // annotation already exists.
-            if (this.State == DrawingToolStateFlags.None)
+            if (this._drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 this.ellipse.Visible = false;
                 return;

@@ -214,9 +214,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // which one is the start (index 0) and which is the end (index 1), and other methods
             // rely on this.
             ControlPoint startPoint = new ControlPoint();
-            startPoint.olscp(this, trendLine);
+            startPoint.Init(this, trendLine);
             ControlPoint endPoint = new ControlPoint();
-            endPoint.olscp(this, trendLine);
+            endPoint.Init(this, trendLine);
             this.ControlPoints.Add(startPoint);
             this.ControlPoints.Add(endPoint);
             ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(trendLine, (float)this.LineWidth, this.LineColor);
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             ControlPoint start = ControlPoints[0];
             ControlPoint end = ControlPoints[1];
-            if (_drawinPhase == DrawingToolSelectedStates.None)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 start.Visible = false;
                 end.Visible = false;
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 arc.arc382.PointStyle.BorderWidth = arc.arc500.PointStyle.BorderWidth = arc.arc618.PointStyle.BorderWidth = arc.arc1000.PointStyle.BorderWidth = (float)(double)e.NewValue;
                 // A new line width changes every radius and every fill band width, so the whole
                 // geometry is recalculated.
-                arc.olsoa();
+                arc.SetDisplayPoints();
             });
         }
         private static void OnFillEnabledChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 arc.label382.Offset.Y = arc.label500.Offset.Y = arc.label618.Offset.Y = arc.label1000.Offset.Y = -(int)e.NewValue;
                 // The offset is in pixels, but the label Y values depend on the geometry, so a
                 // full refresh follows.
-                arc.olsoa();
+                arc.SetDisplayPoints();
             });
         }
         private static void OnFullCircleChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -787,14 +787,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.PerformToolAction(() => arc.olsoa());
+            arc.PerformToolAction(() => arc.SetDisplayPoints());
         }
         private static void OnMagneticChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.PerformToolAction(() => arc.olsoa());
+            arc.PerformToolAction(() => arc.SetDisplayPoints());
         }
         private static void OnLimitYToStackSegmentChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {

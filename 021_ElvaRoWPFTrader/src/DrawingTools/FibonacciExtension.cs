@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             line8 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 250, 50, 10));
             this._chart.HighLowSeries.Add(line8);
 
-            middleSeries = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(this._chart, this.xAxis, this.yAxis);
+            middleSeries = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(this._chart, this._axisX, this._axisY);
             middleSeries.Tag = this;
             middleSeries.AllowUserInteraction = true;
             middleSeries.Highlight = ElvaRo.WPF.Charting.Highlight.Simple;
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             middleSeries.IncludeInAutoFit = false;
             this._chart.FreeformPointLineSeries.Add(middleSeries);
 
-            eventMarkerSeries = new ElvaRo.WPF.Charting.SeriesXY.StockSeries(this._chart, this.xAxis, this.yAxis);
+            eventMarkerSeries = new ElvaRo.WPF.Charting.SeriesXY.StockSeries(this._chart, this._axisX, this._axisY);
             eventMarkerSeries.Tag = this;
             eventMarkerSeries.ShowInLegendBox = false;
 
@@ -84,11 +84,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The order of adding fixes the roles: index 0 is the start point, 1 the middle point
             // and 2 the end point, and every method reads them by those indexes.
             ControlPoint controlPointStart = new ControlPoint();
-            controlPointStart.initialize(this, middleSeries);
+            controlPointStart.Init(this, middleSeries);
             ControlPoint controlPointMiddle = new ControlPoint();
-            controlPointMiddle.initialize(this, middleSeries);
+            controlPointMiddle.Init(this, middleSeries);
             ControlPoint controlPointEnd = new ControlPoint();
-            controlPointEnd.initialize(this, middleSeries);
+            controlPointEnd.Init(this, middleSeries);
             this.ControlPoints.Add(controlPointStart);
             this.ControlPoints.Add(controlPointMiddle);
             this.ControlPoints.Add(controlPointEnd);
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private ElvaRo.WPF.Charting.SeriesXY.HighLowSeries createHighLowSeries(System.Windows.Media.Color color)
         {
-            ElvaRo.WPF.Charting.SeriesXY.HighLowSeries series = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeries(this._chart, this.xAxis, this.yAxis);
+            ElvaRo.WPF.Charting.SeriesXY.HighLowSeries series = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeries(this._chart, this._axisX, this._axisY);
             series.AllowUserInteraction = false;
             series.ShowInLegendBox = false;
             // The fill style is read from FillEnabled when the band is created; later changes go
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void SetDisplayPoints()
         {
             // The refresh is passed to UpdateXAxisCursor as a callback rather than run directly.
-            this.UpdateXAxisCursor(new System.Action(updateControlPointsAndSeries));
+            this.PerformToolAction(new System.Action(updateControlPointsAndSeries));
         }
 
         private void updateHighLowSeriesValues(double x1, double x2, double x3, double controlPoint1Value, double controlPoint2Value, double controlPoint3Value)
@@ -167,84 +167,84 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // gaps. When extending, the far end is placed at ten times the current axis
                 // maximum rather than at the axis edge, so the band still covers the view after
                 // moderate zooming or panning.
-                line1.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value)};
+                line1.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value)};
 
-                line2.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236)};
+                line2.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236)};
 
-                line3.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382)};
+                line3.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382)};
 
-                line4.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5)};
+                line4.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5)};
 
-                line5.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618)};
+                line5.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618)};
 
                 // Ratio 1 is written without a multiplier, so this band reaches exactly the third
                 // point's Y plus the full first-leg difference.
-                line6.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786)};
+                line6.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786)};
 
-                line7.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage)};
+                line7.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage)};
 
-                line8.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618),
-            ExtendLines ? new ElvaRo.WPF.Charting.HighLowSeriesPoint(this.xAxis.Maximum * 10, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618)
-                        : new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618)};
+                line8.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618),
+            ExtendLines ? new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(this._axisX.Maximum * 10, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618)
+                        : new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618)};
             }
             else
             {
                 // When extending to the left the near end is fixed at X = -1000 instead of a value
                 // derived from the axis minimum, so the band reaches the left edge only if the
                 // visible range starts above that value.
-                line1.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value)};
+                line1.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.236, controlPoint3Value)};
 
-                line2.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236)};
+                line2.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.382, controlPoint3Value + zeroTenPercentage * 0.236)};
 
-                line3.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382)};
+                line3.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.5, controlPoint3Value + zeroTenPercentage * 0.382)};
 
-                line4.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5)};
+                line4.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.618, controlPoint3Value + zeroTenPercentage * 0.5)};
 
-                line5.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618)};
+                line5.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 0.786, controlPoint3Value + zeroTenPercentage * 0.618)};
 
-                line6.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786)};
+                line6.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage, controlPoint3Value + zeroTenPercentage * 0.786)};
 
-                line7.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage)};
+                line7.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 1.618, controlPoint3Value + zeroTenPercentage)};
 
-                line8.Points = new ElvaRo.WPF.Charting.HighLowSeriesPoint[]{ ExtendLines ?
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618) :
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618),
-                    new ElvaRo.WPF.Charting.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618)};
+                line8.Points = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint[]{ ExtendLines ?
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(-1000, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618) :
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x3, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618),
+                    new ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesPoint(x2, controlPoint3Value + zeroTenPercentage * 2.618, controlPoint3Value + zeroTenPercentage * 1.618)};
             }
 
         }
@@ -411,13 +411,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
 
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
             {
                 // The bands are rebuilt from the raw control point Y values before the general
                 // refresh, which rebuilds them again, with snapping when Magnetic is on.
-                onjectAsFixedTool.updateHighLowSeriesValues(onjectAsFixedTool.pointLineControlPoints[0].X, onjectAsFixedTool.pointLineControlPoints[1].X, onjectAsFixedTool.pointLineControlPoints[2].X,
-                    onjectAsFixedTool.pointLineControlPoints[0].Y, onjectAsFixedTool.pointLineControlPoints[1].Y, onjectAsFixedTool.pointLineControlPoints[2].Y);
-                onjectAsFixedTool.updateCalculationBasedProperties();
+                onjectAsFixedTool.updateHighLowSeriesValues(onjectAsFixedTool.ControlPoints[0].X, onjectAsFixedTool.ControlPoints[1].X, onjectAsFixedTool.ControlPoints[2].X,
+                    onjectAsFixedTool.ControlPoints[0].Y, onjectAsFixedTool.ControlPoints[1].Y, onjectAsFixedTool.ControlPoints[2].Y);
+                onjectAsFixedTool.SetDisplayPoints();
             });
         }
         #endregion ExtendLines
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (onjectAsFixedTool.middleSeries == null || onjectAsFixedTool.line1 == null || onjectAsFixedTool.line3 == null || onjectAsFixedTool.line4 == null || onjectAsFixedTool.line5 == null)
                 return;
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
            {
                // Plain label texts are restored only when prices are switched off; switching on
                // relies on the refresh that follows to write the price texts.
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                    onjectAsFixedTool.marker9.Label.Text = Res.EventMarker9Text;
                }
 
-               onjectAsFixedTool.updateCalculationBasedProperties();
+               onjectAsFixedTool.SetDisplayPoints();
            });
         }
         #endregion ShowPrices
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (onjectAsFixedTool.middleSeries == null || onjectAsFixedTool.line1 == null || onjectAsFixedTool.line3 == null || onjectAsFixedTool.line4 == null || onjectAsFixedTool.line5 == null)
                 return;
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(onjectAsFixedTool.middleSeries, onjectAsFixedTool.LineWidth, (System.Windows.Media.Color)e.NewValue);
                 // line1 is the only band whose low line is visible, so it alone needs its low line
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (onjectAsFixedTool.middleSeries == null || onjectAsFixedTool.line1 == null || onjectAsFixedTool.line3 == null || onjectAsFixedTool.line4 == null || onjectAsFixedTool.line5 == null)
                 return;
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(onjectAsFixedTool.middleSeries, (double)e.NewValue, onjectAsFixedTool.LineColor);
 
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (onjectAsFixedTool.middleSeries == null || onjectAsFixedTool.line1 == null || onjectAsFixedTool.line3 == null || onjectAsFixedTool.line4 == null || onjectAsFixedTool.line5 == null)
                 return;
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
             {
                 // Both the normal and reversed fill are switched, because a band uses one or the
                 // other depending on the direction of the first leg.
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (onjectAsFixedTool.middleSeries == null || onjectAsFixedTool.line1 == null || onjectAsFixedTool.line3 == null || onjectAsFixedTool.line4 == null || onjectAsFixedTool.line5 == null)
                 return;
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
             {
                 onjectAsFixedTool.marker2.Label.Color = onjectAsFixedTool.marker3.Label.Color = onjectAsFixedTool.marker4.Label.Color = onjectAsFixedTool.marker5.Label.Color =
                     onjectAsFixedTool.marker6.Label.Color = onjectAsFixedTool.marker1.Label.Color = (System.Windows.Media.Color)e.NewValue;
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (onjectAsFixedTool.middleSeries == null || onjectAsFixedTool.line1 == null || onjectAsFixedTool.line3 == null || onjectAsFixedTool.line4 == null || onjectAsFixedTool.line5 == null)
                 return;
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
             {
                 // The offset is negated so that a positive distance places the labels above their
                 // lines. The refresh that follows rebuilds the labels with their new offset.
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
                 onjectAsFixedTool.marker7.Offset.Y = onjectAsFixedTool.marker8.Offset.Y = onjectAsFixedTool.marker9.Offset.Y = -(int)e.NewValue;
 
-                onjectAsFixedTool.updateCalculationBasedProperties();
+                onjectAsFixedTool.SetDisplayPoints();
             });
         }
 
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Switching Magnetic only needs a full refresh; the snapping itself happens where
             // updatePointLineSeriesValues is called.
-            onjectAsFixedTool.UpdateXAxisCursor(onjectAsFixedTool.updateCalculationBasedProperties);
+            onjectAsFixedTool.PerformToolAction(onjectAsFixedTool.SetDisplayPoints);
         }
         #endregion Magnetic
 
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
 
 
-            onjectAsFixedTool.UpdateXAxisCursor(delegate
+            onjectAsFixedTool.PerformToolAction(delegate
            {
                // Clipping must match on all ten series, or the bands and labels could be clipped
                // differently from the trend line.
@@ -842,8 +842,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             base.ConfigureForTrader(chart);
 
-            this.xAxis = this.axisStorage.xAxis;
-            this.yAxis = this.axisStorage.AddYAxis(this);
+            this._axisX = _trader.xAxisMain;
+            this._axisY = _trader.TraderYAxisFromDrawingTool(this);
             this.createSeries();
         }
 
@@ -1010,14 +1010,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint controlPointMiddle = this.ControlPoints[1];
             ControlPoint controlPointEnd = this.ControlPoints[2];
 
-            if (this.toolState == DrawingToolState.None)
+            if (this._drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 controlPointStart.Visible = false;
                 controlPointMiddle.Visible = false;
                 controlPointEnd.Visible = false;
                 this.middleSeries.Visible = false;
             }
-            else if (this.toolState == DrawingToolState.StartPointSet)
+            else if (this._drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 controlPointStart.Visible = true;
                 controlPointMiddle.Visible = false;
@@ -1036,7 +1036,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // While the tool is still being placed only the trend line is drawn; the bands and
                 // labels wait until all points are set.
-                if (this.toolState == DrawingToolState.StartPointSet)
+                if (this._drawinPhase == UserInputState.SENT_TWO_POINTS)
                 {
                     middleSeries.Points = new ElvaRo.WPF.Charting.SeriesPoint[]{new ElvaRo.WPF.Charting.SeriesPoint(controlPointStart.X, controlPointStart.Y),
                         new ElvaRo.WPF.Charting.SeriesPoint(controlPointMiddle.X, controlPointMiddle.Y), new ElvaRo.WPF.Charting.SeriesPoint(controlPointEnd.X, controlPointEnd.Y)};

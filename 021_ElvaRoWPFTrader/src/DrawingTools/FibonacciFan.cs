@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 obj.label500.Offset.Y = obj.label382.Offset.Y = -(int)e.NewValue;
                 obj.label100.Offset.Y = obj.label618.Offset.Y = -(int)e.NewValue;            
                 // Labels are positioned again after the offset changes.
-                obj.olsoa();
+                obj.SetDisplayPoints();
             });
         }
 
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if ((obj.mainLine == null) || (obj.line618 == null) || (obj.line500 == null) || (obj.line382 == null)) return;
             // Switching Magnetic only triggers an update, and UpdateTool then chooses whether to
             // set raw points.
-            obj.PerformToolAction(delegate { obj.olsoa(); });
+            obj.PerformToolAction(delegate { obj.SetDisplayPoints(); });
         }
 
         /// <summary>
@@ -348,8 +348,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // The start point must be added first and the end point second. UpdateTool and olsej
             // read them by index 0 and 1.
-            ControlPoint startPoint = new ControlPoint(); startPoint.olscp(this, mainLine);
-            ControlPoint endPoint = new ControlPoint(); endPoint.olscp(this, mainLine);
+            ControlPoint startPoint = new ControlPoint(); startPoint.Init(this, mainLine);
+            ControlPoint endPoint = new ControlPoint(); endPoint.Init(this, mainLine);
             ControlPoints.Add(startPoint);
             ControlPoints.Add(endPoint);
 
@@ -517,8 +517,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint startPoint = ControlPoints[0]; ControlPoint endPoint = ControlPoints[1];
             // Nothing is shown before the first click. After the first click only the start point
             // and the main line are shown. In any later step everything is shown.
-            if (_drawinPhase == ToolStep.AddClick1) { startPoint.Visible = false; endPoint.Visible = false; mainLine.Visible = false; }
-            else if (_drawinPhase == ToolStep.AddClick2) { startPoint.Visible = true; endPoint.Visible = false; mainLine.Visible = true; }
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE) { startPoint.Visible = false; endPoint.Visible = false; mainLine.Visible = false; }
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS) { startPoint.Visible = true; endPoint.Visible = false; mainLine.Visible = true; }
             else { startPoint.Visible = true; endPoint.Visible = true; mainLine.Visible = true; }
             // If the two points coincide, the fan is not rebuilt, which avoids a zero-size fan.
             if ((startPoint.X != endPoint.X) || (startPoint.Y != endPoint.Y))

@@ -278,8 +278,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             base.ConfigureForTrader(owner);
 
-            _axisX = _chartRoutines._axisX;
-            _axisY = _chartRoutines.GetAxisYForTool(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
 
             CreateNewFibonacciRetracement();
         }
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return; // this can be called in user created template, but visuals are created only later in Init 
             // The visuals are only built in Init. Before that, the check above returns without
             // doing anything, so the value set earlier is picked up when the series are created.
-            frightExtended.PerformToolAction(() => frightExtended.Calculate());
+            frightExtended.PerformToolAction(() => frightExtended.SetDisplayPoints());
         }
 
         private static void OnLineColorChanged(DependencyObject s, DependencyPropertyChangedEventArgs e)
@@ -705,13 +705,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Visibility follows the placement state: nothing before the first click, the first
             // handle and the trend line after it, both handles once placing is done.
-            if (lineState == DrawingToolState.OnNewDrawing)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 m_selectedControlPoint1.Visible = false;
                 m_selectedControlPoint2.Visible = false;
                 _trendLine.Visible = false;
             }
-            else if (lineState == DrawingToolState.FirstPointPlaced)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 m_selectedControlPoint1.Visible = true;
                 m_selectedControlPoint2.Visible = false;
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (frightExtended._fiboLine1 == null || frightExtended._fiboLine2 == null ||
                frightExtended._fiboLine3 == null || frightExtended._fiboLine4 == null)
                 return; // this can be called in user created template, but visuals are created only later in Init 
-            frightExtended.PerformToolAction(() => frightExtended.Calculate());
+            frightExtended.PerformToolAction(() => frightExtended.SetDisplayPoints());
         }
 
         private static void OnLimitYToStackSegmentChanged(DependencyObject s, DependencyPropertyChangedEventArgs e)

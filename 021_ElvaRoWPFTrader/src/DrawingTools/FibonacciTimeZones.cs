@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // A changed count needs a different number of series, so the zones are rebuilt rather
             // than moved.
-            tool.ExecuteChartUpdate(tool.RebuildTimeZones);
+            tool.PerformToolAction(tool.RebuildTimeZones);
         }
 
         private void RebuildTimeZones()
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // The zone lines are styled directly because only lineSeries, which hosts the control
             // points, goes through the shared style routine.
-            tool.ExecuteChartUpdate(delegate
+            tool.PerformToolAction(delegate
                 {
                     Routines.ChartRoutines.UpdateLineAndControlPointStyle(tool.lineSeries,
                                                                           tool.LineWidth, (Color)e.NewValue);
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // The new width is applied to the control point series and to every zone line, so they
             // stay consistent.
-            tool.ExecuteChartUpdate(delegate
+            tool.PerformToolAction(delegate
                 {
                     Routines.ChartRoutines.UpdateLineAndControlPointStyle(tool.lineSeries, (double)e.NewValue,
                                                                           tool.LineColor);
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Only visibility is switched here. The fill points are still updated while it is
             // hidden.
-            tool.ExecuteChartUpdate(delegate { tool.fillSeries.Visible = (bool)e.NewValue; });
+            tool.PerformToolAction(delegate { tool.fillSeries.Visible = (bool)e.NewValue; });
         }
 
         #endregion FillEnabled
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             }
 
-            tool.ExecuteChartUpdate(delegate { tool.fillSeries.Fill.Color = (Color)e.NewValue; });
+            tool.PerformToolAction(delegate { tool.fillSeries.Fill.Color = (Color)e.NewValue; });
         }
 
         #endregion FillColor
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Clipping must match across the control point series, the fill and every zone line,
             // or parts of the drawing would extend into other segments.
-            tool.ExecuteChartUpdate(delegate
+            tool.PerformToolAction(delegate
                 {
                     tool.lineSeries.LimitYToStackSegment =
                             tool.fillSeries.LimitYToStackSegment = (bool)e.NewValue;
@@ -343,8 +343,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void ConfigureForTrader(TradingChart tradingChart)
         {
             base.ConfigureForTrader(tradingChart);
-            ChartX = ParentChart.ChartX;
-            AxisY = ParentChart.GetYAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateSeries();
         }
 
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override void SetDisplayPoints()
         {
-            ExecuteChartUpdate(Draw);
+            PerformToolAction(Draw);
         }
 
         #region Private Methods
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateSeries()
         {
-            lineSeries = new FreeformPointLineSeries(_chart, ChartX, AxisY);
+            lineSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             lineSeries.Tag = this;
             lineSeries.AllowUserInteraction = false;
             lineSeries.ShowInLegendBox = false;
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             _chart.FreeformPointLineSeries.Add(lineSeries);
 
-            fillSeries = new PolygonSeries(_chart, ChartX, AxisY);
+            fillSeries = new PolygonSeries(_chart, _axisX, _axisY);
             fillSeries.Tag = this;
             fillSeries.AllowUserInteraction = false;
             fillSeries.ShowInLegendBox = false;
@@ -440,9 +440,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Both control points attach to lineSeries. Draw and UpdateTimeZones expect exactly
             // these two, at index 0 and 1.
             ControlPoint cp0 = new ControlPoint();
-            cp0.AttachToChart(this, lineSeries);
+            cp0.Init(this, lineSeries);
             ControlPoint cp1 = new ControlPoint();
-            cp1.AttachToChart(this, lineSeries);
+            cp1.Init(this, lineSeries);
 
             ControlPoints.Add(cp0);
             ControlPoints.Add(cp1);
@@ -460,12 +460,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Control point visibility follows placement: none shown, only the first shown, or
             // both shown.
-            if (InternalState == ControlPointsState.NonePlaced)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 cp0.Visible = cp1.Visible = false;           
                 lineSeries.Visible = false;
             }
-            else if (InternalState == ControlPointsState.OnePlaced)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 cp0.Visible = true;
                 cp1.Visible = false;
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // in total.
             for (int i = 0; i < TimeZoneCount + 1; i++)
             {
-                FreeformPointLineSeries series = new FreeformPointLineSeries(_chart, ChartX, AxisY);
+                FreeformPointLineSeries series = new FreeformPointLineSeries(_chart, _axisX, _axisY);
                 series.Tag = this;
                 series.AllowUserInteraction = false;
                 series.IncludeInAutoFit = false;

@@ -94,12 +94,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             theFlatTopBottom.PerformToolAction(
                delegate()
                {
-                     // Handles use the line's RGB with the alpha from Definitions.olqtm, not the
+                     // Handles use the line's RGB with the alpha from Definitions.defaultAlpha, not the
                      // alpha of the chosen color.
-                     theFlatTopBottom.olsfe[0].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);
-                       theFlatTopBottom.olsfe[1].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
-                       theFlatTopBottom.olsfe[2].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
-                       theFlatTopBottom.olsfe[3].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
+                     theFlatTopBottom.ControlPoints[0].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);
+                       theFlatTopBottom.ControlPoints[1].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
+                       theFlatTopBottom.ControlPoints[2].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
+                       theFlatTopBottom.ControlPoints[3].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
                       theFlatTopBottom.olsiu.LineStyle.Color = (Color)e.NewValue;
                        theFlatTopBottom.olsiv.LineStyle.Color = (Color)e.NewValue;                                        
                });
@@ -125,10 +125,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                {
                      // Handles are kept 2 larger than the line width, so a width of 2 gives 4 by 4
                      // handles.
-                     theFlatTopBottom.olsfe[0].olseb.Symbol.Width = theFlatTopBottom.olsfe[0].olseb.Symbol.Height = (double)e.NewValue + 2d;
-                     theFlatTopBottom.olsfe[1].olseb.Symbol.Width = theFlatTopBottom.olsfe[1].olseb.Symbol.Height = (double)e.NewValue + 2d;
-                    theFlatTopBottom.olsfe[2].olseb.Symbol.Width = theFlatTopBottom.olsfe[2].olseb.Symbol.Height = (double)e.NewValue + 2d;
-                    theFlatTopBottom.olsfe[3].olseb.Symbol.Width = theFlatTopBottom.olsfe[3].olseb.Symbol.Height = (double)e.NewValue + 2d;
+                     theFlatTopBottom.ControlPoints[0].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[0].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
+                     theFlatTopBottom.ControlPoints[1].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[1].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
+                    theFlatTopBottom.ControlPoints[2].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[2].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
+                    theFlatTopBottom.ControlPoints[3].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[3].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
                       theFlatTopBottom.olsiu.LineStyle.Width = (double)e.NewValue;
                        theFlatTopBottom.olsiv.LineStyle.Width = (double)e.NewValue;          
                });
@@ -273,13 +273,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint cp = new ControlPoint();
             // All four handles are bound to the upper line series, the same series whose markers
             // olsny returns.
-            cp.olscp(this, olsiu);
+            cp.Init(this, olsiu);
             ControlPoint cp1 = new ControlPoint();
-            cp1.olscp(this, olsiu);
+            cp1.Init(this, olsiu);
             ControlPoint cp2 = new ControlPoint();
-            cp2.olscp(this, olsiu);
+            cp2.Init(this, olsiu);
             ControlPoint cp3 = new ControlPoint();
-            cp3.olscp(this, olsiu);
+            cp3.Init(this, olsiu);
             ControlPoints.Add(cp);
             ControlPoints.Add(cp1);
             ControlPoints.Add(cp2);
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             // Extending changes the geometry, so the whole layout is recalculated rather than a
             // style updated.
-            theFlatTopBottom.olsoa();
+            theFlatTopBottom.SetDisplayPoints();
         }
         private static void OnMagneticChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
                 return;
             // Recalculates so the handles either snap or stop snapping right away.
-            theFlatTopBottom.olsoa();
+            theFlatTopBottom.SetDisplayPoints();
         }
     }
 }

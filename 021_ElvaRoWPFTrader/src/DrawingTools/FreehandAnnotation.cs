@@ -213,13 +213,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			ControlPoint cp = ControlPoints[0];
 			ControlPoint cpEnd = ControlPoints[1];
 
-			if (_executionStatus == DtExecutionStatus.Empty)
+			if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
 			{
 				cp.Visible = false;
 				cpEnd.Visible = false;
 				_pointLineSeries.Visible = false;
 			}
-			else if (_executionStatus == DtExecutionStatus.Drawing)
+			else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
 			{
 				cp.Visible = true;
 				cpEnd.Visible = false;
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// The point-line series shows the outline while it is being drawn. The polygon series
 			// shows the finished shape. Both are tagged with this tool so chart events can be
 			// mapped back to it.
-			_pointLineSeries = new FreeformPointLineSeries(_chart, AxisX, AxisY);
+			_pointLineSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
 			_pointLineSeries.Tag = this;
 			_pointLineSeries.AllowUserInteraction = true;
 			_pointLineSeries.Highlight = Highlight.Simple;
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_pointLineSeries.IncludeInAutoFit = false;
 			_pointLineSeries.LineStyle.Color = this.BorderColor;
 			_chart.FreeformPointLineSeries.Add(_pointLineSeries);
-			_polygonSeries = new PolygonSeries(_chart, AxisX, AxisY);
+			_polygonSeries = new PolygonSeries(_chart, _axisX, _axisY);
 			_polygonSeries.Tag = this;
 			_polygonSeries.AllowUserInteraction = true;
 			_polygonSeries.Highlight = Highlight.Simple;
@@ -294,10 +294,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// Both control points are bound to the point-line series. The first is shown while
 			// drawing, and the second supplies each new vertex position.
 			var clp1 = new ControlPoint();
-			clp1.Initialize(this, _pointLineSeries);
+			clp1.Init(this, _pointLineSeries);
 
 			var clp2 = new ControlPoint();
-			clp2.Initialize(this, _pointLineSeries);
+			clp2.Init(this, _pointLineSeries);
 
 			ControlPoints.Add(clp1);
 			ControlPoints.Add(clp2);
@@ -306,10 +306,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		internal override void ConfigureForTrader(TradingChart Chart)
 		{
 			base.ConfigureForTrader(Chart);
-			AxisX = TraderController.AxisX;
+			_axisX = _trader.xAxisMain;
 			// The controller chooses the Y axis per tool. Both axes must be set before
 			// InitializeChart builds series on them.
-			AxisY = TraderController.GetAxis(this);
+			_axisY = _trader.TraderYAxisFromDrawingTool(this);
 
 			InitializeChart();
 		}

@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			headAndShoulders.PerformToolAction(() =>
 			{
 				//shoulders' and head's points labels
-				headAndShoulders.DefaultPoints[1].SetLabelColor((Color)e.NewValue);
-				headAndShoulders.DefaultPoints[3].SetLabelColor((Color)e.NewValue);
-				headAndShoulders.DefaultPoints[5].SetLabelColor((Color)e.NewValue);
+				headAndShoulders.ControlPoints[1].SetLabelColor((Color)e.NewValue);
+				headAndShoulders.ControlPoints[3].SetLabelColor((Color)e.NewValue);
+				headAndShoulders.ControlPoints[5].SetLabelColor((Color)e.NewValue);
 			});
 		}
 
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				// A Magnetic change reruns the full update so the geometry is rebuilt with or
 				// without snapping.
-				headAndShoulders.PreUpdate_stack();
+				headAndShoulders.SetDisplayPoints();
 			});
 		}
 
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		/// </summary>
 		private void CreatePointLineSeries() //overload
 		{
-			m_lineSeries = new FreeformPointLineSeries(_chart, XAxis, YAxis);
+			m_lineSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
 			m_lineSeries.Tag = this;
 			m_lineSeries.AllowUserInteraction = false;
 			m_lineSeries.ShowInLegendBox = false;
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_chart.FreeformPointLineSeries.Add(m_lineSeries);
 
 			//head to neck line
-			m_patternStyleHeadToNeckLineSeries = new FreeformPointLineSeries(_chart, XAxis, YAxis);
+			m_patternStyleHeadToNeckLineSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
 			m_patternStyleHeadToNeckLineSeries.Tag = this;
 			m_patternStyleHeadToNeckLineSeries.LineStyle.Color = LineColor;
 			m_patternStyleHeadToNeckLineSeries.LineStyle.Pattern = LinePattern.Dot;
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_chart.FreeformPointLineSeries.Add(m_patternStyleHeadToNeckLineSeries);
 
 			//left peak area
-			m_patternStylePeak1Series = new PolygonSeries(_chart, XAxis, YAxis);
+			m_patternStylePeak1Series = new PolygonSeries(_chart, _axisX, _axisY);
 			m_patternStylePeak1Series.Tag = this;
 			m_patternStylePeak1Series.Border.Width = 0;
 			m_patternStylePeak1Series.Border.Color = Color.FromArgb(0, 0, 0, 0);
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_chart.PolygonSeries.Add(m_patternStylePeak1Series);
 
 			//right peak area
-			m_patternStylePeak2Series = new PolygonSeries(_chart, XAxis, YAxis);
+			m_patternStylePeak2Series = new PolygonSeries(_chart, _axisX, _axisY);
 			m_patternStylePeak2Series.Tag = this;
 			m_patternStylePeak2Series.Border.Width = 0;
 			m_patternStylePeak2Series.Border.Color = Color.FromArgb(0, 0, 0, 0);
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_chart.PolygonSeries.Add(m_patternStylePeak2Series);
 
 			//small area
-			m_patternStyleSmallSeries = new PolygonSeries(_chart, XAxis, YAxis);
+			m_patternStyleSmallSeries = new PolygonSeries(_chart, _axisX, _axisY);
 			m_patternStyleSmallSeries.Tag = this;
 			m_patternStyleSmallSeries.Border.Width = 0;
 			m_patternStyleSmallSeries.Border.Color = Color.FromArgb(0, 0, 0, 0);
@@ -369,31 +369,31 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 			//DefaultPoints
 			var controlPoint0 = new ControlPoint();
-			controlPoint0.Initialize_stack(this, m_lineSeries);
+			controlPoint0.Init(this, m_lineSeries);
 
 			var controlPoint1 = new ControlPoint();
-			controlPoint1.Initialize_stack(this, m_lineSeries);
+			controlPoint1.Init(this, m_lineSeries);
 			controlPoint1.SetLabel("Left Shoulder");
 			controlPoint1.SetLabelColor(LabelColor);
 
 			var controlpoint2 = new ControlPoint();
-			controlpoint2.Initialize_stack(this, m_lineSeries);
+			controlpoint2.Init(this, m_lineSeries);
 
 			var controlPoint3 = new ControlPoint();
-			controlPoint3.Initialize_stack(this, m_lineSeries);
+			controlPoint3.Init(this, m_lineSeries);
 			controlPoint3.SetLabel("Head");
 			controlPoint3.SetLabelColor(LabelColor);
 
 			var controlPoint4 = new ControlPoint();
-			controlPoint4.Initialize_stack(this, m_lineSeries);
+			controlPoint4.Init(this, m_lineSeries);
 
 			var controlPoint5 = new ControlPoint();
-			controlPoint5.Initialize_stack(this, m_lineSeries);
+			controlPoint5.Init(this, m_lineSeries);
 			controlPoint5.SetLabel("Right Shoulder");
 			controlPoint5.SetLabelColor(LabelColor);
 
 			var controlPoint6 = new ControlPoint();
-			controlPoint6.Initialize_stack(this, m_lineSeries);
+			controlPoint6.Init(this, m_lineSeries);
 
 			ControlPoints.Add(controlPoint0);
 			ControlPoints.Add(controlPoint1);
@@ -411,9 +411,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// The base call must run first, because Chart and View are used immediately after it.
 			base.ConfigureForTrader(chart); //do not remove
 
-			XAxis = Chart.XAxis;
+			_axisX = _trader.xAxisMain;
 
-			YAxis = Chart.GetYAxis(this);
+			_axisY = _trader.TraderYAxisFromDrawingTool(this);
 
 			CreatePointLineSeries();
 		}
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 					m_patternStyleHeadToNeckLineSeries.Points = new SeriesPoint[]
 					{
 						new SeriesPoint(xLeftPeakTop, yCommon),
-						new SeriesPoint(XAxis.Maximum, mRising * XAxis.Maximum + bRising)
+						new SeriesPoint(_axisX.Maximum, mRising * _axisX.Maximum + bRising)
 					};
 
 					//Peak area left
@@ -553,8 +553,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 					//Draw PatternStyle lines through top
 					m_patternStyleHeadToNeckLineSeries.Points = new SeriesPoint[]
 					{
-						new SeriesPoint(XAxis.Minimum, mRising * XAxis.Minimum + bRising),
-						new SeriesPoint(XAxis.Maximum, mRising * XAxis.Maximum + bRising)
+						new SeriesPoint(_axisX.Minimum, mRising * _axisX.Minimum + bRising),
+						new SeriesPoint(_axisX.Maximum, mRising * _axisX.Maximum + bRising)
 					};
 
 					//Remove left peak
@@ -619,8 +619,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				else
 				{
 					//Draw PatternStyle lines through top
-					m_patternStyleHeadToNeckLineSeries.Points[1].X = XAxis.Maximum;
-					m_patternStyleHeadToNeckLineSeries.Points[1].Y = mRising * XAxis.Maximum + bRising;
+					m_patternStyleHeadToNeckLineSeries.Points[1].X = _axisX.Maximum;
+					m_patternStyleHeadToNeckLineSeries.Points[1].Y = mRising * _axisX.Maximum + bRising;
 
 					//Remove right peak
 					m_patternStylePeak2Series.Visible = false;
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 			// The state decides which control points are shown. Each creation state adds the next
 			// point and keeps the earlier ones visible. Ready hides all seven.
-			if (m_drawingToolState == DrawingToolState.Ready)
+			if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
 			{
 				//hide all points in "Ready" state
 				startPoint.Visible = false;
@@ -710,25 +710,25 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				rightShoulderPoint.Visible = false;
 				finalPoint.Visible = false;
 			}
-			else if (m_drawingToolState == DrawingToolState.Create_1)
+			else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
 			{
 				//show first 2 points in "Create_1" state
 				startPoint.Visible = true;
 				leftShoulderPoint.Visible = true;
-				leftShoulderPoint.SeriesMarkerPointShapeStyle.Label.Visible = true;
+				leftShoulderPoint.eventMarker.Label.Visible = true;
 			}
-			else if (m_drawingToolState == DrawingToolState.Create_2)
+			else if (_drawinPhase == UserInputState.SENT_THREE_POINTS)
 			{
 				//show third point in "Create_2" state
 				firstTrough.Visible = true;
 			}
-			else if (m_drawingToolState == DrawingToolState.Create_3)
+			else if (_drawinPhase == UserInputState.SENT_FOUR_POINTS)
 			{
 				//show forth point in "Create_3" state
 				headPoint.Visible = true;
-				headPoint.SeriesMarkerPointShapeStyle.Label.Visible = true;
+				headPoint.eventMarker.Label.Visible = true;
 			}
-			else if (m_drawingToolState == DrawingToolState.Create_4)
+			else if (_drawinPhase == UserInputState.SENT_FIVE_POINTS)
 			{
 				//show fifth point and lines in "Create_4" state
 				secondTrough.Visible = true;
@@ -737,20 +737,20 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				m_patternStyleHeadToNeckLineSeries.Visible = true;
 				m_patternStyleSmallSeries.Visible = true;
 			}
-			else if (m_drawingToolState == DrawingToolState.Create_5)
+			else if (_drawinPhase == UserInputState.SENT_SIX_POINTS)
 			{
 				//show sixth point in "Create_5" state
 				rightShoulderPoint.Visible = true;
-				rightShoulderPoint.SeriesMarkerPointShapeStyle.Label.Visible = true;
+				rightShoulderPoint.eventMarker.Label.Visible = true;
 			}
-			else if (m_drawingToolState == DrawingToolState.Create_6)
+			else if (_drawinPhase == UserInputState.SENT_SEVEN_POINTS)
 			{
 				//show seventh point in "Create_6" state
 				finalPoint.Visible = true;
 			}
 
 			//calculate for edit
-			if (m_drawingToolState != DrawingToolState.Ready)
+			if (_drawinPhase != UserInputState.FIRST_LEFT_MOUSE)
 			{
 				// When Magnetic is set, the geometry is not rebuilt from the raw control point Y
 				// values here. Only Changes_EndEdit applies snapped values.

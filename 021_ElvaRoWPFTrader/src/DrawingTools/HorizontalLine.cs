@@ -108,8 +108,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             base.ConfigureForTrader(chart);
             // The order matters: base setup first, then the axis fields, then the line that uses
             // them.
-            this._axisX = this._trader.xAxisMain;
-            this._axisY = this._trader.TraderYAxisFromDrawingTool(this);
+            this._axisX = _trader.xAxisMain;
+            this._axisY = _trader.TraderYAxisFromDrawingTool(this);
 
             this.CreateLine();
         }
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             PerformToolAction(() =>
             {
-                if (_drawinPhase == Visibility.Visible)
+                if (_drawinPhase == UserInputState.DONE)
                 {
                     this.olqvc.Visible = true;
                 }

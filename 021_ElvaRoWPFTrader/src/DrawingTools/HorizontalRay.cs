@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // This control point becomes olsfe[0], which olsoa and olsej index directly, so it
             // must be added before either of them runs.
             ControlPoint point = new ControlPoint();
-            point.olscp(this, this.raySeries);
+            point.Init(this, this.raySeries);
             this.ControlPoints.Add(point);
             // Width and colour are applied together after the series is added to the chart.
             ChartRoutines.UpdateLineAndControlPointStyle(this.raySeries, (float)LineWidth, LineColor);
@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void ConfigureForTrader(TradingChart chart)
         {
             base.ConfigureForTrader(chart);
-            this._axisX = this._trader.xAxisMain;
-            this._axisY = this._trader.TraderYAxisFromDrawingTool(this);
+            this._axisX = _trader.xAxisMain;
+            this._axisY = _trader.TraderYAxisFromDrawingTool(this);
 
             this.CreateRay();
         }
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 ControlPoint point = this.ControlPoints[0];
 
-                if (_drawinPhase == Visibility.Visible)
+                if (_drawinPhase == UserInputState.DONE)
                 {
                     point.Visible = true;
                     this.raySeries.Visible = true;
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Rerunning olsoa rebuilds the points for the new mode; while magnetic it leaves
                 // them for olsej to set.
-                instance.olsoa();
+                instance.SetDisplayPoints();
             });
         }
 

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     /// </summary>
     private void _Create()
     {
-      _MainLine = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
+      _MainLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
       _MainLine.Tag = this;
       _MainLine.AllowUserInteraction = true;
       _MainLine.Highlight = Highlight.Simple;
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       // the end instead of here.
       _chart.FreeformPointLineSeries.Add(_MainLine);    
 
-      _UpperBoundLine = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
+      _UpperBoundLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
       _UpperBoundLine.Tag = this;
       _UpperBoundLine.AllowUserInteraction = true;
       _UpperBoundLine.Highlight = Highlight.Simple;
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _UpperBoundLine.LimitYToStackSegment = LimitYToStackSegment;
       _chart.FreeformPointLineSeries.Add(_UpperBoundLine);
 
-      _LowerBoundLine = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
+      _LowerBoundLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
       _LowerBoundLine.Tag = this;
       _LowerBoundLine.AllowUserInteraction = true;
       _LowerBoundLine.Highlight = Highlight.Simple;
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _LowerBoundLine.LimitYToStackSegment = LimitYToStackSegment;
       _chart.FreeformPointLineSeries.Add(_LowerBoundLine);
       
-      _MainLineExtension = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
+      _MainLineExtension = new FreeformPointLineSeries(_chart, _axisX, _axisY);
       _MainLineExtension.Tag = this;
       _MainLineExtension.AllowUserInteraction = true;
       _MainLineExtension.Highlight = Highlight.Simple;
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _MainLineExtension.Visible = this.ShowExtensions;
       _chart.FreeformPointLineSeries.Add(_MainLineExtension);    
 
-      _UpperBoundLineExtension = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
+      _UpperBoundLineExtension = new FreeformPointLineSeries(_chart, _axisX, _axisY);
       _UpperBoundLineExtension.Tag = this;
       _UpperBoundLineExtension.AllowUserInteraction = true;
       _UpperBoundLineExtension.Highlight = Highlight.Simple;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _UpperBoundLineExtension.Visible = this.ShowExtensions;
       _chart.FreeformPointLineSeries.Add(_UpperBoundLineExtension);
 
-      _LowerBoundLineExtension = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
+      _LowerBoundLineExtension = new FreeformPointLineSeries(_chart, _axisX, _axisY);
       _LowerBoundLineExtension.Tag = this;
       _LowerBoundLineExtension.AllowUserInteraction = true;
       _LowerBoundLineExtension.Highlight = Highlight.Simple;
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _LowerBoundLineExtension.Visible = this.ShowExtensions;
       _chart.FreeformPointLineSeries.Add(_LowerBoundLineExtension);
 
-      _TopPolygonSeries = new PolygonSeries(_chart, _XAxis, _YAxis);
+      _TopPolygonSeries = new PolygonSeries(_chart, _axisX, _axisY);
       _TopPolygonSeries.Tag = this;
       _TopPolygonSeries.AllowUserInteraction = false;
       _TopPolygonSeries.BorderVisible = false;
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _TopPolygonSeries.LimitYToStackSegment = LimitYToStackSegment;
       _chart.PolygonSeries.Add(_TopPolygonSeries);
 
-      _BottomPolygonSeries = new PolygonSeries(_chart, _XAxis, _YAxis);
+      _BottomPolygonSeries = new PolygonSeries(_chart, _axisX, _axisY);
       _BottomPolygonSeries.Tag = this;
       _BottomPolygonSeries.AllowUserInteraction = false;
       _BottomPolygonSeries.BorderVisible = false;
@@ -154,9 +154,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
       // Exactly two control points are created. Other methods rely on them being at index 0 and 1.
       ControlPoint cp1 = new ControlPoint();
-      cp1._Create(this, _MainLine);
+      cp1.Init(this, _MainLine);
       ControlPoint cp2 = new ControlPoint();
-      cp2._Create(this, _MainLine);
+      cp2.Init(this, _MainLine);
       ControlPoints.Add(cp1);
       ControlPoints.Add(cp2);
       ChartRoutines.UpdateLineAndControlPointStyle(_MainLine, (float) this.LineWidth, this.LineColor);
@@ -168,12 +168,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     {
       // Without an X axis nothing is created and every series field stays null. The property
       // callbacks check for that before touching the series.
-      if (parent._XAxis == null) return;
+      if (parent.xAxisMain == null) return;
       base.ConfigureForTrader(parent);
       // The Y axis is chosen per tool by the chart, so each series of this tool is bound to the
       // same segment axis.
-      _XAxis = _Chart._XAxis;
-      _YAxis = _Chart._GetYAxis(this);
+      _axisX = _trader.xAxisMain;
+      _axisY = _trader.TraderYAxisFromDrawingTool(this);
       _Create();
     }
 
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         // Visibility alone is not enough. The fills change shape with this flag, so the whole tool
         // is rebuilt.
         c._MainLineExtension.Visible = c._UpperBoundLineExtension.Visible = c._LowerBoundLineExtension.Visible = (bool)e.NewValue;
-        c._Update();
+        c.SetDisplayPoints();
       });
     }
 
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       c.PerformToolAction(() =>
       {
         // A change of type changes which bounds exist, so all geometry is rebuilt.
-        c._Update();
+        c.SetDisplayPoints();
       });
     }
 
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       c.PerformToolAction(() =>
       {
         // The bound offsets depend on this value, so the geometry is recomputed.
-        c._Update();
+        c.SetDisplayPoints();
       });
     }
 
@@ -729,13 +729,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       ControlPoint cp2 = ControlPoints[1];
       // At design time nothing is shown. Once the left point is placed, both control points and
       // the line become visible while the second point is dragged.
-      if (_DrawingState == DrawingState.DesignTime)
+      if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
       {
         cp1.Visible = false;
         cp2.Visible = false;
         this._MainLine.Visible = false;
       }
-      else if (_DrawingState == DrawingState.LeftControlPointPlaced)
+      else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
       {
         cp1.Visible = true;
         cp2.Visible = true;

@@ -156,13 +156,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // All four handles are attached to the centre line series, so olsny returns markers
             // from that series.
             ControlPoint controlPoint1 = new ControlPoint();
-            controlPoint1.olscp(this, olsev);
+            controlPoint1.Init(this, olsev);
             ControlPoint controlPoint2 = new ControlPoint();
-            controlPoint2.olscp(this, olsev);
+            controlPoint2.Init(this, olsev);
             ControlPoint controlPoint3 = new ControlPoint();
-            controlPoint3.olscp(this, olsev);
+            controlPoint3.Init(this, olsev);
             ControlPoint controlPoint4 = new ControlPoint();
-            controlPoint4.olscp(this, olsev);
+            controlPoint4.Init(this, olsev);
 
             ControlPoints.Add(controlPoint1);
             ControlPoints.Add(controlPoint2);
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
             // Extension changes the point layout itself, so a full recalculation is needed rather
             // than a style change.
-            pc.olsoa();
+            pc.SetDisplayPoints();
         }
 
         private static void MagneticPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
             // Toggling Magnetic changes whether UpdateFromControlPoints lays out the channel, so
             // it is recalculated.
-            pc.olsoa();
+            pc.SetDisplayPoints();
         }
         
         private static void LimitYToStackSegmentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Toggling magnetic mode recomputes positions so that points snap, or unsnap, at
                 // once.
-                instance.OnRecoveryChanged();
+                instance.SetDisplayPoints();
             });
         }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private void InitializePitchforkSeries()
         {
             //Main line
-            _pitchforkSeries = new FreeformPointLineSeries(_chart, _xAxis, _yAxis);
+            _pitchforkSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _pitchforkSeries.Tag = this;
             _pitchforkSeries.AllowUserInteraction = false;
             _pitchforkSeries.ShowInLegendBox = false;
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _chart.FreeformPointLineSeries.Add(_pitchforkSeries);
 
             //Median high line
-            _pitchforkMedianHighSeries = new FreeformPointLineSeries(_chart, _xAxis, _yAxis);
+            _pitchforkMedianHighSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _pitchforkMedianHighSeries.Tag = this;
             _pitchforkMedianHighSeries.LineStyle.Color = LineColor;
             _pitchforkMedianHighSeries.LineStyle.Width = LineWidth;
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _chart.FreeformPointLineSeries.Add(_pitchforkMedianHighSeries);
 
             //Median low line
-            _pitchforkMedianLowSeries = new FreeformPointLineSeries(_chart, _xAxis, _yAxis);
+            _pitchforkMedianLowSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _pitchforkMedianLowSeries.Tag = this;
             _pitchforkMedianLowSeries.LineStyle.Color = LineColor;
             _pitchforkMedianLowSeries.LineStyle.Width = LineWidth;
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _chart.FreeformPointLineSeries.Add(_pitchforkMedianLowSeries);
 
             //Fill region line
-            _pitchforkRegionSeries = new HighLowSeries(_chart, _xAxis, _yAxis);
+            _pitchforkRegionSeries = new HighLowSeries(_chart, _axisX, _axisY);
             _pitchforkRegionSeries.Tag = this;
             _pitchforkRegionSeries.LineStyleHigh.Color = LineColor;
             _pitchforkRegionSeries.LineStyleLow.Color = LineColor;
@@ -336,11 +336,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint controlPoint1 = new ControlPoint();
             // All three control points are attached to the main series, so its event markers are
             // the only ones returned by GetSeriesEventMarkers.
-            controlPoint1.InitControlPoint(this, _pitchforkSeries);
+            controlPoint1.Init(this, _pitchforkSeries);
             ControlPoint controlPoint2 = new ControlPoint();
-            controlPoint2.InitControlPoint(this, _pitchforkSeries);
+            controlPoint2.Init(this, _pitchforkSeries);
             ControlPoint controlPoint3 = new ControlPoint();
-            controlPoint3.InitControlPoint(this, _pitchforkSeries);
+            controlPoint3.Init(this, _pitchforkSeries);
             //Add points to list.
             ControlPoints.Add(controlPoint1);
             ControlPoints.Add(controlPoint2);
@@ -361,8 +361,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // The axes must be assigned before InitializePitchforkSeries, because every series is
             // built on them.
-            _xAxis = _traderInstance.ChartXAxis;
-            _yAxis = _traderInstance.GetValueYAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
 
             InitializePitchforkSeries();
         }
@@ -457,8 +457,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Lines and band are extended to the X axis limits read at this moment. They are not
             // recomputed on a later zoom or scroll unless this method runs again.
-            double AxisMax = _xAxis.Maximum;
-            double AxisMin = _xAxis.Minimum;
+            double AxisMax = _axisX.Maximum;
+            double AxisMin = _axisX.Minimum;
 
             // Point 1 left of (or at) the midpoint: the fork opens to the right and is extended to
             // AxisMax. Otherwise it opens to the left and is extended to AxisMin.
@@ -621,14 +621,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Visibility follows placement progress: none while hidden, two points after the first
             // is fixed, and all three after that.
-            if (_visibleState == PointState.Hided)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 //Hide control points.
                 c1.Visible = false;
                 c2.Visible = false;
                 c3.Visible = false;
             }
-            else if (_visibleState == PointState.Fixed1)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 //Show two controll points.
                 c1.Visible = true;

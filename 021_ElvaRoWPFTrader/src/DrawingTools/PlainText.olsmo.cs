@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		private void UpdateVisibility()
 		{
 			// Only the Deselected state hides the label; every other state shows it.
-			if (DrawingState == DrawingToolState.Deselected)
+			if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
 			{
 				textAnnotation.Visible = false;
 				return;
@@ -110,15 +110,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 			// These two values are the annotation's starting location, so they must be set before
 			// CreateTextAnnotation runs.
-			DrawingToolValue = ParentChart.DrawingToolValue;
-			OriginYValue = ParentChart.GetOriginYValue(this);
+			_axisX = _trader.xAxisMain;
+			_axisY = _trader.TraderYAxisFromDrawingTool(this);
 
 			CreateTextAnnotation();
 		}
 
 		private void CreateTextAnnotation()
 		{
-			textAnnotation = new AnnotationXY(_chart, DrawingToolValue, OriginYValue);
+			textAnnotation = new AnnotationXY(_chart, _axisX, _axisY);
 			// Links the annotation back to the tool that owns it.
 			textAnnotation.Tag = this;
 			textAnnotation.AllowUserInteraction = true;

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         void Configure()
         {
             // Left horizontal
-            extensionL = new FreeformPointLineSeries(_trader.ViewXY1, AxisX, AxisY);
+            extensionL = new FreeformPointLineSeries(_trader.ViewXY1, _axisX, _axisY);
             extensionL.Tag = this;
             extensionL.AllowUserInteraction = false;
             extensionL.ShowInLegendBox = false;
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 
             // Right horizontal
-            extensionR = new FreeformPointLineSeries(_trader.ViewXY1, AxisX, AxisY);
+            extensionR = new FreeformPointLineSeries(_trader.ViewXY1, _axisX, _axisY);
             extensionR.Tag = this;
             extensionR.AllowUserInteraction = false;
             extensionR.ShowInLegendBox = false;
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 
             // Middle vertical
-            extensionM = new FreeformPointLineSeries(_trader.ViewXY1, AxisX, AxisY);
+            extensionM = new FreeformPointLineSeries(_trader.ViewXY1, _axisX, _axisY);
             extensionM.Tag = this;
             extensionM.AllowUserInteraction = false;
             extensionM.ShowInLegendBox = false;
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 
             // Area between the lines
-            area = new PolygonSeries(_trader.ViewXY1, AxisX, AxisY);
+            area = new PolygonSeries(_trader.ViewXY1, _axisX, _axisY);
             area.Tag = this;
             area.AllowUserInteraction = false;
             area.BorderVisible = false;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 
             // Text
-            txt = new AnnotationXY(_trader.ViewXY1, AxisX, AxisY);
+            txt = new AnnotationXY(_trader.ViewXY1, _axisX, _axisY);
             txt.Tag = this;
             txt.AllowUserInteraction = false;
             txt.Shadow.Visible = false;
@@ -127,9 +127,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Both control points are configured against extensionL.
             ControlPoint p1 = new ControlPoint();
-            p1.Configure(this, extensionL);
+            p1.Init(this, extensionL);
             ControlPoint p2 = new ControlPoint();
-            p2.Configure(this, extensionL);
+            p2.Init(this, extensionL);
 
             this.ControlPoints.Add(p1);
             this.ControlPoints.Add(p2);
@@ -148,14 +148,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         /// <summary>
         /// The axes must be assigned before Configure(), because every series and the annotation is
-        /// created with AxisX and AxisY.
+        /// created with _axisX and _axisY.
         /// </summary>
         internal override void ConfigureForTrader(TradingChart parent)
         {
             base.ConfigureForTrader(parent);
 
-            AxisX = this._trader.xAxisMain;
-            AxisY = this._trader.GetAttachedAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             Configure();
         }
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The drawing update runs through Dispatcher, so the chart objects are changed on the
             // thread that owns them.
-            Dispatcher(UpdateHandler);
+            PerformToolAction(UpdateHandler);
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             switch (State)
             {
                 // In use, every visual part and both control points are hidden.
-                case DrawingToolState.InUse:
+                case UserInputState.FIRST_LEFT_MOUSE:
                     controlPoints[0].Visible = false;
                     controlPoints[1].Visible = false;
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
                 // While the tool is being manipulated, only the first control point is shown. The
                 // label's visibility is not changed in this state.
-                case DrawingToolState.BeingManipulated:
+                case UserInputState.SENT_TWO_POINTS:
                     controlPoints[0].Visible = true;
                     controlPoints[1].Visible = false;
 
@@ -294,12 +294,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Both ends are pushed 500 X units beyond the current axis range. An axis of
                 // 0..100 gives lines from -500 to 600, which reach past the visible edges.
-                minX = AxisX.Minimum - 500;
-                maxX = AxisX.Maximum + 500;
+                minX = _axisX.Minimum - 500;
+                maxX = _axisX.Maximum + 500;
             }
             else if (ExtendLeft && !ExtendRight)
             {
-                minX = AxisX.Minimum - 500;
+                minX = _axisX.Minimum - 500;
                 // When extending only left, the right end is the larger of the two control X
                 // values, so it does not depend on which point was placed first.
                 maxX = Math.Max(this.ControlPoints[0].X, this.ControlPoints[1].X);
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // When extending only right, the left end is the smaller control X for the same
                 // reason.
                 minX = Math.Min(this.ControlPoints[0].X, this.ControlPoints[1].X);
-                maxX = AxisX.Maximum + 500;
+                maxX = _axisX.Maximum + 500;
             }
 
             if (Magnetic)
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // stays in the property and is picked up when Configure() builds the series.
             if (c.extensionL == null || c.extensionR == null || c.extensionM == null)
                 return;
-            c.Dispatcher(() =>
+            c.PerformToolAction(() =>
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(c.extensionL, c.LineWidth, (System.Windows.Media.Color)e.NewValue);
                 ChartRoutines.UpdateLineAndControlPointStyle(c.extensionR, c.LineWidth, (System.Windows.Media.Color)e.NewValue);
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Before Configure() there is no area. Configure() then reads AreaColor directly.
             if (c.area == null)
                 return;
-            c.Dispatcher(() =>
+            c.PerformToolAction(() =>
             {
                 c.area.Fill.Color = (System.Windows.Media.Color)e.NewValue;
             });
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Before Configure() this returns early. Configure() then applies LineWidth itself.
             if (c.extensionL == null || c.extensionR == null || c.extensionM == null)
                 return;
-            c.Dispatcher(() =>
+            c.PerformToolAction(() =>
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(c.extensionL, (double)e.NewValue, c.LineColor);
                 ChartRoutines.UpdateLineAndControlPointStyle(c.extensionR, (double)e.NewValue, c.LineColor);
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // skipped before the lines exist.
             if (c.extensionL == null || c.extensionM == null)
                 return;
-            c.Dispatcher(() => c.Update());
+            c.PerformToolAction(() => c.Update());
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             PriceRange c = ((PriceRange)d);
             if (c.extensionL == null || c.extensionM == null)
                 return;
-            c.Dispatcher(() => c.Update());
+            c.PerformToolAction(() => c.Update());
         }
 
         /// <summary>
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // both agree.
             if (c.area == null)
                 return;
-            c.Dispatcher(() => c.area.Visible = (bool)e.NewValue);
+            c.PerformToolAction(() => c.area.Visible = (bool)e.NewValue);
         }
 
         /// <summary>
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Magnetic is read inside Update(double[]), so a change only needs a redraw.
             if (c.extensionL == null || c.extensionR == null || c.extensionM == null)
                 return;
-            c.Dispatcher(() => c.Update());
+            c.PerformToolAction(() => c.Update());
         }
 
         /// <summary>
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Before that, Configure() copies the property value.
             if (c.extensionL == null || c.extensionR == null || c.extensionM == null || c.area == null)
                 return;
-            c.Dispatcher(() =>
+            c.PerformToolAction(() =>
             {
                 c.extensionL.LimitYToStackSegment = c.extensionR.LimitYToStackSegment = c.extensionM.LimitYToStackSegment = c.area.LimitYToStackSegment = (bool)e.NewValue;
             });

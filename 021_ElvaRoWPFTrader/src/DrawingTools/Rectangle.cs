@@ -63,9 +63,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _chart.HighLowSeries.Add(highLowSeries);
 
             ControlPoint c1 = new ControlPoint();
-            c1.SetParentDrawingTool(this, highLowSeries);
+            c1.Init(this, highLowSeries);
             ControlPoint c2 = new ControlPoint();
-            c2.SetParentDrawingTool(this, highLowSeries);
+            c2.Init(this, highLowSeries);
             ControlPoints.Add(c1);
             ControlPoints.Add(c2);
 
@@ -79,8 +79,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Axes must be set before CreateRectangle, because both series are constructed on
             // them.
-            this.xAxis = baseclass.xAxis;
-            this.yAxis = baseclass.GetYAxisInstance(this);
+            this._axisX = _trader.xAxisMain;
+            this._axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateRectangle();
         }
 
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     if (dt.polygonSeries == null) return;
                     dt.PerformToolAction(delegate ()
                     {
-                        dt.ReCalculate();
+                        dt.SetDisplayPoints();
                     });
                 }
             )
@@ -244,18 +244,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         /// <summary>
-        /// Only the control points follow VisibilityMode here; the polygon's visibility is not
+        /// Only the control points follow _drawinPhase here; the polygon's visibility is not
         /// changed.
         /// </summary>
         private void ReCalculateAndVisualizePoints ()
         {
             // Apply the visibility setting 
-            if(VisibilityMode == DrawingToolsVisibilityMode.AllHidden)
+            if(_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 ControlPoints[0].Visible = false;
                 ControlPoints[1].Visible = false;
             }
-            else if(VisibilityMode == DrawingToolsVisibilityMode.StartPointOnly)
+            else if(_drawinPhase == UserInputState.SENT_TWO_POINTS)
             { 
                 ControlPoints[0].Visible = true;
                 ControlPoints[1].Visible = false;

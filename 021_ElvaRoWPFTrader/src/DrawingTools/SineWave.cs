@@ -44,9 +44,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _chart.FreeformPointLineSeries.Add(lineSeries);
 
             ControlPoint c1 = new ControlPoint();
-            c1.SetParentDrawingTool(this, lineSeries);
+            c1.Init(this, lineSeries);
             ControlPoint c2 = new ControlPoint();
-            c2.SetParentDrawingTool(this, lineSeries);
+            c2.Init(this, lineSeries);
             ControlPoints.Add(c1);
             ControlPoints.Add(c2);
 
@@ -59,8 +59,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             base.ConfigureForTrader(chart);
 
             // Axes must be set before CreateLineSeries, because the series is constructed on them.
-            this.xAxis = baseclass.xAxis;
-            this.yAxis = baseclass.GetYAxisInstance(this);
+            this._axisX = _trader.xAxisMain;
+            this._axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateLineSeries();
         }
 
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     // once for the clamped value and once more below.
                     if ((int)e.NewValue < 1) dt.Smoothness = 1;
 
-                    dt.ReCalculate();
+                    dt.SetDisplayPoints();
                 }
             )
         );
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     if (dt.lineSeries == null) return;
                     dt.PerformToolAction(delegate ()
                     {
-                        dt.ReCalculate();
+                        dt.SetDisplayPoints();
                     });
                 } 
             )
@@ -219,18 +219,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         /// <summary>
         /// The line itself is hidden only in AllHidden mode; the control points follow
-        /// VisibilityMode separately.
+        /// _drawinPhase separately.
         /// </summary>
         private void ReCalculateAndVisualizePoints ()
         {
             // Apply the visibility setting 
-            if (VisibilityMode == DrawingToolsVisibilityMode.AllHidden)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 ControlPoints[0].Visible = false;
                 ControlPoints[1].Visible = false;
                 lineSeries.Visible = false;
             }
-            else if (VisibilityMode == DrawingToolsVisibilityMode.StartPointOnly)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 ControlPoints[0].Visible = true;
                 ControlPoints[1].Visible = false;
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 double xPosTo = _chart.XAxes[0].Maximum + 10;
                 // The end is 10 units past the axis maximum or past the data length, whichever is
                 // larger.
-                if (baseclass.GetMiddleValues() != null && baseclass.GetMiddleValues().Length > 0) xPosTo = Math.Max(baseclass.GetMiddleValues().Length, _chart.XAxes[0].Maximum) + 10;
+                if (_trader.GetXValues() != null && _trader.GetXValues().Length > 0) xPosTo = Math.Max(_trader.GetXValues().Length, _chart.XAxes[0].Maximum) + 10;
 
                 // Start drawing from the point where both controlpoints are infinitely devisable wir period. 
                 double actualXPos = Math.Min(c1X, c2X);

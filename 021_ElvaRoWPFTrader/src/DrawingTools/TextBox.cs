@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateVisibility()
         {
-            if (this._drawinPhase == false)
+            if (this._drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 this.textField.Visible = false;
                 return;

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void InitInstance()
         {
-            CtrlSeries = new FreeformPointLineSeries(_chart, SeriesXAxis, SeriesYAxis);
+            CtrlSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             CtrlSeries.Tag = this;
             CtrlSeries.AllowUserInteraction = false;
             CtrlSeries.ShowInLegendBox = false;
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             CtrlSeries.Visible = ShowExtensions;
             _chart.FreeformPointLineSeries.Add(CtrlSeries);
 
-            CtrlSeries2 = new FreeformPointLineSeries(_chart, SeriesXAxis, SeriesYAxis);
+            CtrlSeries2 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             CtrlSeries2.Tag = this;
             CtrlSeries2.AllowUserInteraction = false;
             CtrlSeries2.ShowInLegendBox = false;
@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             CtrlSeries2.Visible = ShowExtensions;
             _chart.FreeformPointLineSeries.Add(CtrlSeries2);
 
-            CtrlSeries3 = new FreeformPointLineSeries(_chart, SeriesXAxis, SeriesYAxis);
+            CtrlSeries3 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             CtrlSeries3.Tag = this;
             // Only the main line series accepts user interaction. The extensions stay
             // non-interactive so they cannot be picked or dragged.
@@ -97,13 +97,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <param name="chartBase"></param>
         internal override void ConfigureForTrader(TradingChart chartBase)
         {
-            // Base initialization runs first because FStack is read just after it.
+            // Base initialization runs first because _trader is read just after it.
             base.ConfigureForTrader(chartBase);
 
             // The axes must be assigned before InitInstance, because every series is constructed
             // with SeriesXAxis and SeriesYAxis.
-            SeriesXAxis = FStack.SeriesXAxis;
-            SeriesYAxis = FStack.GetSegment(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
 
             InitInstance();
         }
@@ -366,14 +366,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Hidden hides both points and the line. Ready shows only the first point. Any other
             // state shows both points.
-            if (FToolActiveState == ToolActiveStates.Hidden)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 pc1.Visible = false;
                 pc2.Visible = false;
                 CtrlSeries3.Visible = false;
             }
             else
-                if (FToolActiveState == ToolActiveStates.Ready)
+                if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 pc1.Visible = true;
                 pc2.Visible = false;

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         void ini()
         {
-            mobjline = new PolygonSeries(_chart, xaxisref, yaxisref);
+            mobjline = new PolygonSeries(_chart, _axisX, _axisY);
             ((UserInteractiveObjectInt)mobjline).Tag = this;
             mobjline.AllowUserInteraction = false;
             mobjline.Border.Width = (float)this.LineWidth;
@@ -70,20 +70,20 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             mobjline.LimitYToStackSegment = this.LimitYToStackSegment;
             _chart.PolygonSeries.Add(mobjline);
 
-            mobjhighlow = new HighLowSeries(_chart, xaxisref, yaxisref);
+            mobjhighlow = new HighLowSeries(_chart, _axisX, _axisY);
             ((UserInteractiveObjectInt)mobjhighlow).Tag = this;
             mobjhighlow.ShowInLegendBox = false;
             mobjhighlow.IncludeInAutoFit = false;
             _chart.HighLowSeries.Add(mobjhighlow);
 
             ControlPoint objcontrolpoint1 = new ControlPoint();
-            objcontrolpoint1.ini(this, mobjhighlow);
+            objcontrolpoint1.Init(this, mobjhighlow);
 
             ControlPoint objcontrolpoint2 = new ControlPoint();
-            objcontrolpoint2.ini(this, mobjhighlow);
+            objcontrolpoint2.Init(this, mobjhighlow);
 
             ControlPoint objcontrolpoint3 = new ControlPoint();
-            objcontrolpoint3.ini(this, mobjhighlow);
+            objcontrolpoint3.Init(this, mobjhighlow);
 
             ControlPoints.Add(objcontrolpoint1);
             ControlPoints.Add(objcontrolpoint2);
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void ConfigureForTrader(TradingChart objchart)
         {
             base.ConfigureForTrader(objchart);
-            xaxisref = parentref.xaxisref;
-            yaxisref = parentref.GetYAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             ini();
         }
 
@@ -150,13 +150,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             var objcontrolpoint2 = ControlPoints[1];
             var objcontrolpoint3 = ControlPoints[2];
 
-            if (mstate == DrawingToolState.None)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 objcontrolpoint1.Visible = false;
                 objcontrolpoint2.Visible = false;
                 objcontrolpoint3.Visible = false;
             }
-            else if (mstate == DrawingToolState.SecondPoint)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 objcontrolpoint1.Visible = true;
                 objcontrolpoint2.Visible = true;
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             var obj = (Triangle)d;
             if (obj.mobjline == null) return;
             obj.PerformToolAction(() => {
-                obj.Redraw();
+                obj.SetDisplayPoints();
             });
         }
 

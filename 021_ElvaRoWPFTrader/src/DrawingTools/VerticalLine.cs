@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         void ini()
         {
-            mobjverticalline = new FreeformPointLineSeries(_chart, xaxisref, yaxisref);
+            mobjverticalline = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             ((UserInteractiveObjectInt)mobjverticalline).Tag = this;
             mobjverticalline.IncludeInAutoFit = false;
             mobjverticalline.ShowInLegendBox = false;
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The cursor line is fully transparent (alpha 0), so only the freeform series is seen.
             // The cursor still takes its width from LineWidth, which gives the drag a hit area as
             // wide as the drawn line.
-            mobjpointcursor = new LineSeriesCursor(_chart, xaxisref);
+            mobjpointcursor = new LineSeriesCursor(_chart, _axisX);
             ((UserInteractiveObjectInt)mobjpointcursor).Tag = this;
             mobjpointcursor.Visible = false;
             mobjpointcursor.LineStyle.Width = LineWidth;
@@ -71,8 +71,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void ConfigureForTrader(TradingChart objchart)
         {
             base.ConfigureForTrader(objchart);
-            xaxisref = parentref.xaxisref;
-            yaxisref = parentref.GetYAxis(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             ini();
         }
 
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void redraw()
         {
-            if (mstate == DrawingToolState.None)
+            if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 mobjverticalline.Visible = false;
                 return;

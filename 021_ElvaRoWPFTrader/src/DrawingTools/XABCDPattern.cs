@@ -185,9 +185,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		internal override void ConfigureForTrader(TradingChart _chart)
 		{
 			base.ConfigureForTrader(_chart);
-			this.localAxisX = this.drawingToolSynchronization.axisX;
+			this._axisX = this._trader.xAxisMain;
 			// Each tool gets its own Y axis but shares the synchronized X axis.
-			this.localAxisY = this.drawingToolSynchronization.CreateAxisY(this);
+			this._axisY = this._trader.TraderYAxisFromDrawingTool(this);
 
 			LocalInit();
 		}
@@ -464,11 +464,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				obj.label_XD.Label.Color = (System.Windows.Media.Color)e.NewValue;
 				obj.label_XC.Label.Color = (System.Windows.Media.Color)e.NewValue;
 
-				obj.controlPoints[0].SetLabelColor((System.Windows.Media.Color)e.NewValue);
-				obj.controlPoints[1].SetLabelColor((System.Windows.Media.Color)e.NewValue);
-				obj.controlPoints[2].SetLabelColor((System.Windows.Media.Color)e.NewValue);
-				obj.controlPoints[3].SetLabelColor((System.Windows.Media.Color)e.NewValue);
-				obj.controlPoints[4].SetLabelColor((System.Windows.Media.Color)e.NewValue);
+				obj.ControlPoints[0].SetLabelColor((System.Windows.Media.Color)e.NewValue);
+				obj.ControlPoints[1].SetLabelColor((System.Windows.Media.Color)e.NewValue);
+				obj.ControlPoints[2].SetLabelColor((System.Windows.Media.Color)e.NewValue);
+				obj.ControlPoints[3].SetLabelColor((System.Windows.Media.Color)e.NewValue);
+				obj.ControlPoints[4].SetLabelColor((System.Windows.Media.Color)e.NewValue);
 			});
 		}
 		[Description("Gets or sets the color of the labels")]
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				// Switching magnetic mode redraws through the same visibility pass, which decides
 				// whether unsnapped data is written.
-				obj.HandleVisibilities();
+				obj.SetDisplayPoints();
 			});
 		}
 		[Description("XABCD pattern's control points are attached to the nearest OHLC-data value in vertical direction.")]
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// Each draw state shows one more control point than the points already placed, so the
 			// next point follows the cursor. Helpers and labels only turn visible and are never
 			// hidden again here.
-			if (DrawState == DrawingToolDrawState.ReadyToDraw)
+			if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
 			{
 				cX.Visible = false;
 				cA.Visible = false;
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				cC.Visible = false;
 				cD.Visible = false;
 			}
-			else if (DrawState == DrawingToolDrawState.WaitingFirstPoint)
+			else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
 			{
 				cX.Visible = true;
 				cA.Visible = true;
@@ -576,10 +576,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				cC.Visible = false;
 				cD.Visible = false;
 
-				cX.control.Label.Visible = true;
-				cA.control.Label.Visible = true;
+				cX.eventMarker.Label.Visible = true;
+				cA.eventMarker.Label.Visible = true;
 			}
-			else if (DrawState == DrawingToolDrawState.WaitingSecondPoint)
+			else if (_drawinPhase == UserInputState.SENT_THREE_POINTS)
 			{
 				cX.Visible = true;
 				cA.Visible = true;
@@ -587,11 +587,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				cC.Visible = false;
 				cD.Visible = false;
 
-				cB.control.Label.Visible = true;
+				cB.eventMarker.Label.Visible = true;
 				pgs_XAD.Visible = true;
 				label_XA.Visible = true;
 			}
-			else if (DrawState == DrawingToolDrawState.WaitingThirdPoint)
+			else if (_drawinPhase == UserInputState.SENT_FOUR_POINTS)
 			{
 				cX.Visible = true;
 				cA.Visible = true;
@@ -599,11 +599,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				cC.Visible = true;
 				cD.Visible = false;
 
-				cC.control.Label.Visible = true;
+				cC.eventMarker.Label.Visible = true;
 				fpls_XB.Visible = true;
 				label_XB.Visible = true;
 			}
-			else if (DrawState == DrawingToolDrawState.WaitingFourthPoint)
+			else if (_drawinPhase == UserInputState.SENT_FIVE_POINTS)
 			{
 				cX.Visible = true;
 				cA.Visible = true;
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				cC.Visible = true;
 				cD.Visible = true;
 
-				cD.control.Label.Visible = true;
+				cD.eventMarker.Label.Visible = true;
 				pgs.Visible = true;
 				fpls_BC.Visible = true;
 				label_XD.Visible = true;

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(m_heightLimitLabels);
 
             // Set last so the indicator counts as constructed only once every object exists.
-            m_isConstructed = true;
+            IsInitialized = true;
         }
         #endregion Construct
 
@@ -228,12 +228,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
                 // prices is through OhlcSeriesInt
-                if (m_inputOhlcField.HasValue)
+                if (_ohlcField.HasValue)
                 {
                     // get same data after info update   
                     OhlcData[] cData = OwnerChart.GetCurrentData();
                     // An unlisted field leaves prices1 as the passed-in prices.
-                    switch (m_inputOhlcField.Value)
+                    switch (_ohlcField.Value)
                     {
                         case OhlcField.Open:
                             prices1 = OhlcDataRoutines.GetOpenValuesFromOhlcData(cData);
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             // Signals completion only after the series, the labels and the dependants have been
             // updated.
-            OnIndicatorUpdateComplete();
+            PerformReset();
         }
         #endregion UpdateSeries
 

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(m_heightLimitLabels);
 
             // Set last, after the swing index and the labels exist.
-            m_isConstructed = true;
+            IsInitialized = true;
         }
         #endregion Construct
 
@@ -211,12 +211,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
                 // prices is through OhlcSeriesInt
-                if (m_inputOhlcField.HasValue)
+                if (_ohlcField.HasValue)
                 {
                     // get same data after info update   
                     OhlcData[] cData = OwnerChart.GetCurrentData();
                     // An unlisted field keeps the passed-in close values.
-                    switch (m_inputOhlcField.Value)
+                    switch (_ohlcField.Value)
                     {
                         case OhlcField.Open:
                             prices1 = OhlcDataRoutines.GetOpenValuesFromOhlcData(cData);
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indi.SignalDataChange(this);
             }
             // Signals completion after the series, the labels and the dependants are updated.
-            OnIndicatorUpdateComplete();
+            PerformReset();
         }
         #endregion UpdateSeries
 

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Marks the indicator as drawable; set last so nothing renders while the series are
             // half built.
-            hasRenderingReady = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart owner)
@@ -176,13 +176,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
             {
-                if (dataSerieIndex != null)
+                if (_ohlcField != null)
                 {
                     OhlcData[] data = OwnerChart.GetCurrentData();
 
-                    if (dataSerieIndex != null)
+                    if (_ohlcField != null)
                     {
-                        switch ((OhlcField)dataSerieIndex)
+                        switch ((OhlcField)_ohlcField)
                         {
                             case OhlcField.Open:
                                 values = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
 
-            UpdateDirectionListClientSide();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(aroonOscZeroLineSeries);
 
             // Set last so the indicator is never drawn with partly created series.
-            hasRenderingReady = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart owner)
@@ -138,13 +138,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
             {
-                if (dataSerieIndex != null)
+                if (_ohlcField != null)
                 {
                     OhlcData[] data = OwnerChart.GetCurrentData();
 
-                    if (dataSerieIndex != null)
+                    if (_ohlcField != null)
                     {
-                        switch ((OhlcField)dataSerieIndex)
+                        switch ((OhlcField)_ohlcField)
                         {
                             case OhlcField.Open:
                                 values = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
 
-            UpdateDirectionListClientSide();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

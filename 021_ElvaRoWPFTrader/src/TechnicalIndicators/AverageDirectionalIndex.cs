@@ -188,24 +188,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             this.yAxisSeg.Title.Text = Title;
 
             // create value box
-            this.adxLabel = new ValueLabelLine(this.tradingChart, this.xAxis, this.yAxisSeg);
+            this.adxLabel = new ValueLabelLine(this.OwnerChart, this.xAxis, this.yAxisSeg);
             this.adxLabel.SetValueLabelStyle(this.LineColor);
             this.adxLabel.SetHidden(this.LimitYToStackSegment);
-            this.tradingChart.valueLabels.Add(this.adxLabel);
+            this.OwnerChart.volumeGridLines.Add(this.adxLabel);
 
-            this.diPlusLabel = new ValueLabelLine(this.tradingChart, this.xAxis, this.yAxisSeg);
+            this.diPlusLabel = new ValueLabelLine(this.OwnerChart, this.xAxis, this.yAxisSeg);
             this.diPlusLabel.SetValueLabelStyle(this.DiPlusColor);
             this.diPlusLabel.SetHidden(this.LimitYToStackSegment);
-            this.tradingChart.valueLabels.Add(this.diPlusLabel);
+            this.OwnerChart.volumeGridLines.Add(this.diPlusLabel);
 
-            this.diMinusLabel = new ValueLabelLine(this.tradingChart, this.xAxis, this.yAxisSeg);
+            this.diMinusLabel = new ValueLabelLine(this.OwnerChart, this.xAxis, this.yAxisSeg);
             this.diMinusLabel.SetValueLabelStyle(this.DiMinusColor);
             this.diMinusLabel.SetHidden(this.LimitYToStackSegment);
-            this.tradingChart.valueLabels.Add(this.diMinusLabel);
+            this.OwnerChart.volumeGridLines.Add(this.diMinusLabel);
 
             // Set last, after every series and label exists, so code that checks isCreated never
             // sees a half-built indicator.
-            this.isCreated = true;
+            this.IsInitialized = true;
         }
 
         #endregion
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             base.CompleteWithChart(chart);
 
             // find X axis
-            this.xAxis = this.tradingChart.xAxis;
+            this.xAxis = this.OwnerChart.xAxisMain;
             // The X axis has to be assigned before CreateSeries, because every series and label is
             // built on it.
             CreateSeries();
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
 
             // invalidate (refresh) chart
-            this.InvalidateChart();
+            this.PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)

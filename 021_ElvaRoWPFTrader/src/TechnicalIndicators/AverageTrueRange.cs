@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this); //notifies dependent indicators
             }
 
-            FinishUpdate(); //important to notify indicator groups, reset update flag
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Set only after the series and the marker both exist, because the other methods use
             // them without null checks.
-            initialized = true;
+            IsInitialized = true;
         }
         #endregion private methods
 
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 ind.SignalDataChange(this);
             }
 
-            UpdateIndicatorLimitedFlag();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType newLabelType)

@@ -365,32 +365,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 switch (_ohlcField)
                 {
                     case OhlcField.Open:
-                        values = Routines.OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.High:
-                        values = Routines.OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.Low:
-                        values = Routines.OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.Close:
-                        values = Routines.OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.Volume:
-                        values = Routines.OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.OpenInterest:
-                        values = Routines.OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
                 }
             }
 
-            Routines.TechnicalAnalysisRoutines.CalculateCenterOfGravity(values, PeriodCount, SignalPeriodCount, out cogValues, out signalValues);
+            TechnicalAnalysisRoutines.CalculateCenterOfGravity(values, PeriodCount, SignalPeriodCount, out cogValues, out signalValues);
 
             // The offset is the number of leading bars that have no value. For example, 100 input
             // values and 91 results give 9, which shifts the series right so its last point lines
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
 
             // Called after the series are filled, so anything done afterwards sees the new points.
-            olsnx();
+            PerformReset();
         }
 
 

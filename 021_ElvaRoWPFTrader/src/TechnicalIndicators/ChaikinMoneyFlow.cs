@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(valueLabel);
             // Only set after every visual element exists, so code that checks it never meets a
             // partly built indicator.
-            _initialized = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -145,11 +145,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var multiResults = _source.GetIndicatorValues();
                 // An index outside the parent's output arrays falls back to the first output
                 // instead of throwing.
-                if (multiOutputIndex < 0 || (multiOutputIndex + 1) > (multiResults.Length))
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > (multiResults.Length))
                 {
-                    multiOutputIndex = 0;
+                    _seriesIndex = 0;
                 }
-                srcData = multiResults[multiOutputIndex];
+                srcData = multiResults[_seriesIndex];
                 // The parent's own offset is inherited, so chained indicators stay aligned with
                 // the price bars.
                 indicatorOffset = _source.indicatorOffset;
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 drawing.SignalDataChange(this);
             }
 
-            UpdateLabels();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType type)

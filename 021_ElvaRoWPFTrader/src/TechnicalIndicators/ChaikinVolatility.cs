@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public ChaikinVolatility() :
             base(null, null)  // we don't know the source chart yet, set to null for now
         {
-            this.Title = KeyProvider.GetString(40254);
+            this.Title = lhjoe.olsmo(40254);
             this.LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Set last, so PerformOnChartThreadIfInitialized runs property changes only once every
             // component exists.
-            this.indicatorIsInitialized = true;
+            this.IsInitialized = true;
         }
 
         #endregion
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 indicator.SignalDataChange(this);
             }
-            this.OnIndicatorUpdated();
+            this.PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)
@@ -443,17 +443,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Default 10 must stay in step with the DefaultValue attribute on PeriodCount.
         /// </summary>
         public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40478),
+            lhjoe.olsmo(40478),
             typeof(int),
             typeof(ChaikinVolatility),
             new PropertyMetadata(10, new PropertyChangedCallback(periodCountProperty_PropertyChanged)));
         public static readonly DependencyProperty PeriodCountMAProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40466),
+            lhjoe.olsmo(40466),
             typeof(int),
             typeof(ChaikinVolatility),
             new PropertyMetadata(10, new PropertyChangedCallback(periodCountMAProperty_PropertyChanged)));
         public static readonly DependencyProperty MovingAverageTypeProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40500),
+            lhjoe.olsmo(40500),
             typeof(MovingAverageType),
             typeof(ChaikinVolatility),
             new PropertyMetadata(MovingAverageType.ExponentialMovingAverage, new PropertyChangedCallback(movingAverageTypeProperty_PropertyChanged)));
@@ -462,17 +462,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// early on the null series.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40518),
+            lhjoe.olsmo(40518),
             typeof(Color),
             typeof(ChaikinVolatility),
             new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, new PropertyChangedCallback(lineColorProperty_PropertyChanged)));
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40536),
+            lhjoe.olsmo(40536),
             typeof(double),
             typeof(ChaikinVolatility),
             new PropertyMetadata(2.0, new PropertyChangedCallback(lineWidthProperty_PropertyChanged)));
         public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40530),
+            lhjoe.olsmo(40530),
             typeof(bool),
             typeof(ChaikinVolatility),
             new PropertyMetadata(true, new PropertyChangedCallback(limitYToStackSegmentProperty_PropertyChanged)));

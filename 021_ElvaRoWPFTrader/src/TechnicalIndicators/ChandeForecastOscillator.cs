@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public ChandeForecastOscillator() :
             base(null, null)  // we don't know the source chart yet, set to null for now
         {
-            this.Title = KeyProvider.GetString(40569);
+            this.Title = lhjoe.olsmo(40569);
             this.LineColor = Definitions.AppearanceSettings.IndicatorRed;
         }
 
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Set last, so deferred property work runs only once the series, line and label all
             // exist.
-            this.indicatorIsInitialized = true;
+            this.IsInitialized = true;
         }
 
         #endregion
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 indicator.SignalDataChange(this);
             }
-            this.OnIndicatorUpdated();
+            this.PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Default 14 must match the DefaultValue attribute on PeriodCount.
         /// </summary>
         public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40647),
+            lhjoe.olsmo(40647),
             typeof(int),
             typeof(ChandeForecastOscillator),
             new PropertyMetadata(14, new PropertyChangedCallback(periodCountProperty_PropertyChanged)));
@@ -403,17 +403,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// the null series.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40667),
+            lhjoe.olsmo(40667),
             typeof(Color),
             typeof(ChandeForecastOscillator),
             new PropertyMetadata(Definitions.AppearanceSettings.IndicatorRed, new PropertyChangedCallback(lineColorProperty_PropertyChanged)));
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40685),
+            lhjoe.olsmo(40685),
             typeof(double),
             typeof(ChandeForecastOscillator),
             new PropertyMetadata(2.0, new PropertyChangedCallback(lineWidthProperty_PropertyChanged)));
         public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(
-            KeyProvider.GetString(40693),
+            lhjoe.olsmo(40693),
             typeof(bool),
             typeof(ChandeForecastOscillator),
             new PropertyMetadata(true, new PropertyChangedCallback(limitYToStackSegmentProperty_PropertyChanged)));

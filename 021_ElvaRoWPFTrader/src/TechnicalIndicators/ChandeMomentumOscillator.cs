@@ -173,13 +173,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeSeriesAndAxes()
         {
-            pointLineSeries = new PointLineSeries(OwnerView, axisX, panel);
+            pointLineSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             pointLineSeries.LineStyle.Width = LineWidth;
             pointLineSeries.Title.Text = Title;
             pointLineSeries.Tag = this;
             OwnerView.PointLineSeries.Add(pointLineSeries);
 
-            constantLine = new ConstantLine(OwnerView, axisX, panel);
+            constantLine = new ConstantLine(OwnerView, axisX, yAxisSeg);
             constantLine.LineStyle.Width = 1.0;
             constantLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             constantLine.AllowUserInteraction = false;
@@ -199,18 +199,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(pointLineSeries, LineWidth, LineColor);
             // The segment's Y range is fixed at -100 to 100, which is the bounded output range of
             // this oscillator, instead of being scaled to the data.
-            panel.SetRange(-100, 100);			
-            panel.Title.Text = Title;
+            yAxisSeg.SetRange(-100, 100);			
+            yAxisSeg.Title.Text = Title;
 
             // Create a label to show the last value of the indicator. 
-            lastValueDataLabel = new ValueLabelLine(OwnerChart, axisX, panel);			
+            lastValueDataLabel = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);			
             lastValueDataLabel.SetValueLabelStyle(LineColor);
             lastValueDataLabel.SetHidden(this.LimitYToStackSegment);			
             OwnerChart.volumeGridLines.Add(lastValueDataLabel);			
 			
             // Setting has_series marks the visuals as created. RemoveVisuals expects all three
             // objects to exist.
-            has_series = true;
+            IsInitialized = true;
         }
         
         #endregion
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
             
-            this.SegmentChanged();
+            this.PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)

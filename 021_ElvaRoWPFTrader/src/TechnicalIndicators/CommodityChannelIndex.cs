@@ -253,13 +253,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeSeriesAndAxes()
         {
-            pointLineSeries = new PointLineSeries(OwnerView, axisX, panel);
+            pointLineSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             pointLineSeries.LineStyle.Width = LineWidth;
             pointLineSeries.Title.Text = Title;
             pointLineSeries.Tag = this;
             OwnerView.PointLineSeries.Add(pointLineSeries);
                         
-            band = new Band(OwnerView, axisX, panel);
+            band = new Band(OwnerView, axisX, yAxisSeg);
             // The band is bound to the Y axis, so it spans the oversold to overbought value range
             // across the whole width of the segment.
             band.Binding = AxisBinding.YAxis;
@@ -281,15 +281,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(pointLineSeries, LineWidth, LineColor);
             // The Y range is not fixed here as it is for a bounded oscillator, because CCI values
             // have no fixed limits.
-            panel.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
             
             // Create a label to show the last value of the indicator. 
-            last_value_data_label = new ValueLabelLine(OwnerChart, axisX, panel);
+            last_value_data_label = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
             last_value_data_label.SetValueLabelStyle(LineColor);
             last_value_data_label.SetHidden(this.LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(last_value_data_label);
             
-            has_series = true;
+            IsInitialized = true;
         }
         #endregion
 
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
             
-            this.SegmentChanged();
+            this.PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)

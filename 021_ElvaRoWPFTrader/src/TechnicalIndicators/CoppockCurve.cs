@@ -267,10 +267,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int n = prices.Length;
             // Reset the inherited shift first, so a stale value from a former source indicator is
             // not kept when plain prices or OHLC data are used.
-            this.olrzr = 0;
-            if (this.olrzo != null) //Calculate with another indicator
+            this.indicatorOffset = 0;
+            if (this._source != null) //Calculate with another indicator
             {
-                double[][] temp = this.olrzo.GetIndicatorValues();
+                double[][] temp = this._source.GetIndicatorValues();
                 // An out-of-range row index falls back to row 0 rather than throwing. The stored
                 // index is overwritten, so the fallback persists.
                 if (this._seriesIndex < 0 || this._seriesIndex + 1 > temp.Length)
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 prices = temp[this._seriesIndex];
                 // Inherit the source indicator's own shift so this curve lines up with the bars
                 // that source was drawn against.
-                this.olrzr = olrzo.olrzr;
+                this.indicatorOffset = _source.indicatorOffset;
             }
             else if (this._ohlcField != null)//Calculate with ohlc data
             {
@@ -346,11 +346,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] lineXValues = new double[results.Length];
                 for (int i = 0; i < results.Length; i++)
                 {
-                    // X is shifted right by indexOffset plus olrzr so each result sits under the
+                    // X is shifted right by indexOffset plus indicatorOffset so each result sits under the
                     // bar it describes. For example, 100 input bars and 76 results give an offset
                     // of 24, so result 0 lands at bar 24 plus the source's own shift. The input is
                     // read only up to results.Length, so it must hold at least that many entries.
-                    lineXValues[i] = (prices[i] + this.indexOffset + this.olrzr);
+                    lineXValues[i] = (prices[i] + this.indexOffset + this.indicatorOffset);
                 }
                 this.lineSeries.AddPoints(lineXValues, results, false);
                 // The label shows the latest value, which is the last element of results, so
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 item.SignalDataChange(this);
             }
-            this.olsnx();
+            this.PerformReset();
         }
 
         /// <summary>

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(valueIndicator);
 
             // Flag that we have created our graphical elements
-            graphicalElementsCreated = true;
+            IsInitialized = true;
         }
 
         // Called when the indicator is added to the chart
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Notify the chart that conversion of world to screen coordinates necessary
-            UpdateScreenCoordinatesX();
+            PerformReset();
         }
 
         // Removes this indicator from the chart

@@ -29,49 +29,49 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the PeriodCount property. 
         /// </summary> 
-        public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(EncodedStrings.Get(33385), typeof(int), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(lhjoe.olsmo(33385), typeof(int), typeof(EhlerFisherTransform), 
                                                                                                      new PropertyMetadata(14, OnPeriodCountChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the RawSmoothingPeriods property. 
         /// </summary> 
-        public static readonly DependencyProperty RawSmoothingPeriodsProperty = DependencyProperty.Register(EncodedStrings.Get(33398), typeof(int), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty RawSmoothingPeriodsProperty = DependencyProperty.Register(lhjoe.olsmo(33398), typeof(int), typeof(EhlerFisherTransform), 
                                                                                                            new PropertyMetadata(5, OnRawSmoothingPeriodsChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the FisherSmoothingPeriods property. 
         /// </summary> 
-        public static readonly DependencyProperty FisherSmoothingPeriodsProperty = DependencyProperty.Register(EncodedStrings.Get(33410), typeof(int), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty FisherSmoothingPeriodsProperty = DependencyProperty.Register(lhjoe.olsmo(33410), typeof(int), typeof(EhlerFisherTransform), 
                                                                                                                new PropertyMetadata(3, OnFisherSmoothingPeriodsChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the SignalPeriodCount property. 
         /// </summary> 
-        public static readonly DependencyProperty SignalPeriodCountProperty = DependencyProperty.Register(EncodedStrings.Get(33451), typeof(int), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty SignalPeriodCountProperty = DependencyProperty.Register(lhjoe.olsmo(33451), typeof(int), typeof(EhlerFisherTransform), 
                                                                                                           new PropertyMetadata(10, OnSignalPeriodCountChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the LineColor property. 
         /// </summary> 
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(EncodedStrings.Get(33461), typeof(Color), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(lhjoe.olsmo(33461), typeof(Color), typeof(EhlerFisherTransform), 
                                                                                                  new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, OnLineColorChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the SignalLineColor property. 
         /// </summary> 
-        public static readonly DependencyProperty SignalLineColorProperty = DependencyProperty.Register(EncodedStrings.Get(33487), typeof(Color), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty SignalLineColorProperty = DependencyProperty.Register(lhjoe.olsmo(33487), typeof(Color), typeof(EhlerFisherTransform), 
                                                                                                        new PropertyMetadata(Definitions.AppearanceSettings.IndicatorSignalDark, OnSignalLineColorChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the LineWidth property. 
         /// </summary> 
-        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(EncodedStrings.Get(33503), typeof(double), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(lhjoe.olsmo(33503), typeof(double), typeof(EhlerFisherTransform), 
                                                                                                 new PropertyMetadata(2.0, OnLineWidthChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the LimitYToStackSegment property. 
         /// </summary> 
-        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(EncodedStrings.Get(33534), typeof(bool), typeof(EhlerFisherTransform), 
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(lhjoe.olsmo(33534), typeof(bool), typeof(EhlerFisherTransform), 
                                                                                                             new PropertyMetadata(true, OnLimitYToStackSegmentChanged)); 
 
         private const string IndicatorAbbreviation = "EFT"; 
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary> 
         public EhlerFisherTransform() : base(null, null) 
         { 
-            Title = EncodedStrings.Get(33296); 
+            Title = lhjoe.olsmo(33296); 
             // The colors are set explicitly even though they match the defaults. At this point the
             // series do not exist, so the change callbacks return early and only the values are
             // stored.
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             signalSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg); 
             signalSeries.LineStyle.Width = LineWidth; 
-            signalSeries.Title.Text = EncodedStrings.Get(33341); 
+            signalSeries.Title.Text = lhjoe.olsmo(33341); 
             signalSeries.Tag = this; 
             OwnerView.PointLineSeries.Add(signalSeries); 
 
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // This flag is set only after both series and both labels exist and have been added to
             // the chart.
-            IndicatorAdded = true; 
+            IsInitialized = true; 
         } 
 
         internal override void CompleteWithChart(TradingChart chart) 
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The signal series has its own title text. Every other series, including the Fisher
             // line, reports the indicator Title.
             if (series == signalSeries) 
-                return EncodedStrings.Get(33354); 
+                return lhjoe.olsmo(33354); 
 
             return Title; 
         } 
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             foreach (var indicator in OwnerChart.Indicators) 
                 indicator.SignalDataChange(this); 
 
-            OnValuesUpdated(); 
+            PerformReset(); 
         } 
 
         internal override void SetValueLabelStyle(ValueLabelType queryType) 

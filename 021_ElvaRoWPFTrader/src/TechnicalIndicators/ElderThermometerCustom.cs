@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			valueLbl.SetHidden(LimitYToStackSegment);
 			OwnerChart.volumeGridLines.Add(valueLbl);
 
-			Initialized = true;
+			IsInitialized = true;
 		}
 
 		/// <summary>

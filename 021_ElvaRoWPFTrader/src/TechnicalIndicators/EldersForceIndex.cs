@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			OwnerChart.volumeGridLines.Add(inStackSeries);
 
 			// This asks the base class to collect data as part of setup.
-			collectDataInConstructor = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart tradingChart)
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				sibling.SignalDataChange(this);
 			}
 
-			OnChartSynchronizationEvent();
+			PerformReset();
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType labelType)

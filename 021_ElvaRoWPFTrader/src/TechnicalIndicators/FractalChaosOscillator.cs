@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Set last, so the indicator counts as ready only after the series, axis and threshold
 			// group all exist.
-			IsReady = true;
+			IsInitialized = true;
 		}
 		#endregion
 		#region ISegmentIndicator

@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Set last, so the indicator counts as ready only after the series, axis and threshold
 			// group all exist.
-			IsReady = true;
+			IsInitialized = true;
 		}
 		#endregion
 		#region ISegmentIndicator
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				indicator.SignalDataChange(this);
 			}
 
-			UpdateYAxisIntervalType();
+			PerformReset();
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType labelType)

@@ -147,27 +147,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 switch (_ohlcField)
                 {
                     case OhlcField.Open:
-                        values = ohlcData.GetOpenValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.High:
-                        values = ohlcData.GetHighValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.Low:
-                        values = ohlcData.GetLowValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.Close:
-                        values = ohlcData.GetCloseValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.Volume:
-                        values = ohlcData.GetVolumeValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.OpenInterest:
-                        values = ohlcData.GetOpenInterestValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
                         break;
                 }
             }
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Only the high side can be swapped for another source. The low side always comes from
             // lowValues, so the two arrays are subtracted by position and assume the same
             // alignment.
-            double[] result = values.CalculateHighMinusLow(lowValues);
+            double[] result = TechnicalAnalysisRoutines.CalculateHighMinusLow(values, lowValues);
             if (result != null)
             {
                 // The left-out count is measured against the length of highValues taken on entry,
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 indicator.SignalDataChange(this);
             }
-            NotifyDataUpdated();
+            PerformReset();
         }
 
         ///<inheritdoc/>

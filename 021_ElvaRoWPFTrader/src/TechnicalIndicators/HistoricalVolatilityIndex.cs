@@ -139,34 +139,34 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 switch (_ohlcField)
                 {
                     case OhlcField.Open:
-                        values = ohlcData.GetOpenValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.High:
-                        values = ohlcData.GetHighValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.Low:
-                        values = ohlcData.GetLowValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.Close:
-                        values = ohlcData.GetCloseValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.Volume:
-                        values = ohlcData.GetVolumeValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                         break;
 
                     case OhlcField.OpenInterest:
-                        values = ohlcData.GetOpenInterestValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
                         break;
                 }
             }
 
             // All four calculation settings are read at the moment of calculation. Changing any of
             // them only has an effect through the Data update that their change callbacks request.
-            double[] result = values.CalculateHistoricalVolatilityIndex(PeriodCount, PeriodsPerYear, StandardDeviations, UseMovingAverage);
+            double[] result = TechnicalAnalysisRoutines.CalculateHistoricalVolatilityIndex(values, PeriodCount, PeriodsPerYear, StandardDeviations, UseMovingAverage);
             if (result != null)
             {
                 // The count is taken against the length of the values argument before any source
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 indicator.SignalDataChange(this);
             }
-            NotifyDataUpdated();
+            PerformReset();
         }
 
         ///<inheritdoc/>

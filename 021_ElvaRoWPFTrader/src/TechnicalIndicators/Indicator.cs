@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal virtual void CompleteWithChart(TradingChart chart)
         {
             OwnerChart = chart;
-            OwnerView = chart.OwnerView;
+            OwnerView = chart.ViewXY1;
         }
 
         /// <summary>

@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void InitSeries()
 		{
-			_dataLine = new PointLineSeries(OwnerView, _refAxisX, _refAxisY) {Tag = this};
+			_dataLine = new PointLineSeries(OwnerView, _refAxisX, yAxisSeg) {Tag = this};
 			_dataLine.Title.Text = Title;
 			_dataLine.Highlight = Highlight.None;
 			_dataLine.IncludeInAutoFit = false;
@@ -295,15 +295,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		
 			// The Y axis takes its colouring from this series' palette, so the axis matches the
 			// zones.
-			_refAxisY.PaletteSeries = _dataLine;
-			_refAxisY.UsePalette = true;
+			yAxisSeg.PaletteSeries = _dataLine;
+			yAxisSeg.UsePalette = true;
 
 			// These invisible constant lines at 0 and 100 take part in auto-fit, so the segment
 			// always spans the full 0..100 scale even though the data line is excluded from it.
-			_thresholdLineUpper = new ConstantLine(OwnerView, _refAxisX, _refAxisY) { Tag = this, Value = 100};
+			_thresholdLineUpper = new ConstantLine(OwnerView, _refAxisX, yAxisSeg) { Tag = this, Value = 100};
 			OwnerView.ConstantLines.Add(_thresholdLineUpper);
 
-			_thresholdLineLower = new ConstantLine(OwnerView, _refAxisX, _refAxisY) { Tag = this, Value = 0 };
+			_thresholdLineLower = new ConstantLine(OwnerView, _refAxisX, yAxisSeg) { Tag = this, Value = 0 };
 			OwnerView.ConstantLines.Add(_thresholdLineLower);
 
 			// Only lines tagged with this indicator are styled, leaving other indicators' constant
@@ -322,20 +322,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// The palette is applied before the series is added to the chart and again after the
 			// style update below, so the styling call cannot leave stale palette colours.
 			UpdatePaletteSettings();
-			_refAxisY.CustomTicksEnabled = true;
-			_refAxisY.SetRange(0, 100);
-			_refAxisY.Title.Text = Title;
+			yAxisSeg.CustomTicksEnabled = true;
+			yAxisSeg.SetRange(0, 100);
+			yAxisSeg.Title.Text = Title;
 
 			OwnerView.PointLineSeries.Add(_dataLine);
 			ChartRoutines.UpdateLineAndPointStyle(_dataLine, LineWidth, Color);
 			UpdatePaletteSettings();
 
-			_valueLabel = new ValueLabelLine(OwnerChart, _refAxisX, _refAxisY);
+			_valueLabel = new ValueLabelLine(OwnerChart, _refAxisX, yAxisSeg);
 			_valueLabel.SetValueLabelStyle(Color);
 			_valueLabel.SetHidden(LimitYToStackSegment);
 
 			OwnerChart.volumeGridLines.Add(_valueLabel);
-			_initializedGfx = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart tradingChart)
@@ -486,12 +486,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// The ticks are rebuilt from scratch so that stale threshold ticks do not linger.
 			// There are four: the fixed 0 and 100, plus the two thresholds drawn in their zone
 			// colours.
-			ChartRoutines.DisposeAllAndClear(_refAxisY.CustomTicks);
-			_refAxisY.CustomTicks.Add(new CustomAxisTick(_refAxisY, 0, "0", 0x8, true, _refAxisY.MajorDivTickStyle.Color, CustomTickStyle.Tick));
-			_refAxisY.CustomTicks.Add(new CustomAxisTick(_refAxisY, LowThreshold, LowThreshold.ToString("0"), 0x8, true, LowColor, CustomTickStyle.Tick));
-			_refAxisY.CustomTicks.Add(new CustomAxisTick(_refAxisY, HighThreshold, HighThreshold.ToString("0"), 0x8, true, HighColor, CustomTickStyle.Tick));
-			_refAxisY.CustomTicks.Add(new CustomAxisTick(_refAxisY, 100, "100", 0x8, true, _refAxisY.MajorDivTickStyle.Color, CustomTickStyle.Tick));
-			_refAxisY.InvalidateCustomTicks();
+			ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
+			yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "0", 0x8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.Tick));
+			yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, LowThreshold, LowThreshold.ToString("0"), 0x8, true, LowColor, CustomTickStyle.Tick));
+			yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, HighThreshold, HighThreshold.ToString("0"), 0x8, true, HighColor, CustomTickStyle.Tick));
+			yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100, "100", 0x8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.Tick));
+			yAxisSeg.InvalidateCustomTicks();
 		}
 
 		internal void UpdateIndicator(double[] xValues, double[] yValues)
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		
 			// The axis is pinned to 0..100 after every data update, so it keeps the fixed scale
 			// whatever the data did.
-			_refAxisY.SetRange(0, 100);
+			yAxisSeg.SetRange(0, 100);
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType type)

@@ -133,14 +133,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Initializes indicator.
         /// </summary>
-        /// <param name="aChart">TradingChart.</param>
+        /// <param name="aChart">OwnerChart.</param>
         internal override void CompleteWithChart(TradingChart aChart)
         {
             base.CompleteWithChart(aChart);
 
             // The indicator shares the chart's X axis, so its points line up with the price bars.
             // The Y axis comes from the base segment.
-            AxisX = OwnerChart.xAxisMain;
+            OwnerChart.xAxisMain = OwnerChart.xAxisMain;
 
             // Create series
             CreateSeries();
@@ -151,20 +151,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         void CreateSeries()
         {
-            line = new PointLineSeries(OwnerChart.ViewXY1, AxisX, AxisY);
+            line = new PointLineSeries(OwnerChart.ViewXY1, OwnerChart.xAxisMain, yAxisSeg);
             line.Tag = this;
             line.Title.Text = Title;
             line.AllowUserInteraction = false;
             OwnerChart.ViewXY1.PointLineSeries.Add(line);
 
             // Create series
-            signalLine = new PointLineSeries(OwnerChart.ViewXY1, AxisX, AxisY);
+            signalLine = new PointLineSeries(OwnerChart.ViewXY1, OwnerChart.xAxisMain, yAxisSeg);
             signalLine.Tag = this;
             signalLine.Title.Text = SignalTitle;
             signalLine.AllowUserInteraction = false;
             OwnerChart.ViewXY1.PointLineSeries.Add(signalLine);
 
-            histogramLine = new LineCollection(OwnerChart.ViewXY1, AxisX, AxisY);
+            histogramLine = new LineCollection(OwnerChart.ViewXY1, OwnerChart.xAxisMain, yAxisSeg);
             histogramLine.Tag = this;
             histogramLine.Title.Text = Title;
             histogramLine.AllowUserInteraction = false;
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             histogramLine.LineStyle.Color = HistogramColor;
             OwnerChart.ViewXY1.LineCollections.Add(histogramLine);
 
-            histogramSeries = new BarSeries(OwnerChart.ViewXY1, AxisX, AxisY);
+            histogramSeries = new BarSeries(OwnerChart.ViewXY1, OwnerChart.xAxisMain, yAxisSeg);
             // The bar series fill is a single solid colour. AssignAppearance later replaces this
             // colour and the title when the indicator is used as a stack container.
             histogramSeries.Fill.Style = RectFillStyle.ColorOnly;
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.ViewXY1.BarSeries.Add(histogramSeries);
 
             // 'Zero' line.
-            zeroLine = new ConstantLine(OwnerChart.ViewXY1, AxisX, AxisY);
+            zeroLine = new ConstantLine(OwnerChart.ViewXY1, OwnerChart.xAxisMain, yAxisSeg);
             zeroLine.LineStyle.Width = 2;
             zeroLine.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             zeroLine.AllowUserInteraction = false;
@@ -193,9 +193,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             zeroLine.Title.Text = "Zero";
             OwnerChart.ViewXY1.ConstantLines.Add(zeroLine);
 
-            AxisY.Title.Text = Title;
-            AxisY.AutoFormatLabels = false;
-            AxisY.RangeChanged += new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.AutoFormatLabels = false;
+            yAxisSeg.RangeChanged += new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
 
             // Set data presentation mode for series.
             ChartRoutines.UpdateLineAndPointStyle(line, LineWidth, KVOLineColor);
@@ -204,19 +204,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // line are always clipped together.
             line.LimitYToStackSegment = histogramLine.LimitYToStackSegment = zeroLine.LimitYToStackSegment = signalLine.LimitYToStackSegment = LimitYToStackSegment;
 
-            FKVOHitStat = new ValueLabelLine(OwnerChart, AxisX, AxisY);
+            FKVOHitStat = new ValueLabelLine(OwnerChart, OwnerChart.xAxisMain, yAxisSeg);
             FKVOHitStat.SetValueLabelStyle(KVOLineColor);
             // The hit stats get the same clipping as the lines, so the cursor value label stays
             // within the same area as the line it belongs to.
             FKVOHitStat.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(FKVOHitStat);
-            FSignalHitStat = new ValueLabelLine(OwnerChart, AxisX, AxisY);
+            FSignalHitStat = new ValueLabelLine(OwnerChart, OwnerChart.xAxisMain, yAxisSeg);
             FSignalHitStat.SetValueLabelStyle(SignalLineColor);
             FSignalHitStat.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(FSignalHitStat);
 
             // This flag is set only after every series and hit stat exists.
-            isInitialized = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The handler is detached before the series are removed, so a range change during
             // teardown does not reformat the labels of an axis that is being emptied.
-            AxisY.RangeChanged -= new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
+            yAxisSeg.RangeChanged -= new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
 
             // Remove series
             if (line != null)
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             bool shift;
             // Needs to be done if values change drastically
 
-            AxisY.Fit(0, out shift, false, false);
+            yAxisSeg.Fit(0, out shift, false, false);
         }
 
 
@@ -490,8 +490,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // from the first to the last bar divided by the number of gaps. For example, bars
             // spanning 400 px over 101 bars give 400 / 100 = 4 px.
             float lineWidth = (float)(
-                AxisX.ValueToCoord(FHistogramBarStat.LastX, true) - 
-                AxisX.ValueToCoord(FHistogramBarStat.FirstX, true)) /
+                OwnerChart.xAxisMain.ValueToCoord(FHistogramBarStat.LastX, true) - 
+                OwnerChart.xAxisMain.ValueToCoord(FHistogramBarStat.FirstX, true)) /
                 (FHistogramBarStat.Count - 1);
 
             // The bar width is kept within 1..10 px, so wide zoom levels never merge bars into
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // Dispatcher.Invoke runs the change synchronously on the chart's thread, so the
                 // property can be set from another thread while the chart items are still touched
                 // only on the thread that owns them.
-                indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                 {
                     indicator.signalLine.Title.Text = (string)e.NewValue;
                     indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 KlingerVolumeOscillator indicator = (KlingerVolumeOscillator)o;
                 if (indicator.line == null || indicator.signalLine == null || indicator.zeroLine == null || indicator.histogramLine == null) return;
 
-                indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                 {
                     indicator.histogramLine.Title.Text = (string)e.NewValue;
                     indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     KlingerVolumeOscillator indicator = (KlingerVolumeOscillator)o;
                     if (indicator.line == null || indicator.signalLine == null || indicator.zeroLine == null || indicator.histogramLine == null) return;
 
-                    indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                    indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         // A change of width is applied to both lines with their current colours,
                         // so the two lines always share one width.
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     KlingerVolumeOscillator indicator = (KlingerVolumeOscillator)o;
                     if (indicator.line == null || indicator.signalLine == null || indicator.zeroLine == null || indicator.histogramLine == null) return;
 
-                    indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                    indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(indicator.line, indicator.LineWidth, (System.Windows.Media.Color)e.NewValue);
                         indicator.FKVOHitStat.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     KlingerVolumeOscillator indicator = (KlingerVolumeOscillator)o;
                     if (indicator.line == null || indicator.signalLine == null || indicator.zeroLine == null || indicator.histogramLine == null) return;
 
-                    indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                    indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(indicator.signalLine, indicator.LineWidth, (System.Windows.Media.Color)e.NewValue);
                         indicator.FSignalHitStat.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     KlingerVolumeOscillator indicator = (KlingerVolumeOscillator)o;
                     if (indicator.line == null || indicator.signalLine == null || indicator.zeroLine == null || indicator.histogramLine == null) return;
 
-                    indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                    indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         // Only the histogram segments are recoloured here. The bar series fill
                         // keeps the colour set at creation or by AssignAppearance.
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     KlingerVolumeOscillator indicator = (KlingerVolumeOscillator)o;
                     if (indicator.line == null || indicator.signalLine == null || indicator.zeroLine == null || indicator.histogramLine == null) return;
-                    indicator.FChart.Dispatcher.Invoke(new Action(delegate()
+                    indicator.OwnerChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         // The new clipping mode is applied to every drawn item and to both hit
                         // stats together, the same as in CreateSeries.

@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(indicatorLabelInternal);
 
             // Update.
-            isCreated = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Trigger custom logic.
-            FinalizeUpdateData();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

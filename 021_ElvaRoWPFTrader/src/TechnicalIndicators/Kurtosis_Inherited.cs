@@ -74,11 +74,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Appearance changes are queued as work instead of being applied right away. The new
             // colour comes from args, because the property may change again before the work runs.
-            target.EnqueueWork(() =>
+            target.Begin_InternalChange(() =>
             {
                 // Update.
                 ChartRoutines.UpdateLineAndPointStyle(target.kurtosisSeries, target.LineWidth, (Color)args.NewValue);
-                target.indicatorLabelInternal.SetLabelColor((Color)args.NewValue);
+                target.indicatorLabelInternal.SetValueLabelStyle((Color)args.NewValue);
 
                 // Update line.
                 target.Update(IndicatorUpdateFlags.Appearance);
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            target.EnqueueWork(() =>
+            target.Begin_InternalChange(() =>
             {
                 // Update.
                 ChartRoutines.UpdateLineAndPointStyle(target.kurtosisSeries, (double)args.NewValue, target.LineColor);
@@ -153,11 +153,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Series and label clipping are changed together so the value label stays clipped the
             // same way as the line.
-            target.EnqueueWork(() =>
+            target.Begin_InternalChange(() =>
             {
                 // Update.
                 target.kurtosisSeries.LimitYToStackSegment = (bool)args.NewValue;
-                target.indicatorLabelInternal.SetLimitYToStackSegment((bool)args.NewValue);
+                target.indicatorLabelInternal.SetHidden((bool)args.NewValue);
 
                 // Update line.
                 target.Update(IndicatorUpdateFlags.Appearance);

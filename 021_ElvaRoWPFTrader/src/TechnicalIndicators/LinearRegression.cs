@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(indicatorLabelInternal);
 
             // Update.
-            isCreated = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Trigger custom logic.
-            FinalizeUpdateData();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

@@ -66,15 +66,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             yAxisSeg.SetRange(0.0, 100.0);
             yAxisSeg.Title.Text = "Linear regression";
 
-            YAnnotation_regIntercept = new ValueLabelLine(stack, axisX, yAxisSeg);   //Y annotation
+            YAnnotation_regIntercept = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);   //Y annotation
             YAnnotation_regIntercept.SetValueLabelStyle(LineColorIntercept);
             YAnnotation_regIntercept.SetHidden(LimitYToStackSegment);
-            stack.Annotations.Add(YAnnotation_regIntercept);
+            OwnerView.Annotations.Add(YAnnotation_regIntercept);
 
-            YAnnotation_regForecast = new ValueLabelLine(stack, axisX, yAxisSeg);   //Y annotation - forecast
+            YAnnotation_regForecast = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);   //Y annotation - forecast
             YAnnotation_regForecast.SetValueLabelStyle(LineColorForecast);
             YAnnotation_regForecast.SetHidden(LimitYToStackSegment);
-            stack.Annotations.Add(YAnnotation_regForecast);
+            OwnerView.Annotations.Add(YAnnotation_regForecast);
 
             // Adding the annotations changes the stack's width, so a resize is requested.
             bResizingIndicatorNeeded = true;
@@ -193,12 +193,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             //Redraw Indicators
-            foreach (Indicator i in stack.Indicators)
+            foreach (Indicator i in OwnerChart.Indicators)
                 i.SignalDataChange(this);
 
             // The markers are positioned only after the other indicators in the stack have been
             // redrawn against the new points.
-            positionYAnnotation();
+            PerformReset();
         }
 
 

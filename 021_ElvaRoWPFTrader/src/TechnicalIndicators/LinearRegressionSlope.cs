@@ -58,10 +58,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             yAxisSeg.Title.Text = Title;
 
                                 
-            YAnnotation = new ValueLabelLine(stack, axisX, yAxisSeg);   //Y annotation
+            YAnnotation = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);   //Y annotation
             YAnnotation.SetValueLabelStyle(LineColor);            
             YAnnotation.SetHidden(LimitYToStackSegment);
-            stack.Annotations.Add(YAnnotation);
+            OwnerView.Annotations.Add(YAnnotation);
             
 
             //Need to update Stack's size because the Annotation changes it's width            
@@ -161,11 +161,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             //Redraw Indicators
-            foreach (Indicator i in stack.Indicators)
+            foreach (Indicator i in OwnerChart.Indicators)
                 i.SignalDataChange(this);
 
             // The marker is placed only after the other indicators in the stack have been redrawn.
-            positionYAnnotation();
+            PerformReset();
         }
 
 

@@ -54,11 +54,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The change is queued, with the colour taken from args when it was set. The series
             // and label are updated together so they match.
-            target.EnqueueWork(() =>
+            target.Begin_InternalChange(() =>
             {
                 // Update.
                 ChartRoutines.UpdateLineAndPointStyle(target.linearRegressionSeries, target.LineWidth, (Color)args.NewValue);
-                target.indicatorLabelInternal.SetLabelColor((Color)args.NewValue);
+                target.indicatorLabelInternal.SetValueLabelStyle((Color)args.NewValue);
 
                 // Update line.
                 target.Update(IndicatorUpdateFlags.Appearance);
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            target.EnqueueWork(() =>
+            target.Begin_InternalChange(() =>
             {
                 // Update.
                 ChartRoutines.UpdateLineAndPointStyle(target.linearRegressionSeries, (double)args.NewValue, target.LineColor);
@@ -110,11 +110,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // The line and its value label are clipped by the same flag.
-            target.EnqueueWork(() =>
+            target.Begin_InternalChange(() =>
             {
                 // Update.
                 target.linearRegressionSeries.LimitYToStackSegment = (bool)args.NewValue;
-                target.indicatorLabelInternal.SetLimitYToStackSegment((bool)args.NewValue);
+                target.indicatorLabelInternal.SetHidden((bool)args.NewValue);
 
                 // Update line.
                 target.Update(IndicatorUpdateFlags.Appearance);

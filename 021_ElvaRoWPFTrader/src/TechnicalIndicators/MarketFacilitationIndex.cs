@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(_valueLabel);
 
-            _isInitialized = true;
+            IsInitialized = true;
         }
 
         #endregion

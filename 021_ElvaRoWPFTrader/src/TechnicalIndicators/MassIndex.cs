@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(_valueLabel);
 
-            _isInitialized = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart chart)
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
 
-            UpdateChart();
+            PerformReset();
         }
         #endregion
 

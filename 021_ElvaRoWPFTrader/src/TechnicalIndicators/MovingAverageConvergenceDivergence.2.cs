@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The new value is read from args because the property may not yet be visible through
             // the getter inside this callback chain; each series keeps its own colour.
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(movingAverageConvergenceDivergence.macdLine, (double)args.NewValue,
                                     movingAverageConvergenceDivergence.MacdLineColor);
@@ -148,14 +148,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 // The label colour follows the line colour so the value label matches the line it
                 // marks.
                 ChartRoutines.UpdateLineAndPointStyle(movingAverageConvergenceDivergence.macdLine,
                 movingAverageConvergenceDivergence.LineWidth, (Color)args.NewValue);
 
-                movingAverageConvergenceDivergence.macdLabel.SetLineColor((Color)args.NewValue);
+                movingAverageConvergenceDivergence.macdLabel.SetValueLabelStyle((Color)args.NewValue);
 
                 movingAverageConvergenceDivergence.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -171,14 +171,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 // The label colour follows the line colour so the value label matches the line it
                 // marks.
                 ChartRoutines.UpdateLineAndPointStyle(movingAverageConvergenceDivergence.signalLine,
                     movingAverageConvergenceDivergence.LineWidth, (Color)args.NewValue);
 
-                movingAverageConvergenceDivergence.signalLabel.SetLineColor((Color)args.NewValue);
+                movingAverageConvergenceDivergence.signalLabel.SetValueLabelStyle((Color)args.NewValue);
 
                 movingAverageConvergenceDivergence.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 // BaseLineColor is applied only to the zero line.
                 movingAverageConvergenceDivergence.zeroLine.LineStyle.Color = (Color)args.NewValue;
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 movingAverageConvergenceDivergence.histogramPositiveStrong.LineStyle.Color = (Color)args.NewValue;
 
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 movingAverageConvergenceDivergence.histogramPositiveWeak.LineStyle.Color = (Color)args.NewValue;
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 movingAverageConvergenceDivergence.histogramNegativeStrong.LineStyle.Color = (Color)args.NewValue;
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong == null)
                 return;
 
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 movingAverageConvergenceDivergence.histogramNegativeWeak.LineStyle.Color = (Color)args.NewValue;
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Clipping must be set on every series and both labels together, or parts of the
             // indicator would draw outside the segment while others are cut off.
-            movingAverageConvergenceDivergence.InvokeChange(() =>
+            movingAverageConvergenceDivergence.Begin_InternalChange(() =>
             {
                 movingAverageConvergenceDivergence.macdLine.LimitYToStackSegment = 
                     movingAverageConvergenceDivergence.signalLine.LimitYToStackSegment =
@@ -299,8 +299,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 movingAverageConvergenceDivergence.histogramNegativeStrong.LimitYToStackSegment =
                     movingAverageConvergenceDivergence.histogramNegativeWeak.LimitYToStackSegment = (bool)args.NewValue;
 
-                movingAverageConvergenceDivergence.macdLabel.SetLimitYToStackSegment((bool)args.NewValue);
-                movingAverageConvergenceDivergence.signalLabel.SetLimitYToStackSegment((bool)args.NewValue);
+                movingAverageConvergenceDivergence.macdLabel.SetHidden((bool)args.NewValue);
+                movingAverageConvergenceDivergence.signalLabel.SetHidden((bool)args.NewValue);
 
                 movingAverageConvergenceDivergence.Update(IndicatorUpdateFlags.Appearance);
             });

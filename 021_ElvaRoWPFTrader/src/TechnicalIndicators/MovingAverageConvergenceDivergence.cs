@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             base.CompleteWithChart(tradingChart);
 
-            xAxis = this.tradingChart.xAxis;
+            xAxis = this.OwnerChart.xAxisMain;
 
             InitStaticVisuals();
         }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(signalLabel);
 
             // Marks that this indicator supplies its own Y value labels.
-            hasYLabels = true;
+            IsInitialized = true;
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // reads. InitDrawables in turn needs axisX to be set.
             base.CompleteWithChart(chart);
 
-            axisX = OwnerChart.TradingAxis;
+            axisX = OwnerChart.xAxisMain;
 
             InitDrawables();
         }
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // From here on the series fields are non-null, so the property callbacks stop
             // returning early.
-            hasBeenRendered = true;
+            IsInitialized = true;
         }
 
         /// <summary>

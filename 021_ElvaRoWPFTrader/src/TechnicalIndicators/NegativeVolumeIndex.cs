@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		public NegativeVolumeIndex() : base(null, null)
 		{
-			Title = StringTable.Get(36857);
+			Title = lhjoe.olsmo(36857);
 			LineColor = Definitions.AppearanceSettings.LowerLine;
 		}
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			valueLabel.SetHidden(LimitYToStackSegment);
 			OwnerChart.volumeGridLines.Add(valueLabel);
 
-			isCreated = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart tradingChart)
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				item.SignalDataChange(this);
 			}
-			NotifyValuesUpdated();
+			PerformReset();
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
@@ -257,13 +257,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			});
 		}
 
-		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(StringTable.Get(45067), typeof(Color), typeof(NegativeVolumeIndex),
+		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(lhjoe.olsmo(45067), typeof(Color), typeof(NegativeVolumeIndex),
 			new PropertyMetadata(Definitions.AppearanceSettings.LowerLine, OnLineColorChanged));
 
-		public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(StringTable.Get(45105), typeof(double), typeof(NegativeVolumeIndex),
+		public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(lhjoe.olsmo(45105), typeof(double), typeof(NegativeVolumeIndex),
 			new PropertyMetadata(2d, OnLineWidthChanged));
 
-		public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(StringTable.Get(45131), typeof(bool), typeof(NegativeVolumeIndex),
+		public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(lhjoe.olsmo(45131), typeof(bool), typeof(NegativeVolumeIndex),
 			new PropertyMetadata(true, OnLimitYToStackSegmentChanged));
 	}
 }

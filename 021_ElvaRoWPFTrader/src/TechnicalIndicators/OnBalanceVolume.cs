@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         
         public OnBalanceVolume() : base(null, null)
 		{
-			Title = StringTable.Get(45142);
+			Title = lhjoe.olsmo(45142);
 			LineColor = Definitions.AppearanceSettings.IndicatorCyan;
 		}
 
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			valueLabel.SetHidden(LimitYToStackSegment);
 			OwnerChart.volumeGridLines.Add(valueLabel);
 
-			isCreated = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart tradingChart)
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				item.SignalDataChange(this);
 			}
-			NotifyValuesUpdated();
+			PerformReset();
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
@@ -275,13 +275,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			});
 		}
 
-		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(StringTable.Get(45152), typeof(Color), typeof(OnBalanceVolume),
+		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(lhjoe.olsmo(45152), typeof(Color), typeof(OnBalanceVolume),
 			new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, OnLineColorChanged));
 
-		public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(StringTable.Get(45196), typeof(double), typeof(OnBalanceVolume),
+		public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(lhjoe.olsmo(45196), typeof(double), typeof(OnBalanceVolume),
 			new PropertyMetadata(2d, OnLineWidthChanged));
 
-		public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(StringTable.Get(45190), typeof(bool), typeof(OnBalanceVolume),
+		public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(lhjoe.olsmo(45190), typeof(bool), typeof(OnBalanceVolume),
 			new PropertyMetadata(true, OnLimitYToStackSegmentChanged));
 	}
 }

@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Must be set last, so the indicator counts as created only once the series and label
             // are in place.
-            isCreated = true;
+            IsInitialized = true;
         }
 
 

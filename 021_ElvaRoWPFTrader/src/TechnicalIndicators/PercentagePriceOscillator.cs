@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Setting this flag last means it is raised only after every series and marker has
             // been added.
-            graphicObjectsCreated = true;
+            IsInitialized = true;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(_indicatorSegment);
             // Marks the indicator as placed on the chart only once the series and segment both
             // exist.
-            _drawn = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart concreteTrader)
@@ -123,11 +123,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
             {
-                if (_valueField.HasValue)
+                if (_ohlcField.HasValue)
                 {
                     var ohlcData = OwnerChart.GetCurrentData();
                     // An OhlcField not listed here leaves the passed data in use.
-                    switch (_valueField.Value)
+                    switch (_ohlcField.Value)
                     {
                         case OhlcField.Open:
                             concreteData = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 item.SignalDataChange(this);
             }
-            RefreshIndicatorDataRange();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType type)

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _indicatorSegment.SetValueLabelStyle(LineColor);
             _indicatorSegment.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(_indicatorSegment);
-            _drawn = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart concreteTrader)
@@ -121,11 +121,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
             {
-                if (_valueField.HasValue)
+                if (_ohlcField.HasValue)
                 {
                     var ohlcData = OwnerChart.GetCurrentData();
                     // An OhlcField not listed here leaves the passed price data in use.
-                    switch (_valueField.Value)
+                    switch (_ohlcField.Value)
                     {
                         case OhlcField.Open:
                             concreteData = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 item.SignalDataChange(this);
             }
-            RefreshIndicatorDataRange();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType type)

@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // indicator value markers.
             OwnerChart.volumeGridLines.Add(m_mrkValue);
 
-            m_blnIsInitializing = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart ctrChart)
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indInd_.SignalDataChange(this);
             }
 
-            FireChanging();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType ltLabelType)

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             m_mrkValue.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(m_mrkValue);
 
-            m_blnIsInitializing = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart ctrChart)
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indInd_.SignalDataChange(this);
             }
 
-            FireChanging();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType ltLabelType)

@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
 
-            olsnx();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

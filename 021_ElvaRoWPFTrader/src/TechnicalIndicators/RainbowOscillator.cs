@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Set only after every series and slot exists; the property handlers use those objects
             // once they are created.
-            _isInitialized = true;
+            IsInitialized = true;
         }
         #endregion
 
@@ -235,14 +235,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // never reads past the basis indicator's array set. The corrected index is written
                 // back, so later calls use it too.
                 if (
-                (_calcBasisIndicatorLine < 0)
+                (_seriesIndex < 0)
                 ||
-                (_calcBasisIndicatorLine + 1 > myCalcBasisIndicatorValues.Length)
+                (_seriesIndex + 1 > myCalcBasisIndicatorValues.Length)
                 )
                 {
-                    _calcBasisIndicatorLine = 0;
+                    _seriesIndex = 0;
                 }
-                closeCalcBasisData = myCalcBasisIndicatorValues[_calcBasisIndicatorLine];
+                closeCalcBasisData = myCalcBasisIndicatorValues[_seriesIndex];
                 // Offsets chain: when this indicator is computed from another indicator, that
                 // indicator's own extra offset is inherited. This keeps the x positions aligned
                 // with the original source.
@@ -250,11 +250,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
             {
-                if (_calcBasisOhlc != null)
+                if (_ohlcField != null)
                 {
                     OhlcData[] myOhlcData = OwnerChart.GetCurrentData();
 
-                    switch (_calcBasisOhlc)
+                    switch (_ohlcField)
                     {
                         case OhlcField.Open:
                             closeCalcBasisData = OhlcDataRoutines.GetOpenValuesFromOhlcData(myOhlcData);
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _indicatorPosSeries.Lines = buyLines.ToArray();
                 _indicatorNegSeries.Lines = sellLines.ToArray();
 
-                Charting.HighLowSeriesPoint[] myHiLoPoints = new Charting.HighLowSeriesPoint[myPoints];
+                Charting.SeriesXY.HighLowSeriesPoint[] myHiLoPoints = new Charting.SeriesXY.HighLowSeriesPoint[myPoints];
 
                 // Update "prices"
                 for (int i = 0; i < myPoints; i++)

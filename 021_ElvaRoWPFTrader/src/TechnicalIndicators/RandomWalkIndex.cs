@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			OwnerChart.volumeGridLines.Add(rwiLowLabel);
 
 			// This marks the indicator as ready only after both series and both labels exist.
-			updateComplete = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart tradingChart)
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				indicator.SignalDataChange(this);
 			}
-			OnIndicatorUpdated();
+			PerformReset();
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType type)

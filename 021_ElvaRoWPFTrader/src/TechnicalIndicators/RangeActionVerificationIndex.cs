@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series is bound to this indicator's own stack segment, so it draws in its
             // segment and not on the price area.
-            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(OwnerView, axisX, exStackSegment);
+            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(OwnerView, axisX, yAxisSeg);
             line.LineStyle.Width = LineWidth;
             line.Title.Text = Title;
             // Tag points back to this indicator so code holding only the series can find its
@@ -218,17 +218,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Initial range of the segment; 0 to 100 only holds until the Y axis adjusts to the
             // data.
-            exStackSegment.SetRange(0.0, 100.0);
-            exStackSegment.Title.Text = Title;
+            yAxisSeg.SetRange(0.0, 100.0);
+            yAxisSeg.Title.Text = Title;
 
-            valueLabelRA = new ValueLabelLine(OwnerChart, axisX, exStackSegment);
+            valueLabelRA = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
             valueLabelRA.SetValueLabelStyle(LineColor);
             valueLabelRA.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(valueLabelRA);
 
             // Set last, after the series and the value label exist, so attached-state code never
             // sees missing objects.
-            isChartAttached = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart ownerChart)
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
 
-            Redraw();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType flags)

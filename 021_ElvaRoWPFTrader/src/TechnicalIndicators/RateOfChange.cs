@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void CreateChartObjects()
         {
-            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(OwnerView, axisX, exStackSegment);
+            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(OwnerView, axisX, yAxisSeg);
             line.LineStyle.Width = LineWidth;
             line.Title.Text = Title;
             line.Tag = this;
@@ -151,16 +151,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(line, LineWidth, LineColor);
 
             // Initial segment range that holds until the axis adjusts to the data.
-            exStackSegment.SetRange(0.0, 100.0);
-            exStackSegment.Title.Text = Title;
+            yAxisSeg.SetRange(0.0, 100.0);
+            yAxisSeg.Title.Text = Title;
 
-            valueLabelROC = new ValueLabelLine(OwnerChart, axisX, exStackSegment);
+            valueLabelROC = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
             valueLabelROC.SetValueLabelStyle(LineColor);
             valueLabelROC.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(valueLabelROC);
 
             // Set only after the series and the label exist.
-            isChartAttached = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart ownerChart)
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
             }
 
-            Redraw();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType flags)

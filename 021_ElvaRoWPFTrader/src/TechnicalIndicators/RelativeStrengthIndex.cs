@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         public RelativeStrengthIndex() : base(null, null)
         {
-            Title = StringTable.Get(41915);
+            Title = lhjoe.olsmo(41915);
             Color = Definitions.AppearanceSettings.IndicatorPale;
             HighColor = Definitions.AppearanceSettings.RsiHighColor;
             LowColor = Definitions.AppearanceSettings.RsiLowColor;
@@ -260,11 +260,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         void CreateSeries()
         {
-            if (YAxis == null) return;
+            if (yAxisSeg == null) return;
 
             // _xAxis must be set before this runs, since OnAttached assigns it just before calling
             // CreateSeries.
-            _lineSeries = new PointLineSeries(OwnerView, _xAxis, YAxis);
+            _lineSeries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
             _lineSeries.Tag = this;
             _lineSeries.Title.Text = Title;
             _lineSeries.Highlight = Highlight.None;
@@ -277,17 +277,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _lineSeries.DataBreaking.Enabled = true;
 
             // The Y axis is coloured from this series' value-range palette.
-            YAxis.PaletteSeries = _lineSeries;
-            YAxis.UsePalette = true;
+            yAxisSeg.PaletteSeries = _lineSeries;
+            yAxisSeg.UsePalette = true;
 
             // Lines at 100 and 0 are included in auto-fit but drawn transparent, so they only keep
             // the full 0–100 band in the fitted range.
-            _topLine = new ConstantLine(OwnerView, _xAxis, YAxis);
+            _topLine = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
             _topLine.Tag = this;
             _topLine.Value = 100;
             OwnerView.ConstantLines.Add(_topLine);
 
-            _bottomLine = new ConstantLine(OwnerView, _xAxis, YAxis);
+            _bottomLine = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
             _bottomLine.Tag = this;
             _bottomLine.Value = 0;
             OwnerView.ConstantLines.Add(_bottomLine);
@@ -310,9 +310,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // This must run after the palette exists, because UpdateThresholds indexes its steps.
             UpdateThresholds();
 
-            YAxis.CustomTicksEnabled = true;
-            YAxis.SetRange(0, 100.0);
-            YAxis.Title.Text = Title;
+            yAxisSeg.CustomTicksEnabled = true;
+            yAxisSeg.SetRange(0, 100.0);
+            yAxisSeg.Title.Text = Title;
 
             OwnerView.PointLineSeries.Add(_lineSeries);
 
@@ -320,13 +320,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             UpdateThresholds();
 
-            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, YAxis);
+            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
             _valueLabel.SetValueLabelStyle(Color);
             _valueLabel.SetHidden(LimitYToStackSegment);
 
             OwnerChart.volumeGridLines.Add(_valueLabel);
 
-            IsCreated = true;
+            IsInitialized = true;
         }
         #endregion
 
@@ -464,12 +464,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _lineSeries.ValueRangePalette.Steps[2].Color = HighColor;
             _lineSeries.ValueRangePalette.Steps[1].MaxValue = HighThreshold;
 
-            ChartRoutines.DisposeAllAndClear(YAxis.CustomTicks);
-            YAxis.CustomTicks.Add(new CustomAxisTick(YAxis, 0, StringTable.Get(41907), 8, true, YAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-            YAxis.CustomTicks.Add(new CustomAxisTick(YAxis, LowThreshold, LowThreshold.ToString(StringTable.Get(41907)), 8, true, LowColor, CustomTickStyle.TickAndGrid));
-            YAxis.CustomTicks.Add(new CustomAxisTick(YAxis, HighThreshold, HighThreshold.ToString(StringTable.Get(41907)), 8, true, HighColor, CustomTickStyle.TickAndGrid));
-            YAxis.CustomTicks.Add(new CustomAxisTick(YAxis, 100.0, StringTable.Get(41933), 8, true, YAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-            YAxis.InvalidateCustomTicks();
+            ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, lhjoe.olsmo(41907), 8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, LowThreshold, LowThreshold.ToString(lhjoe.olsmo(41907)), 8, true, LowColor, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, HighThreshold, HighThreshold.ToString(lhjoe.olsmo(41907)), 8, true, HighColor, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100.0, lhjoe.olsmo(41933), 8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+            yAxisSeg.InvalidateCustomTicks();
         }
 
         internal void SetData(double[] xAxisValues, double[] yAxisValues)
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.SignalDataChange(this);
 
             // The axis is pinned back to 0–100 after every data load.
-            YAxis.SetRange(0, 100.0);
+            yAxisSeg.SetRange(0, 100.0);
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			valueLabel.SetHidden(LimitYToStackSegment);
 			OwnerChart.volumeGridLines.Add(valueLabel);
 
-			_needsInitialization = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart ownerChart)
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				indicator.SignalDataChange(this);
 			}
-			RefreshSegment();
+			PerformReset();
 		}
 
 		internal override void SetValueLabelStyle(ValueLabelType valueType)

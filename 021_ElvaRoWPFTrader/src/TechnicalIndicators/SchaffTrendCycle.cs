@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// This flag is set before the label series is created; its meaning belongs to the base
 			// class.
-			_secondaryAxisSetup = true;
+			IsInitialized = true;
 
 			_labelLowerAreaSeries = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
 			_labelLowerAreaSeries.SetValueLabelStyle(LineColor);
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Update the current value label position
-            UpdateLabels();
+            PerformReset();
         }
 
         /// <summary>

@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             base.CompleteWithChart(tradingChart);
 
             // The line always uses the chart's first X axis.
-            _axisX = TradingChart.ViewXY.XAxes[0];
+            _axisX = OwnerChart.ViewXY1.XAxes[0];
 
             Init();
         }
@@ -177,28 +177,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // This builds the series on the indicator's own Y axis and adds it to the chart. It
             // then builds the segment value label handler and registers it with the stacked bar,
             // so that OnRemove can undo both.
-            _line = new PointLineSeries(TradingChart.ViewXY, _axisX, yAxisSeg);
+            _line = new PointLineSeries(OwnerChart.ViewXY1, _axisX, yAxisSeg);
             _line.Tag = this;
             _line.Title.Text = Title;
             _line.Highlight = Highlight.None;
             // User interaction and highlighting are turned off on the line.
             _line.AllowUserInteraction = false;
             _line.LimitYToStackSegment = LimitYToStackSegment;
-            TradingChart.ViewXY.PointLineSeries.Add(_line);
+            OwnerChart.ViewXY1.PointLineSeries.Add(_line);
 
             yAxisSeg.Title.Text = Title;
             ChartRoutines.UpdateLineAndPointStyle(_line, LineWidth, LineColor);
 
             // The label handler receives the same colour and clipping settings as the line. Their
             // property callbacks later keep the two in step.
-            _segmentValueLabelHandler = new ValueLabelLine(TradingChart, _axisX, yAxisSeg);
+            _segmentValueLabelHandler = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
             _segmentValueLabelHandler.SetValueLabelStyle(LineColor);
             _segmentValueLabelHandler.SetHidden(LimitYToStackSegment);
-            TradingChart.StackedHorizontalBar.ValueLabelHandlerOverrides.Add(_segmentValueLabelHandler);
+            OwnerChart.volumeGridLines.Add(_segmentValueLabelHandler);
 
-            // The value label update is suspended right after the series and label handler are
-            // created. The flag is defined in the base type.
-            _suspendValueLabelUpdate = true;
+            // Set right after the series and label handler are created. The flag is defined in
+            // the base type.
+            IsInitialized = true;
         }
 
         internal override void OnRemove()
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The series is taken out of the chart before Dispose, so the view no longer holds a
             // disposed series. The base is called last, after this indicator's own parts are
             // removed.
-            TradingChart.ViewXY.PointLineSeries.Remove(_line);
+            OwnerChart.ViewXY1.PointLineSeries.Remove(_line);
             _line.Dispose();
 
             _segmentValueLabelHandler.Close();
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else if (_ohlcField != null)
             {
-                var tempOhlcDataArray = TradingChart.GetCurrentData();
+                var tempOhlcDataArray = OwnerChart.GetCurrentData();
                 // Only the listed OHLC fields replace valueArray. Any other value leaves
                 // targetValues in use.
                 switch (_ohlcField)
@@ -319,12 +319,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Other indicators may use this one as their source. They are told only after the line
             // has been refilled, so GetIndicatorValues returns the new values.
-            foreach (var indicator in TradingChart.Indicators)
+            foreach (var indicator in OwnerChart.Indicators)
             {
                 indicator.SignalDataChange(this);
             }
             
-            UpdateSegmentIndicatorValues();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueType)

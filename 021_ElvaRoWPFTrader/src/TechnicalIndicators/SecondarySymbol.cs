@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         // In candle and bar modes the marker takes the positive colour when the
                         // parent's first data series uses that colour, and the negative colour
                         // otherwise.
-                        if (source.Parent.GetFirstDataSeriesColor() == source.PositiveColor)
+                        if (source.OwnerChart.GetFirstDataSeriesColor() == source.PositiveColor)
                         {
                             source._indicatorLineConverter.SetValueLabelStyle(source.PositiveColor);
                         }
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                         source._lineSeries.Visible = false;
                         source._pieceWiseAreaSeries.Visible = false;
-                        if (source.Parent.GetFirstDataSeriesColor() == source.PositiveColor)
+                        if (source.OwnerChart.GetFirstDataSeriesColor() == source.PositiveColor)
                         {
                             source._indicatorLineConverter.SetValueLabelStyle(source.PositiveColor);
                         }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(_indicatorLineConverter);
 
             // Set only after every series and the marker exist.
-            Attached = true;
+            IsInitialized = true;
         }
 
         void _lineSeries_MouseDown(object sender, MouseEventArgs e)

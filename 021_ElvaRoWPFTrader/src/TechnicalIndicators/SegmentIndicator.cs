@@ -93,8 +93,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			yAxisSeg.MajorDivTickStyle.LineLength = 8;
 			yAxisSeg.AllowUserInteraction = true;
 			yAxisSeg.MajorGrid.Pattern = LinePattern.Solid;
-			yAxisSeg.AxisColor = OwnerChart.ownerDict[(int)OwnerChart.ThemeId].AxisColor;
-			yAxisSeg.Title.Color = OwnerChart.ownerDict[(int)OwnerChart.ThemeId].AxisTitleColor;
+			yAxisSeg.AxisColor = OwnerChart.presets[(int)OwnerChart.color].AxisColor;
+			yAxisSeg.Title.Color = OwnerChart.presets[(int)OwnerChart.color].AxisTitleColor;
 			//close button
 			uiCloseButton = new AnnotationXY(OwnerView, OwnerView.XAxes[0], yAxisSeg);
 			uiCloseButton.KeepVisible = true;
@@ -113,11 +113,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			uiCloseButton.TextStyle.Font.Bold = true;
 			uiCloseButton.TextStyle.Font.Bold = true;
 			uiCloseButton.Fill.GradientFill = GradientFill.Solid;
-			uiCloseButton.Fill.Color = OwnerChart.ownerDict[(int)OwnerChart.ThemeId].UIButtonColor;
+			uiCloseButton.Fill.Color = OwnerChart.presets[(int)OwnerChart.color].UIButtonColor;
 			uiCloseButton.BorderLineStyle.Width = 1;
-			uiCloseButton.BorderLineStyle.Color = OwnerChart.ownerDict[(int)OwnerChart.ThemeId].GraphBorderColor;
+			uiCloseButton.BorderLineStyle.Color = OwnerChart.presets[(int)OwnerChart.color].GraphBorderColor;
 			uiCloseButton.Shadow.Visible = false;
-			uiCloseButton.TextStyle.Color = OwnerChart.ownerDict[(int)OwnerChart.ThemeId].UITextColor;
+			uiCloseButton.TextStyle.Color = OwnerChart.presets[(int)OwnerChart.color].UITextColor;
 			uiCloseButton.SizeScreenCoords = new SizeDoubleXY(20, 20);
 			uiCloseButton.Sizing = AnnotationXYSizing.ScreenCoordinates;
 
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				divLine = new ConstantLine(OwnerView, OwnerView.XAxes[0], yAxisSeg);
 				divLine.Title.Text = SegmentResources.DivSliderTitle;
 				divLine.LineStyle.Width = 5;
-				divLine.LineStyle.Color = OwnerChart.ownerDict[(int)OwnerChart.ThemeId].AxisColor;
+				divLine.LineStyle.Color = OwnerChart.presets[(int)OwnerChart.color].AxisColor;
 				divLine.ShowInLegendBox = false;
 				// The divider must not take part in auto fit, otherwise its value would stretch
 				// the axis range.

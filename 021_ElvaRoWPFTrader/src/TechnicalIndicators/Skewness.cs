@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(valueLabel);
 
             // Flags the indicator so the next update performs a full first-time calculation.
-            _needsInitialization = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart ownerChart)
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 indicator.SignalDataChange(this);
             }
-            RefreshSegment();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueType)

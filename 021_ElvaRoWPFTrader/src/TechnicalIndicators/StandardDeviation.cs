@@ -43,21 +43,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		private void InitializeSeries()
 		{
-			pls_StandardDev = new PointLineSeries( FinanceChart, axisX, segmentIndicatorAxisY );
+			pls_StandardDev = new PointLineSeries( OwnerView, axisX, yAxisSeg );
 			pls_StandardDev.LineStyle.Width = LineWidth;
 			pls_StandardDev.Title.Text = Title;
 			pls_StandardDev.Tag = this;
-			FinanceChart.PointLineSeries.Add( pls_StandardDev );
+			OwnerView.PointLineSeries.Add( pls_StandardDev );
 			pls_StandardDev.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle( pls_StandardDev, LineWidth, LineColor );
 			// The segment's Y range starts at a fixed 0 to 100.
-			segmentIndicatorAxisY.SetRange( 0, 100 );
-			segmentIndicatorAxisY.Title.Text = Title;
-			stackedValueLabel = new ValueLabelLine( OwnerChart, axisX, segmentIndicatorAxisY );
+			yAxisSeg.SetRange( 0, 100 );
+			yAxisSeg.Title.Text = Title;
+			stackedValueLabel = new ValueLabelLine( OwnerChart, axisX, yAxisSeg );
 			stackedValueLabel.SetValueLabelStyle( LineColor );
 			stackedValueLabel.SetHidden( LimitYToStackSegment );
 			OwnerChart.volumeGridLines.Add( stackedValueLabel );
-			isInitialized = true;
+			IsInitialized = true;
 		}
 		#endregion
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		internal override void OnRemove()
 		{
-			FinanceChart.PointLineSeries.Remove( pls_StandardDev );
+			OwnerView.PointLineSeries.Remove( pls_StandardDev );
 			pls_StandardDev.Dispose();
 			stackedValueLabel.Close();
 
@@ -199,11 +199,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			// Every indicator on the chart is notified so that any indicator using this one as its
 			// source can recalculate.
-			foreach ( Indicator i in FinanceChart.Indicators )
+			foreach ( Indicator i in OwnerChart.Indicators )
 			{
 				i.SignalDataChange( this );
 			}
-			TriggerBaseChanged();
+			PerformReset();
 		}
 		internal override void SetValueLabelStyle( ValueLabelType valueLabelType )
 		{

@@ -44,21 +44,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		private void InitializeSeries()
 		{
-			pls_StdErr = new PointLineSeries( FinanceChart, axisX, segmentIndicatorAxisY );
+			pls_StdErr = new PointLineSeries( OwnerView, axisX, yAxisSeg );
 			pls_StdErr.LineStyle.Width = LineWidth;
 			pls_StdErr.Title.Text = Title;
 			pls_StdErr.Tag = this;
-			FinanceChart.PointLineSeries.Add( pls_StdErr );
+			OwnerView.PointLineSeries.Add( pls_StdErr );
 			pls_StdErr.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle( pls_StdErr, LineWidth, LineColor );
 			// The Y range is fixed at 0 to 100 initially.
-			segmentIndicatorAxisY.SetRange( 0, 100 );
-			segmentIndicatorAxisY.Title.Text = Title;
-			stackedValueLabel = new ValueLabelLine( OwnerChart, axisX, segmentIndicatorAxisY );
+			yAxisSeg.SetRange( 0, 100 );
+			yAxisSeg.Title.Text = Title;
+			stackedValueLabel = new ValueLabelLine( OwnerChart, axisX, yAxisSeg );
 			stackedValueLabel.SetValueLabelStyle( LineColor );
 			stackedValueLabel.SetHidden( LimitYToStackSegment );
 			OwnerChart.volumeGridLines.Add( stackedValueLabel );
-			isInitialized = true;
+			IsInitialized = true;
 		}
 		#endregion
 
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		internal override void OnRemove()
 		{
-			FinanceChart.PointLineSeries.Remove( pls_StdErr );
+			OwnerView.PointLineSeries.Remove( pls_StdErr );
 			pls_StdErr.Dispose();
 			stackedValueLabel.Close();
 
@@ -193,11 +193,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			// Dependent indicators are told the base changed before this indicator raises its own
 			// change.
-			foreach ( Indicator i in FinanceChart.Indicators )
+			foreach ( Indicator i in OwnerChart.Indicators )
 			{
 				i.SignalDataChange( this );
 			}
-			TriggerBaseChanged();
+			PerformReset();
 		}
 		internal override void SetValueLabelStyle( ValueLabelType valueLabelType )
 		{

@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             UpdateCustomTicks();
 
-            allowDelete = true; /* Cannot be deleted at the beginning because there is no data */
+            IsInitialized = true; /* Cannot be deleted at the beginning because there is no data */
         }
 
         internal void UpdateCustomTicks()

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(highlightMA);
 
             UpdateCustomTicks();
-            _hasInitialized = true;
+            IsInitialized = true;
         }
 
         internal void UpdateCustomTicks()

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerChart.volumeGridLines.Add(movingAveragePriceAxisLimit);
             UpdateCustomValueTicks();
             // Set last, after every series and limit line exists.
-            indicatorInitialized = true;
+            IsInitialized = true;
         }
         /// <summary>
         /// Rebuilds the four level ticks from scratch, so changing a level or a colour never leaves
@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var indicatorDataPoints = _source.GetIndicatorValues();
                 // An index outside the parent's output arrays falls back to the first array. The
                 // corrected index is stored, so later runs use it too.
-                if ((appliedPriceIndicatorIndex < 0) || (appliedPriceIndicatorIndex + 1 > indicatorDataPoints.Length))
-                { appliedPriceIndicatorIndex = 0; }
-                appliedPriceData = indicatorDataPoints[appliedPriceIndicatorIndex];
+                if ((_seriesIndex < 0) || (_seriesIndex + 1 > indicatorDataPoints.Length))
+                { _seriesIndex = 0; }
+                appliedPriceData = indicatorDataPoints[_seriesIndex];
                 // Carried over from the parent so that this indicator's X values are shifted by
                 // the same amount as the parent's.
                 indicatorOffset = _source.indicatorOffset;

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 // Work is queued on the main thread because the chart objects are touched from
                 // there.
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                 {
                     self.Update(IndicatorUpdateFlags.Data);
                 });
@@ -83,10 +83,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (self.s_dataSeries == null) { return; }
 
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(self.s_dataSeries, self.LineWidth, (Color)e.NewValue);
-                    self.s_lastValueIndicatorLabel.UpdateLabelAppearance((Color)e.NewValue);
+                    self.s_lastValueIndicatorLabel.SetValueLabelStyle((Color)e.NewValue);
                     self.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                  if (self.s_dataSeries == null) { return; }
 
-                 self.TaskManager.EnqueueOnMainThread(() =>
+                 self.Begin_InternalChange(() =>
                  {
                      ChartRoutines.UpdateLineAndPointStyle(self.s_dataSeries, (double)e.NewValue, self.LineColor);
                      self.Update(IndicatorUpdateFlags.Appearance);
@@ -146,10 +146,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (self.s_dataSeries == null) { return; }
 
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                 {
                     self.s_dataSeries.LimitYToStackSegment = (bool)e.NewValue;
-                    self.s_lastValueIndicatorLabel.LimitYToStackSegment = (bool)e.NewValue;
+                    self.s_lastValueIndicatorLabel.SetHidden((bool)e.NewValue);
                     self.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -243,10 +243,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The length is taken from Close before any replacement, so s_endCorrection counts
             // against the chart's own data length.
             int dataLength = inputData.Length;
-            InputValuesCorrection = 0;
-            if (s_indicatorInput != null) //Use another indicator as input
+            indicatorOffset = 0;
+            if (_source != null) //Use another indicator as input
             {
-                var indicatorValues = s_indicatorInput.GetIndicatorValues();
+                var indicatorValues = _source.GetIndicatorValues();
                 // An out-of-range output index falls back to 0, the first output of the input
                 // indicator.
                 if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
@@ -256,16 +256,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 inputData = indicatorValues[_seriesIndex];
                 // Inherits the input indicator's X shift so this line stays aligned with its
                 // source.
-                InputValuesCorrection = s_indicatorInput.InternalInputValuesCorrection;
+                indicatorOffset = _source.indicatorOffset;
             }
             else //Use Ohlc data as input values
             {
                 // With no field chosen, the Close argument is used as it is. An unknown field also
                 // leaves it unchanged.
-                if (this.s_field != null)
+                if (this._ohlcField != null)
                 {
                     var data = this.OwnerChart.GetCurrentData();
-                    switch (s_field)
+                    switch (_ohlcField)
                     {
                         case OhlcField.Open:
                             inputData = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Shifts each X by s_endCorrection plus InputValuesCorrection. xAxisValues must have at
+        /// Shifts each X by s_endCorrection plus indicatorOffset. xAxisValues must have at
         /// least values.Length items.
         /// </summary>
         internal void UpdateIndicatorSeries(double[] xAxisValues, double[] values)
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xAxisValuesWithEndCorrection = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + InputValuesCorrection;
+                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + indicatorOffset;
                 }
                 s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, resetDataSets: false);
                 // An empty values array would fail here at index -1.
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 technicalIndicator.SignalDataChange(this);
             }
 
-            RecalculateMouseOverDataSeries();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)

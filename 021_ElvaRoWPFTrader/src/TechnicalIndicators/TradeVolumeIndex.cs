@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (self.s_dataSeries == null) { return; }
 
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                 {
                     self.Update(IndicatorUpdateFlags.Data);
                 });
@@ -75,11 +75,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (self.s_dataSeries == null) { return; }
 
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(self.s_dataSeries, self.LineWidth, (Color)e.NewValue);
 
-                    self.s_lastValueIndicatorLabel.UpdateLabelAppearance((Color)e.NewValue);
+                    self.s_lastValueIndicatorLabel.SetValueLabelStyle((Color)e.NewValue);
                     self.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (self.s_dataSeries == null) { return; }
 
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(self.s_dataSeries, (double)e.NewValue, self.LineColor);
                     self.Update(IndicatorUpdateFlags.Appearance);
@@ -138,10 +138,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (self.s_dataSeries == null) { return; }
 
-                self.TaskManager.EnqueueOnMainThread(() =>
+                self.Begin_InternalChange(() =>
                     {
                         self.s_dataSeries.LimitYToStackSegment = (bool)e.NewValue;
-                        self.s_lastValueIndicatorLabel.LimitYToStackSegment = (bool)e.NewValue;
+                        self.s_lastValueIndicatorLabel.SetHidden((bool)e.NewValue);
                         self.Update(IndicatorUpdateFlags.Appearance);
                     });
             }));
@@ -249,10 +249,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal double[] CalculateIndicatorValues(double[] Close, double[] Volume)
         {
             var dataLength = Close.Length;
-            InputValuesCorrection = 0;
-            if (s_indicatorInput != null) //Use another indicator as input
+            indicatorOffset = 0;
+            if (_source != null) //Use another indicator as input
             {
-                var indicatorValues = s_indicatorInput.GetIndicatorValues();
+                var indicatorValues = _source.GetIndicatorValues();
                 // An invalid output index falls back to the first output.
                 if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
@@ -260,14 +260,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
                 Close = indicatorValues[_seriesIndex];
                 // Inherits the input indicator's X shift for alignment.
-                InputValuesCorrection = s_indicatorInput.InternalInputValuesCorrection;
+                indicatorOffset = _source.indicatorOffset;
             }
             else //Use Ohlc data as input values
             {
-                if (this.s_field != null)
+                if (this._ohlcField != null)
                 {
                     var data = this.OwnerChart.GetCurrentData();
-                    switch (s_field)
+                    switch (_ohlcField)
                     {
                         case OhlcField.Open:
                             Close = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Shifts X by s_endCorrection plus InputValuesCorrection. xAxisValues must have at least
+        /// Shifts X by s_endCorrection plus indicatorOffset. xAxisValues must have at least
         /// values.Length items.
         /// </summary>
         internal void UpdateIndicatorSeries(double[] xAxisValues, double[] values)
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xAxisValuesWithEndCorrection = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + InputValuesCorrection;
+                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + indicatorOffset;
                 }
                 s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, resetDataSets: false);
                 // An empty values array would fail here at index -1.
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 technicalIndicator.SignalDataChange(this);
             }
 
-            RecalculateMouseOverDataSeries();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)

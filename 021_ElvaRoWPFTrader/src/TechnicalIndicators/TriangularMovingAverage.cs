@@ -32,10 +32,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			// The marker is registered with the chart so that it shows the line's latest value on
 			// the axis.
-			valueLine = new ValueLabelLine(TradingChart, _xAxis, _yAxis);
+			valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
 			valueLine.SetValueLabelStyle(Color);
 			valueLine.SetHidden(LimitYToStackSegment);
-			TradingChart.LastValueMarkers.Add(valueLine);
+			OwnerChart.volumeGridLines.Add(valueLine);
 
 			IsInitialized = true;
 		}
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] ohlcDatas = TradingChart.GetCurrentData();
+				OhlcData[] ohlcDatas = OwnerChart.GetCurrentData();
 				switch (_ohlcField)
 				{
 					case OhlcField.Open:

@@ -299,24 +299,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			yAxisSeg.Title.Text = Title;
 			
 			// Source
-			_lastValueMarker_1 = new ValueLabelLine(TradingChart, _xAxis, yAxisSeg);
+			_lastValueMarker_1 = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
 			_lastValueMarker_1.SetValueLabelStyle(LineColor);
 			_lastValueMarker_1.SetHidden(LimitYToStackSegment);
-			TradingChart.LastValueMarkers.Add(_lastValueMarker_1);
+			OwnerChart.volumeGridLines.Add(_lastValueMarker_1);
 
-			_lastValueMarker_2 = new ValueLabelLine(TradingChart, _xAxis, yAxisSeg);
+			_lastValueMarker_2 = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
 			_lastValueMarker_2.SetValueLabelStyle(Definitions.AppearanceSettings.IndicatorSignalDark);
 			_lastValueMarker_2.SetHidden(LimitYToStackSegment);
-			TradingChart.LastValueMarkers.Add(_lastValueMarker_2);
+			OwnerChart.volumeGridLines.Add(_lastValueMarker_2);
 
-			_series_Created = true;
+			IsInitialized = true;
 		}
 
 		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
 			base.CompleteWithChart(tradingChart);
 
-			_xAxis = TradingChart.XAxis;
+			_xAxis = OwnerChart.xAxisMain;
 
 			AddLinesToChart();
 		}
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] ohlcDatas = TradingChart.GetCurrentData();
+				OhlcData[] ohlcDatas = OwnerChart.GetCurrentData();
 				switch (_ohlcField)
 				{
 					case OhlcField.Open:
@@ -483,12 +483,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Every chart indicator is notified, so any indicator calculated on this one can
 			// recalculate.
-			foreach (Indicator indicator in TradingChart.Indicators)
+			foreach (Indicator indicator in OwnerChart.Indicators)
 			{
 				indicator.Update(this);
 			}
 
-			CheckForAutoFit();
+			PerformReset();
 		}
 
 		/// <summary>

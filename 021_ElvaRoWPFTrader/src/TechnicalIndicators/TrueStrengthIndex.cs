@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             this.OwnerChart.volumeGridLines.Add(this._ownValueLabelSignal);
 
             // Marks the series as created, which later updates can check.
-            _isSeriesCreated = true;
+            IsInitialized = true;
         }
 
 
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // The mouse status is refreshed so values shown under the cursor reflect the new data.
-            this.UpdateCurrentMouseStatus();
+            this.PerformReset();
         }
 
 

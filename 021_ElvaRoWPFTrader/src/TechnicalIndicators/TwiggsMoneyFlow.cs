@@ -186,29 +186,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private void InitTmfSeries()
 		{
 			// Create TMF series
-			TmfSeries = new PointLineSeries(PriceChart, AxisX, PriceChart.AxisY);
+			TmfSeries = new PointLineSeries(OwnerView, AxisX, yAxisSeg);
 			TmfSeries.LineStyle.Width = LineWidth;
 			TmfSeries.Title.Text = Title;
 			TmfSeries.Tag = this;
-			PriceChart.PointLineSeries.Add(TmfSeries);
+			OwnerView.PointLineSeries.Add(TmfSeries);
 			TmfSeries.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle(TmfSeries, LineWidth, LineColor);
 
 			//Set range
-			PriceChart.AxisY.SetRange(0, 100);
+			yAxisSeg.SetRange(0, 100);
 
 			// Create axis title
-			PriceChart.AxisY.Title.Text = Title;
+			yAxisSeg.Title.Text = Title;
 
 			// Create ValueLabelPanel
-			ValueLabelPanel = new ValueLabelLine(ChartPanel,AxisX,PriceChart.AxisY);
+			ValueLabelPanel = new ValueLabelLine(OwnerChart,AxisX,yAxisSeg);
 			ValueLabelPanel.SetValueLabelStyle(LineColor);
 			ValueLabelPanel.SetHidden(LimitYToStackSegment);
-			ChartPanel.ValueLabelPanels.Add(ValueLabelPanel);
+			OwnerChart.ValueLabelPanels.Add(ValueLabelPanel);
 
 			// Marks the indicator as ready only after the series and value label exist, since both
 			// are used unguarded later.
-			m_Initialised = true;
+			IsInitialized = true;
 
 
 		}
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			base.CompleteWithChart(priceChart);
 
 			// Distribute references
-			this.AxisX = PriceChart.AxisX;
+			this.AxisX = OwnerChart.xAxisMain;
 
 			// AxisX must be assigned before InitTmfSeries, which passes it to the series and the
 			// value label.
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal override void OnRemove()
 		{
 			// Remove from series list
-			PriceChart.PointLineSeries.Remove(TmfSeries);
+			OwnerView.PointLineSeries.Remove(TmfSeries);
 
 			// Dispose series
 			TmfSeries.Dispose();
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] ohlcData = PriceChart.GetCurrentData();
+				OhlcData[] ohlcData = OwnerChart.GetCurrentData();
 
 				switch (_ohlcField)
 				{
@@ -383,12 +383,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 
 			// ParentSlaveIndexOffset changes, update all chained indicators
-			foreach (var indicator in PriceChart.Indicators)
+			foreach (var indicator in OwnerChart.Indicators)
 			{
-				indicator.RegisterParentSlaveIndexOffsetChange(this);
+				indicator.SignalDataChange(this);
 			}
 
-			OnVolumeIndexOffsetUpdate();
+			PerformReset();
 
 		}
 

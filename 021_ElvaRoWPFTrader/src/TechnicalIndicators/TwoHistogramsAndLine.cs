@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       histogramSeries2Limit.SetHidden(LimitYToStackSegment);
       histogramSeries2Limit.SetEnabled(false);
       OwnerChart.volumeGridLines.Add(histogramSeries2Limit);
-      isInitialized = true;
+      IsInitialized = true;
     }
     /// <summary>
     /// axisX must be taken from the chart before CreateSeries, which builds every series on it.
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // order.
       Array.Sort(xValues, yValues);
       OwnerChart.BeginUpdate();
-      double[] chartXValues = OwnerChart.GetAppendedVirtualSeriesXValues();
+      double[] chartXValues = OwnerChart.GetXValues();
       OhlcData[] ohlcData = OwnerChart.GetOhlcData();
       if (chartXValues != null && ohlcData != null)
       {
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // Applies stacking or unstacking for the current HistogramsStacked value. When one histogram
       // is still empty, it only parks both markers at double.MaxValue.
       ProcessHistograms();
-      UpdateLimitLines();
+      PerformReset();
       OwnerChart.EndUpdate();
     }
     /// <summary>
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       lineSeries.Points = null;
       Array.Sort(xValues);
       lineXValues = xValues;
-      double[] chartXValues = OwnerChart.GetAppendedVirtualSeriesXValues();
+      double[] chartXValues = OwnerChart.GetXValues();
       OhlcData[] ohlcData = OwnerChart.GetOhlcData();
       if (chartXValues != null && ohlcData != null)
       {
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // yValues must not be empty, because the marker shows the last value.
       lineSeriesLimit.SetValue(yValues[yValues.Length - 1]);
       lineSeriesLimit.SetValueLabelStyle(color);
-      UpdateLimitLines();
+      PerformReset();
       OwnerChart.EndUpdate();
     }
     /// <summary>
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       {
         indicator.SignalDataChange(this);
       }
-      UpdateLimitLines();
+      PerformReset();
     }
     /// <summary>
     /// Applies the same label type to all three value markers.

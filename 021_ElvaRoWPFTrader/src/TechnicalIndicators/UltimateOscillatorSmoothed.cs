@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_valueLabelSet.SetHidden(LimitYToStackSegment);
 			OwnerChart.volumeGridLines.Add(_valueLabelSet);
 			// _isCreated is set last, after the series and label set exist.
-			_isCreated = true;
+			IsInitialized = true;
 		}
 
 		#endregion
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			base.CompleteWithChart(chart);
 			// The segment X axis must be taken from the chart before AddNewIndicator builds the
 			// series on it.
-			_xAxisSegment = OwnerChart.XAxisSegment;
+			_xAxisSegment = OwnerChart.xAxisMain;
 
 			AddNewIndicator();
 		}
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 
 			// Dependency update
-			FinishValues();
+			PerformReset();
 		}
 
 		/// <summary>

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_valueLabelSet.SetHidden(LimitYToStackSegment);
 			OwnerChart.volumeGridLines.Add(_valueLabelSet);
 
-			_isCreated = true;
+			IsInitialized = true;
 		}
 
 		#endregion
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			base.CompleteWithChart(chart);
 			// The segment X axis must be set before AddNewIndicator uses it.
-			_xAxisSegment = OwnerChart.XAxisSegment;
+			_xAxisSegment = OwnerChart.xAxisMain;
 
 			AddNewIndicator();
 		}
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 
 			// Dependency update
-			FinishValues();
+			PerformReset();
 		}
 
 		/// <summary>

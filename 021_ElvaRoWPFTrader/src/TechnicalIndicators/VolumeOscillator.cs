@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The sub-chart shares the price canvas X axis so indicator bars line up with price
             // bars. This must be set before CreateIndicator, which uses axisXSub.
-            axisXSub = OwnerChart.MainAxisX;
+            axisXSub = OwnerChart.xAxisMain;
             CreateIndicator();
         }
 
@@ -466,8 +466,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             signalLineWithValueLabel.SetHidden(LimitYToStackSegment);
             this.priceCanvas.LineLabels.Add(signalLineWithValueLabel);
 
-            // IsValid is set only after every series and label exists.
-            IsValid = true;
+            // IsInitialized is set only after every series and label exists.
+            IsInitialized = true;
         }
 
         /// <summary>

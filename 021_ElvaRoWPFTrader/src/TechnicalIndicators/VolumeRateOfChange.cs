@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(_valueLabel);
 
-            _innerInitComplete = true;
+            IsInitialized = true;
         }
 
         internal override void CompleteWithChart(TradingChart chart)
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 indicator.SignalDataChange(this);
             }
-            PRIVATE_onStackChanged();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType val)

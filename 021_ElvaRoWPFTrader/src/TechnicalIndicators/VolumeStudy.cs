@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _valueLabel.SetValueLabelStyle(Color);
             _valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(_valueLabel);
-            _innerInitComplete = true;
+            IsInitialized = true;
         }
 
         internal override void OnRemove()

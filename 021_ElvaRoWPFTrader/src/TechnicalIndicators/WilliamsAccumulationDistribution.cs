@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(valueLabel);
             // The flag marks that the label exists and can receive values and type changes.
-            valueLabelInitialized = true;
+            IsInitialized = true;
         }
 
         #endregion
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 tr.SignalDataChange(this);
             }
-            InvalidateUserInterface();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType valueLabelType)

@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The indicator is marked usable only after the series, axis, label and ticks all
             // exist.
-            _isUsable = true;
+            IsInitialized = true;
         }
 
         internal void UpdateCustomTicks()
@@ -339,27 +339,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 switch (_ohlcField)
                 {
                     case OhlcField.Open:
-                        inputValues = data.GetOpenValuesFromOhlcData();
+                        inputValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.High:
-                        inputValues = data.GetHighValuesFromOhlcData();
+                        inputValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.Low:
-                        inputValues = data.GetLowValuesFromOhlcData();
+                        inputValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.Close:
-                        inputValues = data.GetCloseValuesFromOhlcData();
+                        inputValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.Volume:
-                        inputValues = data.GetVolumeValuesFromOhlcData();
+                        inputValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
 
                     case OhlcField.OpenInterest:
-                        inputValues = data.GetOpenInterestValuesFromOhlcData();
+                        inputValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
 
                     default:
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // periods has no result. The difference is stored as the start offset. For example,
             // 100 inputs and 87 results give an offset of 13. A null result resets the offset to
             // 0.
-            double[] res1 = inputValues.CalculateWilliamsPercentRangeValues(close, high, pointCount);
+            double[] res1 = TechnicalAnalysisRoutines.CalculateWilliamsPercentRangeValues(inputValues, close, high, pointCount);
             if (res1 != null)
                 _startOffset = length - res1.Length;
             else

@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             m_valueLabel.SetValueLabelStyle(LineColor);
             m_valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(m_valueLabel);
-            m_created = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 i.SignalDataChange(this);
             }
 
-            RefreshLegendText();
+            PerformReset();
         }
 
         internal override void SetValueLabelStyle(ValueLabelType type)

@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// With a null image the previous color texture is left as it is.
 			if (null != m_image)
 			{
-				m_colorTexture = ChartTools.cyjfp(m_image) ;
+				m_colorTexture = ChartExtensions.ToImageResource(m_image) ;
 			}
 		}
 		private void Initialize()

@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void InitializeThis()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.ColorToUIandRenderingDefinitions(ref m_lineStyleEdgeZoomIn.m_colorRD, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomIn.m_rdcInternal, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
 
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.ColorToUIandRenderingDefinitions(ref m_lineStyleEdgeZoomOut.m_colorRD, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomOut.m_rdcInternal, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
 
             InitRectangleZoomingThreshold();
 
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Without an owner view the ranges are returned inverted (minimum MaxValue, maximum
             // MinValue). Any later min/max comparison against them then takes the real value.
-            if (m_viewOwner == null)
+            if (m_Parent == null)
             {
                 minimum = new PointDouble3D(double.MaxValue, double.MaxValue, double.MaxValue);
                 maximum = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
@@ -289,8 +289,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // This assumes both edge line styles came back from the stream as non-null.
             m_colorZoomBoxRD = ChartExtensions.ColorToRD(m_colorZoomBoxUI);
 
-            m_lineStyleEdgeZoomIn.m_colorRD = ChartExtensions.ColorToRD(m_lineStyleEdgeZoomIn.m_colorUI);
-            m_lineStyleEdgeZoomOut.m_colorRD = ChartExtensions.ColorToRD(m_lineStyleEdgeZoomOut.m_colorUI);
+            m_lineStyleEdgeZoomIn.m_rdcInternal = ChartExtensions.ColorToRD(m_lineStyleEdgeZoomIn.m_colorUI);
+            m_lineStyleEdgeZoomOut.m_rdcInternal = ChartExtensions.ColorToRD(m_lineStyleEdgeZoomOut.m_colorUI);
         }
         #endregion
 
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_colorZoomBoxUI != value)
                 {
                     // Writes the UI and rendering copies together so they cannot drift apart.
-                    ChartTools.ColorToUIandRenderingDefinitions(ref m_colorZoomBoxUI, value, ref m_colorZoomBoxRD);
+                    ChartTools.SetColorAndUpdateColorRD(ref m_colorZoomBoxUI, value, ref m_colorZoomBoxRD);
                     ExecPropertyChanged(this, this, 0, "");
                 }
             }

@@ -27,6 +27,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		internal UserInteractiveDeviceButtonAction3DPie m_mouseButtonActionLeft = UserInteractiveDeviceButtonAction3DPie.Rotate;
 		internal UserInteractiveDeviceButtonAction3DPie m_mouseButtonActionMiddle = UserInteractiveDeviceButtonAction3DPie.Pan;
 		internal UserInteractiveDeviceButtonAction3DPie m_mouseButtonActionRight = UserInteractiveDeviceButtonAction3DPie.Pan;
+		/// <summary>
+		/// Owner view, set by the constructor and dropped on dispose.
+		/// </summary>
+		internal ViewPie3D natpu;
 		#endregion
 
 		#region Constructors
@@ -92,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 			// Series are collected from the owner view. Rebinding it to null through Dispose makes
 			// this call fail, so the method is only usable before disposal.
-			List<Series3D.SeriesBase3D> seriesList = natpu.urszy();
+			List<Series3D.SeriesBase3D> seriesList = natpu.GetAllSeries();
 			// With no series both outputs stay at their default values and the call reports that
 			// no range was found.
 			if (seriesList.Count == 0)

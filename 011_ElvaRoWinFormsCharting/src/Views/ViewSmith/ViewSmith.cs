@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 			if (type == View2D.ObjectType.Axis)
 			{
-				m_Axis.HandleDeviceButtonAction(eventArguments, eventType, Tsw.DeviceChecking.DeviceUsage.Click, false, bIsOutsideGraphArea, false);
+				m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, Tsw.DeviceChecking.DeviceUsage.Click, false, bIsOutsideGraphArea, false);
 				// The axis is made the active object only when the click left it in a non-None
 				// mouse-over state.
 				if (m_Axis.m_mouseOverState != AxisRoundBase.MouseOverState.None)
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		internal GlyphCreation ArangeLegendBox(float fScaleFactor, LightningChart.IChartDevice ot)
 		{
 			GlyphCreation glyphCreation = new GlyphCreation((LegendBoxBase) m_legendBox, ot, fScaleFactor);
-			LightningChart chart = Owner as LightningChart;
+			LightningChart chart = m_Parent as LightningChart;
 			// Returns null when the owner is not a LanneRen, even though a GlyphCreation has
 			// already been built.
 			if (chart == null)
@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				glyphCreation.ColumnWidth = (int) glyphCreation.MaxTextWidth + 4;
 				glyphCreation.ColumnCount = num;
 				glyphCreation.RowCount = 1;
-				if (glyphCreation.ColumnWidth * num > chart.LegendAreaWidth && merlin.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				if (glyphCreation.ColumnWidth * num > chart.lmtct && merlin.m_layout == LegendBoxLayout.HorizontalRowSpan)
 				{
 					// With HorizontalRowSpan, rows are added when the single row is too wide.
 					// Example: 5 entries of 100 px in a 220 px area give ceil(500/220)=3 rows,
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 						// Assumes MeasureLegendEntry leaves RowHeight the same for every entry, so
 						// total height divided by RowHeight gives the entry count.
 						glyphCreation.RowCount = (int) ((float) num1_ / (float) glyphCreation.RowHeight);
-						if (num1_ > chart.LegendAreaHeight && merlin.m_layout == LegendBoxLayout.VerticalColumnSpan)
+						if (num1_ > chart.lmtcs && merlin.m_layout == LegendBoxLayout.VerticalColumnSpan)
 						{
 							// With VerticalColumnSpan, an overflowing list is split into columns.
 							// Example: 300 px of rows in a 120 px area gives ceil(2.5)=3 columns;

@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // stay where it is.
                         bool recalculate = (m_bXAxisScrolling ||
                                             (m_prevGDIDestination == DirectXDestination.Screen) &&
-                                                m_Chart.m_xdDestination != DirectXDestination.Screen);
+                                                m_Chart.lmtcg != DirectXDestination.Screen);
 
                         if (!recalculate)
                         {
@@ -436,7 +436,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // The destination is remembered so the next call can tell when output leaves the
                 // screen.
-                m_prevGDIDestination = m_Chart.m_xdDestination;
+                m_prevGDIDestination = m_Chart.lmtcg;
             }
 		}
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private void CalculateMaxLengthPoint()
 		{
-			if (m_bUseSeriesTitleLocationsFromForm && m_Chart.m_xdDestination == DirectXDestination.Screen)
+			if (m_bUseSeriesTitleLocationsFromForm && m_Chart.lmtcg == DirectXDestination.Screen)
 			{
 				// If first anchor location has data, then all other anchor locations should
 				// have data too.
@@ -914,18 +914,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// A rotated fixed item is tested by crossing its four rotated edges with the
 			// rectangle's edges. A rectangle lying wholly inside the rotated item has no crossing
 			// edges and is not reported.
-			if (nonMovableItem.Angle % 360d != 0d)
+			if (nonMovableItem.m_dAngle % 360d != 0d)
 			{
 				TitleBase title = nonMovableItem.m_title as TitleBase;
 				if (title == null)
 					return false;
 
-				RectangleRD titleRect = title.m_rect_UL;
+				RectangleRD titleRect = title.m_rectDraw;
 				float centerX = (titleRect.Left + titleRect.Right) / 2f;
 				float centerY = (titleRect.Top + titleRect.Bottom) / 2f;
 				float halfWidth = titleRect.Width / 2f;
 				float halfHeight = titleRect.Height / 2f;
-				double angle = MathRoutines.DegreesAsRadians(nonMovableItem.Angle);
+				double angle = MathRoutines.DegreesAsRadians(nonMovableItem.m_dAngle);
 
 				PointFloat rotated = MathRoutines.RotatePoint(new PointFloat(-halfWidth, -halfHeight), angle);
 				PointFloat titleTopLeft = new PointFloat(rotated.X + centerX, rotated.Y + centerY);
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			// The title's rotated corners give the size of its axis-aligned bounding box. For
 			// example, a 40 x 12 title at 90 degrees needs a 12 x 40 area.
-			double angle = MathRoutines.DegreesAsRadians(stl.m_titleBorderedFilled.Angle % 360d);
+			double angle = MathRoutines.DegreesAsRadians(stl.m_titleBorderedFilled.m_dAngle % 360d);
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
 			List<PointFloat> candidates = new List<PointFloat>(100);
@@ -1229,9 +1229,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			int titleWidth = (int)stl.m_titleBorderedFilled.Size.Width;
 			int titleHeight = (int)stl.m_titleBorderedFilled.Size.Height;
 
-			int maxX = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
+			int maxX = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
 			int minY = m_Chart.m_viewXY.m_iMarginTop + titleHeight;
-			int maxY = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
+			int maxY = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
 
 			// roomAbove needs the line's top below the top margin plus one title height. roomBelow
 			// needs its bottom above the bottom margin plus one title height.
@@ -1271,9 +1271,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
 			float minX = m_Chart.m_viewXY.m_iMarginLeft;
-			float maxX = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth;
+			float maxX = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth;
 			float minY = m_Chart.m_viewXY.m_iMarginTop;
-			float maxY = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
+			float maxY = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
 			PointFloat corner = new PointFloat();
 			RectangleRD graphRect = polygonSeries.m_xAxis.m_segmentInfo.m_rect;
 
@@ -1336,7 +1336,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				RectangleRD rect = barSeries.m_renderData.m_listRects[i];
 				float centerX = (rect.Left + rect.Right) / 2f;
 				// Bars whose centre is outside the horizontal graph area give no candidates.
-				if (centerX < m_Chart.m_viewXY.m_iMarginLeft || m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight < centerX)
+				if (centerX < m_Chart.m_viewXY.m_iMarginLeft || m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight < centerX)
 					continue;
 
 				// Titles are stacked upward from the bar's bottom, one title height at a time,
@@ -1344,7 +1344,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				for (float y = rect.Bottom + titleHeight / 2f; rect.Top - titleHeight < y; y -= titleHeight)
 				{
 					if (y < m_Chart.m_viewXY.m_iMarginTop + titleHeight / 2f
-						|| m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight / 2f < y)
+						|| m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight / 2f < y)
 						continue;
 
 					candidates.Add(new PointFloat(centerX, y));
@@ -1376,9 +1376,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
 			float MarginLeft = m_Chart.m_viewXY.m_iMarginLeft + titleWidth/2;
-			float MarginRight = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth/2;
+			float MarginRight = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth/2;
 			float MarginTop = m_Chart.m_viewXY.m_iMarginTop + titleHeight/2;
-			float MarginBottom = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight/2;
+			float MarginBottom = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight/2;
 
             if (pointLine3D != null && 0 < pointLine3D.Length)
             {
@@ -1415,10 +1415,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         float currX = pointLine3D[i].X;
                         float currY = pointLine3D[i].Y;
 
-                        if (m_Chart.m_viewXY.m_iMarginLeft < currX && currX  < m_Chart.m_iSurfaceWidth -
+                        if (m_Chart.m_viewXY.m_iMarginLeft < currX && currX  < m_Chart.lmtct -
                             m_Chart.m_viewXY.m_iMarginRight -
                             titleWidth && m_Chart.m_viewXY.m_iMarginTop + titleHeight < currY &&
-                            currY < m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight)
+                            currY < m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight)
                         {
                             m_pfTmp.Add(new PointFloat(currX, currY));
                             break;
@@ -1458,9 +1458,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
 			float MarginLeft = m_Chart.m_viewXY.m_iMarginLeft + titleWidth / 2;
-			float MarginRight = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
+			float MarginRight = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
 			float MarginTop = m_Chart.m_viewXY.m_iMarginTop + titleHeight / 2;
-			float MarginBottom = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight / 2;
+			float MarginBottom = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight / 2;
 
 			if (pointLine3D != null && 0 < pointLine3D.Length)
 			{
@@ -1493,10 +1493,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						float currX = pointLine3D[i].X;
 						float currY = pointLine3D[i].Y;
 
-						if (m_Chart.m_viewXY.m_iMarginLeft < currX && currX < m_Chart.m_iSurfaceWidth -
+						if (m_Chart.m_viewXY.m_iMarginLeft < currX && currX < m_Chart.lmtct -
 							m_Chart.m_viewXY.m_iMarginRight -
 							titleWidth && m_Chart.m_viewXY.m_iMarginTop + titleHeight < currY &&
-							currY < m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight)
+							currY < m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight)
 						{
 							m_pfTmp.Add(new PointFloat(currX, currY));
 							break;
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			if (blockSeriesBase.m_bSegmentMode)
 			{
-				if (blockSeriesBase.m_aSegments != null)
+				if (blockSeriesBase.naubk != null)
 				{
 					int firstIndex = blockSeriesBase.GetSegmentIndex(blockSeriesBase.m_xAxis.m_dMinimum);
 					int lastIndex = blockSeriesBase.GetSegmentIndex(blockSeriesBase.m_xAxis.m_dMaximum);
@@ -1535,11 +1535,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					int index = 0;
 					for (int i = firstIndex; i <= lastIndex; i++)
 					{
-						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.m_aSegments[i, 0], false, null);
-						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(blockSeriesBase.m_aSegments[i, 1]);
+						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 0], false, null);
+						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 1]);
 						index++;
-						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.m_aSegments[i, 2], false, null);
-						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(blockSeriesBase.m_aSegments[i, 3]);
+						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 2], false, null);
+						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 3]);
 						index++;
 					}
 					return coords;
@@ -1561,7 +1561,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				PointFloat[] coords = new PointFloat[lastIndex - firstIndex + 1];
 				int index = 0;
-				int offset = blockSeriesBase.m_aChunkOffsets[firstIndex];
+				int offset = blockSeriesBase.naucj[firstIndex];
 				for (int i = firstIndex; i <= lastIndex; i++)
 				{
 					coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.GetXValue(i), false, null);
@@ -1673,7 +1673,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				PointFloat[] secondaryPoints = null;
 				int[] indices = null;
-				points = (seriesBase as HighLowSeriesBase).GetHighLowCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.m_iSurfaceWidth,
+				points = (seriesBase as HighLowSeriesBase).GetHighLowCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
 					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1, out secondaryPoints, 0d, out indices);
 
 				if (secondaryPoints != null)
@@ -1689,7 +1689,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			else
 			{
 				List<int[]> indices = null;
-				List<PointFloat[]> lines = seriesBase.GetLineCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.m_iSurfaceWidth,
+				List<PointFloat[]> lines = seriesBase.GetLineCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
 					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1,
 					(double)seriesBase.m_fLineWidthFactor, false, out indices, false);
 
@@ -2082,10 +2082,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if( check.Bottom < m_Chart.m_viewXY.m_iMarginTop )
 				return false;
 
-			if( m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom < check.Top )
+			if( m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom < check.Top )
 				return false;
 
-			if( m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight < check.Left )
+			if( m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight < check.Left )
 				return false;			
 
 			return true;
@@ -2099,10 +2099,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if( check.Y < m_Chart.m_viewXY.m_iMarginTop )
 				return false;
 
-			if( m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom < check.Y )
+			if( m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom < check.Y )
 				return false;
 
-			if( m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight < check.X )
+			if( m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight < check.X )
 				return false;			
 
 			return true;
@@ -2118,7 +2118,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		private static RectangleRD RenderPropertySizeToIntransRectangle( TitleBase pt )
 		{
-			return pt.m_rect_UL;
+			return pt.m_rectDraw;
 		}
 
         /// <summary>
@@ -2176,7 +2176,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// A change of output destination always counts as not placeable, so the candidates are
 			// rebuilt.
-			if (m_Chart.m_xdDestination != m_prevGDIDestination)
+			if (m_Chart.lmtcg != m_prevGDIDestination)
                 return false;
 
             RectangleRD r = ConvertToRD(stl);
@@ -2365,7 +2365,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     // The upper-left rectangle is saved. It is used later as the title's area, for
                     // example when another title is tested against a fixed item.
-                    bft.m_rect_UL = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
+                    bft.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
                     bft.m_rectAdjusted = bft.m_rect_UL;
 
 

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Default cursor line: the default cursor color and width 5.
             m_lineStyle = new LineStyle(this);
-            ChartTools.CalculateColor(ref m_lineStyle.m_ucLineColor, InternalTools.GetDefaultColor(DefaultColors.LineSeriesCursor), ref m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyle.natja, InternalTools.GetDefaultColor(DefaultColors.LineSeriesCursor), ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = (5);
         }
 
@@ -79,8 +79,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_pointStyle.m_dBorderWidth = (0);
             m_pointStyle.m_dHeight = (16);
             m_pointStyle.m_dWidth = (16);
-            ChartTools.CalculateColor(ref m_pointStyle.m_ucColor1, ColorRD.FromArgb(150, ColorRD.Black), ref m_pointStyle.m_color1UI);
-            ChartTools.CalculateColor(ref m_pointStyle.m_ucColor2, ColorRD.FromArgb(150, ColorRD.White), ref m_pointStyle.m_color2UI);
+            ChartTools.AssignColor(ref m_pointStyle.m_ucColor1, ColorRD.FromArgb(150, ColorRD.Black), ref m_pointStyle.m_color1UI);
+            ChartTools.AssignColor(ref m_pointStyle.m_ucColor2, ColorRD.FromArgb(150, ColorRD.White), ref m_pointStyle.m_color2UI);
         }
         #endregion
 
@@ -179,20 +179,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		bool ChangeParentChartNode( IChartNodeInt owner )
 		{
 			// bChange accumulates whether this node or either style had its owner changed.
-			bool bChange = base._UI_SetSubNodeOwners( owner );
+			bool bChange = base.ChangeParentChartNode( owner );
 
 			if( this.m_pointStyle != null )
 			{
-				bChange |= this.m_pointStyle._UI_SetSubNodeOwners( this );
+				bChange |= this.m_pointStyle.ChangeParentChartNode( this );
 			}
 
 			if( this.m_lineStyle != null )
 			{
-				bChange |= this.m_lineStyle._UI_SetSubNodeOwners( this );
+				bChange |= this.m_lineStyle.ChangeParentChartNode( this );
 			}
 
 			// Reconciles the axis reference with the axis index once the chart is usable.
-			if( InternalTools.UChartObjectIsUsable( m_Chart, false ) && m_Chart.m_viewXY != null )
+			if( ChartExtensions.IsValid( m_Chart, false ) && m_Chart.m_viewXY != null )
 			{
 				ViewXY viewXY = ( (ChartXY)m_Chart ).m_viewXY;
 				if( this.m_axisX == null )
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					double dNewValue;
 
-					m_axisX.PixelToValue( this.m_iMouseX, out dNewValue, false );
+					m_axisX.CoordToValue( this.m_iMouseX, out dNewValue, false );
 
 					// Starts from the current position so that a failed snap leaves the cursor
 					// where it is.

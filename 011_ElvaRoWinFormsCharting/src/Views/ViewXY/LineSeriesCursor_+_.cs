@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         private
 		void __iAssignXAxisIndexBeforeLayout( int iIndex )
 		{
-			if( InternalTools.UChartObjectIsUsable( m_Chart, false ) )
+			if( ChartExtensions.IsValid( m_Chart, false ) )
 			{
 				var oldAxis = m_axisX;
 
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			m_lineStyle = ChangeThis;
 			if( m_lineStyle != null )
 			{
-				m_lineStyle._UI_SetSubNodeOwners(this);
+				m_lineStyle.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			uint uChartChanges = 0;
             bool cancelRendering = false;
 
-            if (InternalTools.UChartObjectIsUsable(m_Chart, false) && PositionChanged != null)
+            if (ChartExtensions.IsValid(m_Chart, false) && PositionChanged != null)
             {
                 PositionChangedEventArgs dragdropArgs = new PositionChangedEventArgs();
                 dragdropArgs.CancelRendering = cancelRendering;
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 uChartChanges |= 32768u;
             }
 
-            SeriesChange( this, this, uChartChanges, "" );
+            ExecPropertyChanged(this, this, uChartChanges, "");
 		}
 
 
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			m_pointStyle = ChangeThis;
 			if( m_pointStyle != null )
 			{
-				m_pointStyle._UI_SetSubNodeOwners(this);
+				m_pointStyle.ChangeParentChartNode(this);
 			}
 			else
 			{

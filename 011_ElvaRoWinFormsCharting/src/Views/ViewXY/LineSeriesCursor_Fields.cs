@@ -19,6 +19,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// The X value is serialized, unlike the mouse and layout fields around it.
 		/// </summary>
 		internal double m_dXValue;
+		/// <summary>
+		/// Set when a new cursor position is to fire the object update (set by the drag and the snap, cleared by the X setter).
+		/// </summary>
+		internal bool m_bNewPositionFiresObjectUpdate;
 		[NonSerialized]
 		internal RectangleRD m_recLinePath;
 		[NonSerialized]

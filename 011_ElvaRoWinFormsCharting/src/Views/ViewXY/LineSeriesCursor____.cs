@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			get
 			{
-				if( InternalTools.UChartObjectIsUsable( m_Chart, false ) && ( m_axisX != null ) )
+				if( ChartExtensions.IsValid( m_Chart, false ) && ( m_axisX != null ) )
 				{
 					// While the chart is usable the index is read live from the axis list, so it
 					// follows reordering and becomes -1 if the axis was removed.
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				// Setting null does not clear the style; a new default style is created.
 				__lineStyleBeforeLayout( value );
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_enumStyle = value;
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				__pointStyleBeforeLayout( value );
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bFullHeight = value;
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// Resets any pending snap update so that a stale flag does not last past a mode
 				// change.
 				m_bNewPositionFiresObjectUpdate = false;
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -210,7 +210,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bIndicateTrackYRange = value;
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
         #endregion
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bVisible = value;
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
         #endregion
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bBehind = value;
-				SeriesChange( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						m_dMouseGrabPadding = value;
 					}
-					SeriesChange( this, this, 0, "" );
+					ExecPropertyChanged(this, this, 0, "");
 				}
 			}
 		}

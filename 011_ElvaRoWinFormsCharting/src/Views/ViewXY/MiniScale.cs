@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             ConstructPreferredSize();
             // Keeps the UI colour in step with the render colour, which starts as green at alpha
             // 160.
-            m_colorUI = Tools.FromRenderColor(m_c);
+            m_colorUI = ChartExtensions.ToColor(m_c);
         }
 
         private void ConstructPreferredSize()
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_labelX = new ElvaRo.WinForms.Charting.Titles.MiniScaleTitle(this);
             // The title is created with a default dark-cyan colour, and its UI colour is set at
             // the same time.
-            ChartTools.SetDefaultColor(ref m_labelX.m_c, ElvaRo.RenderingDefinitions.ColorRD.DarkCyan, ref m_labelX.m_colorUI);
+            ChartTools.AssignColor(ref m_labelX.m_color, ElvaRo.RenderingDefinitions.ColorRD.DarkCyan, ref m_labelX.m_colorUI);
             m_labelX.m_enumAlign = Alignment.Far;
             m_labelX.m_iDistance = 5;
         }
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_labelY.Dispose();
             }
             m_labelY = new ElvaRo.WinForms.Charting.Titles.MiniScaleTitle(this); 
-            ChartTools.SetDefaultColor(ref m_labelY.m_c, ElvaRo.RenderingDefinitions.ColorRD.DarkCyan, ref m_labelY.m_colorUI);
+            ChartTools.AssignColor(ref m_labelY.m_color, ElvaRo.RenderingDefinitions.ColorRD.DarkCyan, ref m_labelY.m_colorUI);
             m_labelY.m_enumAlign = Alignment.Center;
             m_labelY.m_iDistance = 5;
         }
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_strOldViewportY = "";
             m_dOldCenterPixelCoordX = double.NaN;
             m_dOldCenterPixelCoordY = double.NaN;
-            m_c = Tools.ToRenderColor(m_colorUI);
+            m_c = ChartExtensions.ColorToRD(m_colorUI);
         }
 
         private void SetOffset(PointIntXY pointIntXY)

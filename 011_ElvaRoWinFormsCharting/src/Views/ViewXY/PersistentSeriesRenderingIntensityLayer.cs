@@ -152,17 +152,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 ElvaRo.RenderingEngine.IRenderingEngine rd = chart.m_rd;
                 // Engines that can redirect output clear the texture in place and then restore the
                 // previous destination. Other engines drop the texture instead.
-                if (rd.SupportsSetOutputDestination())
+                if (rd.IsValidDevice())
                 {
-                    int oldDestination = rd.GetCurrentOutputDestination();
+                    int oldDestination = rd.GetRenderTarget();
                     if (m_texture < 0)
                     {
                         // The texture is created on demand at the chart's render-target size.
-                        m_texture = rd.GetTexture(chart.RenderTargetWidth, chart.RenderTargetHeight);
+                        m_texture = rd.CreateRenderTargetTexture(chart.lmtct, chart.lmtcs);
                     }
-                    rd.SetOutputDestinationTexture(0, ref m_texture, false);
-                    rd.ClearBackdrop(m_cTextureBGColor, 1.0f, 0);
-                    rd.SetOutputDestinationTexture(0, ref oldDestination, true);////set old rendering destination
+                    rd.SetRenderTarget(0, ref m_texture, false);
+                    rd.Clear(m_cTextureBGColor, 1.0f, 0);
+                    rd.SetRenderTarget(0, ref oldDestination, true);////set old rendering destination
                 }
                 else
                 {
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // Each series goes through on its own. The returned result is the last non-Ok one,
                 // or Ok if every series succeeded.
-                PersistentRenderingResult prr = RenderSingleSeries(new List<PointLineSeriesBase>() { currentSeries });
+                PersistentRenderingResult prr = RenderSeries(new List<PointLineSeriesBase>() { currentSeries });
                 if (prr != PersistentRenderingResult.Ok)
                 {
                     prrCombined = prr;

@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             m_fAlphaFactor = (float)factor;
             // Only the software engine goes further; for other engines the factor is just stored.
-            if (m_owner != null && (m_owner.m_renderingEngine != LightningChart.RenderingEngine.Software))
+            if (m_Chart != null && (m_owner.m_renderingEngine != LightningChart.RenderingEngine.Software))
             {
                 return;
             }

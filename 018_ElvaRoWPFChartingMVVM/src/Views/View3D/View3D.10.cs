@@ -6,6 +6,8 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Media3D;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -17,6 +19,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 	[Description("3D view class.")]
 	public partial class View3D : View3DBase
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.9.cs, 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.cs: fields this class reads and never declared.
+		internal DrawData m_ddZoomBox;
+		internal DrawData m_ddZoomBoxEdge;
+		internal ZoomBoxStyle m_eZoomBoxStyle;
+	    float m_fDistanceMovePoint;
+	    internal int m_iAnnotationCount;
+	    int m_iBarSeriesCount = 0;
+	    int m_iPointLineSeriesCount = 0;
+	    int m_iSurfaceGridSeriesCount = 0;
+	    int m_iSurfaceMeshSeriesCount = 0;
+	    int m_iWaterfallSeriesCount = 0;
+	    List<UserInteractiveObjectHitInfo3D> m_listNearestMousedObjects;
+	    internal List<WallBase> m_listWallsSorted = new List<WallBase>();
+	    PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+	    PointDouble3D m_movePointStart;
+	    Plane m_planeOnMovePointLast;
+	    Vector3 m_pointIntersectStartW;
+	    Ray m_rayOnMovePoint;
+	    Vector3 m_v3BackBottomRight;
+	    Vector3 m_v3FrontTopLeft;
+	    internal PointDouble3D m_valueZoomEnd;
+	    internal PointDouble3D m_valueZoomStart;
 		/// <summary>
 		/// Lights property definition
 		/// </summary>
@@ -242,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				{
 					// The old list stops pointing at this view before its events are removed, so
 					// it cannot report its changes here after the swap.
-					oldList.m_ownerView.Target = null;
+					oldList.m_owner.Target = null;
 					// Without this step a collection that was swapped out would still raise events
 					// into this view.
 					oldList.DetachEvents();
@@ -253,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				{
 					// The collection's owner is set before events are attached, so a handler that
 					// fires during attachment finds its owner.
-					newList.m_ownerView.Target = view;
+					newList.m_owner.Target = view;
 					newList.AttachEvents();
 					// Each model already in the list is given its owner here. Models added later
 					// are presumably handled through the events attached above. Models in the old
@@ -622,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// Plain assignment. For value types this copies the value; for a reference type both
 			// views would share one instance.
 			m_nHoldedB = View3D_.m_nHoldedB;
-			anbbs = View3D_.anbbs;
+			m_iAnnotationCount = View3D_.m_iAnnotationCount;
 			m_iCountOfOnMouseMoveCoordOnSameLocation = View3D_.m_iCountOfOnMouseMoveCoordOnSameLocation;
 			// The legend box is cloned, not shared. Later edits to one view's legend therefore do
 			// not reach the other view. When the source has none, the clone keeps its own field

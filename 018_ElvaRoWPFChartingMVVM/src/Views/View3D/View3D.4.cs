@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			local.points = pointsValue;
 
-			if (m_points == null || pointsValue == null)
+			if (m_listADrawBorderCoords == null || pointsValue == null)
 				return null;
 
 			local.pointsLengthX = pointsValue.GetLength(0);
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			local.points = pointsValue;
 
-			if (m_points == null || pointsValue == null)
+			if (m_listADrawBorderCoords == null || pointsValue == null)
 				return null;
 
 			// Retrieve scaling

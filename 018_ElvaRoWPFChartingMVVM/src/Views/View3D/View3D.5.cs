@@ -65,26 +65,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 float z = zAxis3D.ValueToPixel(startPoint.Z, m_dimensions.m_dDepth);
                 SharpDX.Vector3 position3D = new SharpDX.Vector3(x, y, z);
                 PointInt screenCoordinate = ScreenCoordinate(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
-                _mMoveOldRay = Create3DRay(new SharpDX.Vector2(screenCoordinate.X, screenCoordinate.Y));
+                m_rayOnMovePoint = Create3DRay(new SharpDX.Vector2(screenCoordinate.X, screenCoordinate.Y));
 
                 // Make the direction vector longer to ensure the intersection
-                SharpDX.Vector3 rayDirectionUnit = new SharpDX.Vector3(_mMoveOldRay.Direction.X, _mMoveOldRay.Direction.Y, _mMoveOldRay.Direction.Z);
-                _mMoveOldLongerRayUnitDistance = SharpDX.Vector3.Distance(position3D, m_camera._Position);
+                SharpDX.Vector3 rayDirectionUnit = new SharpDX.Vector3(m_rayOnMovePoint.Direction.X, m_rayOnMovePoint.Direction.Y, m_rayOnMovePoint.Direction.Z);
+                m_fDistanceMovePoint = SharpDX.Vector3.Distance(position3D, m_camera.m_vLocation);
                 rayDirectionUnit.Normalize();
-                rayDirectionUnit.X *= _mMoveOldLongerRayUnitDistance * 1.5f;
-                rayDirectionUnit.Y *= _mMoveOldLongerRayUnitDistance * 1.5f;
-                rayDirectionUnit.Z *= _mMoveOldLongerRayUnitDistance * 1.5f;
+                rayDirectionUnit.X *= m_fDistanceMovePoint * 1.5f;
+                rayDirectionUnit.Y *= m_fDistanceMovePoint * 1.5f;
+                rayDirectionUnit.Z *= m_fDistanceMovePoint * 1.5f;
                 // The plane passes through the start point, with its normal along the
                 // camera-to-point line, so it faces the camera. A ray through the start point's
                 // own screen position meets it at or next to the start point.
-                SharpDX.Vector3 planeDirection = position3D - m_camera._Position;
-                _mMoveOldPlane3D = new SharpDX.Plane(position3D, planeDirection);
-                if (_mMoveOldPlane3D.Intersects(ref _mMoveOldRay, out _mMoveOldIntersectionPoint))
+                SharpDX.Vector3 planeDirection = position3D - m_camera.m_vLocation;
+                m_planeOnMovePointLast = new SharpDX.Plane(position3D, planeDirection);
+                if (m_planeOnMovePointLast.Intersects(ref m_rayOnMovePoint, out m_pointIntersectStartW))
                 {
                     // Convert intersection 3D point back to axis coordinates
-                    _mMoveOldSceenPointValue.X = xAxis3D.PixelToValue(_mMoveOldIntersectionPoint.X, m_dimensions.m_dWidth);
-                    _mMoveOldSceenPointValue.Y = yAxis3D.PixelToValue(_mMoveOldIntersectionPoint.Y, m_dimensions.m_dHeight);
-                    _mMoveOldSceenPointValue.Z = zAxis3D.PixelToValue(_mMoveOldIntersectionPoint.Z, m_dimensions.m_dDepth);
+                    m_movePointStart.X = xAxis3D.PixelToValue(m_pointIntersectStartW.X, m_dimensions.m_dWidth);
+                    m_movePointStart.Y = yAxis3D.PixelToValue(m_pointIntersectStartW.Y, m_dimensions.m_dHeight);
+                    m_movePointStart.Z = zAxis3D.PixelToValue(m_pointIntersectStartW.Z, m_dimensions.m_dDepth);
                     // The axis values of that intersection, not startPoint itself, are the
                     // reference for later deltas. ScreenCoordinate returns whole pixels, so the
                     // hit is slightly off the true point. Taking differences against the hit
@@ -108,22 +108,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Every path below assigns all three components before returning, so these NaN values
             // are only a placeholder.
             PointDouble3D moveValue = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-            SharpDX.Plane intersectionPlane = _mMoveOldPlane3D;
+            SharpDX.Plane intersectionPlane = m_planeOnMovePointLast;
             // Two-axis moves use a plane through the reference hit that is perpendicular to the
             // locked axis, so the locked coordinate cannot change. For example, X+Y uses the
             // normal (0,0,1) and keeps Z. A single axis, all three axes, or no flag falls through
             // to the camera-facing plane.
             if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && !dimension.HasFlag(MovementDimension.Z))
             {
-                intersectionPlane = new SharpDX.Plane(_mMoveOldIntersectionPoint, new SharpDX.Vector3(0, 0, 1));
+                intersectionPlane = new SharpDX.Plane(m_pointIntersectStartW, new SharpDX.Vector3(0, 0, 1));
             }
             else if (dimension.HasFlag(MovementDimension.X) && !dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z))
             {
-                intersectionPlane = new SharpDX.Plane(_mMoveOldIntersectionPoint, new SharpDX.Vector3(0, 1, 0));
+                intersectionPlane = new SharpDX.Plane(m_pointIntersectStartW, new SharpDX.Vector3(0, 1, 0));
             }
             else if (!dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z))
             {
-                intersectionPlane = new SharpDX.Plane(_mMoveOldIntersectionPoint, new SharpDX.Vector3(1, 0, 0));
+                intersectionPlane = new SharpDX.Plane(m_pointIntersectStartW, new SharpDX.Vector3(1, 0, 0));
             }
             SharpDX.Vector3 intersectionPoint;
             if (intersectionPlane.Intersects(ref ray, out intersectionPoint))
@@ -135,10 +135,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // point then stays on a sphere around the camera instead of on the flat plane.
                     // Example: the start point is 100 units from the camera and the plane hit is
                     // 104 units away, so the hit moves 4 units back toward the camera.
-                    float distance = SharpDX.Vector3.Distance(intersectionPoint, m_camera._Position);
-                    SharpDX.Vector3 intersectionPointDirection = intersectionPoint - m_camera._Position;
+                    float distance = SharpDX.Vector3.Distance(intersectionPoint, m_camera.m_vLocation);
+                    SharpDX.Vector3 intersectionPointDirection = intersectionPoint - m_camera.m_vLocation;
                     intersectionPointDirection.Normalize();
-                    intersectionPoint += intersectionPointDirection * (_mMoveOldLongerRayUnitDistance - distance);
+                    intersectionPoint += intersectionPointDirection * (m_fDistanceMovePoint - distance);
                 }
                 moveValue.X = startPoint.X;
                 moveValue.Y = startPoint.Y;
@@ -148,16 +148,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // hit X 12.7, result X 12.5.
                 if (dimension.HasFlag(MovementDimension.X))
                 {
-                    moveValue.X += xAxis3D.PixelToValue(intersectionPoint.X, m_dimensions.m_dWidth) - _mMoveOldSceenPointValue.X;
+                    moveValue.X += xAxis3D.PixelToValue(intersectionPoint.X, m_dimensions.m_dWidth) - m_movePointStart.X;
 
                 }
                 if (dimension.HasFlag(MovementDimension.Y))
                 {
-                    moveValue.Y += yAxis3D.PixelToValue(intersectionPoint.Y, m_dimensions.m_dHeight) - _mMoveOldSceenPointValue.Y;
+                    moveValue.Y += yAxis3D.PixelToValue(intersectionPoint.Y, m_dimensions.m_dHeight) - m_movePointStart.Y;
                 }
                 if (dimension.HasFlag(MovementDimension.Z))
                 {
-                    moveValue.Z += zAxis3D.PixelToValue(intersectionPoint.Z, m_dimensions.m_dDepth) - _mMoveOldSceenPointValue.Z;
+                    moveValue.Z += zAxis3D.PixelToValue(intersectionPoint.Z, m_dimensions.m_dDepth) - m_movePointStart.Z;
                 }
 
                 // On the unusual world coordinates where the number may be NAN or Infinity, we should give the original coordinate.
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (sender is Camera3D)
             {
-                InvalidateRenderObjectsUsingAxes();
+                FreeAxesDrawData();
                 FreeSkyboxRenderObjects(FreeDrawDataReason.PropertyChanged);
                 InvalidateRenderObjectsUsingWalls();
                 bView3DNeedsRepositioning = true;
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (childSender == m_dimensions)
             {
-                InvalidateRenderObjectsUsingAxes();
+                FreeAxesDrawData();
                 InvalidateRenderObjectsUsingWalls();
                 FreeAllSeriesDrawData(false);
                 InvalidateAxisScroll3D();
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                     else if (series is Series3D.PointLineSeries3D)
                     {
-                        (series as Series3D.PointLineSeries3D).m_bPointLineShapeModelsNeedRepositioning = true;
+                        (series as Series3D.PointLineSeries3D).m_bShouldRecreate2DPoints = true;
                     }
                 }
                 bView3DNeedsRepositioning = true;
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The camera and size events are raised only after every invalidation above has run.
             if (sender is Camera3D)
             {
-                _renderObject_Skybox = null;
+                m_ddCamTargetPoint = null;
                 m_bShouldRepaintWalls = true;
                 if (m_cameraLocationChanged != null)
                 {
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (childSender == m_dimensions)
             {
-                _renderObject_Skybox = null;
+                m_ddCamTargetPoint = null;
                 m_bShouldRepaintWalls = true;
                 if (m_view3DSizeChanged != null)
                 {
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // A null point-line series list is treated as empty.
                 foreach (PointLineSeries3D series in pointLine3Ds ?? new List<PointLineSeries3D>())
                 {
-                    series.m_bPointLineShapeModelsNeedRepositioning = true;
+                    series.m_bShouldRecreate2DPoints = true;
                 }
             }
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_legendBox3D.FreeDrawData();
             }
-            InvalidateRenderObjectsUsingAxes();
+            FreeAxesDrawData();
             InvalidateRenderObjectsUsingWalls();
             FreeAllLegendBoxIconData();
             PendingFreeLegendBoxIconData();
@@ -357,15 +357,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // Shaders are disposed and their fields set to null, so no disposed instance stays
             // referenced.
-            if (m_tordyKorpShader != null)
+            if (m_ddZoomBox != null)
             {
-                m_tordyKorpShader.Dispose();
-                m_tordyKorpShader = null;
+                m_ddZoomBox.Dispose();
+                m_ddZoomBox = null;
             }
-            if (m_cutPlaneShader != null)
+            if (m_ddZoomBoxEdge != null)
             {
-                m_cutPlaneShader.Dispose();
-                m_cutPlaneShader = null;
+                m_ddZoomBoxEdge.Dispose();
+                m_ddZoomBoxEdge = null;
             }
             if (m_dataCursor != null)
             {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (polygon.m_axisX == axis || polygon.m_axisY == axis || polygon.m_axisZ == axis)
                         {
-                            polygon.FreeDrawData();
+                            polygon.FreeAllDrawData();
                         }
                     }
                 }
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (volume.m_axisX == axis || volume.m_axisY == axis || volume.m_axisZ == axis)
                         {
-                            volume.FreeDrawData();
+                            volume.FreeAllDrawData();
                         }
                     }
                 }
@@ -486,27 +486,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (m_wallBack != null)
             {
-                m_wallBack.FreeDrawData();
+                m_wallBack.FreeAllDrawData();
             }
             if (m_wallFront != null)
             {
-                m_wallFront.FreeDrawData();
+                m_wallFront.FreeAllDrawData();
             }
             if (m_wallLeft != null)
             {
-                m_wallLeft.FreeDrawData();
+                m_wallLeft.FreeAllDrawData();
             }
             if (m_wallRight != null)
             {
-                m_wallRight.FreeDrawData();
+                m_wallRight.FreeAllDrawData();
             }
             if (m_wallTop != null)
             {
-                m_wallTop.FreeDrawData();
+                m_wallTop.FreeAllDrawData();
             }
             if (m_wallBottom != null)
             {
-                m_wallBottom.FreeDrawData();
+                m_wallBottom.FreeAllDrawData();
             }
             // Resets the MovePoint cache key, so the next move recomputes its plane.
             _mMoveOldAxisValue = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.DeviceButtonClicked(eventArguments, eventType, chart);
             bool bUserInteractive = !m_bUserInteractiveDeviceIsOverGraph;
 
-            Double2 d2 = m_chart.RelativeDevicePosition;
+            Double2 d2 = m_chart.m_d2UserInteractiveDeviceEventCoord;
 
             // Device coordinates are truncated to whole pixels. The legend box bounds test below
             // is inclusive on all four sides.
@@ -654,10 +654,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_legendBox3D != null && m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction)
             {
-                if (iDeviceX >= m_legendBox3D.m_rectMargins.X &&
-                    iDeviceX <= m_legendBox3D.m_rectMargins.Right &&
-                    iDeviceY >= m_legendBox3D.m_rectMargins.Y &&
-                    iDeviceY <= m_legendBox3D.m_rectMargins.Bottom)
+                if (iDeviceX >= m_legendBox3D.m_borderRect.X &&
+                    iDeviceX <= m_legendBox3D.m_borderRect.Right &&
+                    iDeviceY >= m_legendBox3D.m_borderRect.Y &&
+                    iDeviceY <= m_legendBox3D.m_borderRect.Bottom)
                 {
                     List<SeriesBase3D> list = GetAll3DSeries();
                     // Previous hit results are cleared so a stale hit cannot be reported for this
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // A view without an owner chart ignores the release.
-            if (m_ownerChart == null)
+            if (m_owner == null)
             {
                 return false;
             }
@@ -809,37 +809,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             bool bViewNeedsUpdate = true;
             bool bFoundObjectForDevice = false;
-            ZoomBoxStyle dragAction = m_axisDragMode;
+            ZoomBoxStyle dragAction = m_eZoomBoxStyle;
             // Releasing during an axis drag or zoom-out only completes that action. The release is
             // not passed on to any other object.
-            if (m_axisDragMode != ZoomBoxStyle.None)
+            if (m_eZoomBoxStyle != ZoomBoxStyle.None)
             {
-                switch (m_axisDragMode)
+                switch (m_eZoomBoxStyle)
                 {
                     case ZoomBoxStyle.DragAxis:
                         // Math.Min and Math.Max order the drag corners, so the resulting range
                         // does not depend on drag direction. Example: start X 40 and stop X -20
                         // give the same pixel pair (-20, 40) as the reverse drag. The value at the
                         // smaller pixel is passed to SetRange first.
-                        m_newMaximum.X = m_XAxisPrimary3D.PixelToValue(Math.Min(m_dragStart.X, m_dragStop.X), m_dimensions.m_dWidth);
-                        m_newMaximum.Y = m_YAxisPrimary3D.PixelToValue(Math.Min(m_dragStart.Y, m_dragStop.Y), m_dimensions.m_dHeight);
-                        m_newMaximum.Z = m_ZAxisPrimary3D.PixelToValue(Math.Min(m_dragStart.Z, m_dragStop.Z), m_dimensions.m_dDepth);
-                        m_newMinimum.X = m_XAxisPrimary3D.PixelToValue(Math.Max(m_dragStart.X, m_dragStop.X), m_dimensions.m_dWidth);
-                        m_newMinimum.Y = m_YAxisPrimary3D.PixelToValue(Math.Max(m_dragStart.Y, m_dragStop.Y), m_dimensions.m_dHeight);
-                        m_newMinimum.Z = m_ZAxisPrimary3D.PixelToValue(Math.Max(m_dragStart.Z, m_dragStop.Z), m_dimensions.m_dDepth);
+                        m_valueZoomStart.X = m_XAxisPrimary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        m_valueZoomStart.Y = m_YAxisPrimary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        m_valueZoomStart.Z = m_ZAxisPrimary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
+                        m_valueZoomEnd.X = m_XAxisPrimary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        m_valueZoomEnd.Y = m_YAxisPrimary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        m_valueZoomEnd.Z = m_ZAxisPrimary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
 
-                        m_XAxisPrimary3D.SetRange(m_newMaximum.X, m_newMinimum.X);
-                        m_YAxisPrimary3D.SetRange(m_newMaximum.Y, m_newMinimum.Y);
-                        m_ZAxisPrimary3D.SetRange(m_newMaximum.Z, m_newMinimum.Z);
+                        m_XAxisPrimary3D.SetRange(m_valueZoomStart.X, m_valueZoomEnd.X);
+                        m_YAxisPrimary3D.SetRange(m_valueZoomStart.Y, m_valueZoomEnd.Y);
+                        m_ZAxisPrimary3D.SetRange(m_valueZoomStart.Z, m_valueZoomEnd.Z);
 
                         // The secondary axes get the same pixel box, converted through their own
                         // scales.
-                        double dMaximumX = m_XAxisSecondary3D.PixelToValue(Math.Min(m_dragStart.X, m_dragStop.X), m_dimensions.m_dWidth);
-                        double dMaximumY = m_YAxisSecondary3D.PixelToValue(Math.Min(m_dragStart.Y, m_dragStop.Y), m_dimensions.m_dHeight);
-                        double dMaximumZ = m_ZAxisSecondary3D.PixelToValue(Math.Min(m_dragStart.Z, m_dragStop.Z), m_dimensions.m_dDepth);
-                        double dMinimumX = m_XAxisSecondary3D.PixelToValue(Math.Max(m_dragStart.X, m_dragStop.X), m_dimensions.m_dWidth);
-                        double dMinimumY = m_YAxisSecondary3D.PixelToValue(Math.Max(m_dragStart.Y, m_dragStop.Y), m_dimensions.m_dHeight);
-                        double dMinimumZ = m_ZAxisSecondary3D.PixelToValue(Math.Max(m_dragStart.Z, m_dragStop.Z), m_dimensions.m_dDepth);
+                        double dMaximumX = m_XAxisSecondary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        double dMaximumY = m_YAxisSecondary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        double dMaximumZ = m_ZAxisSecondary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
+                        double dMinimumX = m_XAxisSecondary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        double dMinimumY = m_YAxisSecondary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        double dMinimumZ = m_ZAxisSecondary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
 
                         m_XAxisSecondary3D.SetRange(dMaximumX, dMinimumX);
                         m_YAxisSecondary3D.SetRange(dMaximumY, dMinimumY);
@@ -893,12 +893,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         break;
                 }
 
-                m_axisDragMode = ZoomBoxStyle.None;
+                m_eZoomBoxStyle = ZoomBoxStyle.None;
                 // dragAction is never None in this branch, so this always returns true.
-                return dragAction != m_axisDragMode;
+                return dragAction != m_eZoomBoxStyle;
             }
 
-            Double2 d2 = m_chart.RelativeDevicePosition;
+            Double2 d2 = m_chart.m_d2UserInteractiveDeviceEventCoord;
 
             int iDeviceX = (int)d2.X;
             int iDeviceY = (int)d2.Y;
@@ -916,10 +916,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_legendBox3D != null && m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction)
             {
-                if (iDeviceX >= m_legendBox3D.m_rectMargins.X &&
-                    iDeviceX <= m_legendBox3D.m_rectMargins.Right &&
-                    iDeviceY >= m_legendBox3D.m_rectMargins.Y &&
-                    iDeviceY <= m_legendBox3D.m_rectMargins.Bottom)
+                if (iDeviceX >= m_legendBox3D.m_borderRect.X &&
+                    iDeviceX <= m_legendBox3D.m_borderRect.Right &&
+                    iDeviceY >= m_legendBox3D.m_borderRect.Y &&
+                    iDeviceY <= m_legendBox3D.m_borderRect.Bottom)
                 {
                     m_legendBox3D.m_hitWhat = null;
                     m_legendBox3D.m_seriesHit = null;
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 Boolean bAxisTitleActionMode = false;
                 HandleDeviceButtonUpAction(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bAxisTitleActionMode, axisTitle);
                 // A title that was pressed but not dragged stops being the current object.
-                if (m_mousedObject.Item == axisTitle && !axisTitle.m_bAxisTitleDragged)
+                if (m_mousedObject.Item == axisTitle && !axisTitle.m_bMouseOver)
                 {
                     m_mousedObject.Item = null;
                 }
@@ -1048,18 +1048,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Every haku entry after the first is set idle.
-            int iDeviceCount = haku.Count;
+            int iDeviceCount = m_listNearestMousedObjects.Count;
             if (iDeviceCount > 1)
             {
                 for (int iDev = 1; iDev < iDeviceCount; iDev++)
                 {
-                    SetInteractiveObjectToIdle(haku[iDev].Device as UserInteractiveObject);
+                    SetInteractiveObjectToIdle(m_listNearestMousedObjects[iDev].Device as UserInteractiveObject);
                 }
             }
 
             // Returns true when any handler claimed the release. Otherwise it returns whether
             // m_axisDragMode changed during handling.
-            return (bFoundObjectForDevice == false) ? dragAction != m_axisDragMode : true;
+            return (bFoundObjectForDevice == false) ? dragAction != m_eZoomBoxStyle : true;
         }
     }
 }

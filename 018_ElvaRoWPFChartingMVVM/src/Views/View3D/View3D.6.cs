@@ -134,12 +134,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_rayMouseDown = ConvertScreenCoordsToRay(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
 
             bool bMouseOutsideGraph = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 chartMousePos = m_chart.m_dMouseClientPos;
+            Double2 chartMousePos = m_chart.m_d2UserInteractiveDeviceEventCoord;
             // The client position is truncated to whole pixels for the rectangle tests of the
             // legend, models and series.
             int x = (int)chartMousePos.X;
             int y = (int)chartMousePos.Y;
-            Double2 overWhichGraphDisplay = chart.m_dMouseClientPos;
+            Double2 overWhichGraphDisplay = chart.m_d2UserInteractiveDeviceEventCoord;
 
             if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_legendBox3D != null && m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction)
             {
                 // The bounds test is inclusive on all four edges of the legend's outer rectangle.
-                if (x >= m_legendBox3D.m_rectAreaOuter.X && x <= m_legendBox3D.m_rectAreaOuter.Right && y >= m_legendBox3D.m_rectAreaOuter.Y && y <= m_legendBox3D.m_rectAreaOuter.Bottom)
+                if (x >= m_legendBox3D.m_borderRect.X && x <= m_legendBox3D.m_borderRect.Right && y >= m_legendBox3D.m_borderRect.Y && y <= m_legendBox3D.m_borderRect.Bottom)
                 {
                     // The legend's hover state for series is cleared before the series are asked
                     // to handle the press.
@@ -254,8 +254,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_vPanZoomStartMousePoint = global::VectorConverter.ToScaledVector2(overWhichGraphDisplay, global::DisplayScaling.Current);
                 m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_vPanZoomStartCamRotationEuler = m_camera.m_vRotationYawPitchRoll;
-                m_vPanZoomStartCamUp = m_camera.m_vViewUp;
+                m_vPanZoomStartCamRotationEuler = m_camera.m_viewMtx;
+                m_vPanZoomStartCamUp = m_camera.m_projectionMtx;
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;
                 m_dCamRotationZOnStart = m_camera.m_dRotationZ;
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_castedRays.Clear();
             }
 
-            Double2 mouse = m_chart.m_dMouseClientPos;
+            Double2 mouse = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int x = (int)mouse.X;
             int y = (int)mouse.Y;
 

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // This is taken from the state before this event, so that handlers can tell a pointer
             // entering the graph from one already inside it.
             bool bScreenWasOutsideOfGraph = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 mouseLocation = m_chart.AreaLocationIn;
+            Double2 mouseLocation = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int x = (int)mouseLocation.X;
             int y = (int)mouseLocation.Y;
             // The location is truncated to whole pixels and converted to 3D before the base call.
@@ -154,10 +154,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             LegendBoxObject legObject = series;
                             bool bIsHighlighted = false;
                             bool bIsHighlightedNext = false;
-                            SeriesBase3D serie = legObject.m_legendBoxObjectParent as SeriesBase3D;
+                            SeriesBase3D serie = legObject.m_lbmoOwner as SeriesBase3D;
                             if (serie != null)
                             {
-                                bIsHighlighted = serie.m_bIsHighlighted;
+                                bIsHighlighted = serie.m_bMoveOverTitle;
                                 IHighlightingItemInt iInt2D = serie as IHighlightingItemInt;
                                 if (!bEventHandled && legObject.IsMouseOverMe(x, y, m_legendBox3D, this))
                                 {
@@ -182,12 +182,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                     {
                                         iInt2D.SetHighlightStateInt(false);
                                     }
-                                    if (bIsHighlighted != serie.m_bIsHighlighted)
+                                    if (bIsHighlighted != serie.m_bMoveOverTitle)
                                     {
                                         bItemStateChange = true;
                                     }
                                 }
-                                bIsHighlightedNext = serie.m_bIsHighlighted;
+                                bIsHighlightedNext = serie.m_bMoveOverTitle;
                             }
                             // The legend box is notified only when the series highlight actually
                             // flipped during this move.
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 m_uiState.m_objectOrControlCurrent = m_legendBox3D;
                             }
 
-                            m_legendBox3D.isUITitleHighlightChanged = true;
+                            m_legendBox3D.m_bRefreshDraw = true;
 
                             return true;
                         }
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         foreach (SeriesBase3D series in listAll3DSeries)
                         {
                             LegendBoxObject legObject = series;
-                            SeriesBase3D serie = legObject.m_legendBoxObjectParent as SeriesBase3D;
+                            SeriesBase3D serie = legObject.m_lbmoOwner as SeriesBase3D;
                             if (serie != null)
                             {
                                 IHighlightingItemInt iInt2D = serie;
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (bItemStateChange)
                         {
-                            m_legendBox3D.isUITitleHighlightChanged = true;
+                            m_legendBox3D.m_bRefreshDraw = true;
                         }
                         return true;
                     }
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (bItemStateChange)
                         {
-                            m_legendBox3D.isUITitleHighlightChanged = true;
+                            m_legendBox3D.m_bRefreshDraw = true;
                         }
                         return true;
                     }
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             for (int i = m_listAnnotations.Count - 1; 0 <= i; i--)      // 0 <= Because Z-ordering!
             {
                 Annotation3D annotation = m_listAnnotations[i];
-                if (annotation.m_bVisible &&
+                if (annotation.Visible &&
                     annotation != eventPublishedToUIObject &&
                     HandleDeviceMoveAction(eventArguments, bScreenWasOutsideOfGraph, annotation))
                 {
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             /// E.g. User mouse scrolling pans axis lines under the mouse.
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
-                Double2 mouseLocation = m_chart.AreaLocationIn;
+                Double2 mouseLocation = m_chart.m_d2UserInteractiveDeviceEventCoord;
                 int x = (int)mouseLocation.X;
                 int y = (int)mouseLocation.Y;
                 m_vCurUserInteractiveDeviceLocIn3D = GetScreenCoordinatesIn3D(new SharpDX.Vector2((float)x, (float)y));
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            anblu = new List<WallBase>();
+            m_listWallsSorted = new List<WallBase>();
             m_listWalls = new List<WallBase>();
             m_eZoomBoxStyle = ScreenCoordinateMode.None;
             m_v3FrontTopLeft = new SharpDX.Vector3();
@@ -989,40 +989,40 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal bool Initialize3DTypeSeriesCounts()
         {
             bool bInitializationNeeded = false;
-            if (anbma != (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0))
+            if (m_iBarSeriesCount != (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0))
             {
                 bInitializationNeeded = true;
-                anbma = (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0);
+                m_iBarSeriesCount = (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0);
             }
             int n = (m_listPointLineSeries3D != null ? m_listPointLineSeries3D.Count : 0);
-            if (anblz != n)
+            if (m_iPointLineSeriesCount != n)
             {
                 bInitializationNeeded = true;
-                anblz = n;
+                m_iPointLineSeriesCount = n;
             }
             n = m_listSurfaceGridSeries3D == null ? 0 : m_listSurfaceGridSeries3D.Count;
-            if (anblx != n)
+            if (m_iSurfaceGridSeriesCount != n)
             {
                 bInitializationNeeded = true;
-                anblx = n;
+                m_iSurfaceGridSeriesCount = n;
             }
             n = m_listSurfaceMeshSeries3D == null ? 0 : m_listSurfaceMeshSeries3D.Count;
-            if (anblw != n)
+            if (m_iSurfaceMeshSeriesCount != n)
             {
                 bInitializationNeeded = true;
-                anblw = n;
+                m_iSurfaceMeshSeriesCount = n;
             }
             n = m_listWaterfallSeries3D == null ? 0 : m_listWaterfallSeries3D.Count;
-            if (anbly != n)
+            if (m_iWaterfallSeriesCount != n)
             {
                 bInitializationNeeded = true;
-                anbly = n;
+                m_iWaterfallSeriesCount = n;
             }
             n = m_listAnnotations == null ? 0 : m_listAnnotations.Count;
-            if (anbbs != n)
+            if (m_iAnnotationCount != n)
             {
                 bInitializationNeeded = true;
-                anbbs = n;
+                m_iAnnotationCount = n;
             }
             int modelCount = (m_listMeshModels != null ? m_listMeshModels.Count : 0);
             if (m_iMeshModelCount != modelCount)

@@ -572,17 +572,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_eZoomBoxStyle == ZoomBoxStyle.In)
             {
-                m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
+                m_chartOwner.m_rd.UpdateZoomRectangle(ref m_ddZoomBox, ref m_ddZoomBoxEdge,
                     m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
-                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_lfWidth, zoomFrameDirection);
+                    m_zoomPanOptions.m_colorZoomBox.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_colorInt, zoomFrameDirection);
             }
             else
             {
-                m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
+                m_chartOwner.m_rd.UpdateZoomRectangle(ref m_ddZoomBox, ref m_ddZoomBoxEdge,
                     m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
-                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_lfWidth, zoomFrameDirection);
+                    m_zoomPanOptions.m_colorZoomBox.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_colorInt, zoomFrameDirection);
             }
         }
 
@@ -697,10 +697,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (annoX3D.m_fill.m_bitmapFill != null)
                         {
-                            annoX3D.m_fill.m_bitmapFill.DisposeBitmap();
+                            annoX3D.m_drawData.m_bitmapFill.DisposeBitmap();
                         }
 
-                        annoX3D.m_fill.ConvertGradientToBitmap();
+                        annoX3D.m_fill.Dispose();
                     }
                 }
             }
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (mm.m_mesh != null)
                         {
-                            mm.m_mesh.DrawData.DisposeNativeResources();
+                            mm.m_mesh.DrawData.DisposeTextures();
                         }
                     }
                 }

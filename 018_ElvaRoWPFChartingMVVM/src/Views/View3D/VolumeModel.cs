@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Brightness option of the transfer function.
         /// </summary>
         [Description("Brightness option of the transfer function.")]
-        [DefaultValue(typeof(Views.View3D.PointRGB), "new PointRGB(1, 1, 1)")]
+        [DefaultValue(typeof(PointRGB), "new PointRGB(1, 1, 1)")]
         public PointRGB Brightness
         {
             get
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Darkness option of the transfer function.
         /// </summary>
         [Description("Darkness option of the transfer function.")]
-        [DefaultValue(typeof(Views.View3D.PointRGB), "new PointRGB(0, 0, 0)")]
+        [DefaultValue(typeof(PointRGB), "new PointRGB(0, 0, 0)")]
         public PointRGB Darkness
         {
             get
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Color clip settings, to cut away range of colors.
         /// </summary>
         [Description("Color clip settings, to cut away range of colors.")]
-        [DefaultValue(typeof(Views.View3D.RangeRGB), "new PointRGB(0.0, 0.0, 0.0), new PointRGB(0.0, 0.0, 0.0)")]
+        [DefaultValue(typeof(RangeRGB), "new PointRGB(0.0, 0.0, 0.0), new PointRGB(0.0, 0.0, 0.0)")]
         public RangeRGB ColorRangeToClip
         {
             get
@@ -997,7 +997,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Threshold settings, to cut away unaccepted part of the model.
         /// </summary>
         [Description("Threshold settings, to cut away unaccepted part of the model.")]
-        [DefaultValue(typeof(Views.View3D.RangeRGB), "new PointRGB(0, 0, 0), new PointRGB(1, 1, 1)")]
+        [DefaultValue(typeof(RangeRGB), "new PointRGB(0, 0, 0), new PointRGB(1, 1, 1)")]
         public RangeRGB Threshold
         {
             get

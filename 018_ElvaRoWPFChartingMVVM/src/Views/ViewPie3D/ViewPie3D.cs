@@ -13,6 +13,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
     [Description("3D pie view class.")]
     public class ViewPie3D: View3D.View3DBase
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D.cs: fields this class reads and never declared.
+        internal int m_iPieItemCount = 0;
         /// <summary>
         /// These are the default pie extents: width and depth 150 give a 75 radius, and the height
         /// is 25.
@@ -321,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
                 {
-                    annotation.FreeDrawData(m_freeDrawDataReason);
+                    annotation.FreeAllDrawData(m_freeDrawDataReason);
                 }
             }
         }
@@ -340,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
         }
 
-        internal override void FreeDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.Undefined)
+        internal override void FreeAllDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.Undefined)
         {
             base.FreeDrawData(eDFreeDataTypeFlags);
             if (m_listAnnotations == null)
@@ -349,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation3DPie in m_listAnnotations)
             {
-                annotation3DPie.FreeDrawData(eDFreeDataTypeFlags);
+                annotation3DPie.FreeAllDrawData(eDFreeDataTypeFlags);
             }
         }
 
@@ -436,10 +438,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                         foreach (PieSlice item in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
                             LegendBoxObject legendBoxObject = (LegendBoxObject)item;
-                            PieSlice pieSlice = legendBoxObject.m_displayedObject as PieSlice;
+                            PieSlice pieSlice = legendBoxObject.m_lbmoOwner as PieSlice;
                             if (pieSlice != null)
                             {
-                                bool bHighlighted = pieSlice.m_bIsHighlighted;
+                                bool bHighlighted = pieSlice.m_bMoveOverTitle;
                                 IHighlightingItemInt highlightingItemInt = pieSlice;
                                 // Only the first legend entry under the pointer is highlighted;
                                 // every later entry is un-highlighted, even if it overlaps.
@@ -458,9 +460,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                                 }
                                 // The legend state is updated only for slices whose highlight
                                 // actually changed.
-                                if (bHighlighted != pieSlice.m_bIsHighlighted)
+                                if (bHighlighted != pieSlice.m_bMoveOverTitle)
                                 {
-                                    _UpdatePieState(pieSlice.m_bIsHighlighted, pieSlice);
+                                    _UpdatePieState(pieSlice.m_bMoveOverTitle, pieSlice);
                                     flag = true;
                                 }
                             }
@@ -476,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                         {
                             m_mousedObject.Item = m_legendBox3DPie;
                         }
-                        m_legendBox3DPie.m_bHandleDeviceMove = true;
+                        m_legendBox3DPie.m_bRefreshDraw = true;
                         return true;
                     }
                 }
@@ -488,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     {
                         foreach (PieSlice item2 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            PieSlice pieSlice2 = ((LegendBoxObject)item2).m_displayedObject as PieSlice;
+                            PieSlice pieSlice2 = ((LegendBoxObject)item2).m_lbmoOwner as PieSlice;
                             if (pieSlice2 != null)
                             {
                                 IHighlightingItemInt highlightingItemInt2 = pieSlice2;
@@ -505,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     if (flag)
                     {
-                        m_legendBox3DPie.m_bHandleDeviceMove = true;
+                        m_legendBox3DPie.m_bRefreshDraw = true;
                     }
                     return true;
                 }
@@ -513,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     if (flag)
                     {
-                        m_legendBox3DPie.m_bHandleDeviceMove = true;
+                        m_legendBox3DPie.m_bRefreshDraw = true;
                     }
                     return true;
                 }
@@ -527,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             for (int num3 = ((m_listAnnotations != null) ? m_listAnnotations.Count : 0) - 1; 0 <= num3; num3--)
             {
                 ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation = m_listAnnotations[ num3 ];
-                if (annotation.m_bVisible && annotation != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, handleDeviceMoveAction, annotation))
+                if (annotation.Visible && annotation != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, handleDeviceMoveAction, annotation))
                 {
                     return true;
                 }
@@ -605,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
             {
                 // Legend bounds are inclusive on all edges.
-                if (num >= m_legendBox3DPie.m_rectBounds.X && num <= m_legendBox3DPie.m_rectBounds.Right && num2 >= m_legendBox3DPie.m_rectBounds.Y && num2 <= m_legendBox3DPie.m_rectBounds.Bottom)
+                if (num >= m_legendBox3DPie.m_borderRect.X && num <= m_legendBox3DPie.m_borderRect.Right && num2 >= m_legendBox3DPie.m_borderRect.Y && num2 <= m_legendBox3DPie.m_borderRect.Bottom)
                 {
                     m_legendBox3DPie.m_pieSlice_Over = null;
                     m_legendBox3DPie.m_pieSlice_Down = null;
@@ -679,8 +681,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 m_clickStartPoint = new PointInt(num, num2);
                 m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_vPanZoomStartCamLookDir = m_camera.m_vLookDir;
-                m_vPanZoomStartCamUpDir = m_camera.m_vUpDir;
+                m_vPanZoomStartCamLookDir = m_camera.m_viewMtx;
+                m_vPanZoomStartCamUpDir = m_camera.m_projectionMtx;
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;
                 m_dCamRotationZOnStart = m_camera.m_dRotationZ;
@@ -693,8 +695,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 m_clickStartPoint = new PointInt(num, num2);
                 m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_vPanZoomStartCamLookDir = m_camera.m_vLookDir;
-                m_vPanZoomStartCamUpDir = m_camera.m_vUpDir;
+                m_vPanZoomStartCamLookDir = m_camera.m_viewMtx;
+                m_vPanZoomStartCamUpDir = m_camera.m_projectionMtx;
             }
             // Returns false even after starting a rotate or pan, so the base class still sees the
             // press.
@@ -728,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
             {
-                if (num >= m_legendBox3DPie.m_rectBounds.X && num <= m_legendBox3DPie.m_rectBounds.Right && num2 >= m_legendBox3DPie.m_rectBounds.Y && num2 <= m_legendBox3DPie.m_rectBounds.Bottom)
+                if (num >= m_legendBox3DPie.m_borderRect.X && num <= m_legendBox3DPie.m_borderRect.Right && num2 >= m_legendBox3DPie.m_borderRect.Y && num2 <= m_legendBox3DPie.m_borderRect.Bottom)
                 {
                     m_legendBox3DPie.m_pieSlice_Over = null;
                     m_legendBox3DPie.m_pieSlice_Down = null;
@@ -781,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                             if (annotation2 != annotation && annotation2.m_bSelected)
                             {
                                 annotation2.m_bSelected = false;
-                                annotation2.FreeDrawData(FreeDrawDataReason.None);
+                                annotation2.FreeAllDrawData(FreeDrawDataReason.None);
                                 flag = true;
                             }
                         }
@@ -845,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag);
             if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
             {
-                if (num >= m_legendBox3DPie.m_rectBounds.X && num <= m_legendBox3DPie.m_rectBounds.Right && num2 >= m_legendBox3DPie.m_rectBounds.Y && num2 <= m_legendBox3DPie.m_rectBounds.Bottom)
+                if (num >= m_legendBox3DPie.m_borderRect.X && num <= m_legendBox3DPie.m_borderRect.Right && num2 >= m_legendBox3DPie.m_borderRect.Y && num2 <= m_legendBox3DPie.m_borderRect.Bottom)
                 {
                     m_legendBox3DPie.m_pieSlice_Over = null;
                     m_legendBox3DPie.m_pieSlice_Down = null;
@@ -987,7 +989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // keeps capture only for the current capture holder.
             if ((obj == m_mousedObject.Item && obj.m_interactionState == UserInteractiveObject.InteractionState.IdleOver) || obj.m_interactionState == UserInteractiveObject.InteractionState.Drag || obj.m_interactionState == UserInteractiveObject.InteractionState.Resize || obj.m_interactionState == UserInteractiveObject.InteractionState.Rotate || obj.m_interactionState == UserInteractiveObject.InteractionState.Selecting || obj.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting || obj.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || obj.m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
-                obj.m_bHandleDeviceMove = true;
+                obj.m_bRefreshDraw = true;
                 result = true;
                 if (m_mousedObject.Item == null)
                 {
@@ -1368,9 +1370,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie item in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
                 {
-                    if (item.m_fill != null && item.m_fill.m_bitmapFill != null)
+                    if (item.m_drawData != null && item.m_drawData.m_bitmapFill != null)
                     {
-                        item.m_fill.m_bitmapFill.HandleResourceItemList();
+                        item.m_drawData.m_bitmapFill.HandleResourceItemList();
                     }
                 }
             }

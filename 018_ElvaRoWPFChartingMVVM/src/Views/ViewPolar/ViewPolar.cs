@@ -54,8 +54,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
                 // Axis geometry depends on the axis set, so cached axis and sector draw data is
                 // freed. After that a change notification is raised.
-                view.FreeAxisAffectingCalculations();
-                view.NotifyChange(0u, null);
+                view.FreeAxesDrawData();
+                view.InvalidateChart(0u, null);
             }
         }
         /// <summary>
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // callback has already stored it in m_listAxesPolar before the base class sets things
             // up.
             Axes = new AxisPolarCollection();
-            CreateContent();
+            CreateDataCursor();
             base.Construct();
         }
         /// <summary>
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             // A detached view has no chart to convert coordinates with, so the wheel is ignored.
-            if (Parent == null)
+            if (m_owner == null)
                 return false;
             if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None)
             {
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                             // local binding. This keeps AngleOrigin in line with the internal
                             // field.
                             axis.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase.AngleOriginProperty, axis.m_dAngleOriginUI);
-                            axis.m_bCoordCalcNeeded = true;
+                            axis.m_bRefreshDraw = true;
                             HandleAxisRotation_ApplyRotationAngleForDataInPolarAxis(axis);
                         }
                         // A hit on a rotation line counts as a rotation even when only RotateAll
@@ -494,10 +494,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
                         axis.UpdateAngleAxisDrawn();
                         axis.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase.AngleOriginProperty, axis.m_dAngleOriginUI);
-                        axis.m_bCoordCalcNeeded = true;
+                        axis.m_bRefreshDraw = true;
                     }
-                    FreeAxisAffectingCalculations();
-                    FreeViewDrawData(false);
+                    FreeAxesDrawData();
+                    FreeAllSeriesDrawData(false);
                     return true;
                 }
                 // PanAll and ZoomAll leave bCan_I_Pan and bCan_I_Zoom false, so the loop above
@@ -509,16 +509,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar ax in m_listAxesPolar)
                             WheelPanOnAxis(bZoomIn, ax);
-                        FreeAxisAffectingCalculations();
-                        FreeViewDrawData(false);
+                        FreeAxesDrawData();
+                        FreeAllSeriesDrawData(false);
                         return true;
                     }
                     else if (m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.ZoomAll)
                     {
                         foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar ax in m_listAxesPolar)
                             WheelZoomOnAxis(bZoomIn, ax, mouseX, mouseY);
-                        FreeAxisAffectingCalculations();
-                        FreeViewDrawData(false);
+                        FreeAxesDrawData();
+                        FreeAllSeriesDrawData(false);
                         return true;
                     }
                 }
@@ -526,8 +526,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 // so the next render rebuilds it. The event is then reported as handled.
                 if (bFound || bRotationOccurrence)
                 {
-                    FreeAxisAffectingCalculations();
-                    FreeViewDrawData(false);
+                    FreeAxesDrawData();
+                    FreeAllSeriesDrawData(false);
                     return true;
                 }
             }
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (sector.m_assignedAxis == axis)
                     {
-                        sector.FreeDrawData();
+                        sector.FreeAllDrawData();
                     }
                 }
             }
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (chart2D != null)
                 chart2D.ClearCache();
 
-            FreeAxisAffectingCalculations();
+            FreeAxesDrawData();
             if (m_legendBox != null && m_legendBox.m_bVisible)
             {
                 FreeAllLegendBoxIconData();
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
                 {
-                    sector.FreeDrawData();
+                    sector.FreeAllDrawData();
                 }
             }
         }
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
                     {
-                        annotation.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                        annotation.m_drawData.m_bitmapFill.DestroyBackBufferContent();
                     }
                 }
             }
@@ -1077,7 +1077,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         {
             LegendBoxPolar legendBox = m_legendBox as LegendBoxPolar;
             LegendBoxLayoutData layout = new LegendBoxLayoutData(legendBox, measureString, dpi);
-            LightningChart chart = Parent as LightningChart;
+            LightningChart chart = m_owner as LightningChart;
             if (chart == null)
                 return null;
             List<ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar> allSeries = GetAllSeries();

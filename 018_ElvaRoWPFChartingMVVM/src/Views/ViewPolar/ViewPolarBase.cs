@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         if (sector.m_axisMagnitude == arg0)
                         {
-                            sector.FreeDrawData();
+                            sector.FreeAllDrawData();
                         }
                     }
                 }
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (arg0 is Sector && (inAction & (int) OnChartActionEnum.SectorRecalculateTextBricks) == (int) OnChartActionEnum.SectorRecalculateTextBricks)
             {
                 Sector sector = (Sector)arg0;
-                sector.FreeDrawData();
+                sector.FreeAllDrawData();
             }
 
             base.ChildPropertyChanged(arg0, arg1, inAction, sActionName);
@@ -544,16 +544,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (item is LegendBoxRound)
             {
                 //Get mouse coordinate in axis coordinates.
-                var mouseCenter = m_chart.coMouseCenter_Earlier;
+                var mouseCenter = m_chart.m_d2UserInteractiveDeviceEventCoord;
                 int X_Mouse = (int)mouseCenter.X;
                 int Y_Mouse = (int)mouseCenter.Y;
 
                 // The click must fall inside the legend's calculated rectangle, edges included,
                 // before any legend item is tested.
-                if (X_Mouse >= m_legendBox.m_recCalculated.X &&
-                   X_Mouse <= (m_legendBox.m_recCalculated.Right) &&
-                   Y_Mouse >= (m_legendBox.m_recCalculated.Y) &&
-                   Y_Mouse <= (m_legendBox.m_recCalculated.Bottom))
+                if (X_Mouse >= m_legendBox.m_borderRect.X &&
+                   X_Mouse <= (m_legendBox.m_borderRect.Right) &&
+                   Y_Mouse >= (m_legendBox.m_borderRect.Y) &&
+                   Y_Mouse <= (m_legendBox.m_borderRect.Bottom))
                 {
                     // look for pointed legend box item.
                     if (m_legendBox.m_bShowCheckboxes)
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             bool bContinueBaseHandling = true;
             //Get mouse coordinate in axis coordinates.
-            var mouseCenter = m_chart.coMouseCenter_Earlier;
+            var mouseCenter = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int X_Mouse = (int)mouseCenter.X;
             int Y_Mouse = (int)mouseCenter.Y;
 
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                                     sector.SetCurrentValue(Sector.VisibleProperty, sector.m_bVisible);
                                 }
 
-                                sector.FreeDrawData();
+                                sector.FreeAllDrawData();
                                 bExit = true;
                                 bContinueBaseHandling = false;
                                 break;

@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		{
 			// The data cursor is allocated before base construction, which may call into
 			// overridden members that read it.
-			AllocIndicator2();
+			CreateDataCursor();
 			base.Construct();
 			// The starting zoom center is created with real part 50 and imaginary part 0 before
 			// the axis exists; SetAllDefaults attaches it to this view later.
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			view.m_Axis = newValue;
 			
 			view.FreeDrawData();
-			view.NotifyChange(0, null);
+			view.InvalidateChart(0, null);
 		}
 
 		private static void ZoomCenterChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)

@@ -17,6 +17,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     [DescriptionAttribute("Line series cursor allows tracking and evaluating line series values.")]
     public class LineSeriesCursor : DraggableObject, IDisposable
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs: fields this class reads and never declared.
+        internal List<RectangleRD> m_listTrackPointRectangles = new List<RectangleRD>();
+        internal RectangleRD m_rectVerticalLine;
         #region fields
 
         /// <summary>

@@ -21,6 +21,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 	[Serializable]
 	public class PersistentSeriesRenderingIntensityLayer : PersistentSeriesRenderingLayerBase
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/PersistentSeriesRenderingIntensityLayer.cs: fields this class reads and never declared.
+		internal bool m_bAllowViewUpdateOnClear = true;
+		internal int m_renderTargetTextureCombined = -1;
+		internal int m_renderTargetTextureSeriesLines = -1;
 		#region Construction and disposing
 		/// <summary>
 		/// Initializes new instance of PersistentSeriesRenderingIntensityLayer class

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if(ownerView != null)
             {
 		    m_ownerViewXY = ownerView;
-		    m_ownerViewXY.m_listRenderingLayersInternal.Add(this);
+		    m_ownerViewXY.m_listPersistentRenderingLayers.Add(this);
 
 		    m_xAxis = xAxis;
             }
@@ -57,9 +57,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Device textures are released while m_chart is still reachable, before the owner
                 // and the handles are cleared below.
                 HandleDeviceClosing();
-                if (m_ownerViewXY != null && m_ownerViewXY.m_listRenderingLayersInternal != null)
+                if (m_ownerViewXY != null && m_ownerViewXY.m_listPersistentRenderingLayers != null)
                 {
-                    m_ownerViewXY.m_listRenderingLayersInternal.Remove(this);
+                    m_ownerViewXY.m_listPersistentRenderingLayers.Remove(this);
                 }
             }
 

@@ -671,9 +671,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The source is expected to be a ViewXY, since it came from cloning one. The `as` cast
             // gives null for any other type.
             ViewXY mySource = sourceFreezable as ViewXY;
-            this.anamf = mySource.anamf;
+            this.m_iChartEventMarkerCount = mySource.m_iChartEventMarkerCount;
             this.m_iCountVisibleSeries = mySource.m_iCountVisibleSeries;
-            this.anamg = mySource.anamg;
+            this.m_iCursorCount = mySource.m_iCursorCount;
             this.m_iPreviousTimerRoundXAxisCount = mySource.m_iPreviousTimerRoundXAxisCount;
             this.m_iPreviousTimerRoundYAxisCount = mySource.m_iPreviousTimerRoundYAxisCount;
         }

@@ -335,16 +335,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 for (int i = annotationCount - 1; 0 <= i; i--)
                 {
                     AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
-                    if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
+                    if (annotation.Visible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
                         annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
                     }
                 }
             }
 
-            if (anabi != trkou.Zooming && m_chart.amxgf != null)
+            if (anabi != trkou.Zooming && m_chart.m_annotationMapPowered != null)
             {
-                AnnotationXY annotationDragTarget = m_chart.amxgf;
+                AnnotationXY annotationDragTarget = m_chart.m_annotationMapPowered;
 
                 // User interaction is switched on only for this one call, then cleared along with
                 // amzbt and anfrk, so the drag target never keeps interaction enabled afterwards.
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 annotationDragTarget.m_bUserInteraction = false;
                 annotationDragTarget.m_bSelected = false;
-                annotationDragTarget.anfrk = AnnotationBase.iidxb.amwmd;
+                annotationDragTarget.m_eSelectedState = AnnotationBase.iidxb.amwmd;
 
             }
 
@@ -404,14 +404,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
               
             
-            int listTitlesBottomCount = analr.Count;
+            int listTitlesBottomCount = m_listBandTitles.Count;
             if (listTitlesBottomCount > 0)
             {
                 for (int i = listTitlesBottomCount - 1; 0 <= i; i--)
                 {
-                    if (analr[i].m_titleRelated != null)
+                    if (m_listBandTitles[i].m_titleRelated != null)
                     {
-                        var current = analr[i].m_titleRelated as TitleBase;
+                        var current = m_listBandTitles[i].m_titleRelated as TitleBase;
                         current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
                 // Exactly one of the two flags is set. Annotations with both flags set are tested
                 // only after axes and behind cursors.
-                if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
+                if (annotation.Visible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
                 {
                     annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (annot != annotation && annot.m_bSelected)
                                 {
                                     annot.m_bSelected = false;
-                                    annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
+                                    annot.FreeAllDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
                             }
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
                 // Both flags set: these annotations lose to every other element above.
-                if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
+                if (annotation.Visible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
                 {
                     annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (annot != annotation && annot.m_bSelected)
                                 {
                                     annot.m_bSelected = false;
-                                    annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
+                                    annot.FreeAllDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
                             }
@@ -816,8 +816,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anaoe(eventArguments);
 
             // Map items react only to the primary button, and only when andth is set.
-            if (m_map != null && m_map.andth != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
-                m_map.anduq(m_map.andth, m_map.m_iMouseOverMapItemLayer);
+            if (m_map != null && m_map.m_mouseOverMapItem != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
+                m_map.anduq(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
 
             return false;
         }

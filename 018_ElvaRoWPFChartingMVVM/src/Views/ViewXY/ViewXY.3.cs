@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 }
                                 else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                                 {
-                                    if (objectLastState.HitTestAxisLine)
+                                    if (objectLastState.m_bMouseOver)
                                     {
                                         SetInteractiveObjectToIdle(firstSerie);
                                     }
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                     else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
-                        if (!objectLastState.HitTestAxisLine)
+                        if (!objectLastState.m_bMouseOver)
                         {
                             SetInteractiveObjectToIdle(objectLastState);
                         }
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, bButtonUpOverGraph,
                     ref bStateNeverUsed, ref bInteractiveSomething);
 
-            Double2 chartDim = m_chart.ptViewDimensionsInPixels;
+            Double2 chartDim = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int iX = (int)chartDim.X;
             int iY = (int)chartDim.Y;
             if (m_internalViewState != trkou.Zooming)
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             //annotation
-            int iNbAnnotations = m_chart.m_listAnnotation.Count;
+            int iNbAnnotations = m_chart.m_listDrawedAnnotations.Count;
             // First of three annotation passes, with both flags false. Later passes use (false,
             // true) before the cursors and (true, true) after the series.
             if (m_internalViewState == trkou.amwmd && iNbAnnotations > 0)
@@ -338,24 +338,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 for (int i = iNbViewTitles - 1; 0 <= i; i--)
                 {
-                    if (m_listPolygonSeriesTitles[i].m_title != null)
+                    if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                     {
                         HandleDeviceButtonUpAction(eventArguments, eventType, bButtonUpOverGraph,
-                                ref bStateNeverUsed, ref bInteractiveSomething, m_listPolygonSeriesTitles[i].m_title as TitleBase);
+                                ref bStateNeverUsed, ref bInteractiveSomething, m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase);
                     }
                 }
             }
 
             // view footer titles
-            int iNbViewFooterTitles = analr.Count;
+            int iNbViewFooterTitles = m_listBandTitles.Count;
             if (m_internalViewState != trkou.Zooming && 0 < iNbViewFooterTitles)
             {
                 for (int i = iNbViewFooterTitles - 1; 0 <= i; i--)
                 {
-                    if (analr[i].m_title != null)
+                    if (m_listBandTitles[i].m_titleRelated != null)
                     {
                         HandleDeviceButtonUpAction(eventArguments, eventType, bButtonUpOverGraph,
-                                ref bStateNeverUsed, ref bInteractiveSomething, analr[i].m_title as TitleBase);
+                                ref bStateNeverUsed, ref bInteractiveSomething, m_listBandTitles[i].m_titleRelated as TitleBase);
                     }
                 }
             }
@@ -455,9 +455,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 // With dragging disabled the pending series drop is discarded, so the normal axis
                 // pass runs instead of the drop branch.
-                if (anakz != null && anakz.m_bDisableDragging)
+                if (m_seriesDragged != null && m_seriesDragged.m_bDisableDragging)
                 {
-                    anakz = null;
+                    m_seriesDragged = null;
                 }
 
                 var listSeriesOver = GetSeriesOverListSortedByYRange();
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 listAxes.AddRange(m_listYAxes);
                 listAxes.AddRange(m_listXAxes);
 
-                if (anakz == null)
+                if (m_seriesDragged == null)
                 {
                     for (int i = 0; i < listAxes.Count; i++)
                     {
@@ -530,22 +530,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // reassigned and the Y scales are widened only when the index
                                 // changes. The chart manager below is told about the drop even
                                 // when the index stays the same.
-                                if (anakz.m_iAssignYAxisIndex != i)
+                                if (m_seriesDragged.m_iAssignYAxisIndex != i)
                                 {
-                                    anakz.AssignYAxisIndex = i;
+                                    m_seriesDragged.AssignYAxisIndex = i;
                                     FreeAllLegendBoxIconData();
-                                    anakz.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
-                                    ((IChartNodeInt)m_chart).ChildPropertyChanged(this, anakz, 1, "");
+                                    m_seriesDragged.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
+                                    ((IChartNodeInt)m_chart).OnPropertyChanged(this, m_seriesDragged, 1, "");
                                 }
 
                                 if (m_chart.m_chartManager != null)
                                 {
-                                    m_chart.m_chartManager.NodeEventForView(m_chart, this, anakz);
+                                    m_chart.m_chartManager.NodeEventForView(m_chart, this, m_seriesDragged);
                                 }
 
-                                anakz.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
-                                anakz.FreeDrawData(false);
-                                anakz = null;
+                                m_seriesDragged.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
+                                m_seriesDragged.FreeDrawData(false);
+                                m_seriesDragged = null;
                                 m_interactionObjectLastState = axisItem;
                                 ExecuteDeviceButtonUpAnnotations(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
                                         ref bInteractiveSomething, iNbAnnotations, true, true);
@@ -564,8 +564,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // and is handled as the focus holder below.
                     if (m_chart.m_chartManager != null)
                     {
-                        m_chart.m_chartManager.NodeEventForViewProduct(m_chart, this, anakz as SeriesBaseXY, new PointFloatXY(iX, iY));
-                        anakz = null;
+                        m_chart.m_chartManager.NodeEventForViewProduct(m_chart, this, m_seriesDragged as SeriesBaseXY, new PointFloatXY(iX, iY));
+                        m_seriesDragged = null;
                     }
 
                     HandleDeviceButtonUpOnPointLineChartEventMarkers(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
@@ -588,21 +588,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
 
-                        if (anakz != null)
+                        if (m_seriesDragged != null)
                         {
                             HandleDeviceButtonUpAction(eventArguments, eventType, bButtonUpOverGraph,
-                                    ref bStateNeverUsed, ref bInteractiveSomething, anakz);
+                                    ref bStateNeverUsed, ref bInteractiveSomething, m_seriesDragged);
 
                             // When something else held the focus, that holder is set to idle and
                             // anakz is put into Release with Selected as its last rendered state.
                             // anakz then becomes the holder whether or not it was one already.
-                            if (m_interactionObjectLastState != null && m_interactionObjectLastState != anakz)
+                            if (m_interactionObjectLastState != null && m_interactionObjectLastState != m_seriesDragged)
                             {
                                 SetInteractiveObjectToIdle(m_interactionObjectLastState as UserInteractiveObject);
-                                anakz.InteractionStateLastRendered = UserInteractiveObject.InteractionState.Selected;
-                                anakz.InteractionStateCurrent = UserInteractiveObject.InteractionState.Release;
+                                m_seriesDragged.InteractionStateLastRendered = UserInteractiveObject.InteractionState.Selected;
+                                m_seriesDragged.InteractionStateCurrent = UserInteractiveObject.InteractionState.Release;
                             }
-                            m_interactionObjectLastState = anakz;
+                            m_interactionObjectLastState = m_seriesDragged;
 
                         }
                         else
@@ -682,9 +682,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_internalViewState = trkou.amwmd;
                 // aname is consumed once: it makes this release report a reaction and is then
                 // reset.
-                if (aname)
+                if (m_bPanThresholdExceeded)
                 {
-                    aname = false;
+                    m_bPanThresholdExceeded = false;
                     return true;
                 }
 
@@ -724,8 +724,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 for (int i = iNbAnnotations - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = m_chart.m_listAnnotation[i];
-                    if (annotation.m_bVisible)
+                    AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
+                    if (annotation.Visible)
                     {
                         if (annotation.m_bBehind == bBehind && annotation.m_bRenderBehindAxes == bRenderBehindAxes)
                         {

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // Later iterations and the cursor choice below then see the axis.
                         m_mousedObject.Item = axisX;
                         redraw = true;
-                        if (axisX.anewa != AxisBase.MouseOverPart.None || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        if (axisX.m_enumMouseActionState != AxisBase.MouseOverPart.None || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             // Map needs redraw.
                             if (m_map != null)
@@ -584,10 +584,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            MapItem previousItem = m_map.andth;
+            MapItem previousItem = m_map.m_mouseOverMapItem;
             // The hovered item is cleared before the checks below. An early return therefore
             // leaves no hovered item without asking for a redraw.
-            m_map.andth = null;
+            m_map.m_mouseOverMapItem = null;
             // Get position.
             Double2 position = m_chart.amxaz;
             int x = (int)position.X;
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 // null is ignored, and the search goes on.
                                                 if (m_map.m_aLayers[layer] != null)
                                                 {
-                                                    m_map.andth = line;
+                                                    m_map.m_mouseOverMapItem = line;
                                                     m_map.m_iMouseOverMapItemLayer = layer;
                                                     m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
                                                     // Refresh last mouse over draw data.
@@ -673,8 +673,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     {
                                                         showLine = true;
                                                     }
-                                                    m_map.andtj = fillVisible;
-                                                    m_map.andtk = showLine;
+                                                    m_map.m_bLayerFillVisible = fillVisible;
+                                                    m_map.m_bLayerLineVisible = showLine;
                                                     // Return which ever object in map is currently under mouse.
                                                     m_mousedObject.Item = line;
                                                     // Map segment hit return true for redraw.
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     {
                                                         if (m_map.m_aLayers[layer] != null)
                                                         {
-                                                            m_map.andth = region;
+                                                            m_map.m_mouseOverMapItem = region;
                                                             m_map.m_iMouseOverMapItemLayer = layer;
                                                             m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
                                                             // Refresh last mouse over draw data.
@@ -743,8 +743,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                             {
                                                                 showLine = true;
                                                             }
-                                                            m_map.andtj = fillVisible;
-                                                            m_map.andtk = showLine;
+                                                            m_map.m_bLayerFillVisible = fillVisible;
+                                                            m_map.m_bLayerLineVisible = showLine;
                                                             // Return which ever object in map is currently under mouse.
                                                             m_mousedObject.Item = region;
                                                             // Map segment hit return true for redraw.
@@ -763,10 +763,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             // If nothing was hit but something was hovered before, the hover target is cleared and
             // a redraw is requested. Moving between empty places asks for no redraw.
-            if (previousItem != m_map.andth)
+            if (previousItem != m_map.m_mouseOverMapItem)
             {
                 // Return which ever object in map is currently under mouse.
-                m_mousedObject.Item = m_map.andth;
+                m_mousedObject.Item = m_map.m_mouseOverMapItem;
                 return true;
             }
             return false;
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anabi = trkou.anabo;
             anaoh(deltaX, deltaY, lax, lay, false);
             FireBeforePanningEvent();
-            if (!analu)
+            if (!m_bCancelPanning)
             {
                 // anaop gets copies of the lists. It runs only when analu is false.
                 anaop(new List<AxisX>(lax), new List<AxisY>(lay));
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Unlike Pan, the caller supplies the axis lists, and no intervals are collected here.
             anaoh(deltaX, deltaY, xAxes, yAxes, true);
             FireBeforePanningEvent();
-            if (!analu)
+            if (!m_bCancelPanning)
             {
                 anaop(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
                 anabi = trkou.anabp;

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			// Every increment here is paired with the decrement at the end of the method under the
 			// same lock; an early return between them would leave the counter raised.
 			lock(this.m_chart.amxbh) {
-                this.m_chart.amxcr += 1;
+                this.m_chart.m_iBeginEndUpdateCount += 1;
             }
                 // Despite its name this flag is true for Horizontal or Both, so it gates only
                 // X-axis panning.
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (useDirectAdjust)
                             {
                                 int widthadjust = (int)this.m_chart.amxdc;
-                                x_axis.angpp(this, panX, ref widthadjust, (int)this.m_chart.amxde, (int)this.m_chart.amxde, ref min, ref max, range_dXAxis);
+                                x_axis.angpp(this, panX, ref widthadjust, (int)this.m_chart.m_fTouchMoveX, (int)this.m_chart.m_fTouchMoveX, ref min, ref max, range_dXAxis);
                                 this.m_chart.amxdc = widthadjust;
                             }
                             else
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
                 // Releases the counter taken at the start of the method.
                 lock(this.m_chart.amxbh) {
-                this.m_chart.amxcr -= 1;
+                this.m_chart.m_iBeginEndUpdateCount -= 1;
             }
         }
 
@@ -291,18 +291,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             // The cancel flag is cleared before the handler runs, so a cancel from an earlier pan
             // never carries over.
-            this.analu = false;
+            this.m_bCancelPanning = false;
 
             // Handlers see the current range as Old and the pending target as New; whatever Cancel
             // they leave in the args becomes the stored cancel state.
             if (this.anaml != null)
             {
                 BeforePanningXYEventArgs args = new BeforePanningXYEventArgs();
-                args.Cancel = this.analu;
+                args.Cancel = this.m_bCancelPanning;
                 args.XRanges = list_ranges_x;
                 args.YRanges = list_ranges_y;
                 this.anaml(this, args);
-                this.analu = args.Cancel;
+                this.m_bCancelPanning = args.Cancel;
 
             }
         }
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal void ZoomByMouse(int startX, int startY, int stopX, int stopY, bool clippedLeft, bool clippedRight, bool clippedTop, bool clippedBottom) {
 			// Same counter pairing as in panning; ZoomRectangle runs inside it.
 			lock(this.m_chart.amxbh) {
-                this.m_chart.amxcr += 1;
+                this.m_chart.m_iBeginEndUpdateCount += 1;
             }
             // Holding Escape when the mouse is released aborts the zoom while still releasing the
             // counter.
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 ZoomRectangle(startX, startY, stopX, stopY, clippedLeft, clippedRight, clippedTop, clippedBottom);
             }
                 lock(this.m_chart.amxbh) {
-                this.m_chart.amxcr -= 1;
+                this.m_chart.m_iBeginEndUpdateCount -= 1;
             }
         }
 

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // therefore trigger amxke only once, when the outermost call finishes.
                 lock (m_chart.amxbh)
                 {
-                    m_chart.amxcr++;
+                    m_chart.m_iBeginEndUpdateCount++;
                 }
                 // Each enabled X axis gets new anexz/aneya values. m_dMinimum/m_dMaximum stay
                 // unchanged until the recalculation below.
@@ -348,12 +348,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 lock (m_chart.amxbh)
                 {
-                    m_chart.amxcr--;
+                    m_chart.m_iBeginEndUpdateCount--;
                 }
 
                 // amxke runs only when the counter is back at zero, so it runs once per outermost
                 // zoom.
-                if (m_chart.amxcr == 0)
+                if (m_chart.m_iBeginEndUpdateCount == 0)
                 {
                     m_chart.amxke();
                 }

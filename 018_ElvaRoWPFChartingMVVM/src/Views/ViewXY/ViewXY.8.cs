@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 info.SegmentBottoms = new float[info.SegmentCount];
                 for (int i = 0; i < info.SegmentCount; i++)
                 {
-                    info.SegmentTops[i] = m_listYAxes[i].m_fTop;
+                    info.SegmentTops[i] = m_listYAxes[i].m_fCachedTop;
                     info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_iHeight;
                 }
             }
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 else
                 {
-                    info.SegmentTops = new float[] { m_listYAxes[0].m_fTop };
+                    info.SegmentTops = new float[] { m_listYAxes[0].m_fCachedTop };
                 }
                 // The bottom is measured from FirstSegmentTop, which is still the margin-based
                 // default at this point. It is not measured from the top chosen just above, and it
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 info.SegmentBottoms = new float[info.SegmentCount];
                 for (int i = 0; i <= info.SegmentCount - 1; i++)
                 {
-                    info.SegmentTops[i] = m_listYAxes[i].m_fTop;
+                    info.SegmentTops[i] = m_listYAxes[i].m_fCachedTop;
                     info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_iHeight;
                 }
             }
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 double xMax = m_map.m_dMaxLongitude;
                 double yMin = m_map.m_dMinLatitude;
                 double yMax = m_map.m_dMaxLatitude;
-                m_map.m_bIgnoreAnimation = true;
+                m_map.m_bZoomOut = true;
                 m_map.Fit(xMin, yMin, xMax, yMax);
             }
             else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (m_chart != null)
             {
                 // Freed axis geometry only gets redrawn if the view is marked dirty.
-                m_chart.m_bIsViewRenderDirty = true;
+                m_chart.m_bMapDataDirty = true;
             }
         }
         internal void ModifyGDIZoomRectDataSize(ModifiedGDIZoomRectangleStatus status)
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.FreeDrawData();
+                m_zoomPanOptions.FreeAllDrawData();
             }
             if (m_listCursors != null)
             {
@@ -516,11 +516,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (this.m_zoomPanOptions.ZoomOutRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
+                    this.m_zoomPanOptions.ZoomOutRectFill.FreeAllDrawData();
                 }
                 if (this.m_zoomPanOptions.ZoomRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomRectFill.FreeDrawData();
+                    this.m_zoomPanOptions.ZoomRectFill.FreeAllDrawData();
                 }
             }
             base.FreeZoomDrawData();
@@ -560,34 +560,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             // Free mark tick drawing data.
-            if (m_lineMarkTickVerticalSegments != null)
+            if (m_listMousedXAxisTitles != null)
             {
-                foreach (var ilinedraw in this.m_lineMarkTickVerticalSegments)
+                foreach (var ilinedraw in this.m_listMousedXAxisTitles)
                 {
                     // Tick segments are disposed before the lists are cleared, so no cleared item
                     // is left undisposed.
                     ilinedraw.Dispose();
                 }
             }
-            if (m_lineMarkTickHorizontalSegments != null)
+            if (m_listMousedYAxisTitles != null)
             {
-                foreach (var ilinedraw in this.m_lineMarkTickHorizontalSegments)
+                foreach (var ilinedraw in this.m_listMousedYAxisTitles)
                 {
                     ilinedraw.Dispose();
                 }
             }
-            if (m_lineMarkTickVerticalSegments != null)
+            if (m_listMousedXAxisTitles != null)
             {
-                m_lineMarkTickVerticalSegments.Clear();
+                m_listMousedXAxisTitles.Clear();
             }
-            if (m_lineMarkTickHorizontalSegments != null)
+            if (m_listMousedYAxisTitles != null)
             {
-                m_lineMarkTickHorizontalSegments.Clear();
+                m_listMousedYAxisTitles.Clear();
             }
 
             if (this.m_chart != null)
             {
-                this.m_chart.m_bIsViewRenderDirty = true;
+                this.m_chart.m_bMapDataDirty = true;
             }
 
             if (m_autoLabelLocator != null)
@@ -608,10 +608,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // The shared chart event rectangles are released only when the caller asks for
                 // marker data to be included. Freeing the individual markers does not release
                 // them.
-                SafeRelease(ref m_rectangle_ChartEvents);
-                SafeRelease(ref m_rectangle_ChartEventsBackdrop);
-                SafeRelease(ref m_rectangleText_ChartEventsDate);
-                SafeRelease(ref m_rectangleText_ChartEventsDateBackdrop);
+                SafeRelease(ref m_ddMultiSeriesSampleDataBlockSeries);
+                SafeRelease(ref m_ddMultiSeriesLiteLineSeries);
+                SafeRelease(ref m_ddMultiSeriesFreeformLiteLineSeries);
+                SafeRelease(ref m_ddLiteDigitalLineSeries);
             }
         }
         internal void FreeAnnotationDrawData(ModifiedGDIZoomRectangleStatus status)
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 foreach (AnnotationXY annotationXY in m_listAnnotations)
                 {
-                    annotationXY.FreeDrawData(status);
+                    annotationXY.FreeAllDrawData(status);
                 }
             }
         }
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_chart != null)
             {
-                m_chart.m_bIsViewRenderDirty = true;
+                m_chart.m_bMapDataDirty = true;
             }
             if (m_autoLabelLocator != null)
             {
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if (m_chart != null)
             {
-                m_chart.m_bIsViewRenderDirty = true;
+                m_chart.m_bMapDataDirty = true;
             }
             if (m_autoLabelLocator != null)
             {
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     m_zoomPanOptions.Dispose();
                 }
                 // Each map item is passed to the map before the map itself is disposed.
-                if (this.m_map != null && m_mapItemArray != null)
+                if (this.m_map != null && m_aaDrawMapAreas != null)
                 {
                     foreach (MapItem[] maction in m_mapItemArray)
                     {
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                     }
-                    m_mapItemArray = null;
+                    m_aaDrawMapAreas = null;
                 }
                 if (this.m_map != null)
                 {
@@ -861,9 +861,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     m_barViewOptions.Dispose();
                 }
-                if (m_axisMarkTickVerticalHashUppermostSegments != null)
+                if (m_listBandTitles != null)
                 {
-                    m_axisMarkTickVerticalHashUppermostSegments.DisposeAllAndClear<BatchTextDrawItem>();
+                    m_listBandTitles.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_listChartEventMarkers != null)
                 {
@@ -873,37 +873,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     m_listCursors.DisposeAllAndClear<LineSeriesCursor>();
                 }
-                if (m_lineMarkTickVerticalSegments != null)
+                if (m_listMousedXAxisTitles != null)
                 {
-                    m_lineMarkTickVerticalSegments.DisposeAllAndClear<BatchTextDrawItem>();
+                    m_listMousedXAxisTitles.DisposeAllAndClear<BatchTextDrawItem>();
                 }
-                if (m_lineMarkTickHorizontalSegments != null)
+                if (m_listMousedYAxisTitles != null)
                 {
-                    m_lineMarkTickHorizontalSegments.DisposeAllAndClear<BatchTextDrawItem>();
+                    m_listMousedYAxisTitles.DisposeAllAndClear<BatchTextDrawItem>();
                 }
-                if (m_lineMarkTickAxisTitlesUppermost != null)
+                if (m_listPolygonSeriesTitles != null)
                 {
-                    m_lineMarkTickAxisTitlesUppermost.DisposeAllAndClear<BatchTextDrawItem>();
+                    m_listPolygonSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_lineMarkTickSegmentAreaDelimiters != null)
                 {
                     m_lineMarkTickSegmentAreaDelimiters.DisposeAllAndClear<BatchTextDrawItem>();
                 }
-                if (m_rectangle_ChartEvents != null)
+                if (m_ddMultiSeriesSampleDataBlockSeries != null)
                 {
-                    m_rectangle_ChartEvents.Dispose();
+                    m_ddMultiSeriesSampleDataBlockSeries.Dispose();
                 }
-                if (m_rectangle_ChartEventsBackdrop != null)
+                if (m_ddMultiSeriesLiteLineSeries != null)
                 {
-                    m_rectangle_ChartEventsBackdrop.Dispose();
+                    m_ddMultiSeriesLiteLineSeries.Dispose();
                 }
-                if (m_rectangleText_ChartEventsDate != null)
+                if (m_ddMultiSeriesFreeformLiteLineSeries != null)
                 {
-                    m_rectangleText_ChartEventsDate.Dispose();
+                    m_ddMultiSeriesFreeformLiteLineSeries.Dispose();
                 }
-                if (m_rectangleText_ChartEventsDateBackdrop != null)
+                if (m_ddLiteDigitalLineSeries != null)
                 {
-                    m_rectangleText_ChartEventsDateBackdrop.Dispose();
+                    m_ddLiteDigitalLineSeries.Dispose();
                 }
                 if (m_dataCursor != null)
                 {
@@ -913,10 +913,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Persistent modification layers and the field resets below run on every path,
             // including when not disposing. Base disposal comes last.
             FreeAndClearPersistentSeriesRenderingModificationLayers(disposing);
-            this.m_axisMarkTickVerticalHashUppermostSegments = null;
-            this.m_lineMarkTickVerticalSegments = null;
-            this.m_lineMarkTickHorizontalSegments = null;
-            this.m_lineMarkTickAxisTitlesUppermost = null;
+            this.m_listBandTitles = null;
+            this.m_listMousedXAxisTitles = null;
+            this.m_listMousedYAxisTitles = null;
+            this.m_listPolygonSeriesTitles = null;
             this.m_autoLabelLocator = null;
             this.m_axisLayout = null;
             this.m_barViewOptions = null;
@@ -928,10 +928,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_zoomPanOptions = null;
             this.m_graphicsStructPool = null;
             this.m_lineMarkTickSegmentAreaDelimiters = null;
-            this.m_rectangle_ChartEvents = null;
-            this.m_rectangle_ChartEventsBackdrop = null;
-            this.m_rectangleText_ChartEventsDate = null;
-            this.m_rectangleText_ChartEventsDateBackdrop = null;
+            this.m_ddMultiSeriesSampleDataBlockSeries = null;
+            this.m_ddMultiSeriesLiteLineSeries = null;
+            this.m_ddMultiSeriesFreeformLiteLineSeries = null;
+            this.m_ddLiteDigitalLineSeries = null;
             this.m_dataCursor = null;
             base.Dispose(disposing);
         }
@@ -948,10 +948,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // These lists are rebuilt after deserialization, and so are the pool and history.
             // Later code adds to the tick lists without checking for null.
-            this.m_lineMarkTickHorizontalSegments = new List<BatchTextDrawItem>(50);
-            this.m_lineMarkTickVerticalSegments = new List<BatchTextDrawItem>(50);
-            this.m_lineMarkTickAxisTitlesUppermost = new List<BatchTextDrawItem>(50);
-            this.m_axisMarkTickVerticalHashUppermostSegments = new List<BatchTextDrawItem>(50);
+            this.m_listMousedYAxisTitles = new List<BatchTextDrawItem>(50);
+            this.m_listMousedXAxisTitles = new List<BatchTextDrawItem>(50);
+            this.m_listPolygonSeriesTitles = new List<BatchTextDrawItem>(50);
+            this.m_listBandTitles = new List<BatchTextDrawItem>(50);
             this.m_bDeserialized = true;
             this.m_graphicsStructPool = new ViewXY.GraphicsStructPool();
             this.m_rangeChangeHistory = new Stack<List<RangeChangeInfo>>(10);

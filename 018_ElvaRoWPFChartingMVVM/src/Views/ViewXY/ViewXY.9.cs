@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						// the same lock as amxbh. If anfnx throws, the decrement is skipped and
 						// the counter stays raised.
 						lock (m_chart.amxbh)
-							m_chart.amxcr++;
+							m_chart.m_iBeginEndUpdateCount++;
 
 						foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
 						{
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						}
 
 						lock (m_chart.amxbh)
-							m_chart.amxcr--;
+							m_chart.m_iBeginEndUpdateCount--;
 					}
 				}
 				else if (child is YAxisSegment)
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					}
 
 					if (m_chart.IsValidRef(false))
-						m_chart.amxab = null;
+						m_chart.m_titlePosition = null;
 				}
 			}
 			// Flag bit 16 adds amwkx to anabw with OR, so flags set earlier are kept.
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 					// A title placed by hand is handed to anafp.
 					if (!st.m_bAutoPlacement)
-						m_autoLabelLocator.anafp(st);
+						m_autoLabelLocator.onTitleChange(st);
 				}
 
 				// Flag bit 32 frees draw data by series type. Bar series rebuild through anapl,
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
+							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeAllDrawData(FreeDrawDataReason.amwlc);
 						}
 					}
 
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						FreeAxesDrawData();
 						FreeAllSeriesDrawData(false);
 						if (m_chart.IsValidRef(false))
-							m_chart.amxab = null;
+							m_chart.m_titlePosition = null;
 					}
 				}
 				else if (owner is AxisX)
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
+							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeAllDrawData(FreeDrawDataReason.amwlc);
 						}
 					}
 
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						FreeAxesDrawData();
 						if (m_chart.IsValidRef(false))
-							m_chart.amxab = null;
+							m_chart.m_titlePosition = null;
 					}
 				}
 				else if (owner is BarViewOptions)
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					if ((flags & 8192U) == 8192U)
 						anacm(ann, propertyName, this);
 					else
-						ann.FreeDrawData(FreeDrawDataReason.amwlb);
+						ann.FreeAllDrawData(FreeDrawDataReason.amwlb);
 				}
 			}
 
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					FreeAxesDrawData();
 					if (m_chart.IsValidRef(false))
-						m_chart.amxab = null;
+						m_chart.m_titlePosition = null;
 				}
 				else
 					((AxisBase)child).FreeDrawData();
@@ -268,11 +268,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					FreeAllSeriesDrawData(false);
 
 				if (m_chart.IsValidRef(false))
-					m_chart.amxab = null;
+					m_chart.m_titlePosition = null;
 			}
 
 			if (owner == m_fillGraph && m_chart.IsValidRef(false))
-				m_chart.amxfm = true;
+				m_chart.m_bMapDataDirty = true;
 
 			if (m_autoLabelLocator is object && m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 			{
@@ -309,15 +309,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 			// When the segment count differs from the cached anali, the cache is updated and
 			// amwib(false) is called once for the change.
-			if (m_axisLayout is object && m_axisLayout.m_listYAxisSegments is object && anali != m_axisLayout.m_listYAxisSegments.Count)
+			if (m_axisLayout is object && m_axisLayout.m_listYAxisSegments is object && m_iSegmentCount != m_axisLayout.m_listYAxisSegments.Count)
 			{
-				anali = m_axisLayout.m_listYAxisSegments.Count;
+				m_iSegmentCount = m_axisLayout.m_listYAxisSegments.Count;
 
 				if (m_chart.IsValidRef(false)) m_chart.amwib(false);
 			}
 
 			if ((flags & 16384U) == 16384U && m_chart.IsValidRef(false))
-				m_chart.amxfm = true;
+				m_chart.m_bMapDataDirty = true;
 
 			// The base class is called with this view as owner, not the original owner.
 			base.ChildPropertyChanged(this, child, flags, propertyName);
@@ -559,10 +559,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			int nAnnotationsCount = m_listAnnotations is object ? m_listAnnotations.Count : 0;
 			// Annotation, cursor and event marker counts are cached between timer rounds, so
 			// adding or removing one is reported even when the remaining items report no change.
-			if (anaky != nAnnotationsCount)
+			if (m_iPreviousAnnotationCount != nAnnotationsCount)
 			{
 				avGotChanges = true;
-				anaky = nAnnotationsCount;
+				m_iPreviousAnnotationCount = nAnnotationsCount;
 			}
 
 			foreach (AnnotationXY annotation in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 
 			// Series deleted ?
-			if (allSeriesCount != anakx)
+			if (allSeriesCount != m_iPreviousSeriesCount)
 			{
 				bool bLegendBoxVisible = false;
 
@@ -639,15 +639,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 				if (bLegendBoxVisible) FreeAllLegendBoxIconData();
 				FreeAllSeriesDrawData(false);
-				anakx = allSeriesCount;
+				m_iPreviousSeriesCount = allSeriesCount;
 				avGotChanges = true;
 			}
 
 			int nCursorsCount = m_listCursors is object ? m_listCursors.Count : 0;
-			if (anamg != nCursorsCount)
+			if (m_iCursorCount != nCursorsCount)
 			{
 				avGotChanges = true;
-				anamg = nCursorsCount;
+				m_iCursorCount = nCursorsCount;
 			}
 
 			foreach (LineSeriesCursor cursor in m_listCursors ?? Enumerable.Empty<LineSeriesCursor>())
@@ -656,10 +656,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 
 			int nChartEventMarkersCount = m_listChartEventMarkers is object ? m_listChartEventMarkers.Count : 0;
-			if (anamf != nChartEventMarkersCount)
+			if (m_iChartEventMarkerCount != nChartEventMarkersCount)
 			{
 				avGotChanges = true;
-				anamf = nChartEventMarkersCount;
+				m_iChartEventMarkerCount = nChartEventMarkersCount;
 			}
 
 			foreach (var marker in m_listChartEventMarkers ?? Enumerable.Empty<ChartEventMarker>())
@@ -728,8 +728,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// </summary>
 		internal void anapv()
 		{
-			if (analr is object) analr.DisposeAllAndClear();
-			analr = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			if (m_listBandTitles is object) m_listBandTitles.DisposeAllAndClear();
+			m_listBandTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			if (analq is object) analq.DisposeAllAndClear();
 			analq = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();

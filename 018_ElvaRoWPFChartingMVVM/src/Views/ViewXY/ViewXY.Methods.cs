@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             AxisLayout newLayout = (AxisLayout)e.NewValue;
 
             if (view.m_axisLayout == newLayout) return;
-            view.anamx(newLayout);
+            view.AttachAxisLayoutObject(newLayout);
             view.InvalidateChart(0, null);
         }
         /// <summary>
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal static void anaqi(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = (ViewXY)d;
-            view.anamy((BarViewOptions)e.NewValue);
+            view.AttachBarViewOptionsObject((BarViewOptions)e.NewValue);
         }
 
         internal static void anaqj(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             AutoLabelLocator newLocator = (AutoLabelLocator)e.NewValue;
 
             if (view.m_autoLabelLocator == newLocator) return;
-            view.anana(newLocator);
+            view.AttachAutoLabelLocatorObject(newLocator);
             view.InvalidateChart(0, null);
         }
 

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // True when the device is not over the graph; every element handler receives it so it
             // can treat the press as coming from outside the plot.
             bool bUnderInDeviceControl = (m_bUserInteractiveDeviceIsOverGraph == false);
-            this.aname = false;
+            this.m_bPanThresholdExceeded = false;
             analn.anary = false;
 
             #region Title ///////////////////////////////////////////////////
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // This first pass takes only annotations that are neither behind nor behind
                     // axes. Annotations with exactly one of the two flags are tried after the axis
                     // titles, and those with both only after series and behind cursors.
-                    if (annotationXY.m_bVisible && !annotationXY.m_bBehind && !annotationXY.m_bRenderBehindAxes &&
+                    if (annotationXY.Visible && !annotationXY.m_bBehind && !annotationXY.m_bRenderBehindAxes &&
                         HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl, annotationXY))
                         return true;
                 }
@@ -201,16 +201,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // handle last-viewdrawn-titles
-            int iTitlesLastCount = analr.Count;
+            int iTitlesLastCount = m_listBandTitles.Count;
             if (0 < iTitlesLastCount)
             {
                 // handle bottom-to-top
                 for (int i = iTitlesLastCount - 1; 0 <= i; i--)
                 {
-                    if (analr[i].m_titleRelated != null)
+                    if (m_listBandTitles[i].m_titleRelated != null)
                     {
                         // cast to title-base
-                        TitleBase titleBase = (analr[i].m_titleRelated as TitleBase);
+                        TitleBase titleBase = (m_listBandTitles[i].m_titleRelated as TitleBase);
 
                         if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
                             titleBase))
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // The XOR means exactly one of the two flags is set. Since && binds tighter
                     // than ^, this reads as visible && (behind ^ behindAxes), which holds because
                     // the XOR result is combined first.
-                    if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes &&
+                    if (annotation.Visible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes &&
                         HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
                             annotation))
                             return true;
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     AnnotationXY annotationXY = m_chart.m_listDrawedAnnotations[i];
                     // The last annotation pass takes only those that are both behind and behind
                     // axes.
-                    if (annotationXY.m_bVisible && annotationXY.m_bBehind && annotationXY.m_bRenderBehindAxes &&
+                    if (annotationXY.Visible && annotationXY.m_bBehind && annotationXY.m_bRenderBehindAxes &&
                         HandleDeviceButtonDownAction(eventArguments, 
                             bUnderInDeviceControl, annotationXY))
                         return true;
@@ -585,11 +585,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anaoe(eventArguments);
 
             // first, attend map
-            if (m_map != null && m_map.andth != null && bLeftDown)
+            if (m_map != null && m_map.m_mouseOverMapItem != null && bLeftDown)
             {
                 // With the left button down over a map item, that item and its layer are handed on
                 // before any zoom starts.
-                m_map.anduq(m_map.andth, m_map.m_iMouseOverMapItemLayer);
+                m_map.anduq(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
             }
 
             // first attention on cursor zoom combination with ctrl and/or shift keys
@@ -664,11 +664,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     bool doDefaultZoom = true;
 
                     // if mouse over annotation, issue default operation about it
-                    if (m_chart.amxgf != null)
+                    if (m_chart.m_annotationMapPowered != null)
                     {
                         // An annotation under the device gets a chance to take the press before a
                         // zoom rectangle starts.
-                        AnnotationXY annotation = m_chart.amxgf;
+                        AnnotationXY annotation = m_chart.m_annotationMapPowered;
                         // Interaction is turned on only for this one call and then off again, so
                         // the annotation can take this press even when interaction was off. It is
                         // left off after the call, whatever it was before.
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // The annotation's interaction fields are reset after the call, so no drag
                         // or hover state is left behind.
                         annotation.m_bSelected = false;
-                        annotation.anfrk = AnnotationBase.iidxb.amwmd;
+                        annotation.m_eSelectedState = AnnotationBase.iidxb.amwmd;
                     }
                     // Only when the annotation did not take the press does the cross cursor appear
                     // and the zoom-rectangle state begin.

@@ -18,9 +18,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         public void ZoomOutPopFromStack()
         {
-            if (m_zoomoutHistory.Count > 0)
+            if (m_stackOfZoomAxisRanges.Count > 0)
             {
-                List<RangeChangeInfo> info = m_zoomoutHistory.Pop();
+                List<RangeChangeInfo> info = m_stackOfZoomAxisRanges.Pop();
                 // An empty history entry is still popped, but it causes no update and no
                 // zoom-ended event.
                 if (info.Count > 0)
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // that restoring several axes shows up as one change. It must be lowered
                         // again on every path, which is why the decrement below mirrors this
                         // block.
-                        ++m_chart.m_uiLockUpdate;
+                        ++m_chart.m_iBeginEndUpdateCount;
                     }
                     foreach (RangeChangeInfo i in info)
                     {
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         i.Axis.m_dBeforeZoomMax = i.OldMax;
                     }
                     FireBeforeZoomingEvent(m_listXAxes, m_listYAxes, false, false);
-                    if (!IsEditingLicense)
+                    if (!m_bCancelZooming)
                     {
                         // Copies of the axis lists are passed, so the range correction works on a
                         // snapshot rather than the live collections.
@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                     lock (m_chart.m_object)
                     {
-                        --m_chart.m_uiLockUpdate;
+                        --m_chart.m_iBeginEndUpdateCount;
                     }
-                    if (!IsEditingLicense && m_bAutoBlockInteractionDuringChartZoomingOperation)
+                    if (!m_bCancelZooming && m_bAllowRenderingAfterZoomEvent)
                     {
                         ChildPropertyChanged(this, this, UserInteractiveObject.OverAxes, "");
                     }
@@ -342,9 +342,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             base.internal_OnRender();
             // A non-negative value means a logo texture is held. The texture is reset after each
             // render so that it is recreated later.
-            if (m_chart != null && m_map != null && m_map.m_logoTexture >= 0)
+            if (m_chart != null && m_map != null && m_map.m_surfaceGeometry >= 0)
             {
-                m_chart.DisposeTexture(m_chart, ref m_map.m_logoTexture);
+                m_chart.DisposeTexture(m_chart, ref m_map.m_surfaceGeometry);
             }
             // force the intensity grid series dirty
             if (m_listIntensityGridSeries != null &&
@@ -356,8 +356,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // The native point buffers are freed and the point count is set to -1, so
                         // the intensity grid data is rebuilt on the next use.
-                        TceNative.AssureFreeBuffers(ref ig.m_ptrPointData);
-                        TceNative.AssureFreeBuffers(ref ig.m_ptrPointColors);
+                        TceNative.AssureFreeBuffers(ref ig.m_ddPixelMap0);
+                        TceNative.AssureFreeBuffers(ref ig.m_ddPixelMap1);
                         ig.m_iPointCount = -1;
                     }
                 }
@@ -365,9 +365,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // notify annotations to re-acquire texture control id if necessary
             foreach (AnnotationXY annotation in m_listAnnotations ?? Array.Empty<AnnotationXY>())
             {
-                if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
+                if (annotation.m_drawData != null && annotation.m_drawData.m_bitmapFill != null)
                 {
-                    annotation.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    annotation.m_drawData.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
                 }
             }
             // notify axis titles to re-acquire texture control id if necessary
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
         internal void CalculateXAxesWidths(int iWidth, LightningChart.RenderDevice comp)
         {
-            m_fAllXAxesHeight = 0;
+            m_fTotalXAxisHeight = 0;
             if (m_listXAxes != null && 0 < m_listXAxes.Count)
             {
                 for (int index = 0; index < m_listXAxes.Count; index++)
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         axis.m_internalWidthCalculated = axis.ComputeXAxisTotalHeight(
                             m_axisLayout, index, axis.m_dMinimum, axis.m_dMaximum,
                             comp, iWidth, false);
-                        m_fAllXAxesHeight += axis.m_internalWidthCalculated;
+                        m_fTotalXAxisHeight += axis.m_internalWidthCalculated;
                     }
                 }
             }
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (axis.m_bVisible)
                     {
                         double dMaxPixelWidth = 0;
-                        axis.m_currentWidthYAxis = axis.ComputeYAxisTotalWidth(
+                        axis.m_fAxisWidth = axis.ComputeYAxisTotalWidth(
                             m_axisLayout, comp, out dMaxPixelWidth);
                     }
                 }
@@ -799,9 +799,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // only that axis's stored count. Other changed axes are detected on later
                     // calls.
                     if (m_listXAxes[i].m_listScaleBreaksFromUser != null &&
-                        m_listXAxes[i].m_iUserBreakCount != m_listXAxes[i].m_listScaleBreaksFromUser.Count)
+                        m_listXAxes[i].m_iLastScaleBreakCount != m_listXAxes[i].m_listScaleBreaksFromUser.Count)
                     {
-                        m_listXAxes[i].m_iUserBreakCount = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
+                        m_listXAxes[i].m_iLastScaleBreakCount = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
                         return true;
                     }
                 }

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bMouseOverView = !m_bUserInteractiveDeviceIsOverGraph;
             UserInteractiveObject subjectInteractiveObject = null;
             // All three annotation passes use this count, which is taken before any handler runs.
-            int iNumberOfZoomPanOperationVisual = m_chart.m_zoomPanOperationsVisual.Count;
+            int iNumberOfZoomPanOperationVisual = m_chart.m_listDrawedAnnotations.Count;
             // The hit-test chain runs only when no zoom or pan action is under way. During a pan
             // that has not yet reached the threshold, the move falls through to the series checks
             // below.
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // though no hit test claimed it.
                 if (m_mousedObject.Item == null && m_chart.ChartManager != null)
                 {
-                    SeriesBaseXY interactiveSeries = m_chart.ChartManager.m_interactiveSeries;
+                    SeriesBaseXY interactiveSeries = m_chart.ChartManager.m_seriesUnderDragging;
                     if (eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary) && interactiveSeries != null)
                     {
                         m_mousedObject.Item = interactiveSeries;
@@ -82,17 +82,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 SeriesBaseXY series = m_mousedObject.Item as SeriesBaseXY;
                                 if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                                 {
-                                    m_draggedSeries = series;
+                                    m_seriesDragged = series;
                                 }
                                 else
                                 {
-                                    m_draggedSeries = null;
+                                    m_seriesDragged = null;
                                 }
 
                                 // A dragged series under a chart manager is reported with the
                                 // truncated pointer position. The method then returns at once, so
                                 // the axis scroll and divider checks are skipped.
-                                if (m_chart.m_chartManager != null && m_draggedSeries != null)
+                                if (m_chart.m_chartManager != null && m_seriesDragged != null)
                                 {
                                     m_chart.m_chartManager.ManagerChartPositionChanged(m_chart, this, series, new PointInt(iMouseX, iMouseY));
                                     return true;
@@ -105,13 +105,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             else if (m_mousedObject.Item is AxisXYBase)
                             {
                                 AxisXYBase ax = m_mousedObject.Item as AxisXYBase;
-                                if (ax.m_state == AxisXYBase.AxisState.Pan)
+                                if (ax.m_enumMouseActionState == AxisXYBase.AxisState.Pan)
                                 {
                                     // Panning an axis marks the map data invalid so that it
                                     // follows the new range.
                                     if (m_map != null)
                                     {
-                                        m_map.m_bInvalidateMapData = true;
+                                        m_map.m_bRefreshDrawData = true;
                                     }
 
                                     // A linear axis never drags in reverse. On other scales the
@@ -126,11 +126,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         ax.m_bDontUpdateOnPan = ax.m_dMinimum <= ax.m_dZeroLogClamp;
                                     }
                                 }
-                                else if (ax.m_state == AxisXYBase.AxisState.Zoom || ax.m_state == AxisXYBase.AxisState.AngleZoom)
+                                else if (ax.m_enumMouseActionState == AxisXYBase.AxisState.Zoom || ax.m_enumMouseActionState == AxisXYBase.AxisState.AngleZoom)
                                 {
                                     if (m_map != null)
                                     {
-                                        m_map.m_bInvalidateMapData = true;
+                                        m_map.m_bRefreshDrawData = true;
                                     }
                                     // Zooming an axis clears the auto label locator.
                                     m_autoLabelLocator.Clear();
@@ -158,8 +158,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // flagged behind. false is passed instead of bMouseOverView.
                 for (int iZoomPanOperationVisual = iNumberOfZoomPanOperationVisual - 1; 0 <= iZoomPanOperationVisual; iZoomPanOperationVisual--)
                 {
-                    AnnotationXY uivo = m_chart.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
-                    if ((uivo.m_bVisible && !uivo.m_bBehind && !uivo.m_bRenderBehindAxes) || (uivo == m_mousedObject.Item))
+                    AnnotationXY uivo = m_chart.m_listDrawedAnnotations[iZoomPanOperationVisual];
+                    if ((uivo.Visible && !uivo.m_bBehind && !uivo.m_bRenderBehindAxes) || (uivo == m_mousedObject.Item))
                     {
                         if (this.HandleDeviceMoveAction(eventArguments, false, uivo))
                         {
@@ -214,17 +214,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     //Checking LB-items bypassing HandleDeviceMoveAction:
                                     IList<SeriesBaseXY> allSeries = GetAll2DSeries();
                                     bool bItemHighlighted = false;
-                                    int iChartSeries = m_chart.m_iCurrentLegendBoxChartSeries;
+                                    int iChartSeries = m_chart.m_iBeginEndUpdateCount;
                                     // The current legend box chart series is -1 during the scan
                                     // and is restored afterwards.
-                                    m_chart.m_iCurrentLegendBoxChartSeries = -1;
+                                    m_chart.m_iBeginEndUpdateCount = -1;
                                     lb.m_bLegendBoxTitleMouseOver = false;
                                     foreach (SeriesBaseXY series in allSeries)
                                     {
                                         LegendBoxObject lbo = (LegendBoxObject)series;
                                         bool bEngaged = false;
                                         bool bEngagedNew = false;
-                                        SeriesBaseXY lboSeries = lbo.m_series as SeriesBaseXY;
+                                        SeriesBaseXY lboSeries = lbo.m_lbmoOwner as SeriesBaseXY;
                                         if (lboSeries != null)
                                         {
                                             bEngaged = lboSeries.m_bEngaged;
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             ReportSeriesEngagedChange(bEngagedNew, lboSeries);
                                         }
                                     }
-                                    m_chart.m_iCurrentLegendBoxChartSeries = iChartSeries;
+                                    m_chart.m_iBeginEndUpdateCount = iChartSeries;
 
                                     // A highlighted item ends the search. The legend box becomes
                                     // active only when no other object already is.
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 {
                                     foreach (SeriesBaseXY series in this.GetAll2DSeries())
                                     {
-                                        SeriesBaseXY lboSeries = ((LegendBoxObject)series).m_series as SeriesBaseXY;
+                                        SeriesBaseXY lboSeries = ((LegendBoxObject)series).m_lbmoOwner as SeriesBaseXY;
                                         if (lboSeries != null)
                                         {
                                             ((IHighlightingItemInt)lboSeries).EngageSeriesChart(false);
@@ -314,9 +314,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
 
-                if (m_chart.m_quickScaleOperationsVisual != null)
+                if (m_chart.m_annotationMapPowered != null)
                 {
-                    AnnotationXY chartStatisticsTable = m_chart.m_quickScaleOperationsVisual;
+                    AnnotationXY chartStatisticsTable = m_chart.m_annotationMapPowered;
                     // The quick scale visual is interactive only while this check runs. Both flags
                     // are reset afterwards on either outcome. When the move is not handled, the
                     // visual is also forced to Idle.
@@ -344,11 +344,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // The map is invalidated only when the axis left Idle, for example to pan
                         // or zoom.
-                        if (ax.m_state != AxisXYBase.AxisState.Idle)
+                        if (ax.m_enumMouseActionState != AxisXYBase.AxisState.Idle)
                         {
                             if (m_map != null)
                             {
-                                m_map.m_bInvalidateMapData = true;
+                                m_map.m_bRefreshDrawData = true;
                             }
                         }
                         return true;
@@ -361,8 +361,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // With both set, it is tested only after series and behind cursors.
                 for (int iZoomPanOperationVisual = iNumberOfZoomPanOperationVisual - 1; 0 <= iZoomPanOperationVisual; iZoomPanOperationVisual--)
                 {
-                    AnnotationXY uivo = m_chart.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
-                    if (uivo.m_bVisible && (uivo.m_bBehind ^ uivo.m_bRenderBehindAxes) && uivo != subjectInteractiveObject &&
+                    AnnotationXY uivo = m_chart.m_listDrawedAnnotations[iZoomPanOperationVisual];
+                    if (uivo.Visible && (uivo.m_bBehind ^ uivo.m_bRenderBehindAxes) && uivo != subjectInteractiveObject &&
                         HandleDeviceMoveAction(eventArguments, false, uivo))
                     {
                         return true;
@@ -383,11 +383,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
 
-                for (int iTitle = xAxisSideTitles.Count - 1; 0 <= iTitle; iTitle--)
+                for (int iTitle = m_listPolygonSeriesTitles.Count - 1; 0 <= iTitle; iTitle--)
                 {
-                    if (xAxisSideTitles[iTitle].m_Title != null)
+                    if (m_listPolygonSeriesTitles[iTitle].m_titleRelated != null)
                     {
-                        TitleBase title = xAxisSideTitles[iTitle].m_Title as TitleBase;
+                        TitleBase title = m_listPolygonSeriesTitles[iTitle].m_titleRelated as TitleBase;
                         if (title.m_bVisible && title != subjectInteractiveObject &&
                             HandleDeviceMoveAction(eventArguments, bMouseOverView, title))
                         {
@@ -396,11 +396,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
 
-                for (int iTitle = yAxisSideTitles.Count - 1; 0 <= iTitle; iTitle--)
+                for (int iTitle = m_listBandTitles.Count - 1; 0 <= iTitle; iTitle--)
                 {
-                    if (yAxisSideTitles[iTitle].m_Title != null)
+                    if (m_listBandTitles[iTitle].m_titleRelated != null)
                     {
-                        TitleBase title = yAxisSideTitles[iTitle].m_Title as TitleBase;
+                        TitleBase title = m_listBandTitles[iTitle].m_titleRelated as TitleBase;
                         if (title.m_bVisible && title != subjectInteractiveObject &&
                             HandleDeviceMoveAction(eventArguments, bMouseOverView, title))
                         {
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // The event type is set to Zooming before the threshold test, so it stays Zooming
                 // even when a move is too short to draw.
-                m_rectangleZoomingDefinition.m_eventType = ViewXY.Zooming;
+                m_zoomingInfo.m_eventType = ViewXY.Zooming;
                 switch (m_zoomPanOptions.m_rectangleZoomMode)
                 {
                     case RectangleZoomMode.HorizontalAndVertical:
@@ -745,24 +745,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 this.SetRectangleZoomRectangle(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
                 // If SetRectangleZoomRectangle leaves the event type Idle, nothing is drawn and
                 // the move is still consumed.
-                if (m_rectangleZoomingDefinition.m_eventType == ViewXY.Idle)
+                if (m_zoomingInfo.m_eventType == ViewXY.Idle)
                 {
                     return true;
                 }
 
                 // The corners come from the zoom definition, not from the raw mouse-down and
                 // pointer positions.
-                int x1 = m_rectangleZoomingDefinition.m_iX1;
-                int x2 = m_rectangleZoomingDefinition.m_iX2;
-                int y1 = m_rectangleZoomingDefinition.m_iY1;
-                int y2 = m_rectangleZoomingDefinition.m_iY2;
+                int x1 = m_zoomingInfo.m_iX1;
+                int x2 = m_zoomingInfo.m_iX2;
+                int y1 = m_zoomingInfo.m_iY1;
+                int y2 = m_zoomingInfo.m_iY2;
 
                 m_pointMouseZoomCurrent.X = iMouseX;
                 m_pointMouseZoomCurrent.Y = iMouseY;
                 // A right-to-left drag draws the zoom-out shape unless the right-to-left action is
                 // set to zoom in.
                 if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn &&
-                    m_rectangleZoomingDefinition.m_eventType == ViewXY.ZoomingRightToLeft)
+                    m_zoomingInfo.m_eventType == ViewXY.ZoomingRightToLeft)
                 {
                     // The four points are the end points of the two diagonals: (x1,y1)-(x2,y2),
                     // then (x1,y2)-(x2,y1).
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing,
                         m_zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(),
-                        m_zoomPanOptions.m_zoomOutRectLine.m_iThickLineHintPx
+                        m_zoomPanOptions.m_zoomOutRectLine.m_enumJointMitering
                         , true, false);
                     m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref m_ptSeriesMouseZoomZoomIn, pnPoint, false,
                         (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing,
                         m_zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(),
-                        m_zoomPanOptions.m_zoomOutRectLine.m_iThickLineHintPx
+                        m_zoomPanOptions.m_zoomOutRectLine.m_enumJointMitering
                         , true, false);
                     m_rectZoomBackground = RectangleRD.Empty;
                     // The top edge is the smaller Y, and the height is the absolute Y difference.
@@ -819,9 +819,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_zoomPanOptions.m_zoomRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing,
                         (uint)m_zoomPanOptions.m_zoomRectLine.m_color.ToArgb(),
-                        m_zoomPanOptions.m_zoomRectLine.m_iThickLineHintPx);
+                        m_zoomPanOptions.m_zoomRectLine.m_enumJointMitering);
                 }
-                (m_chart as IChartNodeInt).ChildPropertyChanged(this, this, 0, "");
+                (m_chart as IChartNodeInt).OnPropertyChanged(this, this, 0, "");
                 return true;
             }
 
@@ -845,11 +845,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Once m_bPanning is set, the threshold no longer applies. Before that, one axis
                 // reaching the threshold is enough. With a threshold of 4, a 3 px move in each
                 // direction does not pan.
-                if (m_bPanning ||
+                if (m_bPanThresholdExceeded ||
                     nDifferenceAbsX >= m_zoomPanOptions.m_iMousePanThreshold ||
                     nDifferenceAbsY >= m_zoomPanOptions.m_iMousePanThreshold)
                 {
-                    m_bPanning = true;
+                    m_bPanThresholdExceeded = true;
 
                     // PanAxesAndGraph receives copies of the axis lists, not the view's lists. A
                     // null list stays null.
@@ -990,8 +990,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Check call-backs to annotations behind the series:
             for (int iZoomPanOperationVisual = iNumberOfZoomPanOperationVisual - 1; 0 <= iZoomPanOperationVisual; iZoomPanOperationVisual--)
             {
-                AnnotationXY uivo = m_chart.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
-                if (uivo.m_bVisible && uivo.m_bBehind && uivo.m_bRenderBehindAxes && uivo != subjectInteractiveObject &&
+                AnnotationXY uivo = m_chart.m_listDrawedAnnotations[iZoomPanOperationVisual];
+                if (uivo.Visible && uivo.m_bBehind && uivo.m_bRenderBehindAxes && uivo != subjectInteractiveObject &&
                     HandleDeviceMoveAction(eventArguments, bMouseOverView, uivo))
                 {
                     return true;

@@ -470,8 +470,8 @@ namespace ElvaRo.WinForms.Charting
 							SharpDX.Vector3 direction = new SharpDX.Vector3((float)light3D.m_target.X - location.X, (float)light3D.m_target.Y - location.Y, (float)light3D.m_target.Z - location.Z);
 							direction.Normalize();
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83157) + directionalCount.ToString() + global::gtbbp.ljpln(82992), direction);
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvb));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvc));
 							directionalCount++;
 						}
 						if (light3D.m_type == LightType.PointOfLight)
@@ -482,8 +482,8 @@ namespace ElvaRo.WinForms.Charting
 								value = view.m_camera.relativeViewPos;
 							}
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83059) + pointCount.ToString() + global::gtbbp.ljpln(82992), value);
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvb));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvc));
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83892) + pointCount.ToString() + global::gtbbp.ljpln(82992), new SharpDX.Vector3((float)light3D.m_dAttn0, (float)light3D.m_dAttn1, (float)light3D.m_dAttn2));
 							pointCount++;
 						}

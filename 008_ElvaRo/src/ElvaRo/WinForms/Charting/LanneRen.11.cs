@@ -88,9 +88,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 m_rd.SetMaterial(m_view3D.m_materialDefault);
                 if (directX11)
                 {
-                    m_rd.CurrentEffectSetValue("AmbientColor", gtatt.asgdw(material.m_diffuseColor));
-                    m_rd.CurrentEffectSetValue("DiffuseColor", gtatt.asgdw(material.m_emissiveColor));
-                    m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(material.m_specularColor));
+                    m_rd.CurrentEffectSetValue("AmbientColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_diffuseColor));
+                    m_rd.CurrentEffectSetValue("DiffuseColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_emissiveColor));
+                    m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_specularColor));
                     m_rd.CurrentEffectSetValue("SpecularExponent", material.m_fSpecularPower);
                     // These centre the surface on the origin. For example, width 200 gives an
                     // xOffset of -100, and height and depth follow the same rule.
@@ -141,7 +141,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // In the shader fill branches, SpecularColor and SpecularExponent are
                             // overwritten with naupd and half the zone height. The material values
                             // set before are replaced for these passes.
-                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (!showContours)
                             {
@@ -209,8 +209,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            m_rd.CurrentEffectSetValue("ReflectedVectorInHG", gtatt.asgdw(series.naufy));
-                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("ReflectedVectorInHG", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naufy));
+                            m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             SetPaletteShaderParameters(series.m_palette);
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
@@ -254,7 +254,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             SetPaletteShaderParameters(series.m_palette);
-                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (showContours)
                             {
@@ -294,7 +294,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             SetPaletteShaderParameters(series.m_palette);
-                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // With an empty palette, option 1 is used, the same code NoFill uses
                             // without contours. The palette type is checked only when steps exist.
@@ -352,7 +352,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             SetPaletteShaderParameters(series.m_palette);
-                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // Same option table as PalettedByY. The only difference is
                             // CalculateSurfaceNormalsOption 3.
@@ -411,7 +411,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             SetPaletteShaderParameters(series.m_palette);
-                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (!showContours)
                             {
@@ -461,7 +461,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectSetValue("OptionsSCeFC", 19);
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.CurrentEffectSetValue("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.natja));
                             // Both camera matrices must be in place before any wire or contour
                             // draw. Every draw path sets them again rather than relying on an
                             // earlier pass.
@@ -606,7 +606,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.CurrentEffectSetValue("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.natja));
                         }
                         else
                         {
@@ -682,7 +682,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // LineOptimization.Simple and 3 otherwise.
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 4);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.CurrentEffectSetValue("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.natja));
                         }
                         else
                         {

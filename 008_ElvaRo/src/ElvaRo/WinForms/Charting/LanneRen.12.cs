@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 0);
 					m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 0);
 					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84127), new RawColor4(1.0f, 1.0f, 1.0f, 1.0f));
-					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84104), gtatt.asgdw(pc_mat.m_specularColor));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84104), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(pc_mat.m_specularColor));
 				}
 
 				// Negative half extents, for example a width of 100 gives -50.
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.CurrentEffectSetValue<SharpDX.Vector2>(gtbbp.ljpln(84176), new SharpDX.Vector2(1.0f / lmtct, 1.0f / lmtcs));
 				//selection color
 				if (series.IsHighlighted())
-					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), gtatt.asgdw(pc_mat.m_emissiveColor));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(pc_mat.m_emissiveColor));
 				else
 					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), new RawColor4(0, 0, 0, 0));
 
@@ -682,8 +682,8 @@ namespace ElvaRo.WinForms.Charting
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(83972), 24);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84080), 9);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84066), 1f);
-									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84068), gtatt.asgdw(fillColorL));
-									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84049), gtatt.asgdw(fillColorO));
+									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84068), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(fillColorL));
+									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84049), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(fillColorO));
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84035), m_view3D.m_camera.matViewProjection);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84919), m_view3D.m_camera.relativeViewPos);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84899), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);

@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting
 					// Only alpha is halved, so 255 becomes 127.
 					value = ColorRD.FromArgb(value.A / 2, (int)value.R, (int)value.G, (int)value.B);
 				}
-				this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85747) + i.ToString() + gtbbp.ljpln(85645), gtatt.asgdw(value));
+				this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85747) + i.ToString() + gtbbp.ljpln(85645), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(value));
 				stepCount++;
 			}
 			// The step count is written after every per-step value and before xwzbs.
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 				for (int count = series.m_palette.natmd.Count, i = 0; i < count; i++)
 				{
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85702) + i.ToString() + gtbbp.ljpln(85539), (float)series.m_palette.natmd[i].m_dMaxValue);
-					this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85537) + i.ToString() + gtbbp.ljpln(85539), gtatt.asgdw(series.m_palette.natmd[i].natja));
+					this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85537) + i.ToString() + gtbbp.ljpln(85539), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.natmd[i].natja));
 					stepCount++;
 				}
 				this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85535), stepCount);

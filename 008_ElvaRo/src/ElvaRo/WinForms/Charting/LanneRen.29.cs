@@ -219,8 +219,8 @@ namespace ElvaRo.WinForms.Charting {
 
 								if (bRebuildSurfaceDrawData) {
 									this.m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(85620));
-									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85604), global::gtatt.asgdw(intensityGridSeries.naufy));
-									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85591), global::gtatt.asgdw(intensityGridSeries.m_contourLineStyle.natja));
+									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85604), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(intensityGridSeries.naufy));
+									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85591), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(intensityGridSeries.m_contourLineStyle.natja));
 									// The shader gets half of the fast contour zone range; a range
 									// of 10 is passed as 5.
 									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85572), ( float )( intensityGridSeries.m_dFastContourZoneRange / 2.0 ));
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting {
 												// lmtcq counts the blink highlight draws.
 												lmtcq++;
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(lmtby));
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(lmtby));
 													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86517), 0.5f);
 													this.m_rd.CurrentEffectCommitChanges();
 													this.m_rd.CurrentEffectBeginPass(iIndex);
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting {
 											else
 												if (intensityGridSeries.m_mouseHighlight == Highlight.Simple) {
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient)));
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient)));
 													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86517), 0.5f);
 													this.m_rd.CurrentEffectCommitChanges();
 													this.m_rd.CurrentEffectBeginPass(iIndex);
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting {
 					}
 					else {
 						if (series.naugj != null) {
-							this.m_rd.xwzdn(series.naugj, series.naugl, series.m_staticSurfaceDrawDataType, series.naugr);
+							this.m_rd.DrawWithVertexAndIndexBufferData(series.naugj, series.naugl, series.m_staticSurfaceDrawDataType, series.naugr);
 						}
 						else {
 							int iIndx = series.paqbx();
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 				else {
 					if (series.naugn != null) {
-						this.m_rd.xwzdn(series.naugj, series.naugn, series.m_staticSurfaceDrawDataType, series.naugr);
+						this.m_rd.DrawWithVertexAndIndexBufferData(series.naugj, series.naugn, series.m_staticSurfaceDrawDataType, series.naugr);
 					}
 					else {
 						int iIndx = series.paqbx();
@@ -820,7 +820,7 @@ namespace ElvaRo.WinForms.Charting {
 					}
 					else {
 						if (series.naugk != null) {
-							this.m_rd.xwzdn(series.naugk, series.naugm, series.m_staticSurfaceDrawDataType, series.naugr);
+							this.m_rd.DrawWithVertexAndIndexBufferData(series.naugk, series.naugm, series.m_staticSurfaceDrawDataType, series.naugr);
 						}
 						else {
 							this.m_rd.DrawWithDrawData(series.nauga);
@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 				else {
 					if (series.naugo != null) {
-						this.m_rd.xwzdn(series.naugk, series.naugo, series.m_staticSurfaceDrawDataType, series.naugr);
+						this.m_rd.DrawWithVertexAndIndexBufferData(series.naugk, series.naugo, series.m_staticSurfaceDrawDataType, series.naugr);
 					}
 					else {
 						this.m_rd.DrawWithDrawData(series.naugc);

@@ -1335,7 +1335,7 @@ namespace ElvaRo.WinForms.Charting
 
             ElvaRo.RenderingDefinitions.EngineInitSettings iabb = ibimx();
 
-            m_reGDI.xwzem(this, iabb);
+            m_reGDI.Initialize(this, iabb);
 
             m_reGDI.gkgky = !(lmtbt is ViewRoundBase);
         }

@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting
                     // Integer halving of alpha, e.g. 255 becomes 127 and 1 becomes 0.
                     color = ColorRD.FromArgb(color.A / 2, (int)color.R, (int)color.G, (int)color.B);
                 }
-                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86310) + text + gtbbp.ljpln(86304), gtatt.asgdw(color));
+                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86310) + text + gtbbp.ljpln(86304), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
             }
             m_rd.CurrentEffectSetValue(gtbbp.ljpln(86293), count);
         }

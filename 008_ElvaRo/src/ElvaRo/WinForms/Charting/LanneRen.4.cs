@@ -962,73 +962,73 @@ namespace ElvaRo.WinForms.Charting
 
         void AddPointValueTipToCollection(string strText)
         {
-            if (m_pointValueTip == null)
+            if (_licensingNag == null)
             {
-                m_pointValueTip = new global::gtbah();
+                _licensingNag = new Nags.LicensingNag();
             }
-            m_pointValueTip.ybddz.m_strText = strText;
-            m_pointValueTip.ybddz.m_pnLocation.m_dX = m_iChartWidth / 2d;
-            m_pointValueTip.ybddz.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            AddLogicalToRenderingList(m_pointValueTip.ybddz);
+            _licensingNag._label.m_strText = strText;
+            _licensingNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
+            _licensingNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
+            AddLogicalToRenderingList(_licensingNag._label);
         }
 
         void AddMemoryUsageNoticeToCollection()
         {
-            if (m_memoryUsageNotice == null)
+            if (_evaluationNag == null)
             {
-                m_memoryUsageNotice = new global::gtbag(this);
+                _evaluationNag = new Nags.EvaluationNag(this);
             }
 
-            m_memoryUsageNotice.ybddz.m_pnLocation.m_dX = m_iChartWidth / 2d;
-            m_memoryUsageNotice.ybddz.m_pnLocation.m_dY = m_iChartHeight / 2d;
+            _evaluationNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
+            _evaluationNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
 
             if (IsInDesignMode())
             {
                 // In design mode both bitmap dimension values of the notice are halved; each call
                 // halves them again.
-                m_memoryUsageNotice.ybddz.m_fill.Bitmap.natin = m_memoryUsageNotice.ybddz.m_fill.Bitmap.natin / 2;
-                m_memoryUsageNotice.ybddz.m_fill.Bitmap.natim = m_memoryUsageNotice.ybddz.m_fill.Bitmap.natim / 2;
+                _evaluationNag._label.m_fill.Bitmap.natin = _evaluationNag._label.m_fill.Bitmap.natin / 2;
+                _evaluationNag._label.m_fill.Bitmap.natim = _evaluationNag._label.m_fill.Bitmap.natim / 2;
             }
 
-            AddLogicalToRenderingList(m_memoryUsageNotice.ybddz);
+            AddLogicalToRenderingList(_evaluationNag._label);
         }
 
         void AddStatisticsOverlayToCollection(string strTextStatisticsHeader, bool bUsePerfChart)
         {
-            if (m_statisticsOverlay == null)
+            if (_trialTimeAllmostOverNag == null)
             {
-                m_statisticsOverlay = new global::gtbak(this, strTextStatisticsHeader, bUsePerfChart);
+                _trialTimeAllmostOverNag = new Nags.TrialTimeAllmostOverNag(this, strTextStatisticsHeader, bUsePerfChart);
             }
 
             // Places the overlay 10 px inside the right and bottom margins, measured to its
             // centre, then converts the pixels through DIPs scaled by the DPI factor.
-            m_statisticsOverlay.ybddz.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - m_chartObject.m_iMarginRight - m_statisticsOverlay.ybddz.m_size.m_dWidth / 2.0 - 10.0), true);
-            m_statisticsOverlay.ybddz.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - m_chartObject.m_iMarginBottom - m_statisticsOverlay.ybddz.m_size.m_dHeight / 2.0 - 10.0), true);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - m_chartObject.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0), true);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - m_chartObject.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0), true);
 
-            AddLogicalToRenderingList(m_statisticsOverlay.ybddz);
+            AddLogicalToRenderingList(_trialTimeAllmostOverNag._label);
         }
 
         void AddPrerelease3DSupportNoticeToCollection()
         {
-            if (m_prerelease3DNotice == null)
+            if (_academicNag == null)
             {
-                m_prerelease3DNotice = new global::gtbaf(this);
+                _academicNag = new Nags.AcademicNag(this);
             }
-            m_prerelease3DNotice.ybddz.m_pnLocation.m_dX = m_iChartWidth / 2d;
-            m_prerelease3DNotice.ybddz.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            AddLogicalToRenderingList(m_prerelease3DNotice.ybddz);
+            _academicNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
+            _academicNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
+            AddLogicalToRenderingList(_academicNag._label);
         }
 
         private void AddLicenseNoticeToCollection()
         {
-            if (m_licenseNotice == null)
+            if (_subscriptionExpiredNag == null)
             {
-                m_licenseNotice = new global::gtbaj(this);
+                _subscriptionExpiredNag = new Nags.SubscriptionEndedNag(this);
             }
             // Anchored so the notice's bottom-right corner meets the chart's bottom-right corner.
-            m_licenseNotice.ybddz.m_pnLocation.m_dX = m_iChartWidth - m_licenseNotice.ybddz.m_size.m_dWidth / 2d;
-            m_licenseNotice.ybddz.m_pnLocation.m_dY = m_iChartHeight - m_licenseNotice.ybddz.m_size.m_dHeight / 2d;
-            AddLogicalToRenderingList(m_licenseNotice.ybddz);
+            _subscriptionExpiredNag._label.m_pnLocation.m_dX = m_iChartWidth - _subscriptionExpiredNag._label.m_size.m_dWidth / 2d;
+            _subscriptionExpiredNag._label.m_pnLocation.m_dY = m_iChartHeight - _subscriptionExpiredNag._label.m_size.m_dHeight / 2d;
+            AddLogicalToRenderingList(_subscriptionExpiredNag._label);
         }
 
         private void GetD2DDriverDescription()

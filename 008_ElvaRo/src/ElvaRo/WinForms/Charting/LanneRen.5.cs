@@ -37,16 +37,16 @@ namespace ElvaRo.WinForms.Charting
 				lmtez = gtaxq.uwaha(gtaxp.mytmn);
 
 			PointFloat textPosition;
-			// With no lmtdx the text is placed at the control center. Otherwise it uses the
+			// With no _evaluationNag the text is placed at the control center. Otherwise it uses the
 			// notice's X and its Y plus half its height.
-			if (lmtdx == null)
+			if (_evaluationNag == null)
 				textPosition = new PointFloat(lmtct / 2f, lmtcs / 2f);
 			else
 			{
 				textPosition = new PointFloat(
-						(float)lmtdx.ybddz.m_pnLocation.m_dX,
-						(float)(lmtdx.ybddz.m_pnLocation.m_dY +
-						(lmtdx.ybddz.Size.Height) / 2D));
+						(float)_evaluationNag._label.m_pnLocation.m_dX,
+						(float)(_evaluationNag._label.m_pnLocation.m_dY +
+						(_evaluationNag._label.Size.Height) / 2D));
 			}
 
 			m_rd.DrawString(lmtey, textPosition, lmtez,
@@ -157,39 +157,39 @@ namespace ElvaRo.WinForms.Charting
 
 		private void ibiin()
 		{
-			if (lmtdx == null)
-				lmtdx = new gtbag(this);
-			lmtdx.ybddz.m_pnLocation.m_dX = lmtct / 2d;
-			lmtdx.ybddz.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(lmtdx.ybddz);
+			if (_evaluationNag == null)
+				_evaluationNag = new Nags.EvaluationNag(this);
+			_evaluationNag._label.m_pnLocation.m_dX = lmtct / 2d;
+			_evaluationNag._label.m_pnLocation.m_dY = lmtcs / 2d;
+			ibjbv(_evaluationNag._label);
 		}
 
 		private void ibiio(string text)
 		{
-			if (lmtea == null)
-				lmtea = new gtbah();
-			lmtea.ybddz.m_strText = text;
-			lmtea.ybddz.m_pnLocation.m_dX = lmtct / 2d;
-			lmtea.ybddz.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(lmtea.ybddz);
+			if (_licensingNag == null)
+				_licensingNag = new Nags.LicensingNag();
+			_licensingNag._label.m_strText = text;
+			_licensingNag._label.m_pnLocation.m_dX = lmtct / 2d;
+			_licensingNag._label.m_pnLocation.m_dY = lmtcs / 2d;
+			ibjbv(_licensingNag._label);
 		}
 
 		private void ibiip()
 		{
-			if (lmtdy == null)
-				lmtdy = new gtbaf(this);
-			lmtdy.ybddz.m_pnLocation.m_dX = lmtct / 2d;
-			lmtdy.ybddz.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(lmtdy.ybddz);
+			if (_academicNag == null)
+				_academicNag = new Nags.AcademicNag(this);
+			_academicNag._label.m_pnLocation.m_dX = lmtct / 2d;
+			_academicNag._label.m_pnLocation.m_dY = lmtcs / 2d;
+			ibjbv(_academicNag._label);
 		}
 
 		private void ibiiq(string text, bool flag)
 		{
-			if (lmtej == null)
-				lmtej = new gtbak(this, text, flag);
-			lmtej.ybddz.m_pnLocation.m_dX = lmtct / 2d;
-			lmtej.ybddz.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(lmtej.ybddz);
+			if (_trialTimeAllmostOverNag == null)
+				_trialTimeAllmostOverNag = new Nags.TrialTimeAllmostOverNag(this, text, flag);
+			_trialTimeAllmostOverNag._label.m_pnLocation.m_dX = lmtct / 2d;
+			_trialTimeAllmostOverNag._label.m_pnLocation.m_dY = lmtcs / 2d;
+			ibjbv(_trialTimeAllmostOverNag._label);
 		}
 
 		/// <summary>
@@ -198,13 +198,13 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		private void ibiir()
 		{
-			if (lmtdz == null)
-				lmtdz = new gtbaj(this);
-			lmtdz.ybddz.m_pnLocation.m_dX =
-				lmtct - lmtdz.ybddz.m_size.m_dWidth / 2d;
-			lmtdz.ybddz.m_pnLocation.m_dY =
-				lmtcs - lmtdz.ybddz.m_size.m_dHeight / 2d;
-			ibjbv(lmtdz.ybddz);
+			if (_subscriptionExpiredNag == null)
+				_subscriptionExpiredNag = new Nags.SubscriptionEndedNag(this);
+			_subscriptionExpiredNag._label.m_pnLocation.m_dX =
+				lmtct - _subscriptionExpiredNag._label.m_size.m_dWidth / 2d;
+			_subscriptionExpiredNag._label.m_pnLocation.m_dY =
+				lmtcs - _subscriptionExpiredNag._label.m_size.m_dHeight / 2d;
+			ibjbv(_subscriptionExpiredNag._label);
 		}
 
 		private void ibiis()

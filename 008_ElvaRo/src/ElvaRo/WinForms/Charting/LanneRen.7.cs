@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD legendSeriesValueColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 60.0);
             ColorRD legendUnitsColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 80.0);
             // The title takes chartTitleColor, which may have been forced white above.
-            m_title.m_colorRD = chartTitleColor;
+            m_title.m_color = chartTitleColor;
             // A non-zero DynamicBackgroundImage selects the image and also replaces the layout and
             // fill style. Zero only clears the image and leaves the previous layout and style in
             // place.
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
                             tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                         }
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_color, lineColor, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listXAxes[i].m_axisColorUI);
                         // The scale nib is the axis line colour mixed 30.0 toward white.
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting
                             tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                         }
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_color, lineColor, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listYAxes[i].m_axisColorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
@@ -524,7 +524,7 @@ namespace ElvaRo.WinForms.Charting
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
                             ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
                     else
@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
                             ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, markerSingleColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, axisLabelColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, axisLabelColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
                 }
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting
                         tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                     }
                     ChartTools.AssignColorUI(ref axes[i].m_axisColorUI, lineColor.ToColor(), ref axes[i].m_axisColorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_title.m_colorUI, lineColor.ToColor(), ref axes[i].m_title.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_title.m_colorUI, lineColor.ToColor(), ref axes[i].m_title.m_color);
                     ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColorRD);
@@ -876,19 +876,19 @@ namespace ElvaRo.WinForms.Charting
                         tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                     }
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColorRD, lineColor, ref viewPolar.Axes[i].m_axisColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_colorRD, lineColor, ref viewPolar.Axes[i].m_units.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_color, lineColor, ref viewPolar.Axes[i].m_units.m_colorUI);
                     // The angular grid uses the major grid alpha, and the angular, major and minor
                     // grid labels all take the axis label colour.
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_colorRD, lineColor, ref viewPolar.Axes[i].m_title.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_color, lineColor, ref viewPolar.Axes[i].m_title.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_color, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
                 }
                 if (viewPolar.m_legendBox != null)
                 {
@@ -997,15 +997,15 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // Real, imaginary and angular grids all use the major grid alpha. The angular
                 // ticks use the major tick alpha.
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColorRD, lineColor, ref viewSmith.m_Axis.m_axisColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_colorRD, lineColor, ref viewSmith.m_Axis.m_units.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_color, lineColor, ref viewSmith.m_Axis.m_units.m_colorUI);
                 if (viewSmith.m_legendBox != null)
                 {
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);

@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting
 			for (int i = 0; i < count; i++)
 			{
 				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83716) + i.ToString() + global::gtbbp.ljpln(83809), (float)palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
-				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83815) + i.ToString() + global::gtbbp.ljpln(83809), global::gtatt.asgdw(palette.m_listSortedScaledPaletteSteps[i].m_colorRD));
+				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83815) + i.ToString() + global::gtbbp.ljpln(83809), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(palette.m_listSortedScaledPaletteSteps[i].m_colorRD));
 				stepCount++;
 			}
 			// The step count is sent after all steps, then xwzbs is called once.
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
 				for (int i = 0; i < count; i++)
 				{
 					m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83642) + i.ToString() + global::gtbbp.ljpln(83607), (float)series.m_palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
-					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83605) + i.ToString() + global::gtbbp.ljpln(83607), global::gtatt.asgdw(series.m_palette.m_listSortedScaledPaletteSteps[i].m_colorRD));
+					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83605) + i.ToString() + global::gtbbp.ljpln(83607), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.m_listSortedScaledPaletteSteps[i].m_colorRD));
 					stepCount++;
 				}
 				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83699), stepCount);

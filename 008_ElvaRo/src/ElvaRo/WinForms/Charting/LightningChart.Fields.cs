@@ -236,5 +236,11 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iIndendedNextTick;
 		internal bool isPrinting;
 		internal ElvaRo.RenderingDefinitions.Double2 m_d2MousePosition;
+		// The licence notices (016's names; 008's pieces create and draw them, see Nags/).
+		internal Nags.EvaluationNag _evaluationNag;
+		internal Nags.AcademicNag _academicNag;
+		internal Nags.LicensingNag _licensingNag;
+		internal Nags.TrialTimeAllmostOverNag _trialTimeAllmostOverNag;
+		internal Nags.SubscriptionEndedNag _subscriptionExpiredNag;
 	}
 }

@@ -205,25 +205,25 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Each notice holds its own draw data, which must be freed with the rest so it is
 			// rebuilt after a device or size change.
-			if (lmtea != null)
+			if (_licensingNag != null)
 			{
-				((IDDContainer)lmtea).FreeDrawData();
+				((IDDContainer)_licensingNag).FreeDrawData();
 			}
-			if (lmtdx != null)
+			if (_evaluationNag != null)
 			{
-				((IDDContainer)lmtdx).FreeDrawData();
+				((IDDContainer)_evaluationNag).FreeDrawData();
 			}
-			if (lmtdy != null)
+			if (_academicNag != null)
 			{
-				((IDDContainer)lmtdy).FreeDrawData();
+				((IDDContainer)_academicNag).FreeDrawData();
 			}
-			if (lmtdz != null)
+			if (_subscriptionExpiredNag != null)
 			{
-				((IDDContainer)lmtdz).FreeDrawData();
+				((IDDContainer)_subscriptionExpiredNag).FreeDrawData();
 			}
-			if (lmtej != null)
+			if (_trialTimeAllmostOverNag != null)
 			{
-				((IDDContainer)lmtej).FreeDrawData();
+				((IDDContainer)_trialTimeAllmostOverNag).FreeDrawData();
 			}
 			if (m_view3D != null)
 			{
@@ -297,9 +297,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 			ElvaRo.RenderingEngine.DrawData.Dispose(m_listCityShapeDrawData);
 
-			if (lmtdy != null && lmtdy._label != null && lmtdy._label.m_fill != null)
+			if (_academicNag != null && _academicNag._label != null && _academicNag._label.m_fill != null)
 			{
-				lmtdy._label.m_fill.FreeDrawData();
+				_academicNag._label.m_fill.FreeDrawData();
 			}
 
 			if (m_annotationMapPowered != null)

@@ -12,6 +12,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 	[Description("TextShadow class shows a shadow behind it's master text.")]
 	public class TextShadow : ChartNode
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/TextShadow.cs: fields this class reads and never declared.
+		internal ColorRD m_contrastColor = ColorRD.FromArgb(100, ColorRD.White);
 		#region Public properties
 
 		#region DropColor

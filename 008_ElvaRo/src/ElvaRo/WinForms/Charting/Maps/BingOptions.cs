@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				m_strLicenseKey = value;
-				NodePropChanged( this, this, 0, "" );
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 	}

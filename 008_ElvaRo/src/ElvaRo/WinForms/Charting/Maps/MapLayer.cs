@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_strName = value;
-                NotifyChange( this, this, 0, "" );
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_bVisible = value;
-                NotifyChange( this, this, 0, "" );
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -57,7 +57,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_iPriority = value;
-                NotifyChange( this, this, 0, "" );
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetCityTitle( value );
-                NotifyChange( this, this, sealed_namespace.NodeFlags.MA, "" );
+                ExecPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "");
             }
         }
 
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetPointStyle( value );
-                NotifyChange( this, this, sealed_namespace.NodeFlags.MA, "" );
+                ExecPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "");
             }
         }
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_uiMinPopulation = value;
-                NotifyChange( this, this, sealed_namespace.NodeFlags.MA, "" );
+                ExecPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "");
             }
         }
 

@@ -1025,7 +1025,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.naupl = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            m_Chart.m_rd.xwzar(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
+                            m_Chart.m_rd.ChangeVerticeColors3D(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);

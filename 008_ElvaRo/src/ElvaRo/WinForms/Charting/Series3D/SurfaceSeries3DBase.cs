@@ -1,5 +1,7 @@
 // SurfaceSeries3DBase: written from its subclasses (SurfaceGridSeries3D, SurfaceMeshSeries3D,
-// WaterfallSeries3D) and its callers; no copy of it stands in any flavour.
+// WaterfallSeries3D) and its callers; its settings fields and title/wireframe-offset creation are joined from
+// 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs.
+using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using System;
 using System.ComponentModel;
@@ -29,9 +31,30 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// <param name="xAxis">The X axis to which to bind the series.</param>
         /// <param name="yAxis">The Y axis to which to bind the series.</param>
         /// <param name="zAxis">The Z axis to which to bind the series.</param>
+        // Settings (joined from 016's SurfaceSeries3DBase, "Fields"; the subclasses and the chart's surface passes read them).
+        internal SeriesTitle3D m_title;
+        internal LineStyle3D m_lineStyleWireframe;
+        internal PointDoubleXYZ m_wireframeOffset;
+        internal BitmapFill3D m_bitmapFill;
+        internal SurfaceFillStyle m_fillStyle = SurfaceFillStyle.PalettedByY;
+        internal bool m_bDrawWireframeThrough;
+        internal bool m_bPrimarySurfaceSideLit = true;
+        internal bool m_bSuppressLighting;
+        internal bool m_bDisableZTest;
+        internal double m_dColorSaturation = 80;
+        internal double m_dContourLineWidth = 1;
+        internal double m_dFadeAway;
+        internal double m_dFastContourZoneRange = 5;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD m_toneColor = ElvaRo.RenderingDefinitions.ColorRD.Green;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD m_baseColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+
         protected SurfaceSeries3DBase(View3D owner, Axis3DBinding xAxis, Axis3DBinding yAxis, Axis3DBinding zAxis)
             : base(owner, xAxis, yAxis, zAxis)
         {
+            m_lineStyleWireframe = new LineStyle3D(this);
+            CreatePalette();
+            CreateTitle();
+            CreateWireframeOffset();
         }
 
         /// <summary>
@@ -70,8 +93,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal virtual void _generateOglZValues() { }
         internal virtual void UpdateStaticPosBuffersAll() { }
         protected virtual void CreatePalette() { }
-        protected virtual void CreateTitle() { }
-        protected virtual void CreateWireframeOffset() { }
+        protected virtual void CreateTitle()
+        {
+            if (m_title != null)
+                m_title.Dispose();
+            m_title = new SeriesTitle3D(this);
+        }
+
+        protected virtual void CreateWireframeOffset()
+        {
+            if (m_wireframeOffset != null)
+                m_wireframeOffset.Dispose();
+            m_wireframeOffset = new PointDoubleXYZ(this, 0, 0, 0);
+        }
 
         /// <summary>
         /// Creates a new data array of the given size.

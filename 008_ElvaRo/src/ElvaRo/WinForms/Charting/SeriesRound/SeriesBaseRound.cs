@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			m_title.m_bVisible = false;								//title
 			m_title.m_strTitleText = "Series Title";
 			m_title.m_dAngle = 0;
-			ChartTools.SetValueItemUI(ref m_title.m_colorUI, System.Drawing.Color.Red, ref m_title.m_colorRD);
+			ChartTools.SetValueItemUI(ref m_title.m_colorUI, System.Drawing.Color.Red, ref m_title.m_color);
 			// Shadow colour is black at alpha 200 of 255, which is partly transparent, offset 1
 			// pixel right and 1 pixel down.
 			ChartTools.SetValueItem(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);

@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_oLockFont = LockFactory.CreateLock(LockKind.Font);
             m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_oLockFont, m_title);
 
-            ChartTools.SetColorRD(ref m_title.m_colorRD, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
             // These are changeble.
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
             m_title.SetCurrentValue(TitleBase.FontProperty, m_title.m_fontRef);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_colorRD));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_color));
 
             // Published only after all title fields and their dependency values are set.
             SetCurrentValue(TitleProperty, m_title); // Calls dependency object's SetCurrentValue.

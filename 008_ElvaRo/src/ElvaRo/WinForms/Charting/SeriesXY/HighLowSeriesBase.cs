@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_fontDescriptor = FontDescriptorFactory.Create(FontDescriptorPreset.Default);
             m_title.m_fontRef = ChartRenderHelper.CreateFont(m_title.m_fontDescriptor, m_title);
             
-			ChartTools.AssignColor(ref m_title.m_colorRD, ColorRD.Black, ref m_title.m_colorUI);
+			ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
 		internal override bool GetSeriesName(out string strLegendText)
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override ColorRD GetToneColor()
         {
-            return m_title.m_colorRD;
+            return m_title.m_color;
         }
 
 		#endregion --- End of Protected Methods ---
@@ -518,8 +518,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // alive. Paths still held without a live renderer are reported instead.
             if (ChartRenderHelper.IsGraphicsAlive(this.m_ptrRefToOldOrOwnerGraphics, false) && this.m_ptrRefToOldOrOwnerGraphics.m_rd != null)
             {
-                this.m_ptrRefToOldOrOwnerGraphics.m_rd.xwzcp(ref D2DVertexBuffer_highPoints);
-                this.m_ptrRefToOldOrOwnerGraphics.m_rd.xwzcp(ref D2DVertexBuffer_lowPoints);
+                this.m_ptrRefToOldOrOwnerGraphics.m_rd.DrawMesh(ref D2DVertexBuffer_highPoints);
+                this.m_ptrRefToOldOrOwnerGraphics.m_rd.DrawMesh(ref D2DVertexBuffer_lowPoints);
             }
             else if (IsFillOrLineD2DPathInUse())
             {
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_fillSegments[i].Paths.Count; j++)
                     {
                         DrawData path = m_fillSegments[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_fillSegmentsClipped != null)
@@ -1173,7 +1173,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_fillSegmentsClipped.Count; i++)
                 {
                     DrawData path = m_fillSegmentsClipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_fillReverseSegments != null)
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_fillReverseSegments[i].Paths.Count; j++)
                     {
                         DrawData path = m_fillReverseSegments[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_fillReverseSegmentsClipped != null)
@@ -1190,7 +1190,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_fillReverseSegmentsClipped.Count; i++)
                 {
                     DrawData path = m_fillReverseSegmentsClipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_lowLineSegments != null)
@@ -1199,7 +1199,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_lowLineSegments[i].Paths.Count; j++)
                     {
                         DrawData path = m_lowLineSegments[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_lowLineSegmentsClipped != null)
@@ -1207,7 +1207,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_lowLineSegmentsClipped.Count; i++)
                 {
                     DrawData path = m_lowLineSegmentsClipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_highLineSegments != null)
@@ -1216,7 +1216,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_highLineSegments[i].Paths.Count; j++)
                     {
                         DrawData path = m_highLineSegments[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_highLineSegmentsClipped != null)
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_highLineSegmentsClipped.Count; i++)
                 {
                     DrawData path = m_highLineSegmentsClipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_highPointSegments != null)
@@ -1233,7 +1233,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_highPointSegments[i].Paths.Count; j++)
                     {
                         DrawData path = m_highPointSegments[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_highPointSegmentsClipped != null)
@@ -1241,7 +1241,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_highPointSegmentsClipped.Count; i++)
                 {
                     DrawData path = m_highPointSegmentsClipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_lowPointSegments != null)
@@ -1250,7 +1250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_lowPointSegments[i].Paths.Count; j++)
                     {
                         DrawData path = m_lowPointSegments[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_lowPointSegmentsClipped != null)
@@ -1258,7 +1258,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_lowPointSegmentsClipped.Count; i++)
                 {
                     DrawData path = m_lowPointSegmentsClipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_auxSegments1 != null)
@@ -1267,7 +1267,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_auxSegments1[i].Paths.Count; j++)
                     {
                         DrawData path = m_auxSegments1[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_auxSegments1Clipped != null)
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_auxSegments1Clipped.Count; i++)
                 {
                     DrawData path = m_auxSegments1Clipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
             if (m_auxSegments2 != null)
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int j = 0; j < m_auxSegments2[i].Paths.Count; j++)
                     {
                         DrawData path = m_auxSegments2[i].Paths[j];
-                        if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                        if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                     }
             }
             if (m_auxSegments2Clipped != null)
@@ -1292,7 +1292,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_auxSegments2Clipped.Count; i++)
                 {
                     DrawData path = m_auxSegments2Clipped[i];
-                    if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
+                    if (axisx.m_bReversed) rd.DeleteRenderingDataAfterX(path, graphVert); else rd.DeleteRenderingDataBeforeX(path, graphVert);
                 }
             }
 
@@ -1833,14 +1833,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             for (int i = 0; i < m_fillSegmentsClipped.Count; ++i)
             {
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzfd(m_fillSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.IsMouseOverTriangleDrawData(m_fillSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
                 {
                     return true;
                 }
             }
             for (int i = 0; i < m_fillReverseSegmentsClipped.Count; ++i)
             {
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzfd(m_fillReverseSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.IsMouseOverTriangleDrawData(m_fillReverseSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
                 {
                     return true;
                 }
@@ -1858,7 +1858,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             for (int i = 0; i < m_highLineSegmentsClipped.Count; i++)
             {
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzfa(m_highLineSegmentsClipped[i], x, y))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.IsMouseOverDrawData(m_highLineSegmentsClipped[i], x, y))
                 {
                     return true;
                 }
@@ -1872,7 +1872,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             for (int i = 0; i < m_lowLineSegmentsClipped.Count; i++)
             {
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzfa(m_lowLineSegmentsClipped[i], x, y))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.IsMouseOverDrawData(m_lowLineSegmentsClipped[i], x, y))
                 {
                     return true;
                 }
@@ -1897,14 +1897,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             for (int i = 0; i < m_lowPointSegmentsClipped.Count; i++)
             {
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzfd(m_lowPointSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.IsMouseOverTriangleDrawData(m_lowPointSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
                 {
                     return true;
                 }
             }
             for (int i = 0; i < m_highPointSegmentsClipped.Count; i++)
             {
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzfd(m_highPointSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.IsMouseOverTriangleDrawData(m_highPointSegmentsClipped[i], x, y, 1.0f, out outHitIndex))
                 {
                     return true;
                 }

@@ -1,5 +1,6 @@
 // IntensitySeriesBase: written from its subclasses (IntensityGridSeries, IntensityMeshSeries) and
-// its callers; no copy of it stands in any flavour.
+// its callers; its settings fields and their creation are joined from
+// 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensitySeriesBase.cs.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using ElvaRo.WinForms.Charting.Titles;
@@ -40,6 +41,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Series title.
         /// </summary>
         internal SeriesTitle m_title;
+        // Settings (joined from 016's IntensitySeriesBase, "Settings"; the chart's intensity passes read them).
+        internal ValueRangePalette m_palette;
+        internal IntensityFillStyle m_fillStyle = IntensityFillStyle.Paletted;
+        internal ElvaRo.RenderingDefinitions.ColorRD m_toneColor = ElvaRo.RenderingDefinitions.ColorRD.Green;
+        internal SurfaceWireframeType m_wireframeType = SurfaceWireframeType.None;
+        internal LineStyle m_lineStyleWireframe;
+        internal ContourLineTypeXY m_contourLineType = ContourLineTypeXY.None;
+        internal LineStyle m_contourLineStyle;
+        internal IntensitySeriesStencil m_intensitySeriesStencil;
+        internal int m_staticSurfaceDrawDataType;
 
         /// <summary>
         /// Intensity data, indexed [x column, y row].
@@ -61,6 +72,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         protected IntensitySeriesBase(ViewXY owner)
             : base(owner)
         {
+        }
+
+        protected override void Construct()
+        {
+            base.Construct();
+            m_palette = new ValueRangePalette(this);
+            m_lineStyleWireframe = new LineStyle(this);
+            m_contourLineStyle = new LineStyle(this);
+            m_intensitySeriesStencil = new IntensitySeriesStencil(this);
         }
 
         protected override void CreateTitle()

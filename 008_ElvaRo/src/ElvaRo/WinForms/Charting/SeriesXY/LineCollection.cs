@@ -286,9 +286,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Removes the source from the view's line collection list only when mtqxf is set and
             // the chain to that list exists.
-            if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listLineCollections != null)
+            if (mtqxf && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listLineCollections != null)
             {
-                mtucu.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
+                m_Parent.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
             }
         }
 
@@ -927,7 +927,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 Array.Resize(ref aPoints, n);
             }
 
-            ViewXY ev = (ViewXY)mtucu;
+            ViewXY ev = (ViewXY)m_Parent;
 
             // draw line
             float topDIP = 0;
@@ -1077,7 +1077,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return null;
             }
-            ViewXY ev = mtucu as ViewXY;
+            ViewXY ev = m_Parent as ViewXY;
             if (ev == null)
             {
                 return null;
@@ -1270,7 +1270,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 aPoints[n++].m_Y = m_aLineSegments[i].BY;
             }
 
-            ViewXY ev = (ViewXY)mtucu;
+            ViewXY ev = (ViewXY)m_Parent;
             float topDIP = 0;
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);

@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				vtxData[i] = new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 
-			m_geomTargetLines = ow.m_chart.m_rd.MakeLineDrawData(vtxData, true, (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_bAlphaEnabled, false, false, true);
+			m_ddTargetProjection = ow.m_chart.m_rd.MakeLineDrawData(vtxData, true, (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_bAlphaEnabled, false, false, true);
 		}
 
 		/// <summary>
@@ -192,9 +192,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					Views.ViewPie3D.PieSlice scene = (Views.ViewPie3D.PieSlice)oSlice;
 
 					// Set real axis vals.
-					m_pnTargetAxisValues.m_dX = scene.m_center3D.X;
-					m_pnTargetAxisValues.m_dY = scene.m_center3D.Y;
-					m_pnTargetAxisValues.m_dZ = scene.m_center3D.Z;
+					m_pnTargetAxisValues.m_dX = scene.m_vMouseCollisionPoint.X;
+					m_pnTargetAxisValues.m_dY = scene.m_vMouseCollisionPoint.Y;
+					m_pnTargetAxisValues.m_dZ = scene.m_vMouseCollisionPoint.Z;
 					m_pnTargetAxisValues.UpdateDPValues();
 
 					return;
@@ -202,9 +202,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 				// Not valid yet - hit the thin air. Use the plane.
 				// Find the intersection between the ray and a plane which goes through the Annotation's target and faces the camera.
-				float scrollDist = SharpDX.Vector3.Distance(vPosPrev, vpi.m_camera.m_position);
+				float scrollDist = SharpDX.Vector3.Distance(vPosPrev, vpi.m_camera.m_vLocation);
 				_wheelMoveDir = _wheelMoveDir * scrollDist * 1.5f;
-				var dirToTarget = vPosPrev - vpi.m_camera.m_position;
+				var dirToTarget = vPosPrev - vpi.m_camera.m_vLocation;
 
 				_scrollPlane = new SharpDX.Plane(vPosPrev, dirToTarget);
 				// Overwrites the plane offset that the constructor derived from the target point
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				// Screen-mode targets store the pointer pixel as is.
 				m_targetScreenCoord.m_dX = x;
 				m_targetScreenCoord.m_dY = y;
-				m_targetScreenCoord.FireChartChanged();
+				m_targetScreenCoord.UpdateDPValues();
 			}
 		}
 
@@ -292,9 +292,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 		internal override void PropertyChanged(FreeDrawDataReason drawType = FreeDrawDataReason.None)
 		{
-			if (this.m_geomTargetLines != null)
+			if (this.m_ddTargetProjection != null)
 			{
-				ElvaRo.Helpers.RenderingHelperRD.DisposeComObject(ref this.m_geomTargetLines);
+				ElvaRo.Helpers.RenderingHelperRD.DisposeComObject(ref this.m_ddTargetProjection);
 			}
 			// The crosshair geometry is released before the base frees its own draw data.
 			base.PropertyChanged(drawType);
@@ -309,13 +309,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			{
 				// After the first successful draw only a two-element false array is created; later
 				// successes mark the first entry dirty.
-				if (m_bDataAreaDirty != null)
+				if (m_aIsDrawDataDirty != null)
 				{
-					m_bDataAreaDirty[0] = true;
+					m_aIsDrawDataDirty[0] = true;
 				}
 				else
 				{
-					m_bDataAreaDirty = new bool[2];
+					m_aIsDrawDataDirty = new bool[2];
 				}
 			}
 

@@ -19,11 +19,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (option != DataCleanupOption.Full)
             {
-                m_bGeometryDirty = true;
+                m_bRefreshDraw = true;
                 // The dirty array may still be null here, so it is checked first. Only the index-0
                 // slot is flagged.
-                if (m_abSeriesDirty != null)
-                    m_abSeriesDirty[0] = true;
+                if (m_aIsDrawDataDirty != null)
+                    m_aIsDrawDataDirty[0] = true;
                 if (option == DataCleanupOption.Text)
                     m_rectText = RectangleRD.Empty;
                 return;
@@ -55,9 +55,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (force)
             {
-                m_abSeriesDirty[0] = true;
-                m_abSeriesDirty[1] = true;
-                m_bGeometryDirty = true;
+                m_aIsDrawDataDirty[0] = true;
+                m_aIsDrawDataDirty[1] = true;
+                m_bRefreshDraw = true;
             }
             m_labelCache0 = null;
             m_labelCache1 = null;
@@ -73,13 +73,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal bool IsOwnedBy(ViewBase view)
         {
-            if (m_parentView != null && view != null && m_parentView != view)
+            if (m_owner != null && view != null && m_owner != view)
                 throw new ChartException(
                     this,
                     MessageType.InvalidOwnerViewForItem, Environment.NewLine +
                     "View mismatch: Updated view instance is different than owner of the item.",
                     true);
-            return (m_parentView != null && view != null && m_parentView == view && RenderHelpers.IsAlive(m_owner, false));
+            return (m_owner != null && view != null && m_owner == view && m_chart.IsAlive(m_owner, false));
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(pntTarget.X, pntTarget.Y)
                     }, (float)m_lineStyleArrow.m_dWidth,
                         RenderHelpers.ToRenderPattern(m_lineStyleArrow.m_enumPattern), m_lineStyleArrow.m_iPatternScale,
-                        (RenderAntialiasing)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.RenderColor,
+                        (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.RenderColor,
                         m_lineStyleArrow.m_colorValue.ToRaw(),
                         (RenderArrowStyle)m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator,
                         (RenderArrowStyle)m_arrowStyleEnd, m_fArrowEndWidthMultiplicator,
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // This marks the view as up to date. It runs only after every field of this view has
             // been replaced.
-            m_abSeriesDirty[iSeriesIndex] = false;
+            m_aIsDrawDataDirty[iSeriesIndex] = false;
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             checkAnchorTargetValidity = IsArrowStyle();
             if (checkAnchorTargetValidity)
             {
-                PointFloat testPoint = GetTargetScreenPoint(dataX, dataY, iSeriesIndex);
+                PointFloat testPoint = GetTargetCoordinate(dataX, dataY, iSeriesIndex);
                 // A target with a NaN coordinate counts as invalid, and no arrow is built for it.
                 checkAnchorTargetValidity = !(float.IsNaN(testPoint.X) || float.IsNaN(testPoint.Y));
             }
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             out PointFloat pntTarget, out PointFloat pntLocation, out SizeFloat szShape, out SizeFloat szOuter,
             bool measureOnly = false)
         {
-            pntTarget = GetTargetScreenPoint(dataX, dataY, iSeriesIndex);
+            pntTarget = GetTargetCoordinate(dataX, dataY, iSeriesIndex);
             pntLocation = GetLocationScreenPoint(dataX, dataY, iSeriesIndex);
             szShape = GetShapeSize(dataX, dataY, iSeriesIndex);
             // The outer size starts equal to the shape size. BuildGeometry enlarges it for
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         internal bool UseTriangleTextAlignment()
         {
-            return IsAnchorTargetActive() && (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow);
+            return IsAutoSized() && (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow);
         }
 
         internal bool IsArrowStyle()
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     (float)m_lineStyleBorder.m_dWidth,
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
-                    (RenderAntialiasing)m_lineStyleBorder.m_enumAntiAliasing,
+                    (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_colorValue.ToRaw(),
                     m_lineStyleBorder.RenderColor,
                     true, false, true
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     (float)m_lineStyleBorder.m_dWidth,
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
-                    (RenderAntialiasing)m_lineStyleBorder.m_enumAntiAliasing,
+                    (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_colorValue.ToRaw(),
                     m_lineStyleBorder.RenderColor,
                     true, false, true
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     (float)m_lineStyleBorder.m_dWidth,
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
-                    (RenderAntialiasing)m_lineStyleBorder.m_enumAntiAliasing,
+                    (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_colorValue.ToRaw(),
                     m_lineStyleBorder.RenderColor,
                     true, false, true

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // Corner nibs turn by the annotation angle plus 45 degrees, while side nibs below
                 // use the plain angle.
                 global::jjkok cornerStyle = new global::jjkok(global::jjkmt.mtsjl,
-                    nibWidth, nibHeight, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle + 45.0f, 1.0f);
+                    nibWidth, nibHeight, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle + 45.0f, 1.0f);
                 for (int i = 0; i < 4; i++)
                 {
                     engine.MakeShapeListDrawData(ref resizeNibs[i],
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
 
                 global::jjkok sideStyle = new global::jjkok(global::jjkmt.mtsjl,
-                    nibWidth, nibHeight, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
+                    nibWidth, nibHeight, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
 
                 engine.MakeShapeListDrawData(ref resizeNibs[4],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 float height = (float)(14.0 * m_nibStyle.m_dSizeFactor);
 
                 global::jjkok rotateStyle = new global::jjkok(global::jjkmt.mtsjn,
-                    width, height, nibColor.mtssf(), darkColor.mtssf(), darkColor.mtssf(), darkColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
+                    width, height, nibColor.ToArgb(), darkColor.ToArgb(), darkColor.ToArgb(), darkColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
                 engine.MakeShapeListDrawData(ref rotateNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
                     rotateStyle, false, false, null, PointColoringTarget.Off);
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 float height = (float)(13.0 * m_nibStyle.m_dSizeFactor);
 
                 global::jjkok anchorStyle = new global::jjkok(global::jjkmt.mtshn,
-                    width, height, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
+                    width, height, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
                 engine.MakeShapeListDrawData(ref anchorNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(anchorPoint.X, anchorPoint.Y) },
                     anchorStyle, false, false, null, PointColoringTarget.Off);
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // Unlike the other nibs, the target nib is given an angle of 0, so it does not
                 // turn with the annotation.
                 global::jjkok targetStyle = new global::jjkok(global::jjkmt.mtsjp,
-                    width, height, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, 0.0f, 3.0f);
+                    width, height, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, 0.0f, 3.0f);
                 engine.MakeShapeListDrawData(ref targetNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(targetPoint.X, targetPoint.Y) },
                     targetStyle, false, false, null, PointColoringTarget.Off);
@@ -154,8 +154,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The previous hovered part is kept so a plain pointer move can tell whether the
             // hovered part changed. mudml is cleared before the early returns, so a hidden or
             // non-interactive annotation reports no hovered part.
-            lbsgi previousOverPart = mudml;
-            mudml = lbsgi.mtrbe;
+            MouseOverState previousOverPart = m_eMouseOverState;
+            m_eMouseOverState = MouseOverState.mtrbe;
 
             if ((!m_bVisible) || (!m_bUserInteraction)) return false;
 
@@ -309,23 +309,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // Pressing on the anchor nib enters anchor-drag mode and returns at once, so
                     // this event does no move processing below.
-                    if (mudml == lbsgi.mudrt)
+                    if (m_eMouseOverState == MouseOverState.mudrt)
                     {
-                        mudmh = lbsgh.mudro;
+                        m_eSelectedState = lbsgh.mudro;
                         if (!suppressCursor) SetChartCursor(MouseCursors.Hand);
                         return true;
                     }
-                    else if (mudml == lbsgi.mudru)
+                    else if (m_eMouseOverState == MouseOverState.mudru)
                     {
                         if (!suppressCursor) SetChartCursor(MouseCursors.SizeAll);
                         HandleUserOverResizeNib();
                     }
-                    else if (mudml == lbsgi.mudrv)
+                    else if (m_eMouseOverState == MouseOverState.mudrv)
                     {
                         // The start angle and the start pointer direction are both saved, so
                         // rotation follows the change in pointer angle rather than the absolute
                         // pointer angle.
-                        mudmh = lbsgh.mudrq;
+                        m_eSelectedState = lbsgh.mudrq;
 
                         mudmi = m_dAngle;
 
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         if (!suppressCursor) SetChartCursor(MouseCursors.Rotate);
                         m_interactionState = UserInteractiveObject.InteractionState.Rotate;
                     }
-                    else if (mudml == lbsgi.mudrw)
+                    else if (m_eMouseOverState == MouseOverState.mudrw)
                     {
                         HandleUserOverTargetNib();
                     }
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // A move with no button down only needs a refresh when the hovered part
                     // changed. It then returns before any drag handling.
-                    if (!anyButtonPressed && !showSuppressingVisual && previousOverPart != mudml)
+                    if (!anyButtonPressed && !showSuppressingVisual && previousOverPart != m_eMouseOverState)
                     {
                         m_bRefreshDraw = true;
                         return true;
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         resizeCenter = mudmr;
                     }
 
-                    if (mudmh == lbsgh.mudrq)
+                    if (m_eSelectedState == lbsgh.mudrq)
                     {
                         // Rotate
                         double dx = 0.0;
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         muegl(this, this, modifiedSettings, "");
                     }
-                    else if ((mudmh == lbsgh.mudrp) && (mudmk >= 0) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == lbsgh.mudrp) && (mudmk >= 0) && sweepPageIndex != -1)
                     {
                         // This branch runs only when a resize nib was captured at press (mudmk >=
                         // 0). Each delta stays 0 unless the chosen case sets it.
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             mueln(mudmp, mudnp, mudmn, mudmr, mudmp,
                                 top, right, bottom, left, true);
                     }
-                    else if ((mudmh == lbsgh.mudro) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == lbsgh.mudro) && sweepPageIndex != -1)
                     {
                         // The gap between the press point and the render centre is removed, so the
                         // anchor does not jump to wherever the nib was grabbed.
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         muegl(this, this, modifiedSettings, "");
                     }
-                    else if (mudmh == lbsgh.mudrr && sweepPageIndex != -1)
+                    else if (m_eSelectedState == lbsgh.mudrr && sweepPageIndex != -1)
                     {
                         // Move target.
                         PointFloat offset;
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // drag must capture them again.
                 mudmj = mudmk = -1;
 
-                mudmh = lbsgh.mttov;
+                m_eSelectedState = lbsgh.mttov;
 
                 // A selected annotation stops here, so a button-up never falls into the body-drag
                 // code below.
@@ -717,9 +717,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Body drag takes over only when no nib mode is active. It then holds the mode at
                 // mudrn until the button is released.
-                if (mudmh == lbsgh.mttov || mudmh == lbsgh.mudrn)
+                if (m_eSelectedState == lbsgh.mttov || m_eSelectedState == lbsgh.mudrn)
                 {
-                    mudmh = lbsgh.mudrn;
+                    m_eSelectedState = lbsgh.mudrn;
                     handled = true;
 
                     bool resizeByAxisBoundaries = false;
@@ -824,20 +824,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 SetChartCursor(MouseCursors.Hand);
             }
             else if (m_interactionState == UserInteractiveObject.InteractionState.Resize ||
-                mudmh == lbsgh.mudrp || (m_bAllowResizeByMouse && mudml == lbsgi.mudru))
+                m_eSelectedState == lbsgh.mudrp || (m_bAllowResizeByMouse && m_eMouseOverState == MouseOverState.mudru))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
             else if (m_interactionState == UserInteractiveObject.InteractionState.Rotate ||
-                mudmh == lbsgh.mudrq || (m_bAllowRotateByMouse && mudml == lbsgi.mudrv))
+                m_eSelectedState == lbsgh.mudrq || (m_bAllowRotateByMouse && m_eMouseOverState == MouseOverState.mudrv))
             {
                 SetChartCursor(MouseCursors.Rotate);
             }
-            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && mudmh == lbsgh.mudro)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && m_eSelectedState == lbsgh.mudro)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
-            else if ((mudml == lbsgi.mudru) || (mudmh == lbsgh.mudrp && mudmj >= 0))
+            else if ((m_eMouseOverState == MouseOverState.mudru) || (m_eSelectedState == lbsgh.mudrp && mudmj >= 0))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // Overrides that replace this must still set a mode and a state, or the resize branch
             // in muegv will not run.
-            mudmh = lbsgh.mudrp;
+            m_eSelectedState = lbsgh.mudrp;
             m_interactionState = UserInteractiveObject.InteractionState.Resize;
         }
 
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // The state goes back to Selecting so the target move passes through the same
             // press-time snapshot as the other nib drags.
-            mudmh = lbsgh.mudrr;
+            m_eSelectedState = lbsgh.mudrr;
             m_interactionState = UserInteractiveObject.InteractionState.Selecting;
         }
 
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Without an engine nothing can be hit-tested, so the hovered part is cleared.
             if (m_chart == null || m_chart.m_rd == null)
             {
-                mudml = lbsgi.mtrbe;
+                m_eMouseOverState = MouseOverState.mtrbe;
                 return;
             }
 
@@ -962,9 +962,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The test order sets priority where nibs overlap: anchor first, then the resize nibs,
             // then rotate, then target. The first hit returns, so a later nib is never reported
             // where an earlier one covers the point.
-            if (engine.mueay(anchorNib, x, y))
+            if (engine.IsMouseOverDrawData(anchorNib, x, y))
             {
-                mudml = lbsgi.mudrt;
+                m_eMouseOverState = MouseOverState.mudrt;
                 return;
             }
 
@@ -974,7 +974,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // a corner nib (0 to 3) wherever the two overlap.
                 for (int i = resizeNibs.Length - 1; i >= 0; i--)
                 {
-                    if (engine.mueay(resizeNibs[i], x, y))
+                    if (engine.IsMouseOverDrawData(resizeNibs[i], x, y))
                     {
                         mudmj = i;
                         // mudmj follows whichever resize nib is hovered. mudmk is written only on
@@ -984,7 +984,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         {
                             mudmk = i;
                         }
-                        mudml = lbsgi.mudru;
+                        m_eMouseOverState = MouseOverState.mudru;
                         return;
                     }
                 }
@@ -993,14 +993,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The rotate nib sits at the same top-edge midpoint as resize nib 4, and resize nibs
             // are tested first. Where both are enabled and overlap, the pointer reports a resize
             // part there.
-            if (engine.mueay(rotateNib, x, y))
+            if (engine.IsMouseOverDrawData(rotateNib, x, y))
             {
-                mudml = lbsgi.mudrv;
+                m_eMouseOverState = MouseOverState.mudrv;
                 return;
             }
-            if (engine.mueay(targetNib, x, y))
+            if (engine.IsMouseOverDrawData(targetNib, x, y))
             {
-                mudml = lbsgi.mudrw;
+                m_eMouseOverState = MouseOverState.mudrw;
             }
         }
 
@@ -1099,7 +1099,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // The hovered part is cleared first, so every path that returns false also leaves no
             // part set.
-            mudml = lbsgi.mtrbe;
+            m_eMouseOverState = MouseOverState.mtrbe;
 
             if (m_chart == null || m_chart.m_rd == null)
             {
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (useDIP == true)
             {
-                mtwmo(ref x, ref y);
+                ConvertDIPsToPixels(ref x, ref y);
             }
 
             int sweepPageIndex = (m_axisX != null) ? m_axisX.muddp(x) : 0;
@@ -1119,11 +1119,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             DetectNibUnderPosition(x, y, sweepPageIndex);
             // Nibs are checked before the body, so a nib over the body is reported as the nib
             // part.
-            if (mudml != lbsgi.mtrbe) return true;
+            if (m_eMouseOverState != MouseOverState.mtrbe) return true;
 
             //======================================
 
-            mudml = lbsgi.mudrs;
+            m_eMouseOverState = MouseOverState.mudrs;
 
             // The hovered part was just set to the body, so a hit below returns with that value. A
             // miss resets it at the end.
@@ -1133,12 +1133,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Page 0 uses the first set of elements when any of them exists, otherwise the
                 // second set. Page 1 always uses the second set.
-                if (muamf != null || muamh != null || mudlh != null || mudlj != null ||
-                    mudll != null)
+                if (m_ddFillStencil0 != null || m_ddBorder0 != null || m_ddArrowLineDrawData0 != null || m_ddArrowBeginTip0 != null ||
+                    m_ddArrowEndTip0 != null)
                 {
                     elements = new global::ElvaRo.RenderingEngine.DrawData[5]
                     {
-                        muamf, muamh, mudlh, mudlj, mudll
+                        m_ddFillStencil0, m_ddBorder0, m_ddArrowLineDrawData0, m_ddArrowBeginTip0, m_ddArrowEndTip0
                     };
                 }
                 else
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             for (int i = 0; i < elements.Length; i++)
             {
-                if (m_chart.m_rd.mueay(elements[i], x, y))
+                if (m_chart.m_rd.IsMouseOverDrawData(elements[i], x, y))
                 {
                     return true;
                 }
@@ -1184,7 +1184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
 
-            mudml = lbsgi.mtrbe;
+            m_eMouseOverState = MouseOverState.mtrbe;
             return false;
         }
 

@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 			ann.m_bVisible = bVal;
 
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onArrowBeginWidthMultiplicatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_fArrowBeginWidthMultiplicator = dblVal;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onArrowEndWidthMultiplicatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_fArrowEndWidthMultiplicator = dblVal;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAnnotationStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_style = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAnnotationNibStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -222,8 +222,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_nibStyle == val)
 				return;
 
-			ann.handleNibStyleChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetNibStyle(val);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAnnotationAnchorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -233,8 +233,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_pnAnchor == val)
 				return;
 
-			ann.handleAnnotationAnchorChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetAnchor(val);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onSelectedChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_bSelected = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onLocationScreenCoordsChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -255,8 +255,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_pnLocationScreenCoords == val)
 				return;
 
-			ann.handleLocationScreenCoordsChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetLocationScreenCoords(val);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onLocationCoordinateSystemChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_locationCoordSystem = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onTargetCoordinateSystemChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_targetCoordSystem = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onTargetScreenCoordsChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.handleTargetScreenCoordsChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onLocationRelativeOffsetChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -299,8 +299,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_pnLocationRelativeOffset == val)
 				return;
 
-			ann.handleLocationRelativeOffsetChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetLocationRelativeOffset(val);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onTextStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -310,8 +310,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_textStyle == val)
 				return;
 
-			ann.handleTextStyleChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetTextStyle(val);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onSizeScreenCoordsChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -321,8 +321,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_sizeScreenCoords == val)
 				return;
 
-			ann.handleSizeScreenCoordsChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetSizeScreenCoords(val);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onArrowStyleBeginChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			// previous begin style.
 			ann.removeOldArrowFill();
 			ann.m_arrowStyleBegin = arrow;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onArrowStyleEndChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			// previous end style.
 			ann.removeOldArrowFill();
 			ann.m_arrowStyleEnd = arrow;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onArrowEndAspectRatioChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			// Example: a ratio of 4 stores a root of 2, and a negative ratio stores NaN.
 			ann.m_dArrowEndSqrtAspectRatio = Math.Sqrt(ann.m_dArrowEndAspectRatio);
 
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAllowRotateByMouseChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_bAllowRotateByMouse = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAllowAnchorAdjustByMouseChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedTargetMove;
 			}
 
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAllowResizeByMouseChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_bAllowResizeByMouse = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAllowTargetMoveByMouseChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedAnchorAdjust;
 			}
 
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onFillChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -461,8 +461,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_fill == fl)
 				return;
 
-			ann.handleFillChange(fl);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetFill(fl);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onShadowChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -472,8 +472,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_shadow == obj)
 				return;
 
-			ann.handleShadowChange(obj);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetShadow(obj);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onStyleBorderChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -483,8 +483,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_lineStyleBorder == style)
 				return;
 
-			ann.handleLineStyleBorderChange(style);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetBorderLineStyle(style);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onBorderVisibleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_bBorderVisible = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onStyleArrowChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -505,8 +505,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_lineStyleArrow == style)
 				return;
 
-			ann.handleLineStyleArrowChange(style);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.SetArrowLineStyle(style);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onTextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.handleTextChange(val);
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAutoSizePaddingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_iAutoSizePadding = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onAngleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_dAngle = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onCornerRoundRadiusChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_iCornerRoundRadius = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 		internal static void onLayerGroupingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				return;
 
 			ann.m_bLayerGrouping = val;
-			ann.FreeRealtimeDrawData(0, null);
+			ann.InvalidateChart(0, null);
 		}
 
 		#endregion
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		/// Gets or sets lead arrow style, in the beginning of line. This is a dependency property.
 		/// </summary>
 		[Description("Gets or sets lead arrow style, in the beginning of line. This is a dependency property.")]
-		public ElvaRo.WPF.ChartingMVVM.Annotations.ArrowStyle ArrowStyleBegin
+		public ElvaRo.WPF.ChartingMVVM.ArrowStyle ArrowStyleBegin
 		{
 			get
 			{
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		/// Gets or sets lead arrow style, in Target location. This is a dependency property.
 		/// </summary>
 		[Description("Gets or sets lead arrow style, in Target location. This is a dependency property.")]
-		public ElvaRo.WPF.ChartingMVVM.Annotations.ArrowStyle ArrowStyleEnd
+		public ElvaRo.WPF.ChartingMVVM.ArrowStyle ArrowStyleEnd
 		{
 			get
 			{

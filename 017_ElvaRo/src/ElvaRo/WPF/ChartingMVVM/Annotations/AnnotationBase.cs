@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Views;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
@@ -12,6 +13,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     [System.ComponentModel.Description("Annotation base class.")]
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
+	    // Joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.cs: fields this class reads and never declared.
+	    internal bool[] m_aIsDrawDataDirty = new bool[2];
+	    internal DrawData[] m_aSelectedStateResizeNibsDD0;
+	    internal DrawData m_ddArrowBeginTip0;
+	    internal DrawData m_ddArrowEndTip0;
+	    internal DrawData m_ddArrowLineDrawData0;
+	    internal DrawData m_ddBorder0;
+	    internal DrawData m_ddBorderFill0;
+	    internal DrawData m_ddFillStencil0;
+	    internal DrawData m_ddSelectedStateAnchorNib0;
+	    internal DrawData m_ddSelectedStateRotationNib0;
+	    internal DrawData m_ddSelectedStateTargetNib0;
+	    internal DrawData m_ddShadowFillStencil0;
+	    internal MouseOverState m_eMouseOverState;
+	    internal SelectedState m_eSelectedState;
+	    internal List<BatchTextDrawItem> m_listBatchTexts = new List<BatchTextDrawItem>();
+	    internal PointFloat m_pnRenderLocationCoord0;
+	    internal PointFloat m_pnTextAnchor0;
+	    internal PointFloat m_pnTextLocation0;
+	    internal RectangleRD m_rectBorder0;
+	    internal RectangleRD m_rectBorder1;
+	    internal SizeFloat m_renderFillSize0;
         #region Fields
 
         /// <summary>
@@ -174,24 +197,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal int m_iRowCount;
         internal string[] m_sRowStrings;
 
-        [NonSerialized]
-        internal List<CommandBufferPatternContainer> m_fillPatternList = null;
-
-        [NonSerialized]
-        internal List<CommandBufferPatternContainer> m_borderPatternList = null;
-
-        [NonSerialized]
-        internal List<CommandBufferPatternContainer> m_arrowPatternList = null;
-
-        [NonSerialized]
-        internal CommandBufferPatternContainer m_fillPattern = null;
-
-        [NonSerialized]
-        internal CommandBufferPatternContainer m_borderPattern = null;
-
-        [NonSerialized]
-        internal CommandBufferPatternContainer m_arrowPattern = null;
-
         /// <summary>
         /// Created in CreateBorderLineStyle, not in the field list of OnDeserialized.
         /// </summary>
@@ -310,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal ElvaRo.RenderingDefinitions.PointFloat m_ptArrowHeadRight;
 
         [NonSerialized]
-        internal List<CachedFontInfo> m_cachedFonts = new List<CachedFontInfo>();
+        internal List<BatchTextDrawItem> m_cachedFonts = new List<BatchTextDrawItem>();
 
         [NonSerialized]
         DrawDataBuffer m_auxBufferA;
@@ -476,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Unlike the objects from the Create* helpers, the border fill gets a null owner and
             // is not published through a dependency property.
             m_fillBorder = new ChartingMVVM.Fill(null);
-            ChartTools.SetColorRD(ref m_fillBorder.m_colorRD, ColorRD.White, ref m_fillBorder.m_colorUI);
+            ChartTools.SetColorRD(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
             m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
             m_fillBorder.m_enumGradientFillType = GradientFill.Solid;
 
@@ -489,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_textCorners = new ElvaRo.RenderingDefinitions.PointFloat[4];
             m_textCornersRotated = new ElvaRo.RenderingDefinitions.PointFloat[4];
 
-            m_cachedFonts = new List<CachedFontInfo>();
+            m_cachedFonts = new List<BatchTextDrawItem>();
 
             SetCurrentValue(ArrowStyleBeginProperty, m_arrowStyleBegin);
             SetCurrentValue(ArrowStyleEndProperty, m_arrowStyleEnd);
@@ -521,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_iHoveredNibIndex = -1;
             m_pnAdjustedLocation = new PointDoubleXY();
             m_helperLineDash = HelperLineDash.Dot;
-            m_cachedFonts = new List<CachedFontInfo>();
+            m_cachedFonts = new List<BatchTextDrawItem>();
             m_rectTextCache = RectangleRD.Empty;
 
             m_ptDragStart = new ElvaRo.RenderingDefinitions.PointFloat();
@@ -580,8 +585,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_fill = new ChartingMVVM.Fill(this);
             // Both gradient colours take the same alpha. CreateFill(255) gives fully opaque ends,
             // while 128 would make both about half transparent (128 / 255 ≈ 0.5).
-            ChartTools.SetColorUI(ref m_fill.m_colorUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 255, 192)), ref m_fill.m_colorRD);
-            ChartTools.SetColorUI(ref m_fill.m_colorGradientUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 128, 0)), ref m_fill.m_colorGradientRD);
+            ChartTools.SetColor(ref m_fill.m_colorUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 255, 192)), ref m_fill.m_color);
+            ChartTools.SetColor(ref m_fill.m_colorGradientUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 128, 0)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Linear;
             // The raw fields are written first and then copied into the Fill's dependency
             // properties, so the field and the property hold the same value.
@@ -729,7 +734,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_pnAnchor = value;
             if (m_pnAnchor != null)
-                m_pnAnchor.SetOwner(this);
+                m_pnAnchor.SetSubNodeOwners(this);
             else
             {
                 CreateAnchor();
@@ -744,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_pnLocationScreenCoords = value;
             if (m_pnLocationScreenCoords != null)
-                m_pnLocationScreenCoords.SetOwner(this);
+                m_pnLocationScreenCoords.SetSubNodeOwners(this);
             else
             {
                 CreateLocationScreenCoords();
@@ -759,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_targetScreenCoord = value;
             if (m_targetScreenCoord != null)
-                m_targetScreenCoord.SetOwner(this);
+                m_targetScreenCoord.SetSubNodeOwners(this);
             else
             {
                 CreateTargetScreenCoords();
@@ -774,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_pnLocationRelativeOffset = value;
             if (m_pnLocationRelativeOffset != null)
-                m_pnLocationRelativeOffset.SetOwner(this);
+                m_pnLocationRelativeOffset.SetSubNodeOwners(this);
             else
             {
                 CreateLocationRelativeOffset();
@@ -789,7 +794,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_textStyle = value;
             if (m_textStyle != null)
-                m_textStyle.SetOwner(this);
+                m_textStyle.SetSubNodeOwners(this);
             else
             {
                 CreateTextStyle();
@@ -804,7 +809,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_sizeScreenCoords = value;
             if (m_sizeScreenCoords != null)
-                m_sizeScreenCoords.SetOwner(this);
+                m_sizeScreenCoords.SetSubNodeOwners(this);
             else
             {
                 CreateSizeScreenCoords();
@@ -819,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_fill = value;
             if (m_fill != null)
-                m_fill.SetOwner(this);
+                m_fill.SetSubNodeOwners(this);
             else
             {
                 // A null fill is replaced by the fully opaque default gradient fill.
@@ -835,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_shadow = value;
             if (m_shadow != null)
-                m_shadow.SetOwner(this);
+                m_shadow.SetSubNodeOwners(this);
             else
             {
                 CreateShadow();
@@ -850,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_lineStyleBorder = value;
             if (m_lineStyleBorder != null)
-                m_lineStyleBorder.SetOwner(this);
+                m_lineStyleBorder.SetSubNodeOwners(this);
             else
             {
                 // A null border style is replaced by the default border style, and the nib line
@@ -867,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_lineStyleArrow = value;
             if (m_lineStyleArrow != null)
-                m_lineStyleArrow.SetOwner(this);
+                m_lineStyleArrow.SetSubNodeOwners(this);
             else
             {
                 CreateArrowLineStyle();
@@ -893,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The action travels as its enum name, so renaming an OrderChangeAction member changes
             // the string the command receives. This annotation is passed as both of the first two
             // arguments.
-            HandleCommand(this, this, 8192u, action.ToString());
+            ChildPropertyChanged(this, this, 8192u, action.ToString());
         }
 
         /// <summary>Releases the unmanaged resources used by the <see cref="T:ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase" /> and optionally releases the managed resources.</summary>

@@ -21,6 +21,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 	[Description("X axis class.")]
 	public class AxisX : AxisXYBase
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisX.cs: fields this class reads and never declared.
+		internal double m_dValuePerPixel;
+		internal int m_iLastScaleBreakCount;
+		internal List<float> m_listLabelWidths = new List<float>();
+		internal List<ScaleBreak> m_listScaleBreaks;
 		[NonSerialized]
 		internal bool mudct;
 
@@ -746,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (segment != null)
 				{
 					minValue = segment.Minimum;
-					maxValue = segment.Maximum;
+					maxValue = segment.Max;
 					num3 = segment.DrawRectangle.Width - 1f;
 					num = (int)segment.DrawRectangle.Left;
 					// The segment's right edge is made exclusive with +1, matching the plot-wide
@@ -980,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (segment != null)
 							{
 								minValue = segment.Minimum;
-								maxValue = segment.Maximum;
+								maxValue = segment.Max;
 								// In this batch path the segment width is not reduced by one,
 								// unlike in CoordToValue, so results can differ slightly at
 								// segment edges.
@@ -1056,7 +1061,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (segment != null)
 							{
 								minValue = segment.Minimum;
-								maxValue = segment.Maximum;
+								maxValue = segment.Max;
 								num12 = LogClamp(minValue);
 								num13 = LogClamp(maxValue);
 								num6 = (int)segment.DrawRectangle.Left;
@@ -1163,7 +1168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// boundary maps into the earlier segment.
 				foreach (global::tasqq current in m_drawingSettings.mtwxz)
 				{
-					if (current.Minimum <= value && value <= current.Maximum)
+					if (current.Minimum <= value && value <= current.Max)
 					{
 						num = m_drawingSettings.mtwyb.mtwyk;
 						num2 = current.DrawRectangle.Width;
@@ -1220,7 +1225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						global::tasqq first = m_drawingSettings.mtwxz[0];
 						if (m_bReversed)
 						{
-							float num5 = (float)((first.Maximum - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+							float num5 = (float)((first.Max - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
 							return (float)((double)first.DrawRectangle.Right + (double)num5);
 						}
 
@@ -1361,7 +1366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						double value = values[i];
 						foreach (global::tasqq segment in m_drawingSettings.mtwxz)
 						{
-							if (segment.Minimum <= value && value <= segment.Maximum)
+							if (segment.Minimum <= value && value <= segment.Max)
 							{
 								segmentWidth = segment.DrawRectangle.Width;
 								array[i] = (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, pixelsPerUnit, segmentWidth, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
@@ -1417,7 +1422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					double value2 = values[k];
 					foreach (global::tasqq segment2 in m_drawingSettings.mtwxz)
 					{
-						if (segment2.Minimum <= value2 && value2 <= segment2.Maximum)
+						if (segment2.Minimum <= value2 && value2 <= segment2.Max)
 						{
 							double segmentWidth2 = segment2.DrawRectangle.Width;
 							array[k] = (float)muddv(segment2.Minimum, segment2.mtwyl, segment2.mtwym, value2, pixelsPerUnit2, segmentWidth2, segment2.DrawRectangle.Left, segment2.DrawRectangle.Right);
@@ -2882,10 +2887,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_drawingSettings.mtwxz.Clear();
 				global::tasqq item = new global::tasqq();
 				item.Minimum = m_dMinimum;
-				item.Maximum = m_dMaximum;
+				item.Max = m_dMaximum;
 				item.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
 				item.mtwyl = LogClamp(item.Minimum);
-				item.mtwym = LogClamp(item.Maximum);
+				item.mtwym = LogClamp(item.Max);
 				m_drawingSettings.mtwxz.Add(item);
 				mudcv.Add(item.DrawRectangle);
 				m_drawingSettings.mtwyb.mtwyh = mucsm;
@@ -2924,14 +2929,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// reuses the same screen rectangle, so new data overdraws the old pass in
 					// place.
 					sweepSegment.Minimum = m_dMinimum + num;
-					sweepSegment.Maximum = m_dMaximum + num;
+					sweepSegment.Max = m_dMaximum + num;
 					sweepSegment.DrawRectangle = item.DrawRectangle;
 					sweepSegment.mtwyl = LogClamp(sweepSegment.Minimum);
-					sweepSegment.mtwym = LogClamp(sweepSegment.Maximum);
+					sweepSegment.mtwym = LogClamp(sweepSegment.Max);
 					sweepSegment.mtwyp = true;
 					m_drawingSettings.mtwya.Add(sweepSegment);
 					mudcv.Add(sweepSegment.DrawRectangle);
-					sweepSegment.mtwyq = mudea(sweepSegment.Minimum, sweepSegment.Maximum, (int)sweepSegment.DrawRectangle.Width);
+					sweepSegment.mtwyq = mudea(sweepSegment.Minimum, sweepSegment.Max, (int)sweepSegment.DrawRectangle.Width);
 				}
 				else
 				{
@@ -3031,10 +3036,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					mucri = -1;
-					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width);
+					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Max, (int)widestSegment.DrawRectangle.Width);
 					muddf = -1f;
 					m_fValueLabelMaxSize = -1f;
-					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
+					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Max, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
 				}
 
 				foreach (global::tasqq item3 in m_drawingSettings.mtwxz)
@@ -3044,11 +3049,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						muddf = -1f;
 						m_fValueLabelMaxSize = -1f;
-						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Maximum, m_chart.amxcp, (int)item3.DrawRectangle.Width);
+						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Max, m_chart.amxcp, (int)item3.DrawRectangle.Width);
 						if (!m_bCustomTicksEnabled)
 						{
 							mucri = -1;
-							item3.mtwyq = mudea(item3.Minimum, item3.Maximum, (int)item3.DrawRectangle.Width);
+							item3.mtwyq = mudea(item3.Minimum, item3.Max, (int)item3.DrawRectangle.Width);
 						}
 						else
 						{
@@ -3062,9 +3067,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_drawingSettings.mtwxz.Clear();
 				global::tasqq singleSegment = new global::tasqq();
 				singleSegment.Minimum = m_dMinimum;
-				singleSegment.Maximum = m_dMaximum;
+				singleSegment.Max = m_dMaximum;
 				singleSegment.mtwyl = LogClamp(singleSegment.Minimum);
-				singleSegment.mtwym = LogClamp(singleSegment.Maximum);
+				singleSegment.mtwym = LogClamp(singleSegment.Max);
 				singleSegment.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
 				mudcv.Add(singleSegment.DrawRectangle);
 				mucri = -1;
@@ -3105,7 +3110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				rectangleRD.Height = height;
 				// Widths are rounded to whole pixels, so that adjacent segments and gaps do not
 				// leave sub-pixel seams.
-				rectangleRD.Width = (float)Math.Floor((segments[i].Maximum - segmentStart) * pixelsPerUnit + 0.5);
+				rectangleRD.Width = (float)Math.Floor((segments[i].Max - segmentStart) * pixelsPerUnit + 0.5);
 				if (m_bReversed)
 				{
 					rectangleRD.X = right - rectangleRD.Width;
@@ -3166,7 +3171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				RectangleRD rectangleRD = default(RectangleRD);
 				rectangleRD.Y = top;
 				rectangleRD.Height = height;
-				rectangleRD.Width = (float)((segments[0].Maximum - segments[0].Minimum) * pixelsPerUnit);
+				rectangleRD.Width = (float)((segments[0].Max - segments[0].Minimum) * pixelsPerUnit);
 				if (m_bReversed)
 				{
 					rectangleRD.X = right - rectangleRD.Width;
@@ -3262,9 +3267,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				valueRange = maximum - minimum;
 				global::tasqq item = new global::tasqq();
 				item.Minimum = minimum;
-				item.Maximum = maximum;
+				item.Max = maximum;
 				item.mtwyl = LogClamp(item.Minimum);
-				item.mtwym = LogClamp(item.Maximum);
+				item.mtwym = LogClamp(item.Max);
 				item.mtwyp = true;
 				list.Add(item);
 				return list;
@@ -3283,9 +3288,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					segment.mtwyn = scaleBreak.mudkb;
 					segment.Minimum = num;
-					segment.Maximum = num2;
+					segment.Max = num2;
 					segment.mtwyl = LogClamp(segment.Minimum);
-					segment.mtwym = LogClamp(segment.Maximum);
+					segment.mtwym = LogClamp(segment.Max);
 					valueRange += num2 - num;
 					// A break that runs past the maximum adds only the visible share of its gap.
 					// With Begin 80, max 90 and gap 20, the added gap is (90 - 80) / mudkc * 20.
@@ -3313,15 +3318,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// scaled by (max - begin) / (end - begin), and no tail segment follows.
 					if (breakEnd <= maximum)
 					{
-						segment.Maximum = num2;
-						segment.mtwym = LogClamp(segment.Maximum);
+						segment.Max = num2;
+						segment.mtwym = LogClamp(segment.Max);
 						valueRange += num2 - num;
 						gapSum = gapSum + muddg[scaleBreak.mudkb].m_dGap;
 					}
 					else
 					{
-						segment.Maximum = num2;
-						segment.mtwym = LogClamp(segment.Maximum);
+						segment.Max = num2;
+						segment.mtwym = LogClamp(segment.Max);
 						valueRange += num2 - num;
 						gapSum = gapSum + (maximum - num2) / (breakEnd - num2) * scaleBreak.m_dGap;
 						list.Add(segment);
@@ -3337,9 +3342,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					segment = new global::tasqq();
 					segment.Minimum = num;
-					segment.Maximum = maximum;
+					segment.Max = maximum;
 					segment.mtwyl = LogClamp(segment.Minimum);
-					segment.mtwym = LogClamp(segment.Maximum);
+					segment.mtwym = LogClamp(segment.Max);
 					valueRange += maximum - num;
 					list.Add(segment);
 				}
@@ -3349,9 +3354,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				valueRange = maximum - minimum;
 				global::tasqq item2 = new global::tasqq();
 				item2.Minimum = minimum;
-				item2.Maximum = maximum;
+				item2.Max = maximum;
 				item2.mtwyl = LogClamp(item2.Minimum);
-				item2.mtwym = LogClamp(item2.Maximum);
+				item2.mtwym = LogClamp(item2.Max);
 				list.Add(item2);
 			}
 
@@ -3446,7 +3451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							scaleBreakList[j].mudkb = j;
 							foreach (ScaleBreak item in m_listScaleBreaksFromUser)
 							{
-								if (item.mudkg(scaleBreakList[j]))
+								if (item.IsSameRange(scaleBreakList[j]))
 								{
 									item.mudkb = scaleBreakList[j].mudkb;
 								}
@@ -3456,7 +3461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							foreach (ScaleBreak item2 in m_listScaleBreaksFromUser)
 							{
-								if (item2.mudkg(scaleBreakList[j]))
+								if (item2.IsSameRange(scaleBreakList[j]))
 								{
 									scaleBreakList[j].mudkb = item2.mudkb;
 								}
@@ -3931,7 +3936,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				for (int j = 0; j < muddg.Count; j++)
 				{
-					if (segment.Maximum <= muddg[j].m_dBegin)
+					if (segment.Max <= muddg[j].m_dBegin)
 					{
 						num4 = j;
 						break;
@@ -3941,15 +3946,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (num4 < 0)
 			{
-				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Max + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			ScaleBreak nextBreak = muddg[num4];
 			double num7 = segment.DrawRectangle.Right;
-			num7 += (nextBreak.m_dBegin - segment.Maximum) * num3;
+			num7 += (nextBreak.m_dBegin - segment.Max) * num3;
 			if ((double)coord < num7)
 			{
-				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Max + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			// Right of the plot, walks forward through later breaks in the same way.
@@ -4024,7 +4029,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num4 = segment.mtwyn;
 				if (num4 < 0)
 				{
-					return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.X) / num3;
+					return segment.Max + ((double)coord - (double)segment.DrawRectangle.X) / num3;
 				}
 
 				ScaleBreak lastBreak = muddg[num4];
@@ -4040,7 +4045,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					for (int j = 0; j < muddg.Count; j++)
 					{
-						if (segment.Maximum <= muddg[j].m_dBegin)
+						if (segment.Max <= muddg[j].m_dBegin)
 						{
 							num4 = j;
 							break;
@@ -4050,14 +4055,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (num4 < 0)
 				{
-					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
+					return segment.Max + ((double)segment.DrawRectangle.X - (double)coord) / num3;
 				}
 
 				ScaleBreak scaleBreak2 = muddg[num4];
-				num6 -= (scaleBreak2.m_dBegin - segment.Maximum) * num3;
+				num6 -= (scaleBreak2.m_dBegin - segment.Max) * num3;
 				if (num6 <= (double)coord)
 				{
-					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
+					return segment.Max + ((double)segment.DrawRectangle.X - (double)coord) / num3;
 				}
 
 				while ((double)coord < num6 && num4 < muddg.Count - 1)
@@ -4152,7 +4157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					// With breaks, a value in any segment other than the main one (mudcy) counts
 					// as not drawable in the main segment.
-					if (segment != axis.m_activeAxisRange && segment.Minimum <= value && value <= segment.Maximum)
+					if (segment != axis.m_activeAxisRange && segment.Minimum <= value && value <= segment.Max)
 					{
 						return false;
 					}
@@ -4163,7 +4168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (axis.m_activeAxisRange.Minimum <= value)
 				{
-					return value <= axis.m_activeAxisRange.Maximum;
+					return value <= axis.m_activeAxisRange.Max;
 				}
 
 				return false;

@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			// Layout is layer folder, level, then "x_y.jpg". For example, level 5, x 12, y 7 gives
 			// "...\5\12_7.jpg".
-			return this.m_sLayerFolder + tile.m_iZoomLevel.ToString() + @"\" + tile.x.ToString() + @"_" + tile.y.ToString() + @".jpg";
+			return this.m_sLayerFolder + tile.m_iZoomLevel.ToString() + @"\" + tile.m_iTileY.ToString() + @"_" + tile.m_iTileX.ToString() + @".jpg";
 		}
 
 		#region IChartNodeInt Members

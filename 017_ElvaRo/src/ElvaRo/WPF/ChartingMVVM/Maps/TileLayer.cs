@@ -13,7 +13,7 @@ using System.Windows.Threading;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalEnums;
-using IDDContainer = ElvaRo.WPF.ChartingMVVM.Charting.IDDContainer;
+using IDDContainer = ElvaRo.WPF.ChartingMVVM.IDDContainer;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
@@ -24,6 +24,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     [Description("Map tile layer. Get image to front or back of map.")]
     public class TileLayer : ChartNode, IDDContainer
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileLayer.cs: fields this class reads and never declared.
+        internal State m_eState = State.Idle;
+        internal int m_iFetchCount = 0;
         #region Dependency properties CLR accessors
 
         /// <summary>
@@ -1900,14 +1903,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                         // first draw or after the image has changed. FreeTexture
                                         // is called first so that an old texture is not left
                                         // behind.
-                                        if (tile.TextureInvalid || tile.m_texture == -1)
+                                        if (tile.m_bRefreshTexture || tile.m_texture == -1)
                                         {
                                             if (tile.m_bitmapData != null)
                                             {
                                                 // Load when first needed.
                                                 tile.DisposeTexture(false);
                                                 tile.m_texture = chart.m_rd.CreateTexture(tile.m_bitmapData, 255);
-                                                tile.TextureInvalid = false;
+                                                tile.m_bRefreshTexture = false;
                                             }
                                         }
 
@@ -1971,8 +1974,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                         {
                             tile.State = Tile.TileState.RequireRefresh;
                         }
-                        tile.FetcherIndex = whichWorker;
-                        tile.RequestTime = ne;
+                        tile.m_iTileProviderIndex = whichWorker;
+                        tile.m_timeStampFetch = ne;
                         this.m_fetchers[whichWorker].Enqueue(tile);
                         whichWorker = (whichWorker + 1) % this.m_iActiveFetcherCount;
                     }

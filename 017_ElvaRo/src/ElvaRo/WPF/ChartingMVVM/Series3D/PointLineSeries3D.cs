@@ -24,6 +24,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("3D Point line series. Allows drawing a line with points, or just line, or just points.")]
     public class PointLineSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/PointLineSeries3D.cs: fields this class reads and never declared.
+        internal bool m_bShouldRecreate2DPoints = true;
         protected const int ciPointInitialSize = 0;
         [NonSerialized]
         private object objRendererLock = new object();
@@ -242,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing._SetLineStyle(newValue);
 
             typedThing.FreeDrawData();
-            typedThing.FreeDataBufferGraphics();
+            typedThing.FreeLegendBoxIconData();
 
             typedThing.NotifyProperyChange();
         }
@@ -1325,11 +1327,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                 if (m_bMultiColorLine)
                 {
-                    m_lineRenderData = m_chart.m_rd.MakeLineDrawData3D(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_colorsArr, m_lineStyle.m_iBackColorArgb);
+                    m_lineRenderData = m_chart.m_rd.MakeLineDrawData3D(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_colorsArr, m_lineStyle.m_enumJointMitering);
                 }
                 else
                 {
-                    m_lineRenderData = m_chart.m_rd.MakeLineDrawData3D(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color, m_lineStyle.m_iBackColorArgb);
+                    m_lineRenderData = m_chart.m_rd.MakeLineDrawData3D(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color, m_lineStyle.m_enumJointMitering);
                 }
 
                 if (bChangeToPixels)
@@ -1406,7 +1408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_bMinMaxCalculated = false;
 
             m_colorsArr = null;
-            FreeDataBufferGraphics();
+            FreeLegendBoxIconData();
             m_bRequireDrawing = true;
             _FreeInstanceModelData();
         }
@@ -2329,13 +2331,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             if (source == m_pointStyle || sender == m_dataBreaking || sender == m_material)
             {
                 FreeDrawData();
-                FreeDataBufferGraphics();
+                FreeLegendBoxIconData();
             }
 
             if (sender == m_lineStyle)
             {
                 FreeDrawData();
-                FreeDataBufferGraphics();
+                FreeLegendBoxIconData();
             }
             if (sender == this)
             {

@@ -14,7 +14,6 @@ using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using SD = System.Drawing;
 using System.Windows.Media;
-using Point3D = ElvaRo.WPF.ChartingMVVM.Views.View3D.Point3D;
 
 
 namespace ElvaRo.WPF.ChartingMVVM.Series3D
@@ -605,8 +604,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 // The legend entry's two layout rectangles are reset to empty, which makes the
                 // legend measure it again.
-                m_legendBoxObject.mtxki = new RectangleRD();
-                m_legendBoxObject.mtxkh = new RectangleRD();
+                m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD();
+                m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD();
             }
             // The render cache is passed by reference so the helper can replace or clear the field
             // itself.
@@ -638,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 // DIP coordinates are converted in place before the pick ray is built, so the ray
                 // and the x, y passed on are in the same units.
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             // The inner call always gets useDIP false because x and y have already been converted.
             return this.IsPositionOver(x, y, m_chart.m_activeView3D.mtzip(new Vector2((float)x, (float)y)), out t, false);

@@ -18,6 +18,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
     [Description("Sector class.")]
     public class Sector : DraggableObject, IDDContainer, Views.ILegendBoxObjectContainer
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesPolar/Sector.cs: fields this class reads and never declared.
+        internal LegendBoxObject m_lbMouseObject;
         /// <summary>
         /// Edge style.
         /// </summary>

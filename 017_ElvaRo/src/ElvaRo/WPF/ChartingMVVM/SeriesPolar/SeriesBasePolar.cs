@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if(isArea)
             {
-                m_aSeriesSurfaceGraphics = m_chart.m_rd.MakeCenteredTriangleDrawData(m_axisPolar.CenterPoint, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, m_axisPolar.m_bReversed);
+                m_aSeriesSurfaceGraphics = m_chart.m_rd.MakeCenteredTriangleDrawData(m_axisPolar.CenterPoint, tempPolarPointsF, (this as AreaSeriesPolar).m_fillColor, m_axisPolar.m_bReversed);
             }
 
 

@@ -2046,7 +2046,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             uint[][] value = (uint[][])e.NewValue;
             if (series.m_aaSamples == value)
                 return;
-            series.mtzsq(value, false);
+            series.SetBlockArray(value, false);
             // Here the maximum X uses the bit count muagt, which mtzsq is expected to have
             // updated.
             series.m_stat.XMax = series.m_dFirstSampleTimeStamp + (series.m_lActualBitCount - 1) / series.m_dSamplingFrequency;

@@ -29,6 +29,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	[Description("Freeform point-line series.")]
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/FreeformPointLineSeries.cs: fields this class reads and never declared.
+		internal int m_iLineLastNonPointCountLimitedUpdateIndex0;
         #region Properties
 
         #region Public properties
@@ -2084,7 +2086,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
 				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
-				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
+				xRangeMax = m_axisX.m_activeAxisRange.Max;
 			}
 			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
 			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
@@ -2510,7 +2512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
 					horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 					xRangeMin = m_axisX.m_activeAxisRange.Minimum;
-					xRangeMax = m_axisX.m_activeAxisRange.Maximum;
+					xRangeMax = m_axisX.m_activeAxisRange.Max;
 				}
 				bool areaXReversed = m_axisX.m_bReversed;
 				bool areaYReversed = m_axisY.m_bReversed;
@@ -2795,7 +2797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
 				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
-				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
+				xRangeMax = m_axisX.m_activeAxisRange.Max;
 			}
 
 			bool areaXReversed = m_axisX.m_bReversed;
@@ -3005,7 +3007,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (yArea != null)
 			{
 				firstPtX = yArea.Minimum;
-				ptLimRight = yArea.Maximum;
+				ptLimRight = yArea.Max;
 			}
 
 			int pointCount = GetPointCount();

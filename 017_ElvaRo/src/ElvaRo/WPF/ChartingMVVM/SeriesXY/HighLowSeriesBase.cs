@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 xScale = m_axisX.m_drawingSettings.mtwyb.mtwyk;
                 width = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 minX = m_axisX.m_activeAxisRange.Minimum;
-                maxX = m_axisX.m_activeAxisRange.Maximum;
+                maxX = m_axisX.m_activeAxisRange.Max;
             }
 
             int startIndex = -1;
@@ -2697,7 +2697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float lowCoord = 0f;
                 float highCoord = 0f;
 
-                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.Minimum, viewport.Maximum);
+                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.Minimum, viewport.Max);
                 snappedPosition.X = cursorX;
 
                 // A tie goes to the high line. The choice is stored so mueih reports the colour of

@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Skip segments lying completely outside the X range.
                 if ((ax < range.Minimum && bx < range.Minimum) ||
-                    (range.Maximum < ax && range.Maximum < bx))
+                    (range.Max < ax && range.Max < bx))
                 {
                     continue;
                 }
@@ -1301,7 +1301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    c = m_chart.mtuqh;
+                    c = m_chart.m_colorBlinkGradient;
                     extraThickness = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)

@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       {
         if (this.m_mouseHighlight == Highlight.Blink)
         {
-          _ = this.m_chart.mtuqh;
+          _ = this.m_chart.m_colorBlinkGradient;
           return;
         }
 

@@ -2467,7 +2467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
                 dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 beginView = m_axisX.m_activeAxisRange.Minimum;
-                endView = m_axisX.m_activeAxisRange.Maximum;
+                endView = m_axisX.m_activeAxisRange.Max;
             }
             int iStartIndex = -1;
             PointFloat[] aPtFu = null;
@@ -2556,9 +2556,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // 40 with 2 breaks gives 100 - 40 + 1 + 4 = 65 slots. The buffer is trimmed to the
                 // real count after the loop.
                 int iArrayLen = m_iPointCount - iStartIndex + 1;
-                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_aScaleBreaks != null && 0 < m_axisX.m_aScaleBreaks.Count)
+                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
                 {
-                    iArrayLen += m_axisX.m_aScaleBreaks.Count * 2;
+                    iArrayLen += m_axisX.m_listScaleBreaks.Count * 2;
                 }
                 aPtFu = new PointFloat[iArrayLen];
                 pointColors = new int[iArrayLen];
@@ -2908,7 +2908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
                 dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 beginView = m_axisX.m_activeAxisRange.Minimum;
-                endView = m_axisX.m_activeAxisRange.Maximum;
+                endView = m_axisX.m_activeAxisRange.Max;
             }
             int iStartIndex = -1;
             SeriesErrorPoint[] aResult = null;

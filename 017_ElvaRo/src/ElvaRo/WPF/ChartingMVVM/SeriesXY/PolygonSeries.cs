@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (null != this.m_fill)
             {
-                this.m_fill.PropertyChanged();
+                this.m_fill.FreeDrawData();
             }
         }
 
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (null != this.m_fill)
             {
-                this.m_fill.PropertyChanged();
+                this.m_fill.FreeDrawData();
             }
         }
 

@@ -1834,7 +1834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					ClipArea range = muanm[i];
 
 					if (range.m_ClipDirection == ClipDirection.X &&
-						!(range.m_End <= dataRange.Minimum || dataRange.Maximum <= range.m_Begin || range.m_End <= last))
+						!(range.m_End <= dataRange.Minimum || dataRange.Max <= range.m_Begin || range.m_End <= last))
 					{
 						last = range.m_End;
 						float clippedRngTo = m_axisX.muddu(last, false, dataRange);
@@ -2250,7 +2250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			nearerToFirst = true;
 			if (x1 < dataRange.Minimum && x2 < dataRange.Minimum ||
-			   dataRange.Maximum < x1 && dataRange.Maximum < x2)
+			   dataRange.Max < x1 && dataRange.Max < x2)
 			{
 				return float.NaN;
 			}
@@ -2614,8 +2614,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (mtyio != null)
 			{
-				mtyio.mtxki = RectangleRD.Empty;
-				mtyio.mtxkh = RectangleRD.Empty;
+				mtyio.m_rectLegendBoxTitleText = RectangleRD.Empty;
+				mtyio.m_rectLegendCheckBox = RectangleRD.Empty;
 			}
 		}
 
@@ -2688,7 +2688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (dataRange != null)
 			{
 				minX = dataRange.Minimum;
-				maxX = dataRange.Maximum;
+				maxX = dataRange.Max;
 			}
 
 			long count = digital ? GetPointCountLong() : GetPointCount();

@@ -16,6 +16,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
     [Description("LegendBox shows the series names and line/point styles in a box.")]
     public class LegendBoxBase : DraggableObject
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxBase.cs: fields this class reads and never declared.
+        internal bool m_bSkipDependencyPropertyChangedCallback;
+        internal RectangleRD m_borderRect = RectangleRD.Empty;
+        internal ColorRD m_colorCheckBox = ColorRD.White;
+        internal ColorRD m_colorCheckMark = ColorRD.Black;
+        internal ColorRD m_colorHighlightSeriesTitle = ColorRD.Yellow;
+        internal ColorRD m_colorSeriesTitle = ColorRD.White;
+        internal ColorRD m_colorUnits = ColorRD.White;
+        internal int m_iLeft;
+        internal int m_iLegendBoxCheckBoxBorderWidth = 1;
+        internal int m_iLegendBoxCheckBoxSize = 15;
+        internal int m_iPreviousLegendBoxHeight;
+        internal int m_iPreviousLegendBoxWidth;
+        internal int m_iTop;
         #region Enums
 
         /// <summary>Scroll bar visibility for LegendBox</summary>
@@ -2019,7 +2033,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             PointFloat center = new PointFloat(0.5f, 0.5f);
             RectangleRD backgroundRect = new RectangleRD(xpos, ypos, barWidth, height);
 
-            m_chart.mtvpu(backgroundRect, center, scrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, scrollBar.m_border.m_style, (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.m_color1, scrollBar.m_border.m_color2, false);
+            m_chart.m_PaintRectangle(backgroundRect, center, scrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, scrollBar.m_border.m_style, (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.m_color1, scrollBar.m_border.m_color2, false);
             bool ovalButtons = false;
             if (scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {
@@ -2291,7 +2305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             PointFloat center = new PointFloat(0.5f, 0.5f);
             RectangleRD backgroundRect = new RectangleRD(xpos, ypos, dWidth, dY);
 
-            m_chart.mtvpu(backgroundRect, center, m_verticalScrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1, m_verticalScrollBar.m_border.m_color2, false);
+            m_chart.m_PaintRectangle(backgroundRect, center, m_verticalScrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1, m_verticalScrollBar.m_border.m_color2, false);
             bool ovalButtons = false;
             if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {

@@ -1,5 +1,3 @@
-using ElvaRo.WPF.Charting.Series;
-using ElvaRo.Utils;
 using ElvaRo.WPF.Charting.SeriesXY;
 using System.Runtime.CompilerServices;
 using System;

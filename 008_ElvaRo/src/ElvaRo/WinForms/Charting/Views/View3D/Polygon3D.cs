@@ -196,12 +196,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_xAxisBinding = binding;
 
             // Without an owner only the binding is stored, and UpdateAxes resolves the axis later.
-            if (mtucu == null)
+            if (m_Parent == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 mtywy = owner.m_XAxisPrimary3D;
@@ -215,12 +215,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             m_yAxisBinding = binding;
 
-            if (mtucu == null)
+            if (m_Parent == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_Parent as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
             {
                 mtywz = owner.m_YAxisPrimary3D;
@@ -232,21 +232,21 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         internal override void ImplDispose(ChartNode node)
         {
-            if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_view3D.m_listPolygons != null)
+            if (mtqxf && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPolygons != null)
             {
-                mtucu.Chart.m_view3D.m_listPolygons.Remove(((Polygon3D)node));
+                m_Parent.Chart.m_view3D.m_listPolygons.Remove(((Polygon3D)node));
             }
         }
         private void SetZAxisBinding(Axis3DBinding binding)
         {
             m_zAxisBinding = binding;
 
-            if (mtucu == null)
+            if (m_Parent == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_Parent as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
                 mtyxa = owner.m_ZAxisPrimary3D;
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         internal void mtyqa()
         {
-            View3D view = mtucu as View3D;
+            View3D view = m_Parent as View3D;
             if (view == null || view.m_Chart == null || view.m_Chart.m_rd == null)
             {
                 return;
@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_ownerView == null)
             {
-                m_ownerView = mtucu as View3D;
+                m_ownerView = m_Parent as View3D;
             }
 
             if (m_ownerView != null && m_ownerView.m_camera != null)
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         internal void mtyxy<TList>(ref TList list) where TList : IList<Vector3>
         {
-            View3D owner = mtucu as View3D;
+            View3D owner = m_Parent as View3D;
             if (owner == null)
             {
                 return;
@@ -718,12 +718,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         private void UpdateAxes()
         {
-            if (mtucu == null)
+            if (m_Parent == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 mtywy = owner.m_XAxisPrimary3D;
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return PointDouble3D.mtwtl;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_Parent as View3D;
             Ray ray = m_Chart.mtuqb.mtzip(jjkrh.mtrcv(position));
             float distance;
             Vector3 hitPoint;
@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            if (mtucu == null || m_Chart == null || m_Chart.m_rd == null)
+            if (m_Parent == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }

@@ -76,7 +76,7 @@ public class AutoYFit: ChartNode
 	/// </summary>
 	private void f_TimerAutoYFit( object sender, EventArgs e )
 	{
-		NotifyChanges( this, this, StdChanges.AutoYFit, "" );
+		ExecPropertyChanged(this, this, StdChanges.AutoYFit, "");
 	}
 
 	/// <summary>
@@ -473,7 +473,7 @@ public bool XAxisTitleAutoPlacement
     set 
 	{ 
 		m_bXAxisTitleAutoplacement = value;
-		NotifyChanges( this, this, StdChanges.Structural, "" );
+		ExecPropertyChanged(this, this, StdChanges.Structural, "");
 	}
 }
 
@@ -487,7 +487,7 @@ public bool YAxisTitleAutoPlacement
     set 
 	{ 
 		m_bYAxisTitleAutoplacement = value;
-		NotifyChanges( this, this, StdChanges.Structural, "" );
+		ExecPropertyChanged(this, this, StdChanges.Structural, "");
 	}
 }
 
@@ -501,7 +501,7 @@ public bool AutoAdjustMargins
     set
     {
 		SetAutoAdjustMarginsAndPaddings( value );
-		NotifyChanges( this, this, StdChanges.Structural, "" );
+		ExecPropertyChanged(this, this, StdChanges.Structural, "");
     }
 }
 
@@ -515,7 +515,7 @@ public double AutoAdjustAxisGap
     set
     {
 		m_dAutoAdjustAxisGap = value;
-		NotifyChanges( this, this, StdChanges.Structural, "" );
+		ExecPropertyChanged(this, this, StdChanges.Structural, "");
     }
 }
 
@@ -532,7 +532,7 @@ public YAxisAutoPlacement YAxisAutoPlacement
 	set
 	{
 		m_YAxisAutoPlacement = value;
-		NotifyChanges( this, this, StdChanges.Structural, "" );
+		ExecPropertyChanged(this, this, StdChanges.Structural, "");
 	}
 }
 /// <summary>
@@ -548,7 +548,7 @@ public XAxisAutoPlacement XAxisAutoPlacement
 	set
 	{
 		m_XAxisAutoPlacement = value;
-		NotifyChanges( this, this, StdChanges.Structural, "" );
+		ExecPropertyChanged(this, this, StdChanges.Structural, "");
 	}
 }
 /// <summary>
@@ -583,7 +583,7 @@ public YAxesLayout YAxesLayout
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 			m_Chart.m_viewXY.AdjustXAxisScroll( false );
 		}
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 /// <summary>
@@ -613,7 +613,7 @@ public int SegmentsGap
 			m_Chart.m_viewXY.AdjustXAxisScroll( false );
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 /// <summary>
@@ -642,7 +642,7 @@ public GridVisibilityOrder GridVisibilityOrder
 	set
 	{
 		m_gridVisibilityOrder = value;
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 
@@ -663,7 +663,7 @@ public int YGridStripAxisIndexLayered
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 
@@ -684,7 +684,7 @@ public int XGridStripAxisIndex
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 /// <summary>
@@ -704,7 +704,7 @@ public XYAxisGridStrips AxisGridStrips
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 
@@ -717,7 +717,7 @@ public YAxisSegmentList			Segments
 	set
 	{
 		m_listYAxisSegments = value;
-		NotifyChanges( this, this, StdChanges.Version, "" );
+		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
 }
 
@@ -772,7 +772,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_orientation = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	internal BarsOrientation m_orientation = BarsOrientation.Vertical;
@@ -790,7 +790,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_enumGrouping = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -806,7 +806,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_enumStacking = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -827,7 +827,7 @@ public class BarViewOptions: ChartNode
 				value = 0;
 			}
 			m_dStackSum = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 
@@ -844,7 +844,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_iBarSpacing = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 
@@ -861,7 +861,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_bBaseLevelKeepAxisAtMinimum = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 
@@ -878,7 +878,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_iIndexGroupFitSideMargins = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	internal int m_iIndexGroupFitSideMargins = 10;
@@ -895,7 +895,7 @@ public class BarViewOptions: ChartNode
 		set
 		{
 			m_iIndexGroupingFitGroupDistance = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	internal int m_iIndexGroupingFitGroupDistance = 10;
@@ -969,7 +969,7 @@ public class ErrorBarSettings: ChartNode
 		set
 		{
 			m_bShowXError = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -985,7 +985,7 @@ public class ErrorBarSettings: ChartNode
 		set
 		{
 			m_bShowYError = value;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -1001,7 +1001,7 @@ public class ErrorBarSettings: ChartNode
 		set
 		{
 			ChartTools.AssignColorUI( ref m_colorXUI, value, ref a_clrXErrorBarColor );
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -1018,7 +1018,7 @@ public class ErrorBarSettings: ChartNode
 		set
 		{
 			ChartTools.AssignColorUI( ref m_colorYUI, value, ref a_clrYErrorBarColor );
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -1035,7 +1035,7 @@ public class ErrorBarSettings: ChartNode
 		{
 			// Thickness below 1 is raised to 1.
 			m_iXThickness = 1 < value ? value : 1;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -1051,7 +1051,7 @@ public class ErrorBarSettings: ChartNode
 		set
 		{
 			m_iYThickness = 1 < value ? value : 1;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 	/// <summary>
@@ -1068,7 +1068,7 @@ public class ErrorBarSettings: ChartNode
 		{
 			// End length below 1 is raised to 1.
 			m_iEndLength = 1 < value ? value : 1;
-			NotifyChanges( this, this, StdChanges.Version, "" );
+			ExecPropertyChanged(this, this, StdChanges.Version, "");
 		}
 	}
 #endregion

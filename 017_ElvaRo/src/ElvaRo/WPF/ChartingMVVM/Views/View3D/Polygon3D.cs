@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_ownerView != null && m_ownerView.m_camera != null)
             {
-                m_cameraVector = m_ownerView.m_camera.mtysd;
+                m_cameraVector = m_ownerView.m_camera.m_vLocation;
             }
 
             int colorArgb = m_material.m_material.m_diffuseColor.mtssf();
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 sourcePoints[i].Z = m_aPoints[i].m_Z;
             }
 
-            Vector3[] transformed = view.mtzdi(sourcePoints, mtywy, m_yAxis, mtyxa, pointCount);
+            Vector3[] transformed = view.PointArrayDoubleToCoordW(sourcePoints, mtywy, m_yAxis, mtyxa, pointCount);
             float minX = float.MaxValue;
             float minZ = float.MaxValue;
             float maxX = float.MinValue;
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The conversion must happen before the ray is built, because the ray uses the
             // converted x and y.
             if (useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
             Ray ray = m_chart.m_activeView3D.mtzip(new Vector2(x, y));
             float distance = 0f;

@@ -640,8 +640,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// tiling, and every other layout maps to Tiled.
 			view.m_chart.m_rd.MakeRectangleDrawData3D(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha,
 			m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Layout.Original ? TilingType.Original : TilingType.Tiled,
-			m_rectangleFill.m_iImageWidth, m_rectangleFill.m_color2, m_rectangleFill.m_bitmapData, m_rectangleFill.m_iTileCountWidth,
-			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.m_camera, ref m_rectangleFill.m_texture, ref m_drawData);
+			m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_bitmapData, m_rectangleFill.m_iTileCountWidth,
+			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.m_vLocation, ref m_rectangleFill.m_texture, ref m_drawData);
 
 			// Transparency is requested only in OrderingTriangles mode.
 			m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// The ray is built in device pixels, so DIP input is converted first.
 			if (useDIP)
 				UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
-			Ray ray = m_chart.m_view3D.CreateRay(new Vector2(x, y));
+			Ray ray = m_chart.m_view3D.CreatePickRay(new Vector2(x, y));
 
 			float pDistance;
 

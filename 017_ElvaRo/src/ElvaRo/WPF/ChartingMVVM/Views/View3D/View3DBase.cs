@@ -20,6 +20,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Serializable, Description("3D view base class.")]
     public abstract class View3DBase : ViewBase
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3DBase.cs: fields this class reads and never declared.
+        internal DrawData m_ddCamTargetPoint = null;
         /// <summary>
         /// Width of 3D view.
         /// </summary>

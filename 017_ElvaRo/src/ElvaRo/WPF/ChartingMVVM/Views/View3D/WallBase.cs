@@ -8,6 +8,7 @@ using SharpDX;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalEnums;
+using ElvaRo.RenderingEngine;
 using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
@@ -19,6 +20,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Description("Wall base class.")]
     public class WallBase : UserInteractiveObject
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallBase.cs: fields this class reads and never declared.
+        internal DrawData m_ddMajorGridDim1;
+        internal DrawData m_ddMajorGridDim2;
+        internal DrawData m_ddMinorGridDim1;
+        internal DrawData m_ddMinorGridDim2;
+        internal DrawData m_ddWall;
         [field: NonSerialized] internal DriverResource m_drWallMesh;
         [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;
         [field: NonSerialized] internal DriverResource m_drWallXMinorGrid;
@@ -1703,14 +1710,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // A count below one leaves the axis flag untouched and returns its current value.
             if (count < 1) // Gridcount should be at least one at this point.
             {
-                return axis.m_bIsDrawDataDirty;
+                return axis.m_bSwitchGridFillOnAxisLast;
             }
             else if (count < 2)
             {
                 // Only one grid strip can exist on wall. 
                 // The m_bWallInvertedNormalsX/Y must be calculated using 
                 // one tick/grid strip settings.
-                position = axis.m_dGridStripDistance;
+                position = axis.m_dLastGridFillGridRange;
 
                 double first = 0;
 
@@ -1765,7 +1772,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }               
 
-                axis.m_bIsDrawDataDirty = bRecalculateRequired;
+                axis.m_bSwitchGridFillOnAxisLast = bRecalculateRequired;
             
                 return bRecalculateRequired;
             }
@@ -1930,8 +1937,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The axis flag is stored as the inverse of the returned value, so the axis is marked
             // for recalculation exactly when no strip shift is needed; the grid strip distance is
             // always overwritten with the spacing computed above.
-            axis.m_bIsDrawDataDirty = !bRecalculateRequired;
-            axis.m_dGridStripDistance = position;
+            axis.m_bSwitchGridFillOnAxisLast = !bRecalculateRequired;
+            axis.m_dLastGridFillGridRange = position;
             return bRecalculateRequired;
         }
 
@@ -2105,7 +2112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // moved into view space and compared with the view axis.
                     v2CalibratedCameraNormal = new Vector3(0, 0, -1);
 
-                    cameraNormal = Vector3.TransformNormal(cameraNormal, view.m_camera.m_matView);
+                    cameraNormal = Vector3.TransformNormal(cameraNormal, view.m_camera.m_viewMtx);
                 }
                 else
                 {

@@ -17,6 +17,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Description("Zoom, pan and rotation options for View3D.")]
     public class ZoomPanOptions3D : ZoomPanOptions3DBase
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/ZoomPanOptions3D.cs: fields this class reads and never declared.
+        internal ColorRD m_colorZoomBox = ChartTools.CalcColor(DefaultColors.ZoomRectangleFill);
         #region 3D properties
 
         #region Dependency properties

@@ -29,6 +29,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
     [Description("Pie slice.")]
     public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D_PieSlice.cs: fields this class reads and never declared.
+        internal SharpDX.Vector3 m_vMouseCollisionPoint;
 
         /// <summary>
         /// Pie slice title.
@@ -468,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             float distance = 0;
             if(useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
           
             Ray ray = m_chart.m_activeView3D.mtzip(new Vector2(x, y));
 
@@ -498,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return false;
             }
 
-            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.m_vertBuffCommon, ref ray1, m_viewPie.m_camera.m_v3ViewPoint, out m_vPickedPosition, out m_fMouseCollisionDistance);
+            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.m_ddDrawData, ref ray1, m_viewPie.m_camera.m_vLocation, out m_vPickedPosition, out m_fMouseCollisionDistance);
 
             // A result of float.MaxValue means no hit. Any smaller value is the hit distance.
             if (flag < float.MaxValue)

@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				foreach (object annotation in annotations)
 				{
-					((ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation).PropertyChanged(freeMode);
+					((ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation).FreeDrawData(freeMode);
 				}
 			}
 		}
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							continue;
 						}
-						annotationRound.PropertyChanged(jjkru.mtrbe);
+						annotationRound.FreeDrawData(jjkru.mtrbe);
 					}
 					foreach (SeriesBaseRound series in this.GetAllSeries())
 					{
@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				else
 				{
-					annotationRou.PropertyChanged(jjkru.mtrbe);
+					annotationRou.FreeDrawData(jjkru.mtrbe);
 				}
 			}
 			// Flag 1024 covers everything flag 1 does, and also frees the annotations and the
@@ -1183,17 +1183,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				// When the chart has this annotation, it is made interactive only for the hit
 				// test. If it takes the press, no zoom rectangle starts. Its interaction flags are
 				// then switched off again either way.
-				if (this.m_chart.mtuyv!=null)
+				if (this.m_chart.m_annotationMapPowered!=null)
 				{
-					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationXY annotationXY=this.m_chart.mtuyv;
+					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationXY annotationXY=this.m_chart.m_annotationMapPowered;
 					annotationXY.m_bUserInteraction=true;
-					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_chart.mtuyv))
+					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_chart.m_annotationMapPowered))
 					{
 						startZoom=false;
 					}
 					annotationXY.m_bUserInteraction=false;
 					annotationXY.mtwlz=false;
-					annotationXY.mudmh=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.lbsgh.mttov;
+					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.lbsgh.mttov;
 				}
 				if (startZoom)
 				{
@@ -1535,7 +1535,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								continue;
 							}
 							other.mtwlz=false;
-							other.PropertyChanged(jjkru.mtrbe);
+							other.FreeDrawData(jjkru.mtrbe);
 							deselected=true;
 						}
 						if (deselected)
@@ -1704,7 +1704,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								bool highlightedAfter=false;
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
-									bool highlightedBefore=interactiveItem.mtwmn;
+									bool highlightedBefore=interactiveItem.m_bMoveOverTitle;
 									if (!itemFound && legendBoxObject.mtxkk(x, y, this.m_legendBox, this))
 									{
 										if (highlightingItem!=null)
@@ -1718,7 +1718,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 									{
 										highlightingItem.SetInternalHL(false);
 									}
-									highlightedAfter=interactiveItem.mtwmn;
+									highlightedAfter=interactiveItem.m_bMoveOverTitle;
 									if (highlightedBefore!=highlightedAfter)
 									{
 										this.SetLegendHighlight(highlightedAfter, current as HighlightingItemBase);

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		{
 		}
 
-		internal ViewSmithBase(ElvaRo.WPF.ChartingMVVM.Underlying.LightningChart xOwner) : base(xOwner)
+		internal ViewSmithBase(ElvaRo.WPF.ChartingMVVM.LightningChart xOwner) : base(xOwner)
 		{
 		}
 
@@ -315,12 +315,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				int count = m_listEventMarkers.Count;
 				// StoringToImage.Count is raised while the markers are recalculated and lowered
 				// afterwards. Code that reads this counter can tell the recalculation is running.
-				if (m_chart != null) m_chart.Count++;
+				if (m_chart != null) m_chart.m_iBeginEndUpdateCount++;
 				for (int i = 0; i < count; i++)
 				{
 					m_listEventMarkers[i].ValidRecalc(true);
 				}
-				if (m_chart != null) m_chart.Count--;
+				if (m_chart != null) m_chart.m_iBeginEndUpdateCount--;
 			}
 			base.MoveCoordinateSystem();
 		}

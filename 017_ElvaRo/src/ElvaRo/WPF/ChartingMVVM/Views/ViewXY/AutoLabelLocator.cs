@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // Returning from the annotation destination invalidates the positions computed for
                 // it.
-                m_bRecalculate |= ( ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_chart.m_GDIDestination != GDIDestination.ANNOTATIONGFX ) ) );
+                m_bRecalculate |= ( ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_chart.m_destinationGDI != GDIDestination.ANNOTATIONGFX ) ) );
 
                 if( m_listItems != null )
                 {
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // Must trigger recalculation of title locations if view is changed or first time.
                         bool bVisibilityTest = ( m_bXAxisScrolling )
-                        || ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_chart.m_GDIDestination != GDIDestination.ANNOTATIONGFX ) );
+                        || ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_chart.m_destinationGDI != GDIDestination.ANNOTATIONGFX ) );
 
                         // Check if need to recalculate title positions.
                         if( false == bVisibilityTest )
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     m_bRecalculate = false;
                 }
 
-                m_prevGDIDestination = m_chart.m_GDIDestination;
+                m_prevGDIDestination = m_chart.m_destinationGDI;
             }
         }
 
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // With form locations in use on the annotation destination, an existing value location
             // of the first item means the order is already settled, so no reordering is done. This
             // reads item 0 directly, so the list must not be empty whenever this path is taken.
-            if( m_bUseSeriesTitleLocationsFromForm && ( m_chart.m_GDIDestination == GDIDestination.ANNOTATIONGFX ) )
+            if( m_bUseSeriesTitleLocationsFromForm && ( m_chart.m_destinationGDI == GDIDestination.ANNOTATIONGFX ) )
             {
                 if( m_chart.m_bTriggerGDIRender || m_chart.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering )
                 {
@@ -1777,8 +1777,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if( freeformSeries != null )
             {
-                renderStartIndex = freeformSeries.m_iRenderStartIndex;
-                freeformSeries.m_iRenderStartIndex = 0;
+                renderStartIndex = freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0;
+                freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = 0;
             }
 
             if( pointLineSeriesPL != null )
@@ -1816,7 +1816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else
             {
                 List< int[] > indices = null;
-                List< PointFloat[] > segments = pointLineSeries.GetLineCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, (double)pointLineSeries.m_lineWidth, false, out indices, false );
+                List< PointFloat[] > segments = pointLineSeries.GetLineCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, (double)pointLineSeries.m_fScrollModeShiftError, false, out indices, false );
                 List< PointFloat > allPoints = new List< PointFloat >();
 
                 if( segments != null )
@@ -1833,7 +1833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Restore the render state.
             if( freeformSeries != null )
             {
-                freeformSeries.m_iRenderStartIndex = renderStartIndex;
+                freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = renderStartIndex;
             }
 
             if( pointLineSeriesPL != null )
@@ -2329,7 +2329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // A change of render destination invalidates the stored screen candidates, so the item
             // is treated as not positioned.
-            if( m_chart.m_GDIDestination != m_prevGDIDestination )
+            if( m_chart.m_destinationGDI != m_prevGDIDestination )
             {
                 return false;
             }

@@ -1,0 +1,39 @@
+// ContourLineTypeXY: joined from 018_ElvaRoWPFChartingMVVM/src/ContourLineTypeXY.cs (the flavour's public copy; the core's is internal); 008 and 011 hold none.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// The contour line type for Intensity/Color map series, 2D.
+	/// </summary>
+	[DescriptionAttribute("The contour line type for Intensity/Color map series, 2D.")]
+	public enum ContourLineTypeXY
+	{
+		/// <summary>
+		/// No contour line.
+		/// </summary>
+		[DescriptionAttribute("No contour line.")]
+		None = 0,
+		/// <summary>
+		/// Performance optimized thin vertical zones based on intensityValue (height). All lines use same color.
+		/// </summary>
+		[DescriptionAttribute("Performance optimized thin vertical zones based on intensityValue (height). All lines use same color.")]
+		FastColorZones,
+		/// <summary>
+		/// Performance optimized thin zone at palette step edge based on intensityValue (height), various colors set by the palette.
+		/// </summary>
+		[DescriptionAttribute("Performance optimized thin zone at palette step edge based on intensityValue (height), various colors set by the palette.")]
+		FastPalettedZones,
+		/// <summary>
+		/// The contour lines are made with actual lines. Single color.
+		/// </summary>
+		[DescriptionAttribute("The contour lines are made with actual lines. Single color.")]
+		ColorLine,
+		/// <summary>
+		/// The contour lines are made with actual lines. Various colors set by the palette.
+		/// </summary>
+		[DescriptionAttribute("The contour lines are made with actual lines. Various colors set by the palette.")]
+		PalettedLine
+	}
+}

@@ -1,0 +1,19 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/LicensingNag.cs, made to WinForms (008's gtbah).
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WinForms.Charting.Nags
+{
+	internal class LicensingNag : Nag
+	{
+		public LicensingNag()
+			: base()
+		{
+			_label.m_textStyle.m_color = ColorRD.Red;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			base.Dispose(disposing);
+		}
+	}
+}

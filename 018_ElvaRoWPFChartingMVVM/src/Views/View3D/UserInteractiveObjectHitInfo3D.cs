@@ -1,0 +1,17 @@
+// UserInteractiveObjectHitInfo3D: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/UserInteractiveObjectHitInfo3D.cs
+// (017 and 018 hold none), with this flavour's namespace; its callers here are View3D (View3D.10.cs) and ViewPie3D.
+namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
+{
+	/// <summary>
+	/// One picked object under the pointer in a 3D view: the object, its distance along the pick ray
+	/// and the button state of the event. View3D and ViewPie3D sort these nearest first.
+	/// </summary>
+	internal struct UserInteractiveObjectHitInfo3D
+	{
+		internal object UserInteractiveObject;
+
+		internal float HitDistance;
+
+		internal ButtonState ButtonStates;
+	}
+}
