@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
 				m_staticXGridMajorOptions.m_enumPattern = LinePattern.Dot;
 				m_staticXGridMajorOptions.m_iPatternScale = 2;
 				m_staticXGridMajorOptions.m_bVisible = false;
-				ChartTools.AssignColorUI( ref m_staticXGridMajorOptions.m_color, ColorRD.FromArgb(160, ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI );
+				ChartTools.AssignColor( ref m_staticXGridMajorOptions.m_color, ColorRD.FromArgb(160, ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI );
 			}
 			#endregion
 		}
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
 				m_staticXGridMinorOptions.m_enumPattern = LinePattern.Dot;
 				m_staticXGridMinorOptions.m_iPatternScale = 1;
 				m_staticXGridMinorOptions.m_bVisible = false;
-				ChartTools.AssignColorUI( ref m_staticXGridMinorOptions.m_color, ColorRD.FromArgb(50, ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI );
+				ChartTools.AssignColor( ref m_staticXGridMinorOptions.m_color, ColorRD.FromArgb(50, ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI );
 			}
 			#endregion
 		}
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting
 			// searched; anything else returns false without raising the event.
 			SeriesBaseXY baseSeries = m_triggerLineSeries as SeriesBaseXY;
 
-			if( baseSeries == null || baseSeries.m_viewXY == null )
+			if( baseSeries == null || baseSeries.OwnerView == null )
 				return false;
 
 			// Visible width is read before the axis limits are moved, so the same width is kept
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
 				m_axisX.m_dMinimum = triggeredXPosition - (m_dTrigXPos/100.0)*dVisibleWidth;
 
 				// Notify that view has been changed
-				m_axisX.m_Chart.EnableInvoke
+				m_axisX.m_Chart.RaiseChartEvent
 					( TriggeringPositionChanged, new object[] { true, m_dTrigLevel, triggeredXPosition, m_triggerLineSeries, m_axisX.m_Chart });
 
 				// Maximum is set after the event is raised, so handlers run while the maximum
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The event is raised with false when no crossing is found; the axis range is left
 				// as it was.
-				m_axisX.m_Chart.EnableInvoke
+				m_axisX.m_Chart.RaiseChartEvent
 					( TriggeringPositionChanged, new object[] { false, m_dTrigLevel, triggeredXPosition, m_triggerLineSeries, m_axisX.m_Chart });
 			}
 

@@ -188,11 +188,11 @@ namespace ElvaRo.WinForms.Charting
 					// convert Y-axis to view 3d space
 					if( m_Parent is SurfaceSeries3DBase )
 					{
-						SurfaceSeries3DBase surface = (m_ownerSeries as SurfaceSeries3DBase);
+						SurfaceSeries3DBase surface = (m_Parent as SurfaceSeries3DBase);
 
 						if( surface.m_Parent != null )
 						{
-							PointDouble3D ptPalValueInViewSpace = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( ptPalDegToValue.X, ptPalDegToValue.Y, ptPalDegToValue.Z, surface );
+							PointDouble3D ptPalValueInViewSpace = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).Point3DToCoordW( ptPalDegToValue.X, ptPalDegToValue.Y, ptPalDegToValue.Z, surface );
 							// set only Y component because it's the only one that is used by the caller
 							lastHeight = ptPalValueInViewSpace.Y;
 						}
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
 					// add it
 					PaletteStep step3d = new PaletteStep( this );
 					step3d.m_dMaxValue = lastHeight;
-					step3d.SetColor( step.m_colorUI );
+					step3d.setColor( step.m_colorUI );
 					steps3d.Add( step3d );
 				}
 
@@ -219,13 +219,13 @@ namespace ElvaRo.WinForms.Charting
 				// add some special processing, if last step is expanded over value range
 				if( m_Parent is SurfaceSeries3DBase )
 				{
-					SurfaceSeries3DBase surface = (m_ownerSeries as SurfaceSeries3DBase);
+					SurfaceSeries3DBase surface = (m_Parent as SurfaceSeries3DBase);
 					// When the Y axis is reversed, an extra step is added at the mapped minimum
 					// value to cover the far end of the range.
-					if( surface.m_axisY != null && surface.m_axisY.m_bReversed )
+					if( surface.m_YAxis != null && surface.m_YAxis.m_bReversed )
 					{
 						PointDouble3D ptPalValueBegin = new PointDouble3D( 0.0, m_dMinValue, 0.0 );
-						lastHeight = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( ptPalValueBegin.X, ptPalValueBegin.Y, ptPalValueBegin.Z, surface ).Y;
+						lastHeight = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).Point3DToCoordW( ptPalValueBegin.X, ptPalValueBegin.Y, ptPalValueBegin.Z, surface ).Y;
 
 						PaletteStep step0 = new PaletteStep( this );
 						step0.m_dMaxValue = lastHeight;
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting
 						if( m_type == PaletteType.Gradient )
 						{
 							if( iListCount > 0 )
-								step0.SetColor( steps3d[iListCount-1].m_colorUI );
+								step0.setColor( steps3d[iListCount-1].m_colorUI );
 							steps3d.Add( step0 );
 						}
 						else
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting
 
 							iListCount = steps3d.Count;
 							for( int i = iListCount-1; i > 0; i-- )
-								steps3d[i].SetColor( steps3d[i-1].m_colorUI );
+								steps3d[i].setColor( steps3d[i-1].m_colorUI );
 						}
 
 					}				
@@ -338,10 +338,10 @@ namespace ElvaRo.WinForms.Charting
 
 			if( m_Parent is SurfaceSeries3DBase )
 			{
-				SurfaceSeries3DBase surface = (SurfaceSeries3DBase)m_ownerSeries;
+				SurfaceSeries3DBase surface = (SurfaceSeries3DBase)m_Parent;
 				// The value goes through the same view mapping as the step heights so that both
 				// are compared in one space.
-				value = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).PointUserToView3D( 0.0, value, 0.0, surface ).Y;
+				value = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).Point3DToCoordW( 0.0, value, 0.0, surface ).Y;
 			}
 
 			if( m_type == PaletteType.Gradient )

@@ -7,17 +7,12 @@ using System.Text;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Tools;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System.Windows.Forms;
 
-using ElvaRo.DirectX.Direct3D9;
-using ElvaRo.DirectX.Graphic2D;
 using ElvaRo.WinForms.Trader.TradingDataCursors;
-using ElvaRo.WinForms.Trader.TradingDrawingTools;
 using System.Linq;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
-using ElvaRo.WinForms.Trader.Methods;
 using ElvaRo.WinForms.Trader.Localization;
 using System.Threading;
 using System.Threading.Tasks;

@@ -4,15 +4,8 @@ using System.ComponentModel;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using System.Resources;
-using ElvaRo.WinForms.Trader.TradingChartComponents;
-using ElvaRo.WinForms.Trader.Enums;
-using ElvaRo.WinForms.Trader.Annotations;
-using ElvaRo.WinForms.Trader.DataAccess;
-using ElvaRo.WinForms.Charting.Editors;
-using ElvaRo.WinForms.Charting.ChartComponents;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
-using ElvaRo.WinForms.Trader.Commands;
 
 namespace ElvaRo.WinForms.Trader
 {    
@@ -243,7 +236,7 @@ namespace ElvaRo.WinForms.Trader
             this.TimeRangeButton.TabIndex = 12;
             this.TimeRangeButton.SymbolText = "date";
             this.TimeRangeButton.UseVisualStyleBackColor = true;
-            this.TimeRangeButton.Click += new System.EventHandler(this.TimeRangeButton_Click);
+            this.TimeRangeButton.Click += new System.EventHandler(this.TimeRangeButtonClick);
             //
             // IndicatorMenuStrip
             //
@@ -310,7 +303,7 @@ namespace ElvaRo.WinForms.Trader
             this.BollingerMenuItem.Name = "BollingerMenuItem";
             this.BollingerMenuItem.Size = new System.Drawing.Size(217, 22);
             this.BollingerMenuItem.Text = "Bollinger Bands";
-            this.BollingerMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.BollingerMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // DonchianMenuItem
             //
@@ -319,7 +312,7 @@ namespace ElvaRo.WinForms.Trader
             this.DonchianMenuItem.Name = "DonchianMenuItem";
             this.DonchianMenuItem.Size = new System.Drawing.Size(217, 22);
             this.DonchianMenuItem.Text = "Donchian Channel";
-            this.DonchianMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.DonchianMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // FractalChaosBandsMenuItem
             //
@@ -328,7 +321,7 @@ namespace ElvaRo.WinForms.Trader
             this.FractalChaosBandsMenuItem.Name = "FractalChaosBandsMenuItem";
             this.FractalChaosBandsMenuItem.Size = new System.Drawing.Size(217, 22);
             this.FractalChaosBandsMenuItem.Text = "Fractal Chaos Bands";
-            this.FractalChaosBandsMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.FractalChaosBandsMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // HighLowBandsMenuItem
             //
@@ -337,7 +330,7 @@ namespace ElvaRo.WinForms.Trader
             this.HighLowBandsMenuItem.Name = "HighLowBandsMenuItem";
             this.HighLowBandsMenuItem.Size = new System.Drawing.Size(217, 22);
             this.HighLowBandsMenuItem.Text = "High-Low Bands";
-            this.HighLowBandsMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.HighLowBandsMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // KeltnerMenuItem
             //
@@ -346,7 +339,7 @@ namespace ElvaRo.WinForms.Trader
             this.KeltnerMenuItem.Name = "KeltnerMenuItem";
             this.KeltnerMenuItem.Size = new System.Drawing.Size(217, 22);
             this.KeltnerMenuItem.Text = "Keltner Channel";
-            this.KeltnerMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.KeltnerMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MAEMenuItem
             //
@@ -355,7 +348,7 @@ namespace ElvaRo.WinForms.Trader
             this.MAEMenuItem.Name = "MAEMenuItem";
             this.MAEMenuItem.Size = new System.Drawing.Size(217, 22);
             this.MAEMenuItem.Text = "Moving Avg Envelope";
-            this.MAEMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MAEMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PrimeNumberBandsMenuItem
             //
@@ -364,7 +357,7 @@ namespace ElvaRo.WinForms.Trader
             this.PrimeNumberBandsMenuItem.Name = "PrimeNumberBandsMenuItem";
             this.PrimeNumberBandsMenuItem.Size = new System.Drawing.Size(217, 22);
             this.PrimeNumberBandsMenuItem.Text = "Prime Number Bands";
-            this.PrimeNumberBandsMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PrimeNumberBandsMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SEBMenuItem
             //
@@ -373,7 +366,7 @@ namespace ElvaRo.WinForms.Trader
             this.SEBMenuItem.Name = "SEBMenuItem";
             this.SEBMenuItem.Size = new System.Drawing.Size(217, 22);
             this.SEBMenuItem.Text = "Standard Error Bands";
-            this.SEBMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SEBMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // STARCMenuItem
             //
@@ -382,7 +375,7 @@ namespace ElvaRo.WinForms.Trader
             this.STARCMenuItem.Name = "STARCMenuItem";
             this.STARCMenuItem.Size = new System.Drawing.Size(217, 22);
             this.STARCMenuItem.Text = "STARC Bands"; 
-            this.STARCMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.STARCMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MovingAveragesMenuItem
             //
@@ -410,7 +403,7 @@ namespace ElvaRo.WinForms.Trader
             this.EMAMenuItem.Name = "EMAMenuItem";
             this.EMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.EMAMenuItem.Text = "Exponential Moving Avg";
-            this.EMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.EMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SMAMenuItem
             //
@@ -419,7 +412,7 @@ namespace ElvaRo.WinForms.Trader
             this.SMAMenuItem.Name = "SMAMenuItem";
             this.SMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.SMAMenuItem.Text = "Simple Moving Average"; 
-            this.SMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TMAMenuItem
             //
@@ -428,7 +421,7 @@ namespace ElvaRo.WinForms.Trader
             this.TMAMenuItem.Name = "TMAMenuItem";
             this.TMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.TMAMenuItem.Text = "Triangular Moving Avg";
-            this.TMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TSMAMenuItem
             //
@@ -437,7 +430,7 @@ namespace ElvaRo.WinForms.Trader
             this.TSMAMenuItem.Name = "TSMAMenuItem";
             this.TSMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.TSMAMenuItem.Text = "Triple Smoothed MA";
-            this.TSMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TSMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VIDYAMenuItem
             //
@@ -446,7 +439,7 @@ namespace ElvaRo.WinForms.Trader
             this.VIDYAMenuItem.Name = "VIDYAMenuItem";
             this.VIDYAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.VIDYAMenuItem.Text = "VIDYA";
-            this.VIDYAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VIDYAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VMAMenuItem
             //
@@ -455,7 +448,7 @@ namespace ElvaRo.WinForms.Trader
             this.VMAMenuItem.Name = "VMAMenuItem";
             this.VMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.VMAMenuItem.Text = "Variable MA";
-            this.VMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VWMAMenuItem
             //
@@ -464,7 +457,7 @@ namespace ElvaRo.WinForms.Trader
             this.VWMAMenuItem.Name = "VWMAMenuItem";
             this.VWMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.VWMAMenuItem.Text = "Volume Weighted MA";
-            this.VWMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VWMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // WMAMenuItem
             //
@@ -473,7 +466,7 @@ namespace ElvaRo.WinForms.Trader
             this.WMAMenuItem.Name = "WMAMenuItem";
             this.WMAMenuItem.Size = new System.Drawing.Size(225, 22);
             this.WMAMenuItem.Text = "Weighted Moving Average";
-            this.WMAMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.WMAMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // WWSMenuItem
             //
@@ -483,7 +476,7 @@ namespace ElvaRo.WinForms.Trader
             this.WWSMenuItem.Size = new System.Drawing.Size(225, 22);
             this.WWSMenuItem.Text = "W.Wilder's Smoothing";
             this.WWSMenuItem.ToolTipText = "Wilders's Smoothing";
-            this.WWSMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.WWSMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MoneyFlowOscMenuItem
             //
@@ -521,7 +514,7 @@ namespace ElvaRo.WinForms.Trader
             this.ADMenuItem.Name = "ADMenuItem";
             this.ADMenuItem.Size = new System.Drawing.Size(216, 22);
             this.ADMenuItem.Text = "Accumulation/Distribution";
-            this.ADMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ADMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // CMFMenuItem
             //
@@ -530,7 +523,7 @@ namespace ElvaRo.WinForms.Trader
             this.CMFMenuItem.Name = "CMFMenuItem";
             this.CMFMenuItem.Size = new System.Drawing.Size(216, 22);
             this.CMFMenuItem.Text = "Chaikin Money Flow";
-            this.CMFMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.CMFMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ChaikinOscMenuItem
             //
@@ -539,7 +532,7 @@ namespace ElvaRo.WinForms.Trader
             this.ChaikinOscMenuItem.Name = "ChaikinOscMenuItem";
             this.ChaikinOscMenuItem.Size = new System.Drawing.Size(216, 22);
             this.ChaikinOscMenuItem.Text = "Chaikin Oscillator";
-            this.ChaikinOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ChaikinOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // EOMMenuItem
             //
@@ -548,7 +541,7 @@ namespace ElvaRo.WinForms.Trader
             this.EOMMenuItem.Name = "EOMMenuItem";
             this.EOMMenuItem.Size = new System.Drawing.Size(216, 22);
             this.EOMMenuItem.Text = "Ease of Movement";
-            this.EOMMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.EOMMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // EFIMenuItem
             //
@@ -557,7 +550,7 @@ namespace ElvaRo.WinForms.Trader
             this.EFIMenuItem.Name = "EFIMenuItem";
             this.EFIMenuItem.Size = new System.Drawing.Size(216, 22);
             this.EFIMenuItem.Text = "Elder's FI";
-            this.EFIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.EFIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // KVOMenuItem
             //
@@ -566,7 +559,7 @@ namespace ElvaRo.WinForms.Trader
             this.KVOMenuItem.Name = "KVOMenuItem";
             this.KVOMenuItem.Size = new System.Drawing.Size(216, 22);
             this.KVOMenuItem.Text = "Klinger Volume Oscillator";
-            this.KVOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.KVOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MarketFacilitationMenuItem
             //
@@ -575,7 +568,7 @@ namespace ElvaRo.WinForms.Trader
             this.MarketFacilitationMenuItem.Name = "MarketFacilitationMenuItem";
             this.MarketFacilitationMenuItem.Size = new System.Drawing.Size(216, 22);
             this.MarketFacilitationMenuItem.Text = "Market Facilitation";
-            this.MarketFacilitationMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MarketFacilitationMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MoneyFlowIndexMenuItem
             //
@@ -584,7 +577,7 @@ namespace ElvaRo.WinForms.Trader
             this.MoneyFlowIndexMenuItem.Name = "MoneyFlowIndexMenuItem";
             this.MoneyFlowIndexMenuItem.Size = new System.Drawing.Size(216, 22);
             this.MoneyFlowIndexMenuItem.Text = "Money Flow Index";
-            this.MoneyFlowIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MoneyFlowIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // NVIMenuItem
             //
@@ -593,7 +586,7 @@ namespace ElvaRo.WinForms.Trader
             this.NVIMenuItem.Name = "NVIMenuItem";
             this.NVIMenuItem.Size = new System.Drawing.Size(216, 22);
             this.NVIMenuItem.Text = "Negative Volume Index";
-            this.NVIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.NVIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // OBVMenuItem
             //
@@ -602,7 +595,7 @@ namespace ElvaRo.WinForms.Trader
             this.OBVMenuItem.Name = "OBVMenuItem";
             this.OBVMenuItem.Size = new System.Drawing.Size(216, 22);
             this.OBVMenuItem.Text = "On-Balance Volume";
-            this.OBVMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.OBVMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PVIMenuItem
             //
@@ -611,7 +604,7 @@ namespace ElvaRo.WinForms.Trader
             this.PVIMenuItem.Name = "PVIMenuItem";
             this.PVIMenuItem.Size = new System.Drawing.Size(216, 22);
             this.PVIMenuItem.Text = "Positive Volume Index";
-            this.PVIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PVIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PriceVolumeTrendMenuItem
             //
@@ -620,7 +613,7 @@ namespace ElvaRo.WinForms.Trader
             this.PriceVolumeTrendMenuItem.Name = "PriceVolumeTrendMenuItem";
             this.PriceVolumeTrendMenuItem.Size = new System.Drawing.Size(216, 22);
             this.PriceVolumeTrendMenuItem.Text = "Price Volume Trend";
-            this.PriceVolumeTrendMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PriceVolumeTrendMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TradeVolumeIndexMenuItem
             //
@@ -629,7 +622,7 @@ namespace ElvaRo.WinForms.Trader
             this.TradeVolumeIndexMenuItem.Name = "TradeVolumeIndexMenuItem";
             this.TradeVolumeIndexMenuItem.Size = new System.Drawing.Size(216, 22);
             this.TradeVolumeIndexMenuItem.Text = "Trade Volume Index";
-            this.TradeVolumeIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TradeVolumeIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TwiggsMoneyFlowMenuItem
             //
@@ -638,7 +631,7 @@ namespace ElvaRo.WinForms.Trader
             this.TwiggsMoneyFlowMenuItem.Name = "TwiggsMoneyFlowMenuItem";
             this.TwiggsMoneyFlowMenuItem.Size = new System.Drawing.Size(216, 22);
             this.TwiggsMoneyFlowMenuItem.Text = "Twiggs Money Flow"; 
-            this.TwiggsMoneyFlowMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TwiggsMoneyFlowMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VolumeMenuItem
             //
@@ -647,7 +640,7 @@ namespace ElvaRo.WinForms.Trader
             this.VolumeMenuItem.Name = "VolumeMenuItem";
             this.VolumeMenuItem.Size = new System.Drawing.Size(216, 22);
             this.VolumeMenuItem.Text = "Volume"; 
-            this.VolumeMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VolumeMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VolumeOscMenuItem
             //
@@ -656,7 +649,7 @@ namespace ElvaRo.WinForms.Trader
             this.VolumeOscMenuItem.Name = "VolumeOscMenuItem";
             this.VolumeOscMenuItem.Size = new System.Drawing.Size(216, 22);
             this.VolumeOscMenuItem.Text = "Volume Oscillator";
-            this.VolumeOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VolumeOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VROCMenuItem
             //
@@ -665,7 +658,7 @@ namespace ElvaRo.WinForms.Trader
             this.VROCMenuItem.Name = "VROCMenuItem";
             this.VROCMenuItem.Size = new System.Drawing.Size(216, 22);
             this.VROCMenuItem.Text = "Volume R.O.C.";
-            this.VROCMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VROCMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // WADMenuItem
             //
@@ -675,7 +668,7 @@ namespace ElvaRo.WinForms.Trader
             this.WADMenuItem.Size = new System.Drawing.Size(216, 22);
             this.WADMenuItem.Text = "Williams's A/D";
             this.WADMenuItem.ToolTipText = "Williams's A/D";
-            this.WADMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.WADMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // WVADMenuItem
             //
@@ -685,7 +678,7 @@ namespace ElvaRo.WinForms.Trader
             this.WVADMenuItem.Size = new System.Drawing.Size(216, 22);
             this.WVADMenuItem.Text = "Williams's V.A/D";
             this.WVADMenuItem.ToolTipText = "Williams's V.A/D";
-            this.WVADMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.WVADMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PriceOscMenuItem
             //
@@ -735,7 +728,7 @@ namespace ElvaRo.WinForms.Trader
             this.AroonOscMenuItem.Name = "AroonOscMenuItem";
             this.AroonOscMenuItem.Size = new System.Drawing.Size(235, 22);
             this.AroonOscMenuItem.Text = "Aroon Oscillator";
-            this.AroonOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.AroonOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // AwesomeOscMenuItem
             //
@@ -744,7 +737,7 @@ namespace ElvaRo.WinForms.Trader
             this.AwesomeOscMenuItem.Name = "AwesomeOscMenuItem";
             this.AwesomeOscMenuItem.Size = new System.Drawing.Size(235, 22);
             this.AwesomeOscMenuItem.Text = "Awesome Oscillator";
-            this.AwesomeOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.AwesomeOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // BOPMenuItem
             //
@@ -753,7 +746,7 @@ namespace ElvaRo.WinForms.Trader
             this.BOPMenuItem.Name = "BOPMenuItem";
             this.BOPMenuItem.Size = new System.Drawing.Size(235, 22);
             this.BOPMenuItem.Text = "Balance of Power";
-            this.BOPMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.BOPMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // CCIMenuItem
             //
@@ -762,7 +755,7 @@ namespace ElvaRo.WinForms.Trader
             this.CCIMenuItem.Name = "CCIMenuItem";
             this.CCIMenuItem.Size = new System.Drawing.Size(235, 22);
             this.CCIMenuItem.Text = "Commodity Channel";
-            this.CCIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.CCIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // COGMenuItem
             //
@@ -771,7 +764,7 @@ namespace ElvaRo.WinForms.Trader
             this.COGMenuItem.Name = "COGMenuItem";
             this.COGMenuItem.Size = new System.Drawing.Size(235, 22);
             this.COGMenuItem.Text = "CenterOfGravityOsc";
-            this.COGMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.COGMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // CFOMenuItem
             //
@@ -780,7 +773,7 @@ namespace ElvaRo.WinForms.Trader
             this.CFOMenuItem.Name = "CFOMenuItem";
             this.CFOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.CFOMenuItem.Text = "Chande Forecast Osc";
-            this.CFOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.CFOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // CMOMenuItem
             //
@@ -789,7 +782,7 @@ namespace ElvaRo.WinForms.Trader
             this.CMOMenuItem.Name = "CMOMenuItem";
             this.CMOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.CMOMenuItem.Text = "Chande Momentum Osc";
-            this.CMOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.CMOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // CoppockCurveMenuItem
             //
@@ -798,7 +791,7 @@ namespace ElvaRo.WinForms.Trader
             this.CoppockCurveMenuItem.Name = "CoppockCurveMenuItem";
             this.CoppockCurveMenuItem.Size = new System.Drawing.Size(235, 22);
             this.CoppockCurveMenuItem.Text = "Coppock Curve";
-            this.CoppockCurveMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.CoppockCurveMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // DPOMenuItem
             //
@@ -807,7 +800,7 @@ namespace ElvaRo.WinForms.Trader
             this.DPOMenuItem.Name = "DPOMenuItem";
             this.DPOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.DPOMenuItem.Text = "Detrended Price Osc";
-            this.DPOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.DPOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ElderRayIndexMenuItem
             //
@@ -816,7 +809,7 @@ namespace ElvaRo.WinForms.Trader
             this.ElderRayIndexMenuItem.Name = "ElderRayIndexMenuItem";
             this.ElderRayIndexMenuItem.Size = new System.Drawing.Size(235, 22);
             this.ElderRayIndexMenuItem.Text = "Elder's Ray Index";
-            this.ElderRayIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ElderRayIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ElderThermometerMenuItem
             //
@@ -825,7 +818,7 @@ namespace ElvaRo.WinForms.Trader
             this.ElderThermometerMenuItem.Name = "ElderThermometerMenuItem";
             this.ElderThermometerMenuItem.Size = new System.Drawing.Size(235, 22);
             this.ElderThermometerMenuItem.Text = "Elder's Thermometer";
-            this.ElderThermometerMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ElderThermometerMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // FCOMenuItem
             //
@@ -834,7 +827,7 @@ namespace ElvaRo.WinForms.Trader
             this.FCOMenuItem.Name = "FCOMenuItem";
             this.FCOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.FCOMenuItem.Text = "Fisher's Transform"; 
-            this.FCOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.FCOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // IMIMenuItem
             //
@@ -843,7 +836,7 @@ namespace ElvaRo.WinForms.Trader
             this.IMIMenuItem.Name = "IMIMenuItem";
             this.IMIMenuItem.Size = new System.Drawing.Size(235, 22);
             this.IMIMenuItem.Text = "Intraday Momentum";
-            this.IMIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.IMIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MomentumOscMenuItem
             //
@@ -852,7 +845,7 @@ namespace ElvaRo.WinForms.Trader
             this.MomentumOscMenuItem.Name = "MomentumOscMenuItem";
             this.MomentumOscMenuItem.Size = new System.Drawing.Size(235, 22);
             this.MomentumOscMenuItem.Text = "Momentum Oscillator";
-            this.MomentumOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MomentumOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MACDMenuItem
             //
@@ -862,7 +855,7 @@ namespace ElvaRo.WinForms.Trader
             this.MACDMenuItem.Size = new System.Drawing.Size(235, 22);
             this.MACDMenuItem.Text = "MACD";
             this.MACDMenuItem.ToolTipText = "Moving Average Convergence Divergence";
-            this.MACDMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MACDMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MACDCMenuItem
             //
@@ -872,7 +865,7 @@ namespace ElvaRo.WinForms.Trader
             this.MACDCMenuItem.Size = new System.Drawing.Size(235, 22);
             this.MACDCMenuItem.Text = "MACD Cumulative";
             this.MACDCMenuItem.ToolTipText = "Moving Average Convergence Divergence Cumulative";
-            this.MACDCMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MACDCMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PPOMenuItem
             //
@@ -881,7 +874,7 @@ namespace ElvaRo.WinForms.Trader
             this.PPOMenuItem.Name = "PPOMenuItem";
             this.PPOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.PPOMenuItem.Text = "Percentage Price Osc";
-            this.PPOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PPOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PerformanceIndexMenuItem
             //
@@ -890,7 +883,7 @@ namespace ElvaRo.WinForms.Trader
             this.PerformanceIndexMenuItem.Name = "PerformanceIndexMenuItem";
             this.PerformanceIndexMenuItem.Size = new System.Drawing.Size(235, 22);
             this.PerformanceIndexMenuItem.Text = "Performance Index";
-            this.PerformanceIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PerformanceIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PGOMenuItem
             //
@@ -899,7 +892,7 @@ namespace ElvaRo.WinForms.Trader
             this.PGOMenuItem.Name = "PGOMenuItem";
             this.PGOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.PGOMenuItem.Text = "Pretty Good Oscillator";
-            this.PGOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PGOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PNOMenuItem
             //
@@ -908,7 +901,7 @@ namespace ElvaRo.WinForms.Trader
             this.PNOMenuItem.Name = "PNOMenuItem";
             this.PNOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.PNOMenuItem.Text = "Pretty Poor Oscillator"; 
-            this.PNOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PNOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // QStickMenuItem
             //
@@ -917,7 +910,7 @@ namespace ElvaRo.WinForms.Trader
             this.QStickMenuItem.Name = "QStickMenuItem";
             this.QStickMenuItem.Size = new System.Drawing.Size(235, 22);
             this.QStickMenuItem.Text = "Q-Sticks";
-            this.QStickMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.QStickMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // RainbowOscMenuItem
             //
@@ -926,7 +919,7 @@ namespace ElvaRo.WinForms.Trader
             this.RainbowOscMenuItem.Name = "RainbowOscMenuItem";
             this.RainbowOscMenuItem.Size = new System.Drawing.Size(235, 22);
             this.RainbowOscMenuItem.Text = "Rainbow Oscillator";
-            this.RainbowOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.RainbowOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ROCMenuItem
             //
@@ -935,7 +928,7 @@ namespace ElvaRo.WinForms.Trader
             this.ROCMenuItem.Name = "ROCMenuItem";
             this.ROCMenuItem.Size = new System.Drawing.Size(235, 22);
             this.ROCMenuItem.Text = "Rate of Change";
-            this.ROCMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ROCMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // RSIMenuItem
             //
@@ -944,7 +937,7 @@ namespace ElvaRo.WinForms.Trader
             this.RSIMenuItem.Name = "RSIMenuItem";
             this.RSIMenuItem.Size = new System.Drawing.Size(235, 22);
             this.RSIMenuItem.Text = "Rel. Strength Index";
-            this.RSIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.RSIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SMIMenuItem
             //
@@ -953,7 +946,7 @@ namespace ElvaRo.WinForms.Trader
             this.SMIMenuItem.Name = "SMIMenuItem";
             this.SMIMenuItem.Size = new System.Drawing.Size(235, 22);
             this.SMIMenuItem.Text = "Stoch. Momentum Index";
-            this.SMIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SMIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // StochasticOscMenuItem
             //
@@ -962,7 +955,7 @@ namespace ElvaRo.WinForms.Trader
             this.StochasticOscMenuItem.Name = "StochasticOscMenuItem";
             this.StochasticOscMenuItem.Size = new System.Drawing.Size(235, 22);
             this.StochasticOscMenuItem.Text = "Stochastic Oscillator";
-            this.StochasticOscMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.StochasticOscMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SmoothedStochasticMenuItem
             //
@@ -971,7 +964,7 @@ namespace ElvaRo.WinForms.Trader
             this.SmoothedStochasticMenuItem.Name = "SmoothedStochasticMenuItem";
             this.SmoothedStochasticMenuItem.Size = new System.Drawing.Size(235, 22);
             this.SmoothedStochasticMenuItem.Text = "Smoothed Stochastic";
-            this.SmoothedStochasticMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SmoothedStochasticMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TSIMenuItem
             //
@@ -980,7 +973,7 @@ namespace ElvaRo.WinForms.Trader
             this.TSIMenuItem.Name = "TSIMenuItem";
             this.TSIMenuItem.Size = new System.Drawing.Size(235, 22);
             this.TSIMenuItem.Text = "True Strength Index";
-            this.TSIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TSIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // UOMenuItem
             //
@@ -989,7 +982,7 @@ namespace ElvaRo.WinForms.Trader
             this.UOMenuItem.Name = "UOMenuItem";
             this.UOMenuItem.Size = new System.Drawing.Size(235, 22);
             this.UOMenuItem.Text = "Ultimate Oscillator";
-            this.UOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.UOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // UOSMenuItem
             //
@@ -999,7 +992,7 @@ namespace ElvaRo.WinForms.Trader
             this.UOSMenuItem.Size = new System.Drawing.Size(235, 22);
             this.UOSMenuItem.Text = "Universal Oscillator";
             this.UOSMenuItem.ToolTipText = "Universal Oscillator";
-            this.UOSMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.UOSMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // WilliamsPRMenuItem
             //
@@ -1008,7 +1001,7 @@ namespace ElvaRo.WinForms.Trader
             this.WilliamsPRMenuItem.Name = "WilliamsPRMenuItem"; 
             this.WilliamsPRMenuItem.Size = new System.Drawing.Size(235, 22);
             this.WilliamsPRMenuItem.Text = "William's Percent R";
-            this.WilliamsPRMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.WilliamsPRMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // StatisticsMenuItem
             //
@@ -1035,7 +1028,7 @@ namespace ElvaRo.WinForms.Trader
             this.CorrrelationCoeffMenuItem.Name = "CorrrelationCoeffMenuItem";
             this.CorrrelationCoeffMenuItem.Size = new System.Drawing.Size(194, 22);
             this.CorrrelationCoeffMenuItem.Text = "Correlation Coefficient";
-            this.CorrrelationCoeffMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.CorrrelationCoeffMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // KurtosisMenuItem
             //
@@ -1044,7 +1037,7 @@ namespace ElvaRo.WinForms.Trader
             this.KurtosisMenuItem.Name = "KurtosisMenuItem";
             this.KurtosisMenuItem.Size = new System.Drawing.Size(194, 22);
             this.KurtosisMenuItem.Text = "Kurtosis";
-            this.KurtosisMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.KurtosisMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MedianPriceMenuItem
             //
@@ -1053,7 +1046,7 @@ namespace ElvaRo.WinForms.Trader
             this.MedianPriceMenuItem.Name = "MedianPriceMenuItem";
             this.MedianPriceMenuItem.Size = new System.Drawing.Size(194, 22);
             this.MedianPriceMenuItem.Text = "Median Price"; 
-            this.MedianPriceMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MedianPriceMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SkewnessMenuItem
             //
@@ -1062,7 +1055,7 @@ namespace ElvaRo.WinForms.Trader
             this.SkewnessMenuItem.Name = "SkewnessMenuItem";
             this.SkewnessMenuItem.Size = new System.Drawing.Size(194, 22);
             this.SkewnessMenuItem.Text = "Skewness";
-            this.SkewnessMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SkewnessMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // StDeviationMenuItem
             //
@@ -1071,7 +1064,7 @@ namespace ElvaRo.WinForms.Trader
             this.StDeviationMenuItem.Name = "StDeviationMenuItem";
             this.StDeviationMenuItem.Size = new System.Drawing.Size(194, 22);
             this.StDeviationMenuItem.Text = "Standard Deviation";
-            this.StDeviationMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.StDeviationMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // StErrorMenuItem
             //
@@ -1080,7 +1073,7 @@ namespace ElvaRo.WinForms.Trader
             this.StErrorMenuItem.Name = "StErrorMenuItem";
             this.StErrorMenuItem.Size = new System.Drawing.Size(194, 22);
             this.StErrorMenuItem.Text = "Standard Error";
-            this.StErrorMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.StErrorMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TypicalPriceMenuItem
             //
@@ -1089,7 +1082,7 @@ namespace ElvaRo.WinForms.Trader
             this.TypicalPriceMenuItem.Name = "TypicalPriceMenuItem";
             this.TypicalPriceMenuItem.Size = new System.Drawing.Size(194, 22);
             this.TypicalPriceMenuItem.Text = "Typical Price"; 
-            this.TypicalPriceMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TypicalPriceMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // WeightedCloseMenuItem
             //
@@ -1098,7 +1091,7 @@ namespace ElvaRo.WinForms.Trader
             this.WeightedCloseMenuItem.Name = "WeightedCloseMenuItem";
             this.WeightedCloseMenuItem.Size = new System.Drawing.Size(194, 22);
             this.WeightedCloseMenuItem.Text = "Weighted Close";
-            this.WeightedCloseMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.WeightedCloseMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TrendMenuItem
             //
@@ -1133,7 +1126,7 @@ namespace ElvaRo.WinForms.Trader
             this.ASIMenuItem.Name = "ASIMenuItem";
             this.ASIMenuItem.Size = new System.Drawing.Size(223, 22);
             this.ASIMenuItem.Text = "Accumulation Swing Ind";
-            this.ASIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ASIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ADXMenuItem
             //
@@ -1142,7 +1135,7 @@ namespace ElvaRo.WinForms.Trader
             this.ADXMenuItem.Name = "ADXMenuItem";
             this.ADXMenuItem.Size = new System.Drawing.Size(223, 22);
             this.ADXMenuItem.Text = "Avg Directional Move";
-            this.ADXMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ADXMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // AroonMenuItem
             //
@@ -1151,7 +1144,7 @@ namespace ElvaRo.WinForms.Trader
             this.AroonMenuItem.Name = "AroonMenuItem";
             this.AroonMenuItem.Size = new System.Drawing.Size(223, 22);
             this.AroonMenuItem.Text = "Aroon";
-            this.AroonMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.AroonMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // GAPOMenuItem
             //
@@ -1160,7 +1153,7 @@ namespace ElvaRo.WinForms.Trader
             this.GAPOMenuItem.Name = "GAPOMenuItem";
             this.GAPOMenuItem.Size = new System.Drawing.Size(223, 22);
             this.GAPOMenuItem.Text = "Gopalakrishnan Range";
-            this.GAPOMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.GAPOMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // IchimokuCloudMenuItem
             //
@@ -1169,7 +1162,7 @@ namespace ElvaRo.WinForms.Trader
             this.IchimokuCloudMenuItem.Name = "IchimokuCloudMenuItem";
             this.IchimokuCloudMenuItem.Size = new System.Drawing.Size(223, 22);
             this.IchimokuCloudMenuItem.Text = "Ichimoku Cloud";
-            this.IchimokuCloudMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.IchimokuCloudMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // LinearRegMenuItem
             //
@@ -1178,7 +1171,7 @@ namespace ElvaRo.WinForms.Trader
             this.LinearRegMenuItem.Name = "LinearRegMenuItem";
             this.LinearRegMenuItem.Size = new System.Drawing.Size(223, 22);
             this.LinearRegMenuItem.Text = "Linear Regression";
-            this.LinearRegMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.LinearRegMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // PSARMenuItem
             //
@@ -1188,7 +1181,7 @@ namespace ElvaRo.WinForms.Trader
             this.PSARMenuItem.Size = new System.Drawing.Size(223, 22);
             this.PSARMenuItem.Text = "Parabolic SAR";
             this.PSARMenuItem.ToolTipText = "Parabolic SAR";
-            this.PSARMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.PSARMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // RandomWalkIndexMenuItem
             //
@@ -1197,7 +1190,7 @@ namespace ElvaRo.WinForms.Trader
             this.RandomWalkIndexMenuItem.Name = "RandomWalkIndexMenuItem";
             this.RandomWalkIndexMenuItem.Size = new System.Drawing.Size(223, 22);
             this.RandomWalkIndexMenuItem.Text = "Random Walk Index";
-            this.RandomWalkIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.RandomWalkIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // RAVIMenuItem
             //
@@ -1207,7 +1200,7 @@ namespace ElvaRo.WinForms.Trader
             this.RAVIMenuItem.Size = new System.Drawing.Size(223, 22);
             this.RAVIMenuItem.Text = "Rel. Art. Vol. Index";
             this.RAVIMenuItem.ToolTipText = "Rel. Art. Vol. Index";
-            this.RAVIMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.RAVIMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // STCMenuItem
             //
@@ -1216,7 +1209,7 @@ namespace ElvaRo.WinForms.Trader
             this.STCMenuItem.Name = "STCMenuItem";
             this.STCMenuItem.Size = new System.Drawing.Size(223, 22);
             this.STCMenuItem.Text = "Schaff Trend Cycle";
-            this.STCMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.STCMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // STCSMenuItem
             //
@@ -1225,7 +1218,7 @@ namespace ElvaRo.WinForms.Trader
             this.STCSMenuItem.Name = "STCSMenuItem";
             this.STCSMenuItem.Size = new System.Drawing.Size(223, 22);
             this.STCSMenuItem.Text = "Schaff Trend Cycle S";
-            this.STCSMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.STCSMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SQNTrendMenuItem
             //
@@ -1235,7 +1228,7 @@ namespace ElvaRo.WinForms.Trader
             this.SQNTrendMenuItem.Size = new System.Drawing.Size(223, 22);
             this.SQNTrendMenuItem.Text = "Sys.Qual.Num Trend"; 
             this.SQNTrendMenuItem.ToolTipText = "System QualNumber Trend";
-            this.SQNTrendMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SQNTrendMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SupertrendMenuItem
             //
@@ -1244,7 +1237,7 @@ namespace ElvaRo.WinForms.Trader
             this.SupertrendMenuItem.Name = "SupertrendMenuItem";
             this.SupertrendMenuItem.Size = new System.Drawing.Size(223, 22);
             this.SupertrendMenuItem.Text = "Supertrend (Multi)";
-            this.SupertrendMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SupertrendMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SwingIndexMenuItem
             //
@@ -1253,7 +1246,7 @@ namespace ElvaRo.WinForms.Trader
             this.SwingIndexMenuItem.Name = "SwingIndexMenuItem";
             this.SwingIndexMenuItem.Size = new System.Drawing.Size(223, 22);
             this.SwingIndexMenuItem.Text = "Swing Index";
-            this.SwingIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.SwingIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // TRIXMenuItem
             //
@@ -1262,7 +1255,7 @@ namespace ElvaRo.WinForms.Trader
             this.TRIXMenuItem.Name = "TRIXMenuItem";
             this.TRIXMenuItem.Size = new System.Drawing.Size(223, 22);
             this.TRIXMenuItem.Text = "Trix"; 
-            this.TRIXMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.TRIXMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VHFMenuItem
             //
@@ -1271,7 +1264,7 @@ namespace ElvaRo.WinForms.Trader
             this.VHFMenuItem.Name = "VHFMenuItem";
             this.VHFMenuItem.Size = new System.Drawing.Size(223, 22);
             this.VHFMenuItem.Text = "Vertical Hor. Filter"; 
-            this.VHFMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.VHFMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // VolatilityMenuItem
             //
@@ -1297,7 +1290,7 @@ namespace ElvaRo.WinForms.Trader
             this.ATRMenuItem.Name = "ATRMenuItem";
             this.ATRMenuItem.Size = new System.Drawing.Size(203, 22);
             this.ATRMenuItem.Text = "ATR"; 
-            this.ATRMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ATRMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ChaikinVolatilityMenuItem
             //
@@ -1306,7 +1299,7 @@ namespace ElvaRo.WinForms.Trader
             this.ChaikinVolatilityMenuItem.Name = "ChaikinVolatilityMenuItem";
             this.ChaikinVolatilityMenuItem.Size = new System.Drawing.Size(203, 22);
             this.ChaikinVolatilityMenuItem.Text = "Chaikin Volatility";
-            this.ChaikinVolatilityMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ChaikinVolatilityMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // EhlerFisherTransMenuItem
             //
@@ -1315,7 +1308,7 @@ namespace ElvaRo.WinForms.Trader
             this.EhlerFisherTransMenuItem.Name = "EhlerFisherTransMenuItem";
             this.EhlerFisherTransMenuItem.Size = new System.Drawing.Size(203, 22);
             this.EhlerFisherTransMenuItem.Text = "Ehlers Fisher Trans";
-            this.EhlerFisherTransMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.EhlerFisherTransMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // HighMinusLowMenuItem
             //
@@ -1324,7 +1317,7 @@ namespace ElvaRo.WinForms.Trader
             this.HighMinusLowMenuItem.Name = "HighMinusLowMenuItem";
             this.HighMinusLowMenuItem.Size = new System.Drawing.Size(203, 22);
             this.HighMinusLowMenuItem.Text = "High Minus Low";
-            this.HighMinusLowMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.HighMinusLowMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // HistoricalVolatilityMenuItem
             //
@@ -1333,7 +1326,7 @@ namespace ElvaRo.WinForms.Trader
             this.HistoricalVolatilityMenuItem.Name = "HistoricalVolatilityMenuItem";
             this.HistoricalVolatilityMenuItem.Size = new System.Drawing.Size(203, 22);
             this.HistoricalVolatilityMenuItem.Text = "Historical Volatility";
-            this.HistoricalVolatilityMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.HistoricalVolatilityMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // MassIndexMenuItem
             //
@@ -1342,7 +1335,7 @@ namespace ElvaRo.WinForms.Trader
             this.MassIndexMenuItem.Name = "MassIndexMenuItem";
             this.MassIndexMenuItem.Size = new System.Drawing.Size(203, 22);
             this.MassIndexMenuItem.Text = "Mass Index";
-            this.MassIndexMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.MassIndexMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // ZValueMenuItem
             //
@@ -1351,7 +1344,7 @@ namespace ElvaRo.WinForms.Trader
             this.ZValueMenuItem.Name = "ZValueMenuItem";
             this.ZValueMenuItem.Size = new System.Drawing.Size(203, 22);
             this.ZValueMenuItem.Text = "Z-Value"; 
-            this.ZValueMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.ZValueMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // OtherMenuItem
             //
@@ -1371,7 +1364,7 @@ namespace ElvaRo.WinForms.Trader
             this.OpenInterestMenuItem.Name = "OpenInterestMenuItem";
             this.OpenInterestMenuItem.Size = new System.Drawing.Size(145, 22);
             this.OpenInterestMenuItem.Text = "Open Interest"; 
-            this.OpenInterestMenuItem.Click += new System.EventHandler(this.IndicatorButton_Click);
+            this.OpenInterestMenuItem.Click += new System.EventHandler(this.AddIndicatorByName);
             //
             // SearchButton
             //
@@ -1385,7 +1378,7 @@ namespace ElvaRo.WinForms.Trader
             this.SearchButton.Text = "search";
             this.SearchButton.UseVisualStyleBackColor = true;
             this.SearchButton.Visible = false;
-            this.SearchButton.Click += new System.EventHandler(this.SearchButton_Click);
+            this.SearchButton.Click += new System.EventHandler(this.SearchButtonClick);
             //
             // ChartTypeMenuStrip
             //
@@ -1430,7 +1423,7 @@ namespace ElvaRo.WinForms.Trader
             this.CandleTypeMenuItem.Size = new System.Drawing.Size(126, 22);
             this.CandleTypeMenuItem.Text = "candle bars";
             this.CandleTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.CandleTypeMenuItem.Click += new System.EventHandler(this.ChartTypeMenuItem_Click);
+            this.CandleTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
             // BarTypeMenuItem
             //
@@ -1441,7 +1434,7 @@ namespace ElvaRo.WinForms.Trader
             this.BarTypeMenuItem.Size = new System.Drawing.Size(126, 22);
             this.BarTypeMenuItem.Text = "ohlc bars";
             this.BarTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.BarTypeMenuItem.Click += new System.EventHandler(this.ChartTypeMenuItem_Click);
+            this.BarTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
             // LineTypeMenuItem
             //
@@ -1452,7 +1445,7 @@ namespace ElvaRo.WinForms.Trader
             this.LineTypeMenuItem.Size = new System.Drawing.Size(126, 22);
             this.LineTypeMenuItem.Text = "line bars";
             this.LineTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.LineTypeMenuItem.Click += new System.EventHandler(this.ChartTypeMenuItem_Click);
+            this.LineTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
             // MountainTypeMenuItem
             //
@@ -1463,7 +1456,7 @@ namespace ElvaRo.WinForms.Trader
             this.MountainTypeMenuItem.Size = new System.Drawing.Size(126, 22);
             this.MountainTypeMenuItem.Text = "mountain bars";
             this.MountainTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.MountainTypeMenuItem.Click += new System.EventHandler(this.ChartTypeMenuItem_Click);
+            this.MountainTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
             // ColorMenuStrip
             //
@@ -1525,7 +1518,7 @@ namespace ElvaRo.WinForms.Trader
             this.TurquoiseHexagonItem.Size = new System.Drawing.Size(174, 22);
             this.TurquoiseHexagonItem.Text = "turquoise hexagon";
             this.TurquoiseHexagonItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.TurquoiseHexagonItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.TurquoiseHexagonItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // MagmaItem
             //
@@ -1538,7 +1531,7 @@ namespace ElvaRo.WinForms.Trader
             this.MagmaItem.Size = new System.Drawing.Size(174, 22);
             this.MagmaItem.Text = "magma";
             this.MagmaItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.MagmaItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.MagmaItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // AurorasItem
             //
@@ -1551,7 +1544,7 @@ namespace ElvaRo.WinForms.Trader
             this.AurorasItem.Size = new System.Drawing.Size(174, 22);
             this.AurorasItem.Text = "aurorasborialis";
             this.AurorasItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.AurorasItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.AurorasItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // BrushedMetalItem
             //
@@ -1564,7 +1557,7 @@ namespace ElvaRo.WinForms.Trader
             this.BrushedMetalItem.Size = new System.Drawing.Size(174, 22);
             this.BrushedMetalItem.Text = "brushedmetal";
             this.BrushedMetalItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.BrushedMetalItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.BrushedMetalItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // RedCarbonItem
             //
@@ -1577,7 +1570,7 @@ namespace ElvaRo.WinForms.Trader
             this.RedCarbonItem.Size = new System.Drawing.Size(174, 22);
             this.RedCarbonItem.Text = "redcarbon";
             this.RedCarbonItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.RedCarbonItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.RedCarbonItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // PaperItem
             //
@@ -1590,7 +1583,7 @@ namespace ElvaRo.WinForms.Trader
             this.PaperItem.Size = new System.Drawing.Size(174, 22);
             this.PaperItem.Text = "paper";
             this.PaperItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.PaperItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.PaperItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // CyberSpaceItem
             //
@@ -1603,7 +1596,7 @@ namespace ElvaRo.WinForms.Trader
             this.CyberSpaceItem.Size = new System.Drawing.Size(174, 22);
             this.CyberSpaceItem.Text = "cyberspace";
             this.CyberSpaceItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.CyberSpaceItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.CyberSpaceItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // WallItem
             //
@@ -1616,7 +1609,7 @@ namespace ElvaRo.WinForms.Trader
             this.WallItem.Size = new System.Drawing.Size(174, 22);
             this.WallItem.Text = "welcometothewall";
             this.WallItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.WallItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.WallItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // DarkItem
             //
@@ -1629,7 +1622,7 @@ namespace ElvaRo.WinForms.Trader
             this.DarkItem.Size = new System.Drawing.Size(174, 22);
             this.DarkItem.Text = "dark";
             this.DarkItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.DarkItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.DarkItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // WhiteItem
             //
@@ -1642,7 +1635,7 @@ namespace ElvaRo.WinForms.Trader
             this.WhiteItem.Size = new System.Drawing.Size(174, 22);
             this.WhiteItem.Text = "white plaster";
             this.WhiteItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.WhiteItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.WhiteItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // TurquoiseItem
             //
@@ -1655,7 +1648,7 @@ namespace ElvaRo.WinForms.Trader
             this.TurquoiseItem.Size = new System.Drawing.Size(174, 22);
             this.TurquoiseItem.Text = "turquoise";
             this.TurquoiseItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.TurquoiseItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.TurquoiseItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // AcidGreenItem
             //
@@ -1668,7 +1661,7 @@ namespace ElvaRo.WinForms.Trader
             this.AcidGreenItem.Size = new System.Drawing.Size(174, 22);
             this.AcidGreenItem.Text = "acidgreen";
             this.AcidGreenItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.AcidGreenItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.AcidGreenItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // RedItem
             //
@@ -1681,7 +1674,7 @@ namespace ElvaRo.WinForms.Trader
             this.RedItem.Size = new System.Drawing.Size(174, 22);
             this.RedItem.Text = "red";
             this.RedItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.RedItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.RedItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // YellowItem
             //
@@ -1694,7 +1687,7 @@ namespace ElvaRo.WinForms.Trader
             this.YellowItem.Size = new System.Drawing.Size(174, 22);
             this.YellowItem.Text = "yellow";
             this.YellowItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.YellowItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.YellowItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // BlueItem
             //
@@ -1707,7 +1700,7 @@ namespace ElvaRo.WinForms.Trader
             this.BlueItem.Size = new System.Drawing.Size(174, 22);
             this.BlueItem.Text = "blue matata";
             this.BlueItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.BlueItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.BlueItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // SilverItem
             //
@@ -1720,7 +1713,7 @@ namespace ElvaRo.WinForms.Trader
             this.SilverItem.Size = new System.Drawing.Size(174, 22);
             this.SilverItem.Text = "silver";
             this.SilverItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.SilverItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.SilverItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // EmeraldItem
             //
@@ -1733,7 +1726,7 @@ namespace ElvaRo.WinForms.Trader
             this.EmeraldItem.Size = new System.Drawing.Size(174, 22);
             this.EmeraldItem.Text = "emeraldcity";
             this.EmeraldItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.EmeraldItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.EmeraldItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // PurpleItem
             //
@@ -1746,7 +1739,7 @@ namespace ElvaRo.WinForms.Trader
             this.PurpleItem.Size = new System.Drawing.Size(174, 22);
             this.PurpleItem.Text = "purpleblueness";
             this.PurpleItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.PurpleItem.Click += new System.EventHandler(this.ColorMenuItem_Click);
+            this.PurpleItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
             // ToolMenuStrip
             //
@@ -1813,7 +1806,7 @@ namespace ElvaRo.WinForms.Trader
             this.ArrowMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.ArrowMenuItem.Size = new System.Drawing.Size(200, 22);
             this.ArrowMenuItem.Text = "Arrow Annotation";
-            this.ArrowMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.ArrowMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // CrossLineMenuItem
             //
@@ -1822,7 +1815,7 @@ namespace ElvaRo.WinForms.Trader
             this.CrossLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.CrossLineMenuItem.Size = new System.Drawing.Size(200, 22);
             this.CrossLineMenuItem.Text = "Cross Line";
-            this.CrossLineMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.CrossLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // CycleLinesMenuItem
             //
@@ -1831,7 +1824,7 @@ namespace ElvaRo.WinForms.Trader
             this.CycleLinesMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.CycleLinesMenuItem.Size = new System.Drawing.Size(200, 22);
             this.CycleLinesMenuItem.Text = "Cycle Lines";
-            this.CycleLinesMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.CycleLinesMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // DateRangeMenuItem
             //
@@ -1840,7 +1833,7 @@ namespace ElvaRo.WinForms.Trader
             this.DateRangeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.DateRangeMenuItem.Size = new System.Drawing.Size(200, 22);
             this.DateRangeMenuItem.Text = "Date Range";
-            this.DateRangeMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.DateRangeMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // ElliotWaveMenuItem
             //
@@ -1849,7 +1842,7 @@ namespace ElvaRo.WinForms.Trader
             this.ElliotWaveMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.ElliotWaveMenuItem.Size = new System.Drawing.Size(200, 22);
             this.ElliotWaveMenuItem.Text = "Elliot Wave";
-            this.ElliotWaveMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.ElliotWaveMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // EllipseMenuItem
             //
@@ -1858,7 +1851,7 @@ namespace ElvaRo.WinForms.Trader
             this.EllipseMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.EllipseMenuItem.Size = new System.Drawing.Size(200, 22);
             this.EllipseMenuItem.Text = "Ellipse Annotation";
-            this.EllipseMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.EllipseMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboArcMenuItem
             //
@@ -1868,7 +1861,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboArcMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboArcMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FiboArcMenuItem.Text = "Fibonacci Arc";
-            this.FiboArcMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FiboArcMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboExtensionMenuItem
             //
@@ -1877,7 +1870,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboExtensionMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboExtensionMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FiboExtensionMenuItem.Text = "Fibonacci Extension";
-            this.FiboExtensionMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FiboExtensionMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboFanMenuItem
             //
@@ -1887,7 +1880,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboFanMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboFanMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FiboFanMenuItem.Text = "Fibonacci Fan";
-            this.FiboFanMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FiboFanMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboRetracementsMenuItem
             //
@@ -1897,7 +1890,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboRetracementsMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboRetracementsMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FiboRetracementsMenuItem.Text = "Fibonacci Retracements";
-            this.FiboRetracementsMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FiboRetracementsMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboTimeZonesMenuItem
             //
@@ -1906,7 +1899,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboTimeZonesMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboTimeZonesMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FiboTimeZonesMenuItem.Text = "Fibonacci Time Zones";
-            this.FiboTimeZonesMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FiboTimeZonesMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FlatTopBottomMenuItem
             //
@@ -1915,7 +1908,7 @@ namespace ElvaRo.WinForms.Trader
             this.FlatTopBottomMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FlatTopBottomMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FlatTopBottomMenuItem.Text = "Flat Top Bottom";
-            this.FlatTopBottomMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FlatTopBottomMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FreehandAnnoMenuItem
             //
@@ -1925,7 +1918,7 @@ namespace ElvaRo.WinForms.Trader
             this.FreehandAnnoMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FreehandAnnoMenuItem.Size = new System.Drawing.Size(200, 22);
             this.FreehandAnnoMenuItem.Text = "Freehand Annotation";
-            this.FreehandAnnoMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.FreehandAnnoMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // HeadAndShouldersMenuItem
             //
@@ -1934,7 +1927,7 @@ namespace ElvaRo.WinForms.Trader
             this.HeadAndShouldersMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.HeadAndShouldersMenuItem.Size = new System.Drawing.Size(200, 22);
             this.HeadAndShouldersMenuItem.Text = "Head and Shoulders";
-            this.HeadAndShouldersMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.HeadAndShouldersMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // HorizontalLineMenuItem
             //
@@ -1943,7 +1936,7 @@ namespace ElvaRo.WinForms.Trader
             this.HorizontalLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.HorizontalLineMenuItem.Size = new System.Drawing.Size(200, 22);
             this.HorizontalLineMenuItem.Text = "Horizontal Line";
-            this.HorizontalLineMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.HorizontalLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // HorizontalRayMenuItem
             //
@@ -1952,7 +1945,7 @@ namespace ElvaRo.WinForms.Trader
             this.HorizontalRayMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.HorizontalRayMenuItem.Size = new System.Drawing.Size(200, 22);
             this.HorizontalRayMenuItem.Text = "Horizontal Ray";
-            this.HorizontalRayMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.HorizontalRayMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // LinearRegressionMenuItem
             //
@@ -1961,7 +1954,7 @@ namespace ElvaRo.WinForms.Trader
             this.LinearRegressionMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.LinearRegressionMenuItem.Size = new System.Drawing.Size(200, 22);
             this.LinearRegressionMenuItem.Text = "Linear Regression";
-            this.LinearRegressionMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.LinearRegressionMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // ParallelChannelMenuItem
             //
@@ -1970,7 +1963,7 @@ namespace ElvaRo.WinForms.Trader
             this.ParallelChannelMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.ParallelChannelMenuItem.Size = new System.Drawing.Size(200, 22);
             this.ParallelChannelMenuItem.Text = "Parallel Channel";
-            this.ParallelChannelMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.ParallelChannelMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // PitchforkMenuItem
             //
@@ -1979,7 +1972,7 @@ namespace ElvaRo.WinForms.Trader
             this.PitchforkMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PitchforkMenuItem.Size = new System.Drawing.Size(200, 22);
             this.PitchforkMenuItem.Text = "Pitchfork";
-            this.PitchforkMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.PitchforkMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // PlainTextMenuItem
             //
@@ -1988,7 +1981,7 @@ namespace ElvaRo.WinForms.Trader
             this.PlainTextMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PlainTextMenuItem.Size = new System.Drawing.Size(200, 22);
             this.PlainTextMenuItem.Text = "Plain Text";
-            this.PlainTextMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.PlainTextMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // PriceRangeMenuItem
             //
@@ -1997,7 +1990,7 @@ namespace ElvaRo.WinForms.Trader
             this.PriceRangeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PriceRangeMenuItem.Size = new System.Drawing.Size(200, 22);
             this.PriceRangeMenuItem.Text = "Price Range";
-            this.PriceRangeMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.PriceRangeMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // RectangleMenuItem
             //
@@ -2006,7 +1999,7 @@ namespace ElvaRo.WinForms.Trader
             this.RectangleMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.RectangleMenuItem.Size = new System.Drawing.Size(200, 22);
             this.RectangleMenuItem.Text = "Rectangle Annotation";
-            this.RectangleMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.RectangleMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // SineWaveMenuItem
             //
@@ -2015,7 +2008,7 @@ namespace ElvaRo.WinForms.Trader
             this.SineWaveMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.SineWaveMenuItem.Size = new System.Drawing.Size(200, 22);
             this.SineWaveMenuItem.Text = "Sine Wave";
-            this.SineWaveMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.SineWaveMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TextBoxMenuItem
             //
@@ -2024,7 +2017,7 @@ namespace ElvaRo.WinForms.Trader
             this.TextBoxMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TextBoxMenuItem.Size = new System.Drawing.Size(200, 22);
             this.TextBoxMenuItem.Text = "Text Box Annotation";
-            this.TextBoxMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.TextBoxMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TrendLineMenuItem
             //
@@ -2033,7 +2026,7 @@ namespace ElvaRo.WinForms.Trader
             this.TrendLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TrendLineMenuItem.Size = new System.Drawing.Size(200, 22);
             this.TrendLineMenuItem.Text = "Trend Line";
-            this.TrendLineMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.TrendLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TriangleMenuItem
             //
@@ -2042,7 +2035,7 @@ namespace ElvaRo.WinForms.Trader
             this.TriangleMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TriangleMenuItem.Size = new System.Drawing.Size(200, 22);
             this.TriangleMenuItem.Text = "Triangle Annotation";
-            this.TriangleMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.TriangleMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // VerticalLineMenuItem
             //
@@ -2051,7 +2044,7 @@ namespace ElvaRo.WinForms.Trader
             this.VerticalLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.VerticalLineMenuItem.Size = new System.Drawing.Size(200, 22);
             this.VerticalLineMenuItem.Text = "Vertical Line";
-            this.VerticalLineMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.VerticalLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // XABCDPatternMenuItem
             //
@@ -2060,7 +2053,7 @@ namespace ElvaRo.WinForms.Trader
             this.XABCDPatternMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.XABCDPatternMenuItem.Size = new System.Drawing.Size(200, 22);
             this.XABCDPatternMenuItem.Text = "XABCD Pattern";
-            this.XABCDPatternMenuItem.Click += new System.EventHandler(this.ToolMenuItem_Click);
+            this.XABCDPatternMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TradingChart
             //

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Trader
             MinDate = new DateTime(1970, 1, 1);
             MaxDate = new DateTime(1970, 1, 2);
             backgroundColor = Color.Gray;
-            SymbolSearch = new SymbolSearch();
+            _symbolSearch = new SymbolSearch();
 
             historicalTab = true;
             lh = new LicenseHandler();
@@ -193,9 +193,9 @@ namespace ElvaRo.WinForms.Trader
             else
             {
                 #region Disable
-                SymbolSearch.Parent = mainPanel;
-                SymbolSearch.Location = new Point(40, 2);
-                SymbolSearch.Visible = false;
+                _symbolSearch.Parent = mainPanel;
+                _symbolSearch.Location = new Point(40, 2);
+                _symbolSearch.Visible = false;
                 #endregion
                 #region Contextmenus
                 IndicatorMenu.DropDown.MaximumSize = new Size(IndicatorMenu.DropDown.Width, 300);
@@ -320,12 +320,12 @@ namespace ElvaRo.WinForms.Trader
                 _highLowSeries.AllowUserInteraction = false;
                 _viewXY.HighLowSeries.Add(_highLowSeries);
 
-                _pointLineSeries = new PointLineSeries(_viewXY, _xAxis, _priceAxis);
-                _pointLineSeries.Highlight = Highlight.None;
-                _pointLineSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
-                _pointLineSeries.LineStyle.Width = 2;
-                ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, _pointLineSeries.LineStyle.Width, _pointLineSeries.LineStyle.Color); //default line style
-                _viewXY.PointLineSeries.Add(_pointLineSeries);
+                _lineSeries = new PointLineSeries(_viewXY, _xAxis, _priceAxis);
+                _lineSeries.Highlight = Highlight.None;
+                _lineSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
+                _lineSeries.LineStyle.Width = 2;
+                ChartRoutines.UpdateLineAndPointStyle(_lineSeries, _lineSeries.LineStyle.Width, _lineSeries.LineStyle.Color); //default line style
+                _viewXY.PointLineSeries.Add(_lineSeries);
 
                 // Chart type is set only after all three price series exist, so candlesticks is
                 // the starting style.
@@ -456,10 +456,10 @@ namespace ElvaRo.WinForms.Trader
 
                 // Symbol search events are wired after EndUpdate, but the search box stays hidden
                 // until shown.
-                SymbolSearch.OnSymbolSelected += symbolSearch_OnSymbolSelected;
-                SymbolSearch.OnSearchFailed += symbolSearch_OnSearchFailed;
-                SymbolSearch.textBox.LostFocus += new EventHandler(textBox_LostFocus);
-                this.chart.SizeChanged += ControlWasResized;
+                _symbolSearch.OnSymbolSelected += symbolSearch_OnSymbolSelected;
+                _symbolSearch.OnSearchFailed += symbolSearch_OnSearchFailed;
+                _symbolSearch.textBox.LostFocus += new EventHandler(textBox_LostFocus);
+                this._chart.SizeChanged += ControlWasResized;
 
                 _chart.MouseMove += new MouseEventHandler(chart_MouseMove);
                 _chart.PreviewKeyDown += Chart_KeyDown;

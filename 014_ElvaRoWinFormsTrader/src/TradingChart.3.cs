@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Trader
             // The X axis is only widened past 80 px, never narrowed here.
             if (height > 80)
             {
-                axisX.AxisThickness = height;
+                _xAxis.AxisThickness = height;
             }
         }
         internal void SetZoomAndPanSettings(bool value)
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Trader
             // other flags mean work is pending when true.
             if (!updateIndicatorPositions || updateFibonacciArcsX || updatePanAmount || updateDataCursor || updateIndicatorAppearance)
             {
-                this.chart.BeginUpdate();
+                this._chart.BeginUpdate();
                 if (!updateIndicatorPositions)
                 {
                     // Each flag is reset before its work runs, so a render triggered from inside
@@ -592,11 +592,11 @@ namespace ElvaRo.WinForms.Trader
                     updateIndicatorAppearance = false;
                     HandleChangedIndicators(_indicators_temp.ToList<Indicator>(), IndicatorUpdateFlags.Appearance);
                 }
-                this.chart.EndUpdate();
+                this._chart.EndUpdate();
             }
             if(_updateIndicatorsCloseButton)
             {
-                this.chart.BeginUpdate();
+                this._chart.BeginUpdate();
                 HandleIndicatorClosingMessages();
                 foreach (Indicator indicator in Indicators)
                 {
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Trader
                     }
                 }
                 _updateIndicatorsCloseButton = false;
-                this.chart.EndUpdate();
+                this._chart.EndUpdate();
             }
             #region Connection handling
             //Connection
@@ -615,8 +615,8 @@ namespace ElvaRo.WinForms.Trader
                 // Detaches this handler while the queued changes are applied. EndUpdate can
                 // trigger another render, and without this the queue could be processed again
                 // while it is still being iterated.
-                this.chart.AfterRendering -= new LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
-                this.chart.BeginUpdate();
+                this._chart.AfterRendering -= new LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
+                this._chart.BeginUpdate();
                 // _flags is indexed in step with _prepareChanges, so both must always be added to
                 // together and hold the same count.
                 for (int i = 0; i < _prepareChanges.Count; i++)
@@ -635,10 +635,10 @@ namespace ElvaRo.WinForms.Trader
                 // The queue is emptied before EndUpdate, so a render raised by EndUpdate finds
                 // nothing left to apply.
                 _prepareChanges.Clear();
-                this.chart.EndUpdate();
+                this._chart.EndUpdate();
                 // Re-attaches the handler only after the batch has finished, so later renders
                 // process newly queued changes again.
-                this.chart.AfterRendering += new LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
+                this._chart.AfterRendering += new LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
             }
             #endregion
         }
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Trader
             _chart.BeginUpdate();
             // All three X axes get a fully transparent colour, alpha 0, before the theme is
             // applied.
-            axisX.AxisColor = Color.FromArgb(0, 255, 255, 255);
+            _xAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);
             axisXDateTime.AxisColor = Color.FromArgb(0, 255, 255, 255);
             axisX3.AxisColor = Color.FromArgb(0, 255, 255, 255);
             switch (e.Theme)
@@ -706,13 +706,13 @@ namespace ElvaRo.WinForms.Trader
             // Detaches this handler from axisXDateTime while axisX is given the new range, then
             // attaches it again.
             axisXDateTime.RangeChanged -= new AxisBase.RangeChangedEventHandler(axisY_RangeChanged);
-            axisX.SetRange(e.NewMin, e.NewMax);
+            _xAxis.SetRange(e.NewMin, e.NewMax);
             axisXDateTime.RangeChanged += new AxisBase.RangeChangedEventHandler(axisY_RangeChanged);
         }
         private void chart_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             bool changed;
-            axisX.Fit(out changed, true);
+            _xAxis.Fit(out changed, true);
         }
         /// <summary>
         /// Gets the time range for loaded data. By default, range is set to 1 year.
@@ -732,8 +732,8 @@ namespace ElvaRo.WinForms.Trader
         /// <param name="maximum">Holds the X-axis maximum value.</param>
         public void GetXAxisMinMax(out double minimum, out double maximum)
         {
-            minimum = axisX.Minimum;
-            maximum = axisX.Maximum;
+            minimum = _xAxis.Minimum;
+            maximum = _xAxis.Maximum;
         }
 
         /// <summary>
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Trader
                     // as it is.
                     if (!dropDataOutsideRange)
                     {
-                        axisX.SetRange(DateTimeToXValue(startTime), DateTimeToXValue(endTime));
+                        _xAxis.SetRange(DateTimeToXValue(startTime), DateTimeToXValue(endTime));
                     }
                     else
                     {

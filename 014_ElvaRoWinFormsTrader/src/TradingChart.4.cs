@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader
             this._securityInfo.Type = type;
             this._securityInfo.TimeZone = timeZone;
             this.Symbol = symbol;
-            if (updateTitle) this.chart.Title.Text = _securityInfo.ToString();
+            if (updateTitle) this._chart.Title.Text = _securityInfo.ToString();
         }
 
         private void XAxisRangeChanged(object sender, RangeChangedEventArgs e)
@@ -408,9 +408,9 @@ namespace ElvaRo.WinForms.Trader
             BeginUpdate();
             if (enabled)
             {
-                mainPriceAxis.CustomTicksEnabled = true;
-                mainPriceAxis.AutoFormatLabels = false;
-                mainPriceAxis.CustomTicks.Clear();
+                _priceAxis.CustomTicksEnabled = true;
+                _priceAxis.AutoFormatLabels = false;
+                _priceAxis.CustomTicks.Clear();
                 if (_ohlcData.Length != 0)
                 {
                     double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_ohlcData);
@@ -431,8 +431,8 @@ namespace ElvaRo.WinForms.Trader
                             symbolAutoInitial = close[(int)Math.Ceiling(visibleMin)];
                         }
                     }
-                    mainPriceAxis.CustomTicks.Add(new CustomAxisTick(
-                        mainPriceAxis,
+                    _priceAxis.CustomTicks.Add(new CustomAxisTick(
+                        _priceAxis,
                         symbolAutoInitial,
                         "100%",
                         4,
@@ -465,8 +465,8 @@ namespace ElvaRo.WinForms.Trader
                     while (currentValue <= visibleMax +10 * percStep * plus)
                     {
                         currentValue += percStep * plus;
-                        mainPriceAxis.CustomTicks.Add(new CustomAxisTick(
-                        mainPriceAxis,
+                        _priceAxis.CustomTicks.Add(new CustomAxisTick(
+                        _priceAxis,
                         currentValue,
                         $"{counter * plus}{"%"}",
                         4,
@@ -488,8 +488,8 @@ namespace ElvaRo.WinForms.Trader
                         else
                         {
                             currentValue -= percStep * plus;
-                            mainPriceAxis.CustomTicks.Add(new CustomAxisTick(
-                        mainPriceAxis,
+                            _priceAxis.CustomTicks.Add(new CustomAxisTick(
+                        _priceAxis,
                         currentValue,
                         $"{-counter * plus}{"%"}",
                         4,
@@ -503,12 +503,12 @@ namespace ElvaRo.WinForms.Trader
                 }
                 else
                 {
-                    double Min = mainPriceAxis.Minimum;
-                    double fd = mainPriceAxis.Maximum - Min;
+                    double Min = _priceAxis.Minimum;
+                    double fd = _priceAxis.Maximum - Min;
                     for (int i = 0; i < PackedItemWidth; i++)
                     {
-                        mainPriceAxis.CustomTicks.Add(new CustomAxisTick(
-                            mainPriceAxis,
+                        _priceAxis.CustomTicks.Add(new CustomAxisTick(
+                            _priceAxis,
                             Min + i * fd,
                             $"{i * 10}{"%"}",
                             4,
@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Trader
                             ));
                     }
                 }
-                mainPriceAxis.InvalidateCustomTicks();
+                _priceAxis.InvalidateCustomTicks();
 
                 foreach (Indicator ind in Indicators)
                 {
@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Trader
             }
             else
             {
-                mainPriceAxis.CustomTicksEnabled = false; mainPriceAxis.AutoFormatLabels = true;
+                _priceAxis.CustomTicksEnabled = false; _priceAxis.AutoFormatLabels = true;
                 foreach (Indicator ind in Indicators)
                 {
                     if (ind is SecondarySymbol ss)
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Trader
 
         private void ScreenCoordinateAxis_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            mainPriceAxis.Fit(0, out _, true, false);
+            _priceAxis.Fit(0, out _, true, false);
         }
 
         private void PictureBox_Click(object sender, EventArgs e)
@@ -611,8 +611,8 @@ namespace ElvaRo.WinForms.Trader
                 indicator is ParabolicSAR || indicator is PrimeNumberBands ||
                 indicator is SecondarySymbol || indicator is StandardErrorBands ||
                 indicator is StollerAverageRangeChannel || indicator is SuperTrend ||
-                indicator is TypicalPrice || indicator is WeightedClose) return mainPriceAxis;
-            else if (indicator is DrawingTool) return mainPriceAxis;
+                indicator is TypicalPrice || indicator is WeightedClose) return _priceAxis;
+            else if (indicator is DrawingTool) return _priceAxis;
             else return null;
         }
 
@@ -620,15 +620,15 @@ namespace ElvaRo.WinForms.Trader
         {
             if (AxisOnRight)
             {
-                int textWidth = _chart.MeasureText(mainPriceAxis.Title.Text, mainPriceAxis.Title.Font).X;
+                int textWidth = _chart.MeasureText(_priceAxis.Title.Text, _priceAxis.Title.Font).X;
                 int yAxisWidth = _viewXY.GetMarginsRect(false).Width;
                 // When the axis is on the right, the title is pushed to the outer edge of the
                 // margin, keeping a 5 pixel gap.
-                mainPriceAxis.Title.DistanceToAxis = yAxisWidth - textWidth - 5;
+                _priceAxis.Title.DistanceToAxis = yAxisWidth - textWidth - 5;
             }
             else
             {
-                mainPriceAxis.Title.DistanceToAxis = Definitions.YAxisTitleDistanceToAxis;
+                _priceAxis.Title.DistanceToAxis = Definitions.YAxisTitleDistanceToAxis;
             }
         }
 

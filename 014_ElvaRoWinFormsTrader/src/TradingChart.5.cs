@@ -1,8 +1,5 @@
-using ElvaRo.ChartModel;
-using ElvaRo.ChartModel.Styles;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Editors;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Trader.Routines;
@@ -10,8 +7,6 @@ using ElvaRo.WinForms.Trader.TechnicalIndicators;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ElvaRo.WinForms.Trader.SymbolSearch;
-using ElvaRo.DirectX;
 
 namespace ElvaRo.WinForms.Trader
 {
@@ -91,7 +86,7 @@ namespace ElvaRo.WinForms.Trader
                         // or leaves all three null, so checking one is enough to choose between
                         // drawing and clearing.
                         if (bbvalues1 != null)
-                            r.bollOutPutValuesToChart(_datalist_TimePeriod, bbvalues1, bbvalues2, bbvalues3);
+                            r.bollOutPutValuesToChart(_values, bbvalues1, bbvalues2, bbvalues3);
                         else r.bollOutPutValuesToChart(null, null, null, null);
                     }
                     else if (indicator is DonchianChannels)
@@ -116,13 +111,13 @@ namespace ElvaRo.WinForms.Trader
                         // The period must be positive, which rules out a period of zero or a
                         // negative period.
                         if (count > 0 && highValues.Length >= count && lowValues.Length >= count)
-                            dc._InnerDonchian(highValues, lowValues, count, out upper, out lower, out center);
+                            dc.DrawIndicator(highValues, lowValues, count, out upper, out lower, out center);
 
                         // All three lines must be present to draw. If any one is missing, all
                         // three are cleared together, so the chart never shows a partial channel.
                         if (upper != null && lower != null && center != null)
-                            dc._DonchianToChart(_datalist_TimePeriod, upper, lower, center);
-                        else dc._DonchianToChart(null, null, null, null);
+                            dc.DrawSeries(_values, upper, lower, center);
+                        else dc.DrawSeries(null, null, null, null);
                     }
                     else if (indicator is FractalChaosBands)
                     {
@@ -146,8 +141,8 @@ namespace ElvaRo.WinForms.Trader
                         // The same time series is passed twice, once for the upper line and once
                         // for the lower line.
                         if (upper != null && lower != null)
-                            fb._FractalBandsToChart(_datalist_TimePeriod, _datalist_TimePeriod, upper, lower);
-                        else fb._FractalBandsToChart(null, null, null, null);
+                            fb.AppendIndicatorValues(_values, _values, upper, lower);
+                        else fb.AppendIndicatorValues(null, null, null, null);
                     }
                     else if (indicator is HighLowBands)
                     {
@@ -162,13 +157,13 @@ namespace ElvaRo.WinForms.Trader
                         double[] center = null;
 
                         // There is no length guard before this call.
-                        highlow._HighLowBands(closevalues, out upper, out lower, out center);
+                        highlow.wcccv(closevalues, out upper, out lower, out center);
 
                         // If any of the three outputs is null, all three lines are cleared
                         // together.
                         if (upper != null && lower != null && center != null)
-                            highlow._HighLowBandsToChart(_datalist_TimePeriod, upper, lower, center);
-                        else highlow._HighLowBandsToChart(null, null, null, null);
+                            highlow.wcccw(_values, upper, lower, center);
+                        else highlow.wcccw(null, null, null, null);
                     }
                     else if (indicator is IchimokuCloud)
                     {
@@ -197,7 +192,7 @@ namespace ElvaRo.WinForms.Trader
 
                         // Note that the time series is the last argument here, unlike the other
                         // drawing calls, which take it first.
-                        ichimoku._IchimokuCloudToChart(outTenkansen, outKijunsen, outSenkouA, outSenkouB, outChikou, _datalist_TimePeriod);
+                        ichimoku._IchimokuCloudToChart(outTenkansen, outKijunsen, outSenkouA, outSenkouB, outChikou, _values);
                     }
                     else if (indicator is KeltnerChannels)
                     {
@@ -210,13 +205,13 @@ namespace ElvaRo.WinForms.Trader
                         var lowvalues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                         // There is no length guard before this call.
-                        keltner._KeltnerChannels(closevalues, highvalues, lowvalues, out midline, out upperLine, out lowerLine);
+                        keltner.tjsnu(closevalues, highvalues, lowvalues, out midline, out upperLine, out lowerLine);
 
                         // All three lines must be present to draw. Otherwise all three are
                         // cleared.
                         if (midline != null && upperLine != null && lowerLine != null)
-                            keltner._KeltnerChannelsToChart(_datalist_TimePeriod, midline, upperLine, lowerLine);
-                        else keltner._KeltnerChannelsToChart(null, null, null, null);
+                            keltner.tjsnv(_values, midline, upperLine, lowerLine);
+                        else keltner.tjsnv(null, null, null, null);
                     }
                     else if (indicator is MedianPrice)
                     {
@@ -230,7 +225,7 @@ namespace ElvaRo.WinForms.Trader
                         double[] medianvalues = medianprice._MedianPrice(highvalues, lowvalues);
                         // Draw the line when there is a result, and clear it otherwise.
                         if (medianvalues != null)
-                            medianprice._MedianPriceToChart(_datalist_TimePeriod, medianvalues);
+                            medianprice._MedianPriceToChart(_values, medianvalues);
                         else medianprice._MedianPriceToChart(null, null);
                     }
                     else if (indicator is MovingAverage)
@@ -256,7 +251,7 @@ namespace ElvaRo.WinForms.Trader
 
                         // A null result clears the line.
                         if (movingaverage != null)
-                            r_magmo._MovingAverageToChart(_datalist_TimePeriod, movingaverage);
+                            r_magmo._MovingAverageToChart(_values, movingaverage);
                         else r_magmo._MovingAverageToChart(null, null);
                     }
                     else if (indicator is MovingAverageEnvelopes)
@@ -274,7 +269,7 @@ namespace ElvaRo.WinForms.Trader
 
                         // Draw all three lines only when all three exist.
                         if (outMiddle != null && outUpper != null && outLower != null)
-                            ma._MovingAverageEnvelopesToChart(_datalist_TimePeriod, outMiddle, outUpper, outLower);
+                            ma._MovingAverageEnvelopesToChart(_values, outMiddle, outUpper, outLower);
                         else ma._MovingAverageEnvelopesToChart(null, null, null, null);
 
                     }
@@ -289,7 +284,7 @@ namespace ElvaRo.WinForms.Trader
                         // This branch has no clearing call. When the result is null, the chart
                         // keeps whatever it showed before.
                         if (parabolicsar != null)
-                            psar._ParabolicSARToChart(_datalist_TimePeriod, parabolicsar);
+                            psar._ParabolicSARToChart(_values, parabolicsar);
                     }
                     else if (indicator is PrimeNumberBands)
                     {
@@ -300,10 +295,10 @@ namespace ElvaRo.WinForms.Trader
                         double[] lower = null; double[] upper = null;
 
                         // There is no length guard before this call.
-                        pnb._PrimeNumberBands(closevalues, out lower, out upper);
+                        pnb._CalculatePrimeNumberBands(closevalues, out lower, out upper);
                         // Both bands must be present to draw.
                         if (lower != null && upper != null)
-                            pnb._PrimeNumberBandsToChart(_datalist_TimePeriod, lower, upper);
+                            pnb._PrimeNumberBandsToChart(_values, lower, upper);
                         else pnb._PrimeNumberBandsToChart(null, null, null);
                     }
                     else if (indicator is StandardErrorBands)
@@ -313,11 +308,11 @@ namespace ElvaRo.WinForms.Trader
                         // Standard Error Bands are computed from close values.
                         var sbe = (StandardErrorBands)indicator;
                         // There is no length guard before this call.
-                        sbe._StandardErrorBands(closevalues, out midline, out upperLine, out lowerLine);
+                        sbe.CalculateBands(closevalues, out midline, out upperLine, out lowerLine);
                         // All three lines must be present to draw. Otherwise all three are
                         // cleared.
                         if (midline != null && upperLine != null && lowerLine != null)
-                            sbe._StandardErrorBandsToChart(_datalist_TimePeriod, midline, upperLine, lowerLine);
+                            sbe._StandardErrorBandsToChart(_values, midline, upperLine, lowerLine);
                         else sbe._StandardErrorBandsToChart(null, null, null, null);
                     }
                     else if (indicator is StollerAverageRangeChannel)
@@ -329,12 +324,12 @@ namespace ElvaRo.WinForms.Trader
                         var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // There is no length guard before this call.
-                        src._StoellerAverageRangeChannel(closevalues, highValues, lowValues, out midline, out upperLine, out lowerLine);
+                        src.cafss(closevalues, highValues, lowValues, out midline, out upperLine, out lowerLine);
                         // All three outputs must be present to draw. Otherwise all three lines are
                         // cleared.
                         if (midline != null && upperLine != null && lowerLine != null)
-                            src._StoellerAverageRangeChannelToChart(_datalist_TimePeriod, midline, upperLine, lowerLine);
-                        else src._StoellerAverageRangeChannelToChart(null, null, null, null);
+                            src.cafst(_values, midline, upperLine, lowerLine);
+                        else src.cafst(null, null, null, null);
                     }
                     else if (indicator is SuperTrend)
                     {
@@ -348,12 +343,12 @@ namespace ElvaRo.WinForms.Trader
                         double[] outTrend = null;
 
                         // The period is read from the indicator itself.
-                        st._SuperTrend(closevalues, highValues, lowValues, st.PeriodCount, out outSignals, out outTrend);
+                        st.CalculateDataCore(closevalues, highValues, lowValues, st.PeriodCount, out outSignals, out outTrend);
                         // Only the signals output decides between drawing and clearing. If signals
                         // exist but the trend is null, the null trend is passed to the drawing
                         // call.
                         if (outSignals != null)
-                            st._SuperTrendToChart(_datalist_TimePeriod, outSignals, outTrend);
+                            st._SuperTrendToChart(_values, outSignals, outTrend);
                         else st._SuperTrendToChart(null, null, null);
 
                     }
@@ -367,7 +362,7 @@ namespace ElvaRo.WinForms.Trader
                         double[] typicalprices = tp._TypicalPrice(highValues, lowValues, closevalues);
                         // A null result clears the line.
                         if (typicalprices != null)
-                            tp._TypicalPriceToChart(_datalist_TimePeriod, typicalprices);
+                            tp._TypicalPriceToChart(_values, typicalprices);
                         else tp._TypicalPriceToChart(null, null);
                     }
                     else if (indicator is WeightedClose)
@@ -380,7 +375,7 @@ namespace ElvaRo.WinForms.Trader
                         double[] weights = wc._WeightedClose(highValues, lowValues, closevalues);
                         // A null result clears the line.
                         if (weights != null)
-                            wc._WeightedCloseToChart(_datalist_TimePeriod, weights);
+                            wc._WeightedCloseToChart(_values, weights);
                         else wc._WeightedCloseToChart(null, null);
                     }
                     else if (indicator is Volume)
@@ -394,7 +389,7 @@ namespace ElvaRo.WinForms.Trader
                         // taken at the start.
                         double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(OHLC_FO_ACTIVE);
                         // The time values are used directly, with no copy or offset.
-                        double[] timeValues = _datalist_TimePeriod;
+                        double[] timeValues = _values;
                         // There is one uptick flag for each bar, indexed in the same order as the
                         // open and close values.
                         bool[] upticks = new bool[openValues.Length];
@@ -429,11 +424,11 @@ namespace ElvaRo.WinForms.Trader
                             var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                             var volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                             // There is no length guard before this call.
-                            accumulationDistribution = ad._AccumulationDistribution(closevalues, highValues, lowValues, volumeValues);
+                            accumulationDistribution = ad.jfmxz(closevalues, highValues, lowValues, volumeValues);
                             // A null result clears the line.
                             if (accumulationDistribution != null)
-                                ad._AccumulationDistributionToChart(_datalist_TimePeriod, accumulationDistribution);
-                            else ad._AccumulationDistributionToChart(null, null);
+                                ad.jfmya(_values, accumulationDistribution);
+                            else ad.jfmya(null, null);
                         }
                         else
                         {
@@ -448,7 +443,7 @@ namespace ElvaRo.WinForms.Trader
                                 var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                 var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                 // The result has one entry for each bar after the first.
-                                var swingIndices = asi._AccumulativeSwingIndex(openValues, highValues, lowValues, closevalues);
+                                var swingIndices = asi.clgqa(openValues, highValues, lowValues, closevalues);
                                 if (swingIndices != null)
                                 {
                                     // The time axis is aligned so that each swing value is plotted
@@ -459,12 +454,12 @@ namespace ElvaRo.WinForms.Trader
                                     // The copy starts at time index 1 and copies as many entries
                                     // as there are values. If the result were as long as the time
                                     // series, this copy would run past its end and throw.
-                                    Array.Copy(_datalist_TimePeriod, 1, nonAdjustedTimeValues, 0, swingIndices.Length);
+                                    Array.Copy(_values, 1, nonAdjustedTimeValues, 0, swingIndices.Length);
                                     // The shifted time array built above is passed in place of the
                                     // full time series.
-                                    asi._AccumulativeSwingIndexToChart(nonAdjustedTimeValues, swingIndices);
+                                    asi.clgqb(nonAdjustedTimeValues, swingIndices);
                                 }
-                                else asi._AccumulativeSwingIndexToChart(null, null);
+                                else asi.clgqb(null, null);
 
                             }
                             else
@@ -489,7 +484,7 @@ namespace ElvaRo.WinForms.Trader
                                         aroon._Aroon(highValues, lowValues, periodCount, out values1, out values2);
                                     // If either line is missing, both are cleared.
                                     if (values1 != null && values2 != null)
-                                        aroon._AroonToChart(_datalist_TimePeriod, values1, values2);
+                                        aroon._AroonToChart(_values, values1, values2);
                                     else aroon._AroonToChart(null, null, null);
                                 }
                                 else
@@ -506,7 +501,7 @@ namespace ElvaRo.WinForms.Trader
                                         var outAroonOscillator = aroonOscillator._AroonOscillator(highValues, lowValues);
                                         // A null result clears the line.
                                         if (outAroonOscillator != null)
-                                            aroonOscillator._AroonOscillatorToChart(_datalist_TimePeriod, outAroonOscillator);
+                                            aroonOscillator._AroonOscillatorToChart(_values, outAroonOscillator);
                                         else aroonOscillator._AroonOscillatorToChart(null, null);
                                     }
                                     else
@@ -533,7 +528,7 @@ namespace ElvaRo.WinForms.Trader
                                             // Only plus DM decides between drawing and clearing.
                                             // Minus DM and ADX are passed on as they are.
                                             if (plusDM != null)
-                                                adx._AverageDirectionalIndexToChart(_datalist_TimePeriod, plusDM, minusDM, adxValues);
+                                                adx._AverageDirectionalIndexToChart(_values, plusDM, minusDM, adxValues);
                                             else adx._AverageDirectionalIndexToChart(null, null, null, null);
                                         }
                                         else
@@ -555,7 +550,7 @@ namespace ElvaRo.WinForms.Trader
                                                     values = atr._AverageTrueRange(closevalues, highValues, lowValues, periodCount);
                                                 // A null result clears the line.
                                                 if (values != null)
-                                                    atr._AverageTrueRangeToChart(_datalist_TimePeriod, values);
+                                                    atr._AverageTrueRangeToChart(_values, values);
                                                 else atr._AverageTrueRangeToChart(null, null);
                                             }
                                             else
@@ -577,7 +572,7 @@ namespace ElvaRo.WinForms.Trader
                                                         outputValues = ao._AwesomeOscillator(highValues, lowValues);
                                                     // A null result clears the line.
                                                     if (outputValues != null)
-                                                        ao._AwesomeOscillatorToChart(_datalist_TimePeriod, outputValues);
+                                                        ao._AwesomeOscillatorToChart(_values, outputValues);
                                                     else ao._AwesomeOscillatorToChart(null, null);
                                                 }
                                                 else
@@ -595,7 +590,7 @@ namespace ElvaRo.WinForms.Trader
                                                         values = bop._BalanceOfPower(open, high, low, closevalues);
                                                         // A null result clears the line.
                                                         if (values != null)
-                                                            bop._BalanceOfPowerToChart(_datalist_TimePeriod, values);
+                                                            bop._BalanceOfPowerToChart(_values, values);
                                                         else bop._BalanceOfPowerToChart(null, null);
                                                     }
                                                     else
@@ -612,7 +607,7 @@ namespace ElvaRo.WinForms.Trader
                                                             ci._CenterOfGravity(closevalues, out cgValues, out cgAvgLine);
                                                             // Both lines must be present to draw.
                                                             if (cgValues != null && cgAvgLine != null)
-                                                                ci._CenterOfGravityToChart(_datalist_TimePeriod, cgValues, cgAvgLine);
+                                                                ci._CenterOfGravityToChart(_values, cgValues, cgAvgLine);
                                                             else ci._CenterOfGravityToChart(null, null, null);
                                                         }
                                                         else
@@ -635,7 +630,7 @@ namespace ElvaRo.WinForms.Trader
                                                                     result = cmf._ChaikinMoneyFlow(closevalues, high, low, volume, cmf.PeriodCount);
                                                                 // A null result clears the line.
                                                                 if (result != null)
-                                                                    cmf._ChaikinMoneyFlowToChart(_datalist_TimePeriod, result);
+                                                                    cmf._ChaikinMoneyFlowToChart(_values, result);
                                                                 else cmf._ChaikinMoneyFlowToChart(null, null);
                                                             }
                                                             else
@@ -659,7 +654,7 @@ namespace ElvaRo.WinForms.Trader
                                                                         values = co._ChaikinOscillator(closevalues, high, low, volume, co.FastPeriodCount, co.SlowPeriodCount);
                                                                     // A null result clears the line.
                                                                     if (values != null)
-                                                                        co._ChaikinOscillatorToChart(_datalist_TimePeriod, values);
+                                                                        co._ChaikinOscillatorToChart(_values, values);
                                                                     else co._ChaikinOscillatorToChart(null, null);
 
                                                                 }
@@ -675,7 +670,7 @@ namespace ElvaRo.WinForms.Trader
                                                                         var result = cv._ChaikinVolatility(high, low);
                                                                         // A null result clears the line.
                                                                         if (result != null)
-                                                                            cv._ChaikinVolatilityToChart(_datalist_TimePeriod, result);
+                                                                            cv._ChaikinVolatilityToChart(_values, result);
                                                                         else cv._ChaikinVolatilityToChart(null, null);
                                                                     }
                                                                     else
@@ -688,7 +683,7 @@ namespace ElvaRo.WinForms.Trader
                                                                             var result = cfo._ChandeForecastOscillator(closevalues);
                                                                             // A null result clears the line.
                                                                             if (result != null)
-                                                                                cfo._ChandeForecastOscillatorToChart(_datalist_TimePeriod, result);
+                                                                                cfo._ChandeForecastOscillatorToChart(_values, result);
                                                                             else cfo._ChandeForecastOscillatorToChart(null, null);
                                                                         }
                                                                         else
@@ -703,7 +698,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                 var result = cmo._ChandeMomentumOscillator(closevalues, cmo.PeriodCount);
                                                                                 // A null result clears the line.
                                                                                 if (result != null)
-                                                                                    cmo._ChandeMomentumOscillatorToChart(_datalist_TimePeriod, result);
+                                                                                    cmo._ChandeMomentumOscillatorToChart(_values, result);
                                                                                 else cmo._ChandeMomentumOscillatorToChart(null, null);
                                                                             }
                                                                             else
@@ -723,8 +718,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                         values = cci._CommodityChannelIndex(closevalues, high, low, cci.PeriodCount);
                                                                                     // A null result clears the line.
                                                                                     if (values != null)
-                                                                                        cci._CommodityChannelIndexToChart(_datalist_TimePeriod, values);
-                                                                                    else cci._CommodityChannelIndexToChart(null, null);
+                                                                                        cci._updateCCIValues(_values, values);
+                                                                                    else cci._updateCCIValues(null, null);
                                                                                 }
                                                                                 else
                                                                                 {
@@ -736,7 +731,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                         var result = cc._CoppockCurve(closevalues);
                                                                                         // A null result clears the line.
                                                                                         if (result != null)
-                                                                                            cc._CoppockCurveToChart(_datalist_TimePeriod, result);
+                                                                                            cc._CoppockCurveToChart(_values, result);
                                                                                         else cc._CoppockCurveToChart(null, null);
                                                                                     }
                                                                                     else
@@ -756,7 +751,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                             var result = corr._CorrelationCoefficient(closevalues, closeValues2);
                                                                                             // A null result clears the line.
                                                                                             if (result != null)
-                                                                                                corr._CorrelationCoefficientToChart(_datalist_TimePeriod, result);
+                                                                                                corr._CorrelationCoefficientToChart(_values, result);
                                                                                             else corr._CorrelationCoefficientToChart(null, null);
                                                                                         }
                                                                                         else
@@ -766,11 +761,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                             if (dpo != null)
                                                                                             {
                                                                                                 // There is no length guard before this call.
-                                                                                                var result = dpo._DetrendedPriceOscillator(closevalues);
+                                                                                                var result = dpo.CalculateDpoValues(closevalues);
                                                                                                 // A null result clears the line.
                                                                                                 if (result != null)
-                                                                                                    dpo._DetrendedPriceOscillatorToChart(_datalist_TimePeriod, result);
-                                                                                                else dpo._DetrendedPriceOscillatorToChart(null, null);
+                                                                                                    dpo.UpdateLinearSeries(_values, result);
+                                                                                                else dpo.UpdateLinearSeries(null, null);
                                                                                             }
                                                                                             else
                                                                                             {
@@ -785,7 +780,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                     var result = eom._EaseOfMovement(high, low, volume);
                                                                                                     // A null result clears the line.
                                                                                                     if (result != null)
-                                                                                                        eom._EaseOfMovementToChart(_datalist_TimePeriod, result);
+                                                                                                        eom._EaseOfMovementToChart(_values, result);
                                                                                                     else eom._EaseOfMovementToChart(null, null);
                                                                                                 }
                                                                                                 else
@@ -804,7 +799,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                         effi._InnerEhlerFisherTransform(high, low, out efftValues, out signalValues);
                                                                                                         // Both lines must be present to draw.
                                                                                                         if (efftValues != null && signalValues != null)
-                                                                                                            effi._EhlerFisherTransformToChart(_datalist_TimePeriod, efftValues, signalValues);
+                                                                                                            effi._EhlerFisherTransformToChart(_values, efftValues, signalValues);
                                                                                                         else effi._EhlerFisherTransformToChart(null, null, null);
                                                                                                     }
                                                                                                     else
@@ -823,12 +818,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                             double[] bearPower = null;
 
                                                                                                             // There is no length guard before this call.
-                                                                                                            eri._ElderRayIndex(closevalues, high, low, out bullPower, out bearPower);
+                                                                                                            eri.CalculateColors(closevalues, high, low, out bullPower, out bearPower);
 
                                                                                                             // One of the two lines may be passed to the drawing
                                                                                                             // call as null.
                                                                                                             if (bullPower != null || bearPower != null)
-                                                                                                                eri._ElderRayIndexToChart(_datalist_TimePeriod, bullPower, bearPower);
+                                                                                                                eri._ElderRayIndexToChart(_values, bullPower, bearPower);
                                                                                                             else eri._ElderRayIndexToChart(null, null, null);
                                                                                                         }
                                                                                                         else
@@ -842,10 +837,10 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                 var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
 
                                                                                                                 // There is no length guard before this call.
-                                                                                                                var result = efi._ElderForceIndex(closevalues, volume, efi.PeriodCount);
+                                                                                                                var result = efi.CalculateColor(closevalues, volume, efi.PeriodCount);
                                                                                                                 // A null result clears the line.
                                                                                                                 if (result != null)
-                                                                                                                    efi._ElderForceIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                    efi._ElderForceIndexToChart(_values, result);
                                                                                                                 else efi._ElderForceIndexToChart(null, null);
                                                                                                             }
                                                                                                             else
@@ -861,12 +856,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                     var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                     var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                     // There is no length guard before this call.
-                                                                                                                    eti._ElderThermometerCustom(high, low, out thermo, out alert);
+                                                                                                                    eti.CalculatePriceData(high, low, out thermo, out alert);
 
                                                                                                                     // Both lines must be present to draw.
                                                                                                                     if (thermo != null && alert != null)
-                                                                                                                        eti._ElderThermometerCustomToChart(_datalist_TimePeriod, thermo, alert);
-                                                                                                                    else eti._ElderThermometerCustomToChart(null, null, null);
+                                                                                                                        eti.UpdateLineCollections(_values, thermo, alert);
+                                                                                                                    else eti.UpdateLineCollections(null, null, null);
                                                                                                                 }
                                                                                                                 else
                                                                                                                 {
@@ -881,7 +876,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                         var result = fco._FractalChaosOscillator(high, low);
                                                                                                                         // A null result clears the line.
                                                                                                                         if (result != null)
-                                                                                                                            fco._FractalChaosOscillatorToChart(_datalist_TimePeriod, result);
+                                                                                                                            fco._FractalChaosOscillatorToChart(_values, result);
                                                                                                                         else fco._FractalChaosOscillatorToChart(null, null);
                                                                                                                     }
                                                                                                                     else
@@ -897,7 +892,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                             var result = gri._GopalakrishnanRangeIndex(high, low);
                                                                                                                             // A null result clears the line.
                                                                                                                             if (result != null)
-                                                                                                                                gri._GopalakrishnanRangeIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                gri._GopalakrishnanRangeIndexToChart(_values, result);
                                                                                                                             else gri._GopalakrishnanRangeIndexToChart(null, null);
                                                                                                                         }
                                                                                                                         else
@@ -912,7 +907,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                 var result = hml._HighMinusLow(high, low);
                                                                                                                                 // A null result clears the line.
                                                                                                                                 if (result != null)
-                                                                                                                                    hml._HighMinusLowToChart(_datalist_TimePeriod, result);
+                                                                                                                                    hml._HighMinusLowToChart(_values, result);
                                                                                                                                 else hml._HighMinusLowToChart(null, null);
                                                                                                                             }
                                                                                                                             else
@@ -926,8 +921,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                     var result = hvi._HistoricalVolatilityIndex(closevalues);
                                                                                                                                     // A null result clears the line.
                                                                                                                                     if (result != null)
-                                                                                                                                        hvi._HistoricalVolatilityIndexToChart(_datalist_TimePeriod, result);
-                                                                                                                                    else hvi._HistoricalVolatilityIndexToChart(null, null);
+                                                                                                                                        hvi.RedrawIndicator(_values, result);
+                                                                                                                                    else hvi.RedrawIndicator(null, null);
                                                                                                                                 }
                                                                                                                                 else
                                                                                                                                 {
@@ -940,7 +935,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                         var result = imi._IntradayMomentumIndex(open, closevalues);
                                                                                                                                         // A null result clears the line.
                                                                                                                                         if (result != null)
-                                                                                                                                            imi._IntradayMomentumIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                            imi._IntradayMomentumIndexToChart(_values, result);
                                                                                                                                         else imi._IntradayMomentumIndexToChart(null, null);
                                                                                                                                     }
                                                                                                                                     else
@@ -960,13 +955,13 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                             double[] shst = null;
 
                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                            kvo._KlingerVolumeOscillator(closevalues, high, low, volume, out outKVO, out sig, out shst);
+                                                                                                                                            kvo.LoadData(closevalues, high, low, volume, out outKVO, out sig, out shst);
                                                                                                                                             // The signal and histogram outputs are passed on as
                                                                                                                                             // they are, even if null. The multiplier is fixed at
                                                                                                                                             // 1.
                                                                                                                                             if (outKVO != null)
-                                                                                                                                                kvo._KlingerVolumeOscillatorToChart(_datalist_TimePeriod, outKVO, sig, shst, 1.0f);
-                                                                                                                                            else kvo._KlingerVolumeOscillatorToChart(null, null, null, null, 1.0f);
+                                                                                                                                                kvo.LoadAppearanceAndDisplayIndicator(_values, outKVO, sig, shst, 1.0f);
+                                                                                                                                            else kvo.LoadAppearanceAndDisplayIndicator(null, null, null, null, 1.0f);
                                                                                                                                         }
                                                                                                                                         else
                                                                                                                                         {
@@ -975,11 +970,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                             if (ks != null)
                                                                                                                                             {
                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                var result = ks._Kurtosis(closevalues);
+                                                                                                                                                var result = ks.ofqcg(closevalues);
                                                                                                                                                 // A null result clears the line.
                                                                                                                                                 if (result != null)
-                                                                                                                                                    ks._KurtosisToChart(_datalist_TimePeriod, result);
-                                                                                                                                                else ks._KurtosisToChart(null, null);
+                                                                                                                                                    ks.ofqch(_values, result);
+                                                                                                                                                else ks.ofqch(null, null);
                                                                                                                                             }
                                                                                                                                             else
                                                                                                                                             {
@@ -997,7 +992,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                     double[] slope = null;
 
                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                    lr._LinearRegression(closevalues, out offsetValues, out deviationValues, out regressionTrend, out slope);
+                                                                                                                                                    lr.mwltz(closevalues, out offsetValues, out deviationValues, out regressionTrend, out slope);
 
                                                                                                                                                     // Only the offset output decides between drawing and
                                                                                                                                                     // clearing for all three parts.
@@ -1013,12 +1008,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         lr._linearDeviation.forecastOffset = lr.forecastOffset;
 
                                                                                                                                                         // The slope line is drawn on the parent itself.
-                                                                                                                                                        lr._LinearRegressionSlopeToChart(_datalist_TimePeriod, slope);
+                                                                                                                                                        lr.mwlua(_values, slope);
                                                                                                                                                         // The offset line is drawn by the offset child.
-                                                                                                                                                        lr._linearOffset._LinearOffsetToChart(_datalist_TimePeriod, offsetValues);
+                                                                                                                                                        lr._linearOffset._LinearOffsetToChart(_values, offsetValues);
                                                                                                                                                         // The deviation child draws both the deviation and
                                                                                                                                                         // the regression trend.
-                                                                                                                                                        lr._linearDeviation._LinearDeviationToChart(_datalist_TimePeriod, deviationValues, regressionTrend);
+                                                                                                                                                        lr._linearDeviation._LinearDeviationToChart(_values, deviationValues, regressionTrend);
                                                                                                                                                     }
                                                                                                                                                     else
                                                                                                                                                     {
@@ -1031,7 +1026,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         lr._linearDeviation.forecastOffset = 0;
 
                                                                                                                                                         // All three parts are cleared together.
-                                                                                                                                                        lr._LinearRegressionSlopeToChart(null, null);
+                                                                                                                                                        lr.mwlua(null, null);
                                                                                                                                                         lr._linearOffset._LinearOffsetToChart(null, null);
                                                                                                                                                         lr._linearDeviation._LinearDeviationToChart(null, null, null);
                                                                                                                                                     }
@@ -1056,7 +1051,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         // Note that the flags come before the index values
                                                                                                                                                         // in the argument order of the drawing call.
                                                                                                                                                         if (marketIndex != null && flags != null)
-                                                                                                                                                            mfi._MarketFacilitationIndexToChart(_datalist_TimePeriod, flags, marketIndex);
+                                                                                                                                                            mfi._MarketFacilitationIndexToChart(_values, flags, marketIndex);
                                                                                                                                                         else mfi._MarketFacilitationIndexToChart(null, null, null);
                                                                                                                                                     }
                                                                                                                                                     else
@@ -1081,7 +1076,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                             }
                                                                                                                                                             // A null result clears the line.
                                                                                                                                                             if (result != null)
-                                                                                                                                                                mi._MassIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                mi._MassIndexToChart(_values, result);
                                                                                                                                                             else mi._MassIndexToChart(null, null);
                                                                                                                                                         }
                                                                                                                                                         else
@@ -1094,7 +1089,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                 var result = mo._MommentumOscillator(closevalues);
                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                 if (result != null)
-                                                                                                                                                                    mo._MommentumOscillatorToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                    mo._MommentumOscillatorToChart(_values, result);
                                                                                                                                                                 else mo._MommentumOscillatorToChart(null, null);
                                                                                                                                                             }
                                                                                                                                                             else
@@ -1117,7 +1112,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                         values = mfi2._MoneyFlowIndex(closevalues, high, low, volume, periodCount);
                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                     if (values != null)
-                                                                                                                                                                        mfi2._MoneyFlowIndexToChart(_datalist_TimePeriod, values);
+                                                                                                                                                                        mfi2._MoneyFlowIndexToChart(_values, values);
                                                                                                                                                                     else mfi2._MoneyFlowIndexToChart(null, null);
                                                                                                                                                                 }
                                                                                                                                                                 else
@@ -1148,7 +1143,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                         // An empty first output is treated the same as a
                                                                                                                                                                         // missing one.
                                                                                                                                                                         if (calculated && output1 != null && output1.Length != 0)
-                                                                                                                                                                            macd._MovingAverageConvergenceDivergenceToChart(_datalist_TimePeriod, output1, output2, output3, 1.0f);
+                                                                                                                                                                            macd._MovingAverageConvergenceDivergenceToChart(_values, output1, output2, output3, 1.0f);
                                                                                                                                                                         else macd._MovingAverageConvergenceDivergenceToChart(null, output1, output2, output3, 1.0f);
                                                                                                                                                                     }
                                                                                                                                                                     else
@@ -1164,7 +1159,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                             // The success flag, a null first output and an empty
                                                                                                                                                                             // first output are all checked in the one condition.
                                                                                                                                                                             if (emacd._ExponentialMovingAverageConvergenceDivergence(closevalues, out dl_output1, out dl_output2, out dl_output3) && dl_output1 != null && dl_output1.Length != 0)
-                                                                                                                                                                                emacd._ExponentialMovingAverageConvergenceDivergenceToChart(_datalist_TimePeriod, dl_output1, dl_output2, dl_output3, 1.0f);
+                                                                                                                                                                                emacd._ExponentialMovingAverageConvergenceDivergenceToChart(_values, dl_output1, dl_output2, dl_output3, 1.0f);
                                                                                                                                                                             else emacd._ExponentialMovingAverageConvergenceDivergenceToChart(null, dl_output1, dl_output2, dl_output3, 1.0f);
                                                                                                                                                                         }
                                                                                                                                                                         else
@@ -1178,7 +1173,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                 var result = nvi._NegativeVolumeIndex(closevalues, volume);
                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                    nvi._NegativeVolumeIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                    nvi._NegativeVolumeIndexToChart(_values, result);
                                                                                                                                                                                 else nvi._NegativeVolumeIndexToChart(null, null);
                                                                                                                                                                             }
                                                                                                                                                                             else
@@ -1192,7 +1187,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                     var result = obv._OnBalanceVolume(closevalues, volume);
                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                        obv._OnBalanceVolumeToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                        obv._OnBalanceVolumeToChart(_values, result);
                                                                                                                                                                                     else obv._OnBalanceVolumeToChart(null, null);
                                                                                                                                                                                 }
                                                                                                                                                                                 else
@@ -1231,7 +1226,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                             // The active bar array is used here rather than the
                                                                                                                                                                                             // snapshot taken at the start of the pass.
                                                                                                                                                                                             ohlcDataUsed = OHLC_FO_ACTIVE;
-                                                                                                                                                                                            timeValuesUsed = _datalist_TimePeriod;
+                                                                                                                                                                                            timeValuesUsed = _values;
                                                                                                                                                                                         }
 
 
@@ -1243,7 +1238,7 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                         // The line width is read from the indicator and
                                                                                                                                                                                         // converted to float.
-                                                                                                                                                                                        oi._OpenInterest(timeValuesUsed, oi_arr, (float)oi.LineWidth);
+                                                                                                                                                                                        oi.UpdateOiLine(timeValuesUsed, oi_arr, (float)oi.LineWidth);
                                                                                                                                                                                     }
                                                                                                                                                                                     else
                                                                                                                                                                                     {
@@ -1270,7 +1265,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                             // The number of bars is not compared with the
                                                                                                                                                                                             // periods here.
                                                                                                                                                                                             if (longPeriodCount > 0 && shortPeriodCount > 0 && signalPeriodCount > 0)
-                                                                                                                                                                                                calculated = poc._PercentagePriceOscillator(closevalues, longPeriodCount, shortPeriodCount, signalPeriodCount, out output1, out output2, out output3);
+                                                                                                                                                                                                calculated = poc.calculateOutputValues(closevalues, longPeriodCount, shortPeriodCount, signalPeriodCount, out output1, out output2, out output3);
 
                                                                                                                                                                                             // An empty first output is treated the same as a
                                                                                                                                                                                             // missing one.
@@ -1278,13 +1273,13 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                             {
                                                                                                                                                                                                 // The multiplier is fixed at 1.
                                                                                                                                                                                                 float multiplier = 1.0f;
-                                                                                                                                                                                                poc._ExponentialPercentagePriceOscillatorToChart(_datalist_TimePeriod, output1, output2, output3, multiplier);
+                                                                                                                                                                                                poc.updateIndicatorValuesToView(_values, output1, output2, output3, multiplier);
                                                                                                                                                                                             }
                                                                                                                                                                                             else
                                                                                                                                                                                             {
                                                                                                                                                                                                 // When clearing, the time series is null, but any
                                                                                                                                                                                                 // computed outputs are still passed.
-                                                                                                                                                                                                poc._ExponentialPercentagePriceOscillatorToChart(null, output1, output2, output3, 1.0f);
+                                                                                                                                                                                                poc.updateIndicatorValuesToView(null, output1, output2, output3, 1.0f);
                                                                                                                                                                                             }
                                                                                                                                                                                         }
                                                                                                                                                                                         else
@@ -1294,10 +1289,10 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                             if (pi != null)
                                                                                                                                                                                             {
                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                var result = pi._PerformanceIndex(closevalues);
+                                                                                                                                                                                                var result = pi.CalculatePerformanceIndexValues(closevalues);
                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                    pi._PerformanceIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                    pi._PerformanceIndexToChart(_values, result);
                                                                                                                                                                                                 else pi._PerformanceIndexToChart(null, null);
                                                                                                                                                                                             }
                                                                                                                                                                                             else
@@ -1311,7 +1306,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                     var result = pvi._PositiveVolumeIndex(closevalues, volume);
                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                        pvi._PositiveVolumeIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                        pvi._PositiveVolumeIndexToChart(_values, result);
                                                                                                                                                                                                     else pvi._PositiveVolumeIndexToChart(null, null);
                                                                                                                                                                                                 }
                                                                                                                                                                                                 else
@@ -1325,10 +1320,10 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                         var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                                                                                        var result = pgo._PrettyGoodOscillator(closevalues, high, low);
+                                                                                                                                                                                                        var result = pgo.CalculatePrettyGoodOscillatorValues(closevalues, high, low);
                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                            pgo._PrettyGoodOscillatorToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                            pgo._PrettyGoodOscillatorToChart(_values, result);
                                                                                                                                                                                                         else pgo._PrettyGoodOscillatorToChart(null, null);
                                                                                                                                                                                                     }
                                                                                                                                                                                                     else
@@ -1342,7 +1337,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                             var result = pvt._PriceVolumeTrend(closevalues, volume);
                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                pvt._PriceVolumeTrendToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                pvt._PriceVolumeTrendToChart(_values, result);
                                                                                                                                                                                                             else pvt._PriceVolumeTrendToChart(null, null);
                                                                                                                                                                                                         }
                                                                                                                                                                                                         else
@@ -1352,11 +1347,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                             if (pno != null)
                                                                                                                                                                                                             {
                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                var result = pno._PrimeNumberOscillator(closevalues);
+                                                                                                                                                                                                                var result = pno.uujav(closevalues);
                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                    pno._PrimeNumberOscillatorToChart(_datalist_TimePeriod, result);
-                                                                                                                                                                                                                else pno._PrimeNumberOscillatorToChart(null, null);
+                                                                                                                                                                                                                    pno.uujaw(_values, result);
+                                                                                                                                                                                                                else pno.uujaw(null, null);
                                                                                                                                                                                                             }
                                                                                                                                                                                                             else
                                                                                                                                                                                                             {
@@ -1369,7 +1364,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                     var result = qst._QStick(openValues, closevalues);
                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                        qst._QStickToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                        qst._QStickToChart(_values, result);
                                                                                                                                                                                                                     else qst._QStickToChart(null, null);
                                                                                                                                                                                                                 }
                                                                                                                                                                                                                 else
@@ -1385,11 +1380,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                         double[] roValues2 = null;
                                                                                                                                                                                                                         double[] roPoints = null;
                                                                                                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                                                                                                        ro._RainbowOscillator(closevalues, out roValues1, out roValues2, out roPoints);
+                                                                                                                                                                                                                        ro.CalcIndicatorData(closevalues, out roValues1, out roValues2, out roPoints);
                                                                                                                                                                                                                         // If any output is missing, everything is cleared.
                                                                                                                                                                                                                         if (roValues1 != null && roValues2 != null && roPoints != null)
-                                                                                                                                                                                                                            ro._RainbowOscillatorToChart(_datalist_TimePeriod, roValues1, roValues2, roPoints);
-                                                                                                                                                                                                                        else ro._RainbowOscillatorToChart(null, null, null, null);
+                                                                                                                                                                                                                            ro.UpdateAnchors(_values, roValues1, roValues2, roPoints);
+                                                                                                                                                                                                                        else ro.UpdateAnchors(null, null, null, null);
                                                                                                                                                                                                                     }
                                                                                                                                                                                                                     else
                                                                                                                                                                                                                     {
@@ -1410,7 +1405,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                             rwi._InnerRandomWalkIndex(closevalues, highValues, lowValues, out high, out low);
                                                                                                                                                                                                                             // Both lines must be present to draw.
                                                                                                                                                                                                                             if (high != null && low != null)
-                                                                                                                                                                                                                                rwi._RandomWalkIndexToChart(_datalist_TimePeriod, high, low);
+                                                                                                                                                                                                                                rwi._RandomWalkIndexToChart(_values, high, low);
                                                                                                                                                                                                                             else rwi._RandomWalkIndexToChart(null, null, null);
                                                                                                                                                                                                                         }
                                                                                                                                                                                                                         else
@@ -1424,7 +1419,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                 var result = raid._RangeActionVerificationIndex(closevalues);
                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                    raid._RangeActionVerificationIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                    raid._RangeActionVerificationIndexToChart(_values, result);
                                                                                                                                                                                                                                 else raid._RangeActionVerificationIndexToChart(null, null);
                                                                                                                                                                                                                             }
                                                                                                                                                                                                                             else
@@ -1446,7 +1441,7 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                     if (values != null)
-                                                                                                                                                                                                                                        roc._RateOfChangeToChart(_datalist_TimePeriod, values);
+                                                                                                                                                                                                                                        roc._RateOfChangeToChart(_values, values);
                                                                                                                                                                                                                                     else roc._RateOfChangeToChart(null, null);
                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                 else
@@ -1465,7 +1460,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                             values = rsi._RelativeStrengthIndex(closevalues, periodCount);
                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                         if (values != null)
-                                                                                                                                                                                                                                            rsi._RelativeStrengthIndexToChart(_datalist_TimePeriod, values);
+                                                                                                                                                                                                                                            rsi._RelativeStrengthIndexToChart(_values, values);
                                                                                                                                                                                                                                         else rsi._RelativeStrengthIndexToChart(null, null);
 
                                                                                                                                                                                                                                     }
@@ -1481,7 +1476,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                             var result = sdo._SchaffTrendCycle(closevalues, high, low);
                                                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                                                sdo._SchaffTrendCycleToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                sdo._SchaffTrendCycleToChart(_values, result);
                                                                                                                                                                                                                                             else sdo._SchaffTrendCycleToChart(null, null);
                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                         else
@@ -1494,11 +1489,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                 var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                 var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                                                var result = sto._SchaffTrendCycleSignal(closevalues, high, low);
+                                                                                                                                                                                                                                                var result = sto.ExecuteIndicatorCalculations(closevalues, high, low);
                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                    sto._SchaffTrendCycleSignalToChart(_datalist_TimePeriod, result);
-                                                                                                                                                                                                                                                else sto._SchaffTrendCycleSignalToChart(null, null);
+                                                                                                                                                                                                                                                    sto.PopulateSegmentSeries(_values, result);
+                                                                                                                                                                                                                                                else sto.PopulateSegmentSeries(null, null);
                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                             else
                                                                                                                                                                                                                                             {
@@ -1510,7 +1505,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                     var result = sk._Skewness(closevalues);
                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                        sk._SkewnessToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                        sk._SkewnessToChart(_values, result);
                                                                                                                                                                                                                                                     else sk._SkewnessToChart(null, null);
                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                 else
@@ -1523,7 +1518,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                         var result = sqn._SQNTrend(closevalues);
                                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                                                                            sqn._SQNTrendToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                            sqn._SQNTrendToChart(_values, result);
                                                                                                                                                                                                                                                         else sqn._SQNTrendToChart(null, null);
                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                     else
@@ -1561,7 +1556,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                 if (tmpOutput != null)
-                                                                                                                                                                                                                                                                    sd._StandardDeviationToChart(_datalist_TimePeriod, tmpOutput);
+                                                                                                                                                                                                                                                                    sd._StandardDeviationToChart(_values, tmpOutput);
                                                                                                                                                                                                                                                                 else sd._StandardDeviationToChart(null, null);
                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                         }
@@ -1575,7 +1570,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                 var result = se._StandardError(closevalues);
                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                                    se._StandardErrorToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                    se._StandardErrorToChart(_values, result);
                                                                                                                                                                                                                                                                 else se._StandardErrorToChart(null, null);
                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                             else
@@ -1598,7 +1593,7 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                                                     // Both lines must be present to draw.
                                                                                                                                                                                                                                                                     if (bullPower != null && bearPower != null)
-                                                                                                                                                                                                                                                                        smi._StochasticMomentumIndexToChart(_datalist_TimePeriod, bullPower, bearPower);
+                                                                                                                                                                                                                                                                        smi._StochasticMomentumIndexToChart(_values, bullPower, bearPower);
                                                                                                                                                                                                                                                                     else smi._StochasticMomentumIndexToChart(null, null, null);
                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                 else
@@ -1626,7 +1621,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                         // Only %K decides between drawing and clearing. %D
                                                                                                                                                                                                                                                                         // is passed on as it is.
                                                                                                                                                                                                                                                                         if (outK != null)
-                                                                                                                                                                                                                                                                            so._StochasticOscillatorToChart(_datalist_TimePeriod, outK, outD);
+                                                                                                                                                                                                                                                                            so._StochasticOscillatorToChart(_values, outK, outD);
                                                                                                                                                                                                                                                                         else so._StochasticOscillatorToChart(null, null, null);
                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                     else
@@ -1647,7 +1642,7 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                                                             // Both lines must be present to draw.
                                                                                                                                                                                                                                                                             if (outK != null && outD != null)
-                                                                                                                                                                                                                                                                                sso._StochasticOscillatorSmoothedToChart(_datalist_TimePeriod, outK, outD);
+                                                                                                                                                                                                                                                                                sso._StochasticOscillatorSmoothedToChart(_values, outK, outD);
                                                                                                                                                                                                                                                                             else sso._StochasticOscillatorSmoothedToChart(null, null, null);
                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                         else
@@ -1666,7 +1661,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                 var result = swi._SwingIndex(open, high, low, closevalues);
                                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                                                    swi._SwingIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                    swi._SwingIndexToChart(_values, result);
                                                                                                                                                                                                                                                                                 else swi._SwingIndexToChart(null, null);
                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                             else
@@ -1680,7 +1675,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                     var result = tvi._TradeVolumeIndex(closevalues, volume);
                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                        tvi._TradeVolumeIndexToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                        tvi._TradeVolumeIndexToChart(_values, result);
                                                                                                                                                                                                                                                                                     else tvi._TradeVolumeIndexToChart(null, null);
                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                 else
@@ -1703,7 +1698,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                         // Only the values output decides between drawing and
                                                                                                                                                                                                                                                                                         // clearing. The signals are passed on as they are.
                                                                                                                                                                                                                                                                                         if (values != null)
-                                                                                                                                                                                                                                                                                            tea._TripleExponentialAverageToChart(_datalist_TimePeriod, values, signals);
+                                                                                                                                                                                                                                                                                            tea._TripleExponentialAverageToChart(_values, values, signals);
                                                                                                                                                                                                                                                                                         else tea._TripleExponentialAverageToChart(null, null, null);
                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                     else
@@ -1717,11 +1712,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                             double[] bullPower = null;
                                                                                                                                                                                                                                                                                             double[] bearPower = null;
                                                                                                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                            tsi._TrueStrengthIndex(closevalues, out bullPower, out bearPower);
+                                                                                                                                                                                                                                                                                            tsi.CalculateTSI(closevalues, out bullPower, out bearPower);
 
                                                                                                                                                                                                                                                                                             // Both lines must be present to draw.
                                                                                                                                                                                                                                                                                             if (bullPower != null && bearPower != null)
-                                                                                                                                                                                                                                                                                                tsi._TrueStrengthIndexToChart(_datalist_TimePeriod, bullPower, bearPower);
+                                                                                                                                                                                                                                                                                                tsi._TrueStrengthIndexToChart(_values, bullPower, bearPower);
                                                                                                                                                                                                                                                                                             else tsi._TrueStrengthIndexToChart(null, null, null);
                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                         else
@@ -1736,10 +1731,10 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                 var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                var result = tmi._TwiggsMoneyFlow(closevalues, high, low, volume);
+                                                                                                                                                                                                                                                                                                var result = tmi.CalculateTMF(closevalues, high, low, volume);
                                                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                                                                    tmi._TwiggsMoneyFlowToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                    tmi._TwiggsMoneyFlowToChart(_values, result);
                                                                                                                                                                                                                                                                                                 else tmi._TwiggsMoneyFlowToChart(null, null);
                                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                                             else
@@ -1756,7 +1751,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                     var result = uo._UltimateOscillator(closevalues, high, low);
                                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                                        uo._UltimateOscillatorToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                        uo._UltimateOscillatorToChart(_values, result);
                                                                                                                                                                                                                                                                                                     else uo._UltimateOscillatorToChart(null, null);
                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                 else
@@ -1772,7 +1767,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                         var result = uos._UltimateOscillatorSmoothed(closevalues, high, low);
                                                                                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                                                                                                                            uos._UltimateOscillatorSmoothedToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                            uos._UltimateOscillatorSmoothedToChart(_values, result);
                                                                                                                                                                                                                                                                                                         else uos._UltimateOscillatorSmoothedToChart(null, null);
                                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                                     else
@@ -1782,10 +1777,10 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                         if (vhf != null)
                                                                                                                                                                                                                                                                                                         {
                                                                                                                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                            var result = vhf._VerticalHorizontalFilter(closevalues);
+                                                                                                                                                                                                                                                                                                            var result = vhf.calcIndicator(closevalues);
                                                                                                                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                                                                                                                vhf._VerticalHorizontalFilterToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                                vhf._VerticalHorizontalFilterToChart(_values, result);
                                                                                                                                                                                                                                                                                                             else vhf._VerticalHorizontalFilterToChart(null, null);
                                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                                         else
@@ -1806,7 +1801,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                 // The other two outputs are passed on as they are.
                                                                                                                                                                                                                                                                                                                 // The multiplier is fixed at 1.
                                                                                                                                                                                                                                                                                                                 if (output1 != null)
-                                                                                                                                                                                                                                                                                                                    vo._VolumeOscillatorToChart(_datalist_TimePeriod, output1, output2, output3, 1.0f);
+                                                                                                                                                                                                                                                                                                                    vo._VolumeOscillatorToChart(_values, output1, output2, output3, 1.0f);
                                                                                                                                                                                                                                                                                                                 else vo._VolumeOscillatorToChart(null, output1, output2, output3, 1.0f);
 
                                                                                                                                                                                                                                                                                                             }
@@ -1821,8 +1816,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                     var result = vroc._VolumeRateOfChange(volume);
                                                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                                                        vroc._VolumeRateOfChangeToChart(_datalist_TimePeriod, result);
-                                                                                                                                                                                                                                                                                                                    else vroc._VolumeRateOfChangeToChart(null, null);
+                                                                                                                                                                                                                                                                                                                        vroc.assignIndicatorValues(_values, result);
+                                                                                                                                                                                                                                                                                                                    else vroc.assignIndicatorValues(null, null);
                                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                                                                                                 {
@@ -1838,7 +1833,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                         // The volume values come from the active bar array.
                                                                                                                                                                                                                                                                                                                         double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(OHLC_FO_ACTIVE);
                                                                                                                                                                                                                                                                                                                         // The time values are used without a shift.
-                                                                                                                                                                                                                                                                                                                        double[] timeValues = _datalist_TimePeriod;
+                                                                                                                                                                                                                                                                                                                        double[] timeValues = _values;
                                                                                                                                                                                                                                                                                                                         // There is one uptick flag for each bar.
                                                                                                                                                                                                                                                                                                                         bool[] upticks = new bool[openValues.Length];
                                                                                                                                                                                                                                                                                                                         // In this case, we don't want the current value to change the uptick status
@@ -1868,7 +1863,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                             var result = wadi._WilliamsAccumulationDistribution(closevalues, high, low, volume);
                                                                                                                                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                                                                                                                                wadi._WilliamsAccumulationDistributionToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                                                wadi._WilliamsAccumulationDistributionToChart(_values, result);
                                                                                                                                                                                                                                                                                                                             else wadi._WilliamsAccumulationDistributionToChart(null, null);
                                                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                                                         else
@@ -1892,7 +1887,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                                                 // This branch has no clearing call.
                                                                                                                                                                                                                                                                                                                                 if (values != null)
-                                                                                                                                                                                                                                                                                                                                    wpr._WilliamsPercentRangeToChart(_datalist_TimePeriod, values);
+                                                                                                                                                                                                                                                                                                                                    wpr._WilliamsPercentRangeToChart(_values, values);
 
                                                                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                                                                             else
@@ -1912,7 +1907,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                                     var result = wvad._WilliamsVariableAccumulationDistribution(open, closevalues, high, low, volume);
                                                                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                                                                        wvad._WilliamsVariableAccumulationDistributionToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                                                        wvad._WilliamsVariableAccumulationDistributionToChart(_values, result);
                                                                                                                                                                                                                                                                                                                                     else wvad._WilliamsVariableAccumulationDistributionToChart(null, null);
                                                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                                                 else
@@ -1927,7 +1922,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                                         var result = zval._ZValue(closevalues);
                                                                                                                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                                                                                                                                                            zval._ZValueToChart(_datalist_TimePeriod, result);
+                                                                                                                                                                                                                                                                                                                                            zval._ZValueToChart(_values, result);
                                                                                                                                                                                                                                                                                                                                         else zval._ZValueToChart(null, null);
                                                                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                                                                 }

@@ -6,19 +6,14 @@ using System.Windows.Forms;
 using System.IO;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Events;
-using ElvaRo.WinForms.Charting.Layouts;
-using ElvaRo.WinForms.Charting.PointLine;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Trader.Dialogs;
 using ElvaRo.WinForms.Trader.DrawingTools;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
 using System.Data;
 using ElvaRo.WinForms.Trader.Properties;
 using System.Threading.Tasks;
-using ElvaRo.WinForms.Trader.StatisticFunctions;
 
 namespace ElvaRo.WinForms.Trader
 {
@@ -44,7 +39,7 @@ namespace ElvaRo.WinForms.Trader
                             // Magnetic tools are given the close series so their anchor points can
                             // follow actual close values. Non-magnetic tools keep their own
                             // values.
-                            crossLine.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            crossLine.UpdateDrawnXAndYCoordinates(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.CycleLines cycle)
@@ -55,20 +50,20 @@ namespace ElvaRo.WinForms.Trader
                     {
                         // Date range statistics need closes, dates and volumes taken from the same
                         // data set, so that index i refers to the same record in all three arrays.
-                        dateRange.CalculateIndicator(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData), _dates, OhlcDataRoutines.GetVolumeValuesFromOhlcData(_currentData));
+                        dateRange.CalculateIndicator(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData), _timeStamps, OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData));
                     }
                     else if (tool is DrawingTools.ElliotWave elliotWave)
                     {
                         if (elliotWave.Magnetic)
                         {
-                            elliotWave.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            elliotWave.AttachToOHLCData(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.FibonacciArc fibonacciArc)
                     {
                         if (fibonacciArc.Magnetic)
                         {
-                            fibonacciArc.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            fibonacciArc.CalculatePoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                         fibonacciArc.UpdateCalculations();
                     }
@@ -76,7 +71,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (fibonacciExt.Magnetic)
                         {
-                            fibonacciExt.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            fibonacciExt.tpgaz(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                         fibonacciExt.UpdateExtensions();
                     }
@@ -84,7 +79,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (fibonacciFan.Magnetic)
                         {
-                            fibonacciFan.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            fibonacciFan.CalculateMagneticPoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                         fibonacciFan.UpdateFanLines();
                     }
@@ -92,7 +87,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (fibonacciRetrac.Magnetic)
                         {
-                            fibonacciRetrac.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            fibonacciRetrac.AttachToValues(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                         fibonacciRetrac.UpdateRetracementLines();
                     }
@@ -104,21 +99,21 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (flatTop.Magnetic)
                         {
-                            flatTop.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            flatTop.UpdateMagneticMode(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.HeadAndShoulders headShoulders)
                     {
                         if (headShoulders.Magnetic)
                         {
-                            headShoulders.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            headShoulders.Calculate(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.HorizontalRay horzRay)
                     {
                         if (horzRay.Magnetic)
                         {
-                            horzRay.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            horzRay.SetPointLineSeriesPositions(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.LinearRegressionChannel linearReg)
@@ -127,7 +122,7 @@ namespace ElvaRo.WinForms.Trader
                         // is only recalculated when both arrays exist and have equal length;
                         // otherwise the channel keeps its previous values.
                         double[] _dt = GetVisibleAxisRangeInTicks();
-                        double[] cv = OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData);
+                        double[] cv = OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData);
 
                         if (_dt != null && cv != null && _dt.Length == cv.Length)
                         {
@@ -145,32 +140,32 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (paraChannel.Magnetic)
                         {
-                            paraChannel.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            paraChannel.UpdateParallelChannelStyleFromDB(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.Pitchfork pitchFork)
                     {
                         if (pitchFork.Magnetic)
                         {
-                            pitchFork.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            pitchFork.yqedw(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.PriceRange)
                     {
-                        ((DrawingTools.PriceRange)tool).UpdateLabelVisibility(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                        ((DrawingTools.PriceRange)tool).UpdateLabelVisibility(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                     }
                     else if (tool is DrawingTools.Rectangle)
                     {
                         if (((DrawingTools.Rectangle)tool).Magnetic)
                         {
-                            ((DrawingTools.Rectangle)tool).SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            ((DrawingTools.Rectangle)tool).UpdateRectangleSeries(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.SineWave)
                     {
                         if (((DrawingTools.SineWave)tool).Magnetic)
                         {
-                            ((DrawingTools.SineWave)tool).SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            ((DrawingTools.SineWave)tool).UpdateWaveSeries(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.TrendLine)
@@ -179,7 +174,7 @@ namespace ElvaRo.WinForms.Trader
 
                         if (trendLine.Magnetic)
                         {
-                            trendLine.SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            trendLine.UpdatePoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
 
                         if (trendLine.ShowExtensions)
@@ -192,7 +187,7 @@ namespace ElvaRo.WinForms.Trader
                             }
                             else
                             {
-                                trendLine.SetAxisToExtensionRange(XAxis.Minimum, XAxis.Maximum);
+                                trendLine.SetAxisToExtensionRange(_xAxis.Minimum, _xAxis.Maximum);
                             }
                         }
                     }
@@ -200,14 +195,14 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (((DrawingTools.Triangle)tool).Magnetic)
                         {
-                            ((DrawingTools.Triangle)tool).SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            ((DrawingTools.Triangle)tool).UpdatePoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.XABCDPattern)
                     {
                         if (((DrawingTools.XABCDPattern)tool).Magnetic)
                         {
-                            ((DrawingTools.XABCDPattern)tool).SetValuesAndVisible(OhlcDataRoutines.GetCloseValuesFromOhlcData(_currentData));
+                            ((DrawingTools.XABCDPattern)tool).djhjh(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     #endregion
@@ -439,21 +434,21 @@ namespace ElvaRo.WinForms.Trader
                 TechnicalIndicators.TwoHistogramsAndLine twoHisto = series.Tag as TechnicalIndicators.TwoHistogramsAndLine;
                 if (twoHisto != null)
                 {
-                    range = twoHisto.TryAdjustDateTimeRange(series, x);
+                    range = twoHisto.MapIndicatorValue(series, x);
                 }
                 else
                 {
                     // An index outside the date array, or a missing date array, reports no
                     // information rather than throwing.
-                    if (x < 0 || _dates == null || x >= _dates.Length)
+                    if (x < 0 || _timeStamps == null || x >= _timeStamps.Length)
                     {
                         return false;
                     }
                     // For raw data a point covers a single instant, so Begin and End are the same
                     // date.
                     range = new DateTimeRange();
-                    range.Begin = _dates[x];
-                    range.End = _dates[x];
+                    range.Begin = _timeStamps[x];
+                    range.End = _timeStamps[x];
                 }
             }
 
@@ -524,8 +519,8 @@ namespace ElvaRo.WinForms.Trader
             // the stored data, or when it ends on a later day than both the stored last time and
             // the last record. Otherwise it depends on whether the time axis interval type
             // changes.
-            if (_data == null || _data.Length == 0) return true;
-            if (firstTimeNew < _data[0].DateTime || lastTimeNew.Date > _lastTime.Date && lastTimeNew.Date > _data[_data.Length - 1].DateTime.Date) return true;
+            if (_ohlcData == null || _ohlcData.Length == 0) return true;
+            if (firstTimeNew < _ohlcData[0].DateTime || lastTimeNew.Date > _lastTime.Date && lastTimeNew.Date > _ohlcData[_ohlcData.Length - 1].DateTime.Date) return true;
             // The casts truncate to whole days, so a 30.9-day span counts as 30.
             int dif1 = (int)(_lastTime - _firstTime).TotalDays;
             int dif2 = (int)(lastTimeNew - firstTimeNew).TotalDays;
@@ -555,7 +550,7 @@ namespace ElvaRo.WinForms.Trader
             // Both ends are inclusive. The result is an empty array when no record falls in the
             // range, and the input order is kept.
             List<OhlcData> list = new List<OhlcData>();
-            if (data == null) data = _data;
+            if (data == null) data = _ohlcData;
             foreach (OhlcData d in data)
             {
                 if (d.DateTime >= start && d.DateTime <= end)
@@ -583,12 +578,12 @@ namespace ElvaRo.WinForms.Trader
         /// <returns>Array of OHLC data</returns>
         public OhlcData[] GetOhlcData()
         {
-            return _data;
+            return _ohlcData;
         }
 
         public OhlcData[] GetCurrentData()
         {
-            return _currentData;
+            return _aggregatedOhlcData;
         }
         
 
@@ -603,7 +598,7 @@ namespace ElvaRo.WinForms.Trader
             // Null or empty input keeps the current data unchanged and only updates the axis text.
             if (data != null && data.Length != 0)
             {
-                this._data = data;
+                this._ohlcData = data;
                 // Currency and title are replaced only when they differ from notUsed, so the
                 // previous legend values can be kept.
                 if (currency != notUsed)
@@ -661,14 +656,14 @@ namespace ElvaRo.WinForms.Trader
                 _downsampleCount = 1;
                 _timeScaleBinsCount = 0;
 
-                XAxis.SetDateOrigin(_originDate);                
+                _xAxis.SetDateOrigin(_originDate);                
             }
 
             // From here on the series are filled from _currentData, not from the argument passed
             // in.
-            data = _currentData;
+            data = _aggregatedOhlcData;
 
-            Definitions.cachedData = _currentData;
+            Definitions.cachedData = _aggregatedOhlcData;
 
 
             if (PriceChartType == PriceChartType.CandleSticks || PriceChartType == PriceChartType.Bars)
@@ -773,9 +768,9 @@ namespace ElvaRo.WinForms.Trader
                 bool updateFromBegin = true;
 
                 OhlcData[] allData = null;
-                if (this._data == null || this._data.Length == 0)
+                if (this._ohlcData == null || this._ohlcData.Length == 0)
                 {
-                    this._data = data;
+                    this._ohlcData = data;
                     allData = data;
                     // The first batch of data sets the date origin to midnight of its first day.
                     _originDate = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
@@ -784,14 +779,14 @@ namespace ElvaRo.WinForms.Trader
                 {
                     foreach (OhlcData i in data)
                     {
-                        if (i.DateTime < _data[_data.Length - 1].DateTime) updateFromBegin = false;
+                        if (i.DateTime < _ohlcData[_ohlcData.Length - 1].DateTime) updateFromBegin = false;
                     }
                     // The old records come first and the new ones follow, so the new batch sits at
                     // the tail of the combined array.
-                    allData = new OhlcData[_data.Length + data.Length];
-                    Array.Copy(this._data, allData, this._data.Length);
-                    Array.Copy(data, 0, allData, this._data.Length, data.Length);
-                    this._data = allData;
+                    allData = new OhlcData[_ohlcData.Length + data.Length];
+                    Array.Copy(this._ohlcData, allData, this._ohlcData.Length);
+                    Array.Copy(data, 0, allData, this._ohlcData.Length, data.Length);
+                    this._ohlcData = allData;
                 }
 
                 _legendMode_ExternalData = false;
@@ -812,16 +807,16 @@ namespace ElvaRo.WinForms.Trader
 
                     int len = allData.Length;
 
-                    _dates = new DateTime[len];
-                    _currentData = new OhlcData[len];
+                    _timeStamps = new DateTime[len];
+                    _aggregatedOhlcData = new OhlcData[len];
                     _visibleVolumes = new double[len];
 
                     // Each index is written independently, so the parallel fill needs no locking.
                     System.Threading.Tasks.Parallel.For(0, len, i =>
                      {
-                         ref OhlcData refDataPoint = ref _currentData[i];
+                         ref OhlcData refDataPoint = ref _aggregatedOhlcData[i];
                          refDataPoint = allData[i];
-                         _dates[i] = refDataPoint.DateTime;
+                         _timeStamps[i] = refDataPoint.DateTime;
                          _visibleVolumes[i] = refDataPoint.Volume;
                      });
 
@@ -844,19 +839,19 @@ namespace ElvaRo.WinForms.Trader
 
             if (!updateFromBegin)
             {
-                _downsampled_Source = this._data;
+                _downsampled_Source = this._ohlcData;
                 _downsampleCount = 1;
                 _timeScaleBinsCount = 0;
-                XAxis.SetDateOrigin(_originDate);
+                _xAxis.SetDateOrigin(_originDate);
             }
 
             // The last data.Length entries of _currentData and of _visibleVolumes line up with the
             // appended batch, and those tail slices are used to add points.
-            Array.Copy(_currentData, _currentData.Length - data.Length, data, 0, data.Length);
+            Array.Copy(_aggregatedOhlcData, _aggregatedOhlcData.Length - data.Length, data, 0, data.Length);
             double[] data2 = new double[data.Length];
             Array.Copy(_visibleVolumes, _visibleVolumes.Length - data.Length, data2, 0, data.Length);
 
-            Definitions.cachedData = _currentData;
+            Definitions.cachedData = _aggregatedOhlcData;
 
             if (PriceChartType == PriceChartType.CandleSticks || PriceChartType == PriceChartType.Bars)
             {

@@ -6,27 +6,16 @@ using System.Xml.Serialization;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Data;
-using ElvaRo.WinForms.Charting.Database;
 using ElvaRo.WinForms.Charting.EventMarkers;
-using ElvaRo.WinForms.Charting.Interaction;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Trader.Commands;
 using ElvaRo.WinForms.Trader.DrawingTools;
-using ElvaRo.WinForms.Trader.Resources;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
-using ElvaRo.WinForms.Trader.Trading;
 using System.Windows.Threading;
 using System.Drawing.Imaging;
-using ElvaRo.WinForms.Trader.README;
 using Label = System.Windows.Forms.Label;
 using Panel = System.Windows.Forms.Panel;
-using ElvaRo.WinForms.Charting.SurfaceCharts;
-using ElvaRo.WinForms.Charting.Analytics;
-using ElvaRo.WinForms.Charting.Primitives;
-using ElvaRo.WinForms.Charting.Markers;
 
 namespace ElvaRo.WinForms.Trader
 {
@@ -242,7 +231,7 @@ namespace ElvaRo.WinForms.Trader
                 axis.MinorDivTickStyle.Color = settings.AxisMinorTicksColor;
             }
 
-            foreach (var tick in _axisX.CustomTicks)
+            foreach (var tick in _xAxis.CustomTicks)
             {
                 tick.Color = settings.GridLineColor;
             }

@@ -53,10 +53,10 @@ namespace ElvaRo.WinForms.Trader
           // applied in setupVisuals.
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, _lineColor);
-              _valueLabel.SetBackgroundColor(_lineColor);
+              _valueLabel.SetValueLabelColor(_lineColor);
               Update(IndicatorUpdateFlags.Appearance);
             });
           }
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader
           _lineWidth = value;
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               ChartRoutines.UpdateLineAndPointStyle(_series, _lineWidth, LineColor);
               Update(IndicatorUpdateFlags.Appearance);
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Trader
           _trackIndicator = value;
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               _series.CursorTrackEnabled = _trackIndicator;
               Update(IndicatorUpdateFlags.Appearance);
@@ -120,10 +120,10 @@ namespace ElvaRo.WinForms.Trader
           _limitYToStackSegment = value;
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               _series.LimitYToStackSegment = _limitYToStackSegment;
-              _valueLabel.LimitYToStackSegment(_limitYToStackSegment);
+              _valueLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
               Update(IndicatorUpdateFlags.Appearance);
             });
           }
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Trader
       {
         base.AttachToChart(parentView);
         _xAxis = _owner._xAxis; // default to main axes
-        _yAxis = _owner.GetYAxis(this); // get input axis
+        _yAxis = _owner.GetIndicatorOwner(this); // get input axis
 
         // visuals and calculations
         setupVisuals();
@@ -164,8 +164,8 @@ namespace ElvaRo.WinForms.Trader
         _view.PointLineSeries.Add(_series);
         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
         _valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
-        _valueLabel.SetBackgroundColor(LineColor);
-        _valueLabel.LimitYToStackSegment(LimitYToStackSegment);
+        _valueLabel.SetValueLabelColor(LineColor);
+        _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
         _owner._indicatorPanes.Add(_valueLabel);
         _objectsConstructed = true;
       }
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader
       {
         _view.PointLineSeries.Remove(_series);
         _series.Dispose();
-        _valueLabel.RemoveObject();
+        _valueLabel.Dispose();
         base.RemoveIndicator();
       }
 
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Trader
         
         // Based on the indicator configuration, set up appropriately.
         _series.AssignYAxisIndex = 0; // default, overriden if source indicator exists and is SegmentIndicator
-        _valueLabel.SetAxisAssignmentIndex(0); // default
+        _valueLabel.SetAxis(0); // default
 
         _offset = 0; // default, overriden if source indicator exists
 
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Trader
           if (_sourceIndicator is SegmentIndicator)
           {
             _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-            _valueLabel.SetAxisAssignmentIndex(_sourceIndicator.GetYAxisIndex());
+            _valueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
           }
           // The parent's offset is inherited so this line lines up with the bars the parent was
           // drawn against.
@@ -302,24 +302,24 @@ namespace ElvaRo.WinForms.Trader
           _series.AddPoints(xValuesOrdinal, yValues, false);
           // Only the last value is shown on the label, so an empty but non-null result would fail
           // here.
-          _valueLabel.ShowValue(yValues[yValues.Length - 1]);
+          _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
         }
         else
         {
           // no values to show, hide value label
-          _valueLabel.ShowValue(Double.MaxValue);
+          _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
         }
         // calculate dependent indicators
         foreach (Indicator indicator in _owner.Indicators)
         {
-          indicator.CalculateDependentIndicator(this);
+          indicator.OnSourceUpdated(this);
         }
       }
 
       // set value label type
       internal override void ApplyValueLabelStyle(ValueLabelType type)
       {
-        _valueLabel.SetType(type);
+        _valueLabel.SetValueLabelType(type);
       }
     }
   }

@@ -18,10 +18,10 @@ namespace ElvaRo.WinForms.Trader
       private void setupVisuals()
       {
         // value label
-        _valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
-        _valueLabel.SetBackgroundColor(Color);
-        _valueLabel.LimitYToStackSegment(LimitYToStackSegment);
-        _owner._indicatorPanes.Add(_valueLabel);
+        _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+        _cursorLabel.SetBackgroundColor(Color);
+        _cursorLabel.LimitYToStackSegment(LimitYToStackSegment);
+        _owner._indicatorPanes.Add(_cursorLabel);
         _objectsConstructed = true;
 
       }
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader
         
         // Based on the indicator configuration, set up appropriately.
         _series.AssignYAxisIndex = 0; // default, overriden if source indicator exists and is SegmentIndicator
-        _valueLabel.SetAxisAssignmentIndex(0); // default
+        _cursorLabel.SetAxisAssignmentIndex(0); // default
 
         _offset = 0; // default, overriden if source indicator exists
 
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Trader
           if (_sourceIndicator is SegmentIndicator)
           {
             _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-            _valueLabel.SetAxisAssignmentIndex(_sourceIndicator.GetYAxisIndex());
+            _cursorLabel.SetAxisAssignmentIndex(_sourceIndicator.GetYAxisIndex());
           }
           // Inheriting the parent's offset keeps this average aligned with the bars the parent was
           // drawn against.
@@ -106,9 +106,9 @@ namespace ElvaRo.WinForms.Trader
 
         // calculate and store calculated start index
         if (tempWellesWilderSmoothingAverageValues != null)
-          _calculatedStartIndex = previousLength - tempWellesWilderSmoothingAverageValues.Length;
+          _bufferSize = previousLength - tempWellesWilderSmoothingAverageValues.Length;
         else
-          _calculatedStartIndex = 0;
+          _bufferSize = 0;
         
         return(tempWellesWilderSmoothingAverageValues);
       }

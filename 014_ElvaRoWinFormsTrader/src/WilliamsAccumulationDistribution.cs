@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader
     /// <summary>
     /// Williams Accumulation/Distribution Indicator.
     /// </summary>
-    public class WilliamsAccumulationDistribution : SegmentIndicator, IValueLabelTypeControllable
+    public class WilliamsAccumulationDistribution : SegmentIndicator
     {
       // visual object(s)
       internal PointLineSeries _series;
@@ -45,10 +45,10 @@ namespace ElvaRo.WinForms.Trader
           _lineColor = value;
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, _lineColor);
-              _valueLabel.SetBackgroundColor(_lineColor);
+              _valueLabel.SetValueLabelColor(_lineColor);
               Update(IndicatorUpdateFlags.Appearance);
             });
           }
@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Trader
           _lineWidth = value;
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               ChartRoutines.UpdateLineAndPointStyle(_series, _lineWidth, LineColor);
               Update(IndicatorUpdateFlags.Appearance);
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Trader
           {
             // A volume change alters the calculated values, so it requests a data recalculation
             // rather than an appearance update.
-            UpdateIndicator(handleCalculationSettingsChanged);
+            ApplyIfConstructed(handleCalculationSettingsChanged);
           }
         }
       }
@@ -110,10 +110,10 @@ namespace ElvaRo.WinForms.Trader
           _limitYToStackSegment = value;
           if (_series != null)
           {
-            UpdateIndicator(() =>
+            ApplyIfConstructed(() =>
             {
               _series.LimitYToStackSegment = _limitYToStackSegment;
-              _valueLabel.LimitYToStackSegment(_limitYToStackSegment);
+              _valueLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
               Update(IndicatorUpdateFlags.Appearance);
             });
           }
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Trader
       private void finalizeSetup()
       {
         // The series is plotted on this indicator's own segment y-axis, not the main price axis.
-        _series = new PointLineSeries(_view, _xAxis, _yAxisSegment);
+        _series = new PointLineSeries(_view, _xAxis, _segmentYAxis);
         _series.LineStyle.Width = LineWidth;
         _series.Title.Text = Title;
         _series.Tag = this;
@@ -143,15 +143,15 @@ namespace ElvaRo.WinForms.Trader
         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
 
         // The range 0 to 100 is only the initial range of the segment axis.
-        _yAxisSegment.SetRange(0.0, 100.0);
-        _yAxisSegment.Title.Text = Title;
-        _yAxisSegment.AutoFormatLabels = false;
+        _segmentYAxis.SetRange(0.0, 100.0);
+        _segmentYAxis.Title.Text = Title;
+        _segmentYAxis.AutoFormatLabels = false;
         // The handler is removed again in UserRemove, before the series is disposed.
-        _yAxisSegment.RangeChanged += _yAxisSegment_RangeChanged;
+        _segmentYAxis.RangeChanged += _yAxisSegment_RangeChanged;
 
-        _valueLabel = new ValueLabel(_owner, _xAxis, _yAxisSegment);
-        _valueLabel.SetBackgroundColor(LineColor);
-        _valueLabel.LimitYToStackSegment(LimitYToStackSegment);
+        _valueLabel = new ValueLabel(_owner, _xAxis, _segmentYAxis);
+        _valueLabel.SetValueLabelColor(LineColor);
+        _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
         _owner._indicatorPanes.Add(_valueLabel);
 
         _objectsConstructed = true;
@@ -172,10 +172,10 @@ namespace ElvaRo.WinForms.Trader
       {
         // Detaching the handler first stops the removed indicator from still reacting to range
         // changes.
-        _yAxisSegment.RangeChanged -= _yAxisSegment_RangeChanged;
+        _segmentYAxis.RangeChanged -= _yAxisSegment_RangeChanged;
         _view.PointLineSeries.Remove(_series);
         _series.Dispose();
-        _valueLabel.RemoveObject();
+        _valueLabel.Dispose();
         base.RemoveIndicator();
       }
 
@@ -284,17 +284,17 @@ namespace ElvaRo.WinForms.Trader
 
           _series.AddPoints(xValuesOrdinal, yValues, false);
           // Only the last value is shown, so an empty but non-null result would fail here.
-          _valueLabel.ShowValue(yValues[yValues.Length - 1]);
+          _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
         }
         else
         {
           // no values to show, hide value label
-          _valueLabel.ShowValue(Double.MaxValue);
+          _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
         }
         // calculate dependent indicators
         foreach (Indicator indicator in _owner.Indicators)
         {
-          indicator.CalculateDependentIndicator(this);
+          indicator.OnSourceUpdated(this);
         }
 
         // Listeners are notified only after the series and all dependent indicators have been
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Trader
       // set value label type
       internal override void ApplyValueLabelStyle(ValueLabelType type)
       {
-        _valueLabel.SetType(type);
+        _valueLabel.SetValueLabelType(type);
       }
 
       private void handleCalculationSettingsChanged()

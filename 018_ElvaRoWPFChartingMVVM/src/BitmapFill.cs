@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		/// <summary>Converted source of <see cref="BitmapFill.m_image"/>, default <see langword="null" />.</summary>
 		[NonSerialized]
-		internal tasjl m_imageSource;
+		internal IBitmapData m_imageSource;
 		#endregion
 
 		#region Constructors
@@ -154,11 +154,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (m_image != null)
 				{
-					m_imageSource = ChartTools.amypx(m_image);
+					m_imageSource = ChartTools.Make32BitBitmapData(m_image);
 
 					// Width and height are truncated to whole pixels by the casts, so a 100.7 x
 					// 50.2 source gives 100 x 50.
-					var size = m_imageSource.angif();
+					var size = m_imageSource.GetSize();
 					m_iImageWidth = (int)size.Width;
 					m_iImageHeight = (int)size.Height;
 				}

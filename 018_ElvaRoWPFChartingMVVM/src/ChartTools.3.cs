@@ -228,6 +228,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             wpfColor = colorRD.ConvertFormatToWpfColor();
         }
 
+        // CalcColor (both directions) and Make32BitBitmapData: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.cs,
+        // with this flavour's colour conversions; the callers name them and no 017/018 file declares them.
+        internal static ColorRD CalcColor(System.Windows.Media.Color color) { return color.ConvertWpfColorToFormat(); }
+
+        internal static System.Windows.Media.Color CalcColor(ColorRD color) { return color.ConvertFormatToWpfColor(); }
+
+        /// <summary>
+        /// The image as 32-bit bitmap data, the form that the engine makes textures from.
+        /// </summary>
+        internal static IBitmapData Make32BitBitmapData(BitmapFrame image)
+        {
+            return new BitmapDataWpf(image, true);
+        }
+
         /// <summary>
         /// Converts RectangleRD to RectangleXY helper structure.
         /// </summary>
@@ -316,8 +330,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (copy[i].m_dValue == copy[i - 1].m_dValue &&
                     copy[i].m_bVisible == copy[i - 1].m_bVisible &&
                     (copy[i].m_style == copy[i - 1].m_style ||
-                    (copy[i].m_style == CustomTickStyle.Tick && copy[i - 1].m_style == CustomTickStyle.None) ||
-                    (copy[i].m_style == CustomTickStyle.None && copy[i - 1].m_style == CustomTickStyle.Tick)) ||
+                    (copy[i].m_style == CustomTickStyle.Tick && copy[i - 1].m_style == CustomTickStyle.TickAndGrid) ||
+                    (copy[i].m_style == CustomTickStyle.TickAndGrid && copy[i - 1].m_style == CustomTickStyle.Tick)) ||
                     (!copy[i].m_bVisible || copy[i].m_style == CustomTickStyle.Grid))
                 {
                     copy.RemoveAt(i--);
@@ -346,8 +360,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (copy[i].m_dValue == copy[i - 1].m_dValue &&
                     copy[i].m_bVisible == copy[i - 1].m_bVisible &&
                     (copy[i].m_style == copy[i - 1].m_style ||
-                    (copy[i].m_style == CustomTickStyle.Grid && copy[i - 1].m_style == CustomTickStyle.None) ||
-                    (copy[i].m_style == CustomTickStyle.None && copy[i - 1].m_style == CustomTickStyle.Grid)) ||
+                    (copy[i].m_style == CustomTickStyle.Grid && copy[i - 1].m_style == CustomTickStyle.TickAndGrid) ||
+                    (copy[i].m_style == CustomTickStyle.TickAndGrid && copy[i - 1].m_style == CustomTickStyle.Grid)) ||
                     (!copy[i].m_bVisible || copy[i].m_style == CustomTickStyle.Tick))
                 {
                     copy.RemoveAt(i--);

@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_bitmapFill = value;
 			if (this.m_bitmapFill != null) 
 			{
-				this.m_bitmapFill.InvokeChangedNodeEvent(this);	
+				this.m_bitmapFill.SetSubNodeOwners(this);	
 			}
 			else 
 			{
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			} 
 			else 
 			{
-				returnValue |= m_bitmapFill.InvokeChangedNodeEvent(this);
+				returnValue |= m_bitmapFill.SetSubNodeOwners(this);
 			}
 			return returnValue;
 		}

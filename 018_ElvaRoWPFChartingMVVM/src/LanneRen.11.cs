@@ -59,15 +59,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The flag is cleared right after angma, so angma runs once each time the flag is set, not
       // on every frame.
-      if (this.m_view3D.anabw.HasFlag(global::tasno.amwkx))
+      if (this.m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx))
       {
         this.m_view3D.angma();
 
-        this.m_view3D.anabw &= ~global::tasno.amwkx;
+        this.m_view3D.m_enumFreeDrawDataTypeTarget &= ~global::tasno.amwkx;
       }
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
 
       RectangleRD windowViewRD = RectangleRD.Empty;
       rd.SetClipRect(windowViewRD);
@@ -81,10 +81,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       RectangleRD chartRectRD = this.m_view3D.m_rectfMarginArea;
       windowViewRD = rd.SetViewPort(chartRectRD);
       rd.SetClipRect(chartRectRD);
-      this.m_view3D.anady();
+      this.m_view3D.CalcCameraProjectionScaling();
 
       rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);
-      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
 
       rd.EnableAntiAlias(true);
 
@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.ChartingMVVM
           if (rd.CurrentEffectLoaded())
           {
             rd.CurrentEffectSetTechnique(global::tastd.anfys(46512));
-            rd.CurrentEffectSetValue(global::tastd.anfys(46500), this.m_view3D.m_camera.anbdv);
-            rd.CurrentEffectSetValue(global::tastd.anfys(46544), this.m_view3D.m_camera.anbdn);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46500), this.m_view3D.m_camera.m_viewAndProjMtx);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46544), this.m_view3D.m_camera.m_vLocation);
             
             rd.CurrentEffectSetValue(global::tastd.anfys(46532), 0);
 
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           // This is a squared distance to the camera position anbdn, so it is compared against
           // squared values only.
-          targetSquare = (float)global::SharpDX.Vector3.DistanceSquared(point, this.m_view3D.m_camera.anbdn);
+          targetSquare = (float)global::SharpDX.Vector3.DistanceSquared(point, this.m_view3D.m_camera.m_vLocation);
 
           if (targetSquare < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
           {
@@ -359,9 +359,9 @@ namespace ElvaRo.WPF.ChartingMVVM
       // restore render target and viewport
       rd.SetViewPort(chartRectRD);
       rd.SetClipRect(chartRectRD);
-      this.m_view3D.anady();
+      this.m_view3D.CalcCameraProjectionScaling();
       
-      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
 
       if (this._featureNumbers[10] > 0)
       {
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.SetViewPort(chartRectRD);
       rd.SetClipRect(chartRectRD);
-      this.m_view3D.anady();
+      this.m_view3D.CalcCameraProjectionScaling();
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
       if (this._featureNumbers[17] > 0)
@@ -435,14 +435,14 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         if (this.amxet)
         {
-          PointFloat xy = new PointFloat((float)this.amxaz.X, (float)this.amxaz.Y);
+          PointFloat xy = new PointFloat((float)this.m_d2UserInteractiveDeviceEventCoord.X, (float)this.m_d2UserInteractiveDeviceEventCoord.Y);
           o3D.m_dataCursor.SetShaderProgramIds(0, nClassicLights, nDotLights);
           this.amxrd(o3D.m_dataCursor, xy, false);
         }
       }
 
       // o3D is not null here because of the check at 54.
-      o3D.anady();
+      o3D.CalcCameraProjectionScaling();
 
       o3D.anace();
     }
@@ -456,8 +456,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
       global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.anbdo;
       rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdp);
-      global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.anbdv;
-      this.m_view3D.m_camera.anbdv = this.m_view3D.m_camera.anbdq;
+      global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.m_viewAndProjMtx;
+      this.m_view3D.m_camera.m_viewAndProjMtx = this.m_view3D.m_camera.anbdq;
 
       float arrowLength = (float)this.m_view3D.m_orientationArrowsOptions.m_dArrowLength;
       float margin = 10.0f;
@@ -471,10 +471,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       // SharpDX Unproject takes amwza and amwyz as the viewport width and height. Depths 0 and 1
       // give the near and far points of the pick ray through the origin pixel.
       global::SharpDX.Vector3 nearWorld =
-        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f, this.m_view3D.m_camera.anbdv);
+        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f, this.m_view3D.m_camera.m_viewAndProjMtx);
       global::SharpDX.Vector3 farWorld =
         global::SharpDX.Vector3.Unproject(vectorWin2, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f,
-          this.m_view3D.m_camera.anbdv) -
+          this.m_view3D.m_camera.m_viewAndProjMtx) -
         nearWorld;
       farWorld.Normalize();
       // The origin is fixed 100 world units along the normalized ray, so the arrows keep the same
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.DisableLights();
       rd.SetTransform(global::tashx.amvek, savedCameraWorldTransform);
-      this.m_view3D.m_camera.anbdv = savedCameraViewTransform;
+      this.m_view3D.m_camera.m_viewAndProjMtx = savedCameraViewTransform;
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
     }
 
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (rectFill.m_texture < 0 || rd.IsTextureDisposed(rectFill.m_texture))
             {
               rectFill.m_texture =
-                rd.CreateTexture(rectFill.amylu, rectFill.m_iImageAlpha);
+                rd.CreateTexture(rectFill.m_bitmapData, rectFill.m_iImageAlpha);
             }
           }
 
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           {
             // amwyx counts every blinking rectangle drawn.
             this.amwyx++;
-            color = this.amwyf;
+            color = this.m_colorBlinkGradient;
           }
           else if (rect.m_mouseHighlight == Highlight.Simple)
           {
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           var hiData = new RenderingEngineBase.Material();
           hiData.amvoj = chyData.amvoj;
-          hiData.m_diffuseColor = chyData.amvok;
+          hiData.m_diffuseColor = chyData.m_diffuseColor;
           hiData.m_emissiveColor = hiData.m_emissiveColor.CalculateGradient(color, 50);
           hiData.m_fSpecularPower = chyData.amwvx;
           hiData.m_specularColor = chyData.amvol;
@@ -812,17 +812,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           // The shared material is changed only for this draw and restored at 754, so the image
           // alpha does not build up over frames.
-          var curValue = rectFill.m_material.m_material.amvok;
+          var curValue = rectFill.m_material.m_material.m_diffuseColor;
 
           if (visibility < 255)
           {
-            rectFill.m_material.m_material.amvok = RenderingDefinitions.ColorRD.FromArgb(visibility,
-              rectFill.m_material.m_material.amvok);
+            rectFill.m_material.m_material.m_diffuseColor = RenderingDefinitions.ColorRD.FromArgb(visibility,
+              rectFill.m_material.m_material.m_diffuseColor);
           }
 
           this.m_rd.SetMaterial(rectFill.m_material.m_material);
 
-          rectFill.m_material.m_material.amvok = curValue;
+          rectFill.m_material.m_material.m_diffuseColor = curValue;
         }
 
         this.m_rd.DrawWith3DDrawData(rect.m_dd);

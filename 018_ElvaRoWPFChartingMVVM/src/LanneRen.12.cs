@@ -64,8 +64,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<taskd> listLightPOLs = amxrn(m_view3D);
 			m_rd.SetLighting(listLightPOLs, m_view3D.m_camera.m_vecEye);
 
-			m_rd.SetTransform(TransformState.m_mtxView, m_view3D.m_camera.m_mtxView);
-			m_rd.SetTransform(TransformState.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
 
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
 			m_rd.SetSamplerState(0, SamplerState.AddressU, tashw.m_texaddrMirror);
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (p.m_mouseHighlight == Highlight.Blink)
 							{
 								amwyx++;
-								eColor = amwyf;
+								eColor = m_colorBlinkGradient;
 							}
 							else if (p.m_mouseHighlight == Highlight.Simple)
 							{
@@ -343,8 +343,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<global::taskd> listPol = amxrn(m_activeView3D);
 			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vecEye);
 
-			m_rd.SetTransform(TransformState.m_mtxView, m_activeView3D.m_camera.m_mtxView);
-			m_rd.SetTransform(TransformState.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
+			m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
 
 
 			m_rd.DrawWith3DDrawData(m_activeView3D.m_ddCamTargetPoint);
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					ann.m_ddTargetProjection = null;
 				}
-				if (ann.m_bRenderMirrored[0])
+				if (ann.m_aIsDrawDataDirty[0])
 				{
 					ann.RebuildDrawData();
 				}
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The crosshair is drawn in the viewport captured before anady. The
 						// caller's viewport is then restored and the view rect recomputed.
 						RectangleRD rdOldViewport = v3d.m_rectfMarginArea;
-						v3d.anady();
+						v3d.CalcCameraProjectionScaling();
 						m_rd.PrepareFor3D(false);
 						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_viewAndProjMtx);
 						m_rd.SetTransform(TransformState.World, Matrix.Identity);
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_rd.DrawWithDrawData(ann.m_ddTargetProjection);
 						m_rd.SetViewPort(rdViewportRect);
 
-						v3d.anady();
+						v3d.CalcCameraProjectionScaling();
 						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_viewAndProjMtx);
 						m_rd.InitializeXYDraw();
 					}
@@ -540,8 +540,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
             m_rd.DisableLights();
-            m_rd.SetTransform(TransformState.m_mtxView, m_activeView3D.m_camera.m_mtxView);
-            m_rd.SetTransform(TransformState.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
+            m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
+            m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
             m_rd.SetMaterial(m_activeView3D.m_materialBackgound);

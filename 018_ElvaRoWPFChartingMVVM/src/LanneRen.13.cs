@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // axis in Blink mode, because the highlight colors are baked into the cells that angbf
             // creates, so a blinking axis must be rebuilt on every call.
             bool labelsChecker = true;
-            if (!axis.m_bChanged && axis.anevc != null && (axis.m_title == null || !axis.m_title.amzbs))
+            if (!axis.m_bChanged && axis.anevc != null && (axis.m_title == null || !axis.m_title.m_bRefreshDraw))
             {
                 labelsChecker = axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink;
             }
@@ -101,9 +101,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The highlight and grid colors both start from the nib color and are changed only
                 // by the highlight block.
                 int axisColor = axis.m_axisColor.ToArgb();
-                int axisMouseHighlightColor = axis.m_axisDragNib.m_color.amvqd();
+                int axisMouseHighlightColor = axis.m_axisDragNib.m_contrastColor.amvqd();
 
-                int linearGridColor = axis.m_axisDragNib.m_color.amvqd();
+                int linearGridColor = axis.m_axisDragNib.m_contrastColor.amvqd();
 
                 int lineThickness = 6;
 
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The axis line quad is written into minorTickCell, which becomes anevc and is
                 // drawn on every call.
-                m_rd.Update3DAxisPosition(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref m_activeView3D.m_camera.anbdn, drawMinorTicks);
+                m_rd.Update3DAxisPosition(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref m_activeView3D.m_camera.m_vLocation, drawMinorTicks);
 
                 // anbcx spans line vertices 1 and 4, and anevq spans the grid bounds that amxsa
                 // returned.
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The vertex counter starts at 0 again for every cell that is filled.
                     noofVertices = 0;
-                    m_rd.Update3DAxisNibPosition(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref m_activeView3D.m_camera.anbdn, drawMinorTicks);
+                    m_rd.Update3DAxisNibPosition(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref m_activeView3D.m_camera.m_vLocation, drawMinorTicks);
 
                     // With a reversed axis the nib bounds swap, so anevo spans nib B and anevp
                     // spans nib A.
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         axis.anevp = new BoundingBox(nibBVertex1, nibBVertex3);
                     }
                     noofVertices = 0;
-                    m_rd.Update3DAxisNibPosition(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref m_activeView3D.m_camera.anbdn, drawMinorTicks);
+                    m_rd.Update3DAxisNibPosition(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref m_activeView3D.m_camera.m_vLocation, drawMinorTicks);
                 }
 
                 // planePos holds -1, 0 or +1 per component, and multiplying by half the view size
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 tickValue = ticks[i].m_dValue;
                                 if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                                 {
-                                    _tickColors[supported] = ticks[i].m_color.amvqd();
+                                    _tickColors[supported] = ticks[i].m_contrastColor.amvqd();
                                     _tickValues[supported++] = tickValue;
                                 }
                             }
@@ -1179,7 +1179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int majorTickColor2 = 0;
                 if ((axis.m_bCustomTicksEnabled == false) && (axis.m_majorTickStyle != null))
                 {
-                    majorTickColor2 = axis.m_majorTickStyle.m_color.amvqd();
+                    majorTickColor2 = axis.m_majorTickStyle.m_contrastColor.amvqd();
                 }
 
                 Vector3 labelPos = new Vector3();
@@ -1227,8 +1227,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (0 < _customTicksCount)
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.anady();
-                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.anbdv);
+                    m_view3D.CalcCameraProjectionScaling();
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
                 for (int i = 0; i < _customTicksCount; i++)
                 {
@@ -1303,9 +1303,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // tick.
                                     customVertices[v] = majorStart;
 
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_color.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_contrastColor.amvqd());
                                     customVertices[v] = majorEnd;
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_color.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_contrastColor.amvqd());
                                     customTickAdded = true;
                                 }
                             }
@@ -1400,8 +1400,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (0 < _customTicksCount)
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.anady();
-                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.anbdv);
+                    m_view3D.CalcCameraProjectionScaling();
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
                 if (axis.m_bCustomTicksEnabled == true)
                 {
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double tickValue;
                     int vertCount = 0;
 
-                    int minorTickColor2 = axis.m_minorTickStyle.m_color.amvqd();
+                    int minorTickColor2 = axis.m_minorTickStyle.m_contrastColor.amvqd();
 
                     for (int i = 0; i < minTickAmnt; i++)
                     {
@@ -1599,7 +1599,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axis.anevb = gridMinorCell;
 
                 if (axis.m_title != null)
-                    axis.m_title.amzbs = false;
+                    axis.m_title.m_bRefreshDraw = false;
             }
 
             // The title color is reapplied on every call, even without a rebuild. It takes the

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						// amwyx only advances in Blink mode, once per render of a highlighted
 						// series.
 						amwyx++;
-						colorToSet = amwyf;
+						colorToSet = m_colorBlinkGradient;
 					}
 					else {
 						series.amyys = true;
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rd.SetLighting (listLights, m_view3D.m_camera.anbdn);
 				}
 				else {
-					m_rd.SetLighting (null, m_view3D.m_camera.anbdn);
+					m_rd.SetLighting (null, m_view3D.m_camera.m_vLocation);
 				}
 				m_rd.SetRenderState (State.GL_MAX_TEXTURE_SIZE, true);
 				// Only ShaderApproximation sets this flag. It triggers anggu after the fill, after
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					// run per setting.
 					case TransparencyRenderMode.OrderingTriangles: {
 							if (series.andfj) {
-								m_rd.Order3DTriangles (series.andgi, m_view3D.m_camera.anbdn);
+								m_rd.Order3DTriangles (series.andgi, m_view3D.m_camera.m_vLocation);
 								series.andfj = false;
 							};
 							break;
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// The handle is stored back on the bitmap fill so later frames reuse
 							// it.
 							if (bm.m_texture < 0 || m_rd.IsTextureDisposed (bm.m_texture)) {
-								bm.m_texture = m_rd.CreateTexture (bm.amylu, bm.m_iImageAlpha);
+								bm.m_texture = m_rd.CreateTexture (bm.m_bitmapData, bm.m_iImageAlpha);
 							}
 							m_rd.CurrentEffectSetTexture (global::tastd.anfys (85417), bm.m_texture);
 							m_rd.CurrentEffectCommitChanges ();
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
 								// Modes 8 and 9 need both Z points and a non-empty palette list.
 								// Anything else uses 7.
-								if (hasZPoints && 0 < series.m_palette.amztj.Count) {
+								if (hasZPoints && 0 < series.m_palette.rblhf.Count) {
 									if (!isMonochrome) {
 										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 8);
 									}
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								double xz = heightScaler/2d;
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								//set specific material
-								if (series.m_palette.amztj.Count <= 0) {
+								if (series.m_palette.rblhf.Count <= 0) {
 									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
 								}
 								else if(series.m_palette.m_type == PaletteType.Linear) {
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								// the cleanup resets it to 0.
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 3);
 								//set specific material
-								if (series.m_palette.amztj.Count <= 0) {
+								if (series.m_palette.rblhf.Count <= 0) {
 									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
 								}
 								else if(series.m_palette.m_type == PaletteType.Linear) {

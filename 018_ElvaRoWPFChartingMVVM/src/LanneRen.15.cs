@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Stored per slice. It is set to Empty when the checkbox is hidden, so no
                     // rectangle from an earlier frame remains.
-                    pieSlice.anbaz.amzza = rectCheckBox;
+                    pieSlice.m_legendBoxObject.amzza = rectCheckBox;
 
                     // The current clip is saved, replaced by the checkbox rectangle for the draw,
                     // and restored afterwards. The restore must stay after amwcc.
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    pieSlice.anbaz.amzza = RectangleRD.Empty;
+                    pieSlice.m_legendBoxObject.amzza = RectangleRD.Empty;
                 }
             }
 
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // clrLegendStyleTextColor is a value parameter, so the override affects only this
                 // item.
-                clrLegendStyleTextColor = m_viewPie3D.m_legendBox3DPie.amzux;
+                clrLegendStyleTextColor = m_viewPie3D.m_legendBox3DPie.m_colorHighlightSeriesTitle;
             }
 
             string text = pieSlice.m_title.m_strTitleText;
@@ -151,12 +151,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     clrLegendStyleTextColor, TextAlignment.Far, TextAlignment.Far, 0.0,
                     ref rectTextLegendMaxWidthHeight));
 
-                pieSlice.anbaz.amzzb = rectText;
+                pieSlice.m_legendBoxObject.amzzb = rectText;
             }
             else
             {
                 // Cleared when the text is not shown, in the same way as the checkbox rectangle.
-                pieSlice.anbaz.amzzb = RectangleRD.Empty;
+                pieSlice.m_legendBoxObject.amzzb = RectangleRD.Empty;
             }
         }
 
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_viewPolar.anavf();
 
 
-            if (m_viewPolar.anabw.HasFlag(DirtyFlags.amwkx))
+            if (m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(DirtyFlags.amwkx))
             {
                 m_viewPolar.angma();
             }
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 amwyx++;
-                                clrNib = axisPolar.m_axisColor.CalculateGradient(amwyf, 50);
+                                clrNib = axisPolar.m_axisColor.CalculateGradient(m_colorBlinkGradient, 50);
                             }
                         }
                         else
@@ -605,18 +605,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffg &&
                                   axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 Direction.None,
                                 axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
-                                axisPolar.m_scaleNib.m_color,
-                                axisPolar.m_scaleNib.m_color
+                                axisPolar.m_scaleNib.m_contrastColor,
+                                axisPolar.m_scaleNib.m_contrastColor
                             );
 
                             pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
@@ -626,11 +626,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffh &&
                                   axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             // The second nib's size comes from anfdu and is set after its colour
@@ -640,8 +640,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 Direction.None,
                                 axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
-                                axisPolar.m_scaleNib.m_color,
-                                axisPolar.m_scaleNib.m_color
+                                axisPolar.m_scaleNib.m_contrastColor,
+                                axisPolar.m_scaleNib.m_contrastColor
                             );
                         }
                     }
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // mode clears bBlink, so palette colours are not blended and the
                                 // colour is not written back.
                                 series.amyys = true;
-                                currentdHighlightColor = amwyf;
+                                currentdHighlightColor = m_colorBlinkGradient;
                             }
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
@@ -801,12 +801,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             m_rd.SetPrimitiveVerticesPalettedByValue(true);
 
-                            series.m_palette.amzto();
+                            series.m_palette.rblhk();
 
 
                             m_rd.CurrentEffectSet(m_rd.LoadEffect(
                                 EffectFlags.MultiColorLineEffect,
-                                new[] {series.m_palette.amztj.Count}));
+                                new[] {series.m_palette.rblhf.Count}));
 
 
                             m_rd.CurrentEffectSetTechnique(tastd.anfys(83878));
@@ -819,15 +819,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Holds exactly amztj.Count entries and is read after amzto(), so
                             // floats[i] lines up with step i in the loop below.
                             float[] floats = GetPaletteStepValues(series.m_palette);
-                            m_rd.CurrentEffectSetValue(tastd.anfys(83910), series.m_palette.amztj.Count);
-                            for (int i = 0; i < series.m_palette.amztj.Count; i++)
+                            m_rd.CurrentEffectSetValue(tastd.anfys(83910), series.m_palette.rblhf.Count);
+                            for (int i = 0; i < series.m_palette.rblhf.Count; i++)
                             {
                                 // Each per-step name is built by placing the index between two
                                 // fixed strings. One prefix is used for the step value and another
                                 // for the step colour.
                                 m_rd.CurrentEffectSetValue(tastd.anfys(83942) + i + tastd.anfys(83738), floats[i]);
 
-                                ColorRD tval = series.m_palette.amztj[i].m_color;
+                                ColorRD tval = series.m_palette.rblhf[i].m_color;
                                 if (bBlink)
                                 {
                                     // While blinking, each step colour goes through CalculateGradient with the
@@ -950,10 +950,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return new float[0];
             }
 
-            float[] ts = new float[palette.amztj.Count];
-            for (int i = 0; i < palette.amztj.Count; i++)
+            float[] ts = new float[palette.rblhf.Count];
+            for (int i = 0; i < palette.rblhf.Count; i++)
             {
-                ts[i] = (float) palette.amztj[i].m_dMaxValue;
+                ts[i] = (float) palette.rblhf[i].m_dMaxValue;
             }
 
             return ts;

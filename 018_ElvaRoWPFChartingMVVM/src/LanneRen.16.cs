@@ -104,8 +104,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 
-			iXAxesCount = m_listVisibleXAxes.Count;
-			m_aXAxisPosition = new float [ iXAxesCount ];
+			m_iVisibleXAxisCount = m_listVisibleXAxes.Count;
+			m_aXAxisPosition = new float [ m_iVisibleXAxisCount ];
 
 			// Variables to store top and bottom boundaries
 			float fTop, fBottom;
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// With placement Off, the applied flag follows only the title autoplacement
 					// setting.
 					m_bRestoreXAxisProperties = bXAxisTitleAutoplacement;
-					for ( int i = 0; i < iXAxesCount; i++ )
+					for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 					{
 						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 						if ( bXAxisTitleAutoplacement )
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					break;
 
 				case XAxisAutoPlacement.AllBottom:
-					for ( int i = 0; i < iXAxesCount; i++ )
+					for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 					{
 						fTotalLength1 += m_listXAxisHeight [ i ];
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// n axes have n - 1 gaps. With no visible axes the sum goes negative, and the
 					// minimum clamp below then lifts it.
-					fTotalLength1 += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
+					fTotalLength1 += ( m_iVisibleXAxisCount - 1 ) * fSpaceBetweenAxes;
 
 					if ( fTotalLength1 < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					break;
 
 				case XAxisAutoPlacement.AllTop:
-					for ( int i = 0; i < iXAxesCount; i++ )
+					for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 					{
 						m_fTotalHeightOfXAxesOnTop += m_listXAxisHeight [ i ];
 
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 					}
 
-					m_fTotalHeightOfXAxesOnTop += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
+					m_fTotalHeightOfXAxesOnTop += ( m_iVisibleXAxisCount - 1 ) * fSpaceBetweenAxes;
 
 					if ( m_fTotalHeightOfXAxesOnTop < m_viewXY.m_iLastXAxisLabelHeightMax )
 					{
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					int iCountBottom = -1;
 					int iCountTop = -1;
 
-					for ( int i = 0; i < iXAxesCount; i++ )
+					for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 					{
 						if ( bTopAdd )
 						{
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					int iCountBottomTopThenBottom = -1;
 					int iCountTopTopThenBottom = -1;
 
-					for ( int i = 0; i < iXAxesCount; i++ )
+					for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 					{
 						if ( bAddBottom == true )
 						{
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					int iCountTop_Explicit = -1;
 					int iCountBottom_Explicit = -1;
 
-					for ( int i = 0; i < iXAxesCount; i++ )
+					for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 					{
 						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
 						{
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom )
 				{
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						if ( i % 2 == 0 )
 						{
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.BottomThenTop )
 				{
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						if ( i % 2 == 1 )
 						{
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.Explicit )
 				{
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Top )
 						{
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			switch ( xAutoPlacement )
 			{
 				case XAxisAutoPlacement.Off:
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						m_aXAxisPosition [ i ] = fTop + 1;
 					}
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case XAxisAutoPlacement.AllBottom:
 					float sumLength1 = fBottom;
 
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						m_aXAxisPosition [ i ] = sumLength1;
 						sumLength1 += m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case XAxisAutoPlacement.AllTop:
 					float sumLength2 = fTop;
 
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						m_aXAxisPosition [ i ] = sumLength2;
 						sumLength2 -= m_listXAxisHeight [ i ] + fSpaceBetweenAxes;
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					float sumLength3 = fBottom;
 					float sumLength4 = fTop;
 
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						if ( bTop == true )
 						{
@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					float sumLength5 = fBottom;
 					float sumLength6 = fTop;
 
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						if ( bBottomFirst == true )
 						{
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					float sumLength7 = fBottom;
 					float sumLength8 = fTop;
 
-					for ( int i = 0; i < iXAxesCount; ++i )
+					for ( int i = 0; i < m_iVisibleXAxisCount; ++i )
 					{
 						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
 						{
@@ -1223,7 +1223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				float fMaxRightLabel = 0;
 
 				// Outermost X axis labels may need extra space at the sides
-				for ( int i = 0; i < iXAxesCount; i++ )
+				for ( int i = 0; i < m_iVisibleXAxisCount; i++ )
 				{
 					ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = m_listVisibleXAxes [ i ];
 					if ( axisX.m_bLabelsVisible )

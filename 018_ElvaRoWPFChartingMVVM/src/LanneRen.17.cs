@@ -586,11 +586,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Screen at the end so later drawing is unaffected.
 			if (map.m_yAxis.m_bReversed == true)
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.None);
+				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Off);
 			}
 			else
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
+				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
 			}
 			// CombinedLayers draws all layers through the cached back buffer. Otherwise every
 			// layer is drawn directly each time.
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				RenderMapLayersDirect(map);
 			}
-			m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
+			m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
 		}
 
 		/// <summary>
@@ -670,14 +670,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.None);
+					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Off);
 				}
 				else
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
+					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
 				}
 				RenderMapToBackBuffer(map, 0, seriesLayerIndex - 1);
-				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
+				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
 			}
 			if (m_viewXY.m_listXAxes != null)
 			{
@@ -763,11 +763,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.None);
+					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Off);
 				}
 				else
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
+					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
 				}
 				RenderMapLayers(map, seriesLayerIndex, (map.m_aLayers.Length - 1));
 				RenderHighlightedArea(map);
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Blink uses amwyh and advances amwyx on every call. Simple uses the map's
 						// simple highlight colour.
-						amwyt.Color = amwyh;
+						amwyt.Color = m_colorFillBlinkOnMap;
 						amwyx++;
 					}
 					else if (map.m_mouseOverHighLight == Highlight.Simple)

@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
-                                        axisState.amykj.anexv.CalculateGradient(amwyf, 50));
+                                        axisState.amykj.anexv.CalculateGradient(m_colorBlinkGradient, 50));
                                 }
                             }
 
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         amwyx++;
-                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(amwyf, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
                                 }
 
@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         amwyx++;
-                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(amwyf, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
                                 }
 

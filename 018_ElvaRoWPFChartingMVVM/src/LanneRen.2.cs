@@ -37,20 +37,20 @@ namespace ElvaRo.WPF.ChartingMVVM {
         // The highlight colour replaces the title colour while the series is highlighted. It also
         // does so while the mouse is over the series and the legend highlights on hover.
         if (intensity.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || intensity.IsHighlighted()) {
-          titleColor = legend.amzux;
+          titleColor = legend.m_colorHighlightSeriesTitle;
         }
         // When amzyx returns false, no half value-label height is added above the units text.
         if (!global::tasrh.amzyx(intensity.m_palette)) valueTextHeight = 0;
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase) {
         ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surface = series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;
         if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
-          titleColor = legend.amzux;
+          titleColor = legend.m_colorHighlightSeriesTitle;
         }
         if (!global::tasrh.amzyx(surface.m_palette)) valueTextHeight = 0;
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
         ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar polar = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
         if (polar.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
-          titleColor = legend.amzux;
+          titleColor = legend.m_colorHighlightSeriesTitle;
         }
         if (!global::tasrh.amzyx(polar.m_palette)) valueTextHeight = 0;
       }
@@ -110,11 +110,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY -= titleHeight;
       }
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).anbaz.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).m_legendBoxObject.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D) {
-        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).anbaz.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).anbaz.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       }
       if ((object)(scale != null) && scale.m_bVisible) {
         this.amxlh(left, top, gap, series, topToBottom, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
@@ -157,17 +157,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase) {
         ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensity = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase;
         if (intensity.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || intensity.IsHighlighted()) {
-          titleColor = legend.amzux;
+          titleColor = legend.m_colorHighlightSeriesTitle;
         }
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase) {
         ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surface = series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;
         if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
-          titleColor = legend.amzux;
+          titleColor = legend.m_colorHighlightSeriesTitle;
         }
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
         ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar polar = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
         if (polar.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
-          titleColor = legend.amzux;
+          titleColor = legend.m_colorHighlightSeriesTitle;
         }
       }
       titleX = 0;
@@ -212,11 +212,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY -= titleHeight;
       }
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).anbaz.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).m_legendBoxObject.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D) {
-        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).anbaz.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar).anbaz.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       }
       if ((object)(scale != null) && scale.m_bVisible) {
         this.amxll(left, top, gap, series, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
@@ -279,8 +279,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
       int stepCount = ((object)palette.m_listSteps != null) ? palette.m_listSteps.Count : 0;
       // The derived lists must match the step list in length. They are rebuilt before amztk is
       // read whenever they are missing or out of step.
-      if (palette.amztj == null || palette.amztj.Count != stepCount || palette.amztk == null || palette.amztk.Count != stepCount) {
-        palette.amzto();
+      if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.amztk == null || palette.amztk.Count != stepCount) {
+        palette.rblhk();
       }
       List<ElvaRo.WPF.ChartingMVVM.PaletteStep> steps = palette.amztk;
       int count = steps.Count;

@@ -559,7 +559,7 @@ public partial class LightningChart : IWeakEventListener
                                             this.amwyx++;
                                             if (bAutomask)
                                             {
-                                                m_rd.SetUniversalRawColor4(ProtectedStrings.Get(77558), RawColorConverter.ColorToRawColor(amwyf));
+                                                m_rd.SetUniversalRawColor4(ProtectedStrings.Get(77558), RawColorConverter.ColorToRawColor(m_colorBlinkGradient));
                                                 m_rd.SetUniversalFloat(ProtectedStrings.Get(77563), 0.5f);
                                                 m_rd.SetUniversalBufferChanges();
                                                 m_rd.WLSetPSEffect(iHighlightEffCase);

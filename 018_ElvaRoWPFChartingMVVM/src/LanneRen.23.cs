@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Fires when xMax has moved since the last draw for the line, the points or, for
             // PointLineSeries only, the error bars; the first term is line-visible AND xMax
             // changed.
-            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.ancdb < series.amuan - 1) && axisX.mudct)))
+            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.ancdb < series.m_iPointCount - 1) && axisX.mudct)))
             {
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
@@ -162,8 +162,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        if ((series.ancdb < series.amuan - 1 && series.m_bLineVisible)
-                            || (series.ancso < series.amuan - 1 && series.m_bPointsVisible))
+                        if ((series.ancdb < series.m_iPointCount - 1 && series.m_bLineVisible)
+                            || (series.ancso < series.m_iPointCount - 1 && series.m_bPointsVisible))
                         {
                             // Remove old points
                             if (!dataChanged)
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // amwyx counts blink draws and grows on every
                                             // highlighted redraw.
                                             amwyx++;
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( amwyf, 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( m_colorBlinkGradient, 50 ).ToArgb();
                                             // Highlight widens the line by 2, e.g. width 1 draws
                                             // as 3, and mixes the colour at 50 with the highlight
                                             // colour.
@@ -797,10 +797,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if ( series.m_pointStyle.m_enumShape == Shape.Bitmap )
 							{
 								// Update bitmap brush if changed
-								if ( series.m_pointStyle.m_texture < 0 ||
-									m_rd.IsTextureDisposed( series.m_pointStyle.m_texture ) )
+								if ( series.m_pointStyle.m_iBitmapResourceIndex < 0 ||
+									m_rd.IsTextureDisposed( series.m_pointStyle.m_iBitmapResourceIndex ) )
 								{
-									series.m_pointStyle.m_texture = m_rd.CreateTexture( series.m_pointStyle.amylu,
+									series.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture( series.m_pointStyle.m_renderingBitmap,
 										series.m_pointStyle.m_iBitmapAlphaLevel );
 								}
 							}
@@ -814,13 +814,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								ColorRD color = series.m_pointStyle.m_color1RD;
 								ColorRD gradientColor = series.m_pointStyle.m_color2RD;
-								ColorRD borderColor = series.m_pointStyle.amzds;
+								ColorRD borderColor = series.m_pointStyle.m_color3RD;
 								series.amyys = true;
 								ColorRD highlightColor;
 								if ( series.m_mouseHighlight == Highlight.Blink )
 								{
 									amwyx++;
-									highlightColor = amwyf;
+									highlightColor = m_colorBlinkGradient;
 								}
 								else
 								{
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								color = series.m_pointStyle.m_color1RD.CalculateGradient( highlightColor, 50 );
 								gradientColor = series.m_pointStyle.m_color2RD.CalculateGradient( highlightColor, 50 );
-								borderColor = series.m_pointStyle.amzds.CalculateGradient( highlightColor, 50 );
+								borderColor = series.m_pointStyle.m_color3RD.CalculateGradient( highlightColor, 50 );
 
 								if ( colorizeArg != PointColoringTarget.Off )
 								{

@@ -261,10 +261,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (series.m_mouseHighlight == Highlight.Blink)
                                         {
                                             amwyx++;
-                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(amwyf, 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
                                             if (lineStyleLow != null)
                                             {
-                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(amwyf, 50.0);
+                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
                                             }
                                         }
                                         else
@@ -483,14 +483,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_bPointsVisibleHigh && series.m_pointStyleHigh != null &&
                                     series.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleHigh.m_texture < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_texture))
-                                        series.m_pointStyleHigh.m_texture = m_rd.CreateBitmapTexture(series.m_pointStyleHigh.m_bitmapFrame, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    if (series.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iBitmapResourceIndex))
+                                        series.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateBitmapTexture(series.m_pointStyleHigh.m_bitmapFrame, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null &&
                                     series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.m_texture < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_texture))
-                                        series.m_pointStyleLow.m_texture = m_rd.CreateBitmapTexture(series.m_pointStyleLow.m_bitmapFrame, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    if (series.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iBitmapResourceIndex))
+                                        series.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateBitmapTexture(series.m_pointStyleLow.m_bitmapFrame, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
 
                                 PointColoringTarget pointColoring = PointColoringTarget.Off;
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         psHighLight = new PointShapeStyle(null,
                                                     psmaxStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psmaxStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
+                                                    ChartUtils.ToMediaColor(psmaxStyle.m_contrastColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psmaxStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psmaxStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     psmaxStyle.BorderColor,
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         psHighLight.m_bitmapImage = psmaxStyle.m_bitmapImage;
                                         psHighLight.m_iBitmapLoadedWidth = psmaxStyle.m_iBitmapLoadedWidth;
                                         psHighLight.m_iBitmapLoadedHeight = psmaxStyle.m_iBitmapLoadedHeight;
-                                        psHighLight.m_texture = psmaxStyle.m_texture;
+                                        psHighLight.m_iBitmapResourceIndex = psmaxStyle.m_iBitmapResourceIndex;
                                         psHighLight.m_bitmapColor = psmaxStyle.m_bitmapColor.Blend((ColorRD)newColorBase, 50.0);
                                     }
 
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         psHighLightLow = new PointShapeStyle(null,
                                                     psminStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psminStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
+                                                    ChartUtils.ToMediaColor(psminStyle.m_contrastColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psminStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psminStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     psminStyle.BorderColor,
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         psHighLightLow.m_bitmapImage = psminStyle.m_bitmapImage;
                                         psHighLightLow.m_iBitmapLoadedWidth = psminStyle.m_iBitmapLoadedWidth;
                                         psHighLightLow.m_iBitmapLoadedHeight = psminStyle.m_iBitmapLoadedHeight;
-                                        psHighLightLow.m_texture = psminStyle.m_texture;
+                                        psHighLightLow.m_iBitmapResourceIndex = psminStyle.m_iBitmapResourceIndex;
                                         psHighLightLow.m_bitmapColor = psminStyle.m_bitmapColor.Blend((ColorRD)newColorBase, 50.0);
                                     }
 
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Anti-aliasing is off only around the texture copy and is switched back on
                     // right after it.
-                    m_rd.SetRenderState(RenderState.Off, false);
+                    m_rd.SetRenderState(RenderState.AlphaBlendEnable, false);
                     // When amxck is 9 the copy is drawn to width-1 by height-1. For an 800x600
                     // layer the copy spans 0,0 to 799,599.
                     if (m_iRenderEngine == 9)
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iWidth, iHeight);
                     }
-                    m_rd.SetRenderState(RenderState.Off, true);
+                    m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
 
                     if (bUseEffect)
                     {
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!bTexturesAlreadySet)
                         m_rd.Clear(layer.m_clearColor, 0, 0);
 
-                    m_rd.SetRenderState(RenderState.Off, false);
+                    m_rd.SetRenderState(RenderState.AlphaBlendEnable, false);
                     int iWidth = layer.m_iWidth;
                     int iHeight = layer.m_iHeight;
                     if (m_iRenderEngine == 9)
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iWidth, iHeight);
                     }
-                    m_rd.SetRenderState(RenderState.Off, true);
+                    m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
 
                     layer.m_bTextureRecreatingCloneFromOldTexture = false;
                 }

@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 
 						axisX.muddw((int)fX + marker.anbyn, out double dX, marker.m_bClipInsideGraph);
-						axisY.CoordToValueNonDPI(fY, out double dY);
+						axisY.CoordToValue(fY, out double dY);
 						marker.m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
 					}
 
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Blink advances amwyx on each highlighted draw and blends toward amwyf.
 						++amwyx;
-						colorToAddTempFinner = amwyf;
+						colorToAddTempFinner = m_colorBlinkGradient;
 					}
 
 					pointShapeStyle.m_color1 = pointShapeStyle.m_color1.CalculateGradient(colorToAddTempFinner, 50);

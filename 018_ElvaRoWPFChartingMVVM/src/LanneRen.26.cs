@@ -37,11 +37,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Either scroll bar counts as shown when its amzfq differs from the default value.
                 // This flag forces the line and point icon shapes below to be rebuilt each call.
                 bool scrollBarVisible = false;
-                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.amzfq != default)
+                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_changedByUser != default)
                 {
                     scrollBarVisible = true;
                 }
-                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.amzfq != default)
+                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_changedByUser != default)
                 {
                     scrollBarVisible = true;
                 }
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The cached shape holds absolute pixel positions, so it is reused only
                         // while it exists, amzco is off and neither scroll bar is shown. Otherwise
                         // it is rebuilt on every call.
-                        if (pointLineSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                        if (pointLineSeriesBase.m_ddLegendIconLine == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
                             // amyyx is switched to amvim only while the icon shape is built and is
                             // restored right after, so the series' own drawing keeps its setting.
@@ -65,8 +65,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             pointLineSeriesBase.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                             // The old shape is passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by ref before the assignment,
                             // since the assignment overwrites the only reference held here.
-                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.ancde);
-                            pointLineSeriesBase.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.m_ddLegendIconLine);
+                            pointLineSeriesBase.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(clipRect);
-                            m_rd.DrawWithDrawData(pointLineSeriesBase.ancde);
+                            m_rd.DrawWithDrawData(pointLineSeriesBase.m_ddLegendIconLine);
                             m_rd.SetClipRect(previousClip);
                         }
                     }
@@ -92,9 +92,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // later calls reuse it.
                         if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (pointLineSeriesBase.m_pointStyle.amzdx < 0 || m_rd.IsTextureDisposed(pointLineSeriesBase.m_pointStyle.amzdx)))
                         {
-                            pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
+                            pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.m_renderingBitmap, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                         }
-                        if (pointLineSeriesBase.anctc == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                        if (pointLineSeriesBase.m_ddLegendIconPoint == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
                             float savedWidth = (float)pointLineSeriesBase.m_pointStyle.m_dWidth;
                             float savedHeight = (float)pointLineSeriesBase.m_pointStyle.m_dHeight;
@@ -139,9 +139,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && pointLineSeriesBase.m_pointStyle.amzdx < 0)
                             {
-                                pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.m_renderingBitmap, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                             }
-                            m_rd.MakeShapeListDrawData(ref pointLineSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            m_rd.MakeShapeListDrawData(ref pointLineSeriesBase.m_ddLegendIconPoint, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY)
                             }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             bool previousState = m_rd.AntiAliasActive();
                             m_rd.EnableAntiAlias(true);
                             m_rd.SetClipRect(clipRect);
-                            m_rd.DrawWithDrawData(pointLineSeriesBase.anctc);
+                            m_rd.DrawWithDrawData(pointLineSeriesBase.m_ddLegendIconPoint);
                             m_rd.SetClipRect(previousClip);
                             m_rd.EnableAntiAlias(previousState);
                         }
@@ -172,10 +172,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase blockSeriesBase = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase;
                     if (blockSeriesBase.m_bVisible)
                     {
-                        if (blockSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                        if (blockSeriesBase.m_ddLegendIconLine == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeriesBase.ancde);
-                            blockSeriesBase.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeriesBase.m_ddLegendIconLine);
+                            blockSeriesBase.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(clipRect);
-                            m_rd.DrawWithDrawData(blockSeriesBase.ancde);
+                            m_rd.DrawWithDrawData(blockSeriesBase.m_ddLegendIconLine);
                             m_rd.SetClipRect(previousClip);
                         }
                     }
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine constantLine = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine;
-                    if (constantLine.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                    if (constantLine.m_ddLegendIconLine == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                     {
                         global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = constantLine.m_lineStyle.m_lineState;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
@@ -227,8 +227,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // width is restored afterwards.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
                         constantLine.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.ancde);
-                        constantLine.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.m_ddLegendIconLine);
+                        constantLine.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(clipRect);
-                        m_rd.DrawWithDrawData(constantLine.ancde);
+                        m_rd.DrawWithDrawData(constantLine.m_ddLegendIconLine);
                         m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (highLowSeriesBase.m_bLineVisible)
                         {
-                            if (highLowSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                            if (highLowSeriesBase.m_ddLegendIconLine == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyle.m_lineState;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyle.m_dWidth;
@@ -543,8 +543,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     highLowSeriesBase.m_lineStyle.m_dWidth = 2.0;
                                 }
                                 highLowSeriesBase.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.ancde);
-                                highLowSeriesBase.ancde = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.m_ddLegendIconLine);
+                                highLowSeriesBase.m_ddLegendIconLine = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, top),
@@ -553,16 +553,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_lineStyle.m_lineState = savedMode;
                                 highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
-                            m_rd.DrawWithDrawData(highLowSeriesBase.ancde);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.m_ddLegendIconLine);
                         }
                         // Point icons here are half of pointSize on the longer side, which is a
                         // quarter of the icon width. Example: iconWidth 20 gives 5.
                         float pointSize = (float)iconWidth / 2f;
                         if (highLowSeriesBase.m_bPointsVisibleLow)
                         {
-                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.m_texture < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.m_texture)))
+                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex)))
                             {
-                                highLowSeriesBase.m_pointStyleLow.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.m_renderingBitmap, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                             }
                             if (highLowSeriesBase.ancja == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
@@ -598,9 +598,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // rotated offset; high-value flags are not.
                                     pointY += (int)offset.Y - 4;
                                 }
-                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.m_texture < 0)
+                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0)
                                 {
-                                    highLowSeriesBase.m_pointStyleLow.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.m_renderingBitmap, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
@@ -614,11 +614,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (highLowSeriesBase.m_bPointsVisibleHigh)
                         {
-                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.m_texture < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.m_texture)))
+                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex)))
                             {
-                                highLowSeriesBase.m_pointStyleHigh.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.m_renderingBitmap, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                             }
-                            if (highLowSeriesBase.anctc == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                            if (highLowSeriesBase.m_ddLegendIconPoint == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 float savedWidth = (float)highLowSeriesBase.m_pointStyleHigh.m_dWidth;
                                 float savedHeight = (float)highLowSeriesBase.m_pointStyleHigh.m_dHeight;
@@ -650,11 +650,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     pointX -= (int)offset.X;
                                     pointY += (int)offset.Y;
                                 }
-                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.m_texture < 0)
+                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex < 0)
                                 {
-                                    highLowSeriesBase.m_pointStyleHigh.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.m_renderingBitmap, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
-                                m_rd.MakeShapeListDrawData(ref highLowSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
+                                m_rd.MakeShapeListDrawData(ref highLowSeriesBase.m_ddLegendIconPoint, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2)
                                 }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;
                             }
-                            m_rd.DrawWithDrawData(highLowSeriesBase.anctc);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.m_ddLegendIconPoint);
                         }
                         // The amwcm state and the clip are restored in reverse order of how they
                         // were set at the start of this block.
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // m_bHighlightSeriesWhenMouseOverTitle is set, or when the series is highlighted.
             if ((series.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle) || series.IsHighlighted())
             {
-                titleColor = legendBoxXY.amzux;
+                titleColor = legendBoxXY.m_colorHighlightSeriesTitle;
             }
             ElvaRo.RenderingDefinitions.RectangleRD titleSize = amxcp(title, font);
             ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titleX, (float)titleY, titleSize.Width, titleSize.Height);
@@ -780,13 +780,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref empty));
                 // The stored title area is truncated to whole pixels toward zero. Example: X 10.7
                 // becomes 10.
-                series.anbaz.amzzb = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.X), (float)((int)titleRect.Y), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
+                series.m_legendBoxObject.amzzb = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.X), (float)((int)titleRect.Y), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
             }
             else
             {
                 // The title area is cleared when the title is not placed, so no old hit area stays
                 // behind.
-                series.anbaz.amzzb = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                series.m_legendBoxObject.amzzb = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
             // When showCheckBox is false, amzza keeps its previous value.
             if (showCheckBox)
@@ -800,11 +800,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // series.m_bVisible.
                     m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.amzve, series.m_bVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                     m_rd.SetClipRect(previousClip);
-                    series.anbaz.amzza = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
+                    series.m_legendBoxObject.amzza = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
                     // The early return skips clearing amzza, because it was just set.
                     return;
                 }
-                series.anbaz.amzza = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                series.m_legendBoxObject.amzza = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
         }
     }

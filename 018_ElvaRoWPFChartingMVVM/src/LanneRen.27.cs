@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int iIndex = solveResult.MinIndex;
                     int iStartIndex = iIndex;
 
-					double dDelta = plSeries.m_pointsType == PointsType.XY ? 
+					double dDelta = plSeries.m_pointsType == PointsType.Points ? 
                         Math.Abs(plSeries.m_points[iIndex].X - cursor.m_dXValue) :
                         Math.Abs(plSeries.m_pointsWithErrors[iIndex].X - cursor.m_dXValue);
 
@@ -54,8 +54,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // strictly closer in X to the cursor. An exact hit at distance 0 ends the
                     // scan, and a starting distance of 0 skips it.
                     if(0 < dDelta) { 
-                        for (int i = solveResult.MinIndex + 1; i < plSeries.amuan; i++) {
-					        double dDelta1 = plSeries.m_pointsType == PointsType.XY ? 
+                        for (int i = solveResult.MinIndex + 1; i < plSeries.m_iPointCount; i++) {
+					        double dDelta1 = plSeries.m_pointsType == PointsType.Points ? 
                                 Math.Abs(plSeries.m_points[i].X - cursor.m_dXValue) :
                                 Math.Abs(plSeries.m_pointsWithErrors[i].X - cursor.m_dXValue);
 
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					solveResult.MinIndex = iIndex;
 
-					if (plSeries.m_pointsType == PointsType.XY) {
+					if (plSeries.m_pointsType == PointsType.Points) {
 						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_points[iIndex].Y);
 						solveResult.NearestX = (int)plSeries.m_axisX.mtyav(plSeries.m_points[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     double dValueX;
 
-                    if (plSeries.m_pointsType == PointsType.XY) {
+                    if (plSeries.m_pointsType == PointsType.Points) {
 						dValueX = plSeries.m_points[solveResult.MinIndex].X;
 					}
 					else {
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Nothing changes when the rounded index already equals the solver's MinIndex
                     // or lies outside the sample count.
-                    if (solveResult.MinIndex != iIndex && 0 <= iIndex && iIndex < fastSampleDataSeries.amuan) {
+                    if (solveResult.MinIndex != iIndex && 0 <= iIndex && iIndex < fastSampleDataSeries.m_iPointCount) {
                         solveResult.NearestX = (float)Math.Round(
 									    axisX.mtyav(iIndex / fastSampleDataSeries.m_dSamplingFrequency +
 												    fastSampleDataSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int iIndex = (int)((cursor.m_dXValue -
                         fastSampleDataBlockSeries.m_dFirstSampleTimeStamp) * fastSampleDataBlockSeries.m_dSamplingFrequency);//Not +0.5
 
-                    if (0 <= iIndex && iIndex < fastSampleDataBlockSeries.amuan) {
+                    if (0 <= iIndex && iIndex < fastSampleDataBlockSeries.m_iActualPointCount) {
                         //nearest x on left/right:
                         float leftX = (float)Math.Round(
                                 axisX.mtyav(iIndex / fastSampleDataBlockSeries.m_dSamplingFrequency +
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     iFrameSampleCount = liteLineSeries.m_aSampleIndex[iFrameIndex];
 
-                    if (0 <= iPointIndex && iPointIndex < liteLineSeries.amuan) {
+                    if (0 <= iPointIndex && iPointIndex < liteLineSeries.m_iActualPointCount) {
                         if(solveResult.SolveStatus != 0) {
                             liteLineSeries.ancfk(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
                         }

@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                m_rdGDI.ResetClip();
+                m_rdGDI.GetClipRect();
 
                 if (m_destinationGDI == Destination.Print)
                 {
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int minRightMargin = m_viewXY.m_iMarginRight;
 
                 // ResetClip returns the clip in force, which is set again at the end.
-                RectangleRD previousClip = m_rdGDI.ResetClip();
+                RectangleRD previousClip = m_rdGDI.GetClipRect();
                 bool samearea = xAxis.GridIsInsideAxis(part);
 
                 for (int i = 0; i < ranges.Count; i++)

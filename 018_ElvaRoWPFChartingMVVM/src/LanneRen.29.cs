@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The background series list is rebuilt on every draw so entries do not accumulate
             // across frames.
-            m_viewXY.backgroundLineSeries.Clear();
+            m_viewXY.m_listMousedXAxisTitles.Clear();
 
             List<BatchTextDrawItem> graphics3DEntityList = new List<BatchTextDrawItem>();
             List<BatchTextDrawItem> backgroundLineSeries = new List<BatchTextDrawItem>();
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Add background shapes
                         if (0 < backgroundLineSeries.Count)
                         {
-                            m_viewXY.backgroundLineSeries.AddRange(backgroundLineSeries);
+                            m_viewXY.m_listMousedXAxisTitles.AddRange(backgroundLineSeries);
                         }
                         firstGraphics.DisposeAllAndClear();
                     }
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rdGDI.DrawRotatedStringBatch(graphics);
                     if (0 < backgroundFreehandImageSeries.Count)
                     {
-                        m_viewXY.backgroundLineSeries.AddRange(backgroundFreehandImageSeries);
+                        m_viewXY.m_listMousedXAxisTitles.AddRange(backgroundFreehandImageSeries);
                     }
                     graphics.DisposeAllAndClear();
                 }
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (cursor.m_mouseHighlight == Highlight.Blink)
                             {
                                 amwyx++;
-                                highLightColor = cursor.m_lineStyle.m_color.CalculateGradient(amwyf, 50);
+                                highLightColor = cursor.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                             }
                             // A temporary line style carries the highlight colour. The cursor's
                             // own style is left unchanged, and the copy is disposed once the line

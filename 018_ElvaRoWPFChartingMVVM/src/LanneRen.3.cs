@@ -73,9 +73,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int stepCount = (palette.m_listSteps?.Count).GetValueOrDefault();
 			// Rebuild the derived step lists when either is missing or its count no longer matches
 			// m_listSteps. A null m_listSteps counts as zero steps.
-			if (palette.amztj == null || palette.amztj.Count != stepCount || palette.amztk == null || palette.amztk.Count != stepCount)
+			if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.amztk == null || palette.amztk.Count != stepCount)
 			{
-				palette.amzto();
+				palette.rblhk();
 			}
 			List<PaletteStep> steps = palette.amztk;
 			int count = steps.Count;
@@ -446,15 +446,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case SeriesBase3D series3D:
 					isChecked = series3D.m_bVisible;
 					// The drawn box rectangle is stored on the series, truncated to whole pixels.
-					series3D.anbaz.amzza = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
+					series3D.m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
 					break;
 				case SeriesBaseXY seriesXY:
 					isChecked = seriesXY.m_bVisible;
-					seriesXY.anbaz.amzza = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
+					seriesXY.m_legendBoxObject.amzza = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
 					break;
 				case PointLineSeriesPolar seriesPolar:
 					isChecked = seriesPolar.m_bVisible;
-					seriesPolar.anbaz.amzza = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
+					seriesPolar.m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
 					break;
 				case PersistentSeriesRenderingIntensityLayer _:
 					isChecked = true;
@@ -472,13 +472,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				switch (series)
 				{
 				case SeriesBase3D hiddenSeries3D:
-					hiddenSeries3D.anbaz.amzza = RectangleRD.Empty;
+					hiddenSeries3D.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
 					break;
 				case SeriesBaseXY hiddenSeriesXY:
-					hiddenSeriesXY.anbaz.amzza = RectangleRD.Empty;
+					hiddenSeriesXY.m_legendBoxObject.amzza = RectangleRD.Empty;
 					break;
 				case PointLineSeriesPolar hiddenSeriesPolar:
-					hiddenSeriesPolar.anbaz.amzza = RectangleRD.Empty;
+					hiddenSeriesPolar.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
 					break;
 				}
 			}

@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // amwyx is incremented once for every blinking marker drawn. Other
                         // highlight states tint with the default colour instead of amwyf.
                         amwyx++;
-                        color = amwyf;
+                        color = m_colorBlinkGradient;
                     }
 
                     pointShapeStyle.m_colorOutline = pointShapeStyle.m_colorOutline.MultiplyAlpha(color, 50);

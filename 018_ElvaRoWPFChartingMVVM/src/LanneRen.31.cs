@@ -73,13 +73,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 								ValueRangePalette palette = yAxis.m_lbmoOwner.m_palette;
 								// The step list and amztj must have equal counts; any mismatch
 								// rebuilds amztj through amzto.
-								if (palette.m_listSteps.Count != palette.amztj.Count)
+								if (palette.m_listSteps.Count != palette.rblhf.Count)
 								{
-									palette.amzto();
+									palette.rblhk();
 								}
-								if (maxPaletteSteps < palette.amztj.Count)
+								if (maxPaletteSteps < palette.rblhf.Count)
 								{
-									maxPaletteSteps = palette.amztj.Count;
+									maxPaletteSteps = palette.rblhf.Count;
 								}
 							}
 						}

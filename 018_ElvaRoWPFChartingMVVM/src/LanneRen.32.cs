@@ -111,13 +111,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Series of any other type get no stored title rectangle.
             if (series is SeriesXY.SeriesBaseXY)
-                ((SeriesXY.SeriesBaseXY)series).anbaz.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+                ((SeriesXY.SeriesBaseXY)series).m_legendBoxObject.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
             else
                 if (series is Series3D.SeriesBase3D)
-                    ((Series3D.SeriesBase3D)series).anbaz.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+                    ((Series3D.SeriesBase3D)series).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
                 else
                     if (series is SeriesPolar.PointLineSeriesPolar)
-                        ((SeriesPolar.PointLineSeriesPolar)series).anbaz.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+                        ((SeriesPolar.PointLineSeriesPolar)series).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
             {
                 amycz(x, y, gap, series, scaleFlag, contourLineWidth, color, fillStyle, palette, legendBox, scaleOffset, labels, texts);
@@ -170,21 +170,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The title takes the highlight colour while the pointer is over the series, if
                 // the legend box enables that, or while the series is highlighted.
                 if ((intensitySeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || intensitySeries.IsHighlighted())
-                    titleColor = legendBox.amzux;
+                    titleColor = legendBox.m_colorHighlightSeriesTitle;
             }
             else
                 if (series is Series3D.SurfaceSeries3DBase)
                 {
                     Series3D.SurfaceSeries3DBase surfaceSeries = (Series3D.SurfaceSeries3DBase)series;
                     if ((surfaceSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || surfaceSeries.IsHighlighted())
-                        titleColor = legendBox.amzux;
+                        titleColor = legendBox.m_colorHighlightSeriesTitle;
                 }
                 else
                     if (series is SeriesPolar.PointLineSeriesPolar)
                     {
                         SeriesPolar.PointLineSeriesPolar polarSeries = (SeriesPolar.PointLineSeriesPolar)series;
                         if ((polarSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || polarSeries.IsHighlighted())
-                            titleColor = legendBox.amzux;
+                            titleColor = legendBox.m_colorHighlightSeriesTitle;
                     }
             // Here the title layout depends only on the title position, not on scale visibility,
             // and rotated lines get no half-line shift.
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // When amztj and m_listSteps differ in count, the palette is rebuilt with amzto; a
             // null step list counts as zero. steps is read only after this.
-            if (palette.amztj.Count != (palette.m_listSteps == null ? 0 : palette.m_listSteps.Count))
-                palette.amzto();
+            if (palette.rblhf.Count != (palette.m_listSteps == null ? 0 : palette.m_listSteps.Count))
+                palette.rblhk();
             List<PaletteStep> steps = palette.amztk;
             int stepCount = steps.Count;
             // With no steps, or a non-positive scale length below, nothing is drawn and no labels

@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if ( bDoingGL )
 			{
                 // bmpTemp will come upside down so we need a new y-shift
-				m_rd.angde( false );
+				m_rd.StartDrawingFrame( false );
                 m_rd.BeginRenderWPF( yShifts.X, yShifts.Y );
 			}
 			// set the 2D view with new view port

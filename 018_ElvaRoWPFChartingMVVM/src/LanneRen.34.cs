@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // While amwyb is set, layout receives the fixed amwza by amwyz size whatever space is
             // offered.
-            if (this.amwyb)
+            if (this.m_bCaptureImage)
             {
                 return new Size((double)this.m_iClientSizeW, (double)this.m_iClientSizeH);
             }
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_renderOptions != null
                 && this.m_renderOptions.m_bUpdateOnResize)
             {
-                this.amwib(false);
+                this.FreeDrawData(false);
                 bool afl = this.amxor(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height, true);
                 // amxor's result matters only in amygf and amygg: when it returns true, the extra
                 // InvalidateVisual is skipped.
@@ -150,9 +150,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.amwzx = false;
                         this.BeginUpdateInternal();
                     }
-                    if (this.amxbg != dcndy.amygb)
+                    if (this.m_renderingState != dcndy.amygb)
                     {
-                        this.amxbg = dcndy.amygc;
+                        this.m_renderingState = dcndy.amygc;
                     }
                 }
                 this.amxan = new RectangleRD(new PointFloat(), new SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
 			{
 				horizontalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
-				if (horizontalScrollBar.m_scrollState == ScrollBarBase.ScrollBarState.FixedScrolling)
+				if (horizontalScrollBar.m_interactionState == ScrollBarBase.ScrollBarState.FixedScrolling)
 				{
 					ChildPropertyChanged(this, horizontalScrollBar, 512u, "");
 				}
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
 			{
 				verticalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
-				if (verticalScrollBar.m_scrollState == ScrollBarBase.ScrollBarState.FixedScrolling)
+				if (verticalScrollBar.m_interactionState == ScrollBarBase.ScrollBarState.FixedScrolling)
 				{
 					ChildPropertyChanged(this, verticalScrollBar, 512u, "");
 				}
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (axisX.m_scalingContinuation != AxisXYBase.ContinuationDirection.Zero)
 					{
 						axisX.m_scalingContinuation = AxisXYBase.ContinuationDirection.Zero;
-						axisX.m_slideContinuation = AxisXYBase.SlideContinuationStatus.Off;
+						axisX.m_enumMouseActionState = AxisXYBase.SlideContinuationStatus.Off;
 					}
 				}
 			}
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (axisY.m_scalingContinuation != AxisXYBase.ContinuationDirection.Zero)
 					{
 						axisY.m_scalingContinuation = AxisXYBase.ContinuationDirection.Zero;
-						axisY.m_slideContinuation = AxisXYBase.SlideContinuationStatus.Off;
+						axisY.m_enumMouseActionState = AxisXYBase.SlideContinuationStatus.Off;
 					}
 				}
 			}
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bEnableBeginUpdateCountOnResizeTimer = true;
 			lock (m_renderingStateLock)
 			{
-				m_iResizeRequestsPending--;
+				m_iBeginEndUpdateCount--;
 				if (m_renderingState == ResizeUpdateState.UpdateOnUiThreadWaitFlush || m_renderingState == ResizeUpdateState.RefreshRequestWaitFlush)
 				{
 					m_renderingState = ResizeUpdateState.WidthAndHeightUpdate;
@@ -909,12 +909,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private bool UpdateControlSizeMetricsIfChanged(double wControl, double hControl, bool bTranslateUnits)
 		{
-			if (!bTranslateUnits && m_dWidthControlDIPs == wControl && m_dHeightControlDIPs == hControl)
+			if (!bTranslateUnits && m_dSetWidthAtResize == wControl && m_dSetHeightAtResize == hControl)
 			{
 				return true;
 			}
-			m_dWidthControlDIPs = wControl;
-			m_dHeightControlDIPs = hControl;
+			m_dSetWidthAtResize = wControl;
+			m_dSetHeightAtResize = hControl;
 			if (bTranslateUnits)
 			{
 				wControl = DpiHelper.DipToPx(wControl, false);
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bResizePending = true;
 			if (m_activeView != null)
 			{
-				m_activeView.NotifySizeChanged(m_iResizeWidth, m_iResizeHeight);
+				m_activeView.SizeChanged(m_iResizeWidth, m_iResizeHeight);
 			}
 		}
 
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.AcquireLegendsFootprintSlow();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.FreeAllDrawData(true);
+					m_viewXY.m_map.FreeDrawData(true);
 				}
 				m_bMapDataDirty = true;
 				if (m_viewXY.m_listPersistentRenderingLayers != null)
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (m_annotationMapPowered != null)
 			{
-				m_annotationMapPowered.FreeAllDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.None);
+				m_annotationMapPowered.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.None);
 			}
 			// Model resources are released only when the engine reports the pie 3D feature number,
 			// which is when it is cast to Engine3D.

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // is closing disposes its device and gets no engine.
                 lock (m_renderingStateLock)
                 {
-                    if (amxbg == ChartSynchronizationStatus.ChartIsClosing)
+                    if (m_renderingState == ChartSynchronizationStatus.ChartIsClosing)
                     {
                         deviceDispose();
                         return;
@@ -786,10 +786,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // are swapped for this one render and then restored.
             lock (m_renderingStateLock)
             {
-                ChartSynchronizationStatus s0 = amxbg;
+                ChartSynchronizationStatus s0 = m_renderingState;
                 int s1 = m_iBeginEndUpdateCount;
 
-                amxbg = ChartSynchronizationStatus.CapturingToPrint;
+                m_renderingState = ChartSynchronizationStatus.CapturingToPrint;
                 m_iBeginEndUpdateCount = 0;
                 m_bExporting = true;
                 m_destinationGDI = nephroid;
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ChildPropertyChanged(this, this, 1024u, "");
 
                 m_bExporting = false;
-                amxbg = s0;
+                m_renderingState = s0;
                 m_iBeginEndUpdateCount = s1;
                 m_strDestinationGDIFilename = oldm_resizeMessage;
             }

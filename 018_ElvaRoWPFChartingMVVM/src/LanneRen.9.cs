@@ -896,14 +896,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				List<Axes.AxisY> list2 = new List<Axes.AxisY>(1);
 				// The first move of a gesture anchors the zoom at the touch centre and picks the
 				// axes under that point; later moves keep that anchor.
-				if (_allowOnlyFirstMouseToCauseDataMove_previousIsGreater)
+				if (m_bStartPanning)
 				{
-					_allowOnlyFirstMouseToCauseDataMove_previousIsGreater = false;
-					lastMouseButtonDownPointX = _touchCenterPointX;
-					lastMouseButtonDownPointY = _touchCenterPointY;
+					m_bStartPanning = false;
+					lastMouseButtonDownPointX = m_fTouchMoveX;
+					lastMouseButtonDownPointY = m_fTouchMoveY;
 					m_viewXY.getAxesList(list1, list2, true, (int)lastMouseButtonDownPointX, (int)lastMouseButtonDownPointY);
-					m_mouseDown_prevPoint_ForZoom.X = 0;
-					m_mouseDown_prevPoint_ForZoom.Y = 0;
+					m_translationSum.X = 0;
+					m_translationSum.Y = 0;
 				}
 				else
 				{
@@ -980,7 +980,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if (this.isRunningRender3D_lockedState)
 			{
-				rd.setMouseDownPointForRotation(_touchCenterPointX, _touchCenterPointY);
+				rd.setMouseDownPointForRotation(m_fTouchMoveX, m_fTouchMoveY);
 				this.isRunningRender3D_lockedState = false;
 			}
 

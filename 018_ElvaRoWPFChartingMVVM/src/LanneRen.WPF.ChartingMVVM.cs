@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private List<WallBase> SortWalls(List<WallBase> walls, float rotation)
         {
-            Vector3 eye = this.m_view3D.m_camera.anbdn;
+            Vector3 eye = this.m_view3D.m_camera.m_vLocation;
 
             // Each wall's anbvk is written here from the eye position. This must run before the
             // sort below, because the comparison reads it. It runs for every wall, including ones
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (renderableCount > 0)
             {
                 bool forceUpdate = modelsUpdated;
-                m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
+                m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.m_vLocation);
 
                 // Matrices are uploaded only when the camera changed since the last call. A change
                 // also forces every model to update.
@@ -306,18 +306,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             int itemCount = 0;
             // Resyncs the steps when the counts differ. A null m_listSteps counts as zero.
-            if (palette.amztj.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0))
+            if (palette.rblhf.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0))
             {
-                palette.amzto();
+                palette.rblhk();
             }
 
-            var stepCount = palette.amztj.Count;
+            var stepCount = palette.rblhf.Count;
             for (int i = 0; i < stepCount; i++)
             {
                 // Parameter names carry the step index and an "i" suffix, e.g. step 2 gives
                 // "fMax2i" and "Col2i". iNumItems tells the shader how many of them apply.
-                m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "i", (float)palette.amztj[i].m_dMaxValue);
-                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", taskl.amvry(palette.amztj[i].m_color));
+                m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "i", (float)palette.rblhf[i].m_dMaxValue);
+                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", taskl.amvry(palette.rblhf[i].m_color));
                 itemCount++;
             }
             m_rd.CurrentEffectSetValue("iNumItems", itemCount);
@@ -361,13 +361,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (paletted)
             {
-                int stepCount = series.m_palette.amztj.Count;
+                int stepCount = series.m_palette.rblhf.Count;
                 for (int i = 0; i < stepCount; i++)
                 {
                     // The "w" suffix keeps wireframe palette values apart from the fill palette's
                     // "i" values. When the series is not paletted, nothing is written here.
-                    m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "w", (float)series.m_palette.amztj[i].m_dMaxValue);
-                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.amztj[i].m_color));
+                    m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "w", (float)series.m_palette.rblhf[i].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.rblhf[i].m_color));
                     itemCount++;
                 }
                 m_rd.CurrentEffectSetValue("iNumItemsWireframe", itemCount);
@@ -417,8 +417,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (m_rd.CurrentEffectLoaded())
                         {
                             m_rd.CurrentEffectSetTechnique("fEffectTypeCommand");
-                            m_rd.CurrentEffectSetValue("vLightDir", m_view3D.m_camera.anbdv);
-                            m_rd.CurrentEffectSetValue("vCamPos", m_view3D.m_camera.anbdn);
+                            m_rd.CurrentEffectSetValue("vLightDir", m_view3D.m_camera.m_viewAndProjMtx);
+                            m_rd.CurrentEffectSetValue("vCamPos", m_view3D.m_camera.m_vLocation);
                             m_rd.CurrentEffectSetValue("bIsStack3DSurfaceSeries", 0);
                             m_rd.CurrentEffectSetValue("fDepth", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
                             m_rd.CurrentEffectSetValue("fHeight", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));

@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (legendBox.m_mouseHighlight == Highlight.Blink)
                 {
                     amwyx++;
-                    legendBox.m_fill.m_color = legendBox.m_fill.m_color.CalculateGradient(amwyf, 50);
+                    legendBox.m_fill.m_color = legendBox.m_fill.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                 }
                 else if (legendBox.m_mouseHighlight == Highlight.Simple)
                 {
@@ -839,19 +839,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_viewPie3D != null)
             {
-                m_viewPie3D.InitInteract();
+                m_viewPie3D.FreeAllSeriesDrawData();
             }
             if (m_viewXY != null)
             {
-                m_viewXY.InitInteract(false);
+                m_viewXY.FreeAllSeriesDrawData(false);
             }
             if (m_viewPolar != null)
             {
-                m_viewPolar.InitInteract(false);
+                m_viewPolar.FreeAllSeriesDrawData(false);
             }
             if (m_viewSmith != null)
             {
-                m_viewSmith.InitInteract(false);
+                m_viewSmith.FreeAllSeriesDrawData(false);
             }
 
         }

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             series.amyys = true;
                             this.amwyx++;
-                            rhs = this.amwyf;
+                            rhs = this.m_colorBlinkGradient;
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple)
                         {
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // 3D shapes clip against the view's planes. amvam follows series.anddh and
                         // is set back to true at 153.
-                        this.m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
+                        this.m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.m_vLocation);
                         this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, series.anddh);
                         this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
                         this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         case TransparencyRenderMode.OrderingTriangles:
                             if (series.andfj)
                             {
-                                this.m_rd.Order3DTriangles(series.anddr, this.m_view3D.m_camera.anbdn);
+                                this.m_rd.Order3DTriangles(series.anddr, this.m_view3D.m_camera.m_vLocation);
                             }
                             break;
                     }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_mouseHighlight == Highlight.Blink)
                         {
                             this.amwyx++;
-                            lineColor = this.amwyf;
+                            lineColor = this.m_colorBlinkGradient;
                             highlighted = true;
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple)
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         case TransparencyRenderMode.OrderingTriangles:
                             if (series.andfj)
                             {
-                                this.m_rd.Order3DTriangles(series.ancek, this.m_view3D.m_camera.anbdn);
+                                this.m_rd.Order3DTriangles(series.ancek, this.m_view3D.m_camera.m_vLocation);
                             }
                             break;
                     }
@@ -349,8 +349,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
                 this.m_rd.CurrentEffectSetTechnique(RenderingEngineBase.ShaderPassVariables.amuzh);
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuzl, this.m_view3D.m_camera.anbdv);
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaa, this.m_view3D.m_camera.anbdn);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuzl, this.m_view3D.m_camera.m_viewAndProjMtx);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaa, this.m_view3D.m_camera.m_vLocation);
                 if (isShape2D)
                 {
                     // The amvad/amvab pairs select the shading mode: 16/7 with the amtqi texture
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 16);
                         this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 7);
-                        this.m_rd.CurrentEffectSetTexture(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.m_texture);
+                        this.m_rd.CurrentEffectSetTexture(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
                     }
                     else
                     {
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
                 {
-                    item.anbav(this.m_view3D.m_camera.anbdn);
+                    item.anbav(this.m_view3D.m_camera.m_vLocation);
                 }
                 Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em> comparison = new Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em>(this.amxsz);
                 any_new.Sort(comparison);
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
                 this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
                 this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
-                this.m_view3D.anady();
+                this.m_view3D.CalcCameraProjectionScaling();
                 RectangleRD viewport = this.m_view3D.m_rectfMarginArea;
                 this.m_rd.SetClipRect(viewport);
                 foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, item.anbcv);
                     if (item.m_ddDrawData != null)
                     {
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
                         ElvaRo.RenderingEngine.RenderingEngineBase.Material material = barSeries.m_material.m_material;
                         // Any highlight mode other than Blink uses the default highlight colour.
                         if (item.amzog.IsHighlighted())
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 barSeries.amyys = true;
                                 this.amwyx++;
-                                rhs = this.amwyf;
+                                rhs = this.m_colorBlinkGradient;
                             }
                             else
                             {
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (item.anbct != null)
                     {
-                        this.m_view3D.anady();
+                        this.m_view3D.CalcCameraProjectionScaling();
                         // Labels are anchored at the projected Maximum corner of the item's anbcx
                         // box.
                         SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.m_boundingBox.Maximum, false);
@@ -501,34 +501,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                         }
                         this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
-                        this.m_view3D.anady();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+                        this.m_view3D.CalcCameraProjectionScaling();
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
                         this.amxtc(new PointFloat(vector2.X, vector2.Y), barSeries.m_valueLabelStyle);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
                         }
-                        this.m_view3D.anady();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+                        this.m_view3D.CalcCameraProjectionScaling();
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
                     }
                     if (item.m_title != null && item.m_title.m_bVisible)
                     {
-                        this.m_view3D.anady();
+                        this.m_view3D.CalcCameraProjectionScaling();
                         SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.m_boundingBox.Maximum, false);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                         }
                         this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
-                        this.m_view3D.anady();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+                        this.m_view3D.CalcCameraProjectionScaling();
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
                         this.amxtc(new PointFloat(vector2.X, vector2.Y), item.m_title);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
                         }
-                        this.m_view3D.anady();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
+                        this.m_view3D.CalcCameraProjectionScaling();
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
                     }
                 }
                 if (this.m_view3D.m_bUseFlatShading)
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (meshModel.m_mouseHighlight == Highlight.Blink)
                         {
                             this.amwyx++;
-                            emmlDColor = this.amwyf;
+                            emmlDColor = this.m_colorBlinkGradient;
                         }
                         else
                             emmlDColor = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (meshModel.m_mouseHighlight == Highlight.Blink)
                 {
                     this.amwyx++;
-                    rhs = this.amwyf;
+                    rhs = this.m_colorBlinkGradient;
                 }
                 else if (meshModel.m_mouseHighlight == Highlight.Simple)
                     rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);

@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Each text is clipped to its owner's Y-axis segment across the graph width
                     // given by analy.
-                    SeriesBaseXY owner = text.amvmb as SeriesBaseXY;
+                    SeriesBaseXY owner = text.m_objectRelated as SeriesBaseXY;
                     if (owner != null)
                     {
                         // Without a Y axis, the clip falls back to the area between the top and

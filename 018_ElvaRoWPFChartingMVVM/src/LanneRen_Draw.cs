@@ -30,14 +30,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Clear the flags left by any previous export, so a bitmap export never inherits
             // vector output.
-            triggerGDIRenderTarget = false;
+            m_bUseGDI = false;
             m_bTriggerGDIRender = false;
             m_strDestinationGDIFilename = null;
 
-            renderingBackend = Destination.Form;
+            m_destinationGDI = Destination.Form;
             if (format == TargetImageFormat.Svg)
             {
-                triggerGDIRenderTarget = true;
+                m_bUseGDI = true;
                 m_bTriggerGDIRender = true;
                 this.m_strDestinationGDIFilename = filename;
 
@@ -48,11 +48,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     String newTempFile = System.IO.Path.GetTempFileName();
                     this.m_strDestinationGDIFilename = newTempFile;
                 }
-                renderingBackend = Destination.FileSVG;
+                m_destinationGDI = Destination.FileSVG;
             }
             else if (format == TargetImageFormat.Emf)
             {
-                triggerGDIRenderTarget = true;
+                m_bUseGDI = true;
                 m_bTriggerGDIRender = true;
                 this.m_strDestinationGDIFilename = filename;
                 if (String.IsNullOrEmpty(filename))
@@ -60,11 +60,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     String newTempFile = System.IO.Path.GetTempFileName();
                     this.m_strDestinationGDIFilename = newTempFile;
                 }
-                renderingBackend = Destination.FileEMF;
+                m_destinationGDI = Destination.FileEMF;
             }
             else if (format == TargetImageFormat.Wmf)
             {
-                triggerGDIRenderTarget = true;
+                m_bUseGDI = true;
                 m_bTriggerGDIRender = true;
                 this.m_strDestinationGDIFilename = filename;
 
@@ -74,24 +74,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_strDestinationGDIFilename = newTempFile;
                 }
 
-                renderingBackend = Destination.FileWMF;
+                m_destinationGDI = Destination.FileWMF;
             }
 
-            bUseGDIRenderTarget = this.triggerGDIRenderTarget;
+            bUseGDIRenderTarget = this.m_bUseGDI;
             storeRenderOptionsAndStopRendering(out updateType);
 
             bAllowFrameBufferCopyForVectorOutput = false;
             this.bOutputFrameForVectorOutput = false;
             m_bWaitingForFrame = false;
 
-            bPrepareChartUpdate = true;
+            m_bExporting = true;
 
             // Frame-buffer copy for vector output is allowed only when the main timer was running;
             // the timer stays stopped until the dimensions are restored.
-            if (ChartTools.IsTimerEnabled(main_Timer))
+            if (ChartTools.IsTimerEnabled(m_tDrawTimer))
             {
                 bAllowFrameBufferCopyForVectorOutput = true;
-                main_Timer.Stop();
+                m_tDrawTimer.Stop();
             }
 
             // The event is reused across exports and reset here, so a signal left from an earlier
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
             // isLoadedForVerification suppresses the SVG dialog during this inner save.
             m_bAskedSVGBitmapSaveByRenderFinish = true;
-            saveSucceeded = SaveToStream(stream, streamTargetFormat, antialiasOptions);
+            saveSucceeded = SaveToStream(stream, m_imageFormatOnSave, antialiasOptions);
             m_bAskedSVGBitmapSaveByRenderFinish = false;
             // Deletes the temp vector file that saveToAltDimensions created when no file name was
             // given.
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_bCaptureImage = false;
             chartOnLoaded -= this.onLoadSaveToClipboard;
             if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
-            saveSucceeded = CopyToClipboard(clipboardCopyFormat, antialiasOptions);
+            saveSucceeded = CopyToClipboard(m_clipboardImageformat, antialiasOptions);
             m_eventWaitForRenderToFinish.Set();
         }
 
@@ -424,8 +424,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (!isInTreeOrInInitialization()) return false;
 
-            int rW = m_iChartWidth;
-            int rH = m_iChartHeight;
+            int rW = m_iClientSizeW;
+            int rH = m_iClientSizeH;
 
             // At the current size no resize is needed, so the plain overload handles it.
             if (rW == width && rH == height) return SaveToFile(fileName, antialiasOptions);
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     saveSucceeded = SaveToFile(fileName, antialiasOptions);
                 }
-                else if (renderingBackend == Destination.FileEMF)
+                else if (m_destinationGDI == Destination.FileEMF)
                 {
                     ApplyPixelSizeMetadata(fileName);
                 }
@@ -560,14 +560,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 metaData[metaIdx++] = 0;
                 metaData[metaIdx++] = 0;
                 metaData[metaIdx++] = 0;
-                metaData[metaIdx++] = (byte)(m_iChartWidth & 0x000000FF);
-                metaData[metaIdx++] = (byte)((m_iChartWidth & 0x0000FF00) >> 8);
-                metaData[metaIdx++] = (byte)((m_iChartWidth & 0x00FF0000) >> 16);
-                metaData[metaIdx++] = (byte)((m_iChartWidth & 0xFF000000) >> WM_SHOWWINDOW);
-                metaData[metaIdx++] = (byte)(m_iChartHeight & 0x000000FF);
-                metaData[metaIdx++] = (byte)((m_iChartHeight & 0x0000FF00) >> 8);
-                metaData[metaIdx++] = (byte)((m_iChartHeight & 0x00FF0000) >> 16);
-                metaData[metaIdx++] = (byte)((m_iChartHeight & 0xFF000000) >> WM_SHOWWINDOW);
+                metaData[metaIdx++] = (byte)(m_iClientSizeW & 0x000000FF);
+                metaData[metaIdx++] = (byte)((m_iClientSizeW & 0x0000FF00) >> 8);
+                metaData[metaIdx++] = (byte)((m_iClientSizeW & 0x00FF0000) >> 16);
+                metaData[metaIdx++] = (byte)((m_iClientSizeW & 0xFF000000) >> WM_SHOWWINDOW);
+                metaData[metaIdx++] = (byte)(m_iClientSizeH & 0x000000FF);
+                metaData[metaIdx++] = (byte)((m_iClientSizeH & 0x0000FF00) >> 8);
+                metaData[metaIdx++] = (byte)((m_iClientSizeH & 0x00FF0000) >> 16);
+                metaData[metaIdx++] = (byte)((m_iClientSizeH & 0xFF000000) >> WM_SHOWWINDOW);
 
                 float devicePixelsX = ReadIntAtOffset(metaData, 72);
                 float devicePixelsY = ReadIntAtOffset(metaData, 76);
@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Frame size is chart pixels converted through the millimetre per pixel ratio read
                 // from the header, times 100. For example, with width 800, 320 mm and 1280 px, the
                 // frame width is 800 * 320 / 1280 * 100 = 20000.
-                int frameWidth = (int)(m_iChartWidth * deviceMillimetersX / devicePixelsX * 100f);
-                int frameHeight = (int)(m_iChartHeight * deviceMillimetersY / devicePixelsY * 100f);
+                int frameWidth = (int)(m_iClientSizeW * deviceMillimetersX / devicePixelsX * 100f);
+                int frameHeight = (int)(m_iClientSizeH * deviceMillimetersY / devicePixelsY * 100f);
 
                 metaData[metaIdx++] = 0;
                 metaData[metaIdx++] = 0;
@@ -808,8 +808,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             
             if (!isInTreeOrInInitialization()) return false;
 
-            int rW = m_iChartWidth;
-            int rH = m_iChartHeight;
+            int rW = m_iClientSizeW;
+            int rH = m_iClientSizeH;
 
             // Same size as the chart: saves directly without the resize cycle.
             if (rW == width && rH == height) return SaveToStream(stream, format, antialiasOptions);
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             saveSucceeded = false;
 
             this.stream = stream;
-            this.streamTargetFormat = format;
+            this.m_imageFormatOnSave = format;
             this.antialiasOptions = antialiasOptions;
 
             // Puts back the update type that saveToAltDimensions replaced with Sync, before the
@@ -1041,8 +1041,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (!isInTreeOrInInitialization()) return false;
 
-            int rW = m_iChartWidth;
-            int rH = m_iChartHeight;
+            int rW = m_iClientSizeW;
+            int rH = m_iClientSizeH;
 
             // Same size: copies directly without resizing.
             if (rW == width && rH == height) return CopyToClipboard(format, antialiasOptions);
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             saveSucceeded = false;
 
             this.antialiasOptions = antialiasOptions;
-            this.clipboardCopyFormat = format;
+            this.m_clipboardImageformat = format;
 
             ElvaRo.WPF.ChartingMVVM.Maps.Map.RenderingOptimization bufferOpt = this.m_viewXY.m_map.m_drawOptimization;
             this.m_viewXY.m_map.m_drawOptimization = Map.RenderingOptimization.None;
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (isEngineStarted)
                 m_rd.PrepareRenderTargetSurfaceForSave((int)width, (int)height);
-            else m_rd.setViewSize((int)width, (int)height);
+            else m_rd.EndRenderingForSave((int)width, (int)height);
 
             m_iResizeWidth = (int)width;
             m_iResizeHeight = (int)height;
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public void UpdatePixelAlignment()
         {
-            doPixelAlignmentOffset = true;
+            m_bPixelOffsetRequired = true;
             ChildPropertyChanged(this, this, 0u, null);
         }
 
@@ -1179,7 +1179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // control's content.
             if (!Dispatcher.CheckAccess() || m_canvas == null || (object)m_canvas != Content)
             {
-                doPixelAlignmentOffset = true;
+                m_bPixelOffsetRequired = true;
                 return;
             }
 
@@ -1187,7 +1187,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A NaN correction cannot be applied yet, so the pass is deferred.
             if (float.IsNaN(correction.X) || float.IsNaN(correction.Y))
             {
-                doPixelAlignmentOffset = true;
+                m_bPixelOffsetRequired = true;
                 return;
             }
 
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // checked on a later pass.
                 if (translate == null)
                 {
-                    m_canvas.RenderTransform = translate = new System.Windows.Media.TranslateTransform(-correction.X / PixelToDipFactorY % 1f, -correction.Y / PixelToDipFactorY % 1f);
+                    m_canvas.RenderTransform = translate = new System.Windows.Media.TranslateTransform(-correction.X / m_fDPIYCoeff % 1f, -correction.Y / m_fDPIYCoeff % 1f);
                     hasAppliedAlignmentOffset = true;
                     break;
                 }
@@ -1220,7 +1220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (Math.Abs(correction.Y) >= epsilon)
                 {
-                    translate.Y = (translate.Y + (-correction.Y / PixelToDipFactorY)) % 1.0;
+                    translate.Y = (translate.Y + (-correction.Y / m_fDPIYCoeff)) % 1.0;
                 }
 
                 lastPixelAlignment = correction;
@@ -1240,9 +1240,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The flag stays set only when a new transform was installed or the offset was reset,
             // so another pass follows.
-            doPixelAlignmentOffset = hasAppliedAlignmentOffset;
+            m_bPixelOffsetRequired = hasAppliedAlignmentOffset;
 
-            if (doPixelAlignmentOffset && !wasReset)
+            if (m_bPixelOffsetRequired && !wasReset)
             {
                 m_bWasCorrectOnLastRun = false;
                 HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, "Pixel alignment problem.", new StackTrace().ToString(), false, null);

@@ -125,12 +125,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (annotation != null && annotation.Visible && annotation.m_axisX == axisX && annotation.m_bBehind == bBehind && annotation.m_bRenderBehindAxes == bBehindAxes)
                 {
                     // Elements from an earlier pass are cleared so they are not grouped twice.
-                    annotation.m_listGraphicElements.Clear();
+                    annotation.m_listBatchTexts.Clear();
                     // Only annotations that produced non-empty bounds and use layer grouping are
                     // collected. They are rendered together in one call after the loop.
                     if (WriteAnnotationXY(dMin, dMax, iSegmentIndex, iXIndex, rdClip, annotation, breakRange) != RectangleRD.Empty && annotation.m_bLayerGrouping)
                     {
-                        listGrouped.AddRange(annotation.m_listGraphicElements);
+                        listGrouped.AddRange(annotation.m_listBatchTexts);
                     }
                 }
             }
@@ -284,41 +284,41 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_annotationMapPowered.m_strText = strContent;
                 if (m_annotationMapPowered != null)
                 {
-                    if (m_annotationMapPowered.m_textStyle.m_font != null)
+                    if (m_annotationMapPowered.m_textStyle.m_fontRef != null)
                     {
                         // The previous font is disposed before a new one is created on each call,
                         // so repeated renders do not pile up font objects.
-                        m_annotationMapPowered.m_textStyle.m_font.Dispose();
+                        m_annotationMapPowered.m_textStyle.m_fontRef.Dispose();
                     }
                     System.Drawing.FontStyle fs = System.Drawing.FontStyle.Italic;
                     m_annotationMapPowered.m_textStyle.m_fontStyle = DefaultFonts.MapFontStyle(fs);
-                    m_annotationMapPowered.m_textStyle.m_font = GraphicsConverter.GetFontSafe(m_annotationMapPowered.m_textStyle.m_fontStyle, m_annotationMapPowered.m_textStyle);
+                    m_annotationMapPowered.m_textStyle.m_fontRef = GraphicsConverter.GetFontSafe(m_annotationMapPowered.m_textStyle.m_font, m_annotationMapPowered.m_textStyle);
                     m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
                     m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
 
                     m_annotationMapPowered.m_shadow.m_bVisible = false;
-                    m_annotationMapPowered.m_textStyle.m_color = ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_contrastColor = ColorRD.Black;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
 
                     m_annotationMapPowered.m_bAllowDragging = false;
-                    m_annotationMapPowered.m_drawData.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.None;
+                    m_annotationMapPowered.m_fill.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.None;
 
                     m_annotationMapPowered.m_bBorderVisible = false;
                     m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
                     m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
                 }
-                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_fontStyle);
+                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_font);
                 // 5 pixels of padding are added to the measured text size.
-                amxgf.m_sizeScreenCoords = new SizeDoubleXY(amxgf, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
+                m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY(m_annotationMapPowered, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
                 // Example: with amwza 800, m_iMarginRight 10 and a 100 pixel wide box, the
                 // coordinate is 800 - 10 - 50 - 5 = 735.
                 float fPixelCoordLeft = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2 - 5);
                 float fPixelCoordBottom = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom - (recTextBounds.Height) / 2 - 5);
-                amxgf.m_pnLocationScreenCoords = new PointDoubleXY(amxgf, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
+                m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY(m_annotationMapPowered, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
 
                 // The screen position is marked as calculated because it is set directly here.
-                m_annotationMapPowered.m_bPositionCalculated[0] = true;
+                m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 
                 WriteAnnotationXY(
                     m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum,
@@ -670,11 +670,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // When printing, the band size comes from the paper, with width and height swapped
                 // for landscape, and the origin is offset by amwzs. On screen the chart margins
                 // are the origin.
-                if (amwyq != (System.Drawing.Printing.PageSettings)null)
+                if (m_pageSettingsForVectorPrint != (System.Drawing.Printing.PageSettings)null)
                 {
-                    width = (float)amwyq.PaperSize.Width;
-                    height = (float)amwyq.PaperSize.Height;
-                    if (amwyq.Landscape)
+                    width = (float)m_pageSettingsForVectorPrint.PaperSize.Width;
+                    height = (float)m_pageSettingsForVectorPrint.PaperSize.Height;
+                    if (m_pageSettingsForVectorPrint.Landscape)
                     {
                         float fVal = width;
                         width = height;

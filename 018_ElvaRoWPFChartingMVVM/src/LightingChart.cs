@@ -419,11 +419,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			foreach (ChartNode item in items)
 			{
 				// Frozen items or owners keep their current owner.
-				if (item.Owner != owner     // Don't define anything again
+				if (item.m_owner != owner     // Don't define anything again
 					&& !item.IsDisposed   // nothing changes
 					&& !owner.IsDisposed) // nothing changes
 				{
-					item.SetOwner(owner);
+					item.SetSubNodeOwners(owner);
 				}
 			}
 		}
@@ -439,10 +439,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// here and would throw.
 			foreach (ChartNode item in items)
 			{
-				if (item.Owner != owner     // Don't define anything again
+				if (item.m_owner != owner     // Don't define anything again
 					&& !item.IsDisposed)  // nothing changes
 				{
-					item.SetOwner(owner);
+					item.SetSubNodeOwners(owner);
 				}
 			}
 		}

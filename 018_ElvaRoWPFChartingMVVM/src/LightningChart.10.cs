@@ -33,11 +33,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// While either scroll bar is being scrolled, icon positions move every frame, so
 				// the cached icon paths below are rebuilt each time.
 				bool bScrolling = false;
-				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_scrollState != ScrollBarBase.None)
+				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_interactionState != ScrollBarBase.Off)
 				{
 					bScrolling = true;
 				}
-				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_scrollState != ScrollBarBase.None)
+				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_interactionState != ScrollBarBase.Off)
 				{
 					bScrolling = true;
 				}
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ((seriesBaseRound.m_ddLegendIconLine == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
 						{
 							// Line icon
-							DrawData.SafeDispose(ref seriesBaseRound.m_ddLegendIconLine);
+							DrawData.DisposeAndNull(ref seriesBaseRound.m_ddLegendIconLine);
 							seriesBaseRound.m_ddLegendIconLine = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (LinePattern)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (LineAntialias)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.Mitered, true, false);
 						}
 						// line icon rectangle:
@@ -95,9 +95,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// the index is unset (negative) or the engine reports it invalid.
 						if (seriesBaseRound.m_pointStyle.m_enumShape == Shape.Bitmap)
 						{
-							if (seriesBaseRound.m_pointStyle.m_texture < 0 || m_rd.IsTextureDisposed(seriesBaseRound.m_pointStyle.m_texture))
+							if (seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex))
 							{
-								seriesBaseRound.m_pointStyle.m_texture = m_rd.CreateTexture(seriesBaseRound.m_pointStyle.m_bitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
+								seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(seriesBaseRound.m_pointStyle.m_bitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
 							}
 						}
 
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (o is Sector)
 				{
-					(o as Sector).m_lbMouseObject.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
+					(o as Sector).m_lbMouseObject.m_rectLegendBoxTitleText = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
 				}
 
 				localItemLinkColl.Add(new ItemLinkColl(p_legendBox, null, strTitleText, new PointFloat(textX, textY), font, backColor, DrawAlignment.Left, DrawAlignment.Left, 0d, ref rectText));
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (o is Sector)
 				{
-					(o as Sector).m_lbMouseObject.TitleRect = RectangleRD.Empty;
+					(o as Sector).m_lbMouseObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
 				}
 			}
 
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					bVisible = (o as Sector).m_bVisible;
 
-					(o as Sector).m_lbMouseObject.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+					(o as Sector).m_lbMouseObject.m_rectLegendCheckBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
 				}
 
 				RectangleRD rectangleBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD rectangle = m_rd.GetClipRect();
 					m_rd.SetClipRect(rectangleBox);
-					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_iLegendBoxCheckBoxBorderWidth, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
+					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_iLegendBoxCheckBoxBorderWidth, bVisible, viewRoundBase.m_legendBox.m_colorCheckBox, viewRoundBase.m_legendBox.m_colorCheckMark);
 					m_rd.SetClipRect(rectangle);
 				}
 			}
@@ -347,11 +347,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			//Draw Chart Grid and Axis
 			try
 			{
-				if (amxca)
+				if (m_bUseGDI)
 				{
 					// The drawing rectangle is stretched over the whole canvas before the
 					// background is drawn.
-					RectangleRD rectStretch = new RectangleRD(0f, 0f, m_viewSmith.m_canvasSize.X, m_viewSmith.m_canvasSize.Y);
+					RectangleRD rectStretch = new RectangleRD(0f, 0f, m_viewSmith.ViewSize.X, m_viewSmith.ViewSize.Y);
 					m_rd.SetClipRect(rectStretch);
 				}
 				DrawBackground();
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			Thickness margin = m_viewSmith.Margins;
 			// The drawing area is the canvas minus the margins. An 800 x 600 canvas with 10 px
 			// margins gives (10, 10, 780, 580), with the center lines at x 400 and y 300.
-			RectangleRD drawingSize = new RectangleRD((float)margin.Left, (float)margin.Top, (float)(m_viewSmith.m_canvasSize.X - margin.Right - margin.Left), (float)(m_viewSmith.m_canvasSize.Y - margin.Bottom - margin.Top));
+			RectangleRD drawingSize = new RectangleRD((float)margin.Left, (float)margin.Top, (float)(m_viewSmith.ViewSize.X - margin.Right - margin.Left), (float)(m_viewSmith.ViewSize.Y - margin.Bottom - margin.Top));
 
 			float vertLineX = drawingSize.Width / 2 + drawingSize.Left;
 			float horzLineY = drawingSize.Height / 2 + drawingSize.Top;
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							// Each blinking frame advances amwyx.
 							amwyx++;
-							col2 = axis.ColourAmplitudeAxisLine.Blend(amwyf, 50d);
+							col2 = axis.ColourAmplitudeAxisLine.Blend(m_colorBlinkGradient, 50d);
 						}
 					}
 					else
@@ -636,17 +636,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (axis.cur_PolarMark == AxisRoundBase.PolarMark.GripOvalCircularA || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.CircleCircular && axis.cur_PolarMark == AxisRoundBase.PolarMark.None))
 						{
-							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.White, 50d);
+							col1 = axis.m_scaleNib.m_contrastColor.Blend(ColorRD.White, 50d);
 						}
 						else
-							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
+							col1 = axis.m_scaleNib.m_contrastColor.Blend(ColorRD.Black, 50d);
 					}
 					else
-						col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
+						col1 = axis.m_scaleNib.m_contrastColor.Blend(ColorRD.Black, 50d);
 
 					sizeUsed = new SizeFloat(axis.GripOval.Size.Width, axis.GripOval.Size.Height);
 					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.Off,
-						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_contrastColor, axis.m_scaleNib.m_contrastColor);
 				}
 			}
 

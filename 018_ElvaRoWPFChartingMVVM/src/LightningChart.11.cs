@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             this.amwyx++;
                             sr.m_bIsHighlightedRendering = true;
-                            colorHighlight = this.amwyf;
+                            colorHighlight = this.m_colorBlinkGradient;
                         }
                         else
                         {

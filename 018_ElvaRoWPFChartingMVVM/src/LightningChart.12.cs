@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             this.m_viewXY.anamb = all;
 
-            if (this.m_viewXY.anabw.HasFlag(global::tasno.amwkx) | rebuild)
+            if (this.m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx) | rebuild)
             {
                 this.m_viewXY.angma();
             }
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (changed == true)//Recompute
             {
-                this.amwib(false);
+                this.FreeDrawData(false);
             }
 
 
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (this.m_viewXY.m_map.m_mapType != MapType.None)
                         {
-                            this.m_viewXY.m_map.andta |= this.amxvn();
+                            this.m_viewXY.m_map.m_bRefreshDrawData |= this.amxvn();
                             this.m_viewXY.m_map.andvp();
                             amxvv();
                             amxvw();
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_viewXY.m_map.m_axisY != null && this.m_viewXY.m_map.m_aLayers != null)
                 {
                     this.m_bMapDataDirty = false;
-                    this.m_viewXY.m_map.andta = false;
+                    this.m_viewXY.m_map.m_bRefreshDrawData = false;
                 }
 
                 for (int ci = 0; ci < countX; ci++)
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_rd != null && this.m_rd.IsValidDevice() == true && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null &&
                 this.m_viewXY.m_dataCursor.m_bVisible == true && this.amxet == true)
             {
-                var lol = new PointFloat((float)this.amxaz.X, (float)this.amxaz.Y);
+                var lol = new PointFloat((float)this.m_d2UserInteractiveDeviceEventCoord.X, (float)this.m_d2UserInteractiveDeviceEventCoord.Y);
 
                 //Render it back ...
                 this.m_viewXY.m_dataCursor.SetSubNodeOwners(this.m_viewXY);

@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             if (null != map)
                 map.UpdateMapSeries(m_viewXY);
 
-            if (null == map || Map.MapType.None == map.m_mapType)
+            if (null == map || Map.MapType.Off == map.m_mapType)
             {
                 return;
             }

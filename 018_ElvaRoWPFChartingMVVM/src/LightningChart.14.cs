@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
                 {
-                    if (psrlb.m_axisX == axisX)
+                    if (psrlb.m_xAxis == axisX)
                     {
                         amxyp(psrlb, paletteSize);
                     }
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.CurrentEffectSetValue("minValue", (float)psril.m_palette.m_dMinValue);
                     // The upper bound comes from the last entry of amztj. If amztj is empty this
                     // throws, and the catch at the end abandons this layer's draw.
-                    m_rd.CurrentEffectSetValue("maxValue", (float)psril.m_palette.amztj[psril.m_palette.amztj.Count - 1].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue("maxValue", (float)psril.m_palette.rblhf[psril.m_palette.rblhf.Count - 1].m_dMaxValue);
                     m_rd.CurrentEffectCommitChanges();
 
                     m_rd.CurrentEffectBegin();
@@ -353,11 +353,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (plSerie != null)
                         {
-                            ser_points = plSerie.angog(xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
+                            ser_points = plSerie.GetErrorDrawData(xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
                         }
                         else
                         {
-                            ser_points = fplSerie.angog(xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
+                            ser_points = fplSerie.CalculateErrorPointCoords(xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
                         }
 
                         // A null result from angog counts as zero points, so no bars are added.
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.amyys = true;
                                     amwyx++;
 
-                                    error_color = error_bar_settings.m_colorX.CalculateGradient(amwyf, 50);
+                                    error_color = error_bar_settings.m_colorX.CalculateGradient(m_colorBlinkGradient, 50);
                                 }
                                 else
                                 {
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.amyys = true;
                                     amwyx++;
 
-                                    error_color = error_color.CalculateGradient(amwyf, 50);
+                                    error_color = error_color.CalculateGradient(m_colorBlinkGradient, 50);
                                 }
                                 else
                                 {

@@ -166,8 +166,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 							series.amyys = true;
 							// The amwyx counter goes up once for every candle drawn in blink mode.
 							amwyx++;
-							fill.m_color = fill.m_color.CalculateGradient(amwyf, 50.0);
-							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(amwyf, 50.0);
+							fill.m_color = fill.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(m_colorBlinkGradient, 50.0);
 						}
 						else
 						{
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (line.m_mouseHighlight == Highlight.Blink)
 						{
 							line.amyys = true;
-							highlightColor = amwyf;
+							highlightColor = m_colorBlinkGradient;
 							amwyx++;
 							extraWidth = 2f;
 						}

@@ -177,9 +177,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (oBand.m_mouseHighlight == Highlight.Blink)
                     {
                       oBand.amyys = true;
-                      oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(amwyf, 40d);
-                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(amwyf, 40d);
-                      oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(amwyf, 40d);
+                      oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(m_colorBlinkGradient, 40d);
+                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(m_colorBlinkGradient, 40d);
+                      oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(m_colorBlinkGradient, 40d);
 
                       amwyx++;
                     }

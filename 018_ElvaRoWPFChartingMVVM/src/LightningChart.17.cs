@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // size 40x20 gives the rectangle (80, 40, 40, 20).
                     RectangleRD rectPasted = new RectangleRD(ptPasted.X - sizePasted.Width / 2f, ptPasted.Y - sizePasted.Height / 2f, sizePasted.Width, sizePasted.Height);
                     if (annotation.m_axisX != null) {
-                        if (iSideIndex == 0 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_Angle, annotation.m_axisX.mudcp, 0d)) {
+                        if (iSideIndex == 0 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcp, 0d)) {
                             return RectangleRD.Empty;
                         }
-                        if (iSideIndex == 1 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_Angle, annotation.m_axisX.mudcq, 0d)) {
+                        if (iSideIndex == 1 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcq, 0d)) {
                             return RectangleRD.Empty;
                         }
                     }
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 } else {
                     annotation.RebuildDrawData(pasting.Minimum, pasting.amvfi, iSideIndex);
                 }
-            } else if (annotation.anfrj[iSideIndex]) {
+            } else if (annotation.m_aIsDrawDataDirty[iSideIndex]) {
                 annotation.RebuildDrawData(dXValue, dYValue, iSideIndex);
             }
 
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     aFillGeneratedForShadow.m_color = annotation.m_shadow.m_color;
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
-                    this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                    this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                     m_rd.DisableStencil();
                     m_rd.EnableAntiAlias(false);
                     aFillGeneratedForShadow.Dispose();
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     // Rectangle area fill specification.
-                    Fill fillArea = annotation.m_drawData;
+                    Fill fillArea = annotation.m_fill;
                     // The style is saved because centred bitmaps temporarily switch the
                     // annotation's own fill to ColorOnly. Both branches restore it; otherwise the
                     // change would stay on m_fill.
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rd.ClearDataFromStencil(rgnBase);
-                        this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                        this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                         if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
                             RectangleRD oBBAABBpx;
 
@@ -271,10 +271,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // A negative amtqi means the texture has not been created yet. Once
                             // created, its handle is stored back so later draws reuse it.
                             if (fillArea.m_bitmapFill.m_texture < 0) {
-                                fillArea.m_bitmapFill.m_texture = m_rd.CreateTexture(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
+                                fillArea.m_bitmapFill.m_texture = m_rd.CreateTexture(fillArea.m_bitmapFill.m_bitmapData, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
-                            amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
-                                fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_Angle, 0f);
+                            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
+                                fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
 
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bSelected || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
                             ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
-                                aColor = amwyf;
+                                aColor = m_colorBlinkGradient;
                                 amwyx++; // Cycles between two different colors.
                             } else if (annotation.m_mouseHighlight == Highlight.Simple) {
                                 aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;
                             aFillGenerated.m_enumGradientFillType = GradientFill.Solid;
 
-                            this.amxwq(rectangle, annotation.anfso, aFillGenerated, true, areaXGraphMargins, annotation.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
+                            this.amxwq(rectangle, annotation.anfso, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
                             aFillGenerated.Dispose();
                         }
                     } else {
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// box, and the text is aligned inside that box by ptTextAlignment.
         /// </summary>
         private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
-            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_fontRef;
             // The anchor is truncated to whole pixels, and rotation is applied around this
             // truncated point.
             PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float fXRightAlign = fXMiddleAlign + fHalfWidth;
 
             PointFloat ptAlignmentCenter = new PointFloat(0.5f, 0.5f);
-            float fAngleRadianValue = SharpDX.MathUtil.DegreesToRadians((float)annotation.m_Angle);
+            float fAngleRadianValue = SharpDX.MathUtil.DegreesToRadians((float)annotation.m_dAngle);
 
             RectangleRD oRectText;
 
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 oRectText = new RectangleRD(0, 0, 0, anchor.m_fRowHeight);
 
                 // Shadow drawing in a loop
-                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.Off) {
                     for (int ii = 0; ii < anchor.m_iRowCount; ii++) {
                         string sText = anchor.m_sRowStrings[ii];
                         oRectText.Width = anchor.m_fRowWidths[ii];
@@ -551,12 +551,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (!string.IsNullOrWhiteSpace(sText)) {
                             // Origins are passed through anfdz only when the angle is not a whole
                             // turn; 0 or 720 skip it.
-                            if (annotation.m_Angle % 360 != 0d) {
+                            if (annotation.m_dAngle % 360 != 0d) {
                                 AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                             }
 
                             // Draw: shadow.
-                            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+                            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.Off) {
                                 TextShadow oShadow = annotation.m_textStyle.m_shadow;
 
                                 if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow) {
@@ -566,11 +566,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                     } else {
-                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_Angle, ref oRectTextDS);
+                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
                                     }
                                 } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     int[] iaOffsetX = new int[]
@@ -604,11 +604,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                         } else {
-                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_Angle, ref oRectTextHCS);
+                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
                                         }
                                     }
                                 }
@@ -639,16 +639,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Draw: text.
                     if (!string.IsNullOrWhiteSpace(sText)) { // Draw, only if not an empty string
-                        if (annotation.m_Angle % 360 != 0d) {
+                        if (annotation.m_dAngle % 360 != 0d) {
                             AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_color, annotation.m_Angle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_contrastColor, annotation.m_dAngle, ref oRectText);
                         }
                     }
                 }

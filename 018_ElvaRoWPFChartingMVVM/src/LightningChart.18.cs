@@ -226,7 +226,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
 
         var titlePrimitives = new List<BatchTextDrawItem>();
-        var titleText = new TextPrimitive(band, title, title.m_strTitleText, position, font, title.m_brush,
+        var titleText = new TextPrimitive(band, title, title.m_strTitleText, position, font, title.m_color,
             (TextAnchorAlignment)horizontalAlignment, (TextAnchorAlignment)verticalAlignment,
             title.m_dAngle, ref title.m_rectTextMeasured);
 
@@ -258,7 +258,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             titlePrimitives.Add(titleText);
             RenderTitleBorderFill(textBounds, new PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins,
                 m_viewXY.m_drawRoundGraphRectInside,
-                title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color,
+                title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1,
                 title.m_border.m_color2, false);
             // The previous clip is restored once the title is rendered, so later drawing is not
             // affected.

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if(xyBar.m_fill.m_bitmapFill != null)
                             {
-                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_color;
+                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_contrastColor;
 
                                 if(xyBar.m_fill.m_bitmapFill.m_image != null)
                                 {
@@ -366,11 +366,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Blink blends each fill 50 percent toward amwyf, and Simple
                                     // blends toward the highlight style colour. The gradient type
                                     // is copied from the series fill in both cases.
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFill = colorFill.blendWith(amwyf, 50);
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.blendWith(amwyf, 50);
+                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFill = colorFill.blendWith(m_colorBlinkGradient, 50);
+                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.blendWith(m_colorBlinkGradient, 50);
                                     if(xyBar.m_fill.m_enumStyle == RectFillStyle.Bitmap || xyBar.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        xyBar.m_barCalculated.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.blendWith(amwyf, 50);
+                                        xyBar.m_barCalculated.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.blendWith(m_colorBlinkGradient, 50);
                                     }
                                     xyBar.m_barCalculated.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
                                 }
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     // The background and border are drawn before the text so the
                                     // text lands on top.
-                                    DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
+                                    DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color1, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
                                 }
 
                                 // Shadow primitives are added ahead of the text, so PlotChain
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             this.m_rd.SetClipRect(rectDrawn);
                         }
-                        DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
+                        DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color1, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
                         if(xyBar.m_bLimitYToStackSegment)
                         {
                             if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)

@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         rotationcenter.Y -= (int)pivotRotated.Y;
 
                     
-                        amxbd=  m_rd.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), rotationcenter,
+                        m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), rotationcenter,
                             rcBitmapfillBounds, fill.m_bitmapFill.m_texture,
                             (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Other layouts pass the relative rotation point straight through together
                         // with the rectangle centre.
                         PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
-                       amxbd=  m_rd.DrawRotatedTexturedRect(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
+                       m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
                             rcBitmapfillBounds, fill.m_bitmapFill.m_texture,
                             (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     fShadowOffset = borderThickness;
                 }
 
-                amxbd = m_rd.DrawRotatedTexturedRect(rotationCenterF,
+                m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(rotationCenterF,
                     (PointFloat)l_PointBitmapFill,
                     (SizeFloat)s_SizeBitmapFill,
                     fill.m_bitmapFill.m_texture,

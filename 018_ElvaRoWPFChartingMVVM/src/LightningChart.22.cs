@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else if (cur.m_mouseHighlight == Highlight.Blink)
 						{
 							amwyx++;
-							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(amwyf, 50);
+							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50);
 						}
 
 						const float HALF = 0.5f;

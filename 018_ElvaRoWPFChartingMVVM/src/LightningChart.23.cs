@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // Error bars need a PointLineSeries or FreeformPointLineSeries
                                 // with X or Y error shown, and amuan above zero.
-                                if (showErrorBars && series.amuan > 0)
+                                if (showErrorBars && series.m_iPointCount > 0)
                                 {
                                     System.Collections.Generic.List<RenderPrimitive> errorBars = CreateErrorBarGeometries(series, minX, maxX, 0, minX, 0);
                                     // Order matters here: the clip (if clipBeforeMask), then the
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         m_rdGDI.ResetClipPaths();
                                     }
                                 }
-                                if (series.m_bLineVisible && series.amuan > 0)
+                                if (series.m_bLineVisible && series.m_iPointCount > 0)
                                 {
                                     // When anfiy reports false for this pass, the series' scan
                                     // position is put back after each polyline. When it reports
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                 }
                                 m_rdGDI.RestoreClipRect();
-                                if (series.m_bPointsVisible && series.amuan > 0)
+                                if (series.m_bPointsVisible && series.m_iPointCount > 0)
                                 {
                                     // The point scan position is saved and reset to minX and -1,
                                     // then restored once the points are drawn. The freeform
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             pointLineSeries.ancrk = 0;
                             pointLineSeries.ancrm = -1;
                             pointLineSeries.ancrl = minX;
-                            errorPoints = pointLineSeries.angog(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
+                            errorPoints = pointLineSeries.GetErrorDrawData(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
                             pointLineSeries.ancrk = savedStartOffset;
                             pointLineSeries.ancrm = savedStartIndex;
                             pointLineSeries.ancrl = savedStartX;
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             int savedFreeformIndex = freeformSeries.ancgd;
                             freeformSeries.ancgd = 0;
-                            errorPoints = freeformSeries.angog(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
+                            errorPoints = freeformSeries.CalculateErrorPointCoords(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
                             freeformSeries.ancgd = savedFreeformIndex;
                         }
                         pointCount = 0;
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(amwyf, 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50d);
                                 }
                                 else
                                 {
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(amwyf, 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50d);
                                 }
                                 else
                                 {

@@ -270,9 +270,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Per-bar fills are changed for this draw only; the block
                                     // after drawing writes back the saved colours.
-                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(amwyf, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(amwyf, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }

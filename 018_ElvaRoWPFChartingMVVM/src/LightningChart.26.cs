@@ -233,9 +233,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 for (int k = 0; k < fillCount; ++k)
                                 {
                                     // Blink blends every per-bar colour halfway toward amwyf.
-                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(amwyf, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(amwyf, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }

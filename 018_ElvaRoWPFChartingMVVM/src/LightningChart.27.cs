@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										float extraWidth = 0;
 										if (line.m_mouseHighlight == Highlight.Blink) {
 											line.amyys = true;
-											highlightColor = amwyf;
+											highlightColor = m_colorBlinkGradient;
 											amwyx++;
 											extraWidth = 2;
 										} else {
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			} else {
 				annotation.ancqs(minimum, maximum, partIndex);
 			}
-			annotation.anfrj[partIndex] = true;
+			annotation.m_aIsDrawDataDirty[partIndex] = true;
 			Axes.AxisX xAxis = null;
 			bool clipOnScaleBreak = false;
 			XAxisScrollMode scrollMode = XAxisScrollMode.None;
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					Fill shadowFill = new Fill(null);
 					shadowFill.m_color = annotation.m_shadow.m_color;
 					shadowFill.m_enumGradientFillType = GradientFill.Solid;
-					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_Angle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 					shadowFill.Dispose();
 				}
@@ -567,13 +567,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
 			// set.
 			if (!clipOnScaleBreak || annotation.m_bLocationInsideXRange) {
-				if (annotation.anfrg != null && annotation.m_drawData.m_enumStyle != RectFillStyle.None && annotation.anfuo()) {
+				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.anfuo()) {
 					m_rdGDI.ResetClipPaths();
 					amybm(annotation.anfrg);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
-					amyco(fillRect, annotation.anfso, annotation.m_drawData, false, clipRect, annotation.m_Angle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amyco(fillRect, annotation.anfso, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {

@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_fontRef;
             annotation.anfuj(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float left = centerX - halfWidth;
             float right = centerX + halfWidth;
             ElvaRo.RenderingDefinitions.PointFloat pivot = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-            float angleRadians = SharpDX.MathUtil.DegreesToRadians((float) annotation.m_Angle);
+            float angleRadians = SharpDX.MathUtil.DegreesToRadians((float) annotation.m_dAngle);
 
             ElvaRo.RenderingDefinitions.RectangleRD rowRect;
             rowRect = new ElvaRo.RenderingDefinitions.RectangleRD();
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Shadows are emitted in their own pass before the text so that the text lands on
                 // top of them, both when drawn directly and when queued in order on the
                 // annotation.
-                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) for (int row = 0; row < annotation.m_iRowCount; row++)
+                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.Off) for (int row = 0; row < annotation.m_iRowCount; row++)
                     {
                         string rowText = annotation.m_sRowStrings[row];
                         rowRect.Width = annotation.m_fRowWidths[row];
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         rowPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowX, rowY);
                         rowY += rowRect.Height;
-                        if (annotation.m_Angle % 360.0 != 0.0)
+                        if (annotation.m_dAngle % 360.0 != 0.0)
                         {
                             // Rows rotate about the annotation origin, not about their own
                             // centres, so a multi-row block turns as one piece. Whole turns are
@@ -78,13 +78,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref shadowRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                 textItem.m_pnAnchor = pivot;
                                 annotation.m_listBatchTexts.Add(textItem);
                             }
                             else
                             {
-                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_Angle, ref shadowRect);
+                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                             }
 
                         }
@@ -100,13 +100,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref contrastRect);
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                     textItem.m_pnAnchor = pivot;
                                     annotation.m_listBatchTexts.Add(textItem);
                                 }
                                 else
                                 {
-                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_Angle, ref contrastRect);
+                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref contrastRect);
                                 }
 
                             }
@@ -144,19 +144,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the text pass.
                     if (!string.IsNullOrWhiteSpace(rowText))
                     {
-                        if (annotation.m_Angle % 360.0 != 0.0)
+                        if (annotation.m_dAngle % 360.0 != 0.0)
                         {
                             Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
                         }
                         if (annotation.m_bLayerGrouping)
                         {
-                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_Angle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
                             textItem.m_pnAnchor = pivot;
                             annotation.m_listBatchTexts.Add(textItem);
                         }
                         else
                         {
-                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_color, annotation.m_Angle, ref rowRect);
+                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_contrastColor, annotation.m_dAngle, ref rowRect);
                         }
 
                     }

@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ser.RebuildDrawData(segTop, segmentHeight, xMin, xMax, 0, this.m_viewXY.m_drawRoundGraphRectInside);
                     // Series is valid and visible at this point.
 
-                    ser.amzbs = true;
+                    ser.m_bRefreshDraw = true;
 
                     // Check, whether series is visible.
                     int validIndex = ser.anckg();
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowGeoms = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 
             // The geometry must come from a PolygonSeries; for anything else the cast yields null.
-            PolygonSeries series = pt.amvmb as PolygonSeries;
+            PolygonSeries series = pt.m_objectRelated as PolygonSeries;
 
             ElvaRo.RenderingDefinitions.PointFloat titlePt =
                 pt.m_pnLocation;

@@ -23,16 +23,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Both flags are set before any early return, so even a skipped pass leaves amxbl true
             // and amwyy false.
-            amxbl = true;
+            m_bRenderingPending = true;
             amwyy = false;
             // A pass that finds amxbi held never renders. In any state other than amygf it also
             // releases amxbi so a later pass can enter. In amygg it additionally calls amxmf so
             // rendering continues while the device is lost.
-            if (amxbi.IsHeld)
+            if (m_spinLockAllowRendering.IsHeld)
             {
                 if (m_deviceState != dcndz.amygf)
                 {
-                    amxbi.Exit();
+                    m_spinLockAllowRendering.Exit();
                     if (m_deviceState == dcndz.amygg)
                     {
                         amxmf();
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             try
             {
                 bool lockTaken = false;
-                amxbi.TryEnter(ref lockTaken);
+                m_spinLockAllowRendering.TryEnter(ref lockTaken);
                 if (!lockTaken)
                 {
                     return;
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // A pass sets amxbg to amygd once it commits to drawing and resets it at the end.
                 // Finding amygd here drops this pass instead of nesting it.
-                if (amxbg == dcndy.amygd)
+                if (m_renderingState == dcndy.amygd)
                 {
                     break;
                 }
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //Check the license in use  
                 ElvaRo.Common.InternalEnums.Destination licenseToUse;
                 int status;
-                if (!amxkb(out status))
+                if (!CheckLicense(out status))
                 {
                     // The start tick comes from the first failing pass only; later failing passes
                     // do not move it.
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The default clear colour is black; a background fill overrides it.
                 m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb();
                 if (m_fillBackground != null) m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
-                amxca = false; //init
+                m_bUseGDI = false; //init
 
                 //Can GDI-drawing be performed
                 if (bWillUseGDIRendering || m_bTriggerGDIRender)
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         m_iResizeWidth = m_iClientSizeW;
                         m_iResizeHeight = m_iClientSizeH;
-                        amwib(true);
+                        FreeDrawData(true);
 
                         // An XY view on the GDI path is drawn entirely by amyaf and always ends
                         // the pass here. It never reaches the device rendering below.
@@ -230,10 +230,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_bTriggerGDIRender = false;
                                 lock (m_renderingStateLock)
                                 {
-                                    amxbg = dcndy.amyga;
+                                    m_renderingState = dcndy.amyga;
                                 }
                                 amwyx = 0;
-                                if (amwyb && amxdm != null) amxdm.Invoke();
+                                if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
                                 break;
                             }
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         ChartTools.TryDelete(m_strDestinationGDIFilename);
                                         lock (m_renderingStateLock)
                                         {
-                                            amxbg = dcndy.amyga;
+                                            m_renderingState = dcndy.amyga;
                                         }
 
                                         amwyx = 0;
@@ -293,8 +293,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     amxkx();
                                 }
                                 m_bTriggerGDIRender = false;
-                                if (amwyb && amxdm != null) amxdm.Invoke();
-                                amwib(true);
+                                if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
+                                FreeDrawData(true);
                             }
                             amwyx = 0;
                             break;
@@ -336,9 +336,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 throw new ChartException(this, MessageType.RenderDeviceCreateFailed, "LightningChart", true);
                             }
-                            amxca = true;
+                            m_bUseGDI = true;
                         }
-                        amwib(true);
+                        FreeDrawData(true);
                     }
                 }
                 amxjw();
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             amxiv(ref amwzy, new global::taspk(amxpo), 500, true);
                         }
-                        if (!ChartTools.amypw(amwzy))
+                        if (!ChartTools.IsTimerEnabled(amwzy))
                         {
                             amwzy.Start();
                         }
@@ -453,14 +453,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Any of these conditions ends the pass without drawing. Otherwise amxbg
                     // becomes amygd under amxbh, which marks the pass as committed.
-                    if (amxbg == dcndy.amygb || amxbg == dcndy.amygd || amxbg == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < m_iBeginEndUpdateCount)
+                    if (m_renderingState == dcndy.amygb || m_renderingState == dcndy.amygd || m_renderingState == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < m_iBeginEndUpdateCount)
                     {
                         amwyx = 0;
                         ShowEngineErrorIfNeeded();
                         break;
                     }
                     RemoveEngineErrorText();
-                    amxbg = dcndy.amygd;
+                    m_renderingState = dcndy.amygd;
                 }
                 bool bRenderDone = true, bCantEdit = true;
 
@@ -471,15 +471,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amxmf(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
                         lock (m_renderingStateLock)
                         {
-                            amxbg = dcndy.amyga;
+                            m_renderingState = dcndy.amyga;
                             amwyx = 0;
                         }
-                        if (amwyb && amxdm != null) amxdm.Invoke();
+                        if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
                         break;
                     }
 
                     //Stop timer if it is ticking
-                    if (ChartTools.amypw(amwzy))
+                    if (ChartTools.IsTimerEnabled(amwzy))
                     {
                         amwzy.Stop();
                     }
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         lock (m_renderingStateLock)
                         {
-                            amxbg = dcndy.amyga;
+                            m_renderingState = dcndy.amyga;
                         }
                         amwyx = 0;
                         break;
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         lock (m_renderingStateLock)
                         {
-                            amxbg = dcndy.amyga;
+                            m_renderingState = dcndy.amyga;
                         }
                         break;
                     }
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amwyx = 0;
                         lock (m_renderingStateLock)
                         {
-                            amxbg = dcndy.amyga;
+                            m_renderingState = dcndy.amyga;
                         }
                         break;
                     }
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             amxvv();
                                             amxvw();
-                                            m_viewXY.m_map.andta |= amxvn();
+                                            m_viewXY.m_map.m_bRefreshDrawData |= amxvn();
 
                                             // *** Map fetcher scans the map content: ***
                                             bool bJustStarted = m_viewXY.m_map.andvn(m_iClientSizeW, m_iClientSizeH);
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // already running, the frame is drawn but marked
                                             // incomplete, which later reports a failed capture and
                                             // invalidates the visual.
-                                            if (m_viewXY.m_map.andwi && m_bExporting)
+                                            if (m_viewXY.m_map.TileLoadingInProgress && m_bExporting)
                                             {
                                                 break;
                                             }
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_iBeginEndUpdateCount--;
                     }
 
-                    if (!m_rd.angem())
+                    if (!m_rd.IsFpuPrecisionPreserved())
                     {
                         global::taspi.amtbj(global::taspi.wktmk.amtbm);
                     }
@@ -606,18 +606,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         lock (m_renderingStateLock)
                         {
-                            amxbg = dcndy.amyga;
+                            m_renderingState = dcndy.amyga;
                         }
 
                         break;
                     }
-                    amxbd = false;
+                    m_bContainsBitmaps = false;
                     m_rd.DisableStencil();
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
 
                     amxec = true;
 
-                    m_rd.angde(true);
+                    m_rd.StartDrawingFrame(true);
                     bCantEdit = false;  // clearing bit given: if we crash now we have the freedom to continue. 
 
                     if (m_fillBackground != null)
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     m_activeView3D = m_view3D;
                                     amxri();
-                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
+                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                                     if (features[10] < 1)
                                     {
                                         if (bHas3DSeries)
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (features[8] > 0 || features[9] > 0)
                                 {
                                     amxuv();
-                                    m_viewXY.anabw = global::tasno.None;
+                                    m_viewXY.m_enumFreeDrawDataTypeTarget = global::tasno.None;
                                     if (features[8] < 1)
                                     {
                                         if (bIs2D)
@@ -812,9 +812,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     global::tasib eReturn = m_rd.EndDrawingFrame(amwyy || m_bTweakPresentsDisabled, false);
                     if (amwyy && m_chartType == ActiveView.View3D && eReturn == global::tasib.amtbr)
                     {
-                        m_rd.angde(true);
+                        m_rd.StartDrawingFrame(true);
                         m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
-                        m_rd.anggs(
+                        m_rd.RenderWithBlendOIT(
                             new ElvaRo.RenderingDefinitions.RectangleRD(
                             m_iMarginLeft,
                             m_iMarginTop,
@@ -1038,9 +1038,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Set/clear flags: 
                 lock (m_renderingStateLock)
                 {
-                    if (amxbg == dcndy.amygd)
+                    if (m_renderingState == dcndy.amygd)
                     {
-                        amxbg = dcndy.amyga;
+                        m_renderingState = dcndy.amyga;
                     }
                 }
                 if (m_streamOutput != null)
@@ -1049,14 +1049,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // amxbi is released before AfterRendering is raised, so a render started from a
                 // handler is not turned away by the guard check at the top.
-                if (amxbi.IsHeld)
+                if (m_spinLockAllowRendering.IsHeld)
                 {
-                    amxbi.Exit();
+                    m_spinLockAllowRendering.Exit();
                 }
 
                 amxmg(amxev, new Object[] { this, new AfterRenderingEventArgs() { Chart = this } });
                 m_bTriggerGDIRender = false;
-                if (amwyb && amxdm != null)
+                if (m_bCaptureImage && amxdm != null)
                 {
                     amxdm.Invoke();
                 }
@@ -1064,15 +1064,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #region Exports
                 if (m_changedSizeCaptureRestoreValues != null) // if export
                 {
-                    if (amxbi.IsHeld)
+                    if (m_spinLockAllowRendering.IsHeld)
                     {
-                        amxbi.Exit();
+                        m_spinLockAllowRendering.Exit();
                     }
                     m_bWaitingForFrame = false;
 
-                    if (amxbg == dcndy.amygd)
+                    if (m_renderingState == dcndy.amygd)
                     {
-                        amxbg = dcndy.amyga;
+                        m_renderingState = dcndy.amyga;
                     }
                     bool bFileFound = true;
                     // When amygs is false no file is checked, and bFileFound stays true, so the
@@ -1118,15 +1118,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         amxey(this, new CaptureEventArgs(bRenderDone, null, "Chart render pass was interrupted before actual rendering during export function concluding."));
                     }
-                    amwib(false);
+                    FreeDrawData(false);
                     InvalidateVisual();
                     return;
                 }
                 //done to prevent repeating the same frame
                 amxjw();
-                if (!amxch && amxdk != null)
+                if (!m_bLastErrorHandled && ChartMessage != null)
                 {
-                    amxpb(amxcb, amxcc, amxcc.ToString(), amxce, amxcf, this, amxcd, amxcg, null);
+                    amxpb(m_messageSeverityLast, m_messageTypeLast, m_messageTypeLast.ToString(), m_strLastErrorDetails, m_strLastErrorStackTrace, this, m_objLastErrorSource, amxcg, null);
                 }
                 amxec = false;
                 HighqualityFontConflictCheck();
@@ -1134,20 +1134,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // pass, so an inline wait is included in it.
                 m_iLastFrameTime = GetTickDifference(GetTickCount(), iRenderDeviceUpdated);
                 amxdn++;
-                amxbl = false; //new invalidatevisual can occur
+                m_bRenderingPending = false; //new invalidatevisual can occur
             } while (false);
 
             m_bResizePending = false;
             m_bWaitingForFrame = false;
 
-            if (amxbg == dcndy.amygd) //prevent recursion,if last render threw an exception
+            if (m_renderingState == dcndy.amygd) //prevent recursion,if last render threw an exception
             {
-                amxbg = dcndy.amyga;
+                m_renderingState = dcndy.amyga;
             }
 
-            if (amxbi.IsHeld)
+            if (m_spinLockAllowRendering.IsHeld)
             {
-                amxbi.Exit();
+                m_spinLockAllowRendering.Exit();
             }
 
             //If xy view is rendering, run global overlay

@@ -88,9 +88,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             float scaleX = offsetX + scaleLeft;
             // m_listSteps may be null, which counts as zero steps. amzto is called only when the
             // amztj count differs from that number, and before amztk is read.
-            if (palette.amztj.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
+            if (palette.rblhf.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
             {
-                palette.amzto();
+                palette.rblhk();
             }
             List<PaletteStep> steps = palette.amztk;
             int count = steps.Count;
@@ -487,12 +487,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series is SeriesBase3D)
                 {
                     isChecked = (series as SeriesBase3D).m_bVisible;
-                    (series as SeriesBase3D).anbaz.amzza = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
+                    (series as SeriesBase3D).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
                 }
                 else if (series is SeriesBaseXY)
                 {
                     isChecked = (series as SeriesBaseXY).m_bVisible;
-                    (series as SeriesBaseXY).anbaz.amzza = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
+                    (series as SeriesBaseXY).m_legendBoxObject.amzza = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
                 }
                 RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
                 if (amxzt(legendBox, ref checkboxRect, doOffset: true))

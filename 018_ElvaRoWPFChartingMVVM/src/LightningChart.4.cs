@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (ChartTools.amypw(amwzy))
+            if (ChartTools.IsTimerEnabled(amwzy))
             {
                 return;
             }
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_OrgEngine != null)
             {
-                amwib(false);
+                FreeDrawData(false);
                 // Switch over to the original engine if animator is used.
                 IRenderingEngine dispose = m_rd;
                 // The active engine is kept in dispose and released only after m_rd points back at
@@ -153,9 +153,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             lock (m_renderingStateLock)
             {
                 // Only the amygd state is moved to amyga; any other state is left as it is.
-                if (amxbg == LightningChart.dcndy.amygd)
+                if (m_renderingState == LightningChart.dcndy.amygd)
                 {
-                    amxbg = LightningChart.dcndy.amyga;
+                    m_renderingState = LightningChart.dcndy.amyga;
                 }
             }
 
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(shadowA);
 
-                amxwq(bounds, an.anfso, f, false, RectangleRD.Empty, an.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                amxwq(bounds, an.anfso, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
 
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Anti-aliasing is forced on when the border is hidden, its anti-aliasing is not
                 // Normal, or the fill bitmap is smoothed.
-                if (!an.m_bBorderVisible || an.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || an.m_drawData.m_bitmapSmoothingFilter != 0)
+                if (!an.m_bBorderVisible || an.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || an.m_fill.m_bitmapSmoothingFilter != 0)
                 {
                     m_rd.EnableAntiAlias(true);
                 }
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // It is switched off again before the fill is drawn, unless borders render and
                 // bitmap smoothing is set.
-                if (!renderBorders || an.m_drawData.m_bitmapSmoothingFilter == 0)
+                if (!renderBorders || an.m_fill.m_bitmapSmoothingFilter == 0)
                 {
                     m_rd.EnableAntiAlias(false);
                 }
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lPosition.X - anSize.Width / 2f,
                     lPosition.Y - anSize.Height / 2f,
                     anSize.Width, anSize.Height);
-                amxwq(bounds, an.anfso, an.m_drawData, false, RectangleRD.Empty, an.m_Angle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                amxwq(bounds, an.anfso, an.m_fill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 #region Draw highlight fill
 
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         if (an.m_mouseHighlight == Highlight.Blink)
                         {
-                            highlightColor = amwyf;
+                            highlightColor = m_colorBlinkGradient;
                             // amwyx counts every part drawn in the blink color; each blink branch
                             // in this file increments it.
                             amwyx++;
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                         highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                        amxwq(bounds, an.anfso, highlightFill, false, RectangleRD.Empty, an.m_Angle, BorderType.None, 0f,
+                        amxwq(bounds, an.anfso, highlightFill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f,
                              ColorRD.Transparent, ColorRD.Transparent, true);
 
                         highlightFill.Dispose();
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (parc != null)
             {
                 global::ElvaRo.RenderingEngine.DrawData prarc = null;
-                if (an.m_eSelectedState == AnnotationBase.iidxb.anfwr || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfww)
+                if (an.m_eSelectedState == AnnotationBase.SelectedState.anfwr || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfww)
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (an.m_mouseHighlight == Highlight.Blink)
                     {
-                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, amwyf, highlightTransparency);
+                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, m_colorBlinkGradient, highlightTransparency);
                         amwyx++;
                     }
                 }
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
-                    if (an.m_eSelectedState == AnnotationBase.iidxb.anfwq || (an.anfrm == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwv))
+                    if (an.m_eSelectedState == AnnotationBase.SelectedState.anfwq || (an.anfrm == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwv))
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (an.m_mouseHighlight == Highlight.Blink)
                         {
-                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, amwyf, highlightTransparency);
+                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, m_colorBlinkGradient, highlightTransparency);
                             amwyx++;
                         }
                     }
@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the body path, except that parc is never cleared here.
-            if (an.m_eSelectedState == AnnotationBase.iidxb.anfws || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwx)
+            if (an.m_eSelectedState == AnnotationBase.SelectedState.anfws || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, amwyf, highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, m_colorBlinkGradient, highlightTransparency);
                     amwyx++;
                 }
             }
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the start marker: the highlighted copy is released and parc is kept.
-            if (an.m_eSelectedState == AnnotationBase.iidxb.anfwp || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwu)
+            if (an.m_eSelectedState == AnnotationBase.SelectedState.anfwp || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, amwyf, highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, m_colorBlinkGradient, highlightTransparency);
                     amwyx++;
                 }
             }

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             PaletteStep copy = new PaletteStep();
             copy.m_dMaxValue = step.m_dMaxValue;
-            ChartTools.SetColorRD(ref copy.m_color, step.m_color, ref copy.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref copy.m_color, step.m_color, ref copy.m_colorUI);
             return copy;
         }
     }

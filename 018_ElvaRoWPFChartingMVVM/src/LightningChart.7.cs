@@ -791,11 +791,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool scaleChanged = false;
                 // A scroll bar whose amzfq is not amuaa forces every icon below to be rebuilt, the
                 // same as amzco being set.
-                if (m_legendBox3D.m_horizontalScrollBar != null && m_legendBox3D.m_horizontalScrollBar.amzfq != enaeq.amuaa)
+                if (m_legendBox3D.m_horizontalScrollBar != null && m_legendBox3D.m_horizontalScrollBar.m_changedByUser != ScrollBarBase.amuaa)
                 {
                     scaleChanged = true;
                 }
-                if (m_legendBox3D.m_verticalScrollBar != null && m_legendBox3D.m_verticalScrollBar.amzfq != enaeq.amuaa)
+                if (m_legendBox3D.m_verticalScrollBar != null && m_legendBox3D.m_verticalScrollBar.m_changedByUser != ScrollBarBase.amuaa)
                 {
                     scaleChanged = true;
                 }
@@ -813,10 +813,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // The bar icon is centred with float division (width 15 gives +7.5),
                             // while the point icon below uses integer division (+7).
-                            seriesForDrawingIcon.m_ddLegendIcon = m_rd.angcq(new PointFloat(x_rect + iRectWidth / 2f, y_rect),
+                            seriesForDrawingIcon.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new PointFloat(x_rect + iRectWidth / 2f, y_rect),
                                 new ElvaRo.RenderingDefinitions.SizeFloat(iRectWidth, iRectHeight),
                                 (global::tasik)(series3D as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D).m_shape,
-                                seriesForDrawingIcon.m_material.m_material.amvok);
+                                seriesForDrawingIcon.m_material.m_material.m_diffuseColor);
                         }
 
                         // The icon rect is treated as square. Its top is y_rect minus half the
@@ -838,13 +838,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //point
                         if (ser3d.m_bPointsVisible)
                         {
-                            if (ser3d.anctc == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
+                            if (ser3d.m_ddLegendIconPoint == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
                                 // The old point icon goes through global::ElvaRo.RenderingEngine.DrawData.Dispose before being
                                 // replaced. The line icon below goes through amwon by ref in the
                                 // same way.
-                                global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.anctc);
-                                ser3d.anctc = m_rd.angkv(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.amvok);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.m_ddLegendIconPoint);
+                                ser3d.m_ddLegendIconPoint = m_rd.MakeShapeDrawData(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.m_diffuseColor);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD oldRect = m_rd.GetClipRect();
                                 m_rd.SetClipRect(rect);
-                                m_rd.DrawWithDrawData(ser3d.anctc);
+                                m_rd.DrawWithDrawData(ser3d.m_ddLegendIconPoint);
                                 m_rd.SetClipRect(oldRect);
                             }
                         }
@@ -860,10 +860,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //line
                         if (ser3d.m_bLineVisible)
                         {
-                            if (ser3d.ancde == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
+                            if (ser3d.m_ddLegendIconLine == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.ancde);
-                                ser3d.ancde = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.m_ddLegendIconLine);
+                                ser3d.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
                                     (global::ElvaRo.RenderingDefinitions.LinePattern)ser3d.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
                             }
 
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD oldRect = m_rd.GetClipRect();
                                 m_rd.SetClipRect(rect);
-                                m_rd.DrawWithDrawData(ser3d.ancde);
+                                m_rd.DrawWithDrawData(ser3d.m_ddLegendIconLine);
                                 m_rd.SetClipRect(oldRect);
                             }
                         }
@@ -887,12 +887,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             series = (series3D as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D);
             // The measured title rect is cached on the series and measured only while it is Empty.
             // After that only its position is updated each frame.
-            if (series.anbaz.amzzb == RectangleRD.Empty)
+            if (series.m_legendBoxObject.m_rectLegendBoxTitleText == RectangleRD.Empty)
             {
-                series.anbaz.amzzb = amxcp(text, fontSeriesTitle);
+                series.m_legendBoxObject.m_rectLegendBoxTitleText = amxcp(text, fontSeriesTitle);
             }
-            series.anbaz.amzzb.X = x_text;
-            series.anbaz.amzzb.Y = linesY_Value;
+            series.m_legendBoxObject.m_rectLegendBoxTitleText.X = x_text;
+            series.m_legendBoxObject.m_rectLegendBoxTitleText.Y = linesY_Value;
 
             RectangleRD emptyToolTip = RectangleRD.Empty;
 
@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_legendBox3D.m_bHighlightSeriesWhenMouseOverTitle ||
                 series.IsHighlighted())
             {
-                colorSeriesTitle = m_legendBox3D.amzux;
+                colorSeriesTitle = m_legendBox3D.m_colorHighlightSeriesTitle;
             }
 
             RectangleRD titleSize = amxcp(text, fontSeriesTitle);
@@ -920,13 +920,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Titles are not drawn here. They are queued in listToolTipAreas, which the caller
                 // hands to m_rd.amwbs after all entries are placed.
                 listToolTipAreas.Add(new RectUpdateArguments3D(m_legendBox3D, null, text, new PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref emptyToolTip));
-                series.anbaz.amzzb = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
+                series.m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
             }
             else
             {
                 // A title outside the legend area leaves an Empty rect on the series. The checkbox
                 // rect below is handled the same way.
-                series.anbaz.amzzb = RectangleRD.Empty;
+                series.m_legendBoxObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
             }
             #endregion
 
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (seriesState != null)
                     {
                         seriesVisible = seriesState.m_bVisible;
-                        seriesState.anbaz.amzza = new RectangleRD((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
+                        seriesState.m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
                     }
                     RectangleRD oldRect = m_rd.GetClipRect();
                     m_rd.SetClipRect(rect);
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (seriesState != null)
                     {
                         seriesVisible = seriesState.m_bVisible;
-                        seriesState.anbaz.amzza = RectangleRD.Empty;
+                        seriesState.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
                     }
                 }
             }

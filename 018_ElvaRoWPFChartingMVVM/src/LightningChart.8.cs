@@ -377,7 +377,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     else
     {
       this.m_rd.InitializeXYDraw();
-      if (this.m_viewPie3D.anabw.HasFlag(global::tasno.amwkx))
+      if (this.m_viewPie3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx))
         this.m_viewPie3D.angma();
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
       this.m_rd.SetClipRect(rectangleRd1);
@@ -394,9 +394,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       // slices are drawn.
       rectangleRd1 = this.m_rd.SetViewPort(rectangleRd2);
       this.m_rd.SetClipRect(rectangleRd2);
-      this.m_viewPie3D.anady();
+      this.m_viewPie3D.CalcCameraProjectionScaling();
       this.m_rd.PrepareFor3D(false);
-      this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
+      this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.m_viewAndProjMtx);
       this.m_rd.EnableAntiAlias(true);
       this.RenderPieSlices();
       this.m_rd.InitializeXYDraw();
@@ -414,7 +414,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     this.m_rd.SetTransform(global::tashx.amvek, this.m_viewPie3D.m_camera.anbdo);
     bool flag = this.m_rd.GetDirectX() == 11;
     if (this.m_viewPie3D.anbcf())
-      this.m_viewPie3D.amwib();
+      this.m_viewPie3D.FreeDrawData();
     this.m_viewPie3D.anbcc();
     int sliceCount = this.m_viewPie3D.m_iPieItemCount;
     // Nothing is drawn when there are no slices or the total is zero or negative. This also keeps
@@ -452,8 +452,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry, which is still added for sorting.
         if (listPieItem.anbbh)
           listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.m_drawData.anbav(this.m_viewPie3D.m_camera.anbdn);
-        slices.Add(listPieItem.m_drawData);
+        listPieItem.m_fill.anbav(this.m_viewPie3D.m_camera.m_vLocation);
+        slices.Add(listPieItem.m_fill);
         num = angle2;
       }
     }
@@ -486,7 +486,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         if (slice.m_bBlinkOnMouseOver)
         {
           ++this.amwyx;
-          colorRd = this.amwyf;
+          colorRd = this.m_colorBlinkGradient;
         }
         // A highlighted slice is blended 50 toward the highlight color, or toward the blink color
         // when blinking is on. amwyx advances once for each blinking slice drawn.
@@ -510,8 +510,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     if (flag)
       this.m_rd.InitializeXYDraw();
     this.m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.m_iClientSizeW, (float) this.m_iClientSizeH));
-    this.m_viewPie3D.anady();
-    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
+    this.m_viewPie3D.CalcCameraProjectionScaling();
+    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.m_viewAndProjMtx);
     for (int index = 0; index < sliceCount; ++index)
     {
       ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice listPieItem = this.m_viewPie3D.m_listPieItems[index];
@@ -532,7 +532,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // other than Center and Outside start from the origin.
         titlePosition.Y += (float) (listPieItem.m_title.m_worldOffset.m_dY + this.m_viewPie3D.m_dimensions.m_dHeight / 2.0);
         titlePosition.Z += (float) listPieItem.m_title.m_worldOffset.m_dZ;
-        this.m_viewPie3D.anady();
+        this.m_viewPie3D.CalcCameraProjectionScaling();
         Vector2 vector2_1 = this.m_activeView3D.anbtu(titlePosition, false);
         ElvaRo.RenderingDefinitions.PointFloat pointFloat = new ElvaRo.RenderingDefinitions.PointFloat(vector2_1.X, vector2_1.Y);
         string strTitleText = listPieItem.m_title.m_strTitleText;
@@ -551,8 +551,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         listPieItem.m_title.m_strTitleText = strTitleText;
       }
     }
-    this.m_viewPie3D.anady();
-    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
+    this.m_viewPie3D.CalcCameraProjectionScaling();
+    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.m_viewAndProjMtx);
   }
 
   /// <summary>
@@ -565,10 +565,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     global::tasrm first,
     global::tasrm second)
   {
-    float num1 = Vector3.Dot(first.anbar, this.m_viewPie3D.m_camera.anbdn);
-    float num2 = Vector3.Dot(second.anbar, this.m_viewPie3D.m_camera.anbdn);
-    float num3 = Vector3.Dot(first.anbas, this.m_viewPie3D.m_camera.anbdn);
-    float num4 = Vector3.Dot(second.anbas, this.m_viewPie3D.m_camera.anbdn);
+    float num1 = Vector3.Dot(first.anbar, this.m_viewPie3D.m_camera.m_vLocation);
+    float num2 = Vector3.Dot(second.anbar, this.m_viewPie3D.m_camera.m_vLocation);
+    float num3 = Vector3.Dot(first.anbas, this.m_viewPie3D.m_camera.m_vLocation);
+    float num4 = Vector3.Dot(second.anbas, this.m_viewPie3D.m_camera.m_vLocation);
     int num5 = 0.0f < (double) num1 ? 1 : 0;
     int num6 = 0.0f < (double) num3 ? num5 + 1 : num5;
     int num7 = 0.0f < (double) num2 ? 1 : 0;

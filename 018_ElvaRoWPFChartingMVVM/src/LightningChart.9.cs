@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (sector != null)
                         {
-                            sector.UpdateByView(m_viewPolar);
+                            sector.SetSubNodeOwners(m_viewPolar);
                         }
 
                         // The sector is bound lazily to the axis at m_iAssignPolarAxisIndex, and
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     // The clip is reset before the border so the border is not cut
                                     // to the fill shape.
-                                    m_rd.ResetClip();
+                                    m_rd.DisableStencil();
                                 }
                             }
                             if (sector.m_borderGeometry != null)
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 if (useClip)
                                 {
-                                    m_rd.ResetClip();
+                                    m_rd.DisableStencil();
                                 }
                                 // Antialiasing is always switched off after the border, whatever
                                 // the line style chose.
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (marker != null)
                     {
-                        marker.UpdateByView(m_viewPolar);
+                        marker.SetSubNodeOwners(m_viewPolar);
                     }
 
                     if (marker.m_axisPolar == axPolar && marker.m_bVisible)
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (ann != null)
                 {
-                    ann.UpdateByView(m_viewPolar);
+                    ann.SetSubNodeOwners(m_viewPolar);
                 }
 
                 if (ann.Visible && ann.m_axisPolar != null)
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (legend != null)
             {
-                legend.UpdateByView(this.m_viewPolar);
+                legend.SetSubNodeOwners(this.m_viewPolar);
             }
 
             // The same 5 px margin feeds both box positioning and item layout, so the two stay
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     m_rd.DrawWithDrawData(viewRound.m_zoomRectGeometry);
                 }
-                if (options.m_rightToLeftZoomAction != RightToLeftZoomActionRound.None && (viewRound.m_zoomOutRect != RectangleRD.Empty))
+                if (options.m_rightToLeftZoomAction != RightToLeftZoomActionRound.Off && (viewRound.m_zoomOutRect != RectangleRD.Empty))
                 {
                     if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             RenderFill(rec, viewBase.m_fillGraph, false, viewBase.m_graphClipRect);
             if (clipGraphCircle)
             {
-                m_rd.ResetClip();
+                m_rd.DisableStencil();
             }
         }
 

@@ -143,5 +143,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Windows.Threading.DispatcherTimer m_timerResizeUpdate;
         internal ChartTitlePosition m_titlePosition;
         internal System.Windows.Vector m_translationSum;
+        internal bool m_bUseGDI;
+        internal ClipboardImageFormat m_clipboardImageformat;
+        internal double m_dSetHeightAtResize;
+        internal double m_dSetWidthAtResize;
+        internal TargetImageFormat m_imageFormatOnSave;
+        internal System.Drawing.Printing.PageSettings m_pageSettingsForVectorPrint;
     }
 }

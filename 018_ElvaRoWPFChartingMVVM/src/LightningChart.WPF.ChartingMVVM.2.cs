@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Series are drawn straight to the target unless enhanced anti-aliasing is None, or is
             // IfNotSupportedByHardware while anfzw returns false. In those two cases they go
             // through the off-screen blur overlay below.
-            if (!((m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.None) ||
+            if (!((m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.Off) ||
                  (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && (!m_rd.IsAntiAliasSupported()))))
             {
                 RenderPointLineSeries(validseries, graphIndex, axisX, destWidth, destHeight, false, highlightParam);
@@ -139,21 +139,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A null m_listSteps counts as zero steps; amztj is rebuilt whenever its count
             // differs.
-            if (palette.amztj.Count != (palette.m_listSteps?.Count ?? 0))
-                palette.amzto();
+            if (palette.rblhf.Count != (palette.m_listSteps?.Count ?? 0))
+                palette.rblhk();
 
-            int count = palette.amztj.Count;
+            int count = palette.rblhf.Count;
 
 
             for (int i = 0; i < count; i++)
             {
                 string istr = i.ToString();
-                float value = yAxis.ValueToCoordNonDPI(palette.amztj[i].m_dMaxValue);
+                float value = yAxis.ValueToCoordNonDPI(palette.rblhf[i].m_dMaxValue);
                 string param = global::tastd.anfys(77322) + istr + global::tastd.anfys(77358);
 
                 m_rd.CurrentEffectSetValue(param, value);
 
-                var color = palette.amztj[i].m_color;
+                var color = palette.rblhf[i].m_color;
                 if (halfAlpha)
                     color = ColorRD.FromArgb(color.A / 2, color.R, color.G, color.B);
 
@@ -236,12 +236,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             foreach (var series in seriesList)
             {
                 int count = series.m_palette.m_listSteps?.Count ?? 0;
-                if (series.m_palette.amztj == null || count != series.m_palette.amztj.Count)
+                if (series.m_palette.rblhf == null || count != series.m_palette.rblhf.Count)
                 {
-                    series.m_palette.amzto();
+                    series.m_palette.rblhk();
                 }
-                if (pnMax < series.m_palette.amztj.Count)
-                    pnMax = series.m_palette.amztj.Count;
+                if (pnMax < series.m_palette.rblhf.Count)
+                    pnMax = series.m_palette.rblhf.Count;
                 bPaletteExist |= series.m_bUsePalette && series.m_palette != null && count > 0;
             }
 
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         series.m_pointTextureTopLeft = new PointFloat(rdYAxe.X, rdYAxe.Y);
 
-                                        amxbd = !m_rd.IsTextureDisposed(series.ancth);
+                                        m_bContainsBitmaps = !m_rd.IsTextureDisposed(series.ancth);
                                         // When amxck is 9 the rectangle is used as is; otherwise
                                         // each dimension grows by one pixel after truncation. For
                                         // example a width of 400.6 becomes 401.
@@ -570,13 +570,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // With no steps, no shader parameters are sent. The end value is the last step's upper
             // bound, and the start value is the palette minimum.
-            if (palette.amztj.Count < 1)
+            if (palette.rblhf.Count < 1)
                 return;
 
             SetPaletteStepParameters(yAxis, palette, false);
             m_rd.CurrentEffectSetValue(global::tastd.anfys(77590), (int)scale);                                 // transformationType
             m_rd.CurrentEffectSetValue(global::tastd.anfys(77594), yAxis.ValueToCoordNonDPI(palette.m_dMinValue));  // startvalue
-            m_rd.CurrentEffectSetValue(global::tastd.anfys(77616), yAxis.ValueToCoordNonDPI(palette.amztj[palette.amztj.Count - 1].m_dMaxValue));  // endvalue
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77616), yAxis.ValueToCoordNonDPI(palette.rblhf[palette.rblhf.Count - 1].m_dMaxValue));  // endvalue
             m_rd.CurrentEffectCommitChanges();
 
         }

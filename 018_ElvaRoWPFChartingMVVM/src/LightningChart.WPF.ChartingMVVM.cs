@@ -84,7 +84,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			{
 				// The centre is the placement point plus half the rounded size.
 				axisX.muddw((int)(m_titlePosition.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
-				axisY.CoordToValueNonDPI(m_titlePosition.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
+				axisY.CoordToValue(m_titlePosition.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
 				m_title.m_pointMouseMoveValuePosition = new PointDouble2D(x, y);
 			}
 		}
@@ -107,7 +107,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		if (title.m_mouseHighlight == Highlight.Blink)
 		{
 			amwyx++;
-			return title.m_color.CalculateGradient(amwyf, 50.0);
+			return title.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
 		}
 		// Inverting a colour near mid grey gives almost the same colour; (128, 128, 128) would
 		// become (127, 127, 127). So white is returned when all channels lie within 5 of red and

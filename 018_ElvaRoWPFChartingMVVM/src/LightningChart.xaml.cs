@@ -258,7 +258,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
             }
 
-            amxbd = !m_rd.IsTextureDisposed(mapBackground.m_texture);
+            m_bContainsBitmaps = !m_rd.IsTextureDisposed(mapBackground.m_texture);
             // The rectangle is normalised, so axis reversal is passed separately to let the image
             // be flipped.
             m_rd.DrawTexture(mapBackground.m_texture, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
@@ -357,14 +357,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_fillBlinkOnMap.m_enumGradientFillType = GradientFill.Solid;
             }
 
-            if (m_fillBlinkOnMap.amyxr != null)
+            if (m_fillBlinkOnMap.m_ddFill != null)
             {
-                m_fillBlinkOnMap.amyxr.MarkVertexDataDirty();
+                m_fillBlinkOnMap.m_ddFill.MarkVertexDataDirty();
             }
 
-            if (m_fillBlinkOnMap.amyxt != null)
+            if (m_fillBlinkOnMap.m_ddStencil != null)
             {
-                m_fillBlinkOnMap.amyxt.MarkVertexDataDirty();
+                m_fillBlinkOnMap.m_ddStencil.MarkVertexDataDirty();
             }
 
             // Drawn only when the caller asks; the call in amxwi passes false.
@@ -681,7 +681,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             // or amuoj returns true for it.
             if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
             {
-                fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.amylu, fill.m_bitmapFill.m_iImageAlpha);
+                fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle = new ElvaRo.RenderingDefinitions.RectangleRD((int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height);
@@ -692,7 +692,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
             }
 
-            amxbd = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_texture, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0.0, 0f);
+            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_texture, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0.0, 0f);
 
             // Filters are reset to None after the bitmap, so later textures are not sampled with
             // this fill's filter.

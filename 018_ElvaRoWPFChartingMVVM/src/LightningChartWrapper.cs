@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_fill.m_bitmapFill.m_image != null &&
                             (currentBarSeries.m_fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.m_texture)))
                         {
-                            currentBarSeries.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.amylu, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+                            currentBarSeries.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.m_bitmapData, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
                         while (currentBarSeries.m_barRenderingData.amzoj.Count < barsInSeriesCount)
@@ -371,9 +371,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Every fill gets the blended series-level color, so per-fill
                                     // colors are replaced while the series is highlighted.
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(amwyf, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(amwyf, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(m_colorBlinkGradient, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(m_colorBlinkGradient, 50);
                                     currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }

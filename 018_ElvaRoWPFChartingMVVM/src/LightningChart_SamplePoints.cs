@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // title's centre, half of anbzg's width in.
             axisX.muddw((int)(location.X + title.m_rectDraw.Width / 2f), out valueX, false);
             double valueY;
-            axisY.CoordToValueNonDPI(location.Y, out valueY);
+            axisY.CoordToValue(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Unlike the X axis title, X is converted without a half-width offset.
             axisX.muddw((int)location.X, out valueX, false);
             double valueY;
-            axisY.CoordToValueNonDPI(location.Y, out valueY);
+            axisY.CoordToValue(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
@@ -485,15 +485,15 @@ namespace ElvaRo.WPF.ChartingMVVM
             int stepCount = 0;
             // amztj is rebuilt by amzto when its count differs from m_listSteps. A null
             // m_listSteps counts as zero. Only the counts are compared.
-            if (palette.amztj.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
+            if (palette.rblhf.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
             {
-                palette.amzto();
+                palette.rblhk();
             }
-            int count = palette.amztj.Count;
+            int count = palette.rblhf.Count;
             for (int i = 0; i < count; i++)
             {
-                this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78302) + i.ToString() + global::tastd.anfys(78323), (float)palette.amztj[i].m_dMaxValue);
-                ColorRD color = palette.amztj[i].m_color;
+                this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78302) + i.ToString() + global::tastd.anfys(78323), (float)palette.rblhf[i].m_dMaxValue);
+                ColorRD color = palette.rblhf[i].m_color;
                 if (halfTransparent)
                 {
                     // Only alpha is halved, with integer division: 255 becomes 127.
@@ -521,11 +521,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Unlike SetPaletteShaderParameters, amztj is not resynced here and no
                 // transparency is applied.
-                int count = series.m_palette.amztj.Count;
+                int count = series.m_palette.rblhf.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78088) + i.ToString() + global::tastd.anfys(78125), (float)series.m_palette.amztj[i].m_dMaxValue);
-                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.amztj[i].m_color));
+                    this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78088) + i.ToString() + global::tastd.anfys(78125), (float)series.m_palette.rblhf[i].m_dMaxValue);
+                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.rblhf[i].m_color));
                     stepCount++;
                 }
                 this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78145), stepCount);

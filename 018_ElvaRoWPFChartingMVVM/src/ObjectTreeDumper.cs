@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using ElvaRo.WPF.ChartingMVVM;
 
 /// <summary>
 /// Writes the property tree of an object as readable text.

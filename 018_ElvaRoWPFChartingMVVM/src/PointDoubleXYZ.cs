@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The field is written before onChanged, so handlers that read m_dX see the new value.
             point.m_dX = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_dY = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dY;
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_dZ = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dZ;

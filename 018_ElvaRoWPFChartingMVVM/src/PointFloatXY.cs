@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_fX = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_fY = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal float m_fY;

@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The value is narrowed to float here, so the field can differ from the property.
             // Setting X = 0.1 stores about 0.100000001 in m_fX while X keeps 0.1.
             point.m_fX = (float)newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_fY = (float)newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal float m_fY;
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_fZ = (float)newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal float m_fZ;

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_iX = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_iY = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal int m_iY;

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             point.m_dAngleUI = newValue;
             // The radians in m_Y follow every degree change and are written before onChanged runs.
             point.m_Y = MathRoutines.DegreesAsRadians(point.m_dAngleUI);
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dAngleUI;
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_X = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
         #endregion
 

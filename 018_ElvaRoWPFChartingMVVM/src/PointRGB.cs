@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Any double is accepted. No clamping to a colour range is done here.
             point.m_dR = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_dG = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dG;
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             point.m_dB = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dB;

@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iBitmapHeight;
 
         [NonSerialized]
-        internal SizeFloatRD m_renderingBitmap;
+        internal IBitmapData m_renderingBitmap;
 
         internal int m_iBitmapAlphaLevel = 0xff;
         internal Color m_colorBitmapImageTintUI;
@@ -493,8 +493,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if(m_bitmapImage != null)
             {
-                m_renderingBitmap = ChartTools.amypx(m_bitmapImage);
-                var renderingSize = m_renderingBitmap.angif();
+                m_renderingBitmap = ChartTools.Make32BitBitmapData(m_bitmapImage);
+                var renderingSize = m_renderingBitmap.GetSize();
                 // The rendering size is truncated to whole pixels. For example, a 16.7 x 9.2 size
                 // gives 16 x 9.
                 m_iBitmapWidth     = (int)renderingSize.Width;

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
             pt.m_X = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
 
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
             pt.m_Y = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
         }
 
         internal override void updatePropertyValues()

@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 (value as ChartNode).SetSubNodeOwners(pt);
             }
             pt.m_min = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
         internal static void OnMaxPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 (value as ChartNode).SetSubNodeOwners(pt);
             }
             pt.m_max = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
         }
 
         /// <summary>

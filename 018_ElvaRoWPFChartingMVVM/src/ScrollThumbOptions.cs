@@ -519,9 +519,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             bool flag;
             flag = base.SetSubNodeOwners(owner);
-            this.m_owner = base.Owner as ScrollBarBase;
+            this.m_owner = base.m_owner as ScrollBarBase;
             bool v = false;
-            if (base.Owner is VerticalScrollBar)
+            if (base.m_owner is VerticalScrollBar)
             {
                 v = true;
             }

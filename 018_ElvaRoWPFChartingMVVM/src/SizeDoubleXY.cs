@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // RaiseDependenciesInternally.
             if (thisIntance.m_dWidth == newValue) return;
             thisIntance.m_dWidth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         internal static void HeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double newValue = (double)e.NewValue;
             if (thisIntance.m_dHeight == newValue) return;
             thisIntance.m_dHeight = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         #endregion
         #region ValidateValueCallbacks

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // being reported a second time.
             if (thisIntance.m_dWidth == newValue) return;
             thisIntance.m_dWidth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         internal static void HeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double newValue = (double)e.NewValue;
             if (thisIntance.m_dHeight == newValue) return;
             thisIntance.m_dHeight = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         internal static void DepthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double newValue = (double)e.NewValue;
             if (thisIntance.m_dDepth == newValue) return;
             thisIntance.m_dDepth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         #endregion
         #region ValidateValueCallbacks

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This is an exact float comparison, and an equal value returns without a notice.
             if (thisIntance.m_fWidth == newValue) return;
             thisIntance.m_fWidth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         internal static void HeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float newValue = (float)e.NewValue;
             if (thisIntance.m_fHeight == newValue) return;
             thisIntance.m_fHeight = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         #endregion
         #region ValidateValueCallbacks

@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // float infinity.
             thisIntance.m_fWidth = (float)newValue;
             // The property name is passed along with the notice.
-            thisIntance.OnItemChanged(0, "Width");
+            thisIntance.InvalidateChart(0, "Width");
         }
         internal static void HeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double newValue = (double)e.NewValue;
             if (thisIntance.m_fHeight == newValue) return;
             thisIntance.m_fHeight = (float)newValue;
-            thisIntance.OnItemChanged(0, "Height");
+            thisIntance.InvalidateChart(0, "Height");
         }
         internal static void DepthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double newValue = (double)e.NewValue;
             if (thisIntance.m_fDepth == newValue) return;
             thisIntance.m_fDepth = (float)newValue;
-            thisIntance.OnItemChanged(0, "Depth");
+            thisIntance.InvalidateChart(0, "Depth");
         }
         #endregion
         #region ValidateValueCallbacks

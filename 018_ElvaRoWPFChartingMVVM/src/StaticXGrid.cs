@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             uint newValue = (uint)e.NewValue;
             if (thisIntance.m_uiDivCount == newValue) return;
             thisIntance.m_uiDivCount = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         internal static void BehindPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool newValue = (bool)e.NewValue;
             if (thisIntance.m_bBehind == newValue) return;
             thisIntance.m_bBehind = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0, null);
         }
         #endregion
         /// <summary>

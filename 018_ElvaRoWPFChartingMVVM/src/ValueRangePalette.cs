@@ -127,10 +127,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					// the limit mapped through the 3D view, otherwise the raw limit. The user's
 					// step list is never changed.
 					PointDouble3D pt = new PointDouble3D(0, ps.m_dMaxValue, 0 );
-					if( rbiko is SurfaceSeries3DBase ) {
-						SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
-						if( surface.rbiko != null ) {
-							maxValue = (surface.rbiko as View3D).rbmtx( pt.X, pt.Y, pt.Z, surface).Y;
+					if( m_owner is SurfaceSeries3DBase ) {
+						SurfaceSeries3DBase surface = m_owner as SurfaceSeries3DBase;
+						if( surface.m_owner != null ) {
+							maxValue = (surface.m_owner as View3D).Point3DToCoordW( pt.X, pt.Y, pt.Z, surface).Y;
 						}
 					}
 					else {
@@ -144,13 +144,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				System.Comparison<PaletteStep> comparison = new System.Comparison<PaletteStep>(CompareByMaxValue);
 				newList.Sort(comparison);
 
-				if( rbiko is SurfaceSeries3DBase ) {
-					SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
+				if( m_owner is SurfaceSeries3DBase ) {
+					SurfaceSeries3DBase surface = m_owner as SurfaceSeries3DBase;
 					// A reversed axis appends an extra step at MinValue. In bands mode every color
 					// then shifts up one slot, so each band takes the color of the step below it.
 					if( (surface.m_axisY != null) && surface.m_axisY.m_bReversed) {
 						PointDouble3D pt = new PointDouble3D( 0, this.m_dMinValue, 0);
-						maxValue = (surface.rbiko as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
+						maxValue = (surface.m_owner as View3D).Point3DToCoordW(pt.X, pt.Y, pt.Z, surface).Y;
 						PaletteStep ps = new PaletteStep(this);
 						ps.m_dMaxValue = maxValue;
 						int iLast = newList.Count;
@@ -250,11 +250,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				return true;
 			}
 
-			if( rbiko is SurfaceSeries3DBase ) {
-				SurfaceSeries3DBase surface = (rbiko as SurfaceSeries3DBase);
+			if( m_owner is SurfaceSeries3DBase ) {
+				SurfaceSeries3DBase surface = (m_owner as SurfaceSeries3DBase);
 				// For surface owners, the value is mapped through the 3D view the same way the
 				// step limits were mapped in rblhk, so both sides are compared in the same space.
-				value = (surface.rbiko as View3D).rbmtx(0, value, 0, surface).Y;
+				value = (surface.m_owner as View3D).Point3DToCoordW(0, value, 0, surface).Y;
 			}
 			if( m_type == PaletteType.Gradient ) {
 				for (int i=0; i<count; i++) {

@@ -49,8 +49,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		internal override void muegk(ChartNode node) {
 			// The bar is removed from the chart's vertical scroll bar list only when rbfhb is set
 			// and the owner chain is complete.
-			if( m_bIsDisposedByOwner && (rbiko != null) && (rbiko.Chart != null) && (rbiko.Chart.m_listVerticalScrollBars != null) ) {
-				rbiko.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
+			if( m_bIsDisposedByOwner && (m_owner != null) && (m_owner.Chart != null) && (m_owner.Chart.m_listVerticalScrollBars != null) ) {
+				m_owner.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
 			}
 		}
 		

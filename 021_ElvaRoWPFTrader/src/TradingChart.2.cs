@@ -24,7 +24,7 @@ public sealed partial class TradingChart
             // Only a pure Calculations flag lets tools through; any other flag combination,
             // including Appearance together with Calculations, skips every tool here. Tools still
             // being drawn are also skipped.
-            if (updateFlags != DrawingToolsUpdateFlags.Calculations || item.olsfd == DrawingToolState.Drawing)
+            if (updateFlags != DrawingToolsUpdateFlags.Calculations || item._drawinPhase != UserInputState.DONE)
             {
                 continue;
             }
@@ -34,18 +34,18 @@ public sealed partial class TradingChart
                 {
                     // Magnetic tools are re-snapped to the current close values; non-magnetic ones
                     // keep their points as drawn.
-                    crossLine.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    crossLine.SetLocation(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
             if (item is CycleLines cycleLines)
             {
-                cycleLines.olseq();
+                cycleLines.UpdateCycleLines();
                 continue;
             }
             if (item is DateRange dateRange)
             {
-                dateRange.olsey(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData), dataDates, OhlcDataRoutines.GetVolumeValuesFromOhlcData(loadedData));
+                dateRange.UpdateCalc(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData), dataDates, OhlcDataRoutines.GetVolumeValuesFromOhlcData(loadedData));
                 continue;
             }
             if (item is ElliotWave elliotWave)
@@ -69,9 +69,9 @@ public sealed partial class TradingChart
             {
                 if (fibonacciExtension.Magnetic)
                 {
-                    fibonacciExtension.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    fibonacciExtension.updatePointLineSeriesValues(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
-                fibonacciExtension.olsht();
+                fibonacciExtension.updateFibonacciValues();
                 continue;
             }
             if (item is FibonacciFan fibonacciFan)
@@ -87,14 +87,14 @@ public sealed partial class TradingChart
             {
                 if (fibonacciRetracement.Magnetic)
                 {
-                    fibonacciRetracement.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    fibonacciRetracement.SetAutoValues(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
-                fibonacciRetracement.olsht();
+                fibonacciRetracement.UpdateEventMarkerPositions();
                 continue;
             }
             if (item is FibonacciTimeZones fibonacciTimeZones)
             {
-                fibonacciTimeZones.olsio();
+                fibonacciTimeZones.UpdateTimeZones();
                 continue;
             }
             if (item is FlatTopBottom flatTopBottom)
@@ -109,7 +109,7 @@ public sealed partial class TradingChart
             {
                 if (headAndShoulders.Magnetic)
                 {
-                    headAndShoulders.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    headAndShoulders.Changes_EndEdit(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -149,20 +149,20 @@ public sealed partial class TradingChart
             {
                 if (pitchfork.Magnetic)
                 {
-                    pitchfork.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    pitchfork.UpdatePitchforkMagnetic(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
             if (item is PriceRange priceRange)
             {
-                priceRange.olsey(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                priceRange.Update(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 continue;
             }
             if (item is Rectangle rectangle)
             {
                 if (rectangle.Magnetic)
                 {
-                    rectangle.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    rectangle.PerformMagneticCalculations(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -170,7 +170,7 @@ public sealed partial class TradingChart
             {
                 if (sineWave.Magnetic)
                 {
-                    sineWave.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    sineWave.PerformMagneticCalculations(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -178,7 +178,7 @@ public sealed partial class TradingChart
             {
                 if (trendLine.Magnetic)
                 {
-                    trendLine.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    trendLine.UpdateRightControlPt(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 if (trendLine.ShowExtensions)
                 {
@@ -186,11 +186,11 @@ public sealed partial class TradingChart
                     // across the X axis range.
                     if (GetXValues() != null)
                     {
-                        trendLine.olslq(GetXValues().Min(), GetXValues().Max());
+                        trendLine.UpdateLeftExtensionLine(GetXValues().Min(), GetXValues().Max());
                     }
                     else
                     {
-                        trendLine.olslq(xAxisMain.Minimum, xAxisMain.Maximum);
+                        trendLine.UpdateLeftExtensionLine(xAxisMain.Minimum, xAxisMain.Maximum);
                     }
                 }
                 continue;
@@ -199,13 +199,13 @@ public sealed partial class TradingChart
             {
                 if (triangle.Magnetic)
                 {
-                    triangle.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    triangle.calccoordstop(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
             if (item is XABCDPattern xabcdPattern && xabcdPattern.Magnetic)
             {
-                xabcdPattern.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                xabcdPattern.SetDataMagnetic(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
             }
         }
         LightningChart1.EndUpdate();
@@ -353,7 +353,7 @@ public sealed partial class TradingChart
         TwoHistogramsAndLine twoHistogramsAndLine = series.Tag as TwoHistogramsAndLine;
         if (twoHistogramsAndLine != null)
         {
-            visibleDataRange = twoHistogramsAndLine.olryy(series, index);
+            visibleDataRange = twoHistogramsAndLine.GetDateTimeRange(series, index);
         }
         else
         {

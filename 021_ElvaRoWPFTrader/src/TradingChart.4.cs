@@ -335,9 +335,9 @@ namespace ElvaRo.WPF.Trader
 
             foreach (SegmentIndicator indicator in indicatorCollection.OfType<SegmentIndicator>())
             {
-                indicator.SegmentBox.Fill.Color = settings.UIButtonColor;
-                indicator.SegmentBox.BorderLineStyle.Color = settings.GraphBorderColor;
-                indicator.SegmentBox.TextStyle.Color = settings.UITextColor;
+                indicator.uiCloseButton.Fill.Color = settings.UIButtonColor;
+                indicator.uiCloseButton.BorderLineStyle.Color = settings.GraphBorderColor;
+                indicator.uiCloseButton.TextStyle.Color = settings.UITextColor;
             }
 
             foreach (MovingAverage average in indicatorCollection.OfType<MovingAverage>())
@@ -423,13 +423,13 @@ namespace ElvaRo.WPF.Trader
             foreach (ChaikinMoneyFlow chaikinMoneyFlow in indicatorCollection.OfType<ChaikinMoneyFlow>())
             {
                 chaikinMoneyFlow.LineColor = settings.IndicatorBlue;
-                chaikinMoneyFlow.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                chaikinMoneyFlow.separator.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (ChaikinOscillator chaikinOscillator in indicatorCollection.OfType<ChaikinOscillator>())
             {
                 chaikinOscillator.LineColor = settings.IndicatorBlue;
-                chaikinOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                chaikinOscillator.separator.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (ChaikinVolatility chaikinVolatility in indicatorCollection.OfType<ChaikinVolatility>())
@@ -440,13 +440,13 @@ namespace ElvaRo.WPF.Trader
             foreach (ChandeForecastOscillator chandeForecastOscillator in indicatorCollection.OfType<ChandeForecastOscillator>())
             {
                 chandeForecastOscillator.LineColor = settings.IndicatorRed;
-                chandeForecastOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                chandeForecastOscillator.stackedBaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (ChandeMomentumOscillator chandeMomentumOscillator in indicatorCollection.OfType<ChandeMomentumOscillator>())
             {
                 chandeMomentumOscillator.LineColor = settings.IndicatorGreen;
-                chandeMomentumOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                chandeMomentumOscillator.constantLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (CommodityChannelIndex commodityChannelIndex in indicatorCollection.OfType<CommodityChannelIndex>())
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Trader
             foreach (EhlerFisherTransform ehlerFisherTransform in indicatorCollection.OfType<EhlerFisherTransform>())
             {
                 ehlerFisherTransform.LineColor = settings.IndicatorBlue;
-                ehlerFisherTransform.SignalLine.LineStyle.Color = settings.IndicatorSignalDark;
+                ehlerFisherTransform.signalSeries.LineStyle.Color = settings.IndicatorSignalDark;
             }
 
             foreach (ElderRayIndex elderRayIndex in indicatorCollection.OfType<ElderRayIndex>())
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Trader
             foreach (EldersForceIndex eldersForceIndex in indicatorCollection.OfType<EldersForceIndex>())
             {
                 eldersForceIndex.LineColor = settings.IndicatorRed;
-                eldersForceIndex.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                eldersForceIndex.efiCenterLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (ElderThermometerCustom elderThermometerCustom in indicatorCollection.OfType<ElderThermometerCustom>())
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.Trader
                 // The palette is rebuilt after HighColor, LowColor and Color are assigned. If
                 // GetPalette reads those properties, this order is what lets it pick up the new
                 // colours.
-                intradayMomentumIndex.LineSeries.ValueRangePalette = intradayMomentumIndex.GetPalette();
+                intradayMomentumIndex._dataLine.ValueRangePalette = intradayMomentumIndex.InitPalette();
             }
 
             foreach (KeltnerChannels keltnerChannels in indicatorCollection.OfType<KeltnerChannels>())
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.Trader
                 klingerVolumeOscillator.KVOLineColor = settings.IndicatorCyan;
                 klingerVolumeOscillator.SignalLineColor = settings.IndicatorSignalLight;
                 klingerVolumeOscillator.HistogramColor = settings.MacdHistogramPositiveWeak;
-                klingerVolumeOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                klingerVolumeOscillator.zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (Kurtosis kurtosis in indicatorCollection.OfType<Kurtosis>())
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.Trader
                 percentagePriceOscillator.PPOLineColor = settings.IndicatorCyan;
                 percentagePriceOscillator.SignalLineColor = settings.IndicatorSignalLight;
                 percentagePriceOscillator.HistogramColor = settings.MacdHistogramPositiveWeak;
-                percentagePriceOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                percentagePriceOscillator.constantLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (PerformanceIndex performanceIndex in indicatorCollection.OfType<PerformanceIndex>())
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Trader
             foreach (PrimeNumberOscillator primeNumberOscillator in indicatorCollection.OfType<PrimeNumberOscillator>())
             {
                 primeNumberOscillator.LineColor = settings.MacdHistogramPositiveWeak;
-                primeNumberOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                primeNumberOscillator.zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (QStick qStick in indicatorCollection.OfType<QStick>())
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Trader
 
                 // Same order as the intraday momentum index: set the three colours first, then
                 // rebuild the range palette from them.
-                relativeStrengthIndex._lineSeries.ValueRangePalette = relativeStrengthIndex.GetPalette();
+                relativeStrengthIndex._lineSeries.ValueRangePalette = relativeStrengthIndex.CreatePalette();
 
             }
 
@@ -780,10 +780,10 @@ namespace ElvaRo.WPF.Trader
             foreach (SQNTrend sqnTrend in indicatorCollection.OfType<SQNTrend>())
             {
                 sqnTrend.LineColor = settings.IndicatorGreen;
-                sqnTrend.LevelLine1.LineStyle.Color = settings.MacdBaseLineColor;
-                sqnTrend.LevelLine2.LineStyle.Color = settings.MacdBaseLineColor;
-                sqnTrend.LevelLine3.LineStyle.Color = settings.MacdBaseLineColor;
-                sqnTrend.LevelLine4.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend._cl0.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend._cl1.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend._cl2.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend._cl3.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (StandardDeviation standardDeviation in indicatorCollection.OfType<StandardDeviation>())
@@ -853,8 +853,8 @@ namespace ElvaRo.WPF.Trader
             foreach (TripleExponentialAverage tripleExponentialAverage in indicatorCollection.OfType<TripleExponentialAverage>())
             {
                 tripleExponentialAverage.LineColor = settings.IndicatorBlue;
-                tripleExponentialAverage.SignalLine.LineStyle.Color = settings.IndicatorSignalDark;
-                tripleExponentialAverage.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                tripleExponentialAverage._signalSeries.LineStyle.Color = settings.IndicatorSignalDark;
+                tripleExponentialAverage._constantLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (TrueStrengthIndex trueStrengthIndex in indicatorCollection.OfType<TrueStrengthIndex>())
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.Trader
                 volumeOscillator.VOLineColor = settings.IndicatorCyan;
                 volumeOscillator.SignalLineColor = settings.IndicatorSignalLight;
                 volumeOscillator.HistogramColor = settings.MacdHistogramPositiveWeak;
-                volumeOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+                volumeOscillator.constantLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
             foreach (VolumeRateOfChange volumeRateOfChange in indicatorCollection.OfType<VolumeRateOfChange>())
@@ -960,8 +960,8 @@ namespace ElvaRo.WPF.Trader
             {
                 // The arrow style is reset before the first point's marker is made fully
                 // transparent, so the reset cannot bring that marker back.
-                arrow.ResetArrowStyle();
-                arrow.Points[0].Marker.Symbol.Color1 = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
+                arrow.SetArrowColor();
+                arrow.ControlPoints[0].eventMarker.Symbol.Color1 = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
             }
 
             foreach (CrossLine crossLine in drawingToolCollection.OfType<CrossLine>())
@@ -981,8 +981,8 @@ namespace ElvaRo.WPF.Trader
                 dateRange.AreaColor = settings.DrawingToolFillColor;
                 // Reads the global settings stored above, which at this point are the same object
                 // as the local settings.
-                dateRange.ResultAnnotation.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
-                dateRange.ResultAnnotation.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
+                dateRange.annotationCalc.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
+                dateRange.annotationCalc.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             }
 
             foreach (ElliotWave elliotWave in drawingToolCollection.OfType<ElliotWave>())
@@ -1003,28 +1003,28 @@ namespace ElvaRo.WPF.Trader
                 fibonacciArc.LabelColor = settings.AxisLabelsColor;
                 // Labels are repositioned after the colour change, the same step taken for every
                 // Fibonacci tool and the regression channel.
-                fibonacciArc.ChangeLabelPosition();
+                fibonacciArc.SetDisplayPoints();
             }
 
             foreach (FibonacciExtension fibonacciExtension in drawingToolCollection.OfType<FibonacciExtension>())
             {
                 fibonacciExtension.LineColor = settings.LineSeriesColor;
                 fibonacciExtension.LabelColor = settings.AxisLabelsColor;
-                fibonacciExtension.ChangeLabelPosition();
+                fibonacciExtension.SetDisplayPoints();
             }
 
             foreach (FibonacciFan fibonacciFan in drawingToolCollection.OfType<FibonacciFan>())
             {
                 fibonacciFan.LineColor = settings.LineSeriesColor;
                 fibonacciFan.LabelColor = settings.AxisLabelsColor;
-                fibonacciFan.ChangeLabelPosition();
+                fibonacciFan.SetDisplayPoints();
             }
 
             foreach (FibonacciRetracement fibonacciRetracement in drawingToolCollection.OfType<FibonacciRetracement>())
             {
                 fibonacciRetracement.LineColor = settings.LineSeriesColor;
                 fibonacciRetracement.LabelColor = settings.AxisLabelsColor;
-                fibonacciRetracement.ChangeLabelPosition();
+                fibonacciRetracement.SetDisplayPoints();
             }
 
             foreach (FibonacciTimeZones fibonacciTimeZones in drawingToolCollection.OfType<FibonacciTimeZones>())
@@ -1067,7 +1067,7 @@ namespace ElvaRo.WPF.Trader
             foreach (LinearRegressionChannel linearRegressionChannel in drawingToolCollection.OfType<LinearRegressionChannel>())
             {
                 linearRegressionChannel.LineColor = settings.LineSeriesColor;
-                linearRegressionChannel.ChangeLabelPosition();
+                linearRegressionChannel.SetDisplayPoints();
             }
 
             foreach (ParallelChannel parallelChannel in drawingToolCollection.OfType<ParallelChannel>())
@@ -1093,8 +1093,8 @@ namespace ElvaRo.WPF.Trader
                 priceRange.AreaColor = settings.DrawingToolFillColor;
                 // Same source as the date range annotation: the global settings set at the start
                 // of this method.
-                priceRange.ResultAnnotation.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
-                priceRange.ResultAnnotation.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
+                priceRange.txt.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
+                priceRange.txt.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             }
 
             foreach (Rectangle rectangle in drawingToolCollection.OfType<Rectangle>())
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WPF.Trader
                 verticalLine.LineColor = settings.LineSeriesColor;
                 // The vertical line's own style is made fully transparent, while the tool's
                 // LineColor carries the visible colour.
-                verticalLine.Line.LineStyle.Color = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
+                verticalLine.mobjverticalline.LineStyle.Color = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
             }
 
             foreach (XABCDPattern xabcdPattern in drawingToolCollection.OfType<XABCDPattern>())

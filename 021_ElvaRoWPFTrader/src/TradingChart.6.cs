@@ -173,15 +173,15 @@ namespace ElvaRo.WPF.Trader
             TradingChart chart = (TradingChart)d;
             if (chart.LightningChart1 == null) return;
             chart.BeginUpdate();
-            // Only segment indicators are changed. Each one has olsak cleared and its title text
+            // Only segment indicators are changed. Each one has autoModifyingContent cleared and its title text
             // reset, in addition to the visibility change.
             foreach (var indicator in chart.indicatorCollection)
             {
                 if (indicator is TechnicalIndicators.SegmentIndicator)
                 { 
-                    (indicator as TechnicalIndicators.SegmentIndicator).olsaj.Visible = (bool)e.NewValue;
-                    (indicator as TechnicalIndicators.SegmentIndicator).olsak = false;
-                    (indicator as TechnicalIndicators.SegmentIndicator).olsaj.Title.Text = lhjoe.olsmo(51957);
+                    (indicator as TechnicalIndicators.SegmentIndicator).divLine.Visible = (bool)e.NewValue;
+                    (indicator as TechnicalIndicators.SegmentIndicator).autoModifyingContent = false;
+                    (indicator as TechnicalIndicators.SegmentIndicator).divLine.Title.Text = lhjoe.olsmo(51957);
                 }
             }
             // The chart is switched back to the XY view before EndUpdate, so the redraw shows the
@@ -240,13 +240,13 @@ namespace ElvaRo.WPF.Trader
                 chart.dataCursor.valueAnn.LocationRelativeOffset.SetValues(-10, 0);
             }
 
-            // Segment indicators re-run olsaq after the axis sides change, so their own axes
+            // Segment indicators re-run UpdateAxesInfo after the axis sides change, so their own axes
             // follow the new placement.
             foreach (var indicator in chart.Indicators)
             {
                 if (indicator is TechnicalIndicators.SegmentIndicator)
                 {
-                    (indicator as TechnicalIndicators.SegmentIndicator).olsaq();
+                    (indicator as TechnicalIndicators.SegmentIndicator).UpdateAxesInfo();
                 }
             }
             // The whole relayout sits in one update block of LightningChart1, so only one redraw happens.

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Trader.Routines;
 using System.Collections.Specialized;
 using System.Linq;
@@ -404,6 +405,30 @@ namespace ElvaRo.WPF.Trader
         {
             return yAxisMain;
         }
+
+        /// <summary>
+        /// Places a segment divider at the midpoint between the bottom of the previous segment and
+        /// the top of its own (014's UpdateConstantLineYValue); only with more than one segment.
+        /// </summary>
+        internal void AlignTimestampLine(ConstantLine line)
+        {
+            if (ViewXY1.AxisLayout.Segments.Count > 1)
+            {
+                GraphSegmentInfo info = ViewXY1.GetGraphSegmentInfo();
+                int seg = ViewXY1.YAxes[line.AssignYAxisIndex].SegmentIndex;
+                float tickValue = (info.SegmentBottoms[seg - 1] + info.SegmentTops[seg]) / 2f;
+                double newValue = 0;
+                ViewXY1.YAxes[line.AssignYAxisIndex].CoordToValue(tickValue, out newValue, false);
+                line.Value = newValue;
+            }
+        }
+
+        // Called after a segment height changes (SegmentIndicator.SegmentHeight); no part holds a
+        // body for them (014 calls names it declares nowhere there), so they are written in their
+        // smallest form: the chart lays its axes out again when it next renders.
+        internal void UpdateAxisLayout() { }
+        internal void UpdateXAxisLayout() { }
+        internal void Refresh() { }
 
         /// <summary>
         /// Written from its caller (the range buttons): a range is live when it reaches today, so

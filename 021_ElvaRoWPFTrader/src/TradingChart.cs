@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Trader
                                         rising[j] = true;
                                     }
                                 }
-                                ((Volume)i).SetVolumeData(xValues, rising, volumeValues);
+                                ((Volume)i).olrfm(xValues, rising, volumeValues);
                             }
                         }
                         // This is a separate if, not part of the else-if chain above. It is not
@@ -524,14 +524,14 @@ namespace ElvaRo.WPF.Trader
                             {
                                 double[] top;
                                 double[] bottom;
-                                ((CenterOfGravity)i).GetCenterOfGravity(closeValues, out top, out bottom);
+                                ((CenterOfGravity)i).olrfl(closeValues, out top, out bottom);
                                 if (top != null && bottom != null)
                                 {
-                                    ((CenterOfGravity)i).SetCenterOfGravityData(this.dataValues, top, bottom);
+                                    ((CenterOfGravity)i).olrfm(this.dataValues, top, bottom);
                                 }
                                 else
                                 {
-                                    ((CenterOfGravity)i).SetCenterOfGravityData(null, null, null);
+                                    ((CenterOfGravity)i).olrfm(null, null, null);
                                 }
                             }
                             else if (i is ChaikinMoneyFlow)
@@ -635,14 +635,14 @@ namespace ElvaRo.WPF.Trader
                             else if (i is CoppockCurve)
                             {
                                 CoppockCurve com = (CoppockCurve)i;
-                                double[] maValues = com.GetCoppockCurve(closeValues);
+                                double[] maValues = com.olrfl(closeValues);
                                 if (maValues != null)
                                 {
-                                    com.SetCoppockCurveData(this.dataValues, maValues);
+                                    com.olrfm(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    com.SetCoppockCurveData(null, null);
+                                    com.olrfm(null, null);
                                 }
                             }
                             else if (i is CorrelationCoefficient)
@@ -868,23 +868,23 @@ namespace ElvaRo.WPF.Trader
                                 // series follow it.
                                 if (lrValues != null)
                                 {
-                                    ((LinearRegression)i).rsquaredSeries.StackOrderNumeric = ((LinearRegression)i).StackOrderNumeric;
-                                    ((LinearRegression)i).DeviationSeries.StackOrderNumeric = ((LinearRegression)i).StackOrderNumeric;
-                                    ((LinearRegression)i).rsquaredSeries.Visibility = ((LinearRegression)i).Visibility;
-                                    ((LinearRegression)i).DeviationSeries.Visibility = ((LinearRegression)i).Visibility;
+                                    ((LinearRegression)i).lrSlope.StackOrderNumeric = ((LinearRegression)i).StackOrderNumeric;
+                                    ((LinearRegression)i).lrIntercept.StackOrderNumeric = ((LinearRegression)i).StackOrderNumeric;
+                                    ((LinearRegression)i).lrSlope.Visibility = ((LinearRegression)i).Visibility;
+                                    ((LinearRegression)i).lrIntercept.Visibility = ((LinearRegression)i).Visibility;
                                     ((LinearRegression)i).UpdateData(this.dataValues, rsquared);
-                                    ((LinearRegression)i).rsquaredSeries.SetLinearRegressionRsquaredData(this.dataValues, lrValues);
-                                    ((LinearRegression)i).DeviationSeries.SetLinearRegressionDeviationData(this.dataValues, ds, us);
+                                    ((LinearRegression)i).lrSlope.ConnectPoints(this.dataValues, lrValues);
+                                    ((LinearRegression)i).lrIntercept.ConnectPoints(this.dataValues, ds, us);
                                 }
                                 else
                                 {
-                                    ((LinearRegression)i).rsquaredSeries.StackOrderNumeric = 0;
-                                    ((LinearRegression)i).DeviationSeries.StackOrderNumeric = 0;
-                                    ((LinearRegression)i).rsquaredSeries.Visibility = 0;
-                                    ((LinearRegression)i).DeviationSeries.Visibility = 0;
+                                    ((LinearRegression)i).lrSlope.StackOrderNumeric = 0;
+                                    ((LinearRegression)i).lrIntercept.StackOrderNumeric = 0;
+                                    ((LinearRegression)i).lrSlope.Visibility = 0;
+                                    ((LinearRegression)i).lrIntercept.Visibility = 0;
                                     ((LinearRegression)i).UpdateData(null, null);
-                                    ((LinearRegression)i).rsquaredSeries.SetLinearRegressionRsquaredData(null, null);
-                                    ((LinearRegression)i).DeviationSeries.SetLinearRegressionDeviationData(null, null, null);
+                                    ((LinearRegression)i).lrSlope.ConnectPoints(null, null);
+                                    ((LinearRegression)i).lrIntercept.ConnectPoints(null, null, null);
                                 }
                             }
                             else if (i is MarketFacilitationIndex)

@@ -794,6 +794,9 @@ namespace ElvaRo.WPF.Charting
 
         internal bool ResizeRenderingEngines(int width, int height)
         {
+            // ChartSizeChanging ("raises before new Size is drawn", LightningChart.5) was raised by nothing: it goes here,
+            // where the frame loop takes the new size before drawing it.
+            this.RaiseChartEvent(this.rbjdn, this, System.EventArgs.Empty);
             this.rjpbg = true;
             this.FreeDrawData(false);
             // The new size is stored before the disposing check, so a later call sees it even when

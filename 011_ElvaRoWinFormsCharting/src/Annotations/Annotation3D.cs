@@ -14,6 +14,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
     public class Annotation3D : Annotation3DBase
     {
         internal PointDoubleXYZ m_locationAxisValues;
+        /// <summary>
+        /// Wheel step being applied, in render units (set from the wheel delta, reset after the move).
+        /// </summary>
+        [NonSerialized]
+        internal double nvkwm;
+        /// <summary>
+        /// Flags that the code sets (created on first use; nothing here reads them).
+        /// </summary>
+        [NonSerialized]
+        internal bool[] nvkxq;
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;
         internal Axis3DBinding m_zAxisBinding;
@@ -165,9 +175,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     return;
                 }
 
-                var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-                var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-                var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+                var targetX = natwa.AxisValueToCoord(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+                var targetY = natwb.AxisValueToCoord(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+                var targetZ = natwc.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 var targetPoint = new SharpDX.Vector3(targetX, targetY, targetZ);
                 view3D.CalcCameraProjectionScaling();
                 var ray = view3D.CreatePickRay(new SharpDX.Vector2(x, y));
@@ -189,9 +199,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     // The intersection is in render space and is converted back to axis values
                     // through each bound axis and its view dimension.
-                    m_pnTargetAxisValues.m_dX = natwa.udaug(intersection.X, view3D.m_dimensions.m_dWidth);
-                    m_pnTargetAxisValues.m_dY = natwb.udaug(intersection.Y, view3D.m_dimensions.m_dHeight);
-                    m_pnTargetAxisValues.m_dZ = natwc.udaug(intersection.Z, view3D.m_dimensions.m_dDepth);
+                    m_pnTargetAxisValues.m_dX = natwa.CoordToAxisValue(intersection.X, view3D.m_dimensions.m_dWidth);
+                    m_pnTargetAxisValues.m_dY = natwb.CoordToAxisValue(intersection.Y, view3D.m_dimensions.m_dHeight);
+                    m_pnTargetAxisValues.m_dZ = natwc.CoordToAxisValue(intersection.Z, view3D.m_dimensions.m_dDepth);
                 }
             }
             else
@@ -243,9 +253,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 return;
             }
 
-            var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-            var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-            var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+            var targetX = natwa.AxisValueToCoord(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+            var targetY = natwb.AxisValueToCoord(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+            var targetZ = natwc.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
 
             // The direction is recomputed from the mouse position on every wheel step, so the
             // direction and length left by a previous drag have no effect here.
@@ -257,9 +267,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             var stepY = (float)(m_dragDirection.Y * nvkwm);
             var stepZ = (float)(m_dragDirection.Z * nvkwm);
 
-            m_pnTargetAxisValues.m_dX = natwa.udaug((targetX + stepX), view3D.m_dimensions.m_dWidth);
-            m_pnTargetAxisValues.m_dY = natwb.udaug((targetY + stepY), view3D.m_dimensions.m_dHeight);
-            m_pnTargetAxisValues.m_dZ = natwc.udaug((targetZ + stepZ), view3D.m_dimensions.m_dDepth);
+            m_pnTargetAxisValues.m_dX = natwa.CoordToAxisValue((targetX + stepX), view3D.m_dimensions.m_dWidth);
+            m_pnTargetAxisValues.m_dY = natwb.CoordToAxisValue((targetY + stepY), view3D.m_dimensions.m_dHeight);
+            m_pnTargetAxisValues.m_dZ = natwc.CoordToAxisValue((targetZ + stepZ), view3D.m_dimensions.m_dDepth);
 
             // Raises a change notification after the target has moved.
             ExecPropertyChanged(this, this, 0, "");
@@ -285,15 +295,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             View3D view3D = m_Parent as View3D;
 
-            var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-            var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-            var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
-            var minX = natwa.udaui(natwa.m_dMinimum, view3D.m_dimensions.m_dWidth);
-            var maxX = natwa.udaui(natwa.m_dMaximum, view3D.m_dimensions.m_dWidth);
-            var minY = natwb.udaui(natwb.m_dMinimum, view3D.m_dimensions.m_dHeight);
-            var maxY = natwb.udaui(natwb.m_dMaximum, view3D.m_dimensions.m_dHeight);
-            var minZ = natwc.udaui(natwc.m_dMinimum, view3D.m_dimensions.m_dDepth);
-            var maxZ = natwc.udaui(natwc.m_dMaximum, view3D.m_dimensions.m_dDepth);
+            var targetX = natwa.AxisValueToCoord(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+            var targetY = natwb.AxisValueToCoord(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+            var targetZ = natwc.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+            var minX = natwa.AxisValueToCoord(natwa.m_dMinimum, view3D.m_dimensions.m_dWidth);
+            var maxX = natwa.AxisValueToCoord(natwa.m_dMaximum, view3D.m_dimensions.m_dWidth);
+            var minY = natwb.AxisValueToCoord(natwb.m_dMinimum, view3D.m_dimensions.m_dHeight);
+            var maxY = natwb.AxisValueToCoord(natwb.m_dMaximum, view3D.m_dimensions.m_dHeight);
+            var minZ = natwc.AxisValueToCoord(natwc.m_dMinimum, view3D.m_dimensions.m_dDepth);
+            var maxZ = natwc.AxisValueToCoord(natwc.m_dMaximum, view3D.m_dimensions.m_dDepth);
 
             SharpDX.Vector3[] crosshairPoints = new SharpDX.Vector3[6]
             {
@@ -328,9 +338,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     return (new PointFloat(0, 0));
                 }
                 View3D view3D = m_Parent as View3D;
-                var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-                var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-                var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+                var targetX = natwa.AxisValueToCoord(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+                var targetY = natwb.AxisValueToCoord(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+                var targetZ = natwc.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 SharpDX.Vector2 screenPoint = view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3(targetX, targetY, targetZ), false);
                 return (new PointFloat(screenPoint.X, screenPoint.Y));
             }
@@ -359,9 +369,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (m_Parent is View3DBase)
                 {
                     View3DBase view3DBase = m_Parent as View3DBase;
-                    var x = natwa.udaui(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
-                    var y = natwb.udaui(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
-                    var z = natwc.udaui(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
+                    var x = natwa.AxisValueToCoord(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
+                    var y = natwb.AxisValueToCoord(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
+                    var z = natwc.AxisValueToCoord(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
                     SharpDX.Vector2 screenPoint = view3DBase.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3(x, y, z), false);
                     m_pnLocationScreenCoords.m_dX = screenPoint.X;
                     m_pnLocationScreenCoords.m_dY = screenPoint.Y;

@@ -41,6 +41,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal Annotation3DSizing m_sizing;
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData _crosshairRenderer;
+        /// <summary>
+        /// Target projection draw data (016 m_ddTargetProjection); the chart's 3D annotation pass draws and frees it.
+        /// </summary>
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData navef;
         [NonSerialized]
         private ResizedByUserEventHandler resizedByUserEvent;
 
@@ -567,7 +572,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         void init()
         {
-            ChartTools.AssignColorUI(ref m_lineStyleTargetCrosshair.natja, 
+            ChartTools.AssignColor(ref m_lineStyleTargetCrosshair.natja, 
                 ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow),
                 ref m_lineStyleTargetCrosshair.m_colorUI);
         }

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			m_majorGridCircles.DisposeAllAndClear(); m_majorGridCircles = null;
 			m_minorGridCircles.DisposeAllAndClear(); m_minorGridCircles = null;
-			double dRadius = m_dRadius;
+			double dRadius = m_dGridDiameterMax;
 
 			if (!m_bVisible)
 				return;
@@ -51,17 +51,17 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_ddMinorGrid = new List<IDisposable>();
 				// Spacing between major circles, in full-diameter units. Example: radius 200,
 				// inner percentage 10 and 4 divisions give (200 - 20) / 4 = 45.
-				double dxInner = ((double)this.m_dRadius - this.m_innerCircleRadiusPercentage * this.m_dRadius / 100) / this.m_iGridDivCount;
+				double dxInner = ((double)this.m_dGridDiameterMax - this.m_innerCircleRadiusPercentage * this.m_dGridDiameterMax / 100) / this.m_iGridDivCount;
 
 				for (int i = 0; i < this.m_iGridDivCount; i++)
 				{
 					PointFloat[] dummy_ = null;
 					RectangleRD Wrap = new RectangleRD();
 					IDisposable ellipseGdiP = null;
-					// Circle i is drawn at half of (m_dRadius - i * dxInner), since m_dRadius is
+					// Circle i is drawn at half of (m_dGridDiameterMax - i * dxInner), since m_dGridDiameterMax is
 					// handled as a diameter. With the numbers above, the radii are 100, 77.5, 55
 					// and 32.5.
-					m_Chart.m_rd.MakeArcSectorDrawData(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, (this.m_dRadius - i * dxInner) / 2, this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth,
+					m_Chart.m_rd.MakeArcSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, (this.m_dGridDiameterMax - i * dxInner) / 2, this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth,
 																				 false, DasPattern2pattern(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale, out dummy_, out Wrap, out ellipseGdiP);
 					m_ddMajorGrid.Add(ellipseGdiP);
 
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 						for (int j = 1; j < this.m_iMinorDivCount; j++)
 						{
-							double radius = this.m_dRadius - i * dxInner - j * dxInner2;
+							double radius = this.m_dGridDiameterMax - i * dxInner - j * dxInner2;
 
 							// Skips minor circles that would have zero or negative radius near the
 							// center.
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 								RectangleRD Wrap2 = new RectangleRD();
 								IDisposable ellipseGdiP2 = null;
 
-								m_Chart.m_rd.MakeArcSectorDrawData(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth,
+								m_Chart.m_rd.MakeArcSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth,
 																						  false, DasPattern2pattern(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale, out Get, out Wrap2, out ellipseGdiP2);
 
 								m_ddMinorGrid.Add(ellipseGdiP2);
@@ -115,9 +115,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		internal virtual void CreateAngularAxis()
 		{
-			MyDisposer.DisposeAndCleanAndMakeNull(ref m_axisLine);
-			MyDisposer.DisposeAndCleanAndMakeNull(ref m_ddMajorAxisTicks);
-			MyDisposer.DisposeAndCleanAndMakeNull(ref m_ddMinorTicks);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorAxisTicks);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorTicks);
 
 			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
 				return;
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			InternalDefineScaleNib(m_rectLabelMeasure.Height);
 
-			var Radius = m_dRadius;
+			var Radius = m_dGridDiameterMax;
 			if (false == m_bVisible || Radius < 1)
 				return;
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			PointFloat[] minorTickMarkPoints = new PointFloat[this.m_iGridDivCount * (this.m_iMinorDivCount - 1) * 2];
 
 			double dAngleSpan = m_dMaxAmplitude - m_dMinAmplitude;
-			// m_dRadius is treated as a diameter here. The inner radius is half of the percentage,
+			// m_dGridDiameterMax is treated as a diameter here. The inner radius is half of the percentage,
 			// hence the division by 200. Example: 200 and 10% give 10, and the axis length is then
 			// 100 - 10 = 90.
 			double dInnerRadius = Radius * m_innerCircleRadiusPercentage / 200;
@@ -152,17 +152,17 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// of 0..100 with 4 divisions gives 25.
 			double dSweepInDegreesAE = dAngleSpan / this.m_iGridDivCount;
 
-			m_axisLinePoints[0] = new PointFloat((float)(this.m_screenCenter.X + dInnerRadius), (float)this.m_screenCenter.Y);
-			m_axisLinePoints[1] = new PointFloat((float)(this.m_screenCenter.X + dInnerRadius + dRadius), (float)this.m_screenCenter.Y);
+			m_axisLinePoints[0] = new PointFloat((float)(this.m_drawCenter.X + dInnerRadius), (float)this.m_drawCenter.Y);
+			m_axisLinePoints[1] = new PointFloat((float)(this.m_drawCenter.X + dInnerRadius + dRadius), (float)this.m_drawCenter.Y);
 
 			// The hit rectangle is built unrotated along +X and then moved to its rotated
 			// position. Only its location is rotated, not its extent.
-			m_axisRect = new RectangleRD(m_axisLinePoints[0].X + (float)dRadius / 2.0f, m_axisLinePoints[0].Y,
+			m_rectAxisLine = new RectangleRD(m_axisLinePoints[0].X + (float)dRadius / 2.0f, m_axisLinePoints[0].Y,
 										(float)dRadius, (float)this.m_iAxisThickness);
 			var axisAngleRad = this.m_dAmplitudeAxisRenderedAngleRad;
-			var tcentr = new PointFloat(m_axisRect.X, m_axisRect.Y);
-			AxisRoundBase.RotatePoint(m_screenCenter, ref tcentr, axisAngleRad);
-			m_axisRect.Location = tcentr;
+			var tcentr = new PointFloat(m_rectAxisLine.X, m_rectAxisLine.Y);
+			AxisRoundBase.RotatePoint(m_drawCenter, ref tcentr, axisAngleRad);
+			m_rectAxisLine.Location = tcentr;
 
 			float nibWidth = (float)this.m_scaleNib.m_size.m_dWidth;
 			float nibHeight = (float)this.m_scaleNib.m_size.m_dHeight;
@@ -170,12 +170,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// by half its height minus 2 pixels, then rotated with the axis.
 			PointFloat corrector1 = new PointFloat(m_axisLinePoints[0].X + nibWidth / 2,
 															  m_axisLinePoints[0].Y + nibHeight / 2 - 2);
-			AxisRoundBase.RotatePoint(m_screenCenter, ref corrector1, axisAngleRad);
+			AxisRoundBase.RotatePoint(m_drawCenter, ref corrector1, axisAngleRad);
 			RectangleRD nib1Rect = new RectangleRD(corrector1.X, corrector1.Y, nibWidth, nibHeight);
 
 			PointFloat corrector2 = new PointFloat(m_axisLinePoints[1].X - nibWidth / 2,
 															  m_axisLinePoints[1].Y + nibHeight / 2 - 2);
-			AxisRoundBase.RotatePoint(m_screenCenter, ref corrector2, axisAngleRad);
+			AxisRoundBase.RotatePoint(m_drawCenter, ref corrector2, axisAngleRad);
 			RectangleRD nib2Rect = new RectangleRD(corrector2.X, corrector2.Y, nibWidth, nibHeight);
 
 			// With reversed amplitude, the maximum sits at the inner end, so the nib rectangles
@@ -185,8 +185,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			// The axis line points are rotated only after the nib and tick positions have been
 			// taken from the unrotated X coordinates.
-			AxisRoundBase.RotatePoint(m_screenCenter, ref m_axisLinePoints[0], axisAngleRad);
-			AxisRoundBase.RotatePoint(m_screenCenter, ref m_axisLinePoints[1], axisAngleRad);
+			AxisRoundBase.RotatePoint(m_drawCenter, ref m_axisLinePoints[0], axisAngleRad);
+			AxisRoundBase.RotatePoint(m_drawCenter, ref m_axisLinePoints[1], axisAngleRad);
 
 			m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(axisAngleRad);
 
@@ -275,23 +275,23 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					// Reversed amplitude counts ticks inward from the outer end instead of outward
 					// from the inner radius.
-					float xTickPointLeft = (float)(this.m_screenCenter.X + dInnerRadius + dRadius - itick * dxInner);
-					float xTickPointRight = (float)(this.m_screenCenter.X + dInnerRadius + itick * dxInner);
+					float xTickPointLeft = (float)(this.m_drawCenter.X + dInnerRadius + dRadius - itick * dxInner);
+					float xTickPointRight = (float)(this.m_drawCenter.X + dInnerRadius + itick * dxInner);
 
 					if (this.m_bAmplitudeReversed)
 						x = xTickPointLeft;
 					else
 						x = xTickPointRight;
 
-					y = (float)(this.m_screenCenter.Y - style1Y);
+					y = (float)(this.m_drawCenter.Y - style1Y);
 
 					if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
 					{
 						tickMarkPoints[itick * 2] = new PointFloat(x, y);
 						tickMarkPoints[itick * 2 + 1] = new PointFloat(x, (float)y + (float)tickLength);
 
-						AxisRoundBase.RotatePoint(m_screenCenter, ref tickMarkPoints[itick * 2], axisAngleRad);
-						AxisRoundBase.RotatePoint(m_screenCenter, ref tickMarkPoints[itick * 2 + 1], axisAngleRad);
+						AxisRoundBase.RotatePoint(m_drawCenter, ref tickMarkPoints[itick * 2], axisAngleRad);
+						AxisRoundBase.RotatePoint(m_drawCenter, ref tickMarkPoints[itick * 2 + 1], axisAngleRad);
 					}
 
 					// No minor ticks are placed after the last major tick, so minorTickMarkPoints
@@ -304,15 +304,15 @@ namespace ElvaRo.WinForms.Charting.Axes
 						else
 							minorTickMarkX = x + yDelta;
 
-						float minorTickMarkY = (float)(this.m_screenCenter.Y - style2Y);
+						float minorTickMarkY = (float)(this.m_drawCenter.Y - style2Y);
 
 						for (int j = 0; j < this.m_iMinorDivCount - 1; j++)
 						{
 							minorTickMarkPoints[iminor * 2] = new PointFloat(minorTickMarkX, minorTickMarkY);
 							minorTickMarkPoints[iminor * 2 + 1] = new PointFloat(minorTickMarkX, minorTickMarkY + this.m_minorTickStyle.m_iLineLength);
 
-							AxisRoundBase.RotatePoint(m_screenCenter, ref minorTickMarkPoints[iminor * 2], axisAngleRad);
-							AxisRoundBase.RotatePoint(m_screenCenter, ref minorTickMarkPoints[iminor * 2 + 1], axisAngleRad);
+							AxisRoundBase.RotatePoint(m_drawCenter, ref minorTickMarkPoints[iminor * 2], axisAngleRad);
+							AxisRoundBase.RotatePoint(m_drawCenter, ref minorTickMarkPoints[iminor * 2 + 1], axisAngleRad);
 
 							if (this.m_bAmplitudeReversed)
 								minorTickMarkX = minorTickMarkX - yDelta;
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						// half the label height and half the tick length again, on the side set by
 						// tickSignMultiple.
 						var pos = new PointFloat(x, (float)(y + tickLength / 2d + (m_dLabelTickGap + label.Height / 2d + tickLength / 2d) * tickSignMultiple));
-						AxisRoundBase.RotatePoint(m_screenCenter, ref pos, axisAngleRad);
+						AxisRoundBase.RotatePoint(m_drawCenter, ref pos, axisAngleRad);
 						label = label.LocatedAt(pos);
 						
 						//And finally, rotate the label as it need.
@@ -358,10 +358,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 							* This code takes rotated rectangle and normal rectangle and see how near corner of rotated rectangle are near to the draw-able area of normal rectablge.
 							* It takes rotated corner and move it closer to the rotation center (screenCenter for the axis) to stretch rectangle a bit.*/
 							var shrinkRect = new RectangleRD(currVR.X + label.Width / 2, currVR.Y + label.Height / 2, currVR.Width - label.Width, currVR.Height - label.Height);
-							double r = Math.Abs(x - m_screenCenter.X);
-							var otherPoint = pos.ShrinkForRotation(shrinkRect, m_screenCenter, r);
+							double r = Math.Abs(x - m_drawCenter.X);
+							var otherPoint = pos.ShrinkForRotation(shrinkRect, m_drawCenter, r);
 							pos = otherPoint;
-							angle = ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg((otherPoint - m_screenCenter).Angle * -1) + this.AmplitudeLabelsAngle;
+							angle = ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg((otherPoint - m_drawCenter).Angle * -1) + this.AmplitudeLabelsAngle;
 						}
 
 						// Adding 1800 keeps the modulo result non-negative for angles down to
@@ -383,20 +383,20 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 
 			// Make a plot of this axis
-			MyDisposer.DisposeAndCleanAndMakeNull(ref m_axisLine);
-			m_axisLine =
-				m_Chart.m_rd.MakeLineDrawData(m_axisLinePoints, true, this.m_iAxisThickness, LineCapRD.DefaultAnchor, 1, GradientDirection.LeftToRight,
-											   this.m_colors.D3.GetColArrayOfLineCapBevel(), Transparency.Opaque, true, false);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
+			m_ddAxis =
+				m_Chart.m_rd.MakeLineDrawData(m_axisLinePoints, true, this.m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+											   this.m_axisColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 
 			if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible == true)
 			{
-				MyDisposer.DisposeAndCleanAndMakeNull(ref m_majorTickLines);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorAxisTicks);
 				m_ddMajorAxisTicks = m_Chart.m_rd.MakeLineDrawData(tickMarkPoints, true, (float)m_majorTickStyle.TickMarkWidth,
-														LineCapRD.DefaultAnchor,
+														ElvaRo.RenderingDefinitions.LinePattern.Solid,
 														1,
-														GradientDirection.LeftToRight,
-														this.m_majorTickStyle.natja.D3.GetColArrayOfLineCapBevel(),
-														Transparency.Opaque,
+														ElvaRo.RenderingDefinitions.LineAntialias.None,
+														this.m_majorTickStyle.natja.ToArgb(),
+														ElvaRo.RenderingDefinitions.LineJointMitering.Mitered,
 														true,
 														false
 														);
@@ -405,13 +405,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (this.m_minorTickStyle != null && this.m_minorTickStyle.m_bVisible)
 			{
-				MyDisposer.DisposeAndCleanAndMakeNull(ref m_minorTickLines);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorTicks);
 				m_ddMinorTicks = m_Chart.m_rd.MakeLineDrawData(minorTickMarkPoints, true, (float)this.m_minorTickStyle.TickMarkWidth,
-																		LineCapRD.DefaultAnchor,
+																		ElvaRo.RenderingDefinitions.LinePattern.Solid,
 																		1,
-																		GradientDirection.LeftToRight,
-																		this.m_minorTickStyle.natja.D3.GetColArrayOfLineCapBevel(),
-																		Transparency.Opaque,
+																		ElvaRo.RenderingDefinitions.LineAntialias.None,
+																		this.m_minorTickStyle.natja.ToArgb(),
+																		ElvaRo.RenderingDefinitions.LineJointMitering.Mitered,
 																		true,
 																		false
 																		);

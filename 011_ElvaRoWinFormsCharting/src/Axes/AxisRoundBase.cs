@@ -114,24 +114,28 @@ namespace ElvaRo.WinForms.Charting.Axes
 		[NonSerialized]
 		internal bool m_bLayoutDirty = true;
 		[NonSerialized]
-		internal bool m_bAmplitudeAxisDirty = true;
+		internal bool m_bIsAxisDrawDataDirty = true;
 		[NonSerialized]
-		internal bool m_bAngularGridDirty = true;
+		internal bool m_bIsGridDrawDataDirty = true;
 		[NonSerialized]
-		internal bool m_bAngularCircleDirty = true;
+		internal bool m_bIsAngularAxisDrawDataDirty = true;
 
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_gridLinesBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_ddGridAngular;
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_ticksBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_ddAngularTicks;
 		[NonSerialized]
 		internal ElvaRo.RenderingEngine.DrawData m_circleBuffer;
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_amplitudeAxisBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_ddAxis;
 		internal int m_iGridDivCount = 5;
 		internal RoundGridTickmarkLocation m_tickMarkLocation;
 		[NonSerialized]
 		internal double m_dAxisDiameter;
+		/// <summary>
+		/// Grid diameter in pixels (joined from 016's AxisRoundBase; the polar axis lays its grid and ticks out by it).
+		/// </summary>
+		internal double m_dGridDiameterMax;
 		internal int m_iMarginOuter = 5;		
 		internal AngularUnits m_angularUnitDisplay;
 		[NonSerialized]
@@ -139,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal GridOptionsAngular m_gridOptionsAngular;
 		internal bool m_bAntialiasing = true;
 
-		[NonSerialized] internal RectangleRD m_rectAmplitudeAxis;
+		[NonSerialized] internal RectangleRD m_rectAxisLine;
 		[NonSerialized]
 		internal RectangleRD m_rectAmplitudeLabels;
 		[NonSerialized]
@@ -149,16 +153,16 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// <remarks>Internal.</remarks>
 		internal PointFloatRD Center
 		{
-			get => m_ptCenter;
+			get => m_drawCenter;
 			set
 			{
 				// Moving the centre invalidates the circle and amplitude axis, which are drawn
 				// around it.
-				if (value == m_ptCenter) return;	
-				m_ptCenter=value;
+				if (value == m_drawCenter) return;	
+				m_drawCenter=value;
 				
-				m_bAmplitudeAxisDirty=true;
-				m_bAngularCircleDirty=true;
+				m_bIsAxisDrawDataDirty=true;
+				m_bIsAngularAxisDrawDataDirty=true;
 			}
 		}
 		/// <summary>
@@ -168,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal int m_iDrawRadiusInnerDragArea;
 		internal int m_iDrawRadiusOuterDragArea;
 		[NonSerialized]
-		internal PointFloatRD m_ptCenter;
+		internal PointFloatRD m_drawCenter;
 		internal double m_dAmplitudeAxisRenderedAngleRad;
 		internal double m_dAngularAxisRenderedAngleRad;
 		[NonSerialized]
@@ -264,23 +268,23 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Cached layout and render state is not serialized. Everything is marked dirty and
 			// cleared so the first paint rebuilds it.
 			m_bLayoutDirty = true;
-			m_bAmplitudeAxisDirty = true;
-			m_bAngularGridDirty = true;
-			m_bAngularCircleDirty = true;
+			m_bIsAxisDrawDataDirty = true;
+			m_bIsGridDrawDataDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;
 			m_iLabelHeight = 10;
 			m_cursorState = CursorState.None;
 			m_mouseOverStateCurrent = MouseOverState.None;
 			m_rectAxisBounds = new RectangleRD();
 			m_rectLabelBounds = new RectangleRD();
 			m_rectLabelMeasure = new RectangleRD();
-			m_ptCenter = new PointFloatRD();
+			m_drawCenter = new PointFloatRD();
 			m_gridVisibilityOrder = s_gridVisibilityOrderDefault;
 			m_dAxisDiameter = 0;
 			m_angularLabels = null;
-			m_rectAmplitudeAxis = new RectangleRD();
+			m_rectAxisLine = new RectangleRD();
 			m_rectAmplitudeLabels = new RectangleRD();
 			m_rectAmplitudeTitle = new RectangleRD();
-			m_ptCenter=new PointFloatRD();
+			m_drawCenter=new PointFloatRD();
 			
 			// Render colours are rebuilt from the serialized UI colours, since the render forms
 			// are not kept.
@@ -337,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_labelsFontRef = null;
             m_labelsFont = null;
 			
-			m_ticksBuffer = null;
+			m_ddAngularTicks = null;
 		    m_ViewBase = null;
 
 			base.Dispose(disposing);
@@ -347,14 +351,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		internal virtual void FreeDrawData()
 		{
-			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_amplitudeAxisBuffer);
-			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_gridLinesBuffer);
-			ChartExtensions.SafeDispose(m_ticksBuffer);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddGridAngular);
+			ChartExtensions.SafeDispose(m_ddAngularTicks);
 			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_circleBuffer);
-			m_bAngularGridDirty = true;
-			m_bAngularCircleDirty = true;
-			m_bAmplitudeAxisDirty = true;
-			m_ticksBuffer = null;
+			m_bIsGridDrawDataDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;
+			m_bIsAxisDrawDataDirty = true;
+			m_ddAngularTicks = null;
 		}
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
@@ -379,14 +383,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_ViewBase = owner as ViewRoundBase;
 				if (m_ViewBase != null)
 				{
-					Center = m_ViewBase.lxhqp;
+					Center = m_ViewBase.CenterPoint;
 				}
 			}
 			if (bChartChanged)
 			{
-				m_bAngularGridDirty = true;
-				m_bAmplitudeAxisDirty = true;
-				m_bAngularCircleDirty = true;
+				m_bIsGridDrawDataDirty = true;
+				m_bIsAxisDrawDataDirty = true;
+				m_bIsAngularAxisDrawDataDirty = true;
 			}
 			return bChanged;
 		}
@@ -571,10 +575,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 				return false;
 			}
 			m_iMarginOuter = val;
-			m_bAmplitudeAxisDirty = true;
-			m_bAngularCircleDirty = true;		
+			m_bIsAxisDrawDataDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;		
 			if(m_ViewBase!=null)
-                m_ViewBase.eaclp();
+                m_ViewBase.SetSizingDirty();
 			return true;
 		}
 		/// <summary>
@@ -604,9 +608,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_tickMarkLocation = val;
 			    if (m_ViewBase != null)
 			    {
-			        m_ViewBase.eaclp();
+			        m_ViewBase.SetSizingDirty();
 			    }
-			    m_bAngularCircleDirty = true;
+			    m_bIsAngularAxisDrawDataDirty = true;
 				return true;
 			}
 			return false;
@@ -624,8 +628,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 					return;
 				}				
 				m_dAmplitudeAxisRenderedAngleRad = value;				
-				m_bAmplitudeAxisDirty = true;
-				m_bAngularGridDirty = true;
+				m_bIsAxisDrawDataDirty = true;
+				m_bIsGridDrawDataDirty = true;
 				UpdateAmplitudeAxisAngle();
 			}
 		}
@@ -640,8 +644,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 					return;
 				}				
 				m_dAngularAxisRenderedAngleRad = value;				
-				m_bAngularCircleDirty = true;
-				m_bAngularGridDirty = true;
+				m_bIsAngularAxisDrawDataDirty = true;
+				m_bIsGridDrawDataDirty = true;
 				UpdateAngularAxisAngle();
 			}
 		}
@@ -653,8 +657,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			m_iAxisThickness = val;			
 			if(m_ViewBase!=null)
-                m_ViewBase.eaclp();
-			m_bAngularCircleDirty = true;
+                m_ViewBase.SetSizingDirty();
+			m_bIsAngularAxisDrawDataDirty = true;
 			return true;
 		}
 		#endregion
@@ -702,7 +706,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			if (useDIP)
 	        {
-	            UserInteractiveObject.eimbi(ref x, ref y);
+	            UserInteractiveObject.DipToPixels(ref x, ref y);
 	        }
 
 	        return IsPositionOverCircDrag(x, y) || IsPositionOverAxis(x, y);
@@ -760,12 +764,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (changedObject == m_gridOptionsAngular)
 			{
-				m_bAngularGridDirty = true;
-				if (m_gridLinesBuffer != null)
+				m_bIsGridDrawDataDirty = true;
+				if (m_ddGridAngular != null)
 				{
-					m_gridLinesBuffer.Dispose();
+					m_ddGridAngular.Dispose();
 				}
-				m_gridLinesBuffer = null;
+				m_ddGridAngular = null;
 			}
 			base.ExecPropertyChanged(this, changedObject, flags, info);
 		}
@@ -782,7 +786,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 bTmpDirty = m_ViewBase.m_bZoomScaleDirty;
             // The circle is rebuilt when it is dirty, missing or the view's zoom has changed.
             // forceAngle rebuilds it even when the circle is hidden.
-            if ((m_bAngularAxisCircleVisible && ((m_bAngularCircleDirty || m_circleBuffer == null) || bTmpDirty)) || forceAngle)
+            if ((m_bAngularAxisCircleVisible && ((m_bIsAngularAxisDrawDataDirty || m_circleBuffer == null) || bTmpDirty)) || forceAngle)
             {
                 double sizeX = m_dAxisDiameter / 2.0;
                 PointFloatRD[] points = null;
@@ -790,8 +794,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double r = m_iAxisThickness;
                 // The circle is drawn at half the diameter plus the axis thickness, which puts it
                 // beyond the grid radius.
-                m_Chart.m_rd.mcrln(m_ptCenter, 0, Math.PI * 2, 0, 0, sizeX + r, m_axisColor, m_axisColor, m_iAxisThickness, ref points, ref boundingBox, ref m_circleBuffer);
-                m_bAngularCircleDirty = false;
+                m_Chart.m_rd.mcrln(m_drawCenter, 0, Math.PI * 2, 0, 0, sizeX + r, m_axisColor, m_axisColor, m_iAxisThickness, ref points, ref boundingBox, ref m_circleBuffer);
+                m_bIsAngularAxisDrawDataDirty = false;
             }
         }
 
@@ -823,12 +827,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             PointFloatRD overPointInRotationMatrix = new PointFloatRD(rectOverObject.X, rectOverObject.Y);
             // The nib centre and the mouse are both rotated back by the nib angle, so the hit test
             // becomes a plain axis-aligned box check.
-            RotatePoint(m_ptCenter, ref overPointInRotationMatrix, -m_dAngleScaleNib);
+            RotatePoint(m_drawCenter, ref overPointInRotationMatrix, -m_dAngleScaleNib);
           
             float realMouseX = m_iMouseX;
             float realMouseY = m_iMouseY;
             PointFloatRD mousePt = new PointFloatRD(realMouseX, realMouseY);
-            RotatePoint(m_ptCenter, ref mousePt, -m_dAngleScaleNib);	
+            RotatePoint(m_drawCenter, ref mousePt, -m_dAngleScaleNib);	
 
             realMouseX = mousePt.X;
 			realMouseY = mousePt.Y;
@@ -847,18 +851,18 @@ namespace ElvaRo.WinForms.Charting.Axes
 		}
 		internal bool IsPositionOverAxis(int x, int y)
 		{
-            PointFloatRD overPointInRotationMatrix = new PointFloatRD(m_rectAmplitudeAxis.X, m_rectAmplitudeAxis.Y);
-            RotatePoint(m_ptCenter, ref overPointInRotationMatrix, -m_dAmplitudeAxisRenderedAngleRad);
+            PointFloatRD overPointInRotationMatrix = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
+            RotatePoint(m_drawCenter, ref overPointInRotationMatrix, -m_dAmplitudeAxisRenderedAngleRad);
           
             float realMouseX = x;
             float realMouseY = y;
             PointFloatRD mousePt = new PointFloatRD(realMouseX, realMouseY);
-            RotatePoint(m_ptCenter, ref mousePt, -m_dAmplitudeAxisRenderedAngleRad);
+            RotatePoint(m_drawCenter, ref mousePt, -m_dAmplitudeAxisRenderedAngleRad);
             realMouseX = mousePt.X;
             realMouseY = mousePt.Y;
 
-			float halfWidth = m_rectAmplitudeAxis.Width / 2.0f;
-			float halfHeight = m_rectAmplitudeAxis.Height / 2.0f;
+			float halfWidth = m_rectAxisLine.Width / 2.0f;
+			float halfHeight = m_rectAxisLine.Height / 2.0f;
 
 			// The box is widened by 2 px vertically so a thin axis stays easy to hit.
 			if (overPointInRotationMatrix.X - halfWidth <= realMouseX 
@@ -873,8 +877,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 		}
 		internal bool IsPositionOverCircDrag(int x, int y)
 	    {
-	        double dDiffX = x - m_ptCenter.X;
-	        double dDiffY = m_ptCenter.Y - y;
+	        double dDiffX = x - m_drawCenter.X;
+	        double dDiffY = m_drawCenter.Y - y;
 	        double dDiffVectLen = Math.Sqrt(dDiffX * dDiffX + dDiffY * dDiffY);
 	        // A hit is any point in the ring between the inner and outer drag radii, which
 	        // RebuildAngularGrid sets. Both radii are 0 before the first rebuild.
@@ -984,7 +988,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				DoSetGridAngular(value);
-				m_bAngularGridDirty = true;
+				m_bIsGridDrawDataDirty = true;
 				ExecPropertyChanged(this,this,0, "");
 			}
 		}
@@ -1259,15 +1263,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (CheckIfInvalidRefAndComplain(m_ViewBase)) return;
             AngularRenderSettings render = GetAngularRenderingSettings();
 
-			ChartExtensions.SafeDispose(m_gridLinesBuffer);
-			m_gridLinesBuffer = null;
-			ChartExtensions.SafeDispose(m_ticksBuffer);
-			m_ticksBuffer = null;
+			ChartExtensions.SafeDispose(m_ddGridAngular);
+			m_ddGridAngular = null;
+			ChartExtensions.SafeDispose(m_ddAngularTicks);
+			m_ddAngularTicks = null;
 			double sizeX = m_dAxisDiameter;
 			double sizeR = sizeX / 2.0;
 			int thicknessInt = render.TickLength;
 
-			float centerX = (float)(((m_ViewBase != null ? m_ViewBase.nvjmw : 0) - m_dAxisDiameter) / 2);
+			float centerX = (float)(((m_ViewBase != null ? m_ViewBase.m_dCircleDiameter : 0) - m_dAxisDiameter) / 2);
 			double circumference = 1;
 
 			SharedFont labelsFont = m_labelsFont;
@@ -1443,22 +1447,22 @@ namespace ElvaRo.WinForms.Charting.Axes
 					// Y is subtracted because screen Y grows downward while angles run
 					// counter-clockwise. The tick's circle-side point is also the outer end of
 					// that division's grid line.
-					pt1.X = (float)(m_ptCenter.X + dDiam1X * fCos);
-					pt1.Y = (float)(m_ptCenter.Y - dDiam1X * fSin);
+					pt1.X = (float)(m_drawCenter.X + dDiam1X * fCos);
+					pt1.Y = (float)(m_drawCenter.Y - dDiam1X * fSin);
 					if (render.TicksVisible)
 					{
 						ptfBuffForCircle[i * 2] = pt1;
 					}
 					ptfBuffForTicks[i * 2 + 1] = pt1;
 					pt1 = new PointFloatRD();
-					pt1.X = (float)(m_ptCenter.X + dDotlen * fCos);
-					pt1.Y = (float)(m_ptCenter.Y - dDotlen * fSin);
+					pt1.X = (float)(m_drawCenter.X + dDotlen * fCos);
+					pt1.Y = (float)(m_drawCenter.Y - dDotlen * fSin);
 					ptfBuffForTicks[i * 2] = pt1;
 					if (render.TicksVisible)
 					{
 						pt1 = new PointFloatRD();
-						pt1.X = (float)(m_ptCenter.X + dDiam2X * fCos);
-						pt1.Y = (float)(m_ptCenter.Y - dDiam2X * fSin);
+						pt1.X = (float)(m_drawCenter.X + dDiam2X * fCos);
+						pt1.Y = (float)(m_drawCenter.Y - dDiam2X * fSin);
 						ptfBuffForCircle[i * 2 + 1] = pt1;
 					}
 					if (m_bAngularLabelsVisible)
@@ -1537,8 +1541,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 							dDistanceFromAxisCenter = dDiam2X + (dAdditionalDistance+ m_dLabelTickGap)*dInOutOffset;
 						}
 						
-						pt.X = (int)(m_ptCenter.X + dDistanceFromAxisCenter*fCos);
-						pt.Y = (int)(m_ptCenter.Y - dDistanceFromAxisCenter*fSin);
+						pt.X = (int)(m_drawCenter.X + dDistanceFromAxisCenter*fCos);
+						pt.Y = (int)(m_drawCenter.Y - dDistanceFromAxisCenter*fSin);
 
 						if (render.ClampLabelsToView)
 						{
@@ -1555,8 +1559,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 								
 								if (!clampRect.Contains(pt))
 								{
-									pt = ChartExtensions.Nearest(ChartExtensions.GetIntersections(clampRect, m_ptCenter, pt), pt);
-									bTmp = pt.dwlms(m_ptCenter) > Math.Pow(dDotlen, 2);
+									pt = ChartExtensions.Nearest(ChartExtensions.GetIntersections(clampRect, m_drawCenter, pt), pt);
+									bTmp = pt.SquaredDistance(m_drawCenter) > Math.Pow(dDotlen, 2);
 								}
 							}
 
@@ -1576,27 +1580,27 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.MakeLineDrawData(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
+				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.MakeLineDrawData(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, render.TickColor, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 				ElvaRo.RenderingEngine.DrawData pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
 					throw new ArgumentException("setTempHandleTo temporaty handle");
 				}
-				m_ticksBuffer = pHandleBackup;
+				m_ddAngularTicks = pHandleBackup;
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_gridLinesBuffer = m_Chart.m_rd.MakeLineDrawData(ptfBuffForTicks, true,
+				m_ddGridAngular = m_Chart.m_rd.MakeLineDrawData(ptfBuffForTicks, true,
 					(float)m_gridOptionsAngular.m_dLineWidth,
 					(LinePattern)m_gridOptionsAngular.m_enumPattern,
 					m_gridOptionsAngular.m_iPatternScale,
-					tcwtf.bvras,
+					ElvaRo.RenderingDefinitions.LineAntialias.None,
 					m_gridOptionsAngular.m_color.ToArgb(),
 					ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 			}
 			// The grid is marked clean even when neither ticks nor grid were built, so nothing is
 			// rebuilt until something sets the flag again.
-			m_bAngularGridDirty = false;
+			m_bIsGridDrawDataDirty = false;
 		}
 	}
 	#endregion

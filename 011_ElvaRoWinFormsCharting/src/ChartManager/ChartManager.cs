@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
+using System.Linq;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
@@ -270,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 						AxisY y = vv.m_listYAxes[i];
 						if (y.m_bAllowSeriesDragDrop == true)
 						{
-							if (y.IsPositionOverAxis(point.X, point.Y) || y.IsPositionOverGaugePointer(point.X, point.Y))
+							if (y.IsCoordOverAxis(point.X, point.Y) || y.IsPositionOverActiveArea(point.X, point.Y))
 							{
 								if (ch != chart)
 								{
@@ -279,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 										// Cached draw data belongs to the old view, so it is freed
 										// before the series is bound to the new view's axes.
 										series.FreeDrawData(false);
-										series.OnAxisAssigned(vv);
+										series.ChangeParentChartNode(vv);
 										series.AssignYAxisIndex = i;
 
 										// The X axis index is kept only when both views have the
@@ -313,14 +314,14 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 						AxisX x = vv.m_listXAxes[i];
 						if (x.m_bAllowSeriesDragDrop == true)
 						{
-							if (x.IsPositionOverAxis(point.X, point.Y) || x.IsPositionOverGaugePointer(point.X, point.Y))
+							if (x.IsCoordOverAxis(point.X, point.Y) || x.IsPositionOverActiveArea(point.X, point.Y))
 							{
 								if (ch != chart)
 								{
 									if (CrossView_AssignToNewView(series, v, vv, AxisBinding.XAxis))
 									{
 										series.FreeDrawData(false);
-										series.OnAxisAssigned(vv);
+										series.ChangeParentChartNode(vv);
 										series.AssignXAxisIndex = i;
 
 										// Mirror of the Y axis case: the Y axis index is kept only
@@ -489,7 +490,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
                 {
                     vv.m_listIntensityGridSeries.Add(igs);
                     v.m_listIntensityGridSeries.Remove(igs);
-                    igs.PrepareInternalData();
+                    igs.whdfa();
                     return true;
                 }
             }
@@ -500,7 +501,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
                 {
                     vv.m_listIntensityMeshSeries.Add(ims);
                     v.m_listIntensityMeshSeries.Remove(ims);
-                    ims.PrepareInternalData();
+                    ims.whdfa();
                     return true;
                 }
             }
@@ -514,7 +515,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
         internal void OnSeriesDragFinished(LightningChart chart, ViewBase view, SeriesBaseXY series)
         {
             if (SeriesDragFinished != null)
-                SeriesDragFinished(series, chart, series.OwnerChart, series.CurrentYAxis);
+                SeriesDragFinished(series, chart, series.m_Chart, series.natkq);
         }
 
 		/// <summary>
@@ -548,7 +549,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 				}
 
 				// Chart type
-				view = ch.m_chartType == ChartType.XY ? ch.m_viewXY : null;
+				view = ch.m_chartType == ActiveView.ViewXY ? ch.m_viewXY : null;
 
 				if (view is ViewXY)
 				{
@@ -561,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 						{
 							if (y.m_bAllowSeriesDragDrop == true)
 							{
-								if (y.IsPositionOverAxis(point.X, point.Y) || y.IsPositionOverGaugePointer(point.X, point.Y))
+								if (y.IsCoordOverAxis(point.X, point.Y) || y.IsPositionOverActiveArea(point.X, point.Y))
 								{
 									if (series is Band)
 									{
@@ -592,7 +593,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 						{
 							if (x.m_bAllowSeriesDragDrop == true)
 							{
-								if (x.IsPositionOverAxis(point.X, point.Y) || x.IsPositionOverGaugePointer(point.X, point.Y))
+								if (x.IsCoordOverAxis(point.X, point.Y) || x.IsPositionOverActiveArea(point.X, point.Y))
 								{
 									if (series is Band)
 									{

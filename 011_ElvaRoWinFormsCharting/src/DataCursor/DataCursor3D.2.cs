@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 AxisY3D ay;
                 AxisZ3D az;
                 cursor.GetAxes(cursor.m_hitTestInfo.m_nodeInCursorHitTest, out ax, out ay, out az);
-                Vector3 vPosition = m_view3D.WorldPosition_Axes(ax, ay, az, dValueX, dValueY, dValueZ);
+                Vector3 vPosition = m_view3D.Point3DToCoordW(ax, ay, az, dValueX, dValueY, dValueZ);
                 vPosition = m_view3D.ViewProjection_World(vPosition, cursor.m_fHeightAxisIndicatorRatio);
                 // Shifts are added after projection, so they are in projected units rather than
                 // axis values. A length of 5 moves slot 15 by +5 in projected X.

@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 case AxisXLocation3D.BottomFront:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, ptCoords.X, dLowY, dLowZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dLowY, dLowZ);
 
                         m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisXLocation3D.TopFront:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, ptCoords.X, dHighY, dLowZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dHighY, dLowZ);
                         m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisXLocation3D.BottomBack:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, ptCoords.X, dLowY, dHighZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dLowY, dHighZ);
                         m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisXLocation3D.TopBack:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, ptCoords.X, dHighY, dHighZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dHighY, dHighZ);
                         m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
@@ -768,7 +768,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 case AxisYLocation3D.FrontLeft:
                 default:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, dLowX, ptCoords.Y, dLowZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, ptCoords.Y, dLowZ);
                         m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
@@ -785,7 +785,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisYLocation3D.FrontRight:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, axisX.m_dMaximum, ptCoords.Y, dLowZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, axisX.m_dMaximum, ptCoords.Y, dLowZ);
                         m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisYLocation3D.BackLeft:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, dLowX, ptCoords.Y, dHighZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, ptCoords.Y, dHighZ);
                         m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
@@ -813,7 +813,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisYLocation3D.BackRight:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, axisX.m_dMaximum, ptCoords.Y, dHighZ);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, axisX.m_dMaximum, ptCoords.Y, dHighZ);
                         m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.Y += (float)m_dAxisIndicatorWidth * 0.5f;
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 case AxisZLocation3D.BottomLeft:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, dLowX, dLowY, ptCoords.Z);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, dLowY, ptCoords.Z);
                         m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         // The Z marker points along X and spreads along Z. Vertex 1 sits at Z -
@@ -867,7 +867,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 case AxisZLocation3D.BottomRight:
                 default:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes( axisX, axisY, axisZ, dHighX, dLowY, ptCoords.Z);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW( axisX, axisY, axisZ, dHighX, dLowY, ptCoords.Z);
                         m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
                         // Right-side locations use the opposite sign to left-side ones for the
                         // same LabelIndicatorInside value.
@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisZLocation3D.TopLeft:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, dLowX, dHighY, ptCoords.Z);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, dHighY, ptCoords.Z);
                         m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         vecPoint.X += fItemIndicatorLength;
@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
                 case AxisZLocation3D.TopRight:
                     {
-                        Vector3 vecPoint = m_view3D.WorldPosition_Axes(axisX, axisY, axisZ, dHighX, dHighY, ptCoords.Z);
+                        Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dHighX, dHighY, ptCoords.Z);
                         m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.X += fItemIndicatorLength;

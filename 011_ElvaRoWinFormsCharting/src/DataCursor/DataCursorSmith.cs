@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (mRealLabelCoord.IsNaN)
                 return;
 
-            PointSmith pointSmith = ((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat(axis.m_plotViewPortRD.X, axis.m_plotViewPortRD.Y), false);
+            PointSmith pointSmith = ((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y), false);
 
             axis.m_bDiamAxisLineVisible = true;
 
@@ -305,12 +305,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.RealValue, null), false).CoordToFloat();
             // The right end of the horizontal diameter: the viewport X plus half the span, at the
             // viewport Y.
-            var mRealLabelCoord_2 = new ElvaRo.RenderingDefinitions.PointFloat((float)(axis.m_plotViewPortRD.X + axis.m_fSpan / 2.0), axis.m_plotViewPortRD.Y);
+            var mRealLabelCoord_2 = new ElvaRo.RenderingDefinitions.PointFloat((float)(axis.m_drawCenter.X + axis.m_fSpan / 2.0), axis.m_drawCenter.Y);
             var radius_default = GetPointDistance(angleLocation, mRealLabelCoord_2);
             PointFloat[] pointList = null;
 
             RectangleRD boundingArea = default;
-            var locationPolar = axis.CoordToValue(new PointFloat(angleLocation.X, (float)(axis.m_plotViewPortRD.X - (axis.m_plotViewPortRD.X - angleLocation.X)) + 0f), false);
+            var locationPolar = axis.CoordToValue(new PointFloat(angleLocation.X, (float)(axis.m_drawCenter.X - (axis.m_drawCenter.X - angleLocation.X)) + 0f), false);
             axis.ValueToCoord(locationPolar, false).CoordToFloat();
 
             // The centre of the circle sits midway between the real label position and the right
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // The imaginary label point pairs img with the real value found far to the right of
             // the chart edge. The offset of 400 pixels plus half the label width pushes it toward
             // the outer boundary.
-            var pt2 = new PointSmith(((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat((float)(axis.m_plotViewPortRD.X + rRadialSpan + 400 + m_imgLabelSize.Width / 2.0f), axis.m_plotViewPortRD.Y), false).RealValue, img, null);
+            var pt2 = new PointSmith(((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat((float)(axis.m_drawCenter.X + rRadialSpan + 400 + m_imgLabelSize.Width / 2.0f), axis.m_drawCenter.Y), false).RealValue, img, null);
 
             mImgLabelCoord = axis.ValueToCoord(pt2, false).CoordToFloat();
             var mImgLabelCoord_2 = axis.ValueToCoord(pt2, false).CoordToFloat();
@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             pt2.SetMagAngle(m_Chart.ViewSmith.m_Axis.m_dRefValue);
             // The rotation is the angle from the viewport origin to the label point, in degrees.
             // The Y difference is negated because screen Y grows downward.
-            this.m_dImgLabelRotation = Extensions.Extensions.RadToDeg(Math.Atan2((double)(-(mImgLabelCoord.Y - axis.m_plotViewPortRD.Y)), (double)(mImgLabelCoord.X - axis.m_plotViewPortRD.X)));
+            this.m_dImgLabelRotation = Extensions.Extensions.RadToDeg(Math.Atan2((double)(-(mImgLabelCoord.Y - axis.m_drawCenter.Y)), (double)(mImgLabelCoord.X - axis.m_drawCenter.X)));
 
             // The label is moved outward along that angle by 40 pixels plus half the text width,
             // so the text clears the point it marks.

@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 m_label.Dispose();
             }
             // Create object.
-            m_label = new EventMarkerTitle(this, tcwyr.hjswa);
+            m_label = new EventMarkerTitle(this, global::gtaxp.mytmt);
             // Defaults the label colour to white and keeps the paired colour field in step.
             ChartTools.AssignColorUI(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.m_color);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             base.IsPositionOver(x, y, useDIP);
 
             // DIP coordinates are converted to pixels to match the pixel-based rectangles.
-            if (useDIP) { UserInteractiveObject.PointDip2PixInPlace(ref x, ref y); }
+            if (useDIP) { UserInteractiveObject.DipToPixels(ref x, ref y); }
             bool blValueHit = (m_valueRect.X <= x && x <= m_valueRect.Right) && (m_valueRect.Y <= y && y <= m_valueRect.Bottom);
             bool blAmplitudeHit = (m_amplitudeRect.X <= x && x <= m_amplitudeRect.Right) && (m_amplitudeRect.Y <= y && y <= m_amplitudeRect.Bottom);
 
@@ -350,8 +350,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // The drag start offsets are measured from the symbol's anchor. Flag shapes are
             // anchored at the bottom-left, adding the full height; other shapes are anchored at
             // the centre. Example: with a 10x10 rectangle, the centre adds 5 to each offset.
-            natkb = m_iMouseX;
-            natkc = m_iMouseY;
+            m_iStartItemPaddleXPos = m_iMouseX;
+            m_iStartItemPaddleYPos = m_iMouseY;
             if (IsUseAmplitudeForScaling())
             {
                 m_iDragOffsetX = m_iSymbolX - m_iMouseX;
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // The copy shares the source's owner, but gets its own bitmap fill when the source has
             // one.
             EventMarkerFill fill = new EventMarkerFill(f.m_Parent as IChartNode);
-            if (f.m_bitmapFill != null) { fill.m_bitmapFill = BitmapFill.Copy(f.m_bitmapFill, forceInstantiate); }
+            if (f.m_bitmapFill != null) { fill.m_bitmapFill = BitmapFill.CloneForBitmapFill(f.m_bitmapFill, forceInstantiate); }
             ChartTools.AssignColor(ref fill.m_colorRD, f.m_colorRD, ref fill.m_colorUI);
             // The gradient colour is rebuilt from the source's UI colour, while the main colour is
             // copied from the render colour.

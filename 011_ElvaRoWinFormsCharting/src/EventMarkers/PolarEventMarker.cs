@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             bool result = base.ChangeParentChartNode(parent);
 
-            if (tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 // Update axis reference if needed
                 if (m_Chart.m_viewPolar.m_listAxesPolar.Count > 0)
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
 
                 // use cartesian to polar to calc new position
-                natkr.CalcAngleAmpFromXY(xy.X, xy.Y, natkr.nvksv/2d, out outAngle, out outRadius);
+                natkr.CalcAngleAmpFromXY(xy.X, xy.Y, natkr.m_dGridDiameterMax/2d, out outAngle, out outRadius);
 
                 // check if value has changed
                 if (m_dAngleRad != outAngle || m_dAmplitude != outRadius)

@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         return true;
                     }
                 }
-                if (tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false) && (m_Chart.m_rd != null))
+                if (ChartExtensions.IsValid(m_Chart, false) && (m_Chart.m_rd != null))
                 {
                     return m_Chart.m_rd.IsMouseOverDrawData(sqddz, x, y);
                 }
@@ -696,8 +696,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 				}
 				else
 				{
-					x = natjz + m_iMouseMoveOffsetFromDownX;
-					y = natka + m_iMouseMoveOffsetFromDownY;
+					x = m_iMouseXClick + m_iMouseMoveOffsetFromDownX;
+					y = m_iMouseYClick + m_iMouseMoveOffsetFromDownY;
 				}
 			}
 			else
@@ -746,8 +746,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 else
                 {
-                    x = natjz + m_iMouseMoveOffsetFromDownX;
-                    y = natka + m_iMouseMoveOffsetFromDownY;
+                    x = m_iMouseXClick + m_iMouseMoveOffsetFromDownX;
+                    y = m_iMouseYClick + m_iMouseMoveOffsetFromDownY;
                 }
             }
             else
@@ -777,8 +777,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             if (m_bDraggedByUser)
             {
-                x = natjz + nvjts + m_iMouseMoveOffsetFromDownX;
-                y = natka + nvjtt + m_iMouseMoveOffsetFromDownY;
+                x = m_iMouseXClick + nvjts + m_iMouseMoveOffsetFromDownX;
+                y = m_iMouseYClick + nvjtt + m_iMouseMoveOffsetFromDownY;
             }
             else
             {
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if(tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false) && m_Chart.m_viewXY != null)
+            if(ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
             {
 
                 //for Y vertical series drag - stay at vertical range
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (nvjep != null && !(nvjep is ITrackable) && !(nvjep is FreeformPointLineSeries)
 				    && value == SeriesEventMarkerVerticalPosition.TrackSeries)
                 {
-					if(tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
+					if(ChartExtensions.IsValid(m_Chart, false))
 					{
                         m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
                             tcxcn.ljpln(53975));

@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			// even when the file failed.
 			if (this.m_handlerMapChanged != null)
             {
-                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+                if (ChartExtensions.IsValid(this.m_Chart, false))
                 {
                     MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                     map_changedEventArgs.NewMapName = this.m_strFileName;
@@ -1121,7 +1121,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// The old name is captured before the change, so MapChanged reports both names.
 				if (this.m_handlerMapChanged != null)
 				{
-                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+                    if (ChartExtensions.IsValid(this.m_Chart, false))
                     {
                         MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                         map_changedEventArgs.NewMapName = this.m_strFileName;
@@ -1241,12 +1241,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			}
 			// The range changes are bracketed by the owner's begin and end update calls, so both
 			// axes change in one redraw.
-			this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
+			this.m_Chart.ibigs();
 			this.natwa.SetRange(xMin, xMax);
 			this.natwb.SetRange(yMin, yMax);
 			// This flag is set after every fit that changes the axes.
 			this.nvkjh = true;
-			this.m_Chart.qbtrp(true);
+			this.m_Chart.ibigt(true);
 		}
 		/// <summary>
 		/// Divides the aspect ratio by the cosine of the latitude, clamped to ±89 degrees so the
@@ -1510,7 +1510,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// passes. Without handlers, the error is swallowed.
 				if (this.m_handlerLoadError != null)
 				{
-					if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+					if (ChartExtensions.IsValid(this.m_Chart, false))
 					{
 						LoadErrorEventArgs args = new LoadErrorEventArgs();
 						args.Description = longError;
@@ -1637,7 +1637,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.naupz = true;
             if (this.m_Chart != null)
             {
-                this.m_Chart.oapit = true;
+                this.m_Chart.lmtjv = true;
             }
         }
         #endregion
@@ -2242,7 +2242,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_landOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxt);
+            this.m_landOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
             this.m_landOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_landOptions.m_itemNameTextStyle.m_font, this.m_landOptions.m_itemNameTextStyle);
             ChartTools.AssignColor(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
             this.m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
@@ -2264,7 +2264,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_lakeOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxu);
+            this.m_lakeOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
             this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_lakeOptions.m_itemNameTextStyle.m_font, this.m_lakeOptions.m_itemNameTextStyle);
             this.m_lakeOptions.m_bShowLine = false;
             ChartTools.AssignColor(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
@@ -2286,7 +2286,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_riverOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxv);
+            this.m_riverOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
             this.m_riverOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_riverOptions.m_itemNameTextStyle.m_font, this.m_riverOptions.m_itemNameTextStyle);
         }
 
@@ -2305,7 +2305,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_roadOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxw);
+            this.m_roadOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
             this.m_roadOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_roadOptions.m_itemNameTextStyle.m_font, this.m_roadOptions.m_itemNameTextStyle);
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
@@ -2330,7 +2330,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_otherOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxx);
+            this.m_otherOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
             this.m_otherOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_otherOptions.m_itemNameTextStyle.m_font, this.m_otherOptions.m_itemNameTextStyle);
             this.m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
             ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_color, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
@@ -2347,7 +2347,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void sqryz(MapItem mapItem, int layer)
         {
             this.natpu = this.m_Parent as ViewXY;
-            if (this.m_handlerOverOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+            if (this.m_handlerOverOnMapItem != null && ChartExtensions.IsValid(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
@@ -2359,7 +2359,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void sqrza(MapItem mapItem, int layer)
         {
             this.natpu = this.m_Parent as ViewXY;
-            if (this.m_handlerOverOffMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+            if (this.m_handlerOverOffMapItem != null && ChartExtensions.IsValid(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
@@ -2371,7 +2371,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void sqrzb(MapItem mapItem, int layer)
         {
             this.natpu = this.m_Parent as ViewXY;
-            if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+            if (this.m_handlerButtonDownOnMapItem != null && ChartExtensions.IsValid(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
@@ -2611,12 +2611,12 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (streamOut.Length < 1)
             {
                 streamOut.Dispose();
-                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+                if (ChartExtensions.IsValid(this.m_Chart, false))
                 {
-                    this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
+                    this.m_Chart.ibigs();
                     this.naupq[targetLayerIndex] = null;
-                    this.m_Chart.oapit = true;
-                    this.m_Chart.qbtrp(true);
+                    this.m_Chart.lmtjv = true;
+                    this.m_Chart.ibigt(true);
                 }
                 else
                 {
@@ -2643,12 +2643,12 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         private void ClearLayer(int layerIndex)
         {
-            if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+            if (ChartExtensions.IsValid(this.m_Chart, false))
             {
-                this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
+                this.m_Chart.ibigs();
                 this.naupq[layerIndex] = null;
-                this.m_Chart.oapit = true;
-                this.m_Chart.qbtrp(true);
+                this.m_Chart.lmtjv = true;
+                this.m_Chart.ibigt(true);
             }
             else
             {
@@ -2753,12 +2753,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     // When the owner check passes, the swap happens inside the owner's update
                     // bracket and forces a redraw.
-                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+                    if (ChartExtensions.IsValid(this.m_Chart, false))
                     {
-                        this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
+                        this.m_Chart.ibigs();
                         this.naupq = newLayers;
-                        this.m_Chart.oapit = true;
-                        this.m_Chart.qbtrp(true);
+                        this.m_Chart.lmtjv = true;
+                        this.m_Chart.ibigt(true);
                     }
                     else
                     {
@@ -2850,12 +2850,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     newLayer.m_iPriority = a;
 
-                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
+                    if (ChartExtensions.IsValid(this.m_Chart, false))
                     {
-                        this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
+                        this.m_Chart.ibigs();
                         this.naupq[a] = newLayer;
-                        this.m_Chart.oapit = true;
-                        this.m_Chart.qbtrp(true);
+                        this.m_Chart.lmtjv = true;
+                        this.m_Chart.ibigt(true);
                     }
                     else
                     {
@@ -3473,7 +3473,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (this.m_aBackgroundSnapshot == null && 0 < this.m_listBackground.Count)
             {
-                this.m_Chart.oapit = true;
+                this.m_Chart.lmtjv = true;
                 this.naupz = true;
 
                 this.m_aBackgroundSnapshot = new MapBackground[this.m_listBackground.Count];
@@ -3486,7 +3486,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             if (this.m_aBackgroundSnapshot == null || this.m_aBackgroundSnapshot.Length != this.m_listBackground.Count)
             {
-                this.m_Chart.oapit = true;
+                this.m_Chart.lmtjv = true;
                 this.naupz = true;
 
                 this.m_aBackgroundSnapshot = new MapBackground[this.m_listBackground.Count];
@@ -3508,7 +3508,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 if (this.m_aBackgroundSnapshot[i] != this.m_listBackground[i])
                 {
                     this.m_aBackgroundSnapshot[i] = this.m_listBackground[i];
-                    this.m_Chart.oapit = true;
+                    this.m_Chart.lmtjv = true;
                     this.naupz = true;
                     changed = true;
                     break;

@@ -30,6 +30,10 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
         /// m_iPointCount entries are valid.
         /// </summary>
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[0];
+        /// <summary>
+        /// Smith axis the series is bound to (joined from 016's SeriesBaseSmith).
+        /// </summary>
+        internal AxisSmith m_axisSmith;
 
         /// <summary>
         /// Holds screen coordinates from the last calculation, one per point, and is read by cursor
@@ -123,9 +127,9 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             // Old render buffers are released before new ones are created, so repeated
             // calculations do not accumulate draw data.
-            RenderDataIds.FreeBuffer(ref m_areaIDs);
-            RenderDataIds.FreeBuffer(ref m_polylineMainIDs);
-            RenderDataIds.FreeBuffer(ref m_pointsIDs);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_areaData);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineData);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointsData);
 
             //Calculating floatingpoint coordinates of points
             int iCount = PointCount;
@@ -159,7 +163,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             if (m_bLineVisible)
             {
-                m_polylineMainIDs = m_Chart.m_rd.CreatePolyLine(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ColorToInt32(), m_lineStyle.m_iAlphaLevel, true, false);
+                m_lineData = m_Chart.m_rd.MakeLineDrawData(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), m_lineStyle.natjn, true, false);
             }
 
             #endregion //LineStyle
@@ -201,11 +205,11 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                         m_iBitmapImageHandle = m_pointStyle.m_iBitmapImageHandle,
                         m_colorGradientFocal = m_pointStyle.m_colorGradientFocal.GetColorRD(highlightColor, 50).ColorToInt32()
                     };
-                    m_Chart.m_rd.RenderPointShape(ref m_pointsIDs, coords, pointStyleHighlightTemp, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.MakeShapeListDrawData(ref m_pointsData, coords, pointStyleHighlightTemp, !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
                 {
-                    m_Chart.m_rd.RenderPointShape(ref m_pointsIDs, coords, ChartHelpers.ToPointStyleItem(m_pointStyle), !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.MakeShapeListDrawData(ref m_pointsData, coords, ChartExtensions.ToShapeSettings(m_pointStyle), !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
             }
             #endregion

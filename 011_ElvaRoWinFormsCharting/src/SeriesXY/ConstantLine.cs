@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             m_axisY = axisY;
             m_axisX = axisX;
-            SetViewPortAndInitializeViewAgain(owner);
+            UpdateAxisIndexes(owner);
 
             Construct();
         }
@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Non-serialized draw state must be rebuilt after loading, and the render color is
             // derived again from the stored UI color.
             m_bNeedsUpdate = true;
-            m_title.m_color = global::ChartExtensions.ColorToRD(m_title.m_colorUI);
+            m_title.m_color = ChartExtensions.ColorToRD(m_title.m_colorUI);
         }
         #endregion
 
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 bChanged |= m_title.ChangeParentChartNode(this);
             }
-            if (global::ChartExtensions.IsValid(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 if (m_axisX == null && m_iAssignXAxisIndex >= 0)
                 {
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Device-independent coordinates are converted to pixels, because m_lineRect is stored
             // in pixels.
             if (useDIP)
-                UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             return m_lineRect.Contains(x, y);
         }
         #endregion
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The offset between the line's top and the press point is kept so that the line does
             // not jump to the cursor while dragging.
-            m_iDragOffsetY = (int)(m_lineRect.Y - m_iMouseDownY);
+            m_iDragOffsetY = (int)(m_lineRect.Y - m_iMouseYClick);
         }
 
         #endregion
@@ -455,7 +455,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // A drag starts only when the mouse has moved more than 5 pixels, measured as
             // Manhattan distance, since the button went down. This keeps plain clicks from moving
             // the line.
-            if (m_bMouseMove && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved && 5 < Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY))
+            if (m_bMouseMove && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved && 5 < Math.Abs(m_iMouseXClick - m_iMouseX) + Math.Abs(m_iMouseYClick - m_iMouseY))
             {
                 m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 this.SetItemDragStartPosition();
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 cursor = MouseCursors.Default;
             }
 
-            if (global::ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
+            if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
             {
                 m_Chart.m_viewXY.SetChartCursor(cursor);
             }
@@ -586,7 +586,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     eventFlags |= 32768u;
                 }
 
-                this.SeriesInvalidated(this, this, eventFlags, "");
+                this.ExecPropertyChanged(this, this, eventFlags, "");
             }
         }
         #endregion class methods

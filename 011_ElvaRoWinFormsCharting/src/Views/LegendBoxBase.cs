@@ -849,7 +849,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
         private void CreateSeriesTitleFont()
         {
-            nvjip = global::gtaxp.bnqlm(global::tcwyr.hjsxh);
+            nvjip = DefaultFonts.Create(FontUsage.Default);
             m_fontSeriesTitleRef = ChartExtensions.ToFont(nvjip, this);
         }
         [Description("Series title color."), DefaultValue(typeof(System.Drawing.Color), "White")]
@@ -880,7 +880,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
         private void CreateUnitsFont()
         {
-            nvjir = global::gtaxp.bnqlm(global::tcwyr.hjsxi);
+            nvjir = DefaultFonts.Create(FontUsage.Default);
             m_fontUnitsTextRef = ChartExtensions.ToFont(nvjir, this);
         }
         [Description("Series value label color."), DefaultValue(typeof(System.Drawing.Color), "White")]
@@ -911,7 +911,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
         private void CreateValueLabelFont()
         {
-            nvjiq = global::gtaxp.bnqlm(global::tcwyr.hjsxj);
+            nvjiq = DefaultFonts.Create(FontUsage.Default);
             m_fontValueTextRef = ChartExtensions.ToFont(nvjiq, this);
         }
         [Description("Units text color."), DefaultValue(typeof(System.Drawing.Color), "White")]
@@ -1197,7 +1197,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 isChecked = (nvjhw as ViewPie3D.PieSlice).m_bExplode;
             }
-            ElvaRo.WinForms.Charting.CheckBoxStateChangedEventArgs args =
+            ElvaRo.WinForms.Charting.Views.CheckBoxStateChangedEventArgs args =
             new CheckBoxStateChangedEventArgs();
             args.IsChecked = isChecked;
             args.Series = nvjhw as UserInteractiveObject;
@@ -1251,7 +1251,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (useDIP)
             {
-                UserInteractiveObject.eimbi(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
             // The hit area goes past the rendered rectangle by the system sizing-border margin on
             // every side, so a press just outside the border still reaches the box and can start a
@@ -1277,8 +1277,8 @@ namespace ElvaRo.WinForms.Charting.Views
 
         protected override void SetItemDragStartPosition()
         {
-            natkb = (int)nvjhs.Location.X;
-            natkc = (int)nvjhs.Location.Y;
+            m_iStartItemPaddleXPos = (int)nvjhs.Location.X;
+            m_iStartItemPaddleYPos = (int)nvjhs.Location.Y;
             m_iMouseMoveOffsetFromDownX = 0;
             m_iMouseMoveOffsetFromDownY = 0;
         }
@@ -1294,7 +1294,7 @@ namespace ElvaRo.WinForms.Charting.Views
             dAxisY = y;
             // The flag set here makes later property changes take the position from Offset again.
             m_bDraggedByUser = true;
-            if (global::tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 AxisX axisX = m_axisX;
                 AxisY axisY = m_axisY;
@@ -1318,7 +1318,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     {
                         axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[0];
                     }
-                    axisPolar.bdgig(x, y, axisPolar.nvksv / 2, out dAxisX, out dAxisY, false);
+                    axisPolar.bdgig(x, y, axisPolar.m_dGridDiameterMax / 2, out dAxisX, out dAxisY, false);
                 }
                 // When both XY axes exist, the point comes from the rectangle's top-left, not from
                 // (x, y).
@@ -1489,7 +1489,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         int mouseX = 0, mouseY = 0;
                         if (m_Chart != null)
                         {
-                            ElvaRo.RenderingDefinitions.Double2 position = m_Chart.oapef;
+                            ElvaRo.RenderingDefinitions.Double2 position = m_Chart.lmtfd;
                             mouseX = (int)position.X;
                             mouseY = (int)position.Y;
                         }
@@ -1572,7 +1572,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else if (m_eInteraction == InteractionState.Resize)
             {
-                ElvaRo.RenderingDefinitions.Double2 position = m_Chart.oapef;
+                ElvaRo.RenderingDefinitions.Double2 position = m_Chart.lmtfd;
                 int mouseX = (int)position.X;
                 int mouseY = (int)position.Y;
                 // Deltas are from the previous event, not from the press, so each step adds only
@@ -1824,7 +1824,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     engine.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
                     {
                         scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage =
-                        engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.nvjek,
+                        engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd,
                         scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
@@ -2061,7 +2061,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 || engine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
                     {
-                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjek, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlh, new[]

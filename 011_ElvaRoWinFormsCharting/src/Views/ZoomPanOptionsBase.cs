@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			this.m_zoomRectLine = new LineStyle(this);
 			// The UI color and the render color are set together by reference so that the drawn
 			// color matches the color shown in the property grid.
-			ChartTools.SetColorAndUpdateColorRD(ref this.m_zoomRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref this.m_zoomRectLine.natja);
+			ChartTools.AssignColorUI(ref this.m_zoomRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref this.m_zoomRectLine.natja);
 			this.m_zoomRectLine.m_enumPattern = LinePattern.SmallDot;
 			this.m_zoomRectLine.m_dWidth = 1.5;
 			this.m_zoomRectLine.m_iPatternScale = 1;
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				this.m_zoomRectFill.Dispose();
 			}
 			this.m_zoomRectFill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref this.m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomRectFill.m_color);
+			ChartTools.AssignColorUI(ref this.m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomRectFill.m_color);
 			this.m_zoomRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				this.m_zoomOutRectFill.Dispose();
 			}
 			this.m_zoomOutRectFill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref this.m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomOutRectFill.m_color);
+			ChartTools.AssignColorUI(ref this.m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomOutRectFill.m_color);
 			this.m_zoomOutRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				this.m_zoomOutRectLine.Dispose();
 			}
 			this.m_zoomOutRectLine = new LineStyle(this);
-			ChartTools.SetColorAndUpdateColorRD(ref this.m_zoomOutRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref this.m_zoomOutRectLine.natja);
+			ChartTools.AssignColorUI(ref this.m_zoomOutRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref this.m_zoomOutRectLine.natja);
 			this.m_zoomOutRectLine.m_enumPattern = LinePattern.Solid;
 			this.m_zoomOutRectLine.m_enumAntiAliasing = LineAntialias.Normal;
 			this.m_zoomOutRectLine.m_dWidth = 1.5;
@@ -215,11 +215,11 @@ namespace ElvaRo.WinForms.Charting.Views
 		{
 			if(this.m_zoomOutRectFill != null)
 			{
-				this.m_zoomOutRectFill.RecreateObjects();
+				this.m_zoomOutRectFill.FreeDrawData();
 			}
 			if(this.m_zoomRectFill != null)
 			{
-				this.m_zoomRectFill.RecreateObjects();
+				this.m_zoomRectFill.FreeDrawData();
 			}
 		}
 
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				// The check runs only when the owner is a ViewXY on a valid, constructed chart
 				// with an X-axis list; in any other case the value is always accepted.
-				if(ValidCheck.IsValidAndConstructed(this.m_Chart, false) && viewXY.m_listXAxes != null) 
+				if(ChartExtensions.IsValid(this.m_Chart, false) && viewXY.m_listXAxes != null) 
 				{
 					if(value == UserInteractiveDeviceButtonAction.Zoom) 
 					{

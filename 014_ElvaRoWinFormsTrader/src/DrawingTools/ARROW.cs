@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(owner);
             _xAxis = _owner._xAxis;
 
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             CreateUIEntities();
         }
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            ExecuteActionAndUpdateAxisBinding(() => this.Calculate());
+            _beginConstruct(() => this.Calculate());
         }
 
 
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Each direction sets a matching offset of ArrowSize along its axis and assigns
                 // that type's default colour through ArrowColor. This overwrites a colour the user
                 // chose and marks the colour as user-set.
-                this.ExecuteActionAndUpdateAxisBinding(() =>
+                this._beginConstruct(() =>
                 {
 
                     if (value == ArrowType.UpArrow)
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 }
 
 
-                this.ExecuteActionAndUpdateAxisBinding(() =>
+                this._beginConstruct(() =>
                 {
                     
                     _arrow.ArrowLineStyle.Color = value;
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 }
 
 
-                this.ExecuteActionAndUpdateAxisBinding(() =>
+                this._beginConstruct(() =>
                 {
                     
                     // The marker is resized together with the arrow so the drag area keeps
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint cp = _controlPoints[0];
 
             // Hide the control point while the tool is not placed
-            if (_state == DrawingtoolState.NotPlaced)
+            if (_state == DrawingToolState.Start)
             {
                 // Only the control point is hidden here. The arrow itself stays hidden from
                 // creation until the tool is placed.

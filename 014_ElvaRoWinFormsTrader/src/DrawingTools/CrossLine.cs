@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal bool _magnetic = false;
         internal bool _limitYToStackSegment = false;
 
-        internal System.Drawing.Color _lineColor = AppearanceSettings.LineSeriesColor;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.LineSeriesColor;
         internal double _lineWidth = DefaultLineWidth;
         #endregion
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // Goes through the setter, but the series do not exist yet, so this only stores the
             // colour; CreateSeries applies it later.
-            LineColor = AppearanceSettings.LineSeriesColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             //Add control point
             ControlPoint cp = new ControlPoint();
-            cp.Create(this, _lineSeries);
+            cp.Init(this, _lineSeries);
             // Exactly one control point is added; the other methods index _controlPoints[0] and
             // rely on it existing.
             _controlPoints.Add(cp);
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes are set before CreateSeries because both series are constructed against
             // them.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSeries();
         }
 
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            DoInLock(UpdateControlPointsVisualAreaBorders);
+            _beginConstruct(UpdateControlPointsVisualAreaBorders);
         }
         /// <summary>
         /// Updates the drawn x and y coordinates of the Cross Line.
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Before AssignChart the series are null, so only the stored value changes.
                 if (_constantLine != null && _lineSeries != null)
                 {
-                    DoInLock(() =>
+                    _beginConstruct(() =>
                     {
                         _constantLine.LineStyle.Color = _lineColor;
                         _lineSeries.LineStyle.Color = _lineColor;
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineWidth = value;
                 if (_constantLine != null && _lineSeries != null)
                 {
-                    DoInLock(() =>
+                    _beginConstruct(() =>
                     {
                         _constantLine.LineStyle.Width = _lineWidth;
                         _lineSeries.LineStyle.Width = _lineWidth;
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // This only refreshes the visuals; the snapping itself happens where
                     // UpdateDrawnXAndYCoordinates is passed the y values.
-                    DoInLock(UpdateDrawingToolPointPositions);
+                    _beginConstruct(UpdateDrawingToolPointPositions);
                 }
             }
         }
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitYToStackSegment = value;
                 if (_constantLine != null && _lineSeries != null)
                 {
-                    DoInLock(() =>
+                    _beginConstruct(() =>
                     {
                         _constantLine.LimitYToStackSegment = _limitYToStackSegment;
                         _lineSeries.LimitYToStackSegment = _limitYToStackSegment;
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // In the Idle state the whole cross and its control point are hidden; in any other
             // state they are shown.
-            if (_state == DrawingToolState.Idle)
+            if (_state == DrawingToolState.Start)
             {
                 _controlPoints[0].Visible = false;
                 _constantLine.Visible = false;

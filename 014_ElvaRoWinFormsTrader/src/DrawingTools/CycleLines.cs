@@ -32,10 +32,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// </summary>
         internal int _cyclecount = 12;
 
-        internal System.Drawing.Color _lineColor = AppearanceSettings.LineSeriesColor;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.LineSeriesColor;
         internal double _lineWidth = DefaultLineWidth;
         internal bool _fillEnabled = true;
-        internal System.Drawing.Color _fillColor = AppearanceSettings.DrawingToolFillColor;
+        internal System.Drawing.Color _fillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
 
         internal bool _limitYToStackSegment = true;
         #endregion
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// </summary>
         public CycleLines()
         {
-            LineColor = AppearanceSettings.LineSeriesColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         /// <summary>
@@ -80,9 +80,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // lines take it when they are created.
             _fillArea.LimitYToStackSegment = _lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ControlPoint cp0 = new ControlPoint();
-            cp0.Create(this, _lineSeries);
+            cp0.Init(this, _lineSeries);
             ControlPoint cp1 = new ControlPoint();
-            cp1.Create(this, _lineSeries);
+            cp1.Init(this, _lineSeries);
             _controlPoints.Add(cp0);
             // The index order matters: index 0 is the point placed first, and index 1 is shown
             // only after the ExpectingMainAreaStart state.
@@ -94,7 +94,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(chart);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSeries();
         }
 
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            DoInLock(UpdateControlPointsVisualAreaBorders);
+            _beginConstruct(UpdateControlPointsVisualAreaBorders);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // destroyed and recreated.
                 if (_lineSeries != null && _fillArea != null)
                 {
-                    DoInLock(UpdateLines);
+                    _beginConstruct(UpdateLines);
                 }
             }
         }
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineColor = value;
                 if (_lineSeries != null && _fillArea != null)
                 {
-                    DoInLock(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries, LineWidth, _lineColor);
                         foreach (FreeformPointLineSeries line in _verticalLines)
@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineWidth = value;
                 if (_lineSeries != null && _fillArea != null)
                 {
-                    DoInLock(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries, (float)_lineWidth, LineColor);
                         for (int i = 0; i < _verticalLines.Count; i++)
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitYToStackSegment = value;
                 if (_lineSeries != null && _fillArea != null)
                 {
-                    DoInLock(() =>
+                    _beginConstruct(() =>
                     {
                         _lineSeries.LimitYToStackSegment = _fillArea.LimitYToStackSegment = _limitYToStackSegment;
                         foreach (FreeformPointLineSeries lne in _verticalLines)
@@ -381,14 +381,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint cp0 = _controlPoints[0];
             ControlPoint cp1 = _controlPoints[1];
 
-            if (_state == DrawingToolState.Idle)
+            if (_state == DrawingToolState.Start)
             {
                 cp0.Visible = false;
                 cp1.Visible = false;
                 _lineSeries.Visible = false;
 
             }
-            else if (_state == DrawingToolState.ExpectingMainAreaStart)
+            else if (_state == DrawingToolState.Resizing)
             {
                 cp0.Visible = true;
                 cp1.Visible = false;

@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes must be assigned before CreateSeries, because every series and the label
             // are created on them.
             this._xAxis = this._owner._xAxis;
-            this._yAxis = this._owner.GetYAxis(this);
+            this._yAxis = this._owner.GetIndicatorOwner(this);
             this.CreateSeries();
         }
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            this.ubdif(new System.Action(this.UpdateVisibility));
+            this._beginConstruct(new System.Action(this.UpdateVisibility));
         }
 
         internal void tkcyv(double[] values, System.DateTime[] dates, double[] volumes)
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // the value.
                 if (this._startLine != null && this._middleLine != null && this._endLine != null)
                 {
-                    this.ubdif(new System.Action(() =>
+                    this._beginConstruct(new System.Action(() =>
                     {
                         // The new color is the captured value, while LineWidth is read when the
                         // action runs.
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._areaColor = value;
                 if (this._area != null)
                 {
-                    this.ubdif(new System.Action(this.UpdateAreaColor));
+                    this._beginConstruct(new System.Action(this.UpdateAreaColor));
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._lineWidth = value;
                 if (this._startLine != null && this._middleLine != null && this._endLine != null)
                 {
-                    this.ubdif(new System.Action(() =>
+                    this._beginConstruct(new System.Action(() =>
                     {
                         // The width is the captured value, while LineColor is read when the action
                         // runs.
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // Turning the fill on here shows the area even if the control points are
                     // hidden. UpdateVisibility re-applies FillEnabled when the state changes.
-                    this.ubdif(new System.Action(() => { this._area.Visible = value; }));
+                    this._beginConstruct(new System.Action(() => { this._area.Visible = value; }));
                 }
             }
         }
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // All four shapes must exist. The label is not clipped.
                 if (this._startLine != null && this._middleLine != null && this._endLine != null && this._area != null)
                 {
-                    this.ubdif(new System.Action(() =>
+                    this._beginConstruct(new System.Action(() =>
                     {
                         this._startLine.LimitYToStackSegment = value;
                         this._middleLine.LimitYToStackSegment = value;
@@ -385,11 +385,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             ElvaRo.WinForms.Trader.ControlPoint startPoint = this._controlPoints[0], endPoint = this._controlPoints[1];
             // In the default state everything is hidden, including the label.
-            if (this._state == default(xwjwv))
+            if (this._state == DrawingToolState.Start)
             {
                 startPoint.Visible = false; endPoint.Visible = false; this._startLine.Visible = false; this._middleLine.Visible = false; this._endLine.Visible = false; this._area.Visible = false; this._label.Visible = false;
             }
-            else if (this._state == xwjwv.vnpig)
+            else if (this._state == DrawingToolState.Resizing)
             {
                 // In this state only the start point is shown; the end point is still hidden. The
                 // lines are shown, and the area only if fill is enabled.

@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 		{
 			foreach (var ctrlp in _controlPoints)
 			{
-				ctrlp.Dispose();
+				ctrlp.DeleteUIEntity();
 			}
 			_controlPoints.Clear();
 		}
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			this._view = owner._viewXY;
 			// Only the first X axis is used. The Y axis comes from the owner for this tool.
 			this._xAxis = this._view.XAxes[0];
-			this._yAxis = owner.GetYAxis(this);
+			this._yAxis = owner.GetIndicatorOwner(this);
 			this._controlPointsInitialize();
 		}
 		/// <summary>

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.DrawingTools.Serialization;
 using ElvaRo.WinForms.Trader.Routines;
 using System.Drawing.Design;
 using System.Windows.Forms;
@@ -103,44 +102,44 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // indices 0 to 8 are relied on by SetWavePoints, AttachToOHLCData, SetWaveType,
             // UpdateState and LabelColor.
             ControlPoint point0 = new ControlPoint();
-            point0.Initialize(this, _pointLineSeries);
+            point0.Init(this, _pointLineSeries);
             ControlPoint point1 = new ControlPoint();
-            point1.Initialize(this, _pointLineSeries);
+            point1.Init(this, _pointLineSeries);
             point1.SetLabel(label1);
             point1._marker.Label.Visible = true;
             point1.SetLabelColor(LabelColor);
             ControlPoint point2 = new ControlPoint();
-            point2.Initialize(this, _pointLineSeries);
+            point2.Init(this, _pointLineSeries);
             point2.SetLabel(label2);
             point2._marker.Label.Visible = true;
             point2.SetLabelColor(LabelColor);
             ControlPoint point3 = new ControlPoint();
-            point3.Initialize(this, _pointLineSeries);
+            point3.Init(this, _pointLineSeries);
             point3.SetLabel(label3);
             point3._marker.Label.Visible = true;
             point3.SetLabelColor(LabelColor);
             ControlPoint point4 = new ControlPoint();
-            point4.Initialize(this, _pointLineSeries);
+            point4.Init(this, _pointLineSeries);
             point4.SetLabel(label4);
             point4._marker.Label.Visible = true;
             point4.SetLabelColor(LabelColor);
             ControlPoint point5 = new ControlPoint();
-            point5.Initialize(this, _pointLineSeries);
+            point5.Init(this, _pointLineSeries);
             point5.SetLabel(label5);
             point5._marker.Label.Visible = true;
             point5.SetLabelColor(LabelColor);
             ControlPoint point6 = new ControlPoint();
-            point6.Initialize(this, _pointLineSeries);
+            point6.Init(this, _pointLineSeries);
             point6.SetLabel("A");
             point6._marker.Label.Visible = true;
             point6.SetLabelColor(LabelColor);
             ControlPoint point7 = new ControlPoint();
-            point7.Initialize(this, _pointLineSeries);
+            point7.Init(this, _pointLineSeries);
             point7.SetLabel("B");
             point7._marker.Label.Visible = true;
             point7.SetLabelColor(LabelColor);
             ControlPoint point8 = new ControlPoint();
-            point8.Initialize(this, _pointLineSeries);
+            point8.Init(this, _pointLineSeries);
             point8.SetLabel("C");
             point8._marker.Label.Visible = true;
             point8.SetLabelColor(LabelColor);
@@ -170,7 +169,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(view);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             InitializeInteractionComponents();
         }
@@ -199,7 +198,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _updateLayout()
         {
             // UpdateState runs through Invoke.
-            Invoke(UpdateState);
+            _beginConstruct(UpdateState);
         }
 
         /// <summary>
@@ -443,7 +442,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                    
                     // Labels and visibility are set first, then RecalculateLocation rebuilds the
                     // line from the new visibility.
-                    Invoke(() =>
+                    _beginConstruct(() =>
                     {
                         SetWaveType(tmpValue);
                         RecalculateLocation();
@@ -467,7 +466,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineColor = tmpValue;
                 if (_pointLineSeries != null)
                 {
-                    Invoke(() =>
+                    _beginConstruct(() =>
                     {
                         // The current width is kept and only the colour changes.
                         ChartRoutines.UpdateLineAndControlPointStyle(_pointLineSeries, LineWidth, tmpValue);
@@ -491,7 +490,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineWidth = tmpValue;
                 if (_pointLineSeries != null)
                 {                    
-                    Invoke(() =>
+                    _beginConstruct(() =>
                     {                        
                         // The current colour is kept and only the width changes.
                         ChartRoutines.UpdateLineAndControlPointStyle(_pointLineSeries, tmpValue, LineColor);
@@ -514,7 +513,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 if (_pointLineSeries != null)
                 {                   
                     // Index 0 is skipped because point 0 has no label.
-                    Invoke(() =>
+                    _beginConstruct(() =>
                     {
                             _controlPoints[1].SetLabelColor(tmpValue);
                             _controlPoints[2].SetLabelColor(tmpValue);
@@ -540,7 +539,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _magnetic = value;
                 if (_pointLineSeries != null)
                 {
-                    Invoke(() =>
+                    _beginConstruct(() =>
                     {
                         // Re-runs UpdateState so the series reflects the new Magnetic setting.
                         RecalculateLocation();
@@ -560,7 +559,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitYToStackSegment = tmpValue;
                 if (_pointLineSeries != null)
                 {
-                    Invoke(() =>
+                    _beginConstruct(() =>
                     {
                         _pointLineSeries.LimitYToStackSegment = tmpValue;
                     });
@@ -592,7 +591,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Hidden turns every point off. Each other state turns on only its own point or points
             // and leaves the rest as they were, so points appear one at a time as drawing goes on.
             // A state not listed here changes no visibility.
-            if (_state == ControlPointState.Hidden)
+            if (_state == DrawingToolState.Start)
             {
                 point0.Visible = false;
                 point1.Visible = false;
@@ -605,43 +604,43 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 point8.Visible = false;
             }
             else
-                if (_state == ControlPointState.FirstPoints)
+                if (_state == DrawingToolState.Resizing)
                 {
                     point0.Visible = true;
                     point1.Visible = true;
                 }
                 else
-                    if (_state == ControlPointState.ThirdPoint)
+                    if (_state == DrawingToolState.Drawing3D)
                     {
                         point2.Visible = true;
                     }
                     else
-                        if (_state == ControlPointState.FourthPoint)
+                        if (_state == DrawingToolState.Drawing4D)
                         {
                             point3.Visible = true;
                         }
                         else
-                            if (_state == ControlPointState.FifthPoint)
+                            if (_state == DrawingToolState.Drawing5D)
                             {
                                 point4.Visible = true;
                             }
                             else
-                                if (_state == ControlPointState.SixthPoint)
+                                if (_state == DrawingToolState.Drawing6D)
                                 {
                                     point5.Visible = true;
                                 }
                                 else
-                                    if (_state == ControlPointState.SeventhPoint)
+                                    if (_state == DrawingToolState.Drawing7D)
                                     {
                                         point6.Visible = true;
                                     }
                                     else
-                                        if (_state == ControlPointState.EighthPoint)
+                                        if (_state == DrawingToolState.Drawing8D)
                                         {
                                             point7.Visible = true;
                                         }
                                         else
-                                            if (_state == ControlPointState.NinthPoint)
+                                            if (_state == DrawingToolState.Drawing9D)
                                             {
                                                 point8.Visible = true;
                                             }

@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // for this tool. Both must be set before _prepareAnnotation builds the annotation on
             // them.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             _prepareAnnotation();
         }
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            _InvokeUpdateVisuals(_updateVisuals);
+            _beginConstruct(_updateVisuals);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // _prepareAnnotation reads it later when the annotation is built.
                 if (_annotation != null)
                 {
-                    this._InvokeUpdateVisuals(delegate { _annotation.Fill.Color = _fillColor; });
+                    this._beginConstruct(delegate { _annotation.Fill.Color = _fillColor; });
                 }
             }
         }
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _fillEnabled = value;
                 if (_annotation != null)
                 {
-                    this._InvokeUpdateVisuals(delegate { _annotation.Fill.Style = _fillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None; });
+                    this._beginConstruct(delegate { _annotation.Fill.Style = _fillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None; });
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineColor = value;
                 if (_annotation != null)
                 {
-                    this._InvokeUpdateVisuals(delegate { _annotation.BorderLineStyle.Color = _lineColor; });
+                    this._beginConstruct(delegate { _annotation.BorderLineStyle.Color = _lineColor; });
                 }
             }
         }
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineWidth = value;
                 if (_annotation != null)
                 {
-                    this._InvokeUpdateVisuals(delegate { _annotation.BorderLineStyle.Width = _lineWidth; });
+                    this._beginConstruct(delegate { _annotation.BorderLineStyle.Width = _lineWidth; });
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         private void _updateVisuals()
         {
             // The ellipse is hidden while it is being dragged out and shown in every other state.
-            if (_state == DrawingState.Dragging)
+            if (_state == DrawingToolState.Start)
             {
                 _annotation.Visible = false;
             }

@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(_trendLine, LineWidth, value);
 
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(_trendLine, value, LineColor);
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         // Alpha 40 gives a translucent shade inside the 38.2 arc. Alpha 0 hides
                         // the fill but keeps the border.
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         EventMarkerTitle markerFibonacci764Label = _markerFibonacci764.Label;
 
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         // A negative Y offset lifts each label LabelDistance pixels off its level.
                         _markerFibonacci382.Offset.Y =
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate { OnUpdateForm(); });
+                    _beginConstruct(delegate { OnUpdateForm(); });
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate { OnUpdateForm(); });
+                    _beginConstruct(delegate { OnUpdateForm(); });
                 }
             }
         }
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    SafeInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         // The hidden series carries the labels, so it is clipped the same way as
                         // the arcs.
@@ -438,9 +438,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // other methods rely on this order.
             ControlPoint valueEdit1, valueEdit2;
             valueEdit1 = new ControlPoint();
-            valueEdit1.CreateCP(this, _trendLine);
+            valueEdit1.Init(this, _trendLine);
             valueEdit2 = new ControlPoint();
-            valueEdit2.CreateCP(this, _trendLine);
+            valueEdit2.Init(this, _trendLine);
             _controlPoints.Add(valueEdit1);
             _controlPoints.Add(valueEdit2);
 
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(ownerChart);
 
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             //
             // Create visual components
@@ -649,7 +649,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // Goes through SafeInvoke so that the update runs via the tool's invocation path.
             // Property setters call this from inside their own SafeInvoke too.
-            SafeInvoke(UpdateForm);
+            _beginConstruct(UpdateForm);
         }
 
         /// <summary>
@@ -918,13 +918,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint point2 = _controlPoints[1];
             // Control point and trend line visibility follows the drawing state. During the first
             // click only the first point is shown.
-            if (_state == DrawState.Off)
+            if (_state == DrawingToolState.Start)
             {
                 point1.Visible = false;
                 point2.Visible = false;
                 _trendLine.Visible = false;
             }
-            else if (_state == DrawState.First)
+            else if (_state == DrawingToolState.Resizing)
             {
                 point1.Visible = true;
                 point2.Visible = false;

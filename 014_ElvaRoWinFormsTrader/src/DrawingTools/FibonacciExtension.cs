@@ -109,11 +109,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
       // Three control points are created in the order p1, p2, p3. Other methods index
       // _controlPoints[0..2] and take that order as base start, base end and projection origin.
       var fiboP1 = new ControlPoint();
-      fiboP1.xitvi(this, _fiboBase);
+      fiboP1.Init(this, _fiboBase);
       var fiboP2 = new ControlPoint();
-      fiboP2.xitvi(this, _fiboBase);
+      fiboP2.Init(this, _fiboBase);
       var fiboP3 = new ControlPoint();
-      fiboP3.xitvi(this, _fiboBase);
+      fiboP3.Init(this, _fiboBase);
       _controlPoints.Add(fiboP1);
       _controlPoints.Add(fiboP2);
       _controlPoints.Add(fiboP3);
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     {
       base._addTo(chart);
       _xAxis = _owner._xAxis;
-      _yAxis = _owner.GetYAxis(this);
+      _yAxis = _owner.GetIndicatorOwner(this);
       this.InitSeries();
     }
 
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     /// </summary>
     internal override void _updateLayout() // Update series after properties have been updated
     {
-      ubdif(UpdateControlPoints);
+      _beginConstruct(UpdateControlPoints);
     }
     #endregion
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         // applied to the series.
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(UpdateExtendLines);
+          _beginConstruct(UpdateExtendLines);
         }
       }
     }
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohiip = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             // Plain texts are set only when prices are turned off. When they are turned on, _updateLayout
             // and the later label placement fill in the prices.
@@ -496,7 +496,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohhrc = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             ChartRoutines.UpdateLineAndControlPointStyle(_fiboBase, LineWidth, value);
             _bandTo236.LineStyleLow.Color = value;
@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohhrd = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             ChartRoutines.UpdateLineAndControlPointStyle(_fiboBase, value, LineColor);
             _bandTo236.LineStyleLow.Width = value;
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohhur = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             if (ohhur == false)
             {
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohigy = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             _label0.Label.Color = _label236.Label.Color = _label382.Label.Color = _label500.Label.Color = _label618.Label.Color = _label786.Label.Color = _label1000.Label.Color = _label1618.Label.Color = _label2618.Label.Color = value;
           });
@@ -586,7 +586,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohihz = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             _label0.Offset.Y = _label236.Offset.Y = _label382.Offset.Y = _label500.Offset.Y = _label618.Offset.Y = _label786.Offset.Y = _label1000.Offset.Y = _label1618.Offset.Y = _label2618.Offset.Y = -value;
             // Label positions are refreshed at once after the offset change, rather than waiting
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohigm = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(this.UpdateMagnetic);
+          _beginConstruct(this.UpdateMagnetic);
         }
       }
     }
@@ -623,7 +623,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         ohhre = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
-          ubdif(() =>
+          _beginConstruct(() =>
           {
             _fiboBase.LimitYToStackSegment = _autoFitSeries.LimitYToStackSegment =
               _bandTo236.LimitYToStackSegment = _bandTo382.LimitYToStackSegment = _bandTo500.LimitYToStackSegment =
@@ -642,12 +642,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
       var p1 = _controlPoints[0];
       var p2 = _controlPoints[1];
       var p3 = _controlPoints[2];
-      if (_state == DrawingToolState.ZeroPoints)
+      if (_state == DrawingToolState.Start)
       {
         p1.Visible = p2.Visible = p3.Visible = false;
         _fiboBase.Visible = false;
       }
-      else if (_state == DrawingToolState.OnePoints)
+      else if (_state == DrawingToolState.Resizing)
       {
         p1.Visible = true;
         p2.Visible = p3.Visible = false;
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
       if (p1.X != p2.X || p1.Y != p2.Y)
       {
         // While only one point is placed, the base line is drawn without bands.
-        if (_state == DrawingToolState.OnePoints)
+        if (_state == DrawingToolState.Resizing)
         {
           _fiboBase.Points = new SeriesPoint[] {
             new SeriesPoint( p1.X,  p1.Y),

@@ -166,9 +166,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Both control points are bound to fanLine1, the 100% line, so dragging them reshapes
             // the outer line and the other lines follow through CalculateFanPoints.
             ControlPoint cp_1 = new ControlPoint();
-            cp_1.Initialize(this, fanLine1);
+            cp_1.Init(this, fanLine1);
             ControlPoint cp_2 = new ControlPoint();
-            cp_2.Initialize(this, fanLine1);
+            cp_2.Init(this, fanLine1);
 
             _controlPoints.Add(cp_1);
             _controlPoints.Add(cp_2);
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The drawing uses the owner's main X axis and the stock Y axis the owner assigns to
             // this tool.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             this.InitializeSeries();
         }
@@ -340,17 +340,17 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            this.UIThreadInvoke(delegate()
+            this._beginConstruct(delegate()
             {
                 // ReadyToDraw hides everything. FirstPointDefined shows only the first control
                 // point. Any other state shows both control points and the 100% line.
-                if (this.State == DrawingToolState.ReadyToDraw)
+                if (this._state == DrawingToolState.Start)
                 {
                     this._controlPoints[0].Visible = false;
                     this._controlPoints[1].Visible = false;
                     this.fanLine1.Visible = false;
                 }
-                else if (this.State == DrawingToolState.FirstPointDefined)
+                else if (this._state == DrawingToolState.Resizing)
                 {
                     this._controlPoints[0].Visible = true;
                     this._controlPoints[1].Visible = false;
@@ -597,7 +597,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // by InitializeSeries, and the series are updated only once they exist.
                 if (this.fanLine1 != null && this.fanLine2 != null && this.fanLine3 != null && this.fanLine4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(fanLine1, this.LineWidth, value);
                         this.fanLine2.LineStyle.Color = this.fanLine3.LineStyle.Color = this.fanLine4.LineStyle.Color = value;
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.lineWidthP = value;
                 if (this.fanLine1 != null && this.fanLine2 != null && this.fanLine3 != null && this.fanLine4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(fanLine1, value, this.LineColor);
                         this.fanLine2.LineStyle.Width = this.fanLine3.LineStyle.Width = this.fanLine4.LineStyle.Width = (float)value;
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // way, so re-enabling shows the current fan.
                 if (this.fanArea1 != null && fanArea2 != null && fanArea3 != null && fanArea4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         this.fanArea3.Visible = this.fanArea4.Visible = this.fanArea2.Visible = this.fanArea1.Visible = value;
                     });
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.labelColor = value;
                 if (this.fanLabel1 != null && this.fanLabel2 != null && this.fanLabel3 != null && this.fanLabel4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         this.fanLabel4.Label.Color = this.fanLabel3.Label.Color = this.fanLabel2.Label.Color = this.fanLabel1.Label.Color = value;
                     });
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // the control points differ.
                 if (this.fanLabel1 != null && this.fanLabel2 != null && this.fanLabel3 != null && this.fanLabel4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         this.fanLabel4.Offset.Y = this.fanLabel3.Offset.Y = this.fanLabel2.Offset.Y = this.fanLabel1.Offset.Y = -value;
                         this.UpdateArea();
@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // control points and the snapped values.
                 if (this.fanLine1 != null && this.fanLine2 != null && this.fanLine3 != null && this.fanLine4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         this.RedrawLines();
                     });
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // so that lines, fills and labels clip together.
                 if (this.fanLine1 != null && this.fanLine2 != null && this.fanLine3 != null && this.fanLine4 != null)
                 {
-                    this.UIThreadInvoke(delegate()
+                    this._beginConstruct(delegate()
                     {
                         fanDataPointSeries.LimitYToStackSegment = value;
                         fanLine1.LimitYToStackSegment = 

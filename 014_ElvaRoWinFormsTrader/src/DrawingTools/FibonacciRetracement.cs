@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				// stored fields, so values set before attaching still take effect.
 				if (_trendLine != null && _line100 != null && _line618 != null && _line500 != null && _line382 != null)
 				{
-					ubdif(OnExtendLinesChanged);
+					_beginConstruct(OnExtendLinesChanged);
 				}
 			}
 		}
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				Color color = (_lineColor = value);
 				if (_trendLine != null && _line100 != null && _line618 != null && _line500 != null && _line382 != null)
 				{
-					ubdif(delegate
+					_beginConstruct(delegate
 					{
 						ChartRoutines.UpdateLineAndControlPointStyle(_trendLine, LineWidth, color);
 						// The trend line styling also covers its control points. The level lines
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				double width = (_lineWidth = value);
 				if (_trendLine != null && _line100 != null && _line618 != null && _line500 != null && _line382 != null)
 				{
-					ubdif(delegate
+					_beginConstruct(delegate
 					{
 						ChartRoutines.UpdateLineAndControlPointStyle(_trendLine, width, LineColor);
 						_line100.LineStyle.Width = (_line618.LineStyle.Width = (_line500.LineStyle.Width = (_line382.LineStyle.Width = (float)width)));
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				bool value2 = (_fillEnabled = value);
 				if (_fill100To618 != null && _fill618To500 != null && _fill500To382 != null && _fill382To0 != null)
 				{
-					ubdif(delegate
+					_beginConstruct(delegate
 					{
 						bool flag = (_fill382To0.Visible = value2);
 						bool flag3 = (_fill500To382.Visible = flag);
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				Color color = (_labelColor = value);
 				if (_label100 != null && _label618 != null && _label500 != null && _label382 != null)
 				{
-					ubdif(delegate
+					_beginConstruct(delegate
 					{
 						Color color2 = (_label382.Label.Color = color);
 						Color color4 = (_label500.Label.Color = color2);
@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				int distance = (_labelDistance = value);
 				if (_label100 != null && _label618 != null && _label500 != null && _label382 != null)
 				{
-					ubdif(delegate
+					_beginConstruct(delegate
 					{
 						// The offset is negated so that a positive distance moves the labels up by
 						// that many pixels.
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				_magnetic = value;
 				if (_trendLine != null && _line100 != null && _line618 != null && _line500 != null && _line382 != null)
 				{
-					ubdif(OnMagneticChanged);
+					_beginConstruct(OnMagneticChanged);
 				}
 			}
 		}
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				bool value2 = (_limitYToStackSegment = value);
 				if (_trendLine != null && _line100 != null && _line618 != null && _line500 != null && _line382 != null)
 				{
-					ubdif(delegate
+					_beginConstruct(delegate
 					{
 						// Every series is switched together, so the lines, fills and labels stay
 						// clipped the same way.
@@ -357,9 +357,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 			// Both control points are bound to the trend line. Later code takes index 0 as the
 			// first anchor and index 1 as the second, so the order they are added matters.
 			ControlPoint point = new ControlPoint();
-			point.xitvi(this, _trendLine);
+			point.Init(this, _trendLine);
 			ControlPoint point2 = new ControlPoint();
-			point2.xitvi(this, _trendLine);
+			point2.Init(this, _trendLine);
 			_controlPoints.Add(point);
 			_controlPoints.Add(point2);
 			ChartRoutines.UpdateLineAndControlPointStyle(_trendLine, (float)LineWidth, LineColor);
@@ -403,7 +403,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 		{
 			base._addTo(chart);
 			_xAxis = _owner._xAxis;
-			_yAxis = _owner.GetYAxis(this);
+			_yAxis = _owner.GetIndicatorOwner(this);
 			CreateSeries();
 		}
 
@@ -513,7 +513,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 		/// </summary>
 		internal override void _updateLayout()
 		{
-			ubdif(UpdateAppearance);
+			_beginConstruct(UpdateAppearance);
 		}
 
 		/// <summary>
@@ -710,13 +710,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 		{
 			ControlPoint controlPoint = _controlPoints[0];
 			ControlPoint controlPoint2 = _controlPoints[1];
-			if (_state == default(xwjwv))
+			if (_state == DrawingToolState.Start)
 			{
 				controlPoint.Visible = false;
 				controlPoint2.Visible = false;
 				_trendLine.Visible = false;
 			}
-			else if (_state == xwjwv.vnpig)
+			else if (_state == DrawingToolState.Resizing)
 			{
 				controlPoint.Visible = true;
 				controlPoint2.Visible = false;

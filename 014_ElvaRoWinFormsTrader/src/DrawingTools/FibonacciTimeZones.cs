@@ -23,11 +23,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         private List<FreeformPointLineSeries> _timeZoneLineSeriesList = new List<FreeformPointLineSeries>();
 
         internal int _timeZoneCount = 12;
-        internal System.Drawing.Color _lineColor = AppearanceSettings.LineSeriesColor;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.LineSeriesColor;
         internal double _lineWidth = 2.0;
 
         internal bool _fillEnabled = true;
-        internal System.Drawing.Color _fillColor = AppearanceSettings.DrawingToolFillColor;
+        internal System.Drawing.Color _fillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
         internal System.Boolean _limitYToStackSegment = true;
 
         #endregion
@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // The setter runs while the internals are still null, so this only stores the color in
             // the field.
-            LineColor = AppearanceSettings.LineSeriesColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         #region Create internals
@@ -71,8 +71,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint cp2 = new ControlPoint();
             // Both control points belong to the hidden control series; its markers are what
             // GetSeriesEventMarkerList returns to the base tool.
-            cp1.Initialize(this, _leftControlLineSeries);
-            cp2.Initialize(this, _leftControlLineSeries);
+            cp1.Init(this, _leftControlLineSeries);
+            cp2.Init(this, _leftControlLineSeries);
 
             _controlPoints.Add(cp1);
             _controlPoints.Add(cp2);
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Every series is tied to the center X axis and the Y axis the owner picks for this
             // tool, so Attach must run before CreateInternals.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             this.CreateInternals();
         }
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            UpdateMode(UpdateProperties);
+            _beginConstruct(UpdateProperties);
         }
         #endregion
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         value = 1;
                     }
                     _timeZoneCount = value;
-                    UpdateMode(() => UpdateFibTimeZones());
+                    _beginConstruct(() => UpdateFibTimeZones());
                 }
             }
         }
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 if (_leftControlLineSeries != null
                   && _polygonSeries != null)
                 {
-                    UpdateMode(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(
                             _leftControlLineSeries, LineWidth, value);
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 if (_leftControlLineSeries != null
                   && _polygonSeries != null)
                 {
-                    UpdateMode(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(
                           _leftControlLineSeries, value, LineColor);
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 if (_leftControlLineSeries != null
                   && _polygonSeries != null)
                 {
-                    UpdateMode(() =>
+                    _beginConstruct(() =>
                     {
                         _leftControlLineSeries.LimitYToStackSegment =
                         _polygonSeries.LimitYToStackSegment = value;
@@ -407,13 +407,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // While the first point is being dropped nothing is shown. After it is dropped only
             // the first point shows, and both show once placement is finished.
-            if (_state == XYPropertiesState.droppedStart1)
+            if (_state == DrawingToolState.Start)
             {
                 cp1.Visible = false;
                 cp2.Visible = false;
                 _leftControlLineSeries.Visible = false;
             }
-            else if (_state == XYPropertiesState.droppedStart2)
+            else if (_state == DrawingToolState.Resizing)
             {
                 cp1.Visible = true;
                 cp2.Visible = false;

@@ -92,13 +92,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // All four handles are attached to the first line series, so their event markers live
             // in that series' marker list, which GetEventMarkers returns.
             ControlPoint controlPoint1 = new ControlPoint();
-            controlPoint1.InitialSetByView(this, _polyLine);
+            controlPoint1.Init(this, _polyLine);
             ControlPoint controlPoint2 = new ControlPoint();
-            controlPoint2.InitialSetByView(this, _polyLine);
+            controlPoint2.Init(this, _polyLine);
             ControlPoint controlPoint3 = new ControlPoint();
-            controlPoint3.InitialSetByView(this, _polyLine);
+            controlPoint3.Init(this, _polyLine);
             ControlPoint controlPoint4 = new ControlPoint();
-            controlPoint4.InitialSetByView(this, _polyLine);
+            controlPoint4.Init(this, _polyLine);
             _controlPoints.Add(controlPoint1);
             _controlPoints.Add(controlPoint2);
             _controlPoints.Add(controlPoint3);
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(tradingChart);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             initGraphics();
         }
 
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// </summary>
         internal override void _updateLayout()
         {
-            DoInvoke(refresh);
+            _beginConstruct(refresh);
         }
 
         private void update(double x1, double x2, double y1, double y2, double level)
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // During the first drawing stage no level has been placed yet, so the second line
             // copies the sloped line's Y values and the two lines coincide.
-            if (_state == ToolState.AfterDrawing1)
+            if (_state == DrawingToolState.Resizing)
             {
                 y3 = y1;
                 y4 = y2;
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // Fill visibility is set only once the tool is past its first drawing stage. A
             // zero-width shape (x1 == x2) is never shaded.
-            if ((_state != ToolState.None) && (_state != ToolState.AfterDrawing1))
+            if ((_state != DrawingToolState.Start) && (_state != DrawingToolState.Resizing))
                 _fillArea.Visible = FillEnabled && (x1 != x2);
 
             // Handles 0 and 1 mark the ends of the sloped line, and handles 2 and 3 mark the ends
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _polyLine2.LineStyle.Color = value;
                     };
 
-                    DoInvoke(invoke);
+                    _beginConstruct(invoke);
                 }
             }
         }
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _polyLine2.LineStyle.Width = value;
                     };
 
-                    DoInvoke(invoke);
+                    _beginConstruct(invoke);
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _fillArea.Fill.Color = value;
                     };
 
-                    DoInvoke(invoke);
+                    _beginConstruct(invoke);
                 }
             }
         }
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _fillArea.Visible = value;
                     };
 
-                    DoInvoke(invoke);
+                    _beginConstruct(invoke);
                 }
             }
         }
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _polyLine.LimitYToStackSegment = _polyLine2.LimitYToStackSegment = _fillArea.LimitYToStackSegment = value;
                     };
 
-                    DoInvoke(invoke);
+                    _beginConstruct(invoke);
                 }
             }
         }
@@ -478,14 +478,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The control-point visibility follows the drawing stage. Before any point is placed
             // all handles are hidden. After the first stage only the sloped-line handles are
             // shown.
-            if (_state == ToolState.None)
+            if (_state == DrawingToolState.Start)
             {
                 cp1.Visible = false;
                 cp2.Visible = false;
                 cp3.Visible = false;
                 cp4.Visible = false;
             }
-            else if (_state == ToolState.AfterDrawing1)
+            else if (_state == DrawingToolState.Resizing)
             {
                 cp1.Visible = true;
                 cp2.Visible = true;

@@ -77,9 +77,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Two control points are always created. The first is shown while drawing and the
             // second only supplies the position of each new outline point.
             ControlPoint controlPoint1 = new ControlPoint();
-            controlPoint1.Initialize(this, this._lineSeries);
+            controlPoint1.Init(this, this._lineSeries);
             ControlPoint controlPoint2 = new ControlPoint();
-            controlPoint2.Initialize(this, this._lineSeries);
+            controlPoint2.Init(this, this._lineSeries);
             this._controlPoints.Add(controlPoint1);
             this._controlPoints.Add(controlPoint2);
         }
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             this._xAxis = this._owner._xAxis;
             // The Y axis is chosen by the owner for this tool, which can differ from a fixed main
             // axis.
-            this._yAxis = this._owner.GetYAxis(this);
+            this._yAxis = this._owner.GetIndicatorOwner(this);
             this.Initialize();
         }
 
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _updateLayout()
         {
             // Series changes made while updating bounds are applied with eventing suppressed.
-            this.WithoutEventing(this.OnUpdateBounds);
+            this._beginConstruct(this.OnUpdateBounds);
         }
 
         void OnUpdateBounds()
@@ -141,13 +141,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // Idle hides the outline and both control points. Only the polygon, if it has points,
             // stays on the chart.
-            if (this._state == State.Idle)
+            if (this._state == DrawingToolState.Start)
             {
                 cp1.Visible = false;
                 cp2.Visible = false;
                 this._lineSeries.Visible = false;
             }
-            else if (this._state == State.Drawing)
+            else if (this._state == DrawingToolState.Resizing)
             {
                 cp1.Visible = true;
                 cp2.Visible = false;
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // applied in Initialize.
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         this._polygonSeries.Fill.Color = value;
                     });
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._borderColor = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         this._polygonSeries.Border.Color = value;
                     });
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._borderWidth = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         // Border width is only forwarded here. Initialize does not apply it, so a
                         // width set before binding does not reach the polygon.
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._areaEnabled = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         if (!value)
                             this._polygonSeries.Fill.Style = ElvaRo.WinForms.Charting.RectFillStyle.None;
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._showText = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         this._polygonSeries.Title.Visible = value;
                     });
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._text = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         this._polygonSeries.Title.Text = value;
                     });
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._textColor = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         this._polygonSeries.Title.Color = value;
                     });
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._fontSize = value;
                 if (this._lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         // Builds a new Font with the current family, so only the size changes. For
                         // example, 14 keeps the family and sets 14 points.
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // are clipped the same way.
                 if (_lineSeries != null && this._polygonSeries != null)
                 {
-                    this.WithoutEventing(() =>
+                    this._beginConstruct(() =>
                     {
                         this._lineSeries.LimitYToStackSegment = value;
                         this._polygonSeries.LimitYToStackSegment = value;

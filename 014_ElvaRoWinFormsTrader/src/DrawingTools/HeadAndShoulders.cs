@@ -2,9 +2,7 @@ using System;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Charting.EventMarkers;
-using ElvaRo.WinForms.Trader.Extensions;
 using System.Collections.Generic;
-using ElvaRo.WinForms.Charting.Fills;
 using ElvaRo.WinForms.Charting;
 using System.Drawing;
 using System.Linq;
@@ -149,31 +147,31 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             //Control points
             ControlPoint controlPoint0101 = new ControlPoint();
-            controlPoint0101.Create(this, _patternLine);
+            controlPoint0101.Init(this, _patternLine);
 
             ControlPoint controlPoint0102 = new ControlPoint();
-            controlPoint0102.Create(this, _patternLine);
+            controlPoint0102.Init(this, _patternLine);
             controlPoint0102.SetLabel("Left Shoulder");
             controlPoint0102.SetLabelColor(LabelColor);
 
             ControlPoint controlPoint0103 = new ControlPoint();
-            controlPoint0103.Create(this, _patternLine);
+            controlPoint0103.Init(this, _patternLine);
 
             ControlPoint controlPoint0104 = new ControlPoint();
-            controlPoint0104.Create(this, _patternLine);
+            controlPoint0104.Init(this, _patternLine);
             controlPoint0104.SetLabel("Head");
             controlPoint0104.SetLabelColor(LabelColor);
 
             ControlPoint controlPoint0105 = new ControlPoint();
-            controlPoint0105.Create(this, _patternLine);
+            controlPoint0105.Init(this, _patternLine);
 
             ControlPoint controlPoint0106 = new ControlPoint();
-            controlPoint0106.Create(this, _patternLine);
+            controlPoint0106.Init(this, _patternLine);
             controlPoint0106.SetLabel("Right Shoulder");
             controlPoint0106.SetLabelColor(LabelColor);
 
             ControlPoint controlPoint0107 = new ControlPoint();
-            controlPoint0107.Create(this, _patternLine);
+            controlPoint0107.Init(this, _patternLine);
 
             //Add items to collection
             _controlPoints.Add(controlPoint0101);
@@ -199,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _xAxis = _owner._xAxis;
             // The Y axis is chosen per tool by the owner, so the drawing follows the segment it
             // was placed on.
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             //Create Shape
             CreateShape();
@@ -268,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _updateLayout()
         {
             // Styling is queued rather than done at once, as are all property changes here.
-            QueueForAction(UpdateStyle);
+            _beginConstruct(UpdateStyle);
         }
 
         /// <summary>
@@ -436,7 +434,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // by CreateShape.
                 if (_patternLine != null && _neckLine != null)
                 {
-                    this.QueueForAction(() =>
+                    this._beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(this._patternLine,
                                         this.LineWidth,
@@ -466,7 +464,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineWidth = value;
                 if (_patternLine != null)
                 {
-                    this.QueueForAction(() =>
+                    this._beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(this._patternLine,
                                     value,
@@ -489,7 +487,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 System.Drawing.Color fillColor = value;
                 if (_leftPeakArea != null && _headArea != null && _rightPeakArea != null)
                 {
-                    this.QueueForAction(() =>
+                    this._beginConstruct(() =>
                     {
                         this._leftPeakArea.Fill.Color = fillColor;
                         this._headArea.Fill.Color = fillColor;
@@ -512,7 +510,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 System.Drawing.Color labelColor = value;
                 if (_patternLine != null)
                 {
-                    this.QueueForAction(() =>
+                    this._beginConstruct(() =>
                     {
                         // The labelled control points are indices 1, 3 and 5, matching those given
                         // labels in CreateShape.
@@ -540,7 +538,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // A change in snapping only needs a restyle, which redraws either directly or
                     // through the calculation update.
-                    this.QueueForAction(OnMagnetic);
+                    this._beginConstruct(OnMagnetic);
                 }
             }
         }
@@ -559,7 +557,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 bool limitY = value;
                 if (_patternLine != null && _neckLine != null && _leftPeakArea != null && _headArea != null && _rightPeakArea != null)
                 {
-                    this.QueueForAction(() =>
+                    this._beginConstruct(() =>
                     {
                         _patternLine.LimitYToStackSegment = _neckLine.LimitYToStackSegment = _leftPeakArea.LimitYToStackSegment = _headArea.LimitYToStackSegment = _rightPeakArea.LimitYToStackSegment = limitY;
                     });
@@ -585,7 +583,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             var CP7 = _controlPoints[6];
 
             //Control points and labels
-            if (_state == DrawingToolState.NotReady)
+            if (_state == DrawingToolState.Start)
             {
                 CP1.Visible = false;
                 CP2.Visible = false;
@@ -598,24 +596,24 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             }
             //Leftmost
-            else if (_state == DrawingToolState.FirstPoint)
+            else if (_state == DrawingToolState.Resizing)
             {
                 CP1.Visible = true;
                 CP2.Visible = true;
 
                 CP2._marker.Label.Visible = true;
             }
-            else if (_state == DrawingToolState.SecondPoint)
+            else if (_state == DrawingToolState.Drawing3D)
             {
                 CP3.Visible = true;
             }
             //Middle
-            else if (_state == DrawingToolState.ThirdPoint)
+            else if (_state == DrawingToolState.Drawing4D)
             {
                 CP4.Visible = true;
                 CP4._marker.Label.Visible = true;
             }
-            else if (_state == DrawingToolState.FourthPoint)
+            else if (_state == DrawingToolState.Drawing5D)
             {
                 // The neckline and head area become visible once point 4 exists, because both need
                 // points 2 and 4.
@@ -623,20 +621,20 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _neckLine.Visible = true;
                 _headArea.Visible = true;
             }
-            else if (_state == DrawingToolState.FifthPoint)
+            else if (_state == DrawingToolState.Drawing6D)
             {
                 CP6.Visible = true;
                 CP6._marker.Label.Visible = true;
             }
             //Rightmost
-            else if (_state == DrawingToolState.SixthPoint)
+            else if (_state == DrawingToolState.Drawing7D)
             {
                 CP7.Visible = true;
             }
 
 
             //Style
-            if (_state != DrawingToolState.NotReady)
+            if (_state != DrawingToolState.Start)
             {
                 //Calculate line
                 if (this.Magnetic == false)

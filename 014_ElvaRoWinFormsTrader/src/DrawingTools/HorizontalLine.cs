@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(parentChart);
             base._xAxis = _owner._xAxis;
-            base._yAxis = _owner.GetYAxis(this);
+            base._yAxis = _owner.GetIndicatorOwner(this);
             _Create();
         }
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // State changes may arrive off the UI thread, so the visibility update is routed
             // through SetInvokeRequired.
-            SetInvokeRequired(_UpdateState);
+            _beginConstruct(_UpdateState);
         }
 
         #endregion
@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // The field changes at once; the line itself is changed through
                     // SetInvokeRequired so the chart is only touched where it allows.
-                    SetInvokeRequired(() => { this._ConstantLine.LineStyle.Color = value; });
+                    _beginConstruct(() => { this._ConstantLine.LineStyle.Color = value; });
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.lineWidth_ = value;
                 if (_ConstantLine != null)
                 {
-                    SetInvokeRequired(() => { this._ConstantLine.LineStyle.Width = value; });
+                    _beginConstruct(() => { this._ConstantLine.LineStyle.Width = value; });
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.limitYToStackSegment = value;
                 if (_ConstantLine != null)
                 {
-                    SetInvokeRequired(() => { this._ConstantLine.LimitYToStackSegment = value; });
+                    _beginConstruct(() => { this._ConstantLine.LimitYToStackSegment = value; });
                 }
             }
         }
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         private void _UpdateState()
         {
             // The line is hidden while the tool is being placed and shown in every other state.
-            if (base._state == DrawingToolState.Free_moving_mode)
+            if (base._state == DrawingToolState.Start)
             {
                 this._ConstantLine.Visible = false;
             }

@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _view.PointLineSeries.Add(_PointLineSeries);
             // Create a ControlPoint and set initial parameters
             ControlPoint controlPoint = new ControlPoint();
-            controlPoint.Initialize(this, _PointLineSeries);
+            controlPoint.Init(this, _PointLineSeries);
             // The ray has exactly one control point; later code reads it as _controlPoints[0].
             _controlPoints.Add(controlPoint);
             ChartRoutines.UpdateLineAndControlPointStyle(_PointLineSeries, (float)LineWidth, LineColor);
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(parentChart);
             base._xAxis = _owner._xAxis;
-            base._yAxis = _owner.GetYAxis(this);
+            base._yAxis = _owner.GetIndicatorOwner(this);
             _CreateViewElements();
         }
 
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            this.SetInvokeRequired(updateState);
+            this._beginConstruct(updateState);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // Color and width are applied together, so the current width is passed along
                     // with the new color.
-                    SetInvokeRequired(() => { ChartRoutines.UpdateLineAndControlPointStyle(this._PointLineSeries, this.LineWidth, value); });
+                    _beginConstruct(() => { ChartRoutines.UpdateLineAndControlPointStyle(this._PointLineSeries, this.LineWidth, value); });
                 }
             }
         }
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.lineWidth_ = value;
                 if (_PointLineSeries != null)
                 {
-                    SetInvokeRequired(() => { ChartRoutines.UpdateLineAndControlPointStyle(this._PointLineSeries, value, this.LineColor); });
+                    _beginConstruct(() => { ChartRoutines.UpdateLineAndControlPointStyle(this._PointLineSeries, value, this.LineColor); });
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.magnetic = value;
                 if (_PointLineSeries != null)
                 {
-                    SetInvokeRequired(() =>
+                    _beginConstruct(() =>
                     {
                         // Re-runs the state update, so turning Magnetic off repositions the ray
                         // right away.
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.limitYToStackSegment = value;
                 if (_PointLineSeries != null)
                 {
-                    SetInvokeRequired(() => { this._PointLineSeries.LimitYToStackSegment = value; });
+                    _beginConstruct(() => { this._PointLineSeries.LimitYToStackSegment = value; });
                 }
             }
         }
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             ControlPoint cPoint = _controlPoints[0];
             // Both the control point and the ray are hidden while the tool is being placed.
-            if (base._state == DrawingToolState.Free_moving_mode)
+            if (base._state == DrawingToolState.Start)
             {
                 cPoint.Visible = false;
                 _PointLineSeries.Visible = false;

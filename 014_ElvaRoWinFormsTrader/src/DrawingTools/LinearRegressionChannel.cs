@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _extensionLineSeries.LineStyle.Color = _upperChannelExtensionLineSeries.LineStyle.Color = _lowerChannelExtensionLineSeries.LineStyle.Color = _lineColor;
                     });
 
-                    UpdateWhenFinished(action);
+                    _beginConstruct(action);
                 }
             }
         }
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _extensionLineSeries.LineStyle.Width = _upperChannelExtensionLineSeries.LineStyle.Width = _lowerChannelExtensionLineSeries.LineStyle.Width = (float)_lineWidth;
                     });
 
-                    UpdateWhenFinished(action);
+                    _beginConstruct(action);
                 }
             }
         }
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         UpdateCalculations();
                     });
 
-                    UpdateWhenFinished(action); 
+                    _beginConstruct(action); 
                 }
 
             }
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _upperPolygonSeries.Visible = _lowerPolygonSeries.Visible = _fillEnabled;
                     });
 
-                    UpdateWhenFinished(action); 
+                    _beginConstruct(action); 
                 }
             }
         }
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         UpdateCalculations();
                     });
 
-                    UpdateWhenFinished(action); 
+                    _beginConstruct(action); 
                 }
             }
         }
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         UpdateCalculations();
                     });
 
-                    UpdateWhenFinished(action);
+                    _beginConstruct(action);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _lowerPolygonSeries.LimitYToStackSegment = _limitYInRectangle;
                     });
 
-                    UpdateWhenFinished(action); 
+                    _beginConstruct(action); 
                 }
             }
         }
@@ -365,10 +365,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Both control points are attached to the trend series. UpdateCalculations relies on
             // them being entries 0 and 1 of _controlPoints.
             ControlPoint p1 = new ControlPoint();
-            p1.Plot(this, _lineSeries);
+            p1.Init(this, _lineSeries);
 
             ControlPoint p2 = new ControlPoint();
-            p2.Plot(this, _lineSeries);
+            p2.Init(this, _lineSeries);
 
             _controlPoints.Add(p1);
             _controlPoints.Add(p2);
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(owner);
             _xAxis = _owner._xAxis;
             // The Y axis is chosen per tool, so the channel follows the pane it was placed on.
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             plot();
         }
 
@@ -476,13 +476,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
                 // In the Idle state the points and the trend line are hidden. Only Finished sets
                 // LineVisible back, and no state here sets Visible back to true.
-                if (_state == DTState.Idle)
+                if (_state == DrawingToolState.Start)
                 {
                     point1.Visible = false;
                     point2.Visible = false;
                     _lineSeries.Visible = false;
                 }
-                else if (_state == DTState.Finished)
+                else if (_state == DrawingToolState.Resizing)
                 {
                     point1.Visible = true;
                     point2.Visible = true;
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 }
 
             });
-            UpdateWhenFinished(action);
+            _beginConstruct(action);
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(tradingChart);
             // Axes must be assigned before CreateVisuals, which builds every series against them.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateVisuals();
         }
 
@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _updateLayout()
         {
             // Runs UpdateVisualsPriv through the base update mechanism.
-            UpdateVisuals(UpdateVisualsPriv);
+            _beginConstruct(UpdateVisualsPriv);
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // it later.
                 if (polygon != null && line1 != null && center_line != null && line2 != null)
                 {
-                    UpdateVisuals(delegate
+                    _beginConstruct(delegate
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(line1, (float)LineWidth, value);
                         ChartRoutines.UpdateLineAndControlPointStyle(center_line, (float)LineWidth / 2, value);
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineWidth = value;
                 if (polygon != null && line1 != null && center_line != null && line2 != null)
                 {
-                    UpdateVisuals(delegate
+                    _beginConstruct(delegate
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(line1, value, LineColor);
                         // Keeps the center line at half the width of the outer lines.
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _fillColor = value;
                 if (polygon != null && line1 != null && center_line != null && line2 != null)
                 {
-                    UpdateVisuals(delegate { polygon.Fill.Color = value; });
+                    _beginConstruct(delegate { polygon.Fill.Color = value; });
                 }
             }
         }
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // This shows the fill even for a zero-height channel until the next
                     // Recalculate hides it again.
-                    UpdateVisuals(delegate { polygon.Visible = value; });
+                    _beginConstruct(delegate { polygon.Visible = value; });
                 }
             }
         }
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // The polygon and all three lines are switched together so the fill is never
                     // clipped differently from its borders.
-                    UpdateVisuals(delegate
+                    _beginConstruct(delegate
                     {
                         polygon.LimitYToStackSegment = value;
                         line1.LimitYToStackSegment = center_line.LimitYToStackSegment = line2.LimitYToStackSegment = value;
@@ -492,14 +492,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Visibility follows placement progress: no handles before the first click, only the
             // upper pair while the first line is being drawn, all four once the channel is
             // complete.
-            if (_state == DatFileState.NotSet)
+            if (_state == DrawingToolState.Start)
             {
                 controlPoint1.Visible = false;
                 controlPoint2.Visible = false;
                 controlPoint3.Visible = false;
                 controlPoint4.Visible = false;
             }
-            else if (_state == DatFileState.PartiallySet)
+            else if (_state == DrawingToolState.Resizing)
             {
                 controlPoint1.Visible = true;
                 controlPoint2.Visible = true;

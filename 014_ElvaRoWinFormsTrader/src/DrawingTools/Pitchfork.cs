@@ -112,11 +112,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             //Create control points
             ControlPoint c0 = new ControlPoint();
             // All three control points are bound to the median line series.
-            c0.xitvi(this, _medianLine);
+            c0.Init(this, _medianLine);
             ControlPoint c1 = new ControlPoint();
-            c1.xitvi(this, _medianLine);
+            c1.Init(this, _medianLine);
             ControlPoint c2 = new ControlPoint();
-            c2.xitvi(this, _medianLine);
+            c2.Init(this, _medianLine);
             // The list order is the contract: index 0 is the handle, and indexes 1 and 2 are the
             // tine points. UpdateShape and yqedw read them by index.
             _controlPoints.Add(c0);
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes are resolved after base.AddToView and before InitPitchFork, because the
             // series constructors need them.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             InitPitchFork();
         }
         internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
         internal override void _updateLayout()
         {
-            ubdif(UpdateShape);
+            _beginConstruct(UpdateShape);
         }
         #endregion
 
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // After RemoveFromView the same check skips the update.
                 if (_medianLine != null && _topLine1 != null && _topLine2 != null && _pitchfork != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(_medianLine, LineWidth, value);
                         ChartRoutines.UpdateLineAndControlPointStyle(_topLine1, LineWidth, value);
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // exist.
                 if (_medianLine != null && _topLine1 != null && _topLine2 != null && _pitchfork != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(_medianLine, value, LineColor);
                         ChartRoutines.UpdateLineAndControlPointStyle(_topLine1, value, LineColor);
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // of high or low is larger.
                 if (_pitchfork != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         _pitchfork.Fill.Color = value;
                         _pitchfork.ReverseFill.Color = value;
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // No point positions change here. The shape is redrawn so the new mode takes
                     // effect.
-                    ubdif(OnMagneticChanged);
+                    _beginConstruct(OnMagneticChanged);
                 }
             }
         }
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitToStackSegment = value;
                 if (_medianLine != null && _topLine1 != null && _topLine2 != null && _pitchfork != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         bool _limit;
                         // One chained assignment keeps all four series' segment limits equal.
@@ -322,13 +322,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint cp2 = _controlPoints[2];
 
             // While points are still being selected, no handle is shown.
-            if (_state == CreatingShapeState.SelectingPoints)
+            if (_state == DrawingToolState.Start)
             {
                 cp0.Visible = false;
                 cp1.Visible = false;
                 cp2.Visible = false;
             }
-            else if (_state == CreatingShapeState.SelectingPoint2)
+            else if (_state == DrawingToolState.Resizing)
             {
                 cp0.Visible = true;
                 cp1.Visible = true;

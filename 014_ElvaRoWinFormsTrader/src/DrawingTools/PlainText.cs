@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes are resolved after base.AddToView and before InitText, which passes them to
             // the annotation.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             InitText();
         }
         internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
         internal override void _updateLayout()
         {
-            ubdif(UpdateVisibility);
+            _beginConstruct(UpdateVisibility);
         }
         #endregion
 
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Before AddToView the value is only stored in the field.
                 if (_annotationText != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         _annotationText.Text = value;
                     });
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _colorText = value;
                 if (_annotationText != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         _annotationText.TextStyle.Color = value;
                     });
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _fontText = value;
                 if (_annotationText != null)
                 {
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         // Every size change allocates a new Tahoma Font with the same family. Only
                         // the size follows the value.
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // The label is hidden only while the location is being picked, and is shown in every
             // other state.
-            if (_state == CreatingShapeState.SelectingPoints)
+            if (_state == DrawingToolState.Start)
             {
                 _annotationText.Visible = false;
             }

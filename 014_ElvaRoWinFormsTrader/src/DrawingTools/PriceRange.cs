@@ -105,10 +105,10 @@ public class PriceRange : DrawingTool
         var startPoint = new ControlPoint();
         // Both control points are attached to _lineSeries1. Its event markers are the ones
         // returned by GetEventMarkers and cleared in Destroy.
-        startPoint.Construct(this, _lineSeries1);
+        startPoint.Init(this, _lineSeries1);
 
         var endPoint = new ControlPoint();
-        endPoint.Construct(this, _lineSeries1);
+        endPoint.Init(this, _lineSeries1);
 
         _controlPoints.Add(startPoint);
         _controlPoints.Add(endPoint);
@@ -128,7 +128,7 @@ public class PriceRange : DrawingTool
         base._addTo(owner);
 
         _xAxis = _owner._xAxis;
-        _yAxis = _owner.GetYAxis(this);
+        _yAxis = _owner.GetIndicatorOwner(this);
 
         ConstructorBase();
     }
@@ -189,7 +189,7 @@ public class PriceRange : DrawingTool
     {
         // Redrawing is deferred through BeginUpdate, and the state-dependent visibility is applied
         // in Update_Appearance.
-        BeginUpdate(Update_Appearance);
+        _beginConstruct(Update_Appearance);
     }
 
     /// <summary>
@@ -312,7 +312,7 @@ public class PriceRange : DrawingTool
             // Before Construct the series are null. Then only the field is stored, and
             // ConstructorBase applies it later.
             if (_lineSeries1 != null && _lineSeries2 != null && _lineSeries3 != null)
-                BeginUpdate(() =>
+                _beginConstruct(() =>
                 {
                     Routines.ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries1, LineWidth, value);
                     Routines.ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries2, LineWidth, value);
@@ -340,7 +340,7 @@ public class PriceRange : DrawingTool
             _fillColor = value;
 
             if (_fillArea != null)
-                BeginUpdate(() => _fillArea.Fill.Color = AreaColor);
+                _beginConstruct(() => _fillArea.Fill.Color = AreaColor);
         }
     }
 
@@ -361,7 +361,7 @@ public class PriceRange : DrawingTool
             _lineWidth = value;
 
             if (_lineSeries1 != null && _lineSeries2 != null && _lineSeries3 != null)
-                BeginUpdate(() =>
+                _beginConstruct(() =>
                 {
                     Routines.ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries1, value, LineColor);
                     Routines.ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries2, value, LineColor);
@@ -390,7 +390,7 @@ public class PriceRange : DrawingTool
             // Changing extension recomputes the line geometry through the normal control point
             // update path.
             if (_lineSeries1 != null && _lineSeries3 != null)
-                BeginUpdate(() => UpdateControlPointPositions());
+                _beginConstruct(() => UpdateControlPointPositions());
         }
     }
 
@@ -412,7 +412,7 @@ public class PriceRange : DrawingTool
             _extendRight = value;
 
             if (_lineSeries1 != null && _lineSeries3 != null)
-                BeginUpdate(() => UpdateControlPointPositions());
+                _beginConstruct(() => UpdateControlPointPositions());
         }
     }
 
@@ -436,7 +436,7 @@ public class PriceRange : DrawingTool
             // Only the polygon's visibility changes. Update_Appearance also reapplies FillEnabled
             // on every redraw.
             if (_fillArea != null)
-                BeginUpdate(() => _fillArea.Visible = value);
+                _beginConstruct(() => _fillArea.Visible = value);
         }
     }
 
@@ -458,7 +458,7 @@ public class PriceRange : DrawingTool
             _magnetic = value;
 
             if (_lineSeries1 != null && _lineSeries2 != null && _lineSeries3 != null)
-                BeginUpdate(() => UpdateControlPointPositions());
+                _beginConstruct(() => UpdateControlPointPositions());
         }
     }
 
@@ -481,7 +481,7 @@ public class PriceRange : DrawingTool
 
             // All four parts are switched together, so lines and fill are clipped the same way.
             if (_lineSeries1 != null && _lineSeries2 != null && _lineSeries3 != null && _fillArea != null)
-                BeginUpdate(() =>
+                _beginConstruct(() =>
                 {
                     _lineSeries1.LimitYToStackSegment = value;
                     _lineSeries2.LimitYToStackSegment = value;
@@ -499,7 +499,7 @@ public class PriceRange : DrawingTool
         // The tool's state sets which parts show. In Empty state everything is hidden. In Begin
         // state only the first control point shows. In any later state both points and the lines
         // show.
-        if (_state == DrawingToolState.Empty)
+        if (_state == DrawingToolState.Start)
         {
             startPoint.Visible = false;
             endPoint.Visible = false;
@@ -510,7 +510,7 @@ public class PriceRange : DrawingTool
             _fillArea.Visible = false;
             _measure.Visible = false;
         }
-        else if (_state == DrawingToolState.Begin)
+        else if (_state == DrawingToolState.Resizing)
         {
             startPoint.Visible = true;
             endPoint.Visible = false;

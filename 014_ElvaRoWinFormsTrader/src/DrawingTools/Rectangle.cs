@@ -72,9 +72,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // Create control points.
             var controlPointStart = new ControlPoint();
-            controlPointStart.Initialize(this, helperSeries);
+            controlPointStart.Init(this, helperSeries);
             var controlPointEnd = new ControlPoint();
-            controlPointEnd.Initialize(this, helperSeries);
+            controlPointEnd.Init(this, helperSeries);
             // Order matters: index 0 is the start corner and index 1 the opposite corner, as read
             // in UpdateSeriesAndDependentStuff and UpdateRectangleSeries.
             _controlPoints.Add(controlPointStart);
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // sets.
             base._addTo(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateRectangle();
         }
 
@@ -271,12 +271,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Show and hide control points as necessary.
             switch (_state)
             {
-                case DrawingToolState.Idle:
+                case DrawingToolState.Start:
                     // Both control points should be hidden.
                     point0.Visible = false;
                     point1.Visible = false;
                     break;
-                case DrawingToolState.Drawing:
+                case DrawingToolState.Resizing:
                     // First point visible, second hidden.
                     point0.Visible = true;
                     point1.Visible = false;

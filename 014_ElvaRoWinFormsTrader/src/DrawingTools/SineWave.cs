@@ -56,9 +56,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // Create control points.
             var controlPointStart = new ControlPoint();
-            controlPointStart.Initialize(this, series);
+            controlPointStart.Init(this, series);
             var controlPointEnd = new ControlPoint();
-            controlPointEnd.Initialize(this, series);
+            controlPointEnd.Init(this, series);
             // Index 0 is the start point and index 1 the end point; the wave's phase and amplitude
             // are built from them.
             _controlPoints.Add(controlPointStart);
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSineWave();
         }
 
@@ -234,14 +234,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Show and hide control points as necessary.
             switch (_state)
             {
-                case DrawingToolState.Idle:
+                case DrawingToolState.Start:
                     // Both control points should be hidden.
                     point0.Visible = false;
                     point1.Visible = false;
                     // In the idle state the whole wave is hidden, not just its control points.
                     series.Visible = false;
                     break;
-                case DrawingToolState.Drawing:
+                case DrawingToolState.Resizing:
                     // First point visible, second hidden.
                     point0.Visible = true;
                     point1.Visible = false;

@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateTextBox();
         }
         #endregion initialization
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // Control visibility.
             // DrawingToolState.Idle = tool is not visible
-            if (_state != DrawingToolState.Idle)
+            if (_state != DrawingToolState.Start)
             {
                 annotation.Visible = true;
             }

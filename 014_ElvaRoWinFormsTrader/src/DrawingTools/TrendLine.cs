@@ -86,9 +86,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Both control points belong to series2d. Index 0 is the first point and index 1 the
             // second. Other methods rely on this order.
             var p1 = new ControlPoint();
-            p1.SetBasic(this, series2d);
+            p1.Init(this, series2d);
             var p2 = new ControlPoint();
-            p2.SetBasic(this, series2d);
+            p2.Init(this, series2d);
 
             _controlPoints.Add(p1);
             _controlPoints.Add(p2);
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineColor = value;
                 // The series exist only after SetOwner. Before that, only the field changes.
                 if (series2d != null && leftextender != null && rightextender != null)
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         // The lambda uses the captured value rather than re-reading the field when
                         // it runs.
@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 _lineWidth = value;
                 if (series2d != null && leftextender != null && rightextender != null)
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(series2d, value, LineColor);
                         ChartRoutines.UpdateLineAndControlPointStyle(leftextender, value, LineColor);
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Visibility changes also refresh the control points and points through
                 // UpdateHistory.
                 if (series2d != null && leftextender != null && rightextender != null)
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         leftextender.Visible = value;
                         rightextender.Visible = value;
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Turning magnetism on or off re-runs UpdateFinal. That decides whether the raw
                 // control-point Y values are written to the series.
                 if (series2d != null && leftextender != null && rightextender != null)
-                    DispatchAction(UpdateMagnetism);
+                    _beginConstruct(UpdateMagnetism);
             }
         }
         [Description("Trend Line is clipped outside the main segment, and not shown on segment indicators.")]
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitYToStackSegment = value;
                 if (series2d != null && leftextender != null && rightextender != null)
 
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         series2d.LimitYToStackSegment = value;
                         leftextender.LimitYToStackSegment = value;
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSeries();
         }
 
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            DispatchAction(UpdateFinal);
+            _beginConstruct(UpdateFinal);
         }
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 p2.Visible = false;
                 series2d.Visible = false;
             }
-            else if (_state == DrawingToolState.FirstPointDefined)
+            else if (_state == DrawingToolState.Resizing)
             {
                 p1.Visible = true;
                 p2.Visible = false;

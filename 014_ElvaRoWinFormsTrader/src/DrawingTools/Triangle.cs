@@ -72,11 +72,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Control point order is fixed: indices 0, 1 and 2 are read as the three corners
             // elsewhere.
             var p1 = new ControlPoint();
-            p1.SetBasic(this, highLowSeries);
+            p1.Init(this, highLowSeries);
             var p2 = new ControlPoint();
-            p2.SetBasic(this, highLowSeries);
+            p2.Init(this, highLowSeries);
             var p3 = new ControlPoint();
-            p3.SetBasic(this, highLowSeries);
+            p3.Init(this, highLowSeries);
 
             _controlPoints.Add(p1);
             _controlPoints.Add(p2);
@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Only polygonSeries is checked. Both series are created together in CreateSeries
                 // and cleared in Dispose2.
                 if (polygonSeries != null)
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         // The border takes the field when the action runs. The control-point style
                         // takes the captured value.
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 _lineWidth = value;
                 if (polygonSeries != null)
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         polygonSeries.Border.Width = _lineWidth;
                         ChartRoutines.UpdateLineAndControlPointStyle(highLowSeries, value, LineColor);
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 _fillColor = value;
                 if (polygonSeries != null)
-                    DispatchAction(UpdateFillColor);
+                    _beginConstruct(UpdateFillColor);
             }
         }
 
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Re-runs UpdateFinal, which decides whether the raw control-point Y values reach
                 // the polygon.
                 if (polygonSeries != null)
-                    DispatchAction(UpdateMagnetism);
+                    _beginConstruct(UpdateMagnetism);
             }
         }
 
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 _limitYToStackSegment = value;
                 if (polygonSeries != null)
-                    DispatchAction(() =>
+                    _beginConstruct(() =>
                     {
                         polygonSeries.LimitYToStackSegment = value;
                     });
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(owner);
             _xAxis = _owner._xAxis;
             // The axes must be set before CreateSeries, which passes them to both series.
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSeries();
         }
 
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            DispatchAction(UpdateFinal);
+            _beginConstruct(UpdateFinal);
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 p2.Visible = false;
                 p3.Visible = false;
             }
-            else if (_state == DrawingToolState.FirstPointDefined)
+            else if (_state == DrawingToolState.Resizing)
             {
                 p1.Visible = true;
                 p2.Visible = true;

@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             // Create needs the view and both axes, so it must run after the axes are assigned;
             // SetLocation and UpdateVisibility throw until this has run.
             Create();
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            InternalMethodInvoke(UpdateVisibilityInternal);
+            _beginConstruct(UpdateVisibilityInternal);
         }
         #endregion
         #region Methods (public)
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // the series.
                 if (_pointLineSeries != null && _lineSeriesCursor != null)
                 {
-                    InternalMethodInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         // Only the series takes the colour; the cursor keeps its transparent
                         // colour.
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _def_LineWidth_ = value;
                 if (_pointLineSeries != null && _lineSeriesCursor != null)
                 {
-                    InternalMethodInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         _pointLineSeries.LineStyle.Width = value;
                         // The cursor width tracks the line width, keeping the grab area as wide as
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _def_LimitYToStackSegment = value;
                 if(_pointLineSeries != null && _lineSeriesCursor != null)
                 {
-                    InternalMethodInvoke(delegate
+                    _beginConstruct(delegate
                     {
                         _pointLineSeries.LimitYToStackSegment = value;
                     });
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         void UpdateVisibilityInternal()
         {
-            if (_state == ToolState.Hidden)
+            if (_state == DrawingToolState.Start)
             {
                 _pointLineSeries.Visible = false;
                 _lineSeriesCursor.Visible = false;

@@ -134,23 +134,23 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Control points are added in X, A, B, C, D order. SetPoints, djhjh and UpdateVisuals
             // index _controlPoints[0..4] on that order.
             ControlPoint cp0 = new ControlPoint();
-            cp0.xitvi(this, _patternLine);
+            cp0.Init(this, _patternLine);
             cp0.SetLabel(xwjxh.xbuyj(9338));
             cp0.SetLabelColor(LabelColor);
             ControlPoint cp1 = new ControlPoint();
-            cp1.xitvi(this, _patternLine);
+            cp1.Init(this, _patternLine);
             cp1.SetLabel(xwjxh.xbuyj(9342));
             cp1.SetLabelColor(LabelColor);
             ControlPoint cp2 = new ControlPoint();
-            cp2.xitvi(this, _patternLine);
+            cp2.Init(this, _patternLine);
             cp2.SetLabel(xwjxh.xbuyj(9340));
             cp2.SetLabelColor(LabelColor);
             ControlPoint cp3 = new ControlPoint();
-            cp3.xitvi(this, _patternLine);
+            cp3.Init(this, _patternLine);
             cp3.SetLabel(xwjxh.xbuyj(10114));
             cp3.SetLabelColor(LabelColor);
             ControlPoint cp4 = new ControlPoint();
-            cp4.xitvi(this, _patternLine);
+            cp4.Init(this, _patternLine);
             cp4.SetLabel(xwjxh.xbuyj(10112));
             cp4.SetLabelColor(LabelColor);
             _controlPoints.Add(cp0);
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes must be set before CreateSeries, because every series is constructed on
             // _xAxis and _yAxis.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSeries();
         }
 
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <exclude />
         override internal void _updateLayout()
         {
-            ubdif(() =>
+            _beginConstruct(() =>
             {
                 UpdateVisuals();
             });
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 ohhrc = value;
                 // Before the series exist, only the field is stored. CreateSeries reads it later.
                 if (_patternLine != null && _xdLine != null && _acLine != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(_patternLine, (float)LineWidth, value);
                         // The guide lines stay at width 1 regardless of LineWidth.
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 ohhrd = value;
                 if (_patternLine != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         // Only the main line follows LineWidth.
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(_patternLine, (float)value, LineColor);
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 ohhsy = value;
                 if (_xabArea != null && _bcdArea != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         _xabArea.Fill.Color = value;
                         _bcdArea.Fill.Color = value;
@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // The color is applied only once all four markers exist, so before CreateSeries
                 // the control point labels are styled from the stored field inside CreateSeries.
                 if (_xbRatioMarker != null && _xdRatioMarker != null && _acRatioMarker != null && _bdRatioMarker != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         _xbRatioMarker.Label.Color = value;
                         _xdRatioMarker.Label.Color = value;
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 ohild = value;
                 if (_xbRatioMarker != null && _xdRatioMarker != null && _acRatioMarker != null && _bdRatioMarker != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         // Only the label is hidden. The zero-size marker itself stays, so toggling
                         // this does not affect which markers UpdateVisuals has made visible.
@@ -490,7 +490,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 ohigm = value;
                 if (_patternLine != null && _xdLine != null && _acLine != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         // Refresh redraws through _updateLayout. When Magnetic is on, UpdateVisuals skips
                         // SetPoints.
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // This guard checks _acRatioMarker instead of _acLine. Both are created together
                 // in CreateSeries, so _acLine is in practice also set when the body runs.
                 if (_patternLine != null && _xdLine != null && _acRatioMarker != null && _xabArea != null && _bcdArea != null)
-                    ubdif(() =>
+                    _beginConstruct(() =>
                     {
                         FreeformPointLineSeries pattern = _patternLine;
                         FreeformPointLineSeries xd = _xdLine;
@@ -542,7 +542,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint cp5 = _controlPoints[4];
             // In the None state the control points are hidden, but areas, guides and markers keep
             // whatever visibility they had.
-            if (_state == DrawingState.None)
+            if (_state == DrawingToolState.Start)
             {
                 cp1.Visible = false;
                 cp2.Visible = false;
@@ -550,7 +550,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 cp4.Visible = false;
                 cp5.Visible = false;
             }
-            else if (_state == DrawingState.XABCDPattern_X)
+            else if (_state == DrawingToolState.Resizing)
             {
                 cp1.Visible = true;
                 cp2.Visible = true;
@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 cp1._marker.Label.Visible = true;
                 cp2._marker.Label.Visible = true;
             }
-            else if (_state == DrawingState.XABCDPattern_B)
+            else if (_state == DrawingToolState.Drawing3D)
             {
                 cp1.Visible = true;
                 cp2.Visible = true;
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _xabArea.Visible = true;
                 _xbRatioMarker.Visible = true;
             }
-            else if (_state == DrawingState.XABCDPattern_C)
+            else if (_state == DrawingToolState.Drawing4D)
             {
                 cp1.Visible = true;
                 cp2.Visible = true;
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _acLine.Visible = true;
                 _acRatioMarker.Visible = true;
             }
-            else if (_state == DrawingState.XABCDPattern_D)
+            else if (_state == DrawingToolState.Drawing5D)
             {
                 cp1.Visible = true;
                 cp2.Visible = true;

@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Indicator drawn on its own chart segment as a single line, with a value-label tool that
     /// shows the latest value.
     /// </summary>
-    public class AccumulationDistribution : SegmentIndicator, xwjxf
+    public class AccumulationDistribution : SegmentIndicator
     {
         #region Public properties
 
@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The change runs through qcipl after the backing field is stored, so the line
                     // and the value tool pick up the new color together.
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, value);
                         ohhqz.SetValueLabelColor(value);
@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (ohhqx != null)
                 {
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohhqx, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (ohhqx != null)
                 {
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         ohhqx.LimitYToStackSegment = value;
                         ohhqz.SetVisibilityOfYOutofBoundsValue(value);
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void CreateChartObjects()
         {
-            ohhqx = new PointLineSeries(_view, ohhqy, ohiev);
+            ohhqx = new PointLineSeries(_view, ohhqy, _segmentYAxis);
             ohhqx.LineStyle.Width = LineWidth;
             ohhqx.Title.Text = Title;
             ohhqx.Tag = this;
@@ -118,14 +118,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, LineColor);
 
             //  axis
-            ohiev.Title.Text = Title;
-            ohiev.AutoFormatLabels = false;
+            _segmentYAxis.Title.Text = Title;
+            _segmentYAxis.AutoFormatLabels = false;
             // Handler is detached in RemoveIndicator; leaving it attached would keep this indicator
             // reachable from the axis.
-            ohiev.RangeChanged += ObjectAxis_RangeChanged;
+            _segmentYAxis.RangeChanged += ObjectAxis_RangeChanged;
 
             //  tools
-            ohhqz = new ValueLabel(_owner, ohhqy, ohiev);
+            ohhqz = new ValueLabel(_owner, ohhqy, _segmentYAxis);
             ohhqz.SetValueLabelColor(LineColor);
             ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(ohhqz);
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The series is removed from the view before it is disposed, so the view never holds a
             // disposed series.
-            ohiev.RangeChanged -= ObjectAxis_RangeChanged;
+            _segmentYAxis.RangeChanged -= ObjectAxis_RangeChanged;
             if (ohhqx != null)
             {
                 _view.PointLineSeries.Remove(ohhqx);
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // can recompute.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             ajwep();
         }

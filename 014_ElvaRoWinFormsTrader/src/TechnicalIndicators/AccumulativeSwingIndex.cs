@@ -9,7 +9,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Accumulative swing index
     /// </summary>
-    public class AccumulativeSwingIndex : SegmentIndicator, xwjxf
+    public class AccumulativeSwingIndex : SegmentIndicator
     {
         #region Public properties
         public AccumulativeSwingIndex()
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The limit move is an input to the calculation, so a change needs a data
                     // update, not just an appearance update.
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         Update(IndicatorUpdateFlags.Data);
                     }));
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (ohhrf != null)
                 {
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, value);
                         ohhqz.SetValueLabelColor(value);
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (ohhrf != null)
                 {
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohhrf, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (ohhrg != null)
                 {
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         if (value)
                         {
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (ohhrf != null)
                 {
-                    qcipl(new System.Action(() =>
+                    ApplyIfConstructed(new System.Action(() =>
                     {
                         ohhrf.LimitYToStackSegment = value;
                         ohhqz.SetVisibilityOfYOutofBoundsValue(value);
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void CreateChartObjects()
         {
             //	chart objects
-            ohhrf = new PointLineSeries(_view, ohhqy, ohiev);
+            ohhrf = new PointLineSeries(_view, ohhqy, _segmentYAxis);
             ohhrf.LineStyle.Width = LineWidth;
             ohhrf.Title.Text = Title;
             ohhrf.Tag = this;
@@ -175,14 +175,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, LineColor);
 
             //  axis
-            ohiev.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
             //	sub-indicator
             ohhrg = new SwingIndex();
             // Added to the owner, so RemoveIndicator must remove and dispose it through the owner.
             _owner.Indicators.Add(ohhrg);
             //  tools
-            ohhqz = new ValueLabel(_owner, ohhqy, ohiev);
+            ohhqz = new ValueLabel(_owner, ohhqy, _segmentYAxis);
             ohhqz.SetValueLabelColor(LineColor);
             ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(ohhqz);
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Dependants are notified after the points are replaced, so they read the new values.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             ajwep();
         }

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Aroon is an indicator, which reveals what the price is doing and identifies whether a security is trending, and the strength of the trend. 
     /// </summary>
-    public class Aroon : SegmentIndicator, IWithAxis
+    public class Aroon : SegmentIndicator
     {
         /// <summary>
         /// Both series share one X axis and the indicator's own Y axis, and are tagged with this
@@ -33,8 +33,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private const string AroonName = "Aroon";
 
         internal Color
-            _upLineColor = AppearanceSettings.IndicatorOrange,
-            _downLineColor = AppearanceSettings.IndicatorBlue;
+            _upLineColor = Definitions.AppearanceSettings.IndicatorOrange,
+            _downLineColor = Definitions.AppearanceSettings.IndicatorBlue;
 
         /// <summary>
         /// Default look-back of 25 periods; the PeriodCount setter never lets it go below 1.
@@ -52,8 +52,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Title = "Aroon";
             // Setting the colours through the properties does nothing visible yet, because the
             // series do not exist until SetOwner runs.
-            AroonUpLineColor = AppearanceSettings.IndicatorOrange;
-            AroonDownLineColor = AppearanceSettings.IndicatorBlue;
+            AroonUpLineColor = Definitions.AppearanceSettings.IndicatorOrange;
+            AroonDownLineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         /// <summary>
@@ -62,13 +62,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructObjects()
         {
-            _up = new PointLineSeries(_view, _xAxis, _yAxis);
+            _up = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _up.LineStyle.Width = LineWidth;
             _up.Title.Text = "Aroon Up";
             _up.Tag = this;
             _view.PointLineSeries.Add(_up);
 
-            _down = new PointLineSeries(_view, _xAxis, _yAxis);
+            _down = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _down.LineStyle.Width = LineWidth;
             _down.Title.Text = "Aroon Down";
             _down.Tag = this;
@@ -82,17 +82,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Aroon Up and Down are percentages, so the panel is fixed at 0 to 100 rather than
             // scaled to the data.
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            _upDecor = new ValueLabel(_owner, _xAxis, _yAxis);
+            _upDecor = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _upDecor.SetValueLabelColor(AroonUpLineColor);
             _upDecor.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_upDecor);
 
-            _downDecor = new ValueLabel(_owner, _xAxis, _yAxis);
-            _downDecor.UpdateColors(AroonDownLineColor);
-            _downDecor.UpdateLimitYToStackSegment(LimitYToStackSegment);
+            _downDecor = new ValueLabel(_owner, _xAxis, _segmentYAxis);
+            _downDecor.SetValueLabelColor(AroonDownLineColor);
+            _downDecor.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_downDecor);
             _objectsConstructed = true;
         }
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_down);
             _down.Dispose();
             _upDecor.Dispose();
-            _downDecor.Unbind();
+            _downDecor.Dispose();
             base.RemoveIndicator();
         }
 
@@ -226,26 +226,26 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _down.AddPoints(x, aroonDown, false);
                 // The axis markers show the last, newest value of each line.
                 _upDecor.SetValueLabelPositionAndText(aroonUp[aroonUp.Length - 1]);
-                _downDecor.UpdateAxisValue(aroonDown[aroonDown.Length - 1]);
+                _downDecor.SetValueLabelPositionAndText(aroonDown[aroonDown.Length - 1]);
             }
             else
             {
                 // With nothing to draw the markers are given double.MaxValue rather than a real
                 // reading.
                 _upDecor.SetValueLabelPositionAndText(double.MaxValue);
-                _downDecor.UpdateAxisValue(double.MaxValue);
+                _downDecor.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the chart is notified so any that use this one as a source can
             // recalculate.
             foreach (Indicator ind in _owner.Indicators)
-                ind.OnIndicatorValuesChanged(this);
+                ind.OnSourceUpdated(this);
             RequestAxisChart();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _upDecor.SetValueLabelType(type);
-            _downDecor.UpdateValueFormat(type);
+            _downDecor.SetValueLabelType(type);
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Before SetOwner only the field is stored; afterwards the change runs on the
                 // chart's UI thread.
                 if (_up != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_up, LineWidth, _upLineColor);
                         _upDecor.SetValueLabelColor(_upLineColor);
@@ -301,10 +301,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _downLineColor = value;
                 if (_down != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_down, LineWidth, _downLineColor);
-                        _downDecor.UpdateColors(_downLineColor);
+                        _downDecor.SetValueLabelColor(_downLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
                 if (_up != null && _down != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_up, _lineWidth, AroonUpLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(_down, _lineWidth, AroonDownLineColor);
@@ -345,11 +345,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Series and markers are switched together so clipping of lines and value labels
                 // stays in step.
                 if (_up != null && _down != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _up.LimitYToStackSegment = _down.LimitYToStackSegment = _limitYToStackSegment;
                         _upDecor.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
-                        _downDecor.UpdateLimitYToStackSegment(_limitYToStackSegment);
+                        _downDecor.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

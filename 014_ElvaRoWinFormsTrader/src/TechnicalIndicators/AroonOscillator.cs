@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Aroon Oscillator is the indicator calculated by deducting Aroon Down from Aroon Up. 
     /// </summary>
-    public class AroonOscillator : SegmentIndicator, IWithAxis
+    public class AroonOscillator : SegmentIndicator
     {
         /// <summary>
         /// Single series of Aroon Up minus Aroon Down, drawn against the indicator's own Y axis.
@@ -28,14 +28,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Default look-back of 25 periods; the PeriodCount setter never lets it go below 1.
         /// </summary>
         internal int _periodCount = 25;
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
         public AroonOscillator() : base(null, null)
         {
             Title = "Aroon Osc.";
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructObjects()
         {
-            _points = new PointLineSeries(_view, _xAxis, _yAxis);
+            _points = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _points.LineStyle.Width = LineWidth;
             _points.Title.Text = Title;
             _points.Tag = this;
@@ -54,10 +54,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The difference of two 0 to 100 values ranges from -100 to 100, so the panel is fixed
             // to that span.
-            _yAxis.SetRange(-100, 100);
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.SetRange(-100, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            _oscillatorDecor = new ValueLabel(_owner, _xAxis, _yAxis);
+            _oscillatorDecor = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _oscillatorDecor.SetValueLabelColor(LineColor);
             _oscillatorDecor.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_oscillatorDecor);
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Every indicator on the chart is notified so any that use this one as a source can
             // recalculate.
             foreach (Indicator ind in _owner.Indicators)
-                ind.OnIndicatorValuesChanged(this);
+                ind.OnSourceUpdated(this);
             RequestAxisChart();
         }
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Before SetOwner only the field is stored; afterwards the restyle runs on the
                 // chart's UI thread.
                 if (_points != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_points, LineWidth, _lineColor);
                         _oscillatorDecor.SetValueLabelColor(_lineColor);
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
                 if (_points != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_points, _lineWidth, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The line and its marker are switched together so the value label clips the same
                 // way as the line.
                 if (_points != null)
-                    RunOnChartUI(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _points.LimitYToStackSegment = _limitYToStackSegment;
                         _oscillatorDecor.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);

@@ -33,17 +33,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructObjects()
         {
-            this._minusDiLineSeries = new PointLineSeries(base._view, this._xAxis, base.YAxis);
+            this._minusDiLineSeries = new PointLineSeries(base._view, this._xAxis, base._segmentYAxis);
             this._minusDiLineSeries.Title.Text = string.Concat(Title, " -DI");
             this._minusDiLineSeries.Tag = this;
             ((List<PointLineSeries>)base._view.PointLineSeries).Add(this._minusDiLineSeries);
 
-            this._plusDiLineSeries = new PointLineSeries(base._view, this._xAxis, base.YAxis);
+            this._plusDiLineSeries = new PointLineSeries(base._view, this._xAxis, base._segmentYAxis);
             this._plusDiLineSeries.Title.Text = string.Concat(Title, " +DI");
             this._plusDiLineSeries.Tag = this;
             ((List<PointLineSeries>)base._view.PointLineSeries).Add(this._plusDiLineSeries);
 
-            this._lineSeries = new PointLineSeries(base._view, this._xAxis, base.YAxis);
+            this._lineSeries = new PointLineSeries(base._view, this._xAxis, base._segmentYAxis);
             this._lineSeries.Title.Text = Title;
             this._lineSeries.Tag = this;
             ((List<PointLineSeries>)base._view.PointLineSeries).Add(this._lineSeries);
@@ -57,17 +57,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(this._plusDiLineSeries, LineWidth, DiPlusColor);
 
             // ADX and the DI lines are drawn on a fixed 0 to 100 scale.
-            base.YAxis.SetRange(0, 100);
-            base.YAxis.Title.Text = string.Concat(Title);
-            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            base._segmentYAxis.SetRange(0, 100);
+            base._segmentYAxis.Title.Text = string.Concat(Title);
+            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._lineLabel.SetValueLabelColor(LineColor);
             this._lineLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._lineLabel);
-            this._plusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            this._plusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._plusDiLabel.SetValueLabelColor(DiPlusColor);
             this._plusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._plusDiLabel);
-            this._minusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            this._minusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._minusDiLabel.SetValueLabelColor(DiMinusColor);
             this._minusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._minusDiLabel);
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recalculate after its data changes.
             foreach (Indicator indicator in this._owner.Indicators)
             {
-                indicator.HandleSourceIndicatorDataChanged(this);
+                indicator.OnSourceUpdated(this);
             }
 
             UpdateDataFinished();
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The colour is applied to both the line and its value label, so the two stay
                     // matched.
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value);
                         this._lineLabel.SetValueLabelColor(value);
@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._diMinusColor = value;
                 if (this._minusDiLineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._minusDiLineSeries, this.LineWidth, value);
                         this._minusDiLabel.SetValueLabelColor(value);
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._diPlusColor = value;
                 if (this._plusDiLineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._plusDiLineSeries, this.LineWidth, value);
                         this._plusDiLabel.SetValueLabelColor(value);
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // A single width applies to all three lines. Each keeps its own colour.
                 if (this._lineSeries != null && this._minusDiLineSeries != null && this._plusDiLineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, value, this.LineColor);
                         ChartRoutines.UpdateLineAndPointStyle(this._minusDiLineSeries, value, this.DiMinusColor);
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._showDiLines = value;
                 if (this._minusDiLineSeries != null && this._plusDiLineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         // Hides or shows only the two DI lines and their labels. The ADX line
                         // itself is unaffected.
@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._limitYToStackSegment = value;
                 if (this._lineSeries != null && this._minusDiLineSeries != null && this._plusDiLineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         // The clipping setting is kept identical across all three series and their
                         // labels.

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructObjects()
         {
-            this._lineSeries = new PointLineSeries(base._view, this._xAxis, base.YAxis);
+            this._lineSeries = new PointLineSeries(base._view, this._xAxis, base._segmentYAxis);
             this._lineSeries.LineStyle.Width = LineWidth;
             this._lineSeries.Title.Text = Title;
             this._lineSeries.Tag = this;
@@ -40,9 +40,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, LineWidth, LineColor);
             
             // The ATR axis is initialised to a 0 to 100 range.
-            base.YAxis.SetRange(0, 100);
-            base.YAxis.Title.Text = string.Concat(Title);
-            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            base._segmentYAxis.SetRange(0, 100);
+            base._segmentYAxis.Title.Text = string.Concat(Title);
+            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._lineLabel.SetValueLabelColor(LineColor);
             this._lineLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._lineLabel);
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Dependent indicators are notified after the line has been replaced.
             foreach (Indicator indicator in this._owner.Indicators)
             {
-                indicator.HandleSourceIndicatorDataChanged(this);
+                indicator.OnSourceUpdated(this);
             }
 
             UpdateDataFinished();
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._lineColor = value;
                 if (this._lineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value);
                         this._lineLabel.SetValueLabelColor(value);
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._lineWidth = value;
                 if (this._lineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, value, this.LineColor);
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._limitYToStackSegment = value;
                 if (this._lineSeries != null)
                 {
-                    BeginUpdatingIndicator(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         this._lineSeries.LimitYToStackSegment = (value);
                         this._lineLabel.SetVisibilityOfYOutofBoundsValue(value);

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// <summary>
 	/// An indicator, which uses bar series.
 	/// </summary>
-	public class AwesomeOscillator : SegmentIndicator, IBarSeriesIndicator
+	public class AwesomeOscillator : SegmentIndicator, IBarSeries_MACD
 	{
 		#region MEMBERS
 
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// <summary>
 		/// Stores references between the bar positions, their values and the line collections drawing them.
 		/// </summary>
-		internal BarSeriesData _srcMap;
+		internal LineCollectionData _srcMap;
 
 		/// <summary>
 		/// A series to draw the bars. Null until LivePanel has been assigned.
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		#endregion
 		private void InitObjects()
 		{
-			this._uplines = new LineCollection(this._view, this._axisX, this._valueLabelsAxis);
+			this._uplines = new LineCollection(this._view, this._axisX, this._segmentYAxis);
 			this._uplines.Tag = this;
 			this._uplines.Highlight = ElvaRo.WinForms.Charting.Highlight.Off;
 			this._uplines.LineStyle.Color = this.ColorUp;
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._uplines.LimitYToStackSegment = this.LimitYToStackSegment;
 			this._view.LineCollections.Add(this._uplines);
 
-			this._downlines = new LineCollection(this._view, this._axisX, this._valueLabelsAxis);
+			this._downlines = new LineCollection(this._view, this._axisX, this._segmentYAxis);
 			this._downlines.Tag = this;
 			this._downlines.Highlight = ElvaRo.WinForms.Charting.Highlight.Off;
 			this._downlines.LineStyle.Color = this.ColorDown;
@@ -126,15 +126,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._downlines.LimitYToStackSegment = this.LimitYToStackSegment;
 			this._view.LineCollections.Add(this._downlines);
 
-			this._valueLabelsAxis.Title.Text = this.Title;
+			this._segmentYAxis.Title.Text = this.Title;
 
-			this._barSeries = new BarSeries(this._view, this._axisX, this._valueLabelsAxis);
+			this._barSeries = new BarSeries(this._view, this._axisX, this._segmentYAxis);
 			this._barSeries.Fill.Style = RectFillStyle.ColorOnly;
 			this._barSeries.Fill.GradientFill = ElvaRo.WinForms.Charting.GradientFill.Solid;
 			this._barSeries.AllowUserInteraction = false;
 			this._view.BarSeries.Add(this._barSeries);
 
-			this._axisHelper = new ValueLabel(this._owner, this._axisX, this._valueLabelsAxis);
+			this._axisHelper = new ValueLabel(this._owner, this._axisX, this._segmentYAxis);
 			this._axisHelper.SetValueLabelColor(this.ColorUp);
 			this._axisHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
 			_owner._indicatorPanes.Add(this._axisHelper);
@@ -276,18 +276,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				this._stat.LastX = valuesX[pointCount - 1];
 				this._stat.Count = pointCount;
 
-				_srcMap = new BarSeriesData()
+				_srcMap = new LineCollectionData()
 				{
-					_srcX = valuesX,
-					_srcHighs = colHighs,
-					_srcLines = new LineCollection[colHighs.Length],
+					xValues = valuesX,
+					yValues = colHighs,
+					lineCollections = new LineCollection[colHighs.Length],
 				};
 
 				SegmentLine[] lines = ChartRoutines.MakeLineCollectionVerticalBars(0, valuesX, colHighs);
 				List<SegmentLine> linesP = new List<SegmentLine>();
 				// The first bar has no predecessor to compare with, so it always counts as rising.
 				linesP.Add(lines[0]);
-				_srcMap._srcLines[0] = _uplines;
+				_srcMap.lineCollections[0] = _uplines;
 				List<SegmentLine> linesN = new List<SegmentLine>();
 
 				for (int i = 1; i < valuesX.Length; ++i)
@@ -296,12 +296,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					if (colHighs[i] >= colHighs[i - 1])
 					{
 						linesP.Add(lines[i]);
-						_srcMap._srcLines[i] = _uplines;
+						_srcMap.lineCollections[i] = _uplines;
 					}
 					else
 					{
 						linesN.Add(lines[i]);
-						_srcMap._srcLines[i] = _downlines;
+						_srcMap.lineCollections[i] = _downlines;
 					}
 
 					// The axis label takes the colour of the last bar. This runs only inside the
@@ -336,13 +336,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// Other indicators may take this one as their source, so each one is asked to refresh
 			// its formula appearance.
 			foreach (Indicator i in _owner.Indicators)
-				i.UpdateFormulaAppearance(this);
+				i.OnSourceUpdated(this);
 
 			bool flag;
-			this._valueLabelsAxis.Fit(0, out flag, false, false);
+			this._segmentYAxis.Fit(0, out flag, false, false);
 		}
 
-		float IBarSeriesIndicator.GetRecommendedBarWidth()
+		float IBarSeries_MACD.GetCorrentWidth()
 		{
 			float lineBarWidth = 10;
 
@@ -373,25 +373,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return lineBarWidth;
 		}
 
-		void IBarSeriesIndicator.SetLineWidth(float lineWidth)
+		void IBarSeries_MACD.SetLineWidth(float lineWidth)
 		{
 			// Floor and then minus half a pixel, matching the gap rule in GetRecommendedBarWidth.
 			this._uplines.LineStyle.Width = Math.Floor(lineWidth) - 0.5;
 			this._downlines.LineStyle.Width = Math.Floor(lineWidth) - 0.5;
 		}
 
-		void IBarSeriesIndicator.SetBarSeriesColorTitle(Color color, string title)
+		void IBarSeries_MACD.SetTitle(Color color, string title)
 		{
 			this._barSeries.Fill.Color = color;
 			this._barSeries.Title.Text = title;
 		}
 
-		bool IBarSeriesIndicator.IsLineBarIndicator()
+		bool IBarSeries_MACD.IsActive()
 		{
 			return true;
 		}
 
-		BarSeriesData IBarSeriesIndicator.GetBarSeriesData()
+		LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
 		{
 			return this._srcMap;
 		}
@@ -472,7 +472,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				Color color = value;
 				// The label follows the new colour only while the value line still shows the old
 				// up colour. This keeps the label in step with the current bar direction.
-				if (this._axisHelper != null && this._axisHelper.ValueLine.LineStyle.Color == this._colorPositive)
+				if (this._axisHelper != null && this._axisHelper.valueLine.LineStyle.Color == this._colorPositive)
 				{
 					this._axisHelper.SetValueLabelColor(color);
 				}
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					// The drawing objects are changed on the UI thread. The field itself has
 					// already been stored on the calling thread.
-					InvokeOnUIThread(new Action(() =>
+					ApplyIfConstructed(new Action(() =>
 					{
 						this._uplines.LineStyle.Color = color;
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				Color color = value;
 				// This is the same rule as ColorUp: the label is recoloured only if it currently
 				// shows the down colour.
-				if (this._axisHelper != null && this._axisHelper.ValueLine.LineStyle.Color == this._colorNegative)
+				if (this._axisHelper != null && this._axisHelper.valueLine.LineStyle.Color == this._colorNegative)
 				{
 					this._axisHelper.SetValueLabelColor(color);
 				}
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				if (this._downlines != null)
 				{
-					InvokeOnUIThread(new Action(() =>
+					ApplyIfConstructed(new Action(() =>
 					{
 						this._downlines.LineStyle.Color = color;
 
@@ -543,7 +543,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				this._limitYToStackSegment = value;
 				if (_uplines != null && _downlines != null)
 				{
-					InvokeOnUIThread(new Action(() =>
+					ApplyIfConstructed(new Action(() =>
 					{
 						// Both bar collections and the axis helper are kept at the same clipping
 						// setting.

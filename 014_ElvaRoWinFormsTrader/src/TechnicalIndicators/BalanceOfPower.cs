@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// <summary>
 	/// A point-line-indicator.
 	/// </summary>
-	public class BalanceOfPower : SegmentIndicator, IPointLineIndicator
+	public class BalanceOfPower : SegmentIndicator
 	{
 		#region MEMBERS
 		
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		#endregion
 		private void InitObjects()
 		{
-			this._ownerSeries = new PointLineSeries(this._view, this._axisX, this._valueLabelsAxis);
+			this._ownerSeries = new PointLineSeries(this._view, this._axisX, this._segmentYAxis);
 			this._ownerSeries.LineStyle.Width = LineWidth;
 			this._ownerSeries.Title.Text = this.Title;
 			this._ownerSeries.Tag = this;
@@ -90,11 +90,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ChartRoutines.UpdateLineAndPointStyle(this._ownerSeries, this.LineWidth, this.LineColor);
 
 			// An initial 0..100 range. FitValueAxes in DrawResults refits it to the data.
-			this._valueLabelsAxis.SetRange(0, 100);
+			this._segmentYAxis.SetRange(0, 100);
 
-			this._valueLabelsAxis.Title.Text = this.Title;
+			this._segmentYAxis.Title.Text = this.Title;
 
-			_axisHelper = new ValueLabel(_owner, _axisX, _valueLabelsAxis);
+			_axisHelper = new ValueLabel(_owner, _axisX, _segmentYAxis);
 			_axisHelper.SetValueLabelColor(LineColor);
 			_axisHelper.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			_owner._indicatorPanes.Add(_axisHelper);
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			// Indicators that use this one as a source refresh their formula appearance.
 			foreach (Indicator i in _owner.Indicators)
-				i.UpdateFormulaAppearance(this);
+				i.OnSourceUpdated(this);
 
 			FitValueAxes();
 		}
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					// The series and label are updated on the UI thread. The field is stored
 					// immediately on the calling thread.
-					InvokeOnUIThread(new Action(() =>
+					ApplyIfConstructed(new Action(() =>
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this._ownerSeries, this.LineWidth, color);
 						_axisHelper.SetValueLabelColor(color);
@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				if (_ownerSeries != null)
 				{
-					InvokeOnUIThread(new Action(() =>
+					ApplyIfConstructed(new Action(() =>
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this._ownerSeries, width, this.LineColor);
 
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				this._limitYToStackSegment = value;
 				if (_ownerSeries != null)
 				{
-					InvokeOnUIThread(new Action(() =>
+					ApplyIfConstructed(new Action(() =>
 					{
 						this._ownerSeries.LimitYToStackSegment = value;
 						_axisHelper.SetVisibilityOfYOutofBoundsValue(value);

@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 high[tt] = m_highLowSeries.Points[tt].YHigh;
                 low[tt] = m_highLowSeries.Points[tt].YLow;
             }
-            return new double[][] { m_average_series.GetYValues(), high, low };
+            return new double[][] { _series.GetYValues(), high, low };
         }
  
         /// <summary>
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             double[] operatingValues = timeStamps;
             int valueCount = operatingValues.Length;
-            m_average_series.AssignYAxisIndex = 0;
+            _series.AssignYAxisIndex = 0;
             m_highLowSeries.AssignYAxisIndex = 0;
             m_average.SetAxis(0);
             m_high.SetAxis(0);
@@ -170,11 +170,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // When the input is another segment indicator, every series and marker moves
                     // to that indicator's segment so the band overlays it.
-                    m_average_series.AssignYAxisIndex = _sourceIndicator.GetSegmentIndex();
-                    m_highLowSeries.AssignYAxisIndex = _sourceIndicator.GetSegmentIndex();
-                    m_average.SetAxis(_sourceIndicator.GetSegmentIndex());
-                    m_high.SetAxis(_sourceIndicator.GetSegmentIndex());
-                    m_low.SetAxis(_sourceIndicator.GetSegmentIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    m_highLowSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    m_average.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    m_high.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    m_low.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source's own X offset is carried over so this indicator lines up with the
                 // plotted source values.
@@ -185,12 +185,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 OhlcData[] currentData = _owner.GetCurrentData();
                 switch (_sourceField)
                 {
-                    case OhlcField.Open: operatingValues = currentData.GetOpenValuesFromOhlcData(); break;
-                    case OhlcField.High: operatingValues = currentData.GetHighValuesFromOhlcData(); break;
-                    case OhlcField.Low: operatingValues = currentData.GetLowValuesFromOhlcData(); break;
-                    case OhlcField.Close: operatingValues = currentData.GetCloseValuesFromOhlcData(); break;
-                    case OhlcField.Volume: operatingValues = currentData.GetVolumeValuesFromOhlcData(); break;
-                    case OhlcField.OpenInterest: operatingValues = currentData.GetOpenInterestValuesFromOhlcData(); break;
+                    case OhlcField.Open: operatingValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData); break;
+                    case OhlcField.High: operatingValues = OhlcDataRoutines.GetHighValuesFromOhlcData(currentData); break;
+                    case OhlcField.Low: operatingValues = OhlcDataRoutines.GetLowValuesFromOhlcData(currentData); break;
+                    case OhlcField.Close: operatingValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(currentData); break;
+                    case OhlcField.Volume: operatingValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(currentData); break;
+                    case OhlcField.OpenInterest: operatingValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(currentData); break;
                 }
             }
             TechnicalAnalysisRoutines.CalculateBollingerBand(operatingValues, highValues, lowValues, NumberOfStandardDeviations, PeriodCount, out returnTimeStamps, out upperBandValues, out lowerBandValues);
@@ -198,9 +198,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // 100 inputs and 81 results give a lag of 19, which pushes the result X values right
             // so they line up with the input timeline.
             if (returnTimeStamps != null)
-                m_totalLag = valueCount - returnTimeStamps.Length;
+                _bufferSize = valueCount - returnTimeStamps.Length;
             else
-                m_totalLag = 0;
+                _bufferSize = 0;
         }
  
         /// <summary>
@@ -210,7 +210,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal void UpdateValuesToSeries(double[] returnTimeStamps, double[] averageLine, double[] upperBandValues, double[] lowerBandValues)
         {
-            m_average_series.Clear();
+            _series.Clear();
             m_highLowSeries.Clear();
             if (returnTimeStamps != null && averageLine != null && lowerBandValues != null && upperBandValues != null)
             {
@@ -219,9 +219,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Shifts each result by the calculation lag and the source offset. With a lag
                     // of 19 and an offset of 0, result 0 lands at X = returnTimeStamps[0] + 19.
-                    x[vv] = returnTimeStamps[vv] + m_totalLag + _offset;
+                    x[vv] = returnTimeStamps[vv] + _bufferSize + _offset;
                 }
-                m_average_series.AddPoints(x, averageLine, false);
+                _series.AddPoints(x, averageLine, false);
                 // The band is assumed to have as many values as the average line; a shorter upper
                 // or lower array would throw here.
                 int points = x.Length;
@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.IndicatorChanged(this);
+                ind.OnSourceUpdated(this);
             }
         }
  
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The change runs inside BaseChart and ends with an appearance-only update,
                     // because the fill style does not change the data.
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         if (m_fillType == BollingerBandFillType.Empty)
                         {
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_fillColor = value;
                 if (m_highLowSeries != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         m_highLowSeries.Fill.Color = m_fillColor;
                         m_highLowSeries.ReverseFill.Color = m_fillColor;
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_borderLineColor = value;
                 if (m_highLowSeries != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         m_highLowSeries.LineStyleHigh.Color = m_borderLineColor;
                         m_highLowSeries.LineStyleLow.Color = m_borderLineColor;
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_borderLineWidth = value;
                 if (m_highLowSeries != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         m_highLowSeries.LineStyleHigh.Width = (float)m_borderLineWidth;
                         m_highLowSeries.LineStyleLow.Width = (float)m_borderLineWidth;
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_numberOfStandardDeviations = value;
                 if (m_highLowSeries != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         Update(IndicatorUpdateFlags.Data);
                     }

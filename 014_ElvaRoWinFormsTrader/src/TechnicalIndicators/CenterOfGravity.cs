@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Class for the Center of Gravity indicator.
     /// </summary>
-    public class CenterOfGravity : SegmentIndicator, ISignalLineIndicator
+    public class CenterOfGravity : SegmentIndicator
     {
         /// <summary>
         /// The main line and its smoothed signal line are drawn on this indicator's own segment
@@ -53,13 +53,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
  
         void SetupView()
         {
-            m_cog_series = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this.m_xAxis, this.m_yAxis);
+            m_cog_series = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this.m_xAxis, this._segmentYAxis);
             m_cog_series.LineStyle.Width = this.LineWidth;
             m_cog_series.Title.Text = this.Title;
             m_cog_series.Tag = this;
             this._view.PointLineSeries.Add(m_cog_series);
  
-            m_signal_series = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this.m_xAxis, this.m_yAxis);
+            m_signal_series = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this.m_xAxis, this._segmentYAxis);
             m_signal_series.LineStyle.Width = this.LineWidth;
             m_signal_series.Title.Text = "Signal Line";
             m_signal_series.Tag = this;
@@ -69,14 +69,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(m_cog_series, this.LineWidth, this.LineColor);
             ChartRoutines.UpdateLineAndPointStyle(m_signal_series, this.LineWidth, Definitions.AppearanceSettings.MovingAverageBlendColor);
             // Sets the initial Y range of this indicator's segment to 0 to 100.
-            m_yAxis.SetRange(0, 100);
-            this.m_yAxis.Title.Text = this.Title;
+            _segmentYAxis.SetRange(0, 100);
+            this._segmentYAxis.Title.Text = this.Title;
  
-            this.m_cog = new ValueLabel(this._owner, this.m_xAxis, this.m_yAxis);
+            this.m_cog = new ValueLabel(this._owner, this.m_xAxis, this._segmentYAxis);
             this.m_cog.SetValueLabelColor(this.LineColor);
             this.m_cog.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this.m_cog);
-            this.m_signal = new ValueLabel(this._owner, this.m_xAxis, this.m_yAxis);
+            this.m_signal = new ValueLabel(this._owner, this.m_xAxis, this._segmentYAxis);
             this.m_signal.SetValueLabelColor(this.SignalLineColor);
             this.m_signal.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this.m_signal);
@@ -149,12 +149,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 OhlcData[] currentData = _owner.GetCurrentData();
                 switch (_sourceField)
                 {
-                    case OhlcField.Open: timeStamps = currentData.GetOpenValuesFromOhlcData(); break;
-                    case OhlcField.High: timeStamps = currentData.GetHighValuesFromOhlcData(); break;
-                    case OhlcField.Low: timeStamps = currentData.GetLowValuesFromOhlcData(); break;
-                    case OhlcField.Close: timeStamps = currentData.GetCloseValuesFromOhlcData(); break;
-                    case OhlcField.Volume: timeStamps = currentData.GetVolumeValuesFromOhlcData(); break;
-                    case OhlcField.OpenInterest: timeStamps = currentData.GetOpenInterestValuesFromOhlcData(); break;
+                    case OhlcField.Open: timeStamps = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData); break;
+                    case OhlcField.High: timeStamps = OhlcDataRoutines.GetHighValuesFromOhlcData(currentData); break;
+                    case OhlcField.Low: timeStamps = OhlcDataRoutines.GetLowValuesFromOhlcData(currentData); break;
+                    case OhlcField.Close: timeStamps = OhlcDataRoutines.GetCloseValuesFromOhlcData(currentData); break;
+                    case OhlcField.Volume: timeStamps = OhlcDataRoutines.GetVolumeValuesFromOhlcData(currentData); break;
+                    case OhlcField.OpenInterest: timeStamps = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(currentData); break;
                 }
             }
  
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recalculates.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.IndicatorChanged(this);
+                ind.OnSourceUpdated(this);
             }
             // Runs after the series are filled so that the available range covers the new data.
             UpdateAvailableRange();
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_lineColor = value;
                 if (m_cog_series != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(m_cog_series, LineWidth, m_lineColor);
                         m_cog.SetValueLabelColor(m_lineColor);
@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_signalLineColor = value;
                 if (m_signal_series != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(m_signal_series, LineWidth, m_signalLineColor);
                         m_signal.SetValueLabelColor(m_signalLineColor);
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Both series share one width; each keeps its own color.
                 if (m_cog_series != null && m_signal_series != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(m_cog_series, m_lineWidth, m_lineColor);
                         ChartRoutines.UpdateLineAndPointStyle(m_signal_series, m_lineWidth, m_signalLineColor);
@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_showSignalLine = value;
                 if (m_cog_series != null && m_signal_series != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         // Hiding only affects visibility; the signal line is still calculated and
                         // still returned by GetIndicatorValues.
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 m_limitYToStackSegment = value;
                 if (this.m_cog_series != null)
                 {
-                    BaseChart(delegate
+                    ApplyIfConstructed(delegate
                     {
                         this.m_cog_series.LimitYToStackSegment = this.m_limitYToStackSegment;
                         // The signal series is assumed to exist whenever the main series does,

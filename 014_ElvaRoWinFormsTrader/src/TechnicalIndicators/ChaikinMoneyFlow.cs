@@ -6,7 +6,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.LibDefinitionsAPI;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Trader;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
@@ -16,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Represents the Chaikin Money Flow technical analysis indicator.
     /// </summary>
-    public class ChaikinMoneyFlow : SegmentIndicator, ISingleLineIndicator
+    public class ChaikinMoneyFlow : SegmentIndicator
     {
         #region indicator objects
 
@@ -67,7 +66,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The series is tagged with this indicator so chart code that holds only the series
             // can find the indicator that owns it.
-            this._mainSeries = new PointLineSeries(_view, _xAxis, _yAxis);
+            this._mainSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             this._mainSeries.Title.Text = this.Title;
             this._mainSeries.Tag = this;
             this._view.PointLineSeries.Add(this._mainSeries);
@@ -76,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The zero line marks where money flow turns from selling to buying pressure; it takes
             // no user interaction and stays out of the legend.
-            this._constantZerolineSeries = new ConstantLine(_view, _xAxis, _yAxis);
+            this._constantZerolineSeries = new ConstantLine(_view, _xAxis, _segmentYAxis);
             this._constantZerolineSeries.LineStyle.Width = 1.5;
             this._constantZerolineSeries.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             this._constantZerolineSeries.AllowUserInteraction = false;
@@ -86,14 +85,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The Y range is fixed at -1 to 1, which suits a value that by construction lies
             // between those bounds, so the axis does not rescale with the data.
-            this._yAxis.SetRange(-1, 1);
-            this._yAxis.Title.Text = this.Title;
+            this._segmentYAxis.SetRange(-1, 1);
+            this._segmentYAxis.Title.Text = this.Title;
 
             // The value label is registered in the owner's indicator list, so it must be cleared
             // on destroy to avoid leaving a stale label behind.
-            this._valueLabel = new ValueLabel(this._owner, this._xAxis, this._yAxis);
-            this._valueLabel.UpdateColor(LineColor);
-            this._valueLabel.UpdateLimitYToStackSegment(LimitYToStackSegment);
+            this._valueLabel = new ValueLabel(this._owner, this._xAxis, this._segmentYAxis);
+            this._valueLabel.SetValueLabelColor(LineColor);
+            this._valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicators.Add(this._valueLabel);
 
             this._objectsConstructed = true;
@@ -120,7 +119,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.ConstantLines.Remove(this._constantZerolineSeries);
             this._constantZerolineSeries.Dispose();
 
-            _valueLabel.Clear();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -237,16 +236,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _mainSeries.AddPoints(xValues, valuesResult, false);
                 // The label shows the last value; an empty but non-null result array would fail
                 // here.
-                _valueLabel.UpdateValue(valuesResult[valuesResult.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(valuesResult[valuesResult.Length - 1]);
             }
             else
             {
                 // With no results the label is given Double.MaxValue instead of a real value.
-                _valueLabel.UpdateValue(Double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.NotifyOtherIndicatorUpdatedInternal(this);
+                ind.OnSourceUpdated(this);
             }
             this.ProcessIndicatorValueUpdateInternal();
 
@@ -256,7 +255,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _valueLabel.UpdateValueLabelType(type);
+            _valueLabel.SetValueLabelType(type);
         }
 
         #region properties
@@ -299,10 +298,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Style changes are routed through the data update path rather than applied at
                     // once, so they do not run in the middle of a data refresh.
-                    ExecuteOnDataUpdateInternal(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._mainSeries, LineWidth, value);
-                        this._valueLabel.UpdateColor(value);
+                        this._valueLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -321,7 +320,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (this._mainSeries != null)
                 {
-                    ExecuteOnDataUpdateInternal(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._mainSeries, value, LineColor);
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -342,10 +341,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (this._mainSeries != null)
                 {
-                    ExecuteOnDataUpdateInternal(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _mainSeries.LimitYToStackSegment = value;
-                        this._valueLabel.UpdateLimitYToStackSegment(value);
+                        this._valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -6,7 +6,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.LibDefinitionsAPI;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Trader;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
@@ -16,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Represents the Chaikin Oscillator technical analysis indicator.
     /// </summary>
-    public class ChaikinOscillator : SegmentIndicator, ISingleLineIndicator
+    public class ChaikinOscillator : SegmentIndicator
     {
         #region indicator objects
 
@@ -67,7 +66,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructIndicatorObjects()
         {
-            this._mainSeries = new PointLineSeries(_view, _xAxis, _yAxis);
+            this._mainSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             this._mainSeries.Title.Text = this.Title;
             // The series is tagged with this indicator so chart code that holds only the series
             // can find its owner.
@@ -76,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._mainSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(this._mainSeries, LineWidth, LineColor);
 
-            this._constantZerolineSeries = new ConstantLine(_view, _xAxis, _yAxis);
+            this._constantZerolineSeries = new ConstantLine(_view, _xAxis, _segmentYAxis);
             this._constantZerolineSeries.LineStyle.Width = 1.5;
             this._constantZerolineSeries.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             this._constantZerolineSeries.AllowUserInteraction = false;
@@ -84,17 +83,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._constantZerolineSeries.ShowInLegendBox = false;
             this._view.ConstantLines.Add(this._constantZerolineSeries);
 
-            this._yAxis.Title.Text = this.Title;
+            this._segmentYAxis.Title.Text = this.Title;
             // Automatic label formatting is turned off so the range change handler controls the
             // number format.
-            this._yAxis.AutoFormatLabels = false;
+            this._segmentYAxis.AutoFormatLabels = false;
             // This handler must be detached in destroy. Otherwise the axis keeps a reference to
             // this indicator and keeps reformatting after it is removed.
-            this._yAxis.RangeChanged += _yAxis_RangeChanged;
+            this._segmentYAxis.RangeChanged += _yAxis_RangeChanged;
 
-            this._valueLabel = new ValueLabel(this._owner, this._xAxis, this._yAxis);
-            this._valueLabel.UpdateColor(LineColor);
-            this._valueLabel.UpdateLimitYToStackSegment(LimitYToStackSegment);
+            this._valueLabel = new ValueLabel(this._owner, this._xAxis, this._segmentYAxis);
+            this._valueLabel.SetValueLabelColor(LineColor);
+            this._valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicators.Add(this._valueLabel);
 
             this._objectsConstructed = true;
@@ -113,13 +112,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void RemoveIndicator()
         {
             // The handler is detached first, before the objects it touches are removed.
-            this._yAxis.RangeChanged -= _yAxis_RangeChanged;
+            this._segmentYAxis.RangeChanged -= _yAxis_RangeChanged;
             this._view.PointLineSeries.Remove(this._mainSeries);
             this._mainSeries.Dispose();
             this._view.ConstantLines.Remove(this._constantZerolineSeries);
             this._constantZerolineSeries.Dispose();
 
-            _valueLabel.Clear();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -242,16 +241,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _mainSeries.AddPoints(xValues, valuesResult, false);
                 // The label takes the last value; an empty non-null result would fail here.
-                _valueLabel.UpdateValue(valuesResult[valuesResult.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(valuesResult[valuesResult.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed when there are no results.
-                _valueLabel.UpdateValue(Double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.NotifyOtherIndicatorUpdatedInternal(this);
+                ind.OnSourceUpdated(this);
             }
             this.ProcessIndicatorValueUpdateInternal();
 
@@ -261,7 +260,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _valueLabel.UpdateValueLabelType(type);
+            _valueLabel.SetValueLabelType(type);
         }
 
         #region properties
@@ -326,10 +325,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The style update is deferred through the data update path so it does not
                     // interleave with a running calculation.
-                    ExecuteOnDataUpdateInternal(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._mainSeries, LineWidth, value);
-                        this._valueLabel.UpdateColor(value);
+                        this._valueLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -348,7 +347,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (this._mainSeries != null)
                 {
-                    ExecuteOnDataUpdateInternal(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._mainSeries, value, LineColor);
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -369,10 +368,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (this._mainSeries != null)
                 {
-                    ExecuteOnDataUpdateInternal(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _mainSeries.LimitYToStackSegment = value;
-                        this._valueLabel.UpdateLimitYToStackSegment(value);
+                        this._valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

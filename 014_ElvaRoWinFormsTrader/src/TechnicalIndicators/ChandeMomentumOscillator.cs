@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// ChandeMomentumOscillator.
     /// </summary>
-    public class ChandeMomentumOscillator : SegmentIndicator, IValueLabelIndicator
+    public class ChandeMomentumOscillator : SegmentIndicator
     {
         internal PointLineSeries _valueLine;
         internal AxisX _axisX; internal ValueLabel _label; internal int _calculatedValuesStart;
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         void _constructObjects()
         {
-            _valueLine = new PointLineSeries(_view, _axisX, _yAxis);
+            _valueLine = new PointLineSeries(_view, _axisX, _segmentYAxis);
 
             _valueLine.LineStyle.Width = LineWidth;
 
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // A fixed zero line sits behind the series and is left out of the legend and user
             // interaction.
-            _middleLine = new ConstantLine(_view, _axisX, _yAxis);
+            _middleLine = new ConstantLine(_view, _axisX, _segmentYAxis);
             _middleLine.LineStyle.Width = 1;
             _middleLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             _middleLine.AllowUserInteraction = false;
@@ -70,12 +70,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_valueLine, LineWidth, LineColor);
 
             // The oscillator is bounded, so the axis is fixed at -100 to 100.
-            _yAxis.SetRange(-100, 100);
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.SetRange(-100, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            _label = new ValueLabel(_owner, _axisX, _yAxis);
-            _label.SetColor(LineColor);
-            _label.SetLimitYToStackSegment(LimitYToStackSegment);
+            _label = new ValueLabel(_owner, _axisX, _segmentYAxis);
+            _label.SetValueLabelColor(LineColor);
+            _label.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_label);
 
 
@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.ConstantLines.Remove(_middleLine);
             _middleLine.Dispose();
 
-            _label._deconstruct();
+            _label.Dispose();
 
             base.RemoveIndicator();
         }
@@ -218,19 +218,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _valueLine.AddPoints(csmOxAxisValues, cmoValues, false);
 
                 // The label shows the newest value, which is the last element of the result array.
-                _label._update(cmoValues[cmoValues.Length - 1]);
+                _label.SetValueLabelPositionAndText(cmoValues[cmoValues.Length - 1]);
             }
             else
             {
                 // With no result the label is passed double.MaxValue rather than a real reading.
-                _label._update(double.MaxValue);
+                _label.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator in the chart is told this one changed, so any indicator that uses it
             // as a source recalculates from the new line.
             foreach (Indicator i in _owner.Indicators)
             {
-                i._sourceIndicatorChanged(this);
+                i.OnSourceUpdated(this);
             }
 
             _update();
@@ -285,10 +285,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Style changes are wrapped in _elementRefresh and only applied once the line
                     // exists, so setting them from the constructor just stores the field.
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_valueLine, _lineWidth, _lineColor);
-                        _label.SetColor(_lineColor);
+                        _label.SetValueLabelColor(_lineColor);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_valueLine != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_valueLine, _lineWidth, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -339,10 +339,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_valueLine != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _valueLine.LimitYToStackSegment = _limitYToStackSegment;
-                        _label.SetLimitYToStackSegment(_limitYToStackSegment);
+                        _label.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

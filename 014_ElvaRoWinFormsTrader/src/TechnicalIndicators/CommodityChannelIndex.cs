@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Commodity Channel Index.
     /// </summary>
-    public class CommodityChannelIndex : SegmentIndicator, IValueLabelIndicator
+    public class CommodityChannelIndex : SegmentIndicator
     {
         internal PointLineSeries _valueLine; internal ElvaRo.WinForms.Charting.SeriesXY.Band _band;
         internal AxisX _axisX; internal ValueLabel _label; internal int _calculatedValuesStart;
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         void _constructObjects()
         {
-            _valueLine = new PointLineSeries(_view, _axisX, _yAxis);
+            _valueLine = new PointLineSeries(_view, _axisX, _segmentYAxis);
 
             _valueLine.LineStyle.Width = LineWidth;
 
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The band is bound to the Y axis, so it spans values rather than time, shading from
             // the oversold level up to the overbought level across the whole segment.
-            _band = new ElvaRo.WinForms.Charting.SeriesXY.Band(_view, _axisX, _yAxis);
+            _band = new ElvaRo.WinForms.Charting.SeriesXY.Band(_view, _axisX, _segmentYAxis);
             _band.Binding = AxisBinding.YAxis;
             _band.SetValues(_overSoldLevel, _overBoughtLevel);
             _band.Fill.GradientFill = GradientFill.Solid;
@@ -76,11 +76,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Unlike the momentum oscillator, the Y range is not fixed here, because this index is
             // not bounded.
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
-            _label = new ValueLabel(_owner, _axisX, _yAxis);
-            _label.SetColor(LineColor);
-            _label.SetLimitYToStackSegment(LimitYToStackSegment);
+            _label = new ValueLabel(_owner, _axisX, _segmentYAxis);
+            _label.SetValueLabelColor(LineColor);
+            _label.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_label);
 
             _objectsConstructed = true;
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _band.Dispose();
 
 
-            _label._deconstruct();
+            _label.Dispose();
 
             base.RemoveIndicator();
         }
@@ -225,20 +225,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _valueLine.AddPoints(cciOxAxisValues, cciValues, false);
 
                 // The label shows the last computed value.
-                _label._update(cciValues[cciValues.Length - 1]);
+                _label.SetValueLabelPositionAndText(cciValues[cciValues.Length - 1]);
 
             }
             else
             {
                 // double.MaxValue is passed to the label when there is no result.
-                _label._update(double.MaxValue);
+                _label.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Dependent indicators are notified so that any indicator using this one as its source
             // recalculates.
             foreach (Indicator i in _owner.Indicators)
             {
-                i._sourceIndicatorChanged(this);
+                i.OnSourceUpdated(this);
             }
 
             _update();
@@ -289,10 +289,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_valueLine != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_valueLine, _lineWidth, _lineColor);
-                        _label.SetColor(_lineColor);
+                        _label.SetValueLabelColor(_lineColor);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_valueLine != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_valueLine, _lineWidth, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _overBoughtLevel = value;
                 if (_band != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         // The band is always reset with both levels. Nothing enforces oversold
                         // being below overbought.
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _overSoldLevel = value;
                 if (_band != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         // The current overbought level is paired with the new oversold value.
                         _band.SetValues(_overSoldLevel, OverboughtLevel);
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Before construction only the field is stored; _constructObjects applies it.
                 if (_band != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _band.Fill.Color = _fillColor;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -416,10 +416,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // them together with the label.
                 if (_valueLine != null && _band != null)
                 {
-                    _elementRefresh(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _valueLine.LimitYToStackSegment = _band.LimitYToStackSegment = _limitYToStackSegment;
-                        _label.SetLimitYToStackSegment(_limitYToStackSegment);
+                        _label.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

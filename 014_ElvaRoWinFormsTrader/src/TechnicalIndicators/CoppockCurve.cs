@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Borders;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.DataStructures;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.SeriesXY.RoutineStrings;
 #pragma warning disable 1591
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -20,7 +17,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Indicator calculations require a minimum period count of PeriodCountROCLong + PeriodCountWMA for the plotting.
     /// For a more detailed explanation about Coppock Curve and the component side calculations, see <a href="http://www.arborsoftware.com/help/Indicator/Def/default.htm?turl=indicators%2Fcoppockcurvepage.htm">Technical Indicators: Coppock Curve</a>.
     /// </summary>
-    public class CoppockCurve : SegmentIndicator, IIndicator
+    public class CoppockCurve : SegmentIndicator
     {
         /// <summary>
         /// Created in AddSeries only after the indicator is attached to a chart; a null value is
@@ -181,7 +178,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal Color _lineColor = AppearanceSettings.IndicatorBlue;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorBlue;
         internal double _lineWidth = 2.0;
         internal bool _limitToStack = true;
         /// <summary>
@@ -192,13 +189,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.Title = "Coppock Curve";
             // The series does not exist yet at this point, so this only stores the colour; it is
             // applied when AddSeries builds the series.
-            this.LineColor = AppearanceSettings.IndicatorBlue;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
         void AddSeries()
         {
             // The series uses the shared time axis and this indicator's own stack segment Y axis,
             // so it is drawn in its own chart area.
-            _curveSeries = new PointLineSeries(_view, _xAxis, _stackYAxis);
+            _curveSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _curveSeries.LineStyle.Width = this.LineWidth;
             _curveSeries.Title.Text = Title;
             _curveSeries.Tag = this;
@@ -209,12 +206,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_curveSeries, this.LineWidth, this.LineColor);
 
             // Starting range only; the curve's values are not limited to 0 to 100.
-            _stackYAxis.SetRange(0, 100);
-            _stackYAxis.Title.Text = base.Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = base.Title;
 
-            _label = new ValueLabel(base._owner, _xAxis, _stackYAxis);
-            _label.BackColor = LineColor;
-            _label.LimitYToStackSegment = LimitYToStackSegment;
+            _label = new ValueLabel(base._owner, _xAxis, _segmentYAxis);
+            _label.SetValueLabelColor(LineColor);
+            _label.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             base._owner._indicatorPanes.Add(_label);
 
             // This is set last, so the flag is true only once the series and the label both exist.
@@ -335,26 +332,26 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     timeWithOffset[i] = timeValues[i] + _coppockOffset + _offset;
                 }
                 _curveSeries.AddPoints(timeWithOffset, coppockCurveValues, false);
-                _label.UpdateValue(coppockCurveValues[coppockCurveValues.Length - 1]);
+                _label.SetValueLabelPositionAndText(coppockCurveValues[coppockCurveValues.Length - 1]);
             }
             else
             {
                 // When there is no data, Double.MaxValue is passed to the label instead of a real
                 // value.
-                _label.UpdateValue(Double.MaxValue);
+                _label.SetValueLabelPositionAndText(Double.MaxValue);
             }
             // Every indicator on the chart recalculates its zoom and scroll against this one,
             // because the new points can change the visible range.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator._RecalculateZoomAndScroll(this);
+                indicator.OnSourceUpdated(this);
             }
             AsignBrushesToSegment();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _label.UpdateValueLabelText(type);
+            _label.SetValueLabelType(type);
         }
 
     }

@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Borders;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.DataStructures;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.SeriesXY.RoutineStrings;
-using ElvaRo.WinForms.Charting.UserInteraction;
 #pragma warning disable 1591
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -21,7 +17,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Indicator calculations require a minimum period count of PeriodCount + 1 for the plotting.
     /// For a more detailed explanation about Correlation Coefficient and the component side calculations, see <a href="http://www.arborsoftware.com/help/Indicator/Def/default.htm?turl=indicators%2Fcorrelationcoefficientpage.htm">Technical Indicators: Correlation Coefficient</a>.
     /// </summary>
-    public class CorrelationCoefficient : SegmentIndicator, IIndicator
+    public class CorrelationCoefficient : SegmentIndicator
     {
         internal PointLineSeries _curveSeries;
         internal ConstantLine _centerLine;
@@ -52,7 +48,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // The title and the axis caption follow the compared symbol only after the
                     // indicator is attached; before that the constructor sets the title.
                     this.Title = "CC (" + value.ToString() + ")";
-                    _stackYAxis.Title.Text = Title;
+                    _segmentYAxis.Title.Text = Title;
                     this.Update(IndicatorUpdateFlags.Data);
                 }
             }
@@ -149,7 +145,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal Color _lineColor = AppearanceSettings.IndicatorBlue;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorBlue;
         internal double _lineWidth = 2.0;
         internal bool _limitToStack = true;
 
@@ -173,12 +169,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             SymbolToCompare = symbol;
             base.Title = "CC (" + symbol + ")";
-            this.LineColor = AppearanceSettings.IndicatorBlue;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         void AddSeries()
         {
-            _curveSeries = new PointLineSeries(_view, _xAxis, _stackYAxis);
+            _curveSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _curveSeries.LineStyle.Width = this.LineWidth;
             _curveSeries.Title.Text = Title;
             _curveSeries.Tag = this;
@@ -186,9 +182,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // This zero reference line is not part of the data. It is hidden from the legend,
             // drawn behind the curve and cannot be dragged.
-            _centerLine = new ConstantLine(_view, _xAxis, _stackYAxis);
+            _centerLine = new ConstantLine(_view, _xAxis, _segmentYAxis);
             _centerLine.LineStyle.Width = 1.0;
-            _centerLine.LineStyle.Color = AppearanceSettings.MacdBaseLineColor;
+            _centerLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             _centerLine.AllowUserInteraction = false;
             _centerLine.Value = 0;
             _centerLine.ShowInLegendBox = false;
@@ -200,12 +196,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_curveSeries, this.LineWidth, this.LineColor);
 
 
-            _stackYAxis.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
             // A correlation coefficient lies between -1 and 1, so the axis is fixed to that range.
-            _stackYAxis.SetRange(-1, 1);
-            _label = new ValueLabel(base._owner, _xAxis, _stackYAxis);
-            _label.BackColor = LineColor;
-            _label.LimitYToStackSegment = LimitYToStackSegment;
+            _segmentYAxis.SetRange(-1, 1);
+            _label = new ValueLabel(base._owner, _xAxis, _segmentYAxis);
+            _label.SetValueLabelColor(LineColor);
+            _label.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             base._owner._indicatorPanes.Add(_label);
 
             this._objectsConstructed = true;
@@ -320,24 +316,24 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _curveSeries.AddPoints(timeWithOffset, coefficientValues, false);
                 
-                _label.UpdateValue(coefficientValues[coefficientValues.Length - 1]);
+                _label.SetValueLabelPositionAndText(coefficientValues[coefficientValues.Length - 1]);
             }
             else
             {
-                _label.UpdateValue(Double.MaxValue);
+                _label.SetValueLabelPositionAndText(Double.MaxValue);
             }
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator._RecalculateZoomAndScroll(this);
+                indicator.OnSourceUpdated(this);
             }
             // Recalculating zoom and scroll can rescale the axis, so the fixed -1 to 1 range is
             // set again afterwards.
-            _stackYAxis.SetRange(-1, 1);
+            _segmentYAxis.SetRange(-1, 1);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _label.UpdateValueLabelText(type);
+            _label.SetValueLabelType(type);
         }
     }
 }

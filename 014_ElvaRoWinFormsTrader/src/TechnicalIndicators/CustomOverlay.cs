@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.UserInteraction;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Borders;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -119,7 +117,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal System.Drawing.Color _lineColor = AppearanceSettings.OverlayLineColor;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.OverlayLineColor;
         internal double _lineWidth = defaultLineWidth;
         internal bool _trackIndicator = true;
         protected ElvaRo.WinForms.Charting.Axes.AxisX _xAxis;
@@ -132,7 +130,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public CustomOverlay() : base(null, null)
         {
-            LineColor = AppearanceSettings.OverlayLineColor;
+            LineColor = Definitions.AppearanceSettings.OverlayLineColor;
             Title = "Custom Overlay";
         }
 
@@ -142,7 +140,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _xAxis = base._owner._xAxis;
             // The Y axis comes from the owner, so the overlay is drawn on the axis the chart
             // chooses for it, usually the price segment.
-            _yAxis = base._owner.GetYAxis(this);
+            _yAxis = base._owner.GetIndicatorOwner(this);
             AddSeries();
         }
 
@@ -159,8 +157,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Add(_lineSeries);
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, this.LineWidth, this.LineColor);
             _label = new ValueLabel(base._owner, _xAxis, _yAxis);
-            _label.BackColor = LineColor;
-            _label.LimitYToStackSegment = LimitYToStackSegment;
+            _label.SetValueLabelColor(LineColor);
+            _label.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             base._owner._indicatorPanes.Add(_label);
             this._objectsConstructed = true;
         }
@@ -237,24 +235,24 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.AddPoints(dates, dataValues, true);
             if (dates != null && dataValues != null)
             {
-                _label.UpdateValue(dataValues[dataValues.Length - 1]);
+                _label.SetValueLabelPositionAndText(dataValues[dataValues.Length - 1]);
             }
             else
             {
-                _label.UpdateValue(Double.MaxValue);
+                _label.SetValueLabelPositionAndText(Double.MaxValue);
             }
             // Zoom and scroll are recalculated for every indicator inside the BeginUpdate and
             // EndUpdate pair. After that the chart is fitted to the new data.
             foreach (Indicator allInd in _owner.Indicators)
             {
-                allInd._RecalculateZoomAndScroll(this);
+                allInd.OnSourceUpdated(this);
             }
             _owner.EndUpdate();
             _owner.ZoomToFit();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _label.UpdateValueLabelText(type);
+            _label.SetValueLabelType(type);
         }
     }
 }

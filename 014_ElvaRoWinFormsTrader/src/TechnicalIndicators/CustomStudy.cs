@@ -6,7 +6,6 @@ using System.Resources;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Trader;
 using ElvaRo.WinForms.Trader.Definitions;
-using ElvaRo.WinForms.Trader.Interface;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
@@ -19,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// After object is created, the CustomStudy needs to be added to desired place, as the custom study with UpdateCustomStudy method to update it's values.
     /// </summary>
     [Serializable()]
-    public class CustomStudy : SegmentIndicator, IMainIndicator 
+    public class CustomStudy : SegmentIndicator 
     {
         /// <summary>
         /// Line series added by AddDataSeries, kept index-aligned with _lineSeriesTitleStrings so
@@ -106,7 +105,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 ValueLabel item = _indicatorPanes[i];
                 _indicatorPanes.Remove(item);
-                item.Remove();
+                item.Dispose();
             }
             base.RemoveIndicator();
         }
@@ -245,11 +244,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             ValueLabel vLabel = new ValueLabel(_owner, _xAxisBound, AxisY);
-            vLabel.ApplyColorSetting(seriesColor);
-            vLabel.ApplyStackSegmentLimit(LimitYToStackSegment);
+            vLabel.SetValueLabelColor(seriesColor);
+            vLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The label shows the last value; an empty dataValues array throws here, after the
             // series has already been added to the view.
-            vLabel.Update(dataValues[dataValues.Length - 1]);
+            vLabel.SetValueLabelPositionAndText(dataValues[dataValues.Length - 1]);
             _indicatorPanes.Add(vLabel);
             _owner._indicatorPanes.Add(vLabel);
 
@@ -257,7 +256,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // it as a source can recalculate.
             foreach (Indicator ind in _owner.Indicators) 
             {
-                ind.NotifyIndicatorModification(this);
+                ind.OnSourceUpdated(this);
             }
             UpdateVisualizedData();
 
@@ -316,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _owner.BeginUpdate();
             foreach (ValueLabel v in _indicatorPanes) 
             {
-                v.ApplyTextTypeSetting(newType);
+                v.SetValueLabelType(newType);
             }
             _owner.EndUpdate();
         }
@@ -362,7 +361,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set 
             {
                 _lineWidth = value;
-                ExecuteAndUpdate(delegate 
+                ApplyIfConstructed(delegate 
                 {
                     _customDataSeries.ForEach(delegate(PointLineSeries x) 
                     {
@@ -390,7 +389,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set 
             {
                 _limitYToStackSegment = value;
-                ExecuteAndUpdate(delegate 
+                ApplyIfConstructed(delegate 
                 {
                     _customDataSeries.ForEach(delegate(PointLineSeries lines) 
                     {
@@ -404,7 +403,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                     foreach (ValueLabel lab in _indicatorPanes) 
                     {
-                        lab.ApplyStackSegmentLimit(_limitYToStackSegment);
+                        lab.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                     }
                     Update(IndicatorUpdateFlags.Appearance);
                 });

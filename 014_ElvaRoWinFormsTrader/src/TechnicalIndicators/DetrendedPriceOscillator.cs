@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// The Detrended Price Oscillator (DPO) is an indicator designed to remove trend from price and make it easier to identify cycles.
     /// </summary>
     [Serializable()]
-    public class DetrendedPriceOscillator : SegmentIndicator, IMainIndicator 
+    public class DetrendedPriceOscillator : SegmentIndicator 
     {
         /// <summary>
         /// The single DPO line, whose X positions are shifted back by _offset.
@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private const MovingAverageType _DEFAULT_MOVING_AVERAGE_TYPE = MovingAverageType.SimpleMovingAverage;
         internal MovingAverageType _indicatorMovingAverageType = _DEFAULT_MOVING_AVERAGE_TYPE;
         private const string _BASIC_TITLE = "DPO";
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Title = "DPO";
             // Goes through the property; _indicatorSeries is still null here, so only the field is
             // set.
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         private void CreateObjects() 
@@ -64,8 +64,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             AxisY.Title.Text = Title;
 
             _valueLabel = new ValueLabel(_owner, _xAxisBound, AxisY);
-            _valueLabel.ApplyColorSetting(_lineColor);
-            _valueLabel.ApplyStackSegmentLimit(LimitYToStackSegment);
+            _valueLabel.SetValueLabelColor(_lineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabel);
 
             _objectsConstructed = true;
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             _view.PointLineSeries.Remove(_indicatorSeries);
             _indicatorSeries.Dispose();
-            _valueLabel.Remove();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -189,26 +189,26 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 _indicatorSeries.AddPoints(times, values, false);
                 // Assumes values is not empty; an empty array throws here.
-                _valueLabel.Update(values[values.Length-1]);
+                _valueLabel.SetValueLabelPositionAndText(values[values.Length-1]);
             }
             else 
             {
                 // Double.MaxValue is the value handed to the label when there is no data.
-                _valueLabel.Update(Double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Dependent indicators are notified after every recalculation, including one that
             // produced no data.
             foreach (Indicator ind in _owner.Indicators) 
             {
-                ind.NotifyIndicatorModification(this);
+                ind.OnSourceUpdated(this);
             }
             UpdateVisualizedData();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType newType) 
         {
-            _valueLabel.ApplyTextTypeSetting(newType);
+            _valueLabel.SetValueLabelType(newType);
         }
 
         #region Properties region
@@ -282,10 +282,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The guard skips chart updates before the series exists; the stored color is
                     // used later in CreateObjects.
-                    ExecuteAndUpdate(delegate 
+                    ApplyIfConstructed(delegate 
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_indicatorSeries, LineWidth, _lineColor);
-                        _valueLabel.ApplyColorSetting(_lineColor);
+                        _valueLabel.SetValueLabelColor(_lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_indicatorSeries != null) 
                 {
-                    ExecuteAndUpdate(delegate 
+                    ApplyIfConstructed(delegate 
                     {
                         // Goes through the LineColor property, which returns the same value as
                         // _lineColor.
@@ -337,10 +337,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_indicatorSeries != null) 
                 {
-                    ExecuteAndUpdate(delegate 
+                    ApplyIfConstructed(delegate 
                     {
                         _indicatorSeries.LimitYToStackSegment = _limitYToStackSegment;
-                        _valueLabel.ApplyStackSegmentLimit(_limitYToStackSegment);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -32,10 +32,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal bool _limitYToStackSegment = false;
         internal int _lookBack = 0;
         internal int _periodCount = 20;
-        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
-        internal Color _upperColor = AppearanceSettings.BollingerBandLineColor;
-        internal Color _lowerColor = AppearanceSettings.BollingerBandLineColor;
-        internal Color _middleColor = AppearanceSettings.IndicatorOrange;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _upperColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+        internal Color _lowerColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+        internal Color _middleColor = Definitions.AppearanceSettings.IndicatorOrange;
         internal double _lineWidth = DEFAULT_WIDTH;
         internal bool _trackIndicator = true;
 
@@ -46,12 +46,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             //Initialize colors.
-            UpperLineColor = AppearanceSettings.BollingerBandLineColor;
+            UpperLineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
             // Assigned through the setters, but the series are not yet built, so only the backing
             // fields change here.
-            LowerLineColor = AppearanceSettings.BollingerBandLineColor;
-            MidLineColor = AppearanceSettings.IndicatorOrange;
-            FillColor = AppearanceSettings.BollingerBandFillColor;
+            LowerLineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+            MidLineColor = Definitions.AppearanceSettings.IndicatorOrange;
+            FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
 
             //Set title.
             Title = "Donchian Channels";
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _xAxis = _owner._xAxis;
             // The Y axis is resolved once at construction. DrawIndicator redirects drawing by axis
             // index instead of changing this field.
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             //Draw indicator.
             ConstructIndicator();
@@ -246,11 +246,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Otherwise they stay on axis index 0, set above.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    plsIndicator.AssignYAxisIndex = _sourceIndicator.GetAttachedAxisYIndex();
-                    hlsDonchianChannels.AssignYAxisIndex = _sourceIndicator.GetAttachedAxisYIndex();
-                    lvlMiddle.SetAxis(_sourceIndicator.GetAttachedAxisYIndex());
-                    lvlUpper.SetAxis(_sourceIndicator.GetAttachedAxisYIndex());
-                    lvlLower.SetAxis(_sourceIndicator.GetAttachedAxisYIndex());
+                    plsIndicator.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    hlsDonchianChannels.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    lvlMiddle.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    lvlUpper.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    lvlLower.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // Series changes are marshalled through AsynchronousCall. The field is read
                     // inside the lambda, so if several sets are queued, the latest value is
                     // applied.
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         if (!_fillEnabled)
                         {
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (hlsDonchianChannels != null)
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         hlsDonchianChannels.Fill.Color = _fillColor;
                         hlsDonchianChannels.ReverseFill.Color = _fillColor;
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // together in ConstructIndicator.
                 if (hlsDonchianChannels != null)
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         hlsDonchianChannels.LineStyleHigh.Color = _upperColor;
                         lvlUpper.SetValueLabelColor(_upperColor);
@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (hlsDonchianChannels != null)
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         hlsDonchianChannels.LineStyleLow.Color = _lowerColor;
                         lvlLower.SetValueLabelColor(_lowerColor);
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // method and is assumed present.
                 if (plsIndicator != null)
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         // The middle line style is rebuilt with the current width and color
                         // together, so MidLineColor and LineWidth must both pass both values.
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if ((hlsDonchianChannels != null) && (plsIndicator != null))
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         hlsDonchianChannels.LineStyleHigh.Width = _lineWidth;
                         hlsDonchianChannels.LineStyleLow.Width = _lineWidth;
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if ((hlsDonchianChannels != null) && (plsIndicator != null))
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         plsIndicator.CursorTrackEnabled = _trackIndicator;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if ((hlsDonchianChannels != null) && (plsIndicator != null))
                 {
-                    AsynchronousCall(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         hlsDonchianChannels.LimitYToStackSegment = _limitYToStackSegment;
                         plsIndicator.LimitYToStackSegment = _limitYToStackSegment;

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// easily. And when an asset has a large volume with little price movement, its prices are
     /// displaying little ease of movement.
     /// </summary>
-    public class EaseOfMovement : SegmentIndicator, IIndicatorConstructor
+    public class EaseOfMovement : SegmentIndicator
     {
         internal PointLineSeries pointLineSeries;
         internal AxisX axisX;
@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The series shares the chart's common X axis and this segment's Y axis, so it scrolls
             // with the price data.
-            this.pointLineSeries = new PointLineSeries(_view, this.axisX, _axisY);
+            this.pointLineSeries = new PointLineSeries(_view, this.axisX, _segmentYAxis);
             this.pointLineSeries.LineStyle.Width = this.lineWidth;
             this.pointLineSeries.Title.Text = this.Title;
             this.pointLineSeries.Tag = this;
@@ -57,12 +57,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.pointLineSeries.LimitYToStackSegment = this.limitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, this.lineWidth, this.lineColor);
             // Initial Y range for the segment.
-            _axisY.SetRange(0, 100);
-            _axisY.Title.Text = this.Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = this.Title;
 
             // The segment axis carries the last-value marker and colour; it is registered with the
             // owner so the chart can lay it out and remove it.
-            this.axis = new ValueLabel(_owner, this.axisX, _axisY);
+            this.axis = new ValueLabel(_owner, this.axisX, _segmentYAxis);
             this.axis.SetValueLabelColor(this.lineColor);
             this.axis.SetVisibilityOfYOutofBoundsValue(this.limitYToStackSegment);
             _owner._indicatorPanes.Add(this.axis);
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // on this one, after the new points are in place.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator.EvaluateDrawAuxiliaryObjectsFor(this);
+                indicator.OnSourceUpdated(this);
             }
 
             this.DrawExtraGraphics();
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.lineColor = value;
                 // Visual changes are queued rather than applied directly, and the lambda uses the
                 // new value captured at set time.
-                if (this.pointLineSeries != null) { QueueAction(() =>
+                if (this.pointLineSeries != null) { ApplyIfConstructed(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, this.lineWidth, value);
                     this.axis.SetValueLabelColor(value);
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 this.lineWidth = value;
-                if (this.pointLineSeries != null) { QueueAction(() =>
+                if (this.pointLineSeries != null) { ApplyIfConstructed(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, value, this.lineColor);
                     Update(IndicatorUpdateFlags.Appearance);
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 this.limitYToStackSegment = value;
-                if (this.pointLineSeries != null) { QueueAction(() =>
+                if (this.pointLineSeries != null) { ApplyIfConstructed(() =>
                 {
                     this.pointLineSeries.LimitYToStackSegment = value;
                     this.axis.SetVisibilityOfYOutofBoundsValue(value);

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// When this pushing is coupled with smoothing, the result can be a very clear graphical sense of where prices are in
     /// a trading range and a definite in context signal of upturns and downturns.
     /// </summary>
-    public class EhlerFisherTransform : SegmentIndicator, IIndicatorConstructor
+    public class EhlerFisherTransform : SegmentIndicator
     {
         internal PointLineSeries pointLineSeriesIndicator;
         internal PointLineSeries pointLineSeriesSignal;
@@ -51,14 +51,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void IndicatorConstructObjects()
         {
             //Indicator line
-            this.pointLineSeriesIndicator = new PointLineSeries(_view, this.axisX, _axisY);
+            this.pointLineSeriesIndicator = new PointLineSeries(_view, this.axisX, _segmentYAxis);
             this.pointLineSeriesIndicator.LineStyle.Width = this.lineWidth;
             this.pointLineSeriesIndicator.Title.Text = this.Title;
             this.pointLineSeriesIndicator.Tag = this;
             _view.PointLineSeries.Add(this.pointLineSeriesIndicator);
 
             //Signal line
-            this.pointLineSeriesSignal = new PointLineSeries(_view, this.axisX, _axisY);
+            this.pointLineSeriesSignal = new PointLineSeries(_view, this.axisX, _segmentYAxis);
             this.pointLineSeriesSignal.LineStyle.Width = this.lineWidth;
             this.pointLineSeriesSignal.Title.Text = Localization.Strings.EhlersFisherSignal;
             this.pointLineSeriesSignal.Tag = this;
@@ -69,17 +69,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.pointLineSeriesIndicator.LimitYToStackSegment = this.pointLineSeriesSignal.LimitYToStackSegment = this.limitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesIndicator, this.lineWidth, this.lineColor);
             ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesSignal, this.lineWidth, this.signalLineColor);
-            _axisY.SetRange(0, 100);
-            _axisY.Title.Text = this.Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = this.Title;
 
             //Indicator axis
-            this.axisIndicator = new ValueLabel(_owner, this.axisX, _axisY);
+            this.axisIndicator = new ValueLabel(_owner, this.axisX, _segmentYAxis);
             this.axisIndicator.SetValueLabelColor(this.lineColor);
             this.axisIndicator.SetVisibilityOfYOutofBoundsValue(this.limitYToStackSegment);
             _owner._indicatorPanes.Add(this.axisIndicator);
             
             //Signal axis
-            this.axisSignal = new ValueLabel(_owner, this.axisX, _axisY);
+            this.axisSignal = new ValueLabel(_owner, this.axisX, _segmentYAxis);
             this.axisSignal.SetValueLabelColor(this.signalLineColor);
             this.axisSignal.SetVisibilityOfYOutofBoundsValue(this.limitYToStackSegment);
             _owner._indicatorPanes.Add(this.axisSignal);
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // once both lines are filled.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator.EvaluateDrawAuxiliaryObjectsFor(this);
+                indicator.OnSourceUpdated(this);
             }
             this.DrawExtraGraphics();
         }
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The change is queued and applied with the value captured when the property
                     // was set.
-                    QueueAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesIndicator, this.lineWidth, value);
                         this.axisIndicator.SetValueLabelColor(value);
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 this.signalLineColor = value;
-                if (this.pointLineSeriesSignal is object) { QueueAction(() =>
+                if (this.pointLineSeriesSignal is object) { ApplyIfConstructed(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesSignal, this.lineWidth, value);
                     this.axisSignal.SetValueLabelColor(value);
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 this.lineWidth = value;
-                if (this.pointLineSeriesIndicator is object) { QueueAction(() =>
+                if (this.pointLineSeriesIndicator is object) { ApplyIfConstructed(() =>
                 {
                     // Only the transform line receives the new width here; the signal line keeps
                     // its width until it is restyled.
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 this.limitYToStackSegment = value;
-                if (this.pointLineSeriesIndicator != null) { QueueAction(() =>
+                if (this.pointLineSeriesIndicator != null) { ApplyIfConstructed(() =>
                 {
                     this.pointLineSeriesIndicator.LimitYToStackSegment = value;
                     // The signal series is checked separately before its clipping is changed.

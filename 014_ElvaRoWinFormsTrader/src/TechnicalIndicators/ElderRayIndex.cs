@@ -6,7 +6,6 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     using ElvaRo.WinForms.Charting;
     using ElvaRo.WinForms.Charting.Axes;
-    using ElvaRo.WinForms.Charting.Labels;
     using ElvaRo.WinForms.Charting.SeriesXY;
     using ElvaRo.WinForms.Trader.Definitions;
     using ElvaRo.WinForms.Trader.Routines;
@@ -15,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Chart indicator that plots two lines, bull and bear power, in its own segment on a shared
     /// value axis, each with a value label at its last point.
     /// </summary>
-    public class ElderRayIndex : SegmentIndicator, IStackableIndicator
+    public class ElderRayIndex : SegmentIndicator
     {
         private const string INDICATOR_TITLE = "Elder-Ray Index";
         private const MovingAverageType DEFAULT_TYPE = MovingAverageType.ExponentialMovingAverage;
@@ -31,8 +30,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ValueLabel _bullLabel;
         internal ValueLabel _bearLabel;
 
-        internal Color _bullLineColor = AppearanceSettings.UpperLine;
-        internal Color _bearLineColor = AppearanceSettings.LowerLine;
+        internal Color _bullLineColor = Definitions.AppearanceSettings.UpperLine;
+        internal Color _bearLineColor = Definitions.AppearanceSettings.LowerLine;
 
         internal double _lineWidth = 2;
         /// <summary>
@@ -52,8 +51,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             Title = INDICATOR_TITLE;
 
-            BullLineColor = AppearanceSettings.UpperLine;
-            BearLineColor = AppearanceSettings.LowerLine;
+            BullLineColor = Definitions.AppearanceSettings.UpperLine;
+            BearLineColor = Definitions.AppearanceSettings.LowerLine;
         }
 
         /// <summary>
@@ -64,13 +63,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The line held in _bullLine is titled ".Bear" and the one in _bearLine ".Bull"; the
             // legend text and the field names do not match, so keep this in mind before renaming
             // either.
-            _bullLine = new PointLineSeries(_view, _bearBullAxisX, _valueAxisY);
+            _bullLine = new PointLineSeries(_view, _bearBullAxisX, _segmentYAxis);
             _bullLine.LineStyle.Width = LineWidth;
             _bullLine.Title.Text = INDICATOR_TITLE + ".Bear";
             _bullLine.Tag = this;
             _view.PointLineSeries.Add(_bullLine);
 
-            _bearLine = new PointLineSeries(_view, _bearBullAxisX, _valueAxisY);
+            _bearLine = new PointLineSeries(_view, _bearBullAxisX, _segmentYAxis);
             _bearLine.LineStyle.Width = LineWidth;
             _bearLine.Title.Text = INDICATOR_TITLE + ".Bull";
             _bearLine.Tag = this;
@@ -84,20 +83,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_bearLine, LineWidth, _bearLineColor);
 
             // A starting range only; later data may lie outside 0 to 100.
-            _valueAxisY.SetRange(0d, 100);
+            _segmentYAxis.SetRange(0d, 100);
 
-            _valueAxisY.Title.Text = Title;
-            _bullLabel = new ValueLabel(_owner, _bearBullAxisX, _valueAxisY);
-            _bullLabel.LineColor = _bullLineColor;
-            _bullLabel.LimitYToStackSegment = _limitYToStackSegment;
+            _segmentYAxis.Title.Text = Title;
+            _bullLabel = new ValueLabel(_owner, _bearBullAxisX, _segmentYAxis);
+            _bullLabel.SetValueLabelColor(_bullLineColor);
+            _bullLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
 
             // Labels are registered with the owner chart, so ProcessRemove must remove them again
             // or they remain on the chart.
             _owner._indicatorPanes.Add(_bullLabel);
 
-            _bearLabel = new ValueLabel(_owner, _bearBullAxisX, _valueAxisY);
-            _bearLabel.LineColor = _bearLineColor;
-            _bearLabel.LimitYToStackSegment = _limitYToStackSegment;
+            _bearLabel = new ValueLabel(_owner, _bearBullAxisX, _segmentYAxis);
+            _bearLabel.SetValueLabelColor(_bearLineColor);
+            _bearLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
 
             _owner._indicatorPanes.Add(_bearLabel);
 
@@ -126,8 +125,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_bearLine);
             _bearLine.Dispose();
 
-            _bullLabel.Remove();
-            _bearLabel.Remove();
+            _bullLabel.Dispose();
+            _bearLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -280,20 +279,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _bearLine.AddPoints(tempValues, bearValues,false);
 
                 // Labels show the most recent value, the last element of each array.
-                _bullLabel.Value = bullValues[bullValues.Length - 1];
-                _bearLabel.Value = bearValues[bearValues.Length - 1];
+                _bullLabel.SetValueLabelPositionAndText(bullValues[bullValues.Length - 1]);
+                _bearLabel.SetValueLabelPositionAndText(bearValues[bearValues.Length - 1]);
             }
             else
             {
-                _bullLabel.Value = double.MaxValue;
-                _bearLabel.Value = double.MaxValue;
+                _bullLabel.SetValueLabelPositionAndText(double.MaxValue);
+                _bearLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator is told about the change, because others may use this one as their
             // source.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.NotifyOrderChanged(this);
+                ind.OnSourceUpdated(this);
             }
 
             RecalculateSubSegments();
@@ -301,8 +300,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _bullLabel.SetPriorityAsAppropriate(type);
-            _bearLabel.SetPriorityAsAppropriate(type);
+            _bullLabel.SetValueLabelType(type);
+            _bearLabel.SetValueLabelType(type);
         }
 
         /// <summary>
@@ -378,10 +377,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Work on the line and label is put off until data is initialised; the colour
                     // field is already set, so the stored value is used either way.
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_bullLine, LineWidth, _bullLineColor);
-                        _bullLabel.LineColor = _bullLineColor;
+                        _bullLabel.SetValueLabelColor(_bullLineColor);
                         
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -407,10 +406,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // avoid premature updates
                 if (_bearLine != null)
                 {
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_bearLine, LineWidth, _bearLineColor);
-                        _bearLabel.LineColor = _bearLineColor;
+                        _bearLabel.SetValueLabelColor(_bearLineColor);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -437,7 +436,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // avoid premature updates
                 if ((_bullLine != null) && (_bearLine != null))
                 {
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Uses the new width value, with each line's current colour.
                         ChartRoutines.UpdateLineAndPointStyle(_bullLine, value, BullLineColor);
@@ -463,12 +462,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // avoid premature updates
                 if ((_bullLine != null) && (_bearLine != null))
                 {
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Both lines and both labels get the same flag.
                         _bullLine.LimitYToStackSegment = _bearLine.LimitYToStackSegment = value;
-                        _bullLabel.LimitYToStackSegment = value;
-                        _bearLabel.LimitYToStackSegment = value;
+                        _bullLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        _bearLabel.SetVisibilityOfYOutofBoundsValue(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });

@@ -14,13 +14,13 @@ using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
-    public class ElderThermometerCustom : SegmentIndicator, IStacked
+    public class ElderThermometerCustom : SegmentIndicator, IBarSeries_MACD
     {
         AxisX _y;
         internal LineCollection LCThermometerBull;
         internal LineCollection LCThermometerBear;
         internal VerticalBarsStat StatisticsLines;
-        internal LineArray LineArray;
+        internal LineCollectionData LineArray;
         private BarSeries BarSeries;
         internal ValueLabel TitleLabel;
         internal double[] _result;
@@ -74,8 +74,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             #region TitleLabel
             this.TitleLabel = new ValueLabel(base._owner, _y, this.X);
-            this.TitleLabel.SetColor(this.BullColor);
-            this.TitleLabel.SetLimitToStack(this.LimitYToStackSegment);
+            this.TitleLabel.SetValueLabelColor(this.BullColor);
+            this.TitleLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             base._owner._indicatorPanes.Add(this.TitleLabel);
             #endregion
 
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.BarSeries.Remove(BarSeries);
             BarSeries.Dispose();
 
-            this.TitleLabel.Unload();
+            this.TitleLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -242,19 +242,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _result = values;
 
                 #region LineArray (LineArray)
-                LineArray = new LineArray();
-                LineArray.Values_X = updatedTimestamps;
-                LineArray.Values_Y = values;
+                LineArray = new LineCollectionData();
+                LineArray.xValues = updatedTimestamps;
+                LineArray.yValues = values;
                 // Each bar keeps a reference to the collection that draws it, for use through the
                 // stacked-chart interface.
-                LineArray.LineCollections = new LineCollection[values.Length];
+                LineArray.lineCollections = new LineCollection[values.Length];
                 var segments = ChartRoutines.MakeLineCollectionVerticalBars(0.0, updatedTimestamps, values);
 
                 var LCBullLines = new List<SegmentLine>();
                 // The first bar always goes to the bullish collection whatever its values, so the
                 // loop below starts at index one.
                 LCBullLines.Add(segments[0]);
-                LineArray.LineCollections[0] = LCThermometerBull;
+                LineArray.lineCollections[0] = LCThermometerBull;
 
                 var LCBearLines = new List<SegmentLine>();
                 for (int i = 1; i < updatedTimestamps.Length; i++)
@@ -262,12 +262,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     if (highs[i] != 0 && T[i] == 0)
                     {
                         LCBullLines.Add(segments[i]);
-                        LineArray.LineCollections[i] = LCThermometerBull;
+                        LineArray.lineCollections[i] = LCThermometerBull;
                     }
                     else
                     {
                         LCBearLines.Add(segments[i]);
-                        LineArray.LineCollections[i] = LCThermometerBear;
+                        LineArray.lineCollections[i] = LCThermometerBear;
                     }
                 }
 
@@ -281,13 +281,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // colouring rule above.
                 if (highs[highs.Length - 1] != 0)
                 {
-                    this.TitleLabel.ValueChanged(highs[highs.Length - 1]);
-                    this.TitleLabel.SetColor(this.BullColor);
+                    this.TitleLabel.SetValueLabelPositionAndText(highs[highs.Length - 1]);
+                    this.TitleLabel.SetValueLabelColor(this.BullColor);
                 }
                 else
                 {
-                    this.TitleLabel.ValueChanged(T[T.Length - 1]);
-                    this.TitleLabel.SetColor(this.BearColor);
+                    this.TitleLabel.SetValueLabelPositionAndText(T[T.Length - 1]);
+                    this.TitleLabel.SetValueLabelColor(this.BearColor);
                 }
 
 
@@ -298,21 +298,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // With no data the label is handed the largest double value rather than being
                 // cleared.
-                this.TitleLabel.ValueChanged(Double.MaxValue);
+                this.TitleLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Every indicator on the chart is told about this one, so stacked panels can re-lay
             // themselves out after its bar count changes.
             foreach(Indicator ind in _owner.Indicators)
             {
-                ind.UpdateStackOfOtherIndicators(this);
+                ind.OnSourceUpdated(this);
             }
 
             bool furtherUpdationNeeded;
             X.Fit(0, out furtherUpdationNeeded, false, false);
         }
 
-        float IStacked.GetGapToKeepBetweenColumns()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             float gap = (float)10;
             if (StatisticsLines.Count > 1)
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return gap;
         }
 
-        void IStacked.SetColumnGap(float height)
+        void IBarSeries_MACD.SetLineWidth(float height)
         {
             // The column width from the stacking layout is rounded down and reduced by half a
             // pixel, so 7.8 gives 6.5, leaving a thin space between bars.
@@ -350,18 +350,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.LCThermometerBear.LineStyle.Width = Math.Floor((double)height) - 0.5;
         }
 
-        void IStacked.SetColorAndTitle(Color color, string title)
+        void IBarSeries_MACD.SetTitle(Color color, string title)
         {
             BarSeries.Fill.Color = color;
             BarSeries.Title.Text = title;
         }
         
-        bool IStacked.IsColumnChart()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        LineArray IStacked.GetBarsStatRef()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return LineArray;
         }
@@ -411,9 +411,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // The label colour follows the new bullish colour only when it still shows the old
                 // one, so a label currently in the bearish colour keeps it.
-                if(this.TitleLabel != null && this.TitleLabel.Label.LineStyle.Color == _bullColor)
+                if(this.TitleLabel != null && this.TitleLabel.valueLine.LineStyle.Color == _bullColor)
                 {
-                    this.TitleLabel.SetColor(value);
+                    this.TitleLabel.SetValueLabelColor(value);
                 }
 
                 _bullColor = value;
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The colour change is applied on every instance of the plugin, with each one
                     // refreshing its appearance.
-                    ExecuteOnEveryInstanceOfPlugin(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                     this.LCThermometerBull.LineStyle.Color = value;
                     this.Update(IndicatorUpdateFlags.Appearance);
@@ -442,16 +442,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // The label colour follows the new bearish colour only when it still shows the old
                 // one.
-                if (this.TitleLabel != null && this.TitleLabel.Label.LineStyle.Color == _bearColor)
+                if (this.TitleLabel != null && this.TitleLabel.valueLine.LineStyle.Color == _bearColor)
                 {
-                    this.TitleLabel.SetColor(value);
+                    this.TitleLabel.SetValueLabelColor(value);
                 }
 
                 _bearColor = value;
 
                 if(this.LCThermometerBear != null)
                 {
-                    ExecuteOnEveryInstanceOfPlugin(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                     this.LCThermometerBear.LineStyle.Color = value;
                     this.Update(IndicatorUpdateFlags.Appearance);
@@ -474,12 +474,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this.LCThermometerBull != null && this.LCThermometerBear != null)
                 {
-                    ExecuteOnEveryInstanceOfPlugin(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         // Both collections and the label receive the same clipping setting so they
                         // stay consistent within the stack segment.
                         this.LCThermometerBull.LimitYToStackSegment = this.LCThermometerBear.LimitYToStackSegment = value;
-                        this.TitleLabel.SetLimitToStack(value);
+                        this.TitleLabel.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }

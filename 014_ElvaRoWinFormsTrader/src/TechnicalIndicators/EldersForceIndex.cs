@@ -6,7 +6,6 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     using ElvaRo.WinForms.Charting;
     using ElvaRo.WinForms.Charting.Axes;
-    using ElvaRo.WinForms.Charting.Labels;
     using ElvaRo.WinForms.Charting.SeriesXY;
     using ElvaRo.WinForms.Trader.Definitions;
     using ElvaRo.WinForms.Trader.Routines;
@@ -15,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Chart indicator that plots the force index as one line in its own segment, with a zero line
     /// behind it and a value label.
     /// </summary>
-    public class EldersForceIndex : SegmentIndicator, IStackableIndicator
+    public class EldersForceIndex : SegmentIndicator
     {
         private const string INDICATOR_TITLE = "EFI";
 
@@ -23,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private int _periodCount = 13;
 
         // the color of the EFI series
-        internal Color _lineColor = AppearanceSettings.IndicatorRed;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorRed;
 
         // width of the EFI line
         internal double _lineWidth = 2;
@@ -55,13 +54,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             Title = INDICATOR_TITLE;
 
-            LineColor = AppearanceSettings.IndicatorRed;
+            LineColor = Definitions.AppearanceSettings.IndicatorRed;
         }
 
         private void CreatePowerLineSeries()
         {
             // construct the series for plotting the indicator
-            _powerSeries = new PointLineSeries(_view, _axisX, _valueAxisY);
+            _powerSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _powerSeries.LineStyle.Width = LineWidth;
             _powerSeries.Title.Text = Title;
 
@@ -72,9 +71,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Reference line at zero for reading the sign. It is drawn behind the series, takes no
             // user interaction and does not appear in the legend.
-            _zeroLine = new ConstantLine(_view, _axisX, _valueAxisY);
+            _zeroLine = new ConstantLine(_view, _axisX, _segmentYAxis);
             _zeroLine.LineStyle.Width = 1;
-            _zeroLine.LineStyle.Color = AppearanceSettings.MacdBaseLineColor;
+            _zeroLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             _zeroLine.AllowUserInteraction = false;
             _zeroLine.Value = 0;
             _zeroLine.ShowInLegendBox = false;
@@ -88,16 +87,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             ChartRoutines.UpdateLineAndPointStyle(_powerSeries, LineWidth, LineColor);
 
-            _valueAxisY.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
             // Automatic label formatting is turned off because ValueAxisY_RangeChanged chooses the
             // format itself.
-            _valueAxisY.AutoFormatLabels = false;
+            _segmentYAxis.AutoFormatLabels = false;
             // This subscription ties the axis to this object; ProcessRemove removes it first.
-            _valueAxisY.RangeChanged += ValueAxisY_RangeChanged;
+            _segmentYAxis.RangeChanged += ValueAxisY_RangeChanged;
 
-            _powerLabel = new ValueLabel(_owner, _axisX, _valueAxisY);
-            _powerLabel.LineColor = LineColor;
-            _powerLabel.LimitYToStackSegment = _limitYToStackSegment;
+            _powerLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
+            _powerLabel.SetValueLabelColor(LineColor);
+            _powerLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
 
             _owner._indicatorPanes.Add(_powerLabel);
 
@@ -117,14 +116,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The handler is removed before teardown so a later range change cannot reach the
             // disposed objects.
-            _valueAxisY.RangeChanged -= ValueAxisY_RangeChanged;
+            _segmentYAxis.RangeChanged -= ValueAxisY_RangeChanged;
             _view.PointLineSeries.Remove(_powerSeries);
             _powerSeries.Dispose();
 
             _view.ConstantLines.Remove(_zeroLine);
             _zeroLine.Dispose();
 
-            _powerLabel.Remove();
+            _powerLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -258,17 +257,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 _powerSeries.AddPoints(tempDates, effectValues,false);
 
-                _powerLabel.Value = effectValues[effectValues.Length - 1];
+                _powerLabel.SetValueLabelPositionAndText(effectValues[effectValues.Length - 1]);
             }
             else
             {
-                _powerLabel.Value = double.MaxValue;
+                _powerLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Other indicators are notified because they may take this one as their source.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.NotifyOrderChanged(this);
+                ind.OnSourceUpdated(this);
             }
 
             RecalculateSubSegments();
@@ -276,7 +275,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _powerLabel.SetPriorityAsAppropriate(type);
+            _powerLabel.SetValueLabelType(type);
         }
 
         /// <summary>
@@ -326,11 +325,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // avoid premature updates
                 if (_powerSeries != null)
                 {
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_powerSeries, LineWidth, _lineColor);
 
-                        _powerLabel.LineColor = _lineColor;
+                        _powerLabel.SetValueLabelColor(_lineColor);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -357,7 +356,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // avoid premature updates
                 if (_powerSeries != null)
                 {
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_powerSeries, value, LineColor);
 
@@ -381,12 +380,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // avoid premature updates
                 if (_powerSeries != null)
                 {
-                    RunPriorDataInitialized(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // The zero line shares the clipping flag with the series.
                         _powerSeries.LimitYToStackSegment = _zeroLine.LimitYToStackSegment = value;
 
-                        _powerLabel.LimitYToStackSegment = value;
+                        _powerLabel.SetVisibilityOfYOutofBoundsValue(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });

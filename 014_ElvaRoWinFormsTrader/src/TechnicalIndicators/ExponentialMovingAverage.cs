@@ -31,10 +31,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		private void ConstructObjects()
 		{
 			// Helpers
-			this.helperValues = new ValueLabel(_owner, _xAxis, _yAxis);
-			this.helperValues.SetValueLabelColor(Color);
-			this.helperValues.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-			this._owner._indicatorPanes.Add(this.helperValues);
+			this._cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			this._cursorLabel.SetValueLabelColor(Color);
+			this._cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			this._owner._indicatorPanes.Add(this._cursorLabel);
 
 			_objectsConstructed = true;
 		}
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public override double[][] GetIndicatorValues()
         {
-            return new double[][] { this.indicatorLine.GetYValues() };
+            return new double[][] { this._series.GetYValues() };
         }
 
 
@@ -55,8 +55,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// alignment offset is therefore measured against the values that were passed in.
 			int valuesLength = values.Length;
 
-			this.indicatorLine.AssignYAxisIndex = 0;
-			helperValues.SetAxis(0);
+			this._series.AssignYAxisIndex = 0;
+			_cursorLabel.SetAxis(0);
 			_offset = 0;
 			if (_sourceIndicator != null)
 			{
@@ -70,8 +70,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// axis used by the line and its marker.
 				if (_sourceIndicator is SegmentIndicator)
 				{
-					this.indicatorLine.AssignYAxisIndex = _sourceIndicator.ValueAxisType;
-					helperValues.SetValueLabelType(_sourceIndicator.ValueAxisType);
+					this._series.AssignYAxisIndex = _sourceIndicator.ValueAxisType;
+					_cursorLabel.SetValueLabelType(_sourceIndicator.ValueAxisType);
 				}
 
 				// The offset of the source is inherited, so the average stays aligned with the
@@ -106,9 +106,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			var retVals = TechnicalAnalysisRoutines.CalculateExponentialMovingAverage(values, length);
 			if (retVals != null)
-				_correctAlignmentOffset = valuesLength - retVals.Length;
+				_bufferSize = valuesLength - retVals.Length;
 			else
-				_correctAlignmentOffset = 0;
+				_bufferSize = 0;
 			return retVals;
 		}
 

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.PointMarkers;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
@@ -35,9 +34,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal bool _fillEnabled = false;
         internal bool _limitYToStackSegment;
         internal int _periodCount = 2;
-        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
-        internal Color _upperLineColor = AppearanceSettings.UpperLine;
-        internal Color _lowerLineColor = AppearanceSettings.LowerLine;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _upperLineColor = Definitions.AppearanceSettings.UpperLine;
+        internal Color _lowerLineColor = Definitions.AppearanceSettings.LowerLine;
         internal double _lineWidth = _lineWidthDef;
         internal bool _trackIndicator = true;
 
@@ -49,9 +48,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Going through the property setters while the series are still null only stores the
             // colors; they are applied when the series are created.
-            UpperLineColor = AppearanceSettings.UpperLine;
-            LowerLineColor = AppearanceSettings.LowerLine;
-            FillColor = AppearanceSettings.BollingerBandFillColor;
+            UpperLineColor = Definitions.AppearanceSettings.UpperLine;
+            LowerLineColor = Definitions.AppearanceSettings.LowerLine;
+            FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
             Title = "Fractal Chaos Bands";
             return;
         }
@@ -63,7 +62,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateIndicatorSeries();
         }
         private void CreateIndicatorSeries()
@@ -334,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // source recalculate.
             foreach (var item in _owner.Indicators)
             {
-                item.SetUpdatePending(this);
+                item.OnSourceUpdated(this);
             }
         }
         internal override void ApplyValueLabelStyle(ValueLabelType value)
@@ -390,7 +389,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Changes to the live series go through ApplyAction; before initialization,
                     // only the stored field changes.
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                         {
                             _fillObject.Visible = value;
                             Update(IndicatorUpdateFlags.Appearance);
@@ -414,7 +413,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _fillColor = value;
                 if (_fillObject != null)
                 {
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                         {
                             _fillObject.Fill.Color = value;
                             _fillObject.ReverseFill.Color = value;
@@ -439,7 +438,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _upperLineColor = value;
                 if (_fractalChaosBandsH != null)
                 {
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _fractalChaosBandsH.LineStyle.Color = value;
                         // The value label follows the line color, so it stays readable as
@@ -466,7 +465,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lowerLineColor = value;
                 if (_fractalChaosBandsL != null)
                 {
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _fractalChaosBandsL.LineStyle.Color = value;
                         _chaosLowerLabel.SetValueLabelColor(value);
@@ -492,7 +491,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_fractalChaosBandsH != null && _fractalChaosBandsL != null)
                 {
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _fractalChaosBandsH.LineStyle.Width = value;
                         _fractalChaosBandsL.LineStyle.Width = value;
@@ -518,7 +517,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _trackIndicator = value;
                 if (_fractalChaosBandsH != null && _fractalChaosBandsL != null)
                 {
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                         {
                             _fractalChaosBandsH.CursorTrackEnabled = value;
                             _fractalChaosBandsL.CursorTrackEnabled = value;
@@ -546,7 +545,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // that none of them extends past the segment while the others are clipped.
                 if (_fractalChaosBandsH != null && _fractalChaosBandsL != null && _fillObject != null)
                 {
-                    ApplyAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _fractalChaosBandsH.LimitYToStackSegment = value;
                         _fractalChaosBandsL.LimitYToStackSegment = value;

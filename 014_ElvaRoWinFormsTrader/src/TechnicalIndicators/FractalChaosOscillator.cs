@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void SetupObjects()
         {
-            _pls = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(_view, _axisX, _axisY);
+            _pls = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(_view, _axisX, _segmentYAxis);
             _pls.LineStyle.Width = _lineWidth;
             _pls.Title.Text = Title;
             _pls.Tag = this;
@@ -47,11 +47,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pls.LimitYToStackSegment = _limitYToStackSegment;
             ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, _lineWidth, _lineColor);
             // The Y range is fixed at -1..1 and is not derived from the data.
-            _axisY.SetRange(-1, 1);
-            _axisY.Title.Text = Title;
+            _segmentYAxis.SetRange(-1, 1);
+            _segmentYAxis.Title.Text = Title;
             // The label shares the series axes and is registered with the owner. The owner, not
             // the series, keeps the label list.
-            _setLVal = new ValueLabel(_owner, _axisX, _axisY);
+            _setLVal = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _setLVal.SetValueLabelColor(_lineColor);
             _setLVal.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
             _owner._indicatorPanes.Add(_setLVal);
@@ -176,10 +176,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // its source.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator.IndicatorIsInvalidated(this);
+                indicator.OnSourceUpdated(this);
             }
             // The range is reapplied after the points are added, which keeps the axis at -1..1.
-            _axisY.SetRange(-1, 1);
+            _segmentYAxis.SetRange(-1, 1);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Chart objects are changed through InvokeIfRequired, so setters called from
                     // other threads run on the control's thread.
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, _lineWidth, value);
                         _setLVal.SetValueLabelColor(value);
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_pls != null)
                 {
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, value, _lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_pls != null)
                 {
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _pls.LimitYToStackSegment = value;
                         _setLVal.SetVisibilityOfYOutofBoundsValue(value);

@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void SetupObjects()
         {
-            _pls = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(_view, _axisX, _axisY);
+            _pls = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(_view, _axisX, _segmentYAxis);
             _pls.LineStyle.Width = _lineWidth;
             _pls.Title.Text = Title;
             _pls.Tag = this;
@@ -45,9 +45,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, _lineWidth, _lineColor);
             // This is only the initial range. After an update, onSourceRangeChanged handles the
             // range instead of a fixed reset.
-            _axisY.SetRange(0.0, 100.0);
-            _axisY.Title.Text = Title;
-            _setLVal = new ValueLabel(_owner, _axisX, _axisY);
+            _segmentYAxis.SetRange(0.0, 100.0);
+            _segmentYAxis.Title.Text = Title;
+            _setLVal = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _setLVal.SetValueLabelColor(_lineColor);
             _setLVal.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
             _owner._indicatorPanes.Add(_setLVal);
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // values.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator.IndicatorIsInvalidated(this);
+                indicator.OnSourceUpdated(this);
             }
             // The axis is not reset to 0..100 here. The range is recalculated from the new points.
             onSourceRangeChanged();
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Changes run through InvokeIfRequired so chart objects are only touched on
                     // the control's thread.
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, _lineWidth, value);
                         _setLVal.SetValueLabelColor(value);
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_pls != null)
                 {
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, value, _lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_pls != null)
                 {
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _pls.LimitYToStackSegment = value;
                         _setLVal.SetVisibilityOfYOutofBoundsValue(value);

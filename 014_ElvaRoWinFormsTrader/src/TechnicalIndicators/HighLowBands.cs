@@ -6,16 +6,10 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Cancelables;
-using ElvaRo.WinForms.Charting.Containers;
-using ElvaRo.WinForms.Charting.EventClasses;
-using ElvaRo.WinForms.Charting.Highlighting;
-using ElvaRo.WinForms.Charting.PointLabelers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Trader.Definitions;
-using ElvaRo.WinForms.Trader.Enums;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -43,8 +37,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal bool _limitYToStackSegment;
         internal int _periodCount = 10;
         internal double _percentage = 5d;
-        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
-        internal Color _lineColor = AppearanceSettings.BollingerBandLineColor;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
         internal double _lineWidth = 1.5;
         internal bool _trackIndicator = true;
         internal ValueLabel _middleValueLabel;
@@ -58,8 +52,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Assigned through the properties, but series do not exist yet, so only the backing
             // fields change; CreateSeries reads them later.
-            this.LineColor = AppearanceSettings.BollingerBandLineColor;
-            this.FillColor = AppearanceSettings.BollingerBandFillColor;
+            this.LineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+            this.FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
             base.Title = xwjxh.xbuyj(13872);
         }
 
@@ -124,7 +118,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Series changes are routed through qcipl instead of being applied directly;
                     // the same pattern is used by every appearance setter below.
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         if (!value)
                         {
@@ -156,7 +150,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._fillColor = value;
                 if (this._bandSeries != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         this._bandSeries.Fill.Color = value;
                         this._bandSeries.ReverseFill.Color = value;
@@ -178,7 +172,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._lineColor = value;
                 if (this._middleLine != null && this._bandSeries != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         this._bandSeries.LineStyleHigh.Color = value;
                         this._bandSeries.LineStyleLow.Color = value;
@@ -207,7 +201,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._lineWidth = value;
                 if (this._bandSeries != null && this._middleLine != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         this._bandSeries.LineStyleHigh.Width = value;
                         this._bandSeries.LineStyleLow.Width = value;
@@ -231,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._trackIndicator = value;
                 if (this._bandSeries != null && this._middleLine != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         // Only the middle line follows this flag; the band series is created with
                         // cursor tracking always off.
@@ -255,7 +249,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._limitYToStackSegment = value;
                 if (this._bandSeries != null && this._middleLine != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         this._bandSeries.LimitYToStackSegment = value;
                         this._middleLine.LimitYToStackSegment = value;
@@ -276,7 +270,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(chart);
             this._xAxis = base._owner._xAxis;
-            this._yAxis = base._owner.GetYAxis(this);
+            this._yAxis = base._owner.GetIndicatorOwner(this);
             this.CreateSeries();
         }
         private void CreateSeries()
@@ -501,7 +495,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             foreach (Indicator indicator in base._owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

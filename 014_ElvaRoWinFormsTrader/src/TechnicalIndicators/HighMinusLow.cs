@@ -8,7 +8,6 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Trader.Definitions;
-using ElvaRo.WinForms.Trader.Enums;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -17,11 +16,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// High minus low range of each bar, drawn as a single line in its own chart segment with a
     /// value label for the latest value.
     /// </summary>
-    public class HighMinusLow : SegmentIndicator, xwjxf
+    public class HighMinusLow : SegmentIndicator
     {
         internal PointLineSeries _line;
         private const string ShortName = "HML";
-        internal Color _lineColor = AppearanceSettings.IndicatorCyan;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         internal double _lineWidth = 2d;
         internal bool _limitYToStackSegment = true;
         internal AxisX _xAxis;
@@ -39,13 +38,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public HighMinusLow() : base((OhlcField?)null, null)
         {
             base.Title = xwjxh.xbuyj(13937);
-            this.LineColor = AppearanceSettings.IndicatorCyan;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorCyan;
         }
 
         private void CreateSeries()
         {
             // Drawn on the segment's own Y axis rather than the main price axis.
-            this._line = new PointLineSeries(this._view, this._xAxis, base.ohiev);
+            this._line = new PointLineSeries(this._view, this._xAxis, base._segmentYAxis);
             this._line.LineStyle.Width = this.LineWidth;
             this._line.Title.Text = this.Title;
             this._line.Tag = this;
@@ -53,9 +52,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._line.LimitYToStackSegment = this.LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(this._line, this.LineWidth, this.LineColor);
             // Starting range of 0 to 100 for the segment axis.
-            base.ohiev.SetRange(0d, 100d);
-            base.ohiev.Title.Text = this.Title;
-            this._valueLabel = new ValueLabel(base._owner, this._xAxis, base.ohiev);
+            base._segmentYAxis.SetRange(0d, 100d);
+            base._segmentYAxis.Title.Text = this.Title;
+            this._valueLabel = new ValueLabel(base._owner, this._xAxis, base._segmentYAxis);
             this._valueLabel.SetValueLabelColor(this.LineColor);
             this._valueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._valueLabel);
@@ -76,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // attach.
                 if (this._line != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._line, this.LineWidth, value);
                         this._valueLabel.SetValueLabelColor(value);
@@ -99,7 +98,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._lineWidth = value;
                 if (this._line != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._line, value, this.LineColor);
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -121,7 +120,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._limitYToStackSegment = value;
                 if (this._line != null)
                 {
-                    this.qcipl(new Action(() =>
+                    this.ApplyIfConstructed(new Action(() =>
                     {
                         this._line.LimitYToStackSegment = value;
                         this._valueLabel.SetVisibilityOfYOutofBoundsValue(value);
@@ -246,7 +245,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // can recompute.
             foreach (Indicator indicator in base._owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             base.ajwep();
         }

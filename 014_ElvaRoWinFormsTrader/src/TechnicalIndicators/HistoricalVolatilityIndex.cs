@@ -6,7 +6,6 @@ using System;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.ViewXY;
 using ElvaRo.WinForms.Charting.Titles;
 using System.Collections.Generic;
 using System.Drawing;
@@ -17,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Technical indicator for measuring price fluctuations or risk over a period of time.
     /// </summary>
-    public class HistoricalVolatilityIndex : SegmentIndicator, IExcludeBarChartFromUpdatePointCountProperty
+    public class HistoricalVolatilityIndex : SegmentIndicator
     {
         #region FIELDS
         internal PointLineSeries _pls;
@@ -50,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void CreateObjects()
         {
-            _pls = new PointLineSeries(_view, _ax, _ay)
+            _pls = new PointLineSeries(_view, _ax, _segmentYAxis)
             {
                 LineStyle =
                 {
@@ -68,10 +67,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_pls, LineWidth, LineColor);
 
             // The Y axis starts at 0 to 100 until data updates it.
-            _ay.SetRange(0, 100);
-            _ay.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            _sv = new ValueLabel(_owner, _ax, _ay);
+            _sv = new ValueLabel(_owner, _ax, _segmentYAxis);
             _sv.SetValueLabelColor(LineColor);
             _sv.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
@@ -251,7 +250,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // Dependent indicators are recalculated after every redraw, including the cleared
                 // case, so they never keep values computed from old data.
-                ind.RunSourceIndicatorChanged(this);
+                ind.OnSourceUpdated(this);
             }
 
             UpdateLegend();
@@ -351,7 +350,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Style changes run in a critical section so the chart does not render while
                     // the line and label are half updated.
-                    RunInCriticalSection(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // The new value is used directly because the field is already set.
                         ChartRoutines.UpdateLineAndPointStyle(_pls, LineWidth, value);
@@ -380,7 +379,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_pls != null)
                 {
-                    RunInCriticalSection(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pls, value, LineColor);
 
@@ -421,7 +420,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_pls != null)
                 {
-                    RunInCriticalSection(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // The series and its value label are clipped together so the label never
                         // shows outside the visible line area.

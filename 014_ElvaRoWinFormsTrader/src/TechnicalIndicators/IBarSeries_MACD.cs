@@ -16,6 +16,6 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         float GetCorrentWidth();
         void SetTitle(System.Drawing.Color color, string title);
         bool IsActive();
-        VerticalBarsData GetVerticalBarsData();
+        LineCollectionData GetVerticalBarsData();
     }
 }

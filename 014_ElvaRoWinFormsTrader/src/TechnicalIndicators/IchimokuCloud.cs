@@ -42,11 +42,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal int _kijunSenPeriodCount = 26;
 		internal int _chikouSpanPeriodCount = -26;
 		internal int _senkouSpanBPeriodCount = 52;
-		internal Color _tenkanSenColor = AppearanceSettings.MovingAverageBlue;
-		internal Color _kijunSenColor = AppearanceSettings.IndicatorOrange;
-		internal Color _chikouSpanColor = AppearanceSettings.MovingAveragePink;
-		internal Color _senkouSpanAColor = AppearanceSettings.IndicatorRed;
-		internal Color _senkouSpanBColor = AppearanceSettings.IndicatorGreen;
+		internal Color _tenkanSenColor = Definitions.AppearanceSettings.MovingAverageBlue;
+		internal Color _kijunSenColor = Definitions.AppearanceSettings.IndicatorOrange;
+		internal Color _chikouSpanColor = Definitions.AppearanceSettings.MovingAveragePink;
+		internal Color _senkouSpanAColor = Definitions.AppearanceSettings.IndicatorRed;
+		internal Color _senkouSpanBColor = Definitions.AppearanceSettings.IndicatorGreen;
 		internal double _lineWidth = DefaultLineWidth;
 		internal bool _trackIndicator = true;
 		private const double DefaultLineWidth = 1.5;
@@ -61,11 +61,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			// Before the chart is attached the series are still null, so these setters only store
 			// the field values, and CreateSeries reads them later.
-			TenkanSenColor = AppearanceSettings.MovingAverageBlue;
-			KijunSenColor = AppearanceSettings.IndicatorOrange;
-			ChikouSpanColor = AppearanceSettings.MovingAveragePink;
-			SenkouSpanAColor = AppearanceSettings.IndicatorRed;
-			SenkouSpanBColor = AppearanceSettings.IndicatorGreen;
+			TenkanSenColor = Definitions.AppearanceSettings.MovingAverageBlue;
+			KijunSenColor = Definitions.AppearanceSettings.IndicatorOrange;
+			ChikouSpanColor = Definitions.AppearanceSettings.MovingAveragePink;
+			SenkouSpanAColor = Definitions.AppearanceSettings.IndicatorRed;
+			SenkouSpanBColor = Definitions.AppearanceSettings.IndicatorGreen;
 			Title = Constants.IchimokuCloudTitle;
 		}
 
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// Axes are assigned before CreateSeries because every series and label is built on
 			// them.
 			_xAxis = _owner._xAxis;
-			_yAxis = _owner.GetYAxis(this);
+			_yAxis = _owner.GetIndicatorOwner(this);
 
 			CreateSeries();
 		}
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			//Update other dependent indicators
 			foreach (Indicator indicator in _owner.Indicators)
-				indicator.qcipm(this);
+				indicator.OnSourceUpdated(this);
 		}
 
 		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// value set earlier.
 				_showTenkanSen = value;
 				if (_tenkanSenSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_tenkanSenSeries.Visible = value;
 						_tenkanSenLabel.SetVisiblity(value);
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_showKijunSen = value;
 				if (_kijunSenSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_kijunSenSeries.Visible = value;
 						_kijunSenLabel.SetVisiblity(value);
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_showChikouSpan = value;
 				if (_chikouSpanSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_chikouSpanSeries.Visible = value;
 						_chikouSpanLabel.SetVisiblity(value);
@@ -579,7 +579,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_tenkanSenColor = value;
 				if (_tenkanSenSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_tenkanSenSeries.LineStyle.Color = value;
 						_tenkanSenLabel.SetValueLabelColor(value);
@@ -599,7 +599,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_kijunSenColor = value;
 				if (_kijunSenSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_kijunSenSeries.LineStyle.Color = value;
 						_kijunSenLabel.SetValueLabelColor(value);
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_chikouSpanColor = value;
 				if (_chikouSpanSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_chikouSpanSeries.LineStyle.Color = value;
 						_chikouSpanLabel.SetValueLabelColor(value);
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_senkouSpanAColor = value;
 				if (_senkouSpanASeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_senkouSpanASeries.LineStyle.Color = value;
 						_senkouSpanALabel.SetValueLabelColor(value);
@@ -659,7 +659,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_senkouSpanBColor = value;
 				if (_senkouSpanBSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_senkouSpanBSeries.LineStyle.Color = value;
 						_senkouSpanBLabel.SetValueLabelColor(value);
@@ -681,7 +681,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// Widths are applied only once all five lines exist. Before that, CreateSeries
 				// takes the stored value.
 				if (_tenkanSenSeries != null && _kijunSenSeries != null && _chikouSpanSeries != null && _senkouSpanASeries != null && _senkouSpanBSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						_tenkanSenSeries.LineStyle.Width = (float)value;
 						_kijunSenSeries.LineStyle.Width = (float)value;
@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_trackIndicator = value;
 				if (_cloudSeries != null && _tenkanSenSeries != null && _kijunSenSeries != null && _chikouSpanSeries != null && _senkouSpanASeries != null && _senkouSpanBSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						// One chained assignment gives all six series the same tracking setting,
 						// the cloud included.
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_limitYToStackSegment = value;
 				if (_cloudSeries != null && _tenkanSenSeries != null && _kijunSenSeries != null && _chikouSpanSeries != null && _senkouSpanASeries != null && _senkouSpanBSeries != null)
-					qcipl(new Action(delegate ()
+					ApplyIfConstructed(new Action(delegate ()
 					{
 						// Series and labels are updated together, so a label is never clipped
 						// differently from its line.

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// Intraday momentum indicator drawn on a fixed 0–100 scale, with the line colored by a
 	/// three-step palette split at LowThreshold and HighThreshold.
 	/// </summary>
-	public class IntradayMomentumIndex : SegmentIndicator, IIndicatorValueLabel
+	public class IntradayMomentumIndex : SegmentIndicator
 	{
 		private const int DefaultPeriodCount = 14;
 		internal int ohhra;
@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		private void CreateObjects()
 		{
-			ohhwz = new PointLineSeries(_view, _axisX, ohiev);
+			ohhwz = new PointLineSeries(_view, _axisX, _segmentYAxis);
 			ohhwz.Tag = this;
 			ohhwz.Title.Text = Title;
 			ohhwz.Highlight = Highlight.Off;
@@ -60,15 +60,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// NaN values break the line instead of being joined across.
 			ohhwz.DataBreaking.Value = double.NaN;
 			ohhwz.DataBreaking.Enabled = true;
-			ohiev.PaletteSeries = ohhwz;
-			ohiev.UsePalette = true;
+			_segmentYAxis.PaletteSeries = ohhwz;
+			_segmentYAxis.UsePalette = true;
 			// The 0 and 100 lines are transparent but take part in autofit, so the fitted range
 			// always spans 0 to 100.
-			_topLine = new ConstantLine(_view, _axisX, ohiev);
+			_topLine = new ConstantLine(_view, _axisX, _segmentYAxis);
 			_topLine.Tag = this;
 			_topLine.Value = 100.0;
 			_view.ConstantLines.Add(_topLine);
-			_bottomLine = new ConstantLine(_view, _axisX, ohiev);
+			_bottomLine = new ConstantLine(_view, _axisX, _segmentYAxis);
 			_bottomLine.Tag = this;
 			_bottomLine.Value = 0.0;
 			_view.ConstantLines.Add(_bottomLine);
@@ -91,13 +91,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_topLine.LimitYToStackSegment = limitY;
 			ohhwz.LimitYToStackSegment = limitY;
 			bhofh();
-			ohiev.CustomTicksEnabled = true;
-			ohiev.SetRange(0.0, 100.0);
-			ohiev.Title.Text = Title;
+			_segmentYAxis.CustomTicksEnabled = true;
+			_segmentYAxis.SetRange(0.0, 100.0);
+			_segmentYAxis.Title.Text = Title;
 			_view.PointLineSeries.Add(ohhwz);
 			ChartRoutines.UpdateLineAndPointStyle(ohhwz, LineWidth, Color);
 			bhofh();
-			ohhqz = new ValueLabel(_owner, _axisX, ohiev);
+			ohhqz = new ValueLabel(_owner, _axisX, _segmentYAxis);
 			ohhqz.SetValueLabelColor(Color);
 			ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			_owner._indicatorPanes.Add(ohhqz);
@@ -246,12 +246,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ohhwz.ValueRangePalette.Steps[1].MaxValue = HighThreshold;
 			// The old ticks are disposed and rebuilt. The two middle ticks follow the current
 			// thresholds and their colors.
-			ChartRoutines.DisposeAllAndClear(ohiev.CustomTicks);
-			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, 0.0, xwjxh.xbuyj(12477), 8, true, ohiev.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, LowThreshold, LowThreshold.ToString(xwjxh.xbuyj(12477)), 8, true, LowColor, CustomTickStyle.TickAndGrid));
-			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, HighThreshold, HighThreshold.ToString(xwjxh.xbuyj(12477)), 8, true, HighColor, CustomTickStyle.TickAndGrid));
-			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, 100.0, xwjxh.xbuyj(12483), 8, true, ohiev.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-			ohiev.InvalidateCustomTicks();
+			ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
+			_segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 0.0, xwjxh.xbuyj(12477), 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+			_segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, LowThreshold, LowThreshold.ToString(xwjxh.xbuyj(12477)), 8, true, LowColor, CustomTickStyle.TickAndGrid));
+			_segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, HighThreshold, HighThreshold.ToString(xwjxh.xbuyj(12477)), 8, true, HighColor, CustomTickStyle.TickAndGrid));
+			_segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 100.0, xwjxh.xbuyj(12483), 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+			_segmentYAxis.InvalidateCustomTicks();
 		}
 		
 		internal void bhofi(double[] xValues, double[] yValues)
@@ -280,11 +280,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// as its source.
 			foreach (Indicator current in _owner.Indicators)
 			{
-				current.qcipm(this);
+				current.OnSourceUpdated(this);
 			}
 			// Resets the axis to 0–100 after the points change, so the scale stays fixed whatever
 			// the data holds.
-			ohiev.SetRange(0.0, 100.0);
+			_segmentYAxis.SetRange(0.0, 100.0);
 		}
 		
 		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				ohhxe = value;
 				if (ohhwz != null)
 				{
-					qcipl(new Action(OnHighThresholdChanged));
+					ApplyIfConstructed(new Action(OnHighThresholdChanged));
 				}
 			}
 		}
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				ohhxf = value;
 				if (ohhwz != null)
 				{
-					qcipl(new Action(OnLowThresholdChanged));
+					ApplyIfConstructed(new Action(OnLowThresholdChanged));
 				}
 			}
 		}
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					// The value is captured now, so the queued action applies the width that was
 					// set.
-					this.qcipl(new Action(()=>
+					this.ApplyIfConstructed(new Action(()=>
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, val, this.Color);
 						this.Update(IndicatorUpdateFlags.Appearance);
@@ -411,7 +411,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					// Changing the middle color also affects the palette step, the axis ticks and
 					// the label, so all of them are refreshed.
-					this.qcipl(new Action(()=>
+					this.ApplyIfConstructed(new Action(()=>
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, this.LineWidth, val);
 						this.bhofh();
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				ohhxh = value;
 				if (ohhwz != null)
 				{
-					qcipl(new Action(OnHighColorChanged));
+					ApplyIfConstructed(new Action(OnHighColorChanged));
 				}
 			}
 		}
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				ohhxi = value;
 				if (ohhwz != null)
 				{
-					qcipl(new Action(OnLowColorChanged));
+					ApplyIfConstructed(new Action(OnLowColorChanged));
 				}
 			}
 		}
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				this.ohhre = val;
 				if (ohhwz != null)
 				{
-					this.qcipl(new Action(()=>
+					this.ApplyIfConstructed(new Action(()=>
 					{
 						this.ohhwz.LimitYToStackSegment = val;
 						this._topLine.LimitYToStackSegment = val;

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (ohhsr != null)
                 {
                     // Appearance changes are passed through qcipl rather than applied directly.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         if (value == false)
                         {
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (ohhsr != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohhsr.Fill.Color = value;
                         ohhsr.ReverseFill.Color = value;
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (ohhup != null && ohhsr != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohhsr.LineStyleHigh.Color = value;
                         ohhsr.LineStyleLow.Color = value;
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (ohhsr != null && ohhup != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohhsr.LineStyleHigh.Width = value;
                         ohhsr.LineStyleLow.Width = value;
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (ohhsr != null && ohhup != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohhup.CursorTrackEnabled = value;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (ohhsr != null && ohhup != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // The stack-segment limit is applied to both series and all three labels
                         // so they clip consistently.
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(chart);
 
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             CreateSeries();
         }
@@ -537,22 +537,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        values = ohlcData.GetOpenValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.High:
-                        values = ohlcData.GetHighValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Low:
-                        values = ohlcData.GetLowValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Close:
-                        values = ohlcData.GetCloseValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Volume:
-                        values = ohlcData.GetVolumeValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.OpenInterest:
-                        values = ohlcData.GetOpenInterestValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
                         break;
                     // An unlisted field leaves values as closeValues.
                     default:
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // this one as its source can recompute from the new values.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
         }
 

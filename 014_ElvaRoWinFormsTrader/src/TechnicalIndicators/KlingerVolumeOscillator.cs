@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Klinger Volume Oscillator drawn in its own segment as a KVO line, a signal line, a histogram
     /// of their difference and a zero line.
     /// </summary>
-    public class KlingerVolumeOscillator : SegmentIndicator, IClipIndicatorValues
+    public class KlingerVolumeOscillator : SegmentIndicator, IBarSeries_MACD
     {
         // Constants
         const int LONG_PERIOD_COUNT = 55;
@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int IndexOffsetHistogram = 0;
 
         internal VerticalBarsStat LastSinceSegmentInfo;
-        internal IndicatorAreaSeriesSegmentInfo AreaSeriesSegmentInfo = null;
+        internal LineCollectionData AreaSeriesSegmentInfo = null;
         
 
         // Controls
@@ -107,19 +107,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         void CreateInnerObjects()
         {
             //create point series
-            _pointLineSeriesVolumeOscillator = new PointLineSeries(_view, _pAxisX, _pAxisY);
+            _pointLineSeriesVolumeOscillator = new PointLineSeries(_view, _pAxisX, _segmentYAxis);
             _pointLineSeriesVolumeOscillator.Tag = this;
             _pointLineSeriesVolumeOscillator.Title.Text = this.Title;
             _pointLineSeriesVolumeOscillator.AllowUserInteraction = false;
             _view.PointLineSeries.Add(_pointLineSeriesVolumeOscillator);
 
-            _pointLineSeriesSignal = new PointLineSeries(_view, _pAxisX, _pAxisY);
+            _pointLineSeriesSignal = new PointLineSeries(_view, _pAxisX, _segmentYAxis);
             _pointLineSeriesSignal.Tag = this;
             _pointLineSeriesSignal.Title.Text = this.SignalTitle;
             _pointLineSeriesSignal.AllowUserInteraction = false;
             _view.PointLineSeries.Add(_pointLineSeriesSignal);
 
-            _lineCollectionHistogram = new LineCollection(_view, _pAxisX, _pAxisY);
+            _lineCollectionHistogram = new LineCollection(_view, _pAxisX, _segmentYAxis);
             _lineCollectionHistogram.Tag = this;
             // The histogram collection first takes the indicator title. The HistogramTitle setter
             // replaces it later.
@@ -130,14 +130,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineCollectionHistogram.LineStyle.Color = this.HistogramColor;
             _view.LineCollections.Add(_lineCollectionHistogram);
 
-            _barSeriesHistogram = new BarSeries(_view, _pAxisX, _pAxisY);
+            _barSeriesHistogram = new BarSeries(_view, _pAxisX, _segmentYAxis);
             _barSeriesHistogram.Fill.Style = RectFillStyle.Color;
             _barSeriesHistogram.Fill.GradientFill = GradientFill.Solid;
             _barSeriesHistogram.Fill.Color = this.HistogramColor;
             _barSeriesHistogram.AllowUserInteraction = false;
             _view.BarSeries.Add(_barSeriesHistogram);
 
-            _constantLineZero = new ConstantLine(_view, _pAxisX, _pAxisY);
+            _constantLineZero = new ConstantLine(_view, _pAxisX, _segmentYAxis);
             _constantLineZero.LineStyle.Width = 2.0;
             _constantLineZero.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             _constantLineZero.AllowUserInteraction = false;
@@ -147,13 +147,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _constantLineZero.Title.Text = "Zero line";
             _view.ConstantLines.Add(_constantLineZero);
 
-            _pAxisY.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
 
             // Label formats are set in _pAxisY_RangeChanged instead, from the visible range.
-            _pAxisY.AutoFormatLabels = false;
+            _segmentYAxis.AutoFormatLabels = false;
 
-            _pAxisY.RangeChanged += _pAxisY_RangeChanged;
+            _segmentYAxis.RangeChanged += _pAxisY_RangeChanged;
 
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesVolumeOscillator, LineWidth, vKVOLineColor);
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesSignal, LineWidth, vSignalLineColor);
@@ -164,12 +164,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pointLineSeriesVolumeOscillator.LimitYToStackSegment = _pointLineSeriesSignal.LimitYToStackSegment = _lineCollectionHistogram.LimitYToStackSegment = _constantLineZero.LimitYToStackSegment = LimitYToStackSegment;
 
 
-            _labelKVOValue = new ValueLabel(_owner, _pAxisX, _pAxisY);
+            _labelKVOValue = new ValueLabel(_owner, _pAxisX, _segmentYAxis);
             _labelKVOValue.SetValueLabelColor(this.vKVOLineColor);
             _labelKVOValue.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_labelKVOValue);
 
-            _labelSignalValue = new ValueLabel(_owner, _pAxisX, _pAxisY);
+            _labelSignalValue = new ValueLabel(_owner, _pAxisX, _segmentYAxis);
             _labelSignalValue.SetValueLabelColor(this.vSignalLineColor);
             _labelSignalValue.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_labelSignalValue);
@@ -181,7 +181,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The handler is detached first so that no range change reaches series that are being
             // disposed.
-            _pAxisY.RangeChanged -= _pAxisY_RangeChanged;
+            _segmentYAxis.RangeChanged -= _pAxisY_RangeChanged;
 
 
             if (_pointLineSeriesVolumeOscillator != null)
@@ -278,22 +278,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        srcData = values.GetOpenValuesFromOhlcData();
+                        srcData = OhlcDataRoutines.GetOpenValuesFromOhlcData(values);
                         break;
                     case OhlcField.High:
-                        srcData = values.GetHighValuesFromOhlcData();
+                        srcData = OhlcDataRoutines.GetHighValuesFromOhlcData(values);
                         break;
                     case OhlcField.Low:
-                        srcData = values.GetLowValuesFromOhlcData();
+                        srcData = OhlcDataRoutines.GetLowValuesFromOhlcData(values);
                         break;
                     case OhlcField.Close:
-                        srcData = values.GetCloseValuesFromOhlcData();
+                        srcData = OhlcDataRoutines.GetCloseValuesFromOhlcData(values);
                         break;
                     case OhlcField.Volume:
-                        srcData = values.GetVolumeValuesFromOhlcData();
+                        srcData = OhlcDataRoutines.GetVolumeValuesFromOhlcData(values);
                         break;
                     case OhlcField.OpenInterest:
-                        srcData = values.GetOpenInterestValuesFromOhlcData();
+                        srcData = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(values);
                         break;
                 }
             }
@@ -382,12 +382,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Consumers that read segment info through IClipIndicatorValues get this new
                 // object.
-                AreaSeriesSegmentInfo = new IndicatorAreaSeriesSegmentInfo();
-                AreaSeriesSegmentInfo.XValues = XvaluesHisto;
-                AreaSeriesSegmentInfo.CloseValues = valuesHistogram;
+                AreaSeriesSegmentInfo = new LineCollectionData();
+                AreaSeriesSegmentInfo.xValues = XvaluesHisto;
+                AreaSeriesSegmentInfo.yValues = valuesHistogram;
                 // Every entry refers to the same line collection, one per histogram value, so
                 // consumers can index by bar.
-                AreaSeriesSegmentInfo.Linecolls = new LineCollection[lenhisto];
+                AreaSeriesSegmentInfo.lineCollections = new LineCollection[lenhisto];
 
 
 
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     var pnt = new PointDouble2D(XvaluesHisto[i], cval);
                     points.Add(pnt);
 
-                    AreaSeriesSegmentInfo.Linecolls[i] = _lineCollectionHistogram;
+                    AreaSeriesSegmentInfo.lineCollections[i] = _lineCollectionHistogram;
                 }
 
                 // Each histogram value becomes a vertical line from the zero baseline to its
@@ -430,12 +430,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // Every indicator on the chart, this one included, gets the chance to re-check
                 // whether this indicator is a valid source now that its values exist.
-                ind.CheckValidity(this);
+                ind.OnSourceUpdated(this);
             }
 
             bool limits;
             // Refits the Y axis to the new values. The limits result is not used.
-            _pAxisY.Fit(0, out limits, false, false);
+            _segmentYAxis.Fit(0, out limits, false, false);
 
 
         }
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #region IClipIndicatorValues
 
-        void IClipIndicatorValues.ChangeLineWidth(float lineWidth)
+        void IBarSeries_MACD.SetLineWidth(float lineWidth)
         {
             // Rounds up to a whole pixel, so 2.3 becomes 3. This keeps neighbouring vertical bars
             // from leaving gaps.
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineCollectionHistogram.LineStyle.Width = newLineWidth;
         }
 
-        float IClipIndicatorValues.GetMinimumHistogramLineWidth()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             // This is the pixel distance between adjacent histogram bars: the span from the first
             // to the last bar divided by the number of gaps, clamped to 1..10. For example, 500 px
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Only the bar series fill and title change. The line-collection histogram keeps
         /// HistogramColor.
         /// </summary>
-        void IClipIndicatorValues.ChangeHistogramBarColor(Color color, string title)
+        void IBarSeries_MACD.SetTitle(Color color, string title)
         {
             _barSeriesHistogram.Fill.Color = color;
             _barSeriesHistogram.Title.Text = title;
@@ -477,14 +477,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 
-        Boolean IClipIndicatorValues.IsIndicatorSeriesClippedByYSegment()
+        Boolean IBarSeries_MACD.IsActive()
         {
             // This indicator always reports its series as clipped to the Y segment, whatever
             // LimitYToStackSegment is set to.
             return true;
         }
 
-        IndicatorAreaSeriesSegmentInfo IClipIndicatorValues.GetIndicatorAreaSeriesSegmentInfo()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return AreaSeriesSegmentInfo;
         }
@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                vLineWidth = value;
 
                 if (_pointLineSeriesVolumeOscillator != null && _pointLineSeriesSignal != null && _constantLineZero != null && _lineCollectionHistogram != null)
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesVolumeOscillator, value, vKVOLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesSignal, value, vSignalLineColor);
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 vKVOLineColor = value;
 
                 if (_pointLineSeriesVolumeOscillator != null && _pointLineSeriesSignal != null && _constantLineZero != null && _lineCollectionHistogram != null)
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesVolumeOscillator, LineWidth, value);
                         _labelKVOValue.SetValueLabelColor(value);
@@ -746,7 +746,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 vSignalLineColor = value;
 
                 if (_pointLineSeriesVolumeOscillator != null && _pointLineSeriesSignal != null && _constantLineZero != null && _lineCollectionHistogram != null)
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesSignal, LineWidth, value);
                         _labelSignalValue.SetValueLabelColor(value);
@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 vHistogramColor = value;
 
                 if (_pointLineSeriesVolumeOscillator != null && _pointLineSeriesSignal != null && _constantLineZero != null && _lineCollectionHistogram != null)
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _lineCollectionHistogram.LineStyle.Color = value;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 vLimitYToStackSegment = value;
 
                 if (_pointLineSeriesVolumeOscillator != null && _pointLineSeriesSignal != null && _constantLineZero != null && _lineCollectionHistogram != null)
-                    InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // All four plotted objects share one clipping setting so they cannot
                         // disagree. The labels follow it too.

@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// An indicator that calculates statistical kurtosis around the OHLC close prices.
     /// </summary>
-    public class Kurtosis : SegmentIndicator, xwjxf
+    public class Kurtosis : SegmentIndicator
     {
         internal PointLineSeries _kurtosisSeries = null;
         internal AxisX _axisX = null;
@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _periodCount = 20;
         private const MovingAverageType DefaultMovingAverageType = MovingAverageType.None;
         internal MovingAverageType _movingAverageType = MovingAverageType.None;
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2d;
         internal bool _showAsExcessKurtosis = true;
         internal bool _limitYToStackSegment = true;
@@ -33,13 +33,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public Kurtosis() : base()
         {
             Title = DefaultTitle;
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         // Initialize and add to chart.
         private void CreateChartObjects()
         {
-            _kurtosisSeries = new PointLineSeries(_view, _axisX, ohiev);
+            _kurtosisSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _kurtosisSeries.LineStyle.Width = LineWidth;
             _kurtosisSeries.Title.Text = Title;
             _kurtosisSeries.Tag = this;
@@ -50,10 +50,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _kurtosisSeries.UpdateLineAndPointStyle(LineWidth, LineColor);
 
             // The Y axis starts at 0 to 100, which the kurtosis values can exceed.
-            ohiev.SetRange(0.0, 100.0);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(0.0, 100.0);
+            _segmentYAxis.Title.Text = Title;
 
-            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabel);
@@ -133,22 +133,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        values = ohlcData.GetOpenValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.High:
-                        values = ohlcData.GetHighValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Low:
-                        values = ohlcData.GetLowValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Close:
-                        values = ohlcData.GetCloseValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Volume:
-                        values = ohlcData.GetVolumeValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.OpenInterest:
-                        values = ohlcData.GetOpenInterestValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
                         break;
                 }
             }
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             // What this does is create a sequence that calls KURTOSIS Update in manner that correct XPos is passed. 
-            foreach (Indicator indicator in _owner.Indicators) { indicator.qcipm(this); }
+            foreach (Indicator indicator in _owner.Indicators) { indicator.OnSourceUpdated(this); }
             ajwep();
         }
 
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Appearance changes are passed through qcipl as one action, so series, label
                     // and redraw stay together.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _kurtosisSeries.UpdateLineAndPointStyle(LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_kurtosisSeries != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _kurtosisSeries.UpdateLineAndPointStyle(value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_kurtosisSeries != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _kurtosisSeries.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// implements IIntendedBarSeries so the owning chart can size the histogram bars and query
     /// their classification.
     /// </summary>
-    public class MovingAverageConvergenceDivergence : SegmentIndicator, IIntendedBarSeries
+    public class MovingAverageConvergenceDivergence : SegmentIndicator, IBarSeries_MACD
     {
         private const int _defaultLongPeriodPopularCount = 26;
 
@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         
         internal VerticalBarsStat _barsGeometryManager;
 
-        internal MacdHistogramManipulationCache _histogramCache;
+        internal LineCollectionData _histogramCache;
         
         private ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
         
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             // MACD
-            this._macdLineSeries = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this._axisX, this._axisY);
+            this._macdLineSeries = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this._axisX, this._segmentYAxis);
             
             // Tag points back to this indicator, so the chart can map a series to its indicator.
             this._macdLineSeries.Tag = this;
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.PointLineSeries.Add(this._macdLineSeries);
 
             // Signal
-            this._signalLineSeries = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this._axisX, this._axisY);
+            this._signalLineSeries = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(this._view, this._axisX, this._segmentYAxis);
             
             this._signalLineSeries.Tag = this;
             this._signalLineSeries.Title.Text = this.SignalTitle;
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.PointLineSeries.Add(this._signalLineSeries);
 
             // Histogram
-            this._histogramPositiveStrongSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._axisY);
+            this._histogramPositiveStrongSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._segmentYAxis);
             
             this._histogramPositiveStrongSeries.Tag = this;
             this._histogramPositiveStrongSeries.Title.Text = this.Title;
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._histogramPositiveStrongSeries.AllowUserInteraction = false;
             this._view.LineCollections.Add(this._histogramPositiveStrongSeries);
 
-            this._histogramPositiveWeakSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._axisY);
+            this._histogramPositiveWeakSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._segmentYAxis);
             
             this._histogramPositiveWeakSeries.Tag = this;
             this._histogramPositiveWeakSeries.Title.Text = this.Title;
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._histogramPositiveWeakSeries.AllowUserInteraction = false;
             this._view.LineCollections.Add(this._histogramPositiveWeakSeries);
 
-            this._histogramNegativeStrongSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._axisY);
+            this._histogramNegativeStrongSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._segmentYAxis);
             
             this._histogramNegativeStrongSeries.Tag = this;
             this._histogramNegativeStrongSeries.Title.Text = this.Title;
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._histogramNegativeStrongSeries.AllowUserInteraction = false;
             this._view.LineCollections.Add(this._histogramNegativeStrongSeries);
 
-            this._histogramNegativeWeakSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._axisY);
+            this._histogramNegativeWeakSeries = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection(this._view, this._axisX, this._segmentYAxis);
             
             this._histogramNegativeWeakSeries.Tag = this;
             this._histogramNegativeWeakSeries.Title.Text = this.Title;
@@ -207,14 +207,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             
             // This bar series draws no histogram data. It only carries the color and title set by
             // UpdateLastBarColor, for example for a legend entry.
-            this._histogramColorBar = new ElvaRo.WinForms.Charting.SeriesXY.BarSeries(this._view, this._axisX, this._axisY);
+            this._histogramColorBar = new ElvaRo.WinForms.Charting.SeriesXY.BarSeries(this._view, this._axisX, this._segmentYAxis);
             this._histogramColorBar.Fill.Style = Charting.RectFillStyle.ColorOnly;
             this._histogramColorBar.Fill.GradientFill = Charting.GradientFill.Solid;
             this._histogramColorBar.AllowUserInteraction = false;
             this._view.BarSeries.Add(this._histogramColorBar);
 
             // base line.
-            this._zeroHistogramLine = new ElvaRo.WinForms.Charting.SeriesXY.ConstantLine(this._view, this._axisX, this._axisY);
+            this._zeroHistogramLine = new ElvaRo.WinForms.Charting.SeriesXY.ConstantLine(this._view, this._axisX, this._segmentYAxis);
             this._zeroHistogramLine.LineStyle.Width = _defaultBarWidth;
             this._zeroHistogramLine.AllowUserInteraction = false;
             this._zeroHistogramLine.Value = 0;
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._zeroHistogramLine.Title.Text = LcTrConst.GetString(11049);
             this._view.ConstantLines.Add(this._zeroHistogramLine);
 
-            this._axisY.Title.Text = this.Title;
+            this._segmentYAxis.Title.Text = this.Title;
             this._zeroHistogramLine.LineStyle.Color = this.BaseLineColor;
             
             ChartRoutines.UpdateLineAndPointStyle(this._macdLineSeries, this.LineWidth, this.MacdLineColor);
@@ -243,12 +243,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             
             // The two value managers are registered with the owner's label manager.
             // DeconstructObjects disposes them.
-            this._macdLineValueManager = new ValueLabel(this._owner, this._axisX, this._axisY);
+            this._macdLineValueManager = new ValueLabel(this._owner, this._axisX, this._segmentYAxis);
             this._macdLineValueManager.SetValueLabelColor(this.MacdLineColor);
             this._macdLineValueManager.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._macdLineValueManager);
             
-            this._signalLineValueManager = new ValueLabel(this._owner, this._axisX, this._axisY);
+            this._signalLineValueManager = new ValueLabel(this._owner, this._axisX, this._segmentYAxis);
             this._signalLineValueManager.SetValueLabelColor(this.SignalLineColor);
             this._signalLineValueManager.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._signalLineValueManager);
@@ -450,10 +450,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var negativeWeakPoints = new List<ElvaRo.WinForms.Charting.PointDouble2D>();
                 // A fresh cache is built on each update. correctIndicator[i] records which of the
                 // four collections drew bar i, so bar i can be recolored or located later.
-                this._histogramCache = new MacdHistogramManipulationCache();
-                this._histogramCache.histogramXValues = indexArray3;
-                this._histogramCache.histogramYValues = histogram;
-                this._histogramCache.correctIndicator = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection[histogram.Length];
+                this._histogramCache = new LineCollectionData();
+                this._histogramCache.xValues = indexArray3;
+                this._histogramCache.yValues = histogram;
+                this._histogramCache.lineCollections = new ElvaRo.WinForms.Charting.SeriesXY.LineCollection[histogram.Length];
                 
                 for (var i = 0; i < histogram.Length; ++i)
                 {
@@ -468,12 +468,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         if (i > 0 && currentValue < histogram[i - 1])
                         {
                             negativeStrongPoints.Add(point);
-                            this._histogramCache.correctIndicator[i] = this._histogramNegativeStrongSeries;
+                            this._histogramCache.lineCollections[i] = this._histogramNegativeStrongSeries;
                         }
                         else
                         {
                             negativeWeakPoints.Add(point);
-                            this._histogramCache.correctIndicator[i] = this._histogramNegativeWeakSeries;
+                            this._histogramCache.lineCollections[i] = this._histogramNegativeWeakSeries;
                         }
                     }
                     else
@@ -481,12 +481,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         if (i > 0 && currentValue > histogram[i - 1])
                         {
                             positivePoints.Add(point);
-                            this._histogramCache.correctIndicator[i] = this._histogramPositiveStrongSeries;
+                            this._histogramCache.lineCollections[i] = this._histogramPositiveStrongSeries;
                         }
                         else
                         {
                             positiveWeakPoints.Add(point);
-                            this._histogramCache.correctIndicator[i] = this._histogramPositiveWeakSeries;
+                            this._histogramCache.lineCollections[i] = this._histogramPositiveWeakSeries;
                         }
                     }
                 }
@@ -522,13 +522,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // use it as a source can recalculate.
             foreach (Indicator otherIndicator in this._owner.Indicators)
             {
-               otherIndicator.OnFreshThings(this);
+               otherIndicator.OnSourceUpdated(this);
             }
 
             bool whatever = false;
             // The Y axis is refitted after all series change, so the new MACD range fills the
             // segment. The out flag from Fit is not used.
-            this._axisY.Fit(0, out whatever, false, false);
+            this._segmentYAxis.Fit(0, out whatever, false, false);
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._signalLineValueManager.SetValueLabelType(valueLabelType);
         }
 
-        void IIntendedBarSeries.SetLineThickness(float newWidth)
+        void IBarSeries_MACD.SetLineWidth(float newWidth)
         {
             if (this._histogramPositiveStrongSeries == null)
             {
@@ -556,7 +556,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._histogramNegativeWeakSeries.LineStyle.Width = (double)tempWidth;
         }
 
-        float IIntendedBarSeries.GetWidth()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             if (this._axisX == null)
             {
@@ -585,19 +585,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return result;
         }
         
-        void IIntendedBarSeries.UpdateLastBarColor(LcDrawing.Color color, string name)
+        void IBarSeries_MACD.SetTitle(LcDrawing.Color color, string name)
         {
             this._histogramColorBar.Fill.Color = color;
             this._histogramColorBar.Title.Text = name;
         }
 
-        bool IIntendedBarSeries.HasData()
+        bool IBarSeries_MACD.IsActive()
         {
             // This always reports data, even before Calculate or Update has run.
             return true;
         }
 
-        MacdHistogramManipulationCache IIntendedBarSeries.GetHistogramManipulationCache()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             // This is null until the first Update call that has data.
             return this._histogramCache;
@@ -844,7 +844,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The style change runs through TaskDirectRun together with the refresh. The
                     // lambda uses the captured value, not the field.
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._macdLineSeries, value, this.MacdLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(this._signalLineSeries, value, this.SignalLineColor);
@@ -870,7 +870,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._macdLineColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._macdLineSeries, this.LineWidth, value);
                         this._macdLineValueManager.SetValueLabelColor(value);
@@ -896,7 +896,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._signalLineColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._signalLineSeries, this.LineWidth, value);
                         this._signalLineValueManager.SetValueLabelColor(value);
@@ -922,7 +922,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._baseLineColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         this._zeroHistogramLine.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -947,7 +947,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._histogramPositiveStrongColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         this._histogramPositiveStrongSeries.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -972,7 +972,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._histogramPositiveWeakColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         this._histogramPositiveWeakSeries.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -997,7 +997,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._histogramNegativeStrongColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         this._histogramNegativeStrongSeries.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._histogramNegativeWeakColor = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         this._histogramNegativeWeakSeries.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._limitYToStackSegment = value;
                 if ((this._macdLineSeries != null) && (this._signalLineSeries != null) && (this._zeroHistogramLine != null) && (this._histogramPositiveStrongSeries != null) && (this._histogramPositiveWeakSeries != null) && (this._histogramNegativeWeakSeries != null) && (this._histogramNegativeStrongSeries != null))
                 {
-                    this.TaskDirectRun(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         this._macdLineSeries.LimitYToStackSegment = this._signalLineSeries.LimitYToStackSegment = this._zeroHistogramLine.LimitYToStackSegment = value;
                         this._histogramPositiveStrongSeries.LimitYToStackSegment = this._histogramPositiveWeakSeries.LimitYToStackSegment = value;

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Draws two lines, the regression intercept and the forecast, each with its own value label,
     /// on one segment Y axis.
     /// </summary>
-    public class LinearRegressionIF : SegmentIndicator, ILinearRegressionIndicator
+    public class LinearRegressionIF : SegmentIndicator
     {
         internal PointLineSeries _LRInterceptSeries;
         internal PointLineSeries _LRForecastSeries;
@@ -22,8 +22,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ValueLabel _lxForecastLabel;
         internal int _period;
         private const string m_Title = "LR Intercept";
-        internal Color _lineColorIntercept = AppearanceSettings.IndicatorCyan;
-        internal Color _lineColorForecast = AppearanceSettings.IndicatorRed;
+        internal Color _lineColorIntercept = Definitions.AppearanceSettings.IndicatorCyan;
+        internal Color _lineColorForecast = Definitions.AppearanceSettings.IndicatorRed;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -35,21 +35,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = m_Title;
-            LineColorIntercept = AppearanceSettings.IndicatorCyan;
-            LineColorForecast = AppearanceSettings.IndicatorRed;
+            LineColorIntercept = Definitions.AppearanceSettings.IndicatorCyan;
+            LineColorForecast = Definitions.AppearanceSettings.IndicatorRed;
         }
 
         private void _ConstructObjects()
         {
             // Requires OnAdd to have set _view, _YAxis, _owner and _XAxis; calling before that
             // fails on null members.
-            _LRInterceptSeries = new PointLineSeries(_view, _XAxis, _YAxis);
+            _LRInterceptSeries = new PointLineSeries(_view, _XAxis, _segmentYAxis);
             _LRInterceptSeries.LineStyle.Width = LineWidth;
             _LRInterceptSeries.Title.Text = Title;
             _LRInterceptSeries.Tag = this;
             _view.PointLineSeries.Add(_LRInterceptSeries);
 
-            _LRForecastSeries = new PointLineSeries(_view, _XAxis, _YAxis);
+            _LRForecastSeries = new PointLineSeries(_view, _XAxis, _segmentYAxis);
             _LRForecastSeries.LineStyle.Width = LineWidth;
             _LRForecastSeries.Title.Text = "LR Forecast";
             _LRForecastSeries.Tag = this;
@@ -61,15 +61,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_LRInterceptSeries, LineWidth, LineColorIntercept);
             ChartRoutines.UpdateLineAndPointStyle(_LRForecastSeries, LineWidth, LineColorForecast);
             // The Y axis starts at a fixed 0 to 100 range when objects are built.
-            _YAxis.SetRange(0, 100);
-            _YAxis.Title.Text = "LR Intercept";
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = "LR Intercept";
 
-            _lxInterceptLabel = new ValueLabel(_owner, _XAxis, _YAxis);
+            _lxInterceptLabel = new ValueLabel(_owner, _XAxis, _segmentYAxis);
             _lxInterceptLabel.SetValueLabelColor(LineColorIntercept);
             _lxInterceptLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_lxInterceptLabel);
 
-            _lxForecastLabel = new ValueLabel(_owner, _XAxis, _YAxis);
+            _lxForecastLabel = new ValueLabel(_owner, _XAxis, _segmentYAxis);
             _lxForecastLabel.SetValueLabelColor(LineColorForecast);
             _lxForecastLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_lxForecastLabel);
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Downstream indicators are notified only after both series hold new data, so anything
             // reading GetIndicatorValues sees matching arrays.
             foreach (Indicator item in _owner.Indicators)
-                item.OnUpstreamIndicatorUpdated(this);
+                item.OnSourceUpdated(this);
 
             OnUpdate_PostProcedures();
         }
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // _ConstructObjects applies it later.
                 if (_LRInterceptSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRInterceptSeries, LineWidth, value);
                         _lxInterceptLabel.SetValueLabelColor(value);
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColorForecast = value;
                 if (_LRForecastSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRForecastSeries, LineWidth, value);
                         _lxForecastLabel.SetValueLabelColor(value);
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // live.
                 if (_LRInterceptSeries != null && _LRForecastSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Each line keeps its own colour while both get the new width.
                         ChartRoutines.UpdateLineAndPointStyle(_LRInterceptSeries, value, LineColorIntercept);
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Clipping also moves the value labels, since their Y position depends on it.
                 if (_LRInterceptSeries != null && _LRForecastSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _LRInterceptSeries.LimitYToStackSegment = _LRForecastSeries.LimitYToStackSegment = value;
                         _lxInterceptLabel.SetVisibilityOfYOutofBoundsValue(value);
@@ -279,14 +279,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Single-line variant that draws only the regression slope with one value label.
     /// </summary>
-    public class LinearRegressionSlope : SegmentIndicator, ILinearRegressionIndicator
+    public class LinearRegressionSlope : SegmentIndicator
     {
         internal PointLineSeries _LRSlopeSeries;
         internal AxisX _XAxis;
         internal ValueLabel _lxSlopeLabel;
         internal int _period;
         private const string m_Title = "LR Slope";
-        internal Color _lineColor = AppearanceSettings.IndicatorSignalDark;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorSignalDark;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -297,12 +297,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = m_Title;
-            LineColor = AppearanceSettings.IndicatorSignalDark;
+            LineColor = Definitions.AppearanceSettings.IndicatorSignalDark;
         }
 
         private void _ConstructObjects()
         {
-            _LRSlopeSeries = new PointLineSeries(_view, _XAxis, _YAxis);
+            _LRSlopeSeries = new PointLineSeries(_view, _XAxis, _segmentYAxis);
             _LRSlopeSeries.LineStyle.Width = LineWidth;
             _LRSlopeSeries.Title.Text = Title;
             _LRSlopeSeries.Tag = this;
@@ -311,10 +311,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _LRSlopeSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_LRSlopeSeries, LineWidth, LineColor);
             // Fixed initial range, as for the intercept indicator.
-            _YAxis.SetRange(0, 100);
-            _YAxis.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            _lxSlopeLabel = new ValueLabel(_owner, _XAxis, _YAxis);
+            _lxSlopeLabel = new ValueLabel(_owner, _XAxis, _segmentYAxis);
             _lxSlopeLabel.SetValueLabelColor(LineColor);
             _lxSlopeLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_lxSlopeLabel);
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Downstream indicators are told only after the series holds the new points.
             foreach (Indicator item in _owner.Indicators)
-                item.OnUpstreamIndicatorUpdated(this);
+                item.OnSourceUpdated(this);
 
             OnUpdate_PostProcedures();
         }
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // objects are built.
                 if (_LRSlopeSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRSlopeSeries, LineWidth, value);
                         _lxSlopeLabel.SetValueLabelColor(value);
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // series is created.
                 if (_LRSlopeSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRSlopeSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_LRSlopeSeries != null)
                 {
-                    _ExecuteLiveUpdate(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _LRSlopeSeries.LimitYToStackSegment = value;
                         _lxSlopeLabel.SetVisibilityOfYOutofBoundsValue(value);

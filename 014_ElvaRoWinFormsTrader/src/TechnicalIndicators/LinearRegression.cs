@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// An indicator that calculates simple linear regression around the OHLC close prices.
     /// </summary>
-    public class LinearRegression : SegmentIndicator, xwjxf
+    public class LinearRegression : SegmentIndicator
     {
         internal PointLineSeries _r2Series = null;
         internal AxisX _axisX = null;
@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private const string DefaultTitle = "Linear Regression R2";
         internal int _periodCount = 14;
-        internal Color _lineColor = AppearanceSettings.IndicatorBlue;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorBlue;
         internal double _lineWidth = 2d;
         internal bool _limitYToStackSegment = true;
 
@@ -32,13 +32,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public LinearRegression() : base()
         {
             Title = DefaultTitle;
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         // Initialize and add to chart.
         private void CreateChartObjects()
         {
-            _r2Series = new PointLineSeries(_view, _axisX, ohiev);
+            _r2Series = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _r2Series.LineStyle.Width = LineWidth;
             _r2Series.Title.Text = Title;
             _r2Series.Tag = this;
@@ -49,8 +49,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _r2Series.UpdateLineAndPointStyle(LineWidth, LineColor);
 
             // The R2 axis starts at 0 to 100.
-            ohiev.SetRange(0.0, 100.0);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(0.0, 100.0);
+            _segmentYAxis.Title.Text = Title;
 
             // The slope and IF helpers are added to the chart's indicator list as separate
             // indicators and are owned by this one, which removes them on disposal.
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _linearRegressionIF = new LinearRegressionIF();
             _owner.Indicators.Add(_linearRegressionIF);
 
-            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabel);
@@ -150,22 +150,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        values = ohlcData.GetOpenValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.High:
-                        values = ohlcData.GetHighValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Low:
-                        values = ohlcData.GetLowValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Close:
-                        values = ohlcData.GetCloseValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.Volume:
-                        values = ohlcData.GetVolumeValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                         break;
                     case OhlcField.OpenInterest:
-                        values = ohlcData.GetOpenInterestValuesFromOhlcData();
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
                         break;
                 }
             }
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             // What this does is create a sequence that calls LINEARREGRESSION Update in manner that correct XPos is passed. 
-            foreach (Indicator indicator in _owner.Indicators) { indicator.qcipm(this); }
+            foreach (Indicator indicator in _owner.Indicators) { indicator.OnSourceUpdated(this); }
             ajwep();
         }
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_r2Series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _r2Series.UpdateLineAndPointStyle(LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_r2Series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _r2Series.UpdateLineAndPointStyle(value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_r2Series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _r2Series.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Market Facilitation Index shown as vertical bars split over four line collections, one per
     /// market state, plus a bar series and a value label that follows the last bar.
     /// </summary>
-    public class MarketFacilitationIndex : SegmentIndicator, IValueLabel
+    public class MarketFacilitationIndex : SegmentIndicator, IBarSeries_MACD
     {
         private AxisX _dateAxis;
 
@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal LineCollection _bearLC2;
 
         internal VerticalBarsStat _barsStat;
-        internal VerticalBarsData _barsData;
+        internal LineCollectionData _barsData;
 
         private BarSeries _volumeChart;
 
@@ -68,10 +68,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Before Attach has run the collections do not exist yet; the stored flag is then
                 // applied by CreateObjects.
                 if(_bullLC1 != null && _bullLC2 != null && _bearLC1 != null && _bearLC2 != null)
-                    DoWithInvoke(() => // To avoid cross thread invokes
+                    ApplyIfConstructed(() => // To avoid cross thread invokes
                     {
                         _bearLC1.LimitYToStackSegment = _bearLC2.LimitYToStackSegment = _bullLC2.LimitYToStackSegment = _bullLC1.LimitYToStackSegment = value;
-                        _valueLabel.SetStackIndicatorClipping(_limitYToStackSegment);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -87,28 +87,28 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void CreateObjects()
         {
-            _bullLC1 = new LineCollection(_view, _dateAxis, _valueAxis);
+            _bullLC1 = new LineCollection(_view, _dateAxis, _segmentYAxis);
             _bullLC1.Tag = this;
             _bullLC1.Highlight = Highlight.None;
             _bullLC1.Title.Text = Title;
             _bullLC1.AllowUserInteraction = false;
             _bullLC1.LimitYToStackSegment = LimitYToStackSegment;
             _view.LineCollections.Add(_bullLC1);
-            _bearLC2 = new LineCollection(_view, _dateAxis, _valueAxis);
+            _bearLC2 = new LineCollection(_view, _dateAxis, _segmentYAxis);
             _bearLC2.Tag = this;
             _bearLC2.Highlight = Highlight.None;
             _bearLC2.Title.Text = Title;
             _bearLC2.AllowUserInteraction = false;
             _bearLC2.LimitYToStackSegment = LimitYToStackSegment;
             _view.LineCollections.Add(_bearLC2);
-            _bearLC1 = new LineCollection(_view, _dateAxis, _valueAxis);
+            _bearLC1 = new LineCollection(_view, _dateAxis, _segmentYAxis);
             _bearLC1.Tag = this;
             _bearLC1.Highlight = Highlight.None;
             _bearLC1.Title.Text = Title;
             _bearLC1.AllowUserInteraction = false;
             _bearLC1.LimitYToStackSegment = LimitYToStackSegment;
             _view.LineCollections.Add(_bearLC1);
-            _bullLC2 = new LineCollection(_view, _dateAxis, _valueAxis);
+            _bullLC2 = new LineCollection(_view, _dateAxis, _segmentYAxis);
             _bullLC2.Tag = this;
             _bullLC2.Highlight = Highlight.None;
             _bullLC2.Title.Text = Title;
@@ -122,17 +122,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _bearLC1.LineStyle.Color = Color.Blue;
             _bullLC2.LineStyle.Color = Color.Fuchsia;
 
-            _valueAxis.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
-            _volumeChart = new BarSeries(_view, _dateAxis, _valueAxis);
+            _volumeChart = new BarSeries(_view, _dateAxis, _segmentYAxis);
             _volumeChart.Fill.Style = RectFillStyle.ColorOnly;
             _volumeChart.Fill.GradientFill = GradientFill.Solid;
             _volumeChart.AllowUserInteraction = false;
             _view.BarSeries.Add(_volumeChart);
 
-            _valueLabel = new ValueLabel(_owner, _dateAxis, _valueAxis);
-            _valueLabel.SetLabelColor(Color.FromArgb(255, 0, 80, 0));
-            _valueLabel.SetStackIndicatorClipping(LimitYToStackSegment);
+            _valueLabel = new ValueLabel(_owner, _dateAxis, _segmentYAxis);
+            _valueLabel.SetValueLabelColor(Color.FromArgb(255, 0, 80, 0));
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // Registered with the owner so the chart can lay out all value labels; DestroyObjects
             // detaches it again.
             _owner._indicatorPanes.Add(_valueLabel);
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _bullLC2.Dispose();
             _view.BarSeries.Remove(_volumeChart);
             _volumeChart.Dispose();
-            _valueLabel.Detach();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
         #endregion
@@ -266,10 +266,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _barsStat.FirstX = chartDates[0];
                 _barsStat.LastX = chartDates[valueCount - 1];
                 _barsStat.Count = valueCount;
-                _barsData = new VerticalBarsData();
-                _barsData.Dates = chartDates;
-                _barsData.VBarsVolume = indicatorValue;
-                _barsData.Lines = new LineCollection[indicatorValue.Length];
+                _barsData = new LineCollectionData();
+                _barsData.xValues = chartDates;
+                _barsData.yValues = indicatorValue;
+                _barsData.lineCollections = new LineCollection[indicatorValue.Length];
 
                 var result = ChartRoutines.MakeLineCollectionVerticalBars(0, chartDates, indicatorValue);
 
@@ -281,35 +281,35 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 for(var i = 0; i < chartDates.Length; i++)
                 {
                     // State codes other than 1 to 4 draw no bar and leave a null entry in
-                    // _barsData.Lines.
+                    // _barsData.lineCollections.
                     if(vbarStat[i] == 1)
                     {
                         bull1.Add(result[i]);
-                        _barsData.Lines[i] = _bullLC1;
+                        _barsData.lineCollections[i] = _bullLC1;
                         // The label takes the colour of the newest bar's state.
                         if(i == chartDates.Length - 1)
-                            _valueLabel.SetLabelColor(_bullLC1.LineStyle.Color);
+                            _valueLabel.SetValueLabelColor(_bullLC1.LineStyle.Color);
                     }
                     else if(vbarStat[i] == 2)
                     {
                         bear1.Add(result[i]);
-                        _barsData.Lines[i] = _bearLC1;
+                        _barsData.lineCollections[i] = _bearLC1;
                         if(i == chartDates.Length - 1)
-                            _valueLabel.SetLabelColor(_bearLC1.LineStyle.Color);
+                            _valueLabel.SetValueLabelColor(_bearLC1.LineStyle.Color);
                     }
                     else if(vbarStat[i] == 3)
                     {
                         bull2.Add(result[i]);
-                        _barsData.Lines[i] = _bullLC2;
+                        _barsData.lineCollections[i] = _bullLC2;
                         if(i == chartDates.Length - 1)
-                            _valueLabel.SetLabelColor(_bullLC2.LineStyle.Color);
+                            _valueLabel.SetValueLabelColor(_bullLC2.LineStyle.Color);
                     }
                     else if(vbarStat[i] == 4)
                     {
                         bear2.Add(result[i]);
-                        _barsData.Lines[i] = _bearLC2;
+                        _barsData.lineCollections[i] = _bearLC2;
                         if(i == chartDates.Length - 1)
-                            _valueLabel.SetLabelColor(_bearLC2.LineStyle.Color);
+                            _valueLabel.SetValueLabelColor(_bearLC2.LineStyle.Color);
                     }
                 }
                 _bullLC1.Lines = bull1.ToArray();
@@ -318,27 +318,27 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _bearLC2.Lines = bear2.ToArray();
 
                 Update(IndicatorUpdateFlags.Appearance);
-                _valueLabel.SetValueY(indicatorValue[indicatorValue.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(indicatorValue[indicatorValue.Length - 1]);
             }
             else
-                _valueLabel.SetValueY(Double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
             // Lets indicators that use this one as a source recalculate with the new values.
             foreach(var indicator in _owner.Indicators)
-                indicator.OnChildIndicatorRecalculation(this);
+                indicator.OnSourceUpdated(this);
             allowUserInteraction = false;
-            _valueAxis.Fit(0, out allowUserInteraction, false, false);
+            _segmentYAxis.Fit(0, out allowUserInteraction, false, false);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
-            _valueLabel.SetLabelType(valueLabelType);
+            _valueLabel.SetValueLabelType(valueLabelType);
         }
 
         /// <summary>
         /// Bar pixel spacing from first to last bar, limited to 1..10. Example: 200 px over 21 bars
         /// gives 10, capped at 10, then 9.5.
         /// </summary>
-        float IValueLabel.GetBarDoubleWidth()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             float width = 10f;
             // With zero or one bar there is no spacing to measure, so the 10 px default is used.
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// The same width goes to all four collections so every state draws equally thick bars.
         /// </summary>
-        void IValueLabel.SetLabelLineWidth(float width)
+        void IBarSeries_MACD.SetLineWidth(float width)
         {
             _bullLC1.LineStyle.Width = Math.Floor(width) - 0.5f;
             _bearLC1.LineStyle.Width = Math.Floor(width) - 0.5f;
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _bearLC2.LineStyle.Width = Math.Floor(width) - 0.5f;
         }
 
-        void IValueLabel.SetFillColor(Color color, string text)
+        void IBarSeries_MACD.SetTitle(Color color, string text)
         {
             _volumeChart.Fill.Color = color;
             _volumeChart.Title.Text = text;
@@ -380,12 +380,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Always true, so the value label treats this indicator as an area type.
         /// </summary>
-        bool IValueLabel.IsAreaType()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        VerticalBarsData IValueLabel.GetVerticalBarsData()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return _barsData;
         }

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Mass Index drawn as a single line with a value label that follows its last point.
     /// </summary>
-    public class MassIndex : SegmentIndicator, ILineValueLabel
+    public class MassIndex : SegmentIndicator
     {
         internal PointLineSeries _pointLine;
         internal AxisX _dateAxis;
@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Field starts at 14 although the property metadata gives 25 as default.
         /// </summary>
         internal int _periodCount = 14;
-        internal Color _lineColor = AppearanceSettings.IndicatorBlue;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorBlue;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -32,14 +32,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public MassIndex() : base(null, null)
         {
             Title = Localization.Strings.MassIndex;
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         #region Methods
         #region Overrides
         private void CreateObjects()
         {
-            _pointLine = new PointLineSeries(_view, _dateAxis, _valueAxis);
+            _pointLine = new PointLineSeries(_view, _dateAxis, _segmentYAxis);
             _pointLine.LineStyle.Width = LineWidth;
             _pointLine.Title.Text = Title;
             _pointLine.Tag = this;
@@ -47,11 +47,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pointLine.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_pointLine, LineWidth, LineColor);
             // Starting range only; SetIndicatorValues refits the axis to the data.
-            _valueAxis.SetRange(0, 100);
-            _valueAxis.Title.Text = Title;
-            _valueLabel = new ValueLabel(_owner, _dateAxis, _valueAxis);
-            _valueLabel.SetLabelColor(LineColor);
-            _valueLabel.SetStackIndicatorClipping(LimitYToStackSegment);
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
+            _valueLabel = new ValueLabel(_owner, _dateAxis, _segmentYAxis);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabel);
             _objectsConstructed = true;
         }
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             _view.PointLineSeries.Remove(_pointLine);
             _pointLine.Dispose();
-            _valueLabel.Detach();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -161,19 +161,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 for(var i = 0; i < indicatorValue.Length; i++)
                     chartDates[i] = sourceDates[i] + _calculationOffset + _offset;
                 _pointLine.AddPoints(chartDates, indicatorValue, false);
-                _valueLabel.SetValueY(indicatorValue[indicatorValue.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(indicatorValue[indicatorValue.Length - 1]);
             }
             else
-                _valueLabel.SetValueY(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             // Dependent indicators are told after the line is updated so they read the new values.
             foreach(var indicator in _owner.Indicators)
-                indicator.OnChildIndicatorRecalculation(this);
+                indicator.OnSourceUpdated(this);
             FitAxisToLongerData();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
-            _valueLabel.SetLabelType(valueLabelType);
+            _valueLabel.SetValueLabelType(valueLabelType);
         }
         #endregion
 
@@ -205,10 +205,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineColor = value;
                 if(_pointLine != null)
-                    DoWithInvoke(() => // To avoid cross thread invokes
+                    ApplyIfConstructed(() => // To avoid cross thread invokes
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pointLine, LineWidth, _lineColor);
-                        _valueLabel.SetLabelColor(_lineColor);
+                        _valueLabel.SetValueLabelColor(_lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
                 if(_pointLine != null)
-                    DoWithInvoke(() => // To avoid cross thread invokes
+                    ApplyIfConstructed(() => // To avoid cross thread invokes
                     {
                         // Uses the new width directly with the stored colour.
                         ChartRoutines.UpdateLineAndPointStyle(_pointLine, value, LineColor);
@@ -241,10 +241,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 if(_pointLine != null)
-                    DoWithInvoke(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _pointLine.LimitYToStackSegment = value;
-                        _valueLabel.SetStackIndicatorClipping(_limitYToStackSegment);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.ColorPalettes;
-using ElvaRo.WinForms.Charting.DataGrid;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -39,7 +37,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		protected AxisY _yAxis;
 
 		// The color of the line in the indicator
-		internal Color _lineColor = AppearanceSettings.OverlayPale;
+		internal Color _lineColor = Definitions.AppearanceSettings.OverlayPale;
 
 		// The width of the line in the indicator
 		internal double _lineWidth = _defaultLineWidth;
@@ -65,7 +63,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			// Goes through the property so the colour is stored; _series is still null, so no
 			// chart update is queued yet.
-			LineColor = AppearanceSettings.OverlayPale;
+			LineColor = Definitions.AppearanceSettings.OverlayPale;
 			Title = "MedianPrice";
 		}
 		#endregion
@@ -79,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_xAxis = _owner._xAxis;
 			// The y-axis is chosen by the owner, so this indicator can be placed on whichever axis
 			// the chart assigns.
-			_yAxis = _owner.GetYAxis(this);
+			_yAxis = _owner.GetIndicatorOwner(this);
 
 			// Needs _owner, _view and both axes set first, because the series and the level are
 			// created on those axes.
@@ -268,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Indicators that use this one as their source are queued to update, so they recompute
             // from the new values.
             foreach(Indicator ind in _owner.Indicators)
-                ind.QueueCUDUpdate(this);
+                ind.OnSourceUpdated(this);
 		}
         #endregion
 		internal override void ApplyValueLabelStyle(ValueLabelType Type)
@@ -291,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_lineColor = value;
 				if (_series != null)
-					QueueCUDAction(
+					ApplyIfConstructed(
 						delegate
 						{
                             // The new value is passed in directly, because the delegate may run
@@ -316,7 +314,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_lineWidth = value;
 				if (_series != null)
-					QueueCUDAction(
+					ApplyIfConstructed(
 						delegate
 						{
 							// Passes the current LineColor with the new width so the colour is not
@@ -341,7 +339,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _trackIndicator = value;
                 if (_series != null)
-                    QueueCUDAction(
+                    ApplyIfConstructed(
                         delegate
                         {
                             _series.CursorTrackEnabled = value;
@@ -365,7 +363,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_limitYToStackSegment = value;
 				if (_series != null)
-					QueueCUDAction(
+					ApplyIfConstructed(
 						delegate
 						{
 							// Keeps the series clipping and the level clipping in step; leaving

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.DataGrid;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -16,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// Oscillator that is shown in its own stacked segment, with a y-axis that starts at the range
 	/// 0 to 100.
 	/// </summary>
-	public class MomentumOscillator : SegmentIndicator, IPeriodIndicator
+	public class MomentumOscillator : SegmentIndicator
 	{
 		#region Class members
 		internal PointLineSeries _series;
@@ -32,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal int _periodCount = 10;
 
 		// The color of the line in the indicator
-		internal Color _lineColor = AppearanceSettings.OverlayLineColor;
+		internal Color _lineColor = Definitions.AppearanceSettings.OverlayLineColor;
 
 		// The width of the line in the indicator
 		internal double _lineWidth = 2;
@@ -51,7 +50,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			Title = "MomentumOscillator";
             // _series is still null at this point, so this only stores the colour.
-            LineColor = AppearanceSettings.OverlayLineColor;
+            LineColor = Definitions.AppearanceSettings.OverlayLineColor;
 		}
 
 		// Constructs the objects of the indicator
@@ -59,7 +58,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			// _yAxis comes from the base class; this line assumes base.Construct has already set
 			// it.
-			_series = new PointLineSeries(_view, _xAxis, _yAxis);
+			_series = new PointLineSeries(_view, _xAxis, _segmentYAxis);
 			_series.LineStyle.Width = LineWidth;
 			_series.Title.Text = Title;
 			_series.Tag = this;
@@ -68,12 +67,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
 
 			// Sets the starting range only; later data does not change it here.
-			_yAxis.SetRange(0, 100);
-			_yAxis.Title.Text = Title;
+			_segmentYAxis.SetRange(0, 100);
+			_segmentYAxis.Title.Text = Title;
 
             // The level is added to the owner's objects so the chart owns it until DeleteObjects
             // removes it.
-            _indicatorLevel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _indicatorLevel = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _indicatorLevel.SetValueLabelColor(LineColor);
             _indicatorLevel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_indicatorLevel);
@@ -208,7 +207,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_indicatorLevel.SetValueLabelPositionAndText(double.MaxValue);
 
             foreach(Indicator ind in _owner.Indicators)
-                ind.QueueCUDUpdate(this);
+                ind.OnSourceUpdated(this);
 
             // Runs after the updates are queued, so overlay indicators on this segment redraw
             // against the new values.
@@ -253,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_lineColor = value;
 				if (_series != null)
-					QueueCUDAction(
+					ApplyIfConstructed(
 						delegate
 						{
                             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
@@ -276,7 +275,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_lineWidth = value;
 				if (_series != null)
-					QueueCUDAction(
+					ApplyIfConstructed(
 						delegate
 						{
                             // The width is applied together with the current colour, because this
@@ -302,7 +301,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 if (_series != null)
-                    QueueCUDAction(
+                    ApplyIfConstructed(
                         delegate
                         {
                             // The series and the level clip together, so the value marker hides

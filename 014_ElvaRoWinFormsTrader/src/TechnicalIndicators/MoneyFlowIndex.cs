@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Money Flow Index, a segment indicator.
     /// </summary>
-    public class MoneyFlowIndex : SegmentIndicator, IMouseHighlighter
+    public class MoneyFlowIndex : SegmentIndicator
     {
         #region Variables
         private AxisX _xAxis;
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void CreateObjects()
         {
-            _series = new PointLineSeries(_view, _xAxis, _yAxis);
+            _series = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _series.Tag = this;
             _series.LineStyle.Color = Color;
             _series.LineStyle.Width = (float)LineWidth;
@@ -66,16 +66,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _series.LimitYToStackSegment = LimitYToStackSegment;
             _view.PointLineSeries.Add(_series);
 
-            _yAxis.Title.Text = Title;
-            _yAxis.CustomTicksEnabled = true;
-            _yAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
+            _segmentYAxis.CustomTicksEnabled = true;
+            _segmentYAxis.SetRange(0, 100);
 
             ChartRoutines.UpdateLineAndPointStyle(
                 _series, LineWidth, Color);
 
             UpdateCustomTicks();
 
-            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _cursorLabel.SetValueLabelColor(Color);
             _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The owner keeps the label in its own list as well; RemoveIndicator disposes it but
@@ -91,18 +91,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal void UpdateCustomTicks()
         {
-            ChartRoutines.DisposeAllAndClear(_yAxis.CustomTicks);
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis,
-                0, "0", 8, true, _yAxis.MajorDivTickStyle.Color));
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis,
+            ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis,
+                0, "0", 8, true, _segmentYAxis.MajorDivTickStyle.Color));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis,
                 OversoldRange, OversoldRange.ToString("0"),
                 8, true, OversoldColor));
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis,
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis,
                 OverboughtRange, OverboughtRange.ToString("0"),
                      8, true, OverboughtColor));
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis,
-                100, "100", 8, true, _yAxis.MajorDivTickStyle.Color));
-            _yAxis.InvalidateCustomTicks();
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis,
+                100, "100", 8, true, _segmentYAxis.MajorDivTickStyle.Color));
+            _segmentYAxis.InvalidateCustomTicks();
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
 
             // The range is set again after new points are added so the panel stays at 0–100.
-            _yAxis.SetRange(0, 100);
+            _segmentYAxis.SetRange(0, 100);
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelStyle)
         {

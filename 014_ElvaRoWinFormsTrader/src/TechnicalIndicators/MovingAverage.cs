@@ -112,7 +112,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _xAxis = _owner._xAxis;
             // The Y axis comes from the owner, so an overlay can sit on the price axis or another
             // one.
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateSeries();
         }
 

@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Series which display first derivative as bar series (histogram). Contains four lines.
         /// </summary>
         internal VerticalBarsStat _histogramBarsStats;
-        internal VerticalBarsData _histogramBarsData;
+        internal LineCollectionData _histogramBarsData;
 
         /// <summary>
         /// X-axis controls in the Chart control.
@@ -186,13 +186,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _shortPeriodCount = _DefaultShortPeriodCount;
         internal int _signalPeriodCount = _DefaultSignalPeriodCount;
         internal double _lineWidth = _DefaultLineWidth;
-        internal Color _macdLineColor = AppearanceSettings.IndicatorCyan;
-        internal Color _signalLineColor = AppearanceSettings.IndicatorSignalLight;
-        internal Color _baseLineColor = AppearanceSettings.MacdBaseLineColor;
-        internal Color _histogramPositiveStrongColor = AppearanceSettings.MacdHistogramPositiveStrong;
-        internal Color _histogramPositiveWeakColor = AppearanceSettings.MacdHistogramPositiveWeak;
-        internal Color _histogramNegativeStrongColor = AppearanceSettings.MacdHistogramNegativeStrong;
-        internal Color _histogramNegativeWeakColor = AppearanceSettings.MacdHistogramNegativeWeak;
+        internal Color _macdLineColor = Definitions.AppearanceSettings.IndicatorCyan;
+        internal Color _signalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
+        internal Color _baseLineColor = Definitions.AppearanceSettings.MacdBaseLineColor;
+        internal Color _histogramPositiveStrongColor = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
+        internal Color _histogramPositiveWeakColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
+        internal Color _histogramNegativeStrongColor = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
+        internal Color _histogramNegativeWeakColor = Definitions.AppearanceSettings.MacdHistogramNegativeWeak;
         internal bool _limitY = true;
 
         #region Constructor
@@ -210,14 +210,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.MacdTitle = "MACD";
             this.SignalTitle = "Signal";
             this.HistogramTitle = "Histogram Signal - MACD";
-            this.BaseLineColor = AppearanceSettings.MacdBaseLineColor;
+            this.BaseLineColor = Definitions.AppearanceSettings.MacdBaseLineColor;
 
-            this.MacdLineColor = AppearanceSettings.IndicatorCyan;
-            this.SignalLineColor = AppearanceSettings.IndicatorSignalLight;
-            this.HistogramPositiveStrongColor = AppearanceSettings.MacdHistogramPositiveStrong;
-            this.HistogramPositiveWeakColor = AppearanceSettings.MacdHistogramPositiveWeak;
-            this.HistogramNegativeStrongColor = AppearanceSettings.MacdHistogramNegativeStrong;
-            this.HistogramNegativeWeakColor = AppearanceSettings.MacdHistogramNegativeWeak;
+            this.MacdLineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            this.SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
+            this.HistogramPositiveStrongColor = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
+            this.HistogramPositiveWeakColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
+            this.HistogramNegativeStrongColor = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
+            this.HistogramNegativeWeakColor = Definitions.AppearanceSettings.MacdHistogramNegativeWeak;
         }
 
         #endregion
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void ConstructById()
         {
             // Define moving average line appearance
-            this._pointLineSeriesMACD = new PointLineSeries(this._view, this._axisX, _iAxisY);
+            this._pointLineSeriesMACD = new PointLineSeries(this._view, this._axisX, _segmentYAxis);
             this._pointLineSeriesMACD.Tag = this;
             this._pointLineSeriesMACD.Title.Text = MacdTitle;
             this._pointLineSeriesMACD.Highlight = Highlight.None;
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.PointLineSeries.Add(this._pointLineSeriesMACD);
 
             // Define signal line appearance
-            this._pointLineSeriesSignal = new PointLineSeries(this._view, this._axisX, _iAxisY);
+            this._pointLineSeriesSignal = new PointLineSeries(this._view, this._axisX, _segmentYAxis);
             this._pointLineSeriesSignal.Tag = this;
             this._pointLineSeriesSignal.Title.Text = SignalTitle;
             this._pointLineSeriesSignal.Highlight = Highlight.None;
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.PointLineSeries.Add(this._pointLineSeriesSignal);
 
             // Collection of positive lines that are ascending.
-            this._lineCollectionPositiveStrong = new LineCollection(this._view, this._axisX, _iAxisY);
+            this._lineCollectionPositiveStrong = new LineCollection(this._view, this._axisX, _segmentYAxis);
             this._lineCollectionPositiveStrong.Tag = this;
             this._lineCollectionPositiveStrong.Title.Text = Title;
             this._lineCollectionPositiveStrong.Highlight = Highlight.None;
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.LineCollections.Add(this._lineCollectionPositiveStrong);
 
             // Collection of positive lines that are not ascending.
-            this._lineCollectionPositiveWeak = new LineCollection(this._view, this._axisX, _iAxisY);
+            this._lineCollectionPositiveWeak = new LineCollection(this._view, this._axisX, _segmentYAxis);
             this._lineCollectionPositiveWeak.Tag = this;
             this._lineCollectionPositiveWeak.Title.Text = Title;
             this._lineCollectionPositiveWeak.Highlight = Highlight.None;
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._lineCollectionPositiveWeak.AllowUserInteraction = false;
             this._view.LineCollections.Add(this._lineCollectionPositiveWeak);
             // Collection of negative lines that are descending.
-            this._lineCollectionNegativeStrong = new LineCollection(this._view, this._axisX, _iAxisY);
+            this._lineCollectionNegativeStrong = new LineCollection(this._view, this._axisX, _segmentYAxis);
             this._lineCollectionNegativeStrong.Tag = this;
             this._lineCollectionNegativeStrong.Title.Text = Title;
             this._lineCollectionNegativeStrong.Highlight = Highlight.None;
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._lineCollectionNegativeStrong.AllowUserInteraction = false;
             this._view.LineCollections.Add(this._lineCollectionNegativeStrong);
             // Collection of negative lines that are not descending.
-            this._lineCollectionNegativeWeak = new LineCollection(this._view, this._axisX, _iAxisY);
+            this._lineCollectionNegativeWeak = new LineCollection(this._view, this._axisX, _segmentYAxis);
             this._lineCollectionNegativeWeak.Tag = this;
             this._lineCollectionNegativeWeak.Title.Text = Title;
             this._lineCollectionNegativeWeak.Highlight = Highlight.None;
@@ -302,14 +302,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // This bar series carries no data points. Its fill colour and title are set through
             // IBarSeries_MACD.SetTitle.
-            this._barSeries = new BarSeries(this._view, this._axisX, _iAxisY);
+            this._barSeries = new BarSeries(this._view, this._axisX, _segmentYAxis);
             this._barSeries.Fill.Style = RectFillStyle.ColorOnly;
             this._barSeries.Fill.GradientFill = GradientFill.Solid;
             this._barSeries.AllowUserInteraction = false;
             this._view.BarSeries.Add(_barSeries);
 
             // Zero-level line
-            this._constantLine = new ConstantLine(this._view, this._axisX, _iAxisY);
+            this._constantLine = new ConstantLine(this._view, this._axisX, _segmentYAxis);
             this._constantLine.LineStyle.Width = 1;
             this._constantLine.LineStyle.Color = this.BaseLineColor;
             this._constantLine.AllowUserInteraction = false;
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.ConstantLines.Add(this._constantLine);
 
             // Constant line Y axis
-            this._iAxisY.Title.Text = Title;
+            this._segmentYAxis.Title.Text = Title;
 
             // Set moving average line appearance
             ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesMACD, LineWidth, MacdLineColor);
@@ -339,14 +339,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._lineCollectionNegativeStrong.LimitYToStackSegment = this._lineCollectionNegativeWeak.LimitYToStackSegment  = this.LimitYToStackSegment;
 
             // Create the value indicator.
-            valueLabelMacd = new ValueLabel(_owner, _axisX, _iAxisY);
+            valueLabelMacd = new ValueLabel(_owner, _axisX, _segmentYAxis);
             valueLabelMacd.SetValueLabelColor(MacdLineColor);
             valueLabelMacd.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);    
             // The cursor labels are registered with the owner, so they are disposed in Destruct
             // together with the series.
             _owner._indicatorPanes.Add(valueLabelMacd);
             
-            valueLabelSignal = new ValueLabel(_owner, _axisX, _iAxisY);
+            valueLabelSignal = new ValueLabel(_owner, _axisX, _segmentYAxis);
             valueLabelSignal.SetValueLabelColor(SignalLineColor);
             valueLabelSignal.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(valueLabelSignal);
@@ -567,12 +567,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // A new data object is created on every update rather than modified in place,
                     // so a reference obtained earlier through GetVerticalBarsData keeps the
                     // previous values.
-                    this._histogramBarsData = new VerticalBarsData();
-                    _histogramBarsData.ValuesX = xOffset;
-                    _histogramBarsData.ValuesY = histMACD;
+                    this._histogramBarsData = new LineCollectionData();
+                    _histogramBarsData.xValues = xOffset;
+                    _histogramBarsData.yValues = histMACD;
                     // ValueLines runs parallel to ValuesX and ValuesY. Each bar records which of
                     // the four collections drew it, and therefore which colour it has.
-                    _histogramBarsData.ValueLines = new LineCollection[hLength];
+                    _histogramBarsData.lineCollections = new LineCollection[hLength];
                     
                     for (int i = 0; i < hLength; i++)
                     {
@@ -588,12 +588,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             if (i > 0 && value < histMACD[i - 1])
                             {
                                 pointListNegativeStrong.Add(point);
-                                _histogramBarsData.ValueLines[i] = this._lineCollectionNegativeStrong;
+                                _histogramBarsData.lineCollections[i] = this._lineCollectionNegativeStrong;
                             }
                             else
                             {
                                 pointListNegativeWeak.Add(point);
-                                _histogramBarsData.ValueLines[i] = this._lineCollectionNegativeWeak;
+                                _histogramBarsData.lineCollections[i] = this._lineCollectionNegativeWeak;
                             }
                         }
                         else
@@ -603,12 +603,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             if (i > 0 && value > histMACD[i - 1])
                             {
                                 pointListPositiveStrong.Add(point);
-                                _histogramBarsData.ValueLines[i] = this._lineCollectionPositiveStrong;
+                                _histogramBarsData.lineCollections[i] = this._lineCollectionPositiveStrong;
                             }
                             else
                             {
                                 pointListPositiveWeak.Add(point);
-                                _histogramBarsData.ValueLines[i] = this._lineCollectionPositiveWeak;
+                                _histogramBarsData.lineCollections[i] = this._lineCollectionPositiveWeak;
                             }
                         }
                     }
@@ -652,12 +652,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Update(IndicatorUpdateFlags.Appearance);
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.OnAnotherIndicatorChanged(this);
+                indicator.OnSourceUpdated(this);
             }
 
             bool limitToCursorLabel = false;
             // The Y axis is refitted after every update so that the new value range is visible.
-            _iAxisY.Fit(0, out limitToCursorLabel, false, false);
+            _segmentYAxis.Fit(0, out limitToCursorLabel, false, false);
         }
 
         /// <summary>
@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return true;
         }
 
-        VerticalBarsData IBarSeries_MACD.GetVerticalBarsData()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             // Returns the object built during the most recent UpdateAppearance. Before the first
             // update this is null.
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Chart objects are changed on the UI thread. The lambda captures the new
                     // width through value.
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesMACD, value, MacdLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesSignal, value, SignalLineColor);
@@ -1039,7 +1039,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
                     // The cursor label colour follows the MACD line colour.
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesMACD, this.LineWidth, value);
                         valueLabelMacd.SetValueLabelColor(value);
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
                     // The cursor label colour follows the signal line colour.
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesSignal, this.LineWidth, value);
                         valueLabelSignal.SetValueLabelColor(value);
@@ -1084,7 +1084,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionPositiveStrong != null && this._lineCollectionPositiveWeak != null &&
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Only the zero line uses the base line colour.
                         this._constantLine.LineStyle.Color = value;
@@ -1106,7 +1106,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionPositiveStrong != null && this._lineCollectionPositiveWeak != null &&
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         this._lineCollectionPositiveStrong.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionPositiveStrong != null && this._lineCollectionPositiveWeak != null &&
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         this._lineCollectionPositiveWeak.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -1148,7 +1148,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionPositiveStrong != null && this._lineCollectionPositiveWeak != null &&
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         this._lineCollectionNegativeStrong.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionPositiveStrong != null && this._lineCollectionPositiveWeak != null &&
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         this._lineCollectionNegativeWeak.LineStyle.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this._lineCollectionPositiveStrong != null && this._lineCollectionPositiveWeak != null &&
                     this._lineCollectionNegativeStrong != null && this._lineCollectionNegativeWeak != null)
                 {
-                    InvokeOnUIThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // A chained assignment applies the same value to all seven series. The
                         // cursor labels are updated separately below.

@@ -7,7 +7,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Geometry;
-using ElvaRo.WinForms.Charting.ImageOutput;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 
@@ -36,8 +35,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal MovingAverageType _movingAverageType = MovingAverageType.SimpleMovingAverage;
         internal int _periodCount = 10;
         internal double _percentage = 5;
-        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
-        internal Color _lineColor = AppearanceSettings.BollingerBandLineColor;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
         internal double _lineWidth = 1.5;
         internal bool _fillEnabled = false;
         internal bool _trackIndicator = true;
@@ -55,8 +54,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             //The static fields AppearanceSettings.BollingerBandLineColor and Definitions.AppearanceSettings.BollingerBandFillColor are not applied to default values; 
     //same values is used because the same color can be used for multiple properties
-            LineColor = AppearanceSettings.BollingerBandLineColor;
-            FillColor = AppearanceSettings.BollingerBandFillColor;
+            LineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+            FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
             Title = "Moving Average Envelope";
         }
         #endregion
@@ -69,7 +68,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             CreateSeries();
         }
@@ -234,11 +233,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // vertical axis, along with all three crosshairs.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    _averageSeries.AssignYAxisIndex = _sourceIndicator.GetVerticalAxisIndex();
-                    _bandSeries.AssignYAxisIndex = _sourceIndicator.GetVerticalAxisIndex();
-                    _averageCrosshair.SetAxis(_sourceIndicator.GetVerticalAxisIndex());
-                    _upperCrosshair.SetAxis(_sourceIndicator.GetVerticalAxisIndex());
-                    _lowerCrosshair.SetAxis(_sourceIndicator.GetVerticalAxisIndex());
+                    _averageSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _bandSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _averageCrosshair.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _upperCrosshair.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _lowerCrosshair.SetAxis(_sourceIndicator.GetYAxisIndex());
 
                 }
                 // The source's own x offset is inherited, so the envelopes line up with the
@@ -332,7 +331,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // one as their source can recalculate after it.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator.SourceIndicatorUpdated(this);
+                indicator.OnSourceUpdated(this);
             }
         }
 
@@ -437,7 +436,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         }
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -463,7 +462,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _bandSeries.ReverseFill.Color = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -494,7 +493,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _lowerCrosshair.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -522,7 +521,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         ChartRoutines.UpdateLineAndPointStyle(_averageSeries, value, this.LineColor);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -548,7 +547,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _averageSeries.CursorTrackEnabled = value;
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -578,7 +577,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _lowerCrosshair.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }

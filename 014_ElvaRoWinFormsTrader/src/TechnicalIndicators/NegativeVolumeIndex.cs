@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// <summary>
 	/// Base class for Negative Volume Index technical indicators derived from an Indicator class.
 	/// </summary>
-	public class NegativeVolumeIndex : SegmentIndicator, IProtected
+	public class NegativeVolumeIndex : SegmentIndicator
 	{
         #region member declarations
         internal PointLineSeries _nviSeries;
@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		private const string NVI_TEXT = "NVI";
 		
 		#region defaults
-        internal Color _lineColor = AppearanceSettings.LowerLine;
+        internal Color _lineColor = Definitions.AppearanceSettings.LowerLine;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;		
         #endregion
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			base (null, null)
 		{
             Title = "Negative Volume Index";
-			LineColor = AppearanceSettings.LowerLine;
+			LineColor = Definitions.AppearanceSettings.LowerLine;
 		}
 		#endregion
         
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Dependent indicators are notified before the segment is refreshed.
             foreach (Indicator indicator in _owner.Indicators)
             {
-                indicator.SourceIndicatorUpdated(this);
+                indicator.OnSourceUpdated(this);
             }
 
             UpdateSegment();
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _crosshair.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         ChartRoutines.UpdateLineAndPointStyle(_nviSeries, value, LineColor);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
 
-                    InvokeIfRequired(del);
+                    ApplyIfConstructed(del);
                 }
             }
         }

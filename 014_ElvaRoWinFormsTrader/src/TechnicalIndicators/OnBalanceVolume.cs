@@ -5,7 +5,6 @@ using ElvaRo.WinForms.Trader;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Charting.AxesLabeling;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -13,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// Represents the On-Balance Volume (OBV) technical indicator.
 	/// Can be displayed only as a segment indicator.
 	/// </summary>
-	public class OnBalanceVolume : SegmentIndicator, IValueLabelIndicator
+	public class OnBalanceVolume : SegmentIndicator
 	{
 
 		#region fields
@@ -69,7 +68,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		private void constructObjects()
 		{
-			_obvLine = new PointLineSeries(_view, _xAxis, _yAxis);
+			_obvLine = new PointLineSeries(_view, _xAxis, _segmentYAxis);
 			_obvLine.Title.Text = Title;
 			_obvLine.Tag = this; // assign reference to this indicator
 
@@ -81,14 +80,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ChartRoutines.UpdateLineAndPointStyle(_obvLine, LineWidth, LineColor);
 
 			// other params
-			_yAxis.Title.Text = Title;
-			_yAxis.AutoFormatLabels = false; // prevents y-axis labels to be updated while motion
+			_segmentYAxis.Title.Text = Title;
+			_segmentYAxis.AutoFormatLabels = false; // prevents y-axis labels to be updated while motion
 			// The handler is attached here and detached in ClearIndicator; both must use the same
 			// method so the removal matches.
-			_yAxis.RangeChanged += new AxisBase.RangeChangedEventHandler(_yAxis_RangeChanged);
+			_segmentYAxis.RangeChanged += new AxisBase.RangeChangedEventHandler(_yAxis_RangeChanged);
 
 			// colorful y-axis label
-			_valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_valueLabel = new ValueLabel(_owner, _xAxis, _segmentYAxis);
 			_valueLabel.SetValueLabelColor(LineColor);
 			_valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			// add to list of valueLabel indicators
@@ -114,7 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			// Detached first so no range event reaches this indicator while its series is being
 			// removed.
-			_yAxis.RangeChanged -= new AxisBase.RangeChangedEventHandler(_yAxis_RangeChanged);
+			_segmentYAxis.RangeChanged -= new AxisBase.RangeChangedEventHandler(_yAxis_RangeChanged);
 
 			// clears all chart objects created by this indicator
 			if (_obvLine != null)
@@ -297,7 +296,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{ // trigger update
 				// Every indicator on the chart is notified, so ones built on OBV can recalculate
 				// from the new values.
-				i.triggerForceUpdate(this);
+				i.OnSourceUpdated(this);
 			}
 
 			// trigger recalculation forces
@@ -330,7 +329,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					// Style changes go through updateIndicatorSave and then an appearance-only
 					// update, so no recalculation runs.
-					updateIndicatorSave(delegate
+					ApplyIfConstructed(delegate
 						{
 							ChartRoutines.UpdateLineAndPointStyle(_obvLine, this.LineWidth, value);
 							_valueLabel.SetValueLabelColor(value);
@@ -354,7 +353,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_lineWidth = value;
 				if (_obvLine != null)
 				{
-					updateIndicatorSave(delegate
+					ApplyIfConstructed(delegate
 					{
 						ChartRoutines.UpdateLineAndPointStyle(_obvLine, value, this.LineColor);
 						Update(IndicatorUpdateFlags.Appearance);
@@ -377,7 +376,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				if (_obvLine != null)
 				{
-					updateIndicatorSave(delegate
+					ApplyIfConstructed(delegate
 					{
 						_obvLine.LimitYToStackSegment = value;
 						_valueLabel.SetVisibilityOfYOutofBoundsValue(value);

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Indicator that generates line series plotting Open Interest values. Open Interest values need to be
     /// present in OHLC data.
     /// </summary>
-    public class OpenInterest : SegmentIndicator, IStandardFunctionality
+    public class OpenInterest : SegmentIndicator
     {
         #region GlobalData
 
@@ -26,21 +26,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("Gets or sets the width of the Open Interest line.")]
         [DefaultValue(DefaultLineWidth)]
-        public double LineWidth { get { return m_lineWidth; } set { m_lineWidth = value; if (m_plsOpenInterest != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, m_lineWidth, m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public double LineWidth { get { return m_lineWidth; } set { m_lineWidth = value; if (m_plsOpenInterest != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, m_lineWidth, m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal double m_lineWidth = DefaultLineWidth;
 
         /// <summary>
         /// Gets or sets the color of the Open Interest line.
         /// </summary>
         [Description("Gets or sets the color of the Open Interest line.")]
-        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsOpenInterest != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, m_lineWidth, m_color); m_lineAnnotation.SetValueLabelColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsOpenInterest != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, m_lineWidth, m_color); m_lineAnnotation.SetValueLabelColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
 
         /// <summary>
         /// Indicator is clipped outside the segment it belongs to.
         /// </summary>
         [Description("Indicator is clipped outside the segment it belongs to.")]
         [DefaultValue(true)]
-        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsOpenInterest != null) ThreadOper(() => { m_plsOpenInterest.LimitYToStackSegment = m_limitYToStackSegment; m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsOpenInterest != null) ApplyIfConstructed(() => { m_plsOpenInterest.LimitYToStackSegment = m_limitYToStackSegment; m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal bool m_limitYToStackSegment = true;
 
         private const double DefaultLineWidth = 2.0;
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // line as its source can recalculate.
             foreach (var item in _owner.Indicators)
             {
-                item.OnIndicatorUpdated(this);
+                item.OnSourceUpdated(this);
             }
             bool dummy;
             // The fit result is not needed, so it goes into a discarded out variable.

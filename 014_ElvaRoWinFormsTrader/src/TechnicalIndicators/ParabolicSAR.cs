@@ -7,7 +7,6 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Charting.AxesLabeling;
 using ElvaRo.WinForms.Charting;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -74,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_xAxis = _owner._xAxis;
 			// The y-axis comes from the owner for this indicator, unlike OBV, which relies on the
 			// segment axis from its base class.
-			_yAxis = _owner.GetYAxis(this);
+			_yAxis = _owner.GetIndicatorOwner(this);
 			constructObjects();
 		}
 
@@ -207,8 +206,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{ // indicator is a segment indicator, so Y axis index changes
 					// A segment indicator has its own y-axis, so the points and the value label
 					// must follow it or they would be drawn against the price scale.
-					_parabolicSAR.AssignYAxisIndex = _sourceIndicator.getYAxisIndex();
-					_valueLabel.SetAxis(_sourceIndicator.getYAxisIndex());
+					_parabolicSAR.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_valueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
 				}
 
 				// calculate offset
@@ -302,7 +301,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{ // trigger update
 				// Lets indicators built on PSAR recalculate. Unlike OBV, this does not trigger
 				// recalculation forces.
-				i.triggerForceUpdate(this);
+				i.OnSourceUpdated(this);
 			}
 		}
 
@@ -370,7 +369,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				if (_parabolicSAR != null)
 				{
-					updateIndicatorSave(delegate
+					ApplyIfConstructed(delegate
 						{
 							_parabolicSAR.PointStyle.Color1 = value;
 							_parabolicSAR.LineStyle.Color = value;
@@ -396,7 +395,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				if (_parabolicSAR != null)
 				{
-					updateIndicatorSave(delegate
+					ApplyIfConstructed(delegate
 					{
 						// The value is converted to float and used for both width and height, so
 						// points stay square.
@@ -441,7 +440,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				if (_parabolicSAR != null)
 				{
-					updateIndicatorSave(delegate
+					ApplyIfConstructed(delegate
 					{
 						_parabolicSAR.LimitYToStackSegment = value;
 						_valueLabel.SetVisibilityOfYOutofBoundsValue(value);

@@ -11,7 +11,7 @@ using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
-    public class PercentagePriceOscillator : SegmentIndicator, ILinesWidthCappingForBarSeriesSource
+    public class PercentagePriceOscillator : SegmentIndicator, IBarSeries_MACD
     {
         #region Constants
 
@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _ppoSignalOutputOffset;
         internal int _ppoHistogramOutputOffset;
         internal VerticalBarsStat _barsStat;
-        internal MinMaxStat _barsMinMaxStat;
+        internal LineCollectionData _barsMinMaxStat;
         private AxisX _axisX;
         private PointLineSeries _ppoLineSeries;
         private PointLineSeries _signalLineSeries;
@@ -82,19 +82,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void constructIndicatorObjects()
         {
-            _ppoLineSeries = new PointLineSeries(_view, this._axisX, this._axisY);
+            _ppoLineSeries = new PointLineSeries(_view, this._axisX, this._segmentYAxis);
             _ppoLineSeries.Tag = this;
             _ppoLineSeries.Title.Text = Title;
             _ppoLineSeries.AllowUserInteraction = false;
             _view.PointLineSeries.Add(_ppoLineSeries);
 
-            _signalLineSeries = new PointLineSeries(_view, this._axisX, this._axisY);
+            _signalLineSeries = new PointLineSeries(_view, this._axisX, this._segmentYAxis);
             _signalLineSeries.Tag = this;
             _signalLineSeries.Title.Text = SignalTitle;
             _signalLineSeries.AllowUserInteraction = false;
             _view.PointLineSeries.Add(_signalLineSeries);
 
-            _histogramSeries = new LineCollection(_view, this._axisX, this._axisY);
+            _histogramSeries = new LineCollection(_view, this._axisX, this._segmentYAxis);
             _histogramSeries.Tag = this;
             // The histogram starts with the main Title. HistogramTitle is applied to it only when
             // that property is set after construction.
@@ -107,14 +107,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Nothing is ever plotted in this bar series. Its fill colour and title are set only
             // through setAppearance, so it carries only a colour and a title.
-            _barTitleSeries = new BarSeries(_view, this._axisX, this._axisY);
+            _barTitleSeries = new BarSeries(_view, this._axisX, this._segmentYAxis);
             _barTitleSeries.Fill.Style = RectFillStyle.ColorOnly;
             _barTitleSeries.Fill.GradientFill = GradientFill.Solid;
             _barTitleSeries.Fill.Color = HistogramColor;
             _barTitleSeries.AllowUserInteraction = false;
             _view.BarSeries.Add(_barTitleSeries);
 
-            _zeroLine = new ConstantLine(_view, this._axisX, this._axisY);
+            _zeroLine = new ConstantLine(_view, this._axisX, this._segmentYAxis);
             _zeroLine.LineStyle.Width = 2d;
             _zeroLine.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             _zeroLine.AllowUserInteraction = false;
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _zeroLine.Title.Text = StackBarBase.ZeroLineName;
             _view.ConstantLines.Add(_zeroLine);
 
-            _axisY.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
             ChartRoutines.UpdateLineAndPointStyle(_ppoLineSeries, LineWidth, PPOLineColor);
             ChartRoutines.UpdateLineAndPointStyle(_signalLineSeries, LineWidth, SignalLineColor);
@@ -135,12 +135,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _histogramSeries.LimitYToStackSegment = _zeroLine.LimitYToStackSegment = LimitYToStackSegment;
             _signalLineSeries.LimitYToStackSegment = _ppoLineSeries.LimitYToStackSegment = LimitYToStackSegment;
 
-            _mainLegend = new ValueLabel(_owner, this._axisX, this._axisY);
+            _mainLegend = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
             _mainLegend.SetValueLabelColor(PPOLineColor);
             _mainLegend.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_mainLegend);
 
-            _signalLegend = new ValueLabel(_owner, this._axisX, this._axisY);
+            _signalLegend = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
             _signalLegend.SetValueLabelColor(SignalLineColor);
             _signalLegend.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_signalLegend);
@@ -312,19 +312,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // create verticalbars with line collection
                 var lines = new List<PointDouble2D>();
-                _barsMinMaxStat = new MinMaxStat();
-                _barsMinMaxStat.XGraphVerticalBars = updatedSourceHistogramValues;
-                _barsMinMaxStat.YGraphVerticalBars = histogramValues;
+                _barsMinMaxStat = new LineCollectionData();
+                _barsMinMaxStat.xValues = updatedSourceHistogramValues;
+                _barsMinMaxStat.yValues = histogramValues;
                 // Each histogram bar is mapped to the one LineCollection that draws it, index for
                 // index with the x and y arrays.
-                _barsMinMaxStat.VirtualPointsList = new LineCollection[ k ];
+                _barsMinMaxStat.lineCollections = new LineCollection[ k ];
                 
                 for (int i = 0; i < k; i++)
                 {
                     double y = histogramValues[i];
                     var point = new PointDouble2D(updatedSourceHistogramValues[i], y);
                     lines.Add(point);
-                    _barsMinMaxStat.VirtualPointsList[ i ] = _histogramSeries;
+                    _barsMinMaxStat.lineCollections[ i ] = _histogramSeries;
                 }
                 // Each point becomes a vertical bar that runs from the zero baseline up or down to
                 // the point's y value.
@@ -346,12 +346,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // legend placement can depend on other indicators.
             foreach (var ind in _owner.Indicators)
             {
-                ind.repositionLegends(this);
+                ind.OnSourceUpdated(this);
             }
             bool scaleChanged = false;
             // The y axis is refitted after the new data is in place so the segment scale matches
             // the new values.
-            _axisY.Fit(0, out scaleChanged, false, false);
+            _segmentYAxis.Fit(0, out scaleChanged, false, false);
         }
         internal override void ApplyValueLabelStyle(ValueLabelType tickerType)
         {
@@ -362,13 +362,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #region ILinesWidthCappingForBarSeriesSource
 
-        void ILinesWidthCappingForBarSeriesSource.setDynamicLineWidth(float lineWidth)
+        void IBarSeries_MACD.SetLineWidth(float lineWidth)
         {
             // Rounds up so a fractional capping width such as 2.3 still draws bars 3 px wide.
             var newlineWidth = (float)Math.Ceiling(lineWidth);
             _histogramSeries.LineStyle.Width = newlineWidth;
         }
-        float ILinesWidthCappingForBarSeriesSource.getAutoLineWidth()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             // Gives the average pixel distance between adjacent histogram bars, clamped to the
             // range 1 to 10. Example: bars whose first and last x map 400 px apart with Count =
@@ -382,18 +382,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return autoLineWidth;
         }
 
-        void ILinesWidthCappingForBarSeriesSource.setAppearance(Color color, string text)
+        void IBarSeries_MACD.SetTitle(Color color, string text)
         {
             _barTitleSeries.Fill.Color = color;
             _barTitleSeries.Title.Text = text;
         }
 
-        bool ILinesWidthCappingForBarSeriesSource.getVPLimitYCap()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        MinMaxStat ILinesWidthCappingForBarSeriesSource.GetBarsXYValue()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return _barsMinMaxStat;
         }
@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Reapplies the width to both lines with their current colours. The histogram
                     // width is not changed here, because its width is set from the bar spacing.
-                    runUpdateAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._ppoLineSeries, value, _ppoLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(this._signalLineSeries, value, _signalLineColor);
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this._ppoLineSeries != null && this._signalLineSeries != null && this._zeroLine != null && this._histogramSeries != null)
                 {
-                    runUpdateAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._ppoLineSeries, _lineWidth, value);
                         _mainLegend.SetValueLabelColor(value);
@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this._ppoLineSeries != null && this._signalLineSeries != null && this._zeroLine != null && this._histogramSeries != null)
                 {
-                    runUpdateAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._signalLineSeries, _lineWidth, value);
                         _signalLegend.SetValueLabelColor(value);
@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this._ppoLineSeries != null && this._signalLineSeries != null && this._zeroLine != null && this._histogramSeries != null)
                 {
-                    runUpdateAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         this._histogramSeries.LineStyle.Color = value;
 
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (this._ppoLineSeries != null && this._signalLineSeries != null && this._zeroLine != null && this._histogramSeries != null)
                 {
-                    runUpdateAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // The clipping setting is applied to every drawn object and both legends
                         // together, so they are clipped the same way.

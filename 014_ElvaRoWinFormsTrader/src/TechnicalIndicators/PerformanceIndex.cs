@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Draws the Performance Index as one line in its own chart segment, with a latest-value label;
     /// input comes from another indicator, a price field or the array passed in.
     /// </summary>
-    public class PerformanceIndex : SegmentIndicator, ISegmentIndicatorWithExtraParametersAdded
+    public class PerformanceIndex : SegmentIndicator
     {
 
 
@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private const string TITLE = "PFI";
 
-        Color _lineColor = AppearanceSettings.IndicatorSignalLight;
+        Color _lineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
         double _lineWidth = 2;
         bool _limitYToStackSegment = true;
         #endregion
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // The style change is queued rather than applied at once, so it runs together
                     // with other pending chart data changes; the lambda uses the captured value,
                     // not the field.
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, value);
                             valueIndicator.SetValueLabelColor(value);
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (pointLine != null)
                 {
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, value, LineColor);
                             Update(IndicatorUpdateFlags.Appearance);
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (pointLine != null)
                 {
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             pointLine.LimitYToStackSegment = value;
                             valueIndicator.SetVisibilityOfYOutofBoundsValue(value);
@@ -111,12 +111,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = _Strings.Indicator_Performance_index;
-            this.LineColor = AppearanceSettings.IndicatorSignalLight;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
         }
 
         void InitializeObjects()
         {
-            pointLine = new PointLineSeries(_view, view_axis_X, view_axis_Y);
+            pointLine = new PointLineSeries(_view, view_axis_X, _segmentYAxis);
             pointLine.LineStyle.Width = LineWidth;
             pointLine.Title.Text = Title;
             pointLine.Tag = this;
@@ -126,11 +126,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, LineColor);
 
             // The Y axis starts fixed at 0 to 100 for this indicator.
-            view_axis_Y.SetRange(0, 100);
-            view_axis_Y.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
 
-            valueIndicator = new ValueLabel(_owner, view_axis_X, view_axis_Y);
+            valueIndicator = new ValueLabel(_owner, view_axis_X, _segmentYAxis);
             valueIndicator.SetValueLabelColor(LineColor);
             valueIndicator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The label is registered with the owner so the chart can place it together with the
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Update MAs and other dependent indicators
             foreach (var indi in _owner.Indicators)
-                indi.NotifyPriceSeriesUpdated(this);
+                indi.OnSourceUpdated(this);
 
             // Runs after dependents are notified so label positions reflect every updated
             // indicator.

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Draws the Positive Volume Index as one line in its own segment, with a latest-value label;
     /// the Y axis range is not fixed here.
     /// </summary>
-    public class PositiveVolumeIndex : SegmentIndicator, ISegmentIndicatorWithExtraParametersAdded
+    public class PositiveVolumeIndex : SegmentIndicator
     {
 
         #region Private members
@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// The same colour is set again in the constructor through the property.
         /// </summary>
-        Color _lineColor = AppearanceSettings.UpperLine;
+        Color _lineColor = Definitions.AppearanceSettings.UpperLine;
         double _lineWidth = 2;
         bool _limitYToStackSegment = true;
 
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Queued with the other chart data changes; before Initialize only the stored
                     // value changes.
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, value);
                             valueIndicator.SetValueLabelColor(value);
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (pointLine != null)
                 {
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, value, LineColor);
                             Update(IndicatorUpdateFlags.Appearance);
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (pointLine != null)
                 {
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             pointLine.LimitYToStackSegment = value;
                             valueIndicator.SetVisibilityOfYOutofBoundsValue(value);
@@ -114,12 +114,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             Title = _Strings.Indicator_Positive_volume_index;
 
-            this.LineColor = AppearanceSettings.UpperLine;
+            this.LineColor = Definitions.AppearanceSettings.UpperLine;
         }
 
         void InitializeObjects()
         {
-            pointLine = new PointLineSeries(_view, view_axis_X, view_axis_Y);
+            pointLine = new PointLineSeries(_view, view_axis_X, _segmentYAxis);
             pointLine.LineStyle.Width = LineWidth;
             pointLine.Title.Text = Title;
             pointLine.Tag = this;
@@ -130,11 +130,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, LineColor);
 
 
-            view_axis_Y.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
 
 
-            valueIndicator = new ValueLabel(_owner, view_axis_X, view_axis_Y);
+            valueIndicator = new ValueLabel(_owner, view_axis_X, _segmentYAxis);
             valueIndicator.SetValueLabelColor(LineColor);
             valueIndicator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(valueIndicator);
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Update MAs and other dependent indicators
             foreach (var indi in _owner.Indicators)
-                indi.NotifyPriceSeriesUpdated(this);
+                indi.OnSourceUpdated(this);
 
             // Label positions are settled after dependent indicators have been notified.
             FinalizeValueIndicatorYCoordinates();

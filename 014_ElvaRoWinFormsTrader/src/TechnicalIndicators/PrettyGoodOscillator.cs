@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Draws the Pretty Good Oscillator, built from a moving average of the input and an average
     /// true range from high and low values, as one line in its own segment.
     /// </summary>
-    public class PrettyGoodOscillator : SegmentIndicator, ISegmentIndicatorWithExtraParametersAdded
+    public class PrettyGoodOscillator : SegmentIndicator
     {
 
         #region Private members
@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         int _averageTruePeriodCount = 14;
         int _maPeriodCount = 14;
         MovingAverageType _movingAverage = DEFAULT_ATR_MA;
-        Color _lineColor = AppearanceSettings.IndicatorOrange;
+        Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
         double _lineWidth = 2;
         /// <summary>
         /// Not initialised here, so it holds the enum's default member until set.
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (pointLine != null)
                 {
                     // Queued with other chart data changes; the lambda applies the captured value.
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, value);
                             valueIndicator.SetValueLabelColor(value);
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (pointLine != null)
                 {
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, value, LineColor);
                             Update(IndicatorUpdateFlags.Appearance);
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (pointLine != null)
                 {
-                    AddChartDataChangeToQueue(() =>
+                    ApplyIfConstructed(() =>
                         {
                             pointLine.LimitYToStackSegment = value;
                             valueIndicator.SetVisibilityOfYOutofBoundsValue(value);
@@ -196,12 +196,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = _Strings.Indicator_Pretty_good_oscillator;
-            this.LineColor = AppearanceSettings.IndicatorOrange;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorOrange;
         }
 
         void InitializeObjects()
         {
-            pointLine = new PointLineSeries(_view, view_axis_X, view_axis_Y);
+            pointLine = new PointLineSeries(_view, view_axis_X, _segmentYAxis);
             pointLine.LineStyle.Width = LineWidth;
             pointLine.Title.Text = Title;
             pointLine.Tag = this;
@@ -209,10 +209,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             pointLine.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, LineColor);
             // The Y axis starts fixed at 0 to 100 for this indicator.
-            view_axis_Y.SetRange(0, 100);
-            view_axis_Y.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            valueIndicator = new ValueLabel(_owner, view_axis_X, view_axis_Y);
+            valueIndicator = new ValueLabel(_owner, view_axis_X, _segmentYAxis);
             valueIndicator.SetValueLabelColor(LineColor);
             valueIndicator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // Registered with the owner so the label is positioned with the other extra labels.
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Update MAs and other dependent indicators
             foreach (var indi in _owner.Indicators)
-                indi.NotifyPriceSeriesUpdated(this);
+                indi.OnSourceUpdated(this);
 
             // Runs last so the label positions reflect all notified dependents.
             FinalizeValueIndicatorYCoordinates();

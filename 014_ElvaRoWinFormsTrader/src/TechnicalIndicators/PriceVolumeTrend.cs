@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Class for PriceVolumeTrend impelmentation on chart.
     /// </summary>
-    public class PriceVolumeTrend : SegmentIndicator, IVolumeBasedIndicator
+    public class PriceVolumeTrend : SegmentIndicator
     {
         /// <summary>
         /// Created in CreateObjects and removed in _RemoveIndicatorObject; the property setters
@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ValueLabel _pointer;
         internal int _offsetResults;
         private const string Prefix = "PVT";
-        internal Color _lineColor = AppearanceSettings.IndicatorCyan;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public PriceVolumeTrend() : base(null, null)
         {
             Title = Prefix;
-            LineColor = AppearanceSettings.IndicatorCyan;
+            LineColor = Definitions.AppearanceSettings.IndicatorCyan;
             
         }
 
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // _yAxis is not assigned in this class; it must already be set by the base class
             // before this runs.
-            _series = new PointLineSeries(_view, _xAxis, _yAxis);
+            _series = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _series.LineStyle.Width = LineWidth;
             _series.Title.Text = Title;
             _series.Tag = this;
@@ -56,13 +56,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
 
-            _yAxis.Title.Text = Title;
-            _yAxis.AutoFormatLabels = false;
+            _segmentYAxis.Title.Text = Title;
+            _segmentYAxis.AutoFormatLabels = false;
             // This handler must be detached in _RemoveIndicatorObject, or the removed indicator
             // would keep reacting to axis range changes.
-            _yAxis.RangeChanged += YAxis_RangeChanged;
+            _segmentYAxis.RangeChanged += YAxis_RangeChanged;
 
-            _pointer = new ValueLabel(_owner, _xAxis, _yAxis);
+            _pointer = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _pointer.SetValueLabelColor(LineColor);
             _pointer.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The pointer is registered with the owner here, and _RemoveIndicatorObject disposes
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void RemoveIndicator()
         {
             // Detaching comes before disposal so no range event reaches a disposed series.
-            _yAxis.RangeChanged -= YAxis_RangeChanged;
+            _segmentYAxis.RangeChanged -= YAxis_RangeChanged;
 
             if (_series != null)
             {
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // indicators that use it as a source stay current.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind._UpdateFromSource(this);
+                ind.OnSourceUpdated(this);
             }
 
             _UpdateThresholds();
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineColor = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // The new value is captured by the lambda, so the update uses the value
                         // that was set even if the paint request runs later.
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LimitYToStackSegment = value;
                         _pointer.SetVisibilityOfYOutofBoundsValue(value);

@@ -24,8 +24,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         protected AxisX _xAxis;
         protected AxisY _yAxis;
         internal bool _fillEnabled;
-        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
-        internal Color _lineColor = AppearanceSettings.MacdHistogramPositiveWeak;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _lineColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
         internal double _lineWidth = DefaultLineWidth;
         internal bool _trackCursor = true;
         internal bool _limitYToStackSegment;
@@ -35,8 +35,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public PrimeNumberBands() : base(null, null)
         {
-            LineColor = AppearanceSettings.MacdHistogramPositiveWeak;
-            FillColor = AppearanceSettings.BollingerBandFillColor;
+            LineColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
+            FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
             Title = "Prime Number Bands";
         }
 
@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             CreateObjects();
         }
 
@@ -182,9 +182,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     // Source indicator is a SegmentIndicator -> MasterYAxis will be used
-                    _series.AssignYAxisIndex = _sourceIndicator._GetYAxisIndex();
-                    _pointerHigh.SetAxis(_sourceIndicator._GetYAxisIndex());
-                    _pointerLow.SetAxis(_sourceIndicator._GetYAxisIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _pointerHigh.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _pointerLow.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind._UpdateFromSource(this);
+                ind.OnSourceUpdated(this);
             }
         }
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _fillEnabled = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // A disabled fill sets both fill styles to None; the stored FillColor is
                         // kept, so turning fill back on restores the color.
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _fillColor = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // ReverseFill is set too, so the band keeps one color where high and low
                         // cross.
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineColor = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LineStyleHigh.Color = value;
                         _series.LineStyleLow.Color = value;
@@ -362,7 +362,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LineStyleHigh.Width = value;
                         _series.LineStyleLow.Width = value;
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _trackCursor = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.CursorTrackEnabled = value;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -403,7 +403,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 if (_series != null)
-                    _ControlPaintRequest(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LimitYToStackSegment = value;
                         _pointerHigh.SetVisibilityOfYOutofBoundsValue(value);

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// last-value label. Chart objects exist only between AttachToChart and RemoveIndicator, so every setter checks
     /// _oscillatorSeries for null before touching them.
     /// </summary>
-    public class PrimeNumberOscillator : SegmentIndicator, xwjxf
+    public class PrimeNumberOscillator : SegmentIndicator
     {
         internal PointLineSeries _oscillatorSeries;
 
@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private const string ShortTitle = "PNO";
 
-        internal Color _lineColor = AppearanceSettings.MacdHistogramPositiveWeak;
+        internal Color _lineColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
 
         internal double _lineWidth = 2.0;
 
@@ -45,32 +45,32 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.Title = xwjxh.xbuyj(11619);
             // Set through the property rather than the field; at this point _oscillatorSeries is
             // still null, so only the field is stored.
-            LineColor = AppearanceSettings.MacdHistogramPositiveWeak;
+            LineColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
         }
 
         private void CreateChartObjects()
         {
             // The Y axis is ohiev from the base class; the series, the zero line and the label all
             // share it with _axisX, so _axisX must be assigned before this runs.
-            _oscillatorSeries = new PointLineSeries(base._view, _axisX, ohiev);
+            _oscillatorSeries = new PointLineSeries(base._view, _axisX, _segmentYAxis);
             _oscillatorSeries.LineStyle.Width = LineWidth;
             _oscillatorSeries.Title.Text = Title;
             _oscillatorSeries.Tag = this;
             base._view.PointLineSeries.Add(_oscillatorSeries);
             _oscillatorSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, LineColor);
-            _zeroLine = new ConstantLine(base._view, _axisX, ohiev);
+            _zeroLine = new ConstantLine(base._view, _axisX, _segmentYAxis);
             _zeroLine.LineStyle.Width = 1.5;
-            _zeroLine.LineStyle.Color = AppearanceSettings.BasicLine;
+            _zeroLine.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             _zeroLine.AllowUserInteraction = false;
             _zeroLine.Value = 0.0;
             _zeroLine.ShowInLegendBox = false;
             base._view.ConstantLines.Add(_zeroLine);
             // Default Y range of 0 to 100; the zero line sits at the bottom edge until the axis is
             // rescaled.
-            ohiev.SetRange(0.0, 100.0);
-            ohiev.Title.Text = Title;
-            _valueLabel = new ValueLabel(base._owner, _axisX, ohiev);
+            _segmentYAxis.SetRange(0.0, 100.0);
+            _segmentYAxis.Title.Text = Title;
+            _valueLabel = new ValueLabel(base._owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             base._owner._indicatorPanes.Add(_valueLabel);
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // Every indicator on the chart is told this one changed, so indicators that use it
                 // as a source can recompute.
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             ajwep();
         }
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The chart update runs through qcipl, and the captured value is used rather
                     // than the field.
-                    qcipl((Action)delegate
+                    ApplyIfConstructed((Action)delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_oscillatorSeries != null)
                 {
-                    qcipl((Action)delegate
+                    ApplyIfConstructed((Action)delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_oscillatorSeries != null)
                 {
-                    qcipl((Action)delegate
+                    ApplyIfConstructed((Action)delegate
                     {
                         _oscillatorSeries.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

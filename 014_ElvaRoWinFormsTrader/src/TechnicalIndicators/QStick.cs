@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// QStick line drawn in its own segment with a last-value label. The chart objects exist only
     /// between AttachToChart and RemoveIndicator, and setters skip the chart work while _qstickSeries is null.
     /// </summary>
-    public class QStick : SegmentIndicator, xwjxf
+    public class QStick : SegmentIndicator
     {
         internal PointLineSeries _qstickSeries;
 
@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal MovingAverageType _movingAverageType = MovingAverageType.SimpleMovingAverage;
 
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
 
         internal double _lineWidth = 2.0;
 
@@ -48,12 +48,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.Title = xwjxh.xbuyj(11642);
             // Goes through the property; the series is not built yet, so only the field changes
             // here.
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         private void CreateChartObjects()
         {
-            _qstickSeries = new PointLineSeries(base._view, _axisX, ohiev);
+            _qstickSeries = new PointLineSeries(base._view, _axisX, _segmentYAxis);
             _qstickSeries.LineStyle.Width = LineWidth;
             _qstickSeries.Title.Text = Title;
             _qstickSeries.Tag = this;
@@ -62,9 +62,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, LineWidth, LineColor);
             // Initial Y range of 0 to 100 for the segment axis ohiev, which the series and the
             // label share.
-            ohiev.SetRange(0.0, 100.0);
-            ohiev.Title.Text = Title;
-            _valueLabel = new ValueLabel(base._owner, _axisX, ohiev);
+            _segmentYAxis.SetRange(0.0, 100.0);
+            _segmentYAxis.Title.Text = Title;
+            _valueLabel = new ValueLabel(base._owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             base._owner._indicatorPanes.Add(_valueLabel);
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             foreach (Indicator indicator in base._owner.Indicators)
             {
                 // Notifies all indicators of the change, so those fed by this one can refresh.
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             ajwep();
         }
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Runs the style change through qcipl using the captured value; nothing is
                     // done before the chart objects exist.
-                    qcipl((Action)delegate
+                    ApplyIfConstructed((Action)delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_qstickSeries != null)
                 {
-                    qcipl((Action)delegate
+                    ApplyIfConstructed((Action)delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_qstickSeries != null)
                 {
-                    qcipl((Action)delegate
+                    ApplyIfConstructed((Action)delegate
                     {
                         _qstickSeries.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

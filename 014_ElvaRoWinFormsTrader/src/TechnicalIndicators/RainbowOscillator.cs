@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Oscillator indicator that draws its value as up and down bars and its high/low series as a
     /// filled band. It also supplies bar widths and levels to the thermometer callback.
     /// </summary>
-    public class RainbowOscillator : SegmentIndicator, IThermometerCallback
+    public class RainbowOscillator : SegmentIndicator, IBarSeries_MACD
     {
         private const MovingAverageType _movingAverageType = MovingAverageType.SimpleMovingAverage;
 
@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal LineCollection _indPos;
         internal HighLowSeries _highLow;
         internal VerticalBarsStat _barsStat;
-        internal RealtimeVerticalBarsLevel _barsLevel;
+        internal LineCollectionData _barsLevel;
         BarSeries _thermo;
 
         internal ValueLabel _lastLabel;
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void _createObjects()
         {
             // Indicator data
-            _ind = new LineCollection(_view, _input, _axisY);
+            _ind = new LineCollection(_view, _input, _segmentYAxis);
             _ind.Tag = this;
             _ind.Highlight = Highlight.None;
             _ind.LineStyle.Color = PositiveColor;
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _ind.LimitYToStackSegment = LimitYToStackSegment;
             _view.LineCollections.Add(_ind);
 
-            _indPos = new LineCollection(_view, _input, _axisY);
+            _indPos = new LineCollection(_view, _input, _segmentYAxis);
             _indPos.Tag = this;
             _indPos.Highlight = Highlight.None;
             _indPos.LineStyle.Color = NegativeColor;
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _indPos.LimitYToStackSegment = LimitYToStackSegment;
             _view.LineCollections.Add(_indPos);
 
-            _highLow = new HighLowSeries(_view, _input, _axisY);
+            _highLow = new HighLowSeries(_view, _input, _segmentYAxis);
             _highLow.Tag = this;
             _highLow.AllowUserInteraction = false;
             _highLow.CursorTrackEnabled = true;
@@ -107,25 +107,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.HighLowSeries.Add(_highLow);
 
             // Thermometer bars
-            _axisY.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
-            _thermo = new BarSeries(_view, _input, _axisY);
+            _thermo = new BarSeries(_view, _input, _segmentYAxis);
             _thermo.Fill.Style = RectFillStyle.ColorOnly;
             _thermo.Fill.GradientFill = GradientFill.Solid;
             _thermo.AllowUserInteraction = false;
             _view.BarSeries.Add(_thermo);
 
-            _lastLabel = new ValueLabel(_owner, _input, _axisY);
+            _lastLabel = new ValueLabel(_owner, _input, _segmentYAxis);
             _lastLabel.SetValueLabelColor(PositiveColor);
             _lastLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_lastLabel);
 
-            _lastLabelHighLow = new ValueLabel(_owner, _input, _axisY);
+            _lastLabelHighLow = new ValueLabel(_owner, _input, _segmentYAxis);
             _lastLabelHighLow.SetValueLabelColor(PositiveColor);
             _lastLabelHighLow.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_lastLabelHighLow);
 
-            _lastLabelHigh = new ValueLabel(_owner, _input, _axisY);
+            _lastLabelHigh = new ValueLabel(_owner, _input, _segmentYAxis);
             _lastLabelHigh.SetValueLabelColor(NegativeColor);
             _lastLabelHigh.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_lastLabelHigh);
@@ -270,17 +270,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // A fresh bar level is built on every update. It is what GetBarsLevel hands to the
                 // thermometer logic.
-                _barsLevel = new RealtimeVerticalBarsLevel();
-                _barsLevel.X = xValues;
-                _barsLevel.High = ro;
-                _barsLevel.Dependencies = new LineCollection[ro.Length];
+                _barsLevel = new LineCollectionData();
+                _barsLevel.xValues = xValues;
+                _barsLevel.yValues = ro;
+                _barsLevel.lineCollections = new LineCollection[ro.Length];
 
                 var lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValues, ro);
                 var lineListN0 = new List<SegmentLine>();
                 // The first bar always goes to the positive collection whatever its sign, because
                 // the loop below starts at 1.
                 lineListN0.Add(lines[0]);
-                _barsLevel.Dependencies[0] = _ind;
+                _barsLevel.lineCollections[0] = _ind;
                 var lineListP0 = new List<SegmentLine>();
                 for (int i = 1; i < xValues.Length; i++)
                 {
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     if (ro[i] >= 0)
                     {
                         lineListN0.Add(lines[i]);
-                        _barsLevel.Dependencies[i] = _ind;
+                        _barsLevel.lineCollections[i] = _ind;
                         // The last label takes the colour of the final bar's sign, so it matches
                         // that bar.
                         if (i == xValues.Length - 1)
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     else
                     {
                         lineListP0.Add(lines[i]);
-                        _barsLevel.Dependencies[i] = _indPos;
+                        _barsLevel.lineCollections[i] = _indPos;
                         if (i == xValues.Length - 1)
                             _lastLabel.SetValueLabelColor(NegativeColor);
                     }
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < loc; ++i)
                 {
-                    points[i].X = (xValues[i]);
+                    points[i].xValues = (xValues[i]);
                     points[i].YHigh = (rosh[i]);
                     points[i].YLow = (ross[i]);
                 }
@@ -327,11 +327,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Dependent indicators are notified after every update, including one with no data, so
             // they can recompute from this output.
             foreach (Indicator indicator in _owner.Indicators)
-                indicator.SourceUpdated(this);
+                indicator.OnSourceUpdated(this);
 
             bool fitted = false;
             // The y-axis is refitted so the new oscillator range is visible.
-            _axisY.Fit(0, out fitted, false, false);
+            _segmentYAxis.Fit(0, out fitted, false, false);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         // Implementation for IThermometerCallback
 
         // calculates the width of the thermometer bars as 0.5 less of the average distance between data points on the x-axis, at max 10 and at minimum 1
-        float IThermometerCallback.CalculateBarWidth()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             float width = 10;
             if (_barsStat.Count > 1)
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // makes the width of the lines of the gradient indicator the same as the thermometer bars, minus 0.5 and rounded down
-        void IThermometerCallback.SetupLinesFromWidth(float thermoBarWidth)
+        void IBarSeries_MACD.SetLineWidth(float thermoBarWidth)
         {
             // A bar width of 9.5 gives 9 - 0.5 = 8.5. This keeps the lines a little narrower than
             // the thermometer bars.
@@ -375,18 +375,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // set up fill color, name
-        void IThermometerCallback.SetupThermometerBars(Color thermoBarColor, string name)
+        void IBarSeries_MACD.SetTitle(Color thermoBarColor, string name)
         {
             _thermo.Fill.Color = thermoBarColor;
             _thermo.Title.Text = name;
         }
 
-        bool IThermometerCallback.LimitBarsInRange()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        RealtimeVerticalBarsLevel IThermometerCallback.GetBarsLevel()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return _barsLevel;
         }
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _fillEnabled = value;
 
                 if (_highLow != null)
-                    RunOnLCThreadIfNecessary(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _highLow.Fill.Style = value == false ? RectFillStyle.None : RectFillStyle.ColorOnly;
                         _highLow.UseLimits = value;
@@ -509,13 +509,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The label is recoloured only while it shows the old positive colour. This way it
                 // keeps tracking the last bar's sign instead of switching to positive
                 // unconditionally.
-                if ((_lastLabel != null) && (_lastLabel._pattern.LineStyle.Color == _positiveColor))
+                if ((_lastLabel != null) && (_lastLabel.valueLine.LineStyle.Color == _positiveColor))
                     _lastLabel.SetValueLabelColor(value);
 
                 _positiveColor = value;
 
                 if (_ind != null)
-                    RunOnLCThreadIfNecessary(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _ind.LineStyle.Color = value;
                         _highLow.LineStyleHigh.Color = value;
@@ -537,14 +537,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // The same rule applies here: only a label currently showing the old negative
                 // colour follows the new one.
-                if ((_lastLabel != null) && (_lastLabel._pattern.LineStyle.Color == _negativeColor))
+                if ((_lastLabel != null) && (_lastLabel.valueLine.LineStyle.Color == _negativeColor))
                     _lastLabel.SetValueLabelColor(value);
 
                 _negativeColor = value;
 
                 if (_indPos != null)
                 {
-                    RunOnLCThreadIfNecessary(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _indPos.LineStyle.Color = value;
                         _highLow.LineStyleLow.Color = value;
@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
 
                 if (_highLow != null)
-                    RunOnLCThreadIfNecessary(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _highLow.LineStyleHigh.Width = value;
                         _highLow.LineStyleLow.Width = value;
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 if ((_ind != null) && (_indPos != null) && (_highLow != null))
-                    RunOnLCThreadIfNecessary(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _ind.LimitYToStackSegment = _indPos.LimitYToStackSegment =
                         _highLow.LimitYToStackSegment = value;

@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Random Walk Index shown as two lines, RWI High and RWI Low, drawn on one 0 to 100 Y axis in
     /// its own segment, each with a value label on the right edge.
     /// </summary>
-    public class RandomWalkIndex : SegmentIndicator, IIndicatorTextFieldOwner
+    public class RandomWalkIndex : SegmentIndicator
     {
         #region Fields
 
@@ -58,13 +58,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void CreateMainIndicatorObjects()
         {
-            _rwiHighLimitSeries = new PointLineSeries(_view, _xAxisTimeBased, _yAxis);
+            _rwiHighLimitSeries = new PointLineSeries(_view, _xAxisTimeBased, _segmentYAxis);
             _rwiHighLimitSeries.LineStyle.Width = _lineWidth;
             _rwiHighLimitSeries.Title.Text = "RWI High";
             _rwiHighLimitSeries.Tag = this;
             this._view.PointLineSeries.Add(_rwiHighLimitSeries);
 
-            _rwiLowLimitSeries = new PointLineSeries(_view, _xAxisTimeBased, _yAxis);
+            _rwiLowLimitSeries = new PointLineSeries(_view, _xAxisTimeBased, _segmentYAxis);
             _rwiLowLimitSeries.LineStyle.Width = _lineWidth;
             _rwiLowLimitSeries.Title.Text = "RWI Low";
             _rwiLowLimitSeries.Tag = this;
@@ -77,18 +77,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_rwiLowLimitSeries, _lineWidth, this.RWILowColor);
 
             // The Y range is fixed at 0 to 100 here and is not rescaled when data arrives.
-            _yAxis.SetRange(0, 100);
+            _segmentYAxis.SetRange(0, 100);
 
-            _yAxis.Title.Text = this.Title;
+            _segmentYAxis.Title.Text = this.Title;
 
-            _rwiHighSeriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _yAxis);
+            _rwiHighSeriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _segmentYAxis);
             _rwiHighSeriesTextMarker.SetValueLabelColor(this.RWIHighColor);
             _rwiHighSeriesTextMarker.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             _owner._indicatorPanes.Add(_rwiHighSeriesTextMarker);
 
-            _rwiLowSeriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _yAxis);
-            _rwiLowSeriesTextMarker.SeriesUpAndL_DownColor(this.RWILowColor);
-            _rwiLowSeriesTextMarker.SetLimitYToStackSegment(this.LimitYToStackSegment);
+            _rwiLowSeriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _segmentYAxis);
+            _rwiLowSeriesTextMarker.SetValueLabelColor(this.RWILowColor);
+            _rwiLowSeriesTextMarker.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             _owner._indicatorPanes.Add(_rwiLowSeriesTextMarker);
 
             // Set last, so the flag only reports true once every series and marker has been
@@ -263,20 +263,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // An empty result array makes these indexers throw. Only null arrays are handled,
                 // in the else branch.
                 _rwiHighSeriesTextMarker.SetValueLabelPositionAndText(arrayHighRWI[arrayHighRWI.Length - 1]);
-                _rwiLowSeriesTextMarker.SeriesUpdateLabelText(arrayLowRWI[arrayLowRWI.Length - 1]);
+                _rwiLowSeriesTextMarker.SetValueLabelPositionAndText(arrayLowRWI[arrayLowRWI.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is the value passed when there is no data for the label.
                 _rwiHighSeriesTextMarker.SetValueLabelPositionAndText(Double.MaxValue);
-                _rwiLowSeriesTextMarker.SeriesUpdateLabelText(Double.MaxValue);
+                _rwiLowSeriesTextMarker.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Every indicator on the chart is notified, so the ones that use this indicator as
             // their source can recalculate from the new values.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.NotifyIndicatorChainOfDataUpdates(this);
+                indicator.OnSourceUpdated(this);
             }
             UpdateParentSeriesSelectionEventHandler();
         }
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Series and markers are changed on the chart's thread. The field is written
                     // first, so it already holds the new value if the action is queued.
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_rwiHighLimitSeries, this.LineWidth, value);
 
@@ -349,11 +349,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_rwiLowLimitSeries != null)
                 {
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_rwiLowLimitSeries, this.LineWidth, value);
 
-                        _rwiLowSeriesTextMarker.SeriesUpAndL_DownColor(value);
+                        _rwiLowSeriesTextMarker.SetValueLabelColor(value);
 
                         this.Update(IndicatorUpdateFlags.Appearance);
                     } );
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_rwiHighLimitSeries != null && _rwiLowLimitSeries != null)
                 {
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_rwiHighLimitSeries, value, this.RWIHighColor);
                         ChartRoutines.UpdateLineAndPointStyle(_rwiLowLimitSeries, value, this.RWILowColor);
@@ -399,11 +399,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_rwiHighLimitSeries != null && _rwiLowLimitSeries != null)
                 {
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _rwiHighLimitSeries.LimitYToStackSegment = _rwiLowLimitSeries.LimitYToStackSegment = value;
                         _rwiHighSeriesTextMarker.SetVisibilityOfYOutofBoundsValue(value);
-                        _rwiLowSeriesTextMarker.SetLimitYToStackSegment(value);
+                        _rwiLowSeriesTextMarker.SetVisibilityOfYOutofBoundsValue(value);
 
                         this.Update(IndicatorUpdateFlags.Appearance);
                     } );

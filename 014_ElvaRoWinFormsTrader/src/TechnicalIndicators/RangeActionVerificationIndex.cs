@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Range Action Verification Index: one line that compares a short and a long moving average of
     /// the chosen source, drawn in its own segment with a value label.
     /// </summary>
-    public class RangeActionVerificationIndex : SegmentIndicator, IIndicatorTextFieldOwner
+    public class RangeActionVerificationIndex : SegmentIndicator
     {
         #region Fields
 
@@ -49,14 +49,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             this.Title = "Range Action Verification Index";
 
-            LineColor = AppearanceSettings.IndicatorGreen;
+            LineColor = Definitions.AppearanceSettings.IndicatorGreen;
         }
 
         #region Create and destroy
 
         private void CreateMainIndicatorObjects()
         {
-            _lineSeries = new PointLineSeries(_view, _xAxisTimeBased, _yAxis);
+            _lineSeries = new PointLineSeries(_view, _xAxisTimeBased, _segmentYAxis);
             _lineSeries.LineStyle.Width = _lineWidth;
             _lineSeries.Title.Text = this.Title;
             _lineSeries.Tag = this;
@@ -66,11 +66,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, _lineWidth, this.LineColor);
 
             // The axis stays at 0 to 100 whatever range the computed values have.
-            _yAxis.SetRange(0, 100);
+            _segmentYAxis.SetRange(0, 100);
 
-            _yAxis.Title.Text = this.Title;
+            _segmentYAxis.Title.Text = this.Title;
 
-            _seriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _yAxis);
+            _seriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _segmentYAxis);
             _seriesTextMarker.SetValueLabelColor(this.LineColor);
             _seriesTextMarker.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             _owner._indicatorPanes.Add(_seriesTextMarker);
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recalculate.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.NotifyIndicatorChainOfDataUpdates(this);
+                indicator.OnSourceUpdated(this);
             }
             UpdateParentSeriesSelectionEventHandler();
         }
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The field is updated before the action runs, so a queued action and the
                     // getter agree on the colour.
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, this.LineWidth, value);
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_lineSeries != null)
                 {
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, this.LineColor);
 
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_lineSeries != null)
                 {
-                    InvokeActionOnCorrectThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _lineSeries.LimitYToStackSegment = value;
                         _seriesTextMarker.SetVisibilityOfYOutofBoundsValue(value);

@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Painting;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -12,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Rate-of-change indicator drawn as one line with a value label in its own chart segment,
     /// computed from a price field or from another indicator's output.
     /// </summary>
-    public class RateOfChange : SegmentIndicator, xwjxf
+    public class RateOfChange : SegmentIndicator
     {
         #region Internal variables.
 
@@ -35,7 +34,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private const string ShortName = "ROC";
 
         internal int _periodCount = 9;
-        internal System.Drawing.Color _lineColor = AppearanceSettings.IndicatorCyan;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -48,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The title comes from a lookup rather than the ShortName constant, which is not used
             // in this class.
             Title = xwjxh.xbuyj(11480);
-            LineColor = AppearanceSettings.IndicatorCyan;
+            LineColor = Definitions.AppearanceSettings.IndicatorCyan;
         }
 
         #endregion Constructor.
@@ -62,7 +61,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void _ctorCode()
         {
             //Main RateOfChange series.
-            _series = new PointLineSeries(_view, _axisX, ohiev);
+            _series = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _series.LineStyle.Width = LineWidth;
             _series.Title.Text = Title;
             _series.Tag = this;
@@ -71,11 +70,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
 
             //Y-axis.
-            ohiev.SetRange(0, 100);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
             //Value label.
-            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
@@ -237,7 +236,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // source can recompute.
             foreach (Indicator item in _owner.Indicators)
             {
-                item.qcipm(this);
+                item.OnSourceUpdated(this);
             }
 
             ajwep();
@@ -292,7 +291,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Style changes are queued through qcipl rather than applied in the setter,
                     // and only once the series exists.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
 
@@ -318,7 +317,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, value, LineColor);
 
@@ -341,7 +340,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LimitYToStackSegment = value;
 

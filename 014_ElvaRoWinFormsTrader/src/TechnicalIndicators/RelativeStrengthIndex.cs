@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Indicator that generates line series plotting Relative Strength Index values.
     /// </summary>
-    public class RelativeStrengthIndex : SegmentIndicator, IStandardFunctionality
+    public class RelativeStrengthIndex : SegmentIndicator
     {
         #region GlobalData
 
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("High threshold level, 70 percent by default")]
         [DefaultValue(DefaultHighThreshold)]
-        public double HighThreshold { get { return m_highThreshold; } set { if (value < 0) value = 0; if (value > 100) value = 100; m_highThreshold = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public double HighThreshold { get { return m_highThreshold; } set { if (value < 0) value = 0; if (value > 100) value = 100; m_highThreshold = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal double m_highThreshold = DefaultHighThreshold;
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("Low threshold level, 30 percent by default")]
         [DefaultValue(DefaultLowThreshold)]
-        public double LowThreshold { get { return m_lowThreshold; } set { if (value < 0) value = 0; if (value > 100) value = 100; m_lowThreshold = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public double LowThreshold { get { return m_lowThreshold; } set { if (value < 0) value = 0; if (value > 100) value = 100; m_lowThreshold = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal double m_lowThreshold = DefaultLowThreshold;
 
         private static Color sm_defaultHighColor = Color.Red;
@@ -59,14 +59,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("Gets or sets the width of the RSI line.")]
         [DefaultValue(typeof(double), "2")]
-        public double LineWidth { get { return m_lineWidth; } set { m_lineWidth = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, m_lineWidth, Color); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public double LineWidth { get { return m_lineWidth; } set { m_lineWidth = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, m_lineWidth, Color); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal double m_lineWidth = 2.0;
 
         /// <summary>
         /// Indicator color between the threshold levels
         /// </summary>
         [Description("Indicator color between the threshold levels")]
-        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, m_lineWidth, m_color); UpdateAppearance(); m_lineAnnotation.SetValueLabelColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, m_lineWidth, m_color); UpdateAppearance(); m_lineAnnotation.SetValueLabelColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal System.Drawing.Color m_color = Definitions.AppearanceSettings.IndicatorPale;
 
         private static Color sm_defaultLowColor = Color.Lime;
@@ -74,14 +74,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Get or set the color of the indicator above HighThreshold level.
         /// </summary>
         [Description("Get or set the color of the indicator above HighThreshold level.")]
-        public System.Drawing.Color HighColor { get { return m_highColor; } set { m_highColor = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public System.Drawing.Color HighColor { get { return m_highColor; } set { m_highColor = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal Color m_highColor = sm_defaultHighColor;
 
         /// <summary>
         /// Get or set the color of the indicator below LowThreshold level.
         /// </summary>
         [Description("Get or set the color of the indicator below LowThreshold level.")]
-        public System.Drawing.Color LowColor { get { return m_lowColor; } set { m_lowColor = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public System.Drawing.Color LowColor { get { return m_lowColor; } set { m_lowColor = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { UpdateAppearance(); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal Color m_lowColor = sm_defaultLowColor;
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("Indicator is clipped outside the segment it belongs to.")]
         [DefaultValue(true)]
-        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { m_plsRelativeStrengthIndex.LimitYToStackSegment = m_constantLineHighThreshold.LimitYToStackSegment = m_constantLineLowThreshold.LimitYToStackSegment = value; m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsRelativeStrengthIndex != null) ApplyIfConstructed(() => { m_plsRelativeStrengthIndex.LimitYToStackSegment = m_constantLineHighThreshold.LimitYToStackSegment = m_constantLineLowThreshold.LimitYToStackSegment = value; m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal bool m_limitYToStackSegment = true;
         #endregion
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 
             foreach (var item in _owner.Indicators)
             {
-                item.OnIndicatorUpdated(this);
+                item.OnSourceUpdated(this);
             }
             // Restores the fixed 0..100 range after every data update, since the series is
             // excluded from autofit.

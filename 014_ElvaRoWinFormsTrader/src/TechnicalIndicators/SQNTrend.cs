@@ -51,14 +51,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             get { return mLineColor; }
             // Before construction only the field is stored. The value label takes the color when
             // it is created.
-            set { mLineColor = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); }
+            set { mLineColor = value; if (mSerie != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); }
         }
 
         [Description("Gets or sets the width of the SQN Trend line.")]
         [DefaultValue(typeof(double), "2")]
         public double LineWidth {
             get { return mLineWidth; }
-            set { mLineWidth = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, value, LineColor); Update(IndicatorUpdateFlags.Appearance); }); }
+            set { mLineWidth = value; if (mSerie != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, value, LineColor); Update(IndicatorUpdateFlags.Appearance); }); }
         }
 
         [Description("Indicator is clipped outside the segment it belongs to.")]
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 mLimitYToStackSegment = value;
                 if (mSerie != null)
-                    invokeChartAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         mSerie.LimitYToStackSegment = value;
                         mMousePointer.SetVisibilityOfYOutofBoundsValue(value);
@@ -93,14 +93,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void constructObjects()
         {
             //Create SQN serie
-            mSerie = new PointLineSeries(_view, mXAxis, _yAxis);
+            mSerie = new PointLineSeries(_view, mXAxis, _segmentYAxis);
             mSerie.LineStyle.Width = LineWidth;
             mSerie.Title.Text = Title;
             mSerie.Tag = this;
             _view.PointLineSeries.Add(mSerie);
 
             //Constant lines
-            mConstantLine1 = new ConstantLine(_view, mXAxis, _yAxis);
+            mConstantLine1 = new ConstantLine(_view, mXAxis, _segmentYAxis);
             mConstantLine1.LineStyle.Width = 1;
             mConstantLine1.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             mConstantLine1.AllowUserInteraction = false;
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             mConstantLine1.LimitYToStackSegment = false;
             mConstantLine1.IncludeInAutoFit = false;
             _view.ConstantLines.Add(mConstantLine1);
-            mConstantLine2 = new ConstantLine(_view, mXAxis, _yAxis);
+            mConstantLine2 = new ConstantLine(_view, mXAxis, _segmentYAxis);
             mConstantLine2.LineStyle.Width = 1;
             mConstantLine2.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             mConstantLine2.AllowUserInteraction = false;
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             mConstantLine2.LimitYToStackSegment = false;
             mConstantLine2.IncludeInAutoFit = false;
             _view.ConstantLines.Add(mConstantLine2);
-            mConstantLine3 = new ConstantLine(_view, mXAxis, _yAxis);
+            mConstantLine3 = new ConstantLine(_view, mXAxis, _segmentYAxis);
             mConstantLine3.LineStyle.Width = 1;
             mConstantLine3.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             mConstantLine3.AllowUserInteraction = false;
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             mConstantLine3.LimitYToStackSegment = false;
             mConstantLine3.IncludeInAutoFit = false;
             _view.ConstantLines.Add(mConstantLine3);
-            mConstantLine4 = new ConstantLine(_view, mXAxis, _yAxis);
+            mConstantLine4 = new ConstantLine(_view, mXAxis, _segmentYAxis);
             mConstantLine4.LineStyle.Width = 1;
             mConstantLine4.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             mConstantLine4.AllowUserInteraction = false;
@@ -146,10 +146,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, LineColor);
             // Starts the axis at 0 to 100, so the reference lines at 1 to 7 occupy only the bottom
             // of that range.
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            mMousePointer = new ValueLabel(_owner, mXAxis, _yAxis);
+            mMousePointer = new ValueLabel(_owner, mXAxis, _segmentYAxis);
             mMousePointer.SetValueLabelColor(LineColor);
             mMousePointer.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(mMousePointer);
@@ -228,22 +228,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        yValues = data.GetOpenValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
                     case OhlcField.High:
-                        yValues = data.GetHighValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
                     case OhlcField.Low:
-                        yValues = data.GetLowValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
                     case OhlcField.Close:
-                        yValues = data.GetCloseValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
                     case OhlcField.Volume:
-                        yValues = data.GetVolumeValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
                     case OhlcField.OpenInterest:
-                        yValues = data.GetOpenInterestValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
                 }
             }
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Indicators that use this one as their source are notified before the chart limits
             // are recomputed.
             foreach (Indicator indicator in _owner.Indicators)
-                indicator.usedIndicatorUpdated(this);
+                indicator.OnSourceUpdated(this);
             updateAllChartIndicatorLimits();
         }
 

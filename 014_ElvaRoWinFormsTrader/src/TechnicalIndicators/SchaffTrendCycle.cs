@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Painting;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -13,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// stochastic stages, each with its own lookback, %K and %D periods and averaging types. Drawn
     /// as one line with a value label in its own segment.
     /// </summary>
-    public class SchaffTrendCycle : SegmentIndicator, xwjxf
+    public class SchaffTrendCycle : SegmentIndicator
     {
         #region Internal variables.
 
@@ -81,7 +80,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal double _lineWidth = 2;
 
-        internal System.Drawing.Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal bool _limitYToStackSegment = true;
 
         #endregion Private fields.
@@ -93,7 +92,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The title comes from a lookup rather than the ShortName constant, which is not used
             // in this class.
             Title = xwjxh.xbuyj(12005);
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         #endregion Constructor.
@@ -118,7 +117,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void _ctorCode()
         {
             //Main indicator series.
-            _series = new PointLineSeries(_view, _axisX, ohiev);
+            _series = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _series.Tag = this;
             _series.Title.Text = Title;
             _series.Highlight = Highlight.None;
@@ -129,13 +128,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Add(_series);
 
             //Y-axis.
-            ohiev.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
             //Series line properties.
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
 
             //Value label.
-            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
@@ -268,7 +267,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recompute.
             foreach (Indicator item in _owner.Indicators)
             {
-                item.qcipm(this);
+                item.OnSourceUpdated(this);
             }
 
             ajwep();
@@ -631,7 +630,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Style changes are queued through qcipl and run only after the series and
                     // label exist.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, value, LineColor);
 
@@ -656,7 +655,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
 
@@ -684,7 +683,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LimitYToStackSegment = value;
 

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// <summary>
 	/// Schaff Trend Cycle Signal technical indicator (STC).
 	/// </summary>
-	public class SchaffTrendCycleSignal : SegmentIndicator, IIndicatorWithOscillator
+	public class SchaffTrendCycleSignal : SegmentIndicator
 	{
 		#region Private constants
 
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					// Before the graphical objects exist, only the field is stored.
 					// CreateGraphicalObjects reads it when it builds the series.
-					AddUpdateProcedure(d);
+					ApplyIfConstructed(d);
 				}
 			}
 		}
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_lineColor = value;
 				if (_schaffLineSeries != null)
 				{
-					AddUpdateProcedure(d);
+					ApplyIfConstructed(d);
 				}
 			}
 		}
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_limitYToSegment = value;
 				if (_schaffLineSeries != null)
 				{
-					AddUpdateProcedure(d);
+					ApplyIfConstructed(d);
 				}
 			}
 		}
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		private void CreateGraphicalObjects()
 		{
 			//Create the line series for the Schaff Trend Cycle Signal indicator.
-			_schaffLineSeries = new PointLineSeries(_view, _axisX, _yAxis);
+			_schaffLineSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
 			// The tag links the series back to this indicator.
 			_schaffLineSeries.Tag = this;
 
@@ -669,14 +669,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.PointLineSeries.Add(_schaffLineSeries);
 
 			//Set the indicator title.
-			_yAxis.Title.Text = Title;
+			_segmentYAxis.Title.Text = Title;
 
 			//Set the appearance of the new series and axis.
 			ChartRoutines.UpdateLineAndPointStyle(_schaffLineSeries, LineWidth, LineColor);
 
 			// The bounds handler is registered with the owner so the Y axis range follows the
 			// data. It is terminated in CompleteTerminate.
-			_axisYmanager = new ValueLabel(_owner, _axisX, _yAxis);
+			_axisYmanager = new ValueLabel(_owner, _axisX, _segmentYAxis);
 			_axisYmanager.SetValueLabelColor(LineColor);
 			_axisYmanager.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			_owner._indicatorPanes.Add(_axisYmanager);
@@ -744,22 +744,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				switch (_sourceField)
 				{
 					case OhlcField.Open:
-						dataPointValues = rawData.GetOpenValuesFromOhlcData();
+						dataPointValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(rawData);
 						break;
 					case OhlcField.High:
-						dataPointValues = rawData.GetHighValuesFromOhlcData();
+						dataPointValues = OhlcDataRoutines.GetHighValuesFromOhlcData(rawData);
 						break;
 					case OhlcField.Low:
-						dataPointValues = rawData.GetLowValuesFromOhlcData();
+						dataPointValues = OhlcDataRoutines.GetLowValuesFromOhlcData(rawData);
 						break;
 					case OhlcField.Close:
-						dataPointValues = rawData.GetCloseValuesFromOhlcData();
+						dataPointValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(rawData);
 						break;
 					case OhlcField.Volume:
-						dataPointValues = rawData.GetVolumeValuesFromOhlcData();
+						dataPointValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(rawData);
 						break;
 					case OhlcField.OpenInterest:
-						dataPointValues = rawData.GetOpenInterestValuesFromOhlcData();
+						dataPointValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(rawData);
 						break;
 				}
 			}
@@ -824,7 +824,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// Every indicator on the chart is offered this one as a possible source, so
 				// chained indicators recalculate after this series changes. This must run after
 				// the points are added, or they would read stale values.
-				indicator.UpdateSource(this);
+				indicator.OnSourceUpdated(this);
 			}
 			UpdateLinkedIndicator();
 		}

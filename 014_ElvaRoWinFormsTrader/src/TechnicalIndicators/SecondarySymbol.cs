@@ -33,9 +33,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal double ohiby = 1;
         internal PriceChartType ohicb = PriceChartType.Line;
-        internal Color ohhrc = AppearanceSettings.IndicatorOrange;
-        internal Color ohiaw = AppearanceSettings.MacdHistogramPositiveStrong;
-        internal Color ohiax = AppearanceSettings.MacdHistogramNegativeStrong;
+        internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;
+        internal Color ohiaw = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
+        internal Color ohiax = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
         internal double ohhrd = 2;
         internal bool ohhui = true;
         protected AxisX _xAxis;
@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 Title = name;
             }
-            LineColor = AppearanceSettings.IndicatorOrange;
+            LineColor = Definitions.AppearanceSettings.IndicatorOrange;
         }
         internal override void AttachToChart(TradingChart chart)
         {
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The setter only stores the value until CreateChartObjects has built the series.
                 if ((ohibv != null) && (ohibw != null) && (ohibx != null))
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         if (value == PriceChartType.CandleStick)
                         {
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhrc = value;
                 if ((ohibv != null) && (ohibw != null))
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohibv, LineWidth, value);
                         // The area fill keeps alpha 100 with the new colour, as set at
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohiaw = value;
                 if (ohibx != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohibx.ColorStickUp = Color.FromArgb(150, value);
                         ohibx.FillUp.Color = Color.FromArgb(150, value);
@@ -495,7 +495,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohiax = value;
                 if (ohibx != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohibx.ColorStickDown = Color.FromArgb(150, value);
                         ohibx.FillDown.Color = Color.FromArgb(150, value);
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhrd = value;
                 if (ohibv != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohibv, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -561,7 +561,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // together in CreateChartObjects.
                 if (ohibv != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ohibv.LimitYToStackSegment = value;
                         // The area series is left out and stays clipped whatever this value is.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Routines;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Annotations;
@@ -369,7 +368,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Before the segment exists, the setter does nothing and the value is not stored.
                 if (_segment != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // A negative value resets the height to the default of 1.0; zero is
                         // accepted as given.

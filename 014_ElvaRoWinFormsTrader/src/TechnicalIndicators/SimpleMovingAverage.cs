@@ -19,10 +19,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private void CreateSeriesObjects()
         {
-            ohhqz = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhqz.SetValueLabelColor(Color);
-            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhqz);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel.SetValueLabelColor(Color);
+            _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_cursorLabel);
             _objectsConstructed = true;
         }
 
@@ -39,8 +39,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Starts from the main Y axis and zero offset each time, so a source that changed
             // since the last run does not leave old settings behind.
-            ohidz.AssignYAxisIndex = 0;
-            ohhqz.SetAxis(0);
+            _series.AssignYAxisIndex = 0;
+            _cursorLabel.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -55,8 +55,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // both share a scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    ohidz.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhqz.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }
@@ -88,11 +88,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The shift equals the input length minus the result length. valuesCount is taken
                 // from the array passed in, before any source replaced it. Example: 100 values and
                 // a 20-period result of 81 give 19.
-                ohhra = valuesCount - result.Length;
+                _bufferSize = valuesCount - result.Length;
             }
             else
             {
-                ohhra = 0;
+                _bufferSize = 0;
             }
             return result;
         }
@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <returns>Array of all values</returns>
         public override double[][] GetIndicatorValues()
         {
-            return new double[][] { ohidz.GetYValues() };
+            return new double[][] { _series.GetYValues() };
         }
     }
 }

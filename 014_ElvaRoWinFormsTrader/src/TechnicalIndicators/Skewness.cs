@@ -42,14 +42,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             get { return mLineColor; }
             // Before the series exists only the field is stored. constructObjects applies it
             // later, so the value label picks up the color at construction.
-            set { mLineColor = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); }
+            set { mLineColor = value; if (mSerie != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); }
         }
 
         [Description("Gets or sets the width of the Skewness line.")]
         [DefaultValue(typeof(double), "2")]
         public double LineWidth {
             get { return mLineWidth; }
-            set { mLineWidth = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, value, LineColor); Update(IndicatorUpdateFlags.Appearance); }); }
+            set { mLineWidth = value; if (mSerie != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, value, LineColor); Update(IndicatorUpdateFlags.Appearance); }); }
         }
 
         [Description("Indicator is clipped outside the segment it belongs to.")]
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 mLimitYToStackSegment = value;
                 if (mSerie != null)
-                    invokeChartAction(() =>
+                    ApplyIfConstructed(() =>
                     {
                         mSerie.LimitYToStackSegment = value;
                         mMousePointer.SetVisibilityOfYOutofBoundsValue(value);
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void constructObjects()
         {
             //Create Skewness serie
-            mSerie = new PointLineSeries(_view, mXAxis, _yAxis);
+            mSerie = new PointLineSeries(_view, mXAxis, _segmentYAxis);
             mSerie.LineStyle.Width = LineWidth;
             mSerie.Title.Text = Title;
             mSerie.Tag = this;
@@ -92,10 +92,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             mSerie.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, LineColor);
             // Starts the axis at 0 to 100 regardless of the data range.
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            mMousePointer = new ValueLabel(_owner, mXAxis, _yAxis);
+            mMousePointer = new ValueLabel(_owner, mXAxis, _segmentYAxis);
             mMousePointer.SetValueLabelColor(LineColor);
             mMousePointer.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(mMousePointer);
@@ -171,22 +171,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        yValues = data.GetOpenValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
                     case OhlcField.High:
-                        yValues = data.GetHighValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
                     case OhlcField.Low:
-                        yValues = data.GetLowValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
                     case OhlcField.Close:
-                        yValues = data.GetCloseValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
                     case OhlcField.Volume:
-                        yValues = data.GetVolumeValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
                     case OhlcField.OpenInterest:
-                        yValues = data.GetOpenInterestValuesFromOhlcData();
+                        yValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
                 }
             }
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Every indicator on the chart is notified so those using this one as a source can
             // recalculate, and then the limits are refreshed.
             foreach (Indicator indicator in _owner.Indicators)
-                indicator.usedIndicatorUpdated(this);
+                indicator.OnSourceUpdated(this);
             updateAllChartIndicatorLimits();
         }
 

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Standard Deviation Indicator.
     /// </summary>
-    public class StandardDeviation : SegmentIndicator, xwjxf
+    public class StandardDeviation : SegmentIndicator
     {
 
         #region Fields (11)
@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries _series;
         internal int _periodCount = 20;
         internal MovingAverageType _movingAverageType = MovingAverageType.None;
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
         internal AxisX _axisX;
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Title = xwjxh.xbuyj(12170);
             // _series is still null here, so this only stores the colour and does not queue a
             // style update.
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         #endregion Constructors
@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // can recalculate.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.qcipm(this);
+                ind.OnSourceUpdated(this);
             }
             ajwep();
         }
@@ -181,7 +181,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructObjects()
         {
-            _series = new PointLineSeries(_view, _axisX, ohiev);
+            _series = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _series.LineStyle.Width = LineWidth;
             _series.Title.Text = Title;
             // The tag links the chart series back to this indicator.
@@ -190,9 +190,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _series.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
             // The Y axis starts at a fixed 0 to 100 range until data arrives.
-            ohiev.SetRange(0, 100);
-            ohiev.Title.Text = Title;
-            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
+            _valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The label is registered with the owner, and RemoveIndicator releases it again.
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Style changes on a live series go through qcipl; colour, label and refresh
                     // are applied together in it.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The new width is applied with the current colour so the style stays
                     // consistent.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_series != null)
                 {
                     // The series and its value label are kept in the same clipping mode.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

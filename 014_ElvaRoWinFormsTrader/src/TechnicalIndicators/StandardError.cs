@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Standard Error indicator. It plots the standard error of the chosen source over PeriodCount
     /// bars on its own segment.
     /// </summary>
-    public class StandardError : SegmentIndicator, xwjxf
+    public class StandardError : SegmentIndicator
     {
 
         #region Fields (11)
@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal int _periodCount = 14;
         internal MovingAverageType _movingAverageType = MovingAverageType.None;
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
         internal AxisX _axisX;
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The title is assigned before the colour; _series is null here, so neither triggers a
             // refresh.
             Title = xwjxh.xbuyj(12192);
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         #endregion Constructors
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ConstructObjects()
         {
-            _series = new PointLineSeries(_view, _axisX, ohiev);
+            _series = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _series.LineStyle.Width = LineWidth;
             _series.Title.Text = Title;
             _series.Tag = this;
@@ -138,9 +138,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _series.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
             // The Y axis starts at a fixed 0 to 100 range until data arrives.
-            ohiev.SetRange(0, 100);
-            ohiev.Title.Text = Title;
-            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
+            _valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _valueLabel.SetValueLabelColor(LineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabel);
@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.qcipm(this);
+                ind.OnSourceUpdated(this);
             }
             ajwep();
         }
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_series != null)
                 {
                     // Line, label and refresh are applied together through qcipl.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_series != null)
                 {
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_series != null)
                 {
                     // The series and its label share the same clipping setting.
-                    qcipl(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _series.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

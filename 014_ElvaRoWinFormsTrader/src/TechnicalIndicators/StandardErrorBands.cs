@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Appearance changes go through qcipl, and the chart is refreshed inside the
                     // same delegate after the fill styles are set.
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         if (!_fillEnabled)
                         {
@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _fillColor = value;
                 if (_upperLowerBand != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _upperLowerBand.Fill.Color = _fillColor;
                         _upperLowerBand.ReverseFill.Color = _fillColor;
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_middleLine != null && _upperLowerBand != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _upperLowerBand.LineStyleHigh.Color = _lineColor;
                         _upperLowerBand.LineStyleLow.Color = _lineColor;
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_upperLowerBand != null && _middleLine != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _upperLowerBand.LineStyleHigh.Width = _lineWidth;
                         _upperLowerBand.LineStyleLow.Width = _lineWidth;
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _trackIndicator = value;
                 if (_upperLowerBand != null && _middleLine != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _middleLine.CursorTrackEnabled = _trackIndicator;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToSegment = value;
                 if (_upperLowerBand != null && _middleLine != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _upperLowerBand.LimitYToStackSegment = _limitYToSegment;
                         _middleLine.LimitYToStackSegment = _limitYToSegment;
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			base.AttachToChart(owner);
 			_xAxis = _owner._xAxis;
-			_yAxis = _owner.GetYAxis(this);
+			_yAxis = _owner.GetIndicatorOwner(this);
 			CreateSeries();
 		}
 
@@ -563,7 +563,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// as a source can recalculate.
 			foreach (Indicator item in _owner.Indicators)
 			{
-				item.qcipm(this);
+				item.OnSourceUpdated(this);
 			}
 		}
 

@@ -9,7 +9,7 @@ using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
-    public class StochasticMomentumIndex : SegmentIndicator, IOscillatorIndicator
+    public class StochasticMomentumIndex : SegmentIndicator
     {
         #region Fields
         internal PointLineSeries _oscillatorSeries, _movingAverageSeries;
@@ -51,13 +51,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private void ConstructObjects()
         {
-            _oscillatorSeries = new PointLineSeries(_view, _indicatorAxisX, _axisY);
+            _oscillatorSeries = new PointLineSeries(_view, _indicatorAxisX, _segmentYAxis);
             _oscillatorSeries.LineStyle.Width = LineWidth;
             _oscillatorSeries.Title.Text = Title;
             _oscillatorSeries.Tag = this;
             _view.PointLineSeries.Add(_oscillatorSeries);
 
-            _movingAverageSeries = new PointLineSeries(_view, _indicatorAxisX, _axisY);
+            _movingAverageSeries = new PointLineSeries(_view, _indicatorAxisX, _segmentYAxis);
             _movingAverageSeries.LineStyle.Width = LineWidth;
             _movingAverageSeries.Title.Text = OscillatorText + "+" + MovingAverageText;
             _movingAverageSeries.Tag = this;
@@ -71,20 +71,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_movingAverageSeries, LineWidth, MovingAverageLineColor);
 
             // This is a provisional range. AddPoints widens it to -100..100 once data arrive.
-            _axisY.SetRange(0, 100);
-            _axisY.Title.Text = Title;
-            _axisY.CustomTicksEnabled = true;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
+            _segmentYAxis.CustomTicksEnabled = true;
 
             // Each label's color follows the line whose latest value it shows: %K for this one and
             // %D for the next, not the overbought or oversold colors.
-            _oscillatorOverboughtLabel = new ValueLabel(_owner, _indicatorAxisX, _axisY);
+            _oscillatorOverboughtLabel = new ValueLabel(_owner, _indicatorAxisX, _segmentYAxis);
             _oscillatorOverboughtLabel.SetValueLabelColor(OscillatorLineColor);
             _oscillatorOverboughtLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_oscillatorOverboughtLabel);
 
-            _oscillatorOversoldLabel = new ValueLabel(_owner, _indicatorAxisX, _axisY);
-            _oscillatorOversoldLabel.SetColor(MovingAverageLineColor);
-            _oscillatorOversoldLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+            _oscillatorOversoldLabel = new ValueLabel(_owner, _indicatorAxisX, _segmentYAxis);
+            _oscillatorOversoldLabel.SetValueLabelColor(MovingAverageLineColor);
+            _oscillatorOversoldLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_oscillatorOversoldLabel);
 
             // Ticks are built only after _axisY is set up here. Earlier level changes are only
@@ -100,14 +100,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Old ticks are disposed before they are cleared, because the tick set is rebuilt
             // whenever a level or its color changes.
-            ElvaRo.WinForms.Trader.Routines.ChartRoutines.DisposeAllAndClear(_axisY.CustomTicks);
+            ElvaRo.WinForms.Trader.Routines.ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
             // The fixed ticks at ±100 mark the bounds of the index. The two level ticks between
             // them use the configurable values and colors.
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, -100, "-100", 8, true, _axisY.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, OversoldRange, OversoldRange.ToString(Common.AllStr(0x10B64BCE24B420CCu, 0x0001)), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, OverboughtRange, OverboughtRange.ToString(Common.AllStr(0x10B64BCE24B420CCu, 0x0001)), 8, true, OverboughtColor, CustomTickStyle.TickAndGrid));
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, 100, "+100", 8, true, _axisY.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-            _axisY.InvalidateCustomTicks();
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, -100, "-100", 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OversoldRange, OversoldRange.ToString(Common.AllStr(0x10B64BCE24B420CCu, 0x0001)), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OverboughtRange, OverboughtRange.ToString(Common.AllStr(0x10B64BCE24B420CCu, 0x0001)), 8, true, OverboughtColor, CustomTickStyle.TickAndGrid));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 100, "+100", 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+            _segmentYAxis.InvalidateCustomTicks();
         }
 
         internal override void AttachToChart(TradingChart view)
@@ -253,32 +253,32 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // The label named "oversold" shows the latest %D value and uses the %D line
                     // color. The "overbought" label shows the latest %K value. The names refer to
                     // the labels' slots, not to the levels.
-                    _oscillatorOversoldLabel.SetValue(ma[ma.Length - 1]);
+                    _oscillatorOversoldLabel.SetValueLabelPositionAndText(ma[ma.Length - 1]);
                 }
                 else
-                    _oscillatorOversoldLabel.SetValue(double.MaxValue);
+                    _oscillatorOversoldLabel.SetValueLabelPositionAndText(double.MaxValue);
                 _oscillatorOverboughtLabel.SetValueLabelPositionAndText(osc[osc.Length - 1]);
             }
             else
             {
                 _oscillatorOverboughtLabel.SetValueLabelPositionAndText(double.MaxValue);
-                _oscillatorOversoldLabel.SetValue(double.MaxValue);
+                _oscillatorOversoldLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the owner is notified after each refill, including this one, so
             // any that depend on this oscillator can recalculate from the new points.
             foreach (Indicator ind in _owner.Indicators)
-                ind.OnOscillatorIndicatorAdded(this);
+                ind.OnSourceUpdated(this);
 
             // The axis is set to the full -100..+100 range of the index each time points are
             // added. This replaces the 0..100 range set during construction.
-            _axisY.SetRange(-100, 100);
+            _segmentYAxis.SetRange(-100, 100);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType value)
         {
             _oscillatorOverboughtLabel.SetValueLabelType(value);
-            _oscillatorOversoldLabel.SetValueType(value);
+            _oscillatorOversoldLabel.SetValueLabelType(value);
         }
         #endregion
 
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _overboughtRange = value;
                 // The new level is always stored. Rebuilding the ticks is deferred through
                 // UpdateValue, which touches _axisY.
-                UpdateValue(delegate()
+                ApplyIfConstructed(delegate()
                 {
                     RebuildCustomTicks();
                     Update(IndicatorUpdateFlags.Appearance);
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _oversoldRange = value;
-                UpdateValue(delegate()
+                ApplyIfConstructed(delegate()
                 {
                     RebuildCustomTicks();
                     Update(IndicatorUpdateFlags.Appearance);
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The line and its matching value label are recolored together, and only after
                 // construction. Before that, ConstructObjects picks up the stored field.
                 if (_oscillatorSeries != null)
-                    UpdateValue(delegate() { ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value); _oscillatorOverboughtLabel.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(delegate() { ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value); _oscillatorOverboughtLabel.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); });
             }
         }
         [Description("Gets or sets the color of the moving average line.")]
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _movingAverageLineColor = value;
                 if (_movingAverageSeries != null)
-                    UpdateValue(delegate() { ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_movingAverageSeries, LineWidth, value); _oscillatorOversoldLabel.SetColor(value); Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(delegate() { ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_movingAverageSeries, LineWidth, value); _oscillatorOversoldLabel.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); });
             }
         }
         [Description("Gets or sets the color of the overbought limit.")]
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _overboughtColor = value;
-                UpdateValue(delegate() { RebuildCustomTicks(); Update(IndicatorUpdateFlags.Appearance); });
+                ApplyIfConstructed(delegate() { RebuildCustomTicks(); Update(IndicatorUpdateFlags.Appearance); });
             }
         }
         [Description("Gets or sets the color of the oversold limit.")]
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _oversoldColor = value;
-                UpdateValue(delegate() { RebuildCustomTicks(); Update(IndicatorUpdateFlags.Appearance); });
+                ApplyIfConstructed(delegate() { RebuildCustomTicks(); Update(IndicatorUpdateFlags.Appearance); });
             }
         }
         [Description("Gets or sets the width of the oscillator and moving average lines.")]
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_oscillatorSeries != null && _movingAverageSeries != null)
                 {
-                    UpdateValue(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         // The stored colors are read here together with the new width, so each
                         // line keeps its own color.
@@ -454,12 +454,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_oscillatorSeries != null && _movingAverageSeries != null)
                 {
-                    UpdateValue(delegate()
+                    ApplyIfConstructed(delegate()
                     {
                         _oscillatorSeries.LimitYToStackSegment = value;
                         _movingAverageSeries.LimitYToStackSegment = value;
                         _oscillatorOverboughtLabel.SetVisibilityOfYOutofBoundsValue(value);
-                        _oscillatorOversoldLabel.SetLimitYToStackSegment(value);
+                        _oscillatorOversoldLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
   /// Oscillator is typically considered especially useful when the market is ranging between support and resistance levels.
   /// Therefore, the Oscillator has overbought and oversold ranges defined that users can configure to meet their personal preference.
   /// </summary>
-  public class StochasticOscillator : SegmentIndicator, IClippableIndicator
+  public class StochasticOscillator : SegmentIndicator
   {
     #region Fields
 
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       set
       {
         _overboughtRange = value;
-        Invoke(() =>
+        ApplyIfConstructed(() =>
         {
           ConstructRangeMarks();
           Update(IndicatorUpdateFlags.Appearance);
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       set
       {
         _oversoldRange = value;
-        Invoke(() =>
+        ApplyIfConstructed(() =>
         {
           ConstructRangeMarks();
           Update(IndicatorUpdateFlags.Appearance);
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _oscillatorLineColor = value;
         if (_dataSeriesOscillator != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeriesOscillator, LineWidth, _oscillatorLineColor);
             _rangeOscillator.SetValueLabelColor(_oscillatorLineColor);
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _movingAverageLineColor = value;
         if (_dataSeriesMovingAverage != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeriesMovingAverage, LineWidth, _movingAverageLineColor);
             _rangeMovingAverage.SetValueLabelColor(_movingAverageLineColor);
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       set
       {
         _overboughtColor = value;
-        Invoke(() =>
+        ApplyIfConstructed(() =>
         {
           ConstructRangeMarks();
           Update(IndicatorUpdateFlags.Appearance);
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       set
       {
         _oversoldColor = value;
-        Invoke(() =>
+        ApplyIfConstructed(() =>
         {
           ConstructRangeMarks();
           Update(IndicatorUpdateFlags.Appearance);
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _lineWidth = value;
         if (_dataSeriesOscillator != null && _dataSeriesMovingAverage != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeriesOscillator, _lineWidth, OscillatorLineColor);
             ChartRoutines.UpdateLineAndPointStyle(_dataSeriesMovingAverage, _lineWidth, MovingAverageLineColor);
@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _limitYToStackSegment = value;
         if (_dataSeriesOscillator != null && _dataSeriesMovingAverage != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             _dataSeriesOscillator.LimitYToStackSegment = _dataSeriesMovingAverage.LimitYToStackSegment = LimitYToStackSegment;
             _rangeOscillator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
@@ -268,13 +268,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     void ConstructObjects()
     {
-      _dataSeriesOscillator = new PointLineSeries(_view, _xAxis, _yAxis);
+      _dataSeriesOscillator = new PointLineSeries(_view, _xAxis, _segmentYAxis);
       _dataSeriesOscillator.LineStyle.Width = LineWidth;
       _dataSeriesOscillator.Title.Text = Title;
       _dataSeriesOscillator.Tag = this;
       _view.PointLineSeries.Add(_dataSeriesOscillator);
 
-      _dataSeriesMovingAverage = new PointLineSeries(_view, _xAxis, _yAxis);
+      _dataSeriesMovingAverage = new PointLineSeries(_view, _xAxis, _segmentYAxis);
       _dataSeriesMovingAverage.LineStyle.Width = LineWidth;
       _dataSeriesMovingAverage.Title.Text = "Moving Average (%D)";
       _dataSeriesMovingAverage.Tag = this;
@@ -287,18 +287,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       // The oscillator is bounded 0..100, so the axis range is fixed here instead of fitted to
       // data.
-      _yAxis.SetRange(0, 100);
-      _yAxis.Title.Text = Title;
+      _segmentYAxis.SetRange(0, 100);
+      _segmentYAxis.Title.Text = Title;
       // Custom ticks must be enabled for the range marks built in ConstructRangeMarks to replace
       // the normal ticks.
-      _yAxis.CustomTicksEnabled = true;
+      _segmentYAxis.CustomTicksEnabled = true;
 
-      _rangeOscillator = new ValueLabel(_owner, _xAxis, _yAxis);
+      _rangeOscillator = new ValueLabel(_owner, _xAxis, _segmentYAxis);
       _rangeOscillator.SetValueLabelColor(OscillatorLineColor);
       _rangeOscillator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
       _owner._indicatorPanes.Add(_rangeOscillator);
 
-      _rangeMovingAverage = new ValueLabel(_owner, _xAxis, _yAxis);
+      _rangeMovingAverage = new ValueLabel(_owner, _xAxis, _segmentYAxis);
       _rangeMovingAverage.SetValueLabelColor(MovingAverageLineColor);
       _rangeMovingAverage.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
       _owner._indicatorPanes.Add(_rangeMovingAverage);
@@ -315,14 +315,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// </summary>
     internal void ConstructRangeMarks()
     {
-      _yAxis.CustomTicks.DisposeAllAndClear();
+      _segmentYAxis.CustomTicks.DisposeAllAndClear();
 
-      _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, 0, "0.00", 8, true, _yAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid)); // Also serves as baseline.
-      _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, OversoldRange, OversoldRange.ToString("0.00"), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
-      _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, OverboughtRange, OverboughtRange.ToString("0.00"), 8, true, OverboughtColor, CustomTickStyle.TickAndGrid));
-      _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, 100, "100", 8, true, _yAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid)); // Also serves as baseline.
+      _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 0, "0.00", 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid)); // Also serves as baseline.
+      _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OversoldRange, OversoldRange.ToString("0.00"), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
+      _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OverboughtRange, OverboughtRange.ToString("0.00"), 8, true, OverboughtColor, CustomTickStyle.TickAndGrid));
+      _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 100, "100", 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid)); // Also serves as baseline.
 
-      _yAxis.InvalidateCustomTicks();
+      _segmentYAxis.InvalidateCustomTicks();
     }
 
     #endregion
@@ -404,22 +404,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         switch (_sourceField)
         {
           case OhlcField.Open:
-            valuesToCalculateWith = ohlcDatas.GetOpenValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.High:
-            valuesToCalculateWith = ohlcDatas.GetHighValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.Low:
-            valuesToCalculateWith = ohlcDatas.GetLowValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.Close:
-            valuesToCalculateWith = ohlcDatas.GetCloseValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.Volume:
-            valuesToCalculateWith = ohlcDatas.GetVolumeValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.OpenInterest:
-            valuesToCalculateWith = ohlcDatas.GetOpenInterestValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcDatas);
             break;
         }
       }
@@ -478,11 +478,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // Every indicator on the chart is told this one changed, so indicators that use it as their
       // source can recompute.
       foreach (var linkedIndicator in _owner.Indicators)
-        linkedIndicator.UpdateIndicator(this);
+        linkedIndicator.OnSourceUpdated(this);
 
       // The axis is reset to 0..100 after new points are added so the Y range stays fixed at
       // 0..100.
-      _yAxis.SetRange(0, 100);
+      _segmentYAxis.SetRange(0, 100);
     }
 
     internal override void ApplyValueLabelStyle(ValueLabelType labelType)

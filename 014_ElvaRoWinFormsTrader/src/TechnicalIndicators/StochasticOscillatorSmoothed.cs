@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 {
     /// <summary>Represents a Stochastic Oscillator (Smoothed) indicator.</summary>
-    public class StochasticOscillatorSmoothed : SegmentIndicator, xwjxf
+    public class StochasticOscillatorSmoothed : SegmentIndicator
     {
         #region || Fields ||
 
@@ -92,14 +92,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void ConstructIndicatorObjects()
         {
             // Oscillator line
-            oscillatorLine = new PointLineSeries(this._view, this.dateTimeAxis, this.ohiev);
+            oscillatorLine = new PointLineSeries(this._view, this.dateTimeAxis, this._segmentYAxis);
             oscillatorLine.LineStyle.Width = LineWidth;
             oscillatorLine.Title.Text = "Stochastic Oscillator (%K)";
             oscillatorLine.Tag = this;
             this._view.PointLineSeries.Add(oscillatorLine);
 
             // Moving average line
-            maLine = new PointLineSeries(this._view, this.dateTimeAxis, this.ohiev);
+            maLine = new PointLineSeries(this._view, this.dateTimeAxis, this._segmentYAxis);
             maLine.LineStyle.Width = LineWidth;
             maLine.Title.Text = "Moving Average (%D)";
             maLine.Tag = this;
@@ -112,18 +112,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(maLine, LineWidth, MovingAverageLineColor);
 
             // The value axis settings
-            this.ohiev.SetRange(0, 100);
-            this.ohiev.Title.Text = this.Title;
-            this.ohiev.CustomTicksEnabled = true;
+            this._segmentYAxis.SetRange(0, 100);
+            this._segmentYAxis.Title.Text = this.Title;
+            this._segmentYAxis.CustomTicksEnabled = true;
 
             // Each cross line takes the colour and clipping of its series. The property setters
             // later keep them in sync.
-            oscillatorCrossLine = new ValueLabel(this._owner, this.dateTimeAxis, this.ohiev);
+            oscillatorCrossLine = new ValueLabel(this._owner, this.dateTimeAxis, this._segmentYAxis);
             oscillatorCrossLine.SetValueLabelColor(OscillatorLineColor);
             oscillatorCrossLine.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(oscillatorCrossLine);
 
-            maCrossLine = new ValueLabel(this._owner, this.dateTimeAxis, this.ohiev);
+            maCrossLine = new ValueLabel(this._owner, this.dateTimeAxis, this._segmentYAxis);
             maCrossLine.SetValueLabelColor(MovingAverageLineColor);
             maCrossLine.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(maCrossLine);
@@ -141,22 +141,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal void UpdateCustomTicks()
         {
             // Delete all custom ticks
-            ChartRoutines.DisposeAllAndClear(this.ohiev.CustomTicks);
+            ChartRoutines.DisposeAllAndClear(this._segmentYAxis.CustomTicks);
 
             // Custom tick for zero line
-            this.ohiev.CustomTicks.Add(new CustomAxisTick(this.ohiev, 0, "0", 8, true, this.ohiev.MajorDivTickStyle.Color));
+            this._segmentYAxis.CustomTicks.Add(new CustomAxisTick(this._segmentYAxis, 0, "0", 8, true, this._segmentYAxis.MajorDivTickStyle.Color));
 
-            this.ohiev.CustomTicks.Add(new CustomAxisTick(this.ohiev,
+            this._segmentYAxis.CustomTicks.Add(new CustomAxisTick(this._segmentYAxis,
                 this.OversoldRange, this.OversoldRange.ToString("0"), 8, true, this.OversoldColor));
 
-            this.ohiev.CustomTicks.Add(new CustomAxisTick(this.ohiev,
+            this._segmentYAxis.CustomTicks.Add(new CustomAxisTick(this._segmentYAxis,
                 this.OverboughtRange, this.OverboughtRange.ToString("0"), 8, true, this.OverboughtColor));
 
-            this.ohiev.CustomTicks.Add(new CustomAxisTick(this.ohiev,
-                100, "100", 8, true, this.ohiev.MajorDivTickStyle.Color));
+            this._segmentYAxis.CustomTicks.Add(new CustomAxisTick(this._segmentYAxis,
+                100, "100", 8, true, this._segmentYAxis.MajorDivTickStyle.Color));
 
             // The axis only shows the new custom ticks after they are invalidated.
-            this.ohiev.InvalidateCustomTicks();
+            this._segmentYAxis.InvalidateCustomTicks();
         }
 
 
@@ -373,11 +373,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Update other indicators
             foreach (Indicator temp in _owner.Indicators)
-                temp.qcipm(this);
+                temp.OnSourceUpdated(this);
 
             // The range is set again after each data update to keep the 0 to 100 oscillator scale
             // fixed.
-            ohiev.SetRange(0, 100);
+            _segmentYAxis.SetRange(0, 100);
 
         }
         #endregion IndicatorConstruct
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 overboughtRange = value;
                 // Both range levels are stored with no check against each other or against the 0
                 // to 100 axis. The ticks are rebuilt through qcipl.
-                qcipl(new Action(OnOverboughtRangeChanged));
+                ApplyIfConstructed(new Action(OnOverboughtRangeChanged));
             }
         }
 
@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 oversoldRange = value;
-                qcipl(new Action(OnOversoldRangeChanged));
+                ApplyIfConstructed(new Action(OnOversoldRangeChanged));
             }
         }
 
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The series and its cross line are only restyled once they exist. Before that,
                 // the stored colour is applied during construction.
                 if (oscillatorLine != null)
-                    qcipl(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         // Uses value rather than the field, which gives the same colour since the
                         // field was just set.
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 movingAverageLineColor = value;
                 if (maLine != null)
-                    qcipl(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(maLine, LineWidth, value);
                         maCrossLine.SetValueLabelColor(value);
@@ -580,7 +580,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 overboughtColor = value;
-                qcipl(new Action(OnOverboughtColorChanged));
+                ApplyIfConstructed(new Action(OnOverboughtColorChanged));
             }
         }
 
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 oversoldColor = value;
-                qcipl(new Action(OnOversoldColorChanged));
+                ApplyIfConstructed(new Action(OnOversoldColorChanged));
             }
         }
 
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Line width only restyles the two series. The cross lines keep their own style.
                 if (oscillatorLine != null && maLine != null)
                 {
-                    qcipl(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(oscillatorLine, value, this.OscillatorLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(maLine, value, MovingAverageLineColor);
@@ -635,7 +635,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // they stay consistent.
                 if (oscillatorLine != null && maLine != null)
                 {
-                    qcipl(new Action(() =>
+                    ApplyIfConstructed(new Action(() =>
                     {
                         oscillatorLine.LimitYToStackSegment = maLine.LimitYToStackSegment = value;
                         oscillatorCrossLine.SetVisibilityOfYOutofBoundsValue(value);

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(chart);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
             ConstructSeries();
         }
         private void ConstructSeries()
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recalculate.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.qcipm(this);
+                ind.OnSourceUpdated(this);
             }
         }
         internal override void ApplyValueLabelStyle(ValueLabelType label)
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhur = value;
                 // Visual changes go through qcipl, and only once the band series exists; earlier
                 // values are applied in ConstructSeries.
-                if (ohhsr != null) qcipl(delegate
+                if (ohhsr != null) ApplyIfConstructed(delegate
                 {
                     // The two fills are always switched together so both crossing directions look
                     // the same.
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 ohhsy = value;
-                if (ohhsr != null) qcipl(delegate
+                if (ohhsr != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.Fill.Color = value;
                     ohhsr.ReverseFill.Color = value;
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public Color LineColor
         {
             get { return ohhrc; }
-            set { ohhrc = value; if (ohhup != null && ohhsr != null) qcipl(delegate
+            set { ohhrc = value; if (ohhup != null && ohhsr != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.LineStyleHigh.Color = value;
                     ohhsr.LineStyleLow.Color = value;
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public double LineWidth
         {
             get { return ohhrd; }
-            set { ohhrd = value; if (ohhsr != null && ohhup != null) qcipl(delegate
+            set { ohhrd = value; if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.LineStyleHigh.Width = value;
                     ohhsr.LineStyleLow.Width = value;
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 ohhui = value;
-                if (ohhsr != null && ohhup != null) qcipl(delegate
+                if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
                 {
                     // Only the middle line is tracked; the band series never has cursor tracking.
                     ohhup.CursorTrackEnabled = value;
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 ohhre = value;
-                if (ohhsr != null && ohhup != null) qcipl(delegate
+                if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.LimitYToStackSegment = value;
                     ohhup.LimitYToStackSegment = value;

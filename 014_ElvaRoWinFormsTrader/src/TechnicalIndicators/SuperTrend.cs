@@ -31,16 +31,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Upper and lower take the colours named the other way round in AppearanceSettings. The
         /// constructor sets them the same way again.
         /// </summary>
-        Color _upperLineColor = AppearanceSettings.LowerLine;
-        Color _lowerLineColor = AppearanceSettings.UpperLine;
+        Color _upperLineColor = Definitions.AppearanceSettings.LowerLine;
+        Color _lowerLineColor = Definitions.AppearanceSettings.UpperLine;
         double _lineWidth = 1.5;
         bool _trackIndicator = true;
         bool _limitYToStackSegment;
 
         public SuperTrend() : base(null, null)
         {
-            UpperLineColor = AppearanceSettings.LowerLine;
-            LowerLineColor = AppearanceSettings.UpperLine;
+            UpperLineColor = Definitions.AppearanceSettings.LowerLine;
+            LowerLineColor = Definitions.AppearanceSettings.UpperLine;
             this.Title = "Super Trend";
         }
 
@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(ownerTradingChart);
 
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.GetYAxis(this);
+            _yAxis = _owner.GetIndicatorOwner(this);
 
             CreateInitialObjects();
         }
@@ -165,10 +165,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     foreach (PointLineSeries pls in pointLineSeries)
-                        pls.AssignYAxisIndex = _sourceIndicator.GetDefaultAxisIndex();
+                        pls.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 
-                    highLowSeries.AssignYAxisIndex = _sourceIndicator.GetDefaultAxisIndex();
-                    l_Last.SetAxis(_sourceIndicator.GetDefaultAxisIndex());
+                    highLowSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    l_Last.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 _offset = _sourceIndicator._offset;
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         newSegment = false;
                         PointLineSeries pls = new PointLineSeries(_view, _xAxis, _yAxis);
                         pls.Tag = this;
-                        pls.AssignYAxisIndex = (_sourceIndicator == null) ? 0 : _sourceIndicator.GetDefaultAxisIndex();
+                        pls.AssignYAxisIndex = (_sourceIndicator == null) ? 0 : _sourceIndicator.GetYAxisIndex();
                         pls.AllowUserInteraction = false;
                         pls.ShowInLegendBox = false;
                         pls.CursorTrackEnabled = false;
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // that depends on it sees the new values.
             foreach (Indicator i in _owner.Indicators)
             {
-                i.AssignSuperTrendValue(this);
+                i.OnSourceUpdated(this);
             }
         }
         internal override void ApplyValueLabelStyle(ValueLabelType vlt)
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The change is queued rather than applied directly. The queued delegate uses
                     // the value captured here.
-                    QueueAction(delegate
+                    ApplyIfConstructed(delegate
                     {
                         if (value == false)
                         {
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _upperLineColor = v;
                 if (highLowSeries != null)
                 {
-                    QueueAction(delegate
+                    ApplyIfConstructed(delegate
                     {
                         for (int i = 0; i < _view.PointLineSeries.Count; i++)
                         {
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lowerLineColor = v;
                 if (highLowSeries != null)
                 {
-                    QueueAction(delegate
+                    ApplyIfConstructed(delegate
                     {
                         for (int i = 0; i < _view.PointLineSeries.Count; i++)
                         {
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (highLowSeries != null)
                 {
-                    QueueAction(delegate
+                    ApplyIfConstructed(delegate
                     {
                         for (int i = 0; i < _view.PointLineSeries.Count; i++)
                         {
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _trackIndicator = value;
                 if (highLowSeries != null)
                 {
-                    QueueAction(delegate
+                    ApplyIfConstructed(delegate
                     {
                         highLowSeries.CursorTrackEnabled = value;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -533,7 +533,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (highLowSeries != null)
                 {
-                    QueueAction(delegate
+                    ApplyIfConstructed(delegate
                     {
                         highLowSeries.LimitYToStackSegment = value;
                         l_Last.SetVisibilityOfYOutofBoundsValue(value);

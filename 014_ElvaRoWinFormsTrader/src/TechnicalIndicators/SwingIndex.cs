@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Markers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Trader.Definitions;
@@ -20,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// the price move component used in the calculation of the
     /// accumulative swing index.</remarks> 
 
-    public class SwingIndex : SegmentIndicator, ILimitYToStackSegment
+    public class SwingIndex : SegmentIndicator
     {
         #region ======================== FIELDS ========================
         /// <summary>
@@ -42,7 +41,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// data update.
         /// </summary>
         internal double _limitMoveValue = 10000.0;
-        internal Color _lineColor = AppearanceSettings.IndicatorBlue;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorBlue;
         internal double _lineWidth = 2.0;
         internal bool _limitYToStackSegment = true;
 
@@ -59,7 +58,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Setting LineColor here only stores the value, because the series does not exist yet
             // and the setter skips chart work while it is null.
             Title = STANDARD_TITLE;
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
         #endregion
 
@@ -71,7 +70,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeObjects()
         {
-            _pointLineSeries = new PointLineSeries(_view, _xAxis, _yAxis);
+            _pointLineSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _pointLineSeries.LineStyle.Width = LineWidth;
             _pointLineSeries.Title.Text = Title;
             ((UserInteractiveObjectInt) _pointLineSeries).Tag = this;
@@ -81,9 +80,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth, LineColor);
 
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
-            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
+            _limitYController = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _limitYController.SetValueLabelColor(LineColor);
             _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_limitYController);
@@ -236,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // from this one can recompute from the new values.
             foreach (Indicator i in _owner.Indicators)
             {
-                i.HandleAnalysisIndicatorUpdate(this);
+                i.OnSourceUpdated(this);
             }
             Update(IndicatorUpdateFlags.AnalysisDataAffected);
         }

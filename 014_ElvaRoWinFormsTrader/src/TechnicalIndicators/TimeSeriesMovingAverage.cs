@@ -1,5 +1,4 @@
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Markers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -29,7 +28,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             Title = STANDARD_TITLE;
             PeriodCount = 25;
-            Color = AppearanceSettings.MovingAverageBlue;
+            Color = Definitions.AppearanceSettings.MovingAverageBlue;
         }
         #endregion
 
@@ -39,10 +38,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Builds the clipping controller for the line owned by the base class. _xAxis and
             // _yAxis must already be set by base initialization.
-            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
-            _limitYController.SetValueLabelColor(Color);
-            _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(_limitYController);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel.SetValueLabelColor(Color);
+            _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_cursorLabel);
             _objectsConstructed = true;
         }
 
@@ -67,8 +66,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // bar count and the result length. For example, 100 bars and a result of 76 values
             // give an offset of 24.
             int yValsCount = data.Length;
-            _movingAverageSeries.AssignYAxisIndex = 0;
-            _limitYController.SetAxis(0);
+            _series.AssignYAxisIndex = 0;
+            _cursorLabel.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -83,8 +82,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // that indicator's y axis so both share one scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    _movingAverageSeries.AssignYAxisIndex = _sourceIndicator.GetBindingIndex();
-                    _limitYController.SetAxis(_sourceIndicator.GetBindingIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source's shift is added so the average lines up with the points it was
                 // computed from.
@@ -124,11 +123,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             double[] result = TechnicalAnalysisRoutines.CalculateTimeSeriesMovingAverage(data, periodCount);
             if (result != null)
             {
-                _dataOffset = yValsCount - result.Length;
+                _bufferSize = yValsCount - result.Length;
             }
             else
             {
-                _dataOffset = 0;
+                _bufferSize = 0;
             }
             return result;
         }
@@ -140,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <inheritdoc />
         public override double[][] GetIndicatorValues()
         {
-            return new[] { _movingAverageSeries.GetYValues() };
+            return new[] { _series.GetYValues() };
         }
         #endregion
     }

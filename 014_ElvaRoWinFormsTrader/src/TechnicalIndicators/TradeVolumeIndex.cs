@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Markers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Trader.Definitions;
@@ -20,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// along with the tick volume data to quantify the either
     /// bullish or bearish trend.</remarks> 
 
-    public class TradeVolumeIndex : SegmentIndicator, ILimitYToStackSegment
+    public class TradeVolumeIndex : SegmentIndicator
     {
         #region ======================== FIELDS ========================
         internal PointLineSeries _pointLineSeries;
@@ -37,7 +36,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Passed to the TVI calculation. Changing it triggers a full data recalculation.
         /// </summary>
         internal double _minimumTickValue = 0.5;
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2.0;
         internal bool _limitYToStackSegment = true;
 
@@ -53,14 +52,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             Title = STANDARD_TITLE;
             // Only stores the color, because the series is still null in the constructor.
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
         #endregion
 
         #region ======================== INITIALIZATION ========================
         private void InitializeObjects()
         {
-            _pointLineSeries = new PointLineSeries(_view, _xAxis, _yAxis);
+            _pointLineSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _pointLineSeries.LineStyle.Width = LineWidth;
             _pointLineSeries.Title.Text = Title;
             ((UserInteractiveObjectInt) _pointLineSeries).Tag = this;
@@ -68,14 +67,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth, LineColor);
 
-            _yAxis.Title.Text = Title;
+            _segmentYAxis.Title.Text = Title;
 
             // Automatic label formatting is turned off because _yAxis_RangeChanged sets the number
             // format itself on every range change.
-            _yAxis.AutoFormatLabels = false;
-            _yAxis.RangeChanged += _yAxis_RangeChanged;
+            _segmentYAxis.AutoFormatLabels = false;
+            _segmentYAxis.RangeChanged += _yAxis_RangeChanged;
 
-            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
+            _limitYController = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _limitYController.SetValueLabelColor(LineColor);
             _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_limitYController);
@@ -95,7 +94,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Unsubscribed first so the axis event cannot reach an indicator whose series has
             // already been disposed.
-            _yAxis.RangeChanged -= _yAxis_RangeChanged;
+            _segmentYAxis.RangeChanged -= _yAxis_RangeChanged;
             if (_pointLineSeries != null)
             {
                 _view.PointLineSeries.Remove(_pointLineSeries);
@@ -235,7 +234,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recompute from the new output.
             foreach (Indicator i in _owner.Indicators)
             {
-                i.HandleAnalysisIndicatorUpdate(this);
+                i.OnSourceUpdated(this);
             }
             Update(IndicatorUpdateFlags.AnalysisDataAffected);
         }

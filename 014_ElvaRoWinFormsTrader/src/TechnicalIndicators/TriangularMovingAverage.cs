@@ -1,5 +1,4 @@
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Markers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
@@ -24,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             Title = STANDARD_TITLE;
             PeriodCount = 20;
-            Color = AppearanceSettings.MovingAverageBlue;
+            Color = Definitions.AppearanceSettings.MovingAverageBlue;
         }
         #endregion
 
@@ -40,10 +39,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Controller for the line owned by the base class. It depends on axes that base
             // initialization sets.
-            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
-            _limitYController.SetValueLabelColor(Color);
-            _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(_limitYController);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel.SetValueLabelColor(Color);
+            _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_cursorLabel);
             _objectsConstructed = true;
         }
         #endregion
@@ -58,8 +57,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Taken before substitution, so _dataOffset is the passed-in bar count minus the
             // result length. For example, 100 bars and 81 results give an offset of 19.
             int yValsCount = data.Length;
-            _movingAverageSeries.AssignYAxisIndex = 0;
-            _limitYController.SetAxis(0);
+            _series.AssignYAxisIndex = 0;
+            _cursorLabel.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -74,8 +73,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // use the same scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    _movingAverageSeries.AssignYAxisIndex = _sourceIndicator.GetBindingIndex();
-                    _limitYController.SetAxis(_sourceIndicator.GetBindingIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source's shift is added so the average is drawn under the bars it was
                 // computed from.
@@ -115,11 +114,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             double[] result = TechnicalAnalysisRoutines.CalculateTriangularMovingAverage(data, periodCount);
             if (result != null)
             {
-                _dataOffset = yValsCount - result.Length;
+                _bufferSize = yValsCount - result.Length;
             }
             else
             {
-                _dataOffset = 0;
+                _bufferSize = 0;
             }
             return result;
         }
@@ -131,7 +130,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         ///<inheritdoc />
         public override double[][] GetIndicatorValues()
         {
-            return new[] { _movingAverageSeries.GetYValues() };
+            return new[] { _series.GetYValues() };
         }
         #endregion
     }

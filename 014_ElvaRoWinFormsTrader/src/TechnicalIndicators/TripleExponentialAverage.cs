@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	/// <summary>
 	/// Triple EMA (Exponential Moving Average) is a composite of three single smoothed exponential moving average calculations. 
 	/// </summary>
-	public class TripleExponentialAverage : SegmentIndicator, IIndicatorWithCustomVerticalAxis
+	public class TripleExponentialAverage : SegmentIndicator
 	{
 		/// <summary>
 		/// The number of time periods used to calculate Triple Exponential Average, set to 14 periods by default.
@@ -26,25 +26,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// Gets or sets the color of the Triple Exponential Average line.
 		/// </summary>
 		[Description("Gets or sets the color of the Triple Exponential Average line.")]
-		public Color LineColor { get => _lineColor; set { _lineColor = value; if (_mainSeries != null) ExecuteOnChart(() => { ChartRoutines.UpdateLineAndPointStyle(_mainSeries, LineWidth, value); _mainMarker.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public Color LineColor { get => _lineColor; set { _lineColor = value; if (_mainSeries != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(_mainSeries, LineWidth, value); _mainMarker.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		/// <summary>
 		/// Gets or sets the width of the Triple Exponential Average line.
 		/// </summary>
 		[Description("Gets or sets the width of the Triple Exponential Average line.")]
 		[DefaultValue(typeof(double), "2")]
-		public double LineWidth { get => _lineWidth; set { _lineWidth = value; if (_mainSeries != null) ExecuteOnChart(() => { ChartRoutines.UpdateLineAndPointStyle(_mainSeries, value, LineColor); _signalSeries.LineStyle.Width = value; Update(IndicatorUpdateFlags.Appearance); }); } }
+		public double LineWidth { get => _lineWidth; set { _lineWidth = value; if (_mainSeries != null) ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(_mainSeries, value, LineColor); _signalSeries.LineStyle.Width = value; Update(IndicatorUpdateFlags.Appearance); }); } }
 		/// <summary>
 		/// Show signal line (9-day EMA) based on the Triple Exponential Average line.
 		/// </summary>
 		[Description("Show signal line (9-day EMA) based on the Triple Exponential Average line.")]
 		[DefaultValue(true)]
-		public bool ShowSignalLine { get => _showSignalLine; set { _showSignalLine = value; if (_mainSeries != null && _signalSeries != null) ExecuteOnChart(() => { _signalSeries.Visible = value; _signalMarker.SetVisiblity(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public bool ShowSignalLine { get => _showSignalLine; set { _showSignalLine = value; if (_mainSeries != null && _signalSeries != null) ApplyIfConstructed(() => { _signalSeries.Visible = value; _signalMarker.SetVisiblity(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		/// <summary>
 		/// Indicator is clipped outside the segment it belongs to.
 		/// </summary>
 		[Description("Indicator is clipped outside the segment it belongs to.")]
 		[DefaultValue(true)]
-		public bool LimitYToStackSegment { get => _limitYToStackSegment; set { _limitYToStackSegment = value; if (_mainSeries != null) ExecuteOnChart(() => { _mainSeries.LimitYToStackSegment = value; _signalSeries.LimitYToStackSegment = value; _mainMarker.SetVisibilityOfYOutofBoundsValue(value); _signalMarker.SetVisibilityOfYOutofBoundsValue(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public bool LimitYToStackSegment { get => _limitYToStackSegment; set { _limitYToStackSegment = value; if (_mainSeries != null) ApplyIfConstructed(() => { _mainSeries.LimitYToStackSegment = value; _signalSeries.LimitYToStackSegment = value; _mainMarker.SetVisibilityOfYOutofBoundsValue(value); _signalMarker.SetVisibilityOfYOutofBoundsValue(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		internal PointLineSeries _mainSeries;
 		internal PointLineSeries _signalSeries;
 		internal ConstantLine _zeroLine;
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal ValueLabel _signalMarker;
 		internal int _valueOffset;
 		internal int _periodCount = 14;
-		internal Color _lineColor = AppearanceSettings.IndicatorBlue;
+		internal Color _lineColor = Definitions.AppearanceSettings.IndicatorBlue;
 		internal double _lineWidth = 2;
 		internal bool _showSignalLine = true;
 		internal bool _limitYToStackSegment = true;
@@ -65,20 +65,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			Title = EncodedStrings.Get(10659);
 			// The series do not exist yet here, so the setter only stores the colour. It is
 			// applied in ConstructObjects.
-			LineColor = AppearanceSettings.IndicatorBlue;
+			LineColor = Definitions.AppearanceSettings.IndicatorBlue;
 		}
 
 		private void ConstructObjects()
 		{
 			// Master series
-			_mainSeries = new PointLineSeries(_view, _axisX, _axisY);
+			_mainSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
 			_mainSeries.LineStyle.Width = LineWidth;
 			_mainSeries.Title.Text = Title;
 			_mainSeries.Tag = this;
 			_view.PointLineSeries.Add(_mainSeries);
 
 			// Signal line series
-			_signalSeries = new PointLineSeries(_view, _axisX, _axisY);
+			_signalSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
 			_signalSeries.LineStyle.Width = LineWidth;
 			_signalSeries.Title.Text = "Signal";
 			_signalSeries.Tag = this;
@@ -86,13 +86,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 			// Middle line
-			_zeroLine = new ConstantLine(_view, _axisX, _axisY);
+			_zeroLine = new ConstantLine(_view, _axisX, _segmentYAxis);
 			_zeroLine.ShowInLegendBox = false;
 			_zeroLine.AllowUserInteraction = false;
 			_zeroLine.LimitYToStackSegment = true;
 			_zeroLine.LineStyle.Width = 1;
 			_zeroLine.LineStyle.Pattern = LinePattern.Dot;
-			_zeroLine.LineStyle.Color = AppearanceSettings.MacdBaseLineColor;
+			_zeroLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_zeroLine.Value = 0.0;
 			_view.ConstantLines.Add(_zeroLine);
 
@@ -102,22 +102,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// Update appearance
 			ChartRoutines.UpdateLineAndPointStyle(_mainSeries, LineWidth, LineColor);
 			// The signal line keeps its own fixed colour. Only its width follows LineWidth.
-			ChartRoutines.UpdateLineAndPointStyle(_signalSeries, LineWidth, AppearanceSettings.IndicatorSignalDark);
+			ChartRoutines.UpdateLineAndPointStyle(_signalSeries, LineWidth, Definitions.AppearanceSettings.IndicatorSignalDark);
 
 			// Value marker axis
-			_axisY.SetRange(0, 100);
-			_axisY.Title.Text = Title;
+			_segmentYAxis.SetRange(0, 100);
+			_segmentYAxis.Title.Text = Title;
 
 			// Cursor markers
-			_mainMarker = new ValueLabel(_owner, _axisX, _axisY);
+			_mainMarker = new ValueLabel(_owner, _axisX, _segmentYAxis);
 			_mainMarker.SetValueLabelColor(LineColor);
 			_mainMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			// Markers are registered with the owner chart rather than the view, so Detach removes
 			// them separately.
 			_owner._indicatorPanes.Add(_mainMarker);
 
-			_signalMarker = new ValueLabel(_owner, _axisX, _axisY);
-			_signalMarker.SetValueLabelColor(AppearanceSettings.IndicatorSignalDark);
+			_signalMarker = new ValueLabel(_owner, _axisX, _segmentYAxis);
+			_signalMarker.SetValueLabelColor(Definitions.AppearanceSettings.IndicatorSignalDark);
 			_signalMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			_owner._indicatorPanes.Add(_signalMarker);
 
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			// Recalculate overlaying indicators
 			foreach (Indicator ind in _owner.Indicators)
-				ind.OnSourceIndicatorUpdated(this);
+				ind.OnSourceUpdated(this);
 
 			// Proceed base
 			OnValuesUpdated();

@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
   /// last-value label. The series and labels exist only after Add, so setters skip chart updates
   /// until then.
   /// </summary>
-  public class TrueStrengthIndex : SegmentIndicator, IValueLabelIndicator
+  public class TrueStrengthIndex : SegmentIndicator
   {
     #region Constants
 
@@ -63,8 +63,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     #region Style Settings
 
-    internal Color _lineColor = AppearanceSettings.IndicatorCyan;
-    internal Color _signalLineColor = AppearanceSettings.IndicatorSignalLight;
+    internal Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
+    internal Color _signalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
     internal double _lineWidth = 2;
     internal bool _limitYToSegmentBounds = true;
 
@@ -77,8 +77,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       : base(null, null)
     {
       this.Title = "TSI";
-      this.LineColor = AppearanceSettings.IndicatorCyan;
-      this.SignalLineColor = AppearanceSettings.IndicatorSignalLight;
+      this.LineColor = Definitions.AppearanceSettings.IndicatorCyan;
+      this.SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
     }
 
     #endregion
@@ -89,13 +89,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
       #region Charting
 
-      _lineSeries = new PointLineSeries(_view, _axisX, _axisY);
+      _lineSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
       _lineSeries.LineStyle.Width = this.LineWidth;
       _lineSeries.Title.Text = this.Title;
       _lineSeries.Tag = this;
       _view.PointLineSeries.Add(_lineSeries);
 
-      _signalSeries = new PointLineSeries(_view, _axisX, _axisY);
+      _signalSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
       _signalSeries.LineStyle.Width = this.LineWidth;
       _signalSeries.Title.Text = "Signal";
       _signalSeries.Tag = this;
@@ -107,24 +107,24 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       ChartRoutines.UpdateLineAndPointStyle(_lineSeries, this.LineWidth, this.LineColor);
       // The signal series is styled with the blend colour here, not SignalLineColor. It only takes
       // SignalLineColor once that property or LineWidth is set after Add.
-      ChartRoutines.UpdateLineAndPointStyle(_signalSeries, this.LineWidth, AppearanceSettings.MovingAverageBlendColor);
+      ChartRoutines.UpdateLineAndPointStyle(_signalSeries, this.LineWidth, Definitions.AppearanceSettings.MovingAverageBlendColor);
       #endregion
 
       #region Update axis
 
       // Fixes the initial Y range to 0..100 when the segment is created.
-      _axisY.SetRange(0, 100);
-      _axisY.Title.Text = this.Title;
+      _segmentYAxis.SetRange(0, 100);
+      _segmentYAxis.Title.Text = this.Title;
 
       #endregion
 
 
-      _lineSeriesLabel = new ValueLabel(_owner, _axisX, _axisY);
+      _lineSeriesLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
       _lineSeriesLabel.SetValueLabelColor(this.LineColor);
       _lineSeriesLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
       _owner._indicatorPanes.Add(_lineSeriesLabel);
 
-      _signalSeriesLabel = new ValueLabel(_owner, _axisX, _axisY);
+      _signalSeriesLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
       _signalSeriesLabel.SetValueLabelColor(this.SignalLineColor);
       _signalSeriesLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
       _owner._indicatorPanes.Add(_signalSeriesLabel);
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // as their source can then recompute.
       foreach (Indicator indicator in _owner.Indicators)
       {
-        indicator.OnParentIndicatorDataChanged(this);
+        indicator.OnSourceUpdated(this);
       }
 
       this.OnViewRangeChanged();
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _lineColor = value;
 
         if (_lineSeries != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, this.LineWidth, _lineColor);
             _lineSeriesLabel.SetValueLabelColor(_lineColor);
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _signalLineColor = value;
 
         if (_signalSeries != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_signalSeries, this.LineWidth, _signalLineColor);
             _signalSeriesLabel.SetValueLabelColor(_signalLineColor);
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _lineWidth = value;
 
         if (_lineSeries != null && _signalSeries != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, _lineWidth, this.LineColor);
             ChartRoutines.UpdateLineAndPointStyle(_signalSeries, _lineWidth, this.SignalLineColor);
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _limitYToSegmentBounds = value;
 
         if (_lineSeries != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             _lineSeries.LimitYToStackSegment = _limitYToSegmentBounds;
             _signalSeries.LimitYToStackSegment = _limitYToSegmentBounds;

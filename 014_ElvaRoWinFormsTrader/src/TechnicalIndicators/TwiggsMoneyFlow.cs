@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
   /// Draws Twiggs Money Flow as one line in its own chart segment, with a last-value label. The
   /// series exists only after Add, and setters skip chart updates before then.
   /// </summary>
-  public class TwiggsMoneyFlow : SegmentIndicator, IValueLabelIndicator
+  public class TwiggsMoneyFlow : SegmentIndicator
   {
     #region Constants
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     #region Style Settings
 
-    internal Color _lineColor = AppearanceSettings.OverlayLineColor;
+    internal Color _lineColor = Definitions.AppearanceSettings.OverlayLineColor;
     internal double _lineWidth = 2;
     internal bool _limitYToSegmentBounds = true;
 
@@ -57,7 +57,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       : base(null, null)
     {
       this.Title = _defaultIndicatorName;
-      this.LineColor = AppearanceSettings.OverlayLineColor;
+      this.LineColor = Definitions.AppearanceSettings.OverlayLineColor;
     }
 
     #endregion
@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
       #region Charting
 
-      _series = new PointLineSeries(_view, _axisX, _axisY);
+      _series = new PointLineSeries(_view, _axisX, _segmentYAxis);
       _series.LineStyle.Width = this.LineWidth;
       _series.Title.Text = this.Title;
       _series.Tag = this;
@@ -80,13 +80,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       #region Update axis
 
-      _axisY.SetRange(0, 100);
-      _axisY.Title.Text = this.Title;
+      _segmentYAxis.SetRange(0, 100);
+      _segmentYAxis.Title.Text = this.Title;
 
       #endregion
 
 
-      _seriesLabel = new ValueLabel(_owner, _axisX, _axisY);
+      _seriesLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
       _seriesLabel.SetValueLabelColor(this.LineColor);
       _seriesLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
       _owner._indicatorPanes.Add(_seriesLabel);
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // Lets indicators that take this one as their source recompute from the new values.
       foreach (Indicator indicator in _owner.Indicators)
       {
-        indicator.OnParentIndicatorDataChanged(this);
+        indicator.OnSourceUpdated(this);
       }
 
       this.OnViewRangeChanged();
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _lineColor = value;
 
         if (_series != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_series, this.LineWidth, _lineColor);
             _seriesLabel.SetValueLabelColor(_lineColor);
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _lineWidth = value;
 
         if (_series != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_series, _lineWidth, this.LineColor);
             this.Update(IndicatorUpdateFlags.Appearance);
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _limitYToSegmentBounds = value;
 
         if (_series != null)
-          this.SetThreadSafe(() =>
+          this.ApplyIfConstructed(() =>
           {
             _series.LimitYToStackSegment = _limitYToSegmentBounds;
 

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
 	/// Two histrograms and a line IndicatorMACD.
 	/// </summary>
-    public class TwoHistogramsAndLine : SegmentIndicator, IObjectsConstructed
+    public class TwoHistogramsAndLine : SegmentIndicator
     {
 		internal int _correctAlignmentOffset;
 
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		private void ConstructObjects()
 		{
-			indicatorLine = new PointLineSeries(_view, _xAxis, _yAxis);
+			indicatorLine = new PointLineSeries(_view, _xAxis, _segmentYAxis);
 			indicatorLine.Tag = this;
 			indicatorLine.Title.Text = LineSeriesTitle;
             indicatorLine.Highlight = Highlight.None;
@@ -81,13 +81,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			indicatorLine.LimitYToStackSegment = LimitYToStackSegment;
 
 			// This is only an initial range, and it is applied before any data exists.
-			_yAxis.SetRange(0, 100);
-			_yAxis.Title.Text = Title;
+			_segmentYAxis.SetRange(0, 100);
+			_segmentYAxis.Title.Text = Title;
 
 			this._view.PointLineSeries.Add(indicatorLine);
 			ChartRoutines.UpdateLineAndPointStyle(indicatorLine, LineWidth, LineColor);
 
-            histogramValues1 = new LineCollection(_view, _xAxis, _yAxis);
+            histogramValues1 = new LineCollection(_view, _xAxis, _segmentYAxis);
             histogramValues1.Tag = this;
             histogramValues1.Highlight = Highlight.None;
             histogramValues1.AllowUserInteraction = false;
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			this._view.LineCollections.Add(histogramValues1);
 
-            histogramValues2 = new LineCollection(_view, _xAxis, _yAxis);
+            histogramValues2 = new LineCollection(_view, _xAxis, _segmentYAxis);
             histogramValues2.Tag = this;
             histogramValues2.Highlight = Highlight.None;
             histogramValues2.AllowUserInteraction = false;
@@ -112,19 +112,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._view.LineCollections.Add(histogramValues2);
 
 			// CustomHighLowAxes
-			this.helperValues = new ValueLabel(_owner, _xAxis, _yAxis);
+			this.helperValues = new ValueLabel(_owner, _xAxis, _segmentYAxis);
 			this.helperValues.SetValueLabelColor(LineColor);
             this.helperValues.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this.helperValues.SetVisiblity(false);
 			this._owner._indicatorPanes.Add(this.helperValues);
 
-            this.helperHistogramValues1 = new ValueLabel(_owner, _xAxis, _yAxis);
+            this.helperHistogramValues1 = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             this.helperHistogramValues1.SetValueLabelColor(LineColor);
 			this.helperHistogramValues1.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			this.helperHistogramValues1.SetVisiblity(false);
 			this._owner._indicatorPanes.Add(this.helperHistogramValues1);
 
-            this.helperHistogramValues2 = new ValueLabel(_owner, _xAxis, _yAxis);
+            this.helperHistogramValues2 = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             this.helperHistogramValues2.SetValueLabelColor(LineColor);
 			this.helperHistogramValues2.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this.helperHistogramValues2.SetVisiblity(false);
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// Other indicators are notified so that value markers which may depend on this
 			// indicator are refreshed.
 			foreach (var indicator in _owner.Indicators)
-				indicator.CheckIndicatorValueMarkers(this);
+				indicator.OnSourceUpdated(this);
 
 			StartIndicatorCalculations();
 		}
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
                 if (indicatorLine != null)
-                    InvokeAction(() =>
+                    ApplyIfConstructed(() =>
 			                {
 				                ChartRoutines.UpdateLineAndPointStyle(this.indicatorLine, value, this._lineColor);
 
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_lineColor = value;
 				if (indicatorLine != null)
-					InvokeAction(() =>
+					ApplyIfConstructed(() =>
 			                {
 				                ChartRoutines.UpdateLineAndPointStyle(this.indicatorLine, this._lineWidth, value);
 
@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _histogramWidth1 = value;
                 if (histogramValues1 != null)
-                    InvokeAction(() =>
+                    ApplyIfConstructed(() =>
 			                {
 				                histogramValues1.LineStyle.Width = value;
 
@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _histogramWidth2 = value;
                 if (histogramValues2 != null)
-                    InvokeAction(() =>
+                    ApplyIfConstructed(() =>
 			                {
 				                histogramValues2.LineStyle.Width = value;
 
@@ -581,7 +581,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _histogramColor1 = value;
                 if (histogramValues1 != null)
-                    InvokeAction(() =>
+                    ApplyIfConstructed(() =>
 			                {
 				                histogramValues1.LineStyle.Color = value;
 
@@ -603,7 +603,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _histogramColor2 = value;
                 if (histogramValues2 != null)
-                    InvokeAction(() =>
+                    ApplyIfConstructed(() =>
 			                {
 				                histogramValues2.LineStyle.Color = value;
 
@@ -678,7 +678,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				_limitYToStackSegment = value;
 				if (indicatorLine != null && histogramValues1 != null && histogramValues2 != null)
-					InvokeAction(()=>
+					ApplyIfConstructed(()=>
 			                {
 				                indicatorLine.LimitYToStackSegment = 
 									histogramValues1.LimitYToStackSegment = 

@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _lineColor = value;
         if (_dataSeries != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeries, LineWidth, _lineColor);
             _range.SetValueLabelColor(_lineColor);
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _lineWidth = value;
         if (_dataSeries != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeries, _lineWidth, LineColor);
             Update(IndicatorUpdateFlags.Appearance);
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _trackIndicator = value;
         if (_dataSeries != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             _dataSeries.CursorTrackEnabled = _trackIndicator;
             Update(IndicatorUpdateFlags.Appearance);
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         _limitYToStackSegment = value;
         if (_dataSeries != null)
-          Invoke(() =>
+          ApplyIfConstructed(() =>
           {
             _dataSeries.LimitYToStackSegment = LimitYToStackSegment;
             _range.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       base.AttachToChart(owner);
       _xAxis = _owner._xAxis;
       // The Y axis is looked up by indicator after base.Initialize has set _owner.
-      _yAxis = _owner.GetYAxis(this);
+      _yAxis = _owner.GetIndicatorOwner(this);
 
       ConstructObjects();
     }
@@ -252,22 +252,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         switch (_sourceField)
         {
           case OhlcField.Open:
-            valuesToCalculateWith = ohlcDatas.GetOpenValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.High:
-            valuesToCalculateWith = ohlcDatas.GetHighValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.Low:
-            valuesToCalculateWith = ohlcDatas.GetLowValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.Close:
-            valuesToCalculateWith = ohlcDatas.GetCloseValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.Volume:
-            valuesToCalculateWith = ohlcDatas.GetVolumeValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcDatas);
             break;
           case OhlcField.OpenInterest:
-            valuesToCalculateWith = ohlcDatas.GetOpenInterestValuesFromOhlcData();
+            valuesToCalculateWith = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcDatas);
             break;
         }
       }
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // Every indicator on the chart is notified so those using this one as a source can
       // recompute.
       foreach (var linkedIndicator in _owner.Indicators)
-        linkedIndicator.UpdateIndicator(this);
+        linkedIndicator.OnSourceUpdated(this);
     }
 
     internal override void ApplyValueLabelStyle(ValueLabelType labelType)

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Technical indicator that determines price momentum.
     /// </summary>
-    public class UltimateOscillator : SegmentIndicator, xwjxf
+    public class UltimateOscillator : SegmentIndicator
     {
         /// <summary>
         /// Series that draws the oscillator line; null until the indicator is attached, and the
@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _periodCountMid = 14;
         internal int _periodCountLong = 28;
 
-        internal Color _lineColor = AppearanceSettings.IndicatorRed;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorRed;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Title is looked up at runtime rather than taken from DefaultTitle.
             Title = xwjxh.xbuyj(10306);
-            LineColor = AppearanceSettings.IndicatorRed;
+            LineColor = Definitions.AppearanceSettings.IndicatorRed;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Must run after the base attach call, because the view, owner and Y axis come from
             // there and _ohlcXAxis is set just before.
-            _lineSeries = new Charting.SeriesXY.PointLineSeries(_view, _ohlcXAxis, ohiev)
+            _lineSeries = new Charting.SeriesXY.PointLineSeries(_view, _ohlcXAxis, _segmentYAxis)
             {
                 LineStyle = { Width = LineWidth },
                 Title = { Text = Title },
@@ -72,12 +72,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The oscillator is bounded, so the Y axis is fixed to 0..100 instead of following the
             // data.
-            ohiev.SetRange(0, 100);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
             // The marker uses the same X and Y axes as the line so its last-value label lines up
             // with the line's end.
-            _valueMarker = new ValueLabel(_owner, _ohlcXAxis, ohiev);
+            _valueMarker = new ValueLabel(_owner, _ohlcXAxis, _segmentYAxis);
             _valueMarker.SetValueLabelColor(LineColor);
             _valueMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueMarker);
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recompute from the new values.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.qcipm(this);
+                ind.OnSourceUpdated(this);
             }
 
             ajwep();
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Appearance changes go through qcipl with the new value captured, so the line
                     // and marker are restyled together.
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
                         _valueMarker.SetValueLabelColor(value);
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _lineSeries.LimitYToStackSegment = value;
                         _valueMarker.SetVisibilityOfYOutofBoundsValue(value);

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// 
     /// This variation smoothes calculated values using moving averages.
     /// </summary>
-    public class UltimateOscillatorSmoothed : SegmentIndicator, xwjxf
+    public class UltimateOscillatorSmoothed : SegmentIndicator
     {
         /// <summary>
         /// Series that draws the smoothed oscillator line; null until attached, which the setters
@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _periodCountMid = 14;
         internal int _periodCountLong = 28;
 
-        internal Color _lineColor = AppearanceSettings.IndicatorRed;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorRed;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -57,7 +57,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Title is resolved at runtime instead of using DefaultTitle.
             Title = xwjxh.xbuyj(11165);
-            LineColor = AppearanceSettings.IndicatorRed;
+            LineColor = Definitions.AppearanceSettings.IndicatorRed;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Depends on _view, _owner and the Y axis set by the base attach call and on
             // _ohlcXAxis assigned just before.
-            _lineSeries = new Charting.SeriesXY.PointLineSeries(_view, _ohlcXAxis, ohiev)
+            _lineSeries = new Charting.SeriesXY.PointLineSeries(_view, _ohlcXAxis, _segmentYAxis)
             {
                 LineStyle = { Width = LineWidth },
                 Title = { Text = Title },
@@ -80,11 +80,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The smoothed oscillator stays within 0..100, so the Y range is fixed rather than
             // auto-fitted.
-            ohiev.SetRange(0, 100);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
             // ValueLabel shares the line's axes so the last-value label sits at the end of the line.
-            _valueMarker = new ValueLabel(_owner, _ohlcXAxis, ohiev);
+            _valueMarker = new ValueLabel(_owner, _ohlcXAxis, _segmentYAxis);
             _valueMarker.SetValueLabelColor(LineColor);
             _valueMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueMarker);
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Lets dependent indicators recompute after this one changes.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.qcipm(this);
+                ind.OnSourceUpdated(this);
             }
 
             ajwep();
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Line style and marker colour are updated together inside qcipl using the
                     // captured value.
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
                         _valueMarker.SetValueLabelColor(value);
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         _lineSeries.LimitYToStackSegment = value;
                         _valueMarker.SetVisibilityOfYOutofBoundsValue(value);

@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             this.Title = TechnicalIndicatorDefaultTitle.VIDYA;
             this.PeriodCount = 9;
-            this.Color = AppearanceSettings.MovingAverageCyan;
+            this.Color = Definitions.AppearanceSettings.MovingAverageCyan;
         }
 
         #endregion constructors
@@ -34,10 +34,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Only the value labels are built here. The line series itself comes from the
             // MovingAverage base.
-            this.shapesFunctionality = new ValueLabel(_owner, _xAxis, _yAxis);
-            this.shapesFunctionality.SetValueLabelColor(this.Color);
-            this.shapesFunctionality.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
-            _owner._indicatorPanes.Add(this.shapesFunctionality);
+            this._cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            this._cursorLabel.SetValueLabelColor(this.Color);
+            this._cursorLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(this._cursorLabel);
 
             _objectsConstructed = true;
         }
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <returns>VIDYA values.</returns>
         public override double[][] GetIndicatorValues()
         {
-            return new double[][] { this.LineSeries.GetYValues() };
+            return new double[][] { this._series.GetYValues() };
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override double[] CalculateMovingAverage(double[] values, int periodCount)
         {
             var N = values.Length;
-            this.LineSeries.AssignYAxisIndex = 0;
-            this.shapesFunctionality.SetAxis(0);
+            this._series.AssignYAxisIndex = 0;
+            this._cursorLabel.SetAxis(0);
             _offset = 0;
 
             if (_sourceIndicator != null)
@@ -84,8 +84,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // that segment's Y axis, so the values are plotted against the source's scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    this.LineSeries.AssignYAxisIndex = _sourceIndicator.getPipYAxisIndex();
-                    this.shapesFunctionality.SetAxis(_sourceIndicator.getPipYAxisIndex());
+                    this._series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    this._cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }
@@ -121,9 +121,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // offsetInSeries is measured from the original argument length, which is the same rule
             // as in VHF.
             if (vidyaValues != null)
-                offsetInSeries = N - vidyaValues.Length;
+                _bufferSize = N - vidyaValues.Length;
             else
-                offsetInSeries = 0;
+                _bufferSize = 0;
             return vidyaValues;
         }
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (value < 1)
                     value = 1;
                 _periodCountStDevShort = value;
-                if (LineSeries != null)
+                if (_series != null)
                     this.Update(IndicatorUpdateFlags.Data);
             }
         }
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (value < 1)
                     value = 1;
                 _periodCountStDevLong = value;
-                if (LineSeries != null)
+                if (_series != null)
                     this.Update(IndicatorUpdateFlags.Data);
             }
         }

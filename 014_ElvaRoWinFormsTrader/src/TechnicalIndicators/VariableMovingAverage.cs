@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Title is resolved at runtime; period defaults to 9.
             Title = xwjxh.xbuyj(11200);
             PeriodCount = 9;
-            Color = AppearanceSettings.OverlayPale;
+            Color = Definitions.AppearanceSettings.OverlayPale;
         }
 
         /// <summary>
@@ -30,10 +30,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void ConstructObjects()
         {
             // Only the value marker is built here; the line series comes from the base class.
-            ohhqz = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhqz.SetValueLabelColor(Color);
-            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhqz);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel.SetValueLabelColor(Color);
+            _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_cursorLabel);
 
             _objectsConstructed = true;
         }
@@ -54,8 +54,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Reset to the first Y axis and marker axis 0 on every calculation; only a segment
             // source indicator moves them.
-            ohidz.AssignYAxisIndex = 0;
-            ohhqz.SetAxis(0);
+            _series.AssignYAxisIndex = 0;
+            _cursorLabel.SetAxis(0);
 
             _offset = 0;
 
@@ -72,8 +72,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // that axis to share its scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    ohidz.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhqz.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // Inherits the source indicator's shift to stay aligned with the bars.
@@ -109,11 +109,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (outputValues != null)
             {
                 // Example: 100 bars and 91 values gives ohhra 9.
-                ohhra = lenBefore - outputValues.Length;
+                _bufferSize = lenBefore - outputValues.Length;
             }
             else
             {
-                ohhra = 0;
+                _bufferSize = 0;
             }
 
             return outputValues;
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public override double[][] GetIndicatorValues()
         {
             double[][] values = new double[1][];
-            values[0] = ohidz.GetYValues();
+            values[0] = _series.GetYValues();
             return values;
         }
     }

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Technical indicator Vertical Horizontal Filter (VHF).
     /// </summary>
-    public class VerticalHorizontalFilter : SegmentIndicator, INativeISegmentIndicator
+    public class VerticalHorizontalFilter : SegmentIndicator
     {
         private const string DefaultTitle = "VHF";
 
@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int offsetInSeries;
 
         internal int _periodCount = 14;
-        internal Color _lineColor = AppearanceSettings.IndicatorGreen;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorGreen;
         internal double _lineWidth = 2.0;
         internal bool _limitYToStackSegment = true;
 
@@ -35,14 +35,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             this.Title = TechnicalIndicatorDefaultTitle.VerticalHorizontalFilter;
-            this.LineColor = AppearanceSettings.IndicatorGreen;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorGreen;
         }
 
         #endregion constructors
 
         private void initObjects()
         {
-            this.pointLineSeries = new PointLineSeries(_view, valueAxis, _yAxis);
+            this.pointLineSeries = new PointLineSeries(_view, valueAxis, _segmentYAxis);
             this.pointLineSeries.LineStyle.Width = this.LineWidth;
             this.pointLineSeries.Title.Text = this.Title;
             this.pointLineSeries.Tag = this;
@@ -53,9 +53,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, this.LineWidth, this.LineColor);
 
             // Value labels.
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = this.Title;
-            this.shapesFunctionality = new ValueLabel(_owner, this.valueAxis, _yAxis);
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = this.Title;
+            this.shapesFunctionality = new ValueLabel(_owner, this.valueAxis, _segmentYAxis);
             this.shapesFunctionality.SetValueLabelColor(this.LineColor);
             this.shapesFunctionality.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             // VHF value labels are registered with the owner so they take part in the chart's
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Other indicators are told about the change, because they may use this one as their
             // source.
             foreach (Indicator indicator in _owner.Indicators)
-                indicator.NotifyOtherIndicatorsUpdated(this);
+                indicator.OnSourceUpdated(this);
 
             // in chart updates
             setValuesInNextUpdate();
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         this.shapesFunctionality.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     };
-                    callOnThreadSafe(actuator);
+                    ApplyIfConstructed(actuator);
                 }
             }
         }
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, value, this.LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     };
-                    callOnThreadSafe(actuator);
+                    ApplyIfConstructed(actuator);
                 }
             }
         }
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         this.shapesFunctionality.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     };
-                    callOnThreadSafe(actuator);
+                    ApplyIfConstructed(actuator);
                 }
             }
         }

@@ -12,12 +12,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// Traded volume is drawn as vertical bars scaled into the lower quarter of the main price Y
     /// axis. Up bars and down bars go in separate line collections so each can have its own colour.
     /// </summary>
-    public class Volume : Indicator, INativeIVerticalBarsIndicator
+    public class Volume : Indicator, IBarSeries_MACD
     {
         internal LineCollection lineCollectionUp;      // For drawing up vertical bars.
         internal LineCollection lineCollectionDown;    // For drawing down vertical bars.
         internal VerticalBarsStat marginBars;          // For maintaining the whole indicator data.
-        internal LVerticalBarsIndicatorLegacy vbIndicator;   // For pushing the data into owning LC chart (the API implementation).
+        internal LineCollectionData vbIndicator;   // For pushing the data into owning LC chart (the API implementation).
 
         /// <summary>
         /// This bar series holds no data. It exists only to show a coloured title entry in the
@@ -184,12 +184,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.marginBars.LastX = xValues[N - 1];
                 this.marginBars.Count = N;
 
-                this.vbIndicator = new LVerticalBarsIndicatorLegacy();
+                this.vbIndicator = new LineCollectionData();
                 this.vbIndicator.xValues = xValues;
                 this.vbIndicator.yValues = volYs;
                 // The legacy data object records, for each bar, which collection holds it. This
                 // lets bar-width and legend code find the right colour per index.
-                this.vbIndicator.lcVolumes = new LineCollection[volYs.Length];
+                this.vbIndicator.lineCollections = new LineCollection[volYs.Length];
 
                 // Push the segments as vertical bars.
                 SegmentLine[] lines = ChartRoutines.MakeLineCollectionVerticalBars(Math.Min(0, this._yAxis.Minimum), xValues, volYs);
@@ -202,12 +202,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     if (trend[i])
                     {
                         linesUp.Add(lines[i]);
-                        vbIndicator.lcVolumes[i] = lineCollectionUp;
+                        vbIndicator.lineCollections[i] = lineCollectionUp;
                     }
                     else
                     {
                         linesDown.Add(lines[i]);
-                        vbIndicator.lcVolumes[i] = lineCollectionDown;
+                        vbIndicator.lineCollections[i] = lineCollectionDown;
                     }
                 }
                 lineCollectionUp.Lines = linesUp.ToArray();
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.Update(IndicatorUpdateFlags.Appearance);
 
                 foreach (Indicator indicator in _owner.Indicators)
-                    indicator.NotifyOtherIndicatorsUpdated(this);
+                    indicator.OnSourceUpdated(this);
             }
         }
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region AddBarFunctionalities
 
         // Returns desired space (in pixels) for vertical bars.
-        float INativeIVerticalBarsIndicator.measureBarWidths()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             // Automatic bar width = ~availableScreenWidth / N - margin
             float barWidth = 10;
@@ -271,25 +271,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return barWidth;
         }
 
-        void INativeIVerticalBarsIndicator.widenBars(float barWidth)
+        void IBarSeries_MACD.SetLineWidth(float barWidth)
         {
             // The width is floored and then reduced by half a pixel. For example, 9.5 becomes 8.5.
             this.lineCollectionUp.LineStyle.Width = Math.Floor(barWidth) - 0.5;
             this.lineCollectionDown.LineStyle.Width = Math.Floor(barWidth) - 0.5;
         }
 
-        void INativeIVerticalBarsIndicator.moveLegendEntry(Color barColor, string legendBoxText)
+        void IBarSeries_MACD.SetTitle(Color barColor, string legendBoxText)
         {
             this.emptySeries.Fill.Color = barColor;
             this.emptySeries.Title.Text = legendBoxText;
         }
 
-        bool INativeIVerticalBarsIndicator.getDashedDrawStyle()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        LVerticalBarsIndicatorLegacy INativeIVerticalBarsIndicator.getVerticalBarsData()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return this.vbIndicator;
         }

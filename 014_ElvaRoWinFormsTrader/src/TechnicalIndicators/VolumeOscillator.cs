@@ -2,7 +2,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Trader.ContextMenu;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
@@ -11,7 +10,7 @@ using System.Runtime;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
-    public class VolumeOscillator : SegmentIndicator, IPriceAreaIndicator
+    public class VolumeOscillator : SegmentIndicator, IBarSeries_MACD
     {
         const int SHORT_PERIOD_COUNT = 12;
         const int LONG_PERIOD_COUNT = 26;
@@ -25,7 +24,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _histogramFirstIndex;
 
         internal ElvaRo.WinForms.Trader.VerticalBarsStat _histogramVerticalBarsStat;
-        internal HistogramOverSegmentInfo _histogramOverSegmentInfo;
+        internal LineCollectionData _histogramOverSegmentInfo;
         AxisX _axisX;
         PointLineSeries _voLine;
         PointLineSeries _signalLine;
@@ -77,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void createObjectsImpl()
         {
             // VO line.
-            _voLine = new PointLineSeries(_view, _axisX, _axisY);
+            _voLine = new PointLineSeries(_view, _axisX, _segmentYAxis);
             // The Tag on each series lets code that finds a series on the chart get back to this
             // indicator.
             _voLine.Tag = this; // User can find the owner's indicator object via Tag.
@@ -86,13 +85,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Add(_voLine);
 
             // Signal line.
-            _signalLine = new PointLineSeries(_view, _axisX, _axisY);
+            _signalLine = new PointLineSeries(_view, _axisX, _segmentYAxis);
             _signalLine.Tag = this; // User can find the owner's indicator object via Tag.
             _signalLine.Title.Text = SignalTitle;
             _signalLine.AllowUserInteraction = false;
             _view.PointLineSeries.Add(_signalLine);
 
-            _histogramLines = new LineCollection(_view, _axisX, _axisY);
+            _histogramLines = new LineCollection(_view, _axisX, _segmentYAxis);
             _histogramLines.Tag = this; // User can find the owner's indicator object via Tag.
             _histogramLines.Title.Text = Title;
             _histogramLines.AllowUserInteraction = false;
@@ -102,7 +101,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _histogramLines.LineStyle.Color = _histogramColor;
             _view.LineCollections.Add(_histogramLines);
 
-            _histogramBar = new BarSeries(_view, _axisX, _axisY);
+            _histogramBar = new BarSeries(_view, _axisX, _segmentYAxis);
             // Turn off default look for the point.
             _histogramBar.Fill.Style = RectFillStyle.Solid;
             _histogramBar.Fill.GradientFill = GradientFill.None;
@@ -112,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _view.BarSeries.Add(_histogramBar);
 
-            _zeroLine = new ConstantLine(_view, _axisX, _axisY);
+            _zeroLine = new ConstantLine(_view, _axisX, _segmentYAxis);
             _zeroLine.LineStyle.Width = 2;
             _zeroLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             _zeroLine.AllowUserInteraction = false;
@@ -122,11 +121,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _zeroLine.Title.Text = Definitions.GridlineTitle;
             _view.ConstantLines.Add(_zeroLine);
 
-            _axisY.Title.Text = Title;
-            _axisY.AutoFormatLabels = false;
+            _segmentYAxis.Title.Text = Title;
+            _segmentYAxis.AutoFormatLabels = false;
             // Labels are formatted by this indicator's range handler instead of automatic
             // formatting.
-            _axisY.RangeChanged += _axisY_RangeChanged;
+            _segmentYAxis.RangeChanged += _axisY_RangeChanged;
 
             _voLine.UpdateLineAndPointStyle(LineWidth, VOLineColor);
             _signalLine.UpdateLineAndPointStyle(LineWidth, SignalLineColor);
@@ -137,12 +136,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _signalLine.LimitYToStackSegment =
                         _voLine.LimitYToStackSegment = LimitYToStackSegment;
 
-            _voTrackerMarker = new ValueLabel(_owner, _axisX, _axisY);
+            _voTrackerMarker = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _voTrackerMarker.SetValueLabelColor(VOLineColor);
             _voTrackerMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_voTrackerMarker);
 
-            _signalTrackerMarker = new ValueLabel(_owner, _axisX, _axisY);
+            _signalTrackerMarker = new ValueLabel(_owner, _axisX, _segmentYAxis);
             _signalTrackerMarker.SetValueLabelColor(SignalLineColor);
             _signalTrackerMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_signalTrackerMarker);
@@ -155,7 +154,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The handler is detached first, so the axis no longer calls into this indicator after
             // its series are disposed.
-            _axisY.RangeChanged -= _axisY_RangeChanged;
+            _segmentYAxis.RangeChanged -= _axisY_RangeChanged;
 
             _view.PointLineSeries.Remove(_voLine);
             _voLine.Dispose();
@@ -225,27 +224,27 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        actualData = existingData.GetOpenValuesFromOhlcData();
+                        actualData = OhlcDataRoutines.GetOpenValuesFromOhlcData(existingData);
                         break;
 
                     case OhlcField.High:
-                        actualData = existingData.GetHighValuesFromOhlcData();
+                        actualData = OhlcDataRoutines.GetHighValuesFromOhlcData(existingData);
                         break;
 
                     case OhlcField.Low:
-                        actualData = existingData.GetLowValuesFromOhlcData();
+                        actualData = OhlcDataRoutines.GetLowValuesFromOhlcData(existingData);
                         break;
 
                     case OhlcField.Close:
-                        actualData = existingData.GetCloseValuesFromOhlcData();
+                        actualData = OhlcDataRoutines.GetCloseValuesFromOhlcData(existingData);
                         break;
 
                     case OhlcField.Volume:
-                        actualData = existingData.GetVolumeValuesFromOhlcData();
+                        actualData = OhlcDataRoutines.GetVolumeValuesFromOhlcData(existingData);
                         break;
 
                     case OhlcField.OpenInterest:
-                        actualData = existingData.GetOpenInterestValuesFromOhlcData();
+                        actualData = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(existingData);
                         break;
 
                     // An unhandled field leaves the caller's yValues in use.
@@ -331,12 +330,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 #region prepare _histogramOverPriceInfo
 
-                _histogramOverSegmentInfo = new HistogramOverSegmentInfo();
-                _histogramOverSegmentInfo.xTimes = xHistogramValues;
-                _histogramOverSegmentInfo.histogramOrMACDValues = histogramValues;
+                _histogramOverSegmentInfo = new LineCollectionData();
+                _histogramOverSegmentInfo.xValues = xHistogramValues;
+                _histogramOverSegmentInfo.yValues = histogramValues;
                 // Every entry points to the same shared collection. The array only gives the owner
                 // one entry per histogram value.
-                _histogramOverSegmentInfo.histogramOrMACDLines = new LineCollection[histogramLength];
+                _histogramOverSegmentInfo.lineCollections = new LineCollection[histogramLength];
 
                 #endregion
 
@@ -349,7 +348,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     PointDouble2D p = new PointDouble2D(xHistogramValues[valueNo], histogramValue);
                     histogramValueArray.Add(p);
 
-                    _histogramOverSegmentInfo.histogramOrMACDLines[valueNo] = histogramLine;
+                    _histogramOverSegmentInfo.lineCollections[valueNo] = histogramLine;
                 }
                 // Each value becomes one vertical segment from 0 up or down to the value, so
                 // negative values draw below the zero line.
@@ -374,13 +373,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Update histogram previous bar styles.
             foreach (Indicator indicator in _owner.Indicators)
-                indicator.OnListedIndicatorUpdate(this);
+                indicator.OnSourceUpdated(this);
 
             // Apply autoscale to stack that contains this.
             bool resultIgnored = false;
             // The Y axis is refitted after new values, because the value range can change
             // completely, for example when switching between percentage and absolute mode.
-            _axisY.Fit(0, out resultIgnored);
+            _segmentYAxis.Fit(0, out resultIgnored);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType pointMarkerType)
@@ -391,7 +390,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         // IPriceAreaIndicator.
 
-        void IPriceAreaIndicator.SetHistogramColumnWidth(float width)
+        void IBarSeries_MACD.SetLineWidth(float width)
         {
             // Rounded up, so a width of 2.3 becomes 3. This keeps columns at whole pixels and at
             // least as wide as requested.
@@ -399,7 +398,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _histogramLines.LineStyle.Width = w; // Floats do not draw correctly.
         }
 
-        float IPriceAreaIndicator.GetHistogramMaxColumnWidth()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             // Average pixel distance between adjacent histogram bars, clamped to the range 1 to
             // 10. Example: bars from 100 px to 1000 px over 91 bars give 900 / 90 = 10.
@@ -412,18 +411,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return curr;
         }
 
-        void IPriceAreaIndicator.SetCandleStickColorAndText(Color color, string title)
+        void IBarSeries_MACD.SetTitle(Color color, string title)
         {
             _histogramBar.Fill.Color = color;
             _histogramBar.Title.Text = title;
         }
 
-        bool IPriceAreaIndicator.IsHistogramDependent()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        HistogramOverSegmentInfo IPriceAreaIndicator.GetHistogramOverSegmentInfo()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return _histogramOverSegmentInfo;
         }
@@ -574,7 +573,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The style changes are batched so that listeners get one update instead of
                     // several.
-                    this.ExecuteWithoutNotification(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         _voLine.UpdateLineAndPointStyle(_lineWidth, _VOLineColor);
                         _signalLine.UpdateLineAndPointStyle(_lineWidth, _signalLineColor);
@@ -593,7 +592,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _VOLineColor = value;
                 if (_voLine != null && _signalLine != null && _zeroLine != null && _histogramLines != null)
                 {
-                    this.ExecuteWithoutNotification(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         _voLine.UpdateLineAndPointStyle(_lineWidth, _VOLineColor);
                         _voTrackerMarker.SetValueLabelColor(_VOLineColor);
@@ -612,7 +611,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _signalLineColor = value;
                 if (_voLine != null && _signalLine != null && _zeroLine != null && _histogramLines != null)
                 {
-                    this.ExecuteWithoutNotification(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         _signalLine.UpdateLineAndPointStyle(_lineWidth, _signalLineColor);
                         _signalTrackerMarker.SetValueLabelColor(_signalLineColor);
@@ -631,7 +630,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _histogramColor = value;
                 if (_voLine != null && _signalLine != null && _zeroLine != null && _histogramLines != null)
                 {
-                    this.ExecuteWithoutNotification(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         _histogramLines.LineStyle.Color = _histogramColor;
                         Update(IndicatorUpdateFlags.Appearance);
@@ -649,7 +648,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _calculateAsPercentage = value;
                 if (_voLine != null && _signalLine != null && _zeroLine != null && _histogramLines != null)
-                    this.ExecuteWithoutNotification(() => { Update(IndicatorUpdateFlags.Data); });
+                    this.ApplyIfConstructed(() => { Update(IndicatorUpdateFlags.Data); });
             }
         }
 
@@ -666,7 +665,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_voLine != null && _signalLine != null && _zeroLine != null && _histogramLines != null)
                 {
-                    this.ExecuteWithoutNotification(() =>
+                    this.ApplyIfConstructed(() =>
                     {
                         _histogramLines.LimitYToStackSegment =
                             _zeroLine.LimitYToStackSegment =

@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Class for Volume Rate of Change indicator.
     /// </summary>
-    public class VolumeRateOfChange : SegmentIndicator, IVolumeBasedIndicator
+    public class VolumeRateOfChange : SegmentIndicator
     {
         /// <summary>
         /// Stays null until setChart runs. The property setters test this field to decide whether
@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private const string _defaultTitleText = "VROC";
 
         internal int _periodCount = 14;
-        internal Color _lineColor = AppearanceSettings.IndicatorCyan;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -35,14 +35,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public VolumeRateOfChange() : base(null, null)
         {
             this.Title = Localization.Strings.VolumeRateOfChange_Title;
-            this._lineColor = AppearanceSettings.IndicatorCyan;
+            this._lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         }
 
         private void buildIndicator()
         {
             // Creates the line series, its y-axis settings and its value label, in that order.
             // setChart runs this after base.setChart, which supplies _view, _yAxis and _owner.
-            _volumeRateOfChangeSeries = new PointLineSeries(_view, _xAxis, _yAxis);
+            _volumeRateOfChangeSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _volumeRateOfChangeSeries.LineStyle.Width = this.LineWidth;
             _volumeRateOfChangeSeries.Title.Text = this.Title;
             _volumeRateOfChangeSeries.Tag = this;
@@ -52,9 +52,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The y-axis is set to the fixed range 0 to 100 each time the indicator is attached to
             // a chart.
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = this.Title;
-            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _yAxis);
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = this.Title;
+            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _valueLabelHelper.SetValueLabelColor(this.LineColor);
             _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabelHelper);
@@ -140,22 +140,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (this._sourceField)
                 {
                     case OhlcField.Open:
-                        inputData = data.GetOpenValuesFromOhlcData();
+                        inputData = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
                     case OhlcField.High:
-                        inputData = data.GetHighValuesFromOhlcData();
+                        inputData = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
                     case OhlcField.Low:
-                        inputData = data.GetLowValuesFromOhlcData();
+                        inputData = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
                     case OhlcField.Close:
-                        inputData = data.GetCloseValuesFromOhlcData();
+                        inputData = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
                     case OhlcField.Volume:
-                        inputData = data.GetVolumeValuesFromOhlcData();
+                        inputData = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
                     case OhlcField.OpenInterest:
-                        inputData = data.GetOpenInterestValuesFromOhlcData();
+                        inputData = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
                 }
             }
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Update VROC value labels in other indicators, which may be drawing on VROC.
             for (int i = 0; i < _owner.Indicators.Count; i++)
-                _owner.Indicators[i].OnDependenceChanged(this);
+                _owner.Indicators[i].OnSourceUpdated(this);
 
             OnDataUpdated();
         }
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The chart is changed only through onMainThread. The lambda uses the captured
                     // new value, not the field.
-                    onMainThread(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(_volumeRateOfChangeSeries, this.LineWidth, value);
 
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Re-applies the stored colour with the new width, because style updates take
                     // both values together.
-                    onMainThread(() =>
+                    ApplyIfConstructed(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(_volumeRateOfChangeSeries, value, this.LineColor);
 
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_volumeRateOfChangeSeries != null)
                 {
                     // The series and the value label are kept in step on the clipping setting.
-                    onMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _volumeRateOfChangeSeries.LimitYToStackSegment = value;
                         _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(value);

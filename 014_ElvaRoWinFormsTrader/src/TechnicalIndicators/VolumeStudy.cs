@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Class for Volume indicator.
     /// </summary>
-    public class VolumeStudy : SegmentIndicator, IVolumeIndicator
+    public class VolumeStudy : SegmentIndicator, IBarSeries_MACD
     {
         /// <summary>
         /// This is the field initialiser only. The constructor replaces the colour with
@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal Color _color = DEFAULT_VOLUME_INDICATOR_COLOR;
         internal double[] _yValues;
         internal VerticalBarsStat _statistics;
-        internal VolumeIndicatorTag _volumeThisIndicator;
+        internal LineCollectionData _volumeThisIndicator;
 
         internal bool _limitYToStackSegment = true;
 
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public VolumeStudy() : base(null, null)
         {
             this.Title = Localization.Strings.Volume_Title;
-            this._color = AppearanceSettings.VolumeIndicatorColor;
+            this._color = Definitions.AppearanceSettings.VolumeIndicatorColor;
         }
 
         private void buildIndicator()
@@ -55,42 +55,42 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (this._view == null)
                 return;
 
-            _volumeUpSeries = new LineCollection(_view, _xAxis, _yAxis);
+            _volumeUpSeries = new LineCollection(_view, _xAxis, _segmentYAxis);
             _volumeUpSeries.Tag = this;
             _volumeUpSeries.Highlight = Highlight.Off;
             // In two-colour mode the up collection uses the candle-up colour. Otherwise it carries
             // every bar in the single Color.
-            _volumeUpSeries.LineStyle.Color = this.TwoColors ? AppearanceSettings.CandleUpColor : this.Color;
+            _volumeUpSeries.LineStyle.Color = this.TwoColors ? Definitions.AppearanceSettings.CandleUpColor : this.Color;
             _volumeUpSeries.Title.Text = this.Title;
             _volumeUpSeries.AllowUserInteraction = false;
             _volumeUpSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             this._view.LineCollections.Add(_volumeUpSeries);
 
-            _volumeDownSeries = new LineCollection(_view, _xAxis, _yAxis);
+            _volumeDownSeries = new LineCollection(_view, _xAxis, _segmentYAxis);
             _volumeDownSeries.Tag = this;
             _volumeDownSeries.Highlight = Highlight.Off;
             // The down collection always uses the candle-down colour. It only receives bars in
             // two-colour mode.
-            _volumeDownSeries.LineStyle.Color = AppearanceSettings.CandleDownColor;
+            _volumeDownSeries.LineStyle.Color = Definitions.AppearanceSettings.CandleDownColor;
             _volumeDownSeries.Title.Text = this.Title;
             _volumeDownSeries.AllowUserInteraction = false;
             _volumeDownSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             this._view.LineCollections.Add(_volumeDownSeries);
 
-            _yAxis.Title.Text = this.Title;
-            _yAxis.AutoFormatLabels = false;
+            _segmentYAxis.Title.Text = this.Title;
+            _segmentYAxis.AutoFormatLabels = false;
             // Unsubscribed first thing in unSetChart. The handler must be detached before the axis
             // outlives this indicator.
-            _yAxis.RangeChanged += volumeValueAxisRangeChanged;
+            _segmentYAxis.RangeChanged += volumeValueAxisRangeChanged;
 
-            _volumeWidthRef = new BarSeries(_view, _xAxis, _yAxis);
+            _volumeWidthRef = new BarSeries(_view, _xAxis, _segmentYAxis);
             _volumeWidthRef.Fill.Style = RectFillStyle.ColorOnly;
             _volumeWidthRef.Fill.GradientFill = GradientFill.Solid;
             _volumeWidthRef.AllowUserInteraction = false;
 
             this._view.BarSeries.Add(_volumeWidthRef);
 
-            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _yAxis);
+            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _valueLabelHelper.SetValueLabelColor(this.Color);
             _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabelHelper);
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void RemoveIndicator()
         {
-            _yAxis.RangeChanged -= volumeValueAxisRangeChanged;
+            _segmentYAxis.RangeChanged -= volumeValueAxisRangeChanged;
 
             _view.LineCollections.Remove(_volumeUpSeries);
             _volumeUpSeries.Dispose();
@@ -172,11 +172,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._statistics.LastX = xValues[len - 1];
             this._statistics.Count = len;
 
-            this._volumeThisIndicator = new VolumeIndicatorTag();
-            this._volumeThisIndicator.x = xValues;
-            this._volumeThisIndicator.y = yValues;
+            this._volumeThisIndicator = new LineCollectionData();
+            this._volumeThisIndicator.xValues = xValues;
+            this._volumeThisIndicator.yValues = yValues;
             // upDown[i] records which collection holds bar i, for consumers of getTag.
-            this._volumeThisIndicator.upDown = new LineCollection[yValues.Length];
+            this._volumeThisIndicator.lineCollections = new LineCollection[yValues.Length];
 
             // The lines array is index-aligned with xValues, so lines[i] is bar i.
             SegmentLine[] lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValues, yValues);
@@ -189,18 +189,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     if (upValues[i])
                     {
                         upLines.Add(lines[i]);
-                        this._volumeThisIndicator.upDown[i] = _volumeUpSeries;
+                        this._volumeThisIndicator.lineCollections[i] = _volumeUpSeries;
                         // In two-colour mode the value label takes the colour of the last bar's
                         // direction.
                         if (i == xValues.Length - 1)
-                            _valueLabelHelper.SetValueLabelColor(AppearanceSettings.CandleUpColor);
+                            _valueLabelHelper.SetValueLabelColor(Definitions.AppearanceSettings.CandleUpColor);
                     }
                     else
                     {
                         downLines.Add(lines[i]);
-                        this._volumeThisIndicator.upDown[i] = _volumeDownSeries;
+                        this._volumeThisIndicator.lineCollections[i] = _volumeDownSeries;
                         if (i == xValues.Length - 1)
-                            _valueLabelHelper.SetValueLabelColor(AppearanceSettings.CandleDownColor);
+                            _valueLabelHelper.SetValueLabelColor(Definitions.AppearanceSettings.CandleDownColor);
                     }
                 }
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _volumeUpSeries.Lines = lines;
                 for (int i = 0; i < yValues.Length; i++)
-                    this._volumeThisIndicator.upDown[i] = _volumeUpSeries;
+                    this._volumeThisIndicator.lineCollections[i] = _volumeUpSeries;
 
                 _valueLabelHelper.SetValueLabelColor(this.Color);
             }
@@ -220,12 +220,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Recalculate value labels
             for (int i = 0; i < _owner.Indicators.Count; i++)
-                _owner.Indicators[i].OnDependenceChanged(this);
+                _owner.Indicators[i].OnSourceUpdated(this);
 
             // Refit the Y-axis so that Volume doesn't get clipped by other indicators.
             bool fittingRequired;
             // The axis is refitted after every data change so the volume bars fit the axis range.
-            _yAxis.Fit(0, out fittingRequired, false, false);
+            _segmentYAxis.Fit(0, out fittingRequired, false, false);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// minimum. For example, bars at 100 and 500 px with 101 bars give 400 / 100 = 4, returned
         /// as 3.5. With one bar or none the result is 9.5.
         /// </summary>
-        float IVolumeIndicator.getThickness()
+        float IBarSeries_MACD.GetCorrentWidth()
         {
             float ret = 10;
             if (_statistics.Count > 1)
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return ret;
         }
 
-        void IVolumeIndicator.setThickness(float thickness)
+        void IBarSeries_MACD.SetLineWidth(float thickness)
         {
             if (this._volumeUpSeries == null)
                 return;
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._volumeDownSeries.LineStyle.Width = Math.Floor(thickness) - 0.5;
         }
 
-        void IVolumeIndicator.setReferenceColor(Color clr, string txt)
+        void IBarSeries_MACD.SetTitle(Color clr, string txt)
         {
             if (this._volumeWidthRef == null)
                 return;
@@ -278,12 +278,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Always reports candlestick-style volume.
         /// </summary>
-        bool IVolumeIndicator.isCandlestickStyleVolume()
+        bool IBarSeries_MACD.IsActive()
         {
             return true;
         }
 
-        VolumeIndicatorTag IVolumeIndicator.getTag()
+        LineCollectionData IBarSeries_MACD.GetVerticalBarsData()
         {
             return this._volumeThisIndicator;
         }
@@ -303,14 +303,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this._volumeUpSeries != null && this._volumeDownSeries != null)
                 {
-                    onMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Only the up collection changes colour. The down collection keeps the
                         // candle-down colour set at build time.
                         if (value == false)
                             _volumeUpSeries.LineStyle.Color = this.Color;
                         else
-                            _volumeUpSeries.LineStyle.Color = AppearanceSettings.CandleUpColor;
+                            _volumeUpSeries.LineStyle.Color = Definitions.AppearanceSettings.CandleUpColor;
 
                         // A data update is requested, because switching modes redistributes bars
                         // between the two collections.
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this._volumeUpSeries != null)
                 {
-                    onMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         _volumeUpSeries.LineStyle.Color = value;
                         // The value label follows Color only in single-colour mode. In two-colour
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (this._volumeUpSeries != null && this._volumeDownSeries != null)
                 {
-                    onMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Both collections and the label always share one clipping setting.
                         _volumeUpSeries.LimitYToStackSegment = 

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.Title = Localization.Strings.VolumeWeightedMovingAverage_Title;
             // Overrides the base class's period with 20 for this indicator.
             this.PeriodCount = 20;
-            this.Color = AppearanceSettings.OverlayPale;
+            this.Color = Definitions.AppearanceSettings.OverlayPale;
         }
 
         internal override void AttachToChart(TradingChart owner)
@@ -32,10 +32,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The base class creates the moving-average series. This class adds only its own value
             // label after base.setChart.
-            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _yAxis);
-            _valueLabelHelper.SetValueLabelColor(this.Color);
-            _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
-            _owner._indicatorPanes.Add(_valueLabelHelper);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel.SetValueLabelColor(this.Color);
+            _cursorLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_cursorLabel);
 
             this._objectsConstructed = true;
         }
@@ -51,8 +51,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The series and label are reset to y-axis 0 on every calculation. They move to the
             // source's axis only when the source is a SegmentIndicator.
-            _movingAverageSeries.AssignYAxisIndex = 0; 
-            _valueLabelHelper.SetAxis(0);
+            _series.AssignYAxisIndex = 0; 
+            _cursorLabel.SetAxis(0);
 
             _offset = 0;
             if (_sourceIndicator != null)
@@ -66,8 +66,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    _movingAverageSeries.AssignYAxisIndex = _sourceIndicator.getYAxisIndex();
-                    _valueLabelHelper.SetAxis(_sourceIndicator.getYAxisIndex());
+                    _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 _offset = _sourceIndicator._offset;
@@ -79,22 +79,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        closeData = data.GetOpenValuesFromOhlcData();
+                        closeData = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
                     case OhlcField.High:
-                        closeData = data.GetHighValuesFromOhlcData();
+                        closeData = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
                     case OhlcField.Low:
-                        closeData = data.GetLowValuesFromOhlcData();
+                        closeData = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
                     case OhlcField.Close:
-                        closeData = data.GetCloseValuesFromOhlcData();
+                        closeData = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
                     case OhlcField.Volume:
-                        closeData = data.GetVolumeValuesFromOhlcData();
+                        closeData = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
                     case OhlcField.OpenInterest:
-                        closeData = data.GetOpenInterestValuesFromOhlcData();
+                        closeData = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
                 }
             }
@@ -103,9 +103,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             double[] retVal = TechnicalAnalysisRoutines.CalculateVolumeWeightedMovingAverage(closeData, volumeData, periodCount);
 
             if (retVal != null)            
-                _indicatorOffset = closeDataLength - retVal.Length;
+                _bufferSize = closeDataLength - retVal.Length;
             else
-                _indicatorOffset = 0;
+                _bufferSize = 0;
 
             return retVal;
         }
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Values are read back from the drawn series, so callers get whatever was last
             // plotted.
             return new double[][] {
-                _movingAverageSeries.GetYValues()
+                _series.GetYValues()
             };
         }
     }

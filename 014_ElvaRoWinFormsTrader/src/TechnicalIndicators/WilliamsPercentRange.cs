@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     ///<summary>
     /// Williams Percent Range (William %R) indicator.
     ///</summary>
-    public class WilliamsPercentRange : SegmentIndicator, IIndicatorUsingCustomTicks
+    public class WilliamsPercentRange : SegmentIndicator
     {
         /// <summary>
         /// Default value of the Id property of this technical indicator.
@@ -40,15 +40,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Indicator setting value.
         /// </summary>
-        internal Color _lineColor = AppearanceSettings.IndicatorCyan;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         /// <summary>
         /// Indicator setting value.
         /// </summary>
-        internal Color _overboughtColor = AppearanceSettings.RsiHighColor;
+        internal Color _overboughtColor = Definitions.AppearanceSettings.RsiHighColor;
         /// <summary>
         /// Indicator setting value.
         /// </summary>
-        internal Color _oversoldColor = AppearanceSettings.RsiLowColor;
+        internal Color _oversoldColor = Definitions.AppearanceSettings.RsiLowColor;
         /// <summary>
         /// Indicator setting value.
         /// </summary>
@@ -72,9 +72,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = xwjxh.xbuyj(10926);
-            LineColor = AppearanceSettings.IndicatorCyan;
-            OverboughtColor = AppearanceSettings.RsiHighColor;
-            OversoldColor = AppearanceSettings.RsiLowColor;
+            LineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            OverboughtColor = Definitions.AppearanceSettings.RsiHighColor;
+            OversoldColor = Definitions.AppearanceSettings.RsiLowColor;
         }      
         /// <summary>
         /// Chart initialization.
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Chart objects are built only once the indicator is attached, because the series
             // needs the owner's view, X axis and Y axis; before that, setters only store their
             // value.
-            _lineSeries = new PointLineSeries(_view, _xAxis, ohiev);
+            _lineSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _lineSeries.LineStyle.Width = LineWidth;
             _lineSeries.Title.Text = Title;
             _lineSeries.Tag = this;
@@ -93,14 +93,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
             // Williams %R lies between -100 and 0, so the axis is pinned to that range rather than
             // fitted to the data.
-            ohiev.SetRange(-100.0, 0.0);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(-100.0, 0.0);
+            _segmentYAxis.Title.Text = Title;
             // Custom ticks replace the automatic ones so that only the fixed levels built in
             // UpdateCustomTicks are labelled.
-            ohiev.CustomTicksEnabled = true;
+            _segmentYAxis.CustomTicksEnabled = true;
             // The tick limits object is registered with the owner so it follows the chart, and it
             // is released again on removal.
-            _customTickLimits = new ValueLabel(_owner, _xAxis, ohiev);
+            _customTickLimits = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _customTickLimits.SetValueLabelColor(LineColor);
             _customTickLimits.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_customTickLimits);
@@ -117,16 +117,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Old ticks are disposed before new ones are added; otherwise each range or colour
             // change would stack another set of ticks on the axis.
-            ChartRoutines.DisposeAllAndClear(ohiev.CustomTicks);
-            ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, 0, xwjxh.xbuyj(10938), 8, true, ohiev.MajorDivTickStyle.Color));
+            ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 0, xwjxh.xbuyj(10938), 8, true, _segmentYAxis.MajorDivTickStyle.Color));
             // Oversold and overbought ticks use the same format string as the 0 tick and carry
             // their own colours. For example, with the default -80 and -20, ticks are drawn at 0,
             // -20, -80 and -100.
-            ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, OversoldRange, OversoldRange.ToString(xwjxh.xbuyj(10938)), 8, true, OversoldColor));
-            ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, OverboughtRange, OverboughtRange.ToString(xwjxh.xbuyj(10938)), 8, true, OverboughtColor));
-            ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, -100, xwjxh.xbuyj(10936), 8, true, ohiev.MajorDivTickStyle.Color));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OversoldRange, OversoldRange.ToString(xwjxh.xbuyj(10938)), 8, true, OversoldColor));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OverboughtRange, OverboughtRange.ToString(xwjxh.xbuyj(10938)), 8, true, OverboughtColor));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, -100, xwjxh.xbuyj(10936), 8, true, _segmentYAxis.MajorDivTickStyle.Color));
             // The axis has to be told that its custom ticks changed, or the new set is not drawn.
-            ohiev.InvalidateCustomTicks();
+            _segmentYAxis.InvalidateCustomTicks();
         }
         /// <summary>
         /// Attaches the indicator to the chart and creates its chart objects.
@@ -267,11 +267,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // source can recalculate.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             // The fixed range is applied again after the points are added, keeping the axis at
             // -100..0 whatever happens while the series is refreshed.
-            ohiev.SetRange(-100.0, 0.0);
+            _segmentYAxis.SetRange(-100.0, 0.0);
         }        
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _overboughtRange = value;
                 // The change goes through qcipl in the same way as the other appearance setters,
                 // and the tick rebuild reads the new value from the field.
-                qcipl(OnOverboughtRangeChanged);
+                ApplyIfConstructed(OnOverboughtRangeChanged);
             }
         }
         /// <summary>
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _oversoldRange = value;
-                qcipl(OnOversoldRangeChanged);
+                ApplyIfConstructed(OnOversoldRangeChanged);
             }
         }
         /// <summary>
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // CreateChartObjects has run.
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         // The setter's value is used here instead of the field. When the delegate
                         // runs, it applies the colour that was set.
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _overboughtColor = value;
-                qcipl(OnOverboughtColorChanged);
+                ApplyIfConstructed(OnOverboughtColorChanged);
             }
         }
         /// <summary>
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _oversoldColor = value;
-                qcipl(OnOversoldColorChanged);
+                ApplyIfConstructed(OnOversoldColorChanged);
             }
         }
         /// <summary>
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         // The width passed in is used together with the current colour, so the
                         // colour is kept.
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_lineSeries != null)
                 {
-                    qcipl(delegate
+                    ApplyIfConstructed(delegate
                     {
                         // Clipping is set in two places, the series and the tick limits, so that
                         // they stay consistent.

@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// <summary>
     /// Williams Variable AccumulationDistribution (WVAD) indicator.
     /// </summary>
-    public class WilliamsVariableAccumulationDistribution : SegmentIndicator, IIndicatorUsingCustomTicks
+    public class WilliamsVariableAccumulationDistribution : SegmentIndicator
     {
         /// <summary>
         /// Default value of the MovingAverageType property of this technical indicator.
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Indicator setting value.
         /// </summary>
-        internal Color _lineColor = AppearanceSettings.IndicatorCyan;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorCyan;
         /// <summary>
         /// Indicator setting value.
         /// </summary>
@@ -74,19 +74,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The color used to render the WVAD line.
         /// </summary>
         [Description("Gets or sets the color of the WVAD line.")]
-        public Color LineColor { get { return _lineColor; } set { _lineColor = value; if (_lineSeries != null) { qcipl(delegate { ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value); _customTickLimits.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
+        public Color LineColor { get { return _lineColor; } set { _lineColor = value; if (_lineSeries != null) { ApplyIfConstructed(delegate { ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value); _customTickLimits.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
         /// <summary>
         /// Width in pixels used when drawing the WVAD line. Default value is 2 pixels.
         /// </summary>
         [Description("Gets or sets the width of the WVAD line.")]
         [DefaultValue(typeof(double), "2")]
-        public double LineWidth { get { return _lineWidth; } set { _lineWidth = value; if (_lineSeries != null) { qcipl(delegate { ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor); Update(IndicatorUpdateFlags.Appearance); }); } } }
+        public double LineWidth { get { return _lineWidth; } set { _lineWidth = value; if (_lineSeries != null) { ApplyIfConstructed(delegate { ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor); Update(IndicatorUpdateFlags.Appearance); }); } } }
         /// <summary>
         /// When true (default value), the indicator values are clipped within the stack segment it is a part of.
         /// </summary>
         [Description("Indicator is clipped outside the segment it belongs to.")]
         [DefaultValue(true)]
-        public bool LimitYToStackSegment { get { return _limitYToStackSegment; } set { _limitYToStackSegment = value; if (_lineSeries != null) { qcipl(delegate { _lineSeries.LimitYToStackSegment = value; _customTickLimits.SetVisibilityOfYOutofBoundsValue(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
+        public bool LimitYToStackSegment { get { return _limitYToStackSegment; } set { _limitYToStackSegment = value; if (_lineSeries != null) { ApplyIfConstructed(delegate { _lineSeries.LimitYToStackSegment = value; _customTickLimits.SetVisibilityOfYOutofBoundsValue(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
 
 
 
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = xwjxh.xbuyj(9527);
-            LineColor = AppearanceSettings.IndicatorCyan;
+            LineColor = Definitions.AppearanceSettings.IndicatorCyan;
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Chart objects are created only after the indicator is attached, because the series
             // needs the owner's view and axes.
-            _lineSeries = new PointLineSeries(_view, _xAxis, ohiev);
+            _lineSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
             _lineSeries.LineStyle.Width = LineWidth;
             _lineSeries.Title.Text = Title;
             _lineSeries.Tag = this;
@@ -116,15 +116,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
             // WVAD is not bounded, so 0..100 is only a starting range. The axis is not pinned
             // again after data is set, unlike Williams %R.
-            ohiev.SetRange(0, 100);
-            ohiev.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
             // Automatic label formatting is turned off because the RangeChanged handler picks the
             // format for each range.
-            ohiev.AutoFormatLabels = false;
+            _segmentYAxis.AutoFormatLabels = false;
             // This handler must be removed in RemoveIndicator; otherwise the axis would keep a reference to
             // a removed indicator.
-            ohiev.RangeChanged += AxisY_RangeChanged;
-            _customTickLimits = new ValueLabel(_owner, _xAxis, ohiev);
+            _segmentYAxis.RangeChanged += AxisY_RangeChanged;
+            _customTickLimits = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             _customTickLimits.SetValueLabelColor(LineColor);
             _customTickLimits.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_customTickLimits);
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Unsubscribing comes first, so the removal steps below cannot trigger the handler on
             // a half-removed indicator.
-            ohiev.RangeChanged -= AxisY_RangeChanged;
+            _segmentYAxis.RangeChanged -= AxisY_RangeChanged;
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
             _customTickLimits.Dispose();
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // All indicators are notified so that those using this one as a source can refresh.
             foreach (var indicator in _owner.Indicators)
             {
-                indicator.qcipm(this);
+                indicator.OnSourceUpdated(this);
             }
             ajwep();
         }

@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal int _periodCount = 20;
         internal MovingAverageType _movingAverageType = MovingAverageType.None;
-        internal Color _lineColor = AppearanceSettings.IndicatorPale;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
 
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public ZValue() : base(null, null)
         {
             Title = TitleDefault;
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
         
         /// <summary>
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         void ConstructObjects()
         {
-            _line = new PointLineSeries(_view, _segmentAxisX, _segmentAxisY);
+            _line = new PointLineSeries(_view, _segmentAxisX, _segmentYAxis);
             _line.LineStyle.Width = LineWidth;
             _line.Title.Text = Title;
             _line.Tag = this;
@@ -60,10 +60,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_line, LineWidth, LineColor);
 
             // Starting Y range only; SetValues later calls SetViewAutomaticYMax.
-            _segmentAxisY.SetRange(0, 100);
-            _segmentAxisY.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
-            _topLabel = new ValueLabel(_owner, _segmentAxisX, _segmentAxisY);
+            _topLabel = new ValueLabel(_owner, _segmentAxisX, _segmentYAxis);
             _topLabel.SetValueLabelColor(LineColor);
             _topLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_topLabel);
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Before SetOwner only the field changes; ConstructObjects applies the colour
                 // later.
                 if (_line != null)
-                    BeginInvokeOnMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_line, LineWidth, _lineColor);
                         _topLabel.SetValueLabelColor(_lineColor);
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
 
                 if (_line != null)
-                    BeginInvokeOnMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_line, _lineWidth, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
 
                 if (_line != null)
-                    BeginInvokeOnMainThread(() =>
+                    ApplyIfConstructed(() =>
                     {
                         // Captures value rather than reading the field, so the queued action
                         // applies the value set in this call.

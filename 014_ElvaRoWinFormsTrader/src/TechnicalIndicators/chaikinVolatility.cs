@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
       // Called once the owner is attached; _view, axisYind and _owner must already be set by the
       // base attach.
-      pls = new PointLineSeries(_view, _axisX, axisYind);
+      pls = new PointLineSeries(_view, _axisX, _segmentYAxis);
       pls.LineStyle.Width = this.LineWidth;
       pls.Title.Text = this.Title;
       pls.Tag = this;
@@ -55,11 +55,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       ChartRoutines.UpdateLineAndPointStyle(pls, this.LineWidth, this.LineColor);
 
       // A fixed 0 to 100 starting range for the indicator's own y axis.
-      this.axisYind.SetRange(0.0D, 100.0D);
-      this.axisYind.Title.Text = this.Title;
+      this._segmentYAxis.SetRange(0.0D, 100.0D);
+      this._segmentYAxis.Title.Text = this.Title;
 
       // Setup Name Label.
-      this.ssnl = new ValueLabel(_owner, this._axisX, this.axisYind);
+      this.ssnl = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
       this.ssnl.SetValueLabelColor(this.LineColor);
       this.ssnl.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
       this._owner._indicatorPanes.Add(this.ssnl);
@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // InternalGetZOrder reports, has just changed.
       foreach (Indicator ind in this._owner.Indicators)
       {
-        ind.InternalZOrderUpdate(this);
+        ind.OnSourceUpdated(this);
       }
       this.UpdateZOrder();
     }
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
           // Chart objects are touched only on the UI thread; the new colour is captured so a later
           // set cannot change what this call applies.
-          this.RunOnUiThread(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, this.LineWidth, colorVal);
             this.ssnl.SetValueLabelColor(colorVal);
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
           // The width is captured into the closure for the same reason the colour setter captures
           // its value.
-          this.RunOnUiThread(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, valSet, this.LineColor);
             this.Update(IndicatorUpdateFlags.Appearance);
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         if (this.pls != null)
         {
-          this.RunOnUiThread(() =>
+          this.ApplyIfConstructed(() =>
           {
             // Line series.
             this.pls.LimitYToStackSegment = valueSet;

@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     private void RealConstruct()
     {
-      pls = new PointLineSeries(_view, _axisX, axisYind);
+      pls = new PointLineSeries(_view, _axisX, _segmentYAxis);
       pls.LineStyle.Width = this.LineWidth;
       pls.Title.Text = this.Title;
       pls.Tag = this;
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       // A fixed line at y 0 drawn behind the series, with no interaction or legend entry, shows
       // where the oscillator crosses zero.
-      zeroline = new ConstantLine(_view, _axisX, axisYind);
+      zeroline = new ConstantLine(_view, _axisX, _segmentYAxis);
       zeroline.LineStyle.Width = 1;
       zeroline.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
       zeroline.AllowUserInteraction = false;
@@ -63,11 +63,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // Apply chart data.
       ChartRoutines.UpdateLineAndPointStyle(pls, this.LineWidth, this.LineColor);
 
-      this.axisYind.SetRange(0.0D, 100.0D);
-      this.axisYind.Title.Text = this.Title;
+      this._segmentYAxis.SetRange(0.0D, 100.0D);
+      this._segmentYAxis.Title.Text = this.Title;
 
       // Setup Name Label.
-      this.ssnl = new ValueLabel(_owner, this._axisX, this.axisYind);
+      this.ssnl = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
       this.ssnl.SetValueLabelColor(this.LineColor);
       this.ssnl.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
       this._owner._indicatorPanes.Add(this.ssnl);
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // Every indicator updates its z order because this one's valuesBeginAt may have changed.
       foreach (Indicator ind in this._owner.Indicators)
       {
-        ind.InternalZOrderUpdate(this);
+        ind.OnSourceUpdated(this);
       }
       this.UpdateZOrder();
     }
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         if (this.pls != null)
         {
           // The chart update runs on the UI thread with the captured colour.
-          this.RunOnUiThread(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, this.LineWidth, colorVal);
             this.ssnl.SetValueLabelColor(colorVal);
@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         // Don't update the chart before the chart has been constructed.
         if (this.pls != null)
         {
-          this.RunOnUiThread(() =>
+          this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, valSet, this.LineColor);
             this.Update(IndicatorUpdateFlags.Appearance);
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         if (this.pls != null)
         {
-          this.RunOnUiThread(() =>
+          this.ApplyIfConstructed(() =>
           {
             // Line series.
             this.pls.LimitYToStackSegment = this.zeroline.LimitYToStackSegment = valueSet;

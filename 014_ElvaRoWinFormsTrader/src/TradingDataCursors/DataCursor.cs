@@ -8,12 +8,6 @@ using ElvaRo.WinForms.Trader.DrawingTools;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Trader.SpecialCharts;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
-using ElvaRo.WinForms.Trader.TradingType;
-using ElvaRo.WinForms.Trader.TradingType.Enumerations;
-using ElvaRo.WinForms.Trader.TradingType.OhlcDataStructures;
-using ElvaRo.WinForms.Trader.TradingType.OhlcDataStructuresExtensions;
-using ElvaRo.WinForms.Trader.TradingType.TradingSymbol;
-using ElvaRo.WinForms.Trader.Volume;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -302,7 +296,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                 {
                     series.ShowInLegendBox = true;
                 }
-                else if (series.Visible && !(series.Tag is MultiLineIndicator) &&
+                else if (series.Visible && !(series.Tag is IBarSeries_MACD) &&
                     !(series is ConstantLine) &&
                     !(series.Tag is DrawingTool) &&
                     !(series is Band) &&
@@ -510,17 +504,17 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                 // the else branch.
                 if (series.Visible && series.Lines.Length > 0 && !(series.Tag is TechnicalIndicators.Volume))
                 {
-                    if (series.Tag is MultiLineIndicator)
+                    if (series.Tag is IBarSeries_MACD)
                     {
                         int dataIndex = -1;
-                        var tag = (MultiLineIndicator)series.Tag;
-                        var fastTracking = tag.UseFastTracking();
+                        var tag = (IBarSeries_MACD)series.Tag;
+                        var fastTracking = tag.IsActive();
                         double valueX1, valueY1;
                         LineCollection nearestLine;
 
                         // The nearest X across all of the indicator's lines picks both the value
                         // and the particular line, and that line becomes the snap series.
-                        if (EstimateLinesValueAtXValue(x1Value, tag.GetLineCollectionData(), out dataIndex, out valueX1, out valueY1, out nearestLine))
+                        if (EstimateLinesValueAtXValue(x1Value, tag.GetVerticalBarsData(), out dataIndex, out valueX1, out valueY1, out nearestLine))
                         {
                             var yAxis = _view.YAxes[series.AssignYAxisIndex];
                             var xAxis = _view.XAxes[series.AssignXAxisIndex];
@@ -538,11 +532,11 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
 
                             if (valueY1 > 10000 || valueY1 < -10000)
                             {
-                                tag.SetTrackedValue(nearestLine.LineStyle.Color, GetSeriesTagText(nearestLine, ChartRoutines.ToKMB(valueY1)));
+                                tag.SetTitle(nearestLine.LineStyle.Color, GetSeriesTagText(nearestLine, ChartRoutines.ToKMB(valueY1)));
                             }
                             else
                             {
-                                tag.SetTrackedValue(nearestLine.LineStyle.Color, GetSeriesTagText(nearestLine, valueY1.ToString(format)));
+                                tag.SetTitle(nearestLine.LineStyle.Color, GetSeriesTagText(nearestLine, valueY1.ToString(format)));
                             }
 
 

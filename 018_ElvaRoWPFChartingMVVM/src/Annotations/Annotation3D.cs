@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// The crosshair and location point are released only when disposing, but the references
         /// are cleared in both cases.
         /// </summary>
-        protected override void DisposeAllAndClear(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
            
             m_ddTargetProjection = null;
             m_locationAxisValues = null;
-            base.DisposeAllAndClear(disposing);
+            base.Dispose(disposing);
         }
         #endregion
 
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 var previousLocation = new Vector3(prevLocationX, prevLocationY, prevLocationZ);
 
                 ownerView.CalcCameraProjectionScaling();
-                var pickRay = ownerView.Get3DPointFromScreen(new Vector2(x, y));
+                var pickRay = ownerView.CreatePickRay(new Vector2(x, y));
 
                 ownerView.CalcCameraProjectionScaling();
                 camTargetDir = new Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             var preProductY = m_yAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
             var preProductZ = m_zAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
-            var pickRay = ownerView.Get3DPointFromScreen(new Vector2(m_iMouseX, m_iMouseY));
+            var pickRay = ownerView.CreatePickRay(new Vector2(m_iMouseX, m_iMouseY));
 
             camTargetDir = new Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
             camTargetDir.Normalize();
@@ -495,12 +495,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
+        internal override void FreeAllDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
             if (m_ddTargetProjection != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            base.FreeDrawData(reason);
+            base.FreeAllDrawData(reason);
         }
 
         /// <summary>

@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 ( float )(m_pnAnchor.m_dY * bottomChange - ( 1 - m_pnAnchor.m_dY ) * topChange));
             // Rotates the shift by the negative of m_dAngle, converted from degrees to radians, so
             // it follows the annotation's rotated edges.
-            Matrix rotMatrix = Matrix.RotationZ( - ( float )( Math.PI * m_Angle / 180 ) );
+            Matrix rotMatrix = Matrix.RotationZ( - ( float )( Math.PI * m_dAngle / 180 ) );
             wh = Vector2.TransformCoordinate( wh, rotMatrix );
             // Annotation3DPie keeps its own location coordinate system field, which must be
             // switched as well. Otherwise it would keep reading its old coordinates.

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 offset.Y = (float)((m_pnAnchor.m_dY * deltaBottom) - ((1 - m_pnAnchor.m_dY) * deltaTop));
                 // The offset is rotated by the negative of the annotation angle so it follows the
                 // note's rotated frame.
-                SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)((System.Math.PI * m_Angle) / 180.0));
+                SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)((System.Math.PI * m_dAngle) / 180.0));
                 offset = SharpDX.Vector2.TransformCoordinate(offset, rotation);
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 iChange |= 0x8000;
             }
 
-            NotifyChange(this, this, iChange, "");
+            OnPropertyChanged(this, this, iChange, "");
         }
 
         internal override bool SetSubNodeOwners(IChartNodeInt owner)

@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Adopts a current font that has no owner, even when the value itself is
                 // unchanged.
-                if (AddThis.FontRef.Owner == null) AddThis.FontRef.SetSubNodeOwners(AddThis);
+                if (AddThis.FontRef.m_owner == null) AddThis.FontRef.SetSubNodeOwners(AddThis);
             }
 
             // A null new value is not short-circuited, so clearing the font still updates the

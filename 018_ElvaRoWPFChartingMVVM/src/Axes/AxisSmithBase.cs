@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.SetColorAndUpdateColorRD(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_contrastColor);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
             ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, (int)DefaultColors.AxisMajorDivTick.R, (int)DefaultColors.AxisMajorDivTick.G, (int)DefaultColors.AxisMajorDivTick.B);
-            ChartTools.SetColorRD(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
         protected virtual void CreateGridOptionsImg()
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_GridOptionsImg = new GridOptionsSmith(this);
             // The imaginary grid copies its colour from the real grid, so CreateGridOptionsReal
             // must run before this method. m_GridOptionsReal must not be null here.
-            ChartTools.SetColorRD(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
         }
         
 
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             base.CreateGridOptionsAngular();
             // The angular grid uses a quarter of its own alpha and starts hidden.
-            ChartTools.SetColorRD(ref m_gridOptionsAngular.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.m_color.A / 4, m_gridOptionsAngular.m_color), ref m_gridOptionsAngular.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_gridOptionsAngular.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.m_color.A / 4, m_gridOptionsAngular.m_color), ref m_gridOptionsAngular.m_colorUI);
             m_gridOptionsAngular.Visible = false;
         }
         
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             if (anfdh != m_mouseOverState)
             {
-                amzbs = true;
+                m_bRefreshDraw = true;
             }
 
             if (m_interactionState == InteractionState.Selecting)
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             break;
                     }
                     
-                    amzbs = true;
+                    m_bRefreshDraw = true;
                     return true;
                 }
                 else if(enumEventType == UserInteractiveDeviceEventType.Moved)
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         }
                         break;
                 }
-                amzbs = true;
+                m_bRefreshDraw = true;
                 return true;
             }
             if (m_interactionState != InteractionState.Release)
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
                 TickMarkWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.amvqd() : 0,
+                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_contrastColor.amvqd() : 0,
                 TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
                 anffm = 0,
                 anffn = false,

@@ -1027,8 +1027,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						iSegmentIndex = segmentCount - 1;
 					}
 					// get parameters
-					segmentTop = m_fCachedSegmentTop = m_ownerView.m_axisLayout.m_listYAxisSegments[iSegmentIndex].amzvk;
-					segmentHeight = m_fCachedSegmentHeight = m_ownerView.m_axisLayout.m_listYAxisSegments[iSegmentIndex].anatb;
+					segmentTop = m_fCachedSegmentTop = m_ownerView.m_axisLayout.m_listYAxisSegments[iSegmentIndex].m_iTop;
+					segmentHeight = m_fCachedSegmentHeight = m_ownerView.m_axisLayout.m_listYAxisSegments[iSegmentIndex].m_iPixelHeight;
 					// cache check
 					m_bSegmentCacheValid = iSegmentIndex == this.m_iSegmentIndex;
 					return true;

@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorTextGL = m_colorUI.ToColorRD();
+			m_colorTextGL = m_colorUI.SetColor();
 		}
 
 		#endregion

@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_cursorDrawData = null;
                 m_trackingPointDrawData = null;
             }
-            if(m_results != null) m_results.FreeAllDrawData(scope);
+            if(m_results != null) m_results.FreeDrawData(scope);
         }
         #endregion
 
@@ -335,15 +335,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 return;
             }
             if(m_trackingPointStyle.m_enumShape == Shape.Bitmap) {
-                if((m_trackingPointStyle.m_texture < 0) || (engine.IsTextureDisposed(m_trackingPointStyle.m_texture))) {
+                if((m_trackingPointStyle.m_iBitmapResourceIndex < 0) || (engine.IsTextureDisposed(m_trackingPointStyle.m_iBitmapResourceIndex))) {
                     m_trackingPointDrawData.NullSafeDispose();
                     m_trackingPointDrawData = null;
-                    m_trackingPointStyle.m_texture = engine.CreateTexture(m_trackingPointStyle.amylu, m_trackingPointStyle.m_iBitmapAlphaLevel);
+                    m_trackingPointStyle.m_iBitmapResourceIndex = engine.CreateTexture(m_trackingPointStyle.m_renderingBitmap, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
 
-            } else if(m_trackingPointStyle.m_texture > 0) {
+            } else if(m_trackingPointStyle.m_iBitmapResourceIndex > 0) {
 
-                m_trackingPointStyle.amwpz();
+                m_trackingPointStyle.DeleteBitmaps();
                 m_trackingPointDrawData.NullSafeDispose();
                 m_trackingPointDrawData = null;
             }
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         null,
                         rk.amvvi,
                         rotatedBasePoint,
-                        m_results.aneri,
+                        m_results.m_titleFontShared,
                         rkseriesColor,
                         CaptionAlignment.Center,
                         CaptionAlignment.Center,
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         protected override void Dispose(bool disposing) {
             if(disposing) {
                 if(m_trackingPointStyle != null) {
-                    m_trackingPointStyle.amwpz();
+                    m_trackingPointStyle.DeleteBitmaps();
                     m_trackingPointStyle.Dispose();
                 }
                 if(m_labelBorderStyle != null) m_labelBorderStyle.Dispose();

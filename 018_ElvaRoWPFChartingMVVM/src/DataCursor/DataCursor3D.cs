@@ -439,9 +439,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             RectangleRD viewport = m_view.m_rectfMarginArea;
             engine.SetViewPort(viewport);
             engine.SetClipRect(viewport);
-            m_view.anady();
+            m_view.CalcCameraProjectionScaling();
             engine.PrepareFor3D(m_view.m_bUseFlatShading);
-            engine.SetViewAndProjectionMatrix(m_view.m_camera.anbdv);
+            engine.SetViewAndProjectionMatrix(m_view.m_camera.m_viewAndProjMtx);
             engine.EnableAntiAlias(true);
             engine.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.None);
             // Floor points are set up only for the full setup used by the tracking point. The
@@ -568,8 +568,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (engine.CurrentEffectLoaded())
             {
                 engine.CurrentEffectSetTechnique(global::tastd.anfys(33226));
-                engine.CurrentEffectSetValue(global::tastd.anfys(33278), m_view.m_camera.anbdv);
-                engine.CurrentEffectSetValue(global::tastd.anfys(33258), m_view.m_camera.anbdn);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33278), m_view.m_camera.m_viewAndProjMtx);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33258), m_view.m_camera.m_vLocation);
                 engine.CurrentEffectSetValue(global::tastd.anfys(33054), 0);
                 engine.CurrentEffectSetValue(global::tastd.anfys(33026), 0);
                 engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33072), global::taskl.amvry(color));
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             PointDouble3D nearestValue = PointDouble3D.NaN;
             List<IDataCursor<PointDouble3D>> equalMatches = new List<IDataCursor<PointDouble3D>>(10);
             float nearestCameraDistance = float.MaxValue;
-            SharpDX.Vector3 cameraPosition = m_view.m_camera.anbdn;
+            SharpDX.Vector3 cameraPosition = m_view.m_camera.m_vLocation;
 
             foreach (IDataCursor<PointDouble3D> candidate in trackables)
             {
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Written back through the reference so the next call can fall back to this format.
             format = labelFormat;
             text = axis.FormatAxisValue(value, labelFormat, labelFormat, true);
-            textBounds = engine.MeasureString(text, anemz);
+            textBounds = engine.MeasureString(text, m_labelFontShared);
         }
 
         /// <summary>

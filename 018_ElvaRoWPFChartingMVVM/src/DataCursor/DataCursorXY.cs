@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             pdb = null;
         }
 
-        internal override void FreeAllDrawData(FreeDrawDataReason drawData)
+        internal override void FreeDrawData(FreeDrawDataReason drawData)
         {
             base.FreeDrawData(drawData);
         }
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_drawData, new PointFloat[] {
+            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_fill, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.xBorder[10].Y = pdb.xBorder[0].Y;
                 pdb.xBorder[11].X = pdb.xBorder[1].X;
                 pdb.xBorder[11].Y = pdb.xBorder[1].Y;
-                engine.MakeTriangleListDrawData(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color.Color);
+                engine.MakeTriangleListDrawData(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color1.Color);
                 // Three triangles fan out from the tip at xBorder[0] to fill the frame. They reuse
                 // the border vertices, so the border must be computed first.
                 pdb.xFill[0] = pdb.xBorder[0];
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.yBorder[9].Y = pdb.yBorder[7].Y;
                 pdb.yBorder[10] = pdb.yBorder[0];
                 pdb.yBorder[11] = pdb.yBorder[1];
-                engine.MakeTriangleListDrawData(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color.Color);
+                engine.MakeTriangleListDrawData(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color1.Color);
                 pdb.yFill[0] = pdb.yBorder[0];
                 pdb.yFill[1] = pdb.yBorder[2];
                 pdb.yFill[2] = pdb.yBorder[4];
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
         {
-            engine.DrawWithDrawData(m_drawData);
+            engine.DrawWithDrawData(m_fill);
         }
 
         /// <summary>

@@ -423,15 +423,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.SetColorRD(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.SetColorRD(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
             m_titleFontRD = global::DefaultFonts.Create(FontUsage.DataCursorResultTableTitle);
             m_titleFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleFontRD, this);
             m_dataRowFontRD = global::DefaultFonts.Create(FontUsage.DataCursorResultTableRow);
             m_dataRowFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.SetColorRD(ref m_textColor, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_textColor, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             if (eventType == global::FreeDrawDataReason.amwky)
             {
-                m_backGround.FreeAllDrawData();
+                m_backGround.FreeDrawData();
             }
         }
 

@@ -136,12 +136,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          set
          {
             if(m_symbol != null)
-               m_symbol.m_texture = value;
+               m_symbol.m_iBitmapResourceIndex = value;
          }
          get
          {
             if(m_symbol != null)
-               return m_symbol.m_texture;
+               return m_symbol.m_iBitmapResourceIndex;
             // -1 when there is no symbol.
             return -1;
          }

@@ -224,8 +224,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		{
 			CreateBitmapFill();
 			// The UI colours are derived from the render defaults so both forms start equal.
-			ChartTools.SetColorRD(ref m_color, m_color, ref m_colorUI);
-			ChartTools.SetColorRD(ref m_colorGradient, m_colorGradient, ref m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_color, m_color, ref m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_colorGradient, m_colorGradient, ref m_colorGradientUI);
 			SetCurrentValue(BitmapProperty, m_bitmapFill);
 			SetCurrentValue(ColorProperty, m_colorUI);
 			SetCurrentValue(GradientColorProperty, m_colorGradientUI);
@@ -267,10 +267,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			{
 				evdFill.m_bitmapFill = BitmapFill.amylz(source.m_bitmapFill, copyFlag);
 			}
-			ChartTools.SetColorRD(ref evdFill.m_color, source.m_color, ref evdFill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref evdFill.m_color, source.m_color, ref evdFill.m_colorUI);
 			// The gradient render colour is rebuilt from the source's UI colour rather than
 			// copied.
-			ChartTools.SetColorRD(ref evdFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref evdFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
 			evdFill.m_enumGradientFillType = source.m_enumGradientFillType;
 			evdFill.m_enumStyle = source.m_enumStyle;
 			return evdFill;

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 // The drag offset keeps the grab point fixed relative to the marker, so it does
                 // not jump to the cursor.
-                PointFloat manipulatedP = new PointFloat(x + m_iDragOffsetX, y + m_iDragOffsetY);
+                PointFloat manipulatedP = new PointFloat(x + m_iMouseMoveOffsetFromDownX, y + m_iMouseMoveOffsetFromDownY);
                 
                 if (SnapToClosestPoint != MarkerSnapToType.None)
                 {

@@ -191,14 +191,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
 
         m_symbolData.m_bAntialiasing = m_symbol.m_bAntialiasing;
-        m_symbolData.m_bitmapImage = m_symbol.amylu;
+        m_symbolData.m_bitmapImage = m_symbol.m_renderingBitmap;
         m_symbolData.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
         m_symbolData.m_bUseImageSize = m_symbol.m_bUseImageSize;
         m_symbolData.m_color1 = m_symbol.m_color1RD;
         m_symbolData.m_color1UI = m_symbol.m_color1UI;
         m_symbolData.m_color2 = m_symbol.m_color2RD;
         m_symbolData.m_color2UI = m_symbol.m_color2UI;
-        m_symbolData.m_color3 = m_symbol.amzds;
+        m_symbolData.m_color3 = m_symbol.m_color3RD;
         m_symbolData.m_color3UI = m_symbol.m_color3UI;
         m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
         m_symbolData.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         if (m_symbol != null)
         {
-          return m_symbol.m_texture;
+          return m_symbol.m_iBitmapResourceIndex;
         }
         else
         {
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         if (m_symbol != null)
         {
-          m_symbol.m_texture = value;
+          m_symbol.m_iBitmapResourceIndex = value;
         }
       }
     }
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
       ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
       ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
-      ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.amzds);
+      ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3RD);
 
       m_symbol.m_enumLinearGradientDirection = Direction.Right;
       m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         double dx;
         m_axisX.muddw(x, out dx, m_bClipInsideGraph);
         double dy;
-        m_axisY.CoordToValueNonDPI((float)y, out dy);
+        m_axisY.CoordToValue((float)y, out dy);
         m_pointMouseMoveValuePosition.X = dx;
         m_pointMouseMoveValuePosition.Y = dy;
         // In sweeping scroll mode, anfiv picks which record set the pointer is over: 0 looks in
@@ -617,10 +617,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             // pointing at 2: |2.6 - 3| = 0.4 is less than 0.6, so the index becomes the one at 3.
             // On a tie, the lower index is kept.
             index = sampleseries.ancwg(m_pointMouseMoveValuePosition.X);
-            if (index + 1 < sampleseries.amuan)
+            if (index + 1 < sampleseries.m_iPointCount)
             {
-              double x1 = series.GetSeriesXFromIndex(index + 1);
-              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.GetSeriesXFromIndex(index)))
+              double x1 = series.GetXAtIndex(index + 1);
+              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.GetXAtIndex(index)))
               {
                 ++index;
               }
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
             {
-              m_dXValue = series.GetSeriesXFromIndex(index);
+              m_dXValue = series.GetXAtIndex(index);
             }
             if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
             {
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 }
               }
             }
-            yAxis.CoordToValueNonDPI((float)newpos_y, out dY);
+            yAxis.CoordToValue((float)newpos_y, out dY);
                        
             m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
           }
@@ -913,13 +913,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
               SampleDataSeries sampleseries = m_owner as SampleDataSeries;
               index = sampleseries.ancwg(m_dXValue);
 
-              if (index + 1 < sampleseries.amuan)
+              if (index + 1 < sampleseries.m_iPointCount)
               {
                 double x0 = m_dXValue;
 
-                double x1 = dataReader.GetSeriesXFromIndex(index + 1);
+                double x1 = dataReader.GetXAtIndex(index + 1);
 
-                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.GetSeriesXFromIndex(index)))
+                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.GetXAtIndex(index)))
                 {
                   ++index;
                 }
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             if (0 <= index)
             {              
-              xValue = dataReader.GetSeriesXFromIndex(index);
+              xValue = dataReader.GetXAtIndex(index);
               lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)m_axisY.ValueToCoordNonDPI(dataReader.angob(index));
             }
             else
@@ -1162,7 +1162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         double dX;
         xAxis.muddw((int)markerX, out dX, m_bClipInsideGraph);
         double dY;
-        m_axisY.CoordToValueNonDPI(markerY, out dY);
+        m_axisY.CoordToValue(markerY, out dY);
         m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
       }
       // The offset is applied last, after amzcn has been worked out. The stored value position

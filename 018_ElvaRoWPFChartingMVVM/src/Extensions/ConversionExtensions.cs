@@ -1576,7 +1576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			// Dividing by 0.75 reverses the 72/96 scale: 12 pt becomes 16.
 			var font = new WpfFont(this_.FamilyName, (double) (this_.Size / 0.75f), this_.Weight == FontWeightRD.Bold, this_.Style == FontStyleRD.Italic);
 			if(owner != null)
-				font.SetOwner(owner);
+				font.SetSubNodeOwners(owner);
 			return font;
 		}
 

@@ -988,7 +988,7 @@ namespace ElvaRo.Common.InternalExtensions
                 gradientFillPoint = (GradientFillPoint)pss.m_enumGradientFill,
                 height = (float)pss.m_dHeight,
                 shape = (Shape)pss.m_enumShape,
-                textureID = pss.m_texture,
+                textureID = pss.m_iBitmapResourceIndex,
                 width = (float)pss.m_dWidth,
             };
 

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
         }
         void CreateDefaultLabelStyle() {
             this.m_itemNameTextStyle =
-                new MapItemTitle(this, Enums.MapElement.MapItemName);
+                new MapItemTitle(this, FontUsage.Default);
             SetCurrentValue(LabelStyleProperty, this.m_itemNameTextStyle);
         }
         
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
                 this.m_lineStyle = new LineStyle(this);
             if (this.m_itemNameTextStyle == null)
                 this.m_itemNameTextStyle =
-                    new MapItemTitle(this, Enums.MapElement.MapItemName);
+                    new MapItemTitle(this, FontUsage.Default);
             // Non-short-circuit | so that both styles are always attached, even when an earlier
             // part returns true.
             return result

@@ -202,11 +202,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// <summary>
 		/// Item labels.
 		/// </summary>
-		[NonSerialized] internal List<global::xtovi> m_listItemLabels;
+		[NonSerialized] internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listItemLabels;
 		/// <summary>
 		/// City labels.
 		/// </summary>
-		[NonSerialized] internal List<global::xtovi> m_listCityLabels;
+		[NonSerialized] internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listCityLabels;
 		/// <summary>
 		/// Full name of the loaded map file.
 		/// </summary>
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// The enum name serves as the file name, so the map file must be named after the enum
 			// member.
 			m_strFileName = m_mapType.ToString();
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_owner as ViewXY;
 			// Loading happens only when the map is hosted by a ViewXY with zoom options and both
 			// axes resolved. Otherwise it is deferred, and only m_bNeedsUpdate is set.
 			if(m_ownerView != null && m_ownerView.m_zoomPanOptions != null && m_mapType != MapType.Off && m_axisY != null && m_axisX != null)
@@ -337,12 +337,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			ChildPropertyChanged(this, this, 1024u, "");
 
 			// MapChanged is raised through rjleg.rjppa even when the name did not change.
-			if(m_mapChanged != null && rjleg.rjoko(false))
+			if(m_mapChanged != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				MapChangedEventArgs args = new MapChangedEventArgs();
 				args.NewMapName = m_strFileName;
 				args.OldMapName = oldName;
-				rjleg.rjppa(m_mapChanged, this, args);
+				m_chart.RaiseEvent(m_mapChanged, this, args);
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			UpdateMapTypeFromFileName();
 			m_dMaxLatitude = 90; m_dMinLatitude = -90; m_dMinLongitude = -180; m_dMaxLongitude = 180;
 			m_dViewMinLatitude = -90; m_dViewMaxLatitude = 90; m_dViewMinLongitude = -180; m_dViewMaxLongitude = 180;
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_owner as ViewXY;
 			if(m_ownerView != null && m_ownerView.m_zoomPanOptions != null && m_mapType != MapType.Off && m_axisY != null && m_axisX != null)
 			{
 				m_axisX.m_bAllowMouseScaling = (m_ownerView.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		void SetYAxisIndex(int index)
 		{
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_owner as ViewXY;
 			if(m_ownerView != null && m_ownerView.m_listYAxes != null && 0 < m_ownerView.m_listYAxes.Count)
 			{
 				// An out-of-range index falls back to axis 0 instead of failing. With no Y axes at
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		void SetXAxisIndex(int index)
 		{
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_owner as ViewXY;
 			if(m_ownerView != null && m_ownerView.m_listXAxes != null && 0 < m_ownerView.m_listXAxes.Count)
 			{
 				// An out-of-range index falls back to axis 0. With no X axes, the stored index and
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			// Axis mouse scaling is set up here before Initialize. Initialize itself does not
 			// touch the axes.
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_owner as ViewXY;
 			if (m_ownerView != null && m_ownerView.m_zoomPanOptions != null && m_mapType != MapType.Off && m_axisY != null && m_axisX != null) 
 			{
 				m_axisX.m_bAllowMouseScaling = (m_ownerView.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			String dataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
 			// The map folder defaults to a fixed subfolder of the common application data folder.
 			// The header list is read from it at once.
-			m_strPath = dataFolder + global::xtpes.rjwxm(43400);
+			m_strPath = dataFolder + StringTable.Get(43400);
 			m_listMapHeaders = GetMapHeaders();
 			m_listInternalTileLayers = new TileLayerList();
 		}
@@ -596,17 +596,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			m_landOptions = new RegionOptions(this);
 			m_landOptions.m_fill.m_enumGradientFillType = GradientFill.Linear;
-			ChartTools.rjqsc(ref m_landOptions.m_fill.m_color, ColorLandFill1, ref m_landOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_landOptions.m_fill.m_colorGradient, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.m_color, ColorLandFill1, ref m_landOptions.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.m_colorGradient, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
 
 			// The old font is disposed before the new one is created from the text style, so only
 			// one font per style is held.
 			if(m_landOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_landOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyt);
+			m_landOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
 			m_landOptions.m_itemNameTextStyle.m_fontRef = m_landOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_landOptions.m_itemNameTextStyle);
 
-			ChartTools.rjqsc(ref m_landOptions.m_lineStyle.m_color, ColorBorder, ref m_landOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_lineStyle.m_color, ColorBorder, ref m_landOptions.m_lineStyle.m_colorUI);
 			m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 			m_landOptions.m_lineStyle.m_dWidth = 1.8;
 		}
@@ -620,18 +620,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			m_lakeOptions = new RegionOptions(this);
 			m_lakeOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-			ChartTools.rjqsc(ref m_lakeOptions.m_fill.m_color, ColorLakeFill1, ref m_lakeOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_lakeOptions.m_fill.m_colorGradient, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.m_color, ColorLakeFill1, ref m_lakeOptions.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.m_colorGradient, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
 
 			if(m_lakeOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_lakeOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyu);
+			m_lakeOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
 			m_lakeOptions.m_itemNameTextStyle.m_fontRef = m_lakeOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_lakeOptions.m_itemNameTextStyle);
 
 			// Lake outlines are hidden by default, and their line color matches the second fill
 			// color.
 			m_lakeOptions.m_bShowLine = false;
-			ChartTools.rjqsc(ref m_lakeOptions.m_lineStyle.m_color, ColorLakeFill2, ref m_lakeOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_lineStyle.m_color, ColorLakeFill2, ref m_lakeOptions.m_lineStyle.m_colorUI);
 		}
 
 		/// <summary>
@@ -642,12 +642,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(m_riverOptions != null) m_riverOptions.Dispose();
 
 			m_riverOptions = new LineOptions(this);
-			ChartTools.rjqsc(ref m_riverOptions.m_lineStyle.m_color, ColorRiver, ref m_riverOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_riverOptions.m_lineStyle.m_color, ColorRiver, ref m_riverOptions.m_lineStyle.m_colorUI);
 			m_riverOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 
 			if(m_riverOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_riverOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyv);
+			m_riverOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
 			m_riverOptions.m_itemNameTextStyle.m_fontRef = m_riverOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_riverOptions.m_itemNameTextStyle);
 		}
 
@@ -659,17 +659,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(m_roadOptions != null) m_roadOptions.Dispose();
 
 			m_roadOptions = new LineOptions(this);
-			ChartTools.rjqsc(ref m_roadOptions.m_lineStyle.m_color, ColorRoad, ref m_roadOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_lineStyle.m_color, ColorRoad, ref m_roadOptions.m_lineStyle.m_colorUI);
 			m_roadOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 
 			if(m_roadOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_roadOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyw);
+			m_roadOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
 			m_roadOptions.m_itemNameTextStyle.m_fontRef = m_roadOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_roadOptions.m_itemNameTextStyle);
 
 			// Road labels get a light, semi-transparent shadow and a stronger contrast color.
-			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
-			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColor, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColor, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
 		}
 
 		/// <summary>
@@ -682,12 +682,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			m_otherOptions = new RegionOptions(this);
 			if(m_otherOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_otherOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyx);
+			m_otherOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
 			m_otherOptions.m_itemNameTextStyle.m_fontRef = m_otherOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_otherOptions.m_itemNameTextStyle);
 			m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-			ChartTools.rjqsc(ref m_otherOptions.m_fill.m_color, ColorOthersRegion1, ref m_otherOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_otherOptions.m_fill.m_colorGradient, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
-			ChartTools.rjqsc(ref m_otherOptions.m_lineStyle.m_color, ColorOthersRegion2, ref m_otherOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.m_color, ColorOthersRegion1, ref m_otherOptions.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.m_colorGradient, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_lineStyle.m_color, ColorOthersRegion2, ref m_otherOptions.m_lineStyle.m_colorUI);
 		}
 		 
 		#endregion
@@ -703,13 +703,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			// All three item events follow the same path: they are raised only with handlers
 			// attached and rjoko(false) true, and the layer index is passed through unchanged.
-			m_ownerView = rjqpt as ViewXY;
-			if(m_overOnMapItem != null && rjleg.rjoko(false))
+			m_ownerView = m_owner as ViewXY;
+			if(m_overOnMapItem != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				rjleg.rjppa(m_overOnMapItem, this, args);
+				m_chart.RaiseEvent(m_overOnMapItem, this, args);
 			}
 		}
 
@@ -718,13 +718,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		internal void OnOverOffMapItem(MapItem mapItem, int layer)
 		{
-			m_ownerView = rjqpt as ViewXY;
-			if(m_overOffMapItem != null && rjleg.rjoko(false))
+			m_ownerView = m_owner as ViewXY;
+			if(m_overOffMapItem != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				rjleg.rjppa(m_overOffMapItem, this, args);
+				m_chart.RaiseEvent(m_overOffMapItem, this, args);
 			}
 		}
 
@@ -733,13 +733,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		internal void OnButtonDownOnMapItem(MapItem mapItem, int layer)
 		{
-			m_ownerView = rjqpt as ViewXY;
-			if(m_buttonDownOnMapItem != null && rjleg.rjoko(false))
+			m_ownerView = m_owner as ViewXY;
+			if(m_buttonDownOnMapItem != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				rjleg.rjppa(m_buttonDownOnMapItem, this, args);
+				m_chart.RaiseEvent(m_buttonDownOnMapItem, this, args);
 			}
 		}
 
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		public void Fit()
 		{
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_owner as ViewXY;
 			// This fit goes through the owner view's zoom-to-fit. Without an owning ViewXY nothing
 			// happens.
 			if(m_ownerView != null) m_ownerView.ZoomToFit();
@@ -770,13 +770,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		public void Fit(double xMin, double yMin, double xMax, double yMax)
 		{
-			m_ownerView = rjqpt as ViewXY;
-			if(m_ownerView == null || rjleg == null || m_ownerView.m_zoomPanOptions == null || rjleg.rjpce < 2)
+			m_ownerView = m_owner as ViewXY;
+			if(m_ownerView == null || m_chart == null || m_ownerView.m_zoomPanOptions == null || m_chart.m_iClientSizeW < 2)
 			{
 				m_bChartHasFaultySize = true;
 				return;
 			}
-			else if(rjleg.rjpce == 1000 && firstime)
+			else if(m_chart.m_iClientSizeW == 1000 && firstime)
 			{
 				firstime = false;
 				m_bChartHasFaultySize = true;
@@ -796,8 +796,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 				// Plot area is the chart size minus the view margins. For example, 900 x 500 with
 				// margins 50, 50, 30, 70 gives 800 x 400, so ratio = 2.
-				double graphWidth = rjleg.rjpce - m_ownerView.m_iMarginLeft - m_ownerView.m_iMarginRight;
-				double graphHeight = rjleg.rjpcd - m_ownerView.m_iMarginTop - m_ownerView.m_iMarginBottom;
+				double graphWidth = m_chart.m_iClientSizeW - m_ownerView.m_iMarginLeft - m_ownerView.m_iMarginRight;
+				double graphHeight = m_chart.m_iClientSizeH - m_ownerView.m_iMarginTop - m_ownerView.m_iMarginBottom;
 				double ratio = graphWidth / graphHeight;
 
 				// Manual mode multiplies the pixel ratio by the user's width/height factor.
@@ -822,12 +822,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 			// Both axis ranges are set between rjoku and rjokv. m_bRangeChanged marks the range as
 			// coming from fitting.
-			rjleg.rjoku();
+			ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
 
 			m_axisX.SetRange(xMin, xMax); m_axisY.SetRange(yMin, yMax);
 
 			m_bRangeChanged = true;
-			rjleg.rjokv(true);
+			m_chart.EndUpdateInternal(true);
 		}
 
 		/// <summary>
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// name means no map is selected and nothing is opened.
 			if(String.IsNullOrEmpty(m_strFileName))return;
 			string mapFile;
-			mapFile = m_strPath + global::xtpes.rjwxm(43491) + m_strFileName + global::xtpes.rjwxm(43489);
+			mapFile = m_strPath + StringTable.Get(43491) + m_strFileName + StringTable.Get(43489);
 		// The same file already loaded with layers present is not reloaded. Changing Path or
 		// FileName gives a different key and forces a reload.
 		if(	m_strLoadedMapFile==mapFile && m_aLayers!=null) return;
@@ -1003,44 +1003,44 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// Any other type falls to the generic pair, which includes the exception message.
 			if(exp is DirectoryNotFoundException)
 			{
-				shortError = global::xtpes.rjwxm(43493);
-				description = global::xtpes.rjwxm(43487);
+				shortError = StringTable.Get(43493);
+				description = StringTable.Get(43487);
 			}
 			else if(exp is DriveNotFoundException)
 			{
-				shortError = global::xtpes.rjwxm(43471);
-				description = global::xtpes.rjwxm(43054);
+				shortError = StringTable.Get(43471);
+				description = StringTable.Get(43054);
 			}
 			else if(exp is FileNotFoundException)
 			{
-				shortError = global::xtpes.rjwxm(43125);
-				description = global::xtpes.rjwxm(43110);
+				shortError = StringTable.Get(43125);
+				description = StringTable.Get(43110);
 			}
 			else if(exp is FileLoadException)
 			{
-				shortError = global::xtpes.rjwxm(43094);
-				description = global::xtpes.rjwxm(43082);
+				shortError = StringTable.Get(43094);
+				description = StringTable.Get(43082);
 			}
 			else if(exp is UnauthorizedAccessException)
 			{
-				shortError = global::xtpes.rjwxm(43201);
-				description = global::xtpes.rjwxm(43831) + exp.Message;
+				shortError = StringTable.Get(43201);
+				description = StringTable.Get(43831) + exp.Message;
 			}
 			else
 			{
-				shortError = global::xtpes.rjwxm(43201);
-				description = global::xtpes.rjwxm(43897) + exp.Message + global::xtpes.rjwxm(43881);
+				shortError = StringTable.Get(43201);
+				description = StringTable.Get(43897) + exp.Message + StringTable.Get(43881);
 			}
 			
 			// LoadError is raised through rjleg.rjppa, and only if handlers exist and rjoko(false)
 			// allows it.
-			if(m_loadError != null && rjleg.rjoko(false))
+			if(m_loadError != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				LoadErrorEventArgs args = new LoadErrorEventArgs();
 				args.Description = description;
 				args.MapName = mapFile;
 				args.ShortError = shortError;
-				rjleg.rjppa(m_loadError, this, args);
+				m_chart.RaiseEvent(m_loadError, this, args);
 			}
 			return;
 		}
@@ -1243,12 +1243,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				convertedMap.Dispose();
 				// An empty replacement clears the slot between rjoku and rjokv, the same way
 				// ClearLayer does.
-				if(rjleg.rjoko(false))
+				if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 				{
-					rjleg.rjoku();
+					ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
 					m_aLayers[targetLayerIndex] = null;
-					rjleg.rjpiq = true;
-					rjleg.rjokv(true);
+					m_chart.m_bMapDataDirty = true;
+					m_chart.EndUpdateInternal(true);
 				}
 				else m_aLayers[targetLayerIndex] = null;
 				return MapConverter.ConversionResult.SHPFileEmpty;
@@ -1273,12 +1273,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			// Slot clearing goes between rjoku and rjokv and sets rjpiq whenever rjoko(false)
 			// allows it. Otherwise the slot is set directly.
-			if(rjleg.rjoko(false))
+			if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				rjleg.rjoku();
+				ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
 				m_aLayers[layerIndex] = null;
-				rjleg.rjpiq = true;
-				rjleg.rjokv(true);
+				m_chart.m_bMapDataDirty = true;
+				m_chart.EndUpdateInternal(true);
 			}
 			else m_aLayers[layerIndex] = null;
 		}
@@ -1317,7 +1317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				reader.Dispose();
 				return MapConverter.ConversionResult.FileVersionNotSupported;
 			}
-			m_header.rjusy(reader);
+			m_header.readHeader(reader);
 			using(MemoryStream data = new MemoryStream(ReadCompressedData(reader, true)))
 			{
 				// Each import keeps its own minimum-width table. Imported line widths are not
@@ -1362,12 +1362,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					
 					// The layer array is swapped between rjoku and rjokv, and rjpiq is set,
 					// whenever rjoko(false) allows it. Otherwise the array is assigned directly.
-					if(rjleg.rjoko(false))
+					if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					{
-						rjleg.rjoku();
+						ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
 						m_aLayers = newLayers;
-						rjleg.rjpiq = true;
-						rjleg.rjokv(true);
+						m_chart.m_bMapDataDirty = true;
+						m_chart.EndUpdateInternal(true);
 					}
 					else m_aLayers = newLayers;
 					// An import that produced a layer with no items still inserts it but reports
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				reader.Dispose();
 				return MapConverter.ConversionResult.FileVersionNotSupported;
 			}
-			m_header.rjusy(reader);
+			m_header.readHeader(reader);
 			using(MemoryStream data = new MemoryStream(ReadCompressedData(reader, true)))
 			{
 				Dictionary<MapLayer.LayerType, float> minLineWidths = new Dictionary<MapLayer.LayerType, float>();
@@ -1435,12 +1435,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					// their order.
 					layer.m_iPriority = layerIndex;
 
-					if(rjleg.rjoko(false))
+					if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					{
-						rjleg.rjoku();
+						ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
 						m_aLayers[layerIndex] = layer;
-						rjleg.rjpiq = true;
-						rjleg.rjokv(true);
+						m_chart.m_bMapDataDirty = true;
+						m_chart.EndUpdateInternal(true);
 					}
 					else m_aLayers[layerIndex] = layer;
 					if(layer.m_aMapItems == null || layer.m_aMapItems.Length < 1)
@@ -1470,7 +1470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				reader.Dispose();
 				return;
 			}
-			m_header.rjusy(reader);
+			m_header.readHeader(reader);
 			// With loadLayers false only the header is read, for example to fill in the
 			// description. The layer data is left undecoded.
 			if(!loadLayers) 
@@ -1531,12 +1531,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				List<MapHeader> headers = new List<MapHeader>();
 				foreach(string file in files)
 				{
-					string name = file.Substring(file.LastIndexOf(global::xtpes.rjwxm(43970)) + 1);
+					string name = file.Substring(file.LastIndexOf(StringTable.Get(43970)) + 1);
 					if(name == null) name = file;
 
 					// Only files with the map extension are opened. Each file gives one header,
 					// read after skipping its Int32 version.
-					if(IsMapFile(m_strPath + global::xtpes.rjwxm(43970) + name))
+					if(IsMapFile(m_strPath + StringTable.Get(43970) + name))
 					{
 						MapHeader header = new MapHeader();
 						using(BinaryReader reader = new BinaryReader(File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read)))
@@ -1544,12 +1544,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 							if(reader != null)
 							{
 								reader.ReadInt32();
-								header.rjusy(reader);
+								header.readHeader(reader);
 								reader.Dispose();
 							}
 						}
 						// The display name is the file name without its extension.
-						header.m_strName = name.Substring(0, name.LastIndexOf(global::xtpes.rjwxm(43968)));
+						header.m_strName = name.Substring(0, name.LastIndexOf(StringTable.Get(43968)));
 						header.m_strFileName = file;
 						headers.Add(header);
 					}
@@ -1658,7 +1658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				for(int index = 0; index < count; index++)
 				{
 					City city = new City(pointLayer, m_iMapItemId++);
-					city.rjusy(reader);
+					city.Import(reader);
 					cities[index] = city;
 				}
 				pointLayer.m_aMapItems = cities;
@@ -1672,7 +1672,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				for(int index = 0; index < count; index++)
 				{
 					Line line = new Line(lineLayer, layerType, m_iMapItemId++);
-					line.rjusy(reader);
+					line.ReadData(reader);
 					lines[index] = line;
 					
 					// The running minimum is taken only over line layers.
@@ -1689,7 +1689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				for(int index = 0; index < count; index++)
 				{
 					Region region = new Region(regionLayer, layerType, m_iMapItemId++);
-					region.rjusy(reader);
+					region.Import(reader);
 					regions[index] = region;
 				}
 				regionLayer.m_aMapItems = regions;
@@ -1756,7 +1756,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		bool IsMapFile(string fileName)
 		{
 			if(fileName == null || !File.Exists(fileName)) return false;
-			else return fileName.Substring(fileName.Length - 3).ToLower().Equals(global::xtpes.rjwxm(43979), StringComparison.OrdinalIgnoreCase);
+			else return fileName.Substring(fileName.Length - 3).ToLower().Equals(StringTable.Get(43979), StringComparison.OrdinalIgnoreCase);
 		}
 
 		#region  panning
@@ -1851,8 +1851,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 				// The registered window procedure is removed through rjleg, which resets the index
 				// to -1.
-				if(m_iWindowProcIndex >= 0 && rjleg != null)
-					rjleg.rjokw(ref m_iWindowProcIndex);
+				if(m_iWindowProcIndex >= 0 && m_chart != null)
+					m_chart.rjokw(ref m_iWindowProcIndex);
 			}
 			m_lakeOptions = null;
 			m_landOptions = null;
@@ -1893,7 +1893,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			bool closeStreams=m_bCloseStreams;
             if (0 <= m_iWindowProcIndex)
-                rjleg.rjokw(ref m_iWindowProcIndex);
+                m_chart.rjokw(ref m_iWindowProcIndex);
             global::xtoyp.rjolc<MapLayer>(m_aLayers);
 			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
 			if (m_landOptions != null) m_landOptions.rbivg();
@@ -1903,7 +1903,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// reset to -1, only when streams are being closed.
 			if(	closeStreams)
 			{
-				ElvaRo.RenderingEngine.RenderingEngineBase renderer = (rjleg != null && rjleg.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase) ? rjleg.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase : null;
+				ElvaRo.RenderingEngine.RenderingEngineBase renderer = (m_chart != null && m_chart.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase) ? m_chart.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase : null;
 				foreach(MapBackground mbg in m_listBackground)
 				{
 					if(renderer != null)
@@ -1915,7 +1915,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// City names are marked for a delayed refresh rather than rebuilt at once.
 			InvalidateCityNames();
 			m_bNeedsUpdate = true;
-			if(rjleg != null) rjleg.rjpiq = true;
+			if(m_chart != null) m_chart.m_bMapDataDirty = true;
 		}
 
 		 /// <summary>
@@ -2077,20 +2077,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				{
 					// The first source starts each text. The others are appended with separators,
 					// and empty attributions are not added.
-					String nameText = global::xtpes.rjwxm(43983) + sources[0].rjnbp;
+					String nameText = StringTable.Get(43983) + sources[0].rjnbp;
 					String urlText = sources[0].rjuwk;
 					String attributionText = sources[0].rjuwl;
 					for(int index = 1; index < sources.Count; index++)
 					{
-						nameText = nameText + global::xtpes.rjwxm(43571) + sources[index].rjnbp;
-						urlText = urlText + global::xtpes.rjwxm(43573) + sources[index].rjuwk;
-						if(!String.IsNullOrEmpty(sources[index].rjuwl)) attributionText = attributionText + global::xtpes.rjwxm(43578) + sources[index].rjuwl;
+						nameText = nameText + StringTable.Get(43571) + sources[index].rjnbp;
+						urlText = urlText + StringTable.Get(43573) + sources[index].rjuwk;
+						if(!String.IsNullOrEmpty(sources[index].rjuwl)) attributionText = attributionText + StringTable.Get(43578) + sources[index].rjuwl;
 					}
 					return new Tuple<string, string, string>(nameText, urlText, attributionText);
 				}
 			}
 			// Without tile layers or named sources, fixed default texts are returned.
-			return new Tuple<string, string, string>(global::xtpes.rjwxm(43576), global::xtpes.rjwxm(43552), global::xtpes.rjwxm(43563));
+			return new Tuple<string, string, string>(StringTable.Get(43576), StringTable.Get(43552), StringTable.Get(43563));
 		}
 
 		/// <summary>
@@ -2154,8 +2154,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			{
 				// Both file lists are read before any deletion. If listing fails, the whole folder
 				// is left untouched.
-				tileFiles = Directory.GetFiles(folder, global::xtpes.rjwxm(43533));
-				otherFiles = Directory.GetFiles(folder, global::xtpes.rjwxm(43624));
+				tileFiles = Directory.GetFiles(folder, StringTable.Get(43533));
+				otherFiles = Directory.GetFiles(folder, StringTable.Get(43624));
 			}
 			catch
 			{
@@ -2191,7 +2191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			try
 			{
-				ChartTools.TryDelete(folder + global::xtpes.rjwxm(43615));
+				ChartTools.TryDelete(folder + StringTable.Get(43615));
 			}
 			catch
 			{}
@@ -2216,14 +2216,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		internal void UpdateBackgroundList()
 		{
-			if(rjleg == null) return;
+			if(m_chart == null) return;
 			
 			// The background list is compared with a snapshot. A first fill, a count change or any
 			// replaced entry sets rjpiq and m_bNeedsUpdate and refreshes the snapshot. Changes
 			// made inside an entry are not seen here.
 			if(m_aBackgroundsCache == null && 0 < m_listBackground.Count)
 			{
-				rjleg.rjpiq = true;
+				m_chart.m_bMapDataDirty = true;
 				m_bNeedsUpdate = true;
 
 				m_aBackgroundsCache = new MapBackground[m_listBackground.Count];
@@ -2232,7 +2232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 			else if(m_aBackgroundsCache == null || m_aBackgroundsCache.Length != m_listBackground.Count)
 			{
-				rjleg.rjpiq = true;
+				m_chart.m_bMapDataDirty = true;
 				m_bNeedsUpdate = true;
 
 				m_aBackgroundsCache = new MapBackground[m_listBackground.Count];
@@ -2249,7 +2249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					if(m_aBackgroundsCache[index] != m_listBackground[index])
 					{
 						m_aBackgroundsCache[index] = m_listBackground[index];
-						rjleg.rjpiq = true;
+						m_chart.m_bMapDataDirty = true;
 						m_bNeedsUpdate = true;
 						changed = true;
 						break;
@@ -2283,7 +2283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			bool changed = base.SetSubNodeOwners(owner);
 			if(changed)
 			{
-				m_ownerView = rjqpt as ViewXY;
+				m_ownerView = m_owner as ViewXY;
 				// m_ownerView is dereferenced right after the cast, so the owner passed in must be
 				// a ViewXY.
 				if(m_ownerView.m_listYAxes != null && 0 < m_ownerView.m_listYAxes.Count)
@@ -2852,12 +2852,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				SetFileName(value);
 				ChildPropertyChanged(this, this, 1024u, "");
 
-				if(m_mapChanged != null && rjleg.rjoko(false))
+				if(m_mapChanged != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 				{
 					MapChangedEventArgs args = new MapChangedEventArgs();
 					args.NewMapName = m_strFileName;
 					args.OldMapName = oldName;
-					rjleg.rjppa(m_mapChanged, this, args);
+					m_chart.RaiseEvent(m_mapChanged, this, args);
 				}
 			}
 		}
@@ -2982,7 +2982,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 			set
 			{
-				m_colorSimpleHighlight = value.ToColorRD();
+				m_colorSimpleHighlight = value.SetColor();
 				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}

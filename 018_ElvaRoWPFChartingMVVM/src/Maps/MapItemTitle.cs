@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             m_shadow.m_style = TextShadowStyle.HighContrast;
 
-            ChartTools.SetColorAndUpdateColorRD( ref m_color, FontUsage.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+            ChartTools.SetColorAndUpdateColorWPF( ref m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
         #endregion

@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                 if( m_aMapItems != null )
                 {
-                    FontUsage.Library.Free( m_aMapItems );
+                    sealed_namespace.Library.Free( m_aMapItems );
                 }
 
                 m_aMapItems = new MapItem[ 0 ];
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         protected void FreeDrawData( )
         {
-            FontUsage.Library.FreeEx( m_aMapItems );
+            sealed_namespace.Library.FreeEx( m_aMapItems );
         }
 
         public override String ToString( )

@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             m_cityTitle = new MapItemTitle( this, FontUsage.Default );
 
-            ChartTools.SetColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
+            ChartTools.SetColorAndUpdateColorWPF( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }
 
         /// <summary>

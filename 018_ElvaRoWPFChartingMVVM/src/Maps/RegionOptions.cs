@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         void CreateLabelStyle()
         {
-            m_itemNameTextStyle = new MapItemTitle(this, FontUsage.rbiuc);
+            m_itemNameTextStyle = new MapItemTitle(this, FontUsage.Default);
         }
 
         void CreateFill()
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             bool bStyleChanged = base.SetSubNodeOwners(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
-            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, FontUsage.rbiuc);
+            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, FontUsage.Default);
             if (m_fill == null) m_fill = new Fill(this);
             return bStyleChanged | m_lineStyle.SetSubNodeOwners(this)
                                   | m_itemNameTextStyle.SetSubNodeOwners(this)

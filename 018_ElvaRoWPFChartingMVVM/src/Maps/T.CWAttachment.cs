@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// Identifies the <see cref="Location"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty LocationProperty =
-			DependencyProperty.Register( T.L(43890),
+			DependencyProperty.Register( StringTable.Get(43890),
 			typeof( PointDouble ), typeof( City ),
 			new PropertyMetadata( new PointDouble( 0, 0 ), new PropertyChangedCallback( OnPropChanged ) ) );
 
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// Identifies the <see cref="Population"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty PopulationProperty =
-			DependencyProperty.Register( T.L(43899),
+			DependencyProperty.Register( StringTable.Get(43899),
 			typeof( uint ), typeof( City ),
 			new PropertyMetadata( (uint)0, new PropertyChangedCallback( OnPropChanged ) ) );
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// Identifies the <see cref="Country"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty CountryProperty =
-			DependencyProperty.Register( T.L(43886),
+			DependencyProperty.Register( StringTable.Get(43886),
 			typeof( string ), typeof( City ),
 			new PropertyMetadata( null, new PropertyChangedCallback( OnPropChanged ) ) );
 
@@ -337,12 +337,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			PopulationCategoryCollection cpc = new PopulationCategoryCollection();
 
 			SharedFont[] fp = new SharedFont[]{
-												new SharedFont(T.L(43158), 8, true, false),
-												new SharedFont(T.L(43158), 8, true, false),
-												new SharedFont(T.L(43158), 9, true, false),
-												new SharedFont(T.L(43158), 10, true, false),
-												new SharedFont(T.L(43158), 11, true, false),
-												new SharedFont(T.L(43158), 12, true, false)
+												new SharedFont(StringTable.Get(43158), 8, true, false),
+												new SharedFont(StringTable.Get(43158), 8, true, false),
+												new SharedFont(StringTable.Get(43158), 9, true, false),
+												new SharedFont(StringTable.Get(43158), 10, true, false),
+												new SharedFont(StringTable.Get(43158), 11, true, false),
+												new SharedFont(StringTable.Get(43158), 12, true, false)
 												};
 
 			Color white = Colors.White;
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// Identifies the <see cref="PopulationCategories"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty PopulationCategoriesProperty =
-			DependencyProperty.Register( T.L(43143),
+			DependencyProperty.Register( StringTable.Get(43143),
 			typeof( PopulationCategoryCollection ), typeof( CityOptions ),
 			new PropertyMetadata( null, new PropertyChangedCallback( OnPopulationCategoryProp ) ) );
 
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// Identifies the <see cref="MajorCityPopulation"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty MajorCityPopulationProperty =
-			DependencyProperty.Register( T.L(43196),
+			DependencyProperty.Register( StringTable.Get(43196),
 			typeof( uint ), typeof( CityOptions ),
 			new PropertyMetadata( (uint)1000000, new PropertyChangedCallback( OnPropMajorCity ) ) );
 
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// Identifies the <see cref="ShowCities"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty ShowCitiesProperty =
-			DependencyProperty.Register( T.L(43176),
+			DependencyProperty.Register( StringTable.Get(43176),
 			typeof( CityType ), typeof( CityOptions ),
 			new PropertyMetadata( CityType.Off, new PropertyChangedCallback( OnPropShowCities ) ) );
 

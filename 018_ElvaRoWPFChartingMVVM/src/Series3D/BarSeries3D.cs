@@ -457,13 +457,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_valueLabelStyle.m_bVisible = false;
             m_valueLabelStyle.m_strTitleText = "";
             m_valueLabelStyle.m_dAngle = 0.0;
-            ChartTools.SetColorRD(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
             m_valueLabelStyle.m_border.m_style = BorderType.Outer;
             m_valueLabelStyle.m_border.m_dWidth = 2.0;
             m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
             m_valueLabelStyle.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.SetColorRD(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
-            ChartTools.SetColorRD(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
             m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
@@ -487,8 +487,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title = new SeriesTitle3DBar(this, FontUsage.BarSeries3DTitle);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
-            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.SetColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_shadow.m_style = TextShadowStyle.Off;
@@ -1016,11 +1016,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             // Ellipsoid height comes from the axis-mapped base and top; the unit
                             // sphere is scaled into width, that height and depth and then moved to
                             // the bar's centre.
-                            double num17 = m_axisY.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
-                            double num16 = m_axisY.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight);
+                            double num17 = m_axisY.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
+                            double num16 = m_axisY.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight);
                             float num14 = (float)(num17 + (num16 - num17) / 2.0);
-                            float x1 = m_axisX.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
-                            float z1 = m_axisZ.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
+                            float x1 = m_axisX.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
+                            float z1 = m_axisZ.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
@@ -1044,10 +1044,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // Z; hit testing uses this box, not the mesh.
                     barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    double num18 = m_axisY.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
-                    float num19 = (float)(num18 + (m_axisY.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
-                    float x2 = m_axisX.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
-                    float z2 = m_axisZ.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
+                    double num18 = m_axisY.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
+                    float num19 = (float)(num18 + (m_axisY.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
+                    float x2 = m_axisX.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
+                    float z2 = m_axisZ.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
                     barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
                     barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
@@ -1082,12 +1082,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private global::ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
+            return m_chart.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
@@ -1095,48 +1095,48 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
             View3D view3D = m_owner as View3D;
-            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
+            return m_chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return m_chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
+            return m_chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok, reversed);
+            return m_chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor, reversed);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
         {
             View3D view3D = m_owner as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
-            double num2 = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num3 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num3 = m_axisY.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return m_chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
+            return m_chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok, reversed);
+            return m_chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor, reversed);
         }
 
         /// <summary>
@@ -1347,7 +1347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return false;
             }
-            ChartTools.amyoh(separator, out char separator2, out _);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out char separator2, out _);
             List<BarSeriesValue3D> list = new List<BarSeriesValue3D>();
             bool readRow(string row)
             {
@@ -1386,7 +1386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 if (m_aValues != null)
                 {
                     BarSeriesValue3D barSeriesValue3D = null;
-                    ChartTools.amyoh(separator, out var separator2, out var separatorDecimalPoint);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out var separator2, out var separatorDecimalPoint);
                     streamWriter.WriteLine("X" + separator2 + "Y" + separator2 + "Z" + separator2 + "Text");
                     BarSeriesValue3D[] values = m_aValues;
                     // Only counted values are written, with nulls skipped; the header is written

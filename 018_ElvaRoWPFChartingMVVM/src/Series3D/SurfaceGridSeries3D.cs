@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             bool suppressOwnLighting = isLightingAvailable;
             // The lit mesh can only be updated in place if it was built for exactly this grid size
             // and lighting data exists.
-            bool directUpdate = m_litSurfaceMesh != null && m_litSurfaceMeshSizeX == m_iSizeX && m_litSurfaceMeshSizeZ == m_iSizeZ && m_lightingData != null && isLightingAvailable;
+            bool directUpdate = rbofn != null && m_litSurfaceMeshSizeX == m_iSizeX && m_litSurfaceMeshSizeZ == m_iSizeZ && rbofm != null && isLightingAvailable;
 
             if (m_data == null)
                 return SurfaceGridInsertResult.NoData;
@@ -249,17 +249,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // At this point m_data has already scrolled even if this returns NoData. The renderer
             // only catches up on a later rebuild.
             View3D view3D = m_owner as View3D;
-            if (view3D == null || m_renderer2 == null)
+            if (view3D == null || m_chart == null)
                 return SurfaceGridInsertResult.NoData;
 
             // Update data to renderer - also update draw data...
             DrawData mesh = null;
             // The unlit mesh takes precedence if both meshes exist.
-            if (m_surfaceMesh != null)
-                mesh = m_surfaceMesh;
+            if (rbofg != null)
+                mesh = rbofg;
             else
-                if (m_litSurfaceMesh != null)
-                    mesh = m_litSurfaceMesh;
+                if (rbofn != null)
+                    mesh = rbofn;
             if (mesh != null)
             {
                 m_axisY.GetInfoAndFloatArrays(columnValuesY, view3D.m_dimensions.m_dHeight, ref m_floatColumnValuesToRenderY);
@@ -269,16 +269,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                 // By default the winding is reversed when the bottom side is lit. A reversed Z
                 // axis mirrors the geometry, so it flips the winding back again.
-                bool reverseWinding = !m_bLightedSurfaceSideTop;
+                bool reverseWinding = !m_bSurfaceLightedFromTop;
                 if (m_axisZ.m_bReversed)
                     reverseWinding = !reverseWinding;
                 
                 rbofq = DrawDataType3D.CounterClockwise;
-                m_renderer2.m_rd.InsertColumnBackAndPrepare(ref mesh, ref m_surfaceMesh, ref m_litSurfaceMesh, ref m_normalData, ref m_lightingData, ref m_floatColumnValuesToRenderY, ref rbofq, ref m_floatDataToRenderY, sizeX, sizeZ, maxZarrayLen, this.m_bSuppressLighting, reverseWinding, suppressOwnLighting, directUpdate);
+                m_renderer2.m_rd.InsertColumnBackAndPrepare(ref mesh, ref rbofg, ref rbofn, ref rbofl, ref rbofm, ref m_floatColumnValuesToRenderY, ref rbofq, ref m_floatDataToRenderY, sizeX, sizeZ, maxZarrayLen, this.m_bSuppressLighting, reverseWinding, suppressOwnLighting, directUpdate);
 
                 // The engine may replace the mesh, so the result is stored back into whichever
                 // field it came from.
-                if (m_surfaceMesh != null) m_surfaceMesh = mesh; else m_litSurfaceMesh = mesh;
+                if (rbofg != null) rbofg = mesh; else rbofn = mesh;
             }
             // The mesh was updated in place, so a full bitmap recreation is not requested.
             m_bIsDrawDataDirty = false;
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             bool suppressOwnLighting = isLightingAvailable;
             // Same in-place condition as for columns: the lit mesh size must equal the grid size,
             // lighting data must exist, and lighting must be available.
-            bool directUpdate = m_litSurfaceMesh != null && m_litSurfaceMeshSizeX == m_iSizeX && m_litSurfaceMeshSizeZ == m_iSizeZ && m_lightingData != null && isLightingAvailable;
+            bool directUpdate = rbofn != null && m_litSurfaceMeshSizeX == m_iSizeX && m_litSurfaceMeshSizeZ == m_iSizeZ && rbofm != null && isLightingAvailable;
             
             if (m_data == null)
                 return SurfaceGridInsertResult.NoData;
@@ -364,21 +364,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             View3D view3D = m_owner as View3D;
             // As with columns, m_data has already scrolled when this returns NoData.
-            if (view3D == null || m_renderer2 == null || m_renderer2.m_rd == null)
+            if (view3D == null || m_chart == null || m_renderer2.m_rd == null)
                 return SurfaceGridInsertResult.NoData;
 
             // Update data to renderer - also update draw data...
             IRenderingEngine rdEngine = m_renderer2.m_rd;
             DrawData mesh = null;
-            if (m_surfaceMesh != null)
-                mesh = m_surfaceMesh;
+            if (rbofg != null)
+                mesh = rbofg;
             else
-                if (m_litSurfaceMesh != null)
-                    mesh = m_litSurfaceMesh;
+                if (rbofn != null)
+                    mesh = rbofn;
             if (mesh != null)
             {
 
-                bool reverseWinding = !m_bLightedSurfaceSideTop;
+                bool reverseWinding = !m_bSurfaceLightedFromTop;
                 if (m_axisZ.m_bReversed)
                     reverseWinding = !reverseWinding;
 
@@ -394,21 +394,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         // So, we could use this kind of update...
                         rdEngine.InsertRowBackAndScrollToSurfaceGrid3DIndexedDrawData(mesh, sizeX, sizeZ, maxZarrayLen, suppressOwnLighting || m_bSuppressLighting, reverseWinding, ref m_floatColumnValuesToRenderY);
 
-                        if (m_surfaceMesh != null)
-                            m_surfaceMesh = mesh;
+                        if (rbofg != null)
+                            rbofg = mesh;
                         else
-                            if (m_litSurfaceMesh != null)
-                                m_litSurfaceMesh = mesh;
+                            if (rbofn != null)
+                                rbofn = mesh;
 
                         // With the engine doing the lighting, old normals are cleared. Lighting
                         // data is kept only when it can be updated directly.
                         if (suppressOwnLighting)
                         {
                             // Clear old lighting data
-                            m_normalData = m_renderer2.m_rd.ClearNormalData(m_normalData, mesh, false);
+                            rbofl = m_renderer2.m_rd.ClearNormalData(rbofl, mesh, false);
                             
                             if(!directUpdate)
-                                m_lightingData = m_renderer2.m_rd.ClearLightingData(m_lightingData, mesh, false);
+                                rbofm = m_renderer2.m_rd.ClearLightingData(rbofm, mesh, false);
                             if (rdEngine.Get3DDDType(mesh) == DrawDataType3D.Clockwise)
                                 rbofq = DrawDataType3D.Clockwise;
                             else
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                             // The unlit mesh reference is dropped here, so the assignment below
                             // stores the mesh as m_litSurfaceMesh.
-                            m_surfaceMesh = null;
+                            rbofg = null;
                         }
                     }
                     else
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     }
                 }
                 // The possibly replaced mesh is written back into the field that is still set.
-                if (m_surfaceMesh != null) m_surfaceMesh = mesh; else m_litSurfaceMesh = mesh;
+                if (rbofg != null) rbofg = mesh; else rbofn = mesh;
             }
 
             // The mesh was updated in place, so no bitmap rebuild is requested.
@@ -828,11 +828,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             bool newValue = ((LightedSurfaceSide)e.NewValue == LightedSurfaceSide.Top);
             // The guard skips a redundant refresh. It also lets direct field writes suppress the
             // callback's work.
-            if (instance.m_bLightedSurfaceSideTop == newValue)
+            if (instance.m_bSurfaceLightedFromTop == newValue)
             {
                 return;
             }
-            instance.m_bLightedSurfaceSideTop = newValue;
+            instance.m_bSurfaceLightedFromTop = newValue;
             instance.InvalidateChart(RefreshTargets.InvalidateViews, null);
         }
         #endregion LightedSurface

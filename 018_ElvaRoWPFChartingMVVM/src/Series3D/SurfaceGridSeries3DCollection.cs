@@ -518,11 +518,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		{
 			SurfaceMeshSeries3D s = (SurfaceMeshSeries3D)dpOwner;
 			bool newVal = (bool)e.NewValue;
-			if (s.m_bWireframeThrough == newVal)
+			if (s.m_bSmoothShading == newVal)
 			{
 				return;
 			}
-			s.m_bWireframeThrough = newVal;
+			s.m_bSmoothShading = newVal;
 			s.InvalidateChart(32u, null);
 		}
 

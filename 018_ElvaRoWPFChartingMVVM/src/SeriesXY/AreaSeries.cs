@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             char cFirst, cRest;
-            bool ret = ChartTools.cyjem(file);
+            bool ret = ChartTools.FileExists(file);
             if (!ret)
             {
                 return false;
@@ -258,10 +258,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Points are gathered in a local list and assigned only when the whole read succeeds,
             // so a failed read keeps the current points.
             List<AreaSeriesPoint> points = new List<AreaSeriesPoint>();
-            ChartTools.cyjdr(separator, out cFirst, out cRest);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
             try
             {
-                bool success = ChartTools.cyjep(file, separator, (s) =>
+                bool success = ChartTools.ReadCsvFile(file, separator, (s) =>
                 {
                     // Each line must split into exactly two fields on the separator; any other
                     // count makes the read fail.
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     HighLowSeriesPoint pt;
                     char cFirst;
                     char cRest;
-                    ChartTools.cyjdr(separator, out cFirst, out cRest);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
                     fs.WriteLine("X Value" + cFirst.ToString() + " Y Value");
                     string line;
                     // Only the first nvjrc entries are written, with YHigh as the Y column.

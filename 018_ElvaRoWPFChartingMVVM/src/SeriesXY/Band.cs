@@ -128,11 +128,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             m_fill = new Fill(this);
 
-            ChartTools.SetColorRD(ref m_fill.m_color,
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color,
                 ColorRD.FromArgb(150, ColorRD.Silver),
                 ref m_fill.m_colorUI);
 
-            ChartTools.SetColorRD(ref m_fill.m_colorGradient,
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient,
                 ColorRD.FromArgb(150, ColorRD.Gray),
                 ref m_fill.m_colorGradientUI);
 
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title.m_enumHorizAlign = DefaultTitleHorizontalAlignment;
             m_title.m_enumVertAlign = DefaultTitleVerticalAlignment;
 
-            ChartTools.SetColorRD(ref m_title.m_color,
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color,
                 ColorRD.Black,
                 ref m_title.m_colorUI);
             m_title.m_bAllowDragging = false;

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12447), StringTable.Get(12516));
                 }
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12490), (StringTable.Get(12346)));
                 }
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12312), StringTable.Get(12402));
                 }
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12383), StringTable.Get(13216));
                 }
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(13303), StringTable.Get(13248));
                 }
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(13076), StringTable.Get(13060));
                 }
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         public override void InvalidateData()
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(StringTable.Get(10736), StringTable.Get(10718));
             }
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal virtual LineSeriesCoordinateSolveResult inhwv(float x,
             int segmentIndex = -1, bool useDIP = false)
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(StringTable.Get(10539), StringTable.Get(10502));
             }
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = true)
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(StringTable.Get(10294), StringTable.Get(10278));
             }
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(11479), StringTable.Get(11467));
                 }
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(11307), (StringTable.Get(11291)));
                 }
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(11387), StringTable.Get(12278));
                 }
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12246), StringTable.Get(12230));
                 }
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12070), StringTable.Get(12041));
                 }
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(StringTable.Get(12137), StringTable.Get(12479));
                 }
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         naubu = m_chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = m_chart.lmtct - m_chart.m_viewXY.m_iMarginRight;
+                            naubu = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     GetSeriesXFromIndex(n);
@@ -1621,7 +1621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public bool SolveNearestSampleByCoord(int xCoordinate, int yCoordinate, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(StringTable.Get(11732), StringTable.Get(11536));
             }
@@ -1646,7 +1646,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public override void Clear()
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(StringTable.Get(11626), StringTable.Get(11612));
             }
@@ -1733,10 +1733,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_chart.ibitf() / (float)m_chart.lmtct;
+            float widthRatio = (float)m_chart.ibitf() / (float)m_chart.m_iClientSizeW;
             if (!nauch)
             {
-                scaleX = uwnvn(widthRatio, maxX - minX, m_chart.lmtct);
+                scaleX = uwnvn(widthRatio, maxX - minX, m_chart.m_iClientSizeW);
                 double val = minX, val2 = maxX;
                 if (grabVisible)
                 {
@@ -1762,17 +1762,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     float yReference = m_chart.lmtkp;
                     if (reversedY)
                     {
-                        yReference = m_chart.lmtct - m_chart.lmtkr;
+                        yReference = m_chart.m_iClientSizeW - m_chart.lmtkr;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = CalculateDeviceX(m_chart.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = CalculateDeviceX(m_chart.m_iClientSizeW, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
             else
             {
-                scaleX = inhxh(m_chart.lmtct);
+                scaleX = inhxh(m_chart.m_iClientSizeW);
                 if (!naubc) inhwk(minX);
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
@@ -1787,11 +1787,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float yReference2 = m_chart.lmtkp;
                 if (reversedY)
                 {
-                    yReference2 = m_chart.lmtct - m_chart.lmtkr;
+                    yReference2 = m_chart.m_iClientSizeW - m_chart.lmtkr;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
-                offsetX = inhxi(m_chart.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
+                offsetX = inhxi(m_chart.m_iClientSizeW, widthRatio, yReference2, firstBinX, minX, xRange);
             }
         }
         #region --- Internal ---

@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             m_axisY = axisY;
             m_axisX = axisX;
-            SetOwner(owner);
+            SetSubNodeOwners(owner);
 
             Construct();
         }
@@ -1078,7 +1078,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // received.
             bool bHandled = base.InteractiveDeviceStateChanged(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
             // Check if interesting...
-            if (m_interactionState == UserInteractiveObject.InteractionState.None && m_enumPrevState == UserInteractiveObject.InteractionState.None)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Idle && m_enumPrevState == UserInteractiveObject.InteractionState.Idle)
             {
                 // Not interested.
                 return false;
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                     bHandled = true;
                 }
-                else if (m_enumPrevState != UserInteractiveObject.InteractionState.None && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
+                else if (m_enumPrevState != UserInteractiveObject.InteractionState.Idle && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
                 {
                     m_interactionState = UserInteractiveObject.InteractionState.Release;
                     bHandled = true;
@@ -1150,7 +1150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             System.Windows.Input.Cursor newcursor = MouseCursors.Default;
             // The split cursor is shown in any interaction state, but only when moving by the user
             // is allowed.
-            if (m_bUserInteraction && m_bMouseMove && m_interactionState != UserInteractiveObject.InteractionState.None)
+            if (m_bUserInteraction && m_bMouseMove && m_interactionState != UserInteractiveObject.InteractionState.Idle)
             {
                 newcursor = MouseCursors.HSplit;
             }

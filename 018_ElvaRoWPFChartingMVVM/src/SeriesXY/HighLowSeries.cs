@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title.m_font = DefaultFonts.Create(FontUsage.HighLowSeriesTitle);
             m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_font, m_title);
 
-            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
             // These are changeble.
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             #region Default values
             m_lineStyleLow.m_dWidth = 2f;
             m_lineStyleLow.m_enumAntiAliasing = LineAntialias.Normal;
-            ChartTools.SetColorRD(ref m_lineStyleLow.m_color, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleLow.m_color, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
             #endregion
 
             // Set current value to constructed attribs
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Set after Points is replaced, so it publishes the count left by PointsChanged, which
             // is 0.
-            SetCurrentValue(PointCountProperty, m_pointCount);
+            SetCurrentValue(PointCountProperty, m_iPointCount);
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Bounded by m_pointCount, not the buffer length, since the buffer carries spare
             // slots. On failure, point is a new default point rather than unassigned.
-            if (index < 0 || index >= m_pointCount)
+            if (index < 0 || index >= m_iPointCount)
             {
                 return false;
             }
@@ -334,12 +334,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // still returned.
             if (values == null || values.Length == 0)
             {
-                return m_pointCount;
+                return m_iPointCount;
             }
 
             HandlePointsChanged(values, true);
 
-            return m_pointCount;
+            return m_iPointCount;
         }
 
         /// <summary>
@@ -362,10 +362,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // already sized it to fit. The new size is 1.5 times the needed count. For
                 // example, 100 stored plus 20 new gives 6 * 120 / 4 = 180 slots, so later appends
                 // copy nothing until 180 is exceeded.
-                if (append && m_pointCount + values.Length > m_points.Length)
+                if (append && m_iPointCount + values.Length > m_points.Length)
                 {
                     // Grow the buffer with some extra room.
-                    int newSize = 6 * (m_pointCount + values.Length) / 4;
+                    int newSize = 6 * (m_iPointCount + values.Length) / 4;
                     HighLowSeriesPoint[] newPoints = null;
                     try
                     {
@@ -382,27 +382,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            m_chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory when adding points.", ex.StackTrace, false, ex);
+                            m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory when adding points.", ex.StackTrace, false, ex);
                         }
                     }
-                    Array.Copy(m_points, newPoints, m_pointCount);
+                    Array.Copy(m_points, newPoints, m_iPointCount);
                     m_points = newPoints;
                 }
 
                 // New points always go after the first m_pointCount entries, never over them.
                 // Slots past m_pointCount are spare capacity only.
-                Array.Copy(values, 0, m_points, m_pointCount, values.Length);
-                m_pointCount += values.Length;
+                Array.Copy(values, 0, m_points, m_iPointCount, values.Length);
+                m_iPointCount += values.Length;
                 UpdateDrawData();
 
                 // Update point count statistics
-                m_stat.PointCount = m_pointCount;
-                if (m_pointCount > 0)
+                m_stat.PointCount = m_iPointCount;
+                if (m_iPointCount > 0)
                 {
                     // XMin and XMax come from the first and last stored points, so they give the
                     // true range only when points arrive in ascending X order.
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[m_pointCount - 1].X;
+                    m_stat.XMax = m_points[m_iPointCount - 1].X;
                 }
 
                 sweepingPastMaximum = false;
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             List<HighLowSeriesPoint> csvPoints = new List<HighLowSeriesPoint>();
 
             char separatorChar, separatorCharCSV;
-            ChartTools.SetCSVSeparator(separator, out separatorChar, out separatorCharCSV);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorChar, out separatorCharCSV);
 
             #region Local Function
             ChartTools.CSVLineParser readPoint = s =>
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Get indexes for separator characters and data value modificator.
                     char separatorChar, separatorCharCSV;
 
-                    ChartTools.SetCSVSeparator(separator, out separatorChar, out separatorCharCSV);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorChar, out separatorCharCSV);
 
                     #region Write header
                     // Header and rows both use three fields in x, high, low order, the layout the
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                     #region Write data rows
                     // Loop and export all stored points.
-                    for (int i = 0; i < m_pointCount; i++)
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         // Get point.
                         HighLowSeriesPoint point = m_points[i];
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
 
                 // set amount of points
-                obj.m_pointCount = 0;
+                obj.m_iPointCount = 0;
 
                 // Update point count statistics
                 obj.m_stat.PointCount = 0;

@@ -872,17 +872,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     double x;
 
-                    m_axisX.CoordToValueNonDPI((int)ptScreen.X,  out x, false);
+                    m_axisX.CoordToValue((int)ptScreen.X,  out x, false);
                     ptResult.X = x;
-                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
+                    m_axisY.CoordToValue(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
                 else
                 {
                     double x;
-                    m_axisX.CoordToValueNonDPI((int)ptScreen.X, out x, false);
+                    m_axisX.CoordToValue((int)ptScreen.X, out x, false);
                     ptResult.X = x;
-                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
+                    m_axisY.CoordToValue(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
             }
@@ -924,19 +924,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double                  x, y;
                 if (revX)
                 {
-                    m_axisX.CoordToValueNonDPI((int)(right - m_iCursoredCol * m_fCursoredCellWidth), out x, false);
+                    m_axisX.CoordToValue((int)(right - m_iCursoredCol * m_fCursoredCellWidth), out x, false);
                 }
                 else
                 {
-                    m_axisX.CoordToValueNonDPI((int)(m_iCursoredCol * m_fCursoredCellWidth + left), out x, false);
+                    m_axisX.CoordToValue((int)(m_iCursoredCol * m_fCursoredCellWidth + left), out x, false);
                 }
                 if (revY)
                 {
-                    m_axisY.CoordToValueNonDPI(m_iCursoredRow * m_fCursoredCellHeight - bottom, out y);
+                    m_axisY.CoordToValue(m_iCursoredRow * m_fCursoredCellHeight - bottom, out y);
                 }
                 else
                 {
-                    m_axisY.CoordToValueNonDPI(top - m_iCursoredRow * m_fCursoredCellHeight, out y);
+                    m_axisY.CoordToValue(top - m_iCursoredRow * m_fCursoredCellHeight, out y);
                 }
 
                 ptScreen.X = m_axisX.ValueToCoordNonDPI(x, false, null);
@@ -944,9 +944,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if(dataCursor.m_bSnapToNearestDataPoint)
                 {
-                    m_axisX.CoordToValueNonDPI((int)ptScreen.X,  out x, false);
+                    m_axisX.CoordToValue((int)ptScreen.X,  out x, false);
                     ptResult.X = x;
-                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
+                    m_axisY.CoordToValue(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
                 else
@@ -984,9 +984,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     ptScreen.X = xx;
                     ptScreen.Y = yy;
 
-                    m_axisX.CoordToValueNonDPI((int)ptScreen.X, out x, false);
+                    m_axisX.CoordToValue((int)ptScreen.X, out x, false);
                     ptResult.X = x;
-                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
+                    m_axisY.CoordToValue(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
             }

@@ -13,7 +13,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.DirectXInit.XY;
+using ElvaRo.DirectXInit.RenderingEngineBase;
 using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
@@ -133,20 +133,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Maps the public intensity fill style to the renderer's surface fill style. Paletted
         /// becomes PalettedByY, and None or any unlisted value yields None.
         /// </summary>
-        internal static ElvaRo.DirectXInit.XY.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
+        internal static ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
         {
-            ElvaRo.DirectXInit.XY.SurfaceFillStyle eStyle =
-                ElvaRo.DirectXInit.XY.SurfaceFillStyle.None;
+            ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle eStyle =
+                ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.None;
             switch (surfaceSeries.m_fillStyle)
             {
                 case IntensityFillStyle.FromSurfacePoints:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.FromSurfacePoints;
+                    eStyle = ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.FromSurfacePoints;
                     break;
                 case IntensityFillStyle.Paletted:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.PalettedByY;
+                    eStyle = ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.PalettedByY;
                     break;
                 case IntensityFillStyle.Toned:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.Toned;
+                    eStyle = ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.Toned;
                     break;
                 case IntensityFillStyle.None:
                     break;
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return closestValue;
             }
 
-            ElvaRo.DirectXInit.XY.ClipArea iClipArea = new ElvaRo.DirectXInit.XY.ClipArea();
+            ElvaRo.DirectXInit.RenderingEngineBase.ClipArea iClipArea = new ElvaRo.DirectXInit.RenderingEngineBase.ClipArea();
             if (IsClipAreaOverlapping(refPos, out iClipArea))
             {
                 return closestValue;
@@ -493,10 +493,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         double x;
                         // X is cast to int before conversion, so the reported X is snapped to a
                         // whole pixel while Y keeps its fraction.
-                        m_axisX.CoordToValueNonDPI((int)closestScreenCoord.X, out x, false);
+                        m_axisX.CoordToValue((int)closestScreenCoord.X, out x, false);
                         closestValue.m_X = x;
                         double y;
-                        m_axisY.CoordToValueNonDPI(closestScreenCoord.Y, out y);
+                        m_axisY.CoordToValue(closestScreenCoord.Y, out y);
                         closestValue.m_Y = y;
                         screenCoordinates = closestScreenCoord;
 

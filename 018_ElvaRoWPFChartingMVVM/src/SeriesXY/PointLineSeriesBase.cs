@@ -463,8 +463,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_pointStyle.Dispose();
 
 			m_pointStyle = new PointShapeStyle(this);
-			ChartTools.SetColor(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
-			ChartTools.SetColor(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
 			m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			m_pointStyle.m_enumShape = Shape.Circle;
 			m_pointStyle.m_dHeight = 10;
@@ -520,13 +520,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(owner, false) && owner.m_rd != null)
+				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(m_owner, false) && owner.m_rd != null)
 					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
 
-				ChartUtils.ReleaseResource(owner, ref m_iRenderResourceId);
+				ChartUtils.ReleaseResource(m_owner, ref m_iRenderResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_bIncrementalDrawActive = false;
 			if (m_drawDataCacheKey != null)
 			{
-				if (ChartUtils.IsUsable(owner, false) && owner.m_rd != null)
+				if (ChartUtils.IsUsable(m_owner, false) && owner.m_rd != null)
 					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 				m_drawDataCacheKey = null;
 			}
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
 			if (m_iRenderResourceId >= 0)
-				ChartUtils.ReleaseResource(owner, ref m_iRenderResourceId);
+				ChartUtils.ReleaseResource(m_owner, ref m_iRenderResourceId);
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iPointCount;
@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			nearestY = 0.0;
 			int pointCount = m_iPointCount;
 
-			if (m_axisX == null || m_axisY == null || owner == null || owner.m_viewXY == null)
+			if (m_axisX == null || m_axisY == null || m_owner == null || owner.m_viewXY == null)
 				return false;
 
 			if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
@@ -941,11 +941,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			// Hit testing uses the hit areas recorded while drawing, so before the first draw
 			// nothing is hit.
-			if (owner == null || owner.m_rd == null)
+			if (m_owner == null || owner.m_rd == null)
 				return false;
 
 			if (useDIP)
-				UserInteractiveObject.DipToPixels(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
 			if (!SeriesBaseXY.IsInsideGraph(x, y, m_axisX))
 				return false;
@@ -1173,7 +1173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				int[] colorsT = new int[count];
 				PointFloat[] pointsT = new PointFloat[count];
 				float fDpiXFactor = 1, fDpiYFactor = 1;
-				if (owner != null)
+				if (m_owner != null)
 				{
 					fDpiXFactor = DpiHelper.DpiXFactor;
 					fDpiYFactor = DpiHelper.DpiYFactor;
@@ -1805,13 +1805,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						float from2ToDist = fCoordFrom - fCoordTo;
 						float distFactor = (fCoordFrom - m_point.X) / from2ToDist;
-						best_x = pb.m_dBegin + distFactor * pb.ValueRange;
+						best_x = pb.m_dBegin + distFactor * pb.m_dRange;
 					}
 					else
 					{
 						float from2ToDist = fCoordTo - fCoordFrom;
 						float distFactor = (m_point.X - fCoordFrom) / from2ToDist;
-						best_x = pb.m_dBegin + distFactor * pb.ValueRange;
+						best_x = pb.m_dBegin + distFactor * pb.m_dRange;
 					}
 					m_axisY.CoordToValue(m_point.Y, out best_y);
 				}
@@ -1990,7 +1990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				PointDouble2D highlighterPoint = GetDataPoint(m_iHighlightedPointIndex);
 
 				float conv = m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null);
-				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.m_Y);
+				float tmpy = m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y);
 				if (MathRoutines.DistanceOfPoints(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
 				{
@@ -2003,7 +2003,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
 					highlighterPoint = GetDataPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
-					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.m_Y));
+					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y));
 					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;

@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             screenCoordinates = new PointFloat(valueX, retY);
                             m_axisX.muddw((int)valueX, out double x);
-                            m_axisY.CoordToValueNonDPI(retY, out double y);
+                            m_axisY.CoordToValue(retY, out double y);
 
                             PointDouble2D rtn = new PointDouble2D(x, y);
                             m_dValueForDataCursor = rtn.Y;
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         float tmp = Math.Abs(refPos.Y - ret.CoordTop) < Math.Abs(refPos.Y - ret.CoordBottom) ? ret.CoordTop : ret.CoordBottom;
                         screenCoordinates = new PointFloat(ret.NearestX, tmp);
                         m_axisX.muddw((int)ret.NearestX, out double x);
-                        m_axisY.CoordToValueNonDPI(tmp, out double y);
+                        m_axisY.CoordToValue(tmp, out double y);
 
                         PointDouble2D rtn = new PointDouble2D(x, y);
                         m_dValueForDataCursor = rtn.Y;

@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (m_bCustomDataMode)
 				{
-					throw new Exception("not implemented!: " + m_strDataModeName);
+					throw new Exception("not implemented!: " + m_strUsingDataPointLastUpdate);
 				}
 				// X values before the first stored point or after the last stored point give
 				// NoPointsFound.

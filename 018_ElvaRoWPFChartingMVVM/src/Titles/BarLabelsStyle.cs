@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		private void InitializeDefaults()
 		{
 			// amypq fills amvlw and m_colorUI; the colour property below is pushed from amvlw.
-			ChartTools.SetColorRD(ref m_color, ColorRD.White, ref m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.White, ref m_colorUI);
 
 			// The default angle is 90, the same as the Y-axis title.
 			m_dAngle = 90;
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 				m_fontRef.Dispose();
 			}
 
-			m_font = DefaultFonts.Create(FontUsage.amyvn);
+			m_font = DefaultFonts.Create(FontUsage.BarLabel);
 			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			base.SetCurrentValue(TitleBase.FontProperty, m_fontRef);

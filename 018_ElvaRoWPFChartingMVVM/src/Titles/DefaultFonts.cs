@@ -1,4 +1,4 @@
-// DefaultFonts: copied from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/DefaultFonts.cs (the WPF flavour's copy, joined there from 016_ElvaRo), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
+// DefaultFonts: copied from 016_ElvaRo/src/WPF/BindableCharting/DefaultFonts.cs (the fuller copy, with AxisXUnits), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 
@@ -25,6 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case FontUsage.LegendBox3DCategory:
 				case FontUsage.DataCursorResultTableTitle:
 					return new SharedFont("Tahoma", 10f, true, false);
+				case FontUsage.AxisXUnits:
 				case FontUsage.AxisYUnits:
 				case FontUsage.Axis3DUnits:
 					return new SharedFont("Tahoma", 10f, false, true);

@@ -1,4 +1,4 @@
-// FontUsage: copied from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/FontUsage.cs (the WPF flavour's copy, joined there from 016_ElvaRo), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
+// FontUsage: copied from 016_ElvaRo/src/WPF/BindableCharting/FontUsage.cs (the fuller copy; 015's lacks AxisXUnits, OverlayElementTitle, BarLabel and MiniScaleTitle, which 018's titles name), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -17,6 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		AxisSmithBaseLabels,
 		AxisXTitle,
 		AxisYTitle,
+		AxisXUnits,
 		AxisYUnits,
 		Axis3DTitle,
 		Axis3DUnits,
@@ -37,12 +38,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 		LegendBoxItemTitle,
 		LegendBoxPolarCategory,
 		LegendBoxXYCategory,
+		OverlayElementTitle,
 		PieSliceTitle,
 		PolarSectorTitle,
 		PolygonSeriesTitle,
 		RenderingDebugInfo,
 		SeriesBaseRoundTitle,
 		SeriesTitle,
-		SubscriptionEndedNag
+		SubscriptionEndedNag,
+		BarLabel,
+		MiniScaleTitle
 	}
 }

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             if(m_fontRef != null)
                 m_fontRef.Dispose();
-            m_font = DefaultFonts.Create(FontUsage.amyvv);
+            m_font = DefaultFonts.Create(FontUsage.OverlayElementTitle);
             m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
         }
         #endregion --- [CreateFont] ---

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_bVisible = false;
             m_strTitleText = tastd.anfys(57239);
             m_dAngle = 0;
-            ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();
 
             // Set DP values after the base has been created
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             base.CreateShadow();
             // The shadow color is black at alpha 200 out of 255, about 78 percent opaque. The
             // offset is set to 1 on both X and Y.
-            ChartTools.SetColorRD(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_strTitleText = "New Title";
             m_dAngle = 0;
             // amvlw and m_colorUI are both set here by reference from the same red color.
-            ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.Red, ref m_colorUI);
             m_enumHorizAlign = AlignmentHorizontal.Left;
             m_enumVertAlign = AlignmentVertical.Center;
             CreateOffset();
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             base.CreateShadow();
             // The shadow is semi-transparent black, with alpha 200 out of 255.
-            ChartTools.SetColorRD(
+            ChartTools.SetColorAndUpdateColorWPF(
                 ref m_shadow.m_color,
                 ColorRD.FromArgb(200, ColorRD.Black),
                 ref m_shadow.m_colorUI);

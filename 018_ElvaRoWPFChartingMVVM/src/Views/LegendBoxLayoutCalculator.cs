@@ -749,15 +749,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
-                    PointInt positionAfterMouseDrag = new PointInt(legendBox.m_iDragStartItemPositionX + legendBox.m_iDragOffsetX, legendBox.m_iDragStartItemPositionY + legendBox.m_iDragOffsetY);
+                    PointInt positionAfterMouseDrag = new PointInt(legendBox.m_iDragStartItemPositionX + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.m_iDragStartItemPositionY + legendBox.m_iMouseMoveOffsetFromDownY);
                     // The mouse position is stored relative to the plot's right and bottom
                     // margins. A zero-width or zero-height plot area would divide by zero and give
                     // infinity.
-                    legendBox.m_fDockingPosXRel = (float)legendBox.m_ptMousePos.X / (m_iGraphWidth - this.m_viewXY.m_iMarginRight);
-                    legendBox.m_fDockingPosYRel = (float)legendBox.m_ptMousePos.Y / (m_iGraphHeight - this.m_viewXY.m_iMarginBottom);
-                    legendBox.m_bDockingOnLeftBorder = legendBox.m_ptMousePos.X <= this.m_viewXY.m_iMarginLeft;
-                    legendBox.m_bDockingOnRightBorder = m_iGraphWidth - this.m_viewXY.m_iMarginRight <= legendBox.m_ptMousePos.X;
-                    legendBox.m_bDockingInsideVerticalMargins = this.m_viewXY.m_iMarginTop <= legendBox.m_ptMousePos.Y && legendBox.m_ptMousePos.Y <= m_iGraphHeight - this.m_viewXY.m_iMarginBottom;
+                    legendBox.m_fDockingPosXRel = (float)legendBox.m_borderRect.X / (m_iGraphWidth - this.m_viewXY.m_iMarginRight);
+                    legendBox.m_fDockingPosYRel = (float)legendBox.m_borderRect.Y / (m_iGraphHeight - this.m_viewXY.m_iMarginBottom);
+                    legendBox.m_bDockingOnLeftBorder = legendBox.m_borderRect.X <= this.m_viewXY.m_iMarginLeft;
+                    legendBox.m_bDockingOnRightBorder = m_iGraphWidth - this.m_viewXY.m_iMarginRight <= legendBox.m_borderRect.X;
+                    legendBox.m_bDockingInsideVerticalMargins = this.m_viewXY.m_iMarginTop <= legendBox.m_borderRect.Y && legendBox.m_borderRect.Y <= m_iGraphHeight - this.m_viewXY.m_iMarginBottom;
                     iLegendBoxX = positionAfterMouseDrag.X;
                     iLegendBoxY = positionAfterMouseDrag.Y;
                 }

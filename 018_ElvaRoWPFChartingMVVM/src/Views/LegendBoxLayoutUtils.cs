@@ -1307,7 +1307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
-                    ptOutput = new PointInt(legendBox.m_iDragStartItemPositionX + legendBox.m_iDragOffsetX, legendBox.m_iDragStartItemPositionY + legendBox.m_iDragOffsetY);
+                    ptOutput = new PointInt(legendBox.m_iDragStartItemPositionX + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.m_iDragStartItemPositionY + legendBox.m_iMouseMoveOffsetFromDownY);
                     // Always true inside this branch. The counter counts the passes that move the
                     // box by dragging.
                     if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)

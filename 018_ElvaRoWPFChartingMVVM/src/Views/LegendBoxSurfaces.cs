@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_scaleBorderColorUI = value;
 			// Every color change goes through here so the WPF color and the chart color never
 			// differ.
-			m_scaleBorderColor = m_scaleBorderColorUI.ToColorRD();
+			m_scaleBorderColor = m_scaleBorderColorUI.SetColor();
 		}
 		[System.Runtime.Serialization.OnDeserialized()]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)

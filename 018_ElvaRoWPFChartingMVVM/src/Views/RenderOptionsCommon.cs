@@ -535,7 +535,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
-            m_chart.FreeAllDrawData(false);
+            m_chart.FreeDrawData(false);
             m_chart.ResetDevice(FreeDrawDataReason.AntiAliasing);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.
@@ -715,7 +715,7 @@ public class RenderOptionsCommon : ChartNode
         bool mustRedraw = false;
         // A rebuild is requested when the value differs from what the live device reports, not
         // only when the stored value changed.
-        if (m_bForceDeviceCreateOnResize != m_chart.m_rd.IsForcedForResize() || oldForceDeviceCreateOnResize != m_bForceDeviceCreateOnResize)
+        if (m_bForceDeviceCreateOnResize != m_chart.m_rd.ForceRecreateDeviceOnResize() || oldForceDeviceCreateOnResize != m_bForceDeviceCreateOnResize)
         {
             m_chart.m_bDeviceCreatePending = true;
             mustRedraw = true;
@@ -854,7 +854,7 @@ public class RenderOptionsCommon : ChartNode
                 bool MustRebuild = false;
 
                 // Checking if device reload is required
-                var IsForcedForResize = m_chart.m_rd.IsForcedForResize();
+                var IsForcedForResize = m_chart.m_rd.ForceRecreateDeviceOnResize();
                 {
                     // Didn't have this kind of renderer.
                     if (!Graphics11Device.IsEqual(m_deviceType, m_chart.m_deviceTypeCurrent))

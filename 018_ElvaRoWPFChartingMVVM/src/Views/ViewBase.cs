@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
-                    else if (_view3D.m_eZoomBoxStyle != ZoomBoxStyle.Off)
+                    else if (_view3D.m_eZoomBoxStyle != ZoomBoxStyle.None)
                     {
                         SetChartCursor(MouseCursors.Cross);
                     }

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (m_chart.IsValidRef(this.m_chart, false))
                 {
-                    if (analt)
+                    if (m_bAllowRenderingAfterZoomEvent)
                     {
                         m_chart.SetDrawing(true);
                         return;
@@ -173,8 +173,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // into view coordinates.
                     if (analf == null && anale == null)
                     {
-                        if (!this.IsPositionOverGraphArea((int)(start.X / m_chart.m_dDpiScaleX), (int)(start.Y / m_chart.m_fDPIYCoeff)) ||
-                            !this.IsPositionOverGraphArea((int)(end.X / m_chart.m_dDpiScaleX), (int)(end.Y / m_chart.m_fDPIYCoeff)))
+                        if (!this.IsPositionOverGraphArea((int)(start.X / m_chart.m_fDPIXCoeff), (int)(start.Y / m_chart.m_fDPIYCoeff)) ||
+                            !this.IsPositionOverGraphArea((int)(end.X / m_chart.m_fDPIXCoeff), (int)(end.Y / m_chart.m_fDPIYCoeff)))
                         {
                             return;
                         }
@@ -197,10 +197,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         m_chart.m_iLockDepth++;
                     }
-                    anals = false;
+                    m_bCancelZooming = false;
 
 
-                    analt = true;
+                    m_bAllowRenderingAfterZoomEvent = true;
                     if (zoomDirection == MultiTouchZoomDirection.XAxis)
                     {
                         if (!analg)
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // this pass.
                     this.RaiseBeforeZoomingEvents((m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null, (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null, false, false);
                     // The after-zoom work runs only when no before-zoom handler set Cancel.
-                    if (!anals)
+                    if (!m_bCancelZooming)
                     {
                         this.CollectValuePOIsOnZoomChange(xAxisList, yAxisList);
                         this.RaiseAfterZoomingEvents();
@@ -629,23 +629,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 // The cancel flag is reset before every raise, so a cancel from an earlier zoom
                 // does not carry over when no handler is attached.
-                anals = false;
-                analt = true;
+                m_bCancelZooming = false;
+                m_bAllowRenderingAfterZoomEvent = true;
                 if (this.anamk != null)
                 {
                     BeforeZoomingXYEventArgs args = new BeforeZoomingXYEventArgs();
                     args.ByWheel = ByWheel;
-                    args.Cancel = anals;
+                    args.Cancel = m_bCancelZooming;
                     args.XRanges = newXRangeList;
                     args.YRanges = newYRangeList;
                     this.anamk(this, args);
-                    anals = args.Cancel;
+                    m_bCancelZooming = args.Cancel;
                 }
             }
 
             private void RaiseAfterZoomingEvents()
             {
-                analt = true;
+                m_bAllowRenderingAfterZoomEvent = true;
 
                 if (this.anabm != null)
                 {
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     args.YRanges = yAxesInfo;
                     this.anabm(this, args);
                     // A handler can suppress the redraw by setting CancelRendering.
-                    analt = !args.CancelRendering;
+                    m_bAllowRenderingAfterZoomEvent = !args.CancelRendering;
                 }
             }
 
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // get device pixels. For example, 100 at a scale of 1.5 becomes 150.
                 if (UseDIP)
                 {
-                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_dDpiScaleX);
+                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_fDPIXCoeff);
                     zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_chart.m_fDPIYCoeff);
                 }
                 ZoomByFactorOnAxes(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);

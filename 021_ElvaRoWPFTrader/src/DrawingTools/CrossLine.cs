@@ -283,9 +283,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void UpdateCrossAppearance()
         {
-            // During a rotate update, the control point and both lines are hidden together, so no
+            // Before the first click, the control point and both lines are hidden together, so no
             // part of the cross shows on its own.
-            if(ActionToUpdate == DrawingToolsUpdateFlags.Rotate)
+            if(_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
             {
                 ControlPoints[0].Visible = false;
                 lineS.Visible = false;

@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 {
                     ElliotWave wave = this as ElliotWave;
                     // Only the motive wave continues past six points.
-                    if (wave.WaveType == ElliotWaveType.MotiveWave)
+                    if (wave.WaveType == ElliotWaveType.ElliotWave)
                     {
                         ControlPoints[6].X = p.X;
                         ControlPoints[6].Y = p.Y;

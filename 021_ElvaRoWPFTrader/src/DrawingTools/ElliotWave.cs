@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             set { SetValue(LabelColorProperty, value); }
         }
         /// <summary>
-        /// Turning this on or off reruns olsoa, which shows or hides points and redraws the line if
+        /// Turning this on or off reruns SetDisplayPoints, which shows or hides points and redraws the line if
         /// not magnetic.
         /// </summary>
         public readonly static DependencyProperty MagneticProperty = DependencyProperty.Register(lhjoe.olsmo(54165), typeof(bool), typeof(ElliotWave),
@@ -136,8 +136,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 label3 = lhjoe.olsmo(44862); label4 = lhjoe.olsmo(44860);
                 label5 = lhjoe.olsmo(44856);
             }
-            // Exactly nine control points are created, and code elsewhere indexes olsfe[0] to
-            // olsfe[8] directly. Adding or removing one means changing SetSeriesPoints, olsfj,
+            // Exactly nine control points are created, and code elsewhere indexes ControlPoints[0] to
+            // ControlPoints[8] directly. Adding or removing one means changing SetSeriesPoints, olsfj,
             // olsfk, UpdateControlPointVisibility and OnLabelColorChanged as well. Point 0 is the
             // start and gets no label.
             ControlPoint cp0 = new ControlPoint();
@@ -158,14 +158,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             cp7.Init(this, waveSeries); cp7.SetLabel(lhjoe.olsmo(44842)); cp7.eventMarker.Label.Visible = true; cp7.SetLabelColor(LabelColor);
             ControlPoint cp8 = new ControlPoint();
             cp8.Init(this, waveSeries); cp8.SetLabel(lhjoe.olsmo(44836)); cp8.eventMarker.Label.Visible = true; cp8.SetLabelColor(LabelColor);
-            // The order of insertion decides the index of each point in olsfe, and that index
+            // The order of insertion decides the index of each point in ControlPoints, and that index
             // fixes which X and Y each point feeds in SetSeriesPoints.
             ControlPoints.Add(cp0); ControlPoints.Add(cp1); ControlPoints.Add(cp2); ControlPoints.Add(cp3); ControlPoints.Add(cp4); ControlPoints.Add(cp5); ControlPoints.Add(cp6);
             ControlPoints.Add(cp7); ControlPoints.Add(cp8);
             ChartRoutines.UpdateLineAndControlPointStyle(waveSeries, (float)LineWidth, LineColor);
         }
         /// <summary>
-        /// The base setup has to run first, because olquz and olqva are read from state it prepares
+        /// The base setup has to run first, because _axisX and _axisY are read from state it prepares
         /// and CreateSeries needs them to build the series.
         /// </summary>
         internal override void ConfigureForTrader(TradingChart chart)
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
         internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
-            // Assumes the series exists, which means olscp has already run.
+            // Assumes the series exists, which means ConfigureForTrader has already run.
             return waveSeries.SeriesEventMarkers;
         }
         internal override void ResetDrawingTool()
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Rebuilds the polyline from scratch on each call: points 0 and 1 are always included,
             // and points 2 to 8 are appended only while visible, so hidden points never extend the
-            // line. Index 2 to 8 must match the olsfe order set up in CreateSeries.
+            // line. Index 2 to 8 must match the ControlPoints order set up in CreateSeries.
             waveSeries.Points = new SeriesPoint[] { new SeriesPoint(x0, y0), new SeriesPoint(x1, y1) };
             if(ControlPoints[2].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x2, y2) }, false); }
             if(ControlPoints[3].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x3, y3) }, false); }
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if(context.Wave.waveSeries == null) return;
             context.Wave.PerformToolAction(() =>
             {
-                // Relabels the points and sets their visibility first, then olsoa recomputes
+                // Relabels the points and sets their visibility first, then SetDisplayPoints recomputes
                 // visibility and redraws with the new set of points.
                 context.Wave.olsfk((ElliotWaveType)context.Args.NewValue);
                 context.Wave.SetDisplayPoints();
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint cp6 = ControlPoints[6];
             ControlPoint cp7 = ControlPoints[7];
             ControlPoint cp8 = ControlPoints[8];
-            // An olsfd of zero hides all nine points. Every other matched value only turns one
+            // An _drawinPhase of zero hides all nine points. Every other matched value only turns one
             // point on (the first turns on two), so points become visible one step at a time and
             // stay visible.
             if(_drawinPhase == 0)

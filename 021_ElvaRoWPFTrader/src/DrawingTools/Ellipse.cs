@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Requires series, _axisX and _axisY to be set first; DrawTool sets the
             // positions just before calling this.
-            this.ellipse = new AnnotationXY(this._chart, this.positionX, this.positionY);
+            this.ellipse = new AnnotationXY(this._chart, this._axisX, this._axisY);
             // Tag links the annotation back to this tool.
             this.ellipse.Tag = this;
             this.ellipse.AllowUserInteraction = true;

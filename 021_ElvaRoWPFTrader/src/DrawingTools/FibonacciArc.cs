@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.ControlPoints.Add(endPoint);
             ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(trendLine, (float)this.LineWidth, this.LineColor);
             // The labels are kept on a separate stock series rather than on the trend line, so
-            // olsny, which returns the trend line's markers, does not include them.
+            // GenerateMarkers, which returns the trend line's markers, does not include them.
             label382 = CreateLabel(lhjoe.olsmo(44802));
             labelSeries.SeriesEventMarkers.Add(label382);
             label500 = CreateLabel(lhjoe.olsmo(44844));

@@ -97,23 +97,23 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Markers are added in ascending ratio order, matching marker1 to marker9 as used in
             // updateFibonacciValues and dispose.
-            marker1 = createFibonacciMarker(Res.Position_0);
+            marker1 = createFibonacciMarker(Strings.Position_0);
             eventMarkerSeries.SeriesEventMarkers.Add(marker1);
-            marker2 = createFibonacciMarker(Res.Position_0_236);
+            marker2 = createFibonacciMarker(Strings.Position_0_236);
             eventMarkerSeries.SeriesEventMarkers.Add(marker2);
-            marker3 = createFibonacciMarker(Res.Position_0_382);
+            marker3 = createFibonacciMarker(Strings.Position_0_382);
             eventMarkerSeries.SeriesEventMarkers.Add(marker3);
-            marker4 = createFibonacciMarker(Res.Position_0_5);
+            marker4 = createFibonacciMarker(Strings.Position_0_5);
             eventMarkerSeries.SeriesEventMarkers.Add(marker4);
-            marker5 = createFibonacciMarker(Res.Position_0_618);
+            marker5 = createFibonacciMarker(Strings.Position_0_618);
             eventMarkerSeries.SeriesEventMarkers.Add(marker5);
-            marker6 = createFibonacciMarker(Res.Position_0_786);
+            marker6 = createFibonacciMarker(Strings.Position_0_786);
             eventMarkerSeries.SeriesEventMarkers.Add(marker6);
-            marker7 = createFibonacciMarker(Res.Position_1);
+            marker7 = createFibonacciMarker(Strings.Position_1);
             eventMarkerSeries.SeriesEventMarkers.Add(marker7);
-            marker8 = createFibonacciMarker(Res.Position_1_618);
+            marker8 = createFibonacciMarker(Strings.Position_1_618);
             eventMarkerSeries.SeriesEventMarkers.Add(marker8);
-            marker9 = createFibonacciMarker(Res.Position_2_618);
+            marker9 = createFibonacciMarker(Strings.Position_2_618);
             eventMarkerSeries.SeriesEventMarkers.Add(marker9);
         }
 
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty ExtendLinesProperty =
-       System.Windows.DependencyProperty.Register(Res.ExtendLinesPropertyName, typeof(bool), typeof(FibonacciExtension),
+       System.Windows.DependencyProperty.Register(Strings.ExtendLinesPropertyName, typeof(bool), typeof(FibonacciExtension),
        new System.Windows.PropertyMetadata(false, extendLinesChangedCallback));
 
         private static void extendLinesChangedCallback(System.Windows.DependencyObject d,
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty ShowPricesProperty =
-     System.Windows.DependencyProperty.Register(Res.ShowPricesPropertyName, typeof(bool), typeof(FibonacciExtension),
+     System.Windows.DependencyProperty.Register(Strings.ShowPricesPropertyName, typeof(bool), typeof(FibonacciExtension),
      new System.Windows.PropertyMetadata(true, showPricesChangedCallback));
 
 
@@ -457,15 +457,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                // relies on the refresh that follows to write the price texts.
                if (!(bool)e.NewValue)
                {
-                   onjectAsFixedTool.marker1.Label.Text = Res.EventMarker1Text;
-                   onjectAsFixedTool.marker2.Label.Text = Res.EventMarker2Text;
-                   onjectAsFixedTool.marker3.Label.Text = Res.EventMarker3Text;
-                   onjectAsFixedTool.marker4.Label.Text = Res.EventMarker4Text;
-                   onjectAsFixedTool.marker5.Label.Text = Res.EventMarker5Text;
-                   onjectAsFixedTool.marker6.Label.Text = Res.EventMarker6Text;
-                   onjectAsFixedTool.marker7.Label.Text = Res.EventMarker7Text;
-                   onjectAsFixedTool.marker8.Label.Text = Res.EventMarker8Text;
-                   onjectAsFixedTool.marker9.Label.Text = Res.EventMarker9Text;
+                   onjectAsFixedTool.marker1.Label.Text = Strings.EventMarker1Text;
+                   onjectAsFixedTool.marker2.Label.Text = Strings.EventMarker2Text;
+                   onjectAsFixedTool.marker3.Label.Text = Strings.EventMarker3Text;
+                   onjectAsFixedTool.marker4.Label.Text = Strings.EventMarker4Text;
+                   onjectAsFixedTool.marker5.Label.Text = Strings.EventMarker5Text;
+                   onjectAsFixedTool.marker6.Label.Text = Strings.EventMarker6Text;
+                   onjectAsFixedTool.marker7.Label.Text = Strings.EventMarker7Text;
+                   onjectAsFixedTool.marker8.Label.Text = Strings.EventMarker8Text;
+                   onjectAsFixedTool.marker9.Label.Text = Strings.EventMarker9Text;
                }
 
                onjectAsFixedTool.SetDisplayPoints();
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty LineColorProperty =
-     System.Windows.DependencyProperty.Register(Res.LineColorPropertyName, typeof(System.Windows.Media.Color), typeof(FibonacciExtension),
+     System.Windows.DependencyProperty.Register(Strings.LineColorPropertyName, typeof(System.Windows.Media.Color), typeof(FibonacciExtension),
      new System.Windows.PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, lineColorChangedCallback));
 
         private static void lineColorChangedCallback(System.Windows.DependencyObject d,
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty LineWidthProperty =
-     System.Windows.DependencyProperty.Register(Res.LineWidthPropertyName, typeof(double), typeof(FibonacciExtension),
+     System.Windows.DependencyProperty.Register(Strings.LineWidthPropertyName, typeof(double), typeof(FibonacciExtension),
      new System.Windows.PropertyMetadata(2.0, lineWidthChangedCallback));
 
         private static void lineWidthChangedCallback(System.Windows.DependencyObject d,
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty FillEnabledProperty =
-     System.Windows.DependencyProperty.Register(Res.FillEnabledPropertyName, typeof(bool), typeof(FibonacciExtension),
+     System.Windows.DependencyProperty.Register(Strings.FillEnabledPropertyName, typeof(bool), typeof(FibonacciExtension),
      new System.Windows.PropertyMetadata(true, fillEnabledChangedCallback));
 
         private static void fillEnabledChangedCallback(System.Windows.DependencyObject d,
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty LabelColorProperty =
-            System.Windows.DependencyProperty.Register(Res.LabelColorPropertyName, typeof(System.Windows.Media.Color), typeof(FibonacciExtension),
+            System.Windows.DependencyProperty.Register(Strings.LabelColorPropertyName, typeof(System.Windows.Media.Color), typeof(FibonacciExtension),
         new System.Windows.PropertyMetadata(Definitions.AppearanceSettings.AxisLabelsColor, labelColorChangedCallback));
 
         private static void labelColorChangedCallback(System.Windows.DependencyObject d,
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty LabelDistanceProperty =
-            System.Windows.DependencyProperty.Register(Res.LabelDistancePropertyName, typeof(int), typeof(FibonacciExtension),
+            System.Windows.DependencyProperty.Register(Strings.LabelDistancePropertyName, typeof(int), typeof(FibonacciExtension),
         new System.Windows.PropertyMetadata(10, labelDistanceChangedCallback));
 
         private static void labelDistanceChangedCallback(System.Windows.DependencyObject d,
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty MagneticProperty =
-     System.Windows.DependencyProperty.Register(Res.MagneticPropertyName, typeof(bool), typeof(FibonacciExtension),
+     System.Windows.DependencyProperty.Register(Strings.MagneticPropertyName, typeof(bool), typeof(FibonacciExtension),
      new System.Windows.PropertyMetadata(false, magneticChangedCallback));
 
         private static void magneticChangedCallback(System.Windows.DependencyObject d,
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         public static readonly System.Windows.DependencyProperty LimitYToStackSegmentProperty =
-     System.Windows.DependencyProperty.Register(Res.LimitYToStackSegmentPropertyName, typeof(bool), typeof(FibonacciExtension),
+     System.Windows.DependencyProperty.Register(Strings.LimitYToStackSegmentPropertyName, typeof(bool), typeof(FibonacciExtension),
      new System.Windows.PropertyMetadata(false, limitToStackSegmentChangedCallback));
 
         private static void limitToStackSegmentChangedCallback(System.Windows.DependencyObject d,

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private static void LineColor_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // All of the handlers below return early while the series do not exist yet, that is,
-            // before CreateSeries has run from olscp.
+            // before CreateSeries has run from ConfigureForTrader.
             FibonacciFan obj = (FibonacciFan)d;
             if ((obj.mainLine == null) || (obj.line618 == null) || (obj.line500 == null) || (obj.line382 == null)) return;
             obj.PerformToolAction(delegate {
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         #endregion
 
         /// <summary>
-        /// These series are created in CreateSeries and released in olsnz, and they are null
+        /// These series are created in CreateSeries and released in ResetDrawingTool, and they are null
         /// outside that span.
         /// </summary>
         FreeformPointLineSeries mainLine, line618, line500, line382;
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         internal override void ConfigureForTrader(TradingChart chart)
         {
             base.ConfigureForTrader(chart);
-            // olquz and olqva must be set before CreateSeries, because every series constructor
+            // _axisX and _axisY must be set before CreateSeries, because every series constructor
             // takes them.
             _axisX = _trader.xAxisMain;
             _axisY = _trader.TraderYAxisFromDrawingTool(this);
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override List<SeriesEventMarker> GenerateMarkers()
         {
-            // This requires mainLine to exist, which is only true between olscp and olsnz.
+            // This requires mainLine to exist, which is only true between ConfigureForTrader and ResetDrawingTool.
             return mainLine.SeriesEventMarkers;
         }
 
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         /// <summary>
-        /// olsfe[0] is the start point and olsfe[1] the end point, matching the order they are
+        /// ControlPoints[0] is the start point and ControlPoints[1] the end point, matching the order they are
         /// added in CreateSeries.
         /// </summary>
         private void UpdateTool()

@@ -224,16 +224,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // Markers have to be built after _visualizationSeries exists, because BuildEventMarker
             // attaches each one to that series.
-            _eventMarker0pc = BuildEventMarker(Localization.EventMarker_0_0p);
+            _eventMarker0pc = BuildEventMarker(Strings.EventMarker_0_0p);
             _visualizationSeries.SeriesEventMarkers.Add(_eventMarker0pc);
 
-            _eventMarker38pc = BuildEventMarker(Localization.EventMarker_38_2p);
+            _eventMarker38pc = BuildEventMarker(Strings.EventMarker_38_2p);
             _visualizationSeries.SeriesEventMarkers.Add(_eventMarker38pc);
 
-            _eventMarker50pc = BuildEventMarker(Localization.EventMarker_50p);
+            _eventMarker50pc = BuildEventMarker(Strings.EventMarker_50p);
             _visualizationSeries.SeriesEventMarkers.Add(_eventMarker50pc);
 
-            _eventMarker62pc = BuildEventMarker(Localization.EventMarker_61_8p);
+            _eventMarker62pc = BuildEventMarker(Strings.EventMarker_61_8p);
             _visualizationSeries.SeriesEventMarkers.Add(_eventMarker62pc);
         }
 

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
         /// <summary>
         /// Builds the two line series and the fill polygon, hidden and kept out of auto-fit, then
-        /// the four handles; olsfe index order 0 to 3 is relied on by every callback and by
+        /// the four handles; ControlPoints index order 0 to 3 is relied on by every callback and by
         /// UpdatePoints.
         /// </summary>
         private void CreateSeries()
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             ControlPoint cp = new ControlPoint();
             // All four handles are bound to the upper line series, the same series whose markers
-            // olsny returns.
+            // GenerateMarkers returns.
             cp.Init(this, olsiu);
             ControlPoint cp1 = new ControlPoint();
             cp1.Init(this, olsiu);
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
        }
         /// <summary>
         /// Sets handle visibility by state, then rebuilds the geometry from the handles, all inside
-        /// olrzt.
+        /// PerformToolAction.
         /// </summary>
         internal override void SetDisplayPoints()
         {
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (values != null)
             {
                 // The range check uses the stored start X, while the index comes from the handle's
-                // X; these are the same value when olsoa ran first.
+                // X; these are the same value when SetDisplayPoints ran first.
                 if (olsix >= 0 && olsix <= values.Length - 1)
                 {
                     y1 = values[(int)Math.Round(cp1.X)];

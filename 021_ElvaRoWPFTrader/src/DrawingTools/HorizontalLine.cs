@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal ConstantLine olqvc;
         /// <summary>
-        /// Created by CreateLine and null after olsnz; the property-changed callbacks skip their
+        /// Created by CreateLine and null after ResetDrawingTool; the property-changed callbacks skip their
         /// work while it is null.
         /// </summary>
         private const double DefaultLineWidth = 2.0;
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void CreateLine()
         {
-            // The axis fields passed here must be assigned before this call; olscp sets them just
+            // The axis fields passed here must be assigned before this call; ConfigureForTrader sets them just
             // before it.
             this.olqvc = new ConstantLine(this._chart, _axisX, _axisY);
             // Tag points back to this tool so chart events on the line can be mapped to the owning
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.olqvc.ShowInLegendBox = false;
             // Kept out of auto-fit so an extreme price level does not rescale the Y axis.
             this.olqvc.IncludeInAutoFit = false;
-            // Starts hidden; olsoa sets the real visibility once the tool state is known.
+            // Starts hidden; SetDisplayPoints sets the real visibility once the tool state is known.
             this.olqvc.Visible = false;
             this._chart.ConstantLines.Add(this.olqvc);
         }
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <param name="yValue">Y value of the horizontal line.</param>
         public void SetLocation(double yValue)
         {
-            // The line must exist: calling this before olscp or after olsnz throws
+            // The line must exist: calling this before ConfigureForTrader or after ResetDrawingTool throws
             // NullReferenceException.
             this.olqvc.Value = yValue;
         }

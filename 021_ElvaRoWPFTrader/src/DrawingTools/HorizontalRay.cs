@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.raySeries.LimitYToStackSegment = LimitYToStackSegment;
             this._chart.PointLineSeries.Add(this.raySeries);
 
-            // This control point becomes olsfe[0], which olsoa and olsej index directly, so it
+            // This control point becomes ControlPoints[0], which SetDisplayPoints and olsej index directly, so it
             // must be added before either of them runs.
             ControlPoint point = new ControlPoint();
             point.Init(this, this.raySeries);
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
-            // Markers live on the ray series, so they stop existing once olsnz disposes it.
+            // Markers live on the ray series, so they stop existing once ResetDrawingTool disposes it.
             return this.raySeries.SeriesEventMarkers;
         }
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             instance.PerformToolAction(() =>
             {
-                // Rerunning olsoa rebuilds the points for the new mode; while magnetic it leaves
+                // Rerunning SetDisplayPoints rebuilds the points for the new mode; while magnetic it leaves
                 // them for olsej to set.
                 instance.SetDisplayPoints();
             });

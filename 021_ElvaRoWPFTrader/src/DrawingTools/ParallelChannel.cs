@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             };
             _chart.PolygonSeries.Add(olsit);
 
-            // All four handles are attached to the centre line series, so olsny returns markers
+            // All four handles are attached to the centre line series, so GenerateMarkers returns markers
             // from that series.
             ControlPoint controlPoint1 = new ControlPoint();
             controlPoint1.Init(this, olsev);
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         /// <summary>
-        /// olquz and olqva must be set before CreateSeries, because every series is built with
+        /// _axisX and _axisY must be set before CreateSeries, because every series is built with
         /// them.
         /// </summary>
         internal override void ConfigureForTrader(TradingChart chart)
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
             if (olsev != null)
             {
-                // Markers are cleared before removal because olsny exposes this series' marker
+                // Markers are cleared before removal because GenerateMarkers exposes this series' marker
                 // list.
                 olsev.SeriesEventMarkers.Clear();
                 _chart.FreeformPointLineSeries.Remove(olsev);
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         /// <summary>
-        /// Geometry is recalculated through olrzt rather than directly.
+        /// Geometry is recalculated through PerformToolAction rather than directly.
         /// </summary>
         internal override void SetDisplayPoints()
         {
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
             pc.PerformToolAction(() =>
             {
-                // Restyling goes through olrzt, with the centre line again at half width.
+                // Restyling goes through PerformToolAction, with the centre line again at half width.
                 ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, pc.LineWidth, (Color) e.NewValue);
                 ChartRoutines.UpdateLineAndControlPointStyle(pc.olsev, pc.LineWidth/2, (Color) e.NewValue);
                 ChartRoutines.UpdateLineAndControlPointStyle(pc.olskm, pc.LineWidth, (Color) e.NewValue);
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint lowerStart = ControlPoints[2];
             ControlPoint lowerEnd = ControlPoints[3];
 
-            // Handle visibility depends on olsfd. The default value hides all four handles. olqtq
+            // Handle visibility depends on _drawinPhase. The default value hides all four handles. UserInputState.SENT_TWO_POINTS
             // shows only the upper pair and makes the three lines visible. Any other value shows
             // all four handles.
             if (_drawinPhase == default(UserInputState))

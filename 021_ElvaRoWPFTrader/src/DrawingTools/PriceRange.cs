@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         FreeformPointLineSeries extensionR;
         FreeformPointLineSeries extensionM;
         PolygonSeries area;
-        AnnotationXY txt;
+        internal AnnotationXY txt;
 
         const double LineMinLength = 2;
 
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var controlPoints = this.ControlPoints;
 
-            switch (State)
+            switch (_drawinPhase)
             {
                 // In use, every visual part and both control points are hidden.
                 case UserInputState.FIRST_LEFT_MOUSE:
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // skipped before the lines exist.
             if (c.extensionL == null || c.extensionM == null)
                 return;
-            c.PerformToolAction(() => c.Update());
+            c.PerformToolAction(() => c.SetDisplayPoints());
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             PriceRange c = ((PriceRange)d);
             if (c.extensionL == null || c.extensionM == null)
                 return;
-            c.PerformToolAction(() => c.Update());
+            c.PerformToolAction(() => c.SetDisplayPoints());
         }
 
         /// <summary>
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Magnetic is read inside Update(double[]), so a change only needs a redraw.
             if (c.extensionL == null || c.extensionR == null || c.extensionM == null)
                 return;
-            c.PerformToolAction(() => c.Update());
+            c.PerformToolAction(() => c.SetDisplayPoints());
         }
 
         /// <summary>

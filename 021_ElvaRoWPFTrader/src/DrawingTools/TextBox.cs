@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             textField.AutoSizePadding = (int)(BorderWidth / 2.0 + 2);
             textField.Text = this.TextContent;
             textField.LocationCoordinateSystem = CoordinateSystem.ScreenCoordinates;
-            // The annotation starts hidden and is only shown by UpdateVisibility when olsfd is
+            // The annotation starts hidden and is only shown by UpdateVisibility when _drawinPhase is
             // true.
             textField.Visible = false;
             this._chart.Annotations.Add(this.textField);
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override void SetDisplayPoints()
         {
-            // Visibility changes go through olrzt, the same way as the property callbacks.
+            // Visibility changes go through PerformToolAction, the same way as the property callbacks.
             PerformToolAction(new Action(UpdateVisibility));
         }
 
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <param name="yValue">The Y value of the label.</param>
         public void SetLocation(double xValue, double yValue)
         {
-            // This needs textField to exist, so call it only between olscp and olsnz. Otherwise it
+            // This needs textField to exist, so call it only between ConfigureForTrader and ResetDrawingTool. Otherwise it
             // throws a NullReferenceException.
             this.textField.LocationAxisValues.SetValues(xValue, yValue);
         }
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private static void TextContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TextBox textBox = (TextBox)d;
-            // Before olscp or after olsnz there is no annotation, so only the dependency property
+            // Before ConfigureForTrader or after ResetDrawingTool there is no annotation, so only the dependency property
             // changes. InitializeAnnotation reads the current property values when it runs, so
             // those changes still take effect.
             if (textBox.textField == null) return;

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Trader.Routines
         /// </summary>
         /// <typeparam name="T">Type of the items in the list. The items must implement IDisposable interface.</typeparam>
         /// <param name="list">Item list.</param>
-        public static void DisposeAllAndClear<T>(List<T> list) where T : System.IDisposable
+        public static void DisposeAllAndClear<T>(IList<T> list) where T : System.IDisposable
         {
             if(list == null) return;
             while(list.Count > 0)

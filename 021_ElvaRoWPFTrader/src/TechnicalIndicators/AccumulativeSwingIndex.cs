@@ -487,8 +487,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // Restores the height saved when the swing index was last hidden, or 1 if it
                     // was never hidden.
                     zObject.m_swingIndexIndicator.SegmentHeight = zObject.m_spareHeight;
-                    zObject.m_swingIndexIndicator.m_heightRatioSinks.Visible = true;
-                    zObject.m_swingIndexIndicator.m_spareSinks.Visible = true;
+                    zObject.m_swingIndexIndicator.s_dataSeries.Visible = true;
+                    zObject.m_swingIndexIndicator.yAxisSeg.Visible = true;
                 }
                 else
                 {
@@ -496,12 +496,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // restored on show.
                     zObject.m_spareHeight = zObject.m_swingIndexIndicator.SegmentHeight;
                     zObject.m_swingIndexIndicator.SegmentHeight = 0;
-                    zObject.m_swingIndexIndicator.m_heightRatioSinks.Visible = false;
-                    zObject.m_swingIndexIndicator.m_spareSinks.Visible = false;
+                    zObject.m_swingIndexIndicator.s_dataSeries.Visible = false;
+                    zObject.m_swingIndexIndicator.yAxisSeg.Visible = false;
 
                 }
                 // Labels follow the same visibility in both branches.
-                zObject.m_swingIndexIndicator.m_heightLimitLabels.SetVisible((bool)e.NewValue);
+                zObject.m_swingIndexIndicator.s_lastValueIndicatorLabel.SetEnabled((bool)e.NewValue);
                 // Trigger update
                 zObject.Update(IndicatorUpdateFlags.Appearance);
 

@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 typeof(Color),
                 typeof(AverageDirectionalIndex),
                 new PropertyMetadata(
-                    IndicatorBlue,
+                    Definitions.AppearanceSettings.IndicatorBlue,
                     (d, e) =>
                     {
                         // Sanity check
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 typeof(Color),
                 typeof(AverageDirectionalIndex),
                 new PropertyMetadata(
-                    LowerLine,
+                    Definitions.AppearanceSettings.LowerLine,
                     (d, e) =>
                     {
                         var indicator = (AverageDirectionalIndex)d;
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 "DiPlusColor",
                 typeof(Color),
                 typeof(AverageDirectionalIndex),
-                new PropertyMetadata(UpperLine,
+                new PropertyMetadata(Definitions.AppearanceSettings.UpperLine,
                         (d, e) =>
                         {
                             var indicator = (AverageDirectionalIndex)d;

@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // instead of formatting driven by range changes.
             yAxisSeg.SetRange(-1, 1);
             yAxisSeg.Title.Text = Title;
-            valueLabel = new ValueLabelLine(this, xAxis, yAxisSeg);
+            valueLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
             valueLabel.SetValueLabelStyle(LineColor);
             valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(valueLabel);

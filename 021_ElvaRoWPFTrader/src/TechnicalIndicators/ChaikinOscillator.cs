@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // itself for each new range.
             yAxisSeg.AutoFormatLabels = false;
             yAxisSeg.RangeChanged += yAxis_RangeChanged;
-            valueLabel = new ValueLabelLine(this, xAxis, yAxisSeg);
+            valueLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
             valueLabel.SetValueLabelStyle(LineColor);
             valueLabel.SetHidden(LimitYToStackSegment);
             OwnerChart.volumeGridLines.Add(valueLabel);

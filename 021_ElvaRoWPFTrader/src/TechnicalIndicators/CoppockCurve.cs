@@ -131,37 +131,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// PeriodCountROCLong dependency property. 
         /// </summary>
         public static readonly DependencyProperty PeriodCountROCLongProperty =
-            DependencyProperty.Register(Resources.Coppock_PeriodCountROCLong, typeof(int), typeof(CoppockCurve), new PropertyMetadata(14, PeriodCountROCLongChanged));
+            DependencyProperty.Register(Strings.Coppock_PeriodCountROCLong, typeof(int), typeof(CoppockCurve), new PropertyMetadata(14, PeriodCountROCLongChanged));
 
         /// <summary>
         /// PeriodCountROCShort dependency property. 
         /// </summary>
         public static readonly DependencyProperty PeriodCountROCShortProperty =
-            DependencyProperty.Register(Resources.Coppock_PeriodCountROCShort, typeof(int), typeof(CoppockCurve), new PropertyMetadata(11, PeriodCountROCShortChanged));
+            DependencyProperty.Register(Strings.Coppock_PeriodCountROCShort, typeof(int), typeof(CoppockCurve), new PropertyMetadata(11, PeriodCountROCShortChanged));
 
         /// <summary>
         /// PeriodCountWMA dependency property. 
         /// </summary>
         public static readonly DependencyProperty PeriodCountWMAProperty =
-            DependencyProperty.Register(Resources.MovingAverageIndicator_PeriodCount, typeof(int), typeof(CoppockCurve), new PropertyMetadata(10, PeriodCountWMAChanged));
+            DependencyProperty.Register(Strings.MovingAverageIndicator_PeriodCount, typeof(int), typeof(CoppockCurve), new PropertyMetadata(10, PeriodCountWMAChanged));
 
         /// <summary>
         /// LineColor dependency property.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty =
-            DependencyProperty.Register(Resources.Indicator_LineColor, typeof(Color), typeof(CoppockCurve), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, LineColorChanged));
+            DependencyProperty.Register(Strings.Indicator_LineColor, typeof(Color), typeof(CoppockCurve), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, LineColorChanged));
 
         /// <summary>
         /// LineWidth dependency property.
         /// </summary>
         public static readonly DependencyProperty LineWidthProperty =
-            DependencyProperty.Register(Resources.Indicator_LineWidth, typeof(Double), typeof(CoppockCurve), new PropertyMetadata(2.0, LineWidthChanged));
+            DependencyProperty.Register(Strings.Indicator_LineWidth, typeof(Double), typeof(CoppockCurve), new PropertyMetadata(2.0, LineWidthChanged));
 
         /// <summary>
         /// LimitYToStackSegment dependency property.
         /// </summary>
         public static readonly DependencyProperty LimitYToStackSegmentProperty =
-            DependencyProperty.Register(Resources.Indicator_LimitYToStackSegment, typeof(Boolean), typeof(CoppockCurve), new PropertyMetadata(true, LimitYToStackSegmentChanged));
+            DependencyProperty.Register(Strings.Indicator_LimitYToStackSegment, typeof(Boolean), typeof(CoppockCurve), new PropertyMetadata(true, LimitYToStackSegmentChanged));
         #endregion
         #region Public Methods
         /// <summary>
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public CoppockCurve()
             : base(null, null)
         {
-            Title = Resources.CoppockCurve;
+            Title = Strings.CoppockCurve;
             // The colour is set explicitly even though it matches the registered default.
             LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             CoppockCurve curve = (CoppockCurve)d;
             if (curve.lineSeries == null)
                 return;
-            // Appearance changes run through olrzt, while period changes call Update directly.
+            // Appearance changes run through Begin_InternalChange, while period changes call Update directly.
             curve.Begin_InternalChange(() =>
             {
                 // The width is read from the property and the colour from the event, so the other

@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         /// <summary>
         /// Everything CreateSeries added is removed and disposed before the base detaches. It
-        /// assumes the series were created, so it must follow olscp.
+        /// assumes the series were created, so it must follow CompleteWithChart.
         /// </summary>
         internal override void OnRemove()
         {
@@ -381,8 +381,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var xValues = values;
             int valueCount = xValues.Length;
-            //olrzo is chained indicator's reference
-            //olrzq is it's series index
+            //_source is chained indicator's reference
+            //_seriesIndex is it's series index
             indicatorOffset = 0;
             if (_source != null)
             {

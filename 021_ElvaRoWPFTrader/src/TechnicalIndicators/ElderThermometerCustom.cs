@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <param name="value"></param>
 		internal override void SetValueLabelStyle(ValueLabelType value)
 		{
-			this.valueLbl.SetEnabled(value);
+			this.valueLbl.ConfigValueLabelType(value);
 		}
 
 		#endregion Methods

@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		internal override void SetValueLabelStyle(ValueLabelType labelType)
 		{
-			thresholdGroup.UpdateValueLabelVisibility(labelType);
+			thresholdGroup.ConfigValueLabelType(labelType);
 		}
 		#region DependencyPropertyChanged
 

@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (indicator is SegmentIndicator)
                 {      
-                    OwnerChart.AddedOverlayIndicators.Add(indicator);
-                    OwnerChart.AddedOverlayIndicatorUpdateFlags.Add(true);  //Force an update in RestoreSources.
+                    OwnerChart.mainIndicatorSeries.Add(indicator);
+                    OwnerChart.split.Add(true);  //Force an update in RestoreSources.
                 }
                 else
                 {
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 this._source = null;
                 // The circular source is dropped rather than kept, and the user is told.
-                OwnerChart.ShowErrorMessage(Strings.ExceptionSourceCircularReference);
+                OwnerChart.ShowLicenseError(Strings.ExceptionSourceCircularReference);
             }
             else
             {
@@ -327,8 +327,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // forced-update flag, instead of running now.
                 if (OwnerChart.IsRemovingIndicator)
                 {
-                    OwnerChart.AddedOverlayIndicators.Add(this);
-                    OwnerChart.AddedOverlayIndicatorUpdateFlags.Add(false);
+                    OwnerChart.mainIndicatorSeries.Add(this);
+                    OwnerChart.split.Add(false);
                 }
                 else
                 {

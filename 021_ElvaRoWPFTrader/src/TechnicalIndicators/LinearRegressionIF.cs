@@ -69,15 +69,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             YAnnotation_regIntercept = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);   //Y annotation
             YAnnotation_regIntercept.SetValueLabelStyle(LineColorIntercept);
             YAnnotation_regIntercept.SetHidden(LimitYToStackSegment);
-            OwnerView.Annotations.Add(YAnnotation_regIntercept);
+            OwnerChart.volumeGridLines.Add(YAnnotation_regIntercept);
 
             YAnnotation_regForecast = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);   //Y annotation - forecast
             YAnnotation_regForecast.SetValueLabelStyle(LineColorForecast);
             YAnnotation_regForecast.SetHidden(LimitYToStackSegment);
-            OwnerView.Annotations.Add(YAnnotation_regForecast);
+            OwnerChart.volumeGridLines.Add(YAnnotation_regForecast);
 
             // Adding the annotations changes the stack's width, so a resize is requested.
-            bResizingIndicatorNeeded = true;
+            IsInitialized = true;
         }
 
 
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             base.CompleteWithChart(chartView);
 
-            axisX = stack.AxisX;
+            axisX = OwnerChart.xAxisMain;
 
             CreateSeries();
 
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // an X of 13.
                 double[] displX = new double[arrLRIntercept.Length];
                 for (int c = 0; c < arrLRIntercept.Length; c++)
-                    displX[c] = arrX[c] + firstValueIndex + GapBetweenSegments;
+                    displX[c] = arrX[c] + firstValueIndex + indicatorOffset;
 
                 s_regIntercept.AddPoints(displX, arrLRIntercept, false);
                 s_regForecast.AddPoints(displX, arrLRForecast, false);

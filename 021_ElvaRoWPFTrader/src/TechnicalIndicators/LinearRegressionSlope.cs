@@ -61,11 +61,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             YAnnotation = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);   //Y annotation
             YAnnotation.SetValueLabelStyle(LineColor);            
             YAnnotation.SetHidden(LimitYToStackSegment);
-            OwnerView.Annotations.Add(YAnnotation);
+            OwnerChart.volumeGridLines.Add(YAnnotation);
             
 
             //Need to update Stack's size because the Annotation changes it's width            
-            bResizingIndicatorNeeded = true;   
+            IsInitialized = true;   
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             base.CompleteWithChart(chartView);
 
-            axisX = stack.AxisX;
+            axisX = OwnerChart.xAxisMain;
 
             CreateSeries();          
         }
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // 3 gives 23.
                 double[] displX = new double[arrLR.Length];
                 for (int c = 0; c < arrLR.Length; c++)
-                    displX[c] = arrX[c] + firstValueIndex + GapBetweenSegments;
+                    displX[c] = arrX[c] + firstValueIndex + indicatorOffset;
 
                 s_regSlope.AddPoints(displX, arrLR, false);
              

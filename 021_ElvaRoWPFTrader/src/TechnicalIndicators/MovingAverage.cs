@@ -36,10 +36,6 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region constructors
 
-        internal MovingAverage() : this(null, null, null, null)
-        {
-        }
-
         internal MovingAverage(TradingChart ownerChart, ViewXY ownerView, AxisX xAxis, AxisY yAxis)
             : base(ownerChart, ownerView)
         {
@@ -73,6 +69,36 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerView.PointLineSeries.Add(_lineSeries);
 
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, Color);
+        }
+
+        /// <summary>
+        /// Plots the averages, shifted by the warm-up length and the source's offset, moves the
+        /// value label to the last value and tells the dependent indicators. Null clears the line.
+        /// </summary>
+        internal void SetMovingAverageData(double[] xValues, double[] values)
+        {
+            _lineSeries.Clear();
+
+            if (xValues != null && values != null)
+            {
+                double[] times = new double[values.Length];
+                for (int i = 0; i < values.Length; i++)
+                {
+                    times[i] = xValues[i] + firstIndicatorPointIndex + indicatorOffset;
+                }
+
+                _lineSeries.AddPoints(times, values, false);
+                valueLine.SetValue(values[values.Length - 1]);
+            }
+            else
+            {
+                valueLine.SetValue(double.MaxValue);
+            }
+
+            foreach (Indicator indicator in OwnerChart.Indicators)
+            {
+                indicator.SignalDataChange(this);
+            }
         }
 
         internal override void OnRemove()

@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitializeNodes()
         {
             // The series is created on the indicator's own Y axis and the shared X axis stored in
-            // olscp, which must run first.
+            // CompleteWithChart, which must run first.
             pnoSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             pnoSeries.LineStyle.Width = LineWidth;
             pnoSeries.Title.Text = Title;

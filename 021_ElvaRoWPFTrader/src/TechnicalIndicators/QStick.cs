@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeNodes()
         {
-            // Needs xAxis, which olscp sets before calling this.
+            // Needs xAxis, which CompleteWithChart sets before calling this.
             qStickSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             qStickSeries.LineStyle.Width = LineWidth;
             qStickSeries.Title.Text = Title;

@@ -18,6 +18,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// </summary>
 	public class RandomWalkIndex : SegmentIndicator
 	{
+		private const string DefaultTitle = "RWI";
 		[Description("The number of time periods used to calculate the Random Walk Index.")]
 		[DefaultValue(typeof(int), "14")]
 		public int PeriodCount
@@ -26,7 +27,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			set { SetValue(PeriodCountProperty, value); }
 		}
 		public static readonly DependencyProperty PeriodCountProperty =
-			DependencyProperty.Register(RandomWalkIndexStrings.PeriodCount, typeof(int), typeof(RandomWalkIndex),
+			DependencyProperty.Register(Strings.PeriodCount, typeof(int), typeof(RandomWalkIndex),
 			new PropertyMetadata(14, PeriodCountPropertyChanged));
 
 		[Description("Gets or sets the color of the RWI High line.")]
@@ -36,7 +37,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			set { SetValue(RWIHighColorProperty, value); }
 		}
 		public static readonly DependencyProperty RWIHighColorProperty =
-			DependencyProperty.Register(RandomWalkIndexStrings.RWIHigh, typeof(System.Windows.Media.Color), typeof(RandomWalkIndex),
+			DependencyProperty.Register(Strings.RWIHigh, typeof(System.Windows.Media.Color), typeof(RandomWalkIndex),
 			new PropertyMetadata(Definitions.AppearanceSettings.CandleUpColor, RWIHighColorPropertyChanged));
 
 		[Description("Gets or sets the color of the RWI Low line.")]
@@ -46,7 +47,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			set { SetValue(RWILowColorProperty, value); }
 		}
 		public static readonly DependencyProperty RWILowColorProperty =
-			DependencyProperty.Register(RandomWalkIndexStrings.RWILow, typeof(System.Windows.Media.Color), typeof(RandomWalkIndex),
+			DependencyProperty.Register(Strings.RWILow, typeof(System.Windows.Media.Color), typeof(RandomWalkIndex),
 			new PropertyMetadata(Definitions.AppearanceSettings.CandleDownColor, RWILowColorPropertyChanged));
 
 		[Description("Gets or sets the width of the indicator lines.")]
@@ -57,7 +58,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			set { SetValue(LineWidthProperty, value); }
 		}
 		public static readonly DependencyProperty LineWidthProperty =
-			DependencyProperty.Register(RandomWalkIndexStrings.LineWidth, typeof(double), typeof(RandomWalkIndex),
+			DependencyProperty.Register(Strings.LineWidth, typeof(double), typeof(RandomWalkIndex),
 			new PropertyMetadata(2.0, LineWidthPropertyChanged));
 
 		[Description("Indicator is clipped outside the segment it belongs to.")]
@@ -68,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			set { SetValue(LimitYToStackSegmentProperty, value); }
 		}
 		public static readonly DependencyProperty LimitYToStackSegmentProperty =
-			DependencyProperty.Register(IndicatorStrings.LimitYToStackSegment, typeof(bool), typeof(RandomWalkIndex),
+			DependencyProperty.Register(Strings.LimitYToStackSegment, typeof(bool), typeof(RandomWalkIndex),
 			new PropertyMetadata(true, LimitYToStackSegmentPropertyChanged));
 
 
@@ -258,7 +259,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			double[] calculatedValues = xValues;
 			int length = calculatedValues.Length;
 
-			indicatorOffset = 0.0;
+			indicatorOffset = 0;
 			if (_source != null)
 			{
 				double[][] values = _source.GetIndicatorValues();

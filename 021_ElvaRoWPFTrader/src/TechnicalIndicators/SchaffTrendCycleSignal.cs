@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _line = new PointLineSeries(OwnerChart.ViewXY1, _axisX, yAxisSeg);
             _line.Tag = this;
             _line.Title.Text = Title;
-            _line.Highlight = Highlight.None;
+            _line.Highlight = Charting.Highlight.None;
             // User interaction and highlighting are turned off on the line.
             _line.AllowUserInteraction = false;
             _line.LimitYToStackSegment = LimitYToStackSegment;

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         // In candle and bar modes the marker takes the positive colour when the
                         // parent's first data series uses that colour, and the negative colour
                         // otherwise.
-                        if (source.OwnerChart.GetFirstDataSeriesColor() == source.PositiveColor)
+                        if (source.OwnerChart.GetLastPriceColor() == source.PositiveColor)
                         {
                             source._indicatorLineConverter.SetValueLabelStyle(source.PositiveColor);
                         }
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                         source._lineSeries.Visible = false;
                         source._pieceWiseAreaSeries.Visible = false;
-                        if (source.OwnerChart.GetFirstDataSeriesColor() == source.PositiveColor)
+                        if (source.OwnerChart.GetLastPriceColor() == source.PositiveColor)
                         {
                             source._indicatorLineConverter.SetValueLabelStyle(source.PositiveColor);
                         }
@@ -576,9 +576,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // scaled by the ratio of the two prices. Example: segment 90..110, overlap
                     // value 100, anchor 50 gives ratio 0.5 and an axis range of 45..55, so both
                     // symbols show the same percentage moves from that point.
-                    double leftRange = (OwnerChart._overlapValue - OwnerChart._segment1.Minimum);
-                    double rightRange = (OwnerChart._segment1.Maximum - OwnerChart._overlapValue);
-                    double normalizeRatio = (_trackingMultiple / OwnerChart._overlapValue);
+                    double leftRange = (OwnerChart.SymbolStartValue - OwnerChart.yAxisMain.Minimum);
+                    double rightRange = (OwnerChart.yAxisMain.Maximum - OwnerChart.SymbolStartValue);
+                    double normalizeRatio = (_trackingMultiple / OwnerChart.SymbolStartValue);
                     _yAxis.SetRange(_trackingMultiple - leftRange * normalizeRatio,
                                    _trackingMultiple + rightRange * normalizeRatio);
                 }
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     };
                 }
 
-                _stockSeries.AddPoints(OwnerChart.ConvertTimeTagsToTicks(rebasedOhlcValues), true);
+                _stockSeries.AddPoints(OwnerChart.CreateStockSeriesData(rebasedOhlcValues), true);
 
                 // The last-price marker shows the final close.
                 _indicatorLineConverter.SetValue(closingValues[closingValues.Length - 1]);

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
@@ -129,7 +130,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			if (yAxisSeg.SegmentIndex != 0)
 			{
 				divLine = new ConstantLine(OwnerView, OwnerView.XAxes[0], yAxisSeg);
-				divLine.Title.Text = SegmentResources.DivSliderTitle;
+				divLine.Title.Text = Strings.DivSliderTitle;
 				divLine.LineStyle.Width = 5;
 				divLine.LineStyle.Color = OwnerChart.presets[(int)OwnerChart.color].AxisColor;
 				divLine.ShowInLegendBox = false;
@@ -157,14 +158,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				// Sliding starts only on a left press. The changed title marks this line as the
 				// one being dragged.
 				segmentSliding = true;
-				(sender as ConstantLine).Title.Text = SegmentResources.DivSliderTitleHover;
+				(sender as ConstantLine).Title.Text = Strings.DivSliderTitleHover;
 			}
 		}
 
 		private void divLine_ValueChanged(object sender, ValueChangedEventArgs e)
 		{
 			//skip for recursion and allow only own divs
-			if (!autoModifyingContent && segmentSliding && (sender as ConstantLine).Title.Text == SegmentResources.DivSliderTitleHover)
+			if (!autoModifyingContent && segmentSliding && (sender as ConstantLine).Title.Text == Strings.DivSliderTitleHover)
 			{
 				autoModifyingContent = true;
 
@@ -238,7 +239,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					// so they move when that panel is resized.
 					if (line.AssignYAxisIndex + 1 == thisLine.AssignYAxisIndex)
 					{
-						if (line.Title.Text == SegmentResources.DivSliderTitle)
+						if (line.Title.Text == Strings.DivSliderTitle)
 						{
 							if (line.Visible)
 							{
@@ -312,9 +313,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			OwnerChart.BeginUpdate();
 			// A cursor on this axis would point past the end once the axis is removed, so it moves
 			// to the axis before it.
-			if (OwnerChart.DataCursor.Data.AssignYAxisIndex == divLine.AssignYAxisIndex)
+			if (OwnerChart.DataCursor.constantLine.AssignYAxisIndex == divLine.AssignYAxisIndex)
 			{
-				OwnerChart.DataCursor.Data.AssignYAxisIndex--;
+				OwnerChart.DataCursor.constantLine.AssignYAxisIndex--;
 			}
 			// Handlers are detached before disposing, so removal events cannot call back into this
 			// instance.

@@ -18,8 +18,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void InitSMA()
 		{
-			// The link series is made after base Init, which sets the owner chart and the axes
-			// used here.
+			// The value line is made after base CompleteWithChart, which sets the owner chart and the
+			// axes used here.
 			valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
 			valueLine.SetValueLabelStyle(Color);
 			valueLine.SetHidden(LimitYToStackSegment);
@@ -34,8 +34,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		}
 
 		/// <summary>
-		/// Returns the SMA of the chosen input and sets xStartIndex. The output is shorter than the
-		/// input by the length of the warm-up window.
+		/// Returns the SMA of the chosen input and sets firstIndicatorPointIndex. The output is
+		/// shorter than the input by the length of the warm-up window.
 		/// </summary>
 		internal override double[] Calculate(double[] baseValues, int distance)
 		{
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					_lineSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
 					valueLine.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
 				}
-				//Use: The same decimals.
+				//Use: The same offset.
 				indicatorOffset = _source.indicatorOffset;
 			}
 			//Use data set from source data.

@@ -16,6 +16,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
     public class StochasticOscillator : SegmentIndicator
     {
+        // Title, tick texts (as in 014's copy) and the dependency property names (the properties' own names).
+        private const string STOCH_OSCILLATOR = "Stochastic Oscillator";
+        private const string STOCH_OSC_LOW = "0.00";
+        private const string STOCH_OSC_HIGH = "100";
+        private const string PERIOD_COUNT = "PeriodCount";
+        private const string PERIODS_MA = "MovingAveragePeriods";
+        private const string OVERBOUGHT_RANGE = "OverboughtRange";
+        private const string OVERSOLD_RANGE = "OversoldRange";
+        private const string OSC_LINE_COLOR = "OscillatorLineColor";
+        private const string MA_LINE_COLOR = "MovingAverageLineColor";
+        private const string OVERBOUGHT_COLOR = "OverboughtColor";
+        private const string OVERSOLD_COLOR = "OversoldColor";
+        private const string LINE_WIDTH = "LineWidth";
+        private const string LIMIT_Y_TO_STACK = "LimitYToStackSegment";
         internal PointLineSeries pointLineSeriesOsc;
         internal PointLineSeries pointLineSeriesMA;
 

@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + indicatorOffset;
                 }
-                s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, resetDataSets: false);
+                s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, false);
                 // An empty values array would fail here at index -1.
                 s_lastValueIndicatorLabel.SetValue(values[values.Length - 1]);
             }

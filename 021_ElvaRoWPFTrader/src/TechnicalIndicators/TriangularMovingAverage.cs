@@ -14,9 +14,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Default constructor.
 		/// </summary>
 		public TriangularMovingAverage()
-		  : base()
+		  : base(null, null, null, null)
 		{
-			Title = StringData.TechnicalIndicatorTitle.TAG1;
+			Title = Strings.TAG1;
 			PeriodCount = 20;
 			Color = Definitions.AppearanceSettings.MovingAverageBlue;
 		}

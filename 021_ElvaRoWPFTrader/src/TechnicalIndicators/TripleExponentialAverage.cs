@@ -56,9 +56,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
-		public TripleExponentialAverage() : base()
+		public TripleExponentialAverage() : base(null, null)
 		{
-			Title = StringData.TechnicalIndicatorTitle.TAG2;
+			Title = Strings.TAG2;
 
 			LineColor = Definitions.AppearanceSettings.IndicatorBlue;
 		}
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			_signalSeries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
 			_signalSeries.LineStyle.Width = LineWidth;
-			_signalSeries.Title.Text = StringData.TechnicalIndicatorTitle.TAG3;
+			_signalSeries.Title.Text = Strings.TAG3;
 			_signalSeries.Tag = this;
 			OwnerView.PointLineSeries.Add(_signalSeries);
 
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			if (series == _signalSeries)
 			{
-				return StringData.TechnicalIndicatorTitle.TAG4;
+				return Strings.TAG4;
 			}
 
 			return Title;
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// recalculate.
 			foreach (Indicator indicator in OwnerChart.Indicators)
 			{
-				indicator.Update(this);
+				indicator.SignalDataChange(this);
 			}
 
 			PerformReset();

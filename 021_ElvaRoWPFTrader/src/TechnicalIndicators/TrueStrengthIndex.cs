@@ -13,6 +13,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// </summary>
     public class TrueStrengthIndex : SegmentIndicator
     {
+        private const string _signalLineTitle = "Signal";
         internal PointLineSeries _trueStrengthIndexLineSeries;
         internal PointLineSeries _signalLineSeries;
         internal AxisX _logicAxisX;

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			ValueLabelPanel = new ValueLabelLine(OwnerChart,AxisX,yAxisSeg);
 			ValueLabelPanel.SetValueLabelStyle(LineColor);
 			ValueLabelPanel.SetHidden(LimitYToStackSegment);
-			OwnerChart.ValueLabelPanels.Add(ValueLabelPanel);
+			OwnerChart.volumeGridLines.Add(ValueLabelPanel);
 
 			// Marks the indicator as ready only after the series and value label exist, since both
 			// are used unguarded later.

@@ -13,27 +13,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
   {
     #region DependencyProperties
     public static readonly DependencyProperty LineWidthProperty =
-      DependencyProperty.Register(StringTable.LineWidth, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(2.0, LineWidthPropertyChanged));
+      DependencyProperty.Register(Strings.LineWidth, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(2.0, LineWidthPropertyChanged));
     public static readonly DependencyProperty LineColorProperty =
-      DependencyProperty.Register(StringTable.LineColor, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
+      DependencyProperty.Register(Strings.LineColor, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
     public static readonly DependencyProperty LineSeriesTitleProperty =
-      DependencyProperty.Register(StringTable.LineSeriesTitle, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(StringTable.LineIndicator, LineSeriesTitlePropertyChanged));
+      DependencyProperty.Register(Strings.LineSeriesTitle, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(Strings.LineIndicator, LineSeriesTitlePropertyChanged));
     public static readonly DependencyProperty HistogramWidth1Property =
-      DependencyProperty.Register(StringTable.HistogramWidth1, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(5.0, HistogramWidth1PropertyChanged));
+      DependencyProperty.Register(Strings.HistogramWidth1, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(5.0, HistogramWidth1PropertyChanged));
     public static readonly DependencyProperty HistogramWidth2Property =
-      DependencyProperty.Register(StringTable.HistogramWidth2, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(5.0, HistogramWidth2PropertyChanged));
+      DependencyProperty.Register(Strings.HistogramWidth2, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(5.0, HistogramWidth2PropertyChanged));
     public static readonly DependencyProperty HistogramColor1Property =
-      DependencyProperty.Register(StringTable.HistogramColor1, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramPositiveStrong, HistogramColor1PropertyChanged));
+      DependencyProperty.Register(Strings.HistogramColor1, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramPositiveStrong, HistogramColor1PropertyChanged));
     public static readonly DependencyProperty HistogramColor2Property =
-      DependencyProperty.Register(StringTable.HistogramColor2, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramNegativeStrong, HistogramColor2PropertyChanged));
+      DependencyProperty.Register(Strings.HistogramColor2, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramNegativeStrong, HistogramColor2PropertyChanged));
     public static readonly DependencyProperty HistogramTitle1Property =
-      DependencyProperty.Register(StringTable.HistogramTitle1, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(StringTable.Histogram, HistogramTitle1PropertyChanged));
+      DependencyProperty.Register(Strings.HistogramTitle1, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(Strings.Histogram, HistogramTitle1PropertyChanged));
     public static readonly DependencyProperty HistogramTitle2Property =
-      DependencyProperty.Register(StringTable.HistogramTitle2, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(StringTable.Histogram, HistogramTitle2PropertyChanged));
+      DependencyProperty.Register(Strings.HistogramTitle2, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(Strings.Histogram, HistogramTitle2PropertyChanged));
     public static readonly DependencyProperty HistogramsStackedProperty =
-      DependencyProperty.Register(StringTable.HistogramsStacked, typeof(bool), typeof(TwoHistogramsAndLine), new PropertyMetadata(true, HistogramsStackedChanged));
+      DependencyProperty.Register(Strings.HistogramsStacked, typeof(bool), typeof(TwoHistogramsAndLine), new PropertyMetadata(true, HistogramsStackedChanged));
     public static readonly DependencyProperty LimitYToStackSegmentProperty =
-      DependencyProperty.Register(StringTable.LimitYToStackSegment, typeof(bool), typeof(TwoHistogramsAndLine), new PropertyMetadata(true, LimitYToStackSegmentChanged));
+      DependencyProperty.Register(Strings.LimitYToStackSegment, typeof(bool), typeof(TwoHistogramsAndLine), new PropertyMetadata(true, LimitYToStackSegmentChanged));
     #endregion
     internal int id;
     const string Custom_Indicator_Group = "Custom Indicator";
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     public TwoHistogramsAndLine()
       : base(null, null)
     {
-      Title = StringTable.TwoHistogramsAndLineIndicator;
+      Title = Strings.TwoHistogramsAndLineIndicator;
       LineColor = Definitions.AppearanceSettings.LineSeriesColor;
       HistogramColor1 = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
       HistogramColor2 = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;

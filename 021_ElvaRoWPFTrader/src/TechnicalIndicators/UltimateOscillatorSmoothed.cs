@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Creates an instance of the UltimateOscillatorSmoothed type.
 		/// </summary>
-		public UltimateOscillatorSmoothed() : base()
+		public UltimateOscillatorSmoothed() : base(null, null)
 		{
 			Title = INDICATOR_NAME;
 			LineColor = Definitions.AppearanceSettings.IndicatorRed;

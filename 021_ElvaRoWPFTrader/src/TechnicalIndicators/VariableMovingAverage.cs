@@ -13,10 +13,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// </summary>
 	public class VariableMovingAverage : MovingAverage
 	{
+		private const string INDICATOR_NAME = "VMA";
 		/// <summary>
 		/// Creates an instance of the VariableMovingAverage type.
 		/// </summary>
-		public VariableMovingAverage() : base()
+		public VariableMovingAverage() : base(null, null, null, null)
 		{
 			Title = INDICATOR_NAME;
 			// Default period is 9 for this average.

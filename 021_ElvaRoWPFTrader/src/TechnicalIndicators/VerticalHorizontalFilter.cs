@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Creates an instance of the VerticalHorizontalFilter type.
 		/// </summary>
-		public VerticalHorizontalFilter() : base()
+		public VerticalHorizontalFilter() : base(null, null)
 		{
 			Title = INDICATOR_NAME;
 			LineColor = Definitions.AppearanceSettings.IndicatorGreen;

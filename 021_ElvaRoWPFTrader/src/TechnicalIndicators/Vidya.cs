@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	{
 
 
-        public VIDYA() : base()
+        public VIDYA() : base(null, null, null, null)
         {
             this.Title = "VIDYA";
             this.PeriodCount = 9;

@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         protected AxisY _yAxis;
 
 
-        public Volume() : base()
+        public Volume() : base(null, null)
         {
             this.Title = "Volume";
         }
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         /// <summary>
-        /// Used by olsnw to find this indicator's axis among the chart's Y axes.
+        /// Used by GetVisibleSegmentIndex to find this indicator's axis among the chart's Y axes.
         /// </summary>
         private bool IsOwnYAxis(ElvaRo.WPF.Charting.Axes.AxisY axis)
         {

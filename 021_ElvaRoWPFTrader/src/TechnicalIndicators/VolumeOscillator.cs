@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The zero line matches BARS_BASE_Y, the base the histogram bars start from.
             constantLine.Value = 0.0;
             constantLine.ShowInLegendBox = false;
-            constantLine.Title.Text = Strings.UserInterface.LongLabel_ZeroLeve2;
+            constantLine.Title.Text = Strings.LongLabel_ZeroLeve2;
             OwnerView.ConstantLines.Add(constantLine);
 
             yAxisSeg.Title.Text = Title;
@@ -456,15 +456,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 constantLine.LimitYToStackSegment =
                 LimitYToStackSegment;
 
-            volLineWithValueLabel = new ValueLabelLine(this.priceCanvas, this.axisXSub, this.yAxisSeg);
+            volLineWithValueLabel = new ValueLabelLine(this.OwnerChart, this.axisXSub, this.yAxisSeg);
             volLineWithValueLabel.SetValueLabelStyle(VOLineColor);
             volLineWithValueLabel.SetHidden(LimitYToStackSegment);
-            this.priceCanvas.LineLabels.Add(volLineWithValueLabel);
+            this.OwnerChart.volumeGridLines.Add(volLineWithValueLabel);
 
-            signalLineWithValueLabel = new ValueLabelLine(this.priceCanvas, this.axisXSub, this.yAxisSeg);
+            signalLineWithValueLabel = new ValueLabelLine(this.OwnerChart, this.axisXSub, this.yAxisSeg);
             signalLineWithValueLabel.SetValueLabelStyle(SignalLineColor);
             signalLineWithValueLabel.SetHidden(LimitYToStackSegment);
-            this.priceCanvas.LineLabels.Add(signalLineWithValueLabel);
+            this.OwnerChart.volumeGridLines.Add(signalLineWithValueLabel);
 
             // IsInitialized is set only after every series and label exists.
             IsInitialized = true;

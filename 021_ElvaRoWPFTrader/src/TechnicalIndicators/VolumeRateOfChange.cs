@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private const string DefaultTitle = "VROC";
 
         public VolumeRateOfChange()
-            : base(null, (string)null)
+            : base(null, null)
         {
             Title = "VROC";
             LineColor = Definitions.AppearanceSettings.IndicatorCyan;

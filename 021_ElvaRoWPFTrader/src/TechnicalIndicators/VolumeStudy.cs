@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static Color AppColor = Definitions.DeepYellow;
 
         public VolumeStudy()
-            : base(null, (string)null)
+            : base(null, null)
         {
             Title = "Volume";
             Color = Definitions.AppearanceSettings.VolumeIndicatorColor;

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         public WilliamsAccumulationDistribution() : base(null, null)
         {
-            this.Title = nameof(IndicatorType.WilliamsAccumulationDistribution);
+            this.Title = nameof(WilliamsAccumulationDistribution);
             // Assigning the colour here runs the change callback, which returns at once because no
             // series exists yet.
             this.LineColor = Definitions.AppearanceSettings.IndicatorGreen;

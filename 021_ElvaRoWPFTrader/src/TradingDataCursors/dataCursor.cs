@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 
 		// MetaInfo Tag? -> ClassName
 		if (series.Tag != null && series.Tag is Indicator)
-		  interString = ((Indicator)series.Tag).GetRedifiedSeriesText(series) + "  -  ";
+		  interString = ((Indicator)series.Tag).GetSeriesTitle(series) + "  -  ";
 
 		// Basic string
 		interString += basicString;
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 						{
 							if(trader.PriceAxisType == AxisType.Percentage)
 							{
-								double start = ((SecondarySymbol)series.Tag).SymbolStartValue;
+								double start = ((SecondarySymbol)series.Tag)._trackingMultiple;
 								// Percentage change from the symbol's start value. For example,
 								// start 50 and value 55 give 10.00%. A start of 0 gives infinity
 								// or NaN.
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 
 					#region update color RSI max-min-middle
 					if (series.Tag is RelativeStrengthIndex){
-				    series.LineStyle.Color = ((RelativeStrengthIndex)series.Tag).SetcolorCustom(yAxisValue);
+				    series.LineStyle.Color = ((RelativeStrengthIndex)series.Tag).GetColorByValue(yAxisValue);
 			      }
           #endregion update color
 
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 				// Volume Series
 				else if (series.Tag is Volume)
 				{
-			((Volume)series.Tag).GetBarIndex((int)valueOfMouseX);
+			((Volume)series.Tag).olsbl((int)valueOfMouseX);
 				}
 			}
 
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 			  
 			  if (trader.PriceAxisType == AxisType.Percentage)
 			  {
-				  double start = ((SecondarySymbol)stockSeries.Tag).SymbolStartValue;
+				  double start = ((SecondarySymbol)stockSeries.Tag)._trackingMultiple;
 				  double percentage = ((stockSeries.DataPoints[(int)Math.Round(valueX)].Close - start) / (start)) * 100;
 				  stockSeries.Title.Text = modifyCursorSeriesWithTTL(stockSeries, stockSeries.DataPoints[(int)Math.Round(valueX)].Close.ToString("#,##0.00") + "[" + percentage.ToString("#,##0.00") + "%]");
 					}
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 							valueAnn.Text = ((nearesrY - start) / (start) * 100d).ToString("#,##0.00") + " % ";
 						}
 						else {
-							double start = ((SecondarySymbol)nearestSeries.Tag).SymbolStartValue;
+							double start = ((SecondarySymbol)nearestSeries.Tag)._trackingMultiple;
 
 							valueAnn.Text = ((nearesrY - start) / (start) * 100d).ToString("#,##0.00") + " % ";
 						}
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 		var col = Colors.Red;
 		if (series is PointLineSeries && series.Tag is RelativeStrengthIndex)
 		{
-		  col = ((RelativeStrengthIndex)series.Tag).SetcolorCustom(val);
+		  col = ((RelativeStrengthIndex)series.Tag).GetColorByValue(val);
 		}
 		else if (series is PointLineSeries)
 		{

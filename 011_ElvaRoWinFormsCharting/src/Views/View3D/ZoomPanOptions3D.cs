@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void InitializeThis()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomIn.m_rdcInternal, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleEdgeZoomIn.m_rdcInternal, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
 
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomOut.m_rdcInternal, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleEdgeZoomOut.m_rdcInternal, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
 
             InitRectangleZoomingThreshold();
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             maximum = new PointDouble3D();
             // Reuses the out parameters as scratch space for each series' own bounds. The combined
             // result is written back after the loop.
-            List<SeriesBase3D> series = m_view3DOwner.GetSeriesPalAndTitle();
+            List<SeriesBase3D> series = m_view3DOwner.GetAllSeries();
             if (0 < series.Count)
             {
                 double minX = double.MaxValue;
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_colorZoomBoxUI != value)
                 {
                     // Writes the UI and rendering copies together so they cannot drift apart.
-                    ChartTools.SetColorAndUpdateColorRD(ref m_colorZoomBoxUI, value, ref m_colorZoomBoxRD);
+                    ChartTools.AssignColorUI(ref m_colorZoomBoxUI, value, ref m_colorZoomBoxRD);
                     ExecPropertyChanged(this, this, 0, "");
                 }
             }
@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_ppZoomPadding = value;
                 // Zoom padding changes the client area, so an XY-style owner recalculates its size
                 // before the redraw.
-                if (m_viewOwner is ViewBase) ((ViewBase)m_viewOwner).UpdateClientSize();
+                if (m_view3DOwner is ViewBase) ((ViewBase)m_view3DOwner).UpdateClientSize();
                 ExecPropertyChanged(this, this, 0, null);
             }
         }

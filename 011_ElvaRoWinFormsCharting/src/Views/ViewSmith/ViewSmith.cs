@@ -205,9 +205,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				{
 					// The cached render info is invalidated around the centre update and then
 					// enabled again.
-					OwnerChart.InvalidateLastRenderInfo();
+					OwnerChart.ibigs();
 					TranslateValueToCoord(m_ppZoomCenter);
-					OwnerChart.EnableLastRenderInfo(true);
+					OwnerChart.ibigt(true);
 				}
 			}
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 			// This evaluates CalcRadius(zoomFactor, m_Axis) one extra time just to build the trace
 			// arguments.
-			DebugTrace.Write("m_fDiameterNaturalPx {0}", new object[] { m_fDiameterNaturalPx, CalcRadius(zoomFactor, m_Axis), zoomFactor });
+			DebugTrace.Write("m_fDiameterNaturalPx {0}", new object[] { m_fMinDrawDimension, CalcRadius(zoomFactor, m_Axis), zoomFactor });
 
 			return CalcRadius(zoomFactor, m_Axis);
 		}
@@ -238,28 +238,28 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				var axis = m_Axis;
 				// The pixel diameter scales linearly with zoom: for example, a natural 400 px at
 				// zoom 2.5 gives 1000 px, and the axis converts that to a logical diameter.
-				var diameterPx = m_fDiameterNaturalPx * m_dZoomScale;
+				var diameterPx = m_fMinDrawDimension * m_dZoomScale;
 
 				var loDiameter = axis.CalcLogicalDiameter(diameterPx);
-				m_dLoDiameter = loDiameter;
-				m_fLoRadius = (float) (m_dLoDiameter/2);
-				axis.m_dLoMaxDiameter = loDiameter;
+				m_dCircleDiameter = loDiameter;
+				m_fLoRadius = (float) (m_dCircleDiameter/2);
+				axis.m_dGridDiameterMax = loDiameter;
 
 				// The logical diameter is checked only after it has been stored in the view and
 				// the axis, so an infinite result leaves those fields set when the exception is
 				// thrown.
-				if (double.IsInfinity(m_dLoDiameter))
+				if (double.IsInfinity(m_dCircleDiameter))
 				{
 					throw new ArgumentException("Logical bounds of view would be infinite");
 				}
 
-				m_dInnerDiameterPx = diameterPx;
+				m_dDiameter = diameterPx;
 				// The outer radius is stored squared so hit tests can compare squared distances
 				// without taking a square root; a 1000 px diameter gives 500² = 250000.
-				m_dOuterRadSq = Math.Pow(m_dInnerDiameterPx/2, 2);
+				m_dOuterRadSq = Math.Pow(m_dDiameter/2, 2);
 
-				m_Axis.m_bDrawDiameterAxisLine = m_Axis.m_bDiamAxisLineVisible;
-				m_Axis.m_bDrawAngularAxis = true;
+				m_Axis.m_bIsAxisDrawDataDirty = m_Axis.m_bDiamAxisLineVisible;
+				m_Axis.m_bIsGridDrawDataDirty = true;
 				m_bContentMaskDirty = true;
 			}
 
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			var pZoomCenter = m_ZoomCenterLogRef;
 			// Squared distances are compared, so a series with ClipInsideGraph drops points
 			// outside the circle of logical radius m_dLoDiameter/2 around the zoom centre.
-			var maxLoRadiusSq = Math.Pow(m_dLoDiameter/2, 2);
+			var maxLoRadiusSq = Math.Pow(m_dCircleDiameter/2, 2);
 
 			foreach (var pls in m_listSmithLineSeries)
 			{

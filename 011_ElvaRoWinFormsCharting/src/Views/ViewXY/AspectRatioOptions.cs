@@ -96,20 +96,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			ViewXY viewXY = null;
 			if(this.m_owner != null) 
 			{
-				viewXY = this.m_owner.ChartOwner as ViewXY;
+				viewXY = this.m_owner.m_Parent as ViewXY;
 			}
 			if(!this.m_bUpdatedAspectRatioByPropertySetter 
 				&& this.m_aspectRatio == ViewAspectRatio.Off
 				&& viewXY != null
-				&& ValidCheck.IsValidAndConstructed(this.m_Chart, false)
-				&& 0 < this.m_Chart.LayoutWidth
-				&& 0 < this.m_Chart.LayoutHeight
+				&& ChartExtensions.IsValid(this.m_Chart, false)
+				&& 0 < this.m_Chart.lmtct
+				&& 0 < this.m_Chart.lmtcs
 				) 
 			{
 				// The ratio is panel width/height multiplied by the X range over the Y range. For
 				// example, an 800x400 panel with an X range of 10 and a Y range of 5 gives 2 * 10
 				// / 5 = 4.
-				double dPanelW_H = (double)this.m_Chart.LayoutWidth / (double)this.m_Chart.LayoutHeight;
+				double dPanelW_H = (double)this.m_Chart.lmtct / (double)this.m_Chart.lmtcs;
 				int iXAxesCnt = viewXY.m_listXAxes != null ? viewXY.m_listXAxes.Count : 0;
 				int iYAxesCnt = viewXY.m_listYAxes != null ? viewXY.m_listYAxes.Count : 0;
 				// Both indexes must lie within their axis lists; when they do not, the stored
@@ -149,12 +149,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			ViewXY _viewXY = null;
 			if(this.m_owner != null) 
 			{
-				_viewXY = this.m_owner.ChartOwner as ViewXY;
+				_viewXY = this.m_owner.m_Parent as ViewXY;
 			}
 
 			if(_viewXY != null && _viewXY.m_zoomPanOptions != null)
 			{
-				_viewXY.m_zoomPanOptions.AspectRatioChanged();
+				_viewXY.m_zoomPanOptions.icgfn();
 			}
 			
 			if(_viewXY != null && aspectRt != this.m_aspectRatio && this.m_aspectRatio == ViewAspectRatio.Manual) 
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				this.m_bUpdatedAspectRatioByPropertySetter = false;
 				uiReturn = 0;
 			}
-			else if(_viewXY != null && _viewXY.m_axisLayout != null && ValidCheck.IsValidAndConstructed(_viewXY.m_Chart, false)) 
+			else if(_viewXY != null && _viewXY.m_axisLayout != null && ChartExtensions.IsValid(_viewXY.m_Chart, false)) 
 			{
 				// Stacked and Segmented Y layouts reject aspect ratio; the mode reverts to Off
 				// with a warning, while the change flag stays as computed.
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// index is clamped to 0 before the chart is ready.
 				int iIndexMax = 0;
 				// Support checking.
-				if(ValidCheck.IsValidAndConstructed(this.m_Chart, false))
+				if(ChartExtensions.IsValid(this.m_Chart, false))
 				{
 					if(this.m_Chart.m_viewXY != null)
 					{
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// last Y axis; when there is no valid view the maximum is 0.
 				int iIndexMax = 0;
 				// Support checking.
-				if(ValidCheck.IsValidAndConstructed(this.m_Chart, false))
+				if(ChartExtensions.IsValid(this.m_Chart, false))
 				{
 					if(this.m_Chart.m_viewXY != null)
 					{

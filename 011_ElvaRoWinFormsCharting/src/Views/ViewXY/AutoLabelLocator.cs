@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				int existingIndex = -1;
 				for (int i = 0; i < m_iCountListItems; i++)
 				{
-					if (seriesTitle.m_titleBorderedFilled.m_item != null && seriesTitle.m_titleBorderedFilled.m_item == m_seriesTitleLocations[i].m_titleBorderedFilled.m_item)
+					if (seriesTitle.m_titleBorderedFilled.m_objectRelated != null && seriesTitle.m_titleBorderedFilled.m_objectRelated == m_seriesTitleLocations[i].m_titleBorderedFilled.m_objectRelated)
 					{
 						existingIndex = i;
 						break;
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				// A matching title only takes the new point. Its candidates are kept, and no
 				// recalculation is requested.
-				m_seriesTitleLocations[existingIndex].m_titleBorderedFilled.Point = seriesTitle.m_titleBorderedFilled.Point;
+				m_seriesTitleLocations[existingIndex].m_titleBorderedFilled.m_pnLocation = seriesTitle.m_titleBorderedFilled.m_pnLocation;
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					iList.m_indexInUse = -1;
 
-					var seriesTitle = iList.m_titleBorderedFilled.m_title as TitleBase;
+					var seriesTitle = iList.m_titleBorderedFilled.m_titleRelated as TitleBase;
 					if (seriesTitle is SeriesTitle)
 					{
 						// A title that is not locked loses its anchor. NaN marks it as not placed.
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			for (int i = 0; i < m_iCountListItems; i++)
 			{
 				SeriesTitleLocation stlI = m_seriesTitleLocations[i];
-				SeriesBaseXY series = stlI.m_titleBorderedFilled.m_item as SeriesBaseXY;
+				SeriesBaseXY series = stlI.m_titleBorderedFilled.m_objectRelated as SeriesBaseXY;
 				if (series != null)
 				{
 					if (series is PointLineSeriesBase)
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			stl.ResetCurrentLocation();
 
 			List<PointFloat> candidates = null;
-			object item = stl.m_titleBorderedFilled.m_item;
+			object item = stl.m_titleBorderedFilled.m_objectRelated;
 
 			if (item is PointLineSeries)
 			{
@@ -809,8 +809,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				candidates = reduced;
 			}
 
-			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
-			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
+			float titleWidth = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 			count = candidates.Count;
 
 			// firstCandidate is copied before any removal, so it is the first candidate before
@@ -916,7 +916,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// edges and is not reported.
 			if (nonMovableItem.m_dAngle % 360d != 0d)
 			{
-				TitleBase title = nonMovableItem.m_title as TitleBase;
+				TitleBase title = nonMovableItem.m_titleRelated as TitleBase;
 				if (title == null)
 					return false;
 
@@ -970,7 +970,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 			// An unrotated item is compared by its stored upper-left rectangle.
-			if (nonMovableItem.m_title != null && rect.IntersectsWith((nonMovableItem.m_title as TitleBase).m_rect_UL))
+			if (nonMovableItem.m_titleRelated != null && rect.IntersectsWith((nonMovableItem.m_titleRelated as TitleBase).m_rect_UL))
 				return true;
 
 			return false;
@@ -986,8 +986,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				for (int i = 0; i < stl.m_pfLocationCandidates.Length; i++)
 				{
-					float width = stl.m_titleBorderedFilled.Size.Width;
-					float height = stl.m_titleBorderedFilled.Size.Height;
+					float width = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+					float height = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 					RectangleRD rect = new RectangleRD(stl.m_pfLocationCandidates[i].X - width / 2f, stl.m_pfLocationCandidates[i].Y - height / 2f, width, height);
 
 					if (m_Chart.m_dxRenderer != null)
@@ -1046,8 +1046,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		private bool IsFarFromCrossingPoint(SeriesTitleLocation stl, PointFloat candidate, PointFloat crossingPoint)
 		{
-			float width = stl.m_titleBorderedFilled.Size.Width;
-			float height = stl.m_titleBorderedFilled.Size.Height;
+			float width = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+			float height = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 
 			// A candidate counts as near when the crossing point lies inside a box of twice the
 			// title size on each side. For example, for a 40 x 12 title at (100, 50), crossings
@@ -1137,8 +1137,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// The title's rotated corners give the size of its axis-aligned bounding box. For
 			// example, a 40 x 12 title at 90 degrees needs a 12 x 40 area.
 			double angle = MathRoutines.DegreesAsRadians(stl.m_titleBorderedFilled.m_dAngle % 360d);
-			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
-			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
+			float titleWidth = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 			List<PointFloat> candidates = new List<PointFloat>(100);
 
 			PointFloat[] corners = new PointFloat[]
@@ -1226,8 +1226,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			List<PointFloat> candidates = new List<PointFloat>(50);
 			RectangleRD lineRect = constantLine.m_rectLine;
-			int titleWidth = (int)stl.m_titleBorderedFilled.Size.Width;
-			int titleHeight = (int)stl.m_titleBorderedFilled.Size.Height;
+			int titleWidth = (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+			int titleHeight = (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 
 			int maxX = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
 			int minY = m_Chart.m_viewXY.m_iMarginTop + titleHeight;
@@ -1268,8 +1268,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		private List<PointFloat> GetPolygonSeriesCandidates(SeriesTitleLocation stl, PolygonSeries polygonSeries)
 		{
 			List<PointFloat> candidates = new List<PointFloat>((int)m_uMaxLocationCandidates);
-			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
-			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
+			float titleWidth = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 			float minX = m_Chart.m_viewXY.m_iMarginLeft;
 			float maxX = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth;
 			float minY = m_Chart.m_viewXY.m_iMarginTop;
@@ -1329,7 +1329,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		private List<PointFloat> GetBarSeriesCandidates(SeriesTitleLocation stl, BarSeries barSeries)
 		{
 			List<PointFloat> candidates = new List<PointFloat>(50);
-			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
+			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 
 			for (int count = barSeries.m_renderData.m_listRects.Count, i = 0; i < count; i++)
 			{
@@ -1373,8 +1373,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			List<PointFloat> m_pfTmp = new List<PointFloat>(2000);
 
-			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
-			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
+			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
+			float titleWidth = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
 			float MarginLeft = m_Chart.m_viewXY.m_iMarginLeft + titleWidth/2;
 			float MarginRight = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth/2;
 			float MarginTop = m_Chart.m_viewXY.m_iMarginTop + titleHeight/2;
@@ -1455,8 +1455,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			List<PointFloat> m_pfTmp = new List<PointFloat>(2000);
 
-			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
-			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
+			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
+			float titleWidth = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
 			float MarginLeft = m_Chart.m_viewXY.m_iMarginLeft + titleWidth / 2;
 			float MarginRight = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
 			float MarginTop = m_Chart.m_viewXY.m_iMarginTop + titleHeight / 2;
@@ -1923,8 +1923,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private void HandleDataPerTitle( SeriesBaseXY series, SeriesTitleLocation iList, PointFloat[] pfBackup)
 		{
-			float titleWidth = iList.m_titleBorderedFilled.Size.Width;
-			float titleHeight = iList.m_titleBorderedFilled.Size.Height;
+			float titleWidth = iList.m_titleBorderedFilled.m_rectFTextMeasured.Width;
+			float titleHeight = iList.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 
 			// Candidates are removed when their title box is outside the graph or touches this
 			// series' data. A visible line is tested against each segment; visible points are
@@ -2110,10 +2110,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		private RectangleRD RenderPropertySizeToIntrectangle( RenderProperty renderProperty )
 		{
-			return new RectangleRD(	(int)(renderProperty.Point.X - renderProperty.Size.Width / 2),
-									(int)(renderProperty.Point.Y - renderProperty.Size.Height / 2),
-									(int)renderProperty.Size.Width,
-									(int)renderProperty.Size.Height );
+			return new RectangleRD(	(int)(renderProperty.m_pnLocation.X - renderProperty.m_rectFTextMeasured.Width / 2),
+									(int)(renderProperty.m_pnLocation.Y - renderProperty.m_rectFTextMeasured.Height / 2),
+									(int)renderProperty.m_rectFTextMeasured.Width,
+									(int)renderProperty.m_rectFTextMeasured.Height );
 		}
 
 		private static RectangleRD RenderPropertySizeToIntransRectangle( TitleBase pt )
@@ -2128,10 +2128,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			PointFloat tfp = stl.GetCurrentAnchorLocation();
 
-			int Left = (int)(tfp.X - stl.m_titleBorderedFilled.Size.Width / 2);
-			int Top = (int)(tfp.Y - stl.m_titleBorderedFilled.Size.Height / 2);
+			int Left = (int)(tfp.X - stl.m_titleBorderedFilled.m_rectFTextMeasured.Width / 2);
+			int Top = (int)(tfp.Y - stl.m_titleBorderedFilled.m_rectFTextMeasured.Height / 2);
 
-			return new RectangleRD(Left, Top, (int)stl.m_titleBorderedFilled.Size.Width, (int)stl.m_titleBorderedFilled.Size.Height);
+			return new RectangleRD(Left, Top, (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Width, (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Height);
 		}
 
 
@@ -2142,10 +2142,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             PointFloat tfp = stl.GetCurrentAnchorLocation(v);
 
-            int Left = (int)(tfp.X - stl.m_titleBorderedFilled.Size.Width / 2);
-            int Top = (int)(tfp.Y - stl.m_titleBorderedFilled.Size.Height / 2);
+            int Left = (int)(tfp.X - stl.m_titleBorderedFilled.m_rectFTextMeasured.Width / 2);
+            int Top = (int)(tfp.Y - stl.m_titleBorderedFilled.m_rectFTextMeasured.Height / 2);
 
-            return new RectangleRD(Left, Top, (int)stl.m_titleBorderedFilled.Size.Width, (int)stl.m_titleBorderedFilled.Size.Height);
+            return new RectangleRD(Left, Top, (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Width, (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Height);
         }
 
 
@@ -2155,15 +2155,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		private bool CheckListItemMovableState( SeriesTitleLocation stl)
 		{
 			bool autoPosition = false;
-			SeriesTitle st = stl.m_titleBorderedFilled.m_title as SeriesTitle;
+			SeriesTitle st = stl.m_titleBorderedFilled.m_titleRelated as SeriesTitle;
 
 			if( st != null)
 			{
 				autoPosition = st.m_bAutoPlacement && st.m_bLockAutoPosition;
 			}
-			else if (stl.m_titleBorderedFilled.m_title is PolygonSeriesTitle)
+			else if (stl.m_titleBorderedFilled.m_titleRelated is PolygonSeriesTitle)
 			{
-				PolygonSeriesTitle pst = stl.m_titleBorderedFilled.m_title as PolygonSeriesTitle;
+				PolygonSeriesTitle pst = stl.m_titleBorderedFilled.m_titleRelated as PolygonSeriesTitle;
 				autoPosition = pst.m_bAutoPlacement && pst.m_bLockAutoPosition;
 			}
 
@@ -2215,15 +2215,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// Polygon series keep their own title type. Other XY series use GetTitle. Any other
 			// item leaves finalTitle null.
-			if (renderProperty.m_item is PolygonSeries)
+			if (renderProperty.m_objectRelated is PolygonSeries)
 			{
-				PolygonSeriesTitle pst = (renderProperty.m_item as PolygonSeries).m_title;
+				PolygonSeriesTitle pst = (renderProperty.m_objectRelated as PolygonSeries).m_title;
 				bIsManual = pst.m_bLockAutoPosition;
 				finalTitle = pst;
 			}
-			else if (renderProperty.m_item is SeriesBaseXY)
+			else if (renderProperty.m_objectRelated is SeriesBaseXY)
 			{
-				SeriesTitle st = (renderProperty.m_item as SeriesBaseXY).GetTitle();
+				SeriesTitle st = (renderProperty.m_objectRelated as SeriesBaseXY).GetTitle();
 				bIsManual = st.m_bLockAutoPosition;
 				finalTitle = st;
 			}
@@ -2341,9 +2341,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 if (IsWithinRectangle(p))
                 {
-                    RenderProperty rt = new RenderProperty(renderProperty.m_item,
-                                                            renderProperty.m_title,
-                                                            renderProperty.Text,
+                    RenderProperty rt = new RenderProperty(renderProperty.m_objectRelated,
+                                                            renderProperty.m_titleRelated,
+                                                            renderProperty.m_strText,
                                                             p,
                                                             renderProperty.m_color,
                                                             renderProperty.AlignmentPoint,
@@ -2352,9 +2352,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                             renderProperty.Angle,
                                                             ref rtmp);
 
-                    RectangleRD r = new RectangleRD(p.X - renderProperty.Size.Width / 2,
-                            p.Y - renderProperty.Size.Height / 2,
-                            renderProperty.Size.Width, renderProperty.Size.Height);
+                    RectangleRD r = new RectangleRD(p.X - renderProperty.m_rectFTextMeasured.Width / 2,
+                            p.Y - renderProperty.m_rectFTextMeasured.Height / 2,
+                            renderProperty.m_rectFTextMeasured.Width, renderProperty.m_rectFTextMeasured.Height);
 
                     // The title is skipped when no part of its box is inside the graph area.
                     if (IsWithinRectangle(r) == false)
@@ -2486,9 +2486,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 if (IsWithinRectangle(p))
                 {
-                    RenderProperty rt = new RenderProperty(renderProperty.m_item,
-                                                            renderProperty.m_title,
-                                                            renderProperty.Text,
+                    RenderProperty rt = new RenderProperty(renderProperty.m_objectRelated,
+                                                            renderProperty.m_titleRelated,
+                                                            renderProperty.m_strText,
                                                             p,
                                                             renderProperty.m_color,
                                                             renderProperty.AlignmentPoint,
@@ -2501,9 +2501,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     listRenderItemForRute.AddRange(bft.m_shadow.GetShadowGDI(rt));
                     listRenderItemForRute.Add(rt);
 
-                    RectangleRD r = new RectangleRD(p.X - renderProperty.Size.Width / 2,
-                            p.Y - renderProperty.Size.Height / 2,
-                            renderProperty.Size.Width, renderProperty.Size.Height);
+                    RectangleRD r = new RectangleRD(p.X - renderProperty.m_rectFTextMeasured.Width / 2,
+                            p.Y - renderProperty.m_rectFTextMeasured.Height / 2,
+                            renderProperty.m_rectFTextMeasured.Width, renderProperty.m_rectFTextMeasured.Height);
 
                     if (bft.m_fill != null && bft.m_fill.m_enumStyle != FillStyle.NoFill)
                     {
@@ -2529,7 +2529,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			for (int i = 0; i < m_iCountListItems; i++)
 			{
-				if( m_seriesTitleLocations[i].m_titleBorderedFilled.m_title == (object)removeMe )
+				if( m_seriesTitleLocations[i].m_titleBorderedFilled.m_titleRelated == (object)removeMe )
 				{
 					// The working entry is disposed and removed, and the count is kept in step
 					// with the list.
@@ -2551,7 +2551,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			for (int i = 0; i < m_iCountListItems; i++)
 			{
-				if (m_seriesTitleLocations[i].m_titleBorderedFilled.m_title == (object)removeMe)
+				if (m_seriesTitleLocations[i].m_titleBorderedFilled.m_titleRelated == (object)removeMe)
 				{
 					SeriesTitle newST = removeMe;
 
@@ -2560,10 +2560,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// The candidates are recalculated only when the colour or the text changed. A
 					// change of alignment alone does not trigger it.
 					bool bChanged = ColorRGBAClass.ColorsDiffer(m_seriesTitleLocations[i].m_titleBorderedFilled.m_color, newST.m_colorTitle)
-						|| m_seriesTitleLocations[i].m_titleBorderedFilled.Text != newST.m_strTitleText;
+						|| m_seriesTitleLocations[i].m_titleBorderedFilled.m_strText != newST.m_strTitleText;
 
 					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = ColorRGBAClass.FromColorRD(newST.m_colorTitle);
-					m_seriesTitleLocations[i].m_titleBorderedFilled.Text = newST.m_strTitleText;
+					m_seriesTitleLocations[i].m_titleBorderedFilled.m_strText = newST.m_strTitleText;
 
 					if (!bChanged)
 						break;

@@ -79,8 +79,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_pointStyle.m_dBorderWidth = (0);
             m_pointStyle.m_dHeight = (16);
             m_pointStyle.m_dWidth = (16);
-            ChartTools.AssignColor(ref m_pointStyle.m_ucColor1, ColorRD.FromArgb(150, ColorRD.Black), ref m_pointStyle.m_color1UI);
-            ChartTools.AssignColor(ref m_pointStyle.m_ucColor2, ColorRD.FromArgb(150, ColorRD.White), ref m_pointStyle.m_color2UI);
+            ChartTools.AssignColor(ref m_pointStyle.m_color1, ColorRD.FromArgb(150, ColorRD.Black), ref m_pointStyle.m_color1UI);
+            ChartTools.AssignColor(ref m_pointStyle.m_color2, ColorRD.FromArgb(150, ColorRD.White), ref m_pointStyle.m_color2UI);
         }
         #endregion
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// Reconciles the axis reference with the axis index once the chart is usable.
 			if( ChartExtensions.IsValid( m_Chart, false ) && m_Chart.m_viewXY != null )
 			{
-				ViewXY viewXY = ( (ChartXY)m_Chart ).m_viewXY;
+				ViewXY viewXY = ( (LightningChart)m_Chart ).m_viewXY;
 				if( this.m_axisX == null )
 				{
 					// With no axis reference, the setter resolves the stored index into an axis,
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // Coordinates are converted into device pixels, the space that m_recLinePath is
                 // kept in.
-                DIToDevice(ref x, ref y);
+                DipToPixels(ref x, ref y);
             }
 
             bool retval = false;
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		bool _UI_MakeMouseInteraction( UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, UserInteractiveObjectEventArgs objectEventArgs,
 			bool bWasOver, bool bAllowObjectInteraction, bool bAllowOtherHoveringToObject )
 		{
-			if( ( m_Chart == null ) || ( (ChartXY)m_Chart ).m_viewXY == null )
+			if( ( m_Chart == null ) || ( (LightningChart)m_Chart ).m_viewXY == null )
 			{
 				return false;
 			}
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// The base call is passed true for bWasOver, whatever the caller passed.
 			bInteraction = base._UI_MakeMouseInteraction( e, eventType, objectEventArgs, true, bAllowObjectInteraction, bAllowOtherHoveringToObject );
 
-			if( m_iMouseState == UserInteractiveObject.InteractionState.Drag )
+			if( m_eInteraction == UserInteractiveObject.InteractionState.Drag )
             {
                 bool bChangedPosition = false;
 
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						|| ( eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked )
 						|| ( eventType == UserInteractiveDeviceEventType.ButtonUp ) )
 					{
-						m_iMouseState = UserInteractiveObject.InteractionState.Idle;
+						m_eInteraction = UserInteractiveObject.InteractionState.Idle;
 						m_bObjectNeedsLayout = true;
 						return true;
 					}
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									tmpRes = ((ISingleLineSeriesSolveResultReturningSeries)lineSeries).SolveYCoordAtXCoord(m_iMouseX, false);
 								}
 
-								if (tmpRes.SolveStatus == LineSeriesCoordinateSolveResultState.OK)
+								if (tmpRes.SolveStatus == LineSeriesSolveStatus.OK)
 								{
 									hitFound = true;
 									// A changed hit index marks the position as changed even if
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									LineSeriesCoordinateSolveResult result = sampleDataSeriesToSolvePos.SolveYCoordAtXCoord(m_iMouseX, false);
 									// Check that we got nearest index. This could fail because of many reasons.
 									// This is mainly useful when we support more than one sample series so we can track the nearest if any.
-									if (result.SolveStatus == LineSeriesCoordinateSolveResultState.OK)
+									if (result.SolveStatus == LineSeriesSolveStatus.OK)
                     {
 										hitFound = true;
 										// Update the series member if hit index has changed.
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									// Check that we got nearest index. This could fail because of many reasons.
 									// This is mainly useful when we support more than one sample series so we can track the nearest if any.
 									if (result.SolveStatus ==
-										LineSeriesCoordinateSolveResultState.OK)
+										LineSeriesSolveStatus.OK)
 									{
 										hitFound = true;
 										// Update the series member if hit index has changed.
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									// Check that we got nearest index. This could fail because of many reasons.
 									// This is mainly useful when we support more than one sample series so we can track the nearest if any.
 									if (result.SolveStatus ==
-										LineSeriesCoordinateSolveResultState.OK)
+										LineSeriesSolveStatus.OK)
 									{
 										hitFound = true;
 										// Update the series member if hit index has changed.
@@ -604,17 +604,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				// A layout is needed when the value or mouse state changed, or when a hit index
 				// moved while the X value stayed the same.
-				m_bObjectNeedsLayout = dValueBefore != m_dXValue || m_iMouseStateBefore != m_iMouseState || bChangedPosition && dValueBefore == m_dXValue;
+				m_bObjectNeedsLayout = dValueBefore != m_dXValue || m_eInteractionPrev != m_eInteraction || bChangedPosition && dValueBefore == m_dXValue;
 			}
 
 			// Hover-type states are reset to Idle once the mouse is neither over the cursor nor
 			// dragging or selecting it.
 			if( !bWasOver && !m_bWasMouseOver &&
-				( m_iMouseState != UserInteractiveObject.InteractionState.Drag ) &&
-				( m_iMouseState != UserInteractiveObject.InteractionState.Selecting ) &&
-				( m_iMouseState != UserInteractiveObject.InteractionState.Idle ) )
+				( m_eInteraction != UserInteractiveObject.InteractionState.Drag ) &&
+				( m_eInteraction != UserInteractiveObject.InteractionState.Selecting ) &&
+				( m_eInteraction != UserInteractiveObject.InteractionState.Idle ) )
 			{
-				m_iMouseState = UserInteractiveObject.InteractionState.Idle;
+				m_eInteraction = UserInteractiveObject.InteractionState.Idle;
 			}
 
 			return bInteraction;
@@ -630,11 +630,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// dragging or holding a selection.
 			if( m_bAllowDragging )
 			{
-				if( ( m_iMouseState == UserInteractiveObject.InteractionState.IdleOver )
-					|| ( m_iMouseState == UserInteractiveObject.InteractionState.Drag )
-					|| ( m_iMouseState == UserInteractiveObject.InteractionState.Selecting )
-					|| ( m_iMouseState == UserInteractiveObject.InteractionState.Selected )
-					|| ( m_iMouseState == UserInteractiveObject.InteractionState.Release) )
+				if( ( m_eInteraction == UserInteractiveObject.InteractionState.IdleOver )
+					|| ( m_eInteraction == UserInteractiveObject.InteractionState.Drag )
+					|| ( m_eInteraction == UserInteractiveObject.InteractionState.Selecting )
+					|| ( m_eInteraction == UserInteractiveObject.InteractionState.Selected )
+					|| ( m_eInteraction == UserInteractiveObject.InteractionState.Release) )
 				{
 					// Cursor ( horzontal / vertical )
 					SetChartCursor(MouseCursors.VSplit);

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         private void DoConstruct()
         {
             // The layer texture is cleared to fully transparent black.
-            m_cTextureBGColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
+            m_sClearColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
 
             CreatePalette();
             // CreatePalette clears the dirty flag, so it is set here to force the first use to
@@ -146,9 +146,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         public void Clear()
         {
-            if (m_ownerView != null && Tools.IsOk(m_ownerView.m_owner, false) && m_ownerView.m_owner.m_rd != null)
+            if (m_ownerView_lightningChart != null && ChartExtensions.IsValid(m_ownerView_lightningChart.m_Chart, false) && m_ownerView_lightningChart.m_Chart.m_rd != null)
             {
-                LightningChart chart = m_ownerView.m_owner;
+                LightningChart chart = m_ownerView_lightningChart.m_Chart;
                 ElvaRo.RenderingEngine.IRenderingEngine rd = chart.m_rd;
                 // Engines that can redirect output clear the texture in place and then restore the
                 // previous destination. Other engines drop the texture instead.
@@ -161,17 +161,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         m_texture = rd.CreateRenderTargetTexture(chart.lmtct, chart.lmtcs);
                     }
                     rd.SetRenderTarget(0, ref m_texture, false);
-                    rd.Clear(m_cTextureBGColor, 1.0f, 0);
+                    rd.Clear(m_sClearColor, 1.0f, 0);
                     rd.SetRenderTarget(0, ref oldDestination, true);////set old rendering destination
                 }
                 else
                 {
-                    Tools.DestroyTexture(m_owner, ref m_texture);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_texture);
                 }
             }
             if (m_bPixelArrayDirty)
             {
-                Refresh();
+                RefreshChart();
             }
         }
 
@@ -213,10 +213,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_palette.m_dMinValue = 0.0;
             // The default steps are transparent at 0, blue at 30, yellow at 60 and red at 100,
             // with a minimum value of 0.
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0)), 0.0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 0 /*R*/, 0 /*G*/, 255 /*B*/)), 30.0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 255 /*G*/, 0 /*B*/)), 60.0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 0 /*G*/, 0 /*B*/)), 100.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0)), 0.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 0 /*R*/, 0 /*G*/, 255 /*B*/)), 30.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 255 /*G*/, 0 /*B*/)), 60.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 0 /*G*/, 0 /*B*/)), 100.0));
             m_palette.ChangeParentChartNode(this);
         }
 
@@ -230,11 +230,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             base.DisposeAllResources();
             if (0 <= m_iIntensityPixelBufferIndex)
             {
-                Tools.DestroyTexture(m_owner, ref m_iIntensityPixelBufferIndex);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iIntensityPixelBufferIndex);
             }
             if (0 <= m_iPixelBufferIndexInternal)
             {
-                Tools.DestroyTexture(m_owner, ref m_iPixelBufferIndexInternal);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iPixelBufferIndexInternal);
             }
         }
 
@@ -261,9 +261,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             modificationType |= 32u;
             modificationType |= 64u;
-            if (m_ownerView != null)
+            if (m_ownerView_lightningChart != null)
             {
-                m_ownerView.ExecPropertyChanged(this, sourceObject, modificationType, propertyModified);
+                m_ownerView_lightningChart.ExecPropertyChanged(this, sourceObject, modificationType, propertyModified);
             }
         }
 

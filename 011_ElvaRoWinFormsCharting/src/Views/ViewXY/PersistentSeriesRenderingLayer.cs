@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             : base(ownerView, xAxis)
         {
             // The texture is created at once, at the current render-target size.
-            ClearTextureUsingInternalBitmap();
+            RecreateTexture();
         }
 
 
@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Clearing sets the background colour, which schedules a clear on the next render
             // pass.
-            Clear(Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.Transparent));
+            Clear(ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.Transparent));
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// <param name="color"></param>
         public void Clear(System.Drawing.Color color)
         {
-            SetTextureBackgroundColor(Tools.ToRenderColor(color));
+            ClearLayer(ChartExtensions.ColorToRD(color));
         }
 
 
@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             base.DisposeAllResources();
             if (0 <= m_oldTexture)
             {
-                Tools.DestroyTexture(m_owner, ref m_oldTexture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldTexture);
             }
         }//DisposeGfxStuffInternalIO
 
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// <returns></returns>
         public PersistentRenderingResult RenderSeries(List<PointLineSeriesBase> seriesList)
         {
-            return RenderSingleSeries(seriesList);
+            return RenderSeries(seriesList);
         }
 
 
@@ -78,12 +78,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             m_fAlphaFactor = (float)factor;
             // Only the software engine goes further; for other engines the factor is just stored.
-            if (m_Chart != null && (m_owner.m_renderingEngine != LightningChart.RenderingEngine.Software))
+            if (m_Chart != null && (m_Chart.m_renderingEngine != LightningChart.RenderingEngine.Software))
             {
                 return;
             }
 
-            if (0 <= m_texture && m_ownerView != null && Tools.IsOk(m_ownerView.m_owner, false) && m_ownerView.m_owner.m_rd != null)
+            if (0 <= m_texture && m_ownerView_lightningChart != null && ChartExtensions.IsValid(m_ownerView_lightningChart.m_Chart, false) && m_ownerView_lightningChart.m_Chart.m_rd != null)
             {
                 // The old texture is handed over as a source and m_iTexture is set to -1. A new
                 // texture is created and the old one destroyed, and the pending flag tells the
@@ -92,14 +92,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_texture = -1;
                 m_bAlphaMultiplyPending = true;
 
-                ClearTextureUsingInternalBitmap();
-                Tools.DestroyTexture(m_owner, ref m_oldTexture);
+                RecreateTexture();
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldTexture);
                 // After a rebuild the factor goes back to 1 so it is not applied twice. Without a
                 // texture it stays stored for later.
                 m_fAlphaFactor = 1.0f;
             }
 
-            Refresh();
+            RefreshChart();
         }//MultiplyAlpha
 
     }//class PersistentSeriesRenderingLayer

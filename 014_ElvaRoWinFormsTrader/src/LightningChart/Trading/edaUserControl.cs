@@ -1,9 +1,7 @@
 using System.Collections.Concurrent;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Layout;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Shared.OperationalAssets;
 using ElvaRo;
 using System.Drawing;
 

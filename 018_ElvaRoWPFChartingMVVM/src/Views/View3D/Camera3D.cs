@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value < m_dMinViewDist)
             {
                 value = m_dMinViewDist;
-                ReportMessage(
+                HandleChartMessage(
                     MessageSeverity.Information, MessageType.CameraPositioningFailed,
                     "Camera distance to target must be at least as much as MinimumViewDistance property. View distance will be set to minimum.",
                     null, false, null, null);
@@ -1597,7 +1597,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // give target (0,0,50).
             if (distance < m_dMinViewDist)
             {
-                ReportMessage(MessageSeverity.Information, MessageType.CameraPositioningFailed,
+                HandleChartMessage(MessageSeverity.Information, MessageType.CameraPositioningFailed,
                     string.Format("Camera distance to target must be at least {0}, was {1}. Target will be moved accordingly.", m_dMinViewDist, distance),
                     null, false, null, null);
                 distance = (float)m_dMinViewDist;
@@ -1727,7 +1727,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (perspX == 0)
             {
                 Log.Exception("x pers. projection divisor == zero. matric invalid. !!>");
-                ReportMessage(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed,
+                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed,
                     "There was there was an error causing that 3D View could not be computed. View will be of favor reset.",
                     null, false, null, null);
                 return;

@@ -5,11 +5,9 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ChartControl = ElvaRo.WPF.ChartingMVVM.Controls.ChartControl;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using TextSource = ElvaRo.WPF.ChartingMVVM.Views.ViewBarChart.TextSource;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.Drawing.Design;
 
@@ -443,9 +441,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // Runs after the serialized fields are restored. Without it, the NonSerialized ColorRD
             // fields would not reflect the saved colours.
-            m_ARGBamb = ChartTools.SetColorRD(m_ambientColorUI);
-            m_ARGBdiff = ChartTools.SetColorRD(m_diffuseColorUI);
-            m_ARGBspec = ChartTools.SetColorRD(m_specularColorUI);
+            m_ARGBamb = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);
+            m_ARGBdiff = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
+            m_ARGBspec = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
         }
 
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using TextSource = ElvaRo.WPF.ChartingMVVM.Views.ViewBarChart.TextSource;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
@@ -34,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
              // The incoming colour is converted to ColorRD and back, so both the comparison and
              // the stored value use the colour in its rendering form. An equal result returns
              // without a redraw.
-             ColorRD v = ChartTools.SetColorRD((Color)e.NewValue);
+             ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
              if (t.m_ambientColorUI == ChartTools.CalcColor(v)) return;                          
              t.SetAmbientColor(ChartTools.CalcColor(v));
              //          Setter call of the property does not invalidate needed object => manual invalidate required
@@ -46,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// OnDeserialized from the UI fields below.
         /// </summary>
         [NonSerialized]
-        internal RenderingEngineBase.MaterialColors colors;
+        internal RenderingEngineBase.Material m_material;
         [Description("Gets or sets material main color. This is a dependency property.")]
         [DefaultValue(typeof(Color), "LightGray")]
         public Color DiffuseColor
@@ -58,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty DiffuseColorProperty = DependencyProperty.Register("DiffuseColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.LightGray, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.SetColorRD((Color)e.NewValue);
+                  ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
                   if (t.m_diffuseColorUI == ChartTools.CalcColor(v)) return;                                   
                   t.SetDiffuseColor(ChartTools.CalcColor(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
@@ -76,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty EmissiveColorProperty = DependencyProperty.Register("EmissiveColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Black, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.SetColorRD((Color)e.NewValue);
+                  ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
                   if (t.m_emissiveColorUI == ChartTools.CalcColor(v)) return;                  
                   t.SetEmissiveColor(ChartTools.CalcColor(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
@@ -93,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty SpecularColorProperty = DependencyProperty.Register("SpecularColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Gray, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.SetColorRD((Color)e.NewValue);
+                  ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
                   if (t.m_specularColorUI == ChartTools.CalcColor(v)) return;
                   t.SetSpecularColor(ChartTools.CalcColor(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
@@ -115,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                   t.m_dSpecularPowerUI = v;
                   // Specular power is kept twice: as a double for the property and as a float in
                   // colors for rendering.
-                  t.colors.fSpecularPower = (float)t.m_dSpecularPowerUI;
+                  t.m_material.m_fSpecularPower = (float)t.m_dSpecularPowerUI;
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
               }));
 
@@ -147,41 +146,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         private void InitElements()
         {
-            colors.m_ARGBamb = ColorRD.Black;
-            m_ambientColorUI = ChartTools.CalcColor(colors.m_ARGBamb);
-            colors.m_ARGBdiff = ColorRD.LightGray;
-            m_diffuseColorUI = ChartTools.CalcColor(colors.m_ARGBdiff);
-            colors.m_ARGBemis = ColorRD.Black;
-            m_emissiveColorUI = ChartTools.CalcColor(colors.m_ARGBemis);
-            colors.m_ARGBspec = ColorRD.Gray;
-            m_specularColorUI = ChartTools.CalcColor(colors.m_ARGBspec);
-            colors.fSpecularPower = 5;
-            m_dSpecularPowerUI = colors.fSpecularPower;            
+            m_material.m_ambientColor = ColorRD.Black;
+            m_ambientColorUI = ChartTools.CalcColor(m_material.m_ambientColor);
+            m_material.m_diffuseColor = ColorRD.LightGray;
+            m_diffuseColorUI = ChartTools.CalcColor(m_material.m_diffuseColor);
+            m_material.m_emissiveColor = ColorRD.Black;
+            m_emissiveColorUI = ChartTools.CalcColor(m_material.m_emissiveColor);
+            m_material.m_specularColor = ColorRD.Gray;
+            m_specularColorUI = ChartTools.CalcColor(m_material.m_specularColor);
+            m_material.m_fSpecularPower = 5;
+            m_dSpecularPowerUI = m_material.m_fSpecularPower;            
         }
 
         /// <summary>
-        /// These setters keep a UI field and its colors member in step. They are called only from
+        /// These setters keep a UI field and its m_material member in step. They are called only from
         /// the change callbacks, which invalidate afterwards.
         /// </summary>
         private void SetAmbientColor(Color v)
         {
             m_ambientColorUI = v;                        
-            colors.m_ARGBamb = ChartTools.SetColorRD(m_ambientColorUI);            
+            m_material.m_ambientColor = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);            
         }
         private void SetDiffuseColor(Color v)
         {
             m_diffuseColorUI = v;
-            colors.m_ARGBdiff = ChartTools.SetColorRD(m_diffuseColorUI);
+            m_material.m_diffuseColor = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
         }
         private void SetEmissiveColor(Color v)
         {
             m_emissiveColorUI = v;            
-            colors.m_ARGBemis = ChartTools.SetColorRD(m_emissiveColorUI);
+            m_material.m_emissiveColor = ChartTools.SetColorAndUpdateColorWPF(m_emissiveColorUI);
         }
         private void SetSpecularColor(Color v)
         {
             m_specularColorUI = v;            
-            colors.m_ARGBspec = ChartTools.SetColorRD(m_specularColorUI);
+            m_material.m_specularColor = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
         }
 
         #region SmartUI "dirty handlers"
@@ -192,31 +191,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal void SetSpecularPowerUI(double d)
         {
             m_dSpecularPowerUI = d;
-            colors.fSpecularPower = (float)m_dSpecularPowerUI;
+            m_material.m_fSpecularPower = (float)m_dSpecularPowerUI;
             SetCurrentValue(SpecularPowerProperty, m_dSpecularPowerUI);
         }
 
         /// <summary>
         /// The UI field is updated before SetCurrentValue, so the change callback compares against
-        /// the new colour. The colors member is then written directly.
+        /// the new colour. The m_material member is then written directly.
         /// </summary>
         internal void SetEmissiveColorUI(Color v)
         {
             m_emissiveColorUI = v;
             SetCurrentValue(EmissiveColorProperty, m_emissiveColorUI);
-            colors.m_ARGBemis = ChartTools.SetColorRD(v);
+            m_material.m_emissiveColor = ChartTools.SetColorAndUpdateColorWPF(v);
         }
         internal void SetDiffuseColorUI(Color v)
         {
             m_diffuseColorUI = v;
             SetCurrentValue(DiffuseColorProperty, m_diffuseColorUI);
-            colors.m_ARGBdiff = ChartTools.SetColorRD(v);
+            m_material.m_diffuseColor = ChartTools.SetColorAndUpdateColorWPF(v);
         }
         internal void SetSpecularColorUI(Color v)
         {
             m_specularColorUI = v;
             SetCurrentValue(SpecularColorProperty, m_specularColorUI);
-            colors.m_ARGBspec = ChartTools.SetColorRD(v);
+            m_material.m_specularColor = ChartTools.SetColorAndUpdateColorWPF(v);
         }
         #endregion
 
@@ -224,14 +223,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            // The colors value is created again here because serialization skipped it. Every
+            // The m_material value is created again here because serialization skipped it. Every
             // member is rebuilt from the serialized UI fields.
-            colors = new RenderingEngineBase.MaterialColors();
-            colors.m_ARGBamb = ChartTools.SetColorRD(m_ambientColorUI);
-            colors.m_ARGBdiff = ChartTools.SetColorRD(m_diffuseColorUI);
-            colors.m_ARGBemis = ChartTools.SetColorRD(m_emissiveColorUI);
-            colors.m_ARGBspec = ChartTools.SetColorRD(m_specularColorUI);
-            colors.fSpecularPower = (float)m_dSpecularPowerUI;
+            m_material = new RenderingEngineBase.Material();
+            m_material.m_ambientColor = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);
+            m_material.m_diffuseColor = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
+            m_material.m_emissiveColor = ChartTools.SetColorAndUpdateColorWPF(m_emissiveColorUI);
+            m_material.m_specularColor = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
+            m_material.m_fSpecularPower = (float)m_dSpecularPowerUI;
         }
         
         #region Utils
@@ -269,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // This member is NonSerialized and not a dependency property, so Freezable cloning
             // does not carry it over. It is assigned here from the source.
-            colors = src.colors;
+            m_material = src.m_material;
         }
         #endregion
     }

@@ -30,15 +30,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 	    int m_iSurfaceGridSeriesCount = 0;
 	    int m_iSurfaceMeshSeriesCount = 0;
 	    int m_iWaterfallSeriesCount = 0;
-	    List<UserInteractiveObjectHitInfo3D> m_listNearestMousedObjects;
-	    internal List<WallBase> m_listWallsSorted = new List<WallBase>();
+	    System.Collections.Generic.List<UserInteractiveObjectHitInfo3D> m_listNearestMousedObjects;
+	    internal System.Collections.Generic.List<WallBase> m_listWallsSorted = new System.Collections.Generic.List<WallBase>();
 	    PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 	    PointDouble3D m_movePointStart;
-	    Plane m_planeOnMovePointLast;
-	    Vector3 m_pointIntersectStartW;
-	    Ray m_rayOnMovePoint;
-	    Vector3 m_v3BackBottomRight;
-	    Vector3 m_v3FrontTopLeft;
+	    SharpDX.Plane m_planeOnMovePointLast;
+	    SharpDX.Vector3 m_pointIntersectStartW;
+	    SharpDX.Ray m_rayOnMovePoint;
+	    SharpDX.Vector3 m_v3BackBottomRight;
+	    SharpDX.Vector3 m_v3FrontTopLeft;
 	    internal PointDouble3D m_valueZoomEnd;
 	    internal PointDouble3D m_valueZoomStart;
 		/// <summary>
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					// are presumably handled through the events attached above. Models in the old
 					// list keep whatever owner they had.
 					foreach (VolumeModel model in newList)
-						model.SetOwner(view);
+						model.SetSubNodeOwners(view);
 				}
 				// One redraw covers removing the old models and adding the new ones. It runs after
 				// both lists have been handled, so it renders the final state.

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // A null axis is never stored as the final state: a default primary Z axis is created
             // in its place.
             if (m_ZAxisPrimary3D != null)
-                m_ZAxisPrimary3D.Create(this);
+                m_ZAxisPrimary3D.SetSubNodeOwners(this);
             else
                 CreateDefaultAxisZ3DPrimary();
 
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Null is replaced with a default secondary Z axis.
             if (m_ZAxisSecondary3D != null)
-                m_ZAxisSecondary3D.Create(this);
+                m_ZAxisSecondary3D.SetSubNodeOwners(this);
             else
                 CreateDefaultAxisZ3DSecondary();
 
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 // The wall type and normal are set before Create so that Create sees the final
                 // orientation.
-                m_wallLeft.Create(this);
+                m_wallLeft.SetSubNodeOwners(this);
             }
 
             // Update theme.
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallRight.m_vNormal.Y = 0;
                 m_wallRight.m_vNormal.Z = 0;
 
-                m_wallRight.Create(this);
+                m_wallRight.SetSubNodeOwners(this);
             }
 
             // Update theme.
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBack.m_vNormal.Y = 0;
                 m_wallBack.m_vNormal.Z = 1;
 
-                m_wallBack.Create(this);
+                m_wallBack.SetSubNodeOwners(this);
             }
 
             // Update theme.
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallFront.m_vNormal.Y = 0;
                 m_wallFront.m_vNormal.Z = -1;
 
-                m_wallFront.Create(this);
+                m_wallFront.SetSubNodeOwners(this);
             }
 
             // Update theme.
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallTop.m_vNormal.Y = 1;
                 m_wallTop.m_vNormal.Z = 0;
 
-                m_wallTop.Create(this);
+                m_wallTop.SetSubNodeOwners(this);
             }
 
             // Update theme.
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBottom.m_vNormal.Y = -1;
                 m_wallBottom.m_vNormal.Z = 0;
 
-                m_wallBottom.Create(this);
+                m_wallBottom.SetSubNodeOwners(this);
             }
 
             // Update theme.
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // A null options object is replaced with a default one, so bar view options are always
             // present after a switch.
             if (m_barViewOptions != null)
-                m_barViewOptions.Create(this);
+                m_barViewOptions.SetSubNodeOwners(this);
             else
                 CreateDefaultBarViewOptions3D();
         }
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // A null value is replaced with default orientation arrow options.
             if (m_orientationArrowsOptions != null)
-                m_orientationArrowsOptions.Create(this);
+                m_orientationArrowsOptions.SetSubNodeOwners(this);
             else
                 CreateDefaultOrientationArrowsOptions3D();
         }
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_legendBox3D != null)
             {
-                m_legendBox3D.Create(this);
+                m_legendBox3D.SetSubNodeOwners(this);
             }
         }
 
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // A null value is replaced with default zoom and pan options.
             if (m_zoomPanOptions != null)
-                m_zoomPanOptions.Create(this);
+                m_zoomPanOptions.SetSubNodeOwners(this);
             else
                 CreateZoomPanOptions();
         }
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             foreach (SeriesBase3D series in GetAll3DSeries())
             {
-                series.UpdateColors();
+                series.FreeDrawData();
             }
         }
 

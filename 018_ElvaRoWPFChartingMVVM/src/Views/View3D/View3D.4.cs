@@ -212,12 +212,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Unlike the series overload, scaling is not resolved here; an unbound polygon yields
 			// PointDouble3D.Empty.
-			if (polygon.m_axisX == null || polygon.m_axisY == null || polygon.m_axisZ == null)
+			if (polygon.m_axisX == null || polygon.m_yAxis == null || polygon.m_axisZ == null)
 				return PointDouble3D.Empty;
 
 			return new PointDouble3D(
 				polygon.m_axisX.GetPixelPosition(point.X, m_dimensions.m_dWidth),
-				polygon.m_axisY.GetPixelPosition(point.Y, m_dimensions.m_dHeight),
+				polygon.m_yAxis.GetPixelPosition(point.Y, m_dimensions.m_dHeight),
 				polygon.m_axisZ.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
 			);
 		}

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // InvalidateRenderObjectsUsingWalls reset the cached key to double.MinValue, so any
             // axis, wall, camera or size change forces a recompute. If the plane intersection
             // below fails, the key is not stored and the next call tries again.
-            if (startPoint.X != _mMoveOldAxisValue.X || startPoint.Y != _mMoveOldAxisValue.Y || startPoint.Z != _mMoveOldAxisValue.Z)
+            if (startPoint.X != m_movePointLast.X || startPoint.Y != m_movePointLast.Y || startPoint.Z != m_movePointLast.Z)
             {
                 float x = xAxis3D.ValueToPixel(startPoint.X, m_dimensions.m_dWidth);
                 float y = yAxis3D.ValueToPixel(startPoint.Y, m_dimensions.m_dHeight);
@@ -89,9 +89,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // reference for later deltas. ScreenCoordinate returns whole pixels, so the
                     // hit is slightly off the true point. Taking differences against the hit
                     // cancels that offset.
-                    _mMoveOldAxisValue.X = startPoint.X;
-                    _mMoveOldAxisValue.Y = startPoint.Y;
-                    _mMoveOldAxisValue.Z = startPoint.Z;
+                    m_movePointLast.X = startPoint.X;
+                    m_movePointLast.Y = startPoint.Y;
+                    m_movePointLast.Z = startPoint.Z;
                 }
             }
 
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    annotation.FreeDrawData(FreeDrawDataReason.TypeNone);
+                    annotation.FreeDrawData(FreeDrawDataReason.None);
                 }
             }
             // The legend is invalidated whenever it is visible and its appearance or position will
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_bShouldRepaintWalls = true;
                 if (m_cameraLocationChanged != null)
                 {
-                    theLightningChart.ExecuteAction(m_cameraLocationChanged, new object[] { m_camera, this, m_ownerChart });
+                    m_chart.RaiseEvent(CameraViewChanged, new object[] { m_camera, this, m_owner });
                 }
             }
 
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_bShouldRepaintWalls = true;
                 if (m_view3DSizeChanged != null)
                 {
-                    theLightningChart.ExecuteAction(m_view3DSizeChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_ownerChart });
+                    m_chart.RaiseEvent(DimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
                 }
             }
 
@@ -388,12 +388,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Models lacking any of the three axes get them assigned first. The
                         // comparison below then also matches models that use the view's default
                         // axes.
-                        if (polygon.m_axisX == null || polygon.m_axisY == null || polygon.m_axisZ == null)
+                        if (polygon.m_axisX == null || polygon.m_yAxis == null || polygon.m_axisZ == null)
                         {
                             polygon.SetSubNodeOwners(this);
                         }
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
-                        if (polygon.m_axisX == axis || polygon.m_axisY == axis || polygon.m_axisZ == axis)
+                        if (polygon.m_axisX == axis || polygon.m_yAxis == axis || polygon.m_axisZ == axis)
                         {
                             polygon.FreeAllDrawData();
                         }
@@ -414,11 +414,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // Same axis assignment as for polygons, before matching against the
                         // changed axis.
-                        if (mesh.m_axisX == null || mesh.m_axisY == null || mesh.m_axisZ == null)
+                        if (mesh.m_xAxis == null || mesh.m_yAxis == null || mesh.m_zAxis == null)
                         {
                             mesh.SetSubNodeOwners(this);
                         }
-                        if (mesh.m_axisX == axis || mesh.m_axisY == axis || mesh.m_axisZ == axis)
+                        if (mesh.m_xAxis == axis || mesh.m_yAxis == axis || mesh.m_zAxis == axis)
                         {
                             mesh.FreeDrawData();
                         }
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             FreeAxisRenderObjects(m_ZAxisPrimary3D);
             FreeAxisRenderObjects(m_ZAxisSecondary3D);
             // Resets the MovePoint cache key, so the next move recomputes its plane.
-            _mMoveOldAxisValue = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+            m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
         }
         /// <summary>
         /// Frees a single axis render object
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBottom.FreeAllDrawData();
             }
             // Resets the MovePoint cache key, so the next move recomputes its plane.
-            _mMoveOldAxisValue = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+            m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
         }
 
         /// <summary>
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             if (ia != ann && ia.m_bIsCurrentAnnotation)
                             {
                                 ia.m_bIsCurrentAnnotation = false;
-                                ia.FreeDrawData(FreeDrawDataReason.TypeNone);
+                                ia.FreeDrawData(FreeDrawDataReason.None);
                                 bNeedsRepaint = true;
                             }
                         }
@@ -1053,13 +1053,76 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 for (int iDev = 1; iDev < iDeviceCount; iDev++)
                 {
-                    SetInteractiveObjectToIdle(m_listNearestMousedObjects[iDev].Device as UserInteractiveObject);
+                    SetInteractiveObjectToIdle(m_listNearestMousedObjects[iDev].UserInteractiveObject as UserInteractiveObject);
                 }
             }
 
             // Returns true when any handler claimed the release. Otherwise it returns whether
             // m_axisDragMode changed during handling.
             return (bFoundObjectForDevice == false) ? dragAction != m_eZoomBoxStyle : true;
+        }
+
+        // ZoomOut: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.5.cs (ZoomOutByFactor, the same call
+        // shape); no 017/018 file holds a body for the ZoomOut(axis, factor) calls above.
+        /// <summary>
+        /// Zooms out an 3D axis by given factor.
+        /// </summary>
+        private void ZoomOut(Axes.Axis3DBase axis, double factor)
+        {
+            if (axis.m_scaleType == ScaleType.Linear)
+            {
+                double range = (axis.m_dMaximum - axis.m_dMinimum) / 2;
+                double center = axis.m_dMinimum + range;
+                range = range * factor;
+
+                double min = center - range;
+                double max = center + range;
+
+                if (axis.m_dMinimum != min || axis.m_dMaximum != max)
+                {
+                    axis.SetRange(min, max);
+                }
+            }
+            else
+            {
+                double newMax;
+                double newMin;
+
+                // Log axes scale the exponents rather than the values. Dividing log(min) and
+                // multiplying log(max) by the same factor moves both ends outward when min is
+                // above 1. Example with base 10 and factor 2: 10..1000 gives exponents 1 and 3, so
+                // 1 and 6, and a new range of 10..1000000. A minimum below 1 has a negative
+                // exponent, and dividing it moves that end toward 1.
+                double logMin = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
+                logMin = logMin / factor;
+                newMin = Math.Pow(axis.m_dLogBase, logMin);
+
+                double logMax = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
+                logMax = logMax * factor;
+                newMax = Math.Pow(axis.m_dLogBase, logMax);
+
+                // Math.Pow overflows to infinity for large exponents, so the maximum is capped to
+                // the largest finite double.
+                if (double.IsInfinity(newMax))
+                {
+                    newMax = double.MaxValue;
+                }
+                // The minimum is never allowed below the axis zero-log clamp, because a log scale
+                // cannot reach zero or negative values.
+                if (newMin < axis.m_dZeroLogClamp)
+                {
+                    newMin = axis.m_dZeroLogClamp;
+                }
+                if (axis.m_dMinimum != newMin || axis.m_dMaximum != newMax)
+                {
+                    axis.SetRange(newMin, newMax);
+                }
+            }
+
+            // The dependency properties are synced to the fields even when SetRange was skipped,
+            // so bindings always reflect the current range.
+            axis.SetCurrentValue(Axes.AxisBase.MinimumProperty, axis.m_dMinimum);
+            axis.SetCurrentValue(Axes.AxisBase.MaximumProperty, axis.m_dMaximum);
         }
     }
 }

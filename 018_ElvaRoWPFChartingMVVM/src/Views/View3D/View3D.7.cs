@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int y = (int)mouseLocation.Y;
             // The location is truncated to whole pixels and converted to 3D before the base call.
             // The base call and every handler below use this same point.
-            m_vCurUserInteractiveDeviceLocIn3D = GetScreenCoordinatesIn3D(new SharpDX.Vector2((float)x, (float)y));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2((float)x, (float)y));
             /// First check the base class.
             /// NOTE: Pointerevents are not triggered to other elements if scaling / panning is ongoing, in order to not animate them.
             if (base.UserInteractiveDeviceMoved(eventArguments, eventType, chart))
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Check if the series is under the mouse, however test others first. So if any other object is over the given location it does not matter if this one is as well.
-            UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_vCurUserInteractiveDeviceLocIn3D) as UserInteractiveObject;
+            UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_pickRay) as UserInteractiveObject;
             if (uiObjectOver != null)
             {
                 if (HandleDeviceMoveAction(eventArguments, eventType, uiObjectOver, InteractionResult.Processed))
@@ -508,8 +508,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 Double2 mouseLocation = m_chart.m_d2UserInteractiveDeviceEventCoord;
                 int x = (int)mouseLocation.X;
                 int y = (int)mouseLocation.Y;
-                m_vCurUserInteractiveDeviceLocIn3D = GetScreenCoordinatesIn3D(new SharpDX.Vector2((float)x, (float)y));
-                UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_vCurUserInteractiveDeviceLocIn3D) as UserInteractiveObject;
+                m_pickRay = CreatePickRay(new SharpDX.Vector2((float)x, (float)y));
+                UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_pickRay) as UserInteractiveObject;
                 if (uiObjectOver != null)
                 {
                     if (uiObjectOver is Axis3DBase)
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         float line = 0f;
                         // The hit test only picks the object. IsMouseOver confirms that the
                         // pointer is actually on the axis before any pan or zoom happens.
-                        if (axis.HitTestAxisLine(m_vCurUserInteractiveDeviceLocIn3D, out line))
+                        if (axis.HitTestAxisLine(m_pickRay, out line))
                         {
                             // A positive Delta counts as forward. A zero Delta is treated the same
                             // as a backward step.
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom)
                             {
-                                WheelZoomForAxis(bWheelDirAddition, axis, axis.GetValueAt(m_vCurUserInteractiveDeviceLocIn3D));
+                                WheelZoomForAxis(bWheelDirAddition, axis, axis.GetValueAt(m_pickRay));
                                 m_uiState.m_objectOrControlCurrent = axis;
                                 return true;
                             }
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             {
                                 // Both axes zoom around the value read from the hovered axis, even
                                 // if the other axis has a different range.
-                                double valueAt = axis.GetValueAt(m_vCurUserInteractiveDeviceLocIn3D);
+                                double valueAt = axis.GetValueAt(m_pickRay);
                                 if (axis is AxisX3D)
                                 {
                                     WheelZoomForAxis(bWheelDirAddition, m_XAxisPrimary3D, valueAt);

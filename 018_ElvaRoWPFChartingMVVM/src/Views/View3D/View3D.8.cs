@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (rect3D.m_rectangleFill != null)
                     {
-                        rect3D.m_rectangleFill.DisposeBitmap();
+                        rect3D.m_rectangleFill.DisposeTexture();
                     }
                 }
             }
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Mesh model textures are only released when the license check passes.
-            if (LicenseManager.IsValidLicense(m_chartOwner, false))
+            if (LicenseManager.IsValidLicense(m_chart, false))
             {
                 if (m_listMeshModels != null)
                 {
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal void UILayoutRenderableManager()
         {
-            if (m_chartOwner == null)
+            if (m_chart == null)
             {
                 return;
             }

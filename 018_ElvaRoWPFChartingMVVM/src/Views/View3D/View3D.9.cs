@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			m_dataCursor = parameters;
 			// The new cursor is told its owner so that it can follow this view.
 			if (m_dataCursor != null)
-				m_dataCursor.SetOwner(this);
+				m_dataCursor.SetSubNodeOwners(this);
 		}
 
 		internal override DataCursor.DataCursor GetDataCursor()
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newSeriesCollection.StartListeningForChanges();
 
 					foreach (SurfaceMeshSeries3D series in newSeriesCollection)
-						series.SetOwner(instance);
+						series.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newSeriesCollection.StartListeningForChanges();
 
 					foreach (SurfaceGridSeries3D series in newSeriesCollection)
-						series.SetOwner(instance);
+						series.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newSeriesCollection.m_wrOwner.Target = instance;
 					newSeriesCollection.StartListeningForChanges();
 					foreach (WaterfallSeries3D series in newSeriesCollection)
-						series.SetOwner(instance);
+						series.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newSeriesCollection.m_wrOwner.Target = instance;
 					newSeriesCollection.StartListeningForChanges();
 					foreach (PointLineSeries3D series in newSeriesCollection)
-						series.SetOwner(instance);
+						series.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newSeriesCollection.m_wrOwner.Target = instance;
 					newSeriesCollection.StartListeningForChanges();
 					foreach (BarSeries3D series in newSeriesCollection)
-						series.SetOwner(instance);
+						series.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newModelCollection.m_wrOwner.Target = instance;
 					newModelCollection.StartListeningForChanges();
 					foreach (MeshModel model in newModelCollection)
-						model.SetOwner(instance);
+						model.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newRectangleCollection.m_wrOwner.Target = instance;
 					newRectangleCollection.StartListeningForChanges();
 					foreach (Rectangle3D rectangle in newRectangleCollection)
-						rectangle.SetOwner(instance);
+						rectangle.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newAnnotationCollection.m_wrOwner.Target = instance;
 					newAnnotationCollection.StartListeningForChanges();
 					foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3D annotationThreeD in newAnnotationCollection)
-						annotationThreeD.SetOwner(instance);
+						annotationThreeD.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newcollection.m_wrOwner.Target = instance;
 					newcollection.StartListeningForChanges();
 					foreach (Polygon3D polygonThree in newcollection)
-						polygonThree.SetOwner(instance);
+						polygonThree.SetSubNodeOwners(instance);
 				}
 				instance.InvalidateChart(0u, null);
 			}
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					newCollection.m_wrOwner.Target = instance;
 					newCollection.StartListeningForChanges();
 					foreach (Light3D polygonThree in newCollection)
-						polygonThree.SetOwner(instance);
+						polygonThree.SetSubNodeOwners(instance);
 				}
 				// Lights are the only collection whose change sets m_frameBox11UpToDate, and it is
 				// set before the redraw request.

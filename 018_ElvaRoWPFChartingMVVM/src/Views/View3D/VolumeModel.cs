@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void SetXAxisBinding(Axis3DBinding value)
         {
             this.m_xAxisBinding = value;
-            View3D view = owner as View3D;
+            View3D view = m_owner as View3D;
             if (view != null)
             {
                 if (this.m_xAxisBinding == Axis3DBinding.Primary)
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void SetYAxisBinding(Axis3DBinding value)
         {
             this.m_yAxisBinding = value;
-            View3D view = owner as View3D;
+            View3D view = m_owner as View3D;
             if (view != null)
             {
                 if (this.m_yAxisBinding == Axis3DBinding.Primary)
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void SetZAxisBinding(Axis3DBinding value)
         {
             this.m_zAxisBinding = value;
-            View3D view = owner as View3D;
+            View3D view = m_owner as View3D;
             if (view != null)
             {
                 if (this.m_zAxisBinding == Axis3DBinding.Primary)
@@ -648,8 +648,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         private void ConstructAxisLink()
         {
-            if (owner == null) return;
-            View3D view = owner as View3D;
+            if (m_owner == null) return;
+            View3D view = m_owner as View3D;
             if (this.m_xAxisBinding == Axis3DBinding.Primary)
                 this.m_XAxisFinal = view.m_XAxisPrimary3D;
             else
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void SetSamplingRateOption(SamplingRateOptions value)
         {
             this.m_samplingRateOptions = value;
-            if (this.m_samplingRateOptions.owner != this)
+            if (this.m_samplingRateOptions.m_owner != this)
                 this.m_samplingRateOptions.OnNodeChanged(this);
 
             this.m_modelMatrixOutOfDate = true;
@@ -849,7 +849,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_brightness == value) return;
             model.m_brightness = value;
-            if (model.m_brightness.owner != model)
+            if (model.m_brightness.m_owner != model)
                 model.m_brightness.OnNodeChanged(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_darkness == value) return;
             model.m_darkness = value;
-            if (model.m_darkness.owner != model)
+            if (model.m_darkness.m_owner != model)
                 model.m_darkness.OnNodeChanged(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Slice Range settings per every dimension.
         /// </summary>
         [Description("Slice Range settings per every dimension.")]
-        [DefaultValue(typeof(Views.View3D.RangeXYZ), "new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1)")]
+        [DefaultValue(typeof(RangeXYZ), "new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1)")]
         public RangeXYZ SliceRange
         {
             get
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_sliceRange == value) return;
             model.m_sliceRange = value;
-            if (model.m_sliceRange.owner != model)
+            if (model.m_sliceRange.m_owner != model)
                 model.m_sliceRange.OnNodeChanged(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_ColorRangeToClip == value) return;
             model.m_ColorRangeToClip = value;
-            if (model.m_ColorRangeToClip.owner != model)
+            if (model.m_ColorRangeToClip.m_owner != model)
                 model.ColorRangeToClip.OnNodeChanged(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_threshold == value) return;
             model.m_threshold = value;
-            if (model.m_threshold.owner != model)
+            if (model.m_threshold.m_owner != model)
                 model.m_threshold.OnNodeChanged(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -1437,7 +1437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 // The matrix needs the View3D owner for axis offsets. Without an owner,
                 // m_modelMatrixOutOfDate stays set.
-                if (owner != null)
+                if (m_owner != null)
                 {
                     PerformModelMatrix();
                     this.m_modelMatrixOutOfDate = false;
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Ignore if important parts needed to generate matrix are not yet initialized
             // This should not happen, but added for security
-            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_chart == null || m_chart.m_rd == null)
+            if (m_rotation == null || m_position == null || m_owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
@@ -1468,7 +1468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             SharpDX.Matrix m_rotationMatrix = SharpDX.Matrix.RotationYawPitchRoll((float)((Math.PI * m_rotation.m_dY) / 180.0), (float)((Math.PI * m_rotation.m_dX) / 180.0), (float)((Math.PI * m_rotation.m_dZ) / 180.0));
 
             // Find offset on XYZ axles
-            View3D view = owner as View3D;
+            View3D view = m_owner as View3D;
             // Position is given in axis data units and converted to scene offsets along each view
             // dimension. The default position of 55, 50, 50 is placed through this mapping.
             float fOffsetX = m_XAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.X, view.m_dimensions.m_dWidth);
@@ -1562,7 +1562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // Corners are appended to the list, which is not cleared first, and only when the
             // owner is a View3D.
-            if (owner is View3D)
+            if (m_owner is View3D)
             {
                 // The slice range is in 0..1 model units. Subtracting 0.5 centres it on the model
                 // origin. For example, an X range of 0.5..1 gives a centre of 0.25, which at width
@@ -1584,7 +1584,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // here, in the same order as PerformModelMatrix.
                 SharpDX.Matrix rotationMatrix = SharpDX.Matrix.RotationYawPitchRoll((float)((Math.PI * m_rotation.m_dY) / 180.0), (float)((Math.PI * m_rotation.m_dX) / 180.0), (float)((Math.PI * m_rotation.m_dZ) / 180.0));
 
-                View3D view = owner as View3D;
+                View3D view = m_owner as View3D;
                 SharpDX.Vector3 translation = new SharpDX.Vector3(
                     m_XAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dX, view.m_dimensions.m_dWidth),
                     m_YAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dY, view.m_dimensions.m_dHeight),

@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The flag has to be set before UpdateRenderingCache so that the refresh rebuilds the
             // grid geometry.
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_YGridAxis(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_yGridAxis = ysrc;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_GridStrips(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_wallGridStrips = gridstrip;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_colorWallGridDim2 = rd;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_colorWallGridDim2 = rd;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion

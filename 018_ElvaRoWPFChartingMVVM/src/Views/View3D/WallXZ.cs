@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The flag must be set before UpdateRenderingCache so that the refresh rebuilds the
             // geometry.
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_ZGridAxis(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_zGridAxis = zsrc;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_GridStrips(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_wallGridStrips = gridstrip;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_colorWallGridDim2 = rd;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wallGrid.m_colorWallGridDim2 = rd;
 
             wallGrid.m_bIsDrawDataDirty = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion

@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return true;
             }
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
-            var deviceCoords = m_parentViewControlPanel.DeviceCoords;
+            var deviceCoords = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int num = (int) deviceCoords.X;
             int num2 = (int) deviceCoords.Y;
             // A repeat event at the same pixel is ignored.
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     m_mousedObject.Item = null;
                 }
             }
-            if (m_parentViewControlPanel.m_title.m_bVisible && m_parentViewControlPanel.m_title.m_bUserInteraction && m_parentViewControlPanel.m_title != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, handleDeviceMoveAction, m_parentViewControlPanel.m_title))
+            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction && m_chart.m_title != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, handleDeviceMoveAction, m_chart.m_title))
             {
                 return true;
             }
@@ -587,12 +587,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             base.DeviceButtonDown(eventArguments, eventType, chart);
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
-            var deviceCoords = m_parentViewControlPanel.DeviceCoords;
+            var deviceCoords = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int num = (int) deviceCoords.X;
             int num2 = (int) deviceCoords.Y;
             // The title takes a press only when dragging is allowed, unlike the move and click
             // paths.
-            if (m_parentViewControlPanel.m_title != null && m_parentViewControlPanel.m_title.m_bVisible && m_parentViewControlPanel.m_title.m_bUserInteraction && m_parentViewControlPanel.m_title.m_bAllowDragging && HandleDeviceButtonDownAction(eventArguments, handleDeviceMoveAction, m_parentViewControlPanel.m_title))
+            if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction && m_chart.m_title.m_bAllowDragging && HandleDeviceButtonDownAction(eventArguments, handleDeviceMoveAction, m_chart.m_title))
             {
                 return true;
             }
@@ -708,15 +708,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             base.DeviceButtonClicked(eventArguments, eventType, chart);
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
-            var deviceCoords = m_parentViewControlPanel.DeviceCoords;
+            var deviceCoords = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int num = (int) deviceCoords.X;
             int num2 = (int) deviceCoords.Y;
-            if (m_parentViewControlPanel.m_title.m_bVisible && m_parentViewControlPanel.m_title.m_bUserInteraction)
+            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                m_parentViewControlPanel.m_title.HandleMouseButtonClick(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
-                if (m_parentViewControlPanel.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                m_chart.m_title.HandleMouseButtonClick(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
+                if (m_chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_mousedObject.Item = m_parentViewControlPanel.m_title;
+                    m_mousedObject.Item = m_chart.m_title;
                     return true;
                 }
             }
@@ -836,12 +836,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
             bool bRenderRequired = true;
             bool flag = false;
-            var deviceCoords = m_parentViewControlPanel.DeviceCoords;
+            var deviceCoords = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int num = (int) deviceCoords.X;
             int num2 = (int) deviceCoords.Y;
-            if (m_parentViewControlPanel.m_title.m_bVisible && m_parentViewControlPanel.m_title.m_bUserInteraction)
+            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                HandleDeviceButtonUpAction(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag, m_parentViewControlPanel.m_title);
+                HandleDeviceButtonUpAction(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag, m_chart.m_title);
             }
             HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag);
             HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag);
@@ -1029,8 +1029,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             base.ResetViewPanAndRotateState();
             // The drag state is reset on the view the panel holds, which can be a different
             // instance from this one.
-            m_parentViewControlPanel.m_viewPie3D.m_eShiftDragAction = UserInteractiveDeviceButtonAction3D.None;
-            m_parentViewControlPanel.m_viewPie3D.m_isDragStarted = false;
+            m_chart.m_viewPie3D.m_eShiftDragAction = UserInteractiveDeviceButtonAction3D.None;
+            m_chart.m_viewPie3D.m_isDragStarted = false;
         }
 
 
@@ -1334,7 +1334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             if (m_cameraViewChanged != null)
             {
-                m_parentViewControlPanel.RaiseEvent(m_cameraViewChanged, new object[] { m_camera, this, m_owner });
+                m_chart.RaiseEvent(m_cameraViewChanged, new object[] { m_camera, this, m_owner });
             }
         }
 
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             if (m_dimensionsChanged != null)
             {
-                m_parentViewControlPanel.RaiseEvent(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
+                m_chart.RaiseEvent(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
             }
         }
         #endregion

@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 bAxChanged = true;
             }
-            if (chart2D != null)
+            if (m_chart != null)
                 chart2D.ClearCache();
 
             return bAxChanged;
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <returns>False if no collection changes done. True if axis were dismissed or added and the system needs refresh.</returns>
         bool PolarAxisCollectionChanged()
         {
-            if (chart2D != null)
+            if (m_chart != null)
                 chart2D.ClearCache();
 
             FreeAxesDrawData();
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 m_fArenaWidthSaved = m_fArenaWidth;
                 // Without a render device, text cannot be measured, so sizing stops here. The base
                 // view update then does not run either.
-                if (chart2D == null || chart2D.m_rd == null)
+                if (m_chart == null || chart2D.m_rd == null)
                     return;
                 bool setDiamOnFirst = true;
                 double prevLabelsOutwardH = 0.0;

@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     foreach (Sector sector in (IList<Sector>)m_listSectors ?? new Sector[] { })
                     {
-                        if (sector.m_axisMagnitude == arg0)
+                        if (sector.m_axisPolar == arg0)
                         {
                             sector.FreeAllDrawData();
                         }
@@ -880,12 +880,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // handlers keeping them non-null.
             foreach (var serie in m_listPolarLineSeries)
             {
-                if (serie.m_axisMagnitude == axis)
+                if (serie.m_axisPolar == axis)
                     list.Add(serie);
             }
             foreach (var serie in m_listAreaSeriesPolar)
             {
-                if (serie.m_axisMagnitude == axis)
+                if (serie.m_axisPolar == axis)
                     list.Add(serie);
             }
 
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             int seriesPolarLineCount = m_listPolarLineSeries.Count;
             int seriesPolarAreaCount = m_listAreaSeriesPolar.Count;
             PolarSeriesPoint point;
-            var polarCenterCoord = polarCenter;
+            var polarCenterCoord = DrawingCenter;
             // The clip limit is kept squared so that it can be compared with DistanceSquared
             // without taking a square root.
             var clipRadius = Math.Pow(clipDiameterF / 2, 2);
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
                         // Points are compared in screen coordinates, so the resulting bounds are
                         // in pixels rather than in amplitude or angle.
-                        zero = series.m_axisMagnitude.ValueToCoord(point, false);
+                        zero = series.m_axisPolar.ValueToCoord(point, false);
                         // Points outside the clip circle are skipped only for series that clip
                         // inside the graph, so they never widen the auto-fit bounds.
                         if (series.ClipInsideGraph && (ChartExtensions.DistanceSquared(zero, polarCenterCoord) > clipRadius))
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return new RectangleXYF(min.X, min.Y, zero.X, zero.Y);
         }
 
-        internal override PointFloat FindNearestPoint(PointFloat locationInWCS, SeriesBaseRound series, out double distance)
+        internal override PointFloat FindClosestPoint(PointFloat locationInWCS, SeriesBaseRound series, out double distance)
         {
             // NaN marks that no point has been accepted yet. If every point is clipped, distance
             // stays NaN and the result stays (NaN, NaN).
@@ -992,7 +992,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
             int count = seriesPolar.Points.Length;
 
-            var polarCenterCoord = polarCenter;
+            var polarCenterCoord = DrawingCenter;
             var clipRadius = clipRadiusF;
 
 
@@ -1033,10 +1033,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 throw new ArgumentException("");
             }
-            // This counts with m_iItemCount, while FindNearestPoint uses Points.Length.
+            // This counts with m_iItemCount, while FindClosestPoint uses Points.Length.
             int count = seriesPolar.m_iItemCount;
             var mouseF = locationInWCS;
-            var polarCenterCoord = polarCenter;
+            var polarCenterCoord = DrawingCenter;
             var clipRadius = clipRadiusF;
 
 

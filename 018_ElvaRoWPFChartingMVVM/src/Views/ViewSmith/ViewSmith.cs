@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		protected override void UserDeviceCheckStarting()
 		{
 			// Hover state is cleared before each input check; this assumes an axis is present.
-			m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.none;
+			m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.Free;
 			base.UserDeviceCheckStarting();
 		}
 
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 		protected override bool HandleDeviceMoved(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled, bool front = true)
         {
-            if (type == View2D.ObjectType.axis)
+            if (type == View2D.ObjectType.Axis)
             {
                 AxisSmithBase axis = m_Axis;
 				// The axis is skipped when it already handled the move in this pass.
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
         protected override bool DeviceButtonDownCheck(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, bool front = true)
         {
-            if (type == View2D.ObjectType.axis)
+            if (type == View2D.ObjectType.Axis)
             {
                 AxisSmithBase axis = m_Axis;
                 // The axis also takes input when it is hidden but neither its diameter line nor
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 		protected override void DeviceButtonUpCheck(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool bMousedObjectFirst, ref bool bExit, bool front = true)
         {
-            if (type == View2D.ObjectType.axis)
+            if (type == View2D.ObjectType.Axis)
             {
                 AxisSmithBase axis = m_Axis;
                 if (axis.m_bVisible || (!axis.m_bDiamAxisLineVisible && !axis.m_bAngularAxisCircleVisible))
@@ -738,10 +738,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
         {
             // Base objects get the click first; the axis is only asked when nothing else took it.
             if (base.DeviceButtonClickCheck(type, eventArguments, eventType, bIsOutsideGraphArea, Front)) return true;
-            if (type == View2D.ObjectType.axis)
+            if (type == View2D.ObjectType.Axis)
             {
                 m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Click, false, bIsOutsideGraphArea, false);
-                if (m_Axis.m_interactionState != AxisBase.InteractionState.none)
+                if (m_Axis.m_interactionState != AxisBase.InteractionState.Idle)
                 {
                     // The axis captures the device while a legend-box interaction is in progress.
                     m_mousedObject.Item = m_Axis;

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       // The field still holds the old value at this point, so the auto margins are invalidated
       // only on a real change and only when the view allows updates.
       if ((true == m_chart.IsValidRef(false)) && (m_bAutoAdjustMargins != value))
-        m_chart.FreeAllDrawData(false);
+        m_chart.FreeDrawData(false);
       m_bAutoAdjustMargins = value;
     }
 
@@ -257,8 +257,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
           foreach (YAxisSegment axisSeries in newValue)
             axisSeries.SetSubNodeOwners(al);
         }
-        if (null != al.Owner)
-          (al.Owner as ViewXY).CheckLegendItemHierarchy();
+        if (null != al.m_owner)
+          (al.m_owner as ViewXY).CheckLegendItemHierarchy();
         al.InvalidateChart();
       }
 
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       YAxesLayout newValue = (YAxesLayout)e.NewValue;
       if (sender.m_YAxesLayout == newValue) return;
       sender.m_YAxesLayout = newValue;
-      ViewXY v = sender.Owner as ViewXY;
+      ViewXY v = sender.m_owner as ViewXY;
       // Stacked and Segmented layouts can't be combined with a fixed aspect ratio. Only a non-Free
       // ratio on an existing view triggers the revert.
       if ((sender.m_YAxesLayout == YAxesLayout.Stacked || sender.m_YAxesLayout == YAxesLayout.Segmented)
@@ -562,10 +562,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       sender.m_iSegmentsGap = newValue;
       // The Y-axes hierarchy is rechecked before the legend items, and only when an owner view
       // exists.
-      if (null != sender.Owner)
+      if (null != sender.m_owner)
       {
-        (sender.Owner as ViewXY).CheckYAxesHierarchy(false);
-        (sender.Owner as ViewXY).CheckLegendItemHierarchy();
+        (sender.m_owner as ViewXY).CheckYAxesHierarchy(false);
+        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
       }
       sender.InvalidateChart();
     }
@@ -601,8 +601,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       int newValue = (int)e.NewValue;
       if (sender.m_iYGridAxisIndex == newValue) return;
       sender.m_iYGridAxisIndex = newValue;
-      if (null != sender.Owner)
-        (sender.Owner as ViewXY).CheckLegendItemHierarchy();
+      if (null != sender.m_owner)
+        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
       sender.InvalidateChart();
     }
     #endregion
@@ -615,8 +615,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       int newValue = (int)e.NewValue;
       if (sender.m_iXGridAxisIndex == newValue) return;
       sender.m_iXGridAxisIndex = newValue;
-      if (null != sender.Owner)
-        (sender.Owner as ViewXY).CheckLegendItemHierarchy();
+      if (null != sender.m_owner)
+        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
       sender.InvalidateChart();
     }
     #endregion
@@ -629,8 +629,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       XYAxisGridStrips newValue = (XYAxisGridStrips)e.NewValue;
       if (sender.m_axisGridStrips == newValue) return;
       sender.m_axisGridStrips = newValue;
-      if (null != sender.Owner)
-        (sender.Owner as ViewXY).CheckLegendItemHierarchy();
+      if (null != sender.m_owner)
+        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
       sender.InvalidateChart();
     }
     #endregion
@@ -643,8 +643,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       GridVisibilityOrder newValue = (GridVisibilityOrder)e.NewValue;
       if (sender.m_gridVisibilityOrder == newValue) return;
       sender.m_gridVisibilityOrder = newValue;
-      if (null != sender.Owner)
-        (sender.Owner as ViewXY).CheckLegendItemHierarchy();
+      if (null != sender.m_owner)
+        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
       sender.InvalidateChart();
     }
     #endregion

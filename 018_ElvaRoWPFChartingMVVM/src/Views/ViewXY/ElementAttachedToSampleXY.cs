@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Keep PointStyle1 in step with the dependency property before notifying, so the
                 // new style is already stored when the change is handled.
                 obj.PointStyle1 = newval;
-                obj.NotifyChange(1);
+                obj.ChildPropertyChanged(1);
             }
         }
     }

@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			m_legendBoxIntensityScale = obj;
 			if (m_legendBoxIntensityScale != null)
 			{
-				m_legendBoxIntensityScale.SetParent(this);
+				m_legendBoxIntensityScale.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -384,9 +384,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		internal override void SetPosition(LegendBoxPosition position)
 		{
 			base.SetPosition(position);
-			m_bSettingPosition = true;
+			m_bSkipDependencyPropertyChangedCallback = true;
 			SetCurrentValue(PositionProperty, ChartTools.Convert(position));
-			m_bSettingPosition = false;
+			m_bSkipDependencyPropertyChangedCallback = false;
 		}
 
 		/// <summary>
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 				else
 				{
-					legendBoxXY.m_fontCategoryRef.SetParent(legendBoxXY);
+					legendBoxXY.m_fontCategoryRef.SetSubNodeOwners(legendBoxXY);
 				}
 				legendBoxXY.InvalidateChart(16u, null);
 			}
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (legendBoxXY.m_colorCategoryUI != color)
 			{
 				// Both colour fields are passed by ref so they are updated together in one call.
-				ChartTools.SetColorRD(ref legendBoxXY.m_colorCategoryUI, color, ref legendBoxXY.m_colorCategory);
+				ChartTools.SetColorAndUpdateColorRD(ref legendBoxXY.m_colorCategoryUI, color, ref legendBoxXY.m_colorCategory);
 				legendBoxXY.InvalidateChart(0u, null);
 			}
 		}

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_clearColorRD = ColorRD.FromArgb(0, 0, 0, 0);
 
 			CreatePalette();
-            m_palette.AssignHandlers();
+            m_palette.rblhk();
 			CreateTitleItem();
 		}
 		/// <summary>
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 CreatePalette();
             }
-            m_palette.AssignHandlers();
+            m_palette.rblhk();
 		}
 
         /// <summary>
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
             if(0 != (flags&(uint)ChangeEventFlagV.Style))
             {
-                m_palette.AssignHandlers();
+                m_palette.rblhk();
             }
 
 			flags |= (uint)ChangeEventFlagV.GeometryRenderInfo;

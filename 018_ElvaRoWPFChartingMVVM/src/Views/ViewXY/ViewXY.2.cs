@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool anyScrollbarInvolved = false;
             bool mouseCursorOverGraph = !m_bUserInteractiveDeviceIsOverGraph;
 
-            ElvaRo.RenderingDefinitions.Double2 xyPosition = m_chart.amxaz;
+            ElvaRo.RenderingDefinitions.Double2 xyPosition = m_chart.m_d2UserInteractiveDeviceEventCoord;
 
             // The cast truncates toward zero, so 12.7 becomes 12 for the hit tests below.
             int mousePositionX_pixels = (int)xyPosition.X;
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 annotationDragTarget.m_bUserInteraction = false;
                 annotationDragTarget.m_bSelected = false;
-                annotationDragTarget.m_eSelectedState = AnnotationBase.iidxb.amwmd;
+                annotationDragTarget.m_eSelectedState = AnnotationBase.SelectedState.amwmd;
 
             }
 

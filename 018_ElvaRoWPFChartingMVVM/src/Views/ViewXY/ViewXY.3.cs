@@ -245,8 +245,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             {
                                 if (itemLegendBox.m_bUserInteraction)
                                 {
-                                    if (iX >= itemLegendBox.ptPosition.X && iX <= itemLegendBox.ptPosition.Right &&
-                                        iY >= itemLegendBox.ptPosition.Y && iY <= itemLegendBox.ptPosition.Bottom)
+                                    if (iX >= itemLegendBox.m_borderRect.X && iX <= itemLegendBox.m_borderRect.Right &&
+                                        iY >= itemLegendBox.m_borderRect.Y && iY <= itemLegendBox.m_borderRect.Bottom)
                                     {
                                         // checkbox, premarker and label clicks
                                         IList<SeriesBaseXY> tempSeriesList = GetAll2DSeries();
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         if (axisItem != null)
                         {
                             axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
-                            if (axisItem.ViewState == AxisXYBase.AxisViewState.OverGraphNotAnopak && axisItem.m_bAllowSeriesDragDrop)
+                            if (axisItem.m_enumMouseActionState == AxisXYBase.AxisViewState.OverGraphNotAnopak && axisItem.m_bAllowSeriesDragDrop)
                             {
                                 // i indexes the combined list, with Y axes first. The series is
                                 // reassigned and the Y scales are widened only when the index
@@ -534,8 +534,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 {
                                     m_seriesDragged.AssignYAxisIndex = i;
                                     FreeAllLegendBoxIconData();
-                                    m_seriesDragged.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
-                                    ((IChartNodeInt)m_chart).OnPropertyChanged(this, m_seriesDragged, 1, "");
+                                    m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+                                    ((IChartNodeInt)m_chart).ChildPropertyChanged(this, m_seriesDragged, 1, "");
                                 }
 
                                 if (m_chart.m_chartManager != null)
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     m_chart.m_chartManager.NodeEventForView(m_chart, this, m_seriesDragged);
                                 }
 
-                                m_seriesDragged.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
+                                m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
                                 m_seriesDragged.FreeDrawData(false);
                                 m_seriesDragged = null;
                                 m_interactionObjectLastState = axisItem;
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         ref bInteractiveSomething, iNbAnnotations, true, true);
                                 return true;
                             }
-                            else if (axisItem.ViewState != AxisXYBase.AxisViewState.OverNothing)
+                            else if (axisItem.m_enumMouseActionState != AxisXYBase.AxisViewState.OverNothing)
                             {
                                 ExecuteDeviceButtonUpAnnotations(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
                                         ref bInteractiveSomething, iNbAnnotations, true, true);
@@ -599,8 +599,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (m_interactionObjectLastState != null && m_interactionObjectLastState != m_seriesDragged)
                             {
                                 SetInteractiveObjectToIdle(m_interactionObjectLastState as UserInteractiveObject);
-                                m_seriesDragged.InteractionStateLastRendered = UserInteractiveObject.InteractionState.Selected;
-                                m_seriesDragged.InteractionStateCurrent = UserInteractiveObject.InteractionState.Release;
+                                m_seriesDragged.m_enumPrevState = UserInteractiveObject.InteractionState.Selected;
+                                m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Release;
                             }
                             m_interactionObjectLastState = m_seriesDragged;
 

@@ -1023,7 +1023,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Without a graphics panel no axis can be hit-tested, so the event is reported as not
             // handled.
-            if (pnlGraphics == null)
+            if (m_chart == null)
             {
                 return false;
             }

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             IList<AxisX> xAxes = m_listXAxes;
             foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
             {
-                if (anabz != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.None)
+                if (anabz != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     axisX.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, interactionEnabled, false);
                     // Dragging series around.
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                     }
-                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.None)
+                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         // This replaces anaby.amuyx, possibly after a series was examined above.
                         // Later iterations and the cursor choice below then see the axis.
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // Map needs redraw.
                             if (m_map != null)
                             {
-                                m_map.andta = true;
+                                m_map.m_bRefreshDrawData = true;
                             }
                         }
                     }
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // dropDenied only comes from a dragged series, but anaby.amuyx may have been
                 // replaced by an axis in the loop. The cursor is therefore chosen by what it holds
                 // now. Nothing here sets redraw.
-                Double2 position = m_chart.amxaz;
+                Double2 position = m_chart.m_d2UserInteractiveDeviceEventCoord;
                 int x = (int)position.X;
                 int y = (int)position.Y;
                 if (m_mousedObject.Item is ConstantLine)
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
             // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
             // it from there, so it must be stored first.
-            m_chart.amxaz = new Double2(position.X, position.Y);
+            m_chart.m_d2UserInteractiveDeviceEventCoord = new Double2(position.X, position.Y);
             // Wheel action over axes.
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.amxpp() & global::ModKeys.amwkg) != 0;
             bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.amxpp() & global::ModKeys.amwkf) != 0;
             // Any wheel zooming enabled.
-            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.None && m_chart.amwzt == null && eventArguments.Delta != 0)
+            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off && m_chart.amwzt == null && eventArguments.Delta != 0)
             {
                 // Ctrl alone limits zooming to vertical and Shift alone to horizontal. Both or
                 // neither leave the choice to m_mouseWheelZooming. Each key counts only if its
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     zoomVertical = false;
                 }
-                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxaz, global::tasnn.amutx);
+                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.m_d2UserInteractiveDeviceEventCoord, global::tasnn.amutx);
                 // A locked aspect ratio overrides the modifier keys and the zoom setting, so both
                 // directions always zoom together.
                 if (aspectRatioLocked)
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         anapb(zoomCenter, zoomIn, zoomHorizontal, zoomVertical, false, true);
                         // Setting anabi to amwmd makes angmd report the view as unlocked.
                         anabi = trkou.amwmd;
-                        return analt;
+                        return m_bAllowRenderingAfterZoomEvent;
                     }
                     if (eventArguments.Delta < 0)
                     {
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                         anapb(zoomCenter, zoomOut, zoomHorizontal, zoomVertical, false, true);
                         anabi = trkou.amwmd;
-                        return analt;
+                        return m_bAllowRenderingAfterZoomEvent;
                     }
                 }
             }
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // leaves no hovered item without asking for a redraw.
             m_map.m_mouseOverMapItem = null;
             // Get position.
-            Double2 position = m_chart.amxaz;
+            Double2 position = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int x = (int)position.X;
             int y = (int)position.Y;
             // Map mouse interaction.

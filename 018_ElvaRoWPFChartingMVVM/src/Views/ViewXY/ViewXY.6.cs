@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 Double2 panAdjust = this.m_chart.amxay;
                                 // Pan adjust is in pixel.
                                 int widthadjust = (int)panAdjust.X;
-                                Double2 centerapt = this.m_chart.amxaz;
+                                Double2 centerapt = this.m_chart.m_d2UserInteractiveDeviceEventCoord;
                                 int graphinnerrightpixel = (int)centerapt.X;
                                 int topapt = (int)centerapt.Y;
                                 x_axis.angpp(this, panX, ref widthadjust, graphinnerrightpixel, topapt, ref min, ref max, range_dXAxis);
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // through the flag checked next.
                     this.anaoy(ListRevertedXAxes, ListRevertedYAxes, true, false);
                     //Do not proceed if fire ZoomedEvent returns true
-                    if (anals == false)
+                    if (m_bCancelZooming == false)
                     {
                         ApplyZoomedRanges(ListRevertedXAxes, ListRevertedYAxes);
                         anaoz();
@@ -618,16 +618,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     if (y_axis.m_bReversed)
                                                     {
                                                         if (!bottomBoundOfView)
-                                                            y_axis.CoordToValueNonDPI((float)Math.Min(rectY1, rectY2), out currentMin);
+                                                            y_axis.CoordToValue((float)Math.Min(rectY1, rectY2), out currentMin);
                                                         if (!topBoundOfView)
-                                                            y_axis.CoordToValueNonDPI((float)Math.Max(rectY1, rectY2), out currentMax);
+                                                            y_axis.CoordToValue((float)Math.Max(rectY1, rectY2), out currentMax);
                                                     }
                                                     else
                                                     {
                                                         if (!bottomBoundOfView)
-                                                            y_axis.CoordToValueNonDPI((float)Math.Max(rectY1, rectY2), out currentMin);
+                                                            y_axis.CoordToValue((float)Math.Max(rectY1, rectY2), out currentMin);
                                                         if (!topBoundOfView)
-                                                            y_axis.CoordToValueNonDPI((float)Math.Min(rectY1, rectY2), out currentMax);
+                                                            y_axis.CoordToValue((float)Math.Min(rectY1, rectY2), out currentMax);
                                                     }
                                                     //-------------------
                                                  
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         this.m_chart.BeginUpdateInternal();
                                         this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
                                         //Do not proceed if fire ZoomedEvent returns true
-                                        if (anals == false)
+                                        if (m_bCancelZooming == false)
                                         {
                                             // Only the groups that actually changed are applied,
                                             // on copies of the lists so applying cannot alter the
@@ -818,8 +818,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                             if (zoomYAxis.m_bZoomingEnabled)
                             {
-                                zoomYAxis.CoordToValueNonDPI(rectY1, out yMax);
-                                zoomYAxis.CoordToValueNonDPI(rectY2, out yMin);
+                                zoomYAxis.CoordToValue(rectY1, out yMax);
+                                zoomYAxis.CoordToValue(rectY2, out yMin);
                                 if (yMax < yMin)
                                 {
                                     zoomYAxis.m_dBeforeZoomMin = yMax;
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             this.m_chart.BeginUpdateInternal();
                             this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
                             //Do not proceed if fire ZoomedEvent returns true
-                            if (anals == false)
+                            if (m_bCancelZooming == false)
                             {
                                 ApplyZoomedRanges(this.m_listXAxes, this.m_listYAxes);
                                 FreeAllSeriesDrawData(false);
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (this.m_map != null) {
                     // A map that uses this axis is flagged for redraw before the new range is set.
                     if (this.m_map.m_axisX == axis || this.m_map.m_axisY == axis) {
-                        this.m_map.andta = true;
+                        this.m_map.m_bRefreshDrawData = true;
                     }
                 }
                 // The range is set last, after draw data has been freed and the axis-specific

@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // is set to trkou.anabl, which angme later resets.
                     anaoy(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, bNotify);
 
-                    if (anals == false)
+                    if (m_bCancelZooming == false)
                     {
                         anaon(m_listXAxes, m_listYAxes);
                         anaoz();

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // That list must hold at least as many entries as the count taken above.
                     info.SegmentTops[i] = m_axisLayout.m_listYAxisSegments[i].m_iTop;
                       info.SegmentBottoms[i] = 
-                        info.SegmentTops[i] + m_axisLayout.m_listYAxisSegments[i].m_iHeight;
+                        info.SegmentTops[i] + m_axisLayout.m_listYAxisSegments[i].m_iPixelHeight;
                 }
                 info.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].m_iTop;
             }
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // sees the series assigned to them.
                         if (axisX.m_owner == null)
                         {
-                            axisX.HandleConnectionsToSeriesList(this);
+                            axisX.SetSubNodeOwners(this);
                         }
                         bool dm;
                         axisX.Fit(out dm, false);
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         bool IgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
                         if (axisY.m_owner == null)
                         {
-                            axisY.HandleConnectionsToSeriesList(this);
+                            axisY.SetSubNodeOwners(this);
                         }
                         axisY.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm,false, IgnoreZerosInLogFit,false,0,0);
 
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.FreeAllDrawData();
+                m_zoomPanOptions.FreeDrawData();
             }
             if (m_listCursors != null)
             {
@@ -516,11 +516,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (this.m_zoomPanOptions.ZoomOutRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomOutRectFill.FreeAllDrawData();
+                    this.m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
                 }
                 if (this.m_zoomPanOptions.ZoomRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomRectFill.FreeAllDrawData();
+                    this.m_zoomPanOptions.ZoomRectFill.FreeDrawData();
                 }
             }
             base.FreeZoomDrawData();
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 foreach (AnnotationXY annotationXY in m_listAnnotations)
                 {
-                    annotationXY.FreeAllDrawData(status);
+                    annotationXY.FreeDrawData(status);
                 }
             }
         }
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // bound are still matched.
                     if (series.m_axisY == null)
                     {
-                        series.HandleConnectionsToSeriesList(this);
+                        series.SetSubNodeOwners(this);
                     }
                     if (series.m_axisY == axisY)
                     {
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     if (series.m_axisX == null)
                     {
-                        series.HandleConnectionsToSeriesList(this);
+                        series.SetSubNodeOwners(this);
                     }
                     if (series.m_axisX == axisX)
                     {
@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Each map item is passed to the map before the map itself is disposed.
                 if (this.m_map != null && m_aaDrawMapAreas != null)
                 {
-                    foreach (MapItem[] maction in m_mapItemArray)
+                    foreach (MapItem[] maction in m_aaDrawMapAreas)
                     {
                         if (maction != null)
                         {

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 			}
 			// Flag bit 16 adds amwkx to anabw with OR, so flags set earlier are kept.
-			if ((flags & 16U) == 16U) anabw |= tasno.amwkx;
+			if ((flags & 16U) == 16U) m_enumFreeDrawDataTypeTarget |= tasno.amwkx;
 
 
 			if (owner is SeriesBaseXY)
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							// Only a series in a visible legend box runs andbq; hidden legends
 							// skip it.
 							if (legendBoxXY.m_bVisible)
-								serie.andbq();
+								serie.FreeLegendBoxIconData();
 						}
 					}
 				}
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeAllDrawData(FreeDrawDataReason.amwlc);
+							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
 						}
 					}
 
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeAllDrawData(FreeDrawDataReason.amwlc);
+							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
 						}
 					}
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					if ((flags & 8192U) == 8192U)
 						anacm(ann, propertyName, this);
 					else
-						ann.FreeAllDrawData(FreeDrawDataReason.amwlb);
+						ann.FreeDrawData(FreeDrawDataReason.amwlb);
 				}
 			}
 
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				m_iSegmentCount = m_axisLayout.m_listYAxisSegments.Count;
 
-				if (m_chart.IsValidRef(false)) m_chart.amwib(false);
+				if (m_chart.IsValidRef(false)) m_chart.FreeDrawData(false);
 			}
 
 			if ((flags & 16384U) == 16384U && m_chart.IsValidRef(false))
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			// freed before the state goes back to amwmd and a change is reported.
 			if (anabi == trkou.Zooming)
 			{
-				anals = true;
+				m_bCancelZooming = true;
 				FreeZoomDrawData();
 				anabi = trkou.amwmd;
 				ChildPropertyChanged(this, this, 0, "");

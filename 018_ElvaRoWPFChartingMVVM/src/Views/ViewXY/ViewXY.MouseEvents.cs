@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return true;
 
             // device location
-            Double2 devicePoint = m_chart.amxaz;
+            Double2 devicePoint = m_chart.m_d2UserInteractiveDeviceEventCoord;
             // Hit tests below use integer pixels; the cast truncates toward zero, so 12.7 becomes
             // 12.
             int devicePointX = (int)devicePoint.X;
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // The annotation's interaction fields are reset after the call, so no drag
                         // or hover state is left behind.
                         annotation.m_bSelected = false;
-                        annotation.m_eSelectedState = AnnotationBase.iidxb.amwmd;
+                        annotation.m_eSelectedState = AnnotationBase.SelectedState.amwmd;
                     }
                     // Only when the annotation did not take the press does the cross cursor appear
                     // and the zoom-rectangle state begin.

@@ -358,16 +358,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // the intensity grid data is rebuilt on the next use.
                         TceNative.AssureFreeBuffers(ref ig.m_ddPixelMap0);
                         TceNative.AssureFreeBuffers(ref ig.m_ddPixelMap1);
-                        ig.m_iPointCount = -1;
+                        ig.m_iLastTexture = -1;
                     }
                 }
             }
             // notify annotations to re-acquire texture control id if necessary
             foreach (AnnotationXY annotation in m_listAnnotations ?? Array.Empty<AnnotationXY>())
             {
-                if (annotation.m_drawData != null && annotation.m_drawData.m_bitmapFill != null)
+                if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
                 {
-                    annotation.m_drawData.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    annotation.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
                 }
             }
             // notify axis titles to re-acquire texture control id if necessary
@@ -527,21 +527,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     foreach (LiteFreeformLineSeries lite in m_listLiteFreeformLineSeries)
                     {
                         // A point count of -1 marks the series as needing its points rebuilt.
-                        lite.m_iPointCount = -1; // force dirty
+                        lite.m_iLinePreviousUpdateLastSampleIndex = -1; // force dirty
                     }
                 }
                 if (m_listLiteLineSeries != null)
                 {
                     foreach (LiteLineSeries lite in m_listLiteLineSeries)
                     {
-                        lite.m_iPointCount = -1; // force dirty
+                        lite.m_iLinePreviousUpdateLastSampleIndex = -1; // force dirty
                     }
                 }
                 if (m_listSampleDataBlockSeries != null)
                 {
                     foreach (SampleDataBlockSeries lite in m_listSampleDataBlockSeries)
                     {
-                        lite.m_iPointCount = -1; // force dirty
+                        lite.m_iLinePreviousUpdateLastSampleIndex = -1; // force dirty
                     }
                 }
             }

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         SeriesBaseXY lboSeries = lbo.m_lbmoOwner as SeriesBaseXY;
                                         if (lboSeries != null)
                                         {
-                                            bEngaged = lboSeries.m_bEngaged;
+                                            bEngaged = lboSeries.m_bMoveOverTitle;
                                             if (!bItemHighlighted && lbo.CheckLegendBoxObjectMouseOver(iMouseX, iMouseY, lb, this))
                                             {
                                                 // Highlight the LB item:
@@ -239,12 +239,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             {
                                                 // Release the LB item if previously highlighted:
                                                 ((IHighlightingItemInt)lboSeries).EngageSeriesChart(false);
-                                                if (bEngaged != lboSeries.m_bEngaged)
+                                                if (bEngaged != lboSeries.m_bMoveOverTitle)
                                                 {
                                                     bLBreDraw = true;
                                                 }
                                             }
-                                            bEngagedNew = lboSeries.m_bEngaged;
+                                            bEngagedNew = lboSeries.m_bMoveOverTitle;
                                         }
                                         // ReportSeriesEngagedChange fires only when m_bEngaged
                                         // actually flipped during this scan.
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 {
                                     if (bLBreDraw)
                                     {
-                                        lb.m_bRedrawSettingsAndItems = true;
+                                        lb.m_bRefreshDraw = true;
                                     }
                                     return true;
                                 }
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 {
                                     if (bLBreDraw)
                                     {
-                                        lb.m_bRedrawSettingsAndItems = true;
+                                        lb.m_bRefreshDraw = true;
                                     }
                                     // Device move detected on legend box or any of its items:
                                     return true;
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         (uint)m_zoomPanOptions.m_zoomRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomRectLine.m_enumJointMitering);
                 }
-                (m_chart as IChartNodeInt).OnPropertyChanged(this, this, 0, "");
+                (m_chart as IChartNodeInt).ChildPropertyChanged(this, this, 0, "");
                 return true;
             }
 

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Primitives
         {
             if (RenderObject != null)
             {
-                RenderObject.amwpz();
+                RenderObject.DisposeTextures();
             }
         }
 

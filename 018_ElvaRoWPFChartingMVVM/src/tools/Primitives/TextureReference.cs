@@ -12,7 +12,6 @@ using SD = System.Drawing;
 using SDI = System.Drawing.Imaging;
 using ElvaRo.RenderingEngine;
 using System.Windows.Forms;
-using ElvaRo.WPF.ChartingMVVM.tools.ErrorHandling;
 using System.Reflection.Emit;
 
 using System.Linq.Expressions;

@@ -39,8 +39,8 @@ namespace ElvaRo.WinForms.Charting {
 			if (useClip) {
 			    if (bUseGDI)
 			    {
-			        rectClipRenderEngine = lmtlq.GetClipRect();
-			        lmtlq.SetClipRect(rectClip);
+			        rectClipRenderEngine = lmtlq.dyckz();
+			        lmtlq.dycla(rectClip);
 			    }
 			    else
 			    {
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting {
 			if (useClip) {
 			    if (bUseGDI)
 			    {
-			        lmtlq.SetClipRect(rectClipRenderEngine);
+			        lmtlq.dycla(rectClipRenderEngine);
 			    }
 			    else
 			    {
@@ -78,8 +78,8 @@ namespace ElvaRo.WinForms.Charting {
 					if (useClip) {
 					    if (bUseGDI)
 					    {
-					        rectClipRenderEngine2 = lmtlq.GetClipRect();
-					        lmtlq.SetClipRect(rectClipRenderEngine);
+					        rectClipRenderEngine2 = lmtlq.dyckz();
+					        lmtlq.dycla(rectClipRenderEngine);
 					    }
 					    else
 					    {
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting {
 
 				        if (useClip)
 				        {
-				            lmtlq.SetClipRect(rectClipRenderEngine2);
+				            lmtlq.dycla(rectClipRenderEngine2);
 				        }
 
 				    }
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting {
 			if (!(borderType == BorderType.None) && 0.0f < lineWidthDIP) {
 			    if (bUseGDI)
 			    {
-			        lmtlq.DrawRect(rectOne_tmp, new RenderingDefinitions.PointFloat(anchorPointRelative.X, anchorPointRelative.Y),
+			        lmtlq.dyclb(rectOne_tmp, new RenderingDefinitions.PointFloat(anchorPointRelative.X, anchorPointRelative.Y),
 			            rotateDegrees, RenderConversions.ConvertBorderType(borderType),
 			            lineWidthDIP, clLine, clBorder);
 			    }

@@ -75,10 +75,10 @@ namespace ElvaRo.WinForms.Charting
             DpiHelper.DpiAware = m_iDpiAwareness;
             DpiHelper.yhukn();
             dpi_x = DpiHelper.DpiXFactor;
-            dpi_y = DpiHelper.DpiYFactor;
+            m_fDPIYCoeff = DpiHelper.DpiYFactor;
             if (m_rd != null)
             {
-                m_rd.SetDpiFactor(dpi_x, dpi_y, m_iDpiAwareness);
+                m_rd.SetDpiFactor(dpi_x, m_fDPIYCoeff, m_iDpiAwareness);
             }
             else
             {

@@ -30,8 +30,8 @@ namespace ElvaRo.WinForms.Charting
 		internal Fill lmtco;
 		internal int lmtcq;
 		internal bool lmtcr;
-		internal float lmtcs;
-		internal double lmtct;
+		internal int lmtcs;
+		internal int lmtct;
 		internal int lmtcu;
 		internal int lmtcv;
 		internal int lmtcw;
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
 		internal bool lmtjv;
 		internal ElvaRo.RenderingEngine.DrawData lmtke;
 		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> lmtkn;
-		internal float lmtkp;
+		internal int lmtkp;
 		internal float lmtkq;
 		internal int lmtkr;
 		internal int lmtks;
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting
 		internal Views.ViewXY.ViewXY m_viewXY;
 		internal ElvaRo.RenderingEngine.IRenderingEngine m_reGDI;
 		internal byte[] _featureNumbers;
-		internal float lmtde;
+		internal int lmtde;
 		internal ElvaRo.RenderingDefinitions.Double2 lmtfd;
 		internal ScrollBarBase m_currentlyInteractingScrollBar;
 		internal int m_updateCounter;

@@ -229,11 +229,11 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The reason tells the view whether the rendering engine itself is being replaced,
 				// in which case engine-bound resources must go too.
-				m_view3D.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_view3D.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 			}
 			if (m_viewXY != null)
 			{
-				m_viewXY.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewXY.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewXY.FreeStaticXGridDrawData();
 				
 				m_viewXY.FreeAllLegendBoxIconData();
@@ -258,19 +258,19 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (m_viewPolar != null)
 			{
-				m_viewPolar.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewPolar.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewPolar.FreeAllLegendBoxIconData();
 				m_viewPolar.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewSmith != null)
 			{
-				m_viewSmith.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewSmith.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewSmith.FreeAllLegendBoxIconData();
 				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewPie3D != null)
 			{
-				m_viewPie3D.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewPie3D.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewPie3D.FreeAllLegendBoxIconData();
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_annotationMapPowered != null)
 			{
-				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.None);
+				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 			}
 
 			// Needs to be done when 3D is using a Pie device.
@@ -986,7 +986,7 @@ namespace ElvaRo.WinForms.Charting
 
       title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
 
-      BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition.ToRenderingType(), title.m_font,
+      BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition, title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
         (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectText);
       if (title == m_viewXY.m_mousedObject.Item)
@@ -2407,16 +2407,16 @@ namespace ElvaRo.WinForms.Charting
 				// centre. Every other case goes through the centre-point overload, which takes no
 				// gradient angle.
 				if(objectAngle % 90.0 == 0 && pointFAnchorCenterOffset.X == 0.5 && pointFAnchorCenterOffset.Y == 0.5)
-					dataGdi = lmtlq.MakeRectangle(rect, 
+					dataGdi = lmtlq.dycks(rect, 
 						objectAngle, 
 						fill.m_color, 
 						fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
 						dAnglePlusFill);
 				else
-					dataGdi = lmtlq.MakeRectangle(a.ToRenderingType(), pointRectCenter.ToRenderingType(), width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
+					dataGdi = lmtlq.dycks(a, pointRectCenter, width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
 		    }
 			else
-				dataGdi = lmtlq.MakeRectangle(rect, 0, 
+				dataGdi = lmtlq.dycks(rect, 0, 
 					fill.m_color, 
 					fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
 					dAnglePlusFill);
@@ -3158,7 +3158,7 @@ namespace ElvaRo.WinForms.Charting
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
 								}
-								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectText);
+								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectText);
 								PointFloat pointFloat3 = LightningChart.ibimb(batchTextDrawItem, this.lmtgt);
 								// The title rectangle is centred on the point computed from the
 								// alignments and has the measured text size.
@@ -3182,11 +3182,11 @@ namespace ElvaRo.WinForms.Charting
 									RectangleRD clipRect = new RectangleRD(this.m_viewXY.natrc.X, num3, this.m_viewXY.natrc.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
@@ -3236,7 +3236,7 @@ namespace ElvaRo.WinForms.Charting
 										// reused. Afterwards only its style fields are refreshed.
 										if (seriesTitle2.m_autoLabelItem == null)
 										{
-											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
+											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(PointFloat)), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
 										}
 										else
 										{
@@ -3266,7 +3266,7 @@ namespace ElvaRo.WinForms.Charting
 									{
 										if (seriesTitle3.m_autoLabelItem == null)
 										{
-											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
+											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(PointFloat)), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
 										}
 										else
 										{
@@ -4463,7 +4463,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     lmtlq.dycla(lmtlu);
 
-                    lmtlq.Clear(m_iColorRenderDeviceClear);
+                    lmtlq.dyckr(m_iColorRenderDeviceClear);
 
                     if (lmtlq.hjsyz != null)
                         lmtlq.hjsyz.ResetTransform();

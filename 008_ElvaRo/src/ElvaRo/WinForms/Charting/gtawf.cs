@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			try
 			{
-				if (geometry != null && (0 < geometry.m_points.Count || 0 < geometry.apfok.Count))
+				if (geometry != null && (0 < geometry.m_points.Count || 0 < geometry.m_points2nd.Count))
 				{
 					bool useGraphics = this.hjsyz != null && this.m_target != global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
 					bool useExporter = this.hjsza != null && this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Per-point colors apply only when there is exactly one color per point;
 						// otherwise the geometry's own brush fills every ellipse.
-						bool hasPointColors = geometry.apfol.Count == geometry.m_points.Count;
+						bool hasPointColors = geometry.m_colors.Count == geometry.m_points.Count;
 						Brush brush = geometry.m_brush;
 						// One SolidBrush is reused for all points and only its Color changes, so a
 						// single GDI+ brush object is created per call instead of one per point.
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (hasPointColors)
 								{
-									solidBrush.Color = ChartExtensions.ToDrawingColor(geometry.apfol[i]);
+									solidBrush.Color = ChartExtensions.ToDrawingColor(geometry.m_colors[i]);
 								}
 								if (useGraphics)
 								{
@@ -648,11 +648,11 @@ namespace ElvaRo.WinForms.Charting
 						break;
 					}
 					case DrawDataGdi.DDType.PointsColored:
-						using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[0])))
+						using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_colors[0])))
 						{
 							for (int i = 0; i < count; i++)
 							{
-								solidBrush.Color = ChartExtensions.ToDrawingColor(geometry.apfol[i]);
+								solidBrush.Color = ChartExtensions.ToDrawingColor(geometry.m_colors[i]);
 								if (useGraphics)
 								{
 									this.hjsyz.FillEllipse(solidBrush, geometry.m_points[i].X - geometry.m_fPointWidth / 2f, geometry.m_points[i].Y - geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
@@ -694,7 +694,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						int index = 0;
 						count = geometry.m_points.Count;
-						bool hasLineColors = geometry.apfol.Count > 0;
+						bool hasLineColors = geometry.m_colors.Count > 0;
 						// Line-list mode reads points in pairs; a NaN in the first slot of a pair
 						// shifts the pairing by one, while a NaN in the second slot skips the
 						// whole pair.
@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									if (hasLineColors)
 									{
-										geometry.m_pen.Color = ChartExtensions.ToDrawingColor(geometry.apfol[index]);
+										geometry.m_pen.Color = ChartExtensions.ToDrawingColor(geometry.m_colors[index]);
 									}
 									if (useGraphics)
 									{
@@ -792,7 +792,7 @@ namespace ElvaRo.WinForms.Charting
 							if (width <= float.MaxValue && height <= float.MaxValue)
 							{
 								RectangleF rectangleF = new RectangleF(geometry.m_points[i].X, geometry.m_points[i].Y, width, height);
-								if (0 < geometry.apfol.Count)
+								if (0 < geometry.m_colors.Count)
 								{
 									if (useGraphics)
 									{
@@ -802,21 +802,21 @@ namespace ElvaRo.WinForms.Charting
 										// pixel rules.
 										if (rectangleF.Width == 1f)
 										{
-											using (Pen pen = new Pen(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
+											using (Pen pen = new Pen(ChartExtensions.ToDrawingColor(geometry.m_colors[i])))
 											{
 												this.hjsyz.DrawLine(pen, rectangleF.Location, new PointF(rectangleF.Location.X, rectangleF.Location.Y + rectangleF.Size.Height));
 											}
 										}
 										else if (rectangleF.Height == 1f)
 										{
-											using (Pen pen = new Pen(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
+											using (Pen pen = new Pen(ChartExtensions.ToDrawingColor(geometry.m_colors[i])))
 											{
 												this.hjsyz.DrawLine(pen, rectangleF.Location, new PointF(rectangleF.Location.X + rectangleF.Size.Width, rectangleF.Location.Y));
 											}
 										}
 										else
 										{
-											using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
+											using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_colors[i])))
 											{
 												this.hjsyz.FillRectangle(solidBrush, rectangleF);
 											}
@@ -824,7 +824,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									else if (useExporter)
 									{
-										using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
+										using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_colors[i])))
 										{
 											this.hjsza.tqulc(solidBrush, rectangleF);
 										}
@@ -867,11 +867,11 @@ namespace ElvaRo.WinForms.Charting
 							triangle[0] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							triangle[1] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							triangle[2] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
-							if (0 < geometry.apfol.Count)
+							if (0 < geometry.m_colors.Count)
 							{
 								// The colour of a triangle is taken from its last vertex; i has
 								// already been advanced past all three.
-								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i - 1])))
+								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_colors[i - 1])))
 								{
 									if (useGraphics)
 									{
@@ -908,24 +908,24 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Every polygon has the same vertex count, so the vertex list is cut into
 						// equal runs; a trailing remainder shorter than one polygon is not drawn.
-						int polygonCount = geometry.m_points.Count / geometry.apfou;
+						int polygonCount = geometry.m_points.Count / geometry.m_iFixedPolygonPointCountPerPolygon;
 						int offset = 0;
-						PointF[] polygon = new PointF[geometry.apfou];
+						PointF[] polygon = new PointF[geometry.m_iFixedPolygonPointCountPerPolygon];
 						PointF[] allPoints = ChartExtensions.ToTypedArray<PointF>(geometry.m_points);
 						SolidBrush solidBrush = null;
 						Color color = Color.Black;
 						for (int i = 0; i < polygonCount; i++)
 						{
-							Array.Copy(allPoints, offset, polygon, 0, geometry.apfou);
-							if (0 < geometry.apfol.Count)
+							Array.Copy(allPoints, offset, polygon, 0, geometry.m_iFixedPolygonPointCountPerPolygon);
+							if (0 < geometry.m_colors.Count)
 							{
 								// A new brush is only built when the polygon colour differs from
 								// the previous one; the brush is still disposed after every
 								// polygon, so the check mainly avoids repeated conversions within
 								// one iteration.
-								if (solidBrush == null || color != ChartExtensions.ToDrawingColor(geometry.apfol[offset]))
+								if (solidBrush == null || color != ChartExtensions.ToDrawingColor(geometry.m_colors[offset]))
 								{
-									color = ChartExtensions.ToDrawingColor(geometry.apfol[offset]);
+									color = ChartExtensions.ToDrawingColor(geometry.m_colors[offset]);
 									solidBrush = new SolidBrush(color);
 								}
 								if (useGraphics)
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								this.hjsza.tquli(geometry.m_brush, polygon);
 							}
-							offset += geometry.apfou;
+							offset += geometry.m_iFixedPolygonPointCountPerPolygon;
 						}
 						break;
 					}
@@ -963,9 +963,9 @@ namespace ElvaRo.WinForms.Charting
 							triangle[0] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							triangle[1] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							triangle[2] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
-							if (0 < geometry.apfol.Count)
+							if (0 < geometry.m_colors.Count)
 							{
-								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i - 1])))
+								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_colors[i - 1])))
 								{
 									if (useGraphics)
 									{
@@ -987,13 +987,13 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						i = 0;
-						count = geometry.apfok.Count;
+						count = geometry.m_points2nd.Count;
 						while (i < count)
 						{
-							triangle[0] = new PointF(geometry.apfok[i].X, geometry.apfok[i++].Y);
-							triangle[1] = new PointF(geometry.apfok[i].X, geometry.apfok[i++].Y);
-							triangle[2] = new PointF(geometry.apfok[i].X, geometry.apfok[i++].Y);
-							if (0 < geometry.apfol.Count)
+							triangle[0] = new PointF(geometry.m_points2nd[i].X, geometry.m_points2nd[i++].Y);
+							triangle[1] = new PointF(geometry.m_points2nd[i].X, geometry.m_points2nd[i++].Y);
+							triangle[2] = new PointF(geometry.m_points2nd[i].X, geometry.m_points2nd[i++].Y);
+							if (0 < geometry.m_colors.Count)
 							{
 								// Triangles of the second vertex list take their colours from the
 								// second colour list, indexed by the last vertex of each triangle.
@@ -2365,7 +2365,7 @@ namespace ElvaRo.WinForms.Charting
 					PointFloatRD[] borderQuads = new PointFloatRD[16];
 					ColorRD[] borderQuadColors = new ColorRD[16];
 					ColorRD[] quadColors = new ColorRD[4];
-					geometry.apfou = 4;
+					geometry.m_iFixedPolygonPointCountPerPolygon = 4;
 					PointFloatRD[] quad = new PointFloatRD[4];
 					int innerTopLeft = 0;
 					int innerTopRight = 1;
@@ -2894,7 +2894,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				list.Add(ColorRD.FromArgb(colors[i / verticesPerPoint]));
 			}
-			geometry.apfol = list;
+			geometry.m_colors = list;
 		}
 
 		internal DrawDataGdi dyclj(RectangleRD[] rects, ColorRD fillColor, ColorRD dxsxy, Direction direction, float borderWidth, ColorRD borderColor)

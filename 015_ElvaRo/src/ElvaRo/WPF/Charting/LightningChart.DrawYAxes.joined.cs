@@ -23,6 +23,7 @@
 // pass and the view hit-tests), DrawMiniScale, DrawRectFillRotatedBordered(.., false), MakeGridLinesFromTickCoords; the
 // lines are made as the X pass (LightningChart.21) and 018 make them, into the axis' own draw data m_ddMinorGrid/
 // m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
+// Session 9 (D): the axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
 using System;
 using System.Collections.Generic;
 
@@ -291,6 +292,9 @@ namespace ElvaRo.WPF.Charting
                     - (int)drawItem.axisY.m_dLabelTickGap;
                   iYAxisTickStartNext =
                     iYAxisTickStart + iYAxisTickEnd;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iLabelX;
+                  if (drawItem.axisY.m_bLabelsVisible)
+                    drawItem.axisY.m_rectAxisActiveArea.X -= drawItem.axisY.m_fValueLabelMaxSize;
                 }
                 else if
                   (drawItem.axisY.m_majorTickStyle.m_enumAlignment
@@ -305,6 +309,7 @@ namespace ElvaRo.WPF.Charting
                   iLabelX =
                     iYAxisTickStartNext
                     + (int)drawItem.axisY.m_dLabelTickGap;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 }
                 else
                 {
@@ -316,6 +321,7 @@ namespace ElvaRo.WPF.Charting
                   iYAxisTickStartNext =
                     iYAxisTickStart + iYAxisTickEnd;
                   iLabelX = start;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 }
               }
               else
@@ -323,6 +329,7 @@ namespace ElvaRo.WPF.Charting
                 iYAxisTickStart = start;
                 iYAxisTickStartNext = iYAxisTickStart + iYAxisTickEnd;
                 iLabelX = start;
+                drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 if (drawItem.axisY.m_bLabelsVisible)
                 {
                   // Without a major tick style, labels sit directly at the axis, so the active
@@ -335,6 +342,14 @@ namespace ElvaRo.WPF.Charting
                     );
                 }
               }
+
+              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider (016 DrawYAxes).
+              if (drawItem.axisY.m_bLabelsVisible)
+                drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(
+                  iYAxisTickEnd + drawItem.axisY.m_dLabelTickGap + drawItem.axisY.m_fValueLabelMaxSize,
+                  drawItem.axisY.m_dAxisThickness);
+              else
+                drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(iYAxisTickEnd, drawItem.axisY.m_dAxisThickness);
 
               drawItem.labelLocation.X = iLabelX;
 
@@ -450,6 +465,8 @@ namespace ElvaRo.WPF.Charting
 
                 drawItem.rectUnknownDim =
                   RD.RectangleRD.Empty;
+                drawItem.axisY.m_rectAxisActiveArea.Y = fGraphSegmentTop;
+                drawItem.axisY.m_rectAxisActiveArea.Height = fGraphSegmentHeight;
 
                 double value;
 

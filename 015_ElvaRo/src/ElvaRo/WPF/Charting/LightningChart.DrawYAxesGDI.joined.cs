@@ -7,6 +7,7 @@
 // DrawMiniScaleGDI = RenderMiniScale (LanneRen_WPF_net40:184, same 6 parameters and opening line), GDIRectFEmpty = rbjgb (LanneRenNET:673 = 016
 // LightningChartWPFdotNET4:74, set to RectangleRD.Empty when the GDI device is made); MakeGridLinesFromTickCoordsGDI has no 015 copy and is
 // copied below. Call sites: LanneRenNET:879/926/929 = 016 LightningChartWPFdotNET4:334/382/386.
+// Session 9 (D): the axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -279,6 +280,9 @@ namespace ElvaRo.WPF.Charting
                     - (int)drawItem.axisY.m_dLabelTickGap;
                   iYAxisTickStartNext =
                     iYAxisTickStart + iYAxisTickEnd;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iLabelX;
+                  if (drawItem.axisY.m_bLabelsVisible)
+                    drawItem.axisY.m_rectAxisActiveArea.X -= drawItem.axisY.m_fValueLabelMaxSize;
                 }
                 else if
                   (drawItem.axisY.m_majorTickStyle.m_enumAlignment
@@ -293,6 +297,7 @@ namespace ElvaRo.WPF.Charting
                   iLabelX =
                     iYAxisTickStartNext
                     + (int)drawItem.axisY.m_dLabelTickGap;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 }
                 else
                 {
@@ -304,6 +309,7 @@ namespace ElvaRo.WPF.Charting
                   iYAxisTickStartNext =
                     iYAxisTickStart + iYAxisTickEnd;
                   iLabelX = start;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 }
               }
               else
@@ -311,6 +317,7 @@ namespace ElvaRo.WPF.Charting
                 iYAxisTickStart = start;
                 iYAxisTickStartNext = iYAxisTickStart + iYAxisTickEnd;
                 iLabelX = start;
+                drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 if (drawItem.axisY.m_bLabelsVisible)
                 {
                   // Without a major tick style, labels sit directly at the axis, so the active
@@ -323,6 +330,14 @@ namespace ElvaRo.WPF.Charting
                     );
                 }
               }
+
+              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider (016 DrawYAxes).
+              if (drawItem.axisY.m_bLabelsVisible)
+                drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(
+                  iYAxisTickEnd + drawItem.axisY.m_dLabelTickGap + drawItem.axisY.m_fValueLabelMaxSize,
+                  drawItem.axisY.m_dAxisThickness);
+              else
+                drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(iYAxisTickEnd, drawItem.axisY.m_dAxisThickness);
 
               drawItem.labelLocation.X = iLabelX;
 
@@ -438,6 +453,8 @@ namespace ElvaRo.WPF.Charting
 
                 drawItem.rectUnknownDim =
                   RD.RectangleRD.Empty;
+                drawItem.axisY.m_rectAxisActiveArea.Y = fGraphSegmentTop;
+                drawItem.axisY.m_rectAxisActiveArea.Height = fGraphSegmentHeight;
 
                 double value;
 

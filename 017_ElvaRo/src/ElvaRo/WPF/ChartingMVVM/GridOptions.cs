@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         void SetColorUI(Color value)
         {
             m_colorUI = value;
-            m_color = ChartTools.ConvertFromUIColor(m_colorUI);
+            m_color = ChartTools.CalcColor(m_colorUI);
         }
 
         #endregion
@@ -87,9 +87,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
-            if (m_ownerNode != null && m_ownerNode is ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase)
+            if (m_owner != null && m_owner is ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase)
             {
-                (m_ownerNode as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase).mgi = true;
+                (m_owner as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase).mgi = true;
             }
 
             base.ChildPropertyChanged(this, e, change_type, additionalData);

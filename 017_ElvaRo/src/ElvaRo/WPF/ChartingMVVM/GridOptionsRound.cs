@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // SetLabelColorUI finds the value unchanged when SetCurrentValue calls back, so
             // construction raises no change notification.
-            m_colLabelColorUI = ChartTools.ConvertFromNetColor(m_colLabelColor);
+            m_colLabelColorUI = ChartTools.CalcColor(m_colLabelColor);
             SetCurrentValue(GridOptionsRound.LabelsColorProperty, this.m_colLabelColorUI);
 
         }
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_colLabelColorUI != value)
             {
                 this.m_colLabelColorUI = value;
-                this.m_colLabelColor = ChartTools.ConvertFromUIColor(m_colLabelColorUI);
+                this.m_colLabelColor = ChartTools.CalcColor(m_colLabelColorUI);
                 return true;
             }
             else
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void DeserializeData(StreamingContext context)
         {
             // Re-derives the rendering label colour, which serialization skips.
-            m_colLabelColor = ChartTools.ConvertFromUIColor(m_colLabelColorUI);
+            m_colLabelColor = ChartTools.CalcColor(m_colLabelColorUI);
         }
         #endregion
         

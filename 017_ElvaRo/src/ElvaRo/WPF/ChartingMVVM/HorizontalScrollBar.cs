@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal override void muegk(ChartNode node)
         {
-            if (m_bIsDisposedByOwner && m_ownerNode != null &&  m_ownerNode.Chart != null &&  m_ownerNode.Chart.m_listHorizontalScrollBars != null)
+            if (m_bIsDisposedByOwner && m_owner != null &&  m_ownerNode.Chart != null &&  m_ownerNode.Chart.m_listHorizontalScrollBars != null)
                 m_ownerNode.Chart.m_listHorizontalScrollBars.Remove(node as HorizontalScrollBar);
 
         }

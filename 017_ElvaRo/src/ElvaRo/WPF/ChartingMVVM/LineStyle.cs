@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             LineStyle copy = new LineStyle();
 
-            ChartTools.SetColorRD(ref copy.m_color, m_color, ref copy.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref copy.m_color, m_color, ref copy.m_colorUI);
             copy.m_iColor = m_iColor;
             copy.m_enumAntiAliasing = m_enumAntiAliasing;
             copy.m_lineState = m_lineState;

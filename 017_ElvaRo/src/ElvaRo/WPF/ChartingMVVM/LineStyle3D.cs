@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             LineStyle style = new LineStyle();
 
-            ChartTools.SetColorRD(ref style.m_color, s.m_color, ref style.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref style.m_color, s.m_color, ref style.m_colorUI);
             style.m_iColor = style.m_color.Color;
             style.m_enumAntiAliasing = s.m_enumAntiAliasing;
             style.m_lineState = s.m_lineState;

@@ -973,8 +973,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.SetColorRD(ref m_backgroundFill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
-            ChartTools.SetColorRD(ref m_backgroundFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
             m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_color));
@@ -990,8 +990,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.SetColorRD(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuld), ref m_border.m_color1UI);
-            ChartTools.SetColorRD(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtule), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuld), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtule), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
             m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color1));
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_lineStyle = new LineStyle(this);
             m_lineStyle.m_dWidth = 1;
             m_lineStyle.m_iPatternScale = 1;
-            ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
             m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
@@ -1067,19 +1067,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_colorBorder, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_colorBorder, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.m_colorBorderRD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.m_color2RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.m_color2RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.m_colorBorderRD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_colorBorder));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_colorBorderRD));
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color1RD));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color2));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color2RD));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color1RD));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color2));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_colorBorder));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color2RD));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_colorBorderRD));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, m_buttonOptions.m_symbol.m_dBorderWidth);
             SetCurrentValue(ButtonOptionsProperty, m_buttonOptions);
         }
@@ -1090,13 +1090,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_colorBorder, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_color2RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_colorBorder));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_colorBorderRD));
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color1RD));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color2));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color2RD));
             SetCurrentValue(ScrollThumbOptionsProperty, m_scrollThumbOptions);
         }
 
@@ -1220,7 +1220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_thumbGeometry);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_focusGeometry);
             if (m_backgroundFill != null)
-                m_backgroundFill.mtuov();
+                m_backgroundFill.Dispose();
         }
 
         #endregion
@@ -1737,7 +1737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             if (useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
             // The buttons and the thumb are tested before the bounds rectangle because they lie
             // inside it. The rectangle test includes its edges.

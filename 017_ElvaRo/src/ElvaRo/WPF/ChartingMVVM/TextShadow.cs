@@ -12,8 +12,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 	[Description("TextShadow class shows a shadow behind it's master text.")]
 	public class TextShadow : ChartNode
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/TextShadow.cs: fields this class reads and never declared.
-		internal ColorRD m_contrastColor = ColorRD.FromArgb(100, ColorRD.White);
 		#region Public properties
 
 		#region DropColor
@@ -71,14 +69,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// deserialization.
 		/// </summary>
 		[NonSerialized]
-		internal ColorRD m_dropColorRD
+		internal ColorRD m_color
 			= ColorRD.FromArgb(160, ColorRD.Black);
 
 		internal System.Windows.Media.Color m_colorUI;
 		private void OnDropColorPropertyChanged_Raw(System.Windows.Media.Color c)
 		{
 			m_colorUI = c;
-			m_dropColorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+			m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
 		}
 
 		#endregion
@@ -130,14 +128,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 		[NonSerialized]
-		internal ColorRD m_contrastColorRD
+		internal ColorRD m_contrastColor
 			= ColorRD.FromArgb(100, ColorRD.White);
 
 		internal System.Windows.Media.Color m_contrastColorUI;
 		private void OnContrastColorPropertyChanged_Raw(System.Windows.Media.Color c)
 		{
 			m_contrastColorUI = c;
-			m_contrastColorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_contrastColorUI);
+			m_contrastColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_contrastColorUI);
 		}
 
 		#endregion
@@ -292,8 +290,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			ResetDropOffset();
 			// The UI colors are derived from the rendering defaults, so the dependency property
 			// defaults declared above are overwritten at construction.
-			m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_dropColorRD);
-			m_contrastColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_contrastColorRD);
+			m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
+			m_contrastColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_contrastColor);
 			this.SetCurrentValue(DropColorProperty, m_colorUI);
 			this.SetCurrentValue(ContrastColorProperty, m_contrastColorUI);
 		}
@@ -348,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_style == TextShadowStyle.DropShadow)
 			{
 				shadows = new BatchTextDrawItem[1];
-				shadows[0] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + m_offset.m_iX, text.m_pnLocation.Y + m_offset.m_iY), text.m_font, m_dropColorRD,
+				shadows[0] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + m_offset.m_iX, text.m_pnLocation.Y + m_offset.m_iY), text.m_font, m_color,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
 			}
 			else if (m_style == TextShadowStyle.HighContrast)
@@ -356,21 +354,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The eight copies are shifted one pixel in each diagonal and axis direction,
 				// forming an outline around the glyphs in the contrast color.
 				shadows = new BatchTextDrawItem[8];
-				shadows[0] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y + 1), text.m_font, m_contrastColorRD,
+				shadows[0] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y + 1), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[1] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y + 1), text.m_font, m_contrastColorRD,
+				shadows[1] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y + 1), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[2] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y - 1), text.m_font, m_contrastColorRD,
+				shadows[2] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y - 1), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[3] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y - 1), text.m_font, m_contrastColorRD,
+				shadows[3] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y - 1), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[4] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y), text.m_font, m_contrastColorRD,
+				shadows[4] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[5] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y), text.m_font, m_contrastColorRD,
+				shadows[5] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[6] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X, text.m_pnLocation.Y + 1), text.m_font, m_contrastColorRD,
+				shadows[6] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X, text.m_pnLocation.Y + 1), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
-				shadows[7] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X, text.m_pnLocation.Y - 1), text.m_font, m_contrastColorRD,
+				shadows[7] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X, text.m_pnLocation.Y - 1), text.m_font, m_contrastColor,
 									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
 			}
 			else

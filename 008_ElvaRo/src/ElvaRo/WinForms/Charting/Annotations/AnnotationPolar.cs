@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <param name="axis">ChartTools polar axis owner.</param>
         public AnnotationPolar(ViewPolar owner, AxisPolar axis) : base(owner)
         {
-            AssignedPolarAxis = axis;
+            m_axisPolar = axis;
             if (owner != null)
             {
                 // IndexOf gives -1 when the axis is not in the view's list, which is the same
@@ -196,25 +196,25 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // being set.
             bool result = base.ChangeParentChartNode(owner);
             bool bAxisAssigned = false;
-            if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
+            if (m_Chart.m_viewPolar == null || m_Chart.m_viewPolar.m_listAxesPolar == null)
             {
                 return true;
             }
 
             // Resolves a pending index once the chart is loaded; the index is not range checked
             // here, so an index past the end of the axis list throws.
-            if (AssignedPolarAxis == null && OwnerChart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axisPolar == null && m_Chart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
             {
-                AssignedPolarAxis = OwnerChart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bAxisAssigned = true;
             }
 
             // When the axis was already held, the stored index is refreshed from its current place
             // in the list, so removing or reordering axes keeps the index accurate; it becomes -1
             // if the axis is gone.
-            if (!bAxisAssigned && AssignedPolarAxis != null && OwnerChart.IsLoaded(false))
+            if (!bAxisAssigned && m_axisPolar != null && m_Chart.IsLoaded(false))
             {
-                m_iAssignPolarAxisIndex = OwnerChart.m_viewPolar.m_listAxesPolar.IndexOf(AssignedPolarAxis);
+                m_iAssignPolarAxisIndex = m_Chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axisPolar);
             }
             if (m_pnTargetAxisValues != null)
             {
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // Without an axis, a target in axis values has no place on screen, so it falls
                 // back to the origin (0, 0).
-                if (AssignedPolarAxis == null)
+                if (m_axisPolar == null)
                 {
                     coord.X = 0;
                     coord.Y = 0;
@@ -243,8 +243,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 // The out values come back in the order height then width, matching the argument
                 // order AxisValuesToCoord expects.
-                AssignedPolarAxis.GetRenderArea(out double height, out double iWidth);
-                AssignedPolarAxis.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetRenderArea(out double height, out double iWidth);
+                m_axisPolar.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -265,10 +265,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
             PointFloat coord;
             coord.X = 0;
             coord.Y = 0;
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && AssignedPolarAxis != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisPolar != null)
             {
-                AssignedPolarAxis.GetRenderArea(out double height, out double iWidth);
-                AssignedPolarAxis.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetRenderArea(out double height, out double iWidth);
+                m_axisPolar.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -340,8 +340,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         protected override void SetLocationFromAxisValues(Charting.PointFloat Coords)
         {
-            double iWidth = AssignedPolarAxis.RenderWidth / 2;
-            AssignedPolarAxis.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
+            double iWidth = m_axisPolar.RenderWidth / 2;
+            m_axisPolar.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
             m_locationAxisValues.m_Angle = dAngle;
@@ -357,16 +357,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         private bool AssignPolarAxis(int index)
         {
-            if (OwnerChart.IsLoaded(false))
+            if (m_Chart.IsLoaded(false))
             {
-                AxisPolar previousAxis = AssignedPolarAxis;
+                AxisPolar previousAxis = m_axisPolar;
                 if (index == -1)
                 {
-                    AssignedPolarAxis = null;
+                    m_axisPolar = null;
                 }
-                else if (index >= 0 && index < (OwnerChart.m_viewPolar.m_listAxesPolar).Count)
+                else if (index >= 0 && index < (m_Chart.m_viewPolar.m_listAxesPolar).Count)
                 {
-                    AssignedPolarAxis = ((OwnerChart.m_viewPolar.m_listAxesPolar))[index];
+                    m_axisPolar = ((m_Chart.m_viewPolar.m_listAxesPolar))[index];
                 }
                 else
                 {
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
 
                 m_iAssignPolarAxisIndex = index;
-                if (AssignedPolarAxis != previousAxis)
+                if (m_axisPolar != previousAxis)
                 {
                     return true;
                 }
@@ -386,13 +386,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
         protected override void MoveValueLocationByUser(float x, float y, Charting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
-            if (AssignedPolarAxis != null)
+            if (m_axisPolar != null)
             {
-                double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                double iWidth = m_axisPolar.RenderWidth / 2;
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                AssignedPolarAxis.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
@@ -404,12 +404,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
             PointFloat offset;
             offset = m_pnLocationRenderOffset;
 
-            if (AssignedPolarAxis != null)
+            if (m_axisPolar != null)
             {
-                double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                double iWidth = m_axisPolar.RenderWidth / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                AssignedPolarAxis.CoordToAxisValues(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToAxisValues(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
@@ -420,12 +420,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (AssignedPolarAxis != null)
+                if (m_axisPolar != null)
                 {
-                    double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                    double iWidth = m_axisPolar.RenderWidth / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
-                    AssignedPolarAxis.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
+                    m_axisPolar.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_Angle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
                     m_pnTargetAxisValues.NotifyValueChanged();

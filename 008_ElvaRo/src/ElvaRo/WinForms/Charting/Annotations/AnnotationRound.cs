@@ -113,9 +113,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_textStyle.m_bVisible && m_textSize.IsEmpty && OwnerChart.MeasureText != null)
+                if (m_textStyle.m_bVisible && m_textSize.IsEmpty && m_Chart.MeasureText != null)
                 {
-                    m_textSize = OwnerChart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    m_textSize = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
@@ -164,9 +164,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             else if (m_sizing == AnnotationRoundSizing.Automatic)
             {
                 // This checks m_rd, not MeasureText, before calling MeasureText.
-                if (m_textSize.IsEmpty && OwnerChart.m_rd != null)
+                if (m_textSize.IsEmpty && m_Chart.m_rd != null)
                 {
-                    m_textSize = OwnerChart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    m_textSize = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)

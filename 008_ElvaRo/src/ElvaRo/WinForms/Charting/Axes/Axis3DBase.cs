@@ -1308,7 +1308,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             // return value also reports a state that differs from mtwlx.
             mtwly = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_eInteraction;
             m_bNeedsRedraw = mtwly;
-            return mtwly || m_eInteraction != mtwlx;
+            return mtwly || m_eInteraction != m_eInteractionPrev;
         }
 
         /// <summary>
@@ -1376,7 +1376,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             currentValue = 0.0;
             // The start ray comes from mtwmb/mtwmc, not m_iDragStartX/Y. CalculateDragValues swaps
             // those fields for this reason.
-            SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(natjz, natka));
+            SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iMouseXClick, m_iMouseYClick));
             SharpDX.Vector3 startPoint;
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
@@ -1431,18 +1431,18 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal void CalculateDragValues(int mouseX, int mouseY, double startMinimum, double startMaximum, out double startValue, out double currentValue)
         {
-            int savedDownX = natjz;
-            int savedDownY = natka;
-            natjz = m_Chart.mtuqb.m_pnMouseDownCoord.X;
-            natka = m_Chart.mtuqb.m_pnMouseDownCoord.Y;
+            int savedDownX = m_iMouseXClick;
+            int savedDownY = m_iMouseYClick;
+            m_iMouseXClick = m_Chart.mtuqb.m_pnMouseDownCoord.X;
+            m_iMouseYClick = m_Chart.mtuqb.m_pnMouseDownCoord.Y;
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
             SharpDX.Ray ray = m_Chart.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
             GetDragValues(ref ray, m_Chart.mtuqb, out startValue, out currentValue);
-            natjz = savedDownX;
-            natka = savedDownY;
+            m_iMouseXClick = savedDownX;
+            m_iMouseYClick = savedDownY;
         }
 
         public override void SetProperCursor()

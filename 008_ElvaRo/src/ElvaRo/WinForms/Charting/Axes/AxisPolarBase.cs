@@ -1800,8 +1800,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				if (eventType == UserInteractiveDeviceEventType.Down)
 				{
-					double fX = m_iMouseDownX - fCenterX;
-					double fY = fCenterY - m_iMouseDownY;
+					double fX = m_iMouseXClick - fCenterX;
+					double fY = fCenterY - m_iMouseYClick;
 					// Normalizing by the length does not change the Atan2 result when the length
 					// is positive. A press exactly on the centre gives a zero length, which makes
 					// the start angle NaN.

@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // The distance is measured from amzbv, not from the previous move. Every drag step
                 // therefore recomputes the reference from m_dRefValueAtDragStart instead of
                 // compounding step by step.
-                double dMouseDiff = natjz - m_iMouseX;
+                double dMouseDiff = m_iMouseXClick - m_iMouseX;
                 switch (anfdg)  
                 {
                     case mbjve.anffb:

@@ -246,6 +246,10 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal bool m_bScrollingNow;
         internal bool navbp { get { return m_bScrollingNow; } set { m_bScrollingNow = value; } }
 
+        // The tick text and time formats last created for the labels (AxisX and AxisY read them under 008's names).
+        [NonSerialized] internal string navcq; // m_strCreatedTickTextFormat
+        [NonSerialized] internal string navcr; // m_strCreatedTimeFormat
+
         // First and last bar group of the chart's last bar layout on this axis (null when it made none).
         [NonSerialized]
         internal BarGroup navbj;
@@ -512,8 +516,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_dPanStartMax = m_dMaximum;
             m_dBeforePanMin = m_dMinimum;
             m_dBeforePanMax = m_dMaximum;
-            m_iMouseDownX = x;
-            m_iMouseDownY = y;
+            m_iMouseXClick = x;
+            m_iMouseYClick = y;
             m_iLastValidDiff = 0;
         }
 

@@ -23,8 +23,6 @@ namespace ElvaRo.WinForms.Charting.Axes
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal bool navdt; // m_bCachedTopAndHeight
-        [NonSerialized] internal string navcq; // m_strCreatedTickTextFormat
-        [NonSerialized] internal string navcr; // m_strCreatedTimeFormat
         // The label time and number formats in use (Construct_ starts them from the label formats).
         [NonSerialized] internal string nauzd;
         [NonSerialized] internal string nauzc;

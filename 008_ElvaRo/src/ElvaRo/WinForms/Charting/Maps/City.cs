@@ -130,10 +130,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 			m_pointLocation.X = reader.ReadSingle();
 			m_pointLocation.Y = reader.ReadSingle();
 			// A city is a single point, so its bounding box collapses to that location.
-			minx = m_pointLocation.X;
-			maxx = m_pointLocation.X;
-			miny = m_pointLocation.Y;
-			maxy = m_pointLocation.Y;
+			m_dLonMin = m_pointLocation.X;
+			m_dLonMax = m_pointLocation.X;
+			m_dLatMin = m_pointLocation.Y;
+			m_dLatMax = m_pointLocation.Y;
 
 
 			// Update dependency properties

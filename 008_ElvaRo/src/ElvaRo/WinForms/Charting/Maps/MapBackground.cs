@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         internal override void ExecPropertyChanged(object sender, object sender2, uint flags, string propertyStr)
         {
-            if (Owner != null)
+            if (m_owner != null)
             {
                 // Re-read on every change, so m_owner follows the current Owner rather than the
                 // cached one.

@@ -258,10 +258,10 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             this.m_strName = reader.ReadString();
 
-            m_dMinLongitude = reader.ReadSingle();
-            m_dMinLatitude = reader.ReadSingle();
-            m_dMaxLongitude = reader.ReadSingle();
-            m_dMaxLatitude = reader.ReadSingle();
+            m_dLonMin = reader.ReadSingle();
+            m_dLatMin = reader.ReadSingle();
+            m_dLonMax = reader.ReadSingle();
+            m_dLatMax = reader.ReadSingle();
 
             //Read point counts
             iBorderCount = reader.ReadInt32();

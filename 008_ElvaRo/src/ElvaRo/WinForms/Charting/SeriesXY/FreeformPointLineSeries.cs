@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // invalidate
             if (invalidateChart)
             {
-                this.BroadcastDataChanged(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
 
             return this.m_iPointCount;
@@ -985,7 +985,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // invalidate
             if (invalidateChart)
             {
-                this.BroadcastDataChanged(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
 
             return this.m_iPointCount;
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_stat.XMax = double.MinValue;
             m_stat.XMin = double.MaxValue;
 
-            this.BroadcastDataChanged(this, this, 0u, "");
+            this.ExecPropertyChanged(this, this, 0u, "");
         }
 
         #endregion

@@ -27,6 +27,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal bool nauex; // m_bUseStencilFill
         [NonSerialized] internal bool nauey; // m_bLimitExceeded
         [NonSerialized] internal bool nauet; // m_bShiftOldData
+        // Set by HighLowSeries and AreaSeries whenever their points change (declared in no piece; nothing reads it).
+        [NonSerialized] internal bool m_bPointsChanged;
         [NonSerialized] internal float naueu; // m_fScrollModeOldShiftX
         [NonSerialized] internal object naueh; // m_vbPageLowLine0
         [NonSerialized] internal object nauei; // m_vbPageHighLine0
@@ -3038,7 +3040,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 privSetIndividualPointColoring(value);
-                this.SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.None, null);
+                this.ExecPropertyChanged(this, this, PropLevels.None, null);
             }
         }
 
@@ -3098,7 +3100,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			m_highPointSegments.Clear();
 			m_highPointSegmentsClipped.Clear();
 
-            this.SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.None, "");
+            this.ExecPropertyChanged(this, this, PropLevels.None, "");
 		}
         #endregion 
 

@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		public AxisTitle3D(IChartNode owner) : base(owner)
 		{InitAxisTitle3D();}
 
-		internal AxisTitle3D(IChartNode o, IClassFactory f) : base(o, f)
+		internal AxisTitle3D(IChartNode o, global::gtaxp f) : base(o, f)
 		{InitAxisTitle3D();}
 
 		private void InitAxisTitle3D()
@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{
 			if(!m_bUserInteraction) return false;
 			if(useDIP)
-				UserInteractiveObject.eimbi(ref x, ref y);
+				UserInteractiveObject.DipToPixels(ref x, ref y);
 			// With zero rotation the point is tested directly, which skips the trigonometry.
 			if(this.nvjtr != 0.0)
 			{
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				// a center of 20.
 				float centerX = (m_rectDraw.Left + m_rectDraw.Right) / 2f;
 				float centerY = (m_rectDraw.Top + m_rectDraw.Bottom) / 2f;
-				PointFloat p = MathRoutines.kjldk(
+				PointFloat p = MathRoutines.Rotate(
 					new ElvaRo
 						.RenderingDefinitions
 						.PointFloat(x - centerX, y - centerY),

@@ -27,13 +27,13 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// Both public constructors pass through to the factory constructor. A null owner would
 		/// fail in Init, which reads m_owner.Interface.
 		/// </summary>
-		public AxisXTitle() : this(null, ClassFactory.IFactory)
+		public AxisXTitle() : this(null, global::gtaxp.mytnx)
 		{}
 
-		public AxisXTitle(IChartNode owner) : this(owner, ClassFactory.IFactory)
+		public AxisXTitle(IChartNode owner) : this(owner, global::gtaxp.mytnx)
 		{}
 
-		internal AxisXTitle(IChartNode o, IClassFactory f) : base(o, f)
+		internal AxisXTitle(IChartNode o, global::gtaxp f) : base(o, f)
 		{InitAxisXTitle();}
 
 		internal void InitAxisXTitle()

@@ -167,10 +167,10 @@ namespace ElvaRo.WinForms.Charting.Titles
         protected override void SetItemDragStartPosition()
         {
             base.SetItemDragStartPosition();
-            natkb = natjz;
-            natkc = natka;
-            natzm = (int)(m_rectDraw.X + (m_rectDraw.Width / 2f)) - natjz;
-            natzn = (int)(m_rectDraw.Y + (m_rectDraw.Height / 2f)) - natka;
+            m_iStartItemPaddleXPos = m_iMouseXClick;
+            m_iStartItemPaddleYPos = m_iMouseYClick;
+            natzm = (int)(m_rectDraw.X + (m_rectDraw.Width / 2f)) - m_iMouseXClick;
+            natzn = (int)(m_rectDraw.Y + (m_rectDraw.Height / 2f)) - m_iMouseYClick;
         }
 
         /// <summary>

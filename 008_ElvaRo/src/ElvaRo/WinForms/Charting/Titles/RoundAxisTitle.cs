@@ -103,28 +103,28 @@ namespace ElvaRo.WinForms.Charting.Titles
 		public AlignmentVertical VerticalAlign
 		{ 
 			get { return m_enumVertAlign; }
-			set { this.m_enumVertAlign = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_enumVertAlign = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		[Description("Title distance from axis line.")]
 		public int DistanceToAxis
 		{ 
 			get { return m_iDistanceFromAxis; }
-			set { this.m_iDistanceFromAxis = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_iDistanceFromAxis = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		[Description("Radial offset of title as percentage. 0 = axis begin, 100 = axis end.")]
 		public int RadialOffsetPercentage
 		{ 
 			get { return m_iRadialOffsetPercentage; }
-			set { this.m_iRadialOffsetPercentage = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_iRadialOffsetPercentage = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		[Description("Radial offset of title as percentage. 0 = axis begin, 100 = axis end.")]
 		public int RadialOffsetPixels
 		{ 
 			get { return m_iRadialOffsetPixels; }
-			set { this.m_iRadialOffsetPixels = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_iRadialOffsetPixels = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		#endregion

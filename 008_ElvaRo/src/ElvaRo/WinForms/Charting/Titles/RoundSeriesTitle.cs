@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		#region Public properties
 
 		[Description("Offset.")]
-		public PointIntXY Offset { get { return m_pointOffset; } set { this.m_pointOffset = value; if (m_pointOffset != null) m_pointOffset.ChangeParentChartNode(this); else if (this.m_bInitialized) this.CreateOffset(); this.RaiseChanged(this, this, 0U, ""); } }
+		public PointIntXY Offset { get { return m_pointOffset; } set { this.m_pointOffset = value; if (m_pointOffset != null) m_pointOffset.ChangeParentChartNode(this); else if (this.m_bInitialized) this.CreateOffset(); this.ExecPropertyChanged(this, this, 0U, ""); } }
 		#endregion
 
     }

@@ -273,28 +273,28 @@ namespace ElvaRo.WinForms.Charting.Titles
 		public AlignmentVertical VerticalAlign
 		{ 
 			get { return m_enumVertAlign; }
-			set { this.m_enumVertAlign = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_enumVertAlign = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		[Description("Horizontal alignment within X axis.")]
 		public AlignmentHorizontal HorizontalAlign
 		{ 
 			get { return m_enumHorizAlign; }
-			set { this.m_enumHorizAlign = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_enumHorizAlign = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 		
 		[Description("Title offset of its aligned position.")]
 		public PointIntXY Offset 
 		{ 
 			get { return this.m_offset; } 
-			set { this._SetOffset(value); this.RaiseChanged(this, this, 0U, ""); }
+			set { this._SetOffset(value); this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		[Description("If set, limits text inside graph margins area.")]
 		public bool LimitInsideGraphMargins 
 		{ 
 			get { return this.m_bLimitInsideGraphMargins; } 
-			set { this.m_bLimitInsideGraphMargins = value; this.RaiseChanged(this, this, 0U, ""); }
+			set { this.m_bLimitInsideGraphMargins = value; this.ExecPropertyChanged(this, this, 0U, ""); }
 		}
 
 		[Description("Place title automatically on chart near the series data.")]
@@ -302,14 +302,14 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{ 
 			get { return this.m_bAutoPlacement; } 
 			// Raises the change with code 1, while the other setters use 0.
-			set { this.m_bAutoPlacement = value; this.RaiseChanged(this, this, 1U, ""); } 
+			set { this.m_bAutoPlacement = value; this.ExecPropertyChanged(this, this, 1U, ""); } 
 		}
 
 		[Description("Lock title position to current X and Y data values. Prevent automatic title placement routine from relocating the title.")]
 		public bool LockAutoPosition 
 		{ 
 			get { return this.m_bLockAutoPosition; } 
-			set { this._SetLockAutoPosition(value); this.RaiseChanged(this, this, 0U, ""); } 
+			set { this._SetLockAutoPosition(value); this.ExecPropertyChanged(this, this, 0U, ""); } 
 		}
 		#endregion
 	}

@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		#region Public properties
 		
 		[Description("Offset as world values.")]
-		public PointDoubleXYZ WorldOffset { get { return m_worldOffset; } set { this._SetOffset3D(value); this.RaiseChanged(this, this, 0U, ""); } }
+		public PointDoubleXYZ WorldOffset { get { return m_worldOffset; } set { this._SetOffset3D(value); this.ExecPropertyChanged(this, this, 0U, ""); } }
 		#endregion
 	}
 }

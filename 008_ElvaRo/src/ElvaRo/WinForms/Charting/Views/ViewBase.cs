@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 // 512u is the change flag passed on for a margins edit; CustomMessage and the
                 // interaction paths pass 0u.
-                this.ChartDesignChanged(this, this, 512u, "");
+                this.ExecPropertyChanged(this, this, 512u, "");
             }
         }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 this.m_customMessages.Clear();
                 this.m_customMessages.Add(value);
                 this.m_chartMessageAdded = false;
-                this.ChartDesignChanged(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -954,7 +954,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (this.HandleLegendBoxInnerInteraction(this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem, eventType, eventArguments))
                 {
                     if (bOnSeriesUpdate || eventType != UserInteractiveDeviceEventType.Moved)
-                        this.ChartDesignChanged(this, this, 0u, "");
+                        this.ExecPropertyChanged(this, this, 0u, "");
 
                     if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is LegendBoxBase)
                     {
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     SetInteractiveObjectToIdle(userInteractedMibBackup);
                     userInteractedMibBackup.SetProperCursor();
-                    this.ChartDesignChanged(this, this, 0u, "");
+                    this.ExecPropertyChanged(this, this, 0u, "");
                     return true;
                 }
 
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (bOnSeriesUpdate || (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.m_bForceRefresh))
             {
-                this.ChartDesignChanged(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
 
             return bDevicehandled;

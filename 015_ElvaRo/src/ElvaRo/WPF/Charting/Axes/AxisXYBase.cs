@@ -138,6 +138,14 @@ namespace ElvaRo.WPF.Charting.Axes
             set { m_bZoomingEnabled = value; }
         }
 
+        /// <summary>Gets or sets the value that the zoom modes About*ZoomOrigin keep in place (RectangleZoomMode names it;
+        /// ViewXY's zoom reads m_dZoomOrigin, which nothing else sets).</summary>
+        public double ZoomOrigin
+        {
+            get { return m_dZoomOrigin; }
+            set { m_dZoomOrigin = value; }
+        }
+
         /// <summary>Gets or sets if ViewXY panning acts on the axis.</summary>
         public bool PanningEnabled
         {
@@ -223,6 +231,26 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Series can be dropped on the axis from ChartManager's drag and drop.
         /// </summary>
         internal bool m_bAllowSeriesDragDrop;
+
+        /// <summary>
+        /// Series dragged with the user interactive device can be dropped on the axis (the name ChartManager reads in 017;
+        /// no part declares it, and nothing else sets m_bAllowSeriesDragDrop). This is a dependency property.
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty AllowSeriesDragDropProperty = System.Windows.DependencyProperty.Register("AllowSeriesDragDrop",
+            typeof(bool), typeof(AxisXYBase), new System.Windows.PropertyMetadata(false, AllowSeriesDragDropChanged));
+
+        /// <summary>Gets or sets if dragged series can be dropped on the axis. This is a dependency property.</summary>
+        public bool AllowSeriesDragDrop
+        {
+            get { return (bool)GetValue(AllowSeriesDragDropProperty); }
+            set { SetValue(AllowSeriesDragDropProperty, value); }
+        }
+
+        internal static void AllowSeriesDragDropChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            axis.m_bAllowSeriesDragDrop = (bool)e.NewValue;
+        }
 
         /// <summary>
         /// Set for the axes that the view creates for itself, cleared when the user takes them over.

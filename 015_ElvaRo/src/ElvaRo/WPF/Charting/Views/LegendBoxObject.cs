@@ -137,7 +137,13 @@ namespace ElvaRo.WPF.Charting.Views
 		/// </summary>
 		internal bool HandlePositionMoveTitle(int xMouse, int yMouse, LegendBoxBase parElement, ViewBase view)
 		{
-			if (!IsInside(m_rectLegendBoxTitleText, xMouse, yMouse))
+			// The owner's title-hover flag follows the pointer: the views compare it before and after this call to raise
+			// their series title mouse-over events (016 LegendBoxObject.HandlePositionMoveTitle).
+			bool inside = IsInside(m_rectLegendBoxTitleText, xMouse, yMouse);
+			UserInteractiveObject owner = m_obj as UserInteractiveObject;
+			if (owner != null)
+				owner.m_bMoveOverTitle = inside;
+			if (!inside)
 				return false;
 			parElement.m_obj = m_obj;
 			parElement.m_seriesTitleMouseStateChanged = m_obj;

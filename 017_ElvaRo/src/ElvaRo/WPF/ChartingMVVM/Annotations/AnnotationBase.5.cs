@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // hovered part changed. mudml is cleared before the early returns, so a hidden or
             // non-interactive annotation reports no hovered part.
             MouseOverState previousOverPart = m_eMouseOverState;
-            m_eMouseOverState = MouseOverState.mtrbe;
+            m_eMouseOverState = MouseOverState.None;
 
             if ((!m_bVisible) || (!m_bUserInteraction)) return false;
 
@@ -309,18 +309,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // Pressing on the anchor nib enters anchor-drag mode and returns at once, so
                     // this event does no move processing below.
-                    if (m_eMouseOverState == MouseOverState.mudrt)
+                    if (m_eMouseOverState == MouseOverState.AnchorNib)
                     {
                         m_eSelectedState = lbsgh.mudro;
                         if (!suppressCursor) SetChartCursor(MouseCursors.Hand);
                         return true;
                     }
-                    else if (m_eMouseOverState == MouseOverState.mudru)
+                    else if (m_eMouseOverState == MouseOverState.ResizeNib)
                     {
                         if (!suppressCursor) SetChartCursor(MouseCursors.SizeAll);
                         HandleUserOverResizeNib();
                     }
-                    else if (m_eMouseOverState == MouseOverState.mudrv)
+                    else if (m_eMouseOverState == MouseOverState.RotateNib)
                     {
                         // The start angle and the start pointer direction are both saved, so
                         // rotation follows the change in pointer angle rather than the absolute
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         if (!suppressCursor) SetChartCursor(MouseCursors.Rotate);
                         m_interactionState = UserInteractiveObject.InteractionState.Rotate;
                     }
-                    else if (m_eMouseOverState == MouseOverState.mudrw)
+                    else if (m_eMouseOverState == MouseOverState.TargetNib)
                     {
                         HandleUserOverTargetNib();
                     }
@@ -824,12 +824,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 SetChartCursor(MouseCursors.Hand);
             }
             else if (m_interactionState == UserInteractiveObject.InteractionState.Resize ||
-                m_eSelectedState == lbsgh.mudrp || (m_bAllowResizeByMouse && m_eMouseOverState == MouseOverState.mudru))
+                m_eSelectedState == SelectedState.Resizing || (m_bAllowResizeByMouse && m_eMouseOverState == MouseOverState.ResizeNib))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
             else if (m_interactionState == UserInteractiveObject.InteractionState.Rotate ||
-                m_eSelectedState == lbsgh.mudrq || (m_bAllowRotateByMouse && m_eMouseOverState == MouseOverState.mudrv))
+                m_eSelectedState == SelectedState.mudrq || (m_bAllowRotateByMouse && m_eMouseOverState == MouseOverState.RotateNib))
             {
                 SetChartCursor(MouseCursors.Rotate);
             }
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 SetChartCursor(MouseCursors.Hand);
             }
-            else if ((m_eMouseOverState == MouseOverState.mudru) || (m_eSelectedState == lbsgh.mudrp && mudmj >= 0))
+            else if ((m_eMouseOverState == MouseOverState.ResizeNib) || (m_eSelectedState == SelectedState.Resizing && mudmj >= 0))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
@@ -937,10 +937,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // nibs; every other page uses the first set.
             if (sweepPageIndex == -1) return;
 
-            global::ElvaRo.RenderingEngine.DrawData anchorNib = mudlv;
-            global::ElvaRo.RenderingEngine.DrawData[] resizeNibs = mudlr;
-            global::ElvaRo.RenderingEngine.DrawData rotateNib = mudlt;
-            global::ElvaRo.RenderingEngine.DrawData targetNib = mudlx;
+            global::ElvaRo.RenderingEngine.DrawData anchorNib = m_ddSelectedStateAnchorNib0;
+            global::ElvaRo.RenderingEngine.DrawData[] resizeNibs = m_aSelectedStateResizeNibsDD0;
+            global::ElvaRo.RenderingEngine.DrawData rotateNib = m_ddSelectedStateRotationNib0;
+            global::ElvaRo.RenderingEngine.DrawData targetNib = m_ddSelectedStateTargetNib0;
 
             if (sweepPageIndex == 1)
             {
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Without an engine nothing can be hit-tested, so the hovered part is cleared.
             if (m_chart == null || m_chart.m_rd == null)
             {
-                m_eMouseOverState = MouseOverState.mtrbe;
+                m_eMouseOverState = MouseOverState.None;
                 return;
             }
 
@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // where an earlier one covers the point.
             if (engine.IsMouseOverDrawData(anchorNib, x, y))
             {
-                m_eMouseOverState = MouseOverState.mudrt;
+                m_eMouseOverState = MouseOverState.AnchorNib;
                 return;
             }
 
@@ -984,7 +984,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         {
                             mudmk = i;
                         }
-                        m_eMouseOverState = MouseOverState.mudru;
+                        m_eMouseOverState = MouseOverState.ResizeNib;
                         return;
                     }
                 }
@@ -995,12 +995,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // part there.
             if (engine.IsMouseOverDrawData(rotateNib, x, y))
             {
-                m_eMouseOverState = MouseOverState.mudrv;
+                m_eMouseOverState = MouseOverState.RotateNib;
                 return;
             }
             if (engine.IsMouseOverDrawData(targetNib, x, y))
             {
-                m_eMouseOverState = MouseOverState.mudrw;
+                m_eMouseOverState = MouseOverState.TargetNib;
             }
         }
 
@@ -1099,7 +1099,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // The hovered part is cleared first, so every path that returns false also leaves no
             // part set.
-            m_eMouseOverState = MouseOverState.mtrbe;
+            m_eMouseOverState = MouseOverState.None;
 
             if (m_chart == null || m_chart.m_rd == null)
             {
@@ -1119,11 +1119,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             DetectNibUnderPosition(x, y, sweepPageIndex);
             // Nibs are checked before the body, so a nib over the body is reported as the nib
             // part.
-            if (m_eMouseOverState != MouseOverState.mtrbe) return true;
+            if (m_eMouseOverState != MouseOverState.None) return true;
 
             //======================================
 
-            m_eMouseOverState = MouseOverState.mudrs;
+            m_eMouseOverState = MouseOverState.Annotation;
 
             // The hovered part was just set to the body, so a hit below returns with that value. A
             // miss resets it at the end.
@@ -1184,7 +1184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
 
-            m_eMouseOverState = MouseOverState.mtrbe;
+            m_eMouseOverState = MouseOverState.None;
             return false;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.ChartingMVVM.Views;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
@@ -481,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Unlike the objects from the Create* helpers, the border fill gets a null owner and
             // is not published through a dependency property.
             m_fillBorder = new ChartingMVVM.Fill(null);
-            ChartTools.SetColorRD(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
             m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
             m_fillBorder.m_enumGradientFillType = GradientFill.Solid;
 
@@ -585,8 +586,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_fill = new ChartingMVVM.Fill(this);
             // Both gradient colours take the same alpha. CreateFill(255) gives fully opaque ends,
             // while 128 would make both about half transparent (128 / 255 ≈ 0.5).
-            ChartTools.SetColor(ref m_fill.m_colorUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 255, 192)), ref m_fill.m_color);
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 128, 0)), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 255, 192)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 128, 0)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Linear;
             // The raw fields are written first and then copied into the Fill's dependency
             // properties, so the field and the property hold the same value.
@@ -603,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_lineStyleBorder.Dispose();
             }
             m_lineStyleBorder = new ChartingMVVM.LineStyle(this);
-            ChartTools.SetColorRD(ref m_lineStyleBorder.m_color, InternalExtensions.ToColorRD(DefaultColors.ShapeBorder), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, InternalExtensions.ToColorRD(DefaultColors.ShapeBorder), ref m_lineStyleBorder.m_colorUI);
             // Border width 2 with normal anti-aliasing; the arrow style uses width 3.
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
@@ -620,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Built with the parameterless constructor, so unlike m_lineStyleBorder this style has
             // no owner and no dependency property behind it.
             m_lineStyleNibs = new ChartingMVVM.LineStyle();
-            ChartTools.SetColorRD(ref m_lineStyleNibs.m_color, ColorRD.White, ref m_lineStyleNibs.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleNibs.m_color, ColorRD.White, ref m_lineStyleNibs.m_colorUI);
             m_lineStyleNibs.m_dWidth = 1.0;
         }
 
@@ -655,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_lineStyleArrow.Dispose();
             }
             m_lineStyleArrow = new ChartingMVVM.LineStyle(this);
-            ChartTools.SetColorRD(ref m_lineStyleArrow.m_color, InternalExtensions.ToColorRD(DefaultColors.ArrowColor), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, InternalExtensions.ToColorRD(DefaultColors.ArrowColor), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
             m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);
@@ -719,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_nibStyle = value;
             if (m_nibStyle != null)
-                m_nibStyle.SetOwner(this);
+                m_nibStyle.SetSubNodeOwners(this);
             else
             {
                 CreateNibStyle();

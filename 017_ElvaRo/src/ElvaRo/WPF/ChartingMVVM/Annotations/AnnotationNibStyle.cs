@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         void SetColor(ref System.Windows.Media.Color col, System.Windows.Media.Color value, ref ColorRD clr)
         {
-            ChartTools.SetColor(ref col, value, ref clr);
+            ChartTools.SetColorAndUpdateColorRD(ref col, value, ref clr);
             m_iAlpha = clr.A;
         }
 

@@ -1498,7 +1498,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             float distance = 0f;
             if (useDIP)
             {
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             // Hit testing uses the last ray seen by the interaction or hit-test calls, not x and
             // y.

@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_triggering != null)
 			{
-				m_triggering.mtuov();
+				m_triggering.Dispose();
 			}
 
 			if (m_units != null)
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (segment != null)
 				{
 					minValue = segment.Minimum;
-					maxValue = segment.Max;
+					maxValue = segment.Maximum;
 					num3 = segment.DrawRectangle.Width - 1f;
 					num = (int)segment.DrawRectangle.Left;
 					// The segment's right edge is made exclusive with +1, matching the plot-wide
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (segment != null)
 							{
 								minValue = segment.Minimum;
-								maxValue = segment.Max;
+								maxValue = segment.Maximum;
 								// In this batch path the segment width is not reduced by one,
 								// unlike in CoordToValue, so results can differ slightly at
 								// segment edges.
@@ -1061,7 +1061,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (segment != null)
 							{
 								minValue = segment.Minimum;
-								maxValue = segment.Max;
+								maxValue = segment.Maximum;
 								num12 = LogClamp(minValue);
 								num13 = LogClamp(maxValue);
 								num6 = (int)segment.DrawRectangle.Left;
@@ -1168,7 +1168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// boundary maps into the earlier segment.
 				foreach (global::tasqq current in m_drawingSettings.mtwxz)
 				{
-					if (current.Minimum <= value && value <= current.Max)
+					if (current.Minimum <= value && value <= current.Maximum)
 					{
 						num = m_drawingSettings.mtwyb.mtwyk;
 						num2 = current.DrawRectangle.Width;
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
 						{
 							global::tasqq current2 = m_drawingSettings.mtwxz[i];
-							if (0 <= current2.mtwyn && current2.mtwyn == scaleBreak.mudkb)
+							if (0 <= current2.mtwyn && current2.mtwyn == scaleBreak.m_iGapRenderingIndex)
 							{
 								num3 = i - 1;
 								break;
@@ -1225,7 +1225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						global::tasqq first = m_drawingSettings.mtwxz[0];
 						if (m_bReversed)
 						{
-							float num5 = (float)((first.Max - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+							float num5 = (float)((first.Maximum - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
 							return (float)((double)first.DrawRectangle.Right + (double)num5);
 						}
 
@@ -1366,7 +1366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						double value = values[i];
 						foreach (global::tasqq segment in m_drawingSettings.mtwxz)
 						{
-							if (segment.Minimum <= value && value <= segment.Max)
+							if (segment.Minimum <= value && value <= segment.Maximum)
 							{
 								segmentWidth = segment.DrawRectangle.Width;
 								array[i] = (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, pixelsPerUnit, segmentWidth, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
@@ -1422,7 +1422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					double value2 = values[k];
 					foreach (global::tasqq segment2 in m_drawingSettings.mtwxz)
 					{
-						if (segment2.Minimum <= value2 && value2 <= segment2.Max)
+						if (segment2.Minimum <= value2 && value2 <= segment2.Maximum)
 						{
 							double segmentWidth2 = segment2.DrawRectangle.Width;
 							array[k] = (float)muddv(segment2.Minimum, segment2.mtwyl, segment2.mtwym, value2, pixelsPerUnit2, segmentWidth2, segment2.DrawRectangle.Left, segment2.DrawRectangle.Right);
@@ -1712,20 +1712,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								continue;
 							}
 
-							if (yAxis.mudcn != null)
+							if (yAxis.m_barGroupDataFirst != null)
 							{
 								int num3 = 0;
-								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.mudcn.mtwuf : (yAxis.mudcn.mtwuf + (yAxis.mudcn.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataFirst.mtwuf : (yAxis.m_barGroupDataFirst.mtwuf + (yAxis.m_barGroupDataFirst.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num3 > num)
 								{
 									num = num3;
 								}
 							}
 
-							if (yAxis.mudco != null)
+							if (yAxis.m_barGroupDataLast != null)
 							{
 								int num4 = 0;
-								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.mudco.mtwuf : (yAxis.mudco.mtwuf + (yAxis.mudco.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataLast.mtwuf : (yAxis.m_barGroupDataLast.mtwuf + (yAxis.m_barGroupDataLast.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num4 > num2)
 								{
 									num2 = num4;
@@ -2074,7 +2074,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					bool flag3 = false;
 					if (series is PointLineSeries)
 					{
-						flag3 = ((PointLineSeries)series).mtzzs(this, out lastCoord);
+						flag3 = ((PointLineSeries)series).GetCursorSnapYPos(this, out lastCoord);
 					}
 					else if (series is SampleDataSeries)
 					{
@@ -2106,7 +2106,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					if (series is PointLineSeries)
 					{
-						((PointLineSeries)series).mtzss(this, minimum);
+						((PointLineSeries)series).ClipGeometriesAtX(this, minimum);
 					}
 					else if (series is SampleDataSeries)
 					{
@@ -2196,7 +2196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// The first X is read before the deletion and passed to mtzpp together with
 					// the cut point.
 					pointLineSeries3.DeletePointsBeforeX(minimum);
-					pointLineSeries3.mtzpp(num, minimum);
+					pointLineSeries3.RaiseOldDataDropped(num, minimum);
 				}
 				else if (series is SampleDataSeries)
 				{
@@ -2210,7 +2210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					SampleDataBlockSeries sampleDataBlockSeries = series as SampleDataBlockSeries;
 					double num3 = sampleDataBlockSeries.m_dFirstSampleTimeStamp;
 					sampleDataBlockSeries.DeleteSamplesBeforeX(minimum, false);
-					sampleDataBlockSeries.mtzpp(num3, minimum);
+					sampleDataBlockSeries.RaiseOldDataDroppedEvent(num3, minimum);
 				}
 				else if (series is LiteLineSeries)
 				{
@@ -2887,10 +2887,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_drawingSettings.mtwxz.Clear();
 				global::tasqq item = new global::tasqq();
 				item.Minimum = m_dMinimum;
-				item.Max = m_dMaximum;
+				item.Maximum = m_dMaximum;
 				item.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
 				item.mtwyl = LogClamp(item.Minimum);
-				item.mtwym = LogClamp(item.Max);
+				item.mtwym = LogClamp(item.Maximum);
 				m_drawingSettings.mtwxz.Add(item);
 				mudcv.Add(item.DrawRectangle);
 				m_drawingSettings.mtwyb.mtwyh = mucsm;
@@ -2929,14 +2929,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// reuses the same screen rectangle, so new data overdraws the old pass in
 					// place.
 					sweepSegment.Minimum = m_dMinimum + num;
-					sweepSegment.Max = m_dMaximum + num;
+					sweepSegment.Maximum = m_dMaximum + num;
 					sweepSegment.DrawRectangle = item.DrawRectangle;
 					sweepSegment.mtwyl = LogClamp(sweepSegment.Minimum);
-					sweepSegment.mtwym = LogClamp(sweepSegment.Max);
+					sweepSegment.mtwym = LogClamp(sweepSegment.Maximum);
 					sweepSegment.mtwyp = true;
 					m_drawingSettings.mtwya.Add(sweepSegment);
 					mudcv.Add(sweepSegment.DrawRectangle);
-					sweepSegment.mtwyq = mudea(sweepSegment.Minimum, sweepSegment.Max, (int)sweepSegment.DrawRectangle.Width);
+					sweepSegment.mtwyq = mudea(sweepSegment.Minimum, sweepSegment.Maximum, (int)sweepSegment.DrawRectangle.Width);
 				}
 				else
 				{
@@ -3036,10 +3036,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					mucri = -1;
-					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Max, (int)widestSegment.DrawRectangle.Width);
+					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width);
 					muddf = -1f;
 					m_fValueLabelMaxSize = -1f;
-					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Max, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
+					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
 				}
 
 				foreach (global::tasqq item3 in m_drawingSettings.mtwxz)
@@ -3049,11 +3049,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						muddf = -1f;
 						m_fValueLabelMaxSize = -1f;
-						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Max, m_chart.amxcp, (int)item3.DrawRectangle.Width);
+						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Maximum, m_chart.amxcp, (int)item3.DrawRectangle.Width);
 						if (!m_bCustomTicksEnabled)
 						{
 							mucri = -1;
-							item3.mtwyq = mudea(item3.Minimum, item3.Max, (int)item3.DrawRectangle.Width);
+							item3.mtwyq = mudea(item3.Minimum, item3.Maximum, (int)item3.DrawRectangle.Width);
 						}
 						else
 						{
@@ -3067,9 +3067,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_drawingSettings.mtwxz.Clear();
 				global::tasqq singleSegment = new global::tasqq();
 				singleSegment.Minimum = m_dMinimum;
-				singleSegment.Max = m_dMaximum;
+				singleSegment.Maximum = m_dMaximum;
 				singleSegment.mtwyl = LogClamp(singleSegment.Minimum);
-				singleSegment.mtwym = LogClamp(singleSegment.Max);
+				singleSegment.mtwym = LogClamp(singleSegment.Maximum);
 				singleSegment.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
 				mudcv.Add(singleSegment.DrawRectangle);
 				mucri = -1;
@@ -3110,7 +3110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				rectangleRD.Height = height;
 				// Widths are rounded to whole pixels, so that adjacent segments and gaps do not
 				// leave sub-pixel seams.
-				rectangleRD.Width = (float)Math.Floor((segments[i].Max - segmentStart) * pixelsPerUnit + 0.5);
+				rectangleRD.Width = (float)Math.Floor((segments[i].Maximum - segmentStart) * pixelsPerUnit + 0.5);
 				if (m_bReversed)
 				{
 					rectangleRD.X = right - rectangleRD.Width;
@@ -3171,7 +3171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				RectangleRD rectangleRD = default(RectangleRD);
 				rectangleRD.Y = top;
 				rectangleRD.Height = height;
-				rectangleRD.Width = (float)((segments[0].Max - segments[0].Minimum) * pixelsPerUnit);
+				rectangleRD.Width = (float)((segments[0].Maximum - segments[0].Minimum) * pixelsPerUnit);
 				if (m_bReversed)
 				{
 					rectangleRD.X = right - rectangleRD.Width;
@@ -3267,9 +3267,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				valueRange = maximum - minimum;
 				global::tasqq item = new global::tasqq();
 				item.Minimum = minimum;
-				item.Max = maximum;
+				item.Maximum = maximum;
 				item.mtwyl = LogClamp(item.Minimum);
-				item.mtwym = LogClamp(item.Max);
+				item.mtwym = LogClamp(item.Maximum);
 				item.mtwyp = true;
 				list.Add(item);
 				return list;
@@ -3286,22 +3286,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::tasqq segment = new global::tasqq();
 				if (num < num2)
 				{
-					segment.mtwyn = scaleBreak.mudkb;
+					segment.mtwyn = scaleBreak.m_iGapRenderingIndex;
 					segment.Minimum = num;
-					segment.Max = num2;
+					segment.Maximum = num2;
 					segment.mtwyl = LogClamp(segment.Minimum);
-					segment.mtwym = LogClamp(segment.Max);
+					segment.mtwym = LogClamp(segment.Maximum);
 					valueRange += num2 - num;
 					// A break that runs past the maximum adds only the visible share of its gap.
 					// With Begin 80, max 90 and gap 20, the added gap is (90 - 80) / mudkc * 20.
-					gapSum = ((!(scaleBreak.m_dEnd < maximum)) ? (gapSum + (maximum - scaleBreak.m_dBegin) / scaleBreak.mudkc * scaleBreak.m_dGap) : (gapSum + scaleBreak.m_dGap));
+					gapSum = ((!(scaleBreak.m_dEnd < maximum)) ? (gapSum + (maximum - scaleBreak.m_dBegin) / scaleBreak.m_dRange * scaleBreak.m_dGap) : (gapSum + scaleBreak.m_dGap));
 					list.Add(segment);
 				}
 				else
 				{
 					// When the range starts inside the first break, no leading segment is made,
 					// and only the part of that break's gap after the minimum is counted.
-					gapSum += (scaleBreak.m_dEnd - minimum) / scaleBreak.mudkc * scaleBreak.m_dGap;
+					gapSum += (scaleBreak.m_dEnd - minimum) / scaleBreak.m_dRange * scaleBreak.m_dGap;
 				}
 
 				num = scaleBreak.m_dEnd;
@@ -3311,22 +3311,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num2 = scaleBreak.m_dBegin;
 					double breakEnd = scaleBreak.m_dEnd;
 					segment = new global::tasqq();
-					segment.mtwyn = scaleBreak.mudkb;
+					segment.mtwyn = scaleBreak.m_iGapRenderingIndex;
 					segment.Minimum = num;
 					segment.mtwyl = LogClamp(segment.Minimum);
 					// A break that ends past the maximum closes the list: its partial gap is added
 					// scaled by (max - begin) / (end - begin), and no tail segment follows.
 					if (breakEnd <= maximum)
 					{
-						segment.Max = num2;
-						segment.mtwym = LogClamp(segment.Max);
+						segment.Maximum = num2;
+						segment.mtwym = LogClamp(segment.Maximum);
 						valueRange += num2 - num;
-						gapSum = gapSum + muddg[scaleBreak.mudkb].m_dGap;
+						gapSum = gapSum + muddg[scaleBreak.m_iGapRenderingIndex].m_dGap;
 					}
 					else
 					{
-						segment.Max = num2;
-						segment.mtwym = LogClamp(segment.Max);
+						segment.Maximum = num2;
+						segment.mtwym = LogClamp(segment.Maximum);
 						valueRange += num2 - num;
 						gapSum = gapSum + (maximum - num2) / (breakEnd - num2) * scaleBreak.m_dGap;
 						list.Add(segment);
@@ -3342,9 +3342,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					segment = new global::tasqq();
 					segment.Minimum = num;
-					segment.Max = maximum;
+					segment.Maximum = maximum;
 					segment.mtwyl = LogClamp(segment.Minimum);
-					segment.mtwym = LogClamp(segment.Max);
+					segment.mtwym = LogClamp(segment.Maximum);
 					valueRange += maximum - num;
 					list.Add(segment);
 				}
@@ -3354,9 +3354,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				valueRange = maximum - minimum;
 				global::tasqq item2 = new global::tasqq();
 				item2.Minimum = minimum;
-				item2.Max = maximum;
+				item2.Maximum = maximum;
 				item2.mtwyl = LogClamp(item2.Minimum);
-				item2.mtwym = LogClamp(item2.Max);
+				item2.mtwym = LogClamp(item2.Maximum);
 				list.Add(item2);
 			}
 
@@ -3448,12 +3448,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						// to every user break that matches.
 						if (assignIndices)
 						{
-							scaleBreakList[j].mudkb = j;
+							scaleBreakList[j].m_iGapRenderingIndex = j;
 							foreach (ScaleBreak item in m_listScaleBreaksFromUser)
 							{
 								if (item.IsSameRange(scaleBreakList[j]))
 								{
-									item.mudkb = scaleBreakList[j].mudkb;
+									item.m_iGapRenderingIndex = scaleBreakList[j].m_iGapRenderingIndex;
 								}
 							}
 						}
@@ -3463,7 +3463,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							{
 								if (item2.IsSameRange(scaleBreakList[j]))
 								{
-									scaleBreakList[j].mudkb = item2.mudkb;
+									scaleBreakList[j].m_iGapRenderingIndex = item2.m_iGapRenderingIndex;
 								}
 							}
 						}
@@ -3588,8 +3588,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				breaks.DisposeAllAndClear();
 				// mtybb converts 100 px to values, here using the plot width minus break gaps, so
 				// mudgb is the value per pixel.
-				mudgb = (double)view.mtybb(this, 100, 100, (int)(m_chart.m_iClientSizeW - gapSum), valueRange) / 100.0;
-				num2 = mudgb * (double)num;
+				m_dValuePerPixel = (double)view.mtybb(this, 100, 100, (int)(m_chart.m_iClientSizeW - gapSum), valueRange) / 100.0;
+				num2 = m_dValuePerPixel * (double)num;
 				bool flag = false;
 				if (scaleBreak != null)
 				{
@@ -3625,7 +3625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						num3 = 0f - num3;
 					}
 
-					double num4 = mudcz + (double)scaleBreak.mudkc / (double)scaleBreak.m_dGap * (double)num3;
+					double num4 = mudcz + (double)scaleBreak.m_dRange / (double)scaleBreak.m_dGap * (double)num3;
 					newMinimum = mudgc + num4;
 					newMinimum = mudel(newMinimum, scaleBreak, startGap);
 					if (m_bMouseDragSnapToDiv)
@@ -3693,7 +3693,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						num5 = 0f - num5;
 					}
 
-					double num6 = mudda + (double)scaleBreak2.mudkc / (double)scaleBreak2.m_dGap * (double)num5;
+					double num6 = mudda + (double)scaleBreak2.m_dRange / (double)scaleBreak2.m_dGap * (double)num5;
 					newMaximum = mudgd + num6;
 					newMaximum = mudem(newMaximum, scaleBreak2, endGap);
 					if (m_bMouseDragSnapToDiv)
@@ -3740,8 +3740,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				mudgb = (double)view.mtybb(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
-				num2 = mudgb * (double)num;
+				m_dValuePerPixel = (double)view.mtybb(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
+				num2 = m_dValuePerPixel * (double)num;
 			}
 
 			if (scaleBreak == null && scaleBreak2 == null)
@@ -3766,20 +3766,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					// Keeps a range end that crossed a break at the break edge, offset by the part
 					// of the gap not yet traversed (gap - gap used), in values.
-					value = scaleBreak.m_dEnd - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+					value = scaleBreak.m_dEnd - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 				}
 				else if (value < scaleBreak.m_dBegin)
 				{
-					value = scaleBreak.m_dBegin + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+					value = scaleBreak.m_dBegin + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 				}
 			}
 			else if (scaleBreak.m_dEnd < value)
 			{
-				value = scaleBreak.m_dEnd + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+				value = scaleBreak.m_dEnd + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 			}
 			else if (value < scaleBreak.m_dBegin)
 			{
-				value = scaleBreak.m_dBegin - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+				value = scaleBreak.m_dBegin - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 			}
 
 			return value;
@@ -3791,20 +3791,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (scaleBreak.m_dEnd < value)
 				{
-					value = scaleBreak.m_dEnd - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+					value = scaleBreak.m_dEnd - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 				}
 				else if (value < scaleBreak.m_dBegin)
 				{
-					value = scaleBreak.m_dBegin + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+					value = scaleBreak.m_dBegin + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 				}
 			}
 			else if (scaleBreak.m_dEnd < value)
 			{
-				value = scaleBreak.m_dEnd + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+				value = scaleBreak.m_dEnd + (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 			}
 			else if (value < scaleBreak.m_dBegin)
 			{
-				value = scaleBreak.m_dBegin - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * mudgb;
+				value = scaleBreak.m_dBegin - (double)(scaleBreak.m_dGap - gap) / scaleBreak.m_dGap * m_dValuePerPixel;
 			}
 
 			return value;
@@ -3865,10 +3865,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				ScaleBreak scaleBreak = muddg[num4];
 				if (segment != null)
 				{
-					return scaleBreak.m_dBegin + ((double)coord - (double)segment.DrawRectangle.Right) * scaleBreak.mudkc / scaleBreak.m_dGap;
+					return scaleBreak.m_dBegin + ((double)coord - (double)segment.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 				}
 
-				return m_drawingSettings.mtwxz[0].Minimum - (double)(m_drawingSettings.mtwxz[0].DrawRectangle.X - (float)coord) * scaleBreak.mudkc / scaleBreak.m_dGap;
+				return m_drawingSettings.mtwxz[0].Minimum - (double)(m_drawingSettings.mtwxz[0].DrawRectangle.X - (float)coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 			}
 
 			if (coord < num)
@@ -3908,7 +3908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num6 -= scaleBreak.m_dGap;
 					if (num6 <= (double)coord)
 					{
-						return scaleBreak.m_dBegin + ((double)coord - num6) * scaleBreak.mudkc / scaleBreak.m_dGap;
+						return scaleBreak.m_dBegin + ((double)coord - num6) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 					}
 
 					num4--;
@@ -3924,7 +3924,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num6 -= scaleBreak.m_dGap;
 				if (num6 <= (double)coord)
 				{
-					return scaleBreak.m_dBegin + ((double)coord - num6) * scaleBreak.mudkc / scaleBreak.m_dGap;
+					return scaleBreak.m_dBegin + ((double)coord - num6) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 				}
 
 				return scaleBreak.m_dBegin - (num6 - (double)coord) / num3;
@@ -3936,7 +3936,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				for (int j = 0; j < muddg.Count; j++)
 				{
-					if (segment.Max <= muddg[j].m_dBegin)
+					if (segment.Maximum <= muddg[j].m_dBegin)
 					{
 						num4 = j;
 						break;
@@ -3946,15 +3946,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (num4 < 0)
 			{
-				return segment.Max + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			ScaleBreak nextBreak = muddg[num4];
 			double num7 = segment.DrawRectangle.Right;
-			num7 += (nextBreak.m_dBegin - segment.Max) * num3;
+			num7 += (nextBreak.m_dBegin - segment.Maximum) * num3;
 			if ((double)coord < num7)
 			{
-				return segment.Max + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			// Right of the plot, walks forward through later breaks in the same way.
@@ -3962,7 +3962,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if ((double)coord <= num7 + nextBreak.m_dGap)
 				{
-					return nextBreak.m_dBegin + ((double)coord - num7) * nextBreak.mudkc / nextBreak.m_dGap;
+					return nextBreak.m_dBegin + ((double)coord - num7) * nextBreak.m_dRange / nextBreak.m_dGap;
 				}
 
 				num7 += nextBreak.m_dGap;
@@ -3978,7 +3978,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if ((double)coord < num7 + nextBreak.m_dGap)
 			{
-				return nextBreak.m_dBegin + ((double)coord - num7) * nextBreak.mudkc / nextBreak.m_dGap;
+				return nextBreak.m_dBegin + ((double)coord - num7) * nextBreak.m_dRange / nextBreak.m_dGap;
 			}
 
 			num7 += nextBreak.m_dGap;
@@ -4021,7 +4021,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						}
 
 						ScaleBreak scaleBreak = muddg[num4];
-						return scaleBreak.m_dEnd - ((double)coord - current.DrawRectangle.Right) * scaleBreak.mudkc / scaleBreak.m_dGap;
+						return scaleBreak.m_dEnd - ((double)coord - current.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 					}
 				}
 
@@ -4029,11 +4029,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num4 = segment.mtwyn;
 				if (num4 < 0)
 				{
-					return segment.Max + ((double)coord - (double)segment.DrawRectangle.X) / num3;
+					return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.X) / num3;
 				}
 
 				ScaleBreak lastBreak = muddg[num4];
-				return lastBreak.m_dBegin + ((double)segment.DrawRectangle.Left - (double)coord) * lastBreak.mudkc / lastBreak.m_dGap;
+				return lastBreak.m_dBegin + ((double)segment.DrawRectangle.Left - (double)coord) * lastBreak.m_dRange / lastBreak.m_dGap;
 			}
 
 			if (coord < num)
@@ -4045,7 +4045,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					for (int j = 0; j < muddg.Count; j++)
 					{
-						if (segment.Max <= muddg[j].m_dBegin)
+						if (segment.Maximum <= muddg[j].m_dBegin)
 						{
 							num4 = j;
 							break;
@@ -4055,14 +4055,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (num4 < 0)
 				{
-					return segment.Max + ((double)segment.DrawRectangle.X - (double)coord) / num3;
+					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
 				}
 
 				ScaleBreak scaleBreak2 = muddg[num4];
-				num6 -= (scaleBreak2.m_dBegin - segment.Max) * num3;
+				num6 -= (scaleBreak2.m_dBegin - segment.Maximum) * num3;
 				if (num6 <= (double)coord)
 				{
-					return segment.Max + ((double)segment.DrawRectangle.X - (double)coord) / num3;
+					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
 				}
 
 				while ((double)coord < num6 && num4 < muddg.Count - 1)
@@ -4070,7 +4070,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num6 -= scaleBreak2.m_dGap;
 					if (num6 <= (double)coord)
 					{
-						return scaleBreak2.m_dEnd - ((double)coord - num6) * scaleBreak2.mudkc / scaleBreak2.m_dGap;
+						return scaleBreak2.m_dEnd - ((double)coord - num6) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
 					}
 
 					num4++;
@@ -4085,7 +4085,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num6 -= scaleBreak2.m_dGap;
 				if (num6 <= (double)coord)
 				{
-					return scaleBreak2.m_dEnd - ((double)coord - num6) * scaleBreak2.mudkc / scaleBreak2.m_dGap;
+					return scaleBreak2.m_dEnd - ((double)coord - num6) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
 				}
 
 				return scaleBreak2.m_dEnd + (num6 - (double)coord) / num3;
@@ -4128,7 +4128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num8 += prevBreak.m_dGap;
 				if ((double)coord <= num8)
 				{
-					return prevBreak.m_dBegin + (num8 - (double)coord) * prevBreak.mudkc / prevBreak.m_dGap;
+					return prevBreak.m_dBegin + (num8 - (double)coord) * prevBreak.m_dRange / prevBreak.m_dGap;
 				}
 
 				num4--;
@@ -4143,7 +4143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			num8 += prevBreak.m_dGap;
 			if ((double)coord < num8)
 			{
-				return prevBreak.m_dBegin + (num8 - (double)coord) * prevBreak.mudkc / prevBreak.m_dGap;
+				return prevBreak.m_dBegin + (num8 - (double)coord) * prevBreak.m_dRange / prevBreak.m_dGap;
 			}
 
 			return prevBreak.m_dBegin - ((double)coord - num8) / num3;
@@ -4157,7 +4157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					// With breaks, a value in any segment other than the main one (mudcy) counts
 					// as not drawable in the main segment.
-					if (segment != axis.m_activeAxisRange && segment.Minimum <= value && value <= segment.Max)
+					if (segment != axis.m_activeAxisRange && segment.Minimum <= value && value <= segment.Maximum)
 					{
 						return false;
 					}
@@ -4168,7 +4168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (axis.m_activeAxisRange.Minimum <= value)
 				{
-					return value <= axis.m_activeAxisRange.Max;
+					return value <= axis.m_activeAxisRange.Maximum;
 				}
 
 				return false;

@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		internal void ChartManager_OnSeriesDragFinished(LightningChart ownerChart, ViewBase viewBase, SeriesBaseXY series)
 		{
 			if (SeriesDragFinished != null)
-				SeriesDragFinished(series, ownerChart, series.ownerView.ownerChart, series.YAxis);
+				SeriesDragFinished(series, ownerChart, series.ownerView.ownerChart, series.m_axisY);
 		}
 
 		/// <summary>

@@ -1319,7 +1319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             if (tile != null)
             {
-                this.m_fetchers[tile.FetcherIndex].Remove(tile);
+                this.m_fetchers[tile.m_iTileProviderIndex].RemoveTile(tile);
                 tile.SetCancelled(true);
                 tile.Reset();
             }
@@ -1625,7 +1625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     endTileY = maxx;
 
                 AxisX axisX = m_map.m_xAxis;
-                AxisY axisY = m_map.YAxis;
+                AxisY axisY = m_map.m_axisY;
 
                 int xPos = int.MinValue;
                 int yPos = 0;
@@ -2196,7 +2196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 lock (m_map.m_ownerView.m_chart.StateLock)
                 {
-                    if (m_map.m_ownerView.m_chart.State == LightningChart.ChartState.Disposing)
+                    if (m_map.m_ownerView.m_chart.m_renderingState == LightningChart.ChartState.Disposing)
                     {
                         lock (this.m_oIsInCPC)
                         {

@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (m_lineStyle != null) m_lineStyle.Dispose();
             m_lineStyle = new LineStyle3D(this);
-            ChartTools.SetColor(ref m_lineStyle.m_color, ColorRD.Yellow, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Yellow, ref m_lineStyle.m_colorUI);
             this.SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
 
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title = new SeriesTitle3D(this, Chart3D.BillBoardOrientation.Shapes_2D_Screen);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0;
-            ChartTools.SetColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_color, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
             m_title.m_shadow.m_offset.m_iX = 1;
@@ -2122,7 +2122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             System.Collections.Generic.List<SeriesPointCompact3D> pointsCompact = null;
             System.Collections.Generic.List<SeriesPointCompactColored3D> pointsCompactColored = null;
             char charApplied, charLoc;
-            ChartTools.AssignSeparatorToChars(separator, out charApplied, out charLoc);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charApplied, out charLoc);
 
             try
             {
@@ -2253,7 +2253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 using (StreamWriter writer = File.CreateText(file))
                 {
                     char charApplied, charLoc;
-                    ChartTools.AssignSeparatorToChars(separator, out charApplied, out charLoc);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charApplied, out charLoc);
 
                     string line;
 

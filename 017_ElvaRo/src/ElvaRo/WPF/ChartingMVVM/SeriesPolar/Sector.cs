@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatc);
 
             if (m_fill != null)
-                m_fill.mtuov();
+                m_fill.Dispose();
 
             mtyin = true;
         }
@@ -334,8 +334,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             muarq = null;
             if (mtyio != null)
             {
-                mtyio.mtxki = RectangleRD.Empty;
-                mtyio.mtxkh = RectangleRD.Empty;
+                mtyio.m_rectLegendBoxTitleText = RectangleRD.Empty;
+                mtyio.m_rectLegendCheckBox = RectangleRD.Empty;
             }
         }
         /// <summary>
@@ -432,8 +432,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             m_title.m_bVisible = false;
             m_title.m_strTitleText = jjkxj.mudtt(59562);
             m_title.m_dAngle = 0;
-            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
-            ChartTools.SetColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
@@ -1055,7 +1055,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_axisPolar == null || !m_bVisible)
                 return false;
             if (useDIP)
-                DraggableObject.mtwmo(ref x, ref y);
+                DraggableObject.ConvertDIPsToPixels(ref x, ref y);
 
             double posAngle = 0;
             double posAmplitude = 0;

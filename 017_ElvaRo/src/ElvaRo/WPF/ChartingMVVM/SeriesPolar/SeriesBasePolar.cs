@@ -346,14 +346,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     SeriesGraphics lineGraphics = null;
 
                     if(unexitigentLine)
-                        m_chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, false, false, customStyleInfoIndexes, false);
+                        m_chart.m_rd.MakeLineDrawData(RenderingPlace.mainRenderTarget, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.ColorBoost, false, false, customStyleInfoIndexes, false);
                     else
                     {
                         // Both arrays are converted to the renderer's cached format before this
                         // overload is called with per-vertex styling enabled.
                         RenderingDefinitions.PointFloat[] temTress = tempPolarPointsF.ToCachedNetFriendly();
                         int[] netFriendlyIndexes = customStyleInfoIndexes.ToCachedNetFriendly();
-                        m_chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, netFriendlyIndexes, false);
+                        m_chart.m_rd.MakeLineDrawData(RenderingPlace.mainRenderTarget, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.ColorBoost, true, false, netFriendlyIndexes, false);
                     }
 
                     m_aLineSurfaceGraphicsTransposed = lineGraphics;
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     // In paletted mode, colorMappingInfo holds one amplitude, angle or value per
                     // vertex, and the renderer maps it through the line palette.
-                    m_chart.m_rd.GenerateIntensityLines(ref m_aLineSurfaceGraphicsTransposed, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, colorMappingInfo);
+                    m_chart.m_rd.MakeLineDrawData(ref m_aLineSurfaceGraphicsTransposed, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.ColorBoost, true, false, colorMappingInfo);
                 }
             }
 

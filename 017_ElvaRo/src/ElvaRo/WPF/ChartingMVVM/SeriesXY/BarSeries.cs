@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtypq);
             
             if (null != m_fill)
-                m_fill.mtuov();
+                m_fill.Dispose();
         }
 
         internal override void FreeLegendBoxIconData()
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
 
             if (useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             
             // Edges count as inside, so a point exactly on a bar's border is reported as over the
             // series.
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
 
             if (useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             
             // mtwyv maps a rectangle index to the index of its value in the series, so the
             // returned valueIndex is a data index and not a rectangle index. The first rectangle
@@ -592,18 +592,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // If this check fails, the method returns false before anything is parsed and the
             // current values stay as they are.
-            if (!ChartTools.mtuex(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
 
             char charSeparator;
             char charDecimalSeparator;
-            ChartTools.mtueh(separator, out charSeparator, out charDecimalSeparator);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charSeparator, out charDecimalSeparator);
 
             List<BarSeriesValue> temp = new List<BarSeriesValue>();
 
-            Tuple<bool, string> result = ChartTools.mtufa
+            Tuple<bool, string> result = ChartTools.ReadCsvFile
             (
                 file,
                 separator,
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool retval = false;
 
             // Delete the file if it exists. 
-            ChartTools.mtuey(file);
+            ChartTools.TryDelete(file);
 
             // Create the file.
             using (StreamWriter writer = File.CreateText(file))
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Create source and target decimal separators
                     char charSeparator;
                     char charDecimalSeparator;
-                    ChartTools.mtueh(separator, out charSeparator, out charDecimalSeparator);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charSeparator, out charDecimalSeparator);
 
                     // Add some text to the file.
                     writer.WriteLine("X" + charSeparator
@@ -881,8 +881,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     for (int i = 0; i < numberOfValues; ++i)
                     {
                         BarSeriesValue sv = m_aValues[i];
-                        string linestr = ChartTools.mtuei(sv.Location, charDecimalSeparator) + charSeparator
-                                       + ChartTools.mtuei(sv.Value, charDecimalSeparator) + charSeparator
+                        string linestr = ChartTools.DoubleValueToLineCSV(sv.Location, charDecimalSeparator) + charSeparator
+                                       + ChartTools.DoubleValueToLineCSV(sv.Value, charDecimalSeparator) + charSeparator
                                        + sv.Text;
                         writer.WriteLine(linestr);
                     }

@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// the compacting manually with this parameter.</param>
         public void DeletePointsBeforeX(double xValue, bool compactMemory = true)
         {
-            mtzsw(xValue, compactMemory);
+            DeletePointsBeforeX(xValue, compactMemory);
         }
 
         internal override void UpdatePointCountBindableProperty()

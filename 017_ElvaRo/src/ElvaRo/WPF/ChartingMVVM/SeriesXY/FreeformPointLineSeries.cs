@@ -2086,7 +2086,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
 				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
-				xRangeMax = m_axisX.m_activeAxisRange.Max;
+				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 			}
 			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
 			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
@@ -2512,7 +2512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
 					horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 					xRangeMin = m_axisX.m_activeAxisRange.Minimum;
-					xRangeMax = m_axisX.m_activeAxisRange.Max;
+					xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 				}
 				bool areaXReversed = m_axisX.m_bReversed;
 				bool areaYReversed = m_axisY.m_bReversed;
@@ -2797,7 +2797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
 				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
-				xRangeMax = m_axisX.m_activeAxisRange.Max;
+				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 			}
 
 			bool areaXReversed = m_axisX.m_bReversed;
@@ -3007,7 +3007,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (yArea != null)
 			{
 				firstPtX = yArea.Minimum;
-				ptLimRight = yArea.Max;
+				ptLimRight = yArea.Maximum;
 			}
 
 			int pointCount = GetPointCount();
@@ -3109,19 +3109,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public override bool LoadFromCSV(string file, SeparatorCSV separator)
 		{
 			char csvCharSeparator;
-			bool bSuccess = ChartTools.mtuex(file);
+			bool bSuccess = ChartTools.FileExists(file);
 			if (bSuccess == false)
 				return false;
 
 			try
 			{
 				char delimiter;
-				ChartTools.mtueh(separator, out csvCharSeparator, out delimiter);
+				ChartTools.SeparatorCSV_GetValuesForSeries(separator, out csvCharSeparator, out delimiter);
 
 				if (m_pointsType == PointsType.Points)
 				{
 					var points = new List<SeriesPoint>();
-					if (ChartTools.mtufa(file, separator, lineArgs => {
+					if (ChartTools.ReadCsvFile(file, separator, lineArgs => {
 
 						var values = lineArgs.Split(csvCharSeparator);
 						// A point line is accepted only with exactly four fields, and only the
@@ -3141,7 +3141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				else
 				{
 					var points = new List<SeriesErrorPoint>();
-					if (ChartTools.mtufa(file, separator, lineArgs =>
+					if (ChartTools.ReadCsvFile(file, separator, lineArgs =>
 					{
 						var values = lineArgs.Split(csvCharSeparator);
 						// An error point line needs exactly six fields: X, Y, then the X minus, X
@@ -3174,7 +3174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// even when the ring has wrapped.
 			int sep_count = m_aPoints.Length;
 			bool f = false;
-			ChartTools.mtuey(file);
+			ChartTools.TryDelete(file);
 
 			#region write
 			using (StreamWriter file_writer = File.CreateText(file))
@@ -3184,7 +3184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					SeriesPoint sep;
 
 					char charSeparator, charDelimiter;
-					ChartTools.mtueh(separator, out charSeparator, out charDelimiter);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charSeparator, out charDelimiter);
 
 					// The first line written is a header naming the columns.
 					file_writer.WriteLine("X" + charSeparator + " Y");
@@ -3193,7 +3193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sep = m_aPoints[(m_iIndexOfFirstPointInArray + i) % sep_count];
-						line = string.Format("{0}{1}{2}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator, ChartTools.mtuei(sep.Y, charDelimiter));
+						line = string.Format("{0}{1}{2}", ChartTools.DoubleValueToLineCSV(sep.X, charDelimiter), charSeparator, ChartTools.DoubleValueToLineCSV(sep.Y, charDelimiter));
 						file_writer.WriteLine(line);
 					}
 				}
@@ -3203,7 +3203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int errorPointCount = m_aPointsWithErrors.Length;
 
 					char charSeparator, charDelimiter;
-					ChartTools.mtueh(separator, out charSeparator, out charDelimiter);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charSeparator, out charDelimiter);
 
 					file_writer.WriteLine("X" + charSeparator + " Y" + charSeparator + "XErrorMinus" + charSeparator + "XErrorPlus" + charSeparator + "YErrorMinus" + charSeparator + "YErrorPlus");
 
@@ -3211,12 +3211,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sep = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % errorPointCount];
-						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.Y, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorXMinus, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorXPlus, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorYMinus, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorYPlus, charDelimiter));
+						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.DoubleValueToLineCSV(sep.X, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.Y, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorXMinus, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorXPlus, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorYMinus, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorYPlus, charDelimiter));
 						file_writer.WriteLine(line);
 					}
 				}

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             base.CreateLineStyle();
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            ChartTools.SetColorRD(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Lime, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Lime, ref m_lineStyle.m_colorUI);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.m_color));
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             m_title.m_font = DefaultFonts.Create(FontUsage.HighLowSeriesBaseTitle);
             m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
-            ChartTools.SetColorRD(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.TextProperty, m_title.m_strTitleText);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
@@ -412,17 +412,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (m_fill != null)
             {
-                m_fill.mtuov();
+                m_fill.Dispose();
             }
 
             if (m_fillReverse != null)
             {
-                m_fillReverse.mtuov();
+                m_fillReverse.Dispose();
             }
 
             if (m_fillLegendIcon != null)
             {
-                m_fillLegendIcon.mtuov();
+                m_fillLegendIcon.Dispose();
             }
 
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzrq);
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 xScale = m_axisX.m_drawingSettings.mtwyb.mtwyk;
                 width = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 minX = m_axisX.m_activeAxisRange.Minimum;
-                maxX = m_axisX.m_activeAxisRange.Max;
+                maxX = m_axisX.m_activeAxisRange.Maximum;
             }
 
             int startIndex = -1;
@@ -2133,7 +2133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // segment when limited to it, or outside the view margins returns false.
             if (useDIP)
             {
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
 
             if (SeriesBaseXY.muaoa(x, y, m_axisX) == false)
@@ -2697,7 +2697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float lowCoord = 0f;
                 float highCoord = 0f;
 
-                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.Minimum, viewport.Max);
+                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.Minimum, viewport.Maximum);
                 snappedPosition.X = cursorX;
 
                 // A tie goes to the high line. The choice is stored so mueih reports the colour of

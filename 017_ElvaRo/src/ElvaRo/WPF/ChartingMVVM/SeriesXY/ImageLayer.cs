@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
               m_bitmapData = bitmap,
               m_texture = -1
             });
-            m_hasData = true;
+            m_bRefreshDraw = true;
             // Interlocked is needed because tiles finish on several threads at once.
             Interlocked.Increment(ref createdCount);
           }
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return false;
       }
       // A level only reports success when at least one tile was produced.
-      this.m_hasData |= (0 < createdCount);
+      this.m_bRefreshDraw |= (0 < createdCount);
       wrapper.m_wrapperType = ImageLayerWrapper.WrapperType.Completed;
       if (ProgressEvent != null)
       {
@@ -1134,7 +1134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             || wrapperType == ImageLayerWrapper.WrapperType.Adding
             || wrapperType == ImageLayerWrapper.WrapperType.Completed)
         {
-          m_hasData = false;
+          m_bRefreshDraw = false;
           // Get list
           ImageLayerWrapper wrapper = m_listImageLayerWrappers[rendInterval];
           List<LayerImageData> images = wrapper.m_listLayerImages;
@@ -1322,7 +1322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       base.Construct();
       m_bVisible = true;
       m_renderingOrder = ImageLayerRenderingOrder.AfterAxisGrid;
-      m_hasData = true;
+      m_bRefreshDraw = true;
       m_bAutomaticalSublayerConversionEnabled = true;
       CreateTitle();
       CreateWrapperList();

@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
             // dependency properties with SetCurrentValue, so that local values set later still
             // win.
-            ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.ToPlatColor(m_lineStyle.m_color));
@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (useDIP)
             {
-                mtwmo(ref x, ref y);
+                ConvertDIPsToPixels(ref x, ref y);
             }
 
             // Detect if pointer is over line segments.
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Skip segments lying completely outside the X range.
                 if ((ax < range.Minimum && bx < range.Minimum) ||
-                    (range.Max < ax && range.Max < bx))
+                    (range.Maximum < ax && range.Maximum < bx))
                 {
                     continue;
                 }
@@ -1542,7 +1542,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.mtuex(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
@@ -1551,10 +1551,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             char sepChar;
             char sepCharDot;
-            ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out sepChar, out sepCharDot);
             // Every line must hold exactly four fields: x1, y1, x2, y2. A false return for any
             // line fails the whole load, and Lines is then left unchanged.
-            bool bSuccess = ChartTools.mtufa(file, separator, (line) =>
+            bool bSuccess = ChartTools.ReadCsvFile(file, separator, (line) =>
             {
                 // line is separated by the custom divider
                 string[] pieces = line.Split(sepChar);
@@ -1586,7 +1586,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             // This may fail, but the outcome doesn't matter
-            ChartTools.mtuey(file);
+            ChartTools.TryDelete(file);
 
             // Open file
             bool result = false;
@@ -1596,7 +1596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     char sepChar;
                     char sepCharDot;
-                    ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out sepChar, out sepCharDot);
 
                     // Write column headers
                     writer.WriteLine("x1" + sepChar.ToString() + "y1" + sepChar.ToString() +
@@ -1608,10 +1608,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         SegmentLine segment = m_aLineSegments[i];
                         var strSegment = string.Format("{0}" + sepChar.ToString() + "{1}" + sepChar.ToString() + "{2}" + sepChar.ToString() + "{3}",
-                          ChartTools.mtuei(segment.AX, sepCharDot),
-                          ChartTools.mtuei(segment.AY, sepCharDot),
-                          ChartTools.mtuei(segment.BX, sepCharDot),
-                          ChartTools.mtuei(segment.BY, sepCharDot));
+                          ChartTools.DoubleValueToLineCSV(segment.AX, sepCharDot),
+                          ChartTools.DoubleValueToLineCSV(segment.AY, sepCharDot),
+                          ChartTools.DoubleValueToLineCSV(segment.BX, sepCharDot),
+                          ChartTools.DoubleValueToLineCSV(segment.BY, sepCharDot));
 
                         writer.WriteLine(strSegment);
                     }

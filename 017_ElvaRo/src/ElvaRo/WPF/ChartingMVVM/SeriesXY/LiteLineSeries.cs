@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="compactMemory">True: resize point memory to fit points. Cannot be used on the fly.</param>
     public void DeletePointsBeforeX(Double xValue, Boolean compactMemory = true)
     {
-      this.mtzsw(xValue, compactMemory);
+      this.DeletePointsBeforeX(xValue, compactMemory);
     }
 
     /// <summary>Solves y-axis value at x-axis value. Use only from the main thread.</summary>

@@ -2467,7 +2467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
                 dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 beginView = m_axisX.m_activeAxisRange.Minimum;
-                endView = m_axisX.m_activeAxisRange.Max;
+                endView = m_axisX.m_activeAxisRange.Maximum;
             }
             int iStartIndex = -1;
             PointFloat[] aPtFu = null;
@@ -2908,7 +2908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
                 dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 beginView = m_axisX.m_activeAxisRange.Minimum;
-                endView = m_axisX.m_activeAxisRange.Max;
+                endView = m_axisX.m_activeAxisRange.Maximum;
             }
             int iStartIndex = -1;
             SeriesErrorPoint[] aResult = null;

@@ -1111,7 +1111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (useDIP)
 			{
-				UserInteractiveObject.mtwmo(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			}
 
 			// With stacked Y axes, hits outside this axis's segment are rejected.
@@ -1834,7 +1834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					ClipArea range = muanm[i];
 
 					if (range.m_ClipDirection == ClipDirection.X &&
-						!(range.m_End <= dataRange.Minimum || dataRange.Max <= range.m_Begin || range.m_End <= last))
+						!(range.m_End <= dataRange.Minimum || dataRange.Maximum <= range.m_Begin || range.m_End <= last))
 					{
 						last = range.m_End;
 						float clippedRngTo = m_axisX.muddu(last, false, dataRange);
@@ -2250,7 +2250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			nearerToFirst = true;
 			if (x1 < dataRange.Minimum && x2 < dataRange.Minimum ||
-			   dataRange.Max < x1 && dataRange.Max < x2)
+			   dataRange.Maximum < x1 && dataRange.Maximum < x2)
 			{
 				return float.NaN;
 			}
@@ -2688,7 +2688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (dataRange != null)
 			{
 				minX = dataRange.Minimum;
-				maxX = dataRange.Max;
+				maxX = dataRange.Maximum;
 			}
 
 			long count = digital ? GetPointCountLong() : GetPointCount();

@@ -886,24 +886,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_horizontalScrollBar.m_border.m_style = BorderType.Outer;
             // Scroll bar borders, buttons and thumb take the legend border colour from mtwny.
             // mtxgt reapplies the same sources when those colours change.
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
             m_horizontalScrollBar.m_border.m_dWidth = 1;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6d;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6d;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill = GradientFillPoint.Solid;
             // The arrow symbol takes the fill's gradient colour, which is why mtxgt must also run
             // when the fill changes.
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             // The thumb is not auto-sized. Its fixed thickness of 6 fits inside the bar's 8
             // pixels.
             m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
             ChartTools.SetColorRD(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
@@ -917,20 +917,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
             m_verticalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
             m_verticalScrollBar.m_border.m_dWidth = 1;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6d;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6d;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
             ChartTools.SetColorRD(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
@@ -961,20 +961,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             if (m_horizontalScrollBar != null)
             {
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
 
             if (m_verticalScrollBar != null)
             {
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             if (m_fill != null)
             {
-                m_fill.mtuov();
+                m_fill.Dispose();
             }
         }
         #endregion
@@ -1297,9 +1297,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             // The device args are kept in mtwma and passed inside the routed args' Source, so
             // handlers read the series and device state from Source.
-            mtwma = args;
+            m_userInteractiveDeviceEventArgs = args;
             SeriesTitleUserActionEventArgs e = new SeriesTitleUserActionEventArgs();
-            e.UserEventArguments = mtwma;
+            e.UserEventArguments = m_userInteractiveDeviceEventArgs;
             e.Series = mtxgc as UserInteractiveObject;
 
             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // With useDIP, x and y are converted by mtwmo before being compared with mtxfx.
             if (useDIP)
             {
-                mtwmo(ref x, ref y);
+                ConvertDIPsToPixels(ref x, ref y);
             }
 
             // The margins around the box allow resizing from just outside the border.
@@ -1779,7 +1779,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (invalidate)
                 {
-                    m_horizontalScrollBar.mtuov();
+                    m_horizontalScrollBar.Dispose();
                 }
             }
 
@@ -1787,7 +1787,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (invalidate)
                 {
-                    m_verticalScrollBar.mtuov();
+                    m_verticalScrollBar.Dispose();
                 }
             }
             // The incoming isResizing is replaced by whether a handle is currently under the
@@ -1817,7 +1817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            m_horizontalScrollBar.mtuov();
+            m_horizontalScrollBar.Dispose();
 
             if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None || m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
             {
@@ -1933,29 +1933,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // colours for one draw and restoring them right after. The stored options
                 // therefore keep their configured colours.
                 var tmpColor_buttonColor = scrollBar.m_buttonOptions.m_buttonShape.m_color1RD;
-                var tmpColor_mouseOverColor = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
+                var tmpColor_mouseOverColor = scrollBar.m_buttonOptions.m_buttonShape.m_color2RD;
 
                 if (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
                 {
                     scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
-                    scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
-                scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
 
                 if (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
                 {
                     scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
-                    scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
-                scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
             }
             // Arrows
             if (scrollBar.m_upArrowGeometry == null || scrollBar.m_downArrowGeometry == null)
@@ -2006,7 +2006,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (scrollBar.m_thumbGeometry == null)
             {
                 var tmpColor_buttonColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
-                var tmpColor_mouseOverColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+                var tmpColor_mouseOverColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD;
                 // The thumb counts as hovered either through mtwpx or while the bar is Selecting
                 // with mtwpw on the thumb. Colours are swapped only for that draw.
                 bool tmpBoolean_isMouseOver = (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (scrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.mtwse));
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (tmpBoolean_isMouseOver)
                 {
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
                 // The thumb centre uses integer halves of its length and height, so odd sizes
@@ -2024,7 +2024,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (tmpBoolean_isMouseOver)
                 {
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
                 }
             }
 
@@ -2082,7 +2082,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            m_verticalScrollBar.mtuov();
+            m_verticalScrollBar.Dispose();
 
             if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None || m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
             {
@@ -2208,29 +2208,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (m_verticalScrollBar.m_upButtonGeometry == null || m_verticalScrollBar.m_downButtonGeometry == null)
             {
                 var tmpColor_buttonColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD;
-                var tmpColor_mouseOverColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
+                var tmpColor_mouseOverColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD;
 
                 if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
                 {
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
 
                 if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
                 {
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
             }
             // Arrows
             if (m_verticalScrollBar.m_upArrowGeometry == null || m_verticalScrollBar.m_downArrowGeometry == null)
@@ -2277,13 +2277,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (m_verticalScrollBar.m_thumbGeometry == null)
             {
                 var tmpColor_buttonColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
-                var tmpColor_mouseOverColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+                var tmpColor_mouseOverColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD;
                 bool tmpBoolean_isMouseOver = (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (m_verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.mtwse));
 
                 if (tmpBoolean_isMouseOver)
                 {
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
@@ -2291,7 +2291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (tmpBoolean_isMouseOver)
                 {
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
                 }
             }
 

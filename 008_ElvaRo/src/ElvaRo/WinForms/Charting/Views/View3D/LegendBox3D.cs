@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				this.m_enumCategorization = value;
 				// Change code 16 is also used by CategoryFont and Position; color and scale
 				// setters send 0.
-				this.NotifyParent(this, this, 16, "");
+				this.ExecPropertyChanged(this, this, 16, "");
 			}
 		}
 
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				this.AssignFont(value, ref this.m_fontCategoryRef, ref this.m_fontCategoryDUI);
 				if (this.m_fontCategoryDUI == null)
 					this_initscale();
-				this.NotifyParent(this, this, 16, "");
+				this.ExecPropertyChanged(this, this, 16, "");
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				// Keeps the UI color and the rendering color in step.
 				this___set_CategoryColor(value);
-				this.NotifyParent(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			set
 			{
 				this.___set_SurfaceScales(value);
-				this.NotifyParent(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 					this.m_bLocationAndSizeDefined = false;
 				}
 				this.m_position = value;
-				this.NotifyParent(this, this, 16, "");
+				this.ExecPropertyChanged(this, this, 16, "");
 			}
 		}
 

@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // Always notifies, even when the value is unchanged.
                 m_bEnabled = value;
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 m_type = value;
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			set
 			{
 				ChartTools.AssignFirstObject(ref m_ambientColorUI, value, ref m_ambientColorRD);
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 ChartTools.AssignFirstObject(ref m_diffuseColorUI, value, ref m_diffuseColorRD); 
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 ChartTools.AssignFirstObject(ref m_specularColorUI, value, ref m_specularColorRD);
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 this.___set_Target(value);
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			set
 			{
 				this.___set_Location(value);
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 m_bLocationFromCamera = value;
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				if (value < 0.0) value = 0.0;
 				if (value > 1.0) value = 1.0;
 				this.m_dAttn0 = value;
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				if (value < 0.0) value = 0.0;
 				if (value > 1.0) value = 1.0;
 				this.m_dAttn1 = value;
-                this.NotifyParent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				if (value < 0.0) value = 0.0;
 				if (value > 1.0) value = 1.0;
 				this.m_dAttn2 = value;
-                this.NotifyParent(this, this, 0, ""); 
+                this.ExecPropertyChanged(this, this, 0, ""); 
 			}
 		}
 		#endregion

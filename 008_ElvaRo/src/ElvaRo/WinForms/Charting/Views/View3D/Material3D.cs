@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// Stored as a double but passed to the renderer as a float, so extra precision is
 				// lost there.
 				this.m_3DMaterial.m_fSpecularPower = (float)this.m_dSpecularPowerUI;
-                this.NotifyParent(this, this, 0, ""); 
+                this.ExecPropertyChanged(this, this, 0, ""); 
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			this.m_ambientColorUI = objIn;
 			m_3DMaterial.m_ambientColor = ChartExtensions.ColorToRD(this.m_ambientColorUI);
-            this.NotifyParent(this, this, 0, "");
+            this.ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <param name="objIn"></param>
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             this.m_diffuseColorUI = objIn;
             m_3DMaterial.m_diffuseColor = ChartExtensions.ColorToRD(this.m_diffuseColorUI);
-            this.NotifyParent(this, this, 0, "");
+            this.ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <param name="objIn"></param>
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             this.m_emissiveColorUI = objIn;
             m_3DMaterial.m_emissiveColor = ChartExtensions.ColorToRD(this.m_emissiveColorUI);
-            this.NotifyParent(this, this, 0, "");
+            this.ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <param name="objIn"></param>
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             this.m_specularColorUI = objIn;
             m_3DMaterial.m_specularColor = ChartExtensions.ColorToRD(this.m_specularColorUI);
-            this.NotifyParent(this, this, 0, "");
+            this.ExecPropertyChanged(this, this, 0, "");
         }
 
 

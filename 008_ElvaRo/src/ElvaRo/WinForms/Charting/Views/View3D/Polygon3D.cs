@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
-            mtwlx = m_eInteraction;
+            m_eInteractionPrev = m_eInteraction;
             // Only gtaws.apoit runs a hit test; the other two states set the over flag directly.
             if (overState == default(gtaws))
             {
@@ -927,8 +927,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             // The return value and mtwly report whether HandleOver or HandleNotOver changed the
             // interaction state.
-            mtwly |= !(mtwlx == m_eInteraction);
-            return !(mtwlx == m_eInteraction);
+            mtwly |= !(m_eInteractionPrev == m_eInteraction);
+            return !(m_eInteractionPrev == m_eInteraction);
         }
         /// <summary>
         /// Returns string representation of the item.

@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // the field directly would skip whatever that Set method does.
                 this.SetXAxisPrimary3D(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetXAxisSecondary3D(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetYAxisPrimary3D(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetYAxisSecondary3D(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetZAxisPrimary3D(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetZAxisSecondary3D(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetWallLeft(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetWallRight(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetWallBack(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetWallFront(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetWallTop(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetWallBottom(value);
 
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Dependent series are updated before the refresh, so the next redraw uses the new
                 // clipping flag.
                 this.UpdateDependantSeries();
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listSurfaceMeshSeries3D = new SurfaceMeshSeries3DList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listSurfaceGridSeries3D = new SurfaceGridSeries3DList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listWaterfallSeries3D = new WaterfallSeries3DList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listPointLineSeries3D = new PointLineSeries3DList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listBarSeries3D = new BarSeries3DList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -529,7 +529,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listMeshModels = new MeshModelList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -559,7 +559,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listRectangles = new Rectangle3DList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // The series state is reset before the refresh, so the redraw rebuilds the bars
                 // with the new options. The false argument is passed through unchanged.
                 this.Reset3DSeriesState(false);
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.SetOrientationArrowsOptions3D(value);
                 // As with bar options, the series state is reset ahead of the refresh.
                 this.Reset3DSeriesState(false);
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 this.SetLegendBox3D(value);
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 this.SetZoomPanOptions3D(value);
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -748,7 +748,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     this.m_listVolumeModels = new VolumeModelList();
                 }
-                this.Refresh(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 

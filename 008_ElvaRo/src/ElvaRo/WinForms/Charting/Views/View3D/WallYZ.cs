@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             latitudinalIndices = null;
 
             // Owner is assumed to be a View3D; the wall reads its axes and dimensions directly.
-            View3D view = Owner as View3D;
+            View3D view = m_Parent as View3D;
 
             AxisY3D axis1 = null;
             // Any GridAxis value other than Primary or Secondary leaves the axis null, and that

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					m_bManualOffsetSet = false;
 				}
 				this.m_position = (LegendBoxPosition) value;
-				this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "" );
+				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "");
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				this.m_enumCategorization = value;
-				this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "" );
+				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "");
 			}
 		}
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					this.CreateLegendBoxXYObject();
 				}
 
-				this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "" );
+				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "");
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				// Both the public color and its internal rendering copy are updated together.
 				ChartTools.SetColorValue(ref this.m_colorCategoryUI, value, ref this.m_color_CategoryUInternal);
-				this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "" );
+				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "");
 			}
 		}
 
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				this.SetIntensityScaleLegendBox(value);
 
-				this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "" );
+				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "");
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (this.m_iSegmentIndex != value)
 				{
 					this.m_iSegmentIndex = value;
-					this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.REPAINTOBJECTS, "" );
+					this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.REPAINTOBJECTS, "");
 				}
 			}
 		}
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (value != this.m_alignmentInSegmentGap)
 				{
 					this.m_alignmentInSegmentGap = value;
-					this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "" );
+					this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "");
 				}
 			}
 		}
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (value != this.m_alignmentInVerticalMargin)
 				{
 					this.m_alignmentInVerticalMargin = value;
-					this.NotifyChangesToInternals( this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "" );
+					this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "");
 				}
 			}
 		}

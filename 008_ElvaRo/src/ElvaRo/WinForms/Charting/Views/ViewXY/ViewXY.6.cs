@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     m_zoomPanOptions.m_zoomRectLine.m_line.ToArgb(), m_zoomPanOptions.m_zoomRectLine.m_lineDasheArray);
                 }
 
-                ((IChartNodeInt)m_Chart).InvokeChanged(this, this, 0u, "");
+                ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
                 return true;
             }
 

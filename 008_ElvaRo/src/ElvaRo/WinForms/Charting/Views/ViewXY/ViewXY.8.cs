@@ -874,10 +874,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (storeStart)
                     {
-                        natqg.navcm = natqg.m_dMinimum;
-                        natqg.navcn = natqg.m_dMaximum;
-                        natqg.natjz = x;
-                        natqg.natka = y;
+                        natqg.m_dPanStartMin = natqg.m_dMinimum;
+                        natqg.m_dPanStartMax = natqg.m_dMaximum;
+                        natqg.m_iMouseXClick = x;
+                        natqg.m_iMouseYClick = y;
                     }
 
                     axes.Add(natqg);
@@ -887,10 +887,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (storeStart)
                     {
-                        natqf.navcm = natqf.m_dMinimum;
-                        natqf.navcn = natqf.m_dMaximum;
-                        natqf.natjz = x;
-                        natqf.natka = y;
+                        natqf.m_dPanStartMin = natqf.m_dMinimum;
+                        natqf.m_dPanStartMax = natqf.m_dMaximum;
+                        natqf.m_iMouseXClick = x;
+                        natqf.m_iMouseYClick = y;
                     }
 
                     ayes.Add(natqf);
@@ -908,12 +908,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // the explicit case.
                         if (storeStart)
                         {
-                            axisX.navcm = axisX.m_dMinimum;
-                            axisX.navcn = axisX.m_dMaximum;
+                            axisX.m_dPanStartMin = axisX.m_dMinimum;
+                            axisX.m_dPanStartMax = axisX.m_dMaximum;
                             axisX.nauyz = axisX.m_dMinimum;
                             axisX.nauza = axisX.m_dMaximum;
-                            axisX.natjz = x;
-                            axisX.natka = y;
+                            axisX.m_iMouseXClick = x;
+                            axisX.m_iMouseYClick = y;
                         }
 
                         if (axisX.m_bPanningEnabled)
@@ -927,12 +927,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         if (storeStart)
                         {
-                            axisY.navcm = axisY.m_dMinimum;
-                            axisY.navcn = axisY.m_dMaximum;
+                            axisY.m_dPanStartMin = axisY.m_dMinimum;
+                            axisY.m_dPanStartMax = axisY.m_dMaximum;
                             axisY.nauyz = axisY.m_dMinimum;
                             axisY.nauza = axisY.m_dMaximum;
-                            axisY.natjz = x;
-                            axisY.natka = y;
+                            axisY.m_iMouseXClick = x;
+                            axisY.m_iMouseYClick = y;
                         }
 
                         if (axisY.m_bPanningEnabled)

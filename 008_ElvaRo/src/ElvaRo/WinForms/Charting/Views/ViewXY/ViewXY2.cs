@@ -524,8 +524,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if (m_zoomingInfo.m_eShiftState == ShiftStates.LMBDragging)
 			{
 				RectangleZoomMode rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
-				int mouseX = m_zoomingInfo.m_iMouseDownX;
-				int mouseY = m_zoomingInfo.m_iMouseDownY;
+				int mouseX = m_zoomingInfo.m_iMouseXClick;
+				int mouseY = m_zoomingInfo.m_iMouseYClick;
 				int mouseX2 = m_zoomingInfo.m_iMouseUpX;
 				int mouseY2 = m_zoomingInfo.m_iMouseUpY;
 

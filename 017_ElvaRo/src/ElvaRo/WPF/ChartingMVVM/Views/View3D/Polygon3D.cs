@@ -390,8 +390,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Heights are taken relative to the center Y in mtyzp because mtqck translates the
             // mesh by mtyzp, so vertices are local to the polygon center. If YMin maps to 0 and
             // YMax to 40, the center is 20, bottomY is -20 and topY is 20.
-            float bottomY = m_yAxis.ValueToCoordW(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
-            float topY = m_yAxis.ValueToCoordW(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
+            float bottomY = m_yAxis.AxisValueToCoord(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
+            float topY = m_yAxis.AxisValueToCoord(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
             for (int i = 0; i < triangleCount; i++)
             {
                 // The top cap takes each triangle in the order 0, 2, 1 and the bottom cap in the
@@ -577,12 +577,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_cameraVector = m_ownerView.m_camera.m_vLocation;
             }
 
-            int colorArgb = m_material.m_material.m_diffuseColor.mtssf();
+            int colorArgb = m_material.m_material.m_diffuseColor.ToArgb();
             RenderingEngineBase.Material materialParams = new RenderingEngineBase.Material();
-            materialParams.m_ambientColor = m_material.m_material.mtsqk;
+            materialParams.m_ambientColor = m_material.m_material.m_ambientColor;
             materialParams.m_diffuseColor = m_material.m_material.m_diffuseColor;
-            materialParams.m_emissiveColor = m_material.m_material.mttyy;
-            materialParams.m_specularColor = m_material.m_material.mtsqm;
+            materialParams.m_emissiveColor = m_material.m_material.m_emissiveColor;
+            materialParams.m_specularColor = m_material.m_material.m_specularColor;
             materialParams.m_fSpecularPower = (float)m_material.SpecularPower;
             m_dd = m_chart.m_rd.MakePolygon3DDrawData(vertices, colorArgb, materialParams, out mtyzm);
             m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_aPointsConvertedW[i].m_Z = transformed[i].Z - centerZ;
             }
 
-            float centerY = (m_yAxis.ValueToCoordW(m_dYMin, view.m_dimensions.m_dHeight) + m_yAxis.ValueToCoordW(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
+            float centerY = (m_yAxis.AxisValueToCoord(m_dYMin, view.m_dimensions.m_dHeight) + m_yAxis.AxisValueToCoord(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
             if (m_centerW != null)
             {
                 m_centerW.Dispose();
@@ -663,8 +663,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
 
-            float bottomY = m_yAxis.ValueToCoordW(m_dYMin, owner.m_dimensions.m_dHeight);
-            float topY = m_yAxis.ValueToCoordW(m_dYMax, owner.m_dimensions.m_dHeight);
+            float bottomY = m_yAxis.AxisValueToCoord(m_dYMin, owner.m_dimensions.m_dHeight);
+            float topY = m_yAxis.AxisValueToCoord(m_dYMax, owner.m_dimensions.m_dHeight);
             for (int i = 0; i < m_aPointsConvertedW.Length; i++)
             {
                 // Unlike mtyqa, this adds the center back and uses absolute heights, so the list
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return false;
             }
 
-            mtwma = args;
+            m_userInteractiveDeviceEventArgs = args;
             m_userInteractiveDeviceEventType = eventType;
             ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.mtutn;
             int mouseX = (int)mousePosition.X;

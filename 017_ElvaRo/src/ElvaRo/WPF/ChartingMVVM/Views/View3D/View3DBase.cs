@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else
             {
-                tVector3f.X = xAxis.ValueToCoordW(x, m_dimensions.m_dWidth);
+                tVector3f.X = xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth);
             }
             
             if (yAxis.m_scaleType == ScaleType.Linear)
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else
             {
-                tVector3f.Y = yAxis.ValueToCoordW(y, m_dimensions.m_dHeight);
+                tVector3f.Y = yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight);
             }
             
             if (zAxis.m_scaleType == ScaleType.Linear)
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else
             {
-                tVector3f.Z = zAxis.ValueToCoordW(z, m_dimensions.m_dDepth);
+                tVector3f.Z = zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth);
             }
 
             return tVector3f;
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].X = xAxis.ValueToCoordW(points[pointIndex].X, m_dimensions.m_dWidth);
+                    result[pointIndex].X = xAxis.AxisValueToCoord(points[pointIndex].X, m_dimensions.m_dWidth);
                 }
                 //Y
                 if (yAxis.m_scaleType == ScaleType.Linear)
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Y = yAxis.ValueToCoordW(points[pointIndex].Y, m_dimensions.m_dHeight);
+                    result[pointIndex].Y = yAxis.AxisValueToCoord(points[pointIndex].Y, m_dimensions.m_dHeight);
                 }
                 //Z
                 if (zAxis.m_scaleType == ScaleType.Linear)
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Z = zAxis.ValueToCoordW(points[pointIndex].Z, m_dimensions.m_dDepth);
+                    result[pointIndex].Z = zAxis.AxisValueToCoord(points[pointIndex].Z, m_dimensions.m_dDepth);
                 }
             });
 
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                            result[iVoroinoiI].X = xAxis.AxisValueToCoord(dTempX, m_dimensions.m_dWidth);
                         }
                         //Y
                         if (yAxis.m_scaleType == ScaleType.Linear)
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                            result[iVoroinoiI].Y = yAxis.AxisValueToCoord(dTempY, m_dimensions.m_dHeight);
                         }
                         //Z
                         if (zAxis.m_scaleType == ScaleType.Linear)
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                            result[iVoroinoiI].Z = zAxis.AxisValueToCoord(dTempZ, m_dimensions.m_dDepth);
                         }
 
                         result[iVoroinoiI].Index = pointIndex;
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                    result[pointIndex].X = xAxis.AxisValueToCoord(dTempX, m_dimensions.m_dWidth);
                 }
                 //Y
                 if (yAxis.m_scaleType == ScaleType.Linear)
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                    result[pointIndex].Y = yAxis.AxisValueToCoord(dTempY, m_dimensions.m_dHeight);
                 }
                 //Z
                 if (zAxis.m_scaleType == ScaleType.Linear)
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                    result[pointIndex].Z = zAxis.AxisValueToCoord(dTempZ, m_dimensions.m_dDepth);
                 }
 
                 result[pointIndex].Index = pointIndex;
@@ -1029,12 +1029,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l4.m_type = LightType.Directional;
                 l4.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 l4.m_target.SetValues(0, 0, 0);
-                l4.m_colDiffuseColor = ColorRD.FromArgb(224, 224, 224);
-                l4.m_colAmbientColor = ColorRD.Black;
+                l4.m_ARGBdiff = ColorRD.FromArgb(224, 224, 224);
+                l4.m_ARGBamb = ColorRD.Black;
                 l4.m_bEnabled = true;
                 l4.SetCurrentValue(Light3D.TypeProperty, l4.m_type);
-                l4.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l4.m_colDiffuseColor));
-                l4.SetCurrentValue(Light3D.AmbientColorProperty, Utils.ToMediaColor(l4.m_colAmbientColor));
+                l4.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l4.m_ARGBdiff));
+                l4.SetCurrentValue(Light3D.AmbientColorProperty, Utils.ToMediaColor(l4.m_ARGBamb));
                 l4.SetCurrentValue(Light3D.EnabledProperty, l4.m_bEnabled);
                 m_listLights.Add(l4);
             }
@@ -1046,16 +1046,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l5.m_location.SetValues(-30, DimensionsY, -30);
                 l5.m_bLocationFromCamera = false;
                 l5.m_bEnabled = true;
-                l5.m_colDiffuseColor = ColorRD.Cyan;
-                l5.m_colSpecularColor = ColorRD.Cyan;
+                l5.m_ARGBdiff = ColorRD.Cyan;
+                l5.m_ARGBspec = ColorRD.Cyan;
                 l5.m_dAttn0 = dAttn0;
                 l5.m_dAttn1 = dAttn1;
                 l5.m_dAttn2 = dAttn2;
                 l5.SetCurrentValue(Light3D.TypeProperty, l5.m_type);
                 l5.SetCurrentValue(Light3D.LocationFromCameraProperty, l5.m_bLocationFromCamera);
                 l5.SetCurrentValue(Light3D.EnabledProperty, l5.m_bEnabled);
-                l5.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l5.m_colDiffuseColor));
-                l5.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l5.m_colSpecularColor));
+                l5.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l5.m_ARGBdiff));
+                l5.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l5.m_ARGBspec));
                 l5.SetCurrentValue(Light3D.AttenuationConstantProperty, l5.m_dAttn0);
                 l5.SetCurrentValue(Light3D.AttenuationLinearProperty, l5.m_dAttn1);
                 l5.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l5.m_dAttn2);
@@ -1066,16 +1066,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l6.m_location.SetValues(30, DimensionsY, -30);
                 l6.m_bLocationFromCamera = false;
                 l6.m_bEnabled = true;
-                l6.m_colDiffuseColor = ColorRD.Magenta;
-                l6.m_colSpecularColor = ColorRD.Magenta;
+                l6.m_ARGBdiff = ColorRD.Magenta;
+                l6.m_ARGBspec = ColorRD.Magenta;
                 l6.m_dAttn0 = dAttn0;
                 l6.m_dAttn1 = dAttn1;
                 l6.m_dAttn2 = dAttn2;
                 l6.SetCurrentValue(Light3D.TypeProperty, l6.m_type);
                 l6.SetCurrentValue(Light3D.LocationFromCameraProperty, l6.m_bLocationFromCamera);
                 l6.SetCurrentValue(Light3D.EnabledProperty, l6.m_bEnabled);
-                l6.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l6.m_colDiffuseColor));
-                l6.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l6.m_colSpecularColor));
+                l6.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l6.m_ARGBdiff));
+                l6.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l6.m_ARGBspec));
                 l6.SetCurrentValue(Light3D.AttenuationConstantProperty, l6.m_dAttn0);
                 l6.SetCurrentValue(Light3D.AttenuationLinearProperty, l6.m_dAttn1);
                 l6.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l6.m_dAttn2);
@@ -1086,16 +1086,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l7.m_location.SetValues(0, DimensionsY, 30);
                 l7.m_bLocationFromCamera = false;
                 l7.m_bEnabled = true;
-                l7.m_colDiffuseColor = ColorRD.Yellow;
-                l7.m_colSpecularColor = ColorRD.Yellow;
+                l7.m_ARGBdiff = ColorRD.Yellow;
+                l7.m_ARGBspec = ColorRD.Yellow;
                 l7.m_dAttn0 = dAttn0;
                 l7.m_dAttn1 = dAttn1;
                 l7.m_dAttn2 = dAttn2;
                 l7.SetCurrentValue(Light3D.TypeProperty, l7.m_type);
                 l7.SetCurrentValue(Light3D.LocationFromCameraProperty, l7.m_bLocationFromCamera);
                 l7.SetCurrentValue(Light3D.EnabledProperty, l7.m_bEnabled);
-                l7.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l7.m_colDiffuseColor));
-                l7.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l7.m_colSpecularColor));
+                l7.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l7.m_ARGBdiff));
+                l7.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l7.m_ARGBspec));
                 l7.SetCurrentValue(Light3D.AttenuationConstantProperty, l7.m_dAttn0);
                 l7.SetCurrentValue(Light3D.AttenuationLinearProperty, l7.m_dAttn1);
                 l7.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l7.m_dAttn2);
@@ -1109,16 +1109,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l8.m_location.SetValues(-30, DimensionsY, -30);
                 l8.m_bLocationFromCamera = false;
                 l8.m_bEnabled = true;
-                l8.m_colDiffuseColor = ColorRD.Red;
-                l8.m_colSpecularColor = ColorRD.Red;
+                l8.m_ARGBdiff = ColorRD.Red;
+                l8.m_ARGBspec = ColorRD.Red;
                 l8.m_dAttn0 = dAttn0;
                 l8.m_dAttn1 = dAttn1;
                 l8.m_dAttn2 = dAttn2;
                 l8.SetCurrentValue(Light3D.TypeProperty, l8.m_type);
                 l8.SetCurrentValue(Light3D.LocationFromCameraProperty, l8.m_bLocationFromCamera);
                 l8.SetCurrentValue(Light3D.EnabledProperty, l8.m_bEnabled);
-                l8.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l8.m_colDiffuseColor));
-                l8.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l8.m_colSpecularColor));
+                l8.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l8.m_ARGBdiff));
+                l8.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l8.m_ARGBspec));
                 l8.SetCurrentValue(Light3D.AttenuationConstantProperty, l8.m_dAttn0);
                 l8.SetCurrentValue(Light3D.AttenuationLinearProperty, l8.m_dAttn1);
                 l8.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l8.m_dAttn2);
@@ -1129,16 +1129,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l9.m_location.SetValues(30, DimensionsY, -30);
                 l9.m_bLocationFromCamera = false;
                 l9.m_bEnabled = true;
-                l9.m_colDiffuseColor = ColorRD.Green;
-                l9.m_colSpecularColor = ColorRD.Green;
+                l9.m_ARGBdiff = ColorRD.Green;
+                l9.m_ARGBspec = ColorRD.Green;
                 l9.m_dAttn0 = dAttn0;
                 l9.m_dAttn1 = dAttn1;
                 l9.m_dAttn2 = dAttn2;
                 l9.SetCurrentValue(Light3D.TypeProperty, l9.m_type);
                 l9.SetCurrentValue(Light3D.LocationFromCameraProperty, l9.m_bLocationFromCamera);
                 l9.SetCurrentValue(Light3D.EnabledProperty, l9.m_bEnabled);
-                l9.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l9.m_colDiffuseColor));
-                l9.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l9.m_colSpecularColor));
+                l9.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l9.m_ARGBdiff));
+                l9.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l9.m_ARGBspec));
                 l9.SetCurrentValue(Light3D.AttenuationConstantProperty, l9.m_dAttn0);
                 l9.SetCurrentValue(Light3D.AttenuationLinearProperty, l9.m_dAttn1);
                 l9.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l9.m_dAttn2);
@@ -1149,16 +1149,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l10.m_location.SetValues(0, DimensionsY, 30);
                 l10.m_bLocationFromCamera = false;
                 l10.m_bEnabled = true;
-                l10.m_colDiffuseColor = ColorRD.Blue;
-                l10.m_colSpecularColor = ColorRD.Blue;
+                l10.m_ARGBdiff = ColorRD.Blue;
+                l10.m_ARGBspec = ColorRD.Blue;
                 l10.m_dAttn0 = dAttn0;
                 l10.m_dAttn1 = dAttn1;
                 l10.m_dAttn2 = dAttn2;
                 l10.SetCurrentValue(Light3D.TypeProperty, l10.m_type);
                 l10.SetCurrentValue(Light3D.LocationFromCameraProperty, l10.m_bLocationFromCamera);
                 l10.SetCurrentValue(Light3D.EnabledProperty, l10.m_bEnabled);
-                l10.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l10.m_colDiffuseColor));
-                l10.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l10.m_colSpecularColor));
+                l10.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l10.m_ARGBdiff));
+                l10.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l10.m_ARGBspec));
                 l10.SetCurrentValue(Light3D.AttenuationConstantProperty, l10.m_dAttn0);
                 l10.SetCurrentValue(Light3D.AttenuationLinearProperty, l10.m_dAttn1);
                 l10.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l10.m_dAttn2);

@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Not serialized. OnDeserialized rebuilds it from m_colorZoomBoxUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD mtzll = ChartTools.mttis(DefaultColors.mtuke);
+        internal ColorRD mtzll = ChartTools.CalcColor(DefaultColors.mtuke);
 
         #endregion //3D properties        
 
@@ -617,9 +617,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [OnDeserialized()]
         void OnDeserialized(StreamingContext context)
         {
-            mtzll = ChartTools.mttis(m_colorZoomBoxUI);
-            m_lineStyleEdgeZoomIn.m_color = ChartTools.mttis(m_lineStyleEdgeZoomIn.m_colorUI);
-            m_lineStyleEdgeZoomOut.m_color = ChartTools.mttis(m_lineStyleEdgeZoomOut.m_colorUI);           
+            mtzll = ChartTools.CalcColor(m_colorZoomBoxUI);
+            m_lineStyleEdgeZoomIn.m_color = ChartTools.CalcColor(m_lineStyleEdgeZoomIn.m_colorUI);
+            m_lineStyleEdgeZoomOut.m_color = ChartTools.CalcColor(m_lineStyleEdgeZoomOut.m_colorUI);           
         }
 
         public override String ToString()
@@ -636,13 +636,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void InitializeDefaults()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomIn.m_color, ChartTools.mttis(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomIn.m_color, ChartTools.CalcColor(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomOut.m_color, ChartTools.mttis(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomOut.m_color, ChartTools.CalcColor(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
             // The threshold default is created before the zoom box color is set. The color line
             // below reads mtzll, which is already initialized by its field initializer.
             SetDefaultRectangleZoomingThreshold();
-            m_colorZoomBoxUI = ChartTools.mttmc(mtzll);
+            m_colorZoomBoxUI = ChartTools.CalcColor(mtzll);
 
             m_lineStyleEdgeZoomIn.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.ZoomRectangle);
             this.SetCurrentValue(ZoomInBoxLineStyleProperty, m_lineStyleEdgeZoomIn);

@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 }
 
                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_mesh);
-                m_vp.mtuov();
+                m_vp.FreeDrawData();
             }
 
             m_viewPie = null;
@@ -383,13 +383,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
 
             // The previous vertex buffer is released before either branch below replaces it.
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vp.m_vertBuffCommon);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vp.m_ddDrawData);
 
             switch (m_viewPie.m_enumPieStyle)
             {
                 case PieStyle3D.Pie:
                     int vertexCountPie = (int)(edgeSize * 4) + 2;
-                    m_vp.m_vertBuffCommon = m_chart.m_rd.MakePieSliceDrawData3D(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.m_ddDrawData = m_chart.m_rd.MakePieSliceDrawData3D(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
                     break;
 
                 case PieStyle3D.Donut:
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     // has no such cap.
                     edgeSize = System.Math.Min(edgeSize, donutInnerHeight);
                     int vertexCountDonut = (int)(edgeSize * 4) + 2;
-                    m_vp.m_vertBuffCommon = m_chart.m_rd.MakePieSliceDrawData3DTorus(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.m_ddDrawData = m_chart.m_rd.MakePieSliceDrawData3DTorus(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
                     break;
             }
         }
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // back as defaults. The legend object, mesh flag, vectors and render colours are
             // rebuilt here from the serialized UI colours.
             m_colorPie = ChartTools.ColorToColorRD(m_colorPieUI);
-            m_title.m_colorTitle = ChartTools.ColorToColorRD(m_title.m_colorUI);
+            m_title.m_color = ChartTools.ColorToColorRD(m_title.m_colorUI);
         }
 
         #region Tree logic.

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		protected abstract RectangleXYF GetDataBounds();
 
-		internal abstract RD_DX::PointFloat muehp(RD_DX::PointFloat point, SeriesBaseRound series, out double distance);
+		internal abstract RD_DX::PointFloat FindClosestPoint(RD_DX::PointFloat point, SeriesBaseRound series, out double distance);
 
 		internal abstract int muehq(RD_DX::PointFloat point, SeriesBaseRound series, out double distance, out double firstValue, out double secondValue);
 
@@ -236,8 +236,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.m_fillGraph.Dispose();
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
-			ChartTools.SetColor(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
-			ChartTools.SetColor(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
 			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if (this.m_fillGraph!=null)
 			{
-				this.m_fillGraph.mtuov();
+				this.m_fillGraph.Dispose();
 			}
 			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_contentMask);
 			this.m_contentMask=null;
@@ -380,11 +380,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				if (zoomPanOptions.ZoomOutRectFill!=null)
 				{
-					zoomPanOptions.ZoomOutRectFill.mtuov();
+					zoomPanOptions.ZoomOutRectFill.Dispose();
 				}
 				if (zoomPanOptions.ZoomRectFill!=null)
 				{
-					zoomPanOptions.ZoomRectFill.mtuov();
+					zoomPanOptions.ZoomRectFill.Dispose();
 				}
 			}
 			base.FreeZoomDrawData();
@@ -2076,7 +2076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// distance means that nothing has been found yet. The winning series is stored in
 		/// seriesFound, and nearestPoint is left unchanged when no series qualifies.
 		/// </summary>
-		internal virtual bool muehp(RD_DX::PointFloat point, ref RD_DX::PointFloat nearestPoint)
+		internal virtual bool FindClosestPoint(RD_DX::PointFloat point, ref RD_DX::PointFloat nearestPoint)
 		{
 			RD_DX::PointFloat pointFloat;
 			List<RoundItemBase> roundItemBases=this.GetAllSeries();
@@ -2090,7 +2090,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					continue;
 				}
-				pointFloat=this.muehp(point, series, out distance);
+				pointFloat=this.FindClosestPoint(point, series, out distance);
 				if (double.IsNaN(bestDistance) || distance < bestDistance)
 				{
 					bestDistance=distance;

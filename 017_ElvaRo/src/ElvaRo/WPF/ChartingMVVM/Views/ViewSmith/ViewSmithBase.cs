@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// Finds the screen point of the series point nearest mousePos. If nothing qualifies, it
 		/// returns a NaN point with NaN distance.
 		/// </summary>
-		internal override ElvaRo.RenderingDefinitions.PointFloat ClosestPointInternal(ElvaRo.RenderingDefinitions.PointFloat mousePos, SeriesBaseRound xSeries, out double distance)
+		internal override ElvaRo.RenderingDefinitions.PointFloat FindClosestPoint(ElvaRo.RenderingDefinitions.PointFloat mousePos, SeriesBaseRound xSeries, out double distance)
 		{
 			SeriesBaseSmith series = xSeries as SeriesBaseSmith;
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			{
 				SmithSeriesPoint point = series.m_aPoints[n];
 				bool proceed = true;
-				PointFloat ucVal = series.ChartCalculationsSmith.ValueToUCValue(point);
+				PointFloat ucVal = series.m_axisSmith.ValueToUCValue(point);
 
 				// With clipping on, a point counts only when its unit-circle value lies within 1
 				// of the origin, that is, inside the chart circle. screenTransformedMousePos is
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 				if (proceed)
 				{
-					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.ChartCalculationsSmith.m_View.UCValueToCoord(ucVal, false).ToPointF();
+					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.m_axisSmith.m_View.UCValueToCoord(ucVal, false).ToPointF();
 					double xyDist = mousePos.DistanceTo(pOfsetted);
 
 					// minDist is shared across threads and read without locking, so the bag may
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		}
 
 		/// <summary>
-		/// Same search as ClosestPointInternal, but it returns the point index and its real and
+		/// Same search as FindClosestPoint, but it returns the point index and its real and
 		/// imaginary values. It returns -1 with NaN outputs when no point qualifies, for example
 		/// with an empty series.
 		/// </summary>
@@ -424,13 +424,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			{
 				SmithSeriesPoint point = series.m_aPoints[n];
 				bool proceed = true;
-				PointFloat ucVal = series.ChartCalculationsSmith.ValueToUCValue(point);
+				PointFloat ucVal = series.m_axisSmith.ValueToUCValue(point);
 
 				if (clipInsideGraph) proceed = screenTransformedMousePos.DistanceTo(ucVal.ToPointF()) < 1;
 
 				if (proceed)
 				{
-					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.ChartCalculationsSmith.m_View.UCValueToCoord(ucVal, false).ToPointF();
+					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.m_axisSmith.m_View.UCValueToCoord(ucVal, false).ToPointF();
 					double xyDist = mousePos.DistanceTo(pOfsetted);
 
 					// Reads and writes minDist from many threads. A candidate that passes a stale
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				}
 			};
 
-			// Unlike ClosestPointInternal, an exception from the parallel loop is not caught here
+			// Unlike FindClosestPoint, an exception from the parallel loop is not caught here
 			// and reaches the caller.
 			System.Threading.Tasks.Parallel.For(0, count, ChartParallelism.Options, clolsIndexHandler);
 

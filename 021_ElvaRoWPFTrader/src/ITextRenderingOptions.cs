@@ -1,0 +1,14 @@
+namespace ElvaRo.WPF.Trader
+{
+    /// <summary>
+    /// Text rendering depth of an indicator, which the chart's appearance pass
+    /// (AddIndicatorsAndCommitChanges) reads and writes back. Written from that caller; no
+    /// indicator in this part implements it.
+    /// </summary>
+    internal interface ITextRenderingOptions
+    {
+        float GetTextRenderingOptions();
+
+        void SetTextRenderingOptions(float depth);
+    }
+}
