@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Without an axis and view the index is only stored, unchecked, and the series
 			// reference is left as it was.
-			if( m_axisX != null && m_axisX.m_viewXY != null )
+			if( m_axisX != null && m_axisX.m_Parent != null )
 			{
 				ViewXY viewXY = (ViewXY)m_axisX.m_Parent;
 
@@ -430,9 +430,9 @@ namespace ElvaRo.WinForms.Charting
 				// While a series is held, its current position in the view list is returned, so
 				// the value follows the series when the list is reordered; -1 is returned if it
 				// has been removed.
-				if( m_axisX != null && m_axisX.m_viewXY != null && m_triggerLineSeries != null )
+				if( m_axisX != null && m_axisX.m_Parent != null && m_triggerLineSeries != null )
 				{
-					ViewXY viewXY = (ViewXY)m_axisX.m_viewXY;
+					ViewXY viewXY = (ViewXY)m_axisX.m_Parent;
 					// get live value from views series list
 					switch( m_enumTriggerSeriesType )
 					{

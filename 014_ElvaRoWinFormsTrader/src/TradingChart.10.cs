@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Trader
 
             // The renderer is rebuilt with the current type index so the menu highlight follows
             // the selection.
-            ChartTypeMenuStrip.Renderer = new MenuStripCustomRenderer(
+            ChartTypeMenuStrip.Renderer = new AtomToolstripRenderer(
                     (int)_priceChartType,
                     appearanceSettings.MenuSelectionBorder,
                     appearanceSettings.MenuBorder,

@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader
                 // Replacing the collection reruns the calculations for every drawing tool in it.
                 // The new value must not be null.
                 _drawingTools = value;
-                UpdateDrawingTools(_drawingTools.ToList(), DrawingToolsUpdateFlags.Calculations);
+                HandleDrawingToolUpdate(_drawingTools.ToList(), DrawingToolsUpdateFlags.Calculations);
             }
         }
 

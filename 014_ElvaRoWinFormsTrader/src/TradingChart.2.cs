@@ -201,10 +201,10 @@ namespace ElvaRo.WinForms.Trader
                 IndicatorMenu.DropDown.MaximumSize = new Size(IndicatorMenu.DropDown.Width, 300);
 
 
-                IndicatorMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
-                ToolMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
-                ChartTypeMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
-                ColorMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                IndicatorMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                ToolMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                ChartTypeMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                ColorMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
                 InitializeMenus();
 
 

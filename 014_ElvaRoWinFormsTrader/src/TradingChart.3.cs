@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 if (indicator is SegmentIndicator)
                 {
-                    (indicator as SegmentIndicator).MoveClosingMessagePositions();
+                    (indicator as SegmentIndicator).UpdateRemoveButtonPosition();
                 }
             }
             HandleIndicatorClosingMessages();
@@ -273,9 +273,9 @@ namespace ElvaRo.WinForms.Trader
                         {
                             // SetChart is called before DisposeIt so the rejected indicator has an
                             // owner to detach from.
-                            newIndicator.SetChart(this);
+                            newIndicator.AttachToChart(this);
                             Indicators.Remove(newIndicator);
-                            newIndicator.DisposeIt();
+                            newIndicator.RemoveIndicator();
                             System.Windows.Forms.MessageBox.Show(Localization.Strings.IndicatorLimitFree);
                             continue;
                         }
@@ -284,15 +284,15 @@ namespace ElvaRo.WinForms.Trader
                     // once _indicators_temp has reached _Limiter.
                     if (level == LicenseLevel.None || (level == LicenseLevel.Trial && _indicators_temp.Count >= _Limiter))
                     {
-                        newIndicator.SetChart(this);
+                        newIndicator.AttachToChart(this);
                         Indicators.Remove(newIndicator);
-                        newIndicator.DisposeIt();
+                        newIndicator.RemoveIndicator();
                         System.Windows.Forms.MessageBox.Show(Localization.Strings.UnsupportedFeature);
                         continue;
                     }
                     // An indicator that already has an owner keeps it.
                     if (newIndicator._owner == null)
-                        newIndicator.SetChart(this);
+                        newIndicator.AttachToChart(this);
 
                     if (newIndicator is SegmentIndicator)
                     {
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Trader
                         ToggleIndicatorsXCoords();
                     }
                     updateDataCursor = true;
-                    oldIndicator.DisposeIt();
+                    oldIndicator.RemoveIndicator();
                 }
             }
             _chart.EndUpdate();
@@ -393,8 +393,8 @@ namespace ElvaRo.WinForms.Trader
                         string[] strArr = newDrawingTool.ToString().Split('.');
                         if (!BasicBoth.Contains(strArr[strArr.Length - 1]))
                         {
-                            newDrawingTool.SetChart(this);
-                            newDrawingTool.RemoveAndDisposeIt();
+                            newDrawingTool._addTo(this);
+                            newDrawingTool._dispose();
                             DrawingTools.Remove(newDrawingTool);
                             System.Windows.Forms.MessageBox.Show(Localization.Strings.DrawingToolLimitFree);
                             continue;
@@ -404,14 +404,14 @@ namespace ElvaRo.WinForms.Trader
                     // once drawingTools holds _Limiter items.
                     if (level == LicenseLevel.None || (level == LicenseLevel.Trial && _drawingTools.Count >= _Limiter))
                     {
-                        newDrawingTool.SetChart(this);
-                        newDrawingTool.RemoveAndDisposeIt();
+                        newDrawingTool._addTo(this);
+                        newDrawingTool._dispose();
                         DrawingTools.Remove(newDrawingTool);
                         System.Windows.Forms.MessageBox.Show(Localization.Strings.UnsupportedFeature);
                         continue;
                     }
                     if (newDrawingTool._owner == null)
-                        newDrawingTool.SetChart(this);
+                        newDrawingTool._addTo(this);
 
                     toBeGrabbed.Add(newDrawingTool);
                 }
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 foreach (var drawingTool in e.OldItems)
                 {
-                    ((DrawingTool)drawingTool).RemoveAndDisposeIt();
+                    ((DrawingTool)drawingTool)._dispose();
                 }
             }
             _chart.EndUpdate();
@@ -438,19 +438,19 @@ namespace ElvaRo.WinForms.Trader
                     // them again right away.
                     if (level != LicenseLevel.Full)
                     {
-                        newHeatmap.SetChart(this);
-                        newHeatmap.RemoveIt();
+                        newHeatmap.ConstructObjects(this);
+                        newHeatmap.Dispose();
                         Heatmaps.Remove(newHeatmap);
                         System.Windows.Forms.MessageBox.Show(Localization.Strings.UnsupportedFeature);
                     }else if (newHeatmap._owner == null)
-                        newHeatmap.SetChart(this);
+                        newHeatmap.ConstructObjects(this);
                 }
             }
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 foreach (var heatmap in e.OldItems)
                 {
-                    ((Heatmap)heatmap).RemoveIt();
+                    ((Heatmap)heatmap).Dispose();
                 }
             }
             _chart.EndUpdate();
@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (indicator is SegmentIndicator)
                         {
-                            (indicator as SegmentIndicator).MoveClosingMessagePositions();
+                            (indicator as SegmentIndicator).UpdateRemoveButtonPosition();
                         }
                     }
                     if (!timeScaleWasClicked)
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (indicator is SegmentIndicator)
                     {
-                        (indicator as SegmentIndicator).UpdateCloseButtonPosition();
+                        (indicator as SegmentIndicator).UpdateRemoveButtonPosition();
                     }
                 }
                 _updateIndicatorsCloseButton = false;
@@ -650,7 +650,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 if (indicator is SegmentIndicator)
                 {
-                    (indicator as SegmentIndicator).UpdateCloseButtonPosition();
+                    (indicator as SegmentIndicator).UpdateRemoveButtonPosition();
                 }
             }
             // Close buttons were just repositioned here, so the deferred update in Chart_Rendered

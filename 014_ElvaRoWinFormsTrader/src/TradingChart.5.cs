@@ -81,13 +81,13 @@ namespace ElvaRo.WinForms.Trader
                         // Some oscillators further down require strictly more bars than the
                         // period.
                         if (count > 0 && closevalues.Length >= count)
-                            r.bollActuals(closevalues, lowvalues, highvalues, r.NumberOfStandardDeviations, count, out bbvalues1, out bbvalues2, out bbvalues3);
+                            r.CalculateIndicator(closevalues, lowvalues, highvalues, r.NumberOfStandardDeviations, count, out bbvalues1, out bbvalues2, out bbvalues3);
                         // Only the first output is checked. The call above either fills all three
                         // or leaves all three null, so checking one is enough to choose between
                         // drawing and clearing.
                         if (bbvalues1 != null)
-                            r.bollOutPutValuesToChart(_values, bbvalues1, bbvalues2, bbvalues3);
-                        else r.bollOutPutValuesToChart(null, null, null, null);
+                            r.UpdateValuesToSeries(_values, bbvalues1, bbvalues2, bbvalues3);
+                        else r.UpdateValuesToSeries(null, null, null, null);
                     }
                     else if (indicator is DonchianChannels)
                     {
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Trader
 
                         // There is no length guard before this call, so short or empty series are
                         // passed straight in.
-                        fb._InnerFractalBands(highValues, lowValues, out upper, out lower);
+                        fb.PerformCalculations(highValues, lowValues, out upper, out lower);
 
                         // The same time series is passed twice, once for the upper line and once
                         // for the lower line.
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Trader
                         var highvalues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowvalues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // This call may leave the Chikou output null.
-                        ichimoku._IchimokuCloud(highvalues, lowvalues, out outTenkansen, out outKijunsen, out outSenkouA, out outSenkouB, out outChikou);
+                        ichimoku.CalculateValues(highvalues, lowvalues, out outTenkansen, out outKijunsen, out outSenkouA, out outSenkouB, out outChikou);
 
                         // When no Chikou series was produced, the raw close series is drawn in its
                         // place.
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader
 
                         // Note that the time series is the last argument here, unlike the other
                         // drawing calls, which take it first.
-                        ichimoku._IchimokuCloudToChart(outTenkansen, outKijunsen, outSenkouA, outSenkouB, outChikou, _values);
+                        ichimoku.SetValues(outTenkansen, outKijunsen, outSenkouA, outSenkouB, outChikou, _values);
                     }
                     else if (indicator is KeltnerChannels)
                     {
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Trader
                             var volValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                             // The period is passed in, but there is no length guard before this
                             // call.
-                            movingaverage = (r_magmo as VolumeWeightedMovingAverage)._Exponentially(closevalues, volValues, r_magmo.PeriodCount);
+                            movingaverage = (r_magmo as VolumeWeightedMovingAverage).calculateIndicator(closevalues, volValues, r_magmo.PeriodCount);
                         }
                         else movingaverage = r_magmo._MovingAverage(closevalues, r_magmo.PeriodCount);
 
@@ -265,12 +265,12 @@ namespace ElvaRo.WinForms.Trader
                         double[] outLower = null;
 
                         // There is no length guard before this call.
-                        ma._MovingAverageEnvelopes(closevalues, out outMiddle, out outUpper, out outLower);
+                        ma.CalculateValues(closevalues, out outMiddle, out outUpper, out outLower);
 
                         // Draw all three lines only when all three exist.
                         if (outMiddle != null && outUpper != null && outLower != null)
-                            ma._MovingAverageEnvelopesToChart(_values, outMiddle, outUpper, outLower);
-                        else ma._MovingAverageEnvelopesToChart(null, null, null, null);
+                            ma.UpdateSeries(_values, outMiddle, outUpper, outLower);
+                        else ma.UpdateSeries(null, null, null, null);
 
                     }
                     else if (indicator is ParabolicSAR)
@@ -298,8 +298,8 @@ namespace ElvaRo.WinForms.Trader
                         pnb._CalculatePrimeNumberBands(closevalues, out lower, out upper);
                         // Both bands must be present to draw.
                         if (lower != null && upper != null)
-                            pnb._PrimeNumberBandsToChart(_values, lower, upper);
-                        else pnb._PrimeNumberBandsToChart(null, null, null);
+                            pnb._WriteToChart(_values, lower, upper);
+                        else pnb._WriteToChart(null, null, null);
                     }
                     else if (indicator is StandardErrorBands)
                     {
@@ -312,8 +312,8 @@ namespace ElvaRo.WinForms.Trader
                         // All three lines must be present to draw. Otherwise all three are
                         // cleared.
                         if (midline != null && upperLine != null && lowerLine != null)
-                            sbe._StandardErrorBandsToChart(_values, midline, upperLine, lowerLine);
-                        else sbe._StandardErrorBandsToChart(null, null, null, null);
+                            sbe.SetSeriesValues(_values, midline, upperLine, lowerLine);
+                        else sbe.SetSeriesValues(null, null, null, null);
                     }
                     else if (indicator is StollerAverageRangeChannel)
                     {
@@ -359,11 +359,11 @@ namespace ElvaRo.WinForms.Trader
                         var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // The result is returned directly.
-                        double[] typicalprices = tp._TypicalPrice(highValues, lowValues, closevalues);
+                        double[] typicalprices = tp.CalculateIndicatorValues(highValues, lowValues, closevalues);
                         // A null result clears the line.
                         if (typicalprices != null)
-                            tp._TypicalPriceToChart(_values, typicalprices);
-                        else tp._TypicalPriceToChart(null, null);
+                            tp.AddNewData(_values, typicalprices);
+                        else tp.AddNewData(null, null);
                     }
                     else if (indicator is WeightedClose)
                     {
@@ -372,11 +372,11 @@ namespace ElvaRo.WinForms.Trader
                         var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // The result is returned directly.
-                        double[] weights = wc._WeightedClose(highValues, lowValues, closevalues);
+                        double[] weights = wc.DoIndicatorCalculations(highValues, lowValues, closevalues);
                         // A null result clears the line.
                         if (weights != null)
-                            wc._WeightedCloseToChart(_values, weights);
-                        else wc._WeightedCloseToChart(null, null);
+                            wc.HandleCalculationResults(_values, weights);
+                        else wc.HandleCalculationResults(null, null);
                     }
                     else if (indicator is Volume)
                     {
@@ -481,11 +481,11 @@ namespace ElvaRo.WinForms.Trader
                                     // Equal length fails this check, because Aroon needs one bar
                                     // more than the period.
                                     if (periodCount > 0 && highValues.Length > periodCount && lowValues.Length > periodCount)
-                                        aroon._Aroon(highValues, lowValues, periodCount, out values1, out values2);
+                                        aroon.UpdateDataCalculations(highValues, lowValues, periodCount, out values1, out values2);
                                     // If either line is missing, both are cleared.
                                     if (values1 != null && values2 != null)
-                                        aroon._AroonToChart(_values, values1, values2);
-                                    else aroon._AroonToChart(null, null, null);
+                                        aroon.PerformDraw(_values, values1, values2);
+                                    else aroon.PerformDraw(null, null, null);
                                 }
                                 else
                                 {
@@ -524,12 +524,12 @@ namespace ElvaRo.WinForms.Trader
                                             var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                             // Only the close series length is checked here.
                                             if (periodCount > 0 && closevalues.Length > periodCount)
-                                                adx._AverageDirectionalIndex(closevalues, highValues, lowValues, periodCount, out plusDM, out minusDM, out adxValues);
+                                                adx.Calculate(closevalues, highValues, lowValues, periodCount, out plusDM, out minusDM, out adxValues);
                                             // Only plus DM decides between drawing and clearing.
                                             // Minus DM and ADX are passed on as they are.
                                             if (plusDM != null)
-                                                adx._AverageDirectionalIndexToChart(_values, plusDM, minusDM, adxValues);
-                                            else adx._AverageDirectionalIndexToChart(null, null, null, null);
+                                                adx.UpdateData(_values, plusDM, minusDM, adxValues);
+                                            else adx.UpdateData(null, null, null, null);
                                         }
                                         else
                                         {
@@ -547,11 +547,11 @@ namespace ElvaRo.WinForms.Trader
                                                 var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                 // Only the close series length is checked.
                                                 if (periodCount > 0 && closevalues.Length > periodCount)
-                                                    values = atr._AverageTrueRange(closevalues, highValues, lowValues, periodCount);
+                                                    values = atr.Calculate(closevalues, highValues, lowValues, periodCount);
                                                 // A null result clears the line.
                                                 if (values != null)
-                                                    atr._AverageTrueRangeToChart(_values, values);
-                                                else atr._AverageTrueRangeToChart(null, null);
+                                                    atr.UpdateData(_values, values);
+                                                else atr.UpdateData(null, null);
                                             }
                                             else
                                             {
@@ -587,11 +587,11 @@ namespace ElvaRo.WinForms.Trader
                                                         var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                         var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                         // There is no length guard before this call.
-                                                        values = bop._BalanceOfPower(open, high, low, closevalues);
+                                                        values = bop.CalculateIndicatorValues(open, high, low, closevalues);
                                                         // A null result clears the line.
                                                         if (values != null)
-                                                            bop._BalanceOfPowerToChart(_values, values);
-                                                        else bop._BalanceOfPowerToChart(null, null);
+                                                            bop.DrawResults(_values, values);
+                                                        else bop.DrawResults(null, null);
                                                     }
                                                     else
                                                     {
@@ -604,11 +604,11 @@ namespace ElvaRo.WinForms.Trader
                                                             // call below, so no initial null is needed here.
                                                             double[] cgValues; double[] cgAvgLine;
                                                             // There is no length guard before this call.
-                                                            ci._CenterOfGravity(closevalues, out cgValues, out cgAvgLine);
+                                                            ci.CalculateIndicator(closevalues, out cgValues, out cgAvgLine);
                                                             // Both lines must be present to draw.
                                                             if (cgValues != null && cgAvgLine != null)
-                                                                ci._CenterOfGravityToChart(_values, cgValues, cgAvgLine);
-                                                            else ci._CenterOfGravityToChart(null, null, null);
+                                                                ci.UpdateValuesToSeries(_values, cgValues, cgAvgLine);
+                                                            else ci.UpdateValuesToSeries(null, null, null);
                                                         }
                                                         else
                                                         {
@@ -627,11 +627,11 @@ namespace ElvaRo.WinForms.Trader
                                                                 // Example: with a period of 20, at least 21 bars are
                                                                 // needed.
                                                                 if (cmf.PeriodCount > 0 && closevalues.Length > cmf.PeriodCount)
-                                                                    result = cmf._ChaikinMoneyFlow(closevalues, high, low, volume, cmf.PeriodCount);
+                                                                    result = cmf.CalculateIndicatorInternal(closevalues, high, low, volume, cmf.PeriodCount);
                                                                 // A null result clears the line.
                                                                 if (result != null)
-                                                                    cmf._ChaikinMoneyFlowToChart(_values, result);
-                                                                else cmf._ChaikinMoneyFlowToChart(null, null);
+                                                                    cmf.PostProcess(_values, result);
+                                                                else cmf.PostProcess(null, null);
                                                             }
                                                             else
                                                             {
@@ -651,11 +651,11 @@ namespace ElvaRo.WinForms.Trader
                                                                     // Example: with a fast period of 3 and a slow period
                                                                     // of 10, at least 11 bars are needed.
                                                                     if (co.FastPeriodCount > 0 && co.SlowPeriodCount > 0 && closevalues.Length > co.SlowPeriodCount)
-                                                                        values = co._ChaikinOscillator(closevalues, high, low, volume, co.FastPeriodCount, co.SlowPeriodCount);
+                                                                        values = co.CalculateIndicatorInternal(closevalues, high, low, volume, co.FastPeriodCount, co.SlowPeriodCount);
                                                                     // A null result clears the line.
                                                                     if (values != null)
-                                                                        co._ChaikinOscillatorToChart(_values, values);
-                                                                    else co._ChaikinOscillatorToChart(null, null);
+                                                                        co.PostProcess(_values, values);
+                                                                    else co.PostProcess(null, null);
 
                                                                 }
                                                                 else
@@ -680,11 +680,11 @@ namespace ElvaRo.WinForms.Trader
                                                                         if (cfo != null)
                                                                         {
                                                                             // There is no length guard before this call.
-                                                                            var result = cfo._ChandeForecastOscillator(closevalues);
+                                                                            var result = cfo.CalculateChandeForecastOscillator(closevalues);
                                                                             // A null result clears the line.
                                                                             if (result != null)
-                                                                                cfo._ChandeForecastOscillatorToChart(_values, result);
-                                                                            else cfo._ChandeForecastOscillatorToChart(null, null);
+                                                                                cfo.DrawValuesToChart(_values, result);
+                                                                            else cfo.DrawValuesToChart(null, null);
                                                                         }
                                                                         else
                                                                         {
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                     // Example: with a period of 20, at least 21 bars are
                                                                                     // needed.
                                                                                     if (cci.PeriodCount > 0 && closevalues.Length > cci.PeriodCount)
-                                                                                        values = cci._CommodityChannelIndex(closevalues, high, low, cci.PeriodCount);
+                                                                                        values = cci._ChangeValuesIfNeeded(closevalues, high, low, cci.PeriodCount);
                                                                                     // A null result clears the line.
                                                                                     if (values != null)
                                                                                         cci._updateCCIValues(_values, values);
@@ -728,11 +728,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                     if (cc != null)
                                                                                     {
                                                                                         // There is no length guard before this call.
-                                                                                        var result = cc._CoppockCurve(closevalues);
+                                                                                        var result = cc.Calculate(closevalues);
                                                                                         // A null result clears the line.
                                                                                         if (result != null)
-                                                                                            cc._CoppockCurveToChart(_values, result);
-                                                                                        else cc._CoppockCurveToChart(null, null);
+                                                                                            cc.AddIndicatorData(_values, result);
+                                                                                        else cc.AddIndicatorData(null, null);
                                                                                     }
                                                                                     else
                                                                                     {
@@ -777,11 +777,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                     var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                     var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                     // There is no length guard before this call.
-                                                                                                    var result = eom._EaseOfMovement(high, low, volume);
+                                                                                                    var result = eom.PerformCalculations(high, low, volume);
                                                                                                     // A null result clears the line.
                                                                                                     if (result != null)
-                                                                                                        eom._EaseOfMovementToChart(_values, result);
-                                                                                                    else eom._EaseOfMovementToChart(null, null);
+                                                                                                        eom.DisplayCalculatedValues(_values, result);
+                                                                                                    else eom.DisplayCalculatedValues(null, null);
                                                                                                 }
                                                                                                 else
                                                                                                 {
@@ -796,11 +796,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                         double[] efftValues = null;
                                                                                                         double[] signalValues = null;
                                                                                                         // There is no length guard before this call.
-                                                                                                        effi._InnerEhlerFisherTransform(high, low, out efftValues, out signalValues);
+                                                                                                        effi.PerformCalculations(high, low, out efftValues, out signalValues);
                                                                                                         // Both lines must be present to draw.
                                                                                                         if (efftValues != null && signalValues != null)
-                                                                                                            effi._EhlerFisherTransformToChart(_values, efftValues, signalValues);
-                                                                                                        else effi._EhlerFisherTransformToChart(null, null, null);
+                                                                                                            effi.DisplayCalculatedValues(_values, efftValues, signalValues);
+                                                                                                        else effi.DisplayCalculatedValues(null, null, null);
                                                                                                     }
                                                                                                     else
                                                                                                     {
@@ -823,8 +823,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                             // One of the two lines may be passed to the drawing
                                                                                                             // call as null.
                                                                                                             if (bullPower != null || bearPower != null)
-                                                                                                                eri._ElderRayIndexToChart(_values, bullPower, bearPower);
-                                                                                                            else eri._ElderRayIndexToChart(null, null, null);
+                                                                                                                eri.Update(_values, bullPower, bearPower);
+                                                                                                            else eri.Update(null, null, null);
                                                                                                         }
                                                                                                         else
                                                                                                         {
@@ -840,8 +840,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                 var result = efi.CalculateColor(closevalues, volume, efi.PeriodCount);
                                                                                                                 // A null result clears the line.
                                                                                                                 if (result != null)
-                                                                                                                    efi._ElderForceIndexToChart(_values, result);
-                                                                                                                else efi._ElderForceIndexToChart(null, null);
+                                                                                                                    efi.Update(_values, result);
+                                                                                                                else efi.Update(null, null);
                                                                                                             }
                                                                                                             else
                                                                                                             {
@@ -918,7 +918,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                 if (hvi != null)
                                                                                                                                 {
                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                    var result = hvi._HistoricalVolatilityIndex(closevalues);
+                                                                                                                                    var result = hvi.CalculateHistoricalVolatilityIndex(closevalues);
                                                                                                                                     // A null result clears the line.
                                                                                                                                     if (result != null)
                                                                                                                                         hvi.RedrawIndicator(_values, result);
@@ -1047,12 +1047,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         int[] flags = null;
 
                                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                                        mfi._InnerMarketFacilitationIndex(high, low, volume, out marketIndex, out flags);
+                                                                                                                                                        mfi.CalculateIndicator(high, low, volume, out marketIndex, out flags);
                                                                                                                                                         // Note that the flags come before the index values
                                                                                                                                                         // in the argument order of the drawing call.
                                                                                                                                                         if (marketIndex != null && flags != null)
-                                                                                                                                                            mfi._MarketFacilitationIndexToChart(_values, flags, marketIndex);
-                                                                                                                                                        else mfi._MarketFacilitationIndexToChart(null, null, null);
+                                                                                                                                                            mfi.SetIndicatorValues(_values, flags, marketIndex);
+                                                                                                                                                        else mfi.SetIndicatorValues(null, null, null);
                                                                                                                                                     }
                                                                                                                                                     else
                                                                                                                                                     {
@@ -1072,12 +1072,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                             // The low series length is not checked separately.
                                                                                                                                                             if (periodCount > 0 && high.Length > periodCount)
                                                                                                                                                             {
-                                                                                                                                                                result = mi._MassIndex(high, low, periodCount);
+                                                                                                                                                                result = mi.CalculateMassIndex(high, low, periodCount);
                                                                                                                                                             }
                                                                                                                                                             // A null result clears the line.
                                                                                                                                                             if (result != null)
-                                                                                                                                                                mi._MassIndexToChart(_values, result);
-                                                                                                                                                            else mi._MassIndexToChart(null, null);
+                                                                                                                                                                mi.SetIndicatorValues(_values, result);
+                                                                                                                                                            else mi.SetIndicatorValues(null, null);
                                                                                                                                                         }
                                                                                                                                                         else
                                                                                                                                                         {
@@ -1086,11 +1086,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                             if (mo != null)
                                                                                                                                                             {
                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                var result = mo._MommentumOscillator(closevalues);
+                                                                                                                                                                var result = mo.Calculate(closevalues);
                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                 if (result != null)
-                                                                                                                                                                    mo._MommentumOscillatorToChart(_values, result);
-                                                                                                                                                                else mo._MommentumOscillatorToChart(null, null);
+                                                                                                                                                                    mo.UpdateSeries(_values, result);
+                                                                                                                                                                else mo.UpdateSeries(null, null);
                                                                                                                                                             }
                                                                                                                                                             else
                                                                                                                                                             {
@@ -1109,11 +1109,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                     var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                     // Only the close series length is checked.
                                                                                                                                                                     if (periodCount > 0 && closevalues.Length > periodCount)
-                                                                                                                                                                        values = mfi2._MoneyFlowIndex(closevalues, high, low, volume, periodCount);
+                                                                                                                                                                        values = mfi2.CalculateValues(closevalues, high, low, volume, periodCount);
                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                     if (values != null)
-                                                                                                                                                                        mfi2._MoneyFlowIndexToChart(_values, values);
-                                                                                                                                                                    else mfi2._MoneyFlowIndexToChart(null, null);
+                                                                                                                                                                        mfi2.SetValues(_values, values);
+                                                                                                                                                                    else mfi2.SetValues(null, null);
                                                                                                                                                                 }
                                                                                                                                                                 else
                                                                                                                                                                 {
@@ -1138,13 +1138,13 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                         // The number of bars is not compared with the
                                                                                                                                                                         // periods here.
                                                                                                                                                                         if (longPeriodCount > 0 && shortPeriodCount > 0 && signalPeriodCount > 0)
-                                                                                                                                                                            calculated = macd._MovingAverageConvergenceDivergence(closevalues, longPeriodCount, shortPeriodCount, signalPeriodCount, out output1, out output2, out output3);
+                                                                                                                                                                            calculated = macd.Calculate(closevalues, longPeriodCount, shortPeriodCount, signalPeriodCount, out output1, out output2, out output3);
 
                                                                                                                                                                         // An empty first output is treated the same as a
                                                                                                                                                                         // missing one.
                                                                                                                                                                         if (calculated && output1 != null && output1.Length != 0)
-                                                                                                                                                                            macd._MovingAverageConvergenceDivergenceToChart(_values, output1, output2, output3, 1.0f);
-                                                                                                                                                                        else macd._MovingAverageConvergenceDivergenceToChart(null, output1, output2, output3, 1.0f);
+                                                                                                                                                                            macd.Update(_values, output1, output2, output3, 1.0f);
+                                                                                                                                                                        else macd.Update(null, output1, output2, output3, 1.0f);
                                                                                                                                                                     }
                                                                                                                                                                     else
                                                                                                                                                                     {
@@ -1158,9 +1158,9 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                             double[] dl_output1 = null; double[] dl_output2 = null; double[] dl_output3 = null;
                                                                                                                                                                             // The success flag, a null first output and an empty
                                                                                                                                                                             // first output are all checked in the one condition.
-                                                                                                                                                                            if (emacd._ExponentialMovingAverageConvergenceDivergence(closevalues, out dl_output1, out dl_output2, out dl_output3) && dl_output1 != null && dl_output1.Length != 0)
-                                                                                                                                                                                emacd._ExponentialMovingAverageConvergenceDivergenceToChart(_values, dl_output1, dl_output2, dl_output3, 1.0f);
-                                                                                                                                                                            else emacd._ExponentialMovingAverageConvergenceDivergenceToChart(null, dl_output1, dl_output2, dl_output3, 1.0f);
+                                                                                                                                                                            if (emacd.UpdateData(closevalues, out dl_output1, out dl_output2, out dl_output3) && dl_output1 != null && dl_output1.Length != 0)
+                                                                                                                                                                                emacd.UpdateAppearance(_values, dl_output1, dl_output2, dl_output3, 1.0f);
+                                                                                                                                                                            else emacd.UpdateAppearance(null, dl_output1, dl_output2, dl_output3, 1.0f);
                                                                                                                                                                         }
                                                                                                                                                                         else
                                                                                                                                                                         {
@@ -1292,8 +1292,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                 var result = pi.CalculatePerformanceIndexValues(closevalues);
                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                    pi._PerformanceIndexToChart(_values, result);
-                                                                                                                                                                                                else pi._PerformanceIndexToChart(null, null);
+                                                                                                                                                                                                    pi.UpdateData(_values, result);
+                                                                                                                                                                                                else pi.UpdateData(null, null);
                                                                                                                                                                                             }
                                                                                                                                                                                             else
                                                                                                                                                                                             {
@@ -1323,8 +1323,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                         var result = pgo.CalculatePrettyGoodOscillatorValues(closevalues, high, low);
                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                            pgo._PrettyGoodOscillatorToChart(_values, result);
-                                                                                                                                                                                                        else pgo._PrettyGoodOscillatorToChart(null, null);
+                                                                                                                                                                                                            pgo.UpdateData(_values, result);
+                                                                                                                                                                                                        else pgo.UpdateData(null, null);
                                                                                                                                                                                                     }
                                                                                                                                                                                                     else
                                                                                                                                                                                                     {
@@ -1402,11 +1402,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                             var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                                            rwi._InnerRandomWalkIndex(closevalues, highValues, lowValues, out high, out low);
+                                                                                                                                                                                                                            rwi.CalculateValuesFromHighLowClose(closevalues, highValues, lowValues, out high, out low);
                                                                                                                                                                                                                             // Both lines must be present to draw.
                                                                                                                                                                                                                             if (high != null && low != null)
-                                                                                                                                                                                                                                rwi._RandomWalkIndexToChart(_values, high, low);
-                                                                                                                                                                                                                            else rwi._RandomWalkIndexToChart(null, null, null);
+                                                                                                                                                                                                                                rwi.ShowIndicatorData(_values, high, low);
+                                                                                                                                                                                                                            else rwi.ShowIndicatorData(null, null, null);
                                                                                                                                                                                                                         }
                                                                                                                                                                                                                         else
                                                                                                                                                                                                                         {
@@ -1416,11 +1416,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                             if (raid != null)
                                                                                                                                                                                                                             {
                                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                                var result = raid._RangeActionVerificationIndex(closevalues);
+                                                                                                                                                                                                                                var result = raid.CalculateValuesFromHighLowClose(closevalues);
                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                    raid._RangeActionVerificationIndexToChart(_values, result);
-                                                                                                                                                                                                                                else raid._RangeActionVerificationIndexToChart(null, null);
+                                                                                                                                                                                                                                    raid.ShowIndicatorData(_values, result);
+                                                                                                                                                                                                                                else raid.ShowIndicatorData(null, null);
                                                                                                                                                                                                                             }
                                                                                                                                                                                                                             else
                                                                                                                                                                                                                             {
@@ -1473,11 +1473,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                             var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                             var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                                                            var result = sdo._SchaffTrendCycle(closevalues, high, low);
+                                                                                                                                                                                                                                            var result = sdo.CalculateValues(closevalues, high, low);
                                                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                                                sdo._SchaffTrendCycleToChart(_values, result);
-                                                                                                                                                                                                                                            else sdo._SchaffTrendCycleToChart(null, null);
+                                                                                                                                                                                                                                                sdo.SetValues(_values, result);
+                                                                                                                                                                                                                                            else sdo.SetValues(null, null);
                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                         else
                                                                                                                                                                                                                                         {
@@ -1502,11 +1502,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                 if (sk != null)
                                                                                                                                                                                                                                                 {
                                                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                                                    var result = sk._Skewness(closevalues);
+                                                                                                                                                                                                                                                    var result = sk.calculate(closevalues);
                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                        sk._SkewnessToChart(_values, result);
-                                                                                                                                                                                                                                                    else sk._SkewnessToChart(null, null);
+                                                                                                                                                                                                                                                        sk.updateGraphic(_values, result);
+                                                                                                                                                                                                                                                    else sk.updateGraphic(null, null);
                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                                 {
@@ -1515,11 +1515,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                     if (sqn != null)
                                                                                                                                                                                                                                                     {
                                                                                                                                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                                                                                                                                        var result = sqn._SQNTrend(closevalues);
+                                                                                                                                                                                                                                                        var result = sqn.calculate(closevalues);
                                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                                                                            sqn._SQNTrendToChart(_values, result);
-                                                                                                                                                                                                                                                        else sqn._SQNTrendToChart(null, null);
+                                                                                                                                                                                                                                                            sqn.updateGraphic(_values, result);
+                                                                                                                                                                                                                                                        else sqn.updateGraphic(null, null);
                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                     else
                                                                                                                                                                                                                                                     {
@@ -1567,11 +1567,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                             if (se != null)
                                                                                                                                                                                                                                                             {
                                                                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                                                                var result = se._StandardError(closevalues);
+                                                                                                                                                                                                                                                                var result = se.CalculateValues(closevalues);
                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                                    se._StandardErrorToChart(_values, result);
-                                                                                                                                                                                                                                                                else se._StandardErrorToChart(null, null);
+                                                                                                                                                                                                                                                                    se.SetSeriesValues(_values, result);
+                                                                                                                                                                                                                                                                else se.SetSeriesValues(null, null);
                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                             else
                                                                                                                                                                                                                                                             {
@@ -1589,12 +1589,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                     var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                                                                    smi._StochasticMomentumIndex(closevalues, high, low, out bullPower, out bearPower);
+                                                                                                                                                                                                                                                                    smi.Calculate(closevalues, high, low, out bullPower, out bearPower);
 
                                                                                                                                                                                                                                                                     // Both lines must be present to draw.
                                                                                                                                                                                                                                                                     if (bullPower != null && bearPower != null)
-                                                                                                                                                                                                                                                                        smi._StochasticMomentumIndexToChart(_values, bullPower, bearPower);
-                                                                                                                                                                                                                                                                    else smi._StochasticMomentumIndexToChart(null, null, null);
+                                                                                                                                                                                                                                                                        smi.AddPoints(_values, bullPower, bearPower);
+                                                                                                                                                                                                                                                                    else smi.AddPoints(null, null, null);
                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                                                 {
@@ -1616,13 +1616,13 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                                                         // Equal length fails this check.
                                                                                                                                                                                                                                                                         if (periodCount > 0 && closevalues.Length > periodCount)
-                                                                                                                                                                                                                                                                            so._StochasticOscillator(closevalues, high, low, out outK, out outD);
+                                                                                                                                                                                                                                                                            so.CalculateIndicatorValues(closevalues, high, low, out outK, out outD);
 
                                                                                                                                                                                                                                                                         // Only %K decides between drawing and clearing. %D
                                                                                                                                                                                                                                                                         // is passed on as it is.
                                                                                                                                                                                                                                                                         if (outK != null)
-                                                                                                                                                                                                                                                                            so._StochasticOscillatorToChart(_values, outK, outD);
-                                                                                                                                                                                                                                                                        else so._StochasticOscillatorToChart(null, null, null);
+                                                                                                                                                                                                                                                                            so.AddNewData(_values, outK, outD);
+                                                                                                                                                                                                                                                                        else so.AddNewData(null, null, null);
                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                     else
                                                                                                                                                                                                                                                                     {
@@ -1638,12 +1638,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                             var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                                                                                            sso._StochasticOscillatorSmoothed(closevalues, high, low, out outK, out outD);
+                                                                                                                                                                                                                                                                            sso.CalculateValues(closevalues, high, low, out outK, out outD);
 
                                                                                                                                                                                                                                                                             // Both lines must be present to draw.
                                                                                                                                                                                                                                                                             if (outK != null && outD != null)
-                                                                                                                                                                                                                                                                                sso._StochasticOscillatorSmoothedToChart(_values, outK, outD);
-                                                                                                                                                                                                                                                                            else sso._StochasticOscillatorSmoothedToChart(null, null, null);
+                                                                                                                                                                                                                                                                                sso.UpdateLines(_values, outK, outD);
+                                                                                                                                                                                                                                                                            else sso.UpdateLines(null, null, null);
                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                         else
                                                                                                                                                                                                                                                                         {
@@ -1658,11 +1658,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                 var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                var result = swi._SwingIndex(open, high, low, closevalues);
+                                                                                                                                                                                                                                                                                var result = swi.TechnicalCalculate(open, high, low, closevalues);
                                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                                                    swi._SwingIndexToChart(_values, result);
-                                                                                                                                                                                                                                                                                else swi._SwingIndexToChart(null, null);
+                                                                                                                                                                                                                                                                                    swi.UpdateData(_values, result);
+                                                                                                                                                                                                                                                                                else swi.UpdateData(null, null);
                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                             else
                                                                                                                                                                                                                                                                             {
@@ -1694,12 +1694,12 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                                                                         // Equal length fails this check.
                                                                                                                                                                                                                                                                                         if (periodCount > 0 && closevalues.Length > periodCount)
-                                                                                                                                                                                                                                                                                            tea._TripleExponentialAverage(closevalues, periodCount, out values, out signals);
+                                                                                                                                                                                                                                                                                            tea.CalculateValues(closevalues, periodCount, out values, out signals);
                                                                                                                                                                                                                                                                                         // Only the values output decides between drawing and
                                                                                                                                                                                                                                                                                         // clearing. The signals are passed on as they are.
                                                                                                                                                                                                                                                                                         if (values != null)
-                                                                                                                                                                                                                                                                                            tea._TripleExponentialAverageToChart(_values, values, signals);
-                                                                                                                                                                                                                                                                                        else tea._TripleExponentialAverageToChart(null, null, null);
+                                                                                                                                                                                                                                                                                            tea.UpdateSeries(_values, values, signals);
+                                                                                                                                                                                                                                                                                        else tea.UpdateSeries(null, null, null);
                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                     else
                                                                                                                                                                                                                                                                                     {
@@ -1716,8 +1716,8 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                                                                             // Both lines must be present to draw.
                                                                                                                                                                                                                                                                                             if (bullPower != null && bearPower != null)
-                                                                                                                                                                                                                                                                                                tsi._TrueStrengthIndexToChart(_values, bullPower, bearPower);
-                                                                                                                                                                                                                                                                                            else tsi._TrueStrengthIndexToChart(null, null, null);
+                                                                                                                                                                                                                                                                                                tsi.SetIndicatorValues(_values, bullPower, bearPower);
+                                                                                                                                                                                                                                                                                            else tsi.SetIndicatorValues(null, null, null);
                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                         else
                                                                                                                                                                                                                                                                                         {
@@ -1734,8 +1734,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                 var result = tmi.CalculateTMF(closevalues, high, low, volume);
                                                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                                                                                                    tmi._TwiggsMoneyFlowToChart(_values, result);
-                                                                                                                                                                                                                                                                                                else tmi._TwiggsMoneyFlowToChart(null, null);
+                                                                                                                                                                                                                                                                                                    tmi.SetIndicatorValues(_values, result);
+                                                                                                                                                                                                                                                                                                else tmi.SetIndicatorValues(null, null);
                                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                                             else
                                                                                                                                                                                                                                                                                             {
@@ -1748,11 +1748,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                     var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                                     var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                    var result = uo._UltimateOscillator(closevalues, high, low);
+                                                                                                                                                                                                                                                                                                    var result = uo.CalculateValues(closevalues, high, low);
                                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                                        uo._UltimateOscillatorToChart(_values, result);
-                                                                                                                                                                                                                                                                                                    else uo._UltimateOscillatorToChart(null, null);
+                                                                                                                                                                                                                                                                                                        uo.PlotValues(_values, result);
+                                                                                                                                                                                                                                                                                                    else uo.PlotValues(null, null);
                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                                                                                 {
@@ -1764,11 +1764,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                         var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                                         var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                        var result = uos._UltimateOscillatorSmoothed(closevalues, high, low);
+                                                                                                                                                                                                                                                                                                        var result = uos.CalculateValues(closevalues, high, low);
                                                                                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                                                                                                                            uos._UltimateOscillatorSmoothedToChart(_values, result);
-                                                                                                                                                                                                                                                                                                        else uos._UltimateOscillatorSmoothedToChart(null, null);
+                                                                                                                                                                                                                                                                                                            uos.PlotValues(_values, result);
+                                                                                                                                                                                                                                                                                                        else uos.PlotValues(null, null);
                                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                                     else
                                                                                                                                                                                                                                                                                                     {
@@ -1780,8 +1780,8 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                             var result = vhf.calcIndicator(closevalues);
                                                                                                                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                                                                                                                vhf._VerticalHorizontalFilterToChart(_values, result);
-                                                                                                                                                                                                                                                                                                            else vhf._VerticalHorizontalFilterToChart(null, null);
+                                                                                                                                                                                                                                                                                                                vhf.setIndicatorValues(_values, result);
+                                                                                                                                                                                                                                                                                                            else vhf.setIndicatorValues(null, null);
                                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                                         else
                                                                                                                                                                                                                                                                                                         {
@@ -1796,13 +1796,13 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                 double[] output2 = null;
                                                                                                                                                                                                                                                                                                                 double[] output3 = null;
                                                                                                                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                                vo._VolumeOscillator(volume, out output1, out output2, out output3);
+                                                                                                                                                                                                                                                                                                                vo.CalculateValues(volume, out output1, out output2, out output3);
 
                                                                                                                                                                                                                                                                                                                 // The other two outputs are passed on as they are.
                                                                                                                                                                                                                                                                                                                 // The multiplier is fixed at 1.
                                                                                                                                                                                                                                                                                                                 if (output1 != null)
-                                                                                                                                                                                                                                                                                                                    vo._VolumeOscillatorToChart(_values, output1, output2, output3, 1.0f);
-                                                                                                                                                                                                                                                                                                                else vo._VolumeOscillatorToChart(null, output1, output2, output3, 1.0f);
+                                                                                                                                                                                                                                                                                                                    vo.SetValues(_values, output1, output2, output3, 1.0f);
+                                                                                                                                                                                                                                                                                                                else vo.SetValues(null, output1, output2, output3, 1.0f);
 
                                                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                                                             else
@@ -1813,7 +1813,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                 {
                                                                                                                                                                                                                                                                                                                     var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                                    var result = vroc._VolumeRateOfChange(volume);
+                                                                                                                                                                                                                                                                                                                    var result = vroc.calculateIndicator(volume);
                                                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                                                     if (result != null)
                                                                                                                                                                                                                                                                                                                         vroc.assignIndicatorValues(_values, result);
@@ -1846,7 +1846,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                             else upticks[i] = true;
                                                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                                                         // This branch has no clearing call.
-                                                                                                                                                                                                                                                                                                                        vs._VolumeStudy(timeValues, upticks, volumeValues);
+                                                                                                                                                                                                                                                                                                                        vs.setData(timeValues, upticks, volumeValues);
                                                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                                                     else
                                                                                                                                                                                                                                                                                                                     {
@@ -1860,11 +1860,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                             double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                                            var result = wadi._WilliamsAccumulationDistribution(closevalues, high, low, volume);
+                                                                                                                                                                                                                                                                                                                            var result = wadi.DoIndicatorCalculations(closevalues, high, low, volume);
                                                                                                                                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                                                                                                                                wadi._WilliamsAccumulationDistributionToChart(_values, result);
-                                                                                                                                                                                                                                                                                                                            else wadi._WilliamsAccumulationDistributionToChart(null, null);
+                                                                                                                                                                                                                                                                                                                                wadi.HandleCalculationResults(_values, result);
+                                                                                                                                                                                                                                                                                                                            else wadi.HandleCalculationResults(null, null);
                                                                                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                                                                                         else
                                                                                                                                                                                                                                                                                                                         {
@@ -1883,11 +1883,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                                 if (periodCount > 0 && closevalues.Length >= periodCount && high.Length >= periodCount && low.Length >= periodCount)
                                                                                                                                                                                                                                                                                                                                 {
                                                                                                                                                                                                                                                                                                                                     // The calculation runs only when every check passes.
-                                                                                                                                                                                                                                                                                                                                    values = wpr._WilliamsPercentRange(closevalues, high, low, periodCount);
+                                                                                                                                                                                                                                                                                                                                    values = wpr.CalculateValues(closevalues, high, low, periodCount);
                                                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                                                 // This branch has no clearing call.
                                                                                                                                                                                                                                                                                                                                 if (values != null)
-                                                                                                                                                                                                                                                                                                                                    wpr._WilliamsPercentRangeToChart(_values, values);
+                                                                                                                                                                                                                                                                                                                                    wpr.SetValues(_values, values);
 
                                                                                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                                                                                             else
@@ -1904,11 +1904,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                                     double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
 
                                                                                                                                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                                                    var result = wvad._WilliamsVariableAccumulationDistribution(open, closevalues, high, low, volume);
+                                                                                                                                                                                                                                                                                                                                    var result = wvad.CalculateValues(open, closevalues, high, low, volume);
                                                                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                                                                        wvad._WilliamsVariableAccumulationDistributionToChart(_values, result);
-                                                                                                                                                                                                                                                                                                                                    else wvad._WilliamsVariableAccumulationDistributionToChart(null, null);
+                                                                                                                                                                                                                                                                                                                                        wvad.SetValues(_values, result);
+                                                                                                                                                                                                                                                                                                                                    else wvad.SetValues(null, null);
                                                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                                                                                                                 {
@@ -1919,11 +1919,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                                     if (zval != null)
                                                                                                                                                                                                                                                                                                                                     {
                                                                                                                                                                                                                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                                                                        var result = zval._ZValue(closevalues);
+                                                                                                                                                                                                                                                                                                                                        var result = zval.CalculateZValue(closevalues);
                                                                                                                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                                                                                                                         if (result != null)
-                                                                                                                                                                                                                                                                                                                                            zval._ZValueToChart(_values, result);
-                                                                                                                                                                                                                                                                                                                                        else zval._ZValueToChart(null, null);
+                                                                                                                                                                                                                                                                                                                                            zval.SetValues(_values, result);
+                                                                                                                                                                                                                                                                                                                                        else zval.SetValues(null, null);
                                                                                                                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                                                             }

@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader
 			// Re-calculate all the indicators.
 			UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
 			// Re-calculate all the drawing tools.
-			UpdateDrawingTools(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+			HandleDrawingToolUpdate(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
 
 			_chart.EndUpdate();
 

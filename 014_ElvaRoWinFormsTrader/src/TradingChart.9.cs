@@ -1007,11 +1007,11 @@ namespace ElvaRo.WinForms.Trader
 
             // A new renderer is built on every full pass, so menus pick up the current colours.
             // Every strip passes 0 as the first argument except the chart type strip.
-            IndicatorMenuStrip.Renderer = new CustomMenuRenderer(0, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
-            ToolMenuStrip.Renderer = new CustomMenuRenderer(0, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
+            IndicatorMenuStrip.Renderer = new AtomToolstripRenderer(0, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
+            ToolMenuStrip.Renderer = new AtomToolstripRenderer(0, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
             // This strip alone passes the current price chart type's integer value instead of 0.
-            ChartTypeMenuStrip.Renderer = new CustomMenuRenderer((int)_priceChartType, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
-            ColorMenuStrip.Renderer = new CustomMenuRenderer(0, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
+            ChartTypeMenuStrip.Renderer = new AtomToolstripRenderer((int)_priceChartType, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
+            ColorMenuStrip.Renderer = new AtomToolstripRenderer(0, settings.MenuSelectionBorder, settings.MenuBorder, settings.MenuSelection, settings.MenuForeground, settings.MenuBackground, settings.AxisLabelsColor);
         }
     }
 }

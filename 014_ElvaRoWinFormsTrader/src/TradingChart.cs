@@ -115,6 +115,7 @@ namespace ElvaRo.WinForms.Trader
 		internal List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator> _indicatorList = new List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
 		[NonSerialized]
 		internal List<bool> _indicatorVisibility = new List<bool>();
+		internal bool _isRemovingIndicator;
 		[NonSerialized]
 		internal ToggleButton _toolbarButton1;
 		[NonSerialized]

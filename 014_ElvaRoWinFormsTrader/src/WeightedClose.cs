@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Trader
       /// Initializes an instance of the Weighted Close indicator with default settings.
       /// </summary>
       public WeightedClose() :
-        base()
+        base(null, null)
       {
         // Assigned through the property while no series exists yet, so this only stores the color.
         LineColor = Definitions.AppearanceSettings.OverlayPale;
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Trader
           if (MessageBox.Show(Localization.Strings.RemoveIndicatorConfirm1 + Title + Localization.Strings.RemoveIndicatorConfirm2, 
             Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
           {
-            UserRemove();
+            RemoveIndicator();
           }
         }
       }

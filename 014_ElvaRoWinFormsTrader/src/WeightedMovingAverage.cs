@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader
       /// Initializes an instance of the Weighted Moving Average indicator.
       /// </summary>
       public WeightedMovingAverage() :
-        base()
+        base(null, null, null, null)
       {
         Title = Localization.Strings.TitleWeightedMovingAverage;
         Color = Definitions.AppearanceSettings.MovingAverageCyan;

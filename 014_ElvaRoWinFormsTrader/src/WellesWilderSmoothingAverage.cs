@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Trader
       /// Initializes an instance of the Welles-Wilder's Smoothing Average indicator with default settings.
       /// </summary>
       public WellesWilderSmoothingAverage() :
-        base()
+        base(null, null, null, null)
       {
         Title = Localization.Strings.TitleWellesWilderSmoothingAverage;
         Color = Definitions.AppearanceSettings.MovingAverageBlue;

@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Trader
       /// Initializes an instance of the Williams Accumulation Distribution Indicator with default settings.
       /// </summary>
       public WilliamsAccumulationDistribution() : 
-        base()
+        base(null, null)
       {
         Title = Localization.Strings.TitleWilliamsAccumulationDistribution;
         LineColor = Definitions.AppearanceSettings.IndicatorGreen;
@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Trader
 
       private void _yAxisSegment_RangeChanged(object sender, RangeChangedEventArgs e)
       {
-        string calculatedLabelFormat = ChartRoutines.CalculateLabelFormat(e.Axis);
+        string calculatedLabelFormat = ChartRoutines.GetABCSuffix(e.Axis);
         if (e.Axis.GetLabelsFormat() != calculatedLabelFormat)
         {
           // When the computed format differs, this render pass is cancelled and the new format is
@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Trader
 
         // Listeners are notified only after the series and all dependent indicators have been
         // updated.
-        OnCalculationsUpdated();
+        FitSegmentYAxis();
       }
 
       // set value label type

@@ -219,20 +219,20 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal static void SetColorAndUpdateColorRD(ref System.Windows.Media.Color wpfColor, System.Windows.Media.Color colorToSet, ref ColorRD colorRD)
         {
             wpfColor = colorToSet;
-            colorRD = wpfColor.ConvertWpfColorToFormat();
+            colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(wpfColor);
         }
 
         internal static void SetColorAndUpdateColorWPF(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
         {
             colorRD = colorToSet;
-            wpfColor = colorRD.ConvertFormatToWpfColor();
+            wpfColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD);
         }
 
         // CalcColor (both directions) and Make32BitBitmapData: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.cs,
         // with this flavour's colour conversions; the callers name them and no 017/018 file declares them.
-        internal static ColorRD CalcColor(System.Windows.Media.Color color) { return color.ConvertWpfColorToFormat(); }
+        internal static ColorRD CalcColor(System.Windows.Media.Color color) { return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color); }
 
-        internal static System.Windows.Media.Color CalcColor(ColorRD color) { return color.ConvertFormatToWpfColor(); }
+        internal static System.Windows.Media.Color CalcColor(ColorRD color) { return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(color); }
 
         /// <summary>
         /// The image as 32-bit bitmap data, the form that the engine makes textures from.
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns></returns>
         internal ColorRD UpdateColor(ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
         {
-            wpfColor = colorToSet.ConvertFormatToWpfColor();
+            wpfColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorToSet);
             return colorToSet;
         }
 

@@ -1,14 +1,15 @@
-// Fill: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
-// Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
-// Fill: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the bindable WPF form: dependency properties, WPF Color),
+// with this flavour's namespace; the callers here set its dependency properties (SetCurrentValue(Fill.ColorProperty, ...))
+// and read m_ddFill/m_ddStencil. The copy that stood here before was the WinForms field set (System.Drawing.Color).
 using System;
-using System.Drawing;
 using System.ComponentModel;
-using ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;
+using System.Windows;
+using System.Windows.Media;
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -16,130 +17,114 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// Fill class that can be applied to a rectangle.
 	/// </summary>
 	[Serializable]
-    [TypeConverter(typeof(ExpandableObjectConverter))]
-    [Description("Fill class that can be applied to a rectangle.")]
-	public class Fill	: ChartNode
-    {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs: fields this class reads and never declared.
-        internal DrawData m_ddFill;
-        internal DrawData m_ddStencil;
-        #region Fields
-        #region Non-disposables
+	[TypeConverter(typeof(GeneralTypeConverter))]
+	[Description("Fill class that can be applied to a rectangle.")]
+	public class Fill : ChartNode
+	{
+		#region Dependency properties
+		/// <summary> Fill style dependency property. </summary>
+		public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(RectFillStyle), typeof(Fill), new PropertyMetadata(RectFillStyle.ColorOnly, OnStyleChanged));
+		/// <summary> Fill color dependency property. </summary>
+		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(Color), typeof(Fill), new PropertyMetadata(Colors.White, OnColorChanged));
+		/// <summary> Gradient color dependency property. </summary>
+		public static readonly DependencyProperty GradientColorProperty = DependencyProperty.Register("GradientColor", typeof(Color), typeof(Fill), new PropertyMetadata(Color.FromArgb(255, 140, 140, 140), OnGradientColorChanged));
+		/// <summary> Gradient direction dependency property. </summary>
+		public static readonly DependencyProperty GradientDirectionProperty = DependencyProperty.Register("GradientDirection", typeof(double), typeof(Fill), new PropertyMetadata(270.0, OnGradientDirectionChanged));
+		/// <summary> Gradient fill type dependency property. </summary>
+		public static readonly DependencyProperty GradientFillProperty = DependencyProperty.Register("GradientFill", typeof(GradientFill), typeof(Fill), new PropertyMetadata(GradientFill.Linear, OnGradientFillChanged));
+		/// <summary> Bitmap fill dependency property. </summary>
+		public static readonly DependencyProperty BitmapProperty = DependencyProperty.Register("Bitmap", typeof(BitmapFill), typeof(Fill), new PropertyMetadata(null, OnBitmapChanged));
+		/// <summary> Bitmap smoothing dependency property. </summary>
+		public static readonly DependencyProperty BitmapSmoothingProperty = DependencyProperty.Register("BitmapSmoothing", typeof(BitmapSmoothing), typeof(Fill), new PropertyMetadata(BitmapSmoothing.Linear, OnBitmapSmoothingChanged));
+		#endregion
+
+		#region Fields
 		/// <summary>
 		/// Fill defaults: colour-only style, linear gradient, direction 270 degrees.
 		/// </summary>
 		internal RectFillStyle m_enumStyle = RectFillStyle.ColorOnly;
-        internal BitmapFill m_bitmapFill = null;
-        internal double m_dGradientDirection = 270;
+		internal BitmapFill m_bitmapFill = null;
+		internal double m_dGradientDirection = 270;
 		internal GradientFill m_enumGradientFillType = GradientFill.Linear;
 		internal Color m_colorUI;
 		internal Color m_colorGradientUI;
 		internal BitmapSmoothing m_bitmapSmoothingFilter = BitmapSmoothing.Linear;
-		#endregion
-		#region disposables
-		[NonSerialized]internal BrushResource m_brush;
-		[NonSerialized]internal BrushResource m_brushGradient;
-		#region Color field
-		/// <summary>
-		/// A separate field.
-		/// </summary>
-		[NonSerialized]internal ColorRD m_color = ColorRD.White;
-		#endregion
-		#region GradientFillColor field
-		/// <summary>
-		/// A separate field.
-		/// </summary>
-		[NonSerialized]internal ColorRD m_colorGradient = ColorRD.FromArgb(255, 140, 140, 140);
-		#endregion
-		#endregion
+		/// <summary> Fill color, rendering form. </summary>
+		[NonSerialized] internal ColorRD m_color = ColorRD.White;
+		/// <summary> Gradient color, rendering form. </summary>
+		[NonSerialized] internal ColorRD m_colorGradient = ColorRD.FromArgb(255, 140, 140, 140);
+		/// <summary> Draw data of the fill, built by the chart when the fill is drawn. </summary>
+		[NonSerialized] internal DrawData m_ddFill;
+		/// <summary> Draw data of the stencil that clips the fill to its shape. </summary>
+		[NonSerialized] internal DrawData m_ddStencil;
 		#endregion
 
+		/// <summary> Constructor. </summary>
 		public Fill()
 			: this(null)
 		{ }
-		
 
-
-		
+		/// <summary> Constructor. </summary>
 		public Fill(IChartNode owner)
 			: base(owner)
-        {
-            // The bitmap fill is created before the colour fields are synced, so it is never null
-            // right after construction.
-            InitializeComponent();
-			#region Color field
-		ChartTools.SetColor(ref m_color, m_color, ref	this . m_colorUI);
-		#endregion
-		#region GradientFillColor field
-		ChartTools.SetColor(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
-		#endregion
-        }
+		{
+			CreateBitmapFill();
+			m_colorUI = m_color.ToPlatColor();
+			m_colorGradientUI = m_colorGradient.ToPlatColor();
+			SetCurrentValue(ColorProperty, m_colorUI);
+			SetCurrentValue(GradientColorProperty, m_colorGradientUI);
+		}
 
 		#region Disposal
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing) 
+			if (disposing)
 			{
-				// Brushes and the bitmap are disposed only when called from Dispose, but the
-				// references are always cleared.
-				this.DisposeBrushes();
-				if (this.m_bitmapFill != null)
-					this.m_bitmapFill.Dispose();
+				FreeDrawData();
+				if (m_bitmapFill != null)
+					m_bitmapFill.Dispose();
 			}
-			this.m_bitmapFill = null;
-			this.m_brush = null;
-			this.m_brushGradient = null;
+			m_bitmapFill = null;
 			base.Dispose(disposing);
 		}
-		#region ExtraDisposals
-		internal void DisposeBrushes()
-		{
-			if (this.m_brush != null) 
-			{
-				((IDisposable)this.m_brush).Dispose();
-			}
-			this.m_brush = null;
-			if (this.m_brushGradient != null) 
-			{
-				((IDisposable)this.m_brushGradient).Dispose();
-			}
-			this.m_brushGradient = null;
-			
-		}
 
-		#endregion
-		#endregion
-		#region Constructor aid functions
-		private void InitializeComponent()
-        {
-            if (this.m_bitmapFill != null)
-				this.m_bitmapFill.Dispose();
-			this.m_bitmapFill = new BitmapFill(this);
-		}
-
-		#endregion
-	
-		#region Internal
 		/// <summary>
-		/// Builds a new Fill with the same owner, a handled copy of the bitmap fill, the colours,
-		/// the gradient settings and the style. A null input gives null. BitmapSmoothing is not
-		/// carried over.
+		/// Frees the draw data; the chart builds it again when the fill is drawn next.
 		/// </summary>
-		internal static Fill HandleFill(Fill fill, bool externalApp)
+		internal void FreeDrawData()
 		{
-			
+			if (m_ddFill != null)
+			{
+				m_ddFill.Dispose();
+				m_ddFill = null;
+			}
+			if (m_ddStencil != null)
+			{
+				m_ddStencil.Dispose();
+				m_ddStencil = null;
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Builds a new Fill with the same owner, a copy of the bitmap fill, the colours, the gradient
+		/// settings and the style (the chart's legend icon and bar fills); null gives null. Joined from
+		/// 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (HandleFill, called at the same places).
+		/// </summary>
+		internal static Fill Clone(Fill fill, bool shareResources)
+		{
 			if (null == fill)
 			{
 				return null;
 			}
 
-			Fill returnOb = new Fill(fill.m_internalOwner as IChartNode);
+			Fill returnOb = new Fill(fill.m_owner as IChartNode);
 			if (null != fill.m_bitmapFill)
 			{
 				// The fresh Fill already owns a default BitmapFill, which is disposed before it is
 				// replaced.
 				returnOb.m_bitmapFill.Dispose();
-				returnOb.m_bitmapFill = BitmapFill.HandleBitmapFill(fill.m_bitmapFill,externalApp);
+				returnOb.m_bitmapFill = BitmapFill.Copy(fill.m_bitmapFill, shareResources);
 			}
 
 			returnOb.SetColor(fill.m_colorUI);
@@ -150,173 +135,197 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return returnOb;
 		}
 
-        /// <summary>
-        /// The old bitmap fill is disposed even if the value passed in is that same object.
-        /// </summary>
-        private void InternalSetBitmapFill(BitmapFill value)
-        {
-            if (this.m_bitmapFill != null)
-                this.m_bitmapFill.Dispose();
-            this.m_bitmapFill = value;
-			if (this.m_bitmapFill != null) 
-			{
-				this.m_bitmapFill.SetSubNodeOwners(this);	
-			}
-			else 
-			{
-				// A null bitmap fill is replaced with a new default one only when AddNewProperty
-				// is set.
-				if (this.AddNewProperty) 
-				{
-					this.InitializeComponent();
-				}
-			}
-		}  
-		
-		private void SetColor(Color color)
-        {
-            m_colorUI = color;
-            this.m_color = InternalTools.ToColorRD(m_colorUI);
-        }
-        private void SetGradientColor(Color color)
-        {
-            m_colorGradientUI = color;
-            this.m_colorGradient = InternalTools.ToColorRD(m_colorGradientUI);
-        }
-		
-
-		#region InternalIndexed
-		internal override bool SetSubNodeOwners(IChartNodeInt owner)
+		private void CreateBitmapFill()
 		{
-			bool returnValue = base.SetSubNodeOwners(owner);
-			// Restores a missing bitmap fill, so later code can rely on it not being null.
-			if (null == m_bitmapFill) 
+			if (m_bitmapFill != null)
+				m_bitmapFill.Dispose();
+			m_bitmapFill = new BitmapFill(this);
+			SetCurrentValue(BitmapProperty, m_bitmapFill);
+		}
+
+		private void SetColor(Color color)
+		{
+			m_colorUI = color;
+			m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+		}
+
+		private void SetGradientColor(Color color)
+		{
+			m_colorGradientUI = color;
+			m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorGradientUI);
+		}
+
+		/// <summary>
+		/// A fill without bitmap fill gets a new one; else the owner is handed on to it.
+		/// </summary>
+		internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
+		{
+			bool returnValue = base.SetSubNodeOwners(ownerNode);
+			if (m_bitmapFill == null)
 			{
-				m_bitmapFill = new BitmapFill(this);
-			} 
-			else 
+				CreateBitmapFill();
+				returnValue = true;
+			}
+			else
 			{
 				returnValue |= m_bitmapFill.SetSubNodeOwners(this);
 			}
 			return returnValue;
 		}
-		#endregion
-		#endregion
-
-
 
 		#region Serialization
 		[OnDeserialized()]
 		private void m_OnDeserializedMethod(StreamingContext notUsed)
 		{
 			// The rendering colours are not serialized and are rebuilt from the UI colours.
-			this.SetColor(m_colorUI);
-			this.SetGradientColor(m_colorGradientUI);
+			SetColor(m_colorUI);
+			SetGradientColor(m_colorGradientUI);
 		}
 		#endregion
-		#region ToString
-        public override string ToString()
-        {
-            return "";
-        }
-		#endregion
 
+		public override string ToString()
+		{
+			return "";
+		}
+
+		#region Change callbacks
+		internal static void OnStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			RectFillStyle value = (RectFillStyle)e.NewValue;
+			if (fill.m_enumStyle == value)
+				return;
+			fill.m_enumStyle = value;
+			fill.InvalidateChart(0);
+		}
+
+		internal static void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			Color value = (Color)e.NewValue;
+			if (fill.m_colorUI == value)
+				return;
+			fill.SetColor(value);
+			fill.InvalidateChart(0);
+		}
+
+		internal static void OnGradientColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			Color value = (Color)e.NewValue;
+			if (fill.m_colorGradientUI == value)
+				return;
+			fill.SetGradientColor(value);
+			fill.InvalidateChart(0);
+		}
+
+		internal static void OnGradientDirectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			double value = (double)e.NewValue;
+			if (fill.m_dGradientDirection == value)
+				return;
+			// Stored as given, with no range limit.
+			fill.m_dGradientDirection = value;
+			fill.InvalidateChart(0);
+		}
+
+		internal static void OnGradientFillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			GradientFill value = (GradientFill)e.NewValue;
+			if (fill.m_enumGradientFillType == value)
+				return;
+			fill.m_enumGradientFillType = value;
+			fill.InvalidateChart(0);
+		}
+
+		internal static void OnBitmapChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			BitmapFill value = (BitmapFill)e.NewValue;
+			if (fill.m_bitmapFill == value)
+				return;
+			if (fill.m_bitmapFill != null)
+				fill.m_bitmapFill.Dispose();
+			fill.m_bitmapFill = value;
+			if (value != null)
+				value.SetSubNodeOwners(fill);
+			fill.InvalidateChart(0);
+		}
+
+		internal static void OnBitmapSmoothingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Fill fill = (Fill)d;
+			BitmapSmoothing value = (BitmapSmoothing)e.NewValue;
+			if (fill.m_bitmapSmoothingFilter == value)
+				return;
+			fill.m_bitmapSmoothingFilter = value;
+			fill.InvalidateChart(0);
+		}
+		#endregion
 
 		#region Properties
-        /// <summary>
-        /// Fill style.
-        /// </summary>
-        [Description("Fill style.")]
-        public RectFillStyle Style
-        {
-            get { return m_enumStyle; }
-            set 
-			{ 
-				m_enumStyle = value;
-				this.InvokeChartChangedEvent(this, this , 0, "");
-            }
-        }
+		/// <summary> Fill style. This is a dependency property. </summary>
+		[Description("Fill style. This is a dependency property.")]
+		public RectFillStyle Style
+		{
+			get { return (RectFillStyle)GetValue(StyleProperty); }
+			set { SetValue(StyleProperty, value); }
+		}
 
-        /// <summary>
-        /// Fill color.
-        /// </summary>
-        [Description("Fill color.")]
-        public Color Color
-        {
-            get { return m_colorUI; }
-            set
-            {
-				// Sets the UI colour and the rendering colour together.
-				ChartTools.SetColor(ref m_colorUI, value, ref m_color);
-                this.InvokeChartChangedEvent(this, this , 0, "");
-            }
-        }
-        
-        /// <summary>
-        /// Gradient color.
-        /// </summary>
-        [Description("Gradient color.")] 
-        public Color GradientColor
-        {
-            get { return m_colorGradientUI; }
-            set 
-			{ 
-				ChartTools.SetColor(ref m_colorGradientUI, value, ref m_colorGradient);
-                this.InvokeChartChangedEvent(this, this , 0, "");
-            }
-        }
-		
-		/// <summary>
-		/// Gradient direction in degrees, angle increases counterclockwise.
-		/// </summary>
-        [Description("Gradient direction in degrees, angle increases counterclockwise.")] 
+		/// <summary> Fill color. This is a dependency property. </summary>
+		[Description("Fill color. This is a dependency property.")]
+		public Color Color
+		{
+			get { return (Color)GetValue(ColorProperty); }
+			set { SetValue(ColorProperty, value); }
+		}
+
+		/// <summary> Gradient color. This is a dependency property. </summary>
+		[Description("Gradient color. This is a dependency property.")]
+		public Color GradientColor
+		{
+			get { return (Color)GetValue(GradientColorProperty); }
+			set { SetValue(GradientColorProperty, value); }
+		}
+
+		/// <summary> Gradient direction in degrees, angle increases counterclockwise. This is a dependency property. </summary>
+		[Description("Gradient direction in degrees, angle increases counterclockwise. This is a dependency property.")]
 		public double GradientDirection
 		{
-			get {return m_dGradientDirection;}
-			set {
-				// Stored as given, with no range limit. For example, 450 is kept as 450, not
-				// reduced to 90.
-				m_dGradientDirection = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
-            }
+			get { return (double)GetValue(GradientDirectionProperty); }
+			set { SetValue(GradientDirectionProperty, value); }
 		}
-		/// <summary>
-		/// Gradient fill type.
-		/// </summary>
-        [Description("Gradient fill type.")]
-        public GradientFill GradientFill
+
+		/// <summary> Gradient fill type. This is a dependency property. </summary>
+		[Description("Gradient fill type. This is a dependency property.")]
+		public GradientFill GradientFill
 		{
-			get {return m_enumGradientFillType;}
-			set {
-				m_enumGradientFillType = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
-            }
+			get { return (GradientFill)GetValue(GradientFillProperty); }
+			set { SetValue(GradientFillProperty, value); }
 		}
 
-		/// <summary>
-		/// Bitmap fill options.
-		/// </summary>
-        [Description("Bitmap fill options.")]
-        [DefaultValue(null)]
+		/// <summary> Bitmap fill options. This is a dependency property. </summary>
+		[Description("Bitmap fill options. This is a dependency property.")]
 		public BitmapFill Bitmap
-        {
-            get { return m_bitmapFill; }
-            set
-            {
-                this.InternalSetBitmapFill(value);
-                this.InvokeChartChangedEvent(this, this , 0, "");
-            }
-        }
+		{
+			get { return (BitmapFill)GetValue(BitmapProperty); }
+			set { SetValue(BitmapProperty, value); }
+		}
 
-        public BitmapSmoothing BitmapSmoothing
-        {
-            get { return m_bitmapSmoothingFilter; }
-            set
-            {
-                m_bitmapSmoothingFilter = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
-            }
-        }
-        #endregion
-    }
+		/// <summary> Bitmap smoothing. This is a dependency property. </summary>
+		[Description("Bitmap smoothing. This is a dependency property.")]
+		public BitmapSmoothing BitmapSmoothing
+		{
+			get { return (BitmapSmoothing)GetValue(BitmapSmoothingProperty); }
+			set { SetValue(BitmapSmoothingProperty, value); }
+		}
+		#endregion
+
+		protected override Freezable CreateInstanceCore()
+		{
+			return new Fill();
+		}
+	}
 }

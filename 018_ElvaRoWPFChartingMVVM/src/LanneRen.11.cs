@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBack);
 
-          if (this.m_view3D.m_wallBack.m_bChanged)
+          if (this.m_view3D.m_wallBack.m_bIsDrawDataDirty)
           {
             this.m_view3D.m_wallBack.RebuildDrawData();
           }
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallFront);
 
-          if (this.m_view3D.m_wallFront.m_bChanged)
+          if (this.m_view3D.m_wallFront.m_bIsDrawDataDirty)
           {
             this.m_view3D.m_wallFront.RebuildDrawData();
           }
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBottom);
 
-          if (this.m_view3D.m_wallBottom.m_bChanged)
+          if (this.m_view3D.m_wallBottom.m_bIsDrawDataDirty)
           {
             this.m_view3D.m_wallBottom.RebuildDrawData();
           }
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallTop);
 
-          if (this.m_view3D.m_wallTop.m_bChanged)
+          if (this.m_view3D.m_wallTop.m_bIsDrawDataDirty)
           {
             this.m_view3D.m_wallTop.RebuildDrawData();
           }
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallLeft);
 
-          if (this.m_view3D.m_wallLeft.m_bChanged)
+          if (this.m_view3D.m_wallLeft.m_bIsDrawDataDirty)
           {
             this.m_view3D.m_wallLeft.RebuildDrawData();
           }
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallRight);
 
-          if (this.m_view3D.m_wallRight.m_bChanged)
+          if (this.m_view3D.m_wallRight.m_bIsDrawDataDirty)
           {
             this.m_view3D.m_wallRight.RebuildDrawData();
           }
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               vectorRectangleTransparentWhite.Add(rect);
             }
 
-            if (rect.m_bChanged)
+            if (rect.m_bIsDrawDataDirty)
             {
               rect?.SetSubNodeOwners(this.m_view3D);
 

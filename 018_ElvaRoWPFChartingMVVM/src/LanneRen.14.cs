@@ -31,11 +31,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (series.m_bVisible) {
 				// Any missing reference among anbii, anbij and anbik forces the rebuild below.
 				if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null) {
-					series.m_bChanged = true;
+					series.m_bIsDrawDataDirty = true;
 				}
 				// Rebuild also happens when andgi is null for a style that fills. Clearing the
 				// title rectangle makes it get measured again further down.
-				if (series.m_bChanged || (series.andgi == null && series.m_fillStyle != SurfaceFillStyle.None)) {
+				if (series.m_bIsDrawDataDirty || (series.andgi == null && series.m_fillStyle != SurfaceFillStyle.None)) {
 					series?.SetSubNodeOwners (m_view3D);
 					series.RebuildDrawData ();
 					series.m_title.m_rectTextMeasured = RectangleRD.Empty;

@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             barSeries.m_fillLegendIcon.m_bitmapFill.Dispose();
                         }
-                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.amylz(barSeries.m_fill.m_bitmapFill, true);
+                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.Copy(barSeries.m_fill.m_bitmapFill, true);
                         barSeries.m_fillLegendIcon.m_bitmapSmoothingFilter = barSeries.m_fill.m_bitmapSmoothingFilter;
                         barSeries.m_fillLegendIcon.m_color = barSeries.m_fill.m_color;
                         barSeries.m_fillLegendIcon.m_colorGradient = barSeries.m_fill.m_colorGradient;

@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.m_colorTheme = theme;
 
 			// set the default color theme for chart.
-			oLanneRen.amxpz( theme );
+			oLanneRen.ApplyColorTheme( theme );
 
 			// now update chart gui.
 			oLanneRen.amxpc( oLanneRen, oLanneRen, 0x00000400, "" );

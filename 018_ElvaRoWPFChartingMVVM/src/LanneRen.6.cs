@@ -33,42 +33,42 @@ namespace ElvaRo.WPF.ChartingMVVM
             // and a later binding update can replace a theme colour.
             if (colorTheme == ColorTheme.CustomDynamicTheme)
             {
-                ApplyTheme(CustomDynamicTheme);
+                ApplyThemeColors(CustomDynamicTheme);
                 return;
             }
             else if (colorTheme == ColorTheme.Magma)
             {
-                ApplyTheme(RedMagmaTheme);
+                ApplyThemeColors(RedMagmaTheme);
                 return;
             }
             else if (colorTheme == ColorTheme.TurquoiseHexagon)
             {
-                ApplyTheme(TurquoiseHexagon);
+                ApplyThemeColors(TurquoiseHexagon);
                 return;
             }
             else if (colorTheme == ColorTheme.Paper)
             {
-                ApplyTheme(Paper);
+                ApplyThemeColors(Paper);
                 return;
             }
             else if (colorTheme == ColorTheme.Auroras)
             {
-                ApplyTheme(Auroras);
+                ApplyThemeColors(Auroras);
                 return;
             }
             else if (colorTheme == ColorTheme.BrushedMetal)
             {
-                ApplyTheme(BrushedMetal);
+                ApplyThemeColors(BrushedMetal);
                 return;
             }
             else if (colorTheme == ColorTheme.RedCarbon)
             {
-                ApplyTheme(RedCarbon);
+                ApplyThemeColors(RedCarbon);
                 return;
             }
             else if (colorTheme == ColorTheme.WorldCyberSpace)
             {
-                ApplyTheme(WorldCyberSpace);
+                ApplyThemeColors(WorldCyberSpace);
                 return;
             }
             // Defaults from DefaultColors come first. The SkyBlue and LightGray branches overwrite

@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         model.Darkness = new PointRGB(darkness.R - 0.1f, darkness.G - 0.1f, darkness.B - 0.1f);
                     }
                     // Rebuilds when the model is flagged by anbiq or has no anbuq yet.
-                    if (model.m_bChanged || model.anbuq == null)
+                    if (model.m_bIsDrawDataDirty || model.anbuq == null)
                     {
                         modelsUpdated = true;
                         model.SetSubNodeOwners(this.m_view3D);
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     wall.SetSubNodeOwners(this.m_view3D);
                 }
-                if (wall.m_bChanged)
+                if (wall.m_bIsDrawDataDirty)
                 {
                     wall.RebuildDrawData();
                 }
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 wall.SetSubNodeOwners(this.m_view3D);
             }
-            if (wall.m_bChanged)
+            if (wall.m_bIsDrawDataDirty)
             {
                 wall.RebuildDrawData();
             }

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             titleTexts = new List<TextCreationParams>();
             if (series.m_bVisible)
             {
-                if (series.m_bChanged)
+                if (series.m_bIsDrawDataDirty)
                 {
                     if (series != null)
                     {
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (barSeries3d.m_bVisible)
                     {
-                        if (barSeries3d.m_bChanged)
+                        if (barSeries3d.m_bIsDrawDataDirty)
                         {
                             if (barSeries3d != null)
                             {

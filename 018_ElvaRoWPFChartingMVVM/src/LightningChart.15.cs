@@ -249,12 +249,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
 				m_rd.EnableAntiAlias(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-				// The gap stays at -1 when anfig.amzoc is negative.
+				// The gap stays at -1 when anfig.ScaleBreakIndex is negative.
 				float gap = -1f;
 				bool reversed = axisX.m_bReversed;
-				if (0 <= axisX.m_activeAxisRange.amzoc)
+				if (0 <= axisX.m_activeAxisRange.ScaleBreakIndex)
 				{
-					gap = (float)axisX.m_listScaleBreaks[axisX.m_activeAxisRange.amzoc].m_dGap;
+					gap = (float)axisX.m_listScaleBreaks[axisX.m_activeAxisRange.ScaleBreakIndex].m_dGap;
 				}
 				float left = ((areaIndex == 0) ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left);
 				float right = ((areaIndex == 0) ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right);

@@ -275,10 +275,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float fGap = 0f;
                         bool bStackedAxis = axisX.anfiy(viewIndex);
 
-                        // A negative amzoc means there is no entry in anfio, so the gap stays 0.
-                        if (0 <= stackedInfo.amzoc)
+                        // A negative ScaleBreakIndex means there is no entry in anfio, so the gap stays 0.
+                        if (0 <= stackedInfo.ScaleBreakIndex)
                         {
-                          fGap = (float)axisX.m_listScaleBreaks[stackedInfo.amzoc].m_dGap;
+                          fGap = (float)axisX.m_listScaleBreaks[stackedInfo.ScaleBreakIndex].m_dGap;
                         }
 
                         // With ancaa false on a stacked axis, the span runs from the edge kept in

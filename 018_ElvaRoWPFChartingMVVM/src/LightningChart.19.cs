@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if(xyBar.m_fill.m_bitmapFill != null)
                             {
-                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_contrastColor;
+                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_color;
 
                                 if(xyBar.m_fill.m_bitmapFill.m_image != null)
                                 {
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // of the series fill.
                         while(xyBar.m_barCalculated.m_fillbarPoint.Count < lnValues)
                         {
-                            xyBar.m_barCalculated.m_fillbarPoint.Add(Fill.CreateCopy(xyBar.m_fill, true));
+                            xyBar.m_barCalculated.m_fillbarPoint.Add(Fill.Clone(xyBar.m_fill, true));
                         }
                         // if custom fill list count is more than rectangles, remove excess (if additional removal is missed somewhere)
                         if(xyBar.m_barCalculated.m_fillbarPoint.Count > xyBar.m_barCalculated.m_listSpace.Count)

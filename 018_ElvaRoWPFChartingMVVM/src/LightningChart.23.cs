@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                                     ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.DrawRectangle;
-                                    if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.amzoc)
+                                    if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.ScaleBreakIndex)
                                     {
                                         // With m_bContinuousOverScaleBreak the segment clip is
                                         // widened by the gap of its scale break, so the line can
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // goes on the left instead. For a segment at X=100, W=200
                                         // with a 10 px gap, the clip is 100..310 normally and
                                         // 90..300 reversed.
-                                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.amzoc].m_dGap;
+                                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.ScaleBreakIndex].m_dGap;
                                         segmentArea.Width += gap;
                                         if (axisX.m_bReversed)
                                         {

@@ -165,9 +165,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // A series drawn across the break gets its clip widened by the break gap. With
                     // X=100, Width=200 and gap=10 the clip becomes 100..310; on a reversed X axis
                     // X moves to 90, so the extra width is on the left.
-                    if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.amzoc)
+                    if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.ScaleBreakIndex)
                     {
-                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.amzoc].m_dGap;
+                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.ScaleBreakIndex].m_dGap;
                         segmentBounds.Width += gap;
                         if (axisX.m_bReversed)
                         {

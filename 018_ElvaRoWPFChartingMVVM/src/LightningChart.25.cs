@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (viewport != null)
             {
                 _ = viewport.Minimum;
-                _ = viewport.amvfi;
+                _ = viewport.Maximum;
             }
 
             YAxesLayout layout = YAxesLayout.Layered;

@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (range != null)
             {
                 rangeMin = range.Minimum;
-                rangeMax = range.amvfi;
+                rangeMax = range.Maximum;
             }
             // A null Y axis list counts as zero axes, and then nothing is drawn.
             int yAxisCount = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0;

@@ -42,11 +42,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 								line.ancxa(ref skip);
 								if (!skip) {
-									// A gap of -1 is used when amzoc is negative.
+									// A gap of -1 is used when ScaleBreakIndex is negative.
 									float gap = -1f;
 									bool reversed = xAxis.m_bReversed;
-									if (0 <= xAxis.m_activeAxisRange.amzoc) {
-										gap = (float) xAxis.m_listScaleBreaks[xAxis.m_activeAxisRange.amzoc].m_dGap;
+									if (0 <= xAxis.m_activeAxisRange.ScaleBreakIndex) {
+										gap = (float) xAxis.m_listScaleBreaks[xAxis.m_activeAxisRange.ScaleBreakIndex].m_dGap;
 									}
 									float left = partIndex == 0 ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left, right = partIndex == 0 ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
@@ -265,8 +265,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// Example: a border width of 2.7 gives a margin of 3.
 										float borderMargin = (int) band.m_dBorderWidth + 1, gap = -1;
 										if (section != null) {
-											if (0 <= section.amzoc) {
-												gap = (float) xAxis.m_listScaleBreaks[section.amzoc].m_dGap;
+											if (0 <= section.ScaleBreakIndex) {
+												gap = (float) xAxis.m_listScaleBreaks[section.ScaleBreakIndex].m_dGap;
 											}
 											if (reversed) {
 												if (!band.ancaa) {
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
 					annotation.RebuildDrawData(section, partIndex, true);
 				} else {
-					annotation.ancqs(section.Minimum, section.amvfi, partIndex);
+					annotation.ancqs(section.Minimum, section.Maximum, partIndex);
 				}
 			} else {
 				annotation.ancqs(minimum, maximum, partIndex);

@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // small icon.
                     if (bs.m_fillLegendIcon is null)
                     {
-                        bs.m_fillLegendIcon = Fill.CreateCopy(bs.m_fill, true);
+                        bs.m_fillLegendIcon = Fill.Clone(bs.m_fill, true);
                         if (bs.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                             bs.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Band bn = series as Band;
                     if (bn.m_fillLegendIcon is null)
                     {
-                        bn.m_fillLegendIcon = Fill.CreateCopy(bn.m_fill, true);
+                        bn.m_fillLegendIcon = Fill.Clone(bn.m_fill, true);
                         if (bn.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                             bn.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_OrgEngine != null)
             {
-                FreeDrawData(false);
+                FreeAllDrawData(false);
                 // Switch over to the original engine if animator is used.
                 IRenderingEngine dispose = m_rd;
                 // The active engine is kept in dispose and released only after m_rd points back at
@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the body path, except that parc is never cleared here.
-            if (an.m_eSelectedState == AnnotationBase.SelectedState.anfws || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
+            if (an.m_eSelectedState == AnnotationBase.SelectedState.AdjustingAnchor || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the start marker: the highlighted copy is released and parc is kept.
-            if (an.m_eSelectedState == AnnotationBase.SelectedState.anfwp || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
+            if (an.m_eSelectedState == AnnotationBase.SelectedState.AdjustingAnchor || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {

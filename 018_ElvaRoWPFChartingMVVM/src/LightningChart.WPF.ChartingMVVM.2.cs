@@ -359,9 +359,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (series.m_bContinuousOverScaleBreak)
                                     {
                                         //Find out which axis segment this stack segment is in
-                                        if (stackSegment.amzoc >= 0)
+                                        if (stackSegment.ScaleBreakIndex >= 0)
                                         {
-                                            float gap = (float)(axisX.m_listScaleBreaks[stackSegment.amzoc].m_dGap);
+                                            float gap = (float)(axisX.m_listScaleBreaks[stackSegment.ScaleBreakIndex].m_dGap);
                                             rdClipRect.Width += gap;
                                             if (axisX.m_bReversed)
                                             {

@@ -1,8 +1,9 @@
 // tasqq: one horizontal segment of an X axis, declared by no file. The X axis splits its range at
 // scale breaks and, when sweeping, into pages; each piece is one of these. 018's chart reads it under
 // these names (LightningChart.23/24/26/27, AnnotationXY); 017's AxisX, whose copy is built, builds
-// it under 017's name jjkut (renamed here). Fields 018 names: minimum amvfh, maximum amvfi, screen
-// rectangle amzod, scale-break index amzoc. Fields only 017's AxisX uses keep 017's names: the screen
+// it under 017's name jjkut (renamed here). It is 016's AxisRange: maximum (018 Maximum, 017 Max), the
+// scale-break index (018 ScaleBreakIndex, 017 mtwyn) and LogMinimum/LogMaximum carry AxisRange's names, as do
+// Minimum and DrawRectangle (018 amvfh, amzod). Fields only 017's AxisX uses keep 017's names: the screen
 // X of minimum and maximum (mtwyl, mtwym), the sweep flag (mtwyp) and the major-grid values (mtwyq).
 using ElvaRo.RenderingDefinitions;
 
@@ -15,13 +16,16 @@ internal class tasqq
     internal double Minimum;
 
     /// <summary>Maximum value of the segment.</summary>
-    internal double amvfi;
+    internal double Maximum;
+
+    /// <summary>Logarithms of Minimum and Maximum, for logarithmic axes (016 AxisRange's names).</summary>
+    internal double LogMinimum, LogMaximum;
 
     /// <summary>Screen rectangle of the segment.</summary>
     internal RectangleRD DrawRectangle;
 
     /// <summary>Index of the scale break that ends this segment; -1 when none.</summary>
-    internal int amzoc = -1;
+    internal int ScaleBreakIndex = -1;
 
     /// <summary>Screen X of the minimum.</summary>
     internal float mtwyl;

@@ -424,6 +424,8 @@ public sealed partial class TradingChart
         double num2 = 0.0;
         for (int i = 0; i < num; i++)
         {
+            // HighLowSeriesPoint is a class in this chart, so each element is created first.
+            array[i] = new HighLowSeriesPoint();
             array[i].X = xValues[i];
             array[i].YHigh = data[i].Close;
             array[i].YLow = num2;

@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_triggering != null)
             {
-                m_triggering.FreeDrawData();
+                m_triggering.DisposeFilledGrids();
             }
             if (m_units != null)
             {

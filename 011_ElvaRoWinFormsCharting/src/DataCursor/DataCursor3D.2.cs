@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             private Views.View3D.View3D m_view3D = null;
 
             [NonSerialized]
-            private PointDouble3D m_ptCenter = PointDouble3D.ZERO;
+            private PointDouble3D m_ptCenter = new PointDouble3D(0, 0, 0);
             [NonSerialized]
             private double m_dWidth = 0;
             [NonSerialized]
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 AxisZ3D az;
                 cursor.GetAxes(cursor.m_hitTestInfo.m_nodeInCursorHitTest, out ax, out ay, out az);
                 Vector3 vPosition = m_view3D.Point3DToCoordW(ax, ay, az, dValueX, dValueY, dValueZ);
-                vPosition = m_view3D.ViewProjection_World(vPosition, cursor.m_fHeightAxisIndicatorRatio);
+                vPosition = m_view3D.MoveTowardsCamera(vPosition, cursor.m_fHeightAxisIndicatorRatio);
                 // Shifts are added after projection, so they are in projected units rather than
                 // axis values. A length of 5 moves slot 15 by +5 in projected X.
                 vPosition.X += (float)dPlus;

@@ -48,11 +48,15 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         [NonSerialized]
         private float m_fHeightAxisIndicatorRatio = 0.55f;
         [NonSerialized]
-        private string m_strLabelX = RenderingEngineBase.csLANG_STRING_TABLE_MISSING_STRING;
+        private string m_strLabelX = "DEFAULT_FORMAT";
         [NonSerialized]
-        private string m_strLabelY = RenderingEngineBase.csLANG_STRING_TABLE_MISSING_STRING;
+        private string m_strLabelY = "DEFAULT_FORMAT";
         [NonSerialized]
-        private string m_strLabelZ = RenderingEngineBase.csLANG_STRING_TABLE_MISSING_STRING;
+        private string m_strLabelZ = "DEFAULT_FORMAT";
+        [NonSerialized]
+        internal DrawData m_vd_TrackingPoint = null;
+        [NonSerialized]
+        internal DrawData m_vd_HairCross = null;
         [NonSerialized]
         private int m_iCursorColorR = 0;
         [NonSerialized]
@@ -98,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             if (m_axisIndicatorVertexing != null)
             {
-                bDirty |= m_axisIndicatorVertexing.PreSerialize(this);
+                bDirty |= m_axisIndicatorVertexing.ChangeParentChartNode(this);
             }
 
             return bDirty;
@@ -143,14 +147,14 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             SeriesBase3D lineSeries = n as SeriesBase3D;
             if (lineSeries != null)
             {
-                retVal = lineSeries.GetCursorColor();
+                retVal = lineSeries.GetLegendBoxColor();
             }
             else
             {
                 Polygon3D polygon3D = n as Polygon3D;
                 if (polygon3D != null)
                 {
-                    retVal = VertexDrawUtilities.RGB(polygon3D.m_material.m_diffuseColorUI);
+                    retVal = ChartExtensions.ColorToRD(polygon3D.m_material.m_diffuseColorUI);
                 }
                 else
                 {
@@ -158,9 +162,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     if (meshModel != null)
                     {
                         // Only the first vertexing entry supplies the mesh colour.
-                        if (meshModel.m_meshVertexing != null && meshModel.m_meshVertexing.Length > 0)
+                        if (meshModel.m_materials != null && meshModel.m_materials.Length > 0)
                         {
-                            retVal = meshModel.m_meshVertexing[0].colorMaterial;
+                            retVal = meshModel.m_materials[0].m_diffuseColor;
                         }
                         else if (meshModel.m_bRenderWireframe == true)
                         {
@@ -179,18 +183,18 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             SeriesBase3D lineSeries = n as SeriesBase3D;
             if (lineSeries != null)
             {
-                retVal = lineSeries.GetRingColor();
+                retVal = lineSeries.GetToneColor();
             }
             else
             {
                 BarSeries3D barSeries = n as BarSeries3D;
                 if (barSeries != null)
                 {
-                    retVal = barSeries.GetRingColor();
+                    retVal = barSeries.GetToneColor();
                 }
                 else
                 {
-                    retVal = base.GetNodeCursorRingColor(n);
+                    retVal = base.ForeColorDefinition(n);
                 }
             }
             return retVal;
@@ -208,12 +212,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // The position comes from the point stored by the last hit test, mapped through the
             // hit node's axes.
-            Vector3 ptValue = m_view3D.AxisValueToView3DPoint(axisX, axisY, axisZ, m_hitTestInfo.m_ptValueInCursorHitTest);
-            PointBuilder pb = VertexDrawUtilities.GetPointBuilder(m_trackingPointStyle);
-            pb.m_packedColor = m_trackingPointStyle.m_material.m_diffuseColorUI.ToArgb();
+            Vector3 ptValue = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, m_hitTestInfo.m_ptValueInCursorHitTest);
+            PointShapeData pb = ChartExtensions.BasicToShapeSettings3D(m_trackingPointStyle);
+            pb.color1 = m_trackingPointStyle.m_material.m_diffuseColorUI.ToArgb();
 
-            renderingEngine.Render3DPoints_VNTaxCol_Swizzle(ref m_vd_TrackingPoint, new Vector3[] { ptValue }
-                , new int[] { pb.m_packedColor }, null
+            renderingEngine.MakePointDrawData3D(ref m_vd_TrackingPoint, new Vector3[] { ptValue }
+                , new int[] { pb.color1 }, (Vector2[])null
                 , new Vector3[] { new Vector3(1.0f, 1.0f, 1.0f) }, pb, false);
         }
 
@@ -224,37 +228,37 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal void OnBeforeCursorRendering(IRenderingEngine renderingEngine, bool forHdrColor)
         {
             renderingEngine.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
-            renderingEngine.SetEffectParam(EffectParam.CullMode, CullModeRD.Off);
-            renderingEngine.SetEffectParam(EffectParam.DepthTestEnabled, true);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
 
-            RectangleRD rectRD = m_view3D.m_drawDimensions;
-            renderingEngine.SetView(rectRD);
-            renderingEngine.InitializeFrame(rectRD);
-            m_view3D.ResetLighting();
+            RectangleRD rectRD = m_view3D.m_rectfMarginArea;
+            renderingEngine.SetViewPort(rectRD);
+            renderingEngine.SetClipRect(rectRD);
+            m_view3D.CalcCameraProjectionScaling();
 
-            renderingEngine.SetFlatShading(m_view3D.m_bUseFlatShading);
-            renderingEngine.SetViewMatrix(m_view3D.m_camera.matView);
-            renderingEngine.SetSceneMatrix(true);
-            renderingEngine.SetEffectParam(EffectParam.RasterizerCull, Cull.None);
+            renderingEngine.PrepareFor3D(m_view3D.m_bUseFlatShading);
+            renderingEngine.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
+            renderingEngine.EnableAntiAlias(true);
+            renderingEngine.SetRenderState<Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.None);
 
             // The transform buffer is bound only for the HDR pass, and default bindings are forced
             // only for the other passes.
             if (forHdrColor)
             {
-                List<Polygon3DcontourData> matrixes = LightningChart.GetTransforms(m_view3D);
-                renderingEngine.BindBasicEffectConstantBufferMatrixData(matrixes, m_view3D.m_camera.relativeViewPos);
+                ElvaRo.RenderingEngine.RDLight3DList matrixes = LightningChart.CreateRELightsList(m_view3D);
+                renderingEngine.SetLighting(matrixes, m_view3D.m_camera.relativeViewPos);
             }
 
-            m_Chart.ForceDefaultBindings(!forHdrColor);
+            m_Chart.SetShaderSwitch(!forHdrColor);
 
-            renderingEngine.SetEffectParam(EffectParam.HdrEnabled, forHdrColor);
-            renderingEngine.SetEffectParam(EffectParam.BackgroundColor, ColorRD.Black.Color);
-            renderingEngine.SetEffectParam(EffectParam.HdrOutputEnabled, forHdrColor);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, forHdrColor);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.Color);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, forHdrColor);
         }
 
         internal void OnAfterCursorRendering(IRenderingEngine renderingEngine)
         {
-            renderingEngine.ReleaseFrame();
+            renderingEngine.InitializeXYDraw();
         }
 
         internal void CreateAnnotationContent(ChartNode nodeInHitTest)
@@ -267,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             string strSeriesName = null;
             if (lineSeries != null)
             {
-                strSeriesName = lineSeries.GetLegendName();
+                strSeriesName = lineSeries.GetTitleText();
             }
             else
             {
@@ -321,15 +325,15 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // receives a single value line.
             List<string> textLines = new List<string>();
             textLines.Add(m_hitTestInfo.m_strValueX);
-            AddToGlobalAnnotationContent(nodeInHitTest, strSeriesName, PropertyNameBase.csLANG_ID_CHARTS_3D_DATA_CURSOR_X_VALUE, textLines);
+            UpdateResultTable(nodeInHitTest, strSeriesName, PropertyNameBase.csLANG_ID_CHARTS_3D_DATA_CURSOR_X_VALUE, textLines);
             textLines.Clear();
             textLines.Add(m_hitTestInfo.m_strValueY);
 
-            AddToGlobalAnnotationContent(nodeInHitTest, strSeriesName, PropertyNameBase.csLANG_ID_CHARTS_3D_DATA_CURSOR_Y_VALUE, textLines);
+            UpdateResultTable(nodeInHitTest, strSeriesName, PropertyNameBase.csLANG_ID_CHARTS_3D_DATA_CURSOR_Y_VALUE, textLines);
             textLines.Clear();
             textLines.Add(m_hitTestInfo.m_strValueZ);
 
-            AddToGlobalAnnotationContent(nodeInHitTest, strSeriesName, PropertyNameBase.csLANG_ID_CHARTS_3D_DATA_CURSOR_Z_VALUE, textLines);
+            UpdateResultTable(nodeInHitTest, strSeriesName, PropertyNameBase.csLANG_ID_CHARTS_3D_DATA_CURSOR_Z_VALUE, textLines);
         }
 
         internal void SetColorValues(int iColorR, int iColorG, int iColorB)
@@ -343,29 +347,29 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             // Parameters are created only when none are valid. The second check covers a failed
             // creation, in which case no variables are set.
-            if (!renderingEngine.HasValidEffectGenericParams())
+            if (!renderingEngine.CurrentEffectLoaded())
             {
-                renderingEngine.SetEffectGenericParams( renderingEngine.CreateEffectGenericParams( EffectFlags.BasicEffect, new int [] { m_iCursorColorR, m_iCursorColorG, m_iCursorColorB, 0}));
+                renderingEngine.CurrentEffectSet( renderingEngine.LoadEffect( EffectFlags.BasicEffect, new int [] { m_iCursorColorR, m_iCursorColorG, m_iCursorColorB, 0}));
             }
-            if (renderingEngine.HasValidEffectGenericParams())
+            if (renderingEngine.CurrentEffectLoaded())
             {
-                renderingEngine.SetInterfaceId( Strings.csLSE_INTERFACE_ID_BASIC_EFFECT_DLL);
-                renderingEngine.SetEffectVariable( Strings.csLA_VIEW, m_view3D.m_camera.matView);
-                renderingEngine.SetEffectVariable( Strings.csLA_PROJ, m_view3D.m_camera.relativeViewPos);
-                renderingEngine.SetEffectVariable( Strings.csLA_SELECTION_STATE, 0);
-                renderingEngine.SetEffectVariable( Strings.csLA_VISIBLE_FACE, 0);
-                renderingEngine.SetEffectVariable( Strings.csLA_INDIVIDUAL_COLOR, ExportUtilities.ColorToRawColor4(childColor));
+                renderingEngine.CurrentEffectSetTechnique( Strings.csLSE_INTERFACE_ID_BASIC_EFFECT_DLL);
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_VIEW, m_view3D.m_camera.matView);
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_PROJ, m_view3D.m_camera.relativeViewPos);
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_SELECTION_STATE, 0);
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_VISIBLE_FACE, 0);
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_INDIVIDUAL_COLOR, global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(childColor));
                 // The offsets are minus half the view dimensions, so a width of 200 gives -100.
-                renderingEngine.SetEffectVariable( Strings.csLA_POINT_OFFSET_X, (float) (-m_view3D.m_dimensions.m_dWidth / 2.0));
-                renderingEngine.SetEffectVariable( Strings.csLA_POINT_OFFSET_Y, (float) (-m_view3D.m_dimensions.m_dHeight / 2.0));
-                renderingEngine.SetEffectVariable( Strings.csLA_POINT_OFFSET_Z, (float) (-m_view3D.m_dimensions.m_dDepth / 2.0));
-                renderingEngine.SetEffectVariable( Strings.csLA_HQ_LINES, (m_Chart.m_bHighQualityLines) ? (1) : (0));
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_POINT_OFFSET_X, (float) (-m_view3D.m_dimensions.m_dWidth / 2.0));
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_POINT_OFFSET_Y, (float) (-m_view3D.m_dimensions.m_dHeight / 2.0));
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_POINT_OFFSET_Z, (float) (-m_view3D.m_dimensions.m_dDepth / 2.0));
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_HQ_LINES, (m_Chart.lmtji) ? (1) : (0));
                 // This is the reciprocal of the drawing surface size in pixels, so a width of 800
                 // gives 0.00125.
-                renderingEngine.SetEffectVariable( Strings.csLA_INVERSE_CHART_SIZE, new SharpDX.Vector2( 1.0f / m_Chart.m_iDrawingSurfaceWidth, 1.0f/ m_Chart.m_iDrawingSurfaceHeight));
-                renderingEngine.SetEffectVariable( Strings.csLA_COLOR_OFFSET, new SharpDX.Mathematics.Interop.RawColor4(0.0f, 0f, 0f, 0f));
-                renderingEngine.UpdateEffectConstants();
-                m_Chart.RestoreEffectBindings(m_view3D);
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_INVERSE_CHART_SIZE, new SharpDX.Vector2( 1.0f / m_Chart.lmtct, 1.0f/ m_Chart.lmtcs));
+                renderingEngine.CurrentEffectSetValue( Strings.csLA_COLOR_OFFSET, new SharpDX.Mathematics.Interop.RawColor4(0.0f, 0f, 0f, 0f));
+                renderingEngine.CurrentEffectCommitChanges();
+                m_Chart.SetShaderLights(m_view3D);
             }
         }
 
@@ -377,24 +381,24 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal override void DrawAll(IRenderingEngine renderingEngine)
         {
             OnBeforeCursorRendering(renderingEngine, true);
-            RenderingEngineBase.PolygonStyle drawStyle = m_trackingPointStyle.m_material.m_panelResources;
+            RenderingEngineBase.Material drawStyle = m_trackingPointStyle.m_material.m_3DMaterial;
 
             bool bHdr = false;
-            bHdr = renderingEngine.GetPipeLineStatus() == IRenderingEngine.PipeLineStatus.hdrFloatColor;
+            bHdr = renderingEngine.GetDirectX() == 9;
             if (bHdr)
             {
-                InternalSetCursorParameters(renderingEngine, drawStyle.colorAmbient);
-                renderingEngine.BindEffectAsFX();
+                InternalSetCursorParameters(renderingEngine, drawStyle.m_ambientColor);
+                renderingEngine.CurrentEffectBegin();
 
-                renderingEngine.SetBlendingExplicit(0);
+                renderingEngine.CurrentEffectBeginPass(0);
             }
 
             renderingEngine.SetMaterial(drawStyle);
-            renderingEngine.DrawVertexData(m_vd_TrackingPoint);
+            renderingEngine.DrawWithDrawData(m_vd_TrackingPoint);
             if (bHdr)
             {
-                renderingEngine.UnbindEffectAsFX();
-                renderingEngine.ResetBlendingExplicit();
+                renderingEngine.CurrentEffectEndPass();
+                renderingEngine.CurrentEffectEnd();
             }
 
             OnAfterCursorRendering(renderingEngine);
@@ -411,7 +415,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // m_view3D is set only in PreSerialize, so that must have run with a View3D owner
             // before hit testing.
-            Ray ray = m_view3D.GetRayFromEntry(new Vector2(ptDevice.X, ptDevice.Y));
+            Ray ray = m_view3D.CreatePickRay(new Vector2(ptDevice.X, ptDevice.Y));
 
             List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
             List<NodeHitInfo> hittingNodeList = new List<NodeHitInfo>();
@@ -465,7 +469,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 PointDouble3D ptClosestData;
                 PointFloat pointFloat;
                 float distance;
-                ptClosestData = node.GetClosestDataPointToCursor(ptDevice, this, out pointFloat, out distance);
+                ptClosestData = node.ycqvk(ptDevice, this, out pointFloat, out distance);
                 // A NaN Y marks a node that gave no point, and such a node takes no part in the
                 // search.
                 if (!double.IsNaN(ptClosestData.Y))
@@ -489,7 +493,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                             AxisY3D axisYPixel;
                             AxisZ3D axisZPixel;
                             GetAxes(node as ChartNode, out axisXPixel, out axisYPixel, out axisZPixel);
-                            Vector3 vecValueInView3D = m_view3D.AxisValueToView3DPoint(axisXPixel, axisYPixel, axisZPixel, ptClosestData);
+                            Vector3 vecValueInView3D = m_view3D.Point3DToCoordW(axisXPixel, axisYPixel, axisZPixel, ptClosestData);
 
                             // A candidate replaces the best outright only when it is the first
                             // valid one or beats the best pixel distance by more than 10 pixels.
@@ -508,11 +512,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
                                 // This value is only compared with others from the same search, so
                                 // its scale does not matter.
-                                fCameraToTargetDistance = MathRoutines.CalcDistanceSqr(vecValueInView3D, vecCameraPosition);
+                                fCameraToTargetDistance = MathRoutines.DistanceOfPointsSquared(vecValueInView3D, vecCameraPosition);
                             }
                             else
                             {
-                                float fNewDist = MathRoutines.CalcDistanceSqr(vecValueInView3D, vecCameraPosition);
+                                float fNewDist = MathRoutines.DistanceOfPointsSquared(vecValueInView3D, vecCameraPosition);
                                 if (fNewDist < fCameraToTargetDistance)
                                 {
                                     // Ties gathered for the point being replaced no longer apply.
@@ -553,7 +557,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     DrawTrackingPointWithLabel(renderingEngine, ptCursorValueDevice); 
                 }
 
-                DrawValueLabels(renderingEngine, ptCursorValueDevice);
+                DrawResultTable(renderingEngine, ptCursorValueDevice);
             }
             return ptCursorValueDevice;
         }
@@ -567,7 +571,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // PreSerialize refreshes the helper's view. The next call stores the new point and
             // clears the vertex cache, and it must come before any PreRenderPointIndex call, or
             // vertices from the previous cursor position are reused.
-            m_axisIndicatorVertexing.PreSerialize(this);
+            m_axisIndicatorVertexing.ChangeParentChartNode(this);
             m_axisIndicatorVertexing.CalculateVerticesForAxesIndicators(ptCoords, m_dAxisIndicatorLength, m_dAxisIndicatorWidth);
 
             AxisX3D axisX;
@@ -653,10 +657,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 pointsUni[i] = m_axisIndicatorVertexing.GetPoint(alIndexPairs[i]);
             }
 
-            renderingEngine.Render3DLine_VxCount2(ref m_vd_HairCross, pointsUni,
-                true, (float) m_lineStyle.m_dWidth, LinePointFormat3D.PairOfPoints, (LinePattern2) m_lineStyle.m_enumPattern, 
-                m_lineStyle.m_iPatternScale, (LineAntiAliasing2) m_lineStyle.m_enumAntiAliasing, (ElvaRo.RenderingDefinitions.ColorRD)  m_lineStyle.m_packedColor
-                , LineBevelJoin2.Miter);
+            renderingEngine.UpdateLineDrawData3D(ref m_vd_HairCross, pointsUni,
+                true, (float) m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, 
+                m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja
+                , LineJointMitering.Mitered);
         }
 
         private void DrawXAxisValueAxe(IRenderingEngine renderingEngine, PointDouble3D ptCoords, ChartNode n, ElvaRo.RenderingDefinitions.ColorRD color)
@@ -667,7 +671,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             GetAxes(n, out axisX, out axisY, out axisZ);
 
             if (m_hitTestInfo.m_ptLabelXVertices == null)
-                m_hitTestInfo.m_ptLabelXVertices = new PointFloat3D[3];
+                m_hitTestInfo.m_ptLabelXVertices = new ElvaRo.RenderingDefinitions.PointFloat3D[3];
 
             // For a reversed axis the ends swap: with minimum 0 and maximum 10 reversed, dLowY is
             // 10 and dHighY is 0.
@@ -686,7 +690,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dLowY, dLowZ);
 
-                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         // Front locations use +length when inside and back locations use -length,
                         // so the same LabelIndicatorInside value points opposite ways in the two
@@ -694,58 +698,58 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         vecPoint.X += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.X -= (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
                 case AxisXLocation3D.TopFront:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dHighY, dLowZ);
-                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         vecPoint.X += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.X -= (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
                 case AxisXLocation3D.BottomBack:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dLowY, dHighZ);
-                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.X += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.X -= (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
                 case AxisXLocation3D.TopBack:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, ptCoords.X, dHighY, dHighZ);
-                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.X += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.X -= (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelXVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
             }
 
             // Render value indicator line
-            renderingEngine.Render3DLine_VxCount2( ref m_hitTestInfo.m_vd_ValueLabelX
+            renderingEngine.MakeTriangleStripDrawData( ref m_hitTestInfo.m_vd_ValueLabelX
                 , m_hitTestInfo.m_ptLabelXVertices, color.Color);
         }
 
@@ -757,7 +761,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             GetAxes(n, out axisX, out axisY, out axisZ);
 
             if (m_hitTestInfo.m_ptLabelYVertices == null)
-                m_hitTestInfo.m_ptLabelYVertices = new PointFloat3D[3];
+                m_hitTestInfo.m_ptLabelYVertices = new ElvaRo.RenderingDefinitions.PointFloat3D[3];
 
             double dLowX = axisX.m_bReversed ? axisX.m_dMaximum : axisX.m_dMinimum;
             double dLowZ = axisZ.m_bReversed ? axisZ.m_dMaximum : axisZ.m_dMinimum;
@@ -769,12 +773,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 default:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, ptCoords.Y, dLowZ);
-                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         vecPoint.Y += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         // Unlike the X and Z markers, vertex 2 is built in projected space rather
                         // than projected from a world position. It keeps vertex 0's X, sits half
                         // the width below it in Y and takes vertex 1's Z.
@@ -786,12 +790,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 case AxisYLocation3D.FrontRight:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, axisX.m_dMaximum, ptCoords.Y, dLowZ);
-                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         vecPoint.Y += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         m_hitTestInfo.m_ptLabelYVertices[2].X = m_hitTestInfo.m_ptLabelYVertices[0].X;
                         m_hitTestInfo.m_ptLabelYVertices[2].Y = m_hitTestInfo.m_ptLabelYVertices[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
                         m_hitTestInfo.m_ptLabelYVertices[2].Z = m_hitTestInfo.m_ptLabelYVertices[1].Z;
@@ -800,12 +804,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 case AxisYLocation3D.BackLeft:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, ptCoords.Y, dHighZ);
-                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.Y += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         m_hitTestInfo.m_ptLabelYVertices[2].X = m_hitTestInfo.m_ptLabelYVertices[0].X;
                         m_hitTestInfo.m_ptLabelYVertices[2].Y = m_hitTestInfo.m_ptLabelYVertices[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
                         m_hitTestInfo.m_ptLabelYVertices[2].Z = m_hitTestInfo.m_ptLabelYVertices[1].Z;
@@ -814,11 +818,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 case AxisYLocation3D.BackRight:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, axisX.m_dMaximum, ptCoords.Y, dHighZ);
-                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.Y += (float)m_dAxisIndicatorWidth * 0.5f;
                         vecPoint.Z += fItemIndicatorLength;
-                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelYVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         m_hitTestInfo.m_ptLabelYVertices[2].X = m_hitTestInfo.m_ptLabelYVertices[0].X;
                         m_hitTestInfo.m_ptLabelYVertices[2].Y = m_hitTestInfo.m_ptLabelYVertices[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
                         m_hitTestInfo.m_ptLabelYVertices[2].Z = m_hitTestInfo.m_ptLabelYVertices[1].Z;
@@ -826,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     break;
             }
             // Render value indicator line
-            renderingEngine.Render3DLine_VxCount2( ref m_hitTestInfo.m_vd_ValueLabelY
+            renderingEngine.MakeTriangleStripDrawData( ref m_hitTestInfo.m_vd_ValueLabelY
                 , m_hitTestInfo.m_ptLabelYVertices
                 , color.Color );
         }
@@ -839,7 +843,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             GetAxes(n, out axisX, out axisY, out axisZ);
 
             if (m_hitTestInfo.m_ptLabelZVertices == null)
-                m_hitTestInfo.m_ptLabelZVertices = new PointFloat3D[3];
+                m_hitTestInfo.m_ptLabelZVertices = new ElvaRo.RenderingDefinitions.PointFloat3D[3];
 
             double dLowX = axisX.m_bReversed ? axisX.m_dMaximum : axisX.m_dMinimum;
             double dHighX = axisX.m_bReversed ? axisX.m_dMinimum : axisX.m_dMaximum;
@@ -851,65 +855,65 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 case AxisZLocation3D.BottomLeft:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, dLowY, ptCoords.Z);
-                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         // The Z marker points along X and spreads along Z. Vertex 1 sits at Z -
                         // width/2 and vertex 2 at Z + width/2, which is -1.25 and +1.25 for a
                         // width of 2.5.
                         vecPoint.X += fItemIndicatorLength;
                         vecPoint.Z -= (float)m_dAxisIndicatorWidth * 0.5f;
-                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.Z += (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
                 case AxisZLocation3D.BottomRight:
                 default:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW( axisX, axisY, axisZ, dHighX, dLowY, ptCoords.Z);
-                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         // Right-side locations use the opposite sign to left-side ones for the
                         // same LabelIndicatorInside value.
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.X += fItemIndicatorLength;
                         vecPoint.Z -= (float)m_dAxisIndicatorWidth * 0.5f;
-                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.Z += (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
                 case AxisZLocation3D.TopLeft:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dLowX, dHighY, ptCoords.Z);
-                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? (float)m_dAxisIndicatorLength : -(float)m_dAxisIndicatorLength;
                         vecPoint.X += fItemIndicatorLength;
                         vecPoint.Z -= (float)m_dAxisIndicatorWidth * 0.5f;
-                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.Z += (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
                 case AxisZLocation3D.TopRight:
                     {
                         Vector3 vecPoint = m_view3D.Point3DToCoordW(axisX, axisY, axisZ, dHighX, dHighY, ptCoords.Z);
-                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[0] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                         float fItemIndicatorLength = m_bLabelIndicatorInside ? -(float)m_dAxisIndicatorLength : (float)m_dAxisIndicatorLength;
                         vecPoint.X += fItemIndicatorLength;
                         vecPoint.Z -= (float)m_dAxisIndicatorWidth * 0.5f;
-                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[1] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
 
                         vecPoint.Z += (float)m_dAxisIndicatorWidth;
-                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.ViewProjection_World(vecPoint, m_fHeightAxisIndicatorRatio).ToRD();
+                        m_hitTestInfo.m_ptLabelZVertices[2] = m_view3D.MoveTowardsCamera(vecPoint, m_fHeightAxisIndicatorRatio).Vector3ToPoint3DRD();
                     }
                     break;
             }
 
             // Render value indicator line
-            renderingEngine.Render3DLine_VxCount2( ref m_hitTestInfo.m_vd_ValueLabelZ
+            renderingEngine.MakeTriangleStripDrawData( ref m_hitTestInfo.m_vd_ValueLabelZ
                 , m_hitTestInfo.m_ptLabelZVertices, color.Color );
         }
 
@@ -936,9 +940,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             Polygon3D polygon = node as Polygon3D;
             if (polygon != null)
             {
-                axisX = polygon.m_axisX as AxisX3D;
-                axisY = polygon.m_axisY as AxisY3D;
-                axisZ = polygon.m_axisZ as AxisZ3D;
+                axisX = polygon.mtywy as AxisX3D;
+                axisY = polygon.mtywz as AxisY3D;
+                axisZ = polygon.mtyxa as AxisZ3D;
                 return;
             }
 
@@ -955,7 +959,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             , ref string labelFormatPrevString, ref string strValueLatched, ref RectangleRD rectValue)
         {
             // Constrain formatting to number resolution
-            string format = ChartTools.csLSE_CHART_NUMBER_FORMAT_EMPTY_STRING;
+            string format = "DEFAULT_FORMAT";
             // The format resolution is a hundredth of the major division, so a division of 5 gives
             // 0.05.
             double resolution = axis.m_dMajorDivMagnitude / 100;
@@ -972,7 +976,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 else
                 {
                     double dNewformatMagnitude = 0;
-                    axis.CalcAxisFormatMagnitude(resolution, ref format, ref dNewformatMagnitude, axis.m_dMinimum);
+                    axis.CalculateAutolabelsFormat(resolution, ref format, ref dNewformatMagnitude, axis.m_dMinimum);
                 }
             }
             else
@@ -983,7 +987,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             labelFormatPrevString = format;
 
             strValueLatched = axis.FormatAxisValue(d, format, format, true);
-            rectValue = renderingEngine.GetTextBounds(strValueLatched, m_fontAnnotation);
+            rectValue = renderingEngine.MeasureString(strValueLatched, m_nMappedLabelFont);
         }
 
         private void DrawValueLabels(IRenderingEngine renderingEngine, PointFloat ptDevice
@@ -1011,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             PreProcessAxisValueString(renderingEngine, ptDevice.X, axisZ, ptCoords.Z
                 , ref m_strLabelZ, ref m_hitTestInfo.m_strValueZ, ref m_hitTestInfo.m_rectTitleZ);
 
-            ElvaRo.RenderingDefinitions.ColorRD color = GetColorFromNode(n);
+            ElvaRo.RenderingDefinitions.ColorRD color = IndicatorDefinition(n);
 
             DrawXAxisValueAxe(renderingEngine, ptCoords, n, color);
             DrawYAxisValueAxe(renderingEngine, ptCoords, n, color);
@@ -1024,16 +1028,16 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal override void DrawSignals(IRenderingEngine renderingEngine)
         {
             OnBeforeCursorRendering(renderingEngine, false);
-            renderingEngine.DrawVertexData(m_hitTestInfo.m_vd_ValueLabelX);
-            renderingEngine.DrawVertexData(m_hitTestInfo.m_vd_ValueLabelY);
-            renderingEngine.DrawVertexData(m_hitTestInfo.m_vd_ValueLabelZ);
+            renderingEngine.DrawWithDrawData(m_hitTestInfo.m_vd_ValueLabelX);
+            renderingEngine.DrawWithDrawData(m_hitTestInfo.m_vd_ValueLabelY);
+            renderingEngine.DrawWithDrawData(m_hitTestInfo.m_vd_ValueLabelZ);
             OnAfterCursorRendering(renderingEngine);
         }
 
         internal override void DrawHairCross(IRenderingEngine renderingEngine)
         {
             OnBeforeCursorRendering(renderingEngine, false);
-            renderingEngine.DrawVertexData(m_vd_HairCross);
+            renderingEngine.DrawWithDrawData(m_vd_HairCross);
             OnAfterCursorRendering(renderingEngine);
         }
 
@@ -1057,8 +1061,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // Hair-cross vertex data built with the previous line style is discarded.
             if (obj == this.m_lineStyle)
             {
-                VertexDrawUtilities.FreeVertexData(m_vd_HairCross);
-                m_vd_HairCross = null;
+                DrawData.DisposeAndNull(ref m_vd_HairCross);
             }
             base.ExecPropertyChanged(this, obj, childID, propertyName);
         }

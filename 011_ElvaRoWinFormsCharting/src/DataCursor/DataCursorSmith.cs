@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using Color = System.Drawing.Color;
+using ElvaRo.Common.InternalExtensions;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -67,12 +69,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Horizontal label position.
         /// </summary>
-        [NonSerialized] private PointFloat mRealLabelCoord;
+        [NonSerialized] private ElvaRo.RenderingDefinitions.PointFloat mRealLabelCoord;
 
         /// <summary>
         /// Vertical label position.
         /// </summary>
-        [NonSerialized] private PointFloat mImgLabelCoord;
+        [NonSerialized] private ElvaRo.RenderingDefinitions.PointFloat mImgLabelCoord;
 
         /// <summary>
         /// Horizontal label rotation.
@@ -87,12 +89,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Horizontal label size.
         /// </summary>
-        [NonSerialized] private SizeFloat m_realLabelSize;
+        [NonSerialized] private ElvaRo.RenderingDefinitions.SizeFloat m_realLabelSize;
 
         /// <summary>
         /// Vertical label size.
         /// </summary>
-        [NonSerialized] private SizeFloat m_imgLabelSize;
+        [NonSerialized] private ElvaRo.RenderingDefinitions.SizeFloat m_imgLabelSize;
 
         /// <summary>
         /// Color for data cursor series.
@@ -104,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         internal ConfigureSmith m_Configure;
 
-        internal FontRD QFont => new FontRD(m_labelFontDef.FamilyName, m_labelFontDef.Size, m_labelFont.Bold, m_labelFont.Italic);
+        internal FontRD QFont => new FontRD(m_nMappedLabelFont.Family, m_nMappedLabelFont.Size, m_labelFont.Bold, m_labelFont.Italic);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DataCursorSmith" /> class.
@@ -191,10 +193,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             if (SetType == gtawy.jhwrh)
             {
-                RenderUtils.FreeRObject(m_poindicator_TEST);
-                RenderUtils.FreeRObject(m_pPointCursorBackground);
-                RenderUtils.FreeRObject(m_pRealLine);
-                RenderUtils.FreeRObject(m_pImgLine);
+                m_poindicator_TEST.NullSafeDispose();
+                m_pPointCursorBackground.NullSafeDispose();
+                m_pRealLine.NullSafeDispose();
+                m_pImgLine.NullSafeDispose();
 
                 m_poindicator_TEST = null;
                 m_pPointCursorBackground = null;
@@ -212,10 +214,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // FreeDrawData never touch stale objects.
             if (!m_bShowSmithAxisIndicator || mData.dnoel == null || m_Configure == null)
             {
-                RenderUtils.FreeRObject(m_pPointCursorBackground);
-                RenderUtils.FreeRObject(m_poindicator_TEST);
-                RenderUtils.FreeRObject(m_pImgLine);
-                RenderUtils.FreeRObject(m_pRealLine);
+                m_pPointCursorBackground.NullSafeDispose();
+                m_poindicator_TEST.NullSafeDispose();
+                m_pImgLine.NullSafeDispose();
+                m_pRealLine.NullSafeDispose();
                 m_pPointCursorBackground = null;
                 m_poindicator_TEST = null;
                 m_pImgLine = null;
@@ -230,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByAmplitude)
             {
                 ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.Y, out Color c);
-                m_cPointColor = (ColorRD)c;
+                m_cPointColor = ChartExtensions.ColorToRD(c);
             }
             else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.Single)
             {
@@ -239,16 +241,16 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByAngle)
             {
                 ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.X, out Color c);
-                m_cPointColor = (ColorRD)c;
+                m_cPointColor = ChartExtensions.ColorToRD(c);
             }
             else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByValue)
             {
                 ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.Z, out Color c);
-                m_cPointColor = (ColorRD)c;
+                m_cPointColor = ChartExtensions.ColorToRD(c);
             }
-            axis = ((SeriesBaseSmith)mData.dnoel).Axis;
+            axis = ((SeriesBaseSmith)mData.dnoel).m_axisSmith;
 
-            double rRadialSpan = ((SeriesBaseSmith)(mData.dnoel)).Axis.m_fSpan / 2.0;
+            double rRadialSpan = ((SeriesBaseSmith)(mData.dnoel)).m_axisSmith.m_fSpan / 2.0;
 
             double real;
             double img;
@@ -270,23 +272,23 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // following the chart axis setting; the result table uses the same choice.
             if (m_Chart.ViewSmith.m_Axis.ShowAbsoluteValues)
             {
-                realLabelText = real.ToString(LanguageCulture.InvariantCulture);
+                realLabelText = real.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
                 var norm = m_Chart.ViewSmith.m_Axis.AbsToNorm(real);
-                realLabelText = norm.ToString(LanguageCulture.InvariantCulture);
+                realLabelText = norm.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             var render_labelText = this.m_Chart.lmtgt.Invoke(realLabelText, QFont);
             m_realLabelSize = render_labelText.Size;
 
-            mRealLabelCoord = axis.ValueToCoord(new PointSmith(real, 0, null), false).CoordToFloat();
+            mRealLabelCoord = axis.ValueToCoord(new PointSmith(real, 0, null), false).ToPointFloatRD();
             // If the real value has no screen position, the method stops before building the
             // labels and circles. Objects from an earlier call are left in place.
             if (mRealLabelCoord.IsNaN)
                 return;
 
-            PointSmith pointSmith = ((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y), false);
+            PointSmith pointSmith = ((SeriesBaseSmith)mData.dnoel).m_axisSmith.CoordToValue(new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y), false);
 
             axis.m_bDiamAxisLineVisible = true;
 
@@ -299,44 +301,44 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // 90 otherwise.
             m_dRealLabelRotation = ((axis.m_bReversed)) ? 270 : 90;
 
-            m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelUseSeriesColor ? m_cPointColor : m_Configure.m_RealLabelForeground, TextAlignmentRD.Center, TextAlignmentRD.Center, m_dRealLabelRotation, ref render_labelText);
+            m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelUseSeriesColor ? m_cPointColor : m_Configure.m_RealLabelForeground, Alignment.Center, Alignment.Center, m_dRealLabelRotation, ref render_labelText);
 
 
-            var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.RealValue, null), false).CoordToFloat();
+            var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.RealValue, null), false).ToPointFloatRD();
             // The right end of the horizontal diameter: the viewport X plus half the span, at the
             // viewport Y.
-            var mRealLabelCoord_2 = new ElvaRo.RenderingDefinitions.PointFloat((float)(axis.m_drawCenter.X + axis.m_fSpan / 2.0), axis.m_drawCenter.Y);
+            var mRealLabelCoord_2 = new ElvaRo.RenderingDefinitions.PointFloat((float)(axis.m_drawCenter.X + axis.m_dGridDiameterMax / 2.0), axis.m_drawCenter.Y);
             var radius_default = GetPointDistance(angleLocation, mRealLabelCoord_2);
             PointFloat[] pointList = null;
 
             RectangleRD boundingArea = default;
             var locationPolar = axis.CoordToValue(new PointFloat(angleLocation.X, (float)(axis.m_drawCenter.X - (axis.m_drawCenter.X - angleLocation.X)) + 0f), false);
-            axis.ValueToCoord(locationPolar, false).CoordToFloat();
+            axis.ValueToCoord(locationPolar, false).ToPointFloatRD();
 
             // The centre of the circle sits midway between the real label position and the right
             // edge of the diameter. Its radius is half of radius_default.
             var offestValue = (mRealLabelCoord_2.X - this.mRealLabelCoord.X) / 2f;
             var angleLocationTrans = new PointFloat((float)(mRealLabelCoord.X + offestValue), mRealLabelCoord_2.Y);
-            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
+            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
 
             // The imaginary label point pairs img with the real value found far to the right of
             // the chart edge. The offset of 400 pixels plus half the label width pushes it toward
             // the outer boundary.
-            var pt2 = new PointSmith(((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat((float)(axis.m_drawCenter.X + rRadialSpan + 400 + m_imgLabelSize.Width / 2.0f), axis.m_drawCenter.Y), false).RealValue, img, null);
+            var pt2 = new PointSmith(((SeriesBaseSmith)mData.dnoel).m_axisSmith.CoordToValue(new PointFloat((float)(axis.m_drawCenter.X + rRadialSpan + 400 + m_imgLabelSize.Width / 2.0f), axis.m_drawCenter.Y), false).RealValue, img, null);
 
-            mImgLabelCoord = axis.ValueToCoord(pt2, false).CoordToFloat();
-            var mImgLabelCoord_2 = axis.ValueToCoord(pt2, false).CoordToFloat();
+            mImgLabelCoord = axis.ValueToCoord(pt2, false).ToPointFloatRD();
+            var mImgLabelCoord_2 = axis.ValueToCoord(pt2, false).ToPointFloatRD();
             var pointPolar = new PointPolar(0, real, null);
 
             string imgLabelText = "";
             if (m_Chart.ViewSmith.m_Axis.ShowAbsoluteValues)
             {
-                imgLabelText = img.ToString(LanguageCulture.InvariantCulture);
+                imgLabelText = img.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
                 var norm = m_Chart.ViewSmith.m_Axis.AbsToNorm(img);
-                imgLabelText = norm.ToString(LanguageCulture.InvariantCulture);
+                imgLabelText = norm.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             var render_labelText2 = this.m_Chart.lmtgt.Invoke(imgLabelText, QFont);
 
@@ -354,7 +356,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // Angles in the left half, ±90 to ±180 degrees, are turned by 180 so the text never
             // reads upside down. The box in Draw keeps the unflipped angle.
-            this.m_ptextImgLabel = new TextPicture(this, null, imgLabelText, mImgLabelCoord, QFont, m_Configure.m_bImgLabelUseSeriesColor ? m_cPointColor : m_Configure.m_ImgLabelForeground, TextAlignmentRD.Center, TextAlignmentRD.Center, (m_dImgLabelRotation <= 180 && m_dImgLabelRotation >= 90) || (m_dImgLabelRotation >= -180 && m_dImgLabelRotation <= -90) ? m_dImgLabelRotation - 180 : m_dImgLabelRotation, ref render_labelText2);
+            this.m_ptextImgLabel = new TextPicture(this, null, imgLabelText, mImgLabelCoord, QFont, m_Configure.m_bImgLabelUseSeriesColor ? m_cPointColor : m_Configure.m_ImgLabelForeground, Alignment.Center, Alignment.Center, (m_dImgLabelRotation <= 180 && m_dImgLabelRotation >= 90) || (m_dImgLabelRotation >= -180 && m_dImgLabelRotation <= -90) ? m_dImgLabelRotation - 180 : m_dImgLabelRotation, ref render_labelText2);
 
 
             m_imgLabelSize.Width += 10;
@@ -370,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // A three-point polyline links two corners of the rotated box, 0 and 3, to the label's
             // anchor on the axis.
             engine.CreatePolyline(ref m_poindicator_TEST, new PointFloat[] { new PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgLabelBorderColor, true);
-            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
+            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
 
             var boundingArea_2 = m_Chart.m_viewSmith.m_rectfMarginArea;
             TextPicture rFnt = null;
@@ -416,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             //Find closest point and series
             foreach (var dataCursor in pointSeriesList)
             {
-                PointDouble3D foundPointValues = dataCursor.FindPointCursor(ptMouse, this, out PointFloat foundPointCoordinates, out float foundPointDistance);
+                PointDouble3D foundPointValues = dataCursor.ycqvk(ptMouse, this, out PointFloat foundPointCoordinates, out float foundPointDistance);
                 if (foundPointCoordinates.IsNaN)
                     continue;
 
@@ -530,7 +532,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (!float.IsNaN(ptTracking.X))
             {
                 if (m_bShowTrackingPoint)
-                    DrawTrackingPoint(engine, ptTracking);
+                    HaircrossDraw(engine, ptTracking);
                 DrawResultTable(engine, ptTracking);
             }
 
@@ -553,18 +555,18 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     // The values are formatted with the current culture, unlike the axis labels,
                     // which use the invariant culture.
                     resultList.Add(mData.dnofa.X.ToString());
-                    WriteResults(series, title, "Re(z)", resultList);
+                    UpdateResultTable(series, title, "Re(z)", resultList);
                     resultList.Clear();
                     resultList.Add(mData.dnofa.Y.ToString());
-                    WriteResults(series, title, "Img(z)", resultList);
+                    UpdateResultTable(series, title, "Img(z)", resultList);
                 }
                 else
                 {
                     resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.dnofa.X).ToString());
-                    WriteResults(series, title, "Re(z)", resultList);
+                    UpdateResultTable(series, title, "Re(z)", resultList);
                     resultList.Clear();
                     resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.dnofa.Y).ToString());
-                    WriteResults(series, title, "Img(z)", resultList);
+                    UpdateResultTable(series, title, "Img(z)", resultList);
                 }
 
 
@@ -760,7 +762,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             set
             {
-                ChangeTrackingPointStyle(value);
+                SetTrackingPointStyle(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
         }

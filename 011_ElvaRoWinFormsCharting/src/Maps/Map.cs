@@ -1296,7 +1296,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         public void Center(MapItem mapItem)
         {
             // Centers on the middle of the item's bounding box. A null item throws.
-            double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - (mapItem.naupw + mapItem.naupv) / 2;
+            double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - (mapItem.m_dLonMax + mapItem.m_dLonMin) / 2;
             double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - (mapItem.m_dLatMax + mapItem.m_dLatMin) / 2;
             this.natwa.m_dMaximum -= deltaX;
             this.natwa.m_dMinimum -= deltaX;
@@ -2415,7 +2415,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     if (import.DeleteConfigFile)
                     {
-                        ChartTools.cyjen(import.ConfigFile);
+                        ChartTools.TryDelete(import.ConfigFile);
                     }
                 }
                 catch (Exception)
@@ -3189,17 +3189,17 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		private bool UpdateVisibility(MapItem mapItem)
 		{
-			bool tVisible = mapItem.nvkki;
-			mapItem.nvkki =
-				!(mapItem.naupw < this.naupr ||
-				mapItem.naupy < this.naupt ||
-				this.naups < mapItem.naupv ||
-				this.naupu < mapItem.naupx);
+			bool tVisible = mapItem.m_bInView;
+			mapItem.m_bInView =
+				!(mapItem.m_dLonMax < this.naupr ||
+				mapItem.m_dLatMax < this.naupt ||
+				this.naups < mapItem.m_dLonMin ||
+				this.naupu < mapItem.m_dLatMin);
 			// The "became visible" flag stays set once an item turns from hidden to visible. It is
 			// not cleared here, and it marks the map as needing rebuild.
-			mapItem.nvkkj |= mapItem.nvkki && !tVisible;
+			mapItem.nvkkj |= mapItem.m_bInView && !tVisible;
 			this.naupz |= mapItem.nvkkj;
-			return mapItem.nvkki;
+			return mapItem.m_bInView;
 		}
 
 		/// <summary>
@@ -3426,13 +3426,13 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             foreach (var file in files)
             {
-                try { ChartTools.cyjen(file); }
+                try { ChartTools.TryDelete(file); }
                 catch { }
             }
 
             foreach (var file in files2)
             {
-                try { ChartTools.cyjen(file); }
+                try { ChartTools.TryDelete(file); }
                 catch { }
             }
 
@@ -3450,7 +3450,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             // Remove meta
-            try { ChartTools.cyjen(path + @"/_meta.info"); }
+            try { ChartTools.TryDelete(path + @"/_meta.info"); }
             catch { }
 
             // Remove if empty

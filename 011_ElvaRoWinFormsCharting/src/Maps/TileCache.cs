@@ -118,25 +118,25 @@ namespace ElvaRo.WinForms.Charting.Maps
 		internal string GetTileFileName(Tile tile)
 		{
 			// Zoom 3, y 5, x 2 gives m_layerPath + "3/5/2.jpg".
-			return m_layerPath + tile.zoom.ToString() + "/" + tile.y.ToString() + "/" + tile.x.ToString() + ".jpg";
+			return m_layerPath + tile.m_zoom.ToString() + "/" + tile.m_tileIndex_Y.ToString() + "/" + tile.m_tileIndex_X.ToString() + ".jpg";
 		}
 
 		public void SaveTile(Tile tile)
 		{
-			if (tile != null && tile.m_tileImage != null && tile.m_tileImageState == Tile.TileImageState.Ready &&
-				tile.m_layerType == m_layerType && m_layer != null && m_layer.m_bCacheImages)
+			if (tile != null && tile.m_bitmap != null && tile.MapState == Tile.TileState.Ready &&
+				tile.MapType == m_layerType && m_layer != null && m_layer.m_bCacheImages)
 			{
 				string path = GetTileFileName(tile);
 
 				FileStream stream = null;
 				try
 				{
-					lock (tile.syncRoot)
+					lock (tile.m_syncBitmap)
 					{
 						// After a failed save lastSetFilePath equals m_layerPath, so later saves
 						// are skipped until InitPath builds a different layer path. A successful
 						// save resets it to null.
-						if (tile.m_tileImage != null && lastSetFilePath != m_layerPath)
+						if (tile.m_bitmap != null && lastSetFilePath != m_layerPath)
 						{
 							int attempts = 0;
 							bool dirOK = false;
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		public bool LoadTile(Tile tile)
 		{
-			if (m_layerType == tile.m_layerType && m_layer != null)
+			if (m_layerType == tile.MapType && m_layer != null)
 			{
 				if (!m_layer.m_bCacheImages)
 				{
@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 						stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 						if (stream != null) 
 						{
-							lock (tile.syncRoot)
+							lock (tile.m_syncBitmap)
 							{
 								// The old image is released under the tile lock before the new one
 								// is assigned.
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 								tile.m_isImageSet = true;
 							}
 
-							tile.m_tileImage = new TileImage(stream); 
+							tile.m_bitmap = new TileImage(stream); 
 							stream.Close();
 							stream = null;
 
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal DateTime GetLastWriteTime(Tile tile)
         {
-            lock (tile.syncRoot)
+            lock (tile.m_syncBitmap)
             {
                 return System.IO.File.GetLastWriteTimeUtc(GetTileFileName(tile));
             }

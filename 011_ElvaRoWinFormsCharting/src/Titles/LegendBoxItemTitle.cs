@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 		protected virtual void CreateFont()
 		{
-			nvjet = m_owner.Interface.FontCollection.bnqlm(ChartFontCollection.ChartFontUsage.LegendBoxItemTitle);
+			nvjet = DefaultFonts.Create(FontUsage.LegendBoxItemTitle);
 
 			if(m_fontRef != null)
 				m_fontRef.Dispose();

@@ -263,8 +263,8 @@ namespace ElvaRo.WinForms.Charting.Titles
             // start position is kept.
             if (m_rectDraw != RectangleRD.Empty)
             {
-                natkb = (int)m_rectDraw.Left;
-                natkc = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
+                m_iStartItemPaddleXPos = (int)m_rectDraw.Left;
+                m_iStartItemPaddleYPos = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
             }
             m_iMouseMoveOffsetFromDownX = 0;
             m_iMouseMoveOffsetFromDownY = 0;
@@ -275,16 +275,11 @@ namespace ElvaRo.WinForms.Charting.Titles
         internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
             bool modified = base.ChangeParentChartNode(node);
-            // Without a shadow the object is rebuilt in full and reported as modified. When the
-            // shadow's mtcbd flag is set, false is returned even if the base reported a change.
+            // Without a shadow the object is rebuilt in full and reported as modified.
             if (m_shadow == null)
             {
                 m_construct();
                 modified = true;
-            }
-            else if (m_shadow.mtcbd == true)
-            {
-                modified = false;
             }
             else
             {

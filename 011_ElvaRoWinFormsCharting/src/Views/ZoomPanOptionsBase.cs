@@ -215,11 +215,11 @@ namespace ElvaRo.WinForms.Charting.Views
 		{
 			if(this.m_zoomOutRectFill != null)
 			{
-				this.m_zoomOutRectFill.FreeDrawData();
+				this.m_zoomOutRectFill.DisposeBrushes();
 			}
 			if(this.m_zoomRectFill != null)
 			{
-				this.m_zoomRectFill.FreeDrawData();
+				this.m_zoomRectFill.DisposeBrushes();
 			}
 		}
 

@@ -1,7 +1,6 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.Collections.Generic;

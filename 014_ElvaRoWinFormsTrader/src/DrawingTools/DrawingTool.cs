@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				if (this is Arrow || this is HorizontalLine || this is HorizontalRay || this is VerticalLine || this is CrossLine || this is PlainText || this is TextBox)
 				{
 					_state = DrawingToolState.Drawing;
-					_owner.EndDrawing(true);
+					_owner.SetZoomAndPanSettings(true);
 				}
 				else
 				{
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				{
 					//Tool was 2D
 					_state = DrawingToolState.Drawing;
-					_owner.EndDrawing(true);
+					_owner.SetZoomAndPanSettings(true);
 				}
 				changed = true;
 			}
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				{
 					//Tool was 2D or 3D
 					_state = DrawingToolState.Drawing;
-					_owner.EndDrawing(true);
+					_owner.SetZoomAndPanSettings(true);
 				}
 				changed = true;
 			}
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 					if (((ElliotWave)this).WaveType == ElliotWaveType.CorrectionWave || ((ElliotWave)this).WaveType == ElliotWaveType.DoubleComboWave)
 					{
 						_state = DrawingToolState.Drawing;
-						_owner.EndDrawing(true);
+						_owner.SetZoomAndPanSettings(true);
 					}
 					else
 					{
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				else
 				{
 					_state = DrawingToolState.Drawing;
-					_owner.EndDrawing(true);
+					_owner.SetZoomAndPanSettings(true);
 				}
 				changed = true;
 			}
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 					else
 					{
 						_state = DrawingToolState.Drawing;
-						_owner.EndDrawing(true);
+						_owner.SetZoomAndPanSettings(true);
 					}
 				}
 				else
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				else
 				{
 					_state = DrawingToolState.Drawing;
-					_owner.EndDrawing(true);
+					_owner.SetZoomAndPanSettings(true);
 				}
 				changed = true;
 			}
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 
 				//Elliot tool was 9D
 				_state = DrawingToolState.Drawing;
-				_owner.EndDrawing(true);
+				_owner.SetZoomAndPanSettings(true);
 				changed = true;
 			}
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 		public virtual void StartDrawing()
 		{
 			_state = DrawingToolState.Begin;
-			_owner.EndDrawing(false);
+			_owner.SetZoomAndPanSettings(false);
 		}
 
 		/// <summary>
@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			// Tools not yet added to a chart are changed silently, with no redraw.
 			if (_owner != null)
 			{
-				_owner.UpdateDrawingTools(new List<DrawingTool> { this }, flags);
+				_owner.HandleDrawingToolUpdate(new List<DrawingTool> { this }, flags);
 			}
 		}
 	}

@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     _beginConstruct(() =>
                     {
                         SetWaveType(tmpValue);
-                        RecalculateLocation();
+                        _updateLayout();
                     });
                 }                
             }
@@ -542,7 +542,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     _beginConstruct(() =>
                     {
                         // Re-runs UpdateState so the series reflects the new Magnetic setting.
-                        RecalculateLocation();
+                        _updateLayout();
                     });                   
                 }
             }

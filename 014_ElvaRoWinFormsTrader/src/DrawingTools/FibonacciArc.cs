@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         _fibonacci1236.PointStyle.BorderWidth = _fibonacci1382.PointStyle.BorderWidth =
                             _fibonacci1000.PointStyle.BorderWidth = _fibonacci382.PointStyle.BorderWidth = (float)value;
 
-                        OnUpdateForm();
+                        _updateLayout();
                     });
                 }
             }
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                             _markerFibonacci500.Offset.Y = _markerFibonacci618.Offset.Y =
                             _markerFibonacci764.Offset.Y = -value;
 
-                        OnUpdateForm();
+                        _updateLayout();
                     });
                 }
             }
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    _beginConstruct(delegate { OnUpdateForm(); });
+                    _beginConstruct(delegate { _updateLayout(); });
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     (_fibonacci764 != null) && (_fibonacci1000 != null) && (_fibonacci1236 != null) &&
                     (_fibonacci1382 != null))
                 {
-                    _beginConstruct(delegate { OnUpdateForm(); });
+                    _beginConstruct(delegate { _updateLayout(); });
                 }
             }
         }

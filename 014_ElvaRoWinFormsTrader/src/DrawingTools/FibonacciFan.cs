@@ -690,7 +690,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     this._beginConstruct(delegate()
                     {
                         this.fanLabel4.Offset.Y = this.fanLabel3.Offset.Y = this.fanLabel2.Offset.Y = this.fanLabel1.Offset.Y = -value;
-                        this.UpdateArea();
+                        this._updateLayout();
                     });
                 }
             }
@@ -752,7 +752,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         private void RedrawLines()
         {
-            UpdateArea();
+            _updateLayout();
         }
     }
 }

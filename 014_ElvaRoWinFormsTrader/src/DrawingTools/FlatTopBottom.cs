@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 _extendLines = value;
 
-                if ((_polyLine != null) && (_polyLine2 != null) && (_fillArea != null)) ParameterChanged();
+                if ((_polyLine != null) && (_polyLine2 != null) && (_fillArea != null)) _updateLayout();
             }
         }
 
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             {
                 _magnetic = value;
 
-                if ((_polyLine != null) && (_polyLine2 != null) && (_fillArea != null)) ParameterChanged();
+                if ((_polyLine != null) && (_polyLine2 != null) && (_fillArea != null)) _updateLayout();
             }
         }
 

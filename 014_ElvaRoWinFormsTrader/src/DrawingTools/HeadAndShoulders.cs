@@ -649,7 +649,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         private void OnMagnetic()
         {
-            UpdateStyles();
+            _updateLayout();
         }
         #endregion
     }

@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     {
                         // Re-runs the state update, so turning Magnetic off repositions the ray
                         // right away.
-                        this.UpdateDrawingToolState();
+                        this._updateLayout();
                     });
                 }
             }

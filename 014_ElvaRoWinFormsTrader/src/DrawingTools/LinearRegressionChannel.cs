@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                         // Extension visibility also changes where the fills end, so the channel is
                         // recalculated.
                         _upperChannelExtensionLineSeries.Visible = _lowerChannelExtensionLineSeries.Visible = _extensionLineSeries.Visible = _showExtensions;
-                        UpdateCalculations();
+                        _updateLayout();
                     });
 
                     _beginConstruct(action); 
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     Action action = new Action(() =>
                     {
-                        UpdateCalculations();
+                        _updateLayout();
                     });
 
                     _beginConstruct(action); 
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     Action action = new Action(() =>
                     {
-                        UpdateCalculations();
+                        _updateLayout();
                     });
 
                     _beginConstruct(action);

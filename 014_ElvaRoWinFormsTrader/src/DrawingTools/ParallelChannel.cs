@@ -428,7 +428,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     // Geometry must be rebuilt because the extended and the bounded cases produce
                     // different point sets.
-                    UpdateVisuals();
+                    _updateLayout();
                 }
             }
         }
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _magnetic = value;
                 if (polygon != null && line1 != null && center_line != null && line2 != null)
                 {
-                    UpdateVisuals();
+                    _updateLayout();
                 }
             }
         }

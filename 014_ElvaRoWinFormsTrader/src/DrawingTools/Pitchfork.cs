@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
         private void OnMagneticChanged()
         {
-            ReDraw();
+            _updateLayout();
         }
         /// <summary>
         /// Builds all four series from the control points: (x1,y1) is the handle, and (x2,y2) and

@@ -390,7 +390,7 @@ public class PriceRange : DrawingTool
             // Changing extension recomputes the line geometry through the normal control point
             // update path.
             if (_lineSeries1 != null && _lineSeries3 != null)
-                _beginConstruct(() => UpdateControlPointPositions());
+                _beginConstruct(() => _updateLayout());
         }
     }
 
@@ -412,7 +412,7 @@ public class PriceRange : DrawingTool
             _extendRight = value;
 
             if (_lineSeries1 != null && _lineSeries3 != null)
-                _beginConstruct(() => UpdateControlPointPositions());
+                _beginConstruct(() => _updateLayout());
         }
     }
 
@@ -458,7 +458,7 @@ public class PriceRange : DrawingTool
             _magnetic = value;
 
             if (_lineSeries1 != null && _lineSeries2 != null && _lineSeries3 != null)
-                _beginConstruct(() => UpdateControlPointPositions());
+                _beginConstruct(() => _updateLayout());
         }
     }
 

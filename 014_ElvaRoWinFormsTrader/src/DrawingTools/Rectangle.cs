@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             // Theme changes rebuild the polygon points and control point visibility within one
             // update.
-            Update(delegate ()
+            _beginConstruct(delegate ()
             {
                 UpdateSeriesAndDependentStuff();
             });
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // in CreateRectangle.
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         series.Border.Color = _rectangleLineColor;
 
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _rectangleLineWidth = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         series.Border.Width = (float)_rectangleLineWidth;
                         ChartRoutines.UpdateLineAndControlPointStyle(helperSeries, (float)_rectangleLineWidth, LineColor);
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _fillColor = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         series.Fill.Color = _fillColor;
                     });
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // mode.
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         // Update tool's points, if magnetic mode changed.
                         ApplyChartThemeInternal();
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitYToStackSegment = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         series.LimitYToStackSegment = _limitYToStackSegment;
                     });

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            Update(delegate ()
+            _beginConstruct(delegate ()
             {
                 UpdateSeriesAndDependentStuff();
             });
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 if (series != null)
                 {
                     // Update tool's points with the new smoothness.
-                    ApplyChartThemeInternal();
+                    _updateLayout();
                 }
             }
         }
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _sineWaveLineColor = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         ChartRoutines.UpdateLineAndControlPointStyle(series, (float)_sineWaveLineWidth, _sineWaveLineColor);
                     });
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _sineWaveLineWidth = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         // The width is passed as double here, while the constructor path passes a
                         // float cast.
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _magnetic = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         // Update tool's points, if magnetic mode changed.
                         ApplyChartThemeInternal();
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _limitYToStackSegment = value;
                 if (series != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         series.LimitYToStackSegment = _limitYToStackSegment;
                     });

@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal override void _updateLayout()
         {
-            Update(delegate ()
+            _beginConstruct(delegate ()
             {
                 // Update annotation visibility.
                 SetVisibility();
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _textContent = value;
                 if (annotation != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         annotation.Text = _textContent;
                     });
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _textColor = value;
                 if (annotation != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         annotation.TextStyle.Color = _textColor;
                     });
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _fillColor = value;
                 if (annotation != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         annotation.Fill.Color = _fillColor;
                     });
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _borderColor = value;
                 if (annotation != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         annotation.BorderLineStyle.Color = _borderColor;
                     });
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _fontSize = value;
                 if (annotation != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         annotation.TextStyle.Font = new System.Drawing.Font(fontFamilyName, (float)_fontSize);
                     });
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _borderWidth = value;
                 if (annotation != null)
                 {
-                    Update(delegate ()
+                    _beginConstruct(delegate ()
                     {
                         annotation.BorderLineStyle.Width = _borderWidth;
                         // Padding is recalculated with the width so the text keeps clear of a

@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     {
                         leftextender.Visible = value;
                         rightextender.Visible = value;
-                        UpdateHistory();
+                        _updateLayout();
                     });
             }
         }
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         private void UpdateMagnetism()
         {
-            UpdateHistory();
+            _updateLayout();
         }
 
         #endregion

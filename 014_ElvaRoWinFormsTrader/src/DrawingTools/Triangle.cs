@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         private void UpdateMagnetism()
         {
-            UpdateHistory();
+            _updateLayout();
         }
 
         #endregion

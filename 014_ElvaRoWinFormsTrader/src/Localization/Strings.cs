@@ -200,5 +200,24 @@ namespace ElvaRo.WinForms.Trader.Localization
         internal const string Title = "Title";
         internal const string TwoHistogramsAndLineIndicator = "Two Histograms and Line";
         internal const string ValueLabelStyle = "ValueLabelStyle";
+
+        // Indicator titles and line names (plain texts from the member names)
+        internal const string IchimokuCloudTitle = "Ichimoku Cloud";
+        internal const string IchimokuCloudName = "Ichimoku Cloud";
+        internal const string TenkanSenName = "Tenkan-sen";
+        internal const string KijunSenName = "Kijun-sen";
+        internal const string SenkouSpanAName = "Senkou Span A";
+        internal const string SenkouSpanBName = "Senkou Span B";
+        internal const string ChikouSpanName = "Chikou Span";
+        internal const string OpenInterest = "Open Interest";
+        internal const string Overbought = "Overbought";
+        internal const string Oversold = "Oversold";
+        internal const string RelativeStrengthIndex = "Relative Strength Index";
+        internal const string VIDYA = "VIDYA";
+        internal const string VerticalHorizontalFilter = "Vertical Horizontal Filter";
+        internal const string Volume = "Volume";
+        internal const string Indicator_Performance_index = "Performance Index";
+        internal const string Indicator_Positive_volume_index = "Positive Volume Index";
+        internal const string Indicator_Pretty_good_oscillator = "Pretty Good Oscillator";
     }
 }

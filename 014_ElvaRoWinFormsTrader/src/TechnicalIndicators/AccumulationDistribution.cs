@@ -181,7 +181,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         void ObjectAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string labelsFormat = ChartRoutines.kddxl(e.Axis);
+            string labelsFormat = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != labelsFormat)
             {
                 e.CancelRendering = true;
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            ajwep();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            ajwep();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

@@ -3,7 +3,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -185,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recalculate.
             foreach (Indicator ind in _owner.Indicators)
                 ind.OnSourceUpdated(this);
-            RequestAxisChart();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         #region constructor
         public AverageDirectionalIndex()
-        : base()
+        : base(null, null)
         {
             base.Title = "Average Directional Index";
             LineColor = Definitions.AppearanceSettings.IndicatorBlue;
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.OnSourceUpdated(this);
             }
 
-            UpdateDataFinished();
+            FitSegmentYAxis();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType offsetValueLabelType)
         {

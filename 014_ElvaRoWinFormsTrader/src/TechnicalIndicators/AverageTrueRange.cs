@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         #region constructor
         public AverageTrueRange()
-        : base()
+        : base(null, null)
         {
             base.Title = "Average True Range";
             LineColor = Definitions.AppearanceSettings.IndicatorBlue;
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.OnSourceUpdated(this);
             }
 
-            UpdateDataFinished();
+            FitSegmentYAxis();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType offsetValueLabelType)
         {

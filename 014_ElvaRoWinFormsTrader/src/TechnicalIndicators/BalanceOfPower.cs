@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			foreach (Indicator i in _owner.Indicators)
 				i.OnSourceUpdated(this);
 
-			FitValueAxes();
+			FitSegmentYAxis();
 		}
 
 		internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     if (MessageBox.Show("Do you want to remove " + Title + " from the chart?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
-                        Delete();
+                        RemoveIndicator();
                     }
                 }
             };

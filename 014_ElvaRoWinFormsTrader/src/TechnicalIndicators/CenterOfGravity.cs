@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
             }
             // Runs after the series are filled so that the available range covers the new data.
-            UpdateAvailableRange();
+            FitSegmentYAxis();
         }
  
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

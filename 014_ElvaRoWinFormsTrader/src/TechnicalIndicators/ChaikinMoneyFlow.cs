@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 ind.OnSourceUpdated(this);
             }
-            this.ProcessIndicatorValueUpdateInternal();
+            this.FitSegmentYAxis();
 
         }
 

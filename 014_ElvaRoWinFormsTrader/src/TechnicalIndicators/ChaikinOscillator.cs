@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void _yAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string format = ChartRoutines.GetLabelsNumberFormat(e.Axis);
+            string format = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != format)
             {
                 e.CancelRendering = true;
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 ind.OnSourceUpdated(this);
             }
-            this.ProcessIndicatorValueUpdateInternal();
+            this.FitSegmentYAxis();
 
         }
 

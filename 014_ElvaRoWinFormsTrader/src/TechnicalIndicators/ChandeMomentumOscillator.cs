@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 i.OnSourceUpdated(this);
             }
 
-            _update();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabel)

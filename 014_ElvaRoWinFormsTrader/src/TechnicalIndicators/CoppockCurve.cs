@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
@@ -133,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Recolouring goes through the chart painter so the series, the value label
                     // and the redraw change together as one step.
-                    _tradingChartPainter.Invoke(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -153,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_curveSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, value, this.LineColor); this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, value, this.LineColor); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -173,7 +172,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitToStack = value;
                 if (_curveSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { _curveSeries.LimitYToStackSegment = _limitToStack; _label.LimitYToStackSegment = _limitToStack; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { _curveSeries.LimitYToStackSegment = _limitToStack; _label.LimitYToStackSegment = _limitToStack; this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -346,7 +345,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            AsignBrushesToSegment();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
@@ -98,7 +97,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The line, the value label colour and the redraw are changed together on the
                     // chart painter.
-                    _tradingChartPainter.Invoke(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -118,7 +117,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_curveSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, value, this.LineColor); this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, value, this.LineColor); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -140,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The curve and the zero centre line are clipped together so that they never
                     // disagree.
-                    _tradingChartPainter.Invoke(() => { _curveSeries.LimitYToStackSegment = _centerLine.LimitYToStackSegment = _limitToStack; _label.LimitYToStackSegment = _limitToStack;  this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { _curveSeries.LimitYToStackSegment = _centerLine.LimitYToStackSegment = _limitToStack; _label.LimitYToStackSegment = _limitToStack;  this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }

@@ -5,7 +5,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -61,7 +60,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_lineSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -78,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_lineSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, value, this.LineColor); this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, value, this.LineColor); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -95,7 +94,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _trackIndicator = value;
                 if (_lineSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { this._lineSeries.CursorTrackEnabled = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { this._lineSeries.CursorTrackEnabled = value; this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -112,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitToSegment = value;
                 if (_lineSeries != null)
                 {
-                    _tradingChartPainter.Invoke(() => { this._lineSeries.LimitYToStackSegment = value; this._label.LimitYToStackSegment = value; this.Update(IndicatorUpdateFlags.Appearance);  });
+                    ApplyIfConstructed(() => { this._lineSeries.LimitYToStackSegment = value; this._label.LimitYToStackSegment = value; this.Update(IndicatorUpdateFlags.Appearance);  });
                 }
             }
         }
@@ -168,7 +167,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 if (MessageBox.Show("Remove " + Title + "?", Title, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                 {
-                    this.RemoveObject();
+                    this.RemoveIndicator();
                 }
             }
         }

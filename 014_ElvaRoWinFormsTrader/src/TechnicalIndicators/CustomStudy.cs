@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Resources;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Trader;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
@@ -62,8 +61,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _indicatorPanes = new List<ValueLabel>();
             // Starting Y range for custom data; values added later are not used to rescale it
             // here.
-            AxisY.SetRange(-100, 100);
-            AxisY.Title.Text = Title;
+            _segmentYAxis.SetRange(-100, 100);
+            _segmentYAxis.Title.Text = Title;
             _objectsConstructed = true;
         }
 
@@ -258,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 ind.OnSourceUpdated(this);
             }
-            UpdateVisualizedData();
+            FitSegmentYAxis();
 
             _owner.EndUpdate();
         }

@@ -5,7 +5,6 @@ using ElvaRo.WinForms.Trader;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Charting.Annotations;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators 
@@ -60,8 +59,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_indicatorSeries, LineWidth, _lineColor);
 
             // Starting Y range only; it is not fitted to the DPO values.
-            AxisY.SetRange(0, 100);
-            AxisY.Title.Text = Title;
+            _segmentYAxis.SetRange(0, 100);
+            _segmentYAxis.Title.Text = Title;
 
             _valueLabel = new ValueLabel(_owner, _xAxisBound, AxisY);
             _valueLabel.SetValueLabelColor(_lineColor);
@@ -203,7 +202,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 ind.OnSourceUpdated(this);
             }
-            UpdateVisualizedData();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType newType) 

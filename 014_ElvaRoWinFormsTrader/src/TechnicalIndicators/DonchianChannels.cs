@@ -8,7 +8,6 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting;
 
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -139,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // the indicator in place.
             if ((e.Button == MouseButtons.Right) && (MessageBox.Show("Remove " + Title + "?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes))
             {
-                RemoveFromChart();
+                RemoveIndicator();
             }
         }
 

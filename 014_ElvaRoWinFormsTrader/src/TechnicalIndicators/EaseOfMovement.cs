@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.OnSourceUpdated(this);
             }
 
-            this.DrawExtraGraphics();
+            this.FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

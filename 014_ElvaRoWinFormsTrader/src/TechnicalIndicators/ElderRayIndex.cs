@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
             }
 
-            RecalculateSubSegments();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void ValueAxisY_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string labelFormat = ChartRoutines.GetLabelsFormat(e.Axis);
+            string labelFormat = ChartRoutines.GetABCSuffix(e.Axis);
 
             if (e.Axis.GetLabelsFormat() != labelFormat)
             {
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
             }
 
-            RecalculateSubSegments();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 
@@ -127,7 +126,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 if (MessageBox.Show("Do you want to remove\n" + Title + "?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    Dispose();
+                    RemoveIndicator();
                 }
             }
             return;

@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.OnSourceUpdated(this);
             }
             // The axis is not reset to 0..100 here. The range is recalculated from the new points.
-            onSourceRangeChanged();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
             }
 
-            UpdateLegend();
+            FitSegmentYAxis();
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -66,7 +65,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ChikouSpanColor = Definitions.AppearanceSettings.MovingAveragePink;
 			SenkouSpanAColor = Definitions.AppearanceSettings.IndicatorRed;
 			SenkouSpanBColor = Definitions.AppearanceSettings.IndicatorGreen;
-			Title = Constants.IchimokuCloudTitle;
+			Title = Localization.Strings.IchimokuCloudTitle;
 		}
 
 		internal override void AttachToChart(TradingChart chart)
@@ -201,7 +200,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				// Only a right click with a Yes answer removes the indicator. Any other answer
 				// leaves it on the chart.
-				if (MessageBox.Show(Constants.RemoveIndicatorQuestionStart + Title + Constants.RemoveIndicatorQuestionEnd,
+				if (MessageBox.Show(Localization.Strings.RemoveIndicatorConfirm1 + Title + Localization.Strings.RemoveIndicatorConfirm2,
 					Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
 					RemoveIndicator();
 			}
@@ -214,15 +213,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		internal override String GetCursorTitle(SeriesBaseXY series)
 		{
-			if (series == _tenkanSenSeries) return Constants.TenkanSenName;
-			else if (series == _kijunSenSeries) return Constants.KijunSenName;
-			else if (series == _chikouSpanSeries) return Constants.ChikouSpanName;
-			else if (series == _senkouSpanASeries) return Constants.SenkouSpanAName;
-			else if (series == _senkouSpanBSeries) return Constants.SenkouSpanBName;
+			if (series == _tenkanSenSeries) return Localization.Strings.TenkanSenName;
+			else if (series == _kijunSenSeries) return Localization.Strings.KijunSenName;
+			else if (series == _chikouSpanSeries) return Localization.Strings.ChikouSpanName;
+			else if (series == _senkouSpanASeries) return Localization.Strings.SenkouSpanAName;
+			else if (series == _senkouSpanBSeries) return Localization.Strings.SenkouSpanBName;
 
 			// The cloud series, and any series not matched above, get the indicator's overall
 			// name.
-			return Constants.IchimokuCloudName;
+			return Localization.Strings.IchimokuCloudName;
 		}
 
 		internal override int GetBufferSize(SeriesBaseXY series = null)

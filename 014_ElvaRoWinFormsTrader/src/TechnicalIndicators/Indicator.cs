@@ -94,8 +94,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // source reset happens later through the owner's pending lists.
                     if (i is SegmentIndicator)
                     {
-                        _owner._pendingIndicators.Add(i);
-                        _owner._pendingSourceResets.Add(true);
+                        _owner._indicatorList.Add(i);
+                        _owner._indicatorVisibility.Add(true);
                     }
                     else
                         i.SetSource(null);
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             else if (conflict)
             {
                 _sourceIndicator = null;
-                _owner.ReportError("This would result in a circular dependency.");
+                _owner.ShowLicenseError("This would result in a circular dependency.");
             }
             else
                 _sourceIndicator = indicator;
@@ -275,8 +275,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 if (_owner._isRemovingIndicator)
                 {
-                    _owner._pendingIndicators.Add(this);
-                    _owner._pendingSourceResets.Add(false);
+                    _owner._indicatorList.Add(this);
+                    _owner._indicatorVisibility.Add(false);
                 }
                 else
                     _owner.UpdateIndicators(new List<Indicator> { this }, IndicatorUpdateFlags.Data);

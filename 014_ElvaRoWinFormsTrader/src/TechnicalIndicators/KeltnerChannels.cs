@@ -210,7 +210,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         ohhsr.LineStyleLow.Color = value;
                         // The middle line takes width and colour together, so the width is passed
                         // back in unchanged here.
-                        ohhup.UpdateLineAndPointStyle(LineWidth, value);
+                        ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
                         ohhsv.SetValueLabelColor(value);
                         ohhuq.SetValueLabelColor(value);
                         ohhsw.SetValueLabelColor(value);
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         ohhsr.LineStyleHigh.Width = value;
                         ohhsr.LineStyleLow.Width = value;
-                        ohhup.UpdateLineAndPointStyle(value, LineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.ohhup.AllowUserInteraction = false;
             this.ohhup.CursorTrackEnabled = TrackIndicator;
             _view.PointLineSeries.Add(this.ohhup);
-            ohhup.UpdateLineAndPointStyle(this.LineWidth, this.LineColor);
+            ChartRoutines.UpdateLineAndPointStyle(ohhup, this.LineWidth, this.LineColor);
 
             this.ohhsr.LimitYToStackSegment = this.ohhup.LimitYToStackSegment = this.LimitYToStackSegment;
 

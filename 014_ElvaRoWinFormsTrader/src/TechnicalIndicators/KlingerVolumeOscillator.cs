@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         
         void _pAxisY_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string numberFormat = ChartRoutines.DetermineAutoLabelsNumberFormat(e.Axis);
+            string numberFormat = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != numberFormat)
             {
                 // Automatic label formatting is turned off for this axis, so this handler picks

@@ -4,7 +4,6 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using System.Drawing;
-using static ElvaRo.WinForms.Trader.Definitions;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -30,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Create and add statistical Kurtosis indicator to TradingChart.
         /// </summary>
-        public Kurtosis() : base()
+        public Kurtosis() : base(null, null)
         {
             Title = DefaultTitle;
             LineColor = Definitions.AppearanceSettings.IndicatorPale;
@@ -47,7 +46,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _kurtosisSeries.LimitYToStackSegment = LimitYToStackSegment;
 
-            _kurtosisSeries.UpdateLineAndPointStyle(LineWidth, LineColor);
+            ChartRoutines.UpdateLineAndPointStyle(_kurtosisSeries, LineWidth, LineColor);
 
             // The Y axis starts at 0 to 100, which the kurtosis values can exceed.
             _segmentYAxis.SetRange(0.0, 100.0);
@@ -213,7 +212,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // What this does is create a sequence that calls KURTOSIS Update in manner that correct XPos is passed. 
             foreach (Indicator indicator in _owner.Indicators) { indicator.OnSourceUpdated(this); }
-            ajwep();
+            FitSegmentYAxis();
         }
 
         // Indicator drawing order priority amongst all indicators.
@@ -275,7 +274,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // and redraw stay together.
                     ApplyIfConstructed(() =>
                     {
-                        _kurtosisSeries.UpdateLineAndPointStyle(LineWidth, value);
+                        ChartRoutines.UpdateLineAndPointStyle(_kurtosisSeries, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -296,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     ApplyIfConstructed(() =>
                     {
-                        _kurtosisSeries.UpdateLineAndPointStyle(value, LineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_kurtosisSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -4,7 +4,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -165,7 +164,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             foreach (Indicator item in _owner.Indicators)
                 item.OnSourceUpdated(this);
 
-            OnUpdate_PostProcedures();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType _value)
@@ -381,7 +380,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             foreach (Indicator item in _owner.Indicators)
                 item.OnSourceUpdated(this);
 
-            OnUpdate_PostProcedures();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType _value)

@@ -4,7 +4,6 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using System.Drawing;
-using static ElvaRo.WinForms.Trader.Definitions;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -29,7 +28,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Create and add statistical simple linear regression indicator to TradingChart.
         /// </summary>
-        public LinearRegression() : base()
+        public LinearRegression() : base(null, null)
         {
             Title = DefaultTitle;
             LineColor = Definitions.AppearanceSettings.IndicatorBlue;
@@ -46,7 +45,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _r2Series.LimitYToStackSegment = LimitYToStackSegment;
 
-            _r2Series.UpdateLineAndPointStyle(LineWidth, LineColor);
+            ChartRoutines.UpdateLineAndPointStyle(_r2Series, LineWidth, LineColor);
 
             // The R2 axis starts at 0 to 100.
             _segmentYAxis.SetRange(0.0, 100.0);
@@ -210,7 +209,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // What this does is create a sequence that calls LINEARREGRESSION Update in manner that correct XPos is passed. 
             foreach (Indicator indicator in _owner.Indicators) { indicator.OnSourceUpdated(this); }
-            ajwep();
+            FitSegmentYAxis();
         }
 
         // Indicator drawing order priority amongst all indicators.
@@ -253,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     ApplyIfConstructed(() =>
                     {
-                        _r2Series.UpdateLineAndPointStyle(LineWidth, value);
+                        ChartRoutines.UpdateLineAndPointStyle(_r2Series, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -274,7 +273,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     ApplyIfConstructed(() =>
                     {
-                        _r2Series.UpdateLineAndPointStyle(value, LineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_r2Series, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

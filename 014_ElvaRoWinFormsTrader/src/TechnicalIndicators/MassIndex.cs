@@ -4,7 +4,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -168,7 +167,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Dependent indicators are told after the line is updated so they read the new values.
             foreach(var indicator in _owner.Indicators)
                 indicator.OnSourceUpdated(this);
-            FitAxisToLongerData();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -119,7 +118,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			if (e.Button == MouseButtons.Right
 				&& MessageBox.Show("Do you want to remove " + Title + " from the chart?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
-				DeleteObjects();
+				RemoveIndicator();
 			}
 		}
 		#endregion

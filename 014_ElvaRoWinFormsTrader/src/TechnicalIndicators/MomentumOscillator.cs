@@ -5,7 +5,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -211,7 +210,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Runs after the updates are queued, so overlay indicators on this segment redraw
             // against the new values.
-            RefreshOverlayIndicators(); 
+            FitSegmentYAxis(); 
 		}
 		#endregion
         internal override void ApplyValueLabelStyle(ValueLabelType Type)

@@ -11,7 +11,6 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Trader.Definitions;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -133,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // does nothing.
             if (e.Button == MouseButtons.Right && MessageBox.Show("Are you sure you want to remove \"" + Title + "\" indicator from the chart?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
-                RemoveFromChart();
+                RemoveIndicator();
             }
         }
 

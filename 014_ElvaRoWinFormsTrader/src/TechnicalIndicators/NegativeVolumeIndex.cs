@@ -9,7 +9,6 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Trader.Definitions;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -211,7 +210,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.OnSourceUpdated(this);
             }
 
-            UpdateSegment();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		private void _yAxis_RangeChanged(Object sender, RangeChangedEventArgs e)
 		{
-			string labelsFormat = ChartRoutines.GetLabelsFormatString(e.Axis);
+			string labelsFormat = ChartRoutines.GetABCSuffix(e.Axis);
 			if (e.Axis.GetLabelsFormat() != labelsFormat)
 			{
 				e.CancelRendering = true;
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			}
 
 			// trigger recalculation forces
-			triggerRecalculationForces();
+			FitSegmentYAxis();
 		}
 
 		internal override void ApplyValueLabelStyle(ValueLabelType value)

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public OpenInterest() : base(null, null)
         {
-            Title = Localization.TechnicalAnalysis.OpenInterest;
+            Title = Localization.Strings.OpenInterest;
             Color = Definitions.AppearanceSettings.IndicatorPale;
         }
 
@@ -75,13 +75,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Add(m_plsOpenInterest);
 
             //Configure open interest axis
-            AxisY.Title.Text = Title;
-            AxisY.AutoFormatLabels = false;
+            _segmentYAxis.Title.Text = Title;
+            _segmentYAxis.AutoFormatLabels = false;
             // Starting range before any data arrives. UpdateOiLine refits the axis to the data
             // once points are added.
-            AxisY.SetRange(0.0, 1000.0);
+            _segmentYAxis.SetRange(0.0, 1000.0);
             //This ensures that y-axis labels always show suitable amount of decimals
-            AxisY.RangeChanged += new AxisBase.RangeChangedEventHandler(m_axisYRange_RangeChanged);
+            _segmentYAxis.RangeChanged += new AxisBase.RangeChangedEventHandler(m_axisYRange_RangeChanged);
             //Set atleast basic line style for openinterest line
             ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, LineWidth, Color);
 
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Detaches the handler with a new delegate instance. Removal matches on target and
             // method, so this unhooks the handler that was attached at initialization.
-            AxisY.RangeChanged -= new AxisBase.RangeChangedEventHandler(m_axisYRange_RangeChanged);
+            _segmentYAxis.RangeChanged -= new AxisBase.RangeChangedEventHandler(m_axisYRange_RangeChanged);
 
             _view.PointLineSeries.Remove(m_plsOpenInterest);
             m_plsOpenInterest.Dispose();
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         void m_axisYRange_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            var itemFormat = ChartRoutines.GetItemLabelFormat(e.Axis);
+            var itemFormat = ChartRoutines.GetABCSuffix(e.Axis);
             // Changing the number format during a range change would redraw with stale labels, so
             // this rendering pass is cancelled. The next range change, seen through the new
             // format, finds the formats equal and renders.
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             bool dummy;
             // The fit result is not needed, so it goes into a discarded out variable.
-            AxisY.Fit(0, out dummy, false, false);
+            _segmentYAxis.Fit(0, out dummy, false, false);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				if (MessageBox.Show("Delete " + Title + " from chart?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
 				{
-					ClearIndicator();
+					RemoveIndicator();
 				}
 			}
 		}

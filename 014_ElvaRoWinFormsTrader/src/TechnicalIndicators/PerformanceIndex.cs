@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
@@ -110,7 +109,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public PerformanceIndex()
             : base(null, null)
         {
-            Title = _Strings.Indicator_Performance_index;
+            Title = Localization.Strings.Indicator_Performance_index;
             this.LineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
         }
 
@@ -296,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Runs after dependents are notified so label positions reflect every updated
             // indicator.
-            FinalizeValueIndicatorYCoordinates();
+            FitSegmentYAxis();
         }
 
 

@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
@@ -112,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public PositiveVolumeIndex()
             : base(null, null)
         {
-            Title = _Strings.Indicator_Positive_volume_index;
+            Title = Localization.Strings.Indicator_Positive_volume_index;
 
             this.LineColor = Definitions.AppearanceSettings.UpperLine;
         }
@@ -282,7 +281,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indi.OnSourceUpdated(this);
 
             // Label positions are settled after dependent indicators have been notified.
-            FinalizeValueIndicatorYCoordinates();
+            FitSegmentYAxis();
         }
 
 

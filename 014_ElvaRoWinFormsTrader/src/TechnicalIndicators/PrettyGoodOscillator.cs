@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
@@ -195,7 +194,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public PrettyGoodOscillator()
             : base(null, null)
         {
-            Title = _Strings.Indicator_Pretty_good_oscillator;
+            Title = Localization.Strings.Indicator_Pretty_good_oscillator;
             this.LineColor = Definitions.AppearanceSettings.IndicatorOrange;
         }
 
@@ -367,7 +366,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indi.OnSourceUpdated(this);
 
             // Runs last so the label positions reflect all notified dependents.
-            FinalizeValueIndicatorYCoordinates();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType location)

@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void YAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string format = ChartRoutines.GetYAxisLabelFormat(e.Axis);
+            string format = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != format)
             {
                 e.CancelRendering = true;
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
             }
 
-            _UpdateThresholds();
+            FitSegmentYAxis();
         }
 
 

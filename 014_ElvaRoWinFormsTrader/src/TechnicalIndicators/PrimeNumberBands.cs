@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         "Remove " + Title + " from the chart?",
                         Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    _RemoveIndicatorObject();
+                    RemoveIndicator();
                     return;
                 }
             }

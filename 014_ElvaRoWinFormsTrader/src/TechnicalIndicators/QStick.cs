@@ -1,7 +1,6 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.Collections.Generic;
@@ -201,7 +200,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Notifies all indicators of the change, so those fed by this one can refresh.
                 indicator.OnSourceUpdated(this);
             }
-            ajwep();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -278,7 +277,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            UpdateParentSeriesSelectionEventHandler();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

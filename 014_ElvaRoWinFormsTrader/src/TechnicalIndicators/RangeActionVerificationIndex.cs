@@ -1,7 +1,6 @@
 using System;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -227,7 +226,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            UpdateParentSeriesSelectionEventHandler();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -1,7 +1,6 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 
@@ -239,7 +238,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 item.OnSourceUpdated(this);
             }
 
-            ajwep();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)

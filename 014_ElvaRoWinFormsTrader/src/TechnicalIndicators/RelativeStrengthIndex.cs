@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public RelativeStrengthIndex() : base(null, null)
         {
-            Title = Localization.TechnicalAnalysis.RelativeStrengthIndex;
+            Title = Localization.Strings.RelativeStrengthIndex;
             Color = Definitions.AppearanceSettings.IndicatorPale;
             HighColor = Definitions.AppearanceSettings.RsiHighColor;
             LowColor = Definitions.AppearanceSettings.RsiLowColor;
@@ -127,8 +127,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_plsRelativeStrengthIndex.DataBreaking.Value = double.NaN;
             m_plsRelativeStrengthIndex.DataBreaking.Enabled = true;
             // Lets the axis draw the same value-range colour bands as the series.
-            AxisY.PaletteSeries = m_plsRelativeStrengthIndex;
-            AxisY.UsePalette = true;
+            _segmentYAxis.PaletteSeries = m_plsRelativeStrengthIndex;
+            _segmentYAxis.UsePalette = true;
 
             //High threshold level
             m_constantLineHighThreshold = new ConstantLine(_view, m_axisX, AxisY);
@@ -165,10 +165,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // call after the line style is set reapplies the band colours.
             UpdateAppearance();
 
-            AxisY.CustomTicksEnabled = true;
+            _segmentYAxis.CustomTicksEnabled = true;
 
-            AxisY.SetRange(0.0, 100.0);
-            AxisY.Title.Text = Title;
+            _segmentYAxis.SetRange(0.0, 100.0);
+            _segmentYAxis.Title.Text = Title;
 
             _view.PointLineSeries.Add(m_plsRelativeStrengthIndex);
 
@@ -312,14 +312,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_plsRelativeStrengthIndex.ValueRangePalette.Steps[1].MaxValue = HighThreshold;
             // Clears and rebuilds the four axis labels so the threshold labels move and recolour
             // with the current settings.
-            ChartRoutines.DisposeAllAndClear(AxisY.CustomTicks);
-            AxisY.CustomTicks.Add(new CustomAxisTick(AxisY, 0, Localization.TechnicalAnalysis.Oversold, 8, true, AxisY.MajorDivTickStyle.Color, CustomTickStyle.Text));
-            // LowThreshold.ToString is given Localization.TechnicalAnalysis.Oversold as its format
+            ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 0, Localization.Strings.Oversold, 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.Text));
+            // LowThreshold.ToString is given Localization.Strings.Oversold as its format
             // string, and the high threshold label on the next line is given the same one.
-            AxisY.CustomTicks.Add(new CustomAxisTick(AxisY, LowThreshold, LowThreshold.ToString(Localization.TechnicalAnalysis.Oversold), 8, true, LowColor, CustomTickStyle.Text));
-            AxisY.CustomTicks.Add(new CustomAxisTick(AxisY, HighThreshold, HighThreshold.ToString(Localization.TechnicalAnalysis.Oversold), 8, true, HighColor, CustomTickStyle.Text));
-            AxisY.CustomTicks.Add(new CustomAxisTick(AxisY, 100, Localization.TechnicalAnalysis.Overbought, 8, true, AxisY.MajorDivTickStyle.Color, CustomTickStyle.Text));
-            AxisY.InvalidateCustomTicks();
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, LowThreshold, LowThreshold.ToString(Localization.Strings.Oversold), 8, true, LowColor, CustomTickStyle.Text));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, HighThreshold, HighThreshold.ToString(Localization.Strings.Oversold), 8, true, HighColor, CustomTickStyle.Text));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 100, Localization.Strings.Overbought, 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.Text));
+            _segmentYAxis.InvalidateCustomTicks();
         }
 
         internal void UpdateSeriesData(double[] xValues, double[] yValues)
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             // Restores the fixed 0..100 range after every data update, since the series is
             // excluded from autofit.
-            AxisY.SetRange(0.0, 100.0);
+            _segmentYAxis.SetRange(0.0, 100.0);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // are recomputed.
             foreach (Indicator indicator in _owner.Indicators)
                 indicator.OnSourceUpdated(this);
-            updateAllChartIndicatorLimits();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -826,7 +826,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// the points are added, or they would read stale values.
 				indicator.OnSourceUpdated(this);
 			}
-			UpdateLinkedIndicator();
+			FitSegmentYAxis();
 		}
 
 		internal override void ApplyValueLabelStyle(ValueLabelType type)

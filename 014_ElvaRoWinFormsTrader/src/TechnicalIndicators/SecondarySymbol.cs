@@ -6,7 +6,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
-using static ElvaRo.WinForms.Trader.Definitions;
 
 
 using StringTable=ElvaRo.WinForms.Trader.rynno.ltzxu;

@@ -247,10 +247,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         cl.Title.Text == Definitions.SegmentValueLine &&
                         cl.Visible)
                     {
-                        _owner.cjuns(cl);
+                        _owner.UpdateConstantLineYValue(cl);
                     }
                 }
-                _owner.cjuns(line);
+                _owner.UpdateConstantLineYValue(line);
                 UpdateRemoveButtonPosition();
                 _owner.EndUpdate();
                 // Clearing the flag last keeps the ValueChanged events raised by the repositioning
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // The size line is placed in this axis's values, so it is repositioned whenever
                 // the range changes.
-                _owner.cjuns(_sizeLine);
+                _owner.UpdateConstantLineYValue(_sizeLine);
             }
         }
         internal void UpdateRemoveButtonPosition()

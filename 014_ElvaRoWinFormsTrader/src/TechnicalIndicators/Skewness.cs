@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // recalculate, and then the limits are refreshed.
             foreach (Indicator indicator in _owner.Indicators)
                 indicator.OnSourceUpdated(this);
-            updateAllChartIndicatorLimits();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

@@ -5,7 +5,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -175,7 +174,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 ind.OnSourceUpdated(this);
             }
-            ajwep();
+            FitSegmentYAxis();
         }
 
 

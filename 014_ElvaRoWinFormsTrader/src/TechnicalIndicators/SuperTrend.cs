@@ -1,7 +1,6 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
@@ -71,7 +70,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     DialogResult dialogResult = MessageBox.Show("Do you want to remove " + Title + " indicator?", Title, MessageBoxButtons.YesNo);
                     if (dialogResult == DialogResult.Yes)
                     {
-                        RemoveFromChart();
+                        RemoveIndicator();
                     }
                 }
             };

@@ -6,7 +6,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -53,7 +52,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Creates a new instance of <see cref="SwingIndex"/>.
         /// </summary>
         public SwingIndex()
-            : base()
+            : base(null, null)
         {
             // Setting LineColor here only stores the value, because the series does not exist yet
             // and the setter skips chart work while it is null.

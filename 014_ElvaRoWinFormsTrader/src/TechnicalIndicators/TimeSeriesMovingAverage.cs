@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -24,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Creates a new instance of <see cref="TimeSeriesMovingAverage"/>.
         /// </summary>
         public TimeSeriesMovingAverage()
-            : base()
+            : base(null, null, null, null)
         {
             Title = STANDARD_TITLE;
             PeriodCount = 25;

@@ -7,7 +7,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -48,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Creates a new instance of <see cref="TradeVolumeIndex"/>.
         /// </summary>
         public TradeVolumeIndex()
-            : base()
+            : base(null, null)
         {
             Title = STANDARD_TITLE;
             // Only stores the color, because the series is still null in the constructor.
@@ -132,7 +131,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void _yAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string format = ChartRoutines.GetFormatForAxisLabels(e.Axis);
+            string format = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != format)
             {
                 e.CancelRendering = true;

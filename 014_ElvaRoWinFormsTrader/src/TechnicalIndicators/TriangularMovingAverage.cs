@@ -1,6 +1,5 @@
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -19,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #region ======================== CTR =========================
         public TriangularMovingAverage()
-            : base()
+            : base(null, null, null, null)
         {
             Title = STANDARD_TITLE;
             PeriodCount = 20;

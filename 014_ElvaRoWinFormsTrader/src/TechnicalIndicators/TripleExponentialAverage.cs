@@ -6,7 +6,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -264,7 +263,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				ind.OnSourceUpdated(this);
 
 			// Proceed base
-			OnValuesUpdated();
+			FitSegmentYAxis();
 		}
 
 		internal override void ApplyValueLabelStyle(ValueLabelType labelType)

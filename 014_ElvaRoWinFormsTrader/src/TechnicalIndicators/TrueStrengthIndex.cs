@@ -7,7 +7,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -313,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         indicator.OnSourceUpdated(this);
       }
 
-      this.OnViewRangeChanged();
+      this.FitSegmentYAxis();
     }
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -6,7 +6,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -232,7 +231,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         indicator.OnSourceUpdated(this);
       }
 
-      this.OnViewRangeChanged();
+      this.FitSegmentYAxis();
     }
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // HistogramsStacked is set.
             UpdateHistogramStackingStatus();
 
-			StartIndicatorCalculations();
+			FitSegmentYAxis();
 			_owner.EndUpdate();
 		}
 
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			helperValues.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
 			helperValues.SetValueLabelColor(color);
 
-			StartIndicatorCalculations();
+			FitSegmentYAxis();
 			_owner.EndUpdate();
         }
 
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			foreach (var indicator in _owner.Indicators)
 				indicator.OnSourceUpdated(this);
 
-			StartIndicatorCalculations();
+			FitSegmentYAxis();
 		}
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       if (e.Button == System.Windows.Forms.MouseButtons.Right)
       {
         if (System.Windows.Forms.MessageBox.Show("Remove indicator '" + Title + "'?", Title, System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
-          DeInitialize();
+          RemoveIndicator();
       }
     }
 

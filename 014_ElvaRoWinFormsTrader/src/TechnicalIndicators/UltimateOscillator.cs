@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.OnSourceUpdated(this);
             }
 
-            ajwep();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType style)

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 
@@ -23,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public VIDYA() :
             base(null, null, null, null)
         {
-            this.Title = TechnicalIndicatorDefaultTitle.VIDYA;
+            this.Title = Localization.Strings.VIDYA;
             this.PeriodCount = 9;
             this.Color = Definitions.AppearanceSettings.MovingAverageCyan;
         }

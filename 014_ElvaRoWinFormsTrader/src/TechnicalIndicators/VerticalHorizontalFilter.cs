@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 
@@ -34,7 +33,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public VerticalHorizontalFilter()
             : base(null, null)
         {
-            this.Title = TechnicalIndicatorDefaultTitle.VerticalHorizontalFilter;
+            this.Title = Localization.Strings.VerticalHorizontalFilter;
             this.LineColor = Definitions.AppearanceSettings.IndicatorGreen;
         }
 
@@ -210,7 +209,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.OnSourceUpdated(this);
 
             // in chart updates
-            setValuesInNextUpdate();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType defaultStrip)

@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public Volume()
             : base(null, null)
         {
-            this.Title = TechnicalIndicatorDefaultTitle.Volume;
+            this.Title = Localization.Strings.Volume;
         }
 
         #endregion constructors
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 if (MessageBox.Show("Are you sure you want to remove the " + Title + " indicator?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    this.uninitialize();
+                    this.RemoveIndicator();
                 }
             }
         }

@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal bool _limitYToStackSegment = true;
 
         public VolumeOscillator()
-            : base()
+            : base(null, null)
         {
             // These setters run before the series exist, so they only store the values.
             Title = "Volume Oscillator";
@@ -127,8 +127,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // formatting.
             _segmentYAxis.RangeChanged += _axisY_RangeChanged;
 
-            _voLine.UpdateLineAndPointStyle(LineWidth, VOLineColor);
-            _signalLine.UpdateLineAndPointStyle(LineWidth, SignalLineColor);
+            ChartRoutines.UpdateLineAndPointStyle(_voLine, LineWidth, VOLineColor);
+            ChartRoutines.UpdateLineAndPointStyle(_signalLine, LineWidth, SignalLineColor);
 
             // All four series take the same clipping setting. The bar series is left out of this.
             _histogramLines.LimitYToStackSegment =
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // When the axis range changes, the label format is recomputed. If it differs, this
             // render pass is cancelled and the format is applied, so labels never draw with a
             // format that does not suit the new range.
-            string newLabelFormat = ChartRoutines.GetLabelFormat(e.Axis);
+            string newLabelFormat = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != newLabelFormat)
             {
                 e.CancelRendering = true;
@@ -575,8 +575,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // several.
                     this.ApplyIfConstructed(() =>
                     {
-                        _voLine.UpdateLineAndPointStyle(_lineWidth, _VOLineColor);
-                        _signalLine.UpdateLineAndPointStyle(_lineWidth, _signalLineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_voLine, _lineWidth, _VOLineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_signalLine, _lineWidth, _signalLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     this.ApplyIfConstructed(() =>
                     {
-                        _voLine.UpdateLineAndPointStyle(_lineWidth, _VOLineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_voLine, _lineWidth, _VOLineColor);
                         _voTrackerMarker.SetValueLabelColor(_VOLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     this.ApplyIfConstructed(() =>
                     {
-                        _signalLine.UpdateLineAndPointStyle(_lineWidth, _signalLineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_signalLine, _lineWidth, _signalLineColor);
                         _signalTrackerMarker.SetValueLabelColor(_signalLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
@@ -206,7 +205,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             for (int i = 0; i < _owner.Indicators.Count; i++)
                 _owner.Indicators[i].OnSourceUpdated(this);
 
-            OnDataUpdated();
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)

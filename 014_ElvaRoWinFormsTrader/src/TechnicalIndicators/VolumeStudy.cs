@@ -5,7 +5,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
-using ElvaRo.WinForms.Trader.Definitions;
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
@@ -147,7 +146,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Just a simple adjustment for Volume indicator Y-axis value labels...
 
-            string format = ChartRoutines.GetNumberLabelsFormat(e.Axis);
+            string format = ChartRoutines.GetABCSuffix(e.Axis);
             if (e.Axis.GetLabelsFormat() != format)
             {
                 e.CancelRendering = true;

@@ -5,7 +5,6 @@ using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using ElvaRo.WinForms.Trader.Definitions;
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
     ///<summary>

@@ -4,7 +4,6 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel;
 using System.Drawing;
-using ElvaRo.WinForms.Trader.Definitions;
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
     /// <summary>
@@ -183,7 +182,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void AxisY_RangeChanged(object sender, RangeChangedEventArgs args)
         {
-            string str = ChartRoutines.kddxl(args.Axis);
+            string str = ChartRoutines.GetABCSuffix(args.Axis);
             // The label format is changed only when it differs. That stops repeated renders once
             // the format already matches.
             if (args.Axis.GetLabelsFormat() != str)
@@ -274,7 +273,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            ajwep();
+            FitSegmentYAxis();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 
-using ElvaRo.WinForms.Trader.Definitions;
 using ElvaRo.WinForms.Trader.Routines;
 
 using ElvaRo.WinForms.Charting;
@@ -194,7 +193,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (indicator.DependsOn(this))
                     indicator.Update(IndicatorUpdateFlags.Data);
             // Runs after dependents are refreshed so the Y maximum reflects the new line.
-            SetViewAutomaticYMax();
+            FitSegmentYAxis();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType pType)
         {

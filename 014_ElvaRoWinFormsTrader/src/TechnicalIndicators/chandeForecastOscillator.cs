@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         ind.OnSourceUpdated(this);
       }
-      this.UpdateZOrder();
+      this.FitSegmentYAxis();
     }
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)

@@ -220,9 +220,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 // The previous target is converted from axis values to 3D world space using the
                 // view dimensions, so that the drag plane can be anchored at it.
-                var prevLocationX = m_xAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
-                var prevLocationY = m_yAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
-                var prevLocationZ = m_zAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
+                var prevLocationX = m_xAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
+                var prevLocationY = m_yAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
+                var prevLocationZ = m_zAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
                 var previousLocation = new Vector3(prevLocationX, prevLocationY, prevLocationZ);
 
@@ -311,9 +311,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (CheckIfInvalidRefAndComplain(ownerView))
                 return;
 
-            var preProductX = m_xAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
-            var preProductY = m_yAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
-            var preProductZ = m_zAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
+            var preProductX = m_xAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
+            var preProductY = m_yAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
+            var preProductZ = m_zAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
             var pickRay = ownerView.CreatePickRay(new Vector2(m_iMouseX, m_iMouseY));
 
@@ -363,20 +363,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             View3D ownerView = m_owner as View3D;
 
-            var xValMin = m_xAxis3D.Get3DLocation(m_xAxis3D.m_dMinimum, ownerView.m_dimensions.m_dWidth);
-            var xValMax = m_xAxis3D.Get3DLocation(m_xAxis3D.m_dMaximum, ownerView.m_dimensions.m_dWidth);
+            var xValMin = m_xAxis3D.AxisValueToCoord(m_xAxis3D.m_dMinimum, ownerView.m_dimensions.m_dWidth);
+            var xValMax = m_xAxis3D.AxisValueToCoord(m_xAxis3D.m_dMaximum, ownerView.m_dimensions.m_dWidth);
 
-            var yValMin = m_yAxis3D.Get3DLocation(m_yAxis3D.m_dMinimum, ownerView.m_dimensions.m_dHeight);
-            var yValMax = m_yAxis3D.Get3DLocation(m_yAxis3D.m_dMaximum, ownerView.m_dimensions.m_dHeight);
+            var yValMin = m_yAxis3D.AxisValueToCoord(m_yAxis3D.m_dMinimum, ownerView.m_dimensions.m_dHeight);
+            var yValMax = m_yAxis3D.AxisValueToCoord(m_yAxis3D.m_dMaximum, ownerView.m_dimensions.m_dHeight);
 
-            var zValMin = m_zAxis3D.Get3DLocation(m_zAxis3D.m_dMinimum, ownerView.m_dimensions.m_dDepth);
-            var zValMax = m_zAxis3D.Get3DLocation(m_zAxis3D.m_dMaximum, ownerView.m_dimensions.m_dDepth);
+            var zValMin = m_zAxis3D.AxisValueToCoord(m_zAxis3D.m_dMinimum, ownerView.m_dimensions.m_dDepth);
+            var zValMax = m_zAxis3D.AxisValueToCoord(m_zAxis3D.m_dMaximum, ownerView.m_dimensions.m_dDepth);
 
             var chartCoordinate = m_pnTargetAxisValues;
 
-            var coordX = m_xAxis3D.Get3DLocation(chartCoordinate.m_dX, ownerView.m_dimensions.m_dWidth);
-            var coordY = m_yAxis3D.Get3DLocation(chartCoordinate.m_dY, ownerView.m_dimensions.m_dHeight);
-            var coordZ = m_zAxis3D.Get3DLocation(chartCoordinate.m_dZ, ownerView.m_dimensions.m_dDepth);
+            var coordX = m_xAxis3D.AxisValueToCoord(chartCoordinate.m_dX, ownerView.m_dimensions.m_dWidth);
+            var coordY = m_yAxis3D.AxisValueToCoord(chartCoordinate.m_dY, ownerView.m_dimensions.m_dHeight);
+            var coordZ = m_zAxis3D.AxisValueToCoord(chartCoordinate.m_dZ, ownerView.m_dimensions.m_dDepth);
 
             Vector3[] points = new Vector3[6]
                 {
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns the target position in screen pixels. Without an owner an axis-value target
         /// falls back to (0, 0).
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetLocalPixelCoords(double x, double y, int customTargetPageIndex = 0)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double x, double y, int customTargetPageIndex = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -413,9 +413,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     return new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
                 View3D ownerView = m_owner as View3D;
-                var targetAxisPosX = m_xAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
-                var targetAxisPosY = m_yAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
-                var targetAxisPosZ = m_zAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
+                var targetAxisPosX = m_xAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
+                var targetAxisPosY = m_yAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
+                var targetAxisPosZ = m_zAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
                 var targetScreenCoord = ownerView.Convert3DWorldCoordToScreenCoord(new Vector3(targetAxisPosX, targetAxisPosY, targetAxisPosZ));
                 return new ElvaRo.RenderingDefinitions.PointFloat(targetScreenCoord.X, targetScreenCoord.Y);
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// m_pnLocationScreenCoords, so a later switch to screen coordinates keeps the label where
         /// it was drawn.
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationPixelCoordinatesInPlotAreaCoordSpace(double x, double y, int customTargetPageIndex = 0)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double x, double y, int customTargetPageIndex = 0)
         {
             ElvaRo.RenderingDefinitions.PointFloat localLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
@@ -442,9 +442,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_owner is View3DBase)
             {
                 View3DBase ownerView = m_owner as View3DBase;
-                var locationXVal = m_xAxis3D.Get3DLocation(m_locationAxisValues.X, ownerView.m_dimensions.m_dWidth);
-                var locationYVal = m_yAxis3D.Get3DLocation(m_locationAxisValues.Y, ownerView.m_dimensions.m_dHeight);
-                var locationZVal = m_zAxis3D.Get3DLocation(m_locationAxisValues.Z, ownerView.m_dimensions.m_dDepth);
+                var locationXVal = m_xAxis3D.AxisValueToCoord(m_locationAxisValues.X, ownerView.m_dimensions.m_dWidth);
+                var locationYVal = m_yAxis3D.AxisValueToCoord(m_locationAxisValues.Y, ownerView.m_dimensions.m_dHeight);
+                var locationZVal = m_zAxis3D.AxisValueToCoord(m_locationAxisValues.Z, ownerView.m_dimensions.m_dDepth);
 
                 var screenCoord = ownerView.Convert3DWorldCoordToScreenCoord(new Vector3(locationXVal, locationYVal, locationZVal));
                 m_pnLocationScreenCoords.m_dX = screenCoord.X;
@@ -495,12 +495,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void FreeAllDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
+        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
             if (m_ddTargetProjection != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            base.FreeAllDrawData(reason);
+            base.FreeDrawData(reason);
         }
 
         /// <summary>

@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
                     e.NewSize = new SizeFloat(nSizeW, nSizeH);
-                    e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.amwgf(oldSize);
+                    e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSizeFloat(oldSize);
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
                     m_resizedByUser(this, e);
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_axisX.m_drawingSettings.amzno[i];
 
                 // A value inside a block maps directly, but only when it is not in a scale break.
-                if (atSB == null && e.Minimum <= value && value <= e.amvfi)
+                if (atSB == null && e.Minimum <= value && value <= e.Maximum)
                 {
                     return (float)m_axisX.muddv(minimum, e.LogMinimum, e.LogMaximum, value, range,
                         e.DrawRectangle.Width, e.DrawRectangle.Left, e.DrawRectangle.Right);
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     e = sweepPageIndex <= 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0[nDisplayBlockIndexLast - i] :
                         m_axisX.m_drawingSettings.amzno[nDisplayBlockIndexLast - i];
-                    if (e.amvfi <= value)
+                    if (e.Maximum <= value)
                         eAtMax = e;
                 }
             }
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 q = m_axisX != null ? m_axisX.m_dMaximum : double.NegativeInfinity;
             if (block != null)
             {
-                p = block.Minimum; q = block.amvfi;
+                p = block.Minimum; q = block.Maximum;
             }
             SharpDX.Vector2[] r = new SharpDX.Vector2[4];
             PointFloat[] abs = new PointFloat[4];
@@ -1278,15 +1278,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     if (breakAtMax == null)
                     {
                         tasqq fromEnd = blocks[last - i];
-                        if ((fromEnd.Minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.amvfi)
+                        if ((fromEnd.Minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.Maximum)
                             || (blockAtMax == null && fromEnd.Minimum < m_boundsAxisValues.m_dXMax))
                             blockAtMax = fromEnd;
                     }
                     if (breakAtMin == null)
                     {
                         tasqq fromStart = blocks[i];
-                        if ((fromStart.Minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.amvfi)
-                            || (blockAtMin == null && m_boundsAxisValues.m_dXMin < fromStart.amvfi))
+                        if ((fromStart.Minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.Maximum)
+                            || (blockAtMin == null && m_boundsAxisValues.m_dXMin < fromStart.Maximum))
                             blockAtMin = fromStart;
                     }
                 }
@@ -1337,7 +1337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // block.
             m_bLocationInsideXRange = !float.IsNaN(xMin) && !float.IsNaN(xMax);
             double minimum = block.Minimum;
-            double maximum = block.amvfi;
+            double maximum = block.Maximum;
             PointFloat target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
             if (anfui() && IsPointInsideBlock(block, target))
                 m_bLocationInsideXRange = true;
@@ -1382,7 +1382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     nearest = distanceToMin;
                     coord = m_axisX.m_bReversed ? block.DrawRectangle.Right : block.DrawRectangle.Left;
                 }
-                double distanceToMax = Math.Abs(block.amvfi - value);
+                double distanceToMax = Math.Abs(block.Maximum - value);
                 if (distanceToMax <= nearest)
                 {
                     nearest = distanceToMax;

@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_cursorDrawData = null;
                 m_trackingPointDrawData = null;
             }
-            if(m_results != null) m_results.FreeDrawData(scope);
+            if(m_results != null) m_results.FreeAllDrawData(scope);
         }
         #endregion
 

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
 
-        internal override void FreeDrawData(FreeDrawDataReason scope)
+        internal override void FreeAllDrawData(FreeDrawDataReason scope)
         {
             base.FreeDrawData(scope);
             if (scope == FreeDrawDataReason.EngineChanged)

@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             if (eventType == global::FreeDrawDataReason.amwky)
             {
-                m_backGround.FreeDrawData();
+                m_backGround.FreeAllDrawData();
             }
         }
 

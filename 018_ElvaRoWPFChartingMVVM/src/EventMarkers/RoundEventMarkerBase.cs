@@ -20,27 +20,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     [Serializable]
     [Description("Polar event marker base class.")]
-    public abstract class RoundEventMarkerBase : EventMarkerCommonBase<PointShapeStyle>
+    public abstract partial class RoundEventMarkerBase : EventMarkerCommonBase<PointShapeStyle>
     {
         internal override Shape angox()
         {
             if (m_symbol != null)
                 return m_symbol.m_enumShape;
             return Shape.Rectangle;
-        }
-        /// <summary>
-        /// The buffer is created once and reused, but it is refreshed from the current symbol on
-        /// every read.
-        /// </summary>
-        internal override FlowUncheckedBufferEx XorGdiBufferFlow
-        {
-            get
-            {
-                if (m_XorGdiBufferFlow == null)
-                    m_XorGdiBufferFlow = new FlowUncheckedBufferEx();
-                m_chart.InitUpdateXorFlowBuffer(m_symbol, ref m_XorGdiBufferFlow);
-                return m_XorGdiBufferFlow;
-            }
         }
         internal override int SymbolTextureID
         {

@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           m_bRefreshDraw |= (m_enumPrevState != m_interactionState);
           return res;
         }
-        SnapToSeriesPoint(rec.Minimum, rec.amvfi);
+        SnapToSeriesPoint(rec.Minimum, rec.Maximum);
         
         // The event fires only if the snap actually moved the stored X or Y and the marker is
         // visible. The values are compared against the copies taken on entry, so a drag that snaps
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         x = (int)series.m_axisX.mtyav(m_dXValue, rangeMin, rangeMax);
         y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
-      if (series.ancgs(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
+      if (series.SolveNearestDataPointByCoord(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
       {
         res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;

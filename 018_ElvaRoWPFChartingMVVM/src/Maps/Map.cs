@@ -3,6 +3,7 @@
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
 	using ElvaRo.WPF.ChartingMVVM.Axes;
+	using ElvaRo.Common.InternalExtensions;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 	using System;
 	using System.Collections.Generic;
@@ -2982,7 +2983,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 			set
 			{
-				m_colorSimpleHighlight = value.SetColor();
+				m_colorSimpleHighlight = value.ToColorRD();
 				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}

@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             if (m_fillArea != null)
             {
-                m_fillArea.FreeAllDrawData();
+                m_fillArea.FreeDrawData();
             }
         }
 

@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         internal void rbivg()
         {
             if (m_fill != null)
-                m_fill.FreeAllDrawData();
+                m_fill.FreeDrawData();
         }
 
         #endregion

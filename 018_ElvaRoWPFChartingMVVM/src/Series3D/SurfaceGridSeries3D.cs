@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         /// <summary>
         /// Mirror of SmoothShadingProperty. It decides whether lighting is available in
-        /// IsLightingAvailable.
+        /// needDataAdjustOnAxisChange.
         /// </summary>
         internal bool m_bSmoothShading = true;          
 
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         public SurfaceGridInsertResult InsertColumnBackAndScroll(double[] columnValuesY, double newSeriesXMin, double newSeriesXMax, double newXAxisMin, double newXAxisMax)
         {
             // The lighting flags are computed from the current grid size before any early return.
-            bool isLightingAvailable = IsLightingAvailable() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
+            bool isLightingAvailable = needDataAdjustOnAxisChange() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
             bool suppressOwnLighting = isLightingAvailable;
             // The lit mesh can only be updated in place if it was built for exactly this grid size
             // and lighting data exists.
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // here before any data or axis is touched.
             if (m_wireframeType != SurfaceWireframeType3D.Wireframe)
                 return SurfaceGridInsertResult.WireframeInUse;
-            if (GetIsMeshLinesActive())
+            if (isContourLinesOnNonFast())
                 return SurfaceGridInsertResult.ContourLinesInUse;
 
             //Ensure axes exist
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <param name="rowValuesY">New row data, this would be a single row that you insert at the back of the grid.</param>
         public SurfaceGridInsertResult InsertRowBackAndScroll(double[] rowValuesY, double newSeriesZMin, double newSeriesZMax, double newZAxisMin, double newZAxisMax)
         {
-            bool isLightingAvailable = IsLightingAvailable() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
+            bool isLightingAvailable = needDataAdjustOnAxisChange() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
             bool suppressOwnLighting = isLightingAvailable;
             // Same in-place condition as for columns: the lit mesh size must equal the grid size,
             // lighting data must exist, and lighting must be available.
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return SurfaceGridInsertResult.NoData;
             if (m_wireframeType != SurfaceWireframeType3D.Wireframe)
                 return SurfaceGridInsertResult.WireframeInUse;
-            if (GetIsMeshLinesActive())
+            if (isContourLinesOnNonFast())
                 return SurfaceGridInsertResult.ContourLinesInUse; // Does not work with contour lines
 
             //Ensure axes exist
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets info if lighting is available, that is, if smooth shading is used.
         /// </summary>
         /// <returns>true if smooth shading is on.</returns>
-        internal override bool IsLightingAvailable()
+        internal override bool needDataAdjustOnAxisChange()
         {
             return m_bSmoothShading;
         }
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets info is GL line should be rendered.
         /// </summary>
         /// <returns>true if white mesh lines should be rendered.</returns>
-        internal override bool GetIsWireframeActive()
+        internal override bool surfaceHasWireframe()
         {
             // Any of these four types makes GL lines render.
             if (m_wireframeType == SurfaceWireframeType3D.Wireframe ||
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets value indicating that GL lines with color of source point should be rendered.
         /// </summary>
         /// <returns>true if current wireframe type is SurfaceWireframeType3D.WireframeSourcePointColored or DotsSourcePointColored.</returns>
-        internal override bool GetIsWireframeActiveWithColor()
+        internal override bool surepeHasWireframeDotSourcePointColored()
         {
             // True for both the wireframe and dot variants that are colored by source point.
             if (m_wireframeType == SurfaceWireframeType3D.WireframeSourcePointColored ||
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets value indicating that GL points should be rendered.
         /// </summary>
         /// <returns>true if current wireframe type is one of the dot types.</returns>
-        internal override bool GetIsDotsActive()
+        internal override bool surfaceHasWireframeDots()
         {
             if (m_wireframeType == SurfaceWireframeType3D.Dots ||
                 m_wireframeType == SurfaceWireframeType3D.DotsPalettedByY ||
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets info is mesh lines should be rendered.
         /// </summary>
         /// <returns>true if mesh lines should be rendered.</returns>
-        internal override bool GetIsMeshExtendedWireframeActive()
+        internal override bool isContourLinesOn()
         {
             // The fast zone types use the extended wireframe path instead of contour lines.
             return m_contourLineType == ContourLineType3D.FastColorZones ||
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets info indicating will mesh lines (not extended) be rendered.
         /// </summary>
         /// <returns>true if contour lines shoyld be rendered.</returns>
-        internal override bool GetIsMeshLinesActive()
+        internal override bool isContourLinesOnNonFast()
         {
             // Any active contour line type makes row or column scrolling return ContourLinesInUse.
             return m_contourLineType == ContourLineType3D.ColorLineByY ||
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets info indicating if additional/detailed contour lines should be rendered.
         /// </summary>
         /// <returns>true if additional contour lines should be rendered.</returns>
-        internal override bool GetIsCustomMeshLinesActive()
+        internal override bool isContourLinesNonFastColoredByY()
         {
             return m_contourLineType == ContourLineType3D.ColorLineByY ||
                 m_contourLineType == ContourLineType3D.PalettedLineByY;
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets info if surface contours should be colored by available local palette.
         /// </summary>
         /// <returns>true if palette is avaialble</returns>
-        internal override bool ColorContourLinesByPalette()
+        internal override bool usesPaletteForContourLinesNonFast()
         {
             return m_contourLineType == ContourLineType3D.FastPalettedZones ||
                 m_contourLineType == ContourLineType3D.PalettedLineByY ||
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 CalcRange();
             }
 
-            // Cleared after CalcRange so that GetPointInfo switches back to the stored
+            // Cleared after CalcRange so that findSurfacePointCoordinates switches back to the stored
             // coordinates.
             m_bRangeChanged = false;
             base.RebuildDrawData();
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return false;
         }
 
-        internal override string GetTitleText()
+        internal override string GetDescriptionText()
         {
             return m_title == null ? "" : m_title.m_strTitleText;
         }
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <param name="value2">output Value for 2nd point</param>
         /// <param name="value3">output Value for 3rd point</param>
         /// <param name="value4">output Value for 4th point</param>
-        internal override void GetPointInfo(int column,
+        internal override void findSurfacePointCoordinates(int column,
                                           int row,
                                           out double x1,
                                           out double y1,

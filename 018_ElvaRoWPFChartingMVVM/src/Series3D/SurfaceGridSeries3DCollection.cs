@@ -221,14 +221,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		/// <summary>
 		/// Normals are requested only while smooth shading is on.
 		/// </summary>
-		internal override bool HasNormals()
+		internal override bool needDataAdjustOnAxisChange()
 		{
 			return this.m_bSmoothShading;
 		}
 		/// <summary>
 		/// The Wireframe* types give wire lines, and the Dots* types never do.
 		/// </summary>
-		internal override bool HasWireLines()
+		internal override bool surfaceHasWireframe()
 		{
 			return (m_wireframeType == SurfaceWireframeType3D.Wireframe || 
 				m_wireframeType == SurfaceWireframeType3D.WireframePalettedByY ||
@@ -240,12 +240,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		/// WireframeSourcePointColored also counts as wire lines, and DotsSourcePointColored also
 		/// counts as dots.
 		/// </summary>
-		internal override bool HasWirePoints()
+		internal override bool surepeHasWireframeDotSourcePointColored()
 		{
 			return (m_wireframeType == SurfaceWireframeType3D.WireframeSourcePointColored || 
 				m_wireframeType == SurfaceWireframeType3D.DotsSourcePointColored);
 		}
-		internal override bool HasDots()
+		internal override bool surfaceHasWireframeDots()
 		{
 			return (m_wireframeType == SurfaceWireframeType3D.Dots ||
 				m_wireframeType == SurfaceWireframeType3D.DotsPalettedByY ||
@@ -255,12 +255,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		/// <summary>
 		/// No contour type is in both this set and the HasLines set.
 		/// </summary>
-		internal override bool HasZoneLines()
+		internal override bool isContourLinesOn()
 		{
 			return (m_contourLineType == ContourLineType3D.FastColorZones ||
 				m_contourLineType == ContourLineType3D.FastPalettedZones);
 		}
-		internal override bool HasLines()
+		internal override bool isContourLinesOnNonFast()
 		{
 			return (m_contourLineType == ContourLineType3D.ColorLineByY ||
 				m_contourLineType == ContourLineType3D.PalettedLineByY ||
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		/// <summary>
 		/// This is a subset of HasLines, holding only the ByY line types.
 		/// </summary>
-		internal override bool HasLinesByY()
+		internal override bool isContourLinesNonFastColoredByY()
 		{
 			return (m_contourLineType == ContourLineType3D.ColorLineByY ||
 				m_contourLineType == ContourLineType3D.PalettedLineByY);
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		/// This set spans both the zone types and the line types, so it can be true together with
 		/// either HasZoneLines or HasLines.
 		/// </summary>
-		internal override bool HasPalettedLines()
+		internal override bool usesPaletteForContourLinesNonFast()
 		{
 			return (m_contourLineType == ContourLineType3D.FastPalettedZones ||
 				m_contourLineType == ContourLineType3D.PalettedLineByY ||
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 		/// Reads the four corners of the grid cell from (iX, iZ) to (iX + 1, iZ + 1). iX and iZ
 		/// must each be below the last index of their array dimension, or the array access throws.
 		/// </summary>
-		internal override void GetPointData01(int iX, int iZ, 
+		internal override void findSurfacePointCoordinates(int iX, int iZ, 
 			out double sV00X, out double sV00Y, out double sV00Z,
 			out double sV10X, out double sV10Y, out double sV10Z,
 			out double sV01X, out double sV01Y, out double sV01Z ,

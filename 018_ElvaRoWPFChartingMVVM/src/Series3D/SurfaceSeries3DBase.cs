@@ -253,11 +253,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal virtual void ApplyXZ()
         {
             m_bMinMaxCalculated = false;
-            rbmdm = true;
+            m_bIsDrawDataDirty = true;
         }
 
         /// <summary>
-        /// Releases the draw data; it is built again (rbmkd) before the next draw.
+        /// Releases the draw data; it is built again (RebuildDrawData) before the next draw.
         /// </summary>
         internal override void FreeDrawData()
         {
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbofh);
             rbofl = null;
             rbofm = null;
-            rbmdm = true;
+            m_bIsDrawDataDirty = true;
         }
 
         /// <summary>
@@ -280,9 +280,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <summary>
         /// Builds the draw data; the subclass that draws itself from buffers overrides it.
         /// </summary>
-        internal virtual void rbmkd()
+        internal virtual void RebuildDrawData()
         {
-            rbmdm = false;
+            m_bIsDrawDataDirty = false;
         }
 
         #endregion

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets boolean indicating weather wireframes should be used.
         /// </summary>
         /// <returns></returns>
-        internal override bool AreWireframesUsed()
+        internal override bool surfaceHasWireframe()
         {
             if (m_wireframeStyle == WaterfallWireframeType.Wireframe ||
                 m_wireframeStyle == WaterfallWireframeType.WireframePalettedByY ||
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets boolean indicating weather color-zones should be used.
         /// </summary>
         /// <returns></returns>
-        internal override bool AreColorZonesUsed()
+        internal override bool isContourLinesOn()
         {
             return m_contourLineStyle == WaterfallContourLineType.FastColorZones || m_contourLineStyle == WaterfallContourLineType.FastPalettedZones;
         }
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets title of the series.
         /// </summary>
         /// <returns></returns>
-        internal override string GetTitleText()
+        internal override string GetDescriptionText()
         {
             if (m_title == null) return "";
             return m_title.m_strTitleText;
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets the bottom (base level) and top coordinates and the values of the point
         /// at the given row and column, and of the point at the same column in the next row.
         /// </summary>
-        internal override void GetPointsData(int _iFirstPointIndex, int _iLastPointIndex,
+        internal override void findSurfacePointCoordinates(int _iFirstPointIndex, int _iLastPointIndex,
             out double dXOut, out double dYOut, out double dZOut,
             out double dXTopOut, out double dYTopOut, out double dZTopOut,
             out double dXNextOut, out double dYNextOut, out double dZNextOut,

@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         internal override void FreeDrawData()
         {
             if (m_fill != null)
-                m_fill.FreeAllDrawData();
+                m_fill.FreeDrawData();
 
             base.FreeDrawData();
         }

@@ -17,14 +17,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     [TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
     [DescriptionAttribute("Series title class." +
 " It's a base class for most of series titles.")]
-    public class SeriesTitle : BorderedFilledTitle
+    public partial class SeriesTitle : BorderedFilledTitle
     {
         #region Members
         internal PointIntXY m_offset;
         internal bool m_bLockAutoPosition;
-        /// <summary> A temporary variable for holding series object. </summary>
-        [NonSerialized]
-        internal SeriesBase m_tempSeries;
         internal AlignmentVertical m_enumVertAlign = AlignmentVertical.Center;
         internal AlignmentHorizontal m_enumHorizAlign = AlignmentHorizontal.Left;
         internal bool m_bLimitInsideGraphMargins = true;
@@ -117,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.amwjl());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.ToPlatColor());
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);

@@ -1683,7 +1683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 (mib as Axis3DBase).m_enumMouseActionState = Axis3DBase.AxisAction.Idle;
                 (mib as Axis3DBase).m_enumMouseOverState = Axis3DBase.OverlapState.NotOver;
-                (mib as Axis3DBase).m_bChanged = true;
+                (mib as Axis3DBase).m_bIsDrawDataDirty = true;
             }
             else if (mib is AnnotationBase)
             {

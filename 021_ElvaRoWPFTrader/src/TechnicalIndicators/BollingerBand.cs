@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // The high/low arrays are indexed by the SMA length and must be at least as long.
                 for (int i = 0; i < len; i++)
                 {
-                    hlPoints[i].X = xLC[i];
+                    hlPoints[i] = new HighLowSeriesPoint { X = xLC[i] };
                     hlPoints[i].YHigh = yValuesHigh[i];
                     hlPoints[i].YLow = yValuesLow[i];
                 }

@@ -307,8 +307,8 @@ namespace ElvaRo.PrivateExtensions
 
             if (vUCRd.Width > 0 && vUCRd.Height > 0)
             {
-                RPointFloat rotationCenter = m_AxisHandler.m_Axis.m_View.eacll(m_transformParameters.lalwu, false);
-                RPointFloat farPoint = m_AxisHandler.m_Axis.m_View.eacll(m_FarPointRD, false);
+                RPointFloat rotationCenter = m_AxisHandler.m_Axis.m_View.UCValueToCoordInternal(m_transformParameters.lalwu, false);
+                RPointFloat farPoint = m_AxisHandler.m_Axis.m_View.UCValueToCoordInternal(m_FarPointRD, false);
                 double radius = Math.Abs(m_AxisHandler.MinimumValue * m_transformParameters.lalwt);
 
                 // Clipping always starts again from the unclipped base angles and points, so
@@ -319,8 +319,8 @@ namespace ElvaRo.PrivateExtensions
                 m_StartPointRD = m_BaseStartPointRD;
                 m_EndPointRD = m_BaseEndPointRD;
 
-                RPointFloat startPoint = m_AxisHandler.m_Axis.m_View.eacll(m_StartPointRD, false);
-                RPointFloat endPoint = m_AxisHandler.m_Axis.m_View.eacll(m_EndPointRD, false);
+                RPointFloat startPoint = m_AxisHandler.m_Axis.m_View.UCValueToCoordInternal(m_StartPointRD, false);
+                RPointFloat endPoint = m_AxisHandler.m_Axis.m_View.UCValueToCoordInternal(m_EndPointRD, false);
 
                 // With clipping off, a pipvd arc is cut where it reaches the point (1, 0): the
                 // start is moved there when the center lies above the axis, the end otherwise.
@@ -329,7 +329,7 @@ namespace ElvaRo.PrivateExtensions
                 {
                     if (m_Type == tcxat.pipvd)
                     {
-                        RPointFloat JustAboveNormingCircleArc = m_AxisHandler.m_Axis.m_View.eacll(new RPointFloat(1, 0), false);
+                        RPointFloat JustAboveNormingCircleArc = m_AxisHandler.m_Axis.m_View.UCValueToCoordInternal(new RPointFloat(1, 0), false);
                         if (m_transformParameters.lalwu.Y > 0)
                         {
                             startPoint = JustAboveNormingCircleArc;
@@ -350,8 +350,8 @@ namespace ElvaRo.PrivateExtensions
                         }
                     }
 
-                    m_AxisHandler.m_Axis.m_View.eacli(ref startPoint, false);
-                    m_AxisHandler.m_Axis.m_View.eacli(ref endPoint, false);
+                    m_AxisHandler.m_Axis.m_View.CoordsToUCValueInternal(ref startPoint, false);
+                    m_AxisHandler.m_Axis.m_View.CoordsToUCValueInternal(ref endPoint, false);
                     m_StartPointRD = startPoint;
                     m_EndPointRD = endPoint;
                 }
@@ -360,9 +360,9 @@ namespace ElvaRo.PrivateExtensions
                 bool endPointIsOnView;
                 bool centerPointIsOnView;
 
-                startPointIsOnView = vUCRd.jowil(startPoint.X, startPoint.Y);
-                endPointIsOnView = vUCRd.jowil(endPoint.X, endPoint.Y);
-                centerPointIsOnView = vUCRd.jowil(farPoint.X, farPoint.Y);
+                startPointIsOnView = vUCRd.Contains(startPoint.X, startPoint.Y);
+                endPointIsOnView = vUCRd.Contains(endPoint.X, endPoint.Y);
+                centerPointIsOnView = vUCRd.Contains(farPoint.X, farPoint.Y);
 
                 m_Visible = true;
 
@@ -417,8 +417,8 @@ namespace ElvaRo.PrivateExtensions
                             }
                         }
 
-                        m_AxisHandler.m_Axis.m_View.eacli(ref startPoint, false);
-                        m_AxisHandler.m_Axis.m_View.eacli(ref endPoint, false);
+                        m_AxisHandler.m_Axis.m_View.CoordsToUCValueInternal(ref startPoint, false);
+                        m_AxisHandler.m_Axis.m_View.CoordsToUCValueInternal(ref endPoint, false);
                         m_StartPointRD = startPoint;
                         m_EndPointRD = endPoint;
                     }

@@ -412,7 +412,7 @@ namespace ElvaRo.PrivateExtensions
             RPointFloat why = RPointFloat.dwlmm(ChartExtensions.DegToRad(lastLine.m_Angle), m_gridLine_ArrayOffset);
             why.Y *= -1;
 
-            RPointFloat outPnt = m_Axis.m_View.eacll(lastLine.m_AxisPointRD, false) + why;
+            RPointFloat outPnt = m_Axis.m_View.UCValueToCoordInternal(lastLine.m_AxisPointRD, false) + why;
 
             double valueImg = m_Axis.NormImg(m_Axis.CoordToValue(ChartExtensions.AsChartPoint(outPnt), false).ImgValue);
 

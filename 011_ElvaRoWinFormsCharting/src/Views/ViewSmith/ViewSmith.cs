@@ -256,11 +256,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				m_dDiameter = diameterPx;
 				// The outer radius is stored squared so hit tests can compare squared distances
 				// without taking a square root; a 1000 px diameter gives 500² = 250000.
-				m_dOuterRadSq = Math.Pow(m_dDiameter/2, 2);
+				m_dMarkerZoneRadius = Math.Pow(m_dDiameter/2, 2);
 
 				m_Axis.m_bIsAxisDrawDataDirty = m_Axis.m_bDiamAxisLineVisible;
 				m_Axis.m_bIsGridDrawDataDirty = true;
-				m_bContentMaskDirty = true;
+				m_bCircleDirty = true;
 			}
 
 			// The base class recomputes the logical zoom centre, so the axis copies
@@ -742,7 +742,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 					// Example: 5 entries of 100 px in a 220 px area give ceil(500/220)=3 rows,
 					// floor(5/3)=1 column, then 5 rows until 1×5 covers every entry.
 					glyphCreation.RowCount = (int) global::System.Math.Ceiling((double) ((float) glyphCreation.ColumnWidth * (float) num /
-					                                                        chart.LegendAreaWidth));
+					                                                        chart.lmtct));
 					if (glyphCreation.RowCount > num)
 						glyphCreation.RowCount = num;
 					glyphCreation.ColumnCount = (int) global::System.Math.Floor((double) ((float) num / (float) glyphCreation.RowCount));
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 							// Example: 300 px of rows in a 120 px area gives ceil(2.5)=3 columns;
 							// columns are then added until columns × rows cover all entries.
 							glyphCreation.ColumnCount = (int) global::System.Math.Ceiling((double) ((float) num1_ /
-							                                                        (float) chart.LegendAreaHeight));
+							                                                        (float) chart.lmtcs));
 							glyphCreation.RowCount = (int) ((float) num1_ / (float) glyphCreation.ColumnCount /
 							                             glyphCreation.RowHeight);
 							if (0 < glyphCreation.RowCount)

@@ -442,40 +442,40 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
         public static readonly DependencyProperty FieldOfViewAngleProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(FieldOfViewAngle), 45.0, FieldOfViewAngleProperty_Changed, FieldOfViewAngleProperty_Coerce, null);
         public static readonly DependencyProperty RotationXProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationX), 0.0, RotationXProperty_Changed, RotationXProperty_Coerce, null);
         public static readonly DependencyProperty RotationXMinimumProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationXMinimum), -720.0, RotationXMinimumProperty_Changed, RotationXMinimumProperty_Coerce, null);
         public static readonly DependencyProperty RotationXMaximumProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationXMaximum), 720.0, RotationXMaximumProperty_Changed, RotationXMaximumProperty_Coerce, null);
         public static readonly DependencyProperty RotationZProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationZ), 0.0, RotationZProperty_Changed, RotationZProperty_Coerce, null);
         public static readonly DependencyProperty RotationZMinimumProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationZMinimum), -720.0, RotationZMinimumProperty_Changed, RotationZMinimumProperty_Coerce, null);
         public static readonly DependencyProperty RotationZMaximumProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationZMaximum), 720.0, RotationZMaximumProperty_Changed, RotationZMaximumProperty_Coerce, null);
         public static readonly DependencyProperty RotationYProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationY), 0.0, RotationYProperty_Changed, RotationYProperty_Coerce, null);
         public static readonly DependencyProperty RotationYMinimumProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationYMinimum), -720.0, RotationYMinimumProperty_Changed, RotationYMinimumProperty_Coerce, null);
         public static readonly DependencyProperty RotationYMaximumProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(RotationYMaximum), 720.0, RotationYMaximumProperty_Changed, RotationYMaximumProperty_Coerce, null);
         public static readonly DependencyProperty MinimumViewDistanceProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(MinimumViewDistance), 50.0, MinimumViewDistanceProperty_Changed, MinimumViewDistanceProperty_Coerce, null);
         public static readonly DependencyProperty ViewDistanceProperty =
-            ChartNode.Register<double, Camera3D>(
+            ChartNode.RegisterDependencyProperty<double, Camera3D>(
                 nameof(ViewDistance), 200.0, ViewDistanceProperty_Changed, ViewDistanceProperty_Coerce, null);
         public static readonly DependencyProperty OrientationModeProperty =
             DependencyProperty.Register(nameof(OrientationMode), typeof(OrientationModes), typeof(Camera3D),

@@ -196,9 +196,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// Each axis maps onto its own world extent: X onto width, Y onto height, Z onto depth.
 			return new PointDouble3D(
-				series.m_axisX.GetPixelPosition(x, m_dimensions.m_dWidth),
-				series.m_axisY.GetPixelPosition(y, m_dimensions.m_dHeight),
-				series.m_axisZ.GetPixelPosition(z, m_dimensions.m_dDepth)
+				series.m_axisX.AxisValueToCoord(x, m_dimensions.m_dWidth),
+				series.m_axisY.AxisValueToCoord(y, m_dimensions.m_dHeight),
+				series.m_axisZ.AxisValueToCoord(z, m_dimensions.m_dDepth)
 			);
 		}
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			return new PointDouble3D(
 				polygon.m_axisX.GetPixelPosition(point.X, m_dimensions.m_dWidth),
-				polygon.m_yAxis.GetPixelPosition(point.Y, m_dimensions.m_dHeight),
+				polygon.m_yAxis.AxisValueToCoord(point.Y, m_dimensions.m_dHeight),
 				polygon.m_axisZ.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
 			);
 		}
@@ -225,17 +225,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		internal Vector3 ConvertSeriesValueTo3DWorldCoord(Axes.AxisX3D xAxis, Axes.AxisY3D yAxis, Axes.AxisZ3D zAxis, double x, double y, double z)
 		{
 			return new Vector3(
-				xAxis.GetPixelPosition(x, m_dimensions.m_dWidth),
-				yAxis.GetPixelPosition(y, m_dimensions.m_dHeight),
-				zAxis.GetPixelPosition(z, m_dimensions.m_dDepth)
+				xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth),
+				yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight),
+				zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth)
 			);
 		}
 		internal Vector3 ConvertSeriesValueTo3DWorldCoord(Axes.AxisX3D xAxis, Axes.AxisY3D yAxis, Axes.AxisZ3D zAxis, PointDouble3D point)
 		{
 			return new Vector3(
-				xAxis.GetPixelPosition(point.X, m_dimensions.m_dWidth),
-				yAxis.GetPixelPosition(point.Y, m_dimensions.m_dHeight),
-				zAxis.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
+				xAxis.AxisValueToCoord(point.X, m_dimensions.m_dWidth),
+				yAxis.AxisValueToCoord(point.Y, m_dimensions.m_dHeight),
+				zAxis.AxisValueToCoord(point.Z, m_dimensions.m_dDepth)
 			);
 		}
 
@@ -442,9 +442,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			float height = rect.Height;
 
 			Vector3 coordW = new Vector3(
-				series.m_axisX.GetPixelPosition(x, m_dimensions.m_dWidth),
-				series.m_axisY.GetPixelPosition(y, m_dimensions.m_dHeight),
-				series.m_axisZ.GetPixelPosition(z, m_dimensions.m_dDepth)
+				series.m_axisX.AxisValueToCoord(x, m_dimensions.m_dWidth),
+				series.m_axisY.AxisValueToCoord(y, m_dimensions.m_dHeight),
+				series.m_axisZ.AxisValueToCoord(z, m_dimensions.m_dDepth)
 			);
 			// TransformCoordinate divides by w, leaving X and Y in normalized device coordinates
 			// from -1 to 1.
@@ -487,9 +487,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			float top = rect.Top;
 
 			Vector3 coordW = new Vector3(
-				xAxis.GetPixelPosition(x, m_dimensions.m_dWidth),
-				yAxis.GetPixelPosition(y, m_dimensions.m_dHeight),
-				zAxis.GetPixelPosition(z, m_dimensions.m_dDepth));
+				xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth),
+				yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight),
+				zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth));
 			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_matrixViewProjection);
 			return new PointInt(MathRoutines.RoundToInt(width / 2 * coordW.X + width / 2 + left),
 				MathRoutines.RoundToInt(height / 2 + top - coordW.Y * height / 2));

@@ -82,9 +82,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (m_planeOnMovePointLast.Intersects(ref m_rayOnMovePoint, out m_pointIntersectStartW))
                 {
                     // Convert intersection 3D point back to axis coordinates
-                    m_movePointStart.X = xAxis3D.PixelToValue(m_pointIntersectStartW.X, m_dimensions.m_dWidth);
-                    m_movePointStart.Y = yAxis3D.PixelToValue(m_pointIntersectStartW.Y, m_dimensions.m_dHeight);
-                    m_movePointStart.Z = zAxis3D.PixelToValue(m_pointIntersectStartW.Z, m_dimensions.m_dDepth);
+                    m_movePointStart.X = xAxis3D.CoordToAxisValue(m_pointIntersectStartW.X, m_dimensions.m_dWidth);
+                    m_movePointStart.Y = yAxis3D.CoordToAxisValue(m_pointIntersectStartW.Y, m_dimensions.m_dHeight);
+                    m_movePointStart.Z = zAxis3D.CoordToAxisValue(m_pointIntersectStartW.Z, m_dimensions.m_dDepth);
                     // The axis values of that intersection, not startPoint itself, are the
                     // reference for later deltas. ScreenCoordinate returns whole pixels, so the
                     // hit is slightly off the true point. Taking differences against the hit
@@ -148,16 +148,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // hit X 12.7, result X 12.5.
                 if (dimension.HasFlag(MovementDimension.X))
                 {
-                    moveValue.X += xAxis3D.PixelToValue(intersectionPoint.X, m_dimensions.m_dWidth) - m_movePointStart.X;
+                    moveValue.X += xAxis3D.CoordToAxisValue(intersectionPoint.X, m_dimensions.m_dWidth) - m_movePointStart.X;
 
                 }
                 if (dimension.HasFlag(MovementDimension.Y))
                 {
-                    moveValue.Y += yAxis3D.PixelToValue(intersectionPoint.Y, m_dimensions.m_dHeight) - m_movePointStart.Y;
+                    moveValue.Y += yAxis3D.CoordToAxisValue(intersectionPoint.Y, m_dimensions.m_dHeight) - m_movePointStart.Y;
                 }
                 if (dimension.HasFlag(MovementDimension.Z))
                 {
-                    moveValue.Z += zAxis3D.PixelToValue(intersectionPoint.Z, m_dimensions.m_dDepth) - m_movePointStart.Z;
+                    moveValue.Z += zAxis3D.CoordToAxisValue(intersectionPoint.Z, m_dimensions.m_dDepth) - m_movePointStart.Z;
                 }
 
                 // On the unusual world coordinates where the number may be NAN or Infinity, we should give the original coordinate.
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (childSender is WallBase)
             {
                 InvalidateRenderObjectsUsingWalls();
-                m_bShouldRepaintWalls = true;
+                m_bSortingDirty = true;
             }
             if (childSender is Titles.SeriesTitle3D || childSender is LegendBox3D)
             {
@@ -288,8 +288,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (sender is Camera3D)
             {
                 m_ddCamTargetPoint = null;
-                m_bShouldRepaintWalls = true;
-                if (m_cameraLocationChanged != null)
+                m_bSortingDirty = true;
+                if (CameraViewChanged != null)
                 {
                     m_chart.RaiseEvent(CameraViewChanged, new object[] { m_camera, this, m_owner });
                 }
@@ -298,8 +298,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (childSender == m_dimensions)
             {
                 m_ddCamTargetPoint = null;
-                m_bShouldRepaintWalls = true;
-                if (m_view3DSizeChanged != null)
+                m_bSortingDirty = true;
+                if (DimensionsChanged != null)
                 {
                     m_chart.RaiseEvent(DimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
                 }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(m_renderingCurrentDeviceType);
+                m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
             base.FreeDrawData();
         }
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (polygon.m_axisX == axis || polygon.m_yAxis == axis || polygon.m_axisZ == axis)
                         {
-                            polygon.FreeAllDrawData();
+                            polygon.FreeDrawData();
                         }
                     }
                 }
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (volume.m_axisX == axis || volume.m_axisY == axis || volume.m_axisZ == axis)
                         {
-                            volume.FreeAllDrawData();
+                            volume.FreeDrawData();
                         }
                     }
                 }
@@ -486,27 +486,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (m_wallBack != null)
             {
-                m_wallBack.FreeAllDrawData();
+                m_wallBack.FreeDrawData();
             }
             if (m_wallFront != null)
             {
-                m_wallFront.FreeAllDrawData();
+                m_wallFront.FreeDrawData();
             }
             if (m_wallLeft != null)
             {
-                m_wallLeft.FreeAllDrawData();
+                m_wallLeft.FreeDrawData();
             }
             if (m_wallRight != null)
             {
-                m_wallRight.FreeAllDrawData();
+                m_wallRight.FreeDrawData();
             }
             if (m_wallTop != null)
             {
-                m_wallTop.FreeAllDrawData();
+                m_wallTop.FreeDrawData();
             }
             if (m_wallBottom != null)
             {
-                m_wallBottom.FreeAllDrawData();
+                m_wallBottom.FreeDrawData();
             }
             // Resets the MovePoint cache key, so the next move recomputes its plane.
             m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
@@ -821,12 +821,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // does not depend on drag direction. Example: start X 40 and stop X -20
                         // give the same pixel pair (-20, 40) as the reverse drag. The value at the
                         // smaller pixel is passed to SetRange first.
-                        m_valueZoomStart.X = m_XAxisPrimary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
-                        m_valueZoomStart.Y = m_YAxisPrimary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
-                        m_valueZoomStart.Z = m_ZAxisPrimary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
-                        m_valueZoomEnd.X = m_XAxisPrimary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
-                        m_valueZoomEnd.Y = m_YAxisPrimary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
-                        m_valueZoomEnd.Z = m_ZAxisPrimary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
+                        m_valueZoomStart.X = m_XAxisPrimary3D.CoordToAxisValue(Math.Min(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        m_valueZoomStart.Y = m_YAxisPrimary3D.CoordToAxisValue(Math.Min(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        m_valueZoomStart.Z = m_ZAxisPrimary3D.CoordToAxisValue(Math.Min(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
+                        m_valueZoomEnd.X = m_XAxisPrimary3D.CoordToAxisValue(Math.Max(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        m_valueZoomEnd.Y = m_YAxisPrimary3D.CoordToAxisValue(Math.Max(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        m_valueZoomEnd.Z = m_ZAxisPrimary3D.CoordToAxisValue(Math.Max(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
 
                         m_XAxisPrimary3D.SetRange(m_valueZoomStart.X, m_valueZoomEnd.X);
                         m_YAxisPrimary3D.SetRange(m_valueZoomStart.Y, m_valueZoomEnd.Y);
@@ -834,12 +834,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                         // The secondary axes get the same pixel box, converted through their own
                         // scales.
-                        double dMaximumX = m_XAxisSecondary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
-                        double dMaximumY = m_YAxisSecondary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
-                        double dMaximumZ = m_ZAxisSecondary3D.PixelToValue(Math.Min(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
-                        double dMinimumX = m_XAxisSecondary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
-                        double dMinimumY = m_YAxisSecondary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
-                        double dMinimumZ = m_ZAxisSecondary3D.PixelToValue(Math.Max(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
+                        double dMaximumX = m_XAxisSecondary3D.CoordToAxisValue(Math.Min(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        double dMaximumY = m_YAxisSecondary3D.CoordToAxisValue(Math.Min(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        double dMaximumZ = m_ZAxisSecondary3D.CoordToAxisValue(Math.Min(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
+                        double dMinimumX = m_XAxisSecondary3D.CoordToAxisValue(Math.Max(m_v3FrontTopLeft.X, m_v3BackBottomRight.X), m_dimensions.m_dWidth);
+                        double dMinimumY = m_YAxisSecondary3D.CoordToAxisValue(Math.Max(m_v3FrontTopLeft.Y, m_v3BackBottomRight.Y), m_dimensions.m_dHeight);
+                        double dMinimumZ = m_ZAxisSecondary3D.CoordToAxisValue(Math.Max(m_v3FrontTopLeft.Z, m_v3BackBottomRight.Z), m_dimensions.m_dDepth);
 
                         m_XAxisSecondary3D.SetRange(dMaximumX, dMinimumX);
                         m_YAxisSecondary3D.SetRange(dMaximumY, dMinimumY);

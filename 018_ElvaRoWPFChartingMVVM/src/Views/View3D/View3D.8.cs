@@ -56,8 +56,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 // start by their difference. For example, with a start value of 5
                                 // and a current value of 7, the range moves by -2, so the data
                                 // follows the pointer.
-                                double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
-                                double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(v3DGlobalCurrent.X, m_dimensions.m_dWidth);
+                                double dXStartMin = m_XAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                                double dXCurrent = m_XAxisPrimary3D.CoordToAxisValue(v3DGlobalCurrent.X, m_dimensions.m_dWidth);
                                 double dDiffX = dXStartMin - dXCurrent;
                                 m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffX, m_rangePanOrZoomStartAMax + dDiffX);
                             }
@@ -69,8 +69,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 // mapped to a point, moved by the drag offset, and mapped back.
                                 // This keeps the visible span in decades constant as the range
                                 // shifts.
-                                double dMin = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMin, width) + diffVector.X, width);
-                                double dMax = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMax, width) + diffVector.X, width);
+                                double dMin = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + diffVector.X, width);
+                                double dMax = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + diffVector.X, width);
                                 // Log values can reach zero, go below it, or come back infinite
                                 // after moving past the axis edge. The minimum is clamped up to
                                 // the axis log clamp so it stays positive.
@@ -90,8 +90,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // Z axis
                             if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                             {
-                                double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
-                                double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(v3DGlobalCurrent.Z, m_dimensions.m_dDepth);
+                                double dZStartMin = m_ZAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                                double dZCurrent = m_ZAxisPrimary3D.CoordToAxisValue(v3DGlobalCurrent.Z, m_dimensions.m_dDepth);
                                 double dDiffZ = dZStartMin - dZCurrent;
                                 // The Z axis in the XZ plane uses the B pair of the saved range,
                                 // and X uses the A pair.
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             {
                                 // LogaritmicBase10 scaling
                                 double depth = m_dimensions.m_dDepth; 
-                                double dMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMin, depth) + diffVector.Z, depth);
-                                double dMax = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMax, depth) + diffVector.Z, depth);
+                                double dMin = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + diffVector.Z, depth);
+                                double dMax = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + diffVector.Z, depth);
                                 if (double.IsInfinity(dMin) || dMin < m_ZAxisPrimary3D.m_dZeroLogClamp)
                                 {
                                     dMin = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -122,8 +122,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // X axis
                         if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
-                            double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(currentLocationVectorInt.X, m_dimensions.m_dWidth);
+                            double dXStartMin = m_XAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                            double dXCurrent = m_XAxisPrimary3D.CoordToAxisValue(currentLocationVectorInt.X, m_dimensions.m_dWidth);
                             double dDiffX = dXStartMin - dXCurrent;
                             m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffX, m_rangePanOrZoomStartAMax + dDiffX);
                         }
@@ -131,8 +131,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         {
                             // LogaritmicBase10 scaling
                             double width = m_dimensions.m_dWidth; 
-                            double dMin = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMin, width) + diffVector.X, width);
-                            double dMax = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMax, width) + diffVector.X, width);
+                            double dMin = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + diffVector.X, width);
+                            double dMax = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + diffVector.X, width);
                             if (double.IsInfinity(dMin) || dMin < m_XAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 dMin = m_XAxisPrimary3D.m_dZeroLogClamp;
@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Y axis
                         if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
-                            double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentLocationVectorInt.Y, m_dimensions.m_dHeight);
+                            double dYStartMin = m_YAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                            double dYCurrent = m_YAxisPrimary3D.CoordToAxisValue(currentLocationVectorInt.Y, m_dimensions.m_dHeight);
                             double dDiffY = dYStartMin - dYCurrent;
                             // In XY pan the Y axis takes the B pair of the saved range. In YZ pan,
                             // below, Y takes the A pair and Z the B pair.
@@ -158,8 +158,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         {
                             // LogaritmicBase10 scaling
                             double height = m_dimensions.m_dHeight; 
-                            double dMin = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartBMin, height) + diffVector.Y, height);
-                            double dMax = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartBMax, height) + diffVector.Y, height);
+                            double dMin = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, height) + diffVector.Y, height);
+                            double dMax = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, height) + diffVector.Y, height);
                             if (double.IsInfinity(dMin) || dMin < m_YAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 dMin = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -178,8 +178,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Y axis
                         if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
-                            double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentVectorInt.Y, m_dimensions.m_dHeight);
+                            double dYStartMin = m_YAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                            double dYCurrent = m_YAxisPrimary3D.CoordToAxisValue(currentVectorInt.Y, m_dimensions.m_dHeight);
                             double dDiffY = dYStartMin - dYCurrent;
                             m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffY, m_rangePanOrZoomStartAMax + dDiffY);
                         }
@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         {
                             // LogaritmicBase10 scaling
                             double height = m_dimensions.m_dHeight; 
-                            double dMin = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartAMin, height) + diffVector.Y, height);
-                            double dMax = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartAMax, height) + diffVector.Y, height);
+                            double dMin = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, height) + diffVector.Y, height);
+                            double dMax = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, height) + diffVector.Y, height);
                             if (double.IsInfinity(dMin) || dMin < m_YAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 dMin = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -203,8 +203,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Z axis
                         if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
-                            double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(currentVectorInt.Z, m_dimensions.m_dDepth);
+                            double dZStartMin = m_ZAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                            double dZCurrent = m_ZAxisPrimary3D.CoordToAxisValue(currentVectorInt.Z, m_dimensions.m_dDepth);
                             double dDiffZ = dZStartMin - dZCurrent;
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dDiffZ, m_rangePanOrZoomStartBMax + dDiffZ);
                         }
@@ -212,8 +212,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         {
                             // LogaritmicBase10 scaling
                             double depth = m_dimensions.m_dDepth;
-                            double dMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMin, depth) + diffVector.Z, depth);
-                            double dMax = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMax, depth) + diffVector.Z, depth);
+                            double dMin = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + diffVector.Z, depth);
+                            double dMax = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + diffVector.Z, depth);
                             if (double.IsInfinity(dMin) || dMin < m_ZAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 dMin = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (annoX3D.m_fill.m_bitmapFill != null)
                         {
-                            annoX3D.m_drawData.m_bitmapFill.DisposeBitmap();
+                            annoX3D.m_fill.m_bitmapFill.DisposeBitmap();
                         }
 
                         annoX3D.m_fill.Dispose();

@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // Slices are stitched into one slice map. The number of input frames becomes the
                 // slice count.
-                LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(ret, true), ret.Length);
+                LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(ret, true), ret.Length);
             }
 
             return ret != null;
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 if (slices != null)
                 {
-                    LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(slices, true), slices.Length);
+                    LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(slices, true), slices.Length);
                 }
                 else
                 {
@@ -1471,9 +1471,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             View3D view = m_owner as View3D;
             // Position is given in axis data units and converted to scene offsets along each view
             // dimension. The default position of 55, 50, 50 is placed through this mapping.
-            float fOffsetX = m_XAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.X, view.m_dimensions.m_dWidth);
-            float fOffsetY = m_YAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.Y, view.m_dimensions.m_dHeight);
-            float fOffsetZ = m_ZAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.Z, view.m_dimensions.m_dDepth);
+            float fOffsetX = m_XAxisFinal.AxisValueToCoord(m_position.X, view.m_dimensions.m_dWidth);
+            float fOffsetY = m_YAxisFinal.AxisValueToCoord(m_position.Y, view.m_dimensions.m_dHeight);
+            float fOffsetZ = m_ZAxisFinal.AxisValueToCoord(m_position.Z, view.m_dimensions.m_dDepth);
 
             // Resize Matrix
             SharpDX.Matrix resizeMatrix = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
@@ -1586,9 +1586,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 View3D view = m_owner as View3D;
                 SharpDX.Vector3 translation = new SharpDX.Vector3(
-                    m_XAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dX, view.m_dimensions.m_dWidth),
-                    m_YAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dY, view.m_dimensions.m_dHeight),
-                    m_ZAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dZ, view.m_dimensions.m_dDepth));
+                    m_XAxisFinal.AxisValueToCoord(m_position.m_dX, view.m_dimensions.m_dWidth),
+                    m_YAxisFinal.AxisValueToCoord(m_position.m_dY, view.m_dimensions.m_dHeight),
+                    m_ZAxisFinal.AxisValueToCoord(m_position.m_dZ, view.m_dimensions.m_dDepth));
 
                 for (int i = 0; i < box.Corners.Length; i++)
                 {

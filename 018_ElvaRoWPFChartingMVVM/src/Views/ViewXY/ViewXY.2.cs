@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 annotationDragTarget.m_bUserInteraction = false;
                 annotationDragTarget.m_bSelected = false;
-                annotationDragTarget.m_eSelectedState = AnnotationBase.SelectedState.amwmd;
+                annotationDragTarget.m_eSelectedState = AnnotationBase.SelectedState.Idle;
 
             }
 

@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (axisX.anfiz())
             {
                 minX = axisX.m_activeAxisRange.Minimum;
-                maxX = axisX.m_activeAxisRange.amvfi;
+                maxX = axisX.m_activeAxisRange.Maximum;
             }
             if (axisX.m_scaleType == ScaleType.Linear && axisY.m_scaleType == ScaleType.Linear)
             {

@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.FreeDrawData();
+                m_zoomPanOptions.FreeAllDrawData();
             }
             if (m_listCursors != null)
             {
@@ -516,11 +516,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (this.m_zoomPanOptions.ZoomOutRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
+                    this.m_zoomPanOptions.ZoomOutRectFill.FreeAllDrawData();
                 }
                 if (this.m_zoomPanOptions.ZoomRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomRectFill.FreeDrawData();
+                    this.m_zoomPanOptions.ZoomRectFill.FreeAllDrawData();
                 }
             }
             base.FreeZoomDrawData();

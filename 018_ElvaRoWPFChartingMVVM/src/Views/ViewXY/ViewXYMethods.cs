@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
                 {
-                    annotation.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    annotation.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             // notify axis titles to re-acquire texture control id if necessary

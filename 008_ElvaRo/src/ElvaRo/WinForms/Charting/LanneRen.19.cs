@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 			// Per-frame hit areas and cursor bounds are cleared, so stale rectangles from the
 			// previous frame are never hit-tested. A cursor rectangle of (-1, -1, 0, 0) marks it
 			// as not yet placed.
-			m_viewXY.natqu.Clear();
+			m_viewXY.m_listBandTitles.Clear();
 			if (m_viewXY.m_listBands != null)
 			{
 				foreach (Band band in m_viewXY.m_listBands)

@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting
 
             this.HandleCreated += ibigc;
 
-            ibifo(ref m_timerResizeUpdate, ibike, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
+            ibifo(ref m_timerResizeUpdate, t_BufferedRendering_Tick, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
 
             m_legendBoxLayoutCalculator = new DebugEvents();
 

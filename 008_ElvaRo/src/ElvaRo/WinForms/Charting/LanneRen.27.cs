@@ -35,9 +35,9 @@ namespace ElvaRo.WinForms.Charting
             bool bFirstAxisX = true;
             bool bNextXAxisPositionRight = false;
             bool bIsFirstAxis = true;
-            // natqt is rebuilt on every pass, so rectangles from an earlier pass do not carry
+            // m_listMousedXAxisTitles is rebuilt on every pass, so rectangles from an earlier pass do not carry
             // over.
-            m_viewXY.natqt.Clear();
+            m_viewXY.m_listMousedXAxisTitles.Clear();
             List<BatchTextDrawItem> aXLScissorRects = new List<BatchTextDrawItem>();
             List<BatchTextDrawItem> leftSweepingBackgroundScissorRects = new List<BatchTextDrawItem>();
             List<BatchTextDrawItem> rightSweepingBackgroundScissorRects = new List<BatchTextDrawItem>();
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         if (0 < leftSweepingBackgroundScissorRects.Count)
                         {
-                            m_viewXY.natqt.AddRange(leftSweepingBackgroundScissorRects);
+                            m_viewXY.m_listMousedXAxisTitles.AddRange(leftSweepingBackgroundScissorRects);
                         }
                         ls_rd_list.DisposeAllAndClear<BatchTextDrawItem>();
                     }
@@ -174,12 +174,12 @@ namespace ElvaRo.WinForms.Charting
                                 axisX.navbl.Width = width2;
                             }
                             // Only the rendering-engine path copies the collected scissor
-                            // rectangles into natqt.
+                            // rectangles into m_listMousedXAxisTitles.
                             if (useRenderingEngine)
                             {
                                 if (0 < leftSweepingBackgroundScissorRects.Count)
                                 {
-                                    m_viewXY.natqt.AddRange(leftSweepingBackgroundScissorRects);
+                                    m_viewXY.m_listMousedXAxisTitles.AddRange(leftSweepingBackgroundScissorRects);
                                 }
                                 // The clip goes back to Empty so later drawing is not limited to
                                 // this range.
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (0 < rightSweepingBackgroundScissorRects.Count)
                                 {
-                                    m_viewXY.natqt.AddRange(rightSweepingBackgroundScissorRects);
+                                    m_viewXY.m_listMousedXAxisTitles.AddRange(rightSweepingBackgroundScissorRects);
                                 }
                                 m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             }
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting
                     // second sweeping range.
                     if (0 < rightSweepingBackgroundScissorRects.Count)
                     {
-                        m_viewXY.natqt.AddRange(rightSweepingBackgroundScissorRects);
+                        m_viewXY.m_listMousedXAxisTitles.AddRange(rightSweepingBackgroundScissorRects);
                     }
                     ls_rd_list.DisposeAllAndClear<BatchTextDrawItem>();
                 }

@@ -436,7 +436,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             else if (agent.m_mouseHighlight == Highlight.Simple)
                             {
-                                ColorRD hl = ColorTools.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                                ColorRD hl = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                                 for (Int32 j = 0; j < iFillCount; j++)
                                 {
                                     agent.BarData.Fills[j].ColorInternal = c1.BlendWith(hl, 50.0d); // ** Highlight Transparency

@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting
                     // The line takes the generated colour as is. The point fill is that colour
                     // mixed toward the theme's gradient target by GradientStrength.
                     allLineSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
-                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform series also get error bar colours, mixed toward white, and
                     // per-series event marker colours. The marker fill is the point fill colour
                     // set to alpha 180; the marker border is the same colour without that alpha
@@ -307,11 +307,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
                         ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
-                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++)
                         {
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, WithAlpha(colors[i].CalculateGradient(gradientTargetColor, gradientStrength).ToColor(), 180).ColorToRD(), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderRD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, WithAlpha(colors[i].CalculateGradient(gradientTargetColor, gradientStrength).ToColor(), 180).ColorToRD(), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
                 }
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting
                     // mixed toward white.
                     if (allHighLowSeries[i] is AreaSeries)
                     {
-                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1RD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
                     }
                     // The fill runs from the colour mixed toward black to the colour mixed toward
                     // white, both at the theme alpha level.
@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting
                         colors = CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count).ToTypedArray();
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
                             ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, markerSingleColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, markerSingleColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
                             ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, axisLabelColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting
                 for (int i = 0; i < listPolarLineSeries.Count; i++)
                 {
                     ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.natja, colors[i], ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
-                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
                     ValueRangePalette palette = new ValueRangePalette();
                     palette.m_listSteps.Clear();
                     palette.m_dMinValue = theme.CustomPalette.MinValue;
@@ -813,11 +813,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.MultiColorSeries)
                     {
-                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1RD, colors[i], ref listEventMarkers[i].m_symbol.m_color1UI);
+                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, colors[i], ref listEventMarkers[i].m_symbol.m_color1UI);
                     }
                     else
                     {
-                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1RD, markerSingleColor, ref listEventMarkers[i].m_symbol.m_color1UI);
+                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, markerSingleColor, ref listEventMarkers[i].m_symbol.m_color1UI);
                     }
                 }
                 List<Sector> listSectors = viewPolar.m_listSectors;
@@ -957,7 +957,7 @@ namespace ElvaRo.WinForms.Charting
                     if (list[i] is SeriesBaseRound seriesBaseRound)
                     {
                         ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.natja, colors[i], ref seriesBaseRound.m_lineStyle.m_colorUI);
-                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1RD, colors[i].CalculateGradient(ColorRD.White, 20.0), ref seriesBaseRound.m_pointStyle.m_color1UI);
+                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1, colors[i].CalculateGradient(ColorRD.White, 20.0), ref seriesBaseRound.m_pointStyle.m_color1UI);
                     }
                 }
                 List<SmithEventMarker> smithEventMarkers = viewSmith.m_listEventMarkers;
@@ -971,7 +971,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < smithEventMarkers.Count; i++)
                 {
-                    ChartTools.AssignColor(ref smithEventMarkers[i].m_symbol.m_color1RD, colors[i], ref smithEventMarkers[i].m_symbol.m_color1UI);
+                    ChartTools.AssignColor(ref smithEventMarkers[i].m_symbol.m_color1, colors[i], ref smithEventMarkers[i].m_symbol.m_color1UI);
                 }
                 // The Smith view has a single axis, so one colour is generated and only colors[0]
                 // is read.
@@ -1074,15 +1074,15 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradient, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1RD, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2RD, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color1RD, buttonSymbolColor1, ref scrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color2RD, buttonSymbolColor2, ref scrollBar.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderRD, buttonSymbolBorderColor, ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, thumbBorderColor, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, thumbColor1, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD, thumbColor2, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorder, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color1, buttonSymbolColor1, ref scrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color2, buttonSymbolColor2, ref scrollBar.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_colorBorder, buttonSymbolBorderColor, ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder, thumbBorderColor, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, thumbColor1, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2, thumbColor2, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
             foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
             {
@@ -1090,15 +1090,15 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradient, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1RD, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2RD, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color1RD, buttonSymbolColor1, ref scrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color2RD, buttonSymbolColor2, ref scrollBar.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderRD, buttonSymbolBorderColor, ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, thumbBorderColor, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, thumbColor1, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD, thumbColor2, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorder, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color1, buttonSymbolColor1, ref scrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color2, buttonSymbolColor2, ref scrollBar.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_colorBorder, buttonSymbolBorderColor, ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder, thumbBorderColor, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, thumbColor1, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2, thumbColor2, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
             // Recorded last, so it changes only once a theme has been applied in full. The early
             // return leaves the previous value in place.

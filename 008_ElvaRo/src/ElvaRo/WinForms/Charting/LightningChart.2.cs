@@ -38,7 +38,6 @@ namespace ElvaRo.WinForms.Charting
             Action performBaseAndCapture = delegate 
                 { 
                     base.OnMouseMove(eventArgs); 
-                    PerformBasedCapture(ChartSurfaceCaptureState.MouseMove, eventArgs); 
                 };
 
             // When device interaction is off, only the base event and capture run. Pointer
@@ -53,11 +52,11 @@ namespace ElvaRo.WinForms.Charting
             // While a context menu is just opening, the move is not fed to the interaction logic.
             if (m_bContextMenuJustOpeningAfter) { performBaseAndCapture(); return; }
 
-            // This stores the position in m_ptCurrentMousePosition, not the down point.
+            // This stores the position in lmtfd, not the down point.
             ConvertToMinPointData(se, false);
             // A move to the same position, such as a repeated message, skips interaction
             // processing. Base events and capture still run.
-            if (m_ptCurrentMousePosition == m_ptMousePosition)
+            if (lmtfd == lmtdl)
             {
                 performBaseAndCapture();
                 return;
@@ -65,19 +64,19 @@ namespace ElvaRo.WinForms.Charting
 
             // The position is recorded before processing, so re-entrant moves compare against the
             // new point.
-            m_ptMousePosition = m_ptCurrentMousePosition;
+            lmtdl = lmtfd;
       
-            ProcessUserInteractiveDeviceEvent(se);
+            ibijw(se);
 
             performBaseAndCapture();
         }
 
-        private bool ContainsClick(PointFloat currentMousePosition, uint firstTaskIdIndex)
+        private bool ContainsClick(ElvaRo.RenderingDefinitions.PointFloat currentMousePosition, uint firstTaskIdIndex)
         {
-            PointFloat returnValue = new PointFloat();
+            ElvaRo.RenderingDefinitions.PointFloat returnValue = new ElvaRo.RenderingDefinitions.PointFloat();
             // True only when a stored mouse-down position exists for that task index and equals
             // the current position exactly.
-            return ( m_chartUXInteractions.TryGetMouseDownValue(firstTaskIdIndex, ref returnValue)) && returnValue == currentMousePosition;             
+            return ( m_touchPointContainer.TryGetPosition(firstTaskIdIndex, ref returnValue)) && returnValue == currentMousePosition;             
         }
 
         /// <summary>
@@ -86,16 +85,12 @@ namespace ElvaRo.WinForms.Charting
         protected override void OnMouseDown(MouseEventArgs eventArgs)
         {
             if (m_bDisposed) return;
-            // The capture state is reset on every press, so a new gesture does not inherit the
-            // previous one's state.
-            m_ChartSurfaceCaptureStateInUseInit = ChartSurfaceCaptureState.None;
             // Focus is taken even when interaction is disabled, so keyboard input goes to the
             // chart after a click.
             this.Focus();
             Action performBaseAndCapture = delegate
             {
                 base.OnMouseDown(eventArgs);
-                PerformBasedCapture(ChartSurfaceCaptureState.MouseDown, eventArgs);
             };
             
             if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
@@ -109,7 +104,7 @@ namespace ElvaRo.WinForms.Charting
             // The down point goes to m_currentMouseDownPosition and leaves the current position
             // used for move comparison unchanged.
             ConvertToMinPointData(se, true);
-            ProcessUserInteractiveDeviceEvent(se);
+            ibijw(se);
             
             performBaseAndCapture();
         }
@@ -121,10 +116,6 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_bDisposed) return;
             
-            // The capture state is set before axis handling and before the interaction check, so
-            // it is recorded even when interaction is off.
-            m_ChartSurfaceCaptureStateInUseInit = ChartSurfaceCaptureState.MouseUp;
-
             if (m_viewXY.m_listXAxes != null)
             {
                 foreach (AxisX axis in m_viewXY.m_listXAxes)
@@ -134,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
                     if (axis.m_scalingContinuation != AxisXYBase.ScalingContinuation.None)
                     {
                         axis.m_scalingContinuation = AxisXYBase.ScalingContinuation.Fit;
-                        axis.m_autoScaleMode = AxisXYBase.AutoScaleState.Fit;
+                        axis.m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
                     }
                 }
             }
@@ -145,13 +136,13 @@ namespace ElvaRo.WinForms.Charting
                     if (axis.m_scalingContinuation != AxisXYBase.ScalingContinuation.None)
                     {
                         axis.m_scalingContinuation = AxisXYBase.ScalingContinuation.Fit;
-                        axis.m_autoScaleMode = AxisXYBase.AutoScaleState.Fit;
+                        axis.m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
                     }
                 }
             }
             LastMouseUp = eventArgs;
             var se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
-            Action performBaseAndCapture = delegate { base.OnMouseUp(eventArgs); PerformBasedCapture(ChartSurfaceCaptureState.MouseUp, eventArgs); };
+            Action performBaseAndCapture = delegate { base.OnMouseUp(eventArgs); };
             if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
             {
                 performBaseAndCapture();
@@ -159,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             ConvertToMinPointData(se, false);
-            ProcessUserInteractiveDeviceEvent(se);
+            ibijw(se);
 
             performBaseAndCapture();
         }
@@ -173,38 +164,18 @@ namespace ElvaRo.WinForms.Charting
             Action performBaseAndCapture = delegate
                 { 
                     base.OnMouseClick(args); 
-                    PerformBasedCapture(ChartSurfaceCaptureState.MouseClick, args); 
                 };
 
             UserInteractiveDeviceEventArgs metaEvent = null;
-            if (m_tcpProviders != null)
-            {
-                // Only while recording, a click inside the hit area appends a transaction. The
-                // message depends on whether the hit index is at most 5.
-                if (m_uxRecorder != null && m_uxRecorder.Status == UXRecorderStatus.Recording)
-                {
-                    metaEvent = ChartExtensions.ToDeviceEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
-                    if (m_tcpHitArea.Contains((float)metaEvent.Position.X, (float)metaEvent.Position.Y))
-                    {
-                        if (m_iTcpHitIndex <= 5)
-                            TryAppendNodeTransaction(StringResources.GetString(47726));
-                        else
-                            TryAppendNodeTransaction(StringResources.GetString(47693));
-                    }
-                }
-            }
-
             if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
             {
                 performBaseAndCapture(); 
                 return;
             }
 
-            // The event args built for recording are reused so the click is converted only once.
-            if (metaEvent == null)
-                metaEvent = ChartExtensions.ToDeviceEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
+            metaEvent = ChartExtensions.ToDeviceEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
 
-            ProcessUserInteractiveDeviceEvent(metaEvent);
+            ibijw(metaEvent);
 
             performBaseAndCapture();
         }
@@ -215,7 +186,7 @@ namespace ElvaRo.WinForms.Charting
         protected override void OnMouseDoubleClick(MouseEventArgs eventArgs)
         {
             if (m_bDisposed) return;
-            Action func = () => { base.OnMouseDoubleClick(eventArgs); PerformBasedCapture(ChartSurfaceCaptureState.MouseDoubleClick, eventArgs); };
+            Action func = () => { base.OnMouseDoubleClick(eventArgs); };
             if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
             {
                 func();
@@ -223,7 +194,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             var se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
-            ProcessUserInteractiveDeviceEvent(se);
+            ibijw(se);
 
             func();
         }
@@ -234,7 +205,7 @@ namespace ElvaRo.WinForms.Charting
             if (saveDownPoint)
                 m_currentMouseDownPosition = new Double2(px, mEvent.Position.Y);
             else
-                m_ptCurrentMousePosition = new Double2(px, mEvent.Position.Y);
+                lmtfd = new Double2(px, mEvent.Position.Y);
 
             return new Double2(px, mEvent.Position.Y);
         }
@@ -298,7 +269,7 @@ namespace ElvaRo.WinForms.Charting
                 DeleteTimer(ref m_tmrDelayedUpdate, tmrDelayedUpdate_Tick, true);
                 DeleteTimer(ref m_tmrInteraction, tmrInteraction_Tick, true);
                 DeleteTimer(ref m_tmrAnimation, tmrAnimation_Tick, true);
-                DeleteTimer(ref m_tBufferedRendering, t_BufferedRendering_Tick, true);
+                DeleteTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick, true);
                 DeleteTimer(ref m_tmrDeferredRender, tmrDeferredRender_Tick, true);
                 DeleteTimer(ref m_effectControllerTimer, EffectControllerTimer_Tick, true);
                 DeleteTimer(ref m_scalingTimer, ScalingTimer_Tick, true);
@@ -393,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The nulling below runs on both paths, so every field is null afterwards whether or
             // not it was disposed.
-            m_tBufferedRendering = null;
+            m_timerResizeUpdate = null;
             m_listTmpAnnotations = null;
             m_listAutoDispose = null;
             m_listFreeAfterScalingAnnotations = null;
@@ -674,7 +645,7 @@ namespace ElvaRo.WinForms.Charting
             m_VisibleRangeRect = new RectangleRD(0, 0, ClientSize.Width, ClientSize.Height);
             if (m_renderOptions == null || m_renderOptions.m_bUpdateOnResize)
             {
-                if (m_tBufferedRendering != null) m_tBufferedRendering.Stop();
+                if (m_timerResizeUpdate != null) m_timerResizeUpdate.Stop();
                 // With thread-safe updates and a created handle, the buffered render is run on the
                 // UI thread through Invoke and not called inline.
                 if (!DesignMode && m_renderOptions != null && m_renderOptions.m_bThreadSafeUpdates && this.Created)
@@ -692,17 +663,17 @@ namespace ElvaRo.WinForms.Charting
             {
                 // In the deferred path, every resize restarts the timer, so a drag of many resizes
                 // rebuilds once after the last one. This path needs m_resizeLock and
-                // m_tBufferedRendering to be non-null.
+                // m_timerResizeUpdate to be non-null.
                 if (m_renderOptions != null)
                 {
                     lock (m_resizeLock)
                         if (m_resizeTimerState != ResizeTimerState.Stopped)
                             m_resizeTimerState = ResizeTimerState.Waiting;
-                    m_tBufferedRendering.Stop();
+                    m_timerResizeUpdate.Stop();
                     // A configured interval of 0 is mapped to 1 ms because a Windows Forms timer
                     // interval must be positive.
-                    m_tBufferedRendering.Interval = m_renderOptions.m_iUpdateOnResizeTimeInterval == 0 ? 1 : m_renderOptions.m_iUpdateOnResizeTimeInterval;
-                    m_tBufferedRendering.Start();
+                    m_timerResizeUpdate.Interval = m_renderOptions.m_iUpdateOnResizeTimeInterval == 0 ? 1 : m_renderOptions.m_iUpdateOnResizeTimeInterval;
+                    m_timerResizeUpdate.Start();
                 }
             }
 
@@ -713,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_bDisposing) return;
             // The timer is stopped first so the tick fires once per resize burst.
-            m_tBufferedRendering.Stop();
+            m_timerResizeUpdate.Stop();
             GarbageCollectFreeObjectsAfterARenderPass(false);
             lock (m_resizeLock)
                 if (m_resizeTimerState == ResizeTimerState.Waiting || m_resizeTimerState == ResizeTimerState.Stopped)

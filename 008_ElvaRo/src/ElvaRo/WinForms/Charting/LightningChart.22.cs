@@ -132,10 +132,10 @@ namespace ElvaRo.WinForms.Charting
 					if (barSeries.m_shadow.m_bVisible)
 					{
 						RectangleRD fCompRect = lmtlq.GetCurrentRotationRectangle();
-						RectangleRD[] newRects = new RectangleRD[barSeries.m_renderingInfo.barRects.Count];
-						for (int i = 0; i < barSeries.m_renderingInfo.barRects.Count; i++)
+						RectangleRD[] newRects = new RectangleRD[barSeries.m_drawHelper.m_listBarRectangles.Count];
+						for (int i = 0; i < barSeries.m_drawHelper.m_listBarRectangles.Count; i++)
 						{
-							RectangleRD rectShad = barSeries.m_renderingInfo.barRects[i];
+							RectangleRD rectShad = barSeries.m_drawHelper.m_listBarRectangles[i];
 							// A shadow is kept if either the bar or the bar moved by the shadow
 							// offset overlaps fRect. For example, with Right 95, offset X 10 and
 							// rectLeft 100, Max(105, 95) = 105 is not below 100, so the shadow is
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						clipArea = CreateClipAreaFromSeriesClip(barSeries,xAxis.m_dMinimum,xAxis.m_dMaximum,segmentTop,segmentHeight);
 					}
-					int barsCount = barSeries.m_renderingInfo.barRects.Count;
+					int barsCount = barSeries.m_drawHelper.m_listBarRectangles.Count;
 					RectangleRD fCompRectXX = lmtlq.GetCurrentRotationRectangle();
 					if (0 < barsCount)
 					{
@@ -223,19 +223,19 @@ namespace ElvaRo.WinForms.Charting
 						// The per-bar fill list is kept the same length as barRects. Missing
 						// entries are padded with deep copies of the series fill, and extra
 						// entries are removed.
-						while (barSeries.m_renderingInfo.barSeriesClrFillList.Count < barsCount)
+						while (barSeries.m_drawHelper.m_listBarFills.Count < barsCount)
 						{
-							barSeries.m_renderingInfo.barSeriesClrFillList.Add(
+							barSeries.m_drawHelper.m_listBarFills.Add(
 								Fill.DeepCopy(barSeries.m_fill, true));
 						}
-						if (barSeries.m_renderingInfo.barSeriesClrFillList.Count > barSeries.m_renderingInfo.barRects.Count)
+						if (barSeries.m_drawHelper.m_listBarFills.Count > barSeries.m_drawHelper.m_listBarRectangles.Count)
 						{
-							for (int segIndx = barSeries.m_renderingInfo.barRects.Count; segIndx < barSeries.m_renderingInfo.barSeriesClrFillList.Count; segIndx++)
+							for (int segIndx = barSeries.m_drawHelper.m_listBarRectangles.Count; segIndx < barSeries.m_drawHelper.m_listBarFills.Count; segIndx++)
 							{
-								barSeries.RemoveFillFromRenderingInfo(barSeries.m_renderingInfo.barRects.Count, barSeries.m_renderingInfo.barSeriesClrFillList.Count - barSeries.m_renderingInfo.barRects.Count);
+								barSeries.RemoveFillFromRenderingInfo(barSeries.m_drawHelper.m_listBarRectangles.Count, barSeries.m_drawHelper.m_listBarFills.Count - barSeries.m_drawHelper.m_listBarRectangles.Count);
 							}
 						}
-						int colorListCountXX = barSeries.m_renderingInfo.barSeriesClrFillList.Count;
+						int colorListCountXX = barSeries.m_drawHelper.m_listBarFills.Count;
 
 						ColorRD fillColor = barSeries.m_fill.m_color;
 						ColorRD fillColor2 = barSeries.m_fill.m_color2;
@@ -252,31 +252,31 @@ namespace ElvaRo.WinForms.Charting
 								lmtcq++;
 								for (int indxx = 0; indxx < colorListCountXX; indxx++)
 								{
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_color = fillColor.Highlight(lmtby, 50);
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_color2 = fillColor2.Highlight(lmtby, 50);
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_bitmapFill.m_color = fillColor3.Highlight(lmtby, 50);
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_enumGradientFillType = grdFillType;
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor.Highlight(lmtby, 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_color2 = fillColor2.Highlight(lmtby, 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_color = fillColor3.Highlight(lmtby, 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_enumGradientFillType = grdFillType;
 								}
 							}
 							else if (barSeries.m_mouseHighlight == Highlight.Simple)
 							{
 								for (int indxx = 0; indxx < colorListCountXX; indxx++)
 								{
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_color = fillColor.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_color2 = fillColor2.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_bitmapFill.m_color = fillColor3.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_enumGradientFillType = grdFillType;
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_color2 = fillColor2.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_color = fillColor3.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_enumGradientFillType = grdFillType;
 								}
 							}
 						}
-						int barSegmentCount = barSeries.m_renderingInfo.barSeriesClrFillList.Count;
+						int barSegmentCount = barSeries.m_drawHelper.m_listBarFills.Count;
 						List<double> gradDirsXX = null;
 						if (0 < barSegmentCount)
 						{
 							gradDirsXX = new List<double>(barSegmentCount);
 							for (int indxx = 0; indxx < barSegmentCount; indxx++)
 							{
-								gradDirsXX.Add(barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_dGradientDirection);
+								gradDirsXX.Add(barSeries.m_drawHelper.m_listBarFills[indxx].m_dGradientDirection);
 							}
 							// Bars with a negative value get the series gradient direction
 							// mirrored, so the gradient runs away from the base line on both
@@ -285,11 +285,11 @@ namespace ElvaRo.WinForms.Charting
 							// mirroring does not build up across frames.
 							for (int indxx = 0; indxx < barSegmentCount; indxx++)
 							{
-								// barSeriesValues is indexed by fill position, so it must hold at
+								// m_listBarValues is indexed by fill position, so it must hold at
 								// least as many entries as barRects.
-								if (barSeries.m_renderingInfo.barSeriesValues[indxx] < 0.0)
+								if (barSeries.m_drawHelper.m_listBarValues[indxx] < 0.0)
 								{
-									barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_dGradientDirection = (360.0 - (fillDir % 360));
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_dGradientDirection = (360.0 - (fillDir % 360));
 								}
 							}
 						}
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
 							lmtlq.AddClipRect(barsClipRect);
 						}
 
-						this.DrawStacks(barSeries.m_renderingInfo.barRects, barSeries.m_renderingInfo.barSeriesClrFillList, 0,
+						this.DrawStacks(barSeries.m_drawHelper.m_listBarRectangles, barSeries.m_drawHelper.m_listBarFills, 0,
 							(float)barSeries.m_dBorderWidth, barSeries.m_borderColor, false, BorderType.Inner);
 						
 
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							for (int indxx = 0; indxx < barSegmentCount; indxx++)
 							{
-								barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_dGradientDirection = gradDirsXX[indxx];
+								barSeries.m_drawHelper.m_listBarFills[indxx].m_dGradientDirection = gradDirsXX[indxx];
 							}
 						}
 						// The restore writes the series base colours into every per-bar fill.
@@ -339,9 +339,9 @@ namespace ElvaRo.WinForms.Charting
 
 							for (int indxx = 0; indxx < colorListCountXX; indxx++)
 							{
-								barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_color = fillColor;
-								barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_color2 = fillColor2;
-								barSeries.m_renderingInfo.barSeriesClrFillList[indxx].m_bitmapFill.m_color = fillColor3;
+								barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor;
+								barSeries.m_drawHelper.m_listBarFills[indxx].m_color2 = fillColor2;
+								barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_color = fillColor3;
 							}
 						}
 					}
@@ -353,10 +353,10 @@ namespace ElvaRo.WinForms.Charting
 					}
 					for (int indx = 0; indx < barsCount; indx++)
 					{
-						RectangleRD betRect = barSeries.m_renderingInfo.barRects[indx];
+						RectangleRD betRect = barSeries.m_drawHelper.m_listBarRectangles[indx];
 						// A negative value index means the bar has no value mapping, so the bar
 						// index is used instead.
-						int valIndx = barSeries.m_renderingInfo.barSeriesValueIndexes[indx];
+						int valIndx = barSeries.m_drawHelper.m_listReductedAndSortedBarsToValues[indx];
 						if (valIndx < 0)
 							valIndx = indx;
 						if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[indx].Text != null && barSeries.m_aValues[indx].Text.Length > 0)

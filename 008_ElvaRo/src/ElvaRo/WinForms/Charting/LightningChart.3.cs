@@ -104,18 +104,18 @@ namespace ElvaRo.WinForms.Charting
 			RectangleRD rectTemp = m_rd.GetClipRect(); 
 			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
 			scrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
-			// The outline is built once and kept in natlk. It is offset by half the line width,
+			// The outline is built once and kept in rdoMesh. It is offset by half the line width,
 			// plus the border width for Outer borders, so the stroke surrounds the bar and its
 			// border.
-			if(scrollBar.natlc && (scrollBar.natlk == null)) {
+			if(scrollBar.m_bDrawKeyControlBorder && (scrollBar.rdoMesh == null)) {
 				float lfOffset       = (float)(scrollBar.m_lineStyle.m_dWidth / 2);
 				float lfBorderExtent = 0;
 				if(scrollBar.m_border.m_style == BorderType.Outer) {
 					lfOffset       += (float)scrollBar.m_border.m_dWidth;
 					lfBorderExtent  = (float)scrollBar.m_border.m_dWidth;
 				}
-				DrawData.Dispose(scrollBar.natlk);
-				scrollBar.natlk = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
+				DrawData.Dispose(scrollBar.rdoMesh);
+				scrollBar.rdoMesh = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
 					iX - lfOffset,
 					iY - lfOffset, 
 					lockowidth + 2 * lfBorderExtent + (float)scrollBar.m_lineStyle.m_dWidth, 
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 								
 			}
-			if((scrollBar.natlh == null) || (scrollBar.natli == null)) {
+			if((scrollBar.rdoModel == null) || (scrollBar.rdoModelQuality == null)) {
 				float symbolAngle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
 				// Both buttons use one symbol, so the first arrow is turned 180 degrees and the
 				// stored angle is put back afterwards.
@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
 					if(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
 						scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoModel, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
@@ -174,9 +174,9 @@ namespace ElvaRo.WinForms.Charting
 					offsetX = 1;
 					offsetY = 1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoModelQuality, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
-			if(scrollBar.natlj == null) {
+			if(scrollBar.rdoImage_BackgroundFill == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
 				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
 				bool highlightThumb = ((scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverScrollBox) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll));
@@ -186,14 +186,14 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// The thumb center uses the drawn length including the 10 px minimum, with integer
 				// halving.
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoImage_BackgroundFill, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 				}				
 			}
-			if(scrollBar.natlc)
-				m_rd.DrawWithDrawData(scrollBar.natlk);
+			if(scrollBar.m_bDrawKeyControlBorder)
+				m_rd.DrawWithDrawData(scrollBar.rdoMesh);
 					
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
@@ -213,13 +213,13 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.DrawWithDrawData(scrollBar.rdoLabel_Down);
 			if(!ltIndependentButtonsEnabled)
 				m_rd.EnableAntiAlias(true);
-			m_rd.DrawWithDrawData(scrollBar.natlh);
-			m_rd.DrawWithDrawData(scrollBar.natli);
+			m_rd.DrawWithDrawData(scrollBar.rdoModel);
+			m_rd.DrawWithDrawData(scrollBar.rdoModelQuality);
 			m_rd.EnableAntiAlias(false);
 			if(iscrollButtonSize) {
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
 					m_rd.EnableAntiAlias(true);
-				m_rd.DrawWithDrawData(scrollBar.natlj);
+				m_rd.DrawWithDrawData(scrollBar.rdoImage_BackgroundFill);
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
 					m_rd.EnableAntiAlias(false);
 			}
@@ -309,15 +309,15 @@ namespace ElvaRo.WinForms.Charting
 			RectangleRD rectTemp = m_rd.GetClipRect(); 
 			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
 			scrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
-			if(scrollBar.natlc && (scrollBar.natlk == null)) {
+			if(scrollBar.m_bDrawKeyControlBorder && (scrollBar.rdoMesh == null)) {
 				float lfOffset       = (float)(scrollBar.m_lineStyle.m_dWidth / 2);
 				float lfBorderExtent = 0;
 				if(scrollBar.m_border.m_style == BorderType.Outer) {
 					lfOffset       += (float)scrollBar.m_border.m_dWidth;
 					lfBorderExtent  = (float)scrollBar.m_border.m_dWidth;
 				}
-				DrawData.Dispose(scrollBar.natlk);
-				scrollBar.natlk = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
+				DrawData.Dispose(scrollBar.rdoMesh);
+				scrollBar.rdoMesh = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
 					iX - lfOffset,
 					iY - lfOffset, 
 					lockowidth + 2 * lfBorderExtent + (float)scrollBar.m_lineStyle.m_dWidth, 
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 			}
-			if((scrollBar.natlh == null) || (scrollBar.natli == null)) {
+			if((scrollBar.rdoModel == null) || (scrollBar.rdoModelQuality == null)) {
 				float symbolAngle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle += 180d;
 				int offsetX = 0;			
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
 					if(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
 						scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoModel, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
@@ -368,9 +368,9 @@ namespace ElvaRo.WinForms.Charting
 					offsetX = 1;
 					offsetY = 1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoModelQuality, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
-			if(scrollBar.natlj == null) {
+			if(scrollBar.rdoImage_BackgroundFill == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
 				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
 				bool highlightThumb = ((scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverScrollBox) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll));
@@ -379,14 +379,14 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				// The thumb is centered on the bar's axis whatever its own width is.
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoImage_BackgroundFill, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 				}				
 			}
-			if(scrollBar.natlc)
-				m_rd.DrawWithDrawData(scrollBar.natlk);
+			if(scrollBar.m_bDrawKeyControlBorder)
+				m_rd.DrawWithDrawData(scrollBar.rdoMesh);
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			DrawRectFillRotatedBordered(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
@@ -403,13 +403,13 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.DrawWithDrawData(scrollBar.rdoLabel_Down);
 			if(!ltIndependentButtonsEnabled)
 				m_rd.EnableAntiAlias(true);
-			m_rd.DrawWithDrawData(scrollBar.natlh);
-			m_rd.DrawWithDrawData(scrollBar.natli);
+			m_rd.DrawWithDrawData(scrollBar.rdoModel);
+			m_rd.DrawWithDrawData(scrollBar.rdoModelQuality);
 			m_rd.EnableAntiAlias(false);
 			if(iscrollButtonSize) {
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
 					m_rd.EnableAntiAlias(true);
-				m_rd.DrawWithDrawData(scrollBar.natlj);
+				m_rd.DrawWithDrawData(scrollBar.rdoImage_BackgroundFill);
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
 					m_rd.EnableAntiAlias(false);
 			}

@@ -208,7 +208,6 @@ namespace ElvaRo.WinForms.Charting
 		internal MessageType m_lastMessageType;
 		internal System.Drawing.Imaging.PixelFormat m_lastOutputStreamFormat;
 		internal System.Windows.Forms.Control m_parentKeeper;
-		internal ElvaRo.RenderingDefinitions.Double2 m_ptCurrentMousePosition;
 		internal ElvaRo.RenderingEngine.IRenderingEngine m_rd;
 		internal ElvaRo.RenderingDefinitions.RectangleRD m_rectGraph;
 		internal Views.RenderOptionsCommon m_renderOptions;
@@ -236,6 +235,8 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iIndendedNextTick;
 		internal bool isPrinting;
 		internal ElvaRo.RenderingDefinitions.Double2 m_d2MousePosition;
+		// The last press and release (016: m_eventArgsForPointerPressed/Released), set by OnMouseDown/OnMouseUp.
+		internal System.Windows.Forms.MouseEventArgs LastMouseDown, LastMouseUp;
 		// The licence notices (016's names; 008's pieces create and draw them, see Nags/).
 		internal Nags.EvaluationNag _evaluationNag;
 		internal Nags.AcademicNag _academicNag;

@@ -22,6 +22,10 @@ using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;
 using Vector3 = SharpDX.Vector3;
 using StackTrace = System.Diagnostics.StackTrace;
+using StringBuilder = System.Text.StringBuilder;
+using GraphicsPath = System.Drawing.Drawing2D.GraphicsPath;
+using Map = ElvaRo.WinForms.Charting.Maps.Map;
+using TileLayer = ElvaRo.WinForms.Charting.Maps.TileLayer;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -504,8 +508,8 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_timerRenderDeviceRecreater)
         private System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
 
-        // from 016 LightningChart.4.cs (SetCursor)
-		internal void SetCursor(System.Windows.Input.Cursor cursor)
+        // from 016 LightningChart.4.cs (SetCursor; the WinForms control's cursor type)
+		internal void SetCursor(System.Windows.Forms.Cursor cursor)
 		{
 			// Assigning only when the value differs avoids needless cursor updates.
 			if (Cursor != cursor)
@@ -2321,7 +2325,7 @@ namespace ElvaRo.WinForms.Charting
                 return new PointInt(0, 0);
 
             ElvaRo.RenderingDefinitions.RectangleRD rRes =
-                m_rd.MeasureString(text, font.ToSharedFont());
+                m_rd.MeasureString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font));
             // Divides device pixels by the DPI coefficients to get device-independent units, e.g.
             // a width of 150 px at a coefficient of 1.5 gives 100; the result is truncated toward
             // zero.
@@ -2369,7 +2373,7 @@ namespace ElvaRo.WinForms.Charting
         internal TouchPointCollection m_touchPointContainer;
 
         // from 016 LightningChart.Fields.cs (m_timerResizeUpdate)
-        internal System.Windows.Threading.DispatcherTimer m_timerResizeUpdate;
+        internal System.Windows.Forms.Timer m_timerResizeUpdate;
 
         // from 016 LightningChart.42.cs (DrawColoredFillGDI)
 		private void DrawColoredFillGDI(RectangleRD rect, PointFloat anchor, double objectAngle, Fill fill, bool bRectangle)

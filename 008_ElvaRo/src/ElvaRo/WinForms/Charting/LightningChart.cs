@@ -1385,9 +1385,9 @@ namespace ElvaRo.WinForms.Charting
 
 		void ibijw(UserInteractiveDeviceEventArgs deviceArgs)
 		{
-			// ibijy runs before the event reaches the active view, and view types without a case
+			// ConvertToMinPointData runs before the event reaches the active view, and view types without a case
 			// here drop the event.
-			ibijy(deviceArgs, false);
+			ConvertToMinPointData(deviceArgs, false);
 			switch (m_chartType)
 			{
 				case ActiveView.ViewXY:

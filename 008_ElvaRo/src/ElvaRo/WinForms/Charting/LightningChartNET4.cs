@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting {
                     }
 
                     this.m_rd.DrawRotatedStringBatch(texts, false);
-                    this.m_viewXY.natqu.AddRange(texts);
+                    this.m_viewXY.m_listBandTitles.AddRange(texts);
                     this.m_rd.SetClipRect(previousClip);
                 } else {
                     this.DrawRectFillRotatedBorderedGDI(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
@@ -544,11 +544,11 @@ namespace ElvaRo.WinForms.Charting {
                     }
 
                     this.lmtlq.dyckv(texts);
-                    this.m_viewXY.natqu.AddRange(texts);
+                    this.m_viewXY.m_listBandTitles.AddRange(texts);
                     this.lmtlq.dycla(previousClip2);
                 }
 
-                // The text objects are disposed after they are drawn; natqu still holds references
+                // The text objects are disposed after they are drawn; m_listBandTitles still holds references
                 // to them, so they must not be used through it once disposed.
                 ExtensionsClass.DisposeAllAndClear(texts);
             }

@@ -57,11 +57,11 @@ namespace ElvaRo.WinForms.Charting
     [System.Runtime.Serialization.OnDeserialized()]
     private void FixNonSerializedObjects(System.Runtime.Serialization.StreamingContext context)
     {
-      m_color1 = ColorTools.ToColorRD(m_color1Serialized);
-      m_color2 = ColorTools.ToColorRD(m_color2Serialized);
-      m_color3 = ColorTools.ToColorRD(m_color3Serialized);
-      m_tintColor = ColorTools.ToColorRD(m_tintColorSerialized);
-      m_borderColor = ColorTools.ToColorRD(m_borderColorSerialized);
+      m_color1 = ChartExtensions.ColorToRD(m_color1Serialized);
+      m_color2 = ChartExtensions.ColorToRD(m_color2Serialized);
+      m_color3 = ChartExtensions.ColorToRD(m_color3Serialized);
+      m_tintColor = ChartExtensions.ColorToRD(m_tintColorSerialized);
+      m_borderColor = ChartExtensions.ColorToRD(m_borderColorSerialized);
     }
 
     #region Constructors.
@@ -69,9 +69,9 @@ namespace ElvaRo.WinForms.Charting
     {
       // Only colors 1 to 3 are mirrored here. The tint and border copies stay at default until
       // they are set somewhere else.
-      m_color1Serialized = ColorTools.ToColor(m_color1);
-      m_color2Serialized = ColorTools.ToColor(m_color2);
-      m_color3Serialized = ColorTools.ToColor(m_color3);
+      m_color1Serialized = ChartExtensions.ToColor(m_color1);
+      m_color2Serialized = ChartExtensions.ToColor(m_color2);
+      m_color3Serialized = ChartExtensions.ToColor(m_color3);
     }
 
     /// <summary>

@@ -24,5 +24,6 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
         [DescriptionAttribute("Clip in Y direction.")]
 		Y = 2,
+		Horizontal = X, // alias: 021 drawing tools
 	}
 }

@@ -49,6 +49,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary>
 		/// Custom dynamic theme.
 		/// </summary>
-		CustomDynamicTheme
+		CustomDynamicTheme,
+		CyberSpace = WorldCyberSpace, // alias: 021 TradingChart.4.cs:85, 014 TradingChart.9.cs:77 (same place in the theme list)
 	}
 }

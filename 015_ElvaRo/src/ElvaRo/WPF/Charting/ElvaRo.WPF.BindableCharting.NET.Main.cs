@@ -113,7 +113,9 @@ namespace ElvaRo.WPF.Charting
 		AllRight,
 		LeftThenRight,
 		RightThenLeft,
-		Explicit
+		Explicit,
+		Manual = Off, // alias: 021 TradingChart.2.xaml.cs:78 (the axes are placed by hand)
+		PreferRightThenLeft = RightThenLeft, // alias: 021 TradingDataCursors/dataCursor.cs:842
 	}
 
 	// Enumerated type YAxisExplicitAutoPlacementSide.

@@ -1,6 +1,6 @@
 // ExtensionsClass: joined from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs (018 has the same copy), adapted to
 // ElvaRo.WPF.Charting; only the members that 015/023 call outside the excluded files: ToArray (LanneRen.5), ToCurrentPlat (LanneRen.7:37) and
-// ToWpfColor (023 Common.cs:617 by class name; RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and
+// RemoveAndDispose (public, from 008's copy, for 021), ToWpfColor (023 Common.cs:617 by class name; RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and
 // ExtensionsMethodsInternal:72 call it on the System.Drawing color, so here it takes `this`).
 using System.ComponentModel;
 using System.Windows.Media;
@@ -11,8 +11,25 @@ namespace ElvaRo.WPF.Charting
 	/// Helpers that the chart's files call by class name.
 	/// </summary>
 	[Description("Helper methods.")]
-	internal static class ExtensionsClass
+	public static class ExtensionsClass
 	{
+		/// <summary>
+		/// Removes the element at the specified index and disposes it (joined from 008 ExtensionsClass, the public list
+		/// extension that 021's TradingChart calls on ViewXY.AxisLayout.Segments).
+		/// </summary>
+		/// <typeparam name="T">IDisposable interface type.</typeparam>
+		/// <param name="list">System.Collections.Generic.IList.</param>
+		/// <param name="i">The zero-based index of the element to remove.</param>
+		public static void RemoveAndDispose<T>(this System.Collections.Generic.IList<T> list, int i) where T : System.IDisposable
+		{
+			if (i >= list.Count || i < 0)
+				throw new System.IndexOutOfRangeException("Index passed in is out of bounds");
+
+			T item = list[i];
+			list.RemoveAt(i);
+			item.Dispose();
+		}
+
 		/// <summary>
 		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.5's rbjog
 		/// calls it as rbhtq, 016 LanneRen.7:40 calls it as ToArray at the same line).

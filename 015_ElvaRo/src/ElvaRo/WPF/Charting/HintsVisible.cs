@@ -17,6 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Hints are visible always.
         /// </summary>
-        Always
+        Always,
+        No = Never, // alias: 021 TradingChart.2.xaml.cs:202
     }
 }

@@ -48,5 +48,7 @@ namespace ElvaRo.WPF.Charting
         ColorOverBitmap,
         // Names other flavours and the programs use for the same member (008 LanneRen.17 / 018 LightningChart.9 NoFill = 015 LightningChart.10 None).
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] NoFill = None,
+        Off = None, // alias: 021 TradingChart.2.xaml.cs:178
+        Color = ColorOnly, // alias: 021 indicators and drawing tools
     }
 }

@@ -57,6 +57,7 @@ namespace ElvaRo.WPF.Charting
         /// Position at Y-axis bottom.
         /// </summary>
         [Description("Position at Y-axis bottom.")]
-        YAxisBottom
+        YAxisBottom,
+        Top = YAxisTop, // alias: 021 indicators
     }
 }

@@ -21,6 +21,7 @@ namespace ElvaRo.WPF.Charting
         [Description("Pan.")]
         Pan = 1,
         [Description("Zoom.")]
-        Zoom = 2
+        Zoom = 2,
+        Off = None, // alias: 021 TradingChart.2.xaml.cs:214,217
     }
 }

@@ -20,6 +20,7 @@ namespace ElvaRo.WPF.Charting
         [Description("Vertical zoom only.")]
         Vertical = 2,
         [Description("Zoom in horizontal and vertical direction.")]
-        HorizontalAndVertical = 3
+        HorizontalAndVertical = 3,
+        Both = HorizontalAndVertical, // alias: 021 TradingChart.6.cs:277
     }
 }

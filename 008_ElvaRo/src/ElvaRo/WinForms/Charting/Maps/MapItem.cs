@@ -32,6 +32,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [ NonSerialized ]
         internal Boolean m_bInView = false;
+        /// <summary> Set when the item came into view; Map's view test keeps it until the item data is updated (016 MapItem). </summary>
+        [ NonSerialized ]
+        internal Boolean m_bBecameVisible = false;
 
         #endregion
         #region Fields

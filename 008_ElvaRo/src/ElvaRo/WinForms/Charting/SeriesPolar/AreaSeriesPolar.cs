@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				SetFillColor(value);
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 

@@ -57,6 +57,11 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// </summary>
 		[NonSerialized]
 		internal bool m_bStateFlag = false;
+		/// <summary>
+		/// A redraw of the series' data is due (011's copy of this class: SeriesRound/SeriesBaseRound.cs).
+		/// </summary>
+		[NonSerialized]
+		internal bool m_fRedrawRequested = true;
 
 		/// <summary>
 		/// Owner view.
@@ -218,8 +223,8 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		{
 			m_pointStyle = new PointShapeStyle(this);
 			// Sets the rendering colour and the UI colour together so the two stay in step.
-			ChartTools.SetValueItem(ref m_pointStyle.m_color1RD, ColorRD.Red, ref m_pointStyle.m_color1UI);
-			ChartTools.SetValueItem(ref m_pointStyle.m_color2RD, ColorRD.Black, ref m_pointStyle.m_color2UI);
+			ChartTools.AssignColor(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
+			ChartTools.AssignColor(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
 			m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			m_pointStyle.m_enumShape = Shape.Circle;
 			m_pointStyle.m_dHeight = 10;
@@ -240,10 +245,10 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			m_title.m_bVisible = false;								//title
 			m_title.m_strTitleText = "Series Title";
 			m_title.m_dAngle = 0;
-			ChartTools.SetValueItemUI(ref m_title.m_colorUI, System.Drawing.Color.Red, ref m_title.m_color);
+			ChartTools.AssignColorUI(ref m_title.m_colorUI, System.Drawing.Color.Red, ref m_title.m_color);
 			// Shadow colour is black at alpha 200 of 255, which is partly transparent, offset 1
 			// pixel right and 1 pixel down.
-			ChartTools.SetValueItem(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.AssignColor(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -323,7 +328,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_bLineVisible = value;
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 
@@ -340,7 +345,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				ProcessLineStyle(value);
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 
@@ -357,7 +362,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_bPointsVisible = value;
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 
@@ -374,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				ProcessPointStyle(value);
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 
@@ -391,7 +396,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_palette = value;
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 
@@ -408,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_ColorStyle = value;
-				OnPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 
@@ -437,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				ProcessTitle(value);
-				OnPropertyChanged(this, this, Repaint.All, "");
+				ExecPropertyChanged(this, this, Repaint.All, "");
 			}
 		}
 
@@ -466,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_bVisible = value;
-				OnPropertyChanged(this, this, Repaint.All, "");
+				ExecPropertyChanged(this, this, Repaint.All, "");
 			}
 		}
 
@@ -485,7 +490,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				// The stored flag is the inverse, m_bDrawOutside, so the negated value is passed.
 				// A repaint is raised only when the value actually changes.
 				if (this.HasClipInsideValueChanged(!value))
-					OnPropertyChanged(this, this, Repaint.Data, "");
+					ExecPropertyChanged(this, this, Repaint.Data, "");
 			}
 		}
 
@@ -518,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_bShowInLegendBox = value;
-				OnPropertyChanged(this, this, Repaint.Series, "");
+				ExecPropertyChanged(this, this, Repaint.Series, "");
 			}
 		}
 
@@ -535,7 +540,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				if (SetAllowMarkerSnapping(value))
-					OnPropertyChanged(this, this, Repaint.Series, "");
+					ExecPropertyChanged(this, this, Repaint.Series, "");
 			}
 		}
 
@@ -552,7 +557,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			set
 			{
 				m_bEnableCursorTracking = value;
-				OnPropertyChanged(this, this, Repaint.All, "");
+				ExecPropertyChanged(this, this, Repaint.All, "");
 			}
 		}
 
@@ -566,7 +571,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		public virtual void InvalidateData()
 		{
 			PreCalculate();
-			OnPropertyChanged(this, this, Repaint.Data, "");
+			ExecPropertyChanged(this, this, Repaint.Data, "");
 		}
 
 		/// <summary>
@@ -608,7 +613,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				//clear draw data structures, so visuals are recalculated on next draw.
 				FreeDrawData();
 				//invalidate by repaint type
-				OnPropertyChanged(this, this, Repaint.All, "");
+				ExecPropertyChanged(this, this, Repaint.All, "");
 			}
 		}
 
@@ -808,7 +813,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		{
 			if (this.m_bIncludeInAutoFit == value) return false;
 			this.m_bIncludeInAutoFit = value;
-			OnPropertyChanged(this, this, Repaint.Data, "");
+			ExecPropertyChanged(this, this, Repaint.Data, "");
 			return true;
 		}
 

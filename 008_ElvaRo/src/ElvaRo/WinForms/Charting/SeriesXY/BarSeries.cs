@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_drawHelper = new BarSeriesDrawHelper(this);
             // The UI border colour is derived from the buffered default of 128-alpha black, so
             // both start in step.
-            m_colorBorderUI = ColorTools.ToColor(m_clrBorderBuffered);
+            m_colorBorderUI = ChartExtensions.ToColor(m_clrBorderBuffered);
 
             CreateFill();
             CreateShadow();
@@ -138,8 +138,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_fill = new Fill(this);
             // New fills start with the default bar colour for both the solid and the gradient
             // colour, so a gradient shows as flat until it is changed.
-            ChartTools.SetStyleColor(ref m_fill.m_hsvStyleColor, ColorTools.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorUI);
-            ChartTools.SetStyleColor(ref m_fill.m_hsvGradientFillColor, ColorTools.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
+            ChartTools.SetStyleColor(ref m_fill.m_hsvStyleColor, ChartExtensions.ColorToRD(DefaultColors.Bars), ref m_fill.m_colorUI);
+            ChartTools.SetStyleColor(ref m_fill.m_hsvGradientFillColor, ChartExtensions.ColorToRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
         }
 
         private void CreateShadow()
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void SetBorderColor(Color value)
         {
             m_colorBorderUI = value;
-            m_clrBorderBuffered = ColorTools.ToColorRD(m_colorBorderUI);
+            m_clrBorderBuffered = ChartExtensions.ColorToRD(m_colorBorderUI);
         }
 
         public override void Clear()

@@ -1227,8 +1227,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (rectRight < rectLeft)
             {
-                GeneralTools.SwapWithTemp(ref rectLeft, ref rectRight);
-                GeneralTools.SwapWithTemp(ref rectTop, ref rectBottom);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref rectLeft, ref rectRight);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref rectTop, ref rectBottom);
             }
 
             width = rectRight - rectLeft;
@@ -1246,8 +1246,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (rectRight < rectLeft)
             {
-                GeneralTools.SwapWithTemp(ref rectLeft, ref rectRight);
-                GeneralTools.SwapWithTemp(ref rectTop, ref rectBottom);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref rectLeft, ref rectRight);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref rectTop, ref rectBottom);
             }
 
             width = rectRight - rectLeft;
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // Begin ≤ End.
                         if (end < begin)
                         {
-                            GeneralTools.SwapWithTemp(ref begin, ref end);
+                            global::ElvaRo.RenderingEngine.Tools.Swap(ref begin, ref end);
                         }
 
                         for (int j = i + 1; j < clones.Count; j++)
@@ -1351,11 +1351,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // normalisation stays local; if it is a class the stored areas are reordered in place.
             if (ca1.m_End < ca1.m_Begin)
             {
-                GeneralTools.SwapWithTemp(ref ca1.m_End, ref ca1.m_Begin);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref ca1.m_End, ref ca1.m_Begin);
             }
             if (ca2.m_End < ca2.m_Begin)
             {
-                GeneralTools.SwapWithTemp(ref ca2.m_End, ref ca2.m_Begin);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref ca2.m_End, ref ca2.m_Begin);
             }
 
             // Areas clip only each other's direction. An X area and a Y area never match, even
@@ -1392,11 +1392,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (ca1.m_End < ca1.m_Begin)
             {
-                GeneralTools.SwapWithTemp(ref ca1.m_End, ref ca1.m_Begin);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref ca1.m_End, ref ca1.m_Begin);
             }
             if (ca2.m_End < ca2.m_Begin)
             {
-                GeneralTools.SwapWithTemp(ref ca2.m_End, ref ca2.m_Begin);
+                global::ElvaRo.RenderingEngine.Tools.Swap(ref ca2.m_End, ref ca2.m_Begin);
             }
 
             if (ca1.m_Begin < ca2.m_Begin)
@@ -2126,8 +2126,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                         if (right < left)
                         {
-                            GeneralTools.SwapWithTemp(ref left, ref right);
-                            GeneralTools.SwapWithTemp(ref top, ref bottom);
+                            global::ElvaRo.RenderingEngine.Tools.Swap(ref left, ref right);
+                            global::ElvaRo.RenderingEngine.Tools.Swap(ref top, ref bottom);
                         }
 
                         float x = mp.X;

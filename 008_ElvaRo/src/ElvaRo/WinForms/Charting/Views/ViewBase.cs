@@ -43,6 +43,11 @@ namespace ElvaRo.WinForms.Charting.Views
 
         internal abstract void InvalidateDrawData(bool bAll = false);
         
+        // The series-title draw items (016 ViewBase.m_listSeriesTitles).
+        [NonSerialized]
+        internal List<BatchTextDrawItem> m_listSeriesTitles =
+            new List<BatchTextDrawItem>(50);
+
         [NonSerialized]
         private MarginsChangedEventHandler MarginsChangedEvent;
 

@@ -64,6 +64,8 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		[DescriptionAttribute("Triangle with arrow.")]
 		TriangleArrow,
-		RectangleWithArrow = RectangleArrow // alias for 021 dataCursor.cs:1104 (rectangle with arrow)
+		RectangleWithArrow = RectangleArrow, // alias for 021 dataCursor.cs:1104 (rectangle with arrow)
+		SingleArrow = Arrow, // alias: 021 ValueLabelLine.cs:59
+		BoxFlatCorners = Rectangle, // alias: 021 SegmentIndicator close button
 	}
 }

@@ -36,6 +36,13 @@ new PropertyMetadata(0.0));
     {
     }
 
+    // The form 021's SecondarySymbol constructs (no flavour declares it; written from that caller).
+    public AreaSeriesPoint(double x, double y)
+    {
+      this.X = x;
+      this.Y = y;
+    }
+
     public AreaSeriesPoint(AreaSeriesPoint source)
     {
       this.Tag = source.Tag;

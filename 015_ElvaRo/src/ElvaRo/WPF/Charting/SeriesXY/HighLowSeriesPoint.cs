@@ -12,6 +12,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
         }
 
+        // The form 021's indicators and drawing tools construct (no flavour declares it; written from those callers).
+        public HighLowSeriesPoint(double x, double yHigh, double yLow)
+        {
+            X = x;
+            YHigh = yHigh;
+            YLow = yLow;
+        }
+
         public HighLowSeriesPoint(HighLowSeriesPoint source)
         {
             // Tag is assigned, not cloned, so both points refer to the same tag object.

@@ -1200,7 +1200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
 						{
 							global::tasqq current2 = m_drawingSettings.mtwxz[i];
-							if (0 <= current2.mtwyn && current2.mtwyn == scaleBreak.m_iGapRenderingIndex)
+							if (0 <= current2.ScaleBreakIndex && current2.ScaleBreakIndex == scaleBreak.m_iGapRenderingIndex)
 							{
 								num3 = i - 1;
 								break;
@@ -1210,7 +1210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						if (0 <= num3)
 						{
 							global::tasqq previous = m_drawingSettings.mtwxz[num3];
-							ScaleBreak scaleBreak2 = muddg[previous.mtwyn];
+							ScaleBreak scaleBreak2 = muddg[previous.ScaleBreakIndex];
 							// Position inside the gap. For example, a break from 50 to 60 with a
 							// 20 px gap puts value 55 at 10 px past the previous segment's edge.
 							float num4 = (float)((value - previous.Minimum) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
@@ -3128,9 +3128,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				segments[i].DrawRectangle = rectangleRD;
-				// A segment with no following break (mtwyn < 0) ends the layout, since no gap
+				// A segment with no following break (ScaleBreakIndex < 0) ends the layout, since no gap
 				// comes after it.
-				if (0 > segments[i].mtwyn)
+				if (0 > segments[i].ScaleBreakIndex)
 				{
 					break;
 				}
@@ -3140,14 +3140,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// In reversed layout, right already moved onto the segment's left edge above,
 					// so only the gap is subtracted. In normal layout, left advances by both the
 					// width and the gap.
-					right -= (float)muddg[segments[i].mtwyn].m_dGap;
+					right -= (float)muddg[segments[i].ScaleBreakIndex].m_dGap;
 				}
 				else
 				{
-					left += (float)muddg[segments[i].mtwyn].m_dGap + rectangleRD.Width;
+					left += (float)muddg[segments[i].ScaleBreakIndex].m_dGap + rectangleRD.Width;
 				}
 
-				segmentStart = muddg[segments[i].mtwyn].m_dEnd;
+				segmentStart = muddg[segments[i].ScaleBreakIndex].m_dEnd;
 				width = (int)(right - left);
 			}
 		}
@@ -3184,18 +3184,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				segments[0].DrawRectangle = rectangleRD;
-				if (0 <= segments[0].mtwyn)
+				if (0 <= segments[0].ScaleBreakIndex)
 				{
 					if (m_bReversed)
 					{
-						right -= (float)muddg[segments[0].mtwyn].m_dGap;
+						right -= (float)muddg[segments[0].ScaleBreakIndex].m_dGap;
 					}
 					else
 					{
-						left += (float)muddg[segments[0].mtwyn].m_dGap;
+						left += (float)muddg[segments[0].ScaleBreakIndex].m_dGap;
 					}
 
-					segmentStart = muddg[segments[0].mtwyn].m_dEnd;
+					segmentStart = muddg[segments[0].ScaleBreakIndex].m_dEnd;
 					logStart = LogClamp(segmentStart);
 				}
 				else
@@ -3278,7 +3278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (breaks != null)
 			{
 				// Segments lie between consecutive breaks. A segment stores the index of the break
-				// that follows it in mtwyn, and the trailing segment after the last break keeps
+				// that follows it in ScaleBreakIndex, and the trailing segment after the last break keeps
 				// the default.
 				double num = minimum;
 				ScaleBreak scaleBreak = breaks[0];
@@ -3286,7 +3286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::tasqq segment = new global::tasqq();
 				if (num < num2)
 				{
-					segment.mtwyn = scaleBreak.m_iGapRenderingIndex;
+					segment.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
 					segment.Minimum = num;
 					segment.Maximum = num2;
 					segment.mtwyl = LogClamp(segment.Minimum);
@@ -3311,7 +3311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num2 = scaleBreak.m_dBegin;
 					double breakEnd = scaleBreak.m_dEnd;
 					segment = new global::tasqq();
-					segment.mtwyn = scaleBreak.m_iGapRenderingIndex;
+					segment.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
 					segment.Minimum = num;
 					segment.mtwyl = LogClamp(segment.Minimum);
 					// A break that ends past the maximum closes the list: its partial gap is added
@@ -3837,7 +3837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					global::tasqq current = m_drawingSettings.mtwxz[i];
 					if ((float)coord < current.DrawRectangle.X)
 					{
-						num4 = current.mtwyn - 1;
+						num4 = current.ScaleBreakIndex - 1;
 						break;
 					}
 
@@ -3851,7 +3851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (current.DrawRectangle.Right < (float)coord && (i == m_drawingSettings.mtwxz.Count - 1 || (i < m_drawingSettings.mtwxz.Count - 1 && (float)coord < m_drawingSettings.mtwxz[i + 1].DrawRectangle.X)))
 					{
-						num4 = current.mtwyn;
+						num4 = current.ScaleBreakIndex;
 						segment = current;
 						break;
 					}
@@ -3874,7 +3874,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (coord < num)
 			{
 				segment = m_drawingSettings.mtwxz[0];
-				num4 = segment.mtwyn - 1;
+				num4 = segment.ScaleBreakIndex - 1;
 				if (num4 < 0)
 				{
 					for (int num5 = muddg.Count - 1; 0 <= num5; num5--)
@@ -3931,7 +3931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
-			num4 = segment.mtwyn;
+			num4 = segment.ScaleBreakIndex;
 			if (num4 < 0)
 			{
 				for (int j = 0; j < muddg.Count; j++)
@@ -4007,7 +4007,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (current.DrawRectangle.Right < (float)coord)
 					{
-						num4 = current.mtwyn - 1;
+						num4 = current.ScaleBreakIndex - 1;
 						if (num4 < 0)
 						{
 							for (int num5 = muddg.Count - 1; 0 <= num5; num5--)
@@ -4026,7 +4026,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
-				num4 = segment.mtwyn;
+				num4 = segment.ScaleBreakIndex;
 				if (num4 < 0)
 				{
 					return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.X) / num3;
@@ -4039,7 +4039,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (coord < num)
 			{
 				segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
-				num4 = segment.mtwyn;
+				num4 = segment.ScaleBreakIndex;
 				double num6 = segment.DrawRectangle.X;
 				if (num4 < 0)
 				{
@@ -4093,9 +4093,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			segment = m_drawingSettings.mtwxz[0];
 			num4 = -1;
-			if (0 <= segment.mtwyn)
+			if (0 <= segment.ScaleBreakIndex)
 			{
-				num4 = segment.mtwyn - 1;
+				num4 = segment.ScaleBreakIndex - 1;
 			}
 
 			if (num4 < 0)

@@ -25,6 +25,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("Base class for all 3D series.")]
     public abstract class SeriesBase3D : TransparencyRenderItem, ILegendBoxObjectContainer, IDataCursor<PointDouble3D>
     { 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SeriesBase3D.cs: a field the 3D series read and this class never declared.
+        internal bool m_bIsDrawDataDirty = true;
         //////////////////////////////
 
         #region Serialization

@@ -1482,9 +1482,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0), (float)(System.Math.PI * m_rotation.m_dX / 180.0), (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
             View3D owner = m_Parent as View3D;
-            var num1 = (float)m_xAxis.ValueToCoordW(m_position.X, owner.m_dimensions.m_dWidth);
-            var num2 = (float)m_yAxis.ValueToCoordW(m_position.Y, owner.m_dimensions.m_dHeight);
-            var num3 = (float)m_zAxis.ValueToCoordW(m_position.Z, owner.m_dimensions.m_dDepth);
+            var num1 = (float)m_xAxis.AxisValueToCoord(m_position.X, owner.m_dimensions.m_dWidth);
+            var num2 = (float)m_yAxis.AxisValueToCoord(m_position.Y, owner.m_dimensions.m_dHeight);
+            var num3 = (float)m_zAxis.AxisValueToCoord(m_position.Z, owner.m_dimensions.m_dDepth);
             var scale = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
             // This matrix places the axis position through ValueToCoordW and the view dimensions.
             // It is the matrix that IsPositionOver inverts for picking.
@@ -1682,9 +1682,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     (float)(System.Math.PI * m_rotation.m_dX / 180.0),
                     (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
                 var view3D = m_Parent as View3D;
-                var vector3 = new SharpDX.Vector3((float)m_xAxis.ValueToCoordW(m_position.m_dX, view3D.m_dimensions.m_dWidth),
-                    (float)m_yAxis.ValueToCoordW(m_position.m_dY, view3D.m_dimensions.m_dHeight),
-                    (float)m_zAxis.ValueToCoordW(m_position.m_dZ, view3D.m_dimensions.m_dDepth));
+                var vector3 = new SharpDX.Vector3((float)m_xAxis.AxisValueToCoord(m_position.m_dX, view3D.m_dimensions.m_dWidth),
+                    (float)m_yAxis.AxisValueToCoord(m_position.m_dY, view3D.m_dimensions.m_dHeight),
+                    (float)m_zAxis.AxisValueToCoord(m_position.m_dZ, view3D.m_dimensions.m_dDepth));
                 var m = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth) * rotationYawPitchRoll;
                 for (var index = 0; index < engineMesh.Vertices.Count; index++)
                 {

@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                tVector3f.X = xAxis.ValueToCoordW(x, m_dimensions.m_dWidth);
+                tVector3f.X = xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth);
             }
             
             if (yAxis.m_scaleType == ScaleType.Linear)
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                tVector3f.Y = yAxis.ValueToCoordW(y, m_dimensions.m_dHeight);
+                tVector3f.Y = yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight);
             }
             
             if (zAxis.m_scaleType == ScaleType.Linear)
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                tVector3f.Z = zAxis.ValueToCoordW(z, m_dimensions.m_dDepth);
+                tVector3f.Z = zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth);
             }
 
             return tVector3f;
@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].X = xAxis.ValueToCoordW(points[pointIndex].X, m_dimensions.m_dWidth);
+                    result[pointIndex].X = xAxis.AxisValueToCoord(points[pointIndex].X, m_dimensions.m_dWidth);
                 }
                 //Y
                 if (yAxis.m_scaleType == ScaleType.Linear)
@@ -550,7 +550,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Y = yAxis.ValueToCoordW(points[pointIndex].Y, m_dimensions.m_dHeight);
+                    result[pointIndex].Y = yAxis.AxisValueToCoord(points[pointIndex].Y, m_dimensions.m_dHeight);
                 }
                 //Z
                 if (zAxis.m_scaleType == ScaleType.Linear)
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Z = zAxis.ValueToCoordW(points[pointIndex].Z, m_dimensions.m_dDepth);
+                    result[pointIndex].Z = zAxis.AxisValueToCoord(points[pointIndex].Z, m_dimensions.m_dDepth);
                 }
             });
 
@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                            result[iVoroinoiI].X = xAxis.AxisValueToCoord(dTempX, m_dimensions.m_dWidth);
                         }
                         //Y
                         if (yAxis.m_scaleType == ScaleType.Linear)
@@ -692,7 +692,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                            result[iVoroinoiI].Y = yAxis.AxisValueToCoord(dTempY, m_dimensions.m_dHeight);
                         }
                         //Z
                         if (zAxis.m_scaleType == ScaleType.Linear)
@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                            result[iVoroinoiI].Z = zAxis.AxisValueToCoord(dTempZ, m_dimensions.m_dDepth);
                         }
 
                         result[iVoroinoiI].Index = pointIndex;
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                    result[pointIndex].X = xAxis.AxisValueToCoord(dTempX, m_dimensions.m_dWidth);
                 }
                 //Y
                 if (yAxis.m_scaleType == ScaleType.Linear)
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                    result[pointIndex].Y = yAxis.AxisValueToCoord(dTempY, m_dimensions.m_dHeight);
                 }
                 //Z
                 if (zAxis.m_scaleType == ScaleType.Linear)
@@ -801,7 +801,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                    result[pointIndex].Z = zAxis.AxisValueToCoord(dTempZ, m_dimensions.m_dDepth);
                 }
 
                 result[pointIndex].Index = pointIndex;
@@ -987,8 +987,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 dl1.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 dl1.m_target.SetValues(0, 0, 0);
                 dl1.m_bEnabled = true;
-                dl1.SetCurrentValue(Light3D.TypeProperty, dl1.m_type);
-                dl1.SetCurrentValue(Light3D.EnabledProperty, dl1.m_bEnabled);
+                dl1.Type = dl1.m_type;
+                dl1.Enabled = dl1.m_bEnabled;
                 m_listLights.Add(dl1);
 
                 Light3D l1 = new Light3D(this, bEnableCreatedLights);
@@ -999,12 +999,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l1.m_dAttn0 = 0.5;
                 l1.m_dAttn1 = 0.001;
                 l1.m_dAttn2 = 0.0003;
-                l1.SetCurrentValue(Light3D.TypeProperty, l1.m_type);
-                l1.SetCurrentValue(Light3D.LocationFromCameraProperty, l1.m_bLocationFromCamera);
-                l1.SetCurrentValue(Light3D.EnabledProperty, l1.m_bEnabled);
-                l1.SetCurrentValue(Light3D.AttenuationConstantProperty, l1.m_dAttn0);
-                l1.SetCurrentValue(Light3D.AttenuationLinearProperty, l1.m_dAttn1);
-                l1.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l1.m_dAttn2);
+                l1.Type = l1.m_type;
+                l1.LocationFromCamera = l1.m_bLocationFromCamera;
+                l1.Enabled = l1.m_bEnabled;
+                l1.AttenuationConstant = l1.m_dAttn0;
+                l1.AttenuationLinear = l1.m_dAttn1;
+                l1.AttenuationQuadratic = l1.m_dAttn2;
                 m_listLights.Add(l1);
             }
             else if (scheme == LightingScheme.DarkPointOfLightAndDirectionalFromCamera)
@@ -1014,8 +1014,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 dl2.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 dl2.m_target.SetValues(0, 0, 0);
                 dl2.m_bEnabled = true;
-                dl2.SetCurrentValue(Light3D.TypeProperty, dl2.m_type);
-                dl2.SetCurrentValue(Light3D.EnabledProperty, dl2.m_bEnabled);
+                dl2.Type = dl2.m_type;
+                dl2.Enabled = dl2.m_bEnabled;
                 m_listLights.Add(dl2);
 
                 Light3D l3 = new Light3D(this, bEnableCreatedLights);
@@ -1028,12 +1028,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l3.m_dAttn2 *= 10;
                 l3.m_bLocationFromCamera = false;
                 l3.m_bEnabled = true;
-                l3.SetCurrentValue(Light3D.TypeProperty, l3.m_type);
-                l3.SetCurrentValue(Light3D.LocationFromCameraProperty, l3.m_bLocationFromCamera);
-                l3.SetCurrentValue(Light3D.EnabledProperty, l3.m_bEnabled);
-                l3.SetCurrentValue(Light3D.AttenuationConstantProperty, l3.m_dAttn0);
-                l3.SetCurrentValue(Light3D.AttenuationLinearProperty, l3.m_dAttn1);
-                l3.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l3.m_dAttn2);
+                l3.Type = l3.m_type;
+                l3.LocationFromCamera = l3.m_bLocationFromCamera;
+                l3.Enabled = l3.m_bEnabled;
+                l3.AttenuationConstant = l3.m_dAttn0;
+                l3.AttenuationLinear = l3.m_dAttn1;
+                l3.AttenuationQuadratic = l3.m_dAttn2;
                 m_listLights.Add(l3);
             }
             else if (scheme == LightingScheme.DirectionalFromCamera)
@@ -1042,13 +1042,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l4.m_type = LightType.Directional;
                 l4.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 l4.m_target.SetValues(0, 0, 0);
-                l4.m_colDiffuseColor = ColorRD.FromArgb(224, 224, 224);
-                l4.m_colAmbientColor = ColorRD.Black;
+                l4.m_diffuseColorRD = ColorRD.FromArgb(224, 224, 224);
+                l4.m_ambientColorRD = ColorRD.Black;
                 l4.m_bEnabled = true;
-                l4.SetCurrentValue(Light3D.TypeProperty, l4.m_type);
-                l4.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l4.m_colDiffuseColor));
-                l4.SetCurrentValue(Light3D.AmbientColorProperty, Utils.ToMediaColor(l4.m_colAmbientColor));
-                l4.SetCurrentValue(Light3D.EnabledProperty, l4.m_bEnabled);
+                l4.Type = l4.m_type;
+                l4.DiffuseColor = ChartExtensions.ToColor(l4.m_diffuseColorRD);
+                l4.AmbientColor = ChartExtensions.ToColor(l4.m_ambientColorRD);
+                l4.Enabled = l4.m_bEnabled;
                 m_listLights.Add(l4);
             }
             else if (scheme == LightingScheme.DiscoCMY)
@@ -1059,19 +1059,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l5.m_location.SetValues(-30, DimensionsY, -30);
                 l5.m_bLocationFromCamera = false;
                 l5.m_bEnabled = true;
-                l5.m_colDiffuseColor = ColorRD.Cyan;
-                l5.m_colSpecularColor = ColorRD.Cyan;
+                l5.m_diffuseColorRD = ColorRD.Cyan;
+                l5.m_specularColorRD = ColorRD.Cyan;
                 l5.m_dAttn0 = dAttn0;
                 l5.m_dAttn1 = dAttn1;
                 l5.m_dAttn2 = dAttn2;
-                l5.SetCurrentValue(Light3D.TypeProperty, l5.m_type);
-                l5.SetCurrentValue(Light3D.LocationFromCameraProperty, l5.m_bLocationFromCamera);
-                l5.SetCurrentValue(Light3D.EnabledProperty, l5.m_bEnabled);
-                l5.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l5.m_colDiffuseColor));
-                l5.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l5.m_colSpecularColor));
-                l5.SetCurrentValue(Light3D.AttenuationConstantProperty, l5.m_dAttn0);
-                l5.SetCurrentValue(Light3D.AttenuationLinearProperty, l5.m_dAttn1);
-                l5.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l5.m_dAttn2);
+                l5.Type = l5.m_type;
+                l5.LocationFromCamera = l5.m_bLocationFromCamera;
+                l5.Enabled = l5.m_bEnabled;
+                l5.DiffuseColor = ChartExtensions.ToColor(l5.m_diffuseColorRD);
+                l5.SpecularColor = ChartExtensions.ToColor(l5.m_specularColorRD);
+                l5.AttenuationConstant = l5.m_dAttn0;
+                l5.AttenuationLinear = l5.m_dAttn1;
+                l5.AttenuationQuadratic = l5.m_dAttn2;
                 m_listLights.Add(l5);
 
                 Light3D l6 = new Light3D(this, bEnableCreatedLights);
@@ -1079,19 +1079,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l6.m_location.SetValues(30, DimensionsY, -30);
                 l6.m_bLocationFromCamera = false;
                 l6.m_bEnabled = true;
-                l6.m_colDiffuseColor = ColorRD.Magenta;
-                l6.m_colSpecularColor = ColorRD.Magenta;
+                l6.m_diffuseColorRD = ColorRD.Magenta;
+                l6.m_specularColorRD = ColorRD.Magenta;
                 l6.m_dAttn0 = dAttn0;
                 l6.m_dAttn1 = dAttn1;
                 l6.m_dAttn2 = dAttn2;
-                l6.SetCurrentValue(Light3D.TypeProperty, l6.m_type);
-                l6.SetCurrentValue(Light3D.LocationFromCameraProperty, l6.m_bLocationFromCamera);
-                l6.SetCurrentValue(Light3D.EnabledProperty, l6.m_bEnabled);
-                l6.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l6.m_colDiffuseColor));
-                l6.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l6.m_colSpecularColor));
-                l6.SetCurrentValue(Light3D.AttenuationConstantProperty, l6.m_dAttn0);
-                l6.SetCurrentValue(Light3D.AttenuationLinearProperty, l6.m_dAttn1);
-                l6.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l6.m_dAttn2);
+                l6.Type = l6.m_type;
+                l6.LocationFromCamera = l6.m_bLocationFromCamera;
+                l6.Enabled = l6.m_bEnabled;
+                l6.DiffuseColor = ChartExtensions.ToColor(l6.m_diffuseColorRD);
+                l6.SpecularColor = ChartExtensions.ToColor(l6.m_specularColorRD);
+                l6.AttenuationConstant = l6.m_dAttn0;
+                l6.AttenuationLinear = l6.m_dAttn1;
+                l6.AttenuationQuadratic = l6.m_dAttn2;
                 m_listLights.Add(l6);
 
                 Light3D l7 = new Light3D(this, bEnableCreatedLights);
@@ -1099,19 +1099,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l7.m_location.SetValues(0, DimensionsY, 30);
                 l7.m_bLocationFromCamera = false;
                 l7.m_bEnabled = true;
-                l7.m_colDiffuseColor = ColorRD.Yellow;
-                l7.m_colSpecularColor = ColorRD.Yellow;
+                l7.m_diffuseColorRD = ColorRD.Yellow;
+                l7.m_specularColorRD = ColorRD.Yellow;
                 l7.m_dAttn0 = dAttn0;
                 l7.m_dAttn1 = dAttn1;
                 l7.m_dAttn2 = dAttn2;
-                l7.SetCurrentValue(Light3D.TypeProperty, l7.m_type);
-                l7.SetCurrentValue(Light3D.LocationFromCameraProperty, l7.m_bLocationFromCamera);
-                l7.SetCurrentValue(Light3D.EnabledProperty, l7.m_bEnabled);
-                l7.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l7.m_colDiffuseColor));
-                l7.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l7.m_colSpecularColor));
-                l7.SetCurrentValue(Light3D.AttenuationConstantProperty, l7.m_dAttn0);
-                l7.SetCurrentValue(Light3D.AttenuationLinearProperty, l7.m_dAttn1);
-                l7.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l7.m_dAttn2);
+                l7.Type = l7.m_type;
+                l7.LocationFromCamera = l7.m_bLocationFromCamera;
+                l7.Enabled = l7.m_bEnabled;
+                l7.DiffuseColor = ChartExtensions.ToColor(l7.m_diffuseColorRD);
+                l7.SpecularColor = ChartExtensions.ToColor(l7.m_specularColorRD);
+                l7.AttenuationConstant = l7.m_dAttn0;
+                l7.AttenuationLinear = l7.m_dAttn1;
+                l7.AttenuationQuadratic = l7.m_dAttn2;
                 m_listLights.Add(l7);
             }
             else if (scheme == LightingScheme.DiscoRGB)
@@ -1122,19 +1122,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l8.m_location.SetValues(-30, DimensionsY, -30);
                 l8.m_bLocationFromCamera = false;
                 l8.m_bEnabled = true;
-                l8.m_colDiffuseColor = ColorRD.Red;
-                l8.m_colSpecularColor = ColorRD.Red;
+                l8.m_diffuseColorRD = ColorRD.Red;
+                l8.m_specularColorRD = ColorRD.Red;
                 l8.m_dAttn0 = dAttn0;
                 l8.m_dAttn1 = dAttn1;
                 l8.m_dAttn2 = dAttn2;
-                l8.SetCurrentValue(Light3D.TypeProperty, l8.m_type);
-                l8.SetCurrentValue(Light3D.LocationFromCameraProperty, l8.m_bLocationFromCamera);
-                l8.SetCurrentValue(Light3D.EnabledProperty, l8.m_bEnabled);
-                l8.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l8.m_colDiffuseColor));
-                l8.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l8.m_colSpecularColor));
-                l8.SetCurrentValue(Light3D.AttenuationConstantProperty, l8.m_dAttn0);
-                l8.SetCurrentValue(Light3D.AttenuationLinearProperty, l8.m_dAttn1);
-                l8.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l8.m_dAttn2);
+                l8.Type = l8.m_type;
+                l8.LocationFromCamera = l8.m_bLocationFromCamera;
+                l8.Enabled = l8.m_bEnabled;
+                l8.DiffuseColor = ChartExtensions.ToColor(l8.m_diffuseColorRD);
+                l8.SpecularColor = ChartExtensions.ToColor(l8.m_specularColorRD);
+                l8.AttenuationConstant = l8.m_dAttn0;
+                l8.AttenuationLinear = l8.m_dAttn1;
+                l8.AttenuationQuadratic = l8.m_dAttn2;
                 m_listLights.Add(l8);
 
                 Light3D l9 = new Light3D(this, bEnableCreatedLights);
@@ -1142,19 +1142,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l9.m_location.SetValues(30, DimensionsY, -30);
                 l9.m_bLocationFromCamera = false;
                 l9.m_bEnabled = true;
-                l9.m_colDiffuseColor = ColorRD.Green;
-                l9.m_colSpecularColor = ColorRD.Green;
+                l9.m_diffuseColorRD = ColorRD.Green;
+                l9.m_specularColorRD = ColorRD.Green;
                 l9.m_dAttn0 = dAttn0;
                 l9.m_dAttn1 = dAttn1;
                 l9.m_dAttn2 = dAttn2;
-                l9.SetCurrentValue(Light3D.TypeProperty, l9.m_type);
-                l9.SetCurrentValue(Light3D.LocationFromCameraProperty, l9.m_bLocationFromCamera);
-                l9.SetCurrentValue(Light3D.EnabledProperty, l9.m_bEnabled);
-                l9.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l9.m_colDiffuseColor));
-                l9.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l9.m_colSpecularColor));
-                l9.SetCurrentValue(Light3D.AttenuationConstantProperty, l9.m_dAttn0);
-                l9.SetCurrentValue(Light3D.AttenuationLinearProperty, l9.m_dAttn1);
-                l9.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l9.m_dAttn2);
+                l9.Type = l9.m_type;
+                l9.LocationFromCamera = l9.m_bLocationFromCamera;
+                l9.Enabled = l9.m_bEnabled;
+                l9.DiffuseColor = ChartExtensions.ToColor(l9.m_diffuseColorRD);
+                l9.SpecularColor = ChartExtensions.ToColor(l9.m_specularColorRD);
+                l9.AttenuationConstant = l9.m_dAttn0;
+                l9.AttenuationLinear = l9.m_dAttn1;
+                l9.AttenuationQuadratic = l9.m_dAttn2;
                 m_listLights.Add(l9);
 
                 Light3D l10 = new Light3D(this, bEnableCreatedLights);
@@ -1162,19 +1162,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l10.m_location.SetValues(0, DimensionsY, 30);
                 l10.m_bLocationFromCamera = false;
                 l10.m_bEnabled = true;
-                l10.m_colDiffuseColor = ColorRD.Blue;
-                l10.m_colSpecularColor = ColorRD.Blue;
+                l10.m_diffuseColorRD = ColorRD.Blue;
+                l10.m_specularColorRD = ColorRD.Blue;
                 l10.m_dAttn0 = dAttn0;
                 l10.m_dAttn1 = dAttn1;
                 l10.m_dAttn2 = dAttn2;
-                l10.SetCurrentValue(Light3D.TypeProperty, l10.m_type);
-                l10.SetCurrentValue(Light3D.LocationFromCameraProperty, l10.m_bLocationFromCamera);
-                l10.SetCurrentValue(Light3D.EnabledProperty, l10.m_bEnabled);
-                l10.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l10.m_colDiffuseColor));
-                l10.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l10.m_colSpecularColor));
-                l10.SetCurrentValue(Light3D.AttenuationConstantProperty, l10.m_dAttn0);
-                l10.SetCurrentValue(Light3D.AttenuationLinearProperty, l10.m_dAttn1);
-                l10.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l10.m_dAttn2);
+                l10.Type = l10.m_type;
+                l10.LocationFromCamera = l10.m_bLocationFromCamera;
+                l10.Enabled = l10.m_bEnabled;
+                l10.DiffuseColor = ChartExtensions.ToColor(l10.m_diffuseColorRD);
+                l10.SpecularColor = ChartExtensions.ToColor(l10.m_specularColorRD);
+                l10.AttenuationConstant = l10.m_dAttn0;
+                l10.AttenuationLinear = l10.m_dAttn1;
+                l10.AttenuationQuadratic = l10.m_dAttn2;
                 m_listLights.Add(l10);
             }
             // This records how many lights the scheme produced. It is 0 when the scheme matches

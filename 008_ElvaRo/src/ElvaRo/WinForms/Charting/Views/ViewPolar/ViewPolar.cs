@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         {
                             // The current view center is passed before hit testing because axis
                             // hit areas are measured from it.
-                            m_listAxesPolar[i].AssistiveViewBounds = m_viewCenter;
+                            m_listAxesPolar[i].Center = m_viewCenter;
                             UserInteractiveObject mib = m_listAxesPolar[i];
                             HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, mib);
                         }
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         for (int i = nAxisCount - 1; 0 <= i; i--)
                         {
                             Axis a = m_listAxesPolar[i];
-                            a.AssistiveViewBounds = m_viewCenter;
+                            a.Center = m_viewCenter;
                             a.MouseEventListener(eventArguments, eventType, UserInteractiveDeviceAction.Click, false, bIsOutsideGraphArea, false);
                             // A click counts only when the pointer both belongs to the axis and is
                             // over one of its parts; the first such axis from the end takes it.
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     for (int i = m_listAxesPolar.Count - 1; 0 <= i; i--)
                     {
                         AxisPolarBase axisP = m_listAxesPolar[i];
-                        axisP.AssistiveViewBounds = m_viewCenter;
+                        axisP.Center = m_viewCenter;
                         // The object already handling the move is skipped so it is not processed
                         // twice.
                         if (axisP != mibHandled)
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     foreach (Axis a in m_listAxesPolar)
                     {
-                        a.AssistiveViewBounds = viewCenter;
+                        a.Center = viewCenter;
 
                         // Calculate actual axesDiameter for the view coordinates
                         if (!a.UsePreviousAxisDiameter)
@@ -772,13 +772,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                             dRadius -= dAxesDiameterInSectors;
                         }
                         dAxisDiameter = a.EnterZoomBase(dRadius);
-                        a.m_dPreviousDiameter = dAxisDiameter;
+                        a.m_dGridDiameterMax = dAxisDiameter;
 
                         // Only the first axis sets the annotation diameter; the flag stops later
                         // axes overriding it.
                         if (bPlaneOutsetIsZero == true)
                         {
-                            m_dDiameterInsideAnnotations = a.m_dPreviousDiameter;
+                            m_dDiameterInsideAnnotations = a.m_dGridDiameterMax;
                             bPlaneOutsetIsZero = false;
                         }
                         a.m_viewPolarsChanged = true;
@@ -815,7 +815,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 foreach (Axis ax in m_listAxesPolar)
                 {
-                    ax.AssistiveViewBounds = m_viewCenter;
+                    ax.Center = m_viewCenter;
                 }
             }
 

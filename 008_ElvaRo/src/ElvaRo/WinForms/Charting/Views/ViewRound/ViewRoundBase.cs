@@ -1373,7 +1373,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
         /// <summary>
         /// Without a render target the whole area counts as over the graph. Otherwise only points
-        /// inside the marker-zone radius around the current center do.
+        /// whose squared distance from the current center is below m_dMarkerZoneRadius (the squared
+        /// radius) do.
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
@@ -1383,7 +1384,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             RDPointFloat screenPoint = new RDPointFloat((float)coord.X, (float)coord.Y);
             double distCenterToRadiusPercentage = m_dMarkerZoneRadius;
-            return screenPoint.Distance(CenterPoint) < distCenterToRadiusPercentage;
+            return screenPoint.SquaredDistance(CenterPoint) < distCenterToRadiusPercentage;
         }
 
         protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)

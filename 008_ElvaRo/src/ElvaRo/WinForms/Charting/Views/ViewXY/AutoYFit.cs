@@ -264,7 +264,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	/// </summary>
 	private void SetAutoAdjustMarginsAndPaddings( bool value )
 	{
-		if( ChartTools.IsOnline( m_Chart, false ) )
+		if( ChartExtensions.IsValid( m_Chart, false ) )
 		{ // This removes the current margins plus paddings.
 			if( m_bAutoAdjustMargins != value )
 			{
@@ -568,7 +568,7 @@ public YAxesLayout YAxesLayout
 		// a warning is logged and the layout falls back to Layered without notifying changes.
 		if ((m_YAxesLayout == YAxesLayout.Stacked) || (m_YAxesLayout == YAxesLayout.Segmented))
 		{
-			if (ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
+			if (ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 			{
 				if (m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != RectangleAspectRatioMode.Free)
 				{
@@ -578,7 +578,7 @@ public YAxesLayout YAxesLayout
 				}
 			}
 		}
-		if ((ChartTools.IsOnline( m_Chart, false )) && (m_Chart.m_viewXY != null))
+		if ((ChartExtensions.IsValid( m_Chart, false )) && (m_Chart.m_viewXY != null))
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 			m_Chart.m_viewXY.AdjustXAxisScroll( false );
@@ -608,7 +608,7 @@ public int SegmentsGap
 		{
 			m_iSegmentsGap = 200;
 		}
-		if ((ChartTools.IsOnline( m_Chart, false )) && (m_Chart.m_viewXY != null))
+		if ((ChartExtensions.IsValid( m_Chart, false )) && (m_Chart.m_viewXY != null))
 		{
 			m_Chart.m_viewXY.AdjustXAxisScroll( false );
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
@@ -659,7 +659,7 @@ public int YGridStripAxisIndexLayered
 	set
 	{
 		m_iYGridAxisIndex = value;
-		if( ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
+		if( ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
@@ -680,7 +680,7 @@ public int XGridStripAxisIndex
 	set
 	{
 		m_iXGridAxisIndex = value;
-		if( ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
+		if( ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
@@ -700,7 +700,7 @@ public XYAxisGridStrips AxisGridStrips
 	set
 	{
 		m_axisGridStrips = value;
-		if( ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
+		if( ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
 			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}

@@ -410,16 +410,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// All the graphics are disposed before either list is cleared, so none are dropped
 			// while still holding resources.
-			if (natqt != null)
-				foreach (var t in natqt)
+			if (m_listMousedXAxisTitles != null)
+				foreach (var t in m_listMousedXAxisTitles)
 					t.Dispose();
-			if (natqs != null)
-				foreach (var l in natqs)
+			if (m_listMousedYAxisTitles != null)
+				foreach (var l in m_listMousedYAxisTitles)
 					l.Dispose();
-			if (natqt != null)
-				natqt.Clear();
-			if (natqs != null)
-				natqs.Clear();
+			if (m_listMousedXAxisTitles != null)
+				m_listMousedXAxisTitles.Clear();
+			if (m_listMousedYAxisTitles != null)
+				m_listMousedYAxisTitles.Clear();
 
 			if (m_engine != null)
 			{
@@ -770,12 +770,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (m_axisLayout != null) m_axisLayout.Dispose();
 				if (m_barViewOptions != null) m_barViewOptions.Dispose();
 
-				if (natqu != null) natqu.DisposeAllAndClear();
+				if (m_listBandTitles != null) m_listBandTitles.DisposeAllAndClear();
 				if (m_listChartEventMarkers != null) m_listChartEventMarkers.DisposeAndClear();
 				if (m_listCursors != null) m_listCursors.DisposeAndClear();
-				if (natqt != null) natqt.DisposeAllAndClear();
-				if (natqs != null) natqs.DisposeAllAndClear();
-				if (natqr != null) natqr.DisposeAllAndClear();
+				if (m_listMousedXAxisTitles != null) m_listMousedXAxisTitles.DisposeAllAndClear();
+				if (m_listMousedYAxisTitles != null) m_listMousedYAxisTitles.DisposeAllAndClear();
+				if (m_listPolygonSeriesTitles != null) m_listPolygonSeriesTitles.DisposeAllAndClear();
 				if (m_arrPersistentGraphics != null) m_arrPersistentGraphics.DisposeAllAndClear();
 
 				if (natqk != null) natqk.Dispose();
@@ -792,10 +792,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// later access finds null instead of disposed objects.
 			ClearSegmentationData(disposing);
 
-			natqu = null;
-			natqt = null;
-			natqs = null;
-			natqr = null;
+			m_listBandTitles = null;
+			m_listMousedXAxisTitles = null;
+			m_listMousedYAxisTitles = null;
+			m_listPolygonSeriesTitles = null;
 			m_autoLabelLocator = null;
 			m_axisLayout = null;
 			m_barViewOptions = null;
@@ -836,10 +836,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 
 			// Renderers
-			natqr = new List<PersistentGraphics>(50);
-			natqs = new List<PersistentGraphics>(50);
-			natqt = new List<PersistentGraphics>(50);
-			natqu = new List<PersistentGraphics>(50);
+			m_listPolygonSeriesTitles = new List<PersistentGraphics>(50);
+			m_listMousedYAxisTitles = new List<PersistentGraphics>(50);
+			m_listMousedXAxisTitles = new List<PersistentGraphics>(50);
+			m_listBandTitles = new List<PersistentGraphics>(50);
 			natre = new List<PersistentSeriesRenderingLayerBase>();
 			natqw = true;
 

@@ -325,16 +325,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Each list is disposed before it is replaced, so old shadow effects do not keep their
             // resources. Every list is non-null afterwards.
-            if (natqu != null) { ExtensionsClass.DisposeAllAndClear<ShadowEffect>(natqu); }
-            natqu = new List<ShadowEffect>();
-            if (natqt != null) { ExtensionsClass.DisposeAllAndClear<ShadowEffect>(natqt); }
-            natqt = new List<ShadowEffect>();
-            if (natqs != null) { ExtensionsClass.DisposeAllAndClear<ShadowEffect>(natqs); }
-            natqs = new List<ShadowEffect>();
-            if (natqr != null) { ExtensionsClass.DisposeAllAndClear<ShadowEffect>(natqr); }
-            natqr = new List<ShadowEffect>();
-            if (m_listShadowEffects != null) { ExtensionsClass.DisposeAllAndClear<ShadowEffect>(m_listShadowEffects); }
-            m_listShadowEffects = new List<ShadowEffect>();
+            if (m_listBandTitles != null) { ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_listBandTitles); }
+            m_listBandTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            if (m_listMousedXAxisTitles != null) { ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_listMousedXAxisTitles); }
+            m_listMousedXAxisTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            if (m_listMousedYAxisTitles != null) { ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_listMousedYAxisTitles); }
+            m_listMousedYAxisTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            if (m_listPolygonSeriesTitles != null) { ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_listPolygonSeriesTitles); }
+            m_listPolygonSeriesTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            if (m_listSeriesTitles != null) { ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_listSeriesTitles); }
+            m_listSeriesTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         }
 
         #endregion

@@ -254,9 +254,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // becomes the shortcut target and ends the dispatch. Null titles are skipped.
                 for (int i = iSeriesTitleCount - 1; 0 <= i; i--)
                 {
-                    if (m_listSeriesTitles[i].Title != null)
+                    if (m_listSeriesTitles[i].m_titleRelated != null)
                     {
-                        TitleBase title = m_listSeriesTitles[i].Title as TitleBase;
+                        TitleBase title = m_listSeriesTitles[i].m_titleRelated as TitleBase;
                         title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
                         if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
@@ -266,14 +266,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
             }
-            int iNatqrCount = natqr.Count;
+            int iNatqrCount = m_listPolygonSeriesTitles.Count;
             if (iNatqrCount > 0)
             {
                 for (int i = iNatqrCount - 1; 0 <= i; i--)
                 {
-                    if (natqr[i].Title != null)
+                    if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                     {
-                        TitleBase title = natqr[i].Title as TitleBase;
+                        TitleBase title = m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase;
                         title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
                         if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
@@ -284,14 +284,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
             }
 
-            int iNatquCount = natqu.Count;
+            int iNatquCount = m_listBandTitles.Count;
             if (iNatquCount > 0)
             {
                 for (int i = iNatquCount - 1; 0 <= i; i--)
                 {
-                    if (natqu[i].Title != null)
+                    if (m_listBandTitles[i].m_titleRelated != null)
                     {
-                        TitleBase title = natqu[i].Title as TitleBase;
+                        TitleBase title = m_listBandTitles[i].m_titleRelated as TitleBase;
                         title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
                         if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {

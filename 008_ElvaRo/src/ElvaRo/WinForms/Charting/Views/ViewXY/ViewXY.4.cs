@@ -113,26 +113,26 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             if (m_interactionMode != InteractionMode.RubberBandZoom)
             {
-                if (0 < natqr.Count)
+                if (0 < m_listPolygonSeriesTitles.Count)
                 {
-                    for (int i = natqr.Count - 1; 0 <= i; i--)
+                    for (int i = m_listPolygonSeriesTitles.Count - 1; 0 <= i; i--)
                     {
-                        if (natqr[i].m_tag != null)
+                        if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                         {
-                            HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, natqr[i].m_tag as TitleBase);
+                            HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase);
                         }
                     }
                 }
             }
             if (m_interactionMode != InteractionMode.RubberBandZoom)
             {
-                if (0 < natqu.Count)
+                if (0 < m_listBandTitles.Count)
                 {
-                    for (int i = natqu.Count - 1; 0 <= i; i--)
+                    for (int i = m_listBandTitles.Count - 1; 0 <= i; i--)
                     {
-                        if (natqu[i].m_tag != null)
+                        if (m_listBandTitles[i].m_titleRelated != null)
                         {
-                            HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, natqu[i].m_tag as TitleBase);
+                            HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_listBandTitles[i].m_titleRelated as TitleBase);
                         }
                     }
                 }

@@ -130,11 +130,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region second visible titles
-            for (int i = natqr.Count - 1; 0 <= i; --i)
+            for (int i = m_listPolygonSeriesTitles.Count - 1; 0 <= i; --i)
             {
-                if (natqr[i].m_title != null)
+                if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                 {
-                    Titles.TitleBase titleBase = natqr[i].m_title as Titles.TitleBase;
+                    Titles.TitleBase titleBase = m_listPolygonSeriesTitles[i].m_titleRelated as Titles.TitleBase;
 
                     if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, titleBase))
                     {
@@ -145,11 +145,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region third visible titles
-            for (int i = natqu.Count - 1; 0 <= i; --i)
+            for (int i = m_listBandTitles.Count - 1; 0 <= i; --i)
             {
-                if (natqu[i].m_title != null)
+                if (m_listBandTitles[i].m_titleRelated != null)
                 {
-                    Titles.TitleBase titleBase = natqu[i].m_title as Titles.TitleBase;
+                    Titles.TitleBase titleBase = m_listBandTitles[i].m_titleRelated as Titles.TitleBase;
 
                     if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, titleBase))
                     {

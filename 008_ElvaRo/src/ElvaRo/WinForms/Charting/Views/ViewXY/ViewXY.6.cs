@@ -271,11 +271,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
 
                 // Axis Secondary titles
-                for (int i = natqr.Count - 1; 0 <= i; i--)
+                for (int i = m_listPolygonSeriesTitles.Count - 1; 0 <= i; i--)
                 {
-                    if (natqr[i].m_title != null)
+                    if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                     {
-                        Titles.TitleBase title = natqr[i].m_title as Titles.TitleBase;
+                        Titles.TitleBase title = m_listPolygonSeriesTitles[i].m_titleRelated as Titles.TitleBase;
 
                         if (title.m_bVisible && (object)title != (object)objectToDiscard)
                         {
@@ -288,11 +288,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
 
                 // Axis Unit Labels
-                for (int i = natqu.Count - 1; 0 <= i; i--)
+                for (int i = m_listBandTitles.Count - 1; 0 <= i; i--)
                 {
-                    if (natqu[i].m_title != null)
+                    if (m_listBandTitles[i].m_titleRelated != null)
                     {
-                        Titles.TitleBase title = natqu[i].m_title as Titles.TitleBase;
+                        Titles.TitleBase title = m_listBandTitles[i].m_titleRelated as Titles.TitleBase;
 
                         if (title.m_bVisible && (object)title != (object)objectToDiscard)
                         {

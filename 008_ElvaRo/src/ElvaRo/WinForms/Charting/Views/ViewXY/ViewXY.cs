@@ -113,6 +113,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal List<RenderItem> _renderItemsTop = new List<RenderItem>(50);
         [NonSerialized]
         internal List<RenderItem> _renderItemsBottom = new List<RenderItem>(50);
+        // The title draw-item lists of this slot in 016's ViewXY (ViewXY.cs), under the names the view's and
+        // chart's pieces use.
+        [NonSerialized] internal List<RD.BatchTextDrawItem> m_listPolygonSeriesTitles = new List<RD.BatchTextDrawItem>(50);
+        [NonSerialized] internal List<RD.BatchTextDrawItem> m_listMousedYAxisTitles = new List<RD.BatchTextDrawItem>(50);
+        [NonSerialized] internal List<RD.BatchTextDrawItem> m_listMousedXAxisTitles = new List<RD.BatchTextDrawItem>(50);
+        [NonSerialized] internal List<RD.BatchTextDrawItem> m_listBandTitles = new List<RD.BatchTextDrawItem>(50);
 
         [NonSerialized]
         internal bool natqv;

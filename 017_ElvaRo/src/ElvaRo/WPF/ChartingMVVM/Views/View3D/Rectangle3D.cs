@@ -662,9 +662,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// from X, roll from Z, e.g. 90 becomes π/2. Only the center goes through the bound
 			// axes. This method does not resolve the axes itself, so m_XAxisBinding3D and the
 			// other two must already be set by SetOwner or GenerateDrawData.
-			float x = m_XAxisBinding3D.ValueToScene(m_center.m_dX, e.m_dimensions.m_dWidth);
-			float y = m_YAxisBinding3D.ValueToScene(m_center.m_dY, e.m_dimensions.m_dHeight);
-			float z = m_ZAxisBinding3D.ValueToScene(m_center.m_dZ, e.m_dimensions.m_dDepth);
+			float x = m_XAxisBinding3D.AxisValueToCoord(m_center.m_dX, e.m_dimensions.m_dWidth);
+			float y = m_YAxisBinding3D.AxisValueToCoord(m_center.m_dY, e.m_dimensions.m_dHeight);
+			float z = m_ZAxisBinding3D.AxisValueToCoord(m_center.m_dZ, e.m_dimensions.m_dDepth);
 			// Scaling matrix
 			Matrix scaling = Matrix.Scaling(1f, 1f, 1f);
 			// Translation matrix
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 				// translation to center position
 				View3D view = m_owner as View3D;
-				Vector3 centerPosition = new Vector3(m_XAxisBinding3D.ValueToScene(m_center.m_dX, view.m_dimensions.m_dWidth), m_YAxisBinding3D.ValueToScene(m_center.m_dY, view.m_dimensions.m_dHeight), m_ZAxisBinding3D.ValueToScene(m_center.m_dZ, view.m_dimensions.m_dDepth));
+				Vector3 centerPosition = new Vector3(m_XAxisBinding3D.AxisValueToCoord(m_center.m_dX, view.m_dimensions.m_dWidth), m_YAxisBinding3D.AxisValueToCoord(m_center.m_dY, view.m_dimensions.m_dHeight), m_ZAxisBinding3D.AxisValueToCoord(m_center.m_dZ, view.m_dimensions.m_dDepth));
 				point1 += centerPosition;
 				point2 += centerPosition;
 				point3 += centerPosition;

@@ -1033,8 +1033,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l4.m_ARGBamb = ColorRD.Black;
                 l4.m_bEnabled = true;
                 l4.SetCurrentValue(Light3D.TypeProperty, l4.m_type);
-                l4.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l4.m_ARGBdiff));
-                l4.SetCurrentValue(Light3D.AmbientColorProperty, Utils.ToMediaColor(l4.m_ARGBamb));
+                l4.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l4.m_ARGBdiff));
+                l4.SetCurrentValue(Light3D.AmbientColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l4.m_ARGBamb));
                 l4.SetCurrentValue(Light3D.EnabledProperty, l4.m_bEnabled);
                 m_listLights.Add(l4);
             }
@@ -1054,8 +1054,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l5.SetCurrentValue(Light3D.TypeProperty, l5.m_type);
                 l5.SetCurrentValue(Light3D.LocationFromCameraProperty, l5.m_bLocationFromCamera);
                 l5.SetCurrentValue(Light3D.EnabledProperty, l5.m_bEnabled);
-                l5.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l5.m_ARGBdiff));
-                l5.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l5.m_ARGBspec));
+                l5.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l5.m_ARGBdiff));
+                l5.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l5.m_ARGBspec));
                 l5.SetCurrentValue(Light3D.AttenuationConstantProperty, l5.m_dAttn0);
                 l5.SetCurrentValue(Light3D.AttenuationLinearProperty, l5.m_dAttn1);
                 l5.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l5.m_dAttn2);
@@ -1074,8 +1074,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l6.SetCurrentValue(Light3D.TypeProperty, l6.m_type);
                 l6.SetCurrentValue(Light3D.LocationFromCameraProperty, l6.m_bLocationFromCamera);
                 l6.SetCurrentValue(Light3D.EnabledProperty, l6.m_bEnabled);
-                l6.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l6.m_ARGBdiff));
-                l6.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l6.m_ARGBspec));
+                l6.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l6.m_ARGBdiff));
+                l6.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l6.m_ARGBspec));
                 l6.SetCurrentValue(Light3D.AttenuationConstantProperty, l6.m_dAttn0);
                 l6.SetCurrentValue(Light3D.AttenuationLinearProperty, l6.m_dAttn1);
                 l6.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l6.m_dAttn2);
@@ -1094,8 +1094,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l7.SetCurrentValue(Light3D.TypeProperty, l7.m_type);
                 l7.SetCurrentValue(Light3D.LocationFromCameraProperty, l7.m_bLocationFromCamera);
                 l7.SetCurrentValue(Light3D.EnabledProperty, l7.m_bEnabled);
-                l7.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l7.m_ARGBdiff));
-                l7.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l7.m_ARGBspec));
+                l7.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l7.m_ARGBdiff));
+                l7.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l7.m_ARGBspec));
                 l7.SetCurrentValue(Light3D.AttenuationConstantProperty, l7.m_dAttn0);
                 l7.SetCurrentValue(Light3D.AttenuationLinearProperty, l7.m_dAttn1);
                 l7.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l7.m_dAttn2);
@@ -1117,8 +1117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l8.SetCurrentValue(Light3D.TypeProperty, l8.m_type);
                 l8.SetCurrentValue(Light3D.LocationFromCameraProperty, l8.m_bLocationFromCamera);
                 l8.SetCurrentValue(Light3D.EnabledProperty, l8.m_bEnabled);
-                l8.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l8.m_ARGBdiff));
-                l8.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l8.m_ARGBspec));
+                l8.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l8.m_ARGBdiff));
+                l8.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l8.m_ARGBspec));
                 l8.SetCurrentValue(Light3D.AttenuationConstantProperty, l8.m_dAttn0);
                 l8.SetCurrentValue(Light3D.AttenuationLinearProperty, l8.m_dAttn1);
                 l8.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l8.m_dAttn2);
@@ -1137,8 +1137,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l9.SetCurrentValue(Light3D.TypeProperty, l9.m_type);
                 l9.SetCurrentValue(Light3D.LocationFromCameraProperty, l9.m_bLocationFromCamera);
                 l9.SetCurrentValue(Light3D.EnabledProperty, l9.m_bEnabled);
-                l9.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l9.m_ARGBdiff));
-                l9.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l9.m_ARGBspec));
+                l9.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l9.m_ARGBdiff));
+                l9.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l9.m_ARGBspec));
                 l9.SetCurrentValue(Light3D.AttenuationConstantProperty, l9.m_dAttn0);
                 l9.SetCurrentValue(Light3D.AttenuationLinearProperty, l9.m_dAttn1);
                 l9.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l9.m_dAttn2);
@@ -1157,8 +1157,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 l10.SetCurrentValue(Light3D.TypeProperty, l10.m_type);
                 l10.SetCurrentValue(Light3D.LocationFromCameraProperty, l10.m_bLocationFromCamera);
                 l10.SetCurrentValue(Light3D.EnabledProperty, l10.m_bEnabled);
-                l10.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l10.m_ARGBdiff));
-                l10.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l10.m_ARGBspec));
+                l10.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l10.m_ARGBdiff));
+                l10.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(l10.m_ARGBspec));
                 l10.SetCurrentValue(Light3D.AttenuationConstantProperty, l10.m_dAttn0);
                 l10.SetCurrentValue(Light3D.AttenuationLinearProperty, l10.m_dAttn1);
                 l10.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l10.m_dAttn2);

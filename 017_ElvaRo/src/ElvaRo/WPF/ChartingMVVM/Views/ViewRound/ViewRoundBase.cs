@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			this.FreeMarkersDrawData(false);
 			this.FreeZoomDrawData();
-			this.mtybf(this.mtxnh);
+			this.mtybf(this.m_freeDrawDataReason);
 			if (this.m_legendBox!=null)
 			{
 				this.m_legendBox.FreeDrawData();
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					annotationXY.m_bUserInteraction=false;
 					annotationXY.mtwlz=false;
-					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.lbsgh.mttov;
+					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.SelectedState.mttov;
 				}
 				if (startZoom)
 				{
@@ -1866,8 +1866,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
-					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}

@@ -2520,7 +2520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 }
 
                                 // Default is TRANSPARENT
-                                if( ( title.m_fill != null ) && ( title.m_fill.m_enumStyle != FillStyle.TRANSPARENT ) )
+                                if( ( title.m_fill != null ) && ( title.m_fill.m_enumStyle != RectFillStyle.TRANSPARENT ) )
                                 {
                                     m_chart.RenderRectFilledWithOffset( rect,
                                         new PointFloat( 0.5f, 0.5f ), title.m_fill, true, m_chart.m_viewXY.m_backgrounData, title.m_dAngle,
@@ -2631,7 +2631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             RectangleRD rect = new RectangleRD( location.X - renderParams.m_size.Width / 2f, location.Y - renderParams.m_size.Height / 2f, renderParams.m_size.Width, renderParams.m_size.Height );
 
                             // Default is TRANSPARENT
-                            if( ( title.m_fill != null ) && ( title.m_fill.m_enumStyle != FillStyle.TRANSPARENT ) )
+                            if( ( title.m_fill != null ) && ( title.m_fill.m_enumStyle != RectFillStyle.TRANSPARENT ) )
                             {
                                 m_chart.RenderOverlayRectFilledWithOffset( rect,
                                     new PointFloat( 0.5f, 0.5f ), title.m_fill, true, m_chart.m_viewXY.m_backgrounData, title.m_dAngle,

@@ -1,0 +1,635 @@
+// KeltnerChannels: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/KeltnerChannels.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Media;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Axes;
+
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Keltner Channels are a volatility-based chart indicator composed of three lines: An exponential moving average in the middle, and two outer bands used as the channel.
+    /// The outer ranges can be a multiple of the average true range (ATR), or volatility.
+    /// If prices move above or below the channel, it indicates a possible reversal. The breakouts can  signal the beginning of a new trend.
+    /// </summary>
+    public class KeltnerChannels : Indicator
+    {
+        internal HighLowSeries ohhsr;
+        internal PointLineSeries ohhup;
+        internal ValueLabelLine ohhsv;
+        internal ValueLabelLine ohhuq;
+        internal ValueLabelLine ohhsw;
+
+        const double DefaultMultiplier = 2;
+        const double DefaultLineWidth = 1.5;
+
+        internal int ohhra = 0;
+
+        protected AxisX _xAxis = null;
+        protected AxisY _yAxis = null;
+
+
+
+        /// <summary>
+        /// The number of time periods used to calculate the Exponential Moving Average (EMA), set to 20 periods by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate the Exponential Moving Average (EMA), set to 20 periods by default.")]
+        [DefaultValue(typeof(int), "20")]
+        public int PeriodCountEMA
+        {
+            get
+            {
+                return ohhxk;
+            }
+            set
+            {
+                // Periods below 1 are clamped to 1 rather than rejected.
+                if (value < 1)
+                {
+                    value = 1;
+                }
+                ohhxk = value;
+                // Setters only store the value until the series exist. A recalculation is
+                // triggered only once they do.
+                if (ohhsr != null && ohhup != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        internal int ohhxk = 20;
+
+
+        /// <summary>
+        /// The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.")]
+        [DefaultValue(typeof(int), "10")]
+        public int PeriodCountATR
+        {
+            get
+            {
+                return ohhxl;
+            }
+            set
+            {
+                if (value < 1)
+                {
+                    value = 1;
+                }
+                ohhxl = value;
+                if (ohhsr != null && ohhup != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        internal int ohhxl = 10;
+
+
+        /// <summary>
+        /// Multiplier for the Average True Range (ATR).
+        /// </summary>
+        [Description("Multiplier for the Average True Range (ATR).")]
+        [DefaultValue(DefaultMultiplier)]
+        public double Multiplier
+        {
+            get
+            {
+                return ohhxm;
+            }
+            set
+            {
+                // The multiplier is not range-checked. Zero collapses the bands onto the middle
+                // line, and a negative value swaps the upper and lower bands.
+                ohhxm = value;
+                if (ohhsr != null && ohhup != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        internal double ohhxm = DefaultMultiplier;
+
+
+        /// <summary>
+        /// Gets or sets whether the channel area is colored.
+        /// </summary>
+        [Description("Gets or sets whether the channel area is colored.")]
+        [DefaultValue(false)]
+        public bool FillEnabled
+        {
+            get
+            {
+                return ohhur;
+            }
+            set
+            {
+                ohhur = value;
+
+                if (ohhsr != null)
+                {
+                    // Appearance changes are passed through qcipl rather than applied directly.
+                    Begin_InternalChange(() =>
+                    {
+                        if (value == false)
+                        {
+                            ohhsr.Fill.Style = RectFillStyle.None;
+                            ohhsr.ReverseFill.Style = RectFillStyle.None;
+                        }
+                        else
+                        {
+                            ohhsr.Fill.Style = RectFillStyle.ColorOnly;
+                            ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                        }
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+
+                }
+            }
+        }
+
+        internal bool ohhur;
+
+
+        /// <summary>
+        /// The color of the channel area. Has effect only if FillEnabled is set true.
+        /// </summary>
+        [Description("The color of the channel area. Has effect only if FillEnabled is set true.")]
+        public Color FillColor
+        {
+            get
+            {
+                return ohhsy;
+            }
+            set
+            {
+                ohhsy = value;
+
+                if (ohhsr != null)
+                {
+                    Begin_InternalChange(() =>
+                    {
+                        ohhsr.Fill.Color = value;
+                        ohhsr.ReverseFill.Color = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal Color ohhsy = Definitions.AppearanceSettings.BollingerBandFillColor;
+
+
+        /// <summary>
+        /// Gets or sets the color for all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the color for all the indicator lines.")]
+        public Color LineColor
+        {
+            get
+            {
+                return ohhrc;
+            }
+            set
+            {
+                ohhrc = value;
+
+                if (ohhup != null && ohhsr != null)
+                {
+                    Begin_InternalChange(() =>
+                    {
+                        ohhsr.LineStyleHigh.Color = value;
+                        ohhsr.LineStyleLow.Color = value;
+                        // The middle line takes width and colour together, so the width is passed
+                        // back in unchanged here.
+                        ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
+                        ohhsv.SetValueLabelStyle(value);
+                        ohhuq.SetValueLabelStyle(value);
+                        ohhsw.SetValueLabelStyle(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal Color ohhrc = Definitions.AppearanceSettings.BollingerBandLineColor;
+
+
+        /// <summary>
+        /// Gets or sets the width of all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the width of all the indicator lines.")]
+        [DefaultValue(DefaultLineWidth)]
+        public double LineWidth
+        {
+            get
+            {
+                return ohhrd;
+            }
+            set
+            {
+                ohhrd = value;
+
+                if (ohhsr != null && ohhup != null)
+                {
+                    Begin_InternalChange(() =>
+                    {
+                        ohhsr.LineStyleHigh.Width = value;
+                        ohhsr.LineStyleLow.Width = value;
+                        ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal double ohhrd = DefaultLineWidth;
+
+
+        /// <summary>
+        /// Allow Data Cursor to track this indicator.
+        /// </summary>
+        [Description("Allow Data Cursor to track this indicator.")]
+        [DefaultValue(true)]
+        public bool TrackIndicator
+        {
+            get
+            {
+                return ohhui;
+            }
+            set
+            {
+                ohhui = value;
+
+                if (ohhsr != null && ohhup != null)
+                {
+                    Begin_InternalChange(() =>
+                    {
+                        ohhup.CursorTrackEnabled = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal bool ohhui = true;
+
+
+        /// <summary>
+        /// Keltner Channels are clipped outside the main segment, and not shown on segment indicators.
+        /// </summary>
+        [Description("Keltner Channels are clipped outside the main segment, and not shown on segment indicators.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return ohhre;
+            }
+            set
+            {
+                ohhre = value;
+
+                if (ohhsr != null && ohhup != null)
+                {
+                    Begin_InternalChange(() =>
+                    {
+                        // The stack-segment limit is applied to both series and all three labels
+                        // so they clip consistently.
+                        ohhsr.LimitYToStackSegment = value;
+                        ohhup.LimitYToStackSegment = value;
+                        ohhsv.SetHidden(value);
+                        ohhuq.SetHidden(value);
+                        ohhsw.SetHidden(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal bool ohhre;
+
+
+
+        /// <summary>
+        /// A constructor
+        /// </summary>
+        public KeltnerChannels()
+            : base(null, null)
+        {
+            // These assignments run before the series exist, so only the stored fields change
+            // here. CreateSeries later applies them.
+            this.LineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+            this.FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+
+            this.Title = "Keltner Channels";
+        }
+
+
+        /// <summary>
+        /// Resolves the axes before CreateSeries, because the series constructors take them.
+        /// </summary>
+        internal override void CompleteWithChart(TradingChart chart)
+        {
+            base.CompleteWithChart(chart);
+
+            _xAxis = OwnerChart.xAxisMain;
+            _yAxis = OwnerChart.yAxisMain;
+
+            CreateSeries();
+        }
+
+        /// <summary>
+        /// Builds the series and labels in a fixed order. ohhsr is the band area with its upper and
+        /// lower lines. ohhup is the middle line. ohhsv, ohhuq and ohhsw carry the upper, middle
+        /// and lower value labels, matching the values they receive in SetKeltnerChannelsData. Property setters skip
+        /// their series updates while ohhsr or ohhup is null, so every current property value is
+        /// copied in here.
+        /// </summary>
+        private void CreateSeries()
+        {
+            this.ohhsr = new HighLowSeries(OwnerView, _xAxis, _yAxis);
+            this.ohhsr.Tag = this;
+            // Only the band series takes mouse input, so right-click removal works on the channel
+            // and not on the middle line.
+            this.ohhsr.AllowUserInteraction = true;
+            this.ohhsr.MouseDown += OnSeriesMouseDown;
+            this.ohhsr.Highlight = Highlight.None;
+            // Cursor tracking is turned on only for the middle line, through TrackIndicator.
+            this.ohhsr.CursorTrackEnabled = false;
+            this.ohhsr.Fill.Color = this.FillColor;
+            // Both Fill and ReverseFill are set, so the area is coloured even where the high and
+            // low values cross.
+            this.ohhsr.Fill.GradientFill = Charting.GradientFill.Solid;
+            this.ohhsr.Fill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this.ohhsr.ReverseFill.Color = this.FillColor;
+            this.ohhsr.ReverseFill.GradientFill = Charting.GradientFill.Solid;
+            this.ohhsr.ReverseFill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this.ohhsr.LineStyleHigh.Color = this.LineColor;
+            this.ohhsr.LineStyleHigh.Width = this.LineWidth;
+            this.ohhsr.LineStyleLow.Color = this.LineColor;
+            this.ohhsr.LineStyleLow.Width = this.LineWidth;
+            OwnerView.HighLowSeries.Add(this.ohhsr);
+
+            this.ohhup = new PointLineSeries(OwnerView, _xAxis, _yAxis);
+            this.ohhup.Tag = this;
+            this.ohhup.AllowUserInteraction = false;
+            this.ohhup.CursorTrackEnabled = TrackIndicator;
+            OwnerView.PointLineSeries.Add(this.ohhup);
+            ChartRoutines.UpdateLineAndPointStyle(ohhup, this.LineWidth, this.LineColor);
+
+            this.ohhsr.LimitYToStackSegment = this.ohhup.LimitYToStackSegment = this.LimitYToStackSegment;
+
+            ohhsv = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            ohhsv.SetValueLabelStyle(LineColor);
+            ohhsv.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ohhsv);
+
+            ohhuq = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            ohhuq.SetValueLabelStyle(LineColor);
+            ohhuq.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ohhuq);
+
+            ohhsw = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            ohhsw.SetValueLabelStyle(LineColor);
+            ohhsw.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ohhsw);
+
+            // Marks construction as complete for the base class.
+            this.IsInitialized = true;
+        }
+
+
+        /// <summary>
+        /// A right-click asks for confirmation and then removes the indicator from the chart.
+        /// </summary>
+        private void OnSeriesMouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.RightButton == MouseButtonState.Pressed)
+            {
+                if (MessageBox.Show(lhjoe.olsmo(12363) + Title + lhjoe.olsmo(13248), Title, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                {
+                    OnRemove();
+                }
+            }
+        }
+
+
+
+        internal override int GetVisibleSegmentIndex()
+        {
+            return OwnerView.YAxes.FindIndex(IsOwnYAxis);
+        }
+
+        private bool IsOwnYAxis(AxisY axis)
+        {
+            return axis == _yAxis;
+        }
+
+        internal override String GetSeriesTitle(SeriesBaseXY series)
+        {
+            return lhjoe.olsmo(13260);
+        }
+
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
+        {
+            return ohhra;
+        }
+
+        /// <summary>
+        /// Returns three arrays in a fixed order: middle, upper, lower. Indicators that take this
+        /// one as a source select among them by index, so the order must not change.
+        /// </summary>
+        public override double[][] GetIndicatorValues()
+        {
+            double[] yhighs = new double[ohhsr.PointCount];
+            double[] ylows = new double[ohhsr.PointCount];
+            for (var i = 0; i < ohhsr.PointCount; i++)
+            {
+                yhighs[i] = ohhsr.Points[i].YHigh;
+                ylows[i] = ohhsr.Points[i].YLow;
+            }
+
+            return new double[][] { ohhup.GetYValues(), yhighs, ylows };
+        }
+
+        /// <summary>
+        /// Removes both series from the view and disposes them before the base removal runs.
+        /// Callers must not touch ohhsr or ohhup afterwards.
+        /// </summary>
+        internal override void OnRemove()
+        {
+            OwnerView.HighLowSeries.Remove(this.ohhsr);
+            this.ohhsr.Dispose();
+
+            OwnerView.PointLineSeries.Remove(ohhup);
+            ohhup.Dispose();
+
+            ohhsv.Close();
+            ohhuq.Close();
+            ohhsw.Close();
+
+            base.OnRemove();
+        }
+
+        /// <summary>
+        /// Computes the middle, upper and lower bands. The high and low arrays always come from the
+        /// caller, but the centre values may be replaced by a source indicator's output or an OHLC
+        /// field. The warm-up count stored in ohhra is measured against closeValues.Length, taken
+        /// before that replacement.
+        /// </summary>
+        internal void GetKeltnerChannels(double[] closeValues, double[] highValues, double[] lowValues, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
+        {
+            var values = closeValues;
+
+            var count = values.Length;
+
+            // Axis assignments and indicatorOffset are reset to the main segment first, so an indicator
+            // that was switched away from a segment source does not keep the old axis index.
+            this.ohhup.AssignYAxisIndex = 0;
+            this.ohhsr.AssignYAxisIndex = 0;
+
+            ohhuq.SetSelectedYAxis(0);
+            ohhsv.SetSelectedYAxis(0);
+            ohhsw.SetSelectedYAxis(0);
+
+            indicatorOffset = 0;
+
+            if (_source != null)
+            {
+                var indValues = _source.GetIndicatorValues();
+                // An out-of-range _seriesIndex is reset to 0 rather than throwing, so the first
+                // output array of the source is used.
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indValues.Length)
+                {
+                    _seriesIndex = 0;
+                }
+                values = indValues[_seriesIndex];
+
+
+                // When the source lives in its own segment, all series and labels move to that
+                // segment's Y axis so the bands share its scale.
+                if (_source is SegmentIndicator)
+                {
+                    this.ohhup.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    this.ohhsr.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+
+                    ohhuq.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    ohhsv.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    ohhsw.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                }
+
+                // The source's own offset is inherited so that these bands line up in X with the
+                // source's shifted points.
+                indicatorOffset = _source.indicatorOffset;
+            }
+            else if (_ohlcField != null)
+            {
+                var ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
+                {
+                    case OhlcField.Open:
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.High:
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.Low:
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.Close:
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.Volume:
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.OpenInterest:
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
+                        break;
+                    // An unlisted field leaves values as closeValues.
+                    default:
+                        break;
+                }
+            }
+
+            TechnicalAnalysisRoutines.CalculateKeltnerChannels(values, highValues, lowValues, PeriodCountEMA, PeriodCountATR, Multiplier, out middleBand, out upperBand, out lowerBand);
+
+            // If the routine returns no middle band, the shift is 0.
+            if (middleBand != null)
+                ohhra = count - middleBand.Length;
+            else
+                ohhra = 0;
+        }
+
+        /// <summary>
+        /// Writes the computed bands into the series. The three arrays are indexed together with
+        /// the same index, so upper and lower must be at least as long as middle. Each X is shifted
+        /// right by ohhra, the warm-up count, plus indicatorOffset. For example, 100 source points with 80
+        /// middle values gives ohhra 20, so the first band point is drawn at xValues[0] + 20.
+        /// </summary>
+        internal void SetKeltnerChannelsData(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
+        {
+            this.ohhsr.Clear();
+            this.ohhup.Clear();
+
+            if (xValues != null && middleValues != null && upperValues != null && lowerValues != null)
+            {
+                double[] shiftedX = new double[middleValues.Length];
+                for (int i = 0; i < middleValues.Length; i++)
+                {
+                    shiftedX[i] = xValues[i] + ohhra + indicatorOffset;
+                }
+
+                this.ohhup.AddPoints(shiftedX, middleValues, false);
+                var points = new HighLowSeriesPoint[upperValues.Length];
+                for (int i = 0; i < upperValues.Length; i++)
+                {
+                    points[i] = new HighLowSeriesPoint { X = shiftedX[i] };
+                    points[i].YHigh = upperValues[i];
+                    points[i].YLow = lowerValues[i];
+                }
+                this.ohhsr.Points = points;
+
+                // Each value label shows the last element of its band, so the arrays must be
+                // non-empty here or indexing at Length - 1 fails.
+                ohhsv.SetValue(upperValues[upperValues.Length - 1]);
+                ohhuq.SetValue(middleValues[middleValues.Length - 1]);
+                ohhsw.SetValue(lowerValues[lowerValues.Length - 1]);
+            }
+            else
+            {
+                // When any input array is null, Double.MaxValue is passed to the labels in place
+                // of a value, and the series stay cleared.
+                ohhsv.SetValue(Double.MaxValue);
+                ohhuq.SetValue(Double.MaxValue);
+                ohhsw.SetValue(Double.MaxValue);
+            }
+
+            // Other indicators are notified after this one is redrawn, so any indicator that uses
+            // this one as its source can recompute from the new values.
+            foreach (var indicator in OwnerChart.Indicators)
+            {
+                indicator.SignalDataChange(this);
+            }
+        }
+
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
+        {
+            ohhsv.ConfigValueLabelType(labelType);
+            ohhuq.ConfigValueLabelType(labelType);
+            ohhsw.ConfigValueLabelType(labelType);
+        }
+
+    }
+}

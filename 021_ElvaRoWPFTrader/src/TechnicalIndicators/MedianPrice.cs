@@ -1,0 +1,386 @@
+// MedianPrice: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/MedianPrice.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using System;
+using System.ComponentModel;
+using System.Windows.Media;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+	#region Median Price
+	/// <summary>
+	/// Overlay indicator drawn on the price y-axis chosen by the owner chart; it is removed by
+	/// right-clicking its line and confirming.
+	/// </summary>
+	public class MedianPrice : Indicator
+	{
+		#region Class members
+
+		// Series of the indicator
+		internal PointLineSeries _series;
+		/// <summary>
+		/// ValueLabelLine that shows the latest indicator value; it is set to double.MaxValue when there is
+		/// nothing to show.
+		/// </summary>
+		internal ValueLabelLine _indicatorLevel;
+
+		// Offset of the values of this indicator from the first value in the chart
+		internal int _drawStartIndex;
+
+		private const double _defaultLineWidth = 2;
+
+		protected AxisX _xAxis;
+		protected AxisY _yAxis;
+
+		// The color of the line in the indicator
+		internal Color _lineColor = Definitions.AppearanceSettings.OverlayPale;
+
+		// The width of the line in the indicator
+		internal double _lineWidth = _defaultLineWidth;
+		
+		/// <summary>
+		/// Copied into the series CursorTrackEnabled when the series is built, and re-applied
+		/// through the queued action whenever the property is set.
+		/// </summary>
+		internal bool _trackIndicator = true;
+		/// <summary>
+		/// Defaults to false here, although the LimitYToStackSegment property declares a
+		/// DefaultValue of true.
+		/// </summary>
+		internal bool _limitYToStackSegment;
+		#endregion
+
+		#region MedianPrice()
+		/// <summary>
+		/// Creates a new Median Price Indicator object and adds it to the chart
+		/// </summary>
+		public MedianPrice()
+			: base(null, null)
+		{
+			// Goes through the property so the colour is stored; _series is still null, so no
+			// chart update is queued yet.
+			LineColor = Definitions.AppearanceSettings.OverlayPale;
+			Title = "MedianPrice";
+		}
+		#endregion
+
+		#region Construct()
+		// Initializes contruction
+		internal override void CompleteWithChart(TradingChart owner)
+		{
+            base.CompleteWithChart(owner);
+
+			_xAxis = OwnerChart.xAxisMain;
+			// The y-axis is chosen by the owner, so this indicator can be placed on whichever axis
+			// the chart assigns.
+			_yAxis = OwnerChart.yAxisMain;
+
+			// Needs OwnerChart, OwnerView and both axes set first, because the series and the level are
+			// created on those axes.
+			ConstructObjects();
+		}
+
+		// Constructs the objects of the indicator
+		private void ConstructObjects()
+		{
+            _series = new PointLineSeries(OwnerView, _xAxis, _yAxis);
+			_series.Tag = this;
+			// User interaction must stay enabled or the MouseDown handler that removes the
+			// indicator never fires.
+			_series.AllowUserInteraction = true;
+			_series.Highlight = Highlight.None;
+			_series.MouseDown += new MouseEventHandler(OnSeriesMouseDown);
+
+			_series.CursorTrackEnabled = TrackIndicator;
+			_series.LimitYToStackSegment = LimitYToStackSegment;
+			OwnerView.PointLineSeries.Add(_series);
+
+            ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
+            
+            _indicatorLevel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _indicatorLevel.SetValueLabelStyle(LineColor);
+            _indicatorLevel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_indicatorLevel);
+
+            // Set last, so the flag is only true once the series and the level exist and have been
+            // registered.
+            IsInitialized = true;
+		}
+
+		// Asks for confirmation and removes the indicator on right click
+		private void OnSeriesMouseDown(object sender, MouseEventArgs e)
+		{
+			// Only a right click followed by Yes removes the indicator; any other button or answer
+			// leaves it in place.
+			if (e.RightButton == MouseButtonState.Pressed
+				&& MessageBox.Show("Do you want to remove " + Title + " from the chart?", Title, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+			{
+				OnRemove();
+			}
+		}
+		#endregion
+
+		#region Implementation of abstract methods
+
+		internal override int GetVisibleSegmentIndex()
+		{
+			// Returns -1 when _yAxis is no longer in the view's axis list.
+			return OwnerView.YAxes.FindIndex(delegate(AxisY axis) { return axis == _yAxis; });
+		}
+
+		internal override string GetSeriesTitle(SeriesBaseXY series)
+		{
+			return Title;
+		}
+
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
+		{
+			return _drawStartIndex;
+		}
+
+		public override double[][] GetIndicatorValues()
+		{
+			double[][] returnValues = { _series.GetYValues() };
+            return returnValues;
+		}
+
+		// Deletes the objects of the Median Price
+		internal override void OnRemove()
+		{
+			OwnerView.PointLineSeries.Remove(_series);
+			_series.Dispose();
+			// The series is removed and disposed before the level, and the base cleanup runs last.
+			_indicatorLevel.Close();
+
+			base.OnRemove();
+		}
+		#endregion
+
+		#region GetMedianPrice()
+
+		// The raw values depend on what other Indicator this indicator depends on. 
+		// So to get the raw values first it is necessary to refesh the raw values 
+		// of the Indicator which this indicator depends on. This is done by calling GetIndicatorValues(). 
+		// Then the raw values of the Indicator the same indicator depends on is returned,
+		// for example if Indicator A depends on Indicator B and if user asks for A.GetIndicatorValues(), 
+		// first GetIndicatorValues() is called on B to refresh that indicates raw values. 
+		// Then the raw values of B are returned. Finally calculate() is called and some changes 
+		// can be made to the values decided in GetIndicatorValues() function
+		internal double[] GetMedianPrice(double[] sourceValues, double[] rawValues)
+		{
+			double[] values = sourceValues;
+			int allValuesCount = values.Length;
+
+			// Resets to axis 0 on every run, so a source that is no longer a segment indicator
+			// does not keep the previous assignment.
+			_series.AssignYAxisIndex = 0;
+			_indicatorLevel.SetSelectedYAxis(0);
+
+			indicatorOffset = 0;
+
+			if (_source != null)
+			{
+				double[][] source = _source.GetIndicatorValues();
+				// A source index outside the source's arrays falls back to 0. An empty source
+				// array would still fail on the next line.
+				if (_seriesIndex < 0 || _seriesIndex + 1 > source.Length)
+					_seriesIndex = 0;
+
+				values = source[_seriesIndex];
+
+                if (_source is SegmentIndicator)
+                {
+                    // A segment source lives on its own y-axis, so the line and the level move
+                    // onto that axis to share its scale.
+                    _series.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    _indicatorLevel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                }
+
+                // Carries over the source's x shift so that chained indicators stay aligned with
+                // the bars.
+                indicatorOffset = _source.indicatorOffset;
+			}
+			else if (_ohlcField != null)
+			{
+				// When no switch case matches, values keeps sourceValues.
+				OhlcData[] ohlc = OwnerChart.GetCurrentData();
+				switch (_ohlcField)
+				{
+					case OhlcField.Open:
+						values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlc);
+						break;
+					case OhlcField.High:
+						values = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlc);
+						break;
+					case OhlcField.Low:
+						values = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlc);
+						break;
+					case OhlcField.Close:
+						values = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlc);
+						break;
+					case OhlcField.Volume:
+						values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlc);
+						break;
+					case OhlcField.OpenInterest:
+						values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlc);
+						break;
+				}
+			}
+
+			double[] Indicator = TechnicalAnalysisRoutines.CalculateMedianPrice(values, rawValues);
+
+			//assign _drawStartIndex which is the number of points that the source array is larger than the calculation value array
+			if (Indicator != null)
+				_drawStartIndex = allValuesCount - Indicator.Length;
+			else
+				_drawStartIndex = 0;
+			return Indicator;
+		}
+
+		// Reflects the calculated Indicator values to the corresponding series in the chart
+		internal void SetMedianPriceData(double[] calculatedValues, double[] rawValues)
+		{
+            _series.Clear();
+			if (calculatedValues != null && rawValues != null)
+			{
+				double[] range = new double[rawValues.Length];
+				for (int index = 0; index < rawValues.Length; index++)
+				{
+					// calculatedValues holds x positions; adding the draw start and the source
+					// offset moves them to chart bar indices. For example, 3 + 10 + 2 gives 15.
+					range[index] = calculatedValues[index] + _drawStartIndex + indicatorOffset;
+				}
+
+				_series.AddPoints(range, rawValues, false);
+				// The label tracks the last point. calculatedValues must be at least as long as
+				// rawValues.
+				_indicatorLevel.SetValue(rawValues[rawValues.Length - 1]);
+			}
+			else
+				_indicatorLevel.SetValue(double.MaxValue);
+
+            // Indicators that use this one as their source are queued to update, so they recompute
+            // from the new values.
+            foreach(Indicator ind in OwnerChart.Indicators)
+                ind.SignalDataChange(this);
+		}
+        #endregion
+		internal override void SetValueLabelStyle(ValueLabelType Type)
+        {
+            _indicatorLevel.ConfigValueLabelType(Type);
+        }
+
+		#region Public properties
+
+		#region LineColor
+
+		/// <summary>
+		/// Gets or sets the color of the Median Price line
+		/// </summary>
+		[Description("The color of the Median Price line.")]
+		public Color LineColor
+		{
+			get { return _lineColor; }
+			set
+			{
+				_lineColor = value;
+				if (_series != null)
+					Begin_InternalChange(
+						delegate
+						{
+                            // The new value is passed in directly, because the delegate may run
+                            // later, after other property changes.
+                            ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
+                            _indicatorLevel.SetValueLabelStyle(value);
+
+							Update(IndicatorUpdateFlags.Appearance);
+						});
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the width of the Median Price line
+		/// </summary>
+		[DefaultValue(2d)]
+		[Description("The width of the Median Price line.")]
+		public double LineWidth
+		{
+			get { return _lineWidth; }
+			set
+			{
+				_lineWidth = value;
+				if (_series != null)
+					Begin_InternalChange(
+						delegate
+						{
+							// Passes the current LineColor with the new width so the colour is not
+							// lost when the style is reapplied.
+							ChartRoutines.UpdateLineAndPointStyle(_series, value, LineColor);
+
+							Update(IndicatorUpdateFlags.Appearance);
+						});
+			}
+		}
+		#endregion
+		#region TrackIndicator
+        /// <summary>
+        /// Gets or sets if Data Cursor should track this indicator
+        /// </summary>
+        [DefaultValue(true)]
+        [Description("Allow Data Cursor to track this indicator.")]
+        public bool TrackIndicator
+        {
+            get { return _trackIndicator; }
+            set
+            {
+                _trackIndicator = value;
+                if (_series != null)
+                    Begin_InternalChange(
+                        delegate
+                        {
+                            _series.CursorTrackEnabled = value;
+
+                            Update(IndicatorUpdateFlags.Appearance);
+                        });
+            }
+        }
+        #endregion
+		#region LimitYToStackSegment
+
+		/// <summary>
+		/// Gets or sets if Indicator is limited to stack segment Y values
+		/// </summary>
+		[DefaultValue(true)]
+		[Description("Median Price line is clipped outside the main segment, and not shown on segment indicators.")]
+		public bool LimitYToStackSegment
+		{
+			get { return _limitYToStackSegment; }
+			set
+			{
+				_limitYToStackSegment = value;
+				if (_series != null)
+					Begin_InternalChange(
+						delegate
+						{
+							// Keeps the series clipping and the level clipping in step; leaving
+							// one out would let them disagree.
+							_series.LimitYToStackSegment = value;
+							_indicatorLevel.SetHidden(value);
+
+							Update(IndicatorUpdateFlags.Appearance);
+						});
+			}
+		}
+
+		#endregion
+
+		#endregion
+	}
+	#endregion
+}

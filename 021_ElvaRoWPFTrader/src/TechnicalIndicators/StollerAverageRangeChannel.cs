@@ -1,0 +1,510 @@
+// StollerAverageRangeChannel: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/StollerAverageRangeChannel.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.ComponentModel;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Stoller Average Range Channels (STARC).
+    /// </summary>
+    public class StollerAverageRangeChannel : Indicator
+    {
+        #region Private fields.
+        internal HighLowSeries ohhsr;
+        internal PointLineSeries ohhup;
+        internal ValueLabelLine ohhsv;
+        internal ValueLabelLine ohhuq;
+        internal ValueLabelLine ohhsw;
+        
+        internal int ohhxk = 20;
+        internal int ohhxl = 10;
+        internal double ohhxm = 2d;
+        internal MovingAverageType ohhsq = MovingAverageType.SimpleMovingAverage;
+        internal Color ohhsy = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color ohhrc = Definitions.AppearanceSettings.BollingerBandLineColor;
+        internal double ohhrd = 1.5;
+        internal bool ohhui = true;
+        internal int ohhra;
+        protected AxisX _xAxis;
+        protected AxisY _yAxis;
+        internal bool ohhur, ohhre = false;
+        #endregion
+        #region Constructors.
+        /// <summary>
+        /// StollerAverageRangeChannel constructor.
+        /// </summary>
+        public StollerAverageRangeChannel() : base(null, null)
+        {
+            LineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+            FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+            Title = "Stoller Average Range Channel";
+        }
+        #endregion
+        #region Methods directly inherited from base class.
+        internal override void CompleteWithChart(TradingChart chart)
+        {
+            base.CompleteWithChart(chart);
+            _xAxis = OwnerChart.xAxisMain;
+            _yAxis = OwnerChart.yAxisMain;
+            ConstructSeries();
+        }
+        private void ConstructSeries()
+        {
+            ohhsr = new HighLowSeries(OwnerView, _xAxis, _yAxis);
+            ohhsr.Tag = this;
+            ohhsr.AllowUserInteraction = true;
+            ohhsr.CursorTrackEnabled = false;
+            // Only the band series takes mouse input; the middle line has interaction off, so
+            // right-click removal works on the band area.
+            ohhsr.MouseDown += DeleteIndicatorOnRightMouseClick;
+            ohhsr.Highlight = Highlight.None;
+            ohhsr.Fill.Color = FillColor;
+            ohhsr.Fill.GradientFill = GradientFill.Solid;
+            // Both fills are set because the band can cross itself; Fill covers high-above-low and
+            // ReverseFill the opposite.
+            ohhsr.Fill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
+            ohhsr.ReverseFill.Color = FillColor;
+            ohhsr.ReverseFill.GradientFill = GradientFill.Solid;
+            ohhsr.ReverseFill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
+            ohhsr.LineStyleHigh.Color = LineColor;
+            ohhsr.LineStyleHigh.Width = LineWidth;
+            ohhsr.LineStyleLow.Color = LineColor;
+            ohhsr.LineStyleLow.Width = LineWidth;
+            List<HighLowSeries> listHL = OwnerView.HighLowSeries;
+            listHL.Add(ohhsr);
+            ohhup = new PointLineSeries(OwnerView, _xAxis, _yAxis);
+            ohhup.Tag = this;
+            ohhup.AllowUserInteraction = false;
+            ohhup.CursorTrackEnabled = TrackIndicator;
+            List<PointLineSeries> listPL = OwnerView.PointLineSeries;
+            listPL.Add(ohhup);
+            ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, LineColor);
+            // Both series share the clipping setting so the band and the middle line are hidden
+            // together.
+            ohhsr.LimitYToStackSegment = ohhup.LimitYToStackSegment = LimitYToStackSegment; // This is to keep the stack hidden along the series
+            ohhsv = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            ohhsv.SetValueLabelStyle(LineColor);
+            ohhsv.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ohhsv);
+            ohhuq = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            ohhuq.SetValueLabelStyle(LineColor);
+            ohhuq.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ohhuq);
+            ohhsw = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            ohhsw.SetValueLabelStyle(LineColor);
+            ohhsw.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ohhsw);
+            // The property setters check the series for null rather than this flag before touching
+            // them.
+            IsInitialized = true;
+        }
+        private void DeleteIndicatorOnRightMouseClick(object sender, MouseEventArgs e)
+        {
+            if (e.RightButton == MouseButtonState.Pressed)
+            {
+                // Removal requires the user to confirm.
+                MessageBoxResult result = MessageBox.Show("Remove \"" + Title + "\" from the chart?", Title, MessageBoxButton.YesNo);
+                if (result == MessageBoxResult.Yes)
+                {
+                    OnRemove();
+                }
+            }
+        }
+        internal override int GetVisibleSegmentIndex()
+        {
+            return OwnerView.YAxes.FindIndex(IsOwnYAxis);
+        }
+        private bool IsOwnYAxis(AxisY value)
+        {
+            return value == _yAxis;
+        }
+        internal override string GetSeriesTitle(SeriesBaseXY series)
+        {
+            return "Stoller Average Range Channel";
+        }
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
+        {
+            return ohhra;
+        }
+        #endregion
+        #region Methods used internally by the TradingChart library.
+        /// <summary>
+        /// Returns the indicator values: the middle line, the upper band and the lower band.
+        /// </summary>
+        /// <returns>Arrays of the middle line, upper band and lower band values</returns>
+        public override double[][] GetIndicatorValues()
+        {
+            double[] yHighs = new double[ohhsr.PointCount];
+            double[] yLows = new double[ohhsr.PointCount];
+            for (int i = 0; i < ohhsr.PointCount; i++)
+            {
+                yHighs[i] = ohhsr.Points[i].YHigh;
+                yLows[i] = ohhsr.Points[i].YLow;
+            }            
+            return new double[][] { ohhup.GetYValues(), yHighs, yLows };
+        }
+        /// <summary>
+        /// Series are taken out of the view's lists before being disposed, so the view never draws
+        /// a disposed series.
+        /// </summary>
+        internal override void OnRemove()
+        {
+            OwnerView.HighLowSeries.Remove(ohhsr);
+            ohhsr.Dispose();
+
+            OwnerView.PointLineSeries.Remove(ohhup);
+            ohhup.Dispose();
+
+            ohhsv.Close();
+            ohhuq.Close();
+            ohhsw.Close();
+            // The base cleanup runs last, after this indicator's own parts are gone.
+            base.OnRemove();
+            
+        }
+        /// <summary>
+        /// Internal method for calculating STARC from data.
+        /// </summary>
+        internal void GetStollerAverageRangeChannel(double[] data, double[] highs, double[] lows, out double[] middle, out double[] upper, out double[] lower)
+        {
+            // The length is captured before data may be replaced by a source indicator's or an
+            // OHLC field's values, so the warm-up count is measured against the caller's data
+            // length.
+            int dataLength = data.Length;
+
+            // Axis assignments and offset are reset on every calculation so that a previous
+            // segment source does not stick after the source changes.
+            ohhup.AssignYAxisIndex = 0;
+            ohhsr.AssignYAxisIndex = 0;
+            ohhuq.SetSelectedYAxis(0);
+            ohhsv.SetSelectedYAxis(0);
+            ohhsw.SetSelectedYAxis(0);
+            indicatorOffset = 0;
+
+            if (_source != null)
+            {
+                double[][] sourceArr = _source.GetIndicatorValues();
+                // An out-of-range source index falls back to the first array, which is the middle
+                // line when the source is another channel.
+                if (_seriesIndex < 0 || _seriesIndex + 1 > sourceArr.Length) _seriesIndex = 0;
+                data = sourceArr[_seriesIndex];
+                // When the source lives in its own segment, all five visual parts move to that
+                // segment's Y axis so the channel overlays the source.
+                if (_source is SegmentIndicator)
+                {
+                    ohhup.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    ohhsr.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    ohhuq.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    ohhsv.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    ohhsw.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                }
+                // The source's own shift is inherited so both indicators line up on the X axis.
+                indicatorOffset = _source.indicatorOffset;
+            }
+            else if (_ohlcField != null)
+            {
+                OhlcData[] current = OwnerChart.GetCurrentData();
+                // A field not listed leaves data as passed in.
+                switch (_ohlcField)
+                {
+                    case OhlcField.Open:
+                        data = OhlcDataRoutines.GetOpenValuesFromOhlcData(current);
+                        break;
+                    case OhlcField.High:
+                        data = OhlcDataRoutines.GetHighValuesFromOhlcData(current);
+                        break;
+                    case OhlcField.Low:
+                        data = OhlcDataRoutines.GetLowValuesFromOhlcData(current);
+                        break;
+                    case OhlcField.Close:
+                        data = OhlcDataRoutines.GetCloseValuesFromOhlcData(current);
+                        break;
+                    case OhlcField.Volume:
+                        data = OhlcDataRoutines.GetVolumeValuesFromOhlcData(current);
+                        break;
+                    case OhlcField.OpenInterest:
+                        data = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(current);
+                        break;
+                }
+            }
+
+            // The routine may return fewer values than inputs because each average needs a full
+            // period before it yields a value; middle, upper and lower are taken to share one
+            // length.
+            TechnicalAnalysisRoutines.CalculateStollerAverageRangeChannels(data, highs, lows, PeriodCountEMA, PeriodCountATR, Multiplier, this.MovingAverageType, out middle, out upper, out lower);
+            if (middle != null)
+            {
+                // The count of leading points with no value. With 100 input points and 81 middle
+                // values, ohhra is 19, and the drawn series start 19 positions later.
+                ohhra = dataLength - middle.Length;
+            }
+            else
+            {
+                ohhra = 0;
+            }
+        }
+        internal void SetStollerAverageRangeChannelData(double[] xValues, double[] yMiddle, double[] yUpper, double[] yLower)
+        {
+            ohhsr.Clear();
+            ohhup.Clear();
+
+            if (xValues != null && yMiddle != null && yUpper != null && yLower != null)
+            {
+                double[] x = new double[yMiddle.Length];
+                for (int i = 0; i < yMiddle.Length; i++)
+                {
+                    // Each computed value is shifted right by the warm-up count plus any offset
+                    // inherited from a source indicator. With ohhra 19 and indicatorOffset 0, value 0 sits
+                    // at xValues[19]. This needs xValues to hold at least ohhra + yMiddle.Length
+                    // entries... more precisely, it reads xValues[i] and adds ohhra, so xValues
+                    // must hold at least yMiddle.Length entries.
+                    x[i] = xValues[i] + ohhra + indicatorOffset; // The calculated values are aligned to the end of the data
+                }
+                ohhup.AddPoints(x, yMiddle, false);
+                // The band arrays are indexed with the same x as the middle line, so yUpper and
+                // yLower must not be longer than yMiddle.
+                HighLowSeriesPoint[] points = new HighLowSeriesPoint[yUpper.Length];
+                for (int i = 0; i < yUpper.Length; i++)
+                {
+                    points[i] = new HighLowSeriesPoint { X = x[i] };
+                    points[i].YHigh = yUpper[i];
+                    points[i].YLow = yLower[i];
+                }
+                ohhsr.Points = points;
+                // The highlighting lines mark the last value of each band. An empty but non-null
+                // array would fail here, so callers pass either null or at least one value.
+                ohhsv.SetValue(yUpper[yUpper.Length - 1]);
+                ohhuq.SetValue(yMiddle[yMiddle.Length - 1]);
+                ohhsw.SetValue(yLower[yLower.Length - 1]);
+            }
+            else
+            {
+                // MaxValue serves as the "nothing to show" level for the highlighting lines when
+                // there is no data.
+                ohhsv.SetValue(double.MaxValue);
+                ohhuq.SetValue(double.MaxValue);
+                ohhsw.SetValue(double.MaxValue);
+            }
+            // Every indicator is told this one changed, so indicators using it as a source can
+            // recalculate.
+            foreach (Indicator ind in OwnerChart.Indicators)
+            {
+                ind.SignalDataChange(this);
+            }
+        }
+        internal override void SetValueLabelStyle(ValueLabelType label)
+        {
+            ohhsv.ConfigValueLabelType(label);
+            ohhuq.ConfigValueLabelType(label);
+            ohhsw.ConfigValueLabelType(label);
+        }
+        #endregion
+        #region Properties.
+        /// <summary>
+        /// The number of time periods used to calculate the moving average, set to 20 periods by default.
+        /// </summary>
+        [DefaultValue(typeof(int), "20")]
+        [Description("The number of time periods used to calculate the moving average, set to 20 periods by default.")]
+        public int PeriodCountEMA
+        {
+            get { return ohhxk; }
+            set
+            {
+                // Periods below 1 are raised to 1, so 0 or negatives behave as a period of 1.
+                if (value < 1) value = 1;
+                ohhxk = value;
+                // Recalculation runs only after the series exist; setting the value before the
+                // indicator joins a chart only stores it.
+                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+            }
+        }
+        /// <summary>
+        /// The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.
+        /// </summary>
+        [DefaultValue(typeof(int), "10")]
+        [Description("The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.")]
+        public int PeriodCountATR
+        {
+            get { return ohhxl; }
+            set
+            {
+                if (value < 1) value = 1;
+                ohhxl = value;
+                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+            }
+        }
+        /// <summary>
+        /// Multiplier for the Average True Range (ATR).
+        /// </summary>
+        [DefaultValue(2d)]
+        [Description("Multiplier for the Average True Range (ATR).")]
+        public double Multiplier
+        {
+            get { return ohhxm; }
+            set
+            {
+                // No range check: a zero multiplier collapses both bands onto the middle line, and
+                // a negative one swaps upper and lower.
+                ohhxm = value;
+                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+            }
+        }
+        /// <summary>
+        /// Gets or sets which moving average is used during STARC calculations.
+        /// </summary>
+        [DefaultValue(MovingAverageType.SimpleMovingAverage)]
+        [Description("Gets or sets which moving average is used during STARC calculations.")]
+        public MovingAverageType MovingAverageType
+        {
+            get { return ohhsq; }
+            set
+            {
+                ohhsq = value;
+                // Only the middle series is checked here, unlike the other setters, which check
+                // both.
+                if (ohhup != null) Update(IndicatorUpdateFlags.Data);
+            }
+        }
+        /// <summary>
+        /// Gets or sets whether the channel area is colored.
+        /// </summary>
+        [DefaultValue(false)]
+        [Description("Gets or sets whether the channel area is colored.")]
+        public bool FillEnabled
+        {
+            get { return ohhur; }
+            set
+            {
+                ohhur = value;
+                // Visual changes go through qcipl, and only once the band series exists; earlier
+                // values are applied in ConstructSeries.
+                if (ohhsr != null) Begin_InternalChange(delegate
+                {
+                    // The two fills are always switched together so both crossing directions look
+                    // the same.
+                    if (value == false)
+                    {
+                        ohhsr.Fill.Style = RectFillStyle.None;
+                        ohhsr.ReverseFill.Style = RectFillStyle.None;
+                    }
+                    else
+                    {
+                        ohhsr.Fill.Style = RectFillStyle.ColorOnly;
+                        ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                    }
+                    Update(IndicatorUpdateFlags.Appearance);
+                }); 
+            }
+        }
+        /// <summary>
+        /// The color of the channel area. Has effect only if FillEnabled is set true.
+        /// </summary>
+        [Description("The color of the channel area. Has effect only if FillEnabled is set true.")]
+        public Color FillColor
+        {
+            get { return ohhsy; }
+            set
+            {
+                ohhsy = value;
+                if (ohhsr != null) Begin_InternalChange(delegate
+                {
+                    ohhsr.Fill.Color = value;
+                    ohhsr.ReverseFill.Color = value;
+                    Update(IndicatorUpdateFlags.Appearance);
+                });
+            }
+        }
+        /// <summary>
+        /// Gets or sets the color for all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the color for all the indicator lines.")]
+        public Color LineColor
+        {
+            get { return ohhrc; }
+            set { ohhrc = value; if (ohhup != null && ohhsr != null) Begin_InternalChange(delegate
+                {
+                    ohhsr.LineStyleHigh.Color = value;
+                    ohhsr.LineStyleLow.Color = value;
+                    // The middle line's color is changed through the shared routine so its points
+                    // match its line.
+                    ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
+                    ohhsv.SetValueLabelStyle(value);
+                    ohhuq.SetValueLabelStyle(value);
+                    ohhsw.SetValueLabelStyle(value);
+                    Update(IndicatorUpdateFlags.Appearance);
+                }); }
+        }
+        /// <summary>
+        /// Gets or sets the width of all the indicator lines.
+        /// </summary>
+        [DefaultValue(1.5)]
+        [Description("Gets or sets the width of all the indicator lines.")]
+        public double LineWidth
+        {
+            get { return ohhrd; }
+            set { ohhrd = value; if (ohhsr != null && ohhup != null) Begin_InternalChange(delegate
+                {
+                    ohhsr.LineStyleHigh.Width = value;
+                    ohhsr.LineStyleLow.Width = value;
+                    // The current color is passed again because the routine sets width and color
+                    // together.
+                    ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
+                    Update(IndicatorUpdateFlags.Appearance);
+                    
+                }); }
+        }
+        /// <summary>
+        /// Allow Data Cursor to track this indicator.
+        /// </summary>
+        [DefaultValue(true)]
+        [Description("Allow Data Cursor to track this indicator.")]
+        public bool TrackIndicator
+        {
+            get { return ohhui; }
+            set
+            {
+                ohhui = value;
+                if (ohhsr != null && ohhup != null) Begin_InternalChange(delegate
+                {
+                    // Only the middle line is tracked; the band series never has cursor tracking.
+                    ohhup.CursorTrackEnabled = value;
+                    Update(IndicatorUpdateFlags.Appearance);
+                });
+            }
+        }
+        /// <summary>
+        /// STARC are clipped outside the main segment, and not shown on segment indicators.
+        /// </summary>
+        [DefaultValue(true)]
+        [Description("STARC are clipped outside the main segment, and not shown on segment indicators.")]
+        public bool LimitYToStackSegment
+        {
+            get { return ohhre; }
+            set
+            {
+                ohhre = value;
+                if (ohhsr != null && ohhup != null) Begin_InternalChange(delegate
+                {
+                    ohhsr.LimitYToStackSegment = value;
+                    ohhup.LimitYToStackSegment = value;
+                    // The highlighting lines follow the same clipping as the series so markers do
+                    // not show outside the segment where the lines are hidden.
+                    ohhsv.SetHidden(value);
+                    ohhuq.SetHidden(value);
+                    ohhsw.SetHidden(value);
+                    Update(IndicatorUpdateFlags.Appearance);
+                });
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,129 @@
+// WellesWilderSmoothingAverage: joined from 014_ElvaRoWinFormsTrader/src/WellesWilderSmoothingAverage.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
+using System.Windows;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using System.Windows.Input;
+using System.Windows.Media;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader
+{
+  namespace TechnicalIndicators
+  {
+    /// <summary>
+    /// Welles Wilder's Smoothing Average.
+    /// </summary>
+    public class WellesWilderSmoothingAverage : MovingAverage
+    {
+      // setup visuals
+      private void setupVisuals()
+      {
+        // value label
+        valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+        valueLine.SetValueLabelStyle(Color);
+        valueLine.SetHidden(LimitYToStackSegment);
+        OwnerChart.volumeGridLines.Add(valueLine);
+        IsInitialized = true;
+
+      }
+
+      /// <summary>
+      /// Initializes an instance of the Welles-Wilder's Smoothing Average indicator with default settings.
+      /// </summary>
+      public WellesWilderSmoothingAverage() :
+        base(null, null, null, null)
+      {
+        Title = Strings.TitleWellesWilderSmoothingAverage;
+        Color = Definitions.AppearanceSettings.MovingAverageBlue;
+      }
+      
+      // run indicator specific construction
+      internal override void CompleteWithChart(TradingChart parentView)
+      {
+        // The series and axes come from the base construction, and the value label is created
+        // against them afterwards.
+        base.CompleteWithChart(parentView);
+        
+        // visuals and calculations
+        setupVisuals();
+      }
+
+      // calculate Welles-Wilder's Smoothing Average line
+      internal override double[] Calculate(double[] closePriceValues, int period)
+      {
+        double[] calculationSource = closePriceValues;
+        // determine previous length
+        int previousLength = calculationSource.Length;
+        
+        // Based on the indicator configuration, set up appropriately.
+        _lineSeries.AssignYAxisIndex = 0; // default, overriden if source indicator exists and is SegmentIndicator
+        valueLine.SetSelectedYAxis(0); // default
+
+        indicatorOffset = 0; // default, overriden if source indicator exists
+
+        if (_source != null)
+        {
+          double[][] sourceValues = _source.GetIndicatorValues();
+          // An out-of-range source index is reset to 0 and kept for later runs.
+          if (_seriesIndex < 0 || _seriesIndex + 1 > sourceValues.Length) _seriesIndex = 0; // ignore indexes out of bounds
+          calculationSource = sourceValues[_seriesIndex];
+          if (_source is SegmentIndicator)
+          {
+            _lineSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+            valueLine.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+          }
+          // Inheriting the parent's offset keeps this average aligned with the bars the parent was
+          // drawn against.
+          indicatorOffset = _source.indicatorOffset; // follow parent indicator output offset
+        }
+        else if (_ohlcField != null)
+        {
+          OhlcData[] data = OwnerChart.GetCurrentData();
+          switch (_ohlcField)
+          {
+            case OhlcField.Open:
+              calculationSource = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+              break;
+            case OhlcField.High:
+              calculationSource = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+              break;
+            case OhlcField.Low:
+              calculationSource = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+              break;
+            case OhlcField.Close:
+              calculationSource = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+              break;
+            case OhlcField.Volume:
+              calculationSource = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+              break;
+            case OhlcField.OpenInterest:
+              calculationSource = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+              break;
+          }
+        }
+
+        double[] tempWellesWilderSmoothingAverageValues =
+          TechnicalAnalysisRoutines.CalculateWellesWilderSmoothing(calculationSource, period);
+
+        // calculate and store calculated start index
+        if (tempWellesWilderSmoothingAverageValues != null)
+          firstIndicatorPointIndex = previousLength - tempWellesWilderSmoothingAverageValues.Length;
+        else
+          firstIndicatorPointIndex = 0;
+        
+        return(tempWellesWilderSmoothingAverageValues);
+      }
+
+      /// <summary>
+      /// Gets the internal y-values of the Welles-Wilder's Smoothing Average indicator.
+      /// </summary>
+      /// <returns>A one-dimensional array containing all y-values of the Welles-Wilder's Smoothing Average indicator.</returns>
+      public override double[][] GetIndicatorValues()
+      {
+        return new double[][] { _lineSeries.GetYValues() };
+      }
+    }
+  }
+}
