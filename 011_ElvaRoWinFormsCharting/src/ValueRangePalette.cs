@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if( surface.m_Parent != null )
 						{
-							PointDouble3D ptPalValueInViewSpace = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).Point3DToCoordW( ptPalDegToValue.X, ptPalDegToValue.Y, ptPalDegToValue.Z, surface );
+							SharpDX.Vector3 ptPalValueInViewSpace = (surface.m_Parent as ElvaRo.WinForms.Charting.Views.View3D.View3D).Point3DToCoordW( ptPalDegToValue.X, ptPalDegToValue.Y, ptPalDegToValue.Z, surface );
 							// set only Y component because it's the only one that is used by the caller
 							lastHeight = ptPalValueInViewSpace.Y;
 						}

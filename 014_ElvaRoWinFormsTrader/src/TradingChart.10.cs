@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Trader
             if (_visibleOhlcData != null)
             {
                 // Data is reset so the newly visible series gets filled.
-                setData(_visibleOhlcData, true, false);
+                YourData_Process(_visibleOhlcData, true, false);
             }
 
             if (_dataCursor != null)
@@ -187,12 +187,12 @@ namespace ElvaRo.WinForms.Trader
             DateTime end)
         {
             // Shows a loading title until onStockDataReceived handles the result.
-            showErrorTitle(Localization.Strings.LoadingData);
+            ShowLicenseError(Localization.Strings.LoadingData);
 
-            getDataFromIEX(symbol,
+            FetchDataForRange(symbol,
                 start,
                 end,
-                new Action<OhlcData[], int, string>(onStockDataReceived));
+                new Action<OhlcData[], int, string>(PopulateData));
         }
 
         private void setStockData(string symbol, OhlcData[] data, DateTime start, DateTime end)
@@ -202,15 +202,15 @@ namespace ElvaRo.WinForms.Trader
             if (symbol == "" || symbol == Localization.Strings.NoData)
             {
                 if (symbol == Localization.Strings.NoData)
-                    showErrorTitle(symbol);
+                    ShowLicenseError(symbol);
 
                 _ohlcData = data;
                 // Redraws only the samples between _rangeStart and _rangeEnd, not the whole set just stored.
-                setData(takeElemsBetweenDates(_rangeStart, _rangeEnd, null), false, true);
+                YourData_Process(GetSlicedFinancialData(_rangeStart, _rangeEnd, null), false, true);
                 return;
             }
 
-            showErrorTitle(symbol);
+            ShowLicenseError(symbol);
         }
 
         /// <summary>
@@ -223,8 +223,8 @@ namespace ElvaRo.WinForms.Trader
             string errorMessage = "";
             bool complete = true;
 
-            showErrorTitle(Localization.Strings.LoadingData);
-            getDataFromIEX(symbol,
+            ShowLicenseError(Localization.Strings.LoadingData);
+            FetchDataForRange(symbol,
                 _rangeStart,
                 _rangeEnd,
                 (_, type, message) =>
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Trader
                 System.Threading.Thread.Sleep(10);
             }
 
-            showErrorTitle(errorMessage);
+            ShowLicenseError(errorMessage);
             return returnData;
         }
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader
                 }
                 else
                 {
-                    setData(takeElemsBetweenDates(_rangeStart, _rangeEnd, null), false, true);
+                    YourData_Process(GetSlicedFinancialData(_rangeStart, _rangeEnd, null), false, true);
                 }
             }
             else if (_ohlcData != null && _ohlcData.Length > 0)
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Trader
                 _rangeStart = newData[0].DateTime;
                 _rangeEnd = newData[newData.Count - 1].DateTime;
 
-                setData(newData.ToArray(), false, true);
+                YourData_Process(newData.ToArray(), false, true);
             }
             else
             {
@@ -406,14 +406,14 @@ namespace ElvaRo.WinForms.Trader
             // unchanged.
             if (auxKey == "")
             {
-                showErrorTitle(Localization.Strings.InvalidCode);
+                ShowLicenseError(Localization.Strings.InvalidCode);
                 return;
             }
             // This marker string is checked before the length test; without that order it would be
             // shifted and stored as a key like any other string over five characters.
             if (auxKey == "GENERATE_PASSWORD")
             {
-                showErrorTitle(Localization.Strings.GenerateSerial);
+                ShowLicenseError(Localization.Strings.GenerateSerial);
                 return;
             }
 

@@ -9,10 +9,6 @@ using System.ComponentModel.Design;
 
 namespace ElvaRo.WinForms.Trader
 {    
-    [Serializable()]
-    [DesignTimeVisible(true)]
-    [ToolboxItem(true)]    
-    [ToolboxBitmap(typeof(TradingChart), "TradingChart.bmp")]      
     public partial class TradingChart : DataAwareControl
     {       
         /// <summary>

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader
             }
             else
             {
-                cjunf("securityInfoArr found null (17432)");
+                ShowLicenseError("securityInfoArr found null (17432)");
             }
         }
 
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Trader
             }
             else
             {
-                cjunf("securityInfoArr found null (17367)");
+                ShowLicenseError("securityInfoArr found null (17367)");
             }
         }
 
@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Trader
             // the control's handle has not been created yet. The arguments are passed in the order
             // the delegate declares: symbol, data, then the two times taken from _rangeStart and _rangeEnd.
             this.Invoke(
-                new PopulateDataObsolete(cjuow),
+                new PopulateDataObsolete(setStockData),
                 new object[]
                 {
                     dataSentFeedSymbol, data, _rangeStart, _rangeEnd

@@ -241,8 +241,8 @@ namespace ElvaRo.WinForms.Trader
                 _priceAxis.Units.DistanceToAxis = 55;
                 _priceAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
                 _priceAxis.Title.Text = "PRICE";
-                _priceAxis.MouseDoubleClick += yFirsAxis_MouseDoubleClick;
-                _priceAxis.RangeChanged += yFirstAxis_RangeChanged;
+                _priceAxis.MouseDoubleClick += ScreenCoordinateAxis_MouseDoubleClick;
+                _priceAxis.RangeChanged += axisY_RangeChanged;
                 _priceAxis.Title.VerticalAlign = YAxisTitleAlignmentVertical.Center;
                 _priceAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
                 _priceAxis.Title.Angle = 0;
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader
                 _xAxis.ValueType = AxisValueType.DateTime;
                 _xAxis.AxisThickness = 56;
                 _xAxis.AxisColor = Color.Transparent;
-                _xAxis.MouseDoubleClick += xAxis_MouseDoubleClick;
+                _xAxis.MouseDoubleClick += Chart2D_MouseDoubleClick;
                 _xAxis.CustomTicksEnabled = true;
                 _xAxis.AllowScaling = false;
                 _xAxis.Highlight = Highlight.None;
@@ -287,8 +287,8 @@ namespace ElvaRo.WinForms.Trader
                 _timeScaleAxis.MajorDivTickStyle.Visible = false;
                 _timeScaleAxis.MinorDivTickStyle.Visible = false;
                 _timeScaleAxis.LabelsVisible = false;
-                _timeScaleAxis.MouseDoubleClick += _xTopAxis_MouseDoubleClick;
-                _timeScaleAxis.RangeChanged += _xTopAxis_RangeChanged;
+                _timeScaleAxis.MouseDoubleClick += chart_MouseDoubleClick;
+                _timeScaleAxis.RangeChanged += XAxisValueRangeChanged;
                 _timeScaleAxis.AllowScaling = false;
                 _timeScaleAxis.Highlight = Highlight.None;
                 _viewXY.XAxes.Add(_timeScaleAxis);
@@ -423,33 +423,33 @@ namespace ElvaRo.WinForms.Trader
 
                 // Attached after the initial setup so the range changes made while building do not
                 // reach the handler.
-                _xAxis.RangeChanged += _xAxis_RangeChanged;
+                _xAxis.RangeChanged += XAxisRangeChanged;
 
-                _chart.MouseDown += PointPosition;
-                _chart.MouseUp += ChartControl_MouseUp;
-                _chart.ChartMessage += ChartMessageRecieved;
+                _chart.MouseDown += chart_MouseDown;
+                _chart.MouseUp += chart_MouseUp;
+                _chart.ChartMessage += ChartMessageEvent;
 
                 // Blocking follows the main block flag from the start.
                 _blockAllDataUpdates = _mainBlockAllDataUpdates;
 
-                _observableIndicators = new ObservableCollection<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
+                _indicators = new ObservableCollection<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
 
                 _drawingTools = new ObservableCollection<ElvaRo.WinForms.Trader.DrawingTools.DrawingTool>();
                 _heatmaps = new ObservableCollection<ElvaRo.WinForms.Trader.SpecialCharts.Heatmap>();
                 // Handlers go on after the collections are created and while they are empty, so
                 // nothing is added before they listen.
-                _observableIndicators.CollectionChanged += _indicators_CollectionChanged;
+                _indicators.CollectionChanged += _indicators_CollectionChanged;
                 _drawingTools.CollectionChanged += _drawingTools_CollectionChanged;
-                _heatmaps.CollectionChanged += _heapmaps_CollectionChanged;
+                _heatmaps.CollectionChanged += Heatmaps_CollectionChanged;
 
                 // The Blue appearance applied here replaces the Dark default set at the top, and
                 // runs before ThemeColorChanged is hooked, so that handler does not fire for it.
                 SetAppearance(Appearance.Blue);
-                _chart.ThemeColorChanged += Chart_ThemeColorChanged;
-                _chart.BeforeRendering += _chart_BeforeRendering;
-                _chart.AfterRendering += _chart_AfterRendering;
+                _chart.ThemeColorChanged += chart_ColorThemeChanged;
+                _chart.BeforeRendering += Chart_RenderingStarted;
+                _chart.AfterRendering += Chart_Rendered;
 
-                _viewXY.MarginsChanged += _view_MarginsChanged;
+                _viewXY.MarginsChanged += Chart_MarginsChanged;
 
                 // Closes the BeginUpdate above; everything between is applied in one refresh.
                 _chart.EndUpdate();
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Trader
                 this._chart.SizeChanged += ControlWasResized;
 
                 _chart.MouseMove += new MouseEventHandler(chart_MouseMove);
-                _chart.PreviewKeyDown += Chart_KeyDown;
+                _chart.PreviewKeyDown += chart_PreviewKeyDown;
 
                 _chart.Options.ShowDebugData = false;
 

@@ -34,10 +34,6 @@ namespace ElvaRo.WinForms.Trader
     /// the main chart view on the top and a navigator view at the bottom as shown in the image below. 
     /// But the difference here is that all the essential components have already been seamlessly laid out together for you!
     /// </summary>
-    [Serializable]
-    [ToolboxBitmap(typeof(TradingChart), "TradingChart.bmp")]
-    [DesignTimeVisible(true)]
-    [ToolboxItem(true)]
     public partial class TradingChart : DataAwareControl
     {
         #region Events
@@ -266,7 +262,7 @@ namespace ElvaRo.WinForms.Trader
                     // On a Trial licence below _Limiter, only types whose short type name is
                     // listed in BasicBoth are accepted. The name is the part after the last dot of
                     // ToString().
-                    if(level == LicenseLevel.Trial && _indicators_temp.Count < _Limiter)
+                    if(level == LicenseLevel.Trial && _indicators.Count < _Limiter)
                     {
                         string[] strArr = newIndicator.ToString().Split('.');
                         if (!BasicBoth.Contains(strArr[strArr.Length-1]))
@@ -282,7 +278,7 @@ namespace ElvaRo.WinForms.Trader
                     }
                     // A None licence rejects every indicator. A Trial licence rejects all of them
                     // once _indicators_temp has reached _Limiter.
-                    if (level == LicenseLevel.None || (level == LicenseLevel.Trial && _indicators_temp.Count >= _Limiter))
+                    if (level == LicenseLevel.None || (level == LicenseLevel.Trial && _indicators.Count >= _Limiter))
                     {
                         newIndicator.AttachToChart(this);
                         Indicators.Remove(newIndicator);
@@ -306,7 +302,7 @@ namespace ElvaRo.WinForms.Trader
                         toBeGrabbed.Add(newIndicator);
                 }
 
-                HandleChangedIndicators(toBeGrabbed, IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+                UpdateIndicators(toBeGrabbed, IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
             }
             if(e.Action == NotifyCollectionChangedAction.Remove)
             {
@@ -416,7 +412,7 @@ namespace ElvaRo.WinForms.Trader
                     toBeGrabbed.Add(newDrawingTool);
                 }
 
-                HandleChangedDrawingTools(toBeGrabbed, DrawingToolsUpdateFlags.Calculations);
+                HandleDrawingToolUpdate(toBeGrabbed, DrawingToolsUpdateFlags.Calculations);
             }
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
@@ -558,14 +554,14 @@ namespace ElvaRo.WinForms.Trader
                     {
                         toBeGrabbed.Add(drawingTool);
                     }
-                    HandleChangedDrawingTools(toBeGrabbed, DrawingToolsUpdateFlags.Calculations);
+                    HandleDrawingToolUpdate(toBeGrabbed, DrawingToolsUpdateFlags.Calculations);
                 }
                 if (updatePanAmount)
                 {
                     updatePanAmount = false;
                     SetChartLabelWidth();
                     ToggleZoomAndPan(true);
-                    HandleChangedIndicators(_indicators_temp.ToList<Indicator>(), IndicatorUpdateFlags.Appearance);
+                    UpdateIndicators(_indicators.ToList<Indicator>(), IndicatorUpdateFlags.Appearance);
                     foreach (Indicator indicator in Indicators)
                     {
                         if (indicator is SegmentIndicator)
@@ -590,7 +586,7 @@ namespace ElvaRo.WinForms.Trader
                 if(updateIndicatorAppearance)
                 {
                     updateIndicatorAppearance = false;
-                    HandleChangedIndicators(_indicators_temp.ToList<Indicator>(), IndicatorUpdateFlags.Appearance);
+                    UpdateIndicators(_indicators.ToList<Indicator>(), IndicatorUpdateFlags.Appearance);
                 }
                 this._chart.EndUpdate();
             }
@@ -610,7 +606,7 @@ namespace ElvaRo.WinForms.Trader
             }
             #region Connection handling
             //Connection
-            if (_prepareChanges.Count > 0)
+            if (_indicatorList.Count > 0)
             {
                 // Detaches this handler while the queued changes are applied. EndUpdate can
                 // trigger another render, and without this the queue could be processed again
@@ -619,22 +615,22 @@ namespace ElvaRo.WinForms.Trader
                 this._chart.BeginUpdate();
                 // _flags is indexed in step with _prepareChanges, so both must always be added to
                 // together and hold the same count.
-                for (int i = 0; i < _prepareChanges.Count; i++)
+                for (int i = 0; i < _indicatorList.Count; i++)
                 {
-                    if (_flags[i])
+                    if (_indicatorVisibility[i])
                     {
                         //Full update needed.
-                        _prepareChanges[i].SetSource(null, 0);
+                        _indicatorList[i].SetSource(null, 0);
                     }
                     else
                     {
                         //Underlying newData changed. No full change required.
-                        HandleChangedIndicators(new List<Indicator>() { _prepareChanges[i] }, IndicatorUpdateFlags.Data);
+                        UpdateIndicators(new List<Indicator>() { _indicatorList[i] }, IndicatorUpdateFlags.Data);
                     }
                 }
                 // The queue is emptied before EndUpdate, so a render raised by EndUpdate finds
                 // nothing left to apply.
-                _prepareChanges.Clear();
+                _indicatorList.Clear();
                 this._chart.EndUpdate();
                 // Re-attaches the handler only after the batch has finished, so later renders
                 // process newly queued changes again.
@@ -783,7 +779,7 @@ namespace ElvaRo.WinForms.Trader
                         {
                             if (RequiresDataFetch(startTime, endTime))
                             {
-                                SetOpeningProgress(Symbol, startTime, endTime);
+                                setDataFromMethod(Symbol, startTime, endTime);
                             }
                             else
                             {
@@ -850,7 +846,7 @@ namespace ElvaRo.WinForms.Trader
         {
             // PopulateSelectedTicker is given OpenSymbolTimeRange as its callback, while the
             // overload with times uses OpenSymbol.
-            PopulateSelectedTicker(Symbol, new Action<SecurityInfo[]>(OpenSymbolTimeRange));
+            SearchSecurityTask(Symbol, new Action<SecurityInfo[]>(UpdateChartSecurityInfo));
             usesMain = true;
             chartButton = true;
             // When the custom range button is active, its handler does the opening and no progress
@@ -860,7 +856,7 @@ namespace ElvaRo.WinForms.Trader
                 currentChart(RangeButtonCustom, null);
                 return;
             }
-            SetOpeningProgress(Symbol, _startTime, _endTime);
+            setDataFromMethod(Symbol, _startTime, _endTime);
         }
 
 
@@ -875,7 +871,7 @@ namespace ElvaRo.WinForms.Trader
             // and change nothing.
             if(endTime > startTime)
             {
-                PopulateSelectedTicker(Symbol, new Action<SecurityInfo[]>(OpenSymbol));
+                SearchSecurityTask(Symbol, new Action<SecurityInfo[]>(UpdateChartSecurityInfoLive));
                 usesMain = true;
                 chartButton = true;
                 _startTime = startTime;
@@ -887,7 +883,7 @@ namespace ElvaRo.WinForms.Trader
                     btn.BackColor = ColorButtons[(int)SystemColors].MenuBackground;
                 }
                 RangeButtonCustom.IsChecked = false;
-                SetOpeningProgress(Symbol, startTime, endTime);
+                setDataFromMethod(Symbol, startTime, endTime);
             }
             else
             {
@@ -912,7 +908,7 @@ namespace ElvaRo.WinForms.Trader
                     currentChart(RangeButtonCustom, null);
                     return;
                 }
-                SetOpeningProgress(Symbol, _startTime, _endTime);
+                setDataFromMethod(Symbol, _startTime, _endTime);
             }
         }
     }

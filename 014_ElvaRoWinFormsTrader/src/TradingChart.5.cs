@@ -31,12 +31,12 @@ namespace ElvaRo.WinForms.Trader
 
             // 2. if IndicatorUpdateFlags == IndicatorUpdateFlags.Data
 
-            if (flag.HasFlag(IndicatorUpdateFlags.Data) && OHLC_FO != null)
+            if (flag.HasFlag(IndicatorUpdateFlags.Data) && _aggregatedOhlcData != null)
             {
                 // One snapshot of the active bar array is used for every indicator in this pass.
                 // This keeps all indicators computed from the same bars, even if the active data
                 // is replaced partway through the loop.
-                var ohlcData = OHLC_FO_ACTIVE;
+                var ohlcData = _aggregatedOhlcData;
                 // The close series is extracted once and shared by every indicator below. Each
                 // branch fetches the other columns (open, high, low, volume) only when its
                 // indicator needs them. All of these arrays come from the same snapshot, so they
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Trader
                         double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                         // The volume values come from the same active bar array as the snapshot
                         // taken at the start.
-                        double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(OHLC_FO_ACTIVE);
+                        double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData);
                         // The time values are used directly, with no copy or offset.
                         double[] timeValues = _values;
                         // There is one uptick flag for each bar, indexed in the same order as the
@@ -1221,11 +1221,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                         }
                                                                                                                                                                                         // This fallback runs only when no open-interest
                                                                                                                                                                                         // source was chosen above.
-                                                                                                                                                                                        if (ohlcDataUsed == null && OHLC_FO_ACTIVE != null)
+                                                                                                                                                                                        if (ohlcDataUsed == null && _aggregatedOhlcData != null)
                                                                                                                                                                                         {
                                                                                                                                                                                             // The active bar array is used here rather than the
                                                                                                                                                                                             // snapshot taken at the start of the pass.
-                                                                                                                                                                                            ohlcDataUsed = OHLC_FO_ACTIVE;
+                                                                                                                                                                                            ohlcDataUsed = _aggregatedOhlcData;
                                                                                                                                                                                             timeValuesUsed = _values;
                                                                                                                                                                                         }
 
@@ -1831,7 +1831,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                                                         // array.
                                                                                                                                                                                                                                                                                                                         double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                                                         // The volume values come from the active bar array.
-                                                                                                                                                                                                                                                                                                                        double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(OHLC_FO_ACTIVE);
+                                                                                                                                                                                                                                                                                                                        double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData);
                                                                                                                                                                                                                                                                                                                         // The time values are used without a shift.
                                                                                                                                                                                                                                                                                                                         double[] timeValues = _values;
                                                                                                                                                                                                                                                                                                                         // There is one uptick flag for each bar.

@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Trader
             // _appearances is indexed directly by the enum's integer value. It therefore needs one
             // entry per Appearance value, in the same order, or this throws or picks the wrong
             // settings.
-            AppearanceSettings settings = _appearances[(int)appearance];
+            AppearanceSettings settings = _appearanceSettings[(int)appearance];
             // This is published before anything else is coloured, because the DateRange and
             // PriceRange annotations below read Definitions.AppearanceSettings rather than the
             // local variable.
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader
             // This is a reference comparison against fixed slots of _appearances. It holds because
             // settings was taken from the same array. These three slots get a dark zoom rectangle
             // and all others a white one, so reordering the array changes which themes these are.
-            if (settings == _appearances[3] || settings == _appearances[5] || settings == _appearances[9])
+            if (settings == _appearanceSettings[3] || settings == _appearanceSettings[5] || settings == _appearanceSettings[9])
             {
                 _viewXY.ZoomPanOptions.ZoomOutRectLine.Color = _viewXY.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(150, 50, 50, 50);
 

@@ -228,6 +228,24 @@ namespace ElvaRo.WinForms.Trader
 
 		internal ElvaRo.WinForms.Trader.TradingDataCursors.DataCursor _dataCursor;
 
+		// Used by TradingChart.3/.4/.6.cs under these names and declared nowhere else.
+		private bool updateDataCursor;
+		private bool updateIndicatorPositions;
+		private bool updateIndicatorAppearance;
+		private bool updateFibonacciArcsX;
+		private bool updatePanAmount;
+		private bool _dataUpdated_new;
+		private bool _skipPercentageAxisFormattedUpdate;
+		private bool _gestureCancelProcessing;
+		private bool usesMain;
+		private bool chartButton;
+		private bool _downsampled;
+		private double symbolAutoInitial;
+		private int _interval;
+		private DateTime _firstTime;
+		private DateTime _lastTime;
+		private DateTime _originDate;
+
 		#endregion Private Fields
 
 		[NonSerialized]
@@ -444,7 +462,7 @@ namespace ElvaRo.WinForms.Trader
 		private ToolStripMenuItem ZValueMenuItem;
 		private ToolStripMenuItem OtherMenuItem;
 		private ToolStripMenuItem OpenInterestMenuItem;
-		private TimeRangeButton TimeRangeButton;
+		private ToggleButton TimeRangeButton;
 
 		#endregion Designer Fields
 	}

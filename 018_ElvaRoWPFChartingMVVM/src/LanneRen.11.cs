@@ -782,8 +782,8 @@ namespace ElvaRo.WPF.ChartingMVVM
           var color = chyData.amwvw;
           if (rect.m_mouseHighlight == Highlight.Blink)
           {
-            // amwyx counts every blinking rectangle drawn.
-            this.amwyx++;
+            // m_iActiveEffectCount counts every blinking rectangle drawn.
+            this.m_iActiveEffectCount++;
             color = this.m_colorBlinkGradient;
           }
           else if (rect.m_mouseHighlight == Highlight.Simple)

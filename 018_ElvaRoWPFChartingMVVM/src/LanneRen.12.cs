@@ -101,12 +101,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							var temp2 = p.m_material.matMat;
 							ColorRD eColor = temp2.m_uiEmissiveColor;
-							// Blink advances the amwyx counter once per highlighted polygon drawn
-							// and uses amwyf. Simple uses a fixed default colour. Any other
+							// Blink advances the m_iActiveEffectCount counter once per highlighted polygon drawn
+							// and uses m_colorBlinkGradient. Simple uses a fixed default colour. Any other
 							// highlight kind keeps the material's own emissive colour.
 							if (p.m_mouseHighlight == Highlight.Blink)
 							{
-								amwyx++;
+								m_iActiveEffectCount++;
 								eColor = m_colorBlinkGradient;
 							}
 							else if (p.m_mouseHighlight == Highlight.Simple)

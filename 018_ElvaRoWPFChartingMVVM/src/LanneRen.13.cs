@@ -118,25 +118,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool isYHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexb || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexe;
                     bool isZHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anewz || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexc;
 
-                    // Blink mode uses amwyf and counts rebuilds in amwyx. The other modes use the
+                    // Blink mode uses m_colorBlinkGradient and counts rebuilds in m_iActiveEffectCount. The other modes use the
                     // fixed DefaultColors.amysl.
                     if (axis.m_mouseHighlight == Highlight.Blink)
                     {
-                        amwyx++;
+                        m_iActiveEffectCount++;
                         // The X match overrides the second color passed to angbf, the Y match
                         // overrides the third, and the Z match overrides the first.
                         if(isXHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
                         {
-                            axisMouseHighlightColor = amwyf.amvqd();
+                            axisMouseHighlightColor = m_colorBlinkGradient.ToArgb();
                         }
                         else if (isYHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
                         {
-                            linearGridColor = amwyf.amvqd();
+                            linearGridColor = m_colorBlinkGradient.ToArgb();
                         }
 
                         if(isZHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexe && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexd)
                         {
-                            axisColor = amwyf.amvqd();
+                            axisColor = m_colorBlinkGradient.ToArgb();
                         }
                     }
                     else

@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					ColorRD colorToSet;
 					if (series.m_mouseHighlight == Highlight.Blink) {
 						series.amyys = true;
-						// amwyx only advances in Blink mode, once per render of a highlighted
+						// m_iActiveEffectCount only advances in Blink mode, once per render of a highlighted
 						// series.
-						amwyx++;
+						m_iActiveEffectCount++;
 						colorToSet = m_colorBlinkGradient;
 					}
 					else {

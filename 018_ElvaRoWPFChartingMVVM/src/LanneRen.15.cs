@@ -65,9 +65,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rectCheckBox = new RectangleRD(iCheckboxX, iCheckboxY,
                     iLegendSquareSize,
                     iLegendSquareSize);
-                // amxzt takes the rectangle by ref and may narrow it. When it returns false,
+                // AltLegendBoxXY_CalcIntersectedRect takes the rectangle by ref and may narrow it. When it returns false,
                 // nothing is drawn and the stored rectangle is cleared.
-                if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectCheckBox, false))
+                if (AltLegendBoxXY_CalcIntersectedRect(m_viewPie3D.m_legendBox3DPie, ref rectCheckBox, false))
                 {
                     // Stored per slice. It is set to Empty when the checkbox is hidden, so no
                     // rectangle from an earlier frame remains.
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Centre 40 with height 10 gives top 35.
                 RectangleRD rectBlob = new RectangleRD(iLegendStartX, iLegendStartY - iLegendItemHeight / 2,
                     iLegendItemWidth, iLegendItemHeight);
-                if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectBlob, false))
+                if (AltLegendBoxXY_CalcIntersectedRect(m_viewPie3D.m_legendBox3DPie, ref rectBlob, false))
                 {
                     m_rd.DrawWithDrawData(pieSlice.m_ddLegendIcon);
                 }
@@ -135,9 +135,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD rectText = new RectangleRD(iLegendStartTextX, iLegendStartTextY, rectTextBounds.Width,
                 rectTextBounds.Height);
 
-            if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectText, false))
+            if (AltLegendBoxXY_CalcIntersectedRect(m_viewPie3D.m_legendBox3DPie, ref rectText, false))
             {
-                // A width smaller than the measured text width means amxzt cut the rectangle. The
+                // A width smaller than the measured text width means AltLegendBoxXY_CalcIntersectedRect cut the rectangle. The
                 // text and the rectangle are then passed by ref to amxzr together with the font
                 // and the measuring delegate.
                 if (rectText.Width < rectTextBounds.Width)
@@ -558,8 +558,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The amplitude nib is blended with white only when interaction and mouse
                         // highlight are both on and the axis is in state anffb, or hovered as
                         // anewz in state mboum with scrolling allowed. In every other case it is
-                        // blended with black. Non-Simple highlighting uses amwyf and advances
-                        // amwyx, as blinking series do.
+                        // blended with black. Non-Simple highlighting uses m_colorBlinkGradient and advances
+                        // m_iActiveEffectCount, as blinking series do.
                         if (axisPolar.m_bUserInteraction &&
                             axisPolar.m_mouseHighlight != Highlight.None &&
                             (axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.DragAxis ||
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                amwyx++;
+                                m_iActiveEffectCount++;
                                 clrNib = axisPolar.m_axisColor.CalculateGradient(m_colorBlinkGradient, 50);
                             }
                         }
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentColor = series.m_lineStyle.m_color;
                             if (series.m_mouseHighlight == Highlight.Blink)
                             {
-                                amwyx++;
+                                m_iActiveEffectCount++;
                                 // amyys is true only for Blink and Simple highlighting. Any other
                                 // mode clears bBlink, so palette colours are not blended and the
                                 // colour is not written back.

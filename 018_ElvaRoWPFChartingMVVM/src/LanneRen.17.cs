@@ -850,14 +850,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
 					{
-						// Blink uses amwyh and advances amwyx on every call. Simple uses the map's
+						// Blink uses amwyh and advances m_iActiveEffectCount on every call. Simple uses the map's
 						// simple highlight colour.
-						amwyt.Color = m_colorFillBlinkOnMap;
-						amwyx++;
+						m_fillBlinkOnMap.Color = m_colorFillBlinkOnMap;
+						m_iActiveEffectCount++;
 					}
 					else if (map.m_mouseOverHighLight == Highlight.Simple)
 					{
-						amwyt.Color = map.m_colorSimpleHighlight;
+						m_fillBlinkOnMap.Color = map.m_colorSimpleHighlight;
 					}
 					this.RenderRegion(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverMapItem as Region);
 					return;
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
 					{
-						amwyx++;
+						m_iActiveEffectCount++;
 					}
 					Line line = map.m_mouseOverMapItem as Line;
 					// Line shapes take amwyt's current colour.

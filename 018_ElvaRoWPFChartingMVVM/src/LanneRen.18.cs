@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    amwyx++;
+                                    m_iActiveEffectCount++;
                                     this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
-                                        amwyx++;
+                                        m_iActiveEffectCount++;
                                         cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
                                 }
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
-                                        amwyx++;
+                                        m_iActiveEffectCount++;
                                         cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
                                 }

@@ -67,9 +67,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
           string line = titleLines[lineIndex];
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           RectangleRD clipRect = new RectangleRD((float)(titleX), (float)(titleY), lineSize.Width, lineSize.Height);
-          // Lines that amxzt rejects are skipped and add nothing to the title size. Lines cut
+          // Lines that AltLegendBoxXY_CalcIntersectedRect rejects are skipped and add nothing to the title size. Lines cut
           // short on the right are shortened by amxzr first.
-          if (this.amxzt(legend, ref clipRect, false)) {
+          if (this.AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
             if (clipRect.Width < lineSize.Width) {
               amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           string line = titleLines[lineIndex];
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           RectangleRD clipRect = new RectangleRD((float)(titleX), (float)(titleY), lineSize.Width, lineSize.Height);
-          if (this.amxzt(legend, ref clipRect, false)) {
+          if (this.AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
             if (clipRect.Width < lineSize.Width) {
               amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       float gridHeight = (float)(gridSize.Height);
       ElvaRo.RenderingDefinitions.RectangleRD clipRect = segmentRect;
       float labelX, posY, borderTop, borderLeft, borderRight, borderBottom;
-      if (amxzt(legend, ref clipRect, false)) {
+      if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
         amxlj(fillStyle, segmentRect, fill, clipRect);
         // The clip is saved and restored around the grid drawing so the narrowed clip does not
         // reach later drawing.
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         fill.m_enumGradientFillType = GradientFill.Solid;
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         ElvaRo.RenderingDefinitions.RectangleRD separatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
-        if (amxzt(legend, ref separatorClip, false)) {
+        if (AltLegendBoxXY_CalcIntersectedRect(legend, ref separatorClip, false)) {
           amxwp(segmentRect, fill, true, separatorClip);
         }
         if (topToBottom) {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         fill = amxsh(fillStyle, palette, steps, baseColor, stepIndex, false, topToBottom);
         m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
         clipRect = segmentRect;
-        if (amxzt(legend, ref clipRect, false)) {
+        if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
           amxlj(fillStyle, segmentRect, fill, clipRect);
           RectangleRD savedStepClip = this.m_rd.GetClipRect();
           m_rd.SetClipRect(clipRect);
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           fill.m_enumStyle = RectFillStyle.ColorOnly;
           fill.m_enumGradientFillType = GradientFill.Solid;
           ElvaRo.RenderingDefinitions.RectangleRD stepSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
-          if (amxzt(legend, ref stepSeparatorClip, false)) {
+          if (AltLegendBoxXY_CalcIntersectedRect(legend, ref stepSeparatorClip, false)) {
             amxwp(segmentRect, fill, true, stepSeparatorClip);
           }
         }
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         fill.m_enumGradientFillType = GradientFill.Solid;
         ElvaRo.RenderingDefinitions.RectangleRD lastSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
-        if (amxzt(legend, ref lastSeparatorClip, false)) {
+        if (AltLegendBoxXY_CalcIntersectedRect(legend, ref lastSeparatorClip, false)) {
           amxwp(segmentRect, fill, true, lastSeparatorClip);
         }
       }
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       // The clip is widened by half the border width on every side, plus one pixel, so the frame
       // stroke is not cut off.
       clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(borderLeft, borderTop, borderRight - borderLeft + 1f, borderBottom - borderTop + 1f);
-      if (amxzt(legend, ref clipRect, false)) {
+      if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
         ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.GetClipRect();
         m_rd.SetClipRect(clipRect);
         global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, scale.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);

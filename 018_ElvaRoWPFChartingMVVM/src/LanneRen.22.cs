@@ -554,9 +554,9 @@ public partial class LightningChart : IWeakEventListener
 
                                         if (intensitySeries.m_mouseHighlight == Highlight.Blink)
                                         {
-                                            // Blink increments amwyx on every highlighted draw,
-                                            // including each pass, and tints with amwyf.
-                                            this.amwyx++;
+                                            // Blink increments m_iActiveEffectCount on every highlighted draw,
+                                            // including each pass, and tints with m_colorBlinkGradient.
+                                            this.m_iActiveEffectCount++;
                                             if (bAutomask)
                                             {
                                                 m_rd.SetUniversalRawColor4(ProtectedStrings.Get(77558), RawColorConverter.ColorToRawColor(m_colorBlinkGradient));

@@ -490,9 +490,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if ( series.m_mouseHighlight == Highlight.Blink )
                                         {
-                                            // amwyx counts blink draws and grows on every
+                                            // m_iActiveEffectCount counts blink draws and grows on every
                                             // highlighted redraw.
-                                            amwyx++;
+                                            m_iActiveEffectCount++;
                                             lineColor = series.m_lineStyle.m_color.CalculateGradient( m_colorBlinkGradient, 50 ).ToArgb();
                                             // Highlight widens the line by 2, e.g. width 1 draws
                                             // as 3, and mixes the colour at 50 with the highlight
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								ColorRD highlightColor;
 								if ( series.m_mouseHighlight == Highlight.Blink )
 								{
-									amwyx++;
+									m_iActiveEffectCount++;
 									highlightColor = m_colorBlinkGradient;
 								}
 								else

@@ -256,11 +256,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             lineStyleLow.m_iLinePatternStyle = series.m_lineStyleLow.m_iLinePatternStyle;
                                             lineStyleLow.m_enumAntiAliasing = series.m_lineStyleLow.m_enumAntiAliasing;
                                         }
-                                        // Blink increments amwyx and blends toward amwyf instead
+                                        // Blink increments m_iActiveEffectCount and blends toward m_colorBlinkGradient instead
                                         // of the fixed highlight colour.
                                         if (series.m_mouseHighlight == Highlight.Blink)
                                         {
-                                            amwyx++;
+                                            m_iActiveEffectCount++;
                                             lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
                                             if (lineStyleLow != null)
                                             {
@@ -510,8 +510,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int newColorBase = ExtensionsClass.ToColorInt(DefaultColors.HighlightColor);
                                     if (series.m_mouseHighlight == Highlight.Blink)
                                     {
-                                        amwyx++;
-                                        newColorBase = amwyf.ToColorInt();
+                                        m_iActiveEffectCount++;
+                                        newColorBase = m_colorBlinkGradient.ToColorInt();
                                     }
 
                                     PointShapeStyle psHighLight = null;

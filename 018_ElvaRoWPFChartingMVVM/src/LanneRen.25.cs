@@ -502,8 +502,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
-						// Blink advances amwyx on each highlighted draw and blends toward amwyf.
-						++amwyx;
+						// Blink advances m_iActiveEffectCount on each highlighted draw and blends toward m_colorBlinkGradient.
+						++m_iActiveEffectCount;
 						colorToAddTempFinner = m_colorBlinkGradient;
 					}
 

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
-        /// Draws one legend entry: the series icon (when amxzt and the clip allow it), the title
+        /// Draws one legend entry: the series icon (when AltLegendBoxXY_CalcIntersectedRect and the clip allow it), the title
         /// label (added to labels and drawn by the caller) and an optional check box. It also
         /// stores the title and check box areas on series.anbaz. It may rebuild and replace cached
         /// icon shapes and fills on the series.
@@ -278,15 +278,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             barSeries.m_fillLegendIcon.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
                         }
                     }
-                    // The icon is centred vertically on iconCenterY. amxzt may change iconRect,
-                    // and the icon is drawn only when amxzt returns true.
+                    // The icon is centred vertically on iconCenterY. AltLegendBoxXY_CalcIntersectedRect may change iconRect,
+                    // and the icon is drawn only when AltLegendBoxXY_CalcIntersectedRect returns true.
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-                    if (amxzt(legendBox, ref iconRect, false))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref iconRect, false))
                     {
                         // The fill is inset 3 pixels on each side and spans the checkbox row, not
                         // the icon height. Example: iconWidth 20 gives 14 pixels, from iconX + 3
                         // to iconX + 17. The iconRect passed last is the one returned through
-                        // amxzt.
+                        // AltLegendBoxXY_CalcIntersectedRect.
                         amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
@@ -317,14 +317,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The band icon fill is built once, when missing, and kept after that.
                     if (band.m_fillLegendIcon == null)
                     {
-                        band.m_fillLegendIcon = ElvaRo.WPF.ChartingMVVM.Fill.amylz(band.m_fill, true);
+                        band.m_fillLegendIcon = ElvaRo.WPF.ChartingMVVM.Fill.Clone(band.m_fill, true);
                         if (band.m_fillLegendIcon.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
                         {
                             band.m_fillLegendIcon.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
                         }
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-                    if (amxzt(legendBox, ref iconRect, false))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref iconRect, false))
                     {
                         amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), band.m_fillLegendIcon, true, iconRect);
                     }
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-                    if (amxzt(legendBox, ref iconRect, false))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref iconRect, false))
                     {
                         // Each candle body takes half the icon minus one pixel. Example: iconWidth
                         // 20 gives 9.
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // iconWidth 20 and stick width 2 put it at iconX + 3. Sticks are drawn
                             // before their bodies, so each body covers the middle of its stick.
                             ElvaRo.RenderingDefinitions.RectangleRD stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
-                            if (amxzt(legendBox, ref stickRect, false))
+                            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.ancxx);
                             }
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // and the down fill on the right.
                             amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.ancyb, true, iconRect);
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
-                            if (amxzt(legendBox, ref stickRect, false))
+                            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.ancxy);
                             }
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             int stickX = iconX + iconWidth / 4 - 2;
                             ElvaRo.RenderingDefinitions.RectangleRD stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
-                            if (amxzt(legendBox, ref stickRect, false))
+                            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.ancxx);
                             }
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.SetClipRect(previousClip);
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
-                            if (amxzt(legendBox, ref stickRect, false))
+                            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.ancxy);
                             }
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The clip box is 2 pixels wider and taller than the icon, because outline
                     // points sit exactly on the right and bottom edges.
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)left, (float)top, (float)(iconWidth + 2), (float)(iconHeight + 2));
-                    if (amxzt(legendBox, ref iconRect, false))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref iconRect, false))
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(iconRect);
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int bottom = top + iconHeight;
                     int lowerQuarter = bottom - iconHeight / 4;
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)left, (float)top, (float)(iconWidth + 2), (float)(iconHeight + 2));
-                    if (amxzt(legendBox, ref iconRect, false))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref iconRect, false))
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(iconRect);
@@ -769,9 +769,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             ElvaRo.RenderingDefinitions.RectangleRD titleSize = amxcp(title, font);
             ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titleX, (float)titleY, titleSize.Width, titleSize.Height);
-            if (amxzt(legendBox, ref titleRect, false))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref titleRect, false))
             {
-                // When amxzt returns a rect narrower than the measured text, amxzr gets the title
+                // When AltLegendBoxXY_CalcIntersectedRect returns a rect narrower than the measured text, amxzr gets the title
                 // by ref, so the label added below may carry a changed string.
                 if (titleRect.Width < titleSize.Width)
                 {
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (showCheckBox)
             {
                 ElvaRo.RenderingDefinitions.RectangleRD checkBoxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
-                if (amxzt(legendBox, ref checkBoxRect, false))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkBoxRect, false))
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(checkBoxRect);

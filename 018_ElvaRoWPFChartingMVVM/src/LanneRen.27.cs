@@ -493,11 +493,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             bool bBlink = series.IsHighlighted();
 
-            // In Blink mode each paint increments amwyx and uses the stored color amwyg. Other
+            // In Blink mode each paint increments m_iActiveEffectCount and uses the stored color amwyg. Other
             // highlight modes keep the series color anceo.
             if(bBlink) { //highlight found
                 if(series.m_mouseHighlight == Highlight.Blink) {
-                    this.amwyx++; //blink count start
+                    this.m_iActiveEffectCount++; //blink count start
                     rgbCurrentColor = this.amwyg;//current color saved
                 }
                 else {

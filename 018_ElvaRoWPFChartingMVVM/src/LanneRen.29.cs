@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // line's X is taken from its left edge plus half the width.
                         cursor.m_rectVerticalLine = new RectangleRD(iLeft, cursorTop, (float)(cursor.m_lineStyle.m_dWidth), cursorHeight);
                         // Simple highlight mixes the line colour 50 % with white at the same
-                        // alpha. Blink mixes it with amwyf and increments amwyx on every draw of a
+                        // alpha. Blink mixes it with m_colorBlinkGradient and increments m_iActiveEffectCount on every draw of a
                         // highlighted cursor.
                         if (cursor.IsHighlighted())
                         {
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (cursor.m_mouseHighlight == Highlight.Blink)
                             {
-                                amwyx++;
+                                m_iActiveEffectCount++;
                                 highLightColor = cursor.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                             }
                             // A temporary line style carries the highlight colour. The cursor's

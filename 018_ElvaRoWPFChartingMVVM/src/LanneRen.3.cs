@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float gridWidth = (float)gridSize.Width;
 			float gridHeight = (float)gridSize.Height;
 			RectangleRD clipRect = stepRect;
-			if (amxzt(legendBox, ref clipRect, false))
+			if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, false))
 			{
 				FillPaletteRect(fillStyle, stepRect, fill, clipRect);
 				// Save the scissor, clip the wireframe sample to this band, then restore it so
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				RectangleRD lineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
-				if (amxzt(legendBox, ref lineClipRect, false))
+				if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref lineClipRect, false))
 				{
 					amxwp(stepRect, fill, true, lineClipRect);
 				}
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fill?.Dispose();
 				fill = amxsh(fillStyle, palette, steps, baseColor, i, true, false);
 				clipRect = stepRect;
-				if (amxzt(legendBox, ref clipRect, false))
+				if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, false))
 				{
 					FillPaletteRect(fillStyle, stepRect, fill, clipRect);
 					RectangleRD scissorRect2 = m_rd.GetClipRect();
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					fill.m_enumStyle = RectFillStyle.ColorOnly;
 					fill.m_enumGradientFillType = GradientFill.Solid;
 					RectangleRD stepLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
-					if (amxzt(legendBox, ref stepLineClipRect, false))
+					if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stepLineClipRect, false))
 					{
 						amxwp(stepRect, fill, true, stepLineClipRect);
 					}
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				RectangleRD lastLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
-				if (amxzt(legendBox, ref lastLineClipRect, false))
+				if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref lastLineClipRect, false))
 				{
 					amxwp(stepRect, fill, true, lastLineClipRect);
 				}
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float frameRight = (float)x + posX + borderWidth / 2f;
 			float frameBottom = (float)scaleTop + scaleHeight + borderWidth / 2f;
 			clipRect = new RectangleRD((float)scaleLeft - borderWidth, (float)scaleTop - borderWidth, (float)scaleWidth + borderWidth * 2f, (float)scaleHeight + borderWidth * 2f);
-			if (amxzt(legendBox, ref clipRect, false))
+			if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, false))
 			{
 				RectangleRD scissorRect3 = m_rd.GetClipRect();
 				// The eight points pair up as the top, right, bottom and left edges. The top and
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int boxX = x;
 			int boxY = y;
 			RectangleRD boxRect = new RectangleRD(boxX, boxY, legendBox.amzvu, legendBox.amzvu);
-			if (amxzt(legendBox, ref boxRect, false))
+			if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref boxRect, false))
 			{
 				switch (series)
 				{
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int textY = top + margin + row * rowHeight - scrollY;
 			RectangleRD textSize = amxcp(text, font);
 			RectangleRD textRect = new RectangleRD(textX, textY, textSize.Width, textSize.Height);
-			if (amxzt(legendBox, ref textRect, false))
+			if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref textRect, false))
 			{
 				// The clipped rectangle is narrower than the text, so amxzr shortens the text to
 				// fit it.

@@ -214,9 +214,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ColorRD color = DefaultColors.UNKNOWN.ToDrawingColor();
                     if (pMarker.m_mouseHighlight == Highlight.Blink)
                     {
-                        // amwyx is incremented once for every blinking marker drawn. Other
-                        // highlight states tint with the default colour instead of amwyf.
-                        amwyx++;
+                        // m_iActiveEffectCount is incremented once for every blinking marker drawn. Other
+                        // highlight states tint with the default colour instead of m_colorBlinkGradient.
+                        m_iActiveEffectCount++;
                         color = m_colorBlinkGradient;
                     }
 

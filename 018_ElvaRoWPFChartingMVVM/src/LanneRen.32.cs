@@ -64,9 +64,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     string lineText = titleLines[line];
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     RectangleRD lineRect = new RectangleRD(titleLeft, titleTop, lineSize.Width, lineSize.Height);
-                    // Only lines that amxzt accepts within the legend box are recorded. When it
+                    // Only lines that AltLegendBoxXY_CalcIntersectedRect accepts within the legend box are recorded. When it
                     // narrows the rectangle below the text width, amxzr shortens the text to fit.
-                    if (amxzt(legendBox, ref lineRect, false))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref lineRect, false))
                     {
                         if (lineRect.Width < lineSize.Width)
                         {
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 RectangleRD gradientRect = new RectangleRD(left, top, scaleLength, scaleThickness);
                 RectangleRD gradientClip = gradientRect;
-                if (amxzt(legendBox, ref gradientClip, true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref gradientClip, true))
                 {
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(gradientClip);
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The border clip grows by half the border width on every side plus one pixel,
                     // so the stroke is not cut off at the edges.
                     RectangleRD borderClip = new RectangleRD(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f, gradientRect.Right + borderWidth / 2f - (gradientRect.Left - borderWidth / 2f) + 1f, gradientRect.Bottom + borderWidth / 2f - (gradientRect.Top - borderWidth / 2f) + 1f);
-                    if (amxzt(legendBox, ref borderClip, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref borderClip, true))
                     {
                         oldClip = m_rdGDI.GetClipRect();
                         m_rdGDI.SetClipRect(borderClip);
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 stepFill.Dispose();
             stepFill = amxsh(fillStyle, palette, steps, color, 0, true, false);
             RectangleRD clipRect = stepRect;
-            if (amxzt(legendBox, ref clipRect, true))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
                 RectangleRD oldView = m_viewXY.m_drawRoundGraphRectInside;
                 // m_viewXY.analy is swapped for the step's clip rectangle, truncated to whole
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     stepFill.Dispose();
                 stepFill = amxsh(fillStyle, palette, steps, color, step, true, false);
                 clipRect = stepRect;
-                if (amxzt(legendBox, ref clipRect, true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
                 {
                     RectangleRD oldView = m_viewXY.m_drawRoundGraphRectInside;
                     m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 texts.Add(maxText);
             }
             RectangleRD scaleRect = new RectangleRD(left, top, scaleLength, scaleThickness);
-            if (amxzt(legendBox, ref scaleRect, true))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref scaleRect, true))
             {
                 RectangleRD oldClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(scaleRect);
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float borderRight = (float)(stepLeft + borderWidth / 2f);
             float borderBottom = (float)(top + scaleThickness + borderWidth / 2f);
             clipRect = new RectangleRD(left - borderWidth, top - borderWidth, scaleLength + borderWidth * 2f, scaleThickness + borderWidth * 2f);
-            if (amxzt(legendBox, ref clipRect, true))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
                 borderLine.m_color = surfaceLegend.amzzi;
                 borderLine.m_dWidth = borderWidth;

@@ -15,6 +15,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -676,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // gradient ends.
                 if (legendBox.m_mouseHighlight == Highlight.Blink)
                 {
-                    amwyx++;
+                    m_iActiveEffectCount++;
                     legendBox.m_fill.m_color = legendBox.m_fill.m_color.CalculateGradient(m_colorBlinkGradient, 50);
                 }
                 else if (legendBox.m_mouseHighlight == Highlight.Simple)

@@ -49,11 +49,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (series.IsHighlighted())
                     {
                         ColorRD rhs;
-                        // Each Blink draw increments amwyx and uses amwyf as the highlight colour.
+                        // Each Blink draw increments m_iActiveEffectCount and uses m_colorBlinkGradient as the highlight colour.
                         if (series.m_mouseHighlight == Highlight.Blink)
                         {
                             series.amyys = true;
-                            this.amwyx++;
+                            this.m_iActiveEffectCount++;
                             rhs = this.m_colorBlinkGradient;
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple)
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (series.m_mouseHighlight == Highlight.Blink)
                         {
-                            this.amwyx++;
+                            this.m_iActiveEffectCount++;
                             lineColor = this.m_colorBlinkGradient;
                             highlighted = true;
                         }
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (item.amzog.m_mouseHighlight == Highlight.Blink)
                             {
                                 barSeries.amyys = true;
-                                this.amwyx++;
+                                this.m_iActiveEffectCount++;
                                 rhs = this.m_colorBlinkGradient;
                             }
                             else
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (meshModel.m_mouseHighlight == Highlight.Blink)
                         {
-                            this.amwyx++;
+                            this.m_iActiveEffectCount++;
                             emmlDColor = this.m_colorBlinkGradient;
                         }
                         else
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ColorRD rhs = material.m_emissiveColor;
                 if (meshModel.m_mouseHighlight == Highlight.Blink)
                 {
-                    this.amwyx++;
+                    this.m_iActiveEffectCount++;
                     rhs = this.m_colorBlinkGradient;
                 }
                 else if (meshModel.m_mouseHighlight == Highlight.Simple)

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						// Area icon rectangle:
 						RectangleRD rectangleAreaIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-						if (FitRectToLegendBox(p_legendBox, ref rectangleAreaIcon, false))
+						if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectangleAreaIcon, false))
 						{
 							// The current clip rectangle is saved and restored around the icon
 							// draw, so later drawing is not clipped to the icon.
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						// line icon rectangle:
 						RectangleRD rectangleLineIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-						if (FitRectToLegendBox(p_legendBox, ref rectangleLineIcon, false))
+						if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectangleLineIcon, false))
 						{
 							RectangleRD rectangle = m_rd.GetClipRect();
 							m_rd.SetClipRect(rectangleLineIcon);
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						// Point icon rectangle:
 						RectangleRD rectanglePointIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-						if (FitRectToLegendBox(p_legendBox, ref rectanglePointIcon, false))
+						if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectanglePointIcon, false))
 						{
 							RectangleRD rectangle = m_rd.GetClipRect();
 							m_rd.SetClipRect(rectanglePointIcon);
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// Legend icon rectangle:
 					RectangleRD rectanglePointIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
-					if (FitRectToLegendBox(p_legendBox, ref rectanglePointIcon, false))
+					if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectanglePointIcon, false))
 					{
 						// The fill is inset 3 px on each side. With iconX 10 and iconWidth 20 it
 						// covers x 13 to 27, 14 wide. Y comes from the fitted rectangle, truncated
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// ----------------------------------------------
 			RectangleRD actualSize = amxcp(strTitleText, font);
 			RectangleRD rectText = new RectangleRD((float)textX, (float)textY, actualSize.Width, actualSize.Height);
-			if (FitRectToLegendBox(p_legendBox, ref rectText, false))
+			if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectText, false))
 			{
 				// Text is trimmed only when fitting into the legend box made the rectangle
 				// narrower than the text.
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				RectangleRD rectangleBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
-				if (FitRectToLegendBox(p_legendBox, ref rectangleBox, false))
+				if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectangleBox, false))
 				{
 					RectangleRD rectangle = m_rd.GetClipRect();
 					m_rd.SetClipRect(rectangleBox);
@@ -609,8 +609,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else if (axis.m_mouseHighlight == Highlight.Blink)
 						{
-							// Each blinking frame advances amwyx.
-							amwyx++;
+							// Each blinking frame advances m_iActiveEffectCount.
+							m_iActiveEffectCount++;
 							col2 = axis.ColourAmplitudeAxisLine.Blend(m_colorBlinkGradient, 50d);
 						}
 					}

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ColorRD colorHighlight;
                         if (sr.m_mouseHighlight == Highlight.Blink) //for Blink
                         {
-                            this.amwyx++;
+                            this.m_iActiveEffectCount++;
                             sr.m_bIsHighlightedRendering = true;
                             colorHighlight = this.m_colorBlinkGradient;
                         }
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             colorHighlight = DefaultColors.HighLightColor.ToColorRD();
                         }
                         // The highlight color is an even 50 mix of the series' own line color and
-                        // the highlight color. Blink mixes with amwyf, and any other mode mixes
+                        // the highlight color. Blink mixes with m_colorBlinkGradient, and any other mode mixes
                         // with the default highlight color. The original color is kept in
                         // origColorHighlight and put back after the lines and title are drawn.
                         sr.m_lineStyle.m_colorLine = origColorHighlight.MixColor(colorHighlight, 50d);

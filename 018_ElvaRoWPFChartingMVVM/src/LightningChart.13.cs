@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             if (lineCollection.IsHighlighted()) {
                                 if (lineCollection.m_mouseHighlight == Highlight.Blink) {
                                     lineCollection.SetMouseHighlightFromTimer(yIndex, false);
-                                    amwyx++;
+                                    m_iActiveEffectCount++;
                                 }
                                 lineCollection.m_bCurrHighlighted = true;
                             }

@@ -407,15 +407,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             ColorRD error_color = error_bar_settings.m_colorX;
 
-                            // A highlighted series gets its bar colour blended 50 with amwyf when
+                            // A highlighted series gets its bar colour blended 50 with m_colorBlinkGradient when
                             // blinking, and with DefaultColors.amysl otherwise. Blinking also
-                            // counts up amwyx.
+                            // counts up m_iActiveEffectCount.
                             if (series.IsHighlighted())
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     series.amyys = true;
-                                    amwyx++;
+                                    m_iActiveEffectCount++;
 
                                     error_color = error_bar_settings.m_colorX.CalculateGradient(m_colorBlinkGradient, 50);
                                 }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     series.amyys = true;
-                                    amwyx++;
+                                    m_iActiveEffectCount++;
 
                                     error_color = error_color.CalculateGradient(m_colorBlinkGradient, 50);
                                 }

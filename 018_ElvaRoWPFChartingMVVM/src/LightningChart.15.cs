@@ -164,8 +164,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (series.m_mouseHighlight == Highlight.Blink)
 						{
 							series.amyys = true;
-							// The amwyx counter goes up once for every candle drawn in blink mode.
-							amwyx++;
+							// The m_iActiveEffectCount counter goes up once for every candle drawn in blink mode.
+							m_iActiveEffectCount++;
 							fill.m_color = fill.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
 							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(m_colorBlinkGradient, 50.0);
 						}
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							line.amyys = true;
 							highlightColor = m_colorBlinkGradient;
-							amwyx++;
+							m_iActiveEffectCount++;
 							extraWidth = 2f;
 						}
 						else

@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                   if (oBand.IsHighlighted() == true)
                   {
-                    // Blink tints toward amwyf and counts in amwyx. Other highlight modes tint
+                    // Blink tints toward m_colorBlinkGradient and counts in m_iActiveEffectCount. Other highlight modes tint
                     // toward DefaultColors.amysl. Both use a factor of 40.
                     if (oBand.m_mouseHighlight == Highlight.Blink)
                     {
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(m_colorBlinkGradient, 40d);
                       oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(m_colorBlinkGradient, 40d);
 
-                      amwyx++;
+                      m_iActiveEffectCount++;
                     }
                     else
                     {

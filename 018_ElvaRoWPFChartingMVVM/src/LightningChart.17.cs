@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
                                 aColor = m_colorBlinkGradient;
-                                amwyx++; // Cycles between two different colors.
+                                m_iActiveEffectCount++; // Cycles between two different colors.
                             } else if (annotation.m_mouseHighlight == Highlight.Simple) {
                                 aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }

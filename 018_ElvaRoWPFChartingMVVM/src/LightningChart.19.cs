@@ -358,12 +358,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if(xyBar.m_mouseHighlight == Highlight.Blink)
                             {
-                                // amwyx is incremented once for each blinking highlighted series
+                                // m_iActiveEffectCount is incremented once for each blinking highlighted series
                                 // in each pass.
-                                amwyx++;
+                                m_iActiveEffectCount++;
                                 for(int i = 0; i < lnFillList; i++)
                                 {
-                                    // Blink blends each fill 50 percent toward amwyf, and Simple
+                                    // Blink blends each fill 50 percent toward m_colorBlinkGradient, and Simple
                                     // blends toward the highlight style colour. The gradient type
                                     // is copied from the series fill in both cases.
                                     xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFill = colorFill.blendWith(m_colorBlinkGradient, 50);

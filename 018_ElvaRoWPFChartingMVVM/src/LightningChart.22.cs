@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else if (cur.m_mouseHighlight == Highlight.Blink)
 						{
-							amwyx++;
+							m_iActiveEffectCount++;
 							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50);
 						}
 

@@ -664,12 +664,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xErrorLineStyle.m_color = errorBarSettings.m_colorX;
                             if (series.IsHighlighted())
                             {
-                                // Blink highlighting tints with amwyf and increments amwyx for
+                                // Blink highlighting tints with m_colorBlinkGradient and increments m_iActiveEffectCount for
                                 // each bar set drawn. Other highlight modes tint with the
                                 // DefaultColors.amysl colour. Both use factor 50.
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    amwyx++;
+                                    m_iActiveEffectCount++;
                                     xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50d);
                                 }
                                 else
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    amwyx++;
+                                    m_iActiveEffectCount++;
                                     yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50d);
                                 }
                                 else

@@ -337,10 +337,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool highlighted = series.IsHighlighted();
             if (highlighted)
             {
-                // Blink increments amwyx on every call and uses amwyg instead of anceo.
+                // Blink increments m_iActiveEffectCount on every call and uses amwyg instead of anceo.
                 if (series.m_mouseHighlight == Highlight.Blink)
                 {
-                    amwyx++;
+                    m_iActiveEffectCount++;
                     highlightColor = amwyg;
                 }
                 else

@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // are drawn with one fill per rectangle.
                         while (series.m_barRenderingData.amzoj.Count < rectCount)
                         {
-                            series.m_barRenderingData.amzoj.Add(Fill.amylz(series.m_fill, true));
+                            series.m_barRenderingData.amzoj.Add(Fill.Clone(series.m_fill, true));
                         }
 
                         if (series.m_barRenderingData.amzoj.Count > series.m_barRenderingData.amzoh.Count)
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (series.m_mouseHighlight == Highlight.Blink)
                             {
                                 // Incremented once for each blink-highlighted series drawn.
-                                amwyx++;
+                                m_iActiveEffectCount++;
                                 for (int f = 0; f < fillCount; f++)
                                 {
                                     // Per-bar fills are changed for this draw only; the block

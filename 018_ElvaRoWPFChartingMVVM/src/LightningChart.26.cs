@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
                         while (barSeries.m_barRenderingData.amzoj.Count < barCount)
-                            barSeries.m_barRenderingData.amzoj.Add(Fill.amylz(barSeries.m_fill, true));
+                            barSeries.m_barRenderingData.amzoj.Add(Fill.Clone(barSeries.m_fill, true));
                         if (barSeries.m_barRenderingData.amzoj.Count > barSeries.m_barRenderingData.amzoh.Count)
                         {
                             for (int fillIndex = barSeries.m_barRenderingData.amzoh.Count; fillIndex < barSeries.m_barRenderingData.amzoj.Count; ++fillIndex)
@@ -228,11 +228,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (barSeries.m_mouseHighlight == Highlight.Blink)
                             {
-                                // amwyx is advanced once for each highlighted blink series drawn.
-                                amwyx++;
+                                // m_iActiveEffectCount is advanced once for each highlighted blink series drawn.
+                                m_iActiveEffectCount++;
                                 for (int k = 0; k < fillCount; ++k)
                                 {
-                                    // Blink blends every per-bar colour halfway toward amwyf.
+                                    // Blink blends every per-bar colour halfway toward m_colorBlinkGradient.
                                     barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);

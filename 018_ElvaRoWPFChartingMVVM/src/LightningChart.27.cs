@@ -83,15 +83,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									}
 									// A highlighted line is drawn 2 px wider, in its own colour
-									// blended with the highlight colour at 50. Blink uses amwyf
-									// instead and counts each such line in amwyx.
+									// blended with the highlight colour at 50. Blink uses m_colorBlinkGradient
+									// instead and counts each such line in m_iActiveEffectCount.
 									if (line.IsHighlighted()) {
 										ElvaRo.RenderingDefinitions.ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 										float extraWidth = 0;
 										if (line.m_mouseHighlight == Highlight.Blink) {
 											line.amyys = true;
 											highlightColor = m_colorBlinkGradient;
-											amwyx++;
+											m_iActiveEffectCount++;
 											extraWidth = 2;
 										} else {
 											line.amyys = true;

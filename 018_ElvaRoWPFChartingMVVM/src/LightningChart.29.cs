@@ -1066,10 +1066,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Need to highlight these lineseries.
                     if (col.IsHighlighted() && col.m_mouseHighlight == Highlight.Blink)
                     {
-                        // A blinking highlighted collection raises amwyx by one each time it
+                        // A blinking highlighted collection raises m_iActiveEffectCount by one each time it
                         // passes here.
                         col.FreeDrawData(depth, false);
-                        this.amwyx++;
+                        this.m_iActiveEffectCount++;
                     }
 
                     // Depths other than 0 and 1 neither call ancqs nor select a geometry, so

@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     m_renderingState = dcndy.amyga;
                                 }
-                                amwyx = 0;
+                                m_iActiveEffectCount = 0;
                                 if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
                                 break;
                             }
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             m_renderingState = dcndy.amyga;
                                         }
 
-                                        amwyx = 0;
+                                        m_iActiveEffectCount = 0;
                                         break;
                                     }
                                     else
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
                                 FreeAllDrawData(true);
                             }
-                            amwyx = 0;
+                            m_iActiveEffectCount = 0;
                             break;
                         }
                         else if (m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase) //View without 3D acceleration
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             amwzy.Start();
                         }
-                        amwyx = 0;
+                        m_iActiveEffectCount = 0;
                         ShowEngineErrorIfNeeded();
                         break;
                     }
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // becomes amygd under amxbh, which marks the pass as committed.
                     if (m_renderingState == dcndy.amygb || m_renderingState == dcndy.amygd || m_renderingState == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < m_iBeginEndUpdateCount)
                     {
-                        amwyx = 0;
+                        m_iActiveEffectCount = 0;
                         ShowEngineErrorIfNeeded();
                         break;
                     }
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lock (m_renderingStateLock)
                         {
                             m_renderingState = dcndy.amyga;
-                            amwyx = 0;
+                            m_iActiveEffectCount = 0;
                         }
                         if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
                         break;
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             m_renderingState = dcndy.amyga;
                         }
-                        amwyx = 0;
+                        m_iActiveEffectCount = 0;
                         break;
                     }
 
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (m_iClientSizeW <= 1 || m_iClientSizeH <= 1)
                     {
-                        amwyx = 0;
+                        m_iActiveEffectCount = 0;
                         lock (m_renderingStateLock)
                         {
                             m_renderingState = dcndy.amyga;
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.Clear(ElvaRo.RenderingDefinitions.ColorRD.White, 1.0f, 0);
                     }
 
-                    amwyx = 0; //resets these each loop and may set them
+                    m_iActiveEffectCount = 0; //resets these each loop and may set them
 
                     string strMissingLicText = null;
                     bool bDrawMissingLic = false;
@@ -797,9 +797,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ShowFloatingMessage(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
                     }
 
-                    // The effect timer runs only while some drawing step in this pass set amwyx to
+                    // The effect timer runs only while some drawing step in this pass set m_iActiveEffectCount to
                     // a nonzero value.
-                    if (amwyx == 0)
+                    if (m_iActiveEffectCount == 0)
                     {
                         m_effectControllerTimer.Stop();
                     }

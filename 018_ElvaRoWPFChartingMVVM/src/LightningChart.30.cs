@@ -192,10 +192,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				alignHorizontal = Alignment.Far;
 			}
-			// amwyx grows by one for each title being dragged in this pass.
+			// m_iActiveEffectCount grows by one for each title being dragged in this pass.
 			if (title.m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
-				amwyx++;
+				m_iActiveEffectCount++;
 			}
 			return position;
 		}

@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // A false result means the text lies outside the box and is
                                 // skipped. Because bDoNotModify is false, clippedBounds may come
                                 // back narrowed to the visible part.
-                                if ( amxzt( legendBoxXY, ref clippedBounds, bDoNotModify: false ) )
+                                if ( AltLegendBoxXY_CalcIntersectedRect( legendBoxXY, ref clippedBounds, bDoNotModify: false ) )
                                 {
                                     //Shorten the text to fit into the boundaries
                                     if ( clippedBounds.Width < textBounds.Width )

@@ -137,9 +137,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             float gridHeight = (float)sizeGrid.Height;
             
             RectangleRD clipRect = bandRect;
-            // amxzt gets the rectangle by ref and may change it. Drawing happens only when it
+            // AltLegendBoxXY_CalcIntersectedRect gets the rectangle by ref and may change it. Drawing happens only when it
             // returns true, and the changed rectangle is the one used as the clip.
-            if (amxzt(legendBox, ref clipRect, true))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
                 RectangleRD clipRectInt = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                 m_viewXY.m_drawRoundGraphRectInside = clipRectInt;
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 clipRect = new RectangleRD(bandRect.X, bandRect.Y, bandRect.Width, bandRect.Height);
-                if (amxzt(legendBox, ref clipRect, true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
                 {
                     // m_viewXY.analy holds the gap's integer clip only while the gap is filled,
                     // and is restored afterwards.
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 fill = amxsh(fillStyle, palette, steps, baseColor, i, false, reversed);
 
                 clipRect = bandRect;
-                if (amxzt(legendBox, ref clipRect, true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
                 {
                     RectangleRD stepClipRectInt = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                     m_viewXY.m_drawRoundGraphRectInside = stepClipRectInt;
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     clipRect = new RectangleRD(bandRect.X, bandRect.Y, bandRect.Width, bandRect.Height);
-                    if (amxzt(legendBox, ref clipRect, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
                     {
                         RectangleRD stepOldViewRect = m_viewXY.m_drawRoundGraphRectInside;
                         m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The extra pixel on width and height keeps the right and bottom lines inside the
             // clip.
             clipRect = new RectangleRD(left, top, right - left + 1f, bottom - top + 1f);
-            if (amxzt(legendBox, ref clipRect, true))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
                 LineStyle lineStyle = new LineStyle(null);
                 lineStyle.m_color = legendBoxSurfaces.amzzi;
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Draws the visibility checkbox only when the legend box shows checkboxes. The series'
-        /// anbaz.amzza gets the square even when amxzt stops the drawing. Series that are neither
+        /// anbaz.amzza gets the square even when AltLegendBoxXY_CalcIntersectedRect stops the drawing. Series that are neither
         /// 3D nor XY store nothing and are drawn unchecked.
         /// </summary>
         private void DrawLegendCheckbox(object series, int x, int y, int height, LegendBoxBase legendBox)
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (series as SeriesBaseXY).m_legendBoxObject.amzza = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
                 }
                 RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
-                if (amxzt(legendBox, ref checkboxRect, doOffset: true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkboxRect, doOffset: true))
                 {
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(checkboxRect);

@@ -225,16 +225,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // m_graphArea is replaced by the clipped icon box while the fill renders and
                     // is restored afterwards. Both the swap and the restore happen only when
-                    // ClipToLegendView returns true.
+                    // AltLegendBoxXY_CalcIntersectedRect returns true.
                     ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
                         m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                     // The box is centred on iIconY. With iIconY 20 and iIconH 16 it spans 12 to
                     // 28.
                     ElvaRo.RenderingDefinitions.RectangleRD barBox = new ElvaRo.RenderingDefinitions.RectangleRD(iIconX, iIconY - iIconH / 2, iIconAreaWidth, iIconH);
-                    // ClipToLegendView trims the box to the legend through ref. When it returns
+                    // AltLegendBoxXY_CalcIntersectedRect trims the box to the legend through ref. When it returns
                     // false, the icon is skipped.
-                    if (ClipToLegendView(legendView, ref barBox, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref barBox, true))
                     {
                         m_viewXY.m_drawRoundGraphRectInside = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
                         // The fill is inset 3 px on each side, so its width is iIconAreaWidth - 6.
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     ElvaRo.RenderingDefinitions.RectangleRD barBox = new ElvaRo.RenderingDefinitions.RectangleRD(iIconX, iIconY - iIconH / 2, iIconAreaWidth, iIconH);
-                    if (ClipToLegendView(legendView, ref barBox, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref barBox, true))
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
                             m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     ElvaRo.RenderingDefinitions.RectangleRD barBox = new ElvaRo.RenderingDefinitions.RectangleRD(iIconX, iIconY - iIconH / 2, iIconAreaWidth, iIconH);
-                    if (ClipToLegendView(legendView, ref barBox, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref barBox, true))
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
                             m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // The clip box is 2 px larger than the icon in both directions.
                     ElvaRo.RenderingDefinitions.RectangleRD boxRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconCenterX, iconCenterY, iIconAreaWidth + 2, iIconH + 2);
-                    if (ClipToLegendView(legendView, ref boxRect, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref boxRect, true))
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
                             m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int iconLow = iconBottom - iIconH / 4;
 
                     ElvaRo.RenderingDefinitions.RectangleRD boxRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconCenterX, iconCenterY, iIconAreaWidth + 2, iIconH + 2);
-                    if (ClipToLegendView(legendView, ref boxRect, true))
+                    if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref boxRect, true))
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
                             m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.RectangleRD arectSize = m_measureText.Invoke(sText, txtFont);
             ElvaRo.RenderingDefinitions.RectangleRD arectTxtBox = new ElvaRo.RenderingDefinitions.RectangleRD(iColPos, iRowPos, arectSize.Width, arectSize.Height);
             // When the title box is entirely outside the legend, no title is queued.
-            if (ClipToLegendView(legendView, ref arectTxtBox, false))
+            if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref arectTxtBox, false))
             {
                 // Truncation happens only when clipping cut the width. A title cut only in height
                 // is queued whole.
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bIconEnabled)
             {
                 ElvaRo.RenderingDefinitions.RectangleRD vi = new ElvaRo.RenderingDefinitions.RectangleRD(iIconColPos, iIconRowY, iIconSize, iIconSize);
-                if (ClipToLegendView(legendView, ref vi, true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendView, ref vi, true))
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
                     // Clipping to the trimmed box cuts a partly visible check box off at the

@@ -783,9 +783,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (an.m_mouseHighlight == Highlight.Blink)
                         {
                             highlightColor = m_colorBlinkGradient;
-                            // amwyx counts every part drawn in the blink color; each blink branch
+                            // m_iActiveEffectCount counts every part drawn in the blink color; each blink branch
                             // in this file increments it.
-                            amwyx++;
+                            m_iActiveEffectCount++;
                         }
                         else if (an.m_mouseHighlight == Highlight.Simple)
                         {
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (parc != null)
             {
                 global::ElvaRo.RenderingEngine.DrawData prarc = null;
-                if (an.m_eSelectedState == AnnotationBase.SelectedState.anfwr || an.m_eMouseOverState == AnnotationBase.MouseOverState.anfww)
+                if (an.m_eSelectedState == AnnotationBase.SelectedState.Rotating || an.m_eMouseOverState == AnnotationBase.MouseOverState.RotateNib)
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else if (an.m_mouseHighlight == Highlight.Blink)
                     {
                         prarc = m_rd.MakeHighlightedTriangleDrawData(parc, m_colorBlinkGradient, highlightTransparency);
-                        amwyx++;
+                        m_iActiveEffectCount++;
                     }
                 }
                 if (prarc != null)
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
-                    if (an.m_eSelectedState == AnnotationBase.SelectedState.anfwq || (an.anfrm == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.anfwv))
+                    if (an.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (an.anfrm == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.ResizeNib))
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else if (an.m_mouseHighlight == Highlight.Blink)
                         {
                             prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, m_colorBlinkGradient, highlightTransparency);
-                            amwyx++;
+                            m_iActiveEffectCount++;
                         }
                     }
                     if (prarc3 != null)
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
                     prarc = m_rd.MakeHighlightedTriangleDrawData(parc, m_colorBlinkGradient, highlightTransparency);
-                    amwyx++;
+                    m_iActiveEffectCount++;
                 }
             }
             if (prarc != null)
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
                     prarc = m_rd.MakeHighlightedTriangleDrawData(parc, m_colorBlinkGradient, highlightTransparency);
-                    amwyx++;
+                    m_iActiveEffectCount++;
                 }
             }
             if (prarc != null)

@@ -821,10 +821,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // The icon rect is treated as square. Its top is y_rect minus half the
                         // width, so width 16 at y_rect 100 gives top 92. Drawing happens only when
-                        // amxzt accepts the rect, which is then used as the renderer rectangle and
+                        // AltLegendBoxXY_CalcIntersectedRect accepts the rect, which is then used as the renderer rectangle and
                         // restored afterwards.
                         RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
-                        if (amxzt(m_legendBox3D, ref rect, false))
+                        if (AltLegendBoxXY_CalcIntersectedRect(m_legendBox3D, ref rect, false))
                         {
                             RectangleRD oldRect = m_rd.GetClipRect();
                             m_rd.SetClipRect(rect);
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
-                            if (amxzt(m_legendBox3D, ref rect, false))
+                            if (AltLegendBoxXY_CalcIntersectedRect(m_legendBox3D, ref rect, false))
                             {
                                 RectangleRD oldRect = m_rd.GetClipRect();
                                 m_rd.SetClipRect(rect);
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
-                            if (amxzt(m_legendBox3D, ref rect, false))
+                            if (AltLegendBoxXY_CalcIntersectedRect(m_legendBox3D, ref rect, false))
                             {
                                 RectangleRD oldRect = m_rd.GetClipRect();
                                 m_rd.SetClipRect(rect);
@@ -908,9 +908,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD titleSize = amxcp(text, fontSeriesTitle);
             RectangleRD checkBoxRect = new RectangleRD(x_text, linesY_Value, titleSize.Width, titleSize.Height);
 
-            if (amxzt(m_legendBox3D, ref checkBoxRect, false))
+            if (AltLegendBoxXY_CalcIntersectedRect(m_legendBox3D, ref checkBoxRect, false))
             {
-                // When amxzt narrows the title rect, amxzr shortens the text by ref to fit the
+                // When AltLegendBoxXY_CalcIntersectedRect narrows the title rect, amxzr shortens the text by ref to fit the
                 // remaining width from x_text.
                 if (checkBoxRect.Width < titleSize.Width)
                 {
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 RectangleRD rect = new RectangleRD(x, y, iCheckBoxSize, iCheckBoxSize);
 
-                if (amxzt(m_legendBox3D, ref rect, false))
+                if (AltLegendBoxXY_CalcIntersectedRect(m_legendBox3D, ref rect, false))
                 {
                     // The checkbox mirrors m_bVisible. A non-SeriesBase3D entry would be drawn
                     // unchecked and leave no stored rect.

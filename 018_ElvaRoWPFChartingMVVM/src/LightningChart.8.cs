@@ -485,11 +485,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         ElvaRo.RenderingDefinitions.ColorRD colorRd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
         if (slice.m_bBlinkOnMouseOver)
         {
-          ++this.amwyx;
+          ++this.m_iActiveEffectCount;
           colorRd = this.m_colorBlinkGradient;
         }
         // A highlighted slice is blended 50 toward the highlight color, or toward the blink color
-        // when blinking is on. amwyx advances once for each blinking slice drawn.
+        // when blinking is on. m_iActiveEffectCount advances once for each blinking slice drawn.
         material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(colorRd, 50.0);
       }
       else

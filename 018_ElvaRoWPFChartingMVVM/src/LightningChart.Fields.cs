@@ -149,5 +149,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal double m_dSetWidthAtResize;
         internal TargetImageFormat m_imageFormatOnSave;
         internal System.Drawing.Printing.PageSettings m_pageSettingsForVectorPrint;
+        internal int m_iActiveEffectCount = 0;
     }
 }

@@ -106,7 +106,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		int blue = title.m_color.B;
 		if (title.m_mouseHighlight == Highlight.Blink)
 		{
-			amwyx++;
+			m_iActiveEffectCount++;
 			return title.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
 		}
 		// Inverting a colour near mid grey gives almost the same colour; (128, 128, 128) would

@@ -580,7 +580,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.m_mouseOverMapItem != null)
         {
             // Counts frames while a blinking highlight has a target.
-            amwyx++;
+            m_iActiveEffectCount++;
         }
 
         // Smoothing is left off on exit, whatever its state on entry.

@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Ensure there is a fill for each bar.
                         while (currentBarSeries.m_barRenderingData.amzoj.Count < barsInSeriesCount)
                         {
-                            currentBarSeries.m_barRenderingData.amzoj.Add(Fill.amylz(currentBarSeries.m_fill, true));
+                            currentBarSeries.m_barRenderingData.amzoj.Add(Fill.Clone(currentBarSeries.m_fill, true));
                         }
                         foreach (var fill in currentBarSeries.m_barRenderingData.amzoj)
                         {
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (currentBarSeries.m_mouseHighlight == Highlight.Blink)
                             {
                                 // Blink fill under mouse, by blending with the blink color
-                                amwyx++;
+                                m_iActiveEffectCount++;
                                 for (int j = 0; j < iFillCount; ++j)
                                 {
                                     // Every fill gets the blended series-level color, so per-fill

@@ -363,7 +363,7 @@ internal class PrintAsyncUtil : IDisposable
         m_fillChart = m_chart.m_fillBackground;
         // The original fill is unhashed so that it drops out of change tracking while it is set
         // aside. It is not disposed, because it is put back later.
-        m_fillChart.FreeAllDrawData();
+        m_fillChart.FreeDrawData();
         m_chart.m_fillBackground = whiteFill;
         m_chart.SetCurrentValue(LightningChart.ChartBackgroundProperty, whiteFill);
       }
@@ -376,7 +376,7 @@ internal class PrintAsyncUtil : IDisposable
         whiteFill.m_colorGradient = ColorRD.White;
         whiteFill.m_dGradientDirection = 0;
         m_fillGraph = m_chart.m_viewXY.m_fillGraph;
-        m_fillGraph.FreeAllDrawData();
+        m_fillGraph.FreeDrawData();
         m_chart.m_viewXY.m_fillGraph = whiteFill;
         m_chart.m_viewXY.SetCurrentValue(View2D.GraphBackgroundProperty, whiteFill);
       }

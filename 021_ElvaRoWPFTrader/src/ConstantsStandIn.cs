@@ -1,6 +1,7 @@
-// Stand-in for the string table Constants that ChartRoutines and Heatmap read (GetString by
-// StringID and the Y-axis label texts). The class is missing from this part; this one takes its
-// place. It decodes nothing: each text is a token made from its id or member name.
+// Stand-in for the string table Constants that ChartRoutines, Heatmap and IchimokuCloud read
+// (GetString by StringID, the Y-axis label texts and the Ichimoku series names). The class is
+// missing from this part; this one takes its place. It decodes nothing: each text is a token made
+// from its id or member name.
 namespace ElvaRo.WPF.Trader
 {
     internal static class Constants
@@ -14,6 +15,13 @@ namespace ElvaRo.WPF.Trader
         internal const string YAxisLabelXiMXXXXXX = "[YAxisLabelXiMXXXXXX]";
         internal const string YAxisLabelXiKXXXX = "[YAxisLabelXiKXXXX]";
         internal const string YAxisLabelXiXXX = "[YAxisLabelXiXXX]";
+        internal const string IchimokuCloudTitle = "[IchimokuCloudTitle]";
+        internal const string IchimokuCloudName = "[IchimokuCloudName]";
+        internal const string TenkanSenName = "[TenkanSenName]";
+        internal const string KijunSenName = "[KijunSenName]";
+        internal const string ChikouSpanName = "[ChikouSpanName]";
+        internal const string SenkouSpanAName = "[SenkouSpanAName]";
+        internal const string SenkouSpanBName = "[SenkouSpanBName]";
 
         /// <summary>
         /// Returns the token "[id]" in place of the text.

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Trader {
 				// redrawn for each property set.
 				LightningChart1.BeginUpdate();
 				ViewXY1 = LightningChart1.ViewXY;
-				ViewXY1.AxisLayout.YAxesLayout = YAxesLayout.Manual;
+				ViewXY1.AxisLayout.YAxesLayout = YAxesLayout.Segmented;
 				ViewXY1.AxisLayout.YAxisTitleAutoPlacement = false;
 				ViewXY1.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.Manual;
 				// Clears every default segment and then adds one. Both Y axes below use
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Trader {
 				stockSeries.ItemWidth = DefaultNumberOfBars;
 				stockSeries.Behind = true;
 				// Fixed packing when DataPacking is true, otherwise adjusting.
-				stockSeries.Packing = DataPacking ? StockSeriesPacking.Fixed : StockSeriesPacking.Adjusting;
+				stockSeries.Packing = DataPacking ? StockSeriesPacking.On : StockSeriesPacking.Off;
 				ViewXY1.StockSeries.Add(stockSeries);
 				HighLow = new HighLowSeries(ViewXY1, xAxisMain, yAxisMain);
 				HighLow.Highlight = Highlight.Off;
@@ -177,10 +177,10 @@ namespace ElvaRo.WPF.Trader {
 				infoAnnotation.BorderVisible = false;
 				infoAnnotation.Fill.Style = RectFillStyle.Off;
 				infoAnnotation.Shadow.Visible = false;
-				infoAnnotation.Style = AnnotationStyle.Label;
+				infoAnnotation.Style = AnnotationStyle.Rectangle;
 				// The location is in percent of the view. An anchor of (0, 0.5) pins the label's
 				// left edge at its vertical middle.
-				infoAnnotation.LocationCoordinateSystem = CoordinateSystem.ViewPercentage;
+				infoAnnotation.LocationCoordinateSystem = CoordinateSystem.ScreenCoordinates;
 				infoAnnotation.Highlight = Highlight.Off;
 				infoAnnotation.MouseClick += InfoAnnotation_MouseClick;
 				infoAnnotation.AllowAnchorAdjust = false;
@@ -195,15 +195,15 @@ namespace ElvaRo.WPF.Trader {
 				ViewXY1.Annotations.Add(infoAnnotation);
 				// X axes are placed under the last Y axis only. The second X axis added above
 				// follows this rule too.
-				ViewXY1.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.LastYAxisOnly;
+				ViewXY1.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.AllBottom;
 				foreach (AxisX xAxis in ViewXY1.XAxes) {
 					xAxis.Title.Visible = false;
 				}
 				LightningChart1.Options.ShowHints = HintsVisible.No;
-				LightningChart1.Title.Align = ChartTitleAlignment.Left;
+				LightningChart1.Title.Align = ChartTitleAlignment.TopLeft;
 				LightningChart1.Title.AllowDragging = false;
 				LightningChart1.Title.Visible = true;
-				ViewXY1.ZoomPanOptions.WheelZooming = WheelZooming.DefaultInverted;
+				ViewXY1.ZoomPanOptions.WheelZooming = WheelZooming.HorizontalAndVertical;
 				ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = (UserInteractiveDeviceButtonAction)ZoomPanLeftButtonAction;
 				ViewXY1.ZoomPanOptions.DeviceSecondaryButtonAction = (UserInteractiveDeviceButtonAction)ZoomPanRightButtonAction;
 				// With zooming off, the wheel is disabled and only a mouse button mapped to Zoom

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Trader
 
                     case Appearance.Wall:
 
-                        LightningChart1.ColorTheme = ColorTheme.Wall;
+                        LightningChart1.ColorTheme = ColorTheme.CustomDynamicTheme;
 
                         break;
                 }
@@ -551,8 +551,8 @@ namespace ElvaRo.WPF.Trader
                 // Cloud fills use the span colours at alpha 35 of 255, about 14%. The green fill
                 // goes with SenkouSpanA... the fill takes IndicatorGreen and the reverse fill
                 // takes IndicatorRed.
-                ichimokuCloud.CloudData.Fill.Color = Color.FromArgb(35, settings.IndicatorGreen.R, settings.IndicatorGreen.G, settings.IndicatorGreen.B);
-                ichimokuCloud.CloudData.ReverseFill.Color = Color.FromArgb(35, settings.IndicatorRed.R, settings.IndicatorRed.G, settings.IndicatorRed.B);
+                ichimokuCloud._cloudSeries.Fill.Color = Color.FromArgb(35, settings.IndicatorGreen.R, settings.IndicatorGreen.G, settings.IndicatorGreen.B);
+                ichimokuCloud._cloudSeries.ReverseFill.Color = Color.FromArgb(35, settings.IndicatorRed.R, settings.IndicatorRed.G, settings.IndicatorRed.B);
                 
             }
 

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Trader
             else if (priceChartType == PriceChartType.Bars)
             {
                 stockSeries.Visible = true;
-                stockSeries.Style = StockStyle.OptimizedBars;
+                stockSeries.Style = StockStyle.Bars;
 
                 menuItem = "Bar";
                 ChartTypeMenu.Style = this.FindResource("ChartTypeMenuBar") as Style;

@@ -278,13 +278,13 @@ namespace ElvaRo.WPF.Trader
                 // Only buttons whose public setting is Zoom are remapped here, so a button the
                 // user set to pan or to no action keeps that setting.
                 if (chart.ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom) 
-                    chart.ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
+                    chart.ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
                 if (chart.ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom) 
-                    chart.ViewXY1.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
+                    chart.ViewXY1.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
             }
             else
             {
-                chart.ViewXY1.ZoomPanOptions.WheelZooming = WheelZooming.Individual;
+                chart.ViewXY1.ZoomPanOptions.WheelZooming = WheelZooming.Horizontal;
                 if (chart.ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom) 
                     chart.ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
                 if (chart.ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom) 

@@ -14,6 +14,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
     public class Annotation3D : Annotation3DBase
     {
         internal PointDoubleXYZ m_locationAxisValues;
+        internal PointDoubleXYZ m_pnLocationAxisValueDownByUser = new PointDoubleXYZ(null, 0, 0, 0);
         /// <summary>
         /// Wheel step being applied, in render units (set from the wheel delta, reset after the move).
         /// </summary>
@@ -183,14 +184,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 var ray = view3D.CreatePickRay(new SharpDX.Vector2(x, y));
                 view3D.CalcCameraProjectionScaling();
                 m_dragDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
-                var distance = SharpDX.Vector3.Distance(targetPoint, view3D.m_camera.nvjor);
+                var distance = SharpDX.Vector3.Distance(targetPoint, view3D.m_camera.relativeViewPos);
                 m_dragDirection.Normalize();
                 m_dragDirection.X *= distance * 1.5f;
                 m_dragDirection.Y *= distance * 1.5f;
                 m_dragDirection.Z *= distance * 1.5f;
                 // The plane normal runs from the camera to the target, so the plane is
                 // perpendicular to the line of sight through the target.
-                var planeNormal = targetPoint - view3D.m_camera.nvjor;
+                var planeNormal = targetPoint - view3D.m_camera.relativeViewPos;
                 m_dragPlane = new Plane(targetPoint, planeNormal);
                 SharpDX.Vector3 intersection;
                 // If the mouse ray misses the plane, the target axis values stay unchanged for
@@ -220,9 +221,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // starts.
             if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                naveg.m_dX = m_locationAxisValues.m_dX;
-                naveg.m_dY = m_locationAxisValues.m_dY;
-                naveg.m_dZ = m_locationAxisValues.m_dZ;
+                m_pnLocationAxisValueDownByUser.m_dX = m_locationAxisValues.m_dX;
+                m_pnLocationAxisValueDownByUser.m_dY = m_locationAxisValues.m_dY;
+                m_pnLocationAxisValueDownByUser.m_dZ = m_locationAxisValues.m_dZ;
             }
         }
 
@@ -322,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
 
-            navef = view3D.m_Chart.m_rd.MakeLineDrawData3D(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
+            navef = view3D.m_Chart.m_rd.MakeLineDrawData3D(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyleTargetCrosshair.natjn);
         }
 
         /// <summary>
@@ -341,7 +342,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 var targetX = natwa.AxisValueToCoord(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
                 var targetY = natwb.AxisValueToCoord(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
                 var targetZ = natwc.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
-                SharpDX.Vector2 screenPoint = view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3(targetX, targetY, targetZ), false);
+                SharpDX.Vector2 screenPoint = view3D.Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3(targetX, targetY, targetZ), false);
                 return (new PointFloat(screenPoint.X, screenPoint.Y));
             }
 
@@ -372,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     var x = natwa.AxisValueToCoord(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
                     var y = natwb.AxisValueToCoord(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
                     var z = natwc.AxisValueToCoord(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
-                    SharpDX.Vector2 screenPoint = view3DBase.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3(x, y, z), false);
+                    SharpDX.Vector2 screenPoint = view3DBase.Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3(x, y, z), false);
                     m_pnLocationScreenCoords.m_dX = screenPoint.X;
                     m_pnLocationScreenCoords.m_dY = screenPoint.Y;
                     return (new PointFloat(screenPoint.X, screenPoint.Y));

@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WinForms.Charting.ChartManager
 {
@@ -258,7 +259,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 				// The drag point arrives normalized to the source chart; it is turned into screen
 				// pixels once, then into each candidate chart's own coordinates so axis hit tests
 				// use that chart's geometry.
-				PointIntXY point = PointConversion.ToPointIntXY(ch.Convert_PixelCoordinates_To_CoordsRelativeTo(p));
+				PointIntXY point = ch.Convert_PixelCoordinates_To_CoordsRelativeTo(p).ToPointInt();
 				if (view is ViewXY)
 				{
 					var v = view as ViewXY;
@@ -457,7 +458,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
                 {
                     vv.m_listAreaSeries.Add(aas);
                     v.m_listAreaSeries.Remove(aas);
-                    aas.PrepareForNextPaint();
+                    aas.ReleaseRenderingRegisteredResourcesFromFillAndLineStructures();
                     return true;
                 }
             }
@@ -468,7 +469,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
                 {
                     vv.m_listHighLowSeries.Add(hls);
                     v.m_listHighLowSeries.Remove(hls);
-                    hls.PrepareForNextPaint();
+                    hls.ReleaseRenderingRegisteredResourcesFromFillAndLineStructures();
                     return true;
                 }
             }
@@ -479,7 +480,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
                 {
                     vv.m_listPolygonSeries.Add(polygons);
                     v.m_listPolygonSeries.Remove(polygons);
-                    polygons.MarkChain();
+                    polygons.oswrt();
                     return true;
                 }
             }
@@ -539,7 +540,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 				PointFloatXY point1 = chart.Convert_NormalizedPointF_To_PixelCoordinates(new PointFloatXY(a.X, a.Y));
 
 				// You can only drag and drop yaxis to another yaxis on a different chart
-				PointIntXY point = PointConversion.ToPointIntXY(ch.Convert_PixelCoordinates_To_CoordsRelativeTo(point1));
+				PointIntXY point = ch.Convert_PixelCoordinates_To_CoordsRelativeTo(point1).ToPointInt();
 
 				// If several charts contain the point, the last one in the list wins.
 				if (ch.IsPositionOver(point.X, point.Y))
@@ -558,7 +559,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 					if (v.m_listYAxes != null)
 					{
 						var axesY = v.m_listYAxes;
-						foreach (AxisY y in axesY ?? Enumerable<AxisY>.Empty)
+						foreach (AxisY y in axesY ?? Enumerable.Empty<AxisY>())
 						{
 							if (y.m_bAllowSeriesDragDrop == true)
 							{
@@ -589,7 +590,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 					if (v.m_listXAxes != null)
 					{
 						var axesX = v.m_listXAxes;
-						foreach (AxisX x in axesX ?? Enumerable<AxisX>.Empty)
+						foreach (AxisX x in axesX ?? Enumerable.Empty<AxisX>())
 						{
 							if (x.m_bAllowSeriesDragDrop == true)
 							{

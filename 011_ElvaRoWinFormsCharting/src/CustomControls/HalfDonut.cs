@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesPolar;
 using ElvaRo.WinForms.Charting.Views;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.CustomControls
 {   
@@ -48,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// <summary>
         /// List of Slices used to store the SectorSeries in a Polar Chart.
         /// </summary>
-        private List<Sector> HDSliceSeries = null;
+        private SectorList HDSliceSeries = null;
 
         /// <summary>
         /// List of the slice values (percentages).
@@ -781,7 +782,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
             // Reverses the axis so amplitude 50 is the outer edge that the needle reaches.
             HDChart.ViewPolar.Axes[0].AmplitudeReversed = true; //reverses ( (-amplitude; outer ring) to ( (+amplitude; outer ring) )
-            HDChart.ViewPolar.Axes[0].AngularReversed = true; //reverses (45; Start_quadrant 3) to (45; Start_quadrant 4)
+            HDChart.ViewPolar.Axes[0].Reversed = true; //reverses (45; Start_quadrant 3) to (45; Start_quadrant 4)
             
             HDChart.ViewPolar.Axes[0].AngleOrigin = HDAngleOrigin; //locations of outer ring that point to each other, base = 160
 
@@ -792,7 +793,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
             /******************************************************************/
             /**********************  Create SectorSerie  **********************/
             /******************************************************************/
-            HDSliceSeries = new List<Sector>();
+            HDSliceSeries = new SectorList();
             HDSliceValues = new List<double>();
             HDSliceColors = new List<Color>();
 

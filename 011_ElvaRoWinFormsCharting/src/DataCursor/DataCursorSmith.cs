@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             axis = ((SeriesBaseSmith)mData.dnoel).m_axisSmith;
 
-            double rRadialSpan = ((SeriesBaseSmith)(mData.dnoel)).m_axisSmith.m_fSpan / 2.0;
+            double rRadialSpan = ((SeriesBaseSmith)(mData.dnoel)).m_axisSmith.m_dGridDiameterMax / 2.0;
 
             double real;
             double img;
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // 90 otherwise.
             m_dRealLabelRotation = ((axis.m_bReversed)) ? 270 : 90;
 
-            m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelUseSeriesColor ? m_cPointColor : m_Configure.m_RealLabelForeground, Alignment.Center, Alignment.Center, m_dRealLabelRotation, ref render_labelText);
+            m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelUseSeriesColor ? m_cPointColor : m_Configure.m_RealLabelForeground, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, m_dRealLabelRotation, ref render_labelText);
 
 
             var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.RealValue, null), false).ToPointFloatRD();
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // viewport Y.
             var mRealLabelCoord_2 = new ElvaRo.RenderingDefinitions.PointFloat((float)(axis.m_drawCenter.X + axis.m_dGridDiameterMax / 2.0), axis.m_drawCenter.Y);
             var radius_default = GetPointDistance(angleLocation, mRealLabelCoord_2);
-            PointFloat[] pointList = null;
+            ElvaRo.RenderingDefinitions.PointFloat[] pointList = null;
 
             RectangleRD boundingArea = default;
             var locationPolar = axis.CoordToValue(new PointFloat(angleLocation.X, (float)(axis.m_drawCenter.X - (axis.m_drawCenter.X - angleLocation.X)) + 0f), false);
@@ -318,8 +318,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // The centre of the circle sits midway between the real label position and the right
             // edge of the diameter. Its radius is half of radius_default.
             var offestValue = (mRealLabelCoord_2.X - this.mRealLabelCoord.X) / 2f;
-            var angleLocationTrans = new PointFloat((float)(mRealLabelCoord.X + offestValue), mRealLabelCoord_2.Y);
-            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
+            var angleLocationTrans = new ElvaRo.RenderingDefinitions.PointFloat((float)(mRealLabelCoord.X + offestValue), mRealLabelCoord_2.Y);
+            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (ElvaRo.RenderingDefinitions.LinePattern)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
 
             // The imaginary label point pairs img with the real value found far to the right of
             // the chart edge. The offset of 400 pixels plus half the label width pushes it toward
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var render_labelText2 = this.m_Chart.lmtgt.Invoke(imgLabelText, QFont);
 
             m_imgLabelSize = render_labelText2.Size;
-            pt2.SetMagAngle(m_Chart.ViewSmith.m_Axis.m_dRefValue);
+            pt2.Normalize_Internal(m_Chart.ViewSmith.m_Axis.m_dRefValue);
             // The rotation is the angle from the viewport origin to the label point, in degrees.
             // The Y difference is negated because screen Y grows downward.
             this.m_dImgLabelRotation = Extensions.Extensions.RadToDeg(Math.Atan2((double)(-(mImgLabelCoord.Y - axis.m_drawCenter.Y)), (double)(mImgLabelCoord.X - axis.m_drawCenter.X)));
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // Angles in the left half, ±90 to ±180 degrees, are turned by 180 so the text never
             // reads upside down. The box in Draw keeps the unflipped angle.
-            this.m_ptextImgLabel = new TextPicture(this, null, imgLabelText, mImgLabelCoord, QFont, m_Configure.m_bImgLabelUseSeriesColor ? m_cPointColor : m_Configure.m_ImgLabelForeground, Alignment.Center, Alignment.Center, (m_dImgLabelRotation <= 180 && m_dImgLabelRotation >= 90) || (m_dImgLabelRotation >= -180 && m_dImgLabelRotation <= -90) ? m_dImgLabelRotation - 180 : m_dImgLabelRotation, ref render_labelText2);
+            this.m_ptextImgLabel = new TextPicture(this, null, imgLabelText, mImgLabelCoord, QFont, m_Configure.m_bImgLabelUseSeriesColor ? m_cPointColor : m_Configure.m_ImgLabelForeground, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, (m_dImgLabelRotation <= 180 && m_dImgLabelRotation >= 90) || (m_dImgLabelRotation >= -180 && m_dImgLabelRotation <= -90) ? m_dImgLabelRotation - 180 : m_dImgLabelRotation, ref render_labelText2);
 
 
             m_imgLabelSize.Width += 10;
@@ -371,8 +371,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var coordsbb = CalculateRotatedBoundingBoxCoordinatesOne(testas_m_imgLabelSize, m_dImgLabelRotation, mImgLabelCoord);
             // A three-point polyline links two corners of the rotated box, 0 and 3, to the label's
             // anchor on the axis.
-            engine.CreatePolyline(ref m_poindicator_TEST, new PointFloat[] { new PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgLabelBorderColor, true);
-            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
+            engine.MakeTriangleDrawData(ref m_poindicator_TEST, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new ElvaRo.RenderingDefinitions.PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new ElvaRo.RenderingDefinitions.PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgLabelBorderColor, true);
+            engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (ElvaRo.RenderingDefinitions.LinePattern)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
 
             var boundingArea_2 = m_Chart.m_viewSmith.m_rectfMarginArea;
             TextPicture rFnt = null;
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             PointFloat drawOrigin = default;
             // This writes m_pImgLine again through its out parameter, replacing the circle created
             // just above without freeing it first.
-            axis.DrawMarkingImg(pt2.RealValue, AxisSmith.DrawGridLineType.Full, m_Configure.m_ImgLineStyle, QFont, (ColorRD)Color.FromArgb(255, 255, 255, 255), boundingArea_2, rRadialSpan, out m_pImgLine, out rFnt, ref drawScale, out drawOrigin);
+            axis.DrawMarkingImg(pt2.RealValue, AxisSmith.DrawGridLineType.Full, m_Configure.m_ImgLineStyle, QFont, ChartExtensions.ColorToRD(Color.FromArgb(255, 255, 255, 255)), boundingArea_2, rRadialSpan, out m_pImgLine, out rFnt, ref drawScale, out drawOrigin);
         }
 
 
@@ -394,7 +394,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var tempPointLineSeriesSmithList = (m_Chart.ViewSmith).PointLineSeries;
             // Dynamic rows are cleared before the search so the table only shows series that share
             // the current point.
-            m_results.ClearDynamicRows();
+            m_results.ClearEntries();
             //Gather series that support data cursor, but leave others out
             foreach (var item in tempPointLineSeriesSmithList)
             {
@@ -419,7 +419,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             foreach (var dataCursor in pointSeriesList)
             {
                 PointDouble3D foundPointValues = dataCursor.ycqvk(ptMouse, this, out PointFloat foundPointCoordinates, out float foundPointDistance);
-                if (foundPointCoordinates.IsNaN)
+                if (foundPointCoordinates.ToPointFloatRD().IsNaN)
                     continue;
 
                 // foundPointIndex starts as NaN and is never assigned, so every branch below
@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             }      
         }
-        internal double GetPointDistance(PointFloat p1, PointFloat p2)
+        internal double GetPointDistance(ElvaRo.RenderingDefinitions.PointFloat p1, ElvaRo.RenderingDefinitions.PointFloat p2)
         {
             var deltaX = Math.Abs(p1.X - p2.X);
             var deltaY = Math.Abs(p1.Y - p2.Y);
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// computed. The corners come back in order: top-left, top-right, bottom-right,
         /// bottom-left, before the rotation.
         /// </summary>
-        internal SharpDX.Vector2[] CalculateRotatedBoundingBoxCoordinatesOne(SizeFloat size, double m_dImgLabelRotation, PointFloat centerOfLabel)
+        internal SharpDX.Vector2[] CalculateRotatedBoundingBoxCoordinatesOne(ElvaRo.RenderingDefinitions.SizeFloat size, double m_dImgLabelRotation, ElvaRo.RenderingDefinitions.PointFloat centerOfLabel)
         {
             var width = size.Width;
             var heigth = size.Height;
@@ -660,16 +660,16 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 {
                     if (m_Configure.m_bRealLabelVisible)
                     {
-                        engine.DrawRotatedRectBordered(new PointFloat() { X = 0.5f, Y = 0.5f }, mRealLabelCoord, m_realLabelSize, realBackground, realBackground,
-                            FillGradientOrientation.Horizontal, m_dRealLabelRotation,
-                            GradientStyle.Standart, 2, m_Configure.m_RealLabelBorderColor, m_Configure.m_RealLabelBorderColor);
+                        engine.DrawRotatedRectBordered(new ElvaRo.RenderingDefinitions.PointFloat() { X = 0.5f, Y = 0.5f }, mRealLabelCoord, m_realLabelSize, realBackground, realBackground,
+                            ElvaRo.RenderingDefinitions.Direction.Horizontal, m_dRealLabelRotation,
+                            ElvaRo.RenderingDefinitions.BorderType.Outer, 2, m_Configure.m_RealLabelBorderColor, m_Configure.m_RealLabelBorderColor);
                         engine.DrawRotatedString(m_ptextRealLabel);
                     }
                     if (m_Configure.m_bImgLabelVisible)
                     {
-                        engine.DrawRotatedRectBordered(new PointFloat() { X = 0.5f, Y = 0.5f }, mImgLabelCoord, m_imgLabelSize, imgBackground, imgBackground,
-                            FillGradientOrientation.Horizontal, m_dImgLabelRotation,
-                            GradientStyle.Standart, 2, m_Configure.m_ImgLabelBorderColor, m_Configure.m_ImgLabelBorderColor);
+                        engine.DrawRotatedRectBordered(new ElvaRo.RenderingDefinitions.PointFloat() { X = 0.5f, Y = 0.5f }, mImgLabelCoord, m_imgLabelSize, imgBackground, imgBackground,
+                            ElvaRo.RenderingDefinitions.Direction.Horizontal, m_dImgLabelRotation,
+                            ElvaRo.RenderingDefinitions.BorderType.Outer, 2, m_Configure.m_ImgLabelBorderColor, m_Configure.m_ImgLabelBorderColor);
 
                         engine.DrawRotatedString(m_ptextImgLabel);
                         // The connector is drawn only together with the imaginary label, after its
@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             get { return m_bShowSmithAxisIndicator; }
 
-            set { if (SetValue(ref m_bShowSmithAxisIndicator, value)) ExecPropertyChanged(this, this, 0u, ""); }
+            set { if (ChartNode.SetField(ref m_bShowSmithAxisIndicator, value)) ExecPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Gets or sets the component's member variable.

@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             try
             {
                 // The target point is shifted by the drag offsets.
-                PointFloat xy = new PointFloat(x + m_iDragOffsetX, y + m_iDragOffsetY);
+                ElvaRo.RenderingDefinitions.PointFloat xy = new ElvaRo.RenderingDefinitions.PointFloat(x + m_iDragOffsetX, y + m_iDragOffsetY);
 
                 double outAngle, outRadius;
                 if (SnapToClosestPoint != MarkerSnapToType.None)
@@ -124,13 +124,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     {
                         // In "All" mode the closest-point search runs twice: first to find the
                         // series, then again on that series' axis after switching to it.
-                        natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
+                        natkr.m_ViewBase.FindNearestMarker(new ElvaRo.RenderingDefinitions.PointFloat(x, y), ref xy);
 
                         // update axis from the series found
                         this.m_iAssignPolarAxisIndex = natkr.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
                         natkr = natkr.m_ViewBase.seriesFound.m_axisPolar;
 
-                        natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
+                        natkr.m_ViewBase.FindNearestMarker(new ElvaRo.RenderingDefinitions.PointFloat(x, y), ref xy);
                     }
                     else
                     {
@@ -144,13 +144,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             double outPhase;
                             // Snapping happens only when the selected series is alive and allows
                             // snapping; otherwise the dragged point is used unchanged.
-                            xy = natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), series, out outPhase);
+                            xy = natkr.m_ViewBase.GetNearestMarker(new ElvaRo.RenderingDefinitions.PointFloat(x, y), series, out outPhase);
                         }
                     }
                 }
 
                 // use cartesian to polar to calc new position
-                natkr.CalcAngleAmpFromXY(xy.X, xy.Y, natkr.m_dGridDiameterMax/2d, out outAngle, out outRadius);
+                natkr.CoordToValue(xy.X, xy.Y, natkr.m_dGridDiameterMax/2d, out outAngle, out outRadius);
 
                 // check if value has changed
                 if (m_dAngleRad != outAngle || m_dAmplitude != outRadius)

@@ -12,6 +12,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using dgjti = ElvaRo.WinForms.Charting.LightningChart.dgjti;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {
@@ -386,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             // The hover flag luqsi is set before the base test and cleared only when the base test
             // misses on a mouse move. Other event types leave it unchanged.
-            if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.MouseMove)
+            if (m_enumInputWhat == UserInteractiveDeviceEventType.Moved)
             {
                 luqsi = true;
             }
@@ -394,7 +395,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 return true;
             }
-            if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.MouseMove)
+            if (m_enumInputWhat == UserInteractiveDeviceEventType.Moved)
             {
                 luqsi = false;
             }
@@ -417,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 // Only y is converted from DIP here, while x is compared with luqsh as given.
                 if (useDIP)
                 {
-                    y = (int)DpiHelper.DipToPx(y); ;
+                    y = (int)DpiHelper.DipToPx(y, false); ;
                 }
 
                 // luqsh starts at -1 and is reset to -1 after deserialization, so before any
@@ -470,14 +471,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // When a hollow Y-axis marker first goes from selecting into dragging, the stored
             // pixel offsets are reset. The marker then follows the mouse exactly instead of
             // keeping the grab offset. The X offset is only reset when X is free (AtXValue).
-            if (nvjfg == InteractionState.Selecting && m_eInteraction == InteractionState.Drag
+            if (m_eInteractionPrev == InteractionState.Selecting && m_eInteraction == InteractionState.Drag
                 && rspvp())
             {
                 if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
                 {
-                    nvjts = 0;
+                    m_iDragOffsetX = 0;
                 }
-                nvjtt = 0;
+                m_iDragOffsetY = 0;
             }
 
             if (m_eInteraction == InteractionState.Drag)
@@ -516,7 +517,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 if (xAndYAxes == null)
                 {
-                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || nvjfg != m_eInteraction;
+                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || m_eInteractionPrev != m_eInteraction;
 
                     return result;
                 }
@@ -549,7 +550,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 else
                 {
-                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || nvjfg != m_eInteraction;
+                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || m_eInteractionPrev != m_eInteraction;
                 }
             }
 
@@ -586,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     {
                         // Points come from one of two arrays depending on the points type. The
                         // solved index refers to whichever array the series uses.
-                        if (series.m_pointsType == LineSeriesPointsType.SingleValues)
+                        if (series.m_pointsType == PointsType.Points)
                         {
                             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
                             {
@@ -771,14 +772,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         /// <summary>
         /// Gives the marker's pixel position. In interactive mode it is taken from stored pixels
-        /// plus the grab offsets nvjts and nvjtt; otherwise it is converted from XValue and YValue.
+        /// plus the grab offsets m_iDragOffsetX and m_iDragOffsetY; otherwise it is converted from XValue and YValue.
         /// </summary>
         internal void  rspvt(out int x, out int y)
         {
             if (m_bDraggedByUser)
             {
-                x = m_iMouseXClick + nvjts + m_iMouseMoveOffsetFromDownX;
-                y = m_iMouseYClick + nvjtt + m_iMouseMoveOffsetFromDownY;
+                x = m_iMouseXClick + m_iDragOffsetX + m_iMouseMoveOffsetFromDownX;
+                y = m_iMouseYClick + m_iDragOffsetY + m_iMouseMoveOffsetFromDownY;
             }
             else
             {
@@ -824,10 +825,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 if (xAxis != null && yAxis != null)
                 {
-                    xAxis.CoordToValuePx(x + nvjts, out xTempValue, m_bClipInsideGraph);
+                    xAxis.CoordToValuePx(x + m_iDragOffsetX, out xTempValue, m_bClipInsideGraph);
 
                     double yTempValue;
-                    int yTemp = y + nvjtt;
+                    int yTemp = y + m_iDragOffsetY;
 
                     // When clipping, Y is clamped between the top and bottom margins so a drag
                     // cannot take the marker above or below the graph area.
@@ -1000,7 +1001,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         if (nvjep is FreeformPointLineSeries)
                         {
                             FreeformPointLineSeries series = nvjep as FreeformPointLineSeries;
-                            if (series.m_pointsType == LineSeriesPointsType.SingleValues)
+                            if (series.m_pointsType == PointsType.Points)
                             {
                                 m_pointMouseMoveValuePosition.X = series.m_aPoints[solveResult.MinIndex].X;
                             }

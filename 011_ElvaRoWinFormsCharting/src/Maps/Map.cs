@@ -1606,15 +1606,15 @@ namespace ElvaRo.WinForms.Charting.Maps
             ChartExtensions.FreeAllDrawData(this.m_listTileLayers);
             if (this.m_landOptions != null)
             {
-                this.m_landOptions.mnrke();
+                this.m_landOptions.rbivg();
             }
             if (this.m_lakeOptions != null)
             {
-                this.m_lakeOptions.mnrke();
+                this.m_lakeOptions.rbivg();
             }
             if (this.m_otherOptions != null)
             {
-                this.m_otherOptions.mnrke();
+                this.m_otherOptions.rbivg();
             }
             // Background textures are freed in the rendering engine only on dispose, and their
             // handle -1 means none.
@@ -1625,10 +1625,10 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     if (re != null)
                     {
-                        re.DisposeTexture(mb.nvjej);
+                        re.DisposeTexture(mb.m_resourceHandleMask);
                     }
 
-                    mb.nvjej = -1;
+                    mb.m_resourceHandleMask = -1;
                 }
             }
 
@@ -1677,8 +1677,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 foreach (var item in this.nauql)
                 {
-                    item.m_owner = null;
-                    item.fppvr = null;
+                    item.m_objectRelated = null;
+                    item.m_titleRelated = null;
                 }
                 this.nauql.Clear();
             }
@@ -1687,8 +1687,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 foreach (var item in this.nauqm)
                 {
-                    item.m_owner = null;
-                    item.fppvr = null;
+                    item.m_objectRelated = null;
+                    item.m_titleRelated = null;
                 }
                 this.nauqm.Clear();
             }
@@ -1709,13 +1709,13 @@ namespace ElvaRo.WinForms.Charting.Maps
                     region.m_fillArea.Dispose();
                     region.m_fillArea = null;
                 }
-                ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkkp);
-                ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkkr);
-                ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkko);
+                ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataBorders);
+                ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataArea);
+                ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataAreaCombined);
                 region.m_ddDrawDataBorders = null;
                 region.m_ddDrawDataArea = null;
                 region.m_aTrianglePoints = null;
-                region.nvkkm = null;
+                region.m_borderPoints = null;
                 region.nvkkn = null;
                 region.m_listADrawBorderCoords.Clear();
                 region.m_dictValues.Clear();
@@ -1747,7 +1747,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 for (int i = this.nvkjj.Length, j = 0; j < i; j++)
                 {
-                    this.nvkjj[j].nauph = true;
+                    this.nvkjj[j].m_bAnchorUpdate = true;
                 }
             }
         }
@@ -2677,7 +2677,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             else
             {
                 mapConverter.ConvertFromFile(shpFilename, configFile);
-                result = mapConverter.xwvmr;
+                result = mapConverter.mFinalResult;
             }
             if (result != MapConverter.ConversionResult.OK)
             {
@@ -2695,7 +2695,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             // Reading the imported header overwrites the map's current description.
-            this.naupn.igstw(fileInPreview); // Read descriptions.
+            this.naupn.readHeader(fileInPreview); // Read descriptions.
             using (MemoryStream steam = new MemoryStream(this.Decompress(fileInPreview, true)))
             {
                 Dictionary<MapLayer.LayerType, float> dictRoadRiverWidth = new Dictionary<MapLayer.LayerType, float>();
@@ -2797,7 +2797,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             else
             {
                 mapConverter.ConvertFromFile(shpFilename, configFile);
-                result = mapConverter.xwvmr;
+                result = mapConverter.mFinalResult;
             }
             if (result != MapConverter.ConversionResult.OK)
             {
@@ -2811,7 +2811,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return MapConverter.ConversionResult.FileVersionNotSupported;
             }
 
-            this.naupn.igstw(fileInPreview); // Read descriptions.
+            this.naupn.readHeader(fileInPreview); // Read descriptions.
             using (MemoryStream steam = new MemoryStream(this.Decompress(fileInPreview, true)))
             {
 
@@ -2891,7 +2891,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
 
-            this.naupn.igstw(a);
+            this.naupn.readHeader(a);
             // A header-only read stops here, leaving nvkix null.
             if (!loadContent)
             {
@@ -2975,7 +2975,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 						{
 							_ = bF.ReadInt32(); // Version
 												// Read descriptions.
-							mapHeader.igstw(bF);
+							mapHeader.readHeader(bF);
 							bF.Dispose();
 						}
 						// The listed name is the file name without its .mcmf ending.
@@ -3083,13 +3083,13 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			string name = reader.ReadString();
 			MapLayer.LayerType type = (MapLayer.LayerType)reader.ReadInt32(); // area type
-			MapConverter.gdwct dataType = (MapConverter.gdwct)reader.ReadInt32();
+			MapConverter.MapLayerSubtype dataType = (MapConverter.MapLayerSubtype)reader.ReadInt32();
 			// Starts at float.MaxValue so the first line read always sets the minimum.
 			float eD = float.MaxValue;
 			MapLayer newLayer = null;
 			switch (dataType)
 			{
-				case MapConverter.gdwct.ttxlg:
+				case MapConverter.MapLayerSubtype.Point:
 				{
 					PointLayer layer = new PointLayer(this);
 					newLayer = layer;
@@ -3099,13 +3099,13 @@ namespace ElvaRo.WinForms.Charting.Maps
 					{
 						// Each item takes the next running id for this layer.
 						City c = new City(layer, this.m_iMapItemId++);
-						c.lokib(reader);
+						c.Load(reader);
 						a[i] = c;
 					}
 					layer.m_aMapItems = a;
 					break;
 				}
-				case MapConverter.gdwct.ttxlh:
+				case MapConverter.MapLayerSubtype.Line:
 				{
 					LineLayer layer = new LineLayer(this);
 					newLayer = layer;
@@ -3115,7 +3115,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					for (int i = 0; i < count; i++)
 					{
 						Line area = new Line(layer, type, this.m_iMapItemId++);
-						area.bfqun(reader);
+						area.prdfn(reader);
 						a[i] = area;
 						if (area.m_lineStyle.m_dWidth < eD)
 						{
@@ -3126,7 +3126,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					layer.m_aMapItems = a;
 					break;
 				}
-				case MapConverter.gdwct.ttxli:
+				case MapConverter.MapLayerSubtype.Area:
 				{
 					RegionLayer layer = new RegionLayer(this);
 					newLayer = layer;
@@ -3136,7 +3136,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					for (int i = 0; i < count; i++)
 					{
 						Region r = new Region(layer, type, this.m_iMapItemId++);
-						r.booqn(reader);
+						r.Import(reader);
 						a[i] = r;
 					}
 

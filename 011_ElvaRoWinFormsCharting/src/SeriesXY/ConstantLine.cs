@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 m_title.Dispose();
             }
-            m_title = new lcTitle.SeriesTitle(this, global::TitleDefaults.SeriesTitleFont);
+            m_title = new lcTitle.SeriesTitle(this);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;

@@ -72,14 +72,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // The count is read once, so the loop assumes no area adds to or removes from the
                 // list during notification.
                 for ( int n = 0; n < nCount; n++ )
-                    m_listAdditiveStencilData[n].MarkData_DataModified();
+                    m_listAdditiveStencilData[n].ProcessStencil();
             }
 
             if ( m_listSubtractiveStencilData != null )
             {
                 int nCount = m_listSubtractiveStencilData.Count;
                 for ( int n = 0; n < nCount; n++ )
-                    m_listSubtractiveStencilData[n].MarkData_DataModified();
+                    m_listSubtractiveStencilData[n].ProcessStencil();
             }
         }
 

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ValueLabel = ElvaRo.WinForms.Charting.Axes.ValueLabel;
-using ValueLabels = ElvaRo.WinForms.Charting.Axes.ValueLabels;
 using ElvaRo.WinForms.Trader.Routines;
 using System.ComponentModel.Design;
 

@@ -70,11 +70,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private const string _defaultHistogramTitle = "Histogram Signal - MACD";
         
-        internal string _macdTitle = LcTrConst.GetString(11014);
+        internal string _macdTitle = xwjxh.xbuyj(11014);
         
-        internal string _signalTitle = LcTrConst.GetString(11022);
+        internal string _signalTitle = xwjxh.xbuyj(11022);
         
-        internal string _histogramTitle = LcTrConst.GetString(11025);
+        internal string _histogramTitle = xwjxh.xbuyj(11025);
         
         internal int _longPeriodCount = _defaultLongPeriodPopularCount;
         
@@ -105,10 +105,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public MovingAverageConvergenceDivergence() : base(null, null)
         {
-            this.Title = LcTrConst.GetString(11014);
-            this.MacdTitle = LcTrConst.GetString(11014);
-            this.SignalTitle = LcTrConst.GetString(11022);
-            this.HistogramTitle = LcTrConst.GetString(11025);
+            this.Title = xwjxh.xbuyj(11014);
+            this.MacdTitle = xwjxh.xbuyj(11014);
+            this.SignalTitle = xwjxh.xbuyj(11022);
+            this.HistogramTitle = xwjxh.xbuyj(11025);
             this.BaseLineColor = Definitions.AppearanceSettings.MacdBaseLineColor;
             this.MacdLineColor = Definitions.AppearanceSettings.IndicatorCyan;
             this.SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._zeroHistogramLine.Value = 0;
             this._zeroHistogramLine.ShowInLegendBox = false;
 
-            this._zeroHistogramLine.Title.Text = LcTrConst.GetString(11049);
+            this._zeroHistogramLine.Title.Text = xwjxh.xbuyj(11049);
             this._view.ConstantLines.Add(this._zeroHistogramLine);
 
             this._segmentYAxis.Title.Text = this.Title;

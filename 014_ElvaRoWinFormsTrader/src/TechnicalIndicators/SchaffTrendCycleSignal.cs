@@ -8,7 +8,6 @@ using ElvaRo.WinForms.Trader.Routines;
 using ElvaRo.WinForms.Trader.TechnicalIndicators;
 using AxisX = ElvaRo.WinForms.Charting.Axes.AxisX;
 using AxisY = ElvaRo.WinForms.Charting.Axes.AxisY;
-using PointData = ElvaRo.WinForms.Charting.SeriesXY.PointData;
 
 
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators

@@ -8,8 +8,6 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Trader.Routines;
 
 
-using StringTable=ElvaRo.WinForms.Trader.rynno.ltzxu;
-using ValueLabel=ElvaRo.WinForms.Trader.rynno.ixaea;
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
 
@@ -176,7 +174,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Right-clicking any of the three series asks for confirmation, and Yes removes
                 // the whole indicator.
-                DialogResult result = MessageBox.Show(StringTable.xbuyj(11292) + Title + StringTable.xbuyj(11327), Title, MessageBoxButtons.YesNo);
+                DialogResult result = MessageBox.Show(xwjxh.xbuyj(11292) + Title + xwjxh.xbuyj(11327), Title, MessageBoxButtons.YesNo);
                 if (result == DialogResult.Yes)
                 {
                     RemoveIndicator();

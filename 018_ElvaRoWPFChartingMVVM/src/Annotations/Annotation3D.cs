@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns the target position in screen pixels. Without an owner an axis-value target
         /// falls back to (0, 0).
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double x, double y, int customTargetPageIndex = 0)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetLocalPixelCoords(double x, double y, int customTargetPageIndex = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// m_pnLocationScreenCoords, so a later switch to screen coordinates keeps the label where
         /// it was drawn.
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double x, double y, int customTargetPageIndex = 0)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationPixelCoordinatesInPlotAreaCoordSpace(double x, double y, int customTargetPageIndex = 0)
         {
             ElvaRo.RenderingDefinitions.PointFloat localLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
@@ -495,12 +495,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
+        internal override void FreeAllDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
             if (m_ddTargetProjection != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            base.FreeDrawData(reason);
+            base.FreeAllDrawData(reason);
         }
 
         /// <summary>

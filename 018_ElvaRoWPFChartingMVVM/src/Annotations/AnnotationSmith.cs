@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
-            if (m_axisSmith == null && m_chart.IsValidRef(m_chart, false))
+            if (m_axisSmith == null && m_chart.IsChartValid(m_chart, false))
             {
                 m_axisSmith = m_chart.m_viewSmith.Axis;
             }

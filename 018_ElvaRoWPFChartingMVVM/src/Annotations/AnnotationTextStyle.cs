@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // dependency property.
             SetDefaultFont();
             CreateDefaultShadow();
-            SetColor(m_fontRef.ToColor(ColorRD.Black));
+            SetColor(ChartUtils.ToColor(ColorRD.Black));
             // The field is set first, so the callback finds the same color and returns early.
             SetCurrentValue(ColorProperty, m_colorUI);
         }
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The old font is disposed before the default replaces it.
             if (FontRef != null) FontRef.Dispose();
 
-            FontRef = m_fontRef.CreateFont(m_fontIndexer, this);
+            FontRef = ChartUtils.CreateFont(m_fontIndexer, this);
             // Re-enters OnFontChanged with the same instance, which then only checks the link and
             // returns.
             SetCurrentValue(FontProperty, FontRef);//Reflect the change to bindings
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Rebuilds the fields that are not serialized from the values that are.
             m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
             // The indexer is derived from the deserialized font, not from the font kind.
-            m_fontIndexer = m_fontRef.ToFontIndexer(FontRef);
+            m_fontIndexer = ChartUtils.ToFontIndexer(FontRef);
         }        
         #endregion
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The new font is linked here; the old one is neither disposed nor unlinked.
             if (newValue != null) newValue.SetSubNodeOwners(AddThis);
             AddThis.FontRef = newValue;
-            AddThis.m_fontIndexer = m_fontRef.ToFontIndexer(AddThis.FontRef);
+            AddThis.m_fontIndexer = ChartUtils.ToFontIndexer(AddThis.FontRef);
             AddThis.InvalidateChart(0, null);
         }
 

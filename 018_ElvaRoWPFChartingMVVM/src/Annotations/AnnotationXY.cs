@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
                     e.NewSize = new SizeFloat(nSizeW, nSizeH);
-                    e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSizeFloat(oldSize);
+                    e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.amwgf(oldSize);
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
                     m_resizedByUser(this, e);

@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // The new instance made its own Fill and LineStyle in its constructor; they are
             // disposed before being replaced so they are not leaked.
             if (copy.m_fill != null) copy.m_fill.Dispose();
-            copy.m_fill = Fill.amylz(m_fill, true);
+            copy.m_fill = Fill.Clone(m_fill, true);
             if (copy.m_lineStyle != null) copy.m_lineStyle.Dispose();
             copy.m_lineStyle = m_lineStyle.amylz();
             copy.m_style = m_style;

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             m_labelEngineFont = FontProvider.Create(EngineFontType.amywz);
             m_labelFont = m_labelEngineFont.ToPlatFont(this);
             m_labelFill = new Fill(this);
-            m_labelFill.m_colorUI = DefaultColors.amysd;
+            m_labelFill.m_colorUI = DefaultColors.DataCursorLabelFill1;
             m_labelFill.m_color = m_labelFill.m_colorUI.ToColorRD();
             m_bShowHaircross = true;
             m_bShowLabels = true;

@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.SetColorRD(ref m_backGround.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBack), ref m_backGround.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backGround.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBack), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             if (eventType == global::FreeDrawDataReason.amwky)
             {
-                m_backGround.FreeAllDrawData();
+                m_backGround.FreeDrawData();
             }
         }
 

@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             if(m_symbol != null)
             {
-               ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData((IChartNode)m_symbol, ref m_symbolData);
+               ElvaRo.Common.InternalExtensions.InternalExtensions.amwit((IChartNode)m_symbol, ref m_symbolData);
             }
             return m_symbolData;
          }

@@ -152,10 +152,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                         // In All mode the first call finds the closest series in the view, the
                         // marker moves to that series' axis, and the call is repeated so the point
                         // is computed on the new axis.
-                        m_axisPolar.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref manipulatedP);
+                        m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
                         m_iAssignPolarAxisIndex = m_axisPolar.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
                         m_axisPolar = m_axisPolar.m_ViewBase.seriesFound.m_axisPolar;
-                        m_axisPolar.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref manipulatedP);
+                        m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
                     }
                     else
                     {
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                                 
                                 // The snapped point uses the raw cursor position, so the drag
                                 // offset is not applied while snapping.
-                                manipulatedP = m_axisPolar.m_ViewBase.FindClosestPoint(new PointFloat(x, y), seriesFound, out double dDist2);
+                                manipulatedP = m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), seriesFound, out double dDist2);
                             }
                     }
                 }

@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         x = (int)series.m_axisX.mtyav(m_dXValue, rangeMin, rangeMax);
         y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
-      if (series.SolveNearestDataPointByCoord(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
+      if (series.ancgs(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
       {
         res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;

@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     case RoundEventMarkerBase.MarkerSnapToType.None: break;
                     //=================================
                     case RoundEventMarkerBase.MarkerSnapToType.All:  //All
-                        m_axisSmith.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref rD);
+                        m_axisSmith.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), ref rD);
                         break;
                     //====
                     default:
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                             double value;
                             // A NaN result means no data point was found, in which case the
                             // unsnapped drag position is kept.
-                            PointFloat newPos = m_axisSmith.m_ViewBase.FindClosestPoint(new PointFloat(x, y), series, out value);// adapt x&y to closest data point
+                            PointFloat newPos = m_axisSmith.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), series, out value);// adapt x&y to closest data point
                             if (!newPos.IsNaN)
                                 rD = newPos;
                         }

@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
             background.m_dLongitudeMin = newValue;
             // 16384u is the same value MapBackgroundCollection uses as its event mask.
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static void OnLongitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_dLongitudeMax = newValue;
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static void OnLatitudeMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_dLatitudeMin = newValue;
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static void OnLatitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_dLatitudeMax = newValue;
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static void OnImageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
             }
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static void OnImageAlphaChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
             }
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_bVisible = newValue;
-            background.ChildPropertyChanged(16384u, null);
+            background.InvokeChanged(16384u, null);
         }
 
         internal static object CoerceLongitudeMin(DependencyObject d, object baseValue)

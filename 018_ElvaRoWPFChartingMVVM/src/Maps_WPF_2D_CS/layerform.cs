@@ -223,13 +223,13 @@ namespace Maps_WPF_2D_CS
 
         private void buttonselectdescription_Click(object sender, EventArgs e)
         {
-            Colordata_selectform selectform = new Colordata_selectform();
-            selectform.SetAndFillLayerListData(this.items);
+            FieldValueFilterForm selectform = new FieldValueFilterForm();
+            selectform.SetRecords(this.items);
 
             if (selectform.ShowDialog()==DialogResult.OK)
             {
-                List<string> descriptions = selectform.GetSelectedDescriptios();
-                string descriptionname = selectform.GetDescriptionname();
+                List<string> descriptions = selectform.GetCheckedValues();
+                string descriptionname = selectform.GetSelectedField();
 
                 listboxcolordescritions.Items.Clear();
 

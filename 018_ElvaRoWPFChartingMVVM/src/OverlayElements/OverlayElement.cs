@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       {
         // Only the cached draw data is released. The fill itself stays, so the element can be
         // drawn again.
-        m_fill.FreeAllDrawData();
+        m_fill.FreeDrawData();
         if (m_fill.m_bitmapFill != null)
           m_fill.m_bitmapFill.DisposeTexture();
       }

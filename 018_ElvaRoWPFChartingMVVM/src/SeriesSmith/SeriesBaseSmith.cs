@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                             PointFloat pt1 = m_PreCalculatedPF[i + 1];
                             float lineParam;
                             PointFloat onLine;
-                            var filteredDist = MathRoutines.RDPointDistanceFromLineSquared(pt0, pt1, mouseCoord, out onLine, out lineParam);
+                            var filteredDist = MathRoutines.PrivnGetDistanceToLine(pt0, pt1, mouseCoord, out onLine, out lineParam);
                             // A NaN distance means the perpendicular foot falls outside the
                             // segment, so the endpoints are tested instead.
                             if (!float.IsNaN(filteredDist))

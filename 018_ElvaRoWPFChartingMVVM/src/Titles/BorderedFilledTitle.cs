@@ -130,9 +130,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // Defaults are white to gray at alpha 120 of 255 (about 47% opaque), direction 270 and
             // style None.
             m_fill = new Fill(this);
-            ChartTools.CalcUIColor(ref m_fill.m_color, ColorRD.FromArgb(120, ColorRD.White),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ColorRD.FromArgb(120, ColorRD.White),
                 ref m_fill.m_colorUI);
-            ChartTools.CalcUIColor(ref m_fill.m_colorGradient, ColorRD.FromArgb(120, ColorRD.Gray),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient, ColorRD.FromArgb(120, ColorRD.Gray),
                 ref m_fill.m_colorGradientUI);
             m_fill.m_dGradientDirection = 270;
             m_fill.m_enumStyle = RectFillStyle.None;
@@ -166,9 +166,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_border = new Border(this);
             m_border.m_style = BorderType.None;
             m_border.m_dWidth = 3;
-            ChartTools.CalcUIColor(ref m_border.m_color1, ColorRD.FromArgb(180, ColorRD.Silver),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ColorRD.FromArgb(180, ColorRD.Silver),
                 ref m_border.m_color1UI);
-            ChartTools.CalcUIColor(ref m_border.m_color2, ColorRD.FromArgb(180, ColorRD.Black),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ColorRD.FromArgb(180, ColorRD.Black),
                 ref m_border.m_color2UI);
 
             //Do not remove

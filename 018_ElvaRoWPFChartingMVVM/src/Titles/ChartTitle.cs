@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // The title color defaults to DefaultColors.ChartTitleText. It is round-tripped so
             // m_color and m_colorUI agree.
-            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(DefaultColors.Title), ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(DefaultColors.Title), ref m_colorUI);
             m_dAngle = 0;
             CreateOffset();
 
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             // This runs after base.CreateShadow and replaces its settings with a drop shadow at
             // offset (1, 1) in DefaultColors.TitleShadowColor.
-            ChartTools.CalcUIColor(ref m_shadow.m_color, ChartTools.CalcColor(DefaultColors.TitleShadow), ref m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_shadow.m_color, ChartTools.CalcColor(DefaultColors.TitleShadow), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
             // it. The public constructor that takes text and styling does not run these steps.
             m_fontRef = ChartTools.ToPlatFont(m_font, this);
-            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
         }
 
         //Create shadow
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_shadow.Dispose();
             m_shadow = shadow;
             m_iDistance = distance;
-            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(color), ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(color), ref m_colorUI);
 
             //Do not remove
             SetCurrentValue(TextProperty, m_strTitleText);

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_titleInternal.m_fontRef.Dispose();
             m_titleInternal.m_fontRef = ChartTools.ToPlatFont(m_fontUI, m_titleInternal);
             // The internal title takes m_color directly and derives its own m_colorUI from it.
-            ChartTools.CalcUIColor(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
 
             //Do not remove
             SetCurrentValue(ColorProperty, m_colorUI);

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.ToPlatColor());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.amwjl());
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using SWF = System.Windows.Forms;
 using System.ComponentModel;
+using ElvaRo.Common.InternalExtensions;
 
 using TD1=ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using RD1=ElvaRo.RenderingDefinitions;

@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal override void FreeDrawData()
 		{
 			if ( m_fillGraph != null )
-				m_fillGraph.FreeAllDrawData();
+				m_fillGraph.FreeDrawData();
 
 			// The base class data is released last, after this view's own fill and zoom resources.
 			FreeAllSeriesDrawData( false );

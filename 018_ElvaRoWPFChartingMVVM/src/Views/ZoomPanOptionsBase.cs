@@ -160,8 +160,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal void HandleThemeChange()
 		{
 			// Only the two fills are told about theme changes. The line styles keep their colors.
-			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.FreeAllDrawData(); }
-			if (m_zoomRectFill != null) { m_zoomRectFill.FreeAllDrawData(); }
+			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.FreeDrawData(); }
+			if (m_zoomRectFill != null) { m_zoomRectFill.FreeDrawData(); }
 		}
 
 		/// <summary>

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             annotation.ArrowLineStyle.Color = ArrowColor;
             // Integer division: a size of 30 gives a width of 6.
             annotation.ArrowLineStyle.Width = ArrowSize/5;
-            annotation.ArrowStyleBegin = ArrowStyle.Arrow2;
+            annotation.ArrowStyleBegin = ArrowStyle.Arrow;
             annotation.TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValues;
             annotation.LocationCoordinateSystem = CoordinateSystem.RelativeCoordinatesToTarget;
             // Up places the arrow body ArrowSize above the target, so it points down at the point;

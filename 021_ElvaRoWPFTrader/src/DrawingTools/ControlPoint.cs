@@ -58,16 +58,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             SeriesEventMarker m1 = new SeriesEventMarker(c1linSrs);
             m1.Symbol.BorderWidth = 1;
-            m1.Symbol.GradientFill = GradientFillPoint.SelectiveGradient;
-            m1.Symbol.Shape = SeriesMarkerPointShape.Ellipse;
+            m1.Symbol.GradientFill = GradientFillPoint.Solid;
+            m1.Symbol.Shape = SeriesMarkerPointShape.Circle;
             m1.Symbol.Color1 = Definitions.AppearanceSettings.LineSeriesColor;
             m1.Symbol.BorderColor = borderColor;
             m1.AllowDragging = true;
 
             m1.DraggedByUser += new MouseEventHandler(eventMarker_DraggedByUser);
 
-            m1.VerticalPosition = SeriesEventMarkerVerticalPosition.Top;
-            m1.HorizontalPosition = SeriesEventMarkerHorizontalPosition.Right;
+            m1.VerticalPosition = SeriesEventMarkerVerticalPosition.AtYValue;
+            m1.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AtXValue;
             // Hidden until the owning tool's redraw makes it visible.
             m1.Visible = false;
 

@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.ellipse.Highlight = Highlight.Off;
             this.ellipse.Shadow.Visible = false;
             this.ellipse.TextStyle.Visible = false;
-            this.ellipse.Sizing = AnnotationXYSizing.CornerResizing;
+            this.ellipse.Sizing = AnnotationXYSizing.AxisValuesBoundaries;
 
             // Starts hidden; SetVisibility makes it visible once the tool state is not None.
             this.ellipse.Visible = false;

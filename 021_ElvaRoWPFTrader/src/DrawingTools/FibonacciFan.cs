@@ -374,8 +374,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // A zero-size symbol leaves only the text visible.
             marker.Symbol.BorderWidth = 0.0; marker.Symbol.Width = marker.Symbol.Height = 0.0;
 
-            marker.Label.Text = text; marker.Label.Font.Size = 16.0; marker.Label.Color = LabelColor; marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.RightOrOutside;
-            marker.VerticalPosition = SeriesEventMarkerVerticalPosition.TopOrOutside; marker.Label.Distance = -15; marker.Label.HorizontalAlign = AlignmentHorizontal.Right;
+            marker.Label.Text = text; marker.Label.Font.Size = 16.0; marker.Label.Color = LabelColor; marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AtXValue;
+            marker.VerticalPosition = SeriesEventMarkerVerticalPosition.AtYValue; marker.Label.Distance = -15; marker.Label.HorizontalAlign = AlignmentHorizontal.Right;
             // Markers start hidden until olsht has valid coordinates for them.
             marker.Offset.Y = -LabelDistance; marker.AllowUserInteraction = false; marker.Label.AllowUserInteraction = false; marker.Visible = false;
             return marker;

@@ -252,8 +252,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             marker.Label.Font.Size = 16;
             marker.Label.Color = LabelColor;
 
-            marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.Right;
-            marker.VerticalPosition = SeriesEventMarkerVerticalPosition.Auto;
+            marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AtXValue;
+            marker.VerticalPosition = SeriesEventMarkerVerticalPosition.AtYValue;
 
             marker.Label.Distance = -15;
             marker.Label.HorizontalAlign = Charting.AlignmentHorizontal.Right;

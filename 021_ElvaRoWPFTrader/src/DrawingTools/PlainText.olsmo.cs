@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			textAnnotation.AllowResize = false;
 			textAnnotation.AllowRotate = false;
 			textAnnotation.ClipInsideGraph = true;
-			textAnnotation.Style = AnnotationStyle.None;
+			textAnnotation.Style = AnnotationStyle.Rectangle;
 			textAnnotation.Fill.Style = RectFillStyle.None;
 			textAnnotation.BorderVisible = false;
 			textAnnotation.Highlight = Highlight.None;

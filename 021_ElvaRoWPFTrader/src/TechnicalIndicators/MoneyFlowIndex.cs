@@ -244,10 +244,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {            
             ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
 
-            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "0", 8, true, yAxisSeg.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
-            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("0"), 8, true, OversoldColor, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
-            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("0"), 8, true, OverboughtColor, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
-            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100, "100", 8, true, yAxisSeg.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "0", 8, true, yAxisSeg.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("0"), 8, true, OversoldColor, ElvaRo.WPF.Charting.CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("0"), 8, true, OverboughtColor, ElvaRo.WPF.Charting.CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100, "100", 8, true, yAxisSeg.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.TickAndGrid));
 
             yAxisSeg.InvalidateCustomTicks();
         }

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _indicatorLoSeries.Fill.GradientFill = Charting.GradientFill.Solid;
             // Fill style and the limits are switched together. fillEnabledPropertyChanged applies
             // the same pair, so both places must stay in step.
-            _indicatorLoSeries.Fill.Style = FillEnabled ? Charting.RectFillStyle.FullRect : Charting.RectFillStyle.None;
+            _indicatorLoSeries.Fill.Style = FillEnabled ? Charting.RectFillStyle.ColorOnly : Charting.RectFillStyle.None;
             _indicatorLoSeries.UseLimits = FillEnabled;
             // Both limits are 0, so with fill enabled the band is shaded in the positive color
             // above zero and in the negative color below it. Alpha 50 of 255 keeps the band
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // series used for drawing historical bars.
             _indicatorBarSeries = new Charting.SeriesXY.BarSeries(OwnerView, _axisX, yAxisSeg);
-            _indicatorBarSeries.Fill.Style = Charting.RectFillStyle.FullRect;
+            _indicatorBarSeries.Fill.Style = Charting.RectFillStyle.ColorOnly;
             _indicatorBarSeries.Fill.GradientFill = Charting.GradientFill.Solid;
             _indicatorBarSeries.AllowUserInteraction = false;
             OwnerView.BarSeries.Add(_indicatorBarSeries);
@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             myTarget.Begin_InternalChange(() =>
             {
                 if ((bool)e.NewValue)
-                    myTarget._indicatorLoSeries.Fill.Style = Charting.RectFillStyle.FullRect;
+                    myTarget._indicatorLoSeries.Fill.Style = Charting.RectFillStyle.ColorOnly;
                 else
                     myTarget._indicatorLoSeries.Fill.Style = Charting.RectFillStyle.None;
 

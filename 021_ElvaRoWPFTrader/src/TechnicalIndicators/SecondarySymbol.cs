@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _stockSeries.Title.Text = Title;
             _stockSeries.AllowUserInteraction = false;
             _stockSeries.IncludeInAutoFit = false;
-            _stockSeries.Packing = StockSeriesPacking.Fill;
+            _stockSeries.Packing = StockSeriesPacking.On;
             _stockSeries.Highlight = Highlight.None;
             _stockSeries.CursorTrackEnabled = TrackIndicator;
             _stockSeries.LimitYToStackSegment = LimitYToStackSegment; 

@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// to.
 			_constantLine.LimitYToStackSegment = true;
 			_constantLine.LineStyle.Width = 1.0;
-			_constantLine.LineStyle.Pattern = LinePattern.Dot2;
+			_constantLine.LineStyle.Pattern = LinePattern.Dot;
 			_constantLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_constantLine.Value = 0;
 			OwnerView.ConstantLines.Add(_constantLine);

@@ -262,13 +262,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // up.
             ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
             yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "F", 8,
-                true, yAxisSeg.MajorDivTickStyle.Color));
+                true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.Tick));
             // The oversold and overbought levels are drawn as ticks in their own colors, labeled
             // with two decimals. For example, -80 is shown as "-80.00".
-            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("F"), 8, true, OversoldColor));
-            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("F"), 8, true, OverboughtColor));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("F"), 8, true, OversoldColor, CustomTickStyle.Tick));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("F"), 8, true, OverboughtColor, CustomTickStyle.Tick));
             yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, -100, "Overbought", 8, true
-                , yAxisSeg.MajorDivTickStyle.Color));
+                , yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.Tick));
             // Custom tick changes are applied only after this call.
             yAxisSeg.InvalidateCustomTicks();
         }

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 		   lineCursor.LineStyle.Color = lineCursorColor;
 		   lineCursor.TrackPoint.Color1 = Color.FromArgb(50, 255,255,255);
 		   lineCursor.TrackPoint.Color2 = Color.FromArgb(50, 255, 255, 255);
-		   lineCursor.TrackPoint.Shape = Shape.HeartOutline;
+		   lineCursor.TrackPoint.Shape = Shape.HollowBasic;
 		   lineCursor.TrackPoint.Width -= 1;
 		   lineCursor.TrackPoint.Height -= 1;
 		   lineCursor.TrackPoint.BorderWidth = 2;
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 			// LegendBox
 			cursorLegendBox = view.LegendBoxes[0];
 			cursorLegendBox.ShowCheckboxes = false;
-			cursorLegendBox.Layout = LegendBoxLayout.Grid2Columns;
+			cursorLegendBox.Layout = LegendBoxLayout.VerticalColumnSpan;
 			cursorLegendBox.Categorization = LegendBoxCategorization.None;
 			cursorLegendBox.AllowResize = false;
 			cursorLegendBox.Highlight = Highlight.None;

@@ -30,12 +30,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal bool m_bUseEncodeEffect=true;
         internal bool m_bUseDecodeEffect = true;
         internal bool m_bUseBeginSceneEndScene = true;
-        /// <summary>
-        /// The default format and unit strings come from shared helpers, so their values are not
-        /// fixed in this file.
-        /// </summary>
-        internal string m_strLegendBoxValuesFormat = ElvaRo.Licensing.Strings.BuildCoordinateFormatString();
-        internal string m_strUnitsText = ElvaRo.Licensing.Strings.BuildUnitString("L2");
+        internal string m_strLegendBoxValuesFormat = "0.0";
+        internal string m_strUnitsText = "Units";
         internal AxisValueType m_valueType = AxisValueType.Number;
         internal bool m_bShowTextInLegendBox = true;
         internal double m_dNewTraceIntensity = 5.0;
@@ -53,9 +49,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_sClearColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
 
             CreatePalette();
-            // CreatePalette clears the dirty flag, so it is set here to force the first use to
-            // rebuild from the new palette.
-            m_palette.SetDirty();
+            // The sorted and scaled steps are built once from the new palette.
+            m_palette.UpdateStepsActual();
             ConstructTitleMember();
         }
 
@@ -94,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 CreatePalette();
             }
-            m_palette.SetDirty();
+            m_palette.UpdateStepsActual();
         }
 
         /// <summary>
@@ -207,9 +202,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_palette.Dispose();
             }
             m_palette = new ValueRangePalette(this);
-            // The palette is built with its dirty flag cleared, so adding the default steps does
-            // not mark it dirty.
-            m_palette.ClearDirty();
+            // The palette's own default steps are dropped, so only the steps below remain.
+            m_palette.ResetToDefaultSteps();
             m_palette.m_dMinValue = 0.0;
             // The default steps are transparent at 0, blue at 30, yellow at 60 and red at 100,
             // with a minimum value of 0.
@@ -253,11 +247,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         internal override void ExecPropertyChanged(object targetObject, object sourceObject, uint modificationType, string propertyModified)
         {
-            // Bit 4096 marks the palette dirty. Bits 32 and 64 are always added before the change
-            // is passed on to the owner view.
+            // Bit 4096 marks a palette change: its sorted steps are rebuilt. Bits 32 and 64 are
+            // always added before the change is passed on to the owner view.
             if ((modificationType & 4096u) == 4096u)
             {
-                m_palette.SetDirty();
+                m_palette.UpdateStepsActual();
             }
             modificationType |= 32u;
             modificationType |= 64u;

@@ -274,10 +274,10 @@ namespace ChartingMVVM_NET6.net47_maps
 			{
 				mapVersion_listBox.SelectedIndex = mapVersion_listBox.Items.Count - 1;
 			}
-			Form_VersionHandling form_version = new Form_VersionHandling(mapVersion_listBox.SelectedItem.ToString());
+			ElvaRo.WPF.ChartingMVVM.Maps.PathNameForm form_version = new ElvaRo.WPF.ChartingMVVM.Maps.PathNameForm(mapVersion_listBox.SelectedItem.ToString());
 			if(form_version.ShowDialog() == DialogResult.OK)
 			{
-				mapVersion_listBox.Items[mapVersion_listBox.SelectedIndex] = form_version.myVersion();
+				mapVersion_listBox.Items[mapVersion_listBox.SelectedIndex] = form_version.GetName();
 			}
 		}
 		

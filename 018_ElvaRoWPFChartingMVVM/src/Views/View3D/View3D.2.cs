@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     foreach (VolumeModel modelBox in this.m_listVolumeModels)
                     {
-                        modelBox.FreeDrawData();
+                        modelBox.FreeAllDrawData();
                         modelBox.Dispose();
                     }
                     this.m_listVolumeModels.Clear();

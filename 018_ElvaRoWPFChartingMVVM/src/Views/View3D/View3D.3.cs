@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_listPolygons != null)
                 foreach (Polygon3D polygon in m_listPolygons ?? Enumerable.Empty<Polygon3D>())
                 {
-                    polygon.FreeDrawData();
+                    polygon.FreeAllDrawData();
                 }
         }
 

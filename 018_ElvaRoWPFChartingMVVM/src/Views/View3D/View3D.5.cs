@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (childSender is WallBase)
             {
                 InvalidateRenderObjectsUsingWalls();
-                m_bSortingDirty = true;
+                m_bShouldRepaintWalls = true;
             }
             if (childSender is Titles.SeriesTitle3D || childSender is LegendBox3D)
             {
@@ -288,8 +288,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (sender is Camera3D)
             {
                 m_ddCamTargetPoint = null;
-                m_bSortingDirty = true;
-                if (CameraViewChanged != null)
+                m_bShouldRepaintWalls = true;
+                if (m_cameraLocationChanged != null)
                 {
                     m_chart.RaiseEvent(CameraViewChanged, new object[] { m_camera, this, m_owner });
                 }
@@ -298,8 +298,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (childSender == m_dimensions)
             {
                 m_ddCamTargetPoint = null;
-                m_bSortingDirty = true;
-                if (DimensionsChanged != null)
+                m_bShouldRepaintWalls = true;
+                if (m_view3DSizeChanged != null)
                 {
                     m_chart.RaiseEvent(DimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
                 }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(m_freeDrawDataReason);
+                m_dataCursor.FreeDrawData(m_renderingCurrentDeviceType);
             }
             base.FreeDrawData();
         }
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (polygon.m_axisX == axis || polygon.m_yAxis == axis || polygon.m_axisZ == axis)
                         {
-                            polygon.FreeDrawData();
+                            polygon.FreeAllDrawData();
                         }
                     }
                 }
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (volume.m_axisX == axis || volume.m_axisY == axis || volume.m_axisZ == axis)
                         {
-                            volume.FreeDrawData();
+                            volume.FreeAllDrawData();
                         }
                     }
                 }
@@ -486,27 +486,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (m_wallBack != null)
             {
-                m_wallBack.FreeDrawData();
+                m_wallBack.FreeAllDrawData();
             }
             if (m_wallFront != null)
             {
-                m_wallFront.FreeDrawData();
+                m_wallFront.FreeAllDrawData();
             }
             if (m_wallLeft != null)
             {
-                m_wallLeft.FreeDrawData();
+                m_wallLeft.FreeAllDrawData();
             }
             if (m_wallRight != null)
             {
-                m_wallRight.FreeDrawData();
+                m_wallRight.FreeAllDrawData();
             }
             if (m_wallTop != null)
             {
-                m_wallTop.FreeDrawData();
+                m_wallTop.FreeAllDrawData();
             }
             if (m_wallBottom != null)
             {
-                m_wallBottom.FreeDrawData();
+                m_wallBottom.FreeAllDrawData();
             }
             // Resets the MovePoint cache key, so the next move recomputes its plane.
             m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);

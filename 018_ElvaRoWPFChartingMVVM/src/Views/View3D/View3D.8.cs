@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (annoX3D.m_fill.m_bitmapFill != null)
                         {
-                            annoX3D.m_fill.m_bitmapFill.DisposeBitmap();
+                            annoX3D.m_drawData.m_bitmapFill.DisposeBitmap();
                         }
 
                         annoX3D.m_fill.Dispose();

@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // Slices are stitched into one slice map. The number of input frames becomes the
                 // slice count.
-                LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(ret, true), ret.Length);
+                LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(ret, true), ret.Length);
             }
 
             return ret != null;
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 if (slices != null)
                 {
-                    LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(slices, true), slices.Length);
+                    LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(slices, true), slices.Length);
                 }
                 else
                 {

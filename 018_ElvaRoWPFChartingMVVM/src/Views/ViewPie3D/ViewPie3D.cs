@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             _viewPie3D_InitZoomPanOptions();
             // Existing lights are disposed before the defaults replace them, so their resources
             // are released.
-            m_listLights.DisposeAllAndClear(m_listLights);
+            m_listLights.DisposeAndClearList(m_listLights);
             m_listLights = CreateDefaultLights();
             Annotations = new Annotation3DPieCollection();
             Values = new PieSliceCollection();
@@ -313,9 +313,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     pieItem.m_bDrawFill = true;
                     m_listLights.DisposeList(pieItem.m_ddLegendIcon);
                     pieItem.m_ddLegendIcon = null;
-                    if (pieItem.m_drawData != null)
+                    if (pieItem.m_fill != null)
                     {
-                        pieItem.m_drawData.FreeDrawData();
+                        pieItem.m_fill.FreeDrawData();
                     }
                 }
             }
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
                 {
-                    annotation.FreeDrawData(m_freeDrawDataReason);
+                    annotation.FreeAllDrawData(m_freeDrawDataReason);
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
         }
 
-        internal override void FreeDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.None)
+        internal override void FreeAllDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.None)
         {
             base.FreeDrawData(eDFreeDataTypeFlags);
             if (m_listAnnotations == null)
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation3DPie in m_listAnnotations)
             {
-                annotation3DPie.FreeDrawData(eDFreeDataTypeFlags);
+                annotation3DPie.FreeAllDrawData(eDFreeDataTypeFlags);
             }
         }
 
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             int num2 = (int) deviceCoords.Y;
             if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
+                m_chart.m_title.HandleMouseButtonClick(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
                 if (m_chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_chart.m_title;
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     return true;
                 }
-                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, selection: false, handleDeviceMoveAction, false);
+                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
                 if (m_legendBox3DPie.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_legendBox3DPie;
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                             if (annotation2 != annotation && annotation2.m_bSelected)
                             {
                                 annotation2.m_bSelected = false;
-                                annotation2.FreeDrawData(FreeDrawDataReason.None);
+                                annotation2.FreeAllDrawData(FreeDrawDataReason.None);
                                 flag = true;
                             }
                         }
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 foreach (PieSlice item3 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
                     ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3D title = item3.m_title;
-                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
+                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.BoundariesAffected, selection: true, handleDeviceMoveAction, false);
                     if (title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         m_mousedObject.Item = title;
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 // WheelScrolled. It consumes the wheel only if it stays non-idle.
                 if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    userInteractiveObject.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.Unknown, selection: false, handleDeviceMoveAction, false);
+                    userInteractiveObject.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
                     if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (m_listAxesPolar != null)
                 {
-                    m_listAxesPolar.Clear(m_listAxesPolar);
+                    Global.Clear(m_listAxesPolar);
                 }
                 if (m_dataCursor != null)
                 {
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (sector.m_assignedAxis == axis)
                     {
-                        sector.FreeDrawData();
+                        sector.FreeAllDrawData();
                     }
                 }
             }
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
                 {
-                    sector.FreeDrawData();
+                    sector.FreeAllDrawData();
                 }
             }
         }
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
                     {
-                        annotation.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                        annotation.m_drawData.m_bitmapFill.DestroyBackBufferContent();
                     }
                 }
             }

@@ -374,23 +374,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (m_listAreaSeriesPolar != null)
                 {
-                    m_listAreaSeriesPolar.DisposeAllAndClear();
+                    m_listAreaSeriesPolar.DisposeCollection();
                 }
                 if (m_listPolarLineSeries != null) 
                 {
-                    m_listPolarLineSeries.DisposeAllAndClear();
+                    m_listPolarLineSeries.DisposeCollection();
                 }
                 if (m_listEventMarkers != null)
                 {
-                    m_listEventMarkers.DisposeAllAndClear();
+                    m_listEventMarkers.DisposeCollection();
                 }
                 if (m_listSectors != null)
                 {
-                    m_listSectors.DisposeAllAndClear();
+                    m_listSectors.DisposeCollection();
                 }
                 if (m_listAnnotations != null)
                 {
-                    m_listAnnotations.DisposeAllAndClear();
+                    m_listAnnotations.DisposeCollection();
                 }
 
                 if (m_zoomPanOptions != null)
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         if (sector.m_axisPolar == arg0)
                         {
-                            sector.FreeDrawData();
+                            sector.FreeAllDrawData();
                         }
                     }
                 }
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (arg0 is Sector && (inAction & (int) OnChartActionEnum.SectorRecalculateTextBricks) == (int) OnChartActionEnum.SectorRecalculateTextBricks)
             {
                 Sector sector = (Sector)arg0;
-                sector.FreeDrawData();
+                sector.FreeAllDrawData();
             }
 
             base.ChildPropertyChanged(arg0, arg1, inAction, sActionName);
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                                     sector.SetCurrentValue(Sector.VisibleProperty, sector.m_bVisible);
                                 }
 
-                                sector.FreeDrawData();
+                                sector.FreeAllDrawData();
                                 bExit = true;
                                 bContinueBaseHandling = false;
                                 break;
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return enm;
         }
 
-        internal override List<SeriesBaseRound> GetAllSeries()
+        internal override List<SeriesBaseRound> GetSeriesCollection()
         {
             // Line series come before area series in the returned list, in the order of
             // GetSeriesCollectionPolar.
@@ -1303,7 +1303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 // then released from ownership.
                 if (view.m_listEventMarkers != null)
                 {
-                    view.m_listEventMarkers.DisposeAllAndClear();
+                    view.m_listEventMarkers.DisposeCollection();
                 }
                 view.m_listEventMarkers = newValue;
                 if (oldValue != null)

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				}
 				if (m_dataCursor != null)
 					m_dataCursor.Dispose();
-				ViewSize.SafeDispose(startingZoomCenterSmith);
+				ChartUtils.SafeDispose(startingZoomCenterSmith);
 			}
 			startingZoomCenterSmith = null;
 			m_Axis = null;
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// </summary>
 		public void GetViewCornerValues(out PointSmith leftTopCorner, out PointSmith rightTopCorner, out PointSmith rightBottomCorner, out PointSmith leftBottomCorner)
 		{
-			PointFloat dsize = ViewSize.SizeToPointFloat(ViewSize);
+			PointFloat dsize = ChartUtils.SizeToPointFloat(ViewSize);
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
 			rightTopCorner = m_Axis.CoordToValue(new PointFloat(dsize.X, 0), false);
 			rightBottomCorner = m_Axis.CoordToValue(dsize, false);
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if(m_Axis == null)
 				throw new ArgumentException(StringTable.Get(60952));
 			//! Convert puc zoom center to point smith.
-			PointSmith val = m_Axis.UnitCoordToValue(ViewSize.ToPointFloat(unitCenter.GetDataPoint()));
+			PointSmith val = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(unitCenter.GetDataPoint()));
             // Inverse of the conversion in SetZoomCenterStarting: the unit-circle value is moved
             // back into the axis reference space before it is written to the public zoom center.
             val.FromUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					if(annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
 					{
-						annotation.m_fill.m_bitmapFill.DisposeTexture();
+						annotation.m_fill.m_bitmapFill.FreeBitmap();
 					}
 				}
 			}
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			bool bIntervene = (BeforePanning != null && m_Axis != null);
 			if (bIntervene)
 			{
-				PointSmith tempNewCenter = m_Axis.UnitCoordToValue(ViewSize.ToPointFloat(newCenter.GetDataPoint()));
+				PointSmith tempNewCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(newCenter.GetDataPoint()));
 				tempNewCenter.FromUnitReference(m_Axis.m_dRefValue);
 
 				BeforePanningSmithEventArgs args = new BeforePanningSmithEventArgs();
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			bool bIntervene = (Panned != null && m_Axis != null);
 			if (bIntervene)
 			{
-				PointSmith tempOldCenter = m_Axis.UnitCoordToValue(ViewSize.ToPointFloat(oldCenter.GetDataPoint()));
+				PointSmith tempOldCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(oldCenter.GetDataPoint()));
 				tempOldCenter.FromUnitReference(m_Axis.m_dRefValue);
 
 				PannedSmithEventArgs args = new PannedSmithEventArgs();

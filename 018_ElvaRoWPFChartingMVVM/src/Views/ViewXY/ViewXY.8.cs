@@ -516,11 +516,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (this.m_zoomPanOptions.ZoomOutRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomOutRectFill.FreeAllDrawData();
+                    this.m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
                 }
                 if (this.m_zoomPanOptions.ZoomRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomRectFill.FreeAllDrawData();
+                    this.m_zoomPanOptions.ZoomRectFill.FreeDrawData();
                 }
             }
             base.FreeZoomDrawData();

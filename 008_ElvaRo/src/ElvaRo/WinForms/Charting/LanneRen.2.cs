@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting
             float oldScale = lmtfy;
             float oldDpi = lmtgq; // old values
 
-            lmtgq = ibifg(newDpi.ToInt32());
+            lmtgq = LoWord(newDpi.ToInt32());
             UpdateDPI();
 
             bool useNonDefaultNewWindowSize = false;
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // The width and height come from the RECT edges. For example, left 100 and
                         // right 900 give a width of 800.
-                        ibife(hwnd, 0, pRect->left, pRect->top, pRect->right - pRect->left, pRect->bottom - pRect->top, SWP_NOZORDER | SWP_NOOWNERZORDER | SWP_NOACTIVATE);
+                        SetWindowPos(hwnd, 0, pRect->left, pRect->top, pRect->right - pRect->left, pRect->bottom - pRect->top, SWP_NOZORDER | SWP_NOOWNERZORDER | SWP_NOACTIVATE);
                         invalidate = false; // window position change repaints the window
                     }
                     handled = true;

@@ -637,7 +637,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private Boolean ibjcc(ref Message message)
         {
-            int _inputCount = ibifg(message.WParam.ToInt32());
+            int _inputCount = LoWord(message.WParam.ToInt32());
             global::gtayp[] _inputs;
             try
             {
@@ -719,7 +719,7 @@ namespace ElvaRo.WinForms.Charting
                     m_fMultiTouch_FirstModValue = 0;
                     m_fMultiTouch_FirstModValueOldValue = 0;
                 }
-                if (m_chartType == ActiveView.View2D)
+                if (m_chartType == ActiveView.ViewXY)
                 {
                     m_viewXY.nihqk();
                     m_viewXY.ysdbk();
@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting
                     if (lmtbs != null)
                         lmtbs.ysdbk();
 
-                    if (m_chartType == ActiveView.View2D)
+                    if (m_chartType == ActiveView.ViewXY)
                     {
                         m_viewXY.nihqk();
                         m_viewXY.ysdbk();
@@ -808,7 +808,7 @@ namespace ElvaRo.WinForms.Charting
                 List<Charting.Axes.AxisX> _axesX = new List<Charting.Axes.AxisX>(1);
                 List<Charting.Axes.AxisY> _axesY = new List<Charting.Axes.AxisY>(1);
 
-                bool _zoomPanEnabledAndImplemented = m_chartType == ActiveView.View2D
+                bool _zoomPanEnabledAndImplemented = m_chartType == ActiveView.ViewXY
                                                     && m_viewXY.m_zoomPanOptions.m_bMultiTouchPanEnabled;
 
                 // The first move of a gesture records the start points and centre. Each later move
@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Charting
                 globalTouchCenterYNew = (int)(globalTouchIntPoints[0].Y + globalTouchIntPoints[1].Y) / 2;
 
                 double _sensitivity = 2;
-                if (m_chartType == ActiveView.View2D)
+                if (m_chartType == ActiveView.ViewXY)
                     _sensitivity = m_viewXY.m_zoomPanOptions.m_dMultiTouchSensitivity;
 
                 // Moves smaller than the minimum distance times the sensitivity are ignored. The
@@ -884,7 +884,7 @@ namespace ElvaRo.WinForms.Charting
                         MathRoutines.DistanceOfPoints(globalTouchIntPoints[0],
                         globalTouchIntPoints[1]);
 
-                    if (m_chartType == ActiveView.View2D)
+                    if (m_chartType == ActiveView.ViewXY)
                     {
                         ibimq(ref paint_enabled, _angle, ref _handlePan);
                     }
@@ -956,7 +956,7 @@ namespace ElvaRo.WinForms.Charting
                     if (_forgetMe1 != 0 || _forgetMe2 != 0)
                     {
                         // translate in x and y-axis
-                        if (m_chartType == ActiveView.View2D)
+                        if (m_chartType == ActiveView.ViewXY)
                         {
                             ibimn(_inputsCnt, ref paint_enabled, _forgetMe1, _forgetMe2);
                         }

@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
                         // zero on the first step.
                         Size size = bFirstZoom ? new Size(0, 0) : new Size(pt.X - m_pointGestureLastLocation.X, pt.Y - m_pointGestureLastLocation.Y);
                         var panning = ibjcg(gestureInfo.ietsl);
-                        m_panVelocity = new Size((int)ibifg((int)panning), ibjch((int)panning));
+                        m_panVelocity = new Size((int)LoWord((int)panning), ibjch((int)panning));
 
                         if (global::ElvaRo.WinForms.Charting.ActiveView.ViewXY == m_chartType)
                         {

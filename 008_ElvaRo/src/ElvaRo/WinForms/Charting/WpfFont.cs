@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
                 font.UpdateHeight();
 
                 UpdateParentFonts(font);
-                font.ExecPropertyChanged(0u, null);
+                font.ExecPropertyChanged(font, font, 0u, null);
             }
         }
 
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting
             x.m_strSizeDescriptor = newsize.ToString("F2");
 
             UpdateParentFonts(x);
-            x.ExecPropertyChanged(0u, null);
+            x.ExecPropertyChanged(x, x, 0u, null);
         }
 
         /// <summary>
@@ -313,19 +313,19 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         static private void UpdateParentFonts(WpfFont x)
         {
-            if (x.Parent is Titles.TitleBase)
+            if (x.m_Parent is Titles.TitleBase)
             {
-                Titles.TitleBase title = x.Parent as ElvaRo.WinForms.Charting.Titles.TitleBase;
-                title.m_font = RenderFontHelper.CreateRenderFont(title.m_fontRef);
+                Titles.TitleBase title = x.m_Parent as ElvaRo.WinForms.Charting.Titles.TitleBase;
+                title.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
                 // -1 marks the height as unknown so it is measured again.
                 title.m_fHeight = -1f;  // undefined
 
                 // An empty rectangle forces the title bounds to be laid out again.
                 title.m_rect = RenderingDefinitions.RectangleRD.Empty;
 
-                if (title.Parent is SeriesXY.BarSeries)
+                if (title.m_Parent is SeriesXY.BarSeries)
                 {
-                    SeriesXY.BarSeries barseries = title.Parent as SeriesXY.BarSeries;
+                    SeriesXY.BarSeries barseries = title.m_Parent as SeriesXY.BarSeries;
                     if (barseries.m_aValues != null)
                     {
                         var iLength = barseries.m_aValues.Length;
@@ -340,30 +340,30 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else if (title is Titles.ChartTitle)
                 {
-                    if ((title as Titles.ChartTitle).Parent is LightningChart)
+                    if ((title as Titles.ChartTitle).m_Parent is LightningChart)
                     {
-                        LightningChart chart = (title as Titles.ChartTitle).Parent as LightningChart;
+                        LightningChart chart = (title as Titles.ChartTitle).m_Parent as LightningChart;
                         // Dropping the cached bitmap makes the axes, titles and ticks render again
                         // with the new font.
                         chart.m_spBitmapAxesTitlesTicks = null;
                     }
                 }
             }
-            else if (x.Parent is Axes.AxisBase)
+            else if (x.m_Parent is Axes.AxisBase)
             {
-                Axes.AxisBase axis = x.Parent as ElvaRo.WinForms.Charting.Axes.AxisBase;
-                axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
+                Axes.AxisBase axis = x.m_Parent as ElvaRo.WinForms.Charting.Axes.AxisBase;
+                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
                 // -1 marks the scale height as unknown so it is measured again.
                 axis.m_fHeightScale = -1f;
             }
-            else if (x.Parent is Axes.AxisPolarBase)
+            else if (x.m_Parent is Axes.AxisPolarBase)
             {
-                Axes.AxisPolarBase axis = x.Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase;
-                axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
+                Axes.AxisPolarBase axis = x.m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase;
+                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
 
-                if (axis.Parent is Views.ViewPolar.ViewPolar)
+                if (axis.m_Parent is Views.ViewPolar.ViewPolar)
                 {
-                    Views.ViewPolar.ViewPolar polargraph = axis.Parent as ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar;
+                    Views.ViewPolar.ViewPolar polargraph = axis.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar;
                     // Runs in this order: layout, resize, static redraw, then invalidation from
                     // the tooltip and cursor stage.
                     polargraph.CalculateLayout();
@@ -372,58 +372,58 @@ namespace ElvaRo.WinForms.Charting
                     polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
                 }
             }
-            else if (x.Parent is Annotations.AnnotationTextStyle)
+            else if (x.m_Parent is Annotations.AnnotationTextStyle)
             {
-                Annotations.AnnotationTextStyle textstyle = x.Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationTextStyle;
-                textstyle.m_fontXREx = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
+                Annotations.AnnotationTextStyle textstyle = x.m_Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationTextStyle;
+                textstyle.m_fontXREx = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
-                if (textstyle.Parent is Annotations.AnnotationBase)
+                if (textstyle.m_Parent is Annotations.AnnotationBase)
                 {
-                    (textstyle.Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
+                    (textstyle.m_Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
                 }
             }
-            else if (x.Parent is Views.LegendBoxBase)
+            else if (x.m_Parent is Views.LegendBoxBase)
             {
-                Views.LegendBoxBase legend = x.Parent as ElvaRo.WinForms.Charting.Views.LegendBoxBase;
+                Views.LegendBoxBase legend = x.m_Parent as ElvaRo.WinForms.Charting.Views.LegendBoxBase;
 
                 // The legend cannot tell which of its fonts changed, so every legend font is
                 // rebuilt.
-                legend.m_fontSeriesTitle = RenderFontHelper.CreateRenderFont(legend.m_fontSeriesTitleRef);
-                legend.m_fontUnitsText = RenderFontHelper.CreateRenderFont(legend.m_fontUnitsTextRef);
-                legend.m_fontValueText = RenderFontHelper.CreateRenderFont(legend.m_fontValueTextRef);
-                if (x.Parent is Views.ViewXY.LegendBoxXY)
+                legend.m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
+                legend.m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
+                legend.m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
+                if (x.m_Parent is Views.ViewXY.LegendBoxXY)
                 {
-                    Views.ViewXY.LegendBoxXY legend2D = x.Parent as Views.ViewXY.LegendBoxXY;
-                    legend2D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend2D.m_fontCategoryRef);
+                    Views.ViewXY.LegendBoxXY legend2D = x.m_Parent as Views.ViewXY.LegendBoxXY;
+                    legend2D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend2D.m_fontCategoryRef);
                 }
-                else if (x.Parent is Views.View3D.LegendBox3D)
+                else if (x.m_Parent is Views.View3D.LegendBox3D)
                 {
-                    Views.View3D.LegendBox3D legend3D = x.Parent as Views.View3D.LegendBox3D;
-                    legend3D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend3D.m_fontCategoryRef);
+                    Views.View3D.LegendBox3D legend3D = x.m_Parent as Views.View3D.LegendBox3D;
+                    legend3D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
                 }
-                else if (x.Parent is Views.ViewPolar.LegendBoxPolar)
+                else if (x.m_Parent is Views.ViewPolar.LegendBoxPolar)
                 {
-                    Views.ViewPolar.LegendBoxPolar legendPolar = x.Parent as Views.ViewPolar.LegendBoxPolar;
-                    legendPolar.m_fontCategory = RenderFontHelper.CreateRenderFont(legendPolar.m_fontCategoryRef);
+                    Views.ViewPolar.LegendBoxPolar legendPolar = x.m_Parent as Views.ViewPolar.LegendBoxPolar;
+                    legendPolar.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
                 }
 
-                if (legend.Parent is Views.ViewBase)
+                if (legend.m_Parent is Views.ViewBase)
                 {
-                    (legend.Parent as Views.ViewBase).OnResize();
+                    (legend.m_Parent as Views.ViewBase).OnResize();
                 }
             }
-            else if (x.Parent is DataCursor.ResultTable)
+            else if (x.m_Parent is DataCursor.ResultTable)
             {
-                DataCursor.ResultTable table = x.Parent as ElvaRo.WinForms.Charting.DataCursor.ResultTable;
+                DataCursor.ResultTable table = x.m_Parent as ElvaRo.WinForms.Charting.DataCursor.ResultTable;
                 // Both table fonts are rebuilt because the table cannot tell which one changed.
-                table.m_titleFont33 = RenderFontHelper.CreateRenderFont(table.m_titleFont);
-                table.m_dataRowFont33 = RenderFontHelper.CreateRenderFont(table.m_dataRowFont);
+                table.m_titleFont33 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_titleFont);
+                table.m_dataRowFont33 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_dataRowFont);
             }
-            else if (x.Parent is DataCursor.DataCursor)
+            else if (x.m_Parent is DataCursor.DataCursor)
             {
-                DataCursor.DataCursor cursor = x.Parent as ElvaRo.WinForms.Charting.DataCursor.DataCursor;
-                cursor.m_labelFont33 = RenderFontHelper.CreateRenderFont(cursor.m_labelFont);
+                DataCursor.DataCursor cursor = x.m_Parent as ElvaRo.WinForms.Charting.DataCursor.DataCursor;
+                cursor.m_labelFont33 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cursor.m_labelFont);
             }
         }
 
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.ExecPropertyChanged(0u, null);
+            x.ExecPropertyChanged(x, x, 0u, null);
         }
 
         /// <summary>
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Charting
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.ExecPropertyChanged(0u, null);
+            x.ExecPropertyChanged(x, x, 0u, null);
         }
 
         /// <summary>

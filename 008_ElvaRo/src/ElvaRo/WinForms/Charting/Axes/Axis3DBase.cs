@@ -391,11 +391,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_material.Dispose();
 				}
-				jjkrh.mttkg(m_drawObject3);
-				jjkrh.mttkg(m_drawObject1);
-				jjkrh.mttkg(m_drawObject2);
-				jjkrh.mttkg(m_drawObject4);
-				jjkrh.mttkg(m_drawObject5);
+				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject3);
+				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject1);
+				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject2);
+				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject4);
+				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject5);
 			}
 			m_drawObject3 = null;
 			m_drawObject1 = null;
@@ -527,9 +527,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal override void FreeDrawData()
 		{
 			base.FreeDrawData();
-			jjkrh.mttkg(m_drawObject3);
-			jjkrh.mttkg(m_drawObject1);
-			jjkrh.mttkg(m_drawObject2);
+			ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject3);
+			ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject1);
+			ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject2);
 			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject5);
 			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject4);
 			m_drawObject3 = null;
@@ -1045,11 +1045,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
             base.ProcessUserInteraction(args, eventType, gtaws.apoit, true, false, false);
-            if (m_Chart.mtuqb == null)
+            if (m_Chart.lmtbs == null)
             {
                 return false;
             }
-            View3DBase view = m_Chart.mtuqb;
+            View3DBase view = m_Chart.lmtbs;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             bool buttonDownPrimary = eventType == UserInteractiveDeviceEventType.ButtonDown && primaryPressed;
@@ -1433,14 +1433,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             int savedDownX = m_iMouseXClick;
             int savedDownY = m_iMouseYClick;
-            m_iMouseXClick = m_Chart.mtuqb.m_pnMouseDownCoord.X;
-            m_iMouseYClick = m_Chart.mtuqb.m_pnMouseDownCoord.Y;
+            m_iMouseXClick = m_Chart.lmtbs.m_pnMouseDownCoord.X;
+            m_iMouseYClick = m_Chart.lmtbs.m_pnMouseDownCoord.Y;
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
-            SharpDX.Ray ray = m_Chart.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
-            GetDragValues(ref ray, m_Chart.mtuqb, out startValue, out currentValue);
+            SharpDX.Ray ray = m_Chart.lmtbs.mtzip(new SharpDX.Vector2(mouseX, mouseY));
+            GetDragValues(ref ray, m_Chart.lmtbs, out startValue, out currentValue);
             m_iMouseXClick = savedDownX;
             m_iMouseYClick = savedDownY;
         }
@@ -1603,15 +1603,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
-                    return CoordToAxisValue(hitPoint.X, m_Chart.mtuqb.m_dimensions.m_dWidth);
+                    return CoordToAxisValue(hitPoint.X, m_Chart.lmtbs.m_dimensions.m_dWidth);
                 }
                 if (m_dimension == AxisDimension3D.Y)
                 {
-                    return CoordToAxisValue(hitPoint.Y, m_Chart.mtuqb.m_dimensions.m_dHeight);
+                    return CoordToAxisValue(hitPoint.Y, m_Chart.lmtbs.m_dimensions.m_dHeight);
                 }
                 if (m_dimension == AxisDimension3D.Z)
                 {
-                    return CoordToAxisValue(hitPoint.Z, m_Chart.mtuqb.m_dimensions.m_dDepth);
+                    return CoordToAxisValue(hitPoint.Z, m_Chart.lmtbs.m_dimensions.m_dDepth);
                 }
             }
             return double.NaN;

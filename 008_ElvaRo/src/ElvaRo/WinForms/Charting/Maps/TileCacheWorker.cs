@@ -28,9 +28,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_bContinue = true;
 
             // Setup a Cache Folder
-            if (m_tileLayer != null && m_tileLayer.m_ownerCtrl != null)
+            if (m_tileLayer != null && m_tileLayer.m_map != null)
             {
-                m_cacheWorker = new TileDiskCache(this, m_tileLayer.m_ownerCtrl.m_strTileDiskCacheFolder);
+                m_cacheWorker = new TileDiskCache(this, m_tileLayer.m_map.m_strTileDiskCacheFolder);
             }
             else
             {
@@ -119,11 +119,11 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             // Registers the layer with the owner's worker list only once, even if SetLayer is
             // called repeatedly.
-            if (m_tileLayer != null && m_tileLayer.m_ownerCtrl != null
-                && m_tileLayer.m_ownerCtrl.m_tileWorkerThreads != null
-                && !m_tileLayer.m_ownerCtrl.m_tileWorkerThreads.Contains(m_tileLayer))
+            if (m_tileLayer != null && m_tileLayer.m_map != null
+                && m_tileLayer.m_map.nvkjk != null
+                && !m_tileLayer.m_map.nvkjk.Contains(m_tileLayer))
             {
-                m_tileLayer.m_ownerCtrl.m_tileWorkerThreads.Add(m_tileLayer);
+                m_tileLayer.m_map.nvkjk.Add(m_tileLayer);
             }
 
             if (m_cacheWorker != null)
@@ -221,10 +221,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         public void StopWorker()
         {
-            if (m_tileLayer != null && m_tileLayer.m_ownerCtrl != null
-                && m_tileLayer.m_ownerCtrl.m_tileWorkerThreads != null)
+            if (m_tileLayer != null && m_tileLayer.m_map != null
+                && m_tileLayer.m_map.nvkjk != null)
             {
-                m_tileLayer.m_ownerCtrl.m_tileWorkerThreads.Remove(m_tileLayer);
+                m_tileLayer.m_map.nvkjk.Remove(m_tileLayer);
             }
 
             m_bContinue = false;
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void ReBuildDiskCacheFolder()
         {
-            m_cacheWorker.m_strDiskFolder = m_tileLayer.m_ownerCtrl.m_strTileDiskCacheFolder;
+            m_cacheWorker.m_strDiskFolder = m_tileLayer.m_map.m_strTileDiskCacheFolder;
             m_cacheWorker.CreateCacheFolder();
         }
 

@@ -1,4 +1,4 @@
-// TileDiskCache: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileDiskCache.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
+// TileDiskCache: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileDiskCache.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none. Its provider is 008's TileCacheWorker (016's TileProvider: same owner layer and disk-cache folder).
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         private string m_strPathWithBackslash;
 
         [NonSerialized]
-        private TileProvider m_tileProvider;
+        private TileCacheWorker m_tileProvider;
 
         [NonSerialized]
         internal TileLayer.LayerType m_layerType;
@@ -52,31 +52,31 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_tileProvider = null;
         }
 
-        public TileDiskCache(TileProvider tileProvider)
+        public TileDiskCache(TileCacheWorker tileProvider)
         {
             m_tileProvider = tileProvider;
 
             if (m_tileProvider != null)
             {
-                if (m_tileProvider.m_tpOwner != null)
+                if (m_tileProvider.m_tileLayer != null)
                 {
-                    m_layerType = m_tileProvider.m_tpOwner.m_layerType;
+                    m_layerType = m_tileProvider.m_tileLayer.m_layerType;
                 }
             }
 
             Construct();
         }
 
-        public TileDiskCache(TileProvider tileProvider, string path)
+        public TileDiskCache(TileCacheWorker tileProvider, string path)
         {
             m_tileProvider = tileProvider;
             m_strPath = path;
             
             if (m_tileProvider != null)
             {
-                if (m_tileProvider.m_tpOwner != null)
+                if (m_tileProvider.m_tileLayer != null)
                 {
-                    m_layerType = m_tileProvider.m_tpOwner.m_layerType;
+                    m_layerType = m_tileProvider.m_tileLayer.m_layerType;
                 }
             }
 
@@ -100,13 +100,13 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (m_tileProvider != null)
             {
-                if (m_tileProvider.m_tpOwner != null)
+                if (m_tileProvider.m_tileLayer != null)
                 {
-                    if (m_tileProvider.m_tpOwner.m_map != null)
+                    if (m_tileProvider.m_tileLayer.m_map != null)
                     {
-                        if (m_tileProvider.m_tpOwner.m_map.m_owner != null)
+                        if (m_tileProvider.m_tileLayer.m_map.m_owner != null)
                         {
-                            m_tileLayer = m_tileProvider.m_tpOwner;
+                            m_tileLayer = m_tileProvider.m_tileLayer;
                         }
                     }
                 }
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void UpdatePathWithBackslash()
         {
             if (m_tileLayer == null && m_tileProvider != null)
-                m_tileLayer = m_tileProvider.m_tpOwner;
+                m_tileLayer = m_tileProvider.m_tileLayer;
 
             if (m_tileLayer != null)
             {
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// Returns true only when the owner actually changes. Layer type is then taken from the new
         /// owner's layer. The file path is not rebuilt.
         /// </summary>
-        internal bool SetOwner(TileProvider ownerNode)
+        internal bool SetOwner(TileCacheWorker ownerNode)
         {
             if (ownerNode != null)
             {

@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (owner.m_iAlphaLevel == newValue)
                 return;
             owner.m_iAlphaLevel = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (owner.m_bAboveVectorMap == newValue)
                 return;
             owner.m_bAboveVectorMap = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (owner.m_fetchState != FetchState.Idle)
                 owner.SetView(owner.m_lonWest, owner.m_latNorth, owner.m_lonWidth, owner.m_latHeight, owner.m_xPixels, owner.m_yPixels);
             else
-                owner.RaiseChanged(0, null);
+                owner.InvalidateChart(0, null);
         }
         
         /// <summary>
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (owner.m_fetchState != FetchState.Idle)
                 owner.SetView(owner.m_lonWest, owner.m_latNorth, owner.m_lonWidth, owner.m_latHeight, owner.m_xPixels, owner.m_yPixels);
             else
-                owner.RaiseChanged(0, null);
+                owner.InvalidateChart(0, null);
         }
         
         /// <summary>
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (owner.m_fetchState != FetchState.Idle)
                 owner.SetView(owner.m_lonWest, owner.m_latNorth, owner.m_lonWidth, owner.m_latHeight, owner.m_xPixels, owner.m_yPixels);
             else
-                owner.RaiseChanged(0, null);
+                owner.InvalidateChart(0, null);
         }
         
         /// <summary>
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
                                     
             owner.m_iMaxZoomLevel = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
 
             owner.m_bVisible = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 owner.Reload(false);
             }
 
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             owner.m_strHEREApiKey = newValue;
             
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             owner.m_bHEREUseProduction = newValue;
 
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
          /// <summary>
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                     // it was invalidated (by Reload or InvalidateTiles) or its
                                     // earlier fetch failed. Tiles that are Loaded or Pending are
                                     // left alone.
-                                    if (tile.State == Tile.TileState.Invalidated || tile.State == Tile.TileState.Failed)
+                                    if (tile.MapState == Tile.TileState.Invalidated || tile.MapState == Tile.TileState.Failed)
                                     {
                                         tilePositionsToAdd.Add(new PointInt(x, y));
                                     }
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         private bool IsTileUpToDate(Tile tile, int tilePositionX, int tilePositionY, int zoomLevel, LayerType layerType)
         {
-            return (tile != null && tile.State == Tile.TileState.Loaded && tile.ZoomLevel == zoomLevel &&
+            return (tile != null && tile.MapState == Tile.TileState.Loaded && tile.ZoomLevel == zoomLevel &&
                 tile.TileLayerType == layerType && tile.TileX == tilePositionX && tile.TileY == tilePositionY &&
                 tile.ImageBuffer != null);
         }
@@ -1773,7 +1773,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                     // not guard that lock.
                                     if (tile != null && 0 <= tile.TextureIndex)
                                     {
-                                        if (tile.State == Tile.TileState.Failed)
+                                        if (tile.MapState == Tile.TileState.Failed)
                                         {
                                             // Tile has errors, don't draw it.
                                             continue;
@@ -1834,7 +1834,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             // again, but are still drawn while they keep an image.
                             if (this.IsTileUpToDate(tile, tileX, tileY, tileZoomLevel, layerType))
                             {
-                                if (tile.State == Tile.TileState.Loaded)
+                                if (tile.MapState == Tile.TileState.Loaded)
                                 {
                                     newTilesCache.Add(tileIndex, tile);
                                 }
@@ -1960,15 +1960,15 @@ namespace ElvaRo.WinForms.Charting.Maps
                     int whichWorker = m_iNextFetcher;
                     foreach (Tile tile in newTiles)
                     {
-                        if (tile.State != Tile.TileState.Invalidated && tile.State != Tile.TileState.Failed)
+                        if (tile.MapState != Tile.TileState.Invalidated && tile.MapState != Tile.TileState.Failed)
                         {
-                            tile.State = Tile.TileState.Pending;
+                            tile.MapState = Tile.TileState.Pending;
                         }
                         // A failed tile is moved to Invalidated and requeued. Since Invalidated is
                         // left unchanged, it is never turned into Pending.
-                        if (tile.State == Tile.TileState.Failed)
+                        if (tile.MapState == Tile.TileState.Failed)
                         {
-                            tile.State = Tile.TileState.Invalidated;
+                            tile.MapState = Tile.TileState.Invalidated;
                         }
                         tile.FetcherIndex = whichWorker;
                         tile.RequestTime = ne;
@@ -2082,7 +2082,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     Tile tile = de.Value as Tile;
                     if (tile != null)
                     {
-                        tile.State = Tile.TileState.Invalidated;
+                        tile.MapState = Tile.TileState.Invalidated;
                     }
                 }
             }

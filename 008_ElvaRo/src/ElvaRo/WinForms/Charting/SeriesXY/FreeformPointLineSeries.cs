@@ -3036,8 +3036,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // index.
                         points = m_aPoints[(this.m_iIndexOfFirstPointInArray + i) % arrayLen];
                         sLine = String.Format(("{0}" + oSeparator.ToString() + "{1}"), 
-                            ChartTools.DoubleToString(points.X, oDecimalSeparator), 
-                            ChartTools.DoubleToString(points.Y, oDecimalSeparator));
+                            ChartTools.DoubleValueToLineCSV(points.X, oDecimalSeparator), 
+                            ChartTools.DoubleValueToLineCSV(points.Y, oDecimalSeparator));
                         write.WriteLine(sLine);
                     }
                 }
@@ -3059,12 +3059,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         sLine = String.Format(("{0}" + oSeparator.ToString()
                             + "{1}" + oSeparator.ToString() + "{2}" + oSeparator.ToString()
                             + "{3}" + oSeparator.ToString() + "{4}" + oSeparator.ToString() + "{5}"),
-                            ChartTools.DoubleToString(points.X, oDecimalSeparator),
-                            ChartTools.DoubleToString(points.Y, oDecimalSeparator),
-                            ChartTools.DoubleToString(points.ErrorXMinus, oDecimalSeparator),
-                            ChartTools.DoubleToString(points.ErrorXPlus, oDecimalSeparator),
-                            ChartTools.DoubleToString(points.ErrorYMinus, oDecimalSeparator),
-                            ChartTools.DoubleToString(points.ErrorYPlus, oDecimalSeparator));
+                            ChartTools.DoubleValueToLineCSV(points.X, oDecimalSeparator),
+                            ChartTools.DoubleValueToLineCSV(points.Y, oDecimalSeparator),
+                            ChartTools.DoubleValueToLineCSV(points.ErrorXMinus, oDecimalSeparator),
+                            ChartTools.DoubleValueToLineCSV(points.ErrorXPlus, oDecimalSeparator),
+                            ChartTools.DoubleValueToLineCSV(points.ErrorYMinus, oDecimalSeparator),
+                            ChartTools.DoubleValueToLineCSV(points.ErrorYPlus, oDecimalSeparator));
                         write.WriteLine(sLine);
                     }
                 }
@@ -3221,7 +3221,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (!float.IsNaN(coord.X))
                     {
                         coord.Y = (float)Math.Floor((double)(m_axisY.ValueToCoordNonDPI(point.m_Y) + 0.5f));
-                        float dist = MathRoutines.Distance(coord, mousePoint);
+                        float dist = MathRoutines.DistanceOfPoints(coord, mousePoint);
                         if (dist < minDist)
                         {
                             minDist = dist;
@@ -3369,7 +3369,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float coordX = m_axisX.ValueToCoordF(x, false, segment);
             float coordY = m_axisY.ValueToCoordNonDPI(y);
             ElvaRo.RenderingDefinitions.PointFloat coord = new ElvaRo.RenderingDefinitions.PointFloat(coordX, coordY);
-            float dist = MathRoutines.Distance(startPoint, coord);
+            float dist = MathRoutines.DistanceOfPoints(startPoint, coord);
             if (dist < minDist)
             {
                 minDist = dist;

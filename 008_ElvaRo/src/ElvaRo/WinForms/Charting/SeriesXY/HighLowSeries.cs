@@ -542,7 +542,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             Fill value = (Fill)e.NewValue;
             if (Object.ReferenceEquals(obj.m_fillReverse, value)) return;
             obj.SetReverseFill(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             LineStyle value = (LineStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_lineStyle, value)) return;
             ChartNode.SetPropertyValue(ref obj.m_lineStyle, value, obj, obj.CreateLineStyleHigh);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             LineStyle value = (LineStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_lineStyleLow, value)) return;
             obj.SetLineStyleLow(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointShapeStyle value = (PointShapeStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_pointStyleLow, value)) return;
             obj.SetPointStyleLow(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointShapeStyle value = (PointShapeStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_pointStyleHigh, value)) return;
             obj.SetPointStyleHigh(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bLineVisible == value) return;
             obj.m_bLineVisible = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -614,7 +614,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bLineVisibleLow == value) return;
             obj.m_bLineVisibleLow = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bPointsVisibleLow == value) return;
             obj.m_bPointsVisibleLow = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bPointsVisibleHigh == value) return;
             obj.m_bPointsVisibleHigh = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
         #endregion
 
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 obj.HandlePointsChanged(newValue, false);
             }
             // Report a property change situation; but ensure the DirectX graphics have updated.
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
         #endregion
 

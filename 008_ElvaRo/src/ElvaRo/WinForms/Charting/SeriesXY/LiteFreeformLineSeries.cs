@@ -861,7 +861,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					while (uwnvk(pointIndex, ref block, ref blockStart, out var point))
 					{
 						PointFloat pointCoord = view.ValueToCoordinate(point.X, point.Y, top, height, m_axisX, m_axisY);
-						float pointDistance = MathRoutines.Distance(pointCoord, mousePosition);
+						float pointDistance = MathRoutines.DistanceOfPoints(pointCoord, mousePosition);
 						if (pointDistance < nearestDistance)
 						{
 							nearestDistance = pointDistance;

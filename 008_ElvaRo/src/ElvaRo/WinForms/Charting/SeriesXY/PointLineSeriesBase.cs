@@ -1761,12 +1761,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (cursor.m_bSnapToNearestDataPoint || !this.m_bLineVisible)
 			{
 				PointDouble2D _result = this.SolveNearestDataPoint((int)MouseLocation.X, (int)MouseLocation.Y, out foundPoint);
-				fDistance = foundPoint.IsNaN ? float.MaxValue : MathRoutines.Distance(foundPoint, MouseLocation);
+				fDistance = foundPoint.IsNaN ? float.MaxValue : MathRoutines.DistanceOfPoints(foundPoint, MouseLocation);
 				return _result;
 			}
 
 			PointDouble2D result = SolveCursorPointOnLine(MouseLocation, cursor, out foundPoint);
-			fDistance = foundPoint.IsNaN ? float.MaxValue : MathRoutines.Distance(foundPoint, MouseLocation);
+			fDistance = foundPoint.IsNaN ? float.MaxValue : MathRoutines.DistanceOfPoints(foundPoint, MouseLocation);
 			return result;
 		}
 
@@ -1934,12 +1934,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// Within 5 px of the nearest data point, or on its exact Y, the cursor snaps
 				// vertically to that point's value while keeping the mouse X. The previous data
 				// point is then checked and taken instead if it lies closer to the mouse.
-				if (MathRoutines.Distance(new PointFloat(fXCoord, fYCoord), state.FoundPoint) < 5
+				if (MathRoutines.DistanceOfPoints(new PointFloat(fXCoord, fYCoord), state.FoundPoint) < 5
 					|| state.FoundPoint.Y == fYCoord)
 				{
 					state.FoundPoint.X = input.MouseLocation.X;
 					state.FoundPoint.Y = fYCoord;
-					float fDistanceOfPreviousRenderedPoint = MathRoutines.Distance(state.FoundPoint, ptMouse);
+					float fDistanceOfPreviousRenderedPoint = MathRoutines.DistanceOfPoints(state.FoundPoint, ptMouse);
 
 					pX = point.m_X;
 					pP = point.m_Y;
@@ -1947,7 +1947,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// get the previous point
 					point = this.GetDataPoint(this.m_iCursorPointIndex + state.FoundOffset - 1);
 					PointFloat _ptOldRenderedPoint = new PointFloat(this.m_xAxis.ValueToCoordF(point.m_X, false, null), this.m_yAxis.ValueToCoordPx(point.m_Y));
-					if (MathRoutines.Distance(_ptOldRenderedPoint, ptMouse) < fDistanceOfPreviousRenderedPoint)
+					if (MathRoutines.DistanceOfPoints(_ptOldRenderedPoint, ptMouse) < fDistanceOfPreviousRenderedPoint)
 					{
 						state.FoundPoint = _ptOldRenderedPoint;
 						pX = point.m_X;

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // Leading and trailing points with an invalid X are skipped to find
                             // the real pixel extent. If every point but the last is invalid,
                             // XBottom becomes NaN and the range test fails.
-                            while (ChartTools.PointIsInvalid(XTop) && ind < block.pointCoords.Length - 1)
+                            while (ChartTools.IsNaN(XTop) && ind < block.pointCoords.Length - 1)
                             {
                                 ind++;
                                 XTop = block.pointCoords[ind].X;
@@ -112,7 +112,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             {
                                 ind = block.pointCoords.Length - 1;
                                 XBottom = block.pointCoords[ind].X;
-                                while (ChartTools.PointIsInvalid(XBottom) && 0 < ind)
+                                while (ChartTools.IsNaN(XBottom) && 0 < ind)
                                 {
                                     ind--;
                                     XBottom = block.pointCoords[ind].X;
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 /// current pixel value
                 MappingPoint pointPixel = blockVar[indexMid];
-                if (ChartTools.PointIsInvalid(pointPixel.X))
+                if (ChartTools.IsNaN(pointPixel.X))
                 {
                     if (SkipToValidPointForSolveResult(xCoord, blockVar, ref start, ref blocksForMyXMaxIndex, m_axisX.m_bReversed))
                         continue;
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // stepped over once so that the scan reaches the next valid point beyond it.
             while (start < max)
             {
-                if (blockVar[start].PointCount == 0 || ChartTools.PointIsInvalid(blockVar[start].X))
+                if (blockVar[start].PointCount == 0 || ChartTools.IsNaN(blockVar[start].X))
                     start++;
                 else
                 {
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Reset start unless it landed on a valid point that does not lie past xCoord in the
             // axis direction, so the search never skips over the target.
-            if (ChartTools.PointIsInvalid(blockVar[start].X) || (blockVar[start].X < xCoord && reversed) || (xCoord < blockVar[start].X && !reversed))
+            if (ChartTools.IsNaN(blockVar[start].X) || (blockVar[start].X < xCoord && reversed) || (xCoord < blockVar[start].X && !reversed))
                 start = noCheckStart;
 
             if (start != noCheckStart)
@@ -533,7 +533,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // the other end.
             while (start < max)
             {
-                if (blockVar[max].PointCount == 0 || ChartTools.PointIsInvalid(blockVar[max].X))
+                if (blockVar[max].PointCount == 0 || ChartTools.IsNaN(blockVar[max].X))
                     max--;
                 else
                 {
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Reset max unless it landed on a valid point that does not lie before xCoord in the
             // axis direction; the mirror of the check made on start.
-            if (ChartTools.PointIsInvalid(blockVar[max].X) || (xCoord < blockVar[max].X && reversed) || (blockVar[max].X < xCoord && !reversed))
+            if (ChartTools.IsNaN(blockVar[max].X) || (xCoord < blockVar[max].X && reversed) || (blockVar[max].X < xCoord && !reversed))
                 max = noCheckMax;
            
             // True means a bound moved and the binary search can retry; false tells the caller no

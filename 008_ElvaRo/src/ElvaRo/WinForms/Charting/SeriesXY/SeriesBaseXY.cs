@@ -2175,13 +2175,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        float tempdiff = MathRoutines.GetPointSquaredLength(pp1, pp2, mp, out PointFloat p, out float segmentPosition);
+                        float tempdiff = MathRoutines.RDPointDistanceFromLineSquared(pp1, pp2, mp, out PointFloat p, out float segmentPosition);
 
                         // NaN means no perpendicular foot lies on the segment, so the two end
                         // points are tried as point hits.
                         if (float.IsNaN(tempdiff))
                         {
-                            tempdiff = MathRoutines.GetPointSquaredLength(pp1, mp);
+                            tempdiff = MathRoutines.RelativeDistanceOfPoints(pp1, mp);
                             if (tempdiff <= dist)
                             {
                                 dist = tempdiff;
@@ -2200,7 +2200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 }
                             }
 
-                            tempdiff = MathRoutines.GetPointSquaredLength(pp2, mp);
+                            tempdiff = MathRoutines.RelativeDistanceOfPoints(pp2, mp);
                             if (tempdiff <= dist)
                             {
                                 dist = tempdiff;
@@ -2841,11 +2841,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (!usePointArray)
                 {
                     float newp1 = dp1;
-                    var ret = MathRoutines.GetPointSquaredLength(temp1, temp2, ip1, out PointFloat ret1_, out float segmentPosition);
+                    var ret = MathRoutines.RDPointDistanceFromLineSquared(temp1, temp2, ip1, out PointFloat ret1_, out float segmentPosition);
 
                     if (float.IsNaN(ret))
                     {
-                        ret = MathRoutines.GetPointSquaredLength(ip1, temp1);
+                        ret = MathRoutines.RelativeDistanceOfPoints(ip1, temp1);
                         if (ret < dp1)
                         {
                             returnPoint = temp1;
@@ -2853,7 +2853,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             dp1 = ret;
                         }
 
-                        ret = MathRoutines.GetPointSquaredLength(ip1, temp2);
+                        ret = MathRoutines.RelativeDistanceOfPoints(ip1, temp2);
                         if (ret < dp1)
                         {
                             returnPoint = temp2;

@@ -177,18 +177,18 @@ namespace ElvaRo.WinForms.Charting.Titles
 						double dataY = 0.0;
 						if (owner.m_in_axisX != null)
 							owner.m_in_axisX.CoordToValue(this.m_iLockAutoPositionX, out dataX, false, false);
-						else if ((ChartExtensions.IsValid(this.m_owner_chart, false)
-							&& this.m_owner_chart.m_viewXY != null
-							&& this.m_owner_chart.m_viewXY.m_listXAxes != null
-							&& this.m_owner_chart.m_viewXY.m_listXAxes.Count > 0))
-							this.m_owner_chart.m_viewXY.m_listXAxes[0].CoordToValue(this.m_iLockAutoPositionX, out dataX, false, false);
+						else if ((ChartExtensions.IsValid(this.m_Chart, false)
+							&& this.m_Chart.m_viewXY != null
+							&& this.m_Chart.m_viewXY.m_listXAxes != null
+							&& this.m_Chart.m_viewXY.m_listXAxes.Count > 0))
+							this.m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(this.m_iLockAutoPositionX, out dataX, false, false);
 						if (owner.m_in_axisY != null)
 							owner.m_in_axisY.CoordToValue(this.m_iLockAutoPositionY, out dataY, false);
-						else if ((ChartExtensions.IsValid(this.m_owner_chart, false)
-							&& this.m_owner_chart.m_viewXY != null
-							&& this.m_owner_chart.m_viewXY.m_listYAxes != null
-							&& this.m_owner_chart.m_viewXY.m_listYAxes.Count > 0))
-							this.m_owner_chart.m_viewXY.m_listYAxes[0].CoordToValue(this.m_iLockAutoPositionY, out dataY, false);
+						else if ((ChartExtensions.IsValid(this.m_Chart, false)
+							&& this.m_Chart.m_viewXY != null
+							&& this.m_Chart.m_viewXY.m_listYAxes != null
+							&& this.m_Chart.m_viewXY.m_listYAxes.Count > 0))
+							this.m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(this.m_iLockAutoPositionY, out dataY, false);
 						this.m_HelpVariables_userDataLockAutoPosition = new DataPoint2D(dataX, dataY);
 					}
 				}
@@ -222,18 +222,18 @@ namespace ElvaRo.WinForms.Charting.Titles
 				// view. With no axis at all, dataX stays 0.0.
 				if (owner.m_in_axisX != null)
 					owner.m_in_axisX.CoordToValue(x, out dataX, false, false);
-				else if ((ChartExtensions.IsValid(this.m_owner_chart, false)
-					&& this.m_owner_chart.m_viewXY != null
-					&& this.m_owner_chart.m_viewXY.m_listXAxes != null
-					&& this.m_owner_chart.m_viewXY.m_listXAxes.Count > 0))
-					this.m_owner_chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out dataX, false, false);
+				else if ((ChartExtensions.IsValid(this.m_Chart, false)
+					&& this.m_Chart.m_viewXY != null
+					&& this.m_Chart.m_viewXY.m_listXAxes != null
+					&& this.m_Chart.m_viewXY.m_listXAxes.Count > 0))
+					this.m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out dataX, false, false);
 				if (owner.m_in_axisY != null)
 					owner.m_in_axisY.CoordToValue(y, out dataY, false);
-				else if ((ChartExtensions.IsValid(this.m_owner_chart, false)
-					&& this.m_owner_chart.m_viewXY != null
-					&& this.m_owner_chart.m_viewXY.m_listYAxes != null
-					&& this.m_owner_chart.m_viewXY.m_listYAxes.Count > 0))
-					this.m_owner_chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out dataY, false);
+				else if ((ChartExtensions.IsValid(this.m_Chart, false)
+					&& this.m_Chart.m_viewXY != null
+					&& this.m_Chart.m_viewXY.m_listYAxes != null
+					&& this.m_Chart.m_viewXY.m_listYAxes.Count > 0))
+					this.m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out dataY, false);
 
 				this.m_userDataLockAutoPosition = new PointDouble2D(dataX, dataY);
 			}

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			m_lineStyleTargetCrosshair.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleTargetCrosshair.m_colorUI);
 		}
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double xy, double yy, int ic = 0)
+		internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetLocationOnControl(double xy, double yy, int ic = 0)
 		{
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 			{
@@ -88,14 +88,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				}
 				// Axis-value targets are projected on every call, so the marker follows camera
 				// changes.
-				var vPxl = (m_owner as View3DBase).Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
+				var vPxl = (m_owner as View3DBase).ValuesToPixels(new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
 				return new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 
 			return new ElvaRo.RenderingDefinitions.PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
 		}
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double xy, double yy, int ic = 0)
+		internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationOnControl(double xy, double yy, int ic = 0)
 		{
 			// Any coordinate system other than the two handled here leaves the location at (0, 0).
 			ElvaRo.RenderingDefinitions.PointFloat ptLocationInControl = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			ElvaRo.RenderingDefinitions.PointFloat[] vtxData = new ElvaRo.RenderingDefinitions.PointFloat[vertCount];
 			for (int i = 0; i < vertCount; ++i)
 			{
-				var vPxl = ow.Convert3DWorldCoordToScreenCoord(axisVals[i], false);
+				var vPxl = ow.ValuesToPixels(axisVals[i], false);
 				vtxData[i] = new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 

@@ -15,24 +15,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Only Full releases resources. Every other option just marks geometry dirty and returns,
         /// and Text also clears the measured text box so the next MeasureText pass measures again.
         /// </summary>
-        internal virtual void FreeDrawData(FreeDrawDataReason option = FreeDrawDataReason.Basic)
+        internal virtual void FreeDrawData(DataCleanupOption option = DataCleanupOption.Basic)
         {
-            if (option != FreeDrawDataReason.Full)
+            if (option != DataCleanupOption.Full)
             {
                 m_bRefreshDraw = true;
                 // The dirty array may still be null here, so it is checked first. Only the index-0
                 // slot is flagged.
                 if (m_aIsDrawDataDirty != null)
                     m_aIsDrawDataDirty[0] = true;
-                if (option == FreeDrawDataReason.Text)
+                if (option == DataCleanupOption.Text)
                     m_rectText = RectangleRD.Empty;
                 return;
             }
             m_rectText = RectangleRD.Empty;
             FreeArrowData();
-            bool anyCorner = (option == FreeDrawDataReason.Medium ||
-                              option == FreeDrawDataReason.Full ||
-                              option == FreeDrawDataReason.Final);
+            bool anyCorner = (option == DataCleanupOption.Medium ||
+                              option == DataCleanupOption.Full ||
+                              option == DataCleanupOption.Final);
             FreeGeometry(0, anyCorner);
             FreeGeometry(1, anyCorner);
             FreeFillData();
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     MessageType.InvalidOwnerViewForItem, Environment.NewLine +
                     "View mismatch: Updated view instance is different than owner of the item.",
                     true);
-            return (m_owner != null && view != null && m_owner == view && m_chart.IsValidRef(m_owner, false));
+            return (m_owner != null && view != null && m_owner == view && m_chart.IsAlive(m_owner, false));
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }, (float)m_lineStyleArrow.m_dWidth,
                         RenderHelpers.ToRenderPattern(m_lineStyleArrow.m_enumPattern), m_lineStyleArrow.m_iPatternScale,
                         (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.RenderColor,
-                        m_lineStyleArrow.m_color.ToRaw(),
+                        m_lineStyleArrow.m_colorValue.ToRaw(),
                         (RenderArrowStyle)m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator,
                         (RenderArrowStyle)m_arrowStyleEnd, m_fArrowEndWidthMultiplicator,
                         (float)m_dArrowHeadLength,
@@ -235,9 +235,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             pntDrawPoint = Vector2.TransformCoordinate(pntDrawPoint, matrixTransform);
             PointFloat pntDrawPointF = new PointFloat(pntDrawPoint.X, pntDrawPoint.Y);
 
-            DrawData fillItem;
-            DrawData borderItem;
-            DrawData roundedItem;
+            RenderItem fillItem;
+            RenderItem borderItem;
+            RenderItem roundedItem;
             // The builders receive this view's existing items by ref, so they can reuse or replace
             // them.
             if (iSeriesIndex == 0)
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
 
-            DrawData shadowItem = null;
+            RenderItem shadowItem = null;
             // A shadow is made only from a fill item. Without one the stored shadow becomes null.
             if (fillItem != null)
             {
@@ -355,10 +355,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 alignHoriz, alignVert, m_dAngle, m_iAutoSizePadding,
                 out pntTextPosition, out pntTextOrigin);
 
-            DrawData[] hitItems = null;
-            DrawData hitShape = null;
-            DrawData hitBorder = null;
-            DrawData hitArrow = null;
+            RenderItem[] hitItems = null;
+            RenderItem hitShape = null;
+            RenderItem hitBorder = null;
+            RenderItem hitArrow = null;
 
             // Without user interaction all hit items stay null, so the stored ones are released
             // and cleared below.
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // Arrow never has a fill, whatever fill style is set.
             return m_style != AnnotationStyle.Arrow
-                && m_fill.m_enumStyle != RectFillStyle.NoFill;
+                && m_fill.m_enumStyle != FillStyle.NoFill;
         }
 
         /// <summary>
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal void BuildRectangleGeometry(PointFloat pntCenter, Vector2[] drawPts,
             PointFloat pntAnchor,
-            ref DrawData gLineItem, ref DrawData gBorderItem)
+            ref RenderItem gLineItem, ref RenderItem gBorderItem)
         {
             PointFloat tooltipLineLeft = new PointFloat();
             PointFloat tooltipLineRight = new PointFloat();
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[0].X, drawPts[0].Y),
                         new PointFloat(drawPts[1].X, drawPts[1].Y)
                     };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter, pntAnchor, points))
+                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[2].X, drawPts[2].Y),
                         new PointFloat(drawPts[3].X, drawPts[3].Y)
                     };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter, pntAnchor, points))
+                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[0].X, drawPts[0].Y),
                         new PointFloat(drawPts[2].X, drawPts[2].Y)
                     };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter, pntAnchor, points))
+                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[1].X, drawPts[1].Y),
                         new PointFloat(drawPts[3].X, drawPts[3].Y)
                     };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter, pntAnchor, points))
+                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -660,9 +660,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (intersectRight || intersectLeft || intersectTop || intersectBottom)
                 {
                     //change tooltip lines position
-                    PointFloat pntFirst = ChartTools.SolvePointBetweenPointsSimple(tooltipLineLeft, tooltipLineRight, 0.25f);
-                    PointFloat pntSecond = ChartTools.SolvePointBetweenPointsSimple(tooltipLineLeft, tooltipLineRight, 0.5f);
-                    PointFloat pntThird = ChartTools.SolvePointBetweenPointsSimple(tooltipLineLeft, tooltipLineRight, 0.75f);
+                    PointFloat pntFirst = ChartTools.Interpolate(tooltipLineLeft, tooltipLineRight, 0.25f);
+                    PointFloat pntSecond = ChartTools.Interpolate(tooltipLineLeft, tooltipLineRight, 0.5f);
+                    PointFloat pntThird = ChartTools.Interpolate(tooltipLineLeft, tooltipLineRight, 0.75f);
                     float dDist1 = ((pntAnchor.X - pntFirst.X) * (pntAnchor.X - pntFirst.X)) + ((pntAnchor.Y - pntFirst.Y) * (pntAnchor.Y - pntFirst.Y));
                     float dDist2 = ((pntAnchor.X - pntThird.X) * (pntAnchor.X - pntThird.X)) + ((pntAnchor.Y - pntThird.Y) * (pntAnchor.Y - pntThird.Y));
                     if (dDist1 < dDist2)
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts2[jp++].Y = drawPts[0].Y;
 
                 m_owner.m_rd.CreateLineGeometry(
-                    LineDrawDataType.Solid,
+                    RenderBrushType.Solid,
                     ref gBorderItem,
                     pnts2,
                     false,
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_colorValue.ToRaw(),
                     m_lineStyleBorder.RenderColor,
                     true, false, true
                     );
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         internal void BuildEllipseGeometry(Matrix TransMatrix, PointFloat pntCenter, SharpDX.Vector2[] drawPts,
             PointFloat pntAnchor, SizeFloat szShapeV,
-            ref DrawData gLineItem, ref DrawData gBorderItem)
+            ref RenderItem gLineItem, ref RenderItem gBorderItem)
         {
             double diagonalLength = szShapeV.Width;
             if (szShapeV.Height > diagonalLength)
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts3[iq].X = allPts[0].X;
                 pnts3[iq++].Y = allPts[0].Y;
                 m_owner.m_rd.CreateLineGeometry(
-                    LineDrawDataType.Solid,
+                    RenderBrushType.Solid,
                     ref gBorderItem,
                     pnts3,
                     false,
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_colorValue.ToRaw(),
                     m_lineStyleBorder.RenderColor,
                     true, false, true
                     );
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         internal void BuildTriangleGeometry(Matrix TransMatrix, PointFloat pntCenter, SharpDX.Vector2[] drawPts,
             PointFloat pntAnchor, SizeFloat szShapeV,
-            ref DrawData gLineItem, ref DrawData gBorderItem)
+            ref RenderItem gLineItem, ref RenderItem gBorderItem)
         {
             PointFloat[] pnts1 = new PointFloat[3];
             pnts1[0].X = drawPts[0].X;
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_colorValue.ToRaw(),
                     m_lineStyleBorder.RenderColor,
                     true, false, true
                     );

@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Otherwise borderContainer and mudne keep whatever they held before.
             if (m_bBorderVisible)
             {
-                borderContainer = m_chart.m_rd.MakeLineDrawData(outline, false, (float)m_lineStyleBorder.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_lineState, true, false, true);
+                borderContainer = m_chart.m_rd.MakeLineDrawData(outline, false, (float)m_lineStyleBorder.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.m_lineState, true, false, true);
                 UpdateBorderBounds(outline);
             }
         }

@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // this event does no move processing below.
                     if (m_eMouseOverState == MouseOverState.AnchorNib)
                     {
-                        m_eSelectedState = SelectedState.mudro;
+                        m_eSelectedState = lbsgh.mudro;
                         if (!suppressCursor) SetChartCursor(MouseCursors.Hand);
                         return true;
                     }
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // The start angle and the start pointer direction are both saved, so
                         // rotation follows the change in pointer angle rather than the absolute
                         // pointer angle.
-                        m_eSelectedState = SelectedState.mudrq;
+                        m_eSelectedState = lbsgh.mudrq;
 
                         mudmi = m_dAngle;
 
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         resizeCenter = mudmr;
                     }
 
-                    if (m_eSelectedState == SelectedState.mudrq)
+                    if (m_eSelectedState == lbsgh.mudrq)
                     {
                         // Rotate
                         double dx = 0.0;
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         muegl(this, this, modifiedSettings, "");
                     }
-                    else if ((m_eSelectedState == SelectedState.mudrp) && (mudmk >= 0) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == lbsgh.mudrp) && (mudmk >= 0) && sweepPageIndex != -1)
                     {
                         // This branch runs only when a resize nib was captured at press (mudmk >=
                         // 0). Each delta stays 0 unless the chosen case sets it.
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             mueln(mudmp, mudnp, mudmn, mudmr, mudmp,
                                 top, right, bottom, left, true);
                     }
-                    else if ((m_eSelectedState == SelectedState.mudro) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == lbsgh.mudro) && sweepPageIndex != -1)
                     {
                         // The gap between the press point and the render centre is removed, so the
                         // anchor does not jump to wherever the nib was grabbed.
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         muegl(this, this, modifiedSettings, "");
                     }
-                    else if (m_eSelectedState == SelectedState.mudrr && sweepPageIndex != -1)
+                    else if (m_eSelectedState == lbsgh.mudrr && sweepPageIndex != -1)
                     {
                         // Move target.
                         PointFloat offset;
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // drag must capture them again.
                 mudmj = mudmk = -1;
 
-                m_eSelectedState = SelectedState.mttov;
+                m_eSelectedState = lbsgh.mttov;
 
                 // A selected annotation stops here, so a button-up never falls into the body-drag
                 // code below.
@@ -717,9 +717,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Body drag takes over only when no nib mode is active. It then holds the mode at
                 // mudrn until the button is released.
-                if (m_eSelectedState == SelectedState.mttov || m_eSelectedState == SelectedState.mudrn)
+                if (m_eSelectedState == lbsgh.mttov || m_eSelectedState == lbsgh.mudrn)
                 {
-                    m_eSelectedState = SelectedState.mudrn;
+                    m_eSelectedState = lbsgh.mudrn;
                     handled = true;
 
                     bool resizeByAxisBoundaries = false;
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 SetChartCursor(MouseCursors.Rotate);
             }
-            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && m_eSelectedState == SelectedState.mudro)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && m_eSelectedState == lbsgh.mudro)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // Overrides that replace this must still set a mode and a state, or the resize branch
             // in muegv will not run.
-            m_eSelectedState = SelectedState.mudrp;
+            m_eSelectedState = lbsgh.mudrp;
             m_interactionState = UserInteractiveObject.InteractionState.Resize;
         }
 
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // The state goes back to Selecting so the target move passes through the same
             // press-time snapshot as the other nib drags.
-            m_eSelectedState = SelectedState.mudrr;
+            m_eSelectedState = lbsgh.mudrr;
             m_interactionState = UserInteractiveObject.InteractionState.Selecting;
         }
 
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                if (this is AnnotationXY &&
                     global::jjkve.mtxcx(
                        new PointFloat(x, y), firstPosition, secondPosition,
-                   new SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
+                   new SizeFloat(mtsnr.Width, mtsnr.Height), m_dAngle))
                 {
                     return true;
                 }

@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 m_textStyle.Dispose();
             }
-            m_textStyle = new ChartingMVVM.Annotations.AnnotationTextStyle(this, FontUsage.Text);
+            m_textStyle = new ChartingMVVM.Annotations.AnnotationTextStyle(this, AnnotationUIElement.Text);
             // The text shadow starts off. The body shadow is configured separately in
             // CreateShadow.
             m_textStyle.m_shadow.m_style = TextShadowStyle.Off;
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // into the offset's properties.
             m_shadow.m_offset.m_iX = 3;
             m_shadow.m_offset.m_iY = 3;
-            m_shadow.m_offset.UpdateDPValues();
+            m_shadow.m_offset.UpdateProperties();
             SetCurrentValue(ShadowProperty, m_shadow);
         }
 

@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_fetchers = new TileProvider[m_iActiveFetcherCount];
             for (int i = 0; i < m_iActiveFetcherCount; i++)
             {
-                m_fetchers[i] = new TileProvider(this, i);
+                m_fetchers[i] = new TileFetcher(this, i);
             }
             m_iNextFetcher = 0;
             m_stateLock = new Object();

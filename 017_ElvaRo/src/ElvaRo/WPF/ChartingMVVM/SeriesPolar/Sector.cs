@@ -453,8 +453,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_fill != null)
                 m_fill.Dispose();
             m_fill = new Fill(this);
-            ChartTools.SetColor(ref m_fill.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Solid;
             m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fill.m_color));
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);

@@ -989,8 +989,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_fill.Dispose();
             }
             m_fill = new Fill(this);
-            ChartTools.SetColor(ref m_fill.m_colorUI, DefaultColors.LegendBox, ref m_fill.m_color);
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DefaultColors.LegendBox, ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             this.SetCurrentValue(FillProperty, (object)m_fill);

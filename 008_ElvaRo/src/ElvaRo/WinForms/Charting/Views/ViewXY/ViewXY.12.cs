@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					&& 
 					this.m_zoomPanOptions.m_autoYFit.m_bEnabled
 					&&
-					m_Chart.ErrorOccuredCheckSkipMany(false))
+					ChartExtensions.IsValid(m_Chart, false))
 				{
 					// The paint recursion counter is raised under the draw lock for the whole Y
 					// fit loop and lowered again afterwards. An exception inside
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					FreeSegmentedYAxisSpaceAssignments();
 					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
 				}
-				if(m_Chart.ErrorOccuredCheckSkipMany(false))
+				if(ChartExtensions.IsValid(m_Chart, false))
 				{
 					m_Chart.m_cachedLayout = null;
 				}
@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					this.FreeSegmentedYAxisSpaceAssignments();
 					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
-					if(m_Chart.ErrorOccuredCheckSkipMany(false))
+					if(ChartExtensions.IsValid(m_Chart, false))
 					{
 						m_Chart.m_cachedLayout = null;
 					}
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// Unlike a Y axis change, an X axis change only frees the segment assignments
 					// and does not rebuild them.
 					this.FreeSegmentedYAxisSpaceAssignments();
-					if(m_Chart.ErrorOccuredCheckSkipMany(false))
+					if(ChartExtensions.IsValid(m_Chart, false))
 					{
 						m_Chart.m_cachedLayout = null;
 					}
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (m_axisLayout != null && m_axisLayout.m_bAutoAdjustMargins)
 				{
 					this.FreeSegmentedYAxisSpaceAssignments();
-					if(m_Chart.ErrorOccuredCheckSkipMany(false))
+					if(ChartExtensions.IsValid(m_Chart, false))
 					{
 						m_Chart.m_cachedLayout = null;
 					}
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						natqp = true;
 					}
 				}
-				if(m_Chart.ErrorOccuredCheckSkipMany(false))
+				if(ChartExtensions.IsValid(m_Chart, false))
 				{
 					m_Chart.m_cachedLayout = null;
 				}
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if(sender == (object)m_fillGraph)
 			{
-                if(m_Chart.ErrorOccuredCheckSkipMany(false))
+                if(ChartExtensions.IsValid(m_Chart, false))
                 {
                     m_Chart.m_needsFillGraphReCalc = true;
                 }
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 && natqj != m_axisLayout.m_listYAxisSegments.Count)
 			{
                 natqj = m_axisLayout.m_listYAxisSegments.Count;
-                if (m_Chart.ErrorOccuredCheckSkipMany(false))
+                if (ChartExtensions.IsValid(m_Chart, false))
 				{
                     m_Chart.RefreshFromVolatileDrawData(false);
 				}
@@ -455,7 +455,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				(childParamID & (UInt32)ChangeNotifyParam.FULLREDRAW) 
 				== 
 				(UInt32)ChangeNotifyParam.FULLREDRAW
-                && m_Chart.ErrorOccuredCheckSkipMany(false)
+                && ChartExtensions.IsValid(m_Chart, false)
                 )
 			{
 				m_Chart.m_needsFillGraphReCalc = true;

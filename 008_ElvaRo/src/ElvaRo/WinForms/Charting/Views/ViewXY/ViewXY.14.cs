@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // them on their own when next needed.
                     if (anno.m_fill != null && anno.m_fill.m_bitmapFill != null)
                     {
-                        anno.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        anno.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -805,7 +805,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (axis.m_title != null && 
                         axis.m_title.m_fill != null && axis.m_title.m_fill.m_bitmapFill != null)
                     {
-                        axis.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        axis.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (axis.m_title != null &&
                         axis.m_title.m_fill != null && axis.m_title.m_fill.m_bitmapFill != null)
                     {
-                        axis.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        axis.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -826,12 +826,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (B.m_fill != null && B.m_fill.m_bitmapFill != null)
                     {
-                        B.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        B.m_fill.m_bitmapFill.ReleaseImage();
                     }
                     if (B.m_title != null &&
                         B.m_title.m_fill != null && B.m_title.m_fill.m_bitmapFill != null)
                     {
-                        B.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        B.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -852,7 +852,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (series.m_title != null &&
                         series.m_title.m_fill != null && series.m_title.m_fill.m_bitmapFill != null)
                     {
-                        series.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        series.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -862,12 +862,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (B.m_fill != null && B.m_fill.m_bitmapFill != null)
                     {
-                        B.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        B.m_fill.m_bitmapFill.ReleaseImage();
                     }
                     if (B.m_title != null &&
                         B.m_title.m_fill != null && B.m_title.m_fill.m_bitmapFill != null)
                     {
-                        B.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        B.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -878,7 +878,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (CL.m_title != null &&
                         CL.m_title.m_fill != null && CL.m_title.m_fill.m_bitmapFill != null)
                     {
-                        CL.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        CL.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -889,7 +889,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (FPLS.m_title != null &&
                         FPLS.m_title.m_fill != null && FPLS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        FPLS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        FPLS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -900,7 +900,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (HLS.m_title != null &&
                         HLS.m_title.m_fill != null && HLS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        HLS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        HLS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -911,7 +911,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (IGS.m_title != null &&
                         IGS.m_title.m_fill != null && IGS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        IGS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        IGS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -922,7 +922,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (IMS.m_title != null &&
                         IMS.m_title.m_fill != null && IMS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        IMS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        IMS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -933,7 +933,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (LC.m_title != null &&
                         LC.m_title.m_fill != null && LC.m_title.m_fill.m_bitmapFill != null)
                     {
-                        LC.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        LC.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -944,7 +944,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (PLS.m_title != null &&
                         PLS.m_title.m_fill != null && PLS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        PLS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        PLS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -954,12 +954,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (PLS.m_fill != null && PLS.m_fill.m_bitmapFill != null)
                     {
-                        PLS.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        PLS.m_fill.m_bitmapFill.ReleaseImage();
                     }
                     if (PLS.m_title != null &&
                         PLS.m_title.m_fill != null && PLS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        PLS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        PLS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -970,7 +970,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (SDS.m_title != null &&
                         SDS.m_title.m_fill != null && SDS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        SDS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        SDS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -981,7 +981,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (SKSKS.m_title != null &&
                         SKSKS.m_title.m_fill != null && SKSKS.m_title.m_fill.m_bitmapFill != null)
                     {
-                        SKSKS.m_title.m_fill.m_bitmapFill.NotifyResourcesNeedsUpdatingBecauseDisposed();
+                        SKSKS.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }

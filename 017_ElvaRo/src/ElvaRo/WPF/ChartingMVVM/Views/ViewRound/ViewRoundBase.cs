@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			this.FreeMarkersDrawData(false);
 			this.FreeZoomDrawData();
-			this.mtybf(this.m_freeDrawDataReason);
+			this.mtybf(this.mtxnh);
 			if (this.m_legendBox!=null)
 			{
 				this.m_legendBox.FreeDrawData();
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// and pan options.
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom & secondaryPressed))
 			{
-				this.mtxni.Item=null;
+				this.m_mousedObject.Item=null;
 				bool startZoom=true;
 				// When the chart has this annotation, it is made interactive only for the hit
 				// test. If it takes the press, no zoom rectangle starts. Its interaction flags are
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					annotationXY.m_bUserInteraction=false;
 					annotationXY.mtwlz=false;
-					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.SelectedState.mttov;
+					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.lbsgh.mttov;
 				}
 				if (startZoom)
 				{
@@ -1207,7 +1207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
 			{
-				this.mtxni.Item=null;
+				this.m_mousedObject.Item=null;
 				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				if (zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom)
 				{
 					this.mtyad(this.m_ptZoomStart.X, this.m_ptZoomStart.Y, x, y);
-					ViewBase.SetInteractiveObjectToIdle(this.mtxni.Item as UserInteractiveObject);
+					ViewBase.SetInteractiveObjectToIdle(this.m_mousedObject.Item as UserInteractiveObject);
 					handled=true;
 				}
 				this.mtxmk=RD_DX::RectangleRD.Empty;
@@ -1421,7 +1421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (item is AxisPolarBase)
 			{
-				bExit = bExit | this.mtxni.Item==item;
+				bExit = bExit | this.m_mousedObject.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
 				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.MouseOverState.mteuj)
 				{
@@ -1431,9 +1431,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					bMousedObjectFirst=false;
 					bExit=true;
-					if (this.mtxni.Item==null)
+					if (this.m_mousedObject.Item==null)
 					{
-						this.mtxni.Item=item;
+						this.m_mousedObject.Item=item;
 						return;
 					}
 				}
@@ -1465,7 +1465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, outsideGraph, false);
 				if (this.m_chart.m_title.m_interactionState!=0)
 				{
-					this.mtxni.Item=this.m_chart.m_title;
+					this.m_mousedObject.Item=this.m_chart.m_title;
 					return true;
 				}
 			}
@@ -1513,7 +1513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.m_legendBox.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
 				if (this.m_legendBox.m_interactionState!=0)
 				{
-					this.mtxni.Item=this.m_legendBox;
+					this.m_mousedObject.Item=this.m_legendBox;
 					return true;
 				}
 			}
@@ -1522,7 +1522,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				annotationRound.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 				if (annotationRound.m_interactionState!=0)
 				{
-					this.mtxni.Item=annotationRound;
+					this.m_mousedObject.Item=annotationRound;
 					// Selecting an annotation deselects every other selected annotation. When at
 					// least one was deselected, a change notification is raised once for the view.
 					if (annotationRound.mtwlz)
@@ -1561,7 +1561,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						continue;
 					}
-					this.mtxni.Item=titleBase;
+					this.m_mousedObject.Item=titleBase;
 					return true;
 				}
 			}
@@ -1580,7 +1580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						continue;
 					}
-					this.mtxni.Item=titleBase1;
+					this.m_mousedObject.Item=titleBase1;
 					return true;
 				}
 			}
@@ -1592,7 +1592,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					continue;
 				}
-				this.mtxni.Item=markers.Current;
+				this.m_mousedObject.Item=markers.Current;
 				return true;
 			}
 			if (this.DeviceButtonClickCheck(View2D.ObjectType.Axis, eventArguments, eventType, outsideGraph, true))
@@ -1648,9 +1648,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			UserInteractiveObject handledObject=null;
 			if (this.mtxmr==View2D.ngahh.mttov)
 			{
-				if (this.mtxni.Item is UserInteractiveObject)
+				if (this.m_mousedObject.Item is UserInteractiveObject)
 				{
-					UserInteractiveObject activeObject=this.mtxni.Item as UserInteractiveObject;
+					UserInteractiveObject activeObject=this.m_mousedObject.Item as UserInteractiveObject;
 					// The active object keeps the move only while it is in a state other than
 					// idle-over, zero or release. If it declines the move, it stops being the
 					// active object.
@@ -1661,11 +1661,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							return true;
 						}
-						this.mtxni.Item=null;
+						this.m_mousedObject.Item=null;
 					}
 					else if (activeObject.m_interactionState==0)
 					{
-						this.mtxni.Item=null;
+						this.m_mousedObject.Item=null;
 					}
 				}
 				if (this.m_chart.m_title.m_bVisible && this.m_chart.m_title.m_bUserInteraction && this.m_chart.m_title!=handledObject && this.HandleDeviceMoveAction(eventArguments, outsideGraph, this.m_chart.m_title))
@@ -1730,9 +1730,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 							{
 								this.m_legendBox.m_enumPrevState=this.m_legendBox.m_interactionState;
 								this.m_legendBox.mtxgn=true;
-								if (this.mtxni.Item==null)
+								if (this.m_mousedObject.Item==null)
 								{
-									this.mtxni.Item=this.m_legendBox;
+									this.m_mousedObject.Item=this.m_legendBox;
 								}
 								this.m_legendBox.m_bRefreshDraw=true;
 								return true;
@@ -1866,8 +1866,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
-					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
