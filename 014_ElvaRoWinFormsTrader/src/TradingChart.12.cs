@@ -154,8 +154,8 @@ namespace ElvaRo.WinForms.Trader
                     ToolMenuStrip.Visible = true;
                     ChartTypeMenuStrip.Visible = true;
                     ColorMenuStrip.Visible = true;
-                    _primaryAnnotation.Text = symbol;
-                    edvvl.Visible = true;
+                    _primaryAnnotation.Text = Symbol;
+                    _secondaryYAxis.Visible = true;
                 }
                 else
                 {
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Trader
                     ChartTypeMenuStrip.Visible = false;
                     ColorMenuStrip.Visible = false;
                     _primaryAnnotation.Text = "";
-                    edvvl.Visible = false;
+                    _secondaryYAxis.Visible = false;
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Trader
                 // takes effect at once. An empty message is never passed on.
                 if (_secondaryAnnotation.Text != "")
                 {
-                    Chart_SetErrorMessage(_secondaryAnnotation.Text);
+                    ShowLicenseError(_secondaryAnnotation.Text);
                 }
             }
         }

@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Trader
             CheckLimitations();
             // Under RevokeFreeze none of the series, axes, menus or event handlers are created, so
             // later code cannot assume those fields are set.
-            if (level == RestrictionLevel.RevokeFreeze)
+            if (rlevel == RestrictionLevel.RevokeFreeze)
             {
 
             }
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Trader
 
                 _primaryAnnotation.TextStyle.Font = new Font(_primaryAnnotation.TextStyle.Font.Name, 14);
                 _primaryAnnotation.Text = "LOADING...";
-                _primaryAnnotation.MouseClick += Loading_OnMouseClick;
+                _primaryAnnotation.MouseClick += window_Click;
                 _viewXY.Annotations.Add(_primaryAnnotation);
 
 
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Trader
                 _secondaryAnnotation.Style = AnnotationStyle.None;
                 _secondaryAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
                 _secondaryAnnotation.Highlight = Highlight.None;
-                _secondaryAnnotation.MouseClick += LoadingAnnotation_OnMouseClick;
+                _secondaryAnnotation.MouseClick += chart_DoubleClick;
                 _secondaryAnnotation.AllowAnchorAdjust = false;
                 _secondaryAnnotation.AllowTargetMove = false;
                 _secondaryAnnotation.AllowRotate = false;
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Trader
                 _symbolSearch.OnSymbolSelected += symbolSearch_OnSymbolSelected;
                 _symbolSearch.OnSearchFailed += symbolSearch_OnSearchFailed;
                 _symbolSearch.textBox.LostFocus += new EventHandler(textBox_LostFocus);
-                this._chart.SizeChanged += ControlWasResized;
+                this._chart.SizeChanged += chart_AxesLayoutCalculated;
 
                 _chart.MouseMove += new MouseEventHandler(chart_MouseMove);
                 _chart.PreviewKeyDown += chart_PreviewKeyDown;
@@ -531,15 +531,15 @@ namespace ElvaRo.WinForms.Trader
                 byte[] restrictionTags = null;
                 LicenseChecker.Validate(this.GetType(), new LicenseInstance(this, strDeploymentKey, false), mpData,
                     out minutesLeft, out timeStarted, ref restrictionTags, null, false);
-                level = GetLicenseLevel(restrictionTags);
+                rlevel = GetLicenseLevel(restrictionTags);
             }
             else
             {
-                level = GetLicenseLevel(_licenseInfo);
+                level = GetFeatureLevel(_licenseInfo);
             }
             // Runs for every level, but only Restrict and RevokeFreeze change the menus;
             // NoLimitation leaves every item enabled.
-            DemoMenues(level);
+            DemoMenues(rlevel);
 
         }
         #endregion

@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Trader
             // Places the range bar 100 px right of the title's right edge, at 80% of the title
             // height below its top. For example, a title at Y = 10 with height 20 puts the bar at
             // Y = 26.
-            TimeRangeBarAnnotation.LocationScreenCoords.SetValues(_chart.Title.DrawRectangle.X + _chart.Title.DrawRectangle.Width + 100, _chart.Title.DrawRectangle.Y + _chart.Title.DrawRectangle.Height * 0.8);
+            _secondaryAnnotation.LocationScreenCoords.SetValues(_chart.Title.DrawRectangle.X + _chart.Title.DrawRectangle.Width + 100, _chart.Title.DrawRectangle.Y + _chart.Title.DrawRectangle.Height * 0.8);
             foreach (Indicator indicator in Indicators)
             {
                 if (indicator is SegmentIndicator)
@@ -230,8 +230,8 @@ namespace ElvaRo.WinForms.Trader
         }
         private void chart_DoubleClick(object sender, MouseEventArgs e)
         {
-            // A double click shows the pan status with empty text.
-            Pan("");
+            // A double click hides the chart's message.
+            ShowLicenseError("");
         }
 
         /// <summary>
@@ -575,7 +575,7 @@ namespace ElvaRo.WinForms.Trader
                     }
                     // Redisplays the current time-range text and then refits both axes to the new
                     // layout.
-                    Pan(TimeRangeBarAnnotation.Text);
+                    ShowLicenseError(_secondaryAnnotation.Text);
                     ZoomToFit();
                 }
                 if (updateDataCursor)
@@ -758,7 +758,7 @@ namespace ElvaRo.WinForms.Trader
                 // stay as they were.
                 if (endTime <= startTime)
                 {
-                    Pan(Localization.Strings.SetTimeIncorrect);
+                    ShowLicenseError(Localization.Strings.SetTimeIncorrect);
                     return;
                 }
                 if (m_OHLC != null && m_OHLC.Length > 0)
@@ -811,13 +811,13 @@ namespace ElvaRo.WinForms.Trader
                         }
                         else
                         {
-                            Pan(Localization.Strings.NoDataFoundWithRange);
+                            ShowLicenseError(Localization.Strings.NoDataFoundWithRange);
                         }
                     }
                 }
                 else
                 {
-                    Pan(Localization.Strings.NoDataFoundPan + startTime.ToShortDateString() + Localization.Strings.With + endTime.ToShortDateString());
+                    ShowLicenseError(Localization.Strings.NoDataFoundPan + startTime.ToShortDateString() + Localization.Strings.With + endTime.ToShortDateString());
                 }
                 // The new range is stored even when no data was found, so later calls compare
                 // against it.
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Trader
             }
             else
             {
-                Pan(Localization.Strings.EndTimeBeforeStartTime);
+                ShowLicenseError(Localization.Strings.EndTimeBeforeStartTime);
             }
         }
 

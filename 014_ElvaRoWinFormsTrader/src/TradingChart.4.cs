@@ -130,20 +130,20 @@ namespace ElvaRo.WinForms.Trader
             // text and position are updated even when the annotation is hidden.
             if (message == "")
             {
-                licenseErrorAnnotation.Visible = false;
+                _secondaryAnnotation.Visible = false;
             }
             else if (ShowErrorMessages)
             {
-                licenseErrorAnnotation.Visible = true;
+                _secondaryAnnotation.Visible = true;
             }
             else
             {
-                licenseErrorAnnotation.Visible = false;
+                _secondaryAnnotation.Visible = false;
             }
-            licenseErrorAnnotation.Text = message;
+            _secondaryAnnotation.Text = message;
             // Places the annotation 100 pixels to the right of the chart title, at 80% of the
             // title's height.
-            licenseErrorAnnotation.LocationScreenCoords.SetValues(_chart.Title.DrawRectangle.X + _chart.Title.DrawRectangle.Width + 100, _chart.Title.DrawRectangle.Y + _chart.Title.DrawRectangle.Height * 0.8);
+            _secondaryAnnotation.LocationScreenCoords.SetValues(_chart.Title.DrawRectangle.X + _chart.Title.DrawRectangle.Width + 100, _chart.Title.DrawRectangle.Y + _chart.Title.DrawRectangle.Height * 0.8);
         }
 
         private void UpdateTimeScaleBins(bool forceUpdate = false)

@@ -1542,7 +1542,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                             {
                                                                                                                                                                                                                                                                 // The moving-average type comes from the indicator.
                                                                                                                                                                                                                                                                 // The last argument is passed as null.
-                                                                                                                                                                                                                                                                double[] movingAverages = TechnicalAnalysisRoutines.__MovingAverageCalculations(closevalues, sd.PeriodCount, sd.MovingAverageType, null);
+                                                                                                                                                                                                                                                                double[] movingAverages = TechnicalAnalysisRoutines.CalculateTechnicalIndicator(closevalues, sd.PeriodCount, sd.MovingAverageType, null);
                                                                                                                                                                                                                                                                 // The result starts as null.
                                                                                                                                                                                                                                                                 double[] tmpOutput = null;
                                                                                                                                                                                                                                                                 // The second stage needs strictly more smoothed
@@ -2023,16 +2023,16 @@ namespace ElvaRo.WinForms.Trader
                     // The owner is set again, so that an Appearance-only call still links each
                     // indicator to this chart.
                     i_abstract._owner = this;
-                    // Only studies have thresholds. Overlay indicators pass through this loop
-                    // untouched.
-                    if (i_abstract is IStudyIndicator)
+                    // Only the bar-series indicators have a bar width. The others pass through
+                    // this loop untouched.
+                    if (i_abstract is IBarSeries_MACD)
                     {
-                        IStudyIndicator i = (IStudyIndicator)i_abstract;
-                        // The current threshold is read and then written back unchanged. The
-                        // purpose is to make the setter run again, so the threshold is reapplied
+                        IBarSeries_MACD i = (IBarSeries_MACD)i_abstract;
+                        // The current width is read and then written back unchanged. The
+                        // purpose is to make the setter run again, so the width is reapplied
                         // to the chart after appearance changes.
-                        float currentMaxThreshold = i.GetCurrentThreshold();
-                        i.SetCurrentThreshold(currentMaxThreshold);
+                        float currentMaxThreshold = i.GetCorrentWidth();
+                        i.SetLineWidth(currentMaxThreshold);
                     }
                 }
             }

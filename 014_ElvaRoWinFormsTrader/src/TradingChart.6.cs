@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Trader
                 YourData_Process(data, false, true);
 
             }
-            else UpdateXAxisText("Ei dataa");
+            else ShowLicenseError("Ei dataa");
         }
 
         /// <summary>
@@ -637,7 +637,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         void YourData_Process(OhlcData[] data, bool updateFromBegin, bool zoomtofit = false)
         {
-            if (data == null || data.Length < 1) { UpdateXAxisText("Ei dataa"); return; }
+            if (data == null || data.Length < 1) { ShowLicenseError("Ei dataa"); return; }
 
             // The date origin is midnight of the first record's day, and X axis dates are measured
             // from it.
@@ -717,7 +717,7 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
 
-            UpdateXAxisText("");           
+            ShowLicenseError("");           
 
             _infoPanel.UpdatePrimaryValues(GetPrimaryInfoValues());
             _infoPanel.UpdateSecondaryValues(GetSecondaryInfoValues());
@@ -826,7 +826,7 @@ namespace ElvaRo.WinForms.Trader
                 }
                 
             }
-            else UpdateXAxisText("No data");
+            else ShowLicenseError("No data");
         }
         
         /// <summary>
@@ -834,7 +834,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         void YourData_Update(OhlcData[] data, bool updateFromBegin, bool zoomtofit = false)
         {
-            if (data == null || data.Length < 1) { UpdateXAxisText("No data"); return; }
+            if (data == null || data.Length < 1) { ShowLicenseError("No data"); return; }
             _chart.BeginUpdate();
 
             if (!updateFromBegin)
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Trader
 
             }
 
-            UpdateXAxisText("");
+            ShowLicenseError("");
             _infoPanel.UpdatePrimaryValues(GetPrimaryInfoValues());
             _infoPanel.UpdateSecondaryValues(GetSecondaryInfoValues());
             OhlcDataModified?.Invoke();

@@ -28,6 +28,7 @@ namespace ElvaRo.WinForms.Trader
 		/// whenever the Serializable control is serialized.
 		/// </summary>
 		private LicenseLevel level;
+		private RestrictionLevel rlevel;
 
 		/// <summary>
 		/// Chart objects, series, annotations and data arrays are excluded from serialization.
@@ -240,6 +241,10 @@ namespace ElvaRo.WinForms.Trader
 		private bool usesMain;
 		private bool chartButton;
 		private bool _downsampled;
+		/// <summary>
+		/// Whether the time range bar is open (TimeRangeButtonClick and ShowToolbar keep it in step).
+		/// </summary>
+		private bool edvxt;
 		private double symbolAutoInitial;
 		private int _interval;
 		private DateTime _firstTime;

@@ -101,9 +101,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The highlight and grid colors both start from the nib color and are changed only
                 // by the highlight block.
                 int axisColor = axis.m_axisColor.ToArgb();
-                int axisMouseHighlightColor = axis.m_axisDragNib.m_color.amvqd();
+                int axisMouseHighlightColor = axis.m_axisDragNib.m_contrastColor.amvqd();
 
-                int linearGridColor = axis.m_axisDragNib.m_color.amvqd();
+                int linearGridColor = axis.m_axisDragNib.m_contrastColor.amvqd();
 
                 int lineThickness = 6;
 
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 tickValue = ticks[i].m_dValue;
                                 if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                                 {
-                                    _tickColors[supported] = ticks[i].m_color.amvqd();
+                                    _tickColors[supported] = ticks[i].m_contrastColor.amvqd();
                                     _tickValues[supported++] = tickValue;
                                 }
                             }
@@ -1179,7 +1179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int majorTickColor2 = 0;
                 if ((axis.m_bCustomTicksEnabled == false) && (axis.m_majorTickStyle != null))
                 {
-                    majorTickColor2 = axis.m_majorTickStyle.m_color.amvqd();
+                    majorTickColor2 = axis.m_majorTickStyle.m_contrastColor.amvqd();
                 }
 
                 Vector3 labelPos = new Vector3();
@@ -1303,9 +1303,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // tick.
                                     customVertices[v] = majorStart;
 
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_color.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_contrastColor.amvqd());
                                     customVertices[v] = majorEnd;
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_color.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_contrastColor.amvqd());
                                     customTickAdded = true;
                                 }
                             }
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double tickValue;
                     int vertCount = 0;
 
-                    int minorTickColor2 = axis.m_minorTickStyle.m_color.amvqd();
+                    int minorTickColor2 = axis.m_minorTickStyle.m_contrastColor.amvqd();
 
                     for (int i = 0; i < minTickAmnt; i++)
                     {
@@ -1535,7 +1535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.anevk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A new shadow list is made on every rebuild from the freshly built title
                     // text.
-                    axis.anevk.AddRange(axis.m_title.m_shadow.amzru(axis.anevi));
+                    axis.anevk.AddRange(axis.m_title.m_shadow.CreateShadowTexts(axis.anevi));
                 }
 
                 if (axis.m_units != null && axis.m_units.m_bVisible)
@@ -1581,7 +1581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.m_font, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.m_rectTextMeasured);
 
                     axis.anevl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    axis.anevl.AddRange(axis.m_units.m_shadow.amzru(axis.anevj));
+                    axis.anevl.AddRange(axis.m_units.m_shadow.CreateShadowTexts(axis.anevj));
                 }
 
                 // Clearing anbiq and amzbs means the next call reuses these cells unless something

@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
 
 					// Shadow entries are added to the list ahead of the title's own entry.
-					var sharowParams = series.m_title.m_shadow.amzru (fontParams);
+					var sharowParams = series.m_title.m_shadow.CreateShadowTexts (fontParams);
 					listFontParams.AddRange (sharowParams);
 					listFontParams.Add (fontParams);
 

@@ -342,11 +342,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect1 =
                         new RenderingDefinitions.RectangleRD(
                             (int)scaleX, scaleY + lineWidth, yAxis.m_miniScale.m_iThickness, barLength);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_contrastColor);
                     ElvaRo.RenderingDefinitions.RectangleRD rect2 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY,
                             capSize, lineWidth);
-                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_contrastColor);
 
                     // When the X bar meets the Y bar at the bottom, only the part of the cap left
                     // of the Y bar is drawn, and the X bar covers the rest. Otherwise the full cap
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect3 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth,
                             bottomCapLength, lineWidth);
-                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_contrastColor);
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             (global::ElvaRo.RenderingDefinitions.Alignment)yLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)yLabelVertAlign,
                             yAxis.m_miniScale.m_labelY.m_dAngle,
                             ref yAxis.m_miniScale.m_labelY.m_rectTextMeasured);
-                        texts.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.amzru(yLabelItem));
+                        texts.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.CreateShadowTexts(yLabelItem));
                         texts.Add(yLabelItem);
 
                         // The size is measured again after the item is built. The background
@@ -470,19 +470,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect =
                         new RenderingDefinitions.RectangleRD(
                             barX, barY, xBarLength, yAxis.m_miniScale.m_iThickness);
-                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_contrastColor);
                     ElvaRo.RenderingDefinitions.RectangleRD rect1;
                     if (drawStartCap)
                     {
                         rect1 = new RenderingDefinitions.RectangleRD(
                                 (int)scaleX, startCapY, lineWidth, startCapHeight);
-                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
+                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_contrastColor);
                     }
                     rect1 = new RenderingDefinitions.RectangleRD(
                             (int)scaleX + scaleWidth - lineWidth,
                             barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2,
                             lineWidth, capSize);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_contrastColor);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             (global::ElvaRo.RenderingDefinitions.Alignment)xLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)xLabelVertAlign,
                             yAxis.m_miniScale.m_labelX.m_dAngle,
                             ref yAxis.m_miniScale.m_labelX.m_rectTextMeasured);
-                        texts.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.amzru
+                        texts.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.CreateShadowTexts
                             (xLabelItem));
                         texts.Add(xLabelItem);
 

@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (marker.m_label.m_shadow != null)
 				{
 					// Shadow copies are added before the title so they come first in the list.
-					titleObjects.AddRange(marker.m_label.m_shadow.amzru(objTitle));
+					titleObjects.AddRange(marker.m_label.m_shadow.CreateShadowTexts(objTitle));
 				}
 
 				titleObjects.Add(objTitle);

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.m_color.ToArgb(), pointLineSeriesBase.m_lineStyle.m_lineState, true, false);
                             pointLineSeriesBase.m_lineStyle.m_lineState = savedMode;
                         }
-                        ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                        ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                         // Nothing is drawn when the clip has no area; the cached shape is still
                         // kept for the next call. The clip read through amwbt is handed back to
                         // amwbu afterwards, so later drawing sees the earlier clip.
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             pointLineSeriesBase.m_pointStyle.m_dHeight = savedHeight;
                             pointLineSeriesBase.m_pointStyle.m_dBorderWidth = savedBorderWidth;
                         }
-                        ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                        ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
                             }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                         }
-                        ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                        ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.m_lineState, true, false);
                         lineCollection.m_lineStyle.m_lineState = savedMode;
                     }
-                    ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                    ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                     if (clipRect.Width > 0f && clipRect.Height > 0f)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         constantLine.m_lineStyle.m_lineState = savedMode;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
                     }
-                    ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                    ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                     if (clipRect.Width > 0f && clipRect.Height > 0f)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
-                            ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                            ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                             m_rd.SetClipRect(clipRect);
                             // For vertical bars, the 2-pixel base line sits on the bottom two rows
                             // of the checkbox row.
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
-                            ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
+                            ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                             m_rd.SetClipRect(clipRect);
                             // For horizontal bars, a 2-pixel vertical base line iconWidth tall is
                             // centred on the checkbox row. Example: iconWidth 20 and checkBoxSize

@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.AcquireLegendsFootprintSlow();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.FreeAllDrawData(true);
+					m_viewXY.m_map.FreeDrawData(true);
 				}
 				m_bMapDataDirty = true;
 				if (m_viewXY.m_listPersistentRenderingLayers != null)

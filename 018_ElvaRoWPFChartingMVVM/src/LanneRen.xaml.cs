@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
                     // Shadow copies are added before the main text so they precede it in the list.
-                    titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.amzru(textCreationParams));
+                    titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.CreateShadowTexts(textCreationParams));
                     titleTexts.Add(textCreationParams);
                     this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                     // Centres the box on the projected point. For example, an 80 × 20 title at
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 creationParams.m_color = this.amxwu(title);
             }
-            textCreationParamsList.AddRange((IEnumerable<TextCreationParams>)title.m_shadow.amzru(creationParams));
+            textCreationParamsList.AddRange((IEnumerable<TextCreationParams>)title.m_shadow.CreateShadowTexts(creationParams));
             textCreationParamsList.Add(creationParams);
             // The box is centred on the position amxqe returns for the text, not on the requested
             // position.

@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         // Shadow labels from amzru are added ahead of s, so they
                                         // precede it in the list that gets drawn.
-                                        currentCreatedTitlesToDraw.AddRange(currentTitleToDraw.m_shadow.amzru(s));
+                                        currentCreatedTitlesToDraw.AddRange(currentTitleToDraw.m_shadow.CreateShadowTexts(s));
                                         currentCreatedTitlesToDraw.Add(s);
                                     }
                                     else // Do not draw!

@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     // Shadow texts are added ahead of the title text, so they come
                                     // first in the list that gets drawn.
-                                    targetTexts.AddRange(title.m_shadow.amzru(titleText));
+                                    targetTexts.AddRange(title.m_shadow.CreateShadowTexts(titleText));
                                     targetTexts.Add(titleText);
                                 }
                                 else

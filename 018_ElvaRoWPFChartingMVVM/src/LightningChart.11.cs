@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Entry texts are drawn only when the absolute legend box rectangle has
                     // positive width and height. The clip rectangle in force before is restored
                     // right after drawing.
-                    RectangleRD rdRectangleLegent = getAbsoluteLegendBoxRectangle(lb, false);
+                    RectangleRD rdRectangleLegent = GetLegendBoxContentRect(lb, false);
                     if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
                     {
                         RectangleRD rd = m_rd.RenderState_GetClipRectangle();
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
 
-                    RectangleRD rdRectangleLegent = getAbsoluteLegendBoxRectangle(lb, false);
+                    RectangleRD rdRectangleLegent = GetLegendBoxContentRect(lb, false);
                     if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
                     {
                         RectangleRD rd = m_rd.RenderState_GetClipRectangle();

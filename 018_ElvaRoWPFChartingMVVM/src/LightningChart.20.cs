@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 
 					// intensity title
-					RectangleRD rdIntensityTitleRect = AltCalculateViewportWorkArea(lb, false);
+					RectangleRD rdIntensityTitleRect = GetLegendBoxContentRect(lb, false);
 					// Intensity titles gathered during the cell loop are drawn only into a
 					// non-empty work area. The previous viewport is restored afterwards so later
 					// drawing is not clipped to the legend box.
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 
 					// intensity title
-					RectangleRD rdIntensityTitleRect = AltCalculateViewportWorkArea(lb, false);
+					RectangleRD rdIntensityTitleRect = GetLegendBoxContentRect(lb, false);
 					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
 					{
 						RectangleRD rdVp = m_rd.GetViewport();
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Clips rdROrigIn in place to the work area, using inclusive edges (last pixel = X +
 			// Width - 1). When false is returned, rdROrigIn may already be partly changed.
-			RectangleRD waRect = AltCalculateViewportWorkArea(lb, bImplementViewportSpace);
+			RectangleRD waRect = GetLegendBoxContentRect(lb, bImplementViewportSpace);
 			if (rdROrigIn.X < waRect.X)
 			{
 				// A rect whose last pixel lies on waRect.X or further left counts as outside.

@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Shadow items are added to the list before the label itself.
                                 if (series.m_labelStyle.m_shadow != null)
                                 {
-                                    labelItems.AddRange(series.m_labelStyle.m_shadow.amzru(label));
+                                    labelItems.AddRange(series.m_labelStyle.m_shadow.CreateShadowTexts(label));
                                 }
                                 labelItems.Add(label);
                                 if (deferLabel)

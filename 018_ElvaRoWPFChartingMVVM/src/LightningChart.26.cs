@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Shadow texts go into the list ahead of the label text, so amwbs
                                 // receives them first.
                                 if (barSeries.m_labelStyle.m_shadow != (object)null)
-                                    labelTexts.AddRange(barSeries.m_labelStyle.m_shadow.amzru(labelText));
+                                    labelTexts.AddRange(barSeries.m_labelStyle.m_shadow.CreateShadowTexts(labelText));
                                 labelTexts.Add(labelText);
                                 if (deferLabel)
                                     deferredLabels.Add(labelTexts);

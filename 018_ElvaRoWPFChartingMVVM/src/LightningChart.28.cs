@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_fontRef;
             annotation.anfuj(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                 textItem.m_pnAnchor = pivot;
                                 annotation.m_listBatchTexts.Add(textItem);
                             }
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                     textItem.m_pnAnchor = pivot;
                                     annotation.m_listBatchTexts.Add(textItem);
                                 }
@@ -150,13 +150,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (annotation.m_bLayerGrouping)
                         {
-                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
                             textItem.m_pnAnchor = pivot;
                             annotation.m_listBatchTexts.Add(textItem);
                         }
                         else
                         {
-                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
+                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_contrastColor, annotation.m_dAngle, ref rowRect);
                         }
 
                     }
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.m_rectTextMeasured);
             titleItem.m_rectFTextMeasured = amxcp(band.m_title.m_strTitleText, font);
             // Shadow items go in ahead of the title so they are drawn beneath it.
-            items.AddRange(band.m_title.m_shadow.amzru(titleItem));
+            items.AddRange(band.m_title.m_shadow.CreateShadowTexts(titleItem));
             items.Add(titleItem);
             titleCenter = amxqe(titleItem, amxcp);
             titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(((float) (titleCenter.X - (band.m_title.m_rectTextMeasured.Width / 2))), ((float) (titleCenter.Y - (band.m_title.m_rectTextMeasured.Height / 2))), band.m_title.m_rectTextMeasured.Width, band.m_title.m_rectTextMeasured.Height);

@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Shadow geometries are built from amvma, so the measurement must come first. A stale
             // rectangle would misplace the shadows.
             shadowGeometryVerts.AddRange(
-                title.m_shadow.amzru(titleGeom));
+                title.m_shadow.CreateShadowTexts(titleGeom));
             // The title follows its shadows in the list, so it is drawn over them.
             shadowGeometryVerts.Add(titleGeom);
 

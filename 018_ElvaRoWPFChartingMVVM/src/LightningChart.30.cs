@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             renderInfo.m_rectFTextMeasured = amxcp(title.m_strTitleText, title.m_font);
 			// Shadow entries are appended before the title entry, so the title always follows its
 			// shadows in the list.
-			renderInfos.AddRange(title.m_shadow.amzru(renderInfo));
+			renderInfos.AddRange(title.m_shadow.CreateShadowTexts(renderInfo));
 			renderInfos.Add(renderInfo);
 			return renderInfo;
 		}
@@ -369,10 +369,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						barHeight -= lineWidth;
 					}
-					m_rdGDI.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.m_color);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.m_contrastColor);
 					// The tick is centred on the bar. With thickness 3 and tickSize 7, integer
 					// division puts it at scaleX - 2.
-					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.m_color);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.m_contrastColor);
 					int endTickWidth = tickLength;
 					// The end tick spans the full tickSize when no X bar joins it or in Center
 					// direction. Otherwise it spans only tickLength and meets the X bar.
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						endTickWidth = tickSize;
 					}
-					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.m_color);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.m_contrastColor);
 					
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						                                               axisY.m_miniScale.m_labelY.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 						                                               axisY.m_miniScale.m_labelY.m_dAngle,
 						                                               ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
-						renderInfos.AddRange(axisY.m_miniScale.m_labelY.m_shadow.amzru(labelInfo));
+						renderInfos.AddRange(axisY.m_miniScale.m_labelY.m_shadow.CreateShadowTexts(labelInfo));
 						renderInfos.Add(labelInfo);
 						// The measured label size gives the background rectangle, centred on the
 						// point amxqe returns for the label.
@@ -457,12 +457,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            startTickY = barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2;
 			            startTickHeight = tickSize;
 			        }
-			        m_rdGDI.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
+			        m_rdGDI.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_contrastColor);
 			        if (drawStartTick)
 			        {
-			            m_rdGDI.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.m_color);
+			            m_rdGDI.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.m_contrastColor);
 			        }
-			        m_rdGDI.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.m_color);
+			        m_rdGDI.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.m_contrastColor);
 			        
 			        if (axisY.m_miniScale.m_labelX.m_bVisible)
 			        {
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			                                                           axisY.m_miniScale.m_labelX.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 			                                                           axisY.m_miniScale.m_labelX.m_dAngle,
 			                                                           ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
-			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));
+			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(labelInfo));
 			            renderInfos.Add(labelInfo);
 			            axisY.m_miniScale.m_labelX.m_rectTextMeasured = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.m_font);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);

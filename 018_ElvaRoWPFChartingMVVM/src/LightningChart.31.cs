@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The batch is drawn clipped to the box's area, and the previous clip is
                     // restored afterwards. An empty or zero-sized area skips drawing, but the
                     // items are still disposed below.
-                    RectangleRD renderedRect = amxzu( legendBoxXY, true );
+                    RectangleRD renderedRect = GetLegendBoxContentRect( legendBoxXY, true );
                     if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
                     {
                         RectangleRD previousClip = m_rdGDI.GetClipRect();
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    RectangleRD renderedRect = amxzu( legendBoxXY, true );
+                    RectangleRD renderedRect = GetLegendBoxContentRect( legendBoxXY, true );
                     if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
                     {
                         RectangleRD previousClip = m_rdGDI.GetClipRect();

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Each icon renders with the renderer's clip set to the legend clip area,
                         // and the previous clip is restored afterwards. When that area has no
                         // width or height, rendering is skipped.
-                        ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, true);
+                        ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, true);
                         if (oldPlotArea.Width > 0 && oldPlotArea.Height > 0)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         pls.m_pointStyle.m_dHeight = dSymbolHeightOrg;
                         pls.m_pointStyle.m_dBorderWidth = dSymbolBorderWidth;
 
-                        ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, true);
+                        ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, true);
                         if (oldPlotArea.Width > 0 && oldPlotArea.Height > 0)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         oBlockLineStyle.m_enumEffect = LineEffect.Off;
 
                         VisualObject blockLine = m_renderer.CreateLineVisual(iIconAreaWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconAreaWidth, iIconY) }, oBlockLineStyle);
-                        ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, false);
+                        ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, false);
                         if (oldPlotArea.Width > 0 && oldPlotArea.Height > 0)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     LineEffect writeEffect = multiline.m_lineStyle.m_enumEffect;
                     multiline.m_lineStyle.m_enumEffect = LineEffect.Off;
                     VisualObject multiLine = m_renderer.CreateLineVisual(iIconAreaWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconAreaWidth, iIconY) }, multiline.m_lineStyle);
-                    ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, true);
+                    ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, true);
                     if (oldPlotArea.Width > 0 && oldPlotArea.Height > 0)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     VisualObject cLegendVis = m_renderer.CreateLineVisual(iIconAreaWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconAreaWidth, iIconY) }, cLine.m_lineStyle);
                     cLine.m_lineStyle.m_enumEffect = writeEffect;
                     cLine.m_lineStyle.m_dWidth = lineWidthOrg;
-                    ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, true);
+                    ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, true);
                     if (oldPlotArea.Width > 0 && oldPlotArea.Height > 0)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
-                            ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, true);
+                            ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, true);
                             m_renderer.SetClipRect(oldPlotArea);
                             // Vertical bars get a 2 px black baseline along the bottom of the row.
                             m_renderer.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(iIconX, iIconRowY + iIconSize - 2, iIconAreaWidth, 2), ElvaRo.RenderingDefinitions.ColorRD.Black);
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD oldVA = m_renderer.GetClipRect();
-                            ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendClipArea(legendView, false);
+                            ElvaRo.RenderingDefinitions.RectangleRD oldPlotArea = GetLegendBoxContentRect(legendView, false);
                             m_renderer.SetClipRect(oldPlotArea);
                             // Horizontal bars get a 2 px black baseline at the left,
                             // iIconAreaWidth long and centred on the row. With iIconAreaWidth 30,

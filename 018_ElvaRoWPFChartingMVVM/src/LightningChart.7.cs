@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     //draw LBSurfaceScale
-                    RectangleRD rect = amxzu(m_legendBox3D, false);
+                    RectangleRD rect = GetLegendBoxContentRect(m_legendBox3D, false);
                     if (rect.Height > 0 && rect.Width > 0)
                     {
                         // The current rectangle is saved and restored around amwbs, so entries
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     //draw LBSurfaceScale
-                    RectangleRD rect = amxzu(m_legendBox3D, false);
+                    RectangleRD rect = GetLegendBoxContentRect(m_legendBox3D, false);
                     if (rect.Height > 0 && rect.Width > 0)
                     {
                         RectangleRD oldRect = m_rd.GetClipRect();

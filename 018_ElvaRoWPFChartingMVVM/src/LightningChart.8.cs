@@ -452,8 +452,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry, which is still added for sorting.
         if (listPieItem.anbbh)
           listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.m_drawData.anbav(this.m_viewPie3D.m_camera.m_vLocation);
-        slices.Add(listPieItem.m_drawData);
+        listPieItem.m_fill.anbav(this.m_viewPie3D.m_camera.m_vLocation);
+        slices.Add(listPieItem.m_fill);
         num = angle2;
       }
     }
@@ -647,7 +647,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             ++num2;
           }
         }
-        ElvaRo.RenderingDefinitions.RectangleRD rect = this.amxzu(legendBox, false);
+        ElvaRo.RenderingDefinitions.RectangleRD rect = this.GetLegendBoxContentRect(legendBox, false);
         // Titles are drawn clipped to the legend rectangle and skipped when it has no area. The
         // previous clip is restored afterwards.
         if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
@@ -683,7 +683,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             ++num2;
           }
         }
-        ElvaRo.RenderingDefinitions.RectangleRD rect = this.amxzu(legendBox, false);
+        ElvaRo.RenderingDefinitions.RectangleRD rect = this.GetLegendBoxContentRect(legendBox, false);
         if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
         {
           ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.GetClipRect();

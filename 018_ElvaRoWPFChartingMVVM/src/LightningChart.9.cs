@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Headers and items are all in this list and drawn once, clipped to the legend
                     // bounds. With an empty bound nothing of them is drawn. The previous clip is
                     // restored afterwards.
-                    RectangleRD boundsRestricted = GetLegendBoxClipBounds(legend, false);
+                    RectangleRD boundsRestricted = GetLegendBoxContentRect(legend, false);
 
                     if (boundsRestricted.Height > 0 && boundsRestricted.Width > 0)
                     {
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             iBoxesAlreadyUsed++;
                         }
                     }
-                    RectangleRD boundsRestricted = GetLegendBoxClipBounds(legend, false);
+                    RectangleRD boundsRestricted = GetLegendBoxContentRect(legend, false);
 
                     if (boundsRestricted.Height > 0 && boundsRestricted.Width > 0)
                     {

@@ -58,7 +58,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
 		m_title.UpdateDrawRectWPF();
 		amxwq(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, bitmapForGradientAlphaChannel: false);
-		items.AddRange(m_title.m_shadow.amzru(titleItem));
+		items.AddRange(m_title.m_shadow.CreateShadowTexts(titleItem));
 		if (view != null && m_title == view.m_mousedObject.Item && m_title.m_mouseHighlight != 0)
 		{
 			titleItem.m_color = GetHighlightColor(m_title);

@@ -540,7 +540,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     map.andtl.Add(item);
                     list.Add(rectangleRD);
                     list2.Add(item2);
-                    map.andtm.AddRange(m_listMapItemNameShadows[i].amzru(item));
+                    map.andtm.AddRange(m_listMapItemNameShadows[i].CreateShadowTexts(item));
                     num++;
                 }
             }
@@ -566,7 +566,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item3 = m_listMapItemNames[k];
                 _ = m_listMapItemNameRectangles[k];
                 _ = amxfr[k];
-                list3.AddRange(m_listMapItemNameShadows[k].amzru(item3));
+                list3.AddRange(m_listMapItemNameShadows[k].CreateShadowTexts(item3));
             }
 
             if (0 < list3.Count)

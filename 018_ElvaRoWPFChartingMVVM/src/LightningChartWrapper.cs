@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (currentBarSeries.m_labelStyle.m_shadow != null)
                             {
                                 // Shadow entries go into the list before the label text itself.
-                                textForBar.AddRange(currentBarSeries.m_labelStyle.m_shadow.amzru(textWithTransform));
+                                textForBar.AddRange(currentBarSeries.m_labelStyle.m_shadow.CreateShadowTexts(textWithTransform));
                             }
                             textForBar.Add(textWithTransform);
 

@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 titleText.m_color = this.amxwu(title);
             }
             // Shadow texts enter the list before the title text.
-            list.AddRange(title.m_shadow.amzru(titleText));
+            list.AddRange(title.m_shadow.CreateShadowTexts(titleText));
             list.Add(titleText);
             return titleText;
         }
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
             list_yAxisTitles.Add(titleText);
-            list_isoTitles.AddRange(title.m_shadow.amzru(titleText));
+            list_isoTitles.AddRange(title.m_shadow.CreateShadowTexts(titleText));
             list_isoTitles.Add(titleText);
             return titleText;
         }

@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         void init()
         {
-            if (AnnotationParameterSetListRD != null) AnnotationParameterSetListRD[0] = true;
+            if (navfi != null) navfi[0] = true;
             initTarget();
             initLineStyleTargetCrosshair();
         }
@@ -524,8 +524,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             if (rst)
             {
-                if (AnnotationParameterSetListRD != null) AnnotationParameterSetListRD[0] = true;
-                else AnnotationParameterSetListRD = new bool[2];
+                if (navfi != null) navfi[0] = true;
+                else navfi = new bool[2];
             }
             return rst;
         }
@@ -589,7 +589,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     return new PointFloat(0, 0);
                 }
-                SharpDX.Vector2 ptScrRel = (m_owner as View3DBase).Axis3DValueToScreenRelative(new SharpDX.Vector3(
+                SharpDX.Vector2 ptScrRel = (m_owner as View3DBase).Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3(
                     (float)this.m_pnTargetAxisValues.X, (float)this.m_pnTargetAxisValues.Y, (float)this.m_pnTargetAxisValues.Z), false);
                 return new PointFloat(ptScrRel.X, ptScrRel.Y);
             }
@@ -640,17 +640,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 new SharpDX.Vector3(valX, valY, valZmax) 
             };
             int ptCount = ptArray.Length;
-            PointFloat[] pts = new PointFloat[ptCount];
+            ElvaRo.RenderingDefinitions.PointFloat[] pts = new ElvaRo.RenderingDefinitions.PointFloat[ptCount];
             for (int ptIndex = 0; ptIndex < ptCount; ptIndex++)
             {
-                SharpDX.Vector2 ptScrRel = viewPie3D.Axis3DValueToScreenRelative(ptArray[ptIndex], false);
-                pts[ptIndex] = new PointFloat(ptScrRel.X, ptScrRel.Y);
+                SharpDX.Vector2 ptScrRel = viewPie3D.Convert3DWorldCoordToScreenCoordVector(ptArray[ptIndex], false);
+                pts[ptIndex] = new ElvaRo.RenderingDefinitions.PointFloat(ptScrRel.X, ptScrRel.Y);
             }
-            _crosshairRenderer = viewPie3D.m_Chart.m_rd.CreateNewLineSeriesTypeDrawDataByMethodType(
+            _crosshairRenderer = viewPie3D.m_Chart.m_rd.MakeLineDrawData(
                 pts, true, 
-                (float)this.m_lineStyleTargetCrosshair.m_dWidth, (LineCapRD)m_lineStyleTargetCrosshair.m_enumPattern,
-                m_lineStyleTargetCrosshair.m_iPatternScale, (ALineAntialiasingMethodRD)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
-                this.m_lineStyleTargetCrosshair.natja.getColorRD(), m_lineStyleTargetCrosshair.m_eLineStepMode, false,
+                (float)this.m_lineStyleTargetCrosshair.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
+                m_lineStyleTargetCrosshair.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
+                this.m_lineStyleTargetCrosshair.natja.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyleTargetCrosshair.natjn, false,
                 false);
         }
         protected override void MoveTargetLocationByUser(float x, float y, Charting.PointFloat vButtonDownFromTargetRenderCenter)
@@ -680,14 +680,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     return;
                 }
 
-                float distance = SharpDX.Vector3.Distance(ptRst, viewPie3D.m_camera.VectEye);
+                float distance = SharpDX.Vector3.Distance(ptRst, viewPie3D.m_camera.relativeViewPos);
                 m_ptMouseDirection *= distance * 1.5f;
 
-                SharpDX.Vector3 dirDelta = ptRst - viewPie3D.m_camera.VectEye;
+                SharpDX.Vector3 dirDelta = ptRst - viewPie3D.m_camera.relativeViewPos;
                 m_mousePlane = new SharpDX.Plane(ptRst, dirDelta);
                 m_mousePlane.D = distance;
 
-                SharpDX.Vector3 mouseEndPoint = viewPie3D.m_camera.VectEye + m_ptMouseDirection;
+                SharpDX.Vector3 mouseEndPoint = viewPie3D.m_camera.relativeViewPos + m_ptMouseDirection;
 
 
                 SharpDX.Vector3 ptResultant;
@@ -727,7 +727,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             float valY = (float)this.m_pnTargetAxisValues.m_dY;
             float valZ = (float)this.m_pnTargetAxisValues.m_dZ;
 
-            float distance = SharpDX.Vector3.Distance(new SharpDX.Vector3(valX, valY, valZ), viewPie3D.m_camera.VectEye);
+            float distance = SharpDX.Vector3.Distance(new SharpDX.Vector3(valX, valY, valZ), viewPie3D.m_camera.relativeViewPos);
             SharpDX.Ray ray = viewPie3D.screenToRay(new SharpDX.Vector2(this.m_iMouseX, this.m_iMouseY));
             m_ptMouseDirection.X = ray.Direction.X;
             m_ptMouseDirection.Y = ray.Direction.Y;
@@ -752,8 +752,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             bool rst = base.ChangeParentChartNode(newParentNode);
             if (rst)
             {
-                if (AnnotationParameterSetListRD != null) AnnotationParameterSetListRD[0] = true;
-                else AnnotationParameterSetListRD = new bool[2];
+                if (navfi != null) navfi[0] = true;
+                else navfi = new bool[2];
             }
             return rst;
         }

@@ -168,16 +168,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		///</summary>
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			if (m_bDisposed)
+			if (m_bIsDisposed)
 			{
 				return false;
 			}
 
 			bool Changed = base.ChangeParentChartNode(owner);
 
-			if(m_firstAxis == null && Funcs.IsValidObject(m_viewOwner, false))
+			if(m_firstAxis == null && ChartExtensions.IsValid(m_Chart, false))
 			{
-				m_firstAxis = m_viewOwner.m_viewSmith.Axis;
+				m_firstAxis = m_Chart.m_viewSmith.Axis;
 			}
 
 			// The target point is re-owned by this annotation on every move; the location point is
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			{
 				// The -1 arguments are placeholders; the target position comes from stored state,
 				// and the offset is added to it in screen units.
-				PointFloat pAnnotationTargetAbsoluteLocation = GetTargetAbsoluteLocationOnScreenByValues(-1,-1);
+				PointFloat pAnnotationTargetAbsoluteLocation = ywnjv(-1,-1);
 				absLoc.X = pAnnotationTargetAbsoluteLocation.X;
 				absLoc.Y = pAnnotationTargetAbsoluteLocation.Y;
 				absLoc.X += (float) m_pnLocationRelativeOffset.X;
@@ -310,8 +310,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
 				// The move is measured from the mouse-down point and applied to the render
 				// position captured then. This avoids drift that summing per-event deltas would
 				// cause.
-				float xRelativeMove = x - m_PointOnMouseDown.X;
-				float yRelativeMove = y - m_PointOnMouseDown.Y;
+				float xRelativeMove = x - m_iMouseXClick;
+				float yRelativeMove = y - m_iMouseYClick;
 				double dNewX, dNewY;
 				m_firstAxis.CoordToValue(pnRenderLocationCoordOnButtonDown.X + xRelativeMove, pnRenderLocationCoordOnButtonDown.Y + yRelativeMove, out dNewX, out dNewY,false);
 				m_locationAxisValues.SetValues(dNewX, dNewY);
@@ -323,16 +323,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// </summary>
 		protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
 		{
-			PointFloat pu; pu.X = 0; pu.Y = 0;
+			ElvaRo.RenderingDefinitions.PointFloat pu; pu.X = 0; pu.Y = 0;
 
-			pu = m_pnContinousLocationCoordinates;
+			pu = navhe;
 
 			if(m_firstAxis != null)
 			{
 				double x,y;
 				// The continuous coordinates are relative to the view, so the view's left and top
 				// are added back before conversion. The offsets are truncated to int first.
-				m_firstAxis.CoordToValue((float)(m_LeftView + (int)pu.X), (float)(m_TopView + (int)pu.Y), out x, out y,false);
+				m_firstAxis.CoordToValue((float)(m_iMouseMoveOffsetFromDownX + (int)pu.X), (float)(m_iMouseMoveOffsetFromDownY + (int)pu.Y), out x, out y,false);
 				m_locationAxisValues.SetValues(x, y);
 			}
 		}
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			{
 				// The current automatic size is frozen into screen coordinates, so a resize starts
 				// from what is shown.
-				SizeFloat szDefined = CoordinatesToSize(-1,-1);
+				SizeFloat szDefined = svdgl(-1,-1);
 				m_sizeScreenCoords.m_dHeight=szDefined.Height; m_sizeScreenCoords.m_dWidth = szDefined.Width;
 				m_sizing = AnnotationRoundSizing.ScreenCoordinates;
 			}

@@ -154,9 +154,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
 		#region Class internal
 		[NonSerialized]
-		internal ElvaRo.WinForms.Charting.GDI32Fonts.IFont m_iFont = null;
+		internal ElvaRo.RenderingDefinitions.SharedFont m_font = null;
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD m_colorRD;
-		[NonSerialized] internal GDI32Fonts.PrivateFontCollectionWrapper m_fontCollection = GDI32Fonts.PrivateFontCollectionWrapper.instance;
+		[NonSerialized] internal global::gtaxp m_fontCollection = global::gtaxp.mytnx;
 		#endregion
 
 		#region Constructors
@@ -165,8 +165,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// Creates a new instance of <see cref="AnnotationTextStyle"/>.
 		/// </summary>
 		public AnnotationTextStyle() : this(null){}
-		public AnnotationTextStyle(AnnotationBase owner) : this(owner, GDI32Fonts.PrivateFontCollectionWrapper.instance){}
-		internal AnnotationTextStyle(AnnotationBase owner, GDI32Fonts.PrivateFontCollectionWrapper pfcw) : base(owner)
+		public AnnotationTextStyle(AnnotationBase owner) : this(owner, global::gtaxp.mytnx){}
+		internal AnnotationTextStyle(AnnotationBase owner, global::gtaxp pfcw) : base(owner)
 		{
 			// The font collection must be assigned before Initialize, because SetDefaultFont
 			// creates the font from it.
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 				}
 			}
 			FontReference = null;
-			m_iFont = null;
+			m_font = null;
 			m_shadow = null;
 
 			base.Dispose (disposing);
@@ -215,13 +215,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		#region Private methods
 		private void SetDefaultFont()
 		{
-			m_iFont = GDI32Fonts.WinGdiFontFactory.Create(m_fontCollection);
+			m_font = global::gtaxq.uwaha(m_fontCollection);
 			if(FontReference != null)
 			{
 				FontReference.Dispose();
 			}
 			// FontReference is built from the new GDI font, so both describe the same font.
-			FontReference = ChartExtensions.ToFont(m_iFont, this);
+			FontReference = ChartExtensions.ToFont(m_font, this);
 		}
 
 		private void CreateTextShadow()
@@ -241,16 +241,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
 		}
 
-		private void SetIfontArrow(GDI32Fonts.IFont newArrow)
+		private void SetIfontArrow(ElvaRo.RenderingDefinitions.SharedFont newArrow)
 		{
-			m_iFont = newArrow;
+			m_font = newArrow;
 			// The current reference is disposed but not cleared here; the Font setter replaces it
 			// right after when the value is not null.
 			if(FontReference != null)
 			{
 				FontReference.Dispose();
 			}
-			if(m_iFont == null)
+			if(m_font == null)
 			{
 				SetDefaultFont();
 			}
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			//Set color object:
 			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
 			//Set font:
-			m_iFont = ChartExtensions.ToFontInfo(FontReference);
+			m_font = ChartExtensions.ToFontInfo(FontReference);
 		}
 		#endregion
 

@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				m_title.Dispose();
 			}
-			m_title = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswb);
+			m_title = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this);
 			m_title.m_strTitleText = "Axis";
 			m_title.m_dAngle = 0;
 			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				m_units.Dispose();
 			}
-			m_units = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswi);
+			m_units = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 90;
 			ChartTools.AssignColor(ref m_units.m_color, ChartExtensions.ColorToRD(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double r = m_iAxisThickness;
                 // The circle is drawn at half the diameter plus the axis thickness, which puts it
                 // beyond the grid radius.
-                m_Chart.m_rd.mcrln(m_drawCenter, 0, Math.PI * 2, 0, 0, sizeX + r, m_axisColor, m_axisColor, m_iAxisThickness, ref points, ref boundingBox, ref m_circleBuffer);
+                m_Chart.m_rd.MakeCircleSectorDrawData(m_drawCenter, 0, Math.PI * 2, 0, 0, sizeX + r, m_axisColor, m_axisColor, m_iAxisThickness, ref points, ref boundingBox, ref m_circleBuffer);
                 m_bIsAngularAxisDrawDataDirty = false;
             }
         }
@@ -1580,7 +1580,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.MakeLineDrawData(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, render.TickColor, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
+				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.MakeLineDrawData(ptfBuffForCircle, true, render.TickLineWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, render.TickColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 				ElvaRo.RenderingEngine.DrawData pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
@@ -1592,11 +1592,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				m_ddGridAngular = m_Chart.m_rd.MakeLineDrawData(ptfBuffForTicks, true,
 					(float)m_gridOptionsAngular.m_dLineWidth,
-					(LinePattern)m_gridOptionsAngular.m_enumPattern,
+					(ElvaRo.RenderingDefinitions.LinePattern)m_gridOptionsAngular.m_enumPattern,
 					m_gridOptionsAngular.m_iPatternScale,
 					ElvaRo.RenderingDefinitions.LineAntialias.None,
 					m_gridOptionsAngular.m_color.ToArgb(),
-					ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
+					ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 			}
 			// The grid is marked clean even when neither ticks nor grid were built, so nothing is
 			// rebuilt until something sets the flag again.

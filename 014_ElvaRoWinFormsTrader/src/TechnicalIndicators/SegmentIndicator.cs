@@ -373,9 +373,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // A negative value resets the height to the default of 1.0; zero is
                         // accepted as given.
                         if (value < 0) { _segment.Height = _segmentHeight = DefaultSegmentHeight; } else { _segment.Height = _segmentHeight = value; }
-                        _owner.cjumo();
-                        _owner.cjump();
-                        _owner.cjumq();
+                        _owner.ToggleStatusTimeRange();
+                        _owner.MarkDataCursorUpdatedForIndicators();
+                        _owner.SetChartLabelWidth();
                     });
                 }
             }

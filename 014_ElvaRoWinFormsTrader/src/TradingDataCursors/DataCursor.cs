@@ -630,7 +630,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                         // The bar's Tag must be a StockData, or the cast throws.
                         closestDataPointIndex = ((StockData)tickData.Tag).globalTickIndex;
                         valueX = _view.XAxes[series.AssignXAxisIndex].DateTimeToAxisValue(tickData.Date);
-                        valueY = OhlcDataRoutines.GetOhlcYValue(ref tickData, OhlcField);
+                        valueY = OhlcDataRoutines.GetOhlcValue(ref tickData, OhlcField);
                         // An up bar, with close above open, later gives the labels the series'
                         // up-fill colour.
                         byX = tickData.Close > tickData.Open;
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
 
                             var yAxis = _view.YAxes[series.AssignYAxisIndex];
                             var xAxis = _view.XAxes[series.AssignXAxisIndex];
-                            var yOhlc = OhlcDataRoutines.GetOhlcYValue(ref tickData, OhlcField);
+                            var yOhlc = OhlcDataRoutines.GetOhlcValue(ref tickData, OhlcField);
                             var y1VisualCoord = yAxis.ValueToCoord(yOhlc, true);
                             var xValue = xValues[xIndex];
                             var x1VisualCoord = xAxis.ValueToCoord(xValue, true);

@@ -7,23 +7,26 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.Common.InternalExtensions;
 
 using EngineFont = global::ElvaRo.RenderingDefinitions.SharedFont;
 using RenderData = global::ElvaRo.RenderingEngine.DrawData;
-using FontProvider = global::DefaultFonts;
-using EngineFontType = FontUsage;
+using FontProvider = global::ElvaRo.WPF.ChartingMVVM.DefaultFonts;
+using EngineFontType = global::ElvaRo.WPF.ChartingMVVM.FontUsage;
 using StringTable = global::tastd;
-using DrawDataScope = global::FreeDrawDataReason;
-using PointDrawOptions = global::taskg;
+using DrawDataScope = global::ElvaRo.Common.InternalEnums.FreeDrawDataReason;
+using PointDrawOptions = global::ElvaRo.RenderingDefinitions.PointShapeData;
 using TextDrawingProperties = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using CaptionAlignment = global::ElvaRo.RenderingDefinitions.Alignment;
-using IndicatorArrowType = global::tasil;
-using IndicatorDirection = global::tasix;
+using IndicatorArrowType = global::ElvaRo.RenderingDefinitions.Direction;
+using IndicatorDirection = global::ElvaRo.RenderingDefinitions.BorderType;
 using SeparatorLineStyle = global::ElvaRo.RenderingDefinitions.LinePattern;
 using SeparatorLineFill = global::ElvaRo.RenderingDefinitions.LineAntialias;
 using LineAnchoring = global::ElvaRo.RenderingDefinitions.LineJointMitering;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Dependency properties mirror the m_ fields. Rendering reads only the fields, and the change
     /// callbacks copy new values into them.
@@ -34,6 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
     public class DataCursor : ChartNode {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursor.cs: fields this class reads and never declared.
         internal SharedFont m_labelFontShared;
+        internal bool m_bCursorPointFound;
         #region Dependency Properties
         public DataCursor() : this(null) { }
         public static readonly DependencyProperty SnapToNearestDataPointProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("SnapToNearestDataPoint", false, new PropertyChangedCallback(OnSnapToNearestDataPointChanged), null, null);
@@ -189,15 +193,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             m_labelBorderStyle = new Border(this);
             // amyme is derived from the UI colour, so it must be set after that colour.
             m_labelBorderStyle.m_color1UI = DefaultColors.DataCursorBorder;
-            m_labelBorderStyle.m_color1 = m_labelBorderStyle.m_color1UI.ToColorRD();
+            m_labelBorderStyle.m_color1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelBorderStyle.m_color1UI);
             m_labelBorderStyle.m_dWidth = 2;
             // The engine font is created first, and the WPF font is built from it. The two must
             // describe the same font.
-            m_labelEngineFont = FontProvider.Create(EngineFontType.amywz);
+            m_labelEngineFont = FontProvider.Create(EngineFontType.DataCursorLabel);
             m_labelFont = m_labelEngineFont.ToPlatFont(this);
             m_labelFill = new Fill(this);
             m_labelFill.m_colorUI = DefaultColors.DataCursorLabelFill1;
-            m_labelFill.m_color = m_labelFill.m_colorUI.ToColorRD();
+            m_labelFill.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelFill.m_colorUI);
             m_bShowHaircross = true;
             m_bShowLabels = true;
             m_bShowResultTable = true;
@@ -246,17 +250,17 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         internal virtual void RenderLabels(IRenderingEngine engine) { }
         
         /// <summary>
-        /// Own draw data is released only for the amwky scope. The result table receives every
+        /// Own draw data is released only for the EngineChanged scope. The result table receives every
         /// scope.
         /// </summary>
         internal virtual void FreeDrawData(DrawDataScope scope) {
-            if(scope == DrawDataScope.amwky) {
+            if(scope == DrawDataScope.EngineChanged) {
                 m_cursorDrawData.NullSafeDispose();
                 m_trackingPointDrawData.NullSafeDispose();
                 m_cursorDrawData = null;
                 m_trackingPointDrawData = null;
             }
-            if(m_results != null) m_results.FreeAllDrawData(scope);
+            if(m_results != null) m_results.HandleRenderingEvent(scope);
         }
         #endregion
 
@@ -414,52 +418,52 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             }
             // Row 0 rotates the rectangle's own corners about amwgj(). Its last entry is the pivot
             // itself, so it stays put.
-            m_aRotatingCornerCandidates[0][0] = AxisRoundBase.RotateAround(rect.LBC(), rect.Location, angle);
-            m_aRotatingCornerCandidates[0][1] = AxisRoundBase.RotateAround(rect.LBC(), rect.RTC(), angle);
-            m_aRotatingCornerCandidates[0][2] = AxisRoundBase.RotateAround(rect.LBC(), rect.RBC(), angle);
-            m_aRotatingCornerCandidates[0][3] = AxisRoundBase.RotateAround(rect.LBC(), rect.LBC(), angle);
+            m_aRotatingCornerCandidates[0][0] = AxisRoundBase.PointToOriginalRotation(rect.LBC(), rect.Location, angle);
+            m_aRotatingCornerCandidates[0][1] = AxisRoundBase.PointToOriginalRotation(rect.LBC(), rect.RTC(), angle);
+            m_aRotatingCornerCandidates[0][2] = AxisRoundBase.PointToOriginalRotation(rect.LBC(), rect.RBC(), angle);
+            m_aRotatingCornerCandidates[0][3] = AxisRoundBase.PointToOriginalRotation(rect.LBC(), rect.LBC(), angle);
 
             // Rows 1 to 3 pivot on Location, amwgh() and amwgi(). The corners are first shifted by
             // (+W,+H), (-W,+H) and (-W,0). This tries the table on each side of the pivot.
-            m_aRotatingCornerCandidates[1][0] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[1][0] = AxisRoundBase.PointToOriginalRotation(
                 rect.Location,
                 rect.Location + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[1][1] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[1][1] = AxisRoundBase.PointToOriginalRotation(
                 rect.Location,
                 rect.RTC() + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[1][2] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[1][2] = AxisRoundBase.PointToOriginalRotation(
                 rect.Location,
                 rect.RBC() + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[1][3] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[1][3] = AxisRoundBase.PointToOriginalRotation(
                 rect.Location,
                 rect.LBC() + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[2][0] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[2][0] = AxisRoundBase.PointToOriginalRotation(
                 rect.RTC(),
                 rect.Location + new PointFloat(-rect.Width, rect.Height), angle);
-            m_aRotatingCornerCandidates[2][1] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[2][1] = AxisRoundBase.PointToOriginalRotation(
                 rect.RTC(),
                 rect.RTC() + new PointFloat(-rect.Width, rect.Height), angle);
-            m_aRotatingCornerCandidates[2][2] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[2][2] = AxisRoundBase.PointToOriginalRotation(
                 rect.RTC(),
                 rect.RBC() + new PointFloat(-rect.Width, rect.Height), angle);
-            m_aRotatingCornerCandidates[2][3] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[2][3] = AxisRoundBase.PointToOriginalRotation(
                 rect.RTC(),
                 rect.LBC() + new PointFloat(-rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[3][0] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[3][0] = AxisRoundBase.PointToOriginalRotation(
                 rect.RBC(),
                 rect.Location + new PointFloat(-rect.Width, 0), angle);
-            m_aRotatingCornerCandidates[3][1] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[3][1] = AxisRoundBase.PointToOriginalRotation(
                 rect.RBC(),
                 rect.RTC() + new PointFloat(-rect.Width, 0), angle);
-            m_aRotatingCornerCandidates[3][2] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[3][2] = AxisRoundBase.PointToOriginalRotation(
                 rect.RBC(),
                 rect.RBC() + new PointFloat(-rect.Width, 0), angle);
-            m_aRotatingCornerCandidates[3][3] = AxisRoundBase.RotateAround(
+            m_aRotatingCornerCandidates[3][3] = AxisRoundBase.PointToOriginalRotation(
                 rect.RBC(),
                 rect.LBC() + new PointFloat(-rect.Width, 0), angle);
 
@@ -613,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         // Every drawn point follows the same steps. Place it unrotated, rotate it
                         // about finalDisplacement, then add aRotationPoint. Skipping a step puts
                         // that item out of line with the rotated box.
-                        AxisRoundBase.RotateAround(finalDisplacement, ref unrotatedArrowRndBasePoint, anRotationAngleR);
+                        AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref unrotatedArrowRndBasePoint, anRotationAngleR);
                         unrotatedArrowRndBasePoint += aRotationPoint;
 
                         engine.DrawRotatedRectBordered(
@@ -635,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     aCurrentLocation.X = aRowWidth;
                     aCurrentLocation.Y += 2;
                     rotatedBasePoint = aCurrentLocation + new PointFloat(anRenderPosition.Size.Width / 2f, anRenderPosition.Size.Height / 2f);
-                    AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
+                    AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                     rotatedBasePoint += aRotationPoint;
                     var aRowCaptionProps = new TextDrawingProperties(
                         this,
@@ -671,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             aCurrentLocation.X = colWidth + 4f;
                             var rowItemAnRenderPosition = engine.MeasureString(rowItem.anery, m_results.m_dataRowFontShared);
                             rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
-                            AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
+                            AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                             rotatedBasePoint += aRotationPoint;
 
                             var aColKeyCaptionProps = new TextDrawingProperties(
@@ -694,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                                 aCurrentLocation.X += ResultTable.ValueOffset + 4f;
 
                                 rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
-                                AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
+                                AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                                 rotatedBasePoint += aRotationPoint;
 
                                 var aValueCaptionProps = new TextDrawingProperties(
@@ -720,8 +724,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         colWidth += rowKeyWidth + ResultTable.ValueOffset;
                         PointFloat aColPoint1 = new PointFloat(colWidth, aTitleBottom);
                         PointFloat aColPoint2 = new PointFloat(colWidth, aCurrentLocation.Y);
-                        AxisRoundBase.RotateAround(finalDisplacement, ref aColPoint1, anRotationAngleR);
-                        AxisRoundBase.RotateAround(finalDisplacement, ref aColPoint2, anRotationAngleR);
+                        AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref aColPoint1, anRotationAngleR);
+                        AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref aColPoint2, anRotationAngleR);
                         aColPoint1 += aRotationPoint;
                         aColPoint2 += aRotationPoint;
 
@@ -744,13 +748,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             var aSeparatorLineStart = new PointFloat(anRenderPosition.X, aCurrentLocation.Y);
                             var aSeparatorLineEnd = new PointFloat(anRenderPosition.Right, aCurrentLocation.Y);
 
-                            AxisRoundBase.RotateAround(finalDisplacement, ref aSeparatorLineStart, anRotationAngleR);
-                            AxisRoundBase.RotateAround(finalDisplacement, ref aSeparatorLineEnd, anRotationAngleR);
+                            AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref aSeparatorLineStart, anRotationAngleR);
+                            AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref aSeparatorLineEnd, anRotationAngleR);
 
                             aSeparatorLineStart += aRotationPoint;
                             aSeparatorLineEnd += aRotationPoint;
 
-                            engine.DrawPolyLine(new[] { aSeparatorLineStart, aSeparatorLineEnd }, (float)(w / 2), SeparatorLineStyle.amvhf, 1,
+                            engine.DrawPolyLine(new[] { aSeparatorLineStart, aSeparatorLineEnd }, (float)(w / 2), SeparatorLineStyle.Solid, 1,
                                 SeparatorLineFill.None, m_results.m_border.m_color1.Color, LineAnchoring.Mitered);
                         }
                     }

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
 
-        internal override void FreeAllDrawData(FreeDrawDataReason scope)
+        internal override void FreeDrawData(FreeDrawDataReason scope)
         {
             base.FreeDrawData(scope);
             if (scope == FreeDrawDataReason.EngineChanged)

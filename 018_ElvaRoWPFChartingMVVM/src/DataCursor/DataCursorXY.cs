@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             pdb = null;
         }
 
-        internal override void FreeAllDrawData(FreeDrawDataReason drawData)
+        internal override void FreeDrawData(FreeDrawDataReason drawData)
         {
             base.FreeDrawData(drawData);
         }
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_drawData, new PointFloat[] {
+            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_fill, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
         {
-            engine.DrawWithDrawData(m_drawData);
+            engine.DrawWithDrawData(m_fill);
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/ResultTable.cs: fields this class reads and never declared.
         internal SharedFont m_dataRowFontShared;
         internal SharedFont m_titleFontShared;
+        internal List<SeriesData> m_listSeriesData;
         #region PRIVATE DATA
         /// <summary>
         /// Horizontal offset shared by value columns.
@@ -464,9 +465,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Only the one event kind is acted on; any other event type is ignored.
         /// </summary>
-        internal void HandleRenderingEvent(global::FreeDrawDataReason eventType)
+        internal void HandleRenderingEvent(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason eventType)
         {
-            if (eventType == global::FreeDrawDataReason.amwky)
+            if (eventType == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged)
             {
                 m_backGround.FreeDrawData();
             }

@@ -32,6 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal int m_iLastXIndexOfLow;
         internal int m_iLinePreviousUpdateLastSampleIndex = -1;
         internal string m_strUsingDataPointLastUpdate;
+        internal double m_dXFactor;
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the
         /// references are cleared either way.
@@ -2059,7 +2060,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         new PointFloat(x + width, y)
                     }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
                 }
-                RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
+                RectangleRD clientRD = LightningChart.GetLegendBoxContentRect(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = engine.xwzea();
@@ -2086,7 +2087,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     new PointFloat(x, y),
                     new PointFloat(x + width, y)
                 }, lineStyle);
-                RectangleRD clientRD = LightningChart.ibiqr(legendBox, true);
+                RectangleRD clientRD = LightningChart.GetLegendBoxContentRect(legendBox, true);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = graphics.GetClipRect();

@@ -624,6 +624,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [Serializable]
     public class ConstantLine : SeriesBaseXY
     {
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ConstantLine.cs: fields this class reads and never declared.
+        internal bool m_bFirstRender = true;
+        internal RectangleRD m_rectDraw;
 
         #region Appearances.
 

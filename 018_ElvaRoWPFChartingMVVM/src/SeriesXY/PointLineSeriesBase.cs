@@ -27,6 +27,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal bool m_bCancelRendering;
 		internal float m_fScrollModeShiftError;
 		internal PointFloat m_pointTextureTopLeft;
+		internal double m_dLinePreviousUpdateLastPointX = double.MinValue;
+		internal double m_dPointsPreviousUpdateLastPointX = double.MinValue;
+		internal DrawData m_ddLegendIconLine;
+		internal DrawData m_ddLegendIconPoint;
+		internal int m_iLineLastRangeSeekStartPointIndex0;
+		internal int m_iLineLastRangeSeekStartPointIndex1;
+		internal int m_iLinePreviousUpdateLastSampleIndex = -1;
+		internal int m_iPointsLastRangeSeekStartPointIndex0;
+		internal int m_iPointsLastRangeSeekStartPointIndex1;
+		internal int m_iPointsPreviousUpdateLastSampleIndex = -1;
+		internal long m_lSolvedPointIndex;
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>

@@ -16,9 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     /// <summary>
     /// 3D view class.
     /// </summary>
-    [Serializable]
-    [TypeConverter(typeof(GeneralTypeConverter))]
-    [Description("3D view class.")]
     public partial class View3D : View3DBase
     {
         #region --- private fields ---

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       // The field still holds the old value at this point, so the auto margins are invalidated
       // only on a real change and only when the view allows updates.
       if ((true == m_chart.IsValidRef(false)) && (m_bAutoAdjustMargins != value))
-        m_chart.FreeAllDrawData(false);
+        m_chart.FreeDrawData(false);
       m_bAutoAdjustMargins = value;
     }
 

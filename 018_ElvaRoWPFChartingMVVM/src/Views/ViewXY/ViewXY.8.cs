@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.FreeAllDrawData();
+                m_zoomPanOptions.FreeDrawData();
             }
             if (m_listCursors != null)
             {

@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				m_iSegmentCount = m_axisLayout.m_listYAxisSegments.Count;
 
-				if (m_chart.IsValidRef(false)) m_chart.FreeAllDrawData(false);
+				if (m_chart.IsValidRef(false)) m_chart.FreeDrawData(false);
 			}
 
 			if ((flags & 16384U) == 16384U && m_chart.IsValidRef(false))

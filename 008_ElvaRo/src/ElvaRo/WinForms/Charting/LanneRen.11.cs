@@ -50,7 +50,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     series.ycqvi();
                     // Emptying the cached title size makes the title be measured again after a
                     // rebuild.
-                    series.m_title.natzp = RectangleRD.Empty;
+                    series.m_title.m_rectText = RectangleRD.Empty;
                 }
                 // The light list is fetched even when lighting is suppressed, because the thin
                 // wireframe path below may still use it.
@@ -825,18 +825,18 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     PointInt pointInt = new PointInt((int)vector.X, (int)vector.Y);
                     // natzp caches the measured title size. It is measured only when empty, for
                     // example after the rebuild above cleared it.
-                    if (series.m_title.natzp.IsEmpty)
+                    if (series.m_title.m_rectText.IsEmpty)
                     {
-                        series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
+                        series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
                     }
-                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.pchmz(item));
                     titleTexts.Add(item);
                     // The box is centred on the projected point. For example, point (300, 200)
                     // with size 80 x 20 gives a box at (260, 190), 80 x 20.
-                    RectangleRD rectangleRD = new RectangleRD(pointInt.X - (float)series.m_title.natzp.Width / 2f, pointInt.Y - (float)series.m_title.natzp.Height / 2f, series.m_title.natzp.Width, series.m_title.natzp.Height);
+                    RectangleRD rectangleRD = new RectangleRD(pointInt.X - (float)series.m_title.m_rectText.Width / 2f, pointInt.Y - (float)series.m_title.m_rectText.Height / 2f, series.m_title.m_rectText.Width, series.m_title.m_rectText.Height);
                     // Anchor (0.5, 0.5) matches the centred box, so the title angle rotates it
                     // about the projected point.
                     DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.natir, series.m_title.m_border.natis, false, false);

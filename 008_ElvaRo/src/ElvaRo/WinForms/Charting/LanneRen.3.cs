@@ -728,7 +728,7 @@ namespace ElvaRo.WinForms.Charting
                 // (for example while minimised), nothing is drawn.
                 if (lmtct <= 1 || lmtcs <= 1)
                 {
-                    ibiho(ClientSize.Width, ClientSize.Height);
+                    SetClientSize(ClientSize.Width, ClientSize.Height);
                 }
                 if (lmtct <= 1 || lmtcs <= 1)
                 {

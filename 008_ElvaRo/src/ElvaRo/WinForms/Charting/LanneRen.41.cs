@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
                 return RectangleRD.Empty;
             }
 
-            dely_annotation.natzp = RectangleRD.Empty;
+            dely_annotation.m_rectText = RectangleRD.Empty;
 
             //position by bar or by axis values
             if (delx_bar != null) {
@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The cached rectangle is cleared again, and the clip rectangle the caller had set is
             // put back before returning.
-            dely_annotation.natzp = RectangleRD.Empty;
+            dely_annotation.m_rectText = RectangleRD.Empty;
             if (r2d != null) r2d.Dispose();                       
 
             lmtlq.ClipRegion_SetClipRectangle(initCea);
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
             
             PointFloat point;
             TextRendering tr;
-            RectangleRD annotationRectangle = deld_annotation.natzp;
+            RectangleRD annotationRectangle = deld_annotation.m_rectText;
             
 			// The anchor is moved by the offset from the relative anchor to the box center. For
 			// example, width 100 and anchor X 0.2 give 100 × 0.3 = 30 px to the right.

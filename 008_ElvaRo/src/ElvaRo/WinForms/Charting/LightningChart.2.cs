@@ -703,6 +703,17 @@ namespace ElvaRo.WinForms.Charting
             m_VisibleRangeRect = RectangleRD.Empty;
         }
 
+        /// <summary>
+        /// Stores the client size in pixels after refreshing the DPI factors (joined from 011 LanneRen.4.cs, SetClientSize;
+        /// the frame entry in LanneRen.3.cs calls it when the stored size is 1 or less). Fractions are truncated.
+        /// </summary>
+        internal void SetClientSize(double width, double height)
+        {
+            UpdateDPI();
+            lmtct = (int)width;
+            lmtcs = (int)height;
+        }
+
         internal void OnResizeInner()
         {
             OnResizeInner(this.ClientSize.Width, this.ClientSize.Height, false);

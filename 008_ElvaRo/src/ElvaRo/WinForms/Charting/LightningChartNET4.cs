@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting {
             }
             annotation.pablk(false);
 
-            RectangleRD bounds = annotation.natzp;
+            RectangleRD bounds = annotation.m_rectText;
             // Anchor (0,0) shifts the text centre by +half the size and (1,1) by -half; (0.5,0.5)
             // leaves the location as the centre. Example: width 80, anchor.X 0 gives offset.X +40.
             PointFloat offset = new PointFloat((float)bounds.Width * (0.5f - anchor.X), (float)bounds.Height * (0.5f - anchor.Y));

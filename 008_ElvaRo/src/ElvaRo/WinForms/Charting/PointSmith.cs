@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             pt.m_X = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
 
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             pt.m_Y = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
         }
 
         /// <summary>

@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting
                 (value as ChartNode).ChangeParentChartNode(pt);
             }
             pt.m_min = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
         internal static void OnMaxPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
                 (value as ChartNode).ChangeParentChartNode(pt);
             }
             pt.m_max = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
         }
 
         /// <summary>

@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             pt.m_enabled = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
 
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             pt.m_manualSamplingRate = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
 
@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             pt.m_targetFPS = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 pt.m_samplingRateRange = value;
             }
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
         }
 
         internal static void OnInerthnessChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             pt.m_inerthness = value;
-            pt.UpdateRender(0u, null);
+            pt.InvalidateChart(0u, null);
 
         }
 

@@ -59,9 +59,9 @@ namespace ElvaRo.WinForms.Charting
 
             m_symbol = new PointShapeStyle(this);
 
-            ChartTools.AssignColor(ref m_symbol.color1, ElvaRo.RenderingDefinitions.ColorRD.Orange, ref m_symbol.m_color1UI);
-            ChartTools.AssignColor(ref m_symbol.color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_symbol.m_color2UI);
-            ChartTools.AssignColor(ref m_symbol.color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_symbol.m_color3UI);
+            ChartTools.AssignColor(ref m_symbol.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Orange, ref m_symbol.m_color1UI);
+            ChartTools.AssignColor(ref m_symbol.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_symbol.m_color2UI);
+            ChartTools.AssignColor(ref m_symbol.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_symbol.m_color3UI);
 
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumGradientFill = GradientFillPoint.Edge;
@@ -165,9 +165,9 @@ namespace ElvaRo.WinForms.Charting
         [OnDeserialized()]
         private void DeserializationCallback(StreamingContext context)
         {
-            m_symbol.color1 = ChartExtensions.ColorToRD(m_symbol.m_color1UI);
-            m_symbol.color2 = ChartExtensions.ColorToRD(m_symbol.m_color2UI);
-            m_symbol.color3 = ChartExtensions.ColorToRD(m_symbol.m_color3UI);
+            m_symbol.m_color1 = ChartExtensions.ColorToRD(m_symbol.m_color1UI);
+            m_symbol.m_color2 = ChartExtensions.ColorToRD(m_symbol.m_color2UI);
+            m_symbol.m_color3 = ChartExtensions.ColorToRD(m_symbol.m_color3UI);
 
         }
 

@@ -74,9 +74,9 @@ namespace ElvaRo.WinForms.Charting
         {
 
             m_buttonShape = new PointShapeStyle(this);
-            ChartTools.AssignColor(ref m_buttonShape.color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(240, 240, 240), ref m_buttonShape.m_color1UI);
-            ChartTools.AssignColor(ref m_buttonShape.color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100), ref m_buttonShape.m_color2UI);
-            ChartTools.AssignColor(ref m_buttonShape.color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_buttonShape.m_color3UI);
+            ChartTools.AssignColor(ref m_buttonShape.m_color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(240, 240, 240), ref m_buttonShape.m_color1UI);
+            ChartTools.AssignColor(ref m_buttonShape.m_color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100), ref m_buttonShape.m_color2UI);
+            ChartTools.AssignColor(ref m_buttonShape.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_buttonShape.m_color3UI);
 
             m_buttonShape.m_enumLinearGradientDirection = Direction.Down;
             m_buttonShape.m_enumGradientFill = GradientFillPoint.Linear;
@@ -93,9 +93,9 @@ namespace ElvaRo.WinForms.Charting
         [OnDeserialized()]
         private void DeserializationCallback(StreamingContext context)
         {
-            m_buttonShape.color1 = ChartExtensions.ColorToRD(m_buttonShape.m_color1UI);
-            m_buttonShape.color2 = ChartExtensions.ColorToRD(m_buttonShape.m_color2UI);
-            m_buttonShape.color3 = ChartExtensions.ColorToRD(m_buttonShape.m_color3UI);
+            m_buttonShape.m_color1 = ChartExtensions.ColorToRD(m_buttonShape.m_color1UI);
+            m_buttonShape.m_color2 = ChartExtensions.ColorToRD(m_buttonShape.m_color2UI);
+            m_buttonShape.m_color3 = ChartExtensions.ColorToRD(m_buttonShape.m_color3UI);
 
         }
 
@@ -259,11 +259,11 @@ namespace ElvaRo.WinForms.Charting
         [Description("Colo1 1.")]
         public System.Drawing.Color Color1
         {
-            get { return ChartExtensions.ToColor(m_buttonShape.color1); }
+            get { return ChartExtensions.ToColor(m_buttonShape.m_color1); }
             set
             {
                 m_buttonShape.m_color1UI = value;
-                m_buttonShape.color1 = ChartExtensions.ColorToRD(m_buttonShape.m_color1UI);
+                m_buttonShape.m_color1 = ChartExtensions.ColorToRD(m_buttonShape.m_color1UI);
 
                 ChangeParentChartNode(this, this, 0, "");
             }
@@ -275,11 +275,11 @@ namespace ElvaRo.WinForms.Charting
         [Description("Color 2.")]
         public System.Drawing.Color Color2
         {
-            get { return ChartExtensions.ToColor(m_buttonShape.color2); }
+            get { return ChartExtensions.ToColor(m_buttonShape.m_color2); }
             set
             {
                 m_buttonShape.m_color2UI = value;
-                m_buttonShape.color2 = ChartExtensions.ColorToRD(m_buttonShape.m_color2UI);
+                m_buttonShape.m_color2 = ChartExtensions.ColorToRD(m_buttonShape.m_color2UI);
 
                 ChangeParentChartNode(this, this, 0, "");
             }

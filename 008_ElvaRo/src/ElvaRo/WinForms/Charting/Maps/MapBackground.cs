@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             background.m_dLongitudeMin = newValue;
             // 16384u is the same value MapBackgroundCollection uses as its event mask.
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static void OnLongitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
             background.m_dLongitudeMax = newValue;
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static void OnLatitudeMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
             background.m_dLatitudeMin = newValue;
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static void OnLatitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
             background.m_dLatitudeMax = newValue;
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static void OnImageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
             }
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static void OnImageAlphaChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
             }
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
             background.m_bVisible = newValue;
-            background.InvokeChanged(16384u, null);
+            background.ExecPropertyChanged(background, background, 16384u, null);
         }
 
         internal static object CoerceLongitudeMin(DependencyObject d, object baseValue)

@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			else
 			{
 				//LockAutoPosition disabled.
-				this.m_bLockAutoPositionValid = false;
+				this.m_bDraggedByUser = false;
 				this.m_userDataLockAutoPosition = new PointDouble2D(double.NaN, double.NaN);
 			}
 		}

@@ -155,40 +155,40 @@ namespace ElvaRo.WinForms.Charting.Titles
 			m_bLockAutoPosition = b;
 			if (m_bLockAutoPosition == true)
 			{
-				if (this.m_rectPlotArea != RectangleRD.Empty)
+				if (this.m_rectDraw != RectangleRD.Empty)
 				{
 					this.m_in_iWorkingPointX = 0;
 					this.m_in_iWorkingPointY = 0;
 					this.m_in_iTextAreaSizeX = 0;
 					this.m_in_iTextAreaSizeY = 0;
 
-					this.m_iLockAutoPositionX = (int)(m_rectPlotArea.X + 1f + m_rectPlotArea.Width / 2f);
-					double d = m_rectPlotArea.Y  + m_rectPlotArea.Height / 2.0;
-					this.m_iLockAutoPositionY = (int)System.Math.Round(d);
-					this.m_iItemX = this.m_iLockAutoPositionX;
-					this.m_iItemY = this.m_iLockAutoPositionY;
+					this.m_iStartItemPaddleXPos = (int)(m_rectDraw.X + 1f + m_rectDraw.Width / 2f);
+					double d = m_rectDraw.Y  + m_rectDraw.Height / 2.0;
+					this.m_iStartItemPaddleYPos = (int)System.Math.Round(d);
+					this.m_iMouseXClick = this.m_iStartItemPaddleXPos;
+					this.m_iMouseYClick = this.m_iStartItemPaddleYPos;
 
 					// Only XY series get data coordinates. Each axis falls back to the first axis
 					// of the XY view, and stays 0.0 if neither exists.
-					if (this.m_owner_series is SeriesBaseXY)
+					if (this.m_Parent is SeriesBaseXY)
 					{
-						SeriesBaseXY owner = this.m_owner_series as SeriesBaseXY;
+						SeriesBaseXY owner = this.m_Parent as SeriesBaseXY;
 						double dataX = 0.0;
 						double dataY = 0.0;
-						if (owner.m_in_axisX != null)
-							owner.m_in_axisX.CoordToValue(this.m_iLockAutoPositionX, out dataX, false, false);
+						if (owner.xAxis != null)
+							owner.xAxis.CoordToValue(this.m_iStartItemPaddleXPos, out dataX, false, false);
 						else if ((ChartExtensions.IsValid(this.m_Chart, false)
 							&& this.m_Chart.m_viewXY != null
 							&& this.m_Chart.m_viewXY.m_listXAxes != null
 							&& this.m_Chart.m_viewXY.m_listXAxes.Count > 0))
-							this.m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(this.m_iLockAutoPositionX, out dataX, false, false);
-						if (owner.m_in_axisY != null)
-							owner.m_in_axisY.CoordToValue(this.m_iLockAutoPositionY, out dataY, false);
+							this.m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(this.m_iStartItemPaddleXPos, out dataX, false, false);
+						if (owner.yAxis != null)
+							owner.yAxis.CoordToValue(this.m_iStartItemPaddleYPos, out dataY, false);
 						else if ((ChartExtensions.IsValid(this.m_Chart, false)
 							&& this.m_Chart.m_viewXY != null
 							&& this.m_Chart.m_viewXY.m_listYAxes != null
 							&& this.m_Chart.m_viewXY.m_listYAxes.Count > 0))
-							this.m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(this.m_iLockAutoPositionY, out dataY, false);
+							this.m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(this.m_iStartItemPaddleYPos, out dataY, false);
 						this.m_HelpVariables_userDataLockAutoPosition = new DataPoint2D(dataX, dataY);
 					}
 				}
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			else
 			{
 				//LockAutoPosition disabled.
-				this.m_bLockAutoPositionValid = false;
+				this.m_bDraggedByUser = false;
 				this.m_HelpVariables_userDataLockAutoPosition = new DataPoint2D(double.NaN, double.NaN);
 			}
 		}
@@ -211,24 +211,24 @@ namespace ElvaRo.WinForms.Charting.Titles
 			base.SetItemDragPosition(x, y, FinalPosition);
 
 			//Set default calculations for Autoplacement axes and update position variables.
-			this.m_bLockAutoPositionValid = true;
+			this.m_bDraggedByUser = true;
 
 			//Calculate DATA coords
-			if (this.m_owner_series is ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY)
+			if (this.m_Parent is ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY)
 			{
-				ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY owner = this.m_owner_series as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
+				ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY owner = this.m_Parent as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
 				double dataX = 0.0, dataY = 0.0;
 				// Uses the series' own axis if present, else the first X axis of a live chart's XY
 				// view. With no axis at all, dataX stays 0.0.
-				if (owner.m_in_axisX != null)
-					owner.m_in_axisX.CoordToValue(x, out dataX, false, false);
+				if (owner.xAxis != null)
+					owner.xAxis.CoordToValue(x, out dataX, false, false);
 				else if ((ChartExtensions.IsValid(this.m_Chart, false)
 					&& this.m_Chart.m_viewXY != null
 					&& this.m_Chart.m_viewXY.m_listXAxes != null
 					&& this.m_Chart.m_viewXY.m_listXAxes.Count > 0))
 					this.m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out dataX, false, false);
-				if (owner.m_in_axisY != null)
-					owner.m_in_axisY.CoordToValue(y, out dataY, false);
+				if (owner.yAxis != null)
+					owner.yAxis.CoordToValue(y, out dataY, false);
 				else if ((ChartExtensions.IsValid(this.m_Chart, false)
 					&& this.m_Chart.m_viewXY != null
 					&& this.m_Chart.m_viewXY.m_listYAxes != null
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			}
 			else
             {
-                throw new Exception("Unexpected series type for PointShape " + m_owner_series.ToString());
+                throw new Exception("Unexpected series type for PointShape " + m_Parent.ToString());
             }
 		}
 

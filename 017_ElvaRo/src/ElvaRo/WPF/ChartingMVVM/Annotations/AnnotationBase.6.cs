@@ -395,18 +395,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			//  Set up secondary dragging state!
 			if(val)
 			{
-				if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.Disabled)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedAnchorAdjust;
-				else if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.AllowedTargetMove)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedAnchorAdjust_And_TargetMove;
+				if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.None)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.Anchor;
+				else if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.Target)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.AnchorAndTarget;
 			}
 			//  AnchorAdjust(by mouse) set to false!
 			else
 			{
-				if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.AllowedAnchorAdjust)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.Disabled;
-				else if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.AllowedAnchorAdjust_And_TargetMove)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedTargetMove;
+				if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.Anchor)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.None;
+				else if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.AnchorAndTarget)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.Target;
 			}
 
 			ann.InvalidateChart(0, null);
@@ -437,18 +437,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			//  Set up secondary dragging state!
 			if(val)
 			{
-				if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.Disabled)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedTargetMove;
-				else if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.AllowedAnchorAdjust)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedAnchorAdjust_And_TargetMove;
+				if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.None)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.Target;
+				else if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.Anchor)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.AnchorAndTarget;
 			}
 			//  TargetMove(by mouse) set to false!
 			else
 			{
-				if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.AllowedTargetMove)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.Disabled;
-				else if(ann.m_bAllowSecondaryDragging == DraggableObject.SecondaryDragging.AllowedAnchorAdjust_And_TargetMove)
-					ann.m_bAllowSecondaryDragging = DraggableObject.SecondaryDragging.AllowedAnchorAdjust;
+				if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.Target)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.None;
+				else if(ann.m_bAllowSecondaryDragging == MultipleMouseMoveObjects.AnchorAndTarget)
+					ann.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.Anchor;
 			}
 
 			ann.InvalidateChart(0, null);

@@ -128,9 +128,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Fields without [NonSerialized] are stored with the annotation. Those marked
         /// [NonSerialized] are reset in OnDeserialized or left at their type defaults.
         /// </summary>
-        internal AnnotationStyle m_style = ChartingMVVM.Annotations.AnnotationStyle.RectangleArrow;
+        internal AnnotationStyle m_style = ChartingMVVM.AnnotationStyle.RectangleArrow;
 
-        internal AnnotationTargetCoordinates m_targetCoordSystem = ChartingMVVM.Annotations.AnnotationTargetCoordinates.AxisValues;
+        internal AnnotationTargetCoordinates m_targetCoordSystem = ChartingMVVM.AnnotationTargetCoordinates.AxisValues;
 
         internal ArrowStyle m_arrowStyleEnd = ArrowStyle.Arrow;
 
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // Assigned before the SetCurrentValue calls near the end of this method, so the two
             // arrow style properties receive these values.
-            m_arrowStyleBegin = ChartingMVVM.Annotations.ArrowStyle.Circle;
+            m_arrowStyleBegin = ChartingMVVM.ArrowStyle.Circle;
             m_arrowStyleEnd = ArrowStyle.Arrow;
             CreateShadow();
             m_bAllowSecondaryDragging = DraggableObject.Defaults.AllowSecondaryDragging;
@@ -1023,9 +1023,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         private void DisposeAuxBuffers()
         {
-            InternalExtensions.SafeDispose(m_auxBufferB);
-            InternalExtensions.SafeDispose(m_auxBufferC);
-            InternalExtensions.SafeDispose(m_auxBufferA);
+            InternalExtensions.NullSafeDispose(m_auxBufferB);
+            InternalExtensions.NullSafeDispose(m_auxBufferC);
+            InternalExtensions.NullSafeDispose(m_auxBufferA);
             m_auxBufferB = null;
             m_auxBufferC = null;
             m_auxBufferA = null;
@@ -1043,16 +1043,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (disposing)
                 {
                     DrawDataBuffer.DisposeAll(m_rowBuffers0);
-                    InternalExtensions.SafeDispose(m_shadowBuffer0);
-                    InternalExtensions.SafeDispose(m_arrowBeginBuffer0);
-                    InternalExtensions.SafeDispose(m_bodyBuffer0);
-                    InternalExtensions.SafeDispose(m_borderBuffer0);
-                    InternalExtensions.SafeDispose(m_arrowBuffer0);
-                    InternalExtensions.SafeDispose(m_textBuffer0);
-                    InternalExtensions.SafeDispose(m_nibBuffer0);
-                    InternalExtensions.SafeDispose(m_arrowEndBuffer0);
-                    InternalExtensions.SafeDispose(m_selectionBuffer0);
-                    InternalExtensions.SafeDispose(m_anchorBuffer0);
+                    InternalExtensions.NullSafeDispose(m_shadowBuffer0);
+                    InternalExtensions.NullSafeDispose(m_arrowBeginBuffer0);
+                    InternalExtensions.NullSafeDispose(m_bodyBuffer0);
+                    InternalExtensions.NullSafeDispose(m_borderBuffer0);
+                    InternalExtensions.NullSafeDispose(m_arrowBuffer0);
+                    InternalExtensions.NullSafeDispose(m_textBuffer0);
+                    InternalExtensions.NullSafeDispose(m_nibBuffer0);
+                    InternalExtensions.NullSafeDispose(m_arrowEndBuffer0);
+                    InternalExtensions.NullSafeDispose(m_selectionBuffer0);
+                    InternalExtensions.NullSafeDispose(m_anchorBuffer0);
                     if (m_bDirty != null)
                         m_bDirty[0] = true;
                     else
@@ -1080,16 +1080,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             else if (disposing)
             {
                 DrawDataBuffer.DisposeAll(m_rowBuffers1);
-                InternalExtensions.SafeDispose(m_shadowBuffer1);
-                InternalExtensions.SafeDispose(m_arrowBeginBuffer1);
-                InternalExtensions.SafeDispose(m_bodyBuffer1);
-                InternalExtensions.SafeDispose(m_borderBuffer1);
-                InternalExtensions.SafeDispose(m_arrowBuffer1);
-                InternalExtensions.SafeDispose(m_textBuffer1);
-                InternalExtensions.SafeDispose(m_nibBuffer1);
-                InternalExtensions.SafeDispose(m_arrowEndBuffer1);
-                InternalExtensions.SafeDispose(m_selectionBuffer1);
-                InternalExtensions.SafeDispose(m_anchorBuffer1);
+                InternalExtensions.NullSafeDispose(m_shadowBuffer1);
+                InternalExtensions.NullSafeDispose(m_arrowBeginBuffer1);
+                InternalExtensions.NullSafeDispose(m_bodyBuffer1);
+                InternalExtensions.NullSafeDispose(m_borderBuffer1);
+                InternalExtensions.NullSafeDispose(m_arrowBuffer1);
+                InternalExtensions.NullSafeDispose(m_textBuffer1);
+                InternalExtensions.NullSafeDispose(m_nibBuffer1);
+                InternalExtensions.NullSafeDispose(m_arrowEndBuffer1);
+                InternalExtensions.NullSafeDispose(m_selectionBuffer1);
+                InternalExtensions.NullSafeDispose(m_anchorBuffer1);
                 if (m_bDirty != null)
                     m_bDirty[1] = true;
                 else

@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the y-axis color.
@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the z-axis color.
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         /// <summary>
         /// Exact double comparison, so only an identical value is skipped. There is no range check,
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.m_dArrowLength = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         /// <summary>
         /// As with the length, any width including zero or negative is stored.
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.m_dArrowWidth = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         internal static void OnVisible(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.m_bArrowVisible = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
 
         #endregion callbacks

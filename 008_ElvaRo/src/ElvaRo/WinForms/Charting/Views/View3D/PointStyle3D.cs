@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.m_shape = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         internal static void OnShapeType(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.m_shapeType = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         internal static void OnShape2DChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.SetShape2D(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         internal static void OnSize3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return; ;
             }
             val.SetSize(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         internal static void OnDetailLevel(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
             val.m_iDetailLevel = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
         internal static void OnRotation3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -411,7 +411,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return; ;
             }
             val.SetRotation3D(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart(0u);
         }
 
         /// <summary>

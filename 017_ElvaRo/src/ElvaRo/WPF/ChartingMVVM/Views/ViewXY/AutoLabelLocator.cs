@@ -1783,10 +1783,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if( pointLineSeriesPL != null )
             {
-                firstVisibleIndex = pointLineSeriesPL.m_iFirstVisibleIndex;
-                lastVisibleIndex = pointLineSeriesPL.m_iLastVisibleIndex;
-                pointLineSeriesPL.m_iFirstVisibleIndex = 0;
-                pointLineSeriesPL.m_iLastVisibleIndex = 0;
+                firstVisibleIndex = pointLineSeriesPL.m_iLineLastRangeSeekStartPointIndex0;
+                lastVisibleIndex = pointLineSeriesPL.m_iLineLastRangeSeekStartPointIndex1;
+                pointLineSeriesPL.m_iLineLastRangeSeekStartPointIndex0 = 0;
+                pointLineSeriesPL.m_iLineLastRangeSeekStartPointIndex1 = 0;
             }
 
             pointLineSeries.m_iPrevRenderIndex = -1;
@@ -1838,8 +1838,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if( pointLineSeriesPL != null )
             {
-                pointLineSeriesPL.m_iFirstVisibleIndex = firstVisibleIndex;
-                pointLineSeriesPL.m_iLastVisibleIndex = lastVisibleIndex;
+                pointLineSeriesPL.m_iLineLastRangeSeekStartPointIndex0 = firstVisibleIndex;
+                pointLineSeriesPL.m_iLineLastRangeSeekStartPointIndex1 = lastVisibleIndex;
             }
 
             pointLineSeries.m_dPrevRenderX = prevRenderX;
