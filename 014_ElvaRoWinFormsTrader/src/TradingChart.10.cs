@@ -1,4 +1,3 @@
-using static ElvaRo.WinForms.Trader.LocalizationMessages;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -126,7 +125,7 @@ namespace ElvaRo.WinForms.Trader
             }
 
             if (_dataCursor != null)
-                _dataCursor.shtuz(this.PointToClient(MousePosition));
+                _dataCursor.SetPositionFromPoint(this.PointToClient(MousePosition));
 
             _chart.EndUpdate();
 
@@ -166,17 +165,17 @@ namespace ElvaRo.WinForms.Trader
                 _priceAxis.ScaleType = ScaleType.Linear;
                 // Linear and logarithmic both show absolute values; only percentage switches the Y
                 // axis to relative values.
-                changeYAxisValueType(false);
+                SetYAxesToPercentage(false);
             }
             else if (axisType == AxisType.Percentage)
             {
                 _priceAxis.ScaleType = ScaleType.Linear;
-                changeYAxisValueType(true);
+                SetYAxesToPercentage(true);
             }
             else if (axisType == AxisType.Logarithmic)
             {
                 _priceAxis.ScaleType = ScaleType.Logarithmic;
-                changeYAxisValueType(false);
+                SetYAxesToPercentage(false);
             }
             EndUpdate();
         }
@@ -326,17 +325,17 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
 
-            if (edvxk)
+            if (chartButton)
             {
                 // Bounds are checked before _rangeStart and _rangeEnd are overwritten, so the check sees the
                 // old range.
-                bool rangeOutOfBounds = checkTimeRangesBounds(today - ts, today);
+                bool rangeOutOfBounds = UpdateFromBeginNeeded(today - ts, today);
                 _rangeStart = today - ts;
                 _rangeEnd = today;
 
-                // A fresh fetch is made when edvxl is set or the new range falls outside the
+                // A fresh fetch is made when usesMain is set or the new range falls outside the
                 // loaded data; otherwise the loaded data is filtered locally.
-                if (edvxl || rangeOutOfBounds)
+                if (usesMain || rangeOutOfBounds)
                 {
                     setDataFromMethod(symbol, today - ts, today);
                 }
@@ -391,13 +390,13 @@ namespace ElvaRo.WinForms.Trader
                     80);
 
             // Shows the chosen range's text on the range menu button.
-            TimeRangeButton.sqent = (sender as ToggleButton).TrueText;
+            TimeRangeButton.TrueText = (sender as ToggleButton).TrueText;
         }
         #endregion
 
         #region Public Members
 
-        public LightningChart GetInternalChart() => _chart;
+        public ElvaRo.WinForms.Charting.LightningChart GetInternalChart() => _chart;
 
         internal void UnlockService(string code)
         {

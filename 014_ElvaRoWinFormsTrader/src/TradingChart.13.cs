@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 _priceChartType = value;
-                ApplyPriceChartType(value);
+                setChartType(value);
             }
         }
 
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 _priceAxisType = value;
-                ApplyPriceAxisType(value);
+                setAxisType(value);
             }
         }
 
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Trader
                 // The cursor is moved to the current mouse location so the change shows without
                 // waiting for the next mouse move. PointToClient turns screen coordinates into
                 // coordinates of this control.
-                this.DataCursor.UpdatePosition(this.PointToClient(Control.MousePosition));
+                this.DataCursor.SetPositionFromPoint(this.PointToClient(Control.MousePosition));
                 this.EndUpdate();
             }
         }

@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Trader
             this.TimeRangeButton.Name = "TimeRangeButton";
             this.TimeRangeButton.Size = new System.Drawing.Size(30, 30);
             this.TimeRangeButton.TabIndex = 12;
-            this.TimeRangeButton.SymbolText = "date";
+            this.TimeRangeButton.TrueText = "date";
             this.TimeRangeButton.UseVisualStyleBackColor = true;
             this.TimeRangeButton.Click += new System.EventHandler(this.TimeRangeButtonClick);
             //

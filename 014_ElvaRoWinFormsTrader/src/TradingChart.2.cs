@@ -25,17 +25,17 @@ namespace ElvaRo.WinForms.Trader
         {
             #region property defaults
 
-            PackedItemWidth = 1;
-            ViewXYStyle = 1;
-            LastOpenDate = new DateTime(1970, 1, 1);
-            Appearance = Appearance.Dark;
-            LimitLastValuationTime = new DateTime(0);
-            MinDate = new DateTime(1970, 1, 1);
-            MaxDate = new DateTime(1970, 1, 2);
-            backgroundColor = Color.Gray;
+            _firstVisibleIndex = 1;
+            _lastVisibleIndex = 1;
+            _startTime = new DateTime(1970, 1, 1);
+            _appearance = Appearance.Dark;
+            _endTime = new DateTime(0);
+            _rangeStart = new DateTime(1970, 1, 1);
+            _rangeEnd = new DateTime(1970, 1, 2);
+            _penColor = Color.Gray;
             _symbolSearch = new SymbolSearch();
 
-            historicalTab = true;
+            _initialized = true;
             lh = new LicenseHandler();
             _Limiter = 4;
 
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Trader
             _trackOhlcData = true;
 
             // Called before the security info and the chart are created.
-            SetSecret();
+            InitializeComponent();
             _securityInfo = new SecurityInfo
             {
                 Symbol = "MSFT",
@@ -170,15 +170,15 @@ namespace ElvaRo.WinForms.Trader
                 TimeZone = "",
                 Type = ""
             };
-            CreateDataCursors();
+            CreateTimeRangeButtons();
 
             _axisValueBackgrounds = new List<TradingChartAxisValueBackground>();
-            _indicatorSeries = new List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
-            _indicatorsLoadingIndexMap = new List<bool>();
+            _indicatorList = new List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
+            _indicatorVisibility = new List<bool>();
 
             // The chart is created and docked in mainPanel even under RevokeFreeze, though nothing
             // is built on it then.
-            _chart = new LightningChart();
+            _chart = new ElvaRo.WinForms.Charting.LightningChart();
             _chart.Parent = mainPanel;
             _chart.Dock = DockStyle.Fill;
             // The licence level must be known before the rest of the setup, because it decides
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Trader
                 ToolMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
                 ChartTypeMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
                 ColorMenuStrip.Renderer = new AtomToolstripRenderer(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
-                InitializeMenus();
+                InitDefaultAppearanceSettings();
 
 
                 #endregion
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Trader
 
                 // Chart type is set only after all three price series exist, so candlesticks is
                 // the starting style.
-                SetChartType(PriceChartType.CandleSticks); //default chart style
+                setChartType(PriceChartType.CandleSticks); //default chart style
 
                 //current crosshair axis value background.
                 _priceAxisValueBackground = new TradingChartAxisValueBackground(this, _xAxis, _priceAxis);
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Trader
 
                 // The built-in cursor is hidden because the chart draws its own data cursor.
                 _viewXY.DataCursor.Visible = false;
-                _dataCursor = new TradingDataCursors.DataCursor(this, _viewXY, DataCursorValueChanged, DataCursorVisibleChanged);
+                _dataCursor = new TradingDataCursors.DataCursor(this, _viewXY, GetDataBinRangeByDataIndex, GetXValues);
                 _dataCursor._trackOhlc = TrackOhlcData;
 
 

@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Trader
                 _chart.BeginUpdate();
                 foreach (DrawingTool tool in _drawingTools)
                 {
-                    tool.MouseUpChart(sender, new System.Windows.Point(e.X, e.Y));
+                    tool.PointerPressed(sender, new System.Windows.Point(e.X, e.Y));
                 }
                 foreach (ConstantLine line in _chart.ViewXY.ConstantLines)
                 {
@@ -179,11 +179,11 @@ namespace ElvaRo.WinForms.Trader
             if (_searchBarVisible)
             {
                 _searchBarVisible = false;
-                SearchBox.Visible = false;
+                _symbolSearch.Visible = false;
             }
-            if (rangebar_visible)
+            if (edvxt)
             {
-                rangebar_visible = false;
+                edvxt = false;
                 TimeRangeBar.Visible = false;
             }
         }
@@ -191,10 +191,10 @@ namespace ElvaRo.WinForms.Trader
         {
             _chart.BeginUpdate();
             if(_dataCursor != null)
-                DataCursor.MouseMovesChart(e.Location);
+                DataCursor.SetPositionFromPoint(e.Location);
             foreach (DrawingTool tool in _drawingTools)
             {
-                tool.MouseMovesChart(sender, new System.Windows.Point(e.X, e.Y));
+                tool.PointerMoved(sender, new System.Windows.Point(e.X, e.Y));
             }
             _chart.EndUpdate();
         }
@@ -365,13 +365,13 @@ namespace ElvaRo.WinForms.Trader
             {
                 _chart.ViewXY.ZoomPanOptions.WheelZooming = WheelZooming.Horizontal;
                 _chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Pan;
-                _dataCursor.SetFocus(true);
+                _dataCursor.SetEnabled(true);
             }
             else
             {
                 _chart.ViewXY.ZoomPanOptions.WheelZooming = WheelZooming.Off;
                 _chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
-                _dataCursor.SetFocus(false);
+                _dataCursor.SetEnabled(false);
             }
         }
         private void _drawingTools_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -497,14 +497,14 @@ namespace ElvaRo.WinForms.Trader
             // untouched.
             if (_chart != null)
             {
-                seriesHighLow.Clear();
+                _highLowSeries.Clear();
                 seriesOpenClose.Clear();
                 seriesVolume.Clear();
                 low = null;
                 high = null;
                 open = null;
                 close = null;
-                m_OHLC = null;
+                _ohlcData = null;
                 // The shared Definitions.cachedData is cleared along with the instance copy, so both
                 // stay in step.
                 Definitions.cachedData = null;
@@ -581,7 +581,7 @@ namespace ElvaRo.WinForms.Trader
                 if (updateDataCursor)
                 {
                     updateDataCursor = false;
-                    _dataCursor.UpdateLabels(this.PointToClient(MousePosition));
+                    _dataCursor.SetPositionFromPoint(this.PointToClient(MousePosition));
                 }
                 if(updateIndicatorAppearance)
                 {
@@ -611,7 +611,7 @@ namespace ElvaRo.WinForms.Trader
                 // Detaches this handler while the queued changes are applied. EndUpdate can
                 // trigger another render, and without this the queue could be processed again
                 // while it is still being iterated.
-                this._chart.AfterRendering -= new LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
+                this._chart.AfterRendering -= new ElvaRo.WinForms.Charting.LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
                 this._chart.BeginUpdate();
                 // _flags is indexed in step with _prepareChanges, so both must always be added to
                 // together and hold the same count.
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Trader
                 this._chart.EndUpdate();
                 // Re-attaches the handler only after the batch has finished, so later renders
                 // process newly queued changes again.
-                this._chart.AfterRendering += new LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
+                this._chart.AfterRendering += new ElvaRo.WinForms.Charting.LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
             }
             #endregion
         }
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Trader
             _updateIndicatorsCloseButton = false;
             _chart.EndUpdate();
         }
-        private void chart_ColorThemeChanged(object sender, LightningChart.ColorThemeChangedEvent e)
+        private void chart_ColorThemeChanged(object sender, ElvaRo.WinForms.Charting.LightningChart.ColorThemeChangedEvent e)
         {
             _chart.BeginUpdate();
             // All three X axes get a fully transparent colour, alpha 0, before the theme is
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Trader
                     ShowLicenseError(Localization.Strings.SetTimeIncorrect);
                     return;
                 }
-                if (m_OHLC != null && m_OHLC.Length > 0)
+                if (_ohlcData != null && _ohlcData.Length > 0)
                 {
                     // Without dropping, only the visible X range changes and the loaded data stays
                     // as it is.
@@ -777,19 +777,19 @@ namespace ElvaRo.WinForms.Trader
                         // the cache. Otherwise the loaded OHLC data is filtered.
                         if (chartButton)
                         {
-                            if (RequiresDataFetch(startTime, endTime))
+                            if (UpdateFromBeginNeeded(startTime, endTime))
                             {
                                 setDataFromMethod(Symbol, startTime, endTime);
                             }
                             else
                             {
-                                newData = LoadCachedDataSet(startTime, endTime, null);
+                                newData = GetSlicedFinancialData(startTime, endTime, null);
                             }
                         }
-                        else if (m_OHLC != null && m_OHLC.Length > 0)
+                        else if (_ohlcData != null && _ohlcData.Length > 0)
                         {
                             List<OhlcData> tmp = new List<OhlcData>();
-                            foreach (var data in this.m_OHLC)
+                            foreach (var data in this._ohlcData)
                             {
                                 // Both bounds are inclusive.
                                 if (data.DateTime >= startTime && data.DateTime <= endTime)
@@ -807,7 +807,7 @@ namespace ElvaRo.WinForms.Trader
 
                         if (newData != null)
                         {
-                            UpdateDataSet(newData, false, true);
+                            YourData_Process(newData, false, true);
                         }
                         else
                         {
@@ -833,7 +833,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     btn.IsChecked = false;
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
-                    btn.BackColor = ColorButtons[(int)SystemColors].MenuBackground;
+                    btn.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
                 }
                 RangeButtonCustom.IsChecked = false;
             }
@@ -880,7 +880,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     btn.IsChecked = false;
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
-                    btn.BackColor = ColorButtons[(int)SystemColors].MenuBackground;
+                    btn.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
                 }
                 RangeButtonCustom.IsChecked = false;
                 setDataFromMethod(Symbol, startTime, endTime);

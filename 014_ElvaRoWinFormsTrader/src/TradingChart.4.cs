@@ -64,13 +64,13 @@ namespace ElvaRo.WinForms.Trader
 
             // In logarithmic mode the price axes are not rescaled here.
             if (!_logarithmicMainPriceScale) SetYAxesRanges();
-            _linkedXAxis.SetRange(Min, Max);
+            _timeScaleAxis.SetRange(Min, Max);
             // While a pan gesture is active, rebuilding the bins and moving the cursor are
             // deferred. ReturnOriginalMousePanning clears the flag.
             if (!_gestureCancelProcessing)
             {
                 UpdateTimeScaleBins();
-                _dataCursor.Update(PointToClient(Control.MousePosition));
+                _dataCursor.SetPositionFromPoint(PointToClient(Control.MousePosition));
             }
             if (PriceAxisType == AxisType.Percentage && !_skipPercentageAxisFormattedUpdate)
             {
@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Trader
             double[] open = OhlcDataRoutines.GetOpenValuesFromOhlcData(_ohlcData);
             double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_ohlcData);
             double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(_ohlcData);
-            double[] openDates = volumeDatesCoords;
+            double[] openDates = _values;
             foreach (Indicator item in Indicators)
             {
                 if (item is TechnicalIndicators.Volume vol)
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Trader
                         else
                             isUp[i] = true;
                     }
-                    vol.SetValues(openDates, isUp, volume);
+                    vol.setIndicatorValues(openDates, isUp, volume);
                 }
             }
             EndUpdate();
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Trader
 
         private void UpdateTimeScaleBins(bool forceUpdate = false)
         {
-            if (_stockSeries == null || volumeDatesCoords == null) return;
+            if (_stockSeries == null || _values == null) return;
             // Compares the first and last loaded timestamps, not the visible range. This flag
             // decides whether the grid ticks follow day labels (under 60 days) or month labels.
             bool lessThanTwoMonths = (_timeStamps[_timeStamps.Length - 1] - _timeStamps[0]).TotalDays < 60;
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Trader
             // check.
             _timeScaleBinsCount = (int)range;
 
-            double[] datesCoord = volumeDatesCoords;
+            double[] datesCoord = _values;
             int sizeX = datesCoord.Length;
 
             #region logic
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Trader
             // All existing markers and custom ticks are disposed before the new set is built, so
             // every marker on the view must come from this method.
             _viewXY.ChartEventMarkers.DisposeAllAndClear();
-            _xAxis.CustomTicks.DisposeAllAndClear();
+            ChartRoutines.DisposeAllAndClear(_xAxis.CustomTicks);
 
             List<CustomAxisTick> ticks = new List<CustomAxisTick>();
             List<ChartEventMarker> chartTimeLabels = new List<ChartEventMarker>();
@@ -547,7 +547,7 @@ namespace ElvaRo.WinForms.Trader
         private void chartView_ZoomedXY(object sender, ZoomedXYEventArgs e)
         {
             e.CancelRendering = true;
-            _dataCursor.Update(PointToClient(Control.MousePosition));
+            _dataCursor.SetPositionFromPoint(PointToClient(Control.MousePosition));
         }
 
         private void DetermineMousePanning(Point mouseCoordinates)
@@ -555,7 +555,7 @@ namespace ElvaRo.WinForms.Trader
             // Turns off time-bin and cursor updates in XAxisRangeChanged until
             // ReturnOriginalMousePanning runs.
             _gestureCancelProcessing = true;
-            _dataCursor.ActivateDataCursor(false);
+            _dataCursor.SetEnabled(false);
             foreach (AxisY item in _viewXY.YAxes)
             {
                 // All visible Y axes are enabled first. Then the axes in every segment that does
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Trader
                 if (item.Visible) ((AxisXYBase)item).PanningEnabled = true;
             }
             _gestureCancelProcessing = false;
-            _dataCursor.ActivateDataCursor(true);
+            _dataCursor.SetEnabled(true);
         }
 
         private void Chart2D_MouseDoubleClick(object sender, MouseEventArgs e)

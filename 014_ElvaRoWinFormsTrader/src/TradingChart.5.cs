@@ -222,11 +222,11 @@ namespace ElvaRo.WinForms.Trader
                         var highvalues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowvalues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // A null result clears the line.
-                        double[] medianvalues = medianprice._MedianPrice(highvalues, lowvalues);
+                        double[] medianvalues = medianprice.Calculate(highvalues, lowvalues);
                         // Draw the line when there is a result, and clear it otherwise.
                         if (medianvalues != null)
-                            medianprice._MedianPriceToChart(_values, medianvalues);
-                        else medianprice._MedianPriceToChart(null, null);
+                            medianprice.UpdateSeries(_values, medianvalues);
+                        else medianprice.UpdateSeries(null, null);
                     }
                     else if (indicator is MovingAverage)
                     {
@@ -247,12 +247,12 @@ namespace ElvaRo.WinForms.Trader
                             // call.
                             movingaverage = (r_magmo as VolumeWeightedMovingAverage).calculateIndicator(closevalues, volValues, r_magmo.PeriodCount);
                         }
-                        else movingaverage = r_magmo._MovingAverage(closevalues, r_magmo.PeriodCount);
+                        else movingaverage = r_magmo.CalculateMovingAverage(closevalues, r_magmo.PeriodCount);
 
                         // A null result clears the line.
                         if (movingaverage != null)
-                            r_magmo._MovingAverageToChart(_values, movingaverage);
-                        else r_magmo._MovingAverageToChart(null, null);
+                            r_magmo.SetValues(_values, movingaverage);
+                        else r_magmo.SetValues(null, null);
                     }
                     else if (indicator is MovingAverageEnvelopes)
                     {
@@ -280,11 +280,11 @@ namespace ElvaRo.WinForms.Trader
                         var highvalues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowvalues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // The result is returned directly.
-                        double[] parabolicsar = psar._ParabolicSAR(highvalues, lowvalues);
+                        double[] parabolicsar = psar.indicator_calculate(highvalues, lowvalues);
                         // This branch has no clearing call. When the result is null, the chart
                         // keeps whatever it showed before.
                         if (parabolicsar != null)
-                            psar._ParabolicSARToChart(_values, parabolicsar);
+                            psar.indicator_update(_values, parabolicsar);
                     }
                     else if (indicator is PrimeNumberBands)
                     {
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Trader
                         }
                         // The time, uptick and volume arrays are passed together, one entry per
                         // bar.
-                        vol._Volume(timeValues, upticks, volumeValues);
+                        vol.setIndicatorValues(timeValues, upticks, volumeValues);
                     }
                     // This is a separate if, not an else-if, so an indicator that is a
                     // SegmentIndicator is tested here even when an earlier branch has already
@@ -498,11 +498,11 @@ namespace ElvaRo.WinForms.Trader
                                         var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                         var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                         // The result is returned directly.
-                                        var outAroonOscillator = aroonOscillator._AroonOscillator(highValues, lowValues);
+                                        var outAroonOscillator = aroonOscillator.UpdateDataCalculations(highValues, lowValues);
                                         // A null result clears the line.
                                         if (outAroonOscillator != null)
-                                            aroonOscillator._AroonOscillatorToChart(_values, outAroonOscillator);
-                                        else aroonOscillator._AroonOscillatorToChart(null, null);
+                                            aroonOscillator.PerformDraw(_values, outAroonOscillator);
+                                        else aroonOscillator.PerformDraw(null, null);
                                     }
                                     else
                                     {
@@ -569,11 +569,11 @@ namespace ElvaRo.WinForms.Trader
                                                     // indicator. Here they are only checked for being
                                                     // positive.
                                                     if (ao.PeriodCountShort > 0 && ao.PeriodCountLong > 0)
-                                                        outputValues = ao._AwesomeOscillator(highValues, lowValues);
+                                                        outputValues = ao.CalculateIndicatorValues(highValues, lowValues);
                                                     // A null result clears the line.
                                                     if (outputValues != null)
-                                                        ao._AwesomeOscillatorToChart(_values, outputValues);
-                                                    else ao._AwesomeOscillatorToChart(null, null);
+                                                        ao.DrawResults(_values, outputValues);
+                                                    else ao.DrawResults(null, null);
                                                 }
                                                 else
                                                 {
@@ -667,11 +667,11 @@ namespace ElvaRo.WinForms.Trader
                                                                         var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                         var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                         // There is no length guard before this call.
-                                                                        var result = cv._ChaikinVolatility(high, low);
+                                                                        var result = cv.CalculateChaikinVolatility(high, low);
                                                                         // A null result clears the line.
                                                                         if (result != null)
-                                                                            cv._ChaikinVolatilityToChart(_values, result);
-                                                                        else cv._ChaikinVolatilityToChart(null, null);
+                                                                            cv.DrawValuesToChart(_values, result);
+                                                                        else cv.DrawValuesToChart(null, null);
                                                                     }
                                                                     else
                                                                     {
@@ -695,11 +695,11 @@ namespace ElvaRo.WinForms.Trader
                                                                             if (cmo != null)
                                                                             {
                                                                                 // The period is read from the indicator.
-                                                                                var result = cmo._ChandeMomentumOscillator(closevalues, cmo.PeriodCount);
+                                                                                var result = cmo._ChangeValuesIfNeeded(closevalues, cmo.PeriodCount);
                                                                                 // A null result clears the line.
                                                                                 if (result != null)
-                                                                                    cmo._ChandeMomentumOscillatorToChart(_values, result);
-                                                                                else cmo._ChandeMomentumOscillatorToChart(null, null);
+                                                                                    cmo._updateCMOValues(_values, result);
+                                                                                else cmo._updateCMOValues(null, null);
                                                                             }
                                                                             else
                                                                             {
@@ -748,11 +748,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                             double[] closeValues2 = GetValueList_SymbolToCompare(corr.SymbolToCompare);
 
                                                                                             // Both close series are passed in together.
-                                                                                            var result = corr._CorrelationCoefficient(closevalues, closeValues2);
+                                                                                            var result = corr.Calculate(closevalues, closeValues2);
                                                                                             // A null result clears the line.
                                                                                             if (result != null)
-                                                                                                corr._CorrelationCoefficientToChart(_values, result);
-                                                                                            else corr._CorrelationCoefficientToChart(null, null);
+                                                                                                corr.AddIndicatorData(_values, result);
+                                                                                            else corr.AddIndicatorData(null, null);
                                                                                         }
                                                                                         else
                                                                                         {
@@ -873,11 +873,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                         var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                         var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                         // There is no length guard before this call.
-                                                                                                                        var result = fco._FractalChaosOscillator(high, low);
+                                                                                                                        var result = fco.CalculateFCO(high, low);
                                                                                                                         // A null result clears the line.
                                                                                                                         if (result != null)
-                                                                                                                            fco._FractalChaosOscillatorToChart(_values, result);
-                                                                                                                        else fco._FractalChaosOscillatorToChart(null, null);
+                                                                                                                            fco.UpdateLineFromFCO(_values, result);
+                                                                                                                        else fco.UpdateLineFromFCO(null, null);
                                                                                                                     }
                                                                                                                     else
                                                                                                                     {
@@ -889,11 +889,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                             var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                             var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                             // There is no length guard before this call.
-                                                                                                                            var result = gri._GopalakrishnanRangeIndex(high, low);
+                                                                                                                            var result = gri.CalculateGopalakrishnanRangeIndex(high, low);
                                                                                                                             // A null result clears the line.
                                                                                                                             if (result != null)
-                                                                                                                                gri._GopalakrishnanRangeIndexToChart(_values, result);
-                                                                                                                            else gri._GopalakrishnanRangeIndexToChart(null, null);
+                                                                                                                                gri.UpdateLineFromGAPO(_values, result);
+                                                                                                                            else gri.UpdateLineFromGAPO(null, null);
                                                                                                                         }
                                                                                                                         else
                                                                                                                         {
@@ -904,11 +904,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                 var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                                 var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                var result = hml._HighMinusLow(high, low);
+                                                                                                                                var result = hml.mwwgp(high, low);
                                                                                                                                 // A null result clears the line.
                                                                                                                                 if (result != null)
-                                                                                                                                    hml._HighMinusLowToChart(_values, result);
-                                                                                                                                else hml._HighMinusLowToChart(null, null);
+                                                                                                                                    hml.mwwgq(_values, result);
+                                                                                                                                else hml.mwwgq(null, null);
                                                                                                                             }
                                                                                                                             else
                                                                                                                             {
@@ -932,11 +932,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                     {
                                                                                                                                         var open = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                        var result = imi._IntradayMomentumIndex(open, closevalues);
+                                                                                                                                        var result = imi.bhoff(open, closevalues);
                                                                                                                                         // A null result clears the line.
                                                                                                                                         if (result != null)
-                                                                                                                                            imi._IntradayMomentumIndexToChart(_values, result);
-                                                                                                                                        else imi._IntradayMomentumIndexToChart(null, null);
+                                                                                                                                            imi.bhofi(_values, result);
+                                                                                                                                        else imi.bhofi(null, null);
                                                                                                                                     }
                                                                                                                                     else
                                                                                                                                     {
@@ -1170,11 +1170,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                             {
                                                                                                                                                                                 var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                var result = nvi._NegativeVolumeIndex(closevalues, volume);
+                                                                                                                                                                                var result = nvi.CalculateValues(closevalues, volume);
                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                    nvi._NegativeVolumeIndexToChart(_values, result);
-                                                                                                                                                                                else nvi._NegativeVolumeIndexToChart(null, null);
+                                                                                                                                                                                    nvi.UpdateSeries(_values, result);
+                                                                                                                                                                                else nvi.UpdateSeries(null, null);
                                                                                                                                                                             }
                                                                                                                                                                             else
                                                                                                                                                                             {
@@ -1184,11 +1184,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                 {
                                                                                                                                                                                     var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                    var result = obv._OnBalanceVolume(closevalues, volume);
+                                                                                                                                                                                    var result = obv.indicator_calculate(closevalues, volume);
                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                        obv._OnBalanceVolumeToChart(_values, result);
-                                                                                                                                                                                    else obv._OnBalanceVolumeToChart(null, null);
+                                                                                                                                                                                        obv.indicator_update(_values, result);
+                                                                                                                                                                                    else obv.indicator_update(null, null);
                                                                                                                                                                                 }
                                                                                                                                                                                 else
                                                                                                                                                                                 {
@@ -1303,11 +1303,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                 {
                                                                                                                                                                                                     var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                    var result = pvi._PositiveVolumeIndex(closevalues, volume);
+                                                                                                                                                                                                    var result = pvi.CalculatePositiveVolumeIndexValues(closevalues, volume);
                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                        pvi._PositiveVolumeIndexToChart(_values, result);
-                                                                                                                                                                                                    else pvi._PositiveVolumeIndexToChart(null, null);
+                                                                                                                                                                                                        pvi.UpdateData(_values, result);
+                                                                                                                                                                                                    else pvi.UpdateData(null, null);
                                                                                                                                                                                                 }
                                                                                                                                                                                                 else
                                                                                                                                                                                                 {
@@ -1334,11 +1334,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                         {
                                                                                                                                                                                                             var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                             // There is no length guard before this call.
-                                                                                                                                                                                                            var result = pvt._PriceVolumeTrend(closevalues, volume);
+                                                                                                                                                                                                            var result = pvt._CalculatePriceVolumeTrend(closevalues, volume);
                                                                                                                                                                                                             // A null result clears the line.
                                                                                                                                                                                                             if (result != null)
-                                                                                                                                                                                                                pvt._PriceVolumeTrendToChart(_values, result);
-                                                                                                                                                                                                            else pvt._PriceVolumeTrendToChart(null, null);
+                                                                                                                                                                                                                pvt._WriteToChart(_values, result);
+                                                                                                                                                                                                            else pvt._WriteToChart(null, null);
                                                                                                                                                                                                         }
                                                                                                                                                                                                         else
                                                                                                                                                                                                         {
@@ -1361,11 +1361,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                 {
                                                                                                                                                                                                                     var openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                    var result = qst._QStick(openValues, closevalues);
+                                                                                                                                                                                                                    var result = qst.vxsxs(openValues, closevalues);
                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                        qst._QStickToChart(_values, result);
-                                                                                                                                                                                                                    else qst._QStickToChart(null, null);
+                                                                                                                                                                                                                        qst.vxsxt(_values, result);
+                                                                                                                                                                                                                    else qst.vxsxt(null, null);
                                                                                                                                                                                                                 }
                                                                                                                                                                                                                 else
                                                                                                                                                                                                                 {
@@ -1437,12 +1437,12 @@ namespace ElvaRo.WinForms.Trader
 
                                                                                                                                                                                                                                     // Equal length passes this check.
                                                                                                                                                                                                                                     if (periodCount > 0 && closevalues.Length >= periodCount)
-                                                                                                                                                                                                                                        values = roc._RateOfChange(closevalues, periodCount);
+                                                                                                                                                                                                                                        values = roc.CalculateValues(closevalues, periodCount);
 
                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                     if (values != null)
-                                                                                                                                                                                                                                        roc._RateOfChangeToChart(_values, values);
-                                                                                                                                                                                                                                    else roc._RateOfChangeToChart(null, null);
+                                                                                                                                                                                                                                        roc.SetValues(_values, values);
+                                                                                                                                                                                                                                    else roc.SetValues(null, null);
                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                 {
@@ -1457,11 +1457,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                         double[] values = null;
                                                                                                                                                                                                                                         // Equal length fails this check.
                                                                                                                                                                                                                                         if (periodCount > 0 && closevalues.Length > periodCount)
-                                                                                                                                                                                                                                            values = rsi._RelativeStrengthIndex(closevalues, periodCount);
+                                                                                                                                                                                                                                            values = rsi.RecalculateValues(closevalues, periodCount);
                                                                                                                                                                                                                                         // A null result clears the line.
                                                                                                                                                                                                                                         if (values != null)
-                                                                                                                                                                                                                                            rsi._RelativeStrengthIndexToChart(_values, values);
-                                                                                                                                                                                                                                        else rsi._RelativeStrengthIndexToChart(null, null);
+                                                                                                                                                                                                                                            rsi.UpdateSeriesData(_values, values);
+                                                                                                                                                                                                                                        else rsi.UpdateSeriesData(null, null);
 
                                                                                                                                                                                                                                     }
                                                                                                                                                                                                                                     else
@@ -1536,7 +1536,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                             // smoothing step.
                                                                                                                                                                                                                                                             if (sd.PeriodCount > closevalues.Length)
                                                                                                                                                                                                                                                             {
-                                                                                                                                                                                                                                                                sd._StandardDeviationToChart(null, null);
+                                                                                                                                                                                                                                                                sd.SetSeriesValues(null, null);
                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                             else
                                                                                                                                                                                                                                                             {
@@ -1552,12 +1552,12 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                 {
                                                                                                                                                                                                                                                                     // The deviation is taken over the smoothed values,
                                                                                                                                                                                                                                                                     // not over the raw closes.
-                                                                                                                                                                                                                                                                    tmpOutput = sd._StandardDeviation(movingAverages, sd.PeriodCount);
+                                                                                                                                                                                                                                                                    tmpOutput = sd.CalculateValues(movingAverages, sd.PeriodCount);
                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                                                                 if (tmpOutput != null)
-                                                                                                                                                                                                                                                                    sd._StandardDeviationToChart(_values, tmpOutput);
-                                                                                                                                                                                                                                                                else sd._StandardDeviationToChart(null, null);
+                                                                                                                                                                                                                                                                    sd.SetSeriesValues(_values, tmpOutput);
+                                                                                                                                                                                                                                                                else sd.SetSeriesValues(null, null);
                                                                                                                                                                                                                                                             }
                                                                                                                                                                                                                                                         }
                                                                                                                                                                                                                                                         else
@@ -1672,11 +1672,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                                                                                 {
                                                                                                                                                                                                                                                                                     var volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                                                                                    var result = tvi._TradeVolumeIndex(closevalues, volume);
+                                                                                                                                                                                                                                                                                    var result = tvi.TechnicalCalculate(closevalues, volume);
                                                                                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                                                                                        tvi._TradeVolumeIndexToChart(_values, result);
-                                                                                                                                                                                                                                                                                    else tvi._TradeVolumeIndexToChart(null, null);
+                                                                                                                                                                                                                                                                                        tvi.UpdateData(_values, result);
+                                                                                                                                                                                                                                                                                    else tvi.UpdateData(null, null);
                                                                                                                                                                                                                                                                                 }
                                                                                                                                                                                                                                                                                 else
                                                                                                                                                                                                                                                                                 {

@@ -44,13 +44,13 @@ namespace ElvaRo.WinForms.Trader
                     }
                     else if (tool is DrawingTools.CycleLines cycle)
                     {
-                        cycle.Recalculate();
+                        cycle.UpdateVerticalLinePositions();
                     }
                     else if (tool is DrawingTools.DateRange dateRange)
                     {
                         // Date range statistics need closes, dates and volumes taken from the same
                         // data set, so that index i refers to the same record in all three arrays.
-                        dateRange.CalculateIndicator(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData), _timeStamps, OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData));
+                        dateRange.tkcyv(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData), _timeStamps, OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData));
                     }
                     else if (tool is DrawingTools.ElliotWave elliotWave)
                     {
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Trader
                         {
                             fibonacciArc.CalculatePoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
-                        fibonacciArc.UpdateCalculations();
+                        fibonacciArc.UpdateActualForm();
                     }
                     else if (tool is DrawingTools.FibonacciExtension fibonacciExt)
                     {
@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader
                         {
                             fibonacciExt.tpgaz(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
-                        fibonacciExt.UpdateExtensions();
+                        fibonacciExt.tpgba();
                     }
                     else if (tool is DrawingTools.FibonacciFan fibonacciFan)
                     {
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Trader
                         {
                             fibonacciFan.CalculateMagneticPoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
-                        fibonacciFan.UpdateFanLines();
+                        fibonacciFan.UpdateLabelPositions();
                     }
                     else if (tool is DrawingTools.FibonacciRetracement fibonacciRetrac)
                     {
@@ -89,11 +89,11 @@ namespace ElvaRo.WinForms.Trader
                         {
                             fibonacciRetrac.AttachToValues(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
-                        fibonacciRetrac.UpdateRetracementLines();
+                        fibonacciRetrac.UpdateLabels();
                     }
                     else if (tool is DrawingTools.FibonacciTimeZones fibonacciTimeZ)
                     {
-                        fibonacciTimeZ.UpdateCalculations();
+                        fibonacciTimeZ.UpdateFibTimeZones();
                     }
                     else if (tool is DrawingTools.FlatTopBottom flatTop)
                     {
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Trader
                         // The regression channel pairs each visible X tick with a close value. It
                         // is only recalculated when both arrays exist and have equal length;
                         // otherwise the channel keeps its previous values.
-                        double[] _dt = GetVisibleAxisRangeInTicks();
+                        double[] _dt = GetXValues();
                         double[] cv = OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData);
 
                         if (_dt != null && cv != null && _dt.Length == cv.Length)
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Trader
                             {
                                 // The extension is taken to the largest visible tick, which is the
                                 // right edge of the current view.
-                                linearReg.SetAxisToExtensionRange(GetVisibleAxisRangeInTicks().Max());
+                                linearReg.UpdateExtensionProperties(GetXValues().Max());
                             }
                         }
                     }
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader
                     }
                     else if (tool is DrawingTools.PriceRange)
                     {
-                        ((DrawingTools.PriceRange)tool).UpdateLabelVisibility(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
+                        ((DrawingTools.PriceRange)tool).UpdateAppearance(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                     }
                     else if (tool is DrawingTools.Rectangle)
                     {
@@ -181,13 +181,13 @@ namespace ElvaRo.WinForms.Trader
                         {
                             // When the visible range in ticks is unavailable, the extension falls
                             // back to the X axis minimum and maximum.
-                            if (GetVisibleAxisRangeInTicks() != null)
+                            if (GetXValues() != null)
                         {
-                                trendLine.SetAxisToExtensionRange(GetVisibleAxisRangeInTicks().Min(), GetVisibleAxisRangeInTicks().Max());
+                                trendLine.UpdateExtenders(GetXValues().Min(), GetXValues().Max());
                             }
                             else
                             {
-                                trendLine.SetAxisToExtensionRange(_xAxis.Minimum, _xAxis.Maximum);
+                                trendLine.UpdateExtenders(_xAxis.Minimum, _xAxis.Maximum);
                             }
                         }
                     }
@@ -618,9 +618,9 @@ namespace ElvaRo.WinForms.Trader
                 // longer applies to the new data.
                 foreach (ToggleButton btn in GetAllRangeButtons())
                 {
-                    btn.Pressed = false;
+                    btn.IsChecked = false;
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
-                    btn.BackColor = _themes[(int)_theme].MenuBackground;
+                    btn.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
                 }
                 // The first and last records are taken as the time bounds, so the data is expected
                 // in ascending time order.
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Trader
             _originDate = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
             _interval = OhlcDataRoutines.GetMinimumIntervalSeconds(data);            
 
-            MakePrimaryIndicatorsCalculations(data);
+            processPriceData(data);
 
             _chart.BeginUpdate();
 
@@ -695,7 +695,7 @@ namespace ElvaRo.WinForms.Trader
                 this.DisposeAllDrawingTools();
             }
 
-            HandleTechnicalIndicatorUpdate(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+            UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
 
             // Zooming happens before the cursor and drawing tools are updated, so those steps see
             // the new visible range.
@@ -713,7 +713,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 if (!_downsampled)
                 {
-                    AutoChangeDecimalsToPriceAxis();
+                    AdjustCandleStickWidth();
                 }
             }
 
@@ -758,9 +758,9 @@ namespace ElvaRo.WinForms.Trader
 
                 foreach (ToggleButton btn in GetAllRangeButtons())
                 {
-                    btn.Pressed = false;
+                    btn.IsChecked = false;
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
-                    btn.BackColor = _themes[(int)_theme].MenuBackground;
+                    btn.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
                 }
                 // It stays true only when every new record is at or after the stored last record.
                 // In that case the records are appended; otherwise the combined data is sorted and
@@ -880,7 +880,7 @@ namespace ElvaRo.WinForms.Trader
                 DisposeAllDrawingTools();
             }
 
-            HandleTechnicalIndicatorUpdate(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+            UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
 
             if (zoomtofit)
             {
@@ -896,7 +896,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 if (!_downsampled)
                 {
-                    AutoChangeDecimalsToPriceAxis();
+                    AdjustCandleStickWidth();
                 }
 
             }

@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Trader
 
             // The chosen value is recorded only on the full pass, never on the theme-only path
             // above.
-            _lastAppearance = appearance;
+            _appearance = appearance;
             // _appearances is indexed directly by the enum's integer value. It therefore needs one
             // entry per Appearance value, in the same order, or this throws or picks the wrong
             // settings.
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Trader
 
             _lineSeries.LineStyle.Color = settings.LineSeriesColor;
 
-            _dataCursor.SetCursorAppearance(settings.CursorLabelsFillColor, settings.CursorLabelsTextColor, settings.CursorHairCrossColor, settings.CursorTrackingPointColor);
+            _dataCursor.ApplyTheme(settings.CursorLabelsFillColor, settings.CursorLabelsTextColor, settings.CursorHairCrossColor, settings.CursorTrackingPointColor);
 
             // The cursor result table takes the background colour at alpha 180, roughly 70%
             // opaque, so the data behind it stays faintly visible.
@@ -250,9 +250,9 @@ namespace ElvaRo.WinForms.Trader
             // is recoloured once by each of them, and the last loop wins.
             foreach (SegmentIndicator annotation in Indicators.OfType<SegmentIndicator>())
             {
-                annotation._textObject.Fill.Color = settings.UIButtonColor;
-                annotation._textObject.BorderLineStyle.Color = settings.GraphBorderColor;
-                annotation._textObject.TextStyle.Color = settings.UITextColor;
+                annotation._removeButton.Fill.Color = settings.UIButtonColor;
+                annotation._removeButton.BorderLineStyle.Color = settings.GraphBorderColor;
+                annotation._removeButton.TextStyle.Color = settings.UITextColor;
             }
 
             // The first matching type check wins and the rest are skipped by continue. A more
@@ -341,12 +341,12 @@ namespace ElvaRo.WinForms.Trader
             foreach (ChaikinMoneyFlow indicator in Indicators.OfType<ChaikinMoneyFlow>())
             {
                 indicator.LineColor = settings.IndicatorBlue;
-                indicator._annoBase.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._constantZerolineSeries.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (ChaikinOscillator indicator in Indicators.OfType<ChaikinOscillator>())
             {
                 indicator.LineColor = settings.IndicatorBlue;
-                indicator._annoBase.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._constantZerolineSeries.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (ChaikinVolatility indicator in Indicators.OfType<ChaikinVolatility>())
             {
@@ -355,12 +355,12 @@ namespace ElvaRo.WinForms.Trader
             foreach (ChandeForecastOscillator indicator in Indicators.OfType<ChandeForecastOscillator>())
             {
                 indicator.LineColor = settings.IndicatorRed;
-                indicator._annoBaseCHO.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator.zeroline.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (ChandeMomentumOscillator indicator in Indicators.OfType<ChandeMomentumOscillator>())
             {
                 indicator.LineColor = settings.IndicatorGreen;
-                indicator._annoBaseCMO.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._middleLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (CommodityChannelIndex indicator in Indicators.OfType<CommodityChannelIndex>())
             {
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Trader
             foreach (EldersForceIndex indicator in Indicators.OfType<EldersForceIndex>())
             {
                 indicator.LineColor = settings.IndicatorRed;
-                indicator._annoBaseEFI.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (ElderThermometerCustom indicator in Indicators.OfType<ElderThermometerCustom>())
             {
@@ -448,8 +448,8 @@ namespace ElvaRo.WinForms.Trader
                 indicator.SenkouSpanBColor = settings.IndicatorGreen;
                 // The cloud fills use alpha 35, so candles drawn through the cloud stay readable.
                 // Fill and ReverseFill take green and red from the two span colours.
-                indicator._areaCloud.Fill.Color = Color.FromArgb(35, settings.IndicatorGreen.R, settings.IndicatorGreen.G, settings.IndicatorGreen.B);
-                indicator._areaCloud.ReverseFill.Color = Color.FromArgb(35, settings.IndicatorRed.R, settings.IndicatorRed.G, settings.IndicatorRed.B);
+                indicator._cloudSeries.Fill.Color = Color.FromArgb(35, settings.IndicatorGreen.R, settings.IndicatorGreen.G, settings.IndicatorGreen.B);
+                indicator._cloudSeries.ReverseFill.Color = Color.FromArgb(35, settings.IndicatorRed.R, settings.IndicatorRed.G, settings.IndicatorRed.B);
             }
             foreach (IntradayMomentumIndex indicator in Indicators.OfType<IntradayMomentumIndex>())
             {
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Trader
 
                 // The palette is rebuilt from the colours just assigned, so it has to come after
                 // them. Built earlier, it would keep the previous theme's colours.
-                indicator._seriesIMI.ValueRangePalette = indicator.GetPalette();
+                indicator.ohhwz.ValueRangePalette = indicator.bhofe();
             }
             foreach (KeltnerChannels indicator in Indicators.OfType<KeltnerChannels>())
             {
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Trader
                 indicator.KVOLineColor = settings.IndicatorCyan;
                 indicator.SignalLineColor = settings.IndicatorSignalLight;
                 indicator.HistogramColor = settings.MacdHistogramPositiveWeak;
-                indicator._annoBaseVOO.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._constantLineZero.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (Kurtosis indicator in Indicators.OfType<Kurtosis>())
             {
@@ -556,7 +556,7 @@ namespace ElvaRo.WinForms.Trader
                 indicator.PPOLineColor = settings.IndicatorCyan;
                 indicator.SignalLineColor = settings.IndicatorSignalLight;
                 indicator.HistogramColor = settings.MacdHistogramPositiveWeak;
-                indicator._annoBase.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (PerformanceIndex indicator in Indicators.OfType<PerformanceIndex>())
             {
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Trader
             foreach (PrimeNumberOscillator indicator in Indicators.OfType<PrimeNumberOscillator>())
             {
                 indicator.LineColor = settings.MacdHistogramPositiveWeak;
-                indicator._annoBase.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (QStick indicator in Indicators.OfType<QStick>())
             {
@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Trader
                 indicator.Color = settings.IndicatorPale;
                 // This must follow the three colour assignments above for the same reason:
                 // GetPalette reads them.
-                indicator._seriesRSI.ValueRangePalette = indicator.GetPalette();
+                indicator.m_plsRelativeStrengthIndex.ValueRangePalette = indicator.GenerateValueRangePalette();
 
             }
             foreach (SchaffTrendCycle indicator in Indicators.OfType<SchaffTrendCycle>())
@@ -635,10 +635,10 @@ namespace ElvaRo.WinForms.Trader
             foreach (SQNTrend indicator in Indicators.OfType<SQNTrend>())
             {
                 indicator.LineColor = settings.IndicatorGreen;
-                indicator._annoBase.LineStyle.Color = settings.MacdBaseLineColor;
-                indicator._annoBase2.LineStyle.Color = settings.MacdBaseLineColor;
-                indicator._annoBase3.LineStyle.Color = settings.MacdBaseLineColor;
-                indicator._annoBase4.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator.mConstantLine1.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator.mConstantLine2.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator.mConstantLine3.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator.mConstantLine4.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (StandardDeviation indicator in Indicators.OfType<StandardDeviation>())
             {
@@ -697,8 +697,8 @@ namespace ElvaRo.WinForms.Trader
             foreach (TripleExponentialAverage indicator in Indicators.OfType<TripleExponentialAverage>())
             {
                 indicator.LineColor = settings.IndicatorBlue;
-                indicator._annoBaseTEO.LineStyle.Color = settings.IndicatorSignalDark;
-                indicator._annoBaseVOO.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._signalSeries.LineStyle.Color = settings.IndicatorSignalDark;
+                indicator._zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (TrueStrengthIndex indicator in Indicators.OfType<TrueStrengthIndex>())
             {
@@ -753,7 +753,7 @@ namespace ElvaRo.WinForms.Trader
                 indicator.VOLineColor = settings.IndicatorCyan;
                 indicator.SignalLineColor = settings.IndicatorSignalLight;
                 indicator.HistogramColor = settings.MacdHistogramPositiveWeak;
-                indicator._annoBase.LineStyle.Color = settings.MacdBaseLineColor;
+                indicator._zeroLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
             foreach (VolumeRateOfChange indicator in Indicators.OfType<VolumeRateOfChange>())
             {
@@ -800,8 +800,8 @@ namespace ElvaRo.WinForms.Trader
                 tool.AreaColor = settings.DrawingToolFillColor;
                 // Definitions.AppearanceSettings is the same object as settings here, because it
                 // was assigned near the top of this method.
-                tool._annoDateRange.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
-                tool._annoDateRange.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
+                tool._label.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
+                tool._label.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             }
             foreach (ElliotWave tool in DrawingTools.OfType<ElliotWave>())
             {
@@ -885,8 +885,8 @@ namespace ElvaRo.WinForms.Trader
             {
                 tool.LineColor = settings.LineSeriesColor;
                 tool.AreaColor = settings.DrawingToolFillColor;
-                tool._annoPriceRange.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
-                tool._annoPriceRange.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
+                tool._measure.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
+                tool._measure.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             }
             foreach (ElvaRo.WinForms.Trader.DrawingTools.Rectangle tool in DrawingTools.OfType<ElvaRo.WinForms.Trader.DrawingTools.Rectangle>())
             {

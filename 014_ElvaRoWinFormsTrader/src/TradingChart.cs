@@ -245,6 +245,16 @@ namespace ElvaRo.WinForms.Trader
 		/// Whether the time range bar is open (TimeRangeButtonClick and ShowToolbar keep it in step).
 		/// </summary>
 		private bool edvxt;
+		/// <summary>
+		/// SetData's default currency and title: a value equal to it leaves the legend's one as it is.
+		/// </summary>
+		private const string notUsed = " ";
+		// Set by SetData / YourData_Process / AddData, read nowhere.
+		private bool _legendMode_ExternalData;
+		private OhlcData[] _downsampled_Source;
+		private int _downsampleCount;
+		// SetAppearance's flag: raised on the theme-only path so the next call takes the full pass.
+		private bool isUpdatingColors;
 		private double symbolAutoInitial;
 		private int _interval;
 		private DateTime _firstTime;

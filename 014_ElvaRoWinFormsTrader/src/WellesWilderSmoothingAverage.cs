@@ -19,8 +19,8 @@ namespace ElvaRo.WinForms.Trader
       {
         // value label
         _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
-        _cursorLabel.SetBackgroundColor(Color);
-        _cursorLabel.LimitYToStackSegment(LimitYToStackSegment);
+        _cursorLabel.SetValueLabelColor(Color);
+        _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
         _owner._indicatorPanes.Add(_cursorLabel);
         _objectsConstructed = true;
 
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader
         
         // Based on the indicator configuration, set up appropriately.
         _series.AssignYAxisIndex = 0; // default, overriden if source indicator exists and is SegmentIndicator
-        _cursorLabel.SetAxisAssignmentIndex(0); // default
+        _cursorLabel.SetAxis(0); // default
 
         _offset = 0; // default, overriden if source indicator exists
 
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Trader
           if (_sourceIndicator is SegmentIndicator)
           {
             _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-            _cursorLabel.SetAxisAssignmentIndex(_sourceIndicator.GetYAxisIndex());
+            _cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
           }
           // Inheriting the parent's offset keeps this average aligned with the bars the parent was
           // drawn against.

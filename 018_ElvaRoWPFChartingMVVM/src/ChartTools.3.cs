@@ -110,9 +110,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             return angle;
         }
 
-        internal static IBaseProvider LoadMap(string filePath)
+        internal static IBitmapData LoadMap(string filePath)
         {
-            return new AlignedProviderWPF(BitmapFrame.Create(new Uri(filePath)));
+            return new BitmapDataWpf(BitmapFrame.Create(new Uri(filePath)));
         }
 
         /// <summary>

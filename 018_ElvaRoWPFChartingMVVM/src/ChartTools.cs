@@ -51,9 +51,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// never receives the caller's instance. With null options the provider comes back without
         /// antialiasing.
         /// </summary>
-        internal static IBaseProvider AntiAliasBitmapToProvider(Bitmap bitmapIn, BitmapAntialiasOptions options)
+        internal static IBitmapData AntiAliasBitmapToProvider(Bitmap bitmapIn, BitmapAntialiasOptions options)
         {
-            IBaseProvider provider = BitmapToBaseProvider(bitmapIn);
+            IBitmapData provider = BitmapToBaseProvider(bitmapIn);
             BitmapAntialiasOptions rdOptions = null;
             if (options != null)
             {
@@ -175,16 +175,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// If any bitmap fails to convert, the whole call returns null and the partly filled array
         /// is discarded.
         /// </summary>
-        internal static IBaseProvider[] GetBaseProviders(Bitmap[] bitmaps)
+        internal static IBitmapData[] GetBaseProviders(Bitmap[] bitmaps)
         {
             int index = 0;
             try
             {
-                IBaseProvider[] providers = new IBaseProvider[bitmaps.Length];
+                IBitmapData[] providers = new IBitmapData[bitmaps.Length];
                 foreach (var bitmap in bitmaps)
                 {
                     // convert representation to AlignedProvider (COM in-process server)
-                    providers[index++] = new AlignedProviderForCS(bitmap);
+                    providers[index++] = new BitmapDataWinForms(bitmap);
                 }
                 return providers;
             }
@@ -273,19 +273,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
             return linearArray;
-        }
-
-        /// <summary>
-        /// Adapter that maps the internal option fields onto the public BitmapAntialiasOptions and
-        /// then calls the public overload.
-        /// </summary>
-        internal static Bitmap AntiAliasBitmap(Bitmap bmp, BitmapAntialiasOptions options)
-        {
-            BitmapAntialiasOptions bitmapOptions = new BitmapAntialiasOptions();
-            bitmapOptions.ActualPixelWeight = options.ActualPixelWeight;
-            bitmapOptions.BlurRadius = options.ResolutionDivider;
-            bitmapOptions.ResolutionDivider = options.BlurRadius;
-            return AntiAliasBitmap(bmp, bitmapOptions);
         }
 
         /// <summary>
@@ -558,16 +545,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// WPF counterpart of the Bitmap overload. It returns null if any frame fails to convert.
         /// </summary>
-        internal static IBaseProvider[] GetBaseProviders(BitmapFrame[] bitmaps)
+        internal static IBitmapData[] GetBaseProviders(BitmapFrame[] bitmaps)
         {
             int index = 0;
             try
             {
-                IBaseProvider[] providers = new IBaseProvider[bitmaps.Length];
+                IBitmapData[] providers = new IBitmapData[bitmaps.Length];
                 foreach (var bitmap in bitmaps)
                 {
                     // convert representation to AlignedProvider (COM in-process server)
-                    providers[index++] = new AlignedProviderWPF(bitmap);
+                    providers[index++] = new BitmapDataWpf(bitmap);
                 }
                 return providers;
             }
@@ -588,9 +575,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Only files passing IsImageFile are loaded, with no particular order, since
         /// Directory.GetFiles gives none.
         /// </summary>
-        internal static IBaseProvider[] GetBaseProvidersFromFolder(string folderPath)
+        internal static IBitmapData[] GetBaseProvidersFromFolder(string folderPath)
         {
-            List<IBaseProvider> bitmaps = new List<IBaseProvider>();
+            List<IBitmapData> bitmaps = new List<IBitmapData>();
             // Get the file names from Directory.
             string[] files = Directory.GetFiles(folderPath, "*.*");
             foreach (string file in files)
@@ -598,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (IsImageFile(file))
                 {
                     var imgPath = (Bitmap)System.Drawing.Image.FromFile(file);
-                    var img = (IBaseProvider)new AlignedProviderForCS(imgPath);
+                    var img = (IBitmapData)new BitmapDataWinForms(imgPath);
                     bitmaps.Add(img);
                 }
             }
@@ -1034,7 +1021,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// same layout as CreateMap. With dispose set, the caller's array entries are set to null
         /// as they are consumed.
         /// </summary>
-        internal static IBaseProvider CreateMapForBaseProvider(IBaseProvider[] imageList, bool dispose = true)
+        internal static IBitmapData CreateMapForBaseProvider(IBitmapData[] imageList, bool dispose = true)
         {
             if (imageList != null && imageList.Length > 0)
             {
@@ -2033,24 +2020,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Message Boxes are use full at development phase, especially
-        /// on first try - but slow performance makes situation more complex. Avoid when at all possible
-        /// - C#3 version.
-        /// </summary>
-        /// <param name="chart">Not used (Obsolete)</param>
-        /// <param name="text">Text</param>
-        /// <param name="caption">Caption</param>
-        /// <param name="buttons"><see cref="MessageBoxButtonsMy"/></param>
-        /// <param name="icon"><see cref="MessageBoxIconMy"/></param>
-        /// <returns><see cref="MessageBoxResultMy"/></returns>
-        internal static MessageBoxResultMy MessageBox(System.Windows.Controls.ContentControl chart, string text, string caption = null,
-            MessageBoxButtonsMy buttons = MessageBoxButtonsMy.OK,
-            MessageBoxIconMy icon = MessageBoxIconMy.None)
-        {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons.MessageBox_GetButtonsValue(), icon.MessageBox_GetIconValue()).MessageBox_GetResultValue();
-        }
-
-        /// <summary>
         /// Shows assemblies how they are loaded into App Domain.
         /// </summary>
         public static void ShowLoadedAssemblies()
@@ -2111,39 +2080,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             slope = (n * xysum - xisum * yisum) / m_Slope;
             double arctan = Math.Atan2(makeNegative ? -slope : slope, 1);
             return 180d * arctan / Math.PI;
-        }
-
-        internal static MultisampleModes GetAntialiasModes(LineStyle lineStyle)
-        {
-            MultisampleModes antialias;
-
-            antialias = new MultisampleModes();
-            // no multisampling antialias for default output
-            if (lineStyle.m_dWidth == 1.0 && lineStyle.m_enumPattern == LinePattern.Solid)
-            {
-                antialias.nReduction = 1;
-                antialias.nDisplay = 0;
-            }
-            else if (lineStyle.m_enumPattern == LinePattern.Solid)
-            {
-                antialias.nReduction = 6;
-                if (lineStyle.AntiAliasType == AntialiasType.TextureImage)
-                {
-                    // Example: width 2 gives sqrt(4) = 2, so ii = 8 and the display value is 24.
-                    int ii = 4 + 2 * (int)Math.Sqrt(lineStyle.m_dWidth + lineStyle.m_dWidth);
-                    antialias.nDisplay = (ii * 3);
-                }
-                else if (lineStyle.AntiAliasType == AntialiasType.MultisamplingTexture)
-                {
-                    antialias.nDisplay = 3;
-                }
-            }
-            else
-            {
-                antialias.nReduction = 1;
-                antialias.nDisplay = 0;
-            }
-            return antialias;
         }
 
         /// <summary>
@@ -2257,30 +2193,30 @@ namespace ElvaRo.WPF.ChartingMVVM
             return new Tuple<bool, string>(success, header);
         }
 
-        internal static IBaseProvider BitmapToBaseProvider(System.Drawing.Image image)
+        internal static IBitmapData BitmapToBaseProvider(System.Drawing.Image image)
         {
             if (image is null)
                 return null;
-            IBaseProvider provider;
+            IBitmapData provider;
             // Non-32bpp images are converted first, and the temporary converted image is disposed
             // once the provider is built.
             if (image.PixelFormat != PixelFormat.Format32bppArgb)
             {
                 using (System.Drawing.Image convertedImage = ConvertImageToFormat32bppArgb(image))
                 {
-                    provider = new AlignedProviderForCS(convertedImage);
+                    provider = new BitmapDataWinForms(convertedImage);
                 }
             }
             else
             {
-                return new AlignedProviderForCS(image);
+                return new BitmapDataWinForms(image);
             }
             return provider;
         }
 
-        internal static IBaseProvider BitmapToBaseProvider(BitmapFrame bitmapFrame)
+        internal static IBitmapData BitmapToBaseProvider(BitmapFrame bitmapFrame)
         {
-            return new AlignedProviderWPF(bitmapFrame);
+            return new BitmapDataWpf(bitmapFrame);
         }
 
         internal delegate bool CsvLineReader(string line);

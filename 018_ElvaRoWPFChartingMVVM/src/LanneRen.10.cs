@@ -688,11 +688,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Labels that are null are skipped, so the result is empty when none is set.
             string retString = "";
-            retString += amxac != null ? amxac.m_textLabel.m_strText.ToString() : "";
-            retString += amxad != null ? amxad.m_textLabel.m_strText.ToString() : "";
-            retString += amxae != null ? amxae.m_textLabel.m_strText.ToString() : "";
-            retString += amxaf != null ? amxaf.m_textLabel.m_strText.ToString() : "";
-            retString += _trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag.m_textLabel.m_strText.ToString() : "";
+            retString += _evaluationNag != null ? _evaluationNag._label.m_strText.ToString() : "";
+            retString += _academicNag != null ? _academicNag._label.m_strText.ToString() : "";
+            retString += _subscriptionExpiredNag != null ? _subscriptionExpiredNag._label.m_strText.ToString() : "";
+            retString += _licensingNag != null ? _licensingNag._label.m_strText.ToString() : "";
+            retString += _trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "";
             return retString;
         }
         

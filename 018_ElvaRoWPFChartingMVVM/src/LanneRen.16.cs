@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ( axx.m_bVisible )
 				{
 					m_listVisibleXAxes.Add( axx );
-					m_listXAxisHeight.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, m_measureString, m_iClientSizeW - m_iMarginLeft - s_iRightMargin, false ) );
+					m_listXAxisHeight.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, amxcp, m_iClientSizeW - m_iMarginLeft - s_iRightMargin, false ) );
 					m_listXAxisOriginalLabelPos.Add( axx.m_enumLabelsPos );
 
 					if ( axx.m_title != null )
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if ( m_title.m_fAxisTitleSize < 0 )
 				{
-					m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, m_measureString ).Height;
+					m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, amxcp ).Height;
 				}
 
 				// The range test relies on TopLeft..TopRight, and likewise
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if ( m_title.m_fAxisTitleSize <= 0 )
 					{
-						m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, m_measureString ).Height;
+						m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, amxcp ).Height;
 					}
 					fTitleHeight = m_title.m_fAxisTitleSize;
 
@@ -650,18 +650,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( ay.m_bReversed == true )
 						{
 							fMaxTopLabel = Math.Max ( fMaxTopLabel,
-								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
+								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, amxcp ).Height );
 
 							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
-								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
+								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, amxcp ).Height );
 						}
 						else
 						{
 							fMaxTopLabel = Math.Max ( fMaxTopLabel,
-								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
+								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, amxcp ).Height );
 
 							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
-								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, m_measureString ).Height );
+								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, amxcp ).Height );
 						}
 					}
 				}
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Going by the formulas below, coeff * force is how far an axis reaches to the
 				// left of its line and (1 - coeff) * force is how far it reaches to the right.
 				// Position is the axis percent turned into a 0..1 fraction of the width.
-				float force = axisY.CalculateForce ( axisLayout, m_measureString, out value );
+				float force = axisY.CalculateForce ( axisLayout, amxcp, out value );
 				listCoeff.Add ( value );
 				listPos.Add ( force );
 				listValue.Add ( axisY.m_dPositionInPercents / 100.0 );
@@ -1233,7 +1233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// lengths decide how far labels hang past the plot sides.
 						axisX.m_drawingSettings.m_firstLabel.m_dValue = double.MinValue;
 						axisX.m_drawingSettings.m_lastLabel.m_dValue = double.MinValue;
-						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, m_measureString, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ), true );
+						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, amxcp, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ), true );
 
 						float fFirstLabel = 0;
 						float fLastLabel = 0;
@@ -1289,7 +1289,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// changed. Otherwise the stored height is used.
 						m_title.m_fAxisTitleSize =
 							AxisX.MeasureStringHeight ( m_title.m_strTitleText, m_title.m_font,
-							m_title.m_dAngle, m_measureString );
+							m_title.m_dAngle, amxcp );
 					}
 					maxCurrentHeight = m_title.m_fAxisTitleSize;
 

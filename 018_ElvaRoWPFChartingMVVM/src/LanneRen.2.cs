@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// Lays out the legend title, then the palette bar and units text when the scale box is
     /// visible, then the checkbox. It also records the title rectangle on the series.
     /// </summary>
-    private void amxlf(int left, int top, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private void amxlf(int left, int top, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             }
             // The text part must be added before the renderer, because the renderer takes a
             // reference into the last text part.
-            textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
+            textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             titleHeight += lineHeight;
             measureRect = amxcp.Invoke(line, titleFont);
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY = top + (int)titleOffset.Y;
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
-          textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
+          textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
           renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].amvlr));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           // A rotated line is one line height wide, so the widths add up and the height is that of
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           int unitY = unitsOffset.Y + gap + valueTextHeight / 2;
           for (int index = 0; index < unitLines.Length; index++) {
             string unitLine = unitLines[index];
-            textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
+            textParts.Add(new TextWithDimensions(unitLine, RectangleRD.Empty, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY += unitLineHeight;
           }
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// the units get no value-label offset, rotated titles get no half-line shift, and checkboxes
     /// are always placed.
     /// </summary>
-    private void amxlg(int left, int top, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private void amxlg(int left, int top, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             if (clipRect.Width < lineSize.Width) {
               amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
-            textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
+            textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             // Width comes from the clipped rectangle, not from measuring the shortened line again.
             int width = (int)(clipRect.Width);
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY = top + (int)titleOffset.Y;
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
-          textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
+          textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
           renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].amvlr));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           titleWidth += (int)(lineSize.Height);
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // unitsOffset.Y and the earlier lines stack above it. Three 12 px lines at 100 land at
             // 100, 88 and 76.
             string unitLine = unitLines[unitLines.Length - index - 1];
-            textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
+            textParts.Add(new TextWithDimensions(unitLine, RectangleRD.Empty, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY -= unitLineHeight;
           }
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// Draws the value-range bar: one fill per palette step, optional separators, value labels at
     /// the boundaries, and a frame. topToBottom puts the minimum at the top instead of the bottom.
     /// </summary>
-    private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
+    private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       ColorRD valueColor = legend.amzvb;
       global::ElvaRo.RenderingDefinitions.SharedFont valueFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwik(legend.m_fontValueText);
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         }
         labelRect.Location = new PointFloat((int)labelX, (int)posY);
         if (palette.m_bShowMinValueLegendLabel) {
-          textParts.Add(new global::taspu(label, labelRect, false));
+          textParts.Add(new TextWithDimensions(label, labelRect, false));
           renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
         }
       }
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         // labels collected so far, and only when that step asks for a label.
         if (stepIndex < count - 1 && !Intersect(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
-            textParts.Add(new global::taspu(label, labelRect, false));
+            textParts.Add(new TextWithDimensions(label, labelRect, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
           }
         } else if (stepIndex == count - 1) {
@@ -447,8 +447,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
           }
           lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
           if (steps[stepIndex - 1].m_bShowLegendLabel && !Intersect(textParts, labelRect)) {
-            if (!Intersect(new List<global::taspu> { new global::taspu(label, labelRect, false) }, lastLabelRect)) {
-              textParts.Add(new global::taspu(label, labelRect, false));
+            if (!Intersect(new List<TextWithDimensions> { new TextWithDimensions(label, labelRect, false) }, lastLabelRect)) {
+              textParts.Add(new TextWithDimensions(label, labelRect, false));
               renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
             }
           }
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       if (steps[count - 1].m_bShowLegendLabel) {
         label = global::tasrh.amzyy(series, palette, count - 1);
         labelRect = amxcp.Invoke(label, valueFont);
-        textParts.Add(new global::taspu(label, RectangleRD.Empty, false));
+        textParts.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
         renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
       }
       borderTop = borderTopY - borderWidth / 2f;

@@ -19,10 +19,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float fAxisThicknessInPixels, int iLayoutIndex,
 			double dMin, double dMax, bool bAllowHighlight,
 			bool bDrawScaleNibs, bool bDrawLabel, bool bDrawGrids, bool bDrawTitles,
-			ref List<LabelDrawInfo> oLabelList,
-			ref List<LabelDrawInfo> oOtherLabelList,
-			ref List<LabelDrawInfo> oTitleList,
-			AxisClipInfo clip_params = null
+			ref List<BatchTextDrawItem> oLabelList,
+			ref List<BatchTextDrawItem> oOtherLabelList,
+			ref List<BatchTextDrawItem> oTitleList,
+			tasqq clip_params = null
 			)
 		{
 			if (xAxis.m_bVisible == false)
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 								if (xAxis.m_bLabelsVisible)
 								{
-									oLabelList.Add(new LabelDrawInfo(xAxis.m_majorTickStyle, xAxis.m_title, strWorkValue, pfTempPos,
+									oLabelList.Add(new BatchTextDrawItem(xAxis.m_majorTickStyle, xAxis.m_title, strWorkValue, pfTempPos,
 										oLabelFont, newFont, TextAnchor.Center, (TextAnchor)xAxis.m_enumLabelsPos,
 										xAxis.m_dLabelsAngle, ref rcFinalDrawingRect));
 								}
@@ -425,14 +425,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (iCounter == 0 || dMin < majorTickCoordinates[0])
 				{
 					int iIndex = (oLabelList.Count > 0 ? 0 : -1);
-					LabelDrawInfo labelFirst = (iIndex >= 0) ? oLabelList[iIndex] : null;
+					BatchTextDrawItem labelFirst = (iIndex >= 0) ? oLabelList[iIndex] : null;
 					AddEndPointLabel(dMin, labelFirst, iIndex, (double dValue, double dOther, double dLow, double dHigh) => { return dValue != dHigh; }, ref oLabelList);
 				}
 
 				if (iCounter == 0 || dMax > majorTickCoordinates[majorTickCoordinates.Length - 1])
 				{
 					int iIndex = (oLabelList.Count - 1);
-					LabelDrawInfo labelLast = (iIndex >= 0) ? oLabelList[iIndex] : null;
+					BatchTextDrawItem labelLast = (iIndex >= 0) ? oLabelList[iIndex] : null;
 					AddEndPointLabel(dMax, labelLast, iIndex, (double dValue, double dOther, double dLow, double dHigh) => { return dValue != dLow; }, ref oLabelList);
 				}
 			}
@@ -1082,7 +1082,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						xAxis.m_title.TextSize = getFormattedText(xAxis.m_title.m_strTitleText, xAxis.m_title.SharedFont);
 					}
 
-					LabelDrawInfo oTitleInfo = InitializeAxisTitlePosition(
+					BatchTextDrawItem oTitleInfo = InitializeAxisTitlePosition(
 						xAxis, xAxis.m_title, fAxisYPos, ref oOtherLabelList, false);
 
 					oTitleList.Add(oTitleInfo);
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						xAxis.m_units.TextSize = getFormattedText(xAxis.m_units.m_strTitleText,
 						xAxis.m_units.SharedFont);
 					}
-					LabelDrawInfo oTitleInfo = InitializeAxisTitlePosition(
+					BatchTextDrawItem oTitleInfo = InitializeAxisTitlePosition(
 						xAxis, xAxis.m_units, fAxisYPos, ref oOtherLabelList, true);
 					oTitleList.Add(oTitleInfo);
 					xAxis.m_units.m_iDistanceFromAxis = nDistanceFromAxis;

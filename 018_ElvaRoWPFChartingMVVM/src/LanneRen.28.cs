@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (m_title.m_fAxisTitleSize < 0f))
                     m_title.m_fAxisTitleSize = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.CalculateSizeOfString(
                                                                m_title.m_strTitleText, m_title.m_font,
-                                                               m_title.m_dAngle, m_measureString).Height;
+                                                               m_title.m_dAngle, amxcp).Height;
                 // Margins are truncated to whole pixels and written both to locals and to the
                 // view.
                 int marginLeft = m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
@@ -65,11 +65,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The layout width is the chart width minus both margins. For example, 800 - 60 -
                 // 40 = 700.
                 m_viewXY.YAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
-                                                m_measureString);
+                                                amxcp);
                 m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
-                                                m_measureString);
+                                                amxcp);
 
-                m_autoLabelLocatorY.AttachXY(m_viewXY, m_measureString, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
+                m_autoLabelLocatorY.AttachXY(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
                 // Segment info is fetched again after each layout change: here, after Y layout,
                 // and once the graph area is known.
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
-                                                m_measureString);
+                                                amxcp);
                 m_viewXY.VisualizeAxisArea();
 
                 m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The label locator is attached again after everything is drawn, with the same
                     // arguments as during layout, and then updated.
-                    m_autoLabelLocatorY.AttachXY(m_viewXY, m_measureString, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
+                    m_autoLabelLocatorY.AttachXY(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
                     DoRenderingJobs_LabelLocator_Update();
                     DoRenderingJobs_UserdefinedLogs_Render(m_viewXY);
                 }

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void DrawHorizontalPaletteScale(int x, int y, int labelOffsetY, object series, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt origin, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
+		private void DrawHorizontalPaletteScale(int x, int y, int labelOffsetY, object series, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt origin, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
 			LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
 			float lineWidth = (float)contourLineWidth;
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labelRect.Location = new PointFloat((int)labelX, (int)labelY);
 				if (palette.m_bShowMinValueLegendLabel)
 				{
-					labels.Add(new taspu(label, labelRect, false));
+					labels.Add(new TextWithDimensions(label, labelRect, false));
 					// The text takes the label's amvlr by ref, so every label added here is paired
 					// with a text appended at the same time.
 					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (steps[i - 1].m_bShowLegendLabel)
 					{
-						labels.Add(new taspu(label, labelRect, false));
+						labels.Add(new TextWithDimensions(label, labelRect, false));
 						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
 					}
 				}
@@ -211,12 +211,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					string nextLabel = global::tasrh.amzyy(series, palette, count - 1);
 					RectangleRD nextLabelRect = amxcp(nextLabel, font);
 					nextLabelRect.Location = new PointFloat((int)(labelX + (float)stepWidth + lineWidth), (int)labelY);
-					if (steps[i - 1].m_bShowLegendLabel && !AnyLabelIntersects(labels, labelRect) && !AnyLabelIntersects(new List<taspu>
+					if (steps[i - 1].m_bShowLegendLabel && !AnyLabelIntersects(labels, labelRect) && !AnyLabelIntersects(new List<TextWithDimensions>
 					{
-						new taspu(label, labelRect, false)
+						new TextWithDimensions(label, labelRect, false)
 					}, nextLabelRect))
 					{
-						labels.Add(new taspu(label, labelRect, false));
+						labels.Add(new TextWithDimensions(label, labelRect, false));
 						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
 					}
 				}
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labelRect = amxcp(label, font);
 				// The rectangle starts empty and is filled through the ref passed to the text. The
 				// overlap test below therefore builds its own bounds from labelRect.
-				labels.Add(new taspu(label, RectangleRD.Empty, false));
+				labels.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
 				int lastLabelX = (int)((float)x + posX - labelRect.Width / 2f);
 				int lastLabelY = (int)(y + origin.Y + labelOffsetY + scaleHeight + labelGap);
 				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
@@ -370,10 +370,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private bool AnyLabelIntersects(List<taspu> labels, RectangleRD rect)
+		private bool AnyLabelIntersects(List<TextWithDimensions> labels, RectangleRD rect)
 		{
 			// An empty list never intersects.
-			foreach (taspu item in labels)
+			foreach (TextWithDimensions item in labels)
 			{
 				if (item.amvlr.amvll(rect))
 				{
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void DrawLegendEntryText(LegendBoxBase legendBox, int left, int top, int column, int row, int columnWidth, int rowHeight, int scrollX, int scrollY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, List<taspu> labels, int index, out bool overflowed, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
+		private void DrawLegendEntryText(LegendBoxBase legendBox, int left, int top, int column, int row, int columnWidth, int rowHeight, int scrollX, int scrollY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, List<TextWithDimensions> labels, int index, out bool overflowed, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
 			overflowed = false;
 			if (labels[index].amvlq == null)

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Lays out one series' legend entry with a surface scale: the title lines, the scale via
         /// amycz, the units lines and the checkbox. Nothing happens when the entry is not visible.
         /// </summary>
-        private void amydg(int x, int y, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
+        private void amydg(int x, int y, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
         {
             if (!visible)
                 return;
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
-                        labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                        labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                         texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr));
                         titleHeight += lineHeight;
                         // The text is measured again so the title bounds use the shortened text.
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int line = 0; line < titleLines.Length; line++)
                 {
                     string lineText = titleLines[line];
-                    labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                    labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                     texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].amvlr));
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     titleWidth += (int)lineSize.Height;
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     for (int line = 0; line < unitsLines.Length; line++)
                     {
                         string unitsLine = unitsLines[line];
-                        labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
+                        labels.Add(new TextWithDimensions(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// In this variant the scale is drawn by amydi with scaleText. It stores no title bounds
         /// and always draws the checkbox.
         /// </summary>
-        private void amydh(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
+        private void amydh(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
         {
             if (!visible)
                 return;
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int line = 0; line < titleLines.Length; line++)
                 {
                     string lineText = titleLines[line];
-                    labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                    labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                     // labels[line] addresses this line's label only while the title labels are the
                     // first entries in the list.
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr);
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int line = 0; line < titleLines.Length; line++)
                 {
                     string lineText = titleLines[line];
-                    labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                    labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                     texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].amvlr));
                 }
             }
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // and earlier lines stack above it. Example: three lines of height 12 with
                         // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
-                        labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
+                        labels.Add(new TextWithDimensions(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         // paletted mode
-        private void amydi(int x, int y, int gap, object series, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, string scaleText, ValueRangePalette palette, Views.LegendBoxBase legendBox, PointInt offset, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
+        private void amydi(int x, int y, int gap, object series, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, string scaleText, ValueRangePalette palette, Views.LegendBoxBase legendBox, PointInt offset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
             // Draws the paletted colour scale from left to right. Each palette step gets one
             // rectangle sized by its value range, with separators between steps, then the border
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             labelRect.Location = new PointFloat((int)(labelLeft), (int)(labelTop));
             if (palette.m_bShowMinValueLegendLabel)
             {
-                labels.Add(new taspu(labelText, labelRect, false));
+                labels.Add(new TextWithDimensions(labelText, labelRect, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                 minText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(minText);
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
-                        labels.Add(new taspu(labelText, labelRect, false));
+                        labels.Add(new TextWithDimensions(labelText, labelRect, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                         texts.Add(stepText);
@@ -486,9 +486,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lastRect.Location = new PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
                         if (steps[stepCount - 1].m_bShowLegendLabel && (!Intersect(labels, labelRect)))
                         {
-                            if (!Intersect(new List<taspu>() { new taspu(labelText, labelRect, false) }, lastRect))
+                            if (!Intersect(new List<TextWithDimensions>() { new TextWithDimensions(labelText, labelRect, false) }, lastRect))
                             {
-                                labels.Add(new taspu(labelText, labelRect, false));
+                                labels.Add(new TextWithDimensions(labelText, labelRect, false));
                                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                                 stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                                 texts.Add(stepText);
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 labelText = tasrh.amzyy(series, palette, stepCount - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
-                labels.Add(new taspu(labelText, RectangleRD.Empty, false));
+                labels.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                 maxText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(maxText);

@@ -1121,9 +1121,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
 			}
 			DrawData.Dispose(m_listCityShapeDrawData);
-			if (_evaluationNag != null && _evaluationNag.m_olBox != null && _evaluationNag.m_olBox.m_fill != null)
+			if (_evaluationNag != null && _evaluationNag._label != null && _evaluationNag._label.m_fill != null)
 			{
-				_evaluationNag.m_olBox.m_fill.ReleaseAssets();
+				_evaluationNag._label.m_fill.ReleaseAssets();
 			}
 			if (m_annotationMapPowered != null)
 			{

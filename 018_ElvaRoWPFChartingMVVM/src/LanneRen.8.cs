@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             return new ElvaRo.RenderingDefinitions.PointFloat(label.m_pnLocation.X + offsetX, label.m_pnLocation.Y + offsetY);
         }
-        private void CalculateBarRectangles(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, float screenMin, float screenMax, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int groupWidth, int groupCount, float baseLevelY, System.Collections.Generic.List<global::taspz> groups)
+        private void CalculateBarRectangles(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, float screenMin, float screenMax, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int groupWidth, int groupCount, float baseLevelY, System.Collections.Generic.List<BarGroupData> groups)
         {
             ElvaRo.RenderingDefinitions.RectangleRD rect;
             rect = new ElvaRo.RenderingDefinitions.RectangleRD();
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int index = 0;
                 for (; index < groupCount; index++)
                 {
-                    global::taspz group = groups[index];
+                    BarGroupData group = groups[index];
                     int barCount = group.amzjw.Count;
                     if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth && groupIndex == 0)
                     {
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// empty group list, or for any other grouping. Only the first groupCount entries of groups
         /// are used.
         /// </summary>
-        private int CalculateBarGroupCenters(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, int groupCount, System.Collections.Generic.List<global::taspz> groups, global::tasqq segment = null)
+        private int CalculateBarGroupCenters(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, int groupCount, System.Collections.Generic.List<BarGroupData> groups, global::tasqq segment = null)
         {
             int groupWidth = -1;
             // With a segment, reversed index layouts start from the segment's right edge, but
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                System.Comparison<global::taspz> comparison = amxzg;
+                System.Comparison<BarGroupData> comparison = amxzg;
                 // This sorts the caller's list in place before centers are assigned, so list order
                 // becomes amxzg order.
                 groups.Sort(comparison);

@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                List<taspz> barGroups = new List<taspz>();
+                List<BarGroupData> barGroups = new List<BarGroupData>();
                 int groupCount = amxqj(seriesOnAxis, maxValueCount, ref barGroups);
                 axisY.anfmy = barGroups;
                 int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;

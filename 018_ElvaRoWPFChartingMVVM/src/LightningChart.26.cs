@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
                 }
-                List<global::taspz> groups = new List<global::taspz>();
+                List<BarGroupData> groups = new List<BarGroupData>();
                 // amxqk fills groups and returns their count. maxValueCount is the longest
                 // m_aValues among the gathered series.
                 int groupCount = amxqk(axisSeries, maxValueCount, ref groups, rangeMin, rangeMax);

@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // (built with true as their last argument) have no source, so itemIndex and
                 // sourceIndex drift apart. For example, with two axes holding one series each,
                 // items is [H0, S0, H1, S1] while itemSources is [S0, S1].
-                List<global::taspu> items = new List<global::taspu>();
+                List<TextWithDimensions> items = new List<TextWithDimensions>();
                 List<object> itemSources = new List<object>();
                 string title = "";
                 if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType )
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if ( axisIndex == series.m_iAssignYAxisIndex
                                     && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex )
                                 {
-                                    items.Add( new global::taspu( axisY.m_title.m_strTitleText, RectangleRD.Empty, true ) );
+                                    items.Add( new TextWithDimensions( axisY.m_title.m_strTitleText, RectangleRD.Empty, true ) );
                                     break;
                                 }
                             }
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     && axisSeries.m_iLegendBoxIndex == legendBoxIndex
                                     && axisSeries.m_iAssignYAxisIndex == axisIndex )
                                 {
-                                    items.Add( new global::taspu( title, RectangleRD.Empty, false ) );
+                                    items.Add( new TextWithDimensions( title, RectangleRD.Empty, false ) );
                                     itemSources.Add( axisSeries );
                                 }
                             }
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PersistentSeriesRenderingIntensityLayer intensityLayer = layer as PersistentSeriesRenderingIntensityLayer;
                             if ( intensityLayer.m_bShowTextInLegendBox )
                             {
-                                items.Add( new global::taspu( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
+                                items.Add( new TextWithDimensions( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
                                 itemSources.Add( layer );
                             }
                         }
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if ( series.andce( out title ) )
                         {
-                            items.Add( new global::taspu(
+                            items.Add( new TextWithDimensions(
                                 title,
                                 RectangleRD.Empty,
                                 false
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PersistentSeriesRenderingIntensityLayer intensityLayer = layer as PersistentSeriesRenderingIntensityLayer;
                             if ( intensityLayer.m_bShowTextInLegendBox )
                             {
-                                items.Add( new global::taspu( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
+                                items.Add( new TextWithDimensions( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
                                 itemSources.Add( layer );
                             }
                         }

@@ -10,6 +10,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using ElvaRo.WPF.ChartingMVVM.Nags;
 using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -262,14 +263,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Created once and reused; only text and position change per call. Example: an 800 x
             // 600 canvas centers the text at (400, 300).
-            if (amxaf == null)
+            if (_licensingNag == null)
             {
-                amxaf = new global::tasrx();
+                _licensingNag = new LicensingNag();
             }
-            amxaf.andmj.m_strText = str;
-            amxaf.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxaf.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amxww(amxaf.andmj);
+            _licensingNag._label.m_strText = str;
+            _licensingNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _licensingNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            RenderOverlayLabel(_licensingNag._label);
         }
 
         /// <summary>
@@ -277,18 +278,18 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void RenderLogo()
         {
-            if (amxac == null)
+            if (_evaluationNag == null)
             {
-                amxac = new global::tasrw(this);
+                _evaluationNag = new EvaluationNag(this);
             }
-            amxac.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxac.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            if (amxpv())
+            _evaluationNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _evaluationNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            if (DesignMode())
             {
-                amxac.andmj.m_fill.Bitmap.amyls /= 2;
-                amxac.andmj.m_fill.Bitmap.amylr /= 2;
+                _evaluationNag._label.m_fill.Bitmap.m_iImageHeight /= 2;
+                _evaluationNag._label.m_fill.Bitmap.m_iImageWidth /= 2;
             }
-            amxww(amxac.andmj);
+            RenderOverlayLabel(_evaluationNag._label);
         }
         /// <summary>
         /// Shows watermark.
@@ -299,15 +300,15 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // customText and boldMainText take effect only when the watermark is first
                 // created. Later calls reuse the cached object with its original text.
-                _trialTimeAllmostOverNag = new global::tassa(this, customText, boldMainText);
+                _trialTimeAllmostOverNag = new TrialTimeAllmostOverNag(this, customText, boldMainText);
             }
             // The watermark's center sits half its size plus 10 in from the right and bottom
             // margins. Example: amwza 800, right margin 20, width 100 gives 800 - 20 - 50 - 10 =
             // 720 before PxToDip and the DPI factor.
-            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(m_iClientSizeW - m_activeView.m_iMarginRight - _trialTimeAllmostOverNag.andmj.m_size.m_dWidth / 2.0 - 10.0, true);
-            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(m_iClientSizeH - m_activeView.m_iMarginBottom - _trialTimeAllmostOverNag.andmj.m_size.m_dHeight / 2.0 - 10.0, true);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(m_iClientSizeW - m_activeView.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0, true);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(m_iClientSizeH - m_activeView.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0, true);
 
-            amxww(_trialTimeAllmostOverNag.andmj);
+            RenderOverlayLabel(_trialTimeAllmostOverNag._label);
         }
 
         /// <summary>
@@ -315,29 +316,29 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void RenderCopyright()
         {
-            if (amxad == null)
+            if (_academicNag == null)
             {
-                amxad = new global::tasrv(this);
+                _academicNag = new AcademicNag(this);
             }
-            amxad.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxad.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amxww(amxad.andmj);
+            _academicNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _academicNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            RenderOverlayLabel(_academicNag._label);
         }
         /// <summary>
         /// Shows disclaimer in the bottom right corner.
         /// </summary>
         private void RenderDisclaimer()
         {
-            if (amxae == null)
+            if (_subscriptionExpiredNag == null)
             {
-                amxae = new global::tasrz(this);
+                _subscriptionExpiredNag = new SubscriptionEndedNag(this);
             }
             // Placing the center half the size in from the far edges puts the box in the
             // bottom-right corner. Example: an 800 x 600 canvas with a 200 x 40 box gives a center
             // of (700, 580).
-            amxae.andmj.m_pnLocation.m_dX = m_iClientSizeW - amxae.andmj.m_size.m_dWidth / 2.0;
-            amxae.andmj.m_pnLocation.m_dY = m_iClientSizeH - amxae.andmj.m_size.m_dHeight / 2.0;
-            amxww(amxae.andmj);
+            _subscriptionExpiredNag._label.m_pnLocation.m_dX = m_iClientSizeW - _subscriptionExpiredNag._label.m_size.m_dWidth / 2.0;
+            _subscriptionExpiredNag._label.m_pnLocation.m_dY = m_iClientSizeH - _subscriptionExpiredNag._label.m_size.m_dHeight / 2.0;
+            RenderOverlayLabel(_subscriptionExpiredNag._label);
         }
 
         private void UpdateRenderDeviceDescription()
@@ -359,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The text is reset only when options exist; with m_chartOptions null, the
                 // previous hint text is kept.
                 m_strHint = "";
-                if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && amxpv()))
+                if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && DesignMode()))
                 {
                     if (m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar)
                     {
@@ -432,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxav = global::DefaultFonts.Create(FontUsage.amyus);
             }
             PointFloat location;
-            if (amxac == null)
+            if (_evaluationNag == null)
             {
                 location = new PointFloat(m_iClientSizeW / 2f, m_iClientSizeH / 2f);
             }
@@ -440,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // The hint sits at the logo's bottom edge, which is the logo center Y plus half
                 // its height. Without a logo it sits at the canvas center.
-                location = new PointFloat((float)amxac.andmj.m_pnLocation.m_dX, (float)(amxac.andmj.m_pnLocation.m_dY + (amxac.andmj.Size.Height / 2.0)));
+                location = new PointFloat((float)_evaluationNag._label.m_pnLocation.m_dX, (float)(_evaluationNag._label.m_pnLocation.m_dY + (_evaluationNag._label.Size.Height / 2.0)));
             }
             m_rd.DrawString(m_strHint, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
@@ -544,14 +545,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="str">String.</param>
         private void PaintCenterText(string str)
         {
-            if (amxaf == null)
+            if (_licensingNag == null)
             {
-                amxaf = new global::tasrx();
+                _licensingNag = new LicensingNag();
             }
-            amxaf.andmj.m_strText = str;
-            amxaf.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxaf.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amyds(amxaf.andmj);
+            _licensingNag._label.m_strText = str;
+            _licensingNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _licensingNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            amyds(_licensingNag._label);
         }
 
         /// <summary>
@@ -560,13 +561,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void PaintLogo()
         {
             // Unlike RenderLogo, this never changes the bitmap size.
-            if (amxac == null)
+            if (_evaluationNag == null)
             {
-                amxac = new global::tasrw(this);
+                _evaluationNag = new EvaluationNag(this);
             }
-            amxac.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxac.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amyds(amxac.andmj);
+            _evaluationNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _evaluationNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            amyds(_evaluationNag._label);
         }
 
         /// <summary>
@@ -574,13 +575,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void PaintCopyright()
         {
-            if (amxad == null)
+            if (_academicNag == null)
             {
-                amxad = new global::tasrv(this);
+                _academicNag = new AcademicNag(this);
             }
-            amxad.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            amxad.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amyds(amxad.andmj);
+            _academicNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _academicNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            amyds(_academicNag._label);
         }
         /// <summary>
         /// Shows watermark in the middle of component canvas.
@@ -589,13 +590,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (_trialTimeAllmostOverNag == null)
             {
-                _trialTimeAllmostOverNag = new global::tassa(this, customText, boldMainText);
+                _trialTimeAllmostOverNag = new TrialTimeAllmostOverNag(this, customText, boldMainText);
             }
             // Unlike RenderWatermark, this centers the watermark. It shares the cached amxao, so
             // its text comes from whichever call created it first.
-            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
-            _trialTimeAllmostOverNag.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
-            amyds(_trialTimeAllmostOverNag.andmj);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
+            amyds(_trialTimeAllmostOverNag._label);
         }
 
         /// <summary>
@@ -603,13 +604,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void PaintDisclaimer()
         {
-            if (amxae == null)
+            if (_subscriptionExpiredNag == null)
             {
-                amxae = new global::tasrz(this);
+                _subscriptionExpiredNag = new SubscriptionEndedNag(this);
             }
-            amxae.andmj.m_pnLocation.m_dX = m_iClientSizeW - amxae.andmj.m_size.m_dWidth / 2.0;
-            amxae.andmj.m_pnLocation.m_dY = m_iClientSizeH - amxae.andmj.m_size.m_dHeight / 2.0;
-            amyds(amxae.andmj);
+            _subscriptionExpiredNag._label.m_pnLocation.m_dX = m_iClientSizeW - _subscriptionExpiredNag._label.m_size.m_dWidth / 2.0;
+            _subscriptionExpiredNag._label.m_pnLocation.m_dY = m_iClientSizeH - _subscriptionExpiredNag._label.m_size.m_dHeight / 2.0;
+            amyds(_subscriptionExpiredNag._label);
         }
 
         /// <summary>

@@ -598,7 +598,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     for (int index1 = 0; index1 < num1; ++index1)
     {
       int index2 = 0;
-      List<global::taspu> legendItems = new List<global::taspu>();
+      List<TextWithDimensions> legendItems = new List<TextWithDimensions>();
       List<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice> pieSliceList = new List<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>();
       int num2 = 0;
       if (this.m_viewPie3D.m_listPieItems != null)
@@ -611,7 +611,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           // both.
           if (pieSlice.m_bShowInLegendBox)
           {
-            legendItems.Add(new global::taspu(title.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
+            legendItems.Add(new TextWithDimensions(title.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
             pieSliceList.Add(pieSlice);
           }
         }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Nags;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -58,14 +59,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal DeviceContext m_dcGDI;
         internal ElvaRo.RenderingEngine.DrawData m_ddBGRoundStencil;
         internal ElvaRo.RenderingEngine.DrawData m_ddDrawTestPattern;
-        internal rd.DrawData m_ddFillChartStencil = null;
+        internal ElvaRo.RenderingEngine.DrawData m_ddFillChartStencil = null;
         internal DrawDataGdi m_ddFillChartStencilGDI;
         internal ElvaRo.RenderingEngine.DrawData m_ddFillWholeArea;
         internal ElvaRo.RenderingEngines.Gdi.DrawDataGdi m_ddFillWholeAreaGDI;
         internal InternalEnums.Destination m_destinationGDI;
         internal RendererDeviceType m_deviceTypeCurrent;
         internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> m_dictAxisSegments = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();
-        internal ManualResetEvent m_eventWaitForRenderToFinish;
+        internal System.Threading.ManualResetEvent m_eventWaitForRenderToFinish;
         internal float m_fDPIXCoeff = 1f;
         internal float m_fFirstZoomOnManipulationViewRoundDistance;
         internal float m_fFirstZoomOnManipulationViewRoundScale;
@@ -91,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iVisibleXAxisCount;
         internal int m_iVisibleYAxisCount;
         internal System.Windows.Controls.Image m_imageWPF;
-        internal ElvaRo.WPF.BindableCharting.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
+        internal ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
         internal LegendBox3DRenderingSpecs m_legendBoxRenderingSpecsForView3D;
         internal ElvaRo.Licensing.CustomLicense m_license;
         internal List<RenderingDefinitions.BatchTextDrawItem> m_listAxisBtdisForView3D;
@@ -112,7 +113,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Collections.Generic.List<AlignmentVertical> m_listXAxisOriginalVerticalAligns = new System.Collections.Generic.List<AlignmentVertical>();
         internal System.Collections.Generic.List<float> m_listYAxisWidth = new System.Collections.Generic.List<float>();
         internal System.Lazy<uint> m_maxAntiAliasLevel;
-        internal delegateMeasureString m_measureString;
         internal bool m_mouseEventArgsAtLeave;
         internal InteractiveDeviceButtonState m_mouseStateAtLeave;
         internal object m_objTimeredErrorSender;
@@ -129,15 +129,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal object m_renderingStateLock = new object();
         internal RectangleRD m_resizeEventArgs;
         internal System.Windows.Vector m_scaleProduct = new System.Windows.Vector(1, 1);
-        internal SpinLock m_spinLockAllowRendering = new SpinLock(false);
-        internal Stopwatch m_stopWatchSaveFrameTimeLimiter;
+        internal System.Threading.SpinLock m_spinLockAllowRendering = new SpinLock(false);
+        internal System.Diagnostics.Stopwatch m_stopWatchSaveFrameTimeLimiter;
         internal System.Diagnostics.Stopwatch m_stopWatchUpdateManipulationDeltaInterval = new System.Diagnostics.Stopwatch();
         internal static readonly string m_strEngineErrorMsg = "LanneRen(tm) could not initialize any of the requested rendering devices.";
         internal string m_strFileNameOnSave;
         internal string m_strHint;
         internal string m_strRenderType;
         internal string m_strTimeredErrorMsg;
-        internal Stopwatch m_swRenderingGap;
+        internal System.Diagnostics.Stopwatch m_swRenderingGap;
         internal System.Windows.Threading.DispatcherTimer m_tDrawTimer;
         internal System.Windows.Threading.DispatcherTimer m_timerErrorPending;
         internal System.Windows.Threading.DispatcherTimer m_timerResizeUpdate;

@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
     {
-		private void amydj(int left, int top, int labelOffset, object series, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, double lineWidth, string valueFormat, RectangleRD scaleRect, ValueRangePalette palette, List<PaletteStep> steps, PointInt position, List<taspu> labelAreas, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, List<RectangleRD> separatorRects, List<Fill> separatorFills)
+		private void amydj(int left, int top, int labelOffset, object series, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, double lineWidth, string valueFormat, RectangleRD scaleRect, ValueRangePalette palette, List<PaletteStep> steps, PointInt position, List<TextWithDimensions> labelAreas, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, List<RectangleRD> separatorRects, List<Fill> separatorFills)
 		{
 			ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces settings = this.amxli(legendBox);
 			float separatorWidth = (float)lineWidth;
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// every other boundary by its own step's flag.
 					if ((i != 0 ? steps[i].m_bShowLegendLabel : palette.m_bShowMinValueLegendLabel))
 					{
-						labelAreas.Add(new taspu(text, textRect, false));
+						labelAreas.Add(new TextWithDimensions(text, textRect, false));
 						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 						{
 							m_rectFTextMeasured = this.amxcp(text, font)
@@ -147,12 +147,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// further right.
 					if ((!steps[count - 1].m_bShowLegendLabel ? false : !Intersect(labelAreas, textRect)))
 					{
-						if (!Intersect(new List<taspu>(1)
+						if (!Intersect(new List<TextWithDimensions>(1)
 						{
-							new taspu(text, textRect, false)
+							new TextWithDimensions(text, textRect, false)
 						}, lastTextRect))
 						{
-							labelAreas.Add(new taspu(text, textRect, false));
+							labelAreas.Add(new TextWithDimensions(text, textRect, false));
 							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 							{
 								m_rectFTextMeasured = this.amxcp(text, font)
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				string maxText = tasrh.amzyy(series, palette, count - 1);
 				RectangleRD maxTextRect = this.amxcp(maxText, font);
-				labelAreas.Add(new taspu(maxText, RectangleRD.Empty, false));
+				labelAreas.Add(new TextWithDimensions(maxText, RectangleRD.Empty, false));
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 				{
 					m_rectFTextMeasured = this.amxcp(maxText, font)

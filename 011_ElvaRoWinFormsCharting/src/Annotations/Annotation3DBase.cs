@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             if (vCancelRendering) valParamToUpdate = 32768;
 
-            Annotation3DBase.HandleParameterChanged(this, this, valParamToUpdate, "");
+            ExecPropertyChanged(this, this, valParamToUpdate, "");
         }
         protected override void HandleUserOverResizeNib()
         {
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem3DPie.RelativeCoordinatesToTarget)
             {
-                ptBk = getTargetRenderCoordinatesGeneric(-1, -1);
+                ptBk = ywnjv(-1, -1);
                 ptBk.X += (float)m_pnLocationRelativeOffset.X;
                 ptBk.Y += (float)m_pnLocationRelativeOffset.Y;
             }
@@ -666,7 +666,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                                             (float)this.m_pnTargetAxisValues.m_dY,
                                                             (float)this.m_pnTargetAxisValues.m_dZ);
                 viewPie3D.m_Chart.m_viewProjValues = viewPie3D.m_Chart.m_viewPie3D;
-                SharpDX.Ray ray = viewPie3D.screenToRay(new SharpDX.Vector2(x, y));
+                SharpDX.Ray ray = viewPie3D.CreatePickRay(new SharpDX.Vector2(x, y));
                 m_ptMouseDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
                 m_ptMouseDirection.Normalize();
                 object obj = viewPie3D.findEntitiesUnderScreenPixel((int)x, (int)y, default(ButtonState), ray, false);
@@ -728,7 +728,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             float valZ = (float)this.m_pnTargetAxisValues.m_dZ;
 
             float distance = SharpDX.Vector3.Distance(new SharpDX.Vector3(valX, valY, valZ), viewPie3D.m_camera.relativeViewPos);
-            SharpDX.Ray ray = viewPie3D.screenToRay(new SharpDX.Vector2(this.m_iMouseX, this.m_iMouseY));
+            SharpDX.Ray ray = viewPie3D.CreatePickRay(new SharpDX.Vector2(this.m_iMouseX, this.m_iMouseY));
             m_ptMouseDirection.X = ray.Direction.X;
             m_ptMouseDirection.Y = ray.Direction.Y;
             m_ptMouseDirection.Z = ray.Direction.Z;
@@ -737,7 +737,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             this.m_pnTargetAxisValues.m_dX += m_ptMouseDirection.X * m_dWheelChangeValue;
             this.m_pnTargetAxisValues.m_dY += m_ptMouseDirection.Y * m_dWheelChangeValue;
             this.m_pnTargetAxisValues.m_dZ += m_ptMouseDirection.Z * m_dWheelChangeValue;
-            Annotation3DBase.HandleParameterChanged(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         internal override void FreeDrawData(gtawy vType = gtawy.jhwrg)

@@ -1246,7 +1246,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             double val = ValueToCoordF(xValue, false, null);
             if (UseDIP)
-                return val.PxToDip(true);
+                return ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(val, true);
             else
                 return val;
         }

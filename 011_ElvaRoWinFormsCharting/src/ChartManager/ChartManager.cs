@@ -252,14 +252,15 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 				return;
 
 			// Convert normalized point to pixel
-			PointFloatXY p = chart.Convert_NormalizedPointF_To_PixelCoordinates(a);
+			System.Drawing.Point p = chart.PointToScreen(new System.Drawing.Point((int)a.X, (int)a.Y));
 
 			foreach (LightningChart ch in m_listCharts)
 			{
 				// The drag point arrives normalized to the source chart; it is turned into screen
 				// pixels once, then into each candidate chart's own coordinates so axis hit tests
 				// use that chart's geometry.
-				PointIntXY point = ch.Convert_PixelCoordinates_To_CoordsRelativeTo(p).ToPointInt();
+				System.Drawing.Point pc = ch.PointToClient(p);
+				PointIntXY point = new PointIntXY(pc.X, pc.Y);
 				if (view is ViewXY)
 				{
 					var v = view as ViewXY;
@@ -537,10 +538,11 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 			foreach (LightningChart ch in m_listCharts)
 			{
 				// Convert to pixel point
-				PointFloatXY point1 = chart.Convert_NormalizedPointF_To_PixelCoordinates(new PointFloatXY(a.X, a.Y));
+				System.Drawing.Point point1 = chart.PointToScreen(new System.Drawing.Point((int)a.X, (int)a.Y));
 
 				// You can only drag and drop yaxis to another yaxis on a different chart
-				PointIntXY point = ch.Convert_PixelCoordinates_To_CoordsRelativeTo(point1).ToPointInt();
+				System.Drawing.Point pc = ch.PointToClient(point1);
+				PointIntXY point = new PointIntXY(pc.X, pc.Y);
 
 				// If several charts contain the point, the last one in the list wins.
 				if (ch.IsPositionOver(point.X, point.Y))

@@ -13,6 +13,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WinForms.Charting.SeriesSmith
 {
 	/// <summary>
@@ -86,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     {
                         throw new ArgumentException("m_parent is not ViewPolar!");
                     }
-                    m_View = viewSmith;
+                    m_ownerView = viewSmith;
                     m_axisSmith = viewSmith.Axis;
                 }
 
@@ -133,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             //Calculating floatingpoint coordinates of points
             int iCount = PointCount;
-            var coords = new PointFloat[iCount];
+            var coords = new ElvaRo.RenderingDefinitions.PointFloat[iCount];
             int i = 0;
             float xMin = 0;
             float yMin = 0;
@@ -163,7 +164,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             if (m_bLineVisible)
             {
-                m_lineData = m_Chart.m_rd.MakeLineDrawData(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), m_lineStyle.natjn, true, false);
+                m_lineData = m_Chart.m_rd.MakeLineDrawData(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyle.natjn, true, false);
             }
 
             #endregion //LineStyle
@@ -176,8 +177,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                 {
                     // The bitmap handle is created lazily, and again after the renderer disposes
                     // it, so the point shape always refers to a live bitmap.
-                    if (m_pointStyle.m_iBitmapImageHandle < 0 || m_Chart.m_rd.BitmapIsDisposed(m_pointStyle.m_iBitmapImageHandle))
-                        m_pointStyle.m_iBitmapImageHandle = m_Chart.m_rd.CreateBitmap(m_pointStyle.m_bitmapImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    if (m_pointStyle.m_iTextureResourceImage < 0 || m_Chart.m_rd.IsTextureDisposed(m_pointStyle.m_iTextureResourceImage))
+                        m_pointStyle.m_iTextureResourceImage = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bitmapImageRd, m_pointStyle.m_iBitmapAlphaLevel);
                 }
                 //Points
                 if (IsHighlighted())
@@ -318,7 +319,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                                         // The distance is always 0, because nearestCoord was just
                                         // set to the mouse position; later hits overwrite earlier
                                         // ones, so the last matching point wins.
-                                        dMaxDistance = MathRoutines.CalculateDistancePF(mousePosition, nearestCoord);
+                                        dMaxDistance = MathRoutines.RelativeDistanceOfPoints(mousePosition, nearestCoord);
                                         iIndex = i;
 
                                         bPointHit = true;
@@ -343,8 +344,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     {
                         PointFloat p1 = m_PreCalculatedPF[i];
                         PointFloat p2 = m_PreCalculatedPF[i + 1];
-                        float dDistance1 = MathRoutines.CalculateDistancePF(p1, mousePosition);
-                        float dDistance2 = MathRoutines.CalculateDistancePF(p2, mousePosition);
+                        float dDistance1 = MathRoutines.RelativeDistanceOfPoints(p1, mousePosition);
+                        float dDistance2 = MathRoutines.RelativeDistanceOfPoints(p2, mousePosition);
                         if (dDistance1 <= dMaxDistance)
                         {
                             dMaxDistance = dDistance1;
@@ -370,11 +371,11 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                         {
                             PointFloat p1 = m_PreCalculatedPF[i];
                             PointFloat p2 = m_PreCalculatedPF[i + 1];
-                            PointFloat pc;
+                            ElvaRo.RenderingDefinitions.PointFloat pc;
                             float fraction;
                             // Distance to the segment is used when the perpendicular foot lies on
                             // it; NaN falls back to the nearer endpoint.
-                            float dDistance = MathRoutines.CalculateDistanceLineSegment(p1, p2, mousePosition, out pc, out fraction);
+                            float dDistance = MathRoutines.RDPointDistanceFromLineSquared(p1.ToPointFloatRD(), p2.ToPointFloatRD(), mousePosition.ToPointFloatRD(), out pc, out fraction);
 
                             if (!Single.IsNaN(dDistance) && dDistance < dMaxDistance)
                             {
@@ -386,8 +387,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                             }
                             else
                             {
-                                float dDistance1 = MathRoutines.CalculateDistancePF(p1, mousePosition);
-                                float dDistance2 = MathRoutines.CalculateDistancePF(p2, mousePosition);
+                                float dDistance1 = MathRoutines.RelativeDistanceOfPoints(p1, mousePosition);
+                                float dDistance2 = MathRoutines.RelativeDistanceOfPoints(p2, mousePosition);
                                 if (dDistance1 <= dMaxDistance)
                                 {
                                     dMaxDistance = dDistance1;
@@ -436,12 +437,12 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             {
                 // The array and the count are swapped under the data lock so that AddPoints and
                 // Clear never see a mismatched pair; the setter assumes a non-null array.
-                lock (m_lockDataPoints)
+                lock (sync)
                 {
                     m_aPoints = value;
                     m_iPointCount = m_aPoints.Length;
                 }
-                InvalidateData(this, this, 32u, "");
+                ExecPropertyChanged(this, this, 32u, "");
             }
         }
         #endregion Data
@@ -452,7 +453,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
         #region Methods
         public int AddPoints(SmithSeriesPoint[] points, bool invalidateChart)
         {
-            lock (m_lockDataPoints)
+            lock (sync)
             {
                 m_fRedrawRequested = true;
 
@@ -494,7 +495,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                 m_iPointCount += points.Length;
             }
             if (invalidateChart)
-                InvalidateData(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             return m_iPointCount;
         }
 
@@ -503,7 +504,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
         /// </summary>
         public virtual void Clear()
         {
-            lock (m_lockDataPoints)
+            lock (sync)
             {
                 // Replaces the array instead of keeping its capacity, so the memory of a large
                 // series can be reclaimed.
@@ -511,7 +512,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                 m_iPointCount = 0;
             }
             //invalidate graph
-            InvalidateData(this, this, 32u, "");
+            ExecPropertyChanged(this, this, 32u, "");
         }
         #endregion Methods
     }

@@ -1805,7 +1805,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
             }
-            if (scrollBar.natlh == null || scrollBar.natli == null)
+            if (scrollBar.rdoModel == null || scrollBar.rdoModelQuality == null)
             {
                 float angle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
                 // The left symbol is turned 180° so both arrows point outward. The angle is put
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
-                engine.MakeShapeListDrawData(ref scrollBar.natlh, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.rdoModel, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null,
@@ -1841,13 +1841,13 @@ namespace ElvaRo.WinForms.Charting.Views
                     pressOffsetX = 1;
                     pressOffsetY = 1;
                 }
-                engine.MakeShapeListDrawData(ref scrollBar.natli, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.rdoModelQuality, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null,
                 PointColoringTarget.Off);
             }
-            if (scrollBar.natlj == null)
+            if (scrollBar.rdoImage_BackgroundFill == null)
             {
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
@@ -1859,7 +1859,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor2;
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor1;
                 }
-                engine.MakeShapeListDrawData(ref scrollBar.natlj, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.rdoImage_BackgroundFill, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(thumbX + thumbWidth / 2, thumbY + thumbHeight / 2)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false,
@@ -1892,8 +1892,8 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(scrollBar.natlh);
-            engine.DrawWithDrawData(scrollBar.natli);
+            engine.DrawWithDrawData(scrollBar.rdoModel);
+            engine.DrawWithDrawData(scrollBar.rdoModelQuality);
             engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
@@ -1901,7 +1901,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     engine.EnableAntiAlias(true);
                 }
-                engine.DrawWithDrawData(scrollBar.natlj);
+                engine.DrawWithDrawData(scrollBar.rdoImage_BackgroundFill);
                 if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
                     engine.EnableAntiAlias(false);
@@ -2002,9 +2002,9 @@ namespace ElvaRo.WinForms.Charting.Views
             m_verticalScrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
             // The outline is drawn only when the flag is set. It is built once and grown by half
             // the line width, and by the border width for Outer borders.
-            if (m_verticalScrollBar.natlc)
+            if (m_verticalScrollBar.m_bDrawKeyControlBorder)
             {
-                if (m_verticalScrollBar.natlk == null)
+                if (m_verticalScrollBar.rdoMesh == null)
                 {
                     float halfLine = (float)(m_verticalScrollBar.m_lineStyle.m_dWidth / 2);
                     float borderOffset = 0;
@@ -2013,8 +2013,8 @@ namespace ElvaRo.WinForms.Charting.Views
                         halfLine += (float)m_verticalScrollBar.m_border.m_dWidth;
                         borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                     }
-                    ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.natlk);
-                    m_verticalScrollBar.natlk = engine.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
+                    ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.rdoMesh);
+                    m_verticalScrollBar.rdoMesh = engine.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }
             if (m_verticalScrollBar.rdoLabel_Up == null || m_verticalScrollBar.rdoLabel_Down == null)
@@ -2046,7 +2046,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
             }
-            if (m_verticalScrollBar.natlh == null || m_verticalScrollBar.natli == null)
+            if (m_verticalScrollBar.rdoModel == null || m_verticalScrollBar.rdoModelQuality == null)
             {
                 float angle = (float)m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle;
                 m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
@@ -2064,7 +2064,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         m_verticalScrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlh, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.rdoModel, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, topButtonY + buttonHeight / 2f + pressOffsetY)
                 }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
@@ -2076,12 +2076,12 @@ namespace ElvaRo.WinForms.Charting.Views
                     pressOffsetX = 1;
                     pressOffsetY = 1;
                 }
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natli, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.rdoModelQuality, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, bottomButtonY + buttonHeight / 2f + pressOffsetY)
                 }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
-            if (m_verticalScrollBar.natlj == null)
+            if (m_verticalScrollBar.rdoImage_BackgroundFill == null)
             {
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
@@ -2091,7 +2091,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor2;
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor1;
                 }
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlj, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.rdoImage_BackgroundFill, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(thumbX + width / 2f, thumbY + thumbLength / 2)
                 }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
@@ -2101,9 +2101,9 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor2;
                 }
             }
-            if (m_verticalScrollBar.natlc)
+            if (m_verticalScrollBar.m_bDrawKeyControlBorder)
             {
-                engine.DrawWithDrawData(m_verticalScrollBar.natlk);
+                engine.DrawWithDrawData(m_verticalScrollBar.rdoMesh);
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
@@ -2123,8 +2123,8 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(m_verticalScrollBar.natlh);
-            engine.DrawWithDrawData(m_verticalScrollBar.natli);
+            engine.DrawWithDrawData(m_verticalScrollBar.rdoModel);
+            engine.DrawWithDrawData(m_verticalScrollBar.rdoModelQuality);
             engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
@@ -2132,7 +2132,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     engine.EnableAntiAlias(true);
                 }
-                engine.DrawWithDrawData(m_verticalScrollBar.natlj);
+                engine.DrawWithDrawData(m_verticalScrollBar.rdoImage_BackgroundFill);
                 if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
                     engine.EnableAntiAlias(false);

@@ -57,15 +57,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // ADX and the DI lines are drawn on a fixed 0 to 100 scale.
             base._segmentYAxis.SetRange(0, 100);
             base._segmentYAxis.Title.Text = string.Concat(Title);
-            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
+            this._lineLabel = new ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._lineLabel.SetValueLabelColor(LineColor);
             this._lineLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._lineLabel);
-            this._plusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
+            this._plusDiLabel = new ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._plusDiLabel.SetValueLabelColor(DiPlusColor);
             this._plusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._plusDiLabel);
-            this._minusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
+            this._minusDiLabel = new ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._minusDiLabel.SetValueLabelColor(DiMinusColor);
             this._minusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._minusDiLabel);

@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The ATR axis is initialised to a 0 to 100 range.
             base._segmentYAxis.SetRange(0, 100);
             base._segmentYAxis.Title.Text = string.Concat(Title);
-            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
+            this._lineLabel = new ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._lineLabel.SetValueLabelColor(LineColor);
             this._lineLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             this._owner._indicatorPanes.Add(this._lineLabel);

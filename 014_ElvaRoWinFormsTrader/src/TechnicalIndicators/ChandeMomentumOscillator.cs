@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabel)
         {
-            _label._setValueLabel(valueLabel);
+            _label.SetValueLabelType(valueLabel);
         }
 
 

@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Recolouring goes through the chart painter so the series, the value label
                     // and the redraw change together as one step.
-                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.SetValueLabelColor(value); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitToStack = value;
                 if (_curveSeries != null)
                 {
-                    ApplyIfConstructed(() => { _curveSeries.LimitYToStackSegment = _limitToStack; _label.LimitYToStackSegment = _limitToStack; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { _curveSeries.LimitYToStackSegment = _limitToStack; _label.SetVisibilityOfYOutofBoundsValue(_limitToStack); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }

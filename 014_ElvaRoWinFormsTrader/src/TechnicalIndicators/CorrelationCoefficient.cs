@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The line, the value label colour and the redraw are changed together on the
                     // chart painter.
-                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._curveSeries, this.LineWidth, value); this._label.SetValueLabelColor(value); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The curve and the zero centre line are clipped together so that they never
                     // disagree.
-                    ApplyIfConstructed(() => { _curveSeries.LimitYToStackSegment = _centerLine.LimitYToStackSegment = _limitToStack; _label.LimitYToStackSegment = _limitToStack;  this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { _curveSeries.LimitYToStackSegment = _centerLine.LimitYToStackSegment = _limitToStack; _label.SetVisibilityOfYOutofBoundsValue(_limitToStack);  this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_lineSeries != null)
                 {
-                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value); this._label.BackColor = value; this.Update(IndicatorUpdateFlags.Appearance); });
+                    ApplyIfConstructed(() => { ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value); this._label.SetValueLabelColor(value); this.Update(IndicatorUpdateFlags.Appearance); });
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitToSegment = value;
                 if (_lineSeries != null)
                 {
-                    ApplyIfConstructed(() => { this._lineSeries.LimitYToStackSegment = value; this._label.LimitYToStackSegment = value; this.Update(IndicatorUpdateFlags.Appearance);  });
+                    ApplyIfConstructed(() => { this._lineSeries.LimitYToStackSegment = value; this._label.SetVisibilityOfYOutofBoundsValue(value); this.Update(IndicatorUpdateFlags.Appearance);  });
                 }
             }
         }

@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             if (showAsHistogram) 
             {
-                LineCollection lines = new LineCollection(_view, _xAxisBound, AxisY);
+                LineCollection lines = new LineCollection(_view, _xAxisBound, _segmentYAxis);
                 lines.Tag = this;
                 lines.Highlight = Highlight.FromChart;
                 lines.Behind = true;
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             else 
             {
-                PointLineSeries lineSeries = new PointLineSeries(_view, _xAxisBound, AxisY);
+                PointLineSeries lineSeries = new PointLineSeries(_view, _xAxisBound, _segmentYAxis);
                 lineSeries.Tag = this;
                 lineSeries.LineStyle.Width = LineWidth;
                 lineSeries.LimitYToStackSegment = LimitYToStackSegment;
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 lineSeries.AddPoints(xValues, dataValues, true);
             }
 
-            ValueLabel vLabel = new ValueLabel(_owner, _xAxisBound, AxisY);
+            ValueLabel vLabel = new ValueLabel(_owner, _xAxisBound, _segmentYAxis);
             vLabel.SetValueLabelColor(seriesColor);
             vLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The label shows the last value; an empty dataValues array throws here, after the

@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void CreateObjects() 
         {
             // Uses _xAxisBound, so it must be called after Initialize has assigned it.
-            _indicatorSeries = new PointLineSeries(_view, _xAxisBound, AxisY);
+            _indicatorSeries = new PointLineSeries(_view, _xAxisBound, _segmentYAxis);
             _indicatorSeries.LineStyle.Width = LineWidth;
             _indicatorSeries.Title.Text = Title;
 
@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _segmentYAxis.SetRange(0, 100);
             _segmentYAxis.Title.Text = Title;
 
-            _valueLabel = new ValueLabel(_owner, _xAxisBound, AxisY);
+            _valueLabel = new ValueLabel(_owner, _xAxisBound, _segmentYAxis);
             _valueLabel.SetValueLabelColor(_lineColor);
             _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(_valueLabel);

@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             //Update dependent indicators.
             foreach (Indicator ind in _owner.Indicators)
             {
-                ind.Update(this);
+                ind.OnSourceUpdated(this);
             }
         }
 

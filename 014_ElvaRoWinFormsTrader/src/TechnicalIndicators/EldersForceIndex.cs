@@ -7,7 +7,6 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     using ElvaRo.WinForms.Charting;
     using ElvaRo.WinForms.Charting.Axes;
     using ElvaRo.WinForms.Charting.SeriesXY;
-    using ElvaRo.WinForms.Trader.Definitions;
     using ElvaRo.WinForms.Trader.Routines;
 
     /// <summary>

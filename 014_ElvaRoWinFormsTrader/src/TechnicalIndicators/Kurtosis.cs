@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
             }
 
-            double[] kurtosisValues = values.CalculateKurtosis(PeriodCount, MovingAverageType);
+            double[] kurtosisValues = TechnicalAnalysisRoutines.CalculateKurtosis(values, PeriodCount, MovingAverageType);
 
             if (kurtosisValues != null)
             {
@@ -192,11 +192,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // normal-like window reads near 0; this edits the caller's array in place.
                         yValues[i] = yValues[i] - 3;
                     }
-                    _kurtosisSeries.AddPoints(xPositions, yValues);
+                    _kurtosisSeries.AddPoints(xPositions, yValues, false);
                 }
                 else
                 {
-                    _kurtosisSeries.AddPoints(xPositions, yValues);
+                    _kurtosisSeries.AddPoints(xPositions, yValues, false);
                 }
 
                 // The label shows the last value after any excess shift, so it matches the drawn

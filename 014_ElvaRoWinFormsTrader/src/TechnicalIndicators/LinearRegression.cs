@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // All four outputs are filled by one calculation; only the first decides the warm-up
             // length.
-            values.CalculateLinearRegression(PeriodCount, out values1, out values2, out values3, out values4);
+            TechnicalAnalysisRoutines.CalculateLinearRegression(values, PeriodCount, out values1, out values2, out values3, out values4);
 
             if (values1 != null)
             {
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // lines up with the bar its window ends on.
                     xPositions[i] = xValues[i] + _firstValidIndex + _offset;
                 }
-                _r2Series.AddPoints(xPositions, yValues);
+                _r2Series.AddPoints(xPositions, yValues, false);
                 // The label takes the newest R2 value; an empty result array would fail here.
                 _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }

@@ -6,7 +6,6 @@ using System.Drawing;
 
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Geometry;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 

@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void InitializeOpenInterest()
         {
             //Construct line series
-            m_plsOpenInterest = new PointLineSeries(_view, m_axisX, AxisY);
+            m_plsOpenInterest = new PointLineSeries(_view, m_axisX, _segmentYAxis);
             m_plsOpenInterest.Tag = this;
             m_plsOpenInterest.Title.Text = Title;
             m_plsOpenInterest.Highlight = Highlight.None;
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             //Set atleast basic line style for openinterest line
             ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, LineWidth, Color);
 
-            m_lineAnnotation = new ValueLabel(_owner, m_axisX, AxisY);
+            m_lineAnnotation = new ValueLabel(_owner, m_axisX, _segmentYAxis);
             m_lineAnnotation.SetValueLabelColor(Color);
             m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(m_lineAnnotation);

@@ -93,11 +93,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override string GetCursorTitle(SeriesXY ser)
+        internal override string GetCursorTitle(SeriesBaseXY ser)
         {
             return Title;
         }
-        internal override int GetBufferSize(SeriesXY ser = null)
+        internal override int GetBufferSize(SeriesBaseXY ser = null)
         {
             return _offsetResults;
         }

@@ -119,11 +119,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             return _view.YAxes.FindIndex(_YAxisMatchesThis);
         }
-        internal override string GetCursorTitle(SeriesXY ser)
+        internal override string GetCursorTitle(SeriesBaseXY ser)
         {
             return "PNB";
         }
-        internal override int GetBufferSize(SeriesXY ser = null)
+        internal override int GetBufferSize(SeriesBaseXY ser = null)
         {
             return _offsetResults;
         }

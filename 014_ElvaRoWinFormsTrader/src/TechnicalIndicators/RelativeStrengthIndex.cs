@@ -111,8 +111,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void InitializeRelativeStrengthIndex()
         {
             // Without a Y axis segment nothing is built and _objectsConstructed stays false.
-            if (AxisY == null) return;
-            m_plsRelativeStrengthIndex = new PointLineSeries(_view, m_axisX, AxisY);
+            if (_segmentYAxis == null) return;
+            m_plsRelativeStrengthIndex = new PointLineSeries(_view, m_axisX, _segmentYAxis);
             m_plsRelativeStrengthIndex.Tag = this;
             m_plsRelativeStrengthIndex.Title.Text = Title;
             m_plsRelativeStrengthIndex.Highlight = Highlight.None;
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _segmentYAxis.UsePalette = true;
 
             //High threshold level
-            m_constantLineHighThreshold = new ConstantLine(_view, m_axisX, AxisY);
+            m_constantLineHighThreshold = new ConstantLine(_view, m_axisX, _segmentYAxis);
             m_constantLineHighThreshold.Tag = this;
             // These two transparent lines sit at 100 and 0 and count toward autofit. Their job is
             // to stretch autofit to the full 0..100 range, not to show thresholds.
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.ConstantLines.Add(m_constantLineHighThreshold);
 
             //Low threshold level
-            m_constantLineLowThreshold = new ConstantLine(_view, m_axisX, AxisY);
+            m_constantLineLowThreshold = new ConstantLine(_view, m_axisX, _segmentYAxis);
             m_constantLineLowThreshold.Tag = this;
             m_constantLineLowThreshold.Value = 0;
             _view.ConstantLines.Add(m_constantLineLowThreshold);
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, LineWidth, Color);
             UpdateAppearance();
 
-            m_lineAnnotation = new ValueLabel(_owner, m_axisX, AxisY);
+            m_lineAnnotation = new ValueLabel(_owner, m_axisX, _segmentYAxis);
             m_lineAnnotation.SetValueLabelColor(Color);
             m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             _owner._indicatorPanes.Add(m_lineAnnotation);

@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			}
 
 			//Get the indicator calculation results.
-			var bufferedResults = dataPointValues.CalculateSchaffTrendCycleSignal(highValues, lowValues, 	ShortPeriodCount, 
+			var bufferedResults = TechnicalAnalysisRoutines.CalculateSchaffTrendCycleSignal(dataPointValues, highValues, lowValues, 	ShortPeriodCount, 
 				LongPeriodCount, 	SignalPeriodCount,FirstStochasticPeriods, FirstStochKPeriods, FirstStochDPeriods, SecondStochasticPeriods,
                 SecondStochKPeriods, SecondStochDPeriods, MovingAverageShort, MovingAverageLong, MovingAverageSignal,MovingAverageFirstStochK,MovingAverageFirstStochD,MovingAverageSecondStochK,MovingAverageSecondStochD);
 

@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// </summary>
     internal void ConstructRangeMarks()
     {
-      _segmentYAxis.CustomTicks.DisposeAllAndClear();
+      ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
 
       _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 0, "0.00", 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid)); // Also serves as baseline.
       _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, OversoldRange, OversoldRange.ToString("0.00"), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       base.RemoveIndicator();
     }
 
-    internal override string GetCursorTitle(SeriesXY series)
+    internal override string GetCursorTitle(SeriesBaseXY series)
     {
       // Any series other than the %D series reports as the oscillator.
       if (series == _dataSeriesMovingAverage)
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       return "Oscillator";
     }
 
-    internal override int GetBufferSize(SeriesXY series = null)
+    internal override int GetBufferSize(SeriesBaseXY series = null)
     {
       if (series == _dataSeriesMovingAverage)
         return (_calculationOffset + MovingAveragePeriods - 1);

@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitMoveValue = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(UpdateData_InternalExecute);
+                    ApplyIfConstructed(UpdateData_InternalExecute);
                 }
             }
         }
@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                                             {
                                                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth,
                                                     value);
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                                             {
                                                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, value,
                                                     LineColor);
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                                             {
                                                 _pointLineSeries.LimitYToStackSegment = value;
                                                 _limitYController.SetVisibilityOfYOutofBoundsValue(value);

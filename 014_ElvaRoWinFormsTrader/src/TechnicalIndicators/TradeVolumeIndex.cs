@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // stored and used at the first calculation.
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(UpdateData_InternalExecute);
+                    ApplyIfConstructed(UpdateData_InternalExecute);
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                                             {
                                                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth,
                                                     value);
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                                             {
                                                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, value,
                                                     LineColor);
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_pointLineSeries != null)
                 {
-                    _owner.InvokeIfRequired(() =>
+                    ApplyIfConstructed(() =>
                                             {
                                                 _pointLineSeries.LimitYToStackSegment = value;
                                                 _limitYController.SetVisibilityOfYOutofBoundsValue(value);

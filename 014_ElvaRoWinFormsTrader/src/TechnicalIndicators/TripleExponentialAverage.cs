@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		public TripleExponentialAverage() : base(null, null)
 		{
-			Title = EncodedStrings.Get(10659);
+			Title = xwjxh.xbuyj(10659);
 			// The series do not exist yet here, so the setter only stores the colour. It is
 			// applied in ConstructObjects.
 			LineColor = Definitions.AppearanceSettings.IndicatorBlue;

@@ -187,12 +187,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     }
 
 
-    internal override string GetCursorTitle(SeriesXY series)
+    internal override string GetCursorTitle(SeriesBaseXY series)
     {
       return "";
     }
 
-    internal override int GetBufferSize(SeriesXY series = null)
+    internal override int GetBufferSize(SeriesBaseXY series = null)
     {
       return _calculationOffset;
     }

@@ -3,7 +3,6 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     using Charting;
     using Charting.Axes;
     using Charting.SeriesXY;
-    using Definitions;
     using System;
     using System.ComponentModel;
     using System.Drawing;

@@ -1,7 +1,6 @@
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
     using Charting.SeriesXY;
-    using Definitions;
     using Routines;
     using System.Drawing;
 

@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             signalValues = null;
             histogramValues = null;
 
-            if (actualData.CalculateVolumeOscillator(ShortPeriodCount, LongPeriodCount, SignalPeriodCount,
+            if (TechnicalAnalysisRoutines.CalculateVolumeOscillator(actualData, ShortPeriodCount, LongPeriodCount, SignalPeriodCount,
                                                               CalculateAsPercentage, MovingAverageType, MovingAverageSignal,
                                                               out VOValues, out signalValues, out histogramValues))
             {

@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns the target position in screen pixels. Without an owner an axis-value target
         /// falls back to (0, 0).
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetLocalPixelCoords(double x, double y, int customTargetPageIndex = 0)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double x, double y, int customTargetPageIndex = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// m_pnLocationScreenCoords, so a later switch to screen coordinates keeps the label where
         /// it was drawn.
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationPixelCoordinatesInPlotAreaCoordSpace(double x, double y, int customTargetPageIndex = 0)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double x, double y, int customTargetPageIndex = 0)
         {
             ElvaRo.RenderingDefinitions.PointFloat localLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Relative locations are the target's pixel position plus the stored offset; the
                 // arguments are not used for the target lookup here.
-                localLocation = GetTargetLocalPixelCoords(-1, -1);
+                localLocation = GetTargetCoordinate(-1, -1);
                 localLocation.X += (float)m_pnLocationRelativeOffset.X;
                 localLocation.Y += (float)m_pnLocationRelativeOffset.Y;
             }
@@ -495,26 +495,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void FreeAllDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
+        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
             if (m_ddTargetProjection != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            base.FreeAllDrawData(reason);
+            base.FreeDrawData(reason);
         }
 
         /// <summary>
         /// A change to the crosshair line style drops the cached line strip so the next draw builds
         /// it with the new style. The event is then forwarded with this annotation as sender.
         /// </summary>
-        internal override void OnPropertyChanged(Object sender, Object subSender, UInt32 modCode, String propName)
+        internal override void ChildPropertyChanged(Object sender, Object subSender, UInt32 modCode, String propName)
         {
             if (sender == m_lineStyleTargetCrosshair)
             {
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);                
             }
 
-            base.OnPropertyChanged(this, subSender, modCode, propName);
+            base.ChildPropertyChanged(this, subSender, modCode, propName);
         }
 
         /// <summary>

@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // renderer exists.
                     if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
                     {
-                        anfuj(false);
+                        MeasureAnnotation(false);
                     }
                     if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                     {
@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (m_rectTextMeasured.IsEmpty && m_chart.m_rdGDI != null)
                 {
-                    anfuj(true);
+                    MeasureAnnotation(true);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
@@ -1018,7 +1018,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // With no arrow or callout to the target, a box that misses the area counts as
             // outside.
-            if (anfui() == false)
+            if (IsTargetEnabled() == false)
                 return false;
             PointFloat apn2;
             if (m_axisX != null)
@@ -1339,7 +1339,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             double minimum = block.Minimum;
             double maximum = block.Maximum;
             PointFloat target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
-            if (anfui() && IsPointInsideBlock(block, target))
+            if (IsTargetEnabled() && IsPointInsideBlock(block, target))
                 m_bLocationInsideXRange = true;
             if (!m_bLocationInsideXRange)
                 return;
@@ -1349,10 +1349,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             SizeFloat renderSize = size;
             bool firstFlag;
             bool secondFlag;
-            angqb(out firstFlag, out secondFlag, minimum, maximum, sweepPageIndex);
+            CalculateDrawArrowAndMainBoxFlags(out firstFlag, out secondFlag, minimum, maximum, sweepPageIndex);
             if (!useSecondaryRenderer)
             {
-                anfuk(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
+                BuildDrawData(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
                 return;
             }
             anfuu(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
@@ -1399,7 +1399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// When restore is true, they are mapped back to pixels so the annotation follows axis
         /// changes.
         /// </summary>
-        internal override void angqc(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat renderSize, bool restore = false)
+        internal override void CalculateCoordinatesAndSizes(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat renderSize, bool restore = false)
         {
             target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
             location = GetLocationCoordinate(minimum, maximum, sweepPageIndex);

@@ -1817,7 +1817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             axis.m_labelsFont = axis.m_labelsFontRef.ToSharedFont();
             // Label extent is measured only while a chart with a measuring delegate exists. AxisY
             // uses its largest label height; other axes use the height of the test string.
-            if (axis.m_chart.IsValidRef() && axis.m_chart.m_measureString != null && axis.m_labelsFontRef != null)
+            if (axis.m_chart.IsValidRef() && axis.m_chart.amxcp != null && axis.m_labelsFontRef != null)
             {
                 if (axis is AxisY)
                 {
@@ -1825,7 +1825,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
                 else
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_chart.m_measureString(csLabelsTestString, axis.m_labelsFont).Height;
+                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_chart.amxcp(csLabelsTestString, axis.m_labelsFont).Height;
                 }
             }
 

@@ -227,11 +227,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[global::System.NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource4;
 		[global::System.NonSerialized]
-		internal global::taspz m_minEdgeBarGroup = null;
+		internal BarGroupData m_minEdgeBarGroup = null;
 		[global::System.NonSerialized]
-		internal global::taspz m_maxEdgeBarGroup = null;
+		internal BarGroupData m_maxEdgeBarGroup = null;
 		[global::System.NonSerialized]
-		internal global::System.Collections.Generic.List<global::taspz> m_stackGroups = null;
+		internal global::System.Collections.Generic.List<BarGroupData> m_stackGroups = null;
 		[global::System.NonSerialized]
 		private global::tastb m_savedPlacement;
 		[global::System.NonSerialized]
@@ -1786,7 +1786,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					totalSumNeg = new double[maxValues];
 					for (int i = 0; i < maxValues; i++)
 					{
-						global::taspz stackGroup = m_stackGroups[i];
+						BarGroupData stackGroup = m_stackGroups[i];
 						int sSize = stackGroup.m_listValues.Count;
 						double totalPositiveSum = 0;
 						double totalNegativeSum = 0;

@@ -533,13 +533,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             values.Add(m_cursorData.amzqx);
             // The X, Y and Z texts are each written as a separate entry under the same title. The
             // list is cleared in between so each entry holds exactly one value.
-            AddResult(node, title, global::tastd.anfys(33228), values);
+            AddResultRow(node, title, global::tastd.anfys(33228), values);
             values.Clear();
             values.Add(m_cursorData.amzqy);
-            AddResult(node, title, global::tastd.anfys(33230), values);
+            AddResultRow(node, title, global::tastd.anfys(33230), values);
             values.Clear();
             values.Add(m_cursorData.amzrm);
-            AddResult(node, title, global::tastd.anfys(33224), values);
+            AddResultRow(node, title, global::tastd.anfys(33224), values);
         }
 
         /// <summary>

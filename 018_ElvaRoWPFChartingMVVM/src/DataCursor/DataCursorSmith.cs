@@ -577,22 +577,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 				{
 					valueStrings.Add(m_mouseEventState.m_coordData.X.ToString());
 
-					UpdateResultTablePoint(selected, seriesName, "Réel", valueStrings);
+					AddResultRow(selected, seriesName, "Réel", valueStrings);
 					valueStrings.Clear();
 					valueStrings.Add(m_mouseEventState.m_coordData.Y.ToString());
 					
-					UpdateResultTablePoint(selected, seriesName, "Img", valueStrings);
+					AddResultRow(selected, seriesName, "Img", valueStrings);
 				}
 				else
 				{
 					
 					valueStrings.Add(AxisCursor.ViewSmith.m_Axis.AbsToNorm(m_mouseEventState.m_coordData.X).ToString());
 
-					UpdateResultTablePoint(selected, seriesName, "Réel", valueStrings);
+					AddResultRow(selected, seriesName, "Réel", valueStrings);
 					valueStrings.Clear();
 					valueStrings.Add(AxisCursor.ViewSmith.m_Axis.AbsToNorm(m_mouseEventState.m_coordData.Y).ToString());
 					
-					UpdateResultTablePoint(selected, seriesName, "Img", valueStrings);
+					AddResultRow(selected, seriesName, "Img", valueStrings);
 				}
 			}
 		}

@@ -368,16 +368,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             bool intensity = series is IntensitySeriesBase;
             if (!(finOHLC) && !(intensity)) {
                 valueNames.Add(pdb.m_sXLabel);
-                DrawResultTableRows(series, title, BuiltInStrings.XAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.XAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(pdb.m_sYLabel);
-                DrawResultTableRows(series, title, BuiltInStrings.YAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.YAsString, valueNames);
                 valueNames.Clear();
                 // The tag row needs pdb.m_sZLabel, which is reset to empty on each label pass and
                 // set only when tags are shown and the point has one.
                 if (pdb.m_sZLabel != "") {
                     valueNames.Add(pdb.m_sZLabel);
-                    DrawResultTableRows(series, title, this.m_strTag, valueNames);
+                    AddResultRow(series, title, this.m_strTag, valueNames);
                     valueNames.Clear();
                 }
             }
@@ -386,17 +386,17 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 IntensitySeriesCursorData isd = intSeries.m_IntensitySeriesCursorData;
                 if (isd.HasFlag(IntensitySeriesCursorData.X)) {
                     valueNames.Add(pdb.m_sXLabel);
-                    DrawResultTableRows(series, title, BuiltInStrings.XAsString, valueNames);
+                    AddResultRow(series, title, BuiltInStrings.XAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Y)) {
                     valueNames.Clear();
                     valueNames.Add(pdb.m_sYLabel);
-                    DrawResultTableRows(series, title, BuiltInStrings.YAsString, valueNames);
+                    AddResultRow(series, title, BuiltInStrings.YAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Value)) {
                     valueNames.Clear();
                     valueNames.Add(intSeries.m_dCursoredValue.ToString());
-                    DrawResultTableRows(series, title, BuiltInStrings.ValueAsString, valueNames);
+                    AddResultRow(series, title, BuiltInStrings.ValueAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Color)) {
                     // Colour rows appear only for fill styles where the series colour is
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         case IntensityFillStyle.Paletted:
                             valueNames.Clear();
                             valueNames.Add((intSeries.GetColor()).ToColorString());
-                            DrawResultTableRows(series, title, BuiltInStrings.ColorAsString, valueNames);
+                            AddResultRow(series, title, BuiltInStrings.ColorAsString, valueNames);
                             break;
                     }
                 }
@@ -419,25 +419,25 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
                 valueNames.Clear();
                 valueNames.Add((data.Date.ToString(oSeries.m_axisX.m_strLabelsTimeFormat)));
-                DrawResultTableRows(series, title, BuiltInStrings.DateTimeAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.DateTimeAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Open.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.OpenAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.OpenAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Low.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.LowAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.LowAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.High.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.HighAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.HighAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Close.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.CloseAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.CloseAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(data.Volume.ToString());
-                DrawResultTableRows(series, title, BuiltInStrings.VolumeAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.VolumeAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(data.Transaction.ToString());
-                DrawResultTableRows(series, title, BuiltInStrings.TransactionAsString, valueNames);
+                AddResultRow(series, title, BuiltInStrings.TransactionAsString, valueNames);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;

@@ -16,6 +16,7 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.DirectXInit.RenderingEngineBase;
 using System.Threading.Tasks;
 
+using AxisRange = global::tasqq; // this flavour's AxisRange
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     /// <summary>

@@ -12,6 +12,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
+using AxisRange = global::tasqq; // this flavour's AxisRange
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
 	/// <summary>

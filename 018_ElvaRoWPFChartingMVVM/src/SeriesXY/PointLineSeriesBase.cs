@@ -24,6 +24,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	public partial class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>
 	{
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.Fields.cs: fields this class reads and never declared.
+		internal List<PagedDrawData> m_ddLineList0 = new List<PagedDrawData>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddLineList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		internal List<PagedDrawData> m_ddPointsList0 = new List<PagedDrawData>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddPointsList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		internal bool m_bCancelRendering;
 		internal float m_fScrollModeShiftError;
 		internal PointFloat m_pointTextureTopLeft;

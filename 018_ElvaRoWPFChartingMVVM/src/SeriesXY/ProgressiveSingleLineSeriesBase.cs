@@ -12,6 +12,7 @@ using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 
+using AxisRange = global::tasqq; // this flavour's AxisRange
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;

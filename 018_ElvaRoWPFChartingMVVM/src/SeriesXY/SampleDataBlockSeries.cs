@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float[][] fSamples = (float[][])e.NewValue;
             // This is a reference comparison. Setting the same jagged array again after editing
             // its contents in place does not reload the data.
-            if (sds.m_aaSamples == fSamples)
+            if (sds.m_blocks == fSamples)
             {
                 return;
             }
@@ -300,13 +300,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
-            return m_aaSamples[blockIndex].GetLength(0);
+            return m_blocks[blockIndex].GetLength(0);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal override double GetBlockY(int blockIndex, int subindex)
         {
-            return m_aaSamples[blockIndex][subindex];
+            return m_blocks[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.CreateBlockStorage();
             // One slot per block of capacity; slots stay null until data is added.
-            m_aaSamples = new float[m_iBlockCapacity][];
+            m_blocks = new float[m_iBlockCapacity][];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             int iBlockIndex = startBlockIndex;
-            int iCurrentBlockLength = m_aaSamples[iBlockIndex].Length;
+            int iCurrentBlockLength = m_blocks[iBlockIndex].Length;
 
             // An empty or zero-length block ends the walk, marking the end of live data.
             while (0 < iCurrentBlockLength)
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (index < indexToBlockStart + iCurrentBlockLength)
                 {
                     startBlockIndex = iBlockIndex;
-                    value = m_aaSamples[iBlockIndex][index - indexToBlockStart];
+                    value = m_blocks[iBlockIndex][index - indexToBlockStart];
                     return true;
                 }
                 indexToBlockStart = indexToBlockStart + iCurrentBlockLength;
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     iBlockIndex = 0;
                 }
-                iCurrentBlockLength = m_aaSamples[iBlockIndex].Length;
+                iCurrentBlockLength = m_blocks[iBlockIndex].Length;
             }
             value = 0;
             return false;
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             else
             {
                 aaResampledDoubleData[seriesIndex] = null;
-                aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = m_aaSamples;
+                aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = m_blocks;
                 aaaSeriesOrigDataFloatPointBlocks[seriesIndex] = null;
                 aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = null;
             }
@@ -1139,7 +1139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float distanceY;
             double nearestDist;
 
-            float[][] aaXYPoints = m_aaSamples;
+            float[][] aaXYPoints = m_blocks;
             int maxpoints = m_iActualPointCount;
 
             if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
@@ -1309,7 +1309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling SaveToCSV() on disposed item.");
             }
 
-            float[][] data = m_aaSamples;
+            float[][] data = m_blocks;
             bool bSaveSuccess = false;
             // The file is deleted first so CreateText starts a new file even when data is empty;
             // only the header-less empty file then results.

@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
 			double[][,] blocks = (double[][,])e.NewValue;
 			// Assigning the same array instance again is ignored.
-			if (series.m_aBlocks == blocks)
+			if (series.m_blocks == blocks)
 			{
 				return;
 			}
@@ -314,23 +314,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override int GetBlockLength(int block)
 		{
-			if (m_aBlocks[block] == null)
+			if (m_blocks[block] == null)
 			{
 				return 0;
 			}
-			return m_aBlocks[block].GetLength(0);
+			return m_blocks[block].GetLength(0);
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override double GetBlockY(int block, int index)
 		{
-			return m_aBlocks[block][index, 1];
+			return m_blocks[block][index, 1];
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override PointDouble2D GetBlockPoint(int block, int index)
 		{
-			return new PointDouble2D(m_aBlocks[block][index, 0], m_aBlocks[block][index, 1]);
+			return new PointDouble2D(m_blocks[block][index, 0], m_blocks[block][index, 1]);
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal override void CreateBlockStorage()
 		{
 			base.CreateBlockStorage();
-			m_aBlocks = new double[m_iBlockCapacity][,];
+			m_blocks = new double[m_iBlockCapacity][,];
 		}
 
 		internal override double GetSeriesXFromIndex(int index)
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			// The offset is anchored on the X of the first point in the first block, so that block
 			// must hold at least one point.
-			offset = CalculateDeviceX(m_chart.ViewportWidth, widthRatio, left, m_aBlocks[m_iStartBlockIndexForAllData][0, 0], xMin, xMax - xMin, 0f);
+			offset = CalculateDeviceX(m_chart.ViewportWidth, widthRatio, left, m_blocks[m_iStartBlockIndexForAllData][0, 0], xMin, xMax - xMin, 0f);
 			m_iRenderFirstIndex = 0;
 			// All points are always rendered, starting from index 0. No visible-range culling is
 			// done here.
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				floatPointBlocks[slot] = null;
 				// The live block array is handed over as it is, and the first block index tells
 				// the renderer where the ring starts.
-				doublePointBlocks[slot] = m_aBlocks;
+				doublePointBlocks[slot] = m_blocks;
 			}
 			renderData.FirstBlockIndices[slot] = m_iStartBlockIndexForAllData;
 			renderData.Offsets[slot, 0] = m_dRenderOffset;
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				// X values before the first stored point or after the last stored point give
 				// NoPointsFound.
-				if (x < m_aBlocks[m_iStartBlockIndexForAllData][0, 0])
+				if (x < m_blocks[m_iStartBlockIndexForAllData][0, 0])
 				{
 					return result;
 				}
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					lastBlock -= m_iBlockCapacity;
 				}
-				if (m_aBlocks[lastBlock][m_aBlocks[lastBlock].GetLength(0) - 1, 0] < x)
+				if (m_blocks[lastBlock][m_blocks[lastBlock].GetLength(0) - 1, 0] < x)
 				{
 					return result;
 				}

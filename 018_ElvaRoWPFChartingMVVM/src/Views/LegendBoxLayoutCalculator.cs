@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// auto-space maxima are collected after each pass, because AssignFinalPos can recalculate
         /// margins and later steps read the maxima.
         /// </summary>
-        public void CalculateLayout(ViewXY.ViewXY viewXY, LightningChart.MeasureTextHandler measureText, double dGraphWidth, double dGraphHeight, int iTitlesMargin, float fScaleFactor)
+        public void CalculateLayout(ViewXY.ViewXY viewXY, LightningChart.TextMeasureHandler measureText, double dGraphWidth, double dGraphHeight, int iTitlesMargin, float fScaleFactor)
         {
             this.m_viewXY = viewXY;
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// size the user dragged. It returns false and leaves only an empty layout result when the
         /// box is null or hidden.
         /// </summary>
-        private bool PrepareLegendBoxXY(int iIndex, LightningChart.MeasureTextHandler measureText, double dGraphWidth, double dGraphHeight, int iTitlesMargin, float fScaleFactor)
+        private bool PrepareLegendBoxXY(int iIndex, LightningChart.TextMeasureHandler measureText, double dGraphWidth, double dGraphHeight, int iTitlesMargin, float fScaleFactor)
         {
             this.m_iGraphWidth = (int)dGraphWidth;
             this.m_iGraphHeight = (int)dGraphHeight;
@@ -306,10 +306,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             PointInt ptTextsPos;
             ptTextsPos = default(PointInt);
 
-            TextStyle fontSeriesTitle = legendBox.m_fontSeriesTitle;
-            TextStyle fontCategory = legendBox.m_fontCategory;
-            TextStyle fontUnitsText = legendBox.m_fontUnitsText;
-            TextStyle fontValueText = legendBox.m_fontValueText;
+            SharedFont fontSeriesTitle = legendBox.m_fontSeriesTitle;
+            SharedFont fontCategory = legendBox.m_fontCategory;
+            SharedFont fontUnitsText = legendBox.m_fontUnitsText;
+            SharedFont fontValueText = legendBox.m_fontValueText;
 
             int iTitleTextHeight = LegendBoxTextUtils.GetTextHeight(fontSeriesTitle, measureText);
             int iCategoryTextHeight = LegendBoxTextUtils.GetTextHeight(fontCategory, measureText);
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// layout result. On a graph resize, a custom-positioned box keeps its last position and
         /// any other box is re-anchored. Otherwise a dragged box follows the mouse.
         /// </summary>
-        private void AssignFinalPos(int iIndex, LightningChart.MeasureTextHandler measureText, double dGraphWidth, double dGraphHeight, int iTextMarginLegendBoxEdge)
+        private void AssignFinalPos(int iIndex, LightningChart.TextMeasureHandler measureText, double dGraphWidth, double dGraphHeight, int iTextMarginLegendBoxEdge)
         {
             this.m_iGraphWidth = (int)dGraphWidth;
             this.m_iGraphHeight = (int)dGraphHeight;
@@ -690,8 +690,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             IList<SeriesXY.SeriesBaseXY> groupToCalcLayoutFor = this.m_viewXY.GetSeriesGroups(iIndex);
-            TextStyle fontSeriesTitle = legendBox.m_fontSeriesTitle;
-            TextStyle fontCategory = legendBox.m_fontCategory;
+            SharedFont fontSeriesTitle = legendBox.m_fontSeriesTitle;
+            SharedFont fontCategory = legendBox.m_fontCategory;
             if (this.m_viewXY.m_listPersistentSeriesRenderingLayers == null)
             {
                 this.m_viewXY.m_listPersistentSeriesRenderingLayers = new List<Views.ViewXY.PersistentSeriesRenderingLayerBase>();
@@ -851,14 +851,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// the graph. Vertical layouts sum the row heights and split into columns only with
         /// VerticalColumnSpan when the total exceeds the graph height.
         /// </summary>
-        private static void CalculateRowsAndColumns(LegendBoxXY legendBox, ViewXY.ViewXY viewXY, int iGraphWidth, int iGraphHeight, IList<SeriesXY.SeriesBaseXY> listSeries, LightningChart.MeasureTextHandler measureText, int iMinColumnWidth, TextStyle fontSeriesTitle, TextStyle fontCategory, int iRowHeight, List<object> listIntensityLayers, int iActiveIntensityLayerCount, int iLegendBoxIndex, ref int iColumnCount, ref int iRowCount, ref int iColumnWidth)
+        private static void CalculateRowsAndColumns(LegendBoxXY legendBox, ViewXY.ViewXY viewXY, int iGraphWidth, int iGraphHeight, IList<SeriesXY.SeriesBaseXY> listSeries, LightningChart.TextMeasureHandler measureText, int iMinColumnWidth, SharedFont fontSeriesTitle, SharedFont fontCategory, int iRowHeight, List<object> listIntensityLayers, int iActiveIntensityLayerCount, int iLegendBoxIndex, ref int iColumnCount, ref int iRowCount, ref int iColumnWidth)
         {
             // Starts at int.MinValue so any measured item wins. With no items the column width
             // stays at the caller's value or the minimum width.
             float fMaxItemWidth = int.MinValue;
             int iMaxCategoryWidth = int.MinValue;
             string strTitle = "";
-            TextStyle fontValueText = legendBox.m_fontValueText;
+            SharedFont fontValueText = legendBox.m_fontValueText;
             bool bOnlyIntensitySeries = true;
             foreach (SeriesXY.SeriesBaseXY series in listSeries)
             {

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// the maxima at zero and pass them for every item, so each result is the largest across
         /// items.
         /// </summary>
-        internal static void CalculateScaleBarSize(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool bShowTitlesForOnlyThisLegendBox, LegendBoxLayout layout, int iMargin, TextStyle fontSeriesTitle, TextStyle fontUnitsText, TextStyle fontValueText, int iMarginBetweenTextAndScale, object series, ValueRangePalette palette, Titles.BorderedFilledTitle titleItem, string strUnitText, LightningChart.MeasureTextHandler measureText, ref int iTitleSizeDim1, ref int iTitleSizeDim2, ref int iUnitsTextWidth, ref int iUnitsTextHeight, ref int iMinValueTextMaxWidth, ref int iValueTextMaxHeight, ref int iMinValueTextWidth, ref int iLastValueTextMaxWidth, ref int iMinValueTextHeight, ref int iLastValueTextWidth, ref float fRequiredWidth, ref int iRequiredHeight, ref int iNumberOfLegendBoxRows)
+        internal static void CalculateScaleBarSize(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool bShowTitlesForOnlyThisLegendBox, LegendBoxLayout layout, int iMargin, SharedFont fontSeriesTitle, SharedFont fontUnitsText, SharedFont fontValueText, int iMarginBetweenTextAndScale, object series, ValueRangePalette palette, Titles.BorderedFilledTitle titleItem, string strUnitText, LightningChart.TextMeasureHandler measureText, ref int iTitleSizeDim1, ref int iTitleSizeDim2, ref int iUnitsTextWidth, ref int iUnitsTextHeight, ref int iMinValueTextMaxWidth, ref int iValueTextMaxHeight, ref int iMinValueTextWidth, ref int iLastValueTextMaxWidth, ref int iMinValueTextHeight, ref int iLastValueTextWidth, ref float fRequiredWidth, ref int iRequiredHeight, ref int iNumberOfLegendBoxRows)
         {
             int iTextLength = 0;
             string[] seriesTitles = titleItem.m_strTitleText.Split('\n');
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// by CalculateScaleBarSize. All three points are then shifted by the border width. The
         /// constants 4, 8, 12 and 16 are fixed pixel paddings.
         /// </summary>
-        internal static void CalculateScaleBarLayout(LegendBoxBase legendBox, LegendBoxSurfaces scale, int iTitleSizeDim1, int iTitleSizeDim2, int iUnitsTextWidth, int iUnitsTextHeight, int iMinValueTextMaxWidth, int iValueTextMaxHeight, int iMinValueTextWidth, int iLastValueTextMaxWidth, int iMinValueTextHeight, int iLastValueTextWidth, float fRequiredWidth, int iRequiredHeight, bool bAnyTextsOrValues, TextStyle fontUnitsText, int iMarginBetweenTextAndScale, LightningChart.MeasureTextHandler measureText, ref PointInt ptPointLineTitlePos, ref PointInt ptCategoryPos, ref PointInt ptPersistenceTexts)
+        internal static void CalculateScaleBarLayout(LegendBoxBase legendBox, LegendBoxSurfaces scale, int iTitleSizeDim1, int iTitleSizeDim2, int iUnitsTextWidth, int iUnitsTextHeight, int iMinValueTextMaxWidth, int iValueTextMaxHeight, int iMinValueTextWidth, int iLastValueTextMaxWidth, int iMinValueTextHeight, int iLastValueTextWidth, float fRequiredWidth, int iRequiredHeight, bool bAnyTextsOrValues, SharedFont fontUnitsText, int iMarginBetweenTextAndScale, LightningChart.TextMeasureHandler measureText, ref PointInt ptPointLineTitlePos, ref PointInt ptCategoryPos, ref PointInt ptPersistenceTexts)
         {
             LegendBoxLayout layout = legendBox.m_layout;
             int iLeftOrTopWhenNoSmallerThanScale = 0;
@@ -789,11 +789,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// scale, end labels, units and icon. The scale runs along X in horizontal layouts, so Dim1
         /// is used, and along Y in vertical layouts, so Dim2 is used.
         /// </summary>
-        internal static void UpdateIntensityItemWidth(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool bShowTitlesForOnlyThisLegendBox, int iMargin, LightningChart.MeasureTextHandler measureText, ref float fMaxItemWidth, object series, ValueRangePalette palette, string strUnitsText, ref RectangleRD rectTitle)
+        internal static void UpdateIntensityItemWidth(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool bShowTitlesForOnlyThisLegendBox, int iMargin, LightningChart.TextMeasureHandler measureText, ref float fMaxItemWidth, object series, ValueRangePalette palette, string strUnitsText, ref RectangleRD rectTitle)
         {
             int iItemWidth = iMargin;
-            TextStyle fontValueText = legendBox.m_fontValueText;
-            TextStyle fontUnitsText = legendBox.m_fontUnitsText;
+            SharedFont fontValueText = legendBox.m_fontValueText;
+            SharedFont fontUnitsText = legendBox.m_fontUnitsText;
             int iScaleSize = 0;
             bool bHorizontal = legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan;
             if (scale != null && scale.m_bVisible)
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// Measures the minimum, last and widest shown value label of a palette. It returns whether
         /// any label is shown. The widths are left unchanged when there are no thresholds.
         /// </summary>
-        internal static bool GetPaletteValueTextWidths(LightningChart.MeasureTextHandler measureText, object series, ValueRangePalette palette, TextStyle fontValueText, ref int iMinValueTextWidth, ref int iLastValueTextWidth, ref int iMaxValueTextWidth)
+        internal static bool GetPaletteValueTextWidths(LightningChart.TextMeasureHandler measureText, object series, ValueRangePalette palette, SharedFont fontValueText, ref int iMinValueTextWidth, ref int iLastValueTextWidth, ref int iMaxValueTextWidth)
         {
             bool bHasValues = LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(palette);
             if (bHasValues && palette != null && 0 < palette.m_listArrayThresholds.Count)

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The indicator shares the chart's X axis, so its points line up with the price bars.
             // The Y axis comes from the base segment.
-            OwnerChart.xAxisMain = OwnerChart.xAxisMain;
+            AxisX = OwnerChart.xAxisMain;
 
             // Create series
             CreateSeries();

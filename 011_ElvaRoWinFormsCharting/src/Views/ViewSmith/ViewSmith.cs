@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 				// The zoom centre is released through the helper, because it is not disposed by
 				// the same path as the axis and data cursor.
-				ChartExtensions.DisposeObject(m_ppZoomCenter);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ppZoomCenter);
 			}
 
 			// References are cleared even when called from a finalizer, so nothing keeps using
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			// The base class recomputes the logical zoom centre, so the axis copies
 			// m_ZoomCenterLogRef only after that call.
 			base.HandleViewChanged();
-			AssignCorners();
+			UpdateEventMarkers();
 			if (m_Axis != null)
 			{
 				m_Axis.m_zoomCenter = m_ZoomCenterLogRef;
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				{
 					// Every Smith series must rebuild its cached coordinate arrays after any
 					// change to the view geometry.
-					pls.m_bInvalidArrays = true;
+					pls.m_bRenderDataDirty = true;
 				}
 			}
 		}

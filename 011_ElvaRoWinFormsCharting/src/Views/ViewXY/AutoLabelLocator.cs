@@ -927,13 +927,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				float halfHeight = titleRect.Height / 2f;
 				double angle = MathRoutines.DegreesAsRadians(nonMovableItem.m_dAngle);
 
-				PointFloat rotated = MathRoutines.RotatePoint(new PointFloat(-halfWidth, -halfHeight), angle);
+				PointFloat rotated = MathRoutines.Rotate(new PointFloat(-halfWidth, -halfHeight), angle);
 				PointFloat titleTopLeft = new PointFloat(rotated.X + centerX, rotated.Y + centerY);
-				rotated = MathRoutines.RotatePoint(new PointFloat(-halfWidth, halfHeight), angle);
+				rotated = MathRoutines.Rotate(new PointFloat(-halfWidth, halfHeight), angle);
 				PointFloat titleBottomLeft = new PointFloat(rotated.X + centerX, rotated.Y + centerY);
-				rotated = MathRoutines.RotatePoint(new PointFloat(halfWidth, -halfHeight), angle);
+				rotated = MathRoutines.Rotate(new PointFloat(halfWidth, -halfHeight), angle);
 				PointFloat titleTopRight = new PointFloat(rotated.X + centerX, rotated.Y + centerY);
-				rotated = MathRoutines.RotatePoint(new PointFloat(halfWidth, halfHeight), angle);
+				rotated = MathRoutines.Rotate(new PointFloat(halfWidth, halfHeight), angle);
 				PointFloat titleBottomRight = new PointFloat(rotated.X + centerX, rotated.Y + centerY);
 
 				PointFloat topLeft = new PointFloat(rect.Left, rect.Top);
@@ -961,7 +961,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					foreach (PointFloat[] titleEdge in titleEdges)
 					{
-						if (MathRoutines.GetIntersectionOfTwoLines(rectEdge[0], rectEdge[1], titleEdge[0], titleEdge[1], out intersection))
+						if (MathRoutines.LineIntersection(rectEdge[0], rectEdge[1], titleEdge[0], titleEdge[1], out intersection))
 							return true;
 					}
 				}
@@ -1112,7 +1112,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     { continue; }
                     else if (jymin < iymin && jymax < iymin && jymin < iymax && jymax < iymax)
                     { continue; }
-                    else if (MathRoutines.GetIntersectionOfTwoLines(ip0, ip1, jp0, jp1, out ret))
+                    else if (MathRoutines.LineIntersection(ip0, ip1, jp0, jp1, out ret))
                     {
                         PointFloat crossingPoint = new PointFloat(ret.X, ret.Y);
                         // Identical crossing points of the same pair are stored once. Duplicates
@@ -1299,19 +1299,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 						corner.X = x;
 						corner.Y = y;
-						if (!MathRoutines.IsPointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
 							continue;
 
 						corner.X = x + titleWidth;
-						if (!MathRoutines.IsPointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
 							continue;
 
 						corner.Y = y + titleHeight;
-						if (!MathRoutines.IsPointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
 							continue;
 
 						corner.X = x;
-						if (!MathRoutines.IsPointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
 							continue;
 
 						candidates.Add(new PointFloat(x + titleWidth / 2f, y + titleHeight / 2f));
@@ -1523,23 +1523,23 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private PointFloat[] CalculateSeriesPoints(BlockSeriesBase blockSeriesBase)
 		{
-			if (blockSeriesBase.m_bSegmentMode)
+			if (blockSeriesBase.nauch)
 			{
 				if (blockSeriesBase.naubk != null)
 				{
-					int firstIndex = blockSeriesBase.GetSegmentIndex(blockSeriesBase.m_xAxis.m_dMinimum);
-					int lastIndex = blockSeriesBase.GetSegmentIndex(blockSeriesBase.m_xAxis.m_dMaximum);
+					int firstIndex = blockSeriesBase.mjlpw(blockSeriesBase.m_xAxis.m_dMinimum);
+					int lastIndex = blockSeriesBase.mjlpw(blockSeriesBase.m_xAxis.m_dMaximum);
 					// In segment mode each visible segment gives two points, start and end. Later
 					// checks take them in pairs, stepping by 2.
 					PointFloat[] coords = new PointFloat[(lastIndex - firstIndex + 1) * 2];
 					int index = 0;
 					for (int i = firstIndex; i <= lastIndex; i++)
 					{
-						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 0], false, null);
-						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 1]);
+						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordF(blockSeriesBase.naubk[i, 0], false, null);
+						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordNonDPI(blockSeriesBase.naubk[i, 1]);
 						index++;
-						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 2], false, null);
-						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(blockSeriesBase.naubk[i, 3]);
+						coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordF(blockSeriesBase.naubk[i, 2], false, null);
+						coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordNonDPI(blockSeriesBase.naubk[i, 3]);
 						index++;
 					}
 					return coords;
@@ -1550,13 +1550,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				int chunkIndex;
 				int unused1;
 				int unused2;
-				int firstIndex = blockSeriesBase.GetDataIndex(blockSeriesBase.m_xAxis.m_dMinimum, out chunkIndex, out unused1);
-				int lastIndex = blockSeriesBase.GetDataIndex(blockSeriesBase.m_xAxis.m_dMaximum, out unused1, out unused2);
+				int firstIndex = blockSeriesBase.uwnvu(blockSeriesBase.m_xAxis.m_dMinimum, out chunkIndex, out unused1);
+				int lastIndex = blockSeriesBase.uwnvu(blockSeriesBase.m_xAxis.m_dMaximum, out unused1, out unused2);
 				// This series type runs to its last point whatever the axis maximum, so every
 				// point is included.
 				if (blockSeriesBase is LiteFreeformLineSeries)
 				{
-					lastIndex = blockSeriesBase.m_iPointCount - 1;
+					lastIndex = blockSeriesBase.natwq - 1;
 				}
 
 				PointFloat[] coords = new PointFloat[lastIndex - firstIndex + 1];
@@ -1564,13 +1564,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				int offset = blockSeriesBase.naucj[firstIndex];
 				for (int i = firstIndex; i <= lastIndex; i++)
 				{
-					coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordinate(blockSeriesBase.GetXValue(i), false, null);
+					coords[index].X = blockSeriesBase.m_xAxis.ValueToCoordF(blockSeriesBase.uwnvw(i), false, null);
 					double y;
 					// The coordinates stop at the first point without a Y value. Entries after
 					// that keep their default value.
-					if (!blockSeriesBase.TryGetYValue(i, ref chunkIndex, ref offset, out y))
+					if (!blockSeriesBase.mjlpl(i, ref chunkIndex, ref offset, out y))
 						break;
-					coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordinate(y);
+					coords[index].Y = blockSeriesBase.m_yAxis.ValueToCoordNonDPI(y);
 					index++;
 				}
 				return coords;
@@ -1673,7 +1673,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				PointFloat[] secondaryPoints = null;
 				int[] indices = null;
-				points = (seriesBase as HighLowSeriesBase).GetHighLowCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
+				points = (seriesBase as HighLowSeriesBase).GetDrawGraphArray(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
 					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1, out secondaryPoints, 0d, out indices);
 
 				if (secondaryPoints != null)
@@ -2063,10 +2063,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				PointFloat ret = new PointFloat();
 				PointFloat bp0 = new PointFloat(pointFloat.X, pointFloat.Y);
 				PointFloat bp1 = new PointFloat(pointFloat_2.X, pointFloat_2.Y);
-				if (MathRoutines.GetIntersectionOfTwoLines(ap0, ap1, bp0, bp1, out ret)) { return true; }
-				if (MathRoutines.GetIntersectionOfTwoLines(ap1, ap3, bp0, bp1, out ret)) { return true; }
-				if (MathRoutines.GetIntersectionOfTwoLines(ap3, ap2, bp0, bp1, out ret)) { return true; }
-				if (MathRoutines.GetIntersectionOfTwoLines(ap2, ap0, bp0, bp1, out ret)) { return true; }
+				if (MathRoutines.LineIntersection(ap0, ap1, bp0, bp1, out ret)) { return true; }
+				if (MathRoutines.LineIntersection(ap1, ap3, bp0, bp1, out ret)) { return true; }
+				if (MathRoutines.LineIntersection(ap3, ap2, bp0, bp1, out ret)) { return true; }
+				if (MathRoutines.LineIntersection(ap2, ap0, bp0, bp1, out ret)) { return true; }
 			}
 			return false;
 		}
@@ -2278,15 +2278,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     continue;
 
 
-                if (bft.m_owner is SeriesBaseXY)
+                if (bft.m_Parent is SeriesBaseXY)
                 {
-                    SeriesBaseXY si_0 = (bft.m_owner as SeriesBaseXY);
+                    SeriesBaseXY si_0 = (bft.m_Parent as SeriesBaseXY);
                     tmpx = si_0.m_xAxis;
                     tmpy = si_0.m_yAxis;
                 }
-                else if (bft.m_owner is LineCollection)
+                else if (bft.m_Parent is LineCollection)
                 {
-                    LineCollection si_0 = (bft.m_owner as LineCollection);
+                    LineCollection si_0 = (bft.m_Parent as LineCollection);
                     tmpx = si_0.m_xAxis;
                     tmpy = si_0.m_yAxis;
                 }
@@ -2436,25 +2436,25 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     continue;
 
 
-                if (bft.m_owner is SeriesBaseXY)
+                if (bft.m_Parent is SeriesBaseXY)
                 {
-                    SeriesBaseXY si_0 = (bft.m_owner as SeriesBaseXY);
+                    SeriesBaseXY si_0 = (bft.m_Parent as SeriesBaseXY);
                     tmpx = si_0.m_xAxis;
                     tmpy = si_0.m_yAxis;
                 }
-                else if (bft.m_owner is LineCollection)
+                else if (bft.m_Parent is LineCollection)
                 {
-                    LineCollection si_0 = (bft.m_owner as LineCollection);
+                    LineCollection si_0 = (bft.m_Parent as LineCollection);
                     tmpx = si_0.m_xAxis;
                     tmpy = si_0.m_yAxis;
                 }
-                else if (bft.m_owner is AxisY)
+                else if (bft.m_Parent is AxisY)
                 {
-                    tmpy = bft.m_owner as AxisY;
+                    tmpy = bft.m_Parent as AxisY;
                 }
-                else if (bft.m_owner is AxisX)
+                else if (bft.m_Parent is AxisX)
                 {
-                    tmpx = bft.m_owner as AxisX;
+                    tmpx = bft.m_Parent as AxisX;
                 }
                 else
                 {
@@ -2470,17 +2470,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             !Double.IsNaN(stl.m_pointfAnchorCoord.X) && !Double.IsNaN(stl.m_pointfAnchorCoord.Y))
                     {
                         p = new PointFloat(tmpx.ValueToCoord(stl.m_pointfAnchorCoord.X, true),
-                                            tmpy.ValueToCoordinate(stl.m_pointfAnchorCoord.Y));
+                                            tmpy.ValueToCoordNonDPI(stl.m_pointfAnchorCoord.Y));
                     }
                     else if (bft.m_bPositionSetManually)
                     {
                         p = new PointFloat(tmpx.ValueToCoord(bft._fptManualPositionValues.X, true),
-                                            tmpy.ValueToCoordinate(bft._fptManualPositionValues.Y));
+                                            tmpy.ValueToCoordNonDPI(bft._fptManualPositionValues.Y));
                     }
                     else if (isManualPosition)
                     {
                         p = new PointFloat(tmpx.ValueToCoord(atp.x, true),
-                                            tmpy.ValueToCoordinate(atp.y));
+                                            tmpy.ValueToCoordNonDPI(atp.y));
                     }
                 }
 

@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(m_renderingCurrentDeviceType);
+                m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
             base.FreeDrawData();
         }

@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
                 {
-                    annotation.FreeAllDrawData(m_freeDrawDataReason);
+                    annotation.FreeDrawData(m_freeDrawDataReason);
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation3DPie in m_listAnnotations)
             {
-                annotation3DPie.FreeAllDrawData(eDFreeDataTypeFlags);
+                annotation3DPie.FreeDrawData(eDFreeDataTypeFlags);
             }
         }
 
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                             if (annotation2 != annotation && annotation2.m_bSelected)
                             {
                                 annotation2.m_bSelected = false;
-                                annotation2.FreeAllDrawData(FreeDrawDataReason.None);
+                                annotation2.FreeDrawData(FreeDrawDataReason.None);
                                 flag = true;
                             }
                         }

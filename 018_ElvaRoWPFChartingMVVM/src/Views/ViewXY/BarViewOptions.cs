@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_orientation == value)
 				return;
 			settings.m_orientation = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Must start equal to the OrientationProperty metadata default. The callback fires only on
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_enumGrouping == value)
 				return;
 			settings.m_enumGrouping = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		internal BarsGrouping m_enumGrouping;
 
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_enumStacking == value)
 				return;
 			settings.m_enumStacking = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		internal BarsStacking m_enumStacking;
 
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_dStackSum == value)
 				return;
 			settings.m_dStackSum = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Kept equal to the 100.0 metadata default, for the same reason as the orientation field.
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_iBarSpacing == value)
 				return;
 			settings.m_iBarSpacing = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		internal int m_iBarSpacing;
 
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_bBaseLevelKeepAxisAtMinimum == value)
 				return;
 			settings.m_bBaseLevelKeepAxisAtMinimum = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		internal bool m_bBaseLevelKeepAxisAtMinimum;
 
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_iIndexGroupFitSideMargins == value)
 				return;
 			settings.m_iIndexGroupFitSideMargins = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Kept equal to the metadata default of 10, because the callback never runs for the
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_iIndexGroupingFitGroupDistance == value)
 				return;
 			settings.m_iIndexGroupingFitGroupDistance = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Kept equal to the metadata default of 10, because the callback never runs for the
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Orientation dependency property.
 		/// </summary>
-		public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(Tag.Prefix + "Orientation", typeof(BarsOrientation), typeof(BarViewOptions), new PropertyMetadata(BarsOrientation.Vertical, OnOrientationChanged));
+		public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register("Orientation", typeof(BarsOrientation), typeof(BarViewOptions), new PropertyMetadata(BarsOrientation.Vertical, OnOrientationChanged));
 		#endregion
 
 		#region Grouping
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Grouping dependency property.
 		/// </summary>
-		public static readonly DependencyProperty GroupingProperty = DependencyProperty.Register(Tag.Prefix + "Grouping", typeof(BarsGrouping), typeof(BarViewOptions), new PropertyMetadata(BarsGrouping.ByIndex, OnGroupingChanged));
+		public static readonly DependencyProperty GroupingProperty = DependencyProperty.Register("Grouping", typeof(BarsGrouping), typeof(BarViewOptions), new PropertyMetadata(BarsGrouping.ByIndex, OnGroupingChanged));
 		#endregion
 
 		#region Stacking
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Stacking dependency property.
 		/// </summary>
-		public static readonly DependencyProperty StackingProperty = DependencyProperty.Register(Tag.Prefix + "Stacking", typeof(BarsStacking), typeof(BarViewOptions), new PropertyMetadata(BarsStacking.None, OnStackingChanged));
+		public static readonly DependencyProperty StackingProperty = DependencyProperty.Register("Stacking", typeof(BarsStacking), typeof(BarViewOptions), new PropertyMetadata(BarsStacking.None, OnStackingChanged));
 		#endregion
 
 		#region StackSum
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Stack sum dependency property.
 		/// </summary>
-		public static readonly DependencyProperty StackSumProperty = DependencyProperty.Register(Tag.Prefix + "StackSum", typeof(double), typeof(BarViewOptions), new PropertyMetadata(100.0, OnStackSumChanged, CoerceStackSumValue));
+		public static readonly DependencyProperty StackSumProperty = DependencyProperty.Register("StackSum", typeof(double), typeof(BarViewOptions), new PropertyMetadata(100.0, OnStackSumChanged, CoerceStackSumValue));
 		#endregion
 
 		#region BarSpacing
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Bar spacing dependency property.
 		/// </summary>
-		public static readonly DependencyProperty BarSpacingProperty = DependencyProperty.Register(Tag.Prefix + "BarSpacing", typeof(int), typeof(BarViewOptions), new PropertyMetadata(0, OnBarSpacingChanged));
+		public static readonly DependencyProperty BarSpacingProperty = DependencyProperty.Register("BarSpacing", typeof(int), typeof(BarViewOptions), new PropertyMetadata(0, OnBarSpacingChanged));
 		#endregion
 
 		#region IndexGroupingFitSideMargins
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Index grouping fit side margins dependency property.
 		/// </summary>
-		public static readonly DependencyProperty IndexGroupingFitSideMarginsProperty = DependencyProperty.Register(Tag.Prefix + "IndexGroupingFitSideMargins", typeof(int), typeof(BarViewOptions), new PropertyMetadata(10, OnIndexGroupFitSideMarginsChanged));
+		public static readonly DependencyProperty IndexGroupingFitSideMarginsProperty = DependencyProperty.Register("IndexGroupingFitSideMargins", typeof(int), typeof(BarViewOptions), new PropertyMetadata(10, OnIndexGroupFitSideMarginsChanged));
 		#endregion
 
 		#region IndexGroupingFitGroupDistance
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Index grouping fit group distance dependency property.
 		/// </summary>
-		public static readonly DependencyProperty IndexGroupingFitGroupDistanceProperty = DependencyProperty.Register(Tag.Prefix + "IndexGroupingFitGroupDistance", typeof(int), typeof(BarViewOptions), new PropertyMetadata(10, OnIndexGroupingFitGroupDistanceChanged));
+		public static readonly DependencyProperty IndexGroupingFitGroupDistanceProperty = DependencyProperty.Register("IndexGroupingFitGroupDistance", typeof(int), typeof(BarViewOptions), new PropertyMetadata(10, OnIndexGroupingFitGroupDistanceChanged));
 		#endregion
 
 		#region KeepBaseLevelAtAxisMinimum
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		[DefaultValue(false)]
 		public bool KeepBaseLevelAtAxisMinimum
 		{
-			// The backing property is registered as Tag.Prefix + "KeepAxisMinimumValue", not under
+			// The backing property is registered as "KeepAxisMinimumValue", not under
 			// this property's name. Anything locating it by name must use that string.
 			get { return (bool)GetValue(KeepBaseLevelAtAxisMinimumProperty); }
 			set { SetValue(KeepBaseLevelAtAxisMinimumProperty, value); }
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Keep base level at axis minimum dependency property.
 		/// </summary>
-		public static readonly DependencyProperty KeepBaseLevelAtAxisMinimumProperty = DependencyProperty.Register(Tag.Prefix + "KeepAxisMinimumValue", typeof(bool), typeof(BarViewOptions), new PropertyMetadata(false, OnKeepBaseLevelAtAxisMinimumChanged));
+		public static readonly DependencyProperty KeepBaseLevelAtAxisMinimumProperty = DependencyProperty.Register("KeepAxisMinimumValue", typeof(bool), typeof(BarViewOptions), new PropertyMetadata(false, OnKeepBaseLevelAtAxisMinimumChanged));
 		#endregion
 		#endregion
 

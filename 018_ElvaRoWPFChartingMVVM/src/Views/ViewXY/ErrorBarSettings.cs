@@ -37,8 +37,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // default, and the UI colours are derived from them here. They are assigned before
             // SetCurrentValue so that the change callbacks find an equal value and return without
             // notifying during construction.
-            m_colorXUI = ChartTools.Convert(m_colorDisplayX);
-            m_colorYUI = ChartTools.Convert(m_colorDisplayY);
+            m_colorXUI = ChartTools.CalcColor(m_colorDisplayX);
+            m_colorYUI = ChartTools.CalcColor(m_colorDisplayY);
             // SetCurrentValue changes the effective value but leaves the value source as it was,
             // so a later binding or style is not overridden by a local value.
             SetCurrentValue(XColorProperty, m_colorXUI);
@@ -66,8 +66,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         [System.Runtime.Serialization.OnDeserialized]
         private void OnDeserializedMethod(System.Runtime.Serialization.StreamingContext context)
         {
-            m_colorDisplayX = ChartTools.Convert(m_colorXUI);
-            m_colorDisplayY = ChartTools.Convert(m_colorYUI);
+            m_colorDisplayX = ChartTools.CalcColor(m_colorXUI);
+            m_colorDisplayY = ChartTools.CalcColor(m_colorYUI);
         }
         #endregion
 
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_bShowXError == value)
 				return;
 			settings.m_bShowXError = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		internal bool m_bShowXError;
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_bShowYError == value)
 				return;
 			settings.m_bShowYError = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		internal bool m_bShowYError;
 
@@ -119,14 +119,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_colorXUI == value)
 				return;
 			ChartTools.SetColorAndUpdateColorRD(ref settings.m_colorXUI, value, ref settings.m_colorDisplayX);
-            settings.OnPropertyChanged();
+            settings.InvalidateChart();
 		}
 		internal Color m_colorXUI;
 		/// <summary>
 		/// Not serialized; it is rebuilt from m_colorXUI in OnDeserializedMethod.
 		/// </summary>
 		[NonSerialized]
-		internal ColorRD m_colorDisplayX = ChartTools.Convert(DefaultColors.DefaultErrorBarColor);
+		internal ColorRD m_colorDisplayX = ChartTools.CalcColor(DefaultColors.ErrorBars);
 
 		internal static void OnYColorChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
@@ -135,14 +135,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_colorYUI == value)
 				return;
 			ChartTools.SetColorAndUpdateColorRD(ref settings.m_colorYUI, value, ref settings.m_colorDisplayY);
-            settings.OnPropertyChanged();
+            settings.InvalidateChart();
         }
 		internal Color m_colorYUI;
 		/// <summary>
 		/// Not serialized; it is rebuilt from m_colorYUI in OnDeserializedMethod.
 		/// </summary>
 		[NonSerialized]
-		internal ColorRD m_colorDisplayY = ChartTools.Convert(DefaultColors.DefaultErrorBarColor);
+		internal ColorRD m_colorDisplayY = ChartTools.CalcColor(DefaultColors.ErrorBars);
 
 		internal static void OnXThicknessChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_iXThickness == value)
 				return;
 			settings.m_iXThickness = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Kept equal to the metadata default of 2, because the callback only runs on a change.
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_iYThickness == value)
 				return;
 			settings.m_iYThickness = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Kept equal to the metadata default of 2, because the callback only runs on a change.
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (settings.m_iEndLength == value)
 				return;
 			settings.m_iEndLength = value;
-			settings.OnPropertyChanged();
+			settings.InvalidateChart();
 		}
 		/// <summary>
 		/// Kept equal to the metadata default of 10, because the callback only runs on a change.
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Show X error dependency property.
 		/// </summary>
-		public static readonly DependencyProperty ShowXErrorProperty = DependencyProperty.Register(Tag.Prefix + "ShowXError", typeof(bool), typeof(ErrorBarSettings), new PropertyMetadata(false, OnXErrorVisibilityChanged));
+		public static readonly DependencyProperty ShowXErrorProperty = DependencyProperty.Register("ShowXError", typeof(bool), typeof(ErrorBarSettings), new PropertyMetadata(false, OnXErrorVisibilityChanged));
 		#endregion
 
 		#region ShowYError
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Show Y error dependency property.
 		/// </summary>
-		public static readonly DependencyProperty ShowYErrorProperty = DependencyProperty.Register(Tag.Prefix + "ShowYError", typeof(bool), typeof(ErrorBarSettings), new PropertyMetadata(false, OnYErrorVisibilityChanged));
+		public static readonly DependencyProperty ShowYErrorProperty = DependencyProperty.Register("ShowYError", typeof(bool), typeof(ErrorBarSettings), new PropertyMetadata(false, OnYErrorVisibilityChanged));
 		#endregion
 
 		#region XColor
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// X color dependency property.
 		/// </summary>
-		public static readonly DependencyProperty XColorProperty = DependencyProperty.Register(Tag.Prefix + "XColor", typeof(Color), typeof(ErrorBarSettings), new PropertyMetadata(DefaultColors.DefaultErrorBarColor, OnXColorChanged));
+		public static readonly DependencyProperty XColorProperty = DependencyProperty.Register("XColor", typeof(Color), typeof(ErrorBarSettings), new PropertyMetadata(DefaultColors.ErrorBars, OnXColorChanged));
 		#endregion
 
 		#region YColor
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Y color dependency property.
 		/// </summary>
-		public static readonly DependencyProperty YColorProperty = DependencyProperty.Register(Tag.Prefix + "YColor", typeof(Color), typeof(ErrorBarSettings), new PropertyMetadata(DefaultColors.DefaultErrorBarColor, OnYColorChanged));
+		public static readonly DependencyProperty YColorProperty = DependencyProperty.Register("YColor", typeof(Color), typeof(ErrorBarSettings), new PropertyMetadata(DefaultColors.ErrorBars, OnYColorChanged));
 		#endregion
 
 		#region XThickness
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// X thickness dependency property.
 		/// </summary>
-		public static readonly DependencyProperty XThicknessProperty = DependencyProperty.Register(Tag.Prefix + "XThickness", typeof(int), typeof(ErrorBarSettings), new PropertyMetadata(2, OnXThicknessChanged, CoerceXThicknessValue));
+		public static readonly DependencyProperty XThicknessProperty = DependencyProperty.Register("XThickness", typeof(int), typeof(ErrorBarSettings), new PropertyMetadata(2, OnXThicknessChanged, CoerceXThicknessValue));
 		#endregion
 
 		#region YThickness
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Y thickness dependency property.
 		/// </summary>
-		public static readonly DependencyProperty YThicknessProperty = DependencyProperty.Register(Tag.Prefix + "YThickness", typeof(int), typeof(ErrorBarSettings), new PropertyMetadata(2, OnYThicknessChanged, CoerceYThicknessValue));
+		public static readonly DependencyProperty YThicknessProperty = DependencyProperty.Register("YThickness", typeof(int), typeof(ErrorBarSettings), new PropertyMetadata(2, OnYThicknessChanged, CoerceYThicknessValue));
 		#endregion
 
 		#region EndLength
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// End length dependency property.
 		/// </summary>
-		public static readonly DependencyProperty EndLengthProperty = DependencyProperty.Register(Tag.Prefix + "EndLength", typeof(int), typeof(ErrorBarSettings), new PropertyMetadata(10, OnEndLengthChanged, CoerceXThicknessValue));
+		public static readonly DependencyProperty EndLengthProperty = DependencyProperty.Register("EndLength", typeof(int), typeof(ErrorBarSettings), new PropertyMetadata(10, OnEndLengthChanged, CoerceXThicknessValue));
 		#endregion
 
 		#endregion

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		internal Color m_colorCategoryUI;
 
 		[NonSerialized]
-		internal RenderingDefinitions.ColorRD m_colorCategory = ChartTools.Convert(DefaultColors.m_color0);
+		internal RenderingDefinitions.ColorRD m_colorCategory = ChartTools.CalcColor(DefaultColors.m_color0);
 
 		internal LegendBoxSurfaces m_legendBoxIntensityScale;
 
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			InitIntensityScales();
 			m_bVisible = true;
 			m_position = LegendBoxPosition.BottomRight;
-			m_colorCategoryUI = ChartTools.Convert(m_colorCategory);
+			m_colorCategoryUI = ChartTools.CalcColor(m_colorCategory);
 			SetCurrentValue(LegendBoxBase.VisibleProperty, m_bVisible);
 			SetCurrentValue(PositionProperty, (LegendBoxPositionXY)m_position);
 			SetCurrentValue(CategoryColorProperty, m_colorCategoryUI);
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		[OnDeserialized]
 		private void OnDeserialized(StreamingContext context)
 		{
-			m_colorCategory = ChartTools.Convert(m_colorCategoryUI);
+			m_colorCategory = ChartTools.CalcColor(m_colorCategoryUI);
 			m_fontCategory = ChartTools.Convert(m_fontCategoryRef);
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -145,9 +146,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            // True when a zoom pointer was set, or whenever anabi is trkou.anabk, whatever the
+            // True when a zoom pointer was set, or whenever ZoomPanState is trkou.anabk, whatever the
             // keys.
-            return pointerSetToZoom || anabi == trkou.Zooming;
+            return pointerSetToZoom || ZoomPanState == ZoomPanState2D.Zooming;
         }
 
         internal bool UpdatePanCursor(ModKeys modifierKeys)
@@ -159,8 +160,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 SetChartCursor(MouseCursors.PanX);
             else if (m_zoomPanOptions.m_panDirection == PanDirection.Vertical)
                 SetChartCursor(MouseCursors.PanY);
-            // The result depends only on anabi, not on the pointer set above.
-            return anabi == trkou.anabo;
+            // The result depends only on ZoomPanState, not on the pointer set above.
+            return ZoomPanState == ZoomPanState2D.Panning;
         }
 
         internal void UpdateCursorOnInputEvent(CommonKey inputEvent, ModKeys modifierKeys, KeyEventType eventType)
@@ -328,9 +329,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // Annotations with neither m_bBehind nor m_bRenderBehindAxes receive the event here,
             // but their state is not checked, so processing always continues past this loop. The
-            // loop is skipped when anabi is trkou.anabk.
+            // loop is skipped when ZoomPanState is trkou.anabk.
             int annotationCount = m_chart.m_listDrawedAnnotations.Count;
-            if (anabi != trkou.Zooming && annotationCount > 0)
+            if (ZoomPanState != ZoomPanState2D.Zooming && annotationCount > 0)
             {
                 for (int i = annotationCount - 1; 0 <= i; i--)
                 {
@@ -342,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            if (anabi != trkou.Zooming && m_chart.m_annotationMapPowered != null)
+            if (ZoomPanState != ZoomPanState2D.Zooming && m_chart.m_annotationMapPowered != null)
             {
                 AnnotationXY annotationDragTarget = m_chart.m_annotationMapPowered;
 

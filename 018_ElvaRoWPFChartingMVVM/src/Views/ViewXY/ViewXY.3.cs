@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bInteractiveSomething = false;
             // While the view is in anabk, where the zoom rectangle is finished below, title and
             // legend clicks are ignored.
-            if (m_internalViewState != trkou.Zooming)
+            if (ZoomPanState != ZoomPanState2D.Zooming)
             {
                 if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
                 {
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             Double2 chartDim = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int iX = (int)chartDim.X;
             int iY = (int)chartDim.Y;
-            if (m_internalViewState != trkou.Zooming)
+            if (ZoomPanState != ZoomPanState2D.Zooming)
             {
                 if (m_listLegendBoxes != null)
                 {
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             int iNbAnnotations = m_chart.m_listDrawedAnnotations.Count;
             // First of three annotation passes, with both flags false. Later passes use (false,
             // true) before the cursors and (true, true) after the series.
-            if (m_internalViewState == trkou.amwmd && iNbAnnotations > 0)
+            if (ZoomPanState == ZoomPanState2D.Idle && iNbAnnotations > 0)
             {
                 ExecuteDeviceButtonUpAnnotations(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
                         ref bInteractiveSomething, iNbAnnotations, false, false);
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // chart titles
             int iNbTitles = m_listSeriesTitles.Count;
-            if (m_internalViewState != trkou.Zooming && 0 < iNbTitles)
+            if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbTitles)
             {
                 for (int i = iNbTitles - 1; 0 <= i; i--)
                 {
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // view titles
             int iNbViewTitles = m_listPolygonSeriesTitles.Count;
-            if (m_internalViewState != trkou.Zooming && 0 < iNbViewTitles)
+            if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbViewTitles)
             {
                 for (int i = iNbViewTitles - 1; 0 <= i; i--)
                 {
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // view footer titles
             int iNbViewFooterTitles = m_listBandTitles.Count;
-            if (m_internalViewState != trkou.Zooming && 0 < iNbViewFooterTitles)
+            if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbViewFooterTitles)
             {
                 for (int i = iNbViewFooterTitles - 1; 0 <= i; i--)
                 {
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Check action on axes
             int iNbYAxes = m_listYAxes != null ? m_listYAxes.Count : 0;
             // Titles of all Y axes are handled before any units, each from last axis to first.
-            if (m_internalViewState != trkou.Zooming && 0 < iNbYAxes)
+            if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbYAxes)
             {
                 for (int i = iNbYAxes - 1; i >= 0; i--)
                 {
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             int iNbXAxes = m_listXAxes != null ? m_listXAxes.Count : 0;
-            if (m_internalViewState != trkou.Zooming && 0 < iNbXAxes)
+            if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbXAxes)
             {
                 for (int i = iNbXAxes - 1; 0 <= i; i--)
                 {
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Check if it is over any series or cursor or axes
-            if (m_internalViewState == trkou.amwmd)
+            if (ZoomPanState == ZoomPanState2D.Idle)
             {
                 // annotations render behind axis
                 ExecuteDeviceButtonUpAnnotations(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (bInteractiveSomething == true)
                     {
                         // cursors behind series
-                        if (m_internalViewState != trkou.Zooming && 0 < iNbCursors)
+                        if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbCursors)
                         {
                             for (int i = 0; i < iNbCursors; i++)
                             {
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 bool bSeriesInteractiveSomething = DeviceButtonUpOverSeries(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed, listSeriesOver);
                 bInteractiveSomething |= bSeriesInteractiveSomething;
                 // cursors behind series
-                if (m_internalViewState != trkou.Zooming && 0 < iNbCursors)
+                if (ZoomPanState != ZoomPanState2D.Zooming && 0 < iNbCursors)
                 {
                     for (int i = 0; i < iNbCursors; i++)
                     {
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     return true;
                 }
             }
-            else if (m_internalViewState == trkou.Zooming)
+            else if (ZoomPanState == ZoomPanState2D.Zooming)
             {
                 // A rectangle is zoomed only when some mouse button is mapped to Zoom. Otherwise
                 // the rectangle is just discarded.
@@ -669,17 +669,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_rctRectangle = RectangleRD.Empty;
                 m_rctRectanglePrevious = RectangleRD.Empty;
 
-                m_internalViewState = trkou.amwmd;
+                ZoomPanState = ZoomPanState2D.Idle;
                 analn.anasa();
             }
-            else if (m_internalViewState == trkou.anabo) // map drag pan
+            else if (ZoomPanState == ZoomPanState2D.Panning) // map drag pan
             {
                 if (m_map != null)
                 {
                     m_map.SetDragPanStop();
                 }
 
-                m_internalViewState = trkou.amwmd;
+                ZoomPanState = ZoomPanState2D.Idle;
                 // aname is consumed once: it makes this release report a reaction and is then
                 // reset.
                 if (m_bPanThresholdExceeded)

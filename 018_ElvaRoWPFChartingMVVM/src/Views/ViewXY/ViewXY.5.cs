@@ -299,8 +299,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             zoomIn = 8d;
                         }
                         anapb(zoomCenter, zoomIn, zoomHorizontal, zoomVertical, false, true);
-                        // Setting anabi to amwmd makes angmd report the view as unlocked.
-                        anabi = trkou.amwmd;
+                        // Setting ZoomPanState to amwmd makes angmd report the view as unlocked.
+                        ZoomPanState = ZoomPanState2D.Idle;
                         return m_bAllowRenderingAfterZoomEvent;
                     }
                     if (eventArguments.Delta < 0)
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             zoomOut = 0.125d;
                         }
                         anapb(zoomCenter, zoomOut, zoomHorizontal, zoomVertical, false, true);
-                        anabi = trkou.amwmd;
+                        ZoomPanState = ZoomPanState2D.Idle;
                         return m_bAllowRenderingAfterZoomEvent;
                     }
                 }
@@ -780,9 +780,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </remarks>
         internal override bool IsViewActive()
         {
-            // Any anabi value other than amwmd counts as locked. Pan, PanByTouch and a zooming
+            // Any ZoomPanState value other than amwmd counts as locked. Pan, PanByTouch and a zooming
             // wheel step all end by setting amwmd.
-            return anabi != trkou.amwmd;
+            return ZoomPanState != ZoomPanState2D.Idle;
         }
         /// <summary>
         /// Pans the view by given amounts of pixels.
@@ -799,21 +799,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // storeStart is false, so this only collects the axes to pan and records no start
             // intervals.
             StoreAxesIntervals(lax, lay, false);
-            anabi = trkou.anabn;
+            ZoomPanState = ZoomPanState2D.BeforePan;
             ananl();
-            anabi = trkou.anabo;
+            ZoomPanState = ZoomPanState2D.Panning;
             anaoh(deltaX, deltaY, lax, lay, false);
             FireBeforePanningEvent();
             if (!m_bCancelPanning)
             {
                 // anaop gets copies of the lists. It runs only when analu is false.
                 anaop(new List<AxisX>(lax), new List<AxisY>(lay));
-                anabi = trkou.anabp;
+                ZoomPanState = ZoomPanState2D.Panned;
                 FirePannedEvent();
             }
             // This is reached on every path past the zero-delta check, so the view reports
             // unlocked again.
-            anabi = trkou.amwmd;
+            ZoomPanState = ZoomPanState2D.Idle;
         }
         /// <summary>
         /// Pans view by touch using given touchmove distances.
@@ -832,18 +832,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return;
             }
-            anabi = trkou.anabn;
-            anabi = trkou.anabo;
+            ZoomPanState = ZoomPanState2D.BeforePan;
+            ZoomPanState = ZoomPanState2D.Panning;
             // Unlike Pan, the caller supplies the axis lists, and no intervals are collected here.
             anaoh(deltaX, deltaY, xAxes, yAxes, true);
             FireBeforePanningEvent();
             if (!m_bCancelPanning)
             {
                 anaop(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
-                anabi = trkou.anabp;
+                ZoomPanState = ZoomPanState2D.Panned;
                 FirePannedEvent();
             }
-            anabi = trkou.amwmd;
+            ZoomPanState = ZoomPanState2D.Idle;
         }
         /// <summary>
         /// Store current axes intervals.

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -453,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // for example a factor of 2 gives 0.5.
                     this.anapb(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, left, bottom, false, false);
                     //---------- Fire zoom event -------
-                    this.anabi = View2D.trkou.anabm;
+                    this.ZoomPanState = View2D.ZoomPanState2D.Zoomed;
                     this.anaor();
                 }
                 //--------- Revert Axis Ranges --------

@@ -329,8 +329,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // bRecalc is always true here.
                 if (bRecalc)
                 {
-                    // The recalculation turns anexz/aneya into the axis ranges. Afterwards anabi
-                    // is set to trkou.anabl, which angme later resets.
+                    // The recalculation turns anexz/aneya into the axis ranges. Afterwards ZoomPanState
+                    // is set to ZoomPanState2D.ZoomByFactor, which angme later resets.
                     anaoy(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, bNotify);
 
                     if (m_bCancelZooming == false)
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_autoLabelLocator.anaei();
                     }
 
-                    anabi = trkou.anabl;
+                    ZoomPanState = ZoomPanState2D.ZoomByFactor;
                 }
                 lock (m_chart.amxbh)
                 {
@@ -360,12 +360,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
         /// <summary>
-        /// Resets anabi to trkou.amwmd after the base handling.
+        /// Resets ZoomPanState to ZoomPanState2D.Idle after the base handling.
         /// </summary>
         internal override void ResetInteractedObjectState()
         {
             base.ResetInteractedObjectState();
-            anabi = trkou.amwmd;
+            ZoomPanState = ZoomPanState2D.Idle;
         }
 
         /// <summary>

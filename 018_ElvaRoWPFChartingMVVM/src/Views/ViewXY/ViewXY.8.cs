@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections;
 using System.Runtime.Serialization;
 using System.Windows;

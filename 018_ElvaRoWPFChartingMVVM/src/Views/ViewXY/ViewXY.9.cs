@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
@@ -751,11 +752,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
 			// Runs only while a rectangle zoom is in progress. anals is set and the zoom drawing
 			// freed before the state goes back to amwmd and a change is reported.
-			if (anabi == trkou.Zooming)
+			if (ZoomPanState == ZoomPanState2D.Zooming)
 			{
 				m_bCancelZooming = true;
 				FreeZoomDrawData();
-				anabi = trkou.amwmd;
+				ZoomPanState = ZoomPanState2D.Idle;
 				ChildPropertyChanged(this, this, 0, "");
 			}
 		}

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             int annotationsInBackCount = m_chart.m_listDrawedAnnotations.Count;
             // These annotation passes are skipped while the state already equals trkou.anabk, the
             // value set when a zoom starts below.
-            if (anabi != trkou.Zooming &&
+            if (ZoomPanState != ZoomPanState2D.Zooming &&
                 annotationsInBackCount > 0)
             {
                 // Walks from the last annotation to the first, so the one added last is tried
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region Annotations ///////////////////////////////////////////
             // handle annotations that are either behind or behind axes, but not both
-            if (anabi != trkou.Zooming &&
+            if (ZoomPanState != ZoomPanState2D.Zooming &&
                 annotationsInBackCount > 0)
             {
                 // handle down-to-up
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region Annotations /////////////////////////////////////////////
             // attention on annotations rendered behind and behind axes
-            if (anabi != trkou.Zooming && annotationsInBackCount > 0)
+            if (ZoomPanState != ZoomPanState2D.Zooming && annotationsInBackCount > 0)
             {
                 // handle down-to-up
                 for (int i = annotationsInBackCount - 1; 0 <= i; i--)
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // The state is set before zooming, which also keeps the annotation passes
                         // above from running on later presses while it holds.
-                        anabi = trkou.Zooming;
+                        ZoomPanState = ZoomPanState2D.Zooming;
 
                         // Zooms at once around the stored press point. The left button zooms by
                         // the factor and the right by its inverse; with a factor of 2, left uses 2
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (doDefaultZoom)
                     {
                         SetChartCursor(MouseCursors.Cross);
-                        anabi = trkou.Zooming;
+                        ZoomPanState = ZoomPanState2D.Zooming;
                     }
                     // The rectangles are cleared and true is returned even when the annotation
                     // took the press.
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     SetPanStartReference(devicePointX, devicePointY, false);
 
                     // now in panning state
-                    anabi = trkou.anabo;
+                    ZoomPanState = ZoomPanState2D.Panning;
 
                     // The map gets the same start point, so it pans in step with the axes.
                     if (m_map != null)

@@ -396,12 +396,12 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Each centre coordinate is turned into view units with the matching view dimension,
 			// so the distance is measured in the same space as the camera position.
-			float x = first.natwa.cakwa(first.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y = first.natwb.cakwa(first.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z = first.natwc.cakwa(first.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
-			float x2 = second.natwa.cakwa(second.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y2 = second.natwb.cakwa(second.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z2 = second.natwc.cakwa(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x = first.mtywy.cakwa(first.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.mtywz.cakwa(first.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.mtyxa.cakwa(first.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.mtywy.cakwa(second.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.mtywz.cakwa(second.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.mtyxa.cakwa(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
 			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
 			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
 			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, firstPosition);

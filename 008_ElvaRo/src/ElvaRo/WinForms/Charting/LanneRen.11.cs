@@ -38,7 +38,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
             if (series.m_bVisible)
             {
                 // If any of the three axes is missing, the geometry is marked for rebuilding.
-                if (series.natwa == null || series.natwb == null || series.natwc == null)
+                if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
                 {
                     series.natsc = true;
                 }
@@ -110,7 +110,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // For example, with view height 100, m_dFastContourZoneRange 10 and natwb spanning
                 // 0 to 50, the result is 100 * 10 / 50 = 20. The shader branches below then pass
                 // half of it, 10, as SpecularExponent.
-                double fastContourZoneHeight = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.natwb.m_dMaximum - series.natwb.m_dMinimum);
+                double fastContourZoneHeight = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_YAxis.m_dMaximum - series.m_YAxis.m_dMinimum);
                 ibiqe(series);
                 // With suppressed lighting, a null list is passed in place of the scene lights.
                 if (!series.m_bSuppressLighting)
@@ -829,7 +829,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
                     }
-                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.pchmz(item));

@@ -421,14 +421,14 @@ namespace ElvaRo.WinForms.Charting
 		{
 			vertAlign = Alignment.Center;
 			// Default location, used unchanged when ChartTools.whynn(natkn.m_X) returns true.
-			PointFloat result = new PointFloat(title.natkb + title.m_iMouseMoveOffsetFromDownX, title.natkc + title.m_iMouseMoveOffsetFromDownY);
+			PointFloat result = new PointFloat(title.m_iStartItemPaddleXPos + title.m_iMouseMoveOffsetFromDownX, title.m_iStartItemPaddleYPos + title.m_iMouseMoveOffsetFromDownY);
 			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
 			{
 				AxisX axisX = title.m_axisX;
 				AxisY axisY = title.m_axisY;
 				bool isSeriesTitle = false;
-				float x = title.natkb + title.m_iMouseMoveOffsetFromDownX;
-				float y = title.natkc + title.m_iMouseMoveOffsetFromDownY;
+				float x = title.m_iStartItemPaddleXPos + title.m_iMouseMoveOffsetFromDownX;
+				float y = title.m_iStartItemPaddleYPos + title.m_iMouseMoveOffsetFromDownY;
 				// Series titles use the series' axes instead of the title's own.
 				if (title.m_Parent is SeriesBaseXY)
 				{

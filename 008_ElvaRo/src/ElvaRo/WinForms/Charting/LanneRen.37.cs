@@ -575,7 +575,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									// The offset is subtracted here and added back below. The net
 									// X is natkb + natkd + natzm, and Y works the same way.
-									markerX = marker.natkb + marker.m_iMouseMoveOffsetFromDownX - marker.m_offset.m_iX + marker.natzm;
+									markerX = marker.m_iStartItemPaddleXPos + marker.m_iMouseMoveOffsetFromDownX - marker.m_offset.m_iX + marker.natzm;
 								}
 								var yAxis = marker.m_axisY;
 								if (yAxis != null)
@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else
 								{
-									markerY = marker.natkc + marker.m_iMouseMoveOffsetFromDownY - marker.m_offset.m_iY + marker.natzn;
+									markerY = marker.m_iStartItemPaddleYPos + marker.m_iMouseMoveOffsetFromDownY - marker.m_offset.m_iY + marker.natzn;
 								}
 							}
 						}

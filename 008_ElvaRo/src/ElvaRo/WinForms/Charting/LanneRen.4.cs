@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (series is SurfaceSeries3DBase)
             {
-                return (series as SurfaceSeries3DBase).m_title.natja;
+                return (series as SurfaceSeries3DBase).m_title.m_color;
             }
 
             if (series is PersistentSeriesRenderingIntensityLayer)

@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting
                     bool highlighted = series.IsHighlighted();
                     if (highlighted)
                     {
-                        series.natku.ivhfx(ColorRD.Black, 50.0);
+                        series.m_clrBorderBuffered.ivhfx(ColorRD.Black, 50.0);
                     }
 
                     // natjj records whether the series was highlighted during this draw.
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
                             lmtlq.dycla(seriesClip);
                         }
 
-                        DrawStacks(series.nauan.fbhix, series.nauan.fbhiz, 0, (float)series.m_dBorderWidth, series.natku, false, BorderType.Inner);
+                        DrawStacks(series.nauan.fbhix, series.nauan.fbhiz, 0, (float)series.m_dBorderWidth, series.m_clrBorderBuffered, false, BorderType.Inner);
                         // m_enumGradientFillType is not reset here because the highlight branches
                         // only assigned it its own saved value.
                         if (highlighted)

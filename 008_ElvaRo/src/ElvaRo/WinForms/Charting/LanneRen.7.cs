@@ -201,11 +201,11 @@ namespace ElvaRo.WinForms.Charting
                             }
                             tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                         }
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColor, labelColor, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_color, lineColor, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listXAxes[i].m_axisColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColor, lineColor, ref viewXY.m_listXAxes[i].m_axisColorUI);
                         // The scale nib is the axis line colour mixed 30.0 toward white.
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.natja, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
@@ -238,10 +238,10 @@ namespace ElvaRo.WinForms.Charting
                             }
                             tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                         }
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColor, labelColor, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_color, lineColor, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listYAxes[i].m_axisColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColor, lineColor, ref viewXY.m_listYAxes[i].m_axisColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.natja, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++)
                 {
-                    viewXY.m_listSampleDataBlockSeries[i].m_colorRD = colors[i].ToColor().ColorToRD();
+                    viewXY.m_listSampleDataBlockSeries[i].natja = colors[i].ToColor().ColorToRD();
                 }
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
                 if (theme.UsePalette)
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listDigitalLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listDigitalLineSeries[i].m_colorRD, colors[i].ToColor().ColorToRD(), ref listDigitalLineSeries[i].m_colorRef);
+                    ChartTools.AssignColor(ref listDigitalLineSeries[i].natja, colors[i].ToColor().ColorToRD(), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
                 if (theme.UsePalette)
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listLiteFreeformLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].m_colorRD, colors[i].ToColor().ColorToRD(), ref listLiteFreeformLineSeries[i].m_colorRef);
+                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].natja, colors[i].ToColor().ColorToRD(), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
                 if (theme.UsePalette)
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listLiteLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listLiteLineSeries[i].m_colorRD, colors[i].ToColor().ColorToRD(), ref listLiteLineSeries[i].m_colorRef);
+                    ChartTools.AssignColor(ref listLiteLineSeries[i].natja, colors[i].ToColor().ColorToRD(), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
                 if (theme.UsePalette)
@@ -546,14 +546,14 @@ namespace ElvaRo.WinForms.Charting
                         {
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, legendFillColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, legendFillGradientColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradient);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, legendBorderColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorBorderRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, legendBorderColor.ToColor(), ref viewXY.m_listLegendBoxes[i].natku);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, legendCategoryColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCategoryRD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, legendTextColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleRD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, legendCheckBoxColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxRD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, legendCheckMarkColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, legendTextColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjhp);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, legendCheckBoxColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjhn);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, legendCheckMarkColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjho);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, legendShadowColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_shadow.color);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, legendSeriesValueColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueRD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, legendUnitsColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorUnitsRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, legendSeriesValueColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjhq);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, legendUnitsColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjhr);
                         }
                     }
                 }
@@ -591,12 +591,12 @@ namespace ElvaRo.WinForms.Charting
                         }
                         tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                     }
-                    ChartTools.AssignColorUI(ref axes[i].m_axisColorUI, lineColor.ToColor(), ref axes[i].m_axisColorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_axisColorUI, lineColor.ToColor(), ref axes[i].m_axisColor);
                     ChartTools.AssignColorUI(ref axes[i].m_title.m_colorUI, lineColor.ToColor(), ref axes[i].m_title.m_color);
                     ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColor);
+                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.natja);
                     ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), majorGridAlpha), ref axes[i].m_majorGrid.m_color);
                     ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), minorGridAlpha), ref axes[i].m_minorGrid.m_color);
                 }
@@ -713,14 +713,14 @@ namespace ElvaRo.WinForms.Charting
                 }
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_color, legendFillColor, ref view3D.m_legendBox3D.m_fill.m_colorUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorGradient, legendFillGradientColor, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorBorderRD, legendBorderColor, ref view3D.m_legendBox3D.m_colorBorderUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.natku, legendBorderColor, ref view3D.m_legendBox3D.m_colorBorderUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategoryRD, legendCategoryColor, ref view3D.m_legendBox3D.m_colorCategoryUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesTitleRD, legendTextColor, ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckBoxRD, legendCheckBoxColor, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckMarkRD, legendCheckMarkColor, ref view3D.m_legendBox3D.m_colorCheckMarkUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjhp, legendTextColor, ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjhn, legendCheckBoxColor, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjho, legendCheckMarkColor, ref view3D.m_legendBox3D.m_colorCheckMarkUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_shadow.color, legendShadowColor, ref view3D.m_legendBox3D.m_shadow.m_colorUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesValueRD, legendSeriesValueColor, ref view3D.m_legendBox3D.m_colorSeriesValueUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorUnitsRD, legendUnitsColor, ref view3D.m_legendBox3D.m_colorUnitsUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjhq, legendSeriesValueColor, ref view3D.m_legendBox3D.m_colorSeriesValueUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjhr, legendUnitsColor, ref view3D.m_legendBox3D.m_colorUnitsUI);
             }
             if (m_viewPolar != null)
             {
@@ -875,16 +875,16 @@ namespace ElvaRo.WinForms.Charting
                         }
                         tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                     }
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColorRD, lineColor, ref viewPolar.Axes[i].m_axisColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColor, lineColor, ref viewPolar.Axes[i].m_axisColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_color, lineColor, ref viewPolar.Axes[i].m_units.m_colorUI);
                     // The angular grid uses the major grid alpha, and the angular, major and minor
                     // grid labels all take the axis label colour.
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColor, labelColor, ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_color, lineColor, ref viewPolar.Axes[i].m_title.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.natja, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColor, labelColor, ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColor, labelColor, ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
@@ -894,14 +894,14 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_color, legendFillColor, ref viewPolar.m_legendBox.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorGradient, legendFillGradientColor, ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewPolar.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.natku, legendBorderColor, ref viewPolar.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewPolar.m_legendBox.m_colorCategoryUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPolar.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckMarkRD, legendCheckMarkColor, ref viewPolar.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjhp, legendTextColor, ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjhn, legendCheckBoxColor, ref viewPolar.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjho, legendCheckMarkColor, ref viewPolar.m_legendBox.m_colorCheckMarkUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_shadow.color, legendShadowColor, ref viewPolar.m_legendBox.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesValueRD, legendSeriesValueColor, ref viewPolar.m_legendBox.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorUnitsRD, legendUnitsColor, ref viewPolar.m_legendBox.m_colorUnitsUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjhq, legendSeriesValueColor, ref viewPolar.m_legendBox.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjhr, legendUnitsColor, ref viewPolar.m_legendBox.m_colorUnitsUI);
                 }
             }
             if (m_viewSmith != null)
@@ -999,25 +999,25 @@ namespace ElvaRo.WinForms.Charting
                 // ticks use the major tick alpha.
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColor, labelColor, ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColor, labelColor, ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColor, labelColor, ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColorRD, lineColor, ref viewSmith.m_Axis.m_axisColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColor, lineColor, ref viewSmith.m_Axis.m_axisColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_color, lineColor, ref viewSmith.m_Axis.m_units.m_colorUI);
                 if (viewSmith.m_legendBox != null)
                 {
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorGradient, legendFillGradientColor, ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewSmith.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.natku, legendBorderColor, ref viewSmith.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewSmith.m_legendBox.m_colorCategoryUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckBoxRD, legendCheckBoxColor, ref viewSmith.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckMarkRD, legendCheckMarkColor, ref viewSmith.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjhp, legendTextColor, ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjhn, legendCheckBoxColor, ref viewSmith.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjho, legendCheckMarkColor, ref viewSmith.m_legendBox.m_colorCheckMarkUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_shadow.color, legendShadowColor, ref viewSmith.m_legendBox.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesValueRD, legendSeriesValueColor, ref viewSmith.m_legendBox.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorUnitsRD, legendUnitsColor, ref viewSmith.m_legendBox.m_colorUnitsUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjhq, legendSeriesValueColor, ref viewSmith.m_legendBox.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjhr, legendUnitsColor, ref viewSmith.m_legendBox.m_colorUnitsUI);
                 }
             }
             if (m_viewPie3D != null)
@@ -1056,13 +1056,13 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_color, legendFillColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradient, legendFillGradientColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorBorderRD, legendBorderColor, ref viewPie3D.m_legendBox3DPie.m_colorBorderUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleRD, legendTextColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkRD, legendCheckMarkColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.natku, legendBorderColor, ref viewPie3D.m_legendBox3DPie.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.nvjhp, legendTextColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.nvjhn, legendCheckBoxColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.nvjho, legendCheckMarkColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_shadow.color, legendShadowColor, ref viewPie3D.m_legendBox3DPie.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueRD, legendSeriesValueColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorUnitsRD, legendUnitsColor, ref viewPie3D.m_legendBox3DPie.m_colorUnitsUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.nvjhq, legendSeriesValueColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.nvjhr, legendUnitsColor, ref viewPie3D.m_legendBox3DPie.m_colorUnitsUI);
                 }
             }
             // Horizontal and vertical scroll bars get identical colours. Backgrounds and button
@@ -1072,8 +1072,8 @@ namespace ElvaRo.WinForms.Charting
             {
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_color, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradient, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
-                ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color1, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color2, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorder, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
@@ -1088,8 +1088,8 @@ namespace ElvaRo.WinForms.Charting
             {
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_color, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradient, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
-                ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
-                ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color1, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color2, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorder, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);

@@ -1297,7 +1297,7 @@ namespace ElvaRo.WinForms.Charting
 				double value = stepIndex < 0 ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue;
 				if (item is SurfaceSeries3DBase)
 				{
-					AxisBase axis = (item as SurfaceSeries3DBase).natwb;
+					AxisBase axis = (item as SurfaceSeries3DBase).m_YAxis;
 					bool formatted;
 					text = axis.DoFormatLabelValue(value, axis.m_strLabelsTimeFormat, axis.m_strLabelsNumberFormat, out formatted);
 				}
@@ -1421,7 +1421,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// While dragging, the box goes to the drag anchor plus the mouse delta, and
 					// lmtcq is incremented on each pass.
-					PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.natkc + legendBox.m_iMouseMoveOffsetFromDownY);
+					PointInt dragPosition = new PointInt(legendBox.m_iStartItemPaddleXPos + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.m_iStartItemPaddleYPos + legendBox.m_iMouseMoveOffsetFromDownY);
 					if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 					{
 						chart.lmtcq++;

@@ -291,9 +291,9 @@ namespace ElvaRo.WinForms.Charting
                    iCount1 > map.m_iXAxisIndex && iCount2 > map.m_iYAxisIndex ) )
             { return; }
 
-            map.m_xAxis = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[ map.m_iXAxisIndex ] : null;
-            map.m_yAxis = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[ map.m_iYAxisIndex ] : null;
-            var axisY = map.m_yAxis;
+            map.natwa = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[ map.m_iXAxisIndex ] : null;
+            map.natwb = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[ map.m_iYAxisIndex ] : null;
+            var axisY = map.natwb;
 
             float yPlotAreaTop;
             float yPlotAreaHeight;
@@ -309,13 +309,13 @@ namespace ElvaRo.WinForms.Charting
                 global::gtawl.ReleaseTable( this, ref map.m_iContentToClipTableInTableManager );
             }
 
-            map.m_dMaxX = map.m_xAxis.m_dMaximum;
-            map.m_dMinX = map.m_xAxis.m_dMinimum;
+            map.m_dMaxX = map.natwa.m_dMaximum;
+            map.m_dMinX = map.natwa.m_dMinimum;
             map.m_dMinY = axisY.m_dMinimum;
             map.m_dMaxY = axisY.m_dMaximum;
 
             // adjust line primitive threshold values:
-            var axisX = map.m_xAxis;
+            var axisX = map.natwa;
             var xMin = axisX.m_dMinimum;
             var xMax = axisX.m_dMaximum;
             var yMin = axisY.m_dMinimum;
@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Charting
             var lLayer = map.m_mapLayers[layerIndex] as LineLayer;
             var arLayer = map.m_mapLayers[layerIndex] as RegionLayer;
 
-            var lAxisX = map.m_xAxis;
+            var lAxisX = map.natwa;
 
             ViewAspectRatio lAspectRatio = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
 
@@ -714,7 +714,7 @@ namespace ElvaRo.WinForms.Charting
                                 Math.Atan(Math.Tan(MathRoutines.DegreesAsRadians(textRenderedRotation)) * manualAnisotropCorrectionCoefficient));
 
                             // invert transform if axis is reversed
-                            if (map.m_yAxis.m_bReversed)
+                            if (map.natwb.m_bReversed)
                             {
                                 // atan2(-sin, cos) negates the angle, so 30 becomes -30 on a
                                 // reversed Y axis.

@@ -105,9 +105,9 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
 						{
-							x = item.natkb + item.m_iMouseMoveOffsetFromDownX - item.m_offset.m_iX + item.natzm;
+							x = item.m_iStartItemPaddleXPos + item.m_iMouseMoveOffsetFromDownX - item.m_offset.m_iX + item.natzm;
 						}
-						y = item.natkc + item.m_iMouseMoveOffsetFromDownY - item.m_offset.m_iY + item.natzn;
+						y = item.m_iStartItemPaddleYPos + item.m_iMouseMoveOffsetFromDownY - item.m_offset.m_iY + item.natzn;
 					}
 					else
 					{

@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting
 		private ElvaRo.RenderingDefinitions.PointFloat CalculateTitlePosition(BorderedFilledTitle title, ref Alignment alignmentX, ref Alignment alignmentY)
 		{
 			alignmentX = Alignment.Center;
-			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkb + title.m_iMouseMoveOffsetFromDownX, title.natkc + title.m_iMouseMoveOffsetFromDownY);
+			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.m_iStartItemPaddleXPos + title.m_iMouseMoveOffsetFromDownX, title.m_iStartItemPaddleYPos + title.m_iMouseMoveOffsetFromDownY);
 			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
 			{
 				// The fallback Y is a fraction of the plot's bottom edge. With a height of 400, a

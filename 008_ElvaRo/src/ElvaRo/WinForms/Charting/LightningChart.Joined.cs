@@ -1380,9 +1380,9 @@ namespace ElvaRo.WinForms.Charting
 
             AxisPageSettings ps;
             if (sweepPageIndex == 0)
-                ps = axisX.navbq.PageSettings0;
+                ps = axisX.navbq.vumtb;
             else
-                ps = axisX.navbq.PageSettings1;
+                ps = axisX.navbq.vumtc;
             if (axisX.navbu != null)
             {
                 // The left edge comes from the active range. The right edge keeps the caller's
@@ -3451,13 +3451,13 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            if (map.m_xAxis == null)
+            if (map.natwa == null)
             {
                 lmtjv = true;
                 return;
             }
 
-            if (map.m_yAxis == null)
+            if (map.natwb == null)
             {
                 lmtjv = true;
                 return;
@@ -3476,7 +3476,7 @@ namespace ElvaRo.WinForms.Charting
                 // When exactly one axis is reversed the mirrored triangles change winding, so
                 // culling is switched off or they would disappear; with both or neither reversed
                 // the winding is kept.
-                if (map.m_yAxis.m_bReversed ^ map.m_xAxis.m_bReversed)
+                if (map.natwb.m_bReversed ^ map.natwa.m_bReversed)
                 {
                     m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                 }
@@ -3592,7 +3592,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_rd.SetClipRect(m_viewXY.natrc);
 
-                if (map.m_yAxis.m_bReversed ^ map.m_xAxis.m_bReversed)
+                if (map.natwb.m_bReversed ^ map.natwa.m_bReversed)
                 {
                     m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                 }
@@ -3664,13 +3664,13 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            if (map.m_xAxis == null)
+            if (map.natwa == null)
             {
                 lmtjv = true;
                 return;
             }
 
-            if (map.m_yAxis == null)
+            if (map.natwb == null)
             {
                 lmtjv = true;
                 return;
@@ -3678,7 +3678,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Here only the Y axis decides culling, unlike the intensity path, which looks at both
             // axes.
-            if (map.m_yAxis.m_bReversed)
+            if (map.natwb.m_bReversed)
             {
                 m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
             }

@@ -122,9 +122,9 @@ namespace ElvaRo.WinForms.Charting
                 {
                     return false;
                 }
-                xAxis = series.natwa;
-                yAxis = series.natwb;
-                zAxis = series.natwc;
+                xAxis = series.m_XAxis;
+                yAxis = series.m_YAxis;
+                zAxis = series.m_ZAxis;
             }
             else
             {

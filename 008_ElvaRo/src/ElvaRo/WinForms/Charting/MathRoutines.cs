@@ -455,7 +455,7 @@ namespace ElvaRo.WinForms.Charting
             startPoint.Y < rect.Y && endPoint.Y < rect.Y ||
             rect.Right < startPoint.X && rect.Right < endPoint.X ||
             rect.Bottom < startPoint.Y && rect.Bottom < endPoint.Y ||
-            rect.IsPointInsideEdges(startPoint) && rect.IsPointInsideEdges(endPoint))
+            rect.Contains(startPoint) && rect.Contains(endPoint))
             return pts;
           RenderingDefinitions.PointFloat intersection;
           RenderingDefinitions.PointFloat ptStart = new RenderingDefinitions.PointFloat(rect.X, rect.Y), ptEnd = new RenderingDefinitions.PointFloat(rect.Right, rect.Y);

@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting
             else if (x.m_Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = x.m_Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationTextStyle;
-                textstyle.m_fontXREx = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
+                textstyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (textstyle.m_Parent is Annotations.AnnotationBase)

@@ -243,8 +243,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 // The out values come back in the order height then width, matching the argument
                 // order AxisValuesToCoord expects.
-                m_axisPolar.GetRenderArea(out double height, out double iWidth);
-                m_axisPolar.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetValueToCoordConversionValues(out double height, out double iWidth);
+                m_axisPolar.ValueToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -267,8 +267,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             coord.Y = 0;
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisPolar != null)
             {
-                m_axisPolar.GetRenderArea(out double height, out double iWidth);
-                m_axisPolar.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetValueToCoordConversionValues(out double height, out double iWidth);
+                m_axisPolar.ValueToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -340,8 +340,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         protected override void SetLocationFromAxisValues(Charting.PointFloat Coords)
         {
-            double iWidth = m_axisPolar.RenderWidth / 2;
-            m_axisPolar.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
+            double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
+            m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
             m_locationAxisValues.m_Angle = dAngle;
@@ -388,11 +388,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (m_axisPolar != null)
             {
-                double iWidth = m_axisPolar.RenderWidth / 2;
+                double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                m_axisPolar.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
@@ -406,10 +406,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             if (m_axisPolar != null)
             {
-                double iWidth = m_axisPolar.RenderWidth / 2;
+                double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                m_axisPolar.CoordToAxisValues(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
@@ -422,10 +422,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (m_axisPolar != null)
                 {
-                    double iWidth = m_axisPolar.RenderWidth / 2;
+                    double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
-                    m_axisPolar.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
+                    m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_Angle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
                     m_pnTargetAxisValues.NotifyValueChanged();
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             annotation.SetLocationAxisValues(value);
             // Passing 0u requests an update with no extra change flags.
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u);
         }
 
         internal static void OnChange_TargetAxisValues(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
 
             annotation.SetTargetAxisValues(value);
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u);
         }
 
         internal static void OnChange_AssignPolarAxisIndex(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // requested at that point.
             if (annotation.AssignPolarAxis(index))
             {
-                annotation.RequestUpdate(0u);
+                annotation.InvalidateChart(0u);
             }
 
             return;

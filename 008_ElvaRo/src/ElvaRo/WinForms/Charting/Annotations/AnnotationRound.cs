@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
 
             annotation.m_sizing = sizing;
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u);
         }
     }
 }

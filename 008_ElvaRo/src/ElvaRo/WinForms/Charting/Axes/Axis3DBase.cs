@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateMajorTickStyle()
 		{
 			base.CreateMajorTickStyle();
-            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_color);
+            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.natja);
 			m_majorTickStyle.m_iLineLength = 2;
 			m_majorTickStyle.m_enumAlignment = Alignment.Far;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateMinorTickStyle()
 		{
 			base.CreateMinorTickStyle();
-            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_color);
+            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.natja);
 			m_minorTickStyle.m_iLineLength = 1;
 			m_minorTickStyle.m_enumAlignment = Alignment.Far;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);

@@ -589,9 +589,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // throws instead of reading half-updated blocks.
             lock (this.m_lockDataPoints)
             {
-                if (m_bModifyingDataPoints)
+                if (nauby)
                 {
-                    throw new Exception("Seeking trigger pos during data point modify is forbidden for SampleDataBlockSeries. Last called  at: " + m_strUsingDataPointLastUpdate);
+                    throw new Exception("Seeking trigger pos during data point modify is forbidden for SampleDataBlockSeries. Last called  at: " + nauct);
                 }
                 
                 // A seek start before the first sample gives a negative index and fails outright
@@ -875,12 +875,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                       ref int indexOfHigh, ref int indexOfLow)
         {
             double xValue = GetPointY(srcIndex);
-            int remainingPointCountInBin = this.m_iRemainingPointCountInBin;
+            int remainingPointCountInBin = this.naubf;
 
             // A bin with no remaining count starts fresh with the current points-per-pixel.
             if (remainingPointCountInBin <= 0)
             {
-                remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.naubw;
+                remainingPointCountInBin = this.naubf = this.naubw;
             }
             double xFirst = xValue;
             allSamplesRead = false;
@@ -905,7 +905,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             indexOfLow = srcIndex;
                         }
                         srcIndex++;
-                        if (0 == --this.m_iRemainingPointCountInBin)
+                        if (0 == --this.naubf)
                         {//was the last point in pixel column, step to next index
                             xFirst = GetPointY(srcIndex - 1);
                             break;
@@ -933,14 +933,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 UpdateBinPointsAndIncreaseIndex(ref dstBinPointIndex, (xValue), xFirst, maxBinPointIndex,
                                                                 xFirstRaw, highY, xLastRaw, lowY, false);
-                if (this.m_iRemainingPointCountInBin == 0)
+                if (this.naubf == 0)
                 {
                     if (mjlpl(srcIndex, ref this.nauba, ref this.naubb, out double y))
                     {
                         lowY = highY = y;
                         xValue = GetPointY(srcIndex);
                         indexOfLow = indexOfHigh = srcIndex;
-                        remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.naubw;
+                        remainingPointCountInBin = this.naubf = this.naubw;
                         this.naubn = dstBinPointIndex;
                         srcIndex++;
                         continue;
@@ -992,7 +992,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = null;
             }
 
-            properties.AxisFactor[seriesIndex, 0] = this.m_dXFactor;
+            properties.AxisFactor[seriesIndex, 0] = this.nauce;
         }
         #endregion
         #region Methods from ISingleLineSeriesSolveResultReturningSeries
@@ -1037,9 +1037,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             lock (this.m_lockDataPoints)
             {
-                if (m_bModifyingDataPoints)
+                if (nauby)
                 {
-                    throw new Exception("SolveYValueAtXValue during data point modify is forbidden for SampleDataBlockSeries. Last called at: " + m_strUsingDataPointLastUpdate);
+                    throw new Exception("SolveYValueAtXValue during data point modify is forbidden for SampleDataBlockSeries. Last called at: " + nauct);
                 }
 
                 // The fractional part is the interpolation weight between two neighbours. Example:

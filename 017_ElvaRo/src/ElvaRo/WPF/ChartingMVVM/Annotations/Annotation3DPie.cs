@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			m_lineStyleTargetCrosshair.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleTargetCrosshair.m_colorUI);
 		}
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetLocationOnControl(double xy, double yy, int ic = 0)
+		internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double xy, double yy, int ic = 0)
 		{
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 			{
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			return new ElvaRo.RenderingDefinitions.PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
 		}
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationOnControl(double xy, double yy, int ic = 0)
+		internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double xy, double yy, int ic = 0)
 		{
 			// Any coordinate system other than the two handled here leaves the location at (0, 0).
 			ElvaRo.RenderingDefinitions.PointFloat ptLocationInControl = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			{
 				// Relative location is the target pixel plus the offset; a target at (100, 50)
 				// with an offset of (20, 10) gives (120, 60).
-				ptLocationInControl = GetTargetLocationOnControl(-1, -1, 0);
+				ptLocationInControl = GetTargetCoordinate(-1, -1, 0);
 				ptLocationInControl.X += (float)m_pnLocationRelativeOffset.X;
 				ptLocationInControl.Y += (float)m_pnLocationRelativeOffset.Y;
 			}

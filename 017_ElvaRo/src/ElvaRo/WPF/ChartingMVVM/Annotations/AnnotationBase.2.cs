@@ -1,5 +1,7 @@
 using System;
+using ElvaRo.Common.InternalEnums;
 using SharpDX;
+using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views;
 
@@ -13,28 +15,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     {
         /// <summary>
         /// Only Full releases resources. Every other option just marks geometry dirty and returns,
-        /// and Text also clears the measured text box so the next MeasureText pass measures again.
+        /// and Text also clears the measured text box so the next MeasureAnnotation pass measures again.
         /// </summary>
-        internal virtual void FreeDrawData(DataCleanupOption option = DataCleanupOption.Basic)
+        internal virtual void FreeDrawData(FreeDrawDataReason option = FreeDrawDataReason.None)
         {
-            if (option != DataCleanupOption.Full)
+            if (option != FreeDrawDataReason.EngineChanged)
             {
                 m_bRefreshDraw = true;
                 // The dirty array may still be null here, so it is checked first. Only the index-0
                 // slot is flagged.
                 if (m_aIsDrawDataDirty != null)
                     m_aIsDrawDataDirty[0] = true;
-                if (option == DataCleanupOption.Text)
+                if (option == FreeDrawDataReason.PropertyChanged)
                     m_rectText = RectangleRD.Empty;
                 return;
             }
             m_rectText = RectangleRD.Empty;
-            FreeArrowData();
-            bool anyCorner = (option == DataCleanupOption.Medium ||
-                              option == DataCleanupOption.Full ||
-                              option == DataCleanupOption.Final);
-            FreeGeometry(0, anyCorner);
-            FreeGeometry(1, anyCorner);
+            DisposeAuxBuffers();
+            bool anyCorner = (option == FreeDrawDataReason.Disposing ||
+                              option == FreeDrawDataReason.EngineChanged ||
+                              option == FreeDrawDataReason.Resize);
+            FreeDrawDataSet(0, anyCorner);
+            FreeDrawDataSet(1, anyCorner);
             FreeFillData();
         }
 
@@ -71,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Throws when both views are known and differ. Returns false when either view is null or
         /// the owner is no longer alive.
         /// </summary>
-        internal bool IsOwnedBy(ViewBase view)
+        internal bool OwnerAndChartValid(ViewBase view)
         {
             if (m_owner != null && view != null && m_owner != view)
                 throw new ChartException(
@@ -86,9 +88,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Is shape type with arrow.
         /// </summary>
         /// <returns></returns>
-        internal bool IsStyleWithArrow()
+        internal bool IsTargetEnabled()
         {
-            // Unlike IsArrowStyle, this includes Callout and RoundedCallout, whose pointer is part
+            // Unlike IsArrowStyled, this includes Callout and RoundedCallout, whose pointer is part
             // of the shape outline rather than a separate arrow.
             return m_style == AnnotationStyle.Arrow
                 || m_style == AnnotationStyle.Callout
@@ -103,10 +105,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// force uses m_textMeasurer, and the normal path needs m_rd. If the one in use is missing,
         /// the method returns and the previous measurements stay.
         /// </summary>
-        internal void MeasureText(bool force = false)
+        internal void MeasureAnnotation(bool force = false)
         {
-            TextFormat txtstyle = m_textStyle.m_inner;
-            if (m_owner == null || (force && m_owner.m_textMeasurer == null) || (!force && m_owner.m_rd == null))
+            SharedFont txtstyle = m_textStyle.m_font;
+            if (m_owner == null || (force && m_chart.m_rdGDI == null) || (!force && m_chart.m_rd == null))
                 return;
             int iRowBackup = m_iRowCount;
             m_sRowStrings = null;
@@ -125,11 +127,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Forced measurement takes the row height from a sample string that has capitals
                 // and a descender.
-                m_fRowHeight = m_owner.m_textMeasurer.MeasureString("AYZ", txtstyle).Height;
+                m_fRowHeight = m_chart.m_rdGDI.MeasureString("AYZ", txtstyle).Height;
             }
             else
             {
-                m_fRowHeight = TextMeasurement.GetRowHeight(txtstyle, m_owner.m_measureText);
+                m_fRowHeight = TextMeasurement.GetRowHeight(txtstyle, m_chart.amxcp);
             }
             // A single row starts with the current text width. The loop below replaces it whenever
             // there is text.
@@ -154,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             continue;
                         }
 
-                        RectangleRD rowSize = m_owner.m_measureText(row, txtstyle);
+                        RectangleRD rowSize = m_chart.amxcp(row, txtstyle);
                         // Every row uses the tallest row's height. The forced path adds 4 to each
                         // measured height.
                         m_fRowHeight = Math.Max(m_fRowHeight, rowSize.Height + (force ? 4 : 0));
@@ -171,17 +173,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Needs an owner with m_rd. The steps run in order: flags, then screen metrics, then
         /// building the geometry for this view.
         /// </summary>
-        internal void UpdateGeometry(double dataX, double dataY, int iSeriesIndex)
+        internal void RebuildDrawData(double dataX, double dataY, int iSeriesIndex)
         {
-            if (m_owner == null || m_owner.m_rd == null)
+            if (m_owner == null || m_chart.m_rd == null)
                 return;
             bool arrowTargetValid, doShapeGeometry;
-            GetGeometryFlags(out arrowTargetValid, out doShapeGeometry,
+            CalculateDrawArrowAndMainBoxFlags(out arrowTargetValid, out doShapeGeometry,
                 dataX, dataY, iSeriesIndex);
             PointFloat pntTarget, pntLocation;
             SizeFloat szShape, szOuter;
-            GetShapeMetrics(dataX, dataY, iSeriesIndex, out pntTarget, out pntLocation, out szShape, out szOuter, false);
-            BuildGeometry(iSeriesIndex, arrowTargetValid, doShapeGeometry,
+            CalculateCoordinatesAndSizes(dataX, dataY, iSeriesIndex, out pntTarget, out pntLocation, out szShape, out szOuter, false);
+            BuildDrawData(iSeriesIndex, arrowTargetValid, doShapeGeometry,
                 pntTarget, pntLocation, szShape, szOuter);
         }
 
@@ -190,14 +192,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// selects the dirty slot cleared at the end, so it must be a valid index into
         /// m_abSeriesDirty.
         /// </summary>
-        internal void BuildGeometry(int iSeriesIndex, bool arrowTargetValid, bool doShapeGeometry,
+        internal void BuildDrawData(int iSeriesIndex, bool arrowTargetValid, bool doShapeGeometry,
                                     PointFloat pntTarget, PointFloat pntLocation,
                                     SizeFloat szShape, SizeFloat szOuter)
         {
             // The effective anchor starts as the configured anchor. Callout widening below may
             // move it.
-            m_effectiveAnchor.X = (float)m_pnAnchor.m_dX;
-            m_effectiveAnchor.Y = (float)m_pnAnchor.m_dY;
+            m_pnRenderFillAnchor.X = (float)m_pnAnchor.m_dX;
+            m_pnRenderFillAnchor.Y = (float)m_pnAnchor.m_dY;
             if (arrowTargetValid)
             {
                 // A head length of zero becomes the square root of the aspect ratio, for example 4
@@ -206,28 +208,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_dArrowHeadLength = Math.Sqrt(m_dArrowEndAspectRatio);
                 // The arrow runs from the shape location to the target. Shaft and caps are passed
                 // by ref so the renderer can update the existing items.
-                m_owner.m_rd.CreateArrowGeometry(
+                m_chart.m_rd.CreateArrowGeometry(
                     new PointFloat[] {
                         new PointFloat(pntLocation.X, pntLocation.Y),
                         new PointFloat(pntTarget.X, pntTarget.Y)
                     }, (float)m_lineStyleArrow.m_dWidth,
                         RenderHelpers.ToRenderPattern(m_lineStyleArrow.m_enumPattern), m_lineStyleArrow.m_iPatternScale,
-                        (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.RenderColor,
-                        m_lineStyleArrow.m_colorValue.ToRaw(),
-                        (RenderArrowStyle)m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator,
-                        (RenderArrowStyle)m_arrowStyleEnd, m_fArrowEndWidthMultiplicator,
+                        (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.m_enumJointMitering,
+                        m_lineStyleArrow.m_color.ToRaw(),
+                        (ArrowStyle)m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator,
+                        (ArrowStyle)m_arrowStyleEnd, m_fArrowEndWidthMultiplicator,
                         (float)m_dArrowHeadLength,
-                        ref m_arrowShaft, ref m_arrowBeginCap, ref m_arrowEndCap);
+                        ref m_auxBufferA, ref m_auxBufferB, ref m_auxBufferC);
             }
-            else if (m_arrowShaft != null || m_arrowBeginCap != null || m_arrowEndCap != null)
-                FreeArrowData();
+            else if (m_auxBufferA != null || m_auxBufferB != null || m_auxBufferC != null)
+                DisposeAuxBuffers();
 
             Vector2[] drawPts = new Vector2[4];
             PointFloat[] cornerPts = new PointFloat[4];
             Vector2 pntDrawPoint;
             Matrix matrixTransform;
             Vector2 pntAnchor_TL, pntAnchor_TR, pntAnchor_BL;
-            GetShapeTransform(pntLocation, szShape, drawPts, cornerPts, out pntDrawPoint, out matrixTransform,
+            CalculateShapeRenderingParameters(pntLocation, szShape, drawPts, cornerPts, out pntDrawPoint, out matrixTransform,
                                                out pntAnchor_TL, out pntAnchor_TR, out pntAnchor_BL);
 
             // The draw point is the local box centre (w/2, h/2), mapped through the same transform
@@ -235,22 +237,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             pntDrawPoint = Vector2.TransformCoordinate(pntDrawPoint, matrixTransform);
             PointFloat pntDrawPointF = new PointFloat(pntDrawPoint.X, pntDrawPoint.Y);
 
-            RenderItem fillItem;
-            RenderItem borderItem;
-            RenderItem roundedItem;
+            DrawData fillItem;
+            DrawData borderItem;
+            DrawData roundedItem;
             // The builders receive this view's existing items by ref, so they can reuse or replace
             // them.
             if (iSeriesIndex == 0)
             {
-                fillItem = m_fillItem0;
+                fillItem = m_ddFillStencil0;
                 borderItem = m_borderItem0;
-                roundedItem = m_roundedItem0;
+                roundedItem = m_ddBorderFill0;
             }
             else
             {
-                fillItem = m_fillItem1;
+                fillItem = m_ddFillStencil1;
                 borderItem = m_borderItem1;
-                roundedItem = m_roundedItem1;
+                roundedItem = m_ddBorderFill1;
             }
 
             // Shape geometry is also built when the border is visible, even for Arrow, which falls
@@ -263,22 +265,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     case AnnotationStyle.RectangleArrow:
                     case AnnotationStyle.Arrow:
                     case AnnotationStyle.Callout:
-                        BuildRectangleGeometry(pntDrawPointF, drawPts, pntTarget, ref fillItem, ref borderItem);
+                        MakeBoxAnnotationDrawData(pntDrawPointF, drawPts, pntTarget, ref fillItem, ref borderItem);
                         break;
                     case AnnotationStyle.RoundedRectangle:
                     case AnnotationStyle.RoundedRectangleArrow:
                     case AnnotationStyle.RoundedCallout:
-                        BuildRoundedRectangleGeometry(matrixTransform, pntDrawPointF, pntTarget, szShape,
+                        MakeRoundedAnnotationDrawData(matrixTransform, pntDrawPointF, pntTarget, szShape,
                             ref fillItem, ref borderItem, ref roundedItem);
                         break;
                     case AnnotationStyle.Ellipse:
                     case AnnotationStyle.EllipseArrow:
-                        BuildEllipseGeometry(matrixTransform, pntDrawPointF, drawPts, pntTarget, szShape,
+                        MakeEllipseAnnotationDrawData(matrixTransform, pntDrawPointF, drawPts, pntTarget, szShape,
                             ref fillItem, ref borderItem);
                         break;
                     case AnnotationStyle.Triangle:
                     case AnnotationStyle.TriangleArrow:
-                        BuildTriangleGeometry(matrixTransform, pntDrawPointF, drawPts, pntTarget, szShape,
+                        MakeTriangleAnnotationDrawData(matrixTransform, pntDrawPointF, drawPts, pntTarget, szShape,
                             ref fillItem, ref borderItem);
                         break;
                 }
@@ -293,10 +295,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     Vector2 vecTarget = new Vector2(pntTarget.X - pntDrawPoint.X, pntTarget.Y - pntDrawPoint.Y);
                     Vector2 pntRightMid = new Vector2((drawPts[3].X + drawPts[1].X) / 2f, (drawPts[3].Y + drawPts[1].Y) / 2f);
                     Vector2 vecRight = new Vector2(pntRightMid.X - pntDrawPoint.X, pntRightMid.Y - pntDrawPoint.Y);
-                    float ratioX = AnnotationGeometry.ProjectionRatio(vecTarget, vecRight);
+                    float ratioX = Tools2D.CalculateScalarVectorProjection(vecTarget, vecRight);
                     Vector2 pntTopMid = new Vector2((drawPts[0].X + drawPts[1].X) / 2f, (drawPts[0].Y + drawPts[1].Y) / 2f);
                     Vector2 vecTop = new Vector2(pntTopMid.X - pntDrawPoint.X, pntTopMid.Y - pntDrawPoint.Y);
-                    float ratioY = AnnotationGeometry.ProjectionRatio(vecTarget, vecTop);
+                    float ratioY = Tools2D.CalculateScalarVectorProjection(vecTarget, vecTop);
 
                     float halfWidth = szShape.Width / 2f;
                     if (ratioX > 1f)
@@ -304,14 +306,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         szOuter.Width += (ratioX - 1f) * halfWidth;
                         // This guards the division when the shape has zero width.
                         if (szOuter.Width != 0f)
-                            m_effectiveAnchor.X = (float)(m_pnAnchor.m_dX * szShape.Width / szOuter.Width);
+                            m_pnRenderFillAnchor.X = (float)(m_pnAnchor.m_dX * szShape.Width / szOuter.Width);
                     }
                     else if (ratioX < -1f)
                     {
                         float ratioAbs = ratioX * -1f;
                         szOuter.Width += (ratioAbs - 1f) * halfWidth;
                         if (szOuter.Width != 0f)
-                            m_effectiveAnchor.X = (float)(1d - (1d - m_pnAnchor.m_dX) * szShape.Width / szOuter.Width);
+                            m_pnRenderFillAnchor.X = (float)(1d - (1d - m_pnAnchor.m_dX) * szShape.Width / szOuter.Width);
                     }
 
                     float halfHeight = szShape.Height / 2f;
@@ -319,46 +321,46 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     {
                         szOuter.Height += (ratioY - 1f) * halfHeight;
                         if (szOuter.Height != 0f)
-                            m_effectiveAnchor.Y = (float)(1d - (1d - m_pnAnchor.m_dY) * szShape.Height / szOuter.Height);
+                            m_pnRenderFillAnchor.Y = (float)(1d - (1d - m_pnAnchor.m_dY) * szShape.Height / szOuter.Height);
                     }
                     else if (ratioY < -1f)
                     {
                         float ratioAbs = ratioY * -1f;
                         szOuter.Height += (ratioAbs - 1f) * halfHeight;
                         if (szOuter.Height != 0f)
-                            m_effectiveAnchor.Y = (float)(m_pnAnchor.m_dY * szShape.Height / szOuter.Height);
+                            m_pnRenderFillAnchor.Y = (float)(m_pnAnchor.m_dY * szShape.Height / szOuter.Height);
                     }
                 }
             }
 
-            RenderItem shadowItem = null;
+            DrawData shadowItem = null;
             // A shadow is made only from a fill item. Without one the stored shadow becomes null.
             if (fillItem != null)
             {
                 float fShadowOffsetX = m_shadow.m_offset.m_iX;
                 float fShadowOffsetY = m_shadow.m_offset.m_iY;
-                shadowItem = m_owner.m_rd.CreateShadow(fillItem, fShadowOffsetX, fShadowOffsetY);
+                shadowItem = m_chart.m_rd.CreateShadow(fillItem, fShadowOffsetX, fShadowOffsetY);
             }
 
             AlignmentHorizontal alignHoriz = m_textStyle.m_enumHorizAlign;
             AlignmentVertical alignVert = m_textStyle.m_enumVertAlign;
             // For triangles with an active anchor target, text is forced to centre/top, whatever
             // the text style says.
-            if (UseTriangleTextAlignment())
+            if (IsAutosizedTriangle())
             {
                 alignHoriz = AlignmentHorizontal.Center;
                 alignVert = AlignmentVertical.Top;
             }
             PointFloat pntTextPosition, pntTextOrigin;
-            AnnotationGeometry.GetTextPosition(szShape, pntLocation,
+            Tools2D.CalcLabelTextLocationForRotatedRect(szShape, pntLocation,
                 new PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY),
                 alignHoriz, alignVert, m_dAngle, m_iAutoSizePadding,
                 out pntTextPosition, out pntTextOrigin);
 
-            RenderItem[] hitItems = null;
-            RenderItem hitShape = null;
-            RenderItem hitBorder = null;
-            RenderItem hitArrow = null;
+            DrawData[] hitItems = null;
+            DrawData hitShape = null;
+            DrawData hitBorder = null;
+            DrawData hitArrow = null;
 
             // Without user interaction all hit items stay null, so the stored ones are released
             // and cleared below.
@@ -368,9 +370,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (iSeriesIndex == 0)
             {
-                m_arrowShaft0 = m_arrowShaft;
-                m_arrowBeginCap0 = m_arrowBeginCap;
-                m_arrowEndCap0 = m_arrowEndCap;
+                m_ddArrowLineDrawData0 = m_auxBufferA;
+                m_arrowBeginCap0 = m_auxBufferB;
+                m_arrowEndCap0 = m_auxBufferC;
 
                 m_targetPoint0 = pntTarget;
                 m_location0 = pntLocation;
@@ -382,88 +384,88 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_cornerPoints0 = cornerPts;
                 m_drawPoint0 = pntDrawPointF;
 
-                m_fillItem0 = fillItem;
+                m_ddFillStencil0 = fillItem;
                 // The previous border item is released only when a different instance replaced it,
                 // because builders may return the same item they were given.
                 if (borderItem != m_borderItem0)
-                    RenderHelpers.DisposeItem(m_borderItem0);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_borderItem0);
                 m_borderItem0 = borderItem;
-                m_roundedItem0 = roundedItem;
-                m_layoutState0 = m_layoutState;
+                m_ddBorderFill0 = roundedItem;
+                m_rectBorder0 = m_layoutState;
                 if (shadowItem != m_shadowItem0)
-                    RenderHelpers.DisposeItem(m_shadowItem0);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_shadowItem0);
                 m_shadowItem0 = shadowItem;
-                m_textPosition0 = pntTextPosition;
-                m_textOrigin0 = pntTextOrigin;
+                m_pnTextLocation0 = pntTextPosition;
+                m_pnTextAnchor0 = pntTextOrigin;
 
-                if (m_hitItems0 != null)
+                if (m_aSelectedStateResizeNibsDD0 != null)
                 {
-                    for (int k = 0; k < m_hitItems0.Length; k++)
-                        RenderHelpers.DisposeItem(m_hitItems0[k]);
+                    for (int k = 0; k < m_aSelectedStateResizeNibsDD0.Length; k++)
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_aSelectedStateResizeNibsDD0[k]);
                 }
-                m_hitItems0 = hitItems;
-                if (m_hitShape0 != hitShape)
-                    RenderHelpers.DisposeItem(m_hitShape0);
-                m_hitShape0 = hitShape;
-                if (m_hitBorder0 != hitBorder)
-                    RenderHelpers.DisposeItem(m_hitBorder0);
-                m_hitBorder0 = hitBorder;
-                if (m_hitArrow0 != hitArrow)
-                    RenderHelpers.DisposeItem(m_hitArrow0);
-                m_hitArrow0 = hitArrow;
+                m_aSelectedStateResizeNibsDD0 = hitItems;
+                if (m_ddSelectedStateRotationNib0 != hitShape)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddSelectedStateRotationNib0);
+                m_ddSelectedStateRotationNib0 = hitShape;
+                if (m_ddSelectedStateAnchorNib0 != hitBorder)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddSelectedStateAnchorNib0);
+                m_ddSelectedStateAnchorNib0 = hitBorder;
+                if (m_ddSelectedStateTargetNib0 != hitArrow)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddSelectedStateTargetNib0);
+                m_ddSelectedStateTargetNib0 = hitArrow;
 
                 // View 0's movement box is the unrotated shape size, centred on the transformed
                 // draw point. Example: a 100x40 shape centred at (300,200) gives (250,180,100,40).
-                m_movementRect0 = new RectangleRD(pntAnchor_TL.X, pntAnchor_TL.Y, pntAnchor_TR.X - pntAnchor_TL.X, pntAnchor_BL.Y - pntAnchor_TL.Y);
-                m_movementRect0.X += pntDrawPoint.X;
-                m_movementRect0.Y += pntDrawPoint.Y;
-                m_movementRect0.X -= m_movementRect0.Width / 2f;
-                m_movementRect0.Y -= m_movementRect0.Height / 2f;
+                m_rectMainBox0 = new RectangleRD(pntAnchor_TL.X, pntAnchor_TL.Y, pntAnchor_TR.X - pntAnchor_TL.X, pntAnchor_BL.Y - pntAnchor_TL.Y);
+                m_rectMainBox0.X += pntDrawPoint.X;
+                m_rectMainBox0.Y += pntDrawPoint.Y;
+                m_rectMainBox0.X -= m_rectMainBox0.Width / 2f;
+                m_rectMainBox0.Y -= m_rectMainBox0.Height / 2f;
             }
             else
             {
-                m_arrowShaft1 = m_arrowShaft;
-                m_arrowBeginCap1 = m_arrowBeginCap;
-                m_arrowEndCap1 = m_arrowEndCap;
+                m_ddArrowLineDrawData1 = m_auxBufferA;
+                m_ddArrowBeginTip1 = m_auxBufferB;
+                m_ddArrowEndTip1 = m_auxBufferC;
 
-                m_targetPoint1 = pntTarget;
-                m_location1 = pntLocation;
-                m_shapeSize1 = szShape;
-                m_outerSize1 = szOuter;
-                m_cornerPoints1 = cornerPts;
-                m_drawPoint1 = pntDrawPointF;
+                m_pnRenderTargetCoord1 = pntTarget;
+                m_pnRenderLocationCoord1 = pntLocation;
+                m_renderSizeBox1 = szShape;
+                m_renderFillSize1 = szOuter;
+                m_bodyCornersRotated = cornerPts;
+                m_pnRenderBoxCenter1 = pntDrawPointF;
 
-                m_fillItem1 = fillItem;
+                m_ddFillStencil1 = fillItem;
                 if (borderItem != m_borderItem1)
-                    RenderHelpers.DisposeItem(m_borderItem1);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_borderItem1);
                 m_borderItem1 = borderItem;
-                m_roundedItem1 = roundedItem;
-                m_layoutState1 = m_layoutState;
+                m_ddBorderFill1 = roundedItem;
+                m_rectBorder1 = m_layoutState;
                 if (shadowItem != m_shadowItem1)
-                    RenderHelpers.DisposeItem(m_shadowItem1);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_shadowItem1);
                 m_shadowItem1 = shadowItem;
-                m_textPosition1 = pntTextPosition;
-                m_textOrigin1 = pntTextOrigin;
+                m_pnTextLocation1 = pntTextPosition;
+                m_pnTextAnchor1 = pntTextOrigin;
 
-                if (m_hitItems1 != null)
+                if (m_aSelectedStateResizeNibsDD1 != null)
                 {
-                    for (int k = 0; k < m_hitItems1.Length; k++)
-                        RenderHelpers.DisposeItem(m_hitItems1[k]);
+                    for (int k = 0; k < m_aSelectedStateResizeNibsDD1.Length; k++)
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_aSelectedStateResizeNibsDD1[k]);
                 }
-                m_hitItems1 = hitItems;
-                if (m_hitShape1 != hitShape)
-                    RenderHelpers.DisposeItem(m_hitShape1);
-                m_hitShape1 = hitShape;
-                if (m_hitBorder1 != hitBorder)
-                    RenderHelpers.DisposeItem(m_hitBorder1);
-                m_hitBorder1 = hitBorder;
-                if (m_hitArrow1 != hitArrow)
-                    RenderHelpers.DisposeItem(m_hitArrow1);
-                m_hitArrow1 = hitArrow;
+                m_aSelectedStateResizeNibsDD1 = hitItems;
+                if (m_ddSelectedStateRotationNib1 != hitShape)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddSelectedStateRotationNib1);
+                m_ddSelectedStateRotationNib1 = hitShape;
+                if (m_ddSelectedStateAnchorNib1 != hitBorder)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddSelectedStateAnchorNib1);
+                m_ddSelectedStateAnchorNib1 = hitBorder;
+                if (m_ddSelectedStateTargetNib1 != hitArrow)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddSelectedStateTargetNib1);
+                m_ddSelectedStateTargetNib1 = hitArrow;
 
                 // View 1 uses the rounded, transformed corners TL, TR and BL. These give an
                 // axis-aligned box only when the angle is 0.
-                m_movementRect1 = new RectangleRD(drawPts[0].X, drawPts[0].Y, drawPts[1].X - drawPts[0].X, drawPts[2].Y - drawPts[0].Y);
+                m_rectMainBox1 = new RectangleRD(drawPts[0].X, drawPts[0].Y, drawPts[1].X - drawPts[0].X, drawPts[2].Y - drawPts[0].Y);
             }
             // This marks the view as up to date. It runs only after every field of this view has
             // been replaced.
@@ -474,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// The local box spans (0,0) to (w,h), with corners in the order TL, TR, BL, BR, which are
         /// drawPts indices 0 to 3. Both arrays must hold at least 4 elements.
         /// </summary>
-        internal void GetShapeTransform(PointFloat pntCenter, SizeFloat szShapeV, Vector2[] drawPts, PointFloat[] mouseDrawPts,
+        internal void CalculateShapeRenderingParameters(PointFloat pntCenter, SizeFloat szShapeV, Vector2[] drawPts, PointFloat[] mouseDrawPts,
             out Vector2 pntDrawPoint, out Matrix matrixTransform,
             out Vector2 pntAnchor_TL, out Vector2 pntAnchor_TR, out Vector2 pntAnchor_BL)
         {
@@ -525,10 +527,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal virtual void GetGeometryFlags(out bool checkAnchorTargetValidity, out bool doShapeGeometry, 
+        internal virtual void CalculateDrawArrowAndMainBoxFlags(out bool checkAnchorTargetValidity, out bool doShapeGeometry, 
             double dataX, double dataY, int iSeriesIndex = 0)
         {
-            checkAnchorTargetValidity = IsArrowStyle();
+            checkAnchorTargetValidity = IsArrowStyled();
             if (checkAnchorTargetValidity)
             {
                 PointFloat testPoint = GetTargetCoordinate(dataX, dataY, iSeriesIndex);
@@ -548,24 +550,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_style == AnnotationStyle.TriangleArrow;
         }
 
-        internal virtual void GetShapeMetrics(double dataX, double dataY, int iSeriesIndex,
+        internal virtual void CalculateCoordinatesAndSizes(double dataX, double dataY, int iSeriesIndex,
             out PointFloat pntTarget, out PointFloat pntLocation, out SizeFloat szShape, out SizeFloat szOuter,
             bool measureOnly = false)
         {
             pntTarget = GetTargetCoordinate(dataX, dataY, iSeriesIndex);
-            pntLocation = GetLocationScreenPoint(dataX, dataY, iSeriesIndex);
-            szShape = GetShapeSize(dataX, dataY, iSeriesIndex);
-            // The outer size starts equal to the shape size. BuildGeometry enlarges it for
+            pntLocation = GetLocationCoordinate(dataX, dataY, iSeriesIndex);
+            szShape = GetSizeInScreenCoordinates(dataX, dataY, iSeriesIndex);
+            // The outer size starts equal to the shape size. BuildDrawData enlarges it for
             // callouts.
             szOuter = szShape;
         }
 
-        internal bool UseTriangleTextAlignment()
+        internal bool IsAutosizedTriangle()
         {
             return IsAutoSized() && (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow);
         }
 
-        internal bool IsArrowStyle()
+        internal bool IsArrowStyled()
         {
             return m_style == AnnotationStyle.RectangleArrow
                 || m_style == AnnotationStyle.Arrow
@@ -574,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 || m_style == AnnotationStyle.TriangleArrow;
         }
 
-        internal bool HasFill()
+        internal bool IsFilledStyle()
         {
             // Arrow never has a fill, whatever fill style is set.
             return m_style != AnnotationStyle.Arrow
@@ -587,9 +589,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// of that edge next to the middle, on the side nearer the anchor. Example: on an edge of
         /// length 80 the base runs 20–40 or 40–60.
         /// </summary>
-        internal void BuildRectangleGeometry(PointFloat pntCenter, Vector2[] drawPts,
+        internal void MakeBoxAnnotationDrawData(PointFloat pntCenter, Vector2[] drawPts,
             PointFloat pntAnchor,
-            ref RenderItem gLineItem, ref RenderItem gBorderItem)
+            ref DrawData gLineItem, ref DrawData gBorderItem)
         {
             PointFloat tooltipLineLeft = new PointFloat();
             PointFloat tooltipLineRight = new PointFloat();
@@ -717,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts[ip++].Y = tooltipLineRight.Y;
             }
 
-            m_owner.m_rd.CreateFillGeometry(
+            m_chart.m_rd.CreateFillGeometry(
                 ref gLineItem,
                 pnts,
                 m_fillData);
@@ -781,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts2[jp].X = drawPts[0].X;
                 pnts2[jp++].Y = drawPts[0].Y;
 
-                m_owner.m_rd.CreateLineGeometry(
+                m_chart.m_rd.CreateLineGeometry(
                     RenderBrushType.Solid,
                     ref gBorderItem,
                     pnts2,
@@ -790,17 +792,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_colorValue.ToRaw(),
-                    m_lineStyleBorder.RenderColor,
+                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_enumJointMitering,
                     true, false, true
                     );
-                StoreBorderPoints(pnts2);
+                MakeBorderFillRectangle(pnts2);
             }
         }
 
-        internal void BuildEllipseGeometry(Matrix TransMatrix, PointFloat pntCenter, SharpDX.Vector2[] drawPts,
+        internal void MakeEllipseAnnotationDrawData(Matrix TransMatrix, PointFloat pntCenter, SharpDX.Vector2[] drawPts,
             PointFloat pntAnchor, SizeFloat szShapeV,
-            ref RenderItem gLineItem, ref RenderItem gBorderItem)
+            ref DrawData gLineItem, ref DrawData gBorderItem)
         {
             double diagonalLength = szShapeV.Width;
             if (szShapeV.Height > diagonalLength)
@@ -856,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 Array.Resize<PointFloat>(ref pnts2, ip);
             }
-            m_owner.m_rd.CreateFillGeometry(
+            m_chart.m_rd.CreateFillGeometry(
                 ref gLineItem,
                 pnts2,
                 m_fillData);
@@ -873,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 pnts3[iq].X = allPts[0].X;
                 pnts3[iq++].Y = allPts[0].Y;
-                m_owner.m_rd.CreateLineGeometry(
+                m_chart.m_rd.CreateLineGeometry(
                     RenderBrushType.Solid,
                     ref gBorderItem,
                     pnts3,
@@ -882,17 +884,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_colorValue.ToRaw(),
-                    m_lineStyleBorder.RenderColor,
+                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_enumJointMitering,
                     true, false, true
                     );
-                StoreBorderPoints(pnts3);
+                MakeBorderFillRectangle(pnts3);
             }
         }
 
-        internal void BuildTriangleGeometry(Matrix TransMatrix, PointFloat pntCenter, SharpDX.Vector2[] drawPts,
+        internal void MakeTriangleAnnotationDrawData(Matrix TransMatrix, PointFloat pntCenter, SharpDX.Vector2[] drawPts,
             PointFloat pntAnchor, SizeFloat szShapeV,
-            ref RenderItem gLineItem, ref RenderItem gBorderItem)
+            ref DrawData gLineItem, ref DrawData gBorderItem)
         {
             PointFloat[] pnts1 = new PointFloat[3];
             pnts1[0].X = drawPts[0].X;
@@ -911,7 +913,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             pnts2[1].Y = pnts1[1].Y;
             pnts2[2].X = pnts1[2].X;
             pnts2[2].Y = pnts1[2].Y;
-            m_owner.m_rd.CreateFillTriangles(
+            m_chart.m_rd.CreateFillTriangles(
                 ref gLineItem,
                 pnts2,
                 m_fillData,
@@ -929,20 +931,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 pnts3[i].X = pnts1[0].X;
                 pnts3[i++].Y = pnts1[0].Y;                
-                // This overload returns a new item instead of updating one by ref. BuildGeometry
+                // This overload returns a new item instead of updating one by ref. BuildDrawData
                 // then releases the previous border item because the instance differs.
-                gBorderItem = m_owner.m_rd.CreateLineGeometry(
+                gBorderItem = m_chart.m_rd.CreateLineGeometry(
                     pnts3,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_colorValue.ToRaw(),
-                    m_lineStyleBorder.RenderColor,
+                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_enumJointMitering,
                     true, false, true
                     );
-                StoreBorderPoints(pnts3);
+                MakeBorderFillRectangle(pnts3);
             }
         }
     }

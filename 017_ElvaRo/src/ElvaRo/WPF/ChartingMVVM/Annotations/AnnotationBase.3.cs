@@ -9,7 +9,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	/// </summary>
 	public abstract partial class AnnotationBase : DraggableObject, IDDContainer
 	{
-        internal void mudpp(SharpDX.Matrix transform, PointFloat center, PointFloat target, SizeFloat size, ref global::ElvaRo.RenderingEngine.DrawData fillContainer, ref global::ElvaRo.RenderingEngine.DrawData borderContainer, ref global::ElvaRo.RenderingEngine.DrawData spareContainer)
+        internal void MakeRoundedAnnotationDrawData(SharpDX.Matrix transform, PointFloat center, PointFloat target, SizeFloat size, ref global::ElvaRo.RenderingEngine.DrawData fillContainer, ref global::ElvaRo.RenderingEngine.DrawData borderContainer, ref global::ElvaRo.RenderingEngine.DrawData spareContainer)
         {
             float radius = m_iCornerRoundRadius;
             if (size.Width < 2 * radius)
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(topLeftArc);
+                    PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(topLeftArc);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(bottomLeftArc);
+                    PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(bottomLeftArc);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(topRightArc);
+                    PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(topRightArc);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(bottomRightArc);
+                    PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(bottomRightArc);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 Array.Resize<PointFloat>(ref fillVertices, vertexCount);
             }
-            m_chart.m_rd.mtteb(ref fillContainer, fillVertices, mudnv, true);
+            m_chart.m_rd.MakeTriangleDrawData(ref fillContainer, fillVertices, m_iSelectionColor, true);
             // The outline walks the shape clockwise on screen from the top-left arc and closes by
             // repeating its first point. By default it has 4 arcs of quarter + 1 points plus that
             // closing point, which is 4 * quarter + 5.
@@ -612,8 +612,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Otherwise borderContainer and mudne keep whatever they held before.
             if (m_bBorderVisible)
             {
-                borderContainer = m_chart.m_rd.MakeLineDrawData(outline, false, (float)m_lineStyleBorder.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.m_lineState, true, false, true);
-                UpdateBorderBounds(outline);
+                borderContainer = m_chart.m_rd.MakeLineDrawData(outline, false, (float)m_lineStyleBorder.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_lineState, true, false, true);
+                MakeBorderFillRectangle(outline);
             }
         }
 
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// on every side, so a thick stroke stays inside it. For X values from 10 to 30 and a width
         /// of 2, the box starts at 8 and is 24 wide.
         /// </summary>
-        private void UpdateBorderBounds(PointFloat[] points)
+        private void MakeBorderFillRectangle(PointFloat[] points)
         {
             float minX = float.MaxValue;
             float minY = float.MaxValue;
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// This places one of the two locations, chosen by locationIndex, for the given values. It
         /// does nothing until a renderer is attached.
         /// </summary>
-        internal void muagh(double valueX, double valueY, int locationIndex)
+        internal void RebuildDrawDataGDI(double valueX, double valueY, int locationIndex)
         {
             if (m_chart == null || m_chart.m_rd == null)
             {
@@ -664,82 +664,82 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             mudpc(locationIndex, true);
             if (m_chart.m_rdGDI != null)
             {
-                mudpg(true);
+                MeasureAnnotation(true);
             }
             muelq(out var drawArrow, out var drawShape, valueX, valueY, locationIndex);
             PointFloat pnLocation;
             PointFloat point = default(PointFloat);
             PointFloat axisPoint = default(PointFloat);
             PointDoubleXY savedLocation = new PointDoubleXY();
-            // In axis-value mode, the box point is taken from the axes before muelr runs. mudoa is
+            // In axis-value mode, the box point is taken from the axes before muelr runs. m_pnLocationAsAxisValueForGDI is
             // saved at the same time.
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisX != null && m_axisY != null)
             {
-                axisPoint.X = m_axisX.mtyav(mudoa.X, valueX, valueY);
-                axisPoint.Y = m_axisY.mtyav(mudoa.Y);
-                savedLocation.X = mudoa.X;
-                savedLocation.Y = mudoa.Y;
+                axisPoint.X = m_axisX.mtyav(m_pnLocationAsAxisValueForGDI.X, valueX, valueY);
+                axisPoint.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
+                savedLocation.X = m_pnLocationAsAxisValueForGDI.X;
+                savedLocation.Y = m_pnLocationAsAxisValueForGDI.Y;
             }
-            muelr(valueX, valueY, locationIndex, out pnLocation, out point, out var size, out var renderedSize, true);
-            // muelr's box point is replaced by the axis point captured earlier, and mudoa is
+            CalculateCoordinatesAndSizes(valueX, valueY, locationIndex, out pnLocation, out point, out var size, out var renderedSize, true);
+            // muelr's box point is replaced by the axis point captured earlier, and m_pnLocationAsAxisValueForGDI is
             // restored. Whatever muelr did to them is undone, so the position stays fixed to the
             // axis values.
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisX != null && m_axisY != null)
             {
                 point = axisPoint;
-                mudoa.X = savedLocation.X;
-                mudoa.Y = savedLocation.Y;
+                m_pnLocationAsAxisValueForGDI.X = savedLocation.X;
+                m_pnLocationAsAxisValueForGDI.Y = savedLocation.Y;
             }
             // Location 0 and the other location keep separate fields. Every per-location value
-            // written here is read back by mudpr through the same index.
+            // written here is read back by BuildDrawDataGDI through the same index.
             if (locationIndex == 0)
             {
-                mudnh.X = point.X;
-                mudnh.Y = point.Y;
-                mudnf.X = pnLocation.X;
-                mudnf.Y = pnLocation.Y;
-                mudnj = renderedSize;
+                m_pnRenderLocationCoord0.X = point.X;
+                m_pnRenderLocationCoord0.Y = point.Y;
+                m_pnRenderTargetCoord0.X = pnLocation.X;
+                m_pnRenderTargetCoord0.Y = pnLocation.Y;
+                m_renderFillSize0 = renderedSize;
             }
             else
             {                
-                mudni.X = point.X;
-                mudni.Y = point.Y;
-                mudng.X = pnLocation.X;
-                mudng.Y = pnLocation.Y;
-                mudnk = renderedSize;
+                m_pnRenderLocationCoord1.X = point.X;
+                m_pnRenderLocationCoord1.Y = point.Y;
+                m_pnRenderTargetCoord1.X = pnLocation.X;
+                m_pnRenderTargetCoord1.Y = pnLocation.Y;
+                m_renderFillSize1 = renderedSize;
             }
             savedLocation.Dispose();
-            mudpr(locationIndex, drawArrow, drawShape, pnLocation, point, size, renderedSize);
+            BuildDrawDataGDI(locationIndex, drawArrow, drawShape, pnLocation, point, size, renderedSize);
         }
         /// <summary>
         /// This lays out the box, arrow, shape, shadow and text for one location. It marks that
         /// location as done in mudmg only when it reaches the end, so an early return leaves the
         /// flag untouched.
         /// </summary>
-        internal void mudpr(int locationIndex, bool drawArrow, bool drawShape, PointFloat targetPoint, PointFloat boxPoint, SizeFloat size, SizeFloat renderedSize)
+        internal void BuildDrawDataGDI(int locationIndex, bool drawArrow, bool drawShape, PointFloat targetPoint, PointFloat boxPoint, SizeFloat size, SizeFloat renderedSize)
         {
-            muelp(true);
+            FreeDrawDataGDI(true);
             if (m_chart == null || m_chart.m_rdGDI == null)
             {
                 return;
             }
-            // mudnl starts out as the configured anchor. Callouts may move it below so that it
+            // m_pnRenderFillAnchor starts out as the configured anchor. Callouts may move it below so that it
             // stays at the same point when the rendered size grows.
-            mudnl.X = (float)m_pnAnchor.m_dX;
-            mudnl.Y = (float)m_pnAnchor.m_dY;
+            m_pnRenderFillAnchor.X = (float)m_pnAnchor.m_dX;
+            m_pnRenderFillAnchor.Y = (float)m_pnAnchor.m_dY;
             if (locationIndex == 0)
             {
-                mudnh = boxPoint;
-                mudna = size;
+                m_pnRenderLocationCoord0 = boxPoint;
+                m_renderSizeBox0 = size;
                 // Only location 0 pushes its size back into SizeProperty.
-                SetCurrentValue(SizeProperty, mudna);
-                mudnj = renderedSize;
+                SetCurrentValue(SizeProperty, m_renderSizeBox0);
+                m_renderFillSize0 = renderedSize;
             }
             else
             {
-                mudni = boxPoint;
-                mudnb = size;
-                mudnk = renderedSize;
+                m_pnRenderLocationCoord1 = boxPoint;
+                m_renderSizeBox1 = size;
+                m_renderFillSize1 = renderedSize;
             }
             if (drawArrow)
             {
@@ -749,11 +749,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     mudnz = (float)Math.Sqrt(m_dArrowEndAspectRatio);
                 }
-                m_chart.m_rdGDI.mtteg(new PointFloat[2]
+                m_chart.m_rdGDI.MakeLineAndArrowTips(new PointFloat[2]
                 {
                     new PointFloat(boxPoint.X, boxPoint.Y),
                     new PointFloat(targetPoint.X, targetPoint.Y)
-                }, m_lineStyleArrow, m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator, m_arrowStyleEnd, m_fArrowEndWidthMultiplicator, mudnz, out mudlz, out mudma, out mudmb);
+                }, m_lineStyleArrow, m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator, m_arrowStyleEnd, m_fArrowEndWidthMultiplicator, mudnz, out m_ddGDIArrowBeginTip, out mudma, out mudmb);
             }
             SharpDX.Vector2 origin = default(SharpDX.Vector2);
             origin.X = 0f;
@@ -804,29 +804,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             PointFloat centerPoint = new PointFloat(center.X, center.Y);
             if (locationIndex == 0)
             {
-                mudnt = centerPoint;
+                m_pnRenderBoxCenter0 = centerPoint;
             }
             else
             {
-                mudnu = centerPoint;
+                m_pnRenderBoxCenter1 = centerPoint;
             }
             if (drawShape)
             {               
                 if (m_style == AnnotationStyle.Rectangle || m_style == AnnotationStyle.RectangleArrow || m_style == AnnotationStyle.Callout)
                 {
-                    mudps(matrix, centerPoint, corners, out mudmd, out mudmc);
+                    MakeBoxAnnotationDrawDataGDI(matrix, centerPoint, corners, out m_ddGDIFillStencil, out m_ddGDIBorder);
                 }
                 else if (m_style == AnnotationStyle.RoundedRectangle || m_style == AnnotationStyle.RoundedRectangleArrow || m_style == AnnotationStyle.RoundedCallout)
                 {
-                    mudpt(matrix, centerPoint, corners, out mudmd, out mudmc);
+                    MakeRoundedAnnotationDrawDataGDI(matrix, centerPoint, corners, out m_ddGDIFillStencil, out m_ddGDIBorder);
                 }
                 else if (m_style == AnnotationStyle.Ellipse || m_style == AnnotationStyle.EllipseArrow)
                 {
-                    mudpu(matrix, centerPoint, corners, out mudmd, out mudmc);
+                    MakeEllipseAnnotationDrawDataGDI(matrix, centerPoint, corners, out m_ddGDIFillStencil, out m_ddGDIBorder);
                 }
                 else if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    mudpv(matrix, centerPoint, corners, out mudmd, out mudmc);
+                    MakeTriangleAnnotationDrawDataGDI(matrix, centerPoint, corners, out m_ddGDIFillStencil, out m_ddGDIBorder);
                 }
                 // For callouts, the target is projected onto the axis from the centre to the
                 // midpoint of the right side and onto the axis from the centre to the midpoint of
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     SharpDX.Vector2 toSideMid = default(SharpDX.Vector2);
                     toSideMid.X = sideMid.X - center.X;
                     toSideMid.Y = sideMid.Y - center.Y;
-                    float horizontalRatio = jjkve.mtxcu(toTarget, toSideMid);
+                    float horizontalRatio = Tools2D.CalculateScalarVectorProjection(toTarget, toSideMid);
                     SharpDX.Vector2 horizontalProjection = default(SharpDX.Vector2);
                     horizontalProjection.X = horizontalRatio * toSideMid.X;
                     horizontalProjection.Y = horizontalRatio * toSideMid.Y;
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     SharpDX.Vector2 toEdgeMid = default(SharpDX.Vector2);
                     toEdgeMid.X = edgeMid.X - center.X;
                     toEdgeMid.Y = edgeMid.Y - center.Y;
-                    float verticalRatio = jjkve.mtxcu(toTarget, toEdgeMid);
+                    float verticalRatio = Tools2D.CalculateScalarVectorProjection(toTarget, toEdgeMid);
                     SharpDX.Vector2 verticalProjection = default(SharpDX.Vector2);
                     verticalProjection.X = verticalRatio * toEdgeMid.X;
                     verticalProjection.Y = verticalRatio * toEdgeMid.Y;
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // are zero.
                         if (renderedSize.Width != 0f)
                         {
-                            mudnl.X = (float)(m_pnAnchor.m_dX * (double)size.Width / (double)renderedSize.Width);
+                            m_pnRenderFillAnchor.X = (float)(m_pnAnchor.m_dX * (double)size.Width / (double)renderedSize.Width);
                         }
                     }
                     else if (horizontalRatio < -1f)
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         renderedSize.Width += (overshoot - 1f) * halfWidth;
                         if (renderedSize.Width != 0f)
                         {
-                            mudnl.X = (float)(1.0 - (1.0 - m_pnAnchor.m_dX) * (double)size.Width / (double)renderedSize.Width);
+                            m_pnRenderFillAnchor.X = (float)(1.0 - (1.0 - m_pnAnchor.m_dX) * (double)size.Width / (double)renderedSize.Width);
                         }
                     }
                     float halfHeight = size.Height / 2f;
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         renderedSize.Height += (verticalRatio - 1f) * halfHeight;
                         if (renderedSize.Height != 0f)
                         {
-                            mudnl.Y = (float)(1.0 - (1.0 - m_pnAnchor.m_dY) * (double)size.Height / (double)renderedSize.Height);
+                            m_pnRenderFillAnchor.Y = (float)(1.0 - (1.0 - m_pnAnchor.m_dY) * (double)size.Height / (double)renderedSize.Height);
                         }
                     }
                     else if (verticalRatio < -1f)
@@ -899,31 +899,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         renderedSize.Height += (overshoot - 1f) * halfHeight;
                         if (renderedSize.Height != 0f)
                         {
-                            mudnl.Y = (float)((double)size.Height * m_pnAnchor.m_dY / (double)renderedSize.Height);
+                            m_pnRenderFillAnchor.Y = (float)((double)size.Height * m_pnAnchor.m_dY / (double)renderedSize.Height);
                         }
                     }
                     if (locationIndex == 0)
                     {
-                        mudnj = renderedSize;
+                        m_renderFillSize0 = renderedSize;
                     }
                     else
                     {
-                        mudnk = renderedSize;
+                        m_renderFillSize1 = renderedSize;
                     }
                 }
             }
             // The shadow is only built when a border path exists. It is the same polygon moved by
             // the shadow offset and filled with the same colour value as the fill.
-            if (mudmd != null && mudmd.mttbf != null && mudmd.mttbf.Count > 0)
+            if (m_ddGDIFillStencil != null && m_ddGDIFillStencil.mttbf != null && m_ddGDIFillStencil.mttbf.Count > 0)
             {
 
                 float offsetX = m_shadow.m_offset.m_iX;
                 float offsetY = m_shadow.m_offset.m_iY;
-                int count = mudmd.mttbf.Count;
+                int count = m_ddGDIFillStencil.mttbf.Count;
                 PointFloat[] shadowPoints = new PointFloat[count];
                 if (0 < count)
                 {
-                    PointFloat[] borderPoints = mudmd.mttbf.ToArray();
+                    PointFloat[] borderPoints = m_ddGDIFillStencil.mttbf.ToArray();
                     for (int k = 0; k < count; k++)
                     {
                         shadowPoints[k].X = borderPoints[k].X + offsetX;
@@ -931,24 +931,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                 }
                 global::ElvaRo.RenderingEngine.DrawData shadowContainer = null;
-                m_chart.m_rdGDI.mtteb(ref shadowContainer, shadowPoints, ColorRD.FromArgb(mudnv), false);
-                mudme = shadowContainer as jjkqy;               
+                m_chart.m_rdGDI.MakeTriangleDrawData(ref shadowContainer, shadowPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+                m_ddGDIShadowFillStencil = shadowContainer as jjkqy;               
             }
             // The text position is derived from the unexpanded size and the configured anchor, not
             // from the callout growth. The text therefore stays placed relative to the original
             // box.
-            jjkve.mtxct(size, boxPoint, new PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY), m_textStyle.m_enumHorizAlign, m_textStyle.m_enumVertAlign, m_dAngle, m_iAutoSizePadding, out var textLocation, out var textOrigin);
+            Tools2D.CalcLabelTextLocationForRotatedRect(size, boxPoint, new PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY), m_textStyle.m_enumHorizAlign, m_textStyle.m_enumVertAlign, m_dAngle, m_iAutoSizePadding, out var textLocation, out var textOrigin);
             if (locationIndex == 0)
             {
-                mudmw = textLocation;
-                mudmy = textOrigin;
+                m_pnTextLocation0 = textLocation;
+                m_pnTextAnchor0 = textOrigin;
             }
             else
             {
-                mudmx = textLocation;
-                mudmz = textOrigin;
+                m_pnTextLocation1 = textLocation;
+                m_pnTextAnchor1 = textOrigin;
             }
-            mudmg[locationIndex] = true;
+            m_aIsDrawDataDirty[locationIndex] = true;
         }
     }
 }

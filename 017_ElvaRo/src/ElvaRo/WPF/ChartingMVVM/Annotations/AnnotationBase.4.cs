@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Creates Callout Annotation 3D element in local XYZ space.
         /// </summary>
-        private void CreateCalloutShape(Matrix transform, PointFloat center, Vector2[] corners, out global::jjkqy fillElement, out global::jjkqy borderElement)
+        private void MakeBoxAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
         {
             // Both outputs start as null so every early return leaves the caller with no fill and
             // no border element.
@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // shape is just the rectangle of corners.
             if (this.m_style == AnnotationStyle.Callout)
             {
-                PointFloat target = mudnf;
+                PointFloat target = m_pnRenderTargetCoord0;
                 // The edges are tried in a fixed order, 0-1, 2-3, 0-2, then 1-3, and the first one
                 // that MathRoutines.mtwkj accepts wins. At most one hit flag is ever set, and the
                 // fill and border code below depends on that.
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 // The tail base is narrowed to a quarter of the chosen edge. It takes the
                 // quarter-to-half or the half-to-three-quarters stretch, whichever has its outer
-                // point nearer the target mudnf. For an edge 100 units long, the base is 25 units
+                // point nearer the target m_pnRenderTargetCoord0. For an edge 100 units long, the base is 25 units
                 // wide and starts at 25 or at 50.
                 if (hitEdge23 || hitEdge02 || hitEdge01 || hitEdge13)
                 {
@@ -96,8 +96,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.75f);
                     // These are squared distances. They are only compared with each other, so no
                     // square root is needed.
-                    float quarterDistance = (this.mudnf.X - quarter.X) * (this.mudnf.X - quarter.X) + (this.mudnf.Y - quarter.Y) * (this.mudnf.Y - quarter.Y);
-                    float threeQuartersDistance = (this.mudnf.X - threeQuarters.X) * (this.mudnf.X - threeQuarters.X) + (this.mudnf.Y - threeQuarters.Y) * (this.mudnf.Y - threeQuarters.Y);
+                    float quarterDistance = (this.m_pnRenderTargetCoord0.X - quarter.X) * (this.m_pnRenderTargetCoord0.X - quarter.X) + (this.m_pnRenderTargetCoord0.Y - quarter.Y) * (this.m_pnRenderTargetCoord0.Y - quarter.Y);
+                    float threeQuartersDistance = (this.m_pnRenderTargetCoord0.X - threeQuarters.X) * (this.m_pnRenderTargetCoord0.X - threeQuarters.X) + (this.m_pnRenderTargetCoord0.Y - threeQuarters.Y) * (this.m_pnRenderTargetCoord0.Y - threeQuarters.Y);
                     if (quarterDistance < threeQuartersDistance)
                     {
                         tipStart = quarter;
@@ -142,21 +142,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = tipStart.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
             }
             else if (hitEdge01 || hitEdge13)
             {
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
-            fillElement = fill as global::jjkqy;
+            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
             if (this.m_bBorderVisible == true)
             {
                 // The outline is the closed loop 0,1,3,2,0, which is 5 points. A tail inserts 3
@@ -174,8 +174,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -185,8 +185,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -199,8 +199,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
                 }
@@ -210,22 +210,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
                 }
                 // The first corner is repeated to close the outline.
                 borderPoints[borderIndex].X = corners[0].X;
                 borderPoints[borderIndex++].Y = corners[0].Y;
-                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
 
         /// <summary>
         /// Creates Rounded Rectangle Annotation 3D element in local XYZ space.
         /// </summary>
-        private void CreateRoundedRectangleShape(Matrix transform, PointFloat center, Vector2[] corners, out global::jjkqy fillElement, out global::jjkqy borderElement)
+        private void MakeRoundedAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
         {
             fillElement = null;
             borderElement = null;
@@ -236,13 +236,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The corner radius is clamped to half the width and then to half the height, so
             // opposite arcs never overlap. For example, radius 20 on a 30-high box becomes 15.
             float radius = m_iCornerRoundRadius;
-            if (mudna.Width < 2 * radius)
+            if (m_renderSizeBox0.Width < 2 * radius)
             {
-                radius = mudna.Width / 2;
+                radius = m_renderSizeBox0.Width / 2;
             }
-            if (mudna.Height < 2 * radius)
+            if (m_renderSizeBox0.Height < 2 * radius)
             {
-                radius = mudna.Height / 2;
+                radius = m_renderSizeBox0.Height / 2;
             }
             // The segment count grows with the square root of the radius. Line 224 then rounds it
             // up to the next multiple of 4 and always adds at least 4, even when the count is
@@ -279,33 +279,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             Vector2 topEdgeLeft, topLeftCenter, topEdgeRight, topRightCenter;
             Vector2 bottomLeftCenter, bottomEdgeLeft, bottomRightCenter, bottomEdgeRight;
             // The straight edges and the arc centres are laid out in the unrotated box, from 0 to
-            // mudna.Width and from 0 to mudna.Height, before transform is applied.
+            // m_renderSizeBox0.Width and from 0 to m_renderSizeBox0.Height, before transform is applied.
             leftEdgeTop.X = 0; leftEdgeTop.Y = radius;
-            leftEdgeBottom.X = 0; leftEdgeBottom.Y = mudna.Height - radius;
-            rightEdgeTop.X = mudna.Width; rightEdgeTop.Y = radius;
-            rightEdgeBottom.X = mudna.Width; rightEdgeBottom.Y = mudna.Height - radius;
+            leftEdgeBottom.X = 0; leftEdgeBottom.Y = m_renderSizeBox0.Height - radius;
+            rightEdgeTop.X = m_renderSizeBox0.Width; rightEdgeTop.Y = radius;
+            rightEdgeBottom.X = m_renderSizeBox0.Width; rightEdgeBottom.Y = m_renderSizeBox0.Height - radius;
             topEdgeLeft.X = radius; topEdgeLeft.Y = 0;
             topLeftCenter.X = radius; topLeftCenter.Y = radius;
-            topEdgeRight.X = mudna.Width - radius; topEdgeRight.Y = 0;
-            topRightCenter.X = mudna.Width - radius; topRightCenter.Y = radius;
-            bottomLeftCenter.X = radius; bottomLeftCenter.Y = mudna.Height - radius;
-            bottomEdgeLeft.X = radius; bottomEdgeLeft.Y = mudna.Height;
-            bottomRightCenter.X = mudna.Width - radius; bottomRightCenter.Y = mudna.Height - radius;
-            bottomEdgeRight.X = mudna.Width - radius; bottomEdgeRight.Y = mudna.Height;
+            topEdgeRight.X = m_renderSizeBox0.Width - radius; topEdgeRight.Y = 0;
+            topRightCenter.X = m_renderSizeBox0.Width - radius; topRightCenter.Y = radius;
+            bottomLeftCenter.X = radius; bottomLeftCenter.Y = m_renderSizeBox0.Height - radius;
+            bottomEdgeLeft.X = radius; bottomEdgeLeft.Y = m_renderSizeBox0.Height;
+            bottomRightCenter.X = m_renderSizeBox0.Width - radius; bottomRightCenter.Y = m_renderSizeBox0.Height - radius;
+            bottomEdgeRight.X = m_renderSizeBox0.Width - radius; bottomEdgeRight.Y = m_renderSizeBox0.Height;
             //
             Matrix cornerTransform = Matrix.Translation(radius, radius, 0);
             cornerTransform *= transform;
             Vector2.TransformCoordinate(arcTopLeft, ref cornerTransform, arcTopLeft);
             //
-            cornerTransform = Matrix.Translation(radius, mudna.Height - radius, 0);
+            cornerTransform = Matrix.Translation(radius, m_renderSizeBox0.Height - radius, 0);
             cornerTransform *= transform;
             Vector2.TransformCoordinate(arcBottomLeft, ref cornerTransform, arcBottomLeft);
             //
-            cornerTransform = Matrix.Translation(mudna.Width - radius, mudna.Height - radius, 0);
+            cornerTransform = Matrix.Translation(m_renderSizeBox0.Width - radius, m_renderSizeBox0.Height - radius, 0);
             cornerTransform *= transform;
             Vector2.TransformCoordinate(arcBottomRight, ref cornerTransform, arcBottomRight);
             //
-            cornerTransform = Matrix.Translation(mudna.Width - radius, radius, 0);
+            cornerTransform = Matrix.Translation(m_renderSizeBox0.Width - radius, radius, 0);
             cornerTransform *= transform;
             Vector2.TransformCoordinate(arcTopRight, ref cornerTransform, arcTopRight);
             //
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (this.m_style == AnnotationStyle.RoundedCallout)
             {
                 bool found = false;
-                PointFloat target = mudnf;
+                PointFloat target = m_pnRenderTargetCoord0;
                 //
                 if (found == false)
                 {
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // For a corner the whole arc is passed in. The tail base then spans the arc
                     // from its first point to its last, and it is not narrowed the way straight
                     // edges are.
-                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcTopLeft);
+                    PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcTopLeft);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (found == false)
                 {
-                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcBottomLeft);
+                    PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcBottomLeft);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (found == false)
                 {
-                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcTopRight);
+                    PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcTopRight);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (found == false)
                 {
-                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcBottomRight);
+                    PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcBottomRight);
                     if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
@@ -436,8 +436,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 PointFloat quarter = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.25f);
                 PointFloat half = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.5f);
                 PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.75f);
-                float quarterDistance = (this.mudnf.X - quarter.X) * (this.mudnf.X - quarter.X) + (this.mudnf.Y - quarter.Y) * (this.mudnf.Y - quarter.Y);
-                float threeQuartersDistance = (this.mudnf.X - threeQuarters.X) * (this.mudnf.X - threeQuarters.X) + (this.mudnf.Y - threeQuarters.Y) * (this.mudnf.Y - threeQuarters.Y);
+                float quarterDistance = (this.m_pnRenderTargetCoord0.X - quarter.X) * (this.m_pnRenderTargetCoord0.X - quarter.X) + (this.m_pnRenderTargetCoord0.Y - quarter.Y) * (this.m_pnRenderTargetCoord0.Y - quarter.Y);
+                float threeQuartersDistance = (this.m_pnRenderTargetCoord0.X - threeQuarters.X) * (this.m_pnRenderTargetCoord0.X - threeQuarters.X) + (this.m_pnRenderTargetCoord0.Y - threeQuarters.Y) * (this.m_pnRenderTargetCoord0.Y - threeQuarters.Y);
                 if (quarterDistance < threeQuartersDistance)
                 {
                     tipStart = quarter;
@@ -477,8 +477,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = topLeftCenter.Y;
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
@@ -504,8 +504,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = bottomLeftCenter.Y;
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
@@ -531,8 +531,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = bottomRightCenter.Y;
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
@@ -558,8 +558,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = topRightCenter.Y;
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
@@ -626,8 +626,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
@@ -637,8 +637,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = tipStart.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
             }
             else if (hitBottom)
             {
@@ -646,15 +646,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = tipStart.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
             }
             else if (hitRight)
             {
                 fillPoints[index].X = tipStart.X;
                 fillPoints[index++].Y = tipStart.Y;
-                fillPoints[index].X = mudnf.X;
-                fillPoints[index++].Y = mudnf.Y;
+                fillPoints[index].X = m_pnRenderTargetCoord0.X;
+                fillPoints[index++].Y = m_pnRenderTargetCoord0.Y;
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
@@ -666,8 +666,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
-            fillElement = fill as global::jjkqy;
+            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
             // 
             if (this.m_bBorderVisible == true)
             {
@@ -693,8 +693,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -710,8 +710,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -719,8 +719,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -736,8 +736,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -745,8 +745,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -764,8 +764,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
                 }
@@ -773,8 +773,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
                 }
@@ -790,8 +790,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     borderPoints[borderIndex].X = tipEnd.X;
                     borderPoints[borderIndex++].Y = tipEnd.Y;
-                    borderPoints[borderIndex].X = mudnf.X;
-                    borderPoints[borderIndex++].Y = mudnf.Y;
+                    borderPoints[borderIndex].X = m_pnRenderTargetCoord0.X;
+                    borderPoints[borderIndex++].Y = m_pnRenderTargetCoord0.Y;
                     borderPoints[borderIndex].X = tipStart.X;
                     borderPoints[borderIndex++].Y = tipStart.Y;
                 }
@@ -799,14 +799,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // the tail start.
                 borderPoints[borderIndex].X = borderPoints[0].X;
                 borderPoints[borderIndex++].Y = borderPoints[0].Y;
-                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
 
         /// <summary>
         /// Creates Ellipse Annotation 3D element in local XYZ space.
         /// </summary>
-        private void CreateEllipseShape(Matrix transform, PointFloat center, Vector2[] corners, out global::jjkqy fillElement, out global::jjkqy borderElement)
+        private void MakeEllipseAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
         {
             fillElement = null;
             borderElement = null;
@@ -816,10 +816,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // The segment count follows the larger side, so a long thin ellipse gets as many
             // segments as a circle of that diameter. For a 50-wide box: 4 + 2*10 = 24.
-            double largestSide = mudna.Width;
-            if (mudna.Height > largestSide)
+            double largestSide = m_renderSizeBox0.Width;
+            if (m_renderSizeBox0.Height > largestSide)
             {
-                largestSide = mudna.Height;
+                largestSide = m_renderSizeBox0.Height;
             }
             int segmentCount = 4 + 2 * (int)(Math.Sqrt(2 * largestSide));
             // A circle of radius 0.5 has a diameter of 1. Scaling by Width and Height therefore
@@ -834,8 +834,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 rotation = Matrix.RotationZ((pointIndex + 1) * 2f * MathUtil.Pi / segmentCount);
             }
 
-            Matrix scaling = Matrix.Scaling(mudna.Width, mudna.Height, 1);
-            Matrix translation = Matrix.Translation(mudna.Width / 2, mudna.Height / 2, 0);
+            Matrix scaling = Matrix.Scaling(m_renderSizeBox0.Width, m_renderSizeBox0.Height, 1);
+            Matrix translation = Matrix.Translation(m_renderSizeBox0.Width / 2, m_renderSizeBox0.Height / 2, 0);
             // Scaling must come before translation, or the offset would be scaled as well.
             Matrix ellipseTransform = scaling * translation * transform;
             Vector2.TransformCoordinate(ellipsePoints, ref ellipseTransform, ellipsePoints);
@@ -867,8 +867,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
-            fillElement = fill as global::jjkqy;
+            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
             // 
             if (this.m_bBorderVisible == true)
             {
@@ -882,14 +882,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 borderPoints[borderIndex].X = ellipsePoints[0].X;
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
-                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
 
         /// <summary>
         /// Creates Pointer Annotation 3D element in local XYZ space.
         /// </summary>
-        private void CreatePointerShape(Matrix transform, PointFloat center, Vector2[] corners, out global::jjkqy fillElement, out global::jjkqy borderElement)
+        private void MakeTriangleAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
         {
             fillElement = null;
             borderElement = null;
@@ -915,8 +915,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[2].X = trianglePoints[2].X;
             fillPoints[2].Y = trianglePoints[2].Y;
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
-            fillElement = fill as global::jjkqy;
+            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
             //
             if (this.m_bBorderVisible == true)
             {
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The first vertex is repeated to close the outline.
                 borderPoints[borderIndex].X = trianglePoints[0].X;
                 borderPoints[borderIndex++].Y = trianglePoints[0].Y;
-                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
         #endregion

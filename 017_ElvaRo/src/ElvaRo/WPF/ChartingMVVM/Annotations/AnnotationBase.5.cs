@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalEnums;
 using System.Linq;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
@@ -21,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         //-----------------------------------------------------------------------------------------------------
 
-        internal void mudpw(SharpDX.Vector2[] corners, ElvaRo.RenderingDefinitions.PointFloat anchorPoint, ElvaRo.RenderingDefinitions.PointFloat targetPoint, out global::ElvaRo.RenderingEngine.DrawData[] resizeNibs, out global::ElvaRo.RenderingEngine.DrawData rotateNib, out global::ElvaRo.RenderingEngine.DrawData anchorNib, out global::ElvaRo.RenderingEngine.DrawData targetNib)
+        internal void MakeSelectedStateNibsDrawData(SharpDX.Vector2[] corners, ElvaRo.RenderingDefinitions.PointFloat anchorPoint, ElvaRo.RenderingDefinitions.PointFloat targetPoint, out global::ElvaRo.RenderingEngine.DrawData[] resizeNibs, out global::ElvaRo.RenderingEngine.DrawData rotateNib, out global::ElvaRo.RenderingEngine.DrawData anchorNib, out global::ElvaRo.RenderingEngine.DrawData targetNib)
         {
             // Builds the resize, rotate, anchor and target nibs from the four corners. Every
             // output starts null and stays null when there is no rendering engine or when the
@@ -65,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_bAllowResizeByMouse)
             {
                 // Slot layout is fixed: 0 to 3 hold nibs at corners[0..3], 4 the top-edge
-                // midpoint, 5 right, 6 bottom and 7 left. The resize switch in muegv reads the
+                // midpoint, 5 right, 6 bottom and 7 left. The resize switch in InteractiveDeviceStateChanged reads the
                 // same indices, so the two must be kept in step.
                 resizeNibs = new global::ElvaRo.RenderingEngine.DrawData[8];
 
@@ -82,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 // Corner nibs turn by the annotation angle plus 45 degrees, while side nibs below
                 // use the plain angle.
-                global::jjkok cornerStyle = new global::jjkok(global::jjkmt.mtsjl,
+                global::ElvaRo.RenderingDefinitions.PointShapeData cornerStyle = new global::ElvaRo.RenderingDefinitions.PointShapeData(global::ElvaRo.RenderingDefinitions.Shape.Rectangle,
                     nibWidth, nibHeight, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle + 45.0f, 1.0f);
                 for (int i = 0; i < 4; i++)
                 {
@@ -91,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         cornerStyle, false, false, null, PointColoringTarget.Off);
                 }
 
-                global::jjkok sideStyle = new global::jjkok(global::jjkmt.mtsjl,
+                global::ElvaRo.RenderingDefinitions.PointShapeData sideStyle = new global::ElvaRo.RenderingDefinitions.PointShapeData(global::ElvaRo.RenderingDefinitions.Shape.Rectangle,
                     nibWidth, nibHeight, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
 
                 engine.MakeShapeListDrawData(ref resizeNibs[4],
@@ -113,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 float width = (float)(12.0 * m_nibStyle.m_dSizeFactor);
                 float height = (float)(14.0 * m_nibStyle.m_dSizeFactor);
 
-                global::jjkok rotateStyle = new global::jjkok(global::jjkmt.mtsjn,
+                global::ElvaRo.RenderingDefinitions.PointShapeData rotateStyle = new global::ElvaRo.RenderingDefinitions.PointShapeData(global::ElvaRo.RenderingDefinitions.Shape.Flag,
                     width, height, nibColor.ToArgb(), darkColor.ToArgb(), darkColor.ToArgb(), darkColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
                 engine.MakeShapeListDrawData(ref rotateNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
@@ -125,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 float width = (float)(13.0 * m_nibStyle.m_dSizeFactor);
                 float height = (float)(13.0 * m_nibStyle.m_dSizeFactor);
 
-                global::jjkok anchorStyle = new global::jjkok(global::jjkmt.mtshn,
+                global::ElvaRo.RenderingDefinitions.PointShapeData anchorStyle = new global::ElvaRo.RenderingDefinitions.PointShapeData(global::ElvaRo.RenderingDefinitions.Shape.Circle,
                     width, height, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
                 engine.MakeShapeListDrawData(ref anchorNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(anchorPoint.X, anchorPoint.Y) },
@@ -139,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 // Unlike the other nibs, the target nib is given an angle of 0, so it does not
                 // turn with the annotation.
-                global::jjkok targetStyle = new global::jjkok(global::jjkmt.mtsjp,
+                global::ElvaRo.RenderingDefinitions.PointShapeData targetStyle = new global::ElvaRo.RenderingDefinitions.PointShapeData(global::ElvaRo.RenderingDefinitions.Shape.Cross,
                     width, height, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, 0.0f, 3.0f);
                 engine.MakeShapeListDrawData(ref targetNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(targetPoint.X, targetPoint.Y) },
@@ -149,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         //-----------------------------------------------------------------------------------------------------
 
-        internal override bool muegv(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::jjkro source, bool suppressCursor, bool outsideGraphMargins, bool passThrough)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus source, bool suppressCursor, bool outsideGraphMargins, bool passThrough)
         {
             // The previous hovered part is kept so a plain pointer move can tell whether the
             // hovered part changed. mudml is cleared before the early returns, so a hidden or
@@ -163,16 +164,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 return false;
             }
-            global::ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.mtutn;
+            global::ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.m_d2UserInteractiveDeviceEventCoord;
 
             float mouseX = (float)mousePosition.X, mouseY = (float)mousePosition.Y;
             int sweepPageIndex = DetectPositionOverSweepPageIndex((int)mouseX);
 
-            bool handled = base.muegv(args, eventType, global::jjkro.mttmw, suppressCursor, outsideGraphMargins, passThrough);
+            bool handled = base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, suppressCursor, outsideGraphMargins, passThrough);
 
-            bool constrain = (m_chart.mtvhu() & global::jjkrp.mttmz) != 0;
+            bool constrain = (m_chart.GetModifierKeys() & global::jjkrp.mttmz) != 0;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
-            bool anyButtonPressed = args.mtxav();
+            bool anyButtonPressed = args.IsAnyButtonPressed();
 
             // While another object owns the pointer, the event is reported as handled and nothing
             // here changes.
@@ -201,12 +202,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The location is captured at press because the drag code later adds the drag offset
             // to these values. Without this snapshot the offsets would pile up from event to
             // event.
-            if (eventType == UserInteractiveDeviceEventType.ButtonPressed && !showSuppressingVisual)
+            if (eventType == UserInteractiveDeviceEventType.ButtonDown && !showSuppressingVisual)
             {
-                mudoc.X = (float)m_pnLocationScreenCoords.m_dX;
-                mudoc.Y = (float)m_pnLocationScreenCoords.m_dY;
-                mudod.X = (float)m_pnLocationRelativeOffset.m_dX;
-                mudod.Y = (float)m_pnLocationRelativeOffset.m_dY;
+                m_pnScreenLocationOnMouseDown.X = (float)m_pnLocationScreenCoords.m_dX;
+                m_pnScreenLocationOnMouseDown.Y = (float)m_pnLocationScreenCoords.m_dY;
+                m_pnRelativeOffsetOnMouseDown.X = (float)m_pnLocationRelativeOffset.m_dX;
+                m_pnRelativeOffsetOnMouseDown.Y = (float)m_pnLocationRelativeOffset.m_dY;
             }
 
 
@@ -220,21 +221,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // only target move does not make a click select the annotation.
                     if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse)
                     {
-                        mtwlz = true;
-                        SetCurrentValue(SelectedProperty, mtwlz);
+                        m_bSelected = true;
+                        SetCurrentValue(SelectedProperty, m_bSelected);
                         handled = true;
                         m_bRefreshDraw = true;
-                        FreeDrawData(jjkru.mttnv);
+                        FreeDrawData(FreeDrawDataReason.MouseEvent);
                     }
                 }
 
                 if (m_interactionState == InteractionState.ContextMenuSelecting)
                 {
-                    mtwlz = false;
-                    SetCurrentValue(SelectedProperty, mtwlz);
+                    m_bSelected = false;
+                    SetCurrentValue(SelectedProperty, m_bSelected);
                     handled = true;
                     m_bRefreshDraw = true;
-                    FreeDrawData(jjkru.mttnv);
+                    FreeDrawData(FreeDrawDataReason.MouseEvent);
                 }
 
                 return handled;
@@ -247,61 +248,61 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (!showSuppressingVisual)
                 {
-                    mudms.X = mouseX;
-                    mudms.Y = mouseY;
-                    mudod.Y = (float)m_pnLocationRelativeOffset.m_dY;
-                    mudod.X = (float)m_pnLocationRelativeOffset.m_dX;
+                    m_pnMouseDownCoord.X = mouseX;
+                    m_pnMouseDownCoord.Y = mouseY;
+                    m_pnRelativeOffsetOnMouseDown.Y = (float)m_pnLocationRelativeOffset.m_dY;
+                    m_pnRelativeOffsetOnMouseDown.X = (float)m_pnLocationRelativeOffset.m_dX;
 
-                    mudmt.X = (float)m_pnAnchor.m_dX;
-                    mudmt.Y = (float)m_pnAnchor.m_dY;
+                    m_pnAnchorOnMouseDown.X = (float)m_pnAnchor.m_dX;
+                    m_pnAnchorOnMouseDown.Y = (float)m_pnAnchor.m_dY;
 
                     ResetWheelState();
 
                     // Each sweep page keeps its own set of fields. Page 0 copies from
-                    // mudnm/mudna/mudnh/mudnt/mudnf and page 1 from mudnn/mudnb/mudni/mudnu/mudng.
+                    // m_bodyCorners/m_renderSizeBox0/m_pnRenderLocationCoord0/m_pnRenderBoxCenter0/m_pnRenderTargetCoord0 and page 1 from m_bodyCornersRotated/m_renderSizeBox1/m_pnRenderLocationCoord1/m_pnRenderBoxCenter1/m_pnRenderTargetCoord1.
                     // Any other index leaves both snapshots untouched.
                     if (sweepPageIndex == 0)
                     {
                         for (int i = 0; i < 4; i++)
                         {
-                            mudno[i] = mudnm[i];
+                            m_textCorners[i] = m_bodyCorners[i];
                         }
 
-                        mudmm = mudna;
-                        mudmo = mudnh;
-                        mudmq = mudnt;
-                        mudmu.X = mudnf.X;
-                        mudmu.Y = mudnf.Y;
+                        m_renderSizeBoxMouseDown0 = m_renderSizeBox0;
+                        m_pnRenderLocationCoordOnMouseDown0 = m_pnRenderLocationCoord0;
+                        m_pnRenderBoxCenterMouseDown0 = m_pnRenderBoxCenter0;
+                        m_pnTargetCoordOnMouseDown0.X = m_pnRenderTargetCoord0.X;
+                        m_pnTargetCoordOnMouseDown0.Y = m_pnRenderTargetCoord0.Y;
                     }
                     else if (sweepPageIndex == 1)
                     {
                         for (int i = 0; i < 4; i++)
                         {
-                            mudnp[i] = mudnn[i];
+                            m_textCornersRotated[i] = m_bodyCornersRotated[i];
                         }
 
-                        mudmn = mudnb;
-                        mudmp = mudni;
-                        mudmr = mudnu;
-                        mudmv.X = mudng.X;
-                        mudmv.Y = mudng.Y;
+                        m_renderSizeBoxMouseDown1 = m_renderSizeBox1;
+                        m_pnRenderLocationCoordOnMouseDown1 = m_pnRenderLocationCoord1;
+                        m_pnRenderBoxCenterMouseDown1 = m_pnRenderBoxCenter1;
+                        m_pnTargetCoordOnMouseDown1.X = m_pnRenderTargetCoord1.X;
+                        m_pnTargetCoordOnMouseDown1.Y = m_pnRenderTargetCoord1.Y;
                     }
                 }
             }
 
-            if (mtwlz)
+            if (m_bSelected)
             {
                 handled = true;
 
                 // Falls back to the page-0 corners for any page index other than 1.
-                global::ElvaRo.RenderingDefinitions.PointFloat[] corners = mudno;
+                global::ElvaRo.RenderingDefinitions.PointFloat[] corners = m_textCorners;
                 if (sweepPageIndex == 0)
                 {
-                    corners = mudno;
+                    corners = m_textCorners;
                 }
                 else if (sweepPageIndex == 1)
                 {
-                    corners = mudnp;
+                    corners = m_textCornersRotated;
                 }
 
                 // Detect User Over from Nibs
@@ -311,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // this event does no move processing below.
                     if (m_eMouseOverState == MouseOverState.AnchorNib)
                     {
-                        m_eSelectedState = lbsgh.mudro;
+                        m_eSelectedState = SelectedState.AdjustingAnchor;
                         if (!suppressCursor) SetChartCursor(MouseCursors.Hand);
                         return true;
                     }
@@ -325,33 +326,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // The start angle and the start pointer direction are both saved, so
                         // rotation follows the change in pointer angle rather than the absolute
                         // pointer angle.
-                        m_eSelectedState = lbsgh.mudrq;
+                        m_eSelectedState = SelectedState.Rotating;
 
-                        mudmi = m_dAngle;
+                        m_dAngleOnRotateStart = m_dAngle;
 
                         double dx = 0.0;
                         double dy = 0.0;
 
                         if (sweepPageIndex == 0)
                         {
-                            dx = mouseX - mudnh.X;
+                            dx = mouseX - m_pnRenderLocationCoord0.X;
                             // The y difference is taken as centre minus pointer because screen y
                             // grows downward. This makes the measured angle grow counter-clockwise
                             // on screen.
-                            dy = mudnh.Y - mouseY;
+                            dy = m_pnRenderLocationCoord0.Y - mouseY;
                         }
                         else if (sweepPageIndex == 1)
                         {
-                            dx = mouseX - mudni.X;
-                            dy = mudni.Y - mouseY;
+                            dx = mouseX - m_pnRenderLocationCoord1.X;
+                            dy = m_pnRenderLocationCoord1.Y - mouseY;
                         }
 
                         double length = Math.Sqrt(dx * dx + dy * dy);
                         dx /= length;
                         dy /= length;
-                        mudoe = Math.Atan2(dy, dx);
+                        m_dAngleStart = Math.Atan2(dy, dx);
 
-                        mudof = m_dAngle;
+                        m_dOrigAngle = m_dAngle;
 
                         if (!suppressCursor) SetChartCursor(MouseCursors.Rotate);
                         m_interactionState = UserInteractiveObject.InteractionState.Rotate;
@@ -383,18 +384,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                     if (sweepPageIndex == 0)
                     {
-                        renderCenter = mudmo;
-                        targetCenter = mudmu;
-                        resizeCenter = mudmq;
+                        renderCenter = m_pnRenderLocationCoordOnMouseDown0;
+                        targetCenter = m_pnTargetCoordOnMouseDown0;
+                        resizeCenter = m_pnRenderBoxCenterMouseDown0;
                     }
                     else if (sweepPageIndex == 1)
                     {
-                        renderCenter = mudmp;
-                        targetCenter = mudmv;
-                        resizeCenter = mudmr;
+                        renderCenter = m_pnRenderLocationCoordOnMouseDown1;
+                        targetCenter = m_pnTargetCoordOnMouseDown1;
+                        resizeCenter = m_pnRenderBoxCenterMouseDown1;
                     }
 
-                    if (m_eSelectedState == lbsgh.mudrq)
+                    if (m_eSelectedState == SelectedState.Rotating)
                     {
                         // Rotate
                         double dx = 0.0;
@@ -402,13 +403,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                         if (sweepPageIndex == 0)
                         {
-                            dx = mouseX - mudnh.X;
-                            dy = mudnh.Y - mouseY;
+                            dx = mouseX - m_pnRenderLocationCoord0.X;
+                            dy = m_pnRenderLocationCoord0.Y - mouseY;
                         }
                         else if (sweepPageIndex == 1)
                         {
-                            dx = mouseX - mudni.X;
-                            dy = mudni.Y - mouseY;
+                            dx = mouseX - m_pnRenderLocationCoord1.X;
+                            dy = m_pnRenderLocationCoord1.Y - mouseY;
                         }
 
                         double length = Math.Sqrt(dx * dx + dy * dy);
@@ -419,9 +420,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // Example: the start angle is 30 and the pointer started straight right of
                         // the centre. If it is now straight above, atan2 gives pi/2, the delta is
                         // 90 degrees and the new angle is 120.
-                        double angleDelta = Math.Atan2(dy, dx) - mudoe;
+                        double angleDelta = Math.Atan2(dy, dx) - m_dAngleStart;
 
-                        m_dAngle = mudof + MathRoutines.RadiansAsDegrees(angleDelta);
+                        m_dAngle = m_dOrigAngle + MathRoutines.RadiansAsDegrees(angleDelta);
 
 
                         // The C# remainder keeps the sign of the dividend, so 370 becomes 10 but
@@ -455,13 +456,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // A handler may set CancelRendering. That choice becomes the 32768 bit in
                         // the settings passed to muegl, and the same bit is used in every branch
                         // below.
-                        if (mudoj != null)
+                        if (RotatedByUser != null)
                         {
                             RotatedByUserEventArgs eas = new RotatedByUserEventArgs();
                             eas.Annotation = this;
                             eas.CancelRendering = cancelRendering;
                             eas.NewAngle = m_dAngle;
-                            mudoj(this, eas);
+                            RotatedByUser(this, eas);
                             cancelRendering = eas.CancelRendering;
                         }
                         if (cancelRendering)
@@ -470,28 +471,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         muegl(this, this, modifiedSettings, "");
                     }
-                    else if ((m_eSelectedState == lbsgh.mudrp) && (mudmk >= 0) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == SelectedState.Resizing) && (m_iMouseOverResizeNibIndexMouseDown >= 0) && sweepPageIndex != -1)
                     {
-                        // This branch runs only when a resize nib was captured at press (mudmk >=
+                        // This branch runs only when a resize nib was captured at press (m_iMouseOverResizeNibIndexMouseDown >=
                         // 0). Each delta stays 0 unless the chosen case sets it.
                         float left = 0.0f, right = 0.0f, top = 0.0f, bottom = 0.0f;
 
                         float halfWidth = 0.0f, halfHeight = 0.0f;
                         if (sweepPageIndex == 0)
                         {
-                            halfWidth = mudmm.Width * 0.5f;
-                            halfHeight = mudmm.Height * 0.5f;
+                            halfWidth = m_renderSizeBoxMouseDown0.Width * 0.5f;
+                            halfHeight = m_renderSizeBoxMouseDown0.Height * 0.5f;
                         }
                         else if (sweepPageIndex == 1)
                         {
-                            halfWidth = mudmn.Width * 0.5f;
-                            halfHeight = mudmn.Height * 0.5f;
+                            halfWidth = m_renderSizeBoxMouseDown1.Width * 0.5f;
+                            halfHeight = m_renderSizeBoxMouseDown1.Height * 0.5f;
                         }
 
                         // Case numbers match the nib slots: 0 to 3 are corners, each moving its
                         // two adjoining edges, and 4 to 7 are top, right, bottom and left. A
                         // positive delta moves an edge outward from the frozen centre.
-                        switch (mudmk)
+                        switch (m_iMouseOverResizeNibIndexMouseDown)
                         {
                             case 0:
                                 if (constrain)
@@ -501,15 +502,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                                     // sizes 30 and 40 give a half diagonal of 50, so a diagonal
                                     // delta of 10 becomes 8 vertically and 6 horizontally.
                                     float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
-                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[0], mouseX, mouseY, halfDiagonal, resizeCenter);
+                                    float diagonalDelta = CalcDiagonalDeltaFromCornerToCurrentMousePosition(corners[0], mouseX, mouseY, halfDiagonal, resizeCenter);
 
                                     top = diagonalDelta * halfHeight / halfDiagonal;
                                     left = halfWidth * diagonalDelta / halfDiagonal;
                                 }
                                 else
                                 {
-                                    top = ComputeEdgeResizeDelta(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
-                                    left = ComputeEdgeResizeDelta(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
+                                    top = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
+                                    left = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
                                 }
                                 break;
 
@@ -517,15 +518,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                                 if (constrain)
                                 {
                                     float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
-                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[1], mouseX, mouseY, halfDiagonal, resizeCenter);
+                                    float diagonalDelta = CalcDiagonalDeltaFromCornerToCurrentMousePosition(corners[1], mouseX, mouseY, halfDiagonal, resizeCenter);
 
                                     top = diagonalDelta * halfHeight / halfDiagonal;
                                     right = halfWidth * diagonalDelta / halfDiagonal;
                                 }
                                 else
                                 {
-                                    top = ComputeEdgeResizeDelta(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
-                                    right = ComputeEdgeResizeDelta(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
+                                    top = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
+                                    right = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
                                 }
                                 break;
 
@@ -533,15 +534,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                                 if (constrain)
                                 {
                                     float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
-                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[2], mouseX, mouseY, halfDiagonal, resizeCenter);
+                                    float diagonalDelta = CalcDiagonalDeltaFromCornerToCurrentMousePosition(corners[2], mouseX, mouseY, halfDiagonal, resizeCenter);
 
                                     bottom = diagonalDelta * halfHeight / halfDiagonal;
                                     left = halfWidth * diagonalDelta / halfDiagonal;
                                 }
                                 else
                                 {
-                                    bottom = ComputeEdgeResizeDelta(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
-                                    left = ComputeEdgeResizeDelta(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
+                                    bottom = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
+                                    left = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
                                 }
                                 break;
 
@@ -549,37 +550,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                                 if (constrain)
                                 {
                                     float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
-                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[3], mouseX, mouseY, halfDiagonal, resizeCenter);
+                                    float diagonalDelta = CalcDiagonalDeltaFromCornerToCurrentMousePosition(corners[3], mouseX, mouseY, halfDiagonal, resizeCenter);
 
                                     bottom = diagonalDelta * halfHeight / halfDiagonal;
                                     right = halfWidth * diagonalDelta / halfDiagonal;
                                 }
                                 else
                                 {
-                                    bottom = ComputeEdgeResizeDelta(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
-                                    right = ComputeEdgeResizeDelta(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
+                                    bottom = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
+                                    right = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
                                 }
                                 break;
 
                             case 4:
-                                top = ComputeEdgeResizeDelta(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
+                                top = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
                                 // With constrain on, the opposite edge gets the same delta, so the
                                 // box grows or shrinks evenly about its centre.
                                 if (constrain) bottom = top;
                                 break;
 
                             case 5:
-                                right = ComputeEdgeResizeDelta(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
+                                right = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
                                 if (constrain) left = right;
                                 break;
 
                             case 6:
-                                bottom = ComputeEdgeResizeDelta(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
+                                bottom = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
                                 if (constrain) top = bottom;
                                 break;
 
                             case 7:
-                                left = ComputeEdgeResizeDelta(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
+                                left = CalcDeltaFromCenterOfEdgeToCurrentMousePosition(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
                                 if (constrain) right = left;
                                 break;
                         }
@@ -587,19 +588,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // The frozen snapshot for the current page is passed so the new shape is
                         // always rebuilt from press-time geometry plus the deltas.
                         if (sweepPageIndex == 0)
-                            mueln(mudmo, mudno, mudmm, mudmq, mudmo,
+                            mueln(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
                                 top, right, bottom, left, true);
                         else if (sweepPageIndex == 1)
-                            mueln(mudmp, mudnp, mudmn, mudmr, mudmp,
+                            mueln(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
                                 top, right, bottom, left, true);
                     }
-                    else if ((m_eSelectedState == lbsgh.mudro) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == SelectedState.AdjustingAnchor) && sweepPageIndex != -1)
                     {
                         // The gap between the press point and the render centre is removed, so the
                         // anchor does not jump to wherever the nib was grabbed.
                         SharpDX.Vector2 downOffset;
-                        downOffset.X = mudms.X - renderCenter.X;
-                        downOffset.Y = mudms.Y - renderCenter.Y;
+                        downOffset.X = m_pnMouseDownCoord.X - renderCenter.X;
+                        downOffset.Y = m_pnMouseDownCoord.Y - renderCenter.Y;
 
                         float pointerX = mouseX - downOffset.X;
                         float pointerY = mouseY - downOffset.Y;
@@ -618,17 +619,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                         // Both anchor components are measured from corners[2], along the edge to
                         // corners[3] and along the edge to corners[0].
-                        float anchorX = global::jjkve.mtxcu(fromCorner, horizontalEdge);
-                        float anchorY = global::jjkve.mtxcu(fromCorner, verticalEdge);
+                        float anchorX = Tools2D.CalculateScalarVectorProjection(fromCorner, horizontalEdge);
+                        float anchorY = Tools2D.CalculateScalarVectorProjection(fromCorner, verticalEdge);
                         m_pnAnchor.m_dX = anchorX;
                         // Y is flipped because the vertical edge runs from corners[2] toward
                         // corners[0], while the anchor's Y is stored from the opposite side.
                         m_pnAnchor.m_dY = 1.0 - anchorY;
-                        m_pnAnchor.mtucq();
+                        m_pnAnchor.UpdateDPValues();
 
                         // Only in these two secondary-dragging modes does moving the anchor also
                         // move the location by the pointer travel since press.
-                        if (m_bAllowSecondaryDragging == lyfvx.mtwna || m_bAllowSecondaryDragging == lyfvx.mtwnb)
+                        if (m_bAllowSecondaryDragging == MultipleMouseMoveObjects.mtwna || m_bAllowSecondaryDragging == MultipleMouseMoveObjects.mtwnb)
                         {
                             if (m_locationCoordSystem == CoordinateSystem.AxisValues)
                             {
@@ -636,21 +637,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             }
                             else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                             {
-                                m_pnLocationScreenCoords.m_dX = mudoc.X + (mouseX - mudms.X);
-                                m_pnLocationScreenCoords.m_dY = mudoc.Y + (mouseY - mudms.Y);
-                                m_pnLocationScreenCoords.mtucq();
+                                m_pnLocationScreenCoords.m_dX = m_pnScreenLocationOnMouseDown.X + (mouseX - m_pnMouseDownCoord.X);
+                                m_pnLocationScreenCoords.m_dY = m_pnScreenLocationOnMouseDown.Y + (mouseY - m_pnMouseDownCoord.Y);
+                                m_pnLocationScreenCoords.UpdateDPValues();
                             }
                             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                             {
-                                m_pnLocationRelativeOffset.m_dX = mudod.X + (mouseX - mudms.X);
-                                m_pnLocationRelativeOffset.m_dY = mudod.Y + (mouseY - mudms.Y);
-                                m_pnLocationRelativeOffset.mtucq();
+                                m_pnLocationRelativeOffset.m_dX = m_pnRelativeOffsetOnMouseDown.X + (mouseX - m_pnMouseDownCoord.X);
+                                m_pnLocationRelativeOffset.m_dY = m_pnRelativeOffsetOnMouseDown.Y + (mouseY - m_pnMouseDownCoord.Y);
+                                m_pnLocationRelativeOffset.UpdateDPValues();
                             }
                         }
 
                         uint modifiedSettings = 0;
                         bool cancelRendering = false;
-                        if (mudog != null)
+                        if (AnchorAdjustedByUser != null)
                         {
                             AnchorAdjustedByUserEventArgs eas = new AnchorAdjustedByUserEventArgs();
                             eas.Annotation = this;
@@ -658,8 +659,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             eas.NewAnchor = new PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY);
                             // The old anchor is the one frozen at press, not the value from the
                             // previous move event.
-                            eas.OldAnchor = new PointFloat(mudmt.X, mudmt.Y);
-                            mudog(this, eas);
+                            eas.OldAnchor = new PointFloat(m_pnAnchorOnMouseDown.X, m_pnAnchorOnMouseDown.Y);
+                            AnchorAdjustedByUser(this, eas);
                             cancelRendering = eas.CancelRendering;
                         }
                         if (cancelRendering)
@@ -668,14 +669,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         muegl(this, this, modifiedSettings, "");
                     }
-                    else if (m_eSelectedState == lbsgh.mudrr && sweepPageIndex != -1)
+                    else if (m_eSelectedState == SelectedState.MovingTarget && sweepPageIndex != -1)
                     {
                         // Move target.
                         PointFloat offset;
                         // The offset from the press point to the target centre is passed on so the
                         // target keeps its grab offset instead of snapping to the pointer.
-                        offset.X = mudms.X - targetCenter.X;
-                        offset.Y = mudms.Y - targetCenter.Y;
+                        offset.X = m_pnMouseDownCoord.X - targetCenter.X;
+                        offset.Y = m_pnMouseDownCoord.Y - targetCenter.Y;
                         MoveTargetLocationByUser(mouseX, mouseY, offset);
 
                         uint modifiedSettings = 0;
@@ -704,22 +705,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Releasing the button clears both nib indices and the active mode, so the next
                 // drag must capture them again.
-                mudmj = mudmk = -1;
+                m_iMouseOverResizeNibIndex = m_iMouseOverResizeNibIndexMouseDown = -1;
 
-                m_eSelectedState = lbsgh.mttov;
+                m_eSelectedState = SelectedState.Idle;
 
                 // A selected annotation stops here, so a button-up never falls into the body-drag
                 // code below.
-                if (mtwlz) return handled;
+                if (m_bSelected) return handled;
             }
 
             if (m_interactionState == UserInteractiveObject.InteractionState.Drag && !showSuppressingVisual)
             {
                 // Body drag takes over only when no nib mode is active. It then holds the mode at
                 // mudrn until the button is released.
-                if (m_eSelectedState == lbsgh.mttov || m_eSelectedState == lbsgh.mudrn)
+                if (m_eSelectedState == SelectedState.Idle || m_eSelectedState == SelectedState.Moving)
                 {
-                    m_eSelectedState = lbsgh.mudrn;
+                    m_eSelectedState = SelectedState.Moving;
                     handled = true;
 
                     bool resizeByAxisBoundaries = false;
@@ -740,11 +741,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             // to the right gives left -5 and right +5, so both vertical edges
                             // shift right by 5.
                             if (sweepPageIndex == 0)
-                                mueln(mudmo, mudno, mudmm, mudmq, mudmo,
-                                    -mtwmg, mtwmf, mtwmg, -mtwmf, false);
+                                mueln(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
+                                    -m_iMouseMoveOffsetFromDownY, m_iMouseMoveOffsetFromDownX, m_iMouseMoveOffsetFromDownY, -m_iMouseMoveOffsetFromDownX, false);
                             else if (sweepPageIndex == 1)
-                                mueln(mudmp, mudnp, mudmn, mudmr, mudmp,
-                                    -mtwmg, mtwmf, mtwmg, -mtwmf, false);
+                                mueln(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
+                                    -m_iMouseMoveOffsetFromDownY, m_iMouseMoveOffsetFromDownX, m_iMouseMoveOffsetFromDownY, -m_iMouseMoveOffsetFromDownX, false);
                         }
                         else
                         {
@@ -753,17 +754,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             {
                                 AdjustLocationAxisValueByUser(sweepPageIndex);// use the screen coordinate changes and adjust the location.
 
-                                muelj(ref cancellingVisual);
+                                RaiseLocationAxisValuesChangedByUserEvent(ref cancellingVisual);
                             }
                             else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                             {
                                 // The location is the press-time value plus the drag offset, not
                                 // the previous value plus a step.
-                                m_pnLocationScreenCoords.m_dX = mtwmf + mudoc.X;
-                                m_pnLocationScreenCoords.m_dY = mtwmg + mudoc.Y;
-                                m_pnLocationScreenCoords.mtucq();
+                                m_pnLocationScreenCoords.m_dX = m_iMouseMoveOffsetFromDownX + m_pnScreenLocationOnMouseDown.X;
+                                m_pnLocationScreenCoords.m_dY = m_iMouseMoveOffsetFromDownY + m_pnScreenLocationOnMouseDown.Y;
+                                m_pnLocationScreenCoords.UpdateDPValues();
 
-                                if (mudoi != null)
+                                if (LocationScreenCoordinatesChangedByUser != null)
                                 {
                                     LocationScreenCoordinatesChangedByUserEventArgs eventArgs = new LocationScreenCoordinatesChangedByUserEventArgs();
                                     eventArgs.Annotation = this;
@@ -771,25 +772,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                                     eventArgs.X = (float)m_pnLocationScreenCoords.m_dX;
                                     eventArgs.Y = (float)m_pnLocationScreenCoords.m_dY;
-                                    mudoi(this, eventArgs);
+                                    LocationScreenCoordinatesChangedByUser(this, eventArgs);
 
                                     cancellingVisual = eventArgs.CancelRendering;
                                 }
                             }
                             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                             {
-                                m_pnLocationRelativeOffset.m_dY = mtwmg + mudod.Y;
-                                m_pnLocationRelativeOffset.m_dX = mtwmf + mudod.X;
-                                m_pnLocationRelativeOffset.mtucq();
+                                m_pnLocationRelativeOffset.m_dY = m_iMouseMoveOffsetFromDownY + m_pnRelativeOffsetOnMouseDown.Y;
+                                m_pnLocationRelativeOffset.m_dX = m_iMouseMoveOffsetFromDownX + m_pnRelativeOffsetOnMouseDown.X;
+                                m_pnLocationRelativeOffset.UpdateDPValues();
 
-                                if (mudoh != null)
+                                if (LocationRelativeOffsetChangedByUser != null)
                                 {
                                     LocationRelativeOffsetChangedByUserEventArgs eventArgs = new LocationRelativeOffsetChangedByUserEventArgs();
                                     eventArgs.Annotation = this;
                                     eventArgs.CancelRendering = cancellingVisual;
                                     eventArgs.X = (float)m_pnLocationRelativeOffset.m_dX;
                                     eventArgs.Y = (float)m_pnLocationRelativeOffset.m_dY;
-                                    mudoh(this, eventArgs);
+                                    LocationRelativeOffsetChangedByUser(this, eventArgs);
 
                                     cancellingVisual = eventArgs.CancelRendering;
                                 }
@@ -829,19 +830,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 SetChartCursor(MouseCursors.SizeAll);
             }
             else if (m_interactionState == UserInteractiveObject.InteractionState.Rotate ||
-                m_eSelectedState == SelectedState.mudrq || (m_bAllowRotateByMouse && m_eMouseOverState == MouseOverState.RotateNib))
+                m_eSelectedState == SelectedState.Rotating || (m_bAllowRotateByMouse && m_eMouseOverState == MouseOverState.RotateNib))
             {
                 SetChartCursor(MouseCursors.Rotate);
             }
-            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && m_eSelectedState == lbsgh.mudro)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && m_eSelectedState == SelectedState.AdjustingAnchor)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
-            else if ((m_eMouseOverState == MouseOverState.ResizeNib) || (m_eSelectedState == SelectedState.Resizing && mudmj >= 0))
+            else if ((m_eMouseOverState == MouseOverState.ResizeNib) || (m_eSelectedState == SelectedState.Resizing && m_iMouseOverResizeNibIndex >= 0))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
-            else if ((mtwlz && (m_interactionState != UserInteractiveObject.InteractionState.Idle)))
+            else if ((m_bSelected && (m_interactionState != UserInteractiveObject.InteractionState.Idle)))
             {
                 SetChartCursor(MouseCursors.Hand);
             }
@@ -905,15 +906,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         protected virtual void HandleUserOverResizeNib()
         {
             // Overrides that replace this must still set a mode and a state, or the resize branch
-            // in muegv will not run.
-            m_eSelectedState = lbsgh.mudrp;
+            // in InteractiveDeviceStateChanged will not run.
+            m_eSelectedState = SelectedState.Resizing;
             m_interactionState = UserInteractiveObject.InteractionState.Resize;
         }
 
         /// <summary>
         /// Invokes the button down event.
         /// </summary>
-        internal void mudpx()
+        internal void InvokeMouseDown()
         {
             InvokeButtonDownEvent();
         }
@@ -925,13 +926,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // The state goes back to Selecting so the target move passes through the same
             // press-time snapshot as the other nib drags.
-            m_eSelectedState = lbsgh.mudrr;
+            m_eSelectedState = SelectedState.MovingTarget;
             m_interactionState = UserInteractiveObject.InteractionState.Selecting;
         }
 
         //-----------------------------------------------------------------------------------------------------
 
-        private void DetectNibUnderPosition(float x, float y, int sweepPageIndex)
+        private void DetectNibUnderCoordinates(float x, float y, int sweepPageIndex)
         {
             // Page -1 leaves mudml as the caller set it. Only page 1 switches to the second set of
             // nibs; every other page uses the first set.
@@ -944,10 +945,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (sweepPageIndex == 1)
             {
-                anchorNib = mudlw;
-                resizeNibs = mudls;
-                rotateNib = mudlu;
-                targetNib = mudly;
+                anchorNib = m_ddSelectedStateAnchorNib1;
+                resizeNibs = m_aSelectedStateResizeNibsDD1;
+                rotateNib = m_ddSelectedStateRotationNib1;
+                targetNib = m_ddSelectedStateTargetNib1;
             }
 
             // Without an engine nothing can be hit-tested, so the hovered part is cleared.
@@ -976,13 +977,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     if (engine.IsMouseOverDrawData(resizeNibs[i], x, y))
                     {
-                        mudmj = i;
-                        // mudmj follows whichever resize nib is hovered. mudmk is written only on
+                        m_iMouseOverResizeNibIndex = i;
+                        // m_iMouseOverResizeNibIndex follows whichever resize nib is hovered. m_iMouseOverResizeNibIndexMouseDown is written only on
                         // a button press, so the nib grabbed at press stays the one being resized
                         // while the pointer wanders during the drag.
-                        if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonPressed)
+                        if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown)
                         {
-                            mudmk = i;
+                            m_iMouseOverResizeNibIndexMouseDown = i;
                         }
                         m_eMouseOverState = MouseOverState.ResizeNib;
                         return;
@@ -1029,7 +1030,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns how far one edge should move when its midpoint nib is dragged. The result is 0
         /// when mtxcu returns 1.
         /// </summary>
-        private float ComputeEdgeResizeDelta(global::ElvaRo.RenderingDefinitions.PointFloat edgeStart, global::ElvaRo.RenderingDefinitions.PointFloat edgeEnd, float x, float y, float halfSize,
+        private float CalcDeltaFromCenterOfEdgeToCurrentMousePosition(global::ElvaRo.RenderingDefinitions.PointFloat edgeStart, global::ElvaRo.RenderingDefinitions.PointFloat edgeEnd, float x, float y, float halfSize,
             global::ElvaRo.RenderingDefinitions.PointFloat center)
         {
             global::ElvaRo.RenderingDefinitions.PointFloat edgeCenter;
@@ -1039,8 +1040,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The press point's offset from the edge midpoint is removed, so at the press point
             // itself moved equals edgeDirection.
             SharpDX.Vector2 downOffset;
-            downOffset.X = (float)mudms.X - edgeCenter.X;
-            downOffset.Y = (float)mudms.Y - edgeCenter.Y;
+            downOffset.X = (float)m_pnMouseDownCoord.X - edgeCenter.X;
+            downOffset.Y = (float)m_pnMouseDownCoord.Y - edgeCenter.Y;
 
             SharpDX.Vector2 edgeDirection;
             edgeDirection.X = edgeCenter.X - center.X;
@@ -1054,7 +1055,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             moved.X = pointer.X - downOffset.X;
             moved.Y = pointer.Y - downOffset.Y;
 
-            float projection = global::jjkve.mtxcu(moved, edgeDirection);
+            float projection = Tools2D.CalculateScalarVectorProjection(moved, edgeDirection);
             // For example, with halfSize 40 a projection of 1.25 gives an outward move of 10 and a
             // projection of 0.75 gives -10.
             return halfSize * (projection - 1);
@@ -1064,11 +1065,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// This is the corner version of the edge calculation: the pointer is projected onto the
         /// centre-to-corner direction and scaled by the half diagonal.
         /// </summary>
-        private float ComputeDiagonalResizeDelta(global::ElvaRo.RenderingDefinitions.PointFloat corner, float x, float y, float halfDiagonal, global::ElvaRo.RenderingDefinitions.PointFloat center)
+        private float CalcDiagonalDeltaFromCornerToCurrentMousePosition(global::ElvaRo.RenderingDefinitions.PointFloat corner, float x, float y, float halfDiagonal, global::ElvaRo.RenderingDefinitions.PointFloat center)
         {
             SharpDX.Vector2 downOffset;
-            downOffset.X = (float)mudms.X - corner.X;
-            downOffset.Y = (float)mudms.Y - corner.Y;
+            downOffset.X = (float)m_pnMouseDownCoord.X - corner.X;
+            downOffset.Y = (float)m_pnMouseDownCoord.Y - corner.Y;
 
             SharpDX.Vector2 cornerDirection;
             cornerDirection.X = corner.X - center.X;
@@ -1082,7 +1083,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             moved.X = pointer.X - downOffset.X;
             moved.Y = pointer.Y - downOffset.Y;
 
-            float projection = global::jjkve.mtxcu(moved, cornerDirection);
+            float projection = Tools2D.CalculateScalarVectorProjection(moved, cornerDirection);
             return halfDiagonal * (projection - 1);
         }
 
@@ -1116,7 +1117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // test never runs with -1.
             if (sweepPageIndex < 0) sweepPageIndex = 0;
 
-            DetectNibUnderPosition(x, y, sweepPageIndex);
+            DetectNibUnderCoordinates(x, y, sweepPageIndex);
             // Nibs are checked before the body, so a nib over the body is reported as the nib
             // part.
             if (m_eMouseOverState != MouseOverState.None) return true;
@@ -1145,22 +1146,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     elements = new global::ElvaRo.RenderingEngine.DrawData[5]
                     {
-                        muamg, muami, mudli, mudlk, mudlm
+                        m_ddFillStencil1, m_ddBorder1, m_ddArrowLineDrawData1, m_ddArrowBeginTip1, m_ddArrowEndTip1
                     };
                 }
 
-                firstPosition = new PointFloat(mudmw.X, mudmw.Y);
-                secondPosition = new PointFloat(mudmy.X, mudmy.Y);
+                firstPosition = new PointFloat(m_pnTextLocation0.X, m_pnTextLocation0.Y);
+                secondPosition = new PointFloat(m_pnTextAnchor0.X, m_pnTextAnchor0.Y);
             }
             else
             {
                 elements = new global::ElvaRo.RenderingEngine.DrawData[5]
                 {
-                    muamg, muami, mudli, mudlk, mudlm
+                    m_ddFillStencil1, m_ddBorder1, m_ddArrowLineDrawData1, m_ddArrowBeginTip1, m_ddArrowEndTip1
                 };
 
-                firstPosition = new PointFloat(mudmx.X, mudmx.Y);
-                secondPosition = new PointFloat(mudmz.X, mudmz.Y);
+                firstPosition = new PointFloat(m_pnTextLocation1.X, m_pnTextLocation1.Y);
+                secondPosition = new PointFloat(m_pnTextAnchor1.X, m_pnTextAnchor1.Y);
             }
 
             for (int i = 0; i < elements.Length; i++)
@@ -1176,9 +1177,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                // Text is hit-tested only for an AnnotationXY with visible text, as a box of the
                // text size between the two stored positions, turned by the annotation angle.
                if (this is AnnotationXY &&
-                    global::jjkve.mtxcx(
+                    Tools2D.CheckIfPointIsInsideRotatedRect(
                        new PointFloat(x, y), firstPosition, secondPosition,
-                   new SizeFloat(mtsnr.Width, mtsnr.Height), m_dAngle))
+                   new SizeFloat(m_rectText.Width, m_rectText.Height), m_dAngle))
                 {
                     return true;
                 }

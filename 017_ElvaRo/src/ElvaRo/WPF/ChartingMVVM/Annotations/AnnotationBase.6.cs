@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(this.m_targetScreenCoord != null)
 				b |= this.m_targetScreenCoord.SetSubNodeOwners(this);
 			if(b)
-				FreeDrawData(FreeDrawFlags.Arrows);
+				FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 			return b;
 		}
 
@@ -56,10 +56,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(obj == this.m_textStyle)
 			{
 				//  make recalc size
-				this.m_sizeTextAreaRequired = RectangleRD.Empty;
+				this.m_rectText = RectangleRD.Empty;
 				// Clearing the required text area makes the next layout measure the text again.
 				// Text and background are the drawn parts that depend on the text style.
-				FreeDrawData(FreeDrawFlags.Text|FreeDrawFlags.Background);
+				FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 			}
 			// The annotation itself, not the child that raised the change, is passed on as the
 			// source, so the base treats every child change as a change of this annotation.
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_targetScreenCoord == val)
 				return;
 
-			ann.handleTargetScreenCoordsChange(val);
+			ann.SetTargetScreenCoords(val);
 			ann.InvalidateChart(0, null);
 		}
 		internal static void onLocationRelativeOffsetChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -332,9 +332,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_arrowStyleBegin == arrow)
 				return;
 
-			// removeOldArrowFill runs before the field is overwritten, so it still sees the
+			// DisposeAuxBuffers runs before the field is overwritten, so it still sees the
 			// previous begin style.
-			ann.removeOldArrowFill();
+			ann.DisposeAuxBuffers();
 			ann.m_arrowStyleBegin = arrow;
 			ann.InvalidateChart(0, null);
 		}
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 			// As with the begin style, the old fill is removed while the field still holds the
 			// previous end style.
-			ann.removeOldArrowFill();
+			ann.DisposeAuxBuffers();
 			ann.m_arrowStyleEnd = arrow;
 			ann.InvalidateChart(0, null);
 		}
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			if(ann.m_strText == val)
 				return;
 
-			ann.handleTextChange(val);
+			ann.SetText(val);
 			ann.InvalidateChart(0, null);
 		}
 		internal static void onAutoSizePaddingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)

@@ -15,7 +15,53 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
 	    // Joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.cs: fields this class reads and never declared.
+	    internal DrawData[] m_aSelectedStateResizeNibsDD1;
+	    internal double m_dAngleOnRotateStart;
+	    internal double m_dAngleStart;
+	    internal double m_dOrigAngle;
+	    internal DrawData m_ddArrowBeginTip1;
+	    internal DrawData m_ddArrowEndTip1;
+	    internal DrawData m_ddArrowLineDrawData1;
+	    internal DrawData m_ddBorder1;
+	    internal DrawData m_ddBorderFill1;
+	    internal DrawData m_ddFillStencil1;
+	    internal List<DrawDataGdi> m_ddGDIArrowBeginTip;
+	    internal DrawDataGdi m_ddGDIBorder;
+	    internal DrawDataGdi m_ddGDIFillStencil;
+	    internal DrawDataGdi m_ddGDIShadowFillStencil;
+	    internal DrawData m_ddSelectedStateAnchorNib1;
+	    internal DrawData m_ddSelectedStateRotationNib1;
+	    internal DrawData m_ddSelectedStateTargetNib1;
+	    internal int m_iMouseOverResizeNibIndex = -1;
+	    private int m_iMouseOverResizeNibIndexMouseDown = -1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnAnchorOnMouseDown;
+	    internal PointDoubleXY m_pnLocationAsAxisValueForGDI;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnMouseDownCoord;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRelativeOffsetOnMouseDown;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderFillAnchor;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnScreenLocationOnMouseDown;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextAnchor1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextLocation1;
+	    internal RectangleRD m_rectMainBox0;
+	    internal RectangleRD m_rectMainBox1;
+	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderFillSize1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenter0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenter1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenterMouseDown0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenterMouseDown1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoord1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoordOnMouseDown0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoordOnMouseDown1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderTargetCoord0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderTargetCoord1;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTargetCoordOnMouseDown0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTargetCoordOnMouseDown1;
+	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBox0;
+	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBox1;
+	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBoxMouseDown0;
+	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBoxMouseDown1;
 	    internal bool[] m_aIsDrawDataDirty = new bool[2];
+	    internal double m_dArrowEndSqrtAspectRatio = 1.0; // 016: m_dArrowEndAspectRatioSquareRooted
 	    internal DrawData[] m_aSelectedStateResizeNibsDD0;
 	    internal DrawData m_ddArrowBeginTip0;
 	    internal DrawData m_ddArrowEndTip0;
@@ -30,12 +76,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal MouseOverState m_eMouseOverState;
 	    internal SelectedState m_eSelectedState;
 	    internal List<BatchTextDrawItem> m_listBatchTexts = new List<BatchTextDrawItem>();
-	    internal PointFloat m_pnRenderLocationCoord0;
-	    internal PointFloat m_pnTextAnchor0;
-	    internal PointFloat m_pnTextLocation0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoord0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextAnchor0;
+	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextLocation0;
 	    internal RectangleRD m_rectBorder0;
 	    internal RectangleRD m_rectBorder1;
-	    internal SizeFloat m_renderFillSize0;
+	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderFillSize0;
         #region Fields
 
         /// <summary>
@@ -319,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal List<BatchTextDrawItem> m_cachedFonts = new List<BatchTextDrawItem>();
 
         [NonSerialized]
-        DrawDataBuffer m_auxBufferA;
+        DrawData m_auxBufferA;
 
         /// <summary>
         /// Green with alpha 100 of 255, about 39 % opacity. OnDeserialized recomputes it because
@@ -332,10 +378,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal RectangleRD m_rectTextCache = RectangleRD.Empty;
 
         [NonSerialized]
-        DrawDataBuffer m_auxBufferB;
+        DrawData m_auxBufferB;
 
         [NonSerialized]
-        DrawDataBuffer m_auxBufferC;
+        DrawData m_auxBufferC;
 
         /// <summary>
         /// Not marked [NonSerialized], so after deserialization it holds the saved value and
@@ -470,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_arrowStyleBegin = ChartingMVVM.ArrowStyle.Circle;
             m_arrowStyleEnd = ArrowStyle.Arrow;
             CreateShadow();
-            m_bAllowSecondaryDragging = DraggableObject.Defaults.AllowSecondaryDragging;
+            m_bAllowSecondaryDragging = MultipleMouseMoveObjects.AnchorAndTarget;
 
             m_ptDragStart = new ElvaRo.RenderingDefinitions.PointFloat();
             // float.MinValue in both coordinates lies outside any real screen position.
@@ -586,8 +632,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_fill = new ChartingMVVM.Fill(this);
             // Both gradient colours take the same alpha. CreateFill(255) gives fully opaque ends,
             // while 128 would make both about half transparent (128 / 255 ≈ 0.5).
-            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 255, 192)), ref m_fill.m_color);
-            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, InternalExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 128, 0)), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 255, 192)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToMediaColor(ColorRD.FromArgb(alpha, 255, 128, 0)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Linear;
             // The raw fields are written first and then copied into the Fill's dependency
             // properties, so the field and the property hold the same value.
@@ -604,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_lineStyleBorder.Dispose();
             }
             m_lineStyleBorder = new ChartingMVVM.LineStyle(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, InternalExtensions.ToColorRD(DefaultColors.ShapeBorder), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, InternalExtensions.ToColorRD(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
             // Border width 2 with normal anti-aliasing; the arrow style uses width 3.
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
@@ -631,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 m_textStyle.Dispose();
             }
-            m_textStyle = new ChartingMVVM.Annotations.AnnotationTextStyle(this, AnnotationUIElement.Text);
+            m_textStyle = new ChartingMVVM.Annotations.AnnotationTextStyle(this, FontUsage.AnnotationBase);
             // The text shadow starts off. The body shadow is configured separately in
             // CreateShadow.
             m_textStyle.m_shadow.m_style = TextShadowStyle.Off;
@@ -656,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_lineStyleArrow.Dispose();
             }
             m_lineStyleArrow = new ChartingMVVM.LineStyle(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, InternalExtensions.ToColorRD(DefaultColors.ArrowColor), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, InternalExtensions.ToColorRD(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
             m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);
@@ -987,7 +1033,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_pnAnchor = null;
             m_targetScreenCoord = null;
             m_sizeScreenCoords = null;
-            DisposeRenderData(disposing);
+            FreeCachedViewportData(disposing);
             // With disposing false, both calls return without doing anything. On that path the
             // buffers are neither released nor flagged in m_bDirty; only the references further
             // down are cleared.
@@ -1117,7 +1163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         void IDDContainer.FreeDrawData()
         {
-            FreeDrawData(CommandBufferPatternRD.BufferAll);
+            FreeDrawData();
         }
 
         #endregion

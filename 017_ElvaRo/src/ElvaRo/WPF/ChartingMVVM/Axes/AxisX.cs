@@ -42,10 +42,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal global::ElvaRo.RenderingEngine.DrawData mudcm;
 
 		[NonSerialized]
-		internal global::jjkuc mudcn;
+		internal BarGroupData mudcn;
 
 		[NonSerialized]
-		internal global::jjkuc mudco;
+		internal BarGroupData mudco;
 
 		[NonSerialized]
 		internal RectangleRD mudcp;

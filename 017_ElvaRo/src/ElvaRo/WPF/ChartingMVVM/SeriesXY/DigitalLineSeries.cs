@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void mueij()
         {
-            SetCurrentValue(DigitsProperty, m_aaSamples);
+            SetCurrentValue(DigitsProperty, m_blocks);
         }
 
         internal override void mueik()
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // X of the array's last bit. For example, with 2 preceding words, 3 words in the array
             // and frequency 1, it is the first timestamp plus 159.
-            return (m_dFirstSampleTimeStamp + (totalBits + m_aaSamples[dataArrayIndex].Length * 32L - 1) / m_dSamplingFrequency);
+            return (m_dFirstSampleTimeStamp + (totalBits + m_blocks[dataArrayIndex].Length * 32L - 1) / m_dSamplingFrequency);
         }
 
         /// <summary>
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>number of values on the buffer</returns>
         internal override int GetOldestBlockPointCount()
         {
-            return m_aaSamples[m_iStartBlockIndexForAllData].Length;
+            return m_blocks[m_iStartBlockIndexForAllData].Length;
         }
 
         /// <summary>
@@ -418,9 +418,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal Int64 GetBlockLength(int bufIndex)
         {
-            if (m_aaSamples[bufIndex] == null)
+            if (m_blocks[bufIndex] == null)
                 return 0;
-            return m_aaSamples[bufIndex].Length * 32L;
+            return m_blocks[bufIndex].Length * 32L;
         }
 
         /// <summary>
@@ -442,14 +442,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal override double GetBlockY(int arrayIndex, int sampleIndex)
         {
-            return m_aaSamples[arrayIndex][sampleIndex];
+            return m_blocks[arrayIndex][sampleIndex];
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal PointDouble2D GetBlockPoint(int arrayIndex, int sampleIndex, Int64 globalBitIndex)
         {
             // Only the global bit index modulo 32 selects the bit inside the addressed word. The
             // long shift keeps bit 31 from becoming a sign bit.
-            bool bitVal = (m_aaSamples[arrayIndex][sampleIndex] & (1L << (int)(globalBitIndex % 32))) != 0;
+            bool bitVal = (m_blocks[arrayIndex][sampleIndex] & (1L << (int)(globalBitIndex % 32))) != 0;
             return new PointDouble2D(GetSeriesXFromIndex(globalBitIndex), bitVal ? m_dDigitalHigh : m_dDigitalLow);
         }
 
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal override void CreateBlockStorage()
         {
             base.CreateBlockStorage();
-            m_aaSamples = new uint[m_iBlockCapacity][];
+            m_blocks = new uint[m_iBlockCapacity][];
         }
 
         internal override double mueio()
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return 0;
             }
 
-            uint[] tmpData = m_aaSamples[dataArrayIndex];
+            uint[] tmpData = m_blocks[dataArrayIndex];
 
             Int64 arrayLastIndex = totalBits + (tmpData.Length * 32L) - 1;
             double arrayLastX = GetSeriesXFromIndex(arrayLastIndex);
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (fullAreaXMaxValue < xValue)
             {
                 dataIndex = GetLastAddedBlockIndex();
-                bufferIndex = m_aaSamples[dataIndex].Length - 1;
+                bufferIndex = m_blocks[dataIndex].Length - 1;
                 return (m_lActualBitCount - 1);
             }
 
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // from the global index. This only matches when totalBitsPreceding is a
                     // multiple of 32, which holds while every array length is counted in whole
                     // words.
-                    uint curData = m_aaSamples[i][(index - totalBitsPreceding) / 32];
+                    uint curData = m_blocks[i][(index - totalBitsPreceding) / 32];
 
                     int curBitIndex = (int)(index % 32);
                     result = (curData & (1 << curBitIndex)) != 0;
@@ -866,8 +866,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             indexInBuffer = (int)((index - m_aSampleIndex[bufferIndex] * 32L) / 32);
             // Correct the sample index, it can exceed the data array row index, when index is in between 
             // two data array rows.
-            if (m_aaSamples[bufferIndex].Length <= indexInBuffer)
-                indexInBuffer = m_aaSamples[bufferIndex].Length - 1;
+            if (m_blocks[bufferIndex].Length <= indexInBuffer)
+                indexInBuffer = m_blocks[bufferIndex].Length - 1;
             if (indexInBuffer < 0)
                 indexInBuffer = 0;
             return true;
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     endIndex = m_iNextBlockAddIndex - 1;
                     if (endIndex < 0)
                         endIndex = m_iBlockCapacity - 1;
-                    endIndexInBuffer = m_aaSamples[endIndex].Length - 1;
+                    endIndexInBuffer = m_blocks[endIndex].Length - 1;
                     endIndexOfSampleInBuffer = 31;
                 }
                 else
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // On a fresh start the level is read from the bit at isMinX. On a resume it comes
                 // from m_bCachedLastBit, which holds the last bit processed in the previous call.
                 if (restart == false)
-                    prevBit = (m_aaSamples[curIndex][indexInBuffer] & (1L << indexOfSampleInBuffer)) != 0;
+                    prevBit = (m_blocks[curIndex][indexInBuffer] & (1L << indexOfSampleInBuffer)) != 0;
 
                 bool noMoreData = false;
                 // firstX is the X of the first sample. For example, with mtzro 10, word 2, bit 5
@@ -1088,7 +1088,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     indexOfSampleInBuffer = 0;
                     indexInBuffer += 1;
-                    if (m_aaSamples[curIndex].Length <= indexInBuffer)
+                    if (m_blocks[curIndex].Length <= indexInBuffer)
                     {
                         indexInBuffer = 0;
                         curIndex += 1;
@@ -1137,12 +1137,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // j is the last word to visit in this data array: the whole array, or
                         // endIndexInBuffer in the end array. j2 starts at indexInBuffer only for
                         // the first array, which is reset to 0 below.
-                        for (int j = (curIndex != endIndex) ? m_aaSamples[curIndex].Length - 1 : endIndexInBuffer, j2 = indexInBuffer; j2 <= j; j2++) // For each value in the data array.
+                        for (int j = (curIndex != endIndex) ? m_blocks[curIndex].Length - 1 : endIndexInBuffer, j2 = indexInBuffer; j2 <= j; j2++) // For each value in the data array.
                         {
                             int lastBitIndex = (curIndex == endIndex && j2 == endIndexInBuffer) ? endIndexOfSampleInBuffer : 31;
                             double dataArrayLeftX = m_dFirstSampleTimeStamp + ((Int64)m_aSampleIndex[curIndex] + j2) * 32d / m_dSamplingFrequency;
 
-                            uint tmpData = m_aaSamples[curIndex][j2];
+                            uint tmpData = m_blocks[curIndex][j2];
                             bool bitSet = tmpData == uint.MaxValue;
                             // A word that is all zeros or all ones, and is scanned whole, is
                             // handled with one ProcessSample call at its left X. m_dLastSampleX
@@ -1374,7 +1374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void OnXrangeUpdated()
         {
-            if (m_aaSamples != null)
+            if (m_blocks != null)
             {
                 // mtzrd is cleared around the lookup of the last point and then restored, so the
                 // read is not blocked by the data-changed state.
@@ -1518,7 +1518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Represents the whole word by one point at the data array's first X. Any set bit
             // gives DigitalHigh.
             double x = m_dFirstSampleTimeStamp + m_aSampleIndex[arrayIndex] * 32L / m_dSamplingFrequency;
-            uint data = m_aaSamples[arrayIndex][sampleIndex];
+            uint data = m_blocks[arrayIndex][sampleIndex];
             return new PointDouble2D(x, data == 0 ? m_dDigitalLow : m_dDigitalHigh);
         }
 
@@ -2044,7 +2044,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             DigitalLineSeries series = (DigitalLineSeries)d;
             uint[][] value = (uint[][])e.NewValue;
-            if (series.m_aaSamples == value)
+            if (series.m_blocks == value)
                 return;
             series.SetBlockArray(value, false);
             // Here the maximum X uses the bit count muagt, which mtzsq is expected to have

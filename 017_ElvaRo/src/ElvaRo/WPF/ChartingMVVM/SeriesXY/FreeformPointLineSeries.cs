@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							catch (OutOfMemoryException ex)
 							{
 								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return;
 							}
 						}
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								catch (OutOfMemoryException ex)
 								{
 									if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-										m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+										m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return;
 								}
 							}
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						catch (OutOfMemoryException ex)
 						{
 							if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-								m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 							return;
 						}
 					}
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 			{
 				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
+					m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
 				return m_iPointCount;
 			}
 			// Empty or null inputs add nothing and return the current count.
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				catch (OutOfMemoryException ex)
 				{
 					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+						m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return m_iPointCount;
 				}
 			}
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints)
 			{
 				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints.", "", false, null);
+					m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints.", "", false, null);
 				return m_iPointCount;
 			}
 			if (points == null || points.Length == 0)
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							catch (OutOfMemoryException ex)
 							{
 								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return m_iPointCount;
 							}
 						}
@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 			{
 				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
+					m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
 				return m_iPointCount;
 			}
 			lock (m_lockDataPoints)
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							catch (OutOfMemoryException ex)
 							{
 								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return m_iPointCount;
 							}
 						}
@@ -1257,10 +1257,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			muajl = 0;
 			m_iLineStartIndexMain = m_iLineStartIndexOther = m_iPointStartIndexMain = m_iPointStartIndexOther = m_iErrorStartIndexMain = m_iErrorStartIndexOther = 0;
 			FreeDrawData(false);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(muajx);
-			muajy.Clear();
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(muakb);
-			muakc.Clear();
+			ExtensionsClass.DisposeAllAndClear<PagedDrawData>(m_ddLineList0);
+			m_ddLineList1.Clear();
+			ExtensionsClass.DisposeAllAndClear<PagedDrawData>(m_ddPointsList0);
+			m_ddPointsList1.Clear();
 			if (m_errorDrawDataMain != null) m_errorDrawDataMain.Clear();
 			if (m_errorDrawDataOther != null) m_errorDrawDataOther.Clear();
 			if (m_errorLineDataMain != null) m_errorLineDataMain.Clear();
@@ -1818,23 +1818,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// NaN or infinite X values are rejected before any lookup.
 			if (ChartTools.IsNaN(x))
 			{
-				m_chart.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
 				return NormalsPointIndexes;
 			}
 
 			if (m_chart == null)
 			{
-				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
 				return NormalsPointIndexes;
 			}
 			if (m_axisX == null || m_axisY == null)
 			{
-				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
 				return NormalsPointIndexes;
 			}
 			if (m_iPointCount < 1)
 			{
-				m_chart.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
 				return NormalsPointIndexes;
 			}
 
@@ -2107,10 +2107,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				firstPointIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
-					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawInfo in muajx)
+					foreach (PagedDrawData drawInfo in m_ddLineList0)
 						drawInfo.DisposeAndClear();
 				else
-					global::ElvaRo.RenderingEngine.DrawData.Dispose(muajy);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddLineList1);
 				m_stat.XMax = double.MinValue;
 				m_stat.XMin = double.MaxValue;
 				m_stat.VisibleYMin = double.MaxValue;
@@ -2194,7 +2194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				catch (OutOfMemoryException ex)
 				{
 					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+						m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
 			}
@@ -2286,7 +2286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								catch (OutOfMemoryException ex)
 								{
 									if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-										m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+										m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return null;
 								}
 							}
@@ -2529,9 +2529,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
-						ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(muakb);
+						ExtensionsClass.DisposeAllAndClear<PagedDrawData>(m_ddPointsList0);
 					else
-						global::ElvaRo.RenderingEngine.DrawData.Dispose(muakc);
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddPointsList1);
 					if (m_bLineVisible == false)
 					{
 						m_stat.XMax = double.MinValue;
@@ -2575,7 +2575,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					catch (OutOfMemoryException ex)
 					{
 						if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-							m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+							m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 						return null;
 					}
 				}
@@ -2860,7 +2860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				catch (OutOfMemoryException ex)
 				{
 					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+						m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
 			}

@@ -387,14 +387,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             ExtensionsClass.DisposeAllAndClear(m_ddAreaList0Reversed);
             ExtensionsClass.DisposeAllAndClear(mtzyl);
             ExtensionsClass.DisposeAllAndClear(mtzyn);
-            ExtensionsClass.DisposeAllAndClear(muajx);
-            ExtensionsClass.DisposeAllAndClear(muajy);
+            ExtensionsClass.DisposeAllAndClear(m_ddLineList0);
+            ExtensionsClass.DisposeAllAndClear(m_ddLineList1);
             ExtensionsClass.DisposeAllAndClear(m_ddLineListHigh0);
             ExtensionsClass.DisposeAllAndClear(mtzyj);
             ExtensionsClass.DisposeAllAndClear(mtzyg);
             ExtensionsClass.DisposeAllAndClear(mtzyh);
-            ExtensionsClass.DisposeAllAndClear(muakb);
-            ExtensionsClass.DisposeAllAndClear(muakc);
+            ExtensionsClass.DisposeAllAndClear(m_ddPointsList0);
+            ExtensionsClass.DisposeAllAndClear(m_ddPointsList1);
             ExtensionsClass.DisposeAllAndClear(mtzyu);
             ExtensionsClass.DisposeAllAndClear(mtzyv);
             ExtensionsClass.DisposeAllAndClear(m_ddPointsListLow0);
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         /// <summary>
-        /// Gathers the drawn items, taking from each global::ElvaRo.RenderingDefinitions.BatchTextDrawItem list only its first entry. It reports
+        /// Gathers the drawn items, taking from each PagedDrawData list only its first entry. It reports
         /// the smallest value from muebc on a normal X axis and the largest on a reversed one. It
         /// returns false when no item reports a value.
         /// </summary>
@@ -1081,24 +1081,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyt);
             }
 
-            if (muajx != null && 0 < muajx.Count && muajx[0].ListDrawData != null)
+            if (m_ddLineList0 != null && 0 < m_ddLineList0.Count && m_ddLineList0[0].ListDrawData != null)
             {
-                items.AddRange(muajx[0].ListDrawData);
+                items.AddRange(m_ddLineList0[0].ListDrawData);
             }
 
-            if (muajy != null)
+            if (m_ddLineList1 != null)
             {
-                items.AddRange(muajy);
+                items.AddRange(m_ddLineList1);
             }
 
-            if (muakb != null && 0 < muakb.Count && muakb[0].ListDrawData != null)
+            if (m_ddPointsList0 != null && 0 < m_ddPointsList0.Count && m_ddPointsList0[0].ListDrawData != null)
             {
-                items.AddRange(muakb[0].ListDrawData);
+                items.AddRange(m_ddPointsList0[0].ListDrawData);
             }
 
-            if (muakc != null)
+            if (m_ddPointsList1 != null)
             {
-                items.AddRange(muakc);
+                items.AddRange(m_ddPointsList1);
             }
 
             for (int i = 0; i < items.Count; i++)
@@ -1476,13 +1476,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
             }
 
-            if (muajx != null)
+            if (m_ddLineList0 != null)
             {
-                for (int i = 0; i < muajx.Count; i++)
+                for (int i = 0; i < m_ddLineList0.Count; i++)
                 {
-                    for (int j = 0; j < muajx[i].ListDrawData.Count; j++)
+                    for (int j = 0; j < m_ddLineList0[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = muajx[i].ListDrawData[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = m_ddLineList0[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
                             m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
@@ -1495,11 +1495,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
             }
 
-            if (muajy != null)
+            if (m_ddLineList1 != null)
             {
-                for (int i = 0; i < muajy.Count; i++)
+                for (int i = 0; i < m_ddLineList1.Count; i++)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData item = muajy[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = m_ddLineList1[i];
                     if (axisX.m_bReversed)
                     {
                         m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
@@ -1511,13 +1511,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
             }
 
-            if (muakb != null)
+            if (m_ddPointsList0 != null)
             {
-                for (int i = 0; i < muakb.Count; i++)
+                for (int i = 0; i < m_ddPointsList0.Count; i++)
                 {
-                    for (int j = 0; j < muakb[i].ListDrawData.Count; j++)
+                    for (int j = 0; j < m_ddPointsList0[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = muakb[i].ListDrawData[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = m_ddPointsList0[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
                             m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
@@ -1530,11 +1530,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
             }
 
-            if (muakc != null)
+            if (m_ddPointsList1 != null)
             {
-                for (int i = 0; i < muakc.Count; i++)
+                for (int i = 0; i < m_ddPointsList1.Count; i++)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData item = muakc[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = m_ddPointsList1[i];
                     if (axisX.m_bReversed)
                     {
                         m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
@@ -2042,21 +2042,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The lists and render colours are NonSerialized and field initializers do not run
             // during formatter deserialization, so they are rebuilt here. The render colours come
             // from the serialized UI colours.
-            m_ddAreaList0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddAreaList0 = new List<PagedDrawData>();
             mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            m_ddAreaList0Reversed = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddAreaList0Reversed = new List<PagedDrawData>();
             mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            muajx = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-            muajy = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            m_ddLineListHigh0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddLineList0 = new List<PagedDrawData>();
+            m_ddLineList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_ddLineListHigh0 = new List<PagedDrawData>();
             mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzyg = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            mtzyg = new List<PagedDrawData>();
             mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            muakb = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-            muakc = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzyu = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddPointsList0 = new List<PagedDrawData>();
+            m_ddPointsList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            mtzyu = new List<PagedDrawData>();
             mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            m_ddPointsListLow0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddPointsListLow0 = new List<PagedDrawData>();
             mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
             m_aCursorResolverDataPage0 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
             m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
@@ -2348,7 +2348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                         {
-                            m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, jjkxj.mudtt(56377), ex.StackTrace, false, ex);
+                            m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, jjkxj.mudtt(56377), ex.StackTrace, false, ex);
                         }
                         return;
                     }
@@ -2399,32 +2399,32 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_ddAreaList0.Count < 1)
                 {
-                    m_ddAreaList0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    m_ddAreaList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_ddAreaList0Reversed.Count < 1)
                 {
-                    m_ddAreaList0Reversed.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    m_ddAreaList0Reversed.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bLineVisible && m_ddLineListHigh0.Count < 1)
                 {
-                    m_ddLineListHigh0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    m_ddLineListHigh0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bLineVisibleLow && mtzyg.Count < 1)
                 {
-                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    mtzyg.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleHigh && mtzyu.Count < 1)
                 {
-                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    mtzyu.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleLow && m_ddPointsListLow0.Count < 1)
                 {
-                    m_ddPointsListLow0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    m_ddPointsListLow0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 return 0;
@@ -2505,26 +2505,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (result < 0)
             {
-                m_ddAreaList0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
-                m_ddAreaList0Reversed.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                m_ddAreaList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+                m_ddAreaList0Reversed.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 if (m_bLineVisible)
                 {
-                    m_ddLineListHigh0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    m_ddLineListHigh0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bLineVisibleLow)
                 {
-                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    mtzyg.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleHigh)
                 {
-                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    mtzyu.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleLow)
                 {
-                    m_ddPointsListLow0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                    m_ddPointsListLow0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
                 }
             }
 
@@ -3242,27 +3242,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal List<DrawColumnsOnAxisRange<DrawColumnForArea>> m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyg = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<PagedDrawData> mtzyg = new List<PagedDrawData>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddLineListHigh0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<PagedDrawData> m_ddLineListHigh0 = new List<PagedDrawData>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddAreaList0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<PagedDrawData> m_ddAreaList0 = new List<PagedDrawData>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddAreaList0Reversed = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<PagedDrawData> m_ddAreaList0Reversed = new List<PagedDrawData>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddPointsListLow0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<PagedDrawData> m_ddPointsListLow0 = new List<PagedDrawData>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyu = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<PagedDrawData> mtzyu = new List<PagedDrawData>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
         internal bool m_bLineVisibleLow = true;

@@ -17,7 +17,7 @@ using System.IO;
 using System.Threading.Tasks;
 
 using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
-using VariableBufferGroup = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using VariableBufferGroup = global::ElvaRo.WPF.ChartingMVVM.PagedDrawData;
 using SegmentMarkerCollection = global::jjkqy;
 using RenderHelper = ElvaRo.Common.InternalExtensions.InternalExtensions;
 using Pattern = global::jjkmw;

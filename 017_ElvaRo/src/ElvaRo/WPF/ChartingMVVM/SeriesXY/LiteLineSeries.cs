@@ -242,13 +242,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         // An x outside the first or last sample also yields NoPointsFound rather than
         // extrapolating.
-        if (x < this.m_aaSamples[this.m_iStartBlockIndexForAllData][0, 0])
+        if (x < this.m_blocks[this.m_iStartBlockIndexForAllData][0, 0])
         {
           return result;
         }
 
         var lastBlockIndex = this.GetLastAddedBlockIndex();
-        if (this.m_aaSamples[lastBlockIndex][this.m_aaSamples[lastBlockIndex].GetLength(0) - 1, 0] < x)
+        if (this.m_blocks[lastBlockIndex][this.m_blocks[lastBlockIndex].GetLength(0) - 1, 0] < x)
         {
           return result;
         }
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     internal override void mueij()
     {
-      this.SetCurrentValue(PointsProperty, this.m_aaSamples);
+      this.SetCurrentValue(PointsProperty, this.m_blocks);
     }
 
     /// <summary>Calculates the number of points per pixel within the given x range, stores it (at least 1) in mtzrb and returns it.</summary>
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     internal override Double GetBlockLastX(Int32 blockIndex)
     {
-      var array = this.m_aaSamples[blockIndex];
+      var array = this.m_blocks[blockIndex];
       return array[array.GetLength(0) - 1, 0];
     }
 
@@ -434,19 +434,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     internal override Int32 GetBlockLength(Int32 blockIndex)
     {
       // A null block counts as 0 rows, which is what stops the ring walk in muahq.
-      return this.m_aaSamples[blockIndex]?.GetLength(0) ?? 0;
+      return this.m_blocks[blockIndex]?.GetLength(0) ?? 0;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal override Double GetBlockY(Int32 blockIndex, Int32 index)
     {
-      return this.m_aaSamples[blockIndex][index, 1];
+      return this.m_blocks[blockIndex][index, 1];
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal override PointDouble2D GetBlockPoint(Int32 blockIndex, Int32 index)
     {
-      return new PointDouble2D(this.m_aaSamples[blockIndex][index, 0], this.m_aaSamples[blockIndex][index, 1]);
+      return new PointDouble2D(this.m_blocks[blockIndex][index, 0], this.m_blocks[blockIndex][index, 1]);
     }
 
     /// <summary>
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// </summary>
     internal int muaif(Int32 blockIndex, Double x)
     {
-      var array = this.m_aaSamples[blockIndex];
+      var array = this.m_blocks[blockIndex];
       if (x <= array[0, 0])
       {
         return 0;
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       indexInBlock = 0;
       // A null first block or an x at or before the first sample both resolve to global index 0 in
       // block mtzpw.
-      if (this.m_aaSamples[this.m_iStartBlockIndexForAllData] == null || x <= this.m_aaSamples[this.m_iStartBlockIndexForAllData][0, 0])
+      if (this.m_blocks[this.m_iStartBlockIndexForAllData] == null || x <= this.m_blocks[this.m_iStartBlockIndexForAllData][0, 0])
       {
         blockIndex = this.m_iStartBlockIndexForAllData;
         return 0;
@@ -505,10 +505,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       var low = this.m_iStartBlockIndexForAllData;
       var high = this.GetLastAddedBlockIndex();
-      var lastIndex = this.m_aaSamples[high].GetLength(0) - 1;
+      var lastIndex = this.m_blocks[high].GetLength(0) - 1;
       // An x past the last sample clamps to the last row of the last block; the global index then
       // comes from mueim() - 1.
-      if (this.m_aaSamples[high][lastIndex, 0] < x)
+      if (this.m_blocks[high][lastIndex, 0] < x)
       {
         blockIndex = high;
         indexInBlock = lastIndex;
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // high. The search range is narrowed to whichever side can contain x.
       if (high < low)
       {
-        if (this.m_aaSamples[0][0, 0] <= x && x <= this.m_aaSamples[high][this.m_aaSamples[high].GetLength(0) - 1, 0])
+        if (this.m_blocks[0][0, 0] <= x && x <= this.m_blocks[high][this.m_blocks[high].GetLength(0) - 1, 0])
         {
           low = 0;
         }
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // The middle is rounded up so that low = middle always advances; with floor, low + 1 ==
         // high could loop forever.
         var middle = (Int32)Math.Ceiling(((double)low + (double)high) / 2.0);
-        if (x < this.m_aaSamples[middle][0, 0])
+        if (x < this.m_blocks[middle][0, 0])
         {
           high = middle - 1;
         }
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       base.CreateBlockStorage();
       // The block array is rebuilt empty with mtzpv slots, so every earlier block reference is
       // dropped.
-      this.m_aaSamples = new double[this.m_iBlockCapacity][,];
+      this.m_blocks = new double[this.m_iBlockCapacity][,];
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         points[seriesIndex] = null;
         blockCoordinates[seriesIndex] = null;
         blockPointCoordinates[seriesIndex] = null;
-        blockPoints[seriesIndex] = this.m_aaSamples;
+        blockPoints[seriesIndex] = this.m_blocks;
       }
 
       renderData.mtsou[seriesIndex, 0] = this.m_dXFactor;
@@ -857,11 +857,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     {
       if (0 < this.m_iActualPointCount)
       {
-        xMin = this.m_aaSamples[this.m_iStartBlockIndexForAllData][0, 0];
+        xMin = this.m_blocks[this.m_iStartBlockIndexForAllData][0, 0];
         // The last live block in the ring. Example: first block 6, 3 live blocks, ring size 8
         // gives (6 + 3 - 1) % 8 = 0.
         var lastBlockIndex = (this.m_iStartBlockIndexForAllData + this.mtzpy - 1) % this.m_iBlockCapacity;
-        xMax = this.m_aaSamples[lastBlockIndex][this.m_aaSamples[lastBlockIndex].GetLength(0) - 1, 0];
+        xMax = this.m_blocks[lastBlockIndex][this.m_blocks[lastBlockIndex].GetLength(0) - 1, 0];
         return true;
       }
 
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       var array = (Double[][,])e.NewValue;
       // The same array reference is ignored, so data changed in place and set again through Points
       // is not reloaded.
-      if (liteLineSeries.m_aaSamples == array)
+      if (liteLineSeries.m_blocks == array)
       {
         return;
       }

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;

@@ -2526,19 +2526,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (!skipXCheck && ChartTools.IsNaN(x))
 			{
-				m_chart.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, jjkxj.mudtt(65177), "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, jjkxj.mudtt(65177), "", false, null);
 				return false;
 			}
 
 			if (m_axisX == null || m_axisY == null)
 			{
-				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, jjkxj.mudtt(65243), "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, jjkxj.mudtt(65243), "", false, null);
 				return false;
 			}
 
 			if (count < 1)
 			{
-				m_chart.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, jjkxj.mudtt(57653), "", false, null);
+				m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.RequirementsNotMet, this, jjkxj.mudtt(57653), "", false, null);
 				return false;
 			}
 

@@ -252,9 +252,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         protected void OnDeserialized(StreamingContext context)
         {
             // Rebuilds the non-serialized render colors from the serialized WPF colors.
-            this.m_colorArrowX = m_colorArrowXUI.GetColorRD();
-            this.m_colorArrowY = m_colorArrowYUI.GetColorRD();
-            this.m_colorArrowZ = m_colorArrowZUI.GetColorRD();
+            this.m_colorArrowX = m_colorArrowXUI.ToColorRD();
+            this.m_colorArrowY = m_colorArrowYUI.ToColorRD();
+            this.m_colorArrowZ = m_colorArrowZUI.ToColorRD();
         }
         #endregion
 

@@ -909,12 +909,12 @@ using SCG = System.Collections.Generic;
           {
             // Items not yet bound to axes are bound first. Otherwise the reference comparison
             // below could never match. Null entries are skipped.
-            if (p.natwa == null || p.natwb == null || p.natwc == null)
+            if (p.mtywy == null || p.mtywz == null || p.mtyxa == null)
             {
               p.ChangeParentChartNode(this);
             }
 
-            if (p.natwa == axis || p.natwb == axis || p.natwc == axis)
+            if (p.mtywy == axis || p.mtywz == axis || p.mtyxa == axis)
             {
               p.uyhpb();
             }
@@ -963,12 +963,12 @@ using SCG = System.Collections.Generic;
           if (v != null)
           {
             // Items not yet bound to axes are bound first so the comparison can match.
-            if (v.natwa == null || v.natwb == null || v.natwc == null)
+            if (v.m_XAxisFinal == null || v.m_YAxisFinal == null || v.m_ZAxisFinal == null)
             {
               v.ChangeParentChartNode(this);
             }
 
-            if (v.natwa == axis || v.natwb == axis || v.natwc == axis)
+            if (v.m_XAxisFinal == axis || v.m_YAxisFinal == axis || v.m_ZAxisFinal == axis)
             {
               v.sppld();
             }

@@ -120,8 +120,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_bRecalculateRequired = true;
             m_vWallNormal = new Vector3(0f, 1f, 0f);
             // The render colors are rebuilt from the WPF colors, which are the serialized copies.
-            m_colorWallGridDim1 = m_colorWallGridDim1UI.ConvertFromWpf();
-            m_colorWallGridDim2 = m_colorWallGridDim2UI.ConvertFromWpf();
+            m_colorWallGridDim1 = m_colorWallGridDim1UI.ToColorRD();
+            m_colorWallGridDim2 = m_colorWallGridDim2UI.ToColorRD();
             SetWallNormal();
         }
 
@@ -2261,7 +2261,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Gets grid strip color from wpf color
             m_colorWallGridDim1UI = color;
             // Sets grid strip color from wpf color to color because of serialization problem
-            m_colorWallGridDim1 = m_colorWallGridDim1UI.ConvertFromWpf();
+            m_colorWallGridDim1 = m_colorWallGridDim1UI.ToColorRD();
 
             if (this is WallXY)
             {
@@ -2290,7 +2290,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Gets grid strip color from wpf color
             m_colorWallGridDim2UI = color;
             // Sets grid strip color from wpf color to color because of serialization problem
-            m_colorWallGridDim2 = m_colorWallGridDim2UI.ConvertFromWpf();
+            m_colorWallGridDim2 = m_colorWallGridDim2UI.ToColorRD();
 
             if (this is WallXY)
             {
