@@ -100,7 +100,8 @@ namespace ElvaRo.WinForms.Trader
     public enum BollingerBandFillType
     {
         None,
-        Solid
+        Solid,
+        Empty = None, // alias: 014 BollingerBand.cs (no fill)
     }
 
     /// <summary>
@@ -112,6 +113,7 @@ namespace ElvaRo.WinForms.Trader
         NewData,
         None,
         Yes = NewDataAndTimeRange, // alias: 021 TradingChart.5 range-button click (clears on a new time range)
+        EnabledForTimeRange = NewDataAndTimeRange, // alias: 014 TradingChart.10 time-range handler (clears on a range change)
     }
 
     public enum DataAggregationMode
@@ -119,6 +121,7 @@ namespace ElvaRo.WinForms.Trader
         None,
         Auto,
         Fixed = None, // alias: 021 TradingChart.2 GetIntervalSeconds (no aggregation: the data's own interval)
+        Off = None, // alias: 014 TradingChart.6 (no aggregation)
     }
 
     /// <summary>
@@ -149,7 +152,8 @@ namespace ElvaRo.WinForms.Trader
         MarketStack,
         WorldTradingData,
         AlphaVantage,
-        UserDefined
+        UserDefined,
+        TwelveData // named by 021's licence-setting check; no part holds its provider
     }
 
     public enum DataRequestType
@@ -185,7 +189,8 @@ namespace ElvaRo.WinForms.Trader
         TriangleWave,
         TripleComboWave,
         CorrectionWave,
-        DoubleComboWave
+        DoubleComboWave,
+        ZigZagWave = ElliotWave, // alias: 014 DrawingTool.cs 7th control point (021's twin tests ElliotWave there)
     }
 
     /// <summary>
@@ -196,7 +201,8 @@ namespace ElvaRo.WinForms.Trader
     public enum IndicatorUpdateFlags
     {
         Appearance = 1 << 0,
-        Data = 1 << 1
+        Data = 1 << 1,
+        AnalysisDataAffected = Data, // alias: 014 SwingIndex/TradeVolumeIndex Update after a parameter change
     }
 
     public enum LinearRegressionChannelType
@@ -253,6 +259,7 @@ namespace ElvaRo.WinForms.Trader
         Mountain,
         Candlestick = CandleSticks, // alias: 021 TradingChart.2/.5 (other spelling)
         Candle = CandleSticks, // alias: 021 TradingChart.3 and TradingChart.cs (other spelling)
+        CandleStick = CandleSticks, // alias: 014 SecondarySymbol.cs (candle drawing of the second symbol)
     }
 
     public enum ValueLabelType

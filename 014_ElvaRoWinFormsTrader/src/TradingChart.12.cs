@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     _timeScaleAxis.AllowUserInteraction = false;
                 }
-                SetXAxisSettings(true);
+                UpdateTimeScaleBins(true);
             }
         }
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 _showTimeLabels = value;
-                SetXAxisSettings(true);
+                UpdateTimeScaleBins(true);
             }
         }
 

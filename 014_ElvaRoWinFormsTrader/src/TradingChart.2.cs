@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Trader
                 _priceAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
                 _priceAxis.Title.Text = "PRICE";
                 _priceAxis.MouseDoubleClick += ScreenCoordinateAxis_MouseDoubleClick;
-                _priceAxis.RangeChanged += axisY_RangeChanged;
+                _priceAxis.RangeChanged += FormattedRangeChanged;
                 _priceAxis.Title.VerticalAlign = YAxisTitleAlignmentVertical.Center;
                 _priceAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
                 _priceAxis.Title.Angle = 0;

@@ -1,4 +1,5 @@
 using System;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -86,7 +87,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         Ellipse element = drawingTool as Ellipse;
                         Point mousePosition = _chart.PointToClient(MousePosition);
-                        if (element.control.IsPositionOver(mousePosition.X, mousePosition.Y))
+                        if (element._annotation.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
                     if (drawingTool is FreehandAnnotation)
@@ -96,26 +97,26 @@ namespace ElvaRo.WinForms.Trader
                     }
                     else if (drawingTool is HorizontalLine)
                     {
-                        if (((HorizontalLine)drawingTool).line.IsHighlighted())
+                        if (((HorizontalLine)drawingTool)._ConstantLine.IsHighlighted())
                             toBeRemoved.Add(drawingTool);
                     }
                     else if (drawingTool is PlainText)
                     {
                         PlainText element = drawingTool as PlainText;
                         Point mousePosition = _chart.PointToClient(MousePosition);
-                        if (element.text.IsPositionOver(mousePosition.X, mousePosition.Y))
+                        if (element._annotationText.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
                     else if(drawingTool is ElvaRo.WinForms.Trader.DrawingTools.TextBox)
                     {
                         ElvaRo.WinForms.Trader.DrawingTools.TextBox element = drawingTool as ElvaRo.WinForms.Trader.DrawingTools.TextBox;
                         Point mousePosition = _chart.PointToClient(MousePosition);
-                        if (element.rect.IsPositionOver(mousePosition.X, mousePosition.Y))
+                        if (element.annotation.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
                     else if (drawingTool is VerticalLine)
                     {
-                        if (((VerticalLine)drawingTool).line.IsHighlighted())
+                        if (((VerticalLine)drawingTool)._lineSeriesCursor.IsHighlighted())
                             toBeRemoved.Add(drawingTool);
                     }
                     else
@@ -352,7 +353,7 @@ namespace ElvaRo.WinForms.Trader
         {
             // The label length is measured in DIPs and converted to pixels before the vertical
             // offset is added.
-            double height = DpiHelper.DipToPx((float)_chart.MeasureText(Localization.Strings.LOGARITHMIC, _dataCursor._xLabel.TextStyle.Font).X) + _dataCursor._xLabel.LocationRelativeOffset.Y;
+            double height = DpiHelper.DipToPx((float)_chart.MeasureText(Localization.Strings.LOGARITHMIC, _dataCursor._xLabel.TextStyle.Font).X, true) + _dataCursor._xLabel.LocationRelativeOffset.Y;
             // The X axis is only widened past 80 px, never narrowed here.
             if (height > 80)
             {
@@ -660,7 +661,7 @@ namespace ElvaRo.WinForms.Trader
             // All three X axes get a fully transparent colour, alpha 0, before the theme is
             // applied.
             _xAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);
-            axisXDateTime.AxisColor = Color.FromArgb(0, 255, 255, 255);
+            _timeScaleAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);
             axisX3.AxisColor = Color.FromArgb(0, 255, 255, 255);
             switch (e.Theme)
             {
@@ -699,11 +700,11 @@ namespace ElvaRo.WinForms.Trader
         }
         private void axisY_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            // Detaches this handler from axisXDateTime while axisX is given the new range, then
+            // Detaches this handler from _timeScaleAxis while _xAxis is given the new range, then
             // attaches it again.
-            axisXDateTime.RangeChanged -= new AxisBase.RangeChangedEventHandler(axisY_RangeChanged);
+            _timeScaleAxis.RangeChanged -= new AxisBase.RangeChangedEventHandler(axisY_RangeChanged);
             _xAxis.SetRange(e.NewMin, e.NewMax);
-            axisXDateTime.RangeChanged += new AxisBase.RangeChangedEventHandler(axisY_RangeChanged);
+            _timeScaleAxis.RangeChanged += new AxisBase.RangeChangedEventHandler(axisY_RangeChanged);
         }
         private void chart_MouseDoubleClick(object sender, MouseEventArgs e)
         {
@@ -823,7 +824,7 @@ namespace ElvaRo.WinForms.Trader
                 // against it.
                 _startTime = startTime;
                 _endTime = endTime;
-                if(AutoClearDrawingTools == AutoClear.Enabled)
+                if(AutoClearDrawingTools == ClearDrawingTools.NewDataAndTimeRange)
                 {
                     DisposeAllDrawingTools();
                 }
@@ -897,7 +898,7 @@ namespace ElvaRo.WinForms.Trader
             // A cleared selection is ignored and the current symbol stays.
             if(searchResult.SelectedSearchResult != null)
             {
-                SearchResult = searchResult.SelectedSearchResult;
+                _securityInfo = searchResult.SelectedSearchResult;
                 Symbol = searchResult.SelectedSearchResult.Symbol;
                 usesMain = true;
                 chartButton = true;

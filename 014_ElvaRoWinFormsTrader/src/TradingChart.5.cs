@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader
         internal void UpdateIndicators(List<TechnicalIndicators.Indicator> indicators, IndicatorUpdateFlags flag)
         {
             // 1. lcu_d.BeginUpdate()
-            view_XY_TradingChart.BeginUpdate();
+            _chart.BeginUpdate();
 
             // This flag is set on every call, even when neither the Data nor the Appearance work
             // below runs.
@@ -2037,7 +2037,7 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
             // 6. lcu_d.EndUpdate()
-            view_XY_TradingChart.EndUpdate();
+            _chart.EndUpdate();
         }
         #endregion
     }

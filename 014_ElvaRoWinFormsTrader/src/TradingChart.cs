@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Trader
 		private int _downsampleCount;
 		// SetAppearance's flag: raised on the theme-only path so the next call takes the full pass.
 		private bool isUpdatingColors;
-		private double symbolAutoInitial;
+		internal double symbolAutoInitial;
 		private int _interval;
 		private DateTime _firstTime;
 		private DateTime _lastTime;

@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.amxta(MeshModelRenderingOrder.BeforeSeries);
 
         dle = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-        this.amxss(out dle, i_max, nClassicLights, nDotLights);
+        this.Render3DSeries(out dle, i_max, nClassicLights, nDotLights);
 
         this.amxta(MeshModelRenderingOrder.AfterSeries);
         rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);

@@ -101,9 +101,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The highlight and grid colors both start from the nib color and are changed only
                 // by the highlight block.
                 int axisColor = axis.m_axisColor.ToArgb();
-                int axisMouseHighlightColor = axis.m_axisDragNib.m_contrastColor.amvqd();
+                int axisMouseHighlightColor = axis.m_axisDragNib.m_color.amvqd();
 
-                int linearGridColor = axis.m_axisDragNib.m_contrastColor.amvqd();
+                int linearGridColor = axis.m_axisDragNib.m_color.amvqd();
 
                 int lineThickness = 6;
 
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 tickValue = ticks[i].m_dValue;
                                 if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                                 {
-                                    _tickColors[supported] = ticks[i].m_contrastColor.amvqd();
+                                    _tickColors[supported] = ticks[i].m_color.amvqd();
                                     _tickValues[supported++] = tickValue;
                                 }
                             }
@@ -1179,7 +1179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int majorTickColor2 = 0;
                 if ((axis.m_bCustomTicksEnabled == false) && (axis.m_majorTickStyle != null))
                 {
-                    majorTickColor2 = axis.m_majorTickStyle.m_contrastColor.amvqd();
+                    majorTickColor2 = axis.m_majorTickStyle.m_color.amvqd();
                 }
 
                 Vector3 labelPos = new Vector3();
@@ -1303,9 +1303,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // tick.
                                     customVertices[v] = majorStart;
 
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_contrastColor.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_color.amvqd());
                                     customVertices[v] = majorEnd;
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_contrastColor.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_color.amvqd());
                                     customTickAdded = true;
                                 }
                             }
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double tickValue;
                     int vertCount = 0;
 
-                    int minorTickColor2 = axis.m_minorTickStyle.m_contrastColor.amvqd();
+                    int minorTickColor2 = axis.m_minorTickStyle.m_color.amvqd();
 
                     for (int i = 0; i < minTickAmnt; i++)
                     {

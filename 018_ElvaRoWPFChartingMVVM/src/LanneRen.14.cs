@@ -25,8 +25,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// never null: it stays empty when the series or its title is hidden. The cleanup at the
 		/// end runs whether or not the series is visible.
 		/// </summary>
-		void RenderSurfaceSeries(SurfaceSeries3DBase series, out List<FontDrawParamsWPF> listFontParams) {
-			listFontParams = new List<FontDrawParamsWPF> ();
+		void RenderSurfaceSeries(SurfaceSeries3DBase series, out List<BatchTextDrawItem> listFontParams) {
+			listFontParams = new List<BatchTextDrawItem> ();
 			bool useShaderParams = m_rd.CurrentEffectLoaded ();
 			if (series.m_bVisible) {
 				// Any missing reference among anbii, anbij and anbik forces the rebuild below.
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					if (series.m_title.m_rectTextMeasured.IsEmpty) {
 						series.m_title.m_rectTextMeasured = amxcp (series.m_title.m_strTitleText, series.m_title.m_font);
 					}
-					FontDrawParamsWPF fontParams = new FontDrawParamsWPF (
+					BatchTextDrawItem fontParams = new BatchTextDrawItem (
 						series.m_title, series.m_title, series.m_title.m_strTitleText,
 						new PointFloat (pInt.X, pInt.Y), series.m_title.m_font,
 						series.m_title.m_color,

@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axisPolar.m_bIsAxisDrawDataDirty || (axisPolar.m_bAllowMouseScaling))
                     {
-                        axisPolar.angpl();
+                        axisPolar.RebuildAxisDrawData();
                     }
 
 
@@ -605,18 +605,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffg &&
                                   axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 Direction.None,
                                 axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
-                                axisPolar.m_scaleNib.m_contrastColor,
-                                axisPolar.m_scaleNib.m_contrastColor
+                                axisPolar.m_scaleNib.m_color,
+                                axisPolar.m_scaleNib.m_color
                             );
 
                             pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
@@ -626,11 +626,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffh &&
                                   axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_contrastColor.CalculateGradient(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             // The second nib's size comes from anfdu and is set after its colour
@@ -640,8 +640,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 Direction.None,
                                 axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
-                                axisPolar.m_scaleNib.m_contrastColor,
-                                axisPolar.m_scaleNib.m_contrastColor
+                                axisPolar.m_scaleNib.m_color,
+                                axisPolar.m_scaleNib.m_color
                             );
                         }
                     }

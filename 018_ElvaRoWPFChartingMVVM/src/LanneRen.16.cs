@@ -583,14 +583,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// With a top title the legend space also has to clear the title height.
 					// Otherwise it only has to clear the top axes.
-					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop + fTitleHeight )
+					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop + fTitleHeight )
 					{
-						fTopMax = m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop + fTitleHeight;
+						fTopMax = m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop + fTitleHeight;
 					}
 				}
-				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop )
+				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop )
 				{
-					fTopMax = m_legendBoxLayoutCalculator.m_fTopMax + m_fTotalHeightOfXAxesOnTop;
+					fTopMax = m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop;
 				}
 
 				if ( fTopMax < m_fTotalHeightOfXAxesOnTop )
@@ -697,9 +697,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 
-				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && newBottom < m_legendBoxLayoutCalculator.m_fBottomMax + fTotalLength1 )
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && newBottom < m_legendBoxLayoutCalculator.m_fMarginBottom + fTotalLength1 )
 				{
-					newBottom = ( int )( m_legendBoxLayoutCalculator.m_fBottomMax + fTotalLength1 );
+					newBottom = ( int )( m_legendBoxLayoutCalculator.m_fMarginBottom + fTotalLength1 );
 				}
 
 				if ( m_title != null && m_title.m_bVisible
@@ -720,14 +720,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null )
 				{
-					if ( newTop < m_legendBoxLayoutCalculator.m_fTopMax )
+					if ( newTop < m_legendBoxLayoutCalculator.m_fMarginTop )
 					{
-						newTop = ( int )m_legendBoxLayoutCalculator.m_fTopMax;
+						newTop = ( int )m_legendBoxLayoutCalculator.m_fMarginTop;
 					}
 
-					if ( newBottom < m_legendBoxLayoutCalculator.m_fBottomMax )
+					if ( newBottom < m_legendBoxLayoutCalculator.m_fMarginBottom )
 					{
-						newBottom = ( int )m_legendBoxLayoutCalculator.m_fBottomMax;
+						newBottom = ( int )m_legendBoxLayoutCalculator.m_fMarginBottom;
 					}
 				}
 			}

@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Screen at the end so later drawing is unaffected.
 			if (map.m_yAxis.m_bReversed == true)
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Off);
+				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.None);
 			}
 			else
 			{
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Off);
+					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.None);
 				}
 				else
 				{
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Off);
+					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.None);
 				}
 				else
 				{

@@ -1227,9 +1227,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Labels of all axes are drawn in one call after the loop, then passed to the auto
                 // label locator with the neck lists.
                 this.m_rd.DrawRotatedStringBatch(labelState.amykh, false);
-                m_viewXY.m_autoLabelLocator.anaem(labelState.amykh);
-                m_viewXY.m_autoLabelLocator.anaem(listBehindNecks);
-                m_viewXY.m_autoLabelLocator.anaem(listAllNecks);
+                m_viewXY.m_autoLabelLocator.AddNonMovableTitle(labelState.amykh);
+                m_viewXY.m_autoLabelLocator.AddNonMovableTitle(listBehindNecks);
+                m_viewXY.m_autoLabelLocator.AddNonMovableTitle(listAllNecks);
                 var defClippingRites = this.m_rd.GetClipRect();
                 this.m_rd.SetClipRect(RectangleRD.Empty);
 

@@ -342,11 +342,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect1 =
                         new RenderingDefinitions.RectangleRD(
                             (int)scaleX, scaleY + lineWidth, yAxis.m_miniScale.m_iThickness, barLength);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_contrastColor);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
                     ElvaRo.RenderingDefinitions.RectangleRD rect2 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY,
                             capSize, lineWidth);
-                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_contrastColor);
+                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_color);
 
                     // When the X bar meets the Y bar at the bottom, only the part of the cap left
                     // of the Y bar is drawn, and the X bar covers the rest. Otherwise the full cap
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect3 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth,
                             bottomCapLength, lineWidth);
-                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_contrastColor);
+                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
@@ -470,19 +470,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect =
                         new RenderingDefinitions.RectangleRD(
                             barX, barY, xBarLength, yAxis.m_miniScale.m_iThickness);
-                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_contrastColor);
+                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_color);
                     ElvaRo.RenderingDefinitions.RectangleRD rect1;
                     if (drawStartCap)
                     {
                         rect1 = new RenderingDefinitions.RectangleRD(
                                 (int)scaleX, startCapY, lineWidth, startCapHeight);
-                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_contrastColor);
+                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
                     }
                     rect1 = new RenderingDefinitions.RectangleRD(
                             (int)scaleX + scaleWidth - lineWidth,
                             barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2,
                             lineWidth, capSize);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_contrastColor);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.EnableAntiAlias(true);
             m_rd.EnableAntiAlias(false);
 
-            amxxk(
+            fnDrawAxisX(
                 axis,
                 subWindowIndex,
                 subWindowCount,
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst1 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                        amxxk(
+                        fnDrawAxisX(
                             xAxis,
                             0,
                             m,
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                             m_rd.SetClipRect(xAxis.mudcp);
-                            amxxk(
+                            fnDrawAxisX(
                                 xAxis,
                                 0,
                                 m,
@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xAxis.mudcs = 0;
 
                             m_rd.SetClipRect(xAxis.mudcq);
-                            amxxk(
+                            fnDrawAxisX(
                                 xAxis,
                                 1,
                                 m,
@@ -986,7 +986,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The strip index is stored on the axis before each strip is rendered
                             // with its own value range.
                             xAxis.mudcr = j;
-                            amxxk(
+                            fnDrawAxisX(
                                 xAxis,
                                 0, 1,
                                 position,
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        amxxk(
+                        fnDrawAxisX(
                             xAxis,
                             0, 1,
                             position,

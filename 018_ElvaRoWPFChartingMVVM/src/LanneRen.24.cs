@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         psHighLight = new PointShapeStyle(null,
                                                     psmaxStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psmaxStyle.m_contrastColor.Blend((ColorRD)newColorBase, 50.0)),
+                                                    ChartUtils.ToMediaColor(psmaxStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psmaxStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psmaxStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     psmaxStyle.BorderColor,
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         psHighLightLow = new PointShapeStyle(null,
                                                     psminStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psminStyle.m_contrastColor.Blend((ColorRD)newColorBase, 50.0)),
+                                                    ChartUtils.ToMediaColor(psminStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psminStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psminStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     psminStyle.BorderColor,

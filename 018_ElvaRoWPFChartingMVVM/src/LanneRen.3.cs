@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					labels.Add(new TextWithDimensions(label, labelRect, false));
 					// The text takes the label's amvlr by ref, so every label added here is paired
 					// with a text appended at the same time.
-					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
+					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 				}
 			}
 			posX += stepWidth + lineWidth;
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (steps[i - 1].m_bShowLegendLabel)
 					{
 						labels.Add(new TextWithDimensions(label, labelRect, false));
-						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 					}
 				}
 				else if (i == count - 1)
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}, nextLabelRect))
 					{
 						labels.Add(new TextWithDimensions(label, labelRect, false));
-						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 					}
 				}
 				// Separators go between steps only. The closing one after the last step is drawn
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labels.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
 				int lastLabelX = (int)((float)x + posX - labelRect.Width / 2f);
 				int lastLabelY = (int)(y + origin.Y + labelOffsetY + scaleHeight + labelGap);
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 				RectangleRD lastLabelBounds = labelRect;
 				lastLabelBounds.X += lastLabelX;
 				lastLabelBounds.Y += lastLabelY;
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// An empty list never intersects.
 			foreach (TextWithDimensions item in labels)
 			{
-				if (item.amvlr.amvll(rect))
+				if (item.m_rectTextMeasured.amvll(rect))
 				{
 					return true;
 				}
@@ -487,11 +487,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void DrawLegendEntryText(LegendBoxBase legendBox, int left, int top, int column, int row, int columnWidth, int rowHeight, int scrollX, int scrollY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, List<TextWithDimensions> labels, int index, out bool overflowed, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
 			overflowed = false;
-			if (labels[index].amvlq == null)
+			if (labels[index].m_strText == null)
 			{
 				return;
 			}
-			string text = labels[index].amvlq ?? "";
+			string text = labels[index].m_strText ?? "";
 			if (string.IsNullOrEmpty(text))
 			{
 				return;
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					amxzr(ref text, font, amxcp, ref textRect, textX);
 				}
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[index].amvlr));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[index].m_rectTextMeasured));
 			}
 		}
 

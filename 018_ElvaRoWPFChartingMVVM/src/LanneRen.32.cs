@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
                         labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr));
+                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured));
                         titleHeight += lineHeight;
                         // The text is measured again so the title bounds use the shortened text.
                         measured = amxcp.Invoke(lineText, titleFont);
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].amvlr));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     titleWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ((SeriesPolar.PointLineSeriesPolar)series).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
             {
-                amycz(x, y, gap, series, scaleFlag, contourLineWidth, color, fillStyle, palette, legendBox, scaleOffset, labels, texts);
+                Draw3DSurfaceLegend(x, y, gap, series, scaleFlag, contourLineWidth, color, fillStyle, palette, legendBox, scaleOffset, labels, texts);
                 if (!String.IsNullOrEmpty(unitsText))
                 {
                     string[] unitsLines = unitsText.Split(new char[] { '\n' });
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         string unitsLine = unitsLines[line];
                         labels.Add(new TextWithDimensions(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY += unitsLineHeight;
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                     // labels[line] addresses this line's label only while the title labels are the
                     // first entries in the list.
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured);
                     lineItem.m_rectFTextMeasured = amxcp.Invoke(lineText, titleFont);
                     texts.Add(lineItem);
                 }
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].amvlr));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
                 }
             }
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
                         labels.Add(new TextWithDimensions(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY -= unitsLineHeight;
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (palette.m_bShowMinValueLegendLabel)
             {
                 labels.Add(new TextWithDimensions(labelText, labelRect, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                 minText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(minText);
             }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
                         labels.Add(new TextWithDimensions(labelText, labelRect, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                         stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                         texts.Add(stepText);
                     }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!Intersect(new List<TextWithDimensions>() { new TextWithDimensions(labelText, labelRect, false) }, lastRect))
                             {
                                 labels.Add(new TextWithDimensions(labelText, labelRect, false));
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                                 stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                                 texts.Add(stepText);
                             }
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelText = tasrh.amzyy(series, palette, stepCount - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labels.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                 maxText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(maxText);
             }

@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.AcquireLegendsFootprintSlow();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.FreeDrawData(true);
+					m_viewXY.m_map.FreeAllDrawData(true);
 				}
 				m_bMapDataDirty = true;
 				if (m_viewXY.m_listPersistentRenderingLayers != null)
@@ -1123,7 +1123,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			DrawData.Dispose(m_listCityShapeDrawData);
 			if (_evaluationNag != null && _evaluationNag._label != null && _evaluationNag._label.m_fill != null)
 			{
-				_evaluationNag._label.m_fill.ReleaseAssets();
+				_evaluationNag._label.m_fill.FreeAllDrawData();
 			}
 			if (m_annotationMapPowered != null)
 			{

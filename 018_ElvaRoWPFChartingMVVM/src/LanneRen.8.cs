@@ -501,14 +501,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double scaleFactor = xAxis.m_drawingSettings.amznp.amznz;
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].amzjt, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
+                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].Location, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
                     }
                 }
                 else
                 {
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.mtyav(groups[index].amzjt, false, null));
+                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.mtyav(groups[index].Location, false, null));
                     }
                 }
             }

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// </summary>
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode
 	{
-		private void setSeriesStackedHorizAxis(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarSeriesData> stackItems, int nTotalItemThickness, TempListRectangleRD tempListRects = null)
+		private void setSeriesStackedHorizAxis(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarGroupData> stackItems, int nTotalItemThickness, tasqq tempListRects = null)
 		{
 			int j = 0;
 			int nItemWidth = 0;
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			nBarPositions = stackItems.Count;
 			for (int i = 0; i < nBarPositions; i++)
 			{
-				BarSeriesData barData = stackItems[i];
+				BarGroupData barData = stackItems[i];
 				int nBarSlices = barData.barPointsWithOrder.Count;
 				if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
 				{
@@ -491,12 +491,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Sets each group's centre in sortByLocation and returns the fit-width or index slot
 		/// thickness, or -1 for location grouping.
 		/// </summary>
-		private int setBarGrouping(Axes.AxisY axisY, int nItems, List<BarSeriesData> barDataSorted, int controlHeight)
+		private int setBarGrouping(Axes.AxisY axisY, int nItems, List<BarGroupData> barDataSorted, int controlHeight)
 		{
 			int thickness = -1;
 			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
 			{
-				Comparison<BarSeriesData> comparison = new Comparison<BarSeriesData>(this.barDataSorterComparerByLocation);
+				Comparison<BarGroupData> comparison = new Comparison<BarGroupData>(this.barDataSorterComparerByLocation);
 				barDataSorted.Sort(comparison);
 				for (int i = 0; i < nItems; i++)
 				{
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Builds one BarSeriesData per group, appends it to barDataList and returns the list's
 		/// total count, including entries already present.
 		/// </summary>
-		private int getBarData(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarSeriesData> barDataList)
+		private int getBarData(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList)
 		{
 			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
 			{
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				int barLocationsCount = barLocations.Count;
 				for (int i = 0; i < barLocationsCount; i++)
 				{
-					BarSeriesData barData = new BarSeriesData();
+					BarGroupData barData = new BarGroupData();
 					barData.location2 = barLocations[i];
 					foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
 					{
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							double dVal = bpwo.m_aValues[i].Value - bpwo.m_dBaseLevel;
 							for (int j = 0; j < nDataList; j++)
 							{
-								BarSeriesData barData = barDataList[j];
+								BarGroupData barData = barDataList[j];
 								if (barData.location2 == location2)
 								{
 									foundGroup = true;
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							if (!foundGroup)
 							{
-								BarSeriesData barData = new BarSeriesData();
+								BarGroupData barData = new BarGroupData();
 								barData.location2 = location2;
 								barData.mapping.Add(bpwo.m_aValues[i]);
 								barData.indexMapping.Add(i);
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return new object[0];
 		}
 
-		private int getBarDataStretchToSum(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarSeriesData> barDataList, double min, double max)
+		private int getBarDataStretchToSum(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList, double min, double max)
 		{
 			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
 			{
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				int barLocationsCount = barLocations.Count;
 				for (int i = 0; i < barLocationsCount; i++)
 				{
-					BarSeriesData barData = new BarSeriesData();
+					BarGroupData barData = new BarGroupData();
 					barData.location2 = barLocations[i];
 					foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
 					{
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							double dVal = bpwo.m_aValues[i].Value - bpwo.m_dBaseLevel;
 							for (int j = 0; j < nDataList; j++)
 							{
-								BarSeriesData barData = barDataList[j];
+								BarGroupData barData = barDataList[j];
 								if (barData.location2 == location2)
 								{
 									foundGroup = true;
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							if (!foundGroup)
 							{
-								BarSeriesData barData = new BarSeriesData();
+								BarGroupData barData = new BarGroupData();
 								barData.location2 = location2;
 								barData.mapping.Add(bpwo.m_aValues[i]);
 								barData.indexMapping.Add(i);

@@ -374,11 +374,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private void Render3DSeries(out List<SeriesRenderer> renderers,
+        private void Render3DSeries(out List<BatchTextDrawItem> renderers,
             int effectParam1, int effectParam2, int effectParam3)
         {
             List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
-            renderers = new List<SeriesRenderer>();
+            renderers = new List<BatchTextDrawItem>();
             var lights = this.amxrn(this.m_view3D);
             m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
             m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
                     amxrs(false);
-                    List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
+                    List<BatchTextDrawItem> seriesRenderers = new List<BatchTextDrawItem>();
                     amxsw(series as PointLineSeries3D, out seriesRenderers, effectParam1, effectParam2, effectParam3);
                     renderers.AddRange(seriesRenderers);
                     if (m_bClipDrawingOnAxesRange)
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxrr(m_view3D);
                         }
                     }
-                    List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
+                    List<BatchTextDrawItem> seriesRenderers = new List<BatchTextDrawItem>();
                     // Surface series use classic highlighting while drawn; the mode is set back to
                     // AmbientLightPointCloud afterwards.
                     m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // amxrs receives the series' m_bSuppressLighting, so the false passed
                     // elsewhere is the lighting-on state.
                     amxrs(chkSurfaceSeries.m_bSuppressLighting);
-                    amxsv(chkSurfaceSeries, out seriesRenderers);
+                    RenderSurfaceSeries(chkSurfaceSeries, out seriesRenderers);
                     m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
                     renderers.AddRange(seriesRenderers);
                 }

@@ -16,11 +16,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws points, then the line, then the title box. Title texts are only collected in
         /// titleTexts, not drawn here. The effect arguments are passed on to amxsx.
         /// </summary>
-        private void amxsw(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<TextCreationParams> titleTexts, int effectArg1, int effectArg2, int effectArg3)
+        private void amxsw(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<BatchTextDrawItem> titleTexts, int effectArg1, int effectArg2, int effectArg3)
         {
             // Assigned before the visibility check, so the caller always receives a list. It is
             // empty when the series is hidden or its title is not drawn.
-            titleTexts = new List<TextCreationParams>();
+            titleTexts = new List<BatchTextDrawItem>();
             if (series.m_bVisible)
             {
                 if (series.m_bIsDrawDataDirty)
@@ -321,9 +321,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         series.m_title.m_rectTextMeasured = this.amxcp(series.m_title.m_strTitleText, series.m_title.m_font);
                     }
-                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
+                    BatchTextDrawItem textCreationParams = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
                     // Shadow copies are added before the main text so they precede it in the list.
-                    titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.CreateShadowTexts(textCreationParams));
+                    titleTexts.AddRange((IEnumerable<BatchTextDrawItem>)series.m_title.m_shadow.CreateShadowTexts(textCreationParams));
                     titleTexts.Add(textCreationParams);
                     this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                     // Centres the box on the projected point. For example, an 80 × 20 title at
@@ -693,14 +693,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 title.m_rectTextMeasured = this.amxcp(title.m_strTitleText, title.m_font);
             }
-            List<TextCreationParams> textCreationParamsList = new List<TextCreationParams>();
+            List<BatchTextDrawItem> textCreationParamsList = new List<BatchTextDrawItem>();
             ElvaRo.RenderingDefinitions.PointFloat pos = new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y);
-            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.m_rectTextMeasured);
+            BatchTextDrawItem creationParams = new BatchTextDrawItem(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.m_rectTextMeasured);
             if (((object)title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None))
             {
                 creationParams.m_color = this.amxwu(title);
             }
-            textCreationParamsList.AddRange((IEnumerable<TextCreationParams>)title.m_shadow.CreateShadowTexts(creationParams));
+            textCreationParamsList.AddRange((IEnumerable<BatchTextDrawItem>)title.m_shadow.CreateShadowTexts(creationParams));
             textCreationParamsList.Add(creationParams);
             // The box is centred on the position amxqe returns for the text, not on the requested
             // position.

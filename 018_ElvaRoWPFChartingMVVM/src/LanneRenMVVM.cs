@@ -123,15 +123,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if (currentSeries is PointLineSeriesBase)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaen(currentSeries as PointLineSeriesBase);
+                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as PointLineSeriesBase);
                                         }
                                         else if (currentSeries is LineCollection)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaen(currentSeries as LineCollection);
+                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as LineCollection);
                                         }
                                         else if (currentSeries is BlockSeriesBase)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaen(currentSeries as BlockSeriesBase);
+                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as BlockSeriesBase);
                                         }
                                         continue;
                                     }
@@ -426,18 +426,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                         {
-                                            m_viewXY.m_autoLabelLocator.onTitleChange(currentTitleToDraw);
+                                            m_viewXY.m_autoLabelLocator.RemoveTitle(currentTitleToDraw);
                                             if (currentSeries is PointLineSeriesBase)
                                             {
-                                                m_viewXY.m_autoLabelLocator.anaen(currentSeries as PointLineSeriesBase);
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as PointLineSeriesBase);
                                             }
                                             else if (currentSeries is LineCollection)
                                             {
-                                                m_viewXY.m_autoLabelLocator.anaen(currentSeries as LineCollection);
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as LineCollection);
                                             }
                                             else if (currentSeries is BlockSeriesBase)
                                             {
-                                                m_viewXY.m_autoLabelLocator.anaen(currentSeries as BlockSeriesBase);
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as BlockSeriesBase);
                                             }
                                         }
                                     }
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (s != null)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaem(s); // 2015-06-02: Register mouse sensitive title!
+                                            m_viewXY.m_autoLabelLocator.AddNonMovableTitle(s); // 2015-06-02: Register mouse sensitive title!
                                             m_viewXY.m_listSeriesTitles.Add(s); // 2015-06-02
                                         }
                                     }
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (titleBase != null)
                             {
-                                m_viewXY.m_autoLabelLocator.onTitleChange(titleBase);
+                                m_viewXY.m_autoLabelLocator.RemoveTitle(titleBase);
                             }
                         }
                         #endregion // Series is not visible.

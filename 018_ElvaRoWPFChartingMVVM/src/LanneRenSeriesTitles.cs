@@ -127,15 +127,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (series is PointLineSeriesBase)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaen(series as PointLineSeriesBase);
+                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as PointLineSeriesBase);
                                         }
                                         else if (series is LineCollection)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaen(series as LineCollection);
+                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as LineCollection);
                                         }
                                         else if (series is BlockSeriesBase)
                                         {
-                                            m_viewXY.m_autoLabelLocator.anaen(series as BlockSeriesBase);
+                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as BlockSeriesBase);
                                         }
                                     }
                                     continue;
@@ -449,18 +449,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // amycl below in either case.
                                 if (placement == RenderTitleState.MovedByUser && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
-                                    m_viewXY.m_autoLabelLocator.onTitleChange(title);
+                                    m_viewXY.m_autoLabelLocator.RemoveTitle(title);
                                     if (series is PointLineSeriesBase)
                                     {
-                                        m_viewXY.m_autoLabelLocator.anaen(series as PointLineSeriesBase);
+                                        m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as PointLineSeriesBase);
                                     }
                                     else if (series is LineCollection)
                                     {
-                                        m_viewXY.m_autoLabelLocator.anaen(series as LineCollection);
+                                        m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as LineCollection);
                                     }
                                     else if (series is BlockSeriesBase)
                                     {
-                                        m_viewXY.m_autoLabelLocator.anaen(series as BlockSeriesBase);
+                                        m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as BlockSeriesBase);
                                     }
                                 }
 
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 title.m_rectTextMeasured = savedRect;
 
-                                tasrq autoLabel = null;
+                                AutoLabelItem autoLabel = null;
                                 RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(title.m_rectDraw.Location, title.m_rectDraw.Size);
                                 // The same type dispatch as above is repeated to reach the title
                                 // as a SeriesTitle, which owns the auto-label object.
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // passes.
                                         if (ownTitle.anbyv == null)
                                         {
-                                            ownTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, ownTitle.m_dAngle, ref titleRect));
+                                            ownTitle.anbyv = new AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, ownTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (lineTitle.anbyv == null)
                                         {
-                                            lineTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, lineTitle.m_dAngle, ref titleRect));
+                                            lineTitle.anbyv = new AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, lineTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else if (titleText != null)
                                 {
-                                    m_viewXY.m_autoLabelLocator.anaem(titleText);
+                                    m_viewXY.m_autoLabelLocator.AddNonMovableTitle(titleText);
                                 }
                             }
                         }
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (hiddenTitle != null)
                             {
-                                m_viewXY.m_autoLabelLocator.onTitleChange(hiddenTitle);
+                                m_viewXY.m_autoLabelLocator.RemoveTitle(hiddenTitle);
                             }
                         }
                     }

@@ -284,20 +284,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_annotationMapPowered.m_strText = strContent;
                 if (m_annotationMapPowered != null)
                 {
-                    if (m_annotationMapPowered.m_textStyle.m_fontRef != null)
+                    if (m_annotationMapPowered.m_textStyle.m_font != null)
                     {
                         // The previous font is disposed before a new one is created on each call,
                         // so repeated renders do not pile up font objects.
-                        m_annotationMapPowered.m_textStyle.m_fontRef.Dispose();
+                        m_annotationMapPowered.m_textStyle.m_font.Dispose();
                     }
                     System.Drawing.FontStyle fs = System.Drawing.FontStyle.Italic;
                     m_annotationMapPowered.m_textStyle.m_fontStyle = DefaultFonts.MapFontStyle(fs);
-                    m_annotationMapPowered.m_textStyle.m_fontRef = GraphicsConverter.GetFontSafe(m_annotationMapPowered.m_textStyle.m_fontRef, m_annotationMapPowered.m_textStyle);
+                    m_annotationMapPowered.m_textStyle.m_font = GraphicsConverter.GetFontSafe(m_annotationMapPowered.m_textStyle.m_font, m_annotationMapPowered.m_textStyle);
                     m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
                     m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
 
                     m_annotationMapPowered.m_shadow.m_bVisible = false;
-                    m_annotationMapPowered.m_textStyle.m_contrastColor = ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_color = ColorRD.Black;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
                     m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
                 }
-                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_fontRef);
+                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_font);
                 // 5 pixels of padding are added to the measured text size.
                 m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY(m_annotationMapPowered, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
                 // Example: with amwza 800, m_iMarginRight 10 and a 100 pixel wide box, the

@@ -33,11 +33,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// While either scroll bar is being scrolled, icon positions move every frame, so
 				// the cached icon paths below are rebuilt each time.
 				bool bScrolling = false;
-				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_interactionState != ScrollBarBase.Off)
+				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_interactionState != ScrollBarBase.None)
 				{
 					bScrolling = true;
 				}
-				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_interactionState != ScrollBarBase.Off)
+				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_interactionState != ScrollBarBase.None)
 				{
 					bScrolling = true;
 				}
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// This runs in both passes, before the pass check below can return early.
 			if (axis.bOutsideAreaPointsCalculated)
-				axis.CheckOutsideAreaPts();
+				axis.RebuildGridDrawData();
 
 			if (!bRenderNow)
 				return;
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else
 					col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
 
-				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFill.Off,
+				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFill.None,
 					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.ColourAmplitudeAxisLine, axis.ColourAmplitudeAxisLine);
 
 				// --- Scaling grip ---
@@ -636,17 +636,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (axis.cur_PolarMark == AxisRoundBase.PolarMark.GripOvalCircularA || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.CircleCircular && axis.cur_PolarMark == AxisRoundBase.PolarMark.None))
 						{
-							col1 = axis.m_scaleNib.m_contrastColor.Blend(ColorRD.White, 50d);
+							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.White, 50d);
 						}
 						else
-							col1 = axis.m_scaleNib.m_contrastColor.Blend(ColorRD.Black, 50d);
+							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
 					}
 					else
-						col1 = axis.m_scaleNib.m_contrastColor.Blend(ColorRD.Black, 50d);
+						col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
 
 					sizeUsed = new SizeFloat(axis.GripOval.Size.Width, axis.GripOval.Size.Height);
-					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.Off,
-						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_contrastColor, axis.m_scaleNib.m_contrastColor);
+					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.None,
+						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
 				}
 			}
 

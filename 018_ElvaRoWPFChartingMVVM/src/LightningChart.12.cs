@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (changed == true)//Recompute
             {
-                this.FreeDrawData(false);
+                this.FreeAllDrawData(false);
             }
 
 

@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         // The locator gets anafp for every band whose title is not drawn,
                         // including X bands skipped as out of view.
-                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.RemoveTitle(oBand.m_title);
                       }
 
                       if (bBandUsesPlotMatrix == true)
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // The band lies fully left of the left margin or right of the right margin.
                       if (pixelRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < pixelLeft)
                       {
-                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.RemoveTitle(oBand.m_title);
 
                         //revert highlight change
                         oBand.m_fill.m_color = colorRDBeforeHighlight;
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // band is skipped.
                       if (sectorCoverageRect1.Width <= 0f || sectorCoverageRect1.Height <= 0f)
                       {
-                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.RemoveTitle(oBand.m_title);
 
                         //revert highlight change
                         oBand.m_fill.m_color = colorRDBeforeHighlight;
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        m_viewXY.m_autoLabelLocator.onTitleChange(oBand.m_title);
+                        m_viewXY.m_autoLabelLocator.RemoveTitle(oBand.m_title);
                       }
 
                       if (bBandUsesPlotMatrix == true)

@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// before rgnBase is created, so none of them skips its Dispose at the end.
         /// </summary>
         private RectangleRD DrawAnnotationXY(double dXValue, double dYValue, int iSideIndex, int iPassIndex, RectangleRD rectResult, AnnotationXY annotation, tasqq pasting = null) {
-            if (!annotation.anfuh(m_viewXY)) {
+            if (!annotation.OwnerAndChartValid(m_viewXY)) {
                 annotation.SetSubNodeOwners(m_viewXY);
             }
 
@@ -133,21 +133,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                 auxiliaryLineArrows = annotation.m_aSelectedStateResizeNibsDD0;
                 auxiliaryCricleMarker = annotation.m_ddSelectedStateAnchorNib0;
             } else {
-                pointPosition = annotation.anfsl;
-                sizeRectText = annotation.anfsn;
-                coordinateText = annotation.anfsa;
-                coordinateTextAlignment = annotation.anfsc;
+                pointPosition = annotation.m_pnRenderLocationCoord1;
+                sizeRectText = annotation.m_renderFillSize1;
+                coordinateText = annotation.m_pnTextLocation1;
+                coordinateTextAlignment = annotation.m_pnTextAnchor1;
                 rgnShadow = annotation.anfqt;
-                rgnLine = annotation.anfql;
-                rgnArea_OLD = annotation.anfqn;
-                rgnLineBorder = annotation.anfqp;
-                rgnBorder_OLD = annotation.ancvf;
-                rgnLineMouseHighlight = annotation.ancvh;
-                rgnMouseHighlight = annotation.anfqr;
-                rgnArea = annotation.anfrb;
-                rgnBorder = annotation.anfqx;
-                auxiliaryLineArrows = annotation.anfqv;
-                auxiliaryCricleMarker = annotation.anfqz;
+                rgnLine = annotation.m_ddArrowLineDrawData1;
+                rgnArea_OLD = annotation.m_ddArrowBeginTip1;
+                rgnLineBorder = annotation.m_ddArrowEndTip1;
+                rgnBorder_OLD = annotation.m_ddFillStencil1;
+                rgnLineMouseHighlight = annotation.m_ddBorder1;
+                rgnMouseHighlight = annotation.m_ddBorderFill1;
+                rgnArea = annotation.m_ddSelectedStateTargetNib1;
+                rgnBorder = annotation.m_ddSelectedStateRotationNib1;
+                auxiliaryLineArrows = annotation.m_aSelectedStateResizeNibsDD1;
+                auxiliaryCricleMarker = annotation.m_ddSelectedStateAnchorNib1;
             }
 
             // Draw: shadow.
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.EnableAntiAlias(true);
                 }
 
-                if (annotation.anfuo() && rgnBorder_OLD != null) {
+                if (annotation.IsFilledStyle() && rgnBorder_OLD != null) {
                     m_rd.ClearStencil(m_colorStencilClear, 0);
                     if (annotation.m_bLimitInsideGraphMargins) {
                         m_rd.DrawDataAsStencil(m_ddFillChartStencil); // Client area.
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // annotation's own fill to ColorOnly. Both branches restore it; otherwise the
                     // change would stay on m_fill.
                     RectFillStyle styleFillOriginal = fillArea.m_enumStyle;
-                    if (styleFillOriginal != RectFillStyle.None && annotation.anfuo()) {
+                    if (styleFillOriginal != RectFillStyle.None && annotation.IsFilledStyle()) {
                         if (styleFillOriginal == RectFillStyle.Bitmap) {
                             // Bitmap fills are sampled with linear min and mag filtering on
                             // sampler 0.
@@ -261,9 +261,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD oBBAABBpx;
 
                             if (iSideIndex == 0) {
-                                oBBAABBpx = annotation.anfst;
+                                oBBAABBpx = annotation.m_rectMainBox0;
                             } else {
-                                oBBAABBpx = annotation.anfsu;
+                                oBBAABBpx = annotation.m_rectMainBox1;
                             }
                             // The destination rectangle is truncated to whole pixels. For example,
                             // (10.7, 20.3, 50.9, 30.5) becomes (10, 20, 50, 30).
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// box, and the text is aligned inside that box by ptTextAlignment.
         /// </summary>
         private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
-            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_fontRef;
+            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_font;
             // The anchor is truncated to whole pixels, and rotation is applied around this
             // truncated point.
             PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 throw new ArgumentException(global::tastd.anfys(76562));
             }
 
-            anchor.anfuj(false);
+            anchor.MeasureAnnotation(false);
 
             RectangleRD oBaseBB = annotation.m_rectTextMeasured;
 
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                     } else {
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                         } else {
@@ -644,11 +644,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_contrastColor, annotation.m_dAngle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_color, annotation.m_dAngle, ref oRectText);
                         }
                     }
                 }

@@ -33,8 +33,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         var autoPlace = title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
         var x = 0;
         var y = 0;
-        var verticalAlignment = AlignmentHorizontal.Convert(AlignmentVertical.Top);
-        var horizontalAlignment = AlignmentHorizontal.Convert(AlignmentHorizontal.Right);
+        var verticalAlignment = AlignmentHorizontal.ToLegendBoxPositionXY(AlignmentVertical.Top);
+        var horizontalAlignment = AlignmentHorizontal.ToLegendBoxPositionXY(AlignmentHorizontal.Right);
         PointFloat position;
         var area = RectangleRD.Empty;
         var axisY = band.m_axisY;
@@ -252,7 +252,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         else
         {
-            m_viewXY.m_autoLabelLocator.RegisterPlacedTitle(title);
+            m_viewXY.m_autoLabelLocator.RemoveTitle(title);
             // Shadow primitives go in before the text, so the shadow renders underneath.
             titlePrimitives.AddRange(title.m_shadow.CreateShadowPrimitives(titleText));
             titlePrimitives.Add(titleText);

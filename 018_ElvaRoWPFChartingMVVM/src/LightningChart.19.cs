@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if(xyBar.m_fill.m_bitmapFill != null)
                             {
-                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_contrastColor;
+                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_color;
 
                                 if(xyBar.m_fill.m_bitmapFill.m_image != null)
                                 {

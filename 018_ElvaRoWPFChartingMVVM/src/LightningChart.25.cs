@@ -107,11 +107,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 List<BarGroupData> barGroups = new List<BarGroupData>();
-                int groupCount = amxqj(seriesOnAxis, maxValueCount, ref barGroups);
+                int groupCount = getBarData(seriesOnAxis, maxValueCount, ref barGroups);
                 axisY.anfmy = barGroups;
                 int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int columnWidth = amxqi(axisY, groupCount, barGroups, bottomY);
-                amxqh(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
+                setSeriesStackedHorizAxis(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
                 // Reset for every Y axis, so after the loop these hold the first and last group of
                 // the last Y axis only, or null if it produced no groups.
                 xAxis.anfhv = null;

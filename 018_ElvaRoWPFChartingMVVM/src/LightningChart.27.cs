@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (band.m_title.m_bVisible) {
 											amyby(band, graphArea);
 										} else {
-											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
+											m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
 										}
 										if (hasMask) {
 											m_rdGDI.ResetClipPaths();
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// right margin is skipped. Its title still goes to anafp,
 										// and its fill colours are restored.
 										if (bandRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < bandLeft) {
-											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
+											m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
 											band.m_fill.m_color = fillColor;
 											band.m_fill.m_colorGradient = gradientColor;
 											band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											bandRect.Intersect(graphArea);
 										}
 										if ((bandRect.Width <= 0) || (bandRect.Height <= 0)) {
-											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
+											m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
 											band.m_fill.m_color = fillColor;
 											band.m_fill.m_colorGradient = gradientColor;
 											band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (band.m_title.m_bVisible) {
 											amyby(band, graphArea);
 										} else {
-											m_viewXY.m_autoLabelLocator.onTitleChange(band.m_title);
+											m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
 										}
 										if (hasMask) {
 											m_rdGDI.ResetClipPaths();
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// rejects the annotation.
 		/// </summary>
 		private ElvaRo.RenderingDefinitions.RectangleRD amybt(double minimum, double maximum, int partIndex, int renderIndex, ElvaRo.RenderingDefinitions.RectangleRD bounds, Annotations.AnnotationXY annotation, tasqq section = null) {
-			if (!annotation.anfuh(m_viewXY)) {
+			if (!annotation.OwnerAndChartValid(m_viewXY)) {
 				annotation.SetSubNodeOwners(m_viewXY);
 			}
 			if (annotation.m_textStyle != null) {
@@ -470,10 +470,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
 					annotation.RebuildDrawData(section, partIndex, true);
 				} else {
-					annotation.ancqs(section.Minimum, section.Maximum, partIndex);
+					annotation.RebuildDrawDataGDI(section.Minimum, section.Maximum, partIndex);
 				}
 			} else {
-				annotation.ancqs(minimum, maximum, partIndex);
+				annotation.RebuildDrawDataGDI(minimum, maximum, partIndex);
 			}
 			annotation.m_aIsDrawDataDirty[partIndex] = true;
 			Axes.AxisX xAxis = null;
@@ -523,11 +523,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			// Arrows get no shadow. The shadow is centred on the anchor and shifted by the offset.
 			// Example: anchor (100,50), size 40x20 and offset (3,3) give (83,43,40,20).
 			if (annotation.m_style != AnnotationStyle.Arrow) {
-				if (annotation.m_shadow.m_bVisible && annotation.anfrh != null) {
+				if (annotation.m_shadow.m_bVisible && annotation.m_ddGDIShadowFillStencil != null) {
 					ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, anchor.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
 					m_rdGDI.SetClipRect(clipRect);
 					m_rdGDI.ResetClipPaths();
-					amybm(annotation.anfrh);
+					amybm(annotation.m_ddGDIShadowFillStencil);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					// A new solid fill is built on each draw and disposed after use.
@@ -541,35 +541,35 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 			if (annotation.anfrc != null) {
 				m_rdGDI.SetClipRect(fillClipRect);
-				if (annotation.anfuo() && annotation.anfrg != null) {
+				if (annotation.IsFilledStyle() && annotation.m_ddGDIFillStencil != null) {
 					m_rdGDI.ResetClipPaths(m_colorStencilClear);
 					if (annotation.m_bLimitInsideGraphMargins) {
 						m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
 					} else {
 						m_rdGDI.SetClipRegion(m_ddFillWholeAreaGDI);
 					}
-					m_rdGDI.ExcludeRegion(annotation.anfrg);
+					m_rdGDI.ExcludeRegion(annotation.m_ddGDIFillStencil);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 				} else {
 					amybw(annotation, clipGeometry);
 				}
 				m_rdGDI.DrawPrimitive(annotation.anfrc);
-				if (annotation.anfrd != null) {
+				if (annotation.m_ddGDIArrowBeginTip != null) {
 					m_rdGDI.DrawPrimitive(annotation.anfrd);
 				}
 				if (annotation.anfre != null) {
 					m_rdGDI.DrawPrimitive(annotation.anfre);
 				}
-				amybv(annotation.anfrg, clipGeometry);
+				amybv(annotation.m_ddGDIFillStencil, clipGeometry);
 			}
 			m_rdGDI.SetClipRect(clipRect);
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
 			// set.
 			if (!clipOnScaleBreak || annotation.m_bLocationInsideXRange) {
-				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.anfuo()) {
+				if (annotation.m_ddGDIFillStencil != null && annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.IsFilledStyle()) {
 					m_rdGDI.ResetClipPaths();
-					amybm(annotation.anfrg);
+					amybm(annotation.m_ddGDIFillStencil);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rdGDI.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
-					if (annotation.anfrf != null) {
-						amybu(partIndex, annotation, annotation.anfrf, clipGeometry);
+					if (annotation.m_ddGDIBorder != null) {
+						amybu(partIndex, annotation, annotation.m_ddGDIBorder, clipGeometry);
 					}
 				}
 				if (annotation.m_textStyle.m_bVisible) {

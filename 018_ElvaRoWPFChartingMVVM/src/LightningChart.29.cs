@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Hidden series still hand their title to the label locator through anafp,
                         // as the other undrawn paths below do.
-                        this.m_viewXY.m_autoLabelLocator.onTitleChange(ser.m_title);
+                        this.m_viewXY.m_autoLabelLocator.RemoveTitle(ser.m_title);
                         continue;
                     }
 
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (bAutoDrop && !title.m_bDraggedByUser)
                             {
                                 // Add for auto-dropping.
-                                this.m_viewXY.m_autoLabelLocator.AddItem(new tasrq(titleGeom));
+                                this.m_viewXY.m_autoLabelLocator.AddItem(new AutoLabelItem(titleGeom));
                             }
                             else
                             {
@@ -667,12 +667,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Hidden titles and undrawn polygons are handed to anafp, as hidden
                             // series are.
-                            this.m_viewXY.m_autoLabelLocator.onTitleChange(ser.m_title);
+                            this.m_viewXY.m_autoLabelLocator.RemoveTitle(ser.m_title);
                         }
                     }
                     else
                     {
-                        this.m_viewXY.m_autoLabelLocator.onTitleChange(ser.m_title);
+                        this.m_viewXY.m_autoLabelLocator.RemoveTitle(ser.m_title);
                     }
                 }
             }
@@ -1076,11 +1076,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // nothing is drawn for them.
                     if (depth == 0)
                     {
-                        col.ancqs(xMin, xMax, 0);
+                        col.RebuildDrawDataGDI(xMin, xMax, 0);
                     }
                     else if (depth == 1)
                     {
-                        col.ancqs(xMin, xMax, 1);
+                        col.RebuildDrawDataGDI(xMin, xMax, 1);
                     }
 
                     // Check data stat validity.

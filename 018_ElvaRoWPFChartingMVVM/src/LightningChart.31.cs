@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    amydr( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].amvlq, baseColor,
+                                    amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
                                         legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
                                         legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
@@ -285,14 +285,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             bool advanceSource;
-                            if ( items[ itemIndex ].amvlq != null && items[ itemIndex ].amvlq.Length > 0 && items[ itemIndex ].amzjf )
+                            if ( items[ itemIndex ].m_strText != null && items[ itemIndex ].m_strText.Length > 0 && items[ itemIndex ].amzjf )
                             {
                                 //TITLE ITEM
                                 advanceSource = false;
                                 string itemText = "";
-                                if ( items[ itemIndex ].amvlq != null )
+                                if ( items[ itemIndex ].m_strText != null )
                                 {
-                                    itemText = ( items[ itemIndex ].amvlq ?? "" );
+                                    itemText = ( items[ itemIndex ].m_strText ?? "" );
                                 }
 
                                 // Example: left 100, inset 5, k 2, amzlj 80 and scroll 30 give 100
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
                                         0.0,
-                                        ref items[ itemIndex ].amvlr );
+                                        ref items[ itemIndex ].m_rectTextMeasured );
                                     // The item keeps the full measured size, not the clipped one.
                                     textItem.m_rectFTextMeasured = textBounds;
                                     renderItems.Add( textItem );
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    amydr( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].amvlq, baseColor,
+                                    amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
                                         legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
                                         legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void Draw3DSurfaceLegend(int offsetX, int offsetY, int margin,
             Object series, bool reversed, double bandGapWidth, ColorRD baseColor, SurfaceFillStyle fillStyle,
-            ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<XYLabelDrawingInfo> labelRects, List<XYLabelAssembledInfo> labels)
+            ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<TextWithDimensions> labelRects, List<BatchTextDrawItem> labels)
         {
             LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
             ColorRD textColor = legendBox.amzvb;
@@ -203,10 +203,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             labelRect.Location = new PointFloat((int)labelX, (int)labelY);
             if (palette.m_bShowMinValueLegendLabel)
             {
-                labelRects.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
+                labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                 // The assembled label takes a ref to the amvlr field of the entry just added, so
                 // that entry must go into labelRects first.
-                labels.Add(new XYLabelAssembledInfo(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both,
+                labels.Add(new BatchTextDrawItem(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both,
                     TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr));
             }
             // End Label 0
@@ -301,8 +301,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
-                        labelRects.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
-                        XYLabelAssembledInfo labelInfo = new XYLabelAssembledInfo(legendBoxSurfaces, null,
+                        labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
+                        BatchTextDrawItem labelInfo = new BatchTextDrawItem(legendBoxSurfaces, null,
                             labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
                         labelInfo.m_rectFTextMeasured = amxcp(labelText, font);
                         labels.Add(labelInfo);
@@ -328,12 +328,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
                     if (steps[count - 1].m_bShowLegendLabel && !Intersect(labelRects, labelRect))
                     {
-                        List<XYLabelDrawingInfo> previousLabel = new List<XYLabelDrawingInfo>();
-                        previousLabel.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
+                        List<TextWithDimensions> previousLabel = new List<TextWithDimensions>();
+                        previousLabel.Add(new TextWithDimensions(labelText, labelRect, false));
                         if (!Intersect(previousLabel, lastLabelRect))
                         {
-                            labelRects.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
-                            XYLabelAssembledInfo labelInfo2 = new XYLabelAssembledInfo(legendBoxSurfaces, null,
+                            labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
+                            BatchTextDrawItem labelInfo2 = new BatchTextDrawItem(legendBoxSurfaces, null,
                                 labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
                             labelInfo2.m_rectFTextMeasured = amxcp(labelText, font);
                             labels.Add(labelInfo2);
@@ -366,8 +366,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 labelText = Series3DBase.amzyy(series, palette, count - 1);
                 labelRect = amxcp(labelText, font);
-                labelRects.Add(new XYLabelDrawingInfo(labelText, RectangleRD.Empty, false));
-                XYLabelAssembledInfo labelInfo3 = new XYLabelAssembledInfo(legendBoxSurfaces, null,
+                labelRects.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
+                BatchTextDrawItem labelInfo3 = new BatchTextDrawItem(legendBoxSurfaces, null,
                     labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
                 labelInfo3.m_rectFTextMeasured = amxcp(labelText, font);
                 labels.Add(labelInfo3);

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_OrgEngine != null)
             {
-                FreeDrawData(false);
+                FreeAllDrawData(false);
                 // Switch over to the original engine if animator is used.
                 IRenderingEngine dispose = m_rd;
                 // The active engine is kept in dispose and released only after m_rd points back at
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (amxav == null)
             {
-                amxav = global::DefaultFonts.Create(FontUsage.amyus);
+                amxav = global::DefaultFonts.Create(FontUsage.ChartHint);
             }
             PointFloat location;
             if (_evaluationNag == null)
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The Arrow style never gets a border or a shadow here.
             bool renderBorders = borderPath != null && an.m_bBorderVisible && an.m_style != AnnotationStyle.Arrow;
 
-            bool renderFills = fillPath != null && an.anfuo();
+            bool renderFills = fillPath != null && an.IsFilledStyle();
 
             // Shadow.
             var shadowA = an.m_ddShadowFillStencil0;
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             global::ElvaRo.RenderingEngine.DrawData outlineA = an.m_ddArrowLineDrawData0;
-            if (outlineA != null && an.anfun())
+            if (outlineA != null && an.IsArrowStyled())
             {
                 bool forceAntialias = an.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
                 if (forceAntialias)
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
-                    if (an.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (an.anfrm == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.ResizeNib))
+                    if (an.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (an.m_iMouseOverResizeNibIndex == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.ResizeNib))
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {

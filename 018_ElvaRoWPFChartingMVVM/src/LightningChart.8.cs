@@ -452,8 +452,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry, which is still added for sorting.
         if (listPieItem.anbbh)
           listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.m_fill.anbav(this.m_viewPie3D.m_camera.m_vLocation);
-        slices.Add(listPieItem.m_fill);
+        listPieItem.m_drawData.anbav(this.m_viewPie3D.m_camera.m_vLocation);
+        slices.Add(listPieItem.m_drawData);
         num = angle2;
       }
     }

@@ -183,7 +183,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			}
 			RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-			m_viewXY.m_autoLabelLocator.anafo();
+			m_viewXY.m_autoLabelLocator.DrawLabelsGDI();
 			m_rdGDI.SetClipRect(savedClip);
 		}
 	}

@@ -133,7 +133,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			// The clip is limited to analy while anafn runs, then restored.
 			RectangleRD previousClip = m_rd.GetClipRect();
 			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-			m_viewXY.m_autoLabelLocator.anafn();
+			m_viewXY.m_autoLabelLocator.DrawLabels();
 			m_rd.SetClipRect(previousClip);
 		}
 	}

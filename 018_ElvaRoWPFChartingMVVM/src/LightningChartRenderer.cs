@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewXY.Initialize();
                     m_viewXY.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch
                 {
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPolar.Initialize();
                     m_viewPolar.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewSmith.Initialize();
                     m_viewSmith.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_view3D.Initialize();
                     m_view3D.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPie3D.Initialize();
                     m_viewPie3D.SetSubNodeOwners(this);
-                    FreeDrawData(false);
+                    FreeAllDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             finally
             {
-                FreeDrawData(false);
+                FreeAllDrawData(false);
                 EndUpdateChange(true);
             }
         }
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the swap, so the switch leaves it unchanged.
                 var _state = m_updateState;
                 SehDisableRenderTrace(DisplayLockType.Downgrade);
-                FreeDrawData(true);
+                FreeAllDrawData(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
                 UpdateDataBoundaries();
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     SehDisableRenderTrace(DisplayLockType.Downgrade);
-                    FreeDrawData(true);
+                    FreeAllDrawData(true);
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
                     UpdateDataBoundaries();

@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     PointFloat[] minorStep2 = checkGridValidity(minorTickCoords, m_iMarginLeft, m_iWidth - m_iMarginRight);
 
                     PointLineShape minorShape = m_pathShape.CreateLineShape(minorStep2, true,
-                        1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_minorTickStyle.m_contrastColor.ToArgb(), LineDrawDataType.Undefined, true, false);
+                        1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_minorTickStyle.m_color.ToArgb(), LineDrawDataType.Undefined, true, false);
 
                     m_pathShape.DrawShape(minorShape, true);
                     minorShape.Dispose();
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     LineStyle tickTextStyle = new LineStyle(null);
                     tickTextStyle.m_enumAntiAliasing = LineAntialias.None;
-                    tickTextStyle.m_color = axis.m_majorTickStyle.m_contrastColor;
+                    tickTextStyle.m_color = axis.m_majorTickStyle.m_color;
                     tickTextStyle.m_enumPattern = LinePattern.Solid;
                     tickTextStyle.m_iPatternScale = 1;
                     tickTextStyle.m_dWidth = 1;
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        majorShape = m_pathShape.CreateLineShape(checkedMajorStep2, true, 1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_majorTickStyle.m_contrastColor.ToArgb(), LineDrawDataType.Undefined, true, false);
+                        majorShape = m_pathShape.CreateLineShape(checkedMajorStep2, true, 1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_majorTickStyle.m_color.ToArgb(), LineDrawDataType.Undefined, true, false);
                     }
 
 

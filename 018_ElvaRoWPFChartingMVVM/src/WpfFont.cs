@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (x.Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = x.Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTextStyle;
-                textstyle.m_fontRef = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
+                textstyle.m_font = RenderFontHelper.CreateRenderFont(textstyle.m_font);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (textstyle.Parent is Annotations.AnnotationBase)

@@ -21,10 +21,9 @@ public sealed partial class TradingChart
         LightningChart1.BeginUpdate();
         foreach (DrawingTool item in tools)
         {
-            // Only a pure Calculations flag lets tools through; any other flag combination,
-            // including Appearance together with Calculations, skips every tool here. Tools still
-            // being drawn are also skipped.
-            if (updateFlags != DrawingToolsUpdateFlags.Calculations || item._drawinPhase != UserInputState.DONE)
+            // Tools are recalculated whenever the flags include Calculations (alone or with
+            // Appearance, as the data loads pass). Tools still being drawn are skipped.
+            if (!updateFlags.HasFlag(DrawingToolsUpdateFlags.Calculations) || item._drawinPhase != UserInputState.DONE)
             {
                 continue;
             }

@@ -236,6 +236,8 @@ namespace ElvaRo.WPF.Trader {
 				LightningChart1.SizeChanged += Chart_SizeChanged;
 				LightningChart1.PreviewMouseMove += Chart_PreviewMouseMove;
 				LightningChart1.PreviewKeyDown += Chart_PreviewKeyDown;
+				LightningChart1.MouseEnter += OnChartMouseEnter;
+				LightningChart1.MouseLeave += OnChartMouseLeave;
 				LightningChart1.Options.ShowDebugData = false;
 				// The chart is not re-rendered while a resize is in progress.
 				LightningChart1.ChartRenderOptions.UpdateOnResize = false;

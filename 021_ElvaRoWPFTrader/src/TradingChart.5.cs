@@ -320,12 +320,12 @@ namespace ElvaRo.WPF.Trader
             //Part.1 Re-load data
             if (offlineSymbol)
             {
-                bool isLive = IsLiveTimeRange(EndTime - TimeRange, EndTime);
+                bool isLive = NeedsDataReload(EndTime - TimeRange, EndTime);
 
                 firstTimestamp = EndTime - TimeRange;
                 lastTimestamp = EndTime;
 
-                // Data is fetched again when chartLoadedOk is set or the range reaches the current time.
+                // Data is fetched again when chartLoadedOk is set or the loaded bars can't serve the range.
                 // Otherwise the already loaded data is filtered to the new bounds.
                 if (chartLoadedOk || isLive)
                 {

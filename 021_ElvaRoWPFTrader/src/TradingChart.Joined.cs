@@ -240,6 +240,9 @@ namespace ElvaRo.WPF.Trader
             {
                 SecurityInfo = searchResult.SelectedSearchResult;
                 Symbol = searchResult.SelectedSearchResult.Symbol;
+                // 014's usesMain/chartButton: the range buttons now reload this symbol from the provider.
+                offlineSymbol = true;
+                chartLoadedOk = true;
                 UseSampleData(Symbol, firstTimestamp, lastTimestamp);
             }
         }
@@ -431,15 +434,6 @@ namespace ElvaRo.WPF.Trader
         internal void Refresh() { }
 
         /// <summary>
-        /// Written from its caller (the range buttons): a range is live when it reaches today, so
-        /// its data is fetched again rather than cut from the loaded bars.
-        /// </summary>
-        private static bool IsLiveTimeRange(DateTime start, DateTime end)
-        {
-            return end.Date >= DateTime.Now.Date;
-        }
-
-        /// <summary>
         /// The time labels follow the visible range (014's X-axis range handler rebuilds them the
         /// same way); UpdateTimeScaleBins skips spans within 10% of the last one.
         /// </summary>
@@ -448,9 +442,9 @@ namespace ElvaRo.WPF.Trader
             UpdateTimeScaleBins();
         }
 
-        // The constructor subscribes the handlers below, and no part holds a body for them (014
-        // subscribes the same events to handlers it declares nowhere either). Nothing in their
-        // callers tells what they did, so they are written in their smallest form.
+        // The constructor subscribes the handlers below; 021 holds no body for them. 014's twins
+        // (mouse, pointer, range, rendering, size and key handlers of its TradingChart.3/4/6.cs) rest
+        // on members only 014 has, so they are not joined here and stay in their smallest form.
         private void YAxisMain_MouseDoubleClick(object sender, MouseEventArgs e) { }
         private void YAxisMain_RangeChanged(object sender, RangeChangedEventArgs e) { }
         private void XAxisMain_MouseDoubleClick(object sender, MouseEventArgs e) { }
@@ -460,7 +454,44 @@ namespace ElvaRo.WPF.Trader
         private void Chart_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e) { }
         private void Chart_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e) { }
         private void Chart_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) { }
-        private void Chart_ThemeColorChanged(object sender, LightningChart.ColorThemeChangedEvent e) { }
+        // Joined from 014's chart_ColorThemeChanged (TradingChart.3.cs): SetAppearance sets only ColorTheme for the
+        // themed appearances and leaves the trader colours to this callback. 014's third X axis and its
+        // `initiated` flag have no counterpart here; the WPF ColorTheme has no UltraDark (falls to Wall).
+        private void Chart_ThemeColorChanged(object sender, LightningChart.ColorThemeChangedEvent e)
+        {
+            LightningChart1.BeginUpdate();
+            // Both X axes get a fully transparent colour, alpha 0, before the theme is applied.
+            xAxisMain.AxisColor = System.Windows.Media.Color.FromArgb(0, 255, 255, 255);
+            settingTimeAxis.AxisColor = System.Windows.Media.Color.FromArgb(0, 255, 255, 255);
+            switch (e.Theme)
+            {
+                case ColorTheme.TurquoiseHexagon:
+                    SetAppearance(Appearance.TurquoiseHexagon);
+                    break;
+                case ColorTheme.Magma:
+                    SetAppearance(Appearance.Magma);
+                    break;
+                case ColorTheme.Auroras:
+                    SetAppearance(Appearance.Auroras);
+                    break;
+                case ColorTheme.BrushedMetal:
+                    SetAppearance(Appearance.BrushedMetal);
+                    break;
+                case ColorTheme.RedCarbon:
+                    SetAppearance(Appearance.RedCarbon);
+                    break;
+                case ColorTheme.Paper:
+                    SetAppearance(Appearance.Paper);
+                    break;
+                case ColorTheme.CyberSpace:
+                    SetAppearance(Appearance.CyberSpace);
+                    break;
+                default:
+                    SetAppearance(Appearance.Wall);
+                    break;
+            }
+            LightningChart1.EndUpdate();
+        }
         private void Chart_BeforeRendering(object sender, BeforeRenderingEventArgs e) { }
         private void Chart_AfterRendering(object sender, AfterRenderingEventArgs e) { }
         private void Chart_SizeChanged(object sender, SizeChangedEventArgs e) { }
@@ -721,6 +752,24 @@ namespace ElvaRo.WPF.Trader
         private CustomAxisTick GetCustomAxisTick(double xValue)
         {
             return new CustomAxisTick(xAxisMain, xValue, "", 0, true, Definitions.AppearanceSettings.GridLineColor, CustomTickStyle.Grid);
+        }
+
+        // Written from its one caller (end of SetAppearance, TradingChart.4.cs); no part declares it.
+        // The drawing tools' annotations: those in the view whose Tag is a tool of this chart (each tool tags its own).
+        private List<ElvaRo.WPF.Charting.Annotations.AnnotationXY> GetDrawingToolAnnotationUIElements()
+        {
+            return ViewXY1.Annotations.Where(a => a.Tag is DrawingTool t && drawingToolCollection.Contains(t)).ToList();
+        }
+
+        private readonly DrawToolManager _drawToolManager = new DrawToolManager();
+
+        // Written from its one caller (SetAppearance, TradingChart.4.cs); no part declares it or says what
+        // SetColors sets. The tools' colours are set by SetAppearance's loops before the call, so it sets nothing.
+        private sealed class DrawToolManager
+        {
+            internal void SetColors(List<ElvaRo.WPF.Charting.Annotations.AnnotationXY> annotations)
+            {
+            }
         }
     }
 }

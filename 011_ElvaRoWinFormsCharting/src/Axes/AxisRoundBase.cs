@@ -1529,7 +1529,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						if (bCustomAngle)
 						{
 							PointFloatRD pointHalfSize = ChartExtensions.SizeAsPoint(textRectSingle);
-							double dTextHeightHalf = pointHalfSize.dwlmt() / 2.0;
+							double dTextHeightHalf = pointHalfSize.Length() / 2.0;
 							
 							// For a custom text angle, the radial gap is scaled by how much of the
 							// text's half-diagonal points along the radius, so rotated text clears

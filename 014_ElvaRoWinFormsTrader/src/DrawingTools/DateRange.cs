@@ -86,13 +86,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The label stays hidden until the two control points differ; see UpdateVisibility.
             this._label.Visible = false;
             this._view.Annotations.Add(this._label);
-            ElvaRo.WinForms.Trader.ControlPoint startPoint, endPoint;
-            startPoint = new ElvaRo.WinForms.Trader.ControlPoint();
+            ControlPoint startPoint, endPoint;
+            startPoint = new ControlPoint();
             // Both control points are bound with the start line, which also holds the event
             // markers returned by GetEventMarkers.
-            startPoint.xitvi(this, this._startLine);
-            endPoint = new ElvaRo.WinForms.Trader.ControlPoint();
-            endPoint.xitvi(this, this._startLine);
+            startPoint.Init(this, this._startLine);
+            endPoint = new ControlPoint();
+            endPoint.Init(this, this._startLine);
             this._controlPoints.Add(startPoint);
             this._controlPoints.Add(endPoint);
             ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(this._startLine, (float)this.LineWidth, this.LineColor);
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         private void UpdateVisibility()
         {
-            ElvaRo.WinForms.Trader.ControlPoint startPoint = this._controlPoints[0], endPoint = this._controlPoints[1];
+            ControlPoint startPoint = this._controlPoints[0], endPoint = this._controlPoints[1];
             // In the default state everything is hidden, including the label.
             if (this._state == DrawingToolState.Start)
             {

@@ -103,12 +103,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				else if (this is Ellipse)
 				{
 					var ell = (Ellipse)this;
-					ell.xmin = point.X;
-					ell.ymin = point.Y;
+					ell._startX = point.X;
+					ell._startY = point.Y;
 					// The 0.01 offset gives the ellipse a non-zero width and height from its first
 					// point, before the second point is placed.
-					ell.xmax = point.X + 0.01;
-					ell.ymax = point.Y + 0.01;
+					ell._endX = point.X + 0.01;
+					ell._endY = point.Y + 0.01;
 					ell.SetLocation(point.X, point.Y, point.X + 0.01, point.Y + 0.01);
 				}
 				else
@@ -173,14 +173,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			{
 				if (this is FlatTopBottom)
 				{
-					((FlatTopBottom)this).bottomy = _controlPoints[2].Y;
-					((FlatTopBottom)this).left = _controlPoints[0].X;
-					((FlatTopBottom)this).right = _controlPoints[1].X;
+					((FlatTopBottom)this)._level = _controlPoints[2].Y;
+					((FlatTopBottom)this)._x1 = _controlPoints[0].X;
+					((FlatTopBottom)this)._x2 = _controlPoints[1].X;
 				}
 				else if (this is ParallelChannel)
 				{
-					((ParallelChannel)this).left = _controlPoints[0].X;
-					((ParallelChannel)this).right = _controlPoints[1].X;
+					((ParallelChannel)this).oldX1 = _controlPoints[0].X;
+					((ParallelChannel)this).oldX2 = _controlPoints[1].X;
 					// Points 2 and 3 form the second line of the channel, offset by the same
 					// amount from points 0 and 1, so the lines stay parallel. Example: Y0=10,
 					// Y1=14, pointer Y=20 gives Y2=16 and Y3=20; both lines rise by 4.

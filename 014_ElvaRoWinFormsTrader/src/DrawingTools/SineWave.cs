@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     _beginConstruct(delegate ()
                     {
                         // Update tool's points, if magnetic mode changed.
-                        ApplyChartThemeInternal();
+                        _updateLayout();
                     });
                 }
             }

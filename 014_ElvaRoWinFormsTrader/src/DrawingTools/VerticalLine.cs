@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
         #region Private fields
         FreeformPointLineSeries _pointLineSeries;
-        LineSeriesCursor _lineSeriesCursor;
+        internal LineSeriesCursor _lineSeriesCursor;
 
         /// <summary>
         /// (double). Value.

@@ -70,8 +70,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// axis used by the line and its marker.
 				if (_sourceIndicator is SegmentIndicator)
 				{
-					this._series.AssignYAxisIndex = _sourceIndicator.ValueAxisType;
-					_cursorLabel.SetValueLabelType(_sourceIndicator.ValueAxisType);
+					this._series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_cursorLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
 				}
 
 				// The offset of the source is inherited, so the average stays aligned with the

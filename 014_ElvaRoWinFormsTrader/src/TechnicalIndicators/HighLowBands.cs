@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Neither a source field nor a source indicator is set here, so until one is assigned the
         /// calculation runs on the array passed to wcccv.
         /// </summary>
-        public HighLowBands() : base((OhlcField?)null, null)
+        public HighLowBands() : base(null, null)
         {
             // Assigned through the properties, but series do not exist yet, so only the backing
             // fields change; CreateSeries reads them later.

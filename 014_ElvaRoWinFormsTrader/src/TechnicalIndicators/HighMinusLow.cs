@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// No source field or indicator is set, so by default the high values passed to mwwgp are
         /// used.
         /// </summary>
-        public HighMinusLow() : base((OhlcField?)null, null)
+        public HighMinusLow() : base(null, null)
         {
             base.Title = xwjxh.xbuyj(13937);
             this.LineColor = Definitions.AppearanceSettings.IndicatorCyan;

@@ -169,8 +169,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType _value)
         {
-            _lxInterceptLabel.SetVisibilityOfYOutofBoundsValue(_value);
-            _lxForecastLabel.SetVisibilityOfYOutofBoundsValue(_value);
+            _lxInterceptLabel.SetValueLabelType(_value);
+            _lxForecastLabel.SetValueLabelType(_value);
         }
 
         #region ===================== LR Intercept properties ======================
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType _value)
         {
-            _lxSlopeLabel.SetVisibilityOfYOutofBoundsValue(_value);
+            _lxSlopeLabel.SetValueLabelType(_value);
         }
 
         #region ===================== LR Slope properties ======================

@@ -282,9 +282,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // clipped the same way as the main line.
                     if (this is BollingerBand)
                     {
-                        (this as BollingerBand)._bandHigh.LimitYToStackSegment = value;
-                        (this as BollingerBand)._cursorLabel2.SetLimitToStack(value);
-                        (this as BollingerBand)._cursorLabel3.SetLimitToStack(value);
+                        (this as BollingerBand).m_highLowSeries.LimitYToStackSegment = value;
+                        (this as BollingerBand).m_high.SetVisibilityOfYOutofBoundsValue(value);
+                        (this as BollingerBand).m_low.SetVisibilityOfYOutofBoundsValue(value);
                     }
                 });
             }

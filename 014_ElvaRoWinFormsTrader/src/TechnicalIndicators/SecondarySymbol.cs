@@ -253,9 +253,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // Distances of the main Y axis bounds from edvwj, scaled by ohiby / edvwj so
                     // both scales show the same relative move. Example: main axis 90..110 with
                     // edvwj 100 and ohiby 50 gives factor 0.5 and a range of 45..55.
-                    double i5 = _owner.edvwj - _owner._priceAxis.Minimum;
-                    double i6 = _owner._priceAxis.Maximum - _owner.edvwj;
-                    double factor = ohiby / _owner.edvwj;
+                    double i5 = _owner.symbolAutoInitial - _owner._priceAxis.Minimum;
+                    double i6 = _owner._priceAxis.Maximum - _owner.symbolAutoInitial;
+                    double factor = ohiby / _owner.symbolAutoInitial;
                     // ReSharper disable once PossibleLossOfFraction
                     _yAxis.SetRange(ohiby - (i5 * factor), ohiby + (i6 * factor));
                 }

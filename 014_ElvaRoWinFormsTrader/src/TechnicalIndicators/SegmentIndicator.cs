@@ -1,4 +1,5 @@
 using System;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Trader.Routines;
+using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Axes;
 
@@ -88,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             emptySeries.Fill.GradientFill = ElvaRo.WinForms.Charting.GradientFill.Solid;
             emptySeries.Fill.Color = _owner._stockSeries.FillUp.Color;
             emptySeries.AllowUserInteraction = false;
-            emptySeries.Title.Text = DefaultTitle;
+            emptySeries.Title.Text = Title;
             this._view.BarSeries.Add(emptySeries);
 
             _objectsConstructed = true;

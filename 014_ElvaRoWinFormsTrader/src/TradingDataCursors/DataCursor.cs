@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
 
         private ViewXY _view;
 
-        private LightningChart _chart;
+        private ElvaRo.WinForms.Charting.LightningChart _chart;
 
         const int LineWidth = 2;
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
         {
             if (series.Tag != null && series.Tag is Indicator)
             {
-                return ((Indicator)series.Tag).GetIndicatorName(series) + " " + text;
+                return ((Indicator)series.Tag).GetCursorTitle(series) + " " + text;
             }
             return text;
         }
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                             // close of 0 makes the ratio infinite or NaN.
                             if (_owner.PriceAxisType == AxisType.Percentage)
                             {
-                                var previousTickClosePrice = (series.Tag as SecondarySymbol).previousTickClosePrice;
+                                var previousTickClosePrice = (series.Tag as SecondarySymbol).ohiby;
                                 var percentageChange = (y1Value - previousTickClosePrice) / previousTickClosePrice * 100;
                                 series.Title.Text = GetSeriesTagText(series, y1Value.ToString("0.00") + " " + percentageChange.ToString("0.00") + "%");
                             }
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                         {
                             // The RSI line is recoloured to match the zone of the value under the
                             // cursor.
-                            series.LineStyle.Color = (series.Tag as RelativeStrengthIndex).GetRelativeStrengthIndexColor(y1Value);
+                            series.LineStyle.Color = (series.Tag as RelativeStrengthIndex).GetColorBasedOnValue(y1Value);
                         }
                     }
                     else
@@ -589,7 +589,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                 {
                     if (series.Tag is TechnicalIndicators.Volume)
                     {
-                        (series.Tag as TechnicalIndicators.Volume).ChangeStockSeriesBarColorsByX((int)x1Value);
+                        (series.Tag as TechnicalIndicators.Volume).refreshTitle((int)x1Value);
                     }
                 }
             }
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                     {
                         if (_owner.PriceAxisType == AxisType.Percentage)
                         {
-                            var previousTickClosePrice = (series.Tag as SecondarySymbol).previousTickClosePrice;
+                            var previousTickClosePrice = (series.Tag as SecondarySymbol).ohiby;
                             var percentageChange = (series.DataPoints[(int)Math.Round(xVal)].Close - previousTickClosePrice) / previousTickClosePrice * 100;
                             series.Title.Text = GetSeriesTagText(series, series.DataPoints[(int)Math.Round(xVal)].Close.ToString("0.00") + " " + percentageChange.ToString("0.00") + "%");
                         }
@@ -637,7 +637,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
 
                         if (_owner.PriceAxisType == AxisType.Percentage)
                         {
-                            series.Title.Text = valueY.ToString("0.00") + " " + ((valueY - _owner.previousTickClosePrice) / _owner.previousTickClosePrice * 100).ToString("0.00") + "%";
+                            series.Title.Text = valueY.ToString("0.00") + " " + ((valueY - _owner.symbolAutoInitial) / _owner.symbolAutoInitial * 100).ToString("0.00") + "%";
                         }
                         else
                         {
@@ -675,7 +675,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
 
                             if (_owner.PriceAxisType == AxisType.Percentage)
                             {
-                                series.Title.Text = yOhlc.ToString("0.00") + " " + ((yOhlc - _owner.previousTickClosePrice) / _owner.previousTickClosePrice * 100).ToString("0.00") + "%";
+                                series.Title.Text = yOhlc.ToString("0.00") + " " + ((yOhlc - _owner.symbolAutoInitial) / _owner.symbolAutoInitial * 100).ToString("0.00") + "%";
                             }
                             else
                             {
@@ -800,12 +800,12 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                     // previous close of their own secondary symbol.
                     if (nearestSeries.AssignYAxisIndex == 0)
                     {
-                        var percentageChange = (valueY - _owner.previousTickClosePrice) / _owner.previousTickClosePrice * 100;
+                        var percentageChange = (valueY - _owner.symbolAutoInitial) / _owner.symbolAutoInitial * 100;
                         _yLabel.Text = percentageChange.ToString("0.00") + "%";
                     }
                     else
                     {
-                        var prevTickClose = (nearestSeries.Tag as SecondarySymbol).previousTickClosePrice;
+                        var prevTickClose = (nearestSeries.Tag as SecondarySymbol).ohiby;
                         var percentageChange = (valueY - prevTickClose) / prevTickClose * 100;
                         _yLabel.Text = percentageChange.ToString("0.00") + "%";
                     }
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
 
             if (nearestSeries is PointLineSeries && nearestSeries.Tag is RelativeStrengthIndex)
             {
-                color = (nearestSeries.Tag as RelativeStrengthIndex).GetRelativeStrengthIndexColor(valueY);
+                color = (nearestSeries.Tag as RelativeStrengthIndex).GetColorBasedOnValue(valueY);
             }
             else if (nearestSeries is PointLineSeries)
             {

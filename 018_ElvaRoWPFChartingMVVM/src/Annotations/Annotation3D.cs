@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// of one axis from its minimum to its maximum with the other two coordinates fixed at the
         /// target.
         /// </summary>
-        internal override void DrawTargetRelated()
+        internal override void UpdateTargetCrosshair()
         {
             View3D ownerView = m_owner as View3D;
 

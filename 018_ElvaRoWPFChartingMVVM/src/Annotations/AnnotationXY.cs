@@ -821,18 +821,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 case AnnotationXYSizing.Automatic:
                     // The text is measured only once, when the bounds are still empty and a
                     // renderer exists.
-                    if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
+                    if (m_textStyle.m_bVisible && m_rectText.IsEmpty && m_chart.m_rd != null)
                     {
                         MeasureAnnotation(false);
                     }
                     if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                     {
-                        TriangleAnnotationsAuto(m_rectTextMeasured, ref size);
+                        recalcAutoSize(m_rectText, ref size);
                     }
                     else
                     {
-                        size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
-                        size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
+                        size.Width = m_rectText.Width + 2 * m_iAutoSizePadding;
+                        size.Height = m_rectText.Height + 2 * m_iAutoSizePadding;
                     }
                     // A drop shadow adds its offset on one side. A high-contrast outline adds 2
                     // pixels to each dimension.
@@ -878,18 +878,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (m_rectTextMeasured.IsEmpty && m_chart.m_rdGDI != null)
+                if (m_rectText.IsEmpty && m_chart.m_rdGDI != null)
                 {
                     MeasureAnnotation(true);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    TriangleAnnotationsAuto(m_rectTextMeasured, ref size);
+                    recalcAutoSize(m_rectText, ref size);
                 }
                 else
                 {
-                    size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
+                    size.Width = m_rectText.Width + 2 * m_iAutoSizePadding;
+                    size.Height = m_rectText.Height + 2 * m_iAutoSizePadding;
                 }
                 if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {

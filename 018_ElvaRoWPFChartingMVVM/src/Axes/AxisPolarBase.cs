@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void CreateMajorTickStyle()
 		{
 			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
-			ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_contrastColor);
+			ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -873,8 +873,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_contrastColor.A / 2, (int)m_majorTickStyle.m_contrastColor.R, (int)m_majorTickStyle.m_contrastColor.G, (int)m_majorTickStyle.m_contrastColor.B)).ToPlatColor();
-			ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_contrastColor);
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
+			ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_color);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_majorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_contrastColor.A / 4, (int)m_majorTickStyle.m_contrastColor.R, (int)m_majorTickStyle.m_contrastColor.G, (int)m_majorTickStyle.m_contrastColor.B)).ToPlatColor();
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
 			ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
-			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_contrastColor.A / 4), m_minorTickStyle.m_contrastColor.R, m_minorTickStyle.m_contrastColor.G, m_minorTickStyle.m_contrastColor.B)).ToPlatColor();
+			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_color.A / 4), m_minorTickStyle.m_color.R, m_minorTickStyle.m_color.G, m_minorTickStyle.m_color.B)).ToPlatColor();
 			ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
 			m_minorGrid.m_enumPattern = LinePattern.Dot;
 			m_minorGrid.m_iPatternScale = 1;
@@ -2193,7 +2193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				TicksVisible = m_bAngularTicksVisible,
 				TickMarkWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
-				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_contrastColor.ToArgb() : 0,
+				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_color.ToArgb() : 0,
 				TickLength = m_majorTickStyle != null ? m_majorTickStyle.m_iLineLength : 5,
 				InnerCircleRadiusFactor = m_innerCircleRadiusPercentage / 200f,
 				AllowAngularLabelRepositioning = true,

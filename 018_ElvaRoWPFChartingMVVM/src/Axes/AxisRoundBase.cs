@@ -1406,10 +1406,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The grid uses the default grid-line color at one third of its alpha. Example: alpha
 			// 255 becomes 85 with integer division.
 			Color newColor = ChartTools.ToColor(ColorRD.FromArgb(
-				DefaultColors.m_contrastColor.A / 3,
-				DefaultColors.m_contrastColor.R,
-				DefaultColors.m_contrastColor.G,
-				DefaultColors.m_contrastColor.B));
+				DefaultColors.m_color.A / 3,
+				DefaultColors.m_color.R,
+				DefaultColors.m_color.G,
+				DefaultColors.m_color.B));
 
 			ChartTools.AssignColor(ref m_gridOptionsAngular.m_colorUI, newColor, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;

@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.SetColorAndUpdateColorRD(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_contrastColor);
+            ChartTools.SetColorAndUpdateColorRD(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_color);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
                 TickMarkWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_contrastColor.amvqd() : 0,
+                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.amvqd() : 0,
                 TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
                 anffm = 0,
                 anffn = false,

@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         #endregion
 
         #region DependencyProperty SetCallback - TrackingPointStyle
-        static void OnTrackingPointStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
+        internal static void OnTrackingPointStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
             var cursor = (DataCursor)sender;
             var pointStyle = (PointShapeStyle)e.NewValue;
             if(cursor.m_trackingPointStyle != null && cursor.m_trackingPointStyle == pointStyle) return;

@@ -14,6 +14,7 @@ using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Implementation of interface IDataCursor for the XY-view type.
     /// </summary>
@@ -70,10 +71,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             set { SetValue(TrackingPointStyleProperty, value); }
         }
 
-        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterProperty<PointShapeStyle, DataCursorXY>(
+        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointShapeStyle, DataCursorXY>(
             nameof(TrackingPointStyle),
             null,
-            OnPropertyChanged,
+            OnTrackingPointStyleChanged,
             null);
 
         /// <summary>
@@ -86,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             set { SetValue(LineStyleProperty, value); }
         }
 
-        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterProperty<LineStyle, DataCursorXY>(
+        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, DataCursorXY>(
             nameof(LineStyle),
             null,
             OnLineStyleChanged);
@@ -99,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // without need.
             if (dataCursor.m_lineStyle != null && dataCursor.m_lineStyle == newValue) return;
             dataCursor.m_lineStyle = newValue;
-            dataCursor.InvalidateView(0u, null);
+            dataCursor.InvalidateChart(0u, null);
         }
 
         internal override bool SetSubNodeOwners(IChartNodeInt view)
@@ -127,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         void InitializeInternals()
         {
-            m_lineStyle.PropertyChanged();
+            m_lineStyle.ApplyDefaults();
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
@@ -162,25 +163,25 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             base.FreeDrawData(drawData);
         }
 
-        internal override ColorRD GetTrackingPointColor(ChartNode activeSeries)
+        internal override ColorRD GetIndicatorColor(ChartNode activeSeries)
         {
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
             if (series != null) {
-                color = series.GetColor();
+                color = series.GetDataCursorLabelColor();
             }
             // Find better color depending on the series color and background color
-            color = color.CalculateGradient(m_chartView.m_fillBackground.m_color, 50);
+            color = color.CalculateGradient(m_chart.m_fillBackground.m_color, 50);
             color = ColorRD.FromArgb(200, color);
             return color;
         }
 
-        internal override ColorRD GetTextBackgroundColor(ChartNode activeSeries)
+        internal override ColorRD GetTitleColor(ChartNode activeSeries)
         {
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
             if (series != null) {
-                color = series.GetTitleColor();
+                color = series.GetTitleTextColor();
             }
             return color;
         }
@@ -191,17 +192,17 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void PrepareLabels(IRenderingEngine engine, PointFloat cursorPoint)
         {
-            ViewBase view = m_parentView as ViewBase;
+            ViewBase view = m_viewXY as ViewBase;
 
             // The one-pixel inset keeps the lines inside the margins instead of on the border.
             float minX = view.m_iMarginLeft + 1;
             float minY = view.m_iMarginTop + 1;
-            float maxX = m_chartView.m_rectBounds.Width - view.m_iMarginRight - 1;
-            float maxY = m_chartView.m_rectBounds.Height - view.m_iMarginBottom - 1;
+            float maxX = m_chart.m_iClientSizeW - view.m_iMarginRight - 1;
+            float maxY = m_chart.m_iClientSizeH - view.m_iMarginBottom - 1;
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_fill, new PointFloat[] {
+            engine.MakeLineDrawData(LineDrawDataType.Undefined, ref m_cursorDrawData, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -213,13 +214,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             },
             true,
             (float)m_lineStyle.m_dWidth,
-            m_lineStyle.m_enumPattern,
+            (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern,
             m_lineStyle.m_iPatternScale,
-            m_lineStyle.m_enumAntiAliasing,
-            m_lineStyle.m_color,
-            ThicknessModeEnum.PIXEL,
-            xyInScreen: false,
-            keepFences: false);
+            (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
+            m_lineStyle.m_iColor,
+            ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
     }
 
     /// <summary>
@@ -251,25 +250,26 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         foreach (IDataCursor<PointDouble2D> dataCursor in tmpCompatibles) {
             SeriesBaseXY series = (SeriesBaseXY)dataCursor;
             AxisX axisX = series.m_axisX;
-            AxisXIntermediate part = null;
+            global::tasqq part = null;
 
             // On a divided X axis, the segment under the cursor is looked up. A cursor in a gap
             // (part == null) drops series that are not continuous over the scale break.
-            if (axisX.IsDivided() && axisX.CoordsToValueIntermediate((int)cursorPoint.X, 0, out part)) {
+            if (axisX.HasEnabledScaleBreaks() && axisX.muddr((int)cursorPoint.X, 0, out part)) {
                 if (part == null && !series.m_bContinuousOverScaleBreak) {
                     continue;
                 }
             } else {
-                    part = axisX.m_part;
+                    part = axisX.m_activeAxisRange;
                 }
 
                 // Non-continuous series are also dropped when the cursor is outside the painted
                 // range of their axis segment.
                 if (!series.m_bContinuousOverScaleBreak
-                    && !part.m_valueToPaint.Includes(cursorPoint))
+                    && !part.DrawRectangle.Contains(cursorPoint))
                     continue;
 
-                    PointDouble2D pr = dataCursor.SearchDataCursorPointXY(cursorPoint, this, out PointFloat cursorPos, out float squaredDis);
+                    PointDouble2D pr = dataCursor.findNearestSourcePoint(cursorPoint.ToChartType(), this, out ElvaRo.WPF.ChartingMVVM.PointFloat cursorPosOut, out float squaredDis);
+                    PointFloat cursorPos = cursorPosOut.ToRenderType();
                     // Skip if search produced NaNs
                     if (double.IsNaN(pr.Y)) continue;
 
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (series == null || !m_bShowResultTable) return;
 
             List<string> valueNames = new List<string>();
-            string title = series.GetTitleForDataCursor();
+            string title = series.GetTitleText();
             bool finOHLC = series is StockSeries;
             bool intensity = series is IntensitySeriesBase;
             if (!(finOHLC) && !(intensity)) {
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             (int) cursorPoint.X,
             (int) cursorPoint.X + 1
         };
-            axisXRef.CoordsToValues(xx, out drawImpl.coords, checkIsDivided: false);
+            axisXRef.CoordsToValues(xx, out drawImpl.coords, false);
             double xvalUnit = (drawImpl.coords[1] - drawImpl.coords[0]) / 2.0;
             if (xvalUnit < 0) xvalUnit = -xvalUnit;
             pdb.m_sXLabel = GetAxisLabelFormatted(axisXRef, pointValue.X, xvalUnit, ref m_sXlabelWithUnit, ref drawImpl);
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             cursorPoint.Y,
             cursorPoint.Y + 1
         };
-            axisYRef.CoordsToValues(yy, out drawImpl.coords, checkIsDivided: false);
+            axisYRef.CoordsToValues(yy, out drawImpl.coords, false);
             // For Y the full one-pixel span is used, not half of it as for X.
             double yvalUnit = drawImpl.coords[1] - drawImpl.coords[0];
             if (yvalUnit < 0) yvalUnit = -yvalUnit;
@@ -490,10 +490,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 m_viewXY.m_iLastXAxisLabelHeight = 0;
                 return;
             }
-            pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, labelFont);
+            pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, m_labelEngineFont);
             pdb.m_xLabelRect.X = cursorPoint.X;
 
-            RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
+            RectangleRD axisRectX = axisXRef.m_rectAxisActiveArea;
             // The X axis counts as below when its label frame starts under the vertical middle of
             // the data area. The rotated label then sits below the axis line, otherwise above it.
             bool axisBelow = (int)(m_viewXY.rectDataArea.Y + m_viewXY.rectDataArea.Height / 2f) < axisRectX.Y;
@@ -579,20 +579,20 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 m_viewXY.m_xLabelMaximumHeight = 0;
             }
 
-            ColorRD fillColor = GetTrackingPointColor(cursorSeries);
+            ColorRD fillColor = GetIndicatorColor(cursorSeries);
             engine.MakeTriangleListDrawData(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
-            pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, labelFont);
+            pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, m_labelEngineFont);
             pdb.m_yLabelRect.Y = cursorPoint.Y;
 
-            RectangleRD axisRectY = axisYRef.m_rectLabelFrame;
+            RectangleRD axisRectY = axisYRef.m_rectAxisActiveArea;
             // The Y axis counts as left when its label frame starts left of the horizontal middle
             // of the data area. The label then grows leftward from the frame's right edge.
             bool axisLeft = axisRectY.X < half_viewWidth;
             pdb.m_yLabelRect.X = axisLeft ? axisRectY.Right - pdb.m_yLabelRect.Width - pdb.m_yLabelRect.Height : axisRectY.X + pdb.m_yLabelRect.Height;
 
-            pdb.m_yLabelColor = GetTextBackgroundColor(cursorSeries);
+            pdb.m_yLabelColor = GetTitleColor(cursorSeries);
 
             p = new PointFloat(axisLeft ? axisRectY.Right : axisRectY.X, cursorPoint.Y);
 
@@ -665,11 +665,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         /// <summary>
         /// Only the hair cross comes from the shared cache. The labels are drawn in
-        /// WriteSavedPrimitivesOntoView.
+        /// RenderLabels.
         /// </summary>
-        internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
+        internal override void RenderHaircross(IRenderingEngine engine)
         {
-            engine.DrawWithDrawData(m_fill);
+            engine.DrawWithDrawData(m_cursorDrawData);
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// stays on top. Labels of hidden axes are skipped. With no attached series, both axes
         /// count as visible.
         /// </summary>
-        internal override void WriteSavedPrimitivesOntoView(IRenderingEngine engine)
+        internal override void RenderLabels(IRenderingEngine engine)
         {
             SeriesBaseXY attachedSpline = pdb.m_refAttachedSeries as SeriesBaseXY;
             bool axisXVisible = true, axisYVisible = true;
@@ -687,8 +687,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelFillCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelFillCache);
-            if (axisXVisible) engine.DrawRotatedString(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
-            if (axisYVisible) engine.DrawString(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
+            if (axisXVisible) engine.DrawRotatedString(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), m_labelEngineFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
+            if (axisYVisible) engine.DrawString(pdb.m_sYLabel, pdb.m_yLabelRect.Location, m_labelEngineFont, pdb.m_yLabelColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Center);
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelBorderCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelBorderCache);
         }

@@ -124,11 +124,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Null or empty input changes nothing, raises no event and returns the current count.
             if (values == null || values.Length == 0)
             {
-                return nvjrc;
+                return m_iPointCount;
             }
 
             m_ioAddPointsToArray(values, true);
-            return nvjrc;
+            return m_iPointCount;
         }
         /// <summary>
         /// Copy array from client with some changes
@@ -138,15 +138,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (val == null || val.Length == 0)
             {
                 // Nothing to add!
-                return nvjrc;
+                return m_iPointCount;
             }
 
             lock (m_lockPointsChanged)
             {
                 // Expand storage size, if needed.
-                if (sendEvent && nvjrc + val.Length > m_points.Length)
+                if (sendEvent && m_iPointCount + val.Length > m_points.Length)
                 {
-                    int iNewSize = 6 * (nvjrc + val.Length) / 4;
+                    int iNewSize = 6 * (m_iPointCount + val.Length) / 4;
                     HighLowSeriesPoint[] newPoints = null;
                     try
                     {
@@ -167,27 +167,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
-                            return nvjrc;
+                            return m_iPointCount;
                         }
                     }
-                    System.Array.Copy(m_points, newPoints, nvjrc);
+                    System.Array.Copy(m_points, newPoints, m_iPointCount);
                     m_points = newPoints;
                 }
 
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
-                for (int i = nvjrc, n = val.Length; i < nvjrc + n; i++)
+                for (int i = m_iPointCount, n = val.Length; i < m_iPointCount + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - nvjrc], 0);
+                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - m_iPointCount], 0);
                 }
 
-                nvjrc += val.Length;
-                m_stat.PointCount = nvjrc;
-                if (nvjrc > 0)
+                m_iPointCount += val.Length;
+                m_stat.PointCount = m_iPointCount;
+                if (m_iPointCount > 0)
                 {
                     // XMin and XMax come from the first and last points, so they hold only when
                     // points are in ascending X order.
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[nvjrc - 1].X;
+                    m_stat.XMax = m_points[m_iPointCount - 1].X;
                 }
 
                 bool scrollCorrect = false;
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Send event
             ysris(this, this);
 
-            return nvjrc;
+            return m_iPointCount;
         }
         /// <summary>
         /// Gets the point at the given index.
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // The out value is always assigned; an invalid index leaves it as a default point.
             point = new AreaSeriesPoint();
-            if (index >= 0 && index < nvjrc)
+            if (index >= 0 && index < m_iPointCount)
             {
                 point = AreaSeriesPoint.FromHighLowPoint(m_points[index]);
                 return true;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="index">Point index.</param>
         public bool GetPoint(int index, out double xValue, out double yValue)
         {
-            if (index >= 0 && index < nvjrc)
+            if (index >= 0 && index < m_iPointCount)
             {
                 xValue = m_points[index].X;
                 yValue = m_points[index].YHigh;
@@ -309,8 +309,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
                     fs.WriteLine("X Value" + cFirst.ToString() + " Y Value");
                     string line;
-                    // Only the first nvjrc entries are written, with YHigh as the Y column.
-                    for (int i = 0; i < nvjrc; i++)
+                    // Only the first m_iPointCount entries are written, with YHigh as the Y column.
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         pt = m_points[i];
                         line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.DoubleValueToLineCSV(pt.X, cRest), ChartTools.DoubleValueToLineCSV(pt.YHigh, cRest));
@@ -364,8 +364,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // Returns a new copy of the stored points on every read; editing it changes
                 // nothing until it is assigned back.
-                AreaSeriesPoint[] ap = new AreaSeriesPoint[nvjrc];
-                for (int i = 0; i < nvjrc; i++)
+                AreaSeriesPoint[] ap = new AreaSeriesPoint[m_iPointCount];
+                for (int i = 0; i < m_iPointCount; i++)
                 {
                     ap[i].X = m_points[i].X;
                     ap[i].Y = m_points[i].YHigh;
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 // Resetting the count makes the assignment replace the points instead of
                 // appending.
-                nvjrc = 0;
+                m_iPointCount = 0;
                 m_ioAddPointsToArray(value, false);
                 ysris(this, this, 32);
             }

@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
@@ -626,6 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     public class ConstantLine : SeriesBaseXY
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ConstantLine.cs: fields this class reads and never declared.
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
         internal bool m_bFirstRender = true;
         internal RectangleRD m_rectDraw;
 

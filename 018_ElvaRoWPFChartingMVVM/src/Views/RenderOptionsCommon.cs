@@ -535,7 +535,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
-            m_chart.FreeDrawData(false);
+            m_chart.FreeAllDrawData(false);
             m_chart.ResetDevice(FreeDrawDataReason.AntiAliasing);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.

@@ -21,7 +21,7 @@ namespace ElvaRo.PrivateExtensions
         /// </summary>
         public static int m_GlobalLineCounter = 0;
         public int m_TempLineNumber;
-        public tcxat m_Type;
+        public gtazr m_Type;
         public bool m_Visible = true;
         public string m_Text = "";
         public SmithGridLineHandler m_AxisHandler;
@@ -48,7 +48,7 @@ namespace ElvaRo.PrivateExtensions
         /// A line with no associated line is a base or extra line and gets a default pivot of (1,
         /// 0), the point where the grid lines meet.
         /// </summary>
-        internal SmithGridLine(SmithGridLineHandler axisHandler, tcxat type, SmithGridLine line, double imgValue, int number)
+        internal SmithGridLine(SmithGridLineHandler axisHandler, gtazr type, SmithGridLine line, double imgValue, int number)
         {
             m_TempLineNumber = m_GlobalLineCounter++;
 
@@ -68,7 +68,7 @@ namespace ElvaRo.PrivateExtensions
             }
         }
 
-        internal SmithGridLine(SmithGridLineHandler axisHandler, tcxat type, SmithGridLine line = null, double imgValue = double.NaN) : this(axisHandler, type, line, imgValue, -1)
+        internal SmithGridLine(SmithGridLineHandler axisHandler, gtazr type, SmithGridLine line = null, double imgValue = double.NaN) : this(axisHandler, type, line, imgValue, -1)
         {
         }
 
@@ -101,7 +101,7 @@ namespace ElvaRo.PrivateExtensions
         /// </summary>
         internal static SmithGridLine Transform(SmithGridLine line)
         {
-            if (line.m_Type != tcxat.pipvd)
+            if (line.m_Type != gtazr.dfwxy)
             {
                 throw new ArgumentException(tcxcn.ljpln(39213));
             }
@@ -205,12 +205,12 @@ namespace ElvaRo.PrivateExtensions
 
         internal double getNormalizedValue()
         {
-            if (m_Type == tcxat.back)
+            if (m_Type == gtazr.dfwxw)
             {
-                return AxisSmithBase.eseyp(ImgValue, 1);
+                return AxisSmithBase.anfgt(ImgValue, 1);
             }
 
-            return AxisSmithBase.eseyo(ImgValue, 1);
+            return AxisSmithBase.anfgs(ImgValue, 1);
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace ElvaRo.PrivateExtensions
         /// </summary>
         internal RPointFloat getCenterInStaticRD()
         {
-            if (m_Type == tcxat.back)
+            if (m_Type == gtazr.dfwxw)
             {
                 return new RPointFloat((float)(1 - m_transformParameters.lalwt), 0);
             }
@@ -236,9 +236,9 @@ namespace ElvaRo.PrivateExtensions
         {
             RPointFloat pivot = Pivot;
 
-            if (m_Type == tcxat.pipvd)
+            if (m_Type == gtazr.dfwxy)
             {
-                m_AxisPointRD = ChartExtensions.AsRenderPoint(m_AxisHandler.m_Axis.eseyt(new PointDouble(0, ImgValue)));
+                m_AxisPointRD = ChartExtensions.AsRenderPoint(m_AxisHandler.m_Axis.anfgw(new PointDouble(0, ImgValue)));
 
                 if (pivot.IsNaN)
                 {
@@ -273,8 +273,8 @@ namespace ElvaRo.PrivateExtensions
         {
             // Start and end angles seen from the center, in degrees. When they are equal the arc
             // is a full circle, so 360 is added to the end to give it a nonzero sweep.
-            m_transformParameters.lalwp = ChartExtensions.RadToDeg(m_transformParameters.lalwu.dwlmv(m_BaseStartPointRD, true));
-            m_transformParameters.lalwr = ChartExtensions.RadToDeg(m_transformParameters.lalwu.dwlmv(m_BaseEndPointRD, true));
+            m_transformParameters.lalwp = ChartExtensions.RadToDeg(m_transformParameters.lalwu.AngleToPoint(m_BaseStartPointRD, true));
+            m_transformParameters.lalwr = ChartExtensions.RadToDeg(m_transformParameters.lalwu.AngleToPoint(m_BaseEndPointRD, true));
 
             if (m_transformParameters.lalwp == m_transformParameters.lalwr)
             {
@@ -303,7 +303,7 @@ namespace ElvaRo.PrivateExtensions
         {
             // Type back lines get their far point on the real axis at 1 - 2t, the side of the
             // circle opposite (1, 0); the other type uses the axis point.
-            m_FarPointRD = m_Type == tcxat.back ? new RPointFloat(-2f * (float)m_transformParameters.lalwt + 1f, 0) : m_AxisPointRD;
+            m_FarPointRD = m_Type == gtazr.dfwxw ? new RPointFloat(-2f * (float)m_transformParameters.lalwt + 1f, 0) : m_AxisPointRD;
 
             if (vUCRd.Width > 0 && vUCRd.Height > 0)
             {
@@ -327,13 +327,13 @@ namespace ElvaRo.PrivateExtensions
                 // Wrapping by 360 keeps the start angle at or below the end angle.
                 if (!m_AxisHandler.ClippingEnabled)
                 {
-                    if (m_Type == tcxat.pipvd)
+                    if (m_Type == gtazr.dfwxy)
                     {
                         RPointFloat JustAboveNormingCircleArc = m_AxisHandler.m_Axis.m_View.UCValueToCoordInternal(new RPointFloat(1, 0), false);
                         if (m_transformParameters.lalwu.Y > 0)
                         {
                             startPoint = JustAboveNormingCircleArc;
-                            m_transformParameters.lalwp = 360 - ChartExtensions.RadToDeg(rotationCenter.dwlmv(startPoint, true));
+                            m_transformParameters.lalwp = 360 - ChartExtensions.RadToDeg(rotationCenter.AngleToPoint(startPoint, true));
                             if (m_transformParameters.lalwp > m_transformParameters.lalwr)
                             {
                                 m_transformParameters.lalwp -= 360;
@@ -342,7 +342,7 @@ namespace ElvaRo.PrivateExtensions
                         else
                         {
                             endPoint = JustAboveNormingCircleArc;
-                            m_transformParameters.lalwr = 360 - ChartExtensions.RadToDeg(rotationCenter.dwlmv(endPoint, true));
+                            m_transformParameters.lalwr = 360 - ChartExtensions.RadToDeg(rotationCenter.AngleToPoint(endPoint, true));
                             if (m_transformParameters.lalwp > m_transformParameters.lalwr)
                             {
                                 m_transformParameters.lalwr += 360;
@@ -388,18 +388,18 @@ namespace ElvaRo.PrivateExtensions
                             if (startPointIsOnView)
                             {
                                 endPoint = UCPoints[0];
-                                m_transformParameters.lalwr = 360 - ChartExtensions.RadToDeg(rotationCenter.dwlmv(endPoint, true));
+                                m_transformParameters.lalwr = 360 - ChartExtensions.RadToDeg(rotationCenter.AngleToPoint(endPoint, true));
                             }
                             else
                             {
                                 startPoint = UCPoints[0];
-                                m_transformParameters.lalwp = 360 - ChartExtensions.RadToDeg(rotationCenter.dwlmv(startPoint, true));
+                                m_transformParameters.lalwp = 360 - ChartExtensions.RadToDeg(rotationCenter.AngleToPoint(startPoint, true));
                             }
                         }
                         else if (UCPoints.Count == 2)
                         {
-                            double startAngle = 360 - ChartExtensions.RadToDeg(rotationCenter.dwlmv(UCPoints[0], true));
-                            double endAngle = 360 - ChartExtensions.RadToDeg(rotationCenter.dwlmv(UCPoints[1], true));
+                            double startAngle = 360 - ChartExtensions.RadToDeg(rotationCenter.AngleToPoint(UCPoints[0], true));
+                            double endAngle = 360 - ChartExtensions.RadToDeg(rotationCenter.AngleToPoint(UCPoints[1], true));
 
                             if (startAngle > endAngle)
                             {
@@ -481,7 +481,7 @@ namespace ElvaRo.PrivateExtensions
         /// </summary>
         internal PointFloat ValueToImagCoord(double val)
         {
-            if (m_Type == tcxat.back)
+            if (m_Type == gtazr.dfwxw)
             {
                 using (PointSmith point = new PointSmith(ImgValue, val, true, null))
                 {

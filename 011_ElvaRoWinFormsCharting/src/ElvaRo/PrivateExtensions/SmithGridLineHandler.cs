@@ -198,7 +198,7 @@ namespace ElvaRo.PrivateExtensions
             {
                 if (m_BaseLines[counter] == null)
                 {
-                    m_BaseLines[counter] = new SmithGridLine(this, counter == 0 ? tcxat.back : tcxat.pipvd, null, double.NaN, 0);
+                    m_BaseLines[counter] = new SmithGridLine(this, counter == 0 ? gtazr.dfwxw : gtazr.dfwxy, null, double.NaN, 0);
                 }
             }
 
@@ -216,13 +216,13 @@ namespace ElvaRo.PrivateExtensions
             }
         }
 
-        internal List<SmithGridLine> CreateExtraLines(tcxat type, RRectangleRD chartRect)
+        internal List<SmithGridLine> CreateExtraLines(gtazr type, RRectangleRD chartRect)
         {
             List<SmithGridLine> RList = new List<SmithGridLine>();
 
             if (m_ExtraLineOptions[ChartExtensions.OrientationIndexAlt(type)] != null)
             {
-                foreach (GridOptionsSmithExtraLine element in m_ExtraLineOptions[ChartExtensions.OrientationIndexAlt(type)] ?? gtaxq<GridOptionsSmithExtraLine>.nknce)
+                foreach (GridOptionsSmithExtraLine element in m_ExtraLineOptions[ChartExtensions.OrientationIndexAlt(type)] ?? System.Linq.Enumerable.Empty<GridOptionsSmithExtraLine>())
                 {
                     SmithGridLine line = new SmithGridLine(this, type, null, m_Axis.NormImg(element.Value));
 
@@ -257,7 +257,7 @@ namespace ElvaRo.PrivateExtensions
             int firstCount = m_Lines[0].Count;
 
             int cnt = firstCount + m_Lines[1].Count;
-            Parallel.For(0, cnt, tcwnw.ctisa, i =>
+            Parallel.For(0, cnt, i =>
             {
                 SmithGridLine gridLine = i < firstCount ? m_Lines[0][i] : m_Lines[1][i - firstCount];
 
@@ -289,7 +289,7 @@ namespace ElvaRo.PrivateExtensions
                 return false;
             }
 
-            double incrementStart = m_Axis.NormReal(Round(m_Axis.AbsReal(AxisSmithBase.eseyr(m_gridLine_ArrayOffset / 3, m_gridLine_MinimumValue))));
+            double incrementStart = m_Axis.NormReal(Round(m_Axis.AbsReal(AxisSmithBase.anfgv(m_gridLine_ArrayOffset / 3, m_gridLine_MinimumValue))));
 
             InitBaseLines(incrementStart);
 
@@ -381,7 +381,7 @@ namespace ElvaRo.PrivateExtensions
 
                     // Lines attached to a back line also get a mirrored copy, so the grid on both
                     // sides of the real axis stays symmetric.
-                    if (addToLine.m_Type == tcxat.back)
+                    if (addToLine.m_Type == gtazr.dfwxw)
                     {
                         newLine.update();
                         addToLine.AddTransformedLine(newLine);
@@ -406,10 +406,10 @@ namespace ElvaRo.PrivateExtensions
         /// </summary>
         private double getUpperLimit(double start)
         {
-            double finalValue = AxisSmithBase.eseyr(AxisSmithBase.eseyp(start, m_gridLine_MinimumValue) + m_gridLine_ArrayOffset, m_gridLine_MinimumValue);
+            double finalValue = AxisSmithBase.anfgv(AxisSmithBase.anfgt(start, m_gridLine_MinimumValue) + m_gridLine_ArrayOffset, m_gridLine_MinimumValue);
 
             SmithGridLine lastLine = m_Lines[1][Max(m_Lines[1].Count - 1, 0)];
-            RPointFloat why = RPointFloat.dwlmm(ChartExtensions.DegToRad(lastLine.m_Angle), m_gridLine_ArrayOffset);
+            RPointFloat why = RPointFloat.FromAngle(ChartExtensions.DegToRad(lastLine.m_Angle), m_gridLine_ArrayOffset);
             why.Y *= -1;
 
             RPointFloat outPnt = m_Axis.m_View.UCValueToCoordInternal(lastLine.m_AxisPointRD, false) + why;
@@ -430,7 +430,7 @@ namespace ElvaRo.PrivateExtensions
             string comment = "";
 
             double addToMargin = double.NaN;
-            double elem1Value = AxisSmithBase.eseyr(AxisSmithBase.eseyp(upperLimit, m_gridLine_MinimumValue) + 0.5 * m_gridLine_ArrayOffset, m_gridLine_MinimumValue);
+            double elem1Value = AxisSmithBase.anfgv(AxisSmithBase.anfgt(upperLimit, m_gridLine_MinimumValue) + 0.5 * m_gridLine_ArrayOffset, m_gridLine_MinimumValue);
             double elem1 = upperLimit;
             double elem2 = elem1Value;
 

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 	[Serializable()]
 	[System.ComponentModel.TypeConverter(typeof(GeneralTypeConverter))]
 	[System.ComponentModel.Description("Automatic titles placement.")]
-	public class AutoLabelLocator : ChartNode
+	public partial class AutoLabelLocator : ChartNode
 	{
 		// ==========  WorkSpace  ==========
 
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         internal bool m_bEnableSeriesTitleAutoPlacement = false;
 
-        internal DirectXDestination m_prevGDIDestination = DirectXDestination.Screen;
+        internal ElvaRo.Common.InternalEnums.Destination m_prevGDIDestination = ElvaRo.Common.InternalEnums.Destination.Form;
 
 
         public AutoLabelLocator()
@@ -349,8 +349,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Leaving screen output, for example for an export, makes the layout be
                 // recalculated for the new destination.
                 if (m_bRecalculate == false &&
-                        m_prevGDIDestination == DirectXDestination.Screen && 
-                            m_Chart.m_xdDestination != DirectXDestination.Screen)
+                        m_prevGDIDestination == ElvaRo.Common.InternalEnums.Destination.Form && 
+                            m_Chart.lmtcg != ElvaRo.Common.InternalEnums.Destination.Form)
                 {
                     m_bRecalculate = true;
                 }
@@ -379,8 +379,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // candidates. Otherwise a rebuild is needed only when some title cannot
                         // stay where it is.
                         bool recalculate = (m_bXAxisScrolling ||
-                                            (m_prevGDIDestination == DirectXDestination.Screen) &&
-                                                m_Chart.lmtcg != DirectXDestination.Screen);
+                                            (m_prevGDIDestination == ElvaRo.Common.InternalEnums.Destination.Form) &&
+                                                m_Chart.lmtcg != ElvaRo.Common.InternalEnums.Destination.Form);
 
                         if (!recalculate)
                         {
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private void CalculateMaxLengthPoint()
 		{
-			if (m_bUseSeriesTitleLocationsFromForm && m_Chart.lmtcg == DirectXDestination.Screen)
+			if (m_bUseSeriesTitleLocationsFromForm && m_Chart.lmtcg == ElvaRo.Common.InternalEnums.Destination.Form)
 			{
 				// If first anchor location has data, then all other anchor locations should
 				// have data too.
@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// Each title is ordered on its own worker. CalculateMaxLengthPointParallel only writes
 			// the arrays of the title it has locked.
-			System.Threading.Tasks.Parallel.For(0, m_iCountListItems, DynamicParallelOptions.FixedParallelOptions, CalculateMaxLengthPointParallel);
+			System.Threading.Tasks.Parallel.For(0, m_iCountListItems, CalculateMaxLengthPointParallel);
 		}
 
 
@@ -648,7 +648,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						PointLineSeriesBase pointLineSeries = series as PointLineSeriesBase;
 						// Title placed by the user stays where it is.
 						if (pointLineSeries.m_title != null && pointLineSeries.m_title.m_bAutoPlacement && pointLineSeries.m_title.m_bLockAutoPosition
-							&& pointLineSeries.m_title.m_seriesTitleLocation != null && !Double.IsNaN(pointLineSeries.m_title.m_seriesTitleLocation.m_pointfAnchorCoord.X))
+							&& pointLineSeries.m_title.m_autoLabelItem != null && !Double.IsNaN(pointLineSeries.m_title.m_autoLabelItem.m_pointfAnchorCoord.X))
 						{
 							continue;
 						}
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						PolygonSeries polygonSeries = series as PolygonSeries;
 						if (polygonSeries.m_title != null && polygonSeries.m_title.m_bAutoPlacement && polygonSeries.m_title.m_bLockAutoPosition
-							&& polygonSeries.m_title.m_seriesTitleLocation != null && !Double.IsNaN(polygonSeries.m_title.m_seriesTitleLocation.m_pointfAnchorCoord.X))
+							&& polygonSeries.m_title.m_autoLabelItem != null && !Double.IsNaN(polygonSeries.m_title.m_autoLabelItem.m_pointfAnchorCoord.X))
 						{
 							continue;
 						}
@@ -865,7 +865,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		internal void UpdateLocationValues(SeriesTitleLocation stl)
 		{
-			if (m_owner == null || stl == null)
+			if (m_Parent == null || stl == null)
 				return;
 
 			// The old values are dropped first. When the candidates or axes are missing, the title
@@ -898,7 +898,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// graph segment.
 					xAxis.CoordToValue((int)candidate.X, out valueX, false, true);
 					values[i].X = valueX;
-					values[i].Y = yAxis.CoordinateToValue(candidate.Y, graphTop, graphHeight);
+					values[i].Y = yAxis.GetCoordinatesToValueConversionResult_(candidate.Y, graphTop, graphHeight);
 				}
 
 				stl.m_pfLocationCandidatesValues = values;
@@ -970,41 +970,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 			// An unrotated item is compared by its stored upper-left rectangle.
-			if (nonMovableItem.m_titleRelated != null && rect.IntersectsWith((nonMovableItem.m_titleRelated as TitleBase).m_rect_UL))
+			if (nonMovableItem.m_titleRelated != null && rect.IntersectsWith((nonMovableItem.m_titleRelated as TitleBase).m_rectDraw))
 				return true;
 
 			return false;
-		}
-
-
-		/// <summary>
-		/// Draws the location candidates of a title as rectangles.
-		/// </summary>
-		private void DrawLocationCandidates(SeriesTitleLocation stl, ColorRD color)
-		{
-			lock (stl)
-			{
-				for (int i = 0; i < stl.m_pfLocationCandidates.Length; i++)
-				{
-					float width = stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
-					float height = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
-					RectangleRD rect = new RectangleRD(stl.m_pfLocationCandidates[i].X - width / 2f, stl.m_pfLocationCandidates[i].Y - height / 2f, width, height);
-
-					if (m_Chart.m_dxRenderer != null)
-					{
-						ParametrizedDXChart chart = m_Chart.m_dxRenderer.CreateRectangle(rect, 0d, color, color, 0d);
-						m_Chart.m_dxRenderer.Draw(chart, true);
-						ParametrizedGDIChart.DisposeObject(chart);
-					}
-					else
-					{
-						ParametrizedGDIChart parametrizedGDIChart = null;
-						m_Chart.m_rd.CreateGDIRectangle(rect, 0d, color, color, ref parametrizedGDIChart);
-						m_Chart.m_rd.DrawGDI(parametrizedGDIChart);
-						ParametrizedGDIChart.DisposeObject(parametrizedGDIChart);
-					}
-				}
-			}
 		}
 
 
@@ -1171,11 +1140,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// the border.
 			int borderWidth = (int)band.m_dBorderWidth;
 
-			if (band.m_enumBinding == AxisTypes.XAxis)
+			if (band.m_enumBinding == AxisBinding.XAxis)
 			{
 				List<RectangleRD> rects = new List<RectangleRD>();
-				rects.AddRange(band.m_listRectsPrimary);
-				rects.AddRange(band.m_listRectsSecondary);
+				rects.AddRange(band.natzy);
+				rects.AddRange(band.natzz);
 
 				foreach (RectangleRD rect in rects)
 				{
@@ -1225,7 +1194,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		private List<PointFloat> GetConstantLineCandidates(SeriesTitleLocation stl, ConstantLine constantLine)
 		{
 			List<PointFloat> candidates = new List<PointFloat>(50);
-			RectangleRD lineRect = constantLine.m_rectLine;
+			RectangleRD lineRect = constantLine.m_lineRect;
 			int titleWidth = (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Width;
 			int titleHeight = (int)stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 
@@ -1275,9 +1244,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			float minY = m_Chart.m_viewXY.m_iMarginTop;
 			float maxY = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
 			PointFloat corner = new PointFloat();
-			RectangleRD graphRect = polygonSeries.m_xAxis.m_segmentInfo.m_rect;
+			RectangleRD graphRect = polygonSeries.m_xAxis.navbu.oqoit;
 
-			foreach (RectangleRD rect in polygonSeries.m_listBoundingRects)
+			foreach (RectangleRD rect in polygonSeries.naujx)
 			{
 				// The bounding rectangle is clipped to the graph area first. Slices under one
 				// pixel are skipped.
@@ -1299,19 +1268,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 						corner.X = x;
 						corner.Y = y;
-						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.naukc))
 							continue;
 
 						corner.X = x + titleWidth;
-						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.naukc))
 							continue;
 
 						corner.Y = y + titleHeight;
-						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.naukc))
 							continue;
 
 						corner.X = x;
-						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.m_aPolygonCoords))
+						if (!MathRoutines.PointInsidePolygon(corner, polygonSeries.naukc))
 							continue;
 
 						candidates.Add(new PointFloat(x + titleWidth / 2f, y + titleHeight / 2f));
@@ -1331,9 +1300,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			List<PointFloat> candidates = new List<PointFloat>(50);
 			float titleHeight = stl.m_titleBorderedFilled.m_rectFTextMeasured.Height;
 
-			for (int count = barSeries.m_renderData.m_listRects.Count, i = 0; i < count; i++)
+			for (int count = barSeries.m_drawHelper.m_listBarRectangles.Count, i = 0; i < count; i++)
 			{
-				RectangleRD rect = barSeries.m_renderData.m_listRects[i];
+				RectangleRD rect = barSeries.m_drawHelper.m_listBarRectangles[i];
 				float centerX = (rect.Left + rect.Right) / 2f;
 				// Bars whose centre is outside the horizontal graph area give no candidates.
 				if (centerX < m_Chart.m_viewXY.m_iMarginLeft || m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight < centerX)
@@ -1610,9 +1579,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				float graphTop, graphHeight;
 				lineCollection.m_yAxis.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
-				PointFloat[] coords = null;
-				m_Chart.m_viewXY.ConvertValuesToCoords(0, values, graphTop, graphHeight, lineCollection.m_xAxis.m_dMinimum, lineCollection.m_xAxis.m_dMaximum, lineCollection.m_xAxis, lineCollection.m_yAxis, ref coords);
-				return coords;
+				ElvaRo.RenderingDefinitions.PointFloat[] coords = null;
+				m_Chart.m_viewXY.LocationToValueCoord(0, values, graphTop, graphHeight, lineCollection.m_xAxis.m_dMinimum, lineCollection.m_xAxis.m_dMaximum, lineCollection.m_xAxis, lineCollection.m_yAxis, ref coords);
+				return coords.ToChartPointFloats();
 			}
 
 			// Series bound to a Y axis that is not in the view give no geometry.
@@ -1634,15 +1603,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			PointLineSeriesBase seriesBase = series as PointLineSeriesBase;
 
-			double lastRenderedX = seriesBase.m_dLastRenderedX;
-			int lastRenderedIndex = seriesBase.m_iLastRenderedIndex;
+			double lastRenderedX = seriesBase.nauiy;
+			int lastRenderedIndex = seriesBase.nauci;
 			int freeformStartIndex = 0;
 			int cachedStart = 0;
 			int cachedEnd = 0;
-			double prevRangeMin = seriesBase.m_dPrevRangeMin;
-			int prevFirstIndex = seriesBase.m_iPrevFirstIndex;
-			int prevLastIndex = seriesBase.m_iPrevLastIndex;
-			int prevIndex = seriesBase.m_iPrevIndex;
+			double prevRangeMin = seriesBase.nauif;
+			int prevFirstIndex = pointLineSeries != null ? pointLineSeries.m_iVisibleRangeStartIndex : 0;
+			int prevLastIndex = pointLineSeries != null ? pointLineSeries.m_iVisibleRangeStartIndexSecond : 0;
+			int prevIndex = seriesBase.nauii;
 
 			if (freeformSeries != null)
 			{
@@ -1655,18 +1624,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if (pointLineSeries != null)
 			{
-				cachedStart = pointLineSeries.m_iCachedStart;
-				cachedEnd = pointLineSeries.m_iCachedEnd;
-				pointLineSeries.m_iCachedStart = 0;
-				pointLineSeries.m_iCachedEnd = 0;
+				cachedStart = pointLineSeries.m_iLastRealIndexVisibleRangeStart;
+				cachedEnd = pointLineSeries.m_iLastRealIndexVisibleRangeStart_XMinIndex;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart = 0;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
 			}
 
 			// The last-rendered and previous-range fields are reset to the axis minimum for the
 			// same reason, and put back once the points are computed.
-			seriesBase.m_iLastRenderedIndex = -1;
-			seriesBase.m_dLastRenderedX = seriesBase.m_xAxis.m_dMinimum;
-			seriesBase.m_iPrevIndex = -1;
-			seriesBase.m_dPrevRangeMin = seriesBase.m_xAxis.m_dMinimum;
+			seriesBase.nauci = -1;
+			seriesBase.nauiy = seriesBase.m_xAxis.m_dMinimum;
+			seriesBase.nauii = -1;
+			seriesBase.nauif = seriesBase.m_xAxis.m_dMinimum;
 
 			PointFloat[] points = null;
 			if (seriesBase is HighLowSeriesBase)
@@ -1689,9 +1658,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			else
 			{
 				List<int[]> indices = null;
-				List<PointFloat[]> lines = seriesBase.GetLineCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
+				List<int[]> indicesLength = null;
+				List<PointFloat[]> lines = seriesBase.uqrxm(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
 					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1,
-					(double)seriesBase.m_fLineWidthFactor, false, out indices, false);
+					(double)seriesBase.nauja, false, out indices, out indicesLength, false);
 
 				List<PointFloat> allPoints = new List<PointFloat>();
 				if (lines != null)
@@ -1711,16 +1681,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if (pointLineSeries != null)
 			{
-				pointLineSeries.m_iCachedStart = cachedStart;
-				pointLineSeries.m_iCachedEnd = cachedEnd;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart = cachedStart;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart_XMinIndex = cachedEnd;
 			}
 
-			seriesBase.m_dLastRenderedX = lastRenderedX;
-			seriesBase.m_iLastRenderedIndex = lastRenderedIndex;
-			seriesBase.m_iPrevFirstIndex = prevFirstIndex;
-			seriesBase.m_iPrevLastIndex = prevLastIndex;
-			seriesBase.m_iPrevIndex = prevIndex;
-			seriesBase.m_dPrevRangeMin = prevRangeMin;
+			seriesBase.nauiy = lastRenderedX;
+			seriesBase.nauci = lastRenderedIndex;
+			if (pointLineSeries != null)
+			{
+				pointLineSeries.m_iVisibleRangeStartIndex = prevFirstIndex;
+				pointLineSeries.m_iVisibleRangeStartIndexSecond = prevLastIndex;
+			}
+			seriesBase.nauii = prevIndex;
+			seriesBase.nauif = prevRangeMin;
 
 			return points;
 		}
@@ -1970,7 +1943,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							for (int k = pfBackup.Length-1,j=0; j < k; j++)
 							{
-								if (rd.PointIsWithinRectangle(pfBackup[j].X, pfBackup[j].Y))
+								if (rd.Contains(pfBackup[j].X, pfBackup[j].Y))
 								{
 									aaLst.RemoveAt(idx);
                                     tmpIdx--;

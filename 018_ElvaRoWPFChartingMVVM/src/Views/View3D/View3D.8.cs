@@ -810,12 +810,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Updates layout for buffer rendering
         /// </summary>
-        internal override void UpdateLayout(int widthInt, int heightInt)
+        internal override void SizeChanged(int widthInt, int heightInt)
         {
             // The order matters here. The base layout and background come first, then the view
             // transform, then axis layout before axis transforms, and series last, which need
             // both.
-            base.UpdateLayout(widthInt, heightInt);
+            base.SizeChanged(widthInt, heightInt);
 
             /// Draw background
             DrawViewBackground();

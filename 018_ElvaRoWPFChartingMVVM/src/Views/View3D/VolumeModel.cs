@@ -303,15 +303,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_darkness = new PointRGB(this, 0.0d, 0.0d, 0.0d );
             m_ClipColorRange = false;
             m_ColorRangeToClip = new RangeRGB(this, new PointRGB(0, 0, 0), new PointRGB(0, 0, 0));
-            // OnNodeChanged(this) makes the model the owner of each sub-node, so edits to it
+            // SetSubNodeOwners(this) makes the model the owner of each sub-node, so edits to it
             // propagate to this model.
-            m_ColorRangeToClip.OnNodeChanged(this);
+            m_ColorRangeToClip.SetSubNodeOwners(this);
             m_sliceRange = new RangeXYZ(this, new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1) ); 
-            m_sliceRange.OnNodeChanged(this);
+            m_sliceRange.SetSubNodeOwners(this);
             // These defaults replace the registered metadata defaults, so a new model starts with
             // a lower threshold of 0.1 per channel.
             m_threshold = new RangeRGB(this, new PointRGB(0.1f, 0.1f, 0.1f), new PointRGB(1.0d, 1.0d, 1.0d) ); 
-            m_threshold.OnNodeChanged(this);
+            m_threshold.SetSubNodeOwners(this);
             // Sampling rate starts enabled, adapting between 128 and 512 toward 20 FPS. 512 is
             // used when adaptation is off.
             m_samplingRateOptions = new SamplingRateOptions()
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 TargetFPS = 20,
                 SamplingRateRange = new RangeInt(128, 512),
             };
-            m_samplingRateOptions.OnNodeChanged(this);
+            m_samplingRateOptions.SetSubNodeOwners(this);
 
             m_rayFunction = ElvaRo.WPF.ChartingMVVM.RayFunction.Isosurface;
             m_modelMatrixOutOfDate = true;
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             this.m_size = value;
             if (this.m_size != null)
             {
-                this.m_size.OnNodeChanged(this);
+                this.m_size.SetSubNodeOwners(this);
             }
             else
             {
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // The change is reported after the defaults are applied, so listeners never see a null
             // size.
-            OnNodeChanged(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         private static void OnSizePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -446,13 +446,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             this.m_rotation = value;
             if (this.m_rotation != null)
             {
-                this.m_rotation.OnNodeChanged(this);
+                this.m_rotation.SetSubNodeOwners(this);
             }
             else
             {
                 InitialDefaultsRotation();
             }
-            OnNodeChanged(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         private static void OnRotationPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -492,13 +492,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             this.m_position = value;
             if (this.m_position != null)
             {
-                this.m_position.OnNodeChanged(this);
+                this.m_position.SetSubNodeOwners(this);
             }
             else
             {
                 InitialDefaultsPosition();
             }
-            OnNodeChanged(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         private static void OnPositionPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     this.m_XAxisFinal = view.m_XAxisSecondary3D;
             }
 
-            OnNodeChanged(this, this, 96u, "");
+            ChildPropertyChanged(this, this, 96u, "");
         }
 
         private static void OnXAxisBindingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     this.m_YAxisFinal = view.m_YAxisSecondary3D;
                 }
             }
-            OnNodeChanged(this, this, 4192u, "");
+            ChildPropertyChanged(this, this, 4192u, "");
         }
 
         private static void OnYAxisBindingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 else
                     this.m_ZAxisFinal = view.m_ZAxisSecondary3D;
             }
-            OnNodeChanged(this, this, 96u, "");
+            ChildPropertyChanged(this, this, 96u, "");
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 AddData(value);
                 this.m_modelMatrixOutOfDate = true;
-                this.OnNodeChanged(0u, null);
+                this.InvalidateChart(0u, null);
             }
         }
 
@@ -766,10 +766,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             this.m_samplingRateOptions = value;
             if (this.m_samplingRateOptions.m_owner != this)
-                this.m_samplingRateOptions.OnNodeChanged(this);
+                this.m_samplingRateOptions.SetSubNodeOwners(this);
 
             this.m_modelMatrixOutOfDate = true;
-            this.OnNodeChanged(0u, null);
+            this.InvalidateChart(0u, null);
         }
 
         private static void OnSamplingRatePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -805,7 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             this.m_rayFunction = value;
             this.m_modelMatrixOutOfDate = true;
-            this.OnNodeChanged(0u, null);
+            this.InvalidateChart(0u, null);
         }
 
         private static void OnRayFunctionPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -850,10 +850,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_brightness == value) return;
             model.m_brightness = value;
             if (model.m_brightness.m_owner != model)
-                model.m_brightness.OnNodeChanged(model);
+                model.m_brightness.SetSubNodeOwners(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -885,10 +885,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_darkness == value) return;
             model.m_darkness = value;
             if (model.m_darkness.m_owner != model)
-                model.m_darkness.OnNodeChanged(model);
+                model.m_darkness.SetSubNodeOwners(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -920,10 +920,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_sliceRange == value) return;
             model.m_sliceRange = value;
             if (model.m_sliceRange.m_owner != model)
-                model.m_sliceRange.OnNodeChanged(model);
+                model.m_sliceRange.SetSubNodeOwners(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -955,10 +955,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_ColorRangeToClip == value) return;
             model.m_ColorRangeToClip = value;
             if (model.m_ColorRangeToClip.m_owner != model)
-                model.ColorRangeToClip.OnNodeChanged(model);
+                model.ColorRangeToClip.SetSubNodeOwners(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_ClipColorRange == value) return;
             model.m_ClipColorRange = value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1022,10 +1022,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_threshold == value) return;
             model.m_threshold = value;
             if (model.m_threshold.m_owner != model)
-                model.m_threshold.OnNodeChanged(model);
+                model.m_threshold.SetSubNodeOwners(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Opacity is stored as float for the shader, so precision beyond float is lost.
             model.m_opacity = (float)value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_smoothness == value) return;
             model.m_smoothness = (float)value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1129,7 +1129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (model.m_emptySpaceSkipping == value) return;
             model.m_emptySpaceSkipping = value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1608,18 +1608,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// caller.
         /// </summary>
         internal override
-            void OnNodeChanged(Object whoCalled, Object source, uint callerIndex, string operationName)
+            void ChildPropertyChanged(Object whoCalled, Object source, uint callerIndex, string operationName)
         {
             this.m_modelMatrixOutOfDate = true;
-            base.OnNodeChanged(this, source, callerIndex, operationName);
+            base.ChildPropertyChanged(this, source, callerIndex, operationName);
         }
 
         /// <summary> Called from parent node, after the Owner object has been set. Sets this node and its children nodes / owner. </summary>
         /// <returns> "forceChartAreaPositionUpdate" -variable </returns>
         internal override
-            bool OnNodeChanged(IChartNodeInt whoCalled)
+            bool SetSubNodeOwners(IChartNodeInt whoCalled)
         {
-            Boolean ret = base.OnNodeChanged(whoCalled);
+            Boolean ret = base.SetSubNodeOwners(whoCalled);
             // A base result of true also forces a matrix rebuild.
             this.m_modelMatrixOutOfDate = this.m_modelMatrixOutOfDate || ret;
 
@@ -1627,44 +1627,44 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_size != null)
             {
-                ret |= m_size.OnNodeChanged(this);
+                ret |= m_size.SetSubNodeOwners(this);
             }
             if (m_rotation != null)
             {
-                ret |= m_rotation.OnNodeChanged(this);
+                ret |= m_rotation.SetSubNodeOwners(this);
             }
             if (m_position != null)
             {
-                ret |= m_position.OnNodeChanged(this);
+                ret |= m_position.SetSubNodeOwners(this);
             }
             if (m_brightness != null)
             {
-                ret |= m_brightness.OnNodeChanged(this);
+                ret |= m_brightness.SetSubNodeOwners(this);
             }
             if (m_darkness != null)
             {
-                ret |= m_darkness.OnNodeChanged(this);
+                ret |= m_darkness.SetSubNodeOwners(this);
             }
             if (this.m_ColorRangeToClip != null)
             {
-                ret |= this.m_ColorRangeToClip.OnNodeChanged(this);
+                ret |= this.m_ColorRangeToClip.SetSubNodeOwners(this);
             }
             if (m_sliceRange != null)
             {
-                ret |= m_sliceRange.OnNodeChanged(this);
+                ret |= m_sliceRange.SetSubNodeOwners(this);
             }
             if (m_threshold != null)
             {
-                ret |= m_threshold.OnNodeChanged(this);
+                ret |= m_threshold.SetSubNodeOwners(this);
             }
             if (m_samplingRateOptions != null)
             {
-                ret |= m_samplingRateOptions.OnNodeChanged(this);
+                ret |= m_samplingRateOptions.SetSubNodeOwners(this);
             }
              
             if (m_position != null)
             {
-                ret |= m_position.OnNodeChanged(this);
+                ret |= m_position.SetSubNodeOwners(this);
             }
 
             return ret;

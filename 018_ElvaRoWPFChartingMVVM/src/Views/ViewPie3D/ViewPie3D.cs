@@ -342,9 +342,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
         }
 
-        internal override void FreeAllDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.None)
+        internal override void FreeAnnotationsDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.None)
         {
-            base.FreeDrawData(eDFreeDataTypeFlags);
+            base.FreeAnnotationsDrawData(eDFreeDataTypeFlags);
             if (m_listAnnotations == null)
             {
                 return;
@@ -1384,11 +1384,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         /// </summary>
         /// <param name="iiWidth"></param>
         /// <param name="iiHeight"></param>
-        internal override void InitializeOpenGL(int iiWidth, int iiHeight)
+        internal override void SizeChanged(int iiWidth, int iiHeight)
         {
             // The legend is aligned after the base sets the viewport size, and the pie buffers are
             // freed last so they rebuild at the new size.
-            base.InitializeOpenGL(iiWidth, iiHeight);
+            base.SizeChanged(iiWidth, iiHeight);
             CalcCameraProjectionScaling();
             FreePieDrawData();
         }

@@ -976,14 +976,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return new RectangleXYF(min.X, min.Y, zero.X, zero.Y);
         }
 
-        internal override PointFloat FindClosestPoint(PointFloat locationInWCS, SeriesBaseRound series, out double distance)
+        internal override ElvaRo.RenderingDefinitions.PointFloat FindClosestPoint(ElvaRo.RenderingDefinitions.PointFloat locationInWCS, SeriesBaseRound series, out double distance)
         {
             // NaN marks that no point has been accepted yet. If every point is clipped, distance
             // stays NaN and the result stays (NaN, NaN).
             double dMin = double.NaN;
             double distTemp = double.NaN;
-            PointFloat point;
-            PointFloat result = new PointFloat(float.NaN, float.NaN);
+            ElvaRo.RenderingDefinitions.PointFloat point;
+            ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
 
             var seriesPolar = series as SeriesBasePolar;
             if (seriesPolar == null)

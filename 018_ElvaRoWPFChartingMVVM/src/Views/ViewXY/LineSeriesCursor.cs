@@ -18,6 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     public class LineSeriesCursor : DraggableObject, IDisposable
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs: fields this class reads and never declared.
+        internal bool m_bPositionSetByDrag;
         internal List<RectangleRD> m_listTrackPointRectangles = new List<RectangleRD>();
         internal RectangleRD m_rectVerticalLine;
         internal ElvaRo.RenderingEngine.DrawData m_dd;
@@ -200,9 +201,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     this.m_axisX = null;
                 }
-                else if (0 <= value && value < (m_owner.m_viewXY.m_listXAxes != null ? m_owner.m_viewXY.m_listXAxes.Count : 0))
+                else if (0 <= value && value < (m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0))
                 {
-                    this.m_axisX = m_owner.m_viewXY.m_listXAxes[value];
+                    this.m_axisX = m_chart.m_viewXY.m_listXAxes[value];
                 }
                 else
                 {
@@ -355,9 +356,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Check that the point is on the view and that the axis of this cursor exists in the view.
-            if (ec.OwnerIsDefined(m_owner, false) && this.m_owner.m_viewXY != null)
+            if (ec.OwnerIsDefined(m_owner, false) && this.m_chart.m_viewXY != null)
             {
-                ViewXY viewXY = this.m_owner.m_viewXY;
+                ViewXY viewXY = this.m_chart.m_viewXY;
                 // When no axis is bound, the stored index is resolved against the view's current
                 // axis list. An index beyond the list leaves the axis null, with no exception
                 // here.
@@ -422,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // A hidden or non-interactive cursor, or one without a view, does not take mouse
             // events and lets them pass on.
-            if ((m_owner == null) || (m_owner.m_viewXY == null) || (!m_bUserInteraction) || (!m_bVisible))
+            if ((m_owner == null) || (m_chart.m_viewXY == null) || (!m_bUserInteraction) || (!m_bVisible))
             {
                 return false;
             }
@@ -468,8 +469,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                         // High-low series are appended here so that they are searched in the same
                         // loop as the line series.
-                        IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase> allLineSeries = m_owner.m_viewXY.GetAllLineSeries();
-                        foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase series in m_owner.m_viewXY.GetAllHighLowSeries())
+                        IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase> allLineSeries = m_chart.m_viewXY.GetAllLineSeries();
+                        foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase series in m_chart.m_viewXY.GetAllHighLowSeries())
                         {
                             allLineSeries.Add(series);
                         }
@@ -515,9 +516,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
 
 
-                        if (m_owner.m_viewXY.m_listSampleDataBlockSeries != null && 0 < m_owner.m_viewXY.m_listSampleDataBlockSeries.Count)
+                        if (m_chart.m_viewXY.m_listSampleDataBlockSeries != null && 0 < m_chart.m_viewXY.m_listSampleDataBlockSeries.Count)
                         {
-                            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.SampleDataBlockSeries series in m_owner.m_viewXY.m_listSampleDataBlockSeries)
+                            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.SampleDataBlockSeries series in m_chart.m_viewXY.m_listSampleDataBlockSeries)
                             {
                                 if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
                                 {
@@ -548,9 +549,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
 
-                        if (m_owner.m_viewXY.m_listLiteLineSeries != null && 0 < m_owner.m_viewXY.m_listLiteLineSeries.Count)
+                        if (m_chart.m_viewXY.m_listLiteLineSeries != null && 0 < m_chart.m_viewXY.m_listLiteLineSeries.Count)
                         {
-                            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteLineSeries series in m_owner.m_viewXY.m_listLiteLineSeries)
+                            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteLineSeries series in m_chart.m_viewXY.m_listLiteLineSeries)
                             {
                                 if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
                                 {
@@ -585,9 +586,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // and is not used.
                         DigitalLineSeriesCoordinateSolveResult digialSeriesSolveResult = default(DigitalLineSeriesCoordinateSolveResult);
                         digialSeriesSolveResult.MinIndex = -1; // CS0165
-                        if (m_owner.m_viewXY.m_listDigitalLineSeries != null && 0 < m_owner.m_viewXY.m_listDigitalLineSeries.Count)
+                        if (m_chart.m_viewXY.m_listDigitalLineSeries != null && 0 < m_chart.m_viewXY.m_listDigitalLineSeries.Count)
                         {
-                            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.DigitalLineSeries series in m_owner.m_viewXY.m_listDigitalLineSeries)
+                            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.DigitalLineSeries series in m_chart.m_viewXY.m_listDigitalLineSeries)
                             {
                                 if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
                                 {

@@ -1538,6 +1538,12 @@ namespace ElvaRo.WinForms.Charting
             return new ColorRD(color.A, color.R, color.G, color.B);
             }
 
+        // The theme's colour sets (ThemeBasics.Create*Colors) as the ColorRD arrays that the theme code assigns.
+        internal static ColorRD[] ToTypedArray(this System.Drawing.Color[] colors)
+            {
+            return Array.ConvertAll(colors, ColorToRD);
+            }
+
         internal static System.Drawing.Color ToColor(this ColorRD color)
             {
             System.Drawing.ColorConverter converter = new System.Drawing.ColorConverter();

@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting
 				// redraw.
 				bool bChanged = m_bEnabled != value;
 				m_bEnabled = value;
-				if (bChanged) RefreshWithoutSizeChange();
+				if (bChanged) InvalidateChart(0u);
 			}
 		}
 		/// <summary>
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
 				// them in step.
 				m_dValue = value;
 				m_bNaNValue = Double.IsNaN(m_dValue);
-				if (bChanged) RefreshWithoutSizeChange();
+				if (bChanged) InvalidateChart(0u);
 			}
 		}
 

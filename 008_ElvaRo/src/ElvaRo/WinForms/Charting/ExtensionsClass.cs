@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="list">System.Collections.Generic.List.</param>
 		public static void DisposeAllAndClear<T>(this List<T> list) where T : IDisposable
 		{
-			InternalTools.DisposeAllAndClear<T>(list);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<T>(list);
 		}
 
 
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="list"><see cref="T:System.Collections.Generic.List`1" />.</param>
 		public static void DisposeAllThroughCopyAndClear<T>(this List<T> list) where T : IDisposable
 		{
-			InternalTools.DisposeAllThroughCopyAndClear<T>(list);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllThroughCopyAndClearInt<T>(list);
 		}
 		#endregion
 

@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Every assignment sends a change notification, even when the value is the same, and
             // it passes null as the text argument where other nodes pass an empty string.
-            set { m_Value = value; ChangeParentChartNode(this, this, 0, null); }
+            set { m_Value = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_Value; }
         }
 

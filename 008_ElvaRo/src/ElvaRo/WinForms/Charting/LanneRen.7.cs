@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewXY.m_fillGraph.m_color, graphBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
                     ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorGradient, graphBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
                 }
-                ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.m_colorRD, borderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
+                ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.anaba, borderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
                 if (viewXY.m_zoomPanOptions != null)
                 {
                     if (viewXY.m_zoomPanOptions.m_zoomRectLine != null)
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting
                 // array left over from a shorter collection would be too small.
                 if (viewXY.m_listXAxes != null)
                 {
-                    if (theme.UsePalette)
+                    if (theme.CustomPaletteStepsSet)
                     {
                         colors = theme.CreatePaletteColors(theme, viewXY.m_listXAxes.Count).ToTypedArray();
                     }
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
                 // as the first X axis.
                 if (viewXY.m_listYAxes != null)
                 {
-                    if (theme.UsePalette)
+                    if (theme.CustomPaletteStepsSet)
                     {
                         colors = theme.CreatePaletteColors(theme, viewXY.m_listYAxes.Count).ToTypedArray();
                     }
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting
                     allIntensitySeries[i].m_palette = palette;
                 }
                 IList<PointLineSeriesBase> allLineSeries = viewXY.GetAllLineSeries();
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, allLineSeries.Count).ToTypedArray();
                 }
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
                     allLineSeries[i].m_palette = palette;
                     // The line takes the generated colour as is. The point fill is that colour
                     // mixed toward the theme's gradient target by GradientStrength.
-                    allLineSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
+                    allLineSeries[i].m_lineStyle.kwker(colors[i].ToColor());
                     ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform series also get error bar colours, mixed toward white, and
                     // per-series event marker colours. The marker fill is the point fill colour
@@ -305,8 +305,8 @@ namespace ElvaRo.WinForms.Charting
                     // change.
                     if (allLineSeries[i] is FreeformPointLineSeries)
                     {
-                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
-                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.a_clrXErrorBarColor, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.a_clrYErrorBarColor, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
                         ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++)
                         {
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
                 IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listPolygonSeries.Count).ToTypedArray();
                 }
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradient, WithAlpha(colors[i].CalculateGradient(gradientTargetColor, gradientStrength).ToColor(), alphaLevel).ColorToRD(), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, viewXY.m_listSampleDataBlockSeries.Count).ToTypedArray();
                 }
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Charting
                     viewXY.m_listSampleDataBlockSeries[i].natja = colors[i].ToColor().ColorToRD();
                 }
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, allLineCollectionSeries.Count).ToTypedArray();
                 }
@@ -371,10 +371,10 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < allLineCollectionSeries.Count; i++)
                 {
-                    allLineCollectionSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
+                    allLineCollectionSeries[i].m_lineStyle.kwker(colors[i].ToColor());
                 }
                 IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listDigitalLineSeries.Count).ToTypedArray();
                 }
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref listDigitalLineSeries[i].natja, colors[i].ToColor().ColorToRD(), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listLiteFreeformLineSeries.Count).ToTypedArray();
                 }
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].natja, colors[i].ToColor().ColorToRD(), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listLiteLineSeries.Count).ToTypedArray();
                 }
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref listLiteLineSeries[i].natja, colors[i].ToColor().ColorToRD(), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, bands.Count).ToTypedArray();
                 }
@@ -428,7 +428,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref bands[i].m_fill.m_color, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref bands[i].m_fill.m_colorUI);
                 }
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, allHighLowSeries.Count).ToTypedArray();
                 }
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting
                         palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
                     }
                     allHighLowSeries[i].m_palette = palette;
-                    allHighLowSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
+                    allHighLowSeries[i].m_lineStyle.kwker(colors[i].ToColor());
                     // Area series colour only their high-side points, using the generated colour
                     // mixed toward white.
                     if (allHighLowSeries[i] is AreaSeries)
@@ -464,12 +464,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, WithAlpha(Invert(colors[i].CalculateGradient(ColorRD.Black, gradientStrength).ToColor()), alphaLevel).ColorToRD(), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
                         ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradient, WithAlpha(Invert(colors[i].CalculateGradient(ColorRD.White, gradientStrength).ToColor()), alphaLevel).ColorToRD(), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
-                        allHighLowSeries[i].m_lineStyleLow.SetColor(Invert(colors[i].ToColor()));
+                        allHighLowSeries[i].m_lineStyleLow.kwker(Invert(colors[i].ToColor()));
                     }
                 }
                 if (viewXY.m_listBarSeries != null)
                 {
-                    if (theme.UsePalette)
+                    if (theme.CustomPaletteStepsSet)
                     {
                         colors = theme.CreatePaletteColors(theme, viewXY.m_listBarSeries.Count).ToTypedArray();
                     }
@@ -487,7 +487,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (viewXY.m_listConstantLineSeries != null)
                 {
-                    if (theme.UsePalette)
+                    if (theme.CustomPaletteStepsSet)
                     {
                         colors = theme.CreatePaletteColors(theme, viewXY.m_listConstantLineSeries.Count).ToTypedArray();
                     }
@@ -547,7 +547,7 @@ namespace ElvaRo.WinForms.Charting
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, legendFillColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, legendFillGradientColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradient);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, legendBorderColor.ToColor(), ref viewXY.m_listLegendBoxes[i].natku);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, legendCategoryColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCategoryRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, legendCategoryColor.ToColor(), ref viewXY.m_listLegendBoxes[i].natnl);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, legendTextColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjhp);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, legendCheckBoxColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjhn);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, legendCheckMarkColor.ToColor(), ref viewXY.m_listLegendBoxes[i].nvjho);
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 View3D view3D = m_view3D;
                 List<Axis3DBase> axes = view3D.GetAxes();
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, axes.Count).ToTypedArray();
                 }
@@ -602,9 +602,9 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The back wall's current specular power is passed through unchanged. The other
                 // wall material colours and the grid strips come from the theme.
-                ApplyWallColoring(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_materialRD.SpecularPower, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
+                ApplyWallColoring(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_3DMaterial.m_fSpecularPower, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
                 List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, all3DSeries.Count).ToTypedArray();
                 }
@@ -623,7 +623,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (all3DSeries[i] is BarSeries3D)
                     {
-                        ChartTools.AssignColorUI(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI, colors[barIndex].ToColor(), ref (all3DSeries[i] as BarSeries3D).m_material.m_materialRD.DiffuseColor);
+                        ChartTools.AssignColorUI(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI, colors[barIndex].ToColor(), ref (all3DSeries[i] as BarSeries3D).m_material.m_3DMaterial.m_diffuseColor);
                         barIndex++;
                         // A series is coloured by the first type test it matches and skips the
                         // remaining tests.
@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting
                     if (all3DSeries[i] is PointLineSeries3D)
                     {
                         ChartTools.AssignColor(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorRD, colors[lineIndex], ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorUI);
-                        ChartTools.AssignColorUI(ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI, colors[lineIndex].ToColor(), ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialRD.DiffuseColor);
+                        ChartTools.AssignColorUI(ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI, colors[lineIndex].ToColor(), ref (all3DSeries[i] as PointLineSeries3D).m_material.m_3DMaterial.m_diffuseColor);
                         lineIndex++;
                         continue;
                     }
@@ -675,7 +675,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
                 List<Polygon3D> polygons = view3D.Polygons;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, polygons.Count).ToTypedArray();
                 }
@@ -687,10 +687,10 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // 3D polygons, and the rectangles below, carry the theme alpha level in their
                     // diffuse colour.
-                    ChartTools.AssignColor(ref polygons[i].m_material.m_materialRD.DiffuseColor, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref polygons[i].m_material.m_diffuseColorUI);
+                    ChartTools.AssignColor(ref polygons[i].m_material.m_3DMaterial.m_diffuseColor, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref polygons[i].m_material.m_diffuseColorUI);
                 }
                 List<Rectangle3D> rectangles = view3D.Rectangles;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, rectangles.Count).ToTypedArray();
                 }
@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < rectangles.Count; i++)
                 {
-                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_materialRD.DiffuseColor, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
+                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_3DMaterial.m_diffuseColor, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
                 }
                 List<Annotation3D> listAnnotations = view3D.m_listAnnotations;
                 for (int i = 0; i < listAnnotations.Count; i++)
@@ -714,7 +714,7 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_color, legendFillColor, ref view3D.m_legendBox3D.m_fill.m_colorUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorGradient, legendFillGradientColor, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.natku, legendBorderColor, ref view3D.m_legendBox3D.m_colorBorderUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategoryRD, legendCategoryColor, ref view3D.m_legendBox3D.m_colorCategoryUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.natnl, legendCategoryColor, ref view3D.m_legendBox3D.m_colorCategoryUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjhp, legendTextColor, ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjhn, legendCheckBoxColor, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.nvjho, legendCheckMarkColor, ref view3D.m_legendBox3D.m_colorCheckMarkUI);
@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting
                 // generated colour.
                 List<AreaSeriesPolar> listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
                 List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listAreaSeriesPolar.Count).ToTypedArray();
                 }
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColorRD, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref listAreaSeriesPolar[i].m_fillColorUI);
                     ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.natja, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listPolarLineSeries.Count).ToTypedArray();
                 }
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting
                     listPolarLineSeries[i].m_palette = palette;
                 }
                 List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listEventMarkers.Count).ToTypedArray();
                 }
@@ -821,7 +821,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
                 List<Sector> listSectors = viewPolar.m_listSectors;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, listSectors.Count).ToTypedArray();
                 }
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradient, annotationFillGradientColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, viewPolar.Axes.Count).ToTypedArray();
                 }
@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_color, legendFillColor, ref viewPolar.m_legendBox.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorGradient, legendFillGradientColor, ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.natku, legendBorderColor, ref viewPolar.m_legendBox.m_colorBorderUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewPolar.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.natnl, legendCategoryColor, ref viewPolar.m_legendBox.m_colorCategoryUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjhp, legendTextColor, ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjhn, legendCheckBoxColor, ref viewPolar.m_legendBox.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.nvjho, legendCheckMarkColor, ref viewPolar.m_legendBox.m_colorCheckMarkUI);
@@ -941,7 +941,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 List<RoundItemBase> list = viewSmith.GetItems();
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, list.Count).ToTypedArray();
                 }
@@ -961,7 +961,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
                 List<SmithEventMarker> smithEventMarkers = viewSmith.m_listEventMarkers;
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, smithEventMarkers.Count).ToTypedArray();
                 }
@@ -975,7 +975,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The Smith view has a single axis, so one colour is generated and only colors[0]
                 // is read.
-                if (theme.UsePalette)
+                if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, 1).ToTypedArray();
                 }
@@ -1011,7 +1011,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorGradient, legendFillGradientColor, ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.natku, legendBorderColor, ref viewSmith.m_legendBox.m_colorBorderUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewSmith.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.natnl, legendCategoryColor, ref viewSmith.m_legendBox.m_colorCategoryUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjhp, legendTextColor, ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjhn, legendCheckBoxColor, ref viewSmith.m_legendBox.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.nvjho, legendCheckMarkColor, ref viewSmith.m_legendBox.m_colorCheckMarkUI);
@@ -1036,7 +1036,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (viewPie3D.m_listPieItems != null)
                 {
-                    if (theme.UsePalette)
+                    if (theme.CustomPaletteStepsSet)
                     {
                         colors = theme.CreatePaletteColors(theme, viewPie3D.m_listPieItems.Count).ToTypedArray();
                     }
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WinForms.Charting
                     for (int i = 0; i < viewPie3D.m_listPieItems.Count; i++)
                     {
                         // Pie slices are filled at the theme alpha level.
-                        ChartTools.AssignColor(ref viewPie3D.m_listPieItems[i].m_colorPieRD, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref viewPie3D.m_listPieItems[i].m_colorPieUI);
+                        ChartTools.AssignColor(ref viewPie3D.m_listPieItems[i].mt_colorPie, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref viewPie3D.m_listPieItems[i].m_colorPieUI);
                     }
                 }
                 // The 3D pie legend gets no category colour. Its other colours match the legends

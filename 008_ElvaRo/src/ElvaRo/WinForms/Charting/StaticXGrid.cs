@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting
                 // Any value is accepted, including 0; as an unsigned field it cannot be negative.
                 m_uiDivCount = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_bBehind = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			return ptLocationInControl;
 		}
 
-		internal override void CreateDrawData()
+		internal override void UpdateTargetCrosshair()
 		{
 			float fTargX = (float)m_pnTargetAxisValues.m_dX;
 			float fTargY = (float)m_pnTargetAxisValues.m_dY;
@@ -290,14 +290,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		}
 
 
-		internal override void PropertyChanged(FreeDrawDataReason drawType = FreeDrawDataReason.None)
+		internal override void FreeDrawData(FreeDrawDataReason drawType = FreeDrawDataReason.None)
 		{
 			if (this.m_ddTargetProjection != null)
 			{
 				ElvaRo.Helpers.RenderingHelperRD.DisposeComObject(ref this.m_ddTargetProjection);
 			}
 			// The crosshair geometry is released before the base frees its own draw data.
-			base.PropertyChanged(drawType);
+			base.FreeDrawData(drawType);
 		}
 
 

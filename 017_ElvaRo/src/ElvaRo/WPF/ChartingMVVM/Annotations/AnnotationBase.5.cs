@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         {
                             modifiedSettings |= 32768u;
                         }
-                        muegl(this, this, modifiedSettings, "");
+                        ChildPropertyChanged(this, this, modifiedSettings, "");
                     }
                     else if ((m_eSelectedState == SelectedState.Resizing) && (m_iMouseOverResizeNibIndexMouseDown >= 0) && sweepPageIndex != -1)
                     {
@@ -588,10 +588,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // The frozen snapshot for the current page is passed so the new shape is
                         // always rebuilt from press-time geometry plus the deltas.
                         if (sweepPageIndex == 0)
-                            mueln(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
+                            angpy(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
                                 top, right, bottom, left, true);
                         else if (sweepPageIndex == 1)
-                            mueln(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
+                            angpy(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
                                 top, right, bottom, left, true);
                     }
                     else if ((m_eSelectedState == SelectedState.AdjustingAnchor) && sweepPageIndex != -1)
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                         // Only in these two secondary-dragging modes does moving the anchor also
                         // move the location by the pointer travel since press.
-                        if (m_bAllowSecondaryDragging == MultipleMouseMoveObjects.mtwna || m_bAllowSecondaryDragging == MultipleMouseMoveObjects.mtwnb)
+                        if (m_bAllowSecondaryDragging == MultipleMouseMoveObjects.Anchor || m_bAllowSecondaryDragging == MultipleMouseMoveObjects.AnchorAndTarget)
                         {
                             if (m_locationCoordSystem == CoordinateSystem.AxisValues)
                             {
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         {
                             modifiedSettings |= 32768u;
                         }
-                        muegl(this, this, modifiedSettings, "");
+                        ChildPropertyChanged(this, this, modifiedSettings, "");
                     }
                     else if (m_eSelectedState == SelectedState.MovingTarget && sweepPageIndex != -1)
                     {
@@ -681,12 +681,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                         uint modifiedSettings = 0;
                         bool cancelRendering = false;
-                        muelm(ref cancelRendering);
+                        RaiseTargetChangedByUserEvent(ref cancelRendering);
                         if (cancelRendering)
                         {
                             modifiedSettings |= 32768u;
                         }
-                        muegl(this, this, modifiedSettings, "");
+                        ChildPropertyChanged(this, this, modifiedSettings, "");
                     }
                 }
 
@@ -741,10 +741,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             // to the right gives left -5 and right +5, so both vertical edges
                             // shift right by 5.
                             if (sweepPageIndex == 0)
-                                mueln(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
+                                angpy(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
                                     -m_iMouseMoveOffsetFromDownY, m_iMouseMoveOffsetFromDownX, m_iMouseMoveOffsetFromDownY, -m_iMouseMoveOffsetFromDownX, false);
                             else if (sweepPageIndex == 1)
-                                mueln(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
+                                angpy(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
                                     -m_iMouseMoveOffsetFromDownY, m_iMouseMoveOffsetFromDownX, m_iMouseMoveOffsetFromDownY, -m_iMouseMoveOffsetFromDownX, false);
                         }
                         else
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             {
                                 cancelledModifiedSettings |= 32768u;
                             }
-                            muegl(this, this, cancelledModifiedSettings, "");
+                            ChildPropertyChanged(this, this, cancelledModifiedSettings, "");
                         }
                     }
                 }

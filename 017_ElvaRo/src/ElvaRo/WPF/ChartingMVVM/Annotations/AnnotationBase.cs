@@ -15,6 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
 	    // Joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.cs: fields this class reads and never declared.
+	    internal PointDoubleXY m_pnTargetLocationAsAxisValueForGDI;
 	    internal DrawData[] m_aSelectedStateResizeNibsDD1;
 	    internal double m_dAngleOnRotateStart;
 	    internal double m_dAngleStart;
@@ -34,32 +35,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal DrawData m_ddSelectedStateTargetNib1;
 	    internal int m_iMouseOverResizeNibIndex = -1;
 	    private int m_iMouseOverResizeNibIndexMouseDown = -1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnAnchorOnMouseDown;
+	    internal PointFloat m_pnAnchorOnMouseDown;
 	    internal PointDoubleXY m_pnLocationAsAxisValueForGDI;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnMouseDownCoord;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRelativeOffsetOnMouseDown;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderFillAnchor;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnScreenLocationOnMouseDown;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextAnchor1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextLocation1;
+	    internal PointFloat m_pnMouseDownCoord;
+	    internal PointFloat m_pnRelativeOffsetOnMouseDown;
+	    internal PointFloat m_pnRenderFillAnchor;
+	    internal PointFloat m_pnScreenLocationOnMouseDown;
+	    internal PointFloat m_pnTextAnchor1;
+	    internal PointFloat m_pnTextLocation1;
 	    internal RectangleRD m_rectMainBox0;
 	    internal RectangleRD m_rectMainBox1;
-	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderFillSize1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenter0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenter1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenterMouseDown0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderBoxCenterMouseDown1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoord1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoordOnMouseDown0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoordOnMouseDown1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderTargetCoord0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderTargetCoord1;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTargetCoordOnMouseDown0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTargetCoordOnMouseDown1;
-	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBox0;
-	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBox1;
-	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBoxMouseDown0;
-	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderSizeBoxMouseDown1;
+	    internal SizeFloat m_renderFillSize1;
+	    internal PointFloat m_pnRenderBoxCenter0;
+	    internal PointFloat m_pnRenderBoxCenter1;
+	    internal PointFloat m_pnRenderBoxCenterMouseDown0;
+	    internal PointFloat m_pnRenderBoxCenterMouseDown1;
+	    internal PointFloat m_pnRenderLocationCoord1;
+	    internal PointFloat m_pnRenderLocationCoordOnMouseDown0;
+	    internal PointFloat m_pnRenderLocationCoordOnMouseDown1;
+	    internal PointFloat m_pnRenderTargetCoord0;
+	    internal PointFloat m_pnRenderTargetCoord1;
+	    internal PointFloat m_pnTargetCoordOnMouseDown0;
+	    internal PointFloat m_pnTargetCoordOnMouseDown1;
+	    internal SizeFloat m_renderSizeBox0;
+	    internal SizeFloat m_renderSizeBox1;
+	    internal SizeFloat m_renderSizeBoxMouseDown0;
+	    internal SizeFloat m_renderSizeBoxMouseDown1;
 	    internal bool[] m_aIsDrawDataDirty = new bool[2];
 	    internal double m_dArrowEndSqrtAspectRatio = 1.0; // 016: m_dArrowEndAspectRatioSquareRooted
 	    internal DrawData[] m_aSelectedStateResizeNibsDD0;
@@ -76,12 +77,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal MouseOverState m_eMouseOverState;
 	    internal SelectedState m_eSelectedState;
 	    internal List<BatchTextDrawItem> m_listBatchTexts = new List<BatchTextDrawItem>();
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnRenderLocationCoord0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextAnchor0;
-	    internal ElvaRo.RenderingDefinitions.PointFloat m_pnTextLocation0;
+	    internal PointFloat m_pnRenderLocationCoord0;
+	    internal PointFloat m_pnTextAnchor0;
+	    internal PointFloat m_pnTextLocation0;
 	    internal RectangleRD m_rectBorder0;
 	    internal RectangleRD m_rectBorder1;
-	    internal ElvaRo.RenderingDefinitions.SizeFloat m_renderFillSize0;
+	    internal SizeFloat m_renderFillSize0;
         #region Fields
 
         /// <summary>

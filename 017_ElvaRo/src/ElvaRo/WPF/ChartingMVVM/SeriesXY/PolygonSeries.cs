@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;

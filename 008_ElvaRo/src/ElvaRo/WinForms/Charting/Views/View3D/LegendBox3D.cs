@@ -84,9 +84,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// into its UI form.
 			this.this_initscale();
 			this.this_initsurfacescale();
-			// m_colorCategoryRD is set in code outside this class; the UI copy is taken from it
+			// natnl (the category colour) is set in code outside this class; the UI copy is taken from it
 			// here.
-			this.m_colorCategoryUI = ChartExtensions.ToColor(this.m_colorCategoryRD);
+			this.m_colorCategoryUI = ChartExtensions.ToColor(this.natnl);
 		}
 
 	private void this_initsurfacescale()
@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		private void this___set_CategoryColor(Color colorNewValue)
 		{
 			this.m_colorCategoryUI = colorNewValue;
-			this.m_colorCategoryRD = ChartExtensions.ColorToRD(this.m_colorCategoryUI);
+			this.natnl = ChartExtensions.ColorToRD(this.m_colorCategoryUI);
 
 		}
 
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			// The rendering color is not serialized, so it is rebuilt from the serialized UI
 			// color.
-			this.m_colorCategoryRD = ChartExtensions.ColorToRD(m_colorCategoryUI);
+			this.natnl = ChartExtensions.ColorToRD(m_colorCategoryUI);
 			// After deserialization this default is "Chart 3D", while a newly built instance has
 			// "Chart X".
 			this.s_LegendBoxTextDefault = "Chart 3D";

@@ -118,11 +118,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_material = new Material3D(this);
 
             // Sets the render-side and UI-side color fields together so they start in agreement.
-            ColorToColor(ref m_material.m_materialRD.m_colorDiffuse, ColorRD.Green, ref m_material.m_diffuseColorUI);
-            ColorToColor(ref m_material.m_materialRD.m_colorSpecular, ColorRD.DarkGray, ref m_material.m_specularColorUI);
+            ChartTools.AssignColor(ref m_material.m_3DMaterial.m_diffuseColor, ColorRD.Green, ref m_material.m_diffuseColorUI);
+            ChartTools.AssignColor(ref m_material.m_3DMaterial.m_specularColor, ColorRD.DarkGray, ref m_material.m_specularColorUI);
             m_material.m_dSpecularPowerUI = 20;
             // Shininess mirrors the specular power as a float, so both start at 20.
-            m_material.m_materialRD.m_colorShininess = (float)m_material.m_dSpecularPowerUI;
+            m_material.m_3DMaterial.m_fSpecularPower = (float)m_material.m_dSpecularPowerUI;
         }
         void InitPointSize()
         {

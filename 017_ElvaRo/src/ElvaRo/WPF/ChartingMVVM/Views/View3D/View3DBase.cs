@@ -1663,6 +1663,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
         }
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3DBase.cs: the virtual that ViewPie3D overrides.
+        internal virtual void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
+        {}
+
         internal virtual void CleanDirtyObjectList(DirtyObjectListMode mode = DirtyObjectListMode.All)
         {
         }
@@ -1909,7 +1913,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
         }
 
-        internal virtual bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject interactiveObject, DeviceMoveContext context)
+        internal virtual bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject interactiveObject, ElvaRo.Common.InternalEnums.PositionOverStatus context)
         {
             bool bHandled = false;
             if (interactiveObject is Axis3DBase)
