@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 
-				amxmx(ann, listAnnoTransformations);
+				DrawAnnotation(ann, listAnnoTransformations);
 			}
 
 			// All annotation transformations are drawn in one batch after the loop, then disposed,

@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, titleOffset, 0);
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, 0, -titleOffset);
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, titleOffset, 0);
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, 0, titleOffset);
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, -titleOffset, 0);
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, 0, -titleOffset);
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, -titleOffset, 0);
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                         alignmentOffset = -axisThickness / 2;
 
-                                    amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                                     if (titleOutside)
                                         titleShift = new Vector3(0, 0, titleOffset);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(-titleOffset, 0, 0);
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, 0, -titleOffset);
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(titleOffset, 0, 0);
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, 0, -titleOffset);
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(-titleOffset, 0, 0);
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, 0, titleOffset);
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(titleOffset, 0, 0);
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, 0, titleOffset);
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(-titleOffset, 0, 0);
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, titleOffset, 0);
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(titleOffset, 0, 0);
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, titleOffset, 0);
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(-titleOffset, 0, 0);
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, -titleOffset, 0);
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsc(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
+                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(titleOffset, 0, 0);
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
                                 alignmentOffset = -axisThickness / 2;
 
-                            amxsb(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
+                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
 
                             if (titleOutside)
                                 titleShift = new Vector3(0, -titleOffset, 0);

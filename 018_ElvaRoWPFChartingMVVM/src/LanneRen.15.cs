@@ -434,13 +434,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 axisPolar.m_title.m_font);
                         }
 
-                        PieText questionTitle = amxuf(viewPolar, axisPolar,
+                        PieText questionTitle = RenderSingleAxisTitle(viewPolar, axisPolar,
                             axisPolar.m_title, pointFloat,
                             axisPolar.anfdq,
                             ampAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
                         viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
-                        PointFloat pointFloat1 = amxqe(questionTitle, amxcp);
+                        PointFloat pointFloat1 = GetLabelPosition(questionTitle, amxcp);
                         // Centres the measured size on the point returned by amxqe. Point (100,
                         // 50) with size 40 x 12 gives left 80 and top 44.
                         RectangleRD rectS = new RectangleRD(pointFloat1.X - axisPolar.m_title.m_rectTextMeasured.Width / 2,
@@ -485,14 +485,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 axisPolar.m_units.m_font);
                         }
 
-                        PieText questionUnits = amxuf(viewPolar, axisPolar,
+                        PieText questionUnits = RenderSingleAxisTitle(viewPolar, axisPolar,
                             axisPolar.m_units, pointFloat,
                             axisPolar.anfdq,
                             angAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
                         viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
 
-                        PointFloat pointFloat2 = amxqe(
+                        PointFloat pointFloat2 = GetLabelPosition(
                             questionUnits, amxcp);
                         RectangleRD rectS = new RectangleRD(pointFloat2.X - axisPolar.m_units.m_rectTextMeasured.Width / 2,
                             pointFloat2.Y - axisPolar.m_units.m_rectTextMeasured.Height / 2,
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_title.m_bVisible & bDrawStar)
                         {
                             series.m_title?.SetSubNodeOwners(series);
-                            amxuh(ampAxis, series);
+                            DrawColour_LegendBoxRound_m_dcolColourDraw(ampAxis, series);
                         }
 
                         //return colors.

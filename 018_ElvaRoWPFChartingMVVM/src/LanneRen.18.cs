@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (bIsCustomAxisLogScale == false)
                                 {
-                                    axisState.amykj.anfns = amxzw(values, axisState.amykj, axisState.amykj.m_dMinimum,
+                                    axisState.amykj.anfns = CreateTicks(values, axisState.amykj, axisState.amykj.m_dMinimum,
                                         axisState.amykj.m_dMaximum, 1, 1, iMinorTickStartYX, iMinorTickEndYX,
                                         fTop, (fTop + fHeight));
                                 }
@@ -1017,10 +1017,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.m_title.m_iDistanceFromAxis =
                                         0; // Force no distance offset, otherwise Alignment is necessary to set for autplacement of title
                                 }
-                                var devicePoint = amxxo(axisState.amykj, axisState.amykj.m_title, fTitleX, fTop, fTop + fHeight, ref listAllNecks, ref listUnionNeck);
+                                var devicePoint = CreateYAxisTitleText(axisState.amykj, axisState.amykj.m_title, fTitleX, fTop, fTop + fHeight, ref listAllNecks, ref listUnionNeck);
                                 axisState.amykj.m_title.m_iDistanceFromAxis = fTitleDistance; // Restore the autoplacement distance.
 
-                                PointFloat screenPoint = amxqe(devicePoint, this.amxcp);
+                                PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
                                 // The title size is measured by amxcp only while amvlr is Empty,
                                 // and it is reused afterwards.
                                 if (axisState.amykj.m_title.amvlr == RectangleRD.Empty)
@@ -1112,14 +1112,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.m_units.m_iDistanceFromAxis =
                                         0; // Force no distance offset, otherwise Alignment is necessary to set for autplacement of title
                                 }
-                                var devicePoint = amxxo(axisState.amykj, axisState.amykj.m_units, fTitleX, fTop, fTop + fHeight, ref listAllNecks, ref listUnionNeck);
+                                var devicePoint = CreateYAxisTitleText(axisState.amykj, axisState.amykj.m_units, fTitleX, fTop, fTop + fHeight, ref listAllNecks, ref listUnionNeck);
                                 axisState.amykj.m_units.m_iDistanceFromAxis = fTitleDistance; // Restore the autoplacement distance.
                                 if (axisState.amykj.m_units.amvlr == RectangleRD.Empty)
                                 {
                                     axisState.amykj.m_units.amvlr =
                                         amxcp(axisState.amykj.m_units.m_strTitleText, axisState.amykj.m_units.m_font);
                                 }
-                                PointFloat screenPoint = amxqe(devicePoint, this.amxcp);
+                                PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
 
                                 RectangleRD
                                 rectTitle2 =

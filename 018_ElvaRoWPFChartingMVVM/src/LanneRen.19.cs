@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // rotated about its centre by the label angle.
                         yAxis.m_miniScale.m_labelY.m_rectTextMeasured = amxcp(yLabelString, yLabelFont);
 
-                        PointFloat yLabelCenter = amxqe(yLabelItem, amxcp);
+                        PointFloat yLabelCenter = GetLabelPosition(yLabelItem, amxcp);
                         ElvaRo.RenderingDefinitions.RectangleRD yLabelRect = new RenderingDefinitions.RectangleRD(
                             yLabelCenter.X - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2,
                             yLabelCenter.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2,
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         yAxis.m_miniScale.m_labelX.m_rectTextMeasured = amxcp(xLabelString, xLabelFont);
 
-                        PointFloat xLabelCenter = amxqe(xLabelItem, amxcp);
+                        PointFloat xLabelCenter = GetLabelPosition(xLabelItem, amxcp);
                         ElvaRo.RenderingDefinitions.RectangleRD xLabelRect = new RenderingDefinitions.RectangleRD(
                             xLabelCenter.X - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2,
                             xLabelCenter.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2,

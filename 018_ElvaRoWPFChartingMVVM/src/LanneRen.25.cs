@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// A marker is drawn only in the pass for its own X axis, and only when
 						// anfjz accepts its X value.
 						if (marker.m_axisX != xAxis ||
-							!ElvaRo.WPF.ChartingMVVM.Axes.AxisX.anfjz(xAxis, 0, marker.m_dXValue, marker.m_bClipInsideXRange))
+							!ElvaRo.WPF.ChartingMVVM.Axes.AxisX.mudeq(xAxis, 0, marker.m_dXValue, marker.m_bClipInsideXRange))
 						{
 							continue;
 						}
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				objTitle.m_rectFTextMeasured = marker.m_label.m_rectTextMeasured;
 
-				PointFloat fVec = amxqe(objTitle, amxcp);
+				PointFloat fVec = GetLabelPosition(objTitle, amxcp);
 
 				RectangleRD rectLabel = new RectangleRD(fVec.X - marker.m_label.m_rectTextMeasured.Width / 2
 						, fVec.Y - marker.m_label.m_rectTextMeasured.Height / 2

@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				result = ShowGridLinesTransWF(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient, flipped);
 				break;
 			case SurfaceWireframeType3D.WireframeSourcePointColored:
-				result = amxls(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
+				result = ShowGridLinesSurfaceWF(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
 				break;
 			case SurfaceWireframeType3D.None:
 				break;
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				result = ShowGridLinesTransWF(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframePalettedByY, steps, stepIndex, lineStyle, gradient, flipped);
 				break;
 			case WaterfallWireframeType.WireframeSourcePointColored:
-				result = amxls(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle);
+				result = ShowGridLinesSurfaceWF(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle);
 				break;
 			}
 			lineStyle.Dispose();
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				result = amxlx(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient);
 				break;
 			case SurfaceWireframeType3D.WireframeSourcePointColored:
-				result = amxlt(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
+				result = ShowGridLinesSurfaceWF(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
 				break;
 			case SurfaceWireframeType3D.None:
 				break;

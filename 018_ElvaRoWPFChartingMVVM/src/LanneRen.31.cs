@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									{
 										if (!isLogarithmic)
 										{
-											axisContext.amykj.anfns = amxzw(tickValues, axisContext.amykj, axisContext.amykj.m_dMinimum, axisContext.amykj.m_dMaximum, 1.0, 1.0, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight);
+											axisContext.amykj.anfns = CreateTicks(tickValues, axisContext.amykj, axisContext.amykj.m_dMinimum, axisContext.amykj.m_dMaximum, 1.0, 1.0, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight);
 										}
 										else
 										{
@@ -750,10 +750,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// title at the computed X, then restored.
 											axisContext.amykj.m_title.m_iDistanceFromAxis = 0;
 										}
-										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = amyck(axisContext.amykj, axisContext.amykj.m_title, titleX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
+										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = CreateYAxisTitleRenderInfo(axisContext.amykj, axisContext.amykj.m_title, titleX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_title.m_iDistanceFromAxis = titleDistance;
 										titleLabel.m_rectFTextMeasured = amxcp(axisContext.amykj.m_title.m_strTitleText, axisContext.amykj.m_title.m_font);
-										global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = amxqe(titleLabel, amxcp);
+										global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = GetLabelPosition(titleLabel, amxcp);
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedTitleRect = axisContext.amykj.m_title.amvlr;
 										// The title is measured at 90 % of its font size. amvlr is
 										// swapped only for this drawing and then put back.
@@ -799,10 +799,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 											axisContext.amykj.m_units.m_iDistanceFromAxis = 0;
 										}
 										global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = new(axisContext.amykj.m_units.m_font, axisContext.amykj.m_units.m_font.amswc * 0.9f);
-										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = amyck(axisContext.amykj, axisContext.amykj.m_units, unitsX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
+										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = CreateYAxisTitleRenderInfo(axisContext.amykj, axisContext.amykj.m_units, unitsX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_units.m_iDistanceFromAxis = unitsDistance;
 										unitsLabel.m_rectFTextMeasured = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
-										global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = amxqe(unitsLabel, amxcp);
+										global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = GetLabelPosition(unitsLabel, amxcp);
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedUnitsRect = axisContext.amykj.m_units.amvlr;
 										axisContext.amykj.m_units.amvlr = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new(unitsCenter.X - (axisContext.amykj.m_units.amvlr.Width / 2f), unitsCenter.Y - (axisContext.amykj.m_units.amvlr.Height / 2f), axisContext.amykj.m_units.amvlr.Width, axisContext.amykj.m_units.amvlr.Height);
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											offsetX = (ownIndex * (int)axisContext.amykj.m_miniScale.m_preferredSize.m_dWidth * 2) - (sameAlignedCount * (int)axisContext.amykj.m_miniScale.m_preferredSize.m_dWidth * 2);
 										}
 									}
-									amycn(axisContext.amykj, segmentTop, segmentTop + segmentHeight, offsetX, offsetY, ref miniScaleLabels);
+									RenderMiniScale(axisContext.amykj, segmentTop, segmentTop + segmentHeight, offsetX, offsetY, ref miniScaleLabels);
 									m_rdGDI.SetClipRect(savedMiniScaleClip);
 								}
 							}

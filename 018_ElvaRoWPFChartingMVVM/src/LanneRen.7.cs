@@ -476,7 +476,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             // Wall colours come from View3DWallsColoring; the back wall's current material value
             // is passed along with them.
-            amxqd(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.amwvx, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
+            ApplyWallMaterials(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.amwvx, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
             List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, all3DSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
             // Bar and point-line series keep separate counters, so each kind takes palette entries

@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             textCreationParamsList.Add(creationParams);
             // The box is centred on the position amxqe returns for the text, not on the requested
             // position.
-            ElvaRo.RenderingDefinitions.PointFloat drawnTextPosition = this.amxqe(creationParams, this.amxcp);
+            ElvaRo.RenderingDefinitions.PointFloat drawnTextPosition = this.GetLabelPosition(creationParams, this.amxcp);
             RectangleRD rectangleRd = new RectangleRD(drawnTextPosition.X - title.m_rectTextMeasured.Width / 2f, drawnTextPosition.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 
             // Truncation toward zero. For example, a rectangle at (130.7, 75.2) sized 40 × 10

@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     );
 
                                     #region "Changed 2017-01-13"
-                                    pointf intPosition = amxqe(s,
+                                    pointf intPosition = GetLabelPosition(s,
                                         amxcp);
                                     // bounds is centered on the position from amxqe and takes the
                                     // cached size. Example: position (200, 100) with size 60 x 20

@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
                                 titleText.m_rectFTextMeasured = amxcp(title.m_strTitleText, font);
-                                center = amxqe(titleText, amxcp);
+                                center = GetLabelPosition(titleText, amxcp);
                                 // The bounds are centred on the text's computed centre. A centre
                                 // of (100, 50) with a 40×10 rectangle gives left 80 and top 45.
                                 bounds = new RenderingDefinitions.RectangleRD(center.X - title.m_rectTextMeasured.Width / 2f, center.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);

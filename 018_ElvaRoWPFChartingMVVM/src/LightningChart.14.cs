@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (others_list.Count > 0)
                     {
                         bool isInverted = axisX.anfiy(0);
-                        amxxx(others_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, isInverted);
+                        ProcessLineSeriesList(others_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, isInverted);
                         amxyc(others_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
                     }
                 }

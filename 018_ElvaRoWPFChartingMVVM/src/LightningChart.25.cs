@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int groupCount = getBarData(seriesOnAxis, maxValueCount, ref barGroups);
                 axisY.anfmy = barGroups;
                 int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;
-                int columnWidth = amxqi(axisY, groupCount, barGroups, bottomY);
+                int columnWidth = setBarGrouping(axisY, groupCount, barGroups, bottomY);
                 setSeriesStackedHorizAxis(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
                 // Reset for every Y axis, so after the loop these hold the first and last group of
                 // the last Y axis only, or null if it produced no groups.
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             series.m_labelStyle.m_rectTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectTextMeasured);
                             label.m_rectFTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
-                            PointFloat labelCenter = amxqe(label, amxcp);
+                            PointFloat labelCenter = GetLabelPosition(label, amxcp);
                             // Centred on the computed label centre. Example: centre (50, 20), size
                             // 30×10 gives (35, 15, 30, 10).
                             RectangleRD labelRect = new RectangleRD(labelCenter.X - series.m_labelStyle.m_rectTextMeasured.Width / 2f, labelCenter.Y - series.m_labelStyle.m_rectTextMeasured.Height / 2f, series.m_labelStyle.m_rectTextMeasured.Width, series.m_labelStyle.m_rectTextMeasured.Height);

@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // unrotated text size, not the rotated labelSize. Vertically it is
                             // tested against 0 and amwyz rather than against graphTop and
                             // graphBottom.
-                            ElvaRo.RenderingDefinitions.PointFloat labelCenter = amxqe(labelText, amxcp);
+                            ElvaRo.RenderingDefinitions.PointFloat labelCenter = GetLabelPosition(labelText, amxcp);
                             ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - valueTextRect.Width / 2, labelCenter.Y - valueTextRect.Height / 2, valueTextRect.Width, valueTextRect.Height);
                             if (!(labelRect.Right < graphLeft || graphRight < labelRect.Left || labelRect.Bottom < 0 || m_iClientSizeH < labelRect.Top))
                             {

@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Shadow items go in ahead of the title so they are drawn beneath it.
             items.AddRange(band.m_title.m_shadow.CreateShadowTexts(titleItem));
             items.Add(titleItem);
-            titleCenter = amxqe(titleItem, amxcp);
+            titleCenter = GetLabelPosition(titleItem, amxcp);
             titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(((float) (titleCenter.X - (band.m_title.m_rectTextMeasured.Width / 2))), ((float) (titleCenter.Y - (band.m_title.m_rectTextMeasured.Height / 2))), band.m_title.m_rectTextMeasured.Width, band.m_title.m_rectTextMeasured.Height);
             amyco(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                 band.m_title.m_fill, band.m_title.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside,

@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             titleGeom.m_rectFTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Measure release for drop node.
-                            PointFloat rectCenter = this.amxqe(
+                            PointFloat rectCenter = this.GetLabelPosition(
                                 titleGeom, this.amxcp);
                             // A rectangle of amvlr size centered on the point from amxqe. anbzg
                             // keeps it truncated to whole pixels, and Draw2DPolygonTitle draws the

@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The measured label size gives the background rectangle, centred on the
 						// point amxqe returns for the label.
 						axisY.m_miniScale.m_labelY.m_rectTextMeasured = amxcp(labelText, axisY.m_miniScale.m_labelY.m_font);
-                        PointFloat labelCenter = amxqe(labelInfo, amxcp);
+                        PointFloat labelCenter = GetLabelPosition(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
 					}
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(labelInfo));
 			            renderInfos.Add(labelInfo);
 			            axisY.m_miniScale.m_labelX.m_rectTextMeasured = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.m_font);
-                        PointFloat labelCenter = amxqe(labelInfo, amxcp);
+                        PointFloat labelCenter = GetLabelPosition(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
 					}

@@ -209,7 +209,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_title.m_rectTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
-			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
+			RenderingDefinitions.PointFloat center = GetLabelPosition(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.m_rectTextMeasured.Width / 2f, center.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
 			textItems.AddRange(m_title.m_shadow.CreateShadowTexts(titleText));

@@ -51,7 +51,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			m_title.m_rectTextMeasured = amxcp(m_title.m_strTitleText, font);
 		}
 		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
-		PointFloat point = amxqe(titleItem, amxcp);
+		PointFloat point = GetLabelPosition(titleItem, amxcp);
 		RectangleRD titleRect = new RectangleRD(point.X - m_title.m_rectTextMeasured.Width / 2f, point.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
 		// rectangle.

@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                         // Convert to rendererd physical coordinates, to ensure rendering coords match with the clipping test rect.
-                        PointFloat p = amxqe(textWithTransform, amxcp);
+                        PointFloat p = GetLabelPosition(textWithTransform, amxcp);
 
                         // Transformed label rectangle, also used for the label border
                         RectangleRD r = new(

@@ -57,11 +57,11 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
         object DoConvertFromBinary(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
             TreeBinarySerializer serializer = new TreeBinarySerializer();
-            serializer.SerializationSelection = TreeBinarySerializer.ESerializationSelection.All;
+            serializer.SerializationSelection = TreeBinarySerializer.SerializedThings.All;
             MemoryStream mem = new MemoryStream(value as byte[]);
             // Deserialization goes through the static DeserializeObject. The serializer instance
             // created above does not take part in it.
-            object retVal = TreeBinarySerializer.DeserializeObject(TreeBinarySerializer.ItemDataSet.FromStream(mem));
+            object retVal = TreeBinarySerializer.Deserialize(TreeBinarySerializer.ItemDataSet.ReadFrom(mem));
             mem.Dispose();
             serializer.Dispose();
             return retVal;
@@ -70,10 +70,10 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
         byte[] DoConvertToBinary(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
             TreeBinarySerializer serializer = new TreeBinarySerializer();
-            serializer.SerializationSelection = TreeBinarySerializer.ESerializationSelection.All;
-            TreeBinarySerializer.ItemDataSet set = serializer.SerializeObject(value);
+            serializer.SerializationSelection = TreeBinarySerializer.SerializedThings.All;
+            TreeBinarySerializer.ItemDataSet set = serializer.Serialize(value);
             MemoryStream mem = new MemoryStream();
-            set.ToStream(mem);
+            set.WriteTo(mem);
             mem.Position = 0;
             byte[] objBin = new byte[mem.Length];
             // Copies the whole stream. The cast to int limits this to buffers under 2 GB.

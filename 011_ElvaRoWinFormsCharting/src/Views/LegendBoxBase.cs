@@ -1215,7 +1215,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 return false;
             }
             SeriesTitleUserActionEventArgs args = new SeriesTitleUserActionEventArgs();
-            args.UserEventArguments = nvjfj;
+            args.UserEventArguments = m_tievent;
             args.Series = nvjhx as UserInteractiveObject;
             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
             {
@@ -1318,7 +1318,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     {
                         axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[0];
                     }
-                    axisPolar.bdgig(x, y, axisPolar.m_dGridDiameterMax / 2, out dAxisX, out dAxisY, false);
+                    axisPolar.CoordToValue(x, y, axisPolar.m_dGridDiameterMax / 2, out dAxisX, out dAxisY, false);
                 }
                 // When both XY axes exist, the point comes from the rectangle's top-left, not from
                 // (x, y).
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     axisY.CoordToValue((int)nvjhs.Y, out dAxisY, true);
                 }
             }
-            m_pointMouseMoveValuePosition = new ElvaRo.RenderingDefinitions.PointDouble2D(dAxisX, dAxisY);
+            m_pointMouseMoveValuePosition = new ElvaRo.WinForms.Charting.PointDouble2D(dAxisX, dAxisY);
             nvjia = (int)nvjhs.X;
             nvjhz = (int)nvjhs.Y;
         }
@@ -2154,10 +2154,10 @@ namespace ElvaRo.WinForms.Charting.Views
             byte red = color.R, green = color.G, blue = color.B;
             if (red != 255 && green != 255 && blue != 255)
             {
-                return color.vhurk(ElvaRo.RenderingDefinitions.ColorRD.White,
+                return color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White,
                 50);
             }
-            return color.vhurk(ElvaRo.RenderingDefinitions.ColorRD.Black,
+            return color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black,
             50);
         }
     }

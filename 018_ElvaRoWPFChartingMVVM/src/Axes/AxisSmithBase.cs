@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             m_View.CoordsToUCValue(ref coord, useDIP);
             var point = anfgx(coord);
-            point.amzev(m_dRefValue);
+            point.Denormalize_Internal(m_dRefValue);
             return point;
         }
 
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 p = point as PointSmith;
                 // A PointSmith that is already normalized is rescaled from the reference. Points
-                // of other IPointSmith types are copied and then converted with amzeu.
+                // of other IPointSmith types are copied and then converted with Normalize_Internal.
                 if(p.m_bNormalized) 
                 {
                     p = p.Normalized(m_dRefValue);
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             else
             {
                 p = new PointSmith(point);
-                p.amzeu(m_dRefValue);
+                p.Normalize_Internal(m_dRefValue);
             }
 
             return NormValueToUCValue(p);
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             var point = new PointSmith(anfgv(realValue), anfgu(imgValue));
             // The result is in normalized units. CoordToValue scales it back with m_dRefValue
-            // through amzev.
+            // through Denormalize_Internal.
             point.m_bNormalized = true;
 
             return point;

@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_trackingPointDrawData = null;
             }
             PointDrawOptions aOptions = m_trackingPointStyle.ToPointShapeData();
-            engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point }, aOptions, false, false, null, PointColoringTarget.Off);
+            engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point }, aOptions, false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
         }
 
 
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(!m_bShowResultTable) return;
             m_results.SetSubNodeOwners(this);
             m_results.MeasureSize(engine);
-            SizeFloat aSize = m_results.amwnd;
+            SizeFloat aSize = m_results.m_size;
             m_resultTableRect = new RectangleRD(point.X, point.Y - aSize.Height, aSize.Width, aSize.Height);
         }
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// </summary>
         internal virtual void TrackPosition(IRenderingEngine engine, PointFloat point) {
             var rectangleRD = new RectangleRD((float)m_chart.m_iMarginLeft, (float)m_chart.m_iMarginTop, m_chart.amyfo, m_chart.amyfp);
-            m_results.anerp();
+            m_results.ClearEntries();
             if(!rectangleRD.Contains(point)) {
                 m_bTrackingValid = false;
                 return;
@@ -660,9 +660,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     // Together with the 2 px above, this moves Y down by exactly the title row
                     // height.
                     aCurrentLocation.Y += anRenderPosition.Height - 2;
-                    // When anerr reports true for this row index, only the title is drawn. Items,
+                    // When EqualsNext reports true for this row index, only the title is drawn. Items,
                     // the column line and the separator are skipped.
-                    if(!m_results.anerr(rkRndCounter)) {
+                    if(!m_results.EqualsNext(rkRndCounter)) {
                         aCurrentLocation.Y += 2;
                         var rowKeyWidth = rk.anesd;
 

@@ -12,9 +12,12 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.Windows.Media;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalEnums;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Tracking cursor / tooltip for Series
     /// </summary>
@@ -563,21 +566,21 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #region Painter
 
-        internal override ColorRD GetLineColor(ChartNode series)
+        internal override ColorRD GetIndicatorColor(ChartNode series)
         {
-            return (series as SeriesBasePolar).m_lineStyle.m_Color;
+            return (series as SeriesBasePolar).m_lineStyle.m_color;
         }
 
-        internal override ColorRD GetAnnotationTextColor(ChartNode series)
+        internal override ColorRD GetTitleColor(ChartNode series)
         {
-            return (series as SeriesBasePolar).m_title.m_Color;
+            return (series as SeriesBasePolar).m_title.m_color;
         }
 
 
 
-        internal override void InternalPaint(IRenderingEngine renderingEngine)
+        internal override void Render(IRenderingEngine renderingEngine)
         {
-            base.InternalPaint(renderingEngine);
+            base.Render(renderingEngine);
 
             // Labels and lines are drawn only after a point was found and the entities were built
             // for it.

@@ -11,9 +11,13 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Extensions;
 using System.Collections.Generic;
 using SharpDX;
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 
 	/// <summary>
 	/// Represents DataCursor tool which shows information about datapoint closest to mouse cursor.
@@ -164,18 +168,18 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		#endregion
 
 		#region FreeDrawData
-		internal override void FreeDrawData(EFreeType eFreeType)
+		internal override void FreeDrawData(FreeDrawDataReason eFreeType)
 		{
 			base.FreeDrawData(eFreeType);
 			
-			// The unmanaged indicator geometry is freed only for EFreeType.All; for other free
+			// The unmanaged indicator geometry is freed only for EngineChanged; for other free
 			// types it is kept and rebuilt on the next mouse move.
-			if(eFreeType == EFreeType.All)
+			if(eFreeType == FreeDrawDataReason.EngineChanged)
 			{
-				Utils.SafeDispose(m_drawDataRealLine);
-				Utils.SafeDispose(drawDataImgBackground);
-				Utils.SafeDispose(m_drawDataImgLine);
-				Utils.SafeDispose(m_drawDataRealBackground);
+				m_drawDataRealLine.NullSafeDispose();
+				drawDataImgBackground.NullSafeDispose();
+				m_drawDataImgLine.NullSafeDispose();
+				m_drawDataRealBackground.NullSafeDispose();
 
 				m_drawDataRealLine = null;
 				drawDataImgBackground = null;
@@ -195,10 +199,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 				|| this.m_Configure == null
 				)
 			{
-				Utils.SafeDispose(m_drawDataRealLine);
-				Utils.SafeDispose(drawDataImgBackground);
-				Utils.SafeDispose(m_drawDataImgLine);
-				Utils.SafeDispose(m_drawDataRealBackground);
+				m_drawDataRealLine.NullSafeDispose();
+				drawDataImgBackground.NullSafeDispose();
+				m_drawDataImgLine.NullSafeDispose();
+				m_drawDataRealBackground.NullSafeDispose();
 
 				m_drawDataRealLine = null;
 				drawDataImgBackground = null;
@@ -647,12 +651,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		#endregion
 
 		#region GetPointFloatColorValueAt
-		internal override ColorRD GetPointFloatColorValueAt(ChartNode series)
+		internal override ColorRD GetIndicatorColor(ChartNode series)
 		{
 
 			return (series as PointLineSeriesSmith).m_lineStyle.m_color;
 		}
-		internal override ColorRD GetColorValueAt(ChartNode series)
+		internal override ColorRD GetTitleColor(ChartNode series)
 		{
 
 			return (series as PointLineSeriesSmith).m_title.m_color;
@@ -664,9 +668,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		/// Draws the contents of the dataCursor object
 		/// </summary>
 		/// <param name="renderingEngine">DXEngine interface</param>
-		internal override void DrawObject(IRenderingEngine renderingEngine)
+		internal override void Render(IRenderingEngine renderingEngine)
 		{
-			base.DrawObject(renderingEngine);
+			base.Render(renderingEngine);
 			if(m_bShowSmithAxisIndicator
 				&& this.m_mouseEventState.m_targetSeries != null
 				)
@@ -781,10 +785,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		{
 			if(disposing)
 			{
-				Utils.SafeDispose(m_drawDataRealLine);
-				Utils.SafeDispose(drawDataImgBackground);
-				Utils.SafeDispose(m_drawDataImgLine);
-				Utils.SafeDispose(m_drawDataRealBackground);
+				m_drawDataRealLine.NullSafeDispose();
+				drawDataImgBackground.NullSafeDispose();
+				m_drawDataImgLine.NullSafeDispose();
+				m_drawDataRealBackground.NullSafeDispose();
 			}
 
 			// The fields are nulled even when disposing is false, so a second dispose pass does

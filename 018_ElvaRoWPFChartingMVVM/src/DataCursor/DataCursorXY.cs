@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 squaredDis = cursorPos.Y - cursorPoint.Y;
                 squaredDis *= squaredDis;
                 } else {
-                squaredDis = MathRoutines.Dist2(cursorPos, cursorPoint); // Get distance from TP to cursor
+                squaredDis = MathRoutines.RelativeDistanceOfPoints(cursorPos, cursorPoint); // Get distance from TP to cursor
                 }
 
                 // Ties are kept instead of skipped, so the overlap check below can decide whether
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         case IntensityFillStyle.FromSurfacePoints:
                         case IntensityFillStyle.Paletted:
                             valueNames.Clear();
-                            valueNames.Add((intSeries.GetColor()).ToColorString());
+                            valueNames.Add((intSeries.GetDataCursorLabelColor()).ToString());
                             AddResultRow(series, title, BuiltInStrings.ColorAsString, valueNames);
                             break;
                     }
@@ -451,8 +451,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             drawImpl.view = this;
             SeriesBaseXY cursorSeries = attachedSeries as SeriesBaseXY;
             if (cursorSeries == null) {
-                m_viewXY.m_yLabelMaximumWidth = 0;
-                m_viewXY.m_xLabelMaximumHeight = 0;
+                m_viewXY.m_iLastYAxisLabelWidth = 0;
+                m_viewXY.m_iLastXAxisLabelHeight = 0;
                 return;
             }
             AxisX axisXRef = cursorSeries.m_axisX;
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             double xvalUnit = (drawImpl.coords[1] - drawImpl.coords[0]) / 2.0;
             if (xvalUnit < 0) xvalUnit = -xvalUnit;
             pdb.m_sXLabel = GetAxisLabelFormatted(axisXRef, pointValue.X, xvalUnit, ref m_sXlabelWithUnit, ref drawImpl);
-            axisXRef.m_sLabelWithUnit = m_sXlabelWithUnit;
+            axisXRef.m_strTickTextFormat = m_sXlabelWithUnit;
 
-            int half_viewWidth = (int)(m_viewXY.rectDataArea.X + m_viewXY.rectDataArea.Width / 2f);
+            int half_viewWidth = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f);
             float[] yy = new float[] {
             cursorPoint.Y,
             cursorPoint.Y + 1
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // For Y the full one-pixel span is used, not half of it as for X.
             double yvalUnit = drawImpl.coords[1] - drawImpl.coords[0];
             if (yvalUnit < 0) yvalUnit = -yvalUnit;
-            pdb.m_sYLabel = GetAxisLabelFormatted(axisYRef, pointValue.Y, yvalUnit, ref axisYRef.m_sLabelWithUnit, ref drawImpl);
+            pdb.m_sYLabel = GetAxisLabelFormatted(axisYRef, pointValue.Y, yvalUnit, ref axisYRef.m_strTickTextFormat, ref drawImpl);
 
             if (m_bShowTag && pointValue.Tag != null) {
                 pdb.m_sZLabel = pointValue.Tag.ToString();
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             RectangleRD axisRectX = axisXRef.m_rectAxisActiveArea;
             // The X axis counts as below when its label frame starts under the vertical middle of
             // the data area. The rotated label then sits below the axis line, otherwise above it.
-            bool axisBelow = (int)(m_viewXY.rectDataArea.Y + m_viewXY.rectDataArea.Height / 2f) < axisRectX.Y;
+            bool axisBelow = (int)(m_viewXY.m_drawRoundGraphRectInside.Y + m_viewXY.m_drawRoundGraphRectInside.Height / 2f) < axisRectX.Y;
             if (axisBelow) pdb.m_xLabelRect.Y = axisRectX.Y + pdb.m_xLabelRect.Width / 2 + pdb.m_xLabelRect.Height;
             else pdb.m_xLabelRect.Y = axisRectX.Y + axisRectX.Height - pdb.m_xLabelRect.Width / 2 - pdb.m_xLabelRect.Height;
 
@@ -506,13 +506,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (axisXRef.m_bVisible) {
                 // The X label is drawn rotated by -90 degrees, so its text width adds to the
                 // reserved height.
-                m_viewXY.m_xLabelMaximumHeight = (int)(b_width * 2 + pdb.m_xLabelRect.Width + pdb.m_xLabelRect.Height * 1.5f + 4);
+                m_viewXY.m_iLastXAxisLabelHeight = (int)(b_width * 2 + pdb.m_xLabelRect.Width + pdb.m_xLabelRect.Height * 1.5f + 4);
                 // Hysteresis: the reserved size resets only when the current label drops below 3/4
                 // of the tracked maximum. For example, a max of 40 resets only once the size is
                 // under 30, which avoids flicker as labels change length.
                 if (m_xLabelHeight < m_xLabelHeightMax * 3 / 4) {
                     m_xLabelHeightMax = m_xLabelHeight;
-                    m_viewXY.m_iLastXAxisLabelHeight = m_viewXY.m_xLabelMaximumHeight;
+                    m_viewXY.m_iLastXAxisLabelHeight = m_viewXY.m_iLastXAxisLabelHeight;
                 }
                 if (m_xLabelHeightMax < m_xLabelHeight) {
                     m_xLabelHeightMax = m_xLabelHeight;
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.xFill[7] = pdb.xBorder[6];
                 pdb.xFill[8] = pdb.xBorder[8];
             } else {
-                m_viewXY.m_xLabelMaximumHeight = 0;
+                m_viewXY.m_iLastXAxisLabelHeight = 0;
             }
 
             ColorRD fillColor = GetIndicatorColor(cursorSeries);
@@ -597,10 +597,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             p = new PointFloat(axisLeft ? axisRectY.Right : axisRectY.X, cursorPoint.Y);
 
             if (axisYRef.m_bVisible) {
-                m_viewXY.m_yLabelMaximumWidth = (int)(b_width * 2 + pdb.m_yLabelRect.Height * 1.5f + pdb.m_yLabelRect.Width + 4);
+                m_viewXY.m_iLastYAxisLabelWidth = (int)(b_width * 2 + pdb.m_yLabelRect.Height * 1.5f + pdb.m_yLabelRect.Width + 4);
                 if (m_yLabelWidth < m_yLabelWidthMax * 3 / 4) {
                     m_yLabelWidthMax = m_yLabelWidth;
-                    m_viewXY.m_iLastYAxisLabelWidth = m_viewXY.m_yLabelMaximumWidth;
+                    m_viewXY.m_iLastYAxisLabelWidth = m_viewXY.m_iLastYAxisLabelWidth;
                 }
                 if (m_yLabelWidthMax < m_yLabelWidth) {
                     m_yLabelWidthMax = m_yLabelWidth;
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.yFill[8] = pdb.yBorder[8];
                 engine.MakeTriangleListDrawData(ref pdb.yLabelFillCache, pdb.yFill, fillColor.Color);
             } else {
-                m_viewXY.m_yLabelMaximumWidth = 0;
+                m_viewXY.m_iLastYAxisLabelWidth = 0;
             }
         }
 
@@ -729,7 +729,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         private string GetAxisLabelFormatted(AxisBase axis, double v, double unitWidth, ref string axisLabelWithUnit, ref DataCursorXYDrawImpl d)
         {
-            string label = axis.m_sLabelWithUnit;
+            string label = (axis.m_valueType == AxisValueType.Time ||
+                           axis.m_valueType == AxisValueType.DateTime) ? axis.m_strTimeFormat : axis.m_strTickTextFormat;
             bool customTickFound = false;
             if (axis.m_bCustomTicksEnabled && 0 < axis.m_listSortedCustomAxisTicks.Count) {
                 // The scan starts at the tick that GetCustomTick gives for v and stops at the

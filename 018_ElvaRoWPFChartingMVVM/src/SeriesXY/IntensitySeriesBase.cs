@@ -100,6 +100,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal float m_fCursoredCellHeight;
 		internal double m_dCursoredValue;
 		internal ColorRD m_colorCursored;
+		// Which values the data cursor lists for this series (DataCursorXY's result rows test its flags). Declared and set
+		// in no part: an internal field with no public property, as 015's IntensitySeriesBase holds it; the enum's own
+		// Default (X, Y, value and colour).
+		internal IntensitySeriesCursorData m_IntensitySeriesCursorData = IntensitySeriesCursorData.Default;
 		internal bool m_bColorInterpolation;
 		internal float m_fColorInterpolationOffsetX;
 		internal float m_fColorInterpolationOffsetY;

@@ -21,9 +21,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		internal LegendBoxSurfaces m_scale;
 
 		/// <summary>
-		/// The FontX form is not serialized; OnDeserialized rebuilds it from the serialized Font.
+		/// The SharedFont form is not serialized; OnDeserialized rebuilds it from the serialized Font.
 		/// </summary>
-		[NonSerialized] internal FontX m_fontCategoryX;
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 		internal Font m_fontCategoryRef;
 
 		[NonSerialized] internal string xElem0 = StringTable.Get(39912);
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		[System.Runtime.Serialization.OnDeserialized]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
 		{
-			m_fontCategoryX = ChartExtensions.CreateFontX(m_fontCategoryRef);
+			m_fontCategory = ChartExtensions.ToFontInfo(m_fontCategoryRef);
 			xElem0 = StringTable.Get(39883);
 			xElem1 = StringTable.Get(39879);
 			xElem2 = StringTable.Get(39986);
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		/// <summary>This method is called from constructors.</summary>
 		private void Construct_LegendBoxPolar()
 		{
-			// A default serif category font is built first, and the palette scales are created
+			// A default category font is built first, and the palette scales are created
 			// afterwards.
 			Construct_ConstructCoordSys();
 
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			}
 
 			m_fontCategoryRef = null;
-			m_fontCategoryX = null;
+			m_fontCategory = null;
 			m_scale = null;
 
 			base.Dispose(disposing);
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
 			if (m_scale != null)
 			{
-				m_scale.Construct(this);
+				m_scale.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -159,10 +159,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			get { return m_fontCategoryRef; }
 			set
 			{
-				SetFontX(value, ref m_fontCategoryRef, ref m_fontCategoryX);
-				// If SetFontX leaves no FontX, the default serif font is rebuilt so the category
+				if (m_fontCategoryRef != null && m_fontCategoryRef != value)
+					m_fontCategoryRef.Dispose();
+				m_fontCategoryRef = value;
+				m_fontCategory = value != null ? ChartExtensions.ToFontInfo(value) : null;
+				// With no font set, the default category font is rebuilt so the category
 				// font is never missing.
-				if (m_fontCategoryX == null)
+				if (m_fontCategory == null)
 				{
 					Construct_ConstructCoordSys();
 				}
@@ -179,8 +182,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			get { return m_colorCategoryUI; }
 			set
 			{
-				ChartTools.AssignColorUI(ref m_colorCategoryUI, value, ref m_colorCategoryLog);
-				ExecPropertyChanged(this, this, JustDrawType.None, "");
+				ChartTools.AssignColorUI(ref m_colorCategoryUI, value, ref natnl);
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -192,15 +195,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			set
 			{
 				SetSurfaces(value);
-				ExecPropertyChanged(this, this, JustDrawType.None, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
 		private void Construct_ConstructCoordSys()
 		{
-			m_fontCategoryX = FontXFactory.Create(FontFamilyX.s_genericSerif);
-			// The Font is derived from the FontX, so both always describe the same typeface.
-			m_fontCategoryRef = ChartExtensions.CreateFont(m_fontCategoryX, this);
+			m_fontCategory = DefaultFonts.Create(FontUsage.LegendBoxPolarCategory);
+			// The Font is derived from the SharedFont, so both always describe the same typeface.
+			m_fontCategoryRef = ChartExtensions.ToFont(m_fontCategory, this);
 		}
 
 		#endregion

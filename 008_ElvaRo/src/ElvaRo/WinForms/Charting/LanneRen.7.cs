@@ -61,10 +61,10 @@ namespace ElvaRo.WinForms.Charting
             // axis line colour.
             if (theme.ForceLabelsWhite)
             {
-                axisLabelColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
-                legendTextColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
-                chartTitleColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
-                axisTitleColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
+                axisLabelColor = ThemeBasics.FromRgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0).ColorToRD();
+                legendTextColor = ThemeBasics.FromRgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0).ColorToRD();
+                chartTitleColor = ThemeBasics.FromRgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0).ColorToRD();
+                axisTitleColor = ThemeBasics.FromRgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0).ColorToRD();
             }
             ColorRD axisColor = theme.AxisColor.ColorToRD();
             double gradientStrength = theme.GradientStrength;
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // Only intensity layers take a palette copy. Other persistent layer types keep
                 // their current colours.
-                List<PersistentSeriesRenderingLayerBase> persistentLayers = viewXY.m_listPersistentLayers;
+                List<PersistentSeriesRenderingLayerBase> persistentLayers = viewXY.natre;
                 for (int i = 0; i < persistentLayers.Count; i++)
                 {
                     if (persistentLayers[i] is PersistentSeriesRenderingIntensityLayer)
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting
                 // say.
                 if (viewXY.m_listCursors != null)
                 {
-                    colors = CreateCursorColors(theme, viewXY.m_listCursors.Count).ToTypedArray();
+                    colors = theme.CreateHueColors(theme, viewXY.m_listCursors.Count).ToTypedArray();
                     for (int i = 0; i < viewXY.m_listCursors.Count; i++)
                     {
                         ChartTools.AssignColor(ref viewXY.m_listCursors[i].m_lineStyle.natja, colors[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.MultiColorSeries)
                     {
-                        colors = CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count).ToTypedArray();
+                        colors = theme.CreateHueColors(theme, viewXY.m_listChartEventMarkers.Count).ToTypedArray();
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
                             ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_color, graphBackgroundColor, ref viewPolar.m_fillGraph.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorGradient, graphBackgroundGradientColor, ref viewPolar.m_fillGraph.m_colorGradientUI);
                 }
-                ZoomPanOptionsRound zoomOptions = viewPolar.GetZoomPanOptions();
+                ZoomPanOptionsRound zoomOptions = viewPolar.GetZoomPanOptionsView();
                 if (zoomOptions != null)
                 {
                     if (zoomOptions.m_zoomRectLine != null)
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_color, graphBackgroundColor, ref viewSmith.m_fillGraph.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorGradient, graphBackgroundGradientColor, ref viewSmith.m_fillGraph.m_colorGradientUI);
                 }
-                ZoomPanOptionsRound zoomOptions = viewSmith.GetZoomPanOptions();
+                ZoomPanOptionsRound zoomOptions = viewSmith.GetZoomPanOptionsView();
                 if (zoomOptions != null)
                 {
                     if (zoomOptions.m_zoomRectLine != null)
@@ -940,7 +940,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradient, annotationFillGradientColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
-                List<RoundItemBase> list = viewSmith.GetItems();
+                List<RoundItemBase> list = viewSmith.GetSeriesPalAndTitle();
                 if (theme.CustomPaletteStepsSet)
                 {
                     colors = theme.CreatePaletteColors(theme, list.Count).ToTypedArray();
@@ -1103,6 +1103,17 @@ namespace ElvaRo.WinForms.Charting
             // Recorded last, so it changes only once a theme has been applied in full. The early
             // return leaves the previous value in place.
             m_themeKind = theme.ThemeKind;
+        }
+
+        /// <summary>
+        /// A copy of a theme palette step (colour and upper value) for a palette of its own.
+        /// </summary>
+        internal PaletteStep ClonePaletteStep(PaletteStep source)
+        {
+            PaletteStep step = new PaletteStep();
+            step.setColor(source.m_colorUI);
+            step.m_dMaxValue = source.m_dMaxValue;
+            return step;
         }
     }
 }

@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		private void CreateTitle()
 		{
-			m_title = new AxisTitle3D(this, jjktj.mtumb);
+			m_title = new AxisTitle3D(this, global::gtaxp.mytng);
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
 			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
@@ -450,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		private void CreateUnits()
 		{
-			m_units = new AxisTitle3D(this, jjktj.mtumc);
+			m_units = new AxisTitle3D(this, global::gtaxp.mytnh);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0.0;
 			m_units.m_dDistanceToAxis = 8.0;

@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// </summary>
     private void Init_title()
     {
-      m_title = new SeriesTitle3D(this, "PointLineSeries3D");
+      m_title = new SeriesTitle3D(this);
       m_title.m_bVisible = false;
       m_title.m_dAngle = 0.0;
       ChartTools.AssignColor(ref m_title.m_color, RenderingDefinitions.ColorRD.Red, ref m_title.m_colorUI);

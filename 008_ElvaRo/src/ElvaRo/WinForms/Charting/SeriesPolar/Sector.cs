@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (m_title != null)
                 m_title.Dispose();
            
-            m_title = new PolarSectorTitle(this, AlignmentHorizontal.Center);
+            m_title = new PolarSectorTitle(this, global::gtaxp.mytnx);
             m_title.m_shadow.ChangeParentChartNode(m_title);
             m_title.m_bVisible = false;
             m_title.m_strTitleText = LocalizationManager.m_definitionFillProperties;

@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 		/// <summary>Creates new title instance.</summary>
 		public PolygonSeriesTitle(IChartNode owner)
-			: base(owner, SerializationOptions.SERIALIZATIONMODEV6)
+			: base(owner, global::gtaxp.mytnx)
 		{
 			LocalObjectConstructor();
 		}

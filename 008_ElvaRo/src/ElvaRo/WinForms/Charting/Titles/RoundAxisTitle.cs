@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{
 		}
 
-		internal RoundAxisTitle(IChartNode owner, ElvaRo.WinForms.Charting.SerializationOptions serializationMode) : base(owner, serializationMode)
+		internal RoundAxisTitle(IChartNode owner, global::gtaxp serializationMode) : base(owner, serializationMode)
 		{
 		}
 

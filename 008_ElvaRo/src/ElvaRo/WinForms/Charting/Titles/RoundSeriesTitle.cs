@@ -35,14 +35,14 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 		/// <summary>Creates new title instance.</summary>
 		public RoundSeriesTitle(IChartNode owner)
-			: this(owner, SerializationOptions.SERIALIZATIONMODEV2)
+			: this(owner, global::gtaxp.mytnx)
         {
         }
 
 		
 
 		/// <summary>Creates new title instance.</summary>
-		internal RoundSeriesTitle(IChartNode owner, SerializationOptions serializationMode)
+		internal RoundSeriesTitle(IChartNode owner, global::gtaxp serializationMode)
 			: base(owner, serializationMode)
 		{
 			LocalObjectConstructor();

@@ -20,12 +20,12 @@ namespace ElvaRo.WinForms.Charting.Titles
 		#region Constructors
 
 		/// <summary>Creates new title instance and places it into NULL owner.</summary>
-		public SeriesTitle() : this(null, SerializationOptions.SERIALIZATIONMODEV1)
+		public SeriesTitle() : this(null, global::gtaxp.mytnx)
 		{
 		}
 
 		/// <summary>Creates new title instance.</summary>
-		public SeriesTitle(IChartNode owner)	: this(owner, SerializationOptions.SERIALIZATIONMODEV1)
+		public SeriesTitle(IChartNode owner)	: this(owner, global::gtaxp.mytnx)
         {
         }
 
@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// <summary>
 		/// Both public constructors route here with mode V1.
 		/// </summary>
-		internal SeriesTitle(IChartNode owner,	SerializationOptions serializationMode)
+		internal SeriesTitle(IChartNode owner,	global::gtaxp serializationMode)
 			: base(owner, serializationMode)
 		{
 			LocalObjectConstructor();

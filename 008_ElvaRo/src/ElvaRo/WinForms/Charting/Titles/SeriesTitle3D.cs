@@ -23,12 +23,12 @@ namespace ElvaRo.WinForms.Charting.Titles
         
         /// <summary>Creates new title instance.</summary>
 		public SeriesTitle3D(IChartNode owner)
-                : this(owner, SerializationOptions.SERIALIZATIONMODEV1)
+                : this(owner, global::gtaxp.mytnx)
         {
         }
         
         
-        internal SeriesTitle3D(IChartNode owner, SerializationOptions serializationMode)
+        internal SeriesTitle3D(IChartNode owner, global::gtaxp serializationMode)
                 : base(owner, serializationMode)
         {
             LocalObjectConstructor();

@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         
         /// <summary>Creates new title instance.</summary>
 		public SeriesTitle3DBar(IChartNode owner)
-                : this(owner, SerializationOptions.SERIALIZATIONMODEV5)
+                : this(owner, global::gtaxp.mytnx)
         {
         }
         
@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// <summary>
         /// The public constructors use mode V5.
         /// </summary>
-        internal SeriesTitle3DBar(IChartNode owner, SerializationOptions serializationMode)
+        internal SeriesTitle3DBar(IChartNode owner, global::gtaxp serializationMode)
                 : base(owner, serializationMode)
         {
             LocalObjectConstructor();

@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 	    /// <summary>
 	    /// Lets subclasses choose the serialization mode.
 	    /// </summary>
-	    internal SeriesTitle3DBase(IChartNode owner, SerializationOptions serializationMode)
+	    internal SeriesTitle3DBase(IChartNode owner, global::gtaxp serializationMode)
 	            : base(owner, serializationMode)
         {
         }

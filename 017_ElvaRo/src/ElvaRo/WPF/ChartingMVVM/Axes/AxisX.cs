@@ -3215,8 +3215,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				bool clippedAtStart = false;
 				bool clippedAtEnd = false;
-				float num2 = breaks[i].mudke(minimum, out clippedAtStart);
-				float num3 = breaks[i].mudkf(maximum, out clippedAtEnd);
+				float num2 = breaks[i].GetRemainingGap(minimum, out clippedAtStart);
+				float num3 = breaks[i].GetPassedGap(maximum, out clippedAtEnd);
 				if (m_bReversed)
 				{
 					if (endGap < num2)
@@ -3245,7 +3245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// A break adds its full gap only when it lies wholly inside the range. Breaks
 				// clipped at either end contribute through startGap or endGap instead, so they are
 				// not counted twice.
-				if (breaks[i].mudkd(minimum, maximum) && !clippedAtStart && !clippedAtEnd)
+				if (breaks[i].IsWithin(minimum, maximum) && !clippedAtStart && !clippedAtEnd)
 				{
 					num += (float)breaks[i].m_dGap;
 				}
@@ -3495,14 +3495,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				bool clipped = false;
-				float num2 = scaleBreak.mudke(m_dMinimum, out clipped);
+				float num2 = scaleBreak.GetRemainingGap(m_dMinimum, out clipped);
 				if (0f < num2)
 				{
 					startBreak = scaleBreak;
 					startGap = num2;
 				}
 
-				num2 = scaleBreak.mudkf(m_dMaximum, out clipped);
+				num2 = scaleBreak.GetPassedGap(m_dMaximum, out clipped);
 				if (0f < num2)
 				{
 					endBreak = scaleBreak;
