@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Trader
             };
             CreateTimeRangeButtons();
 
-            _axisValueBackgrounds = new List<TradingChartAxisValueBackground>();
+            _indicatorPanes = new List<ValueLabel>();
             _indicatorList = new List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
             _indicatorVisibility = new List<bool>();
 
@@ -332,10 +332,10 @@ namespace ElvaRo.WinForms.Trader
                 setChartType(PriceChartType.CandleSticks); //default chart style
 
                 //current crosshair axis value background.
-                _priceAxisValueBackground = new TradingChartAxisValueBackground(this, _xAxis, _priceAxis);
+                _mainIndicatorPane = new ValueLabel(this, _xAxis, _priceAxis);
                 // MaxValue marks the background as having no value yet, until the crosshair moves.
-                _priceAxisValueBackground.SetValue(double.MaxValue);
-                _axisValueBackgrounds.Add(_priceAxisValueBackground);
+                _mainIndicatorPane.SetValueLabelPositionAndText(double.MaxValue);
+                _indicatorPanes.Add(_mainIndicatorPane);
 
                 // The built-in cursor is hidden because the chart draws its own data cursor.
                 _viewXY.DataCursor.Visible = false;

@@ -348,8 +348,8 @@ namespace ElvaRo.WinForms.Trader
                         // exist but the trend is null, the null trend is passed to the drawing
                         // call.
                         if (outSignals != null)
-                            st._SuperTrendToChart(_values, outSignals, outTrend);
-                        else st._SuperTrendToChart(null, null, null);
+                            st.UpdateSeries(_values, outSignals, outTrend);
+                        else st.UpdateSeries(null, null, null);
 
                     }
                     else if (indicator is TypicalPrice)
@@ -1002,33 +1002,33 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         // to both child parts before they draw, so that the
                                                                                                                                                         // children position their lines with the parent's
                                                                                                                                                         // current settings.
-                                                                                                                                                        lr._linearOffset._offset = lr._offset;
-                                                                                                                                                        lr._linearDeviation._offset = lr._offset;
-                                                                                                                                                        lr._linearOffset.forecastOffset = lr.forecastOffset;
-                                                                                                                                                        lr._linearDeviation.forecastOffset = lr.forecastOffset;
+                                                                                                                                                        lr._slopeIndicator._offset = lr._offset;
+                                                                                                                                                        lr._linearRegressionIF._offset = lr._offset;
+                                                                                                                                                        lr._slopeIndicator._period = lr._firstValidIndex;
+                                                                                                                                                        lr._linearRegressionIF._period = lr._firstValidIndex;
 
                                                                                                                                                         // The slope line is drawn on the parent itself.
                                                                                                                                                         lr.mwlua(_values, slope);
                                                                                                                                                         // The offset line is drawn by the offset child.
-                                                                                                                                                        lr._linearOffset._LinearOffsetToChart(_values, offsetValues);
+                                                                                                                                                        lr._slopeIndicator._UpdateLindearRegressionValues(_values, offsetValues);
                                                                                                                                                         // The deviation child draws both the deviation and
                                                                                                                                                         // the regression trend.
-                                                                                                                                                        lr._linearDeviation._LinearDeviationToChart(_values, deviationValues, regressionTrend);
+                                                                                                                                                        lr._linearRegressionIF._UpdateLindearRegressionValues(_values, deviationValues, regressionTrend);
                                                                                                                                                     }
                                                                                                                                                     else
                                                                                                                                                     {
                                                                                                                                                         // When there is no result, the children's offsets
                                                                                                                                                         // are reset to zero before they are cleared, so no
                                                                                                                                                         // stale shift remains for the next draw.
-                                                                                                                                                        lr._linearOffset._offset = 0;
-                                                                                                                                                        lr._linearDeviation._offset = 0;
-                                                                                                                                                        lr._linearOffset.forecastOffset = 0;
-                                                                                                                                                        lr._linearDeviation.forecastOffset = 0;
+                                                                                                                                                        lr._slopeIndicator._offset = 0;
+                                                                                                                                                        lr._linearRegressionIF._offset = 0;
+                                                                                                                                                        lr._slopeIndicator._period = 0;
+                                                                                                                                                        lr._linearRegressionIF._period = 0;
 
                                                                                                                                                         // All three parts are cleared together.
                                                                                                                                                         lr.mwlua(null, null);
-                                                                                                                                                        lr._linearOffset._LinearOffsetToChart(null, null);
-                                                                                                                                                        lr._linearDeviation._LinearDeviationToChart(null, null, null);
+                                                                                                                                                        lr._slopeIndicator._UpdateLindearRegressionValues(null, null);
+                                                                                                                                                        lr._linearRegressionIF._UpdateLindearRegressionValues(null, null, null);
                                                                                                                                                     }
                                                                                                                                                 }
                                                                                                                                                 else

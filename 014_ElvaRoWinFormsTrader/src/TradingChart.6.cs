@@ -420,14 +420,14 @@ namespace ElvaRo.WinForms.Trader
             // raw dates.
             if ((series is ElvaRo.WinForms.Charting.SeriesXY.StockSeries
                 || series.Tag is TechnicalIndicators.Volume)
-                && _downsampled && _visibleDowsampleDates != null)
+                && _downsampled && _segmentRanges != null)
             {
                 // DownSampling point may not have data DateTime available
-                if (x < 0 || x >= _visibleDowsampleDates.Length)
+                if (x < 0 || x >= _segmentRanges.Length)
                 {
                     return false;
                 }
-                range = _visibleDowsampleDates[x];
+                range = _segmentRanges[x];
             }
             else
             {
@@ -672,12 +672,12 @@ namespace ElvaRo.WinForms.Trader
             }
             else if (PriceChartType == PriceChartType.Line)
             {
-                _lineSeries.Points = LineSeriesData_AddOhlcBars(data, _visibleVolumes);
+                _lineSeries.Points = LineSeriesData_AddOhlcBars(data, _values);
             }
             else if (PriceChartType == PriceChartType.Mountain)
             {
-                _highLowSeries.Points = HighLowSeriesData_AddOhlcBars(data, _visibleVolumes);
-                _lineSeries.Points = LineSeriesData_AddOhlcBars(data, _visibleVolumes);
+                _highLowSeries.Points = HighLowSeriesData_AddOhlcBars(data, _values);
+                _lineSeries.Points = LineSeriesData_AddOhlcBars(data, _values);
             }        
 
             if (!updateFromBegin)
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Trader
             }
 
             //Update the cursor
-            UpdateValueCursor(false);
+            UpdateTimeScaleBins(false);
 
             HandleDrawingToolUpdate(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
             
@@ -719,8 +719,8 @@ namespace ElvaRo.WinForms.Trader
 
             ShowLicenseError("");           
 
-            _infoPanel.UpdatePrimaryValues(GetPrimaryInfoValues());
-            _infoPanel.UpdateSecondaryValues(GetSecondaryInfoValues());
+            _mainIndicatorPane.SetValueLabelPositionAndText(LastDataPointY());
+            _mainIndicatorPane.SetValueLabelColor(LastCandleColor());
 
             OhlcDataModified?.Invoke();
             _chart.EndUpdate();            
@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Trader
 
                     _timeStamps = new DateTime[len];
                     _aggregatedOhlcData = new OhlcData[len];
-                    _visibleVolumes = new double[len];
+                    _values = new double[len];
 
                     // Each index is written independently, so the parallel fill needs no locking.
                     System.Threading.Tasks.Parallel.For(0, len, i =>
@@ -817,7 +817,7 @@ namespace ElvaRo.WinForms.Trader
                          ref OhlcData refDataPoint = ref _aggregatedOhlcData[i];
                          refDataPoint = allData[i];
                          _timeStamps[i] = refDataPoint.DateTime;
-                         _visibleVolumes[i] = refDataPoint.Volume;
+                         _values[i] = refDataPoint.Volume;
                      });
 
                     // Only the new batch is passed on; YourData_Update reads the matching tail of
@@ -845,11 +845,11 @@ namespace ElvaRo.WinForms.Trader
                 _xAxis.SetDateOrigin(_originDate);
             }
 
-            // The last data.Length entries of _currentData and of _visibleVolumes line up with the
+            // The last data.Length entries of _currentData and of _values line up with the
             // appended batch, and those tail slices are used to add points.
             Array.Copy(_aggregatedOhlcData, _aggregatedOhlcData.Length - data.Length, data, 0, data.Length);
             double[] data2 = new double[data.Length];
-            Array.Copy(_visibleVolumes, _visibleVolumes.Length - data.Length, data2, 0, data.Length);
+            Array.Copy(_values, _values.Length - data.Length, data2, 0, data.Length);
 
             Definitions.cachedData = _aggregatedOhlcData;
 
@@ -888,7 +888,7 @@ namespace ElvaRo.WinForms.Trader
             }
 
             //Update the cursor
-            UpdateValueCursor(false);
+            UpdateTimeScaleBins(false);
 
             HandleDrawingToolUpdate(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
             
@@ -902,8 +902,8 @@ namespace ElvaRo.WinForms.Trader
             }
 
             ShowLicenseError("");
-            _infoPanel.UpdatePrimaryValues(GetPrimaryInfoValues());
-            _infoPanel.UpdateSecondaryValues(GetSecondaryInfoValues());
+            _mainIndicatorPane.SetValueLabelPositionAndText(LastDataPointY());
+            _mainIndicatorPane.SetValueLabelColor(LastCandleColor());
             OhlcDataModified?.Invoke();
             _chart.EndUpdate();
             _dataUpdated_new = false;

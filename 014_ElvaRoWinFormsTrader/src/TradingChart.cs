@@ -260,6 +260,7 @@ namespace ElvaRo.WinForms.Trader
 		private DateTime _firstTime;
 		private DateTime _lastTime;
 		private DateTime _originDate;
+		private DateTime _undefinedDateTime;
 
 		#endregion Private Fields
 

@@ -495,23 +495,23 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 m_pointMouseMoveValuePosition.X = xTempValue;
                 m_pointMouseMoveValuePosition.Y = yTempValue;
 
-                // A sweeping axis can show two data pages. ctlmd tells which one is under the
+                // A sweeping axis can show two data pages. GetAreaIndexOfCoord tells which one is under the
                 // pointer; otherwise page 0 is used.
-                int iDataNo = natkp.m_enumScrollMode == XAxisScrollMode.Sweeping ? natkp.ctlmd(x) : 0;
+                int iDataNo = natkp.m_enumScrollMode == XAxisScrollMode.Sweeping ? natkp.GetAreaIndexOfCoord(x) : 0;
 
-                tcxab xAndYAxes;
+                Lcal xAndYAxes;
                 // If the pointer's page has no axis range, the first stored range for page 0 or
                 // page 1 is used as a fallback. With neither available the drag is ignored and
                 // only a state change triggers a redraw.
-                if (!natkp.ctlmf(x, iDataNo, out xAndYAxes))
+                if (!natkp.ConvertScreenToAxisValue(x, iDataNo, out xAndYAxes))
                 {
-                    if (iDataNo == 0 && 0 < natkp.m_Parent.vumsz.Count)
+                    if (iDataNo == 0 && 0 < natkp.m_measureInfo.vumsz.Count)
                     {
-                        xAndYAxes = natkp.m_Parent.vumsz[0];
+                        xAndYAxes = natkp.m_measureInfo.vumsz[0];
                     }
-                    else if (iDataNo == 1 && 0 < natkp.m_Parent.vumta.Count)
+                    else if (iDataNo == 1 && 0 < natkp.m_measureInfo.vumta.Count)
                     {
-                        xAndYAxes = natkp.m_Parent.vumta[0];
+                        xAndYAxes = natkp.m_measureInfo.vumta[0];
                     }
                 }
 
@@ -645,7 +645,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     }
                     else
                     {
-                        srcPointIndex = SeriesBaseXY.fofqg(dataSeries, m_pointMouseMoveValuePosition.X, dataSeries.ycjja());
+                        srcPointIndex = SeriesBaseXY.GetMinimumIndexFast(dataSeries, m_pointMouseMoveValuePosition.X, dataSeries.ycjja());
                     }
 
                     // A negative index means no point was found, and the values stay at the raw
@@ -948,7 +948,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         }
                         else
                         {
-                            srcPointIndex = SeriesBaseXY.fofqg(dataSeries, m_dXValue, dataSeries.ycjja());
+                            srcPointIndex = SeriesBaseXY.GetMinimumIndexFast(dataSeries, m_dXValue, dataSeries.ycjja());
                         }
 
                         if (0 <= srcPointIndex)

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.Routines
         /// Clears content of given list and disposes the removed items
         /// </summary>
         /// <param name="list"></param>
-        public static void DisposeAllAndClear<T>(List<T> list) where T : IDisposable
+        public static void DisposeAllAndClear<T>(IList<T> list) where T : IDisposable
         {
             // A null list is ignored rather than treated as an error.
             if (list == null)

@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 segmentStartOffset = 0;
         }
 
-        internal void UpdateSeries(double[] xValues, double[] allYValues, double[] high, double[] low)
+        internal void UpdateSeries(double[] xValues, double[] allYValues, double[] low)
         {
             // Each update throws away all line series and rebuilds them. The colour segments
             // depend on where the crossings fall, and those change with the data.

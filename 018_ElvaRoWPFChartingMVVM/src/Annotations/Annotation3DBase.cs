@@ -336,20 +336,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // The measured text size is cached in amvlr and measured only while it is
                     // empty. Text is measured only when it is visible and amtbt.m_rd exists.
-                    if( m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null )
+                    if( m_textStyle.m_bVisible && m_rectText.IsEmpty && m_chart.m_rd != null )
                     {
-                        m_rectTextMeasured = m_chart.amxcp( m_strText, m_font.m_font );
+                        m_rectText = m_chart.amxcp( m_strText, m_font.m_font );
                     }
                     if ( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
-                        TriangleAnnotationsAuto( m_rectTextMeasured, ref ret );
+                        recalcAutoSize( m_rectText, ref ret );
                     }
                     else
                     {
                         // Padding is added on both sides. For example, text 80 x 20 with padding 5
                         // gives 90 x 30.
-                        ret.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
-                        ret.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
+                        ret.Width = m_rectText.Width + 2 * m_iAutoSizePadding;
+                        ret.Height = m_rectText.Height + 2 * m_iAutoSizePadding;
                     }
                     if( m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
                     {
@@ -387,18 +387,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // Same sizing as angpv, except that amtbt must not be null here, and text is
                     // measured even when the text style is hidden.
-                    if( m_rectTextMeasured.IsEmpty && m_chart.m_rd != null )
+                    if( m_rectText.IsEmpty && m_chart.m_rd != null )
                     {
-                        m_rectTextMeasured = m_chart.amxcp( m_strText, m_font.m_font );
+                        m_rectText = m_chart.amxcp( m_strText, m_font.m_font );
                     }
                     if( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
-                        TriangleAnnotationsAuto( m_rectTextMeasured, ref ret );
+                        recalcAutoSize( m_rectText, ref ret );
                     }
                     else
                     {
-                        ret.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
-                        ret.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
+                        ret.Width = m_rectText.Width + 2 * m_iAutoSizePadding;
+                        ret.Height = m_rectText.Height + 2 * m_iAutoSizePadding;
                     }
                     if( m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
                     {

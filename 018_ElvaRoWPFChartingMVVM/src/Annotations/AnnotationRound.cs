@@ -110,21 +110,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.MeasureText != null)
+                if (m_textStyle.m_bVisible && m_rectText.IsEmpty && m_chart.MeasureText != null)
                 {
-                    m_rectTextMeasured = m_chart.MeasureText(m_strText, m_font.RenderFont);
+                    m_rectText = m_chart.MeasureText(m_strText, m_font.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(m_rectTextMeasured, ref size);
+                    recalcAutoSize(m_rectText, ref size);
                 }
                 else
                 {
                     // Padding is added on both sides. Example: text 80x20 with padding 4 gives
                     // 88x28.
-                    size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
+                    size.Width = m_rectText.Width + 2 * m_iAutoSizePadding;
+                    size.Height = m_rectText.Height + 2 * m_iAutoSizePadding;
                 }
 
                 if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -161,19 +161,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             else if (m_sizing == AnnotationRoundSizing.Automatic)
             {
                 // This checks m_rd, not MeasureText, before calling MeasureText.
-                if (m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
+                if (m_rectText.IsEmpty && m_chart.m_rd != null)
                 {
-                    m_rectTextMeasured = m_chart.MeasureText(m_strText, m_font.RenderFont);
+                    m_rectText = m_chart.MeasureText(m_strText, m_font.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(m_rectTextMeasured, ref size);
+                    recalcAutoSize(m_rectText, ref size);
                 }
                 else
                 {
-                    size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
+                    size.Width = m_rectText.Width + 2 * m_iAutoSizePadding;
+                    size.Height = m_rectText.Height + 2 * m_iAutoSizePadding;
                 }
 
                 if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)

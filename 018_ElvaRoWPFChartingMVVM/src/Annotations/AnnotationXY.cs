@@ -8,6 +8,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     using ElvaRo.WPF.ChartingMVVM.TypeConverters;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
     using ElvaRo.RenderingDefinitions;
+    using ElvaRo.Common.InternalExtensions;
     using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
     using SizeFloat = ElvaRo.WPF.ChartingMVVM.SizeFloat;
     /// <summary>
@@ -988,7 +989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // crossing an area edge, then an area corner inside the box's bounds.
             for (int i = 0; i < abs.Length; i++)
             {
-                if (e.Contains(abs[i]))
+                if (e.Contains(abs[i].RDConv()))
                     return true;
             }
             // The index pairs 0-1, 1-3, 3-2 and 2-0 follow the box outline, so abs must hold the
@@ -1013,7 +1014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             t = MathRoutines.amzaz(abs);
             for (int i = 0; i < avs.Length; i++)
             {
-                if (t.Contains(avs[i]))
+                if (t.Contains(avs[i].RDConv()))
                     return true;
             }
             // With no arrow or callout to the target, a box that misses the area counts as
@@ -1027,14 +1028,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 apn2 = GetTargetCoordinate(0, 1, sweepPageIndex);
             if (m_bLimitInsideGraphMargins)
             {
-                if (e.Contains(apn2))
+                if (e.Contains(apn2.RDConv()))
                     return true;
             }
             else
             {
                 e.X = 0; e.Y = 0; e.Width = m_chart.m_iClientSizeW;
                 e.Height = m_chart.m_iClientSizeH;
-                if (e.Contains(apn2))
+                if (e.Contains(apn2.RDConv()))
                     return true;
                 avs[0].X = e.X; avs[0].Y = e.Y;
                 avs[1].X = e.Width; avs[1].Y = e.Y;

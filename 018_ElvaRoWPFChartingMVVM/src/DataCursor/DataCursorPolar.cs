@@ -18,6 +18,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
+    using Direction = ElvaRo.RenderingDefinitions.Direction;
+    using BorderType = ElvaRo.RenderingDefinitions.BorderType;
+    using Color = System.Windows.Media.Color;
+    using Matrix = SharpDX.Matrix;
+    using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
     /// <summary>
     /// Tracking cursor / tooltip for Series
     /// </summary>
@@ -27,59 +36,41 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     public class DataCursorPolar : DataCursor
     {
         #region Fields
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursorPolar.cs: the draw data and indicator
+        // state its methods (joined below, method by method) use; 018's rewrite held them in types declared nowhere.
         [NonSerialized]
-        internal PolarResult m_polarResult;
+        internal DataCursorItemsPolar m_dataCursorItems;
         internal bool m_bShowPolarAxisIndicator;
-
         [NonSerialized]
-        private RenderEntity m_hairCrossLines;
-
+        private DrawData m_ddPolarAxisIndicatorAngle;
         [NonSerialized]
-        private RenderEntity m_angleLineEntity;
-
+        private DrawData m_ddPolarAxisIndicatorAmplitude;
         [NonSerialized]
-        private RenderEntity m_amplitudeLineEntity;
-
+        private DrawData m_ddPolarAxisLineAngle;
         [NonSerialized]
-        private RenderEntity m_polarAxisIndicatorEntity;
-
+        private DrawData m_ddPolarAxisLineAmplitude;
         [NonSerialized]
-        internal RotatedTextLabel m_angleLabel;
-
+        internal BatchTextDrawItem AngleText;
         [NonSerialized]
-        internal RotatedTextLabel m_amplitudeLabel;
-
+        internal BatchTextDrawItem AmplitudeText;
         [NonSerialized]
-        private PointFloat m_xMarkerPositon;
-
+        private PointFloat pfAmplitudeTextLocation, pfAngleTextLocation;
         [NonSerialized]
-        private PointFloat m_yMarkerPosition;
-
+        private double Anglecorrected, AmplitudeCorrected;
         [NonSerialized]
-        private double m_angle;
-
+        private SizeFloat AngleTextSize, AmplitudeTextSize;
         [NonSerialized]
-        private double m_radius;
-
-        [NonSerialized]
-        private SizeFloat m_xLabelSize;
-
-        [NonSerialized]
-        private SizeFloat m_yLabelSize;
-
-        [NonSerialized]
-        private ColorRD m_dynamicColor;
+        private ColorRD TextColor;
         internal ConfigurePolar m_Configure;
         #endregion
 
         #region Internal properties
 
-        internal LabelFontInfo m_polarFont
+        // 016's GetFont (the label font the joined methods measure and draw with) in place of 018's
+        // m_polarFont, built on LabelFontInfo/m_chartContext that no part declares.
+        internal SharedFont GetFont()
         {
-            get
-            {
-                return new LabelFontInfo(m_chartContext.ChartSize, m_chartContext.ChartResultRatio, m_labelFont.Bold, m_labelFont.Italic);
-            }
+            return new SharedFont(m_labelFontShared.Family, m_labelFontShared.Size, m_labelFont.Bold, m_labelFont.Italic);
         }
         #endregion
 
@@ -106,15 +97,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         void IntializePriv()
         {
-            m_polarResult = new PolarResult();
-            this.m_bShowPolarAxisIndicator = true;
-
+            m_dataCursorItems = new DataCursorItemsPolar();
+            m_bShowPolarAxisIndicator = true;
 
             m_Configure = new ConfigurePolar(this);
+            m_bShowResultTable = false;
 
-
-            this.m_bShowResultTable = false;
-
+            // This runs after the fields are set, so the dependency properties start from these
+            // field values.
             CheckProperty();
         }
 
@@ -160,339 +150,348 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void UpdateTrackingState(bool release)
         {
-
             if (release)
             {
-                if (m_polarResult != null)
+                if (m_dataCursorItems != null)
                 {
-                    m_polarResult.Release();
+                    m_dataCursorItems.Dispose();
                 }
-                if (this.m_Configure != null)
+                // Dispose Configure variable 
+                if (m_Configure != null)
                 {
                     m_Configure.Dispose();
                 }
+                // Set Configure variable to null
                 m_Configure = null;
-                m_polarResult = null;
+                m_dataCursorItems = null;
             }
         }
 
         internal override void FreeDrawData(FreeDrawDataReason scope)
         {
             base.FreeDrawData(scope);
+            // Draw data belong to the rendering engine. They are released only when the engine
+            // changes and are rebuilt on the next update.
             if (scope == FreeDrawDataReason.EngineChanged)
             {
-                Common.SafeDispose(m_hairCrossLines);
-                Common.SafeDispose(m_amplitudeLineEntity);
-                Common.SafeDispose(m_angleLineEntity);
-                Common.SafeDispose(m_polarAxisIndicatorEntity);
-                m_hairCrossLines = null;
-                m_amplitudeLineEntity = null;
-                m_angleLineEntity = null;
-                m_polarAxisIndicatorEntity = null;
+                m_ddPolarAxisIndicatorAngle.NullSafeDispose();
+                m_ddPolarAxisIndicatorAmplitude.NullSafeDispose();
+                m_ddPolarAxisLineAmplitude.NullSafeDispose();
+                m_ddPolarAxisLineAngle.NullSafeDispose();
+                m_ddPolarAxisIndicatorAngle = null;
+                m_ddPolarAxisIndicatorAmplitude = null;
+                m_ddPolarAxisLineAmplitude = null;
+                m_ddPolarAxisLineAngle = null;
             }
         }
 
         internal void CalculatePolarAxisIndicator(IRenderingEngine renderingEngine, PointFloat mousePoint)
         {
-            // Any missing prerequisite disposes and nulls all indicator entities, so InternalPaint
-            // never draws entities from a previous point.
-            if (!m_bShowPolarAxisIndicator || m_polarResult.m_targetedSeries == null || m_Configure == null)
+            // When the indicator is off or nothing is tracked, all four indicator draw data are
+            // released. Render then has nothing stale to draw.
+            if (!m_bShowPolarAxisIndicator || m_dataCursorItems.m_refAttachedSeries == null ||
+                m_Configure == null)
             {
-                Common.SafeDispose(m_hairCrossLines);
-                Common.SafeDispose(m_amplitudeLineEntity);
-                Common.SafeDispose(m_angleLineEntity);
-                Common.SafeDispose(m_polarAxisIndicatorEntity);
-                m_hairCrossLines = null;
-                m_amplitudeLineEntity = null;
-                m_angleLineEntity = null;
-                m_polarAxisIndicatorEntity = null;
+                m_ddPolarAxisIndicatorAngle.NullSafeDispose();
+                m_ddPolarAxisIndicatorAmplitude.NullSafeDispose();
+                m_ddPolarAxisLineAmplitude.NullSafeDispose();
+                m_ddPolarAxisLineAngle.NullSafeDispose();
+                m_ddPolarAxisIndicatorAngle = null;
+                m_ddPolarAxisIndicatorAmplitude = null;
+                m_ddPolarAxisLineAmplitude = null;
+                m_ddPolarAxisLineAngle = null;
                 return;
             }
 
-            #region DynamicColor
-            // The label colour follows the series colour mode: amplitude maps the palette by Y,
-            // angle by X and value by Z; other modes keep the previous m_dynamicColor.
-            if ((m_polarResult.m_targetedSeries as SeriesBasePolar).ColorStyle == PolarColorStyle.PalettedByAmplitude)
+            SeriesBasePolar series = m_dataCursorItems.m_refAttachedSeries as SeriesBasePolar;
+            IntensityGridSeriesPolar gridSeries = m_dataCursorItems.m_refAttachedSeries as IntensityGridSeriesPolar;
+            AxisPolar axisPolar = null;
+
+            if (series != null)
             {
-                (m_polarResult.m_targetedSeries as SeriesBasePolar).ValueRangePalette.GetColorByValue(m_polarResult.m_ResultPoint.Y, out System.Windows.Media.Color dynamicColor);
-                m_dynamicColor = dynamicColor;
-            }
-            else if ((m_polarResult.m_targetedSeries as SeriesBasePolar).ColorStyle == PolarColorStyle.SingleColor)
-            {
-                m_dynamicColor = Common.GetRDColorFromColor((m_polarResult.m_targetedSeries as SeriesBasePolar).LineStyle.Color);
-            }
-            else if ((m_polarResult.m_targetedSeries as SeriesBasePolar).ColorStyle == PolarColorStyle.PalettedByAngle)
-            {
-                (m_polarResult.m_targetedSeries as SeriesBasePolar).ValueRangePalette.GetColorByValue(m_polarResult.m_ResultPoint.X, out System.Windows.Media.Color dynamicColor);
-                m_dynamicColor = dynamicColor;
-            }
-            else if ((m_polarResult.m_targetedSeries as SeriesBasePolar).ColorStyle == PolarColorStyle.PalettedByValue)
-            {
-                (m_polarResult.m_targetedSeries as SeriesBasePolar).ValueRangePalette.GetColorByValue(m_polarResult.m_ResultPoint.Z, out System.Windows.Media.Color dynamicColor);
-                m_dynamicColor = dynamicColor;
-            }
-            #endregion
-
-            SeriesBasePolar targetSeries = m_polarResult.m_targetedSeries as SeriesBasePolar;
-            AxisPolar axis = targetSeries.axis;
-            double pointRadius = (m_polarResult.m_targetedSeries as SeriesBasePolar).axis.m_pointLineWidth / 2d;
-
-            double angle = m_polarResult.m_ResultPoint.X;
-            double amplitude = m_polarResult.m_ResultPoint.Y;
-            string xLabelText = angle.ToString("#.###");
-            RectangleRD labelRect = target.MeasureText(xLabelText, m_polarFont);
-            m_xLabelSize = labelRect.Size;
-            // Calculate the position to display the angle label.
-            PointPolar pToolTipPositionMouse = axis.CoordToValue(new PointFloat((float)(axis.m_centerPoint.X + pointRadius + 40d + m_xLabelSize.Width / 2f), axis.m_centerPoint.Y), false);
-            // The guide line ends at the outer rim, which is the minimum amplitude when the
-            // amplitude axis is reversed.
-            PointFloat dataPointFloat = Common.ToPointFloat(axis.ValueToCoordDouble(angle, (axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude), false));
-            // Leaves the old labels and entities in place when the rim point cannot be mapped to
-            // the screen.
-            if (dataPointFloat.IsNaN) return;
-
-            #region Calculate For Angle Label
-
-            //Calculate position of Angle Label
-            axis.m_bDiamAxisLineVisible = true;
-            PointPolar pToolTipPosition = new PointPolar(angle, pToolTipPositionMouse.Amplitude, null);
-            PointPolar pMarkerPosition = new PointPolar(angle, (axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude), null);
-            m_xMarkerPositon = Common.ToPointFloat(axis.ValueToCoord(pToolTipPosition, false));
-            PointFloat mFormat = Common.ToPointFloat(axis.ValueToCoord(pMarkerPosition, false));
-
-            // Screen rotation of the label in degrees: the data angle plus the rendered start
-            // angle, mirrored when the angular axis is reversed. Example: angle 30 with a start of
-            // pi/2 gives (30 + 90) % 360 = 120; reversed gives (360 - 30 + 90) % 360 = 60.
-            this.m_angle = axis.m_bReversed
-                        ? (360d - angle + axis.m_dAngularAxisRenderedAngleRad * 180d / Math.PI) % 360d
-                        : (angle + axis.m_dAngularAxisRenderedAngleRad * 180d / Math.PI) % 360d;
-
-            // Angles from 90 to 270 are turned by 180 degrees so the text never reads upside down;
-            // e.g. 120 is drawn at -60.
-            m_angleLabel = new RotatedTextLabel(this, null, xLabelText, m_xMarkerPositon, m_polarFont, m_Configure.m_bAngleLabelDynamicColor ? m_dynamicColor : m_Configure.m_AngleLabelForeground, TextAnchor.Center, TextAnchor.Center, (this.m_angle <= 270 && (this.m_angle % 360) >= 90 ? this.m_angle - 180 : this.m_angle), ref labelRect);
-            #endregion
-
-            #region Calculate For Amplitude Label
-            {
-
-                // Padding of 10 px width and 4 px height turns the text size into the background
-                // box size used by InternalPaint.
-                m_xLabelSize.Width += 10;
-                m_xLabelSize.Height += 4;
-
-                // The amplitude label is drawn perpendicular to the amplitude axis, hence the 90
-                // degree offset.
-                this.m_radius = (axis.AmplitudeAxisRenderedAngle - 90d) % 360d;
-
-                // Places the amplitude label on the first polar axis of the view at the amplitude
-                // axis angle, at the tracked amplitude.
-                PointPolar axisGridMarkerPosition = new PointPolar(targetSeries.target.m_viewPolar.m_listAxesPolar[0].AmplitudeAxisAngle, amplitude, null);// amplitude dynamic line
-                this.m_yMarkerPosition = Common.ToPointFloat(axis.ValueToCoord(axisGridMarkerPosition, false));
-
-
-                string yLabelText = amplitude.ToString("#.###");
-
-                RectangleRD amplitudeRect = target.MeasureText(yLabelText, m_polarFont);
-                m_yLabelSize = amplitudeRect.Size;
-
-
-                // Normalises a negative axis angle into 0..360 so the flip test below works; e.g.
-                // -45 becomes 315 and the label flips by 180.
-                var axisAngle = axis.AmplitudeAxisRenderedAngle < 0 ? axis.AmplitudeAxisRenderedAngle + 360 : axis.AmplitudeAxisRenderedAngle;
-
-                m_amplitudeLabel = new RotatedTextLabel(this, null, yLabelText, m_yMarkerPosition, m_polarFont, m_Configure.m_bAmplitudeLabelDynamicColor ? m_dynamicColor : m_Configure.m_AmplitudeLabelForeground, TextAnchor.Center, TextAnchor.Center, (axisAngle <= 360 && axisAngle >= 180 ? this.m_radius - 180 : this.m_radius), ref amplitudeRect);
-                m_yLabelSize.Width += 10;
-                m_yLabelSize.Height += 4;
+                axisPolar = series.m_axisPolar;
+                // The label color follows the series coloring. A paletted series takes its color
+                // from the closest point's angle (X), amplitude (Y) or value (Z).
+                switch (series.m_ColorStyle)
+                {
+                    case PolarColorStyle.PalettedByAmplitude:
+                        {
+                            Color getcolor;
+                            series.ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Y, out getcolor);
+                            TextColor = getcolor;
+                            break;
+                        }
+                    case PolarColorStyle.LineStyle:
+                        {
+                            TextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(series.LineStyle.Color);
+                            break;
+                        }
+                    case PolarColorStyle.PalettedByAngle:
+                        {
+                            Color getcolor;
+                            series.ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.X, out getcolor);
+                            TextColor = getcolor;
+                            break;
+                        }
+                    case PolarColorStyle.PalettedByValue:
+                        {
+                            Color getcolor;
+                            series.ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Z, out getcolor);
+                            TextColor = getcolor;
+                            break;
+                        }
+                }
             }
 
-
-            #region Create Polar Axis Indicator
-
-            // The border polyline uses the padded angle box plus another 4 px so it surrounds the
-            // painted background rectangle.
-            SizeFloat a = m_xLabelSize;
-
-            a.Width += 4;
-            a.Height += 4;
-            Vector2[] rectPoints = RotateRectangle(a, m_angle, m_xMarkerPositon);
-
-            // Draws two corners of the rotated box joined to the rim point, linking the angle
-            // label to the edge of the plot.
-            renderingEngine.CreatePolyline(ref m_hairCrossLines, new PointFloat[]
+            if (gridSeries != null)
             {
-                new PointFloat{X=rectPoints[0].X,Y=rectPoints[0].Y},
-                new PointFloat{X=rectPoints[3].X,Y=rectPoints[3].Y},
-            new PointFloat{X=mFormat.X,Y=mFormat.Y}}, m_Configure.m_AngleBorderColor, true);
+                axisPolar = gridSeries.m_axisPolar;
+                Color getcolor;
+                gridSeries.m_palette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Z, out getcolor);
+                TextColor = getcolor;
+            }
 
-            // amplitude radius
-            double angle4Amp = CalculateChordLength(axis.m_centerPoint, mousePoint);
-            // Arc output buffers required by CreateArc; their results are not used here.
-            PointFloat[] trnp = null;
-            RectangleRD bound = new RectangleRD();
+            // axisPolar stays null if the closest item is neither a SeriesBasePolar nor an
+            // IntensityGridSeriesPolar. Any other tracked type would fail here.
+            double radius = axisPolar.m_dGridDiameterMax / 2;
+            double dAngle = m_dataCursorItems.ClosestDataPoint.X;
+            double dAmplitude = m_dataCursorItems.ClosestDataPoint.Y;
 
-            renderingEngine.CreateArc(axis.m_centerPoint, 0, Math.PI * 2, 0, 0, angle4Amp + 0.5, m_Configure.m_AmplitudeLineStyle.m_Color, m_Configure.m_AmplitudeLineStyle.m_Color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, (LinePatternRD)m_Configure.m_AmplitudeLineStyle.m_enumPattern, m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref trnp, ref bound, ref m_amplitudeLineEntity);
+            string stAngle = dAngle.ToString("0.00");
+            RectangleRD rrectA = m_chart.amxcp(stAngle, GetFont());
+            AngleTextSize = rrectA.Size;
 
-            renderingEngine.CreateLines(LineDrawMode.Lines, ref m_angleLineEntity, new PointFloat[] { new PointFloat(mousePoint.X, mousePoint.Y), dataPointFloat }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, (LinePatternRD)m_Configure.m_AngleLineStyle.m_enumPattern, m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialiasRD)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.m_AntialiasColor, LineEndCap.Flat, false, false);
-            #endregion
-            #endregion
+
+            // An amplitude is found for a screen point 40 px plus half the label width beyond the
+            // outer grid radius. This puts the angle label's center outside the plot circle.
+            PointPolar ppTemp = axisPolar.CoordToValue((new PointFloat((float)(axisPolar.m_drawCenter.X + radius + 40 + AngleTextSize.Width / 2), axisPolar.m_drawCenter.Y)).ToChartType(), false);
+
+            // This is the rim point at the data angle. With a reversed amplitude axis the rim is
+            // the minimum amplitude. A NaN result ends the update and leaves the previous draw
+            // data as it was.
+            PointFloat pfPolarPinPoint = axisPolar.ValueToCoordDouble(dAngle, axisPolar.m_bAmplitudeReversed ? axisPolar.m_dMinAmplitude : axisPolar.m_dMaxAmplitude, false).ToPointFloatRD();
+            if (pfPolarPinPoint.IsNaN)
+                return;
+            // Angle measured from the rendered zero direction of the angular axis, wrapped into
+            // one turn. For example, a data angle of 300 with a rendered angle of 90 gives 390 %
+            // 360 = 30.
+            double dAngleSpan = (dAngle + axisPolar.AngularAxisRenderedAngle) % 360;
+            axisPolar.m_bDiamAxisLineVisible = true;
+            PointPolar pp11 = new PointPolar(dAngle, ppTemp.Amplitude);
+            PointPolar pp12 = new PointPolar(dAngle, axisPolar.m_bAmplitudeReversed ? axisPolar.m_dMinAmplitude : axisPolar.m_dMaxAmplitude);
+            this.pfAngleTextLocation = axisPolar.ValueToCoord(pp11, false).ToPointFloatRD();
+            PointFloat pfDir0Location = axisPolar.ValueToCoord(pp12, false).ToPointFloatRD();
+            PointPolar ppTemp2 = new PointPolar(0, m_dataCursorItems.ClosestDataPoint.Y);
+            PointFloat pfAmplitudeLocation = axisPolar.ValueToCoord(ppTemp2, false).ToPointFloatRD();
+            // Screen rotation of the angle label in degrees. With a reversed axis the data angle
+            // is mirrored first. For example, 30 degrees with a rendered angle of 90 gives (360 -
+            // 30 + 90) % 360 = 60.
+            this.Anglecorrected = axisPolar.m_bReversed ? (360 - dAngle + (axisPolar.m_dAngularAxisRenderedAngleRad * 180 / Math.PI)) % 360 : (dAngle + (axisPolar.m_dAngularAxisRenderedAngleRad * 180 / Math.PI)) % 360;
+            // Labels whose rotation falls between 90 and 270 degrees are turned by a further 180
+            // degrees, so the text never reads upside down. For example, a rotation of 200 is
+            // drawn at 20.
+            AngleText = new BatchTextDrawItem(this, null, stAngle, pfAngleTextLocation, GetFont(), m_Configure.m_bAngleLabelDynamicColor ? TextColor : m_Configure.m_AngleLabelForeground, Alignment.Center, Alignment.Center, Anglecorrected <= 270 && Anglecorrected % 360 >= 90 ? Anglecorrected - 180 : Anglecorrected, ref rrectA);
+            // Padding is added after the text item is built, so it widens only the background box
+            // and the pointer, not the text measurement passed in.
+            AngleTextSize.Width += 10;
+            AngleTextSize.Height += 4;
+
+            // The amplitude label runs across the amplitude axis, so it is turned 90 degrees from
+            // that axis's rendered angle.
+            this.AmplitudeCorrected = (axisPolar.AmplitudeAxisRenderedAngle - 90) % 360;
+
+            PointPolar ppTemp3 = new PointPolar(axisPolar.AmplitudeAxisAngle, dAmplitude);
+
+            pfAmplitudeTextLocation = axisPolar.ValueToCoord(ppTemp3, false).ToPointFloatRD();
+            string stAmplitude = dAmplitude.ToString("0.00");
+            RectangleRD rrectB = m_chart.amxcp(stAmplitude, GetFont());
+            AmplitudeTextSize = rrectB.Size;
+            // A negative rendered angle is brought into the 0 to 360 range, so the flip test that
+            // follows sees one range only.
+            double dRotationAmplitude = axisPolar.AmplitudeAxisRenderedAngle < 0 ? axisPolar.AmplitudeAxisRenderedAngle + 360 : axisPolar.AmplitudeAxisRenderedAngle;
+            // When the amplitude axis points into the lower half, between 180 and 360 degrees, the
+            // label is turned by 180 degrees so it stays upright.
+            AmplitudeText = new BatchTextDrawItem(this, null, stAmplitude, pfAmplitudeTextLocation, GetFont(), m_Configure.m_bAmplitudeLabelDynamicColor ? TextColor : m_Configure.m_AmplitudeLabelForeground, Alignment.Center, Alignment.Center, dRotationAmplitude <= 360 && dRotationAmplitude >= 180 ? AmplitudeCorrected - 180 : AmplitudeCorrected, ref rrectB);
+            AmplitudeTextSize.Width += 10;
+            AmplitudeTextSize.Height += 4;
+            // Add 2 px margin...
+            SizeFloat sf1 = AngleTextSize;
+            sf1.Width += 4;
+            sf1.Height += 4;
+            SizeFloat sf2 = AmplitudeTextSize;
+            sf2.Width += 4;
+            sf2.Height += 4;
+
+            // Arrow for angle indicator box
+            Vector2[] pfCorners = RotateRectangle(sf1, Anglecorrected, pfAngleTextLocation);
+
+            renderingEngine.MakeTriangleDrawData(ref m_ddPolarAxisIndicatorAngle, new PointFloat[] { new PointFloat() { X = pfCorners[0].X, Y = pfCorners[0].Y }, new PointFloat() { X = pfCorners[3].X, Y = pfCorners[3].Y }, new PointFloat() { X = pfDir0Location.X, Y = pfDir0Location.Y }, }, m_Configure.m_AngleBorderColor, true);
+
+            // Draw amplitude axis line
+            double r = CalculateChordLength(axisPolar.m_drawCenter, mousePoint);
+            PointFloat[] pPatternED = null;
+            RectangleRD rrectEllipticSectorNull = default;
+            renderingEngine.MakeArcSectorDrawData(
+                    axisPolar.m_drawCenter, 0.0f, 2 * Math.PI, 0, 0, r + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_AmplitudeLineStyle.m_enumPattern, m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref pPatternED, ref rrectEllipticSectorNull, ref m_ddPolarAxisLineAmplitude);
+
+            // Draw angle axis line
+            renderingEngine.MakeLineDrawData(
+                    LineDrawDataType.Undefined, ref m_ddPolarAxisLineAngle, new PointFloat[] { new PointFloat(mousePoint.X, mousePoint.Y), pfPolarPinPoint, }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, (LinePattern)m_Configure.m_AngleLineStyle.m_enumPattern, m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.m_iColor, LineJointMitering.Mitered, false, false);
         }
 
 
         internal override PointFloat TrackPosition(IRenderingEngine renderingEngine, PointFloat mousePoint, bool sendPulse)
         {
-            // m_polarResult can be null after ReleaseData.
-            if (m_polarResult == null)
+            // The items are recreated here because DisposeDataCursorItems sets them to null and
+            // the field is not serialized.
+            if (m_dataCursorItems == null)
             {
-                m_polarResult = new PolarResult();
+                m_dataCursorItems = new DataCursorItemsPolar();
             }
-            IList<IDataCursor<PointDouble3D>> allSeries = new List<IDataCursor<PointDouble3D>>();
+            IList<IDataCursor<PointDouble3D>> cursorSeries = new List<IDataCursor<PointDouble3D>>();
 
-            // cast collection to list
-            List<SeriesBasePolar> seriesList = base.target.ViewPolar.GetActiveSeriesPolar();
-
-            // we are working with a new point
-            m_results.ClearResults();
-
-            foreach (SeriesBasePolar series in seriesList)
+            List<RoundItemBase> seriesList = m_chart.ViewPolar.GetPointLineSeriesRound();
+            m_results.ClearEntries();
+            foreach (RoundItemBase serie in seriesList)
             {
-                IDataCursor<PointDouble3D> dataCursorObj = series;
-                if (dataCursorObj != null && series.m_bEnableCursorTracking)
+                IDataCursor<PointDouble3D> iSerie = serie as IDataCursor<PointDouble3D>;
+                if (iSerie != null &&
+                    serie.m_bEnableCursorTracking)
                 {
-                    allSeries.Add(dataCursorObj);
+                    cursorSeries.Add(iSerie);
                 }
             }
-
-            // Starting at float.MaxValue makes the first series with a valid screen point always
-            // win the strict-less branch.
-            float shortestDistance = float.MaxValue;
-            PointFloat closestScreenPoint = new PointFloat(float.NaN, float.NaN);
-            // Cleared on every move so that, when no series yields a point,
-            // CalculatePolarAxisIndicator disposes the indicator entities instead of drawing stale
-            // ones.
-            m_polarResult.m_targetedSeries = null;
-            PointDouble3D closestResultPoint = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-
-            var closestSeries = new List<IDataCursor<PointDouble3D>>();
-            closestSeries.Clear();
-
-            // calculate Euclidean distance between target screen point and line
-            foreach (IDataCursor<PointDouble3D> series in allSeries)
+            // Find the closest data point.
+            float r = float.MaxValue;
+            PointFloat location2 = new PointFloat(float.NaN, float.NaN);
+            // Clear temporary closest item reference.
+            m_dataCursorItems.m_refAttachedSeries = null;
+            PointDouble3D closestPoint = new PointDouble3D(Double.NaN, Double.NaN, Double.NaN);
+            IList<IDataCursor<PointDouble3D>> seriesPointsCombined = new List<IDataCursor<PointDouble3D>>();
+            seriesPointsCombined.Clear();
+            foreach (IDataCursor<PointDouble3D> series in cursorSeries)
             {
-                PointFloat tmpScreenPoint;
-                float tmpDistance;
-                PointDouble3D resultPoint = series.GetResult(mousePoint, this, out tmpScreenPoint, out tmpDistance);
-
-                if (!tmpScreenPoint.IsNaN)
+                PointDouble3D pd = series.findNearestSourcePoint(mousePoint.ToChartType(), this, out ElvaRo.WPF.ChartingMVVM.PointFloat nearestScreenPointChart, out float radius);
+                PointFloat nearestScreenPoint = nearestScreenPointChart.ToRenderType();
+                if (!nearestScreenPoint.IsNaN)
                 {
-                    float amplitude = float.NaN;
-                    // Z carries a point index into Points; -1 or NaN means the series returned no
-                    // index, and then the previous Z in m_polarResult is left unchanged.
-                    if (!double.IsNaN(resultPoint.Z) && resultPoint.Z != -1d)
-                        amplitude = ((series as SeriesBasePolar).Points[(int)resultPoint.Z].m_Value);
-
-                    // calculate shortest distance between two target points
-                    tmpDistance = MathRoutines.DistanceOfPoints(tmpScreenPoint, mousePoint);
-                    // Ties on screen distance (<=) are resolved below; a later series at exactly
-                    // the same distance joins the current winners only when its angle and
-                    // amplitude match theirs, so the result table can list several coinciding
-                    // series.
-                    if (tmpDistance <= shortestDistance)
+                    float valueAtPoint = float.NaN;
+                    // Z holds a point index for SeriesBasePolar and the cell value for grid
+                    // series. Minus one or NaN means there is no value, and the previous Z is
+                    // kept.
+                    if (!double.IsNaN(pd.Z) && pd.Z != -1)
                     {
-                        if (tmpDistance == shortestDistance)
+                        SeriesBasePolar series2 = series as SeriesBasePolar;
+                        if (series2 != null)
                         {
-                            // pick the closest...
-                            if (resultPoint.X == closestResultPoint.X && resultPoint.Y == closestResultPoint.Y)
+                            valueAtPoint = (float)series2.Points[(int)pd.Z].Value;
+                        }
+                        else if (series is IntensityGridSeriesPolar)
+                        {
+                            valueAtPoint = (float)pd.Z;
+                        }
+                    }
+                    radius = MathRoutines.RelativeDistanceOfPoints(nearestScreenPoint, mousePoint);
+                    // Ties are kept only when both points match. A point counts as the same if it
+                    // is exactly equal or differs by less than 1e-6 in both angle and amplitude.
+                    // Matching series are gathered so that each of them gets result table rows.
+                    if (radius <= r)
+                    {
+                        // Exact float equality counts as an overlap only when an earlier candidate
+                        // has exactly the same screen distance.
+                        if (radius == r)
+                        {
+                            // Overlap!
+                            if (pd.X == closestPoint.X && pd.Y == closestPoint.Y)
                             {
-                                closestSeries.Add(series);
-                                shortestDistance = tmpDistance;
-                                closestScreenPoint = tmpScreenPoint;
-                                m_polarResult.m_ResultPoint.X = resultPoint.X;
-                                m_polarResult.m_ResultPoint.Y = resultPoint.Y;
-                                if (!float.IsNaN(amplitude))
-                                    m_polarResult.m_ResultPoint.Z = amplitude;
-                                m_polarResult.m_ResultPoint.Tag = resultPoint.Tag;
-
-                                m_polarResult.m_targetedSeries = series as SeriesBasePolar;
+                                seriesPointsCombined.Add(series);
+                                r = radius;
+                                location2 = nearestScreenPoint;
+                                m_dataCursorItems.ClosestDataPoint.X = pd.X;
+                                m_dataCursorItems.ClosestDataPoint.Y = pd.Y;
+                                if (!float.IsNaN(valueAtPoint))
+                                {
+                                    m_dataCursorItems.ClosestDataPoint.Z = valueAtPoint;
+                                }
+                                m_dataCursorItems.ClosestDataPoint.Tag = pd.Tag;
+                                m_dataCursorItems.m_refAttachedSeries = (ChartNode)series;
                             }
                             else
                             {
-                                // only accurate to 10^-6
-
-                                double diffx = resultPoint.X - closestResultPoint.X;
-                                double diffy = resultPoint.Y - closestResultPoint.Y;
-                                if (diffx < 0)
-                                    diffx = -diffx;
-                                if (diffy < 0)
-                                    diffy = -diffy;
-                                // Log10 of a zero difference is negative infinity, which passes
-                                // the -6 test below, so exact matches on one axis count as
-                                // coinciding; a NaN difference fails it.
-                                diffx = Math.Log10(diffx);
-                                diffy = Math.Log10(diffy);
-
-                                // Both angle and amplitude must differ by less than 10^-6 (log10
-                                // below -6) for the tied point to be treated as the same data
-                                // point.
-                                if ((diffx < -6d) && (diffy < -6d))
+                                double delta1 = pd.X - closestPoint.X;
+                                double delta2 = pd.Y - closestPoint.Y;
+                                if (delta1 < 0)
                                 {
-                                    closestSeries.Add(series);
-                                    shortestDistance = tmpDistance;
-                                    closestScreenPoint = tmpScreenPoint;
-                                    m_polarResult.m_ResultPoint.X = resultPoint.X;
-                                    m_polarResult.m_ResultPoint.Y = resultPoint.Y;
-                                    if (!float.IsNaN(amplitude))
-                                        m_polarResult.m_ResultPoint.Z = amplitude;
-                                    m_polarResult.m_ResultPoint.Tag = resultPoint.Tag;
-
-                                    m_polarResult.m_targetedSeries = series as SeriesBasePolar;
+                                    delta1 = -delta1;
+                                }
+                                if (delta2 < 0)
+                                {
+                                    delta2 = -delta2;
+                                }
+                                // Log10 of a zero difference is negative infinity, which still
+                                // passes the below -6 test.
+                                delta1 = Math.Log10(delta1);
+                                delta2 = Math.Log10(delta2);
+                                if (delta1 < -6 && delta2 < -6)
+                                {
+                                    seriesPointsCombined.Add(series);
+                                    r = radius;
+                                    location2 = nearestScreenPoint;
+                                    m_dataCursorItems.ClosestDataPoint.X = pd.X;
+                                    m_dataCursorItems.ClosestDataPoint.Y = pd.Y;
+                                    if (!float.IsNaN(valueAtPoint))
+                                    {
+                                        m_dataCursorItems.ClosestDataPoint.Z = valueAtPoint;
+                                    }
+                                    m_dataCursorItems.ClosestDataPoint.Tag = pd.Tag;
+                                    m_dataCursorItems.m_refAttachedSeries = (ChartNode)series;
                                 }
                             }
                         }
                         else
                         {
-                            // A strictly closer point replaces every earlier candidate, so the
-                            // list restarts with this series alone and closestResultPoint is only
-                            // updated here, never in the tie branches.
-                            closestSeries.Clear();
-                            closestScreenPoint = tmpScreenPoint;
-                            shortestDistance = tmpDistance;
-                            closestResultPoint = resultPoint;
-                            closestSeries.Add(series);
-
-                            m_polarResult.m_ResultPoint.X = closestResultPoint.X;
-                            m_polarResult.m_ResultPoint.Y = closestResultPoint.Y;
-                            if (!float.IsNaN(amplitude))
-                                m_polarResult.m_ResultPoint.Z = amplitude;
-                            m_polarResult.m_ResultPoint.Tag = resultPoint.Tag;
-
-                            m_polarResult.m_targetedSeries = series as SeriesBasePolar;
+                            // A strictly closer point starts a new group. Series collected for the
+                            // earlier point are dropped.
+                            seriesPointsCombined.Clear();
+                            location2 = nearestScreenPoint;
+                            r = radius;
+                            closestPoint = pd;
+                            seriesPointsCombined.Add(series);
+                            m_dataCursorItems.ClosestDataPoint.X = closestPoint.X;
+                            m_dataCursorItems.ClosestDataPoint.Y = closestPoint.Y;
+                            if (!float.IsNaN(valueAtPoint))
+                            {
+                                m_dataCursorItems.ClosestDataPoint.Z = valueAtPoint;
+                            }
+                            m_dataCursorItems.ClosestDataPoint.Tag = pd.Tag;
+                            m_dataCursorItems.m_refAttachedSeries = (ChartNode)series;
                         }
                     }
                 }
             }
-            // Every series tied at the closest point gets its own rows in the result table, not
-            // only the last one stored in m_targetedSeries.
-            foreach (IDataCursor<PointDouble3D> series in closestSeries)
+            // Update all series that belong to closest point.
+            foreach (IDataCursor<PointDouble3D> series in seriesPointsCombined)
             {
-                SeriesBasePolar isBase = series as SeriesBasePolar;
-                if (isBase != null)
+                RoundItemBase roundSeries = series as RoundItemBase;
+                if (roundSeries != null)
                 {
-                    AnalyzeClosestCoupling(isBase);
+                    AnalyzeClosestCoupling(roundSeries as SeriesBasePolar);
                 }
             }
 
-            // update hit test position
-            if (!float.IsNaN(closestScreenPoint.X))
+            // Update results and tracking point.
+            if (!float.IsNaN(location2.X))
             {
                 if (m_bShowTrackingPoint)
-                    UpdateMarkerPosition(renderingEngine, closestScreenPoint);
-                UpdateDataCursorPosition(renderingEngine, closestScreenPoint);
+                {
+                    PrepareTrackingPoint(renderingEngine, location2);
+                }
+                PrepareResultTable(renderingEngine, location2);
             }
-            // Called even when no point was found; the null targeted series makes it release the
-            // indicator entities.
-            CalculatePolarAxisIndicator(renderingEngine, closestScreenPoint);
-
-            return closestScreenPoint;
+            // This is called even when nothing was found, so the indicators are cleared through
+            // the early exit in UpdateData.
+            CalculatePolarAxisIndicator(renderingEngine, location2);
+            return location2;
         }
 
 
@@ -502,21 +501,34 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <param name="series"></param>
         private void AnalyzeClosestCoupling(SeriesBasePolar series)
         {
-            if (series == null || !m_bShowResultTable) return;
-            List<string> preAllocatedList = new List<string>();
-            string title = series.Title.Text;
-
-            if ((series.PointsVisible) || (series.LineVisible))
+            if (series == null || !m_bShowResultTable)
             {
-                preAllocatedList.Clear();
-                preAllocatedList.Add((m_polarResult.m_ResultPoint.X).ToString());
-                SetCursorResultTableLabel(series, title, ResultTableTexts.AngleLabel, preAllocatedList);
-                preAllocatedList.Clear();
-                preAllocatedList.Add(m_polarResult.m_ResultPoint.Y.ToString());
-                SetCursorResultTableLabel(series, title, ResultTableTexts.AmplitudeLabel, preAllocatedList);
-                preAllocatedList.Clear();
-                preAllocatedList.Add((m_polarResult.m_ResultPoint.Z).ToString());
-                SetCursorResultTableLabel(series, title, ResultTableTexts.ValueLabel, preAllocatedList);
+                return;
+            }
+            List<string> stVoltages = new List<string>();
+            string sSerieName = series.m_title.Text;
+            PointLineSeriesPolar pointLineSeries = series as PointLineSeriesPolar;
+            // Series that are not point-line series always report. A point-line series reports
+            // only if its points or its line are visible.
+            bool uiBool = true;
+            if (pointLineSeries != null)
+            {
+                uiBool = pointLineSeries.m_bPointsVisible || pointLineSeries.m_bLineVisible;
+            }
+            if (uiBool)
+            {
+                // Angle Data
+                stVoltages.Clear();
+                stVoltages.Add(m_dataCursorItems.ClosestDataPoint.X.ToString());
+                AddResultRow(series, sSerieName, "Angle", stVoltages);
+                // Amplitude
+                stVoltages.Clear();
+                stVoltages.Add(m_dataCursorItems.ClosestDataPoint.Y.ToString());
+                AddResultRow(series, sSerieName, "Amplitude", stVoltages);
+                // Value
+                stVoltages.Clear();
+                stVoltages.Add(m_dataCursorItems.ClosestDataPoint.Z.ToString());
+                AddResultRow(series, sSerieName, "Value", stVoltages);
             }
         }
 
@@ -525,9 +537,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal double CalculateChordLength(PointFloat center, PointFloat mousePosition)
         {
-            double dx = Math.Abs(center.X - mousePosition.X);
-            double dy = Math.Abs(center.Y - mousePosition.Y);
-            return Math.Sqrt(dx * dx + dy * dy);
+            double dDifferenceLayerX = Math.Abs(center.X - mousePosition.X);
+            double dDifferenceLayerY = Math.Abs(center.Y - mousePosition.Y);
+            return Math.Sqrt((dDifferenceLayerX * dDifferenceLayerX) + (dDifferenceLayerY * dDifferenceLayerY));
         }
 
         /// <summary>
@@ -537,30 +549,30 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal Vector2[] RotateRectangle(SizeFloat size, double angle, ElvaRo.RenderingDefinitions.PointFloat center)
         {
-            float ww = size.Width;
-            float hh = size.Height;
-            // Degrees to radians (pi / 180).
-            float theta = (float)(angle * 0.0174532925199432954743716805978693d);
-            Vector2 centerPoint = new Vector2(center.X, center.Y);
-            Vector2[] rectPoints = new Vector2[4];
+            float width = size.Width;
+            float height = size.Height;
+            // The constant is pi / 180, so angle is in degrees.
+            float rotACWrad = (float)(0.017453292519943295769236907684886 * angle);
 
-            rectPoints[0].X = -.5f * ww;
-            rectPoints[0].Y = -.5f * hh;
-            rectPoints[1].X = +.5f * ww;
-            rectPoints[1].Y = -.5f * hh;
-            rectPoints[2].X = +.5f * ww;
-            rectPoints[2].Y = +.5f * hh;
-            rectPoints[3].X = -.5f * ww;
-            rectPoints[3].Y = +.5f * hh;
+            Vector2 rotationCenter = new Vector2(center.X, center.Y);
 
-            // Rotation is applied first and translation second, so the box turns around its own
-            // centre before being moved; the sign is negated because screen Y points down.
-            SharpDX.Matrix rotationMatrix = SharpDX.Matrix.RotationZ(-theta)
-                                   * SharpDX.Matrix.Translation(centerPoint.X, centerPoint.Y, 0);
+            Vector2[] corners = new Vector2[4];
+            corners[0].X = -0.5f * width;
+            corners[0].Y = -0.5f * height;
+            corners[1].X = 0.5f * width;
+            corners[1].Y = -0.5f * height;
+            corners[2].X = 0.5f * width;
+            corners[2].Y = 0.5f * height;
+            corners[3].X = -0.5f * width;
+            corners[3].Y = 0.5f * height;
 
-            Vector2.TransformCoordinate(rectPoints, ref rotationMatrix, rectPoints);
+            // Rotating by minus the angle and then translating gives corners around center,
+            // matching the screen-space rotation of the label.
+            Matrix mat = Matrix.RotationZ(-rotACWrad) * Matrix.Translation(rotationCenter.X, rotationCenter.Y, 0);
 
-            return rectPoints;
+            Vector2.TransformCoordinate(corners, ref mat, corners);
+
+            return corners;
         }
         #endregion
 
@@ -568,12 +580,20 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         internal override ColorRD GetIndicatorColor(ChartNode series)
         {
-            return (series as SeriesBasePolar).m_lineStyle.m_color;
+            if (series is SeriesBasePolar)
+            {
+                return ((series as SeriesBasePolar).m_lineStyle.m_color);
+            }
+            return m_Configure.m_AmplitudeBorderColor;
         }
 
         internal override ColorRD GetTitleColor(ChartNode series)
         {
-            return (series as SeriesBasePolar).m_title.m_color;
+            if (series is RoundItemBase)
+            {
+                return ((series as RoundItemBase).m_title.m_color);
+            }
+            return m_Configure.m_AngleBorderColor;
         }
 
 
@@ -581,57 +601,59 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal override void Render(IRenderingEngine renderingEngine)
         {
             base.Render(renderingEngine);
-
-            // Labels and lines are drawn only after a point was found and the entities were built
-            // for it.
-            if (m_bShowPolarAxisIndicator && m_polarResult.m_targetedSeries != null)
+            if (m_bShowPolarAxisIndicator && m_dataCursorItems.m_refAttachedSeries != null)
             {
-                #region Background Color Properties
-                ColorRD background;
+                ColorRD angleBackgroundColor;
                 if (m_Configure.m_bAngleLabelDynamicColor)
                 {
-                    // Dynamic backgrounds use the series colour with alpha 100 of 255 so the plot
-                    // stays visible behind the label.
-                    background = Common.GetRDColorFromColor(System.Windows.Media.Color.FromArgb(100, m_dynamicColor.R, m_dynamicColor.G, m_dynamicColor.B));
+                    // A series-colored background uses the text color at alpha 100 of 255, so the
+                    // text drawn over it stays readable.
+                    angleBackgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(Color.FromArgb(100, TextColor.R, TextColor.G, TextColor.B));
                 }
                 else
                 {
-                    background = m_Configure.m_AngleLabelBackground;
+                    angleBackgroundColor = m_Configure.m_AngleLabelBackground;
                 }
-
-                ColorRD background1;
+                ColorRD amplitudeBackgroundColor;
                 if (m_Configure.m_bAmplitudeLabelDynamicColor)
                 {
-                    background1 = Common.GetRDColorFromColor(System.Windows.Media.Color.FromArgb(100, m_dynamicColor.R, m_dynamicColor.G, m_dynamicColor.B));
+                    amplitudeBackgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(Color.FromArgb(100, TextColor.R, TextColor.G, TextColor.B));
                 }
                 else
                 {
-                    background1 = m_Configure.m_AmplitudeLabelBackground;
+                    amplitudeBackgroundColor = m_Configure.m_AmplitudeLabelBackground;
                 }
-                #endregion
-
+                // Axis indicators
                 if (ShowHaircrossLines)
                 {
-                    if (m_Configure.m_bAmplitudeLineVisible) renderingEngine.DrawEntity(m_amplitudeLineEntity);
-                    if (m_Configure.m_bAngleLineVisible) renderingEngine.DrawEntity(m_angleLineEntity);
-                }
+                    if (m_Configure.m_bAmplitudeLineVisible)
+                    {
+                        renderingEngine.DrawWithDrawData(m_ddPolarAxisLineAmplitude);
+                    }
 
+                    if (m_Configure.m_bAngleLineVisible)
+                    {
+                        renderingEngine.DrawWithDrawData(m_ddPolarAxisLineAngle);
+                    }
+                }
                 if (ShowLabels)
                 {
                     if (m_Configure.m_bAngleLabelVisible)
                     {
-                        renderingEngine.Rectangle(new PointFloat { X = 0.5F, Y = 0.5F }, m_xMarkerPositon, m_xLabelSize, background,
-                            background, TextOrigin.BaselineCenter, m_angle, TextAlignmentRD.Center, 2, m_Configure.m_AngleBorderColor, m_Configure.m_AngleBorderColor);
-                        if (m_angleLabel != null) renderingEngine.DrawLabel(m_angleLabel);
-                        // The border polyline is tied to the angle label's visibility and not to
-                        // the guide lines.
-                        renderingEngine.DrawEntity(m_hairCrossLines);
+                        // The angle indicator is drawn in order: box, then text, then pointer.
+                        renderingEngine.DrawRotatedRectBordered(
+                                new PointFloat() { X = 0.5f, Y = 0.5f }, pfAngleTextLocation, AngleTextSize, angleBackgroundColor, angleBackgroundColor, Direction.Horizontal, Anglecorrected, BorderType.Outer, 2, m_Configure.m_AngleBorderColor, m_Configure.m_AngleBorderColor);
+                        if (AngleText != null)
+                        {
+                            renderingEngine.DrawRotatedString(AngleText);
+                        }
+                        renderingEngine.DrawWithDrawData(m_ddPolarAxisIndicatorAngle);
                     }
                     if (m_Configure.m_bAmplitudeLabelVisible)
                     {
-                        renderingEngine.Rectangle(new PointFloat { X = 0.5F, Y = 0.5F }, m_yMarkerPosition, m_yLabelSize, background1, background1,
-                        TextOrigin.BaselineCenter, m_radius, TextAlignmentRD.Center, 2, m_Configure.m_AmplitudeBorderColor, m_Configure.m_AmplitudeBorderColor);
-                        renderingEngine.DrawLabel(m_amplitudeLabel);
+                        renderingEngine.DrawRotatedRectBordered(
+                                new PointFloat() { X = 0.5f, Y = 0.5f }, pfAmplitudeTextLocation, AmplitudeTextSize, amplitudeBackgroundColor, amplitudeBackgroundColor, Direction.Horizontal, AmplitudeCorrected, BorderType.Outer, 2, m_Configure.m_AmplitudeBorderColor, m_Configure.m_AmplitudeBorderColor);
+                        renderingEngine.DrawRotatedString(AmplitudeText);
                     }
                 }
             }
@@ -644,15 +666,29 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             if (disposing)
             {
-                if (m_hairCrossLines != null) m_hairCrossLines.Dispose();
-                if (m_angleLineEntity != null) m_angleLineEntity.Dispose();
-                if (m_amplitudeLineEntity != null) m_amplitudeLineEntity.Dispose();
-                if (m_polarAxisIndicatorEntity != null) m_polarAxisIndicatorEntity.Dispose();
+                // Dispose "Dispose()"-capable dd objects.
+                if (m_ddPolarAxisIndicatorAngle != null)
+                {
+                    m_ddPolarAxisIndicatorAngle.Dispose();
+                }
+                if (m_ddPolarAxisIndicatorAmplitude != null)
+                {
+                    m_ddPolarAxisIndicatorAmplitude.Dispose();
+                }
+                if (m_ddPolarAxisLineAmplitude != null)
+                {
+                    m_ddPolarAxisLineAmplitude.Dispose();
+                }
+                if (m_ddPolarAxisLineAngle != null)
+                {
+                    m_ddPolarAxisLineAngle.Dispose();
+                }
             }
-            m_hairCrossLines = null;
-            m_angleLineEntity = null;
-            m_amplitudeLineEntity = null;
-            m_polarAxisIndicatorEntity = null;
+            m_ddPolarAxisIndicatorAngle = null;
+            m_ddPolarAxisIndicatorAmplitude = null;
+            m_ddPolarAxisLineAmplitude = null;
+            m_ddPolarAxisLineAngle = null;
+            // Dispose base class too.
             base.Dispose(disposing);
         }
 
@@ -667,7 +703,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         public PointDouble3D GetAngleAndAmplitude()
         {
-            return new PointDouble3D(this.m_polarResult.m_ResultPoint.X, this.m_polarResult.m_ResultPoint.Y, this.m_polarResult.m_ResultPoint.Z, this.m_polarResult.m_ResultPoint.Tag);
+            // Returns the last closest point: angle, amplitude, value and tag. It is NaN only
+            // until a point has been found. A failed search does not reset it.
+            return new PointDouble3D(m_dataCursorItems.ClosestDataPoint.X, m_dataCursorItems.ClosestDataPoint.Y, m_dataCursorItems.ClosestDataPoint.Z, m_dataCursorItems.ClosestDataPoint.Tag);
         }
         #region Dependency properties
 
@@ -692,13 +730,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Identifies the ShowPolarAxisIndicator dependency property.
         /// </summary>
-        public static readonly DependencyProperty ShowPolarAxisIndicatorProperty = ChartNode.BuildDependencyProperty<bool, DataCursor>(("ShowPolarAxisIndicator"), false, new PropertyChangedCallback(ShowPolarAxisIndicatorChanged), null, null);
+        public static readonly DependencyProperty ShowPolarAxisIndicatorProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>(("ShowPolarAxisIndicator"), false, new PropertyChangedCallback(ShowPolarAxisIndicatorChanged), null, null);
 
         internal static void ShowPolarAxisIndicatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             DataCursorPolar cursor = (DataCursorPolar)sender;
             // Redraws only when the stored flag actually changes.
-            if (ChartNode.VerifyMemberChange(ref cursor.m_bShowPolarAxisIndicator, (bool)e.NewValue))
+            if (ChartNode.UpdateValue(ref cursor.m_bShowPolarAxisIndicator, (bool)e.NewValue))
             {
                 cursor.InvalidateChart(0, null);
             }
@@ -727,7 +765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Identifies the Configure dependency property.
         /// </summary>
-        public static readonly DependencyProperty ConfigureProperty = ChartNode.BuildDependencyProperty<ConfigurePolar, DataCursorPolar>(("Configure"), null, new PropertyChangedCallback(ConfigureChanged), null, null);
+        public static readonly DependencyProperty ConfigureProperty = ChartNode.RegisterDependencyProperty<ConfigurePolar, DataCursorPolar>(("Configure"), null, new PropertyChangedCallback(ConfigureChanged), null, null);
 
         internal static void ConfigureChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -764,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Identifies the TrackingPointStyle dependency property.
         /// </summary>
-        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.BuildDependencyProperty<PointShapeStyle, DataCursorPolar>(("TrackingPointStyle"), null, new PropertyChangedCallback(DataCursor.OldPropertyChanged), null, null);
+        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointShapeStyle, DataCursorPolar>(("TrackingPointStyle"), null, new PropertyChangedCallback(DataCursor.OnTrackingPointStyleChanged), null, null);
 
         #endregion
 

@@ -18,6 +18,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
+    using Direction = ElvaRo.RenderingDefinitions.Direction;
+    using BorderType = ElvaRo.RenderingDefinitions.BorderType;
+    using Color = System.Windows.Media.Color;
+    using Matrix = SharpDX.Matrix;
 
 	/// <summary>
 	/// Represents DataCursor tool which shows information about datapoint closest to mouse cursor.
@@ -27,54 +35,48 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 	[DescriptionAttribute("DataCursor shows information about the closest data value to the mouse cursor.")]//"DataCursor shows information about the closest data value to the mouse cursor."
 	public class DataCursorSmith : DataCursor
 	{
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursorSmith.cs: the draw data and indicator
+		// state its methods (joined below, method by method) use; 018's rewrite held them in types declared nowhere.
 		[NonSerialized]
-		internal MouseEventState m_mouseEventState;
-
+		internal DataCursorItemsSmith m_dataCursorItems;
 		internal bool m_bShowSmithAxisIndicator;
-
 		[NonSerialized]
-		private UnmanagedDrawData m_drawDataRealBackground;
-
+		private DrawData m_ddSmithAxisIndicatorReal;
 		[NonSerialized]
-		private UnmanagedDrawData drawDataImgBackground;
-
+		private DrawData m_ddSmithAxisIndicatorImg;
 		[NonSerialized]
-		private UnmanagedDrawData m_drawDataImgLine;
-
+		private DrawData m_ddSmithAxisLineReal;
 		[NonSerialized]
-		private UnmanagedDrawData m_drawDataRealLine;
-
+		private DrawData m_ddSmithAxisLineImg;
 		[NonSerialized]
-		internal DrawData m_drawDataRealLabel;
-
+		internal BatchTextDrawItem RealText;
 		[NonSerialized]
-		internal DrawData m_drawDataImgLabel;
-
+		internal BatchTextDrawItem ImgText;
 		[NonSerialized]
-		private PointFloat m_imgValueLabelPosition;
-
+		private PointFloat pfImgTextLocation;
 		[NonSerialized]
-		private PointFloat m_realValueLabelPosition;
-
+		private PointFloat pfRealTextLocation;
 		[NonSerialized]
-		private double realValueLabelRotationDegrees;
-
+		private double Realcorrected;
 		[NonSerialized]
-		private double imgValueLabelRotationDegrees;
-
+		private double ImgCorrected;
 		[NonSerialized]
-		private SizeFloat m_realLabelSize;
-
+		private SizeFloat RealTextSize;
 		[NonSerialized]
-		private SizeFloat m_imgValueLabelSize;
-
+		private SizeFloat ImgTextSize;
 		[NonSerialized]
-		private ColorRD realVallabelColor;
-
+		private ColorRD TextColor;
+		[NonSerialized]
+		private ColorRD BackGroundColor;
 		internal ConfigureSmith m_Configure;
 
 		#region ctor
-		internal HookedLines GetHookedLines() => new HookedLines(m_labelFontRD.FamilyName, m_labelFontRD.Size, this.m_labelFont.Bold, this.m_labelFont.Italic);
+		// 016's GetFont (the label font the joined methods measure and draw with) in place of 018's GetHookedLines,
+		// built on HookedLines/m_labelFontRD that no part declares.
+		internal SharedFont GetFont()
+		{
+			return new SharedFont(m_labelFontShared.Family, m_labelFontShared.Size, m_labelFont.Bold, m_labelFont.Italic);
+		}
 		#endregion
 
 		/// <summary>
@@ -92,15 +94,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		}
 		void Init()
 		{
-			m_mouseEventState = new MouseEventState();
+            m_dataCursorItems = new DataCursorItemsSmith();
+            m_bShowSmithAxisIndicator = true;
+            m_Configure = new ConfigureSmith(this);
+            // The result table starts hidden, so UpdateSeriesDataInResultTable adds nothing until
+            // it is turned on.
+            m_bShowResultTable = false;
 
-			m_bShowSmithAxisIndicator = true;
-			
-
-			m_Configure = new ConfigureSmith(this);
-			m_bShowResultTable = false;
-			InitDependencyValues();
-		}
+            InitDependencyValues();
+        }
 
 		
 
@@ -147,507 +149,466 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 		internal override void UpdateTrackingState(bool disposing)
 		{
-			if(disposing)
-			{
-				if(m_mouseEventState!=null)
-				{
-					m_mouseEventState.Dispose();
-				}
-				if(m_Configure!=null)
-				{
-					m_Configure.Dispose();
-				}
-
-				// Both references are nulled after disposal. DrawAxisIndicator returns early on a
-				// null configuration, but DrawObject reads m_mouseEventState without a null check.
-				m_Configure = null;
-
-				m_mouseEventState = null;
-			}
-		}
+            if (disposing)
+            {
+                if (m_dataCursorItems != null) m_dataCursorItems.Dispose();
+                if (m_Configure != null) m_Configure.Dispose();
+                m_Configure = null;
+                m_dataCursorItems = null;
+            }
+        }
 		#endregion
 
 		#region FreeDrawData
 		internal override void FreeDrawData(FreeDrawDataReason eFreeType)
 		{
-			base.FreeDrawData(eFreeType);
-			
-			// The unmanaged indicator geometry is freed only for EngineChanged; for other free
-			// types it is kept and rebuilt on the next mouse move.
-			if(eFreeType == FreeDrawDataReason.EngineChanged)
-			{
-				m_drawDataRealLine.NullSafeDispose();
-				drawDataImgBackground.NullSafeDispose();
-				m_drawDataImgLine.NullSafeDispose();
-				m_drawDataRealBackground.NullSafeDispose();
 
-				m_drawDataRealLine = null;
-				drawDataImgBackground = null;
-				m_drawDataImgLine = null;
-				m_drawDataRealBackground = null;
-			
-			}
-		}
+            base.FreeDrawData(eFreeType);
+            // These draw data objects are built by a specific rendering engine, so they are
+            // dropped only when the engine changes. Other reasons keep them for reuse.
+            if (eFreeType == FreeDrawDataReason.EngineChanged)
+            {
+                m_ddSmithAxisIndicatorReal.NullSafeDispose();
+                m_ddSmithAxisIndicatorImg.NullSafeDispose();
+                m_ddSmithAxisLineImg.NullSafeDispose();
+                m_ddSmithAxisLineReal.NullSafeDispose();
+
+                m_ddSmithAxisIndicatorReal = null;
+                m_ddSmithAxisIndicatorImg = null;
+                m_ddSmithAxisLineImg = null;
+                m_ddSmithAxisLineReal = null;
+            }
+        }
 		#endregion
 
 		internal void DrawAxisIndicator(IRenderingEngine renderingEngine, PointFloat mouseLocation)
 		{
-			// When there is nothing to show, the unmanaged line and background geometry is
-			// disposed and nulled, so DrawObject never draws stale shapes from an earlier hit.
-			if(!m_bShowSmithAxisIndicator
-				|| this.m_mouseEventState.m_targetSeries == null
-				|| this.m_Configure == null
-				)
-			{
-				m_drawDataRealLine.NullSafeDispose();
-				drawDataImgBackground.NullSafeDispose();
-				m_drawDataImgLine.NullSafeDispose();
-				m_drawDataRealBackground.NullSafeDispose();
+            // With nothing to show, all indicator draw data is released and nulled. Drawing with a
+            // null DrawData is then left to the renderingEngine, and no stale circle or pointer stays on
+            // screen.
+            if (!m_bShowSmithAxisIndicator||m_dataCursorItems.m_refAttachedSeries==null||m_Configure==null)
+            {
+                m_ddSmithAxisIndicatorReal.NullSafeDispose();
+                m_ddSmithAxisIndicatorImg.NullSafeDispose();
+                m_ddSmithAxisLineImg.NullSafeDispose();
+                m_ddSmithAxisLineReal.NullSafeDispose();
 
-				m_drawDataRealLine = null;
-				drawDataImgBackground = null;
-				m_drawDataRealBackground = null;
-				m_drawDataImgLine = null;
-				
-				return;
-			}
+                m_ddSmithAxisIndicatorReal = null;
+                m_ddSmithAxisIndicatorImg = null;
+                m_ddSmithAxisLineImg = null;
+                m_ddSmithAxisLineReal = null;
+                return;
+            }
 
+            SeriesBaseSmith seriesTest = m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith;
 
+            if ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByAmplitude)
+            {
+                Color Color;
 
+                (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Y, out Color);
+                BackGroundColor = Color;
+            }
+            else if ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.Single)
+            {
+                BackGroundColor = GetIndicatorColor(seriesTest);
+            }
+            else if ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByAngle)
+            {
+                Color Color;
 
-			var axis = AxisCursor.ViewSmith.m_Axis;
+                (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.X, out Color);
+                BackGroundColor = Color;
+            }
+            else if ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByValue)
+            {
+                Color Color;
 
-			// Label color follows the color style of the series:
-			if((this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByAmplitude)
-			{
-				(this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(this.m_mouseEventState.m_coordData.Y, out System.Windows.Media.Color penColor);
-				realVallabelColor = penColor;
-			}
-			else if((this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.SingleColor)
-			{
-				realVallabelColor = Utils.ToColorRD((this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).LineStyle.Color);
-			}
-			else if((this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByAngle)
-			{
-				(this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(this.m_mouseEventState.m_coordData.X, out System.Windows.Media.Color penColor);
-				realVallabelColor = penColor;
-			}
-			else if((this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByValue)
-			{
-				(this.m_mouseEventState.m_targetSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(this.m_mouseEventState.m_coordData.Z, out System.Windows.Media.Color penColor);
-				realVallabelColor = penColor;
-			}
+                (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Z, out Color);
+                BackGroundColor = Color;
+            }
+            AxisSmith axis = seriesTest.m_axisSmith;
+            TextColor = seriesTest.m_title.m_color;
 
-			AxisSmith sA = (m_mouseEventState.m_targetSeries as SeriesBaseSmith).m_SMAxisSmith;
-			double radius = (m_mouseEventState.m_targetSeries as SeriesBaseSmith).m_SMAxisSmith.m_dDiameter/2;
+            // Grid radius in pixels. For a grid diameter of 400 the radius is 200.
+            double maxDiameter = ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).m_axisSmith.m_dGridDiameterMax) / 2;
 
+            #region Real part. 
+            double x, y;
+            // A Z of -1 means X and Y already hold the real and imaginary values. Any other Z is
+            // used as an index into the closest series' Points, so it must be a valid index for
+            // that series.
+            if (m_dataCursorItems.ClosestDataPoint.Z == -1)
+            {
+                x = m_dataCursorItems.ClosestDataPoint.X;
+                y = m_dataCursorItems.ClosestDataPoint.Y;
+            }
+            else
+            {
+                x = (m_dataCursorItems.m_refAttachedSeries as PointLineSeriesSmith).Points[(int)m_dataCursorItems.ClosestDataPoint.Z].RealValue;
+                y = (m_dataCursorItems.m_refAttachedSeries as PointLineSeriesSmith).Points[(int)m_dataCursorItems.ClosestDataPoint.Z].ImgValue;
 
-			double r, i;
-			// Z of -1 marks a hit with no point index, so the mouse coordinates are used as they
-			// are; any other Z is cast to int and used as the index into the series points to read
-			// the stored real and imaginary values.
-			if(m_mouseEventState.m_coordData.Z == -1)
-			{
-				r = m_mouseEventState.m_coordData.X;
-				i = m_mouseEventState.m_coordData.Y;
-			}
-			else
-			{
-				r = (m_mouseEventState.m_targetSeries as PointLineSeriesSmith).Points[(int)m_mouseEventState.m_coordData.Z].m_Real;
-				i = (m_mouseEventState.m_targetSeries as PointLineSeriesSmith).Points[(int)m_mouseEventState.m_coordData.Z].m_Img;
-			}
+            }
 
+            string text;
+            if (m_chart.ViewSmith.m_Axis.ShowAbsoluteValues)
+            {
+                // The text "Ω" is appended literally by the custom format. For example 12.345
+                // becomes "12.35Ω".
+                text = x.ToString("0.00" + "Ω");
+            }
+            else
+            {
+                // With absolute values off, the value is normalised by the axis before it is
+                // shown, matching the values written to the result table.
+                double valueNorm = m_chart.ViewSmith.m_Axis.AbsToNorm(x);
+                text = valueNorm.ToString("0.00" + "Ω");
+            }
+            RectangleRD measuredSizeReal = m_chart.amxcp(text, GetFont());
+            RealTextSize = measuredSizeReal.Size;
 
+            // The real label sits where the real value lies on the horizontal axis (imaginary part
+            // 0). If that position cannot be mapped, nothing further is updated for this point.
+            pfRealTextLocation = axis.ValueToCoord(new PointSmith(x, 0, null), false).ToPointFloatRD();
 
+            if (pfRealTextLocation.IsNaN) return;
+            PointSmith zeroZeroValue = (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).m_axisSmith.CoordToValue((new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y)).ToChartType(), false);
+            axis.m_bDiamAxisLineVisible = true;
 
-
-			string s = "";
-			if(axis.ShowAbsoluteValues)
-			{
-				s = r.ToString("E2");
-			}
-			else
-			{
-				double rr = axis.AbsToNorm(r);
-				s = rr.ToString("E2");
-			}
-
-			// Real value label:
-			RectangleRD dataRealLabel = AxisCursor.m_fnGetLabelSizes(s, GetHookedLines());
-			m_realLabelSize = dataRealLabel.Size;
-
-			// The real label sits where the real value meets the horizontal axis (imaginary part
-			// 0). A NaN position means that value cannot be mapped, and the indicator keeps its
-			// earlier label data.
-			m_realValueLabelPosition = Utils.ToPointFloat(sA.ValueToCoord(new PointSmith(r, 0, null), false));
-			if(m_realValueLabelPosition.IsNaN)
-			{
-				return;
-			}
-
-			PointSmith centerValue = (m_mouseEventState.m_targetSeries as SeriesBaseSmith).m_SMAxisSmith.CoordToValue(new PointFloat(sA.m_coordCenter.X, sA.m_coordCenter.Y), false);
-			sA.m_bDiamAxisLineVisible = true;
-
-			// Padding of 10 by 4 px around the text is used for the background box drawn in
-			// DrawObject, and is added after the label DrawData has been built from the unpadded
-			// size.
-			m_realLabelSize.Width += 10;
-			m_realLabelSize.Height += 4;
-
-			// The real label stands perpendicular to the horizontal diameter, flipped to 270
-			// degrees when the axis is reversed.
-			realValueLabelRotationDegrees = sA.m_bReversed ? 270 : 90;
-
-			// Initialize cached real val label:
-			m_drawDataRealLabel = new DrawData(this, null, s, m_realValueLabelPosition, this.GetHookedLines(), m_Configure.m_bRealLabelDynamicColor ? realVallabelColor : m_Configure.m_RealLabelForeground, PresetColors.Transparent, PresetColors.Transparent, realValueLabelRotationDegrees, ref dataRealLabel);
-
-			PointFloat dotPoints11 = Utils.ToPointFloat(sA.ValueToCoord(new PointSmith(r, centerValue.m_dValue, null), false));
-			// PointFloatCenter is the right end of the horizontal diameter, the center X plus the
-			// radius.
-			PointFloat PointFloatCenter = new PointFloat((float)(sA.m_coordCenter.X + sA.m_dDiameter / 2), sA.m_coordCenter.Y);
-			double lenghtL = GetDistanceTwoPoints(dotPoints11, PointFloatCenter);
-
-			PointFloat[] xyData1 = null;
-			RectangleRD tmp_RectRD1 = default(RectangleRD);
-			// XXX is halfway between the real label and the right end of the diameter. Example:
-			// label at x=100 and end at x=300 gives 200. A circle of radius lenghtL/2 is drawn
-			// around it.
-			double XXX = m_realValueLabelPosition.X - (m_realValueLabelPosition.X - PointFloatCenter.X) / 2;
-			PointFloat nextPointXaxis = new PointFloat((float)XXX, sA.m_coordCenter.Y);
-			renderingEngine.CreateLine(nextPointXaxis, 0, 2 * Math.PI, 0, 0, lenghtL / 2, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_dWidth, false, (PatternRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref xyData1, ref tmp_RectRD1, ref m_drawDataRealLine);
-
-			// A coordinate 400 px beyond the right edge is mapped back to a value, then paired
-			// with the imaginary part i. m_imgValueLabelSize here still holds the size from the
-			// previous call, because it is reassigned further down.
-			PointSmith polGetDistAxis = new PointSmith(sA.CoordToValue(new PointFloat((float)(sA.m_coordCenter.X + radius + 400 + m_imgValueLabelSize.Width / 2), sA.m_coordCenter.Y), false).m_dValue, i, null);
-			PointFloat dotPoints = Utils.ToPointFloat(sA.ValueToCoord(polGetDistAxis, false));
-			m_imgValueLabelPosition = new PointFloat(dotPoints.X, dotPoints.Y);
-
-			String s1 = "";
-
-			if(axis.ShowAbsoluteValues)
-			{
-				s1 = i.ToString("E2");
-			}
-			else
-			{
-				double ii = axis.AbsToNorm(i);
-				s1 = ii.ToString("E2");
-			}
-
-
-			RectangleRD imgValuerealLabel = AxisCursor.m_fnGetLabelSizes(s1, GetHookedLines());
-			m_imgValueLabelSize = imgValuerealLabel.Size;
-
-			polGetDistAxis.SetReferenceValue(axis.m_dRefValue);
-
-			// The angle from the chart center to the imaginary label anchor, in degrees. Y is
-			// negated because screen Y points downward. Example: an anchor straight above the
-			// center gives 90.
-			imgValueLabelRotationDegrees = System.Math.Atan2((-1 * (m_imgValueLabelPosition.Y - sA.m_coordCenter.Y)), (m_imgValueLabelPosition.X - sA.m_coordCenter.X)).RadToDeg();
+            // The padding here is the same as for the imaginary label, so both label boxes get the
+            // same margins around their text.
+            RealTextSize.Width += 10f;//to have same sized rectangles around Real and Img axis value
+            RealTextSize.Height += 4f;
+            // The real label is turned to vertical, and the turn flips by 180 degrees when the
+            // axis is reversed so the text still reads along the axis direction.
+            Realcorrected = (axis.m_bReversed ? 270 : 90);
+            RealText = new BatchTextDrawItem(this, null, text, pfRealTextLocation, GetFont(), m_Configure.m_bRealLabelDynamicColor ? TextColor : m_Configure.m_RealLabelForeground, Alignment.Center,
+                Alignment.Center, Realcorrected, ref measuredSizeReal);
 
 
 
-			// The label is pushed outward along that same angle by 40 px plus half the text width,
-			// so it clears the anchor point.
-			double distImgGet = 40 + imgValuerealLabel.Size.Width / 2;
-			m_imgValueLabelPosition.X = m_imgValueLabelPosition.X + (float)(distImgGet * Math.Cos(Extensions.Extensions.DegToRad(imgValueLabelRotationDegrees)));
-			m_imgValueLabelPosition.Y = m_imgValueLabelPosition.Y - (float)(distImgGet * Math.Sin(Extensions.Extensions.DegToRad(imgValueLabelRotationDegrees)));
-
-			// Angles in the left half-plane ([90,180] or [-180,-90]) are turned by 180 degrees so
-			// the text never reads upside down. Example: 135 becomes -45.
-			m_drawDataImgLabel = new DrawData(this, null, s1, m_imgValueLabelPosition, this.GetHookedLines(), m_Configure.m_bImgLabelDynamicColor ? realVallabelColor : m_Configure.m_ImgLabelForeground, PresetColors.Transparent, PresetColors.Transparent, imgValueLabelRotationDegrees <= 180 && imgValueLabelRotationDegrees >= 90 || imgValueLabelRotationDegrees >= -180 && imgValueLabelRotationDegrees <= -90 ? imgValueLabelRotationDegrees - 180 : imgValueLabelRotationDegrees, ref imgValuerealLabel);
-
-			m_imgValueLabelSize.Width += 10;
-			m_imgValueLabelSize.Height += 4;
-
-			#region background Get label rectangle
-
-			SizeFloat textSizeGet = m_imgValueLabelSize;
-			// The background polygon is 4 px larger than the padded label on each dimension.
-			textSizeGet.Width += 4;
-			textSizeGet.Height += 4;
-			Vector2[] rectPointsWithoutTranslation = GetPolygonXYForRotatedLabel(textSizeGet, imgValueLabelRotationDegrees, m_imgValueLabelPosition);
-			// Corners 0 and 3 of the rotated box plus the anchor point form a triangle that joins
-			// the label to the curve.
-			renderingEngine.CreateUnmanagedRectangle(ref this.drawDataImgBackground, new PointFloat[3] {new PointFloat(){
-					X=rectPointsWithoutTranslation[0].X,Y=rectPointsWithoutTranslation[0].Y
-			},
-			new PointFloat(){
-				X=rectPointsWithoutTranslation[3].X,Y=rectPointsWithoutTranslation[3].Y
-			}
-			,
-			new PointFloat(){
-				X=dotPoints.X,Y=dotPoints.Y
-			}
-			},m_Configure.m_ImgBorderColor, true);
-
-			#endregion
+            // This is the right edge of the grid on the horizontal line through the center,
+            // measured without any label alignment offset.
+            PointFloat m_WithoutPAC = new PointFloat(axis.m_drawCenter.X + (float)axis.m_dGridDiameterMax / 2, axis.m_drawCenter.Y); //without preceding alignment correction
+            PointFloat m_PointTest = axis.ValueToCoord(new PointSmith(x, zeroZeroValue.m_Img, null), false).ToPointFloatRD();
+            // r is the pixel distance from the real value's point to the right grid edge, which is
+            // the diameter of the guide circle for that real value.
+            double r = GetDistanceTwoPoints(m_PointTest, m_WithoutPAC);
 
 
+            PointFloat[] unUsedPoints = null;
+            RectangleRD BloomingBoxUnused = new RectangleRD();
+            PointSmith pstest = axis.CoordToValue((new PointFloat(m_PointTest.X, axis.m_drawCenter.X - (axis.m_drawCenter.X - m_PointTest.X))).ToChartType(), false);
+            axis.ValueToCoord(pstest, false).ToPointFloatRD();
+            // This is the midpoint between the real label position and the right grid edge, used
+            // as the circle center. For example, with the label at X 600 and the edge at X 700,
+            // the center is 600 - (600 - 700) / 2 = 650, and for r = 100 the radius r/2 = 50 spans
+            // 600 to 700.
+            double r2 = (this.pfRealTextLocation.X - ((this.pfRealTextLocation.X - m_WithoutPAC.X) / 2));
+            PointFloat locationRe = new PointFloat((float)r2, axis.m_drawCenter.Y); 
+            // Full circle from 0 to 2π. The point list and bounding box outputs are not read
+            // afterwards.
+            renderingEngine.MakeArcSectorDrawData(locationRe, 0, 2 * Math.PI, 0, 0, r/2, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_dWidth, false,
+          (LinePattern)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref unUsedPoints, ref BloomingBoxUnused, ref m_ddSmithAxisLineReal);
+            #endregion
 
-			renderingEngine.CreateLine(nextPointXaxis, 0, 2 * Math.PI, 0, 0, lenghtL / 2, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_dWidth, false, (PatternRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref xyData1, ref tmp_RectRD1, ref m_drawDataImgLine);
+            #region Img part.
+            // This finds the imaginary-axis value for a point far beyond the right grid edge: 400
+            // px plus half the label width. ImgTextSize here still holds the size measured on the
+            // previous update, and is zero on the first one.
+            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_drawCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_drawCenter.Y)).ToChartType(), false).m_Img,  y, null);
+            pfImgTextLocation = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
+            PointFloat pfImg = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
 
 
-			RectangleRD panelRect = AxisCursor.m_viewSmith.m_rectPanel;
-			DrawData labelDataXXX = null;
-			double subTickKXXX = 0;
-			PointFloat labelLocKXXX = new PointFloat();
-			// CreateLines writes to m_drawDataImgLine through an out parameter, replacing the
-			// circle created with CreateLine just above without disposing it.
-			sA.CreateLines(polGetDistAxis.m_dValue, AxisSmith.SegmentState.Normal, m_Configure.m_ImgLineStyle, new HookedLines("S11", 12), (ColorRD)System.Windows.Media.Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255), panelRect, radius, out m_drawDataImgLine, out labelDataXXX, ref subTickKXXX, out labelLocKXXX);
-		}
+            string text2;
+            if (m_chart.ViewSmith.m_Axis.ShowAbsoluteValues)
+            {
+                // "j" and "Ω" are literal characters in the format. For example -3.2 becomes
+                // "-j3.20Ω", with the sign placed before the j.
+                text2 = y.ToString("j0.00" + "Ω");
+            }
+            else
+            {
+                double valueNorm2 = m_chart.ViewSmith.m_Axis.AbsToNorm(y);
+                text2 = valueNorm2.ToString("j0.00" + "Ω");
+            }
+            RectangleRD measuredSizeImg = m_chart.amxcp(text2, GetFont());
+            ImgTextSize = measuredSizeImg.Size;
+            imgTextPosPSmith.Normalize(m_chart.ViewSmith.m_Axis.m_dRefValue);
+            // This is the label's angle around the grid center in degrees. Y is negated because
+            // screen Y grows downward, so an angle of 90 points up.
+            ImgCorrected = ChartExtensions.RadToDeg(Math.Atan2(((float)(-1.0f) * (pfImgTextLocation.Y - axis.m_drawCenter.Y)), (pfImgTextLocation.X - axis.m_drawCenter.X)));
+            // The label is pushed further out along that angle by 40 px plus half its width. For
+            // example, a 60 px wide text moves 70 px outward from the grid point.
+            double calulcatedDistance = 40 + (float)(measuredSizeImg.Size.Width / 2);
+            pfImgTextLocation.X += (float)(calulcatedDistance * Math.Cos(ChartExtensions.DegToRad(ImgCorrected)));
+            pfImgTextLocation.Y -= (float)(calulcatedDistance * Math.Sin(ChartExtensions.DegToRad(ImgCorrected)));
+            // Angles from 90 to 180 and from -180 to -90 are turned by 180 degrees so the text
+            // never reads upside down. For example, 135 is drawn at -45.
+            ImgText = new BatchTextDrawItem(this, null, text2, pfImgTextLocation, GetFont(),
+                m_Configure.m_bImgLabelDynamicColor ? TextColor : m_Configure.m_ImgLabelForeground, Alignment.Center, Alignment.Center, ImgCorrected <= 180 && ImgCorrected >= 90 || ImgCorrected >= -180 && ImgCorrected <= -90 ? (ImgCorrected -180) : ImgCorrected, ref measuredSizeImg);
+            // The box grows only after the text item is built, so the text keeps its measured size
+            // and only the box gets the padding.
+            ImgTextSize.Width += 10f;
+            ImgTextSize.Height += 4f;
+
+            // The pointer base is taken from a box 4 px larger than the label box, so the triangle
+            // starts just outside the drawn border.
+            SizeFloat secondmeasuredSize = ImgTextSize;
+            secondmeasuredSize.Width += 4;
+            secondmeasuredSize.Height += 4;
+            // Corners come back in the order top-left, top-right, bottom-right, bottom-left before
+            // rotation. Corners 0 and 3 form the box side facing the grid, and the third triangle
+            // point is the unshifted grid position, so the triangle points from the label to the
+            // axis.
+            SharpDX.Vector2[] calculatedPointsWorksGoodForImg = GetPolygonXYForRotatedLabel(secondmeasuredSize, ImgCorrected, pfImgTextLocation);
+
+            renderingEngine.MakeTriangleDrawData(ref m_ddSmithAxisIndicatorImg, new PointFloat[] { new PointFloat() { X = calculatedPointsWorksGoodForImg[0].X, Y = calculatedPointsWorksGoodForImg[0].Y},
+                new PointFloat(){ X = calculatedPointsWorksGoodForImg[3].X,Y = calculatedPointsWorksGoodForImg[3].Y},
+                new PointFloat(){X = pfImg.X, Y = pfImg.Y}},
+                m_Configure.m_ImgBorderColor, true);
+
+            // Same circle as the real one, but with the imaginary line style.
+            renderingEngine.MakeArcSectorDrawData(locationRe, 0, 2 * Math.PI, 0, 0, r / 2, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_dWidth, false,
+            (LinePattern)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref unUsedPoints, ref BloomingBoxUnused, ref m_ddSmithAxisLineImg);
+
+            #endregion
+            #region AxisLineImg
+            RectangleRD rectangleRD = m_chart.m_viewSmith.m_rectfMarginArea;
+            BatchTextDrawItem batchTextDrawItem = null;
+            double rotationAngle = 0;
+
+            // The out parameter replaces m_ddSmithAxisLineImg built above, so the imaginary line
+            // drawn in Render is the grid arc for the normalised imaginary value. The text item,
+            // angle and point outputs are not used.
+            axis.MakeGridDrawDataint(imgTextPosPSmith.m_Img, AxisSmith.AxisDirection.Img, m_Configure.m_ImgLineStyle, new SharedFont("comic saints", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), rectangleRD, maxDiameter, out m_ddSmithAxisLineImg, out batchTextDrawItem, ref rotationAngle, out PointFloat pftest);
+            #endregion
+
+        }
 
 		internal override PointFloat TrackPosition(IRenderingEngine renderingEngine, PointFloat mouseLocation, bool bForceUIUpdate)
 		{
-			if(m_mouseEventState==null)
-			{
-				// The state can be null after DisposeChildren, so it is created again on demand.
-				m_mouseEventState = new MouseEventState();
-			}
+            
+            if (m_dataCursorItems == null)
+            {
+                m_dataCursorItems = new DataCursorItemsSmith();
+            }
 
-			IList<IDataCursor<PointDouble3D>> searchableData = new List<IDataCursor<PointDouble3D>>();
+            // Only series with cursor tracking enabled take part in the nearest-point search.
+            IList<IDataCursor<PointDouble3D>> list = new List<IDataCursor<PointDouble3D>>();
 
-			PointLineSeriesSmithCollection m_Seriesittp = AxisCursor.ViewSmith.PointLineSeries;
+            Views.ViewSmith.PointLineSeriesSmithCollection collection = m_chart.ViewSmith.PointLineSeries;
+            // The table is cleared on every update so it only ever lists the series at the current
+            // nearest point.
+            m_results.ClearEntries();
+            for ( int i = 0; i < collection.Count; i++)
+            {
+                IDataCursor<PointDouble3D> iseries = collection[i];
+                if (iseries != null && collection[i].m_bEnableCursorTracking == true)
+                {
+                    list.Add(iseries);
 
-			// The result table is notified before the search so it can refresh for this mouse
-			// move.
-			m_results.TrackPosition();
+                }
+            }
 
-			foreach (PointLineSeriesSmith series in m_Seriesittp)
-			{
-				IDataCursor<PointDouble3D> cursor = series as IDataCursor<PointDouble3D>;
-				// Only series that implement IDataCursor and have tracking enabled take part in
-				// the search.
-				if (cursor != null && series.m_bEnableCursorTracking)
-				{
-					searchableData.Add(cursor);
-				}
-			}
+            // Starting from MaxValue means the first series with a non-NaN nearest point is always
+            // taken.
+            float NearestDistance = float.MaxValue;
+            PointFloat NearestPoint = new PointFloat(float.NaN, float.NaN);
+            m_dataCursorItems.m_refAttachedSeries = null;
+            PointDouble3D NearestDataPoint = new PointDouble3D(double.NaN, double.NaN, double.NaN);
+            List<IDataCursor<PointDouble3D>> nearbyPointsList = new List<IDataCursor<PointDouble3D>>();
+            nearbyPointsList.Clear();
 
+            foreach (IDataCursor<PointDouble3D> iseries in list)
+            {
+                #region testing the closest data point
+                PointDouble3D CurrentDataPoint = iseries.findNearestSourcePoint(mouseLocation.ToChartType(), this, out ElvaRo.WPF.ChartingMVVM.PointFloat CurrentPointChart, out float Distance);//Keeps the values for the closest items to the mouse
+                PointFloat CurrentPoint = CurrentPointChart.ToRenderType();
+                if (!CurrentPoint.IsNaN)
+                {
+                    float colorIndex = float.NaN;
+                    // The distance returned by the series is replaced by a relative distance, so
+                    // all series are compared on the same measure.
+                    Distance = MathRoutines.RelativeDistanceOfPoints(CurrentPoint, mouseLocation);
+                    if (Distance <= NearestDistance)
+                    {
+                        // On a tie in distance, the series is added to the nearby list only when
+                        // it lands on the same data values. The last such series becomes
+                        // ClosestItem.
+                        if (Distance == NearestDistance)
+                        {
+                            #region When distance is the same
 
-			// Starting at float.MaxValue makes the first valid hit always win. If no series yields
-			// a pixel coordinate, nearestPointGet stays NaN and no marker or crosshair is drawn.
-			float findDistancePixel = float.MaxValue;
-			PointFloat nearestPointGet = new PointFloat(float.NaN, float.NaN);
+                            if ((CurrentDataPoint.X == NearestDataPoint.X) && (CurrentDataPoint.Y == NearestDataPoint.Y))
+                            {
+                                nearbyPointsList.Add(iseries);
 
-			// The target is cleared before each search, so DrawAxisIndicator frees its geometry
-			// when nothing is hit.
-			m_mouseEventState.m_targetSeries = null;
+                                NearestDistance = Distance;
+                                NearestPoint = CurrentPoint;
+                                m_dataCursorItems.ClosestDataPoint.X = CurrentDataPoint.X;
+                                m_dataCursorItems.ClosestDataPoint.Y = CurrentDataPoint.Y;
+                                if (!Single.IsNaN(colorIndex))
+                                {
+                                    m_dataCursorItems.ClosestDataPoint.Z = colorIndex;
+                                }
+                                else
+                                {
+                                    m_dataCursorItems.ClosestDataPoint.Z = -1;
+                                }
+                                m_dataCursorItems.ClosestDataPoint.Tag = CurrentDataPoint.Tag;
+                                m_dataCursorItems.m_refAttachedSeries = iseries as PointLineSeriesSmith;
+                            }
+                            else
+                            {
+                                #region compatibility for the isines and cosinus values errors
+                                // Values computed through trigonometry can differ slightly for the
+                                // same point. Here both differences must be under 1e-6 (log10
+                                // below -6) to count as the same point. A difference of zero gives
+                                // negative infinity and also passes.
+                                double diffX = CurrentDataPoint.X - NearestDataPoint.X;
+                                double diffY = CurrentDataPoint.Y - NearestDataPoint.Y;
+                                if (diffX < 0) diffX *= -1;
+                                if (diffY < 0) diffY *= -1;
+                                double logXdiff = Math.Log10(diffX);
+                                double logYdiff = Math.Log10(diffY);
+                                if ((logXdiff < -6) && (logYdiff < -6))
+                                {
+                                    nearbyPointsList.Add(iseries);
 
-			PointDouble3D nearestPointCoordinatesInSeriesCoordinates = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-
-			List<IDataCursor<PointDouble3D>> pointsGet = new List<IDataCursor<PointDouble3D>>();
-
-			pointsGet.Clear();
-			foreach (var series in searchableData)
-			{
-				PointDouble3D cord;
-				PointFloat m_coordPixelG;
-
-				// Convert mouse position to coordinate space of the series
-				cord = series.MouseLocationToCoordinates(mouseLocation, this, out m_coordPixelG, out float fxxx);
-
-				if (!m_coordPixelG.IsNaN)
-				{
-					// tempMouseCoord is never assigned, so Z always falls through to -1 in the
-					// branches below.
-					float tempMouseCoord = float.NaN;
-
-					// The distance from the mouse is recomputed here with GetDistanceYAxis,
-					// replacing the value the series returned in fxxx, so every series is ranked
-					// by the same measure.
-					fxxx = MathRoutines.GetDistanceYAxis(m_coordPixelG, mouseLocation);
-
-					// Ties are kept as well as strict improvements, so several series that share
-					// the nearest point all reach ProcessMouseLocationData and the result table.
-					if (fxxx <= findDistancePixel)
-					{
-						if (fxxx == findDistancePixel)
-						{
-							// An exact tie only joins the set when its value matches the current
-							// nearest value; the reference coordinates are not updated, so later
-							// ties are still compared against the first winner.
-							if (cord.X == nearestPointCoordinatesInSeriesCoordinates.X && cord.Y == nearestPointCoordinatesInSeriesCoordinates.Y)
-							{
-								pointsGet.Add(series);
-								findDistancePixel = fxxx;
-								nearestPointGet = m_coordPixelG;
-								m_mouseEventState.m_coordData.X = cord.X;
-								m_mouseEventState.m_coordData.Y = cord.Y;
-								if (!float.IsNaN(tempMouseCoord)) m_mouseEventState.m_coordData.Z = tempMouseCoord;
-								else m_mouseEventState.m_coordData.Z = -1;
-								m_mouseEventState.m_coordData.Tag = cord.Tag;
-								m_mouseEventState.m_targetSeries = series as PointLineSeriesSmith;
-							}
-							else
-							{
-								double KXX = cord.X - nearestPointCoordinatesInSeriesCoordinates.X;
-								double KXY = cord.Y - nearestPointCoordinatesInSeriesCoordinates.Y;
-								if (KXX < 0)
-								{
-									KXX = -KXX;
-								}
-								if (KXY < 0)
-								{
-									KXY = -KXY;
-								}
-								{
-
-
-									// Both differences below 1e-6 (Log10 less than -6) count as
-									// the same point. A difference of zero gives negative
-									// infinity, which also passes. Example: differences of 5e-7
-									// and 2e-8 give about -6.3 and -7.7, so the series is added.
-									double resultXxx = Math.Log10(KXX);
-									double resultXY = Math.Log10(KXY);
-
-									if (resultXxx < -6 && resultXY < -6)
-									{
-										pointsGet.Add(series);
-										findDistancePixel = fxxx;
-										nearestPointGet = m_coordPixelG;
-										m_mouseEventState.m_coordData.X = cord.X;
-										m_mouseEventState.m_coordData.Y = cord.Y;
-										if (!float.IsNaN(tempMouseCoord)) m_mouseEventState.m_coordData.Z = tempMouseCoord;
-										else m_mouseEventState.m_coordData.Z = -1;
-										m_mouseEventState.m_coordData.Tag = cord.Tag;
-										m_mouseEventState.m_targetSeries = series as PointLineSeriesSmith;
-									}
-								}
-							}
-						}
-						else
-						{
-							// A strictly closer hit starts a new set; earlier ties are dropped and
-							// this series becomes the reference for the comparisons that follow.
-							pointsGet.Clear();
-							nearestPointGet = m_coordPixelG;
-							findDistancePixel = fxxx;
-							nearestPointCoordinatesInSeriesCoordinates = cord;
-							pointsGet.Add(series);
-							m_mouseEventState.m_coordData.X = nearestPointCoordinatesInSeriesCoordinates.X;
-							m_mouseEventState.m_coordData.Y = nearestPointCoordinatesInSeriesCoordinates.Y;
-							if (!float.IsNaN(tempMouseCoord)) m_mouseEventState.m_coordData.Z = tempMouseCoord;
-							else m_mouseEventState.m_coordData.Z = -1;
-							m_mouseEventState.m_coordData.Tag = cord.Tag;
+                                    NearestDistance = Distance;
+                                    NearestPoint = CurrentPoint;
+                                    m_dataCursorItems.ClosestDataPoint.X = CurrentDataPoint.X;
+                                    m_dataCursorItems.ClosestDataPoint.Y = CurrentDataPoint.Y;
+                                    if (!Single.IsNaN(colorIndex))
+                                    {
+                                        m_dataCursorItems.ClosestDataPoint.Z = colorIndex;
+                                    }
+                                    else
+                                    {
+                                        m_dataCursorItems.ClosestDataPoint.Z = -1;
+                                    }
+                                    m_dataCursorItems.ClosestDataPoint.Tag = CurrentDataPoint.Tag;
+                                    m_dataCursorItems.m_refAttachedSeries = iseries as PointLineSeriesSmith;
+                                }
+                                #endregion
+                            }
+                            #endregion
+                        }
+                        else
+                        {
+                            // A strictly closer point starts a new nearby list, so only series at
+                            // the nearest distance remain in it.
+                            nearbyPointsList.Clear();
+                            NearestPoint = CurrentPoint;
+                            NearestDistance = Distance;
+                            NearestDataPoint = CurrentDataPoint;//closest dataPoint
+                            nearbyPointsList.Add(iseries);
+                            m_dataCursorItems.ClosestDataPoint.X = NearestDataPoint.X;
+                            m_dataCursorItems.ClosestDataPoint.Y = NearestDataPoint.Y;
+                            if (!Single.IsNaN(colorIndex))
+                            {
+                                m_dataCursorItems.ClosestDataPoint.Z = colorIndex;
+                            }
+                            else
+                            {
+                                m_dataCursorItems.ClosestDataPoint.Z = -1;
+                            }
+                            m_dataCursorItems.ClosestDataPoint.Tag = CurrentDataPoint.Tag;
+                            m_dataCursorItems.m_refAttachedSeries = iseries as PointLineSeriesSmith;
+                        }
+                    }
+                }
+                #endregion
+            }
+            // Every series sharing the nearest point gets its values written to the result table.
+            foreach (var sData in nearbyPointsList)
+            {
+                if (sData as PointLineSeriesSmith != null)
+                    ProcessMouseLocationData((PointLineSeriesSmith)sData);
+            }
 
 
-							m_mouseEventState.m_targetSeries = series as PointLineSeriesSmith;
-						}
-					}
-				}
-			}
+            #region tracking point
+            // A NaN X means no tracked series gave a point, so the tracking point and table
+            // drawing are skipped.
+            if (!Single.IsNaN(NearestPoint.X))
+            {
+                if (m_bShowTrackingPoint)
+                {
+                    PrepareTrackingPoint(renderingEngine, NearestPoint);//Trackingpoint
+                }
+                PrepareResultTable(renderingEngine, NearestPoint);
+            }
+            #endregion
+            // This is called even when nothing was found. UpdateData then sees a null ClosestItem
+            // and releases the indicator draw data.
+            DrawAxisIndicator(renderingEngine, NearestPoint);
 
-			foreach (var test in pointsGet)
-			{
-				if (test is PointLineSeriesSmith selected)
-				{
-					ProcessMouseLocationData(selected);
-				}
-			}
-
-			if (!float.IsNaN(nearestPointGet.X))
-			{
-				if (m_bShowTrackingPoint) DrawMarker(renderingEngine, nearestPointGet);
-
-				DrawCrossHair(renderingEngine, nearestPointGet);
-			}
-
-			// This runs even when no point was found, so the indicator geometry can be released in
-			// that case.
-			DrawAxisIndicator(renderingEngine, nearestPointGet);
-
-			return nearestPointGet;
-		}
+            // Callers get NaN coordinates when no point was found.
+            return NearestPoint;
+        }
 		void ProcessMouseLocationData(PointLineSeriesSmith selected)
 		{
-			// Nothing is written unless the result table is turned on. Each selected series adds
-			// two rows, real then imaginary.
-			if (selected == null || !m_bShowResultTable) return;
-
-
-			List<string> valueStrings = new List<string>();
-
-			string seriesName = null;
-			seriesName = selected.Title.Text;
-			
-			if(selected.PointsVisible || selected.LineVisible)
-			{
-				valueStrings.Clear();
-
-				// The table follows the same absolute or normalized choice as the axis labels.
-				if(AxisCursor.ViewSmith.m_Axis.ShowAbsoluteValues)
-				{
-					valueStrings.Add(m_mouseEventState.m_coordData.X.ToString());
-
-					AddResultRow(selected, seriesName, "Réel", valueStrings);
-					valueStrings.Clear();
-					valueStrings.Add(m_mouseEventState.m_coordData.Y.ToString());
-					
-					AddResultRow(selected, seriesName, "Img", valueStrings);
-				}
-				else
-				{
-					
-					valueStrings.Add(AxisCursor.ViewSmith.m_Axis.AbsToNorm(m_mouseEventState.m_coordData.X).ToString());
-
-					AddResultRow(selected, seriesName, "Réel", valueStrings);
-					valueStrings.Clear();
-					valueStrings.Add(AxisCursor.ViewSmith.m_Axis.AbsToNorm(m_mouseEventState.m_coordData.Y).ToString());
-					
-					AddResultRow(selected, seriesName, "Img", valueStrings);
-				}
-			}
-		}
+            // The values written are those of the shared nearest point, so every series in the
+            // nearby list shows the same numbers.
+            if (selected != null && m_bShowResultTable == true)
+            {
+                List<string> resultList = new List<string>();
+                PointLineSeriesSmith line = selected;
+                String m_strSeriesName = line.Title.Text;
+                if (line.PointsVisible || line.LineVisible)
+                {
+                    resultList.Clear();
+                    if (m_chart.ViewSmith.m_Axis.ShowAbsoluteValues)
+                    {
+                        resultList.Add(m_dataCursorItems.ClosestDataPoint.X.ToString());
+                        AddResultRow(selected, m_strSeriesName, "RealValue", resultList);
+                        resultList.Clear();
+                        resultList.Add(m_dataCursorItems.ClosestDataPoint.Y.ToString());
+                        AddResultRow(selected, m_strSeriesName, "ImgaginaryValue", resultList);
+                    }
+                    else
+                    {
+                        resultList.Add(m_chart.ViewSmith.m_Axis.AbsToNorm(m_dataCursorItems.ClosestDataPoint.X).ToString());
+                        AddResultRow(selected, m_strSeriesName, "RealValue", resultList);
+                        resultList.Clear();
+                        resultList.Add(m_chart.ViewSmith.m_Axis.AbsToNorm(m_dataCursorItems.ClosestDataPoint.Y).ToString());
+                        AddResultRow(selected, m_strSeriesName, "ImgaginaryValue", resultList);
+                    }
+                }
+            }
+        }
 
 		#region GetPolygonXYForRotatedLabel
 		internal double GetDistanceTwoPoints(PointFloat pointA, PointFloat pointB)
 		{
-			double horizlength = Math.Abs(pointA.X - pointB.X);
-			double vertLength  = Math.Abs(pointA.Y - pointB.Y);
-			return Math.Sqrt(horizlength * horizlength + vertLength * vertLength);
-		}
+            double diffX = Math.Abs(pointA.X - pointB.X);
+            double diffY = Math.Abs(pointA.Y - pointB.Y);
+            return Math.Sqrt(((diffX) * (diffX)) + ((diffY) * (diffY)));
+        }
 		internal Vector2[] GetPolygonXYForRotatedLabel(SizeFloat size, double labelRotation, PointFloat location)
 		{
-			float width = size.Width;
-			float height = size.Height;
+            var w = size.Width;
+            var h = size.Height;
+            // The labelRotation is negated because the label angles are counted counterclockwise with Y
+            // up, while the matrix rotates in screen coordinates where Y grows downward.
+            float radian = -(float)(((Math.PI / 180.0) * labelRotation));
+            var origin = new SharpDX.Vector2(location.X, location.Y);
+            SharpDX.Vector2[] p =
 
-			// The angle is negated to turn screen-space degrees, where positive is
-			// counter-clockwise, into the rotation that Matrix.RotationZ expects in Y-down pixel
-			// space.
-			float radianRotation = -(float)(Math.PI / 180 * labelRotation);
-
-			Vector2 movementVec = new Vector2(location.X, location.Y);
-
-			// First determine rectangle around the target, the rotate it.
-			Vector2[] rect = new Vector2[4];
-
-			// Top-left
-			rect[0].X = -0.5f * (float)width;
-			rect[0].Y = -0.5f * (float)height;
-
-			// Top-right
-			rect[1].X = 0.5f * (float)width;
-			rect[1].Y = -0.5f * (float)height;
-
-			// Bottom-right
-			rect[2].X = 0.5f * (float)width;
-			rect[2].Y = 0.5f * (float)height;
-
-			// Bottom-left
-			rect[3].X = -0.5f * (float)width;
-			rect[3].Y = 0.5f * (float)height;
-
-			// Then rotate
-			SharpDX.Matrix rotationMatrix = SharpDX.Matrix.RotationZ(radianRotation) * SharpDX.Matrix.Translation(movementVec.X, movementVec.Y, 0);
-			// The transform is done in place on rect, so the returned corners are already in pixel
-			// coordinates.
-			Vector2.TransformCoordinate(rect, ref rotationMatrix, rect);
-
-
-			return rect;
-		}
+            new SharpDX.Vector2[4];
+            // Corners are built around the origin so that rotation turns the box about its center
+            // before it is moved to location.
+            p[0].X = -0.5f * w; p[0].Y = -0.5f * h;
+            p[1].X = 0.5f * w; p[1].Y = -0.5f * h;
+            p[2].X = 0.5f * w; p[2].Y = 0.5f * h;
+            p[3].X = -0.5f * w; p[3].Y = 0.5f * h;
+            SharpDX.Matrix rotationNtranslation = SharpDX.Matrix.RotationZ(radian) * SharpDX.Matrix.Translation(origin.X, origin.Y, 0);
+                SharpDX.Vector2.TransformCoordinate(p, ref rotationNtranslation, p);
+            return p;
+        }
 		#endregion
 
 		#region GetPointFloatColorValueAt
@@ -670,136 +631,83 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		/// <param name="renderingEngine">DXEngine interface</param>
 		internal override void Render(IRenderingEngine renderingEngine)
 		{
-			base.Render(renderingEngine);
-			if(m_bShowSmithAxisIndicator
-				&& this.m_mouseEventState.m_targetSeries != null
-				)
-			{
-				//Get real label colors:
-
-				ElvaRo.RenderingDefinitions.ColorRD realLabelBGColor;
-				if(this.m_Configure.m_bRealLabelDynamicColor)
-				{
-					// A dynamic background uses the series colour at alpha 100 of 255, roughly 40
-					// percent opacity, so the text on top stays readable.
-					realLabelBGColor = Utils.ToColorRD(System.Windows.Media.Color.FromArgb(100, this.realVallabelColor.R, this.realVallabelColor.G, this.realVallabelColor.B));
-				}
-				else
-				{
-					realLabelBGColor = this.m_Configure.m_RealLabelBackground;
-				}
-
-				//Get img label colors:
-
-				ElvaRo.RenderingDefinitions.ColorRD imgLabelBGColor;
-				if(this.m_Configure.m_bImgLabelDynamicColor)
-				{
-					// The imaginary background also takes realVallabelColor, because one series
-					// colour drives both labels.
-					imgLabelBGColor = Utils.ToColorRD(System.Windows.Media.Color.FromArgb(100, this.realVallabelColor.R, this.realVallabelColor.G, this.realVallabelColor.B));
-				}
-				else
-				{
-					imgLabelBGColor = this.m_Configure.m_ImgLabelBackground;
-				}
+            base.Render(renderingEngine);
 
 
+            // Labels and circles are drawn only while a closest item exists. The positions and
+            // texts used here are the ones stored by the last UpdateData.
+            if (m_bShowSmithAxisIndicator && m_dataCursorItems.m_refAttachedSeries != null)
+            {
+                ColorRD realStrokeColor = new ColorRD();
+                ColorRD imgStrokeColor = new ColorRD();
+                // With series color on, the box fill is the color chosen in UpdateData from the
+                // series color style. Otherwise the configured background is used.
+                if (m_Configure.m_bRealLabelDynamicColor)
+                {
+                    realStrokeColor = BackGroundColor;
+                }
+                else
+                {
+                    realStrokeColor = m_Configure.m_RealLabelBackground;
+                }
+                if (m_Configure.m_bImgLabelDynamicColor)
+                {
+                    imgStrokeColor = BackGroundColor;
+                }
+                else
+                {
+                    imgStrokeColor = m_Configure.m_ImgLabelBackground;
+                }
+                
 
-				if(ShowHaircrossLines)
-				{
-					// Axis indicaator(img Line):
-					if(m_Configure.m_bImgLineVisible)
-					{
-						renderingEngine.DrawUnmanagedData(this.m_drawDataImgLine);
-					}
-
-					// Axis indicator(real Line):
-					if(m_Configure.m_bRealLineVisible)
-					{
-						renderingEngine.DrawUnmanagedData(m_drawDataRealLine);
-					}
-
-				}
-
-				if(ShowLabels)
-				{
-					//Axis indicator(real back):
-					if(m_Configure.m_bRealLabelVisible)
-					{
-						// The box is anchored at its center (0.5, 0.5) and rotated with the label,
-						// so it sits under the text.
-						renderingEngine.DrawHookedText(
-							new PointFloat()
-							{ X=0.5f, Y=0.5f
-							}
-							, this.m_realValueLabelPosition
-							, this.m_realLabelSize
-							, realLabelBGColor
-							, realLabelBGColor
-							, SpecialSideOffset.Inner
-							, this.realValueLabelRotationDegrees
-							, SpecialLineLength.FromParent
-							, 2
-							, this.m_Configure.m_RealBorderColor
-							, this.m_Configure.m_RealBorderColor
-							);
-
-						// Axis indicaator real label:
-						renderingEngine.DrawUnmanagedTextHooked(this.m_drawDataRealLabel);
-					}
-
-					//Axis indicaator(img back):
-					if(m_Configure.m_bImgLabelVisible)
-					{
-						//Axis indicator(img back):
-						renderingEngine.DrawHookedText(
-							new PointFloat()
-							{ X=0.5f, Y=0.5f
-							}
-							, this.m_imgValueLabelPosition
-							, this.m_imgValueLabelSize
-							, imgLabelBGColor
-							, imgLabelBGColor
-							, SpecialSideOffset.Inner
-							, this.imgValueLabelRotationDegrees
-							, SpecialLineLength.FromParent
-							, 2
-							, this.m_Configure.m_ImgBorderColor
-							, this.m_Configure.m_ImgBorderColor
-							);
-
-
-						// Axis indicator img label:
-						renderingEngine.DrawUnmanagedTextHooked(this.m_drawDataImgLabel);
-
-						// Axis indicator img label background:
-						renderingEngine.DrawUnmanagedData(this.drawDataImgBackground);
-					}
-				}
-			}
-		}
+                if (this.ShowHaircrossLines)
+                {
+                    if (m_Configure.m_bImgLineVisible)
+                        renderingEngine.DrawWithDrawData(m_ddSmithAxisLineImg);
+                    if (m_Configure.m_bRealLineVisible)
+                        renderingEngine.DrawWithDrawData(m_ddSmithAxisLineReal);
+                }
+                
+                if (this.ShowLabels)
+                {
+                    if (m_Configure.m_bRealLabelVisible)
+                    {
+                        renderingEngine.DrawRotatedRectBordered(new PointFloat() { X = 0.5f, Y = 0.5f }, pfRealTextLocation, RealTextSize, realStrokeColor, realStrokeColor, Direction.Horizontal, Realcorrected, BorderType.Outer, 2, m_Configure.m_RealBorderColor, m_Configure.m_RealBorderColor);
+                        renderingEngine.DrawRotatedString(RealText);
+                    }
+                    if (m_Configure.m_bImgLabelVisible)
+                    {
+                        renderingEngine.DrawRotatedRectBordered(new PointFloat() { X = 0.5f, Y = 0.5f }, pfImgTextLocation, ImgTextSize, imgStrokeColor, imgStrokeColor, Direction.Horizontal, ImgCorrected, BorderType.Outer, 2, m_Configure.m_ImgBorderColor, m_Configure.m_ImgBorderColor);
+                        renderingEngine.DrawRotatedString(ImgText);
+                        renderingEngine.DrawWithDrawData(m_ddSmithAxisIndicatorImg);
+                    }
+                }
+            }
+        }
 		/// <summary>
 		/// Disposes all allocated unmanaged resources
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			if(disposing)
-			{
-				m_drawDataRealLine.NullSafeDispose();
-				drawDataImgBackground.NullSafeDispose();
-				m_drawDataImgLine.NullSafeDispose();
-				m_drawDataRealBackground.NullSafeDispose();
-			}
-
-			// The fields are nulled even when disposing is false, so a second dispose pass does
-			// not reach the same handles again.
-			m_drawDataRealLine = null;
-			drawDataImgBackground = null;
-			m_drawDataImgLine = null;
-			m_drawDataRealBackground = null;
-
-			base.Dispose(disposing);
-		}
+            if (disposing)
+            {
+                if (m_ddSmithAxisIndicatorReal != null)
+                    m_ddSmithAxisIndicatorReal.Dispose();
+                if (m_ddSmithAxisIndicatorImg != null)
+                    m_ddSmithAxisIndicatorImg.Dispose();
+                if (m_ddSmithAxisLineImg != null)
+                    m_ddSmithAxisLineImg.Dispose();
+                if (m_ddSmithAxisLineReal != null)
+                    m_ddSmithAxisLineReal.Dispose();
+            }
+            // The fields are nulled even when not disposing, so no later call reaches the same
+            // draw data again.
+            m_ddSmithAxisIndicatorReal = null;
+            m_ddSmithAxisIndicatorImg = null;
+            m_ddSmithAxisLineImg = null;
+            m_ddSmithAxisLineReal = null;
+            base.Dispose(disposing);
+        }
 
 		public override string ToString()
 		{
@@ -815,9 +723,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		/// either in axis value or pixel-coordinates.</returns>
 		public PointDouble3D GetImgAndReal()
 		{
-			return new PointDouble3D(this.m_mouseEventState.m_coordData.X, this.m_mouseEventState.m_coordData.Y, this.m_mouseEventState.m_coordData.Z, this.m_mouseEventState.m_coordData.Tag);
-
-		}
+            // This returns a new value holding the nearest point's X, Y, Z and Tag. With nothing
+            // found yet, these are the values left from the last search.
+            return new PointDouble3D(m_dataCursorItems.ClosestDataPoint.X, m_dataCursorItems.ClosestDataPoint.Y, m_dataCursorItems.ClosestDataPoint.Z, m_dataCursorItems.ClosestDataPoint.Tag);
+        }
 		#endregion
 		#region ShowSmithAxisIndicator
 		/// <summary>
@@ -844,9 +753,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		{
 			var dataCursor = (DataCursorSmith)d;
 			// A redraw is requested only when the stored flag really changes.
-			if(ChartNode.SetIfChanged<bool>(ref dataCursor.m_bShowSmithAxisIndicator, (bool)e.NewValue))
+			if(ChartNode.UpdateValue<bool>(ref dataCursor.m_bShowSmithAxisIndicator, (bool)e.NewValue))
 			{
-				dataCursor.ModifyPropertyValue(0, null);
+				dataCursor.InvalidateChart(0, null);
 			}
 		}
 		#endregion
@@ -878,7 +787,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 			if(e.NewValue!=e.OldValue)
 			{
 				dataCursor.m_Configure = (ConfigureSmith)e.NewValue;
-				dataCursor.ModifyPropertyValue(0, null);
+				dataCursor.InvalidateChart(0, null);
 			}
 		}
 		#endregion

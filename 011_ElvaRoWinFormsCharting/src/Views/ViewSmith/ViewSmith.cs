@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				// The proposed centre is converted from unit-circle coordinates to Smith values
 				// relative to the axis reference value, so handlers see the same units as
 				// ZoomCenter.
-				var newPp = m_Axis.CoordToValue(ChartExtensions.ConvertToFloat(newCenter.ToPointF()));
+				var newPp = m_Axis.anfgx(new PointFloat((float)newCenter.X, (float)newCenter.Y));
 				newPp.UpdateVector(m_Axis.m_dRefValue);
 				BeforePanningSmithEventArgs eventArgs = new BeforePanningSmithEventArgs
 				{
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		{
 			if (m_panned != null && m_Axis != null)
 			{
-				var oldPp = m_Axis.CoordToValue(ChartExtensions.ConvertToFloat(oldCenter.ToPointF()));
+				var oldPp = m_Axis.anfgx(new PointFloat((float)oldCenter.X, (float)oldCenter.Y));
 				oldPp.UpdateVector(m_Axis.m_dRefValue);
 				PannedSmithEventArgs eventArgs = new PannedSmithEventArgs
 				{
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				throw new ArgumentException("ViewSmith.TranslateCoordToValue");
 			}
 
-			var p2 = m_Axis.CoordToValue(ChartExtensions.ConvertToFloat(vPc.ToPointF()));
+			var p2 = m_Axis.anfgx(new PointFloat((float)vPc.X, (float)vPc.Y));
 			p2.UpdateVector(m_Axis.m_dRefValue);
 
 			// The value is copied into the existing instance so that anyone holding the ZoomCenter
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				{
 					if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
 					{
-						annotation.m_fill.m_bitmapFill.ReleaseBitmap();
+						annotation.m_fill.m_bitmapFill.ReleaseImage();
 					}
 				}
 			}
@@ -681,7 +681,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				{
 					if (marker.m_symbol != null)
 					{
-						marker.m_symbol.ReleaseBitmap();
+						marker.m_symbol.ReleaseGraphicsResources();
 					}
 				}
 			}
@@ -692,7 +692,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				{
 					if (series.m_title != null && series.m_title.m_fill != null && series.m_title.m_fill.m_bitmapFill != null)
 					{
-						series.m_title.m_fill.m_bitmapFill.ReleaseBitmap();
+						series.m_title.m_fill.m_bitmapFill.ReleaseImage();
 					}
 				}
 			}

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Default cursor line: the default cursor color and width 5.
             m_lineStyle = new LineStyle(this);
-            ChartTools.AssignColor(ref m_lineStyle.natja, InternalTools.GetDefaultColor(DefaultColors.LineSeriesCursor), ref m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyle.natja, ChartExtensions.ColorToRD(DefaultColors.LineSeriesCursor), ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = (5);
         }
 
@@ -356,10 +356,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									hitFound = true;
 									// A changed hit index marks the position as changed even if
 									// the snapped X value stays the same.
-									if (lineSeries.m_iHitResultCacheDataIndex != tmpRes.MinIndex)
+									if (lineSeries.m_iCursorPointIndex != tmpRes.MinIndex)
 									{
 										bChangedPosition = true;
-										lineSeries.m_iHitResultCacheDataIndex = tmpRes.MinIndex;
+										lineSeries.m_iCursorPointIndex = tmpRes.MinIndex;
 									}
 
 									// Distance in pixels between the mouse and the nearest data

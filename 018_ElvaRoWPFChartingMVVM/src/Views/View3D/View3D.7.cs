@@ -655,15 +655,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             double value = axis.m_dMinimum + mult * (range / 100.0);
             // The counter is raised under the chart lock for exactly the duration of SetRange and
             // the log call. Every increment is paired with a decrement.
-            lock (m_chart.m_syncObject)
+            lock (m_chart.m_renderingStateLock)
             {
-                m_chart.m_iUIEventInteractionSync++;
+                m_chart.m_iBeginEndUpdateCount++;
             }
             axis.SetRange(value, value + range);
             axis.CheckAndRestoreAxisRangeOnPan(minBefore, maxBefore);
-            lock (m_chart.m_syncObject)
+            lock (m_chart.m_renderingStateLock)
             {
-                m_chart.m_iUIEventInteractionSync--;
+                m_chart.m_iBeginEndUpdateCount--;
             }
         }
 
@@ -727,14 +727,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 // The sync counter is held raised only while SetRange runs, the same as in the pan
                 // path.
-                lock (m_chart.m_syncObject)
+                lock (m_chart.m_renderingStateLock)
                 {
-                    m_chart.m_iUIEventInteractionSync++;
+                    m_chart.m_iBeginEndUpdateCount++;
                 }
                 axis.SetRange(start, end);
-                lock (m_chart.m_syncObject)
+                lock (m_chart.m_renderingStateLock)
                 {
-                    m_chart.m_iUIEventInteractionSync--;
+                    m_chart.m_iBeginEndUpdateCount--;
                 }
             }
             else
@@ -749,9 +749,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 double endRange = startRange + magRange;
                 start = axis.GetLocationFor(startRange, magnitude);
                 end = axis.GetLocationFor(endRange, magnitude);
-                lock (m_chart.m_syncObject)
+                lock (m_chart.m_renderingStateLock)
                 {
-                    m_chart.m_iUIEventInteractionSync++;
+                    m_chart.m_iBeginEndUpdateCount++;
                 }
                 // A reversed axis gets its range swapped so that minimum and maximum keep the
                 // reversed orientation.
@@ -763,9 +763,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     axis.SetRange(end, start);
                 }
-                lock (m_chart.m_syncObject)
+                lock (m_chart.m_renderingStateLock)
                 {
-                    m_chart.m_iUIEventInteractionSync--;
+                    m_chart.m_iBeginEndUpdateCount--;
                 }
             }
         }

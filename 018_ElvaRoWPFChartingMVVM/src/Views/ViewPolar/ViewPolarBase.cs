@@ -1136,8 +1136,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // Drawing is suspended while SetRange runs so that the range change is drawn once. The
             // counter is only changed under syncObject, and every increment here is paired with
             // the decrement below.
-            lock (m_chart.syncObject)
-                m_chart.drawingCallsSuspensionCount++;
+            lock (m_chart.m_renderingStateLock)
+                m_chart.m_iBeginEndUpdateCount++;
 
             // coef is 1 at the inner circle and 0 at the outer circle, so the amplitude under the
             // cursor stays under the cursor. Example: range 0..100, zoom in gives a new span of
@@ -1150,8 +1150,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             axis.SetRange(amplitudeValue - axeI * (1 - coef), amplitudeValue + axeI * coef);
 
 
-            lock (m_chart.syncObject)
-                m_chart.drawingCallsSuspensionCount--;
+            lock (m_chart.m_renderingStateLock)
+                m_chart.m_iBeginEndUpdateCount--;
         }
 
         internal override ZoomPanOptionsRound GetZoomPanOptions()

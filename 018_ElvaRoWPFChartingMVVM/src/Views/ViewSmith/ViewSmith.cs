@@ -14,6 +14,7 @@ using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.Common.InternalExtensions;
 using View2D = ElvaRo.WPF.ChartingMVVM.Internal.ViewType;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
@@ -820,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 						// Points of clipped series that fall outside the plot circle do not widen
 						// the bounds.
-						if (serie.ClipInsideGraph && ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.DistanceSquared(dataPoint, zoomCenter) > radSquare)
+						if (serie.ClipInsideGraph && ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.DistanceSquared(dataPoint, zoomCenter.RDConv()) > radSquare)
 							continue;
 
 						if (bFirst)

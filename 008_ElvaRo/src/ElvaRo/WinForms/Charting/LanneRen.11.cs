@@ -832,7 +832,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
-                    titleTexts.AddRange(series.m_title.m_shadow.pchmz(item));
+                    titleTexts.AddRange(series.m_title.m_shadow.CreateShadowStackItems(item));
                     titleTexts.Add(item);
                     // The box is centred on the projected point. For example, point (300, 200)
                     // with size 80 x 20 gives a box at (260, 190), 80 x 20.

@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
 
 					// Shadow geometries are added before the title, so they come first in the
 					// list.
-					geometries.AddRange(series.m_title.m_shadow.pchmz(title_geom));
+					geometries.AddRange(series.m_title.m_shadow.CreateShadowStackItems(title_geom));
 					geometries.Add(title_geom);
 
 					m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);

@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             // Shadow entries go into the list ahead of the title text itself.
-            texts.AddRange(title.m_shadow.pchmz(text));
+            texts.AddRange(title.m_shadow.CreateShadowStackItems(text));
             texts.Add(text);
 
             // The frame is centred on where the text actually lands, not on the requested

@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							textHandle1.m_color = this.ibivs(title);
 						}
-						listTexts.AddRange(title.m_shadow.pchmz(textHandle1));
+						listTexts.AddRange(title.m_shadow.CreateShadowStackItems(textHandle1));
 						listTexts.Add(textHandle1);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.m_rectText.Width / 2f, titlePos.Y - title.m_rectText.Height / 2f, title.m_rectText.Width, title.m_rectText.Height);

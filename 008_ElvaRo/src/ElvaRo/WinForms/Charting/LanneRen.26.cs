@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
                 this.DrawRectFillRotatedBordered(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false, false);
                 // Shadow items are added to the list before the title text, so the text is drawn
                 // after them and on top.
-                list.AddRange( m_title.m_shadow.pchmz( titleText ) );
+                list.AddRange( m_title.m_shadow.CreateShadowStackItems( titleText ) );
                 // The highlight colour is only applied while the title is the view's asmbq object
                 // and highlighting is not None.
                 if (view != null && ((object) this.m_title == view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && this.m_title.m_mouseHighlight != Highlight.None)

@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting
 				textItem.m_color = this.ibivs(title);
 			}
 			// Shadow items are added before the text item, so they precede it in the list.
-			items.AddRange(title.m_shadow.pchmz(textItem));
+			items.AddRange(title.m_shadow.CreateShadowStackItems(textItem));
 			items.Add(textItem);
 			return textItem;
 		}
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				textItem.m_rectFTextMeasured = this.lmtgt(title.m_strTitleText, title.m_font);
 			}
-			items.AddRange(title.m_shadow.pchmz(textItem));
+			items.AddRange(title.m_shadow.CreateShadowStackItems(textItem));
 			items.Add(textItem);
 			return textItem;
 		}

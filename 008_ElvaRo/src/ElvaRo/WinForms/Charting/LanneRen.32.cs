@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting
 
 									if (serie.m_labelStyle.m_shadow != null)
 									{
-										GradientTextList.AddRange(serie.m_labelStyle.m_shadow.pchmz(TextPrimitive));
+										GradientTextList.AddRange(serie.m_labelStyle.m_shadow.CreateShadowStackItems(TextPrimitive));
 									}
 									GradientTextList.Add(TextPrimitive);
 

@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (marker.m_label.m_shadow != null)
 				{
-					labels.AddRange(marker.m_label.m_shadow.pchmz(labelRender));
+					labels.AddRange(marker.m_label.m_shadow.CreateShadowStackItems(labelRender));
 				}
 
 				labels.Add(labelRender);

@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
                             // is drawn over them.
                             if (series.m_labelStyle.m_shadow != null)
                             {
-                                textItems.AddRange(series.m_labelStyle.m_shadow.pchmz(textItem));
+                                textItems.AddRange(series.m_labelStyle.m_shadow.CreateShadowStackItems(textItem));
                             }
 
                             textItems.Add(textItem);

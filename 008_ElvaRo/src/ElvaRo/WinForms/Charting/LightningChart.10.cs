@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting
                                     var temp = new MapItemTitleTable(city, title, city.m_strName,
                                         new PointFloat(x, y), cityLabelStyle, title.m_textColor,
                                         Placement.NotAvailable, Placement.NotAvailable, title.m_dAngle,
-                                        ref city.cachedTitleSize, false);
+                                        ref city.m_rectSize, false);
 
                                     // The label size is measured once per city and cached. A drop
                                     // shadow widens it by the absolute shadow offsets: 40 by 12
@@ -456,26 +456,26 @@ namespace ElvaRo.WinForms.Charting
                                     if (city.hasEmptyTitleSize)
                                     {
                                         city.hasEmptyTitleSize = false;
-                                        city.cachedTitleSize = lmtgt(temp.m_fontFormat, temp.m_strText);
+                                        city.m_rectSize = lmtgt(temp.m_fontFormat, temp.m_strText);
                                         if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
                                         {
-                                            city.cachedTitleSize.Size = new SizeFloat(city.cachedTitleSize.Width + Math.Abs(title.m_shadow.m_offset.m_iX),
-                                                city.cachedTitleSize.Height + Math.Abs(title.m_shadow.m_offset.m_iY));
+                                            city.m_rectSize.Size = new SizeFloat(city.m_rectSize.Width + Math.Abs(title.m_shadow.m_offset.m_iX),
+                                                city.m_rectSize.Height + Math.Abs(title.m_shadow.m_offset.m_iY));
                                         }
                                         else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
                                         {
-                                            city.cachedTitleSize.Size = new SizeFloat(city.cachedTitleSize.Width + 2, city.cachedTitleSize.Height + 2);
+                                            city.m_rectSize.Size = new SizeFloat(city.m_rectSize.Width + 2, city.m_rectSize.Height + 2);
                                         }
 
-                                        temp.m_sizeFloat = city.cachedTitleSize;
+                                        temp.m_sizeFloat = city.m_rectSize;
                                     }
 
-                                    city.cachedTitleSize.Location = new PointFloat(0, 0);
-                                    city.cachedTitleSize.cqfdf(x - city.cachedTitleSize.Width / 2, y - city.cachedTitleSize.Height);
-                                    temp.m_ptOrigin.Y -= city.cachedTitleSize.Height / 2;
+                                    city.m_rectSize.Location = new PointFloat(0, 0);
+                                    city.m_rectSize.cqfdf(x - city.m_rectSize.Width / 2, y - city.m_rectSize.Height);
+                                    temp.m_ptOrigin.Y -= city.m_rectSize.Height / 2;
 
                                     this.lmtjw.Add(temp);
-                                    this.lmtjx.Add(city.cachedTitleSize);
+                                    this.lmtjx.Add(city.m_rectSize);
                                     this.lmtjy.Add(0);
                                     this.lmtjz.Add(title.m_shadow);
                                     this.lmtka.Add(i);
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting
 
                         var temp = new MapItemTitleTable(line, null, line.m_strName, labelRenderedPoint,
                             textStyle, textColor, Placement.NotAvailable, Placement.NotAvailable, textRenderedRotation,
-                            ref line.cachedTitleSize, false);
+                            ref line.naupg, false);
 
                         // ORed into the caller's flag, so once one line needs measuring, every
                         // later line in this layer is measured and the caller's flag stays set.
@@ -734,18 +734,18 @@ namespace ElvaRo.WinForms.Charting
                         if (titleSizeUpdateRequired)
                         {
                             line.hasEmptyTitleSize = false;
-                            line.cachedTitleSize = lmtgt(temp.m_fontFormat, temp.m_strText);
-                            temp.m_sizeFloat = line.cachedTitleSize;
+                            line.naupg = lmtgt(temp.m_fontFormat, temp.m_strText);
+                            temp.m_sizeFloat = line.naupg;
                         }
 
                         // The label rectangle is centred on the anchor and truncated to whole
                         // pixels.
-                        line.cachedTitleSize.Location = new PointFloat(0, 0);
-                        line.cachedTitleSize.cqfdf((int)(labelRenderedPoint.X - line.cachedTitleSize.Width / 2),
-                                                    (int)(labelRenderedPoint.Y - line.cachedTitleSize.Height / 2));
+                        line.naupg.Location = new PointFloat(0, 0);
+                        line.naupg.cqfdf((int)(labelRenderedPoint.X - line.naupg.Width / 2),
+                                                    (int)(labelRenderedPoint.Y - line.naupg.Height / 2));
 
                         lmtjw.Add(temp);
-                        lmtjx.Add(line.cachedTitleSize);
+                        lmtjx.Add(line.naupg);
                         lmtjy.Add(textRenderedRotation);
                         lmtjz.Add(formatting.m_shadow);
                         lmtka.Add(layerIndex);

@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting
 				// Shadow items are added ahead of the label item in the list.
 				if (marker.m_label.m_shadow != null)
 				{
-					items.AddRange(marker.m_label.m_shadow.pchmz(labelItem));
+					items.AddRange(marker.m_label.m_shadow.CreateShadowStackItems(labelItem));
 				}
 				items.Add(labelItem);
 

@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // Shadow items come before the title text in the list, so they are drawn beneath
                 // it when the list is drawn in order.
-                textItems.AddRange(m_title.m_shadow.pchmz(titleText));
+                textItems.AddRange(m_title.m_shadow.CreateShadowStackItems(titleText));
                 textItems.Add(titleText);
 
                 this.lmtlq.dyckv(textItems);

@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						SharedFont font = axis.m_miniScale.m_labelY.m_font;
 						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.m_rectText, false);
-						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
+						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.CreateShadowStackItems(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
 						// background box below uses this new size, centred on the point the item
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						SharedFont font = axis.m_miniScale.m_labelX.m_font;
 						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.m_rectText, false);
-						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
+						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.CreateShadowStackItems(item));
 						textItems.Add(item);
 						axis.m_miniScale.m_labelX.m_rectText = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.m_font);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);

@@ -501,7 +501,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.m_viewXY.m_autoLabelLocator.wuevf(m_title);
                 }
 
-                List<BatchTextDrawItem> shadowTexts = m_title.m_shadow.pchmz(titleText);
+                List<BatchTextDrawItem> shadowTexts = m_title.m_shadow.CreateShadowStackItems(titleText);
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {

@@ -20,6 +20,9 @@ namespace ElvaRo.WinForms.Charting.Titles
         internal int natzm;
         [NonSerialized]
         internal int natzn;
+        // Measured text size, cached by the chart and axis layout code; (-1, -1) until measured.
+        [NonSerialized]
+        internal SizeFloat natzw = new SizeFloat(-1, -1);
 
         /// <summary>
         /// Non-serialized state is rebuilt after deserialization: natzo goes back to (NaN, NaN),
@@ -29,6 +32,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         protected void OnDeserialized(StreamingContext context)
         {
             natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(double.NaN, double.NaN);
+            natzw = new SizeFloat(-1, -1);
             m_border.m_color1 = ChartExtensions.ColorToRD(m_border.m_color1UI);
             m_border.m_color2 = ChartExtensions.ColorToRD(m_border.m_color2UI);
             m_fill.m_color = ChartExtensions.ColorToRD(m_fill.m_colorUI);

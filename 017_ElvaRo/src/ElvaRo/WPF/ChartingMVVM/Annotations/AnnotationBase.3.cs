@@ -1,6 +1,7 @@
 using System;
 
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
@@ -152,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(topEdgeLeft.X, topEdgeLeft.Y), new PointFloat(topEdgeRight.X, topEdgeRight.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), segment.RDConv()))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -163,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(bottomEdgeLeft.X, bottomEdgeLeft.Y), new PointFloat(bottomEdgeRight.X, bottomEdgeRight.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), segment.RDConv()))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -174,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(leftEdgeTop.X, leftEdgeTop.Y), new PointFloat(leftEdgeBottom.X, leftEdgeBottom.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), segment.RDConv()))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -185,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(rightEdgeTop.X, rightEdgeTop.Y), new PointFloat(rightEdgeBottom.X, rightEdgeBottom.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), segment.RDConv()))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -196,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(topLeftArc);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arcPoints.RDConv()))
                     {
                         tipBegin = arcPoints[0];
                         // For a corner, the tip spans the whole arc, from its first point to its
@@ -210,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(bottomLeftArc);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arcPoints.RDConv()))
                     {
                         tipBegin = arcPoints[0];
                         tipEnd = arcPoints[arcLength - 1];
@@ -221,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(topRightArc);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arcPoints.RDConv()))
                     {
                         tipBegin = arcPoints[0];
                         tipEnd = arcPoints[arcLength - 1];
@@ -232,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] arcPoints = Tools2D.ConvertVector2ToPointFloatArray(bottomRightArc);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arcPoints.RDConv()))
                     {
                         tipBegin = arcPoints[0];
                         tipEnd = arcPoints[arcLength - 1];
@@ -247,9 +248,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // 50 or 50 to 75.
             if (bottomEdge || leftEdge || topEdge || rightEdge)
             {
-                PointFloat quarterPoint = ChartTools.SolvePointBetweenPoints(tipBegin, tipEnd, 0.25f);
-                PointFloat halfPoint = ChartTools.SolvePointBetweenPoints(tipBegin, tipEnd, 0.5f);
-                PointFloat threeQuarterPoint = ChartTools.SolvePointBetweenPoints(tipBegin, tipEnd, 0.75f);
+                PointFloat quarterPoint = ChartTools.SolvePointBetweenPointsSimple(tipBegin.RDConv(), tipEnd.RDConv(), 0.25f).RDConv();
+                PointFloat halfPoint = ChartTools.SolvePointBetweenPointsSimple(tipBegin.RDConv(), tipEnd.RDConv(), 0.5f).RDConv();
+                PointFloat threeQuarterPoint = ChartTools.SolvePointBetweenPointsSimple(tipBegin.RDConv(), tipEnd.RDConv(), 0.75f).RDConv();
                 float length1 = (target.X - quarterPoint.X) * (target.X - quarterPoint.X) + (target.Y - quarterPoint.Y) * (target.Y - quarterPoint.Y);
                 float length2 = (target.X - threeQuarterPoint.X) * (target.X - threeQuarterPoint.X) + (target.Y - threeQuarterPoint.Y) * (target.Y - threeQuarterPoint.Y);
                 if (length1 < length2)
@@ -478,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 Array.Resize<PointFloat>(ref fillVertices, vertexCount);
             }
-            m_chart.m_rd.MakeTriangleDrawData(ref fillContainer, fillVertices, m_iSelectionColor, true);
+            m_chart.m_rd.MakeTriangleDrawData(ref fillContainer, fillVertices.RDConv(), m_iSelectionColor, true);
             // The outline walks the shape clockwise on screen from the top-left arc and closes by
             // repeating its first point. By default it has 4 arcs of quarter + 1 points plus that
             // closing point, which is 4 * quarter + 5.

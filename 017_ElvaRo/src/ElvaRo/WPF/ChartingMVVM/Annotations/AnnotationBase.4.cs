@@ -1,6 +1,7 @@
 using System;
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
@@ -44,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[0].X, corners[0].Y), new PointFloat(corners[1].X, corners[1].Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -55,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[2].X, corners[2].Y), new PointFloat(corners[3].X, corners[3].Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -66,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[0].X, corners[0].Y), new PointFloat(corners[2].X, corners[2].Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -77,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[1].X, corners[1].Y), new PointFloat(corners[3].X, corners[3].Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -91,9 +92,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // wide and starts at 25 or at 50.
                 if (hitEdge23 || hitEdge02 || hitEdge01 || hitEdge13)
                 {
-                    PointFloat quarter = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.25f);
-                    PointFloat half = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.5f);
-                    PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.75f);
+                    PointFloat quarter = ChartTools.SolvePointBetweenPointsSimple(tipStart.RDConv(), tipEnd.RDConv(), 0.25f).RDConv();
+                    PointFloat half = ChartTools.SolvePointBetweenPointsSimple(tipStart.RDConv(), tipEnd.RDConv(), 0.5f).RDConv();
+                    PointFloat threeQuarters = ChartTools.SolvePointBetweenPointsSimple(tipStart.RDConv(), tipEnd.RDConv(), 0.75f).RDConv();
                     // These are squared distances. They are only compared with each other, so no
                     // square root is needed.
                     float quarterDistance = (this.m_pnRenderTargetCoord0.X - quarter.X) * (this.m_pnRenderTargetCoord0.X - quarter.X) + (this.m_pnRenderTargetCoord0.Y - quarter.Y) * (this.m_pnRenderTargetCoord0.Y - quarter.Y);
@@ -341,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(topEdgeLeft.X, topEdgeLeft.Y), new PointFloat(topEdgeRight.X, topEdgeRight.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -352,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(bottomEdgeLeft.X, bottomEdgeLeft.Y), new PointFloat(bottomEdgeRight.X, bottomEdgeRight.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -363,7 +364,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(leftEdgeTop.X, leftEdgeTop.Y), new PointFloat(leftEdgeBottom.X, leftEdgeBottom.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -374,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(rightEdgeTop.X, rightEdgeTop.Y), new PointFloat(rightEdgeBottom.X, rightEdgeBottom.Y) };
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), edge.RDConv()))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -388,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // from its first point to its last, and it is not narrowed the way straight
                     // edges are.
                     PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcTopLeft);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arc.RDConv()))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -399,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcBottomLeft);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arc.RDConv()))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -410,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcTopRight);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arc.RDConv()))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -421,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] arc = Tools2D.ConvertVector2ToPointFloatArray(arcBottomRight);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center.RDConv(), target.RDConv(), arc.RDConv()))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -433,9 +434,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             //
             if (hitBottom || hitLeft || hitTop || hitRight)
             {
-                PointFloat quarter = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.25f);
-                PointFloat half = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.5f);
-                PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.75f);
+                PointFloat quarter = ChartTools.SolvePointBetweenPointsSimple(tipStart.RDConv(), tipEnd.RDConv(), 0.25f).RDConv();
+                PointFloat half = ChartTools.SolvePointBetweenPointsSimple(tipStart.RDConv(), tipEnd.RDConv(), 0.5f).RDConv();
+                PointFloat threeQuarters = ChartTools.SolvePointBetweenPointsSimple(tipStart.RDConv(), tipEnd.RDConv(), 0.75f).RDConv();
                 float quarterDistance = (this.m_pnRenderTargetCoord0.X - quarter.X) * (this.m_pnRenderTargetCoord0.X - quarter.X) + (this.m_pnRenderTargetCoord0.Y - quarter.Y) * (this.m_pnRenderTargetCoord0.Y - quarter.Y);
                 float threeQuartersDistance = (this.m_pnRenderTargetCoord0.X - threeQuarters.X) * (this.m_pnRenderTargetCoord0.X - threeQuarters.X) + (this.m_pnRenderTargetCoord0.Y - threeQuarters.Y) * (this.m_pnRenderTargetCoord0.Y - threeQuarters.Y);
                 if (quarterDistance < threeQuartersDistance)

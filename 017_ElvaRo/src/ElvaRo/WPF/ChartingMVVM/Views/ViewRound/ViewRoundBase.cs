@@ -629,12 +629,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtyad(int startX, int startY, int stopX, int stopY)
 		{
-			lock (this.m_chart.mtutv)
+			lock (this.m_chart.m_renderingStateLock)
 			{
 				this.m_chart.m_iBeginEndUpdateCount++;
 			}
 			this.Zoom(startX, startY, stopX, stopY);
-			lock (this.m_chart.mtutv)
+			lock (this.m_chart.m_renderingStateLock)
 			{
 				this.m_chart.m_iBeginEndUpdateCount--;
 			}
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || factor!=this.m_dZoomScale)
 			{
-				lock (this.m_chart.mtutv)
+				lock (this.m_chart.m_renderingStateLock)
 				{
 					this.m_chart.m_iBeginEndUpdateCount++;
 				}
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.m_chart.mtutv)
+				lock (this.m_chart.m_renderingStateLock)
 				{
 					this.m_chart.m_iBeginEndUpdateCount--;
 				}
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || zoomScale!=this.m_dZoomScale)
 			{
-				lock (this.m_chart.mtutv)
+				lock (this.m_chart.m_renderingStateLock)
 				{
 					this.m_chart.m_iBeginEndUpdateCount++;
 				}
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.m_chart.mtutv)
+				lock (this.m_chart.m_renderingStateLock)
 				{
 					this.m_chart.m_iBeginEndUpdateCount--;
 				}
@@ -2259,7 +2259,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 						if (restore)
 						{
-							lock (this.m_chart.mtutv)
+							lock (this.m_chart.m_renderingStateLock)
 							{
 								this.m_chart.m_iBeginEndUpdateCount++;
 							}
@@ -2267,7 +2267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 							{
 								this.HandleViewChanged();
 							}
-							lock (this.m_chart.mtutv)
+							lock (this.m_chart.m_renderingStateLock)
 							{
 								this.m_chart.m_iBeginEndUpdateCount--;
 							}
