@@ -429,8 +429,8 @@ namespace ElvaRo.WinForms.Trader
                 _chart.MouseUp += chart_MouseUp;
                 _chart.ChartMessage += ChartMessageEvent;
 
-                // Blocking follows the main block flag from the start.
-                _blockAllDataUpdates = _mainBlockAllDataUpdates;
+                // The 1-year range button is the selected range button from the start.
+                _toolbarButton1 = _toolbarButton12;
 
                 _indicators = new ObservableCollection<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
 

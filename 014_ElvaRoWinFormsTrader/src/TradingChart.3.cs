@@ -141,22 +141,22 @@ namespace ElvaRo.WinForms.Trader
             if (e.Button == MouseButtons.Left)
             {
                 if (ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Pan)
-                    ZoomPanInitialize(e.Location);
+                    DetermineMousePanning(e.Location);
             }
             else if (e.Button == MouseButtons.Right)
             {
                 if (ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Pan)
-                    ZoomPanInitialize(e.Location);
-                // The right-button press position is kept as prevMouseP.
-                prevMouseP = e.Location;
+                    DetermineMousePanning(e.Location);
+                // The right-button press position is kept as _lastMousePosition.
+                _lastMousePosition = e.Location;
             }
         }
         private void chart_MouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
-                if(_panAmount)
-                    AddPanMarker();
+                if(_gestureCancelProcessing)
+                    ReturnOriginalMousePanning();
                 _chart.BeginUpdate();
                 foreach (DrawingTool tool in _drawingTools)
                 {
@@ -173,8 +173,8 @@ namespace ElvaRo.WinForms.Trader
             }
             else if (e.Button == MouseButtons.Right)
             {
-                if (_panAmount)
-                    AddPanMarker();
+                if (_gestureCancelProcessing)
+                    ReturnOriginalMousePanning();
             }
             // Any mouse release closes an open search box and time-range bar.
             if (_searchBarVisible)
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader
                     (indicator as SegmentIndicator).UpdateRemoveButtonPosition();
                 }
             }
-            HandleIndicatorClosingMessages();
+            SetTimeScaleLabelPadding();
             // Status sits 17 px from the left, one time-scale row above the bottom of the margins
             // rectangle.
             Status.LocationScreenCoords.SetValues(17, _chart.ViewXY.GetMarginsRect().Bottom - TimeScaleRowHeight);
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Trader
             if(_updateIndicatorsCloseButton)
             {
                 this._chart.BeginUpdate();
-                HandleIndicatorClosingMessages();
+                SetTimeScaleLabelPadding();
                 foreach (Indicator indicator in Indicators)
                 {
                     if (indicator is SegmentIndicator)
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Trader
         private void Chart_MarginsChanged(object sender, MarginsChangedEventArgs e)
         {
             _chart.BeginUpdate();
-            HandleIndicatorClosingMessages();
+            SetTimeScaleLabelPadding();
             foreach (Indicator indicator in Indicators)
             {
                 if (indicator is SegmentIndicator)
@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Trader
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
                     btn.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
                 }
-                RangeButtonCustom.IsChecked = false;
+                _toolbarButton1.IsChecked = false;
             }
         }
 
@@ -852,9 +852,9 @@ namespace ElvaRo.WinForms.Trader
             chartButton = true;
             // When the custom range button is active, its handler does the opening and no progress
             // is started here.
-            if(RangeButtonCustom.IsChecked)
+            if(_toolbarButton1.IsChecked)
             {
-                currentChart(RangeButtonCustom, null);
+                updateTimePeriod(_toolbarButton1, null);
                 return;
             }
             setDataFromMethod(Symbol, _startTime, _endTime);
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Trader
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
                     btn.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
                 }
-                RangeButtonCustom.IsChecked = false;
+                _toolbarButton1.IsChecked = false;
                 setDataFromMethod(Symbol, startTime, endTime);
             }
             else
@@ -904,9 +904,9 @@ namespace ElvaRo.WinForms.Trader
                 chartButton = true;
                 // Same branch as OpenSymbol: the custom range handler takes over when that button
                 // is active.
-                if (RangeButtonCustom.IsChecked)
+                if (_toolbarButton1.IsChecked)
                 {
-                    currentChart(RangeButtonCustom, null);
+                    updateTimePeriod(_toolbarButton1, null);
                     return;
                 }
                 setDataFromMethod(Symbol, _startTime, _endTime);

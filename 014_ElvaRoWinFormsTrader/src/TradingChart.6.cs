@@ -379,12 +379,12 @@ namespace ElvaRo.WinForms.Trader
             // off, the automatic span in auto mode, and 0 for any other mode.
             if (AggregationMode == DataAggregationMode.Off)
             {
-                return _interval;
+                return _firstVisibleIndex;
             }
             else
             if (AggregationMode == DataAggregationMode.Auto)
             {
-                return _autoAggregationTimeSpanInSeconds;
+                return _lastVisibleIndex;
             }
             return 0;
         }
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 // An indicator series can be shifted against the price data, so its offset is
                 // added before the index is looked up.
-                x += tag.GetDataIndexOffset(series);
+                x += tag.GetBufferSize(series);
             }
 
             // Price and volume series that are currently downsampled take their time range from
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Trader
             // The date origin is midnight of the first record's day, and X axis dates are measured
             // from it.
             _originDate = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
-            _interval = OhlcDataRoutines.GetMinimumIntervalSeconds(data);            
+            _firstVisibleIndex = OhlcDataRoutines.GetMinimumIntervalSeconds(data);            
 
             processPriceData(data);
 
@@ -803,7 +803,7 @@ namespace ElvaRo.WinForms.Trader
                 else
                 {
                     // The interval is measured from the new batch only.
-                    _interval = OhlcDataRoutines.GetMinimumIntervalSeconds(data);
+                    _firstVisibleIndex = OhlcDataRoutines.GetMinimumIntervalSeconds(data);
 
                     int len = allData.Length;
 

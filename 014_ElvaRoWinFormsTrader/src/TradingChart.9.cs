@@ -958,12 +958,12 @@ namespace ElvaRo.WinForms.Trader
 
             // The checked button is restyled after the loop, because the loop has just reset its
             // BackColor to the plain menu background.
-            if (_selectedButton.Checked == true)
+            if (_toolbarButton1.IsChecked == true)
             {
                 // A new bold Font is built from the current one on each call that reaches this
                 // point.
-                _selectedButton.Font = new System.Drawing.Font(_selectedButton.Font, FontStyle.Bold);
-                _selectedButton.BackColor = ChartTools.CalcGradient(settings.MenuForeground, settings.MenuBackground, 80);
+                _toolbarButton1.Font = new System.Drawing.Font(_toolbarButton1.Font, FontStyle.Bold);
+                _toolbarButton1.BackColor = ChartTools.CalcGradient(settings.MenuForeground, settings.MenuBackground, 80);
             }
 
             TimeRangeButton.FlatAppearance.BorderColor = settings.AxisLabelsColor;

@@ -256,7 +256,6 @@ namespace ElvaRo.WinForms.Trader
 		// SetAppearance's flag: raised on the theme-only path so the next call takes the full pass.
 		private bool isUpdatingColors;
 		internal double symbolAutoInitial;
-		private int _interval;
 		private DateTime _firstTime;
 		private DateTime _lastTime;
 		private DateTime _originDate;

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalExtensions;
+using TextFont = ElvaRo.RenderingDefinitions.SharedFont; // AxisBase.m_labelsFont's type (016's alias)
+using ScaleBreakStyle = ElvaRo.WPF.ChartingMVVM.AxisRangeGapStyle;
+using DrawData = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -14,6 +18,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// units to oTitleList. oOtherLabelList goes to title placement. The lists are only added
 		/// to. An invisible axis draws nothing.
 		/// </summary>
+		// Body: 016's DrawXAxis (same parameters, same call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.21.Uncalled.cs.
 		private void fnDrawAxisX(
 			AxisX xAxis, int iPrintMode, int iLayoutCount, float fAxisYPosition,
 			float fAxisThicknessInPixels, int iLayoutIndex,
@@ -24,1167 +30,1121 @@ namespace ElvaRo.WPF.ChartingMVVM
 			ref List<BatchTextDrawItem> oTitleList,
 			tasqq clip_params = null
 			)
-		{
-			if (xAxis.m_bVisible == false)
-				return;
-
-			m_rd.SetRenderState(RenderStateType.CullMode, Cull.CounterClockwise);
-
-			ElvaRo.WPF.ChartingMVVM.Views.ViewXY.AxisLayout oMainViewAxisLayout = m_viewXY.m_axisLayout;
-			// With no axis layout, auto placement counts as off.
-			XAxisAutoPlacement enumAxisAutoplacement = XAxisAutoPlacement.Off;
-			if (oMainViewAxisLayout != null)
-			{
-				enumAxisAutoplacement = oMainViewAxisLayout.m_XAxisAutoPlacement;
-			}
-
-			double dPositionInPercents = xAxis.m_dPositionInPercents;
-			// Without auto placement, the axis is offset by a percentage of the given thickness.
-			// Example: 100 + 50% of 20 = 110. Truncated to whole pixels.
-			float fYAxisPos = (int)(enumAxisAutoplacement == XAxisAutoPlacement.Off ? fAxisYPosition + (float)(dPositionInPercents / 100.0 * fAxisThicknessInPixels) : fAxisYPosition);
-
-			int iMajorTickLength = 0;
-			int iMinorTickLength = 0;
-			int iLabelTickGap = (int)xAxis.m_dLabelTickGap;
-
-			//initialize Custom tick variables
-			double[] majorTickCoordinates = null;
-			bool[] applyCustomTickVisibilityWhenReduced = null;
-			double[] finalCustomTickValues = null;
-			int[] reducedTicksPerLayoutIndex = null;
-			double customTickLengthWhenReducing = 0;
-
-			// Rebuilt before GetCustomTickValues so the values come from the current tick list.
-			if (xAxis.m_bCustomTicksEnabled && xAxis.CustomTicksDirty)
-			{
-				xAxis.RebuildCustomTicks();
-			}
-
-			if (xAxis.m_bCustomTicksEnabled)
-			{
-				majorTickCoordinates = xAxis.GetCustomTickValues(dMin, dMax, ref applyCustomTickVisibilityWhenReduced, ref finalCustomTickValues,
-					ref reducedTicksPerLayoutIndex, bDrawGrids, bDrawLabel, ref customTickLengthWhenReducing);
-			}
-
-			if (xAxis.m_majorTickStyle != null)
-			{
-				if (xAxis.m_bCustomTicksEnabled)
-				{
-					// Custom ticks use the length returned by GetCustomTickValues, not the style
-					// length. A hidden style still forces 0.
-					iMajorTickLength = (int)customTickLengthWhenReducing;
-				}
-				else
-				{
-					iMajorTickLength = xAxis.m_majorTickStyle.m_iLineLength;
-				}
-
-				if (!xAxis.m_majorTickStyle.m_bVisible)
-				{
-					iMajorTickLength = 0;
-				}
-			}
-			if (xAxis.m_minorTickStyle != null && xAxis.m_minorTickStyle.m_bVisible)
-			{
-				iMinorTickLength = xAxis.m_minorTickStyle.m_iLineLength;
-			}
-
-			int iExtraPixelForCenter = 0;
-			// Shifts tick anchors so they follow the axis line. Top moves up a full thickness,
-			// Center half. Example: thickness 6 gives -6 or -3.
-			if (xAxis.m_enumAlignment == AlignmentVertical.Top)
-				iExtraPixelForCenter = (int)-xAxis.m_dAxisThickness;
-			else if (xAxis.m_enumAlignment == AlignmentVertical.Center)
-				iExtraPixelForCenter = (int)(-xAxis.m_dAxisThickness / 2);
-
-			xAxis.AxisArea.X = iMarginLeft;
-			xAxis.AxisArea.Width = iViewWidth - iMarginLeft - iZoomingWidthToRightSide;
-
-			if (xAxis.m_bLabelsVisible)
-			{
-				// Labels get the tick gap on both sides.
-				xAxis.AxisArea.Height = (int)(xAxis.m_dAxisThickness + 2 * xAxis.m_dLabelTickGap + xAxis.LabelsHeight);
-			}
-			else
-			{
-				xAxis.AxisArea.Height = (int)(xAxis.m_dAxisThickness + xAxis.m_dLabelTickGap);
-			}
-
-			// The area is at least as tall as the longest tick.
-			xAxis.AxisArea.Height = Math.Max(xAxis.AxisArea.Height, (float)iMajorTickLength);
-			xAxis.AxisArea.Height = Math.Max(xAxis.AxisArea.Height, (float)iMinorTickLength);
-
-			float fTickY = fYAxisPos + iExtraPixelForCenter;
-			if (xAxis.m_majorTickStyle != null)
-			{
-				if (xAxis.m_majorTickStyle.m_enumAlignment == Alignment.Center)
-				{
-					// Centres the tick on the axis line. Example: axis at 200, tick 10, thickness
-					// 6, Bottom: 200-5+3 = 198, so the tick spans 198..208 around the line's
-					// middle 203.
-					fTickY = fYAxisPos - iMajorTickLength / 2 + iExtraPixelForCenter + (int)(xAxis.m_dAxisThickness / 2);
-					xAxis.AxisArea.Y = (int)fTickY;
-				}
-				else if (xAxis.m_majorTickStyle.m_enumAlignment == Alignment.Near)
-				{
-					// The tick ends at the far edge of the line. Example: 200-10+6 = 196, spanning
-					// 196..206. The area sits above fYAxisPos.
-					fTickY = fYAxisPos - iMajorTickLength + iExtraPixelForCenter + (int)xAxis.m_dAxisThickness;
-					xAxis.AxisArea.Y = (int)fYAxisPos - xAxis.AxisArea.Height;
-				}
-				else
-				{
-					xAxis.AxisArea.Y = (int)fTickY;
-				}
-			}
-			else
-			{
-				// With no major style the tick length is 0, so the area Y matches fTickY before
-				// and after.
-				xAxis.AxisArea.Y = (int)fTickY;
-				fTickY = fYAxisPos - iMajorTickLength + iExtraPixelForCenter;
-			}
-
-			float fTickStart;
-			// Major ticks span fTickY..fTickStart.
-			fTickStart = fTickY + iMajorTickLength;
-
-			// Near labels sit a gap before the tick start, Far labels a gap after the tick end.
-			// Otherwise they sit at the axis position.
-			float fLabelY = fYAxisPos;
-			if (xAxis.m_enumLabelsPos == Alignment.Near)
-				fLabelY = fTickY - iLabelTickGap;
-			if (xAxis.m_enumLabelsPos == Alignment.Far)
-				fLabelY = fTickStart + iLabelTickGap;
-
-			float fMinorStart = fYAxisPos + iExtraPixelForCenter;
-			if (xAxis.m_minorTickStyle != null)
-			{
-				if (xAxis.m_minorTickStyle.m_enumAlignment == Alignment.Center)
-				{
-					fMinorStart = fYAxisPos - iMinorTickLength / 2 + iExtraPixelForCenter + (int)(xAxis.m_dAxisThickness / 2);
-				}
-				else if (xAxis.m_minorTickStyle.m_enumAlignment == Alignment.Near)
-				{
-					fMinorStart = fYAxisPos - iMinorTickLength + iExtraPixelForCenter + (int)xAxis.m_dAxisThickness;
-				}
-			}
-			float fMinorEnd = fMinorStart + iMinorTickLength;
-
-			int i = 0;
-			AxisLabelSet oLabels;
-
-			if (iPrintMode == 0)
-			{
-				oLabels = xAxis.LabelSets.Regular;
-				if (!xAxis.m_bCustomTicksEnabled)
-				{
-					majorTickCoordinates = xAxis.LabelSets.RegularLevels[xAxis.RegularLevelIndex].Positions;
-				}
-			}
-			else
-			{
-				oLabels = xAxis.LabelSets.Print;
-				// An empty print level list leaves majorTickCoordinates null, so no regular ticks
-				// are drawn in print mode.
-				if (!xAxis.m_bCustomTicksEnabled && 0 < xAxis.LabelSets.PrintLevels.Count)
-				{
-					majorTickCoordinates = xAxis.LabelSets.PrintLevels[xAxis.PrintLevelIndex].Positions;
-				}
-			}
-
-			string strScale = oLabels.ScaleText;
-			var strFormat = oLabels.FormatText;
-			xAxis.MaxLabelWidth = xAxis.GetMaxLabelWidth(true);
-			bool bLog = xAxis.m_scaleType == ScaleType.Logarithmic;
-
-			int iWidth = iViewWidth - iMarginLeft - iZoomingWidthToRightSide;
-			float fStart = iMarginLeft;
-			float fEnd = iViewWidth - iZoomingWidthToRightSide;
-
-			if (clip_params != null)
-			{
-				fStart = (int)clip_params.ClipRect.Left;
-				// The clip can only shrink the end. Clip values are truncated, with 0.5 added to
-				// the clip's right edge before truncation.
-				fEnd = (int)(fEnd < clip_params.ClipRect.Right ? fEnd : clip_params.ClipRect.Right + 0.5f);
-				iWidth = (int)(fEnd - fStart);
-			}
-
-			int iCountCT = 0;
-			if (majorTickCoordinates != null)
-			{
-				iCountCT = majorTickCoordinates.Length;
-			}
-
-			// Two points per major tick, start and end, for a line list.
-			PointFloat[] majorTickPoints = new PointFloat[iCountCT * 2];
-
-			PointFloat pfTempPos = new PointFloat();
-			var oLabelFont = xAxis.m_labelsFont;
-			var newFont = xAxis.RenderLabelsFont;
-			RectangleRD rcFinalDrawingRect = RectangleRD.Empty;
-			int iTextWidthReDef = 0;
-			int iTextHeightReDef = 0;
-
-			int iCounter = 0;
-
-			if (strScale != oLabels.ScaleText)
-			{
-				strScale = oLabels.ScaleText;
-			}
-
-			if (strFormat != oLabels.FormatText)
-			{
-				strFormat = oLabels.FormatText;
-			}
-
-			// The returned step is used as a modulus below, so only every iNumLabel-th regular
-			// tick is tried for a label.
-			int iNumLabel = MeasureTextInformationScaleX(xAxis, dMin, dMax,
-				strScale, strFormat, majorTickCoordinates, iCountCT, oLabelFont,
-				getFormattedText, ref iTextWidthReDef, ref iTextHeightReDef);
-
-			// The last-label edge starts half a label width outside the drawing side, so the first
-			// candidate label passes the overlap test. For a reversed axis it starts past the
-			// right edge.
-			int iLastLabelEdgeX = -xAxis.MaxLabelWidth / 2;
-			if (xAxis.m_bReversed)
-			{
-				if (clip_params != null)
-				{
-					iLastLabelEdgeX = (int)(clip_params.ClipRect.Right + xAxis.MaxLabelWidth / 2);
-				}
-				else
-				{
-					iLastLabelEdgeX = iViewWidth + xAxis.MaxLabelWidth / 2;
-				}
-			}
-			// Custom ticks without division reduction draw every label with no overlap test.
-			bool byCustomTicksEnabled = xAxis.m_bCustomTicksEnabled && !xAxis.m_bDivisionReduction;
-			int iMinLabelSpacing = 4;
-			var scaleMode = oLabels.ScaleMode;
-
-			for (int iTickCounter = 0; iTickCounter < iCountCT; iTickCounter++)
-			{
-				double dLabelValue = majorTickCoordinates[iTickCounter];
-				float fTickPos = (float)xAxis.ValueToCoord(dMin, xAxis.ScaleValue(dMin), xAxis.ScaleValue(dMax),
-					dLabelValue, scaleMode, iWidth, fStart, fEnd);
-				int iTickX = MathRoutines.RoundToInt(fTickPos);
-
-				majorTickPoints[i].X = iTickX;
-				majorTickPoints[i].Y = fTickY;
-				majorTickPoints[i + 1].X = iTickX;
-
-				if (xAxis.m_bCustomTicksEnabled
-					&& finalCustomTickValues.Length > 0)//if divisions are reduced then we change the tick size to show custom tick
-				{
-					// When divisions are reduced, finalCustomTickValues holds a per-tick length,
-					// so the tick end is pulled back by the difference. Example: major 10, custom
-					// 6 ends the tick 4 px short. The array is indexed by tick, so it must have at
-					// least iCountCT entries.
-					majorTickPoints[i + 1].Y = fTickStart - (iMajorTickLength - (float)finalCustomTickValues[iTickCounter]);
-				}
-				else
-					majorTickPoints[i + 1].Y = fTickStart;
-
-				// Only in-range values get labels. Out-of-range ticks still get line points.
-				if (bDrawLabel && xAxis.m_bLabelsVisible && dMin <= dLabelValue && dLabelValue <= dMax)
-				{
-					iCounter++;
-
-					string strWorkValue = xAxis.GetLabelText(dLabelValue);
-
-					if (String.IsNullOrEmpty(strWorkValue))
-					{
-						strWorkValue = xAxis.FormatAxisValue(dLabelValue, strFormat, strScale, true);
-					}
-
-					if (String.IsNullOrEmpty(strWorkValue) == false)
-					{
-						int iWorkWith;
-						if (0 < iTextWidthReDef)
-						{
-							// Estimated label width: text length times the measured height over
-							// the measured width. Example: 5 chars, 12 and 10 give 6. A
-							// non-positive measured width gives 0, which drops the label.
-							iWorkWith = (int)((float)strWorkValue.Length * (float)iTextHeightReDef / iTextWidthReDef);
-						}
-						else
-						{
-							iWorkWith = 0;
-						}
-
-						if (iWorkWith > 0)
-						{
-							int position2 = iWorkWith / 2;
-							bool bDrawLabelFree = false;
-
-							if (xAxis.m_bCustomTicksEnabled)
-							{
-								// Always draw label
-								if (byCustomTicksEnabled || iTickCounter == 0)
-								{
-									bDrawLabelFree = true;
-								}
-								// Not enough space?
-								else if (xAxis.m_bReversed)
-								{
-									if (iTickX + position2 + iMinLabelSpacing < iLastLabelEdgeX + 1)
-									{
-										bDrawLabelFree = true;
-									}
-								}
-								else if (iLastLabelEdgeX - 1 < iTickX - position2 - iMinLabelSpacing)
-								{
-									bDrawLabelFree = true;
-								}
-
-								if (bDrawLabelFree)
-								{
-									// consider the new position
-									if (xAxis.m_bReversed)
-										iLastLabelEdgeX = iTickX - position2;
-									else
-										iLastLabelEdgeX = iTickX + position2;
-								}
-							}
-							else if (byCustomTicksEnabled
-									|| iTickCounter % iNumLabel == 0
-									|| iTickCounter == iCountCT - 1 && iNumLabel == 1 // ensure Max label for equalsize axis
-									)
-							{
-								if (byCustomTicksEnabled)
-								{
-									bDrawLabelFree = true;
-
-									// consider the new position
-									if (xAxis.m_bReversed)
-										iLastLabelEdgeX = iTickX - position2;
-									else
-										iLastLabelEdgeX = iTickX + position2;
-								}
-								else if (xAxis.m_bReversed)
-								{
-									// Reversed axis: this label's right edge must clear the
-									// previous label's left edge.
-									if (iTickX + position2 + iMinLabelSpacing < iLastLabelEdgeX)
-									{
-										bDrawLabelFree = true;
-
-										// consider the new position
-										iLastLabelEdgeX = iTickX - position2;
-									}
-								}
-								else if (iLastLabelEdgeX < iTickX - position2 - iMinLabelSpacing)
-								{
-									bDrawLabelFree = true;
-
-									// consider the new position
-									iLastLabelEdgeX = iTickX + position2;
-								}
-							}
-
-							// 1 px slack so labels on ticks rounded onto the edge are still drawn.
-							if (bDrawLabelFree
-								&& fStart <= iTickX + 1
-								&& iTickX - 1 <= fEnd)
-							{
-								pfTempPos.X = iTickX;
-								pfTempPos.Y = MathRoutines.RoundToInt(fLabelY);
-
-								if (xAxis.m_bLabelsVisible)
-								{
-									oLabelList.Add(new BatchTextDrawItem(xAxis.m_majorTickStyle, xAxis.m_title, strWorkValue, pfTempPos,
-										oLabelFont, newFont, TextAnchor.Center, (TextAnchor)xAxis.m_enumLabelsPos,
-										xAxis.m_dLabelsAngle, ref rcFinalDrawingRect));
-								}
-							}
-						}
-					}
-				}
-
-				// i indexes majorTickPoints at two per tick and advances for every tick, labelled
-				// or not.
-				i += 2;
-			}
-
-			// A threshold of -1 removes the limit. Otherwise end-point labels are added only while
-			// fewer tick labels than the threshold were drawn. Example: threshold 5 and 4 labels
-			// allows them.
-			bool bIsLastLabelWithinBounds = xAxis.m_iEndPointMajorTickThreshold > -1
-				? iCounter < xAxis.m_iEndPointMajorTickThreshold
-				: true;
-
-			if (bDrawLabel
-				&& xAxis.m_bLabelsVisible
-				&& xAxis.m_bEndPointLabelsVisible && bIsLastLabelWithinBounds)
-			{
-				// iCounter is checked first. A non-zero count means at least one tick exists, so
-				// index 0 is valid.
-				if (iCounter == 0 || dMin < majorTickCoordinates[0])
-				{
-					int iIndex = (oLabelList.Count > 0 ? 0 : -1);
-					BatchTextDrawItem labelFirst = (iIndex >= 0) ? oLabelList[iIndex] : null;
-					AddEndPointLabel(dMin, labelFirst, iIndex, (double dValue, double dOther, double dLow, double dHigh) => { return dValue != dHigh; }, ref oLabelList);
-				}
-
-				if (iCounter == 0 || dMax > majorTickCoordinates[majorTickCoordinates.Length - 1])
-				{
-					int iIndex = (oLabelList.Count - 1);
-					BatchTextDrawItem labelLast = (iIndex >= 0) ? oLabelList[iIndex] : null;
-					AddEndPointLabel(dMax, labelLast, iIndex, (double dValue, double dOther, double dLow, double dHigh) => { return dValue != dLow; }, ref oLabelList);
-				}
-			}
-
-			PointFloat[] minorTickPoints = null;
-			double[] minorLog = null;
-			// Minor points are needed for either the minor grid or the minor ticks, and need at
-			// least one major tick.
-			if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
-				|| (xAxis.m_minorTickStyle != null && xAxis.m_minorTickStyle.m_bVisible))
-			{
-				if (iCountCT > 0)
-				{
-					if (bLog)
-					{
-						minorTickPoints = GetMinorTickPointsXLog(majorTickPoints, majorTickCoordinates, true,
-							xAxis.m_iMinorDivCount, fMinorStart, fMinorEnd, fStart, fEnd, xAxis.m_bReversed,
-							xAxis.m_dLogBase, xAxis, out minorLog);
-					}
-					else
-					{
-						minorTickPoints = GetMinorTickPointsX(majorTickCoordinates, xAxis, dMin, dMax,
-							scaleMode, iWidth, fMinorStart, fMinorEnd, fStart, fEnd);
-					}
-				}
-			}
-
-			#region Draw tick and label when scale is logarithmic
-
-			// Minor-tick labels on a log axis. With the threshold at -1 this never holds, because
-			// Count is never negative.
-			if (bDrawLabel && bLog && minorTickPoints != null && minorTickPoints.Length > 0
-				&& oLabelList.Count <= xAxis.m_iEndPointMajorTickThreshold
-				&& xAxis.m_bEndPointLabelsVisible
-				)
-			{
-				pfTempPos.Y = fLabelY;
-				PrintLabels(
-					strFormat,
-					pfTempPos,
-					oLabelFont,
-					newFont,
-					rcFinalDrawingRect,
-					2,
-					majorTickPoints,
-					minorTickPoints,
-					minorLog,
-					oLabelList,
-					xAxis,
-					xAxis.m_title,
-					TextAnchor.Center,
-					(TextAnchor)xAxis.m_enumLabelsPos);
-			}
-
-			int iCountPoint = majorTickPoints.Length;
-			#endregion
-
-			#region Grid strips
-
-			// Only the layout whose index matches the grid axis index draws strips, so they are
-			// not painted once per layout.
-			if (oMainViewAxisLayout != null
-				&& iLayoutIndex == oMainViewAxisLayout.m_iXGridAxisIndex
-				&& bDrawGrids)
-			{
-				//This is the layout that draws the grid strips.
-				if (oMainViewAxisLayout.m_axisGridStrips == XYAxisGridStrips.Both
-					|| oMainViewAxisLayout.m_axisGridStrips == XYAxisGridStrips.X)
-				{
-					if (xAxis.m_bCustomTicksEnabled)
-					{
-						int xAxisTicksCount = xAxis.m_alistCustomAxisTicks.Count;
-						if (xAxisTicksCount > 1)
-						{
-							m_gridStripRects.Clear();
-							// Custom ticks are taken in pairs (0,1), (2,3)... because the counter
-							// is also advanced inside the loop. A trailing odd tick makes no
-							// strip.
-							for (int customTickCount = 0; customTickCount < xAxisTicksCount; customTickCount++)
-							{
-								ElvaRo.WPF.ChartingMVVM.Axes.CustomAxisTick oOriginalCustomAxisTick = xAxis.m_alistCustomAxisTicks[customTickCount];
-
-								float iX = MathRoutines.RoundToInt((float)xAxis.ValueToCoord(dMin, xAxis.ScaleValue(dMin), xAxis.ScaleValue(dMax), oOriginalCustomAxisTick.m_dValue, scaleMode, iWidth, fStart, fEnd));
-
-								customTickCount++;
-
-								if (customTickCount < xAxisTicksCount)
-								{
-									ElvaRo.WPF.ChartingMVVM.Axes.CustomAxisTick oOriginalCustomAxisTickEnd = xAxis.m_alistCustomAxisTicks[customTickCount];
-
-									float iXEnd = MathRoutines.RoundToInt((float)xAxis.ValueToCoord(dMin, xAxis.ScaleValue(dMin), xAxis.ScaleValue(dMax), oOriginalCustomAxisTickEnd.m_dValue, scaleMode, iWidth, fStart, fEnd));
-
-									float iMajorTickStartX = 0, iMajorTickEndX = 0;
-									bool bFoundStartEndPair = false;
-
-									// A pair makes a strip if at least one end is a current major
-									// tick. A missing end is replaced by the axis maximum or
-									// minimum. Pairs with neither end present are skipped.
-									if (GeneralTools.Contains(majorTickCoordinates, oOriginalCustomAxisTick.m_dValue)
-										&& GeneralTools.Contains(majorTickCoordinates, oOriginalCustomAxisTickEnd.m_dValue))
-									{
-										iMajorTickStartX = iX;
-										iMajorTickEndX = iXEnd;
-										bFoundStartEndPair = true;
-									}
-									else if (GeneralTools.Contains(majorTickCoordinates, oOriginalCustomAxisTick.m_dValue)
-										&& !GeneralTools.Contains(majorTickCoordinates, oOriginalCustomAxisTickEnd.m_dValue))
-									{
-										iMajorTickStartX = iX;
-										iMajorTickEndX = MathRoutines.RoundToInt((float)xAxis.ValueToCoord(dMin, xAxis.ScaleValue(dMin), xAxis.ScaleValue(dMax), xAxis.m_dMaximum, scaleMode, iWidth, fStart, fEnd));
-										bFoundStartEndPair = true;
-									}
-									else if (!GeneralTools.Contains(majorTickCoordinates, oOriginalCustomAxisTick.m_dValue)
-										&& GeneralTools.Contains(majorTickCoordinates, oOriginalCustomAxisTickEnd.m_dValue))
-									{
-										iMajorTickStartX = MathRoutines.RoundToInt((float)xAxis.ValueToCoord(dMin, xAxis.ScaleValue(dMin), xAxis.ScaleValue(dMax), xAxis.m_dMinimum, scaleMode, iWidth, fStart, fEnd));
-										iMajorTickEndX = iXEnd;
-										bFoundStartEndPair = true;
-									}
-
-									if (bFoundStartEndPair)
-									{
-										RectangleRD rdMajorGridRectangle;
-										rdMajorGridRectangle = new RectangleRD();
-										// Strips span from fAxisNewYFrom down to iViewHeight -
-										// fAxisNewYTo.
-										rdMajorGridRectangle.Y = fAxisNewYFrom;
-										rdMajorGridRectangle.Height = iViewHeight - fAxisNewYTo - fAxisNewYFrom;
-										rdMajorGridRectangle.Width = Math.Abs(iMajorTickStartX - iMajorTickEndX);
-										rdMajorGridRectangle.X = Math.Min(iMajorTickStartX, iMajorTickEndX);
-										m_gridStripRects.Add(rdMajorGridRectangle);
-									}
-								}
-							}
-						}
-					}
-					else if (iCountPoint > 2)
-					{
-						int iXAxisLogMarker = 0;
-						int iXAxisCount = majorTickCoordinates.Length;
-						// Takes successive tick values until the anchor is a valid non-zero
-						// number. If every tick is zero or invalid, the anchor stays as it was.
-						while ((ChartTools.IsInvalidNumber(xAxis.GridStripAnchorValue) || xAxis.GridStripAnchorValue == 0.0d) && iXAxisLogMarker < iXAxisCount)
-						{
-							xAxis.GridStripAnchorValue = majorTickCoordinates[iXAxisLogMarker++];
-						}
-
-						// Example: ticks 0, 10, 20 give dSkip 20. This reads tick 1, which the
-						// iCountPoint > 2 guard (two or more ticks) makes valid.
-						double dSkip = (majorTickCoordinates[1] - majorTickCoordinates[0]) * 2;
-						int iMajorIndex = 0;
-
-						// Phase test for the alternating strips. dSkip is one strip plus one gap.
-						// If the first tick's phase within dSkip differs from the stored anchor's
-						// phase by more than dSkip/8, strips start one tick later. Example: ticks
-						// 20, 30, 40 give dSkip 20; with an anchor of 10 the difference is |0 -
-						// 10| = 10 > 2.5, so strips start at 30. Writing the chosen tick back into
-						// the anchor keeps the same intervals filled from draw to draw.
-						if (dSkip / 8.0 < Math.Abs(Math.Abs(majorTickCoordinates[0] % dSkip) - Math.Abs(xAxis.GridStripAnchorValue % dSkip)))
-						{
-							xAxis.GridStripAnchorValue = majorTickCoordinates[1];
-							iMajorIndex = 2;
-						}
-						else
-						{
-							xAxis.GridStripAnchorValue = majorTickCoordinates[0];
-						}
-
-						RectangleRD rdMajorGridRectangle;
-
-						rdMajorGridRectangle = new RectangleRD();
-						rdMajorGridRectangle.Y = fAxisNewYFrom;
-						rdMajorGridRectangle.Height = iViewHeight - fAxisNewYTo - fAxisNewYFrom;
-
-						int iIndex = iMajorIndex;
-
-						m_gridStripRects.Clear();
-
-						float start = (int)fStart;
-						float end = (int)fEnd;
-
-						int iTotalTick = majorTickPoints.Length;
-
-						// Strip width is the pixel distance between the first two ticks. It is
-						// reused when extrapolating past the last tick, which assumes even
-						// spacing.
-						rdMajorGridRectangle.X = majorTickPoints[2].X;
-						float width = Math.Abs(majorTickPoints[0].X - majorTickPoints[2].X);
-
-						// On a reversed axis, pixels fall as values rise, so extrapolated strips
-						// step the other way.
-						float sign = (xAxis.m_bReversed == true ? -1 : 1);
-
-						// The bounds test uses the strip from the previous pass, so the loop stops
-						// once a strip lies fully outside start..end, or once the index passes two
-						// points beyond the end.
-						while (start <= rdMajorGridRectangle.X + rdMajorGridRectangle.Width && end >= rdMajorGridRectangle.X
-							&& iIndex <= iTotalTick + 2)
-						{
-							float iX1 = 0.0f, iX2 = 0.0f;
-
-							// Each strip runs from point iIndex-2 to point iIndex. Stepping by 4
-							// points (two ticks) fills every other interval. With index 0, the
-							// strip lies before the first tick. Past the last point, the strip is
-							// extrapolated by width. Example: tick X at 100 and 150 with width 50
-							// gives strips 50..100, then 150..200.
-							iX2 = iIndex < iTotalTick ? majorTickPoints[iIndex].X : rdMajorGridRectangle.X + ((rdMajorGridRectangle.Width + 2 * width) * sign);
-							iX1 = iIndex < 2 || iIndex > iTotalTick ? iX2 - width * sign : majorTickPoints[iIndex - 2].X;
-
-							rdMajorGridRectangle.Width = Math.Abs(iX2 - iX1);
-							rdMajorGridRectangle.X = Math.Min(iX1, iX2);
-
-							m_gridStripRects.Add(rdMajorGridRectangle);
-
-							iIndex += 4;
-						}
-					}
-
-					// The previous clip rect is saved and restored after the strips, so later
-					// drawing is not limited to the grid area.
-					if (0 < m_gridStripRects.Count)
-					{
-						RectangleRD rdCuttingBound = m_rd.GetClipRect();
-
-						if (clip_params != null)
-						{
-							m_rd.SetClipRect(clip_params.ClipRect);
-						}
-						else// outer cutting bound is important, otherwise it draws over the axis line
-						{
-							m_rd.SetClipRect(new RectangleRD((float)iMarginLeft, (float)fAxisNewYFrom, (float)iWidth, (float)(iViewHeight - fAxisNewYFrom - fAxisNewYTo)));
-						}
-
-						RenderObject oRectanglesToDraw = m_rd.CreateRectangles(m_gridStripRects.ToArray(), xAxis.GridStripColor, xAxis.GridStripColor, RectangleBorder.None, 0f, xAxis.GridStripColor);
-						m_rd.DrawWithDrawData(oRectanglesToDraw);
-						m_rd.SetClipRect(rdCuttingBound);
-						RenderObject.Release(oRectanglesToDraw);
-					}
-				}
-			}
-			#endregion
-
-			#region VERTICAL MINOR & MAJOR GRID
-
-			if (bDrawGrids)
-			{
-				// The minor grid is not drawn for custom ticks.
-				if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible && !xAxis.m_bCustomTicksEnabled)
-				{
-					PointFloat[] minorGridPoints = ClipTickPointsX(minorTickPoints, fStart, fEnd);
-					// The screen minor grid is rebuilt when the cache is dirty. The print lines
-					// are built only while null, with no dirty check here.
-					if (iPrintMode == 0)
-					{
-						if (xAxis.IsCacheDirty(iPrintMode))
-						{
-							RenderObject.ReleaseAndClear(ref xAxis.m_minorGridLines);
-						}
-						if (xAxis.m_minorGridLines == null)
-						{
-							m_rd.CreateLines(PrimitiveType.LineList, ref xAxis.m_minorGridLines, GetGridLinePoints(minorGridPoints, true, xAxis.m_minorGrid),
-								true, 1f, LinePattern.Solid, 1, LineEndStyle.None, xAxis.m_minorGrid.Color.ToArgb(), LineAntialias.Normal, true, false);
-						}
-					}
-					else if (iPrintMode == 1 && xAxis.m_minorGridLinesPrint == null)
-					{
-						m_rd.CreateLines(PrimitiveType.LineList, ref xAxis.m_minorGridLinesPrint, GetGridLinePoints(minorGridPoints, true, xAxis.m_minorGrid),
-							true, 1f, LinePattern.Solid, 1, LineEndStyle.None, xAxis.m_minorGrid.Color.ToArgb(), LineAntialias.Normal, true, false);
-					}
-
-					if (iPrintMode == 0)
-					{
-						if (clip_params != null)
-						{
-							RenderObject oClipShape = m_rd.CreateRectangle(clip_params.ClipRect, 0d, ColorRD.White);
-							m_rd.BeginStencil(oClipShape);
-							RenderObject.ReleaseAndClear(ref oClipShape);
-						}
-						m_rd.DrawWithDrawData(xAxis.m_minorGridLines);
-					}
-					else
-					{
-						m_rd.DrawWithDrawData(xAxis.m_minorGridLinesPrint);
-					}
-
-					if (clip_params != null)
-					{
-						m_rd.EndStencil();
-					}
-				}
-
-				if (xAxis.m_majorGrid != null && xAxis.m_majorGrid.m_bVisible)
-				{
-					// Half a pixel of slack keeps grid lines on rounded edge ticks.
-					PointFloat[] majorGridPoints = ClipTickPointsX(majorTickPoints, fStart - 0.5f, fEnd + 0.5f);
-					// The screen major grid is built only while null, with no dirty check here.
-					if (iPrintMode == 0 && xAxis.m_majorGridLines == null)
-					{
-						if (xAxis.m_bCustomTicksEnabled)
-						{
-							int[] iaLineFlags = null;
-							if (clip_params != null)
-							{
-								iaLineFlags = xAxis.GetCustomGridLineFlags(majorGridPoints, reducedTicksPerLayoutIndex, applyCustomTickVisibilityWhenReduced,
-									m_viewXY, iViewHeight, (int)clip_params.ClipRect.Width, xAxis.m_majorGrid);
-							}
-							else
-							{
-								iaLineFlags = xAxis.GetCustomGridLineFlags(majorGridPoints, reducedTicksPerLayoutIndex, applyCustomTickVisibilityWhenReduced,
-									m_viewXY, iViewHeight, iViewWidth, xAxis.m_majorGrid);
-							}
-							m_rd.CreateLines(PrimitiveType.LineList, ref xAxis.m_majorGridLines, GetGridLinePoints(majorGridPoints, true, xAxis.m_majorGrid),
-								true, 1f, LinePattern.Solid, 1, LineEndStyle.None, 0, LineAntialias.Normal, true, false, iaLineFlags);
-						}
-						else
-						{
-							m_rd.CreateLines(PrimitiveType.LineList, ref xAxis.m_majorGridLines, GetGridLinePoints(majorGridPoints, true, xAxis.m_majorGrid),
-								true, 1f, LinePattern.Solid, 1, LineEndStyle.None, xAxis.m_majorGrid.Color.ToArgb(), LineAntialias.Normal, true, false);
-						}
-					}
-					else if (iPrintMode == 1 && xAxis.m_majorGridLinesPrint == null)
-					{
-						m_rd.CreateLines(PrimitiveType.LineList, ref xAxis.m_majorGridLinesPrint, GetGridLinePoints(majorGridPoints, true, xAxis.m_majorGrid),
-							true, 1f, LinePattern.Solid, 1, LineEndStyle.None, xAxis.m_majorGrid.Color.ToArgb(), LineAntialias.Normal, true, false);
-					}
-
-					if (iPrintMode == 0)
-					{
-						if (clip_params != null)
-						{
-							RenderObject oClipShape = m_rd.CreateRectangle(clip_params.ClipRect, 0d, ColorRD.White);
-							m_rd.BeginStencil(oClipShape);
-							RenderObject.ReleaseAndClear(ref oClipShape);
-						}
-						m_rd.DrawWithDrawData(xAxis.m_majorGridLines);
-						if (clip_params != null)
-						{
-							m_rd.EndStencil();
-						}
-					}
-					else
-					{
-						if (clip_params != null)
-						{
-							RenderObject oClipShape = m_rd.CreateRectangle(clip_params.ClipRect, 0d, ColorRD.White);
-							m_rd.BeginStencil(oClipShape);
-							RenderObject.ReleaseAndClear(ref oClipShape);
-						}
-						m_rd.DrawWithDrawData(xAxis.m_majorGridLinesPrint);
-						if (clip_params != null)
-						{
-							m_rd.EndStencil();
-						}
-					}
-				}
-			}
-			#endregion
-
-			#region Draw AxisX, Ticks, ScaleNibs
-
-			if (bDrawLabel)
-			{
-				RectangleRD rcAxisLine = new RectangleRD();
-				float fNibY = 0f;
-				if (xAxis.m_enumAlignment == AlignmentVertical.Bottom)
-				{
-					rcAxisLine.Y = fYAxisPos;
-					fNibY = rcAxisLine.Y;
-				}
-				else if (xAxis.m_enumAlignment == AlignmentVertical.Center)
-				{
-					rcAxisLine.Y = fYAxisPos - (float)xAxis.m_dAxisThickness / 2f;
-					fNibY = fYAxisPos - (float)xAxis.m_scaleNib.m_size.Height / 2f;
-				}
-				else if (xAxis.m_enumAlignment == AlignmentVertical.Top)
-				{
-					rcAxisLine.Y = fYAxisPos - (float)xAxis.m_dAxisThickness;
-					fNibY = fYAxisPos - (float)xAxis.m_scaleNib.m_size.Height;
-				}
-				rcAxisLine.Width = iWidth;
-				rcAxisLine.Height = (float)xAxis.m_dAxisThickness;
-
-				// The stencil keeps the clip's horizontal range but the full view height, so ticks
-				// above or below the line are not cut. It ends after the major ticks, before the
-				// nibs.
-				if (clip_params != null)
-				{
-					rcAxisLine.X = clip_params.ClipRect.Left;
-					if (fEnd < rcAxisLine.Right)
-					{
-						rcAxisLine.Width = fEnd - rcAxisLine.Left;
-					}
-					RectangleRD rcStencil = clip_params.ClipRect;
-					rcStencil.Y = 0f;
-					rcStencil.Height = iViewHeight;
-					RenderObject oClipShape = m_rd.CreateRectangle(rcStencil, 0d, ColorRD.White);
-					m_rd.BeginStencil(oClipShape);
-					RenderObject.ReleaseAndClear(ref oClipShape);
-				}
-				else
-				{
-					rcAxisLine.X = iMarginLeft;
-				}
-
-				xAxis.AxisLineRect = rcAxisLine;
-				m_rd.DrawRect(rcAxisLine, xAxis.AxisColor);
-
-				// mouse highlight
-				if ((xAxis.HoveredPart == AxisXYBase.HoverPart.Axis || xAxis.DraggedPart == AxisXYBase.DragPart.Axis)
-					&& xAxis.m_bAllowMouseScrolling
-					&& bAllowHighlight)
-				{
-					if (xAxis.m_mouseHighlight == Highlight.Simple)
-					{
-						// Inset by 1 px so the base axis colour stays as a border around the
-						// highlight.
-						m_rd.DrawRect(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
-							xAxis.AxisColor.CalculateGradient(ColorRD.White, 50d));
-					}
-					else if (xAxis.m_mouseHighlight == Highlight.Blink)
-					{
-						m_iBlinkCounter++;
-						m_rd.DrawRect(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
-							xAxis.AxisColor.CalculateGradient(m_blinkColor, 50d));
-					}
-				}
-
-				if (minorTickPoints != null && minorTickPoints.Length != 0
-					&& xAxis.m_minorTickStyle != null && xAxis.m_minorTickStyle.m_bVisible
-					&& !xAxis.m_bCustomTicksEnabled)
-				{
-					List<RenderObject> minorTickCache = iPrintMode == 0 ? xAxis.m_minorTickLines : xAxis.m_minorTickLinesPrint;
-					// Pads the per-layout cache with nulls so iLayoutIndex is a valid slot.
-					while (minorTickCache.Count - 1 < iLayoutIndex)
-					{
-						minorTickCache.Add(null);
-					}
-
-					// With a clip, the cached lines are rebuilt every draw, because the points
-					// depend on the clip range.
-					if (minorTickCache[iLayoutIndex] == null || clip_params != null)
-					{
-						PointFloat[] minorPoints = ClipTickPointsX(minorTickPoints, fStart, fEnd);
-						if (minorTickCache[iLayoutIndex] != null)
-						{
-							RenderObject.Release(minorTickCache[iLayoutIndex]);
-						}
-						minorTickCache[iLayoutIndex] = m_rd.CreateLines(minorPoints, true, 1f, LinePattern.Solid, 1, LineEndStyle.None,
-							xAxis.m_minorTickStyle.Color.ToArgb(), LineAntialias.Normal, true, false);
-					}
-					m_rd.DrawWithDrawData(minorTickCache[iLayoutIndex]);
-				}
-
-				if (majorTickPoints != null && majorTickPoints.Length != 0
-					&& xAxis.m_majorTickStyle != null && xAxis.m_majorTickStyle.m_bVisible)
-				{
-					List<RenderObject> majorTickCache = iPrintMode == 0 ? xAxis.m_majorTickLines : xAxis.m_majorTickLinesPrint;
-					RenderObject oCustomTickLines = null;
-					while (majorTickCache.Count - 1 < iLayoutIndex)
-					{
-						majorTickCache.Add(null);
-					}
-
-					if (majorTickCache[iLayoutIndex] == null)
-					{
-						PointFloat[] majorPoints = ClipTickPointsX(majorTickPoints, fStart, fEnd);
-						// For custom ticks the cache slot is not filled here. The lines are made
-						// anew each draw and released after drawing.
-						if (xAxis.m_bCustomTicksEnabled)
-						{
-							m_rd.CreateLines(PrimitiveType.LineList, ref oCustomTickLines, majorPoints, true, 1f, LinePattern.Solid, 1, LineEndStyle.None,
-								0, LineAntialias.Normal, true, false, reducedTicksPerLayoutIndex);
-						}
-						else
-						{
-							majorTickCache[iLayoutIndex] = m_rd.CreateLines(majorPoints, true, 1f, LinePattern.Solid, 1, LineEndStyle.None,
-								xAxis.m_majorTickStyle.Color.ToArgb(), LineAntialias.Normal, true, false);
-						}
-					}
-
-					if (xAxis.m_bCustomTicksEnabled)
-					{
-						m_rd.DrawWithDrawData(oCustomTickLines);
-						GeneralTools.Release(oCustomTickLines);
-					}
-					else
-					{
-						m_rd.DrawWithDrawData(majorTickCache[iLayoutIndex]);
-						RenderObject.Release(majorTickCache);
-					}
-				}
-
-				if (clip_params != null)
-				{
-					m_rd.EndStencil();
-				}
-
-				// Nibs show only when the visible range reaches an axis end. One range beyond also
-				// counts. Example: min 0, max 10 accepts dMin 0 or 10 and dMax 10 or 20.
-				double dRange = xAxis.m_dMaximum - xAxis.m_dMinimum;
-				bool bAtMinimum = dMin == xAxis.m_dMinimum || dMin == xAxis.m_dMinimum + dRange;
-				bool bAtMaximum = dMax == xAxis.m_dMaximum || dMax == xAxis.m_dMaximum + dRange;
-
-				if (bDrawScaleNibs && (bAtMinimum || bAtMaximum))
-				{
-					RectangleRD rcNearNib = new RectangleRD(rcAxisLine.X, fNibY,
-						(float)xAxis.m_scaleNib.m_size.Width, (float)xAxis.m_scaleNib.m_size.Height);
-					RectangleRD rcFarNib = new RectangleRD(rcAxisLine.X + rcAxisLine.Width - (float)xAxis.m_scaleNib.m_size.Width, fNibY,
-						(float)xAxis.m_scaleNib.m_size.Width, (float)xAxis.m_scaleNib.m_size.Height);
-
-					// On a reversed axis the maximum nib sits at the near (left) end and the
-					// minimum nib at the far end.
-					if (xAxis.m_bReversed)
-					{
-						if (bAtMaximum)
-							xAxis.MaxNibRect = rcNearNib;
-						if (bAtMinimum)
-							xAxis.MinNibRect = rcFarNib;
-					}
-					else
-					{
-						if (bAtMaximum)
-							xAxis.MaxNibRect = rcFarNib;
-						if (bAtMinimum)
-							xAxis.MinNibRect = rcNearNib;
-					}
-
-					// Each nib is drawn as a full rectangle in the nib colour, then a 1 px inset
-					// fill. The default fill is darkened, and hover or drag replaces it.
-					ColorRD nibFillColor = xAxis.m_scaleNib.Color.Blend(ColorRD.Black, 50d);
-
-					if (bAtMaximum)
-					{
-						m_rd.DrawRect(xAxis.MaxNibRect, xAxis.m_scaleNib.Color);
-						if (xAxis.HoveredPart == AxisXYBase.HoverPart.MaximumNib || xAxis.DraggedPart == AxisXYBase.DragPart.MaximumNib)
-						{
-							if (xAxis.m_mouseHighlight == Highlight.Simple)
-							{
-								nibFillColor = xAxis.m_scaleNib.Color.Blend(ColorRD.White, 50d);
-							}
-							else if (xAxis.m_mouseHighlight == Highlight.Blink)
-							{
-								m_iBlinkCounter++;
-								nibFillColor = xAxis.m_scaleNib.Color.Blend(m_blinkColor, 50d);
-							}
-						}
-						m_rd.DrawRect(new RectangleRD(xAxis.MaxNibRect.X + 1f, xAxis.MaxNibRect.Y + 1f,
-							xAxis.MaxNibRect.Width - 2f, xAxis.MaxNibRect.Height - 2f), nibFillColor);
-					}
-
-					if (bAtMinimum)
-					{
-						m_rd.DrawRect(xAxis.MinNibRect, xAxis.m_scaleNib.Color);
-						if (xAxis.HoveredPart == AxisXYBase.HoverPart.MinimumNib || xAxis.DraggedPart == AxisXYBase.DragPart.MinimumNib)
-						{
-							if (xAxis.m_mouseHighlight == Highlight.Simple)
-							{
-								nibFillColor = xAxis.m_scaleNib.Color.Blend(ColorRD.White, 50d);
-							}
-							else if (xAxis.m_mouseHighlight == Highlight.Blink)
-							{
-								m_iBlinkCounter++;
-								nibFillColor = xAxis.m_scaleNib.Color.Blend(m_blinkColor, 50d);
-							}
-						}
-						m_rd.DrawRect(new RectangleRD(xAxis.MinNibRect.X + 1f, xAxis.MinNibRect.Y + 1f,
-							xAxis.MinNibRect.Width - 2f, xAxis.MinNibRect.Height - 2f), nibFillColor);
-					}
-				}
-
-				// A scale break is drawn only for a clipped segment with a break index, and only
-				// while the cache is dirty.
-				if (xAxis.IsCacheDirty(iPrintMode) && clip_params != null && 0 <= clip_params.ScaleBreakIndex)
-				{
-					ElvaRo.WPF.ChartingMVVM.Axes.ScaleBreak oScaleBreak = xAxis.ScaleBreakList[clip_params.ScaleBreakIndex];
-					if (oScaleBreak.m_style != ScaleBreakStyle.None)
-					{
-						DrawScaleBreak(xAxis, clip_params, oScaleBreak);
-					}
-				}
-			}
-			#endregion
-
-			#region Draw AxisTitles
-
-			if (bDrawTitles)
-			{
-				float fAxisYPos = fYAxisPos;
-				bool bTitleAutoPlacement = false;
-				if (oMainViewAxisLayout != null)
-				{
-					bTitleAutoPlacement = oMainViewAxisLayout.m_bXAxisTitleAutoplacement;
-				}
-				int iTickSize = 0;
-				int iMajorTickSize = 0;
-				int iMinorTickSize = 0;
-
-				// Only the part of a tick reaching past the axis counts. Far uses the full length,
-				// Center half, Near none.
-				if (xAxis.m_majorTickStyle != null && xAxis.m_majorTickStyle.m_bVisible)
-				{
-					if (xAxis.m_majorTickStyle.Alignment == Alignment.Far)
-						iMajorTickSize = xAxis.m_majorTickStyle.m_iLineLength;
-					else if (xAxis.m_majorTickStyle.Alignment == Alignment.Center)
-						iMajorTickSize = xAxis.m_majorTickStyle.m_iLineLength / 2;
-					else
-						iMajorTickSize = 0;
-				}
-				if (xAxis.m_minorTickStyle != null
-					&& xAxis.m_minorTickStyle.m_bVisible)
-				{
-					if (xAxis.m_minorTickStyle.Alignment == Alignment.Far)
-						iMinorTickSize = xAxis.m_minorTickStyle.m_iLineLength;
-					else if (xAxis.m_minorTickStyle.Alignment == Alignment.Center)
-						iMinorTickSize = xAxis.m_minorTickStyle.m_iLineLength / 2;
-					else
-						iMinorTickSize = 0;
-				}
-				iTickSize = Math.Max(iMajorTickSize, iMinorTickSize);
-
-				if (xAxis.m_title != null && xAxis.m_title.m_bVisible)
-				{
-					xAxis.m_title.BoundsRect = RectangleRD.Empty;
-					int nDistanceFromAxis = xAxis.m_title.m_iDistanceFromAxis;
-
-					if (bTitleAutoPlacement)
-					{
-						// Example: thickness 2, tick 8, gap 3, spacing 5, labels 12 give 8+3+5+12
-						// = 28 px offset.
-						int nAxisSizeIncTicksIncGaps = (int)(Math.Max(xAxis.m_dAxisThickness, (double)iTickSize) +
-							xAxis.m_dLabelTickGap + xAxis.TitleSpacing);
-						if (xAxis.m_bLabelsVisible)
-							nAxisSizeIncTicksIncGaps += (int)xAxis.LabelsHeight;
-						if (xAxis.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
-							fAxisYPos += nAxisSizeIncTicksIncGaps - xAxis.m_title.TextOffset;
-						else if (xAxis.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
-							fAxisYPos -= nAxisSizeIncTicksIncGaps;
-						// Auto placement zeroes the user distance only while the position is
-						// computed. It is restored right after InitializeAxisTitlePosition, so the
-						// setting survives.
-						xAxis.m_title.m_iDistanceFromAxis = 0;
-					}
-
-					// Text size is measured once and kept until it is reset to Empty.
-					if (xAxis.m_title.TextSize == RectangleRD.Empty)
-					{
-						xAxis.m_title.TextSize = getFormattedText(xAxis.m_title.m_strTitleText, xAxis.m_title.SharedFont);
-					}
-
-					BatchTextDrawItem oTitleInfo = InitializeAxisTitlePosition(
-						xAxis, xAxis.m_title, fAxisYPos, ref oOtherLabelList, false);
-
-					oTitleList.Add(oTitleInfo);
-					xAxis.m_title.m_iDistanceFromAxis = nDistanceFromAxis;
-
-					// mouse highlight
-					if (m_viewXY.m_oHit.m_oCursorPosition == (object)xAxis.m_title
-						&& xAxis.m_title.m_mouseHighlight != Highlight.None)
-					{
-						oTitleInfo.Color = fnAssignAxisTextMouseStrokeColor(xAxis.m_title);
-					}
-
-					PointFloat pfOGTempPos = fnCalculateTextPosition(oTitleInfo, getFormattedText);
-
-					RectangleRD position = new RectangleRD(
-						pfOGTempPos.X - (xAxis.m_title.TextSize.Width / 2f),
-						pfOGTempPos.Y - (xAxis.m_title.TextSize.Height / 2f),
-						xAxis.m_title.TextSize.Width, xAxis.m_title.TextSize.Height);
-
-					// Bounds are truncated to whole pixels around the centred text position.
-					xAxis.m_title.BoundsRect = new RectangleRD(
-						(int)position.Left, (int)position.Top,
-						(int)position.Width, (int)position.Height);
-
-					xAxis.m_title.UpdateBounds();
-
-					fnDrawOGText(
-						position, new PointFloat(0.5f, 0.5f), xAxis.m_title.m_fill,
-						false, RectangleRD.Empty, xAxis.m_title.m_dAngle,
-						xAxis.m_title.m_border.m_style,
-						(float)xAxis.m_title.m_border.m_dWidth,
-						xAxis.m_title.m_border.m_colorBorder,
-						xAxis.m_title.m_border.m_dropShadow, false);
-				}
-
-				#region UNITS
-				if (xAxis.m_units != null && xAxis.m_units.m_bVisible)
-				{
-					xAxis.m_units.BoundsRect = RectangleRD.Empty;
-					// Reset, because the title block may have moved fAxisYPos.
-					fAxisYPos = fYAxisPos;
-
-					int nDistanceFromAxis = xAxis.m_units.m_iDistanceFromAxis;
-					if (bTitleAutoPlacement)
-					{
-						// Same offset as the title, but the thickness is truncated before the max
-						// and no TextOffset is subtracted.
-						int nAxisSizeIncTicksIncGaps = (int)(Math.Max((int)xAxis.m_dAxisThickness,
-							iTickSize) + xAxis.m_dLabelTickGap +
-							xAxis.UnitsSpacing);
-						if (xAxis.m_bLabelsVisible)
-							nAxisSizeIncTicksIncGaps += (int)xAxis.LabelsHeight;
-						if (xAxis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
-							fAxisYPos += nAxisSizeIncTicksIncGaps;
-						else if (xAxis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
-							fAxisYPos -= nAxisSizeIncTicksIncGaps;
-						xAxis.m_units.m_iDistanceFromAxis = 0;
-					}
-
-					if (xAxis.m_units.TextSize == RectangleRD.Empty)
-					{
-						xAxis.m_units.TextSize = getFormattedText(xAxis.m_units.m_strTitleText,
-						xAxis.m_units.SharedFont);
-					}
-					BatchTextDrawItem oTitleInfo = InitializeAxisTitlePosition(
-						xAxis, xAxis.m_units, fAxisYPos, ref oOtherLabelList, true);
-					oTitleList.Add(oTitleInfo);
-					xAxis.m_units.m_iDistanceFromAxis = nDistanceFromAxis;
-
-					// mouse highlight
-					if (m_viewXY.m_oHit.m_oCursorPosition == (object)xAxis.m_units
-						&& xAxis.m_units.m_mouseHighlight != Highlight.None)
-					{
-						oTitleInfo.Color = fnAssignAxisTextMouseStrokeColor(xAxis.m_units);
-					}
-
-					PointFloat pfOGTempPos = fnCalculateTextPosition(oTitleInfo, getFormattedText);
-
-					RectangleRD position = new RectangleRD(
-						pfOGTempPos.X - (xAxis.m_units.TextSize.Width / 2f),
-						pfOGTempPos.Y - (xAxis.m_units.TextSize.Height / 2f),
-						xAxis.m_units.TextSize.Width, xAxis.m_units.TextSize.Height);
-
-					xAxis.m_units.BoundsRect = new RectangleRD(
-						(int)position.Left, (int)position.Top,
-						(int)position.Width, (int)position.Height);
-
-					xAxis.m_units.UpdateBounds();
-
-					fnDrawOGText(
-						position, new PointFloat(0.5f, 0.5f), xAxis.m_units.m_fill,
-						false, RectangleRD.Empty, xAxis.m_units.m_dAngle,
-						xAxis.m_units.m_border.m_style,
-						(float)xAxis.m_units.m_border.m_dWidth,
-						xAxis.m_units.m_border.m_colorBorder,
-						xAxis.m_units.m_border.m_dropShadow, false);
-				}
-				#endregion
-			}
-
-			#endregion
-		}
+        {
+            if (xAxis.m_bVisible == false)
+                return;
+
+            m_rd.SetRenderState(RenderState.CullMode, Cull.CounterClockwise);
+
+            Views.ViewXY.AxisLayout axisLayout = m_viewXY.m_axisLayout;
+            XAxisAutoPlacement xAxisAutoPlacement = XAxisAutoPlacement.Off;
+            if (axisLayout != null)
+                xAxisAutoPlacement = axisLayout.m_XAxisAutoPlacement;
+
+            // Pixel row of the axis line, cut to whole pixels. With auto placement off it is a
+            // percentage of the segment height below fAxisYPosition: top 100, height 400 and 25 % give
+            // 200. With auto placement on, the axis sits at fAxisYPosition.
+            float axisPosY = (int)(xAxisAutoPlacement == XAxisAutoPlacement.Off ? (float)fAxisYPosition + (float)((xAxis.m_dPositionInPercents / 100) * fAxisThicknessInPixels) : fAxisYPosition);
+
+            int nMajorDivLen = 0;
+            int nMinorDivLen = 0;
+            // Truncated to whole pixels here, but the active-area height further down still uses
+            // the unrounded m_dLabelTickGap.
+            int labelTickGap = (int)xAxis.m_dLabelTickGap;
+
+            double[] majorDivTicks = null;
+            bool[] drawTicksAndLabelsMask = null;
+            double[] reducedMask = null;
+            int[] gridColors = null;
+            double divisionLengthsGlobal = 0;
+
+            // The sorted custom tick list must be current before CalculateTickMajor reads it, so
+            // the pending sort runs first.
+            if (xAxis.m_bCustomTicksEnabled)
+            {
+                if (xAxis.m_bCustomTicksSortPending)
+                {
+                    xAxis.UpdateSortedCustomAxisTickList();
+                }
+            }
+
+            // Only custom ticks fill the mask, reduced-length and colour arrays. On the default
+            // path they stay null and majorDivTicks comes from the page settings further down.
+            if (xAxis.m_bCustomTicksEnabled)
+                majorDivTicks = xAxis.CalculateTickMajor(dMin, dMax, ref drawTicksAndLabelsMask, ref reducedMask, ref gridColors, bDrawGrids, bDrawLabel, ref divisionLengthsGlobal);
+
+            // With custom ticks the tick length comes from the global division length that
+            // CalculateTickMajor reports, not from the style. A hidden style always forces the
+            // length to zero.
+            if (xAxis.m_majorTickStyle != null)
+            {
+                if (xAxis.m_bCustomTicksEnabled)
+                {
+                    nMajorDivLen = (int)divisionLengthsGlobal;
+                }
+                else
+                {
+                    nMajorDivLen = xAxis.m_majorTickStyle.m_iLineLength;
+                }
+
+                if (!xAxis.m_majorTickStyle.m_bVisible)
+                    nMajorDivLen = 0;
+            }
+
+            if ((xAxis.m_minorTickStyle != null) && (xAxis.m_minorTickStyle.m_bVisible))
+                nMinorDivLen = xAxis.m_minorTickStyle.m_iLineLength;
+
+            // Offset that makes axisPosY mark the bottom edge of the axis line. Top alignment
+            // shifts up by the full thickness and Center by half of it, truncated.
+            int axisYPosDiff = 0;
+
+            if (xAxis.m_enumAlignment == AlignmentVertical.Top)
+                axisYPosDiff = (int)(-xAxis.m_dAxisThickness);
+            else if (xAxis.m_enumAlignment == AlignmentVertical.Center)
+                axisYPosDiff = (int)(-xAxis.m_dAxisThickness / 2);
+
+            // Hit-test rectangle for mouse actions on this axis. It spans the plot width between
+            // the margins.
+            xAxis.m_rectAxisActiveArea.X = m_iMarginLeft;
+            xAxis.m_rectAxisActiveArea.Width = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
+
+            // Visible labels need the gap on both sides of the label plus the largest label size.
+            // Thickness 2, gap 3 and labels 12 give 2 + 6 + 12 = 20.
+            if (xAxis.m_bLabelsVisible)
+                xAxis.m_rectAxisActiveArea.Height = (int)(xAxis.m_dAxisThickness + 2 * xAxis.m_dLabelTickGap + xAxis.m_fValueLabelMaxSize);
+            else
+                xAxis.m_rectAxisActiveArea.Height = (int)(xAxis.m_dAxisThickness + xAxis.m_dLabelTickGap);
+
+            // The area must stay at least as tall as the longest visible tick, or clicks on long
+            // ticks would miss it.
+            xAxis.m_rectAxisActiveArea.Height = Math.Max(xAxis.m_rectAxisActiveArea.Height, nMajorDivLen);
+            xAxis.m_rectAxisActiveArea.Height = Math.Max(xAxis.m_rectAxisActiveArea.Height, nMinorDivLen);
+
+            float majorLineStartY = axisPosY + axisYPosDiff;
+
+            if (xAxis.m_majorTickStyle != null)
+            {
+                if (xAxis.m_majorTickStyle.m_enumAlignment == Alignment.Center)
+                {
+                    // Center alignment puts half the tick on each side of the axis middle. With
+                    // axisPosY 200, length 10, thickness 4 and Bottom alignment the tick runs from
+                    // 200 to 210 and the axis middle sits at 202.
+                    majorLineStartY = (axisPosY - nMajorDivLen / 2) + axisYPosDiff + (int)(xAxis.m_dAxisThickness / 2);
+                    xAxis.m_rectAxisActiveArea.Y = (int)majorLineStartY;
+                }
+                else if (xAxis.m_majorTickStyle.m_enumAlignment == Alignment.Near)
+                {
+                    // Near alignment grows the tick upward so its end meets the far edge of the
+                    // axis line. The active area also moves up by its full height.
+                    majorLineStartY = (axisPosY - nMajorDivLen) + axisYPosDiff + (int)xAxis.m_dAxisThickness;
+                    xAxis.m_rectAxisActiveArea.Y = (int)(axisPosY) - xAxis.m_rectAxisActiveArea.Height;
+                }
+                else
+                {
+                    xAxis.m_rectAxisActiveArea.Y = (int)majorLineStartY;
+                }
+            }
+            else
+            {
+                // The active-area Y is taken before majorLineStartY is moved up by the tick
+                // length, so the two differ on this branch.
+                xAxis.m_rectAxisActiveArea.Y = (int)majorLineStartY;
+                majorLineStartY = (axisPosY - nMajorDivLen) + axisYPosDiff;
+            }
+
+            float majorLineEndY = majorLineStartY + nMajorDivLen;
+
+            float labelBaseY = axisPosY;
+
+            // Near labels sit above the tick start and Far labels below the tick end, both one gap
+            // away. Any other value keeps the labels on the axis row.
+            if (xAxis.m_enumLabelsPos == Alignment.Near)
+                labelBaseY = majorLineStartY - labelTickGap;
+            if (xAxis.m_enumLabelsPos == Alignment.Far)
+                labelBaseY = majorLineEndY + labelTickGap;
+
+            // Minor ticks follow the same alignment rules as major ticks. Any other alignment
+            // starts them at the axis line.
+            float minorLineStartY = axisPosY + axisYPosDiff;
+
+            if (xAxis.m_minorTickStyle != null)
+            {
+                if (xAxis.m_minorTickStyle.m_enumAlignment == Alignment.Center)
+                    minorLineStartY = (axisPosY - nMinorDivLen / 2) + axisYPosDiff + (int)(xAxis.m_dAxisThickness / 2);
+                else if (xAxis.m_minorTickStyle.m_enumAlignment == Alignment.Near)
+                    minorLineStartY = (axisPosY - nMinorDivLen) + axisYPosDiff + (int)xAxis.m_dAxisThickness;
+            }
+
+            float minorLineEndY = minorLineStartY + nMinorDivLen;
+
+            int iCount = 0;
+
+            string strTickTextFormat;
+            AxisPageSettings pageSettings;
+
+            // Page 0 always reads visible range index 0. Page 1 is read only when its range list
+            // has entries, otherwise majorDivTicks keeps whatever was set above.
+            if (iPrintMode == 0)
+            {
+                pageSettings = xAxis.m_drawingSettings.PageSettings0;
+                if (!xAxis.m_bCustomTicksEnabled)
+                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.m_iVisibleRangeIndex0].MajorTicks;
+            }
+            else
+            {
+                pageSettings = xAxis.m_drawingSettings.PageSettings1;
+                if (!xAxis.m_bCustomTicksEnabled && xAxis.m_drawingSettings.ListVisibleRangePage1.Count > 0)
+                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage1[xAxis.m_iVisibleRangeIndex1].MajorTicks;
+            }
+
+            strTickTextFormat = pageSettings.TickTextFormat;
+            var strTimeFormat = pageSettings.TimeFormat;
+
+            // Width of the widest label at the axis maximum. It also seeds the overlap tracker
+            // further down.
+            xAxis.m_iLabelsDimensionsOnAxis = xAxis.CalculateLabelWidthAtAxisMax(true);
+
+            bool bAxisLogarithmic = (xAxis.m_scaleType == ScaleType.Logarithmic);
+
+            var iGraphWidth = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
+            var fLeftEdge = (float)m_iMarginLeft;
+            var fRightEdge = (float)(m_iClientSizeW - m_iMarginRight);
+
+            // A range rectangle, used per scale-break segment, narrows the drawing span. The right
+            // edge is the smaller of the plot edge and the range edge plus half a pixel.
+            if (clip_params != null)
+            {
+                fLeftEdge = (int)clip_params.DrawRectangle.Left;
+                fRightEdge = (int)(fRightEdge < clip_params.DrawRectangle.Right ? fRightEdge : clip_params.DrawRectangle.Right + 0.5f);
+
+                iGraphWidth = (int)(fRightEdge - fLeftEdge);
+            }
+
+            int nDivCount = 0;
+
+            if (majorDivTicks != null)
+                nDivCount = majorDivTicks.Length;
+
+            // Two points per major tick: the tick start and the tick end. Index 2k is the start of
+            // tick k.
+            PointFloat[] points = new PointFloat[nDivCount * 2];
+
+            PointFloat labelLocation = new PointFloat();
+            TextFont font = xAxis.m_labelsFont;
+            ColorRD colorLabels = xAxis.m_labelsFontColor;
+            RectangleRD rectUnknownDim = RectangleRD.Empty;
+
+            int iLenOfLastLabelInChars = 0;
+            int iLenOfLastLabelInPixels = 0;
+            int iLabelIndex = 0;
+            int iLabelMaxLength = -1;
+
+            if (strTickTextFormat != pageSettings.TickTextFormat)
+                strTickTextFormat = pageSettings.TickTextFormat;
+            if (strTimeFormat != pageSettings.TimeFormat)
+                strTimeFormat = pageSettings.TimeFormat;
+
+            // The returned factor draws every Nth label on the default path. The two ref values
+            // give an average pixels-per-character ratio taken from the last label.
+            int iLabelDrawFactor = CalculateXAxisLabelDrawProperties(xAxis, dMin, dMax, strTickTextFormat, strTimeFormat, majorDivTicks, nDivCount, font, amxcp, ref iLenOfLastLabelInChars, ref iLenOfLastLabelInPixels);
+            // Right edge of the last drawn label. It starts half a label width left of zero so the
+            // first label always passes the overlap test. On a reversed axis the labels run right
+            // to left, so it starts half a label width past the right edge.
+            int overlapedLabel = -xAxis.m_iLabelsDimensionsOnAxis / 2;
+            if (xAxis.m_bReversed)
+            {
+                if (clip_params != null)
+                    overlapedLabel = (int)(clip_params.DrawRectangle.Right + xAxis.m_iLabelsDimensionsOnAxis / 2);
+                else
+                    overlapedLabel = m_iClientSizeW + xAxis.m_iLabelsDimensionsOnAxis / 2;
+            }
+            // Boolean indicating if label limit is used for this axis
+            bool noLimit = (xAxis.m_bCustomTicksEnabled && !xAxis.m_bDivisionReduction);
+
+            int iGap = 4;
+            double dXFactor = pageSettings.XFactor;
+
+            float fX;
+            int iX;
+            string strValue;
+            int iTextW;
+
+            for (int n1 = 0; n1 < nDivCount; n1++)
+            {
+                double dVal = majorDivTicks[n1];
+
+                // Log-scaled axes get their limits clamped before the value is mapped to a pixel
+                // column.
+                fX = (float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), dVal, dXFactor, iGraphWidth, fLeftEdge, fRightEdge);
+                iX = MathRoutines.RoundToInt(fX);
+
+                points[iCount].X = iX;
+                points[iCount].Y = majorLineStartY;
+
+                points[iCount + 1].X = iX;
+
+                // A custom tick with a reduced length ends short of the full length. A start of
+                // 100, a full length of 10 and a reduced value of 6 give an end of 100 + 10 - (10
+                // - 6) = 106.
+                if (xAxis.m_bCustomTicksEnabled && reducedMask.Length > 0)
+                    points[iCount + 1].Y = majorLineEndY - (nMajorDivLen - (float)reducedMask[n1]);
+                else
+                    points[iCount + 1].Y = majorLineEndY;
+
+                // Labels are made only for ticks inside the visible range. Ticks outside it still
+                // get tick-line points.
+                if (bDrawLabel && xAxis.m_bLabelsVisible && dMin <= dVal && dVal <= dMax)
+                {
+                    iLabelIndex = iLabelIndex + 1;
+
+                    strValue = xAxis.DoFormatLabelValue(dVal);
+
+                    // An empty result from the user formatter falls back to the built-in value
+                    // format.
+                    if (String.IsNullOrEmpty(strValue))
+                        strValue = xAxis.FormatAxisValue(dVal, strTimeFormat, strTickTextFormat, true);
+
+                    if (!String.IsNullOrEmpty(strValue))
+                    {
+                        // Label width is estimated from the character count, not measured. A last
+                        // label of 6 characters and 48 px gives 8 px per character, so "12.5"
+                        // counts as 32 px.
+                        if (iLenOfLastLabelInChars > 0)
+                            iTextW = (int)(((float)strValue.Length) * (float)iLenOfLastLabelInPixels / (float)iLenOfLastLabelInChars);
+                        else
+                            iTextW = 0;
+
+                        if (iTextW > 0)
+                        {
+                            iLabelMaxLength = Math.Max(iLabelMaxLength, strValue.Length);
+
+                            // Half the label width, used because labels are centred on their tick.
+                            int iXDimMiddle = iTextW / 2;
+
+                            bool doDraw = false;
+
+                            if (xAxis.m_bCustomTicksEnabled)
+                            {
+                                // The first custom tick is always labelled, and so is every custom
+                                // tick when division reduction is off. The others must clear the
+                                // previous label by the 4 px gap; the extra pixel in the
+                                // comparison loosens the test by one.
+                                if (noLimit || n1 == 0)
+                                {
+                                    doDraw = true;
+                                }
+                                else
+                                {
+                                    if (xAxis.m_bReversed)
+                                    {
+                                        if (iX + iXDimMiddle + iGap < overlapedLabel + 1)
+                                        {
+                                            doDraw = true;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (overlapedLabel - 1 < iX - iXDimMiddle - iGap)
+                                        {
+                                            doDraw = true;
+                                        }
+                                    }
+                                }
+                                if (doDraw)
+                                {
+                                    // Only drawn labels move the tracker, so a skipped label never
+                                    // blocks the next one.
+                                    if (xAxis.m_bReversed)
+                                    {
+                                        overlapedLabel = iX - iXDimMiddle;
+                                    }
+                                    else
+                                    {
+                                        overlapedLabel = iX + iXDimMiddle;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                // On the default path only every iLabelDrawFactor-th tick is a
+                                // candidate. The last tick is added when the factor is 1. A
+                                // candidate must still clear the previous label by iGap pixels.
+                                if (noLimit || (n1) % iLabelDrawFactor == 0 || (n1 == nDivCount - 1 && iLabelDrawFactor == 1))
+                                {
+                                    if (noLimit)
+                                    {
+                                        doDraw = true;
+                                        if (xAxis.m_bReversed)
+                                        {
+                                            overlapedLabel = iX - iXDimMiddle;
+                                        }
+                                        else
+                                        {
+                                            overlapedLabel = iX + iXDimMiddle;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (xAxis.m_bReversed)
+                                        {
+                                            if (iX + iXDimMiddle + iGap < overlapedLabel)
+                                            {
+                                                doDraw = true;
+                                                overlapedLabel = iX - iXDimMiddle;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            if (overlapedLabel < iX - iXDimMiddle - iGap)
+                                            {
+                                                doDraw = true;
+                                                overlapedLabel = iX + iXDimMiddle;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                            if (doDraw)
+                            {
+                                // Let's still guard against label drawing to the limits
+                                if (fLeftEdge <= (iX + 1) && (iX - 1) <= fRightEdge)
+                                {
+                                    labelLocation.X = iX;
+                                    labelLocation.Y = MathRoutines.RoundToInt(labelBaseY);
+                                    if (xAxis.m_bLabelsVisible)
+                                    {
+                                        oLabelList.Add(new BatchTextDrawItem(xAxis.m_majorTickStyle,
+                                            xAxis.m_title, strValue, labelLocation.ToRenderingType(), font, colorLabels, Alignment.Center.ToRenderingType(),
+                                            ((Alignment)xAxis.m_enumLabelsPos).ToRenderingType(), xAxis.m_dLabelsAngle, ref rectUnknownDim));
+                                    }
+                                }
+                            }
+
+                        }
+                    }
+                }
+
+                iCount += 2;
+            }
+
+            // A threshold of -1 always allows end-point labels. Otherwise they appear only while
+            // fewer than the threshold number of labels were made, so sparse axes get min and max
+            // labels.
+            bool draw_end_point_tick = xAxis.m_iEndPointMajorTickThreshold > -1 ? iLabelIndex < xAxis.m_iEndPointMajorTickThreshold : true;
+
+            // The end-point label step is this pass's local function; its body stands compiled in LightningChart.46 (fn.AddEndPointLabel,
+            // state in LightningChart.fn.cs: this method's locals, labelBaseY as fLabelBaseY). It runs on them and hands back what it wrote.
+            void ApplyMinMaxTickValues(double endPointValue, BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex,
+                Func<double, double, double, double, bool> doValuesOverlap, ref List<BatchTextDrawItem> listBatchAxisLabels)
+            {
+                fn state = new fn
+                {
+                    xAxis = xAxis, dMin = dMin, dMax = dMax, dXFactor = dXFactor, iGraphWidth = iGraphWidth,
+                    fLeftEdge = fLeftEdge, fRightEdge = fRightEdge, bDrawLabel = bDrawLabel, strTimeFormat = strTimeFormat,
+                    iLenOfLastLabelInChars = iLenOfLastLabelInChars, iLenOfLastLabelInPixels = iLenOfLastLabelInPixels, fLabelBaseY = labelBaseY,
+                    labelLocation = labelLocation.ToRenderingType(), font = font, colorLabels = colorLabels, rectUnknownDim = rectUnknownDim
+                };
+                state.AddEndPointLabel(endPointValue, nearestVisibleMajorTick, iNearestVisibleMajorTickIndex, doValuesOverlap, ref listBatchAxisLabels);
+                fX = state.fX;
+                iX = state.iX;
+                strValue = state.strValue;
+                iTextW = state.iTextW;
+                labelLocation = state.labelLocation.ToChartType();
+                rectUnknownDim = state.rectUnknownDim;
+            }
+
+            if (bDrawLabel && xAxis.m_bLabelsVisible && xAxis.m_bEndPointLabelsVisible && draw_end_point_tick)
+            {
+                
+                // iLabelIndex counts labels made, so a non-zero count means majorDivTicks holds at
+                // least one tick. A min label is added only when the range starts before the first
+                // tick, or when no tick label exists.
+                if (iLabelIndex == 0 || dMin < majorDivTicks[0])
+                {
+                    // The first batch label, if any, is compared with the new end value so the two
+                    // do not collide. The lambda gives the side on which the existing label must
+                    // lie.
+                    int index0 = oLabelList.Count > 0 ? 0 : -1;
+                    BatchTextDrawItem item0 = index0 >= 0 ? oLabelList[index0] : null;
+                    ApplyMinMaxTickValues(dMin, item0, index0, (v, v0, v1, v2) => { return v > v0; }, ref oLabelList);
+                }
+                if (iLabelIndex == 0 || dMax > majorDivTicks[majorDivTicks.Length - 1])
+                {
+                    // The last batch label is the neighbour for the max end label.
+                    int index0 = oLabelList.Count - 1;
+                    BatchTextDrawItem item0 = index0 >= 0 ? oLabelList[index0] : null;
+                    ApplyMinMaxTickValues(dMax, item0, index0, (v, v0, v1, v2) => { return v < v0; }, ref oLabelList);
+                }
+            }
+            // Calculate minor ticks
+            PointFloat[] minorDivTicks = null;
+            double[] logMinorTickValueList = null; // only for logarithmic scale
+
+            // Minor ticks are computed when either the minor grid or the minor tick lines need
+            // them. No major ticks means no minor ticks.
+            if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
+                    || xAxis.m_minorTickStyle != null && xAxis.m_minorTickStyle.m_bVisible)
+            {
+                if (nDivCount > 0)
+                {
+
+                    // Log axes derive minor ticks from the major tick pixel positions and also
+                    // return their values for minor labels. Linear axes subdivide the major tick
+                    // values.
+                    if (bAxisLogarithmic)
+                    {
+                        minorDivTicks = MakeMinorTicksFromMajorTickCoordsLog(points, majorDivTicks, true, xAxis.m_iMinorDivCount, minorLineStartY, minorLineEndY, fLeftEdge, fRightEdge, xAxis.m_bReversed, xAxis.m_dLogBase, xAxis, out logMinorTickValueList);
+                    }
+                    else
+                    {
+                        minorDivTicks = MakeMinorTicksFromMajorTickValuesLinear(majorDivTicks, xAxis, dMin, dMax, dXFactor, iGraphWidth, minorLineStartY, minorLineEndY, fLeftEdge, fRightEdge);
+                    }
+                }
+            }
+
+            // Add minor tick texts, if needed:
+            if (bDrawLabel && bAxisLogarithmic && minorDivTicks != null && minorDivTicks.Length != 0 && oLabelList.Count <= xAxis.m_iEndPointMajorTickThreshold && xAxis.m_bEndPointLabelsVisible)
+            {
+                labelLocation.Y = labelBaseY;
+                AddMinorTickText(strTimeFormat, labelLocation.ToRenderingType(), font, colorLabels, rectUnknownDim, 2, points.ToRenderingType(), minorDivTicks.ToRenderingType(), logMinorTickValueList, oLabelList, xAxis, xAxis.m_title, Alignment.Center.ToRenderingType(), ((Alignment)xAxis.m_enumLabelsPos).ToRenderingType());
+            }
+
+            int arrayLen = points.Length;
+
+            // Grid strips are drawn only for the axis picked as the grid axis in the layout.
+            if (axisLayout != null
+                && iLayoutIndex == axisLayout.m_iXGridAxisIndex && bDrawGrids)
+            {
+                if (axisLayout.m_axisGridStrips == XYAxisGridStrips.Both
+                        || axisLayout.m_axisGridStrips == XYAxisGridStrips.X)
+                {
+                    //if custom ticks
+                    if (xAxis.m_bCustomTicksEnabled)
+                    {
+                        int count = xAxis.m_listSortedCustomAxisTicks.Count;
+                        if (count > 1)
+                        {
+                            m_listGridFillRectsX.Clear();
+                            // The loop index also advances inside the body, so ticks are taken in
+                            // pairs (0,1), (2,3) and so on. Each pair spans one filled strip,
+                            // leaving the gaps between pairs unfilled.
+                            for (int i = 0; i < count; i++)
+                            {
+
+                                float x1, x2, left, right;
+                                CustomAxisTick tick = (CustomAxisTick)xAxis.m_listSortedCustomAxisTicks[i];
+                                x1 = (float)MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                i++;
+                                if (i < count)
+                                {
+                                    CustomAxisTick tickN = (CustomAxisTick)xAxis.m_listSortedCustomAxisTicks[i];
+
+                                    x2 = (float)MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                    bool addrect = false;
+                                    left = 0;
+                                    right = 0;
+                                    // A strip whose edge tick is not among the visible major ticks
+                                    // is stretched to the axis maximum or minimum. A strip with
+                                    // neither tick visible is not added.
+                                    if (InternalExtensions.Contains<double>(majorDivTicks, tick.m_dValue) && InternalExtensions.Contains<double>(majorDivTicks, tickN.m_dValue))
+                                    {
+                                        // both on grid
+                                        left = x1;
+                                        right = x2;
+                                        addrect = true;
+                                    }
+                                    else if (InternalExtensions.Contains<double>(majorDivTicks, tick.m_dValue) && !InternalExtensions.Contains<double>(majorDivTicks, tickN.m_dValue))
+                                    {
+                                        left = x1;
+                                        right = MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), xAxis.m_dMaximum, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                        addrect = true;
+                                    }
+                                    else if (!InternalExtensions.Contains<double>(majorDivTicks, tick.m_dValue) && InternalExtensions.Contains<double>(majorDivTicks, tickN.m_dValue))
+                                    {
+                                        left = MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), xAxis.m_dMinimum, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                        right = x2;
+                                        addrect = true;
+                                    }
+                                    if (addrect)
+                                    {
+                                        RectangleRD rect = new RectangleRD();
+
+                                        // Strips span the full plot height between the top and
+                                        // bottom margins.
+                                        rect.Y = m_iMarginTop;
+                                        rect.Height = m_iClientSizeH - m_iMarginBottom - m_iMarginTop;
+                                        rect.Width = Math.Abs(left - right);
+                                        rect.X = Math.Min(left, right);
+                                        m_listGridFillRectsX.Add(rect);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else if (2 < arrayLen) // default grid
+                    {
+                        // Find first non-zero value of the axis tick list.
+                        int start = 0;
+                        int end = majorDivTicks.Length;
+                        // The fill start value is kept on the axis and only re-seeded when it is
+                        // NaN or zero. The first tick that is itself non-zero becomes the seed, so
+                        // the strip pattern stays fixed while panning.
+                        while ((ChartTools.IsNaN(xAxis.m_dGridFillStartValue) || xAxis.m_dGridFillStartValue == 0) &&
+                                start < end)
+                        {
+                            xAxis.m_dGridFillStartValue = majorDivTicks[start++];
+                        }
+                        // then check which grid alternation pattern to use by finding out which one of the two previous ratio
+                        // is less on the value closest to 0. Grid alternation is started at tick closer to 0.
+                        double delta = (majorDivTicks[1] - majorDivTicks[0]) * 2;
+                        int offset = 0;
+                        if (delta / 8 < Math.Abs(Math.Abs(majorDivTicks[0] % delta) - Math.Abs(xAxis.m_dGridFillStartValue % delta)))
+                        {
+                            xAxis.m_dGridFillStartValue = majorDivTicks[1];
+                            offset = 2;
+                        }
+                        else
+                            xAxis.m_dGridFillStartValue = majorDivTicks[0];
+
+                        // Create list of RectangleRD draw blocks that are exactly these "tick" intervals and can be drawn
+                        RectangleRD rect1;
+                        rect1 = default(RectangleRD);
+                        rect1.Y = m_iMarginTop;
+                        rect1.Height = m_iClientSizeH - m_iMarginBottom - m_iMarginTop;
+                        // Point index of the first strip's end tick. Every step of 4 points skips
+                        // one tick, so only every other interval is filled.
+                        int i0 = offset;
+                        m_listGridFillRectsX.Clear();
+                        float gridLeftEdge = (int)fLeftEdge;
+                        float gridRightEdge = (int)fRightEdge;
+                        int largeValue = points.Length;
+                        rect1.X = points[2].X;
+                        float width = Math.Abs(points[0].X - points[2].X);
+                        float dir = xAxis.m_bReversed ? -1 : 1;
+                        // The loop runs while the last strip still touches the plot span, and ends
+                        // at most two ticks past the final point. Before the first tick, or past
+                        // the last one, the edges are extrapolated by one tick width in the axis
+                        // direction.
+                        for (; gridLeftEdge <= rect1.X + rect1.Width && (gridRightEdge >= rect1.X && i0 <= largeValue + 2); i0 += 4)
+                        {
+                            float rectX1 = 0;
+                            float rectX2 = 0;
+                            // X-axis points
+                            rectX2 = i0 < largeValue ? points[i0].X : (rect1.X + (rect1.Width + 2 * width) * dir);
+                            rectX1 = i0 < 2 || i0 > largeValue ? rectX2 - width * dir : points[i0 - 2].X;
+                            rect1.Width = Math.Abs(rectX2 - rectX1);
+                            rect1.X = Math.Min(rectX1, rectX2);
+                            m_listGridFillRectsX.Add(rect1);
+                        }
+                    }
+                    // The current clip is saved and restored, so strips fill the whole range and
+                    // do not leak into later drawing.
+                    if (0 < m_listGridFillRectsX.Count)
+                    {
+                        // Render system clips virtual areas to the previous view, we need to extend that to the entire axis virtual area.
+                        RectangleRD rect = m_rd.GetClipRect();
+                        if (clip_params != null)
+                            m_rd.SetClipRect(clip_params.DrawRectangle);
+                        else
+                            m_rd.SetClipRect(new RectangleRD(m_iMarginLeft, m_iMarginTop, iGraphWidth, m_iClientSizeH - m_iMarginTop - m_iMarginBottom));
+                        DrawData chartGridDD = m_rd.MakeRectListDrawData(m_listGridFillRectsX.ToArray(), xAxis.m_colorGrid, xAxis.m_colorGrid, ElvaRo.RenderingDefinitions.Direction.None, 0, xAxis.m_colorGrid);
+                        m_rd.DrawWithDrawData(chartGridDD);
+                        m_rd.SetClipRect(rect);
+                        DrawData.Dispose(chartGridDD);
+                    }
+                }
+            }
+
+            if (bDrawGrids)
+            {
+                // Draw minor grid ------------------------------------------
+                if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
+                    && !xAxis.m_bCustomTicksEnabled)
+                {
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
+
+                    // Minor div grid
+
+                    if (iPrintMode == 0)
+                    {
+                        // When scale breaks overlap, each segment needs its own minor grid, so the
+                        // cached draw data is rebuilt on every call.
+                        bool hasOverlappingScaleBreaks = xAxis.HasOverlappingEnabledScaleBreaks(iPrintMode);
+                        if (hasOverlappingScaleBreaks)
+                        {
+                            // scale break ranges overlap so recreate needed cache each time
+                            DrawData.DisposeAndNull(ref xAxis.m_ddMinorGrid0);
+                        }
+                        
+                        // The grid draw data is cached per sweep page and rebuilt only after it
+                        // has been disposed and nulled.
+                        if (xAxis.m_ddMinorGrid0 == null)
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                    }
+                    else if (iPrintMode == 1)
+                    {
+                        if (xAxis.m_ddMinorGrid1 == null)
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                    }
+
+                    if (iPrintMode == 0)
+                    {
+                        // For a range segment a stencil limits the cached grid to the segment
+                        // rectangle. The stencil is switched off after drawing.
+                        if (clip_params != null)
+                        {
+                            DrawData ddClip = m_rd.MakeRectangleRotatedDrawData(clip_params.DrawRectangle, 0, ColorRD.White);
+                            m_rd.DrawDataAsStencil(ddClip);
+                            DrawData.DisposeAndNull(ref ddClip);
+                        }
+
+                        m_rd.DrawWithDrawData(xAxis.m_ddMinorGrid0);
+                    }
+                    else
+                    {
+                        m_rd.DrawWithDrawData(xAxis.m_ddMinorGrid1);
+                    }
+
+                    if (clip_params != null)
+                        m_rd.DisableStencil();
+                }
+
+                // Draw Major grid------------------------------------------
+                if (xAxis.m_majorGrid != null && xAxis.m_majorGrid.m_bVisible)
+                {
+                    // Half a pixel of tolerance keeps grid lines on ticks that were rounded onto
+                    // the exact plot edge.
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge - 0.5f, fRightEdge + 0.5f).ToChartType();
+
+                    if (iPrintMode == 0 && xAxis.m_ddMajorGrid0 == null)
+                    {
+                        // Custom ticks carry their own colours per grid line, so a colour array is
+                        // passed and the uniform colour is 0. The colours are computed against the
+                        // range width when a range is given.
+                        if (xAxis.m_bCustomTicksEnabled)
+                        {
+                            int[] sampleColors = null;
+
+                            if (clip_params != null)
+                            {
+                                sampleColors = xAxis.calculateGridColors(divTicks, gridColors, drawTicksAndLabelsMask, m_viewXY, m_iClientSizeH, (int)clip_params.DrawRectangle.Width, xAxis.m_majorGrid);
+                            }
+                            else
+                            {
+                                sampleColors = xAxis.calculateGridColors(divTicks, gridColors, drawTicksAndLabelsMask, m_viewXY, m_iClientSizeH, m_iClientSizeW, xAxis.m_majorGrid);
+                            }
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, sampleColors);
+
+                        }
+                        else
+                        {
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        }
+                    }
+                    else if (iPrintMode == 1 && xAxis.m_ddMajorGrid1 == null)
+                    {
+                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                    }
+
+                    if (iPrintMode == 0)
+                    {
+                        if (clip_params != null)
+                        {
+                            DrawData ddClip = m_rd.MakeRectangleRotatedDrawData(clip_params.DrawRectangle, 0, ColorRD.White);
+                            m_rd.DrawDataAsStencil(ddClip);
+                            DrawData.DisposeAndNull(ref ddClip);
+                        }
+                        m_rd.DrawWithDrawData(xAxis.m_ddMajorGrid0);
+
+                        if (clip_params != null)
+                            m_rd.DisableStencil();
+                    }
+                    else
+                    {
+                        if (clip_params != null)
+                        {
+                            DrawData ddClip = m_rd.MakeRectangleRotatedDrawData(clip_params.DrawRectangle, 0, ColorRD.White);
+                            m_rd.DrawDataAsStencil(ddClip);
+                            DrawData.DisposeAndNull(ref ddClip);
+                        }
+                        m_rd.DrawWithDrawData(xAxis.m_ddMajorGrid1);
+
+                        if (clip_params != null)
+                            m_rd.DisableStencil();
+                    }
+                }
+            }
+
+            // Axis itself
+            iX = (int)fLeftEdge;
+
+            if (bDrawLabel)
+            {
+                RectangleRD axisRect;
+                axisRect = default(RectangleRD);
+
+                float nibY = 0;
+
+                if (xAxis.m_enumAlignment == AlignmentVertical.Bottom)
+                {
+                    axisRect.Y = axisPosY;
+                    nibY = axisRect.Y;
+                }
+                else if (xAxis.m_enumAlignment == AlignmentVertical.Center)
+                {
+                    axisRect.Y = (float)axisPosY - (float)xAxis.m_dAxisThickness / 2.0f;
+                    nibY = (float)axisPosY - (float)xAxis.m_scaleNib.m_size.Height / 2.0f;
+                }
+                else if (xAxis.m_enumAlignment == AlignmentVertical.Top)
+                {
+                    axisRect.Y = (float)axisPosY - (float)xAxis.m_dAxisThickness;
+                    nibY = (float)axisPosY - (float)xAxis.m_scaleNib.m_size.Height;
+                }
+
+                double range = xAxis.m_dMaximum - xAxis.m_dMinimum;
+
+                axisRect.Width = iGraphWidth;
+                axisRect.Height = (float)xAxis.m_dAxisThickness;
+                if (clip_params != null)
+                {
+                    axisRect.X = clip_params.DrawRectangle.Left;
+                    if (fRightEdge < axisRect.Right)
+                        axisRect.Width = fRightEdge - axisRect.Left;
+
+                    // The stencil for a range segment spans the full client height, so ticks and
+                    // nibs above or below the axis line are kept.
+                    RectangleRD r = clip_params.DrawRectangle;
+                    r.Y = 0;
+                    r.Height = m_iClientSizeH;
+                    DrawData ddClip = m_rd.MakeRectangleRotatedDrawData(r, 0, ColorRD.White);
+                    m_rd.DrawDataAsStencil(ddClip);
+                    DrawData.DisposeAndNull(ref ddClip);
+                }
+                else
+                {
+                    axisRect.X = m_iMarginLeft;
+                }
+                // Stored for mouse hit testing of axis dragging.
+                xAxis.m_rectAxisLine = axisRect; //store for mouse intelligence
+                m_rd.DrawRect(axisRect, xAxis.m_axisColor);
+                // The highlight shows only when scrolling is allowed on the axis and by the
+                // caller, and the axis is dragged or hovered. Blink also counts an active effect,
+                // which keeps the animation running.
+                if ((xAxis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis
+                        || xAxis.m_eOverlapState == AxisXYBase.OverlapState.RectLine)
+                        && xAxis.m_bAllowMouseScrolling && bAllowHighlight)
+                {
+
+                    if (xAxis.m_mouseHighlight == Highlight.Simple)
+                    {
+                        m_rd.DrawRect(new RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
+                                xAxis.m_axisColor.CalculateGradient(ColorRD.White, 50));
+                    }
+                    else if (xAxis.m_mouseHighlight == Highlight.Blink)
+                    {
+                        m_iActiveEffectCount++;
+                        m_rd.DrawRect(new RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
+                                xAxis.m_axisColor.CalculateGradient(m_colorBlinkGradient, 50));
+                    }
+                }
+
+                if (minorDivTicks != null && minorDivTicks.Length != 0
+                        && xAxis.m_minorTickStyle != null && xAxis.m_minorTickStyle.m_bVisible
+                        && !xAxis.m_bCustomTicksEnabled)
+                {
+
+                    List<DrawData> d2;
+
+                    if (iPrintMode == 0)
+                        d2 = xAxis.m_ddMinorTicksList0;
+                    else
+                        d2 = xAxis.m_ddMinorTicksList1;
+
+                    // The per-axis cache lists are padded with nulls so iLayoutIndex can be used as
+                    // an index.
+                    while ((d2.Count - 1) < iLayoutIndex)
+                        d2.Add(null);
+
+                    // With a range segment the minor ticks are rebuilt every call, because the
+                    // cache slot is shared by all segments of the axis.
+                    if (d2[iLayoutIndex] == null || clip_params != null)
+                    {
+                        // add tips of border lines
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
+
+                        if (d2[iLayoutIndex] != null)
+                            DrawData.Dispose(d2[iLayoutIndex]);
+
+                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
+                                1, LineAntialias.None.ToRenderingType(), xAxis.m_minorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                    }
+                    m_rd.DrawWithDrawData(d2[iLayoutIndex]);
+                }
+
+                if (points != null && points.Length != 0
+                        && xAxis.m_majorTickStyle != null && xAxis.m_majorTickStyle.m_bVisible)
+                {
+                    List<DrawData> d1;
+                    DrawData ddCustomTicks = null;
+
+                    if (iPrintMode == 0)
+                        d1 = xAxis.m_ddMajorTicksList0;
+                    else
+                        d1 = xAxis.m_ddMajorTicksList1;
+
+                    while ((d1.Count - 1) < iLayoutIndex)
+                        d1.Add(null);
+
+                    if (d1[iLayoutIndex] == null)
+                    {
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
+
+                        // Custom ticks are built as temporary draw data coloured per tick and
+                        // disposed right after drawing, so they are not cached.
+                        if (xAxis.m_bCustomTicksEnabled)
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
+                                    1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, gridColors);
+                        else
+                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
+                                    1, LineAntialias.None.ToRenderingType(), xAxis.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                    }
+
+                    if (xAxis.m_bCustomTicksEnabled)
+                    {
+                        m_rd.DrawWithDrawData(ddCustomTicks);
+                        InternalExtensions.NullSafeDispose(ddCustomTicks);
+                    }
+                    else
+                    {
+                        m_rd.DrawWithDrawData(d1[iLayoutIndex]);
+                        DrawData.Dispose(d1);
+                    }
+                }
+
+                if (clip_params != null)
+                    m_rd.DisableStencil();
+
+                // The scale nibs show only while the view reaches the axis limit. Matching limit +
+                // range also counts as reaching it, which covers a view shifted by one full range.
+                bool atMinimum = dMin == xAxis.m_dMinimum || dMin == xAxis.m_dMinimum + range;
+                bool atMaximum = dMax == xAxis.m_dMaximum || dMax == xAxis.m_dMaximum + range;
+
+                if (bDrawScaleNibs && (atMinimum || atMaximum))
+                {
+                    RectangleRD rectNibLeft = new RectangleRD(axisRect.X, nibY, (float)xAxis.m_scaleNib.m_size.Width, (float)xAxis.m_scaleNib.m_size.Height);
+                    RectangleRD rectNibRight = new RectangleRD(axisRect.X + axisRect.Width - (float)xAxis.m_scaleNib.m_size.Width, nibY, (float)xAxis.m_scaleNib.m_size.Width, (float)xAxis.m_scaleNib.m_size.Height);
+
+                    // On a reversed axis the maximum is on the left, so the nib rectangles swap
+                    // sides.
+                    if (xAxis.m_bReversed)
+                    {
+                        if (atMaximum)
+                            xAxis.m_rectScaleNibMax = rectNibLeft;
+                        if (atMinimum)
+                            xAxis.m_rectScaleNibMin = rectNibRight;
+                    }
+                    else
+                    {
+                        if (atMaximum)
+                            xAxis.m_rectScaleNibMax = rectNibRight;
+                        if (atMinimum)
+                            xAxis.m_rectScaleNibMin = rectNibLeft;
+                    }
+
+                    // The nib is drawn as an outline in its colour with a 1 px inset fill. The
+                    // fill is darkened by default and lightened or blinked while dragged or
+                    // hovered.
+                    ColorRD nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
+
+                    if (atMaximum)
+                    {
+                        m_rd.DrawRect(xAxis.m_rectScaleNibMax, xAxis.m_scaleNib.m_color);
+                        if (xAxis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib
+                                || xAxis.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
+                        {
+                            if (xAxis.m_mouseHighlight == Highlight.Simple)
+                            {
+                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                            }
+                            else if (xAxis.m_mouseHighlight == Highlight.Blink)
+                            {
+                                m_iActiveEffectCount++;
+                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+                            }
+                        }
+                        m_rd.DrawRect(new RectangleRD(xAxis.m_rectScaleNibMax.X + 1, xAxis.m_rectScaleNibMax.Y + 1, xAxis.m_rectScaleNibMax.Width - 2, xAxis.m_rectScaleNibMax.Height - 2), nibInnerColor);
+                    }
+
+                    if (atMinimum)
+                    {
+                        m_rd.DrawRect(xAxis.m_rectScaleNibMin, xAxis.m_scaleNib.m_color);
+                        if (xAxis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib
+                                || xAxis.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
+                        {
+                            if (xAxis.m_mouseHighlight == Highlight.Simple)
+                            {
+                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                            }
+                            else if (xAxis.m_mouseHighlight == Highlight.Blink)
+                            {
+                                m_iActiveEffectCount++;
+                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+                            }
+                        }
+                        m_rd.DrawRect(new RectangleRD(xAxis.m_rectScaleNibMin.X + 1, xAxis.m_rectScaleNibMin.Y + 1, xAxis.m_rectScaleNibMin.Width - 2, xAxis.m_rectScaleNibMin.Height - 2), nibInnerColor);
+                    }
+                }
+
+                // The gap marker is drawn only for a segment of overlapping enabled scale breaks,
+                // and not for the Empty style.
+                if (xAxis.HasOverlappingEnabledScaleBreaks(iPrintMode) && clip_params != null && 0 <= clip_params.ScaleBreakIndex)
+                {
+                    ScaleBreak scaleBreak = xAxis.m_listScaleBreaks[clip_params.ScaleBreakIndex];
+                    if (scaleBreak.m_style != ScaleBreakStyle.Empty)
+                        DrawXAxisGap(xAxis, clip_params, scaleBreak);
+                }
+            }
+
+            if (bDrawTitles)
+            {
+                float titlePosY = axisPosY;
+                bool titleAutoPlacement = false;
+                if (axisLayout != null)
+                    titleAutoPlacement = axisLayout.m_bXAxisTitleAutoplacement;
+
+                // Only the part of a tick that reaches past the axis line counts toward the title
+                // offset: the full length for Far, half for Center and none for Near.
+                int tickLength = 0;
+                int majorTickLength = 0;
+                int minorTickLength = 0;
+
+                if (xAxis.m_majorTickStyle != null && xAxis.m_majorTickStyle.m_bVisible)
+                {
+                    if (xAxis.m_majorTickStyle.Alignment == Alignment.Far)
+                        majorTickLength = xAxis.m_majorTickStyle.m_iLineLength;
+                    else if (xAxis.m_majorTickStyle.Alignment == Alignment.Center)
+                        majorTickLength = xAxis.m_majorTickStyle.m_iLineLength / 2;
+                    else
+                        majorTickLength = 0;
+                }
+
+                if (xAxis.m_minorTickStyle != null && xAxis.m_minorTickStyle.m_bVisible)
+                {
+                    if (xAxis.m_minorTickStyle.Alignment == Alignment.Far)
+                        minorTickLength = xAxis.m_minorTickStyle.m_iLineLength;
+                    else if (xAxis.m_minorTickStyle.Alignment == Alignment.Center)
+                        minorTickLength = xAxis.m_minorTickStyle.m_iLineLength / 2;
+                    else
+                        minorTickLength = 0;
+                }
+
+                tickLength = Math.Max(majorTickLength, minorTickLength);
+
+                if (xAxis.m_title != null && xAxis.m_title.m_bVisible)
+                {
+                    xAxis.m_title.m_rectDraw = RectangleRD.Empty;
+
+                    int DistanceFromAxis = xAxis.m_title.m_iDistanceFromAxis;
+
+                    // Auto placement clears the label and tick area by thickness or tick length,
+                    // whichever is larger, plus the gap, the title height and, when labels are
+                    // shown, the label size. Thickness 2, ticks 8, gap 3, title 14 and labels 12
+                    // give 37. The title's own distance is zeroed for the draw and restored right
+                    // after.
+                    if (titleAutoPlacement)
+                    {
+
+                        // Calc fix of axis-title-to-axis distance values labels are visible
+                        int titleDiffOffset = (int)(Math.Max(xAxis.m_dAxisThickness, tickLength) + xAxis.m_dLabelTickGap + xAxis.m_fTitleHeight);
+                        if (xAxis.m_bLabelsVisible)
+                            titleDiffOffset += (int)xAxis.m_fValueLabelMaxSize;
+                        // adjust title distance
+                        // Y-axis 0 is at the top.
+                        if (xAxis.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
+                            titlePosY += titleDiffOffset - xAxis.m_title.m_fAxisTitleSizeInc;
+
+
+                        else if (xAxis.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
+                            titlePosY -= titleDiffOffset;
+
+                        xAxis.m_title.m_iDistanceFromAxis = 0;
+                    }
+
+                    // The measured text size is cached and measured only while it is still empty.
+                    if (xAxis.m_title.m_rectTextMeasured == RectangleRD.Empty)
+                        xAxis.m_title.m_rectTextMeasured = amxcp(xAxis.m_title.m_strTitleText, xAxis.m_title.m_font);
+
+                    BatchTextDrawItem itTitle = DrawXAxisTitle(xAxis, xAxis.m_title, titlePosY, ref oOtherLabelList, false);
+                    oTitleList.Add(itTitle);
+                    xAxis.m_title.m_iDistanceFromAxis = DistanceFromAxis;
+
+                    // The hover colour is applied to the batch item after creation, so the title
+                    // rectangle is still measured with its base settings.
+                    if (m_viewXY.m_mousedObject.Item == xAxis.m_title && xAxis.m_title.m_mouseHighlight != Highlight.None)
+                    {
+                        itTitle.m_color = MouseTitleHighlightColor(xAxis.m_title);
+                    }
+
+                    // use drawarea width instead of chart area width
+                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itTitle, amxcp).ToChartType();
+                    RectangleRD r = new RectangleRD(p.X - xAxis.m_title.m_rectTextMeasured.Width / 2f, p.Y - xAxis.m_title.m_rectTextMeasured.Height / 2f, xAxis.m_title.m_rectTextMeasured.Width, xAxis.m_title.m_rectTextMeasured.Height);
+                    // mouse highlight rect
+                    xAxis.m_title.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
+
+                    xAxis.m_title.UpdateDrawRectWPF();
+
+
+                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), xAxis.m_title.m_fill, false, RectangleRD.Empty, xAxis.m_title.m_dAngle, xAxis.m_title.m_border.m_style, (float)xAxis.m_title.m_border.m_dWidth, xAxis.m_title.m_border.m_color1, xAxis.m_title.m_border.m_color2, false);
+                }
+
+                if (xAxis.m_units != null && xAxis.m_units.m_bVisible)
+                {
+                    xAxis.m_units.m_rectDraw = RectangleRD.Empty;
+                    // Units start again from the axis row, not from the adjusted title position.
+                    titlePosY = axisPosY;
+
+                    int DistanceFromAxis = xAxis.m_units.m_iDistanceFromAxis;
+
+                    if (titleAutoPlacement)
+                    {
+                        // Calc fix of axis-title-to-axis distance values labels are visible
+                        int titleDiffOffset = (int)(Math.Max((int)xAxis.m_dAxisThickness, tickLength) + xAxis.m_dLabelTickGap + xAxis.m_fUnitsHeight);
+                        if (xAxis.m_bLabelsVisible)
+                            titleDiffOffset += (int)xAxis.m_fValueLabelMaxSize;
+                        // adjust title distance
+                        // Y-axis 0 is at the top.
+                        if (xAxis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
+                            titlePosY += (int)titleDiffOffset;
+                        else if (xAxis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
+                            titlePosY -= (int)titleDiffOffset;
+
+                        xAxis.m_units.m_iDistanceFromAxis = 0;
+                    }
+
+                    if (xAxis.m_units.m_rectTextMeasured == RectangleRD.Empty)
+                        xAxis.m_units.m_rectTextMeasured = amxcp(xAxis.m_units.m_strTitleText, xAxis.m_units.m_font);
+
+                    BatchTextDrawItem itUnits = DrawXAxisTitle(xAxis, xAxis.m_units, titlePosY, ref oOtherLabelList, true);
+                    oTitleList.Add(itUnits);
+                    xAxis.m_units.m_iDistanceFromAxis = DistanceFromAxis;
+
+                    if (m_viewXY.m_mousedObject.Item == xAxis.m_units && xAxis.m_units.m_mouseHighlight != Highlight.None)
+                    {
+                        itUnits.m_color = MouseTitleHighlightColor(xAxis.m_units);
+                    }
+
+                    // use drawarea width instead of chart area width
+                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itUnits, amxcp).ToChartType();
+                    RectangleRD r = new RectangleRD(p.X - xAxis.m_units.m_rectTextMeasured.Width / 2f, p.Y - xAxis.m_units.m_rectTextMeasured.Height / 2f, xAxis.m_units.m_rectTextMeasured.Width, xAxis.m_units.m_rectTextMeasured.Height);
+                    // mouse highlight rect
+                    xAxis.m_units.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
+
+                    xAxis.m_units.UpdateDrawRectWPF();
+
+                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), xAxis.m_units.m_fill, false, RectangleRD.Empty, xAxis.m_units.m_dAngle, xAxis.m_units.m_border.m_style, (float)xAxis.m_units.m_border.m_dWidth, xAxis.m_units.m_border.m_color1, xAxis.m_units.m_border.m_color2, false);
+                }
+            }
+        }
 
 		#endregion
 	}

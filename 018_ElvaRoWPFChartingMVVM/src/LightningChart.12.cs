@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 //Rendering the zoom rectangle
-                if (this.m_viewXY.anabi == trkou.Zooming)
+                if (this.m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Zooming)
                 {
                     if (this.m_viewXY.anabb != RectangleRD.Empty)
                     {

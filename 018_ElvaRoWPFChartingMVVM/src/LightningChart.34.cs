@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!float.IsNaN(zoomScale) && roundView != null)
                     {
                         roundView.anauy(zoomCenter, zoomScale);
-                        roundView.anabi = ElvaRo.WPF.ChartingMVVM.Views.View2D.trkou.amwmd;
+                        roundView.ZoomPanState = ElvaRo.WPF.ChartingMVVM.Views.View2D.ZoomPanState2D.Idle;
                     }
                 }
                 // This is set whenever zoom is requested, even when the view applied nothing, such

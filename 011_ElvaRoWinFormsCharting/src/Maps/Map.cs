@@ -3197,8 +3197,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 				this.naupu < mapItem.m_dLatMin);
 			// The "became visible" flag stays set once an item turns from hidden to visible. It is
 			// not cleared here, and it marks the map as needing rebuild.
-			mapItem.nvkkj |= mapItem.m_bInView && !tVisible;
-			this.naupz |= mapItem.nvkkj;
+			mapItem.m_bBecameVisible |= mapItem.m_bInView && !tVisible;
+			this.naupz |= mapItem.m_bBecameVisible;
 			return mapItem.m_bInView;
 		}
 

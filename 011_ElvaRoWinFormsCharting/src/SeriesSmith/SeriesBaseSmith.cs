@@ -188,24 +188,22 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     {
                         // Blink highlighting advances the chart-wide effect counter each time a
                         // highlighted series is calculated.
-                        m_Chart.m_iEffectMouseHighlight++;
-                        highlightColor = m_Chart.m_aEffectMouseHighlightColor;
+                        m_Chart.lmtcq++;
+                        highlightColor = m_Chart.lmtby;
                     }
                     else
                     {
-                        highlightColor = ChartHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                        highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                     }
                     // The highlight marker is 2 px larger in each direction, and each color is
                     // mixed with the highlight color at weight 50.
-                    PointStyleItem pointStyleHighlightTemp = new PointStyleItem((ShapeRD)m_pointStyle.m_enumShape, (float)(m_pointStyle.m_dWidth + 2), (float)(m_pointStyle.m_dHeight + 2),
-                        m_pointStyle.m_colorGradient1.GetColorRD(highlightColor, 50).ColorToInt32(), m_pointStyle.m_colorGradient2.GetColorRD(highlightColor, 50).ColorToInt32(),
-                        m_pointStyle.m_borderColor.GetColorRD(highlightColor, 50).ColorToInt32(), m_pointStyle.m_dBorderColor.ColorToInt32(), (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness)
-                    {
-                        m_enumGradientFill = (PointFillStyle)m_pointStyle.m_enumGradientFill,
-                        m_enumLinearGradientDirection = (LinearGradientDirection)m_pointStyle.m_enumLinearGradientDirection,
-                        m_iBitmapImageHandle = m_pointStyle.m_iBitmapImageHandle,
-                        m_colorGradientFocal = m_pointStyle.m_colorGradientFocal.GetColorRD(highlightColor, 50).ColorToInt32()
-                    };
+                    PointShapeData pointStyleHighlightTemp = new PointShapeData((ElvaRo.RenderingDefinitions.Shape)(int)m_pointStyle.m_enumShape, (float)(m_pointStyle.m_dWidth + 2), (float)(m_pointStyle.m_dHeight + 2),
+                        m_pointStyle.m_color1.CalculateGradient(highlightColor, 50).ToArgb(), m_pointStyle.m_color2.CalculateGradient(highlightColor, 50).ToArgb(),
+                        m_pointStyle.m_color3.CalculateGradient(highlightColor, 50).ToArgb(), m_pointStyle.m_colorBorder.ToArgb(), (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness);
+                    pointStyleHighlightTemp.gradientFillPoint = (ElvaRo.RenderingDefinitions.GradientFillPoint)m_pointStyle.m_enumGradientFill;
+                    pointStyleHighlightTemp.gradientDirection = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
+                    pointStyleHighlightTemp.textureID = m_pointStyle.m_iTextureResourceImage;
+                    pointStyleHighlightTemp.colorBitmapTint = m_pointStyle.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50).ToArgb();
                     m_Chart.m_rd.MakeShapeListDrawData(ref m_pointsData, coords, pointStyleHighlightTemp, !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
@@ -295,7 +293,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     int high = 0;
                     // Highlighted points are drawn 2 px larger, so the hit box grows by 2 px on
                     // each side to match.
-                    if (m_mouseHighlight != Highlight.Off)
+                    if (m_mouseHighlight != Highlight.None)
                         high = 2;
                     for (int i = 0; i < PointCount; ++i)
                     {
@@ -413,8 +411,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             // axis mapping even when the cursor sits between data points.
             if (dMaxDistance < Single.MaxValue)
             {
-                var valueSmith = m_axisSmith.CoordToValue(ChartHelpers.CalcFloatPointCoord(nearestCoord), false);
-                result = new PointDouble3D(valueSmith.m_dRealValue, valueSmith.m_dImgValue, iIndex);
+                var valueSmith = m_axisSmith.CoordToValue(nearestCoord, false);
+                result = new PointDouble3D(valueSmith.RealValue_Internal, valueSmith.ImgValue_Internal, iIndex);
             }
 
 
@@ -478,7 +476,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                         }
                         catch (OutOfMemoryException e)
                         {
-                            if (ChartHelpers.IsValid(m_Chart, false))
+                            if (ChartExtensions.IsValid(m_Chart, false))
                             {
                                 m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Memory allocation error: Failed to expand array by " + iNewSize + " elements.", e.StackTrace, false, e);
                             }

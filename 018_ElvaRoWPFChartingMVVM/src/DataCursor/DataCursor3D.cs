@@ -13,6 +13,8 @@ using View3D = ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// LanneRen 3D data cursor setup class.
     /// </summary>
@@ -295,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Frees resources, depending on what object is provided.
         /// </summary>
         /// <param name="disposing"></param>
-        internal override void angpb(bool disposing)
+        internal override void UpdateTrackingState(bool disposing)
         {
             // The cursor data's resources are released only when disposing. The reference is
             // always dropped, and angno creates new cursor data on its next call.
@@ -311,14 +313,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Frees resources on invalidation.
         /// </summary>
         /// <param name="operation"></param>
-        internal override void FreeDrawData(global::FreeDrawDataReason operation)
+        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason operation)
         {
             base.FreeDrawData(operation);
             // The cursor data is released only for this operation. Other operations are handled by
             // the base class alone.
             if (operation == global::FreeDrawDataReason.amwky)
             {
-                angpb(true);
+                UpdateTrackingState(true);
             }
         }
         #endregion
@@ -328,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         /// <param name="node"></param>
         /// <returns></returns>
-        internal override ColorRD angpc(ChartNode node)
+        internal override ColorRD GetIndicatorColor(ChartNode node)
         {
             ColorRD result = ColorRD.White;
             SeriesBase3D seriesBase3D = node as SeriesBase3D;
@@ -370,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         /// <param name="node"></param>
         /// <returns></returns>
-        internal override ColorRD angpd(ChartNode node)
+        internal override ColorRD GetTitleColor(ChartNode node)
         {
             ColorRD result;
             SeriesBase3D seriesBase3D = node as SeriesBase3D;
@@ -388,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 else
                 {
                     // Nodes that are neither kind fall back to the base class's border color.
-                    result = base.angpd(node);
+                    result = base.GetTitleColor(node);
                 }
             }
             return result;
@@ -399,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         /// <param name="engine"></param>
         /// <param name="point"></param>
-        internal override void angpg(RenderingEngine.IRenderingEngine engine, PointFloat point)
+        internal override void PrepareTrackingPoint(RenderingEngine.IRenderingEngine engine, PointFloat point)
         {
             // The flag is checked here too, so the method is safe to call directly without the
             // caller's check.
@@ -414,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             GetAxes(m_cursorData.amzqw, out axisX, out axisY, out axisZ);
             // The marker is placed at the 3D position of the stored nearest value, not at the
             // mouse point passed in.
-            SharpDX.Vector3 position = m_view.anbos(axisX, axisY, axisZ, m_cursorData.amzrl);
+            SharpDX.Vector3 position = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, m_cursorData.amzrl);
             global::taskg point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
             point3DDrawData.amvpk = ExtensionsClass.ToArgb(m_trackingPointStyle.m_material.m_diffuseColorUI);
             // A single instance: one position, one color and a unit scale.
@@ -698,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         AxisY3D axisY;
                         AxisZ3D axisZ;
                         GetAxes(candidate as ChartNode, out axisX, out axisY, out axisZ);
-                        SharpDX.Vector3 position = m_view.anbos(axisX, axisY, axisZ, candidateValue);
+                        SharpDX.Vector3 position = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, candidateValue);
                         // Picks the winner among candidates whose metric does not exceed the
                         // current nearest. The first hit always wins. After that, a candidate that
                         // beats the current nearest by more than 10 replaces it outright. A closer
@@ -756,15 +758,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 if (m_bShowHaircross)
                 {
-                    angpf(engine, result);
+                    PrepareLabels(engine, result);
                 }
 
                 if (m_bShowTrackingPoint)
                 {
-                    angpg(engine, result);
+                    PrepareTrackingPoint(engine, result);
                 }
 
-                angph(engine, result);
+                PrepareResultTable(engine, result);
             }
 
             return result;
@@ -775,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         /// <param name="engine"></param>
         /// <param name="point"></param>
-        internal override void angpf(RenderingEngine.IRenderingEngine engine, PointFloat point)
+        internal override void PrepareLabels(RenderingEngine.IRenderingEngine engine, PointFloat point)
         {
             if (!m_bShowHaircross)
             {
@@ -926,7 +928,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 case AxisXLocation3D.BottomFront:
                     {
-                        SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYStart, dZStart);
+                        SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYStart, dZStart);
                         // The X indicator is a triangle. Point 0 lies on the axis edge at the
                         // cursor X. Points 1 and 2 sit half a width on either side along X and one
                         // length away along Z. Example: with width 2.5 and length 5, they are at X
@@ -946,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     }
                 case AxisXLocation3D.TopFront:
                     {
-                        SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYEnd, dZStart);
+                        SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYEnd, dZStart);
                         m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
@@ -958,7 +960,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     }
                 case AxisXLocation3D.BottomBack:
                     {
-                        SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYStart, dZEnd);
+                        SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYStart, dZEnd);
                         m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
@@ -970,7 +972,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     }
                 case AxisXLocation3D.TopBack:
                     {
-                        SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYEnd, dZEnd);
+                        SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYEnd, dZEnd);
                         m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
@@ -981,7 +983,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         break;
                     }
             }
-            // The draw data is kept in the cursor data and drawn later by angpe. The reference
+            // The draw data is kept in the cursor data and drawn later by RenderLabels. The reference
             // lets the engine reuse or replace the existing object.
             engine.MakeTriangleStripDrawData(ref m_cursorData.amzra, m_cursorData.amzrh, color.Color);
         }
@@ -1015,22 +1017,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 default:
                     // As for X, the Y indicator extends along Z into the box for front locations
                     // and away from it for back ones. Only the offset sign differs.
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXStart, value.Y, dZStart);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, value.Y, dZStart);
                     m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.FrontRight:
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, value.Y, dZStart);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, value.Y, dZStart);
                     m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackLeft:
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXStart, value.Y, dZEnd);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, value.Y, dZEnd);
                     m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackRight:
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, value.Y, dZEnd);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, value.Y, dZEnd);
                     m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
@@ -1078,22 +1080,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 default:
                     // The default location uses the X end and Y start. The inside direction there
                     // is negative X, hence the negated length.
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, dYStart, value.Z);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, dYStart, value.Z);
                     m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.BottomLeft:
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXStart, dYStart, value.Z);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, dYStart, value.Z);
                     m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopRight:
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, dYEnd, value.Z);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, dYEnd, value.Z);
                     m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopLeft:
-                    vector = m_view.anbos(axisX, axisY, axisZ, dXStart, dYEnd, value.Z);
+                    vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, dYEnd, value.Z);
                     m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
@@ -1214,7 +1216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             FormatIndicatorLabel(engine, point.X, axisX, value.X, ref m_strIndicatorLabelX, ref m_cursorData.amzqx, ref m_cursorData.amzre);
             FormatIndicatorLabel(engine, point.X, axisY, value.Y, ref m_strIndicatorLabelY, ref m_cursorData.amzqy, ref m_cursorData.amzrf);
             FormatIndicatorLabel(engine, point.X, axisZ, value.Z, ref m_strIndicatorLabelZ, ref m_cursorData.amzrm, ref m_cursorData.amzrp);
-            ColorRD color = angpc(node);
+            ColorRD color = GetIndicatorColor(node);
             DrawXAxisValueIndicator(engine, value, node, color);
             DrawYAxisValueIndicator(engine, value, node, color);
             DrawZAxisValueIndicator(engine, value, node, color);
@@ -1224,7 +1226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Renders the haircross and axis value indicator into the FloorDrawing.
         /// </summary>
         /// <param name="engine"></param>
-        internal override void angpe(RenderingEngine.IRenderingEngine engine)
+        internal override void RenderLabels(RenderingEngine.IRenderingEngine engine)
         {
             // These three are the X, Y and Z indicator objects built by the
             // Draw*AxisValueIndicator methods. Each is drawn only as it currently exists in the
@@ -1264,7 +1266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
-            // A change in the line style drops the cached haircross draw data. angpf then rebuilds
+            // A change in the line style drops the cached haircross draw data. PrepareLabels then rebuilds
             // it with the new width, pattern and color.
             if (source == (object)m_lineStyle)
             {
@@ -1455,7 +1457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 AxisY3D axisY;
                 AxisZ3D axisZ;
                 dataCursor3D.GetAxes(dataCursor3D.m_cursorData.amzqw, out axisX, out axisY, out axisZ);
-                SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, x, y, z);
+                SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, x, y, z);
                 vector = m_view.ShiftTowardsCameraRemoveZFight(vector, dataCursor3D.m_fIndicatorStep);
                 vector.X += (float)offsetX;
                 vector.Y += (float)offsetY;

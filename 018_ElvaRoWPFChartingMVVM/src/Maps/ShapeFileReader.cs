@@ -1247,6 +1247,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             internal string type;
             internal int length;
         }
+        /// <summary>
+        /// One record of the .dbf attribute table: the field names, their dBase type letters and
+        /// the raw bytes of each field, in the table's field order (written by GetDbfTable).
+        /// </summary>
+        internal class Row
+        {
+            internal string itemName;
+            internal List<string> rows = new List<string>();
+            internal List<string> fieldTypes = new List<string>();
+            internal List<byte[]> bytesRecords = new List<byte[]>();
+        }
         internal class PointItem : Row
         {
             internal PointDouble2D location;

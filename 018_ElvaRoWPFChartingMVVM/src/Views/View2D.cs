@@ -70,23 +70,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		};
 
 
-		internal enum trkou
+		internal enum ZoomPanState2D
 		{
-			amwmd,
-			anabj,
+			Idle,
+			BeforeZoom,
 			Zooming,
-			anabl,
-			anabm,
-			anabn,
-			anabo,
-			anabp
+			ZoomByFactor,
+			Zoomed,
+			BeforePan,
+			Panning,
+			Panned
 		}
 
 
-		private trkou m_ZoomPanStateInternal
+		private ZoomPanState2D m_ZoomPanStateInternal
 		{ get; set; }
 
-		internal trkou anabi
+		internal ZoomPanState2D ZoomPanState
 		{
 			get
 			{ return m_ZoomPanStateInternal; }
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				if ( m_ZoomPanStateInternal != value )
 				{
 					// Free ZoomPan data
-					if ( m_ZoomPanStateInternal == trkou.Zooming )
+					if ( m_ZoomPanStateInternal == ZoomPanState2D.Zooming )
 						FreeZoomDrawData();
 
 					m_ZoomPanStateInternal = value;
@@ -185,8 +185,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal override void anglx()
 		{
 			// Only anabo falls back to amwmd; every other state is kept.
-			if ( anabi == trkou.anabo )
-				anabi = trkou.amwmd;
+			if ( ZoomPanState == ZoomPanState2D.Panning )
+				ZoomPanState = ZoomPanState2D.Idle;
 		}
 
 		protected void SetGraphBackground( Fill value )

@@ -441,9 +441,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // Runs after the serialized fields are restored. Without it, the NonSerialized ColorRD
             // fields would not reflect the saved colours.
-            m_ARGBamb = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);
-            m_ARGBdiff = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
-            m_ARGBspec = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
+            m_ARGBamb = ChartTools.CalcColor(m_ambientColorUI);
+            m_ARGBdiff = ChartTools.CalcColor(m_diffuseColorUI);
+            m_ARGBspec = ChartTools.CalcColor(m_specularColorUI);
         }
 
 

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
              // The incoming colour is converted to ColorRD and back, so both the comparison and
              // the stored value use the colour in its rendering form. An equal result returns
              // without a redraw.
-             ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
+             ColorRD v = ChartTools.CalcColor((Color)e.NewValue);
              if (t.m_ambientColorUI == ChartTools.CalcColor(v)) return;                          
              t.SetAmbientColor(ChartTools.CalcColor(v));
              //          Setter call of the property does not invalidate needed object => manual invalidate required
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty DiffuseColorProperty = DependencyProperty.Register("DiffuseColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.LightGray, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
+                  ColorRD v = ChartTools.CalcColor((Color)e.NewValue);
                   if (t.m_diffuseColorUI == ChartTools.CalcColor(v)) return;                                   
                   t.SetDiffuseColor(ChartTools.CalcColor(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty EmissiveColorProperty = DependencyProperty.Register("EmissiveColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Black, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
+                  ColorRD v = ChartTools.CalcColor((Color)e.NewValue);
                   if (t.m_emissiveColorUI == ChartTools.CalcColor(v)) return;                  
                   t.SetEmissiveColor(ChartTools.CalcColor(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty SpecularColorProperty = DependencyProperty.Register("SpecularColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Gray, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.SetColorAndUpdateColorWPF((Color)e.NewValue);
+                  ColorRD v = ChartTools.CalcColor((Color)e.NewValue);
                   if (t.m_specularColorUI == ChartTools.CalcColor(v)) return;
                   t.SetSpecularColor(ChartTools.CalcColor(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
@@ -165,22 +165,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void SetAmbientColor(Color v)
         {
             m_ambientColorUI = v;                        
-            m_material.m_ambientColor = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);            
+            m_material.m_ambientColor = ChartTools.CalcColor(m_ambientColorUI);            
         }
         private void SetDiffuseColor(Color v)
         {
             m_diffuseColorUI = v;
-            m_material.m_diffuseColor = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
+            m_material.m_diffuseColor = ChartTools.CalcColor(m_diffuseColorUI);
         }
         private void SetEmissiveColor(Color v)
         {
             m_emissiveColorUI = v;            
-            m_material.m_emissiveColor = ChartTools.SetColorAndUpdateColorWPF(m_emissiveColorUI);
+            m_material.m_emissiveColor = ChartTools.CalcColor(m_emissiveColorUI);
         }
         private void SetSpecularColor(Color v)
         {
             m_specularColorUI = v;            
-            m_material.m_specularColor = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
+            m_material.m_specularColor = ChartTools.CalcColor(m_specularColorUI);
         }
 
         #region SmartUI "dirty handlers"
@@ -203,19 +203,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_emissiveColorUI = v;
             SetCurrentValue(EmissiveColorProperty, m_emissiveColorUI);
-            m_material.m_emissiveColor = ChartTools.SetColorAndUpdateColorWPF(v);
+            m_material.m_emissiveColor = ChartTools.CalcColor(v);
         }
         internal void SetDiffuseColorUI(Color v)
         {
             m_diffuseColorUI = v;
             SetCurrentValue(DiffuseColorProperty, m_diffuseColorUI);
-            m_material.m_diffuseColor = ChartTools.SetColorAndUpdateColorWPF(v);
+            m_material.m_diffuseColor = ChartTools.CalcColor(v);
         }
         internal void SetSpecularColorUI(Color v)
         {
             m_specularColorUI = v;
             SetCurrentValue(SpecularColorProperty, m_specularColorUI);
-            m_material.m_specularColor = ChartTools.SetColorAndUpdateColorWPF(v);
+            m_material.m_specularColor = ChartTools.CalcColor(v);
         }
         #endregion
 
@@ -226,10 +226,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The m_material value is created again here because serialization skipped it. Every
             // member is rebuilt from the serialized UI fields.
             m_material = new RenderingEngineBase.Material();
-            m_material.m_ambientColor = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);
-            m_material.m_diffuseColor = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
-            m_material.m_emissiveColor = ChartTools.SetColorAndUpdateColorWPF(m_emissiveColorUI);
-            m_material.m_specularColor = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
+            m_material.m_ambientColor = ChartTools.CalcColor(m_ambientColorUI);
+            m_material.m_diffuseColor = ChartTools.CalcColor(m_diffuseColorUI);
+            m_material.m_emissiveColor = ChartTools.CalcColor(m_emissiveColorUI);
+            m_material.m_specularColor = ChartTools.CalcColor(m_specularColorUI);
             m_material.m_fSpecularPower = (float)m_dSpecularPowerUI;
         }
         

@@ -69,23 +69,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     bool bEventHandled = false;
                     if (uiObjectPrev is Axis3DBase)
                     {
-                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, InteractionResult.Forced);
+                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (uiObjectPrev is WallBase)
                     {
-                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, InteractionResult.Forced);
+                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (uiObjectPrev is SeriesBase3D)
                     {
-                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, InteractionResult.Forced);
+                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (uiObjectPrev is MeshModel)
                     {
-                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, InteractionResult.Forced);
+                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (uiObjectPrev is VolumeModel)
                     {
-                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, InteractionResult.Forced);
+                        bEventHandled = HandleDeviceMoveAction(eventArguments, eventType, uiObjectPrev, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else
                     {
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_pickRay) as UserInteractiveObject;
             if (uiObjectOver != null)
             {
-                if (HandleDeviceMoveAction(eventArguments, eventType, uiObjectOver, InteractionResult.Processed))
+                if (HandleDeviceMoveAction(eventArguments, eventType, uiObjectOver, ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver))
                 {
                     // When a different object takes over, the previously hovered one is put back
                     // to idle, so only one object shows hover state.
@@ -289,10 +289,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // Only the series found by the hit test gets Processed. The others still receive
                 // the move, but as NonBlocking.
-                InteractionResult handlingResult = InteractionResult.NonBlocking;
+                ElvaRo.Common.InternalEnums.PositionOverStatus handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                 if (uiObjectOver == series)
                 {
-                    handlingResult = InteractionResult.Processed;
+                    handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                 }
                 if (series.m_bVisible &&
                     series != eventPublishedToUIObject &&
@@ -311,10 +311,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (series.m_bVisible &&
                         series != eventPublishedToUIObject)
                     {
-                        InteractionResult handlingResult = InteractionResult.NonBlocking;
+                        ElvaRo.Common.InternalEnums.PositionOverStatus handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                         if (uiObjectOver == series)
                         {
-                            handlingResult = InteractionResult.Processed;
+                            handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                         }
                         if (HandleDeviceMoveAction(eventArguments, eventType, series, handlingResult))
                         {
@@ -331,10 +331,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (series.m_bVisible &&
                         series != eventPublishedToUIObject)
                     {
-                        InteractionResult handlingResult = InteractionResult.NonBlocking;
+                        ElvaRo.Common.InternalEnums.PositionOverStatus handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                         if (uiObjectOver == series)
                         {
-                            handlingResult = InteractionResult.Processed;
+                            handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                         }
                         if (HandleDeviceMoveAction(eventArguments, eventType, series, handlingResult))
                         {
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             foreach (AxisTitle3D titleFront in GetVisibleAndUserInputableTitles(eventPublishedToUIObject))
             {
                 // Axis titles always get Forced, independent of the hit test.
-                InteractionResult handlingResult = InteractionResult.Forced;
+                ElvaRo.Common.InternalEnums.PositionOverStatus handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown;
                 if (HandleDeviceMoveAction(eventArguments, eventType, titleFront, handlingResult))
                 {
                     return true;
@@ -356,10 +356,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Walls.
             foreach (WallBase wall in GetWalls())
             {
-                InteractionResult handlingResult = InteractionResult.NonBlocking;
+                ElvaRo.Common.InternalEnums.PositionOverStatus handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                 if (uiObjectOver == wall)
                 {
-                    handlingResult = InteractionResult.Processed;
+                    handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                 }
                 if (wall.m_bVisible &&
                     wall != eventPublishedToUIObject &&
@@ -373,10 +373,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 foreach (Rectangle3D rect in m_listRectangles)
                 {
-                    InteractionResult handlingResult = InteractionResult.NonBlocking;
+                    ElvaRo.Common.InternalEnums.PositionOverStatus handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                     if (uiObjectOver == rect)
                     {
-                        handlingResult = InteractionResult.Processed;
+                        handlingResult = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                     }
                     if (rect.m_bVisible &&
                         rect != eventPublishedToUIObject &&
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 if (bObjectHandlesWheel)
                 {
-                    uiObjectCurrent.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, InteractionResult.Forced,
+                    uiObjectCurrent.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown,
                         false, bScreenWasOutsideOfGraph, false);
                     // The event is claimed only if the object is still not Idle after handling the
                     // wheel.

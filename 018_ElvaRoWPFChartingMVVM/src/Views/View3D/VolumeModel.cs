@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // reported through m_chart.
             try
             {
-                ChartTools.BytesBitmap bytesBitmap = ChartTools.LoadMap(filePath);
+                ElvaRo.RenderingDefinitions.IBitmapData bytesBitmap = ChartTools.LoadMap(filePath);
 
                 this.LoadFromBytesBitmap(bytesBitmap, amountOfSlices);
             }
@@ -186,13 +186,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_imgFrames = imgs;
 
-            ChartTools.BytesBitmap[] ret = ChartTools.GetBaseProviders(m_imgFrames);
+            ElvaRo.RenderingDefinitions.IBitmapData[] ret = ChartTools.GetBaseProviders(m_imgFrames);
 
             if (ret != null)
             {
                 // Slices are stitched into one slice map. The number of input frames becomes the
                 // slice count.
-                LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(ret, true), ret.Length);
+                LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(ret, true), ret.Length);
             }
 
             return ret != null;
@@ -207,11 +207,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             try
             {
-                ChartTools.BytesBitmap[] slices = ChartTools.GetBaseProvidersFromFolder(folderPath);
+                ElvaRo.RenderingDefinitions.IBitmapData[] slices = ChartTools.GetBaseProvidersFromFolder(folderPath);
 
                 if (slices != null)
                 {
-                    LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(slices, true), slices.Length);
+                    LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(slices, true), slices.Length);
                 }
                 else
                 {
@@ -279,12 +279,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// A null stitched image throws, and callers on the folder path turn that into a warning.
         /// Size is truncated from float to int for the byte-length check.
         /// </summary>
-        private void LoadFromBytesBitmap(ChartTools.BytesBitmap img, int AmountOfSlices)
+        private void LoadFromBytesBitmap(ElvaRo.RenderingDefinitions.IBitmapData img, int AmountOfSlices)
         {
             if (img != null)
             {
                 ElvaRo.RenderingDefinitions.SizeFloat size = img.GetSize();
-                LoadFromBytes(img.GetBytes(false), (int)size.Width, (int)size.Height, AmountOfSlices);
+                LoadFromBytes(img.GetData(false), (int)size.Width, (int)size.Height, AmountOfSlices);
             }
             else
             {

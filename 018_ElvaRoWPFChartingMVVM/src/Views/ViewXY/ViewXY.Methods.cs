@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             if (m_dataCursor != null)
             {
-                m_dataCursor.angpb(value);
+                m_dataCursor.UpdateTrackingState(value);
             }
         }
 

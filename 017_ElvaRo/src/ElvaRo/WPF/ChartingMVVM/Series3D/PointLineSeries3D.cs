@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnLineVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnPointsVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnLineStylePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing.FreeDrawData();
             typedThing.FreeLegendBoxIconData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnTitlePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
 
             typedThing._SetTitle(newValue);
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnPointOptimizationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.m_pointOptimization = newValue;
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         private static void OnPointsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         private static void OnPointsCompactPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         private static void OnPointsCompactColoredPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         private static void OnPointsTypePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             PointsType3D newValue = (PointsType3D)e.NewValue;
 
             typedThing._SetPointsType(newValue);
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
 
             if (newValue == PointsType3D.CompactPoints && typedThing.IndividualPointColors && typedThing.m_chart != null)
                 typedThing.m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, typedThing, "Individual point colors is not supported for CompactPoint type points.");
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing.m_bIndividualPointColors = newValue;
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
 
             if (newValue && typedThing.m_pointsType == PointsType3D.CompactPoints && typedThing.m_chart != null)
                 typedThing.m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, typedThing, "Individual point sizes is not supported for CompactPoint type points.");
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing.m_bIndividualPointSizes = newValue;
 
             typedThing.FreeDrawData();
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnMultiColorLinePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing.m_bMultiColorLine = newValue;
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnDataBreakingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing._SetDataBreaking(newValue);
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnClosedLinePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             typedThing.FreeDrawData();
 
-            typedThing.NotifyProperyChange();
+            typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
         }
 
         internal static void OnTransparencyRenderModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             var typedThing = (PointLineSeries3D)d;
             if (typedThing._SetTransparencyRenderMode((TransparencyRenderMode)e.NewValue))
             {
-                typedThing.NotifyProperyChange();
+                typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
             }
         }
 

@@ -891,13 +891,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_aPositions = new SharpDX.Vector3[positions.Length];
                 for (int i = 0; i < positions.Length; i++)
-                    m_aPositions[i] = positions[i].ToVector3();
+                    m_aPositions[i] = positions[i].Point3DToVector3();
             }
             if (normals != null)
             {
                 m_aNormals = new SharpDX.Vector3[normals.Length];
                 for (int i = 0; i < normals.Length; i++)
-                    m_aNormals[i] = normals[i].ToVector3();
+                    m_aNormals[i] = normals[i].Point3DToVector3();
             }
             else m_aNormals = null;
             if (textureCoordinates != null)
@@ -1023,15 +1023,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // reads color and normal 2.
             for (var index = 0; index < positions.Length; index += 3)
             {
-                m_aPositions[index] = positions[index].ToVector3();
-                m_aPositions[index + 1] = positions[index + 1].ToVector3();
-                m_aPositions[index + 2] = positions[index + 2].ToVector3();
+                m_aPositions[index] = positions[index].Point3DToVector3();
+                m_aPositions[index + 1] = positions[index + 1].Point3DToVector3();
+                m_aPositions[index + 2] = positions[index + 2].Point3DToVector3();
 
                 if (normals != null)
                 {
                     // The triangle normal is copied to all three of its vertices, so each triangle
                     // is shaded flat.
-                    m_aNormals[index] = normals[index / 3].ToVector3();
+                    m_aNormals[index] = normals[index / 3].Point3DToVector3();
                     m_aNormals[index + 1] = m_aNormals[index];
                     m_aNormals[index + 2] = m_aNormals[index];
                 }
@@ -1072,13 +1072,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_aColors = new int[positions.Length];
             for (var index = 0; index < positions.Length; index += 3)
             {
-                m_aPositions[index] = positions[index].ToVector3();
-                m_aPositions[index + 1] = positions[index + 1].ToVector3();
-                m_aPositions[index + 2] = positions[index + 2].ToVector3();
+                m_aPositions[index] = positions[index].Point3DToVector3();
+                m_aPositions[index + 1] = positions[index + 1].Point3DToVector3();
+                m_aPositions[index + 2] = positions[index + 2].Point3DToVector3();
 
                 if (normals != null)
                 {
-                    m_aNormals[index] = normals[index / 3].ToVector3();
+                    m_aNormals[index] = normals[index / 3].Point3DToVector3();
                     m_aNormals[index + 1] = m_aNormals[index];
                     m_aNormals[index + 2] = m_aNormals[index];
                 }
@@ -1592,13 +1592,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                 (float)(System.Math.PI * m_rotation.m_dZ / 180.0)) *
                             SharpDX.Matrix.Translation(m_xAxis.ValueTo3DWorldCoord(m_position.m_dX), m_yAxis.ValueTo3DWorldCoord(m_position.m_dY), m_zAxis.ValueTo3DWorldCoord(m_position.m_dZ));
 
-                        var p = Vector3.Transform(e.ModelSpaceTriangleCoordinates[0].ToVector3(), transform);
+                        var p = Vector3.Transform(e.ModelSpaceTriangleCoordinates[0].Point3DToVector3(), transform);
                         e.WorldSpaceTriangleCoordinates[0] = new PointFloat3D(p.X, p.Y, p.Z);
 
-                        p = Vector3.Transform(e.ModelSpaceTriangleCoordinates[1].ToVector3(), transform);
+                        p = Vector3.Transform(e.ModelSpaceTriangleCoordinates[1].Point3DToVector3(), transform);
                         e.WorldSpaceTriangleCoordinates[1] = new PointFloat3D(p.X, p.Y, p.Z);
 
-                        p = Vector3.Transform(e.ModelSpaceTriangleCoordinates[2].ToVector3(), transform);
+                        p = Vector3.Transform(e.ModelSpaceTriangleCoordinates[2].Point3DToVector3(), transform);
                         e.WorldSpaceTriangleCoordinates[2] = new PointFloat3D(p.X, p.Y, p.Z);
 
                         p = Vector3.Transform(m_mouseOverMesh.IntersectionPoint, transform);

@@ -1199,7 +1199,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					this.m_ptZoomStart=new PointInt(x, y);
 					this.SetChartCursor(MouseCursors.Cross);
-					this.mtxmr=View2D.ngahh.mtxmt;
+					this.ZoomPanState=View2D.ZoomPanState2D.Zooming;
 				}
 				this.mtxmk=RD_DX::RectangleRD.Empty;
 				this.mtxml=RD_DX::RectangleRD.Empty;
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					this.m_PanStartZP=this.m_ptCenter;
 				}
-				this.mtxmr=View2D.ngahh.mtxmx;
+				this.ZoomPanState=View2D.ZoomPanState2D.Panning;
 				return true;
 			}
 			return false;
@@ -1318,11 +1318,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.DeviceButtonUpCheck(View2D.ObjectType.Sectors, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, true);
 			this.DeviceButtonUpCheck(View2D.ObjectType.Series, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, true);
 			this.DeviceButtonUpCheck(View2D.ObjectType.Sectors, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, false);
-			if (this.mtxmr==View2D.ngahh.mttov)
+			if (this.ZoomPanState==View2D.ZoomPanState2D.Idle)
 			{
 				this.m_bPanning=false;
 			}
-			else if (this.mtxmr==View2D.ngahh.mtxmt)
+			else if (this.ZoomPanState==View2D.ZoomPanState2D.Zooming)
 			{
 				ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 				// A zoom in progress finishes here using the press point and the release point.
@@ -1335,11 +1335,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				this.mtxmk=RD_DX::RectangleRD.Empty;
 				this.mtxml=RD_DX::RectangleRD.Empty;
-				this.mtxmr=View2D.ngahh.mttov;
+				this.ZoomPanState=View2D.ZoomPanState2D.Idle;
 			}
-			else if (this.mtxmr==View2D.ngahh.mtxmx)
+			else if (this.ZoomPanState==View2D.ZoomPanState2D.Panning)
 			{
-				this.mtxmr=View2D.ngahh.mttov;
+				this.ZoomPanState=View2D.ZoomPanState2D.Idle;
 			}
 			return handled;
 		}
@@ -1369,7 +1369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						factorIn=8;
 					}
 					this.mtyau(position, factorIn);
-					this.mtxmr=View2D.ngahh.mttov;
+					this.ZoomPanState=View2D.ZoomPanState2D.Idle;
 					// After a wheel zoom, every polar series on the chart's polar view is told to
 					// update. Other round series are skipped.
 					foreach (RoundItemBase roundItemBase in this.m_chart.m_viewPolar.mtyon())
@@ -1391,7 +1391,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						factorOut=0.2;
 					}
 					this.mtyau(position, factorOut);
-					this.mtxmr=View2D.ngahh.mttov;
+					this.ZoomPanState=View2D.ZoomPanState2D.Idle;
 					foreach (RoundItemBase roundItemBase1 in this.m_chart.m_viewPolar.mtyon())
 					{
 						ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar seriesBasePolar1=roundItemBase1 as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar;
@@ -1646,7 +1646,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				return false;
 			}
 			UserInteractiveObject handledObject=null;
-			if (this.mtxmr==View2D.ngahh.mttov)
+			if (this.ZoomPanState==View2D.ZoomPanState2D.Idle)
 			{
 				if (this.m_mousedObject.Item is UserInteractiveObject)
 				{
@@ -1836,7 +1836,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					return true;
 				}
 			}
-			if (this.mtxmr==View2D.ngahh.mtxmt)
+			if (this.ZoomPanState==View2D.ZoomPanState2D.Zooming)
 			{
 				this.m_ptZoomEnd=new PointInt(x, y);
 				this.FreeZoomDrawData();
@@ -1884,7 +1884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// The pan starts only after the cursor has moved at least the pan threshold on either
 			// axis. After that, m_bPanning keeps it going even for small moves. The new center is
 			// the pan start center plus the cursor offset, converted to unit-circle values.
-			if (this.mtxmr==View2D.ngahh.mtxmx)
+			if (this.ZoomPanState==View2D.ZoomPanState2D.Panning)
 			{
 				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.mtyiy;
 				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.GetZoomPanOptions().m_iMousePanThreshold)
@@ -2055,12 +2055,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		internal void mtxnt(UserInteractiveObject item)
 		{
 			bool cursorSet=false;
-			if (this.mtxmr==View2D.ngahh.mtxmt)
+			if (this.ZoomPanState==View2D.ZoomPanState2D.Zooming)
 			{
 				this.SetChartCursor(MouseCursors.Cross);
 				cursorSet=true;
 			}
-			if (!cursorSet && this.mtxmr==View2D.ngahh.mtxmx && this.m_bPanning)
+			if (!cursorSet && this.ZoomPanState==View2D.ZoomPanState2D.Panning && this.m_bPanning)
 			{
 				this.SetChartCursor(MouseCursors.Pan);
 				cursorSet=true;
@@ -2477,7 +2477,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			this.m_PanStartZP=this.m_ptCenter;
 			this.m_bPanning=false;
-			this.mtxmr=View2D.ngahh.mtxmx;
+			this.ZoomPanState=View2D.ZoomPanState2D.Panning;
 		}
 
 		/// <summary>

@@ -1,0 +1,35 @@
+// PixelColumnStatus: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed; written there by an earlier session from the same callers).
+// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed), the entry only:
+// here PointLineSeries hands each finished X range to the cursor solver as a LineSeriesLineSegment<LineSeriesAxisPoint>.
+// PixelColumnStatus: PointLineSeries' points reduced to pixel columns
+// for the cursor resolver when only points are drawn, declared in no part. Written from its
+// writers in PointLineSeries.cs (UpdatePixelColumnStatus, which fills the entries through
+// pointers, so the entry is a plain struct, and GetDrawData, which collects the entries of
+// one X range): an entry holds the column's pixel X, the first, last, smallest and
+// largest pixel Y, the point count and the data index of the first point.
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
+{
+	internal struct PixelColumnStatus
+	{
+		/// <summary>Pixel X of the column.</summary>
+		internal float m_iOrgPixelVal;
+
+		/// <summary>Pixel Y of the column's first point.</summary>
+		internal float m_dActualMaxPixelVal;
+
+		/// <summary>Pixel Y of the column's last point.</summary>
+		internal float m_dActualMinPixelVal;
+
+		/// <summary>Smallest pixel Y in the column.</summary>
+		internal float m_dMinPixelVal;
+
+		/// <summary>Largest pixel Y in the column.</summary>
+		internal float m_dMaxPixelVal;
+
+		/// <summary>Number of points in the column.</summary>
+		internal int m_iCount;
+
+		/// <summary>Data index of the column's first point.</summary>
+		internal int m_iDataSetIndex;
+	}
+}
