@@ -414,8 +414,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (xAxis.m_bLabelsVisible)
                                     {
                                         oLabelList.Add(new BatchTextDrawItem(xAxis.m_majorTickStyle,
-                                            xAxis.m_title, strValue, labelLocation.ToRenderingType(), font, colorLabels, Alignment.Center.ToRenderingType(),
-                                            ((Alignment)xAxis.m_enumLabelsPos).ToRenderingType(), xAxis.m_dLabelsAngle, ref rectUnknownDim));
+                                            xAxis.m_title, strValue, labelLocation.ToRenderingType(), font, colorLabels, ElvaRo.RenderingDefinitions.Alignment.Center,
+                                            ((ElvaRo.RenderingDefinitions.Alignment)xAxis.m_enumLabelsPos), xAxis.m_dLabelsAngle, ref rectUnknownDim));
                                     }
                                 }
                             }
@@ -439,8 +439,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 fn state = new fn
                 {
-                    xAxis = xAxis, dMin = dMin, dMax = dMax, dXFactor = dXFactor, iGraphWidth = iGraphWidth,
-                    fLeftEdge = fLeftEdge, fRightEdge = fRightEdge, bDrawLabel = bDrawLabel, strTimeFormat = strTimeFormat,
+                    axisX = xAxis, xAxisMin = dMin, xAxisMax = dMax, dXFactor = dXFactor, iGraphWidth = iGraphWidth,
+                    fLeftEdge = fLeftEdge, fRightEdge = fRightEdge, drawTicksAndAxis = bDrawLabel, strTimeFormat = strTimeFormat,
                     iLenOfLastLabelInChars = iLenOfLastLabelInChars, iLenOfLastLabelInPixels = iLenOfLastLabelInPixels, fLabelBaseY = labelBaseY,
                     labelLocation = labelLocation.ToRenderingType(), font = font, colorLabels = colorLabels, rectUnknownDim = rectUnknownDim
                 };
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bDrawLabel && bAxisLogarithmic && minorDivTicks != null && minorDivTicks.Length != 0 && oLabelList.Count <= xAxis.m_iEndPointMajorTickThreshold && xAxis.m_bEndPointLabelsVisible)
             {
                 labelLocation.Y = labelBaseY;
-                AddMinorTickText(strTimeFormat, labelLocation.ToRenderingType(), font, colorLabels, rectUnknownDim, 2, points.ToRenderingType(), minorDivTicks.ToRenderingType(), logMinorTickValueList, oLabelList, xAxis, xAxis.m_title, Alignment.Center.ToRenderingType(), ((Alignment)xAxis.m_enumLabelsPos).ToRenderingType());
+                AddMinorTickText(strTimeFormat, labelLocation, font, colorLabels, rectUnknownDim, 2, points, minorDivTicks, logMinorTickValueList, oLabelList, xAxis, xAxis.m_title, Alignment.Center, ((Alignment)xAxis.m_enumLabelsPos));
             }
 
             int arrayLen = points.Length;
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
                     && !xAxis.m_bCustomTicksEnabled)
                 {
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks, fLeftEdge, fRightEdge).ToChartType();
 
                     // Minor div grid
 
@@ -679,12 +679,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The grid draw data is cached per sweep page and rebuilt only after it
                         // has been disposed and nulled.
                         if (xAxis.m_ddMinorGrid0 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     else if (iPrintMode == 1)
                     {
                         if (xAxis.m_ddMinorGrid1 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (iPrintMode == 0)
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Half a pixel of tolerance keeps grid lines on ticks that were rounded onto
                     // the exact plot edge.
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge - 0.5f, fRightEdge + 0.5f).ToChartType();
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points, fLeftEdge - 0.5f, fRightEdge + 0.5f).ToChartType();
 
                     if (iPrintMode == 0 && xAxis.m_ddMajorGrid0 == null)
                     {
@@ -733,17 +733,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 sampleColors = xAxis.calculateGridColors(divTicks, gridColors, drawTicksAndLabelsMask, m_viewXY, m_iClientSizeH, m_iClientSizeW, xAxis.m_majorGrid);
                             }
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, sampleColors);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, LineJointMitering.Rounded, true, false, sampleColors);
 
                         }
                         else
                         {
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                         }
                     }
                     else if (iPrintMode == 1 && xAxis.m_ddMajorGrid1 == null)
                     {
-                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (iPrintMode == 0)
@@ -870,13 +870,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (d2[iLayoutIndex] == null || clip_params != null)
                     {
                         // add tips of border lines
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks, fLeftEdge, fRightEdge).ToChartType();
 
                         if (d2[iLayoutIndex] != null)
                             DrawData.Dispose(d2[iLayoutIndex]);
 
-                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
-                                1, LineAntialias.None.ToRenderingType(), xAxis.m_minorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
+                                1, LineAntialias.None, xAxis.m_minorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     m_rd.DrawWithDrawData(d2[iLayoutIndex]);
                 }
@@ -897,16 +897,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (d1[iLayoutIndex] == null)
                     {
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points, fLeftEdge, fRightEdge).ToChartType();
 
                         // Custom ticks are built as temporary draw data coloured per tick and
                         // disposed right after drawing, so they are not cached.
                         if (xAxis.m_bCustomTicksEnabled)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
-                                    1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, gridColors);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                                    1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, LineJointMitering.Rounded, true, false, gridColors);
                         else
-                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
-                                    1, LineAntialias.None.ToRenderingType(), xAxis.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
+                                    1, LineAntialias.None, xAxis.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (xAxis.m_bCustomTicksEnabled)
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     xAxis.m_title.UpdateDrawRectWPF();
 
 
-                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), xAxis.m_title.m_fill, false, RectangleRD.Empty, xAxis.m_title.m_dAngle, xAxis.m_title.m_border.m_style, (float)xAxis.m_title.m_border.m_dWidth, xAxis.m_title.m_border.m_color1, xAxis.m_title.m_border.m_color2, false);
+                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)), xAxis.m_title.m_fill, false, RectangleRD.Empty, xAxis.m_title.m_dAngle, xAxis.m_title.m_border.m_style, (float)xAxis.m_title.m_border.m_dWidth, xAxis.m_title.m_border.m_color1, xAxis.m_title.m_border.m_color2, false);
                 }
 
                 if (xAxis.m_units != null && xAxis.m_units.m_bVisible)
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     xAxis.m_units.UpdateDrawRectWPF();
 
-                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), xAxis.m_units.m_fill, false, RectangleRD.Empty, xAxis.m_units.m_dAngle, xAxis.m_units.m_border.m_style, (float)xAxis.m_units.m_border.m_dWidth, xAxis.m_units.m_border.m_color1, xAxis.m_units.m_border.m_color2, false);
+                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)), xAxis.m_units.m_fill, false, RectangleRD.Empty, xAxis.m_units.m_dAngle, xAxis.m_units.m_border.m_style, (float)xAxis.m_units.m_border.m_dWidth, xAxis.m_units.m_border.m_color1, xAxis.m_units.m_border.m_color2, false);
                 }
             }
         }

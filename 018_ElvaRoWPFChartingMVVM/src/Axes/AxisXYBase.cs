@@ -1,27 +1,502 @@
 // AxisXYBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisXYBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
 // Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using System;
 using System.ComponentModel;
+using System.Windows;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {
     /// <summary>
-    /// Base class of the X and Y axes of ViewXY.
+    /// Base class of the X and Y axes of ViewXY: reversal, scale nibs, mouse scaling and scrolling,
+    /// and the pan, zoom and touch state that ViewXY keeps on each axis.
     /// </summary>
     [Serializable]
     [Description("Base class of the X and Y axes of ViewXY.")]
     public class AxisXYBase : AxisBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisXYBase.cs: fields this class reads and never declared.
-        internal AxisAction m_enumMouseActionState = AxisAction.Idle;
+        #region Enums
+
+        /// <summary>
+        /// What the user interactive device is doing with the axis.
+        /// </summary>
+        internal enum AxisAction
+        {
+            /// <summary>No action.</summary>
+            Idle,
+            /// <summary>The axis is dragged (scrolled).</summary>
+            DraggingAxis,
+            /// <summary>The minimum end scale nib is dragged.</summary>
+            DraggingMinNib,
+            /// <summary>The maximum end scale nib is dragged.</summary>
+            DraggingMaxNib,
+            /// <summary>No action; the same state as Idle.</summary>
+            None = Idle
+        }
+
+        /// <summary>
+        /// What part of the axis the user interactive device is over.
+        /// </summary>
+        internal enum OverlapState
+        {
+            /// <summary>Not over the axis.</summary>
+            NotOver,
+            /// <summary>Over the axis line rectangle.</summary>
+            RectLine,
+            /// <summary>Over the minimum end scale nib.</summary>
+            NibMin,
+            /// <summary>Over the maximum end scale nib.</summary>
+            NibMax
+        }
+
+        /// <summary>
+        /// Scaling that goes on after the device button is released.
+        /// </summary>
+        internal enum ScalingContinuationEnum
+        {
+            /// <summary>No scaling goes on.</summary>
+            None
+        }
+
+        #endregion
+
+        #region Dependency properties
+
+        /// <summary>
+        /// Reversed axis: the low values are at the far end. This is a dependency property.
+        /// </summary>
+        public static readonly DependencyProperty ReversedProperty = DependencyProperty.Register("Reversed",
+            typeof(bool), typeof(AxisXYBase), new PropertyMetadata(false, ReversedChanged));
+
+        /// <summary>
+        /// Scale nibs at the ends of the axis. This is a dependency property.
+        /// </summary>
+        public static readonly DependencyProperty ScaleNibsProperty = DependencyProperty.Register("ScaleNibs",
+            typeof(AxisDragNib), typeof(AxisXYBase), new PropertyMetadata(null, ScaleNibsChanged));
+
+        /// <summary>
+        /// Allows axis scaling by user interactive device, dragging the scale nibs. This is a dependency property.
+        /// </summary>
+        public static readonly DependencyProperty AllowScalingProperty = DependencyProperty.Register("AllowScaling",
+            typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, AllowScalingChanged));
+
+        /// <summary>
+        /// Allows axis scrolling by user interactive device, dragging the axis line. This is a dependency property.
+        /// </summary>
+        public static readonly DependencyProperty AllowScrollingProperty = DependencyProperty.Register("AllowScrolling",
+            typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, AllowScrollingChanged));
+
+        /// <summary>
+        /// Axis scrolling or scaling by user interactive device snaps to divisions. This is a dependency property.
+        /// </summary>
+        public static readonly DependencyProperty DragSnapToDivProperty = DependencyProperty.Register("DragSnapToDiv",
+            typeof(bool), typeof(AxisXYBase), new PropertyMetadata(false, DragSnapToDivChanged));
+
+        #endregion
+
+        #region Members
+
         [NonSerialized]
         internal bool m_bReversed;
 
-        // 016's zoom fields: read by the ViewXY zoom code, m_bZoomingEnabled cleared by ZoomBar.
+        [NonSerialized]
+        internal AxisDragNib m_scaleNib;
+
+        [NonSerialized]
+        internal bool m_bAllowMouseScaling = true;
+
+        [NonSerialized]
+        internal bool m_bAllowMouseScrolling = true;
+
+        [NonSerialized]
+        internal bool m_bMouseDragSnapToDiv;
+
+        /// <summary>
+        /// Zooming, panning and the zoom revert of ViewXY act on the axis while these are set.
+        /// </summary>
         [NonSerialized]
         internal bool m_bZoomingEnabled = true;
 
         [NonSerialized]
+        internal bool m_bPanningEnabled = true;
+
+        [NonSerialized]
+        internal bool m_bRevertEnabled = true;
+
+        /// <summary>
+        /// Series can be dropped on the axis from ChartManager's drag and drop.
+        /// </summary>
+        [NonSerialized]
+        internal bool m_bAllowSeriesDragDrop;
+
+        /// <summary>
+        /// Set for the axes that the view creates for itself, cleared when the user takes them over.
+        /// </summary>
+        [NonSerialized]
+        internal bool m_bCreatedInternally;
+
+        [NonSerialized]
+        internal AxisAction m_enumMouseActionState = AxisAction.Idle;
+
+        [NonSerialized]
+        internal OverlapState m_eOverlapState = OverlapState.NotOver;
+
+        [NonSerialized]
+        internal ScalingContinuationEnum m_scalingContinuation = ScalingContinuationEnum.None;
+
+        /// <summary>
+        /// Value that zooming with the mouse wheel keeps in place.
+        /// </summary>
+        [NonSerialized]
         internal double m_dZoomOrigin;
+
+        /// <summary>
+        /// Range when the pan started; a pan is measured from it.
+        /// </summary>
+        [NonSerialized]
+        internal double m_dPanStartMin;
+
+        [NonSerialized]
+        internal double m_dPanStartMax;
+
+        /// <summary>
+        /// Last pixel shift that gave finite values on a logarithmic pan.
+        /// </summary>
+        [NonSerialized]
+        internal int m_iLastValidDiff;
+
+        /// <summary>
+        /// Set when a logarithmic pan is held at the zero clamp value.
+        /// </summary>
+        [NonSerialized]
+        internal bool m_bDontUpdateOnPan;
+
+        [NonSerialized]
+        internal bool m_bScrollingNow;
+
+        /// <summary>
+        /// Range that a zoom revert returns to.
+        /// </summary>
+        [NonSerialized]
+        internal double m_dRangeRevertMinimum;
+
+        [NonSerialized]
+        internal double m_dRangeRevertMaximum;
+
+        /// <summary>
+        /// Range when a touch zoom started, and the values under the two touch points.
+        /// </summary>
+        [NonSerialized]
+        internal double m_dStoredMin;
+
+        [NonSerialized]
+        internal double m_dStoredMax;
+
+        [NonSerialized]
+        internal double m_dTouchV1;
+
+        [NonSerialized]
+        internal double m_dTouchV2;
+
+        [NonSerialized]
+        internal bool m_bReverseTouchMinMax;
+
+        /// <summary>
+        /// Screen areas of the axis, stored when the axis is drawn, for the mouse.
+        /// </summary>
+        [NonSerialized]
+        internal RectangleRD m_rectAxisActiveArea;
+
+        [NonSerialized]
+        internal RectangleRD m_rectAxisLine;
+
+        [NonSerialized]
+        internal RectangleRD m_rectScaleNibMin;
+
+        [NonSerialized]
+        internal RectangleRD m_rectScaleNibMax;
+
+        [NonSerialized]
+        internal float m_fAxisHeight = -1;
+
+        [NonSerialized]
+        internal float m_fTitleHeight;
+
+        [NonSerialized]
+        internal float m_fUnitsHeight;
+
+        /// <summary>
+        /// X axis drawing state: the visible ranges and page settings of the two sweep pages, the
+        /// clip rectangle of each page, and the range and page being drawn, set by the chart.
+        /// </summary>
+        [NonSerialized]
+        internal XAxisDrawingSettings m_drawingSettings = new XAxisDrawingSettings();
+
+        [NonSerialized]
+        internal AxisPageSettings m_activePageSettings;
+
+        [NonSerialized]
+        internal global::tasqq m_activeAxisRange; // 016's AxisRange is tasqq in this flavour
+
+        [NonSerialized]
+        internal RectangleRD m_rectClipSweepPage0;
+
+        [NonSerialized]
+        internal RectangleRD m_rectClipSweepPage1;
+
+        [NonSerialized]
+        internal int m_iVisibleRangeIndex0;
+
+        [NonSerialized]
+        internal int m_iVisibleRangeIndex1;
+
+        /// <summary>
+        /// Value of the first major tick that the grid fill starts from, and the grid lines of
+        /// the two sweep pages.
+        /// </summary>
+        [NonSerialized]
+        internal double m_dGridFillStartValue;
+
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData m_ddMajorGrid0, m_ddMajorGrid1, m_ddMinorGrid0, m_ddMinorGrid1;
+
+        #endregion
+
+        #region Construct
+
+        /// <summary>
+        /// Default constructor for the XAML serialization.
+        /// </summary>
+        public AxisXYBase()
+        {
+        }
+
+        protected AxisXYBase(ViewXY owner) : base(owner)
+        {
+        }
+
+        protected AxisXYBase(ViewXY owner, bool createdInternally) : base(owner)
+        {
+            m_bCreatedInternally = createdInternally;
+        }
+
+        protected override void Construct()
+        {
+            base.Construct();
+            CreateScaleNib();
+        }
+
+        /// <summary>
+        /// The X and Y axes set the nib size after this.
+        /// </summary>
+        protected virtual void CreateScaleNib()
+        {
+            m_scaleNib = new AxisDragNib(this);
+            SetCurrentValue(ScaleNibsProperty, m_scaleNib);
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>Gets or sets if the axis is reversed. This is a dependency property.</summary>
+        [Description("Gets or sets if the axis is reversed. Set true to have the low values at the far end. This is a dependency property.")]
+        public bool Reversed
+        {
+            get { return (bool)GetValue(ReversedProperty); }
+            set { SetValue(ReversedProperty, value); }
+        }
+
+        /// <summary>Gets or sets the scale nibs. This is a dependency property.</summary>
+        [Description("Gets or sets the scale nibs at the ends of the axis. This is a dependency property.")]
+        public AxisDragNib ScaleNibs
+        {
+            get { return (AxisDragNib)GetValue(ScaleNibsProperty); }
+            set { SetValue(ScaleNibsProperty, value); }
+        }
+
+        /// <summary>Gets or sets if the axis can be scaled with the scale nibs. This is a dependency property.</summary>
+        [Description("Gets or sets if the axis can be scaled by user interactive device, dragging the scale nibs. This is a dependency property.")]
+        public bool AllowScaling
+        {
+            get { return (bool)GetValue(AllowScalingProperty); }
+            set { SetValue(AllowScalingProperty, value); }
+        }
+
+        /// <summary>Gets or sets if the axis can be scrolled by dragging it. This is a dependency property.</summary>
+        [Description("Gets or sets if the axis can be scrolled by user interactive device, dragging the axis line. This is a dependency property.")]
+        public bool AllowScrolling
+        {
+            get { return (bool)GetValue(AllowScrollingProperty); }
+            set { SetValue(AllowScrollingProperty, value); }
+        }
+
+        /// <summary>Gets or sets if scrolling and scaling snap to divisions. This is a dependency property.</summary>
+        [Description("Gets or sets if axis scrolling or scaling with user interactive device snaps to divisions. This is a dependency property.")]
+        public bool DragSnapToDiv
+        {
+            get { return (bool)GetValue(DragSnapToDivProperty); }
+            set { SetValue(DragSnapToDivProperty, value); }
+        }
+
+        #endregion
+
+        #region Property changed
+
+        internal static void ReversedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bReversed == newValue)
+            {
+                return;
+            }
+            axis.m_bReversed = newValue;
+            axis.InvalidateChart(0u, null);
+        }
+
+        internal static void ScaleNibsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            AxisDragNib nib = (AxisDragNib)e.NewValue;
+            if (axis.m_scaleNib == nib)
+            {
+                return;
+            }
+            axis.m_scaleNib = nib;
+            if (nib != null)
+            {
+                nib.SetSubNodeOwners(axis);
+            }
+            axis.InvalidateChart(0u, null);
+        }
+
+        internal static void AllowScalingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bAllowMouseScaling == newValue)
+            {
+                return;
+            }
+            axis.m_bAllowMouseScaling = newValue;
+            axis.InvalidateChart(0u, null);
+        }
+
+        internal static void AllowScrollingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bAllowMouseScrolling == newValue)
+            {
+                return;
+            }
+            axis.m_bAllowMouseScrolling = newValue;
+            axis.InvalidateChart(0u, null);
+        }
+
+        internal static void DragSnapToDivChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bMouseDragSnapToDiv == newValue)
+            {
+                return;
+            }
+            axis.m_bMouseDragSnapToDiv = newValue;
+            // Snapping and KeepDivCountOnRangeChange exclude each other, as AxisBase turns
+            // snapping off when the division count is kept.
+            if (axis.m_bMouseDragSnapToDiv)
+            {
+                axis.m_bKeepDivCount = false;
+                axis.SetCurrentValue(KeepDivCountOnRangeChangeProperty, false);
+            }
+            axis.InvalidateChart(0u, null);
+        }
+
+        #endregion
+
+        #region User interaction
+
+        /// <summary>
+        /// The rectangle of the axis with its ticks and labels, stored when the axis is laid out.
+        /// </summary>
+        internal bool IsPositionOverActiveArea(double x, double y)
+        {
+            return m_rectAxisActiveArea.Contains((float)x, (float)y);
+        }
+
+        /// <summary>
+        /// The axis line rectangle, stored when the axis is drawn.
+        /// </summary>
+        internal bool IsCoordOverAxis(double x, double y)
+        {
+            return m_rectAxisLine.Contains((float)x, (float)y);
+        }
+
+        internal virtual bool AllowMouseScaling(ViewXY view)
+        {
+            return m_bAllowMouseScaling;
+        }
+
+        /// <summary>
+        /// Stores the range and the device position where a pan starts.
+        /// </summary>
+        internal virtual void StartPanning(ViewXY view, int x, int y)
+        {
+            m_dPanStartMin = m_dMinimum;
+            m_dPanStartMax = m_dMaximum;
+            m_dBeforePanMin = m_dMinimum;
+            m_dBeforePanMax = m_dMaximum;
+            m_iMouseDownX = x;
+            m_iMouseDownY = y;
+            m_iLastValidDiff = 0;
+        }
+
+        /// <summary>
+        /// Linear pan: the pixel shift since the pan started becomes a value shift of the start
+        /// range, and the span stays. The X axis adds the scale breaks to this.
+        /// </summary>
+        internal virtual void PanLinear(ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
+        {
+            double deltaValue = view.PixelRangeToValueRange(this, moveDelta, moveDelta, -1, range);
+            newMinimum = m_dPanStartMin + deltaValue;
+            if (m_bMouseDragSnapToDiv)
+            {
+                newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
+            }
+            newMaximum = newMinimum + range;
+        }
+
+        /// <summary>
+        /// Stores the range when a touch zoom starts; the zoom is measured from it.
+        /// </summary>
+        internal void TouchZoomStart()
+        {
+            m_dStoredMin = m_dMinimum;
+            m_dStoredMax = m_dMaximum;
+        }
+
+        /// <summary>
+        /// Clears the touch points of the last gesture.
+        /// </summary>
+        internal void ResetTouchState()
+        {
+            m_dTouchV1 = 0;
+            m_dTouchV2 = 0;
+            m_bReverseTouchMinMax = false;
+        }
+
+        /// <summary>
+        /// Ends the scaling that goes on after the button is released.
+        /// </summary>
+        internal virtual void ScaleContinuation()
+        {
+            m_scalingContinuation = ScalingContinuationEnum.None;
+            m_enumMouseActionState = AxisAction.Idle;
+        }
+
+        #endregion
     }
 }

@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             _this.SetBorderInternal(value);
             _this.m_bColorCached = false;//Redraw
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnFillPropertyChanged
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             _this.SetFillInternal(value);
             _this.m_bColorCached = false;//Redraw
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
         #endregion
 

@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             _this.m_enumAlign = value;
             // An alignment change reports OK and leaves m_bColorCached alone, unlike border and
             // fill changes.
-            _this.InvalidateChart(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnOffsetPropertyChanged
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (_this.m_offset == value) return;
 
             _this.SetOffsetInternal(value);
-            _this.InvalidateChart(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
         #endregion
 

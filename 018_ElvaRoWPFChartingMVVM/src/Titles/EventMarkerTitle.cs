@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             _this.m_enumVertAlign = value;
             // Alignment and distance changes report OK without clearing m_bColorCached.
-            _this.InvalidateChart(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnHorizontalAlignPropertyChanged
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (_this.m_enumHorizAlign == value) return;
 
             _this.m_enumHorizAlign = value;
-            _this.InvalidateChart(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnDistancePropertyChanged
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (_this.m_iDistance == value) return;
 
             _this.m_iDistance = value;
-            _this.InvalidateChart(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
         #endregion
 

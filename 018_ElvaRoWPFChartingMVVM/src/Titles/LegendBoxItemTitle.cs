@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             _this.m_drawPosRD = RectangleRD.Empty;//Redraw
 
             // A font change reports All, a text change reports Draw and a color change reports OK.
-            _this.ChangeReport(ProcessStatus.All, null);
+            _this.InvalidateChart(65536u, null);
         }
 
         //OnColorPropertyChanged
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // Only the rendering color is passed on to the internal title.
             _this.m_titleInternal.m_color = _this.m_color;
 
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnTextPropertyChanged
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             _this.m_drawPosRD = RectangleRD.Empty;//Redraw
 
-            _this.ChangeReport(ProcessStatus.Draw, null);
+            _this.InvalidateChart(65552u, null);
         }
         #endregion
 

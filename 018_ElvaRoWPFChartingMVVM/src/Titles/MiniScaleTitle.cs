@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (_this.m_enumAlign == value) return;
 
             _this.m_enumAlign = value;
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnDistancePropertyChanged
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (_this.m_iDistance == value) return;
 
             _this.m_iDistance = value;
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
         #endregion
 

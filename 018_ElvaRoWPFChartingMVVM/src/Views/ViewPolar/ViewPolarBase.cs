@@ -499,8 +499,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         internal override void ChildPropertyChanged(object arg0, object arg1, uint inAction, string sActionName)
         {
             // Axes scaling divisions changed -> refresh sector amplitude labels
-            if ((arg0 is AxisRoundBase) && ((inAction & (int) OnChartActionEnum.AxisDivisionChanged) ==
-                                     (int) OnChartActionEnum.AxisDivisionChanged))
+            if ((arg0 is AxisRoundBase) && ((inAction & 128) ==
+                                     128))
             {
                 if (m_listSectors != null)
                 {
@@ -515,8 +515,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
 
             // Axes scaling start/stop -> recalculate sector dimensions
-            if (((inAction & (int) OnChartActionEnum.AxisScaleStart) == (int) OnChartActionEnum.AxisScaleStart) ||
-                ((inAction & (int) OnChartActionEnum.AxisScaleStop) == (int) OnChartActionEnum.AxisScaleStop))
+            if (((inAction & 16) == 16) ||
+                ((inAction & 64) == 64))
             {
                 if (m_listSectors != null)
                 {
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 }
             }
 
-            if (arg0 is Sector && (inAction & (int) OnChartActionEnum.SectorRecalculateTextBricks) == (int) OnChartActionEnum.SectorRecalculateTextBricks)
+            if (arg0 is Sector && (inAction & 32) == 32)
             {
                 Sector sector = (Sector)arg0;
                 sector.FreeAllDrawData();
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         change.SetSubNodeOwners(view);
                     }
                 }
-                view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
+                view.InvalidateChart(0u, null);
             }
         }
 
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             // A line-series change refreshes the sector text labels rather than raising a general
             // property change.
-            view.ChildPropertyChanged((uint)OnChartActionEnum.SectorRecalculateTextBricks, null);
+            view.InvalidateChart(32u, null);
         }
 
         internal static void OnSeriesAreaPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAreaSeriesPolar = new AreaSeriesPolarCollection();
             }
             view.FreeAllSeriesDrawData(false);
-            view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
+            view.InvalidateChart(0u, null);
         }
 
         internal static void OnMarkersPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1321,7 +1321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     }
                 }
                 view.FreeAllSeriesDrawData(false);
-                view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
+                view.InvalidateChart(0u, null);
             }
         }
 
@@ -1361,7 +1361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAnnotations = new AnnotationPolarCollection();
             }
 
-            view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
+            view.InvalidateChart(0u, null);
         }
 
         internal static void OnZoomPanOptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// SetCurrentValue with the new instance, which re-enters here and stops.
 			if (me.m_center == value) return;
 			me.SetCenter(value);
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged, null);
+			me.InvalidateChart(0, null);
 		}
 
 		/// <summary>
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			PointDoubleXYZ value = (PointDoubleXYZ)e.NewValue;
 			if (me.m_rotation == value) return;
 			me.SetRotation(value);
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged, null);
+			me.InvalidateChart(0, null);
 		}
 
 		/// <summary>
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			RectangleFill value = (RectangleFill)e.NewValue;
 			if (me.m_rectangleFill == value) return;
 			me.SetFill(value);
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged, null);
+			me.InvalidateChart(0, null);
 		}
 
 		/// <summary>
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			SizeDoubleXY value = (SizeDoubleXY)e.NewValue;
 			if (me.m_size == value) return;
 			me.SetSize(value);
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged, null);
+			me.InvalidateChart(0, null);
 		}
 
 		/// <summary>
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (me.m_xAxisBinding == value) return;
 			me.SetXAxisBinding(value);
 			// Repositioning is included because the center now maps through a different axis.
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged | ChartNode.PropertyChangeFlags.Repositioning, null);
+			me.InvalidateChart((uint)(InvalidateChartFlags.InvalidateOwnership | InvalidateChartFlags.RecalcDimensions), null);
 		}
 		/// <summary>
 		/// Dependency property changed callback.
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			Axis3DBinding value = (Axis3DBinding)e.NewValue;
 			if (me.m_yAxisBinding == value) return;
 			me.SetYAxisBinding(value);
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged | ChartNode.PropertyChangeFlags.Repositioning | ChartNode.PropertyChangeFlags.InternalEvents, null);
+			me.InvalidateChart((uint)(InvalidateChartFlags.InvalidateOwnership | InvalidateChartFlags.RecalcAxisLogarithmics | InvalidateChartFlags.RecalcDimensions), null);
 		}
 		/// <summary>
 		/// Dependency property changed callback.
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			Axis3DBinding value = (Axis3DBinding)e.NewValue;
 			if (me.m_zAxisBinding == value) return;
 			me.SetZAxisBinding(value);
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged | ChartNode.PropertyChangeFlags.Repositioning, null);
+			me.InvalidateChart((uint)(InvalidateChartFlags.InvalidateOwnership | InvalidateChartFlags.RecalcDimensions), null);
 		}
 
 		/// <summary>
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// m_bVisible holds the value the rest of the node uses. Equal values are ignored.
 			if (me.m_bVisible == value) return;
 			me.m_bVisible = value;
-			me.OnChanged(ChartNode.PropertyChangeFlags.PaintWhenChanged, null);
+			me.InvalidateChart(0, null);
 		}
 
 		#endregion

@@ -1,8 +1,0 @@
-// Written from its callers (AutoLabelLocator.cs): declared nowhere in any part; only what they use.
-namespace ElvaRo.WinForms.Charting.Views.ViewXY
-{
-    internal enum DirectXDestination
-    {
-        Screen
-    }
-}
