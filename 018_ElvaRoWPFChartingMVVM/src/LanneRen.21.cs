@@ -679,12 +679,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The grid draw data is cached per sweep page and rebuilt only after it
                         // has been disposed and nulled.
                         if (xAxis.m_ddMinorGrid0 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     else if (iPrintMode == 1)
                     {
                         if (xAxis.m_ddMinorGrid1 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (iPrintMode == 0)
@@ -733,17 +733,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 sampleColors = xAxis.calculateGridColors(divTicks, gridColors, drawTicksAndLabelsMask, m_viewXY, m_iClientSizeH, m_iClientSizeW, xAxis.m_majorGrid);
                             }
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, LineJointMitering.Rounded, true, false, sampleColors);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, LineJointMitering.Rounded, true, false, sampleColors);
 
                         }
                         else
                         {
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                         }
                     }
                     else if (iPrintMode == 1 && xAxis.m_ddMajorGrid1 == null)
                     {
-                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (iPrintMode == 0)
@@ -875,8 +875,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (d2[iLayoutIndex] != null)
                             DrawData.Dispose(d2[iLayoutIndex]);
 
-                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
-                                1, LineAntialias.None, xAxis.m_minorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                                1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorTickStyle.m_colorRD.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     m_rd.DrawWithDrawData(d2[iLayoutIndex]);
                 }
@@ -905,8 +905,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
                                     1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, LineJointMitering.Rounded, true, false, gridColors);
                         else
-                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
-                                    1, LineAntialias.None, xAxis.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                                    1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorTickStyle.m_colorRD.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (xAxis.m_bCustomTicksEnabled)
@@ -954,22 +954,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The nib is drawn as an outline in its colour with a 1 px inset fill. The
                     // fill is darkened by default and lightened or blinked while dragged or
                     // hovered.
-                    ColorRD nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
+                    ColorRD nibInnerColor = xAxis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50);
 
                     if (atMaximum)
                     {
-                        m_rd.DrawRect(xAxis.m_rectScaleNibMax, xAxis.m_scaleNib.m_color);
+                        m_rd.DrawRect(xAxis.m_rectScaleNibMax, xAxis.m_scaleNib.m_colorRD);
                         if (xAxis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib
                                 || xAxis.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
                         {
                             if (xAxis.m_mouseHighlight == Highlight.Simple)
                             {
-                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                nibInnerColor = xAxis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                             }
                             else if (xAxis.m_mouseHighlight == Highlight.Blink)
                             {
                                 m_iActiveEffectCount++;
-                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+                                nibInnerColor = xAxis.m_scaleNib.m_colorRD.CalculateGradient(m_colorBlinkGradient, 50);
                             }
                         }
                         m_rd.DrawRect(new RectangleRD(xAxis.m_rectScaleNibMax.X + 1, xAxis.m_rectScaleNibMax.Y + 1, xAxis.m_rectScaleNibMax.Width - 2, xAxis.m_rectScaleNibMax.Height - 2), nibInnerColor);
@@ -977,18 +977,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (atMinimum)
                     {
-                        m_rd.DrawRect(xAxis.m_rectScaleNibMin, xAxis.m_scaleNib.m_color);
+                        m_rd.DrawRect(xAxis.m_rectScaleNibMin, xAxis.m_scaleNib.m_colorRD);
                         if (xAxis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib
                                 || xAxis.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
                         {
                             if (xAxis.m_mouseHighlight == Highlight.Simple)
                             {
-                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                nibInnerColor = xAxis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                             }
                             else if (xAxis.m_mouseHighlight == Highlight.Blink)
                             {
                                 m_iActiveEffectCount++;
-                                nibInnerColor = xAxis.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+                                nibInnerColor = xAxis.m_scaleNib.m_colorRD.CalculateGradient(m_colorBlinkGradient, 50);
                             }
                         }
                         m_rd.DrawRect(new RectangleRD(xAxis.m_rectScaleNibMin.X + 1, xAxis.m_rectScaleNibMin.Y + 1, xAxis.m_rectScaleNibMin.Width - 2, xAxis.m_rectScaleNibMin.Height - 2), nibInnerColor);

@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 {
                     throw new Exception("Set ScrollMode to 'None' to apply Logarithmic scale.");
                 }
-                if (newValue != ScaleType.Linear && ((AxisX)axis).HasEnabledScaleBreaks())
+                if (newValue != ScaleType.Linear && ((AxisX)axis).muddt())
                 {
                     throw new Exception("Set ScaleType to 'Linear', if ScaleBreaks are enabled");
                 }

@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal bool muddt()
 		{
-			if (muddg != null && muddg.Count == 0)
+			if (muddg != null && muddg.Count > 0)
 			{
 				foreach (ScaleBreak scaleBreak in muddg)
 				{
