@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only custom ticks fill the mask, reduced-length and colour arrays. On the default
             // path they stay null and majorDivTicks comes from the page settings further down.
             if (xAxis.m_bCustomTicksEnabled)
-                majorDivTicks = xAxis.CalculateTickMajor(dMin, dMax, ref drawTicksAndLabelsMask, ref reducedMask, ref gridColors, bDrawGrids, bDrawLabel, ref divisionLengthsGlobal);
+                majorDivTicks = xAxis.mudea(dMin, dMax, ref drawTicksAndLabelsMask, ref reducedMask, ref gridColors, bDrawGrids, bDrawLabel, ref divisionLengthsGlobal);
 
             // With custom ticks the tick length comes from the global division length that
             // CalculateTickMajor reports, not from the style. A hidden style always forces the
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Log-scaled axes get their limits clamped before the value is mapped to a pixel
                 // column.
-                fX = (float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), dVal, dXFactor, iGraphWidth, fLeftEdge, fRightEdge);
+                fX = (float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), dVal, dXFactor, iGraphWidth, fLeftEdge, fRightEdge);
                 iX = MathRoutines.RoundToInt(fX);
 
                 points[iCount].X = iX;
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (xAxis.m_bLabelsVisible)
                                     {
                                         oLabelList.Add(new BatchTextDrawItem(xAxis.m_majorTickStyle,
-                                            xAxis.m_title, strValue, labelLocation.ToRenderingType(), font, colorLabels, ElvaRo.RenderingDefinitions.Alignment.Center,
+                                            xAxis.m_title, strValue, labelLocation.RDConv(), font, colorLabels, ElvaRo.RenderingDefinitions.Alignment.Center,
                                             ((ElvaRo.RenderingDefinitions.Alignment)xAxis.m_enumLabelsPos), xAxis.m_dLabelsAngle, ref rectUnknownDim));
                                     }
                                 }
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axisX = xAxis, xAxisMin = dMin, xAxisMax = dMax, dXFactor = dXFactor, iGraphWidth = iGraphWidth,
                     fLeftEdge = fLeftEdge, fRightEdge = fRightEdge, drawTicksAndAxis = bDrawLabel, strTimeFormat = strTimeFormat,
                     iLenOfLastLabelInChars = iLenOfLastLabelInChars, iLenOfLastLabelInPixels = iLenOfLastLabelInPixels, fLabelBaseY = labelBaseY,
-                    labelLocation = labelLocation.ToRenderingType(), font = font, colorLabels = colorLabels, rectUnknownDim = rectUnknownDim
+                    labelLocation = labelLocation.RDConv(), font = font, colorLabels = colorLabels, rectUnknownDim = rectUnknownDim
                 };
                 state.AddEndPointLabel(endPointValue, nearestVisibleMajorTick, iNearestVisibleMajorTickIndex, doValuesOverlap, ref listBatchAxisLabels);
                 fX = state.fX;
@@ -493,11 +493,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // values.
                     if (bAxisLogarithmic)
                     {
-                        minorDivTicks = MakeMinorTicksFromMajorTickCoordsLog(points, majorDivTicks, true, xAxis.m_iMinorDivCount, minorLineStartY, minorLineEndY, fLeftEdge, fRightEdge, xAxis.m_bReversed, xAxis.m_dLogBase, xAxis, out logMinorTickValueList);
+                        minorDivTicks = CreateDivisionLines(points, majorDivTicks, true, xAxis.m_iMinorDivCount, minorLineStartY, minorLineEndY, fLeftEdge, fRightEdge, xAxis.m_bReversed, xAxis.m_dLogBase, xAxis, out logMinorTickValueList);
                     }
                     else
                     {
-                        minorDivTicks = MakeMinorTicksFromMajorTickValuesLinear(majorDivTicks, xAxis, dMin, dMax, dXFactor, iGraphWidth, minorLineStartY, minorLineEndY, fLeftEdge, fRightEdge);
+                        minorDivTicks = CreateTicks(majorDivTicks, xAxis, dMin, dMax, dXFactor, iGraphWidth, minorLineStartY, minorLineEndY, fLeftEdge, fRightEdge);
                     }
                 }
             }
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bDrawLabel && bAxisLogarithmic && minorDivTicks != null && minorDivTicks.Length != 0 && oLabelList.Count <= xAxis.m_iEndPointMajorTickThreshold && xAxis.m_bEndPointLabelsVisible)
             {
                 labelLocation.Y = labelBaseY;
-                AddMinorTickText(strTimeFormat, labelLocation, font, colorLabels, rectUnknownDim, 2, points, minorDivTicks, logMinorTickValueList, oLabelList, xAxis, xAxis.m_title, Alignment.Center, ((Alignment)xAxis.m_enumLabelsPos));
+                AddEndPointLabel(strTimeFormat, labelLocation.RDConv(), font, colorLabels, rectUnknownDim, 2, points, minorDivTicks, logMinorTickValueList, oLabelList, xAxis, xAxis.m_title, ElvaRo.RenderingDefinitions.Alignment.Center, ((ElvaRo.RenderingDefinitions.Alignment)xAxis.m_enumLabelsPos));
             }
 
             int arrayLen = points.Length;
@@ -533,13 +533,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 float x1, x2, left, right;
                                 CustomAxisTick tick = (CustomAxisTick)xAxis.m_listSortedCustomAxisTicks[i];
-                                x1 = (float)MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                x1 = (float)MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                 i++;
                                 if (i < count)
                                 {
                                     CustomAxisTick tickN = (CustomAxisTick)xAxis.m_listSortedCustomAxisTicks[i];
 
-                                    x2 = (float)MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                    x2 = (float)MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                     bool addrect = false;
                                     left = 0;
                                     right = 0;
@@ -556,12 +556,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (InternalExtensions.Contains<double>(majorDivTicks, tick.m_dValue) && !InternalExtensions.Contains<double>(majorDivTicks, tickN.m_dValue))
                                     {
                                         left = x1;
-                                        right = MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), xAxis.m_dMaximum, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                        right = MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), xAxis.m_dMaximum, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                         addrect = true;
                                     }
                                     else if (!InternalExtensions.Contains<double>(majorDivTicks, tick.m_dValue) && InternalExtensions.Contains<double>(majorDivTicks, tickN.m_dValue))
                                     {
-                                        left = MathRoutines.RoundToInt((float)xAxis.ValueToCoordNonDPId(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), xAxis.m_dMinimum, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                        left = MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), xAxis.m_dMinimum, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                         right = x2;
                                         addrect = true;
                                     }
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
                     && !xAxis.m_bCustomTicksEnabled)
                 {
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks, fLeftEdge, fRightEdge).ToChartType();
+                    PointFloat[] divTicks = amxxc(minorDivTicks, fLeftEdge, fRightEdge);
 
                     // Minor div grid
 
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // When scale breaks overlap, each segment needs its own minor grid, so the
                         // cached draw data is rebuilt on every call.
-                        bool hasOverlappingScaleBreaks = xAxis.HasOverlappingEnabledScaleBreaks(iPrintMode);
+                        bool hasOverlappingScaleBreaks = xAxis.mudds(iPrintMode);
                         if (hasOverlappingScaleBreaks)
                         {
                             // scale break ranges overlap so recreate needed cache each time
@@ -679,12 +679,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The grid draw data is cached per sweep page and rebuilt only after it
                         // has been disposed and nulled.
                         if (xAxis.m_ddMinorGrid0 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid0, CreateLines(divTicks, true, xAxis.m_minorGrid)?.RDConv(), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     else if (iPrintMode == 1)
                     {
                         if (xAxis.m_ddMinorGrid1 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_minorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMinorGrid1, CreateLines(divTicks, true, xAxis.m_minorGrid)?.RDConv(), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (iPrintMode == 0)
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Half a pixel of tolerance keeps grid lines on ticks that were rounded onto
                     // the exact plot edge.
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points, fLeftEdge - 0.5f, fRightEdge + 0.5f).ToChartType();
+                    PointFloat[] divTicks = amxxc(points, fLeftEdge - 0.5f, fRightEdge + 0.5f);
 
                     if (iPrintMode == 0 && xAxis.m_ddMajorGrid0 == null)
                     {
@@ -733,17 +733,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 sampleColors = xAxis.calculateGridColors(divTicks, gridColors, drawTicksAndLabelsMask, m_viewXY, m_iClientSizeH, m_iClientSizeW, xAxis.m_majorGrid);
                             }
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, LineJointMitering.Rounded, true, false, sampleColors);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, CreateLines(divTicks, true, xAxis.m_majorGrid)?.RDConv(), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, LineJointMitering.Rounded, true, false, sampleColors);
 
                         }
                         else
                         {
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid0, CreateLines(divTicks, true, xAxis.m_majorGrid)?.RDConv(), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                         }
                     }
                     else if (iPrintMode == 1 && xAxis.m_ddMajorGrid1 == null)
                     {
-                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, xAxis.m_majorGrid), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref xAxis.m_ddMajorGrid1, CreateLines(divTicks, true, xAxis.m_majorGrid)?.RDConv(), true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (iPrintMode == 0)
@@ -856,9 +856,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     List<DrawData> d2;
 
                     if (iPrintMode == 0)
-                        d2 = xAxis.m_ddMinorTicksList0;
+                        d2 = xAxis.mudch;
                     else
-                        d2 = xAxis.m_ddMinorTicksList1;
+                        d2 = xAxis.mudci;
 
                     // The per-axis cache lists are padded with nulls so iLayoutIndex can be used as
                     // an index.
@@ -870,12 +870,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (d2[iLayoutIndex] == null || clip_params != null)
                     {
                         // add tips of border lines
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks, fLeftEdge, fRightEdge).ToChartType();
+                        PointFloat[] divTicks = amxxc(minorDivTicks, fLeftEdge, fRightEdge);
 
                         if (d2[iLayoutIndex] != null)
                             DrawData.Dispose(d2[iLayoutIndex]);
 
-                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                        d2[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks.RDConv(), true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
                                 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_minorTickStyle.m_colorRD.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     m_rd.DrawWithDrawData(d2[iLayoutIndex]);
@@ -888,24 +888,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     DrawData ddCustomTicks = null;
 
                     if (iPrintMode == 0)
-                        d1 = xAxis.m_ddMajorTicksList0;
+                        d1 = xAxis.mudcf;
                     else
-                        d1 = xAxis.m_ddMajorTicksList1;
+                        d1 = xAxis.mudcg;
 
                     while ((d1.Count - 1) < iLayoutIndex)
                         d1.Add(null);
 
                     if (d1[iLayoutIndex] == null)
                     {
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points, fLeftEdge, fRightEdge).ToChartType();
+                        PointFloat[] divTicks = amxxc(points, fLeftEdge, fRightEdge);
 
                         // Custom ticks are built as temporary draw data coloured per tick and
                         // disposed right after drawing, so they are not cached.
                         if (xAxis.m_bCustomTicksEnabled)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks.RDConv(), true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
                                     1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, LineJointMitering.Rounded, true, false, gridColors);
                         else
-                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                            d1[iLayoutIndex] = m_rd.MakeLineDrawData(divTicks.RDConv(), true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid,
                                     1, ElvaRo.RenderingDefinitions.LineAntialias.None, xAxis.m_majorTickStyle.m_colorRD.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
@@ -997,11 +997,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The gap marker is drawn only for a segment of overlapping enabled scale breaks,
                 // and not for the Empty style.
-                if (xAxis.HasOverlappingEnabledScaleBreaks(iPrintMode) && clip_params != null && 0 <= clip_params.ScaleBreakIndex)
+                if (xAxis.mudds(iPrintMode) && clip_params != null && 0 <= clip_params.ScaleBreakIndex)
                 {
                     ScaleBreak scaleBreak = xAxis.m_listScaleBreaks[clip_params.ScaleBreakIndex];
-                    if (scaleBreak.m_style != ScaleBreakStyle.Empty)
-                        DrawXAxisGap(xAxis, clip_params, scaleBreak);
+                    if (scaleBreak.m_style != ScaleBreakStyle.None)
+                        Draw2DBreaks(xAxis, clip_params, scaleBreak);
                 }
             }
 
@@ -1074,7 +1074,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (xAxis.m_title.m_rectTextMeasured == RectangleRD.Empty)
                         xAxis.m_title.m_rectTextMeasured = amxcp(xAxis.m_title.m_strTitleText, xAxis.m_title.m_font);
 
-                    BatchTextDrawItem itTitle = DrawXAxisTitle(xAxis, xAxis.m_title, titlePosY, ref oOtherLabelList, false);
+                    BatchTextDrawItem itTitle = Draw2DAxixTitle(xAxis, xAxis.m_title, titlePosY, ref oOtherLabelList, false);
                     oTitleList.Add(itTitle);
                     xAxis.m_title.m_iDistanceFromAxis = DistanceFromAxis;
 
@@ -1082,11 +1082,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // rectangle is still measured with its base settings.
                     if (m_viewXY.m_mousedObject.Item == xAxis.m_title && xAxis.m_title.m_mouseHighlight != Highlight.None)
                     {
-                        itTitle.m_color = MouseTitleHighlightColor(xAxis.m_title);
+                        itTitle.m_color = GetHighlightColor(xAxis.m_title);
                     }
 
                     // use drawarea width instead of chart area width
-                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itTitle, amxcp).ToChartType();
+                    PointFloat p = GetLabelPosition(itTitle, amxcp).ToChartType();
                     RectangleRD r = new RectangleRD(p.X - xAxis.m_title.m_rectTextMeasured.Width / 2f, p.Y - xAxis.m_title.m_rectTextMeasured.Height / 2f, xAxis.m_title.m_rectTextMeasured.Width, xAxis.m_title.m_rectTextMeasured.Height);
                     // mouse highlight rect
                     xAxis.m_title.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
@@ -1124,17 +1124,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (xAxis.m_units.m_rectTextMeasured == RectangleRD.Empty)
                         xAxis.m_units.m_rectTextMeasured = amxcp(xAxis.m_units.m_strTitleText, xAxis.m_units.m_font);
 
-                    BatchTextDrawItem itUnits = DrawXAxisTitle(xAxis, xAxis.m_units, titlePosY, ref oOtherLabelList, true);
+                    BatchTextDrawItem itUnits = Draw2DAxixTitle(xAxis, xAxis.m_units, titlePosY, ref oOtherLabelList, true);
                     oTitleList.Add(itUnits);
                     xAxis.m_units.m_iDistanceFromAxis = DistanceFromAxis;
 
                     if (m_viewXY.m_mousedObject.Item == xAxis.m_units && xAxis.m_units.m_mouseHighlight != Highlight.None)
                     {
-                        itUnits.m_color = MouseTitleHighlightColor(xAxis.m_units);
+                        itUnits.m_color = GetHighlightColor(xAxis.m_units);
                     }
 
                     // use drawarea width instead of chart area width
-                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itUnits, amxcp).ToChartType();
+                    PointFloat p = GetLabelPosition(itUnits, amxcp).ToChartType();
                     RectangleRD r = new RectangleRD(p.X - xAxis.m_units.m_rectTextMeasured.Width / 2f, p.Y - xAxis.m_units.m_rectTextMeasured.Height / 2f, xAxis.m_units.m_rectTextMeasured.Width, xAxis.m_units.m_rectTextMeasured.Height);
                     // mouse highlight rect
                     xAxis.m_units.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);

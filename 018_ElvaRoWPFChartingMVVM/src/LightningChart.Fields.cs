@@ -150,5 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal TargetImageFormat m_imageFormatOnSave;
         internal System.Drawing.Printing.PageSettings m_pageSettingsForVectorPrint;
         internal int m_iActiveEffectCount = 0;
+        internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
+        internal System.Collections.Generic.List<RectangleRD> amxfy = new System.Collections.Generic.List<RectangleRD>(); // 016 m_listGridFillRectsY (Y-axis grid strips, LanneRen.18/.31)
     }
 }

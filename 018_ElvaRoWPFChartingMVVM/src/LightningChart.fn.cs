@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // fX keeps the unrounded pixel position. iX, the nearest whole pixel, is where the
                 // label is placed and what the edge and overlap tests use.
-                this.fX = (float)this.axisX.ValueToCoordNonDPId(this.xAxisMin, this.axisX.LogClamp(this.xAxisMin), this.axisX.LogClamp(this.xAxisMax), endPointValue, this.dXFactor, this.iGraphWidth, this.fLeftEdge, this.fRightEdge);
+                this.fX = (float)this.axisX.muddv(this.xAxisMin, this.axisX.LogClamp(this.xAxisMin), this.axisX.LogClamp(this.xAxisMax), endPointValue, this.dXFactor, this.iGraphWidth, this.fLeftEdge, this.fRightEdge);
                 this.iX = MathRoutines.RoundToInt(this.fX);
                 // When ticks/axis are hidden or labels are off, the list is left exactly as it
                 // was.

@@ -601,6 +601,19 @@ namespace ElvaRo.WinForms.Charting.Axes
 				CreateScaleNib();
 			}
 		}
+		// Joined from 016 AxisRoundBase.DiamAxisLineVisibleChanged (008 AxisSmithBase's RealAxisLineVisible
+		// registers it); 016's InvalidateChart(1024u, null) is this flavour's ExecPropertyChanged(this, this, 0x400, null).
+		internal static void DiamAxisLineVisibleChanged(System.Windows.DependencyObject dependencyObject, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			AxisRoundBase axisObj = (AxisRoundBase)dependencyObject;
+			bool diamAxisLineVisible = (bool)e.NewValue;
+			if (axisObj.m_bDiamAxisLineVisible == diamAxisLineVisible)
+			{
+				return;
+			}
+			axisObj.m_bDiamAxisLineVisible = diamAxisLineVisible;
+			axisObj.ExecPropertyChanged(axisObj, axisObj, 0x00000400, null);
+		}
 		private bool DoTickMarkLocation(RoundGridTickmarkLocation val)
 		{
 			if (m_tickMarkLocation != val)

@@ -23,6 +23,9 @@ namespace ElvaRo.WinForms.Charting.Views
     {
         /// <summary>The layout the legend box layout calculator last computed (position, size, rows, columns).</summary>
         [NonSerialized] internal global::gtayr natnk;
+        /// <summary>The category colour (016 m_colorCategory, which 016 declares on LegendBoxXY, LegendBox3D and LegendBoxRound
+        /// with this default). Declared once here: the legend drawing (LanneRen.14) reads it through LegendBoxBase.</summary>
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natnl = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCategory);
         // Hooks that the subclasses override; the base does nothing.
         internal virtual bool IsPositionUpperSideOfView() { return false; }
         internal virtual void xycij(bool bMove, UserInteractiveObject mcc) { }
@@ -610,7 +613,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (m_Parent is ViewBase)
             {
-                (m_Parent as ViewBase).sdrmf();
+                (m_Parent as ViewBase).FreeAllLegendBoxIconData();
             }
         }
 

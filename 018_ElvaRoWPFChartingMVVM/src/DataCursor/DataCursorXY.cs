@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // On a divided X axis, the segment under the cursor is looked up. A cursor in a gap
             // (part == null) drops series that are not continuous over the scale break.
-            if (axisX.HasEnabledScaleBreaks() && axisX.muddr((int)cursorPoint.X, 0, out part)) {
+            if (axisX.muddt() && axisX.muddr((int)cursorPoint.X, 0, out part)) {
                 if (part == null && !series.m_bContinuousOverScaleBreak) {
                     continue;
                 }

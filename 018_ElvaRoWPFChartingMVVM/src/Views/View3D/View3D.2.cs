@@ -491,16 +491,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // The grid colors of the two dimensions are swapped. The old Dim1 color is kept in
                 // rdColor because the first AssignColor overwrites it; without the temporary copy,
                 // both dimensions would end up with the Dim2 color.
-                ColorRD rdColor = m_wallBack.m_rdColorWallGridDim1;
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_rdColorWallGridDim1, m_wallBack.m_rdColorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_rdColorWallGridDim2, rdColor, ref m_wallBack.m_colorWallGridDim2UI);
+                ColorRD rdColor = m_wallBack.m_colorWallGridDim1;
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, rdColor, ref m_wallBack.m_colorWallGridDim2UI);
                 m_wallBack.m_wallGridStrips = GridStrips3D.YOnXY;
 
                 m_wallBack.SetCurrentValue(WallBase.VisibleProperty, m_wallBack.m_bVisible);
                 // Once the swap is done, the X strip color property takes Dim2 and the Y strip
                 // color property takes Dim1. These must stay in step with the swap above.
-                m_wallBack.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallBack.m_rdColorWallGridDim2));
-                m_wallBack.SetCurrentValue(WallXY.GridStripColorYProperty, TypeConversion.Convert(m_wallBack.m_rdColorWallGridDim1));
+                m_wallBack.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallBack.m_colorWallGridDim2));
+                m_wallBack.SetCurrentValue(WallXY.GridStripColorYProperty, TypeConversion.Convert(m_wallBack.m_colorWallGridDim1));
                 m_wallBack.SetCurrentValue(WallXY.GridStripsProperty, WallGridStripXY.Y);
                 this.SetCurrentValue(WallOnBackProperty, m_wallBack);
                 this._listWalls.Add(m_wallBack);
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // This line needs m_wallBack to be non-null, so the Back wall has to be created
                 // before the Front wall. The value read here is replaced on the next use of
                 // rdColor before anything reads it.
-                ColorRD rdColor = m_wallBack.m_rdColorWallGridDim1;
+                ColorRD rdColor = m_wallBack.m_colorWallGridDim1;
 
                 if (m_wallFront != null)
                 {
@@ -520,14 +520,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallFront.m_bVisible = true;
                 // The same Dim1/Dim2 color swap as for the back wall is done here, using this
                 // wall's own Dim1 color as the temporary copy.
-                rdColor = m_wallFront.m_rdColorWallGridDim1;
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_rdColorWallGridDim1, m_wallFront.m_rdColorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_rdColorWallGridDim2, rdColor, ref m_wallFront.m_colorWallGridDim2UI);
+                rdColor = m_wallFront.m_colorWallGridDim1;
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, rdColor, ref m_wallFront.m_colorWallGridDim2UI);
                 m_wallFront.m_wallGridStrips = GridStrips3D.YOnXY;
 
                 m_wallFront.SetCurrentValue(WallBase.VisibleProperty, m_wallFront.m_bVisible);
-                m_wallFront.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallFront.m_rdColorWallGridDim2));
-                m_wallFront.SetCurrentValue(WallXY.GridStripColorYProperty, TypeConversion.Convert(m_wallFront.m_rdColorWallGridDim1));
+                m_wallFront.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallFront.m_colorWallGridDim2));
+                m_wallFront.SetCurrentValue(WallXY.GridStripColorYProperty, TypeConversion.Convert(m_wallFront.m_colorWallGridDim1));
                 m_wallFront.SetCurrentValue(WallXY.GridStripsProperty, WallGridStripXY.Y);
                 this.SetCurrentValue(WallOnFrontProperty, m_wallFront);
                 this._listWalls.Add(m_wallFront);

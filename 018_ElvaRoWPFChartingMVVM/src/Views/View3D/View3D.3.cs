@@ -110,9 +110,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallLeft.m_wallType = WallType.Left;
                 // The normal points outward from the data box; the left wall faces the negative X
                 // direction.
-                m_wallLeft.m_vNormal.X = -1;
-                m_wallLeft.m_vNormal.Y = 0;
-                m_wallLeft.m_vNormal.Z = 0;
+                m_wallLeft.m_vWallNormal.X = -1;
+                m_wallLeft.m_vWallNormal.Y = 0;
+                m_wallLeft.m_vWallNormal.Z = 0;
 
                 // The wall type and normal are set before Create so that Create sees the final
                 // orientation.
@@ -131,9 +131,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_wallRight.m_wallType = WallType.Right;
                 // The right wall faces the positive X direction.
-                m_wallRight.m_vNormal.X = 1;
-                m_wallRight.m_vNormal.Y = 0;
-                m_wallRight.m_vNormal.Z = 0;
+                m_wallRight.m_vWallNormal.X = 1;
+                m_wallRight.m_vWallNormal.Y = 0;
+                m_wallRight.m_vWallNormal.Z = 0;
 
                 m_wallRight.SetSubNodeOwners(this);
             }
@@ -150,9 +150,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_wallBack.m_wallType = WallType.Back;
                 // The back wall faces the positive Z direction.
-                m_wallBack.m_vNormal.X = 0;
-                m_wallBack.m_vNormal.Y = 0;
-                m_wallBack.m_vNormal.Z = 1;
+                m_wallBack.m_vWallNormal.X = 0;
+                m_wallBack.m_vWallNormal.Y = 0;
+                m_wallBack.m_vWallNormal.Z = 1;
 
                 m_wallBack.SetSubNodeOwners(this);
             }
@@ -169,9 +169,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_wallFront.m_wallType = WallType.Front;
                 // The front wall faces the negative Z direction, the opposite of the back wall.
-                m_wallFront.m_vNormal.X = 0;
-                m_wallFront.m_vNormal.Y = 0;
-                m_wallFront.m_vNormal.Z = -1;
+                m_wallFront.m_vWallNormal.X = 0;
+                m_wallFront.m_vWallNormal.Y = 0;
+                m_wallFront.m_vWallNormal.Z = -1;
 
                 m_wallFront.SetSubNodeOwners(this);
             }
@@ -188,9 +188,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_wallTop.m_wallType = WallType.Top;
                 // The top wall faces the positive Y direction.
-                m_wallTop.m_vNormal.X = 0;
-                m_wallTop.m_vNormal.Y = 1;
-                m_wallTop.m_vNormal.Z = 0;
+                m_wallTop.m_vWallNormal.X = 0;
+                m_wallTop.m_vWallNormal.Y = 1;
+                m_wallTop.m_vWallNormal.Z = 0;
 
                 m_wallTop.SetSubNodeOwners(this);
             }
@@ -207,9 +207,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_wallBottom.m_wallType = WallType.Bottom;
                 // The bottom wall faces the negative Y direction.
-                m_wallBottom.m_vNormal.X = 0;
-                m_wallBottom.m_vNormal.Y = -1;
-                m_wallBottom.m_vNormal.Z = 0;
+                m_wallBottom.m_vWallNormal.X = 0;
+                m_wallBottom.m_vWallNormal.Y = -1;
+                m_wallBottom.m_vWallNormal.Z = 0;
 
                 m_wallBottom.SetSubNodeOwners(this);
             }
@@ -888,6 +888,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     pointLine.FreeDrawData();
                 }
+        }
+
+        // Joined from 016 (View3D.3.cs:211-219 ConvertValueTo3DWorldCoord; View3DBase.cs:689-731
+        // ShiftTowardsCameraRemoveZFight, Vector3 overloads). 016's ValueToCoordW is 018's AxisValueToCoord.
+        internal SharpDX.Vector3 ConvertValueTo3DWorldCoord(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, double x, double y, double z)
+        {
+            return new SharpDX.Vector3(axisX.AxisValueToCoord(x, m_dimensions.m_dWidth), axisY.AxisValueToCoord(y, m_dimensions.m_dHeight), axisZ.AxisValueToCoord(z, m_dimensions.m_dDepth));
+        }
+
+        internal SharpDX.Vector3 ConvertValueTo3DWorldCoord(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, PointDouble3D point)
+        {
+            return new SharpDX.Vector3(axisX.AxisValueToCoord(point.X, m_dimensions.m_dWidth), axisY.AxisValueToCoord(point.Y, m_dimensions.m_dHeight), axisZ.AxisValueToCoord(point.Z, m_dimensions.m_dDepth));
+        }
+
+        internal SharpDX.Vector3 ShiftTowardsCameraRemoveZFight(SharpDX.Vector3 sourceVector, float amount)
+        {
+            // Moves a point the given distance toward the camera location, along the line to the
+            // camera. This lifts the point off coplanar geometry to avoid z-fighting.
+            SharpDX.Vector3 dir = m_camera.m_vLocation - sourceVector;
+            dir.Normalize();
+            return sourceVector + dir * amount;
+        }
+
+        internal SharpDX.Vector3[] ShiftTowardsCameraRemoveZFight(SharpDX.Vector3[] sourceVectors, float amount)
+        {
+            // Returns a new array and leaves the input unchanged.
+            int iLenght = sourceVectors.Length;
+            SharpDX.Vector3[] retVal = new SharpDX.Vector3[iLenght];
+            for (int i = 0; i < iLenght; i++)
+            {
+                SharpDX.Vector3 dir = m_camera.m_vLocation - sourceVectors[i];
+                dir.Normalize();
+                retVal[i] = sourceVectors[i] + dir * amount;
+            }
+            return retVal;
         }
     }
 }

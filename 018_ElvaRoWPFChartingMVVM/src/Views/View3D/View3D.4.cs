@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			);
 			// TransformCoordinate divides by w, leaving X and Y in normalized device coordinates
 			// from -1 to 1.
-			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_matrixViewProjection);
+			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_viewAndProjMtx);
 			// Maps NDC to pixels: X -1..1 spans the rect width from the left margin, and Y is
 			// flipped because NDC Y points up while screen Y points down. Example: width 400,
 			// margin 10, X 0.5 gives 200*0.5 + 200 + 10 = 310.
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth),
 				yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight),
 				zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth));
-			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_matrixViewProjection);
+			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_viewAndProjMtx);
 			return new PointInt(MathRoutines.RoundToInt(width / 2 * coordW.X + width / 2 + left),
 				MathRoutines.RoundToInt(height / 2 + top - coordW.Y * height / 2));
 		}
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// Matrix is a struct, so this copy keeps every point on the same camera state while
 			// the parallel loop runs.
-			local.viewProj = m_camera.m_matrixViewProjection;
+			local.viewProj = m_camera.m_viewAndProjMtx;
 
 			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
 			
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			local.height = rect.Height;
 			local.left = rect.Left;
 			local.top = rect.Top;
-			local.viewProj = m_camera.m_matrixViewProjection;
+			local.viewProj = m_camera.m_viewAndProjMtx;
 			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
 			return local.arrayOfPointInt;
 		}
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			local.height = rect.Height;
 			local.left = rect.Left;
 			local.top = rect.Top;
-			local.viewProj = m_camera.m_matrixViewProjection;
+			local.viewProj = m_camera.m_viewAndProjMtx;
 			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
 			return local.arrayOfPointWithIndex;
 		}

@@ -567,11 +567,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                     // The previously current object is returned to idle before the newly claimed
                     // one replaces it.
-                    if (this.m_interactiveObjCurr != item)
+                    if (this.m_activeMousedObject != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(this.m_interactiveObjCurr);
+                        ViewBase.SetInteractiveObjectToIdle(this.m_activeMousedObject);
                     }
-                    this.m_interactiveObjCurr = item;
+                    this.m_activeMousedObject = item;
 
                     return true;
                 }
@@ -588,11 +588,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     LightningChart.Item = item;
 
-                    if (this.m_interactiveObjCurr != item)
+                    if (this.m_activeMousedObject != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(this.m_interactiveObjCurr);
+                        ViewBase.SetInteractiveObjectToIdle(this.m_activeMousedObject);
                     }
-                    this.m_interactiveObjCurr = item;
+                    this.m_activeMousedObject = item;
 
                     return true;
                 }
@@ -609,11 +609,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     LightningChart.Item = item;
 
-                    if (this.m_interactiveObjCurr != item)
+                    if (this.m_activeMousedObject != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(this.m_interactiveObjCurr);
+                        ViewBase.SetInteractiveObjectToIdle(this.m_activeMousedObject);
                     }
-                    this.m_interactiveObjCurr = item;
+                    this.m_activeMousedObject = item;
 
                     return true;
                 }

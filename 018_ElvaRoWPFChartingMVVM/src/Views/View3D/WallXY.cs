@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The flag has to be set before UpdateRenderingCache so that the refresh rebuilds the
             // grid geometry.
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_yGridAxis = ysrc;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_wallGridStrips = gridstrip;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 

@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The flag must be set before UpdateRenderingCache so that the refresh rebuilds the
             // geometry.
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_zGridAxis = zsrc;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_wallGridStrips = gridstrip;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bIsDrawDataDirty = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 

@@ -132,6 +132,30 @@ namespace ElvaRo.WinForms.Charting
             return ((other.X - point.X) * (other.X - point.X)) + ((other.Y - point.Y) * (other.Y - point.Y));
             }
 
+        // Joined from 016 InternalExtensions (Length/DistanceTo/AngleToPoint on the engine point, which the
+        // Smith and polar code holds); the bodies are 016 PointTypes.cs PointFloat's, since 008's WinForms
+        // PointFloat has no DistanceTo/AngleToPoint to delegate to.
+        internal static float Length(this RenderingDefinitions.PointFloat p)
+            {
+            return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
+            }
+
+        internal static float DistanceTo(this RenderingDefinitions.PointFloat a, RenderingDefinitions.PointFloat b)
+            {
+            float dx = b.X - a.X, dy = b.Y - a.Y;
+            return (float)Math.Sqrt(dx * dx + dy * dy);
+            }
+
+        internal static double AngleToPoint(this RenderingDefinitions.PointFloat from, RenderingDefinitions.PointFloat to, bool positive)
+            {
+            double angle = Math.Atan2(to.Y - from.Y, to.X - from.X);
+            if (positive && angle < 0)
+                {
+                angle += 2.0 * Math.PI;
+                }
+            return angle;
+            }
+
         internal static RectangleRD Deflate(this RectangleRD rect, double thickness)
             {
             // When the width is not negative, thickness - width/2 never exceeds thickness, so the

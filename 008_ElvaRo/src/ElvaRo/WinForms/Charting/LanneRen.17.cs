@@ -119,11 +119,11 @@ namespace ElvaRo.WinForms.Charting
 						ElvaRo.RenderingDefinitions.SizeFloat size = new SizeFloat(axPolar.navah.Width, axPolar.navah.Height);
 						ElvaRo.RenderingDefinitions.ColorRD color;
 						// The needle is highlighted while it is hovered, or while the mouse is
-						// over it in the uqdye state with scrolling allowed.
+						// over it in the Idle state with scrolling allowed.
 						if (axPolar.m_bUserInteraction && axPolar.m_mouseHighlight != Highlight.None &&
 							(
-							axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvu ||
-							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
+							axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragAxis ||
+							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.Idle && axPolar.m_bAllowMouseScrolling)
 							))
 						{
 							if (axPolar.m_mouseHighlight == Highlight.Simple)
@@ -149,11 +149,11 @@ namespace ElvaRo.WinForms.Charting
 							size = new SizeFloat(axPolar.navai.Size.Width, axPolar.navai.Size.Height);
 
 							// Each nib is highlighted while it is hovered, or while it is under
-							// the mouse in the uqdye state.
+							// the mouse in the Idle state.
 							if (axPolar.m_bUserInteraction &&
 								(
-								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvw ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragScaleMin ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.Idle)))
 							{
 								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
@@ -168,8 +168,8 @@ namespace ElvaRo.WinForms.Charting
 							location = new PointFloat(axPolar.navaj.Left, axPolar.navaj.Top);
 							if (axPolar.m_bUserInteraction &&
 								(
-								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvx ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragScaleMax ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.Idle)))
 							{
 								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}

@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
 
             double dAngle = dAngleRad;
             PointFloat pointRotated = new PointFloat(fX, fY);
-            AxisRoundBase.RotatePointAround(pointCenter, ref pointRotated, dAngle);
+            AxisRoundBase.RotatePoint(pointCenter, ref pointRotated, dAngle);
             dAngle = MathRoutines.RadiansAsDegrees(dAngle);
             if (axis.m_bReversed == true) { dAngle -= title.m_dAngle; }
             else { dAngle += title.m_dAngle; }

@@ -139,11 +139,11 @@ namespace ElvaRo.WinForms.Charting
         }
         /// <summary>
         /// Re-places series titles, only when auto placement is on and there is at least one entry
-        /// in natos.
+        /// in m_seriesTitleLocations.
         /// </summary>
         private void ibivt( bool xAxisScrolling )
         {
-            if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.natos.Count)
+            if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.m_seriesTitleLocations.Count)
             {
                 // lmtcg is switched to Form only while CalculateLocations runs, and is restored
                 // before anything is drawn.
@@ -152,11 +152,11 @@ namespace ElvaRo.WinForms.Charting
                 m_viewXY.m_autoLabelLocator.m_bXAxisScrolling = xAxisScrolling;
                 m_viewXY.m_autoLabelLocator.CalculateLocations();
                 this.lmtcg = previous;
-                // wuevd runs with xwzic set to natrc, and the previous rectangle is restored
+                // HandleRenderingNew runs with xwzic set to natrc, and the previous rectangle is restored
                 // afterwards.
                 RectangleRD rectangleRD = m_rd.GetClipRect();
                 m_rd.SetClipRect(m_viewXY.natrc);
-                this.m_viewXY.m_autoLabelLocator.wuevd();
+                this.m_viewXY.m_autoLabelLocator.HandleRenderingNew();
                 m_rd.SetClipRect(rectangleRD);
             }
         }

@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
             {
-                if (0 < this.m_viewXY.m_autoLabelLocator.natos.Count)
+                if (0 < this.m_viewXY.m_autoLabelLocator.m_seriesTitleLocations.Count)
                 {
                     try
                     {
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting
                     ElvaRo.RenderingDefinitions.RectangleRD oldClipping = this.lmtlq.dyckz();
                     this.lmtlq.dycla(this.m_viewXY.natrc);
 
-                    this.m_viewXY.m_autoLabelLocator.wueve();
+                    this.m_viewXY.m_autoLabelLocator.HandleRendering();
 
                     this.lmtlq.dycla(oldClipping);
                 }

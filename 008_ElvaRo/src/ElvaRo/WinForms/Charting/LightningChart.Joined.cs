@@ -999,7 +999,7 @@ namespace ElvaRo.WinForms.Charting
           item.m_color = ibivs(title);
       }
 
-      listBatchTitlesAndUnits.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(item));
+      listBatchTitlesAndUnits.AddRange(title.m_shadow.CreateShadowStackItems(item));
 
       listBatchTitlesAndUnits.Add(item);
 
@@ -3121,7 +3121,7 @@ namespace ElvaRo.WinForms.Charting
 								// them.
 								if (renderTitleState == _AutoPlacementStatus.NORMAUTO && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
-									this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle);
+									this.m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(borderedFilledTitle);
 									if (seriesBaseXY is PointLineSeriesBase)
 									{
 										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as PointLineSeriesBase);
@@ -3198,14 +3198,14 @@ namespace ElvaRo.WinForms.Charting
 									}
 									// Shadow items are added before the text item, so they are
 									// drawn underneath it.
-									list.AddRange(borderedFilledTitle.m_shadow.MakeShadowBatchTextDrawItems(batchTextDrawItem));
+									list.AddRange(borderedFilledTitle.m_shadow.CreateShadowStackItems(batchTextDrawItem));
 									list.Add(batchTextDrawItem);
 								}
 								else
 								{
 									batchTextDrawItem = null;
 								}
-								AutoLabelItem autoLabelItem = null;
+								SeriesTitleLocation autoLabelItem = null;
 								RectangleRD aRect = new RectangleRD(borderedFilledTitle.m_rectDraw.X, borderedFilledTitle.m_rectDraw.Y, borderedFilledTitle.m_rectDraw.Width, borderedFilledTitle.m_rectDraw.Height);
 								if (seriesBaseXY is PointLineSeriesBase || seriesBaseXY is BarSeries || seriesBaseXY is StockSeries || seriesBaseXY is IntensitySeriesBase || seriesBaseXY is LineCollection || seriesBaseXY is BlockSeriesBase)
 								{
@@ -3240,23 +3240,23 @@ namespace ElvaRo.WinForms.Charting
 										// reused. Afterwards only its style fields are refreshed.
 										if (seriesTitle2.m_autoLabelItem == null)
 										{
-											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(PointFloat)), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
+											seriesTitle2.m_autoLabelItem = new SeriesTitleLocation(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(RenderingDefinitions.PointFloat)), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
 										}
 										else
 										{
-											seriesTitle2.m_autoLabelItem.m_drawItem.m_color = seriesTitle2.m_color;
-											seriesTitle2.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle2.m_dAngle;
-											seriesTitle2.m_autoLabelItem.m_drawItem.m_font = font;
-											seriesTitle2.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
-											seriesTitle2.m_autoLabelItem.m_drawItem.m_strText = seriesTitle2.m_strTitleText;
-											seriesTitle2.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle2;
+											seriesTitle2.m_autoLabelItem.m_titleBorderedFilled.m_color = seriesTitle2.m_color;
+											seriesTitle2.m_autoLabelItem.m_titleBorderedFilled.m_dAngle = seriesTitle2.m_dAngle;
+											seriesTitle2.m_autoLabelItem.m_titleBorderedFilled.m_font = font;
+											seriesTitle2.m_autoLabelItem.m_titleBorderedFilled.m_objectRelated = seriesBaseXY;
+											seriesTitle2.m_autoLabelItem.m_titleBorderedFilled.m_strText = seriesTitle2.m_strTitleText;
+											seriesTitle2.m_autoLabelItem.m_titleBorderedFilled.m_titleRelated = seriesTitle2;
 											// An unlocked item has its solved position and
 											// candidate list reset, so the locator places it again
 											// from scratch. A locked item keeps its values.
 											if (!seriesTitle2.m_bLockAutoPosition)
 											{
-												seriesTitle2.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN, null);
-												seriesTitle2.m_autoLabelItem.m_aAvailableLocations = null;
+												seriesTitle2.m_autoLabelItem.m_pointfAnchorCoord = new PointDouble2D(double.NaN, double.NaN, null);
+												seriesTitle2.m_autoLabelItem.m_pfLocationCandidates = null;
 											}
 										}
 										autoLabelItem = seriesTitle2.m_autoLabelItem;
@@ -3270,20 +3270,20 @@ namespace ElvaRo.WinForms.Charting
 									{
 										if (seriesTitle3.m_autoLabelItem == null)
 										{
-											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(PointFloat)), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
+											seriesTitle3.m_autoLabelItem = new SeriesTitleLocation(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(RenderingDefinitions.PointFloat)), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
 										}
 										else
 										{
-											seriesTitle3.m_autoLabelItem.m_drawItem.m_color = seriesTitle3.m_color;
-											seriesTitle3.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle3.m_dAngle;
-											seriesTitle3.m_autoLabelItem.m_drawItem.m_font = font;
-											seriesTitle3.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
-											seriesTitle3.m_autoLabelItem.m_drawItem.m_strText = seriesTitle3.m_strTitleText;
-											seriesTitle3.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle3;
+											seriesTitle3.m_autoLabelItem.m_titleBorderedFilled.m_color = seriesTitle3.m_color;
+											seriesTitle3.m_autoLabelItem.m_titleBorderedFilled.m_dAngle = seriesTitle3.m_dAngle;
+											seriesTitle3.m_autoLabelItem.m_titleBorderedFilled.m_font = font;
+											seriesTitle3.m_autoLabelItem.m_titleBorderedFilled.m_objectRelated = seriesBaseXY;
+											seriesTitle3.m_autoLabelItem.m_titleBorderedFilled.m_strText = seriesTitle3.m_strTitleText;
+											seriesTitle3.m_autoLabelItem.m_titleBorderedFilled.m_titleRelated = seriesTitle3;
 											if (!seriesTitle3.m_bLockAutoPosition)
 											{
-												seriesTitle3.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN, null);
-												seriesTitle3.m_autoLabelItem.m_aAvailableLocations = null;
+												seriesTitle3.m_autoLabelItem.m_pointfAnchorCoord = new PointDouble2D(double.NaN, double.NaN, null);
+												seriesTitle3.m_autoLabelItem.m_pfLocationCandidates = null;
 											}
 										}
 										autoLabelItem = seriesTitle3.m_autoLabelItem;
@@ -3293,7 +3293,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									if (autoLabelItem != null)
 									{
-										this.m_viewXY.m_autoLabelLocator.AddItem(autoLabelItem);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesTitle(autoLabelItem);
 									}
 								}
 								else if (batchTextDrawItem != null)
@@ -3349,7 +3349,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							if (borderedFilledTitle2 != null)
 							{
-								this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle2);
+								this.m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(borderedFilledTitle2);
 							}
 						}
 					}

@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting {
                 }
             } else {
                 if (bDraw) {
-                    this.m_viewXY.m_autoLabelLocator.wuevf(m_title);
+                    this.m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(m_title);
                 }
 
                 List<BatchTextDrawItem> shadowTexts = m_title.m_shadow.CreateShadowStackItems(titleText);

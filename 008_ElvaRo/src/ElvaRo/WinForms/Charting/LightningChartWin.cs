@@ -254,7 +254,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		else
 		{
-			m_viewXY.m_autoLabelLocator.wuevf(band.m_title);
+			m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(band.m_title);
 		}
 		// Undoes the clip-area state set above. This must pair with the same renderDirect branch
 		// that set it.
@@ -347,7 +347,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		// does not keep a stale slot for it.
 		if (bandRight < m_viewXY.m_iMarginLeft || lmtct - m_viewXY.m_iMarginRight < bandLeft)
 		{
-			m_viewXY.m_autoLabelLocator.wuevf(band.m_title);
+			m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(band.m_title);
 			return;
 		}
 		float borderWidth = (float)band.m_dBorderWidth;
@@ -360,7 +360,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (bandRect.Width <= 0f || bandRect.Height <= 0f)
 		{
-			m_viewXY.m_autoLabelLocator.wuevf(band.m_title);
+			m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(band.m_title);
 			return;
 		}
 		List<RectangleRD> rects = new List<RectangleRD>();
@@ -456,7 +456,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		else
 		{
-			m_viewXY.m_autoLabelLocator.wuevf(band.m_title);
+			m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(band.m_title);
 		}
 		if (!hasClipAreas)
 		{

@@ -980,12 +980,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             mAxisLine = new RectangleRD(axisPoints[0].X + (float)axisLength / 2f, axisPoints[0].Y, (float)axisLength, (float)m_iAxisThickness);
             PointFloat axisLocation = new PointFloat(mAxisLine.X, mAxisLine.Y);
-            AxisRoundBase.Rotate(mCenter, ref axisLocation, rotation);
+            AxisRoundBase.RotatePoint(mCenter, ref axisLocation, rotation);
             mAxisLine.Location = new PointFloat(axisLocation.X, axisLocation.Y);
             float nibWidth = (float)m_scaleNib.m_size.m_dWidth;
             float nibHeight = (float)m_scaleNib.m_size.m_dHeight;
             PointFloat nibLocation = new PointFloat(axisPoints[1].X - nibWidth / 2f, axisPoints[1].Y + nibHeight / 2f - 2f);
-            AxisRoundBase.Rotate(mCenter, ref nibLocation, rotation);
+            AxisRoundBase.RotatePoint(mCenter, ref nibLocation, rotation);
             mAxisArrowHead = new RectangleRD(nibLocation.X, nibLocation.Y, nibWidth, nibHeight);
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(rotation);
 

@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set { SetValue(RealAxisLineVisibleProperty, value); }
         }
         public static readonly DependencyProperty RealAxisLineVisibleProperty =
-            DependencyProperty.Register("RealAxisLineVisible", typeof(bool), typeof(AxisRoundBase), new PropertyMetadata(true, AxisRoundBase.anfev));
+            DependencyProperty.Register("RealAxisLineVisible", typeof(bool), typeof(AxisRoundBase), new PropertyMetadata(true, AxisRoundBase.DiamAxisLineVisibleChanged));
 
         protected bool m_bDrawGridOutside = false;
 
@@ -579,24 +579,24 @@ namespace ElvaRo.WinForms.Charting.Axes
             base.ProcessUserInteraction(e, enumEventType, mp, true, bOutside, bAxis);
 
             anfdh = m_mouseOverState;
-            m_mouseOverState = MouseOverState.amtxn;
+            m_mouseOverState = MouseOverState.None;
 
             if (!bOutside)
             {
                 if ((m_bAllowMouseScaling) && (anfek(anfdu, e)))
                 {
-                    m_mouseOverState = MouseOverState.anffh;
+                    m_mouseOverState = MouseOverState.ScaleNibMax;
                 }
                 else if ((m_bDiamAxisLineVisible) && (anfel(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = MouseOverState.anewz;
+                    m_mouseOverState = MouseOverState.Axis;
                 }
                 else if ((m_bAngularAxisCircleVisible) && (anfem(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = MouseOverState.anfff;
+                    m_mouseOverState = MouseOverState.Circle;
                 }
             }
-            if (m_mouseOverState != MouseOverState.amtxn)
+            if (m_mouseOverState != MouseOverState.None)
             {
                 // Being over a handle takes priority in this order: scale nib, diameter line,
                 // angular circle.
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
 
             // paint the visible handles if we're idling over axis
-            if ((m_mouseOverState != MouseOverState.amtxn) && (amzbq == InteractionState.Idle))
+            if ((m_mouseOverState != MouseOverState.None) && (amzbq == InteractionState.Idle))
             {
                 amzbq = InteractionState.IdleOver;
             }
@@ -626,10 +626,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                     m_dRefValueAtDragStart = m_dRefValue;
 
                     switch (m_mouseOverState) {
-                        case MouseOverState.anewz:                            
+                        case MouseOverState.Axis:                            
                             if (m_bAllowMouseScaling) { anfdg = mbjve.anffb; }
                             break;
-                        case MouseOverState.anffh:
+                        case MouseOverState.ScaleNibMax:
                             if (m_bAllowMouseScaling) { anfdg = mbjve.anffe; }
                             break;
                         default:
@@ -697,14 +697,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (amzbq != InteractionState.Release)
             {
                 anfdg = mbjve.amwmd;
-                if (m_mouseOverState == MouseOverState.amtxn)
+                if (m_mouseOverState == MouseOverState.None)
                 {
                     amzbq = InteractionState.Idle;
                 }
             }
             else
             {
-                if (m_mouseOverState == MouseOverState.amtxn)
+                if (m_mouseOverState == MouseOverState.None)
                 {
                     amzbq = InteractionState.Idle;
                 }

@@ -719,7 +719,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 								if (this.m_bShowColorIndicator) {
 									inner_LT.Y = regionRasterLocation_LT.Y;
 									PointFloat indicatorLocationRD_LT = new PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
-									AxisRoundBase.RotateAround(origin, ref indicatorLocationRD_LT, angleRad);
+									AxisRoundBase.RotatePoint(origin, ref indicatorLocationRD_LT, angleRad);
 									indicatorLocationRD_LT += displacementPixel;
 									ColorRD indicatorColor = this.IndicatorDefinition(node);
 									iRenderer.DrawRectangle_RD(originAnchorZero, indicatorLocationRD_LT, sizeRD, indicatorColor, indicatorColor, FillDirection.Solid, angle, SmoothingQuality.HighSpeed, 0f, indicatorColor, indicatorColor);
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 										RectangleRD bounds = iRenderer.GetStringRectangle(line, this.m_results.m_mappedValueFont);
 										RectangleRD outRect = new RectangleRD(0f, 0f, 0f, 0f);
 										inner_LT = regionRasterLocation_LT + new PointFloat(bounds.Width/2, yPixelStep/2) ;
-										AxisRoundBase.RotateAround(origin, ref inner_LT, angleRad);
+										AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 										inner_LT += displacementPixel;
 
 										using (DrawingParameters rd = new DrawingParameters(this,
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							column = this.m_results.m_textColor;
 						}
 						inner_LT = groupRect.Location + new PointFloat(groupRect.Width/2, groupRect.Height/2) ;
-						AxisRoundBase.RotateAround(origin, ref inner_LT, angleRad);
+						AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 						inner_LT += displacementPixel;
 						SizeFloat sizeRD = new SizeFloat();
 						if (this.m_bShowColorIndicator) {
@@ -790,7 +790,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							// = 5.
 							sizeRD = new SizeFloat(drawRect.Width, (float)(groupRect.Height/(4)/lineno));
 							PointFloat indicatorLocationRD_LT = new PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
-							AxisRoundBase.RotateAround(origin, ref indicatorLocationRD_LT, angleRad);
+							AxisRoundBase.RotatePoint(origin, ref indicatorLocationRD_LT, angleRad);
 							indicatorLocationRD_LT += displacementPixel;
 							ColorRD indicatorColor = this.IndicatorDefinition(group.Node);
 							iRenderer.DrawRectangle_RD(originAnchorZero, indicatorLocationRD_LT, sizeRD, indicatorColor, indicatorColor, FillDirection.Solid, angle, SmoothingQuality.HighSpeed, 0f, indicatorColor, indicatorColor);
@@ -798,7 +798,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 						}
 						regionRasterLocation_LT.X = y0;
 						inner_LT = regionRasterLocation_LT + new PointFloat(groupRect.Width/2, groupRect.Height/2) ;
-						AxisRoundBase.RotateAround(origin, ref inner_LT, angleRad);
+						AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 						inner_LT += displacementPixel;
 						float num2 = groupRect.Height;
 						DrawingParameters rd = new DrawingParameters( this, 
@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
 								RectangleRD ItemRect = iRenderer.GetStringRectangle(items.Name, this.m_results.m_mappedValueFont);
 								inner_LT = regionRasterLocation_LT + new PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
-								AxisRoundBase.RotateAround(origin, ref inner_LT, angleRad);
+								AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 								inner_LT += displacementPixel;
 
 								rd = new DrawingParameters( this, null, items.Name, inner_LT, this.m_results.m_mappedValueFont, column, TextOrientation.Center, TextOrientation.Center, angle, ref ItemRect, false );
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 									regionRasterLocation_LT.X += ResultTable.ValueOffset + 4f;
 
 									inner_LT = regionRasterLocation_LT + new PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
-									AxisRoundBase.RotateAround(origin, ref inner_LT, angleRad);
+									AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 									inner_LT += displacementPixel;
 
 									rd = new DrawingParameters( this, null, items.Values[b], inner_LT, this.m_results.m_mappedValueFont, column, TextOrientation.Center, TextOrientation.Center, angle, ref ItemRect, false );
@@ -856,8 +856,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							PointFloat startPoint = new PointFloat ( num4, num3);
 							PointFloat endPoint = new PointFloat( num4, regionRasterLocation_LT.Y);
 
-							AxisRoundBase.RotateAround(origin, ref startPoint, angleRad);
-							AxisRoundBase.RotateAround(origin, ref endPoint, angleRad);
+							AxisRoundBase.RotatePoint(origin, ref startPoint, angleRad);
+							AxisRoundBase.RotatePoint(origin, ref endPoint, angleRad);
 
 							startPoint += displacementPixel;
 							endPoint += displacementPixel;
@@ -869,8 +869,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 								startPoint = new PointFloat ( groupRect.X, regionRasterLocation_LT.Y);
 								endPoint = new PointFloat( groupRect.Right, regionRasterLocation_LT.Y);
 
-								AxisRoundBase.RotateAround(origin, ref startPoint, angleRad);
-								AxisRoundBase.RotateAround(origin, ref endPoint, angleRad);
+								AxisRoundBase.RotatePoint(origin, ref startPoint, angleRad);
+								AxisRoundBase.RotatePoint(origin, ref endPoint, angleRad);
 
 								startPoint += displacementPixel;
 								endPoint += displacementPixel;

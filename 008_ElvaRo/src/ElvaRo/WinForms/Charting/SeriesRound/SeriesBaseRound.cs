@@ -87,6 +87,9 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// Turn on/off lines connecting the points.
 		/// </summary>
 		internal bool m_bLineVisible = true;
+		/// <summary>The series title anchor, the average of the point values (011 SeriesBaseRound; 016 RoundItemBase.m_titleLocation).</summary>
+		[NonSerialized]
+		internal PointFloat m_pointValueAverage;
 
 		/// <summary>
 		/// Visibility state of points.

@@ -29,6 +29,9 @@ namespace ElvaRo.WinForms.Charting.Titles
 		internal bool m_bLockAutoPosition;
 		[NonSerialized]
 		internal TitleAutoPlacementState m_autoPlacementState;
+		/// <summary>The auto-placement entry of this title (016 BorderedFilledTitle.m_autoLabelItem; 011 SeriesTitleLocation = 016 AutoLabelItem).</summary>
+		[NonSerialized]
+		internal ElvaRo.WinForms.Charting.Views.ViewXY.SeriesTitleLocation m_autoLabelItem;
 		internal PolygonTitleAlignmentVertical m_enumVertAlign = PolygonTitleAlignmentVertical.CenterOfGravity;
 		internal PolygonTitleAlignmentHorizontal m_enumHorizAlign = PolygonTitleAlignmentHorizontal.CenterOfGravity;
 

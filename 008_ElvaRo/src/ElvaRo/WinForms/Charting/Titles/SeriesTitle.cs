@@ -60,6 +60,9 @@ namespace ElvaRo.WinForms.Charting.Titles
 		internal bool m_bLockAutoPosition;
 		[NonSerialized]
 		internal TitleAutoPlacementState m_autoPlacementState;
+		/// <summary>The auto-placement entry of this title (016 BorderedFilledTitle.m_autoLabelItem; 011 SeriesTitleLocation = 016 AutoLabelItem).</summary>
+		[NonSerialized]
+		internal ElvaRo.WinForms.Charting.Views.ViewXY.SeriesTitleLocation m_autoLabelItem;
 		/// <summary>
 		/// These defaults are set again in LocalObjectConstructor, so a change here alone has no
 		/// effect on new instances.

@@ -476,6 +476,24 @@ namespace ElvaRo.WinForms.Charting.Views
         {
         }
          
+        // Joined from 016 ViewBase (field, FreeAllLegendBoxIconData, PendingFreeLegendBoxIconData): the legend icon
+        // data is only marked for freeing here; the chart's render pass (LightningChart.Joined) frees it through
+        // PendingFreeLegendBoxIconData and clears the flag.
+        [NonSerialized] internal ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget m_enumFreeDrawDataTypeTarget;
+
+        /// <summary>
+        /// Free all library native icon data for contains of this object.
+        /// </summary>
+        internal virtual void FreeAllLegendBoxIconData()
+        {
+            // Legend icon data is marked for freeing, not freed here.
+            m_enumFreeDrawDataTypeTarget |= ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
+        }
+
+        internal virtual void PendingFreeLegendBoxIconData()
+        {
+        }
+
         /// <summary>
         /// Clear all drawn data of each item in the view.
         /// </summary>

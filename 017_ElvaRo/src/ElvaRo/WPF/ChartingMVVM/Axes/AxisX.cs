@@ -59,6 +59,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal int mudcs = -1;
 
+		internal ColorRD m_colorGrid; // 016 AxisX: colour of the grid-strip rectangles fnDrawAxisX draws
+
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> mudcf = new List<global::ElvaRo.RenderingEngine.DrawData>();
 

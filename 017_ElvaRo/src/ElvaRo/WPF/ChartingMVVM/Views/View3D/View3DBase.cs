@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return false;
             if (m_camera == null)
                 return false;
-            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.CameraPosition));
+            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.m_vLocation));
         }
 
         #region Point/Vector Utilities
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // The result is moved along the unit direction to the camera, so the distance is in
             // world units whatever the camera distance.
-            Vector3 tVector = m_camera.CameraPosition - point;
+            Vector3 tVector = m_camera.m_vLocation - point;
             tVector.Normalize();
             return point + tVector * distance;
         }
@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
         internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
         {
-            Vector3 tVector = m_camera.CameraPosition - Utils.ToVector3(point);
+            Vector3 tVector = m_camera.m_vLocation - Utils.ToVector3(point);
             tVector.Normalize();
             return point + Utils.ToPointFloat3D(tVector * distance);
         }
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3[] tVectorArray = new Vector3[iMaxCount];
             for (int i = 0; i < iMaxCount; ++i)
             {
-                Vector3 tVector = m_camera.CameraPosition - points[i];
+                Vector3 tVector = m_camera.m_vLocation - points[i];
                 tVector.Normalize();
                 tVectorArray[i] = points[i] + tVector * distance;
             }
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float fGraphAreaHeight = OwnerChart.PixelHeight - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
-            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_matViewProjection);
+            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_viewAndProjMtx);
             float fGraphAreaLeft = fMarginLeft + fGraphAreaWidth / 2f;
             float fGraphAreaTop = fMarginTop + fGraphAreaHeight / 2f;
             // This maps normalized device coordinates in the range -1..1 into the graph area
@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             Vector2 tVector2f;
             Vector3 vTransformed;
-            Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_matViewProjection, out vTransformed);
+            Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_viewAndProjMtx, out vTransformed);
             float fHalfWidth = OwnerChart.PixelWidth / 2f;
             float fHalfHeight = OwnerChart.PixelHeight / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
@@ -1351,10 +1351,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3 vUnprojectedPointA;
             // Screen depth 0 maps to the near plane and 1 to the far plane. The ray direction
             // below is the near-to-far vector and is not normalized.
-            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointA);
+            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_viewAndProjMtx, out vUnprojectedPointA);
 
             Vector3 vUnprojectedPointB;
-            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointB);
+            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_viewAndProjMtx, out vUnprojectedPointB);
 
             return new Ray(vUnprojectedPointA, vUnprojectedPointB - vUnprojectedPointA);
         }
@@ -1430,7 +1430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (CheckIfInvalidRefAndComplain(m_camera))
                 return;
 
-            Matrix tViewMatrix = m_camera.ViewMatrix;
+            Matrix tViewMatrix = m_camera.m_viewMtx;
             Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
             Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
             Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
@@ -1516,12 +1516,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The field of view comes from the projection scale: fov = 2·atan(1/M11). Example: M11
             // = 1 gives 2·45° = 90°.
-            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M11));
-            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M22));
+            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.m_projectionMtx.M11));
+            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.m_projectionMtx.M22));
 
-            Vector3 vForward = (Vector3)m_camera.ViewMatrix.Column3;
-            Vector3 vUp = (Vector3)m_camera.ViewMatrix.Column2;
-            Vector3 vRight = (Vector3)m_camera.ViewMatrix.Column1;
+            Vector3 vForward = (Vector3)m_camera.m_viewMtx.Column3;
+            Vector3 vUp = (Vector3)m_camera.m_viewMtx.Column2;
+            Vector3 vRight = (Vector3)m_camera.m_viewMtx.Column1;
 
             Quaternion qLeft = Quaternion.RotationAxis(vUp, -fHorizontalFov / 2f);
             Quaternion qRight = Quaternion.RotationAxis(vUp, fHorizontalFov / 2f);
@@ -1716,9 +1716,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The camera state is captured at drag start. Pan deltas are applied relative to this
             // snapshot, not cumulatively.
             m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-            m_vPanZoomStartCamLocation = m_camera.CameraPosition;
-            m_matPanZoomStartCamRotation = m_camera.ViewMatrix;
-            m_matPanZoomStartProjection = m_camera.ProjectionMatrix;
+            m_vPanZoomStartCamLocation = m_camera.m_vLocation;
+            m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
+            m_matPanZoomStartProjection = m_camera.m_projectionMtx;
         }
 
         /// <summary>

@@ -286,11 +286,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // The floor and ceiling grow by the thickness of each neighbouring wall
                         // that is shown, so the corners close; a wall hidden by auto-hide leaves
                         // no gap to fill.
-                        if (viewInternal.m_wallFront != null && viewInternal.m_wallFront.m_bVisible && !viewInternal.m_wallFront.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallFront != null && viewInternal.m_wallFront.m_bVisible && !viewInternal.m_wallFront.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
                             minX -= (float)viewInternal.m_wallFront.m_dThickness;
                         }
-                        if (viewInternal.m_wallBack != null && viewInternal.m_wallBack.m_bVisible && !viewInternal.m_wallBack.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallBack != null && viewInternal.m_wallBack.m_bVisible && !viewInternal.m_wallBack.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
                             maxX += (float)viewInternal.m_wallBack.m_dThickness;
                         }
@@ -300,11 +300,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // only shifts the box by half the added thickness.
                         m_vOffset.Z = (maxX + minX) / 2;
 
-                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
                             minZ -= (float)viewInternal.m_wallLeft.m_dThickness;
                         }
-                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
                             maxZ += (float)viewInternal.m_wallRight.m_dThickness;
                         }
@@ -319,11 +319,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         float minX = -lengthX / 2;
                         float maxX = lengthX / 2;
 
-                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
                             minX -= (float)viewInternal.m_wallLeft.m_dThickness;
                         }
-                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
                             maxX += (float)viewInternal.m_wallRight.m_dThickness;
                         }
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         {
                             // Major grid lines are moved towards the camera by a larger amount
                             // than minor ones so they draw over the strips and over minor lines.
-                            startPoints1 = viewInternal.Shift(startPoints1,
+                            startPoints1 = viewInternal.ShiftTowardsCameraRemoveZFight(startPoints1,
                                 m_cfMajorGridShiftTowardsCamera);
 
                             if (xAxis.m_bCustomTicksEnabled)
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             && xAxis.m_majorGrid != null && xAxis.m_majorGrid.m_bVisible
                             && startMinorPoints1 != null)
                         {
-                            startMinorPoints1 = viewInternal.Shift(startMinorPoints1,
+                            startMinorPoints1 = viewInternal.ShiftTowardsCameraRemoveZFight(startMinorPoints1,
                                 m_cfMinorGridShiftTowardsCamera);
 
                             m_drWallXMinorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startMinorPoints1, true, 1,
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         if (yAxis.m_majorGrid != null && yAxis.m_majorGrid.m_bVisible
                             && startPoints2 != null)
                         {
-                            startPoints2 = viewInternal.Shift(startPoints2,
+                            startPoints2 = viewInternal.ShiftTowardsCameraRemoveZFight(startPoints2,
                                 m_cfMajorGridShiftTowardsCamera);
 
                             if (yAxis.m_bCustomTicksEnabled)
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             && yAxis.m_majorGrid != null && yAxis.m_majorGrid.m_bVisible
                             && startMinorPoints2 != null)
                         {
-                            startMinorPoints2 = viewInternal.Shift(startMinorPoints2,
+                            startMinorPoints2 = viewInternal.ShiftTowardsCameraRemoveZFight(startMinorPoints2,
                                 m_cfMinorGridShiftTowardsCamera);
 
                             m_drWallYMinorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startMinorPoints2, true, 1,
