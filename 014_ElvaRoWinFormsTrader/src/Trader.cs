@@ -153,7 +153,8 @@ namespace ElvaRo.WinForms.Trader
         WorldTradingData,
         AlphaVantage,
         UserDefined,
-        TwelveData // named by 021's licence-setting check; no part holds its provider
+        TwelveData, // named by 021's licence-setting check; no part holds its provider
+        InteractiveBrokers = TwelveData, // alias: 014 TradingChart.13 DataProvider setter (021's twin tests TwelveData there)
     }
 
     public enum DataRequestType
@@ -260,6 +261,7 @@ namespace ElvaRo.WinForms.Trader
         Candlestick = CandleSticks, // alias: 021 TradingChart.2/.5 (other spelling)
         Candle = CandleSticks, // alias: 021 TradingChart.3 and TradingChart.cs (other spelling)
         CandleStick = CandleSticks, // alias: 014 SecondarySymbol.cs (candle drawing of the second symbol)
+        HighLowBar = CandleSticks, // alias: 014 TradingChart.5 OpenInterest pass (021's twin tests Candle there)
     }
 
     public enum ValueLabelType

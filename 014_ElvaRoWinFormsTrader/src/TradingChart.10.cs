@@ -226,8 +226,11 @@ namespace ElvaRo.WinForms.Trader
             FetchDataForRange(symbol,
                 _rangeStart,
                 _rangeEnd,
-                (_, type, message) =>
+                (data, type, message) =>
                 {
+                    // The other symbol's closes, as the WPF trader's twin (GetDataValues) returns them.
+                    if (data != null)
+                        returnData = Routines.OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                     // Only a non-empty message replaces the error text, so a call with no message
                     // ends with the title set to an empty string.
                     if (!string.IsNullOrEmpty(message))

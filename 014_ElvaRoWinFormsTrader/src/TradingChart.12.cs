@@ -293,9 +293,9 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (indic is SegmentIndicator)
                     {
-                        (indic as SegmentIndicator).Segmentation.Visible = value;
-                        (indic as SegmentIndicator).hasSplitterAndLinearTitle = false;
-                        (indic as SegmentIndicator).Segmentation.Title.Text = "";
+                        (indic as SegmentIndicator)._sizeLine.Visible = value;
+                        (indic as SegmentIndicator)._sizeLineRebuilding = false;
+                        (indic as SegmentIndicator)._sizeLine.Title.Text = "";
                     }
                 }
                 // The view is set again between BeginUpdate and EndUpdate so the XY view is
@@ -322,9 +322,9 @@ namespace ElvaRo.WinForms.Trader
                 BeginUpdate();
                 // The value is passed to every indicator menu reference. When it is false, all
                 // labels are hidden whatever each indicator's own setting is.
-                foreach (IndicatorMenuItemReference reference in edvwn)
+                foreach (ValueLabel reference in _indicatorPanes)
                 {
-                    reference.ShowLatestValueLabelsProperty(value);
+                    reference.SetVisiblity(value);
                 }
                 EndUpdate();
             }
@@ -397,12 +397,12 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (indic is SegmentIndicator)
                     {
-                        (indic as SegmentIndicator).RedoSegmentBoxes();
+                        (indic as SegmentIndicator).UpdateAxisTitlePosition();
                     }
                 }
                 // The axes are placed and the margins adjusted inside the same update bracket, so
                 // the side change appears in one redraw.
-                PositionRightSideOfTheAxesManually();
+                SetTimeScaleLabelPadding();
                 AdjustChartMargins();
 
                 _chart.EndUpdate();

@@ -116,9 +116,9 @@ namespace ElvaRo.WinForms.Trader
 
                 // Only these two providers show a notice; any other value shows none.
                 if (value == DataProvider.AlphaVantage)
-                    ShowProviderNotice("https://www.alphavantage.co/doc/#api-intelligence");
+                    UnlockService("https://www.alphavantage.co/doc/#api-intelligence");
                 else if (value == DataProvider.InteractiveBrokers)
-                    ShowProviderNotice("https://www.interactivebrokers.com/api/doc.html");
+                    UnlockService("https://www.interactivebrokers.com/api/doc.html");
             }
         }
 

@@ -456,7 +456,8 @@ namespace ElvaRo.WinForms.Trader
 
                 // Symbol search events are wired after EndUpdate, but the search box stays hidden
                 // until shown.
-                _symbolSearch.OnSymbolSelected += symbolSearch_OnSymbolSelected;
+                _symbolSearch.GetSymbolSearchResult += SearchSecurityTask;
+                _symbolSearch.OnSymbolSelected += iRetriever_SearchSelectionChanged;
                 _symbolSearch.OnSearchFailed += symbolSearch_OnSearchFailed;
                 _symbolSearch.textBox.LostFocus += new EventHandler(textBox_LostFocus);
                 this._chart.SizeChanged += chart_AxesLayoutCalculated;

@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Trader
                     }
                     if (drawingTool is FreehandAnnotation)
                     {
-                        if (((FreehandAnnotation)drawingTool).annotation.IsHighlighted())
+                        if (((FreehandAnnotation)drawingTool)._polygonSeries.IsHighlighted())
                             toBeRemoved.Add(drawingTool);
                     }
                     else if (drawingTool is HorizontalLine)
@@ -499,8 +499,8 @@ namespace ElvaRo.WinForms.Trader
             if (_chart != null)
             {
                 _highLowSeries.Clear();
-                seriesOpenClose.Clear();
-                seriesVolume.Clear();
+                _stockSeries.Clear();
+                _lineSeries.Clear();
                 low = null;
                 high = null;
                 open = null;
@@ -543,7 +543,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (line.Title.Text == Localization.Strings.NoDataFound)
                         {
-                            MoveStatusPositions(line);
+                            UpdateConstantLineYValue(line);
                         }
                     }
                 }
@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Trader
             }
             _chart.EndUpdate();
             // Cleared after EndUpdate so the next setup pass runs again under the new theme.
-            initiated = false;
+            isUpdatingColors = false;
         }
         private void axisY_RangeChanged(object sender, RangeChangedEventArgs e)
         {
@@ -910,6 +910,24 @@ namespace ElvaRo.WinForms.Trader
                     return;
                 }
                 setDataFromMethod(Symbol, _startTime, _endTime);
+            }
+        }
+
+        // Written from its subscription (the search bar's lookup found nothing): the chart's
+        // message line says so.
+        private void symbolSearch_OnSearchFailed(object sender, EventArgs e)
+        {
+            ShowLicenseError(Localization.Strings.NoDataFound);
+        }
+
+        // Written from its subscription: the search bar closes once the focus leaves it, as it
+        // does on a click in the chart (chart_MouseUp).
+        private void textBox_LostFocus(object sender, EventArgs e)
+        {
+            if (!_symbolSearch.ContainsFocus)
+            {
+                _searchBarVisible = false;
+                _symbolSearch.Visible = false;
             }
         }
     }

@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Trader
         private ChartEventMarker GetEventMarker(string text, double xValue, int row, bool bottom)
         {
             ChartEventMarker marker = new ChartEventMarker();
-            AppearanceSettings st = _appearanceSettings[(int)_appearancePreset];
+            AppearanceSettings st = _appearanceSettings[(int)_appearance];
             marker.Symbol.Height = 15;
             marker.Symbol.Color1 = st.AxisMajorTicksColor;
             marker.Symbol.Width = 1;
@@ -524,7 +524,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (ind is SecondarySymbol ss)
                     {
-                        ss.enableSecondaryPriceAxis(true);
+                        ss.lmfci(true);
                     }
                 }
             }
@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (ind is SecondarySymbol ss)
                     {
-                        ss.enableSecondaryPriceAxis(false);
+                        ss.lmfci(false);
                     }
                 }
             }
@@ -594,11 +594,6 @@ namespace ElvaRo.WinForms.Trader
         private void ScreenCoordinateAxis_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             _priceAxis.Fit(0, out _, true, false);
-        }
-
-        private void PictureBox_Click(object sender, EventArgs e)
-        {
-            this._snapshotPreview.Picture.Visible = false;
         }
 
         internal AxisY GetIndicatorOwner(object indicator)

@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                             // The comparison series is fetched on every pass.
                                                                                             // Its length and alignment with this chart's bars
                                                                                             // are not checked here.
-                                                                                            double[] closeValues2 = GetValueList_SymbolToCompare(corr.SymbolToCompare);
+                                                                                            double[] closeValues2 = GetStockPerformance(corr.SymbolToCompare);
 
                                                                                             // Both close series are passed in together.
                                                                                             var result = corr.Calculate(closevalues, closeValues2);
@@ -1208,15 +1208,15 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                         double[] timeValuesUsed = null;
                                                                                                                                                                                         // Both conditions must hold: new open-interest data
                                                                                                                                                                                         // has been loaded, and that data exists.
-                                                                                                                                                                                        if (_loadedNew_OI && _OHLC_OI != null)
+                                                                                                                                                                                        if (_dataPacking && _filteredOhlcData != null)
                                                                                                                                                                                         {
                                                                                                                                                                                             // For other chart types, the code falls through to
                                                                                                                                                                                             // the active bar array even when separate
                                                                                                                                                                                             // open-interest data exists.
                                                                                                                                                                                             if (PriceChartType == PriceChartType.HighLowBar || PriceChartType == PriceChartType.Bars)
                                                                                                                                                                                             {
-                                                                                                                                                                                                ohlcDataUsed = _OHLC_OI;
-                                                                                                                                                                                                timeValuesUsed = _datalist_TimePeriod_OI;
+                                                                                                                                                                                                ohlcDataUsed = _filteredOhlcData;
+                                                                                                                                                                                                timeValuesUsed = _segmentPositions;
                                                                                                                                                                                             }
                                                                                                                                                                                         }
                                                                                                                                                                                         // This fallback runs only when no open-interest

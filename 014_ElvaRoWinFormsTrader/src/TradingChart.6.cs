@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Trader
                 points[i].Volume = data[i].Volume;
                 // Each bar stores its index in the source array so it can later be mapped back to
                 // the OHLC record.
-                points[i].Tag = new MyTag() { Tag_DataIndex = i };
+                points[i].Tag = new ElvaRo.WPF.Charting.Tools.SeriesIndex() { Index = i };
             }
             return points;
         }
@@ -907,6 +907,14 @@ namespace ElvaRo.WinForms.Trader
             OhlcDataModified?.Invoke();
             _chart.EndUpdate();
             _dataUpdated_new = false;
+        }
+
+        // Written from its caller (YourData_Process, on a full load; no part holds it): the loads
+        // set _downsampleCount to 1, one source bar a bin, so nothing is merged and the price and
+        // volume series keep their own dates (_downsampled is what GetDataBinRangeByDataIndex reads).
+        private void DownSample()
+        {
+            _downsampled = _downsampleCount > 1;
         }
 
     }    

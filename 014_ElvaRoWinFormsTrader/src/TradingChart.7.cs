@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Trader
 			// below, so all three arrays must hold at least one element whenever _ohlcData does.
 			if (_ohlcData == null || _ohlcData.Length == 0)
 			{
-				ExceptionNoDataHeld(Localization.Strings.OhlcDataOperation);
+				ShowLicenseError(Localization.Strings.OhlcDataOperation);
 				return;
 			}
 
@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Trader
 			{
 				// The converter takes an array, so the single point is wrapped and element 0 taken
 				// back out.
-				StockSeriesData[] ssData2 = OhlcDataToStockSeries(new OhlcData[] { dataPoint });
+				StockSeriesData[] ssData2 = BarSeriesData_AddOhlcBars(new OhlcData[] { dataPoint });
 				_stockSeries.DataPoints[_stockSeries.DataCount - 1] = ssData2[0];
 
 				_stockSeries.InvalidateData();

@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Trader
 
 
             // Minor grids are always hidden, whatever the theme had set.
-            foreach (var axis in GetAxes())
+            foreach (var axis in getAllAxesFromChart())
             {
                 axis.MajorGrid.Pattern = LinePattern.Solid;
                 axis.MajorGrid.Color = settings.GridLineColor;
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Trader
                     (axis as AxisY).Title.Color = settings.AxisTitleColor;
                     // The last-value axis keeps its own axis colour. Its labels, ticks and title
                     // are still recoloured.
-                    if (axis != _axisLastValue)
+                    if (axis != _secondaryYAxis)
                     {
                         axis.AxisColor = settings.AxisColor;
                     }
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Trader
             foreach (EhlerFisherTransform indicator in Indicators.OfType<EhlerFisherTransform>())
             {
                 indicator.LineColor = settings.IndicatorBlue;
-                indicator._annoBaseEFO.LineStyle.Color = settings.IndicatorSignalDark;
+                indicator.pointLineSeriesSignal.LineStyle.Color = settings.IndicatorSignalDark;
             }
             foreach (ElderRayIndex indicator in Indicators.OfType<ElderRayIndex>())
             {
@@ -740,12 +740,12 @@ namespace ElvaRo.WinForms.Trader
             foreach (VolumeStudy indicator in Indicators.OfType<VolumeStudy>())
             {
                 indicator.Color = settings.VolumeIndicatorColor;
-                indicator._lineP.LineStyle.Color = settings.CandleDownColor;
+                indicator._volumeDownSeries.LineStyle.Color = settings.CandleDownColor;
                 // The second line is recoloured only while TwoColors is set. Turning it on later
                 // leaves that line in whatever colour it had.
                 if (indicator.TwoColors == true)
                 {
-                    indicator._lineQ.LineStyle.Color = settings.CandleUpColor;
+                    indicator._volumeUpSeries.LineStyle.Color = settings.CandleUpColor;
                 }
             }
             foreach (VolumeOscillator indicator in Indicators.OfType<VolumeOscillator>())
@@ -938,8 +938,8 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
 
-            _lastDataPointLabel.TextStyle.Color = settings.AxisLabelsColor;
-            _lastDataPointBox.TextStyle.Color = settings.ChartTitleColor;
+            _primaryAnnotation.TextStyle.Color = settings.AxisLabelsColor;
+            _secondaryAnnotation.TextStyle.Color = settings.ChartTitleColor;
 
             _chart.Title.Color = settings.ChartTitleColor;
             // Chart rendering resumes here. Everything after this styles WinForms controls.
@@ -947,7 +947,7 @@ namespace ElvaRo.WinForms.Trader
 
             // Each toolbar button gets the same hover and pressed colour, a CalcGradient of the
             // menu foreground and background with 80 as the third argument.
-            foreach (ToggleButton button in GetMenuItems())
+            foreach (ToggleButton button in GetRangeButtons())
             {
                 button.FlatAppearance.BorderColor = settings.AxisLabelsColor;
                 button.ForeColor = settings.ForegroundColor;

@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Trader
 		private bool _legendMode_ExternalData;
 		private OhlcData[] _downsampled_Source;
 		private int _downsampleCount;
-		// SetAppearance's flag: raised on the theme-only path so the next call takes the full pass.
+		// SetAppearance's flag: raised on the theme-only path so the next call (chart_ColorThemeChanged's) takes the full pass; that handler clears it.
 		private bool isUpdatingColors;
 		internal double symbolAutoInitial;
 		private DateTime _firstTime;

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // on every frame.
       if (this.m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx))
       {
-        this.m_view3D.angma();
+        this.m_view3D.PendingFreeLegendBoxIconData();
 
         this.m_view3D.m_enumFreeDrawDataTypeTarget &= ~global::tasno.amwkx;
       }
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The closest wall is recomputed only while anbuj is set, and the flag is cleared at 283.
       // With no points from amxrt the closest distance stays float.MaxValue.
-      if (this.m_view3D.anbuj)
+      if (this.m_view3D.m_bSortingDirtyInternal)
       {
         this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
         float targetSquare = float.MaxValue;
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBack);
 
-          if (this.m_view3D.m_wallBack.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallBack.m_bRecalculateRequired)
           {
             this.m_view3D.m_wallBack.RebuildDrawData();
           }
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallFront);
 
-          if (this.m_view3D.m_wallFront.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallFront.m_bRecalculateRequired)
           {
             this.m_view3D.m_wallFront.RebuildDrawData();
           }
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBottom);
 
-          if (this.m_view3D.m_wallBottom.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallBottom.m_bRecalculateRequired)
           {
             this.m_view3D.m_wallBottom.RebuildDrawData();
           }
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallTop);
 
-          if (this.m_view3D.m_wallTop.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallTop.m_bRecalculateRequired)
           {
             this.m_view3D.m_wallTop.RebuildDrawData();
           }
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallLeft);
 
-          if (this.m_view3D.m_wallLeft.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallLeft.m_bRecalculateRequired)
           {
             this.m_view3D.m_wallLeft.RebuildDrawData();
           }
@@ -296,14 +296,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallRight);
 
-          if (this.m_view3D.m_wallRight.m_bIsDrawDataDirty)
+          if (this.m_view3D.m_wallRight.m_bRecalculateRequired)
           {
             this.m_view3D.m_wallRight.RebuildDrawData();
           }
         }
 
         this.m_view3D.m_listWallsSorted = this.SortWalls(closestToCamAndVisiableWalls, this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
-        this.m_view3D.anbuj = false;
+        this.m_view3D.m_bSortingDirtyInternal = false;
       }
 
 
@@ -315,21 +315,21 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         // The six planes bound a box of half width, half depth and half height around the origin.
         // For example, a width of 200 puts both x planes at distance 100.
-        rd.angeg(0, new RawVector4(-1f, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0))); // -x
-        rd.angeg(1, new RawVector4(1f, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0))); // +x
-        rd.angeg(2, new RawVector4(0, 0, -1f, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0))); // -z
-        rd.angeg(3, new RawVector4(0, 0, 1f, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0))); // +z
-        rd.angeg(4, new RawVector4(0, -1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2.0))); // -y
-        rd.angeg(5, new RawVector4(0, 1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2.0))); // +y
+        rd.SetClipPlane(0, new RawVector4(-1f, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0))); // -x
+        rd.SetClipPlane(1, new RawVector4(1f, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0))); // +x
+        rd.SetClipPlane(2, new RawVector4(0, 0, -1f, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0))); // -z
+        rd.SetClipPlane(3, new RawVector4(0, 0, 1f, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0))); // +z
+        rd.SetClipPlane(4, new RawVector4(0, -1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2.0))); // -y
+        rd.SetClipPlane(5, new RawVector4(0, 1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2.0))); // +y
 
         // The mask is 63, with bits 0 through 5 set, one for each plane given to angeg above.
         int clipPlanes = (1 << 6) - 1;
 
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, clipPlanes);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, clipPlanes);
       }
       else
       {
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, 0);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
       }
       
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> dle = null;
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // outside the axis box as well.
       if (this.m_bClipDrawingOnAxesRange)
       {
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, 0);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
       }
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // o3D is not null here because of the check at 54.
       o3D.CalcCameraProjectionScaling();
 
-      o3D.anace();
+      o3D.FireMarginChangeEvent();
     }
 
     private void amxrj()
@@ -453,8 +453,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The camera view is replaced with anbdq for the arrows. It and the world transform are
       // restored at 533–534, so an early return in between would leave the camera altered.
-      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
-      global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.anbdo;
+      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.m_viewMtx);
+      global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.m_projectionMtx;
       rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdp);
       global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.m_viewAndProjMtx;
       this.m_view3D.m_camera.m_viewAndProjMtx = this.m_view3D.m_camera.anbdq;
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       var listDynamic = amxrn(this.m_activeView3D);
 
-      rd.SetLighting(listDynamic, this.m_activeView3D.m_camera.anbdn);
+      rd.SetLighting(listDynamic, this.m_activeView3D.m_camera.m_vLocation);
 
       this.amxtm(false);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
@@ -543,27 +543,27 @@ namespace ElvaRo.WPF.ChartingMVVM
       inPoints3[1] = farWorldFixed + new Vector3(0, 0, arrowWidthClip); //zAxis
 
       global::ElvaRo.RenderingEngine.DrawData model1 = rd.MakeLineDrawData3D(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.anbke, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.m_colorArrowX, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
       global::ElvaRo.RenderingEngine.DrawData model2 = rd.MakeLineDrawData3D(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.anbkf, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.m_colorArrowY, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
       global::ElvaRo.RenderingEngine.DrawData model3 = rd.MakeLineDrawData3D(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.anbkg, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.m_colorArrowZ, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
       // The rotation is applied before the translation, so each head is turned to its axis and
       // then moved to the arrow tip. The y head needs no rotation.
       global::SharpDX.Matrix finalRotationArrow1 = global::SharpDX.Matrix.RotationZ((float)-Math.PI / 2) *
                                                   global::SharpDX.Matrix.Translation(inPoints[1]);
       global::ElvaRo.RenderingEngine.DrawData model4 = rd.MakeConeDrawData3D(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow1,
-        this.m_view3D.m_orientationArrowsOptions.anbke);
+        this.m_view3D.m_orientationArrowsOptions.m_colorArrowX);
 
       global::SharpDX.Matrix finalRotationArrow2 = global::SharpDX.Matrix.Translation(inPoints2[1]);
       global::ElvaRo.RenderingEngine.DrawData model5 = rd.MakeConeDrawData3D(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow2,
-        this.m_view3D.m_orientationArrowsOptions.anbkf);
+        this.m_view3D.m_orientationArrowsOptions.m_colorArrowY);
 
       global::SharpDX.Matrix finalRotationArrow3 = global::SharpDX.Matrix.RotationX((float)Math.PI / 2) *
                                                   global::SharpDX.Matrix.Translation(inPoints3[1]);
       global::ElvaRo.RenderingEngine.DrawData model6 = rd.MakeConeDrawData3D(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow3,
-        this.m_view3D.m_orientationArrowsOptions.anbkg);
+        this.m_view3D.m_orientationArrowsOptions.m_colorArrowZ);
 
       rd.DrawWith3DDrawData(model1);
       rd.DrawWith3DDrawData(model2);
@@ -599,10 +599,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       if (this.m_view3D.m_ddZoomBox != null)
       {
         var listDynamic = amxrn(this.m_view3D);
-        this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.anbdn);
+        this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.m_vLocation);
 
-        this.m_rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
-        this.m_rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
+        this.m_rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.m_viewMtx);
+        this.m_rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.m_projectionMtx);
         this.m_rd.SetTransform(global::tashx.amvet, global::SharpDX.Matrix.Identity);
 
         this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
@@ -708,10 +708,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       var rd = this.m_rd;
       var listDynamic = amxrn(this.m_view3D);
-      rd.SetLighting(listDynamic, this.m_view3D.m_camera.anbdn);
+      rd.SetLighting(listDynamic, this.m_view3D.m_camera.m_vLocation);
 
-      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
-      rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
+      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.m_viewMtx);
+      rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.m_projectionMtx);
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.None);
@@ -747,10 +747,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, global::tashy.amusq);
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, global::tashy.amusr);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::tashy.amusq);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::tashy.amusr);
 
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdv, global::tasia.amvfe);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, global::tasia.amvfe);
 
           rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
           rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           var chyData = rectFill.m_material.m_material;
 
-          var color = chyData.amwvw;
+          var color = chyData.m_emissiveColor;
           if (rect.m_mouseHighlight == Highlight.Blink)
           {
             // m_iActiveEffectCount counts every blinking rectangle drawn.
@@ -792,11 +792,11 @@ namespace ElvaRo.WPF.ChartingMVVM
           }
 
           var hiData = new RenderingEngineBase.Material();
-          hiData.amvoj = chyData.amvoj;
+          hiData.m_ambientColor = chyData.m_ambientColor;
           hiData.m_diffuseColor = chyData.m_diffuseColor;
           hiData.m_emissiveColor = hiData.m_emissiveColor.CalculateGradient(color, 50);
-          hiData.m_fSpecularPower = chyData.amwvx;
-          hiData.m_specularColor = chyData.amvol;
+          hiData.m_fSpecularPower = chyData.m_fSpecularPower;
+          hiData.m_specularColor = chyData.m_specularColor;
 
           // The image alpha replaces the alpha of amvok, so an image rectangle's material follows
           // the image transparency.

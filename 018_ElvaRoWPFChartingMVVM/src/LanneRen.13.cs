@@ -1026,8 +1026,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #region Position calculation
                 String format = tastd.anfys(45178);
                 String numberFormat = axis.m_strLabelsNumberFormat;
-                Vector2 start = m_activeView3D.anbtu(axisVertex1, false);
-                Vector2 end = m_activeView3D.anbtu(axisVertex2, false);
+                Vector2 start = m_activeView3D.Convert3DWorldCoordToScreenCoord(axisVertex1, false);
+                Vector2 end = m_activeView3D.Convert3DWorldCoordToScreenCoord(axisVertex2, false);
                 String timeFormat = axis.m_strLabelsTimeFormat;
                 bool isLogarithmic = axis.m_scaleType == ScaleType.Logarithmic;
 
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // min/max range.
                 if (axis.m_bAutoDivSpacing && !isLogarithmic && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.anexo = axis.CalculateDivisions(start, end, out format);
+                    axis.m_aTickValuesMajor0 = axis.CalculateDivisions(start, end, out format);
                     if (axis.m_bAutoFormatLabels == true)
                     {
                         // On the automatic path only the Time value type routes the format to
@@ -1064,15 +1064,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector2 axisVector = (start - end);
                     // Adding 0.5 before the int cast rounds non-negative results half up, so 12.5
                     // becomes 13 and 12.4 becomes 12.
-                    axis.anexj = (int)(tasrb.amzsk(longestSize, axis.m_dLabelsAngle, axisVector) + 0.5);
+                    axis.m_iLabelsDimensionsOnAxis = (int)(tasrb.amzsk(longestSize, axis.m_dLabelsAngle, axisVector) + 0.5);
 
                     if (axis.m_bCustomTicksEnabled)
                     {
                         // When anexu is set, anezj is called first so that m_listSortedCustomTicks
                         // is current before it is read.
-                        if (axis.anexu)
+                        if (axis.m_bCustomTicksSortPending)
                         {
-                            axis.anezj();
+                            axis.UpdateSortedCustomAxisTickList();
                         }
 
                         IList<Axes.CustomAxisTick> ticks = axis.m_listSortedCustomTicks;
@@ -1119,20 +1119,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Setting customDone here means the second custom-tick pass further down
                         // is skipped.
-                        axis.anexo = (_tickValues);
+                        axis.m_aTickValuesMajor0 = (_tickValues);
                         _tickValues = null;
                         customDone = true;
                     }
                     else if (isLogarithmic)
                     {
-                        axis.anexo = axis.anezb();
+                        axis.m_aTickValuesMajor0 = axis.CalculateMajorTicksLog();
                     }
                     else
                     {
                         // The tick count is driven by the on-screen length of the axis in whole
                         // pixels. For example, endpoints at (100,400) and (400,0) give 500.
-                        axis.anexo = axis.aneza(axis.m_dMinimum, axis.m_dMaximum, (int)(axisVector.Length()));
-                        _customTicksCount = axis.anexo.Length;
+                        axis.m_aTickValuesMajor0 = axis.CalculateMajorTicks(axis.m_dMinimum, axis.m_dMaximum, (int)(axisVector.Length()));
+                        _customTicksCount = axis.m_aTickValuesMajor0.Length;
 
                         // Auto formatting derives a spacing from the tick count, floored at 2 so
                         // the divisor is never zero. For example, a range of 0 to 100 with 6 ticks
@@ -1140,9 +1140,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axis.m_bAutoFormatLabels)
                         {
                             int calced = 2;
-                            if (axis.anexo != null)
+                            if (axis.m_aTickValuesMajor0 != null)
                             {
-                                calced = axis.anexo.Length;
+                                calced = axis.m_aTickValuesMajor0.Length;
                             }
 
                             if (calced < 2)
@@ -1162,9 +1162,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #endregion
                 // There are two vertices per tick value. If anexo is null, the count stays at what
                 // the chosen path set.
-                if (axis.anexo != null)
+                if (axis.m_aTickValuesMajor0 != null)
                 {
-                    _customTicksCount = axis.anexo.Length;
+                    _customTicksCount = axis.m_aTickValuesMajor0.Length;
                 }
                 int nmbVertices = _customTicksCount * 2;
                 m_rd.Initialize3DVertices(nmbVertices, tasir.amtaz, ref axis.anevd);
@@ -1216,10 +1216,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         Array.Resize(ref _tickValues, foundCount);
                     }
 
-                    axis.anexo = (_tickValues);
+                    axis.m_aTickValuesMajor0 = (_tickValues);
                     foundCount = 0;
                 }
-                _customTicksCount = axis.anexo.Length;
+                _customTicksCount = axis.m_aTickValuesMajor0.Length;
                 // This converts degrees to radians, so 45 becomes about 0.785.
                 float labelsOffset = (float)((axis.m_dLabelsAngle / 180) * Math.PI);
                 // This runs only when at least one tick exists. The same sequence repeats after
@@ -1232,7 +1232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 for (int i = 0; i < _customTicksCount; i++)
                 {
-                    double val = axis.anexo[i];
+                    double val = axis.m_aTickValuesMajor0[i];
 
                     // Values outside [m_dMinimum, m_dMaximum] get no tick or label, but they still
                     // advance i.
@@ -1256,9 +1256,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             int count = ticks.Count;
                             if (ticks == null || count < 1)
                             {
-                                if (axis.anexu)
+                                if (axis.m_bCustomTicksSortPending)
                                 {
-                                    axis.anezj();
+                                    axis.UpdateSortedCustomAxisTickList();
                                 }
                                 ticks = axis.m_listSortedCustomTicks;
                                 count = ticks.Count;
@@ -1360,7 +1360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             PointFloat computedAlign =
-                                ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.anbtu(majorStart, false));
+                                ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.Convert3DWorldCoordToScreenCoord(majorStart, false));
 
                             // The label is placed beyond the far end of the tick, but its
                             // alignment reference is the screen position of the opposite, near
@@ -1368,15 +1368,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (isLabelUp == true)
                             {
                                 labelPos = majorStart + renderDir;
-                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.anbtu(majorEnd, false));
+                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.Convert3DWorldCoordToScreenCoord(majorEnd, false));
                             }
                             else
                             {
                                 labelPos = majorEnd + renderDir;
-                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.anbtu(majorStart, false));
+                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.Convert3DWorldCoordToScreenCoord(majorStart, false));
                             }
 
-                            _screenPos = m_activeView3D.anbtu(labelPos, false);
+                            _screenPos = m_activeView3D.Convert3DWorldCoordToScreenCoord(labelPos, false);
 
                             string text = axis.DoFormatLabelValue(val);
 
@@ -1392,7 +1392,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             PointFloat labelPosition = amxtl(coords, computedAlign, labelSize, labelsOffset);
 
-                            axis.anevf.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, labelPosition, font, axis.anexw, 
+                            axis.anevf.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, labelPosition, font, axis.m_labelsFontColor, 
                                 global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref labelBounds));
                         }
                     }
@@ -1437,7 +1437,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // slots unused.
                 if ((axis.m_minorTickStyle != null) && (axis.m_minorTickStyle.m_bVisible) && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.anevh = amxsj(axis.anexo, axis);
+                    axis.anevh = amxsj(axis.m_aTickValuesMajor0, axis);
                     int minTickAmnt = axis.anevh.Length;
 
                     m_rd.Initialize3DVertices(minTickAmnt * 2, tasir.amtaz, ref axis.aneve);
@@ -1477,8 +1477,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector3 titleStart = activePoint + titleShift;
                     Vector3 titleEnd = perpendicularPointAfter + titleShift;
 
-                    Vector2 p1 = m_activeView3D.anbtu(titleStart, false);
-                    Vector2 p2 = m_activeView3D.anbtu(titleEnd, false);
+                    Vector2 p1 = m_activeView3D.Convert3DWorldCoordToScreenCoord(titleStart, false);
+                    Vector2 p2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(titleEnd, false);
 
                     double angle = MathRoutines.amwse(new PointFloat(p1.X, p1.Y), new PointFloat(p2.X, p2.Y));
                     // This converts the screen angle from radians to degrees with the sign
@@ -1517,7 +1517,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
 
-                    Vector2 titleScreen = m_activeView3D.anbtu(titlePos, false);
+                    Vector2 titleScreen = m_activeView3D.Convert3DWorldCoordToScreenCoord(titlePos, false);
                     PointFloat anchor = new PointFloat(titleScreen.X, titleScreen.Y);
 
                     axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.m_font,
@@ -1543,8 +1543,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector3 unitsStart = activePoint + unitsShift;
                     Vector3 unitsEnd = perpendicularPointAfter + unitsShift;
 
-                    Vector2 z2 = m_activeView3D.anbtu(unitsStart, false);
-                    Vector2 a2 = m_activeView3D.anbtu(unitsEnd, false);
+                    Vector2 z2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(unitsStart, false);
+                    Vector2 a2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(unitsEnd, false);
                     double angle = MathRoutines.amwse(new PointFloat(z2.X, z2.Y), new PointFloat(a2.X, a2.Y));
 
                     // Unlike the title, units are always kept upright, and no upside-down setting
@@ -1575,7 +1575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // recalc
                     }
 
-                    Vector2 unitScreen = m_activeView3D.anbtu(unitPos, false);
+                    Vector2 unitScreen = m_activeView3D.Convert3DWorldCoordToScreenCoord(unitPos, false);
                     PointFloat anchor = new PointFloat(unitScreen.X, unitScreen.Y);
 
                     axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.m_font, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.m_rectTextMeasured);
@@ -1613,9 +1613,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             m_rd.EnableAntiAlias(true);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdv, tasia.amvfe);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvcn, tasia.amvfe);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, tashy.amusr);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, tasia.amvfe);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperation, tasia.amvfe);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tashy.amusr);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, tashy.amusr);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, tashy.amusq);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, tashy.amusq);
@@ -1640,7 +1640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.DrawWith3DDrawData(axis.anevd);
             }
             
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, tashy.amusr);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tashy.amusr);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, tashy.amusm);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, tashy.amusn);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, tashy.amusn);
@@ -1675,8 +1675,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // These states are set only when a title or units box was drawn.
             if (axisTextStarted)
             {
-                m_rd.SetTransform(TransformState.amvej, m_view3D.m_camera.anbdl);
-                m_rd.SetTransform(TransformState.amvek, m_view3D.m_camera.anbdo);
+                m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+                m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.anbdo);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, tasic.amvfq);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             }

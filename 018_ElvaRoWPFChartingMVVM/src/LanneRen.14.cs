@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				amxtd (series);
 				// Suppressed lighting passes null instead of the light list.
 				if (!series.m_bSuppressLighting) {
-					m_rd.SetLighting (listLights, m_view3D.m_camera.anbdn);
+					m_rd.SetLighting (listLights, m_view3D.m_camera.m_vLocation);
 				}
 				else {
 					m_rd.SetLighting (null, m_view3D.m_camera.m_vLocation);
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						if (series.m_bitmapFill != null && series.m_bitmapFill.m_image != null && useShaderParams) {
 							m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 							amxsq (series.m_palette);
-							m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry());
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.m_colorContourLine.amvry());
 							// Half the height scaler, for example 20 gives 10.
 							double xz = heightScaler / 2d;
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (useShaderParams) {
 								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85470), series.ancmn.amvry ());
-								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.m_colorContourLine.amvry ());
 
 								double xz = heightScaler/2d;
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (useShaderParams) {
 								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.m_colorContourLine.amvry ());
 								double xz = heightScaler/2d;
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								//set color array material
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (useShaderParams) {
 								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.m_colorContourLine.amvry ());
 
 								double xz = heightScaler/2d;
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (useShaderParams) {
 								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.m_colorContourLine.amvry ());
 								double xz = heightScaler/2d;
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								// This value stays in effect until a later branch overwrites it or
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (useShaderParams) {
 								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.m_colorContourLine.amvry ());
 								double xz = heightScaler/2d;
 								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								//set specific material
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				}
 				//alpha if used
 				if (useAlphaPrecalculated) {
-					m_rd.anggu();
+					m_rd.RestoreFromBlendOITRendering();
 				}
 				m_rd.SetRenderState (State.GL_MAX_TEXTURE_SIZE, true);
 
@@ -407,8 +407,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
 							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.m_color.amvry ());
 							//set perspective values
-							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 							m_rd.CurrentEffectCommitChanges();
 							// Culling is switched off around the draw and set to Back afterwards.
 							// It ends as Back regardless of its state before.
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// A non-null andgu selects angdw with andgj and andgv. Otherwise andgj
 							// is drawn alone.
 							if (series.andgu != null) {
-								m_rd.angdw (series.andgj, series.andgv);
+								m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 							}
 							else {
 								m_rd.DrawWith3DDrawData (series.andgj);
@@ -436,15 +436,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 					else {
 						//set perspective values
-						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 						if (series.andgw) {
 							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						amxsu (series);
 						if (series.andgu != null) {
-							m_rd.angdw (series.andgj, series.andgv);
+							m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 						}
 						else {
 							m_rd.DrawWith3DDrawData (series.andgj);
@@ -462,8 +462,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 2);
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
 							//set perspective values
-							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 							m_rd.CurrentEffectCommitChanges();
 							if (series.andgw) {
 								m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.CurrentEffectBeginPass (0);
 							amxsu (series);
 							if (series.andgu != null) {
-								m_rd.angdw (series.andgj, series.andgv);
+								m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 							}
 							else {
 								m_rd.DrawWith3DDrawData (series.andgj);
@@ -489,18 +489,18 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						// Unlike the amxtg thin path, this path reapplies the lights unless
 						// lighting is suppressed.
 						if (!series.m_bSuppressLighting) {
-							m_rd.SetLighting (listLights, m_view3D.m_camera.anbdn);
+							m_rd.SetLighting (listLights, m_view3D.m_camera.m_vLocation);
 						}
 						//set perspective values
-						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 						if (series.andgw) {
 							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						amxsu (series);
 						if (series.andgu != null) {
-							m_rd.angdw (series.andgj, series.andgv);
+							m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 						}
 						else {
 							m_rd.DrawWith3DDrawData (series.andgj);
@@ -538,8 +538,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						}
 						amxsr(series);
 						//set perspective values
-						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 						if (series.andgw) {
 							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						m_rd.CurrentEffectBeginPass (0);
 						amxsu (series);
 						if (series.andgu != null) {
-							m_rd.angdw (series.andgj, series.andgv);
+							m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 						}
 						else {
 							m_rd.DrawWith3DDrawData (series.andgj);
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					else {
 						amxsu (series);
 						if (series.andgu != null) {
-							m_rd.angdw (series.andgj, series.andgv);
+							m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 						}
 						else {
 							m_rd.DrawWith3DDrawData (series.andgj);
@@ -603,8 +603,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						}
 						amxsr(series);
 						//set perspective values
-						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 						if (series.andgw) {
 							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						m_rd.CurrentEffectBeginPass (0);
 						amxsu (series);
 						if (series.andgu != null) {
-							m_rd.angdw (series.andgj, series.andgv);
+							m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 						}
 						else {
 							m_rd.DrawWith3DDrawData (series.andgj);
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						amxsu (series);
 						if (series.andgu != null) {
-							m_rd.angdw (series.andgj, series.andgv);
+							m_rd.DrawWithVertexBufferData3D (series.andgj, series.andgv);
 						}
 						else {
 							m_rd.DrawWith3DDrawData (series.andgj);
@@ -639,14 +639,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// Called with true after any wireframe path, whichever one ran.
 				amxtm(true);
 				if (useAlphaPrecalculated) {
-					m_rd.anggu();
+					m_rd.RestoreFromBlendOITRendering();
 				}
 
 				//area map
 				if (series.andgk != null && (hasZPoints || isMonochrome || hasAreaMap)) {
 					//set perspective values
-					m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
-					m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+					m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.m_viewMtx);
+					m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
 					amxtm(false);
 					//update vbuffers
 					amxsu(series);
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					var paramsToSet = series.andgl;
 					//set material
 					if (!(isMonochrome && hasAreaMap)) {
-						m_rd.ChangeVerticeColors3D(paramsToSet, series.andhe);
+						m_rd.ChangeVerticeColors3D(paramsToSet, series.m_colorContourLine);
 					}
 					
 					for (var i = 0; i < series.andgk.Length; i++) {
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								}
 								for (var j = 0; j < mtx.Length; j++) {
 									m_rd.SetTransform(MatrixType.World, mtx[j]);
-									m_rd.amwer(paramsToSet);
+									m_rd.DrawMesh(paramsToSet);
 								}
 								// World is reset to identity after each batch so later draws are
 								// not offset.
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 				//alpha if used
 				if (useAlphaPrecalculated) {
-					m_rd.anggu();
+					m_rd.RestoreFromBlendOITRendering();
 				}
 
 				//vertices
@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (series.m_title.m_bVisible) {
 					// The title is anchored at its projected world offset, truncated to whole
 					// pixels, for example 120.7 gives 120.
-					Vector2 hh = m_view3D.anbtu (new Vector3 ((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					Vector2 hh = m_view3D.Convert3DWorldCoordToScreenCoord (new Vector3 ((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
 					var pInt = new PointInt ((int)hh.X, (int)hh.Y);
 					// Measured only when empty, which happens after a rebuild or on first use.
 					if (series.m_title.m_rectTextMeasured.IsEmpty) {

@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                 m_viewPolar.anavk(rectViewPolarInner);
-                m_viewPolar.anach();
+                m_viewPolar.DrawMarginEdge();
 
                 amxub();
                 amxuc(pieLegendLayoutData);
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             m_rd.EnableAntiAlias(false);
 
-            m_viewPolar.anace();
+            m_viewPolar.FireMarginChangeEvent();
         }
 
         private void UpdateLastSumPieWidth()
@@ -364,9 +364,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         );
                     }
 
-                    if (axis.amzso != null)
+                    if (axis.m_ddMajorGrid != null)
                     {
-                        foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.amzso)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.m_ddMajorGrid)
                         {
                             m_rd.DrawWithDrawData(shadowPath
                             );
@@ -374,9 +374,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
 
-                    if (axis.amzsn != null)
+                    if (axis.m_ddMinorGrid != null)
                     {
-                        foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.amzsn)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.m_ddMinorGrid)
                         {
                             m_rd.DrawWithDrawData(shadowPath
                             );

@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							axis.rectFQuantityOld = m_viewXY.m_drawRoundGraphRectInside;
 							m_rd.SetClipRect(axis.rectFQuantityOld);
-							RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
+							RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
 							m_rd.SetClipRect(RectangleRD.Empty);
 						}
 						else
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (axis.rectFQuantityOld.Width > 0f)
 							{
 								m_rd.SetClipRect(axis.rectFQuantityOld);
-								RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, scrollingPos, sweepPart, redraw);
+								RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, scrollingPos, sweepPart, redraw);
 								axis.rectFQuantityOld.Y = 0;
 								axis.rectFQuantityOld.Height = m_iClientSizeH;
 								axis.rectFQuantityOld.Width = m_iClientSizeW - axis.rectFQuantityOld.X;
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (axis.rectFQuantityNew.Width > 0f)
 							{
 								m_rd.SetClipRect(axis.rectFQuantityNew);
-								RenderSeriesForAxisX(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
+								RenderIntensity(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
 								axis.rectFQuantityNew.Height = m_iClientSizeH;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Non-sweeping axes render once over the whole quantity rectangle.
 						axis.rectFQuantityOld = m_viewXY.m_drawRoundGraphRectInside;
 						m_rd.SetClipRect(axis.rectFQuantityOld);
-						RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
+						RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
 						m_rd.SetClipRect(RectangleRD.Empty);
 					}
 				}

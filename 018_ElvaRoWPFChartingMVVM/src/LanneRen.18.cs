@@ -904,9 +904,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 ColorRD
                                     cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
-                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupz
+                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction
                                         .anexe ||
-                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupx.anfmr)
+                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.anfmr)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
@@ -938,8 +938,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The color is reset so a highlight on the first nib does not
                                 // carry over to the second.
                                 cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
-                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupz.anexd ||
-                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupx.anfmq)
+                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction.anexd ||
+                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.anfmq)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
@@ -1241,7 +1241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // analp is emptied before this call's union necks are added.
-                if (this.m_viewXY.analp != null) this.m_viewXY.analp.Clear();//Resets unions
+                if (this.m_viewXY.m_listMousedYAxisTitles != null) this.m_viewXY.m_listMousedYAxisTitles.Clear();//Resets unions
                 if (listAllNecks.Count > 0)
                 {
                     this.m_rd.DrawRotatedStringBatch(listAllNecks, false);
@@ -1249,7 +1249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (0 < listUnionNeck.Count)
                 {
-                    this.m_viewXY.analp.AddRange(listUnionNeck);
+                    this.m_viewXY.m_listMousedYAxisTitles.AddRange(listUnionNeck);
                 }
 
                 this.m_rd.SetClipRect(defClippingRites);

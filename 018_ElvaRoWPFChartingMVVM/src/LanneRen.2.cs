@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         labelRect.Location = new PointFloat((int)labelX, (int)posY);
         if (palette.m_bShowMinValueLegendLabel) {
           textParts.Add(new TextWithDimensions(label, labelRect, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
         }
       }
       for (int stepIndex = 1; stepIndex < count; stepIndex++) {
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         if (stepIndex < count - 1 && !Intersect(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
             textParts.Add(new TextWithDimensions(label, labelRect, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           }
         } else if (stepIndex == count - 1) {
           string lastLabel = global::tasrh.amzyy(series, palette, count - 1);
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           if (steps[stepIndex - 1].m_bShowLegendLabel && !Intersect(textParts, labelRect)) {
             if (!Intersect(new List<TextWithDimensions> { new TextWithDimensions(label, labelRect, false) }, lastLabelRect)) {
               textParts.Add(new TextWithDimensions(label, labelRect, false));
-              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             }
           }
         }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         label = global::tasrh.amzyy(series, palette, count - 1);
         labelRect = amxcp.Invoke(label, valueFont);
         textParts.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
-        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
       }
       borderTop = borderTopY - borderWidth / 2f;
       borderLeft = scaleX - borderWidth / 2f;
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
         ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.GetClipRect();
         m_rd.SetClipRect(clipRect);
-        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, scale.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, scale.m_scaleBorderColor.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
         this.m_rd.DrawWithDrawData(border);
         global::ElvaRo.RenderingEngine.DrawData.Dispose(border);
         m_rd.SetClipRect(savedBorderClip);

@@ -141,8 +141,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// && binds tighter than ||: a rebuild is forced when the line is visible with no line
 			// objects, or the points are visible with no point objects.
-			if ( series.m_bLineVisible && series.ancsw != null && series.ancsw[ lineIndex ].amzoq.Count == 0
-				|| series.m_bPointsVisible && series.ancta != null && series.ancta[ lineIndex ].amzoq.Count == 0 )
+			if ( series.m_bLineVisible && series.m_ddLineList0 != null && series.m_ddLineList0[ lineIndex ].amzoq.Count == 0
+				|| series.m_bPointsVisible && series.m_ddPointsList0 != null && series.m_ddPointsList0[ lineIndex ].amzoq.Count == 0 )
 			{
 				updateMain = true;
 			}
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Fires when xMax has moved since the last draw for the line, the points or, for
             // PointLineSeries only, the error bars; the first term is line-visible AND xMax
             // changed.
-            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.ancdb < series.m_iPointCount - 1) && axisX.mudct)))
+            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1) && axisX.mudct)))
             {
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
@@ -162,8 +162,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        if ((series.ancdb < series.m_iPointCount - 1 && series.m_bLineVisible)
-                            || (series.ancso < series.m_iPointCount - 1 && series.m_bPointsVisible))
+                        if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && series.m_bLineVisible)
+                            || (series.m_iPointsPreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && series.m_bPointsVisible))
                         {
                             // Remove old points
                             if (!dataChanged)
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 clearMode = 1;
                             }
                         }
-                        else if (pointLineSeries.ancgg.Count == 0)
+                        else if (pointLineSeries.m_ddLineList1.Count == 0)
                         {
                             clearMode = 2;
                         }
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 clearMode = 1;
                             }
                         }
-                        else if (freeformSeries.ancgg.Count == 0)
+                        else if (freeformSeries.m_ddLineList1.Count == 0)
                         {
                             clearMode = 2;
                         }
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						xValue = series.ancsl;
+						xValue = series.m_dPointsPreviousUpdateLastPointX;
 						errorBarOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
 					}
 
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// Snapshot of anctg taken before any amxyr call here; it is written back before the
 			// later roundings so each starts from the same carried remainder.
-			float shiftRemainder = series.anctg;
+			float shiftRemainder = series.m_fScrollModeShiftError;
 
 			if ( series.m_bLineVisible )
 			{
@@ -337,12 +337,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				xValue = series.ancte;
 				float lastPixelX = series.ancdj;
-				int lastSegmentCount = series.ancdb;
+				int lastSegmentCount = series.m_iLinePreviousUpdateLastSampleIndex;
 
 				bool segmentsChanged = false;
 
 				// First point is the point to continue from when calling GetLineDataPoints
-				bool continueFromFirst = ( lastSegmentCount > 0 || series.ancdb == -2 );
+				bool continueFromFirst = ( lastSegmentCount > 0 || series.m_iLinePreviousUpdateLastSampleIndex == -2 );
 
 				bool appendMode = series.IsDataBreakingEnabled();
 				bool trackIndices = series.HasUserDefinedColorShapingHandler() && series is FreeformPointLineSeries;
@@ -354,19 +354,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 					int clearMode = 0;
 					if ( dataIndex == 0 )
 					{
-						if ( series.ancsw[ lineIndex ].amzoq.Count == 0 )
+						if ( series.m_ddLineList0[ lineIndex ].amzoq.Count == 0 )
 						{
 							clearMode = 1;
 						}
 					}
-					else if ( series.ancsx.Count == 0 )
+					else if ( series.m_ddLineList1.Count == 0 )
 					{
 						clearMode = 2;
 					}
 					List<PointFloat[]> lineSegments = series.GetLineCoordinates( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
 
 					// Update all
-					segmentsChanged = ( lastSegmentCount != series.ancdb || series is FreeformPointLineSeries );
+					segmentsChanged = ( lastSegmentCount != series.m_iLinePreviousUpdateLastSampleIndex || series is FreeformPointLineSeries );
 					if ( segmentsChanged || ( appendMode && series.ancts ) )
 					{
 						if ( axisX.mudct && xValue != double.MinValue &&
@@ -400,14 +400,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// Delete old line
 								if ( dataIndex == 0 )
 								{
-									if ( series.ancsw != null && 0 < series.ancsw.Count && 0 < series.ancsw[ lineIndex ].amzoq.Count )
+									if ( series.m_ddLineList0 != null && 0 < series.m_ddLineList0.Count && 0 < series.m_ddLineList0[ lineIndex ].amzoq.Count )
 									{
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
 									}
 								}
 								else
 								{
-									if ( series.ancsx != null && 0 < series.ancsx.Count )
+									if ( series.m_ddLineList1 != null && 0 < series.m_ddLineList1.Count )
 									{
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
 									}
@@ -420,8 +420,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// Join the first point to the end of the previous line
 									if ( i == 0 )
 									{
-										if ( dataIndex == 0 && series.ancsw != null && 0 < series.ancsw.Count && 0 < series.ancsw[ lineIndex ].amzoq.Count
-											|| dataIndex == 1 && series.ancsx != null && 0 < series.ancsx.Count )
+										if ( dataIndex == 0 && series.m_ddLineList0 != null && 0 < series.m_ddLineList0.Count && 0 < series.m_ddLineList0[ lineIndex ].amzoq.Count
+											|| dataIndex == 1 && series.m_ddLineList1 != null && 0 < series.m_ddLineList1.Count )
 										{
 											float joinOffset = 0;
 											if ( axisX.mudct && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
@@ -522,13 +522,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         // Render type of the first stored primary object, or 0
                                         // when there is none.
-                                        renderType = ( 0 < series.ancsw[ lineIndex ].amzoq.Count ? (tasjg)m_rd.GetDDType( series.ancsw[ lineIndex ].amzoq[ 0 ] ) : 0 );
+                                        renderType = ( 0 < series.m_ddLineList0[ lineIndex ].amzoq.Count ? (tasjg)m_rd.GetDDType( series.m_ddLineList0[ lineIndex ].amzoq[ 0 ] ) : 0 );
                                     }
                                     else
                                     {
-                                        if ( series.ancsx != null && 0 < series.ancsx.Count )
+                                        if ( series.m_ddLineList1 != null && 0 < series.m_ddLineList1.Count )
                                         {
-                                            renderType = m_rd.GetDDType( series.ancsx[ 0 ] );
+                                            renderType = m_rd.GetDDType( series.m_ddLineList1[ 0 ] );
                                         }
                                     }
                                     // A non-zero existing render type that differs from the one
@@ -541,11 +541,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     if ( dataIndex == 0 )
                                     {
-                                        series.ancsw[ lineIndex ].amzoo( series.ancsy );
+                                        series.m_ddLineList0[ lineIndex ].amzoo( series.ancsy );
                                     }
                                     else
                                     {
-                                        series.ancsx.Add( series.ancsy );
+                                        series.m_ddLineList1.Add( series.ancsy );
                                     }
                                     // The slot is cleared once the object is stored, so the next
                                     // segment starts empty.
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// undoing what angof wrote, so an unchanged segment is shifted
 									// next time from the same reference.
 									series.ancdj = lastPixelX;
-									series.ancdb = lastSegmentCount;
+									series.m_iLinePreviousUpdateLastSampleIndex = lastSegmentCount;
 									series.ancte = xValue;
 								}
 							}
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// was already required.
 						if ( !lineAdded && !series.ancts )
 						{
-							series.ancdb = lastSegmentCount;
+							series.m_iLinePreviousUpdateLastSampleIndex = lastSegmentCount;
 							series.ancte = xValue;
 							series.ancdj = lastPixelX;
 							segmentsChanged = false;
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if ( !series.ancts )
 						{
-							series.ancdb = lastSegmentCount;
+							series.m_iLinePreviousUpdateLastSampleIndex = lastSegmentCount;
 							series.ancte = xValue;
 							series.ancdj = lastPixelX;
 							segmentsChanged = false;
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// Replaces any earlier offset: the shift is measured between the xMax of the
 					// last line draw and the new xMax, e.g. pixels 320 and 300 give 20.
 					pixelOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
-					series.anctg = shiftRemainder;
+					series.m_fScrollModeShiftError = shiftRemainder;
 
 					if ( series.m_bScrollModeShiftPixelRounding )
 					{
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					series.ancdj += pixelOffset;
 					// With a single stored line object, its end x moves by the same offset so the
 					// next join still matches.
-					if ( series.ancsw[ lineIndex ].amzoq.Count == 1 )
+					if ( series.m_ddLineList0[ lineIndex ].amzoq.Count == 1 )
 					{
 						series.anctd += pixelOffset;
 					}
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if ( shiftFromVisibleRange )
 							{
-								shiftedLine = m_rd.ShiftDataX(series.ancsw[lineIndex].amzoq, pixelOffset);
+								shiftedLine = m_rd.ShiftDataX(series.m_ddLineList0[lineIndex].amzoq, pixelOffset);
 
 								series.PutRightByDelta( lineIndex, pixelOffset );
 							}
@@ -648,11 +648,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// every other line passes true.
 								if (series.m_lineStyle.m_lineState == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
 								{
-									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
+									shiftedLine = m_rd.CombineDrawData(series.m_ddLineList0[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
 								}
 								else
 								{		
-									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq,
+									shiftedLine = m_rd.CombineDrawData(series.m_ddLineList0[lineIndex].amzoq,
 									pixelOffset, true );
 								}
 
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							if ( shiftedLine != null )
 							{
-								series.ancsw[ lineIndex ].amzoo( shiftedLine );
+								series.m_ddLineList0[ lineIndex ].amzoo( shiftedLine );
 								shiftedLine = null;
 							}
 						}
@@ -672,18 +672,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 							bool updateLineColor = ( series.m_lineStyle.m_enumPattern == LinePattern.Solid && ( axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && sweepPageCount > 1 ) );
 
 							global::ElvaRo.RenderingEngine.DrawData firstLine = null;
-							if ( series.ancsw[ lineIndex ].amzoq.Count > 1 )
+							if ( series.m_ddLineList0[ lineIndex ].amzoq.Count > 1 )
 							{
-								shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, false, true);
-								series.ancsw[ lineIndex ].amzoq.Clear();
+								shiftedLine = m_rd.CombineDrawData(series.m_ddLineList0[lineIndex].amzoq, false, true);
+								series.m_ddLineList0[ lineIndex ].amzoq.Clear();
 								if ( shiftedLine != null )
 								{
-									series.ancsw[ lineIndex ].amzoo( shiftedLine );
+									series.m_ddLineList0[ lineIndex ].amzoo( shiftedLine );
 								}
 							}
-							if ( series.ancsw[ lineIndex ].amzoq.Count > 0 )
+							if ( series.m_ddLineList0[ lineIndex ].amzoq.Count > 0 )
 							{
-								firstLine = series.ancsw[ lineIndex ].amzoq[ 0 ];
+								firstLine = series.m_ddLineList0[ lineIndex ].amzoq[ 0 ];
 							}
 
 							// Don't change color if terminal point
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									series.anctj = null;
 								}
 							}
-							if ( updateLineColor && series.ancsw[ lineIndex ].amzoq.Count > 0 )
+							if ( updateLineColor && series.m_ddLineList0[ lineIndex ].amzoq.Count > 0 )
 							{
 								series.anctj = m_rd.StoreVertexBufferDataFromVertices(series.anctj, firstLine, true, out series.ancnf);
 							}
@@ -708,17 +708,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							shiftedSecondary = m_rd.CombineDrawData(series.ancsx, pixelOffset, true);
+							shiftedSecondary = m_rd.CombineDrawData(series.m_ddLineList1, pixelOffset, true);
 
 
 						}
 						else
 						{
-							shiftedSecondary = m_rd.CombineDrawData(series.ancsx, false, true);
+							shiftedSecondary = m_rd.CombineDrawData(series.m_ddLineList1, false, true);
 						}
 						if ( shiftedSecondary != null )
 						{
-							series.ancsx.Add( shiftedSecondary );
+							series.m_ddLineList1.Add( shiftedSecondary );
 						}
 					}
 				}
@@ -733,8 +733,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				bool lotsOfPixels = false;
 				bool shiftPointsFromVisibleRange = false;
-				int lastPointCount = series.ancso;
-				xValue = series.ancsl;
+				int lastPointCount = series.m_iPointsPreviousUpdateLastSampleIndex;
+				xValue = series.m_dPointsPreviousUpdateLastPointX;
 				float lastPointsX = series.anctf;
 
 				bool rebuildPoints = false;
@@ -745,12 +745,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					int clearMode = 0;
 					if ( dataIndex == 0 )
 					{
-						if ( series.ancta.Count == 0 )
+						if ( series.m_ddPointsList0.Count == 0 )
 						{
 							clearMode = 1;
 						}
 					}
-					else if ( series.anctb.Count == 0 )
+					else if ( series.m_ddPointsList1.Count == 0 )
 					{
 						// Secondary points use clear mode 3, where lines and error bars use 2.
 						clearMode = 3;
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// Re-read after ancka, which may change it.
 					lineIndex = series.anckg();
 
-					rebuildPoints = !( series.ancso == lastPointCount );
+					rebuildPoints = !( series.m_iPointsPreviousUpdateLastSampleIndex == lastPointCount );
 					if ( series is FreeformPointLineSeries )
 						rebuildPoints = true;
 
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// 401x301.
 									bounds.Width += 1;
 									bounds.Height += 1;
-									series.anctn = m_rd.angke( points, dataIndex, bounds );
+									series.anctn = m_rd.CoordsToOnOffPixels( points, dataIndex, bounds );
 
 									ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture( this, ref series.ancth );
 									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.m_color1RD, bounds );
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pixelOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
 					if ( pointsShifted )
 					{
-						series.anctg = shiftRemainder;
+						series.m_fScrollModeShiftError = shiftRemainder;
 					}
 
 					// This offset is rounded whatever m_bScrollModeShiftPixelRounding holds.
@@ -942,46 +942,46 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							// The newly built points object joins the list before the list is
 							// shifted, so it moves with the rest.
-							series.ancta[ lineIndex ].amzoo( series.ancsz );
+							series.m_ddPointsList0[ lineIndex ].amzoo( series.ancsz );
 						}
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
 							if ( shiftPointsFromVisibleRange )
 							{
-								shiftedPoints = m_rd.ShiftDataX(series.ancta[lineIndex].amzoq, pixelOffset);
+								shiftedPoints = m_rd.ShiftDataX(series.m_ddPointsList0[lineIndex].amzoq, pixelOffset);
 							}
 							else
 							{
-								shiftedPoints = m_rd.CombineDrawData(series.ancta[lineIndex].amzoq, pixelOffset, true);
+								shiftedPoints = m_rd.CombineDrawData(series.m_ddPointsList0[lineIndex].amzoq, pixelOffset, true);
 							}
 						}
 						else
 						{
-							shiftedPoints = m_rd.CombineDrawData(series.ancta[lineIndex].amzoq, false, true);
+							shiftedPoints = m_rd.CombineDrawData(series.m_ddPointsList0[lineIndex].amzoq, false, true);
 						}
 						if ( shiftedPoints != null )
 						{
-							series.ancta[ lineIndex ].amzoo( shiftedPoints );
+							series.m_ddPointsList0[ lineIndex ].amzoo( shiftedPoints );
 						}
 					}
 					else
 					{
 						if ( series.ancsz != null )
 						{
-							series.anctb.Add(series.ancsz);
+							series.m_ddPointsList1.Add(series.ancsz);
 						}
 						global::ElvaRo.RenderingEngine.DrawData shiftedSecondaryPoints = null;
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							shiftedSecondaryPoints = m_rd.CombineDrawData(series.anctb, pixelOffset, true);
+							shiftedSecondaryPoints = m_rd.CombineDrawData(series.m_ddPointsList1, pixelOffset, true);
 						}
 						else
 						{
-							shiftedSecondaryPoints = m_rd.CombineDrawData(series.anctb, false, true);
+							shiftedSecondaryPoints = m_rd.CombineDrawData(series.m_ddPointsList1, false, true);
 						}
 						if ( shiftedSecondaryPoints != null )
 						{
-							series.anctb.Add( shiftedSecondaryPoints );
+							series.m_ddPointsList1.Add( shiftedSecondaryPoints );
 						}
 					}
 					series.ancsz = null;

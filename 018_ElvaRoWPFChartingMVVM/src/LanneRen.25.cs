@@ -282,11 +282,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
 				{
-					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).ancdo);
+					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).SolveYCoordAtXCoord);
 				}
 				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
 				{
-					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase).ancdo);
+					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
 				}
 				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.ancdh;
 			}
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					chartObjectHelper = new dcneh(ls.ancdo);
 				}
-				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.ancdh;
+				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.m_bPointsAddedSinceCursorResolverFullUpdate;
 			}
 			else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
 			{
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					liSoVi = new List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
 				}
-				chartObjectHelper = new dcneh(ls.ancdo);
+				chartObjectHelper = new dcneh(ls.SolveYCoordAtXCoord);
 			}
 			else
 			{

@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, blockSeriesBase.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendBoxContentRect(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
@@ -334,20 +334,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries stockSeries = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries;
                     // The up and down fills for the icon are each copied once from m_fillUp and
                     // m_fillDown, and their bitmap layouts are forced to Stretch.
-                    if (stockSeries.ancyb == null)
+                    if (stockSeries.m_fillLegendIconUp == null)
                     {
-                        stockSeries.ancyb = ElvaRo.WPF.ChartingMVVM.Fill.Clone(stockSeries.m_fillUp, true);
-                        if (stockSeries.ancyb.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
+                        stockSeries.m_fillLegendIconUp = ElvaRo.WPF.ChartingMVVM.Fill.Clone(stockSeries.m_fillUp, true);
+                        if (stockSeries.m_fillLegendIconUp.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
                         {
-                            stockSeries.ancyb.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
+                            stockSeries.m_fillLegendIconUp.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
                         }
                     }
-                    if (stockSeries.ancyc == null)
+                    if (stockSeries.m_fillLegendIconDown == null)
                     {
-                        stockSeries.ancyc = ElvaRo.WPF.ChartingMVVM.Fill.Clone(stockSeries.m_fillDown, true);
-                        if (stockSeries.ancyc.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
+                        stockSeries.m_fillLegendIconDown = ElvaRo.WPF.ChartingMVVM.Fill.Clone(stockSeries.m_fillDown, true);
+                        if (stockSeries.m_fillLegendIconDown.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
                         {
-                            stockSeries.ancyc.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
+                            stockSeries.m_fillLegendIconDown.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
                         }
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
@@ -367,19 +367,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
                             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.ancxx);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickUp);
                             }
                             // The body starts a third of the icon height above centre, minus 1,
                             // and spans three quarters of it. Example: iconHeight 12 gives a top
                             // at iconCenterY - 5 and a height of 9. The up fill goes on the left
                             // and the down fill on the right.
-                            amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.ancyb, true, iconRect);
+                            amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.m_fillLegendIconUp, true, iconRect);
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
                             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.ancxy);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickDown);
                             }
-                            amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 2), (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.ancyc, true, iconRect);
+                            amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 2), (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.m_fillLegendIconDown, true, iconRect);
                         }
                         else
                         {
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
                             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.ancxx);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickUp);
                             }
                             // The tick shape is built for this draw only and is released by
                             // global::ElvaRo.RenderingEngine.DrawData.Dispose right after it is drawn, so nothing is cached for this
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + 9),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + 9)
-                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.ancxx.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickUp.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
                             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.ancxy);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickDown);
                             }
                             // The right tick mirrors the left one: it starts near the top of the
                             // checkbox row and steps down to near the bottom.
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + 3),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + iconHeight - 6)
-                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.ancxy.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetClipRect(checkBoxRect);
                     // The check box is drawn clipped to its own rect and reflects
                     // series.m_bVisible.
-                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.amzve, series.m_bVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
+                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.m_iLegendBoxCheckBoxBorderWidth, series.m_bVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                     m_rd.SetClipRect(previousClip);
                     series.m_legendBoxObject.amzza = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
                     // The early return skips clearing amzza, because it was just set.

@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (borderLine != null)
                         borderLine.Dispose();
                     borderLine = new LineStyle((IChartNode)null);
-                    borderLine.m_color = surfaceLegend.amzzi;
+                    borderLine.m_color = surfaceLegend.m_scaleBorderColor;
                     borderLine.m_dWidth = borderWidth;
                     borderLine.m_enumPattern = LinePattern.Solid;
                     borderLine.m_enumAntiAliasing = LineAntialias.None;
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             clipRect = new RectangleRD(left - borderWidth, top - borderWidth, scaleLength + borderWidth * 2f, scaleThickness + borderWidth * 2f);
             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
-                borderLine.m_color = surfaceLegend.amzzi;
+                borderLine.m_color = surfaceLegend.m_scaleBorderColor;
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;

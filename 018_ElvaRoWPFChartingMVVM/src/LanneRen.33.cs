@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				s.m_axisY.anfnl = false;
 			}
 
-            amxxs( viewX, dAxisX_Min, dAxisX_Max, iXAxis_Index, dXAxis_Thickness, p_Margin, bUpper );
+            RenderIntensity( viewX, dAxisX_Min, dAxisX_Max, iXAxis_Index, dXAxis_Thickness, p_Margin, bUpper );
 
 			for ( int i = 0; i < i_size; i++ )
 				arrIntensitySeries[ i ].m_mouseHighlight = arrHighlight[ i ];

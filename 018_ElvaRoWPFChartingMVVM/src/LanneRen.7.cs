@@ -442,7 +442,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // The result table is recoloured only when both the data cursor and its results exist.
             if (viewXY.m_dataCursor != null && viewXY.m_dataCursor.m_results != null)
             {
-                viewXY.m_dataCursor.m_results.anern(theme.DataCursorResultTableTextColor);
+                viewXY.m_dataCursor.m_results.SetTextColor(theme.DataCursorResultTableTextColor);
             }
         }
         if (m_view3D != null)
@@ -476,7 +476,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             // Wall colours come from View3DWallsColoring; the back wall's current material value
             // is passed along with them.
-            ApplyWallMaterials(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.amwvx, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
+            ApplyWallMaterials(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.m_fSpecularPower, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
             List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, all3DSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
             // Bar and point-line series keep separate counters, so each kind takes palette entries
@@ -582,7 +582,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewPolar.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundGradientColor));
             }
             // Polar zoom options come from angmo and may be null.
-            ZoomPanOptionsRound zoomPanOptionsPolar = viewPolar.angmo();
+            ZoomPanOptionsRound zoomPanOptionsPolar = viewPolar.GetZoomPanOptions();
             if (zoomPanOptionsPolar != null)
             {
                 zoomPanOptionsPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
@@ -711,7 +711,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewSmith.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundGradientColor));
             }
             // Smith zoom options come from angmo and may be null.
-            ZoomPanOptionsRound zoomPanOptionsSmith = viewSmith.angmo();
+            ZoomPanOptionsRound zoomPanOptionsSmith = viewSmith.GetZoomPanOptions();
             if (zoomPanOptionsSmith != null)
             {
                 zoomPanOptionsSmith.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
@@ -727,7 +727,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
                 viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
-            List<SeriesBaseRound> smithSeriesList = viewSmith.angmm();
+            List<SeriesBaseRound> smithSeriesList = viewSmith.GetAllSeries();
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
             for (int i = 0; i < smithSeriesList.Count; i++)
             {

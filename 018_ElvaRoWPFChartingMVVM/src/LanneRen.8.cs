@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (; index < groupCount; index++)
                 {
                     BarGroupData group = groups[index];
-                    int barCount = group.amzjw.Count;
+                    int barCount = group.m_listBarSeries.Count;
                     if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth && groupIndex == 0)
                     {
                         // fitBarWidth is only computed for the first group (groupIndex 0) and then
@@ -193,11 +193,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // the span is 98, so it starts at 200 + 49 - 30 = 219. The
                                 // non-reversed case starts at 151, giving bars at 151, 185 and
                                 // 219.
-                                barX = group.amzjx + (barCount * fitBarWidth + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - fitBarWidth;
+                                barX = group.m_iCenterCoord + (barCount * fitBarWidth + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - fitBarWidth;
                             }
                             else
                             {
-                                barX = group.amzjx - (barCount * fitBarWidth + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                                barX = group.m_iCenterCoord - (barCount * fitBarWidth + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                             }
                         }
                         else
@@ -206,11 +206,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // The reversed start without fit-width is the right edge of the
                                 // span. Each bar's width is subtracted before it is placed.
-                                barX = group.amzjx + (group.m_iBarsThicknessSum + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                                barX = group.m_iCenterCoord + (group.m_iBarsThicknessSum + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                             }
                             else
                             {
-                                barX = group.amzjx - (group.m_iBarsThicknessSum + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                                barX = group.m_iCenterCoord - (group.m_iBarsThicknessSum + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                             }
                         }
 
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // overwritten per bar from that bar's own base level.
                         if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
                         {
-                            minimumLevelY = yAxis.anfco(yAxis.m_dMinimum, screenMin, screenMax);
+                            minimumLevelY = yAxis.ValueToCoord(yAxis.m_dMinimum, screenMin, screenMax);
                         }
                         for (int barIndex = 0; barIndex < barCount; barIndex++)
                         {
@@ -229,19 +229,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                baseLevelY = yAxis.ValueToCoord(group.amzjw[barIndex].m_dBaseLevel, screenMin, screenMax);
+                                baseLevelY = yAxis.ValueToCoord(group.m_listBarSeries[barIndex].m_dBaseLevel, screenMin, screenMax);
                             }
                             // In adjacent mode the plotted level is the value plus its base level,
                             // and this shifted value is what gets stored in amzoi.
-                            double value = group.m_listValues[barIndex].Value + group.amzjw[barIndex].m_dBaseLevel;
-                            float valueY = yAxis.anfco(value, screenMin, screenMax);
+                            double value = group.m_listValues[barIndex].Value + group.m_listBarSeries[barIndex].m_dBaseLevel;
+                            float valueY = yAxis.ValueToCoord(value, screenMin, screenMax);
                             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                             {
                                 barWidth = fitBarWidth;
                             }
                             else
                             {
-                                barWidth = group.amzjw[barIndex].m_iBarThickness;
+                                barWidth = group.m_listBarSeries[barIndex].m_iBarThickness;
                                 if (xAxis.m_bReversed)
                                 {
                                     barX -= barWidth;
@@ -307,13 +307,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The first bar without an ancat ends this group. Its rectangle is
                             // computed but not recorded, and later bars in the group are skipped.
                             // barX has already been advanced by then.
-                            if (group.amzjw[barIndex].m_barRenderingData == null)
+                            if (group.m_listBarSeries[barIndex].m_barRenderingData == null)
                             {
                                 break;
                             }
-                            group.amzjw[barIndex].m_barRenderingData.amzoh.Add(rect);
-                            group.amzjw[barIndex].m_barRenderingData.amzoi.Add(value);
-                            group.amzjw[barIndex].m_barRenderingData.amzok.Add(group.amzjv[barIndex]);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoh.Add(rect);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoi.Add(value);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzok.Add(group.m_listValueIndexes[barIndex]);
                         }
                     }
                     else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // All bars in a stacked group share one column. In fit-width mode
                                 // that column is the full group width, moved one pixel left when
                                 // the X axis is reversed.
-                                barX = group.amzjx - groupWidth / 2f;
+                                barX = group.m_iCenterCoord - groupWidth / 2f;
                                 if (xAxis.m_bReversed)
                                 {
                                     barX--;
@@ -342,30 +342,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (xAxis.m_bReversed)
                                 {
-                                    barX = group.amzjx - (int)(group.amzjw[barIndex].m_iBarThickness / 2f - 1f);
+                                    barX = group.m_iCenterCoord - (int)(group.m_listBarSeries[barIndex].m_iBarThickness / 2f - 1f);
                                 }
                                 else
                                 {
-                                    barX = group.amzjx - (int)(group.amzjw[barIndex].m_iBarThickness / 2f);
+                                    barX = group.m_iCenterCoord - (int)(group.m_listBarSeries[barIndex].m_iBarThickness / 2f);
                                 }
-                                barWidth = group.amzjw[barIndex].m_iBarThickness;
+                                barWidth = group.m_listBarSeries[barIndex].m_iBarThickness;
                             }
                             // Stacked values are measured from each bar's base level. The running
                             // sums are mapped to screen directly, while the stack starts at
                             // baseLevelY truncated to whole pixels.
-                            double stackedValue = group.m_listValues[barIndex].Value - group.amzjw[barIndex].m_dBaseLevel;
+                            double stackedValue = group.m_listValues[barIndex].Value - group.m_listBarSeries[barIndex].m_dBaseLevel;
                             if (stackedValue < 0)
                             {
                                 negativeSum += stackedValue;
                                 if (!yAxis.m_bReversed)
                                 {
                                     negativeY = negativeBottom;
-                                    negativeHeight = (int)(yAxis.anfco(negativeSum, screenMin, screenMax) - negativeY + 1);
+                                    negativeHeight = (int)(yAxis.ValueToCoord(negativeSum, screenMin, screenMax) - negativeY + 1);
                                     negativeBottom += negativeHeight;
                                 }
                                 else
                                 {
-                                    negativeY = (int)yAxis.anfco(negativeSum, screenMin, screenMax);
+                                    negativeY = (int)yAxis.ValueToCoord(negativeSum, screenMin, screenMax);
                                     negativeHeight = (int)(negativeBottom - negativeY + 1);
                                     negativeBottom -= negativeHeight;
                                 }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 positiveSum += stackedValue;
-                                float sumY = yAxis.anfco(positiveSum, screenMin, screenMax);
+                                float sumY = yAxis.ValueToCoord(positiveSum, screenMin, screenMax);
                                 if (!yAxis.m_bReversed)
                                 {
                                     // Each bar spans from the previous top to the newly mapped
@@ -389,14 +389,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else
                                 {
                                     positiveY = positiveTop;
-                                    positiveHeight = (int)(yAxis.anfco(positiveSum, screenMin, screenMax) - positiveY + 1);
+                                    positiveHeight = (int)(yAxis.ValueToCoord(positiveSum, screenMin, screenMax) - positiveY + 1);
                                     positiveTop += positiveHeight;
                                 }
                                 rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
                             }
-                            group.amzjw[barIndex].m_barRenderingData.amzoh.Add(rect);
-                            group.amzjw[barIndex].m_barRenderingData.amzoi.Add(stackedValue);
-                            group.amzjw[barIndex].m_barRenderingData.amzok.Add(group.amzjv[barIndex]);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoh.Add(rect);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoi.Add(stackedValue);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzok.Add(group.m_listValueIndexes[barIndex]);
                         }
                     }
                     else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                             {
-                                barX = group.amzjx - (int)(groupWidth / 2);
+                                barX = group.m_iCenterCoord - (int)(groupWidth / 2);
                                 if (xAxis.m_bReversed)
                                 {
                                     barX--;
@@ -425,15 +425,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (xAxis.m_bReversed)
                                 {
-                                    barX = group.amzjx - (int)(group.amzjw[barIndex].m_iBarThickness / 2f - 1f);
+                                    barX = group.m_iCenterCoord - (int)(group.m_listBarSeries[barIndex].m_iBarThickness / 2f - 1f);
                                 }
                                 else
                                 {
-                                    barX = group.amzjx - (int)(group.amzjw[barIndex].m_iBarThickness / 2f);
+                                    barX = group.m_iCenterCoord - (int)(group.m_listBarSeries[barIndex].m_iBarThickness / 2f);
                                 }
-                                barWidth = group.amzjw[barIndex].m_iBarThickness;
+                                barWidth = group.m_listBarSeries[barIndex].m_iBarThickness;
                             }
-                            double barValue = group.m_listValues[barIndex].Value - group.amzjw[barIndex].m_dBaseLevel;
+                            double barValue = group.m_listValues[barIndex].Value - group.m_listBarSeries[barIndex].m_dBaseLevel;
                             if (barValue < 0)
                             {
                                 barValue = -barValue;
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             absoluteSum += barValue;
                             // A group total at or below double.Epsilon collapses every bar to zero
                             // instead of dividing by it.
-                            if (group.amzjz <= double.Epsilon)
+                            if (group.m_dAbsValuesSum <= double.Epsilon)
                             {
                                 stretchedSum = 0;
                             }
@@ -451,24 +451,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // corresponds to m_dStackSum. For example, with bars 2, -3 and 5,
                                 // amzjz 10 and m_dStackSum 100, the cumulative tops are 20, 50 and
                                 // 100. Negative values are stored as positive.
-                                stretchedSum = absoluteSum * m_viewXY.m_barViewOptions.m_dStackSum / group.amzjz;
+                                stretchedSum = absoluteSum * m_viewXY.m_barViewOptions.m_dStackSum / group.m_dAbsValuesSum;
                             }
                             if (!yAxis.m_bReversed)
                             {
-                                positiveY = (int)(yAxis.anfco(stretchedSum, screenMin, screenMax) + 0.5f);
+                                positiveY = (int)(yAxis.ValueToCoord(stretchedSum, screenMin, screenMax) + 0.5f);
                                 positiveHeight = (int)(stretchY - positiveY + 1);
                                 stretchY -= positiveHeight;
                             }
                             else
                             {
                                 positiveY = stretchY;
-                                positiveHeight = (int)(yAxis.anfco(stretchedSum, screenMin, screenMax) - positiveY + 1.5f);
+                                positiveHeight = (int)(yAxis.ValueToCoord(stretchedSum, screenMin, screenMax) - positiveY + 1.5f);
                                 stretchY += positiveHeight;
                             }
                             rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
-                            group.amzjw[barIndex].m_barRenderingData.amzoh.Add(rect);
-                            group.amzjw[barIndex].m_barRenderingData.amzoi.Add(barValue);
-                            group.amzjw[barIndex].m_barRenderingData.amzok.Add(group.amzjv[barIndex]);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoh.Add(rect);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoi.Add(barValue);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.amzok.Add(group.m_listValueIndexes[barIndex]);
                         }
                     }
                     groupIndex++;
@@ -501,14 +501,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double scaleFactor = xAxis.m_drawingSettings.amznp.amznz;
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].Location, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
+                        groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].Location, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
                     }
                 }
                 else
                 {
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.mtyav(groups[index].Location, false, null));
+                        groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.mtyav(groups[index].Location, false, null));
                     }
                 }
             }
@@ -524,11 +524,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (xAxis.m_bReversed)
                         {
-                            groups[index].amzjx = rightEdge - index * groupWidth - groupWidth / 2;
+                            groups[index].m_iCenterCoord = rightEdge - index * groupWidth - groupWidth / 2;
                         }
                         else
                         {
-                            groups[index].amzjx = m_viewXY.m_iMarginLeft + index * groupWidth + groupWidth / 2;
+                            groups[index].m_iCenterCoord = m_viewXY.m_iMarginLeft + index * groupWidth + groupWidth / 2;
                         }
                     }
                 }
@@ -551,12 +551,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (xAxis.m_bReversed)
                         {
-                            groups[index].amzjx = position - groupWidth / 2;
+                            groups[index].m_iCenterCoord = position - groupWidth / 2;
                             position -= groupWidth + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                         }
                         else
                         {
-                            groups[index].amzjx = position + groupWidth / 2;
+                            groups[index].m_iCenterCoord = position + groupWidth / 2;
                             position += groupWidth + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                         }
                     }

@@ -231,13 +231,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Matrices are uploaded only when the camera changed since the last call. A change
                 // also forces every model to update.
-                if (this.m_view3D.m_camera.anbdl != this.m_oldView ||
-                     this.m_view3D.m_camera.anbdo != this.m_oldProjection)
+                if (this.m_view3D.m_camera.m_viewMtx != this.m_oldView ||
+                     this.m_view3D.m_camera.m_projectionMtx != this.m_oldProjection)
                 {
-                    m_rd.SetTransform(MatrixType.WVP, m_view3D.m_camera.anbdl);
-                    m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
-                    m_oldView = m_view3D.m_camera.anbdl;
-                    m_oldProjection = m_view3D.m_camera.anbdo;
+                    m_rd.SetTransform(MatrixType.WVP, m_view3D.m_camera.m_viewMtx);
+                    m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
+                    m_oldView = m_view3D.m_camera.m_viewMtx;
+                    m_oldProjection = m_view3D.m_camera.m_projectionMtx;
                     forceUpdate = true;
                 }
 
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     wall.SetSubNodeOwners(this.m_view3D);
                 }
-                if (wall.m_bIsDrawDataDirty)
+                if (wall.m_bRecalculateRequired)
                 {
                     wall.RebuildDrawData();
                 }
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 wall.SetSubNodeOwners(this.m_view3D);
             }
-            if (wall.m_bIsDrawDataDirty)
+            if (wall.m_bRecalculateRequired)
             {
                 wall.RebuildDrawData();
             }
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             foreach (SeriesBase3D series in seriesList)
             {
                 series.SetSubNodeOwners(this.m_view3D);
-                m_rd.SetLighting(lights, this.m_view3D.m_camera.anbdn);
+                m_rd.SetLighting(lights, this.m_view3D.m_camera.m_vLocation);
                 m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
 
                 if (series is PointLineSeries3D)
@@ -437,9 +437,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!m_rd.CurrentEffectLoaded())
                     {
                         HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Shader4 card does not support surface series window resize", "", false, null);
-                        m_rd.SetLighting(lights, this.m_view3D.m_camera.anbdn);
-                        m_rd.SetTransform(MatrixType.WVP, this.m_view3D.m_camera.anbdl);
-                        m_rd.SetTransform(MatrixType.Projection, this.m_view3D.m_camera.anbdo);
+                        m_rd.SetLighting(lights, this.m_view3D.m_camera.m_vLocation);
+                        m_rd.SetTransform(MatrixType.WVP, this.m_view3D.m_camera.m_viewMtx);
+                        m_rd.SetTransform(MatrixType.Projection, this.m_view3D.m_camera.m_projectionMtx);
                     }
                     SurfaceSeries3DBase chkSurfaceSeries = series as SurfaceSeries3DBase;
                     if (chkSurfaceSeries.m_bDisableZTest)

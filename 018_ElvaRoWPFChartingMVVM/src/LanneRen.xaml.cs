@@ -32,8 +32,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     series.RebuildDrawData();
                     series.m_title.m_rectTextMeasured = RectangleRD.Empty;
                 }
-                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
-                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
+                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.m_projectionMtx);
                 this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                 this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                 this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Built field by field so that only amvok carries the line colour. The other
                     // fields come from the series material.
                     ElvaRo.RenderingEngine.RenderingEngineBase.Material lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
-                    lineMaterial.amvoj = series.m_material.m_material.amvoj;
+                    lineMaterial.m_ambientColor = series.m_material.m_material.amvoj;
                     lineMaterial.m_diffuseColor = lineColor;
                     lineMaterial.m_specularColor = series.m_material.m_material.amvol;
                     lineMaterial.m_emissiveColor = series.m_material.m_material.amwvw;
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     lineMaterial.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
                                 this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                                 this.m_rd.ChangeVerticeColors3D(series.anddo, lineMaterial.m_diffuseColor);
-                                this.m_rd.amwer(series.anddo);
+                                this.m_rd.DrawMesh(series.anddo);
                             }
                         }
                         else
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             for (int index = 0; index < series.anddq.Length; ++index)
                             {
                                 this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
-                                this.m_rd.amwer(series.anddo);
+                                this.m_rd.DrawMesh(series.anddo);
                             }
                             if (highlighted)
                                 this.m_rd.ChangeVerticeColors3D(series.anddo, originalLineColor);
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Projects the title's world offset to screen coordinates and truncates it to
                     // whole pixels.
-                    SharpDX.Vector2 vector2 = this.m_view3D.anbtu(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+                    SharpDX.Vector2 vector2 = this.m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
                     PointInt pointInt = new PointInt((int)vector2.X, (int)vector2.Y);
                     if (series.m_title.m_rectTextMeasured.IsEmpty)
                     {
@@ -434,9 +434,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em> comparison = new Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em>(this.amxsz);
                 any_new.Sort(comparison);
                 List<ElvaRo.WPF.ChartingMVVM.Helpers.eq> clipPlanes = this.amxrn(this.m_view3D);
-                this.m_rd.SetLighting(clipPlanes, this.m_view3D.m_camera.anbdn);
-                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
-                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+                this.m_rd.SetLighting(clipPlanes, this.m_view3D.m_camera.m_vLocation);
+                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
+                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.m_projectionMtx);
                 this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
                 this.m_view3D.CalcCameraProjectionScaling();
                 RectangleRD viewport = this.m_view3D.m_rectfMarginArea;
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_view3D.CalcCameraProjectionScaling();
                         // Labels are anchored at the projected Maximum corner of the item's anbcx
                         // box.
-                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.m_boundingBox.Maximum, false);
+                        SharpDX.Vector2 vector2 = this.m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
                         // The value label style belongs to the series and is shared by its items,
                         // so its text is overwritten just before each item's label is drawn.
                         barSeries.m_valueLabelStyle.m_strTitleText = item.anbct;
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (item.m_title != null && item.m_title.m_bVisible)
                     {
                         this.m_view3D.CalcCameraProjectionScaling();
-                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.m_boundingBox.Maximum, false);
+                        SharpDX.Vector2 vector2 = this.m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
@@ -585,9 +585,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (visibleCount <= 0)
                 return;
             List<Helpers.eq> list = this.amxrn(this.m_view3D);
-            this.m_rd.SetLighting(list, this.m_view3D.m_camera.anbdn);
-            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
-            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+            this.m_rd.SetLighting(list, this.m_view3D.m_camera.m_vLocation);
+            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
+            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.m_projectionMtx);
             this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
             // The sampler uses anisotropic min and mag filtering with no mip filter. These
             // settings are shared by all models in this pass.
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_view3D.m_mousedObject.Item == meshModel && meshModel.m_mouseHighlight != Highlight.None)
             {
                 ElvaRo.RenderingEngine.RenderingEngineBase.Material withoutLight = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
-                withoutLight.amvoj = material.amvoj;
+                withoutLight.m_ambientColor = material.m_ambientColor;
                 withoutLight.m_diffuseColor = material.m_diffuseColor;
                 ColorRD rhs = material.m_emissiveColor;
                 if (meshModel.m_mouseHighlight == Highlight.Blink)

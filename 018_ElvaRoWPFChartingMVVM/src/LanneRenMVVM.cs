@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // The line's value is mapped into this segment and rounded
                                         // to a whole pixel. The horizontal alignment works the
                                         // same way as for series titles.
-                                        titleY = MathRoutines.RoundToInt(constantLine.m_axisY.anfco(constantLine.m_dValue, top, height));
+                                        titleY = MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, top, height));
                                         // Here the anchor is the line's own Y rather than a
                                         // segment edge, so Top maps to Near and Bottom to Far, the
                                         // reverse of the series-title mapping. The outer border
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // this segment and truncated to whole pixels. They are
                                         // centered on that point both ways.
                                         position.X = (int)currentSeries.m_axisX.mtyav(currentTitleToDraw.m_pointLockedValuePosition.X);
-                                        position.Y = (int)currentSeries.m_axisY.ValueToCoord(currentTitleToDraw.m_pointLockedValuePosition.amsza, top, height);
+                                        position.Y = (int)currentSeries.m_axisY.ValueToCoord(currentTitleToDraw.m_pointLockedValuePosition.Y, top, height);
 
                                         horizAlignment = Alignment.Center;
                                         alignment = Alignment.Center;

@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				if (this is Ellipse)
 				{
 					var temp = (Ellipse)this;
-					temp.setFirstPoint(point.X, point.Y);
+					temp._setEndPoint(point.X, point.Y);
 				}
 				else
 				{

@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Trader.SpecialCharts
         internal void ConstructObjects(TradingChart pOwner)
         {
             _owner = pOwner;
-            _view = pOwner.view;
+            _view = pOwner._viewXY;
 
             ConstructObjects();
         }

@@ -110,8 +110,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             // The height stored at the last hide is restored; ohhrh starts at 1.0
                             // so showing before any hide gives height 1.
                             ohhrg.SegmentHeight = ohhrh;
-                            ohhrg.ohidk.Visible = true;
-                            ohhrg.ohiey.Visible = true;
+                            ohhrg._pointLineSeries.Visible = true;
+                            ohhrg._segmentYAxis.Visible = true;
                         }
                         else
                         {
@@ -119,11 +119,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             // restores what the user had.
                             ohhrh = ohhrg.SegmentHeight;
                             ohhrg.SegmentHeight = 0;
-                            ohhrg.ohidk.Visible = false;
-                            ohhrg.ohiey.Visible = false;
+                            ohhrg._pointLineSeries.Visible = false;
+                            ohhrg._segmentYAxis.Visible = false;
                         }
                         // The sub-indicator's value tool is switched along with its segment.
-                        ohhrg.ohhqz.SetVisiblity(value);
+                        ohhrg._limitYController.SetVisiblity(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._valueLabel = new ValueLabel(this._owner, this._xAxis, this._segmentYAxis);
             this._valueLabel.SetValueLabelColor(LineColor);
             this._valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            this._owner._indicators.Add(this._valueLabel);
+            this._owner._indicatorPanes.Add(this._valueLabel);
 
             this._objectsConstructed = true;
         }

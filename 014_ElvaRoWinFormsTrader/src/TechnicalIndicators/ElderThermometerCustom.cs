@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         void Construct()
         {
             #region LineCollection (LCThermometerBull)
-            LCThermometerBull = new LineCollection(_view, _y, this.X);
+            LCThermometerBull = new LineCollection(_view, _y, _segmentYAxis);
             LCThermometerBull.Tag = this;
             LCThermometerBull.Highlight = Highlight.None;
             LCThermometerBull.LineStyle.Color = this.BullColor;
@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             #endregion
 
             #region LineCollection (LCThermometerBear)
-            LCThermometerBear = new LineCollection(_view, _y, this.X);
+            LCThermometerBear = new LineCollection(_view, _y, _segmentYAxis);
             LCThermometerBear.Tag = this;
             LCThermometerBear.Highlight = Highlight.None;
             LCThermometerBear.LineStyle.Color = this.BearColor;
@@ -61,11 +61,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             #endregion
 
             #region Axis X
-            this.X.Title.Text = this.Title;
+            _segmentYAxis.Title.Text = this.Title;
             #endregion
 
             #region BarSeries
-            BarSeries = new BarSeries(_view, _y, this.X);
+            BarSeries = new BarSeries(_view, _y, _segmentYAxis);
             BarSeries.Fill.Style = RectFillStyle.ColorOnly;
             BarSeries.Fill.GradientFill = GradientFill.Solid;
             BarSeries.AllowUserInteraction = false;
@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             #endregion
 
             #region TitleLabel
-            this.TitleLabel = new ValueLabel(base._owner, _y, this.X);
+            this.TitleLabel = new ValueLabel(base._owner, _y, _segmentYAxis);
             this.TitleLabel.SetValueLabelColor(this.BullColor);
             this.TitleLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             base._owner._indicatorPanes.Add(this.TitleLabel);
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public ElderThermometerCustom() : base(null, null)
         {
-            this.Title = IndicatorLocalization.GetString("ElderThermometer2");
+            this.Title = _pluginFriendlyName;
             this.BullColor = Definitions.AppearanceSettings.CandleUpColor;
             this.BearColor = Definitions.AppearanceSettings.CandleDownColor;
         }
@@ -116,8 +116,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _y = _owner._priceAxis;
-            // Construction needs the owner's main y-axis, so it happens here rather than in the
+            _y = _owner._xAxis;
+            // Construction needs the owner's main x-axis, so it happens here rather than in the
             // constructor.
             Construct();
 
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             bool furtherUpdationNeeded;
-            X.Fit(0, out furtherUpdationNeeded, false, false);
+            _segmentYAxis.Fit(0, out furtherUpdationNeeded, false, false);
         }
 
         float IBarSeries_MACD.GetCorrentWidth()

@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicator.OnSourceUpdated(this);
             }
-            base.ajwep();
+            base.FitSegmentYAxis();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {

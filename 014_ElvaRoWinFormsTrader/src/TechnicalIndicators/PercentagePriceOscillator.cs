@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // histogram bars start from it.
             _zeroLine.Value = 0d;
             _zeroLine.ShowInLegendBox = false;
-            _zeroLine.Title.Text = StackBarBase.ZeroLineName;
+            _zeroLine.Title.Text = Definitions.GridlineTitle;
             _view.ConstantLines.Add(_zeroLine);
 
             _segmentYAxis.Title.Text = Title;

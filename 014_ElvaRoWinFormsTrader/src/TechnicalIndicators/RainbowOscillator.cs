@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < loc; ++i)
                 {
-                    points[i].xValues = (xValues[i]);
+                    points[i].X = (xValues[i]);
                     points[i].YHigh = (rosh[i]);
                     points[i].YLow = (ross[i]);
                 }

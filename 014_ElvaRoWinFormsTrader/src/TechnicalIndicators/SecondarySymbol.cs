@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         OpenInterest = ohlcValues[i].OpenInterest
                     };
                 }
-                ohibx.AddPoints(_owner.cjuob(ohlcValuesWithXAsTime), true);
+                ohibx.AddPoints(_owner.BarSeriesData_AddOhlcBars(ohlcValuesWithXAsTime), true);
                 // The label shows the last close; Double.MaxValue is passed when there is no data.
                 ohhqz.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                 if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))

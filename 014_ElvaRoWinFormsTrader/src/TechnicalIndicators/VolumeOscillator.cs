@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             bool resultIgnored = false;
             // The Y axis is refitted after new values, because the value range can change
             // completely, for example when switching between percentage and absolute mode.
-            _segmentYAxis.Fit(0, out resultIgnored);
+            _segmentYAxis.Fit(0, out resultIgnored, false, false);
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType pointMarkerType)

@@ -190,8 +190,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             // Also update dependent indicators
             foreach (Indicator indicator in _owner.Indicators)
-                if (indicator.DependsOn(this))
-                    indicator.Update(IndicatorUpdateFlags.Data);
+                indicator.OnSourceUpdated(this);
             // Runs after dependents are refreshed so the Y maximum reflects the new line.
             FitSegmentYAxis();
         }

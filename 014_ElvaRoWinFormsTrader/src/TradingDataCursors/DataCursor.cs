@@ -627,8 +627,8 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                     if (series.GetItemOnUserInteractiveDeviceLocation(out StockSeriesData tickData))
                     {
                         nearestSeries = series;
-                        // The bar's Tag must be a StockData, or the cast throws.
-                        closestDataPointIndex = ((StockData)tickData.Tag).globalTickIndex;
+                        // The bar's Tag must be a SeriesIndex (BarSeriesData_AddOhlcBars sets it), or the cast throws.
+                        closestDataPointIndex = ((ElvaRo.WPF.Charting.Tools.SeriesIndex)tickData.Tag).Index;
                         valueX = _view.XAxes[series.AssignXAxisIndex].DateTimeToAxisValue(tickData.Date);
                         valueY = OhlcDataRoutines.GetOhlcValue(ref tickData, OhlcField);
                         // An up bar, with close above open, later gives the labels the series'

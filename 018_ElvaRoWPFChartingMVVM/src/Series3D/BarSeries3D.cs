@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     public class BarSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
         [NonSerialized]
-        internal List<global::BarItemDrawData> m_listBarItemDrawData;
+        internal List<BarDrawItemData3D> m_listBarItemDrawData;
 
         internal BarSeriesValue3D[] m_aValues;
 
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         private void Initialize()
         {
-            m_listBarItemDrawData = new List<global::BarItemDrawData>();
+            m_listBarItemDrawData = new List<BarDrawItemData3D>();
             CreateValueLabelStyle();
             CreateTitle();
         }
@@ -752,19 +752,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             float num = float.MaxValue;
             int num2 = -1;
-            foreach (global::BarItemDrawData item in m_listBarItemDrawData)
+            foreach (BarDrawItemData3D item in m_listBarItemDrawData)
             {
-                if (!ray.Intersects(ref item.m_boundingBox, out SharpDX.Vector3 intersection))
+                if (!ray.Intersects(ref item.Bounds, out SharpDX.Vector3 intersection))
                 {
                     continue;
                 }
                 float num3 = SharpDX.Vector3.Distance(ray.Position, intersection);
                 // Only Bar items compete for nearest, so a closer label box cannot hide the bar
                 // behind it.
-                if (num3 < num && item.anbda == BarDrawItemType3D.Bar)
+                if (num3 < num && item.ItemType == BarDrawItemType3D.Bar)
                 {
                     num = num3;
-                    num2 = item.anbcz;
+                    num2 = item.Index;
                 }
             }
             if (num < float.MaxValue)
@@ -884,9 +884,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_mesh as IDisposable);
             m_mesh = null;
-            foreach (global::BarItemDrawData item2 in m_listBarItemDrawData)
+            foreach (BarDrawItemData3D item2 in m_listBarItemDrawData)
             {
-                global::ElvaRo.RenderingEngine.DrawData.Dispose(item2.m_ddDrawData);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(item2.DrawData);
             }
             m_listBarItemDrawData.Clear();
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
@@ -922,38 +922,38 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     case BarViewGrouping3D.Manhattan:
                         {
-                            global::BarItemDrawData barDrawData3D4 = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
+                            BarDrawItemData3D barDrawData3D4 = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
                             SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D4.m_boundingBox.Minimum = position;
-                            barDrawData3D4.m_boundingBox.Maximum = position;
-                            barDrawData3D4.m_title = m_title;
+                            barDrawData3D4.Bounds.Minimum = position;
+                            barDrawData3D4.Bounds.Maximum = position;
+                            barDrawData3D4.Title = m_title;
                             m_listBarItemDrawData.Add(barDrawData3D4);
                             break;
                         }
                     case BarViewGrouping3D.StackedIndexed:
                     case BarViewGrouping3D.StackedByXValue:
                         {
-                            global::BarItemDrawData barDrawData3D3 = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
+                            BarDrawItemData3D barDrawData3D3 = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
                             SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dDrawStartY + m_aValues[0].Y / 2.0, m_axisZ.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D3.m_boundingBox.Minimum = position2;
-                            barDrawData3D3.m_boundingBox.Maximum = position2;
-                            barDrawData3D3.m_title = m_title;
+                            barDrawData3D3.Bounds.Minimum = position2;
+                            barDrawData3D3.Bounds.Maximum = position2;
+                            barDrawData3D3.Title = m_title;
                             m_listBarItemDrawData.Add(barDrawData3D3);
                             break;
                         }
                     case BarViewGrouping3D.StackedStretchedToSum:
                         {
-                            global::BarItemDrawData barDrawData3D = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
+                            BarDrawItemData3D barDrawData3D = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
                             double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum / 2.0;
                             SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_axisX.m_dMinimum, num13, m_axisZ.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D.m_boundingBox.Minimum = position3;
-                            barDrawData3D.m_boundingBox.Maximum = position3;
-                            barDrawData3D.m_title = m_title;
+                            barDrawData3D.Bounds.Minimum = position3;
+                            barDrawData3D.Bounds.Maximum = position3;
+                            barDrawData3D.Title = m_title;
                             m_listBarItemDrawData.Add(barDrawData3D);
                             break;
                         }
@@ -975,41 +975,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     BarViewGrouping3D grouping = view3D.m_barViewOptions.m_enumViewGrouping;
                     if (grouping == BarViewGrouping3D.GroupedByXValue || grouping == BarViewGrouping3D.GroupedIndexed || grouping == BarViewGrouping3D.GroupedIndexedFitWidth)
                     {
-                        global::BarItemDrawData barDrawData3D5 = new global::BarItemDrawData(this, BarDrawItemType3D.Title, i);
+                        BarDrawItemData3D barDrawData3D5 = new BarDrawItemData3D(this, BarDrawItemType3D.Title, i);
                         SharpDX.Vector3 vector6 = view3D.Point3DToCoordW(x, m_axisY.m_dMinimum, m_axisZ.m_dMinimum, this);
                         SharpDX.Vector3 position4 = new SharpDX.Vector3((float)(vector6.X + m_title.m_worldOffset.X), (float)(vector6.Y + m_title.m_worldOffset.Y), (float)(vector6.Z + m_title.m_worldOffset.Z));
-                        barDrawData3D5.m_boundingBox.Minimum = position4;
-                        barDrawData3D5.m_boundingBox.Maximum = position4;
-                        barDrawData3D5.m_title = m_title;
+                        barDrawData3D5.Bounds.Minimum = position4;
+                        barDrawData3D5.Bounds.Maximum = position4;
+                        barDrawData3D5.Title = m_title;
                         m_listBarItemDrawData.Add(barDrawData3D5);
                     }
                 }
-                global::BarItemDrawData barDrawData3D = new global::BarItemDrawData(this, BarDrawItemType3D.Bar, i);
+                BarDrawItemData3D barDrawData3D = new BarDrawItemData3D(this, BarDrawItemType3D.Bar, i);
                 switch (m_shape)
                 {
                     case BarShape3D.Simple:
-                        barDrawData3D.m_ddDrawData = CreateSimpleBar(y, baseY, num4, num5);
+                        barDrawData3D.DrawData = CreateSimpleBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Cone:
-                        barDrawData3D.m_ddDrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.DrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.ReversedCone:
-                        barDrawData3D.m_ddDrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
+                        barDrawData3D.DrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
                         break;
                     case BarShape3D.Cylinder:
-                        barDrawData3D.m_ddDrawData = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.DrawData = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.Beveled:
-                        barDrawData3D.m_ddDrawData = CreateBeveledBar(y, baseY, num4, num5);
+                        barDrawData3D.DrawData = CreateBeveledBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Pyramid:
-                        barDrawData3D.m_ddDrawData = CreatePyramidBar(y, baseY, num4, num5);
+                        barDrawData3D.DrawData = CreatePyramidBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.ReversedPyramid:
-                        barDrawData3D.m_ddDrawData = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
+                        barDrawData3D.DrawData = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
                         break;
                     case BarShape3D.RoundedCylinder:
-                        barDrawData3D.m_ddDrawData = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
+                        barDrawData3D.DrawData = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
                         break;
                     case BarShape3D.Ellipsoid:
                         {
@@ -1022,17 +1022,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             float x1 = m_axisX.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
                             float z1 = m_axisZ.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
-                            barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.m_ddDrawData = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.m_ddDrawData, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.DiffuseColor));
+                            barDrawData3D.Bounds.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.Bounds.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.DrawData = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.DrawData, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
-                            barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            m_chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.m_ddDrawData, ref barDrawData3D.m_scaleMatrix);
-                            barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
-                            barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
+                            barDrawData3D.NormalTransform = SharpDX.Matrix.Scaling(num4, num15, num5);
+                            m_chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.DrawData, ref barDrawData3D.NormalTransform);
+                            barDrawData3D.WorldTransform = SharpDX.Matrix.Translation(vector7);
+                            barDrawData3D.NormalTransform = SharpDX.Matrix.Identity;
                             break;
                         }
                 }
@@ -1042,27 +1042,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     // The bounding box spans base to top and half the bar size each way in X and
                     // Z; hit testing uses this box, not the mesh.
-                    barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.Bounds.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.Bounds.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     double num18 = m_axisY.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
                     float num19 = (float)(num18 + (m_axisY.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
                     float x2 = m_axisX.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
                     float z2 = m_axisZ.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
-                    barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
-                    barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
+                    barDrawData3D.WorldTransform = SharpDX.Matrix.Translation(vector8);
+                    barDrawData3D.NormalTransform = SharpDX.Matrix.Identity;
                 }
                 m_listBarItemDrawData.Add(barDrawData3D);
                 if (!m_valueLabelStyle.m_bVisible)
                 {
                     continue;
                 }
-                global::BarItemDrawData barDrawData3D2 = new global::BarItemDrawData(this, BarDrawItemType3D.Value, i);
+                BarDrawItemData3D barDrawData3D2 = new BarDrawItemData3D(this, BarDrawItemType3D.Value, i);
                 SharpDX.Vector3 vector9 = view3D.Point3DToCoordW(x, y + baseY, z, this);
                 SharpDX.Vector3 position5 = new SharpDX.Vector3((float)(vector9.X + m_valueLabelStyle.m_worldOffset.X), (float)(vector9.Y + m_valueLabelStyle.m_worldOffset.Y), (float)(vector9.Z + m_valueLabelStyle.m_worldOffset.Z));
-                barDrawData3D2.m_boundingBox.Minimum = position5;
-                barDrawData3D2.m_boundingBox.Maximum = position5;
-                barDrawData3D2.anbcy = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
+                barDrawData3D2.Bounds.Minimum = position5;
+                barDrawData3D2.Bounds.Maximum = position5;
+                barDrawData3D2.Marked = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
                 // The label's cached rectangle is cleared so its size is remeasured for the new
                 // text.
                 m_valueLabelStyle.m_rectTextMeasured = RectangleRD.Empty;
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 // Label text comes from the SupplyCustomValueString handler when one is attached,
                 // otherwise from the Y value's default ToString.
                 ValueToString(this, supplyCustomValueStringEventArgs);
-                barDrawData3D2.anbct = supplyCustomValueStringEventArgs.ValueAsString;
+                barDrawData3D2.Text = supplyCustomValueStringEventArgs.ValueAsString;
                 m_listBarItemDrawData.Add(barDrawData3D2);
             }
             // Marks draw data as current; FreeDrawData, Clear and AddValues set it back.
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_listBarItemDrawData = new List<global::BarItemDrawData>();
+            m_listBarItemDrawData = new List<BarDrawItemData3D>();
             m_lock = new object();
             m_iMousedBarIndex = -1;
         }
@@ -1179,9 +1179,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_bIsDrawDataDirty = true;
             andcj = 0.0;
             m_bMinMaxCalculated = false;
-            foreach (global::BarItemDrawData item in m_listBarItemDrawData)
+            foreach (BarDrawItemData3D item in m_listBarItemDrawData)
             {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.DrawData);
             }
             if (m_title != null)
             {
@@ -1205,9 +1205,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (disposing)
             {
-                foreach (global::BarItemDrawData item in m_listBarItemDrawData)
+                foreach (BarDrawItemData3D item in m_listBarItemDrawData)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.DrawData);
                 }
                 m_listBarItemDrawData.Clear();
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_mesh as IDisposable);

@@ -185,8 +185,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// Default markers are 10 by 10 red circles with a black second color and no gradient.
 			// The series property is set last, so its callback sees an unchanged value.
 			this.m_pointStyle = new PointShapeStyle(this);
-			ChartTools.ConvertColor(ref this.m_pointStyle.m_color1RD, ColorRD.Red, ref this.m_pointStyle.m_color1UI);
-			ChartTools.ConvertColor(ref this.m_pointStyle.m_color2RD, ColorRD.Black, ref this.m_pointStyle.m_color2UI);
+			ChartTools.SetColorAndUpdateColorWPF(ref this.m_pointStyle.m_color1RD, ColorRD.Red, ref this.m_pointStyle.m_color1UI);
+			ChartTools.SetColorAndUpdateColorWPF(ref this.m_pointStyle.m_color2RD, ColorRD.Black, ref this.m_pointStyle.m_color2UI);
 
 			this.m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			this.m_pointStyle.m_enumShape = Shape.Circle;
@@ -219,8 +219,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			this.m_title.m_bVisible = false;
 			this.m_title.m_strTitleText = "Series name";
 			this.m_title.m_dAngle = 0;
-			ChartTools.ConvertColor(ref m_title.m_colorUI, System.Windows.Media.Colors.Red, ref m_title.m_color);
-			ChartTools.ConvertColor(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, System.Windows.Media.Colors.Red, ref m_title.m_color);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -321,38 +321,38 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			this.m_bCachedDrawingDataValid = false;
 		}
 
-		internal override bool onUserAction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType deviceEventType, PointInt xy, bool enabledOnly, bool onlySelf, bool interactivityCheck)
+		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType deviceEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus overStatus, bool enabledOnly, bool onlySelf, bool interactivityCheck)
 		{
 			// A series with interaction off, or with no chart or renderer, ignores input. So does
 			// a clipped series when only this object is tested. The state is forced to Idle so
 			// that no earlier hover or drag state survives.
 			if ((!this.m_bUserInteraction) || (this.m_chart == null) || (this.m_chart.m_rd == null) || (this.ClipInsideGraph && onlySelf))
 			{
-				this.IXInternal_InteractionState = UserInteractiveObject.InteractionState.Idle;
+				this.m_interactionState = UserInteractiveObject.InteractionState.Idle;
 				return false;
 			}
 
-			base.onUserAction(args, deviceEventType, xy, enabledOnly, onlySelf, interactivityCheck);
+			base.InteractiveDeviceStateChanged(args, deviceEventType, overStatus, enabledOnly, onlySelf, interactivityCheck);
 
-			// A drag that never actually started ends on a click, double click or button-up. The
-			// state returns to Idle, m_bDrag is set, and the event is reported as handled.
-			if ((this.IXInternal_InteractionState == UserInteractiveObject.InteractionState.Drag) && (!this.m_bDragStarted))
+			// A drag whose pointer is no longer over the series ends on a click, double click or
+			// button-up. The state returns to Idle, a redraw is flagged, and the event is handled.
+			if ((this.m_interactionState == UserInteractiveObject.InteractionState.Drag) && (!this.m_bMouseOver))
 			{
 				if (deviceEventType == UserInteractiveDeviceEventType.ButtonClicked || deviceEventType == UserInteractiveDeviceEventType.ButtonDoubleClicked
                     || deviceEventType == UserInteractiveDeviceEventType.ButtonUp)
 				{
-					this.IXInternal_InteractionState = UserInteractiveObject.InteractionState.Idle;
-					this.m_bDrag = true;
+					this.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+					this.m_bRefreshDraw = true;
 					return true;
 				}
 			}
 
-			// Once set, m_bDrag stays set here; it is only ORed with the current drag state.
-			this.m_bDrag = this.m_bDrag || (this.IXInternal_InteractionState == UserInteractiveObject.InteractionState.Drag);
+			// Once set, m_bRefreshDraw stays set here; it is only ORed with the current drag state.
+			this.m_bRefreshDraw = this.m_bRefreshDraw || (this.m_interactionState == UserInteractiveObject.InteractionState.Drag);
 
 			// Reports a change when the state differs from the previous one, and on every event
 			// while dragging.
-			return ((this.IXInternal_InteractionState != this.m_eOldInteractionState) || (this.IXInternal_InteractionState == UserInteractiveObject.InteractionState.Drag));
+			return ((this.m_interactionState != this.m_enumPrevState) || (this.m_interactionState == UserInteractiveObject.InteractionState.Drag));
 		}
 
 		void IDDContainer.FreeDrawData()
@@ -418,9 +418,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// minimum; with a reversed axis it is an amplitude above the maximum.
 			if ((this as SeriesBasePolar) != null && (this as SeriesBasePolar).CenterClipping == CenterClipping.InnerCircle)
 			{
-				if (!this.m_ownerAmplitudeAxis.m_bAmplitudeReversed && this.m_ownerAmplitudeAxis.CoordToValue(new PointFloat(x,y),true).Amplitude < this.m_ownerAmplitudeAxis.m_dMinAmplitude)
+				if (!this.m_axisPolar.m_bAmplitudeReversed && this.m_axisPolar.CoordToValue(new PointFloat(x,y),true).Amplitude < this.m_axisPolar.m_dMinAmplitude)
 					return false;
-				if (this.m_ownerAmplitudeAxis.m_bAmplitudeReversed && this.m_ownerAmplitudeAxis.CoordToValue(new PointFloat(x, y), true).Amplitude > this.m_ownerAmplitudeAxis.m_dMaxAmplitude)
+				if (this.m_axisPolar.m_bAmplitudeReversed && this.m_axisPolar.CoordToValue(new PointFloat(x, y), true).Amplitude > this.m_axisPolar.m_dMaxAmplitude)
 					return false;
 			}
 			// Points are tested first, then the line, then the area fill, and the first buffer
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 
 			s.m_bLineVisible = value;
 			// 48 is 32 | 16: the flag InvalidateData sends plus the flag ShowInLegendBox sends.
-			s.notifyInvalidated(48u, null);
+			s.InvalidateChart(48u, null);
 		}
 		#endregion
 
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 				return;
 			
 			s.setLineStyle(value);
-			s.notifyInvalidated(48u, null);
+			s.InvalidateChart(48u, null);
 		}
 		#endregion
 
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
                 return;
 
             s.setColorStyleInternal(value);
-            s.notifyInvalidated(48u, null);
+            s.InvalidateChart(48u, null);
         }
         #endregion
 
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 				return;
 			
 			s.setPalette(value);
-			s.notifyInvalidated(48u, null);
+			s.InvalidateChart(48u, null);
 		}
 		#endregion
 
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 				return;
 
 			s.m_bPointsVisible = value;
-			s.notifyInvalidated(48u, null);
+			s.InvalidateChart(48u, null);
 		}
 		#endregion
 
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 				return;
 			
 			s.setPointStyle(value);
-			s.notifyInvalidated(48u, null);
+			s.InvalidateChart(48u, null);
 		}
 		#endregion
 
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 
 			s.m_bShowInLegendBox = value;
 			// Only flag 16 is sent, since the series drawing itself does not change.
-			s.notifyInvalidated(16u, null);
+			s.InvalidateChart(16u, null);
 		}
 		#endregion
 
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			
 			s.SetSeriesTitle(value);
 			// The title change is notified with flag 0 rather than 48.
-			s.notifyInvalidated(0u, null);
+			s.InvalidateChart(0u, null);
 		}
 		#endregion
 
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			}
 			else
 			{
-				s.notifyInvalidated(0u, null);
+				s.InvalidateChart(0u, null);
 			}
 		}
 		#endregion
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 				return;
 
 			s.m_bVisible = value;
-			s.notifyInvalidated(0u, null);
+			s.InvalidateChart(0u, null);
 		}
 		#endregion
 
@@ -1000,7 +1000,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// negated before it is stored. A redraw is requested only when the stored flag
 			// actually flipped.
 			if (s.setClipInsideGraph(!(bool)e.NewValue))
-				s.notifyInvalidated(0u, null);
+				s.InvalidateChart(0u, null);
 		}
 		#endregion
 
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 				return;
 
 			s.m_bEnableCursorTracking = value;
-			s.notifyInvalidated(0u, null);
+			s.InvalidateChart(0u, null);
 		}
 		#endregion
 		#endregion

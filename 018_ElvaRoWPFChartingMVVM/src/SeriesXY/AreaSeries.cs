@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 nvjwv = true;
             }
             // Send event
-            ysris(this, this);
+            InvalidateChart();
 
             return m_iPointCount;
         }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public double BaseValue
         {
             get { return m_dBaseValue; }
-            set { m_dBaseValue = value; ysris(this, this, 32); }
+            set { m_dBaseValue = value; InvalidateChart(32); }
         }
         
         /// <summary>
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override bool PointsVisible
         {
             get { return m_bPointsVisibleHigh; }
-            set { m_bPointsVisibleHigh = value; ysris(this, this, 32); }
+            set { m_bPointsVisibleHigh = value; InvalidateChart(32); }
         }
         
         /// <summary>
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override PointShapeStyle PointStyle
         {
             get { return m_pointStyleHigh; }
-            set { m_ioSetPointStyle(value); ysris(this, this, 32); }
+            set { m_ioSetPointStyle(value); InvalidateChart(32); }
         }
         
         /// <summary>
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // appending.
                 m_iPointCount = 0;
                 m_ioAddPointsToArray(value, false);
-                ysris(this, this, 32);
+                InvalidateChart(32);
             }
         }
     }

@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     throw new ObjectDisposedException(StringTable.Get(12490), (StringTable.Get(12346)));
                 }
                 m_dOffset = value;
-                yyekb(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     m_listSeriesEventMarkers = new SeriesEventMarkerList();
                 }
-                yyekb(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             set
             {
                 m_bEnableCursorTracking = value;
-                yyekb(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
         public override void InvalidateData()
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     m_dLineWidth = value;
                 }
-                yyekb(this, this, 96u, "");
+                ChildPropertyChanged(this, this, 96u, "");
             }
         }
         /// <summary>
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 m_colorRef = value;
                 m_color = gtawl.cwndp(m_colorRef);
-                yyekb(this, this, 96u, "");
+                ChildPropertyChanged(this, this, 96u, "");
             }
         }
         /// <summary>
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     throw new ObjectDisposedException(StringTable.Get(12137), StringTable.Get(12479));
                 }
                 inhvy(value);
-                yyekb(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
         internal double m_dOffset;
@@ -1652,7 +1652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 throw new ObjectDisposedException(StringTable.Get(11626), StringTable.Get(11612));
             }
             inhxt();
-            yyekb(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         /// <summary>
         /// Resets all sample, block and bin bookkeeping under the data lock while flagged busy, so

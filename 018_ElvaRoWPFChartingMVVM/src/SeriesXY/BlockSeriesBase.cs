@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
@@ -423,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // A redraw request is flagged only when the chart's fit view setting is 0, and
                 // only when the caller did not ask for an axis range update.
-                if (m_chart.IsValidRef(m_chart, false) && m_chart.m_iBeginEndUpdateCount == 0)
+                if (m_chart.IsValidRef(false) && m_chart.m_iBeginEndUpdateCount == 0)
                 {
                     m_bAddedPointsWithoutInvalidatingChart = !updateAxisRange;
                 }
@@ -891,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 bChanged |= m_title.SetSubNodeOwners(this);
             }
 
-            if (m_chart.IsValidRef(m_chart, false))
+            if (m_chart.IsValidRef(false))
             { // Attach to a chart.
                 // Axes not set directly are looked up by their stored index once a valid chart is
                 // available. A missing axis list leaves the axis null.
@@ -1163,7 +1164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 newcursor = MouseCursors.Default;
             }
 
-            if (m_chart.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
+            if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null)
             {
                 m_chart.m_viewXY.SetChartCursor(newcursor);    // Sets cursor of chart window.                
             }

@@ -783,8 +783,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_bPixelRendering)
             {
                 // Find the data point
-                float                   left = m_axisX.ValueToCoordNonDPI(m_dXMin, false, viewPart);
-                float                   right = m_axisX.ValueToCoordNonDPI(m_dXMax, false, viewPart);
+                float                   left = m_axisX.mtyav(m_dXMin, false, viewPart);
+                float                   right = m_axisX.mtyav(m_dXMax, false, viewPart);
                 float                   bottom = m_axisY.ValueToCoordNonDPI(m_dYMin);
                 float                   top = m_axisY.ValueToCoordNonDPI(m_dYMax);
 
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_axisY.CoordToValue(top - m_iCursoredRow * m_fCursoredCellHeight, out y);
                 }
 
-                ptScreen.X = m_axisX.ValueToCoordNonDPI(x, false, null);
+                ptScreen.X = m_axisX.mtyav(x, false, null);
                 ptScreen.Y = m_axisY.ValueToCoordNonDPI(y);
 
                 if(dataCursor.m_bSnapToNearestDataPoint)

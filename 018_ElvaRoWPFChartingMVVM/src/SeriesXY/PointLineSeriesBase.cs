@@ -1251,7 +1251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		internal void CleanAffectedNeighbours(AxisX axis, double value)
 		{
-			float x = axis.ValueToCoordNonDPI(value, false, null);
+			float x = axis.mtyav(value, false, null);
 			if (m_listBlocksFirstSheet != null && 0 < m_listBlocksFirstSheet.Count)
 			{
 				int ix = m_listBlocksFirstSheet.Count - 1;

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (xMax < x)
 					break;
 				StockSeriesData data = m_aDataPoints[i];
-				float xCoord = m_axisX.ValueToCoordNonDPI(x);
+				float xCoord = m_axisX.mtyav(x);
 				float openCoord = m_axisY.ValueToCoordNonDPI(data.Open);
 				float closeCoord = m_axisY.ValueToCoordNonDPI(data.Close);
 				StockSeriesPointCoordinates c = new StockSeriesPointCoordinates();

@@ -148,8 +148,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.SetColor( ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color );
-			ChartTools.SetColor( ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient );
+			ChartTools.SetColorAndUpdateColorRD( ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color );
+			ChartTools.SetColorAndUpdateColorRD( ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal virtual void anbcg()
 		{
 			if ( m_fillGraph != null && m_fillGraph.m_bitmapFill != null )
-				m_fillGraph.m_bitmapFill.DisposeTexture();
+				m_fillGraph.m_bitmapFill.FreeResources();
 		}
 	}
 }

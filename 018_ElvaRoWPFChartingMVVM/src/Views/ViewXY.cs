@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
@@ -41,6 +42,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             internal List<BatchTextDrawItem> m_listPolygonSeriesTitles = new List<BatchTextDrawItem>(50);
             SeriesBaseXY m_seriesDragged;
             Stack<List<RangeChangeInfo>> m_stackOfZoomAxisRanges = new Stack<List<RangeChangeInfo>>(10);
+            PointFloat m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, m_pnTouchStart1AxisY, m_pnTouchStart2AxisY;
+            bool m_bXAxisZoomInitialized, m_bYAxisZoomInitialized;
             internal AxisX m_zoomedXAxis;
             internal AxisY m_zoomedYAxis;
             ViewXY.ZoomingInfo m_zoomingInfo;
@@ -97,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             /// </summary>
             private void UnlockChartIfLockedByThisView()
             {
-                if (m_chart.IsValidRef(this.m_chart, false))
+                if (m_chart.IsValidRef(false))
                 {
                     if (m_bAllowRenderingAfterZoomEvent)
                     {
@@ -124,9 +127,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 // Axes under the gesture are only looked up before any anchor has been set, so the
                 // same axes stay targeted for the rest of the gesture.
-                if (!analg && !analh)
+                if (!m_bXAxisZoomInitialized && !m_bYAxisZoomInitialized)
                 {
-                    GetAxesFromScreenCoordinates(start, end, ref anale, ref analf);
+                    GetAxesFromScreenCoordinates(start, end, ref m_zoomedYAxis, ref m_zoomedXAxis);
                 }
 
                 List<AxisX> xAxisList = new List<AxisX>((m_listXAxes != null) ? m_listXAxes.Count : 0);
@@ -135,11 +138,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // A single X axis under the fingers is zoomed on its own. If only a Y axis was
                 // hit, no X axes are zoomed; if neither was hit, every zoom-enabled X axis is
                 // used.
-                if (analf != null)
+                if (m_zoomedXAxis != null)
                 {
-                    xAxisList.Add(analf);
+                    xAxisList.Add(m_zoomedXAxis);
                 }
-                else if (anale == null)
+                else if (m_zoomedYAxis == null)
                 {
                     IList<AxisX> xAxes = m_listXAxes;
                     foreach (AxisX xAxis in xAxes ?? Array.Empty<AxisX>())
@@ -152,11 +155,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 yAxisList = new List<AxisY>(m_listYAxes.Count);
                 {
-                    if (anale != null)
+                    if (m_zoomedYAxis != null)
                     {
-                        yAxisList.Add(anale);
+                        yAxisList.Add(m_zoomedYAxis);
                     }
-                    else if (analf == null)
+                    else if (m_zoomedXAxis == null)
                     {
                         IList<AxisY> yAxes = m_listYAxes;
                         foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
@@ -171,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // When no specific axis was hit, both touch points must lie over the graph
                     // area. The points are divided by the DPI scale to turn device pixels back
                     // into view coordinates.
-                    if (analf == null && anale == null)
+                    if (m_zoomedXAxis == null && m_zoomedYAxis == null)
                     {
                         if (!this.IsPositionOverGraphArea((int)(start.X / m_chart.m_fDPIXCoeff), (int)(start.Y / m_chart.m_fDPIYCoeff)) ||
                             !this.IsPositionOverGraphArea((int)(end.X / m_chart.m_fDPIXCoeff), (int)(end.Y / m_chart.m_fDPIYCoeff)))
@@ -203,19 +206,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_bAllowRenderingAfterZoomEvent = true;
                     if (zoomDirection == MultiTouchZoomDirection.XAxis)
                     {
-                        if (!analg)
+                        if (!m_bXAxisZoomInitialized)
                         {
                             this.SetAnchoringPointsX(ref start, ref end, xAxisList);
                         }
 
                         foreach (AxisX xAxis in xAxisList)
                         {
-                            xAxis.OnPointSelected(anala, analb, start, end);
+                            xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                         }
                     }
                     else if (zoomDirection == MultiTouchZoomDirection.YAxis)
                     {
-                        if (!analh)
+                        if (!m_bYAxisZoomInitialized)
                         {
                             this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                         }
@@ -223,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         IList<AxisY> yAxes = yAxisList;
                         foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                         {
-                            yAxis.OnPointSelected(analc, anald, start, end);
+                            yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                         }
                     }
                     else if (zoomDirection == MultiTouchZoomDirection.Free)
@@ -233,17 +236,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         // selection reset so they keep their range.
                         if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                         {
-                            if (!analg)
+                            if (!m_bXAxisZoomInitialized)
                             {
                                 this.SetAnchoringPointsX(ref start, ref end, xAxisList);
                             }
 
                             foreach (AxisX xAxis in xAxisList)
                             {
-                                xAxis.OnPointSelected(anala, analb, start, end);
+                                xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                             }
 
-                            if (!analh)
+                            if (!m_bYAxisZoomInitialized)
                             {
                                 this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                             }
@@ -258,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                         yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
                                         if (top <= y && y <= top + height)
                                         {
-                                            yAxis.OnPointSelected(analc, anald, start, end);
+                                            yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                                         }
                                         else
                                         {
@@ -272,25 +275,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         }
                         else
                         {
-                            if (!analg)
+                            if (!m_bXAxisZoomInitialized)
                             {
                                 this.SetAnchoringPointsX(ref start, ref end, xAxisList);
                             }
 
-                            if (!analh)
+                            if (!m_bYAxisZoomInitialized)
                             {
                                 this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                             }
 
                             foreach (AxisX xAxis in xAxisList)
                             {
-                                xAxis.OnPointSelected(anala, analb, start, end);
+                                xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                             }
 
                             IList<AxisY> yAxes = yAxisList;
                             foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                             {
-                                yAxis.OnPointSelected(analc, anald, start, end);
+                                yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                             }
                         }
                     }
@@ -311,14 +314,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         if (Math.Abs(aspectFactor) < zoomRailAngle || Math.Abs(aspectFactor - 180) < zoomRailAngle || Math.Abs(aspectFactor - 360) < zoomRailAngle)
                         {
                             // zoom X
-                            if (!analg)
+                            if (!m_bXAxisZoomInitialized)
                             {
                                 this.SetAnchoringPointsX(ref start, ref end, xAxisList);
                             }
 
                             foreach (AxisX xAxis in xAxisList)
                             {
-                                xAxis.OnPointSelected(anala, analb, start, end);
+                                xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                             }
                         }
                         else if (Math.Abs(aspectFactor - 90) < zoomRailAngle || Math.Abs(aspectFactor - 270) < zoomRailAngle)
@@ -326,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             // zoom Y
                             if (m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
                             {
-                                if (!analh)
+                                if (!m_bYAxisZoomInitialized)
                                 {
                                     this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                                 }
@@ -334,12 +337,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                 IList<AxisY> yAxes = yAxisList;
                                 foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                                 {
-                                    yAxis.OnPointSelected(analc, anald, start, end);
+                                    yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                                 }
                             }
                             else
                             {
-                                if (!analh)
+                                if (!m_bYAxisZoomInitialized)
                                 {
                                     this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                                 }
@@ -354,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
                                             if (top <= y && y <= top + height)
                                             {
-                                                yAxis.OnPointSelected(analc, anald, start, end);
+                                                yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                                             }
                                             else
                                             {
@@ -371,17 +374,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         {
                             if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                             {
-                                if (!analg)
+                                if (!m_bXAxisZoomInitialized)
                                 {
                                     this.SetAnchoringPointsX(ref start, ref end, xAxisList);
                                 }
 
                                 foreach (AxisX xAxis in xAxisList)
                                 {
-                                    xAxis.OnPointSelected(anala, analb, start, end);
+                                    xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                                 }
 
-                                if (!analh)
+                                if (!m_bYAxisZoomInitialized)
                                 {
                                     this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                                 }
@@ -396,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
                                             if (top <= y && y <= top + height)
                                             {
-                                                yAxis.OnPointSelected(analc, anald, start, end);
+                                                yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                                             }
                                             else
                                             {
@@ -410,25 +413,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             }
                             else
                             {
-                                if (!analg)
+                                if (!m_bXAxisZoomInitialized)
                                 {
                                     this.SetAnchoringPointsX(ref start, ref end, xAxisList);
                                 }
 
-                                if (!analh)
+                                if (!m_bYAxisZoomInitialized)
                                 {
                                     this.SetAnchoringPointsY(ref start, ref end, yAxisList);
                                 }
 
                                 foreach (AxisX xAxis in xAxisList)
                                 {
-                                    xAxis.OnPointSelected(anala, analb, start, end);
+                                    xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                                 }
 
                                 IList<AxisY> yAxes = yAxisList;
                                 foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                                 {
-                                    yAxis.OnPointSelected(analc, anald, start, end);
+                                    yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
                                 }
                             }
                         }
@@ -521,9 +524,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             /// </summary>
             private void SetAnchoringPointsX(ref PointFloat start, ref PointFloat end, List<AxisX> xAxes)
             {
-                analg = true;
-                anala = start;
-                analb = end;
+                m_bXAxisZoomInitialized = true;
+                m_pnTouchStart1AxisX = start;
+                m_pnTouchStart2AxisX = end;
                 foreach (AxisX xAxis in xAxes)
                 {
                     xAxis.UpdateAnchorPoints(start, end);
@@ -532,9 +535,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             private void SetAnchoringPointsY(ref PointFloat start, ref PointFloat end, List<AxisY> yAxes)
             {
-                analh = true;
-                analc = start;
-                anald = end;
+                m_bYAxisZoomInitialized = true;
+                m_pnTouchStart1AxisY = start;
+                m_pnTouchStart2AxisY = end;
                 IList<AxisY> yAxes2 = yAxes;
                 foreach (AxisY yAxis in yAxes2 ?? Array.Empty<AxisY>())
                 {
@@ -557,8 +560,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                     // Clears the anchored flags, so the next gesture looks up its axes and anchor
                     // points again.
-                    analg = false;
-                    analh = false;
+                    m_bXAxisZoomInitialized = false;
+                    m_bYAxisZoomInitialized = false;
                 }
             }
 
@@ -931,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
             {
                 // Releases the chart lock if this thread can take it, so the zoom below can run.
-                if (m_chart.IsValidRef(this.m_chart, false))
+                if (m_chart.IsValidRef(false))
                 {
                     this.m_chart.BeginUpdateInternal();
                 }

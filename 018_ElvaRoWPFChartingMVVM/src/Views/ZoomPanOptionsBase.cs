@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (m_zoomRectFill != null) { m_zoomRectFill.Dispose(); }
 			m_zoomRectFill = new Fill(this);
-			ChartTools.SetColor(ref m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomRectFill.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomRectFill.m_color);
 			m_zoomRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.Dispose(); }
 			m_zoomOutRectFill = new Fill(this);
-			ChartTools.SetColor(ref m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomOutRectFill.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomOutRectFill.m_color);
 			m_zoomOutRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		/// <summary>

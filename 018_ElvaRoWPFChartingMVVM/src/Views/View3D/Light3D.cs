@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                   // SetColorUI takes both fields by reference, so the WPF colour and the ColorRD
                   // colour change together. The early-return test above only looks at the WPF
                   // colour.
-                  ChartTools.SetColorUI(ref t.m_ambientColorUI,v,ref t.m_ARGBamb);            
+                  ChartTools.SetColorAndUpdateColorRD(ref t.m_ambientColorUI,v,ref t.m_ARGBamb);            
                   t.InvalidateInt(InvalidateChartFlags.Default, null); ;
               }));
 
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                   Light3D t = (target as Light3D);
                   Color v = (Color)e.NewValue;
                   if (t.m_diffuseColorUI == v) return;
-                  ChartTools.SetColorUI(ref t.m_diffuseColorUI, v, ref t.m_ARGBdiff);            
+                  ChartTools.SetColorAndUpdateColorRD(ref t.m_diffuseColorUI, v, ref t.m_ARGBdiff);            
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
               }));
 
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                   Light3D t = (target as Light3D);
                   Color v = (Color)e.NewValue;
                   if (t.m_specularColorUI == v) return;
-                  ChartTools.SetColorUI(ref t.m_specularColorUI, v, ref t.m_ARGBspec);
+                  ChartTools.SetColorAndUpdateColorRD(ref t.m_specularColorUI, v, ref t.m_ARGBspec);
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
               }));
 

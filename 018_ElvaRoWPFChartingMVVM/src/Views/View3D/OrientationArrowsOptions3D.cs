@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
+            ChartTools.SetColorAndUpdateColorRD(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
             val.InvalidateChart();
         }
         /// <summary>
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
+            ChartTools.SetColorAndUpdateColorRD(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
             val.InvalidateChart();
         }
         /// <summary>
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
+            ChartTools.SetColorAndUpdateColorRD(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
             val.InvalidateChart();
         }
         /// <summary>

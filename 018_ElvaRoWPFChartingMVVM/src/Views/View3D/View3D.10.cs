@@ -32,6 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 	    int m_iWaterfallSeriesCount = 0;
 	    System.Collections.Generic.List<UserInteractiveObjectHitInfo3D> m_listNearestMousedObjects;
 	    internal System.Collections.Generic.List<WallBase> m_listWallsSorted = new System.Collections.Generic.List<WallBase>();
+	    internal System.Collections.Generic.List<WallBase> m_listWalls = new System.Collections.Generic.List<WallBase>();
 	    PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 	    PointDouble3D m_movePointStart;
 	    SharpDX.Plane m_planeOnMovePointLast;

@@ -559,17 +559,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // the cursor for the chart. All other items fall back to the base handling.
             if ((UserInteractiveObject)item is Axis3DBase axis)
             {
-                axis.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, global::InteractionMode.Default);
+                axis.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
-                if (axis.m_interactionState != UserInteractiveObject.Arrow && LightningChart.Item == null)
+                if (axis.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_mousedObject.Item == null)
                 {
-                    LightningChart.Item = item;
+                    m_mousedObject.Item = item;
 
                     // The previously current object is returned to idle before the newly claimed
                     // one replaces it.
                     if (this.m_activeMousedObject != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(this.m_activeMousedObject);
+                        SetInteractiveObjectToIdle(this.m_activeMousedObject);
                     }
                     this.m_activeMousedObject = item;
 
@@ -582,15 +582,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if ((UserInteractiveObject)item is Rectangle3D rect)
             {
-                rect.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, global::InteractionMode.Default);
+                rect.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
-                if (rect.m_interactionState != UserInteractiveObject.Arrow && LightningChart.Item == null)
+                if (rect.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_mousedObject.Item == null)
                 {
-                    LightningChart.Item = item;
+                    m_mousedObject.Item = item;
 
                     if (this.m_activeMousedObject != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(this.m_activeMousedObject);
+                        SetInteractiveObjectToIdle(this.m_activeMousedObject);
                     }
                     this.m_activeMousedObject = item;
 
@@ -603,15 +603,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if ((UserInteractiveObject)item is Polygon3D polygon)
             {
-                polygon.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, global::InteractionMode.Default);
+                polygon.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
-                if (polygon.m_interactionState != UserInteractiveObject.Arrow && LightningChart.Item == null)
+                if (polygon.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_mousedObject.Item == null)
                 {
-                    LightningChart.Item = item;
+                    m_mousedObject.Item = item;
 
                     if (this.m_activeMousedObject != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(this.m_activeMousedObject);
+                        SetInteractiveObjectToIdle(this.m_activeMousedObject);
                     }
                     this.m_activeMousedObject = item;
 
@@ -639,13 +639,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             var listSeries = GetAll3DSeries();
 
-            if (m_castedRays == null)
+            if (m_listNearestMousedObjects == null)
             {
-                m_castedRays = new List<SerializedDeviceRay3D>(10);
+                m_listNearestMousedObjects = new List<UserInteractiveObjectHitInfo3D>(10);
             }
             else
             {
-                m_castedRays.Clear();
+                m_listNearestMousedObjects.Clear();
             }
 
             Double2 mouse = m_chart.m_d2UserInteractiveDeviceEventCoord;
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (model.m_bVisible && model.CalculateRayCast(x, y, deviceRay, out distance) && model.m_bUserInteraction)
                     {
                         var newCast = CreateNewCast(eventArgs, distance, model);
-                        m_castedRays.Add(newCast);
+                        m_listNearestMousedObjects.Add(newCast);
                     }
                 }
             }
@@ -677,12 +677,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (model.m_bVisible && model.CalculateRayCast(x, y, deviceRay, out distance))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, model);
-                        m_castedRays.Add(newCast);
+                        m_listNearestMousedObjects.Add(newCast);
                     }
                 }
             }
 
-            HandleSeriesRayCastings(listSeries, m_castedRays, x, y, deviceRay, eventArgs);
+            HandleSeriesRayCastings(listSeries, m_listNearestMousedObjects, x, y, deviceRay, eventArgs);
 
             foreach (var wall in GetWalls())
             {
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (wall.m_bVisible && wall.CalculateRayCast(x, y, deviceRay, out distance) && !wall.IsCameraBelowPlane(m_camera.m_vLocation))
                 {
                     var newCast = CreateNewCast(eventArgs, distance, wall);
-                    m_castedRays.Add(newCast);
+                    m_listNearestMousedObjects.Add(newCast);
                 }
             }
 
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (axis.CalculateRayCast(x, y, deviceRay, out distance, out hitAxisSegment) || axis.OnRectAreaTest(deviceRay, out distance))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, axis);
-                        m_castedRays.Add(newCast);
+                        m_listNearestMousedObjects.Add(newCast);
                     }
                 }
             }
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (rect.m_bVisible && rect.CalculateRayCast(x, y, deviceRay, out distance))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, rect);
-                        m_castedRays.Add(newCast);
+                        m_listNearestMousedObjects.Add(newCast);
                     }
                 }
             }
@@ -731,19 +731,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (polygon.m_bVisible && polygon.CalculateRayCast(x, y, deviceRay, out distance, out aboveWhichPoint))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, polygon);
-                        m_castedRays.Add(newCast);
+                        m_listNearestMousedObjects.Add(newCast);
                     }
                 }
             }
 
-            Comparison<SerializedDeviceRay3D> comparison = new(ComparisonOfCastedRays);
+            Comparison<UserInteractiveObjectHitInfo3D> comparison = new(ComparisonOfCastedRays);
             // Sorting puts the nearest hit first. List.Sort is not stable, so the order of hits at
             // exactly equal distances is not defined.
-            m_castedRays.Sort(comparison);
+            m_listNearestMousedObjects.Sort(comparison);
 
-            if (m_castedRays.Count > 0)
+            if (m_listNearestMousedObjects.Count > 0)
             {
-                retVal = m_castedRays[0].m_castedObject;
+                retVal = m_listNearestMousedObjects[0].UserInteractiveObject;
             }
             else
             {
@@ -754,35 +754,46 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
         /// <summary>
-        /// The series are ray-cast in parallel and all add to the same hit list. The one lock
-        /// object, created anew on each call, is handed to every series for that purpose.
+        /// Adds one hit entry for each visible series under the pointer (016 View3D.6
+        /// UpdateListWithNearestSeries; SeriesBase3D here has no HandleRayCasting).
         /// </summary>
-        internal void HandleSeriesRayCastings(List<SeriesBase3D> listSeries, List<SerializedDeviceRay3D> castedRays, int x, int y, Ray deviceRay, UserInteractiveDeviceEventArgs eventArgs)
+        internal void HandleSeriesRayCastings(List<SeriesBase3D> listSeries, List<UserInteractiveObjectHitInfo3D> castedRays, int x, int y, Ray deviceRay, UserInteractiveDeviceEventArgs eventArgs)
         {
             object lockRef = new();
-            Parallel.ForEach(listSeries, global::ParallelSettings.Options, series => series.HandleRayCasting(x, y, deviceRay, eventArgs, castedRays, lockRef));
+            foreach (SeriesBase3D series in listSeries)
+            {
+                float distance = float.MaxValue;
+                if (series.m_bVisible && series.IsPositionOver(x, y, deviceRay, out distance, false))
+                {
+                    var newCast = CreateNewCast(eventArgs, distance, series);
+                    lock (lockRef)
+                    {
+                        castedRays.Add(newCast);
+                    }
+                }
+            }
         }
 
-        internal static SerializedDeviceRay3D CreateNewCast(UserInteractiveDeviceEventArgs eventArgs, float rayDistance, object hitObject)
+        internal static UserInteractiveObjectHitInfo3D CreateNewCast(UserInteractiveDeviceEventArgs eventArgs, float rayDistance, object hitObject)
         {
-            return new SerializedDeviceRay3D()
+            return new UserInteractiveObjectHitInfo3D()
             {
-                m_castedObject = hitObject,
-                m_rayDistance = rayDistance,
-                m_eButtonsState = eventArgs.ButtonsState,
+                UserInteractiveObject = hitObject,
+                HitDistance = rayDistance,
+                ButtonStates = eventArgs.ButtonsState,
             };
         }
 
         /// <summary>
         /// Orders hits by ascending ray distance. Equal distances compare as 0.
         /// </summary>
-        internal static int ComparisonOfCastedRays(SerializedDeviceRay3D lhs, SerializedDeviceRay3D rhs)
+        internal static int ComparisonOfCastedRays(UserInteractiveObjectHitInfo3D lhs, UserInteractiveObjectHitInfo3D rhs)
         {
-            if (lhs.m_rayDistance < rhs.m_rayDistance)
+            if (lhs.HitDistance < rhs.HitDistance)
             {
                 return -1;
             }
-            else if (lhs.m_rayDistance == rhs.m_rayDistance)
+            else if (lhs.HitDistance == rhs.HitDistance)
             {
                 return 0;
             }

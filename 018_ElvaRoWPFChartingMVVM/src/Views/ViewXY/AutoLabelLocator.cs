@@ -1592,10 +1592,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					int iPoint = 0;
 					for (int iBin = iFirstBin; iBin <= iLastBin; iBin++)
 					{
-						aPoints[iPoint].X = series.m_axisX.ValueToCoordNonDPI(series.m_aBinPoints[iBin, 0], false, null);
+						aPoints[iPoint].X = series.m_axisX.mtyav(series.m_aBinPoints[iBin, 0], false, null);
 						aPoints[iPoint].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aBinPoints[iBin, 1]);
 						iPoint++;
-						aPoints[iPoint].X = series.m_axisX.ValueToCoordNonDPI(series.m_aBinPoints[iBin, 2], false, null);
+						aPoints[iPoint].X = series.m_axisX.mtyav(series.m_aBinPoints[iBin, 2], false, null);
 						aPoints[iPoint].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aBinPoints[iBin, 3]);
 						iPoint++;
 					}
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				int iSampleIndex = series.m_aSampleIndex[iFirst];
 				for (int iIndex = iFirst; iIndex <= iLast; iIndex++)
 				{
-					aPoints[iPoint].X = series.m_axisX.ValueToCoordNonDPI(series.GetSeriesXFromIndex(iIndex), false, null);
+					aPoints[iPoint].X = series.m_axisX.mtyav(series.GetSeriesXFromIndex(iIndex), false, null);
 					double dY;
 					if (series.GetYValueAtIndex(iIndex, ref iSeekIndex, ref iSampleIndex, out dY) == false)
 						break;

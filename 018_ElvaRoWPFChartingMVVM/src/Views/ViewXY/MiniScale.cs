@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_labelX = new MiniScaleTitle(this);
 
             // Init default values.
-            ChartTools.SetColor(ref this.m_labelX.m_color, ColorRD.DarkCyan, ref this.m_labelX.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_labelX.m_color, ColorRD.DarkCyan, ref this.m_labelX.m_colorUI);
 
             // The X label is aligned Far and the Y label Center, both 5 units from their line. The
             // fields and the dependency properties below are given the same values so they agree
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_labelY = new MiniScaleTitle(this);
 
             // Init default values.
-            ChartTools.SetColor(ref this.m_labelY.m_color, ColorRD.DarkCyan, ref this.m_labelY.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_labelY.m_color, ColorRD.DarkCyan, ref this.m_labelY.m_colorUI);
 
             this.m_labelY.m_enumAlign = Alignment.Center;
             this.m_labelY.m_iDistance = 5;

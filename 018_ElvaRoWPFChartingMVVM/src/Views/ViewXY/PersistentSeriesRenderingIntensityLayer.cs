@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // as in the other layer type. The texture is created lazily at the chart's outer image
             // size, and an existing texture is reused at its current size.
             ViewXY ownerView = m_ownerViewXY;
-            if (ownerView != null && m_chart.IsValidRef(ownerView.m_chart, false))
+            if (ownerView != null && ownerView.m_chart.IsValidRef(false))
             {
                 LightningChart chart = ownerView.m_chart;
                 if (chart.m_rd != null)
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // Without D3D support there is nothing to clear into, so any offscreen
                         // texture is released instead.
-                        m_chart.DisposeTexture(m_chart, ref m_iOffscreenTexture);
+                        m_chart.DisposeTexture(ref m_iOffscreenTexture);
                     }
                 }
 
@@ -557,11 +557,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             base.HandleDeviceClosing();
             if (0 <= m_integrationTexture)
             {
-                m_chart.DisposeTexture(m_chart, ref m_integrationTexture);
+                m_chart.DisposeTexture(ref m_integrationTexture);
             }
             if (0 <= m_backbufferTextureForRendering)
             {
-                m_chart.DisposeTexture(m_chart, ref m_backbufferTextureForRendering);
+                m_chart.DisposeTexture(ref m_backbufferTextureForRendering);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -51,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <param name="color"></param>
 		public void Clear(System.Windows.Media.Color color)
 		{
-			UpdateRenderInfoWithClearcolor(color.ToColorRD());
+			UpdateRenderInfoWithClearcolor(ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(color));
 		}
 
 		internal override void HandleDeviceClosing()
@@ -60,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Also releases m_oldTexture, if one is still held.
             if (0 <= m_oldTexture)
             {
-                m_chart.DisposeTexture(m_chart, ref m_oldTexture);
+                m_chart.DisposeTexture(ref m_oldTexture);
             }
         }
 
@@ -93,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return;
             }
 
-            if (0 <= m_iOffscreenTexture && !(null == m_ownerViewXY) && m_chart.IsValidRef(m_ownerViewXY.m_chart, false) && null != m_ownerViewXY.m_chart.m_rd)
+            if (0 <= m_iOffscreenTexture && !(null == m_ownerViewXY) && m_ownerViewXY.m_chart.IsValidRef(false) && null != m_ownerViewXY.m_chart.m_rd)
 			{
                 // m_iOffscreenTexture is set to -1 before _CreateLowLevelData, so that call
                 // creates a new texture instead of releasing the old one. The old one is released
@@ -102,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				m_iOffscreenTexture = -1;
                 m_bAlphaMultiplyPending = true;
                 _CreateLowLevelData();
-                m_chart.DisposeTexture(m_chart, ref m_oldTexture);
+                m_chart.DisposeTexture(ref m_oldTexture);
                 m_fAlphaFactor = 1;
 
 			}

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -110,10 +111,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
             if (0 <= m_iOffscreenTexture)
             {
-                m_chart.DisposeTexture(m_chart, ref m_iOffscreenTexture);
+                m_chart.DisposeTexture(ref m_iOffscreenTexture);
             }
 
-			if(m_chart.IsValidRef(m_chart, false))
+			if(m_chart.IsValidRef(false))
 			{
 				m_iWidth = m_chart.m_iClientSizeW;
 				m_iHeight = m_chart.m_iClientSizeH;
@@ -137,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Only pulls a driver handle when a texture exists and the chart has a rendering
             // engine.
-            if (0 <= m_iOffscreenTexture && m_chart.IsValidRef(m_chart, false) && null != m_chart.m_rd)
+            if (0 <= m_iOffscreenTexture && m_chart.IsValidRef(false) && null != m_chart.m_rd)
             {
                 m_renderTextureHandleCreatedByDriver = m_chart.m_rd.PullTexture(m_iOffscreenTexture);
             }
@@ -191,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 								m_bTextureRecreatingCloneFromOldTexture = true;
 								_CreateLowLevelData();
 							
-								m_chart.DisposeTexture(m_chart, ref psrl.m_oldTexture);
+								m_chart.DisposeTexture(ref psrl.m_oldTexture);
 							}
                         }
                     }
@@ -245,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// </summary>
         internal void RequestRendering()
         {
-            if (m_chart.IsValidRef(m_chart, false))
+            if (m_chart.IsValidRef(false))
             {
                 m_chart.RequestRendering();
             }
@@ -258,11 +259,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // driver texture handle is dropped with them.
             if (0 <= m_iOffscreenTexture)
             {
-                m_chart.DisposeTexture(m_chart, ref m_iOffscreenTexture);
+                m_chart.DisposeTexture(ref m_iOffscreenTexture);
             }
             if (0 <= m_iOffscreenTextureRow)
             {
-                m_chart.DisposeTexture(m_chart, ref m_iOffscreenTextureRow);
+                m_chart.DisposeTexture(ref m_iOffscreenTextureRow);
             }
             m_renderTextureHandleCreatedByDriver = null;
         }

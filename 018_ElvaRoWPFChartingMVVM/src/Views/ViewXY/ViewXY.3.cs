@@ -60,17 +60,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (bStateNeverUsed)
                 {
-                    m_interactionObjectLastState = bandItemWithHiglightContent;
+                    m_mousedObject.Item = bandItemWithHiglightContent;
                     bStateNeverUsed = false;
                 }
                 else
                 {
-                    if (m_interactionObjectLastState != bandItemWithHiglightContent)
+                    if (m_mousedObject.Item != bandItemWithHiglightContent)
                     {
-                        if (m_interactionObjectLastState is SeriesBaseXY)
+                        if (m_mousedObject.Item is SeriesBaseXY)
                         {
-                            SetInteractiveObjectToIdle(m_interactionObjectLastState as SeriesBaseXY);
-                            m_interactionObjectLastState = bandItemWithHiglightContent;
+                            SetInteractiveObjectToIdle(m_mousedObject.Item as SeriesBaseXY);
+                            m_mousedObject.Item = bandItemWithHiglightContent;
                         }
                         else
                         {
@@ -95,17 +95,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (bStateNeverUsed)
                 {
-                    m_interactionObjectLastState = firstSerie;
+                    m_mousedObject.Item = firstSerie;
                     bStateNeverUsed = false;
                 }
                 else
                 {
-                    if (m_interactionObjectLastState != firstSerie)
+                    if (m_mousedObject.Item != firstSerie)
                     {
-                        if (m_interactionObjectLastState is SeriesBaseXY)
+                        if (m_mousedObject.Item is SeriesBaseXY)
                         {
-                            SetInteractiveObjectToIdle(m_interactionObjectLastState as SeriesBaseXY);
-                            m_interactionObjectLastState = firstSerie;
+                            SetInteractiveObjectToIdle(m_mousedObject.Item as SeriesBaseXY);
+                            m_mousedObject.Item = firstSerie;
                         }
                         else
                         {
@@ -115,16 +115,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // focus and the series is idled. If it is dragging off the pointer, it
                             // is idled and the series takes over. In any other state it keeps the
                             // focus.
-                            if (m_interactionObjectLastState is UserInteractiveObject)
+                            if (m_mousedObject.Item is UserInteractiveObject)
                             {
-                                UserInteractiveObject objectLastState = m_interactionObjectLastState as UserInteractiveObject;
+                                UserInteractiveObject objectLastState = m_mousedObject.Item as UserInteractiveObject;
                                 if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                                 {
                                     if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                                     {
                                         m_prevMousedObject = null;
                                     }
-                                    m_interactionObjectLastState = firstSerie;
+                                    m_mousedObject.Item = firstSerie;
                                 }
                                 else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                                 {
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     else
                                     {
                                         SetInteractiveObjectToIdle(objectLastState);
-                                        m_interactionObjectLastState = firstSerie;
+                                        m_mousedObject.Item = firstSerie;
                                     }
                                 }
                                 else
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // No series reacted. An idle holder clears the pressed-on object on ButtonUp. A
                 // dragging holder that has left the pointer is idled. Otherwise the object the
                 // button went down on is idled unless it is the holder itself.
-                if (m_interactionObjectLastState is UserInteractiveObject)
+                if (m_mousedObject.Item is UserInteractiveObject)
                 {
-                    UserInteractiveObject objectLastState = m_interactionObjectLastState as UserInteractiveObject;
+                    UserInteractiveObject objectLastState = m_mousedObject.Item as UserInteractiveObject;
                     if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     {
                         if (eventType == UserInteractiveDeviceEventType.ButtonUp)
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             bool bButtonUpOverGraph = !m_bUserInteractiveDeviceIsOverGraph;
-            // Stays true until the first handler claims m_interactionObjectLastState. It is passed
+            // Stays true until the first handler claims m_mousedObject.Item. It is passed
             // by ref through every handler, so only the first object that reacts records itself as
             // holder and later ones are set back to idle.
             bool bStateNeverUsed = true;
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // An axis that already holds the focus counts as a reaction even if
                             // its own event handling returns false.
-                            if (m_interactionObjectLastState == axisItem)
+                            if (m_mousedObject.Item == axisItem)
                             {
                                 bInteractiveSomething = true;
                             }
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (bStateNeverUsed == false)
                                     SetInteractiveObjectToIdle(axisItem);
                                 else
-                                    m_interactionObjectLastState = axisItem;
+                                    m_mousedObject.Item = axisItem;
 
                                 bStateNeverUsed = false;
                                 bInteractiveSomething = true;
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
                                 m_seriesDragged.FreeDrawData(false);
                                 m_seriesDragged = null;
-                                m_interactionObjectLastState = axisItem;
+                                m_mousedObject.Item = axisItem;
                                 ExecuteDeviceButtonUpAnnotations(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
                                         ref bInteractiveSomething, iNbAnnotations, true, true);
                                 return true;
@@ -596,13 +596,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // When something else held the focus, that holder is set to idle and
                             // anakz is put into Release with Selected as its last rendered state.
                             // anakz then becomes the holder whether or not it was one already.
-                            if (m_interactionObjectLastState != null && m_interactionObjectLastState != m_seriesDragged)
+                            if (m_mousedObject.Item != null && m_mousedObject.Item != m_seriesDragged)
                             {
-                                SetInteractiveObjectToIdle(m_interactionObjectLastState as UserInteractiveObject);
+                                SetInteractiveObjectToIdle(m_mousedObject.Item as UserInteractiveObject);
                                 m_seriesDragged.m_enumPrevState = UserInteractiveObject.InteractionState.Selected;
                                 m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Release;
                             }
-                            m_interactionObjectLastState = m_seriesDragged;
+                            m_mousedObject.Item = m_seriesDragged;
 
                         }
                         else
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     HandleDeviceButtonUpActionZoom(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iX, iY,
                             bLimitedX, bIsLimitedX1, bLimitedY, bIsLimitedY1);
 
-                    SetInteractiveObjectToIdle(m_interactionObjectLastState as UserInteractiveObject);
+                    SetInteractiveObjectToIdle(m_mousedObject.Item as UserInteractiveObject);
 
                     bInteractiveSomething = true;
                 }

@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 else
                 {
                     AxisX xAxis1 = analn.amysn;
-                    float zeroCoord = xAxis1.ValueToCoordNonDPI(xAxis1.m_dZoomOrigin, false); // relative to the graph
+                    float zeroCoord = xAxis1.mtyav(xAxis1.m_dZoomOrigin, false); // relative to the graph
                     bool bDownIsBeforeOrigin = analn.anaru.X < zeroCoord;
                     // m_ZoomMouseUpLocation is overwritten with stopX further down, so here it
                     // still holds the stop point from the previous call. The rectangle is marked
@@ -218,24 +218,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // When the limit flag is set, X is confined between the left margin -
                             // 1 and the panel width - right margin - 1.
-                            ChartTools.NarrowRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, m_chart.m_iClientSizeW - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Horizontal:
                         // Horizontal zoom always spans the full graph height, so only X comes from
                         // the drag.
                         minY = m_iMarginTop + 1;
-                        maxY = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
+                        maxY = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
                         if (bRectangleZoomLimitInsideGraph)
                         {
-                            ChartTools.NarrowRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, m_chart.m_iClientSizeW - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Vertical:
                         // Vertical zoom always spans the full graph width, so only Y comes from
                         // the drag.
                         minX = m_iMarginLeft - 1;
-                        maxX = pnlGraphics.PixelWidth - m_iMarginRight - 1;
+                        maxX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
                         break;
                     case RectangleZoomMode.HorizontalAndVertical:
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 maxY = startY;
                                 minY = maxY - diff;
                             }
-                            ChartTools.NarrowRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, m_chart.m_iClientSizeW - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
                         break;
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // axis's segment when there is one. Example: PixelHeight 400 and margins 20
                     // and 30 give top 21 and height 348.
                     float graphTop = m_iMarginTop + 1;
-                    float graphHeight = pnlGraphics.PixelHeight - m_iMarginBottom - m_iMarginTop - 2;
+                    float graphHeight = m_chart.m_iClientSizeH - m_iMarginBottom - m_iMarginTop - 2;
                     if (mainAxisScaleY != null)
                     {
                         mainAxisScaleY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // the options ask to keep the rectangle inside the graph.
                 if (bRectangleZoomLimitInsideGraph)
                 {
-                    ChartTools.NarrowRange(m_iMarginTop + 1, pnlGraphics.PixelHeight - m_iMarginBottom - 1, ref minY, ref maxY);
+                    ChartTools.NarrowRange(m_iMarginTop + 1, m_chart.m_iClientSizeH - m_iMarginBottom - 1, ref minY, ref maxY);
                 }
             }
             else
@@ -367,8 +367,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            minX = (int)axisX.ValueToCoordNonDPI(axisX.m_dZoomOrigin - diff, false);
-            maxX = (int)axisX.ValueToCoordNonDPI(axisX.m_dZoomOrigin + diff, false);
+            minX = (int)axisX.mtyav(axisX.m_dZoomOrigin - diff, false);
+            maxX = (int)axisX.mtyav(axisX.m_dZoomOrigin + diff, false);
 
             // Sorting keeps minX <= maxX in pixels whatever direction GetCoord maps values.
             ChartTools.SortPair(minX, maxX, out minX, out maxX);
@@ -474,8 +474,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // Both dimensions are the graph's inner pixel size. Example: width 800
                         // with margins 50 and 30 gives 718, and height 500 with margins 20 and 40
                         // gives 438, so aspectRatio ≈ 1.639.
-                        double fRequiredDimension = pnlGraphics.PixelWidth - m_iMarginLeft - m_iMarginRight - 2;
-                        double fProvidedDimension = pnlGraphics.PixelHeight - m_iMarginTop - m_iMarginBottom - 2;
+                        double fRequiredDimension = m_chart.m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2;
+                        double fProvidedDimension = m_chart.m_iClientSizeH - m_iMarginTop - m_iMarginBottom - 2;
                         
                         // Precondition: both aspect-ratio indices are valid list positions. They
                         // are not checked here.
@@ -566,9 +566,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     startyForNextStopX = startY - yWayFrom_StartX;
                                     stopyForNextStopX = startY + yWayFrom_StartX;                    
                                 }
-                                if (pnlGraphics.PixelWidth - m_iMarginRight - 1 < nextStopForX)
+                                if (m_chart.m_iClientSizeW - m_iMarginRight - 1 < nextStopForX)
                                 {
-                                    nextStopForX = pnlGraphics.PixelWidth - m_iMarginRight - 1;
+                                    nextStopForX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
                                     int wayRigth = nextStopForX - startX;
                                     firstStartForX = startX - wayRigth;
                                     int yWayFrom_StartX = (int)(wayRigth / aspectRatio);
@@ -585,9 +585,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     firstStartForX = startX - xWayFrom_StartY;
                                     nextStopForX = startX + xWayFrom_StartY;
                                 }
-                                if (pnlGraphics.PixelHeight - m_iMarginBottom - 1 < stopyForNextStopX)
+                                if (m_chart.m_iClientSizeH - m_iMarginBottom - 1 < stopyForNextStopX)
                                 {
-                                    stopyForNextStopX = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
+                                    stopyForNextStopX = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
                                     int wayBottom = stopyForNextStopX - startY;
                                     startyForNextStopX = startY - wayBottom;
                                     int xWayFrom_StartY = (int)(wayBottom * aspectRatio);
@@ -648,9 +648,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         preFinalX = nextStopForX - firstStartForX;
                                     }
                                 }
-                                if (pnlGraphics.PixelWidth - m_iMarginRight - 1 < nextStopForX)
+                                if (m_chart.m_iClientSizeW - m_iMarginRight - 1 < nextStopForX)
                                 {
-                                    nextStopForX = pnlGraphics.PixelWidth - m_iMarginRight - 1;
+                                    nextStopForX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
                                     firstStartForX = startX;
                                     preFinalX = nextStopForX - firstStartForX;
                                     if (stopY < startY)
@@ -666,9 +666,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     }
                                     preFinalY = stopyForNextStopX - startyForNextStopX;
                                 }
-                                if (pnlGraphics.PixelHeight - m_iMarginBottom - 1 < stopyForNextStopX)
+                                if (m_chart.m_iClientSizeH - m_iMarginBottom - 1 < stopyForNextStopX)
                                 {
-                                    stopyForNextStopX = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
+                                    stopyForNextStopX = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
                                     if (startY < stopY)
                                     {
                                         startyForNextStopX = startY;
@@ -710,9 +710,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             bool bStopBeforeStart = false;
             int graphTop = m_iMarginTop + 1;
-            int graphBottom = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
+            int graphBottom = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
             int graphLeft = m_iMarginLeft + 1;
-            int graphRight = pnlGraphics.PixelWidth - m_iMarginRight - 1;
+            int graphRight = m_chart.m_iClientSizeW - m_iMarginRight - 1;
             AxisY foundYAxis = null;
 
             // Each mode sets all four outputs. Modes not listed fall back to a plain sort.
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 ChartTools.SortPair(startX, stopX, out minX, out maxX);
                 bStopBeforeStart = stopX <= startX;
                 minY = m_iMarginTop;
-                maxY = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
+                maxY = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
             {
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     maxY = minY;
                 }
                 minX = m_iMarginLeft;
-                maxX = pnlGraphics.PixelWidth - m_iMarginRight - 1;
+                maxX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin)
             {
@@ -954,8 +954,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Example: PixelWidth 800 and right margin 30 give the largest allowed x of 769.
-            int drawWidth = pnlGraphics.PixelWidth - m_iMarginRight;
-            int drawHeight = pnlGraphics.PixelHeight - m_iMarginBottom;
+            int drawWidth = m_chart.m_iClientSizeW - m_iMarginRight;
+            int drawHeight = m_chart.m_iClientSizeH - m_iMarginBottom;
             if (drawWidth - 1 < x)
             {
                 x = drawWidth - 1;

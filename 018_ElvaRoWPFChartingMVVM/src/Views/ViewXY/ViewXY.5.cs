@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool dropDenied = false;
             // Primary and secondary X axes.
             IList<AxisX> xAxes = m_listXAxes;
-            foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+            foreach (AxisX axisX in xAxes ?? Array.Empty<AxisX>())
             {
                 if (anabz != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // one of them, so that has to be known before the second loop starts changing
                 // ranges.
                 IList<AxisY> yAxes = m_listYAxes;
-                foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
+                foreach (AxisY axisY in yAxes ?? Array.Empty<AxisY>())
                 {
                     if (axisY.m_bVisible && axisY.m_bUserInteraction && axisY.IsPositionOver(x, y))
                     {
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
                 yAxes = m_listYAxes;
-                foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
+                foreach (AxisY axisY in yAxes ?? Array.Empty<AxisY>())
                 {
                     if (axisY.m_bVisible && axisY.m_bUserInteraction)
                     {
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 bool overXAxis = false;
                 // Axes horizontal.
                 IList<AxisX> xAxes = m_listXAxes;
-                foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+                foreach (AxisX axisX in xAxes ?? Array.Empty<AxisX>())
                 {
                     if (axisX.m_bVisible && axisX.m_bUserInteraction && axisX.IsPositionOver(x, y))
                     {
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
                 xAxes = m_listXAxes;
-                foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+                foreach (AxisX axisX in xAxes ?? Array.Empty<AxisX>())
                 {
                     if (axisX.m_bVisible && axisX.m_bUserInteraction)
                     {
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         private bool IsAnyAxisZoomingEnabled()
         {
             IList<AxisX> xAxes = m_listXAxes;
-            foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+            foreach (AxisX axisX in xAxes ?? Array.Empty<AxisX>())
             {
                 if (axisX.m_bZoomingEnabled == true)
                 {
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             IList<AxisY> yAxes = m_listYAxes;
-            foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
+            foreach (AxisY axisY in yAxes ?? Array.Empty<AxisY>())
             {
                 if (axisY.m_bZoomingEnabled == true)
                 {
@@ -855,48 +855,48 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 anank(x, y, storeStart);
             }
-            // When analf or anale is set, only those axes are collected, regardless of
+            // When m_zoomedXAxis or m_zoomedYAxis is set, only those axes are collected, regardless of
             // m_bPanningEnabled. aneyb and aneyc are not stored for them.
-            if (analf != null || anale != null)
+            if (m_zoomedXAxis != null || m_zoomedYAxis != null)
             {
-                if (analf != null)
+                if (m_zoomedXAxis != null)
                 {
                     if (storeStart)
                     {
-                        analf.anflk = analf.m_dMinimum;
-                        analf.anfll = analf.m_dMaximum;
-                        analf.m_iMouseDownX = x;
-                        analf.amzbw = y;
+                        m_zoomedXAxis.m_dPanStartMin = m_zoomedXAxis.m_dMinimum;
+                        m_zoomedXAxis.m_dPanStartMax = m_zoomedXAxis.m_dMaximum;
+                        m_zoomedXAxis.m_iMouseDownX = x;
+                        m_zoomedXAxis.m_iMouseDownY = y;
                     }
-                    xAxes.Add(analf);
+                    xAxes.Add(m_zoomedXAxis);
                 }
-                if (anale != null)
+                if (m_zoomedYAxis != null)
                 {
                     if (storeStart)
                     {
-                        anale.anflk = anale.m_dMinimum;
-                        anale.anfll = anale.m_dMaximum;
-                        anale.m_iMouseDownX = x;
-                        anale.amzbw = y;
+                        m_zoomedYAxis.m_dPanStartMin = m_zoomedYAxis.m_dMinimum;
+                        m_zoomedYAxis.m_dPanStartMax = m_zoomedYAxis.m_dMaximum;
+                        m_zoomedYAxis.m_iMouseDownX = x;
+                        m_zoomedYAxis.m_iMouseDownY = y;
                     }
-                    yAxes.Add(anale);
+                    yAxes.Add(m_zoomedYAxis);
                 }
                 return;
             }
             // Primary and secondary X axes.
             IList<AxisX> listXAxes = m_listXAxes;
-            foreach (AxisX axisX in listXAxes ?? global::tasph<AxisX>.amsyy)
+            foreach (AxisX axisX in listXAxes ?? Array.Empty<AxisX>())
             {
                 // Every axis gets its start interval recorded, but only panning-enabled axes are
                 // added to the lists.
                 if (storeStart)
                 {
-                    axisX.anflk = axisX.m_dMinimum;
-                    axisX.anfll = axisX.m_dMaximum;
+                    axisX.m_dPanStartMin = axisX.m_dMinimum;
+                    axisX.m_dPanStartMax = axisX.m_dMaximum;
                     axisX.m_dBeforePanMin = axisX.m_dMinimum;
                     axisX.m_dBeforePanMax = axisX.m_dMaximum;
                     axisX.m_iMouseDownX = x;
-                    axisX.amzbw = y;
+                    axisX.m_iMouseDownY = y;
                 }
                 if (axisX.m_bPanningEnabled)
                 {
@@ -904,16 +904,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             IList<AxisY> listYAxes = m_listYAxes;
-            foreach (AxisY axisY in listYAxes ?? global::tasph<AxisY>.amsyy)
+            foreach (AxisY axisY in listYAxes ?? Array.Empty<AxisY>())
             {
                 if (storeStart)
                 {
-                    axisY.anflk = axisY.m_dMinimum;
-                    axisY.anfll = axisY.m_dMaximum;
+                    axisY.m_dPanStartMin = axisY.m_dMinimum;
+                    axisY.m_dPanStartMax = axisY.m_dMaximum;
                     axisY.m_dBeforePanMin = axisY.m_dMinimum;
                     axisY.m_dBeforePanMax = axisY.m_dMaximum;
                     axisY.m_iMouseDownX = x;
-                    axisY.amzbw = y;
+                    axisY.m_iMouseDownY = y;
                 }
                 if (axisY.m_bPanningEnabled)
                 {

@@ -79,8 +79,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // The current range ends are converted to pixels, shifted by panX and
                             // converted back, so the whole visible span moves by the same pixel
                             // distance.
-                            float leftclamp = x_axis.ValueToCoord(x_axis.anflk, true);
-                            float rightclamp = x_axis.ValueToCoord(x_axis.anfll, true);
+                            float leftclamp = x_axis.ValueToCoord(x_axis.m_dPanStartMin, true);
+                            float rightclamp = x_axis.ValueToCoord(x_axis.m_dPanStartMax, true);
                             min = 0;
                             max = 0;
                             x_axis.CoordToValue((int)leftclamp + panX, out min, false, true);
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // The linear shift keeps the current span exactly; for example min 10,
                             // span 20 and an adjustment of 5 give the target 15 to 35.
                             Double adjust = this.anapi(y_axis, 0, panY, -1, -1d);
-                            Double min = y_axis.anflk;
+                            Double min = y_axis.m_dPanStartMin;
                             Double dif = y_axis.m_dMaximum - y_axis.m_dMinimum;
                             y_axis.m_dBeforePanMin = min + adjust;
                             y_axis.m_dBeforePanMax = min + adjust + dif;
@@ -171,8 +171,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             //are floored in the CoordWindowToValueWindow code (= there are known issues with the value range proportions and view location)...
                             //Note 2! the 'view location' issues are resolved by using the stored previous pixel diff between the original
                             //recorded coord and the current pixel coord, see rounding below...
-                            float mincoord = y_axis.ValueToCoord(y_axis.anflk, graphtopcoord, graphsize);
-                            float maxcoord = y_axis.ValueToCoord(y_axis.anfll, graphtopcoord, graphsize);
+                            float mincoord = y_axis.ValueToCoord(y_axis.m_dPanStartMin, graphtopcoord, graphsize);
+                            float maxcoord = y_axis.ValueToCoord(y_axis.m_dPanStartMax, graphtopcoord, graphsize);
                             //...first move upwards...
                             Double min = y_axis.anfcp(mincoord - panY, graphtopcoord, graphsize);
                             Double max = y_axis.anfcp(maxcoord - panY, graphtopcoord, graphsize);

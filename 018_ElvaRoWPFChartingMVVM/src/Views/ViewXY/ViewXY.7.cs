@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (bHorizontal)
                 {// Calculate new Start and End values for ZOOM
                     IList<AxisX> xAxes = m_listXAxes;
-                    foreach (AxisX axisX in xAxes ?? tasph<AxisX>.amsyy)
+                    foreach (AxisX axisX in xAxes ?? Array.Empty<AxisX>())
                     {
                         if (axisX.m_bZoomingEnabled)
                         {
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if ((m_listYAxes != null ? m_listYAxes.Count : 0) > 1)
                                 {
                                     IList<AxisY> yAxes = m_listYAxes;
-                                    foreach (AxisY axisY in yAxes ?? tasph<AxisY>.amsyy)
+                                    foreach (AxisY axisY in yAxes ?? Array.Empty<AxisY>())
                                     {
                                         if (axisY.m_bZoomingEnabled)
                                         {
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (point.Y >= top && point.Y <= info.SegmentBottoms[nSegment])
                             {
                                 IList<AxisY> segmentAxes = GetYAxesInSegment(nSegment);
-                                foreach (AxisY axisY in segmentAxes ?? tasph<AxisY>.amsyy)
+                                foreach (AxisY axisY in segmentAxes ?? Array.Empty<AxisY>())
                                 {
                                     if (axisY.m_bZoomingEnabled)
                                     {

@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // this loop.
             IList<AxisY> listYAxes = m_listYAxes;
 
-            foreach (AxisY axisY in listYAxes ?? tasph<AxisY>.amsyy)
+            foreach (AxisY axisY in listYAxes ?? Array.Empty<AxisY>())
             {
                 // The field is reset to 0 on every axis reached before its own hit test, so an
                 // axis tried here never keeps a value from an earlier press.
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             IList<AxisX> listXAxes = m_listXAxes;
 
-            foreach (AxisX axisX in listXAxes ?? tasph<AxisX>.amsyy)
+            foreach (AxisX axisX in listXAxes ?? Array.Empty<AxisX>())
             {
                 // The same reset applies to X axes, which are tried only after all Y axes.
                 axisX.anflp = 0;
@@ -761,11 +761,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // A null axis list is treated as empty, so the method is safe to call before any axes
             // exist.
-            foreach (AxisX axisX in this.m_listXAxes ?? tasph<AxisX>.amsyy)
+            foreach (AxisX axisX in this.m_listXAxes ?? Array.Empty<AxisX>())
             {
                 axisX.anank(this, iX, iY);
             }
-            foreach (AxisY axisY in this.m_listYAxes ?? tasph<AxisY>.amsyy)
+            foreach (AxisY axisY in this.m_listYAxes ?? Array.Empty<AxisY>())
             {
                 axisY.anank(this, iX, iY);
             }
@@ -777,15 +777,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal void StoreAxisRanges()
         {
-            foreach (AxisX axisX in this.m_listXAxes ?? tasph<AxisX>.amsyy)
+            foreach (AxisX axisX in this.m_listXAxes ?? Array.Empty<AxisX>())
             {
-                axisX.anflk = axisX.m_dMinimum;
-                axisX.anfll = axisX.m_dMaximum;
+                axisX.m_dPanStartMin = axisX.m_dMinimum;
+                axisX.m_dPanStartMax = axisX.m_dMaximum;
             }
-            foreach (AxisY axisY in this.m_listYAxes ?? tasph<AxisY>.amsyy)
+            foreach (AxisY axisY in this.m_listYAxes ?? Array.Empty<AxisY>())
             {
-                axisY.anflk = axisY.m_dMinimum;
-                axisY.anfll = axisY.m_dMaximum;
+                axisY.m_dPanStartMin = axisY.m_dMinimum;
+                axisY.m_dPanStartMax = axisY.m_dMaximum;
             }
         }
     }

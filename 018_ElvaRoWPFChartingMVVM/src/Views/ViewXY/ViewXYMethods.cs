@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
@@ -344,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // render so that it is recreated later.
             if (m_chart != null && m_map != null && m_map.m_surfaceGeometry >= 0)
             {
-                m_chart.DisposeTexture(m_chart, ref m_map.m_surfaceGeometry);
+                m_chart.DisposeTexture(ref m_map.m_surfaceGeometry);
             }
             // force the intensity grid series dirty
             if (m_listIntensityGridSeries != null &&
@@ -367,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
                 {
-                    annotation.m_fill.m_bitmapFill.DisposeTexture();
+                    annotation.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             // notify axis titles to re-acquire texture control id if necessary
@@ -376,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (axis.m_title != null && axis.m_title.m_fill != null 
                     && axis.m_title.m_fill.m_bitmapFill != null)
                 {
-                    axis.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    axis.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (AxisY axis in m_listYAxes ?? Array.Empty<AxisY>())
@@ -384,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (axis.m_title != null && axis.m_title.m_fill != null 
                     && axis.m_title.m_fill.m_bitmapFill != null)
                 {
-                    axis.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    axis.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             // notify bands background to re-acquire texture control id if necessary
@@ -392,12 +393,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (band.m_fill != null && band.m_fill.m_bitmapFill != null)
                 {
-                    band.m_fill.m_bitmapFill.DisposeTexture();
+                    band.m_fill.m_bitmapFill.FreeResources();
                 }
                 if (band.m_title != null && band.m_title.m_fill != null 
                     && band.m_title.m_fill.m_bitmapFill != null)
                 {
-                    band.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    band.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (ChartEventMarker marker in m_listChartEventMarkers ?? Array.Empty<ChartEventMarker>())
@@ -413,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (area.m_title != null && area.m_title.m_fill != null 
                     && area.m_title.m_fill.m_bitmapFill != null)
                 {
-                    area.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    area.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (BarSeries bar in m_listBarSeries ?? Array.Empty<BarSeries>())
@@ -421,12 +422,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // notify bar background to re-acquire texture control id if necessary
                 if (bar.m_fill != null && bar.m_fill.m_bitmapFill != null)
                 {
-                    bar.m_fill.m_bitmapFill.DisposeTexture();
+                    bar.m_fill.m_bitmapFill.FreeResources();
                 }
                 if (bar.m_title != null && bar.m_title.m_fill != null 
                     && bar.m_title.m_fill.m_bitmapFill != null)
                 {
-                    bar.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    bar.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (ConstantLine data in m_listConstantLineSeries ?? Array.Empty<ConstantLine>())
@@ -434,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (FreeformPointLineSeries data in m_listFreeformPointLineSeries ?? Array.Empty<FreeformPointLineSeries>())
@@ -442,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (HighLowSeries data in m_listHighLowSeries ?? Array.Empty<HighLowSeries>())
@@ -450,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (IntensityGridSeries data in m_listIntensityGridSeries ?? Array.Empty<IntensityGridSeries>())
@@ -458,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (IntensityMeshSeries data in m_listIntensityMeshSeries ?? Array.Empty<IntensityMeshSeries>())
@@ -466,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (LineCollection data in m_listLineCollections ?? Array.Empty<LineCollection>())
@@ -474,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (PointLineSeries data in m_listPointLineSeries ?? Array.Empty<PointLineSeries>())
@@ -482,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (PolygonSeries data in m_listPolygonSeries ?? Array.Empty<PolygonSeries>())
@@ -490,12 +491,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_fill != null && data.m_fill.m_bitmapFill != null)
                 {
                     // notify polygon background to re-acquire texture control id if necessary
-                    data.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_fill.m_bitmapFill.FreeResources();
                 }
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (SampleDataSeries data in m_listSampleDataSeries ?? Array.Empty<SampleDataSeries>())
@@ -503,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
             foreach (StockSeries data in m_listStockStickSeries ?? Array.Empty<StockSeries>())

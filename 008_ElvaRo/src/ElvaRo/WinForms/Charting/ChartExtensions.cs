@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static RectangleRD Normalized(this RectangleRD rect)
             {
-            MathRoutines.npnzc(ref rect);
+            MathRoutines.MakeRectPositive(ref rect);
             return rect;
             }
 
@@ -508,17 +508,17 @@ namespace ElvaRo.WinForms.Charting
 
         internal static List<RenderingDefinitions.PointFloat> GetIntersections(this RectangleRD rect, RenderingDefinitions.PointFloat point, double radius)
             {
-            return MathRoutines.npnya(point, radius, rect);
+            return MathRoutines.AlignedRectCircleIntersections(point, radius, rect);
             }
 
         internal static List<RenderingDefinitions.PointFloat> GetIntersections(this RectangleRD rect, RenderingDefinitions.PointFloat point, double first, double second, double third)
             {
-            return MathRoutines.npnxz(point, first, rect, second, third);
+            return MathRoutines.AlignedRectCircleIntersections(point, first, rect, second, third);
             }
 
         internal static List<RenderingDefinitions.PointFloat> GetIntersections(this RectangleRD rect, RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end)
             {
-            return MathRoutines.npnxy(rect, start, end);
+            return MathRoutines.AlignedRectLineIntersections(rect, start, end);
             }
 
         internal static RenderingDefinitions.PointFloat Nearest(this List<RenderingDefinitions.PointFloat> points, RenderingDefinitions.PointFloat target)
@@ -571,22 +571,22 @@ namespace ElvaRo.WinForms.Charting
 
         internal static double AngleDegrees(this Vector3 vector, Vector3 other)
             {
-            return Extensions.Extensions.RadToDeg(MathRoutines.npnzl(vector, other));
+            return Extensions.Extensions.RadToDeg(MathRoutines.AngleRadBetweenVectors(vector, other));
             }
 
         internal static double Angle(this Vector3 vector, Vector3 other)
             {
-            return MathRoutines.npnzl(vector, other);
+            return MathRoutines.AngleRadBetweenVectors(vector, other);
             }
 
         internal static bool Matches(this Vector3 vector, Vector3 other)
             {
-            return MathRoutines.npnzm(vector, other);
+            return MathRoutines.AreParallel(vector, other);
             }
 
         internal static Vector3 Combine(this Vector3 vector, Vector3 other)
             {
-            return MathRoutines.npnzg(vector, other);
+            return MathRoutines.VectorProjection(vector, other);
             }
 
         internal static bool IsValid(this LightningChart chart, bool strict = false)
@@ -1060,28 +1060,28 @@ namespace ElvaRo.WinForms.Charting
             {
             PointShapeData settings = new PointShapeData
                 {
-                wrnxe = (float)style.m_dAngle,
-                wrnwu = style.m_bAntialiasing,
-                wrnxg = (float)style.m_dBodyThickness,
-                wrnxc = (float)style.m_dBorderWidth,
-                wrnwx = style.m_color1.ToArgb(),
-                wrnwy = style.m_color2.ToArgb(),
-                wrnwz = style.m_color3.ToArgb(),
-                wrnxf = style.m_colorBitmapImageTint.ToArgb(),
-                wrnxd = style.m_colorBorder.ToArgb(),
-                wrnxb = (Direction)style.m_enumLinearGradientDirection,
-                wrnxa = (GradientFillPoint)style.m_enumGradientFill,
-                wrnww = (float)style.m_dHeight,
-                wrnws = (Shape)style.m_enumShape,
-                wrnwt = style.m_iTextureResourceImage,
-                wrnwv = (float)style.m_dWidth
+                angle = (float)style.m_dAngle,
+                antialiasing = style.m_bAntialiasing,
+                bodyThickness = (float)style.m_dBodyThickness,
+                borderWidth = (float)style.m_dBorderWidth,
+                color1 = style.m_color1.ToArgb(),
+                color2 = style.m_color2.ToArgb(),
+                color3 = style.m_color3.ToArgb(),
+                colorBitmapTint = style.m_colorBitmapImageTint.ToArgb(),
+                colorBorder = style.m_colorBorder.ToArgb(),
+                gradientDirection = (Direction)style.m_enumLinearGradientDirection,
+                gradientFillPoint = (GradientFillPoint)style.m_enumGradientFill,
+                height = (float)style.m_dHeight,
+                shape = (Shape)style.m_enumShape,
+                textureID = style.m_iTextureResourceImage,
+                width = (float)style.m_dWidth
                 };
             // The image's own size replaces the configured width and height only when
             // size-from-image is requested and a non-negative image index is present.
             if(style.m_bUseImageSize && 0 <= settings.textureID)
                 {
-                settings.width = style.natkx;
-                settings.height = style.natky;
+                settings.width = style.m_iBitmapImageWidth;
+                settings.height = style.m_iBitmapImageHeight;
                 }
             return settings;
             }
@@ -1093,8 +1093,8 @@ namespace ElvaRo.WinForms.Charting
             // overwritten on top of them.
             if(style.m_shape2D != null) { settings = style.m_shape2D.ToShapeSettings(); }
             settings.DetailLevel = style.m_iDetailLevel;
-            settings.Shape3D = (gtarq)style.m_shape;
-            settings.ShapeType = (gtarx)style.m_shapeType;
+            settings.Shape3D = (PointShape3D)style.m_shape;
+            settings.ShapeType = (ShapeType)style.m_shapeType;
             if(style.m_size != null) { settings.Size3D = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
             settings.RotateX = style.m_rotation.m_dX;
             settings.RotateY = style.m_rotation.m_dY;
@@ -1106,9 +1106,9 @@ namespace ElvaRo.WinForms.Charting
             {
             PointShapeData settings = new PointShapeData();
             settings.DetailLevel = style.m_iDetailLevel;
-            settings.Shape3D = (gtarq)style.m_shape;
+            settings.Shape3D = (PointShape3D)style.m_shape;
             // The basic style always uses the single shape type ybbxz.
-            settings.ShapeType = gtarx.ybbxz;
+            settings.ShapeType = ShapeType.Shape3D;
             if(style.m_size != null) { settings.Size3D = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
             settings.RotateX = style.m_rotation.m_dX;
             settings.RotateY = style.m_rotation.m_dY;
@@ -1120,21 +1120,21 @@ namespace ElvaRo.WinForms.Charting
             {
             return new PointShapeData
                 {
-                wrnxe = (float)style.m_dAngle,
-                wrnwu = style.m_bAntialiasing,
-                wrnxg = (float)style.m_dBodyThickness,
-                wrnxc = (float)style.m_dBorderWidth,
-                wrnwx = style.m_color1.ToArgb(),
-                wrnwy = style.m_color2.ToArgb(),
-                wrnwz = style.m_color3.ToArgb(),
-                wrnxf = style.m_colorBitmapImageTint.ToArgb(),
-                wrnxd = style.m_colorBorder.ToArgb(),
-                wrnxb = (Direction)style.m_enumLinearGradientDirection,
-                wrnxa = (GradientFillPoint)style.m_enumGradientFill,
-                wrnww = (float)style.m_dHeight,
-                wrnws = shape,
-                wrnwt = imageId,
-                wrnwv = (float)style.m_dWidth
+                angle = (float)style.m_dAngle,
+                antialiasing = style.m_bAntialiasing,
+                bodyThickness = (float)style.m_dBodyThickness,
+                borderWidth = (float)style.m_dBorderWidth,
+                color1 = style.m_color1.ToArgb(),
+                color2 = style.m_color2.ToArgb(),
+                color3 = style.m_color3.ToArgb(),
+                colorBitmapTint = style.m_colorBitmapImageTint.ToArgb(),
+                colorBorder = style.m_colorBorder.ToArgb(),
+                gradientDirection = (Direction)style.m_enumLinearGradientDirection,
+                gradientFillPoint = (GradientFillPoint)style.m_enumGradientFill,
+                height = (float)style.m_dHeight,
+                shape = shape,
+                textureID = imageId,
+                width = (float)style.m_dWidth
                 };
             }
 
@@ -1243,15 +1243,15 @@ namespace ElvaRo.WinForms.Charting
             data.m_iBitmapAlphaLevel = style.m_iBitmapAlphaLevel;
             data.m_bUseImageSize = style.m_bUseImageSize;
             data.m_color1 = style.m_color1;
-            data.ifikn = style.m_color1UI;
+            data.m_color1UI = style.m_color1UI;
             data.m_color2 = style.m_color2;
-            data.ifiko = style.m_color2UI;
+            data.m_color2UI = style.m_color2UI;
             data.m_color3 = style.m_color3;
-            data.ifikp = style.m_color3UI;
+            data.m_color3UI = style.m_color3UI;
             data.m_colorBitmapImageTint = style.m_colorBitmapImageTint;
-            data.ifila = style.m_colorBitmapImageTintUI;
+            data.m_colorBitmapImageTintUI = style.m_colorBitmapImageTintUI;
             data.m_colorBorder = style.m_colorBorder;
-            data.ifikv = style.m_colorBorderUI;
+            data.m_colorBorderUI = style.m_colorBorderUI;
             data.m_enumGradientFill = style.m_enumGradientFill;
             data.m_enumLinearGradientDirection = style.m_enumLinearGradientDirection;
             data.m_enumShape = style.m_enumShape;
@@ -1260,8 +1260,8 @@ namespace ElvaRo.WinForms.Charting
             data.m_dBorderWidth = style.m_dBorderWidth;
             data.m_dHeight = style.m_dHeight;
             data.m_dWidth = style.m_dWidth;
-            data.ifile = style.natkx;
-            data.ifilf = style.natky;
+            data.m_iBitmapImageWidth = style.m_iBitmapImageWidth;
+            data.m_iBitmapImageHeight = style.m_iBitmapImageHeight;
             }
 
         internal static int PackBytes(this int[] bytes)
@@ -1429,11 +1429,11 @@ namespace ElvaRo.WinForms.Charting
             return
                 0
                 | (none ? UserInteractiveDeviceButton.None : 0)
-                | (left ? UserInteractiveDeviceButton.Left : 0)
-                | (right ? UserInteractiveDeviceButton.Right : 0)
-                | (middle ? UserInteractiveDeviceButton.Middle : 0)
-                | (extra1 ? UserInteractiveDeviceButton.Extra1 : 0)
-                | (extra2 ? UserInteractiveDeviceButton.Extra2 : 0);
+                | (left ? UserInteractiveDeviceButton.Primary : 0)
+                | (right ? UserInteractiveDeviceButton.Secondary : 0)
+                | (middle ? UserInteractiveDeviceButton.Tertiary : 0)
+                | (extra1 ? UserInteractiveDeviceButton.Other1 : 0)
+                | (extra2 ? UserInteractiveDeviceButton.Other2 : 0);
             }
 
         internal static CoordXY ToCoordXY(this System.Drawing.Point point)
@@ -1453,7 +1453,7 @@ namespace ElvaRo.WinForms.Charting
                 false)
                 {
                 // The original WinForms arguments are kept alongside the converted ones.
-                rgtrl = args
+                Arg = args
                 };
             }
 

@@ -729,7 +729,7 @@ internal class LegendBoxLayout
 	{
 		if (textHeight < 0)
 		{
-			TextHeight = MeasureTextHeight(legendBox.natnr, measureText);
+			TextHeight = MeasureTextHeight(legendBox.nvjip, measureText);
 		}
 		else
 		{
@@ -742,7 +742,7 @@ internal class LegendBoxLayout
 		{
 			// With checkboxes shown, the row grows to natnj plus the same two margins when that is
 			// larger. For example, natnj 18 and margin 3 give 24, which replaces 20.
-			RowHeight = Math.Max(RowHeight, legendBox.natnj + margin * 2);
+			RowHeight = Math.Max(RowHeight, legendBox.nvjij + margin * 2);
 		}
 		ContentWidth = legendBox.natms;
 		ContentHeight = legendBox.natmt;
@@ -801,8 +801,8 @@ internal struct LegendBoxState
 		// Copies the layout rather than keeping the reference, so later changes to the legend
 		// box's layout do not alter the snapshot.
 		Layout = ((legendBox.natnk != null) ? new LegendBoxLayout(legendBox.natnk) : null);
-		Width = legendBox.natna;
-		Height = legendBox.natmz;
+		Width = legendBox.nvjia;
+		Height = legendBox.nvjhz;
 		// Offsets are read only when m_offset exists. Otherwise they stay 0 and HasOffset tells
 		// the two cases apart.
 		OffsetX = (HasOffset ? legendBox.m_offset.m_iX : 0);
@@ -820,8 +820,8 @@ internal struct LegendBoxState
 		// Copies again on restore, so the snapshot stays intact and can be restored more than
 		// once.
 		legendBox.natnk = Layout == null ? null : new LegendBoxLayout(Layout);
-		legendBox.natna = Width;
-		legendBox.natmz = Height;
+		legendBox.nvjia = Width;
+		legendBox.nvjhz = Height;
 		legendBox.natnb = ColumnCount;
 		legendBox.natnc = RowCount;
 		// The offset is written only when one was saved and the target still has one. This never

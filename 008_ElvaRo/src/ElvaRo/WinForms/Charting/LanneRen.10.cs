@@ -165,11 +165,11 @@ namespace ElvaRo.WinForms.Charting
 					// A texture is created when none exists yet (a negative handle) or when the
 					// engine check on the current handle succeeds. Otherwise the handle cached in
 					// the fill is reused across frames.
-					if (rectangleFill.m_image != null && (rectangleFill.natip < 0 || m_rd.IsTextureDisposed(rectangleFill.natip)))
+					if (rectangleFill.m_image != null && (rectangleFill.m_idMaterialID < 0 || m_rd.IsTextureDisposed(rectangleFill.m_idMaterialID)))
 					{
-						rectangleFill.natip = m_rd.CreateTexture(rectangleFill.natiq, rectangleFill.m_iImageAlpha);
+						rectangleFill.m_idMaterialID = m_rd.CreateTexture(rectangleFill.m_imageBits, rectangleFill.m_iImageAlpha);
 					}
-					m_rd.SetTexture(0, rectangleFill.natip);
+					m_rd.SetTexture(0, rectangleFill.m_idMaterialID);
 					alpha = rectangleFill.m_iImageAlpha;
 				}
 				else
@@ -396,12 +396,12 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Each centre coordinate is turned into view units with the matching view dimension,
 			// so the distance is measured in the same space as the camera position.
-			float x = first.mtywy.cakwa(first.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y = first.mtywz.cakwa(first.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z = first.mtyxa.cakwa(first.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
-			float x2 = second.mtywy.cakwa(second.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y2 = second.mtywz.cakwa(second.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z2 = second.mtyxa.cakwa(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x = first.mtywy.AxisValueToCoord(first.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.mtywz.AxisValueToCoord(first.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.mtyxa.AxisValueToCoord(first.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.mtywy.AxisValueToCoord(second.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.mtywz.AxisValueToCoord(second.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.mtyxa.AxisValueToCoord(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
 			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
 			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
 			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, firstPosition);

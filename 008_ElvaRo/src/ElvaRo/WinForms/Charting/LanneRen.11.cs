@@ -161,11 +161,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // A negative natip means no texture has been made yet. The texture is
                             // also rebuilt whenever xwzfe(natip) returns true, and the new handle
                             // is kept on the fill.
-                            if (bitmapFill.natip < 0 || m_rd.IsTextureDisposed(bitmapFill.natip))
+                            if (bitmapFill.m_iOverwriteAlphaUpdateID < 0 || m_rd.IsTextureDisposed(bitmapFill.m_iOverwriteAlphaUpdateID))
                             {
-                                bitmapFill.natip = m_rd.CreateTexture(bitmapFill.natiq, bitmapFill.m_iImageAlpha);
+                                bitmapFill.m_iOverwriteAlphaUpdateID = m_rd.CreateTexture(bitmapFill.m_colorTexture, bitmapFill.m_iImageAlpha);
                             }
-                            m_rd.CurrentEffectSetTexture("SpecularTexture", bitmapFill.natip);
+                            m_rd.CurrentEffectSetTexture("SpecularTexture", bitmapFill.m_iOverwriteAlphaUpdateID);
                             m_rd.CurrentEffectCommitChanges();
                             // Bitmap fill alone switches to the series material here. It must be
                             // switched back to the view material afterwards, or later draws keep
@@ -461,7 +461,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectSetValue("OptionsSCeFC", 19);
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.m_colorRD));
                             // Both camera matrices must be in place before any wire or contour
                             // draw. Every draw path sets them again rather than relying on an
                             // earlier pass.
@@ -606,7 +606,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.m_colorRD));
                         }
                         else
                         {
@@ -682,7 +682,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // LineOptimization.Simple and 3 otherwise.
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 4);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("WireColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.m_colorRD));
                         }
                         else
                         {
@@ -839,7 +839,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     RectangleRD rectangleRD = new RectangleRD(pointInt.X - (float)series.m_title.m_rectText.Width / 2f, pointInt.Y - (float)series.m_title.m_rectText.Height / 2f, series.m_title.m_rectText.Width, series.m_title.m_rectText.Height);
                     // Anchor (0.5, 0.5) matches the centred box, so the title angle rotates it
                     // about the projected point.
-                    DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.natir, series.m_title.m_border.natis, false, false);
+                    DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
                 }
             }
             // Runs for invisible series too. It puts the normals option back to 0 and applies it,

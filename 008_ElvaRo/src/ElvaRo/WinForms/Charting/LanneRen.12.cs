@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						// In the fallback branch selectionColor equals cwyhm, so the colour is
 						// blended with itself.
-						pc_material.m_emissiveColor = pc_material.m_emissiveColor.ivhfx(selectionColor, 50.0);
+						pc_material.m_emissiveColor = pc_material.m_emissiveColor.CalculateGradient(selectionColor, 50.0);
 						// In shader mode the material reaches the effect through
 						// SetPointLineSeries3DShaderParameters instead.
 						if (!bShaderMode)
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
-					var pmat = series.m_material.natti;
+					var pmat = series.m_material.m_3DMaterial;
 
 					if (series.IsHighlighted())
 					{

@@ -744,45 +744,45 @@ namespace ElvaRo.WinForms.Charting
                 legendBox.natmf = -8;
             }
 
-            legendBox.natnj =
+            legendBox.nvjij =
                 MathRoutines.RoundToInt(legendBox.m_iLegendBoxCheckBoxSizeBase * lmtfy / scaleDivisor);
-            legendBox.natms = MathRoutines.RoundToInt(legendBox.natmq / scaleDivisor);
+            legendBox.natms = MathRoutines.RoundToInt(legendBox.nvjhu / scaleDivisor);
 
             // This value is one less than the rounded, scaled natmr.
             legendBox.natmt =
-                MathRoutines.RoundToInt(legendBox.natmr / scaleDivisor) - 1;
+                MathRoutines.RoundToInt(legendBox.nvjhv / scaleDivisor) - 1;
 
             legendBox.natmp =
-                MathRoutines.RoundToInt(legendBox.natmo / scaleDivisor);
+                MathRoutines.RoundToInt(legendBox.nvjht / scaleDivisor);
 
             
             // The checkbox size is clamped at zero.
-            if (legendBox.natnj < 0)
+            if (legendBox.nvjij < 0)
             {
-                legendBox.natnj = 0;
+                legendBox.nvjij = 0;
             }
 
             // The fonts must be registered with the same renderer that will later draw the legend.
             if (useSecondaryRenderer)
             {
                 lmtlq.dycmk(legendBox.natmm);
-                lmtlq.dycmk(legendBox.natnr);
-                lmtlq.dycmk(legendBox.natnt);
-                lmtlq.dycmk(legendBox.natns);
+                lmtlq.dycmk(legendBox.nvjip);
+                lmtlq.dycmk(legendBox.nvjir);
+                lmtlq.dycmk(legendBox.nvjiq);
             }
             else
             {
                 m_rd.xwzkh(legendBox.natmm);
-                m_rd.xwzkh(legendBox.natnr);
-                m_rd.xwzkh(legendBox.natnt);
-                m_rd.xwzkh(legendBox.natns);
+                m_rd.xwzkh(legendBox.nvjip);
+                m_rd.xwzkh(legendBox.nvjir);
+                m_rd.xwzkh(legendBox.nvjiq);
             }
 
             // The layout object is created only once, on first use. Later calls reuse it, even if
             // the font width changes.
             if (legendBox.natnk == null)
             {
-                var width = gtayr.wrpvk(legendBox.natnr, lmtgu);
+                var width = gtayr.wrpvk(legendBox.nvjip, lmtgu);
                 legendBox.natnk =
                     new gtayr(legendBox, index, lmtgu, width);
             }
@@ -928,7 +928,7 @@ namespace ElvaRo.WinForms.Charting
                             scrollY, column, row,
                             legendBox.natnk.cyjlk, rowHeight,
                             legendBox.natnk.cyjll,
-                            (int) lmtgu.Invoke(titleEntries[entryIndex].vflji, legendBox.natnr).Height,
+                            (int) lmtgu.Invoke(titleEntries[entryIndex].vflji, legendBox.nvjip).Height,
                             renderWithScale, titleEntries[entryIndex].vflji, out itemConsumed, vertexStorage);
                     }
                     else
@@ -938,8 +938,8 @@ namespace ElvaRo.WinForms.Charting
                         ILegendBoxItem item = items[itemIndex];
                         ColorRD m_titleFontColor = legendBox.m_bUseSeriesTitlesColors
                             ? item.Title.m_color
-                            : legendBox.natmj;
-                        CalculateItemLayout(legendBox, legendBox.natnr, left, top, fontHeight, scrollX,
+                            : legendBox.nvjhp;
+                        CalculateItemLayout(legendBox, legendBox.nvjip, left, top, fontHeight, scrollX,
                             scrollY, column, row,
                             legendBox.natnk.cyjlk, rowHeight,
                             legendBox.natnk.cyjll,

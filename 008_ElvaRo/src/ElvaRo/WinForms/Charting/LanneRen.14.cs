@@ -45,8 +45,8 @@ namespace ElvaRo.WinForms.Charting
 
             float fltLocX = ptiInnerSurfaceOffset.X;
             float fltLocY = ptiInnerSurfaceOffset.Y;
-            ColorRD clrLegendFrame = legendBox.natmk;
-            SharedFont flLegendTextLabelFont = legendBox.natns;
+            ColorRD clrLegendFrame = legendBox.nvjhq;
+            SharedFont flLegendTextLabelFont = legendBox.nvjiq;
             SizeDoubleXY szGrid = csurf.m_sizeGrid;
 
             float fltLocalX = (float)x + fltLocX;
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Charting
             // Spacing is added to the column pitch, so columns are separated by one spacing.
             columnWidth += spacing;
 
-            int cBoxSize = legendBox.natnj;
+            int cBoxSize = legendBox.nvjij;
             checkboxX = left + column * columnWidth;
             // When xycig is true, the row is indented by two spacings.
             if (legendBox.xycig())
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
 
             bool bState = false;
-            int iBoxDim = legendBox.natnj;
+            int iBoxDim = legendBox.nvjij;
             int iBoxBorderDim = legendBox.natmp;
             RectangleRD rcCheckBox = new RectangleRD(x, y, iBoxDim, iBoxDim);
 
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = lmtlq.dyckz();
                     lmtlq.dycla(rcCheckBox);
                     //Draw checkbox
-                    lmtlq.dyclo(x, y, iBoxDim, iBoxBorderDim, bState, legendBox.natmh, legendBox.natmi);
+                    lmtlq.dyclo(x, y, iBoxDim, iBoxBorderDim, bState, legendBox.nvjhn, legendBox.nvjho);
 
                     lmtlq.dycla(rectClipping);
                 }
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetClipRect(rcCheckBox);
 
                     //Draw checkbox
-                    m_rd.xwzcq(x, y, iBoxDim, iBoxBorderDim, item.IsVisible, legendBox.natmh, legendBox.natmi, legendBox.m_checkMarkStyle);
+                    m_rd.xwzcq(x, y, iBoxDim, iBoxBorderDim, item.IsVisible, legendBox.nvjhn, legendBox.nvjho, legendBox.m_checkMarkStyle);
 
                     m_rd.SetClipRect(rectClipping);
                 }
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting
 
             SharedFont gflTextFont = legendBox.natmm;
             ColorRD clrText = legendBox.natnl;
-            int cBoxSize = legendBox.natnj;
+            int cBoxSize = legendBox.nvjij;
 
             columnWidth += spacing;
             RectangleRD rctTextDims = lmtgu(text, gflTextFont);
@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting
             if (!string.IsNullOrEmpty(item.UnitsText))
             {
                 PointInt ptiInnerSurfaceOffset = legendBox.natnk.cyjlo;
-                SharedFont inkTextFont = legendBox.natnt;
+                SharedFont inkTextFont = legendBox.nvjir;
                 ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.xycih();
 
                 // Unit lines are laid out bottom-up: the last line sits at the offset, and each
@@ -778,7 +778,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     string strText = lines[lines.Length - e - 1];
                     textRects.Add(new gtayc(strText, RectangleRD.Empty, false));
-                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.natml, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.nvjhr, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                     iy -= textLineHeight + 2;
                 }
             }

@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting
         private void LayoutLegendTitleLines(LegendBoxBase legendBox, int legendBoxXLeft, int legendBoxYTop, ILegendBoxItem series, List<gtayc> nameTextItemList, List<BatchTextDrawItem> markerList, bool isSurface)
         {
             var title = series.Title;
-            var titleFont = legendBox.natnr;
+            var titleFont = legendBox.nvjip;
             var surfaceMargin = legendBox.natnk.cyjlm;
             var surfaceScales = legendBox.xycih();
             var titleStrings = title.m_strTitleText.Split('\n');
@@ -35,8 +35,8 @@ namespace ElvaRo.WinForms.Charting
                 series.InteractionState == UserInteractiveObject.InteractionState.IdleOver &&
                 legendBox.m_bHighlightSeriesWhenMouseOverTitle ||
                 series.IsHighlighted
-                ? legendBox.natmg
-                : legendBox.m_bUseSeriesTitlesColors ? ibihx(series, legendBox.natmj) : legendBox.natmj;
+                ? legendBox.nvjhm
+                : legendBox.m_bUseSeriesTitlesColors ? ibihx(series, legendBox.nvjhp) : legendBox.nvjhp;
 
             // top and left start inside the legend box by the surface margin; both branches below
             // move from this origin.

@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 
 			// draw the legend box
-			this.DrawBoxWithShadow(x, y, width, height, reserved, ref legendBox.natmn,
+			this.DrawBoxWithShadow(x, y, width, height, reserved, ref legendBox.nvjhs,
 				legendBox.m_shadow, legendBox.m_iBorderWidth, legendBox.natku,
 				legendBox.m_borderType, legendBox.m_fill, bDeferred);
 
@@ -219,12 +219,12 @@ namespace ElvaRo.WinForms.Charting {
 			//Disable Highlight from previous user interaction
 			if(legendBox.m_bVisible &&
 				legendBox.m_bUserInteraction &&
-				legendBox.natni)
+				legendBox.nvjii)
 			{
 				//this is used in mouse moving event
-				legendBox.natmw = null;
+				legendBox.nvjhw = null;
 				//this is used in mouse clicking event
-				legendBox.natmx = null;
+				legendBox.nvjhx = null;
 				// Only series whose own highlight flag is not set are unhighlighted, and the
 				// legend box is marked for redraw whenever one changes.
 				foreach(LegendBoxObject lbo_Series in items)
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting {
 				// the same legend box can still be cleared.
 				if(bResetState)
 				{
-					legendBox.natni = false;
+					legendBox.nvjii = false;
 				}
 			}
 		}
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, matExplodeTranslation);
 
-				RenderingEngineBase.Material shape = m_viewPie3D.m_material.natti;
+				RenderingEngineBase.Material shape = m_viewPie3D.m_material.mt_rcpie3d;
 				// The material colour is saved and restored after each slice, so a highlight tint
 				// never carries over to the next slice.
 				ColorRD belandPirayaPurple = shape.m_emissiveColor;

@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (dNormalizedBlinkTimer <= 50)
 			{
-				lmtby = (DefaultColors.BlinkGradientStart.ColorToRD()).ivhfx(DefaultColors.BlinkGradientStop.ColorToRD(), dNormalizedBlinkTimer*2);
+				lmtby = (DefaultColors.BlinkGradientStart.ColorToRD()).CalculateGradient(DefaultColors.BlinkGradientStop.ColorToRD(), dNormalizedBlinkTimer*2);
 
 				lmtca = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
 				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				lmtby = (DefaultColors.BlinkGradientStop.ColorToRD()).ivhfx(DefaultColors.BlinkGradientStart.ColorToRD(), (dNormalizedBlinkTimer-50)*2);
+				lmtby = (DefaultColors.BlinkGradientStop.ColorToRD()).CalculateGradient(DefaultColors.BlinkGradientStart.ColorToRD(), (dNormalizedBlinkTimer-50)*2);
 
 				lmtca = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
 				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_view3D.nihsk();
+					m_view3D.InitInteraction();
 					m_view3D.ChangeParentChartNode(this);
 					FreeAllDrawData();
 				}
@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewPie3D.nihsk();
+					m_viewPie3D.InitInteraction();
 					m_viewPie3D.ChangeParentChartNode(this);
 					FreeAllDrawData();
 				}

@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting
                 // The view's natom must exist before natom.asmbq is read below.
                 if (view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph == null)
                 {
-                    view.nihsk();
+                    view.InitInteraction();
                 }
                 // The cached layout in lmtdw is only rebuilt when there is none yet or when the
                 // title is the view's asmbq object. Otherwise the earlier layout is reused.

@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Charting
                     majorTickLocationX = location.X;
                 }
                 double first = values[valArrayStep];
-                string valueText = axis.nnmfb(first);
+                string valueText = axis.GetAxisEndPointLabelFormat(first);
                 string labelText = axis.FormatAxisValue(first, format, valueText, true);
                 // bounds is passed by reference to the label constructor.
                 BatchTextDrawItem label = new BatchTextDrawItem(axis.m_majorTickStyle, title, labelText, location, textPosition, color, backColor, borderColor, axis.m_dLabelsAngle, ref bounds, false);

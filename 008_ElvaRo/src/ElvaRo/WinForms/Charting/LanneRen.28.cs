@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting
 				// hidden.
 				if (useCustomTicks)
 				{
-					return axis.nnmfe();
+					return axis.GetCustomAxisMaxTickLength();
 				}
 			}
 			if ((tickStyle != null) && tickStyle.m_bVisible)
@@ -528,10 +528,10 @@ namespace ElvaRo.WinForms.Charting
 			// step cache is not rebuilt first.
 			if (palettedByValue)
 			{
-				for (int count = series.m_palette.natmd.Count, i = 0; i < count; i++)
+				for (int count = series.m_palette.m_listSortedScaledPaletteSteps.Count, i = 0; i < count; i++)
 				{
-					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85702) + i.ToString() + gtbbp.ljpln(85539), (float)series.m_palette.natmd[i].m_dMaxValue);
-					this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85537) + i.ToString() + gtbbp.ljpln(85539), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.natmd[i].natja));
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85702) + i.ToString() + gtbbp.ljpln(85539), (float)series.m_palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
+					this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85537) + i.ToString() + gtbbp.ljpln(85539), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.m_listSortedScaledPaletteSteps[i].m_colorRD));
 					stepCount++;
 				}
 				this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85535), stepCount);

@@ -527,7 +527,7 @@ namespace ElvaRo.WinForms.Charting {
 											}
 										}
 										for (int i1 = 0; i1 < iCount; i1++) {
-											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].osovb;
+											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].m_rectFTextMeasured;
 											oClippingRegion = m_rd.MakeRectangleRotatedDrawData(oRect, intensityGridSeries.naugz[i1].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
 											m_rd.ClearDataFromStencil(oClippingRegion);
 											global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref oClippingRegion);
@@ -581,7 +581,7 @@ namespace ElvaRo.WinForms.Charting {
 										}
 									}
 									for (int i2 = 0; i2 < iCount; i2++) {
-										ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.nauha[i2].osovb;
+										ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.nauha[i2].m_rectFTextMeasured;
 										// Pass 1 clips each label to the middle half of its
 										// rectangle. For example, Y = 100 and Height = 20 become Y
 										// = 105 and Height = 10.

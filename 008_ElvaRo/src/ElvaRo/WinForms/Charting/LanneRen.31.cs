@@ -31,13 +31,13 @@ namespace ElvaRo.WinForms.Charting
 					// A target that still exists but fails qodoa for the current lmtct×lmtcs size
 					// is handed to ChartExtensions.ReleaseRendererObject first. The next check then creates a new target of
 					// that size.
-					if (0 <= persistentSeriesRenderingIntensityLayer.natps && !this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.natps) && !this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.natps, this.lmtct, this.lmtcs))
+					if (0 <= persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex && !this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex) && !this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, this.lmtct, this.lmtcs))
 					{
-						ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.natps);
+						ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex);
 					}
-					if (persistentSeriesRenderingIntensityLayer.natps < 0 || this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.natps))
+					if (persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex < 0 || this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex))
 					{
-						persistentSeriesRenderingIntensityLayer.natps = this.m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
+						persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex = this.m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
 					}
 					if (persistentSeriesRenderingIntensityLayer.m_bUseEncodeEffect)
 					{
@@ -62,14 +62,14 @@ namespace ElvaRo.WinForms.Charting
 							this.m_rd.SetClipRect(this.lmtlo);
 							return;
 						}
-						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
+						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, false);
 						if (persistentSeriesRenderingIntensityLayer.m_bUseBeginSceneEndScene)
 						{
 							this.m_rd.StartDrawingFrame(false);
 						}
-						this.m_rd.Clear(layer.natpw, 0f, 0);
+						this.m_rd.Clear(layer.m_sClearColor, 0f, 0);
 						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86543), persistentSeriesRenderingIntensityLayer.m_texture);
-						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86648), persistentSeriesRenderingIntensityLayer.natpr);
+						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86648), persistentSeriesRenderingIntensityLayer.m_iPixelBufferIndexInternal);
 						this.m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(86634));
 						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(86592), (float)persistentSeriesRenderingIntensityLayer.m_dHistoryIntensityFactor);
 						// natmd must hold at least one entry, because its last entry supplies the
@@ -100,12 +100,12 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
+						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, false);
 						if (persistentSeriesRenderingIntensityLayer.m_bUseBeginSceneEndScene)
 						{
 							this.m_rd.StartDrawingFrame(false);
 						}
-						this.m_rd.Clear(layer.natpw, 0f, 0);
+						this.m_rd.Clear(layer.m_sClearColor, 0f, 0);
 					}
 					// When lmtgo is 9, the draw size is one pixel smaller in each direction. An
 					// 800×600 target is drawn as 799×599.
@@ -131,8 +131,8 @@ namespace ElvaRo.WinForms.Charting
 					// call's natps as natip and reuses the old natip as natps, so the two
 					// alternate on every call.
 					int previousTarget = persistentSeriesRenderingIntensityLayer.m_texture;
-					persistentSeriesRenderingIntensityLayer.m_texture = persistentSeriesRenderingIntensityLayer.natps;
-					persistentSeriesRenderingIntensityLayer.natps = previousTarget;
+					persistentSeriesRenderingIntensityLayer.m_texture = persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex;
+					persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex = previousTarget;
 				}
 				else if (this.m_iRenderEngine == 9)
 				{
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					PersistentSeriesRenderingIntensityLayer persistentSeriesRenderingIntensityLayer = (PersistentSeriesRenderingIntensityLayer)layer;
 					// Decoding also needs a natpr index of 0 or more.
-					useDecode = (persistentSeriesRenderingIntensityLayer.m_bUseDecodeEffect && 0 <= persistentSeriesRenderingIntensityLayer.natpr);
+					useDecode = (persistentSeriesRenderingIntensityLayer.m_bUseDecodeEffect && 0 <= persistentSeriesRenderingIntensityLayer.m_iPixelBufferIndexInternal);
 				}
 				int width = layer.m_iWidth;
 				int height = layer.m_iHeight;
@@ -257,16 +257,16 @@ namespace ElvaRo.WinForms.Charting
 					if (decodeWithAntiAliasing)
 					{
 						previousTarget = this.m_rd.GetRenderTarget();
-						if (!this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.natps, this.lmtct, this.lmtcs))
+						if (!this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, this.lmtct, this.lmtcs))
 						{
-							ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.natps);
+							ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex);
 						}
-						if (persistentSeriesRenderingIntensityLayer.natps == -1 || this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.natps))
+						if (persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex == -1 || this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex))
 						{
-							persistentSeriesRenderingIntensityLayer.natps = this.m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
+							persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex = this.m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
 						}
-						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
-						this.m_rd.Clear(layer.natpw, 0f, 0);
+						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, false);
+						this.m_rd.Clear(layer.m_sClearColor, 0f, 0);
 					}
 					this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[]
 					{
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
 				int sourceTarget = target;
 				if (decodeWithAntiAliasing)
 				{
-					sourceTarget = ((PersistentSeriesRenderingIntensityLayer)layer).natps;
+					sourceTarget = ((PersistentSeriesRenderingIntensityLayer)layer).m_iIntensityPixelBufferIndex;
 				}
 				// Plain layers draw natip here. Decode with anti-aliasing draws natps, which the
 				// decode effect filled above, through the blur. Decode without anti-aliasing was

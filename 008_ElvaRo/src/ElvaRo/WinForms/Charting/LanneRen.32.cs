@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting
 								for (int highlighted_fills_iter = 0; highlighted_fills_iter < BarGraphicsCount; ++highlighted_fills_iter)
 								{
 									serie.nauan.fbhiz[highlighted_fills_iter].m_color = OriginalColor1.CalculateGradient(lmtby, 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(lmtby, 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_colorGradient = OriginalColor2.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.m_imageTintColor = OriginalBitmapColor.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
 								}
@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting
 								for (int highlighted_fills_iter = 0; highlighted_fills_iter < BarGraphicsCount; ++highlighted_fills_iter)
 								{
 									serie.nauan.fbhiz[highlighted_fills_iter].m_color = OriginalColor1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_colorGradient = OriginalColor2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.m_imageTintColor = OriginalBitmapColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
 								}
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting
 							for (int bar_iter = 0; bar_iter < BarGraphicsCount; ++bar_iter)
 							{
 								serie.nauan.fbhiz[bar_iter].m_color = OriginalColor1;
-								serie.nauan.fbhiz[bar_iter].natjg = OriginalColor2;
+								serie.nauan.fbhiz[bar_iter].m_colorGradient = OriginalColor2;
 								serie.nauan.fbhiz[bar_iter].m_bitmapFill.m_imageTintColor = OriginalBitmapColor;
 							}
 						}

@@ -689,7 +689,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (series is SeriesBaseXY)
             {
-                return (series as SeriesBaseXY).whdfd();
+                return (series as SeriesBaseXY).GetToneColor();
             }
 
             if (series is BarSeries3D)
@@ -986,8 +986,8 @@ namespace ElvaRo.WinForms.Charting
             {
                 // In design mode both bitmap dimension values of the notice are halved; each call
                 // halves them again.
-                _evaluationNag._label.m_fill.Bitmap.natin = _evaluationNag._label.m_fill.Bitmap.natin / 2;
-                _evaluationNag._label.m_fill.Bitmap.natim = _evaluationNag._label.m_fill.Bitmap.natim / 2;
+                _evaluationNag._label.m_fill.Bitmap.m_iImageHeight = _evaluationNag._label.m_fill.Bitmap.m_iImageHeight / 2;
+                _evaluationNag._label.m_fill.Bitmap.m_iImageWidth = _evaluationNag._label.m_fill.Bitmap.m_iImageWidth / 2;
             }
 
             AddLogicalToRenderingList(_evaluationNag._label);

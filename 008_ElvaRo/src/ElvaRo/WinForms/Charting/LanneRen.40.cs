@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting
                     bool highlighted = series.IsHighlighted();
                     if (highlighted)
                     {
-                        series.m_clrBorderBuffered.ivhfx(ColorRD.Black, 50.0);
+                        series.m_clrBorderBuffered.CalculateGradient(ColorRD.Black, 50.0);
                     }
 
                     // natjj records whether the series was highlighted during this draw.
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
                                     series.nauan.fbhiz[fillIndex].m_color = color1.CalculateGradient(lmtby, 50.0);
-                                    series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(lmtby, 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_colorGradient = color2.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].m_bitmapFill.m_imageTintColor = backColor.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
                                 }
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
                                     series.nauan.fbhiz[fillIndex].m_color = color1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_colorGradient = color2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].m_bitmapFill.m_imageTintColor = backColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
                                 }
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting
                             for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                             {
                                 series.nauan.fbhiz[fillIndex].m_color = color1;
-                                series.nauan.fbhiz[fillIndex].natjg = color2;
+                                series.nauan.fbhiz[fillIndex].m_colorGradient = color2;
                                 series.nauan.fbhiz[fillIndex].m_bitmapFill.m_imageTintColor = backColor;
                             }
                         }

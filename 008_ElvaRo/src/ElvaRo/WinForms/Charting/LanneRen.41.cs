@@ -190,14 +190,14 @@ namespace ElvaRo.WinForms.Charting
                                 if (deav_coordSystem == 0) {
                                     // This rectangle is centered on the line. For example, a width
                                     // of 3 at Y = 100.0 gives Y = (int)98.5 = 98 and height 3.
-                                    deya_constantLine.natzv = new RectangleRD(
+                                    deya_constantLine.m_lineRect = new RectangleRD(
                                         lmtde,
                                         (int)(dexy_value - deya_constantLine.m_lineStyle.m_dWidth/2 ),
                                         lmtct - lmtde - lmtdf,
                                         (int)(deya_constantLine.m_lineStyle.m_dWidth));
                                 }
                                 else {
-                                    deya_constantLine.natzv = new RectangleRD(
+                                    deya_constantLine.m_lineRect = new RectangleRD(
                                         lmtde,
                                         (int)(dexy_value - deya_constantLine.m_lineStyle.m_dWidth/2 ),
                                         lmtct - lmtde - lmtdf,
@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting
             // The rotation center is truncated to whole pixels so rotated text does not shift by a
             // subpixel between frames.
             PointFloat tempRoundPoint = new PointFloat((int)deme_pointBoundaries1.X, (int)deme_pointBoundaries1.Y);
-            TextStyleBase tb = deld_annotation.m_textStyle.natjb;
+            TextStyleBase tb = deld_annotation.m_textStyle.m_font;
             
             deld_annotation.pablk(true);
             

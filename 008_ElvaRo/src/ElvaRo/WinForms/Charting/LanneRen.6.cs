@@ -673,12 +673,12 @@ namespace ElvaRo.WinForms.Charting
                             ChartTools.AssignColorUI(ref legendBox.m_fill.m_colorGradientUI, ChartExtensions.ToColor(legendBoxFillGradient), ref legendBox.m_fill.m_colorGradient);
                             ChartTools.AssignColorUI(ref legendBox.m_colorBorderUI, ChartExtensions.ToColor(legendBoxBorder), ref legendBox.natku);
                             ChartTools.AssignColorUI(ref legendBox.m_colorCategoryUI, ChartExtensions.ToColor(legendBoxCategory), ref legendBox.natnl);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesTitleUI, ChartExtensions.ToColor(legendBoxText), ref legendBox.natmj);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckBoxUI, ChartExtensions.ToColor(legendBoxCheckBox), ref legendBox.natmh);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckMarkUI, legendBoxCheckMark.ToColor(), ref legendBox.natmi);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesTitleUI, ChartExtensions.ToColor(legendBoxText), ref legendBox.nvjhp);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckBoxUI, ChartExtensions.ToColor(legendBoxCheckBox), ref legendBox.nvjhn);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckMarkUI, legendBoxCheckMark.ToColor(), ref legendBox.nvjho);
                             ChartTools.AssignColorUI(ref legendBox.m_shadow.m_colorUI, legendBoxShadow.ToColor(), ref legendBox.m_shadow.color);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesValueUI, legendBoxValueLabels.ToColor(), ref legendBox.natmk);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorUnitsUI, legendBoxUnitLabels.ToColor(), ref legendBox.natml);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesValueUI, legendBoxValueLabels.ToColor(), ref legendBox.nvjhq);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorUnitsUI, legendBoxUnitLabels.ToColor(), ref legendBox.nvjhr);
                         }
                     }
 
@@ -727,12 +727,12 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref model.m_legendBox3D.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox3D.m_fill.m_colorGradientUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.natku, legendBoxBorder, ref model.m_legendBox3D.m_colorBorderUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.natnl, legendBoxCategory, ref model.m_legendBox3D.m_colorCategoryUI);
-                ChartTools.AssignColor(ref model.m_legendBox3D.natmj, legendBoxText, ref model.m_legendBox3D.m_colorSeriesTitleUI);
-                ChartTools.AssignColor(ref model.m_legendBox3D.natmh, legendBoxCheckBox, ref model.m_legendBox3D.m_colorCheckBoxUI);
-                ChartTools.AssignColor(ref model.m_legendBox3D.natmi, legendBoxCheckMark, ref model.m_legendBox3D.m_colorCheckMarkUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.nvjhp, legendBoxText, ref model.m_legendBox3D.m_colorSeriesTitleUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.nvjhn, legendBoxCheckBox, ref model.m_legendBox3D.m_colorCheckBoxUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.nvjho, legendBoxCheckMark, ref model.m_legendBox3D.m_colorCheckMarkUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.m_shadow.color, legendBoxShadow, ref model.m_legendBox3D.m_shadow.m_colorUI);
-                ChartTools.AssignColor(ref model.m_legendBox3D.natmk, legendBoxValueLabels, ref model.m_legendBox3D.m_colorSeriesValueUI);
-                ChartTools.AssignColor(ref model.m_legendBox3D.natml, legendBoxUnitLabels, ref model.m_legendBox3D.m_colorUnitsUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.nvjhq, legendBoxValueLabels, ref model.m_legendBox3D.m_colorSeriesValueUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.nvjhr, legendBoxUnitLabels, ref model.m_legendBox3D.m_colorUnitsUI);
             }
 
             //Polar Chart
@@ -856,9 +856,9 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref model.m_legendBox.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natku, legendBoxBorder, ref model.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natnl, legendBoxCategory, ref model.m_legendBox.m_colorCategoryUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.nvjhp, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.nvjhn, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.nvjho, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
                     ChartTools.AssignColor(ref model.m_legendBox.m_shadow.color, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
                 }
 
@@ -929,9 +929,9 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref model.m_legendBox.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natku, legendBoxBorder, ref model.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natnl, legendBoxCategory, ref model.m_legendBox.m_colorCategoryUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.nvjhp, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.nvjhn, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.nvjho, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
                     ChartTools.AssignColor(ref model.m_legendBox.m_shadow.color, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
                 }
             }
@@ -976,12 +976,12 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.m_fill.m_color, legendBoxFill, ref model.m_legendBox3DPie.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox3DPie.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.natku, legendBoxBorder, ref model.m_legendBox3DPie.m_colorBorderUI);
-                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmj, legendBoxText, ref model.m_legendBox3DPie.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmh, legendBoxCheckBox, ref model.m_legendBox3DPie.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmi, legendBoxCheckMark, ref model.m_legendBox3DPie.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.nvjhp, legendBoxText, ref model.m_legendBox3DPie.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.nvjhn, legendBoxCheckBox, ref model.m_legendBox3DPie.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.nvjho, legendBoxCheckMark, ref model.m_legendBox3DPie.m_colorCheckMarkUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.m_shadow.color, legendBoxShadow, ref model.m_legendBox3DPie.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmk, legendBoxValueLabels, ref model.m_legendBox3DPie.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natml, legendBoxUnitLabels, ref model.m_legendBox3DPie.m_colorUnitsUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.nvjhq, legendBoxValueLabels, ref model.m_legendBox3DPie.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.nvjhr, legendBoxUnitLabels, ref model.m_legendBox3DPie.m_colorUnitsUI);
                 }
             }
 

@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
 				return false;
 			}
 
-			SharedFont font = legendBox.natnr;
+			SharedFont font = legendBox.nvjip;
 			float fontHeight = measureText.Invoke(gtatr.leyis, font).Height;
 			SharedFont categoryFont = legendBox.natmm;
 			// The row height starts from the text height of the item font. It then grows to fit
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (legendBox.m_bShowCheckboxes)
 			{
-				rowHeight = Math.Max(rowHeight, (float)legendBox.natnj);
+				rowHeight = Math.Max(rowHeight, (float)legendBox.nvjij);
 			}
 			if (legendBox.m_bShowIcons)
 			{
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting
 			// 20 = 136.
 			if (legendBox.m_bShowCheckboxes)
 			{
-				itemWidth += legendBox.natnj + gap;
+				itemWidth += legendBox.nvjij + gap;
 			}
 			if (legendBox.m_bShowIcons)
 			{
@@ -356,8 +356,8 @@ namespace ElvaRo.WinForms.Charting
 				float lastLabelWidth = 0f;
 				float titleHeight = 0f;
 				float unitsHeight = 0f;
-				SharedFont unitsFont = legendBox.natnt;
-				SharedFont labelFont = legendBox.natns;
+				SharedFont unitsFont = legendBox.nvjir;
+				SharedFont labelFont = legendBox.nvjiq;
 				// The border is counted twice, once for each side of the scale bar. Negative
 				// values are clamped to 0.
 				int borderSize = Math.Max(0, surfaces.ledml(dpiFactor) * 2);
@@ -418,8 +418,8 @@ namespace ElvaRo.WinForms.Charting
 			{
 				boxWidth = contentWidth;
 				boxHeight = contentHeight;
-				legendBox.natne = true;
-				legendBox.natnd = true;
+				legendBox.nvjie = true;
+				legendBox.nvjid = true;
 			}
 			else
 			{
@@ -427,10 +427,10 @@ namespace ElvaRo.WinForms.Charting
 				// natne and natnd mark that a size has already been taken. The first pass after
 				// leaving auto-size takes the content size once, and later passes keep the user's
 				// m_iHeight and m_iWidth.
-				if (!legendBox.natne)
+				if (!legendBox.nvjie)
 				{
 					height = contentHeight;
-					legendBox.natne = true;
+					legendBox.nvjie = true;
 				}
 				else
 				{
@@ -438,10 +438,10 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 				float width;
-				if (!legendBox.natnd)
+				if (!legendBox.nvjid)
 				{
 					width = contentWidth;
-					legendBox.natnd = true;
+					legendBox.nvjid = true;
 				}
 				else
 				{
@@ -744,7 +744,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (legendBox.m_bShowCheckboxes)
 			{
-				int checkboxSize = legendBox.natnj;
+				int checkboxSize = legendBox.nvjij;
 				if (height < checkboxSize)
 				{
 					height = checkboxSize;
@@ -766,7 +766,7 @@ namespace ElvaRo.WinForms.Charting
 			float halfLabelHeight = labelHeight / 2f;
 			int scaleHeight = 0;
 			int scaleWidth = 0;
-			int checkboxSize = legendBox.natnj;
+			int checkboxSize = legendBox.nvjij;
 			int halfBorder = borderSize / 2;
 			bool indent = legendBox.xycig();
 
@@ -1102,8 +1102,8 @@ namespace ElvaRo.WinForms.Charting
 		{
 			LegendBoxSurfaces surfaces = legendBox.xycih();
 			ValueRangePalette palette = item.Palette;
-			SharedFont labelFont = legendBox.natns;
-			SharedFont unitsFont = legendBox.natnt;
+			SharedFont labelFont = legendBox.nvjiq;
+			SharedFont unitsFont = legendBox.nvjir;
 			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
 			bool horizontal = legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan;
 			int border = Math.Max(0, surfaces.ledml(dpiFactor));
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (legendBox.m_bShowCheckboxes)
 			{
-				width = legendBox.natnj + gap;
+				width = legendBox.nvjij + gap;
 			}
 
 			if (surfaces.m_surfaceScaleTitlePosition != SurfaceLegendBoxTitlePosition.Top)
@@ -1403,8 +1403,8 @@ namespace ElvaRo.WinForms.Charting
 				if (legendBox.m_bDraggedByUser)
 				{
 					float dpiFactor = scaleByDpi ? DpiHelper.DpiXFactor : 1f;
-					legendBox.natnk.cyjld = legendBox.natna;
-					legendBox.natnk.cyjle = legendBox.natmz;
+					legendBox.natnk.cyjld = legendBox.nvjia;
+					legendBox.natnk.cyjle = legendBox.nvjhz;
 					legendBox.natnk.cyjld = MathRoutines.RoundToInt(legendBox.natnk.cyjld / dpiFactor);
 					legendBox.natnk.cyjle = MathRoutines.RoundToInt(legendBox.natnk.cyjle / dpiFactor);
 				}
@@ -1431,8 +1431,8 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					legendBox.natnk.cyjld = legendBox.natna;
-					legendBox.natnk.cyjle = legendBox.natmz;
+					legendBox.natnk.cyjld = legendBox.nvjia;
+					legendBox.natnk.cyjle = legendBox.nvjhz;
 				}
 
 				float dpiFactor = scaleByDpi ? DpiHelper.DpiXFactor : 1f;
@@ -1453,8 +1453,8 @@ namespace ElvaRo.WinForms.Charting
 
 			if (!scaleByDpi)
 			{
-				legendBox.natna = legendBox.natnk.cyjld;
-				legendBox.natmz = legendBox.natnk.cyjle;
+				legendBox.nvjia = legendBox.natnk.cyjld;
+				legendBox.nvjhz = legendBox.natnk.cyjle;
 			}
 
 			// xychl runs only when the measured size actually changes. natnb and natnc keep the

@@ -635,9 +635,9 @@ namespace ElvaRo.WinForms.Charting
 						// The set-0 cache is released first when xqrnb reports it is stale.
 						if (cacheSet == 0)
 						{
-							if (state.pwndr.xqrnb(cacheSet))
+							if (state.pwndr.IsBrokenScale(cacheSet))
 							{
-								DrawData.cfdum(ref state.pwndr.navbf);
+								DrawData.DisposeAndNull(ref state.pwndr.navbf);
 							}
 							if (hardwareRendering)
 							{
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									var clipShape = m_rd.MakeRectangleRotatedDrawData(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
 									m_rd.DrawDataAsStencil(clipShape);
-									DrawData.cfdum(ref clipShape);
+									DrawData.DisposeAndNull(ref clipShape);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbf);
 							}
@@ -744,7 +744,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									var clipShape = m_rd.MakeRectangleRotatedDrawData(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
 									m_rd.DrawDataAsStencil(clipShape);
-									DrawData.cfdum(ref clipShape);
+									DrawData.DisposeAndNull(ref clipShape);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbg);
 								if (segment != null)
@@ -800,7 +800,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									var clipShape = m_rd.MakeRectangleRotatedDrawData(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
 									m_rd.DrawDataAsStencil(clipShape);
-									DrawData.cfdum(ref clipShape);
+									DrawData.DisposeAndNull(ref clipShape);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbi);
 								if (segment != null)
@@ -865,7 +865,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						var clipShape = m_rd.MakeRectangleRotatedDrawData(clipRect, 0d, RenderingDefinitions.ColorRD.White);
 						m_rd.DrawDataAsStencil(clipShape);
-						DrawData.cfdum(ref clipShape);
+						DrawData.DisposeAndNull(ref clipShape);
 					}
 					else
 					{
@@ -1137,7 +1137,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Scale-break marks are drawn only on segmented axes with a valid break index. The
 				// Line_and_break style is not drawn here.
-				if (state.pwndr.xqrnb(cacheSet) && segment != null && 0 <= segment.oqois)
+				if (state.pwndr.IsBrokenScale(cacheSet) && segment != null && 0 <= segment.oqois)
 				{
 					var scaleBreak = state.pwndr.navcc[segment.oqois];
 					if (scaleBreak.m_style != Axes.ScaleBreakStyle.Line_and_break)

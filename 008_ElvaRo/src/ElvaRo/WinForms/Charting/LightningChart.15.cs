@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting
                     float lastEndX = series.nauix;
                     if (segments != null && 0 < segments.Count)
                     {
-                        bool edgeAxis = xAxis.xqrnb(side);
+                        bool edgeAxis = xAxis.IsBrokenScale(side);
                         bool anyDrawn = false;
                         for (int segment = 0; segment < segments.Count; segment++)
                         {

@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting
                             // With scale breaks
                             if (drawPass == 0)
                             {
-                                if (xAxis.xqrnb(drawPass))
+                                if (xAxis.IsBrokenScale(drawPass))
                                 {
                                     if (0 <= xAxis.navbn && xAxis.navbn < xAxis.navbq.yxkhn.Count)
                                     {

@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting
             bool boXAxisReversed = series.natkp.m_bReversed;
             // For draw data index 0, when xqrnb holds, navcc has items and navbn is not negative,
             // the points-changed flag is forced, which causes a full rebuild.
-            if (xaxisObj.xqrnb(drawDataIndex))
+            if (xaxisObj.IsBrokenScale(drawDataIndex))
             {
                 if (xaxisObj.navcc != null && 0 < xaxisObj.navcc.Count)
                 {
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
                         else
                         {
                             // this is a special case for variablewidth storage, calling it delayed
-                            if ((series.nauci > 0 && !(xaxisObj.xqrnb(drawDataIndex))))
+                            if ((series.nauci > 0 && !(xaxisObj.IsBrokenScale(drawDataIndex))))
                             {
                                 iStatTickStorageIndex = 1;
                             }

@@ -26,7 +26,7 @@ public sealed partial class LightningChart : UserControl
 		float scrollOffset = 0f;
 		ElvaRo.WinForms.Charting.Axes.AxisX axisX = series.natkp;
 		// Forces a rebuild of pass 0 when the X axis reports a change and navbn is not negative.
-		if (axisX.xqrnb(pass) && pass == 0 && !(0 > axisX.navbn))
+		if (axisX.IsBrokenScale(pass) && pass == 0 && !(0 > axisX.navbn))
 		{
 			series.naucn[pass] = true;
 		}
@@ -437,7 +437,7 @@ public sealed partial class LightningChart : UserControl
 			// with the new width and colour.
 			if (((int)line.m_eInteraction != 0 && line.m_mouseHighlight != Highlight.None) || line.m_eInteraction != line.natjq || line.IsHighlighted())
 			{
-				DrawData.cfdum(ref line.naucv);
+				DrawData.DisposeAndNull(ref line.naucv);
 			}
 			m_rd.EnableAntiAlias((line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal) ? true : false);
 			// breakGap stays -1 when the axis has no active break.
@@ -449,12 +449,12 @@ public sealed partial class LightningChart : UserControl
 			}
 			float left = ((pass == 0) ? line.natkp.navbl.Left : line.natkp.navbm.Left);
 			float right = ((pass == 0) ? line.natkp.navbl.Right : line.natkp.navbm.Right);
-			bool rebuild = axisX.xqrnb(pass);
+			bool rebuild = axisX.IsBrokenScale(pass);
 			if (line.naucv == null || rebuild)
 			{
 				if (line.naucv != null)
 				{
-					DrawData.cfdum(ref line.naucv);
+					DrawData.DisposeAndNull(ref line.naucv);
 				}
 				lineY = (float)MathRoutines.RoundToInt(axisY.faoza(line.m_dValue, segmentTop, segmentHeight));
 				// With a scale break, the line is drawn only up to the break edge plus the gap.
@@ -571,7 +571,7 @@ public sealed partial class LightningChart : UserControl
 			// recreated on the next one.
 			if (rebuild)
 			{
-				DrawData.cfdum(ref line.naucv);
+				DrawData.DisposeAndNull(ref line.naucv);
 			}
 		}
 		// Restores the antialiasing state that was changed for each line above.

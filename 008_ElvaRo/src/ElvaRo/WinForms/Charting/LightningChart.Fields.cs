@@ -24,6 +24,7 @@ namespace ElvaRo.WinForms.Charting
 		internal ElvaRo.RenderingDefinitions.ColorRD lmtcc;
 		internal ElvaRo.RenderingDefinitions.ColorRD lmtcd;
 		internal ElvaRo.Common.InternalEnums.Destination lmtcg;
+		internal System.Drawing.Graphics lmtch;
 		internal System.Diagnostics.Stopwatch lmtcl;
 		internal Fill lmtcm;
 		internal Fill lmtcn;

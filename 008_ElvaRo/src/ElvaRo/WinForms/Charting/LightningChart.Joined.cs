@@ -250,9 +250,9 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Marks map data for rebuilding on the next draw.
 				lmtjv = true;
-                if (m_viewXY.m_listPersistentRenderingLayers != null)
+                if (m_viewXY.natre != null)
                 {
-                    foreach (ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentDrawLayer in m_viewXY.m_listPersistentRenderingLayers ?? Enumerable.Empty<ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>())
+                    foreach (ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentDrawLayer in m_viewXY.natre ?? Enumerable.Empty<ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>())
                     {
                         // Layers are disposed without being removed from the list, so they stay
                         // registered and are recreated on the next draw.
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (_academicNag != null && _academicNag._label != null && _academicNag._label.m_fill != null)
 			{
-				_academicNag._label.m_fill.FreeDrawData();
+				_academicNag._label.m_fill.DisposeBrushes();
 			}
 
 			if (m_annotationMapPowered != null)
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
       BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition, title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
         (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectText);
-      if (title == m_viewXY.m_mousedObject.Item)
+      if (title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item)
       {
         if (title.m_mouseHighlight != MouseOverHighlightMode.None)
           item.m_color = ibivs(title);
@@ -1637,7 +1637,7 @@ namespace ElvaRo.WinForms.Charting
                     // Automatic margins are recalculated because they depend on the new client
                     // size.
                     lmtbx = true;
-                    m_viewXY.Resize();
+                    m_viewXY.amwle();
                 }
 
                 SizeChangedInt(); // reset other views
@@ -2196,7 +2196,7 @@ namespace ElvaRo.WinForms.Charting
             switch (licenseStatus)
             {
                 case (int)LicenseStatus.NoLicense:
-                    this.ibiio(AlfErrorMessageToString(AlfErrorLevel.NoLicenseAvailable));
+                    this.ibiio(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
                     break;
 
                 case (int)LicenseStatus.ValidLicense:
@@ -2212,7 +2212,7 @@ namespace ElvaRo.WinForms.Charting
                             !this.lmthp.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense))
                         {
                             strbld = new StringBuilder();
-                            strbld.Append(AlfErrorMessageToString((AlfErrorLevel)alfErrorLevel));
+                            strbld.Append(getFailStringFromAE((AlfErrorLevel)alfErrorLevel));
                         }
                     }
 
@@ -2267,7 +2267,7 @@ namespace ElvaRo.WinForms.Charting
                     if (alfErrorLevel > 0)
                     {
                         // show license information for any error level
-                        this.ibiio(AlfErrorMessageToString((AlfErrorLevel)alfErrorLevel));
+                        this.ibiio(getFailStringFromAE((AlfErrorLevel)alfErrorLevel));
                     }
                     else
                     {
@@ -3192,7 +3192,7 @@ namespace ElvaRo.WinForms.Charting
 									{
 										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
-									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
+									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
 										batchTextDrawItem.m_color = LightningChart.ibivs(borderedFilledTitle);
 									}

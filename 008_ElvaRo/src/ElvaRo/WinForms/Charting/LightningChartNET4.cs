@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting {
                     }
                 }
             } else {
-                rect = band.nauaa;
+                rect = band.m_rectBand;
                 if (band.m_title.m_bLimitInsideGraphMargins) {
                     rect.Intersect(new RectangleRD(0f, (float)this.lmtkq, (float)this.lmtct, (float)((float)(this.lmtcs - this.lmtks) - (float)this.lmtkq)));
                 }

@@ -90,7 +90,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		if (scaleBreak != null)
 		{
 			float gap = 0f;
-			bool hasScaleBreak = axisX.xqrnb(pass);
+			bool hasScaleBreak = axisX.IsBrokenScale(pass);
 			if (0 <= scaleBreak.oqois)
 			{
 				gap = (float)axisX.navcc[scaleBreak.oqois].m_dGap;
@@ -147,14 +147,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		band.nauag = false;
 		// The horizontal extent comes from the chart margins, not from the scale-break left and
 		// right computed above. Those values only feed band.nauah.
-		band.nauaa = new RectangleRD(lmtde + 1, bandTop, lmtct - lmtdf - lmtde - 2, bandHeight);
+		band.m_rectBand = new RectangleRD(lmtde + 1, bandTop, lmtct - lmtdf - lmtde - 2, bandHeight);
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement)
 		{
-			band.nauaa.cqfdg(m_viewXY.natrc);
+			band.m_rectBand.cqfdg(m_viewXY.natrc);
 		}
 		RectangleRD bandRect = default(RectangleRD);
-		bandRect.X = band.nauaa.X;
-		bandRect.Width = band.nauaa.Width;
+		bandRect.X = band.m_rectBand.X;
+		bandRect.Width = band.m_rectBand.Width;
 		bandRect.Y = bandTop;
 		bandRect.Height = bandHeight;
 		// Keeps the unclipped vertical extent. Clipping against the graph area may change only X;
@@ -171,8 +171,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		{
 			// An outer border also grows the stored title/hit rectangle vertically by the border
 			// width, on both top and bottom.
-			band.nauaa.Y -= (float)band.m_dBorderWidth;
-			band.nauaa.Height += (float)band.m_dBorderWidth * 2f;
+			band.m_rectBand.Y -= (float)band.m_dBorderWidth;
+			band.m_rectBand.Height += (float)band.m_dBorderWidth * 2f;
 		}
 		List<RectangleRD> rects = new List<RectangleRD>();
 		rects.Add(bandRect);
@@ -585,7 +585,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		{
 			xAxis = annotation.natkp;
 			xAxisScrollMode = xAxis.m_enumScrollMode;
-			clipOnScaleBreak = xAxis.xqrnb(pass) && annotation.m_bClipOnScaleBreak && pass == 0 && xAxisScrollMode == XAxisScrollMode.None;
+			clipOnScaleBreak = xAxis.IsBrokenScale(pass) && annotation.m_bClipOnScaleBreak && pass == 0 && xAxisScrollMode == XAxisScrollMode.None;
 		}
 		RectangleRD clipRect = new RectangleRD(0f, 0f, lmtct, lmtcs);
 		RectangleRD arrowClipRect = clipRect;

@@ -636,8 +636,8 @@ namespace ElvaRo.WinForms.Charting
           PointFloat r1 = new PointFloat((float)a1.m_X, (float)a1.m_Y), r2 = new PointFloat((float)a2.m_X, (float)a2.m_Y);
           PointFloat r3 = new PointFloat((float)b1.m_X, (float)b1.m_Y), r4 = new PointFloat((float)b2.m_X, (float)b2.m_Y);
           RenderingDefinitions.PointDouble2D intersect;
-          bool intersects = LineIntersection(a1.RDConv(), a2.RDConv(),
-            b1.RDConv(), b2.RDConv(), out intersect);
+          bool intersects = LineIntersection(a1.ToRenderPointDouble(), a2.ToRenderPointDouble(),
+            b1.ToRenderPointDouble(), b2.ToRenderPointDouble(), out intersect);
           intersection = new PointDouble2D(intersect.X, intersect.Y, null);
           return intersects;
         }
@@ -708,9 +708,9 @@ namespace ElvaRo.WinForms.Charting
           PointFloat b2, out PointFloat intersection)
         {
           RenderingDefinitions.PointFloat intersect;
-          bool intersects = LineIntersection(a1.RDConv(), a2.RDConv(),
-            b1.RDConv(), b2.RDConv(), out intersect);
-          intersection = intersect.RDConv();
+          bool intersects = LineIntersection(a1.ToRenderPoint(), a2.ToRenderPoint(),
+            b1.ToRenderPoint(), b2.ToRenderPoint(), out intersect);
+          intersection = intersect.ToChartPoint();
           return intersects;
         }
 
@@ -722,9 +722,9 @@ namespace ElvaRo.WinForms.Charting
           PointDouble2D b2, out PointDouble2D intersection)
         {
           RenderingDefinitions.PointDouble2D intersect;
-          bool intersects = LineIntersection(a1.RDConv(), a2.RDConv(),
-            b1.RDConv(), b2.RDConv(), out intersect);
-          intersection = intersect.RDConv();
+          bool intersects = LineIntersection(a1.ToRenderPointDouble(), a2.ToRenderPointDouble(),
+            b1.ToRenderPointDouble(), b2.ToRenderPointDouble(), out intersect);
+          intersection = intersect.ToChartPointDouble();
           return intersects;
         }
 

@@ -223,10 +223,10 @@ namespace ElvaRo.WinForms.Charting
                     || m_chart.m_chartType == ActiveView.ViewSmith)
                 {
                     //vector export: draw directly to the printer graphics
-                    m_chart.ViewToPrint = GC_Temp;
+                    m_chart.lmtch = GC_Temp;
                     m_chart.m_bTriggerGDIRender = true;
-                    m_chart.eTriggerGDIRenderContextType = TriggerGDIRenderContextType.Print;
-                    m_chart.RectContext = get_chart_bounds();
+                    m_chart.lmtcg = global::ElvaRo.Common.InternalEnums.Destination.Print;
+                    m_chart.m_rectForVectorPrint = get_chart_bounds();
                     m_chart.PrintPageSettings_AmIPrinting = e.PageSettings;
                 }
             }
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting
                 ScopeValidation.Assert(fillGraphTemp == null, StringTable.Get(57010));
                 ScopeValidation.Assert(fillBackgroundTemp == null, StringTable.Get(57010));
 
-                m_chart.StopAnimatingProperties();
+                m_chart.ibigs();
                 int oldValue;
 
                 //Chart background + graph-area background
@@ -246,37 +246,37 @@ namespace ElvaRo.WinForms.Charting
                 {
                     Fill fill = new Fill(null);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
-                    fill.FillColor = ColorRD.White;
+                    fill.m_color = ColorRD.White;
                     fill.m_enumGradientFillType = GradientFill.Solid;
-                    fill.Color2 = ColorRD.White;
+                    fill.m_colorGradient = ColorRD.White;
                     fill.m_dGradientDirection = 0;
 
                     // The original fill is kept in fillBackgroundTemp so that CompletePrint can
                     // put it back. The white fill only stands in for the length of this print.
                     fillBackgroundTemp = m_chart.m_fillBackground;
-                    fillBackgroundTemp.Dispose2();
+                    fillBackgroundTemp.DisposeBrushes();
                     m_chart.m_fillBackground = fill;
                 }
                 if(!PrintGraph && (m_chart.m_viewXY.m_fillGraph != null))
                 {
                     Fill fill = new Fill(null);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
-                    fill.FillColor = ColorRD.White;
+                    fill.m_color = ColorRD.White;
                     fill.m_enumGradientFillType = GradientFill.Solid;
-                    fill.Color2 = ColorRD.White;
+                    fill.m_colorGradient = ColorRD.White;
                     fill.m_dGradientDirection = 0;
 
                     fillGraphTemp = m_chart.m_viewXY.m_fillGraph;
-                    fillGraphTemp.Dispose2();
+                    fillGraphTemp.DisposeBrushes();
                     m_chart.m_viewXY.m_fillGraph = fill;
                 }
 
                 // The resolution factor is forced to 1 for this static paint only and restored
                 // straight after, so the factor is left as it was for later renders.
-                oldValue = m_chart.lPrinterSettings_ResolutionFactorInternalCalc;
-                m_chart.lPrinterSettings_ResolutionFactorInternalCalc = 1;
-                m_chart.PaintStaticLayer(true);
-                m_chart.lPrinterSettings_ResolutionFactorInternalCalc = oldValue;
+                oldValue = m_chart.lmtcq;
+                m_chart.lmtcq = 1;
+                m_chart.ibigt(true);
+                m_chart.lmtcq = oldValue;
 
                 m_chart.isStatic = true;
                 m_chart.isPrinting = true;
@@ -290,8 +290,8 @@ namespace ElvaRo.WinForms.Charting
                         m_chart.isPrinting = true;
                         GC_Temp.ResetTransform();
                         m_chart.m_bTriggerGDIRender = true;
-                        m_chart.eTriggerGDIRenderContextType = TriggerGDIRenderContextType.Print;
-                        m_chart.RectContext = get_chart_bounds();
+                        m_chart.lmtcg = global::ElvaRo.Common.InternalEnums.Destination.Print;
+                        m_chart.m_rectForVectorPrint = get_chart_bounds();
                         m_chart.PrintPageSettings_AmIPrinting = e.PageSettings;
                     }
                 }
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            m_chart.StopAnimatingProperties();
+            m_chart.ibigs();
 
             //restore graph-area + background
             if(fillGraphTemp != null && ! fillGraphTemp.IsEmpty)
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
             if((mbForceUpdate || bmp == null) && RasterExport)
             {
                 m_chart.restoreSizeAxis(false);
-                m_chart.PaintStaticLayer(true);
+                m_chart.ibigt(true);
                 if(HighResolutionActive)
                 {
                     m_chart.restoreAfterPrinting((int)tempViewWidth, (int)tempViewHeight, m_chart.currentView.Margins, chartUpdateType, mbReturnToStaticModeEnabled);
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
                 m_chart.invalidateRenderSize();
                 m_chart.setRenderSizeDontRebackup(tempViewWidth, tempViewHeight, false);
                 m_chart.restoreSizeAxis(false);
-                m_chart.PaintStaticLayer(true);
+                m_chart.ibigt(true);
             }
             else
             {
@@ -419,7 +419,7 @@ namespace ElvaRo.WinForms.Charting
                     m_chart.setRenderSizeDontRebackup(tempViewWidth, tempViewHeight, false);
                 }
                 m_chart.restoreSizeAxis(false);
-                m_chart.PaintStaticLayer(true);
+                m_chart.ibigt(true);
             }
 
             HighResolutionActive = false;
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Charting
             }
             GC_Temp.Dispose();
             GC_Temp = null;
-            m_chart.ViewToPrint = null;
+            m_chart.lmtch = null;
         }
 
         /// <summary>

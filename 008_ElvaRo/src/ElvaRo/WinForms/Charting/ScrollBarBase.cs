@@ -105,8 +105,8 @@ namespace ElvaRo.WinForms.Charting
 			m_backgroundFill = new Fill(this);
 			m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
 			
-			ChartTools.AssignColor(ref m_backgroundFill.rd__colorRD, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
-			ChartTools.AssignColor(ref m_backgroundFill.rd__colorGradientRD, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
+			ChartTools.AssignColor(ref m_backgroundFill.m_color, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
+			ChartTools.AssignColor(ref m_backgroundFill.m_colorGradient, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
 			m_backgroundFill.m_dGradientDirection = 90;
 		}
 		void InitializeBorder()
@@ -114,8 +114,8 @@ namespace ElvaRo.WinForms.Charting
 			if (m_border != null)
 				m_border.Dispose();
 			m_border = new Border(this);
-			ChartTools.AssignColor(ref m_border.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
-			ChartTools.AssignColor(ref m_border.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
+			ChartTools.AssignColor(ref m_border.m_color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
+			ChartTools.AssignColor(ref m_border.m_color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
 			m_border.m_dWidth = 2;
 			m_border.m_style = BorderType.Outer;
 		}
@@ -126,9 +126,9 @@ namespace ElvaRo.WinForms.Charting
 			m_lineStyle = new LineStyle(this);
 			m_lineStyle.m_dWidth = 1;
 			m_lineStyle.m_iPatternScale = 1;
-			ChartTools.AssignColor(ref m_lineStyle.rd__colorRD, ColorRD.Black, ref m_lineStyle.m_colorUI);
+			ChartTools.AssignColor(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
-			m_lineStyle.m_enumLineJoinStyle = LineJoinStyle.Miter;
+			m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 			m_lineStyle.m_enumPattern = LinePattern.Dot;
 		}
 		void InitializeOffset()
@@ -172,12 +172,12 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_buttonOptions != null) m_buttonOptions.Dispose();
 			m_buttonOptions = new ScrollButtonOptions(this);
-			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
-			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
-			ChartTools.AssignColor(ref m_buttonOptions.m_symbol.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
-			ChartTools.AssignColor(ref m_buttonOptions.m_symbol.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.AssignColor(ref m_buttonOptions.m_symbol.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.m_colorBorder, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.m_color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.m_color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_symbol.m_color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_symbol.m_color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.AssignColor(ref m_buttonOptions.m_symbol.m_colorBorder, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
 		}
 
@@ -186,9 +186,9 @@ namespace ElvaRo.WinForms.Charting
 			if (m_scrollThumbOptions != null) m_scrollThumbOptions.Dispose();
 			m_scrollThumbOptions = new ScrollThumbOptions(this);
 			m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.m_colorBorder, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.m_color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.m_color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
 		}
 
 		void SetBackgroundFill(Fill value)
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting
 			DrawData.DisposeAndNull(ref rdoModelQuality);
 			DrawData.DisposeAndNull(ref rdoImage_BackgroundFill);
 			DrawData.DisposeAndNull(ref rdoMesh);
-			if (m_backgroundFill != null) m_backgroundFill.Reset();
+			if (m_backgroundFill != null) m_backgroundFill.DisposeBrushes();
 		}
 		#endregion
 
@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Charting
 				// Update
 				if (m_dValue != dOld && ChartExtensions.IsValid(m_Chart, false))
 				{
-					m_Chart.InvokeEvent(ValueChanged, new Object[] { this, null });
+					m_Chart.RaiseChartEvent(ValueChanged, new Object[] { this, null });
                     ExecPropertyChanged(this, this, 512u, "");
 				}
 			}
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Defines UI Interaction functionality for the scrollbar.
         /// </summary>
-        internal bool InteractionObjectHandleInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ModifiedByComponent modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
         {
             if (!m_bUserInteraction || !m_bVisible) return false;
 
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting
             else if (this is HorizontalScrollBar) bIsHorizontal = false;
             else throw new Exception("Invalid scroll bar object (not inherited from HorizontalScrollBar or VerticalScrollBar class).");
 
-            bool bUpdateWholeScreen = base.InteractionObjectHandleInteraction(e, eventType, ModifiedByComponent.MODIFIEROWNER, true, false, isDifferent);
+            bool bUpdateWholeScreen = base.ProcessUserInteraction(e, eventType, default(gtaws), true, false, isDifferent);
 
             bool leftDown = e.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool rightDown = e.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
@@ -793,12 +793,12 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (m_eScrollType == ScrollAction.eNone || m_eScrollType == ScrollAction.eButtonUpScroll)
                 {
-                    if (m_interactState == InteractionState.Selecting)
+                    if (m_eInteraction == InteractionState.Selecting)
                     {
                         m_eScrollType = ScrollAction.eButtonUpScroll;
                         // A click on the bar turns on the key focus border, which enables cursor
                         // keys. This never happens when the owner is a legend box.
-                        m_bDrawKeyControlBorder = (!(m_ownerObj is LegendBoxBase) && m_bKeyControlEnabled);
+                        m_bDrawKeyControlBorder = (!(m_Parent is LegendBoxBase) && m_bKeyControlEnabled);
                         // Check if event is cancelled
                         double dValueToScrollTo = m_dValue - m_dSmallChange; if (dValueToScrollTo < m_dMinimum) dValueToScrollTo = m_dMinimum; if (dValueToScrollTo > m_dMaximum) dValueToScrollTo = m_dMaximum;
                         // If the subtraction produced a value above the current one, the result is
@@ -814,7 +814,7 @@ namespace ElvaRo.WinForms.Charting
                             // Except in a LegendBoxBase, a Scroll handler that changed Value takes
                             // precedence over the computed step. For a legend box, the computed
                             // step is always applied.
-                            if (m_ownerObj is LegendBoxBase == false)
+                            if (m_Parent is LegendBoxBase == false)
                             {
                                 // Value has moved away from OldValue, which means a Scroll handler
                                 // set it. That value is kept instead of the computed one.
@@ -824,11 +824,11 @@ namespace ElvaRo.WinForms.Charting
                         SetValue(dValueToScrollTo);
 
                         // Mouse event
-                        m_pointFXYMouseDown.X = m_iPointerX;
-                        m_pointFXYMouseDown.Y = m_iPointerY;
+                        m_pointFXYMouseDown.X = m_iMouseX;
+                        m_pointFXYMouseDown.Y = m_iMouseY;
                         StartRepeatTimer();
                     }
-                    else if (m_interactState == InteractionState.Release)
+                    else if (m_eInteraction == InteractionState.Release)
                     {
                         StopRepeatTimer();
                     }
@@ -838,10 +838,10 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (m_eScrollType == ScrollAction.eNone || m_eScrollType == ScrollAction.eButtonDownScroll)
                 {
-                    if (m_interactState == InteractionState.Selecting)
+                    if (m_eInteraction == InteractionState.Selecting)
                     {
                         m_eScrollType = ScrollAction.eButtonDownScroll;
-                        m_bDrawKeyControlBorder = (!(m_ownerObj is LegendBoxBase) && m_bKeyControlEnabled);
+                        m_bDrawKeyControlBorder = (!(m_Parent is LegendBoxBase) && m_bKeyControlEnabled);
                         // Check if event is cancelled
                         double dValueToScrollTo = m_dValue + m_dSmallChange; if (dValueToScrollTo < m_dMinimum) dValueToScrollTo = m_dMinimum; if (dValueToScrollTo > m_dMaximum - m_dLargeChange + 1) dValueToScrollTo = m_dMaximum - m_dLargeChange + 1;
                         // If the addition produced a value below the current one, the value is
@@ -854,7 +854,7 @@ namespace ElvaRo.WinForms.Charting
                             e2.OldValue = m_dValue;
                             e2.Type = ScrollBarScrollType.SmallIncrement;
                             RaiseScroll(e2);
-                            if (m_ownerObj is LegendBoxBase == false)
+                            if (m_Parent is LegendBoxBase == false)
                             {
                                 if (m_dValue != e2.OldValue) dValueToScrollTo = m_dValue;
                             }
@@ -862,11 +862,11 @@ namespace ElvaRo.WinForms.Charting
                         SetValue(dValueToScrollTo);
 
                         // Mouse event
-                        m_pointFXYMouseDown.X = m_iPointerX;
-                        m_pointFXYMouseDown.Y = m_iPointerY;
+                        m_pointFXYMouseDown.X = m_iMouseX;
+                        m_pointFXYMouseDown.Y = m_iMouseY;
                         StartRepeatTimer();
                     }
-                    else if (m_interactState == InteractionState.Release)
+                    else if (m_eInteraction == InteractionState.Release)
                     {
                         StopRepeatTimer();
                     }
@@ -876,28 +876,28 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (m_eScrollType == ScrollAction.eNone)
                 {
-                    if (m_interactState == InteractionState.Selecting)
+                    if (m_eInteraction == InteractionState.Selecting)
                     {
-                        m_bDrawKeyControlBorder = (!(m_ownerObj is LegendBoxBase) && m_bKeyControlEnabled);
+                        m_bDrawKeyControlBorder = (!(m_Parent is LegendBoxBase) && m_bKeyControlEnabled);
                         // Pressing on the thumb enters Drag state, and the value and grab point
                         // are recorded. The scroll type switches to eScrollBoxScroll later in this
                         // method, once the primary button is confirmed down.
-                        m_interactState = InteractionState.Drag;
-                        m_pointFXYScrollBoxMouseOffset.X = m_iPointerX;
-                        m_pointFXYScrollBoxMouseOffset.Y = m_iPointerY;
+                        m_eInteraction = InteractionState.Drag;
+                        m_pointFXYScrollBoxMouseOffset.X = m_iMouseX;
+                        m_pointFXYScrollBoxMouseOffset.Y = m_iMouseY;
                         m_dLastScrollBarValueOnDrag = m_dValue;
                         bUpdateWholeScreen = true;
                     }
-                    else if (m_interactState == InteractionState.Release)
+                    else if (m_eInteraction == InteractionState.Release)
                     {
                         StopRepeatTimer();
                     }
                 }
             }
-            else if (m_eMouseOverItem == MouseOverItem.eMouseOverNone && eventType != UserInteractiveDeviceEventType.Moved && eventType != UserInteractiveDeviceEventType.WheelScrolled && eventType != UserInteractiveDeviceEventType.None && m_interactState == InteractionState.Drag)
+            else if (m_eMouseOverItem == MouseOverItem.eMouseOverNone && eventType != UserInteractiveDeviceEventType.Moved && eventType != UserInteractiveDeviceEventType.WheelScrolled && eventType != UserInteractiveDeviceEventType.ButtonDown && m_eInteraction == InteractionState.Drag)
             {
-                m_interactState_Previous = m_interactState;
-                m_interactState = InteractionState.Idle;
+                m_eInteractionPrev = m_eInteraction;
+                m_eInteraction = InteractionState.Idle;
                 m_eScrollType = ScrollAction.eNone;
 
                 StopRepeatTimer();
@@ -918,12 +918,12 @@ namespace ElvaRo.WinForms.Charting
                         // A VerticalScrollBar sets bIsHorizontal to true, so this branch measures
                         // along Y; the flag name is inverted relative to the axis that is actually
                         // used.
-                        iSlideOffset = m_iPointerY - (int)m_pointFXYScrollBoxMouseOffset.Y;
+                        iSlideOffset = m_iMouseY - (int)m_pointFXYScrollBoxMouseOffset.Y;
                         iScrollBarLength = (int)(m_rdtPlotAreaRect.Height - m_buttonOptions.m_buttonShape.m_dHeight * 2);
                     }
                     else
                     {
-                        iSlideOffset = m_iPointerX - (int)m_pointFXYScrollBoxMouseOffset.X;
+                        iSlideOffset = m_iMouseX - (int)m_pointFXYScrollBoxMouseOffset.X;
                         iScrollBarLength = (int)(m_rdtPlotAreaRect.Width - m_buttonOptions.m_buttonShape.m_dWidth * 2);
                     }
                     // Thumb length is proportional to LargeChange over the value range, e.g. bar
@@ -965,7 +965,7 @@ namespace ElvaRo.WinForms.Charting
                         e2.OldValue = m_dValue;
                         e2.Type = ScrollBarScrollType.ScrollDrag;
                         RaiseScroll(e2);
-                        if (m_ownerObj is LegendBoxBase == false)
+                        if (m_Parent is LegendBoxBase == false)
                         {
                             if (m_dValue != e2.OldValue)
                             {
@@ -985,7 +985,7 @@ namespace ElvaRo.WinForms.Charting
                 else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
                     m_eScrollType = ScrollAction.eNone;
-                    m_interactState = InteractionState.Release;
+                    m_eInteraction = InteractionState.Release;
                 }
             }
             else
@@ -995,9 +995,9 @@ namespace ElvaRo.WinForms.Charting
                 m_iCursorDeltaOnDrag = 0;
                 if (m_eMouseOverItem == MouseOverItem.eMouseOverBackground && m_eScrollType != ScrollAction.eButtonUpScroll && m_eScrollType != ScrollAction.eButtonDownScroll)
                 {
-                    if (m_interactState == InteractionState.Selecting)
+                    if (m_eInteraction == InteractionState.Selecting)
                     {
-                        m_bDrawKeyControlBorder = (!(m_ownerObj is LegendBoxBase) && m_bKeyControlEnabled);
+                        m_bDrawKeyControlBorder = (!(m_Parent is LegendBoxBase) && m_bKeyControlEnabled);
                         m_eScrollType = ScrollAction.eBackgroundScroll;
                         int iScrollBarLength;
                         if (bIsHorizontal)
@@ -1027,12 +1027,12 @@ namespace ElvaRo.WinForms.Charting
                         if (bIsHorizontal)
                         {
                             iUpOrDown = (int)(m_rdtPlotAreaRect.Y + m_buttonOptions.m_buttonShape.m_dHeight + iScrollBoxOffset);
-                            iRef = m_iPointerY;
+                            iRef = m_iMouseY;
                         }
                         else
                         {
                             iUpOrDown = (int)(m_rdtPlotAreaRect.X + m_buttonOptions.m_buttonShape.m_dWidth + iScrollBoxOffset);
-                            iRef = m_iPointerX;
+                            iRef = m_iMouseX;
                         }
                         double dValueToScrollTo;
                         // A click before the thumb's midpoint pages backward and any other click
@@ -1050,7 +1050,7 @@ namespace ElvaRo.WinForms.Charting
                                 e2.OldValue = m_dValue;
                                 e2.Type = ScrollBarScrollType.LargeDecrement;
                                 RaiseScroll(e2);
-                                if (m_ownerObj is LegendBoxBase == false)
+                                if (m_Parent is LegendBoxBase == false)
                                 {
                                     if (m_dValue != e2.OldValue) dValueToScrollTo = m_dValue;
                                 }
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WinForms.Charting
                                 e2.OldValue = m_dValue;
                                 e2.Type = ScrollBarScrollType.LargeIncrement;
                                 RaiseScroll(e2);
-                                if (m_ownerObj is LegendBoxBase == false)
+                                if (m_Parent is LegendBoxBase == false)
                                 {
                                     if (m_dValue != e2.OldValue) dValueToScrollTo = m_dValue;
                                 }
@@ -1080,8 +1080,8 @@ namespace ElvaRo.WinForms.Charting
                         bUpdateWholeScreen = true;
 
                         // Mouse event
-                        m_pointFXYMouseDown.X = m_iPointerX;
-                        m_pointFXYMouseDown.Y = m_iPointerY;
+                        m_pointFXYMouseDown.X = m_iMouseX;
+                        m_pointFXYMouseDown.Y = m_iMouseY;
                         StartRepeatTimer();
                     }
                     else if (eventType == UserInteractiveDeviceEventType.WheelScrolled)
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WinForms.Charting
                         HandleWheel(e);
                         bUpdateWholeScreen = true;
                     }
-                    else if (m_interactState == InteractionState.Release)
+                    else if (m_eInteraction == InteractionState.Release)
                     {
                         StopRepeatTimer();
                     }
@@ -1112,47 +1112,47 @@ namespace ElvaRo.WinForms.Charting
             // for this event.
             if (m_eMouseOverItem != MouseOverItem.eMouseOverNone && leftDown)
             {
-                if (m_interactState == InteractionState.Release)
+                if (m_eInteraction == InteractionState.Release)
                 {
                     m_eScrollType = ScrollAction.eNone;
                     bCapture = true;
                     StopRepeatTimer();
                 }
-                else if (m_interactState == InteractionState.Drag && m_eScrollType == ScrollAction.eNone)
+                else if (m_eInteraction == InteractionState.Drag && m_eScrollType == ScrollAction.eNone)
                 {
                     m_eScrollType = ScrollAction.eScrollBoxScroll;
                 }
             }
             else if (m_eMouseOverItem != MouseOverItem.eMouseOverNone && (midDown || rightDown))
             {
-                if (eventType == UserInteractiveDeviceEventType.None)
+                if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
-                    m_interactState = (midDown ? InteractionState.DragStart_MidButton : InteractionState.DragStart_RightButton);
+                    m_eInteraction = (midDown ? InteractionState.OtherUserInteractiveDeviceButtonSelecting : InteractionState.ContextMenuSelecting);
                     bUpdateWholeScreen = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    m_interactState = (midDown ? InteractionState.DragStop_MidButton : InteractionState.DragStop_RightButton);
+                    m_eInteraction = (midDown ? InteractionState.OtherUserInteractiveDeviceButtonSelected : InteractionState.ContextMenuSelected);
                     bUpdateWholeScreen = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    m_interactState = (midDown ? InteractionState.ReStart_MidButton : InteractionState.ReStart_RightButton);
+                    m_eInteraction = (midDown ? InteractionState.OtherUserInteractiveDeviceButtonOpen : InteractionState.ContextMenuOpen);
                     bUpdateWholeScreen = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_interactState = (midDown ? InteractionState.Drag_MidButton : InteractionState.Drag_RightButton);
+                    m_eInteraction = (midDown ? InteractionState.OtherUserInteractiveDeviceButtonRelease : InteractionState.ContextMenuRelease);
                     bUpdateWholeScreen = true;
                 }
             }
             else
             {
-                if (m_interactState != m_interactState_Previous)
+                if (m_eInteraction != m_eInteractionPrev)
                 {
                     bUpdateWholeScreen = true;
                 }
-                if (m_interactState == InteractionState.Release)
+                if (m_eInteraction == InteractionState.Release)
                 {
                     StopRepeatTimer();
                     m_eScrollType = ScrollAction.eNone;
@@ -1190,7 +1190,7 @@ namespace ElvaRo.WinForms.Charting
                 m_eventArgs.Type = e.Type;
                 // The caller's args object is passed, not the cache, so a handler's edits to it
                 // are never seen here; changes are detected only through Value.
-                m_Chart.InvokeEvent(Scroll, new Object[] { this, e });
+                m_Chart.RaiseChartEvent(Scroll, new Object[] { this, e });
             }
         }
 
@@ -1199,9 +1199,9 @@ namespace ElvaRo.WinForms.Charting
             if (m_Chart == null) return;
             PointInt myP = new PointInt((int)e.Position.X, (int)e.Position.Y);
             // Find if this mouse event is over the scroll bar
-            if (IsPositionOver(myP.X, myP.Y, false) && m_interactState != InteractionState.Idle)
+            if (IsPositionOver(myP.X, myP.Y, false) && m_eInteraction != InteractionState.Idle)
             {
-                m_interactState = InteractionState.Drag;
+                m_eInteraction = InteractionState.Drag;
                 m_eScrollType = ScrollAction.eMouseWheelScroll;
                 // Calculate mouse wheel change
                 double dNewValue;
@@ -1250,23 +1250,23 @@ namespace ElvaRo.WinForms.Charting
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDIP2PixelCoords(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             // Check if mouse is over up button
-            if (m_Chart.m_rd.PositionOverRect(this.rdoLabel_Up, x, y))
+            if (m_Chart.m_rd.IsMouseOverDrawData(this.rdoLabel_Up, x, y))
             {
                 m_eMouseOverItem = MouseOverItem.eMouseOverButtonUp;
                 return true;
             }
             // Check if mouse is over down button
-            if (m_Chart.m_rd.PositionOverRect(this.rdoLabel_Down, x, y))
+            if (m_Chart.m_rd.IsMouseOverDrawData(this.rdoLabel_Down, x, y))
             {
                 m_eMouseOverItem = MouseOverItem.eMouseOverButtonDown;
                 return true;
             }
             // Check if mouse is over scroll box
-            if (m_Chart.m_rd.PositionOverRect(this.rdoImage_BackgroundFill, x, y))
+            if (m_Chart.m_rd.IsMouseOverDrawData(this.rdoImage_BackgroundFill, x, y))
             {
                 m_eMouseOverItem = MouseOverItem.eMouseOverScrollBox;
                 return true;
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WinForms.Charting
             // button or the background keeps stepping the value.
             UserInteractiveDeviceEventArgs e2 = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed,
                 new CoordXY((double)m_pointFXYMouseDown.X, (double)m_pointFXYMouseDown.Y), 0, UserInteractiveDeviceEventType.ButtonDown);
-            InteractionObjectHandleInteraction(e2, UserInteractiveDeviceEventType.ButtonDown, ModifiedByComponent.MODIFIEROWNER, true, false, false);
+            ProcessUserInteraction(e2, UserInteractiveDeviceEventType.ButtonDown, default(gtaws), true, false, false);
             if (m_eScrollType != ScrollAction.eNone)
             {
                 ExecPropertyChanged(this, this, 512u, "");
@@ -1408,7 +1408,7 @@ namespace ElvaRo.WinForms.Charting
 			// Set new value
 			m_dValue = newValue;
 			// Update
-			if (m_ownerObj is LegendBoxBase)
+			if (m_Parent is LegendBoxBase)
 			{
 				if (m_dValue != dOld)
 				{
@@ -1419,7 +1419,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (m_dValue != dOld && ChartExtensions.IsValid(m_Chart, false))
 				{
-					m_Chart.InvokeEvent(ValueChanged, new Object[] { this, null });
+					m_Chart.RaiseChartEvent(ValueChanged, new Object[] { this, null });
 				}
 			}
 		}
@@ -1437,11 +1437,11 @@ namespace ElvaRo.WinForms.Charting
 			m_timer.Tick += new EventHandler(m_timer_Tick);
 			m_pointFXYScrollBoxMouseOffset = new PointFloatXY();
 			m_pointFXYMouseDown = new PointFloatXY();
-			m_backgroundFill.rd__colorRD = ChartExtensions.ColorToRD(m_backgroundFill.m_colorUI);
-			m_backgroundFill.rd__colorGradientRD = ChartExtensions.ColorToRD(m_backgroundFill.m_colorGradientUI);
-			m_border.rd__color1 = ChartExtensions.ColorToRD(m_border.m_color1UI);
-			m_border.rd__color2 = ChartExtensions.ColorToRD(m_border.m_color2UI);
-			m_lineStyle.rd__colorRD = ChartExtensions.ColorToRD(m_lineStyle.m_colorUI);
+			m_backgroundFill.m_color = ChartExtensions.ColorToRD(m_backgroundFill.m_colorUI);
+			m_backgroundFill.m_colorGradient = ChartExtensions.ColorToRD(m_backgroundFill.m_colorGradientUI);
+			m_border.m_color1 = ChartExtensions.ColorToRD(m_border.m_color1UI);
+			m_border.m_color2 = ChartExtensions.ColorToRD(m_border.m_color2UI);
+			m_lineStyle.natja = ChartExtensions.ColorToRD(m_lineStyle.m_colorUI);
 		}
 		#endregion
 	}

@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
-				string text = this.hjsza.tquhx();
+				string text = this.hjsza.WriteSVGString();
 				StreamWriter streamWriter = File.CreateText(this.m_fileName);
 				streamWriter.Write(text);
 				streamWriter.Close();
@@ -416,11 +416,11 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (this.m_includeClipPath != null && 0 < this.m_includeClipPath.PointCount)
 				{
-					this.hjsza.tquny(this.m_includeClipPath, CombineMode.Intersect);
+					this.hjsza.SetClip(this.m_includeClipPath, CombineMode.Intersect);
 				}
 				if (this.m_excludeClipPath != null && 0 < this.m_excludeClipPath.PointCount)
 				{
-					this.hjsza.tquny(this.m_excludeClipPath, CombineMode.Exclude);
+					this.hjsza.SetClip(this.m_excludeClipPath, CombineMode.Exclude);
 				}
 			}
 		}
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 			this.dycla(this.m_clipRect);
 			if (this.hjsza != null)
 			{
-				this.hjsza.tquhw();
+				this.hjsza.ResetExcludePath();
 			}
 		}
 
@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tqujn(geometry.m_pen, points.ToArray());
+								this.hjsza.DrawLines(geometry.m_pen, points.ToArray());
 							}
 							points.Clear();
 						}
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Charting
 								// half its pixel width and height are subtracted to centre it on
 								// the point.
 								this.hjsza.TranslateTransform(geometry.m_points[i].X + exportOffsetX - ((Bitmap)geometry.m_bitmap).Width / 2, geometry.m_points[i].Y + exportOffsetY - ((Bitmap)geometry.m_bitmap).Height / 2, MatrixOrder.Append);
-								this.hjsza.tquii((Bitmap)geometry.m_bitmap);
+								this.hjsza.DrawBitmap((Bitmap)geometry.m_bitmap);
 								this.hjsza.Transform = exportTransform;
 							}
 						}
@@ -826,7 +826,7 @@ namespace ElvaRo.WinForms.Charting
 									{
 										using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_colors[i])))
 										{
-											this.hjsza.tqulc(solidBrush, rectangleF);
+											this.hjsza.FillRectangle(solidBrush, rectangleF);
 										}
 									}
 								}
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else if (useExporter)
 								{
-									this.hjsza.tqulc(geometry.m_brush, rectangleF);
+									this.hjsza.FillRectangle(geometry.m_brush, rectangleF);
 								}
 							}
 						}
@@ -879,7 +879,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									else if (useExporter)
 									{
-										this.hjsza.tquli(brush, triangle);
+										this.hjsza.FillPolygon(brush, triangle);
 									}
 								}
 							}
@@ -889,7 +889,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.m_brush, triangle);
+								this.hjsza.FillPolygon(geometry.m_brush, triangle);
 							}
 						}
 						break;
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else if (useExporter)
 						{
-							this.hjsza.tquli(geometry.m_brush, ChartExtensions.ToTypedArray<PointF>(geometry.m_points));
+							this.hjsza.FillPolygon(geometry.m_brush, ChartExtensions.ToTypedArray<PointF>(geometry.m_points));
 						}
 						break;
 					case DrawDataGdi.DDType.PolygonListFixed:
@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else if (useExporter)
 								{
-									this.hjsza.tquli(solidBrush, polygon);
+									this.hjsza.FillPolygon(solidBrush, polygon);
 								}
 								if (solidBrush != null)
 								{
@@ -948,7 +948,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.m_brush, polygon);
+								this.hjsza.FillPolygon(geometry.m_brush, polygon);
 							}
 							offset += geometry.m_iFixedPolygonPointCountPerPolygon;
 						}
@@ -973,7 +973,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									else if (useExporter)
 									{
-										this.hjsza.tquli(brush, triangle);
+										this.hjsza.FillPolygon(brush, triangle);
 									}
 								}
 							}
@@ -983,7 +983,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.m_brush, triangle);
+								this.hjsza.FillPolygon(geometry.m_brush, triangle);
 							}
 						}
 						i = 0;
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									else if (useExporter)
 									{
-										this.hjsza.tquli(brush, triangle);
+										this.hjsza.FillPolygon(brush, triangle);
 									}
 								}
 							}
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.m_brush, triangle);
+								this.hjsza.FillPolygon(geometry.m_brush, triangle);
 							}
 						}
 						break;
@@ -1500,7 +1500,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 			// When colours are given the geometry switches to per-segment colours.
-			geometry.bdssm(points, geometry.m_customcolors);
+			geometry.AddPoints(points, geometry.m_customcolors);
 		}
 
 		internal DrawDataGdi dyckq(PointFloatRD[] points, bool asLineList, LineStyle lineStyle, bool roundCaps, int[] argbColors)
@@ -1584,7 +1584,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (geometry.m_customcolors != null)
 			{
-				geometry.bdssm(points, geometry.m_customcolors);
+				geometry.AddPoints(points, geometry.m_customcolors);
 				return geometry;
 			}
 			return null;
@@ -1598,7 +1598,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (this.hjsza != null)
 			{
-				this.hjsza.tquky(Color.FromArgb(argbColor));
+				this.hjsza.Clear(Color.FromArgb(argbColor));
 			}
 		}
 
@@ -1660,10 +1660,10 @@ namespace ElvaRo.WinForms.Charting
 				// The angle is negated so a positive angle turns counter-clockwise on screen,
 				// where y grows downwards.
 				angle = -MathRoutines.DegreesAsRadians(angle);
-				corners[0] = MathRoutines.npnzb(new PointFloatRD(left, top), angle);
-				corners[1] = MathRoutines.npnzb(new PointFloatRD(right, top), angle);
-				corners[2] = MathRoutines.npnzb(new PointFloatRD(right, bottom), angle);
-				corners[3] = MathRoutines.npnzb(new PointFloatRD(left, bottom), angle);
+				corners[0] = MathRoutines.Rotate(new PointFloatRD(left, top), angle);
+				corners[1] = MathRoutines.Rotate(new PointFloatRD(right, top), angle);
+				corners[2] = MathRoutines.Rotate(new PointFloatRD(right, bottom), angle);
+				corners[3] = MathRoutines.Rotate(new PointFloatRD(left, bottom), angle);
 				// Corners are rotated around the origin first and then moved to the rectangle
 				// centre, so the rectangle spins about its middle.
 				float centerX = rect.Left + rect.Width / 2f;
@@ -1837,19 +1837,19 @@ namespace ElvaRo.WinForms.Charting
 					for (int k = 0; k < lines.Length; k++)
 					{
 						RectangleRD lineBounds = this.dyclq(lines[k], fontCopy);
-						this.hjsza.tquiw();
+						this.hjsza.ResetTransform();
 						this.hjsza.RotateTransform((float)(-angle));
 						point.X = -halfMaxWidth;
 						this.hjsza.TranslateTransform(position.X + alignOffsetX, position.Y + alignOffsetY, MatrixOrder.Append);
 						if (this.m_clipRect.IsEmpty)
 						{
-							this.hjsza.tquoe();
+							this.hjsza.ResetClip();
 						}
 						else
 						{
-							this.hjsza.tquny(new RectangleF(this.m_clipRect.X, this.m_clipRect.Y, this.m_clipRect.Width, this.m_clipRect.Height));
+							this.hjsza.SetClip(new RectangleF(this.m_clipRect.X, this.m_clipRect.Y, this.m_clipRect.Width, this.m_clipRect.Height));
 						}
-						this.hjsza.tqumd(lines[k], drawFont, brush, point, stringFormat);
+						this.hjsza.DrawString(lines[k], drawFont, brush, point, stringFormat);
 						point.Y += lineBounds.Height * 96f / 72f;
 					}
 					this.hjsza.Transform = transform;
@@ -1927,10 +1927,10 @@ namespace ElvaRo.WinForms.Charting
 						});
 						for (int i = 0; i < lines.Length; i++)
 						{
-							this.hjsza.tquiw();
+							this.hjsza.ResetTransform();
 							this.hjsza.RotateTransform((float)(-angle));
 							this.hjsza.TranslateTransform(x, y, MatrixOrder.Append);
-							this.hjsza.tqumd(lines[i], drawFont, brush, location, stringFormat);
+							this.hjsza.DrawString(lines[i], drawFont, brush, location, stringFormat);
 							y += this.dyclq(lines[i], fontCopy).Height;
 						}
 					}
@@ -1998,10 +1998,10 @@ namespace ElvaRo.WinForms.Charting
 				{
 					this.dyckd();
 					this.dycke();
-					this.hjsza.tquoe();
+					this.hjsza.ResetClip();
 					return;
 				}
-				this.hjsza.tquny(new RectangleF(this.m_clipRect.X, this.m_clipRect.Y, this.m_clipRect.Width, this.m_clipRect.Height));
+				this.hjsza.SetClip(new RectangleF(this.m_clipRect.X, this.m_clipRect.Y, this.m_clipRect.Width, this.m_clipRect.Height));
 			}
 		}
 
@@ -2226,8 +2226,8 @@ namespace ElvaRo.WinForms.Charting
 					float angle = (float)shape.m_dAngle;
 					ColorRD firstColor = fillColors[0];
 					Vector2Array outline;
-					PointFloatRD[] fillVertices = Tools.euyjr(origin, width, height, angle, firstColor.ToArgb(), borderWidth, out outline.Values);
-					PointFloatColored[] borderVertices = Tools.euyjs(new PointFloatRD[]
+					PointFloatRD[] fillVertices = Tools.TriangulateSector(origin, width, height, angle, firstColor.ToArgb(), borderWidth, out outline.Values);
+					PointFloatColored[] borderVertices = Tools.TriangulateCircleList(new PointFloatRD[]
 					{
 						new PointFloatRD(0f, 0f)
 					}, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, shape.m_color1.ToArgb(), shape.m_color2.ToArgb(), borderWidth, (GradientFillPoint)shape.m_enumGradientFill, outline.Values);
@@ -2607,14 +2607,14 @@ namespace ElvaRo.WinForms.Charting
 				switch (shape.m_enumShape)
 				{
 				case Shape.Cross:
-					shapeVertices = Tools.euyjt(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
+					shapeVertices = Tools.TriangulateCrossList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.CrossAim:
-					shapeVertices = Tools.euyju(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
+					shapeVertices = Tools.TriangulateCrossAimList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.Flag:
 				case Shape.FlagLightning:
-					shapeVertices = Tools.euyjv(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, color3, borderColor, (float)shape.m_dBorderWidth, (float)shape.m_dBodyThickness, (Shape)shape.m_enumShape, (GradientFillPoint)shape.m_enumGradientFill);
+					shapeVertices = Tools.TriangulateFlagList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, color3, borderColor, (float)shape.m_dBorderWidth, (float)shape.m_dBodyThickness, (Shape)shape.m_enumShape, (GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.HollowBasicActive:
 					gtawf.SetHollowBasicActiveShape(points, shape, geometry);
@@ -2935,14 +2935,14 @@ namespace ElvaRo.WinForms.Charting
 			}
 			for (int i = 0; i < segmentCount; i++)
 			{
-				float start1 = bars[i].fshwe;
-				float start2 = bars[i].fshwd;
-				float start3 = bars[i].fshwg;
-				float start4 = bars[i].fshwf;
-				float end1 = bars[i + 1].fshwe;
-				float end2 = bars[i + 1].fshwd;
-				float end3 = bars[i + 1].fshwg;
-				float end4 = bars[i + 1].fshwf;
+				float start1 = bars[i].fHighMinY;
+				float start2 = bars[i].fHighMaxY;
+				float start3 = bars[i].fLowMinY;
+				float start4 = bars[i].fLowMaxY;
+				float end1 = bars[i + 1].fHighMinY;
+				float end2 = bars[i + 1].fHighMaxY;
+				float end3 = bars[i + 1].fLowMinY;
+				float end4 = bars[i + 1].fLowMaxY;
 				if (reversed)
 				{
 					float swap = start1;
@@ -3010,8 +3010,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 					endMax = end1;
 				}
-				float x0 = bars[i].fshwb;
-				float x1 = bars[i + 1].fshwb;
+				float x0 = bars[i].iX;
+				float x1 = bars[i + 1].iX;
 				if (reversed)
 				{
 					float swapX = x0;
@@ -3184,34 +3184,34 @@ namespace ElvaRo.WinForms.Charting
 			}
 			for (int i = 0; i < bars.Length; i++)
 			{
-				float x = bars[i].fshwb;
+				float x = bars[i].iX;
 				if (firstPoints != null)
 				{
-					firstPoints.Add(new PointFloatRD(x, bars[i].fshwh));
+					firstPoints.Add(new PointFloatRD(x, bars[i].fFirstLowY));
 					// The middle pair of points is added only for bodies at least two pixels tall,
 					// so very short bodies get no extra stroke.
-					if (2f <= bars[i].fshwf - bars[i].fshwg)
+					if (2f <= bars[i].fLowMaxY - bars[i].fLowMinY)
 					{
-						firstPoints.Add(new PointFloatRD(x, bars[i].fshwg));
-						firstPoints.Add(new PointFloatRD(x, bars[i].fshwf));
+						firstPoints.Add(new PointFloatRD(x, bars[i].fLowMinY));
+						firstPoints.Add(new PointFloatRD(x, bars[i].fLowMaxY));
 					}
-					if (bars[i].fshwi != bars[i].fshwh)
+					if (bars[i].fLastLowY != bars[i].fFirstLowY)
 					{
-						firstPoints.Add(new PointFloatRD(x, bars[i].fshwi));
+						firstPoints.Add(new PointFloatRD(x, bars[i].fLastLowY));
 					}
 				}
 				if (secondPoints != null)
 				{
-					secondPoints.Add(new PointFloatRD(x, bars[i].fshwj));
-					if (2f <= bars[i].fshwd - bars[i].fshwe)
+					secondPoints.Add(new PointFloatRD(x, bars[i].fFirstHighY));
+					if (2f <= bars[i].fHighMaxY - bars[i].fHighMinY)
 					{
-						secondPoints.Add(new PointFloatRD(x, bars[i].fshwe));
+						secondPoints.Add(new PointFloatRD(x, bars[i].fHighMinY));
 						// One pixel is added to the end so the stroke covers the last pixel row.
-						secondPoints.Add(new PointFloatRD(x, bars[i].fshwd + 1f));
+						secondPoints.Add(new PointFloatRD(x, bars[i].fHighMaxY + 1f));
 					}
-					if (bars[i].fshwk != bars[i].fshwj)
+					if (bars[i].fLastHighY != bars[i].fFirstHighY)
 					{
-						secondPoints.Add(new PointFloatRD(x, bars[i].fshwk));
+						secondPoints.Add(new PointFloatRD(x, bars[i].fLastHighY));
 					}
 				}
 			}
@@ -3425,7 +3425,7 @@ namespace ElvaRo.WinForms.Charting
 						int cellDescent = drawFont.FontFamily.GetCellDescent(drawFont.Style);
 						int ascent = (int)(size * (float)cellAscent / (float)emHeight) + 2;
 						int descent = (int)(size * (float)cellDescent / (float)emHeight) + 2;
-						SizeF sizeF = this.hjsza.tqumk(text, drawFont, new PointF(0f, 0f), stringFormat);
+						SizeF sizeF = this.hjsza.MeasureString(text, drawFont, new PointF(0f, 0f), stringFormat);
 						if (lineCount == 1)
 						{
 							bounds = new RectangleRD(0f, (float)descent, sizeF.Width, (float)(ascent + descent));
@@ -3456,7 +3456,7 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsyz.Transform = new Matrix();
 				this.hjsyz.RotateTransform((float)(-shape.m_dAngle));
 				this.hjsyz.TranslateTransform((float)x + offsetX, (float)y + offsetY, MatrixOrder.Append);
-				this.hjsyz.DrawImage(BitmapDataWinForms.GetImage(shape.m_bitmapImage), 0, 0, shape.ifile, shape.ifilf);
+				this.hjsyz.DrawImage(BitmapDataWinForms.GetImage(shape.m_bitmapImage), 0, 0, shape.m_iBitmapImageWidth, shape.m_iBitmapImageHeight);
 				this.hjsyz.Transform = transform;
 				return;
 			}
@@ -3993,7 +3993,7 @@ namespace ElvaRo.WinForms.Charting
 			corners[3].Y = -halfHeight;
 			for (int i = 0; i < cornerCount; i++)
 			{
-				corners[i] = MathRoutines.npnzb(corners[i], -style.m_dAngle);
+				corners[i] = MathRoutines.Rotate(corners[i], -style.m_dAngle);
 			}
 			// Solid or linear fills use two triangles per point; other gradients use four
 			// triangles fanned from the centre so each corner can carry its own colour.

@@ -1641,7 +1641,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         PointInt target = new PointInt((this._viewXY.natrb.Left + this._viewXY.natrb.Left + this._viewXY.natrb.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
                         double newMax = (height - 2f * marginPixels) / height;
-                        _viewXY.nihqo(target, newMax, false, true, true, false);
+                        _viewXY.Zoom(target, newMax, false, true, true, false);
                         _viewXY.ysdbk();
                     }
                 }

@@ -115,11 +115,11 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 		{
 			if (zoomBarOptions != null)
 			{
-				zoomBarOptions.SeriesToUse.PointlineSeries.PropertyChanged -= PointLineSeries_PropertyChanged;
-				zoomBarOptions.SeriesToUse.FreeformPointlineSeries.PropertyChanged -= FreeFormPointLine_PropertyChanged;
-				zoomBarOptions.SeriesToUse.AreaSeries.PropertyChanged -= AreaSeries_PropertyChanged;
-				zoomBarOptions.SeriesToUse.HighlowSeries.PropertyChanged -= HighLow_PropertyChanged;
-				zoomBarOptions.PropertyChanged -= ZoomBar_PropertyChanged;
+				zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= PointLineSeries_PropertyChanged;
+				zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= FreeFormPointLine_PropertyChanged;
+				zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= AreaSeries_PropertyChanged;
+				zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= HighLow_PropertyChanged;
+				zoomBarOptions.OptionsPropertyChanged -= ZoomBar_PropertyChanged;
 			}
 
 			if (innerChart2 != null)
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
 			// The Y axis is followed only when the main chart has exactly one Y axis and the Y
 			// range is shown. With several Y axes there is no MainRect to move.
-			if (innerChart1.m_viewXY.m_listYAxes.Count == 1 && zoomBarOptions.m_bShowYAxis)
+			if (innerChart1.m_viewXY.m_listYAxes.Count == 1 && zoomBarOptions.ShowYaxis)
 			{
 				yAxisIn = innerChart1.m_viewXY.m_listYAxes[0];
 				yAxisIn.RangeChanged += new AxisBase.RangeChangedEventHandler(innerChart2_AxisY_RangeChanged);
@@ -366,9 +366,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
 			innerChart2.BeginUpdate();
 
-			if (e.propType == PropertyToChange.ShowYAxisRange)
+			if (e.PropertyToChange == PropertyToChange.ShowYAxisRange)
 			{
-				bool bShowYAxis = zoomBarOptions.m_bShowYAxis && MainRect != null;
+				bool bShowYAxis = zoomBarOptions.ShowYaxis && MainRect != null;
 				if (MainRect != null)
 					MainRect.m_bVisible = bShowYAxis;
 				if (RectangleZoomHigh != null)
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 				AxisHooking();
 			}
 
-			if (e.propType == PropertyToChange.AutoFit)
+			if (e.PropertyToChange == PropertyToChange.AutoFit)
 			{
 				AutofitYAxis();
 			}
@@ -392,17 +392,17 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			{
 				// Handlers are removed before they are added, so repeated calls leave exactly one
 				// subscription per event.
-				zoomBarOptions.SeriesToUse.PointlineSeries.PropertyChanged -= PointLineSeries_PropertyChanged;
-				zoomBarOptions.SeriesToUse.FreeformPointlineSeries.PropertyChanged -= FreeFormPointLine_PropertyChanged;
-				zoomBarOptions.SeriesToUse.AreaSeries.PropertyChanged -= AreaSeries_PropertyChanged;
-				zoomBarOptions.SeriesToUse.HighlowSeries.PropertyChanged -= HighLow_PropertyChanged;
-				zoomBarOptions.PropertyChanged -= ZoomBar_PropertyChanged;
+				zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= PointLineSeries_PropertyChanged;
+				zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= FreeFormPointLine_PropertyChanged;
+				zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= AreaSeries_PropertyChanged;
+				zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= HighLow_PropertyChanged;
+				zoomBarOptions.OptionsPropertyChanged -= ZoomBar_PropertyChanged;
 
-				zoomBarOptions.SeriesToUse.PointlineSeries.PropertyChanged += PointLineSeries_PropertyChanged;
-				zoomBarOptions.SeriesToUse.FreeformPointlineSeries.PropertyChanged += FreeFormPointLine_PropertyChanged;
-				zoomBarOptions.SeriesToUse.AreaSeries.PropertyChanged += AreaSeries_PropertyChanged;
-				zoomBarOptions.SeriesToUse.HighlowSeries.PropertyChanged += HighLow_PropertyChanged;
-				zoomBarOptions.PropertyChanged += ZoomBar_PropertyChanged;
+				zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged += PointLineSeries_PropertyChanged;
+				zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged += FreeFormPointLine_PropertyChanged;
+				zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged += AreaSeries_PropertyChanged;
+				zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged += HighLow_PropertyChanged;
+				zoomBarOptions.OptionsPropertyChanged += ZoomBar_PropertyChanged;
 			}
 		}
 
@@ -414,17 +414,17 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			{
 				// The zoom bar's series list is indexed with the main chart's count. The two lists
 				// are expected to match, which Invalidate restores.
-				if (e.propType == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					innerChart2.m_viewXY.m_listHighLowSeries[i].m_bLineVisible = ZoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
 					innerChart2.m_viewXY.m_listHighLowSeries[i].m_bLineVisibleLow = ZoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
 				}
-				else if (e.propType == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					innerChart2.m_viewXY.m_listHighLowSeries[i].m_bPointsVisibleHigh = ZoomBarOptions.SeriesToUse.HighlowSeries.PointsVisible;
 					innerChart2.m_viewXY.m_listHighLowSeries[i].m_bPointsVisibleLow = ZoomBarOptions.SeriesToUse.HighlowSeries.PointsVisible;
 				}
-				else if (e.propType == PropertyToChange.Fill)
+				else if (e.PropertyToChange == PropertyToChange.Fill)
 				{
 					// When the fill is hidden, Transparent is used instead of removing the fill.
 					// Turning it back on restores the main chart's colors.
@@ -452,15 +452,15 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listAreaSeries.Count; i++)
 			{
-				if (e.propType == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					innerChart2.m_viewXY.m_listAreaSeries[i].m_bLineVisible = ZoomBarOptions.SeriesToUse.AreaSeries.LineVisible;
 				}
-				else if (e.propType == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					innerChart2.m_viewXY.m_listAreaSeries[i].m_bPointsVisible = ZoomBarOptions.SeriesToUse.AreaSeries.PointsVisible;
 				}
-				else if (e.propType == PropertyToChange.Fill)
+				else if (e.PropertyToChange == PropertyToChange.Fill)
 				{
 					innerChart2.m_viewXY.m_listAreaSeries[i].m_fill.GradientColor = zoomBarOptions.SeriesToUse.AreaSeries.FillVisible
 																 ? innerChart1.m_viewXY.AreaSeries[i].Fill.GradientColor
@@ -479,11 +479,11 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listFreeformPointLineSeries.Count; i++)
 			{
-				if (e.type == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					innerChart2.m_viewXY.m_listFreeformPointLineSeries[i].m_bLineVisible = ZoomBarOptions.SeriesToUse.FreeformPointlineSeries.LineVisible;
 				}
-				else if (e.type == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					innerChart2.m_viewXY.m_listFreeformPointLineSeries[i].m_bPointsVisible = ZoomBarOptions.SeriesToUse.FreeformPointlineSeries.PointsVisible;
 				}
@@ -498,11 +498,11 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listPointLineSeries.Count; i++)
 			{
-				if (e.type == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					innerChart2.m_viewXY.m_listPointLineSeries[i].m_bLineVisible = ZoomBarOptions.SeriesToUse.PointlineSeries.LineVisible;
 				}
-				else if (e.type == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					innerChart2.m_viewXY.m_listPointLineSeries[i].m_bPointsVisible = ZoomBarOptions.SeriesToUse.PointlineSeries.PointsVisible;
 				}
@@ -783,7 +783,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 				innerChart2.m_viewXY.Bands.Add(centerBand);
 			}
 
-			if (innerChart1.m_viewXY.YAxes.Count == 1 && zoomBarOptions.m_bShowYAxis)
+			if (innerChart1.m_viewXY.YAxes.Count == 1 && zoomBarOptions.ShowYaxis)
 			{
 
 				if (MainRect != null)
@@ -797,7 +797,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			{
 				// MainRect stays hidden whenever the Y range is not shown or the main chart has
 				// more than one Y axis.
-				if (innerChart1.m_viewXY.YAxes.Count > 1 && zoomBarOptions.m_bShowYAxis)
+				if (innerChart1.m_viewXY.YAxes.Count > 1 && zoomBarOptions.ShowYaxis)
 				{
 					if (MainRect != null)
 					{

@@ -69,17 +69,17 @@ namespace ElvaRo.WinForms.Charting.Printing
         {
             ComponentResourceManager compInit = new ComponentResourceManager(typeof(Preview));
             compInit.ApplyResources(this.titleLabel, StringTable.Get(55013));
-            backgroundFillCheckBox.Checked = settings.BackgroundFill;
-            backgroundFillCheckBox.CheckState = settings.BackgroundFill ? CheckState.Checked : CheckState.Unchecked;
-            graphFillCheckBox.Checked = settings.GraphFill;
-            graphFillCheckBox.CheckState = settings.GraphFill ? CheckState.Checked : CheckState.Unchecked;
+            backgroundFillCheckBox.Checked = settings.PrintBackground;
+            backgroundFillCheckBox.CheckState = settings.PrintBackground ? CheckState.Checked : CheckState.Unchecked;
+            graphFillCheckBox.Checked = settings.PrintGraph;
+            graphFillCheckBox.CheckState = settings.PrintGraph ? CheckState.Checked : CheckState.Unchecked;
         }
 
         private void VectorRadioButton_CheckedChanged(object sender, EventArgs e)
         {
-            printer.UseBitmap = !this.vectorRadioButton.Checked;
+            printer.RasterExport = !this.vectorRadioButton.Checked;
             doubleResolutionCheckBox.Enabled = !this.vectorRadioButton.Checked;
-            settings.BitmapFormat = printer.UseBitmap;
+            settings.RasterExport = printer.RasterExport;
             this.MarkChanged();
         }
 
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.Printing
             // The timer is stopped first so that this refresh runs once per start and does not
             // repeat every second.
             previewTimer.Stop();
-            printer.UpdatePreview(pageSettings);
+            printer.UpdatePageSettings(pageSettings);
         }
 
         private System.Windows.Forms.Timer previewTimer = new System.Windows.Forms.Timer() { Interval = 1000 };
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.Printing
             }
             else
             {
-                this.titleTextBox.Text = this.settings.Title;
+                this.titleTextBox.Text = this.settings.Heading;
             }
 
             if (!string.IsNullOrEmpty(description))
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.Printing
             }
             else
             {
-                this.descriptionTextBox.Text = this.settings.Description;
+                this.descriptionTextBox.Text = this.settings.Footer;
             }
 
             // The printer object shares pageSettings, printDocument and settings with this form,
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.Printing
             // Only 2D, Smith and polar charts may choose between bitmap and vector output. Other
             // chart types are forced to bitmap.
             var suitableForPrintSizeSelection =
-                lightningChart.m_chartType == ActiveView.View2D ||
+                lightningChart.m_chartType == ActiveView.ViewXY ||
                 lightningChart.m_chartType == ActiveView.ViewSmith ||
                 lightningChart.m_chartType == ActiveView.ViewPolar;
 
@@ -445,8 +445,8 @@ namespace ElvaRo.WinForms.Charting.Printing
             this.vectorRadioButton.Enabled = suitableForPrintSizeSelection;
             if (suitableForPrintSizeSelection)
             {
-                this.bitmapRadioButton.Checked = this.settings.BitmapFormat;
-                this.vectorRadioButton.Checked = !this.settings.BitmapFormat;
+                this.bitmapRadioButton.Checked = this.settings.RasterExport;
+                this.vectorRadioButton.Checked = !this.settings.RasterExport;
             }
             else
             {
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Printing
 
             // Round views manage their own proportions, so keep aspect ratio cannot be changed for
             // them.
-            this.keepAspectRatioCheckBox.Enabled = !(lightningChart.CurrentView is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
+            this.keepAspectRatioCheckBox.Enabled = !(lightningChart.lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
 
             // The timer starts stopped, and its tick stops it again, so each start gives at most
             // one preview refresh after 1000 ms.
@@ -468,9 +468,9 @@ namespace ElvaRo.WinForms.Charting.Printing
             // The checkbox states are set from settings here, after construction, because the
             // Checked setters raise handlers that call MarkChanged on the printer.
             this.ApplyFillSettings();
-            var backgroundFill = this.settings.BackgroundFill;
-            var graphFill = this.settings.GraphFill;
-            var doubleResolution = this.settings.DoubleResolution;
+            var backgroundFill = this.settings.PrintBackground;
+            var graphFill = this.settings.PrintGraph;
+            var doubleResolution = this.settings.HighResolution;
             var landscape = this.settings.Landscape;
             var keepAspectRatio = this.settings.KeepAspectRatio;
 
@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.Printing
         {
             // The first preview is rendered only once the form is visible, with the output type
             // taken from the radio buttons as they were finally set.
-            printer.UseBitmap = this.bitmapRadioButton.Checked;
+            printer.RasterExport = this.bitmapRadioButton.Checked;
             doubleResolutionCheckBox.Enabled = this.bitmapRadioButton.Checked;
             this.RenderPreview();
         }
@@ -555,7 +555,7 @@ namespace ElvaRo.WinForms.Charting.Printing
                 // The driver can change the page margins, so the millimetre fields are reloaded
                 // from pageSettings before the preview is redrawn.
                 this.UpdateMarginControls();
-                this.printer.UpdatePreview(this.pageSettings);
+                this.printer.UpdatePageSettings(this.pageSettings);
             }
             // The unlock has to come before GlobalFree, and the block is released whether or not
             // the user pressed OK.
@@ -669,12 +669,12 @@ namespace ElvaRo.WinForms.Charting.Printing
             this.graphFillCheckBox.Checked = enableState.HasFlag(EnableState.GraphFill);
             this.doubleResolutionCheckBox.Checked = enableState.HasFlag(EnableState.DoubleResolution);
 
-            this.settings.BackgroundFill = enableState.HasFlag(EnableState.BackgroundFill);
-            this.settings.DoubleResolution = enableState.HasFlag(EnableState.DoubleResolution);
-            this.settings.GraphFill = enableState.HasFlag(EnableState.GraphFill);
+            this.settings.PrintBackground = enableState.HasFlag(EnableState.BackgroundFill);
+            this.settings.HighResolution = enableState.HasFlag(EnableState.DoubleResolution);
+            this.settings.PrintGraph = enableState.HasFlag(EnableState.GraphFill);
             this.settings.KeepAspectRatio = this.keepAspectRatioCheckBox.Checked;
             this.settings.Landscape = !this.portraitRadioButton.Checked;
-            this.settings.BitmapFormat = this.bitmapRadioButton.Checked;
+            this.settings.RasterExport = this.bitmapRadioButton.Checked;
 
             // The settings take the margins exactly as passed in, after the handlers above have
             // already written them into pageSettings.
@@ -727,23 +727,23 @@ namespace ElvaRo.WinForms.Charting.Printing
         /// </summary>
         internal void UpdatePreview()
         {
-            this.printer.UseBitmap = this.bitmapRadioButton.Checked;
-            this.printer.UpdatePreview(pageSettings);
+            this.printer.RasterExport = this.bitmapRadioButton.Checked;
+            this.printer.UpdatePageSettings(pageSettings);
             PrintButton_Click(null, null);
         }
 
         private void StoreTexts()
         {
-            this.settings.Title = this.titleTextBox.Text;
-            this.settings.Description = this.descriptionTextBox.Text;
+            this.settings.Heading = this.titleTextBox.Text;
+            this.settings.Footer = this.descriptionTextBox.Text;
             this.MarkChanged();
         }
 
         private void StoreFonts()
         {
             // The flag in each pair marks the font as explicitly chosen.
-            this.settings.TitleFont = (true, this.printer.TitleFont);
-            this.settings.DescriptionFont = (true, this.printer.DescriptionFont);
+            this.settings.HeadingFont_Empty_ExplicitFontProvided = (true, this.printer.HeadingFont);
+            this.settings.FooterFont_Empty_ExplicitFontProvided = (true, this.printer.FooterFont);
             this.MarkChanged();
         }
 
@@ -756,8 +756,8 @@ namespace ElvaRo.WinForms.Charting.Printing
         private void PrintButton_Click(object sender, EventArgs e)
         {
             this.UpdateMarginControls();
-            this.printer.Print(
-                this.bitmapRadioButton.Checked ? ImageType.Bitmap : ImageType.Vector,
+            this.printer.DoPrint(
+                this.bitmapRadioButton.Checked ? ImageType.Raster : ImageType.Vector,
                 this.backgroundFillCheckBox.Checked,
                 this.graphFillCheckBox.Checked,
                 this.doubleResolutionCheckBox.Checked,
@@ -769,14 +769,14 @@ namespace ElvaRo.WinForms.Charting.Printing
 
         private void RenderPreview()
         {
-            this.printer.UpdatePreview(this.pageSettings);
+            this.printer.UpdatePageSettings(this.pageSettings);
         }
 
         private void MarkChanged()
         {
             // Every setting change enables Refresh; the preview itself is redrawn only on refresh
             // or on specific calls such as a margin reload from the driver dialog.
-            this.printer.HasChanges = true;
+            this.printer.mbForceUpdate = true;
             this.refreshButton.Enabled = true;
         }
 
@@ -799,8 +799,8 @@ namespace ElvaRo.WinForms.Charting.Printing
             if (e.KeyChar == '\r')
             {
                 e.Handled = true;
-                this.printer.TitleText = this.titleTextBox.Text;
-                this.printer.DescriptionText = this.descriptionTextBox.Text;
+                this.printer.Heading = this.titleTextBox.Text;
+                this.printer.Footer = this.descriptionTextBox.Text;
 
                 this.StoreTexts();
                 this.MarkChanged();
@@ -813,8 +813,8 @@ namespace ElvaRo.WinForms.Charting.Printing
             {
                 // The dialog's font is cloned because the same FontDialog, and its Font, is reused
                 // for both the title and the description.
-                this.printer.TitleFont = (Font)this.fontDialog.Font.Clone();
-                this.settings.TitleFont = (true, this.printer.TitleFont);
+                this.printer.HeadingFont = (Font)this.fontDialog.Font.Clone();
+                this.settings.HeadingFont_Empty_ExplicitFontProvided = (true, this.printer.HeadingFont);
                 this.MarkChanged();
             }
         }
@@ -823,8 +823,8 @@ namespace ElvaRo.WinForms.Charting.Printing
         {
             if (DialogResult.OK == this.fontDialog.ShowDialog())
             {
-                this.printer.DescriptionFont = (Font)this.fontDialog.Font.Clone();
-                this.settings.DescriptionFont = (true, this.printer.DescriptionFont);
+                this.printer.FooterFont = (Font)this.fontDialog.Font.Clone();
+                this.settings.FooterFont_Empty_ExplicitFontProvided = (true, this.printer.FooterFont);
                 this.MarkChanged();
             }
         }
@@ -890,22 +890,22 @@ namespace ElvaRo.WinForms.Charting.Printing
 
         private void BackgroundFill_CheckedChanged(object sender, EventArgs e)
         {
-            this.printer.BackgroundFill = this.backgroundFillCheckBox.Checked;
-            this.settings.BackgroundFill = this.printer.BackgroundFill;
+            this.printer.PrintBackground = this.backgroundFillCheckBox.Checked;
+            this.settings.PrintBackground = this.printer.PrintBackground;
             this.MarkChanged();
         }
 
         private void GraphFill_CheckedChanged(object sender, EventArgs e)
         {
-            this.printer.GraphFill = this.graphFillCheckBox.Checked;
-            this.settings.GraphFill = this.printer.GraphFill;
+            this.printer.PrintGraph = this.graphFillCheckBox.Checked;
+            this.settings.PrintGraph = this.printer.PrintGraph;
             this.MarkChanged();
         }
 
         private void DoubleResolution_CheckedChanged(object sender, EventArgs e)
         {
-            this.printer.DoubleResolution = this.doubleResolutionCheckBox.Checked;
-            this.settings.DoubleResolution = this.printer.DoubleResolution;
+            this.printer.HighResolution = this.doubleResolutionCheckBox.Checked;
+            this.settings.HighResolution = this.printer.HighResolution;
             this.MarkChanged();
         }
 
@@ -926,9 +926,9 @@ namespace ElvaRo.WinForms.Charting.Printing
         {
             // Both format buttons raise this event on one switch. The guard applies the change
             // only once.
-            if (this.printer.UseBitmap != this.bitmapRadioButton.Checked)
+            if (this.printer.RasterExport != this.bitmapRadioButton.Checked)
             {
-                this.printer.UseBitmap = this.bitmapRadioButton.Checked;
+                this.printer.RasterExport = this.bitmapRadioButton.Checked;
                 this.doubleResolutionCheckBox.Enabled = this.bitmapRadioButton.Checked;
                 // Vector output has no resolution option, so double resolution is cleared and
                 // disabled, and its cleared state is stored as well.
@@ -936,8 +936,8 @@ namespace ElvaRo.WinForms.Charting.Printing
                 {
                     this.doubleResolutionCheckBox.CheckState = CheckState.Unchecked;
                 }
-                this.settings.BitmapFormat = this.printer.UseBitmap;
-                this.settings.DoubleResolution = this.doubleResolutionCheckBox.Checked;
+                this.settings.RasterExport = this.printer.RasterExport;
+                this.settings.HighResolution = this.doubleResolutionCheckBox.Checked;
                 this.MarkChanged();
             }
         }
@@ -948,23 +948,23 @@ namespace ElvaRo.WinForms.Charting.Printing
         /// </summary>
         private void TitleTextBox_Leave(object sender, EventArgs e)
         {
-            this.printer.TitleText = this.titleTextBox.Text;
-            this.printer.DescriptionText = this.descriptionTextBox.Text;
+            this.printer.Heading = this.titleTextBox.Text;
+            this.printer.Footer = this.descriptionTextBox.Text;
             this.StoreTexts();
         }
 
         private void DescriptionTextBox_Leave(object sender, EventArgs e)
         {
-            this.printer.TitleText = this.titleTextBox.Text;
-            this.printer.DescriptionText = this.descriptionTextBox.Text;
+            this.printer.Heading = this.titleTextBox.Text;
+            this.printer.Footer = this.descriptionTextBox.Text;
             this.StoreTexts();
         }
 
         private void BitmapRadioButton_CheckedChanged(object sender, EventArgs e)
         {
-            this.printer.UseBitmap = this.bitmapRadioButton.Checked;
+            this.printer.RasterExport = this.bitmapRadioButton.Checked;
             this.doubleResolutionCheckBox.Enabled = this.bitmapRadioButton.Checked;
-            this.settings.BitmapFormat = this.printer.UseBitmap;
+            this.settings.RasterExport = this.printer.RasterExport;
             this.MarkChanged();
         }
     }

@@ -1879,17 +1879,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
             List<PointFloat> list0 = new List<PointFloat>(2);
-            var list = opjze(point1, point2, area, segment, segmentIndex);
+            var list = DetermineUsableLineSegments(point1, point2, area, segment, segmentIndex);
             if (list != null && 0 < list.Count)
             {
                 list0.AddRange(list);
             }
             PointFloat[] array = new PointFloat[] { point1, point2 };
-            List<bool> list2 = opjzf(list0, array);
+            List<bool> list2 = MatchPointsToSegments(list0, array);
             PointFloat pointFloat = new PointFloat();
             int bestIntersectionIndex = 0;
             long bestCA = -1;
-            this.opjzd(list0, list2, point1.X, index1, 1,
+            this.NearestObject(list0, list2, point1.X, index1, 1,
                 point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
@@ -2145,7 +2145,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 while (this.uwnvk(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    var ptCoordDataPoint = viewXY.LocationToValueCoord(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         i += 1;
@@ -2175,7 +2175,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     var pt = this.GetPoint(iBack);
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    var ptCoordDataPoint = viewXY.LocationToValueCoord(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         iBack -= 1;
@@ -2228,7 +2228,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         x1Value = this.naubk[index, BIN_X0];
                         y1Value = this.naubk[index, BIN_Y0] + m_dOffset;
-                        opjzg(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
+                        GetPointDistSq(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
                         snappedPoint = ptClosestSnappedDataPoint;
                         return new PointDouble2D(x1Value, y1Value);
                     }

@@ -293,8 +293,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			// Gain is index span divided by pixel span between the two X values, taken as an
 			// absolute value because a reversed axis gives a negative pixel span.
-			int iFrom = SeriesBaseXY.opjzc(this, fromX, natwq);
-			int iTo = SeriesBaseXY.opjzc(this, toX, natwq);
+			int iFrom = SeriesBaseXY.GetMinimumIndexFast(this, fromX, natwq);
+			int iTo = SeriesBaseXY.GetMinimumIndexFast(this, toX, natwq);
 
 			//Get corresponding points from array
 			PointDouble2D ptFrom;
@@ -1835,7 +1835,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						break;
 					}
 
-					ElvaRo.RenderingDefinitions.PointFloat tpixel = viewXY.nihqp(tpt.m_X, tpt.m_Y, yTop, graphHeight, natkp, natkq);
+					ElvaRo.RenderingDefinitions.PointFloat tpixel = viewXY.LocationToValueCoord(tpt.m_X, tpt.m_Y, yTop, graphHeight, natkp, natkq);
 					float fDist = MathRoutines.DistanceOfPoints(tpixel, position);
 					if (fDist < fMinDist)
 					{
@@ -1880,7 +1880,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					double prevY = pt.m_Y;
 					if (absFinalIndex <= absIndex)
 					{
-						ElvaRo.RenderingDefinitions.PointFloat pixel = viewXY.nihqp(prevX, prevY, yTop, graphHeight, natkp, natkq);
+						ElvaRo.RenderingDefinitions.PointFloat pixel = viewXY.LocationToValueCoord(prevX, prevY, yTop, graphHeight, natkp, natkq);
 						if (Math.Abs(fPxX - pixel.X) < 2)
 						{
 							float ddy = position.Y - pixel.Y;

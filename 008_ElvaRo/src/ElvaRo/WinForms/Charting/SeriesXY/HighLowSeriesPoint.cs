@@ -1,25 +1,38 @@
-// HighLowSeriesPoint: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesPoint.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
+// HighLowSeriesPoint: members joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesPoint.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
+// In this WinForms flavour it is a struct with plain fields, as 008 SeriesPoint: 008 ZoomBar and 014's trading chart fill new arrays in place (data[j].X = ...).
 using System.Windows.Media;
-using System.Windows;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
-    public class HighLowSeriesPoint : Freezable, IColorPointInt, IColoredPoint
+    public struct HighLowSeriesPoint : IColorPointInt, IColoredPoint
     {
+        public double X;
+
+        public double YHigh;
+
+        public double YLow;
+
+        public object Tag;
+
+        /// <summary>
+        /// Packed ARGB colour; 0 (transparent black) until PointColor is set.
+        /// </summary>
         private int m_iColor;
 
-        public HighLowSeriesPoint()
+        // The form 014's trading chart constructs (no flavour declares it; written from those callers, as 015's copy).
+        public HighLowSeriesPoint(double x, double yHigh, double yLow)
         {
+            X = x;
+            YHigh = yHigh;
+            YLow = yLow;
+            Tag = null;
+            m_iColor = 0;
         }
 
         public HighLowSeriesPoint(HighLowSeriesPoint source)
         {
             // Tag is assigned, not cloned, so both points refer to the same tag object.
-            Tag = source.Tag;
-            X = source.X;
-            YHigh = source.YHigh;
-            YLow = source.YLow;
-            PointColor = source.PointColor;
+            this = source;
         }
 
         /// <summary>
@@ -52,75 +65,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             };
         }
 
-        /// <summary>
-        /// Freezable needs this to create new instances when it clones.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new HighLowSeriesPoint();
-        }
-
-        /// <summary>
-        /// Caches the colour as an ARGB int so ColorInt reads a plain field instead of the
-        /// dependency property. Until PointColor is first set, m_iColor stays 0.
-        /// </summary>
-        private static void PointColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var p = d as HighLowSeriesPoint;
-            p.m_iColor = ((Color)e.NewValue).ToArgb();
-        }
-
-        #region Dependency possibilities for X, Y, tag and color
-        public static readonly DependencyProperty XProperty =
-DependencyProperty.Register("X", typeof(double), typeof(HighLowSeriesPoint),
-  new PropertyMetadata((double)0.0));
-
-        public double X
-        {
-            get { return (double)GetValue(XProperty); }
-            set { SetValue(XProperty, value); }
-        }
-
-        public static readonly DependencyProperty YHighProperty =
-DependencyProperty.Register("YHigh", typeof(double), typeof(HighLowSeriesPoint),
-  new PropertyMetadata((double)0.0));
-
-        public double YHigh
-        {
-            get { return (double)GetValue(YHighProperty); }
-            set { SetValue(YHighProperty, value); }
-        }
-
-        public static readonly DependencyProperty YLowProperty =
-DependencyProperty.Register("YLow", typeof(double), typeof(HighLowSeriesPoint),
-  new PropertyMetadata((double)0.0));
-
-        public double YLow
-        {
-            get { return (double)GetValue(YLowProperty); }
-            set { SetValue(YLowProperty, value); }
-        }
-
-        public static readonly DependencyProperty TagProperty =
-DependencyProperty.Register("Tag", typeof(object), typeof(HighLowSeriesPoint),
-  new PropertyMetadata(null));
-
-        public object Tag
-        {
-            get { return (object)GetValue(TagProperty); }
-            set { SetValue(TagProperty, value); }
-        }
-
-        public static readonly DependencyProperty PointColorProperty =
-DependencyProperty.Register("PointColor", typeof(Color), typeof(HighLowSeriesPoint),
-  new PropertyMetadata(PointColorChanged));
-
         public Color PointColor
         {
-            get { return (Color)GetValue(PointColorProperty); }
-            set { SetValue(PointColorProperty, value); }
+            get { return Color.FromArgb((byte)(m_iColor >> 24), (byte)(m_iColor >> 16), (byte)(m_iColor >> 8), (byte)m_iColor); }
+            set { m_iColor = (value.A << 24) | (value.R << 16) | (value.G << 8) | value.B; }
         }
-        #endregion
 
         int IColorPointInt.ColorInt
         {

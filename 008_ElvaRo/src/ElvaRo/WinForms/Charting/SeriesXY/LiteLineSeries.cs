@@ -245,8 +245,8 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 
 	internal override double uwnvv(double minX, double maxX, float width)
 	{
-		int first = SeriesBaseXY.opjzc(this, minX, natwq);
-		int last = SeriesBaseXY.opjzc(this, maxX, natwq);
+		int first = SeriesBaseXY.GetMinimumIndexFast(this, minX, natwq);
+		int last = SeriesBaseXY.GetMinimumIndexFast(this, maxX, natwq);
 		if (last == first)
 		{
 			return base.uwnvv(minX, maxX, width);

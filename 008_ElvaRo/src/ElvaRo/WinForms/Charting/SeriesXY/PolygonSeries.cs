@@ -580,7 +580,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 				else { points = m_aPoints; }
 
-				m_Chart.m_viewXY.nihqs(nPanelIndex, points, 
+				m_Chart.m_viewXY.LocationToValueCoord(nPanelIndex, points, 
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX, 
 					natkp, natkq, ref naukc);
 
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				PointDouble2D[] polyPointsDbl = new PointDouble2D[]{ new PointDouble2D(XMin, YMin),
 					new PointDouble2D(XMax, YMax)};
 				PointFloat[] polyPointsF = null;
-				m_Chart.m_viewXY.nihqs(nPanelIndex, polyPointsDbl,
+				m_Chart.m_viewXY.LocationToValueCoord(nPanelIndex, polyPointsDbl,
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX, natkp, natkq, ref polyPointsF);
 
 				if (nPanelIndex == 0)
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 
 				//---
-				m_Chart.m_viewXY.nihqs(nPanelIndex, m_aPoints,
+				m_Chart.m_viewXY.LocationToValueCoord(nPanelIndex, m_aPoints,
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX,
 					natkp, natkq, ref naukb);
 				// Duplicates are removed before triangulation because a zero-length edge turns the
@@ -1018,8 +1018,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (parts.Length != 2) { return false; }
 
 				PointDouble2D p = default(PointDouble2D);
-				p.m_X = opjyz(parts[0]);
-				p.m_Y = opjyz(parts[1]);
+				p.m_X = SafeParse(parts[0]);
+				p.m_Y = SafeParse(parts[1]);
 				loadedPoints.Add(p);
 				return true;
 			};
@@ -1577,7 +1577,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				for (int j = 1; j < naukc.Length; j++)
 				{
 					PointFloat nextq = naukc[j];
-					List<PointFloat> intersections = opjze(previousP, nextq, 
+					List<PointFloat> intersections = DetermineUsableLineSegments(previousP, nextq, 
 						focusRect, xa, focusedGridKey);
 
 					List<PointFloat> clipped = new List<PointFloat>(naukc.Length);
@@ -1586,9 +1586,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						clipped.AddRange(intersections);
 					}
 					edges[0] = previousP; edges[1] = nextq;
-					List<bool> pointWithInRectangle = opjzf(clipped, edges);
+					List<bool> pointWithInRectangle = MatchPointsToSegments(clipped, edges);
 					long mTick = -1;
-					opjzd(clipped, pointWithInRectangle, 
+					NearestObject(clipped, pointWithInRectangle, 
 						previousP.X, j - 1, 1, 
 						nextq.X, j, 1, 
 						dataPointPx, ref sirg, ref mTick, ref nn, ref nClosestDist);

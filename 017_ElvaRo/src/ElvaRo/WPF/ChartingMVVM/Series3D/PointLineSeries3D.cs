@@ -54,9 +54,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal int nPointCountCompactColored;
 
         [NonSerialized]
-        internal RenderData m_pscbGraphics;
+        internal DrawData m_pscbGraphics;
         [NonSerialized]
-        internal RenderData m_pcbPointInstance;
+        internal DrawData m_pcbPointInstance;
         [NonSerialized]
         private SharpDX.BoundingBox[] m_boundingBoxesInstances;
         [NonSerialized]
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         [NonSerialized]
         private bool m_bCursorBetweenPoints;
         [NonSerialized]
-        internal RenderData m_instanceBuffer;
+        internal DrawData m_instanceBuffer;
 
         internal bool m_bIndividualPointColors;
         internal bool m_bIndividualPointSizes;
@@ -84,10 +84,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal object m_lineDrawData;
 
         [NonSerialized]
-        internal RenderData m_lineRenderData;
+        internal DrawData m_lineRenderData;
 
         [NonSerialized]
-        internal RenderData m_pointDrawData;
+        internal DrawData m_pointDrawData;
 
         [NonSerialized]
         internal object m_pointModelData;
@@ -1058,8 +1058,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
 
             m_chart.m_rd.DisposeIndexBuffer(ref m_lineDrawData);
-            RenderData.Free(ref m_lineRenderData);
-            RenderData.Free(ref m_pointDrawData);
+            DrawData.DisposeAndNull(ref m_lineRenderData);
+            DrawData.DisposeAndNull(ref m_pointDrawData);
             m_pointWMatrices = null;
             m_lineWMatrices = null;
             m_boundingBoxesInstances = null;
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 if ((m_lineStyle.m_enumLineOptimization != LineOptimization.Normal)
                     && (m_lineStyle.m_enumPattern == LinePattern.Solid))
                 {
-                    RenderData.Free(ref m_pointModelData);
+                    DrawData.DisposeAndNull(ref m_pointModelData);
                     // The instance model gets 20 edges per unit of width, with at least 3. For
                     // example, width 0.1 gives 2 edges, which is raised to 3, and width 2 gives
                     // 40.
@@ -1387,9 +1387,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal override void FreeLegendBoxIconData()
         {
             base.FreeLegendBoxIconData();
-            RenderData.Free(ref m_dataBufferGraphics);
-            RenderData.Free(ref m_pcbPointInstance);
-            RenderData.Free(ref m_pscbGraphics);
+            DrawData.DisposeAndNull(ref m_dataBufferGraphics);
+            DrawData.DisposeAndNull(ref m_pcbPointInstance);
+            DrawData.DisposeAndNull(ref m_pscbGraphics);
         }
 
         internal override void FreeDrawData()
@@ -1398,9 +1398,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_lineDrawData = null;
             ChartExtensions.FreeResource(m_pointModelData as IDisposable);
             m_pointModelData = null;
-            RenderData.Free(ref m_lineRenderData);
-            RenderData.Free(ref m_pointDrawData);
-            RenderData.Free(ref m_instanceBuffer);
+            DrawData.DisposeAndNull(ref m_lineRenderData);
+            DrawData.DisposeAndNull(ref m_pointDrawData);
+            DrawData.DisposeAndNull(ref m_instanceBuffer);
             if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_texture >= 0)
                 m_chart.DisposeTexture(ref m_pointStyle.m_shape2D.m_texture);
 
@@ -2142,10 +2142,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             return false;
                         }
                         SeriesPoint3D pnt = new SeriesPoint3D(0, 0, 0);
-                        pnt.X = this.ParseCoordinate(arrCoords[0], charLoc);
-                        pnt.Y = this.ParseCoordinate(arrCoords[1], charLoc);
+                        pnt.X = this.ParseDouble(arrCoords[0], charLoc);
+                        pnt.Y = this.ParseDouble(arrCoords[1], charLoc);
 
-                        pnt.Z = this.ParseCoordinate(arrCoords[2], charLoc);
+                        pnt.Z = this.ParseDouble(arrCoords[2], charLoc);
                         if (iCoords > 3)
                         {
                             int iColor = int.Parse(arrCoords[3]);
@@ -2153,7 +2153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         if (iCoords > 4)
                         {
-                            pnt.SizeFactor = this.ParseSimpleNumberString(arrCoords[4], charLoc);
+                            pnt.SizeFactor = this.ParseFloat(arrCoords[4], charLoc);
                         }
 
                         points.Add(pnt);
@@ -2169,9 +2169,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         string[] arrCoords = line.Split(charApplied);
 
                         var pnt = new SeriesPointCompact3D();
-                        pnt.X = this.ParseSimpleNumberString(arrCoords[0], charLoc);
-                        pnt.Y = this.ParseSimpleNumberString(arrCoords[1], charLoc);
-                        pnt.Z = this.ParseSimpleNumberString(arrCoords[2], charLoc);
+                        pnt.X = this.ParseFloat(arrCoords[0], charLoc);
+                        pnt.Y = this.ParseFloat(arrCoords[1], charLoc);
+                        pnt.Z = this.ParseFloat(arrCoords[2], charLoc);
                         pointsCompact.Add(pnt);
 
                         return true;
@@ -2184,9 +2184,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         string[] arrCoords = line.Split(charApplied);
                         var pnt = new SeriesPointCompactColored3D();
-                        pnt.X = this.ParseSimpleNumberString(arrCoords[0], charLoc);
-                        pnt.Y = this.ParseSimpleNumberString(arrCoords[1], charLoc);
-                        pnt.Z = this.ParseSimpleNumberString(arrCoords[2], charLoc);
+                        pnt.X = this.ParseFloat(arrCoords[0], charLoc);
+                        pnt.Y = this.ParseFloat(arrCoords[1], charLoc);
+                        pnt.Z = this.ParseFloat(arrCoords[2], charLoc);
                         int iColor;
                         if (!int.TryParse(arrCoords[3], out iColor))
                         {
@@ -2267,7 +2267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                                 SeriesPoint3D p = m_points[i];
                                 // The size factor is always written with the invariant culture, so
                                 // the decimal mark does not depend on the machine's locale.
-                                line = String.Format("{0}" + charApplied + "{1}" + charApplied +  "{2}" + charApplied + "{3}" + charApplied + "{4}", ChartTools.CalculateNonLinearLabelValue(p.X, charLoc), ChartTools.CalculateNonLinearLabelValue(p.Y, charLoc), ChartTools.CalculateNonLinearLabelValue(p.Z, charLoc), ChartTools.ConvertColorToString(p.Color), p.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                line = String.Format("{0}" + charApplied + "{1}" + charApplied +  "{2}" + charApplied + "{3}" + charApplied + "{4}", ChartTools.DoubleValueToLineCSV(p.X, charLoc), ChartTools.DoubleValueToLineCSV(p.Y, charLoc), ChartTools.DoubleValueToLineCSV(p.Z, charLoc), ChartTools.ConvertColorToString(p.Color), p.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                 writer.WriteLine(line);
                             }
                             bRetVal = true;
@@ -2281,7 +2281,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             for (int i = 0; i < nPointCount; i++)
                             {
                                 var p = m_pointsCompact[i];
-                                line = String.Format("{0}" + charApplied + "{1}" + charApplied + "{2}", ChartTools.CalculateNonLinearLabelValue(p.X, charLoc), ChartTools.CalculateNonLinearLabelValue(p.Y, charLoc), ChartTools.CalculateNonLinearLabelValue(p.Z, charLoc));
+                                line = String.Format("{0}" + charApplied + "{1}" + charApplied + "{2}", ChartTools.DoubleValueToLineCSV(p.X, charLoc), ChartTools.DoubleValueToLineCSV(p.Y, charLoc), ChartTools.DoubleValueToLineCSV(p.Z, charLoc));
                                 writer.WriteLine(line);
                             }
                             bRetVal = true;
@@ -2295,7 +2295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             for (int i = 0; i < nPointCount; i++)
                             {
                                 var p = m_pointsCompactColored[i];
-                                line = String.Format("{0}" + charApplied + "{1}" + charApplied + "{2}" + charApplied + "{3}", ChartTools.CalculateNonLinearLabelValue(p.X, charLoc), ChartTools.CalculateNonLinearLabelValue(p.Y, charLoc), ChartTools.CalculateNonLinearLabelValue(p.Z, charLoc), p.Color.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                line = String.Format("{0}" + charApplied + "{1}" + charApplied + "{2}" + charApplied + "{3}", ChartTools.DoubleValueToLineCSV(p.X, charLoc), ChartTools.DoubleValueToLineCSV(p.Y, charLoc), ChartTools.DoubleValueToLineCSV(p.Z, charLoc), p.Color.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                 writer.WriteLine(line);
                             }
                             bRetVal = true;

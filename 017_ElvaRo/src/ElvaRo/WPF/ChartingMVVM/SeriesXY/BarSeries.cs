@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fill.Dispose();
             
             m_fill = new Fill(this);
-            ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorUI);
-            ChartTools.SetColorRD(ref m_fill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             SetCurrentValue(FillProperty, m_fill);

@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_fill = new Fill(this);
-            ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ref m_fill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ref m_fill.m_colorUI);
             m_fill.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fill.m_color));
             SetCurrentValue(FillProperty, m_fill);
         }
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_fillReverse = new Fill(this);
-            ChartTools.SetColorRD(ref m_fillReverse.m_color, ElvaRo.RenderingDefinitions.ColorRD.Purple, ref m_fillReverse.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fillReverse.m_color, ElvaRo.RenderingDefinitions.ColorRD.Purple, ref m_fillReverse.m_colorUI);
             m_fillReverse.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fillReverse.m_color));
         }
 

@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
             // LargeChange is set one above Maximum. With a non-negative Minimum it then exceeds
             // the range, and the render step hides the thumb until a real range and LargeChange
             // are set.
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
             m_verticalScrollBar.SetSubNodeOwners(this);
         }

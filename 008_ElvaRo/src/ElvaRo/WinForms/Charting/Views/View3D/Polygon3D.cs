@@ -390,8 +390,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Heights are taken relative to the center Y in mtyzp because mtqck translates the
             // mesh by mtyzp, so vertices are local to the polygon center. If YMin maps to 0 and
             // YMax to 40, the center is 20, bottomY is -20 and topY is 20.
-            float bottomY = mtywz.GetPosition(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
-            float topY = mtywz.GetPosition(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
+            float bottomY = mtywz.AxisValueToCoord(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
+            float topY = mtywz.AxisValueToCoord(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
             for (int i = 0; i < triangleCount; i++)
             {
                 // The top cap takes each triangle in the order 0, 2, 1 and the bottom cap in the
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 coords[i].m_Z = transformed[i].Z - centerZ;
             }
 
-            float centerY = (mtywz.GetPosition(m_dYMin, view.m_dimensions.m_dHeight) + mtywz.GetPosition(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
+            float centerY = (mtywz.AxisValueToCoord(m_dYMin, view.m_dimensions.m_dHeight) + mtywz.AxisValueToCoord(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
             if (printDocument != null)
             {
                 printDocument.Dispose();
@@ -663,8 +663,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
 
-            float bottomY = mtywz.GetPosition(m_dYMin, owner.m_dimensions.m_dHeight);
-            float topY = mtywz.GetPosition(m_dYMax, owner.m_dimensions.m_dHeight);
+            float bottomY = mtywz.AxisValueToCoord(m_dYMin, owner.m_dimensions.m_dHeight);
+            float topY = mtywz.AxisValueToCoord(m_dYMax, owner.m_dimensions.m_dHeight);
             for (int i = 0; i < coords.Length; i++)
             {
                 // Unlike mtyqa, this adds the center back and uses absolute heights, so the list

@@ -432,9 +432,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The center is given in axis values and mapped to view space by the bound axis. These
             // calls throw if the axes are still unresolved, so CreateGraphics or ChildParentObject
             // must have run ResolveAxes first.
-            float posX = m_xAxis.GetScreen(m_center.m_dX, view.m_dimensions.m_dWidth);
-            float posY = m_yAxis.GetScreen(m_center.m_dY, view.m_dimensions.m_dHeight);
-            float posZ = m_zAxis.GetScreen(m_center.m_dZ, view.m_dimensions.m_dDepth);
+            float posX = m_xAxis.AxisValueToCoord(m_center.m_dX, view.m_dimensions.m_dWidth);
+            float posY = m_yAxis.AxisValueToCoord(m_center.m_dY, view.m_dimensions.m_dHeight);
+            float posZ = m_zAxis.AxisValueToCoord(m_center.m_dZ, view.m_dimensions.m_dDepth);
             SharpDX.Matrix scale = SharpDX.Matrix.Scaling(1,1,1);
             // The order matters because SharpDX multiplies row vectors. Scale is applied first,
             // then rotation about the rectangle's own origin, then translation to the axis
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 corner3 = SharpDX.Vector3.TransformCoordinate(corner3, rot);
                 corner4 = SharpDX.Vector3.TransformCoordinate(corner4, rot);
                 View3D view = m_Parent as View3D;
-                SharpDX.Vector3 center = new SharpDX.Vector3(m_xAxis.GetScreen(m_center.m_dX, view.m_dimensions.m_dWidth), m_yAxis.GetScreen(m_center.m_dY, view.m_dimensions.m_dHeight), m_zAxis.GetScreen(m_center.m_dZ, view.m_dimensions.m_dDepth));
+                SharpDX.Vector3 center = new SharpDX.Vector3(m_xAxis.AxisValueToCoord(m_center.m_dX, view.m_dimensions.m_dWidth), m_yAxis.AxisValueToCoord(m_center.m_dY, view.m_dimensions.m_dHeight), m_zAxis.AxisValueToCoord(m_center.m_dZ, view.m_dimensions.m_dDepth));
                 points.Add(corner1 + center);
                 points.Add(corner2 + center);
                 points.Add(corner3 + center);

@@ -329,20 +329,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         [Description( "Camera viewpoint has changed." )]
         public event CameraViewChangedHandler CameraViewChanged {
             add {
-                natub += value;
+                m_cameraViewChangedHandler += value;
             }
             remove {
-                natub -= value;
+                m_cameraViewChangedHandler -= value;
             }
         }
         [Description( "Dimensions have changed." )]
         public event DimensionsChangedHandler DimensionsChanged {
 
             add {
-                natuc += value;
+                m_dimensionsChangedHandler += value;
             }
             remove {
-                natuc -= value;
+                m_dimensionsChangedHandler -= value;
             }
         }
 
@@ -717,13 +717,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             {
                 foreach (SurfaceGridSeries3D series in m_listSurfaceGridSeries3D)
                 {
-                    if (series != null) series.ValidateAssignedAxesCalculationData(this);
-                    if (series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null)
+                    if (series != null) series.ChangeParentChartNode(this);
+                    if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
                     {
-                        series.MarkDataAsChanged_AssignedAxis();
+                        series.PullNodesViewInL();
                     }
 
-                    if (series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis)
+                    if (series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis)
                     {
                         refs.Add((SeriesBase3D)series);
                     }
@@ -734,13 +734,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             if(m_listSurfaceMeshSeries3D != null){
                 foreach (SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D) {
 
-                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
-                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+                    if ( series != null ) series.ChangeParentChartNode( this );
+                    if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                        series.MarkDataAsChanged_AssignedAxis();
+                        series.PullNodesViewInL();
                     }
 
-                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+                    if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
                         refs.Add( ( SeriesBase3D ) series );
                     }
@@ -753,13 +753,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             if(m_listWaterfallSeries3D != null){
                 foreach (WaterfallSeries3D series in m_listWaterfallSeries3D) {
 
-                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
-                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+                    if ( series != null ) series.ChangeParentChartNode( this );
+                    if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                        series.MarkDataAsChanged_AssignedAxis();
+                        series.PullNodesViewInL();
                     }
 
-                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+                    if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
                         refs.Add( ( SeriesBase3D ) series );
                     }
@@ -769,13 +769,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             if(m_listPointLineSeries3D != null){
                 foreach (PointLineSeries3D series in m_listPointLineSeries3D) {
 
-                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
-                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+                    if ( series != null ) series.ChangeParentChartNode( this );
+                    if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                        series.MarkDataAsChanged_AssignedAxis();
+                        series.PullNodesViewInL();
                     }
 
-                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis) {
+                    if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis) {
 
                         refs.Add( ( SeriesBase3D ) series );
                     }
@@ -787,13 +787,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( BarSeries3D series in m_listBarSeries3D ) {
                     
-                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
-                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+                    if ( series != null ) series.ChangeParentChartNode( this );
+                    if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                        series.MarkDataAsChanged_AssignedAxis();
+                        series.PullNodesViewInL();
                     }
 
-                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+                    if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
                         refs.Add( ( SeriesBase3D ) series );
                     }
@@ -813,12 +813,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( series != null ) {
 
-                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+                    if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                        series.ValidateAssignedAxesCalculationData( this );
+                        series.ChangeParentChartNode( this );
                     }
 
-                    if ( series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+                    if ( series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
                         series.FreeDrawData();
                     }
@@ -839,12 +839,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( annotation != null ) {
 
-                    if ( annotation.m_assignedAxisX == null || annotation.m_assignedAxisY == null || annotation.m_assignedAxisZ == null ) {
+                    if ( annotation.natwa == null || annotation.natwb == null || annotation.natwc == null ) {
 
-                        annotation.ValidateAssignedAxesCalculationData( this );
+                        annotation.ChangeParentChartNode( this );
                     }
 
-                    if ( annotation.m_assignedAxisX == axis || annotation.m_assignedAxisY == axis || annotation.m_assignedAxisZ == axis ) {
+                    if ( annotation.natwa == axis || annotation.natwb == axis || annotation.natwc == axis ) {
 
                         annotation.FreeDrawData( ElvaRo.RenderingDefinitions.eFreeDrawDataRange.BITMAP );
                     }
@@ -871,17 +871,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             // When axes are missing, the series is marked as changed. If they are still null
             // afterwards, the origin is returned instead of throwing.
-            if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+            if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                series.MarkDataAsChanged_AssignedAxis();
+                series.PullNodesViewInL();
             }
 
-            if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+            if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
                 return new Vector3( 0,0,0 );
             }
 
-                return this.Point3DToCoordW( xValue, yValue, zValue, series.m_assignedAxisX, series.m_assignedAxisY, series.m_assignedAxisZ );
+                return this.Point3DToCoordW( xValue, yValue, zValue, series.m_XAxis, series.m_YAxis, series.m_ZAxis );
 
         }
 
@@ -891,14 +891,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// </summary>
         public PointDouble3D ConvertSeriesValueTo3DWorldCoord(SeriesBase3D series, double x, double y, double z) {
 
-            if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+            if ( series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null ) {
 
-                series.MarkDataAsChanged_AssignedAxis();
+                series.PullNodesViewInL();
             }
 
-            double num = series.m_assignedAxisX.mapValueToCoord(x, m_dimensions.m_dWidth);
-            double num2 = series.m_assignedAxisY.mapValueToCoord(y, m_dimensions.m_dHeight);
-            double num3 = series.m_assignedAxisZ.mapValueToCoord(z, m_dimensions.m_dDepth);
+            double num = series.m_XAxis.mapValueToCoord(x, m_dimensions.m_dWidth);
+            double num2 = series.m_YAxis.mapValueToCoord(y, m_dimensions.m_dHeight);
+            double num3 = series.m_ZAxis.mapValueToCoord(z, m_dimensions.m_dDepth);
             return new PointDouble3D(num, num2, num3);
         }
 
@@ -907,14 +907,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// </summary>
         internal PointDouble3D Point3DToCoordW(Polygon3D polygon, PointDouble3D point3D) {
 
-            if ( polygon.m_assignedAxisX == null || polygon.m_assignedAxisY == null || polygon.m_assignedAxisZ == null ) {
+            if ( polygon.mtywy == null || polygon.mtywz == null || polygon.mtyxa == null ) {
 
                 return PointDouble3D.NULL;
             }
 
-            double num = polygon.m_assignedAxisX.mapValueToCoord( point3D.X, m_dimensions.m_dWidth );
-            double num2 = polygon.m_assignedAxisY.mapValueToCoord( point3D.Y, m_dimensions.m_dHeight );
-            double num3 = polygon.m_assignedAxisZ.mapValueToCoord( point3D.Z, m_dimensions.m_dDepth );
+            double num = polygon.mtywy.mapValueToCoord( point3D.X, m_dimensions.m_dWidth );
+            double num2 = polygon.mtywz.mapValueToCoord( point3D.Y, m_dimensions.m_dHeight );
+            double num3 = polygon.mtyxa.mapValueToCoord( point3D.Z, m_dimensions.m_dDepth );
             return new PointDouble3D( num, num2, num3 );
         }
 
@@ -924,18 +924,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// </summary>
         internal Vector3 Point3DToCoordW(AxisX3D xAxis, AxisY3D yAxis, AxisZ3D zAxis, double x, double y, double z) {
             
-            float num = xAxis.mapValueToCoord(x, m_dimensions.m_dWidth);
-            float num2 = yAxis.mapValueToCoord(y, m_dimensions.m_dHeight);
-            float num3 = zAxis.mapValueToCoord(z, m_dimensions.m_dDepth);
+            float num = xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth);
+            float num2 = yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight);
+            float num3 = zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth);
 
             return new Vector3 (num, num2, num3);
         }
 
         internal Vector3 Point3DToCoordW(AxisX3D xAxis, AxisY3D yAxis, AxisZ3D zAxis, PointDouble3D point) {
 
-            float num = xAxis.mapValueToCoord(point.X, m_dimensions.m_dWidth);
-            float num2 = yAxis.mapValueToCoord(point.Y, m_dimensions.m_dHeight);
-            float num3 = zAxis.mapValueToCoord(point.Z, m_dimensions.m_dDepth);
+            float num = xAxis.AxisValueToCoord(point.X, m_dimensions.m_dWidth);
+            float num2 = yAxis.AxisValueToCoord(point.Y, m_dimensions.m_dHeight);
+            float num3 = zAxis.AxisValueToCoord(point.Z, m_dimensions.m_dDepth);
 
             return new Vector3(num, num2, num3);
         }
@@ -986,15 +986,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             // Assigned axes are only marked as changed here. Afterwards they are cast and
             // dereferenced without a further null check.
-            if ( chartSeries.m_assignedAxisX == null || chartSeries.m_assignedAxisY == null || chartSeries.m_assignedAxisZ == null ) {
+            if ( chartSeries.m_XAxis == null || chartSeries.m_YAxis == null || chartSeries.m_ZAxis == null ) {
 
-                chartSeries.MarkDataAsChanged_AssignedAxis();
+                chartSeries.PullNodesViewInL();
             }
 
             CoordXYZ[] coords = new CoordXYZ[length];
-            AxisX3D axisX = (AxisX3D)chartSeries.m_assignedAxisX;
-            AxisY3D axisY = (AxisY3D)chartSeries.m_assignedAxisY;
-            AxisZ3D axisZ = (AxisZ3D)chartSeries.m_assignedAxisZ;
+            AxisX3D axisX = (AxisX3D)chartSeries.m_XAxis;
+            AxisY3D axisY = (AxisY3D)chartSeries.m_YAxis;
+            AxisZ3D axisZ = (AxisZ3D)chartSeries.m_ZAxis;
             double width = base.m_dimensions.m_dWidth;
             double height = base.m_dimensions.m_dHeight;
             double depth = base.m_dimensions.m_dDepth;

@@ -52,8 +52,8 @@ using SCG = System.Collections.Generic;
         series.whdei();
       }
 
-      return new PointDouble3D(series.m_XAxis.cakvy(x, this.m_dimensions.m_dWidth), series.m_YAxis.cakvy(y, this.m_dimensions.m_dHeight),
-        series.m_ZAxis.cakvy(z, this.m_dimensions.m_dDepth));
+      return new PointDouble3D(series.m_XAxis.CoordToAxisValue(x, this.m_dimensions.m_dWidth), series.m_YAxis.CoordToAxisValue(y, this.m_dimensions.m_dHeight),
+        series.m_ZAxis.CoordToAxisValue(z, this.m_dimensions.m_dDepth));
     }
 
     /// <summary>
@@ -66,8 +66,8 @@ using SCG = System.Collections.Generic;
     /// <returns>The converted point.</returns>
     internal PointDouble3D dgndu(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, Vector3 coord)
     {
-      return new PointDouble3D(axisX.cakvy(coord.X, this.m_dimensions.m_dWidth), axisY.cakvy(coord.Y, this.m_dimensions.m_dHeight),
-        axisZ.cakvy(coord.Z, this.m_dimensions.m_dDepth));
+      return new PointDouble3D(axisX.CoordToAxisValue(coord.X, this.m_dimensions.m_dWidth), axisY.CoordToAxisValue(coord.Y, this.m_dimensions.m_dHeight),
+        axisZ.CoordToAxisValue(coord.Z, this.m_dimensions.m_dDepth));
     }
 
     /// <summary>
@@ -115,8 +115,8 @@ using SCG = System.Collections.Generic;
       RectangleRD r = this.m_rectfMarginArea;
       float width = r.Width;
       float height = r.Height;
-      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.m_XAxis.cakwa(x, this.m_dimensions.m_dWidth),
-                                        series.m_YAxis.cakwa(y, this.m_dimensions.m_dHeight), series.m_ZAxis.cakwa(z, this.m_dimensions.m_dDepth)),
+      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.m_XAxis.AxisValueToCoord(x, this.m_dimensions.m_dWidth),
+                                        series.m_YAxis.AxisValueToCoord(y, this.m_dimensions.m_dHeight), series.m_ZAxis.AxisValueToCoord(z, this.m_dimensions.m_dDepth)),
         this.m_camera.matViewProjection);
       // Maps normalized device coordinates in -1..1 to pixels. Y is flipped because screen Y grows
       // downward. For example, with width 800 and left margin 20, X = 0 gives 420 and X = 1 gives
@@ -576,9 +576,9 @@ using SCG = System.Collections.Generic;
         // the same while dragging.
         bool hit = this.m_planeOnMovePointLast.Intersects(ref this.m_rayOnMovePoint, out this.m_pointIntersectStartW);
         if (hit) {
-          this.m_movePointStart.X = axisX.cakvy(this.m_pointIntersectStartW.X, this.m_dimensions.m_dWidth);
-          this.m_movePointStart.Y = axisY.cakvy(this.m_pointIntersectStartW.Y, this.m_dimensions.m_dHeight);
-          this.m_movePointStart.Z = axisZ.cakvy(this.m_pointIntersectStartW.Z, this.m_dimensions.m_dDepth);
+          this.m_movePointStart.X = axisX.CoordToAxisValue(this.m_pointIntersectStartW.X, this.m_dimensions.m_dWidth);
+          this.m_movePointStart.Y = axisY.CoordToAxisValue(this.m_pointIntersectStartW.Y, this.m_dimensions.m_dHeight);
+          this.m_movePointStart.Z = axisZ.CoordToAxisValue(this.m_pointIntersectStartW.Z, this.m_dimensions.m_dDepth);
           this.m_movePointLast.X = startPoint.X;
           this.m_movePointLast.Y = startPoint.Y;
           this.m_movePointLast.Z = startPoint.Z;
@@ -630,15 +630,15 @@ using SCG = System.Collections.Generic;
         pointNew.Y = startPoint.Y;
         pointNew.Z = startPoint.Z;
         if (dimension.HasFlag(MovementDimension.X)) {
-          pointNew.X += axisX.cakvy(newCoordinates.X, this.m_dimensions.m_dWidth) - this.m_movePointStart.X;
+          pointNew.X += axisX.CoordToAxisValue(newCoordinates.X, this.m_dimensions.m_dWidth) - this.m_movePointStart.X;
         }
 
         if (dimension.HasFlag(MovementDimension.Y)) {
-          pointNew.Y += axisY.cakvy(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.m_movePointStart.Y;
+          pointNew.Y += axisY.CoordToAxisValue(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.m_movePointStart.Y;
         }
 
         if (dimension.HasFlag(MovementDimension.Z)) {
-          pointNew.Z += axisZ.cakvy(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.m_movePointStart.Z;
+          pointNew.Z += axisZ.CoordToAxisValue(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.m_movePointStart.Z;
         }
 
         // If a NaN or infinite value comes out, for example from a logarithmic axis given a
@@ -798,9 +798,9 @@ using SCG = System.Collections.Generic;
         // natiw, and is invoked through natiy only when a handler is set.
         this.natyd = null;
         this.m_bSortingDirty = true;
-        if (this.natub != null)
+        if (this.m_cameraViewChangedHandler != null)
         {
-          this.m_Chart.RaiseChartEvent(this.natub, new object[] {this.m_camera, this, this.m_Parent});
+          this.m_Chart.RaiseChartEvent(this.m_cameraViewChangedHandler, new object[] {this.m_camera, this, this.m_Parent});
         }
       }
 
@@ -808,10 +808,10 @@ using SCG = System.Collections.Generic;
       {
         this.natyd = null;
         this.m_bSortingDirty = true;
-        if (this.natuc != null)
+        if (this.m_dimensionsChangedHandler != null)
         {
           // The natuc handler receives width, height and depth followed by the view and natiw.
-          this.m_Chart.RaiseChartEvent(this.natuc,
+          this.m_Chart.RaiseChartEvent(this.m_dimensionsChangedHandler,
             new object[] {this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.m_Parent});
         }
       }

@@ -46,15 +46,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // mouseOverMainChart is the inverse of m_bUserInteractiveDeviceIsOverGraph and is
             // passed through to every handler below.
             var mouseOverMainChart = !(m_bUserInteractiveDeviceIsOverGraph);
-            var mousePoint = m_chartControl.MousePosition;
+            var mousePoint = m_Chart.MousePosition;
             int x = (int)mousePoint.X, y = (int)mousePoint.Y;
 
-            if (m_chartControl.m_title.m_bVisible == true && m_chartControl.m_title.m_bUserInteraction == true)
+            if (m_Chart.m_title.m_bVisible == true && m_Chart.m_title.m_bUserInteraction == true)
             {
-                m_chartControl.m_title.HandleDeviceButtonClicked(eventArguments, eventType, InteractionSource.Overlay, true, mouseOverMainChart, false);
-                if (m_chartControl.m_title.m_interactiveState != UserInteractiveObjectState.Undefined)
+                m_Chart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, true, mouseOverMainChart, false);
+                if (m_Chart.m_title.m_interactiveState != UserInteractiveObjectState.Undefined)
                 {
-                    m_clickedObject.obj = m_chartControl.m_title;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
                     return true;
                 }
             }
@@ -74,11 +74,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             for (int i=m_listAnnotations.Count - 1; i >= 0; i--)
             {
                 var anno = m_listAnnotations[i];
-                anno.HandleDeviceButtonClicked(eventArguments, eventType, InteractionSource.Overlay, false, mouseOverMainChart, false);
+                anno.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
 
                 if (anno.m_interactiveState != UserInteractiveObjectState.Undefined)
                 {
-                    m_clickedObject.obj = anno;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = anno;
 
                     // Only one annotation may stay active for drawing. The others lose that flag
                     // and free their overlay draw data, and a property change is raised once if
@@ -104,10 +104,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (AxisTitle3D tmpTitle in Get3DAxesAxisTitles(null))
             {
-                tmpTitle.HandleDeviceButtonClicked(eventArguments, eventType, InteractionSource.Overlay, false, mouseOverMainChart, false);
+                tmpTitle.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
                 if (tmpTitle.m_interactiveState != UserInteractiveObjectState.Undefined)
                 {
-                    m_clickedObject.obj = tmpTitle;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tmpTitle;
 
                     return true;
                 }
@@ -115,45 +115,45 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The click is forwarded to the hit 3D object through its button-up handler.
             // m_clickedObject is set only when the object leaves the Undefined state.
-            m_mousePos2DPoint1 = ConvertTo2DScreen(new Vector2(x, y));
-            UserInteractiveObject skipObject = GetMouseDeviceInsideSeries(eventArguments, m_mousePos2DPoint1) as UserInteractiveObject;
+            m_pickRay = ConvertTo2DScreen(new Vector2(x, y));
+            UserInteractiveObject skipObject = GetMouseDeviceInsideSeries(eventArguments, m_pickRay) as UserInteractiveObject;
 
             if (skipObject != null)
             {
                 if (skipObject is Axis3DBase)
                 {
-                    (skipObject as Axis3DBase).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as Axis3DBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is WallBase)
                 {
-                    (skipObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is SeriesBase3D)
                 {
-                    (skipObject as SeriesBase3D).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as SeriesBase3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is MeshModel)
                 {
-                    (skipObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is VolumeModel)
                 {
-                    (skipObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is Rectangle3D)
                 {
-                    (skipObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
 
                 }
 
                 else if (skipObject is Polygon3D)
                 {
-                    (skipObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    (skipObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
 
                 }
                 if (skipObject.m_interactiveState != UserInteractiveObjectState.Undefined)
                 {
-                    m_clickedObject.obj = skipObject;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = skipObject;
 
                     return true;
                 }
@@ -178,48 +178,48 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool allInteractiveObjectsIdle = true;
             bool anyInteractionHandled = false;
 
-            UserInteractiveDeviceState prevState = natxl;
+            ZoomBoxStyle prevState = natxl;
 
             // Any non-idle drag state ends here and returns early. Titles, scroll bars, legend,
             // annotations and 3D objects get no button-up during the release that finishes a zoom
             // or zoom-out.
-            if (natxl != UserInteractiveDeviceState.Idle)
+            if (natxl != ZoomBoxStyle.None)
             {
-                if (natxl == UserInteractiveDeviceState.Zoom)
+                if (natxl == ZoomBoxStyle.In)
                 {
                     // Should proceed with the zoom select by rectangle.
-                    this.natxy.X = m_XAxisPrimary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
-                    this.natxy.Y = m_YAxisPrimary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
-                    this.natxy.Z = m_ZAxisPrimary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
-                    this.natxz.X = m_XAxisPrimary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
-                    this.natxz.Y = m_YAxisPrimary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
-                    this.natxz.Z = m_ZAxisPrimary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
+                    this.m_ptSeriesBoundingBoxMin.X = m_XAxisPrimary3D.CoordToAxisValue(Math.Min(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    this.m_ptSeriesBoundingBoxMin.Y = m_YAxisPrimary3D.CoordToAxisValue(Math.Min(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    this.m_ptSeriesBoundingBoxMin.Z = m_ZAxisPrimary3D.CoordToAxisValue(Math.Min(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
+                    this.m_ptSeriesBoundingBoxMax.X = m_XAxisPrimary3D.CoordToAxisValue(Math.Max(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    this.m_ptSeriesBoundingBoxMax.Y = m_YAxisPrimary3D.CoordToAxisValue(Math.Max(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    this.m_ptSeriesBoundingBoxMax.Z = m_ZAxisPrimary3D.CoordToAxisValue(Math.Max(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
                     // The primary ranges are set only after both natxy and natxz are filled.
                     // Setting X earlier would not change the screen corners, but it keeps all six
                     // values from one consistent state.
-                    this.m_XAxisPrimary3D.SetRange(this.natxy.X, this.natxz.X);
-                    this.m_YAxisPrimary3D.SetRange(this.natxy.Y, this.natxz.Y);
-                    this.m_ZAxisPrimary3D.SetRange(this.natxy.Z, this.natxz.Z);
+                    this.m_XAxisPrimary3D.SetRange(this.m_ptSeriesBoundingBoxMin.X, this.m_ptSeriesBoundingBoxMax.X);
+                    this.m_YAxisPrimary3D.SetRange(this.m_ptSeriesBoundingBoxMin.Y, this.m_ptSeriesBoundingBoxMax.Y);
+                    this.m_ZAxisPrimary3D.SetRange(this.m_ptSeriesBoundingBoxMin.Z, this.m_ptSeriesBoundingBoxMax.Z);
 
                     // Secondary axes map the same screen corners through their own scales, so they
                     // zoom to the same box as the primaries. These values are computed from natxm
                     // and natxn, not from the primary results already applied.
-                    double secondaryX1 = m_XAxisSecondary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
-                    double secondaryY1 = m_YAxisSecondary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
-                    double secondaryZ1 = m_ZAxisSecondary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
-                    double secondaryX2 = m_XAxisSecondary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
-                    double secondaryY2 = m_YAxisSecondary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
-                    double secondaryZ2 = m_ZAxisSecondary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
+                    double secondaryX1 = m_XAxisSecondary3D.CoordToAxisValue(Math.Min(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    double secondaryY1 = m_YAxisSecondary3D.CoordToAxisValue(Math.Min(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    double secondaryZ1 = m_ZAxisSecondary3D.CoordToAxisValue(Math.Min(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
+                    double secondaryX2 = m_XAxisSecondary3D.CoordToAxisValue(Math.Max(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    double secondaryY2 = m_YAxisSecondary3D.CoordToAxisValue(Math.Max(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    double secondaryZ2 = m_ZAxisSecondary3D.CoordToAxisValue(Math.Max(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
 
                     m_XAxisSecondary3D.SetRange(secondaryX1, secondaryX2);
                     m_YAxisSecondary3D.SetRange(secondaryY1, secondaryY2);
                     m_ZAxisSecondary3D.SetRange(secondaryZ1, secondaryZ2);
                 }
-                else if (natxl == UserInteractiveDeviceState.ZButtonZoom)
+                else if (natxl == ZoomBoxStyle.Out)
                 {
                     // Zoom out
                     var zoomOutFactor = m_zoomPanOptions.m_dAxisZoomOutFactor;
-                    if (m_zoomActiveOnAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
+                    if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomXY)
                     {
                         this.HandleDeviceButtonUp_ZoomOut(m_XAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_YAxisPrimary3D, zoomOutFactor);
@@ -227,52 +227,52 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         this.HandleDeviceButtonUp_ZoomOut(m_YAxisSecondary3D, zoomOutFactor);
 
                     }
-                    else if (m_zoomActiveOnAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+                    else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                     {
                         this.HandleDeviceButtonUp_ZoomOut(m_XAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_XAxisSecondary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_ZAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_ZAxisSecondary3D, zoomOutFactor);
                     }
-                    else if (m_zoomActiveOnAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+                    else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomYZ)
                     {
                         this.HandleDeviceButtonUp_ZoomOut(m_ZAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_YAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_YAxisSecondary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_ZAxisSecondary3D, zoomOutFactor);
                     }
-                    else if (m_zoomActiveOnAction == UserInteractiveDeviceButtonAction3D.ZoomX)
+                    else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomX)
                     {
                         this.HandleDeviceButtonUp_ZoomOut(m_XAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_XAxisSecondary3D, zoomOutFactor);
                     }
-                    else if (m_zoomActiveOnAction == UserInteractiveDeviceButtonAction3D.ZoomY)
+                    else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomY)
                     {
                         this.HandleDeviceButtonUp_ZoomOut(m_YAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_YAxisSecondary3D, zoomOutFactor);
                     }
-                    else if (m_zoomActiveOnAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
+                    else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomZ)
                     {
                         this.HandleDeviceButtonUp_ZoomOut(m_ZAxisPrimary3D, zoomOutFactor);
                         this.HandleDeviceButtonUp_ZoomOut(m_ZAxisSecondary3D, zoomOutFactor);
                     }
 
                     // The zoom-out action is cleared so that the next release does not repeat it.
-                    m_zoomActiveOnAction = UserInteractiveDeviceButtonAction3D.None;
+                    m_userInteractiveDeviceActionStart = UserInteractiveDeviceButtonAction3D.None;
                 }
 
                 // The result is true because the state was non-idle and is now Idle, which tells
                 // the caller something changed.
-                natxl = UserInteractiveDeviceState.Idle;
+                natxl = ZoomBoxStyle.None;
                 return prevState != natxl;
             }
 
-            var mousePoint = m_chartControl.MousePosition;
+            var mousePoint = m_Chart.MousePosition;
             int x = (int)mousePoint.X, y = (int)mousePoint.Y;
-            if (m_chartControl.m_title.m_bVisible == true
-                && m_chartControl.m_title.m_bUserInteraction == true)
+            if (m_Chart.m_title.m_bVisible == true
+                && m_Chart.m_title.m_bUserInteraction == true)
             {
-                HandleDeviceButtonUpAction(eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref anyInteractionHandled, m_chartControl.m_title);
+                HandleDeviceButtonUpAction(eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref anyInteractionHandled, m_Chart.m_title);
             }
 
             HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref anyInteractionHandled);
@@ -309,20 +309,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // be inspected before it is merged into anyInteractionHandled.
                 bool tmpbool = false;
                 HandleDeviceButtonUpAction(eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref tmpbool, tmpTitle);
-                if (m_clickedObject.obj == tmpTitle)
+                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == tmpTitle)
                 {
                     // A clicked axis title stays recorded as the clicked object only when its
                     // legend entry is enabled.
                     if (tmpTitle.m_bLegendEntryEnabled == false)
                     {
-                        m_clickedObject.obj = null;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
                 }
                 anyInteractionHandled |= tmpbool;
             }
 
-            m_mousePos2DPoint1 = ConvertTo2DScreen(new Vector2(x, y));
-            UserInteractiveObject idleObject = GetMouseDeviceInsideSeries(eventArguments, m_mousePos2DPoint1) as UserInteractiveObject;
+            m_pickRay = ConvertTo2DScreen(new Vector2(x, y));
+            UserInteractiveObject idleObject = GetMouseDeviceInsideSeries(eventArguments, m_pickRay) as UserInteractiveObject;
             // Z-button zoom properties on the camera are released on every ordinary button-up that
             // reaches this point.
             m_camera.FreeZButtonZoomProperties();
@@ -332,31 +332,31 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 if (idleObject is Axis3DBase)
                 {
-                    mouseInside3DObject = (idleObject as Axis3DBase).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as Axis3DBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is WallBase)
                 {
-                    mouseInside3DObject = (idleObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is SeriesBase3D)
                 {
-                    mouseInside3DObject = (idleObject as SeriesBase3D).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as SeriesBase3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is MeshModel)
                 {
-                    mouseInside3DObject = (idleObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is VolumeModel)
                 {
-                    mouseInside3DObject = (idleObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is Rectangle3D)
                 {
-                    mouseInside3DObject = (idleObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is Polygon3D)
                 {
-                    mouseInside3DObject = (idleObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_mousePos2DPoint1, InteractionSource.Scene);
+                    mouseInside3DObject = (idleObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 if (mouseInside3DObject)
                 {
@@ -364,8 +364,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // It becomes the clicked object only when nothing was recorded before it.
                     if (allInteractiveObjectsIdle == false)
                         SetInteractiveObjectToIdle(idleObject);
-                    if (m_clickedObject.obj == null)
-                        m_clickedObject.obj = idleObject;
+                    if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = idleObject;
                     allInteractiveObjectsIdle = false;
                     anyInteractionHandled = true;
                 }
@@ -373,12 +373,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Index 0 of natua is skipped. Only entries from 1 upward have their surfaceGridProj
             // reset to idle.
-            int surfaceGridProjCount = natua.Count;
+            int surfaceGridProjCount = m_listSeriesRenderItems.Count;
             if (1 < surfaceGridProjCount)
             {
                 for (int loopSurface = 1; loopSurface < surfaceGridProjCount; loopSurface++)
                 {
-                    SetInteractiveObjectToIdle(natua[loopSurface].surfaceGridProj as UserInteractiveObject);
+                    SetInteractiveObjectToIdle(m_listSeriesRenderItems[loopSurface].moused as UserInteractiveObject);
                 }
             }
 
@@ -391,9 +391,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             base.OnLanguageChanged();
             // A stored zoom action is restored as the active one and then cleared, and any pending
             // zoom is cancelled.
-            m_chartControl.m_view3D.m_zoomActiveOnAction = m_chartControl.m_view3D.m_zoomStoredAction;
-            m_chartControl.m_view3D.m_zoomStoredAction = UserInteractiveDeviceButtonAction3D.None;
-            m_chartControl.m_view3D.m_bZoomActionPending = false;
+            m_Chart.m_view3D.m_zoomActiveOnAction = m_Chart.m_view3D.m_zoomStoredAction;
+            m_Chart.m_view3D.m_zoomStoredAction = UserInteractiveDeviceButtonAction3D.None;
+            m_Chart.m_view3D.m_bZoomActionPending = false;
         }
         /// <summary>
         /// Occurs when device button is in down state.
@@ -413,14 +413,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             this.m_rayMouseDown = ConvertTo2DScreen(new Vector2((float)(m_pnMouseDownCoord.X), (float)(m_pnMouseDownCoord.Y)));
 
             var mouseOverMainChart = !(m_bUserInteractiveDeviceIsOverGraph);
-            var mousePoint = m_chartControl.MousePosition;
+            var mousePoint = m_Chart.MousePosition;
             int x = (int)mousePoint.X, y = (int)mousePoint.Y;
             var mousePointParent = chart.MousePosition;
             
             // Receivers are tried in front-to-back order: title, scroll bars, legend, annotations,
             // axis titles, then 3D objects. The first one that takes the press stops the rest, so
             // camera actions start only on empty space.
-            if (m_chartControl.m_title.m_bVisible == true && m_chartControl.m_title.m_bUserInteraction == true && HandleDeviceButtonDownAction(eventArguments, mouseOverMainChart, m_chartControl.m_title))
+            if (m_Chart.m_title.m_bVisible == true && m_Chart.m_title.m_bUserInteraction == true && HandleDeviceButtonDownAction(eventArguments, mouseOverMainChart, m_Chart.m_title))
                 return true;
 
             if (HandleHorizontalScrollBarsDeviceButtonDown(eventArguments, eventType, mouseOverMainChart))
@@ -456,8 +456,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Hit-testing of 3D objects here uses the chart's mouse position, while the legend and
             // other tests above use the view's own mouse position.
-            m_mousePos2DPoint1 = ConvertTo2DScreen(new Vector2((float)mousePointParent.X, (float)mousePointParent.Y));
-            UserInteractiveObject skipObject = GetMouseDeviceInsideSeries(eventArguments, m_mousePos2DPoint1) as UserInteractiveObject;
+            m_pickRay = ConvertTo2DScreen(new Vector2((float)mousePointParent.X, (float)mousePointParent.Y));
+            UserInteractiveObject skipObject = GetMouseDeviceInsideSeries(eventArguments, m_pickRay) as UserInteractiveObject;
 
             if (skipObject != null)
             {
@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    m_zoomActiveOnAction = m_zoomStoredAction = UserInteractiveDeviceButtonAction3D.None;
+                    m_userInteractiveDeviceActionStart = m_zoomStoredAction = UserInteractiveDeviceButtonAction3D.None;
                 }
             }
             return false;
@@ -782,8 +782,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // The camera-changed handler is invoked only when subscribed. RuntimeInvoke receives
             // the camera, this view and the parent control as arguments.
-            if (this.natub != null)
-                this.m_chartControl.RuntimeInvoke(this.natub,
+            if (this.m_cameraViewChangedHandler != null)
+                this.m_chartControl.RuntimeInvoke(this.m_cameraViewChangedHandler,
                     new object[] { this.m_camera, this, this.m_parentControl });
         }
 
@@ -791,8 +791,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // The dimensions-changed handler receives width, height and depth as separate values,
             // followed by this view and the parent control.
-            if (this.natuc != null)
-                this.m_chartControl.RuntimeInvoke(this.natuc,
+            if (this.m_dimensionsChangedHandler != null)
+                this.m_chartControl.RuntimeInvoke(this.m_dimensionsChangedHandler,
                     new object[] { this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.m_parentControl });
         }
 

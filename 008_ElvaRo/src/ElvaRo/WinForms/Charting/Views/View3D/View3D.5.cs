@@ -21,20 +21,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (item is Axes.Axis3DBase axis)
             {
-                axis.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, _userInteractiveDeviceRayClick, ClickedIn3DTarget.Feature);
+                axis.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
                 // The first object to leave Idle claims the button-down. Once an owner exists,
                 // later objects in the same gesture do not replace it.
-                if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
+                if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
-                    m_interactionControllerChart.m_objectGotButtonDown = axis;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
                     // The previous hover target is set to idle so that only the pressed object
                     // shows an interaction state.
-                    if (m_objectGotHover != item)
+                    if (m_mouseOverUserInteractiveObject_Current != item)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(m_objectGotHover);
+                        ViewBase.SetInteractiveObjectToIdle(m_mouseOverUserInteractiveObject_Current);
                     }
 
-                    m_objectGotHover = item;
+                    m_mouseOverUserInteractiveObject_Current = item;
                     return true;
                 }
 
@@ -45,17 +45,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (item is Rectangle3D rectangle3D)
             {
-                rectangle3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, _userInteractiveDeviceRayClick, ClickedIn3DTarget.Feature);
-                if (rectangle3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
+                rectangle3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                if (rectangle3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
-                    m_interactionControllerChart.m_objectGotButtonDown = rectangle3D;
-                    if (m_objectGotHover != item)
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = rectangle3D;
+                    if (m_mouseOverUserInteractiveObject_Current != item)
                     {
                         ViewBase.SetInteractiveObjectToIdle(
-                            m_objectGotHover);
+                            m_mouseOverUserInteractiveObject_Current);
                     }
 
-                    m_objectGotHover = item;
+                    m_mouseOverUserInteractiveObject_Current = item;
                     return true;
                 }
 
@@ -64,17 +64,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (item is Polygon3D polygon3D)
             {
-                polygon3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, _userInteractiveDeviceRayClick, ClickedIn3DTarget.Feature);
-                if (polygon3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
+                polygon3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                if (polygon3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
-                    m_interactionControllerChart.m_objectGotButtonDown = polygon3D;
-                    if (m_objectGotHover != item)
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = polygon3D;
+                    if (m_mouseOverUserInteractiveObject_Current != item)
                     {
                         ViewBase.SetInteractiveObjectToIdle(
-                            m_objectGotHover);
+                            m_mouseOverUserInteractiveObject_Current);
                     }
 
-                    m_objectGotHover = item;
+                    m_mouseOverUserInteractiveObject_Current = item;
                     return true;
                 }
 
@@ -96,13 +96,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The distance list is a field reused between calls. Its contents are valid only until
             // the next HitTest.
-            if (_MouseOverDistances == null)
+            if (m_listSeriesRenderItems == null)
             {
-                _MouseOverDistances = new List<_MouseOverDistance>(10);
+                m_listSeriesRenderItems = new List<_MouseOverDistance>(10);
             }
             else
             {
-                _MouseOverDistances.Clear();
+                m_listSeriesRenderItems.Clear();
             }
 
             // The view size is cut to whole pixels for the click tests.
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         if (meshModel.IsClicked(nWidth, nHeight, ray, out dDistance))
                         {
                             _MouseOverDistance item = SeriesToDistance(args, dDistance, meshModel);
-                            _MouseOverDistances.Add(item);
+                            m_listSeriesRenderItems.Add(item);
                         }
                     }
                 }
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (volume.m_bVisible && volume.IsClicked(nWidth, nHeight, ray, out dDistance))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, volume);
-                        _MouseOverDistances.Add(item);
+                        m_listSeriesRenderItems.Add(item);
                     }
                 }
             }
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             #region ObjectSeries3D 
 
-            HitTestSeries(seriesBase3Ds, _MouseOverDistances, nWidth, nHeight, ray, args);
+            HitTestSeries(seriesBase3Ds, m_listSeriesRenderItems, nWidth, nHeight, ray, args);
 
             #endregion
 
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (!wall.IsCompletelyFaced(m_camera.CameraLocation))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, wall);
-                        _MouseOverDistances.Add(item);
+                        m_listSeriesRenderItems.Add(item);
                     }
                 }
             }
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (axis3D.m_bVisible && (axis3D.IsClicked(nWidth, nHeight, ray, out dDistance, out area) || axis3D.IsClicked(ray, out dDistance)))
                 {
                     _MouseOverDistance item = SeriesToDistance(args, dDistance, axis3D);
-                    _MouseOverDistances.Add(item);
+                    m_listSeriesRenderItems.Add(item);
                 }
             }
 
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (rectangle3D.m_bVisible && rectangle3D.IsClicked(nWidth, nHeight, ray, out dDistance))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, rectangle3D);
-                        _MouseOverDistances.Add(item);
+                        m_listSeriesRenderItems.Add(item);
                     }
                 }
             }
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (polygon3D.m_bVisible && polygon3D.IsClicked(nWidth, nHeight, ray, out dDistance, out Vector3 point))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, polygon3D);
-                        _MouseOverDistances.Add(item);
+                        m_listSeriesRenderItems.Add(item);
                     }
                 }
             }
@@ -218,12 +218,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Sorting puts the nearest hit first. Equal distances compare as 0, and List.Sort is
             // not stable, so when two objects are exactly as near, which one wins is not fixed.
-            _MouseOverDistances.Sort(CompareItems);
+            m_listSeriesRenderItems.Sort(CompareItems);
 
             // Returns null when nothing was hit.
-            if (_MouseOverDistances.Count > 0)
+            if (m_listSeriesRenderItems.Count > 0)
             {
-                hitItem = _MouseOverDistances[0].moused;
+                hitItem = m_listSeriesRenderItems[0].moused;
             }
             else
             {
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Double2 viewSize = AR.ViewSize;
             int nWidth = (int)viewSize.X;
             int nHeight = (int)viewSize.Y;
-            _userInteractiveDeviceRayClick = MouseOverToRay(new Vector2(nWidth, nHeight));
+            m_pickRay = MouseOverToRay(new Vector2(nWidth, nHeight));
 
             // When the base view handles the move, this method still returns false and does no 3D
             // processing. The ray above is refreshed before that call, so it is current either
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             UserInteractiveObject draggedObject = null;
 
-            if (m_interactionControllerChart.m_objectGotButtonDown is UserInteractiveObject interactiveObject)
+            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject interactiveObject)
             {
                 // Only an object in an active state (not Idle, IdleOver or Release) is treated as
                 // being dragged. It gets the move before anything else, whatever is under the
@@ -328,23 +328,23 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     bool bHandled = false;
                     if (interactiveObject is Axes.Axis3DBase)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ClickedIn3DTarget.Feature);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
                     }
                     else if (interactiveObject is WallBase)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ClickedIn3DTarget.Feature);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
                     }
                     else if (interactiveObject is Series3D.SeriesBase3D)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ClickedIn3DTarget.Feature);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
                     }
                     else if (interactiveObject is MeshModel)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ClickedIn3DTarget.Feature);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
                     }
                     else if (interactiveObject is VolumeModel)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ClickedIn3DTarget.Feature);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
                     }
                     else
                     {
@@ -359,13 +359,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // When the dragged object no longer handles moves, it gives up ownership and
                     // the move falls through to the normal hover search below. An object in
                     // Release keeps ownership.
-                    m_interactionControllerChart.m_objectGotButtonDown = null;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 }
                 else if (interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                 {
                     // An object that went back to Idle also gives up ownership. IdleOver and
                     // Release leave ownership unchanged.
-                    m_interactionControllerChart.m_objectGotButtonDown = null;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 }
 
             }
@@ -422,16 +422,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The nearest 3D object gets the first chance at the move. Polygons and axes are
             // reached only through this path, since the loops below do not cover them.
-            UserInteractiveObject mousedObject = HitTest( eventArguments, _userInteractiveDeviceRayClick) as UserInteractiveObject;
+            UserInteractiveObject mousedObject = HitTest( eventArguments, m_pickRay) as UserInteractiveObject;
             if (mousedObject != null)
             {
-                if (HandleDeviceMoveAction(eventArguments, eventType, mousedObject, ClickedIn3DTarget.NotDirectlyOverGraphics))
+                if (HandleDeviceMoveAction(eventArguments, eventType, mousedObject, default(gtaws)))
                 {
                     // When the nearest object takes the move, the previously moused object is set
                     // to idle so only one object shows hover.
-                    if (m_objectMousedOver != null && m_objectMousedOver != mousedObject)
+                    if (m_mouseOverUserInteractiveObject_LastTime != null && m_mouseOverUserInteractiveObject_LastTime != mousedObject)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(m_objectMousedOver as UserInteractiveObject);
+                        ViewBase.SetInteractiveObjectToIdle(m_mouseOverUserInteractiveObject_LastTime as UserInteractiveObject);
                     }
 
                     return true;
@@ -442,10 +442,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // In the loops below, only the object that won the hit test is passed
                 // NotDirectlyOverGraphics. Every other object gets Empty.
-                ClickedIn3DTarget st = ClickedIn3DTarget.Empty;
+                gtaws st = gtaws.apois;
                 if (mousedObject == series3D)
                 {
-                    st = ClickedIn3DTarget.NotDirectlyOverGraphics;
+                    st = default(gtaws);
                 }
 
                 if (series3D.m_bVisible && series3D != draggedObject)
@@ -467,10 +467,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (meshModel != draggedObject)
                         {
-                            ClickedIn3DTarget st = ClickedIn3DTarget.Empty;
+                            gtaws st = gtaws.apois;
                             if (mousedObject == meshModel)
                             {
-                                st = ClickedIn3DTarget.NotDirectlyOverGraphics;
+                                st = default(gtaws);
                             }
 
                             if (HandleDeviceMoveAction(eventArguments, eventType, meshModel, st))
@@ -494,10 +494,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (vol != draggedObject)
                         {
-                            ClickedIn3DTarget st = ClickedIn3DTarget.Empty;
+                            gtaws st = gtaws.apois;
                             if (mousedObject == vol)
                             {
-                                st = ClickedIn3DTarget.NotDirectlyOverGraphics;
+                                st = default(gtaws);
                             }
 
                             if (HandleDeviceMoveAction(eventArguments, eventType, vol, st))
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (Titles.AxisTitle3D moused in axisTitlesInDescendingPriority)
             {
-                if (HandleDeviceMoveAction(eventArguments, eventType, moused, ClickedIn3DTarget.Feature))
+                if (HandleDeviceMoveAction(eventArguments, eventType, moused, gtaws.apoit))
                 {
                     return true;
                 }
@@ -523,10 +523,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (WallBase wall in GetWalls())
             {
-                ClickedIn3DTarget st = ClickedIn3DTarget.Empty;
+                gtaws st = gtaws.apois;
                 if (mousedObject == wall)
                 {
-                    st = ClickedIn3DTarget.NotDirectlyOverGraphics;
+                    st = default(gtaws);
                 }
 
                 if (wall.m_bVisible && wall != draggedObject)
@@ -544,10 +544,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (Rectangle3D rectangle in m_listRectangles)
                 {
-                    ClickedIn3DTarget st = ClickedIn3DTarget.Empty;
+                    gtaws st = gtaws.apois;
                     if (mousedObject == rectangle)
                     {
-                        st = ClickedIn3DTarget.NotDirectlyOverGraphics;
+                        st = default(gtaws);
                     }
 
                     if (rectangle.m_bVisible && rectangle != draggedObject)
@@ -686,9 +686,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 Double2 viewSize = AR.ViewSize;
                 int nWidth = (int)viewSize.X;
                 int nHeight = (int)viewSize.Y;
-                _userInteractiveDeviceRayClick = MouseOverToRay(new Vector2(nWidth, nHeight));
+                m_pickRay = MouseOverToRay(new Vector2(nWidth, nHeight));
 
-                UserInteractiveObject gotMouse = HitTest(eventArguments, _userInteractiveDeviceRayClick) as UserInteractiveObject;
+                UserInteractiveObject gotMouse = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
                 if (gotMouse != null)
                 {
                     if (gotMouse is Axes.Axis3DBase axis3D)
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         // The nearest hit must also be crossed by the ray itself. A hit on the
                         // axis's screen area alone does not start a wheel pan or zoom.
-                        if (axis3D.IsClicked(_userInteractiveDeviceRayClick, out dDistance))
+                        if (axis3D.IsClicked(m_pickRay, out dDistance))
                         {
                             // A positive delta gives true. A zero delta counts as backward.
                             bool bDirection = 0.0 < eventArguments.Delta ? true : false;
@@ -707,7 +707,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                 ScrollAxis(bDirection, axis3D);
                                 // The scrolled axis is recorded as holding the button-down, so
                                 // later device events go to it first.
-                                m_interactionControllerChart.m_objectGotButtonDown = axis3D;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis3D;
                                 return true;
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.PanAll)
@@ -731,22 +731,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                     ScrollAxis(bDirection, m_ZAxisSecondary3D);
                                 }
 
-                                m_interactionControllerChart.m_objectGotButtonDown = axis3D;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis3D;
                                 return true;
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom)
                             {
                                 // The coordinate under the pointer along the axis is the zoom
                                 // anchor, so the value there stays in view.
-                                double tickValue = axis3D.RayToCoord(_userInteractiveDeviceRayClick);
+                                double tickValue = axis3D.RayToCoord(m_pickRay);
                                 ScrollOneAxis(bDirection, axis3D, tickValue);
 
-                                m_interactionControllerChart.m_objectGotButtonDown = axis3D;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis3D;
                                 return true;
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.ZoomAll)
                             {
-                                double tickValue = axis3D.RayToCoord(_userInteractiveDeviceRayClick);
+                                double tickValue = axis3D.RayToCoord(m_pickRay);
 
                                 if (axis3D is Axes.AxisX3D)
                                 {
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                     ScrollOneAxis(bDirection, m_ZAxisSecondary3D, tickValue);
                                 }
 
-                                m_interactionControllerChart.m_objectGotButtonDown = axis3D;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis3D;
                                 return true;
                             }
                         }
@@ -774,7 +774,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Without a hovered object the base view gets the wheel first. When it declines, the
             // block below is skipped as well, because it also needs a hovered object.
-            if (m_objectGotHover == null)
+            if (m_mouseOverUserInteractiveObject_Current == null)
             {
                 if (base.WheelScrolled(eventArguments, chart) == true)
                 {
@@ -782,9 +782,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
             }
 
-            if (!m_mouseWheelEventHandled && m_objectGotHover != null)
+            if (!m_mouseWheelEventHandled && m_mouseOverUserInteractiveObject_Current != null)
             {
-                UserInteractiveObject pInteractiveObject = m_objectGotHover;
+                UserInteractiveObject pInteractiveObject = m_mouseOverUserInteractiveObject_Current;
 
                 // The hovered object takes the wheel only while it is active, or for an annotation
                 // that is attaching. Otherwise the base view handles it.
@@ -799,15 +799,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (bBlah)
                 {
-                    pInteractiveObject.HandleSpecialEvent(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ClickedIn3DTarget.Feature, false, isOutside, false);
+                    pInteractiveObject.HandleSpecialEvent(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, gtaws.apoit, false, isOutside, false);
 
                     // An object that stays active after the wheel claims the button-down, unless
                     // another object already holds it.
                     if (pInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
-                        if (m_interactionControllerChart.m_objectGotButtonDown == null)
+                        if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                         {
-                            m_interactionControllerChart.m_objectGotButtonDown = pInteractiveObject;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = pInteractiveObject;
                         }
 
                         return true;
@@ -930,7 +930,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // backward wheel multiplies it. With a factor above 1, forward narrows the range.
                 // A factor of 1 leaves the span unchanged and only moves it about the pointer.
                 double step = eventArgumentsDelta ? yAP / dFactor : yAP * dFactor;
-                double minimum = axis3DBase.CoordToValue(tickValue, dChange);
+                double minimum = axis3DBase.CoordToAxisValue(tickValue, dChange);
                 // On a reversed axis the two ends are mirrored, so dMin ends up above dMax and
                 // SetRange receives them in that order.
                 if (axis3DBase.m_bReversed)
@@ -986,8 +986,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 double step = dChange * yAP;
                 double minimum = tickValue - (1.0 - xAP) * step;
                 double maximum = minimum + step;
-                dMin = axis3DBase.CoordToValue(minimum, dChange);
-                dMax = axis3DBase.CoordToValue(maximum, dChange);
+                dMin = axis3DBase.CoordToAxisValue(minimum, dChange);
+                dMax = axis3DBase.CoordToAxisValue(maximum, dChange);
                 object viewInfo = AR.ViewInfoAccessLock;
                 bool _lockAcquired = false;
                 try
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Runtime state is not restored from the stream. It is reset here to a neutral,
             // not-dragging state before the view is used again.
             m_wallsPrimary = new List<WallBase>();
-            m_wallsFacingCamera = new List<WallBase>();
+            m_listWallsInWalls1D = new List<WallBase>();
 
             _userInteractiveDeviceButtonsState = UserInteractiveDeviceButtonsState.None;
             m_axisDevicePositionAtClickUp = new Vector3();
@@ -1058,12 +1058,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // All six walls are dereferenced without a null check, so a deserialized view must
             // contain every wall.
-            m_wallsFacingCamera.Add(m_wallBottom);
-            m_wallsFacingCamera.Add(m_wallTop);
-            m_wallsFacingCamera.Add(m_wallLeft);
-            m_wallsFacingCamera.Add(m_wallRight);
-            m_wallsFacingCamera.Add(m_wallBack);
-            m_wallsFacingCamera.Add(m_wallFront);
+            m_listWallsInWalls1D.Add(m_wallBottom);
+            m_listWallsInWalls1D.Add(m_wallTop);
+            m_listWallsInWalls1D.Add(m_wallLeft);
+            m_listWallsInWalls1D.Add(m_wallRight);
+            m_listWallsInWalls1D.Add(m_wallBack);
+            m_listWallsInWalls1D.Add(m_wallFront);
 
             // Each wall is updated with this view as parent so its restored state is tied to the
             // view again.

@@ -24,12 +24,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Any zoom area left from a previous rectangle drag is cleared, because a pan never
             // shows one.
-            natxl = ZoomAreaState.None;
+            natxl = ZoomBoxStyle.None;
 
             SharpDX.Vector3 pvTargetPositionOriginalMove;
             SharpDX.Vector3 pvMoveAffection;
 
-            UserInteractiveDeviceButtonAction3D deviceButtonAction = m_deviceButtonActionCurrentMouse;
+            UserInteractiveDeviceButtonAction3D deviceButtonAction = m_userInteractiveDeviceAction;
             switch (deviceButtonAction)
             {
                 case UserInteractiveDeviceButtonAction3D.Pan:
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     // If the ray misses the pan plane (parallel or pointing away), the move is
                     // ignored and both ranges keep their current values.
-                    if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvMoveAffection))
+                    if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvMoveAffection))
                         break;
 
                     if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
@@ -66,8 +66,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         // and then mapped back to values. This keeps the visible span constant on
                         // screen instead of in value.
                         double width = m_dimensions.m_dWidth;
-                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
-                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
+                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
+                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
                         // A log axis cannot show zero or negatives, so the lower end is held at
                         // m_dZeroLogClamp. An infinite result from mapping far off the axis is
                         // held there too.
@@ -94,8 +94,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     else
                     {
                         double depth = m_dimensions.m_dDepth;
-                        double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
-                        double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
+                        double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
+                        double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
                         if (double.IsInfinity(start) || start < m_ZAxisPrimary3D.m_dZeroLogClamp)
                         {
                             start = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 case UserInteractiveDeviceButtonAction3D.PanPrimaryXY:
                     #region PanPrimaryXY
 
-                    if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvMoveAffection))
+                    if (!RayZoomPlaneIntersectionZ3D(ref m_pickRay, out pvMoveAffection))
                         break;
 
                     if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
@@ -124,8 +124,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     else
                     {
                         double width = m_dimensions.m_dWidth;
-                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
-                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
+                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
+                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
                         if (double.IsInfinity(start) || start < m_XAxisPrimary3D.m_dZeroLogClamp)
                         {
                             start = m_XAxisPrimary3D.m_dZeroLogClamp;
@@ -147,8 +147,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     else
                     {
                         double height = m_dimensions.m_dHeight;
-                        double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMin, height) + pvMouseDiff.Y, height);
-                        double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMax, height) + pvMouseDiff.Y, height);
+                        double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, height) + pvMouseDiff.Y, height);
+                        double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, height) + pvMouseDiff.Y, height);
                         if (double.IsInfinity(start) || start < m_YAxisPrimary3D.m_dZeroLogClamp)
                         {
                             start = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     #region PanPrimaryYZ
 
                     SharpDX.Vector3 pvDiff;
-                    if (RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvDiff))
+                    if (RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvDiff))
                     {
                         if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
@@ -180,8 +180,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         else
                         {
                             double height = m_dimensions.m_dHeight;
-                            double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMin, height) + pvMouseDiff.Y, height);
-                            double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMax, height) + pvMouseDiff.Y, height);
+                            double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, height) + pvMouseDiff.Y, height);
+                            double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, height) + pvMouseDiff.Y, height);
                             if (double.IsInfinity(start) || start < m_YAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 start = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -203,8 +203,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         else
                         {
                             double depth = m_dimensions.m_dDepth;
-                            double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
-                            double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
+                            double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
+                            double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
                             if (double.IsInfinity(start) || start < m_ZAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 start = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal override void ZoomAction(int x, int y)
         {
-            natxl = ZoomAreaState.None;
+            natxl = ZoomBoxStyle.None;
 
             // A right-to-left drag is rejected before the threshold test when that direction is
             // switched off. natxl then stays None and no area is drawn.
@@ -255,11 +255,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
             }
 
-            if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomXY)
+            if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
             {
                 #region ZoomXY
                 SharpDX.Vector3 pvTarget;
-                if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvTarget))
+                if (!RayZoomPlaneIntersectionZ3D(ref m_pickRay, out pvTarget))
                     return;
                 
                 // A rectangle in the XY plane covers the whole depth, from the back face to the
@@ -293,12 +293,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 
                 #endregion zoomXY 
             }
-            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
             {
                 zoomDir = RectangleZoomDirection3D.Y;
                 #region ZoomXZ
                 SharpDX.Vector3 pvTarget;
-                if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvTarget))
+                if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvTarget))
                     return;
                 
                 if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
@@ -330,12 +330,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 #endregion zoomXZ
             }
-            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
             {
                 zoomDir = RectangleZoomDirection3D.X;
                 #region ZoomYZ
                 SharpDX.Vector3 pvTarget;
-                if (!RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvTarget))
+                if (!RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvTarget))
                     return;
 
                 if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 #endregion zoomYZ
             }
-            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomX)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomX)
             {
                 SharpDX.Vector3 pvTarget;
                 // A single-axis zoom needs the plane chosen for the drag in natxq. With any other
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     zoomDir = RectangleZoomDirection3D.Y;
                     #region ZoomX XZ
-                    if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvTarget))
+                    if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvTarget))
                         return;
                     #endregion ZoomX XZ
                 }
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     zoomDir = RectangleZoomDirection3D.Both;
                     #region ZoomX XY
-                    if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvTarget))
+                    if (!RayZoomPlaneIntersectionZ3D(ref m_pickRay, out pvTarget))
                         return;
                     #endregion ZoomX XY
                 }
@@ -415,14 +415,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_v3BackBottomRight.Y = -halfHeight;
                 m_v3BackBottomRight.Z = pos;
             }
-            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomY)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
                 SharpDX.Vector3 pvTarget;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY)
                 {
                     zoomDir = RectangleZoomDirection3D.Both;
                     #region ZoomY XY
-                    if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvTarget))
+                    if (!RayZoomPlaneIntersectionZ3D(ref m_pickRay, out pvTarget))
                         return;
                     
                     #endregion ZoomY XY
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     zoomDir = RectangleZoomDirection3D.X;
                     #region ZoomY YZ
-                    if (!RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvTarget))
+                    if (!RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvTarget))
                         return;
 
                     #endregion ZoomY YZ
@@ -463,14 +463,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_v3BackBottomRight.X = halfWidth;
                 m_v3BackBottomRight.Z = pos;
             }
-            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomZ)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
                 SharpDX.Vector3 pvTarget;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                 {
                     zoomDir = RectangleZoomDirection3D.Y;
                     #region ZoomZ XZ
-                    if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvTarget))
+                    if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvTarget))
                         return;
 
                     #endregion ZoomZ XZ
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     zoomDir = RectangleZoomDirection3D.X;
                     #region ZoomZ YZ
-                    if (!RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvTarget))
+                    if (!RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvTarget))
                         return;
 
                     #endregion ZoomZ YZ
@@ -517,18 +517,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if ((x < m_pnMouseDownCoord.X)
                 && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
             {
-                natxl = ZoomAreaState.ZoomOut;
+                natxl = ZoomBoxStyle.Out;
             }
             else
             {
-                natxl = ZoomAreaState.ZoomIn;
+                natxl = ZoomBoxStyle.In;
             }
 
             //draw zoom area borders
             
-            if (natxl == ZoomAreaState.ZoomIn)
+            if (natxl == ZoomBoxStyle.In)
             {
-                m_lcIntObj.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
+                m_Chart.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
                     m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight, 
                     m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale, 
@@ -537,7 +537,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_lcIntObj.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
+                m_Chart.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
                     m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
@@ -666,7 +666,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             // Mesh model material colours are updated only when mesh model rendering is in use.
-            if (MeshModelHelper.IsUseMeshModelRendering(m_lcIntObj, false) &&
+            if (MeshModelHelper.IsUseMeshModelRendering(m_Chart, false) &&
                 m_listMeshModels != null)
             {
                 foreach (MeshModel meshModel in m_listMeshModels)
@@ -687,14 +687,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // A missing chart object or rendering engine skips the frame quietly. A missing natxx
             // instead throws, because there is nothing to draw.
-            if (m_lcIntObj == null)
+            if (m_Chart == null)
                 return;
 
 
             if (natxx == null)
                 throw new Exception("Missing LanneRen 3D regular graphics!");
 
-            RenderingEngine.IRenderingEngine rd = m_lcIntObj.m_rd;
+            RenderingEngine.IRenderingEngine rd = m_Chart.m_rd;
             if (rd == null)
                 return;
 
@@ -714,9 +714,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             rd.SetRenderState(RenderStateKey.StencilEnabled, false);
 
             // Transparency is switched on only for natxx.Draw and switched off again afterwards.
-            m_lcIntObj.EnableTransparency(true);
+            m_Chart.EnableTransparency(true);
             natxx.Draw(rd);
-            m_lcIntObj.EnableTransparency(false);
+            m_Chart.EnableTransparency(false);
         }
         #endregion
 
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 cornerVertices[3], cornerVertices[7]
             };
 
-            return m_lcIntObj.m_rd.GenerateTubes(vertices, true,
+            return m_Chart.m_rd.GenerateTubes(vertices, true,
                 1f, EnumGraphic3DSurfaceShape.Custom, EnumLineStyle.StipplePattern1, 1,
                 EnumAntiAliasing.MaximumQuality, bgColor, EnumMeshType.Normal);
         }

@@ -81,5 +81,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             return zp.Intersects(ref ray, out intersection);
         }
+
+        // natxj, natxk, natxl: the zoom box draw data and its style (016 View3D m_ddZoomBox,
+        // m_ddZoomBoxEdge, m_eZoomBoxStyle), set and read by View3D.4/.6 and LanneRen.10 and
+        // declared in no 008 piece.
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData natxj;
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData natxk;
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ZoomBoxStyle natxl;
     }
 }

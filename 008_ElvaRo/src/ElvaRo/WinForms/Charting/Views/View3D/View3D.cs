@@ -1252,7 +1252,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized] internal PointDouble3D m_ptSeriesBoundingBoxMin;
         [NonSerialized] internal PointDouble3D m_ptSeriesBoundingBoxMax;
 
-        [NonSerialized] List<SeriesRenderItem> m_listSeriesRenderItems;
+        [NonSerialized] List<_MouseOverDistance> m_listSeriesRenderItems;
 
         internal DataCursor3D m_dataCursor;
 

@@ -1657,7 +1657,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (anno.m_bShown)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.
-                    if (anno.CurrentState == UserInteractiveObject.InteractionState.IdleOver || anno.CurrentState == UserInteractiveObject.InteractionState.Selected)
+                    if (anno.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver || anno.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);
                         ExecPropertyChanged(anno, anno, 0, "");
@@ -1944,18 +1944,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Dragging, resizing or rotating marks the object as moved by the user. Any listed
             // state, or an always-handled object, counts as handled.
-            if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.IdleOver
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.ContextMenuSelecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selected)
+            if (interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
+                || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
             {
-                if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
-                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
-                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate)
+                if (interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag
+                    || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize
+                    || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate)
                 {
                     interactiveObject.m_bMovedByUser = true;
                 }

@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void ProcessChartResize()
         {
-            if (ChartTools.ChartCheck(m_Chart, false) && m_Chart.m_renderEngine != null)
+            if (ChartTools.ChartCheck(m_Chart, false) && m_Chart.m_rd != null)
             {
                 // Dispose volume, so that array is recreated on new size
                 DisposeVolume();
@@ -1312,7 +1312,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void HandleImageData()
         {
-            if (m_Chart.m_renderEngine != null && m_imgData != null)
+            if (m_Chart.m_rd != null && m_imgData != null)
             {
                 try
                 {
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Otherwise only the cheaper settings updates below run.
                     if (m_imgOutOfDate)
                     {
-                        int maxXYSize = m_Chart.m_renderEngine.System3DLimits_Max_XY_Size;
+                        int maxXYSize = m_Chart.m_rd.System3DLimits_Max_XY_Size;
                         // A slice wider or taller than the engine's limit is reported as a warning
                         // and not uploaded. For example, with a limit of 2048, a 4096x512 slice
                         // map fails this check.
@@ -1335,11 +1335,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             // is a new one created.
                             if (m_shader != null)
                             {
-                                m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModel(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModel(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                             else
                             {
-                                m_shader = m_Chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_shader = m_Chart.m_rd.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                         }
                         // This flag is cleared even after the size warning, so the warning appears
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // current.
                     if (m_shader == null)
                     {
-                        m_shader = m_Chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                        m_shader = m_Chart.m_rd.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
 
                     // If creation returned null, there is nothing to configure, and the model
@@ -1362,7 +1362,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                     // Sampling-rate settings go to the engine as raw fields, so
                     // m_samplingRateOptions and its range must not be null here.
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRenderSettings(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelRenderSettings(
                         m_shader,
                         m_samplingRateOptions.m_enabled,
                         m_samplingRateOptions.m_manualSamplingRate,
@@ -1371,17 +1371,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         m_samplingRateOptions.m_samplingRateRange.m_max,
                         m_samplingRateOptions.m_inerthness);
 
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelBrightness(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelBrightness(
                         m_shader,
                         (float)m_brightness.m_dR,
                         (float)m_brightness.m_dG,
                         (float)m_brightness.m_dB);
 
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRayFunction(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelRayFunction(
                         m_shader,
                         m_rayFunction);
 
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelDarkness(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelDarkness(
                         m_shader,
                         (float)m_darkness.m_dR,
                         (float)m_darkness.m_dG,
@@ -1389,7 +1389,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     // Slice range and thresholds are narrowed from double to float per channel, in
                     // the order min XYZ/RGB then max XYZ/RGB.
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSliceRange(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelSliceRange(
                         m_shader,
                         (float)m_sliceRange.m_min.m_dX,
                         (float)m_sliceRange.m_min.m_dY,
@@ -1397,7 +1397,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)m_sliceRange.m_max.m_dX,
                         (float)m_sliceRange.m_max.m_dY,
                         (float)m_sliceRange.m_max.m_dZ);
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelThreshold(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelThreshold(
                         m_shader,
                         (float)m_threshold.m_min.m_dR,
                         (float)m_threshold.m_min.m_dG,
@@ -1407,7 +1407,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)m_threshold.m_max.m_dB);
                     // The clip range is always sent. The trailing flag decides whether the engine
                     // applies it.
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelClipRange(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelClipRange(
                         m_shader,
                         (float)this.m_ColorRangeToClip.m_min.m_dR,
                         (float)this.m_ColorRangeToClip.m_min.m_dG,
@@ -1417,13 +1417,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)this.m_ColorRangeToClip.m_max.m_dB, 
                         this.m_ClipColorRange
                         );
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelOpacity(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelOpacity(
                         m_shader, 
                         (float)this.m_opacity);
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSmoothness(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelSmoothness(
                         m_shader,
                         (float)this.m_smoothness);
-                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelEmptySpaceSkip(
+                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelEmptySpaceSkip(
                         m_shader,
                         this.m_emptySpaceSkipping);
                 }
@@ -1458,7 +1458,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Ignore if important parts needed to generate matrix are not yet initialized
             // This should not happen, but added for security
-            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_Chart == null || m_Chart.m_renderEngine == null)
+            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
@@ -1470,9 +1470,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             View3D view = owner as View3D;
             // Position is given in axis data units and converted to scene offsets along each view
             // dimension. The default position of 55, 50, 50 is placed through this mapping.
-            float fOffsetX = m_XAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.X, view.m_dimensions.m_dWidth);
-            float fOffsetY = m_YAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.Y, view.m_dimensions.m_dHeight);
-            float fOffsetZ = m_ZAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.Z, view.m_dimensions.m_dDepth);
+            float fOffsetX = m_XAxisFinal.AxisValueToCoord(m_position.X, view.m_dimensions.m_dWidth);
+            float fOffsetY = m_YAxisFinal.AxisValueToCoord(m_position.Y, view.m_dimensions.m_dHeight);
+            float fOffsetZ = m_ZAxisFinal.AxisValueToCoord(m_position.Z, view.m_dimensions.m_dDepth);
 
             // Resize Matrix
             SharpDX.Matrix resizeMatrix = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
@@ -1542,7 +1542,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The engine tests the shader's volume data, so picking reflects the rendered voxels,
             // not just the bounding box.
-            if (m_Chart.m_renderEngine.CheckIfRayHit3DVolume(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
+            if (m_Chart.m_rd.CheckIfRayHit3DVolume(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
             {
                 distance = distanceInt;
                 return true;
@@ -1585,9 +1585,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 View3D view = owner as View3D;
                 SharpDX.Vector3 translation = new SharpDX.Vector3(
-                    m_XAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dX, view.m_dimensions.m_dWidth),
-                    m_YAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dY, view.m_dimensions.m_dHeight),
-                    m_ZAxisFinal.GetDataCoordinateOffsetPixelsWidth(m_position.m_dZ, view.m_dimensions.m_dDepth));
+                    m_XAxisFinal.AxisValueToCoord(m_position.m_dX, view.m_dimensions.m_dWidth),
+                    m_YAxisFinal.AxisValueToCoord(m_position.m_dY, view.m_dimensions.m_dHeight),
+                    m_ZAxisFinal.AxisValueToCoord(m_position.m_dZ, view.m_dimensions.m_dDepth));
 
                 for (int i = 0; i < box.Corners.Length; i++)
                 {

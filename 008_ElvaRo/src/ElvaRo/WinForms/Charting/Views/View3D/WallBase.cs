@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // Every GPU resource is released before this exit, so an invisible wall holds none
                 // and is redrawn only after a later rebuild.
-                if (!m_bVisible || m_drawingLayers == null)
+                if (!m_bVisible || m_Chart == null)
                 {
                     return;
                 }
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                             if (xAxis.m_bCustomTicksEnabled)
                             {
-                                m_drWallXMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(GetGridCatDimPositions(xAxis,
+                                m_drWallXMajorGrid = m_Chart.m_rd.CreateLinesClipped(GetGridCatDimPositions(xAxis,
                                     startPoints1, gridDim1CatIndex), true, 1, Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
                                     (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
                                     xAxis.m_majorGrid.m_iPatternScale,
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             }
                             else
                             {
-                                m_drWallXMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startPoints1, true, 1,
+                                m_drWallXMajorGrid = m_Chart.m_rd.CreateLinesClipped(startPoints1, true, 1,
                                     Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
                                     (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
                                     xAxis.m_majorGrid.m_iPatternScale,
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             startMinorPoints1 = viewInternal.Shift(startMinorPoints1,
                                 m_cfMinorGridShiftTowardsCamera);
 
-                            m_drWallXMinorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startMinorPoints1, true, 1,
+                            m_drWallXMinorGrid = m_Chart.m_rd.CreateLinesClipped(startMinorPoints1, true, 1,
                                 Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
                                 (Driver_LinePattern)xAxis.m_minorGrid.m_enumPattern,
                                 xAxis.m_minorGrid.m_iPatternScale,
@@ -411,7 +411,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                             if (yAxis.m_bCustomTicksEnabled)
                             {
-                                m_drWallYMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(GetGridCatDimPositions(yAxis,
+                                m_drWallYMajorGrid = m_Chart.m_rd.CreateLinesClipped(GetGridCatDimPositions(yAxis,
                                     startPoints2, gridDim2CatIndex), true, 1, Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
                                     (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
                                     yAxis.m_majorGrid.m_iPatternScale,
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             }
                             else
                             {
-                                m_drWallYMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startPoints2, true, 1,
+                                m_drWallYMajorGrid = m_Chart.m_rd.CreateLinesClipped(startPoints2, true, 1,
                                     Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
                                     (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
                                     yAxis.m_majorGrid.m_iPatternScale,
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             startMinorPoints2 = viewInternal.Shift(startMinorPoints2,
                                 m_cfMinorGridShiftTowardsCamera);
 
-                            m_drWallYMinorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startMinorPoints2, true, 1,
+                            m_drWallYMinorGrid = m_Chart.m_rd.CreateLinesClipped(startMinorPoints2, true, 1,
                                 Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
                                 (Driver_LinePattern)yAxis.m_minorGrid.m_enumPattern,
                                 yAxis.m_minorGrid.m_iPatternScale,
@@ -1306,7 +1306,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Only one strip mesh is produced because exactly one of the six face flags can be
             // true for a wall.
-            return m_drawingLayers.m_rd.CreateMesh(points, gridPoints);
+            return m_Chart.m_rd.CreateMesh(points, gridPoints);
         }
 
         /// <summary>
@@ -1965,7 +1965,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </remarks>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (!(ChartInternal is View3D) || m_drawingLayers == null || m_drawingLayers.m_rd == null)
+            if (!(ChartInternal is View3D) || m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }

@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // rest are skipped without taking a slot.
                     if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
                     {
-                        castx = xAxis.AxisToView(loc, width);
+                        castx = xAxis.AxisValueToCoord(loc, width);
 
                         par_gl[pos++] = new Vector3(castx, ypt, z);
                         par_gl[pos++] = new Vector3(castx, ynpt, z);
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
                         {
-                            castx = xAxis.AxisToView(loc, width);
+                            castx = xAxis.AxisValueToCoord(loc, width);
 
                             par_gl_sub[pos++] = new Vector3(castx, ypt, z);
                             par_gl_sub[pos++] = new Vector3(castx, ynpt, z);
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (yAxis.m_dMinimum <= loc && loc <= yAxis.m_dMaximum)
                     {
-                        caspt = yAxis.AxisToView(loc, height);
+                        caspt = yAxis.AxisValueToCoord(loc, height);
 
                         par_gp[pos++] = new Vector3(xpt, caspt, z);
                         par_gp[pos++] = new Vector3(xnpt, caspt, z);
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         if (yAxis.m_dMinimum <= loc && loc <= yAxis.m_dMaximum)
                         {
-                            caspt = yAxis.AxisToView(loc, height);
+                            caspt = yAxis.AxisValueToCoord(loc, height);
 
                             par_gp_sub[pos++] = new Vector3(xpt, caspt, z);
                             par_gp_sub[pos++] = new Vector3(xnpt, caspt, z);

@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // ones take no slot.
                     if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
                     {
-                        castx = xAxis.AxisToView(loc, width);
+                        castx = xAxis.AxisValueToCoord(loc, width);
 
                         par_gl[pos++] = new Vector3(castx, y, zpt);
                         par_gl[pos++] = new Vector3(castx, y, znpt);
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
                         {
-                            castx = xAxis.AxisToView(loc, width);
+                            castx = xAxis.AxisValueToCoord(loc, width);
 
                             par_gl_sub[pos++] = new Vector3(castx, y, zpt);
                             par_gl_sub[pos++] = new Vector3(castx, y, znpt);
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (zAxis.m_dMinimum <= loc && loc <= zAxis.m_dMaximum)
                     {
-                        caspt = zAxis.AxisToView(loc, depth);
+                        caspt = zAxis.AxisValueToCoord(loc, depth);
 
                         par_gp[pos++] = new Vector3(xpt, y, caspt);
                         par_gp[pos++] = new Vector3(xnpt, y, caspt);
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         if (zAxis.m_dMinimum <= loc && loc <= zAxis.m_dMaximum)
                         {
-                            caspt = zAxis.AxisToView(loc, depth);
+                            caspt = zAxis.AxisValueToCoord(loc, depth);
 
                             par_gp_sub[pos++] = new Vector3(xpt, y, caspt);
                             par_gp_sub[pos++] = new Vector3(xnpt, y, caspt);

@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // maximum still gets a line.
                     if (axis1.m_dMinimum <= gridValue && gridValue <= axis1.m_dMaximum)
                     {
-                        y1 = axis1.CalculateValuePosition(gridValue, z1);
+                        y1 = axis1.AxisValueToCoord(gridValue, z1);
                         axisLinesY[c++] = (new Vector3(x, y1, z2));
                         axisLinesY[c++] = (new Vector3(x, y1, z3));
 
@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         double gridValue = axis1.m_minorGridValues[i];
                         if (axis1.m_dMinimum <= gridValue && gridValue <= axis1.m_dMaximum)
                         {
-                            y1 = axis1.CalculateValuePosition(gridValue, z1);
+                            y1 = axis1.AxisValueToCoord(gridValue, z1);
                             customLinesY[c++] = new Vector3(x, y1, z2);
                             customLinesY[c++] = new Vector3(x, y1, z3);
                         }
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     double gridValue = gridValues[i];
                     if (axis2.m_dMinimum <= gridValue && gridValue <= axis2.m_dMaximum)
                     {
-                        z1 = axis2.CalculateValuePosition(gridValue, y1);
+                        z1 = axis2.AxisValueToCoord(gridValue, y1);
                         axisLinesZ[c++] = new Vector3(x, y2, z1);
                         axisLinesZ[c++] = new Vector3(x, y3, z1);
 
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         double gridValue = axis2.m_minorGridValues[i];
                         if (axis2.m_dMinimum <= gridValue && gridValue <= axis2.m_dMaximum)
                         {
-                            z1 = axis2.CalculateValuePosition(gridValue, y1);
+                            z1 = axis2.AxisValueToCoord(gridValue, y1);
                             customLinesZ[c++] = new Vector3(x, y2, z1);
                             customLinesZ[c++] = new Vector3(x, y3, z1);
                         }

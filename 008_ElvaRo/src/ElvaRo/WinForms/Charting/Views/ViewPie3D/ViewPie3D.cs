@@ -832,7 +832,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// While a zoom-rotate is in progress, no captured object takes the move.
 				if (this.m_bIsZoomRotating == false)
 				{
-					UserInteractiveObject userInteractiveObject = m_UserInteractiveObjectInfo.m_UserInteractiveObject as UserInteractiveObject;
+					UserInteractiveObject userInteractiveObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
 					// Only an object in an active interaction state, not idle, hovered or
 					// released, gets the move first. If it declines the move, it loses its primary
 					// role.
@@ -845,12 +845,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 						{
 							return true;
 						}
-						m_UserInteractiveObjectInfo.m_UserInteractiveObject = null;
+						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
 						#endregion
 					}
 					else if (userInteractiveObject != null && userInteractiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
 					{
-						m_UserInteractiveObjectInfo.m_UserInteractiveObject = null;
+						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
 					}
 				}
 				#endregion
@@ -912,8 +912,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				#endregion
 
 				#region Ray for picking and raycast hits
-				m_InputRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
-				var rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_InputRay);
+				m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+				var rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay);
 				// When the ray hits a slice, only the nearest slice gets the move; otherwise every
 				// slice is offered the move so it can leave its hover state.
 				if (rayCastUserInteractionObject is PieSlice)
@@ -1023,8 +1023,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Ray for picking and raycast hits
-			m_InputRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
-			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_InputRay) as UserInteractiveObject;
+			m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (rayCastUserInteractionObject != null)
 			{
 				if (HandleDeviceButtonDownAction(eventArguments, isOverMarginArea, rayCastUserInteractionObject))
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				m_Chart.m_title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
 				if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
-					m_UserInteractiveObjectInfo.m_UserInteractiveObject = m_Chart.m_title;
+					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
 					return true;
 				}
 			}
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					annotation.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, false, false, false);
 					if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
-						m_UserInteractiveObjectInfo.m_UserInteractiveObject = annotation;
+						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
 						// Selecting one annotation deselects all the others, and the chart is
 						// redrawn only if something was deselected.
 						if (annotation.m_bSelected)
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
 					if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
-						m_UserInteractiveObjectInfo.m_UserInteractiveObject = title;
+						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
 						return true;
 					}
 				}
@@ -1176,18 +1176,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Ray for picking and raycast hits
-			m_InputRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
-			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_InputRay) as UserInteractiveObject;
+			m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (rayCastUserInteractionObject != null)
 			{
 				if (rayCastUserInteractionObject is PieSlice)
 				{
-					(rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_InputRay, UserInteractiveDataRangeAxis.X);
+					(rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_pickRay, UserInteractiveDataRangeAxis.X);
 				}
 
 				if (rayCastUserInteractionObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
-					m_UserInteractiveObjectInfo.m_UserInteractiveObject = rayCastUserInteractionObject;
+					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = rayCastUserInteractionObject;
 
 					return true;
 				}
@@ -1261,14 +1261,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Ray for picking and raycast hits
-			m_InputRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
-			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_InputRay) as UserInteractiveObject;
+			m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (rayCastUserInteractionObject != null)
 			{
 				bool handled = false;
 				if (rayCastUserInteractionObject is PieSlice)
 				{
-					handled = (rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_InputRay, UserInteractiveDataRangeAxis.X);
+					handled = (rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_pickRay, UserInteractiveDataRangeAxis.X);
 				}
 
 				// A slice hit on release becomes primary only if no other object already is, and
@@ -1279,9 +1279,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					{
 						SetInteractiveObjectToIdle(rayCastUserInteractionObject);
 					}
-					if (m_UserInteractiveObjectInfo.m_UserInteractiveObject == null)
+					if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
 					{
-						m_UserInteractiveObjectInfo.m_UserInteractiveObject = rayCastUserInteractionObject;
+						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = rayCastUserInteractionObject;
 					}
 					moveCoordIdle = false;
 					buttonUp = true;
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#region UserInteractiveObject - evaluate primary user interactive object only that was previously captured or last hovered
 			if (this.m_bIsZoomRotating == false)
 			{
-				UserInteractiveObject userInteractiveObject = m_UserInteractiveObjectInfo.m_UserInteractiveObject as UserInteractiveObject;
+				UserInteractiveObject userInteractiveObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
 				// A captured object that is not hovering gets the wheel first and keeps it while
 				// it stays non-idle. Otherwise the base class scans for a target.
 				if (userInteractiveObject != null && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			bool moveWasDone = false;
 			if (userInteractionObject is PieSlice)
 			{
-				(userInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(userInteractiveDeviceEventArguments, eventType, m_InputRay, position);
+				(userInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(userInteractiveDeviceEventArguments, eventType, m_pickRay, position);
 			}
 			else
 			{
@@ -1358,36 +1358,36 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// A slice stays captured when it is the current primary object and only hovered, or
 			// when it is in any active state (drag, resize, rotate, selecting or selected); it
 			// becomes primary only if no other object already holds that role.
-			if ((((object)userInteractionObject == m_UserInteractiveObjectInfo.m_UserInteractiveObject) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
+			if ((((object)userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
 			{
 				userInteractionObject.m_bCaptured = true;
 				moveWasDone = true;
 
-				if (m_UserInteractiveObjectInfo.m_UserInteractiveObject == null)
+				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
 				{
-					m_UserInteractiveObjectInfo.m_UserInteractiveObject = userInteractionObject;
+					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = userInteractionObject;
 				}
 			}
 			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Release)
 			{
-				if (m_UserInteractiveObjectInfo.m_UserInteractiveObject == null)
+				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
 				{
-					m_UserInteractiveObjectInfo.m_UserInteractiveObject = userInteractionObject;
+					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = userInteractionObject;
 				}
 				moveWasDone = true;
 			}
-			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle && (object)userInteractionObject == m_UserInteractiveObjectInfo.m_UserInteractiveObject)
+			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle && (object)userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
 			{
 				if (userInteractionObject is AnnotationBase)
 				{
 					if (!(userInteractionObject as AnnotationBase).m_bSelected)
 					{
-						m_UserInteractiveObjectInfo.m_UserInteractiveObject = null;
+						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
 					}
 				}
 				else
 				{
-					m_UserInteractiveObjectInfo.m_UserInteractiveObject = null;
+					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
 				}
 			}
 

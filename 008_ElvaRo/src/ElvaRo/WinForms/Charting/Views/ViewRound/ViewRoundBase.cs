@@ -633,12 +633,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             lock (m_Chart.m_syncLock)
             {
-                m_Chart.m_iSuspendCount++;
+                m_Chart.lmtgx++;
             }
             Zoom(startX, startY, stopX, stopY);
             lock (m_Chart.m_syncLock)
             {
-                m_Chart.m_iSuspendCount--;
+                m_Chart.lmtgx--;
             }
         }
 
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 lock (m_Chart.m_syncLock)
                 {
-                    m_Chart.m_iSuspendCount++;
+                    m_Chart.lmtgx++;
                 }
                 // A non-short-circuit | makes both SetZoomCenter and SetZoom run even when the
                 // first returns true. With || the scale change would be skipped whenever the
@@ -693,12 +693,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 lock (m_Chart.m_syncLock)
                 {
-                    m_Chart.m_iSuspendCount--;
+                    m_Chart.lmtgx--;
                 }
             }
             // A redraw is requested only when no outer caller still holds a suspend. Nested calls
             // therefore defer to the outermost one.
-            if (m_Chart.m_iSuspendCount == 0 && m_bViewDirty)
+            if (m_Chart.lmtgx == 0 && m_bViewDirty)
             {
                 m_Chart.RequestRedraw();
             }
@@ -731,7 +731,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 lock (m_Chart.m_syncLock)
                 {
-                    m_Chart.m_iSuspendCount++;
+                    m_Chart.lmtgx++;
                 }
                 // Absolute scale, in contrast to ApplyZoomFactor. A non-short-circuit | keeps both
                 // setters running.
@@ -741,10 +741,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 lock (m_Chart.m_syncLock)
                 {
-                    m_Chart.m_iSuspendCount--;
+                    m_Chart.lmtgx--;
                 }
             }
-            if (m_Chart.m_iSuspendCount == 0 && m_bViewDirty)
+            if (m_Chart.lmtgx == 0 && m_bViewDirty)
             {
                 m_Chart.RequestRedraw();
             }
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 HandleViewChanged();
             }
-            if (m_Chart.m_iSuspendCount == 0 && m_bViewDirty)
+            if (m_Chart.lmtgx == 0 && m_bViewDirty)
             {
                 m_Chart.RequestRedraw();
             }
@@ -878,7 +878,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         {
                             lock (m_Chart.m_syncLock)
                             {
-                                m_Chart.m_iSuspendCount++;
+                                m_Chart.lmtgx++;
                             }
                             // Restoring from history suppresses panning events, but SetZoom still
                             // fires zoom events.
@@ -888,7 +888,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                             }
                             lock (m_Chart.m_syncLock)
                             {
-                                m_Chart.m_iSuspendCount--;
+                                m_Chart.lmtgx--;
                             }
                         }
                     }
@@ -1493,7 +1493,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // each mapping with its own button.
             if (((tmpZPO.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom) & primaryDown) || ((tmpZPO.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Zoom) & tertiaryDown) || ((tmpZPO.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom) & secondaryDown))
             {
-                m_interaction.ActiveObject = null;
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 bool bStartZoom = true;
                 // The active annotation gets one chance to claim the press. Its interaction flags
                 // are forced on for that test only, then reset so it stays unselected either way.
@@ -1522,7 +1522,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             if (((tmpZPO.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Pan) & primaryDown) || ((tmpZPO.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Pan) & tertiaryDown) || ((tmpZPO.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Pan) & secondaryDown))
             {
-                m_interaction.ActiveObject = null;
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 m_pfPanMouseDown = new RDPointFloat(coordX, coordY);
                 // With the debug zoom modifier held, the previous pan anchor is kept, so the drag
                 // continues from the earlier center.
@@ -1613,7 +1613,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // The zoom runs under a suspend count, so its property changes do not each
                     // trigger a redraw during mouse-up.
                     ZoomSuspended(m_piStart.X, m_piStart.Y, coordX, coordY);
-                    ViewBase.SetInteractiveObjectToIdle(m_interaction.ActiveObject as UserInteractiveObject);
+                    ViewBase.SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject);
                     bExit = true;
                 }
                 m_zoomRect = RectangleRD.Empty;
@@ -1700,7 +1700,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (item is AxisPolarBase)
             {
                 // Releasing over the axis that was already active always ends the handling chain.
-                bExit |= m_interaction.ActiveObject == item;
+                bExit |= m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == item;
                 AxisPolarBase axisPolarBase = item as AxisPolarBase;
                 if (axisPolarBase.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -1710,9 +1710,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     }
                     bMousedObjectFirst = false;
                     bExit = true;
-                    if (m_interaction.ActiveObject == null)
+                    if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                     {
-                        m_interaction.ActiveObject = item;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                     }
                 }
             }
@@ -1748,7 +1748,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 m_Chart.m_title.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, true, bIsOutsideGraphArea, false);
                 if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interaction.ActiveObject = m_Chart.m_title;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
                     return true;
                 }
             }
@@ -1769,7 +1769,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 ann.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
                 if (ann.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interaction.ActiveObject = ann;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ann;
                     // Selecting one annotation deselects all others. A layout notification is sent
                     // once, only if something was actually deselected.
                     if (ann.m_bSelected)
@@ -1803,7 +1803,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         tb.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
                         if (tb.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_interaction.ActiveObject = tb;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tb;
                             return true;
                         }
                     }
@@ -1820,7 +1820,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         tb2.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
                         if (tb2.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_interaction.ActiveObject = tb2;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tb2;
                             return true;
                         }
                     }
@@ -1832,7 +1832,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 enumMarkers.Current.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
                 if (enumMarkers.Current.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interaction.ActiveObject = enumMarkers.Current;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = enumMarkers.Current;
                     return true;
                 }
             }
@@ -1887,9 +1887,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // pointer only updates the preview or the pan.
             if (anabi == trkou.amwmd)
             {
-                if (m_interaction.ActiveObject is UserInteractiveObject)
+                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                 {
-                    UserInteractiveObject item = m_interaction.ActiveObject as UserInteractiveObject;
+                    UserInteractiveObject item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     // An object in an active state (dragging, resizing) keeps receiving moves
                     // directly. Once it stops claiming them, or has returned to Idle, it is
                     // released as the active object.
@@ -1900,11 +1900,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         {
                             return true;
                         }
-                        m_interaction.ActiveObject = null;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
                     else if (item.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
-                        m_interaction.ActiveObject = null;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
                 }
                 if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && !ReferenceEquals(m_Chart.m_title, mibMouse) && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, m_Chart.m_title))

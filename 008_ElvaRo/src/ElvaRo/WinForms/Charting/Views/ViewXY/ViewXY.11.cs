@@ -213,25 +213,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		#endregion
 
-		internal void ClearAllTriggeringData()
-		{
-			if (m_listXAxes != null)
-			{
-				foreach (AxisX axisX in m_listXAxes)
-				{
-					if (axisX.m_triggering != null)
-					{
-						// Buffers go back to the shared pool and the references are cleared, so no
-						// axis keeps using a returned buffer.
-						RenderingVariables.ReleaseBuffer(axisX.m_triggering.m_arrTriggeringValues);
-						RenderingVariables.ReleaseBuffer(axisX.m_triggering.m_arrIntTriggeringValuesForLabels);
-						axisX.m_triggering.m_arrTriggeringValues = null;
-						axisX.m_triggering.m_arrIntTriggeringValuesForLabels = null;
-					}
-				}
-			}
-		}
-
 		/// <summary>
 		/// Gets the persistent series rendering layers.
 		/// </summary>
@@ -460,47 +441,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					annotation.FreeDrawData(reason);
 				}
 			}
-		}
-
-		private void FreeDrawDataSegmentationAxisX(AxisY dataSegmentationAxis)
-		{
-			IList<SeriesBaseXY> seriesInSegment = GetSeriesOfAxisY(dataSegmentationAxis);
-			foreach (SeriesBaseXY series in seriesInSegment)
-			{
-				series.FreeDrawData(false);
-			}
-
-			if (Utils.ChartEngineActive(m_engine))
-			{
-				m_engine.NeedsClearAxisAreas = true;
-			}
-
-			// Update auto label locations after chart changes
-			if (m_autoLabelLocator != null)
-				m_autoLabelLocator.m_bRecalculate = true;
-		}
-
-		private void FreeDrawDataSegmentationAxisY(AxisX axis, bool bExceptRealtimeShiftables)
-		{
-			IList<SeriesBaseXY> seriesInSegment = GetSeriesOfAxisX(axis);
-			foreach (SeriesBaseXY series in seriesInSegment)
-			{
-				// When asked, real-time shiftable series keep their draw data, and all other
-				// series on the axis are freed.
-				if (!(series is IRealtimeShiftable && bExceptRealtimeShiftables))
-				{
-					series.FreeDrawData(false);
-				}
-			}
-
-			if (Utils.ChartEngineActive(m_engine))
-			{
-				m_engine.NeedsClearAxisAreas = true;
-			}
-
-			// Update auto label locations after chart changes
-			if (m_autoLabelLocator != null)
-				m_autoLabelLocator.m_bRecalculate = true;
 		}
 
 		/// <summary>

@@ -375,29 +375,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return new Padding();
         }
 
-        /// <summary>
-        /// Inspect a change in scale breaks and exit as true if found.
-        /// </summary>
-        /// <returns></returns>
-        internal bool AxisXlistItemAdded()
-        {
-            if (m_listXAxes != null)
-            {
-                for (int i = 0; i < m_listXAxes.Count; i++)
-                {
-                    // Only the first axis whose user scale break count changed is synced per call.
-                    // Any other changed axes are picked up on later calls.
-                    if (m_listXAxes[i].m_listScaleBreaksFromUser != null && (m_listXAxes[i].m_listScaleBreaksFromUser.Count != m_listXAxes[i].m_iScaleBreaksCount))
-                    {
-                        m_listXAxes[i].m_iScaleBreaksCount = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
-                        return true;
-                    }
-                }
-            }
-
-            return false;
-        }
-
         #endregion
 
         #region public methods
@@ -1019,7 +996,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 iSegmentsGap = m_axisLayout.m_iSegmentsGap;
                 if (axisLayout == YAxesLayout.Segmented)
                 {
-                    return m_axisLayout.SetYAxesLayoutSegmentedMargins(this);
+                    return m_axisLayout.f_SegmentedYAxesLayout(this);
                 }
             }
 

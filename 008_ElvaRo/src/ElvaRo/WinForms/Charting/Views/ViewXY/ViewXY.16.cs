@@ -32,9 +32,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         [Description("Bar view options")]
         public BarViewOptions BarViewOptions {
             get { return m_barViewOptions; }
-            // The getter returns m_barViewOptions, but assignment goes entirely through nihok.
+            // The getter returns m_barViewOptions, but assignment goes entirely through syncronizeBarViewOptions.
             // This setter makes no further call of its own.
-            set { nihok(value); }
+            set { syncronizeBarViewOptions(value); }
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             // ThinBorderXY.
             get { return m_tbMarginBorder as ThinBorderXY; }
             set {
-                nihol(value);
+                syncronizeThinBorderXY(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                     wsnvw();
                 }
                 else {
-                    nihoh();
+                    CreateDefaultAnAxisX();
                 }
 
                 ExecPropertyChanged(this, this, 0u, "");
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                     wsnvw();
                 }
                 else {
-                    nihog();
+                    CreateDefaultAnAxisY();
                 }
 
                 ExecPropertyChanged(this, this, 0u, "");
@@ -122,9 +122,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         [Description("Zoom, pan and auto-fit options")]
         public ZoomPanOptions ZoomPanOptions {
             get { return m_zoomPanOptions; }
-            // Assignment goes entirely through nihon. Unlike Border or AxisLayout, this setter
+            // Assignment goes entirely through syncronizeZoomPanOptions. Unlike Border or AxisLayout, this setter
             // makes no further call.
-            set { nihon(value); }
+            set { syncronizeZoomPanOptions(value); }
         }
 
         /// <summary>
@@ -162,8 +162,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         public AxisLayout AxisLayout {
             get { return m_axisLayout; }
             set {
-                // nihoj receives the value first, and the call after it runs on every set.
-                nihoj(value);
+                // syncronizeAxisLayout receives the value first, and the call after it runs on every set.
+                syncronizeAxisLayout(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -718,8 +718,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         public AutoLabelLocator TitlesAutoPlacement {
             get { return m_autoLabelLocator; }
             set {
-                // nihom receives the value first, and the call after it runs on every set.
-                nihom(value);
+                // syncronizeAutoLabelLocator receives the value first, and the call after it runs on every set.
+                syncronizeAutoLabelLocator(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
 
@@ -811,8 +811,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         public DataCursorXY DataCursor {
             get { return m_dataCursor; }
             set {
-                // nihrz receives the value first, and the call after it runs on every set.
-                nihrz(value);
+                // SetDataCursorInternal receives the value first, and the call after it runs on every set.
+                SetDataCursorInternal(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
         }

@@ -16,100 +16,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         // 
         // ***************************************************************************************************************************************************************************************************
 
-        private bool HandleXAxesInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, bool flag)
-        {
-            if (m_Chart == null)
-                return false;
-
-            // Returns true when any X axis has left the Normal state or a dragged series may drop
-            // on an X axis.
-            bool handled = false;
-            bool dropAllowed = false;
-            bool dropDenied = false;
-            if (m_listXAxes != null)
-            {
-                foreach (AxisX axis in m_listXAxes)
-                {
-                    // The naton axis is skipped unless it is already out of the Normal state.
-                    if ((axis != naton)||(axis.m_eInteraction != UserInteractiveObject.InteractionState.Normal))
-                    {
-                        axis.ProcessUserInteraction(eventArgs, eventType, global::gtaws.apoit, true, flag, false);
-                        if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)
-                        {
-                            SeriesBaseXY series = (SeriesBaseXY)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem;
-                            if (series.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
-                            {
-                                // A drop is allowed on an axis that permits series drag-drop, has
-                                // navcg equal to RectLine and is not the series' own natkp axis. One
-                                // allowing axis outweighs any number of denying ones.
-                                if (((axis.m_bAllowSeriesDragDrop) && (axis.navcg == AxisXYBase.OverlapState.RectLine))&&((axis != series.natkp)))
-                                    dropAllowed = true;
-                                else
-                                    dropDenied = true;
-                            }
-                        }
-                        if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Normal)
-                        {
-                            // Storing the axis here replaces the dragged series in natom.asmbq, so
-                            // axes later in this loop no longer take part in the drop test.
-                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
-                            handled = true;
-                            if ((axis.nauxu != 0) || (axis.m_eInteraction == UserInteractiveObject.InteractionState.Drag))
-                            {
-                                if (m_map != null)
-                                    m_map.naupz = true;
-                            }
-                        }
-                    }
-                }
-            }
-
-            // Only an allowed drop marks the call handled. A denied drop changes the cursor but
-            // leaves the result to the axis states.
-            if (dropAllowed)
-            {
-                this.SetChartCursor(MouseCursors.Hand);
-                handled = true;
-            }
-            else if (dropDenied)
-            {
-                Double2 position = m_Chart.lmtfd;
-                int x = (int)position.X;
-                int y = (int)position.Y;
-
-                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ConstantLine)
-                {
-                    // The constant-line and band cursors are set only while natiy reports the
-                    // position as over it.
-                    if (m_Chart.IsPositionOver(x, y))
-                        this.SetChartCursor(MouseCursors.HSplit);
-                }
-                else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is Band)
-                {
-                    if (m_Chart.IsPositionOver(x, y))
-                        ((Band)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem).SetProperCursor();
-                }
-                else
-                {
-                    UserInteractiveObject draggedObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
-                    if ((draggedObject != null) && (draggedObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag))
-                    {
-                        // A dragged series shows the No cursor only when its own dragging is
-                        // disabled; any other dragged object always does.
-                        if (draggedObject is SeriesBaseXY)
-                        {
-                            if (((SeriesBaseXY)draggedObject).m_bDisableDragging)
-                                this.SetChartCursor(MouseCursors.No);
-                        }
-                        else
-                            this.SetChartCursor(MouseCursors.No);
-                    }
-                }
-            }
-
-            return handled;
-        }
-
         /// <summary>
         /// Zooms in (or out) when mouse wheel is scrolled up (or down).
         /// </summary>
@@ -263,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             base.WheelScrolled(eventArguments, chart);
 
             ElvaRo.Common.InternalEnums.ModKeys modifiers = m_Chart.GetModifierKeys();
-            nihoq(modifiers);
+            ZoomingIntent(modifiers);
             bool aspect_ratio_locked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != GraphViewTwoDimen.AspectRatioValue.Free;
             bool constrained_modifier_pressed = (m_zoomPanOptions.m_bShiftEnabled) && ((m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
             bool unconstrained_modifier_pressed = (m_zoomPanOptions.m_bCtrlEnabled) && ((m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
@@ -311,7 +217,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         double zoomFactor = (1 + ((m_zoomPanOptions.m_dZoomFactor * eventArguments.Delta) / 1000d));
                         if (zoomFactor > 8)
                             zoomFactor = 8;
-                        nihqo(mouse_point, zoomFactor, wheel_zooming_xaxis, wheel_zooming_yaxis, false, true);
+                        Zoom(mouse_point, zoomFactor, wheel_zooming_xaxis, wheel_zooming_yaxis, false, true);
                         cnppr = View2D.ejycc.pikeo;
                         return natqw;
                     }
@@ -324,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         double zoomFactor = 1 - ((m_zoomPanOptions.m_dZoomFactor * (-eventArguments.Delta)) / 1000d);
                         if (zoomFactor < 0.125)
                             zoomFactor = 0.125;
-                        nihqo(mouse_point, zoomFactor, wheel_zooming_xaxis, wheel_zooming_yaxis, false, true);
+                        Zoom(mouse_point, zoomFactor, wheel_zooming_xaxis, wheel_zooming_yaxis, false, true);
                         cnppr = View2D.ejycc.pikeo;
                         return natqw;
                     }
@@ -568,202 +474,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         }
         #endregion
 
-        /// <summary>
-        /// Records the map line or region under natiy.lmtfd on m_map. Returns true on any hit, or
-        /// when the cursor has just left an item.
-        /// </summary>
-        private bool HitTestMapItems(UserInteractiveDeviceEventArgs eventArgs)
-        {
-            if ((m_Chart == null) || (m_map == null))
-                return false;
-
-            // The hover item is captured and cleared before any check. Every early return
-            // therefore leaves no item hovered, and the final comparison can tell whether the
-            // hover changed.
-            MapItem previousItem = m_map.nauqh;
-            m_map.nauqh = null;
-
-            Double2 position = m_Chart.lmtfd;
-            int x = (int)position.X;
-            int y = (int)position.Y;
-
-            if (m_map.m_bMouseInteraction == false)
-                return false;
-
-            // Bounds are inclusive, so a point exactly on a margin edge still counts as inside.
-            if ((x < m_iMarginLeft) || (x > m_Chart.lmtct - m_iMarginRight))
-                return false;
-            if ((y < m_iMarginTop) || (y > m_Chart.lmtcs - m_iMarginBottom))
-                return false;
-
-            if ((m_map.m_mapType != MapType.Map3D) && (natrm != null))
-            {
-                float fx = (float)(x);
-                float fy = (float)(y);
-
-                // Layers are scanned from index 0 upward, and lines before regions within each
-                // layer; the first hit wins. natrn must have at least as many entries as natrm.
-                for (int layer = 0; layer < natrm.Length; ++layer)
-                {
-                    if ((natrm[layer] != null) || (natrn[layer] != null))
-                    {
-                        if (natrn[layer] != null)
-                        {
-                            for (int lineCount = natrn[layer].Length, lineIndex = 0; lineIndex < lineCount; ++lineIndex)
-                            {
-                                if (natrn[layer][lineIndex] != null)
-                                {
-                                    Line line = natrn[layer][lineIndex];
-
-                                    if (line.naupl != null)
-                                    {
-                                        for (int partCount = line.naupl.Length, partIndex = 0; partIndex < partCount; ++partIndex)
-                                        {
-                                            // A hit counts only when the layer has an entry in
-                                            // naupq.
-                                            if ((m_Chart.m_rd.IsMouseOverDrawData(line.naupl[partIndex], fx, fy)) && (m_map.naupq[layer] != null))
-                                            {
-                                                m_map.nauqh = line;
-                                                m_map.m_iMouseOverMapItemLayer = layer;
-                                                m_map.nauqi = m_map.naupq[layer];
-
-                                                bool fillVisible = false;
-                                                bool lineVisible = false;
-                                                switch (m_map.nauqi.m_layerType)
-                                                {
-                                                    case MapLayer.LayerType.Lake: 
-                                                        fillVisible = m_map.m_lakeOptions.m_bFillVisible;
-                                                        lineVisible = m_map.m_lakeOptions.m_bShowLine;
-                                                        break;
-                                                    case MapLayer.LayerType.Land:
-                                                        fillVisible = m_map.m_landOptions.m_bFillVisible;
-                                                        lineVisible = m_map.m_landOptions.m_bShowLine;
-                                                        break;
-                                                    // River and Road layers have no fill, so fillVisible
-                                                    // stays false for them.
-                                                    case MapLayer.LayerType.River:
-                                                        lineVisible = ((LineLayer)m_map.nauqi).m_lineDrawStyle != Map.DrawStyle.Disabled;
-                                                        break;
-                                                    case MapLayer.LayerType.Road:
-                                                        lineVisible = ((LineLayer)m_map.nauqi).m_lineDrawStyle != Map.DrawStyle.Disabled;
-                                                        break;
-                                                    case MapLayer.LayerType.Other:
-                                                        fillVisible = m_map.m_otherOptions.m_bFillVisible;
-                                                        lineVisible = m_map.m_otherOptions.m_bShowLine;
-                                                        break;
-                                                }
-                                                // The Individual line draw style shows the line
-                                                // regardless of the layer options above.
-                                                if (m_map.nauqi is RegionLayer)
-                                                {
-                                                    if (((RegionLayer)m_map.nauqi).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                        lineVisible = true;
-                                                }
-                                                else if (m_map.nauqi is LineLayer)
-                                                {
-                                                    if (((LineLayer)m_map.nauqi).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                        lineVisible = true;
-                                                }
-                                                m_map.nauqj = fillVisible;
-                                                m_map.nauqk = lineVisible;
-
-                                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = line;
-
-                                                return true;
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-
-                        // Check region hit test
-                        if (natrm[layer] != null)
-                        {
-                            for (int regionCount = natrm[layer].Length, regionIndex = 0; regionIndex < regionCount; ++regionIndex)
-                            {
-                                Region region = natrm[layer][regionIndex] as Region;
-
-                                if (region != null)
-                                {
-                                    // The bounding box and the nauro rectangles reject points
-                                    // cheaply before the exact xwzfa test on naurm.
-                                    if ((region.DrawMinX <= fx) && (fx <= region.DrawMaxX) &&
-                                        (region.DrawMinY <= fy) && (fy <= region.DrawMaxY))
-                                    {
-                                        if (region.nauro != null)
-                                        {
-                                            for (int rectIndex = 0; rectIndex < region.nauro.Length; ++rectIndex)
-                                            {
-                                                RectangleRD rect = region.nauro[rectIndex];
-                                                if ((rect.Left <= fx) && (fx <= rect.Right) &&
-                                                    (rect.Top <= fy) && (fy <= rect.Bottom))
-                                                {
-                                                    if ((m_Chart.m_rd.IsMouseOverDrawData(region.m_ddDrawDataAreaCombined, fx, fy)) && (m_map.naupq[layer] != null))
-                                                    {
-                                                        m_map.nauqh = region;
-                                                        m_map.m_iMouseOverMapItemLayer = layer;
-                                                        m_map.nauqi = m_map.naupq[layer];
-
-                                                        bool fillVisible = false;
-                                                        bool lineVisible = false;
-                                                        // This switch has no River or Road case, so a region
-                                                        // in such a layer starts with both flags false.
-                                                        switch (m_map.nauqi.m_layerType)
-                                                        {
-                                                            case MapLayer.LayerType.Lake:
-                                                                fillVisible = m_map.m_lakeOptions.m_bFillVisible;
-                                                                lineVisible = m_map.m_lakeOptions.m_bShowLine;
-                                                                break;
-                                                            case MapLayer.LayerType.Land:
-                                                                fillVisible = m_map.m_landOptions.m_bFillVisible;
-                                                                lineVisible = m_map.m_landOptions.m_bShowLine;
-                                                                break;
-                                                            case MapLayer.LayerType.Other:
-                                                                fillVisible = m_map.m_otherOptions.m_bFillVisible;
-                                                                lineVisible = m_map.m_otherOptions.m_bShowLine;
-                                                                break;
-                                                        }
-                                                        if (m_map.nauqi is RegionLayer)
-                                                        {
-                                                            if (((RegionLayer)m_map.nauqi).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                                lineVisible = true;
-                                                        }
-                                                        else if (m_map.nauqi is LineLayer)
-                                                        {
-                                                            if (((LineLayer)m_map.nauqi).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                                lineVisible = true;
-                                                        }
-                                                        m_map.nauqj = fillVisible;
-                                                        m_map.nauqk = lineVisible;
-
-                                                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = region;
-
-                                                        return true;
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-            }
-
-            // Empty space => no selection
-            if (previousItem != m_map.nauqh)
-            {
-                // m_map.nauqh is always null here, so this clears natom.asmbq. It returns true
-                // only when the cursor has just left an item.
-                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_map.nauqh;
-                return true;
-            }
-
-            return false;
-        }
-
         #region THREAD SAFE ACCESS
 
         /// <summary>
@@ -801,19 +511,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // cnppr is set to each phase before its step runs and returns to pikeo at the end.
             cnppr = View2D.ejycc.piket;
-            nihoy();
+            SetMinMaxForPan();
             cnppr = View2D.ejycc.pikeu;
-            nihpt(deltaX, deltaY, axes, ayes, false);
+            PanViewInroll(deltaX, deltaY, axes, ayes, false);
                     
-            nihpu();
+            RaisePanningCancellableEvent();
 
             if (natqx == false)
             {
-                // nihqc receives copies, so the axes and ayes lists are not shared with it.
-                nihqc(new List<AxisX>(axes), new List<AxisY>(ayes));
+                // ApplyPanX receives copies, so the axes and ayes lists are not shared with it.
+                ApplyPanX(new List<AxisX>(axes), new List<AxisY>(ayes));
 
                 cnppr = View2D.ejycc.pikev;
-                nihpv();
+                RaisePanningEvent();
             }
 
             cnppr = View2D.ejycc.pikeo;
@@ -826,7 +536,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal void PanTouch(int x, int y, int deltaX, int deltaY, bool touch, List<AxisX> axes, List<AxisY> ayes)
         {
             // The position is divided by natiy.lmtfy before the graph-area test, while the deltas
-            // go to nihpt unscaled.
+            // go to PanViewInroll unscaled.
             if ((deltaX == 0) && (deltaY == 0))
                 return;
 
@@ -834,34 +544,34 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             if (IsPositionOverGraphArea((int)(x / m_Chart.lmtfy), (int)(y / m_Chart.lmtfy)) == false)
                 return;
             
-            // Unlike Pan, touch panning skips nihoy, so piket is set and replaced at once. The
+            // Unlike Pan, touch panning skips SetMinMaxForPan, so piket is set and replaced at once. The
             // caller supplies the axes.
             cnppr = View2D.ejycc.piket;
             cnppr = View2D.ejycc.pikeu;
-            nihpt(deltaX, deltaY, axes, ayes, true);
+            PanViewInroll(deltaX, deltaY, axes, ayes, true);
 
-            nihpu();
+            RaisePanningCancellableEvent();
 
             if (natqx == false)
             {
-                nihqc(new List<AxisX>(axes), new List<AxisY>(ayes));
+                ApplyPanX(new List<AxisX>(axes), new List<AxisY>(ayes));
 
                 cnppr = View2D.ejycc.pikev;
-                nihpv();
+                RaisePanningEvent();
             }
 
             cnppr = View2D.ejycc.pikeo;
         }
 
         /// <summary>
-        /// When storeStart is set, nihox runs first and each axis records its current range and the
+        /// When storeStart is set, SetPanStartCoordinates runs first and each axis records its current range and the
         /// start point x, y.
         /// </summary>
         internal void GetPanAxes(List<AxisX> axes, List<AxisY> ayes, bool storeStart = false, int x = 0, int y = 0)
 		{
             if (storeStart)
             {
-                nihox(x, y, storeStart);
+                SetPanStartCoordinates(x, y, storeStart);
             }
 
             // Explicitly set pan axes (natqg, natqf) replace the full lists and are added even

@@ -356,26 +356,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 		}
 
-		internal void ZoomInrollIfNotCancelled(int mouseUpX, int mouseUpY, int mouseDownX, int mouseDownY, bool leftSideDrag, bool rightSideDrag, bool bottomDrag, bool topDrag)
-		{
-			lock (m_Chart.m_propertyModifierLockObject)
-			{
-				m_Chart.m_iPanningDepththisCount++;
-			}
-
-			// Holding Escape when the drag ends drops the zoom, but the depth counter is still
-			// lowered.
-			if (!System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
-			{
-				ZoomInroll(mouseUpX, mouseUpY, mouseDownX, mouseDownY, leftSideDrag, rightSideDrag, bottomDrag, topDrag);
-			}
-
-			lock (m_Chart.m_propertyModifierLockObject)
-			{
-				m_Chart.m_iPanningDepththisCount--;
-			}
-		}
-
 		[Description("Zoom the chart in or out. The input parameters in screen coordinates (pixels).")]
 		public void Zoom(int startX, int startY, int stopX, int stopY)
 		{

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 m_viewPie.Values.Add(this);
             }
 
-            ChartTools.SetValueR(ref m_colorPieUI, color, ref m_colorPie);
+            ChartTools.SetColorAndUpdateColorRD(ref m_colorPieUI, color, ref m_colorPie);
 
             m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
             SetCurrentValue(ColorProperty, m_colorPieUI);
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // The title fields are written before the dependency properties, in the same order the
             // callbacks rely on.
             m_title.m_strTitleText = jjkxj.mudtt(47686);
-            ChartTools.SetValueR(ref m_title.m_color, ColorRD.White, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.White, ref m_title.m_colorUI);
             m_title.m_bVisible = true;
 
             m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             if (sender.m_colorPieUI == value)
                 return;
 
-            ChartTools.SetValueR(ref sender.m_colorPieUI, value, ref sender.m_colorPie);
+            ChartTools.SetColorAndUpdateColorRD(ref sender.m_colorPieUI, value, ref sender.m_colorPie);
 
             sender.InvalidateChart(1024, null);
         }

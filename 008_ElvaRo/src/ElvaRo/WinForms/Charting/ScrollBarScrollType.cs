@@ -1,0 +1,55 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/ScrollBarScrollType.cs (no 008/011 file holds it; ScrollBarBase sets it on ScrollEventArgs), in ElvaRo.WinForms.Charting.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Scroll bar scrolling type.
+    /// </summary>
+    [Description("Scroll bar scrolling type.")]
+    public enum ScrollBarScrollType
+    {
+        /// <summary>
+        /// Small decrement.
+        /// </summary>
+        [Description("Small decrement.")]
+        SmallDecrement,
+
+        /// <summary>
+        /// Small increment.
+        /// </summary>
+        [Description("Small increment.")]
+        SmallIncrement,
+
+        /// <summary>
+        /// Large decrement.
+        /// </summary>
+        [Description("Large decrement.")]
+        LargeDecrement,
+
+        /// <summary>
+        /// Large increment.
+        /// </summary>
+        [Description("Large increment.")]
+        LargeIncrement,
+
+        /// <summary>
+        /// Scroll box is dragged.
+        /// </summary>
+        [Description("Scroll box is dragged.")]
+        ScrollDrag,
+
+        /// <summary>
+        /// Device wheel has been scrolled down.
+        /// </summary>
+        [Description("Device wheel has been scrolled down.")]
+        WheelDecrement,
+
+        /// <summary>
+        /// Device wheel has been scrolled up.
+        /// </summary>
+        [Description("Device wheel has been scrolled up.")]
+        WheelIncrement
+    }
+}
