@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Trader
                 _zoomPanLeftButtonAction = value;
                 // Stored locally and passed to the chart's zoom/pan options, so the getter reports
                 // the value that was last set.
-                _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = value;
+                _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = (UserInteractiveDeviceButtonAction)value;
             }
         }
 
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 _zoomPanRightButtonAction = value;
-                _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = value;
+                _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = (UserInteractiveDeviceButtonAction)value;
             }
         }
         #endregion DEFAULT PROPERTIES

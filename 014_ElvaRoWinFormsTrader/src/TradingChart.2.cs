@@ -213,15 +213,15 @@ namespace ElvaRo.WinForms.Trader
                 _viewXY = _chart.ViewXY;
 
 
-                _viewXY.AxisLayout.YAxesLayout = YAxesLayout.StackedWithoutSplitters;
+                _viewXY.AxisLayout.YAxesLayout = YAxesLayout.Segmented;
                 _viewXY.AxisLayout.YAxisTitleAutoPlacement = false;
-                _viewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.BothSidesAlternately;
+                _viewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
 
                 // Start from an empty segment list so the price segment below is always index 0.
                 while (_viewXY.AxisLayout.Segments.Count > 0)
                 {
 #pragma warning disable CS0619 // Type or member is obsolete
-                    _viewXY.AxisLayout.Segments.RemoveAndDispose(0);
+                    _viewXY.AxisLayout.Segments.RemoveAndDispose<YAxisSegment>(0);
 #pragma warning restore CS0619 // Type or member is obsolete
                 }
                 // Height is a relative weight against the other stacked segments, so 3 gives the
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Trader
                 _primaryAnnotation.BorderVisible = false;
                 _primaryAnnotation.Fill.Style = RectFillStyle.None;
                 _primaryAnnotation.Shadow.Visible = false;
-                _primaryAnnotation.Style = AnnotationStyle.None;
+                _primaryAnnotation.Style = AnnotationStyle.Rectangle;
                 _primaryAnnotation.Highlight = Highlight.None;
                 _primaryAnnotation.AllowAnchorAdjust = false;
                 _primaryAnnotation.AllowTargetMove = false;
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Trader
                 // zooming or panning.
                 _primaryAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
 
-                _primaryAnnotation.Sizing = AnnotationXYSizing.TextSize;
+                _primaryAnnotation.Sizing = AnnotationXYSizing.Automatic;
                 _primaryAnnotation.SizeScreenCoords.SetValues(30, 30);
 
                 _primaryAnnotation.TextStyle.Font = new Font(_primaryAnnotation.TextStyle.Font.Name, 14);
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Trader
                 _secondaryAnnotation.BorderVisible = false;
                 _secondaryAnnotation.Fill.Style = RectFillStyle.None;
                 _secondaryAnnotation.Shadow.Visible = false;
-                _secondaryAnnotation.Style = AnnotationStyle.None;
+                _secondaryAnnotation.Style = AnnotationStyle.Rectangle;
                 _secondaryAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
                 _secondaryAnnotation.Highlight = Highlight.None;
                 _secondaryAnnotation.MouseClick += chart_DoubleClick;
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Trader
                 }
 
                 _chart.Options.ShowHints = HintsVisible.False;
-                _chart.Title.Align = ChartTitleAlignment.HorizontalGraphsCenter;
+                _chart.Title.Align = ChartTitleAlignment.TopCenter;
                 _chart.Title.AllowDragging = false;
                 _chart.Title.Visible = true;
 
@@ -405,8 +405,8 @@ namespace ElvaRo.WinForms.Trader
 
                 // The button actions are taken from the fields before the zoom check, which then
                 // turns off only the buttons set to Zoom; a Pan button stays active.
-                _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = _zoomPanLeftButtonAction;
-                _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = _zoomPanRightButtonAction;
+                _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = (UserInteractiveDeviceButtonAction)_zoomPanLeftButtonAction;
+                _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = (UserInteractiveDeviceButtonAction)_zoomPanRightButtonAction;
 
                 if (_zoomingEnabled == false)
                 {

@@ -224,9 +224,9 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
             SetTimeScaleLabelPadding();
-            // Status sits 17 px from the left, one time-scale row above the bottom of the margins
+            // The symbol (loading) annotation sits 17 px from the left, one time-scale row above the bottom of the margins
             // rectangle.
-            Status.LocationScreenCoords.SetValues(17, _chart.ViewXY.GetMarginsRect().Bottom - TimeScaleRowHeight);
+            _primaryAnnotation.LocationScreenCoords.SetValues(17, _chart.ViewXY.GetMarginsRect().Bottom - TimeScaleRowHeight);
             _chart.EndUpdate();
         }
         private void chart_DoubleClick(object sender, MouseEventArgs e)
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Trader
                     SetAppearance(Appearance.CyberSpace);
                     break;
                 // UltraDark has no own appearance and, like any unlisted theme, uses Wall.
-                case ColorTheme.UltraDark:
+                case ColorTheme.Dark:
                     SetAppearance(Appearance.Wall);
                     break;
                 default:

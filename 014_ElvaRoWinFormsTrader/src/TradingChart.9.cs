@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Trader
                         _chart.ColorTheme = ColorTheme.CyberSpace;
                         break;
                     case Appearance.Wall:
-                        _chart.ColorTheme = ColorTheme.Wall;
+                        _chart.ColorTheme = ColorTheme.CustomDynamicTheme;
                         break;
                     default:
                         break;

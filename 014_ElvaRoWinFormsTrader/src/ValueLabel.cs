@@ -85,9 +85,9 @@ namespace ElvaRo.WinForms.Trader
             // An anchor of (0, 0.5) centres the label vertically on its left edge.
             valueLabel.Anchor.SetValues(0, 0.5);
             valueLabel.Style = AnnotationStyle.Arrow;
-            valueLabel.LocationCoordinateSystem = CoordinateSystem.RelativeCoordinates;
+            valueLabel.LocationCoordinateSystem = CoordinateSystem.RelativeCoordinatesToTarget;
             valueLabel.LocationRelativeOffset.SetValues(10, 0);
-            valueLabel.TargetCoordinateSystem = AnnotationTargetCoordinates.GraphCoordinates;
+            valueLabel.TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValues;
             view.Annotations.Add(valueLabel);
 
             // Tag links the line back to this label for code that finds it among

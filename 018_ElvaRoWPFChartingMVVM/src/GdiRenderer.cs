@@ -2126,14 +2126,14 @@ internal class GdiRenderer : IDisposable
 
     for (int i = 0; i < segmentCount; i++)
     {
-      float startA = bars[i].amvmi;
-      float startB = bars[i].amvmh;
-      float startC = bars[i].amvmk;
-      float startD = bars[i].amvmj;
-      float endA = bars[i + 1].amvmi;
-      float endB = bars[i + 1].amvmh;
-      float endC = bars[i + 1].amvmk;
-      float endD = bars[i + 1].amvmj;
+      float startA = bars[i].fHighMinY;
+      float startB = bars[i].fHighMaxY;
+      float startC = bars[i].fLowMinY;
+      float startD = bars[i].fLowMaxY;
+      float endA = bars[i + 1].fHighMinY;
+      float endB = bars[i + 1].fHighMaxY;
+      float endC = bars[i + 1].fLowMinY;
+      float endD = bars[i + 1].fLowMaxY;
       if (swap)
       {
         float temp = startA;
@@ -2214,8 +2214,8 @@ internal class GdiRenderer : IDisposable
         rightMax = endA;
       }
 
-      float x0 = bars[i].amvmf;
-      float x1 = bars[i + 1].amvmf;
+      float x0 = bars[i].iX;
+      float x1 = bars[i + 1].iX;
       if (swap)
       {
         float temp = x0;
@@ -2395,35 +2395,35 @@ internal class GdiRenderer : IDisposable
 
     for (int i = 0; i < bars.Length; i++)
     {
-      int x = bars[i].amvmf;
+      int x = bars[i].iX;
       if (upPoints != null)
       {
-        upPoints.Add(new PointFloat(x, bars[i].amvml));
+        upPoints.Add(new PointFloat(x, bars[i].fFirstLowY));
         // The inner segment is added only when it spans at least 2 pixels.
-        if (2f <= bars[i].amvmj - bars[i].amvmk)
+        if (2f <= bars[i].fLowMaxY - bars[i].fLowMinY)
         {
-          upPoints.Add(new PointFloat(x, bars[i].amvmk));
-          upPoints.Add(new PointFloat(x, bars[i].amvmj));
+          upPoints.Add(new PointFloat(x, bars[i].fLowMinY));
+          upPoints.Add(new PointFloat(x, bars[i].fLowMaxY));
         }
 
-        if (bars[i].amvmm != bars[i].amvml)
+        if (bars[i].fLastLowY != bars[i].fFirstLowY)
         {
-          upPoints.Add(new PointFloat(x, bars[i].amvmm));
+          upPoints.Add(new PointFloat(x, bars[i].fLastLowY));
         }
       }
 
       if (downPoints != null)
       {
-        downPoints.Add(new PointFloat(x, bars[i].amvmn));
-        if (2f <= bars[i].amvmh - bars[i].amvmi)
+        downPoints.Add(new PointFloat(x, bars[i].fFirstHighY));
+        if (2f <= bars[i].fHighMaxY - bars[i].fHighMinY)
         {
-          downPoints.Add(new PointFloat(x, bars[i].amvmi));
-          downPoints.Add(new PointFloat(x, bars[i].amvmh + 1f));
+          downPoints.Add(new PointFloat(x, bars[i].fHighMinY));
+          downPoints.Add(new PointFloat(x, bars[i].fHighMaxY + 1f));
         }
 
-        if (bars[i].amvmo != bars[i].amvmn)
+        if (bars[i].fLastHighY != bars[i].fFirstHighY)
         {
-          downPoints.Add(new PointFloat(x, bars[i].amvmo));
+          downPoints.Add(new PointFloat(x, bars[i].fLastHighY));
         }
       }
     }
@@ -2617,7 +2617,7 @@ internal class GdiRenderer : IDisposable
       if (ChartTools.amwsr(tip, next, arrowLength, out shortened))
       {
         lineStart = shortened;
-        float angle = MathRoutines.amwse(tip, next);
+        float angle = MathRoutines.CalcAngleOfLineVectorFloat(tip, next);
         Matrix transform = new Matrix();
         transform.Rotate((float)MathRoutines.RadiansAsDegrees(angle) - 90f);
         transform.Translate(points[0].X, points[0].Y, MatrixOrder.Append);
@@ -2660,7 +2660,7 @@ internal class GdiRenderer : IDisposable
       if (ChartTools.amwsr(tip, previous, arrowLength, out shortened))
       {
         lineEnd = new PointFloat(shortened.X, shortened.Y);
-        float angle = MathRoutines.amwse(tip, previous);
+        float angle = MathRoutines.CalcAngleOfLineVectorFloat(tip, previous);
         Matrix transform = new Matrix();
         transform.Rotate((float)MathRoutines.RadiansAsDegrees(angle) - 90f);
         transform.Translate(points[count - 1].X, points[count - 1].Y, MatrixOrder.Append);
@@ -3162,7 +3162,7 @@ internal class GdiRenderer : IDisposable
       return;
     }
 
-    int seriesCount = data.amsyu.Length;
+    int seriesCount = data.Color.Length;
     int first = 0;
     int last = seriesCount - 1;
     if (0 <= seriesIndex)
@@ -3180,11 +3180,11 @@ internal class GdiRenderer : IDisposable
       }
 
       // Per-series clip paths are rebuilt only when that series has an exclude region.
-      if (data.amvnf != null && data.amvnf[i] != null)
+      if (data.ClipAreas != null && data.ClipAreas[i] != null)
       {
         ResetClipPaths(data.amvnk);
         SetClipRegion(data.amvnj as RenderPrimitive);
-        AddExcludedRegion(data.amvnf[i] as RenderPrimitive);
+        AddExcludedRegion(data.ClipAreas[i] as RenderPrimitive);
         ApplyClipPaths();
       }
 
@@ -3369,7 +3369,7 @@ internal class GdiRenderer : IDisposable
       seriesLines.amuas(pointData, sampleBlocks, pointBlocks, data);
     }
 
-    int seriesCount = data.amsyu.Length;
+    int seriesCount = data.Color.Length;
     if (!data.amvni)
     {
       return;
@@ -3380,11 +3380,11 @@ internal class GdiRenderer : IDisposable
       RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.LineStrip);
       if (sampleBlocks[series] != null)
       {
-        ChartPointFloat[] samples = new ChartPointFloat[data.amvmv[series]];
+        ChartPointFloat[] samples = new ChartPointFloat[data.PointCount[series]];
         int sampleIndex = 0;
-        int block = data.amvmz[series];
+        int block = data.AllStartIndex[series];
         int blockCapacity = sampleBlocks[series].GetLength(0);
-        int blockCount = tasou.amwww(block, data.amvnb[series], blockCapacity);
+        int blockCount = Tools.amwww(block, data.NewEndIndex[series], blockCapacity);
         double firstTimeStamp = m_chart.m_viewXY.m_listSampleDataBlockSeries[series].m_dFirstSampleTimeStamp;
         double samplingFrequency = m_chart.m_viewXY.m_listSampleDataBlockSeries[series].m_dSamplingFrequency;
         for (int r = 0; r < blockCount; r++)
@@ -3426,11 +3426,11 @@ internal class GdiRenderer : IDisposable
       }
       else if (pointBlocks[series] != null)
       {
-        PointDouble2D[] seriesPoints = new PointDouble2D[data.amvmv[series]];
+        PointDouble2D[] seriesPoints = new PointDouble2D[data.PointCount[series]];
         int pointIndex = 0;
-        int block = data.amvmz[series];
+        int block = data.AllStartIndex[series];
         int blockCapacity = pointBlocks[series].GetLength(0);
-        int blockCount = tasou.amwww(block, data.amvnb[series], blockCapacity);
+        int blockCount = Tools.amwww(block, data.NewEndIndex[series], blockCapacity);
         for (int r = 0; r < blockCount; r++)
         {
           if (pointBlocks[series][r] == null)
@@ -3467,7 +3467,7 @@ internal class GdiRenderer : IDisposable
     PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series]);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
-    line.StrokePen = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
+    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.amszk[series]);
     line.StrokePen.LineJoin = LineJoin.Round;
     seriesLines.SubPrimitives[series] = line;
   }
@@ -3480,7 +3480,7 @@ internal class GdiRenderer : IDisposable
     m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series], ref screenPoints);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
-    line.StrokePen = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
+    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.amszk[series]);
     line.StrokePen.LineJoin = LineJoin.Round;
     seriesLines.SubPrimitives[series] = line;
   }

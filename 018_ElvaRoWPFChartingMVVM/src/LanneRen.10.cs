@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_listSeriesTitlesForView3D.DisposeAllAndClear();
             m_view3D.RenderBackgroundAndSeries();
             m_rd.SetClipRect(RectangleRD.Empty);
-            RenderAnnotations(m_rectOrigViewPortForView3D);
+            WriteAnnotationsOfAxis(m_rectOrigViewPortForView3D);
             m_view3D.RenderBackgroundAndSeries();
             // Entry 10 of the feature numbers gates this step; zero or a negative value skips it.
             if (_featureNumbers[10] > 0)

@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           if (this.m_view3D.m_wallBack.m_bRecalculateRequired)
           {
-            this.m_view3D.m_wallBack.RebuildDrawData();
+            this.m_view3D.m_wallBack.Resources_Rebuild();
           }
         }
         if (null != this.m_view3D.m_wallFront && this.m_view3D.m_wallFront.m_bVisible)
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           if (this.m_view3D.m_wallFront.m_bRecalculateRequired)
           {
-            this.m_view3D.m_wallFront.RebuildDrawData();
+            this.m_view3D.m_wallFront.Resources_Rebuild();
           }
         }
 
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           if (this.m_view3D.m_wallBottom.m_bRecalculateRequired)
           {
-            this.m_view3D.m_wallBottom.RebuildDrawData();
+            this.m_view3D.m_wallBottom.Resources_Rebuild();
           }
         }
         if (null != this.m_view3D.m_wallTop && this.m_view3D.m_wallTop.m_bVisible)
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           if (this.m_view3D.m_wallTop.m_bRecalculateRequired)
           {
-            this.m_view3D.m_wallTop.RebuildDrawData();
+            this.m_view3D.m_wallTop.Resources_Rebuild();
           }
         }
         if (null != this.m_view3D.m_wallLeft && this.m_view3D.m_wallLeft.m_bVisible)
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           if (this.m_view3D.m_wallLeft.m_bRecalculateRequired)
           {
-            this.m_view3D.m_wallLeft.RebuildDrawData();
+            this.m_view3D.m_wallLeft.Resources_Rebuild();
           }
         }
         if (null != this.m_view3D.m_wallRight && this.m_view3D.m_wallRight.m_bVisible)
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
           if (this.m_view3D.m_wallRight.m_bRecalculateRequired)
           {
-            this.m_view3D.m_wallRight.RebuildDrawData();
+            this.m_view3D.m_wallRight.Resources_Rebuild();
           }
         }
 
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
               rect?.SetSubNodeOwners(this.m_view3D);
 
-              rect.RebuildDrawData();
+              rect.GenerateDrawData();
             }
 
             drawings++;

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				foreach (var p in listPolygonsForThisPass)
 				{
 					if (p.m_bSetupMatrix)
-						p.RebuildDrawData();
+						p.mtyqa();
 
 					if (p.m_mtxTransform != null)
 					{
@@ -170,10 +170,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Centres are mapped through each polygon's normalisation strategy with the view
 			// dimensions, so the distance is measured in the same space as the camera eye.
 			float p1x = (float)p1.m_xAxis.ValueToCoordW(p1.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
-			float p1y = (float)p1.m_yAxis.ValueToCoordW(p1.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1y = (float)p1.m_yAxis.AxisValueToCoord(p1.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
 			float p1z = (float)p1.m_zAxis.ValueToCoordW(p1.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
 			float p2x = (float)p2.m_xAxis.ValueToCoordW(p2.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
-			float p2y = (float)p2.m_yAxis.ValueToCoordW(p2.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2y = (float)p2.m_yAxis.AxisValueToCoord(p2.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
 			float p2z = (float)p2.m_zAxis.ValueToCoordW(p2.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);

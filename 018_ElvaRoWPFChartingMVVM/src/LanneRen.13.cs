@@ -885,8 +885,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The line endpoints are passed through amwrw with 0.25. Tick endpoints further
                 // down use 0.5.
-                activePoint = m_activeView3D.ShiftTowardsCameraRemoveZFight(activePoint, 0.25f);
-                perpendicularPointAfter = m_activeView3D.ShiftTowardsCameraRemoveZFight(perpendicularPointAfter, 0.25f);
+                activePoint = m_activeView3D.MoveTowardsCamera(activePoint, 0.25f);
+                perpendicularPointAfter = m_activeView3D.MoveTowardsCamera(perpendicularPointAfter, 0.25f);
 
                 Vector3 axisVertex1, axisVertex2, axisVertex3, axisVertex4;
                 Vector3 nibAVertex1, nibAVertex2, nibAVertex3, nibAVertex4;
@@ -1239,7 +1239,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axis.m_dMinimum <= val && val <= axis.m_dMaximum)
                     {
                         // Only the coordinate along the axis dimension takes the mapped position.
-                        screenX = (float)axis.ValueToCoordW(val, totalsize);
+                        screenX = (float)axis.AxisValueToCoord(val, totalsize);
 
                         if (axis.m_dimension == AxisDimension3D.X)
                             offsetX = screenX;
@@ -1284,18 +1284,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // with the opposite sign.
                                     if (axis.m_dimension == AxisDimension3D.X)
                                     {
-                                        majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     else if (axis.m_dimension == AxisDimension3D.Y)
                                     {
-                                        majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     else
                                     {
-                                        majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     // v is passed by ref to angbj and then reused to index
                                     // customVertices. This keeps the two vertex stores written in
@@ -1315,25 +1315,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
-                                    majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                                 else if (axis.m_dimension == AxisDimension3D.Y)
                                 {
-                                    majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                                 else
                                 {
-                                    majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                             }
                         }
                         else
                         {
-                            majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                            majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                            majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
 
                             m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, majorTickColor2);
                             m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, majorTickColor2);
@@ -1453,7 +1453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                         {
-                            screenX = (float)axis.ValueToCoordW(tickValue, totalsize);
+                            screenX = (float)axis.AxisValueToCoord(tickValue, totalsize);
 
                             if (axis.m_dimension == AxisDimension3D.X)
                                 offsetX = screenX;
@@ -1462,8 +1462,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_dimension == AxisDimension3D.Z)
                                 offsetZ = screenX;
 
-                            majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
+                            majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
+                            majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
 
                             m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorStart, minorTickColor2);
                             m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorEnd, minorTickColor2);
@@ -1656,7 +1656,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // (260,140).
                 RectangleRD rect = new RectangleRD(axis.anevi.m_pnLocation.X - (axis.m_title.m_rectTextMeasured.Width / 2),
                     axis.anevi.m_pnLocation.Y - (axis.m_title.m_rectTextMeasured.Height / 2), axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
-                amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.anevi.amvlz,
+                m_PaintRectangle(rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.anevi.amvlz,
                     axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
 
@@ -1669,7 +1669,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axisTextStarted = true;
                 RectangleRD rect = new RectangleRD(axis.anevj.m_pnLocation.X - (axis.m_units.m_rectTextMeasured.Width / 2),
                     axis.anevj.m_pnLocation.Y - (axis.m_units.m_rectTextMeasured.Height / 2), axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
-                amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.anevj.amvlz,
+                m_PaintRectangle(rect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.anevj.amvlz,
                     axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
             // These states are set only when a title or units box was drawn.

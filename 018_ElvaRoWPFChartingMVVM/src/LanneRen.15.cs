@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             angle = -axisPolar.m_title.m_dAngle;
                         }
 
-                        amxwq(rectS, new PointFloat(0.5f, 0.5f),
+                        m_PaintRectangle(rectS, new PointFloat(0.5f, 0.5f),
                             axisPolar.m_title.m_fill,
                             false, RectangleRD.Empty,
                             angle + Extensions.Extensions.RadToDeg(ampAxisRad),
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             angle = -axisPolar.m_units.m_dAngle;
                         }
 
-                        amxwq(rectS, new PointFloat(0.5f, 0.5f), axisPolar.m_units.m_fill,
+                        m_PaintRectangle(rectS, new PointFloat(0.5f, 0.5f), axisPolar.m_units.m_fill,
                             false,
                             RectangleRD.Empty,
                             angle + Extensions.Extensions.RadToDeg(angAxisRad), axisPolar.m_units.m_border.m_style,
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axisPolar.m_bIsAxisDrawDataDirty || (axisPolar.m_bAllowMouseScaling))
                     {
-                        axisPolar.RebuildAxisDrawData();
+                        axisPolar.muela();
                     }
 
 
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (((series.m_bIsDrawDataDirty || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
                              bBlink))
                         {
-                            series.RebuildDrawData(0);
+                            series.updateValue(0);
                         }
 
 

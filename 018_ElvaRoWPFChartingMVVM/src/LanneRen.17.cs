@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// gap 10% and scroll position 105, old data is drawn from value 15 to
 							// the right edge. New data ends at 5, which leaves a 10-unit gap.
 							double scrollingPos = axis.m_dScrollPos - range + gap;
-							axis.rectFQuantityOld.X = MathRoutines.RoundToInt(axis.ValueToCoordNonDPI(scrollingPos, false, null));
+							axis.rectFQuantityOld.X = MathRoutines.RoundToInt(axis.mtyav(scrollingPos, false, null));
 							axis.rectFQuantityOld.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
 							axis.rectFQuantityOld.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 							axis.rectFQuantityOld.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.rectFQuantityOld.X;
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axis.rectFQuantityNew.Height = quantityRectangle.Height;
 							// Pixel where the new data ends, found by wrapping the scroll position
 							// back by one range.
-							int newDataEnd = MathRoutines.RoundToInt(axis.ValueToCoordNonDPI(axis.m_dScrollPos - range, false, null));
+							int newDataEnd = MathRoutines.RoundToInt(axis.mtyav(axis.m_dScrollPos - range, false, null));
 							int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
 							// If the new data plus the pixel gap would run past the right plot
 							// edge, the new clip rectangle's start moves right by the overflow so

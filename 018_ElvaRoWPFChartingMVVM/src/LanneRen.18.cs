@@ -1052,7 +1052,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                      (float)(int)rectTitle2.Size.Height
                                     );
                                 axisState.amykj.m_title.anbzm();
-                                amxwq(rectTitle2, new PointFloat(0.5f, 0.5f),
+                                m_PaintRectangle(rectTitle2, new PointFloat(0.5f, 0.5f),
                                     axisState.amykj.m_title.m_fill, false,
                                     RectangleRD.Empty, axisState.amykj.m_title.m_dAngle,
                                     axisState.amykj.m_title.m_border.m_style,
@@ -1138,7 +1138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         (float)(int)rectTitle2.Size.Width,
                                         (float)(int)rectTitle2.Size.Height);
                                 axisState.amykj.m_units.anbzm();
-                                amxwq(rectTitle2, new PointFloat(0.5f, 0.5f),
+                                m_PaintRectangle(rectTitle2, new PointFloat(0.5f, 0.5f),
                                     axisState.amykj.m_units.m_fill, false,
                                     RectangleRD.Empty, axisState.amykj.m_units.m_dAngle,
                                     axisState.amykj.m_units.m_border.m_style,

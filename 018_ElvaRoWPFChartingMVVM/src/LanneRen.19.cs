@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yLabelCenter.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2,
                             yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width,
                             yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height);
-                        amxwq(yLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
+                        m_PaintRectangle(yLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
                             yAxis.m_miniScale.m_labelY.m_fill,
                             false,
                             ElvaRo.RenderingDefinitions.RectangleRD.Empty,
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xLabelCenter.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2,
                             yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width,
                             yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height);
-                        amxwq(xLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
+                        m_PaintRectangle(xLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
                             yAxis.m_miniScale.m_labelX.m_fill,
                             false,
                             ElvaRo.RenderingDefinitions.RectangleRD.Empty,

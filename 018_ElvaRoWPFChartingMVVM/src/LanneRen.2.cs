@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         labelRect.Location = new PointFloat((int)labelX, (int)posY);
         // An intermediate label is added only when amvlm does not reject its rectangle against the
         // labels collected so far, and only when that step asks for a label.
-        if (stepIndex < count - 1 && !Intersect(textParts, labelRect)) {
+        if (stepIndex < count - 1 && !AnyLabelIntersects(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
             textParts.Add(new TextWithDimensions(label, labelRect, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
@@ -446,8 +446,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
             lastLabelY -= (lastLabelRect.Height / 2f);
           }
           lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
-          if (steps[stepIndex - 1].m_bShowLegendLabel && !Intersect(textParts, labelRect)) {
-            if (!Intersect(new List<TextWithDimensions> { new TextWithDimensions(label, labelRect, false) }, lastLabelRect)) {
+          if (steps[stepIndex - 1].m_bShowLegendLabel && !AnyLabelIntersects(textParts, labelRect)) {
+            if (!AnyLabelIntersects(new List<TextWithDimensions> { new TextWithDimensions(label, labelRect, false) }, lastLabelRect)) {
               textParts.Add(new TextWithDimensions(label, labelRect, false));
               renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             }

@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The returned factor draws every Nth label on the default path. The two ref values
             // give an average pixels-per-character ratio taken from the last label.
-            int iLabelDrawFactor = CalculateXAxisLabelDrawProperties(xAxis, dMin, dMax, strTickTextFormat, strTimeFormat, majorDivTicks, nDivCount, font, amxcp, ref iLenOfLastLabelInChars, ref iLenOfLastLabelInPixels);
+            int iLabelDrawFactor = GetXAxisLabelInterval(xAxis, dMin, dMax, strTickTextFormat, strTimeFormat, majorDivTicks, nDivCount, font, amxcp, ref iLenOfLastLabelInChars, ref iLenOfLastLabelInPixels);
             // Right edge of the last drawn label. It starts half a label width left of zero so the
             // first label always passes the overlap test. On a reversed axis the labels run right
             // to left, so it starts half a label width past the right edge.
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     xAxis.m_title.UpdateDrawRectWPF();
 
 
-                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)), xAxis.m_title.m_fill, false, RectangleRD.Empty, xAxis.m_title.m_dAngle, xAxis.m_title.m_border.m_style, (float)xAxis.m_title.m_border.m_dWidth, xAxis.m_title.m_border.m_color1, xAxis.m_title.m_border.m_color2, false);
+                    m_PaintRectangle(r, (new PointFloat(0.5f, 0.5f)), xAxis.m_title.m_fill, false, RectangleRD.Empty, xAxis.m_title.m_dAngle, xAxis.m_title.m_border.m_style, (float)xAxis.m_title.m_border.m_dWidth, xAxis.m_title.m_border.m_color1, xAxis.m_title.m_border.m_color2, false);
                 }
 
                 if (xAxis.m_units != null && xAxis.m_units.m_bVisible)
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     xAxis.m_units.UpdateDrawRectWPF();
 
-                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)), xAxis.m_units.m_fill, false, RectangleRD.Empty, xAxis.m_units.m_dAngle, xAxis.m_units.m_border.m_style, (float)xAxis.m_units.m_border.m_dWidth, xAxis.m_units.m_border.m_color1, xAxis.m_units.m_border.m_color2, false);
+                    m_PaintRectangle(r, (new PointFloat(0.5f, 0.5f)), xAxis.m_units.m_fill, false, RectangleRD.Empty, xAxis.m_units.m_dAngle, xAxis.m_units.m_border.m_style, (float)xAxis.m_units.m_border.m_dWidth, xAxis.m_units.m_border.m_color1, xAxis.m_units.m_border.m_color2, false);
                 }
             }
         }

@@ -5,916 +5,924 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.RenderingDefinitions; // 016 DrawIntensitySeries's usings (joined body)
+using ElvaRo.RenderingDefinitions.InternalExtensions;
+using ElvaRo.Common.InternalExtensions;
+using DrawData = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
 public partial class LightningChart : IWeakEventListener
 {
+    // Joined from 016 LightningChart.46.cs (the intensity shader variants that RenderIntensity picks). In the joined
+    // bodies 016's enum aliases PaletteType.Step and IntensityFillStyle.Transparent are written as their values Uniform and None.
+        /// <summary>
+        /// Members take consecutive values from 0 in declaration order. Inserting or moving one
+        /// renumbers every later entry.
+        /// </summary>
+        internal enum IntensityEffectShaderIndex
+        {
+            Original,
+            TransparentFillNoContourLine,
+            TransparentFillSolidContourLine,
+            TransparentFillPalettedContourLine,
+            NoFillNoContourLine,
+            NoFillSolidContourLine,
+            NoFillPalettedContourLine,
+            NoFillNoContourLineADiv2,
+            NoFillSolidContourLineADiv2,
+            NoFillPalettedContourLineADiv2,
+            SolidFillNoContourLine,
+            SolidFillSolidContourLine,
+            SolidFillPalettedContourLine,
+            PalettedFillNoContourLine,
+            PalettedFillSolidContourLine,
+            PalettedFillPalettedContourLine,
+            SmoothPalettedFillNoContourLine,
+            SmoothPalettedFillSolidContourLine,
+            SmoothPalettedFillPalettedContourLine,
+            PixelMapPaletted,
+            PixelMapSmoothPaletted
+        }
+
     #region Methods
+    // Body: 016's DrawIntensitySeries (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
+    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private void RenderIntensity(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, 
         double dFirstVisibleX, double dLastVisibleX, int iLayer, 
         double dThreeDShiftX, int iYAxisDataMatrixIndex, bool forceUpdateTransformationList)
     {
-        if (_featureNumbers[8] == 0) return;
-        
-        if (m_rd == null || m_viewXY == null)
-        {
-            return;
-        }
-        if (iLayer < 0 || iLayer > 1)
-        {
-            return;
-        }
+            // Slot 8 of _featureNumbers gates this whole method; a zero there means nothing is
+            // drawn.
+            if (this._featureNumbers[8] == 0) return;
 
-        IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase> listIntensitySeries =
-            this.m_viewXY.GetIntensitySeriesOfAxisX(axisX);
-        if (listIntensitySeries.Count < 1)
-        {
-            return;
-        }
+            if ((m_rd == null) || (m_viewXY == null)) return;
+            // Only pages 0 and 1 exist; the per-page arrays and the *0 / *1 fields below are
+            // indexed by this value, so anything else would go out of range.
+            if ((iLayer < 0) || (iLayer > 1)) return;
 
-        bool bExistsVisibleSeries = false;
-        foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeriesBase in listIntensitySeries)
-        {
-            if (intensitySeriesBase.m_bVisible)
+            IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase> listIntensitySeries;
+            listIntensitySeries = this.m_viewXY.GetIntensitySeriesOfAxisX(axisX);
+            if (listIntensitySeries.Count < 1) return;
+
+            // One pass just to find a visible series, so the effect load and stencil rectangle
+            // below are skipped when everything is hidden.
+            bool bThereAreVisibleSeriresToDraw = false;
+            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase isb in listIntensitySeries)
             {
-                bExistsVisibleSeries = true;
-                break;
-            }
-        }
-        if (!bExistsVisibleSeries)
-        {
-            return;
-        }
-
-        // This finds the largest palette step count among visible series with at least one step.
-        // One 2D effect is created for that size and shared by every contour series. For example,
-        // palettes of 5 and 12 steps give an effect sized for 12.
-        int iMaxStepCount = 0;
-        bool bAnyIs2DRenderingWithContours = false;
-        foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeriesBase in listIntensitySeries)
-        {
-            if (intensitySeriesBase.m_bVisible)
-            {
-                if (intensitySeriesBase.m_palette != null)
+                if (isb.m_bVisible != false)
                 {
-                    if (intensitySeriesBase.m_palette.m_listSteps != null)
+                    bThereAreVisibleSeriresToDraw = true;
+                    break;
+                }
+            }
+            if (bThereAreVisibleSeriresToDraw == false) return;
+
+            #region find palette with maximum steps and check whether there is series with non-smooth fill (normal effect or stencilled effect is needed)
+
+            // The effect is loaded once for all series, sized by the largest palette step count
+            // among visible series. For example, palettes with 4, 10 and 7 steps give iMaxSteps =
+            // 10.
+            int iMaxSteps = 0;
+            bool bSurfaceNeedsAnEffect = false;
+
+            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase isb in listIntensitySeries)
+            {
+                if (isb.m_bVisible == true)
+                {
+                    if (isb.m_palette != null)
                     {
-                        int iPaletteStepCount = intensitySeriesBase.m_palette.m_listSteps.Count;
-                        if (iPaletteStepCount >= 1)
+                        if (isb.m_palette.m_listSteps != null)
                         {
-                            if (iMaxStepCount < iPaletteStepCount)
+                            int iSteps = isb.m_palette.m_listSteps.Count;
+                            // A palette with no steps neither raises iMaxSteps nor can request the
+                            // effect, so such a series never makes bSurfaceNeedsAnEffect true
+                            // here.
+                            if (iSteps >= 1)
                             {
-                                iMaxStepCount = iPaletteStepCount;
-                            }
-                            // The contour renderer is validated only for visible series with a
-                            // non-empty palette. ContourLinesRequired is read after that
-                            // validation.
-                            intensitySeriesBase.ValidateContourRenderer(this.m_viewXY);
-                            if (intensitySeriesBase.ContourLinesRequired())
-                            {
-                                bAnyIs2DRenderingWithContours = true;
+                                if (iSteps > iMaxSteps) iMaxSteps = iSteps;
+
+                                if (isb != null)
+                                {
+                                    isb.SetSubNodeOwners(m_viewXY);
+                                }
+
+                                if (isb.NeedsAnEffect() == true) bSurfaceNeedsAnEffect = true;
                             }
                         }
                     }
                 }
             }
-        }
 
-        object cbIntensity = null;
-        if (true == bAnyIs2DRenderingWithContours)
-        {
-            // The effect is created only when at least one series needs contour lines. Otherwise
-            // it stays null.
-            cbIntensity = this.m_rd.CreatePSEffect(ElvaRo.RenderingDefinitions.EffectFlags.IntensityEffect2D, new int[] { iMaxStepCount });
-        }
-        else
-        {
-            cbIntensity = null;
-        }
+            System.Object objEffect = null;
+            // objEffect stays null when no visible series needs an effect; the loop below only
+            // sets it for series whose NeedsAnEffect() is true, which can only happen if this flag
+            // was set.
+            if (bSurfaceNeedsAnEffect) objEffect = this.m_rd.LoadEffect(EffectFlags.IntensityEffect2D, new int[] { iMaxSteps });
 
-        bool bAutomask = false;
-        bool beyond3DLimits = false;
-        ElvaRo.RenderingDefinitions.RectangleRD rectArea = this.m_rd.GetWinScissorRect();
+            #endregion
 
-        YAxesLayout axesLayout = YAxesLayout.Layered;
-        if (this.m_viewXY.m_axisLayout != null)
-        {
-            axesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
-        }
+            bool bSkipSeries = false;
 
-        // The full graph-area stencil is created once, from the graph area at that moment, and is
-        // reused on later calls.
-        if (m_ddFillChartStencil == null)
-        {
-            this.m_rd.CreateStencilState(this.m_viewXY.m_drawRoundGraphRectInside, 0.0, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref m_ddFillChartStencil);
-        }
+            // The clip rectangle as it stood on entry; each series narrows a copy of it, so the
+            // narrowing of one series does not carry into the next.
+            ElvaRo.RenderingDefinitions.RectangleRD rectClip = m_rd.GetClipRect();
 
-        foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries in listIntensitySeries)
-        {
-            // Series flagged with m_intensityGridIsTooBig are skipped entirely.
-            if (intensitySeries.m_intensityGridIsTooBig == false)
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null) yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+
+            // The full graph area stencil shape is built once and reused. It is drawn into the
+            // stencil before clip areas or label rectangles are cut out of it whenever no series
+            // stencil has already filled the buffer.
+            if (m_ddFillChartStencil == null)
             {
-                int yAxisCount = 0;
-                if (this.m_viewXY.m_listYAxes != null)
-                {
-                    yAxisCount = this.m_viewXY.m_listYAxes.Count;
-                }
-                // An out-of-range Y axis index is reset to 0 and stored back on the series. With
-                // no Y axes the index becomes 0, and the series is then skipped when its axis is
-                // resolved.
-                if (yAxisCount <= intensitySeries.m_iAssignYAxisIndex)
-                {
-                    intensitySeries.m_iAssignYAxisIndex = 0;
-                }
-                
-                if (intensitySeries.m_iAssignYAxisIndex >= 0 && intensitySeries.m_iAssignXAxisIndex >= 0)
-                {
-                    intensitySeries.Check3DLimits(ref beyond3DLimits);
+                m_rd.MakeRectangle(m_viewXY.m_drawRoundGraphRectInside, 0.0, ColorRD.White, ColorRD.White, ref m_ddFillChartStencil);
+            }
 
-                    if (intensitySeries.m_bVisible && beyond3DLimits == false)
+            foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase isb in listIntensitySeries)
+            {
+                // Series flagged as too big are skipped entirely, including the before-rendering
+                // event.
+                if (isb.m_intensityGridIsTooBig == false)
+                {
+                    int iYAxisNumbers = (this.m_viewXY.m_listYAxes == null) ? 0 : this.m_viewXY.m_listYAxes.Count;
+                    // An index past the end of the Y axis list is reset to 0 on the series itself,
+                    // so the change persists to later frames. With no Y axes at all the count is
+                    // 0, the index becomes 0, and the series is skipped at the axis lookup below.
+                    if (iYAxisNumbers <= isb.m_iAssignYAxisIndex) isb.m_iAssignYAxisIndex = 0;
+
+                    if (isb.m_iAssignYAxisIndex >= 0 && isb.m_iAssignXAxisIndex >= 0)
                     {
-                        // A series with contour lines uses the shared effect and the universal
-                        // program uniforms, and that is what bAutomask records. If the program is
-                        // not bound after setting the effect, the series is not drawn at all. A
-                        // series without contours clears the effect, and every universal-program
-                        // call below is skipped for it.
-                        if (intensitySeries.ContourLinesRequired())
+                        // The handler may set bSkipSeries. The flag is not reset per series, so
+                        // once a handler sets it, later series in this call are skipped too unless
+                        // their handlers clear it.
+                        isb.RaiseBeforeSeriesRenderingEvent(ref bSkipSeries);
+
+                        if (isb.m_bVisible == true)
                         {
-                            bAutomask = true;
-                            this.m_rd.CurrentEffectSet(cbIntensity);
-                            if (this.m_rd.UniversalProgramBound())
-                            {
-                            }
-                            else
-                            {
-                                continue;
-                            }
-                        }
-                        else
-                        {
-                            bAutomask = false;
-                            this.m_rd.CurrentEffectSet(null);
-                        }
-
-                        // Axis references are resolved from the indices only when not yet set.
-                        // Once cached, the stored axis is used as is.
-                        if (intensitySeries.m_yAxisAssigned == null)
-                        {
-                            if (intensitySeries.m_iAssignYAxisIndex < 0 || yAxisCount <= intensitySeries.m_iAssignYAxisIndex)
-                            {
-                                continue;
-                            }
-                            intensitySeries.m_yAxisAssigned = this.m_viewXY.m_listYAxes[intensitySeries.m_iAssignYAxisIndex];
-                        }
-
-                        if (intensitySeries.m_xAxisAssigned == null)
-                        {
-                            if (intensitySeries.m_iAssignXAxisIndex < 0)
-                            {
-                                continue;
-                            }
-                            int xAxisCount = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes.Count : 0;
-                            if (xAxisCount <= intensitySeries.m_iAssignXAxisIndex)
-                            {
-                                continue;
-                            }
-                            intensitySeries.m_xAxisAssigned = this.m_viewXY.m_listXAxes[intensitySeries.m_iAssignXAxisIndex];
-                        }
-
-                        // Only series whose X axis is the one being rendered are drawn. Others
-                        // still had their axes resolved and their effect state set above.
-                        if (object.ReferenceEquals(axisX, intensitySeries.m_xAxisAssigned))
-                        {
-                            float fAxisYSegmentTop = 0.0f;
-                            float fAxisYSegHeight = 0.0f;
-                            intensitySeries.m_yAxisAssigned.GetGraphSegmentTopAndHeight(out fAxisYSegmentTop, out fAxisYSegHeight);
-
-                            ElvaRo.RenderingDefinitions.RectangleRD rectLimitingArea = rectArea;
-                            // The vertical limit to the Y axis segment applies only in Stacked and
-                            // Segmented layouts. In Layered layout the whole scissor rectangle is
-                            // used. The intersection keeps the segment inside the window scissor.
-                            // For example, an area spanning 0 to 400 and a segment spanning 300 to
-                            // 500 give 300 to 400.
-                            if (true == intensitySeries.m_bLimitYToStackSegment)
-                            {
-                                if (axesLayout == YAxesLayout.Stacked)
+                            if(isb.m_bVisible == true && bSkipSeries == false)
+                            { 
+                                // bSurfaceNeedsAnEffect is reused here as a per-series flag. From
+                                // this point it reflects only the current series, and the fill and
+                                // highlight passes below depend on it.
+                                if (isb.NeedsAnEffect() == true)
                                 {
-                                    rectLimitingArea = new ElvaRo.RenderingDefinitions.RectangleRD(rectArea.Left, fAxisYSegmentTop, rectArea.Width, fAxisYSegHeight);
-                                    rectLimitingArea.Intersect(rectArea);
-                                }
-                                else if (axesLayout == YAxesLayout.Segmented)
-                                {
-                                    rectLimitingArea = new ElvaRo.RenderingDefinitions.RectangleRD(rectArea.Left, fAxisYSegmentTop, rectArea.Width, fAxisYSegHeight);
-                                    rectLimitingArea.Intersect(rectArea);
-                                }
-                            }
+                                    bSurfaceNeedsAnEffect = true;
 
-                            // The scissor rectangle and the Equal stencil test apply to every draw
-                            // that follows for this series: surface, wireframe, contours and axis.
-                            // The stencil function stays Equal until the loop ends and is set back
-                            // to Always.
-                            this.m_rd.SetWinScissorRect(rectLimitingArea);
-                            this.m_rd.SetStencilState(m_colorStencilClear, 0);
-                            this.m_rd.UpdateStateConstants(RenderStateType.StencilFunction, StencilFunction.Equal);
-
-                            // The stencil is invalidated before the dirty flag can be forced
-                            // below. Both conditions cover the forced case.
-                            if (intensitySeries.m_bYTransformationDirty[iLayer] || forceUpdateTransformationList)
-                            {
-                                intensitySeries.InvalidateStencil();
-                            }
-
-                            // HOLES
-                            bool bSurfaceRendered = false;
-                            if (null != intensitySeries.m_intensitySeriesStencil)
-                            {
-                                if (null != intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData)
-                                {
-                                    if (0 < intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
-                                    {
-                                        bSurfaceRendered = RenderIntensity_Holes_Render(intensitySeries);
-                                    }
-                                }
-                            }
-                            if (null != intensitySeries.m_intensitySeriesStencil)
-                            {
-                                if (null != intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData)
-                                {
-                                    if (0 < intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
-                                    {
-                                        RenderIntensity_HolesSub_Render(intensitySeries, bSurfaceRendered);
-                                    }
-                                }
-                            }
-
-                            // 3D vertex buffer
-                            if (intensitySeries.m_wireframeMode3DVertices != null)
-                            {
-                                // The wireframe vertex buffer is rebuilt on each call for the
-                                // current visible X range and segment. It is destroyed straight
-                                // after its stencil draw.
-                                RenderHandle hWireframeMode3DVertices = RenderIntensity_Create3DWireframeModeVertexBuffer(
-                                    intensitySeries,
-                                    dFirstVisibleX,
-                                    dLastVisibleX,
-                                    fAxisYSegmentTop,
-                                    fAxisYSegHeight);
-
-                                // When no hole stencil was drawn, the full graph-area stencil goes
-                                // down first so the wireframe stencil has something to work
-                                // against.
-                                if (false == bSurfaceRendered)
-                                {
-                                    m_rd.DrawBufferStencil(m_ddFillChartStencil);
-                                }
-
-                                m_rd.DrawBufferStencilForStencil(hWireframeMode3DVertices);
-                                RenderHandle.Destroy(hWireframeMode3DVertices);
-                            }
-                            else
-                            {
-                                // Without wireframe-mode vertices, any earlier wireframe vertex
-                                // buffer reference is dropped.
-                                intensitySeries.m_wireframeMode3DVertexBuffer = null;
-                            }
-                            // bSkipFill is set once per series and is not cleared between passes.
-                            // A value set in pass 0 still applies in pass 1 unless a branch resets
-                            // it.
-                            bool bSkipFill = false;
-
-                            // Force data generation for multiple instance updates
-                            if (true == forceUpdateTransformationList)
-                            {
-                                intensitySeries.m_bYTransformationDirty[iLayer] = true;
-                            }
-
-                            // Geometry is regenerated when the layer is dirty, or when the layer
-                            // has neither an indexed description nor a plain triangle buffer.
-                            // Layer 0 checks the 3D data and layer 1 the 2D data.
-                            if (intensitySeries.m_bYTransformationDirty[iLayer] ||
-                                (iLayer == 0 && intensitySeries.m_renderingDescriptionForVerticesAndIndices3D == null && intensitySeries.m_trianglesForIntensityVertices == null) ||
-                                (iLayer == 1 && intensitySeries.m_renderingDescriptionForVerticesAndIndices2D == null && intensitySeries.m_trianglesForIntensityVertices2D == null))
-                            {
-                                float fYTop = 0.0f;
-                                float fYHeight = 0.0f;
-                                // The Y axis index has been kept in range above, so this lookup
-                                // stays inside m_listYAxes.
-                                this.m_viewXY.m_listYAxes[intensitySeries.m_iAssignYAxisIndex].GetGraphSegmentTopAndHeight(out fYTop, out fYHeight);
-
-                                intensitySeries.GenerateTransformationList(dFirstVisibleX, dLastVisibleX, iLayer, fYTop, fYHeight);
-                            }
-
-                            // Generate 2D mesh when needed
-                            bool bPixelMeshGenerated = false;
-                            // Pixel rendering exists only for grid series. For any other series
-                            // bPixelMeshGenerated stays false.
-                            ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries gridSeries = null;
-                            if (intensitySeries is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)
-                            {
-                                gridSeries = ((ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)intensitySeries);
-                                bPixelMeshGenerated = gridSeries.m_bPixelRendering;
-                            }
-
-                            if (bAutomask)
-                            {
-                                m_rd.SetUniversalFlags(ProtectedStrings.Get(78202));
-                                m_rd.SetUniversalRawColor4(ProtectedStrings.Get(78186), RawColorConverter.ColorToRawColor(intensitySeries.m_contourLineColor));
-                                m_rd.SetUniversalRawColor4(ProtectedStrings.Get(77465), RawColorConverter.ColorToRawColor(intensitySeries.m_contourLineStyle.m_colour));
-                                // Half the fast contour zone range is passed. For example, a range
-                                // of 10 is sent as 5.
-                                m_rd.SetUniversalFloat(ProtectedStrings.Get(77450), (float)(intensitySeries.m_dFastContourZoneRange / 2.0));
-                            }
-
-                            // Cross triangulation adds a second, oversampled pass, so pass 0 is
-                            // the base mesh and pass 1 the oversampled one. Pixel rendering always
-                            // uses a single pass.
-                            int iResolution = 1;
-                            if (intensitySeries.m_bUseCrossTriangulating)
-                            {
-                                iResolution++;
-                            }
-
-                            if (intensitySeries is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)
-                            {
-                                bPixelMeshGenerated = gridSeries.m_bPixelRendering;
-                                if (bPixelMeshGenerated)
-                                {
-                                    iResolution = 1;
-                                }
-                            }
-
-                            bool bFilled2DSurface = false;
-                            for (int i = 0; i < iResolution; i++)
-                            {
-                                if (bAutomask)
-                                {
-                                    // The second argument is true only on the oversampled pass.
-                                    Intensity2DSetEffect(intensitySeries.m_palette, 1 == i);
-                                }
-
-                                EffectTypesPS effectType = EffectTypesPS.PSIntensityEffect3DFull;
-                                // In pixel mode, Toned and FromSurfacePoints mark the surface as
-                                // filled, so no pixel-shader effect is set or removed around the
-                                // fill. Unicolor skips the fill. Paletted picks the gradient or
-                                // discrete effect from the palette type.
-                                if (bPixelMeshGenerated)
-                                {
-                                    bool fillEffects = true;
-                                    if (intensitySeries.m_fillStyle == IntensityFillStyle.Toned)
-                                    {
-                                        bFilled2DSurface = true;
-                                        fillEffects = false;
-                                    }
-                                    else if (intensitySeries.m_fillStyle == IntensityFillStyle.Unicolor)
-                                    {
-                                        bSkipFill = true;
-                                        fillEffects = false;
-                                    }
-                                    else if (intensitySeries.m_fillStyle == IntensityFillStyle.FromSurfacePoints)
-                                    {
-                                        bFilled2DSurface = true;
-                                        fillEffects = false;
-                                    }
-                                    else if (intensitySeries.m_fillStyle == IntensityFillStyle.Paletted)
-                                    {
-                                        if (intensitySeries.m_palette.m_type == PaletteType.Gradient)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DGradient;
-                                        }
-                                        else
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DDiscrete;
-                                        }
-                                    }
-
-                                    // Screen translation uniforms are sent only when the pixel
-                                    // fill effect is in use.
-                                    if (bAutomask)
-                                    {
-                                        if (fillEffects)
-                                        {                                            
-                                            m_rd.SetUniversalFloat(ProtectedStrings.Get(77472), gridSeries.m_screenTranslationX);
-                                            m_rd.SetUniversalFloat(ProtectedStrings.Get(77521), gridSeries.m_screenTranslationZ);
-                                        }
-                                    }
+                                    this.m_rd.CurrentEffectSet(objEffect);
+                                    // If the shared effect could not be loaded, the series is
+                                    // skipped, because its fill cannot be drawn without the
+                                    // shader.
+                                    if (!this.m_rd.CurrentEffectLoaded())
+                                        continue;
                                 }
                                 else
                                 {
-                                    // FromSurfacePoints uses the uniform effect on the base pass
-                                    // and the non-uniform effect on the oversampled pass. The
-                                    // FastColorZones and FastPalettedZones contour types switch
-                                    // each to its discrete variant.
-                                    if (intensitySeries.m_fillStyle == IntensityFillStyle.FromSurfacePoints)
-                                    {
-                                        if (0 == i)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawUniformGradient;
-                                            if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastColorZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawUniformDiscreteColors;
-                                            }
-                                            else if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawUniformDiscretePaletted;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawNonUniformGradient;
-                                            if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastColorZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawNonUniformDiscreteColors;
-                                            }
-                                            else if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawNonUniformDiscretePaletted;
-                                            }
-                                        }
-                                    }
-                                    else if (intensitySeries.m_fillStyle == IntensityFillStyle.Paletted)
-                                    {
-                                        if (intensitySeries.m_palette.m_type == PaletteType.Gradient)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawPalettedGradient;
-                                            if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastColorZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawPalettedGradientDiscreteColors;
-                                            }
-                                            else if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawPalettedDiscretePaletted;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawPalettedDiscrete;
-                                            if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastColorZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawPalettedDiscreteColors;
-                                            }
-                                            else if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
-                                            {
-                                                effectType = EffectTypesPS.PSIntensityEffect2DRawPalettedDiscreteIntervalsPalette;
-                                            }
-                                        }
-                                    }
-                                    else if (intensitySeries.m_fillStyle == IntensityFillStyle.Toned)
-                                    {
-                                        effectType = EffectTypesPS.PSIntensityEffect2DRawTonedGradient;
-                                        if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastColorZones)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawTonedDiscreteColors;
-                                        }
-                                        else if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawTonedDiscretePaletted;
-                                        }
-                                    }
-                                    else if (intensitySeries.m_fillStyle == IntensityFillStyle.Unicolor)
-                                    {
-                                        effectType = EffectTypesPS.PSIntensityEffect2DRawSingleColorGradient;
-                                        bSkipFill = true;
-                                        if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastColorZones)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawSingleColorDiscreteColors;
-                                            bSkipFill = false;
-                                        }
-                                        else if (intensitySeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
-                                        {
-                                            effectType = EffectTypesPS.PSIntensityEffect2DRawSingleColorDiscretePaletted;
-                                            bSkipFill = false;
-                                        }
-                                    }
+                                    bSurfaceNeedsAnEffect = false;
+                                    this.m_rd.CurrentEffectSet(null);
                                 }
 
-                                // The effect type must reach the program before it is bound for
-                                // the fill.
-                                if (bAutomask)
+                                // Axis references are resolved lazily from the index and cached on
+                                // the series. A negative or out-of-range index skips the series
+                                // for this frame.
+                                if (isb.m_axisY == null)
                                 {
-                                    m_rd.SetUniversalEnum32(ProtectedStrings.Get(77506), (int)effectType);
-                                    m_rd.SetUniversalBufferChanges();
+                                    if (isb.m_iAssignYAxisIndex < 0) continue;
+                                    if (iYAxisNumbers <= isb.m_iAssignYAxisIndex) continue;
+                                    isb.m_axisY = this.m_viewXY.m_listYAxes[isb.m_iAssignYAxisIndex];
                                 }
 
-                                if (false == bSkipFill)
+                                if (isb.m_axisX == null)
                                 {
-                                    bool isHighlighted = intensitySeries.IsHighlighted();
-                                    intensitySeries.m_bHighlighted = isHighlighted;
-                                    // Mesh series fill with the colour mask set to true. It is set
-                                    // back to false after the fill and highlight draws, for every
-                                    // series type.
-                                    if (intensitySeries is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityMeshSeries)
-                                    {
-                                        m_rd.SetColorMask(true);
-                                    }
+                                    if (isb.m_iAssignXAxisIndex < 0) continue;
+                                    int iXAxisNumbers = (this.m_viewXY.m_listXAxes == null) ? 0 : this.m_viewXY.m_listXAxes.Count;
+                                    if (iXAxisNumbers <= isb.m_iAssignXAxisIndex) continue;
+                                    isb.m_axisX = this.m_viewXY.m_listXAxes[isb.m_iAssignXAxisIndex];
+                                }
 
-                                    // A highlighted pixel mesh is treated as a filled surface, so
-                                    // the base fill draws without setting effect 0. The highlight
-                                    // pass then sets its own effect case.
-                                    if (isHighlighted && bPixelMeshGenerated)
-                                    {
-                                        bFilled2DSurface = true;
-                                    }
+                                // The series list is fetched by axisX, but a series is drawn only
+                                // when its resolved X axis is the same object.
+                                if (axisX == isb.m_axisX)
+                                {
+                                    float graphSegmentTop;
+                                    float graphSegmentHeight;
+                                    isb.m_axisY.GetGraphSegmentTopAndHeight(out graphSegmentTop, out graphSegmentHeight);
 
-                                    if (bAutomask)
+                                    RectangleRD rectSeries = rectClip;
+
+                                    // Limiting to the stack segment only applies in Stacked or
+                                    // Segmented layouts. In the Layered layout the whole clip
+                                    // rectangle is used. The intersect keeps a segment that
+                                    // reaches past the plot inside the original clip.
+                                    if (isb.m_bLimitYToStackSegment)
                                     {
-                                        m_rd.UniversalProgramBind();
-                                        if (false == bFilled2DSurface)
+                                        if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                                         {
-                                            m_rd.WLSetPSEffect(0);
+                                            rectSeries = new RectangleRD(rectClip.Left, graphSegmentTop, rectClip.Width, graphSegmentHeight);
+                                            rectSeries.Intersect(rectClip);
                                         }
                                     }
-                                    
-                                    Intensity_Render(intensitySeries, iLayer, i, bPixelMeshGenerated);
-                                    
-                                    if (bAutomask && false == bFilled2DSurface)
+
+                                    this.m_rd.SetClipRect(rectSeries);
+
+                                    // The stencil is cleared for every series, because each series
+                                    // builds its own mask from its stencil areas and clip areas.
+                                    this.m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                                    this.m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+
+                                    #region rebuild surface drawdata if necessary
+
+                                    // Changed points or an overlapping scale break make the cached
+                                    // stencil geometry stale, so it is invalidated before it is
+                                    // engaged below.
+                                    if (isb.m_aHasPointsChangedSinceLastDrawdataUpdate[iLayer] == true ||
+                                        forceUpdateTransformationList == true)
                                     {
-                                        m_rd.RemovePSEffect();
+                                        isb.InvalidateStencil();
                                     }
 
-                                    // The highlight is a second draw of the same geometry with a
-                                    // tint colour and a 0.5 factor. Case 1 is for triangle meshes,
-                                    // case 2 for gradient pixel meshes and case 3 for discrete
-                                    // pixel meshes. Without bAutomask the geometry is simply drawn
-                                    // again with the current state.
-                                    if (isHighlighted)
+                                    bool bStencilBufferEnabled = false;
+
+                                    // Additive areas mark where the series may draw. The return
+                                    // value tells whether anything was written to the stencil, and
+                                    // it changes how the subtractive areas and clip areas are
+                                    // applied.
+                                    if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listAdditiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                     {
-                                        int iHighlightEffCase = 1;
-                                        if (bPixelMeshGenerated)
+                                        bStencilBufferEnabled = this.RenderIntensity_Holes_Render(isb);
+                                    }
+
+                                    if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                    {
+                                        this.RenderIntensity_HolesSub_Render(isb, bStencilBufferEnabled);
+                                    }
+
+                                    // Clip areas are cut out of the stencil. If no additive area
+                                    // filled it first, the whole graph area is stamped so there is
+                                    // something to cut from; otherwise the cut would apply to an
+                                    // empty mask.
+                                    if (isb.m_aClipAreas != null && isb.m_aClipAreas.Count > 0)
+                                    {
+                                        DrawData ddClipAreas = MakeClipAreasDrawData(isb, dFirstVisibleX, dLastVisibleX, graphSegmentTop, graphSegmentHeight);
+
+                                        if (bStencilBufferEnabled == false)
                                         {
-                                            if (intensitySeries.m_palette.m_type == PaletteType.Gradient)
+                                            m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                                        }
+                                        m_rd.ClearDataFromStencil(ddClipAreas);
+
+                                        DrawData.Dispose(ddClipAreas);
+                                    }
+                                    else
+                                    {
+                                        // With no clip areas, the cached combined clip areas are
+                                        // dropped.
+                                        isb.m_aCombinedClipAreas = null;
+                                    }
+
+                                    bool bFastFill = false;
+
+                                    // A scale break forces the rebuild below on every call,
+                                    // because the geometry depends on the break layout and not
+                                    // only on the points.
+                                    if (forceUpdateTransformationList) isb.m_aHasPointsChangedSinceLastDrawdataUpdate[iLayer] = true;
+
+                                    // The draw data is rebuilt when the points changed, or when
+                                    // this page has neither a static surface vertex buffer nor
+                                    // intensity draw data yet, which is the case on the first draw
+                                    // of a page.
+                                    if (isb.m_aHasPointsChangedSinceLastDrawdataUpdate[iLayer] == true 
+                                        || (iLayer == 0 && isb.m_vbStaticSurface0 == null && isb.m_ddIntensity0 == null)
+                                        || (iLayer == 1 && isb.m_vbStaticSurface1 == null && isb.m_ddIntensity1 == null)
+                                        )
+                                    {
+                                        float graphSegmentTop1;
+                                        float graphSegmentHeight1;
+                                        // The segment is read again through the axis list index
+                                        // instead of isb.m_axisY; the two can differ if m_axisY
+                                        // was set to another axis earlier.
+                                        this.m_viewXY.m_listYAxes[isb.m_iAssignYAxisIndex].GetGraphSegmentTopAndHeight(out graphSegmentTop1, out graphSegmentHeight1);
+
+                                        isb.RebuildDrawData(dFirstVisibleX, dLastVisibleX, iLayer, graphSegmentTop1, graphSegmentHeight1);
+                                    }
+
+                                    #endregion
+
+                                    bool bPixelRendering = false;
+                                    ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries gridSeries = null;
+                                    if (isb is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)
+                                    {
+                                        gridSeries = (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)isb;
+                                        bPixelRendering = gridSeries.m_bPixelRendering;
+                                    }
+
+                                    if (bSurfaceNeedsAnEffect == true)
+                                    {
+                                        this.m_rd.CurrentEffectSetTechnique("IntensityEffect");
+                                        this.m_rd.CurrentEffectSetValue("SolidFillColor", isb.m_toneColor.ToRawColor4());
+                                        this.m_rd.CurrentEffectSetValue("ContourLineColor", isb.m_contourLineStyle.m_color.ToRawColor4());
+
+                                        // The shader receives half the fast contour zone range.
+                                        // For example, a range of 10 gives a value of 5.
+                                        this.m_rd.CurrentEffectSetValue("ContourZoneHeightPer2", (float)(isb.m_dFastContourZoneRange / 2.0));
+                                    }
+
+                                    // Cross triangulating draws the fill twice; the second pass
+                                    // (jx == 1) uses the ADiv2 shaders for FromSurfacePoints and
+                                    // its own palette setup. Pixel rendering always uses a single
+                                    // pass.
+                                    int iIterationCount = 1;
+                                    if (isb.m_bUseCrossTriangulating == true) iIterationCount++;
+                                    if(isb is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)
+                                    {
+                                        bPixelRendering = gridSeries.m_bPixelRendering;
+                                        if(bPixelRendering == true) iIterationCount = 1;
+                                    }
+
+                                    bool bUsePixelMapColors = false;
+                                    for (int jx = 0; jx < iIterationCount; jx++)
+                                    {
+                                        if (bSurfaceNeedsAnEffect == true)
+                                        {
+                                            // The palette is loaded into the shader on every pass,
+                                            // because the second pass asks for a different fill
+                                            // setup through the jx == 1 argument.
+                                            this.SetPaletteShaderParameters(isb.m_palette, (jx == 1));
+                                        }
+
+                                        LightningChart.IntensityEffectShaderIndex sh = LightningChart.IntensityEffectShaderIndex.Original;
+                                        // Pixel map rendering takes its colors from the map or
+                                        // palette. Toned and FromSurfacePoints use the map colors
+                                        // directly, so no min/max range is sent; Transparent skips
+                                        // the fill; Paletted picks the step or smooth palette
+                                        // shader and scales values by the min/max range.
+                                        if (bPixelRendering == true)
+                                        {
+                                            bool bSetMinMax = true;
+                                            if (isb.m_fillStyle == IntensityFillStyle.Toned)
                                             {
-                                                iHighlightEffCase = 2;
+                                                bUsePixelMapColors = true;
+                                                bSetMinMax = false;
+                                            }
+                                            else if (isb.m_fillStyle == IntensityFillStyle.None)
+                                            {
+                                                bFastFill = true;
+                                                bSetMinMax = false;
+                                            }
+                                            else if (isb.m_fillStyle == IntensityFillStyle.FromSurfacePoints)
+                                            {
+                                                bUsePixelMapColors = true;
+                                                bSetMinMax = false;
+                                            }
+                                            else if (isb.m_fillStyle == IntensityFillStyle.Paletted)
+                                            {
+                                                if (isb.m_palette.m_type == PaletteType.Uniform)
+                                                {
+                                                    sh = IntensityEffectShaderIndex.PixelMapPaletted;
+                                                }
+                                                else
+                                                {
+                                                    sh = IntensityEffectShaderIndex.PixelMapSmoothPaletted;
+                                                }
+                                            }
+
+                                            if (bSurfaceNeedsAnEffect == true)
+                                            {
+                                                if (bSetMinMax == true)
+                                                {
+                                                    this.m_rd.CurrentEffectSetValue<float>("PixelMapMinValue", gridSeries.m_fPixelMapMinValue);
+                                                    this.m_rd.CurrentEffectSetValue<float>("PixelMapMaxValue", gridSeries.m_fPixelMapMaxValue);
+                                                }
+                                            }
+                                        }
+                                        else if (isb.m_fillStyle == IntensityFillStyle.FromSurfacePoints)
+                                        {
+                                            // FromSurfacePoints draws no fill color of its own,
+                                            // only the contour zones. The second cross
+                                            // triangulation pass uses the ADiv2 variants.
+                                            if (jx == 0)
+                                            {
+                                                sh = IntensityEffectShaderIndex.NoFillNoContourLine;
+                                                if (isb.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                                                    sh = IntensityEffectShaderIndex.NoFillSolidContourLine;
+                                                else if (isb.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                                                    sh = IntensityEffectShaderIndex.NoFillPalettedContourLine;
                                             }
                                             else
                                             {
-                                                iHighlightEffCase = 3;
+                                                sh = IntensityEffectShaderIndex.NoFillNoContourLineADiv2;
+                                                if (isb.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                                                    sh = IntensityEffectShaderIndex.NoFillSolidContourLineADiv2;
+                                                else if (isb.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                                                    sh = IntensityEffectShaderIndex.NoFillPalettedContourLineADiv2;
+                                            }
+                                        }
+                                        else if (isb.m_fillStyle == IntensityFillStyle.Paletted)
+                                        {
+                                            if (isb.m_palette.m_type == PaletteType.Gradient)
+                                            {
+                                                sh = IntensityEffectShaderIndex.SmoothPalettedFillNoContourLine;
+                                                if (isb.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                                                    sh = IntensityEffectShaderIndex.SmoothPalettedFillSolidContourLine;
+                                                else if (isb.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                                                    sh = IntensityEffectShaderIndex.SmoothPalettedFillPalettedContourLine;
+                                            }
+                                            else
+                                            {
+                                                sh = IntensityEffectShaderIndex.PalettedFillNoContourLine;
+                                                if (isb.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                                                    sh = IntensityEffectShaderIndex.PalettedFillSolidContourLine;
+                                                else if (isb.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                                                    sh = IntensityEffectShaderIndex.PalettedFillPalettedContourLine;
+                                            }
+                                        }
+                                        else if (isb.m_fillStyle == IntensityFillStyle.Toned)
+                                        {
+                                            sh = IntensityEffectShaderIndex.SolidFillNoContourLine;
+                                            if (isb.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                                                sh = IntensityEffectShaderIndex.SolidFillSolidContourLine;
+                                            else if (isb.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                                                sh = IntensityEffectShaderIndex.SolidFillPalettedContourLine;
+                                        }
+                                        else if (isb.m_fillStyle == IntensityFillStyle.None)
+                                        {
+                                            // A transparent fill is skipped entirely unless fast
+                                            // contour zones are requested; in that case the shader
+                                            // has to run to draw the zones.
+                                            sh = IntensityEffectShaderIndex.TransparentFillNoContourLine;
+                                            bFastFill = true;
+                                            if (isb.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                                            {
+                                                sh = IntensityEffectShaderIndex.TransparentFillSolidContourLine;
+                                                bFastFill = false;
+                                            }
+                                            else if (isb.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                                            {
+                                                sh = IntensityEffectShaderIndex.TransparentFillPalettedContourLine;
+                                                bFastFill = false;
                                             }
                                         }
 
-                                        if (intensitySeries.m_mouseHighlight == Highlight.Blink)
+                                        if (bSurfaceNeedsAnEffect == true)
                                         {
-                                            // Blink increments m_iActiveEffectCount on every highlighted draw,
-                                            // including each pass, and tints with m_colorBlinkGradient.
-                                            this.m_iActiveEffectCount++;
-                                            if (bAutomask)
-                                            {
-                                                m_rd.SetUniversalRawColor4(ProtectedStrings.Get(77558), RawColorConverter.ColorToRawColor(m_colorBlinkGradient));
-                                                m_rd.SetUniversalFloat(ProtectedStrings.Get(77563), 0.5f);
-                                                m_rd.SetUniversalBufferChanges();
-                                                m_rd.WLSetPSEffect(iHighlightEffCase);
-                                            }
-                                            Intensity_Render(intensitySeries, iLayer, i, bPixelMeshGenerated);
-                                            if (bAutomask)
-                                            {
-                                                m_rd.RemovePSEffect();
-                                            }
+                                            // Set only when the effect is active. Without it the
+                                            // fill below is drawn with the plain pipeline and the
+                                            // shader index is ignored.
+                                            this.m_rd.CurrentEffectSetValue("ShaderIndex", (int)sh);
+                                            this.m_rd.CurrentEffectCommitChanges();
                                         }
-                                        else if (intensitySeries.m_mouseHighlight == Highlight.Simple)
+
+                                        // bFastFill is never reset between passes, so after a
+                                        // transparent pass it also suppresses the later passes of
+                                        // this series.
+                                        if (bFastFill == false)
                                         {
-                                            if (bAutomask)
+                                            // draw fill of the intensity graph
+
+                                            bool bIsHighlighted = isb.IsHighlighted();
+                                            isb.m_bIsDrawnHighlighted = bIsHighlighted;
+
+                                            if (isb is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityMeshSeries)
                                             {
-                                                m_rd.SetUniversalRawColor4(ProtectedStrings.Get(77558), RawColorConverter.ColorToRawColor(ColorRDConverter.FromColor(DefaultColors.WhiteAlpha)));
-                                                m_rd.SetUniversalFloat(ProtectedStrings.Get(77563), 0.5f);
-                                                m_rd.SetUniversalBufferChanges();
-                                                m_rd.WLSetPSEffect(iHighlightEffCase);
+                                                m_rd.EnableAntiAlias(true);
                                             }
-                                            Intensity_Render(intensitySeries, iLayer, i, bPixelMeshGenerated);
-                                            if (bAutomask)
+
+                                            // A highlighted pixel-map series uses the map colors,
+                                            // so pass 0 is not begun or ended around the base
+                                            // fill; the effect itself is still begun.
+                                            if (bIsHighlighted == true && bPixelRendering == true)
                                             {
-                                                m_rd.RemovePSEffect();
+                                                bUsePixelMapColors = true;
                                             }
-                                        }
-                                    }
-                                    if (bAutomask)
-                                    {
-                                        m_rd.UniversalProgramUnbind();
-                                    }
 
-                                    m_rd.SetColorMask(false);
-                                }
-                            }
-
-                            // The selected triangle modification index is used only by layer 0.
-                            // Layer 1 draws single 2D buffers.
-                            int iSelectedTriangleModifIndex = 0;
-                            if (iLayer == 0)
-                            {
-                                iSelectedTriangleModifIndex = intensitySeries.GetSelectedTriangleModifIndex();
-                            }
-
-                            // Layer 0 draws the first buffer of the selected modification, and
-                            // only when that modification has one. Layer 1 draws the single 2D
-                            // wireframe buffer when present.
-                            if (intensitySeries.m_wireframeType == SurfaceWireframeType.Wireframe ||
-                                intensitySeries.m_wireframeType == SurfaceWireframeType.Dots)
-                            {
-                                if (iLayer == 0 && intensitySeries.m_trianglesForWireframeVertices != null)
-                                {
-                                    if (0 < intensitySeries.m_trianglesForWireframeVertices.Count)
-                                    {
-                                        if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
-                                        {
-                                            m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
-                                        }
-                                    }
-                                }
-                                if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
-                                {
-                                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
-                                }
-                            }
-                            else if (intensitySeries.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored ||
-                                intensitySeries.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored)
-                            {
-                                // Draw
-                                if (iLayer == 0 && intensitySeries.m_trianglesForWireframeVertices != null)
-                                {
-                                    if (0 < intensitySeries.m_trianglesForWireframeVertices.Count)
-                                    {
-                                        if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
-                                        {
-                                            m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
-                                        }
-                                    }
-                                }
-                                if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
-                                {
-                                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
-                                }
-                            }
-                            else if (
-                                intensitySeries.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue ||
-                                intensitySeries.m_wireframeType == SurfaceWireframeType.DotsPaletted)
-                            {
-                                // Paletted wireframes use palette colouring only while the
-                                // universal program is bound. Gradient and non-gradient palettes
-                                // send different effect values. When the program is not bound, the
-                                // wireframe is drawn the same way as a plain one.
-                                if (this.m_rd.UniversalProgramBound())
-                                {
-                                    m_rd.SetUniversalFlags(ProtectedStrings.Get(78202));
-                                    if (intensitySeries.m_palette.m_type == PaletteType.Gradient)
-                                    {
-                                        m_rd.SetUniversalEnum32(ProtectedStrings.Get(77506), 13);
-                                    }
-                                    else
-                                    {
-                                        m_rd.SetUniversalEnum32(ProtectedStrings.Get(77506), 16);
-                                    }
-
-                                    UpdateBufferUniversalOverlayPalette(intensitySeries);
-                                    m_rd.UniversalProgramBind();
-
-                                    m_rd.WLSetPSEffect(0);
-                                    if (iLayer == 0 && intensitySeries.m_trianglesForWireframeVertices != null)
-                                    {
-                                        if (0 < intensitySeries.m_trianglesForWireframeVertices.Count)
-                                        {
-                                            if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
-                                            {
-                                                m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                            if(bSurfaceNeedsAnEffect == true)
+                                            { 
+                                                this.m_rd.CurrentEffectBegin();
+                                                if (bUsePixelMapColors == false) this.m_rd.CurrentEffectBeginPass(0);
                                             }
-                                        }
-                                    }
-                                    if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
-                                    {
-                                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
-                                    }
-                                    // The effect and the program binding are released so the
-                                    // contour draws below start without them.
-                                    m_rd.RemovePSEffect();
-                                    m_rd.UniversalProgramUnbind();
-                                }
-                                else
-                                {
-                                    if (iLayer == 0 && intensitySeries.m_trianglesForWireframeVertices != null)
-                                    {
-                                        if (0 < intensitySeries.m_trianglesForWireframeVertices.Count)
-                                        {
-                                            if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
+
+                                            this.Intensity_Render(isb, iLayer, jx, bPixelRendering);
+
+                                            if (bSurfaceNeedsAnEffect == true)
                                             {
-                                                m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                                if (bUsePixelMapColors == false) this.m_rd.CurrentEffectEndPass();
                                             }
-                                        }
-                                    }
-                                    if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
-                                    {
-                                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
-                                    }
-                                }
-                            }
 
-                            // Contour
-                            if (iLayer == 0)
-                            {
-                                // Draw
-                                iSelectedTriangleModifIndex = intensitySeries.GetSelectedTriangleModifIndex();
-                                if (0 < intensitySeries.m_trianglesForContours.Count)
-                                {
-                                    // The colour mask is on only for normal line antialiasing and
-                                    // is turned off after the contours and labels.
-                                    this.m_rd.SetColorMask(intensitySeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-
-                                    RenderHandle hLabelStencil = null;
-
-                                    int iContourRectCount = 0;
-                                    if (intensitySeries.m_contourLabelsOptions.m_bVisible && intensitySeries.m_contourLabelsClipRects != null)
-                                    {
-                                        iContourRectCount = intensitySeries.m_contourLabelsClipRects.Count;
-                                        // When labels are shown but the series has no additive or
-                                        // subtractive hole stencil, the full graph-area stencil is
-                                        // drawn first. This gives the label cut-outs a base to be
-                                        // cut from. When holes exist, their stencil from earlier
-                                        // in this series already provides it.
-                                        if (null == intensitySeries.m_intensitySeriesStencil ||
-                                            null == intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData ||
-                                            0 >= intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
-                                        {
-                                            if (null == intensitySeries.m_intensitySeriesStencil ||
-                                                null == intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData ||
-                                                0 >= intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                            // The highlight is a second draw of the same fill,
+                                            // shaded toward a color at position 0.5. Pass 1 is
+                                            // used for geometry fills; pixel maps use pass 2 for
+                                            // gradient palettes and pass 3 for other palette
+                                            // types.
+                                            if (bIsHighlighted == true)
                                             {
-                                                m_rd.DrawBufferStencil(m_ddFillChartStencil);
-                                            }
-                                        }
-                                    }
-
-                                    // Each contour label rectangle gets its own short-lived
-                                    // stencil handle, drawn with DrawBufferStencilForStencil and
-                                    // destroyed at once, so the contour lines drawn next leave a
-                                    // gap under the label text.
-                                    for (int stencilArea = 0; stencilArea < iContourRectCount; stencilArea++)
-                                    {
-                                        ElvaRo.RenderingDefinitions.RectangleRD rectStencilRect = intensitySeries.m_contourLabelsClipRects[stencilArea].m_rect;
-                                        hLabelStencil = this.m_rd.CreateStencilState(rectStencilRect, intensitySeries.m_contourLabelsClipRects[stencilArea].m_fDepth, RenderingDefinitions.ColorRD.White);
-                                        m_rd.DrawBufferStencilForStencil(hLabelStencil);
-                                        RenderHandle.DestroyHandle(ref hLabelStencil);
-                                    }
-
-                                    foreach (RenderHandle tricont in intensitySeries.m_trianglesForContours[iSelectedTriangleModifIndex].m_verticeComponents)
-                                    {
-                                        m_rd.DrawWithDrawData(tricont);
-                                    }
-
-                                    m_rd.UpdateStateConstants();
-
-                                    // The label cut-outs changed the stencil, so the hole stencils
-                                    // are drawn again before the text. DrawText is told whether
-                                    // any hole stencil was redrawn.
-                                    if (intensitySeries.m_contourLabelsOptions.m_bVisible && intensitySeries.m_contourLabelsClipRects != null)
-                                    {
-                                        bool bRenderedSomething = false;
-
-                                        if (null != intensitySeries.m_intensitySeriesStencil)
-                                        {
-                                            if (null != intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData)
-                                            {
-                                                if (0 < intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
+                                                int iPass0 = 1;
+                                                if (bPixelRendering == true)
                                                 {
-                                                    bSurfaceRendered = RenderIntensity_Holes_Render(intensitySeries);
-                                                    bRenderedSomething = true;
+                                                    if (isb.m_palette.m_type == PaletteType.Gradient) iPass0 = 2;
+                                                    else iPass0 = 3;
+                                                }
+
+                                                if (isb.m_mouseHighlight == Highlight.Blink)
+                                                {
+                                                    // The counter records that a blinking effect is
+                                                    // active; blinking uses its own gradient color,
+                                                    // while the simple highlight uses a fixed default
+                                                    // color.
+                                                    m_iActiveEffectCount++;
+                                                    
+                                                    if (bSurfaceNeedsAnEffect == true)
+                                                    {
+                                                        this.m_rd.CurrentEffectSetValue("ShadeToColor", this.m_colorBlinkGradient.ToRawColor4());
+                                                        this.m_rd.CurrentEffectSetValue("ShadePosition", 0.5f);
+                                                        this.m_rd.CurrentEffectCommitChanges();
+
+                                                        this.m_rd.CurrentEffectBeginPass(iPass0);
+                                                    }
+
+                                                    this.Intensity_Render(isb, iLayer, jx, bPixelRendering);
+
+                                                    if (bSurfaceNeedsAnEffect == true)
+                                                    {
+                                                        this.m_rd.CurrentEffectEndPass();
+                                                    }
+                                                }
+                                                else if (isb.m_mouseHighlight == Highlight.Simple)
+                                                {
+                                                    if (bSurfaceNeedsAnEffect == true)
+                                                    {
+                                                        this.m_rd.CurrentEffectSetValue("ShadeToColor", ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient).ToRawColor4());
+                                                        this.m_rd.CurrentEffectSetValue("ShadePosition", 0.5f);
+                                                        this.m_rd.CurrentEffectCommitChanges();
+
+                                                        this.m_rd.CurrentEffectBeginPass(iPass0);
+                                                    }
+
+                                                    this.Intensity_Render(isb, iLayer, jx, bPixelRendering);
+
+                                                    if (bSurfaceNeedsAnEffect == true)
+                                                    {
+                                                        this.m_rd.CurrentEffectEndPass();
+                                                    }
+                                                }
+                                            }
+
+                                            if (bSurfaceNeedsAnEffect == true)
+                                            {
+                                                this.m_rd.CurrentEffectEnd();
+                                            }
+
+                                            // Antialiasing is switched off after every fill,
+                                            // whether or not it was switched on for a mesh series.
+                                            m_rd.EnableAntiAlias(false);
+                                        }
+                                    }
+
+                                    #region draw wireframe
+
+                                    int drawDataIndex = 0;
+                                    // For page 0 the active page index is fetched here and fetched
+                                    // again before the contour lines. The name suggests each call
+                                    // also advances it, so the two parts may read different
+                                    // entries.
+                                    if (iLayer == 0) drawDataIndex = isb.GetAndAddActivePageIndex();
+
+                                    if (isb.m_wireframeType == SurfaceWireframeType.Wireframe || isb.m_wireframeType == SurfaceWireframeType.Dots)
+                                    {
+                                        if (iLayer == 0)
+                                        {
+                                            if (isb.m_ddWireframe0 != null)
+                                            {
+                                                if (0 < isb.m_ddWireframe0.Count)
+                                                {
+                                                    if (0 < isb.m_ddWireframe0[drawDataIndex].ListDrawData.Count)
+                                                    {
+                                                        m_rd.DrawWithDrawData(isb.m_ddWireframe0[drawDataIndex].ListDrawData[0]);
+                                                    }
                                                 }
                                             }
                                         }
-                                        if (null != intensitySeries.m_intensitySeriesStencil)
+                                        if (iLayer == 1)
                                         {
-                                            if (null != intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData)
+                                            if (isb.m_ddWireframe1 != null)
                                             {
-                                                if (0 < intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                m_rd.DrawWithDrawData(isb.m_ddWireframe1);
+                                            }
+                                        }
+                                    }
+                                    else if (isb.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored || isb.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored)
+                                    {
+                                        if (iLayer == 0)
+                                        {
+                                            if (isb.m_ddWireframe0 != null)
+                                            {
+                                                if (isb.m_ddWireframe0 != null)
                                                 {
-                                                    RenderIntensity_HolesSub_Render(intensitySeries, bSurfaceRendered);
-                                                    bRenderedSomething = true;
+                                                    if (0 < isb.m_ddWireframe0.Count)
+                                                    {
+                                                        if (0 < isb.m_ddWireframe0[drawDataIndex].ListDrawData.Count)
+                                                        {
+                                                            m_rd.DrawWithDrawData(isb.m_ddWireframe0[drawDataIndex].ListDrawData[0]);
+                                                        }
+                                                    }
                                                 }
                                             }
                                         }
-
-                                        if (bRenderedSomething)
+                                        if (iLayer == 1)
                                         {
-                                            this.m_rd.DrawText(intensitySeries.m_contourLabelsClipRects, true);
+                                            if (isb.m_ddWireframe1 != null)
+                                            {
+                                                m_rd.DrawWithDrawData(isb.m_ddWireframe1);
+                                            }
+                                        }
+                                    }
+                                    else if (isb.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue || isb.m_wireframeType == SurfaceWireframeType.DotsPaletted)
+                                    {
+                                        // Paletted wireframes need the shader for per-value
+                                        // colors. ShaderIndex 13 is used for step palettes and 16
+                                        // otherwise. Without a loaded effect the same data is
+                                        // drawn with its own colors.
+                                        if (m_rd.CurrentEffectLoaded() == true)
+                                        {
+                                            this.m_rd.CurrentEffectSetTechnique("IntensityEffect");
+                                            if (isb.m_palette.m_type == PaletteType.Uniform)
+                                            {
+                                                this.m_rd.CurrentEffectSetValue("ShaderIndex", 13);
+                                            }
+                                            else
+                                            {
+                                                this.m_rd.CurrentEffectSetValue("ShaderIndex", 16);
+                                            }
+
+                                            SetWireframePaletteShaderParameters(isb);
+                                            this.m_rd.CurrentEffectBegin();
+
+                                            this.m_rd.CurrentEffectBeginPass(0);
+                                            if (iLayer == 0)
+                                            {
+                                                // On page 0 m_ddWireframe0 is dereferenced here
+                                                // before the null check below, so it must be
+                                                // non-null whenever a paletted wireframe type is
+                                                // set.
+                                                if (isb.m_ddWireframe0.Count > 0)
+                                                {
+                                                    if (isb.m_ddWireframe0 != null)
+                                                    {
+                                                        if (0 < isb.m_ddWireframe0.Count)
+                                                        {
+                                                            if (0 < isb.m_ddWireframe0[drawDataIndex].ListDrawData.Count)
+                                                            {
+                                                                m_rd.DrawWithDrawData(isb.m_ddWireframe0[drawDataIndex].ListDrawData[0]);
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            if (iLayer == 1)
+                                            {
+                                                if (isb.m_ddWireframe1 != null)
+                                                {
+                                                    m_rd.DrawWithDrawData(isb.m_ddWireframe1);
+                                                }
+                                            }
+                                            this.m_rd.CurrentEffectEndPass();
+                                            this.m_rd.CurrentEffectEnd();
+
+
                                         }
                                         else
                                         {
-                                            this.m_rd.DrawText(intensitySeries.m_contourLabelsClipRects, false);
-                                        }
-                                    }
-
-                                    this.m_rd.SetColorMask(false);
-                                }
-                            }
-                            else if (intensitySeries.m_trianglesForContours2D != null)
-                            {
-                                this.m_rd.SetColorMask(intensitySeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-
-                                RenderHandle hLabelStencil = null;
-                                int iContourRectCount = 0;
-                                if (intensitySeries.m_contourLabelsOptions.m_bVisible && intensitySeries.m_contourLabelsClipRects2D != null)
-                                {
-                                    iContourRectCount = intensitySeries.m_contourLabelsClipRects2D.Count;
-                                    if (null == intensitySeries.m_intensitySeriesStencil ||
-                                        null == intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData ||
-                                        0 >= intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
-                                    {
-                                        if (null == intensitySeries.m_intensitySeriesStencil ||
-                                            null == intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData ||
-                                            0 >= intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
-                                        {
-                                            m_rd.DrawBufferStencil(m_ddFillChartStencil);
-                                        }
-                                    }
-                                }
-
-                                for (int stencilArea = 0; stencilArea < iContourRectCount; stencilArea++)
-                                {
-                                    ElvaRo.RenderingDefinitions.RectangleRD rectStencilRect = intensitySeries.m_contourLabelsClipRects2D[stencilArea].m_rect;
-                                    // In the 2D layer only the middle half of each label rectangle
-                                    // is cut out of the contour lines. For example, Y = 100 and
-                                    // Height = 20 become Y = 105 and Height = 10.
-                                    rectStencilRect.Y += rectStencilRect.Height / 4.0f;
-                                    rectStencilRect.Height = rectStencilRect.Height / 2.0f;
-                                    hLabelStencil = this.m_rd.CreateStencilState(rectStencilRect, intensitySeries.m_contourLabelsClipRects2D[stencilArea].m_fDepth, RenderingDefinitions.ColorRD.White);
-                                    m_rd.DrawBufferStencilForStencil(hLabelStencil);
-                                    RenderHandle.Destroy(hLabelStencil);
-                                }
-                                RenderHandle.DestroyHandle(ref hLabelStencil);
-                                foreach (RenderHandle tricont in intensitySeries.m_trianglesForContours2D)
-                                {
-                                    m_rd.DrawWithDrawData(tricont);
-                                }
-
-                                m_rd.UpdateStateConstants();
-
-                                if (intensitySeries.m_contourLabelsOptions.m_bVisible && intensitySeries.m_contourLabelsClipRects2D != null)
-                                {
-                                    bool bRenderedSomething = false;
-                                    if (null != intensitySeries.m_intensitySeriesStencil)
-                                    {
-                                        if (null != intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData)
-                                        {
-                                            if (0 < intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
+                                            if (iLayer == 0)
                                             {
-                                                bSurfaceRendered = RenderIntensity_Holes_Render(intensitySeries);
-                                                bRenderedSomething = true;
+                                                if (isb.m_ddWireframe0.Count > 0)
+                                                {
+                                                    if (isb.m_ddWireframe0 != null)
+                                                    {
+                                                        if (0 < isb.m_ddWireframe0.Count)
+                                                        {
+                                                            if (0 < isb.m_ddWireframe0[drawDataIndex].ListDrawData.Count)
+                                                            {
+                                                                m_rd.DrawWithDrawData(isb.m_ddWireframe0[drawDataIndex].ListDrawData[0]);
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            if (iLayer == 1)
+                                            {
+                                                if (isb.m_ddWireframe1 != null)
+                                                {
+                                                    m_rd.DrawWithDrawData(isb.m_ddWireframe1);
+                                                }
                                             }
                                         }
-                                    }
-                                    if (null != intensitySeries.m_intensitySeriesStencil)
-                                    {
-                                        if (null != intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData)
-                                        {
-                                            if (0 < intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
-                                            {
-                                                RenderIntensity_HolesSub_Render(intensitySeries, bSurfaceRendered);
-                                                bRenderedSomething = true;
-                                            }
-                                        }
+
                                     }
 
-                                    if (bRenderedSomething)
+                                    #endregion
+
+                                    #region draw contour lines
+
+                                    if (iLayer == 0)
                                     {
-                                        this.m_rd.DrawText(intensitySeries.m_contourLabelsClipRects2D, true);
+                                        drawDataIndex = isb.GetAndAddActivePageIndex();
+
+                                        if (0 < isb.m_aDDContourLines0.Count)
+                                        {
+                                            // Contour lines follow the contour line style's
+                                            // antialias setting.
+                                            m_rd.EnableAntiAlias((isb.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal) ? true : false);
+                                            DrawData ddImage = null;
+
+                                            #region contour labels clear stencil
+
+                                            // Each label's rotated rectangle is cut out of the
+                                            // stencil so contour lines are not drawn through the
+                                            // label text. If the series has no stencil areas, the
+                                            // whole graph area is stamped first so there is a mask
+                                            // to cut from.
+                                            int labelCount = 0;
+                                            if (isb.m_contourLabelsOptions.m_bVisible == true && isb.m_aDDContourLabels0 != null)
+                                            {
+                                                labelCount = isb.m_aDDContourLabels0.Count;
+
+                                                if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listAdditiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
+                                                {
+                                                    if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                    {
+                                                        m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                                                    }
+                                                }
+
+                                                for (int ili = 0; ili < labelCount; ili++)
+                                                {
+                                                    RectangleRD rectR = isb.m_aDDContourLabels0[ili].m_rectFTextMeasured;
+                                                    ddImage = m_rd.MakeRectangleRotatedDrawData(rectR, isb.m_aDDContourLabels0[ili].m_dAngle, ColorRD.White);
+                                                    m_rd.ClearDataFromStencil(ddImage);
+                                                    DrawData.DisposeAndNull(ref ddImage);
+                                                }
+                                            }
+
+                                            #endregion
+
+                                            // The contour lines are drawn while the label cut-outs
+                                            // are still in the stencil; the stencil is then
+                                            // disabled so the labels themselves are not masked by
+                                            // their own holes.
+                                            foreach (ElvaRo.RenderingEngine.DrawData ddContourLine in isb.m_aDDContourLines0[drawDataIndex].ListDrawData)
+                                                m_rd.DrawWithDrawData(ddContourLine);
+
+                                            m_rd.DisableStencil();
+
+                                            #region contour labels rotated strings
+
+                                            if (isb.m_contourLabelsOptions.m_bVisible == true && isb.m_aDDContourLabels0 != null)
+                                            {
+                                                bool bStencil = false;
+                                                // The series stencil is built again for the labels,
+                                                // so they are clipped to the series areas but not to
+                                                // the label cut-outs. Clip areas are not reapplied
+                                                // here. The boolean tells the batch whether to draw
+                                                // with the stencil.
+                                                if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listAdditiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
+                                                {
+                                                    bStencilBufferEnabled = this.RenderIntensity_Holes_Render(isb);
+                                                    bStencil = true;
+                                                }
+
+                                                if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                {
+                                                    this.RenderIntensity_HolesSub_Render(isb, bStencilBufferEnabled);
+                                                    bStencil = true;
+                                                }
+
+                                                if (bStencil)
+                                                    m_rd.DrawRotatedContourStringBatch(isb.m_aDDContourLabels0, true);
+                                                else
+                                                    m_rd.DrawRotatedContourStringBatch(isb.m_aDDContourLabels0, false);
+
+                                            }
+
+                                            #endregion
+
+                                            m_rd.EnableAntiAlias(false);
+                                        }
                                     }
                                     else
                                     {
-                                        this.m_rd.DrawText(intensitySeries.m_contourLabelsClipRects2D, false);
+                                        if(isb.m_aDDContourLines1 != null)
+                                        { 
+                                            m_rd.EnableAntiAlias((isb.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal) ? true : false);
+                                            DrawData ddImage = null;
+
+                                            #region contour labels clear stencil
+
+                                            int labelCount = 0;
+                                            if (isb.m_contourLabelsOptions.m_bVisible == true && isb.m_aDDContourLabels1 != null)
+                                            {
+                                                labelCount = isb.m_aDDContourLabels1.Count;
+
+                                                if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listAdditiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
+                                                {
+                                                    if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                    {
+                                                        m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                                                    }
+                                                }
+
+                                                for (int ili = 0; ili < labelCount; ili++)
+                                                {
+                                                    RectangleRD rectR = isb.m_aDDContourLabels1[ili].m_rectFTextMeasured;
+                                                    // On page 1 only the middle half of each label's
+                                                    // height is cut out. For example, a rectangle at Y
+                                                    // 100 with height 20 becomes Y 105 with height 10.
+                                                    rectR.Y += rectR.Height / 4.0F;
+                                                    rectR.Height = rectR.Height / 2.0F;
+                                                    ddImage = m_rd.MakeRectangleRotatedDrawData(rectR, isb.m_aDDContourLabels1[ili].m_dAngle, ColorRD.White);
+                                                    m_rd.ClearDataFromStencil(ddImage);
+                                                    DrawData.Dispose(ddImage);
+                                                }
+
+                                                DrawData.DisposeAndNull(ref ddImage);
+                                            }
+
+                                            #endregion
+
+                                            foreach (ElvaRo.RenderingEngine.DrawData ddContourLine in isb.m_aDDContourLines1)
+                                                m_rd.DrawWithDrawData(ddContourLine);
+
+                                            m_rd.DisableStencil();
+
+                                            #region contour labels rotated strings
+
+                                            if (isb.m_contourLabelsOptions.m_bVisible == true && isb.m_aDDContourLabels1 != null)
+                                            {
+                                                bool bStencil = false;
+                                                if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listAdditiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
+                                                {
+                                                    bStencilBufferEnabled = this.RenderIntensity_Holes_Render(isb);
+                                                    bStencil = true;
+                                                }
+
+                                                if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                {
+                                                    this.RenderIntensity_HolesSub_Render(isb, bStencilBufferEnabled);
+                                                    bStencil = true;
+                                                }
+
+                                                if (bStencil == true)
+                                                    m_rd.DrawRotatedContourStringBatch(isb.m_aDDContourLabels1, true);
+                                                else
+                                                    m_rd.DrawRotatedContourStringBatch(isb.m_aDDContourLabels1, false);
+
+                                            }
+
+                                            #endregion
+
+                                            m_rd.EnableAntiAlias(false);
+                                        }
                                     }
-                                }
 
-                                this.m_rd.SetColorMask(false);
-                            }
+                                    #endregion
 
-                            // Axis
-                            // Draw
-                            if (iLayer == 0)
-                            {
-                                // Layer 0 draws axis vertices for the selected modification when
-                                // it has at least one buffer. Layer 1 draws the single 2D axis
-                                // buffer when present.
-                                if (0 < intensitySeries.m_trianglesForAxisVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
-                                {
-                                    this.m_rd.SetColorMask(true);
-                                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForAxisVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
-                                    this.m_rd.SetColorMask(false);
+                                    #region draw lines connecting XY series nodes
+
+                                    // Node connector lines are always drawn antialiased. Page 0
+                                    // reads m_ddNodes0 without a null check, so that field must be
+                                    // built whenever page 0 is drawn.
+                                    if (iLayer == 0)
+                                    {
+                                        if (0 < isb.m_ddNodes0[drawDataIndex].ListDrawData.Count)
+                                        {
+                                            m_rd.EnableAntiAlias(true);
+                                            m_rd.DrawWithDrawData(isb.m_ddNodes0[drawDataIndex].ListDrawData[0]);
+                                            m_rd.EnableAntiAlias(false);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if(isb.m_ddNodes1 != null)
+                                        {
+                                            m_rd.EnableAntiAlias(true);
+                                            m_rd.DrawWithDrawData(isb.m_ddNodes1);
+                                            m_rd.EnableAntiAlias(false);
+                                        }
+                                    }
+
+                                    #endregion
+
+                                    // The stencil is disabled before the next series clears and
+                                    // rebuilds it.
+                                    m_rd.DisableStencil();
                                 }
                             }
-                            else if (intensitySeries.m_trianglesForAxisVertices2D != null)
-                            {
-                                this.m_rd.SetColorMask(true);
-                                m_rd.DrawWithDrawData(intensitySeries.m_trianglesForAxisVertices2D);
-                                this.m_rd.SetColorMask(false);
-                            }
-                            m_rd.UpdateStateConstants();
                         }
                     }
                 }
             }
-        }
 
-        // The stencil test goes back to Always so that later chart rendering is not masked by hole
-        // or label stencils. This runs after the loop whatever the series did, including when
-        // every series was skipped.
-        m_rd.UpdateStateConstants(RenderStateType.StencilFunction, StencilFunction.Always);
-    }
+            // Restores the cull mode that the per-series setting to None replaced.
+            this.m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+        }
 
     /// <summary>
     /// Draws the additive hole stencils of a series. It returns true when at least one non-empty
@@ -922,50 +930,54 @@ public partial class LightningChart : IWeakEventListener
     /// subtractive-state array is read with the same index as its triangle array, so it must be at
     /// least as long.
     /// </summary>
+    // Body: 016's EngageAdditiveStencilData (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
+    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private bool RenderIntensity_Holes_Render(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries)
     {
-        bool bHolesRendered = false;
-        IList<StencilArea> listStencilData = intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData;
-        int iStencilDataCount = listStencilData.Count;
-        for (int iArea = 0; iArea < iStencilDataCount; iArea++)
-        {
-            if (listStencilData[iArea].m_stencilAreaTriangles != null)
-            {
-                int iStencilHoleCount = listStencilData[iArea].m_stencilAreaTriangles.Count;
-                bool bIgnoreHoles = listStencilData[iArea].m_bIgnoreHoles;
+            bool bStencilBufferEnabled = false;
 
-                for (int iHole = 0; iHole < iStencilHoleCount; iHole++)
+            IList<ElvaRo.WPF.ChartingMVVM.Maps.StencilArea> listPAcrossTileData = intensitySeries.m_intensitySeriesStencil.m_listAdditiveStencilData;
+
+            int count = listPAcrossTileData.Count;
+            for (int i = 0; i < count; i++)
+            {
+                if (listPAcrossTileData[i].m_listStencil != null)
                 {
-                    RenderHandle[] stencilTriangles = listStencilData[iArea].m_stencilAreaTriangles[iHole];
-                    if (stencilTriangles != null)
+                    int listCount = listPAcrossTileData[i].m_listStencil.Count;
+                    bool bIgnoreHoles = listPAcrossTileData[i].m_bIgnoreHoles;
+                    for (int j = 0; j < listCount; j++)
                     {
-                        if (0 < stencilTriangles.Length)
+                        DrawData[] ddArea = listPAcrossTileData[i].m_listStencil[j];
+                        if (ddArea != null)
                         {
-                            bHolesRendered = true;
-                            bool[] subtractiveState = listStencilData[iArea].m_stencilAreaTrianglesSubtractiveState[iHole];
-                            int iDataCount = stencilTriangles.Length;
-                            // When holes are ignored, every triangle set is drawn as stencil
-                            // regardless of its subtractive state. Otherwise subtractive items use
-                            // DrawBufferStencilForStencil and the rest use DrawBufferStencil.
-                            if (bIgnoreHoles)
+                            if (ddArea.Length > 0)
                             {
-                                // Ignore sub and draw all
-                                for (int iItem = 0; iItem < iDataCount; iItem++)
+                                bStencilBufferEnabled = true;
+                                // m_listaIsAreaHole must run parallel to m_listaDDArea, with one
+                                // flag per shape. When holes are not ignored, a shorter flag array
+                                // throws.
+                                bool[] aIsHole = listPAcrossTileData[i].m_listbClockwise[j];
+
+                                int aLength = ddArea.Length;
+                                if (bIgnoreHoles == true)
                                 {
-                                    m_rd.DrawBufferStencil(stencilTriangles[iItem]);
-                                }
-                            }
-                            else
-                            {
-                                for (int iItem = 0; iItem < iDataCount; iItem++)
-                                {
-                                    if (subtractiveState[iItem])
+                                    for (int k = 0; k < aLength; k++)
                                     {
-                                        m_rd.DrawBufferStencilForStencil(stencilTriangles[iItem]);
+                                        m_rd.DrawDataAsStencil(ddArea[k]);
                                     }
-                                    else
+                                }
+                                else
+                                {
+                                    for (int k = 0; k < aLength; k++)
                                     {
-                                        m_rd.DrawBufferStencil(stencilTriangles[iItem]);
+                                        if (aIsHole[k] == true)
+                                        {
+                                            m_rd.ClearDataFromStencil(ddArea[k]);
+                                        }
+                                        else
+                                        {
+                                            m_rd.DrawDataAsStencil(ddArea[k]);
+                                        }
                                     }
                                 }
                             }
@@ -973,72 +985,77 @@ public partial class LightningChart : IWeakEventListener
                     }
                 }
             }
+
+            return bStencilBufferEnabled;
         }
-        return bHolesRendered;
-    }
 
     /// <summary>
     /// Draws the subtractive hole stencils, swapping the roles used in the additive pass. What is
     /// drawn depends on whether the additive pass already put something into the stencil.
     /// </summary>
+    // Body: 016's EngageSubtractiveStencilData (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
+    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private void RenderIntensity_HolesSub_Render(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, bool bSomethingHasBeenRenderedBefore)
     {
-        IList<StencilArea> listStencilData = intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData;
-        int iStencilDataCount = listStencilData.Count;
-        for (int iArea = 0; iArea < iStencilDataCount; iArea++)
-        {
-            if (listStencilData[iArea].m_stencilAreaTriangles != null)
+            IList<ElvaRo.WPF.ChartingMVVM.Maps.StencilArea> listPAcrossTileData = intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData;
+
+            int count = listPAcrossTileData.Count;
+            for (int i = 0; i < count; i++)
             {
-                int iStencilHoleCount = listStencilData[iArea].m_stencilAreaTriangles.Count;
-                bool bIgnoreHoles = listStencilData[iArea].m_bIgnoreHoles;
-                for (int iHole = 0; iHole < iStencilHoleCount; iHole++)
+                if (listPAcrossTileData[i].m_listStencil != null)
                 {
-                    RenderHandle[] stencilTriangles = listStencilData[iArea].m_stencilAreaTriangles[iHole];
-                    if (stencilTriangles != null)
+                    int listCount = listPAcrossTileData[i].m_listStencil.Count;
+                    bool bIgnoreHoles = listPAcrossTileData[i].m_bIgnoreHoles;
+                    for (int j = 0; j < listCount; j++)
                     {
-                        if (0 < stencilTriangles.Length)
+                        DrawData[] ddArea = listPAcrossTileData[i].m_listStencil[j];
+                        if (ddArea != null)
                         {
-                            bool[] subtractiveState = listStencilData[iArea].m_stencilAreaTrianglesSubtractiveState[iHole];
-                            int iDataCount = stencilTriangles.Length;
-                            // With holes ignored and nothing drawn before, nothing is drawn. With
-                            // holes ignored and something drawn before, only the non-subtractive
-                            // items are drawn, with DrawBufferStencilForStencil.
-                            if (bIgnoreHoles)
+                            if (ddArea.Length > 0)
                             {
-                                if (true == bSomethingHasBeenRenderedBefore)
+                                // The same parallel-array rule as for additive areas applies: one
+                                // hole flag per shape.
+                                bool[] aIsHole = listPAcrossTileData[i].m_listbClockwise[j];
+
+                                int aLength = ddArea.Length;
+                                if (bIgnoreHoles == true)
                                 {
-                                    for (int iItem = 0; iItem < iDataCount; iItem++)
+                                    if (bSomethingHasBeenRenderedBefore == true)
                                     {
-                                        if (false == subtractiveState[iItem])
+                                        for (int k = 0; k < aLength; k++)
                                         {
-                                            m_rd.DrawBufferStencilForStencil(stencilTriangles[iItem]);
+                                            if (aIsHole[k] == false)
+                                            {
+                                                m_rd.ClearDataFromStencil(ddArea[k]);
+                                            }
                                         }
                                     }
                                 }
-                            }
-                            else if (true == bSomethingHasBeenRenderedBefore)
-                            {
-                                for (int iItem = 0; iItem < iDataCount; iItem++)
+                                else
                                 {
-                                    if (subtractiveState[iItem])
+                                    if (bSomethingHasBeenRenderedBefore == true)
                                     {
-                                        m_rd.DrawBufferStencil(stencilTriangles[iItem]);
+                                        for (int k = 0; k < aLength; k++)
+                                        {
+                                            if (aIsHole[k] == true)
+                                            {
+                                                m_rd.DrawDataAsStencil(ddArea[k]);
+                                            }
+                                            else
+                                            {
+                                                m_rd.ClearDataFromStencil(ddArea[k]);
+                                            }
+                                        }
                                     }
                                     else
                                     {
-                                        m_rd.DrawBufferStencilForStencil(stencilTriangles[iItem]);
-                                    }
-                                }
-                            }
-                            else
-                            {
-                                // With nothing drawn before, only the subtractive items are drawn,
-                                // as stencil.
-                                for (int iItem = 0; iItem < iDataCount; iItem++)
-                                {
-                                    if (subtractiveState[iItem])
-                                    {
-                                        m_rd.DrawBufferStencil(stencilTriangles[iItem]);
+                                        for (int k = 0; k < aLength; k++)
+                                        {
+                                            if (aIsHole[k] == true)
+                                            {
+                                                m_rd.DrawDataAsStencil(ddArea[k]);
+                                            }
+                                        }
                                     }
                                 }
                             }
@@ -1047,149 +1064,132 @@ public partial class LightningChart : IWeakEventListener
                 }
             }
         }
-    }
 
     /// <summary>
     /// Draws the fill geometry of one pass. iResolution here is the pass index: 0 is the base mesh
     /// and 1 the oversampled mesh. Layer 0 uses the 3D data and layer 1 the 2D data. In pixel mode
     /// a series that is not a grid series draws nothing.
     /// </summary>
+    // Body: 016's DrawIntensitySeriesFill (LightningChart.Funcs.Render.cs, same parameters and call shape), made to this flavour; the first-commit
+    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private void Intensity_Render(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, int iLayer, int iResolution, bool bPixelMeshGenerated)
     {
-        if (iLayer == 0)
-        {
-            if (iResolution == 0)
+            if (iLayer == 0)   //1st
             {
-                if (bPixelMeshGenerated)
+                if (iResolution == 0) //X
                 {
-                    if (intensitySeries is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)
+                    if (bPixelMeshGenerated)
                     {
-                        ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries gridSeries = ((ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)intensitySeries);
-                        
-                        // The sampler on slot 0 is switched to Border addressing with border
-                        // colour 0 for the pixel mesh. Texture coordinates outside the texture
-                        // then read the border colour instead of repeating edge texels. The
-                        // previous values are restored afterwards. Without a rendering context
-                        // they fall back to Wrap and 0.
-                        SamplerAddressMode previousAddressUMode = SamplerAddressMode.Wrap;
-                        SamplerAddressMode previousAdressVMode = SamplerAddressMode.Wrap;
-                        int previousBorderColor = 0;
-
-                        if (this.m_rd.SupportGettingSamplerState())
+                        if (intensitySeries is IntensityGridSeries)
                         {
-                            previousAddressUMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
-                            previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
-                            previousBorderColor = m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
-                        }                        
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
-                        
-                        m_rd.DrawWithDrawData(gridSeries.m_discreteTriangles);
-                                
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, previousBorderColor);
-                        
-                        return;
+                            IntensityGridSeries igs = (IntensityGridSeries)intensitySeries;
+                            const TextureAddress defaultTextureAddress = TextureAddress.Wrap;
+                            TextureAddress t1 = defaultTextureAddress;
+                            TextureAddress t2 = defaultTextureAddress;
+                            int iBorderColor = 0;
+                            // Sampler state is read back only where the renderer supports it;
+                            // otherwise Wrap is assumed and restored after the draw.
+                            if (m_rd.SupportGettingSamplerState())
+                            {
+                                t1 = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressU);
+                                t2 = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressV);
+                                iBorderColor = m_rd.GetSamplerState(0, SamplerState.BorderColor);
+                            }
+                            
+                            // Border addressing with a fully transparent border color keeps texels
+                            // outside the pixel map from wrapping in from the opposite edge.
+                            // Sampler 0 is shared, so the previous addressing and border color are
+                            // put back right after the draw.
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Border);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Border);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, 0x00000000);
+                            m_rd.DrawWithDrawData(igs.m_ddPixelMap0);
+
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, t1);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, t2);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, iBorderColor);
+                        }
                     }
-                }
-                else
-                {
-                    // The indexed description is preferred. The plain triangle buffer of the
-                    // selected modification is used only when no description exists and that
-                    // modification has a buffer.
-                    if (intensitySeries.m_renderingDescriptionForVerticesAndIndices3D != null)
+                    else if (intensitySeries.m_vbStaticSurface0 != null)
                     {
-                        m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices3D, intensitySeries.m_trianglesForIntensityVerticesIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                        m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_vbStaticSurface0, intensitySeries.m_ibStaticSurface0, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_iVertexStrideSize);
                     }
                     else
                     {
-                        int selectedTriangleModifIndex = intensitySeries.GetSelectedTriangleModifIndex();
-                        if (intensitySeries.m_trianglesForIntensityVertices[selectedTriangleModifIndex].m_verticeComponents.Count > 0)
-                        {
-                            m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVertices[selectedTriangleModifIndex].m_verticeComponents[0]);
-                        }
+                        // Sweep page 0 keeps one draw-data list per active page. The index comes
+                        // from GetAndAddActivePageIndex, so calling this more than once per frame
+                        // may advance it.
+                        int iActivePageIndex = intensitySeries.GetAndAddActivePageIndex();
+                        if (0 < intensitySeries.m_ddIntensity0[iActivePageIndex].ListDrawData.Count)
+                            m_rd.DrawWithDrawData(intensitySeries.m_ddIntensity0[iActivePageIndex].ListDrawData[0]);
                     }
                 }
-            }
-            else
-            {
-                // The oversampled indexed draw reuses the 3D description with the oversampled
-                // index set.
-                if (intensitySeries.m_trianglesForIntensityVerticesOversampledIndices != null)
+                else if (intensitySeries.m_ibStaticSurfaceCross0 != null)
                 {
-                    m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices3D, intensitySeries.m_trianglesForIntensityVerticesOversampledIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                    // The cross-direction surface reuses the page 0 vertex buffer and swaps in
+                    // only the cross index buffer.
+                    m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_vbStaticSurface0, intensitySeries.m_ibStaticSurfaceCross0, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_iVertexStrideSize);
                 }
                 else
                 {
-                    int selectedTriangleModifIndex = intensitySeries.GetSelectedTriangleModifIndex();
-                    if (intensitySeries.m_trianglesForIntensityVerticesOversampled[selectedTriangleModifIndex].m_verticeComponents.Count > 0)
-                    {
-                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVerticesOversampled[selectedTriangleModifIndex].m_verticeComponents[0]);
-                    }
+                    int iActivePageIndex = intensitySeries.GetAndAddActivePageIndex();
+                    if (intensitySeries.m_ddIntensityCross0[iActivePageIndex].ListDrawData.Count > 0)
+                        m_rd.DrawWithDrawData(intensitySeries.m_ddIntensityCross0[iActivePageIndex].ListDrawData[0]);
                 }
             }
-        }
-        else if (iLayer == 1)
-        {
-            if (iResolution == 0)
+            else if (iLayer == 1)
             {
-                if (bPixelMeshGenerated)
+                if (iResolution == 0)
                 {
-                    if (intensitySeries is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)
+                    if (bPixelMeshGenerated)
                     {
-                        ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries gridSeries = ((ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityGridSeries)intensitySeries);
-
-                        SamplerAddressMode previousAddressUMode = SamplerAddressMode.Wrap;
-                        SamplerAddressMode previousAdressVMode = SamplerAddressMode.Wrap;
-                        int previousBorderColor = 0;
-
-                        if (this.m_rd.SupportGettingSamplerState())
+                        if (intensitySeries is IntensityGridSeries)
                         {
-                            previousAddressUMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
-                            previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
-                            previousBorderColor = m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
+                            IntensityGridSeries igs = (IntensityGridSeries)intensitySeries;
+                            const TextureAddress defaultTextureAddress = TextureAddress.Wrap;
+                            TextureAddress t1 = defaultTextureAddress;
+                            TextureAddress t2 = defaultTextureAddress;
+                            int iBorderColor = 0;
+                            if (m_rd.SupportGettingSamplerState())
+                            {
+                                t1 = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressU);
+                                t2 = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressV);
+                                iBorderColor = m_rd.GetSamplerState(0, SamplerState.BorderColor);
+                            }
+
+                            // Same save, set Border and restore sequence as for sweep page 0,
+                            // applied to the page 1 pixel map.
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Border);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Border);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, 0x00000000);
+                            m_rd.DrawWithDrawData(igs.m_ddPixelMap1);
+
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, t1);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, t2);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, iBorderColor);
                         }
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
-
-                        m_rd.DrawWithDrawData(gridSeries.m_discreteTriangles2D);
-
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
-                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, previousBorderColor);
-
-                        return;
                     }
-
-                }
-                else
-                {
-                    if (intensitySeries.m_renderingDescriptionForVerticesAndIndices2D != null)
+                    else if (intensitySeries.m_vbStaticSurface1 != null)
                     {
-                        m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices2D, intensitySeries.m_trianglesForIntensityVertices2DIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                        m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_vbStaticSurface1, intensitySeries.m_ibStaticSurface1, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_iVertexStrideSize);
                     }
                     else
                     {
-                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVertices2D);
+                        // Sweep page 1 keeps a single draw data per direction, with no active-page
+                        // list.
+                        m_rd.DrawWithDrawData(intensitySeries.m_ddIntensity1);
                     }
                 }
-            }
-            else
-            {
-                if (intensitySeries.m_trianglesForIntensityVertices2DOversampledIndices != null)
-                {                    
-                    m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices2D, intensitySeries.m_trianglesForIntensityVertices2DOversampledIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                else if (intensitySeries.m_ibStaticSurfaceCross1 != null)
+                {
+                    m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_vbStaticSurface1, intensitySeries.m_ibStaticSurfaceCross1, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_iVertexStrideSize);
                 }
                 else
                 {
-                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVertices2DOversampled);
+                    m_rd.DrawWithDrawData(intensitySeries.m_ddIntensityCross1);
                 }
             }
-        }
-    }    
+        }    
 
     /// <summary>
     /// Returns true when the series has at least one visible event marker. A null marker list

@@ -28,970 +28,1008 @@ namespace ElvaRo.WPF.ChartingMVVM
 		///////////////////////////////////////////////////////////////////
 		#region Private fields, methods, properties
 
+        // Body: 016's DoComposeLineSeriesDD (LightningChart.22.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.23.Uncalled.cs.
         private void amxye( PointLineSeriesBase series, int dataIndex, double xMin, double xMax, double position, int sweepPageCount, bool forceRefresh )
 		{
-            // Builds or shifts the line, point and error-bar geometry of a point-line series for
-            // one data index. ancsv is reset before ancxa so a value left from a previous call
-            // cannot skip this draw.
-            series.m_bCancelRendering = false;
-            series.ancxa(ref series.m_bCancelRendering);
-			if ( series.m_bCancelRendering )
-			{
-				return;
-			}
-			if ( m_rd == null )
-			{
-				return;
-			}
-
-			// A negative assigned axis index means unassigned; return quietly before the axis
-			// checks that would throw.
-			if ( series.m_iAssignXAxisIndex < 0 || series.m_iAssignYAxisIndex < 0 )
-			{
-				return;
-			}
-
-			if ( !series.ancws( m_viewXY ) )
-			{
-				series.SetSubNodeOwners( m_viewXY );
-			}
-
-			// A failed axis check throws instead of returning, unlike the null-axis cases below.
-			if ( !m_viewXY.CheckAndUpdateSeriesXAxis( series ) )
-			{
-				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77614), false );
-			}
-
-			AxisX axisX = series.m_axisX;
-
-			if ( axisX == null || series.m_iAssignXAxisIndex < 0 )
-			{
-				return;
-			}
-
-			if ( !m_viewXY.CheckAndUpdateSeriesYAxis( series ) )
-			{
-				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77676), false );
-			}
-
-			if ( series.m_axisY == null || series.m_iAssignYAxisIndex < 0 )
-			{
-				return;
-			}
-			// amyna is only set further down, when a line object comes back with a different
-			// render type than the objects already stored; clearing it here makes the free happen
-			// once.
-			if(series.amyna)
-			{
-				series.amyna = false;
-				series.FreeDrawData( false );
-			}
-
-			bool updateMain = false;
-			bool updateSecondary = false;
-			bool shiftRequired = false;
-			PointLineSeries pointLineSeries = null;
-            FreeformPointLineSeries freeformSeries = null;
-            bool errorBarsVisible = false;
-			if ( series is PointLineSeries )
-			{
-				pointLineSeries = series as PointLineSeries;
-				errorBarsVisible = pointLineSeries.m_errorBarSettings.m_bShowXError || pointLineSeries.m_errorBarSettings.m_bShowYError;
-			}
-            else if (series is FreeformPointLineSeries)
-            {
-                freeformSeries = series as FreeformPointLineSeries;
-                errorBarsVisible = freeformSeries.m_errorBarSettings.m_bShowXError || freeformSeries.m_errorBarSettings.m_bShowYError;
-
-            }
-
-            // A forced refresh only marks the primary data as changed, and only when anfhz is not
-            // negative.
-            if ( forceRefresh && dataIndex == 0 && axisX.mudcr >= 0 )
-			{
-				series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] = true;
-			}
-			if ( series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] )
-			{
-				if ( dataIndex == 0 )
-				{
-					updateMain = true;
-				}
-				else
-				{
-					updateSecondary = true;
-				}
-
-				// The changed flag is consumed here, so the next call rebuilds only if points
-				// change again.
-				series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] = false;
-			}
-
-			// Captures updateMain before the empty-geometry and xMax checks can set it, so the
-			// scroll branch below can tell real data changes from a plain shift.
-			bool dataChanged = updateMain;
-            if(axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
-            {
-                if(axisX.ScrollPosition != 0)
-                {
-                    m_rd.ChangeGeometryShader();
-                }
-            }
-            int lineIndex = series.anckg();
-
-			// && binds tighter than ||: a rebuild is forced when the line is visible with no line
-			// objects, or the points are visible with no point objects.
-			if ( series.m_bLineVisible && series.m_ddLineList0 != null && series.m_ddLineList0[ lineIndex ].amzoq.Count == 0
-				|| series.m_bPointsVisible && series.m_ddPointsList0 != null && series.m_ddPointsList0[ lineIndex ].amzoq.Count == 0 )
-			{
-				updateMain = true;
-			}
-
-            // Fires when xMax has moved since the last draw for the line, the points or, for
-            // PointLineSeries only, the error bars; the first term is line-visible AND xMax
-            // changed.
-            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1) && axisX.mudct)))
-            {
-                if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
-                {
-                    if (series.ancdi)
-                    {
-                        shiftRequired = true;
-                        updateMain = true;
-                        series.ancdi = false;
-                    }
-                    else
-                    {
-                        if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && series.m_bLineVisible)
-                            || (series.m_iPointsPreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && series.m_bPointsVisible))
-                        {
-                            // Remove old points
-                            if (!dataChanged)
-                            {
-                                shiftRequired = true;
-                                updateMain = true;
-                            }
+                        // The flag is reset before the event so that a value left over from an
+                        // earlier round cannot cancel this one. Only a handler that sets it during
+                        // this call skips rendering.
+                        series.m_bCancelRendering = false;
+                        series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
+                        if (series.m_bCancelRendering) {
+                                return;
                         }
-                    }
-                }
-            }
 
-
-            // The Y axis must be in the view's list in every layout; the layered layout then draws
-            // every series into slot 0.
-            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( series.m_axisY ) : -1;
-
-			if ( yAxisIndex < 0 )
-			{
-				return;
-			}
-			YAxesLayout yAxesLayout = YAxesLayout.Layered;
-			if ( m_viewXY.m_axisLayout != null )
-			{
-				yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-			}
-			if ( yAxesLayout == YAxesLayout.Layered )
-			{
-				yAxisIndex = 0;
-			}
-
-			float pixelOffset = 0;
-			double xValue = 0.0d;
-			// Saved before VisibleXMin is overwritten at the end of this method; the shift from
-			// the visible range below needs the old minimum.
-			double previousXMin = series.m_stat.VisibleXMin;
-
-			if ( errorBarsVisible )
-			{
-                // 0 keeps existing bars, 1 means the primary list is empty, 2 the secondary list.
-                int clearMode = 0;
-
-				pointLineSeries = series as PointLineSeries;
-                freeformSeries = series as FreeformPointLineSeries;
-
-				if ( ( dataIndex == 0 && updateMain ) || ( dataIndex == 1 && updateSecondary ) )
-				{
-					if ( pointLineSeries != null )
-					{
-                        xValue = pointLineSeries.ancrl;
-                        if (dataIndex == 0)
+                        // Without a rendering device no draw data can be made, so the series is
+                        // left untouched for a later round.
+                        if (null == m_rd) 
                         {
-                            if(pointLineSeries.ancgf.Count == 0)
-                            {
-                                clearMode = 1;
-                            }
+                                return;
                         }
-                        else if (pointLineSeries.m_ddLineList1.Count == 0)
+
+                        // A negative axis index means the series is not assigned to an axis. It is
+                        // skipped quietly, unlike the invalid-axis case below, which throws.
+                        if (series.m_iAssignXAxisIndex < 0 || series.m_iAssignYAxisIndex < 0) 
                         {
-                            clearMode = 2;
+                                return;
                         }
-					}
-                    else if(freeformSeries != null)
-                    {
-                        // Zero keeps the double.MinValue guard below from blocking freeform
-                        // series.
-                        xValue = 0;
-                        if (dataIndex == 0)
+                        // Restores the owner links first, because the axis checks below read them
+                        // through the series.
+                        if (!series.OwnerAndChartValidAndAxesNotNull(m_viewXY)) {
+                                series.SetSubNodeOwners(m_viewXY);
+                        }
+
+                        if (false == m_viewXY.CheckAndUpdateSeriesXAxis(series))
                         {
-                            if (freeformSeries.ancgf.Count == 0)
-                            {
-                                clearMode = 1;
-                            }
+                                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for line series when making draw data", false);
                         }
-                        else if (freeformSeries.m_ddLineList1.Count == 0)
+                        // The assignment may still leave the axis null, so both the reference and
+                        // the index are checked again.
+                        AxisX xAxis = series.m_axisX;
+                        if (null == xAxis || series.m_iAssignXAxisIndex < 0) {
+                                return;
+                        }
+
+                        if (false == m_viewXY.CheckAndUpdateSeriesYAxis(series))
                         {
-                            clearMode = 2;
+                                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for line series when making draw data.", false);
                         }
-                    }
-					// Recompute pixel positions
-					if ( axisX.mudct && xValue != double.MinValue )
-					{
-                        if (pointLineSeries != null)
+
+                        if (null == series.m_axisY || series.m_iAssignYAxisIndex < 0) {
+                                return;
+                        }
+						
+                        // A one-shot request, set when the renderer returned a different draw data
+                        // type than the stored one. The flag is cleared before freeing, so the
+                        // full rebuild happens only once.
+                        if (series.m_bForceDDCreationForAllData)
                         {
-                            // Pixel distance between the last stored xMax and the new one, e.g.
-                            // 320 and 300 give 20; the existing bars are moved by it before new
-                            // ones are added.
-                            float xOffset = axisX.mtyav(pointLineSeries.ancrn, false) - axisX.mtyav(xMax, false);
-                            // The list is copied before Clear so angdb still gets every piece;
-                            // afterwards the list holds only the single object it returns.
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), xOffset);
-                            pointLineSeries.ancgf.Clear();
-                            pointLineSeries.ancgf.Add(errorBars);
-
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), xOffset);
-                            pointLineSeries.ancgh.Clear();
-                            pointLineSeries.ancgh.Add(errorBarsHi);
+                                series.m_bForceDDCreationForAllData = false;
+                                series.FreeDrawData(false);
                         }
-                        else if (freeformSeries != null)
-                        {
-                            // Freeform series move error bars with a zero offset, and never store
-                            // ancrn, so they are not shifted with the scroll.
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), 0);
-                            freeformSeries.ancgf.Clear();
-                            freeformSeries.ancgf.Add(errorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), 0);
-                            freeformSeries.ancgh.Clear();
-                            freeformSeries.ancgh.Add(errorBarsHi);
+                        // bRedrawPrevData drives new draw data on page 0 and modifiedPage1 does
+                        // the same on page 1. createdErrBarDD also marks that stored line or point
+                        // data must be shifted or combined, not only the error bars.
+                        bool bRedrawPrevData = false;
+                        bool modifiedPage1 = false;
+                        bool createdErrBarDD = false;
+                        PointLineSeries lineseries = null;
+                        FreeformPointLineSeries freeformline = null;
+                        bool isSeriesErrorBarable = false;
+
+                        if (series is PointLineSeries) {
+                                lineseries = series as PointLineSeries;
+                                isSeriesErrorBarable = lineseries.m_errorBarSettings.m_bShowXError
+                                        || lineseries.m_errorBarSettings.m_bShowYError;
                         }
-					}
-					amxys( series, xMin, xMax, dataIndex, position, yAxisIndex, clearMode );
-				}
-				else
-				{
-					float errorBarOffset;
-
-					if ( series.m_bLineVisible )
-					{
-						// Without a data update the bars follow the line's last xMax when the line
-						// is shown, otherwise the points' last xMax.
-						xValue = series.ancte;
-						errorBarOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
-					}
-					else
-					{
-						xValue = series.m_dPointsPreviousUpdateLastPointX;
-						errorBarOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
-					}
-
-					if ( axisX.mudct && xValue != double.MinValue )
-					{
-                        if (pointLineSeries != null)
-                        {
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), errorBarOffset);
-                            pointLineSeries.ancgf.Clear();
-                            pointLineSeries.ancgf.Add(errorBars);
-
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), errorBarOffset);
-                            pointLineSeries.ancgh.Clear();
-                            pointLineSeries.ancgh.Add(errorBarsHi);
+                        else if (series is FreeformPointLineSeries) {
+                                freeformline = series as FreeformPointLineSeries;
+                                isSeriesErrorBarable = freeformline.m_errorBarSettings.m_bShowXError
+                                        || freeformline.m_errorBarSettings.m_bShowYError;
                         }
-                        else if (freeformSeries != null)
-                        {
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), errorBarOffset);
-                            freeformSeries.ancgf.Clear();
-                            freeformSeries.ancgf.Add(errorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), errorBarOffset);
-                            freeformSeries.ancgh.Clear();
-                            freeformSeries.ancgh.Add(errorBarsHi);
+                        // An overlapping scale break on page 0 with a valid visible range forces
+                        // page 0 to be rebuilt even when no points changed.
+                        if (forceRefresh &&
+                            0 == dataIndex &&
+                            0 <= xAxis.m_iVisibleRangeIndex0) {
+
+                                series.m_aHasPointsChangedSinceLastDrawdataUpdate[dataIndex] = true;
                         }
-					}
-				}
 
-                if(pointLineSeries != null)
-                {
-                    // Stored after the bars are built so the next call measures its offset from
-                    // this xMax.
-                    pointLineSeries.ancrn = xMax;
-                }
-			}
-			// Snapshot of anctg taken before any amxyr call here; it is written back before the
-			// later roundings so each starts from the same carried remainder.
-			float shiftRemainder = series.m_fScrollModeShiftError;
-
-			if ( series.m_bLineVisible )
-			{
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
-				bool shiftFromVisibleRange = false;
-
-				xValue = series.ancte;
-				float lastPixelX = series.ancdj;
-				int lastSegmentCount = series.m_iLinePreviousUpdateLastSampleIndex;
-
-				bool segmentsChanged = false;
-
-				// First point is the point to continue from when calling GetLineDataPoints
-				bool continueFromFirst = ( lastSegmentCount > 0 || series.m_iLinePreviousUpdateLastSampleIndex == -2 );
-
-				bool appendMode = series.IsDataBreakingEnabled();
-				bool trackIndices = series.HasUserDefinedColorShapingHandler() && series is FreeformPointLineSeries;
-
-				List<int[]> pointIndices = null;
-
-				if ( ( dataIndex == 0 && updateMain ) || ( dataIndex == 1 && updateSecondary ) )
-				{
-					int clearMode = 0;
-					if ( dataIndex == 0 )
-					{
-						if ( series.m_ddLineList0[ lineIndex ].amzoq.Count == 0 )
-						{
-							clearMode = 1;
-						}
-					}
-					else if ( series.m_ddLineList1.Count == 0 )
-					{
-						clearMode = 2;
-					}
-					List<PointFloat[]> lineSegments = series.GetLineCoordinates( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
-
-					// Update all
-					segmentsChanged = ( lastSegmentCount != series.m_iLinePreviousUpdateLastSampleIndex || series is FreeformPointLineSeries );
-					if ( segmentsChanged || ( appendMode && series.ancts ) )
-					{
-						if ( axisX.mudct && xValue != double.MinValue &&
-							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							pixelOffset = axisX.mtyav(xValue, false) - lastPixelX;
-
-							if ( series.m_bScrollModeShiftPixelRounding )
-							{
-								pixelOffset = amxyr( series, pixelOffset );
-							}
-						}
-
-					}
-					// Read before the loop because the last segment overwrites anctd below; the
-					// join needs the end of the previous draw.
-					float lastLineX = series.anctd;
-					if ( lineSegments != null && 0 < lineSegments.Count )
-					{
-						bool rebuildShortSegments = axisX.anfiy(dataIndex);
-						bool lineAdded = false;
-
-						for ( int i = 0; i < lineSegments.Count; i++ )
-						{
-							PointFloat[] points = lineSegments[ i ];
-
-							// A two-point segment is also rebuilt when anfiy is true for this data
-							// index, even with an unchanged segment count.
-							if ( ( segmentsChanged || ( rebuildShortSegments && points.Length == 2 ) ) )
-							{
-								// Delete old line
-								if ( dataIndex == 0 )
-								{
-									if ( series.m_ddLineList0 != null && 0 < series.m_ddLineList0.Count && 0 < series.m_ddLineList0[ lineIndex ].amzoq.Count )
-									{
-										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
-									}
-								}
-								else
-								{
-									if ( series.m_ddLineList1 != null && 0 < series.m_ddLineList1.Count )
-									{
-										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
-									}
-								}
-
-								if ( points != null && 1 < points.Length )
-								{
-									lineAdded = true;
-
-									// Join the first point to the end of the previous line
-									if ( i == 0 )
-									{
-										if ( dataIndex == 0 && series.m_ddLineList0 != null && 0 < series.m_ddLineList0.Count && 0 < series.m_ddLineList0[ lineIndex ].amzoq.Count
-											|| dataIndex == 1 && series.m_ddLineList1 != null && 0 < series.m_ddLineList1.Count )
-										{
-											float joinOffset = 0;
-											if ( axisX.mudct && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
-											{
-												joinOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
-												if ( series.m_bScrollModeShiftPixelRounding )
-												{
-													float unrounded = joinOffset + shiftRemainder;
-													// Rounds half away from zero, since the int cast
-													// truncates toward zero: 2.5 gives 3, -2.5 gives -3,
-													// 2.4 gives 2.
-													if ( unrounded >= 0 )
-													{
-														joinOffset = (int)( unrounded + 0.5f );
-													}
-													else
-													{
-														joinOffset = (int)( unrounded - 0.5f );
-													}
-												}
-											}
-											// Snaps the first point onto the end of the previous
-											// line when they are less than one pixel apart, so no
-											// gap appears between old and new geometry; skipped on
-											// forced refresh or when ancts is set.
-											if ( !series.ancts && !forceRefresh && Math.Abs( points[ 0 ].X - ( lastLineX + joinOffset ) ) < 1 )
-											{
-												points[ 0 ].X = lastLineX + joinOffset;
-											}
-										}
-									}
-									if ( i == lineSegments.Count - 1 )
-									{
-										// The end x of the last segment is kept so the next call
-										// can join its first point to it.
-										series.anctd = points[ points.Length - 1 ].X;
-									}
-
-                                    bool shiftedLinear = true;
-                                    bool xOffsetable = true;
-                                    int[] segmentIndices = null;
-                                    // pointIndices may hold fewer entries than there are segments;
-                                    // missing ones leave segmentIndices null.
-                                    if ( pointIndices != null && pointIndices.Count >= ( i + 1 ) )
-                                    {
-                                        segmentIndices = pointIndices[ i ];
-                                    }
-                                    int[] segmentMap = series.NotifyCustomColoringAndShaping( ref points, dataIndex, shiftedLinear, xOffsetable, ref segmentIndices );
-
-                                    bool simpleLine = true;
-                                    // A segment map from anctz switches lines wider than 1 to the
-                                    // non-simple path, where points and map go through the tasra
-                                    // conversions.
-                                    if ( segmentMap != null )
-                                    {
-                                        if ( series.m_lineStyle.m_dWidth > 1 )
-                                            simpleLine = false;
-                                        
-                                        series.anctq = segmentMap;
-                                        series.anctr = segmentIndices;
-                                    }
-
-                                    float lineWidth = (float)series.m_lineStyle.m_dWidth;
-                                    int lineColor = series.m_lineStyle.amyyw;
-                                    if ( series.IsHighlighted() )
-                                    {
-                                        if ( series.m_mouseHighlight == Highlight.Blink )
-                                        {
-                                            // m_iActiveEffectCount counts blink draws and grows on every
-                                            // highlighted redraw.
-                                            m_iActiveEffectCount++;
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( m_colorBlinkGradient, 50 ).ToArgb();
-                                            // Highlight widens the line by 2, e.g. width 1 draws
-                                            // as 3, and mixes the colour at 50 with the highlight
-                                            // colour.
-                                            lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
-                                            series.amyys = true;
-                                        }
-                                        else if ( series.m_mouseHighlight == Highlight.Simple )
-                                        {
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.SimpleHighlightGradient ), 50 ).ToArgb();
-                                            lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
-                                            series.amyys = true;
-                                        }
-                                        else
-                                        {
-                                            series.amyys = false;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        series.amyys = false;
-                                    }
-
-                                    tasjg renderType = tasjg.amvjg;
-
-                                    if ( dataIndex == 0 )
-                                    {
-                                        // Render type of the first stored primary object, or 0
-                                        // when there is none.
-                                        renderType = ( 0 < series.m_ddLineList0[ lineIndex ].amzoq.Count ? (tasjg)m_rd.GetDDType( series.m_ddLineList0[ lineIndex ].amzoq[ 0 ] ) : 0 );
-                                    }
-                                    else
-                                    {
-                                        if ( series.m_ddLineList1 != null && 0 < series.m_ddLineList1.Count )
-                                        {
-                                            renderType = m_rd.GetDDType( series.m_ddLineList1[ 0 ] );
-                                        }
-                                    }
-                                    // A non-zero existing render type that differs from the one
-                                    // angbd returns sets amyna, so the next call frees the draw
-                                    // data before rebuilding and one list never mixes render
-                                    // types.
-                                    if ( (int)m_rd.MakeLineDrawData( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.m_lineState, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
-                                    {
-                                        series.amyna = true;
-                                    }
-                                    if ( dataIndex == 0 )
-                                    {
-                                        series.m_ddLineList0[ lineIndex ].amzoo( series.ancsy );
-                                    }
-                                    else
-                                    {
-                                        series.m_ddLineList1.Add( series.ancsy );
-                                    }
-                                    // The slot is cleared once the object is stored, so the next
-                                    // segment starts empty.
-                                    series.ancsy = null;
-
+                        // The per-page change flag is consumed here, so each change causes exactly
+                        // one rebuild of that page.
+                        if (series.m_aHasPointsChangedSinceLastDrawdataUpdate[dataIndex]) {
+                                if (0 == dataIndex) {
+                                        bRedrawPrevData = true;
                                 }
-							}
-							else
-							{
-								// Preserve old
-								if ( axisX.mudct )
-								{
-									// Keeps the counters and last x at their values from entry,
-									// undoing what angof wrote, so an unchanged segment is shifted
-									// next time from the same reference.
-									series.ancdj = lastPixelX;
-									series.m_iLinePreviousUpdateLastSampleIndex = lastSegmentCount;
-									series.ancte = xValue;
-								}
-							}
-						}
-						// Nothing was drawn, so the state from entry is put back and
-						// segmentsChanged cleared; the shift block below then runs only if a shift
-						// was already required.
-						if ( !lineAdded && !series.ancts )
-						{
-							series.m_iLinePreviousUpdateLastSampleIndex = lastSegmentCount;
-							series.ancte = xValue;
-							series.ancdj = lastPixelX;
-							segmentsChanged = false;
-						}
-					}
-					else
-					{
-						if ( !series.ancts )
-						{
-							series.m_iLinePreviousUpdateLastSampleIndex = lastSegmentCount;
-							series.ancte = xValue;
-							series.ancdj = lastPixelX;
-							segmentsChanged = false;
-						}
-					}
-				}
-				else
-				{
-					if ( axisX.mudct )
-					{
-						// Compute offset based on internal Visible range
-						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							pixelOffset = axisX.mtyav(previousXMin, false) - axisX.mtyav(xMin, false);
+                                else {
+                                        modifiedPage1 = true;
+                                }
 
-							if ( series.m_bScrollModeShiftPixelRounding )
-							{
-								pixelOffset = amxyr( series, pixelOffset );
-							}
-						}
-						shiftRequired = true;
-						shiftFromVisibleRange = true;
-					}
-				}
+                                series.m_aHasPointsChangedSinceLastDrawdataUpdate[dataIndex] = false;
+                        }
+                        // Captured before the checks below can raise bRedrawPrevData. It tells
+                        // apart a redraw caused by new points from one caused by scrolling.
+                        bool isScrollingWithNewPointsInView = bRedrawPrevData;
+                        // Any non-zero scroll position in scrolling mode switches the device's
+                        // geometry shader before drawing.
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 != xAxis.ScrollPosition)
+                        {
+                                m_rd.ChangeGeometryShader();
+                        }
+                        int iActivePageIndex = series.GetActivePageIndex();
+                        // An empty list for the active page means there is nothing to shift, so
+                        // everything visible must be redrawn. The && operators bind tighter than
+                        // ||, so the line test and the points test are separate alternatives.
+                        if (series.m_bLineVisible &&
+                                null != series.m_ddLineList0 &&
+                                0 == series.m_ddLineList0[iActivePageIndex].ListDrawData.Count
+                                || series.m_bPointsVisible &&
+                                null != series.m_ddPointsList0 &&
+                                0 == series.m_ddPointsList0[iActivePageIndex].ListDrawData.Count) {
+                                bRedrawPrevData = true;
+                        }
+						
+                       // Runs only when the axis maximum moved since the previous round for a
+                       // visible line, visible points, or scrolling error bars that have
+                       // unprocessed samples.
+                       if (series.m_bLineVisible && xMax != series.m_dLineXAxisMaxPreviousRound ||
+                                series.m_bPointsVisible &&
+                                xMax != series.m_dPointsXAxisMaxPreviousRound ||
+                                (true == isSeriesErrorBarable && null != lineseries && xMax != lineseries.m_dEBXAxisMaxPreviousRound &&
+                                series.m_iLinePreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 &&
+                                xAxis.m_bScrollingNow))
+                       {
+                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                                {
+                                        // Points added without invalidating the chart always force
+                                        // a redraw plus a shift. The flag is consumed here.
+                                        if (series.m_bAddedPointsWithoutInvalidatingChart) 
+                                        {
+                                                createdErrBarDD = true;
+                                                bRedrawPrevData = true;
+                                                series.m_bAddedPointsWithoutInvalidatingChart = false;
+                                        }
+                                        else if (series.m_iLinePreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 &&
+                                                 series.m_bLineVisible ||
+                                                 series.m_iPointsPreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 &&
+                                                 series.m_bPointsVisible) 
+                                        {
+                                                // When new points already caused a redraw, it is not
+                                                // requested a second time. Otherwise a sample index
+                                                // behind the actual point count still needs new draw
+                                                // data.
+                                                if (false == isScrollingWithNewPointsInView) 
+                                                {
+                                                        createdErrBarDD = true;
+                                                        bRedrawPrevData = true;
+                                                }
+                                        }
+                                }
+                       }
+					
+                        // A y-axis not in the view's list makes drawing impossible, so the series
+                        // is skipped.
+                        int seriesYAxisIndex = null == m_viewXY.m_listYAxes ? -1 : m_viewXY.m_listYAxes.IndexOf(series.m_axisY);
+                        if (seriesYAxisIndex < 0) {
+                                return;
+                        }
+                        YAxesLayout yAxesLayout = YAxesLayout.Layered;
+                        if (null != m_viewXY.m_axisLayout)
+                                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+                        // In layered layout all y-axes share one drawing area, so index 0 is
+                        // passed on for every series.
+                        if (yAxesLayout == YAxesLayout.Layered)
+                                seriesYAxisIndex = 0;
 
-				if ( shiftRequired && axisX.mudct &&
-					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
-				{
-					// Replaces any earlier offset: the shift is measured between the xMax of the
-					// last line draw and the new xMax, e.g. pixels 320 and 300 give 20.
-					pixelOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
-					series.m_fScrollModeShiftError = shiftRemainder;
+                        // Handle the shifting for series
+                        float shiftSeries = 0;
+                        double iPrevUpdateLastSampleValueX = 0;
+                        // Read before the end of the method overwrites VisibleXMin with xMin.
+                        // It is used to work out how far the view scrolled since the last round.
+                        double previousVisibleXMin = series.m_stat.VisibleXMin;
+                        float scrollModeShiftErrorPixles;
+                        // Error bars are handled before line and points, and the code below reuses
+                        // lineseries and freeformline from here.
+                        if (true == isSeriesErrorBarable)
+                        {
+                                // 0 means the page already has error bar data. 1 or 2 means page 0
+                                // or page 1 respectively has none, so it must be built from
+                                // scratch.
+                                int badErrorbarPageIndex = 0;
 
-					if ( series.m_bScrollModeShiftPixelRounding )
-					{
-						pixelOffset = amxyr( series, pixelOffset );
-					}
+                                lineseries = series as PointLineSeries;
+                                freeformline = series as FreeformPointLineSeries;
 
-					series.ancdj += pixelOffset;
-					// With a single stored line object, its end x moves by the same offset so the
-					// next join still matches.
-					if ( series.m_ddLineList0[ lineIndex ].amzoq.Count == 1 )
-					{
-						series.anctd += pixelOffset;
-					}
-				}
-				if ( segmentsChanged || shiftRequired || ( appendMode && series.ancts ) )
-				{
-					if ( dataIndex == 0 )
-					{
-						global::ElvaRo.RenderingEngine.DrawData shiftedLine = null;
-						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							if ( shiftFromVisibleRange )
-							{
-								shiftedLine = m_rd.ShiftDataX(series.m_ddLineList0[lineIndex].amzoq, pixelOffset);
+                                if (((0 == dataIndex) && (bRedrawPrevData)) || ((1 == dataIndex) && (modifiedPage1)))
+                                {
+                                        if (null != lineseries) {
+                                                iPrevUpdateLastSampleValueX = lineseries.m_dEBPreviousUpdateLastPointX;
 
-								series.PutRightByDelta( lineIndex, pixelOffset );
-							}
-							else
-							{
-								// Thick lines of style amvim pass the data-breaking state on;
-								// every other line passes true.
-								if (series.m_lineStyle.m_lineState == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
-								{
-									shiftedLine = m_rd.CombineDrawData(series.m_ddLineList0[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
-								}
-								else
-								{		
-									shiftedLine = m_rd.CombineDrawData(series.m_ddLineList0[lineIndex].amzoq,
-									pixelOffset, true );
-								}
+                                                if ((0 == dataIndex) &&
+                                                    (0 == lineseries.m_ddErrorBarsX0.Count)) {
+                                                        badErrorbarPageIndex = 1;
+                                                }
+                                                else if ((1 == dataIndex) &&
+                                                         (0 == lineseries.m_ddErrorBarsX1.Count)) {
+                                                        badErrorbarPageIndex = 2;
+                                                }
+                                        }
+                                        else if (null != freeformline) {
+                                                // A freeform series keeps no previous last-point X
+                                                // for error bars, so 0 is used. The shift below is
+                                                // then also 0.
+                                                iPrevUpdateLastSampleValueX = 0;
 
-								series.PutRightByDelta( lineIndex, pixelOffset );
-							}
-							if ( shiftedLine != null )
-							{
-								series.m_ddLineList0[ lineIndex ].amzoo( shiftedLine );
-								shiftedLine = null;
-							}
-						}
-						else
-						{
+                                                if ((0 == dataIndex) &&
+                                                    (0 == freeformline.m_ddErrorBarsX0.Count)) {
+                                                        badErrorbarPageIndex = 1;
+                                                }
+                                                else if ((1 == dataIndex) &&
+                                                         (0 == freeformline.m_ddErrorBarsX1.Count)) {
+                                                        badErrorbarPageIndex = 2;
+                                                }
+                                        }
 
-							// Colour is updated only for solid lines while sweeping over more than
-							// one page.
-							bool updateLineColor = ( series.m_lineStyle.m_enumPattern == LinePattern.Solid && ( axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && sweepPageCount > 1 ) );
+                                        // Double.MinValue marks that no earlier update exists, so
+                                        // there is nothing to shift. Shifted data is merged into
+                                        // one DrawData that replaces the list. The list is copied
+                                        // first because it is cleared afterwards.
+                                        if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue)
+                                        {
+                                                if (null != lineseries) {
+                                                        // A pixel shift from the previous axis maximum to
+                                                        // the current one. For example, if the old max maps
+                                                        // to 500 px and the new one to 480 px, the shift is
+                                                        // 20 px.
+                                                        float fErrorBarShiftX = xAxis.ValueToCoordNonDPI(lineseries.m_dEBXAxisMaxPreviousRound) -
+                                                                                xAxis.ValueToCoordNonDPI(xMax);
+                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(lineseries.m_ddErrorBarsX0), fErrorBarShiftX);
+                                                        lineseries.m_ddErrorBarsX0.Clear();
+                                                        lineseries.m_ddErrorBarsX0.Add(ddResult);
+                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(lineseries.m_ddErrorBarsY0), fErrorBarShiftX);
+                                                        lineseries.m_ddErrorBarsY0.Clear();
+                                                        lineseries.m_ddErrorBarsY0.Add(ddResult);
+                                                }
+                                                else if (null != freeformline) {
+                                                        float fErrorBarShiftX = 0;
+                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsX0), fErrorBarShiftX);
+                                                        freeformline.m_ddErrorBarsX0.Clear();
+                                                        freeformline.m_ddErrorBarsX0.Add(ddResult);
+                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsY0), fErrorBarShiftX);
+                                                        freeformline.m_ddErrorBarsY0.Clear();
+                                                        freeformline.m_ddErrorBarsY0.Add(ddResult);
+                                                }
+                                        }
+                                        // Adds error bars for the new samples on top of the
+                                        // shifted old ones.
+                                        AddErrorBarsDrawData(series, xMin, xMax, dataIndex, position, seriesYAxisIndex,
+                                                             badErrorbarPageIndex);
+                                }
+                                else
+                                {
+                                        // With no redraw on this page, the error bars only follow
+                                        // the scroll. The shift comes from the line's previous
+                                        // maximum if the line is visible, otherwise from the
+                                        // points'.
+                                        float fErrorBarShiftX;
 
-							global::ElvaRo.RenderingEngine.DrawData firstLine = null;
-							if ( series.m_ddLineList0[ lineIndex ].amzoq.Count > 1 )
-							{
-								shiftedLine = m_rd.CombineDrawData(series.m_ddLineList0[lineIndex].amzoq, false, true);
-								series.m_ddLineList0[ lineIndex ].amzoq.Clear();
-								if ( shiftedLine != null )
-								{
-									series.m_ddLineList0[ lineIndex ].amzoo( shiftedLine );
-								}
-							}
-							if ( series.m_ddLineList0[ lineIndex ].amzoq.Count > 0 )
-							{
-								firstLine = series.m_ddLineList0[ lineIndex ].amzoq[ 0 ];
-							}
+                                        if (series.m_bLineVisible) {
+                                                iPrevUpdateLastSampleValueX = series.m_dLinePreviousUpdateLastPointX;
+                                                fErrorBarShiftX = xAxis.ValueToCoordNonDPI(series.m_dLineXAxisMaxPreviousRound) -
+                                                                  xAxis.ValueToCoordNonDPI(xMax);
+                                        }
+                                        else {
+                                                iPrevUpdateLastSampleValueX = series.m_dPointsPreviousUpdateLastPointX;
+                                                fErrorBarShiftX = xAxis.ValueToCoordNonDPI(
+                                                        series.m_dPointsXAxisMaxPreviousRound) -
+                                                                  xAxis.ValueToCoordNonDPI(xMax);
+                                        }
+                                        if (xAxis.m_bScrollingNow &&
+                                            iPrevUpdateLastSampleValueX != Double.MinValue) {
 
-							// Don't change color if terminal point
-							if ( updateLineColor && m_rd.IsDrawDataTooBigForVertexBuffer( firstLine ) )
-							{
-								updateLineColor = false;
-								if ( series.anctj != null )
-								{
-									m_rd.DisposeVertexBuffer(ref series.anctj);
-									series.anctj = null;
-								}
-							}
-							if ( updateLineColor && series.m_ddLineList0[ lineIndex ].amzoq.Count > 0 )
-							{
-								series.anctj = m_rd.StoreVertexBufferDataFromVertices(series.anctj, firstLine, true, out series.ancnf);
-							}
-						}
-					}
-					else
-					{
-						global::ElvaRo.RenderingEngine.DrawData shiftedSecondary = null;
+                                                if (null != lineseries)
+                                                {
+                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(lineseries.m_ddErrorBarsX0), fErrorBarShiftX);
+                                                        lineseries.m_ddErrorBarsX0.Clear();
+                                                        lineseries.m_ddErrorBarsX0.Add(ddResult);
+                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(lineseries.m_ddErrorBarsY0), fErrorBarShiftX);
+                                                        lineseries.m_ddErrorBarsY0.Clear();
+                                                        lineseries.m_ddErrorBarsY0.Add(ddResult);
+                                                }
+                                                else if (null != freeformline)
+                                                {
+                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsX0), fErrorBarShiftX);
+                                                        freeformline.m_ddErrorBarsX0.Clear();
+                                                        freeformline.m_ddErrorBarsX0.Add(ddResult);
+                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsY0), fErrorBarShiftX);
+                                                        freeformline.m_ddErrorBarsY0.Clear();
+                                                        freeformline.m_ddErrorBarsY0.Add(ddResult);
+                                                }
+                                        }
+                                }
 
-						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							shiftedSecondary = m_rd.CombineDrawData(series.m_ddLineList1, pixelOffset, true);
+                                // Stored only for PointLineSeries, because only its previous
+                                // maximum is read by the error-bar tests above.
+                                if (null != lineseries) {
+                                        lineseries.m_dEBXAxisMaxPreviousRound = xMax;
+                                }
+                        }
 
+                        // Carries the sub-pixel remainder from earlier rounds into this round's
+                        // coordinate conversion, so rounded shifts do not drift.
+                        scrollModeShiftErrorPixles = series.m_fScrollModeShiftError;
+                        if (series.m_bLineVisible)
+                        {
+                                // Frees leftover draw data from an earlier round before new data
+                                // is made into the same reference.
+                                DrawData.DisposeAndNull(ref series.m_ddLineNewData);
 
-						}
-						else
-						{
-							shiftedSecondary = m_rd.CombineDrawData(series.m_ddLineList1, false, true);
-						}
-						if ( shiftedSecondary != null )
-						{
-							series.m_ddLineList1.Add( shiftedSecondary );
-						}
-					}
-				}
+                                bool modified3 = false;
+                                iPrevUpdateLastSampleValueX = series.m_dLinePreviousUpdateLastPointX;
+                                float prevUpdateLastSampleX = series.m_fLinePreviousUpdateCoordX;
+                                int prevUpdateLastSampleIndex = series.m_iLinePreviousUpdateLastSampleIndex;
+                                bool modified2 = false;
+                                // Tells the renderer that only new data is appended, either when
+                                // an earlier sample index exists or when the sentinel value -2 is
+                                // present.
+                                bool provideLineDataNewDataOption =
+                                        prevUpdateLastSampleIndex > 0 ||
+                                        series.m_iLinePreviousUpdateLastSampleIndex == -2;
+                                bool isDataDetectionEnabled = series.IsDataBreakingEnabled();
+                                // Custom colours and shaping apply only to freeform series that
+                                // have a subscriber.
+                                bool useCustomColorsAndShaping =
+                                        series.IsCustomLinePointColorsAndShapingSubscribedTo() && series is FreeformPointLineSeries;
+                                List<Int32[]> customDataIndexesFromUser = null;
+                                if (0 == dataIndex && bRedrawPrevData ||
+                                    1 == dataIndex && modifiedPage1)
+                                {
+                                        // Same meaning as for error bars: 1 or 2 flags an empty
+                                        // page 0 or page 1 that needs full coordinates.
+                                        int badLinepageIndex = 0;
+                                        if (0 == dataIndex)
+                                        {
+                                                if (series.m_ddLineList0[iActivePageIndex].ListDrawData.Count == 0) {
+                                                        badLinepageIndex = 1;
+                                                }
+                                        }
+                                        else if (series.m_ddLineList1.Count == 0) {
+                                                badLinepageIndex = 2;
+                                        }
+                                        List<PointFloat[]> pointLists = series.LinePointsToCoords(
+                                                xMin,
+                                                xMax,
+                                                m_iClientSizeW,
+                                                m_viewXY.m_iMarginLeft,
+                                                m_viewXY.m_iMarginRight,
+                                                dataIndex,
+                                                position,
+                                                badLinepageIndex,
+                                                scrollModeShiftErrorPixles,
+                                                useCustomColorsAndShaping,
+                                                out customDataIndexesFromUser, true);
 
-				series.ancsy = null;
-				// Stored for the change test and offset computation on the next call.
-				series.ancsm = xMax;
+                                        // An unchanged last sample index means no new points were
+                                        // converted. A freeform series is always treated as
+                                        // changed.
+                                        modified2 = prevUpdateLastSampleIndex != series.m_iLinePreviousUpdateLastSampleIndex || series is FreeformPointLineSeries;
 
-			}
+                                        // The shift comes from how far the last processed sample's
+                                        // coordinate moved since it was stored.
+                                        if (modified2 || isDataDetectionEnabled && series.m_bAddedNaNPoints)
+                                        {
+                                                if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue
+                                                    && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                        shiftSeries = xAxis.ValueToCoordNonDPI(iPrevUpdateLastSampleValueX) - prevUpdateLastSampleX;
 
-			if ( series.m_bPointsVisible )
-			{
-				bool lotsOfPixels = false;
-				bool shiftPointsFromVisibleRange = false;
-				int lastPointCount = series.m_iPointsPreviousUpdateLastSampleIndex;
-				xValue = series.m_dPointsPreviousUpdateLastPointX;
-				float lastPointsX = series.anctf;
+                                                        if (series.m_bScrollModeShiftPixelRounding)
+                                                        {
+                                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                        }
+                                                }
+                                        }
 
-				bool rebuildPoints = false;
-				bool pointsShifted = false;
+                                        // The previous last coordinate lets the first new point be
+                                        // snapped onto the old end below, so no gap or overlap
+                                        // appears at the join.
+                                        float fprevPtCoordsX = series.m_fPreviousLastPointCoordX;
+                                        if (null != pointLists && 0 < pointLists.Count)
+                                        {
+                                                bool hasOverlappingBreaksOnPage = xAxis.HasOverlappingEnabledScaleBreaks(dataIndex);
+                                                bool usedSomelinePointList = false;
+                                                for (int i = 0; i < pointLists.Count; ++i) 
+                                                {
+                                                        PointFloat[] lp = pointLists[i];
+                                                        // Lists are skipped when nothing changed, except for
+                                                        // two-point lists on a page with overlapping scale
+                                                        // breaks. While scrolling, the previous-update state
+                                                        // is restored so the next round starts from the same
+                                                        // sample.
+                                                        if (!modified2 && (!hasOverlappingBreaksOnPage || 2 != lp.Length)) {
 
-				if ( ( dataIndex == 0 && updateMain ) || ( dataIndex == 1 && updateSecondary ) )
-				{
-					int clearMode = 0;
-					if ( dataIndex == 0 )
-					{
-						if ( series.m_ddPointsList0.Count == 0 )
-						{
-							clearMode = 1;
-						}
-					}
-					else if ( series.m_ddPointsList1.Count == 0 )
-					{
-						// Secondary points use clear mode 3, where lines and error bars use 2.
-						clearMode = 3;
-					}
-					PointFloat[] points = series.GetPointCoordinates( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, out var pointColors );
+                                                                if (xAxis.m_bScrollingNow) {
+                                                                        series.m_fLinePreviousUpdateCoordX = prevUpdateLastSampleX;
+                                                                        series.m_iLinePreviousUpdateLastSampleIndex = prevUpdateLastSampleIndex;
+                                                                        series.m_dLinePreviousUpdateLastPointX = iPrevUpdateLastSampleValueX;
+                                                                }
+                                                                continue;
+                                                        }
+                                                        if (0 == dataIndex) {
+                                                                if (null != series.m_ddLineList0 && 0 < series.m_ddLineList0.Count && 0 < series.m_ddLineList0[iActivePageIndex].ListDrawData.Count) {
+                                                                        DrawData.DisposeAndNull(ref series.m_ddLineNewData);
+                                                                }
+                                                        }
+                                                        else {
+                                                                if (null != series.m_ddLineList1 && 0 < series.m_ddLineList1.Count) {
+                                                                        DrawData.DisposeAndNull(ref series.m_ddLineNewData);
+                                                                }
+                                                        }
 
-					// Re-read after ancka, which may change it.
-					lineIndex = series.anckg();
+                                                        // A list needs at least two points to form a line.
+                                                        // Shorter lists add nothing.
+                                                        if (null != lp && 1 < lp.Length) {
+                                                                usedSomelinePointList = true;
+                                                                if (0 == i) {
+                                                                        bool isScrollingDataShifted = (0 == dataIndex &&
+                                                                                                       null != series.m_ddLineList0 &&
+                                                                                                       0 < series.m_ddLineList0.Count &&
+                                                                                                       0 < series.m_ddLineList0[iActivePageIndex].ListDrawData.Count) ||
+                                                                                                      (1 == dataIndex &&
+                                                                                                       null != series.m_ddLineList1 &&
+                                                                                                       0 < series.m_ddLineList1.Count);
 
-					rebuildPoints = !( series.m_iPointsPreviousUpdateLastSampleIndex == lastPointCount );
-					if ( series is FreeformPointLineSeries )
-						rebuildPoints = true;
+                                                                        // Only when old draw data exists is the join point
+                                                                        // adjusted to the shifted end of that data.
+                                                                        if (isScrollingDataShifted) {
+                                                                                float fDrawOpShift = 0;
 
-					// LotsOfPixels gets its own bitmap path only without scrolling; while
-					// scrolling it is drawn as pixel points.
-					if ( axisX.m_enumScrollMode == XAxisScrollMode.None )
-						lotsOfPixels = series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels;
+                                                                                if (xAxis.m_bScrollingNow &&
+                                                                                    xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
+                                                                                    iPrevUpdateLastSampleValueX != Double.MinValue) {
 
-					// Update all
-					if ( rebuildPoints )
-					{
-						// Points compute their own offset only when the line is hidden, since
-						// otherwise the line path already moved xValue.
-						if ( axisX.mudct && xValue != double.MinValue && !series.m_bLineVisible &&
-							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							pixelOffset = axisX.mtyav(xValue, false) - lastPointsX;
+                                                                                        fDrawOpShift = xAxis.ValueToCoordNonDPI(series.m_dLineXAxisMaxPreviousRound) -
+                                                                                                       xAxis.ValueToCoordNonDPI(xMax);
+                                                                                        // Rounds half away from zero after adding the stored
+                                                                                        // error. For example, -2.6 + 0.3 = -2.3, which
+                                                                                        // becomes (int)(-2.8) = -2, and 1.4 + 0.2 = 1.6,
+                                                                                        // which becomes 2.
+                                                                                        if (series.m_bScrollModeShiftPixelRounding) {
+                                                                                                float fShiftWithError = fDrawOpShift + scrollModeShiftErrorPixles;
+                                                                                                if (0 <= fShiftWithError) {
+                                                                                                        fDrawOpShift = (int)(fShiftWithError + 0.5f);
+                                                                                                }
+                                                                                                else {
+                                                                                                        fDrawOpShift = (int)(fShiftWithError - 0.5f);
+                                                                                                }
+                                                                                        }
+                                                                                }
 
-							if ( series.m_bScrollModeShiftPixelRounding )
-							{
-								pixelOffset = amxyr( series, pixelOffset );
-							}
-						}
+                                                                                // Snaps only when the mismatch is under one pixel.
+                                                                                // Larger gaps are real gaps, and NaN breaks or scale
+                                                                                // breaks must keep their own positions.
+                                                                                if (false == series.m_bAddedNaNPoints && !forceRefresh && Math.Abs(lp[0].X - (fprevPtCoordsX + fDrawOpShift)) < 1) {
+                                                                                        lp[0].X = fprevPtCoordsX + fDrawOpShift;
+                                                                                }
+                                                                        }
+                                                                }
+                                                                // Remembers where the last list ended, for the join
+                                                                // check in the next round.
+                                                                if (i == pointLists.Count - 1) {
+                                                                        series.m_fPreviousLastPointCoordX = lp[lp.Length - 1].X;
+                                                                }
 
-						PointColoringTarget colorizeArg = PointColoringTarget.Off;
+                                                                bool gradientColoringEnabled = true;
+                                                                bool miteringEnabled = true;
+                                                                Int32[] customDataIndexArray = null;
+                                                                if (customDataIndexesFromUser != null &&
+                                                                    customDataIndexesFromUser.Count >= i + 1) {
+                                                                        customDataIndexArray = customDataIndexesFromUser[i];
+                                                                }
+                                                                Int32[] customColorsArray = series.GetCustomLinePointColorsAndShaping(ref lp,
+                                                                        dataIndex,
+                                                                        gradientColoringEnabled,
+                                                                        miteringEnabled, ref customDataIndexArray);
 
-						if ( series is IPerPointColoredSeries)
-						{
-							colorizeArg = (series as IPerPointColoredSeries).PointColoringTaget;
-						}
+                                                                bool canSegmentate = true;
+                                                                if (null != customColorsArray)
+                                                                {
+                                                                        // Custom colours on lines wider than one pixel are
+                                                                        // drawn as separate segments, so each segment keeps
+                                                                        // its own colour.
+                                                                        if (series.m_lineStyle.m_dWidth > 1) {
+                                                                                canSegmentate = false;
+                                                                        }
+                                                                        series.m_aCustomColorsFromUser = customColorsArray;
+                                                                        series.m_aDataIndexesForColorsFromUser = customDataIndexArray;
+                                                                }
 
-						if ( points != null )
-						{
-							if ( series.m_pointStyle.m_enumShape == Shape.Bitmap )
-							{
-								// Update bitmap brush if changed
-								if ( series.m_pointStyle.m_iBitmapResourceIndex < 0 ||
-									m_rd.IsTextureDisposed( series.m_pointStyle.m_iBitmapResourceIndex ) )
-								{
-									series.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture( series.m_pointStyle.m_renderingBitmap,
-										series.m_pointStyle.m_iBitmapAlphaLevel );
-								}
-							}
+                                                                float lwidth = (float)series.m_lineStyle.m_dWidth;
+                                                                Int32 lcol = series.m_lineStyle.m_colorInt;
+                                                                // A highlighted line is blended halfway (50) toward
+                                                                // the highlight colour and drawn 2 px wider.
+                                                                // Blinking also counts as an active effect, so the
+                                                                // effect count goes up.
+                                                                if (series.IsHighlighted()) {
+                                                                        if (Highlight.Blink == series.m_mouseHighlight) {
+                                                                                m_iActiveEffectCount++;
+                                                                                lcol = series.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50).ToArgb();
+                                                                                lwidth = (float)(series.m_lineStyle.m_dWidth + 2);
+                                                                                series.m_bIsDrawnHighlighted = true;
+                                                                        }
+                                                                        else if (Highlight.Simple == series.m_mouseHighlight) {
+                                                                                lcol = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50).ToArgb();
+                                                                                lwidth = (float)(series.m_lineStyle.m_dWidth + 2);
+                                                                                series.m_bIsDrawnHighlighted = true;
+                                                                        }
+                                                                        else {
+                                                                                series.m_bIsDrawnHighlighted = false;
+                                                                        }
+                                                                }
+                                                                else {
+                                                                        series.m_bIsDrawnHighlighted = false;
+                                                                }
 
-							global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsz);
+                                                                // The type of the existing page data is passed so
+                                                                // new data matches it. If the renderer returns a
+                                                                // different type, the next round rebuilds all data.
+                                                                LineDrawDataType ddType = LineDrawDataType.Undefined;
 
-							bool pixelPoints = ( series.m_pointsOptimization == PointsRenderOptimization.Pixels ||
-								( series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels && axisX.m_enumScrollMode != XAxisScrollMode.None ) );
+                                                                if (0 == dataIndex) {
+                                                                        ddType = 0 < series.m_ddLineList0[iActivePageIndex].ListDrawData.Count ?
+                                                                                 m_rd.GetDDType(series.m_ddLineList0[iActivePageIndex].ListDrawData[0]) : LineDrawDataType.Undefined;
+                                                                }
+                                                                else if (null != series.m_ddLineList1 && 0 < series.m_ddLineList1.Count) {
+                                                                        ddType = m_rd.GetDDType(series.m_ddLineList1[0]);
+                                                                }
 
-							if ( series.IsHighlighted() )
-							{
-								ColorRD color = series.m_pointStyle.m_color1RD;
-								ColorRD gradientColor = series.m_pointStyle.m_color2RD;
-								ColorRD borderColor = series.m_pointStyle.m_color3RD;
-								series.amyys = true;
-								ColorRD highlightColor;
-								if ( series.m_mouseHighlight == Highlight.Blink )
-								{
-									m_iActiveEffectCount++;
-									highlightColor = m_colorBlinkGradient;
-								}
-								else
-								{
-									highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.SimpleHighlightGradient );
-								}
-								color = series.m_pointStyle.m_color1RD.CalculateGradient( highlightColor, 50 );
-								gradientColor = series.m_pointStyle.m_color2RD.CalculateGradient( highlightColor, 50 );
-								borderColor = series.m_pointStyle.m_color3RD.CalculateGradient( highlightColor, 50 );
+                                                                if (ddType != m_rd.MakeLineDrawData(ddType,
+                                                                                                    ref series.m_ddLineNewData,
+                                                                                                    canSegmentate ? lp.ToRenderingType() : Tools2D.SeparatePolylineSegmentCoordinates(lp.ToRenderingType()),
+                                                                                                    isDataDetectionEnabled,
+                                                                                                    lwidth,
+                                                                                                    (ElvaRo.RenderingDefinitions.LinePattern)series.m_lineStyle.m_enumPattern,
+                                                                                                    series.m_lineStyle.m_iPatternScale,
+                                                                                                    (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing,
+                                                                                                    lcol,
+                                                                                                    series.m_lineStyle.m_enumJointMitering,
+                                                                                                    !canSegmentate,
+                                                                                                    provideLineDataNewDataOption,
+                                                                                                    canSegmentate ? customColorsArray : Tools2D.SeparatePolylineSegmentColors(customColorsArray))) {
+                                                                        if (ddType != LineDrawDataType.Undefined) {
+                                                                                series.m_bForceDDCreationForAllData = true;
+                                                                        }
+                                                                }
+                                                                 
+                                                                // The new data is handed over to the page list, and
+                                                                // the reference is cleared so the later
+                                                                // DisposeAndNull does not free data that is now
+                                                                // owned by the list.
+                                                                if (0 == dataIndex) {
+                                                                        series.m_ddLineList0[iActivePageIndex].AddDrawData(series.m_ddLineNewData);
+                                                                }
+                                                                else {
+                                                                        series.m_ddLineList1.Add(series.m_ddLineNewData);
+                                                                }
+                                                                series.m_ddLineNewData = null;
+                                                        }
+                                                }
+                                                // If no list produced a line, the previous-update
+                                                // state is restored so those points are tried again
+                                                // in the next round. NaN additions are excluded,
+                                                // because their breaks were consumed.
+                                                if (!usedSomelinePointList && !series.m_bAddedNaNPoints) {
+                                                        //store coords for previous data point
+                                                        series.m_iLinePreviousUpdateLastSampleIndex = prevUpdateLastSampleIndex;
+                                                        series.m_dLinePreviousUpdateLastPointX = iPrevUpdateLastSampleValueX;
+                                                        series.m_fLinePreviousUpdateCoordX = prevUpdateLastSampleX;
+                                                        modified2 = false;
+                                                }
+                                        }
+                                        else if (!series.m_bAddedNaNPoints) {
+                                                //store coords for previous data point
+                                                series.m_iLinePreviousUpdateLastSampleIndex = prevUpdateLastSampleIndex;
+                                                series.m_dLinePreviousUpdateLastPointX = iPrevUpdateLastSampleValueX;
+                                                series.m_fLinePreviousUpdateCoordX = prevUpdateLastSampleX;
+                                                modified2 = false;
+                                        }
+                                }
+                                else {
+                                        // With no new line data while scrolling, only the stored
+                                        // data shifts, by the move of the visible minimum.
+                                        // modified3 selects a pure shift instead of a combine
+                                        // below.
+                                        if (xAxis.m_bScrollingNow) {
+                                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                        shiftSeries = xAxis.ValueToCoordNonDPI(previousVisibleXMin) -
+                                                                      xAxis.ValueToCoordNonDPI(xMin);
+                                                        if (series.m_bScrollModeShiftPixelRounding) {
+                                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                        }
+                                                }
 
-								if ( colorizeArg != PointColoringTarget.Off )
-								{
-									int highlightArgb = highlightColor.ToArgb();
-									// Above 100000 colours the blend runs in parallel; each index
-									// is written only by its own iteration.
-									if ( 100000 < pointColors.Length )
-									{
-										System.Threading.Tasks.Parallel.For( 0, pointColors.Length, tasei.amsvv, index => pointColors[ index ] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor( pointColors[ index ], highlightArgb, 50 ) );
-									}
-									else
-									{
-										for ( int i = 0; i < pointColors.Length; i++ )
-										{
-											pointColors[ i ] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor( pointColors[ i ], highlightArgb, 50 );
-										}
-									}
-								}
+                                                createdErrBarDD = true;
+                                                modified3 = true;
+                                        }
+                                }
 
-								taskg pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData( series.m_pointStyle );
-								pointStyle.amvpk = color.ToArgb();
-								pointStyle.amvpl = gradientColor.ToArgb();
-								pointStyle.amvpm = borderColor.ToArgb();
+                                // When a shift was requested, it is recomputed from the axis
+                                // maximum move. This overrides the earlier values, so all line
+                                // data shifts by the same amount as the error bars. The stored
+                                // coordinates move with it so that later join checks stay valid.
+                                if (createdErrBarDD && xAxis.m_bScrollingNow &&
+                                    xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
+                                    iPrevUpdateLastSampleValueX != Double.MinValue) {
+                                        shiftSeries = xAxis.ValueToCoordNonDPI(series.m_dLineXAxisMaxPreviousRound) -
+                                                      xAxis.ValueToCoordNonDPI(xMax);
+                                        series.m_fScrollModeShiftError = scrollModeShiftErrorPixles;
+                                        if (series.m_bScrollModeShiftPixelRounding) {
+                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                        }
+                                        series.m_fLinePreviousUpdateCoordX += shiftSeries;
+                                        // With a single stored block, the last-point coordinate
+                                        // belongs to it and must move with it.
+                                        if (series.m_ddLineList0[iActivePageIndex].ListDrawData.Count == 1) {
+                                                series.m_fPreviousLastPointCoordX += shiftSeries;
+                                        }
+                                }
+                                if ((modified2 || createdErrBarDD) || isDataDetectionEnabled && series.m_bAddedNaNPoints)
+                                {
+                                        if (0 == dataIndex) {
+                                                DrawData ddTemp = null;
+                                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                        // ShiftDataX only translates the data, while
+                                                        // CombineDrawData also merges the new block into the
+                                                        // old. The cursor data is moved by the same amount,
+                                                        // so tracking stays aligned.
+                                                        if (modified3) {
+                                                                ddTemp = m_rd.ShiftDataX(
+                                                                        series.m_ddLineList0[iActivePageIndex].ListDrawData,
+                                                                        shiftSeries);
+                                                                series.ShiftCursorData(iActivePageIndex, shiftSeries);
+                                                        }
+                                                        else {
+                                                                // Mitered lines wider than one pixel merge without
+                                                                // the option being forced on when data breaking is
+                                                                // enabled, so mitered joins are not made across
+                                                                // breaks.
+                                                                if (series.m_lineStyle.m_enumJointMitering ==
+                                                                    LineJointMitering.Mitered &&
+                                                                    series.m_lineStyle.m_dWidth > 1) {
 
-								m_rd.MakeShapeListDrawData(ref series.ancsz, points, pointStyle, !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+                                                                        ddTemp = m_rd.CombineDrawData(
+                                                                                series.m_ddLineList0[iActivePageIndex].ListDrawData,
+                                                                                shiftSeries,
+                                                                                !series.m_dataBreaking.m_bEnabled);
+                                                                }
+                                                                else {
+                                                                        ddTemp = m_rd.CombineDrawData(
+                                                                                series.m_ddLineList0[iActivePageIndex].ListDrawData,
+                                                                                shiftSeries,
+                                                                                true);
+                                                                }
+                                                                series.ShiftCursorData(iActivePageIndex, shiftSeries);
+                                                        }
 
-							}
-							else
-							{
-								series.amyys = false;
-								if ( lotsOfPixels )
-								{
-									RectangleRD bounds;
-									if ( dataIndex == 0 )
-									{
-										bounds = RectangleRD.Intersect( axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside );
-									}
-									else
-									{
-										bounds = RectangleRD.Intersect( axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside );
-									}
-									// Grows the area by one pixel each way, e.g. 400x300 becomes
-									// 401x301.
-									bounds.Width += 1;
-									bounds.Height += 1;
-									series.anctn = m_rd.CoordsToOnOffPixels( points, dataIndex, bounds );
+                                                        if (null != ddTemp) {
+                                                                series.m_ddLineList0[iActivePageIndex].AddDrawData(ddTemp);
+                                                                ddTemp = null;
+                                                        }
+                                                }
 
-									ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture( this, ref series.ancth );
-									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.m_color1RD, bounds );
-									// Bitmap width kept alongside the bitmap in ancth.
-									series.ancto = (int)bounds.Width;
-								}
-								else
-								{
-									m_rd.MakeShapeListDrawData(ref series.ancsz, points, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
-								}
-							}
-						}
-					}
-					else
-					{
-						if ( axisX.mudct )
-						{
-							series.anctf = lastPointsX;
-						}
-					}
-				}
-				else
-				{
-					if ( axisX.mudct )
-					{
-						// Compute offset based on internal Visible range
-						if ( !series.m_bLineVisible && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							pixelOffset = axisX.mtyav(series.m_stat.VisibleXMin, false) - axisX.mtyav(xMin, false);
-							// anctf moves by the unrounded offset; rounding is applied to
-							// pixelOffset only afterwards.
-							series.anctf += pixelOffset;
+                                                else {
+                                                        // A solid line in sweeping mode with more than one
+                                                        // page is also kept in a vertex buffer for page 0.
+                                                        bool usevbfoverdrawdata =
+                                                                (series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
+                                                                 (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping &&
+                                                                  sweepPageCount > 1));
 
-							if ( series.m_bScrollModeShiftPixelRounding )
-							{
-								pixelOffset = amxyr( series, pixelOffset );
-							}
-							pointsShifted = true;
-						}
-						shiftPointsFromVisibleRange = true;
-						shiftRequired = true;
-					}
-				}
+                                                        DrawData ddV = null;
+                                                        // Merges all blocks of the page into one, so the
+                                                        // vertex buffer can be built from a single DrawData.
+                                                        if (series.m_ddLineList0[iActivePageIndex].ListDrawData.Count > 1) {
+                                                                ddTemp = m_rd.CombineDrawData(
+                                                                        series.m_ddLineList0[iActivePageIndex].ListDrawData,
+                                                                        false,
+                                                                        true);
 
-				if ( shiftRequired && axisX.mudct && !series.m_bLineVisible &&
-					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-				{
-					pixelOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
-					if ( pointsShifted )
-					{
-						series.m_fScrollModeShiftError = shiftRemainder;
-					}
+                                                                series.m_ddLineList0[iActivePageIndex].ListDrawData.Clear();
+                                                                if (null != ddTemp) {
+                                                                        series.m_ddLineList0[iActivePageIndex].AddDrawData(
+                                                                                ddTemp);
+                                                                }
+                                                        }
+                                                        if (series.m_ddLineList0[iActivePageIndex].ListDrawData.Count > 0) {
+                                                                ddV = series.m_ddLineList0[iActivePageIndex].ListDrawData[0];
+                                                        }
 
-					// This offset is rounded whatever m_bScrollModeShiftPixelRounding holds.
-					pixelOffset = amxyr( series, pixelOffset );
-				}
-				// Point geometry is shifted only while ancth is negative; after the lots-of-pixels
-				// path stores a value there, this block is skipped.
-				if ( ( rebuildPoints || shiftRequired ) && 0 > series.ancth )
-				{
-					if ( dataIndex == 0 )
-					{
-						global::ElvaRo.RenderingEngine.DrawData shiftedPoints = null;
-						if ( series.ancsz != null )
-						{
-							// The newly built points object joins the list before the list is
-							// shifted, so it moves with the rest.
-							series.m_ddPointsList0[ lineIndex ].amzoo( series.ancsz );
-						}
-						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							if ( shiftPointsFromVisibleRange )
-							{
-								shiftedPoints = m_rd.ShiftDataX(series.m_ddPointsList0[lineIndex].amzoq, pixelOffset);
-							}
-							else
-							{
-								shiftedPoints = m_rd.CombineDrawData(series.m_ddPointsList0[lineIndex].amzoq, pixelOffset, true);
-							}
-						}
-						else
-						{
-							shiftedPoints = m_rd.CombineDrawData(series.m_ddPointsList0[lineIndex].amzoq, false, true);
-						}
-						if ( shiftedPoints != null )
-						{
-							series.m_ddPointsList0[ lineIndex ].amzoo( shiftedPoints );
-						}
-					}
-					else
-					{
-						if ( series.ancsz != null )
-						{
-							series.m_ddPointsList1.Add(series.ancsz);
-						}
-						global::ElvaRo.RenderingEngine.DrawData shiftedSecondaryPoints = null;
-						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
-						{
-							shiftedSecondaryPoints = m_rd.CombineDrawData(series.m_ddPointsList1, pixelOffset, true);
-						}
-						else
-						{
-							shiftedSecondaryPoints = m_rd.CombineDrawData(series.m_ddPointsList1, false, true);
-						}
-						if ( shiftedSecondaryPoints != null )
-						{
-							series.m_ddPointsList1.Add( shiftedSecondaryPoints );
-						}
-					}
-					series.ancsz = null;
-				}
-				series.ancsn = xMax;
-			}
-			// Updated last; any early return above leaves the previous minimum for the next
-			// offset.
-			series.m_stat.VisibleXMin = xMin;
-		}
+                                                        // Data too big for one vertex buffer falls back to
+                                                        // plain draw data, and any old buffer is released.
+                                                        if (usevbfoverdrawdata &&
+                                                            m_rd.IsDrawDataTooBigForVertexBuffer(ddV)) {
+                                                                usevbfoverdrawdata = false;
+                                                                if (series.m_vbPage0 != null) {
+                                                                        m_rd.DisposeVertexBuffer(ref series.m_vbPage0);
+                                                                        series.m_vbPage0 = null;
+                                                                }
+                                                        }
+
+                                                        if (usevbfoverdrawdata &&
+                                                            series.m_ddLineList0[iActivePageIndex].ListDrawData.Count > 0) {
+                                                                series.m_vbPage0 = m_rd.StoreVertexBufferDataFromVertices(
+                                                                        series.m_vbPage0,
+                                                                        ddV, true, out series.m_iVertexStrideSize);
+                                                        }
+                                                }
+                                        }
+                                        else {
+                                                DrawData ddTemp = null;
+                                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                        ddTemp = m_rd.CombineDrawData(series.m_ddLineList1, shiftSeries, true);
+                                                }
+                                                else {
+                                                        ddTemp = m_rd.CombineDrawData(series.m_ddLineList1, false, true);
+                                                }
+
+                                                if (null != ddTemp) {
+                                                        series.m_ddLineList1.Add(ddTemp);
+                                                }
+                                        }
+                                }
+                                series.m_ddLineNewData = null;
+                                series.m_dLineXAxisMaxPreviousRound = xMax;
+                        }
+
+                        // Points follow the same pattern as the line. When the line is visible,
+                        // its shift is used and no point-only shift is computed.
+                        if (series.m_bPointsVisible) {
+                                bool shiftData = false;
+                                bool optimize = false;
+                                int prevUpdateLastSampleIndex = series.m_iPointsPreviousUpdateLastSampleIndex;
+                                iPrevUpdateLastSampleValueX = series.m_dPointsPreviousUpdateLastPointX;
+                                float prevUpdateLastSampleX = series.m_fPointsPreviousUpdateCoordX;
+                                bool modified2 = false;
+                                bool useShift = false;
+                                if (0 == dataIndex && bRedrawPrevData || 1 == dataIndex && modifiedPage1) {
+                                        // 1 and 3 tell PointsToCoords that page 0 or page 1 has no
+                                        // point data yet.
+                                        int test = 0;
+                                        if (0 == dataIndex) {
+                                                if (0 == series.m_ddPointsList0.Count)
+                                                        test = 1;
+                                        }
+                                        else {
+                                                if (0 == series.m_ddPointsList1.Count)
+                                                        test = 3;
+                                        }
+                                        Int32[] colors;
+                                        PointFloat[] points = series.PointsToCoords(
+                                                xMin,
+                                                xMax,
+                                                m_iClientSizeW,
+                                                m_viewXY.m_iMarginLeft,
+                                                m_viewXY.m_iMarginRight,
+                                                dataIndex,
+                                                position,
+                                                test,
+                                                scrollModeShiftErrorPixles, out colors);
+                                        // Read again because the coordinate conversion may have
+                                        // changed the active page.
+                                        iActivePageIndex = series.GetActivePageIndex();
+                                        modified2 = !(series.m_iPointsPreviousUpdateLastSampleIndex == prevUpdateLastSampleIndex);
+                                        if (series is FreeformPointLineSeries)
+                                                modified2 = true;
+
+                                        // The pixel texture for dense points is used only when the
+                                        // x-axis does not scroll. Otherwise points are drawn as
+                                        // shapes.
+                                        if (XAxisScrollMode.None == xAxis.m_enumScrollMode) {
+                                                optimize = (series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels);
+                                        }
+                                        if (modified2) {
+                                                if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue &&
+                                                    !series.m_bLineVisible &&
+                                                    xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+
+                                                        shiftSeries = xAxis.ValueToCoordNonDPI(iPrevUpdateLastSampleValueX) -
+                                                                      prevUpdateLastSampleX;
+                                                        if (series.m_bScrollModeShiftPixelRounding) {
+                                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                        }
+                                                }
+                                                PointColoringTarget p = PointColoringTarget.Off;
+                                                if (series is IPerPointColoredSeries) {
+                                                        p = (series as IPerPointColoredSeries).PointColoringTaget;
+                                                }
+
+                                                if (null != points) {
+                                                        if (Shape.Bitmap == series.m_pointStyle.m_enumShape) {
+                                                                // A bitmap shape needs a live texture. A negative
+                                                                // handle or a disposed one is recreated from the
+                                                                // bitmap data.
+                                                                if (series.m_pointStyle.m_texture < 0 ||
+                                                                    m_rd.IsTextureDisposed(series.m_pointStyle.m_texture)) {
+                                                                        series.m_pointStyle.m_texture = m_rd.CreateTexture
+                                                                                (series.m_pointStyle.m_bitmapData,
+                                                                                series.m_pointStyle.m_iBitmapAlphaLevel);
+
+                                                                }
+                                                        }
+                                                        DrawData.DisposeAndNull(ref series.m_ddPoints);
+                                                        // Invisible points are omitted for Pixels, and for
+                                                        // LotsOfPixels while scrolling, where the texture
+                                                        // path is not used.
+                                                        bool omitInvisible = (series.m_pointsOptimization == PointsRenderOptimization.Pixels) ||
+                                                                             ((series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels) &&
+                                                                              (xAxis.m_enumScrollMode != XAxisScrollMode.None));
+
+                                                        if (series.IsHighlighted()) {
+                                                                //apply gardient
+                                                                ColorRD point1Color = series.m_pointStyle.m_color1;
+                                                                ColorRD point2Color = series.m_pointStyle.m_color2;
+                                                                ColorRD point3Color = series.m_pointStyle.m_color3;
+                                                                series.m_bIsDrawnHighlighted = true;
+                                                                ColorRD gradColor;
+                                                                if (series.m_mouseHighlight == Highlight.Blink) {
+                                                                        m_iActiveEffectCount++;
+                                                                        gradColor = m_colorBlinkGradient;
+                                                                }
+                                                                else {
+                                                                        gradColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                                                                }
+                                                                point1Color = series.m_pointStyle.m_color1.CalculateGradient(gradColor, 50);
+                                                                point2Color = series.m_pointStyle.m_color2.CalculateGradient(gradColor, 50);
+                                                                point3Color = series.m_pointStyle.m_color3.CalculateGradient(gradColor, 50);
+
+                                                                if (p != PointColoringTarget.Off) {
+                                                                        Int32 c1 = gradColor.ToArgb();
+                                                                        // Above 100000 colours the blending runs in
+                                                                        // parallel. Each index is written only by its own
+                                                                        // iteration, so the loop bodies do not conflict.
+                                                                        if (colors.Length > 100000)
+                                                                        {
+                                                                            Parallel.For(0, colors.Length, SM.DefaultParallelOptions, i => {
+                                                                                colors[i] = InternalExtensions.CalculateGradientColor(colors[i], c1, 50);
+                                                                            });
+                                                                        }
+                                                                        else
+                                                                        {
+                                                                            for (int i = 0; i < colors.Length; ++i)
+                                                                            {
+                                                                                colors[i] = InternalExtensions.CalculateGradientColor(colors[i], c1, 50);
+                                                                            }
+                                                                        }
+                                                                }
+
+                                                                PointShapeData ps = series.m_pointStyle.ToPointShapeData();
+                                                                ps.color1 = point1Color.ToArgb();
+                                                                ps.color2 = point2Color.ToArgb();
+                                                                ps.color3 = point3Color.ToArgb();
+                                                                m_rd.MakeShapeListDrawData(
+                                                                        ref series.m_ddPoints,
+                                                                        points.ToRenderingType(),
+                                                                        ps,
+                                                                        !series.m_bUserInteraction,
+                                                                        omitInvisible,
+                                                                        colors, p);
+                                                        }
+                                                        else {
+                                                                series.m_bIsDrawnHighlighted = false;
+                                                                if (optimize) {
+                                                                        RectangleRD rcClip;
+                                                                        if (0 == dataIndex) {
+                                                                                rcClip = RectangleRD.Intersect(
+                                                                                        xAxis.m_rectClipSweepPage0,
+                                                                                        m_viewXY.m_drawRoundGraphRectInside);
+                                                                        }
+                                                                        else {
+                                                                                rcClip = RectangleRD.Intersect(
+                                                                                        xAxis.m_rectClipSweepPage1,
+                                                                                        m_viewXY.m_drawRoundGraphRectInside);
+                                                                        }
+                                                                        // One pixel is added in each direction so points on
+                                                                        // the right and bottom edges fall inside the
+                                                                        // texture. The width then also serves as the pitch
+                                                                        // of the pixel surface.
+                                                                        rcClip.Width += 1;
+                                                                        rcClip.Height += 1;
+                                                                        series.m_aTexturePointPixels = m_rd.CoordsToOnOffPixels(
+                                                                                points.ToRenderingType(), dataIndex, rcClip);
+                                                                        InternalExtensions.DisposeTexture(this, ref series.m_texturePointsPixels);
+                                                                        series.m_texturePointsPixels = m_rd.CreateTexture(
+                                                                                series.m_aTexturePointPixels,
+                                                                                series.m_pointStyle.m_color1,
+                                                                                rcClip);
+                                                                        series.m_iPitchInTexturePointPixelSurface = (int)rcClip.Width;
+                                                                }
+                                                                else {
+                                                                        m_rd.MakeShapeListDrawData(
+                                                                                ref series.m_ddPoints,
+                                                                                points.ToRenderingType(),
+                                                                                series.m_pointStyle.ToPointShapeData(),
+                                                                                !series.m_bUserInteraction,
+                                                                                omitInvisible,
+                                                                                colors, p);
+                                                                }
+                                                        }
+                                                }
+                                        }
+                                        else if (xAxis.m_bScrollingNow) {
+                                                // When nothing changed while scrolling, the
+                                                // coordinate of the earlier point is kept for the
+                                                // next round.
+                                                series.m_fPointsPreviousUpdateCoordX = prevUpdateLastSampleX;
+                                        }
+                                }
+                                else if (xAxis.m_bScrollingNow) {
+                                        // When no point data was built, the points shift only if
+                                        // there is no visible line. Otherwise the line's shift
+                                        // value is reused.
+                                        if (!series.m_bLineVisible && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                shiftSeries = xAxis.ValueToCoordNonDPI(series.m_stat.VisibleXMin) -
+                                                              xAxis.ValueToCoordNonDPI(xMin);
+                                                series.m_fPointsPreviousUpdateCoordX += shiftSeries;
+                                                if (series.m_bScrollModeShiftPixelRounding) {
+                                                        shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                }
+                                                useShift = true;
+                                        }
+                                        shiftData = true;
+                                        createdErrBarDD = true;
+                                }
+
+                                // The final point shift always comes from the axis maximum move
+                                // and is always rounded to whole pixels, unlike the line, where
+                                // rounding is optional.
+                                if (createdErrBarDD && xAxis.m_bScrollingNow &&
+                                    !series.m_bLineVisible &&
+                                    xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                        shiftSeries = xAxis.ValueToCoordNonDPI(series.m_dPointsXAxisMaxPreviousRound) -
+                                                      xAxis.ValueToCoordNonDPI(xMax);
+                                        if (useShift) {
+                                                series.m_fScrollModeShiftError = scrollModeShiftErrorPixles;
+                                        }
+                                        shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                }
+                                // Runs only when no point texture exists (a negative handle).
+                                // Texture-drawn points keep no draw data lists.
+                                if ((modified2 || createdErrBarDD) && 0 > series.m_texturePointsPixels) {
+                                        if (0 == dataIndex) {
+                                                DrawData ddTemp = null;
+                                                if (null != series.m_ddPoints) {
+                                                        series.m_ddPointsList0[iActivePageIndex].AddDrawData(series.m_ddPoints);
+                                                }
+                                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                        if (shiftData) {
+                                                                ddTemp = m_rd.ShiftDataX(
+                                                                        series.m_ddPointsList0[iActivePageIndex].ListDrawData,
+                                                                        shiftSeries);
+                                                        }
+                                                        else {
+                                                                ddTemp = m_rd.CombineDrawData(
+                                                                        series.m_ddPointsList0[iActivePageIndex].ListDrawData,
+                                                                        shiftSeries, true);
+                                                        }
+                                                }
+                                                else {
+                                                        ddTemp = m_rd.CombineDrawData(
+                                                                series.m_ddPointsList0[iActivePageIndex].ListDrawData,
+                                                                false, true);
+                                                }
+                                                if (null != ddTemp) {
+                                                        series.m_ddPointsList0[iActivePageIndex].AddDrawData(ddTemp);
+                                                }
+                                        }
+                                        else { //Page 1
+                                                if (null != series.m_ddPoints) {
+                                                        series.m_ddPointsList1.Add(series.m_ddPoints);
+                                                }
+                                                DrawData ddTemp;
+                                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                                                               ddTemp = m_rd.CombineDrawData(series.m_ddPointsList1, shiftSeries, true);
+                                                        }
+                                                else {
+                                                        ddTemp = m_rd.CombineDrawData(series.m_ddPointsList1, false, true);
+                                                }
+
+                                                if (null != ddTemp) {
+                                                        series.m_ddPointsList1.Add(ddTemp);
+                                                }
+                                        }
+                                        series.m_ddPoints = null;
+                                }
+                                // Stored every round, so the next round's maximum comparison and
+                                // shift amount are measured from this round.
+                                series.m_dPointsXAxisMaxPreviousRound = xMax;
+                        }
+
+                        // Written last. The shifts earlier in this round read the previous value.
+                        series.m_stat.VisibleXMin = xMin;
+                }
 
 		/// <summary>
 		/// Draws a stock series only when it is visible, has ancya not zero and belongs to the

@@ -34,704 +34,783 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// set appends to the low/high lists. At the end, the scroll step used at paint time is
         /// published.
         /// </summary>
+        // Body: 016's DoComposeHighLowSeriesDD (LanneRenClass.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.24.Uncalled.cs.
         private void mDrawSeriesHighLowMinMax(ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase series,
             int iDataSet, double dXMin, double dXMax, double dScale, int iIndex)
         {
-            if (!series.mKillAxisEventConnections(m_viewXY))
-                series.mSetAxisEventConnections(m_viewXY);
+			// could be that series is not yet appended to chart. Normally
+			// we should not come here without owner, though.
+			if (!series.OwnerAndChartValidAndAxesNotNull(m_viewXY))
+			{
+				// Attach the owner first, because the axis checks below need the series to belong
+				// to this view.
+				series.SetSubNodeOwners(m_viewXY);
+			}
 
-            // Get axes objects.
-            if (!m_viewXY.mCheckXAxisId((SeriesBaseXY)series))
-                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Keys.EXCEPTION_INVALID_X_AXIS_INDEX_ASSIGNED_TO_SERIES, false);
-            if (!m_viewXY.mCheckYAxisId((SeriesBaseXY)series))
-                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Keys.EXCEPTION_INVALID_Y_AXIS_INDEX_ASSIGNED_TO_SERIES, false);
-            // -1 when there is no Y axis list or the series' axis is not in it.
-            int yAxisIndex = null != m_viewXY.m_listYAxes ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
-            YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
-            if (null != m_viewXY.m_axisLayout)
-            {
-                enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-            }
-            // In the layered layout every series uses slot 0, so an axis missing from the list
-            // still draws. Other layouts return on -1.
-            if (enumYAxesLayout == YAxesLayout.Layered)
-                yAxisIndex = 0;
-            if (yAxisIndex < 0)
-                return;
+			if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
+			{
+				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for highlow series in when making draw data.", false);
+			}
+			if (!m_viewXY.CheckAndUpdateSeriesYAxis(series))
+			{
+				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for highlow series in when making draw data.", false);
+			}
 
-            // A missing X axis is resolved from m_iAssignXAxisIndex when that index is below the
-            // axis count. It is written back to the series, so later calls skip the lookup.
-            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = series.m_axisX;
+			// some precalculated cache values
+			int iAxisYIndex = -1;
+			if (m_viewXY.m_listYAxes != null)
+				iAxisYIndex = m_viewXY.m_listYAxes.IndexOf(series.m_axisY);
 
-            if (null == axisX)
-            {
-                if (series.m_iAssignXAxisIndex < ((null != m_viewXY.m_listXAxes) ? m_viewXY.m_listXAxes.Count : 0))
-                    axisX = series.m_axisX = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
-            }
-            // Returning here, like the earlier returns, leaves mScrollStepOnPaint,
-            // m_fScrollingStepCurrent and m_stat.VisibleXMin as the previous call left them.
-            if (null == axisX || null == series.m_axisY)
-                return;
+			// In the layered layout every Y axis shares the same stack slot, so its index is
+			// forced to 0. A series still draws then, even if its axis is not in the list.
+			YAxesLayout enumCurrentLayout = YAxesLayout.Layered;			
 
-            // Reset first because the flag is passed by ref. When the check sets it, this method
-            // builds nothing for the series.
-            series.m_bIsGradientShadingWithMinMaxValueData = false;
-            series.mCheckGradientShadingWithMinMaxValueData(ref series.m_bIsGradientShadingWithMinMaxValueData);
-            if (series.m_bIsGradientShadingWithMinMaxValueData)
-                return;
+			if (m_viewXY.m_axisLayout != null)
+			{
+				enumCurrentLayout = m_viewXY.m_axisLayout.m_YAxesLayout;		
+			}
 
-            bool bMustRedrawAll = false;
-            bool bMustRedrawLowHigh = false;
-            bool bMustSortPoints = false;
-            // series.m_xAxis and axisX refer to the same axis at this point.
-            bool bReversedValueAxis = series.m_axisX.m_bReversed;
+			if (enumCurrentLayout == YAxesLayout.Layered)
+			{
+				iAxisYIndex = 0;
+			}
 
-            // While the X axis scrolls with point values and a non-negative scrolling group, data
-            // set 0 is marked changed on every call. This forces a rebuild each frame.
-            if (axisX.IsScrolling(iDataSet) && axisX.m_listPointsValue != null && 0 < axisX.m_listPointsValue.Count && 0 == iDataSet && 0 <= axisX.m_dScrollingGroupIndex)
-            {
-                series.m_aHasPointsChangedSinceLastDrawdataUpdate[iDataSet] = true;
-            }
+			// In a non-layered layout, an axis that is not in the view's Y axis list gives -1, and
+			// the series is skipped.
+			if (iAxisYIndex < 0)
+				return;
 
-            // Changed data on set 0 rebuilds everything. Other sets rebuild only the low/high
-            // lists.
-            if (series.m_aHasPointsChangedSinceLastDrawdataUpdate[iDataSet])
-            {
-                if (iDataSet == 0)
-                    bMustRedrawAll = true;
-                else
-                    bMustRedrawLowHigh = true;
-            }
+			// Antialiasing values cached for the high and low lines; the low style may be null.
+			bool		bAALine1				= series.m_bAntialias;
+			LineAntialias enumAALine2			= series.m_lineStyle.m_enumAntiAliasing;
 
-            // Both conditions need a scrolling X axis, because && binds tighter than ||. The first
-            // fires while m_iIndexA has not reached the last point. The second fires when the
-            // visible maximum moved since the last draw. Either one forces a full rebuild with
-            // sorting.
-            if (series.m_iIndexA < series.m_iActualPointCount - 1 && axisX.m_bScrolling || series.m_dXMaxPrev != dXMax && axisX.m_bScrolling)
-            {
-                bMustRedrawAll = true;
-                bMustSortPoints = true;
-            }
+			LineAntialias enumAALine3 = default(LineAntialias);
+			if (series.m_lineStyleLow != null)
+				enumAALine3 = series.m_lineStyleLow.m_enumAntiAliasing;
 
-            float fAxisScrollStep = 0f;
-            bool bMustDoScrollingWithoutSelectedPoints = false;
-            float fExtensionTrace = series.m_fExtensionTrace;
-            bool bScrollStepComputed = false;
 
-            if (bMustRedrawAll || bMustRedrawLowHigh)
-            {
-                // Every per-index cache below is indexed by this value, so those lists must hold
-                // at least ixAssignedIndex + 1 entries.
-                int ixAssignedIndex = series.GetAssignedYAxisSingleValueIndex();
+			AxisX			axisx	= series.m_axisX;
+			AxisY			axisy	= series.m_axisY;
 
-                int iSubGroupYAxisIndex = 1;
-                if (iDataSet == 0)
-                {
-                    if (series.mDrawDataAll[ixAssignedIndex].m_listPoints.Count == 0 && !series.m_bContinuousOverScaleBreak)
-                        iSubGroupYAxisIndex = 1;
-                }
-                else if (iDataSet == 1 && series.mDrawDataAll2.Count == 0)
-                    iSubGroupYAxisIndex = 2;
+			if (axisx == null)
+			{
+				// Assign the X axis from the stored index only when that index is in range;
+				// otherwise the series is not drawn.
+				if (series.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
+				{
+					axisx = series.m_axisX = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
+				}
+			}
+			if (axisx == null || axisy == null)
+				return;
 
-                // The compute call below can move m_dXShiftPrev, m_fXOffset and m_iIndexA. These
-                // snapshots let the code detect a shifted window afterwards and put the offset
-                // back when nothing is rebuilt.
-                double dXShiftPrev = series.m_dXShiftPrev;
-                float fPrevXOffset = series.m_fXOffset;
-                int iIndexAPrev = series.m_iIndexA;
-                bool bAxisScrollingChanged = false;
 
-                List<ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase.DataVariablesHighLow> listDataPointsScreenCoordsSimple = series.mComputeHighLowMinMaxRenderingPoints_Simple(
-                    dXMin, dXMax,
-                    m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight,
-                    iDataSet, dScale,
-                    iSubGroupYAxisIndex, fExtensionTrace);
+			// Reset the flag before raising the event, so a cancel from an earlier frame does not
+			// carry over. A handler that sets it to true skips this series for this frame.
+			series.m_bCancelRendering = false;
+			series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
+			if (series.m_bCancelRendering)
+				return;
 
-                // A moved first index means the visible window shifted, which forces regeneration
-                // below.
-                bAxisScrollingChanged = !(iIndexAPrev == series.m_iIndexA);
+			bool		bNoRecalcPossible		= false;
+			bool		bInverseY				= false;
+			bool		bScrollRecalcNeeded		= false;
+						
+			bool		bInverseX				= series.m_axisX.m_bReversed;
 
-                bool bRequiresTraceWidth1Fix = series.mRequiresTraceWidth1FixSimple();
+			//extra precalculations
+			bool bOverlappingEnabledScaleBreaks  = axisx.HasOverlappingEnabledScaleBreaks(iDataSet);
+			// On page 0, overlapping enabled scale breaks with a valid visible range force a full
+			// rebuild by marking the points as changed.
+			if (bOverlappingEnabledScaleBreaks && 
+				axisx.m_listScaleBreaks != null && 0 < axisx.m_listScaleBreaks.Count && 
+				iDataSet == 0 && 0 <= axisx.m_iVisibleRangeIndex0)
+			{
+				series.m_aHasPointsChangedSinceLastDrawdataUpdate[iDataSet] = true;
+			}
 
-                // double.MinValue marks "no previous shift". The step is the previous shift
-                // value's current pixel position minus the offset stored last time. For example,
-                // 412.5 px now against 420 px before gives a step of -7.5 px.
-                if (axisX.m_bScrolling && dXShiftPrev != double.MinValue)
-                {
-                    fAxisScrollStep = axisX.GetPixelsForValue(dXShiftPrev, false, null) - fPrevXOffset;
-                    if (series.m_bScrollModeShiftPixelRounding)
-                    {
-                        fAxisScrollStep = mRoundFXAxisPixDelta(series, fAxisScrollStep);
-                    }
-                    // Marks the step as computed, so the point section below does not overwrite it
-                    // with a value taken from the point offsets.
-                    bScrollStepComputed = true;
-                }
+			// Changed points take the rebuild branch on any page. Page 0 marks this with
+			// bNoRecalcPossible and other pages with bInverseY.
+			if (series.m_aHasPointsChangedSinceLastDrawdataUpdate[iDataSet])
+			{
+				// sweeping cannot recalc line 
+				if (iDataSet == 0)
+				{
+					bNoRecalcPossible = true;
+				}
+				else
+				{
+					bInverseY = true;
+				}
+			}
 
-                if (null != listDataPointsScreenCoordsSimple && 0 < listDataPointsScreenCoordsSimple.Count)
-                {
-                    for (int dataGroupIndex = 0; dataGroupIndex < listDataPointsScreenCoordsSimple.Count; dataGroupIndex++)
-                    {
-                        PointFloat[] aPoints = listDataPointsScreenCoordsSimple[dataGroupIndex].m_aDataPointsLinesFill;
+			// scrolling keeps changing scale so recalc must be always done
+			if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 && axisx.m_bScrollingNow)
+				|| (series.m_dLineXAxisMaxPreviousRound != dXMax && axisx.m_bScrollingNow))
+			{
+				// Each new sample or each move of the visible maximum during scrolling shifts the
+				// scale, so the cached data is stale and must be rebuilt.
+				bNoRecalcPossible = true;
 
-                        int iRenderingPass = 0;
+				bScrollRecalcNeeded = true;
+			}
 
-                        // Groups flagged m_bFirstHassten use pass 0. Later groups of a
-                        // non-scrolling axis with a positive first index use pass 1.
-                        if (listDataPointsScreenCoordsSimple[dataGroupIndex].m_bFirstHassten)
-                            iRenderingPass = 0;
-                        else if (series.m_iIndexA > 0 && !axisX.IsScrolling(iDataSet))
-                        {
-                            iRenderingPass = 1;
-                        }
+			float fShiftX = 0;
+			bool  bOldX = false;
+			// The rounding remainder from the previous shift is passed to the column and
+			// coordinate builders, so sub-pixel error does not pile up across frames.
+			float fOldShiftX = series.m_fScrollModeShiftError;
 
-                        // && binds tighter than ||, so the trace-width fix alone triggers a
-                        // rebuild only together with m_bRefreshPointsCoords. A moved first index
-                        // or a requested sort always rebuilds.
-                        if (bAxisScrollingChanged || bMustSortPoints || bRequiresTraceWidth1Fix && series.m_bRefreshPointsCoords)
-                        {
-                            if (aPoints != null)
-                            {
-                                // Both ref buffers are filled here, then handed to the caches
-                                // below.
-                                m_rd.RenderMinMaxSeries(
-                                    ref series.mRdDataSimple,
-                                    aPoints,
-                                    series.m_fRenderScrollStep,
-                                    series.m_fRenderPixelDelta,
-                                    bReversedValueAxis,
-                                    series.m_bClosed || series.m_bContinuous,
-                                    series.m_fill.m_color,
-                                    series.m_fillReverse.m_color,
-                                    ref series.mRdDataSimpleFillOld
-                                    );
+			bool bScrollingProceeded = false;
 
-                                if (iDataSet == 0)
-                                {
-                                    // MIN/MAX.
-                                    series.mDrawDataAll[ixAssignedIndex].mSetRenderingData(
-                                        series.mRdDataSimple);
-                                    series.mDrawDataOld[ixAssignedIndex].mSetRenderingData(
-                                        series.mRdDataSimpleFillOld);
-                                }
-                                else
-                                {
-                                    // LOW/HIGH.
-                                    if (series.mRdDataSimple != null)
-                                        series.mDrawDataAll2.Add(series.mRdDataSimple);
-                                    if (series.mRdDataSimpleFillOld != null)
-                                        series.mDrawDataOld2.Add(series.mRdDataSimpleFillOld);
-                                }
-                                // Cleared so the caches are the only holders and the next group
-                                // starts with fresh buffers.
-                                series.mRdDataSimple = null;
-                                series.mRdDataSimpleFillOld = null;
+			// ************************************
+			// Update high amd low-lines data.
+			if (bNoRecalcPossible || bInverseY)
+			{
+				int iPageIndex = series.GetActivePageIndex();
+				
+				// sets how many pages at the beginning are not drawn
+				int iPageIndexRecalcsStart = 1; // line begins on second page
+				if (iDataSet == 0 && (series.m_ddAreaList0[iPageIndex].ListDrawData.Count == 0) && !series.m_bContinuousOverScaleBreak)
+				{
+					iPageIndexRecalcsStart = 1;
+				}
+				else if (iDataSet == 1 && (series.m_ddAreaList1.Count == 0))
+				{
+					iPageIndexRecalcsStart = 2;
+				}
 
-                                #region COMPUTE LINE DATA
-                                if (series.m_bLineVisible || series.m_bLineVisibleLow)
-                                {
-                                    bool bLineVisibleHigh = series.m_bLineVisible;
-                                    bool bLineVisibleLow = series.m_bLineVisibleLow;
+				// Snapshot these values before PointsToColumns, because it moves them forward.
+				// They are needed to measure the scroll shift and to restore state when nothing
+				// was built.
+				double dLinePreviousUpdateLastPointXRestore = series.m_dLinePreviousUpdateLastPointX;
+				float fLinePreviousUpdateCoordXRestore = series.m_fLinePreviousUpdateCoordX;
+				int iLineVisibleFrom = series.m_iLinePreviousUpdateLastSampleIndex;
+				bool bLinePositionActuallyPassed = false;
+								
+				// create area and line columns
+				List<HighLowSeriesBase.DrawColumnContainer> columns = series.PointsToColumns(dXMin, dXMax, m_iClientSizeW,
+					m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, iDataSet, dScale, iPageIndexRecalcsStart, fOldShiftX);
+				// True when the column builder moved the last processed sample index, that is, new
+				// samples entered the view.
+				bLinePositionActuallyPassed = iLineVisibleFrom != series.m_iLinePreviousUpdateLastSampleIndex;
 
-                                    // The highlighted look uses copies of the line styles, 2 px
-                                    // wider and blended 50% toward the highlight colour. A width
-                                    // of 1 becomes 3. The copies are disposed once the line data
-                                    // is built.
-                                    if (series.IsHighlighted())
-                                    {
-                                        series.m_bHighlighted = true;
-                                        LineStyle lineStyle = new LineStyle(null);
-                                        lineStyle.m_dWidth = series.m_lineStyle.m_dWidth + 2;
-                                        lineStyle.m_enumPattern = series.m_lineStyle.m_enumPattern;
-                                        lineStyle.m_iPatternScale = series.m_lineStyle.m_iPatternScale;
-                                        lineStyle.m_iLinePatternStyle = series.m_lineStyle.m_iLinePatternStyle;
-                                        lineStyle.m_enumAntiAliasing = series.m_lineStyle.m_enumAntiAliasing;
-                                        LineStyle lineStyleLow = null;
-                                        if (null != series.m_lineStyleLow)
-                                        {
-                                            lineStyleLow = new LineStyle(null);
-                                            lineStyleLow.m_dWidth = series.m_lineStyleLow.m_dWidth + 2;
-                                            lineStyleLow.m_enumPattern = series.m_lineStyleLow.m_enumPattern;
-                                            lineStyleLow.m_iPatternScale = series.m_lineStyleLow.m_iPatternScale;
-                                            lineStyleLow.m_iLinePatternStyle = series.m_lineStyleLow.m_iLinePatternStyle;
-                                            lineStyleLow.m_enumAntiAliasing = series.m_lineStyleLow.m_enumAntiAliasing;
-                                        }
-                                        // Blink increments m_iActiveEffectCount and blends toward m_colorBlinkGradient instead
-                                        // of the fixed highlight colour.
-                                        if (series.m_mouseHighlight == Highlight.Blink)
-                                        {
-                                            m_iActiveEffectCount++;
-                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                            if (lineStyleLow != null)
-                                            {
-                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                            }
-                                        }
-                                        else
-                                        {
-                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
-                                            if (lineStyleLow != null)
-                                            {
-                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
-                                            }
-                                        }
+				// add breaks to area and lines
+				bool dataBreakingEnabled = series.IsDataBreakingEnabled();
+				if (axisx.m_bScrollingNow
+					&& dLinePreviousUpdateLastPointXRestore != double.MinValue)
+				{
+						// Shift is the current pixel position of the previously last X minus its
+						// stored position. Example: stored at 500 px and now mapped to 480 px
+						// gives -20, so old data moves 20 px left.
+						fShiftX = axisx.ValueToCoordNonDPI(dLinePreviousUpdateLastPointXRestore, false, null)
+							- fLinePreviousUpdateCoordXRestore;
 
-                                        // Without a low style, the low line is passed as hidden
-                                        // with fixed placeholder settings, and only the high line
-                                        // takes real style values.
-                                        List<RenderingData> renderData = null;
-                                        if (lineStyleLow != null)
-                                            renderData = m_rd.RenderMinMaxSeriesLine(
-                                                aPoints,
-                                                bLineVisibleLow,
-                                                bLineVisibleHigh,
-                                                bRequiresTraceWidth1Fix,
-                                                (float)lineStyleLow.m_dWidth,
-                                                (LinePatternRD)lineStyleLow.m_enumPattern,
-                                                lineStyleLow.m_iPatternScale,
-                                                (AntiAliasingRD)lineStyleLow.m_enumAntiAliasing,
-                                                lineStyleLow.m_iLinePatternStyle,
-                                                lineStyleLow.m_color.ToColorInt(),
+					if (series.m_bScrollModeShiftPixelRounding)
+					{
+						// Rounds the shift to whole pixels and keeps the fraction on the series
+						// for the next frame.
+						fShiftX = AdjustShiftToIntegerAndStoreShiftError(series, fShiftX);
+					}
 
-                                                (float)lineStyle.m_dWidth,
-                                                (LinePatternRD)lineStyle.m_enumPattern,
-                                                lineStyle.m_iPatternScale,
-                                                (AntiAliasingRD)lineStyle.m_enumAntiAliasing,
-                                                lineStyle.m_iLinePatternStyle,
-                                                lineStyle.m_color.ToColorInt(),
-                                                iRenderingPass
-                                            );
-                                        else
-                                            renderData = m_rd.RenderMinMaxSeriesLine(
-                                                aPoints,
-                                                false,
-                                                bLineVisibleHigh,
-                                                bRequiresTraceWidth1Fix,
-                                                1f,
-                                                LinePatternRD.Solid,
-                                                1,
-                                                AntiAliasingRD.Off,
-                                                LinePatternStyleRD.Default,
-                                                0,
+					// Marks that the line pass already computed the shift, so the points pass does
+					// not compute it again from its own snapshot.
+					bOldX = true;
+				}
 
-                                                (float)lineStyle.m_dWidth,
-                                                (LinePatternRD)lineStyle.m_enumPattern,
-                                                lineStyle.m_iPatternScale,
-                                                (AntiAliasingRD)lineStyle.m_enumAntiAliasing,
-                                                lineStyle.m_iLinePatternStyle,
-                                                lineStyle.m_color.ToColorInt(),
-                                                iRenderingPass
-                                            );
+				// loop through columns (normally just one, but several when breaks are used)
+				if (columns != null && 0 < columns.Count)
+				{
+					for (int iColumnIndex = 0; iColumnIndex < columns.Count; iColumnIndex++)
+					{
+						var drawcolumns = columns[iColumnIndex].Columns;
 
-                                        if (null != lineStyle)
-                                            lineStyle.Dispose();
-                                        if (null != lineStyleLow)
-                                            lineStyleLow.Dispose();
+						// Calculate where coordinate begins for area series, there is not a simple general rule 
+						int nAreaLandmarksFirst = 0;
+						// Number of leading landmark coordinates the line builder should treat as
+						// belonging to an earlier update. It is 0 after a break or on first
+						// drawing, and 1 when continuing from a previous sample without
+						// overlapping breaks.
+						if (columns[iColumnIndex].StartAfterBreak)
+						{
+							// not necessary to include when starting after break
+							nAreaLandmarksFirst = 0;
+						}
+						else if (0 < series.m_iLinePreviousUpdateLastSampleIndex && !bOverlappingEnabledScaleBreaks)
+						{
+							// there are some landmarks about first signal sample point
+							nAreaLandmarksFirst = 1;
+						}
 
-                                        // Index 0 holds the low line and index 1 the high line. A
-                                        // null entry leaves that cache as it was.
-                                        if (iDataSet == 0)
-                                        {
-                                            // MIN/MAX.
-                                            if (renderData[0] != null)
-                                            {
-                                                series.mDrawDataLineAll[ixAssignedIndex].mSetRenderingData(renderData[0]);
-                                            }
-                                            if (renderData[1] != null)
-                                            {
-                                                series.mDrawDataLineAll2[ixAssignedIndex].mSetRenderingData(renderData[1]);
-                                            }
-                                        }
-                                        else
-                                        {
-                                            // LOW/HIGH.
-                                            if (renderData[0] != null)
-                                                series.mDrawDataLineAll3.Add(renderData[0]);
-                                            if (renderData[1] != null)
-                                                series.mDrawDataLineAll4.Add(renderData[1]);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        series.m_bHighlighted = false;
+						// Nothing is built for a column unless samples advanced, scrolling forces
+						// a rebuild, or NaN gaps were added while data breaking is on.
+						if (bLinePositionActuallyPassed || bScrollRecalcNeeded || (dataBreakingEnabled && series.m_bAddedNaNPoints))
+						{
+							// Area                  
+							if (drawcolumns != null)
+							{
+									m_rd.MakeHighLowAreaStencilDrawData(ref series.m_ddAreaTemp, 
+										drawcolumns, series.m_fDeceedCoordinate, series.m_fExceedCoordinate, 
+										bInverseX, series.m_bUseStencilFill || series.m_bLimitExceeded, series.m_fill.m_color, series.m_fillReverse.m_color, 
+										ref series.m_ddReversedTemp); 
 
-                                        List<RenderingData> renderData = null;
-                                        if (series.m_lineStyleLow != null)
-                                            renderData = m_rd.RenderMinMaxSeriesLine(
-                                                aPoints,
-                                                bLineVisibleLow,
-                                                bLineVisibleHigh,
-                                                bRequiresTraceWidth1Fix,
-                                                (float)series.m_lineStyleLow.m_dWidth,
-                                                (LinePatternRD)series.m_lineStyleLow.m_enumPattern,
-                                                series.m_lineStyleLow.m_iPatternScale,
-                                                (AntiAliasingRD)series.m_lineStyleLow.m_enumAntiAliasing,
-                                                series.m_lineStyleLow.m_iLinePatternStyle,
-                                                series.m_lineStyleLow.m_color.ToColorInt(),
+								// Add data to area series
+								if (iDataSet == 0)
+								{
+									// The temp fields are handed over to the lists and then
+									// cleared below, so the next column starts with new draw data.
+									series.m_ddAreaList0[iPageIndex].AddDrawData(series.m_ddAreaTemp);
+									series.m_ddAreaList0Reversed[iPageIndex].AddDrawData(series.m_ddReversedTemp);
+								}
+								else
+								{
+									if (series.m_ddAreaTemp != null)
+										series.m_ddAreaList1.Add(series.m_ddAreaTemp);
+									if (series.m_ddReversedTemp != null)
+										series.m_ddAreaList1Reversed.Add(series.m_ddReversedTemp); 
+								}
 
-                                                (float)series.m_lineStyle.m_dWidth,
-                                                (LinePatternRD)series.m_lineStyle.m_enumPattern,
-                                                series.m_lineStyle.m_iPatternScale,
-                                                (AntiAliasingRD)series.m_lineStyle.m_enumAntiAliasing,
-                                                series.m_lineStyle.m_iLinePatternStyle,
-                                                series.m_lineStyle.m_color.ToColorInt(),
-                                                iRenderingPass);
-                                        else
-                                            renderData = m_rd.RenderMinMaxSeriesLine(
-                                                aPoints,
-                                                false,
-                                                bLineVisibleHigh,
-                                                bRequiresTraceWidth1Fix,
-                                                1f,
-                                                LinePatternRD.Solid,
-                                                1,
-                                                AntiAliasingRD.Off,
-                                                LinePatternStyleRD.Default,
-                                                0,
+								// Clearing here keeps a column's area data from being added twice.
+								series.m_ddAreaTemp = null;
+								series.m_ddReversedTemp = null;
 
-                                                (float)series.m_lineStyle.m_dWidth,
-                                                (LinePatternRD)series.m_lineStyle.m_enumPattern,
-                                                series.m_lineStyle.m_iPatternScale,
-                                                (AntiAliasingRD)series.m_lineStyle.m_enumAntiAliasing,
-                                                series.m_lineStyle.m_iLinePatternStyle,
-                                                series.m_lineStyle.m_color.ToColorInt(),
-                                                iRenderingPass);
+								// Lines
+								if (series.m_bLineVisible || series.m_bLineVisibleLow)
+								{
+									// Indicate whether the line is visible.
+									bool bLowVisibleShiftX = series.m_bLineVisibleLow;
+									bool bHighVisibleShiftX = series.m_bLineVisible;
 
-                                        if (iDataSet == 0)
-                                        {
-                                            // MIN/MAX.
-                                            if (renderData[0] != null)
-                                                series.mDrawDataLineAll[ixAssignedIndex].mSetRenderingData(renderData[0]);
-                                            if (renderData[1] != null)
-                                                series.mDrawDataLineAll2[ixAssignedIndex].mSetRenderingData(renderData[1]);
-                                        }
-                                        else
-                                        {
-                                            // LOW/HIGH.
-                                            if (renderData[0] != null)
-                                                series.mDrawDataLineAll3.Add(renderData[0]);
-                                            if (renderData[1] != null)
-                                                series.mDrawDataLineAll4.Add(renderData[1]);
-                                        }
-                                    }
-                                }
-                                #endregion COMPUTE LINE DATA
-                            }
-                        }
-                        else if (axisX.m_bScrolling)
-                        {
-                            series.m_fXOffset = fPrevXOffset;
-                        }
-                    }
+									if (series.IsHighlighted())
+									{
+										// highlighted
+										series.m_bIsDrawnHighlighted = true;
+										LineStyle lsHighLowHigh;
+										LineStyle lsHighLowLow = null;
 
-                    #region COMPUTE POINT DATA
-                    // Points are built once per call, after all groups, from their own compute
-                    // pass. Points require a visibility flag and at least one style.
-                    if ((series.m_bPointsVisibleHigh || series.m_bPointsVisibleLow) && (null != series.m_pointStyleHigh || null != series.m_pointStyleLow))
-                    {
-                        // Points.
-                        double dXPointPrev = series.m_dXPointPrev;
-                        float fPointSeriesScroll = series.m_fXPointOffset;
-                        int iIndexPrev = series.m_iIndexPrev;
-                        int iRenderingPass = 0;
+										// style from high
+										lsHighLowHigh = new LineStyle(null);
+										// A highlighted line is drawn 2 px wider than its normal
+										// style, in a 50 gradient toward the highlight color.
+										lsHighLowHigh.m_dWidth = series.m_lineStyle.m_dWidth + 2;
+										lsHighLowHigh.m_enumPattern = series.m_lineStyle.m_enumPattern;
+										lsHighLowHigh.m_iPatternScale = series.m_lineStyle.m_iPatternScale;
+										lsHighLowHigh.m_enumJointMitering = series.m_lineStyle.m_enumJointMitering;
+										lsHighLowHigh.m_enumAntiAliasing = series.m_lineStyle.m_enumAntiAliasing;
 
-                        if (iDataSet == 0)
-                        {
-                            if (series.mDrawDataPoints.Count > 0 && series.mDrawDataPoints[ixAssignedIndex].m_listPoints.Count == 0)
-                                iRenderingPass = 0;
-                        }
-                        else
-                        {
-                            if (series.mDrawDataPoints2.Count == 0)
-                                iRenderingPass = 1;
-                        }
+										if (series.m_lineStyleLow != null)
+										{
+											//style from low
+											lsHighLowLow = new LineStyle(null);
+											lsHighLowLow.m_dWidth = series.m_lineStyleLow.m_dWidth + 2;
+											lsHighLowLow.m_enumPattern = series.m_lineStyleLow.m_enumPattern;
+											lsHighLowLow.m_iPatternScale = series.m_lineStyleLow.m_iPatternScale;
+											lsHighLowLow.m_enumJointMitering = series.m_lineStyleLow.m_enumJointMitering;
+											lsHighLowLow.m_enumAntiAliasing = series.m_lineStyleLow.m_enumAntiAliasing;
+										}
 
-                        PointFloat[] renderPointsLow = null;
-                        int[] altColorComp;
+										if (series.m_mouseHighlight == Highlight.Blink)
+										{
+											// Each blink build counts as an active effect for this
+											// frame.
+											m_iActiveEffectCount++;
+											lsHighLowHigh.m_color = series.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+											if (lsHighLowLow != null)
+											{
+												lsHighLowLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+											}
+										}
+										else
+										{
+											lsHighLowHigh.m_color = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+											if (lsHighLowLow !=null)
+											{
+												lsHighLowLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+											}
+										}
 
-                        PointFloat[] renderPointsCoords = series.mComputePointsForSimpleRendering(
-                            dXMin, dXMax,
-                            m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight,
-                            iDataSet, dScale,
-                            iRenderingPass,
-                            out renderPointsLow,
-                            fExtensionTrace,
-                            out altColorComp);
+										// Result index 0 is the low line and index 1 is the high
+										// line; either entry may be null. Without a low style, a
+										// dummy 1 px solid low style is passed with the low line
+										// turned off.
+										List< DrawData > ddListLowHigh = null;
+										if (lsHighLowLow != null)
+										{
+											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, bLowVisibleShiftX, bHighVisibleShiftX,
+												dataBreakingEnabled,
+												(float) lsHighLowLow.m_dWidth, ((LinePattern) lsHighLowLow.m_enumPattern).ToRenderingType(), lsHighLowLow.m_iPatternScale,
+												((LineAntialias) lsHighLowLow.m_enumAntiAliasing).ToRenderingType(), lsHighLowLow.m_enumJointMitering, lsHighLowLow.m_color.ToArgb(),
+												(float) lsHighLowHigh.m_dWidth, ((LinePattern) lsHighLowHigh.m_enumPattern).ToRenderingType(), lsHighLowHigh.m_iPatternScale,
+												((LineAntialias) lsHighLowHigh.m_enumAntiAliasing).ToRenderingType(), lsHighLowHigh.m_enumJointMitering, lsHighLowHigh.m_color.ToArgb(), nAreaLandmarksFirst);
+										}
+										else
+										{
+											// just one line in this (low line is similar to high)
+											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, false, bHighVisibleShiftX,
+												dataBreakingEnabled,
+												1.0f, LinePattern.Solid.ToRenderingType(), 1,
+												LineAntialias.None.ToRenderingType(), LineJointMitering.Mitered, 0,
+												(float) lsHighLowHigh.m_dWidth, ((LinePattern) lsHighLowHigh.m_enumPattern).ToRenderingType(), lsHighLowHigh.m_iPatternScale,
+												((LineAntialias) lsHighLowHigh.m_enumAntiAliasing).ToRenderingType(), lsHighLowHigh.m_enumJointMitering, lsHighLowHigh.m_color.ToArgb(), nAreaLandmarksFirst);
+										}
 
-                        // Reuses the flag, this time for the point index, so a point rebuild does
-                        // not depend on the line index.
-                        bAxisScrollingChanged = !(iIndexPrev == series.m_iIndexPrev);
+										// These styles are temporary copies and are disposed once
+										// the draw data is made.
+										if (lsHighLowHigh != null)
+											lsHighLowHigh.Dispose();
 
-                        if (bAxisScrollingChanged || series.m_bRefreshPointsCoords)
-                        {
-                            // Falls back to point offsets for the step only when the line path did
-                            // not compute one, and only in Scrolling mode.
-                            if (axisX.m_bScrolling && dXShiftPrev != double.MinValue && !bScrollStepComputed && (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling))
-                            {
-                                fAxisScrollStep = axisX.GetPixelsForValue(dXPointPrev, false, null) - fPointSeriesScroll;
+										if (lsHighLowLow != null)
+											lsHighLowLow.Dispose();
 
-                                if (series.m_bScrollModeShiftPixelRounding)
-                                {
-                                    fAxisScrollStep = mRoundFXAxisPixDelta(series, fAxisScrollStep);
-                                }
-                            }
+										if (iDataSet == 0)
+										{
+											if (ddListLowHigh[0] != null)
+												series.m_ddLineListLow0[iPageIndex].AddDrawData(ddListLowHigh[0]);
+											if (ddListLowHigh[1] != null)
+												series.m_ddLineListHigh0[iPageIndex].AddDrawData(ddListLowHigh[1]);
+										}
+										else
+										{
+											if (ddListLowHigh[0] != null)
+												series.m_ddLineListLow1.Add(ddListLowHigh[0]);
+											if (ddListLowHigh[1] != null)
+												series.m_ddLineListHigh1.Add(ddListLowHigh[1]);
+										}
+									}
+									else
+									{
+										// Do not highlight
+										series.m_bIsDrawnHighlighted = false;
+										List< DrawData > ddListLowHigh = null;
+										if (series.m_lineStyleLow != null)
+										{
+											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, bLowVisibleShiftX, bHighVisibleShiftX,
+												dataBreakingEnabled,
+												(float) series.m_lineStyleLow.m_dWidth, ((LinePattern) series.m_lineStyleLow.m_enumPattern).ToRenderingType(), series.m_lineStyleLow.m_iPatternScale,
+												((LineAntialias) series.m_lineStyleLow.m_enumAntiAliasing).ToRenderingType(), series.m_lineStyleLow.m_enumJointMitering, series.m_lineStyleLow.m_color.ToArgb(),
+												(float) series.m_lineStyle.m_dWidth, ((LinePattern) series.m_lineStyle.m_enumPattern).ToRenderingType(), series.m_lineStyle.m_iPatternScale,
+												((LineAntialias) series.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), series.m_lineStyle.m_enumJointMitering, series.m_lineStyle.m_color.ToArgb(), nAreaLandmarksFirst);
+										}
+										else
+										{
+											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, false, bHighVisibleShiftX,
+												dataBreakingEnabled,
+												1.0f, LinePattern.Solid.ToRenderingType(), 1,
+												LineAntialias.None.ToRenderingType(), LineJointMitering.Mitered, 0,
+												(float) series.m_lineStyle.m_dWidth, ((LinePattern) series.m_lineStyle.m_enumPattern).ToRenderingType(), series.m_lineStyle.m_iPatternScale,
+												((LineAntialias) series.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), series.m_lineStyle.m_enumJointMitering, series.m_lineStyle.m_color.ToArgb(), nAreaLandmarksFirst);
+										}
 
-                            if (renderPointsCoords != null)
-                            {
-                                // Bitmap point textures are created on demand and created again
-                                // when the texture number is negative or the texture was lost.
-                                if (series.m_bPointsVisibleHigh && series.m_pointStyleHigh != null &&
-                                    series.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
-                                {
-                                    if (series.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iBitmapResourceIndex))
-                                        series.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateBitmapTexture(series.m_pointStyleHigh.m_bitmapFrame, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
-                                }
-                                if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null &&
-                                    series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
-                                {
-                                    if (series.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iBitmapResourceIndex))
-                                        series.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateBitmapTexture(series.m_pointStyleLow.m_bitmapFrame, series.m_pointStyleLow.m_iBitmapAlphaLevel);
-                                }
+										// Add data to series
+										if (iDataSet == 0)
+										{
+											if (ddListLowHigh[0] != null)
+												series.m_ddLineListLow0[iPageIndex].AddDrawData(ddListLowHigh[0]);
+											if (ddListLowHigh[1] != null)
+												series.m_ddLineListHigh0[iPageIndex].AddDrawData(ddListLowHigh[1]);
+										}
+										else
+										{
+											if (ddListLowHigh[0] != null)
+												series.m_ddLineListLow1.Add(ddListLowHigh[0]);
+											if (ddListLowHigh[1] != null)
+												series.m_ddLineListHigh1.Add(ddListLowHigh[1]);
+										}
+									} // Non-highlighted line data
+								} // Visible line data
+							} // Draw column not null
+						}
+						else
+						{
+							// updated nothing
+							if (axisx.m_bScrollingNow)
+							{
+								// Nothing was rebuilt, so the stored coordinate goes back to its
+								// snapshot. The next shift is then measured from the same
+								// reference.
+								series.m_fLinePreviousUpdateCoordX = fLinePreviousUpdateCoordXRestore;
+							}
+						}
+					} // end of columns loop
 
-                                PointColoringTarget pointColoring = PointColoringTarget.Off;
-                                if (null != series)
-                                    pointColoring = ((ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries)series).PointColoringTaget;
+					// ************************
+					// draw points as shapes      
+					if ((series.m_bPointsVisibleHigh || series.m_bPointsVisibleLow) && 
+						(series.m_pointStyleHigh != null || series.m_pointStyleLow != null))
+					{
+						// value restore
+						double dPointsPreviousUpdateLastPointXRestore = series.m_dPointsPreviousUpdateLastPointX;
+						float fPointsPreviousUpdateCoordXRestore = series.m_fPointsPreviousUpdateCoordX;
+						int iPointsPreviousUpdateLastSampleIndexRestore = series.m_iPointsPreviousUpdateLastSampleIndex;
 
-                                // Area series never draw low points.
-                                PointShapeStyle psminStyle = series.m_bPointsVisibleLow ? series is ElvaRo.WPF.ChartingMVVM.SeriesXY.AreaSeries ? null : series.m_pointStyleLow : null;
-                                PointShapeStyle psmaxStyle = series.m_bPointsVisibleHigh ? series.m_pointStyleHigh : null;
+						// Start page for point recalculation, passed to PointsToCoords. Sweep page
+						// 1 starts at 1 when its list is empty.
+						int nPageIndexStartForRecalcs = 0;
+						if (iDataSet == 0)
+						{
+							if (0 < series.m_ddPointsList0.Count && series.m_ddPointsList0[iPageIndex].ListDrawData.Count == 0)
+							{
+								nPageIndexStartForRecalcs = 0;
+							}
+						}
+						else if (series.m_ddPointsList1.Count == 0)
+						{
+							nPageIndexStartForRecalcs = 1;
+						}
 
-                                // Highlighted points use style copies 2 px larger, with colours
-                                // blended 50% toward the highlight colour. Bitmap fields are
-                                // copied so a bitmap shape keeps its texture.
-                                if (series.IsHighlighted())
-                                {
-                                    series.m_bHighlighted = true;
-                                    int newColorBase = ExtensionsClass.ToColorInt(DefaultColors.HighlightColor);
-                                    if (series.m_mouseHighlight == Highlight.Blink)
-                                    {
-                                        m_iActiveEffectCount++;
-                                        newColorBase = m_colorBlinkGradient.ToColorInt();
-                                    }
+						PointFloat[] paLowHighPositions = null;
 
-                                    PointShapeStyle psHighLight = null;
-                                    int[] minAltColorComponents = null; // LowPoint.
+						int[] aiHighShapeColors = null;
+						var arrayOfCoordinates = series.PointsToCoords(dXMin, dXMax, 
+							m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 
+							iDataSet, dScale, nPageIndexStartForRecalcs, out paLowHighPositions, fOldShiftX, out aiHighShapeColors);
+						// Points are rebuilt only if PointsToCoords moved the last point sample
+						// index, or if NaN points were added.
+						bool bPointsPositionActuallyChanged = !(series.m_iPointsPreviousUpdateLastSampleIndex == iPointsPreviousUpdateLastSampleIndexRestore);
+						
+						if (bPointsPositionActuallyChanged || series.m_bAddedNaNPoints)
+						{
+							// The points pass computes its own shift only in Scrolling mode, and
+							// only when the line pass did not already compute one.
+							if (axisx.m_bScrollingNow && dLinePreviousUpdateLastPointXRestore != double.MinValue
+								&& !bOldX && axisx.m_enumScrollMode == XAxisScrollMode.Scrolling)
+							{
+								fShiftX = axisx.ValueToCoordNonDPI(dPointsPreviousUpdateLastPointXRestore, false, null)
+									- fPointsPreviousUpdateCoordXRestore;
+								if (series.m_bScrollModeShiftPixelRounding)
+								{
+									fShiftX = AdjustShiftToIntegerAndStoreShiftError(series, fShiftX);
+								}
+							}
 
-                                    if (null != psmaxStyle)
-                                    {
-                                        psHighLight = new PointShapeStyle(null,
-                                                    psmaxStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psmaxStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
-                                                    ChartUtils.ToMediaColor(psmaxStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
-                                                    ChartUtils.ToMediaColor(psmaxStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
-                                                    psmaxStyle.BorderColor,
-                                                    psmaxStyle.m_dWidth + 2, psmaxStyle.m_dHeight + 2, psmaxStyle.m_dBorderWidth,
-                                                    psmaxStyle.m_dAngle, psmaxStyle.m_dBodyThickness,
-                                                    psmaxStyle.m_enumGradientFill,
-                                                    psmaxStyle.m_enumLinearGradientDirection,
-                                                    null);
+							// Make shapes
+							if (arrayOfCoordinates != null)
+							{
+								if (series.m_bPointsVisibleHigh && series.m_pointStyleHigh != null && 
+									series.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
+								{
+									// A negative texture handle means no texture exists yet.
+									// Create it, or recreate it after the device disposed it.
+									if (series.m_pointStyleHigh.m_texture < 0 
+										|| m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_texture))
+									{
+										series.m_pointStyleHigh.m_texture = m_rd.CreateTexture(series.m_pointStyleHigh.m_bitmapData, 
+											series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+									}
+								}
+								if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && 
+									series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
+								{
+									if (series.m_pointStyleLow.m_texture < 0 
+										|| m_rd.IsTextureDisposed(series.m_pointStyleLow.m_texture))
+									{
+										series.m_pointStyleLow.m_texture = m_rd.CreateTexture(series.m_pointStyleLow.m_bitmapData,
+											series.m_pointStyleLow.m_iBitmapAlphaLevel);
+									}
+								}
 
-                                        minAltColorComponents = altColorComp;
-                                        if (pointColoring != PointColoringTarget.Off)
-                                        {
-                                            int[] components = minAltColorComponents;
-                                            // Above 100000 entries the blend runs in parallel.
-                                            // Each index is written by one iteration only, and the
-                                            // blend changes the array returned by the compute call
-                                            // in place.
-                                            if (100000 < components.Length)
-                                            {
-                                                System.Threading.Tasks.Parallel.For(0, components.Length, ParallelSettings.Options,
-                                                    i => components[i] = ChartUtils.BlendArgb(components[i], newColorBase, 50.0));
-                                            }
-                                            else
-                                            {
-                                                for (int i = 0; i < components.Length; i++)
-                                                {
-                                                    components[i] = ChartUtils.BlendArgb(components[i], newColorBase, 50.0);
-                                                }
-                                            }
-                                        }
+								// Make shapes for high-low series
+								PointColoringTarget enumSeriesColoredPointType = PointColoringTarget.Off;
+								if (ReferenceEquals(series,null) == false)
+								{
+									enumSeriesColoredPointType = ((IPerPointColoredSeries)series).PointColoringTaget;
+								}
 
-                                        psHighLight.visible = false;
-                                        psHighLight.m_bitmapImage = psmaxStyle.m_bitmapImage;
-                                        psHighLight.m_iBitmapLoadedWidth = psmaxStyle.m_iBitmapLoadedWidth;
-                                        psHighLight.m_iBitmapLoadedHeight = psmaxStyle.m_iBitmapLoadedHeight;
-                                        psHighLight.m_iBitmapResourceIndex = psmaxStyle.m_iBitmapResourceIndex;
-                                        psHighLight.m_bitmapColor = psmaxStyle.m_bitmapColor.Blend((ColorRD)newColorBase, 50.0);
-                                    }
+								// Default
+								PointShapeStyle pssLow = series.m_bPointsVisibleLow ? (series is AreaSeries ? null : series.m_pointStyleLow) : null;
+								PointShapeStyle pssHigh = series.m_bPointsVisibleHigh ? series.m_pointStyleHigh : null;
 
-                                    int[] maxAltColorComponents = altColorComp; // HighPoint.
-                                    PointShapeStyle psHighLightLow = null;
-                                    if (null != psminStyle)
-                                    {
-                                        psHighLightLow = new PointShapeStyle(null,
-                                                    psminStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psminStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
-                                                    ChartUtils.ToMediaColor(psminStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
-                                                    ChartUtils.ToMediaColor(psminStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
-                                                    psminStyle.BorderColor,
-                                                    (float)(psminStyle.m_dWidth + 2), (float)(psminStyle.m_dHeight + 2), (float)psminStyle.m_dBorderWidth,
-                                                    (float)(psminStyle.m_dAngle), (float)psminStyle.m_dBodyThickness,
-                                                    psminStyle.m_enumGradientFill,
-                                                    psminStyle.m_enumLinearGradientDirection,
-                                                    null);
+								if (series.IsHighlighted())
+								{
+									// Highlighted
+									series.m_bIsDrawnHighlighted = true;
 
-                                        if (pointColoring != PointColoringTarget.Off)
-                                        {
-                                            int[] components = maxAltColorComponents;
-                                            if (100000 < components.Length)
-                                            {
-                                                System.Threading.Tasks.Parallel.For(0, components.Length, ParallelSettings.Options,
-                                                    i => components[i] = ChartUtils.BlendArgb(components[i], newColorBase, 50.0));
-                                            }
-                                            else
-                                            {
-                                                for (int i = 0; i < components.Length; i++)
-                                                {
-                                                    components[i] = ChartUtils.BlendArgb(components[i], newColorBase, 50.0);
-                                                }
-                                            }
-                                        }
+									// The highlight target color is the simple highlight gradient,
+									// or the blink gradient while blinking.
+									int iHighlightColorRD = DefaultColors.SimpleHighlightGradient.ToArgb();
 
-                                        psHighLightLow.visible = false;
-                                        psHighLightLow.m_bitmapImage = psminStyle.m_bitmapImage;
-                                        psHighLightLow.m_iBitmapLoadedWidth = psminStyle.m_iBitmapLoadedWidth;
-                                        psHighLightLow.m_iBitmapLoadedHeight = psminStyle.m_iBitmapLoadedHeight;
-                                        psHighLightLow.m_iBitmapResourceIndex = psminStyle.m_iBitmapResourceIndex;
-                                        psHighLightLow.m_bitmapColor = psminStyle.m_bitmapColor.Blend((ColorRD)newColorBase, 50.0);
-                                    }
+									//Blink effect
+									if (series.m_mouseHighlight == Highlight.Blink)
+									{
+										m_iActiveEffectCount++;
+										iHighlightColorRD = m_colorBlinkGradient.ToArgb();
+									}
 
-                                    if (iDataSet == 0)
-                                    {
-                                        if (null != psHighLightLow)
-                                        {
-                                            RenderingData renderData = null;
-                                            // Low points take renderPointsLow and high points take
-                                            // renderPointsCoords.
-                                            m_rd.RenderPoints(ref renderData, renderPointsLow,
-                                                ChartUtils.ToPointShapeRD(psHighLightLow),
-                                                !series.m_bUserInteraction, false, minAltColorComponents, pointColoring);
-                                            series.mDrawDataLowHighAll[ixAssignedIndex].mSetRenderingData(renderData);
-                                        }
+									PointShapeStyle pssHighPointsHighlighted  = null;
+									int[] aiHighShapeColorsHighlighted  = null;
+									if (pssHigh != null)
+									{
+										// Change point colors if necessary
+										pssHighPointsHighlighted = new PointShapeStyle(null,
+											pssHigh.m_enumShape,
+											pssHigh.m_color1.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssHigh.m_color2.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssHigh.m_color3.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssHigh.BorderColor,
+											pssHigh.m_dWidth + 2,
+											pssHigh.m_dHeight + 2,
+											pssHigh.m_dBorderWidth,
+											pssHigh.m_dAngle,
+											pssHigh.m_dBodyThickness,
+											pssHigh.m_enumGradientFill,
+											pssHigh.m_enumLinearGradientDirection,
+											null);
+												
+										// Color array (null if unnecessary)
+										aiHighShapeColorsHighlighted = aiHighShapeColors;
 
-                                        if (null != psHighLight)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsCoords, ChartUtils.ToPointShapeRD(psHighLight),
-                                                !series.m_bUserInteraction, false, maxAltColorComponents, pointColoring);
-                                            series.mDrawDataHighLowAll[ixAssignedIndex].mSetRenderingData(renderData);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        if (null != psHighLightLow)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsLow, ChartUtils.ToPointShapeRD(psHighLightLow),
-                                                !series.m_bUserInteraction, false, minAltColorComponents, pointColoring
-                                                );
-                                            series.mDrawDataLowHighAll3.Add(renderData);
-                                        }
+										if (enumSeriesColoredPointType != PointColoringTarget.Off)
+										{
+											int iColorTo = iHighlightColorRD;
+											// Above 100000 points the per-point color gradient
+											// runs in parallel. Smaller arrays use a plain loop,
+											// which avoids the parallel overhead.
+											if (100000 < aiHighShapeColors.Length) 
+											{
+												Parallel.For(0, aiHighShapeColors.Length, SM.DefaultParallelOptions, delegate(int i)
+												{
+												aiHighShapeColorsHighlighted[i] = aiHighShapeColorsHighlighted[i].CalculateGradientColor(iColorTo, 50);
+												});
+											}
+											else
+											{
+												for (int i = 0; i < aiHighShapeColors.Length; i++)
+												{
+													aiHighShapeColorsHighlighted[i] = aiHighShapeColorsHighlighted[i].CalculateGradientColor(iColorTo, 50);
+												}
+											}
+										}
+										
+										// The highlighted copy reuses the texture of the original
+										// style. It must not dispose that texture when it is
+										// disposed below.
+										pssHighPointsHighlighted.m_bAllowTextureDispose = false;
+										// Render type Bitmap additions
+										pssHighPointsHighlighted.m_bitmapImage = pssHigh.m_bitmapImage;
+										pssHighPointsHighlighted.m_iBitmapImageWidth = pssHigh.m_iBitmapImageWidth;
+										pssHighPointsHighlighted.m_iBitmapImageHeight = pssHigh.m_iBitmapImageHeight;
+										pssHighPointsHighlighted.m_texture = pssHigh.m_texture;
+										pssHighPointsHighlighted.m_colorBitmapImageTint = 
+											pssHigh.m_colorBitmapImageTint.CalculateGradient((ColorRD)iHighlightColorRD, 50);
+									}
 
-                                        if (null != psHighLight)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsCoords, ChartUtils.ToPointShapeRD(psHighLight),
-                                                !series.m_bUserInteraction, false, maxAltColorComponents, pointColoring
-                                                );
-                                            series.mDrawDataHighLowAll4.Add(renderData);
-                                        }
-                                    }
+									// Change point colors if necessary
+									int[] aiLowShapeColorsHighlighted = aiHighShapeColors;
 
-                                    // The copies are disposed once RenderPoints has used them.
-                                    if (null != psHighLightLow)
-                                        psHighLightLow.Dispose();
-                                    if (null != psHighLight)
-                                        psHighLight.Dispose();
-                                }
-                                else
-                                {
-                                    series.m_bHighlighted = false;
-                                    if (iDataSet == 0)
-                                    {
-                                        if (null != psminStyle)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsLow, ChartUtils.ToPointShapeRD(psminStyle), !series.m_bUserInteraction, false,
-                                                altColorComp, pointColoring);
-                                            series.mDrawDataLowHighAll[ixAssignedIndex].mSetRenderingData(renderData);
-                                        }
-                                        if (null != psmaxStyle)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsCoords, ChartUtils.ToPointShapeRD(psmaxStyle), !series.m_bUserInteraction, false,
-                                                altColorComp, pointColoring);
-                                            series.mDrawDataHighLowAll[ixAssignedIndex].mSetRenderingData(renderData);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        if (null != psminStyle)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsLow, ChartUtils.ToPointShapeRD(psminStyle),
-                                                !series.m_bUserInteraction, false,
-                                                altColorComp, pointColoring);
-                                            series.mDrawDataLowHighAll3.Add(renderData);
-                                        }
-                                        if (null != psmaxStyle)
-                                        {
-                                            RenderingData renderData = null;
-                                            m_rd.RenderPoints(ref renderData, renderPointsCoords, ChartUtils.ToPointShapeRD(psmaxStyle), !series.m_bUserInteraction, false,
-                                                altColorComp, pointColoring);
-                                            series.mDrawDataHighLowAll4.Add(renderData);
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                        else if (axisX.m_bScrolling)
-                        {
-                            // first point offset is not changed if there is no change to the data.
-                            series.m_fXPointOffset = fPointSeriesScroll;
-                        }
-                    }
-                    #endregion COMPUTE POINT DATA
-                }
-            }
-            else if (axisX.m_bScrolling)
-            {
-                if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
-                {
-                    // No rebuild this frame. The offset moves by the pixel distance between the
-                    // previous visible minimum and the new dXMin. Example: 100 px against 96 px
-                    // gives a step of 4 and the offset grows by 4. Rounding runs after the offset
-                    // is updated, so only the published step is rounded.
-                    fAxisScrollStep = axisX.GetPixelsForValue(series.m_stat.VisibleXMin, false, null) - axisX.GetPixelsForValue(dXMin, false, null);
+									PointShapeStyle pssLowPointsHighlighted = null;
+									if (pssLow != null)
+									{
+										pssLowPointsHighlighted = new PointShapeStyle(null,
+											pssLow.m_enumShape,
+											pssLow.m_color1.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssLow.m_color2.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssLow.m_color3.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssLow.BorderColor,
+											(float)(pssLow.m_dWidth + 2),
+											(float)(pssLow.m_dHeight + 2),
+											(float)pssLow.m_dBorderWidth,
+											(float)pssLow.m_dAngle,
+											(float)pssLow.m_dBodyThickness,
+											pssLow.m_enumGradientFill,
+											pssLow.m_enumLinearGradientDirection,
+											null);
+											
+										if (enumSeriesColoredPointType != PointColoringTarget.Off)
+										{
+											int iColorTo = iHighlightColorRD;
+											if (100000 < aiHighShapeColors.Length) 
+											{
+												Parallel.For(0, aiHighShapeColors.Length, SM.DefaultParallelOptions, delegate(int i)
+												{
+													aiLowShapeColorsHighlighted[i] = aiLowShapeColorsHighlighted[i].CalculateGradientColor(iColorTo, 50);
+												});
+											}
+											else
+											{
+												for (int i = 0; i < aiHighShapeColors.Length; i++)
+												{
+													aiLowShapeColorsHighlighted[i] = aiLowShapeColorsHighlighted[i].CalculateGradientColor(iColorTo, 50);
+												}
+											}
+										}			
+												
+										pssLowPointsHighlighted.m_bAllowTextureDispose = false;
+										// Render type Bitmap additions
+										pssLowPointsHighlighted.m_bitmapImage = pssLow.m_bitmapImage;
+										pssLowPointsHighlighted.m_iBitmapImageWidth = pssLow.m_iBitmapImageWidth;
+										pssLowPointsHighlighted.m_iBitmapImageHeight = pssLow.m_iBitmapImageHeight;
+										pssLowPointsHighlighted.m_texture = pssLow.m_texture;
+										pssLowPointsHighlighted.m_colorBitmapImageTint = 
+											pssLow.m_colorBitmapImageTint.CalculateGradient((ColorRD)iHighlightColorRD, 50);		
+									}
 
-                    series.m_fXOffset += fAxisScrollStep;
+									if (iDataSet == 0)
+									{
+										if (pssLowPointsHighlighted != null)
+										{
+											DrawData ddShapesLow = null;
+											// Low markers are placed at paLowHighPositions and
+											// high markers at arrayOfCoordinates. Both come from
+											// PointsToCoords.
+											m_rd.MakeShapeListDrawData(ref ddShapesLow,
+												paLowHighPositions.ToRenderingType(),
+												pssLowPointsHighlighted.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
 
-                    if (series.m_bScrollModeShiftPixelRounding)
-                    {
-                        fAxisScrollStep = mRoundFXAxisPixDelta(series, fAxisScrollStep);
-                    }
-                }
-                // Tells the paint step to shift the existing data instead of drawing freshly built
-                // data.
-                bMustDoScrollingWithoutSelectedPoints = true;
-            }
+											series.m_ddPointsListLow0[iPageIndex].AddDrawData(ddShapesLow);
+										}
 
-            // Stored on every call that gets this far, so the next frame measures its scroll step
-            // from this frame's minimum.
-            series.m_stat.VisibleXMin = dXMin;
+										if (pssHighPointsHighlighted != null)
+										{
+											DrawData ddShapesHigh = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
+												arrayOfCoordinates.ToRenderingType(),
+												pssHighPointsHighlighted.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
-            // Published for the paint step. fAxisScrollStep stays 0 when no branch computed it.
-            // The pending flag is set only on the no-rebuild scrolling path.
-            series.m_bMatchingDataScrollChangedPending = bMustDoScrollingWithoutSelectedPoints;
-            series.mScrollStepOnPaint = fAxisScrollStep;
-            series.m_fScrollingStepCurrent = fAxisScrollStep;
-        }
+											series.m_ddPointsListHigh0[iPageIndex].AddDrawData(ddShapesHigh);
+										}
+									}
+									else
+									{
+										if (pssLowPointsHighlighted != null)
+										{
+											DrawData ddShapesLow = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesLow,
+												paLowHighPositions.ToRenderingType(),
+												pssLowPointsHighlighted.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
+
+											series.m_ddPointsListLow1.Add(ddShapesLow);
+										}
+										if (pssHighPointsHighlighted != null)
+										{
+											DrawData ddShapesHigh = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
+												arrayOfCoordinates.ToRenderingType(),
+												pssHighPointsHighlighted.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
+
+											series.m_ddPointsListHigh1.Add(ddShapesHigh);
+										}
+									}
+
+									// The highlighted styles are temporary copies and are disposed
+									// after their draw data exists.
+									if (pssLowPointsHighlighted != null)
+										pssLowPointsHighlighted.Dispose();
+
+									if (pssHighPointsHighlighted != null)
+										pssHighPointsHighlighted.Dispose();
+
+								} // highlighted
+								else
+								{
+									// Do not highlight
+									series.m_bIsDrawnHighlighted = false;
+
+									if (iDataSet == 0)
+									{
+										if (pssLow != null)
+										{
+											DrawData ddShapesLow = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesLow,
+												paLowHighPositions.ToRenderingType(),
+												pssLow.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiHighShapeColors, enumSeriesColoredPointType);
+
+											series.m_ddPointsListLow0[iPageIndex].AddDrawData(ddShapesLow);
+										}
+
+
+										if (pssHigh != null)
+										{
+											DrawData ddShapesHigh = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
+												arrayOfCoordinates.ToRenderingType(), pssHigh.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiHighShapeColors, enumSeriesColoredPointType);
+
+											series.m_ddPointsListHigh0[iPageIndex].AddDrawData(ddShapesHigh);
+										}
+									}
+									else
+									{
+										if (pssLow != null)
+										{
+											DrawData ddShapesLow = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesLow,
+												paLowHighPositions.ToRenderingType(), pssLow.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiHighShapeColors, enumSeriesColoredPointType);
+
+											series.m_ddPointsListLow1.Add(ddShapesLow);
+										}
+
+										if (pssHigh != null)
+										{
+											DrawData ddShapesHigh = null;
+											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
+												arrayOfCoordinates.ToRenderingType(), pssHigh.ToPointShapeData(),
+												series.m_bUserInteraction == false, false,
+												aiHighShapeColors, enumSeriesColoredPointType);
+
+											series.m_ddPointsListHigh1.Add(ddShapesHigh);
+										}
+									}
+								}
+							} // not null point data
+						}
+						else
+						{
+							// updated nothing
+							if (axisx.m_bScrollingNow)
+							{
+								// Nothing was rebuilt, so the stored points coordinate is restored
+								// from its snapshot.
+								series.m_fPointsPreviousUpdateCoordX = fPointsPreviousUpdateCoordXRestore;
+							}
+						}
+					} // end points
+				} // columns not null
+			} // update needed for current page
+			else
+			{
+				if (axisx.m_bScrollingNow)
+				{
+					if (axisx.m_enumScrollMode == XAxisScrollMode.Scrolling)
+					{
+						// No rebuild: in Scrolling mode the cached data is shifted by the pixel
+						// distance between the last frame's and this frame's visible minimum. The
+						// stored line coordinate takes the unrounded shift, so it follows the true
+						// scale.
+						fShiftX = axisx.ValueToCoordNonDPI(
+							series.m_stat.VisibleXMin, false, null) -
+							axisx.ValueToCoordNonDPI(
+							dXMin, false, null);
+						series.m_fLinePreviousUpdateCoordX += fShiftX;
+						if (series.m_bScrollModeShiftPixelRounding)
+						{
+							fShiftX = AdjustShiftToIntegerAndStoreShiftError(series, fShiftX);
+						}
+					}
+					// Tells the renderer to shift the old data instead of using new draw data.
+					bScrollingProceeded = true;
+				}
+			}
+
+			//memo
+			series.m_stat.VisibleXMin = dXMin;
+			series.m_bShiftOldData = bScrollingProceeded;
+			series.m_fScrollModeOldShiftX = fShiftX;
+			series.m_fScrollModeOldShiftXPoint = fShiftX;
+		}
 
 
         /// <summary>

@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						, marker.m_label.m_rectTextMeasured.Width
 						, marker.m_label.m_rectTextMeasured.Height);
 
-				amxwq(rectLabel
+				m_PaintRectangle(rectLabel
 						, new PointFloat(0.5f, 0.5f), marker.m_label.m_fill
 						, false
 						, RectangleRD.Empty

@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
                 if (xAxis.m_bReversed)
                 {
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
                     xAxis.mudcq.X = sweepCoord;
                     // When the gap would pass the inner left edge, the second part is the inner
                     // width minus the gap. Otherwise it runs from the sweep coordinate to the
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the gap would pass the right plot edge, the start moves right by the
                     // overflow. For example, a right edge of 760, a sweep coordinate of 720 and a
                     // 70 px gap give 790, so the start moves 30 px right.
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
                     xAxis.mudcq.X = wh_gap.X;
                     if (sweepCoord + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                     {
@@ -718,8 +718,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int viewMarginLeftOriginal = m_viewXY.m_iMarginLeft;
                     int viewMarginRightOriginal = m_viewXY.m_iMarginRight;
 
-                    FreeAllSeriesDrawData();
-                    FreeAxesDrawData();
+                    InitInteract();
+                    LinkChartEvents();
 
                     if (annotationsPass == true)
                     {
@@ -866,8 +866,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 bool samearea = xAxis.GridIsInsideAxis(part);
 
-                FreeAxesDrawData();
-                FreeAllSeriesDrawData();
+                LinkChartEvents();
+                InitInteract();
                 m_viewXY.VisualizeAxisArea();
 
                 for (int i = 0; i < ranges.Count; i++)

@@ -124,13 +124,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // the gap position. The 1 px shift keeps the edge pixel inside the
                             // part.
                             axisX.m_rectViewMeasures.X = rdViewRectangle.X - 1;
-                            axisX.m_rectViewMeasures.Width = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
+                            axisX.m_rectViewMeasures.Width = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
                             // In normal mode, the first part starts at the gap position and runs
                             // to the right plot edge. The +1 includes the last pixel.
-                            axisX.m_rectViewMeasures.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dGapPos, false, null));
+                            axisX.m_rectViewMeasures.X = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null));
                             axisX.m_rectViewMeasures.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.m_rectViewMeasures.X + 1;
                         }
                         // A part of zero or negative width is off-screen and is not drawn.
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // where the value (scroll position − interval) maps to on screen.
                         if (axisX.m_bReversed)
                         {
-                            int iLocation = MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - dInterval, false, null));
+                            int iLocation = MathRoutines.RoundToInt((float)axisX.mtyav(axisX.m_dScrollPos - dInterval, false, null));
                             axisX.m_rectViewMeasures2.X = iLocation;
                             // If the second part would reach into the gap, its width is limited to
                             // the view width minus the gap. The flag records this so the margin
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            int iLocation = MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - dInterval, false, null));
+                            int iLocation = MathRoutines.RoundToInt((float)axisX.mtyav(axisX.m_dScrollPos - dInterval, false, null));
                             // The same clamp applies in the non-reversed layout. When it fires,
                             // the part width is the plot width minus the gap, and X keeps its
                             // previous value.
@@ -395,11 +395,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float fCoord = 0F;
                         if (cursor.m_bDraggedByUser)
                         {
-                            fCoord = cursor.m_axisX.ValueToCoordNonDPI(cursor.m_dXValue, dMin, dMax);
+                            fCoord = cursor.m_axisX.mtyav(cursor.m_dXValue, dMin, dMax);
                         }
                         else
                         {
-                            fCoord = xAxis.ValueToCoordNonDPI(cursor.m_dXValue, dMin, dMax);
+                            fCoord = xAxis.mtyav(cursor.m_dXValue, dMin, dMax);
                         }
                         // The coordinate taken before any scale-break snapping is kept for the
                         // series solvers, so they work from the cursor's real X value.
@@ -416,11 +416,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (Math.Abs(breakCoords.m_dBegin - cursor.m_dXValue) < Math.Abs(breakCoords.m_dEnd - cursor.m_dXValue))
                                 {
-                                    fCoord = cursor.m_axisX.ValueToCoordNonDPI(breakCoords.m_dBegin, false, null);
+                                    fCoord = cursor.m_axisX.mtyav(breakCoords.m_dBegin, false, null);
                                 }
                                 else
                                 {
-                                    fCoord = cursor.m_axisX.ValueToCoordNonDPI(breakCoords.m_dEnd, false, null);
+                                    fCoord = cursor.m_axisX.mtyav(breakCoords.m_dEnd, false, null);
                                 }
                             }
                         }

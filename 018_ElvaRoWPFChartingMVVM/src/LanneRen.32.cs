@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The label at a step's left edge shows the previous step's maximum, centred on
                 // that edge. It is left out when amvlm reports it against the labels already
                 // placed.
-                if ((step < stepCount - 1) && (!Intersect(labels, labelRect)))
+                if ((step < stepCount - 1) && (!AnyLabelIntersects(labels, labelRect)))
                 {
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
@@ -484,9 +484,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         string lastText = tasrh.amzyy(series, palette, stepCount - 1);
                         RectangleRD lastRect = amxcp.Invoke(lastText, valueFont);
                         lastRect.Location = new PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
-                        if (steps[stepCount - 1].m_bShowLegendLabel && (!Intersect(labels, labelRect)))
+                        if (steps[stepCount - 1].m_bShowLegendLabel && (!AnyLabelIntersects(labels, labelRect)))
                         {
-                            if (!Intersect(new List<TextWithDimensions>() { new TextWithDimensions(labelText, labelRect, false) }, lastRect))
+                            if (!AnyLabelIntersects(new List<TextWithDimensions>() { new TextWithDimensions(labelText, labelRect, false) }, lastRect))
                             {
                                 labels.Add(new TextWithDimensions(labelText, labelRect, false));
                                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);

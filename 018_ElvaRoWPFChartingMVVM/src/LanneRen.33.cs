@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Only the XY view gets the extra amxmc step after the title changes.
 			if( oLanneRen.m_chartType == ActiveView.System_XY )
-				oLanneRen.FreeAxesDrawData();
+				oLanneRen.LinkChartEvents();
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );// Render chart and refresh screen.

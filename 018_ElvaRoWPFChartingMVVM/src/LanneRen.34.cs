@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_renderOptions != null
                 && this.m_renderOptions.m_bUpdateOnResize)
             {
-                this.FreeAllDrawData(false);
+                this.ReleaseAssets(false);
                 bool afl = this.amxor(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height, true);
                 // amxor's result matters only in amygf and amygg: when it returns true, the extra
                 // InvalidateVisual is skipped.

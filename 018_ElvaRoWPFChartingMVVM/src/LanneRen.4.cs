@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				horizontalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
 				if (horizontalScrollBar.m_interactionState == ScrollBarBase.ScrollBarState.FixedScrolling)
 				{
-					ChildPropertyChanged(this, horizontalScrollBar, 512u, "");
+					amxpc(this, horizontalScrollBar, 512u, "");
 				}
 			}
 			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				verticalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
 				if (verticalScrollBar.m_interactionState == ScrollBarBase.ScrollBarState.FixedScrolling)
 				{
-					ChildPropertyChanged(this, verticalScrollBar, 512u, "");
+					amxpc(this, verticalScrollBar, 512u, "");
 				}
 			}
 			bool flag = false;
@@ -1000,7 +1000,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (m_viewXY != null)
 				{
 					m_bUpdateAutomaticMargins = true;
-					m_viewXY.Resize();
+					m_viewXY.amwle();
 				}
 				NotifySizeChanged();
 			}
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewPie3D.FreeAllLegendBoxIconData();
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
-			FreeAllSeriesDrawData();
+			InitInteract();
 			FreeScrollBarDrawData();
 			OnRenderingReleaseOldAccess();
 			InitializeRenderingDrawData();

@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_bTriggerGDIRender = true;
                 // m_bTriggerGDIRender is set just before this render call.
-                ChildPropertyChanged(this, this, 1024u, "");
+                amxpc(this, this, 1024u, "");
 
                 m_bExporting = false;
                 m_renderingState = s0;

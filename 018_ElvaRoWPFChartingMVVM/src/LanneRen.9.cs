@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
 					{
-						minX = axisX.ValueToCoordNonDPI(minimum);
+						minX = axisX.mtyav(minimum);
 					}
 
 					// The axis-minimum start is kept here because minX is overwritten for each
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							minX = axisX.ValueToCoordNonDPI(barData.barPointsWithOrder[k].m_dBaseLevel);
+							minX = axisX.mtyav(barData.barPointsWithOrder[k].m_dBaseLevel);
 						}
 
 						if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							currentValX = axisX.ValueToCoordNonDPI(valX);
+							currentValX = axisX.mtyav(valX);
 						}
 
 						if (0 <= valX)
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// offsetX tracks the end of the positive stack and maxX the end of the
 					// negative stack; both start at the screen position of zero.
-					maxX = offsetX = axisX.ValueToCoordNonDPI(0);
+					maxX = offsetX = axisX.mtyav(0);
 
 					if (tempListRects != null)
 					{
@@ -231,11 +231,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if (Math.Abs(tempListRects.axisMin) < Math.Abs(tempListRects.axisMax))
 							{
-								maxX = offsetX = axisX.ValueToCoordNonDPI(tempListRects.axisMin);
+								maxX = offsetX = axisX.mtyav(tempListRects.axisMin);
 							}
 							else
 							{
-								maxX = offsetX = axisX.ValueToCoordNonDPI(tempListRects.axisMax);
+								maxX = offsetX = axisX.mtyav(tempListRects.axisMax);
 							}
 						}
 					}
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							stackCountPosi += val;
 							if (!axisX.m_bReversed)
 							{
-								offsetY = (axisX.ValueToCoordNonDPI(stackCountPosi)) - offsetX;
+								offsetY = (axisX.mtyav(stackCountPosi)) - offsetX;
 
 
 								if (tempListRects != null)
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else
 							{
-								offsetY = offsetX - axisX.ValueToCoordNonDPI(stackCountPosi);
+								offsetY = offsetX - axisX.mtyav(stackCountPosi);
 
 								if (tempListRects != null)
 								{
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							stackCountNega += val;
 							if (!axisX.m_bReversed)
 							{
-								minSliceY = maxX - axisX.ValueToCoordNonDPI(stackCountNega);
+								minSliceY = maxX - axisX.mtyav(stackCountNega);
 
 
 								if (tempListRects != null)
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else
 							{
-								minSliceY = axisX.ValueToCoordNonDPI(stackCountNega) - maxX;
+								minSliceY = axisX.mtyav(stackCountNega) - maxX;
 
 								if (tempListRects != null)
 								{
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (!axisX.m_bReversed)
 						{
-							offsetY = (axisX.ValueToCoordNonDPI(stackCountNormalized)) - offsetX;
+							offsetY = (axisX.mtyav(stackCountNormalized)) - offsetX;
 							if (tempListRects != null && float.IsNaN(offsetY))
 							{
 								if (stackCountNormalized < tempListRects.axisMin)
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// With a reversed X axis each slice runs from the previous end back to
 							// the new end, so its length is begin minus end.
 							float offsetXBegin = offsetX;
-							offsetX = axisX.ValueToCoordNonDPI(stackCountNormalized);
+							offsetX = axisX.mtyav(stackCountNormalized);
 
 							offsetY = offsetXBegin - offsetX;
 

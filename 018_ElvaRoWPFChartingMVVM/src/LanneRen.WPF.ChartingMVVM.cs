@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (wall.m_bRecalculateRequired)
                 {
-                    wall.RebuildDrawData();
+                    wall.Resources_Rebuild();
                 }
 
                 m_rd.SetMaterial(wall.m_material.m_material);
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (wall.m_bRecalculateRequired)
             {
-                wall.RebuildDrawData();
+                wall.Resources_Rebuild();
             }
 
             // Each of the four grid line sets is optional and drawn only if it exists.

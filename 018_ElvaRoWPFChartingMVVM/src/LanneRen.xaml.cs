@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         series.SetSubNodeOwners(this.m_view3D);
                     }
-                    series.RebuildDrawData();
+                    series.PrepareForRender();
                     series.m_title.m_rectTextMeasured = RectangleRD.Empty;
                 }
                 this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // (200, 100) gives the rectangle (160, 90, 80, 20).
                     RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.m_rectTextMeasured.Width / 2f, (float)pointInt.Y - series.m_title.m_rectTextMeasured.Height / 2f, series.m_title.m_rectTextMeasured.Width, series.m_title.m_rectTextMeasured.Height);
                     ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                    this.amxwq(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+                    this.m_PaintRectangle(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
                 }
                 this.m_rd.DisableLights();
             }
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
             ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             // The box is drawn before the texts, so the text lands over the fill.
-            this.amxwq(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+            this.m_PaintRectangle(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
             this.m_rd.DrawRotatedStringBatch(textCreationParamsList, false);
             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
             this.m_rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);

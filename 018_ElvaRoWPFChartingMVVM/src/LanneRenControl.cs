@@ -20,683 +20,778 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// the horizontal rectangle and the horizontal and temp lists. Antialias and clip are
         /// restored only at the end, so the early returns skip that restore.
         /// </summary>
+        // Body: 016's DoDrawHighLowSeries (LightningChart.23.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenControl.Uncalled.cs.
         private void RenderBars(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
         {
-            // Saved here because each series and line style changes the antialias setting. It is
-            // put back after the loop.
-            bool prevAa = this.m_rd.GetAntialias();
+            bool bPrevAntiAlias = m_rd.AntiAliasActive();
 
-            RenderingDefinitions.RectangleRD rectAll = (a_dataIndex==0) ? xAxis.m_layoutRectVer : xAxis.m_layoutRectHor;
-                       
-            // Largest built palette step count over all series. One multi-colour material is
-            // created from it so it is wide enough for every series. For example, series with 3
-            // and 5 steps give 5.
-            int maxColorListCount = 0;
-            bool usePalette = false;
+            // Sweep page 0 and page 1 each have their own clip rectangle on the x-axis; any index
+            // other than 0 selects page 1. The same rectangle is restored after the loop, so a
+            // series may narrow the clip but never leaves it narrowed.
+            RectangleRD rectClipSweepPage = a_dataIndex == 0 ? xAxis.m_rectClipSweepPage0 : xAxis.m_rectClipSweepPage1;
+            int paletteMaxSize = 0;
 
-            foreach (HighLowSeriesBase s in a_seriesList)
+            // Prepare palette for each used series.
+            bool bAnyPalettesUsed = false;
+            foreach (HighLowSeriesBase highLowSeries in a_seriesList)
             {
-                // A missing built step list, or one whose count differs from the configured steps,
-                // means the palette is stale. It is rebuilt before its count is read below.
-                int steps = (s.m_palette.m_listSteps != null) ? s.m_palette.m_listSteps.Count : 0;
-                if (s.m_palette.m_paletteStepsArrayList == null || steps != s.m_palette.m_paletteStepsArrayList.Count)
-                    s.m_palette.InvalidateChart();
-
-                if (maxColorListCount < s.m_palette.m_paletteStepsArrayList.Count)
-                    maxColorListCount = s.m_palette.m_paletteStepsArrayList.Count;
-
-                // Set once any series uses a palette with at least one configured step. The |=
-                // keeps it true for the rest of the loop.
-                usePalette |= (s.m_bUsePalette && s.m_palette != null && steps > 0);
-            }
-
-            if (usePalette)
-            {
-                this.m_rd.SetMaterial(this.m_rd.CreateMaterialEffect(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorListCount }));
-                // If the material is not ready, the whole call returns before any series is drawn.
-                if (!this.m_rd.IsValidDevice()) 
-                    return;
-
-                this.m_rd.SetColorField("g_multiColors");
-            }
-
-            // Layered is the default when the view has no axis layout.
-            YAxesLayout layout = YAxesLayout.Layered;
-
-            if (this.m_viewXY.m_axisLayout != null)
-                layout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
-
-            // render all given series
-            foreach (HighLowSeriesBase series in a_seriesList)
-            {
-                if (series!=null)
-                    series.Lock_OutOfRange_List_Containing_Classes(m_viewXY); // Data checking
-
-                // Drawing into the offscreen buffer includes series that are not visible.
-                if (series.m_bVisible || a_bDrawToOffscreenBuffer)
+                int pSteps = highLowSeries.m_palette.m_listSteps != null ? highLowSeries.m_palette.m_listSteps.Count : 0;
+                if (highLowSeries.m_palette.rblhf == null || pSteps != highLowSeries.m_palette.rblhf.Count)
+                { // Need to update new or changed palette.
+                    // Palette cannot trigger any recomposing on Draw-phase, so this just recomposes the palette without any redraws (anyway will be needed later).
+                    highLowSeries.m_palette.rblhk();
+                }
+                // This reads the sorted list right after the update above, so it assumes
+                // UpdateSortedScaledPalette always leaves a non-null list. The largest step count
+                // across all series sizes the shared shader, so one effect serves every palette
+                // series of this x-axis.
+                if (paletteMaxSize < highLowSeries.m_palette.rblhf.Count)
                 {
-                    // A series is drawn only when it has a Y axis and no pending data change.
-                    if (series.m_aYAxis != null && !series.m_bDataChanged)
+                    paletteMaxSize = highLowSeries.m_palette.rblhf.Count;
+                }
+                // A series counts as palette-coloured only when the flag is on and it has at least
+                // one step. A series with the flag on but an empty step list is drawn with plain
+                // colours and does not load the effect.
+                bAnyPalettesUsed |= (highLowSeries.m_bUsePalette && highLowSeries.m_palette != null && pSteps > 0);
+            }
+
+            // If any used, compose shader with max palette len.
+            if (bAnyPalettesUsed)
+            {
+                // The multi-colour effect is compiled with the maximum palette length as its
+                // parameter. If it fails to load, the whole method returns before any series of
+                // this x-axis is drawn, and the anti-alias and clip state are left untouched.
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.MultiColorLineEffect, new int[] { paletteMaxSize }));
+                if (!m_rd.CurrentEffectLoaded())
+                {
+                    return;
+                }
+
+                m_rd.CurrentEffectSetTechnique("MultiColorLine");
+            }
+
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+            if (this.m_viewXY.m_axisLayout != null)
+            {
+                yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            // Each series goes through the same fixed order: clip setup, palette begin, fill,
+            // reversed fill, palette end, lines, points, then event markers. Changing this order
+            // changes which passes the palette shader and the stencil apply to.
+            foreach (HighLowSeriesBase highLowSeries in a_seriesList)
+            {
+                if (highLowSeries != null)
+                {
+                    highLowSeries.SetSubNodeOwners(this.m_viewXY);
+                }
+                // On the persistent layer, a hidden series is still processed. Elsewhere it is
+                // skipped.
+                if (!highLowSeries.m_bVisible && !a_bDrawToOffscreenBuffer)
+                {
+                    continue;
+                }
+                if (highLowSeries.m_axisY == null || highLowSeries.m_bCancelRendering)
+                {
+                    continue;
+                }
+                if (!highLowSeries.OwnerAndChartValidAndAxesNotNull(m_viewXY))
+                {
+                    highLowSeries.SetSubNodeOwners(this.m_viewXY);
+                }
+
+                // Get/update x and y axis indices.
+                if (!this.m_viewXY.CheckAndUpdateSeriesXAxis(highLowSeries))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for highlow series in when drawing.", false);
+                }
+                if (!this.m_viewXY.CheckAndUpdateSeriesYAxis(highLowSeries))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for HighLowSeries in when drawing.", false);
+                }
+
+                int iYAxisIndex = this.m_viewXY.m_listYAxes != null ? this.m_viewXY.m_listYAxes.IndexOf(highLowSeries.m_axisY) : -1;
+                // In the layered layout, every series shares list index 0, so the real index from
+                // IndexOf is discarded. Otherwise a y-axis that is not in the list gives -1 and
+                // the series is skipped.
+                if (yAxesLayout == YAxesLayout.Layered)
+                {
+                    iYAxisIndex = 0;
+                }//All highlow series from single y-axis are/must be in the same list...
+                if (iYAxisIndex < 0)
+                {
+                    continue;
+                }
+
+                bool bFillAntialias = highLowSeries.m_bAntialias;
+                bool bLineAntialiasHigh = highLowSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal;
+                bool bLineAntialiasLow = false;
+                if (highLowSeries.m_lineStyleLow != null)
+                {
+                    bLineAntialiasLow = highLowSeries.m_lineStyleLow.m_enumAntiAliasing == LineAntialias.Normal;
+                }
+                // This clears the change flag for this sweep page only. The other page keeps its
+                // own flag.
+                highLowSeries.m_aHasPointsChangedSinceLastDrawdataUpdate[a_dataIndex] = false;
+                bool bShiftOldData = highLowSeries.mtzza;
+
+                // Update series' graph segment.
+                float fTop, fHeight;
+                highLowSeries.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
+
+                // Update series' Clip rect membership. Start with membership to axis area with scale breaks removed.
+                // And next, (possibly) limit this to the current y-axis graph segment.
+                RectangleRD rectSeriesClip = rectClipSweepPage;
+                // Clipping to the stack segment applies only in the stacked and segmented layouts.
+                // In the layered layout, all y-axes share the full area, so the sweep-page
+                // rectangle is kept.
+                if (highLowSeries.m_bLimitYToStackSegment)
+                {
+                    if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                     {
-                        if (!series.Is_Lock_OutOfRange_List_Containing_Classes(m_viewXY))
-                            series.Lock_OutOfRange_List_Containing_Classes(m_viewXY); // Data checking
-
-                        // A series whose Y or X axis fails the view's test throws instead of being
-                        // drawn.
-                        if (!this.m_viewXY.Is_TestSeriesIntoYAxis(series))
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Series is contained into unsupported axis.", false);
-
-                        if (!this.m_viewXY.Is_TestSeriesIntoXAxis(series))
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Series is contained into unsupported axis.", false);
-
-                        // series y axis index
-                        int axY = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes.IndexOf(series.m_aYAxis) : -1; 
-                        // In the Layered layout the axis index is forced to 0, so any assigned
-                        // axis passes. In other layouts IndexOf gives -1 for an axis not in the
-                        // list, or when the list is null, and the series is skipped.
-                        if (layout == YAxesLayout.Layered)
-                            axY = 0;
-
-                        if (axY >= 0)
+                        // The segment rectangle takes its horizontal extent from the sweep page
+                        // and its vertical extent from the y-axis segment. The intersect keeps it
+                        // inside the page, for example when the segment extends past the plot
+                        // edge.
+                        RectangleRD zRect = new RectangleRD(rectClipSweepPage.Left, fTop, rectClipSweepPage.Width, fHeight);
+                        zRect.Intersect(rectClipSweepPage);
+                        rectSeriesClip = zRect;
+                    }
+                }
+                if (a_dataIndex == 0)
+                { // Set up for the sweep page 0, if we have overlapping scale breaks.
+                    if (xAxis.mudds(a_dataIndex))
+                    {
+                        // The bounds check guards an index that is kept separately from the range
+                        // list. When it is out of range, the series keeps its stack or page clip.
+                        if (0 <= xAxis.m_iVisibleRangeIndex0 && xAxis.m_iVisibleRangeIndex0 < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
                         {
-                            // start render
-                            bool prevAntialiasing = series.m_bAntialias;
-                            bool antialiasing = series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal;
-                            bool antiAliasLow = false; // Open/low
-                            if (series.m_lineStyleLow != null)
-                                antiAliasLow = series.m_lineStyleLow.m_enumAntiAliasing == LineAntialias.Normal;
-
-                            // The points-changed flag is cleared only for this data index.
-                            series.m_aHasPointsChangedSinceLastDrawdataUpdate[a_dataIndex] = false;
-                                                        
-                            bool isCyclic = series.m_enumDataCyclicWhenReset;
-
-                            // Axis Top and height
-                            float y;
-                            float height;
-                            series.m_aYAxis.GetGraphSegmentTopAndHeight(out y, out height);
-
-                            // If at split view, limit YAxis to belonging axis segment.
-                            RenderingDefinitions.RectangleRD yAxRect = rectAll;
-                            // The limit applies only in the Stacked and Segmented layouts; Layered
-                            // ignores the flag. The segment is intersected with rectAll so the
-                            // clip never extends past the graph area. For example, rectAll at top
-                            // 0 height 400 and a segment at y 300 height 200 give a clip of 300 to
-                            // 400.
-                            if (series.m_bLimitYToStackSegment)
-                            {
-                                if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented)
+                            global::tasqq visibleRange = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.m_iVisibleRangeIndex0];
+                            RectangleRD rectVisRange = visibleRange.DrawRectangle;
+                            // A series that runs continuously over a scale break has its clip
+                            // widened by the break gap, so the segment across the gap is not cut.
+                            // On a reversed axis the gap lies to the left, so X moves back by the
+                            // same amount. For example, a gap of 8 with X at 100 and width 50
+                            // gives X 92 and width 58.
+                            if (highLowSeries.m_bContinuousOverScaleBreak && 0 <= visibleRange.ScaleBreakIndex)
+                            { // Combine scale break area to rect for drawing...
+                                float fScaleBreakGap = (float)xAxis.m_listScaleBreaks[visibleRange.ScaleBreakIndex].m_dGap;
+                                rectVisRange.Width += fScaleBreakGap;
+                                if (xAxis.m_bReversed)
                                 {
-                                    RenderingDefinitions.RectangleRD yAxisSegment = new RenderingDefinitions.RectangleRD(rectAll.Left, y, rectAll.Width, height);
-                                    yAxisSegment.Intersect(rectAll);
-                                    yAxRect = yAxisSegment;
+                                    rectVisRange.X -= fScaleBreakGap;
                                 }
                             }
-                                                        
-                            // Scale breaks are handled only for data index 0. The clip becomes the
-                            // top break segment's rectangle rather than the Y segment chosen
-                            // above.
-                            if (a_dataIndex == 0 && xAxis.IsScaleBroken(a_dataIndex))
-                            {
-                                // An out-of-range segment ID leaves the clip as chosen above.
-                                if (0 <= xAxis.m_axisBreakSegmentIDTop && xAxis.m_axisBreakSegmentIDTop < xAxis.m_ScaleSplitter.m_splitScaleCollection.Count)
-                                {
-                                    SplittedScaleRange rangeSegment = xAxis.m_ScaleSplitter.m_splitScaleCollection[xAxis.m_axisBreakSegmentIDTop];
-
-                                    RenderingDefinitions.RectangleRD rect1 = rangeSegment.m_rect;
-                                    // When the series continues over the break, the segment is
-                                    // widened by the gap. On a reversed axis it also moves left by
-                                    // the gap, so the extra width lies on the other side. For
-                                    // example, X 100 width 50 gap 10 becomes X 90 width 60 when
-                                    // reversed.
-                                    if (series.m_bContinuousOverScaleBreak && 0 <= rangeSegment.m_splitValueIndex)
-                                    {
-                                        float gap = (float)xAxis.m_axisBreakSettings[rangeSegment.m_splitValueIndex].m_dGap;
-
-                                        rect1.Width += gap;
-                                        if (xAxis.m_bReversed)
-                                            rect1.X -= gap;
-                                    }
-                                    else
-                                    {
-                                        // Without continuity, a reversed axis trims half a pixel
-                                        // off the segment width.
-                                        if (xAxis.m_bReversed)
-                                            rect1.Width -= 0.5f;
-                                    }
-
-                                    rect1.Intersect(rectAll);
-                                    // This return also skips the remaining series and the final
-                                    // antialias and clip restore.
-                                    if (rect1.Width < 1.0f) return; // otherwise end X bar minimum width will become less than 1 pix and axis start position will change
-
-                                    yAxRect = rect1;
-                                }
-                            }
-                                                        
-                            // This clip stays in force for every part of this series: bars, lines,
-                            // points and the last value marker.
-                            this.m_rd.SetClipRect(yAxRect);
-
-                            if (series.m_bUsePalette && series.m_palette != null)
-                            {
-                                // if color list was changed, need update first
-                                if (((series.m_palette.m_listSteps != null) ? series.m_palette.m_listSteps.Count : 0) > 0)
-                                {
-                                    // The palette is updated against the series' Y axis and
-                                    // drawing starts in black with dark enabled. Both are switched
-                                    // off again after the bars, before lines and points.
-                                    AxisXY_UpdatePalette(series.m_aYAxis, series.m_palette);
-                                    this.m_rd.DarkEnable();
-                                    this.m_rd.SetColorAndUpdateColorRD(0);  // set black color
-                                }
-                            }
-
-                            if (a_dataIndex == 0)
-                            {
-                                RenderDataArray rda = null;
-
-                                int dataArrayIndex = series.GetDataArrayIndex();
-
-                                // Only scrolling mode passes the series' update flag, and only
-                                // scrolling uses the cyclic variant. Sweeping always passes false
-                                // and skips an empty list.
-                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
-                                {
-                                    if (isCyclic)
-                                        rda = this.m_rd.RenderCyclicLineN(series.m_listBarsData[dataArrayIndex].m_listBars, series.m_bUpdateLineData);
-                                    else
-                                        rda = this.m_rd.RenderLineN(series.m_listBarsData[dataArrayIndex].m_listBars, series.m_bUpdateLineData, true);
-                                }
-                                else 
-                                {
-                                    if (series.m_listBarsData[dataArrayIndex].m_listBars.Count > 0)
-                                        rda = this.m_rd.RenderLineN(series.m_listBarsData[dataArrayIndex].m_listBars, false, true);
-                                }
-
-                                RenderDataArray colorMat = null;
-                                // Without a multi-colour effect the series' cached multi-colour
-                                // material is cleared. colorMat is disposed once all parts of the
-                                // series are drawn.
-                                if (series.m_multiColorEffect != null)
-                                    colorMat = this.RenderCreateMultiColorMaterials(series, a_min, a_max, (float)y, (float)height);
-                                else
-                                    series.m_multiColorMaterial = null;
-
-                                // Outlines or background need the state block and RenderBarFill.
-                                // Otherwise the bars are drawn as a plain curve.
-                                bool styledFill = series.m_showOutlines || series.m_showBackround;
-
-                                // high bars
-                                if (rda != null)
-                                {
-                                    // The built data is added to the same bar entry it was built
-                                    // from.
-                                    series.m_listBarsData[dataArrayIndex].AddRenderData(rda);
-                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
-                                    object renderTarget = null;
-                                    if (!styledFill)
-                                    {
-                                        this.m_rd.RenderCurve(rda);
-                                    }
-                                    else
-                                    {
-                                        // With an active target while drawing offscreen, the
-                                        // target is saved and reset around the fill, then restored
-                                        // and released afterwards.
-                                        if (a_bDrawToOffscreenBuffer && this.m_rd.IsRenderTargetActive())
-                                        {
-                                            renderTarget = this.m_rd.SaveRenderTarget();
-                                            this.m_rd.ResetRenderTarget();
-                                        }
-
-                                        // This state block stays open through RenderBarFill and is
-                                        // closed by the StateEnd after this block.
-                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                        this.m_rd.StateSetData(rda);
-                                        if (colorMat != null)
-                                            this.m_rd.StateSetMaterial(colorMat);
-
-                                        // false selects the high bars; the low bars below pass
-                                        // true.
-                                        this.RenderBarFill(series, false);
-
-                                        if (a_bDrawToOffscreenBuffer && this.m_rd.IsRenderTargetActive())
-                                            this.m_rd.RestoreRenderTarget(renderTarget);
-
-                                        if (renderTarget != null)
-                                            this.m_rd.ReleaseRenderTarget(renderTarget);
-                                    }
-                                    // Cleared so the low-bar test below sees only its own result,
-                                    // which stays null when there is no low-bar data.
-                                    rda = null;
-                                }
-
-                                // Called whenever the fill is styled, even if no high-bar state
-                                // was opened.
-                                if (styledFill)
-                                    this.m_rd.StateEnd();
-
-                                // low bars
-                                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 < series.m_listBarsData2.Count)
-                                    rda = this.m_rd.RenderLineN(series.m_listBarsData2[dataArrayIndex].m_listBars, series.m_bUpdateLineData, true);
-                                else if (series.m_listBarsData2.Count > 0)
-                                    rda = this.m_rd.RenderLineN(series.m_listBarsData2[dataArrayIndex].m_listBars, false, true);
-
-                                if (rda != null)
-                                {
-                                    series.m_listBarsData2[dataArrayIndex].AddRenderData(rda);
-                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
-                                    object renderTarget2 = null;
-                                    if (!styledFill)
-                                    {
-                                        this.m_rd.RenderCurve(rda);
-                                    }
-                                    else
-                                    {
-                                        if (a_bDrawToOffscreenBuffer && this.m_rd.IsRenderTargetActive())
-                                        {
-                                            renderTarget2 = this.m_rd.SaveRenderTarget();
-                                            this.m_rd.ResetRenderTarget();
-                                        }
-
-                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                        this.m_rd.StateSetData(rda);
-                                        if (colorMat != null)
-                                            this.m_rd.StateSetMaterial(colorMat);
-
-                                        this.RenderBarFill(series, true);
-
-                                        if (a_bDrawToOffscreenBuffer && this.m_rd.IsRenderTargetActive())
-                                            this.m_rd.RestoreRenderTarget(renderTarget2);
-                                    }
-                                    rda = null;
-                                }
-
-                                // Turns off the palette darkening set up before the bars, so lines
-                                // and points are not drawn with it.
-                                if (series.m_bUsePalette && series.m_palette != null)
-                                {
-                                    if (((series.m_palette.m_listSteps != null) ? series.m_palette.m_listSteps.Count : 0) > 0)
-                                    {
-                                        this.m_rd.DarkDisable();      // disable effect
-                                        this.m_rd.ClearMaterial();
-                                    }
-                                }
-
-                                if (styledFill)
-                                    this.m_rd.StateEnd();
-
-                                // LINES
-                                if ((series.m_bLineVisible && 0 < series.m_listConvertedPoints.Count && 0 < series.m_listConvertedPoints[dataArrayIndex].m_listBars.Count)  || // Open/High
-                                    (series.m_bLineVisibleLow && 0 < series.m_listConvertedPointsLow.Count && 0 < series.m_listConvertedPointsLow[dataArrayIndex].m_listBars.Count)) // Low/Close
-                                {
-                                    // Low lines are drawn before high lines so the high line ends
-                                    // up on top. Low lines use the low style's antialias and high
-                                    // lines the main style's.
-                                    if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) 
-                                    {
-                                        if (series.m_listConvertedPointsLow.Count > 0) // open / low
-                                        {
-                                            if (isCyclic)
-                                                rda = this.m_rd.RenderCyclicLineN(series.m_listConvertedPointsLow[dataArrayIndex].m_listBars, series.m_bUpdateLineData);
-                                            else
-                                                rda = this.m_rd.RenderLineN(series.m_listConvertedPointsLow[dataArrayIndex].m_listBars, series.m_bUpdateLineData, true);
-
-                                            // This multi-colour state stays open across both lines
-                                            // and is closed after the high line.
-                                            if (colorMat != null)
-                                            {
-                                                this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                                this.m_rd.StateSetData(m_ddFillChartStencil);
-                                                this.m_rd.StateSetMaterial(colorMat);
-                                            }
-                                            
-                                            if (rda != null)
-                                            {
-                                                series.m_listConvertedPointsLow[dataArrayIndex].AddRenderData(rda);
-                                                this.m_rd.EnableAntiAlias(antiAliasLow);
-                                                this.m_rd.RenderCurve(rda);
-                                                rda = null;
-                                            }
-                                        }
-
-                                        if (series.m_listConvertedPoints.Count > 0) // high / close
-                                        {
-                                            if (isCyclic)
-                                                rda = this.m_rd.RenderCyclicLineN(series.m_listConvertedPoints[dataArrayIndex].m_listBars, series.m_bUpdateLineData);
-                                            else
-                                                rda = this.m_rd.RenderLineN(series.m_listConvertedPoints[dataArrayIndex].m_listBars, series.m_bUpdateLineData, true);
-
-                                            if (rda != null)
-                                            {
-                                                series.m_listConvertedPoints[dataArrayIndex].AddRenderData(rda);
-                                                this.m_rd.EnableAntiAlias(antialiasing);
-                                                this.m_rd.RenderCurve(rda);
-                                            }
-                                        }
-
-                                        if (colorMat != null)
-                                            this.m_rd.StateEnd();
-                                    }
-                                    else // Sweeping
-                                    {
-                                        // The instanced path for the low line needs a solid
-                                        // pattern and a render bar index above 1.
-                                        bool useInstancedLineEffect = series.m_lineStyle.m_enumPattern == LinePattern.Solid
-                                                                      && (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && a_renderBarIndex > 1);
-                                        RenderDataArray rda2 = null;
-
-                                        if (series.m_listConvertedPointsLow != null && series.m_listConvertedPointsLow.Count > 0 && series.m_listConvertedPointsLow[dataArrayIndex].m_listBars.Count > 0)
-                                        {
-                                            rda = this.m_rd.RenderLineN(series.m_listConvertedPointsLow[dataArrayIndex].m_listBars, false, true);
-                                            if (rda != null)
-                                                series.m_listConvertedPointsLow[dataArrayIndex].AddRenderData(rda);
-
-                                            // The line is drawn from the first entry of the list,
-                                            // not from the data just built.
-                                            rda2 = series.m_listConvertedPointsLow[dataArrayIndex].m_listBars[0];
-                                        } // low line rendering done here
-
-                                        if (useInstancedLineEffect && rda2 != null) // use with Solid line only
-                                        {
-                                            // A changed material effect drops the cached instanced
-                                            // material. CreateMaterialFromRda then rebuilds it and
-                                            // sets m_useReversedIndices. The instanced path is
-                                            // used only when it returns a material.
-                                            if (this.m_rd.GetChangedMaterialEffect(rda2))
-                                            {
-                                                useInstancedLineEffect = false;
-                                                if (series.m_materialInstancedLineLow1 != null)
-                                                {
-                                                    this.m_rd.RemoveMaterial(ref series.m_materialInstancedLineLow1);
-                                                    series.m_materialInstancedLineLow1 = null;
-                                                }
-                                            }
-
-                                            if (series.m_listConvertedPointsLow[dataArrayIndex].m_listBars.Count > 0)
-                                            {
-                                                series.m_materialInstancedLineLow1 = this.m_rd.CreateMaterialFromRda(series.m_materialInstancedLineLow1, rda2, true, out series.m_useReversedIndices);
-                                                useInstancedLineEffect = (series.m_materialInstancedLineLow1 != null);
-                                            }
-                                        } // low instanced line effect mat
-
-                                        if (colorMat != null)
-                                        {
-                                            this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                            this.m_rd.StateSetData(m_ddFillChartStencil);
-                                            this.m_rd.StateSetMaterial(colorMat);
-                                        }
-
-                                        if (rda2 != null)
-                                        {
-                                            this.m_rd.EnableAntiAlias(antiAliasLow);
-
-                                            if (useInstancedLineEffect)
-                                                this.m_rd.RenderInstancedLine(series.m_materialInstancedLineLow1, rda2, series.m_useReversedIndices);
-                                            else
-                                                this.m_rd.RenderCurve(rda2);
-                                        } // low line rendering
-
-                                        // Both are cleared so the high line starts from its own
-                                        // data only.
-                                        rda = null;
-                                        rda2 = null;
-                                        
-                                        if (dataArrayIndex < series.m_listConvertedPoints.Count && series.m_listConvertedPoints[dataArrayIndex].m_listBars.Count > 0)
-                                        {
-                                            rda = this.m_rd.RenderLineN(series.m_listConvertedPoints[dataArrayIndex].m_listBars, false, true);
-                                            if (rda != null)
-                                                series.m_listConvertedPoints[dataArrayIndex].AddRenderData(rda);
-                                        } // high line rendering done here
-                                        
-                                        if (dataArrayIndex < series.m_listConvertedPoints.Count && series.m_listConvertedPoints[dataArrayIndex].m_listBars.Count > 0)
-                                            rda2 = series.m_listConvertedPoints[dataArrayIndex].m_listBars[0];
-
-                                        // For the high line, instancing is decided only by the
-                                        // material effect check and by whether material creation
-                                        // succeeds.
-                                        useInstancedLineEffect = true;
-                                        if (this.m_rd.GetChangedMaterialEffect(rda2))
-                                        {
-                                            useInstancedLineEffect = false;
-                                            if (series.m_materialInstancedLine1 != null)
-                                            {
-                                                this.m_rd.RemoveMaterial(ref series.m_materialInstancedLine1);
-                                                series.m_materialInstancedLine1 = null;
-                                            }
-                                        }
-
-                                        // m_useReversedIndices is shared with the low line; this
-                                        // call overwrites the value the low line set.
-                                        if (dataArrayIndex < series.m_listConvertedPoints.Count && series.m_listConvertedPoints[dataArrayIndex].m_listBars.Count > 0)
-                                        {
-                                            series.m_materialInstancedLine1 = this.m_rd.CreateMaterialFromRda(series.m_materialInstancedLine1, rda2, true, out series.m_useReversedIndices);
-                                            useInstancedLineEffect = (series.m_materialInstancedLine1 != null);
-                                        } // high instanced line effect Mat
-
-                                        if (rda2 != null)
-                                        {
-                                            this.m_rd.EnableAntiAlias(antialiasing);
-
-                                            if (useInstancedLineEffect)
-                                                this.m_rd.RenderInstancedLine(series.m_materialInstancedLine1, rda2, series.m_useReversedIndices);
-                                            else
-                                                this.m_rd.RenderCurve(rda2);
-                                        } // high line rendering
-
-                                        if (colorMat != null)
-                                            this.m_rd.StateEnd();
-                                    }
-
-                                }
-                                
-                                // POINTS
-                                if (series.m_bPointsVisibleLow || series.m_bPointsVisibleHigh)
-                                {
-                                    RenderDataArray rdaPl = null;
-                                    RenderDataArray rdaPh = null;
-
-                                    if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) 
-                                    {
-                                        if (isCyclic)
-                                        {
-                                            if (series.m_bPointsVisibleLow && series.m_listPointsLow.Count > 0)
-                                                rdaPl = this.m_rd.RenderCyclicLineN(series.m_listPointsLow[dataArrayIndex].m_listBars, series.m_bUpdatePointData);
-
-                                            if (series.m_bPointsVisibleHigh && series.m_listPoints.Count > 0)
-                                                rdaPh = this.m_rd.RenderCyclicLineN(series.m_listPoints[dataArrayIndex].m_listBars, series.m_bUpdatePointData);
-                                        }
-                                        else
-                                        {
-                                            if (series.m_bPointsVisibleLow && series.m_listPointsLow.Count > 0)
-                                                rdaPl = this.m_rd.RenderLineN(series.m_listPointsLow[dataArrayIndex].m_listBars, series.m_bUpdatePointData, true);
-                                            
-                                            if (series.m_bPointsVisibleHigh && series.m_listPoints.Count > 0)
-                                                rdaPh = this.m_rd.RenderLineN(series.m_listPoints[dataArrayIndex].m_listBars, series.m_bUpdatePointData, true);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        if (series.m_bPointsVisibleLow && series.m_listPointsLow.Count > 0)
-                                            rdaPl = this.m_rd.RenderLineN(series.m_listPointsLow[dataArrayIndex].m_listBars, false, true);
-
-                                        if (series.m_bPointsVisibleHigh && series.m_listPoints.Count > 0)
-                                            rdaPh = this.m_rd.RenderLineN(series.m_listPoints[dataArrayIndex].m_listBars, false, true);
-                                    }
-
-                                    // The low point style's antialias is set before the low
-                                    // points. The high style, or else the general point style, is
-                                    // set before the high points.
-                                    if (series.m_pointStyleLow != null)
-                                        this.m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
-
-                                    if (colorMat != null)
-                                    {
-                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                        this.m_rd.StateSetData(m_ddFillChartStencil);
-                                        this.m_rd.StateSetMaterial(colorMat);
-                                    }
-
-                                    if (rdaPl != null)
-                                    {
-                                        series.m_listPointsLow[dataArrayIndex].AddRenderData(rdaPl);
-                                        this.m_rd.RenderCurve(rdaPl);
-                                    }
-
-                                    if (series.m_pointStyleHigh != null)
-                                        this.m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
-                                    else if (series.m_pointStyle != null)
-                                        this.m_rd.EnableAntiAlias(series.m_pointStyle.m_bAntialiasing);
-
-                                    if (rdaPh != null)
-                                    {
-                                        series.m_listPoints[dataArrayIndex].AddRenderData(rdaPh);
-                                        this.m_rd.RenderCurve(rdaPh);
-                                    }
-
-                                    if (colorMat != null)
-                                        this.m_rd.StateEnd();
-                                }
-
-                                // Disposed only after every state block that used it has ended.
-                                RenderDataArray.DisposeObject(colorMat);
-                            
-                            } // if (dataIndex == 0)
                             else
                             {
-                                // The horizontal path has no scroll mode split, no offscreen
-                                // target swap and no cyclic variant. Its lists are used directly.
-                                RenderDataArray colorMat = null;
-                                if (series.m_multiColorEffect != null)
-                                    colorMat = this.RenderCreateMultiColorMaterials(series, a_min, a_max, (float)y, (float)height);
+                                if (xAxis.m_bReversed)
+                                {
+                                    // Without a continuous break, a reversed axis trims half a
+                                    // pixel from the width.
+                                    rectVisRange.Width -= 0.5f; // This should make right side of the range visible...
+                                }
+                            }
+                            rectVisRange.Intersect(rectClipSweepPage);
+
+                            // If less than one pixel of the visible range is left, this returns
+                            // from the whole method rather than only skipping this series. The
+                            // series that follow are not drawn, and the final anti-alias and clip
+                            // restore is skipped as well.
+                            if (rectVisRange.Width < 1f)
+                            {
+                                return;
+                            }
+                            rectSeriesClip = rectVisRange;
+                        }
+                    }
+                }
+                // The clip must be set before any fill, line or point pass, because every draw
+                // below relies on it.
+                m_rd.SetClipRect(rectSeriesClip);
+
+                // Use palette?
+                if (highLowSeries.m_bUsePalette && highLowSeries.m_palette != null)
+                {
+                    int pSteps = highLowSeries.m_palette.m_listSteps != null ? highLowSeries.m_palette.m_listSteps.Count : 0;
+                    if (pSteps > 0)
+                    {
+                        // The palette shader wraps only the fill passes. It is ended before the
+                        // lines, so lines and points are drawn with the normal pipeline.
+                        SetPaletteShaderParameters(highLowSeries.m_axisY, highLowSeries.m_palette);
+
+                        m_rd.CurrentEffectBegin();
+                        m_rd.CurrentEffectBeginPass(0);
+                    }
+                }
+
+                if (a_dataIndex == 0)
+                {//Sweep page 0...
+                    //Fill area.
+                    DrawData dd = null;
+                    // Page 0 keeps one draw-data list per active page, so iPage selects the cache
+                    // that matches the current sweep or scroll page.
+                    int iPage = highLowSeries.mtzzx();
+                    if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                    {
+                        // When scrolling, old data is either shifted in place by the stored x
+                        // offset or combined with that offset applied. Both paths run even when
+                        // the list is empty.
+                        if (bShiftOldData)
+                        {
+                            dd = m_rd.ShiftDataX(highLowSeries.m_ddAreaList0[iPage].ListDrawData, highLowSeries.mtzzb);
+                        }
+                        else
+                        {
+                            dd = m_rd.CombineDrawData(highLowSeries.m_ddAreaList0[iPage].ListDrawData, highLowSeries.mtzzb, true);
+                        }
+                    }
+                    else
+                    {
+                        // When not scrolling, an empty list is skipped so that CombineDrawData is
+                        // not called with nothing to combine.
+                        if (highLowSeries.m_ddAreaList0[iPage].ListDrawData.Count > 0)
+                        {
+                            dd = m_rd.CombineDrawData(highLowSeries.m_ddAreaList0[iPage].ListDrawData, false, true);
+                        }
+                    }
+
+                    //Form clip area highlight draw data
+                    DrawData ddClipArea = null;
+                    // Clip-area draw data is rebuilt on every draw and disposed at the end of this
+                    // page branch. When the series has no clip areas, the cached combined areas
+                    // are cleared so stale regions are not reused.
+                    if (highLowSeries.m_aClipAreas != null)
+                    {
+                        //Make clip areas draw data...
+                        ddClipArea = this.MakeClipAreasDrawData(highLowSeries, a_min, a_max, fTop, fHeight);
+                    }
+                    else
+                    {
+                        highLowSeries.m_aCombinedClipAreas = null;
+                    }
+
+                    // The stencil path is taken when the limit is exceeded or when stencil fill is
+                    // requested. In that case the area is drawn into the stencil first, and the
+                    // regions are then painted through it.
+                    bool bUseStencil = highLowSeries.mtzzf || highLowSeries.mtzze;
+
+                    //Draw filled area.
+                    if (dd != null)
+                    {
+                        // The combined result is appended to the page list, so later draws combine
+                        // from the merged data.
+                        highLowSeries.m_ddAreaList0[iPage].AddDrawData(dd);
+                        m_rd.EnableAntiAlias(bFillAntialias);
+
+                        object objSurfacePrev = null;
+
+                        if (!bUseStencil)
+                        {
+                            m_rd.DrawWithDrawData(dd);
+                        }
+                        else
+                        {
+                            // A render-target texture may need an auxiliary depth-stencil surface
+                            // for the stencil test on the persistent layer. The previous surface
+                            // is saved here so it can be put back afterwards.
+                            if (a_bDrawToOffscreenBuffer && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
+                            {
+                                objSurfacePrev = m_rd.GetDepthStencilSurface();
+                                m_rd.EnableAuxDepthStencilSurface();
+                            }
+
+                            // The stencil is cleared before each mask. The area is written into
+                            // it, clip areas are removed, and then the regions are painted only
+                            // where the mask remains.
+                            m_rd.ClearStencil(this.m_colorStencilClear, 0);
+
+                            m_rd.DrawDataAsStencil(dd);
+                            if (ddClipArea != null)
+                            {
+                                m_rd.ClearDataFromStencil(ddClipArea);
+                            }
+
+                            this.amyae(highLowSeries, false);
+
+                            if (a_bDrawToOffscreenBuffer && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
+                            {
+                                m_rd.SetDepthStencilSurface(objSurfacePrev);
+                            }
+
+                            // The saved surface is disposed after it has been set back. It is null
+                            // unless the auxiliary surface was enabled.
+                            if (objSurfacePrev != null)
+                                m_rd.DisposeSurface(objSurfacePrev);
+                        }
+                        dd = null;
+                    }
+                    // This disable runs even when there was no fill draw data, so a stencil left
+                    // enabled earlier does not carry over into the reversed pass.
+                    if (bUseStencil)
+                    {
+                        m_rd.DisableStencil();
+                    }
+
+                    //Reversed
+                    if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && highLowSeries.m_ddAreaList0Reversed.Count > 0)
+                    {
+                        dd = m_rd.CombineDrawData(highLowSeries.m_ddAreaList0Reversed[iPage].ListDrawData, highLowSeries.mtzzb, true);
+                    }
+                    else
+                    {
+                        if (highLowSeries.m_ddAreaList0Reversed.Count > 0)
+                        {
+                            dd = m_rd.CombineDrawData(highLowSeries.m_ddAreaList0Reversed[iPage].ListDrawData, false, true);
+                        }
+                    }
+                    if (dd != null)
+                    {
+                        highLowSeries.m_ddAreaList0Reversed[iPage].AddDrawData(dd);
+                        m_rd.EnableAntiAlias(bFillAntialias);
+
+                        object objSurfacePrev = null;
+                        if (!bUseStencil)
+                        {
+                            m_rd.DrawWithDrawData(dd);
+                        }
+                        else
+                        {
+                            if (a_bDrawToOffscreenBuffer && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
+                            {
+                                objSurfacePrev = m_rd.GetDepthStencilSurface();
+                                m_rd.EnableAuxDepthStencilSurface();
+                            }
+
+                            m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                            m_rd.DrawDataAsStencil(dd);
+                            if (ddClipArea != null)
+                            {
+                                m_rd.ClearDataFromStencil(ddClipArea);
+                            }
+                            this.amyae(highLowSeries, true);
+
+                            if (a_bDrawToOffscreenBuffer && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
+                            {
+                                m_rd.SetDepthStencilSurface(objSurfacePrev);
+                            }
+                        }
+                        dd = null;
+                    }
+
+                    // End palette use.
+                    if (highLowSeries.m_bUsePalette && highLowSeries.m_palette != null)
+                    {
+                        int pSteps = highLowSeries.m_palette.m_listSteps != null ? highLowSeries.m_palette.m_listSteps.Count : 0;
+                        if (pSteps > 0)
+                        {
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
+                        }
+                    }
+
+                    // The stencil is disabled again before the lines, which build their own
+                    // clip-area stencil from the full-chart stencil.
+                    if (bUseStencil)
+                    {
+                        m_rd.DisableStencil();
+                    }
+
+                    //Lines.
+                    if (highLowSeries.m_bLineVisible && highLowSeries.m_ddLineListHigh0.Count > 0 && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0
+                        || highLowSeries.m_bLineVisibleLow && highLowSeries.mtzyg.Count > 0 && highLowSeries.mtzyg[iPage].ListDrawData.Count > 0)
+                    {
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            if (highLowSeries.mtzyg.Count > 0)
+                            {
+                                if (bShiftOldData)
+                                {
+                                    dd = m_rd.ShiftDataX(highLowSeries.mtzyg[iPage].ListDrawData, highLowSeries.mtzzb);
+                                }
                                 else
-                                    series.m_multiColorMaterial = null;
-
-                                RenderDataArray rda = null;
-                                rda = this.m_rd.RenderLineN(series.m_listBarsDataHorizontal, false, true);
-                                if (rda != null)
                                 {
-                                    // The built data is appended to the list it was built from.
-                                    series.m_listBarsDataHorizontal.Add(rda);
-                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
-                                    this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                    this.m_rd.StateSetData(rda);
-                                    if (colorMat != null)
-                                        this.m_rd.StateSetMaterial(colorMat);
-                                    this.RenderBarFill(series, false);
+                                    dd = m_rd.CombineDrawData(highLowSeries.mtzyg[iPage].ListDrawData, highLowSeries.mtzzb, true);
                                 }
-
-                                rda = this.m_rd.RenderLineN(series.m_listBarsDataHorizontal2, false, true);
-                                if (rda != null)
+                                // In scroll mode, the clip-area stencil is built from the
+                                // full-chart stencil with the clip areas removed, so lines are
+                                // hidden inside those areas. This happens only for the low list,
+                                // before the low line is drawn.
+                                if (ddClipArea != null)
                                 {
-                                    series.m_listBarsDataHorizontal2.Add(rda);
-                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
-                                    this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                    this.m_rd.StateSetData(rda);
-                                    if (colorMat != null)
-                                        this.m_rd.StateSetMaterial(colorMat);
-                                    this.RenderBarFill(series, true);
+                                    m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                                    m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                                    m_rd.ClearDataFromStencil(ddClipArea);
                                 }
-
-                                // As in the vertical path, the palette darkening ends after the
-                                // bars, before lines and points.
-                                if (series.m_bUsePalette && series.m_palette != null)
+                                if (dd != null)
                                 {
-                                    if (((series.m_palette.m_listSteps != null) ? series.m_palette.m_listSteps.Count : 0) > 0)
-                                    {
-                                        this.m_rd.DarkDisable();      // disable effect
-                                        this.m_rd.ClearMaterial();
-                                    }
-                                } // palette
-
-                                // A single StateEnd follows both fills. It runs even when neither
-                                // fill opened a state block.
-                                this.m_rd.StateEnd();
-
-                                // LINES
-                                if ((series.m_bLineVisible && 0 < series.m_listTempLinesHigh.Count) || (series.m_bLineVisibleLow && 0 < series.m_listTempLinesLow.Count))
-                                {
-                                    // open / low
-                                    rda = this.m_rd.RenderLineN(series.m_listTempLinesLow, false, true);
-                                    if (colorMat != null)
-                                    {
-                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                        this.m_rd.StateSetData(m_ddFillChartStencil);
-                                        this.m_rd.StateSetMaterial(colorMat);
-                                    }
-                                    if (rda != null)
-                                    {
-                                        series.m_listTempLinesLow.Add(rda);
-                                        this.m_rd.EnableAntiAlias(antiAliasLow);
-                                        this.m_rd.RenderCurve(rda);
-                                    }
-
-                                    // high
-                                    rda = this.m_rd.RenderLineN(series.m_listTempLinesHigh, false, true);
-                                    if (rda != null)
-                                    {
-                                        series.m_listTempLinesHigh.Add(rda);
-                                        this.m_rd.EnableAntiAlias(antialiasing);
-                                        this.m_rd.RenderCurve(rda);
-                                    }
-
-                                    if (colorMat != null)
-                                        this.m_rd.StateEnd();
+                                    highLowSeries.mtzyg[iPage].AddDrawData(dd);
+                                    m_rd.EnableAntiAlias(bLineAntialiasLow);
+                                    m_rd.DrawWithDrawData(dd); //Draw low-line.
+                                    dd = null;
                                 }
-
-                                // POINTS
-                                if (series.m_bPointsVisibleLow || series.m_bPointsVisibleHigh)
+                            }
+                            if (highLowSeries.m_ddLineListHigh0.Count > 0)
+                            {
+                                if (bShiftOldData)
                                 {
-                                    if (colorMat != null)
-                                    {
-                                        this.m_rd.StateBegin(m_colorStencilClear, 0);
-                                        this.m_rd.StateSetData(m_ddFillChartStencil);
-                                        this.m_rd.StateSetMaterial(colorMat);
-                                    }
-
-                                    rda = this.m_rd.RenderLineN(series.m_listTempBarsLow, false, true);
-                                    if (rda != null)
-                                    {
-                                        series.m_listTempBarsLow.Add(rda);
-                                        // Unlike the vertical path, both point styles are read
-                                        // here without a null test.
-                                        this.m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
-                                        this.m_rd.RenderCurve(rda);
-                                    }
-
-                                    RenderDataArray rda2 = this.m_rd.RenderLineN(series.m_listTempBarsHigh, false, true);
-                                    if (rda2 != null)
-                                    {
-                                        series.m_listTempBarsHigh.Add(rda2);
-                                        this.m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
-                                        this.m_rd.RenderCurve(rda2);
-                                    }
-
-                                    if (colorMat != null)
-                                        this.m_rd.StateEnd();
+                                    dd = m_rd.ShiftDataX(highLowSeries.m_ddLineListHigh0[iPage].ListDrawData, highLowSeries.mtzzb);
                                 }
+                                else
+                                {
+                                    dd = m_rd.CombineDrawData(highLowSeries.m_ddLineListHigh0[iPage].ListDrawData, highLowSeries.mtzzb, true);
+                                }
+                                if (dd != null)
+                                {
+                                    highLowSeries.m_ddLineListHigh0[iPage].AddDrawData(dd);
+                                    m_rd.EnableAntiAlias(bLineAntialiasHigh);
+                                    m_rd.DrawWithDrawData(dd); //Draw high-line.
+                                }
+                            }
+                            if (ddClipArea != null)
+                            {
+                                m_rd.DisableStencil();
+                            }
+                        }
+                        else
+                        { // Sweeping...
+                            // Vertex-buffer lines are used only for solid lines in sweeping mode
+                            // with more than one page. Other patterns are drawn from draw data.
+                            bool bUseVertexBufLines = highLowSeries.m_lineStyle.m_enumPattern == LinePattern.Solid
+                                    && (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && a_renderBarIndex > 1);
+                            DrawData ddSingle = null;
+                            if (highLowSeries.mtzyg != null && highLowSeries.mtzyg.Count > 0 && highLowSeries.mtzyg[iPage].ListDrawData.Count > 0)
+                            {
+                                dd = m_rd.CombineDrawData(highLowSeries.mtzyg[iPage].ListDrawData, false, true);
+                                if (dd != null)
+                                {
+                                    highLowSeries.mtzyg[iPage].AddDrawData(dd);
+                                }
+                                // Only the first draw data of the page is drawn. The combine call
+                                // just above appends its result to the end of the list, so it is
+                                // not this element.
+                                ddSingle = highLowSeries.mtzyg[iPage].ListDrawData[0];
+                            }
+                            if (bUseVertexBufLines && ddSingle != null)
+                            {
+                                // If the data is too large for one vertex buffer, the cached
+                                // buffer is disposed and the line is drawn from draw data.
+                                if (m_rd.IsDrawDataTooBigForVertexBuffer(ddSingle))
+                                {
+                                    bUseVertexBufLines = false;
+                                    if (highLowSeries.m_vbPageLowLine0 != null)
+                                    {
+                                        m_rd.DisposeVertexBuffer(ref highLowSeries.m_vbPageLowLine0);
+                                        highLowSeries.m_vbPageLowLine0 = null;
+                                    }
+                                }
+                                if (highLowSeries.mtzyg[iPage].ListDrawData.Count > 0)
+                                {
+                                    highLowSeries.m_vbPageLowLine0 = m_rd.StoreVertexBufferDataFromVertices(highLowSeries.m_vbPageLowLine0, ddSingle, true, out highLowSeries.m_iVertexStrideSize);
+                                    // A null result from storing the vertex data also falls back
+                                    // to drawing from draw data.
+                                    bUseVertexBufLines = highLowSeries.m_vbPageLowLine0 != null;
+                                }
+                            }
+                            if (ddClipArea != null)
+                            {
+                                m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                                m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                                m_rd.ClearDataFromStencil(ddClipArea);
+                            }
+                            if (ddSingle != null)
+                            {
+                                m_rd.EnableAntiAlias(bLineAntialiasLow);
+                                if (bUseVertexBufLines)
+                                {
+                                    m_rd.DrawWithVertexBufferData(highLowSeries.m_vbPageLowLine0, ddSingle, highLowSeries.m_iVertexStrideSize);
+                                }
+                                else
+                                {
+                                    m_rd.DrawWithDrawData(ddSingle);
+                                }
+                            }
+                            ddSingle = null;
+                            dd = null;
+                            if (iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
+                            {
+                                dd = m_rd.CombineDrawData(highLowSeries.m_ddLineListHigh0[iPage].ListDrawData, false, true);
+                                if (dd != null)
+                                {
+                                    highLowSeries.m_ddLineListHigh0[iPage].AddDrawData(dd);
+                                }
+                            }
+                            if (iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
+                            {
+                                ddSingle = highLowSeries.m_ddLineListHigh0[iPage].ListDrawData[0];
+                            }
 
-                                RenderDataArray.DisposeObject(colorMat);
+                            // The high line turns on the vertex-buffer path unconditionally, so
+                            // the solid-pattern and page-count condition used for the low line
+                            // does not apply here. ddSingle can be null at this point.
+                            bUseVertexBufLines = true;
+                            if (m_rd.IsDrawDataTooBigForVertexBuffer(ddSingle))
+                            {
+                                bUseVertexBufLines = false;
+                                if (highLowSeries.m_vbPageHighLine0 != null)
+                                {
+                                    m_rd.DisposeVertexBuffer(ref highLowSeries.m_vbPageHighLine0);
+                                    highLowSeries.m_vbPageHighLine0 = null;
+                                }
+                            }
+                            if (iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
+                            {
+                                // The low and high lines share m_iVertexStrideSize, so this
+                                // overwrites the stride stored for the low line. The low buffer
+                                // has already been drawn by this point.
+                                highLowSeries.m_vbPageHighLine0 = m_rd.StoreVertexBufferDataFromVertices(highLowSeries.m_vbPageHighLine0, ddSingle, true, out highLowSeries.m_iVertexStrideSize);
+                                bUseVertexBufLines = highLowSeries.m_vbPageHighLine0 != null;
+                            }
+                            if (ddSingle != null)
+                            {
+                                m_rd.EnableAntiAlias(bLineAntialiasHigh);
+                                if (bUseVertexBufLines)
+                                {
+                                    m_rd.DrawWithVertexBufferData(highLowSeries.m_vbPageHighLine0, ddSingle, highLowSeries.m_iVertexStrideSize);
+                                }
+                                else
+                                {
+                                    m_rd.DrawWithDrawData(ddSingle);
+                                }
+                            }
 
-                            } // if (dataIndex == 1)
+                            if (ddClipArea != null)
+                            {
+                                m_rd.DisableStencil();
+                            }
+                        }
+                    }
 
-                            // Drawn after all other parts of the series, under the series' clip
-                            // rectangle.
-                            this.RenderLastValueMarker(a_min, a_max, series, a_dataIndex, a_renderBarIndex);
-                            
-                        } // axY >= 0
+                    //Points.
+                    if (highLowSeries.m_bPointsVisibleLow || highLowSeries.m_bPointsVisibleHigh)
+                    {
+                        DrawData ddLow = null;
+                        DrawData ddHigh = null;
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            if (bShiftOldData)
+                            {
+                                if (highLowSeries.m_bPointsVisibleLow && highLowSeries.m_ddPointsListLow0.Count > 0)
+                                {
+                                    ddLow = m_rd.ShiftDataX(highLowSeries.m_ddPointsListLow0[iPage].ListDrawData, highLowSeries.mtzzc);
+                                }
+                                if (highLowSeries.m_bPointsVisibleHigh && highLowSeries.mtzyu.Count > 0)
+                                {
+                                    ddHigh = m_rd.ShiftDataX(highLowSeries.mtzyu[iPage].ListDrawData, highLowSeries.mtzzc);
+                                }
+                            }
+                            else
+                            {
+                                if (highLowSeries.m_bPointsVisibleLow && highLowSeries.m_ddPointsListLow0.Count > 0)
+                                {
+                                    ddLow = m_rd.CombineDrawData(highLowSeries.m_ddPointsListLow0[iPage].ListDrawData, highLowSeries.mtzzc, true);
+                                }
+                                if (highLowSeries.m_bPointsVisibleHigh && highLowSeries.mtzyu.Count > 0)
+                                {
+                                    ddHigh = m_rd.CombineDrawData(highLowSeries.mtzyu[iPage].ListDrawData, highLowSeries.mtzzc, true);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (highLowSeries.m_bPointsVisibleLow && highLowSeries.m_ddPointsListLow0.Count > 0)
+                            {
+                                ddLow = m_rd.CombineDrawData(highLowSeries.m_ddPointsListLow0[iPage].ListDrawData, false, true);
+                            }
+                            if (highLowSeries.m_bPointsVisibleHigh && highLowSeries.mtzyu.Count > 0)
+                            {
+                                ddHigh = m_rd.CombineDrawData(highLowSeries.mtzyu[iPage].ListDrawData, false, true);
+                            }
+                        }
 
-                    } // Series contains all needed data lists etc
-                    
-                } // If (series.m_bVisible || A_Bdrawtooffscreenbuffer == True)
+                        //Low points...
+                        if (highLowSeries.m_pointStyleLow != null)
+                        {
+                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleLow.m_bAntialiasing);
+                        }
 
-            } // foreach (HighLowSeriesBase series in a_seriesList)
-            
-            // Restores the antialias setting saved at entry and the clip of the whole layout
-            // rectangle for the next caller.
-            this.m_rd.EnableAntiAlias(prevAa);
-            this.m_rd.SetClipRect(rectAll);
+                        if (ddClipArea != null)
+                        {
+                            m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                            m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                            m_rd.ClearDataFromStencil(ddClipArea);
+                        }
+
+                        if (ddLow != null)
+                        {
+                            highLowSeries.m_ddPointsListLow0[iPage].AddDrawData(ddLow);
+                            m_rd.DrawWithDrawData(ddLow);
+                        }
+
+                        // The high points take their anti-alias setting from the high point style,
+                        // or from the general point style when there is no high style.
+                        if (highLowSeries.m_pointStyleHigh != null)
+                        {
+                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleHigh.m_bAntialiasing);
+                        }
+                        else if (highLowSeries.m_pointStyle != null)
+                        {
+                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyle.m_bAntialiasing);
+                        }
+
+                        if (ddHigh != null)
+                        {
+                            highLowSeries.mtzyu[iPage].AddDrawData(ddHigh);
+                            m_rd.DrawWithDrawData(ddHigh);
+                        }
+
+                        if (ddClipArea != null)
+                        {
+                            m_rd.DisableStencil();
+                        }
+                    }
+                    // The clip-area draw data is created again for every series and page, so it is
+                    // released here.
+                    DrawData.Dispose(ddClipArea);
+                }
+                else
+                {//SweepPage = 1
+                    //Follows the series' anti alias setting.
+                    DrawData ddClipArea = null;
+                    if (highLowSeries.m_aClipAreas != null)
+                    {
+                        //Make clip areas draw data...
+                        ddClipArea = this.MakeClipAreasDrawData(highLowSeries, a_min, a_max, fTop, fHeight);
+                    }
+                    else
+                    {
+                        highLowSeries.m_aCombinedClipAreas = null;
+                    }
+
+                    //Fill area.
+                    DrawData dd = null;
+
+                    // Page 1 keeps single flat lists with no per-page index. It never shifts old
+                    // data, and its fills always go through the stencil, whatever the stencil
+                    // flags say.
+                    dd = m_rd.CombineDrawData(highLowSeries.mtzyl, false, true);
+                    if (dd != null)
+                    {
+                        highLowSeries.mtzyl.Add(dd);
+                        m_rd.EnableAntiAlias(bFillAntialias);
+                        m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                        m_rd.DrawDataAsStencil(dd);
+                        if (ddClipArea != null)
+                        {
+                            m_rd.ClearDataFromStencil(ddClipArea);
+                        }
+                        this.amyae(highLowSeries, false);
+                    }
+
+                    dd = m_rd.CombineDrawData(highLowSeries.mtzyn, false, true);
+                    if (dd != null)
+                    {
+                        highLowSeries.mtzyn.Add(dd);
+                        m_rd.EnableAntiAlias(bFillAntialias);
+                        m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                        m_rd.DrawDataAsStencil(dd);
+                        if (ddClipArea != null)
+                        {
+                            m_rd.ClearDataFromStencil(ddClipArea);
+                        }
+                        this.amyae(highLowSeries, true);
+                    }
+
+                    // End palette use.
+                    if (highLowSeries.m_bUsePalette && highLowSeries.m_palette != null)
+                    {
+                        int pSteps = highLowSeries.m_palette.m_listSteps != null ? highLowSeries.m_palette.m_listSteps.Count : 0;
+                        if (pSteps > 0)
+                        {
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
+                        }
+                    }
+
+                    // The stencil is disabled without any condition because both page 1 fill
+                    // passes may have used it.
+                    m_rd.DisableStencil();
+
+                    //Lines.
+                    if (highLowSeries.m_bLineVisible && highLowSeries.mtzyj.Count > 0 || highLowSeries.m_bLineVisibleLow && highLowSeries.mtzyh.Count > 0)
+                    {
+                        dd = m_rd.CombineDrawData(highLowSeries.mtzyh, false, true);
+                        if (ddClipArea != null)
+                        {
+                            m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                            m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                            m_rd.ClearDataFromStencil(ddClipArea);
+                        }
+                        if (dd != null)
+                        {
+                            highLowSeries.mtzyh.Add(dd);
+                            m_rd.EnableAntiAlias(bLineAntialiasLow);
+                            m_rd.DrawWithDrawData(dd); //Draw low-line.
+                        }
+
+                        dd = m_rd.CombineDrawData(highLowSeries.mtzyj, false, true);
+                        if (dd != null)
+                        {
+                            highLowSeries.mtzyj.Add(dd);
+                            m_rd.EnableAntiAlias(bLineAntialiasHigh);
+                            m_rd.DrawWithDrawData(dd); //Draw high-line. 
+                        }
+
+                        if (ddClipArea != null)
+                        {
+                            m_rd.DisableStencil();
+                        }
+                    }
+
+                    //Points.
+                    if (highLowSeries.m_bPointsVisibleLow || highLowSeries.m_bPointsVisibleHigh)
+                    {
+                        if (ddClipArea != null)
+                        {
+                            m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                            m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                            m_rd.ClearDataFromStencil(ddClipArea);
+                        }
+
+                        dd = m_rd.CombineDrawData(highLowSeries.mtzyt, false, true);
+                        if (dd != null)
+                        {
+                            highLowSeries.mtzyt.Add(dd);
+                            // The point styles are dereferenced here without the null checks that
+                            // page 0 uses.
+                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleLow.m_bAntialiasing);
+                            m_rd.DrawWithDrawData(dd);
+                        }
+                        dd = m_rd.CombineDrawData(highLowSeries.mtzyv, false, true);
+                        if (dd != null)
+                        {
+                            highLowSeries.mtzyv.Add(dd);
+                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleHigh.m_bAntialiasing);
+                            m_rd.DrawWithDrawData(dd);
+                        }
+
+                        if (ddClipArea != null)
+                        {
+                            m_rd.DisableStencil();
+                        }
+                    }
+                    DrawData.Dispose(ddClipArea);
+                }
+
+                //Event markers.
+                this.RenderSeriesEventMarkers(a_min, a_max, highLowSeries, a_dataIndex, a_renderBarIndex);
+
+            }//End-of-foreach HighLowSeriesBase...
+            // Anti-alias is restored to its value on entry, and the clip is reset to the whole
+            // sweep page. Both are skipped by the early returns above.
+            m_rd.EnableAntiAlias(bPrevAntiAlias);
+            m_rd.SetClipRect(rectClipSweepPage);
         } // private void RenderBars(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
     }
 }

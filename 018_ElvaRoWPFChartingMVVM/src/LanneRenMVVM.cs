@@ -535,14 +535,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // to analy depends on limitToMargins.
                                         if (currentSeries.m_bLimitYToStackSegment)
                                         {
-                                            amxwq(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
+                                            m_PaintRectangle(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
                                             true, graphicsSegmentRect, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
                                             (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
                                             false);
                                         }
                                         else
                                         {
-                                            amxwq(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
+                                            m_PaintRectangle(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
                                                 limitToMargins, m_viewXY.m_drawRoundGraphRectInside, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
                                                 (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
                                                 false);

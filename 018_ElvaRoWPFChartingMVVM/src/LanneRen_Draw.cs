@@ -1164,7 +1164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public void UpdatePixelAlignment()
         {
             m_bPixelOffsetRequired = true;
-            ChildPropertyChanged(this, this, 0u, null);
+            amxpc(this, this, 0u, null);
         }
 
         /// <summary>

@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && amxet)
 				{
-					PointFloat pointMouse = new PointFloat((float)amxaz.X, (float)amxaz.Y);
+					PointFloat pointMouse = new PointFloat((float)m_d2UserInteractiveDeviceEventCoord.X, (float)m_d2UserInteractiveDeviceEventCoord.Y);
 					m_viewSmith.m_dataCursor.CalculateRect(m_viewSmith);
 					UpdateDataCursor(m_viewSmith.m_dataCursor, pointMouse, false);
 				}
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				SizeFloat sizeUsed = new SizeFloat(axis.rect_polyCircularPartB.Width, axis.rect_polyCircularPartB.Height);
 
 				ColorRD col1, col2;
-				col2 = axis.ColourAmplitudeAxisLine;
+				col2 = axis.m_axisColor;
 
 				// Mouse highlight
 				if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.None)
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
 
 				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFill.None,
-					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.ColourAmplitudeAxisLine, axis.ColourAmplitudeAxisLine);
+					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.m_axisColor, axis.m_axisColor);
 
 				// --- Scaling grip ---
 				if (axis.m_bAllowMouseScaling)
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					sizeUsed = new SizeFloat(axis.GripOval.Size.Width, axis.GripOval.Size.Height);
 					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.None,
-						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
 				}
 			}
 

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (bHighlighted)
                     {
                         bOverlayOverlap = true;
-                        origColorHighlight = sr.m_lineStyle.m_colorLine;
+                        origColorHighlight = sr.m_lineStyle.m_color;
                         ColorRD colorHighlight;
                         if (sr.m_mouseHighlight == Highlight.Blink) //for Blink
                         {
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // the highlight color. Blink mixes with m_colorBlinkGradient, and any other mode mixes
                         // with the default highlight color. The original color is kept in
                         // origColorHighlight and put back after the lines and title are drawn.
-                        sr.m_lineStyle.m_colorLine = origColorHighlight.MixColor(colorHighlight, 50d);
+                        sr.m_lineStyle.m_color = origColorHighlight.MixColor(colorHighlight, 50d);
                     }
                     else
                         sr.m_bIsHighlightedRendering = false;
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Restore original line color
                     if (bHighlighted)
                     {
-                        sr.m_lineStyle.m_colorLine = origColorHighlight;
+                        sr.m_lineStyle.m_color = origColorHighlight;
                     }
 
 

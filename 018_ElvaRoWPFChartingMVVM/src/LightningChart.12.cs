@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (this.m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx) | rebuild)
             {
-                this.m_viewXY.angma();
+                this.m_viewXY.PendingFreeLegendBoxIconData();
             }
 
             this.m_viewXY.m_iPreviousAnnotationCount = this.m_viewXY.m_listAnnotations != null ? this.m_viewXY.m_listAnnotations.Count : 0;
@@ -189,8 +189,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_viewXY.m_iMarginTop = (int)this.m_viewXY.m_margins.Top;
             this.m_viewXY.m_iMarginBottom = (int)this.m_viewXY.m_margins.Bottom;
 
-            this.amwzj = m_iMarginLeft;
-            this.amwzk = m_iMarginRight;
+            this.m_iOrigMarginLeft = m_iMarginLeft;
+            this.m_iOrigMarginRight = m_iMarginRight;
 
             //Get dimensions of the title so that margin adjust will be correct
             if (this.m_title != null && this.m_title.m_bVisible == true && this.m_title.m_bDraggedByUser == false &&
@@ -238,11 +238,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (AxisY ay in this.m_viewXY.m_listYAxes)
                 {
-                    ay.anfnl = false;
-                    ay.anexj = -1;
+                    ay.m_bCachedTopAndHeight = false;
+                    ay.m_iLabelsDimensionsOnAxis = -1;
                     if (!ay.m_bCustomTicksEnabled)
                     {
-                        ay.anfno = null;
+                        ay.m_aCreatedMajorGrid = null;
                     }
                 }
             }
@@ -513,16 +513,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (Band b in this.m_viewXY.m_listBands)
                 {
-                    b.ancaa = true;
+                    b.m_bFirstRender = true;
 
                     if (b.m_rectBorderPage0 != null)
                     {
                         b.m_rectBorderPage0.Clear();
                     }
 
-                    if (b.anbzt != null)
+                    if (b.m_rectBorderPage1 != null)
                     {
-                        b.anbzt.Clear();
+                        b.m_rectBorderPage1.Clear();
                     }
                 }
             }
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (ConstantLine cl in this.m_viewXY.m_listConstantLineSeries)
                 {
-                    cl.ancaa = true;
+                    cl.m_bFirstRender = true;
                 }
             }
 
@@ -555,8 +555,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 bool anyScrollModeSet = false;
 
-                this.amwzj = m_iMarginLeft;
-                this.amwzk = m_iMarginRight;
+                this.m_iOrigMarginLeft = m_iMarginLeft;
+                this.m_iOrigMarginRight = m_iMarginRight;
 
                 {
                     // First pass over the X axes draws the series. A second pass with glow set
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only a full pass clears the resizing flag. Every early return above leaves it set.
             this.m_viewXY.m_bResizing = false;
 
-            this.m_viewXY.anace();
+            this.m_viewXY.FireMarginChangeEvent();
         }
 
         /// <summary>

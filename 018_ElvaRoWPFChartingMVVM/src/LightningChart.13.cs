@@ -192,13 +192,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
             // All title and rendering containers are emptied before any early return below. A
             // failed axis or item check therefore leaves no map rendering data.
-            this.m_viewXY.m_mapRenderingData = null;
+            this.m_viewXY.m_aaDrawMapAreas = null;
             map.m_mapVariantData = null;
             m_listMapItemNames.DisposeAllAndClear();
             m_listMapItemNameRectangles.Clear();
             this.m_listMapItemNameRectangleAngles.Clear();
             this.m_listMapItemNameShadows.DisposeAllAndClear();
-            amxfr.Clear();
+            m_listMapItemNameRectangleLayers.Clear();
             amxfs.DisposeAllAndClear();
             amxft.Clear();
             int nXAxesCount = m_viewXY.m_listXAxes == null ? 0 : m_viewXY.m_listXAxes.Count;
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
             int MapItemsesLength = mapItemses.Length;
 
-            m_viewXY.m_mapRenderingData = new MapItem[MapItemsesLength][];
+            m_viewXY.m_aaDrawMapAreas = new MapItem[MapItemsesLength][];
             m_viewXY.m_lineRenderingDataVec = new Line[MapItemsesLength][];
             City[][] cityVecs = new City[MapItemsesLength][];
             int nPopulationCategories = map.m_cityOptions.m_listPopulationCategories.Count;
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // mapItemses is indexed in step with m_mapLayers, and hidden layers get no
                 // rendering data.
                 if (mapItemses[mapIdx] != null &&
-                    map.m_mapLayers[mapIdx].m_bVisible)
+                    map.m_aLayers[mapIdx].m_bVisible)
                 {
                     // The flag starts true for each layer and is handed to TestRegion and
                     // TestLines. In TestLines a true value forces name bounds to be measured
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         }
                     }
 
-                    this.m_viewXY.m_mapRenderingData[mapIdx] = regionVec.ToArray();
+                    this.m_viewXY.m_aaDrawMapAreas[mapIdx] = regionVec.ToArray();
                     this.m_viewXY.m_lineRenderingDataVec[mapIdx] = this.TestLines(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum, dMaximum,
                         dYAxisMinimum, dYAxisMaximum, lineVec, ref bDontDrawDueToOutsideVisibleMap);
 
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             m_listMapItemNameRectangles.Add(city.m_rectText);
                             this.m_listMapItemNameRectangleAngles.Add(0);
                             m_listMapItemNameShadows.Add(divStyle.m_shadow);
-                            amxfr.Add(mapIdx);
+                            m_listMapItemNameRectangleLayers.Add(mapIdx);
 
                             // Point coordinates are truncated to whole pixels.
                             cityPointFloatVecs[j].Add(new PointFloat((int)viewX, (int)viewY));
@@ -461,10 +461,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
         {
             // Empty line lists and point layers yield null, which becomes the layer's line
             // rendering data.
-            if (null == lineVec || 0 == lineVec.Count || map.m_mapLayers[iMapIndex] is PointLayer)
+            if (null == lineVec || 0 == lineVec.Count || map.m_aLayers[iMapIndex] is PointLayer)
                 return null;
-            LineLayer lineLayerSrc = map.m_mapLayers[iMapIndex] as LineLayer;
-            RegionLayer regionLayerSrc = map.m_mapLayers[iMapIndex] as RegionLayer;
+            LineLayer lineLayerSrc = map.m_aLayers[iMapIndex] as LineLayer;
+            RegionLayer regionLayerSrc = map.m_aLayers[iMapIndex] as RegionLayer;
 
             AxisX axisX = map.m_axisX;
             double minXLocal = axisX.m_dMinimum;
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         m_listMapItemNameRectangles.Add(line.m_rectText);
                         m_listMapItemNameRectangleAngles.Add(dAngle);
                         m_listMapItemNameShadows.Add(nameStyle.m_shadow);
-                        amxfr.Add(iMapIndex);
+                        m_listMapItemNameRectangleLayers.Add(iMapIndex);
                     }
                 }
                 // Storing this makes the next call rebuild a line that had parts left out.

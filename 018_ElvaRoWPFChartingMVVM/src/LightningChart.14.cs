@@ -17,11 +17,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Splits the series into high-low and other kinds, because each kind has its own rebuild
         /// path. For each kind, index 1 is processed before index 0. Nothing runs unless m_rd
-        /// exists and amxbn equals dcndz.amygf.
+        /// exists and amxbn equals DeviceState.DeviceAvailable.
         /// </summary>
         internal void amxym(List<PointLineSeriesBase> seriesList, AxisX axisX)
         {
-            if ((m_rd != null) && (m_deviceState == dcndz.amygf))
+            if ((m_rd != null) && (m_deviceState == DeviceState.DeviceAvailable))
             {
                 if (axisX != null)
                 {
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private float amxyr(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, float move)
         {
-            float ret = move + series.anctg;
+            float ret = move + series.m_fScrollModeShiftError;
 
             if (ret >= 0)
             {
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 move = (int)(ret - 0.5f);
             }
 
-            series.anctg = ret - move;
+            series.m_fScrollModeShiftError = ret - move;
 
             return move;
         }
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private float amxyr(ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries series, float move)
         {
-            float ret = move + series.anctg;
+            float ret = move + series.m_fScrollModeShiftError;
 
             if (ret >= 0)
             {
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 move = (int)(ret - 0.5f);
             }
 
-            series.anctg = ret - move;
+            series.m_fScrollModeShiftError = ret - move;
 
             return move;
         }
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // amwbi/amwbh here and amwbl below use the same ancwk test, so they stay
                     // paired.
-                    if (stockseries.ancwk != null)
+                    if (stockseries.m_aClipAreas != null)
                     {
                         m_rd.ClearStencil(this.m_colorStencilClear, 0);
                         m_rd.DrawDataAsStencil(this.m_ddFillChartStencil);
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.ClearDataFromStencil(transaction);
                         // The transaction surface is passed to SurfaceDX.amuzh as soon as it has
                         // been handed to amwcp.
-                        DrawData.amuzh(transaction);
+                        DrawData.Dispose(transaction);
                     }
                     else
                     {
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     amxyw(axisIndex, stockseries, vecVolumeBars);
 
-                    if (stockseries.ancwk != null)
+                    if (stockseries.m_aClipAreas != null)
                     {
                         m_rd.DisableStencil();
                     }
@@ -806,8 +806,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
             else if (
-                    (series.ancym.Count + series.ancyl.Count < 1)
-                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && (series.ancyn.Count < 1))
+                    (series.m_ddLineDown1.Count + series.m_ddLineUp1.Count < 1)
+                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && (series.m_ddOptimizedFill1.Count < 1))
                 )
             {
                 shouldUpdate = true;
@@ -817,14 +817,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool backFillRequired = false;
             // When the last data point lies past the position held in ancyu, the gap is
             // back-filled by rebuilding from ancyu.
-            if ((axisX.mudct) && (series.ancya > 0))
+            if ((axisX.mudct) && (series.m_iActualDataCount > 0))
             {
-                xposx = axisX.DateTimeToAxisValue(series.m_aDataPoints[series.ancya - 1].Date);
+                xposx = axisX.DateTimeToAxisValue(series.m_aDataPoints[series.m_iActualDataCount - 1].Date);
 
-                if (series.ancyu < xposx)
+                if (series.m_dLinePreviousUpdateLastPointX0 < xposx)
                 {
                     backFillRequired = true;
-                    origin = series.ancyu;
+                    origin = series.m_dLinePreviousUpdateLastPointX0;
                 }
             }
 
@@ -844,25 +844,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (axisIndex == 0)
                 {
                     axisStatsIndex = 0;
-                    origin_position = series.ancyu;
+                    origin_position = series.m_dLinePreviousUpdateLastPointX0;
                 }
                 else if (axisIndex == 1)
                 {
                     axisStatsIndex = 0;
-                    origin_position = series.ancyv;
+                    origin_position = series.m_dLinePreviousUpdateLastPointX1;
                 }
 
                 double yvalYZeroPos = 0;
-                StockSeriesPointCoordinates[] coordinates = series.ancka(xMin, xMax, this.m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, axisStatsIndex, yvalYZeroPos);
+                StockSeriesPointCoordinates[] coordinates = series.PointsToCoords(xMin, xMax, this.m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, axisStatsIndex, yvalYZeroPos);
 
                 double originPositionForFix = 0;
                 if (axisIndex == 0)
                 {
-                    originPositionForFix = series.ancyu;
+                    originPositionForFix = series.m_dLinePreviousUpdateLastPointX0;
                 }
                 else
                 {
-                    originPositionForFix = series.ancyv;
+                    originPositionForFix = series.m_dLinePreviousUpdateLastPointX1;
                 }
 
                 if ((axisX.mudct) && (origin_position != double.MinValue) && (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling))
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The back-fill move is the pixel distance from the previous xMax (ancsm)
                         // to the current xMax.
-                        fMove = axisX.mtyav(series.ancsm, false, null) - axisX.mtyav(xMax, false, null);
+                        fMove = axisX.mtyav(series.m_dLineXAxisMaxPreviousRound, false, null) - axisX.mtyav(xMax, false, null);
                     }
                     else
                     {
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (coordinates != null)
                 {
-                    series.amzoo(axisIndex, ref coordinates);
+                    series.AddDrawData(axisIndex, ref coordinates);
                 }
             }
             else if (axisX.mudct)
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Pixel distance from the previous xMax to the new one, rounded with carry.
                     // Example: 500.0 to 497.6 gives -2.4, which becomes -2 with -0.4 carried.
-                    fMove = axisX.mtyav(series.ancsm, false, null) - axisX.mtyav(xMax, false, null);
+                    fMove = axisX.mtyav(series.m_dLineXAxisMaxPreviousRound, false, null) - axisX.mtyav(xMax, false, null);
 
                     fMove = amxyr(series, fMove);
                 }
@@ -913,15 +913,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         toSend = m_rd.ShiftDataX(series.ancyi[arIndex].amzoq, fMove);
                         toSend2 = m_rd.ShiftDataX(series.ancyj[arIndex].amzoq, fMove);
                         toSend3 = m_rd.ShiftDataX(series.ancyk[arIndex].amzoq, fMove);
-                        positions = series.ancyo[arIndex][0];
-                        series.ancyo.Clear();
+                        positions = series.m_aCandleStickCoords0[arIndex][0];
+                        series.m_aCandleStickCoords0.Clear();
                         series.anczu(ref positions, fMove);
                     }
                     else
                     {
                         // If the previous xMax lies beyond the new one, the surfaces are copied
                         // without a shift.
-                        if (series.ancsm > xMax)
+                        if (series.m_dLineXAxisMaxPreviousRound > xMax)
                         {
                             fMove = 0;
                         }
@@ -929,19 +929,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                         toSend = m_rd.CombineDrawData(series.ancyi[arIndex].amzoq, fMove, true);
                         toSend2 = m_rd.CombineDrawData(series.ancyj[arIndex].amzoq, fMove, true);
                         toSend3 = m_rd.CombineDrawData(series.ancyk[arIndex].amzoq, fMove, true);
-                        positions = series.anczv(series.ancyo[arIndex], fMove);
+                        positions = series.CombineCoordinates(series.m_aCandleStickCoords0[arIndex], fMove);
                     }
 
                     // The series' own stored positions are shifted by the same move as its
                     // surfaces, so the two stay in step.
-                    series.anczt(fMove);
+                    series.ShiftMouseData(fMove);
                 }
                 else
                 {
                     toSend = m_rd.CombineDrawData(series.ancyi[arIndex].amzoq, false, true);
                     toSend2 = m_rd.CombineDrawData(series.ancyj[arIndex].amzoq, false, true);
                     toSend3 = m_rd.CombineDrawData(series.ancyk[arIndex].amzoq, false, true);
-                    positions = series.anczv(series.ancyo[arIndex], fMove);
+                    positions = series.CombineCoordinates(series.m_aCandleStickCoords0[arIndex], fMove);
                 }
 
                 if (toSend != null)
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (positions != null)
                 {
-                    series.ancyo[arIndex].Add(positions);
+                    series.m_aCandleStickCoords0[arIndex].Add(positions);
                 }
             }
             else //axisnumer == 1
@@ -967,42 +967,42 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // angdb path.
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
-                    toSend = m_rd.CombineDrawData(series.ancyl, fMove, true);
-                    toSend2 = m_rd.CombineDrawData(series.ancym, fMove, true);
-                    toSend3 = m_rd.CombineDrawData(series.ancyn, fMove, true);
+                    toSend = m_rd.CombineDrawData(series.m_ddLineUp1, fMove, true);
+                    toSend2 = m_rd.CombineDrawData(series.m_ddLineDown1, fMove, true);
+                    toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill1, fMove, true);
 
-                    series.anczt(fMove);
+                    series.ShiftMouseData(fMove);
 
-                    positions = series.anczv(series.ancyp, fMove);
+                    positions = series.CombineCoordinates(series.m_aCandleStickCoords1, fMove);
                 }
                 else
                 {
-                    toSend = m_rd.CombineDrawData(series.ancyl, false, true);
-                    toSend2 = m_rd.CombineDrawData(series.ancym, false, true);
-                    toSend3 = m_rd.CombineDrawData(series.ancyn, false, true);
-                    positions = series.anczv(series.ancyp, fMove);
+                    toSend = m_rd.CombineDrawData(series.m_ddLineUp1, false, true);
+                    toSend2 = m_rd.CombineDrawData(series.m_ddLineDown1, false, true);
+                    toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill1, false, true);
+                    positions = series.CombineCoordinates(series.m_aCandleStickCoords1, fMove);
                 }
 
                 if (toSend != null)
                 {
-                    series.ancyl.Add(toSend);
+                    series.m_ddLineUp1.Add(toSend);
                 }
                 if (toSend2 != null)
                 {
-                    series.ancym.Add(toSend2);
+                    series.m_ddLineDown1.Add(toSend2);
                 }
                 if (toSend3 != null)
                 {
-                    series.ancyn.Add(toSend3);
+                    series.m_ddOptimizedFill1.Add(toSend3);
                 }
                 if (positions != null)
                 {
-                    series.ancyp.Add(positions);
+                    series.m_aCandleStickCoords1.Add(positions);
                 }
             }
 
             // Must stay last. Every move computed above reads the previous xMax from ancsm.
-            series.ancsm = xMax;
+            series.m_dLineXAxisMaxPreviousRound = xMax;
         }
     }
 }

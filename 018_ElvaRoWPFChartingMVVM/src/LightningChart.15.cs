@@ -49,24 +49,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int dataIndex = series.ancoi();
 			if (pass == 0)
 			{
-				if (0 < series.ancyi.Count && 0 < series.ancyi[dataIndex].amzoq.Count)
+				if (0 < series.m_ddLineUp0.Count && 0 < series.m_ddLineUp0[dataIndex].amzoq.Count)
 				{
 					m_rd.DrawWithDrawData(series.ancyi[dataIndex].amzoq[0]);
 				}
-				if (0 < series.ancyj.Count && 0 < series.ancyj[dataIndex].amzoq.Count)
+				if (0 < series.m_ddLineDown0.Count && 0 < series.m_ddLineDown0[dataIndex].amzoq.Count)
 				{
 					m_rd.DrawWithDrawData(series.ancyj[dataIndex].amzoq[0]);
 				}
 			}
 			else
 			{
-				if (0 < series.ancyl.Count)
+				if (0 < series.m_ddLineUp1.Count)
 				{
-					m_rd.DrawWithDrawData(series.ancyl[0]);
+					m_rd.DrawWithDrawData(series.m_ddLineUp1[0]);
 				}
-				if (0 < series.ancym.Count)
+				if (0 < series.m_ddLineDown1.Count)
 				{
-					m_rd.DrawWithDrawData(series.ancym[0]);
+					m_rd.DrawWithDrawData(series.m_ddLineDown1[0]);
 				}
 			}
 			if (series.ancyy)
@@ -74,13 +74,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (series.m_style == StockStyle.CandleStick)
 				{
 					StockSeriesPointCoordinates[] points = null;
-					if (pass == 0 && 0 < series.ancyo.Count && 0 < series.ancyo[dataIndex].Count)
+					if (pass == 0 && 0 < series.m_aCandleStickCoords0.Count && 0 < series.m_aCandleStickCoords0[dataIndex].Count)
 					{
-						points = series.ancyo[dataIndex][0];
+						points = series.m_aCandleStickCoords0[dataIndex][0];
 					}
-					else if (pass == 1 && 0 < series.ancyp.Count)
+					else if (pass == 1 && 0 < series.m_aCandleStickCoords1.Count)
 					{
-						points = series.ancyp[0];
+						points = series.m_aCandleStickCoords1[0];
 					}
 					if (points == null)
 					{
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						ColorRD oldGradientColor = fill.m_colorGradient;
 						fill.m_color = (point.CloseAboveOpen ? series.ancyq : series.ancys);
 						fill.m_colorGradient = (point.CloseAboveOpen ? series.ancyr : series.ancyt);
-						this.amxwq(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.ancwk != null);
+						this.amxwq(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
 						fill.m_color = oldColor;
 						fill.m_colorGradient = oldGradientColor;
 					}
@@ -109,27 +109,27 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (pass == 0)
 					{
-						if (0 < series.ancyk.Count && 0 < series.ancyk[dataIndex].amzoq.Count)
+						if (0 < series.m_ddOptimizedFill0.Count && 0 < series.m_ddOptimizedFill0[dataIndex].amzoq.Count)
 						{
 							m_rd.DrawWithDrawData(series.ancyk[dataIndex].amzoq[0]);
 						}
 					}
-					else if (0 < series.ancyn.Count)
+					else if (0 < series.m_ddOptimizedFill1.Count)
 					{
-						m_rd.DrawWithDrawData(series.ancyn[0]);
+						m_rd.DrawWithDrawData(series.m_ddOptimizedFill1[0]);
 					}
 				}
 			}
 			else
 			{
 				StockSeriesPointCoordinates[] points = null;
-				if (pass == 0 && 0 < series.ancyo.Count && 0 < series.ancyo[dataIndex].Count)
+				if (pass == 0 && 0 < series.m_aCandleStickCoords0.Count && 0 < series.m_aCandleStickCoords0[dataIndex].Count)
 				{
-					points = series.ancyo[dataIndex][0];
+					points = series.m_aCandleStickCoords0[dataIndex][0];
 				}
-				else if (pass == 1 && 0 < series.ancyp.Count)
+				else if (pass == 1 && 0 < series.m_aCandleStickCoords1.Count)
 				{
-					points = series.ancyp[0];
+					points = series.m_aCandleStickCoords1[0];
 				}
 				if (points == null)
 				{
@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// Recentres the body on the original slot. For example, X=10 and Width=8 with
 					// ancza[j]=4 give X=12 and Width=4. ancza and the colour arrays must be at
 					// least as long as points.
-					range.X = range.X + range.Width / 2f - series.ancza[j] / 2f;
-					range.Width = series.ancza[j];
+					range.X = range.X + range.Width / 2f - series.m_aCustomItemWidths[j] / 2f;
+					range.Width = series.m_aCustomItemWidths[j];
 					if (point.CloseAboveOpen)
 					{
 						fill.m_color = ColorRD.FromArgb(series.anczd[j]);
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						series.amyys = false;
 					}
-					this.amxwq(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.ancwk != null);
+					this.amxwq(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
 					fill.m_color = oldColor;
 					fill.m_colorGradient = oldGradientColor;
 				}
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (reversed)
 						{
-							if (!line.ancaa)
+							if (!line.m_bFirstRender)
 							{
 								right = line.ancab;
 							}
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							if (!line.ancaa)
+							if (!line.m_bFirstRender)
 							{
 								left = line.ancab;
 							}
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
 					// gives Y=(int)98.5=98 and height 3.
-					line.m_rect = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
+					line.m_rect = ((areaIndex != 0) ? new RectangleRD(m_iOrigMarginLeft, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(m_iOrigMarginLeft, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int)line.m_lineStyle.m_dWidth));
 					if (line.IsHighlighted())
 					{
 						ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				rectangle.Width = right - left;
 				// ancaa is cleared after every drawn line, so a later rebuild takes the stored
 				// edge from ancab.
-				line.ancaa = false;
+				line.m_bFirstRender = false;
 				if (line.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
 				{
 					RectangleRD segmentRect = new RectangleRD(rectangle.Left, segmentTop, rectangle.Width, segmentHeight);

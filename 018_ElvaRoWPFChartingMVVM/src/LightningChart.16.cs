@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       oBand.amyys = true;
                       oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
                       oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
-                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
                     }
                   }
                   else
@@ -284,16 +284,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // With ancaa false on a stacked axis, the span runs from the edge kept in
                         // ancab to the outer edge of anfig.amzod. Otherwise only this stack's
                         // amzod is covered. The gap is added on the side away from ancab.
-                        if (!oBand.ancaa & bStackedAxis)
+                        if (!oBand.m_bFirstRender & bStackedAxis)
                         {
                           if (bReversed)
                           {
                             fBandPosition = axisX.m_activeAxisRange.DrawRectangle.Left - fGap - 0.5f;
-                            fBandEnd = oBand.ancab;
+                            fBandEnd = oBand.m_fLastRenderRectEndX;
                           }
                           else
                           {
-                            fBandPosition = oBand.ancab;
+                            fBandPosition = oBand.m_fLastRenderRectEndX;
                             fBandEnd = axisX.m_activeAxisRange.DrawRectangle.Right + fGap;
                           }
                         }
@@ -325,21 +325,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // which is the edge a later call reads while ancaa is false.
                         if (bReversed)
                         {
-                          oBand.ancab = (int)fBandPosition;
+                          oBand.m_fLastRenderRectEndX = (int)fBandPosition;
                         }
                         else
                         {
-                          oBand.ancab = (int)fBandEnd;
+                          oBand.m_fLastRenderRectEndX = (int)fBandEnd;
                         }
                       }
 
                       // Cleared after every drawn Y-bound band, whether stackedInfo was set or
                       // not.
-                      oBand.ancaa = false;
+                      oBand.m_bFirstRender = false;
 
                       // One pixel is left free on each side. With amwza 800, amwzj 60 and amwzk
                       // 20, this gives X 61 and width 718.
-                      oBand.m_rectDrawWhenBindToYAxis = new RectangleRD((float)(amwzj + 1), topY, (float)(m_iClientSizeW - amwzk - amwzj - 2), fHeight);
+                      oBand.m_rectDrawWhenBindToYAxis = new RectangleRD((float)(m_iOrigMarginLeft + 1), topY, (float)(m_iClientSizeW - m_iOrigMarginRight - m_iOrigMarginLeft - 2), fHeight);
 
                       //update band title position value if auto placement is on
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        oBand.anbzt.Add(sectorCoverageRect1);
+                        oBand.m_rectBorderPage1.Add(sectorCoverageRect1);
 
                       }
 

@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     aFillGeneratedForShadow.m_color = annotation.m_shadow.m_color;
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
-                    this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                    this.amxwq(rectangle, annotation.m_pnRenderFillAnchor, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                     m_rd.DisableStencil();
                     m_rd.EnableAntiAlias(false);
                     aFillGeneratedForShadow.Dispose();
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rd.ClearDataFromStencil(rgnBase);
-                        this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                        this.amxwq(rectangle, annotation.m_pnRenderFillAnchor, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                         if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
                             RectangleRD oBBAABBpx;
 
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;
                             aFillGenerated.m_enumGradientFillType = GradientFill.Solid;
 
-                            this.amxwq(rectangle, annotation.anfso, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
+                            this.amxwq(rectangle, annotation.m_pnRenderFillAnchor, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
                             aFillGenerated.Dispose();
                         }
                     } else {
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Origins are passed through anfdz only when the angle is not a whole
                             // turn; 0 or 720 skip it.
                             if (annotation.m_dAngle % 360 != 0d) {
-                                AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
+                                AxisRoundBase.PointToOriginalRotation(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                             }
 
                             // Draw: shadow.
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Draw: text.
                     if (!string.IsNullOrWhiteSpace(sText)) { // Draw, only if not an empty string
                         if (annotation.m_dAngle % 360 != 0d) {
-                            AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
+                            AxisRoundBase.PointToOriginalRotation(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                         }
 
                         if (annotation.m_bLayerGrouping) {

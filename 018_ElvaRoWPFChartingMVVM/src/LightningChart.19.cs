@@ -90,10 +90,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if(bLimitYToStackSegment)
                                     {
                                         xyBar.UpdateBarPointForSeriesInStack(rectDashBoard);
-                                        if(xyBar.m_barCalculated != null)
+                                        if(xyBar.m_barRenderingData != null)
                                         {
-                                            xyBar.m_barCalculated.m_listSpace.Clear();
-                                            xyBar.m_barCalculated.m_listOfSegmentBarValues.Clear();
+                                            xyBar.m_barRenderingData.m_listSpace.Clear();
+                                            xyBar.m_barRenderingData.m_listOfSegmentBarValues.Clear();
                                         }
                                     }
 
@@ -143,11 +143,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Update the fill bounds by stack
                     xyBar.UpdateBarPointForSeriesInStack(rectDashBoard);
-                    if(xyBar.m_barCalculated == null)
+                    if(xyBar.m_barRenderingData == null)
                     {
                         return;
                     }
-                    int lenthValues = xyBar.m_barCalculated.m_listSpace.Count;
+                    int lenthValues = xyBar.m_barRenderingData.m_listSpace.Count;
 
                     xyBar.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
 
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             for(int i = 0; i < lenthValues; i++)
                             {
-                                RectangleRD rPt = xyBar.m_barCalculated.m_listSpace[i];
+                                RectangleRD rPt = xyBar.m_barRenderingData.m_listSpace[i];
                                 // Tests whether the union of the bar and its offset shadow
                                 // overlaps the dashboard. Example: bar Left 100, Right 120 and
                                 // offset X -5 give a horizontal extent of 95..120.
@@ -307,12 +307,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if(bIsHighlightedBarSeries)
                     {
                         // A highlighted series gets its border blended 50 percent toward black.
-                        colorBorder = colorBorder.blendWith(ColorRD.Black, 50);
+                        colorBorder = colorBorder.CalculateGradient(ColorRD.Black, 50);
                     }
                     xyBar.m_bHighlighted = bIsHighlightedBarSeries;
 
                     // segments
-                    int lnValues = xyBar.m_barCalculated.m_listSpace.Count;
+                    int lnValues = xyBar.m_barRenderingData.m_listSpace.Count;
                     if(lnValues > 0)
                     {
                         ColorRD bitmapFillDefault = ColorRD.White;
@@ -334,20 +334,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         // Each bar needs its own fill, so missing entries are filled with copies
                         // of the series fill.
-                        while(xyBar.m_barCalculated.m_fillbarPoint.Count < lnValues)
+                        while(xyBar.m_barRenderingData.m_fillbarPoint.Count < lnValues)
                         {
-                            xyBar.m_barCalculated.m_fillbarPoint.Add(Fill.Clone(xyBar.m_fill, true));
+                            xyBar.m_barRenderingData.m_fillbarPoint.Add(Fill.Clone(xyBar.m_fill, true));
                         }
                         // if custom fill list count is more than rectangles, remove excess (if additional removal is missed somewhere)
-                        if(xyBar.m_barCalculated.m_fillbarPoint.Count > xyBar.m_barCalculated.m_listSpace.Count)
+                        if(xyBar.m_barRenderingData.m_fillbarPoint.Count > xyBar.m_barRenderingData.m_listSpace.Count)
                         {
-                            for(int i = xyBar.m_barCalculated.m_listSpace.Count; i < xyBar.m_barCalculated.m_fillbarPoint.Count; i++)
+                            for(int i = xyBar.m_barRenderingData.m_listSpace.Count; i < xyBar.m_barRenderingData.m_fillbarPoint.Count; i++)
                             {
-                                xyBar.Update_BarPointDefinitionList(xyBar.m_barCalculated.m_listSpace.Count, xyBar.m_barCalculated.m_fillbarPoint.Count - xyBar.m_barCalculated.m_listSpace.Count);
+                                xyBar.Update_BarPointDefinitionList(xyBar.m_barRenderingData.m_listSpace.Count, xyBar.m_barRenderingData.m_fillbarPoint.Count - xyBar.m_barRenderingData.m_listSpace.Count);
                             }
                         }
 
-                        int lnFillList = xyBar.m_barCalculated.m_fillbarPoint.Count;
+                        int lnFillList = xyBar.m_barRenderingData.m_fillbarPoint.Count;
                         ColorRD colorFill = xyBar.m_fill.m_color;
                         ColorRD colorFillSecondary = xyBar.m_fill.m_colorFillSecondary;
                         GradientFill enumGradientFillType = xyBar.m_fill.m_enumGradientFillType;
@@ -366,26 +366,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Blink blends each fill 50 percent toward m_colorBlinkGradient, and Simple
                                     // blends toward the highlight style colour. The gradient type
                                     // is copied from the series fill in both cases.
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFill = colorFill.blendWith(m_colorBlinkGradient, 50);
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.blendWith(m_colorBlinkGradient, 50);
+                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFill = colorFill.CalculateGradient(m_colorBlinkGradient, 50);
+                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.CalculateGradient(m_colorBlinkGradient, 50);
                                     if(xyBar.m_fill.m_enumStyle == RectFillStyle.Bitmap || xyBar.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        xyBar.m_barCalculated.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.blendWith(m_colorBlinkGradient, 50);
+                                        xyBar.m_barRenderingData.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
+                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
                             else if(xyBar.m_mouseHighlight == Highlight.Simple)
                             {
                                 for(int i = 0; i < lnFillList; i++)
                                 {
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFill = colorFill.blendWith(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.blendWith(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
+                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFill = colorFill.CalculateGradient(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
+                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.CalculateGradient(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
                                     if(xyBar.m_fill.m_enumStyle == RectFillStyle.Bitmap || xyBar.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        xyBar.m_barCalculated.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.blendWith(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
+                                        xyBar.m_barRenderingData.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.CalculateGradient(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
                                     }
-                                    xyBar.m_barCalculated.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
+                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
                         }
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Create the bar gradient
                                 this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
 
-                                GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barCalculated.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
+                                GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(barGS);
                                 this.m_rd.ApplyRectGradientParams(waterfallGradient);
                                 GraphicsPrimitiveSet.ReleasePrimitive(barGS);
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Create the bar gradient
                                 this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
 
-                                GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barCalculated.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
+                                GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(barGS);
                                 this.m_rd.ApplyRectGradientParams(waterfallGradient);
                                 GraphicsPrimitiveSet.ReleasePrimitive(barGS);
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Draws the bars with their per-bar fills and the possibly darkened
                         // border. In waterfall mode the gradient pushed above is applied.
-                        PrepareFills(xyBar.m_barCalculated.m_listSpace, xyBar.m_barCalculated.m_fillbarPoint, 0.0, (float)xyBar.m_dBorderWidth, colorBorder, bWaterFall);
+                        PrepareFills(xyBar.m_barRenderingData.m_listSpace, xyBar.m_barRenderingData.m_fillbarPoint, 0.0, (float)xyBar.m_dBorderWidth, colorBorder, bWaterFall);
 
                         if(bWaterFall == true)
                         {
@@ -444,9 +444,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xyBar.m_fill.m_colorFillSecondary = colorFillSecondary;
                             for(int i = 0; i < lnFillList; i++)
                             {
-                                xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFill = colorFill;
-                                xyBar.m_barCalculated.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary;
-                                xyBar.m_barCalculated.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault;
+                                xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFill = colorFill;
+                                xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary;
+                                xyBar.m_barRenderingData.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault;
                             }
                         }
                     }
@@ -456,11 +456,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     //labels
                     for(int k = 0; k < lnValues; k++)
                     {
-                        RectangleRD rBar = xyBar.m_barCalculated.m_listSpace[k];
+                        RectangleRD rBar = xyBar.m_barRenderingData.m_listSpace[k];
 
                         // Maps a drawn segment to the value whose label it carries. A negative
                         // entry means the segment uses its own index k.
-                        int iIndexPrimitive = xyBar.m_barCalculated.m_listOfSegmentBarValues[k];  // for stacking, which underlying bar to use for label
+                        int iIndexPrimitive = xyBar.m_barRenderingData.m_listOfSegmentBarValues[k];  // for stacking, which underlying bar to use for label
                         if(iIndexPrimitive < 0)
                         {
                             iIndexPrimitive = k;

@@ -184,14 +184,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (deploymentInfo.Type == DeploymentEventType.Success)
             {
-                this.amxaj = true;
-                this.amxal = GetTickCount();
-                this.amxah = FeatureNumberTraderPro;
+                this.m_bWaitingForLicenseUpdate = true;
+                this.m_iLicenseWaitStarted = GetTickCount();
+                this._iAlfUpdateErrorLevel = FeatureNumberTraderPro;
             }
             else if (deploymentInfo.Type == DeploymentEventType.Error)
             {
-                this.amxaj = false;
-                this.amxah = deploymentInfo.ErrorCode;
+                this.m_bWaitingForLicenseUpdate = false;
+                this._iAlfUpdateErrorLevel = deploymentInfo.ErrorCode;
                 // An error replaces amxag only while it still holds FeatureNumberTraderPro; any
                 // other stored feature number is kept.
                 if (this.amxag == FeatureNumberTraderPro)
@@ -450,12 +450,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_bWaitingForFrame = true;
 
 			// The delegate is cached so repeated requests do not allocate a new one.
-			if(amxdb == null)
+			if(m_ActionDrawChart == null)
 			{
-				amxdb = _DrawImpl;
+				m_ActionDrawChart = _DrawImpl;
 			}
 
-            Dispatcher.BeginInvoke(amxdb, m_priorityTimer);            
+            Dispatcher.BeginInvoke(m_ActionDrawChart, m_priorityTimer);            
         }
 
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             sb.AppendLine();
                         }
-                        sb.Append(amwxw);
+                        sb.Append(m_strLimitedFrameRate);
                     }
 
                     // Fallback order is the built message, then the amxcn notice, then the

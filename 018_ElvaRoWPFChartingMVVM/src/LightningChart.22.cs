@@ -39,13 +39,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The X axis is resolved from its index on first use. A negative or out-of-range
 				// index leaves it null, so the axis match below fails for any non-null axisX and
 				// the cursor is not drawn.
-				if (cur.AssignedXAxis == null)
+				if (cur.m_axisX == null)
 				{
 					if (cur.m_iAssignXAxisIndex >= 0)
 					{
 						if (cur.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
 						{
-							cur.AssignedXAxis = m_viewXY.m_listXAxes[cur.m_iAssignXAxisIndex];
+							cur.m_axisX = m_viewXY.m_listXAxes[cur.m_iAssignXAxisIndex];
 						}
 					}
 				}
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// none.
 				List<PointInt> listPoints = new List<PointInt>();
 
-				if (cur.Visible && cur.AssignedXAxis == axisX)
+				if (cur.Visible && cur.m_axisX == axisX)
 				{
 					float originalCoordX = 0f;
 					float nCoordX = 0f;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						foreach (SeriesXY.PointLineSeriesBase srsxy in series)
 						{
 							if (srsxy.Visible == false || srsxy.m_bEnableCursorTracking == false) continue;
-							if (srsxy.AssignedXAxis != axisX) continue;
+							if (srsxy.m_axisX != axisX) continue;
 							// A null TrackLineSeries tracks every series. A delegate returning
 							// false excludes that series.
 							if (!(cur.TrackLineSeries?.Invoke(srsxy as SeriesXY.ITrackable) ?? true)) continue;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						foreach (SeriesXY.HighLowSeriesBase bs in m_viewXY.GetAllHighLowSeries())
 						{
 							if (bs.Visible == false || bs.m_bEnableCursorTracking == false) continue;
-							if (bs.AssignedXAxis != axisX) continue;
+							if (bs.m_axisX != axisX) continue;
 							float nCoordXTemp = nCoordX;
 							// This cast throws if a high-low series does not implement the
 							// interface.
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// The left edge is rounded to a whole pixel. With X=100 and width 3,
 					// 100-1.5+0.5=99, so the line covers 99..102 and its centre at 380 is 100.5.
 					float fRubber = (Single)MathRoutines.RoundToInt(nCoordX - cur.m_lineStyle.m_dWidth / 2.0 + 0.5);
-					cur.m_rdRectangle = new RectangleRD(fRubber, nY, (Single)cur.m_lineStyle.m_dWidth, nH);
+					cur.m_rectVerticalLine = new RectangleRD(fRubber, nY, (Single)cur.m_lineStyle.m_dWidth, nH);
 
 					if (cur.m_pointStyle.m_enumShape == Shape.Bitmap)
 					{
@@ -435,12 +435,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						const float HALF = 0.5f;
 						const int ELEMENT_NUM = 2;
-						float cursorLineStextXCoord = (float)(cur.m_rdRectangle.Left + cur.m_lineStyle.m_dWidth * HALF);
+						float cursorLineStextXCoord = (float)(cur.m_rectVerticalLine.Left + cur.m_lineStyle.m_dWidth * HALF);
 						// The path is cached in cur.m_pathHighlight and rebuilt into that same
 						// slot on every draw.
 						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_pathHighlight, new PointFloat[ELEMENT_NUM] {
-							new PointFloat(cursorLineStextXCoord, cur.m_rdRectangle.Top),
-							new PointFloat(cursorLineStextXCoord, cur.m_rdRectangle.Bottom),
+							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Top),
+							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Bottom),
 						},
 							true,
 							(float)cur.m_lineStyle.m_dWidth,
@@ -515,10 +515,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						const float HALF = 0.5f;
 						const int ELEMENT_NUM = 2;
-						float cursorLineStextXCoord = (float)(cur.m_rdRectangle.Left + cur.m_lineStyle.m_dWidth * HALF);
+						float cursorLineStextXCoord = (float)(cur.m_rectVerticalLine.Left + cur.m_lineStyle.m_dWidth * HALF);
 						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_pathHighlight, new PointFloat[ELEMENT_NUM] {
-							new PointFloat(cursorLineStextXCoord, cur.m_rdRectangle.Top),
-							new PointFloat(cursorLineStextXCoord, cur.m_rdRectangle.Bottom),
+							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Top),
+							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Bottom),
 						},
 							true,
 							(float)cur.m_lineStyle.m_dWidth,
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		)
 		{
 			if (srsxy.Visible == false || srsxy.m_bEnableCursorTracking == false) return;
-			if (srsxy.AssignedXAxis != axisX) return;
+			if (srsxy.m_axisX != axisX) return;
 			float nCoordXTemp = nCoordX;
 			LineSeriesCoordinateSolveResult coordinateResult = new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 			DigitalLineSeriesCoordinateSolveResult digitalCoordinateResult = new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };

@@ -195,21 +195,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The scan position (ancte, ancdb and, for freeform series,
                                     // ancfz) is saved and then reset to minX, -1 and 0, so the
                                     // extraction starts at the beginning of the visible range.
-                                    double savedStartX = series.ancte;
-                                    int savedStartIndex = series.ancdb;
+                                    double savedStartX = series.m_dLinePreviousUpdateLastPointX;
+                                    int savedStartIndex = series.m_iLinePreviousUpdateLastSampleIndex;
                                     int savedFreeformIndex = 0;
                                     if ((object)freeformSeries != null)
                                     {
-                                        savedFreeformIndex = freeformSeries.ancfz;
-                                        freeformSeries.ancfz = 0;
+                                        savedFreeformIndex = freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0;
+                                        freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = 0;
                                     }
-                                    series.ancdb = -1;
-                                    series.ancte = minX;
+                                    series.m_iLinePreviousUpdateLastSampleIndex = -1;
+                                    series.m_dLinePreviousUpdateLastPointX = minX;
                                     bool lineClosed = series.IsDataBreakingEnabled();
                                     int extraPoints = 0;
                                     // An extra point is requested only in pass 0 and only when
                                     // ancsw is empty.
-                                    if (pass == 0 && series.ancsw.Count == 0)
+                                    if (pass == 0 && series.m_ddLineList0.Count == 0)
                                     {
                                         extraPoints = 1;
                                     }
@@ -285,11 +285,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             }
                                             if (!keepState)
                                             {
-                                                series.ancte = savedStartX;
-                                                series.ancdb = savedStartIndex;
+                                                series.m_dLinePreviousUpdateLastPointX = savedStartX;
+                                                series.m_iLinePreviousUpdateLastSampleIndex = savedStartIndex;
                                                 if ((object)freeformSeries != null)
                                                 {
-                                                    freeformSeries.ancfz = savedFreeformIndex;
+                                                    freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = savedFreeformIndex;
                                                 }
                                             }
                                         }
@@ -301,10 +301,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The point scan position is saved and reset to minX and -1,
                                     // then restored once the points are drawn. The freeform
                                     // counter ancgb is reset to 0.
-                                    double savedPointsX = series.ancsl;
-                                    int savedPointsIndex = series.ancso;
-                                    series.ancsl = minX;
-                                    series.ancso = -1;
+                                    double savedPointsX = series.m_dPointsPreviousUpdateLastPointX;
+                                    int savedPointsIndex = series.m_iPointsPreviousUpdateLastSampleIndex;
+                                    series.m_dPointsPreviousUpdateLastPointX = minX;
+                                    series.m_iPointsPreviousUpdateLastSampleIndex = -1;
                                     if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
                                     {
                                         ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries).ancgb = 0;
@@ -334,8 +334,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // other series pass the default target.
                                     PointColoringTarget coloringTarget = (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
                                     m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(series.m_pointStyle), coloringTarget, pointIndices), true);
-                                    series.ancso = savedPointsIndex;
-                                    series.ancsl = savedPointsX;
+                                    series.m_iPointsPreviousUpdateLastSampleIndex = savedPointsIndex;
+                                    series.m_dPointsPreviousUpdateLastPointX = savedPointsX;
                                 }
                                 // The mask is released before the markers, which use their own
                                 // clipping.
@@ -390,9 +390,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             int seriesCount = blockSeries.Count;
             // The shared batch container is reused across calls and rebuilt only when the series
             // count changes. Its per-series slots are overwritten below.
-            if (amxhc == null || amxhc.amvmz.GetLength(0) != seriesCount)
+            if (m_multiSeriesCommonProperties == null || m_multiSeriesCommonProperties.AllStartIndex.GetLength(0) != seriesCount)
             {
-                amxhc = new global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(seriesCount);
+                m_multiSeriesCommonProperties = new global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(seriesCount);
             }
             ElvaRo.RenderingDefinitions.ColorRD[] colors = new ElvaRo.RenderingDefinitions.ColorRD[seriesCount];
             float[][] floatRows = new float[seriesCount][];
@@ -408,10 +408,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int index = 0; index < seriesCount; index++)
             {
                 blockSeries[index].anccz = true;
-                blockSeries[index].ancfo(minX, maxX, pass, passOption, ref colors, ref floatRows, ref valueGrids, ref floatRowSets, ref floatGridSets, ref valueGridSets, graphWidth, reversed, amxhc, true, index);
+                blockSeries[index].ancfo(minX, maxX, pass, passOption, ref colors, ref floatRows, ref valueGrids, ref floatRowSets, ref floatGridSets, ref valueGridSets, graphWidth, reversed, m_multiSeriesCommonProperties, true, index);
                 float segmentTop, segmentHeight;
                 blockSeries[index].m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                amxhc.amsyu[index] = blockSeries[index].m_color;
+                m_multiSeriesCommonProperties.Color[index] = blockSeries[index].m_color;
                 segmentInfo.m_limitYToSegment[index] = blockSeries[index].m_eLimitYToSegment;
                 segmentInfo.m_coordsY[index] = segmentHeight;
                 segmentInfo.m_coordsX[index] = segmentTop;
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             clipBeforeMask = !(m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             batch = null;
             // The batch is built once from all series data before any series is drawn.
-            m_rdGDI.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
+            m_rdGDI.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, m_multiSeriesCommonProperties, segmentInfo);
             for (int seriesIndex = 0; seriesIndex < seriesCount; seriesIndex++)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase series = blockSeries[seriesIndex];
@@ -519,8 +519,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         minY = series.m_axisY.m_dMinimum;
                                         maxY = series.m_axisY.m_dMaximum;
                                     }
-                                    amxhc.amvms[seriesIndex, 0] = minY;
-                                    amxhc.amvms[seriesIndex, 1] = maxY;
+                                    m_multiSeriesCommonProperties.amvms[seriesIndex, 0] = minY;
+                                    m_multiSeriesCommonProperties.amvms[seriesIndex, 1] = maxY;
                                     float lineWidth = (float)series.m_dLineWidth;
                                     // A highlighted series is drawn 2 px wider; a width of 1.5
                                     // becomes 3.5.
@@ -528,17 +528,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         lineWidth += 2f;
                                     }
-                                    amxhc.amszk[seriesIndex] = lineWidth;
+                                    m_multiSeriesCommonProperties.amszk[seriesIndex] = lineWidth;
                                     if (renderPerSeries)
                                     {
-                                        m_rdGDI.DrawClippedSeries(batch, amxhc, clipBeforeMask, seriesIndex);
+                                        m_rdGDI.DrawClippedSeries(batch, m_multiSeriesCommonProperties, clipBeforeMask, seriesIndex);
                                     }
                                     else
                                     {
-                                        amxhc.amvne[seriesIndex] = seriesClip;
-                                        amxhc.amvnf[seriesIndex] = maskGeometry;
-                                        amxhc.amvnj = m_ddFillChartStencil;
-                                        amxhc.amvnk = m_colorStencilClear;
+                                        m_multiSeriesCommonProperties.amvne[seriesIndex] = seriesClip;
+                                        m_multiSeriesCommonProperties.ClipAreas[seriesIndex] = maskGeometry;
+                                        m_multiSeriesCommonProperties.amvnj = m_ddFillChartStencil;
+                                        m_multiSeriesCommonProperties.amvnk = m_colorStencilClear;
                                     }
                                     // Paired with the mask: amwbl runs only when ancwk made a mask
                                     // possible.
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (!renderPerSeries)
             {
-                m_rdGDI.DrawClippedSeries(batch, amxhc, clipBeforeMask, -1);
+                m_rdGDI.DrawClippedSeries(batch, m_multiSeriesCommonProperties, clipBeforeMask, -1);
             }
             // Afterwards the graph clip, amwcm and counter-clockwise culling are set for whatever
             // draws next.
@@ -786,11 +786,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // series. Other point-line series pass null to the marker.
                 if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
                 {
-                    resolver = new LightningChart.dcneh(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)).ancdo);
+                    resolver = new LightningChart.dcneh(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)).SolveYCoordAtXCoord);
                 }
                 else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
                 {
-                    resolver = new LightningChart.dcneh(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)).ancdo);
+                    resolver = new LightningChart.dcneh(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)).SolveYCoordAtXCoord);
                 }
                 seriesOption = pointLineSeries.ancdh;
             }
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
                 }
                 resolver = new LightningChart.dcneh(blockSeries.ancdo);
-                seriesOption = blockSeries.ancdh;
+                seriesOption = blockSeries.m_bPointsAddedSinceCursorResolverFullUpdate;
             }
             else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
             {
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     markerList = stockSeries.m_listSeriesEventMarkers;
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
                 }
-                resolver = new LightningChart.dcneh(stockSeries.ancdo);
+                resolver = new LightningChart.dcneh(stockSeries.SolveYCoordAtXCoord);
             }
             if (markers.Count > 0)
             {

@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int top = (int)m_viewXY.m_drawRoundGraphRect.Top;
             int right = (int)m_viewXY.m_drawRoundGraphRect.Right;
             int bottom = (int)m_viewXY.m_drawRoundGraphRect.Bottom;
-            ElvaRo.RenderingDefinitions.ColorRD highlightColor = series.anceo;
+            ElvaRo.RenderingDefinitions.ColorRD highlightColor = series.m_colorSimpleHighlight;
             bool highlighted = series.IsHighlighted();
             if (highlighted)
             {
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    highlightColor = series.anceo;
+                    highlightColor = series.m_colorSimpleHighlight;
                 }
             }
             // The band spans the smaller limit to the larger one: limits 200 and 80 give top 80
@@ -379,15 +379,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // On a reversed Y axis the two outer rectangles trade sides: ancil goes below
                     // limitY2 and ancim above limitY1.
-                    m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.ancil);
-                    m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.ancim);
+                    m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.m_colorExceed);
+                    m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.m_colorDeceed);
                     return;
                 }
                 // Each outer rectangle reaches half a pixel past its limit line so no gap shows at
                 // the edge. With top=20, limitY2=80, limitY1=200 and bottom=400, ancil covers 20
                 // to 80.5 and ancim covers 199.5 to 400.5.
-                m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.ancil);
-                m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.ancim);
+                m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.m_colorExceed);
+                m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.m_colorDeceed);
                 return;
             }
             ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, bottom - top);

@@ -92,11 +92,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 yAxis.anfmy = groups;
                 int groupLayout = amxqg(axisX, groupCount, groups, range);
                 amxqf(axisX, segmentTop, segmentHeight, yAxis, groupLayout, groupCount, zeroCoord, groups);
-                yAxis.anfhv = null;
+                yAxis.m_barGroupDataFirst = null;
                 yAxis.m_barGroupDataLast = null;
                 if (groupCount > 0)
                 {
-                    yAxis.anfhv = groups[0];
+                    yAxis.m_barGroupDataFirst = groups[0];
                     yAxis.m_barGroupDataLast = groups[groups.Count - 1];
                 }
                 float graphLeft = graphRect.Left;

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											// must be read before it is overwritten here. Reversed
 											// axes swap the roles of left and right.
 											if (reversed) {
-												if (!line.ancaa) {
+												if (!line.m_bFirstRender) {
 													right = line.ancab;
 												}
 												// Example: amzod.Left 100.6 and gap 5 give (int)95.6
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 												left = (int) (xAxis.m_activeAxisRange.DrawRectangle.Left - gap);
 												line.ancab = left;
 											} else {
-												if (!line.ancaa) {
+												if (!line.m_bFirstRender) {
 													left = line.ancab;
 												}
 												right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
@@ -78,9 +78,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (partIndex == 0) {
 										// Example: lineY 200 and width 3 give top (int)198.5 = 198
 										// and height 3. A width below 1 gives height 0.
-										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(m_iOrigMarginLeft, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int) line.m_lineStyle.m_dWidth);
 									} else {
-										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(m_iOrigMarginLeft, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int) line.m_lineStyle.m_dWidth);
 									}
 									// A highlighted line is drawn 2 px wider, in its own colour
 									// blended with the highlight colour at 50. Blink uses m_colorBlinkGradient
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									lineRect.Width = right - left;
 									// Clearing ancaa makes every later call for this line take its
 									// near edge from ancab.
-									line.ancaa = false;
+									line.m_bFirstRender = false;
 									ElvaRo.RenderingDefinitions.RectangleRD clipRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 									// Limiting to the segment applies only in Stacked or Segmented
 									// layouts. In Layered layout the line is clipped to lineRect,
@@ -269,26 +269,26 @@ namespace ElvaRo.WPF.ChartingMVVM {
 												gap = (float) xAxis.m_listScaleBreaks[section.ScaleBreakIndex].m_dGap;
 											}
 											if (reversed) {
-												if (!band.ancaa) {
-													right = band.ancab;
+												if (!band.m_bFirstRender) {
+													right = band.m_fLastRenderRectEndX;
 												}
 												left = xAxis.m_activeAxisRange.DrawRectangle.Left - gap - .5f;
-												band.ancab = (int) left;
+												band.m_fLastRenderRectEndX = (int) left;
 											} else {
-												if (!band.ancaa) {
-													left = band.ancab;
+												if (!band.m_bFirstRender) {
+													left = band.m_fLastRenderRectEndX;
 												}
 												right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
-												band.ancab = (int) right;
+												band.m_fLastRenderRectEndX = (int) right;
 											}
 										} else {
-											left = amwzj - borderMargin;
-											right = m_iClientSizeW - amwzk - amwzj + 2 * borderMargin;
+											left = m_iOrigMarginLeft - borderMargin;
+											right = m_iClientSizeW - m_iOrigMarginRight - m_iOrigMarginLeft + 2 * borderMargin;
 										}
-										band.ancaa = false;
+										band.m_bFirstRender = false;
 										// The rectangle is inset 1 px on each side horizontally.
 										// Its height counts both edge rows.
-										band.m_rectDrawWhenBindToYAxis = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, m_iClientSizeW - amwzk - amwzj - 2, bandBottom - bandTop + 1);
+										band.m_rectDrawWhenBindToYAxis = new ElvaRo.RenderingDefinitions.RectangleRD(m_iOrigMarginLeft + 1, bandTop, m_iClientSizeW - m_iOrigMarginRight - m_iOrigMarginLeft - 2, bandBottom - bandTop + 1);
 
 										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
 											band.m_rectDrawWhenBindToYAxis.amvlm(m_viewXY.m_drawRoundGraphRectInside);
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (partIndex == 0) {
 											band.m_rectBorderPage0.Add(bandRect);
 										} else {
-											band.anbzt.Add(bandRect);
+											band.m_rectBorderPage1.Add(bandRect);
 										}
 										if (band.m_title.m_bVisible) {
 											amyby(band, graphArea);
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					Fill shadowFill = new Fill(null);
 					shadowFill.m_color = annotation.m_shadow.m_color;
 					shadowFill.m_enumGradientFillType = GradientFill.Solid;
-					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amyco(shadowRect, annotation.m_pnRenderFillAnchor, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 					shadowFill.Dispose();
 				}
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
-					amyco(fillRect, annotation.anfso, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amyco(fillRect, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {

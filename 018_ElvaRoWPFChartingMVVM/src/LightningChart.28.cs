@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Rows rotate about the annotation origin, not about their own
                             // centres, so a multi-row block turns as one piece. Whole turns are
                             // skipped.
-                            Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
+                            Axes.AxisRoundBase.PointToOriginalRotation(origin, ref rowPoint, ((double) angleRadians));
                         }
                         TextShadow shadow = annotation.m_textStyle.m_shadow;
                         if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (annotation.m_dAngle % 360.0 != 0.0)
                         {
-                            Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
+                            Axes.AxisRoundBase.PointToOriginalRotation(origin, ref rowPoint, ((double) angleRadians));
                         }
                         if (annotation.m_bLayerGrouping)
                         {

@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // A null or empty point array draws neither fill nor border, but the title
                         // below is still placed.
-                        if (ser.ancvp != null && 0 < ser.ancvp.Length)
+                        if (ser.m_aCoordsEdges != null && 0 < ser.m_aCoordsEdges.Length)
                         {
                             RenderPrimitive geom = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
                             geom.AddPoints(ser.ancvp);
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // Left, Right, Top and Bottom keep the Center alignment set above.
                                 // Only the anchor point moves to the edge of ancvk[validIndex].
-                                x = ser.ancvk[validIndex].Left;
+                                x = ser.m_rectFill0[validIndex].Left;
                                 if (limitTitleInsideFlag)
                                 {
                                     x += borderSize;
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Right)
                             {
-                                x = ser.ancvk[validIndex].Left + ser.ancvk[validIndex].Width;
+                                x = ser.m_rectFill0[validIndex].Left + ser.m_rectFill0[validIndex].Width;
                                 if (limitTitleInsideFlag)
                                 {
                                     x -= borderSize;
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Center)
                             {
-                                x = ser.ancvk[validIndex].Left + ser.ancvk[validIndex].Width / 2;
+                                x = ser.m_rectFill0[validIndex].Left + ser.m_rectFill0[validIndex].Width / 2;
                                 titleHAlign = Alignment.Center;
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                             {
-                                y = ser.ancvk[validIndex].Top;
+                                y = ser.m_rectFill0[validIndex].Top;
                                 if (limitTitleInsideFlag)
                                 {
                                     y += borderSize;
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
                             {
-                                y = ser.ancvk[validIndex].Top + ser.ancvk[validIndex].Height;
+                                y = ser.m_rectFill0[validIndex].Top + ser.m_rectFill0[validIndex].Height;
                                 if (limitTitleInsideFlag)
                                 {
                                     y -= borderSize;
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Center)
                             {
-                                y = ser.ancvk[validIndex].Top + ser.ancvk[validIndex].Height / 2;
+                                y = ser.m_rectFill0[validIndex].Top + ser.m_rectFill0[validIndex].Height / 2;
                                 titleVAlign = Alignment.Center;
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.CenterOfGravity)

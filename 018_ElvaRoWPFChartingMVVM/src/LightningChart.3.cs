@@ -24,16 +24,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Both flags are set before any early return, so even a skipped pass leaves amxbl true
             // and amwyy false.
             m_bRenderingPending = true;
-            amwyy = false;
+            m_bUsedOITBlending = false;
             // A pass that finds amxbi held never renders. In any state other than amygf it also
             // releases amxbi so a later pass can enter. In amygg it additionally calls amxmf so
             // rendering continues while the device is lost.
             if (m_spinLockAllowRendering.IsHeld)
             {
-                if (m_deviceState != dcndz.amygf)
+                if (m_deviceState != DeviceState.DeviceAvailable)
                 {
                     m_spinLockAllowRendering.Exit();
-                    if (m_deviceState == dcndz.amygg)
+                    if (m_deviceState == DeviceState.DeviceAvailableOccluded)
                     {
                         amxmf();
                     }
@@ -89,22 +89,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // A pass sets amxbg to amygd once it commits to drawing and resets it at the end.
                 // Finding amygd here drops this pass instead of nesting it.
-                if (m_renderingState == dcndy.amygd)
+                if (m_renderingState == RenderingState.Drawing)
                 {
                     break;
                 }
                 // amxbm, or state amygg (set when angdg returns amvfl), forces full
                 // reinitialization. amwyd then makes the amxot size check run later in this pass,
                 // and it is cleared at the end.
-                if (m_bDeviceCreatePending || m_deviceState == dcndz.amygg)
+                if (m_bDeviceCreatePending || m_deviceState == DeviceState.DeviceAvailableOccluded)
                 {
                     amxpi();
-                    amxbt = true;
+                    m_bIsDPIAwarenessHasChanged = true;
                 }
 
-                if (amxbt) //full reinitialization required
+                if (m_bIsDPIAwarenessHasChanged) //full reinitialization required
                 {
-                    amxbt = false;
+                    m_bIsDPIAwarenessHasChanged = false;
                     DpiHelper.UpdateDpiFromSystem();
                     amxku();
                     m_bResizePending = true;
@@ -128,14 +128,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The start tick comes from the first failing pass only; later failing passes
                     // do not move it.
-                    if (!amxak)
+                    if (!m_bCheckLicenseDelayed)
                     {
                         // Mark start of counting 4s till unlicensed rendering:
-                        amxak = true;
-                        amxam = GetTickCount();
+                        m_bCheckLicenseDelayed = true;
+                        m_iLicenseDelayedRenderingStarted = GetTickCount();
                     }
                 }
-                else amxak = false;
+                else m_bCheckLicenseDelayed = false;
 
                 // This is 0 when amxdj is null. The grace period below raises it to 1.
                 int m_iRenderingLicensePresent = m_license != null ? m_license.Status : 0;
@@ -144,14 +144,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // licensed, with status 0 and m_iRenderingLicensePresent 1. After that, status
                 // becomes WM_PAINT and the warning is logged on every pass. amxak is cleared as
                 // soon as amxkb succeeds, so the count restarts on the next failure.
-                if (amxak) // Counting 4s till unlicensed rendering:
+                if (m_bCheckLicenseDelayed) // Counting 4s till unlicensed rendering:
                 {
-                    if (GetTickDifference(GetTickCount(), amxam) > 4000) // if 4s elapsed in counting of unlicensed rendering
+                    if (GetTickDifference(GetTickCount(), m_iLicenseDelayedRenderingStarted) > 4000) // if 4s elapsed in counting of unlicensed rendering
                     {
                         lock (m_lockDataPoints)
                         {
                             status = WM_PAINT;
-                            HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, _iAlfUpdateErrorLevel), "", false);
                         }
                     }
                     else // Render the instance with temporary evaluation license
@@ -163,28 +163,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // This runs after the grace-period override. A status forced to 0 there is still
                 // replaced here when amxaj is false and amxah is nonzero.
-                if (!amxaj && status == 0 && amxah != 0)
+                if (!m_bWaitingForLicenseUpdate && status == 0 && _iAlfUpdateErrorLevel != 0)
                 {
                     lock (m_lockDataPoints)
                     {
                         status = WM_PAINT;
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, amxah), "", false);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, _iAlfUpdateErrorLevel), "", false);
                     }
                 }
 
-                if (amxaj)
+                if (m_bWaitingForLicenseUpdate)
                 {
-                    if (GetTickDifference(GetTickCount(), amxal) > 4000)
+                    if (GetTickDifference(GetTickCount(), m_iLicenseWaitStarted) > 4000)
                     {
                         lock (m_lockDataPoints)
                         {
                             status = WM_PAINT;
-                            HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, _iAlfUpdateErrorLevel), "", false);
                         }
                     }
                     // At exactly 4000 ms neither this check nor the one above applies, so status
                     // keeps its value for that pass.
-                    if (status == FeatureNumberTraderPro && GetTickDifference(GetTickCount(), amxal) < 4000)      // if timeout is not ready when user has trader pro license, allow to run with temp license
+                    if (status == FeatureNumberTraderPro && GetTickDifference(GetTickCount(), m_iLicenseWaitStarted) < 4000)      // if timeout is not ready when user has trader pro license, allow to run with temp license
                     {
                         status = 0;
                     }
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_bTriggerGDIRender = false;
                                 lock (m_renderingStateLock)
                                 {
-                                    m_renderingState = dcndy.amyga;
+                                    m_renderingState = RenderingState.DrawingEnabled;
                                 }
                                 m_iActiveEffectCount = 0;
                                 if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         ChartTools.TryDelete(m_strDestinationGDIFilename);
                                         lock (m_renderingStateLock)
                                         {
-                                            m_renderingState = dcndy.amyga;
+                                            m_renderingState = RenderingState.DrawingEnabled;
                                         }
 
                                         m_iActiveEffectCount = 0;
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // then keeps the state and ends the pass, while code 0 returns the state to
                     // amygf. With m_rd null the state stays amygg. A break inside this lock still
                     // releases amxbh.
-                    if (m_deviceState == dcndz.amygg)
+                    if (m_deviceState == DeviceState.DeviceAvailableOccluded)
                     {
                         ChartTools.Sleep(10);
                         //If the wait elapsed while device loose state, try to create engine again.
@@ -362,22 +362,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                m_deviceState = dcndz.amygf;
+                                m_deviceState = DeviceState.DeviceAvailable;
                             }
                         }
                     }
                     // amygi ends every pass here. amwzy is created once with a 500 ms interval and
                     // amxpo, and it keeps ticking until a pass gets past the device checks and
                     // stops it further down.
-                    if (m_deviceState == dcndz.amygi)
+                    if (m_deviceState == DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                     {
-                        if (amwzy == null)
+                        if (m_timerRenderDeviceRecreater == null)
                         {
-                            amxiv(ref amwzy, new global::taspk(amxpo), 500, true);
+                            amxiv(ref m_timerRenderDeviceRecreater, new global::taspk(amxpo), 500, true);
                         }
-                        if (!ChartTools.IsTimerEnabled(amwzy))
+                        if (!ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                         {
-                            amwzy.Start();
+                            m_timerRenderDeviceRecreater.Start();
                         }
                         m_iActiveEffectCount = 0;
                         ShowEngineErrorIfNeeded();
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     int framelimiterChartSide = 0;
 
-                    global::tasne frameWaitMethod = amxcs;
+                    ElvaRo.Common.InternalEnums.FRLimitTypesInt frameWaitMethod = m_eFpsLimitType;
 
                     if (m_renderOptions != null)
                     {
@@ -397,8 +397,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Evaluation mode replaces both the wait method and the interval, with
                         // amxcu and amxct, even when the configured interval is longer. It also
                         // turns on the evaluation text.
-                        frameWaitMethod = amxcu;
-                        framelimiterChartSide = amxct;
+                        frameWaitMethod = m_iLicenseProblemLimitType;
+                        framelimiterChartSide = m_iLicenseProblemFrameInterval;
                         bEvaluationText = true;
                     }
                     // Measure how long it was since last frame
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // cannot cancel the frame waits for many frames afterwards.
                     m_iLastError = Math.Min(m_iLastError, 500);
                     m_iLastError = Math.Max(m_iLastError, -500);
-                    m_iIndendedNextTick = amxcv + framelimiterChartSide;
+                    m_iIndendedNextTick = m_iLastFrameTick + framelimiterChartSide;
                     // The wait is the time left until the intended tick minus the accumulated
                     // error. Example: amxcv 1000, interval 16, now 1008 and error 3 give an
                     // intended tick of 1016 and a wait of 8 - 3 = 5 ms.
@@ -435,11 +435,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // amwjv waits inline on this pass. amwju instead arms amwxx with
                                 // amxkj for the remaining time and ends the pass. amxbj then makes
                                 // later passes stop at the check near the top until amxbk is set.
-                                if (frameWaitMethod == global::tasne.amwjv)
+                                if (frameWaitMethod == ElvaRo.Common.InternalEnums.FRLimitTypesInt.Sync)
                                 {
                                     if (!bTooFrequentRenderProhibited) ChartTools.Sleep(iTimeToWaitBeforeNextFrameStart);
                                 }
-                                else if (frameWaitMethod == global::tasne.amwju)
+                                else if (frameWaitMethod == ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer)
                                 {
                                     m_bWaitingForRefresh = true;
                                     amxiv(ref m_tDrawTimer, new global::taspk(amxkj), iTimeToWaitBeforeNextFrameStart, false);
@@ -453,14 +453,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Any of these conditions ends the pass without drawing. Otherwise amxbg
                     // becomes amygd under amxbh, which marks the pass as committed.
-                    if (m_renderingState == dcndy.amygb || m_renderingState == dcndy.amygd || m_renderingState == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < m_iBeginEndUpdateCount)
+                    if (m_renderingState == RenderingState.DrawingDisabled || m_renderingState == RenderingState.Drawing || m_renderingState == RenderingState.DrawingDisabledByResize || m_deviceState == DeviceState.DeviceNotAvailableSessionInvalid || m_deviceState == DeviceState.DeviceNotAvailableDrawError || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < m_iBeginEndUpdateCount)
                     {
                         m_iActiveEffectCount = 0;
                         ShowEngineErrorIfNeeded();
                         break;
                     }
                     RemoveEngineErrorText();
-                    m_renderingState = dcndy.amygd;
+                    m_renderingState = RenderingState.Drawing;
                 }
                 bool bRenderDone = true, bCantEdit = true;
 
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amxmf(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
                         lock (m_renderingStateLock)
                         {
-                            m_renderingState = dcndy.amyga;
+                            m_renderingState = RenderingState.DrawingEnabled;
                             m_iActiveEffectCount = 0;
                         }
                         if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
@@ -479,16 +479,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     //Stop timer if it is ticking
-                    if (ChartTools.IsTimerEnabled(amwzy))
+                    if (ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                     {
-                        amwzy.Stop();
+                        m_timerRenderDeviceRecreater.Stop();
                     }
 
                     if (amxhl == null || false == m_rd.IsReadyForDrawing())
                     {
                         lock (m_renderingStateLock)
                         {
-                            m_renderingState = dcndy.amyga;
+                            m_renderingState = RenderingState.DrawingEnabled;
                         }
                         m_iActiveEffectCount = 0;
                         break;
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         lock (m_renderingStateLock)
                         {
-                            m_renderingState = dcndy.amyga;
+                            m_renderingState = RenderingState.DrawingEnabled;
                         }
                         break;
                     }
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_iActiveEffectCount = 0;
                         lock (m_renderingStateLock)
                         {
-                            m_renderingState = dcndy.amyga;
+                            m_renderingState = RenderingState.DrawingEnabled;
                         }
                         break;
                     }
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // amxcv holds this frame's start tick. The next pass computes its intended
                     // tick as amxcv plus the interval.
-                    amxcv = iRenderDeviceUpdated;
+                    m_iLastFrameTick = iRenderDeviceUpdated;
 
                     // amxfw is created once, at the size of the first frame that reaches this
                     // point. Later size changes do not recreate it here.
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         lock (m_renderingStateLock)
                         {
-                            m_renderingState = dcndy.amyga;
+                            m_renderingState = RenderingState.DrawingEnabled;
                         }
 
                         break;
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // When amwyy is set on a 3D view, the overlay and notice are skipped here.
                     // They are drawn only in the second pass below, and only if the first angdg
                     // returns amtbr.
-                    if (!amwyy || m_chartType != ActiveView.View3D)
+                    if (!m_bUsedOITBlending || m_chartType != ActiveView.View3D)
                     {
                         m_rd.InitializeXYDraw();
                         ShowFloatingMessage(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
@@ -809,8 +809,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     bCantEdit = true;
-                    global::tasib eReturn = m_rd.EndDrawingFrame(amwyy || m_bTweakPresentsDisabled, false);
-                    if (amwyy && m_chartType == ActiveView.View3D && eReturn == global::tasib.amtbr)
+                    global::tasib eReturn = m_rd.EndDrawingFrame(m_bUsedOITBlending || m_bTweakPresentsDisabled, false);
+                    if (m_bUsedOITBlending && m_chartType == ActiveView.View3D && eReturn == global::tasib.amtbr)
                     {
                         m_rd.StartDrawingFrame(true);
                         m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
@@ -826,14 +826,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amxrh();
                         ShowFloatingMessage(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
                         eReturn = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false);
-                        amwyy = false;
+                        m_bUsedOITBlending = false;
                     }
                     // Restore zoomrect values
                     m_rd.ZoomRectEnabled = bZoomRectEnabled;
 
                     if (eReturn == global::tasib.amtbr)  //There is no device-- should stop rendering  
                     {
-                        m_deviceState = dcndz.amygh;
+                        m_deviceState = DeviceState.DeviceNotAvailableDrawError;
                         amxmf();
                     }
                     else if (eReturn == global::tasib.amvfk)  //Device created object are lost, should be recreated and continue rendering
@@ -846,20 +846,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (eReturn == global::tasib.amvfj) //DRIVER REMOVAL -- try to reinitialize the engines
                     {
-                        m_deviceState = dcndz.amyge;
+                        m_deviceState = DeviceState.DeviceNotCreated;
                         amxmf(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfl) //Device lost, Continue rendering
                     {
-                        m_deviceState = dcndz.amygg;
+                        m_deviceState = DeviceState.DeviceAvailableOccluded;
                     }
                     else if (eReturn == global::tasib.amvfm)
                     {
                         // amxbn is set to amygi again after amxor, so the state ends as amygi
                         // whatever amxor assigns.
-                        m_deviceState = dcndz.amygi;
+                        m_deviceState = DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
                         amxor(base.ActualWidth, base.ActualHeight, true);
-                        m_deviceState = dcndz.amygi;
+                        m_deviceState = DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
                         amxmf(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfo)     //Device lost, Continue rendering
@@ -868,11 +868,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // otherwise.
                         if (m_rd == null)
                         {
-                            m_deviceState = dcndz.amyge;
+                            m_deviceState = DeviceState.DeviceNotCreated;
                         }
                         else
                         {
-                            m_deviceState = dcndz.amygh;
+                            m_deviceState = DeviceState.DeviceNotAvailableDrawError;
                         }
                         amxmf(); // continue rendering
                     }
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            if (m_deviceState != dcndz.amygi)
+                            if (m_deviceState != DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                             {
                                 amxmf();
                             }
@@ -1038,9 +1038,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Set/clear flags: 
                 lock (m_renderingStateLock)
                 {
-                    if (m_renderingState == dcndy.amygd)
+                    if (m_renderingState == RenderingState.Drawing)
                     {
-                        m_renderingState = dcndy.amyga;
+                        m_renderingState = RenderingState.DrawingEnabled;
                     }
                 }
                 if (m_streamOutput != null)
@@ -1070,9 +1070,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     m_bWaitingForFrame = false;
 
-                    if (m_renderingState == dcndy.amygd)
+                    if (m_renderingState == RenderingState.Drawing)
                     {
-                        m_renderingState = dcndy.amyga;
+                        m_renderingState = RenderingState.DrawingEnabled;
                     }
                     bool bFileFound = true;
                     // When amygs is false no file is checked, and bFileFound stays true, so the
@@ -1140,9 +1140,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_bResizePending = false;
             m_bWaitingForFrame = false;
 
-            if (m_renderingState == dcndy.amygd) //prevent recursion,if last render threw an exception
+            if (m_renderingState == RenderingState.Drawing) //prevent recursion,if last render threw an exception
             {
-                m_renderingState = dcndy.amyga;
+                m_renderingState = RenderingState.DrawingEnabled;
             }
 
             if (m_spinLockAllowRendering.IsHeld)
@@ -1185,7 +1185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// anaay 10 and amxct 33, framelimiter becomes 33; with anaay 50 it stays 50. framelimiter
         /// keeps its incoming value when m_renderOptions is null.
         /// </summary>
-        private void ApplyEvaluationFrameLimit(int device, int license, ref bool demo, ref int framelimiter, ref global::tasne capinterval)
+        private void ApplyEvaluationFrameLimit(int device, int license, ref bool demo, ref int framelimiter, ref ElvaRo.Common.InternalEnums.FRLimitTypesInt capinterval)
         {
             if (m_renderOptions != null)
             {
@@ -1194,10 +1194,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             //If running on evaluation, use the evaluation frame limiter:
             if (license == 1 && device == 2)
             {
-                capinterval = amxcu;
-                if (framelimiter < amxct)
+                capinterval = m_iLicenseProblemLimitType;
+                if (framelimiter < m_iLicenseProblemFrameInterval)
                 {
-                    framelimiter = amxct;
+                    framelimiter = m_iLicenseProblemFrameInterval;
                 }
                 demo = true;
             }

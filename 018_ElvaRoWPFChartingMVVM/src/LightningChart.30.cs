@@ -105,8 +105,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			alignVertical = Alignment.Center;
 			PointFloat position;
-			position = new PointFloat(title.amzbx + title.m_iMouseMoveOffsetFromDownX, 
-			                        title.amzby + title.m_iMouseMoveOffsetFromDownY);
+			position = new PointFloat(title.m_iDragStartItemPositionX + title.m_iMouseMoveOffsetFromDownX, 
+			                        title.m_iDragStartItemPositionY + title.m_iMouseMoveOffsetFromDownY);
 			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.X))
 			{
 			  	// This is a fraction of the height above the bottom margin. With height 600,

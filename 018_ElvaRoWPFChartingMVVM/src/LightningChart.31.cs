@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             foreach ( SeriesBaseXY axisSeries in m_viewXY.GetSeriesOfAxisY( axisY ) )
                             {
-                                if ( axisSeries.andce( out title )
+                                if ( axisSeries.IsTitleShownInLegendBox( out title )
                                     && axisSeries.m_iLegendBoxIndex == legendBoxIndex
                                     && axisSeries.m_iAssignYAxisIndex == axisIndex )
                                 {
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // accepts, followed by the intensity layers, with no headers.
                     foreach ( SeriesBaseXY series in legendBoxXY.m_layoutResult.m_listSeries )
                     {
-                        if ( series.andce( out title ) )
+                        if ( series.IsTitleShownInLegendBox( out title ) )
                         {
                             items.Add( new TextWithDimensions(
                                 title,
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 amxlp( legendBoxXY, left, top, j, i,
                                     legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iRowHeight, horizontalOffsetValue, verticalOffsetValue, inset, legendBoxXY.m_layoutResult.m_fontCategory,
-                                    legendBoxXY.anahr, items, itemIndex, out advanceSource, renderItems );
+                                    legendBoxXY.m_colorCategory, items, itemIndex, out advanceSource, renderItems );
                             }
                             else
                             {
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if ( source is IntensityGridSeries || source is IntensityMeshSeries )
                                 {
                                     IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
-                                    amydh( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                    amydh( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor, IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else
                                 {
                                     amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
-                                        legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
+                                        legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, symbolX, symbolY,
                                         legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
                             }
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         itemText,
                                         new PointFloat( textX, textY ),
                                         legendBoxXY.m_layoutResult.m_fontCategory,
-                                        legendBoxXY.anahr,
+                                        legendBoxXY.m_colorCategory,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
                                         0.0,
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The scale title is suppressed for entries in the horizontal
                                     // layout.
                                     amydg( scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, bDrawScaleTitle: false, itemX, itemY,
-                                        intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                        intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor, IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else
                                 {
                                     amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
-                                        legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
+                                        legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, symbolX, symbolY,
                                         legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
                             }

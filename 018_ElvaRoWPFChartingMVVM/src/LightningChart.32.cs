@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The assembled label takes a ref to the amvlr field of the entry just added, so
                 // that entry must go into labelRects first.
                 labels.Add(new BatchTextDrawItem(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both,
-                    TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr));
+                    TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured));
             }
             // End Label 0
 
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                         BatchTextDrawItem labelInfo = new BatchTextDrawItem(legendBoxSurfaces, null,
-                            labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
+                            labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                         labelInfo.m_rectFTextMeasured = amxcp(labelText, font);
                         labels.Add(labelInfo);
                     }
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                             BatchTextDrawItem labelInfo2 = new BatchTextDrawItem(legendBoxSurfaces, null,
-                                labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
+                                labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                             labelInfo2.m_rectFTextMeasured = amxcp(labelText, font);
                             labels.Add(labelInfo2);
                         }
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRect = amxcp(labelText, font);
                 labelRects.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
                 BatchTextDrawItem labelInfo3 = new BatchTextDrawItem(legendBoxSurfaces, null,
-                    labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
+                    labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                 labelInfo3.m_rectFTextMeasured = amxcp(labelText, font);
                 labels.Add(labelInfo3);
             }
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
                 LineStyle lineStyle = new LineStyle(null);
-                lineStyle.m_color = legendBoxSurfaces.amzzi;
+                lineStyle.m_color = legendBoxSurfaces.m_scaleBorderColor;
                 lineStyle.m_dWidth = borderWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
@@ -487,19 +487,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series is SeriesBase3D)
                 {
                     isChecked = (series as SeriesBase3D).m_bVisible;
-                    (series as SeriesBase3D).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
+                    (series as SeriesBase3D).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
                 }
                 else if (series is SeriesBaseXY)
                 {
                     isChecked = (series as SeriesBaseXY).m_bVisible;
-                    (series as SeriesBaseXY).m_legendBoxObject.amzza = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
+                    (series as SeriesBaseXY).m_legendBoxObject.amzza = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
                 }
-                RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
+                RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
                 if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkboxRect, doOffset: true))
                 {
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(checkboxRect);
-                    m_rdGDI.DrawCheckBox(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
+                    m_rdGDI.DrawCheckBox(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxBorderWidth, isChecked, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                     m_rdGDI.SetClipRect(oldClip);
                 }
             }

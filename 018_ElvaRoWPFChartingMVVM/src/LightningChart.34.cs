@@ -392,9 +392,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void StartRefreshTimer()
         {
             // Does nothing while the timer is null.
-            if (amwzy != null)
+            if (m_timerRenderDeviceRecreater != null)
             {
-                amwzy.Start();
+                m_timerRenderDeviceRecreater.Start();
             }
         }
 

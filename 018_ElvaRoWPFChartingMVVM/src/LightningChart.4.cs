@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (ChartTools.IsTimerEnabled(amwzy))
+            if (ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
             {
                 return;
             }
@@ -154,16 +154,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             lock (m_renderingStateLock)
             {
                 // Only the amygd state is moved to amyga; any other state is left as it is.
-                if (m_renderingState == LightningChart.dcndy.amygd)
+                if (m_renderingState == LightningChart.RenderingState.Drawing)
                 {
-                    m_renderingState = LightningChart.dcndy.amyga;
+                    m_renderingState = LightningChart.RenderingState.DrawingEnabled;
                 }
             }
 
             amxkr();
 
             // Go into data recovery mode.
-            if (m_deviceState == LightningChart.dcndz.amygi)
+            if (m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
             {
                 // Once in amygi mode, no further amyfh callback is queued. A repeated call only
                 // redoes the engine and state steps above.
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // BeginInvoke returns without waiting, so amyfh runs later on the control's
             // dispatcher, not inside this call.
             base.Dispatcher.BeginInvoke(new Action(amyfh), Array.Empty<object>());
-            m_deviceState = LightningChart.dcndz.amygi;
+            m_deviceState = LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
         }
 
         /// <summary>
@@ -428,9 +428,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (amxav == null)
+            if (m_fontHintText == null)
             {
-                amxav = global::DefaultFonts.Create(FontUsage.ChartHint);
+                m_fontHintText = global::DefaultFonts.Create(FontUsage.ChartHint);
             }
             PointFloat location;
             if (_evaluationNag == null)
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its height. Without a logo it sits at the canvas center.
                 location = new PointFloat((float)_evaluationNag._label.m_pnLocation.m_dX, (float)(_evaluationNag._label.m_pnLocation.m_dY + (_evaluationNag._label.Size.Height / 2.0)));
             }
-            m_rd.DrawString(m_strHint, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
+            m_rd.DrawString(m_strHint, location, m_fontHintText, m_colorHintText, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         private void RenderDebugData()
@@ -452,9 +452,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (amxat == null)
+            if (m_fontRenderType == null)
             {
-                amxat = global::DefaultFonts.Create(FontUsage.amyut);
+                m_fontRenderType = global::DefaultFonts.Create(FontUsage.amyut);
             }
             // The first column is left-aligned in 42 characters and the second right-aligned in 9.
             string format = "{0,-" + 42 + "} {1," + 9 + "}";
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
             ColorRD foreColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
-            m_rd.DrawString(s, location, amxat, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far);
+            m_rd.DrawString(s, location, m_fontRenderType, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         /// <summary>
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(shadowA);
 
-                amxwq(bounds, an.anfso, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                amxwq(bounds, an.m_pnRenderFillAnchor, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
 
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lPosition.X - anSize.Width / 2f,
                     lPosition.Y - anSize.Height / 2f,
                     anSize.Width, anSize.Height);
-                amxwq(bounds, an.anfso, an.m_fill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                amxwq(bounds, an.m_pnRenderFillAnchor, an.m_fill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 #region Draw highlight fill
 
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                         highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                        amxwq(bounds, an.anfso, highlightFill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f,
+                        amxwq(bounds, an.m_pnRenderFillAnchor, highlightFill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f,
                              ColorRD.Transparent, ColorRD.Transparent, true);
 
                         highlightFill.Dispose();
@@ -1107,15 +1107,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The first call only starts the stopwatch and returns at once. The stopwatch is never
             // restarted here, so later calls measure from that first call.
-            if (amxei == null)
+            if (m_stopWatchSaveFrameTimeLimiter == null)
             {
-                amxei = new Stopwatch();
-                amxei.Start();
+                m_stopWatchSaveFrameTimeLimiter = new Stopwatch();
+                m_stopWatchSaveFrameTimeLimiter.Start();
                 return;
             }
             // Example: target 16 ms and 10 ms elapsed waits 6 ms. With 20 ms elapsed, remaining is
             // negative and there is no wait.
-            long remaining = targetMilliseconds - amxei.ElapsedMilliseconds;
+            long remaining = targetMilliseconds - m_stopWatchSaveFrameTimeLimiter.ElapsedMilliseconds;
             if (0L < remaining)
             {
                 ChartTools.Sleep((int)remaining);

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // listLegendBoxSeries[iSeries] matched to listBoxData[nBox].
                             if (listBoxData[nBox].amzjf)
                             {
-                                amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.anahr, listBoxData, nBox, out bActualSeries, listToolTipAreas);
+                                amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
                             }
                             else
                             {
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     DrawSeriesIconAndTitle(m_legendBox3D,
                                     listLegendBoxSeries[iSeries], listBoxData[nBox].amvlq,
                                     colorSeriesTitle,
-                                    legendState.amzlx, checkBoxX, checkBoxY, m_legendBox3D.amzvu, iconX, iconY,
+                                    legendState.amzlx, checkBoxX, checkBoxY, m_legendBox3D.m_iLegendBoxCheckBoxSize, iconX, iconY,
                                     legendState.amzmd, legendState.amzme,
                                     textX, textY, m_legendBox3D.m_bShowCheckboxes,
                                     ref listToolTipAreas);
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (listBoxData[nBox].amzjf)
                             {
-                                amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.anahr, listBoxData, nBox, out bActualSeries, listToolTipAreas);
+                                amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
                             }
                             else
                             {
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     DrawSeriesIconAndTitle(m_legendBox3D,
                                     listLegendBoxSeries[iSeries], listBoxData[nBox].amvlq,
                                     colorSeriesTitle,
-                                    legendState.amzlx, checkBoxX, checkBoxY, m_legendBox3D.amzvu, iconX, iconY,
+                                    legendState.amzlx, checkBoxX, checkBoxY, m_legendBox3D.m_iLegendBoxCheckBoxSize, iconX, iconY,
                                     legendState.amzmd, legendState.amzme,
                                     textX, textY, m_legendBox3D.m_bShowCheckboxes,
                                     ref listToolTipAreas);
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // + 60 = 100.
                     if (m_legendBox3D.m_bShowCheckboxes)
                     {
-                        sidesMargin += m_legendBox3D.amzvu + 4;
+                        sidesMargin += m_legendBox3D.m_iLegendBoxCheckBoxSize + 4;
                     }
                     if (m_legendBox3D.m_bShowIcons)
                     {
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (m_legendBox3D.m_bShowCheckboxes)
                     {
-                        sidesMargin += m_legendBox3D.amzvu + 4;
+                        sidesMargin += m_legendBox3D.m_iLegendBoxCheckBoxSize + 4;
                     }
                     // Unlike the row-major case, column layouts leave the icon width out when flat
                     // shading is on.
@@ -603,9 +603,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Add the height of the color checkboxes.
                 // This takes into account the height of the checkboxes even
                 // without scales or values.
-                if (iMaxText < m_legendBox3D.amzvu + 4 + 4)
+                if (iMaxText < m_legendBox3D.m_iLegendBoxCheckBoxSize + 4 + 4)
                 {
-                    iMaxText = m_legendBox3D.amzvu + 4 + 4;
+                    iMaxText = m_legendBox3D.m_iLegendBoxCheckBoxSize + 4 + 4;
                 }
 
                 if (max_TextY < iMaxText)
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     RectangleRD oldRect = m_rd.GetClipRect();
                     m_rd.SetClipRect(rect);
-                    m_rd.DrawCheckBox(x, y, iCheckBoxSize, m_legendBox3D.amzve, seriesVisible, m_view3D.m_legendBox3D.m_colorCheckBox, m_view3D.m_legendBox3D.m_colorCheckMark);
+                    m_rd.DrawCheckBox(x, y, iCheckBoxSize, m_legendBox3D.m_iLegendBoxCheckBoxBorderWidth, seriesVisible, m_view3D.m_legendBox3D.m_colorCheckBox, m_view3D.m_legendBox3D.m_colorCheckMark);
                     m_rd.SetClipRect(oldRect);
                 }
                 else

@@ -378,7 +378,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
       this.m_rd.InitializeXYDraw();
       if (this.m_viewPie3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx))
-        this.m_viewPie3D.angma();
+        this.m_viewPie3D.PendingFreeLegendBoxIconData();
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
       this.m_rd.SetClipRect(rectangleRd1);
       this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
@@ -400,18 +400,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       this.m_rd.EnableAntiAlias(true);
       this.RenderPieSlices();
       this.m_rd.InitializeXYDraw();
-      this.m_viewPie3D.anach();
+      this.m_viewPie3D.DrawMarginEdge();
       this.amxry(rectangleRd1);
       this.m_rd.InitializeXYDraw();
       this.RenderPieLegendBox(viewportClipRect);
-      this.m_viewPie3D.anace();
+      this.m_viewPie3D.FireMarginChangeEvent();
     }
   }
 
   private void RenderPieSlices()
   {
-    this.m_rd.SetTransform(global::tashx.amvej, this.m_viewPie3D.m_camera.anbdl);
-    this.m_rd.SetTransform(global::tashx.amvek, this.m_viewPie3D.m_camera.anbdo);
+    this.m_rd.SetTransform(global::tashx.amvej, this.m_viewPie3D.m_camera.m_viewMtx);
+    this.m_rd.SetTransform(global::tashx.amvek, this.m_viewPie3D.m_camera.m_projectionMtx);
     bool flag = this.m_rd.GetDirectX() == 11;
     if (this.m_viewPie3D.anbcf())
       this.m_viewPie3D.FreeDrawData();
@@ -642,7 +642,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             int endX;
             int endY;
             this.amxld(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index3, index4, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
-            this.drawPieLegItem(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.amzvu, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
+            this.drawPieLegItem(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
             ++index2;
             ++num2;
           }
@@ -678,7 +678,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             int endX;
             int endY;
             this.amxle(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index4, index3, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
-            this.drawPieLegItem(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.amzvu, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
+            this.drawPieLegItem(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
             ++index2;
             ++num2;
           }

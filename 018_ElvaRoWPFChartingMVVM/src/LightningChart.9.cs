@@ -78,13 +78,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (sector.m_mouseHighlight == Highlight.Blink)
                                 {
                                     sector.m_bHighlighted = true;
-                                    amwyu.m_color = sector.Fill.m_color.CalculateGradient(
+                                    m_fillBlinkOnPolarSector.m_color = sector.Fill.m_color.CalculateGradient(
                                         amwyi, 50.0);
                                 }
                                 else
                                 {
                                     sector.m_bHighlighted = true;
-                                    amwyu.m_color = sector.Fill.m_color.CalculateGradient(ColorRD.White,
+                                    m_fillBlinkOnPolarSector.m_color = sector.Fill.m_color.CalculateGradient(ColorRD.White,
                                         50.0);
                                 }
                             }
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (sector.IsHighlighted())
                                     {
-                                        m_rd.ChangeVerticeColors2D(sector.m_fillGeometry, amwyu.m_color.Color);
+                                        m_rd.ChangeVerticeColors2D(sector.m_fillGeometry, m_fillBlinkOnPolarSector.m_color.Color);
                                     }
                                     else
                                     {
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // same sector clip.
                                     if (sector.IsHighlighted())
                                     {
-                                        RenderFill(sector.m_boundsRect, amwyu, false, rect);
+                                        RenderFill(sector.m_boundsRect, m_fillBlinkOnPolarSector, false, rect);
                                     }
                                     // The clip is reset before the border so the border is not cut
                                     // to the fill shape.

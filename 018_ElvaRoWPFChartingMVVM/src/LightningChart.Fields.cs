@@ -152,5 +152,115 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iActiveEffectCount = 0;
         internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
         internal System.Collections.Generic.List<RectangleRD> amxfy = new System.Collections.Generic.List<RectangleRD>(); // 016 m_listGridFillRectsY (Y-axis grid strips, LanneRen.18/.31)
+        // Joined from 016 (GCF.LanneRen.cs static members and dependency properties, LightningChart.Fields.cs,
+        // LanneRenBack.cs, LanneRen.12.cs): fields the pieces read under 016's names, or under 018 names
+        // matched to them by the 016 method bodies (notes in the README). The static ones that 018's static
+        // constructor (LightningChart.cs) assigns are declared without their 016 initializers.
+        public static readonly System.Windows.DependencyProperty ActiveViewProperty;
+        public static new readonly System.Windows.DependencyProperty BackgroundProperty;
+        public static readonly System.Windows.DependencyProperty ChartBackgroundProperty;
+        public static readonly System.Windows.DependencyProperty ChartManagerProperty;
+        public static readonly System.Windows.DependencyProperty ChartNameProperty;
+        public static readonly System.Windows.DependencyProperty ChartRenderOptionsProperty;
+        internal static readonly ColorRD[] ColorSpectrumArray;
+        public static readonly System.Windows.DependencyProperty ColorThemeProperty;
+        internal static string DeploymentKey;
+        internal static object DeploymentKeyLock;
+        public static readonly System.Windows.DependencyProperty EffectAnimatorProperty;
+        internal static bool HasDeploymentKeyChanged;
+        public static readonly System.Windows.DependencyProperty HorizontalScrollBarsProperty;
+        internal static string LC_NAME;
+        public static new readonly System.Windows.RoutedEvent MouseDownEvent;
+        public static new readonly System.Windows.RoutedEvent MouseUpEvent;
+        public static readonly System.Windows.DependencyProperty OptionsProperty;
+        public static readonly System.Windows.DependencyProperty OutputStreamProperty;
+        static private IntPtr ShcoreDLL;
+        public static readonly System.Windows.DependencyProperty TitleProperty;
+        public static readonly System.Windows.DependencyProperty VerticalScrollBarsProperty;
+        public static readonly System.Windows.DependencyProperty View3DProperty;
+        public static readonly System.Windows.DependencyProperty ViewPie3DProperty;
+        public static readonly System.Windows.DependencyProperty ViewPolarProperty;
+        public static readonly System.Windows.DependencyProperty ViewSmithProperty;
+        public static readonly System.Windows.DependencyProperty ViewXYProperty;
+        internal static ColorRD m_colorHintText;
+        internal static float m_fTriangleEdgeInc;
+        internal static readonly int m_iEngineInitFailCountLimit;
+        internal static readonly int m_iLicenseProblemFrameInterval;
+        internal static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_iLicenseProblemLimitType;
+        internal static int m_iSetDeploymentKeyCount;
+        internal static int m_iSetUwpDeveloperKeyCount;
+        internal static readonly string m_strLimitedFrameRate;
+        internal bool m_bMouseIsOver = false;
+        internal byte[] _featureNumbers;
+        internal bool m_bUsedOITBlending = false;
+        private const int WM_DISPLAYCHANGE = 0x007E;
+        private const int WM_DPICHANGED = 0x02E0;
+        private const int WM_PAINT = 0x000F;
+        internal int _iAlfUpdateErrorLevel;
+        private const double cdDIT = 1e-301;
+        internal System.Action m_ActionDrawChart;
+        internal PointFloat m_BGLastCenter;
+        internal double m_BGLastEndAngle;
+        internal float m_BGLastRadius;
+        internal double m_BGLastStartAngle;
+        internal ThemeBasics m_CustomDynamicTheme;
+        internal ThemeBasics m_DynamicTheme;
+        internal bool m_bCheckLicenseDelayed;
+        internal bool m_bFireMouseLeaveEvent;
+        internal bool m_bHeadlessMode;
+        internal bool m_bInDelayedDraw;
+        internal bool m_bIsDPIAwarenessHasChanged;
+        internal bool m_bMouseCaptureChanging;
+        internal bool m_bMouseDoubleClicked;
+        internal bool m_bThrowTimeredError;
+        internal bool m_bTimeredErrorPending;
+        internal bool m_bTriggerGDIRender;
+        internal bool m_bTweakPresentsDisabled;
+        internal bool m_bWaitingForFrame;
+        internal bool m_bWaitingForLicenseUpdate;
+        internal bool m_bWasCorrectOnLastRun;
+        internal ChartManager.ChartManager m_chartManager;
+        internal ColorTheme m_colorTheme = ColorTheme.Dark;
+        internal System.Windows.Input.Cursor m_cursorStoredByEffectTimer;
+        internal System.Windows.Threading.DispatcherTimer m_effectControllerTimer;
+        internal Fill m_fillBlinkOnPolarSector;
+        internal SharedFont m_fontHintText;
+        internal SharedFont m_fontRenderType;
+        internal System.Windows.Rect m_formPadding;
+        internal int m_iEnabledDirectionalLightCount;
+        internal int m_iEnabledPointLightCount;
+        internal int m_iIndendedNextTick;
+        internal int m_iLastError;
+        internal int m_iLastFrameTime;
+        internal int m_iLicenseDelayedRenderingStarted;
+        internal int m_iLicenseWaitStarted;
+        internal ElvaRo.WPF.BindableCharting.PixelFormat m_lastOutputStreamFormat;
+        internal HorizontalScrollBarCollection m_listHorizontalScrollBars;
+        internal System.Collections.Generic.List<int> m_listMapItemNameRectangleLayers = new System.Collections.Generic.List<int>();
+        internal VerticalScrollBarCollection m_listVerticalScrollBars;
+        internal MultiSeriesCommonProperties m_multiSeriesCommonProperties;
+        internal ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI m_reGDI;
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectEvalNag;
+        internal System.Windows.Threading.DispatcherTimer m_scalingTimer;
+        internal ScrollBarBase m_scrollBarUnderDragging;
+        internal System.IO.Stream m_streamOutput;
+        internal System.Windows.Controls.TextBlock m_tbEngineError;
+        internal System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
+        internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_eFpsLimitType;
+        internal int m_iLastFrameTick;
+        internal System.Diagnostics.Stopwatch m_effectStopWatch;
+        internal ColorRD m_colorFillBlinkOnHighLowSeries;
+        internal ColorRD m_colorFillBlinkOnPolygonSeries;
+        internal ColorRD m_colorBlinkOnSeriesXY;
+        internal ColorRD m_colorFillBlinkOnPolarSector;
+        // Win32 SetWindowPos flag 0x0080; the effect tick (LightningChartRenderer.cs) uses it as the blink fills' alpha, where 016 writes 128.
+        private const int SWP_HIDEWINDOW = 0x0080;
+        // 016 LightningChart.46.cs: the render device and rendering states (NotCreated: LanneRen.cs's name for DeviceNotCreated).
+        internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid, NotCreated = DeviceNotCreated }
+        internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };
+        // 016 LightningChart.Fields.cs ImageDrawnHandler / ImageDrawnOnChart: here the event TransformChanged
+        // (LightningChart.cs) over its delegate field amxdm, raised when a frame is drawn.
+        internal delegate void TransformChangedEvent();
+        private TransformChangedEvent amxdm;
     }
 }

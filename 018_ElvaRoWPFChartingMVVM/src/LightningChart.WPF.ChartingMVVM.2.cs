@@ -465,8 +465,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else
                                     {
-                                        if (series.ancsx.Count > 0)
-                                            m_rd.DrawWithDrawData(series.ancsx[0]);
+                                        if (series.m_ddLineList1.Count > 0)
+                                            m_rd.DrawWithDrawData(series.m_ddLineList1[0]);
                                     }
                                 }
                             }
@@ -517,8 +517,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else
                                         {
-                                            if (series.anctb.Count > 0)
-                                                m_rd.DrawWithDrawData(series.anctb[0]);
+                                            if (series.m_ddPointsList1.Count > 0)
+                                                m_rd.DrawWithDrawData(series.m_ddPointsList1[0]);
                                         }
                                     }
                                 }

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// and any other wireframe type it is 1 px, and with no contour lines
 							// it is 0, so no separators are made.
 							separatorWidth = (float)(intensitySeries.m_wireframeType != SurfaceWireframeType.Wireframe || intensitySeries.m_contourLineType == ContourLineType.None ? (intensitySeries.m_contourLineType == ContourLineType.None ? 0 : 1) : 2);
-							ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityMeshSeries.ancll(intensitySeries);
+							ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries);
 						}
 					}
 					else

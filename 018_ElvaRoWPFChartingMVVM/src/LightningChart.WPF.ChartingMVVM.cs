@@ -175,8 +175,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			amxky(shadowRect, anchor, label.m_dAngle, fill, filledCircleOrRectangle: true, filledCircleOrRectangleIsScaled: true);
 			fill.Dispose();
 		}
-		amxar = new RectangleRD((float)((double)label.m_pnLocation.m_dX - (double)width / 2.0), (float)((double)label.m_pnLocation.m_dY - (double)height / 2.0), width, height);
-		amxwq(amxar, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, bitmapForGradientAlphaChannel: false);
+		m_rectEvalNag = new RectangleRD((float)((double)label.m_pnLocation.m_dX - (double)width / 2.0), (float)((double)label.m_pnLocation.m_dY - (double)height / 2.0), width, height);
+		amxwq(m_rectEvalNag, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, bitmapForGradientAlphaChannel: false);
 		PointFloat anchorAdjusted = default(PointFloat);
 		PointFloat textStart = default(PointFloat);
 		global::tasra.amzsa(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out anchorAdjusted, out textStart);
@@ -253,7 +253,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			marginLeft = viewXY.m_iMarginLeft;
 			marginRight = viewXY.m_iMarginRight;
 			// Only XY views take amxgv off the top margin before the title is centred in it.
-			marginTop -= amxgv;
+			marginTop -= m_fTotalHeightOfXAxesOnTop;
 		}
 		else if (view is ViewPolarBase)
 		{
@@ -314,7 +314,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 								{
 									axisSpace += (int)axis.m_dLabelTickGap + labelHeight;
 								}
-								else if (axis.m_enumLabelsPos == Alignment.Center && axis.anexj / 2 > tickSpace)
+								else if (axis.m_enumLabelsPos == Alignment.Center && axis.m_iLabelsDimensionsOnAxis / 2 > tickSpace)
 								{
 									axisSpace += labelHeight / 2 - tickSpace;
 								}
@@ -393,7 +393,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 								{
 									axisSpace += (int)axis.m_dLabelTickGap + labelHeight;
 								}
-								else if (axis.m_enumLabelsPos == Alignment.Center && axis.anexj / 2 > tickSpace)
+								else if (axis.m_enumLabelsPos == Alignment.Center && axis.m_iLabelsDimensionsOnAxis / 2 > tickSpace)
 								{
 									axisSpace += labelHeight / 2 - tickSpace;
 								}

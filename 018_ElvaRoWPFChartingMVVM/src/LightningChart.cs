@@ -58,8 +58,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       LightningChart.m_KeyDebugZoom = WpfAPI.Keys.F20;
       LightningChart.m_iEngineInitFailCountLimit = 10;
       LightningChart.m_strEngineErrorMsg = "{c51ee76b-aa81-4b32-a2bb-4cc48bf62d91}";
-      LightningChart.amwxw = "{2825d85d-b13a-41a5-bfd6-cb9d39b49caa}";
-      LightningChart.amwxy = IntPtr.Zero;
+      LightningChart.m_strLimitedFrameRate = "{2825d85d-b13a-41a5-bfd6-cb9d39b49caa}";
+      LightningChart.ShcoreDLL = IntPtr.Zero;
       LightningChart.ColorSpectrumArray = new ColorRD[5]
       {
         ColorRD.Red,
@@ -69,16 +69,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         ColorRD.Violet
       };
       // An alpha of 200 out of 255 makes this color about 78% opaque.
-      LightningChart.amxaw = ColorRD.FromArgb(200, 247, 194, 0);
-      LightningChart.amxbz = 1f;
-      LightningChart.amxct = 800;
-      LightningChart.amxcu = SilentMode.UseSilentMode;
+      LightningChart.m_colorHintText = ColorRD.FromArgb(200, 247, 194, 0);
+      LightningChart.m_fTriangleEdgeInc = 1f;
+      LightningChart.m_iLicenseProblemFrameInterval = 800;
+      LightningChart.m_iLicenseProblemLimitType = ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer;
       LightningChart.m_iCreatedChartsCount = 0;
       LightningChart.m_iDisposedChartsCount = 0;
       LightningChart.m_iTotalChartCount = 0;
-      LightningChart.amxcz = 0;
-      LightningChart.amxda = 0;
-      LightningChart.amxef = 4000;
+      LightningChart.m_iSetDeploymentKeyCount = 0;
+      LightningChart.m_iSetUwpDeveloperKeyCount = 0;
+      LightningChart.m_iMaxRenderingGap = 4000;
       // There are no TotalChartCountChanged subscribers until code attaches one.
       LightningChart.TotalChartCountChanged = null;
       LightningChart.DeploymentKey = string.Empty;
@@ -89,25 +89,25 @@ namespace ElvaRo.WPF.ChartingMVVM
       // WPF shares a metadata default value among all instances. Only value-type defaults are
       // given here; reference-type properties default to null, so charts never share one object
       // through the default.
-      LightningChart.ColorThemeProperty = DependencyProperty.Register("ColorTheme", typeof (ColorTheme), typeof (LightningChart), new PropertyMetadata((object) ColorTheme.Dark, new PropertyChangedCallback(LightningChart.__ColorThemeChanged)));
-      LightningChart.ChartNameProperty = DependencyProperty.Register("ChartName", typeof (string), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ChartNameChanged)));
-      LightningChart.BackgroundProperty = DependencyProperty.Register("Background", typeof (Brush), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__BackgroundChanged)));
-      LightningChart.HorizontalScrollBarsProperty = DependencyProperty.Register("HorizontalScrollBars", typeof (HorizontalScrollBarCollection), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__HorizontalScrollBarsChanged)));
-      LightningChart.VerticalScrollBarsProperty = DependencyProperty.Register("VerticalScrollBars", typeof (VerticalScrollBarCollection), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__VerticalScrollBarsChanged)));
-      LightningChart.ChartManagerProperty = DependencyProperty.Register("ChartManager", typeof (ElvaRo.WPF.ChartingMVVM.ChartManager.ChartManager), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ChartManagerChanged)));
-      LightningChart.ChartBackgroundProperty = DependencyProperty.Register(nameof (ChartBackground), typeof (Fill), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ChartBackgroundChanged)));
-      LightningChart.TitleProperty = DependencyProperty.Register("Title", typeof (ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__TitleChanged)));
-      LightningChart.View3DProperty = DependencyProperty.Register("View3D", typeof (ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__View3DChanged)));
-      LightningChart.ViewXYProperty = DependencyProperty.Register("ViewXY", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ViewXYChanged)));
-      LightningChart.ViewPolarProperty = DependencyProperty.Register("ViewPolar", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ViewPolarChanged)));
-      LightningChart.ViewSmithProperty = DependencyProperty.Register("ViewSmith", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewSmith.ViewSmith), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ViewSmithChanged)));
-      LightningChart.ViewPie3DProperty = DependencyProperty.Register("ViewPie3D", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.ViewPie3D), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ViewPie3DChanged)));
+      LightningChart.ColorThemeProperty = DependencyProperty.Register("ColorTheme", typeof (ColorTheme), typeof (LightningChart), new PropertyMetadata((object) ColorTheme.Dark, new PropertyChangedCallback(LightningChart.OnColorThemeChanged)));
+      LightningChart.ChartNameProperty = DependencyProperty.Register("ChartName", typeof (string), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnChartNameChanged)));
+      LightningChart.BackgroundProperty = DependencyProperty.Register("Background", typeof (Brush), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnChartBackgroundChanged)));
+      LightningChart.HorizontalScrollBarsProperty = DependencyProperty.Register("HorizontalScrollBars", typeof (HorizontalScrollBarCollection), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnHorizontalScrollBarCollectionChanged)));
+      LightningChart.VerticalScrollBarsProperty = DependencyProperty.Register("VerticalScrollBars", typeof (VerticalScrollBarCollection), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnVerticalScrollBarCollectionChanged)));
+      LightningChart.ChartManagerProperty = DependencyProperty.Register("ChartManager", typeof (ElvaRo.WPF.ChartingMVVM.ChartManager.ChartManager), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnChartManagerChanged)));
+      LightningChart.ChartBackgroundProperty = DependencyProperty.Register(nameof (ChartBackground), typeof (Fill), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnChartBackgroundFillChanged)));
+      LightningChart.TitleProperty = DependencyProperty.Register("Title", typeof (ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnChartTitleChanged)));
+      LightningChart.View3DProperty = DependencyProperty.Register("View3D", typeof (ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnView3DChanged)));
+      LightningChart.ViewXYProperty = DependencyProperty.Register("ViewXY", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnViewXYChanged)));
+      LightningChart.ViewPolarProperty = DependencyProperty.Register("ViewPolar", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnViewPolarChanged)));
+      LightningChart.ViewSmithProperty = DependencyProperty.Register("ViewSmith", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewSmith.ViewSmith), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnViewSmithChanged)));
+      LightningChart.ViewPie3DProperty = DependencyProperty.Register("ViewPie3D", typeof (ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.ViewPie3D), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnViewPie3DChanged)));
       // A new chart shows the XY view unless ActiveView is set.
-      LightningChart.ActiveViewProperty = DependencyProperty.Register("ActiveView", typeof (ActiveView), typeof (LightningChart), new PropertyMetadata((object) ActiveView.ViewXY, new PropertyChangedCallback(LightningChart.__ActiveViewChanged)));
-      LightningChart.EffectAnimatorProperty = DependencyProperty.Register("EffectAnimator", typeof (DispatcherTimer), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__EffectAnimatorChanged)));
-      LightningChart.ChartRenderOptionsProperty = DependencyProperty.Register("ChartRenderOptions", typeof (ElvaRo.WPF.ChartingMVVM.Views.RenderOptionsCommon), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__ChartRenderOptionsChanged)));
-      LightningChart.OptionsProperty = DependencyProperty.Register("Options", typeof (ChartOptions), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__OptionsChanged)));
-      LightningChart.OutputStreamProperty = DependencyProperty.Register("OutputStream", typeof (Stream), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.__OutputStreamChanged)));
+      LightningChart.ActiveViewProperty = DependencyProperty.Register("ActiveView", typeof (ActiveView), typeof (LightningChart), new PropertyMetadata((object) ActiveView.ViewXY, new PropertyChangedCallback(LightningChart.OnChartTypeChanged)));
+      LightningChart.EffectAnimatorProperty = DependencyProperty.Register("EffectAnimator", typeof (DispatcherTimer), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnEffectControllerTimerChanged)));
+      LightningChart.ChartRenderOptionsProperty = DependencyProperty.Register("ChartRenderOptions", typeof (ElvaRo.WPF.ChartingMVVM.Views.RenderOptionsCommon), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnChartRenderOptionsPropertyChanged)));
+      LightningChart.OptionsProperty = DependencyProperty.Register("Options", typeof (ChartOptions), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnOptionsPropertyChanged)));
+      LightningChart.OutputStreamProperty = DependencyProperty.Register("OutputStream", typeof (Stream), typeof (LightningChart), new PropertyMetadata((object) null, new PropertyChangedCallback(LightningChart.OnOutputStreamPropertyChanged)));
       // These events use bubble routing: they are raised on the chart and then travel up through
       // its ancestors.
       LightningChart.MouseDownEvent = EventManager.RegisterRoutedEvent("MouseDown", RoutingStrategy.Bubble, typeof (MouseButtonEventHandler), typeof (LightningChart));

@@ -20,7 +20,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             return;
         }
 
-        if (m_viewXY.anamh == null)
+        if (m_viewXY.m_aaDrawMapAreas == null)
         {
             return;
         }
@@ -130,7 +130,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 flag = true;
             }
 
-            ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] array2 = m_viewXY.anamh[num4];
+            ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] array2 = m_viewXY.m_aaDrawMapAreas[num4];
             // A layer whose first item is a Region is drawn whole through amxwk and never reaches
             // the line path below. The highlight is not drawn from here.
             if (array2 != null && array2.Length != 0 && array2[0] is ElvaRo.WPF.ChartingMVVM.Maps.Region)
@@ -207,7 +207,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         for (int num = 0; num < count; num++)
         {
             ElvaRo.WPF.ChartingMVVM.Maps.MapBackground mapBackground = map.m_listBackground[num];
-            if (mapBackground == null || !mapBackground.m_bVisible || mapBackground.andwo == null)
+            if (mapBackground == null || !mapBackground.m_bVisible || mapBackground.m_imageData == null)
             {
                 continue;
             }
@@ -221,7 +221,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             // again whenever amuoj returns true for the current handle.
             if (mapBackground.m_texture < 0 || m_rd.IsTextureDisposed(mapBackground.m_texture))
             {
-                mapBackground.m_texture = m_rd.CreateTexture(mapBackground.andwo, mapBackground.m_iImageAlpha);
+                mapBackground.m_texture = m_rd.CreateTexture(mapBackground.m_imageData, mapBackground.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle;
@@ -501,10 +501,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
             if (m_bMapDataDirty)
             {
-                map.andtl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count);
+                map.m_listNonOverlapping = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count);
                 // The capacity allows eight amzru items per label; the list grows past that if
                 // needed.
-                map.andtm = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count * 8);
+                map.m_listNonOverlappingShadow = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count * 8);
                 List<ElvaRo.RenderingDefinitions.RectangleRD> list = new List<ElvaRo.RenderingDefinitions.RectangleRD>(count);
                 List<double> list2 = new List<double>(count);
                 int num = 0;
@@ -518,7 +518,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     // index.
                     ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = m_listMapItemNameRectangles[i];
                     double item2 = m_listMapItemNameRectangleAngles[i];
-                    int index = amxfr[i];
+                    int index = m_listMapItemNameRectangleLayers[i];
                     _ = map.m_aLayers[index];
                     bool flag2 = false;
                     for (int j = 0; j < num; j++)
@@ -537,18 +537,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         continue;
                     }
 
-                    map.andtl.Add(item);
+                    map.m_listNonOverlapping.Add(item);
                     list.Add(rectangleRD);
                     list2.Add(item2);
-                    map.andtm.AddRange(m_listMapItemNameShadows[i].CreateShadowTexts(item));
+                    map.m_listNonOverlappingShadow.AddRange(m_listMapItemNameShadows[i].CreateShadowTexts(item));
                     num++;
                 }
             }
 
             // andtm stays null until a layout pass has run, and then nothing is drawn.
-            if (map.andtm != null)
+            if (map.m_listNonOverlappingShadow != null)
             {
-                if (map.andtm.Count > 0)
+                if (map.m_listNonOverlappingShadow.Count > 0)
                 {
                     // The amzru items are drawn before the labels themselves, so the labels end up
                     // on top.
@@ -565,7 +565,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item3 = m_listMapItemNames[k];
                 _ = m_listMapItemNameRectangles[k];
-                _ = amxfr[k];
+                _ = m_listMapItemNameRectangleLayers[k];
                 list3.AddRange(m_listMapItemNameShadows[k].CreateShadowTexts(item3));
             }
 

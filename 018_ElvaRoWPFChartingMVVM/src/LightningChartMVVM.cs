@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetDpiFactor(amxbu, m_fDPIYCoeff, m_bIsDPIAware);
 				return;
 			}
-			amxbt = true;
+			m_bIsDPIAwarenessHasChanged = true;
 		}
 
 		private void amxkv()
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The plot rectangle is the size minus the margins. For example, width 800 with left
 			// 60 and right 20 gives X 60 and width 720.
-			amwyw = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+			m_formPadding = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
 		}
 
 		private void amxkx()
@@ -54,10 +54,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bResizePending |= m_iResizeWidth != m_iClientSizeW || m_iResizeHeight != m_iClientSizeH;
 			m_iResizeWidth = m_iClientSizeW;
 			m_iResizeHeight = m_iClientSizeH;
-			m_viewXY.m_iMarginLeft = (int)amwyw.Left;
-			m_viewXY.m_iMarginTop = (int)amwyw.Top;
-			m_viewXY.m_iMarginRight = (int)amwyw.Right;
-			m_viewXY.m_iMarginBottom = (int)amwyw.Bottom;
+			m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
+			m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
+			m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
+			m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
 			if (m_rdGDI != null)
 			{
 				if (m_rdGDI.m_graphics != null)
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			iconX = checkboxX;
 			if (legendBox.m_bShowCheckboxes)
 			{
-				iconX += legendBox.amzvu + 4;
+				iconX += legendBox.m_iLegendBoxCheckBoxSize + 4;
 			}
 			textX = iconX;
 			if (legendBox.m_bShowIcons)
@@ -668,12 +668,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				textY += 2;
 			}
 			// A checkbox taller than the item pushes the text down to centre it on the checkbox.
-			if (legendBox.m_bShowCheckboxes && itemHeight < legendBox.amzvu)
+			if (legendBox.m_bShowCheckboxes && itemHeight < legendBox.m_iLegendBoxCheckBoxSize)
 			{
-				textY += (legendBox.amzvu - itemHeight) / 2;
+				textY += (legendBox.m_iLegendBoxCheckBoxSize - itemHeight) / 2;
 			}
-			checkboxY = textY + itemHeight / 2 - legendBox.amzvu / 2 - 4;
-			iconY = checkboxY + legendBox.amzvu / 2;
+			checkboxY = textY + itemHeight / 2 - legendBox.m_iLegendBoxCheckBoxSize / 2 - 4;
+			iconY = checkboxY + legendBox.m_iLegendBoxCheckBoxSize / 2;
 			cellX = x + column * columnWidth - scrollX;
 			cellY = y + row * rowHeight - scrollY;
 			// When skipOffset is true, offset keeps the caller's value.
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
 				{
-					offset = new PointInt(textX - checkboxX, ((itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding));
+					offset = new PointInt(textX - checkboxX, ((itemHeight < legendBox.m_iLegendBoxCheckBoxSize) ? (textY - checkboxY + padding) : padding));
 					// A hidden icon still takes its horizontal space in the item; only offset.X
 					// drops amzvf.
 					if (iconHidden)
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (legendBox.m_bShowCheckboxes && !legendBox.m_bShowIcons)
 				{
-					offset = new PointInt(textX - checkboxX + 4, (itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding);
+					offset = new PointInt(textX - checkboxX + 4, (itemHeight < legendBox.m_iLegendBoxCheckBoxSize) ? (textY - checkboxY + padding) : padding);
 				}
 				else if (!legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
 				{
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			iconX = checkboxX;
 			if (legendBox.m_bShowCheckboxes)
 			{
-				iconX += legendBox.amzvu + 4;
+				iconX += legendBox.m_iLegendBoxCheckBoxSize + 4;
 			}
 			textX = iconX;
 			if (showIcons)
@@ -742,23 +742,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				textY += 4;
 			}
-			if (legendBox.m_bShowCheckboxes && itemHeight < legendBox.amzvu)
+			if (legendBox.m_bShowCheckboxes && itemHeight < legendBox.m_iLegendBoxCheckBoxSize)
 			{
-				textY += (legendBox.amzvu - itemHeight) / 2;
+				textY += (legendBox.m_iLegendBoxCheckBoxSize - itemHeight) / 2;
 			}
-			checkboxY = textY + itemHeight / 2 - legendBox.amzvu / 2 - 4;
-			iconY = checkboxY + legendBox.amzvu / 2;
+			checkboxY = textY + itemHeight / 2 - legendBox.m_iLegendBoxCheckBoxSize / 2 - 4;
+			iconY = checkboxY + legendBox.m_iLegendBoxCheckBoxSize / 2;
 			cellX = x + column * columnWidth - scrollX;
 			cellY = y + row * rowHeight - scrollY;
 			if (!skipOffset)
 			{
 				if (legendBox.m_bShowCheckboxes && showIcons)
 				{
-					offset = new PointInt(textX - checkboxX, ((itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding));
+					offset = new PointInt(textX - checkboxX, ((itemHeight < legendBox.m_iLegendBoxCheckBoxSize) ? (textY - checkboxY + padding) : padding));
 				}
 				else if (legendBox.m_bShowCheckboxes && !showIcons)
 				{
-					offset = new PointInt(textX - checkboxX + 8, (itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding);
+					offset = new PointInt(textX - checkboxX + 8, (itemHeight < legendBox.m_iLegendBoxCheckBoxSize) ? (textY - checkboxY + padding) : padding);
 				}
 				else if (!legendBox.m_bShowCheckboxes && showIcons)
 				{

@@ -70,8 +70,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             VerticalScrollBars = new VerticalScrollBarCollection();
             SystemEvents.SessionSwitch += this.OnSessionSwitch;
 
-            m_stopWatch = new System.Diagnostics.Stopwatch();
-            m_stopWatch.Start();
+            m_effectStopWatch = new System.Diagnostics.Stopwatch();
+            m_effectStopWatch.Start();
             // Concurrency starts at the processor count and is lowered only by a positive, smaller
             // configured limit. For example, 16 cores with a limit of 4 gives 4. A limit of 0
             // keeps 16.
@@ -513,115 +513,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
         #endregion
-        /// <summary>
-        /// Maps a render-engine message to a chart message. Unknown types are reported as Warning
-        /// with type EngineMessage. The message is always reported before any special action runs.
-        /// </summary>
-        internal void OnRE_IEMessage(IApplicationMessage appMessage)
-        {
-            MessageSeverity _msgSeverity = MessageSeverity.Information;
-            MessageType _msgType = MessageType.Unknown;
-            switch (appMessage.m_messageType)
-            {
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.RenderDeviceIsLost:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.RenderDeviceIsLost;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.RenderInvalidCall:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.RenderInvalidCall;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.TextureCreateError:
-                    _msgSeverity = MessageSeverity.RecoverableError;
-                    _msgType = MessageType.TextureCreateError;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.PerformanceWarning:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.PerformanceWarning;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.FrontBufferAvailable:
-                    _msgSeverity = MessageSeverity.Information;
-                    _msgType = MessageType.FrontBufferAvailable;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.FrontBufferNotAvailable:
-                    _msgSeverity = MessageSeverity.Information;
-                    _msgType = MessageType.FrontBufferNotAvailable;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.SharpDXBufferCreationError:
-                    _msgSeverity = MessageSeverity.RecoverableError;
-                    _msgType = MessageType.SharpDXBufferCreationError;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.RequirementsNotMet:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.RequirementsNotMet;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.ResourceHandlingError:
-                    _msgSeverity = MessageSeverity.RecoverableError;
-                    _msgType = MessageType.ResourceHandlingError;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.ImagePresentationTimeout:
-                    _msgSeverity = MessageSeverity.RecoverableError;
-                    _msgType = MessageType.ImagePresentationTimeout;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.RenderingDeviceBlacklisted:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.RenderingDeviceBlacklisted;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.RenderDeviceCreateFailed:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.RenderDeviceCreateFailed;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.ShaderLoadingFailed:
-                    _msgSeverity = MessageSeverity.Information;
-                    _msgType = MessageType.ShaderLoadingFailed;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.MemoryAllocationError:
-                    _msgSeverity = MessageSeverity.RecoverableError;
-                    _msgType = MessageType.MemoryAllocationError;
-                    break;
-                case RenderingEngine.RenderingEngineBase.EngineMessageType.InvalidSaveFileFormat:
-                    _msgSeverity = MessageSeverity.Information;
-                    _msgType = MessageType.InvalidSaveFileFormat;
-                    break;
-                default:
-                    _msgSeverity = MessageSeverity.Warning;
-                    _msgType = MessageType.EngineMessage;
-                    break;
-            } // end of switch
-            HandleChartMessage(_msgSeverity, _msgType, appMessage.m_strMessage, appMessage.m_strStringParameter, "", false, null);
-
-            // some special actions that needs to be done
-            if (appMessage.m_messageType == RenderingEngine.RenderingEngineBase.EngineMessageType.FrontBufferAvailable)
-            {
-                ResetRenderTimer();
-                // The display state changes only if the engine confirms the front buffer is
-                // available now. The visual is invalidated either way.
-                if (m_rd.IsReadyForDrawing())
-                {
-                    m_deviceState = DisplayState.DisplayFrontBufferReady;
-                }
-                InvalidateVisual();
-            }
-            else if (appMessage.m_messageType == RenderingEngine.RenderingEngineBase.EngineMessageType.FrontBufferNotAvailable)
-            {
-                if (!m_rd.IsReadyForDrawing())
-                {
-                    m_deviceState = DisplayState.DisplayStopped;
-                    m_tmrBackGroundUpdater?.Stop();
-                }
-                InvalidateVisual();
-
-            }
-            else if (appMessage.m_messageType == RenderingEngine.RenderingEngineBase.EngineMessageType.MultisamplingQualityLevels)
-            {
-                InvalidateVisual();
-            }
-            else if (appMessage.m_messageType != RenderingEngine.RenderingEngineBase.EngineMessageType.ImagePresentationTimeout &&
-                     appMessage.m_messageType != RenderingEngine.RenderingEngineBase.EngineMessageType.ShaderLoadingFailed)
-            {
-                RestartRendering();
-            }
-        }
 
 
         #region OnTick
@@ -642,48 +533,48 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Despite its name, this value is a phase from 0 to just under 100 across a 2000 ms
             // cycle, not milliseconds. For example, 2500 ms elapsed gives 2500 % 2000 = 500, and
             // 100 * 500 / 2000 = 25.
-            double dTimeInMillisecs = 100.0 * (m_stopWatch.ElapsedMilliseconds % 2000) / 2000;
+            double dTimeInMillisecs = 100.0 * (m_effectStopWatch.ElapsedMilliseconds % 2000) / 2000;
             if (dTimeInMillisecs <= 50)
             {
                 // In the first half of the cycle (phase 0 to 50), the blend factor phase * 2 runs
                 // from 0 to 100. For example, phase 25 gives 50, halfway toward the second colour.
-                m_colorPointShapeOutline = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineCn).InterColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineDisCn), dTimeInMillisecs * 2);
-                m_colorFillLight = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
-                m_colorFillDark = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
-                m_colorMarkBackShadeHigh = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
-                m_colorMarkBackShadeMid = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
-                m_colorMarkBackShadeLow = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
+                m_colorBlinkGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BlinkGradientStart).CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BlinkGradientStop), dTimeInMillisecs * 2);
+                m_colorFillBlinkOnMap = ColorRD.Black.CalculateGradient(ColorRD.White, dTimeInMillisecs * 2);
+                m_colorFillBlinkOnHighLowSeries = ColorRD.Black.CalculateGradient(ColorRD.White, dTimeInMillisecs * 2);
+                m_colorFillBlinkOnPolygonSeries = ColorRD.Black.CalculateGradient(ColorRD.White, dTimeInMillisecs * 2);
+                m_colorBlinkOnSeriesXY = ColorRD.Black.CalculateGradient(ColorRD.White, dTimeInMillisecs * 2);
+                m_colorFillBlinkOnPolarSector = ColorRD.Black.CalculateGradient(ColorRD.White, dTimeInMillisecs * 2);
             }
             else
             {
                 // In the second half, (phase - 50) * 2 again runs from 0 to 100 and blends back
                 // the other way. For example, phase 75 gives 50.
-                m_colorPointShapeOutline = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineDisCn).InterColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineCn), (dTimeInMillisecs - 50) * 2);
-                m_colorFillLight = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
-                m_colorFillDark = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
+                m_colorBlinkGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BlinkGradientStop).CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BlinkGradientStart), (dTimeInMillisecs - 50) * 2);
+                m_colorFillBlinkOnMap = ColorRD.White.CalculateGradient(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
+                m_colorFillBlinkOnHighLowSeries = ColorRD.White.CalculateGradient(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
 
-                m_colorMarkBackShadeHigh = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
-                m_colorMarkBackShadeMid = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
-                m_colorMarkBackShadeLow = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
+                m_colorFillBlinkOnPolygonSeries = ColorRD.White.CalculateGradient(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
+                m_colorBlinkOnSeriesXY = ColorRD.White.CalculateGradient(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
+                m_colorFillBlinkOnPolarSector = ColorRD.White.CalculateGradient(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
             }
 
             // The alpha of the fill and mark-back shades is forced to SWP_HIDEWINDOW after
             // blending, so it stays the same at every phase. The point shape outline keeps the
             // alpha it got from blending.
-            m_colorFillLight = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorFillLight);
-            m_colorFillDark = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorFillDark);
-            m_colorMarkBackShadeHigh = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorMarkBackShadeHigh);
-            m_colorMarkBackShadeMid = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorMarkBackShadeMid);
-            m_colorMarkBackShadeLow = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorMarkBackShadeLow);
+            m_colorFillBlinkOnMap = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorFillBlinkOnMap);
+            m_colorFillBlinkOnHighLowSeries = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorFillBlinkOnHighLowSeries);
+            m_colorFillBlinkOnPolygonSeries = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorFillBlinkOnPolygonSeries);
+            m_colorBlinkOnSeriesXY = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorBlinkOnSeriesXY);
+            m_colorFillBlinkOnPolarSector = ColorRD.FromArgb(SWP_HIDEWINDOW, m_colorFillBlinkOnPolarSector);
 
             // Save cursor
             if (Cursor != MouseCursors.Default)
             {
-                m_cursorTimer = Cursor;
+                m_cursorStoredByEffectTimer = Cursor;
             }
             else
             {
-                m_cursorTimer = null;
+                m_cursorStoredByEffectTimer = null;
             }
             // The timer stops itself here, so each Start yields a single tick.
             m_effectControllerTimer.Stop();

@@ -124,13 +124,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int overlappingOffset = amxqg(axisX, validDataIndex, tickPositionsForBars, stackedBarsGroup);
                 amxqf(axisX, yGraphTop, yGraphHeight, currentAxisY, overlappingOffset, validDataIndex, yZeroPosition, tickPositionsForBars);
 
-                currentAxisY.anfhv = null;
+                currentAxisY.m_barGroupDataFirst = null;
                 currentAxisY.m_barGroupDataLast = null;
                 // First and last ticks are set only when validDataIndex is positive, which needs
                 // at least one entry in tickPositionsForBars. Otherwise both stay null.
                 if (validDataIndex > 0)
                 {
-                    currentAxisY.anfhv = tickPositionsForBars[0];
+                    currentAxisY.m_barGroupDataFirst = tickPositionsForBars[0];
                     currentAxisY.m_barGroupDataLast = tickPositionsForBars[^1];
                 }
 

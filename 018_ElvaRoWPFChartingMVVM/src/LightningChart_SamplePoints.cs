@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The clip rectangle saved here is restored on the last line of the method. Every path
             // through the method must reach that line.
             ElvaRo.RenderingDefinitions.RectangleRD rectangle = this.m_rd.GetClipRect();
-            RectangleRD rect = new RectangleRD((float)this.amwzj, 0f, (float)(this.m_iClientSizeW - this.amwzj - this.amwzk - 2), (float)this.m_iClientSizeH);
+            RectangleRD rect = new RectangleRD((float)this.m_iOrigMarginLeft, 0f, (float)(this.m_iClientSizeW - this.m_iOrigMarginLeft - this.m_iOrigMarginRight - 2), (float)this.m_iClientSizeH);
             this.m_rd.SetClipRect(rect);
             // With no args, the gap runs from the plot edge to the pixel position of the break's
             // end value. With args, it is placed beside args.amzod.
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private ElvaRo.RenderingDefinitions.PointFloat GetFloatingTitleLocation(ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ref Alignment vertical, ref Alignment horizontal)
         {
-            PointFloat pointFloat = new PointFloat(title.amzbx + title.m_iMouseMoveOffsetFromDownX, title.amzby + title.m_iMouseMoveOffsetFromDownY);
+            PointFloat pointFloat = new PointFloat(title.m_iDragStartItemPositionX + title.m_iMouseMoveOffsetFromDownX, title.m_iDragStartItemPositionY + title.m_iMouseMoveOffsetFromDownY);
             // vertical is always set to Center, whatever the caller passed.
             vertical = Alignment.Center;
             // The position is recomputed from amzcn only when amyov of its X is false. Otherwise
@@ -415,8 +415,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.m_axisX;
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = title.m_axisY;
                 bool boundToSeries = false;
-                float left = title.amzbx + title.m_iMouseMoveOffsetFromDownX;
-                float top = title.amzby + title.m_iMouseMoveOffsetFromDownY;
+                float left = title.m_iDragStartItemPositionX + title.m_iMouseMoveOffsetFromDownX;
+                float top = title.m_iDragStartItemPositionY + title.m_iMouseMoveOffsetFromDownY;
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY serie = null;
                 // A series owner's axes take precedence over the title's own axes.
                 if (title.m_owner is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)

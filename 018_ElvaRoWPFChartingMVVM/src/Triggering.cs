@@ -176,9 +176,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			#region Set new series
 			// With no axis or parent view yet, only the index is stored and the series reference
 			// stays as it was. It is resolved once the view exists.
-			if (m_oAxisX != null && m_oAxisX.m_oParentView != null)
+			if (m_oAxisX != null && m_oAxisX.m_owner != null)
 			{
-				ViewXY viewXY = (ViewXY)m_oAxisX.m_oParentView;
+				ViewXY viewXY = (ViewXY)m_oAxisX.m_owner;
 				ILevelTriggable oldSeries = m_oTriggerLineSeries;
 				bool seriesFound = false;
 				{
@@ -793,14 +793,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Returns -1 when there is no axis, no view or no series. Otherwise the series is
 			// looked up in the list that matches the series type.
-			if (!(this.m_oAxisX == null || this.m_oAxisX.m_oParentView == null || this.m_oTriggerLineSeries == null))
+			if (!(this.m_oAxisX == null || this.m_oAxisX.m_owner == null || this.m_oTriggerLineSeries == null))
 			{
 				if (this.m_enumTriggerSeriesType == TriggeringSeriesType.PointLineSeries)
 				{
-					return ((ViewXY)this.m_oAxisX.m_oParentView).m_listPointLineSeries.IndexOf(
+					return ((ViewXY)this.m_oAxisX.m_owner).m_listPointLineSeries.IndexOf(
 						(PointLineSeries)this.m_oTriggerLineSeries);
 				}
-				ViewXY viewXY = this.m_oAxisX.m_oParentView as ViewXY;
+				ViewXY viewXY = this.m_oAxisX.m_owner as ViewXY;
 				if (viewXY.m_listSampleDataSeries == null)
 					return -1;
 				return viewXY.m_listSampleDataSeries.IndexOf(

@@ -253,7 +253,7 @@ internal class SeriesArrayPrimitive : RenderPrimitive
 		if (SubPrimitives != null) DisposeSubPrimitives();
 		// One empty slot per entry of group.amsyu; the sub-primitives are rebuilt after every
 		// SetData call.
-		SubPrimitives = new RenderPrimitive[group.amsyu.Length];
+		SubPrimitives = new RenderPrimitive[group.Color.Length];
 	}
 	void DisposeSubPrimitives()
 	{

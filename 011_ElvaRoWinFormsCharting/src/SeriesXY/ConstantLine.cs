@@ -117,6 +117,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         [NonSerialized]
         internal float m_fDrawnPosition;
+        // Draw state that 008's chart reads under its names (016 ConstantLine m_bFirstRender, m_fLastRenderRectEndX).
+        [NonSerialized]
+        internal bool nauag = true;
+        [NonSerialized]
+        internal float nauah;
         [NonSerialized]
         private int m_iDragOffsetY;
 

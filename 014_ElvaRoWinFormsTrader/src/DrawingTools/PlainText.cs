@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _annotationText.AllowRotate = false;
             // Text outside the graph area is clipped rather than drawn over the axes.
             _annotationText.ClipInsideGraph = true;
-            _annotationText.Style = AnnotationStyle.TextOnly;
+            _annotationText.Style = AnnotationStyle.Rectangle;
             _annotationText.Fill.Style = RectFillStyle.None;
             _annotationText.BorderVisible = false;
             _annotationText.Highlight = Highlight.None;

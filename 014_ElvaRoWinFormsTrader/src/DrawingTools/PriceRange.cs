@@ -92,7 +92,7 @@ public class PriceRange : DrawingTool
         _measure.AutoSizePadding = 4;
         _measure.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
         _measure.Text = "";
-        _measure.Style = Charting.AnnotationStyle.RectangleTopLeft;
+        _measure.Style = Charting.AnnotationStyle.RoundedRectangle;
         // Label anchoring starts centred horizontally. UpdateAppearance later switches only the Y
         // anchor.
         _measure.Anchor.SetValues(0.5, 1.0);

@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _removeButton.AllowRotate = false;
             _removeButton.AllowTargetMove = false;
             _removeButton.MouseClick += RemoveButton_MouseClick;
-            _removeButton.Style = AnnotationStyle.RoundRectangleFixed;
+            _removeButton.Style = AnnotationStyle.Rectangle;
             _removeButton.CornerRoundRadius = 2;
             _removeButton.Text = Definitions.Plus;
             _removeButton.Fill.GradientFill = GradientFill.Solid;
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _removeButton.Shadow.Visible = false;
             _removeButton.TextStyle.Color = _owner._appearanceSettings[(int)_owner._appearance].UITextColor;
             _removeButton.SizeScreenCoords = new SizeDoubleXY(20, 20);
-            _removeButton.Sizing = AnnotationXYSizing.FixedSize;
+            _removeButton.Sizing = AnnotationXYSizing.ScreenCoordinates;
             _view.Annotations.Add(_removeButton);
 
             _view.YAxes.Add(_segmentYAxis);

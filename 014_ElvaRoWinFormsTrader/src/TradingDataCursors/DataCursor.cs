@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
             _xLine.LineStyle.Color = LineColor;
             _xLine.TrackPoint.Color1 = Color.FromArgb(50, 255, 255, 255);
             _xLine.TrackPoint.Color2 = Color.FromArgb(50, 255, 255, 255);
-            _xLine.TrackPoint.Shape = Shape.TriangleRightPointing;
+            _xLine.TrackPoint.Shape = Shape.Triangle;
             _xLine.TrackPoint.Width -= 1;
             _xLine.TrackPoint.Height -= 1;
             _xLine.TrackPoint.BorderWidth = 2;
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
             //legend box
             _resultTable = view.LegendBoxes[0];
             _resultTable.ShowCheckboxes = false;
-            _resultTable.Layout = LegendBoxLayout.HorizontalInverseWrapping;
+            _resultTable.Layout = LegendBoxLayout.Horizontal;
             _resultTable.Categorization = LegendBoxCategorization.None;
             _resultTable.AllowResize = false;
             _resultTable.Highlight = Highlight.None;
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                 var yAxis2 = tempView.YAxes.IndexOf(yAxis);
 
                 // The value label sits at whichever X end the Y axes are drawn on.
-                var xAxisValue = _view.AxisLayout.YAxisAutoPlacement == YAxisAutoPlacement.LeftAndRight ? xAxis.Maximum : xAxis.Minimum;
+                var xAxisValue = _view.AxisLayout.YAxisAutoPlacement == YAxisAutoPlacement.RightThenLeft ? xAxis.Maximum : xAxis.Minimum;
 
                 _yLabel.Visible = true;
                 _yLabel.AssignXAxisIndex = xAxis2;
@@ -1043,8 +1043,8 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
         private AnnotationXY CreateLabel()
         {
             var label = new AnnotationXY(_view, _view.XAxes[0], _view.YAxes[0]);
-            label.Style = AnnotationStyle.SmallInside;
-            label.Sizing = AnnotationXYSizing.FollowTextSize;
+            label.Style = AnnotationStyle.RectangleArrow;
+            label.Sizing = AnnotationXYSizing.Automatic;
             label.CornerRoundRadius = 4;
             label.Shadow.Visible = false;
             label.BorderLineStyle.Color = LabelColor;
@@ -1052,8 +1052,8 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
             label.Fill.GradientFill = GradientFill.Solid;
 
             //the target value is relative to the YAxis value and the XAxis pixels
-            label.TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValuesAndScreenPixels;
-            label.LocationCoordinateSystem = CoordinateSystem.ScreenPixelsBoxAndTail1;
+            label.TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValues;
+            label.LocationCoordinateSystem = CoordinateSystem.RelativeCoordinatesToTarget;
             label.LocationRelativeOffset.SetValues(0, 10);
             label.ClipInsideGraph = false;
             label.AllowUserInteraction = false;

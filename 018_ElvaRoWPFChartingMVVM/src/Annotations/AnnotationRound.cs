@@ -244,8 +244,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
-                    m_pnLocationRelativeOffset.m_dX = m_pnRelativeOffsetRender.X + offset.X;
-                    m_pnLocationRelativeOffset.m_dY = m_pnRelativeOffsetRender.Y + offset.Y;
+                    m_pnLocationRelativeOffset.m_dX = m_targetScreenCoord.X + offset.X;
+                    m_pnLocationRelativeOffset.m_dY = m_targetScreenCoord.Y + offset.Y;
                     m_pnLocationRelativeOffset.NotifyValueChanged();
                 }
             }

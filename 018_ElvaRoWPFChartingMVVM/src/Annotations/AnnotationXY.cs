@@ -439,8 +439,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
-                    m_pnLocationRelativeOffset.m_dX = anftg.X + pnAnchor.X;
-                    m_pnLocationRelativeOffset.m_dY = anftg.Y + pnAnchor.Y;
+                    m_pnLocationRelativeOffset.m_dX = m_pnRelativeOffsetOnMouseDown.X + pnAnchor.X;
+                    m_pnLocationRelativeOffset.m_dY = m_pnRelativeOffsetOnMouseDown.Y + pnAnchor.Y;
                     m_pnLocationRelativeOffset.UpdateDPValues();
                 }
             }
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (m_axisX != null && m_axisY != null)
                 {
-                    double d10 = m_axisX.m_activePageSettings.amznz;
+                    double d10 = m_axisX.m_activePageSettings.XFactor;
                     double d1 = m_chart.m_iClientSizeW;
                     double d2 = m_chart.m_iMarginLeft;
                     double d3 = m_chart.m_iClientSizeW - m_chart.amxgi;
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             tasqq eAtMin = null;
             tasqq eAtMax = null;
             int nDisplayBlockIndexLast = 0;
-            double range = m_axisX.m_activePageSettings.amznz;
+            double range = m_axisX.m_activePageSettings.XFactor;
             if (sweepPageIndex <= 0) nDisplayBlockIndexLast = m_axisX.m_drawingSettings.ListVisibleRangePage0.Count - 1;
             else nDisplayBlockIndexLast = m_axisX.m_drawingSettings.amzno.Count - 1;
 
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // An edge with no block of its own is worked out with a neighbouring block, or with
             // the given block when there is none, so the block must not be null.
-            double range = m_axisX.m_activePageSettings.amznz;
+            double range = m_axisX.m_activePageSettings.XFactor;
             float xMin = 0;
             if (blockAtMin != null)
                 xMin = (float)m_axisX.muddv(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMin, range,

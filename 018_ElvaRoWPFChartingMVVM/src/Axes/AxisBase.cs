@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             m_majorTickStyle = new AxisTickStyle(this);
             m_majorTickStyle.m_iLineLength = 8;
-            ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_colorRD);
             m_majorTickStyle.m_enumAlignment = Alignment.Near;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -293,8 +293,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_minorTickStyle = new AxisTickStyle(this);
             m_minorTickStyle.m_iLineLength = 6;
             // Byte division truncates, so alpha 255 becomes 127.
-            System.Windows.Media.Color minorTickColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_majorTickStyle.m_color.A / 2), m_majorTickStyle.m_color.R, m_majorTickStyle.m_color.G, m_majorTickStyle.m_color.B).ToPlatColor();
-            ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, minorTickColor, ref m_minorTickStyle.m_color);
+            System.Windows.Media.Color minorTickColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_majorTickStyle.m_colorRD.A / 2), m_majorTickStyle.m_colorRD.R, m_majorTickStyle.m_colorRD.G, m_majorTickStyle.m_colorRD.B).ToPlatColor();
+            ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, minorTickColor, ref m_minorTickStyle.m_colorRD);
             m_minorTickStyle.m_enumAlignment = Alignment.Near;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         protected virtual void CreateMinorGrid()
         {
             m_minorGrid = new GridOptions(this);
-            System.Windows.Media.Color minorGridColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_minorTickStyle.m_color.A / 4), m_minorTickStyle.m_color.R, m_minorTickStyle.m_color.G, m_minorTickStyle.m_color.B).ToPlatColor();
+            System.Windows.Media.Color minorGridColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_minorTickStyle.m_colorRD.A / 4), m_minorTickStyle.m_colorRD.R, m_minorTickStyle.m_colorRD.G, m_minorTickStyle.m_colorRD.B).ToPlatColor();
             ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, minorGridColor, ref m_minorGrid.m_color);
             m_minorGrid.m_enumPattern = LinePattern.Dot;
             m_minorGrid.m_iPatternScale = 1;

@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void CreateMajorTickStyle()
 		{
 			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
-			ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_colorRD);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -873,8 +873,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_color);
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_colorRD.A / 2, (int)m_majorTickStyle.m_colorRD.R, (int)m_majorTickStyle.m_colorRD.G, (int)m_majorTickStyle.m_colorRD.B)).ToPlatColor();
+			ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_colorRD);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_majorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_colorRD.A / 4, (int)m_majorTickStyle.m_colorRD.R, (int)m_majorTickStyle.m_colorRD.G, (int)m_majorTickStyle.m_colorRD.B)).ToPlatColor();
 			ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
-			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_color.A / 4), m_minorTickStyle.m_color.R, m_minorTickStyle.m_color.G, m_minorTickStyle.m_color.B)).ToPlatColor();
+			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_colorRD.A / 4), m_minorTickStyle.m_colorRD.R, m_minorTickStyle.m_colorRD.G, m_minorTickStyle.m_colorRD.B)).ToPlatColor();
 			ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
 			m_minorGrid.m_enumPattern = LinePattern.Dot;
 			m_minorGrid.m_iPatternScale = 1;
@@ -1792,8 +1792,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			#region calcs
 			// Cullback to positions
-			float fCenterX = m_drawCenter.X;
-			float fCenterY = m_drawCenter.Y;
+			float fCenterX = m_pointCenter.X;
+			float fCenterY = m_pointCenter.Y;
 
 			if (m_interactionState == InteractionState.Selecting)
 			{
@@ -2054,10 +2054,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 
 			// assign the real values
-			px = (float) (m_drawCenter.X + (dP * Math.Cos(dTheta))) / unitsfactor.X;
+			px = (float) (m_pointCenter.X + (dP * Math.Cos(dTheta))) / unitsfactor.X;
 			// Screen Y grows downward, so the sine term is subtracted to make angles run
 			// counterclockwise.
-			py = (float) (m_drawCenter.Y - (dP * Math.Sin(dTheta))) / unitsfactor.Y;
+			py = (float) (m_pointCenter.Y - (dP * Math.Sin(dTheta))) / unitsfactor.Y;
 		}
 
 		// Cartesian
@@ -2107,8 +2107,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			PointFloat unitsfactor = (UseDip) ? new PointFloat(m_chart.m_fDPIXCoeff, m_chart.m_fDPIYCoeff) : new PointFloat(1.0f, 1.0f);
 
 			// table all needed variables
-			double fLengthX = x * unitsfactor.X - m_drawCenter.X;
-			double fLengthY = m_drawCenter.Y - y * unitsfactor.Y;
+			double fLengthX = x * unitsfactor.X - m_pointCenter.X;
+			double fLengthY = m_pointCenter.Y - y * unitsfactor.Y;
 			double len = Math.Sqrt(fLengthX * fLengthX + fLengthY * fLengthY); // calculate the vectorlen
 
 			// reduce vector to its normalized angle component 
@@ -2193,7 +2193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				TicksVisible = m_bAngularTicksVisible,
 				TickMarkWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
-				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_color.ToArgb() : 0,
+				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_colorRD.ToArgb() : 0,
 				TickLength = m_majorTickStyle != null ? m_majorTickStyle.m_iLineLength : 5,
 				InnerCircleRadiusFactor = m_innerCircleRadiusPercentage / 200f,
 				AllowAngularLabelRepositioning = true,

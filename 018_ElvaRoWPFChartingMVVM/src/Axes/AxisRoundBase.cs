@@ -963,6 +963,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal int m_iDrawRadiusOuterDragArea;
 		[NonSerialized]
 		internal PointFloatRD m_pointCenter;
+		/// <summary>
+		/// Largest grid diameter that the view lays out for the axis, in pixels (joined from 016 AxisRoundBase; 016's ViewPolar and ViewSmith set it).
+		/// </summary>
+		internal double m_dGridDiameterMax;
 		internal double m_dAmplitudeAxisRenderedAngleRad;
 		internal double m_dAngularAxisRenderedAngleRad;
 		[NonSerialized]

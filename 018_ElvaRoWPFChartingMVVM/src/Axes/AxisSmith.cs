@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double iLineWidth = this.m_iAxisThickness;
 				// The outer circle radius adds the line width so the stroke lies outside the
 				// content area.
-				this.m_chart.m_rd.MakeCircleSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_ddOuterCircle);
+				this.m_chart.m_rd.MakeCircleSectorDrawData(this.m_pointCenter, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_ddOuterCircle);
 			}
 			double[] CircleRadiusesImg, CircleRadiusesReal;
 			PointFloatRD[] CircleCenterPointsImg, CircleCenterPointsReal;
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				fRadiusVal = NormRealToRad(Value, URad);
 				// Real circles all touch the rightmost point of the chart, so each center lies its
 				// radius to the left of that point.
-				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad - fRadiusVal), (float)m_drawCenter.Y);
+				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad - fRadiusVal), (float)m_pointCenter.Y);
 				ptRealCenter2 = NormValueToUCValue(new PointSmith(Value, 0, false, null)) * (float)URad;
 
 				CircleRad = fRadiusVal;
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				fRadiusVal = (NormImgToRad(Value, 1d) * URad);
 				// Img circles are centered on the vertical line through the rightmost point,
 				// offset by their signed radius, so negative values lie on the other side.
-				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad), (float)(m_drawCenter.Y - fRadiusVal));
+				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad), (float)(m_pointCenter.Y - fRadiusVal));
 				if (fRadiusVal < 0)
 				{
 					CircleRad = -1 * fRadiusVal;
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			RectangleRD measures = default(RectangleRD);
 			if (bDrawLabel)
 			{
-				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_drawCenter;
+				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_pointCenter;
 				double fLblBaselineAngle = 0;
 				var color = lineStyle.m_color.ToArgb();
 				labelCenter = ptRealCenter;
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				else
 				{
 					// for imag {vertial}
-					fLblBaselineAngle = (Math.Atan2(-1 * fRadiusVal - (ptRealCenter.Y - m_drawCenter.Y), ptRealCenter.X - m_drawCenter.X - (URad))).RadToDeg();
+					fLblBaselineAngle = (Math.Atan2(-1 * fRadiusVal - (ptRealCenter.Y - m_pointCenter.Y), ptRealCenter.X - m_pointCenter.X - (URad))).RadToDeg();
 					// The label is turned a quarter turn toward the baseline angle, so it lies
 					// across the arc rather than along it.
 					fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
 					labelCenter = measures.LTC();
 					// A moved label is dropped when it lands outside the chart circle.
-					bDrawLabel = labelCenter.DistanceCbSquareTo(base.m_drawCenter) < URad * URad;
+					bDrawLabel = labelCenter.DistanceCbSquareTo(base.m_pointCenter) < URad * URad;
 				}
 			}
 
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double rad = line.Arc.Rad * fRadiusVal;
 			PointFloatRD lineReal = this.m_View.UCValueToCoord(line.LabelPoint, false);
 			PointFloatRD realCenter = this.m_View.UCValueToCoord(line.Arc.Center, false).ToRenderingType();
-			PointFloatRD grid2Center = this.m_drawCenter;
+			PointFloatRD grid2Center = this.m_pointCenter;
 			bool bDrawLabel = true;
 			BatchTextDrawItem label = null;
 			RectangleRD measures;
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				// for imag {vertial}
-				fLblBaselineAngle = (Math.Atan2(-1 * rad - (lineReal.Y - m_drawCenter.Y), lineReal.X - m_drawCenter.X - fRadiusVal)).RadToDeg();
+				fLblBaselineAngle = (Math.Atan2(-1 * rad - (lineReal.Y - m_pointCenter.Y), lineReal.X - m_pointCenter.X - fRadiusVal)).RadToDeg();
 				fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
 				measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), lineReal);
 
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				fLblBaselineAngle = realCenter.AngleToPoint(labelCenter, false).RadToDeg() * -1;
 				fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
 				// The label is dropped when its moved position falls outside the chart circle.
-				bDrawLabel = labelCenter.DistanceCbSquareTo(this.m_drawCenter) < fRadiusVal * fRadiusVal;
+				bDrawLabel = labelCenter.DistanceCbSquareTo(this.m_pointCenter) < fRadiusVal * fRadiusVal;
 				if (bDrawLabel == true)
 				{
 					measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
@@ -922,12 +922,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double fDiagonalDistance = 0;
 			// A zero div count makes the step infinite.
 			double fStep = fInnerViewDiameter / m_iGridDivCount;
-			pointsWhole[0] = new PointFloatRD((float)(m_drawCenter.X - fInnerViewDiameter / 2), (float)m_drawCenter.Y);
-			pointsWhole[1] = new PointFloatRD((float)(m_drawCenter.X + fInnerViewDiameter / 2), (float)m_drawCenter.Y);
+			pointsWhole[0] = new PointFloatRD((float)(m_pointCenter.X - fInnerViewDiameter / 2), (float)m_pointCenter.Y);
+			pointsWhole[1] = new PointFloatRD((float)(m_pointCenter.X + fInnerViewDiameter / 2), (float)m_pointCenter.Y);
 			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
 			PointFloatRD lineStart = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
 			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
-			AxisRoundBase.RotateAround(m_drawCenter, ref lineStart, fDiagonalDistance);
+			AxisRoundBase.PointToOriginalRotation(m_pointCenter, ref lineStart, fDiagonalDistance);
 			m_rectAxisLine.Location = new PointFloatRD(lineStart.X, lineStart.Y);
 			float fScaleNibWidth = (float)m_scaleNib.m_size.m_dWidth;
 			float fScaleNibHeight = (float)m_scaleNib.m_size.m_dHeight;
@@ -935,7 +935,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The scale nib is centered on the right end of the axis, 2 pixels off vertical
 			// center.
 			PointFloatRD scaleNibPoint = new PointFloatRD(pointsWhole[1].X - fScaleNibWidth / 2, pointsWhole[1].Y + fScaleNibHeight / 2 - 2);
-			AxisRoundBase.RotateAround(m_drawCenter, ref scaleNibPoint, fDiagonalDistance);
+			AxisRoundBase.PointToOriginalRotation(m_pointCenter, ref scaleNibPoint, fDiagonalDistance);
 			m_rectScaleNibMax = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
 			this.m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(fDiagonalDistance);
 

@@ -593,8 +593,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal int GetMaxLabelsWidth(bool force)
 		{
 			// if properties that affect label width calculation haven't changed
-			if (m_strCachedFontName == m_labelsFont.amvqn && m_iCachedFontStyle == m_labelsFont.amutt
-				&& m_fCachedFontSize == m_labelsFont.Size && m_cachedFontWeight == m_labelsFont.amvqo
+			if (m_strCachedFontName == m_labelsFont.Family && m_iCachedFontStyle == m_labelsFont.Height
+				&& m_fCachedFontSize == m_labelsFont.Size && m_cachedFontWeight == m_labelsFont.Style
 				&& m_cachedValueType == m_valueType && m_dCachedLabelsAngle == m_dLabelsAngle
 				&& 0 < m_fValueLabelMaxSize)
 			{
@@ -730,10 +730,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_iCachedLabelsWidth = 0;
 			}
 
-			m_strCachedFontName = m_labelsFont.amvqn;
-			m_cachedFontWeight = m_labelsFont.amvqo;
+			m_strCachedFontName = m_labelsFont.Family;
+			m_cachedFontWeight = m_labelsFont.Style;
 			m_fCachedFontSize = m_labelsFont.Size;
-			m_iCachedFontStyle = (int)m_labelsFont.amutt;
+			m_iCachedFontStyle = (int)m_labelsFont.Height;
 			// The value type is part of the cache key because number and date formatting give
 			// different label lengths.
 			m_cachedValueType = m_valueType; // affects date label widths
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double divValue;
 
 			// Calculate max amount of divisions that we can fit into total breadth
-			if (anexj <= 0)
+			if (m_iLabelsDimensionsOnAxis <= 0)
 			{
 				string strLabelsNumber = "";
 				double valueLabelsNumber = 0;
@@ -771,18 +771,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (rectMin.Height < rectMax.Height)
 				{
 					tmp = global::tasrb.amzsk(rectMax, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
-					anexj = (int)System.Math.Ceiling((double)tmp);
+					m_iLabelsDimensionsOnAxis = (int)System.Math.Ceiling((double)tmp);
 				}
 				else
 				{
 					tmp = global::tasrb.amzsk(rectMin, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
 				}
-				anexj = (int)System.Math.Ceiling((double)tmp);
+				m_iLabelsDimensionsOnAxis = (int)System.Math.Ceiling((double)tmp);
 			}
 			// Each division needs one label height plus m_dAutoDivSpacePercent of it. Breadth 400,
 			// label height 16 and 25 percent give 400 / 20 = 20 divisions, so range 0..100 yields
 			// a division value of 5.
-			divCount = (int)(labelsBreadth / (anexj * (100 + m_dAutoDivSpacePercent) / 100));
+			divCount = (int)(labelsBreadth / (m_iLabelsDimensionsOnAxis * (100 + m_dAutoDivSpacePercent) / 100));
 
 			// One division or fewer uses the whole range as a single step.
 			if (divCount <= 1)
@@ -2200,7 +2200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// tick length and minor ticks are ignored.
 			if (0 < maxLabelsWidth && m_bCustomTicksEnabled)
 			{
-				tickBearingUpper = anezr();
+				tickBearingUpper = GetCustomAxisMaxTickLength();
 				tickBearingLower = 0;
 			}
 			else if (m_minorTickStyle != null)
@@ -2908,7 +2908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					#region CASE ticks
 
-					System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.CustomAxisTick> customTicks = this.anexs;
+					System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.CustomAxisTick> customTicks = this.m_listSortedCustomAxisTicks;
 					int max = customTicks.Count;
 					double[] values = new double[max];
 					lengths = new double[max];

@@ -89,10 +89,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             if (ZoomChartOptions != null)
             {
-                ZoomChartOptions.SeriesToUse.PointlineSeries.ZoomSeriesPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_ZoomSeriesPropertyChanged);
-                ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.ZoomSeriesPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
-                ZoomChartOptions.SeriesToUse.AreaSeries.ZoomSeriesPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
-                ZoomChartOptions.SeriesToUse.HighlowSeries.ZoomSeriesPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_ZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
                 ZoomChartOptions.ZoombarProperyChanged -= new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
             }
             if (zoombar != null)
@@ -256,10 +256,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             if (ZoomChartOptions != null)
             {
-                ZoomChartOptions.SeriesToUse.PointlineSeries.ZoomSeriesPropertyChanged += new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_ZoomSeriesPropertyChanged);
-                ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.ZoomSeriesPropertyChanged += new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
-                ZoomChartOptions.SeriesToUse.AreaSeries.ZoomSeriesPropertyChanged += new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
-                ZoomChartOptions.SeriesToUse.HighlowSeries.ZoomSeriesPropertyChanged += new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_ZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
+                ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
                 ZoomChartOptions.ZoombarProperyChanged += new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
             }
         }
@@ -432,8 +432,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             zoombar.ViewXY.YAxes[0].m_bZoomingEnabled = false;
             zoombar.ViewXY.XAxes[0].m_bZoomingEnabled = false;
             zoombar.ViewXY.XAxes[0].ValueType = masterchart.ViewXY.XAxes[0].ValueType;
-            zoombar.ViewXY.YAxes[0].PanningEnabled = false;
-            zoombar.ViewXY.XAxes[0].PanningEnabled = false;
+            zoombar.ViewXY.YAxes[0].m_bPanningEnabled = false;
+            zoombar.ViewXY.XAxes[0].m_bPanningEnabled = false;
             zoombar.Title.Align = ChartTitleAlignment.TopLeftMargin;
             zoombar.Title.Text = "ZoomBar";
             InvalidateYAxis();
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                         Title = new Titles.AxisYTitle { Visible = false },
                         AllowUserInteraction = false,
                         SegmentIndex = masterchart.ViewXY.YAxes[i].SegmentIndex,
-                        PanningEnabled = false,
+                        m_bPanningEnabled = false,
                         m_bZoomingEnabled = false,
                         LabelsVisible = false,
                         MajorGrid = new GridOptions()

@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // An amplitude is found for a screen point 40 px plus half the label width beyond the
             // outer grid radius. This puts the angle label's center outside the plot circle.
-            PointPolar ppTemp = axisPolar.CoordToValue((new PointFloat((float)(axisPolar.m_drawCenter.X + radius + 40 + AngleTextSize.Width / 2), axisPolar.m_drawCenter.Y)).ToChartType(), false);
+            PointPolar ppTemp = axisPolar.CoordToValue((new PointFloat((float)(axisPolar.m_pointCenter.X + radius + 40 + AngleTextSize.Width / 2), axisPolar.m_pointCenter.Y)).ToChartType(), false);
 
             // This is the rim point at the data angle. With a reversed amplitude axis the rim is
             // the minimum amplitude. A NaN result ends the update and leaves the previous draw
@@ -328,11 +328,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             renderingEngine.MakeTriangleDrawData(ref m_ddPolarAxisIndicatorAngle, new PointFloat[] { new PointFloat() { X = pfCorners[0].X, Y = pfCorners[0].Y }, new PointFloat() { X = pfCorners[3].X, Y = pfCorners[3].Y }, new PointFloat() { X = pfDir0Location.X, Y = pfDir0Location.Y }, }, m_Configure.m_AngleBorderColor, true);
 
             // Draw amplitude axis line
-            double r = CalculateChordLength(axisPolar.m_drawCenter, mousePoint);
+            double r = CalculateChordLength(axisPolar.m_pointCenter, mousePoint);
             PointFloat[] pPatternED = null;
             RectangleRD rrectEllipticSectorNull = default;
             renderingEngine.MakeArcSectorDrawData(
-                    axisPolar.m_drawCenter, 0.0f, 2 * Math.PI, 0, 0, r + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_AmplitudeLineStyle.m_enumPattern, m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref pPatternED, ref rrectEllipticSectorNull, ref m_ddPolarAxisLineAmplitude);
+                    axisPolar.m_pointCenter, 0.0f, 2 * Math.PI, 0, 0, r + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_AmplitudeLineStyle.m_enumPattern, m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref pPatternED, ref rrectEllipticSectorNull, ref m_ddPolarAxisLineAmplitude);
 
             // Draw angle axis line
             renderingEngine.MakeLineDrawData(

@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             pfRealTextLocation = axis.ValueToCoord(new PointSmith(x, 0, null), false).ToPointFloatRD();
 
             if (pfRealTextLocation.IsNaN) return;
-            PointSmith zeroZeroValue = (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).m_axisSmith.CoordToValue((new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y)).ToChartType(), false);
+            PointSmith zeroZeroValue = (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).m_axisSmith.CoordToValue((new PointFloat(axis.m_pointCenter.X, axis.m_pointCenter.Y)).ToChartType(), false);
             axis.m_bDiamAxisLineVisible = true;
 
             // The padding here is the same as for the imaginary label, so both label boxes get the
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // This is the right edge of the grid on the horizontal line through the center,
             // measured without any label alignment offset.
-            PointFloat m_WithoutPAC = new PointFloat(axis.m_drawCenter.X + (float)axis.m_dGridDiameterMax / 2, axis.m_drawCenter.Y); //without preceding alignment correction
+            PointFloat m_WithoutPAC = new PointFloat(axis.m_pointCenter.X + (float)axis.m_dGridDiameterMax / 2, axis.m_pointCenter.Y); //without preceding alignment correction
             PointFloat m_PointTest = axis.ValueToCoord(new PointSmith(x, zeroZeroValue.m_Img, null), false).ToPointFloatRD();
             // r is the pixel distance from the real value's point to the right grid edge, which is
             // the diameter of the guide circle for that real value.
@@ -298,14 +298,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             PointFloat[] unUsedPoints = null;
             RectangleRD BloomingBoxUnused = new RectangleRD();
-            PointSmith pstest = axis.CoordToValue((new PointFloat(m_PointTest.X, axis.m_drawCenter.X - (axis.m_drawCenter.X - m_PointTest.X))).ToChartType(), false);
+            PointSmith pstest = axis.CoordToValue((new PointFloat(m_PointTest.X, axis.m_pointCenter.X - (axis.m_pointCenter.X - m_PointTest.X))).ToChartType(), false);
             axis.ValueToCoord(pstest, false).ToPointFloatRD();
             // This is the midpoint between the real label position and the right grid edge, used
             // as the circle center. For example, with the label at X 600 and the edge at X 700,
             // the center is 600 - (600 - 700) / 2 = 650, and for r = 100 the radius r/2 = 50 spans
             // 600 to 700.
             double r2 = (this.pfRealTextLocation.X - ((this.pfRealTextLocation.X - m_WithoutPAC.X) / 2));
-            PointFloat locationRe = new PointFloat((float)r2, axis.m_drawCenter.Y); 
+            PointFloat locationRe = new PointFloat((float)r2, axis.m_pointCenter.Y); 
             // Full circle from 0 to 2π. The point list and bounding box outputs are not read
             // afterwards.
             renderingEngine.MakeArcSectorDrawData(locationRe, 0, 2 * Math.PI, 0, 0, r/2, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_dWidth, false,
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // This finds the imaginary-axis value for a point far beyond the right grid edge: 400
             // px plus half the label width. ImgTextSize here still holds the size measured on the
             // previous update, and is zero on the first one.
-            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_drawCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_drawCenter.Y)).ToChartType(), false).m_Img,  y, null);
+            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_pointCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_pointCenter.Y)).ToChartType(), false).m_Img,  y, null);
             pfImgTextLocation = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
             PointFloat pfImg = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
 
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             imgTextPosPSmith.Normalize(m_chart.ViewSmith.m_Axis.m_dRefValue);
             // This is the label's angle around the grid center in degrees. Y is negated because
             // screen Y grows downward, so an angle of 90 points up.
-            ImgCorrected = ChartExtensions.RadToDeg(Math.Atan2(((float)(-1.0f) * (pfImgTextLocation.Y - axis.m_drawCenter.Y)), (pfImgTextLocation.X - axis.m_drawCenter.X)));
+            ImgCorrected = ChartExtensions.RadToDeg(Math.Atan2(((float)(-1.0f) * (pfImgTextLocation.Y - axis.m_pointCenter.Y)), (pfImgTextLocation.X - axis.m_pointCenter.X)));
             // The label is pushed further out along that angle by 40 px plus half its width. For
             // example, a 60 px wide text moves 70 px outward from the grid point.
             double calulcatedDistance = 40 + (float)(measuredSizeImg.Size.Width / 2);

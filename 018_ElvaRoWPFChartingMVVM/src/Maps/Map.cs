@@ -1986,7 +1986,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				}
 				// Region buffers are released and then nulled, so a second call finds null.
 				region.rjvdt.rjnck(); region.rjvdv.rjnck(); region.rjvds.rjnck();
-				region.rjvdt = null; region.rjvdv = null; region.rjvds = null;
+				region.rjvdt = null; region.m_ddDrawDataArea = null; region.rjvds = null;
 				region.rjvdq = null; region.rjvdr = null; region.rjvdw.Clear();
 				region.m_dictValues.Clear();
 			}
@@ -1995,7 +1995,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				((Line)mapItem).rjuxu = null; ((Line)mapItem).rjuxv = null; ((Line)mapItem).rjuxw = null;
 				Line line = mapItem as Line;
 				line.rjsqz.rjnck();
-				line.rjsqz = null;
+				line.m_ddDrawData = null;
 			}
 			else if(mapItem is City) 
 				((City)mapItem).m_dictValues.Clear();

@@ -232,9 +232,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
 
             //MAP
-            if (map.m_mapLayers != null)
+            if (map.m_aLayers != null)
             {
-                var mapLayers = map.m_mapLayers;
+                var mapLayers = map.m_aLayers;
                 // Each stored index is used directly to index map.m_mapLayers and m_seriesDataMap,
                 // so every index must be within range of both.
                 int mapLayersCount = m_listMapLayers.Count;
@@ -245,18 +245,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                     if (mapLayers[mapLayerIndex].m_bVisible)
                     {
-                        if (lanneRen.m_viewXY.m_seriesDataMap != null)
+                        if (lanneRen.m_viewXY.m_aaDrawMapAreas != null)
                         {
-                            var itemsMap = lanneRen.m_viewXY.m_seriesDataMap[mapLayerIndex];
+                            var itemsMap = lanneRen.m_viewXY.m_aaDrawMapAreas[mapLayerIndex];
                             if (itemsMap != null && 1 <= itemsMap.Length)
                             {
                                 int itemsMapCount = itemsMap.Length;
                                 for (int iCounter2 = 0; iCounter2 < itemsMapCount; iCounter2++)
                                 {
                                     //REGION
-                                    if (itemsMap[iCounter2] is Region regionItem && regionItem.TileCachePoints != null)
+                                    if (itemsMap[iCounter2] is Region regionItem && regionItem.m_ddDrawDataArea != null)
                                     {
-                                        int regionItemPointCount = regionItem.TileCachePoints.Length;
+                                        int regionItemPointCount = regionItem.m_ddDrawDataArea.Length;
 
                                         if (regionItemPointCount >= 1)
                                         {
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                             // The region's cached points are copied, so
                                             // ClearStencil can free the stencil arrays without
                                             // touching the region's own cache.
-                                            m_chart.m_rd.CopyArray(ref regionItem.TileCachePoints, ref points);
+                                            m_chart.m_rd.CopyArray(ref regionItem.m_ddDrawDataArea, ref points);
 
                                             //Add item
                                             m_listStencil.Add(points);

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                         foreach (AxisX xAxis in xAxisList)
                         {
-                            xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
+                            xAxis.mtyal(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                         }
                     }
                     else if (zoomDirection == MultiTouchZoomDirection.YAxis)
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         IList<AxisY> yAxes = yAxisList;
                         foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                         {
-                            yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                            yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                         }
                     }
                     else if (zoomDirection == MultiTouchZoomDirection.Free)
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                             foreach (AxisX xAxis in xAxisList)
                             {
-                                xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
+                                xAxis.mtyal(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                             }
 
                             if (!m_bYAxisZoomInitialized)
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                         yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
                                         if (top <= y && y <= top + height)
                                         {
-                                            yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                                            yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                                         }
                                         else
                                         {
@@ -287,13 +287,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                             foreach (AxisX xAxis in xAxisList)
                             {
-                                xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
+                                xAxis.mtyal(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                             }
 
                             IList<AxisY> yAxes = yAxisList;
                             foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                             {
-                                yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                                yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                             }
                         }
                     }
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                             foreach (AxisX xAxis in xAxisList)
                             {
-                                xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
+                                xAxis.mtyal(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                             }
                         }
                         else if (Math.Abs(aspectFactor - 90) < zoomRailAngle || Math.Abs(aspectFactor - 270) < zoomRailAngle)
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                 IList<AxisY> yAxes = yAxisList;
                                 foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                                 {
-                                    yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                                    yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                                 }
                             }
                             else
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
                                             if (top <= y && y <= top + height)
                                             {
-                                                yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                                                yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                                             }
                                             else
                                             {
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                                 foreach (AxisX xAxis in xAxisList)
                                 {
-                                    xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
+                                    xAxis.mtyal(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                                 }
 
                                 if (!m_bYAxisZoomInitialized)
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
                                             if (top <= y && y <= top + height)
                                             {
-                                                yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                                                yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                                             }
                                             else
                                             {
@@ -425,13 +425,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                                 foreach (AxisX xAxis in xAxisList)
                                 {
-                                    xAxis.OnPointSelected(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
+                                    xAxis.mtyal(m_pnTouchStart1AxisX, m_pnTouchStart2AxisX, start, end);
                                 }
 
                                 IList<AxisY> yAxes = yAxisList;
                                 foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                                 {
-                                    yAxis.OnPointSelected(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, start, end);
+                                    yAxis.UpdateZoom(m_pnTouchStart1AxisY.RDConv(), m_pnTouchStart2AxisY.RDConv(), start.RDConv(), end.RDConv());
                                 }
                             }
                         }
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_pnTouchStart2AxisX = end;
                 foreach (AxisX xAxis in xAxes)
                 {
-                    xAxis.UpdateAnchorPoints(start, end);
+                    xAxis.mudeb(start, end);
                 }
             }
 
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 IList<AxisY> yAxes2 = yAxes;
                 foreach (AxisY yAxis in yAxes2 ?? Array.Empty<AxisY>())
                 {
-                    yAxis.UpdateAnchorPoints(start, end);
+                    yAxis.BeginZoom(start.RDConv(), end.RDConv());
                 }
             }
 
@@ -550,13 +550,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 IList<AxisX> xAxes = this.m_listXAxes;
                 foreach (AxisX xAxis in xAxes ?? Array.Empty<AxisX>())
                 {
-                    xAxis.ResetSelection();
+                    xAxis.ResetTouchState();
                 }
                 {
                     IList<AxisY> yAxes = this.m_listYAxes;
                     foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
                     {
-                        yAxis.ResetSelection();
+                        yAxis.ResetTouchState();
                     }
                     // Clears the anchored flags, so the next gesture looks up its axes and anchor
                     // points again.

@@ -26,6 +26,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 	    float m_fDistanceMovePoint;
 	    internal int m_iAnnotationCount;
 	    int m_iBarSeriesCount = 0;
+	    int m_iMeshModelCount = 0;
+	    int m_iVolumeModelCount = 0;
+	    int m_iRectanglesCount = 0;
 	    int m_iPointLineSeriesCount = 0;
 	    int m_iSurfaceGridSeriesCount = 0;
 	    int m_iSurfaceMeshSeriesCount = 0;

@@ -788,9 +788,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
             // This point starts with Double.MinValue in all three coordinates rather than at the
             // origin.
-            m_movePointLast = new PointDouble3D(System.Double.MinValue, System.Double.MinValue, System.Double.MinValue);
-            m_valueZoomStart = new PointDouble3D();
-            m_valueZoomEnd = new PointDouble3D();
+            m_movePointLast = new ElvaRo.WPF.ChartingMVVM.PointDouble3D(System.Double.MinValue, System.Double.MinValue, System.Double.MinValue);
+            m_valueZoomStart = new ElvaRo.WPF.ChartingMVVM.PointDouble3D();
+            m_valueZoomEnd = new ElvaRo.WPF.ChartingMVVM.PointDouble3D();
             // This is created from m_frameBoxInt, which has already been restored.
             m_frameBoxObject = new FrameBoxDecoration((IChartNode)this, m_frameBoxInt);
             // The walls are listed in the order bottom, top, left, right, back, front.

@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (zoomOnly && axisY.IsPositionOver(x, y) || !zoomOnly && overYAxis)
                             {
                                 axisY.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
-                                double value = axisY.anfcp(y, segmentTop, segmentHeight);
+                                double value = axisY.CoordToValueInternal(y, segmentTop, segmentHeight);
                                 ZoomYAxisByWheel(deltaPositive, axisY, y, value, segmentTop, segmentHeight);
                                 m_mousedObject.Item = axisY;
                                 if (zoomOnly)
@@ -560,8 +560,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Log axis: the values at the scaled pixel distances above and below the pointer
                 // become the limits. The lower pixel gives the minimum unless the axis is
                 // reversed.
-                double topValue = axis.anfcp((float)(position - top), coordTop, coordDistAxisLine);
-                double bottomValue = axis.anfcp((float)(position + bottom), coordTop, coordDistAxisLine);
+                double topValue = axis.CoordToValueInternal((float)(position - top), coordTop, coordDistAxisLine);
+                double bottomValue = axis.CoordToValueInternal((float)(position + bottom), coordTop, coordDistAxisLine);
                 if (!axis.m_bReversed)
                 {
                     axis.SetRange(bottomValue, topValue);

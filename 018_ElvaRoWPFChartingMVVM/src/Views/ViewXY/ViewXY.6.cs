@@ -174,8 +174,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             float mincoord = y_axis.ValueToCoord(y_axis.m_dPanStartMin, graphtopcoord, graphsize);
                             float maxcoord = y_axis.ValueToCoord(y_axis.m_dPanStartMax, graphtopcoord, graphsize);
                             //...first move upwards...
-                            Double min = y_axis.anfcp(mincoord - panY, graphtopcoord, graphsize);
-                            Double max = y_axis.anfcp(maxcoord - panY, graphtopcoord, graphsize);
+                            Double min = y_axis.CoordToValueInternal(mincoord - panY, graphtopcoord, graphsize);
+                            Double max = y_axis.CoordToValueInternal(maxcoord - panY, graphtopcoord, graphsize);
                             // As on the X side, an infinite mapping falls back to the last offset
                             // that produced finite values.
                             if (double.IsInfinity(max) || double.IsInfinity(min))
@@ -201,11 +201,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // coordinate rather than above it.
                                 if (y_axis.m_bReversed)
                                 {
-                                    max = y_axis.anfcp(yy + graphHeight, graphtopcoord, graphsize);
+                                    max = y_axis.CoordToValueInternal(yy + graphHeight, graphtopcoord, graphsize);
                                 }
                                 else
                                 {
-                                    max = y_axis.anfcp(yy - graphHeight, graphtopcoord, graphsize);
+                                    max = y_axis.CoordToValueInternal(yy - graphHeight, graphtopcoord, graphsize);
                                 }
                                 //Fix for rounding...
                                 if (y_axis.m_dMinimum <= y_axis.m_dZeroLogClamp)

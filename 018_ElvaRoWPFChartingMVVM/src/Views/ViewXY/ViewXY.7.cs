@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     {
                                         if (axisY.m_scaleType == ScaleType.Linear)
                                         {
-                                            double dbMiddleValue = axisY.anfcp(point.Y, top, height);
+                                            double dbMiddleValue = axisY.CoordToValueInternal(point.Y, top, height);
 
                                             double currentRange = axisY.m_dMaximum - axisY.m_dMinimum;
                                             double negCurrentRange = 1.0 / zoomFactor * currentRange;
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         else
                                         {
                                             // The return value is not used here.
-                                            axisY.anfcp(point.Y, top, height);
+                                            axisY.CoordToValueInternal(point.Y, top, height);
                                             double heightToTop = point.Y - top;
                                             double heightToBottom = top + height - TEMP - point.Y;
                                             double negHeightToTop = 1.0 / zoomFactor * heightToTop;
@@ -305,8 +305,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             // back. The lower pixel (de) is the minimum on a
                                             // normal axis, which is why the assignments are
                                             // swapped against the reversed case.
-                                            double ds = axisY.anfcp((float)(point.Y - negHeightToTop), top, height);
-                                            double de = axisY.anfcp((float)(point.Y + negheightToBoth), top, height);
+                                            double ds = axisY.CoordToValueInternal((float)(point.Y - negHeightToTop), top, height);
+                                            double de = axisY.CoordToValueInternal((float)(point.Y + negheightToBoth), top, height);
 
                                             if (!axisY.m_bReversed)
                                             {

@@ -33,6 +33,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Caliper.
 		/// </summary>
 		[DescriptionAttribute("Caliper.")]
-		Caliper
+		Caliper,
+		NoArrow = None
 	}
 }

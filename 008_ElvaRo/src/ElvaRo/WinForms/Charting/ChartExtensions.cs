@@ -600,20 +600,20 @@ namespace ElvaRo.WinForms.Charting
             if(disposable != null) { disposable.Dispose(); }
             }
 
-        internal static LinePattern ToDashStyle(this LinePattern pattern)
+        internal static ElvaRo.RenderingDefinitions.LinePattern ToDashStyle(this LinePattern pattern)
             {
             return pattern.ToLineDash();
             }
 
-        internal static LinePattern ToLinePattern(this LinePattern dash)
+        internal static LinePattern ToLinePattern(this ElvaRo.RenderingDefinitions.LinePattern dash)
             {
             switch(dash)
                 {
-                case LinePattern.Solid: return LinePattern.Solid;
-                case LinePattern.Dash: return LinePattern.Dash;
-                case LinePattern.DashDot: return LinePattern.DashDot;
-                case LinePattern.Dot: return LinePattern.Dot;
-                case LinePattern.SmallDot: return LinePattern.SmallDot;
+                case ElvaRo.RenderingDefinitions.LinePattern.Solid: return LinePattern.Solid;
+                case ElvaRo.RenderingDefinitions.LinePattern.Dash: return LinePattern.Dash;
+                case ElvaRo.RenderingDefinitions.LinePattern.DashDot: return LinePattern.DashDot;
+                case ElvaRo.RenderingDefinitions.LinePattern.Dot: return LinePattern.Dot;
+                case ElvaRo.RenderingDefinitions.LinePattern.SmallDot: return LinePattern.SmallDot;
                 }
             // Unlisted dash styles fall back to Solid.
             return LinePattern.Solid;
@@ -1069,10 +1069,10 @@ namespace ElvaRo.WinForms.Charting
                 color3 = style.m_color3.ToArgb(),
                 colorBitmapTint = style.m_colorBitmapImageTint.ToArgb(),
                 colorBorder = style.m_colorBorder.ToArgb(),
-                gradientDirection = (Direction)style.m_enumLinearGradientDirection,
-                gradientFillPoint = (GradientFillPoint)style.m_enumGradientFill,
+                gradientDirection = (ElvaRo.RenderingDefinitions.Direction)style.m_enumLinearGradientDirection,
+                gradientFillPoint = (ElvaRo.RenderingDefinitions.GradientFillPoint)style.m_enumGradientFill,
                 height = (float)style.m_dHeight,
-                shape = (Shape)style.m_enumShape,
+                shape = (ElvaRo.RenderingDefinitions.Shape)style.m_enumShape,
                 textureID = style.m_iTextureResourceImage,
                 width = (float)style.m_dWidth
                 };
@@ -1093,8 +1093,8 @@ namespace ElvaRo.WinForms.Charting
             // overwritten on top of them.
             if(style.m_shape2D != null) { settings = style.m_shape2D.ToShapeSettings(); }
             settings.DetailLevel = style.m_iDetailLevel;
-            settings.Shape3D = (PointShape3D)style.m_shape;
-            settings.ShapeType = (ShapeType)style.m_shapeType;
+            settings.Shape3D = (ElvaRo.RenderingDefinitions.PointShape3D)style.m_shape;
+            settings.ShapeType = (ElvaRo.RenderingDefinitions.ShapeType)style.m_shapeType;
             if(style.m_size != null) { settings.Size3D = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
             settings.RotateX = style.m_rotation.m_dX;
             settings.RotateY = style.m_rotation.m_dY;
@@ -1106,9 +1106,9 @@ namespace ElvaRo.WinForms.Charting
             {
             PointShapeData settings = new PointShapeData();
             settings.DetailLevel = style.m_iDetailLevel;
-            settings.Shape3D = (PointShape3D)style.m_shape;
+            settings.Shape3D = (ElvaRo.RenderingDefinitions.PointShape3D)style.m_shape;
             // The basic style always uses the single shape type ybbxz.
-            settings.ShapeType = ShapeType.Shape3D;
+            settings.ShapeType = ElvaRo.RenderingDefinitions.ShapeType.Shape3D;
             if(style.m_size != null) { settings.Size3D = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
             settings.RotateX = style.m_rotation.m_dX;
             settings.RotateY = style.m_rotation.m_dY;
@@ -1129,10 +1129,10 @@ namespace ElvaRo.WinForms.Charting
                 color3 = style.m_color3.ToArgb(),
                 colorBitmapTint = style.m_colorBitmapImageTint.ToArgb(),
                 colorBorder = style.m_colorBorder.ToArgb(),
-                gradientDirection = (Direction)style.m_enumLinearGradientDirection,
-                gradientFillPoint = (GradientFillPoint)style.m_enumGradientFill,
+                gradientDirection = (ElvaRo.RenderingDefinitions.Direction)style.m_enumLinearGradientDirection,
+                gradientFillPoint = (ElvaRo.RenderingDefinitions.GradientFillPoint)style.m_enumGradientFill,
                 height = (float)style.m_dHeight,
-                shape = shape,
+                shape = (ElvaRo.RenderingDefinitions.Shape)shape,
                 textureID = imageId,
                 width = (float)style.m_dWidth
                 };
@@ -1597,33 +1597,33 @@ namespace ElvaRo.WinForms.Charting
             return new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
             }
 
-        internal static LinePattern ToLineDash(this LinePattern pattern)
+        internal static ElvaRo.RenderingDefinitions.LinePattern ToLineDash(this LinePattern pattern)
             {
             switch(pattern)
                 {
-                case LinePattern.Solid: return LinePattern.Solid;
-                case LinePattern.Dash: return LinePattern.Dash;
-                case LinePattern.DashDot: return LinePattern.DashDot;
-                case LinePattern.Dot: return LinePattern.Dot;
-                case LinePattern.SmallDot: return LinePattern.SmallDot;
+                case LinePattern.Solid: return ElvaRo.RenderingDefinitions.LinePattern.Solid;
+                case LinePattern.Dash: return ElvaRo.RenderingDefinitions.LinePattern.Dash;
+                case LinePattern.DashDot: return ElvaRo.RenderingDefinitions.LinePattern.DashDot;
+                case LinePattern.Dot: return ElvaRo.RenderingDefinitions.LinePattern.Dot;
+                case LinePattern.SmallDot: return ElvaRo.RenderingDefinitions.LinePattern.SmallDot;
                 }
             // Unlisted patterns fall back to the solid dash.
-            return LinePattern.Solid;
+            return ElvaRo.RenderingDefinitions.LinePattern.Solid;
             }
 
-        internal static LinePattern ToLineDashAlt(this LinePattern pattern)
+        internal static ElvaRo.RenderingDefinitions.LinePattern ToLineDashAlt(this LinePattern pattern)
             {
             switch(pattern)
                 {
-                case LinePattern.Solid: return LinePattern.Solid;
-                case LinePattern.Dash: return LinePattern.Dot;
-                case LinePattern.DashDot: return LinePattern.wsovz;
-                case LinePattern.Dot: return LinePattern.wsovw;
-                case LinePattern.SmallDot: return LinePattern.SmallDot;
+                case LinePattern.Solid: return ElvaRo.RenderingDefinitions.LinePattern.Solid;
+                case LinePattern.Dash: return ElvaRo.RenderingDefinitions.LinePattern.Dot;
+                case LinePattern.DashDot: return ElvaRo.RenderingDefinitions.LinePattern.wsovz;
+                case LinePattern.Dot: return ElvaRo.RenderingDefinitions.LinePattern.wsovw;
+                case LinePattern.SmallDot: return ElvaRo.RenderingDefinitions.LinePattern.SmallDot;
                 }
             // This maps patterns to a different set of dash members than ToLineDash; choose the
             // one the renderer expects.
-            return LinePattern.Solid;
+            return ElvaRo.RenderingDefinitions.LinePattern.Solid;
             }
 
         internal static gtaxf ToLegendGrouping(this LegendBoxCategorization categorization)
@@ -1659,16 +1659,16 @@ namespace ElvaRo.WinForms.Charting
             return gtaxf.yhsbp;
             }
 
-        internal static BorderType ToBorderKind(this BorderType border)
+        internal static ElvaRo.RenderingDefinitions.BorderType ToBorderKind(this BorderType border)
             {
             switch(border)
                 {
-                case BorderType.None: return BorderType.bvpmd;
-                case BorderType.Inner: return BorderType.Inner;
-                case BorderType.Outer: return BorderType.Outer;
+                case BorderType.None: return ElvaRo.RenderingDefinitions.BorderType.None;
+                case BorderType.Inner: return ElvaRo.RenderingDefinitions.BorderType.Inner;
+                case BorderType.Outer: return ElvaRo.RenderingDefinitions.BorderType.Outer;
                 }
-            // Unlisted border types map to bvpmd, the same as None.
-            return BorderType.bvpmd;
+            // Unlisted border types map to None.
+            return ElvaRo.RenderingDefinitions.BorderType.None;
             }
         }
 

@@ -25,6 +25,7 @@ namespace ElvaRo.WinForms.Charting
         /// Highlight with blinking color, and possibly thicker object.
         /// </summary>
         [Description("Highlight with blinking color, and possibly thicker object.")]
-        Blink
+        Blink,
+        Off = None
     }
 }

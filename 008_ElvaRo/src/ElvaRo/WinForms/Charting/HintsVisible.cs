@@ -19,6 +19,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Hints are visible always.
         /// </summary>
-        Always
+        Always,
+        False = Never
     }
 }

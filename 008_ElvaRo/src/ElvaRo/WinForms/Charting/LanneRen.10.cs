@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 				default(SharpDX.Vector3),
 				direction * length
 			};
-			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.None, color, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, color, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
 			this.m_rd.DrawWithDrawData(line);
 			// The line buffer is created and released on every call, so nothing is kept between
 			// frames.

@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting
                     new gtayr(legendBox, index, lmtgu, width);
             }
 
-            m_legendBoxLayoutCalculator.twwib(lmtgu, lmtct, lmtcs, index, view, legendBox, offset);
+            m_legendBoxLayoutCalculator.MeasureLegendBox(lmtgu, lmtct, lmtcs, index, view, legendBox, offset);
         }
 
         /// <summary>
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting
                     ILegendBoxItem legendItem = current.xvyos[i];
                     // Scale rendering applies only when an item asks for it and the legend's scale
                     // is visible.
-                    renderWithScale |= legendItem.RenderWithScale && legendBox.xycih().m_bVisible;
+                    renderWithScale |= legendItem.RenderWithScale && legendBox.GetLegendBoxIntensityScales().m_bVisible;
                     titleEntries.Add(new gtayc(
                         legendItem.Title.m_strTitleText,
                         RectangleRD.Empty, false));

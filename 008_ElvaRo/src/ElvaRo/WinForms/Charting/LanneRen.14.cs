@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting
     {
         void DrawPaletteTonesHorizontal(int x, int y, int labelOffsetY, ILegendBoxItem item, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, List<gtayc> textRects, List<BatchTextDrawItem> textLabels, bool useOverlayRenderer)
         {
-            ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.xycih();
+            ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.GetLegendBoxIntensityScales();
             ColorRD clrToneColor = item.ToneColor;
             ValueRangePalette vrp = item.Palette;
             SurfaceFillStyle solidFillStyle = item.SurfaceFillStyle;
@@ -39,9 +39,9 @@ namespace ElvaRo.WinForms.Charting
             float dpiScale = (legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1.0f);
             float fltFrameThickness = (float)item.ContourLineWidth;
 
-            float fltToneWidth = Math.Max(0, csurf.ledml(dpiScale));
-            float fltToneHeight = csurf.ledmm(dpiScale);
-            float fltToneDepth = csurf.ledmn(dpiScale);
+            float fltToneWidth = Math.Max(0, csurf.GetScaleBorderWidth(dpiScale));
+            float fltToneHeight = csurf.Dim1Size_to_pixelSize(dpiScale);
+            float fltToneDepth = csurf.Dim2Size_to_pixelSize(dpiScale);
 
             float fltLocX = ptiInnerSurfaceOffset.X;
             float fltLocY = ptiInnerSurfaceOffset.Y;
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
             // m_listSteps. Tone layout reads only natme after this point.
             if ((vrp.m_listSortedScaledPaletteSteps == null) || (vrp.m_listSortedScaledPaletteSteps.Count != iStepCount) || (vrp.m_listSortedPaletteStepsForLegendBox == null) || (vrp.m_listSortedPaletteStepsForLegendBox.Count != iStepCount))
             {
-                vrp.sbqrn();
+                vrp.UpdateStepsActual();
             }
             List<PaletteStep> listSteps = vrp.m_listSortedPaletteStepsForLegendBox;
             int iSteps = listSteps.Count;
@@ -193,11 +193,11 @@ namespace ElvaRo.WinForms.Charting
             }
             // Labels are pushed below the bar by the same DPI-scaled amount that ledml gives for
             // the border width.
-            int iBoxHeightIncrease = Math.Max(0, csurf.ledml(dpiScale));
+            int iBoxHeightIncrease = Math.Max(0, csurf.GetScaleBorderWidth(dpiScale));
 
             // Index -1 asks for the minimum-value label. It is centred on the bar's left edge and
             // added only when m_bShowMinValueLegendLabel is set.
-            strLabel = m_legendBoxLayoutCalculator.twwij(item, vrp, -1);
+            strLabel = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, vrp, -1);
             float fltX = 0f;
             float fltY = 0f;
             if (!string.IsNullOrEmpty(strLabel))
@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // Label a-1 marks the boundary between steps a-1 and a. It is centred on the left
                 // edge of tone a.
-                strLabel = m_legendBoxLayoutCalculator.twwij(item, vrp, a - 1);
+                strLabel = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, vrp, a - 1);
                 rctTextLabel = lmtgu(strLabel, flLegendTextLabelFont);
 
                 fltX = x + fltLocX - rctTextLabel.Width / 2.0f;
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else if (a == iSteps - 1)
                 {
-                    string strLabel1 = m_legendBoxLayoutCalculator.twwij(item, vrp, iSteps - 1);
+                    string strLabel1 = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, vrp, iSteps - 1);
                     RectangleRD rctTextLabel1 = lmtgu(strLabel1, flLegendTextLabelFont);
 
                     rctTextLabel1.Location = new PointFloat((int)(fltX + fltToneHeight0 + fltFrameThickness), (int)fltY);
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
             // labels that collide with it are removed instead of this one.
             if (listSteps[iSteps - 1].m_bShowLegendLabel)
             {
-                strLabel = m_legendBoxLayoutCalculator.twwij(item, vrp, iSteps - 1);
+                strLabel = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, vrp, iSteps - 1);
                 rctTextLabel = lmtgu(strLabel, flLegendTextLabelFont);
 
                 // This rectangle starts empty; its value is filled in through the vfljj reference
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
             int cBoxSize = legendBox.nvjij;
             checkboxX = left + column * columnWidth;
             // When xycig is true, the row is indented by two spacings.
-            if (legendBox.xycig())
+            if (legendBox.LegendBoxCategorizationIsShown())
             {
                 checkboxX += spacing * 2;
             }
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 PointInt ptiInnerSurfaceOffset = legendBox.natnk.cyjlo;
                 SharedFont inkTextFont = legendBox.nvjir;
-                ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.xycih();
+                ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.GetLegendBoxIntensityScales();
 
                 // Unit lines are laid out bottom-up: the last line sits at the offset, and each
                 // earlier line sits one line height plus 2 px higher. With height 12, lines sit at

@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
             var title = series.Title;
             var titleFont = legendBox.nvjip;
             var surfaceMargin = legendBox.natnk.cyjlm;
-            var surfaceScales = legendBox.xycih();
+            var surfaceScales = legendBox.GetLegendBoxIntensityScales();
             var titleStrings = title.m_strTitleText.Split('\n');
             // The measured height is discarded; only the call itself is kept.
             _ = this.lmtgu.Invoke(titleStrings[0], titleFont).Height;
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                   ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                  (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
+                  (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                   line.natjn, true, false, true));
                 }
             }
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                           ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                          (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
+                          (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                           line.natjn, true, false, true));
                     }
                 }
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                               ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                              (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
+                              (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                         }
                         alpha++;
@@ -597,7 +597,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                              ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                             (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
+                             (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting
                         double val = 100 * alpha / Steps;
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                               ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                              (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
+                              (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                         alpha++;
                     }
@@ -648,7 +648,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                                   ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                                  (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
+                                  (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                                   line.natjn, true, false, true));
                     }
                 }
@@ -729,7 +729,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                                  ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                                 (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
+                                 (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                                  line.natjn, true, false, true));
                         }
                         alpha++;
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                              ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                             (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
+                             (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }
@@ -781,7 +781,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                               ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                              (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
+                              (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                     }
                     alpha++;
@@ -796,7 +796,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                                ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                               (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
+                               (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                                line.natjn, true, false, true));
                     }
                 }
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                           ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                          (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
+                          (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                           line.natjn, true, false, true));
                 }
             }
@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                              ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
-                             (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
+                             (ElvaRo.RenderingDefinitions.LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }

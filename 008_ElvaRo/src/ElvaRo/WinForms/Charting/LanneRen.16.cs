@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting {
 				legendBox.m_borderType, legendBox.m_fill, bDeferred);
 
 			// Update legend items.
-			legendBox.xychs(x, y, width, height);
+			legendBox.clpms(x, y, width, height);
 
 			// restore normal brush color
 			legendBox.m_fill.m_color = eclNormalBrush;
@@ -96,8 +96,8 @@ namespace ElvaRo.WinForms.Charting {
 			// needs the live rendering engine.
 			if(!legendBox.m_bAutoSize && !bDeferred)
 			{
-				legendBox.xychu(this.m_rd);
-				legendBox.xychv(this.m_rd);
+				legendBox.clpmv(this.m_rd);
+				legendBox.clpmw(this.m_rd);
 			}
 		}
 
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting {
 				ref lmtkq, ref lmtkr, ref lmtks);
 			
 			//Setup margins
-			m_rd.qodov(this.m_viewPie3D.m_iMarginLeft,
+			m_rd.SetMargins(this.m_viewPie3D.m_iMarginLeft,
 				this.m_viewPie3D.m_iMarginTop,
 				this.m_viewPie3D.m_iMarginRight,
 				this.m_viewPie3D.m_iMarginBottom);
@@ -487,7 +487,7 @@ namespace ElvaRo.WinForms.Charting {
 			
 			//Draw Legendbox as the last item
 			//to make it be always the topmost graphics.
-			this.m_legendBoxLayoutCalculator.twwik(this,
+			this.m_legendBoxLayoutCalculator.UpdatePosition(this,
 				this.m_viewPie3D.m_legendBox3DPie,
 				aLegendItemCount);
 			this.m_viewPie3D.myxmr(this.m_rd, false);
@@ -832,13 +832,13 @@ namespace ElvaRo.WinForms.Charting {
 					ref lmtkq, ref lmtkr, ref lmtks);
 			
 				//Draw Legendbox before drawing graphics to calculate its width and height.
-				this.m_legendBoxLayoutCalculator.twwik(this,
+				this.m_legendBoxLayoutCalculator.UpdatePosition(this,
 					this.m_viewPolar.m_legendBox, aLegendItemCount);
 
 				this.ibiis();
 
 				//Setup margins
-				m_rd.qodov(this.m_viewPolar.m_iMarginLeft, this.m_viewPolar.m_iMarginTop,
+				m_rd.SetMargins(this.m_viewPolar.m_iMarginLeft, this.m_viewPolar.m_iMarginTop,
 					this.m_viewPolar.m_iMarginRight, this.m_viewPolar.m_iMarginBottom);
 
 				this.UpdateRoundViewValue();

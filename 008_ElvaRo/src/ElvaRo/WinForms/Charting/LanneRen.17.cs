@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting
 					if (palColorsEnabled)
                     {
 						this.m_rd.SetPrimitiveVerticesPalettedByValue(true);
-						item.m_palette.sbqrn();
+						item.m_palette.UpdateStepsActual();
 						// The effect is created with the step count, which must equal the number
 						// of Value…Threshold and Value…Color pairs set below.
 						this.m_rd.CurrentEffectSet(m_rd.LoadEffect(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.m_listSortedScaledPaletteSteps.Count }));

@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
 			// ibitd returns recalculateStuff, which goes true when axes, series, visibility or the
 			// data cursor changed since the last frame.
 			ibitd(ref anyLogarithmic, ref recalculateStuff, previousXAxisCount, previousYAxisCount, maxYAxisCount, false, out gridLayout, out axisLayout, out bAutoAdjustMargins, out wasAutomatic);
-			m_legendBoxLayoutCalculator.twwhz(m_viewXY);
+			m_legendBoxLayoutCalculator.UpdateLegendMargins(m_viewXY);
 			// A full margin relayout runs only when something changed under auto margins, when the
 			// auto-margin mode itself toggled, or when the view flagged a change. Otherwise only
 			// the Y axis segment heights are refreshed.
@@ -81,9 +81,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// Margins are handed to the renderer only after the optional relayout, so the plot
 			// area uses the final values.
-			m_rd.qodov(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
+			m_rd.SetMargins(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 
-			m_viewXY.natrb = m_viewXY.kdayu();
+			m_viewXY.natrb = m_viewXY.GetDataArea();
 			// A zero or negative graph area means the margins consume the whole control, and
 			// nothing can be drawn.
 			if (m_viewXY.natrb.Width <= 0f || (m_viewXY.natrb.Height <= 0f))
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
 					ibiqt(false);
 				}
 				// The graph area is read again because the call above may change the layout.
-				m_viewXY.natrb = m_viewXY.kdayu();
+				m_viewXY.natrb = m_viewXY.GetDataArea();
 				// This error condition policy: 
 				// When resized, auto-margin mode has an auto resize feature. This takes precedence over
 				// error message, just render nothing. 
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
 				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
-				m_legendBoxLayoutCalculator.twwik(this, obj, maxYAxisCount);
+				m_legendBoxLayoutCalculator.UpdatePosition(this, obj, maxYAxisCount);
 				obj.tyfol(maxYAxisCount);
 			}
 			ibivm();
@@ -485,11 +485,11 @@ namespace ElvaRo.WinForms.Charting
 				// segment height is applied.
 				if (axisY.nauya == null || axisY.nauyw < 0f)
 				{
-					axisY.faoyw(true);
+					axisY.CalculateAxisGap(true);
 				}
 				axisY.navdt = false;
 				axisY.GetGraphSegmentTopAndHeight(out top, out height);
-				axisY.faoyu(height);
+				axisY.CalculateSelectedFormat(height);
 			}
 		}
 
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting
 					anyLogarithmic |= (axisY.m_scaleType == ScaleType.Logarithmic);
 					lmtlh++;
 					recalculate |= (axisY.nnmdr() || (axisY.m_bVisible && axisY.nauya == null));
-					axisY.faozr();
+					axisY.BackupPlacementParameters();
 				}
 				Dictionary<int, List<int>>.KeyCollection layerKeys = null;
 				ibiuh(yAxesLayout, axisLayout, ref layerKeys);
@@ -691,14 +691,14 @@ namespace ElvaRo.WinForms.Charting
 			{
 				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84505));
 			}
-			m_viewXY.nihrv(ibitf(), lmtgt, true);
+			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(ibitf(), lmtgt, true);
 			if (0 < m_viewXY.XAxes.Count)
 			{
 				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84598));
 			}
-			m_viewXY.nihrw(lmtgt);
+			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
 			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-			int invalidSegmentIndex = m_viewXY.nihrs();
+			int invalidSegmentIndex = m_viewXY.FindLastUnsegmentedYAxis();
 			if (invalidSegmentIndex >= 0)
 			{
 				// An invalid segment index reached here aborts the frame with an exception.
@@ -710,7 +710,7 @@ namespace ElvaRo.WinForms.Charting
 			// Y axes are sized twice. The second pass uses the height after ibitl changed the
 			// margins.
 			int graphHeight = ibitf();
-			m_viewXY.nihrv(graphHeight, lmtgt, true);
+			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(graphHeight, lmtgt, true);
 			ibiud((float)m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, m_viewXY.m_axisLayout.m_XAxisAutoPlacement, lmtkq, lmtcs - lmtks);
 			if (0 < m_viewXY.XAxes.Count)
 			{

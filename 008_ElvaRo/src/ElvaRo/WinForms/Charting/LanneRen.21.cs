@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			bool bUsesVisibilityConnect = false;
-			if (!m_viewXY.nihrj<BlockSeriesBase>(minimum, maximum, (!bSecondary) ? ((IDisposable)m_rd) : ((IDisposable)lmtlq), iType, iIndex, ChartExtensions.DigitalLineToBlockSeries(m_viewXY.m_listDigitalLineSeries), out bUsesVisibilityConnect, out _)) {
+			if (!m_viewXY.UpdateXYSeries<BlockSeriesBase>(minimum, maximum, (!bSecondary) ? ((IDisposable)m_rd) : ((IDisposable)lmtlq), iType, iIndex, ChartExtensions.DigitalLineToBlockSeries(m_viewXY.m_listDigitalLineSeries), out bUsesVisibilityConnect, out _)) {
 				return;
 			}
 			RectangleRD clippingBounds = xAxis.navbu.oqoit;
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
 					Array.Resize(ref yValues, yCount);
 					Array.Resize(ref yMargins, yCount);
 				}
-				yCoords = series.natkq.faozb(yValues, fTop, fHeight, false);
+				yCoords = series.natkq.CreateCoordinates(yValues, fTop, fHeight, false);
 				for (int k = 0; k < yCount; k += 2) {
 					float margin = yMargins[k];
 					float fLow;
@@ -707,7 +707,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtks = iBottomMargin;
 			m_viewXY.m_iMarginTop = iTopMargin;
 			m_viewXY.m_iMarginBottom = iBottomMargin;
-			bool bRecalculateClippingBounds = m_viewXY.nihru();
+			bool bRecalculateClippingBounds = m_viewXY.PreUpdateMargins();
 			ibiuf(bFlag);
 			ibiue(axisLayout, autoAdjustMargins, ref iLeftMargin, ref iRightMargin, autoAdjustVertical, false);
 			if (bHorizontalAdjusted) {

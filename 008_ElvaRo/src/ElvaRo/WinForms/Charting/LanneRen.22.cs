@@ -176,11 +176,11 @@ namespace ElvaRo.WinForms.Charting {
                 // The title's align value is read here without a null check, so this block needs
                 // m_title to be set.
                 if ((0 <= ((int)(m_title.m_enumAlign))) && (((int)(m_title.m_enumAlign)) <= 4)) {
-                    if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (topMargin < (m_legendBoxLayoutCalculator.eudcs + this.lmtle) + titleHeight)) {
-                        topMargin = (m_legendBoxLayoutCalculator.eudcs + this.lmtle) + titleHeight;
+                    if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (topMargin < (m_legendBoxLayoutCalculator.LegendMarginTop + this.lmtle) + titleHeight)) {
+                        topMargin = (m_legendBoxLayoutCalculator.LegendMarginTop + this.lmtle) + titleHeight;
                     }
-                } else if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (topMargin < (m_legendBoxLayoutCalculator.eudcs + this.lmtle))) {
-                    topMargin = m_legendBoxLayoutCalculator.eudcs + this.lmtle;
+                } else if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (topMargin < (m_legendBoxLayoutCalculator.LegendMarginTop + this.lmtle))) {
+                    topMargin = m_legendBoxLayoutCalculator.LegendMarginTop + this.lmtle;
                 }
                 // The top margin is never smaller than the room taken by the X axes above the
                 // graph.
@@ -190,11 +190,11 @@ namespace ElvaRo.WinForms.Charting {
                 marginTop = (int)topMargin;
                 bottomMargin += bottomExtent;
                 if ((7 <= ((int)(m_title.m_enumAlign))) && (((int)(m_title.m_enumAlign)) <= 11)) {
-                    if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (bottomMargin < ((m_legendBoxLayoutCalculator.eudcu + bottomExtent) + titleHeight))) {
-                        bottomMargin = (m_legendBoxLayoutCalculator.eudcu + bottomExtent) + titleHeight;
+                    if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (bottomMargin < ((m_legendBoxLayoutCalculator.LegendMarginBottom + bottomExtent) + titleHeight))) {
+                        bottomMargin = (m_legendBoxLayoutCalculator.LegendMarginBottom + bottomExtent) + titleHeight;
                     }
-                } else if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (bottomMargin < (m_legendBoxLayoutCalculator.eudcu + bottomExtent))) {
-                    bottomMargin = m_legendBoxLayoutCalculator.eudcu + bottomExtent;
+                } else if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (bottomMargin < (m_legendBoxLayoutCalculator.LegendMarginBottom + bottomExtent))) {
+                    bottomMargin = m_legendBoxLayoutCalculator.LegendMarginBottom + bottomExtent;
                 }
                 marginBottom = (int)bottomMargin;
                 float labelsTop = 0f;
@@ -251,11 +251,11 @@ namespace ElvaRo.WinForms.Charting {
                 marginBottom = m_viewXY.m_iMarginBottom + m_viewXY.m_iPaddingBottom;
                 graphTop = marginTop;
                 if (m_viewXY.m_bAutoSizeMargins && m_legendBoxLayoutCalculator != null) {
-                    if (marginTop < m_legendBoxLayoutCalculator.eudcs) {
-                        marginTop = (int)m_legendBoxLayoutCalculator.eudcs;
+                    if (marginTop < m_legendBoxLayoutCalculator.LegendMarginTop) {
+                        marginTop = (int)m_legendBoxLayoutCalculator.LegendMarginTop;
                     }
-                    if (marginBottom < m_legendBoxLayoutCalculator.eudcu) {
-                        marginBottom = (int)m_legendBoxLayoutCalculator.eudcu;
+                    if (marginBottom < m_legendBoxLayoutCalculator.LegendMarginBottom) {
+                        marginBottom = (int)m_legendBoxLayoutCalculator.LegendMarginBottom;
                     }
                 }
             }
@@ -397,13 +397,13 @@ namespace ElvaRo.WinForms.Charting {
             anchors.Add(0d); widths.Add(0d); positions.Add(0d);
             anchors.Add(1d); widths.Add(0.0); positions.Add(1d);
             if (m_viewXY.m_bAutoSizeMargins) {
-                if (marginLeft < this.m_legendBoxLayoutCalculator.eudcv) { marginLeft = (int)this.m_legendBoxLayoutCalculator.eudcv; }
-                if (marginRight < this.m_legendBoxLayoutCalculator.eudct) { marginRight = (int)this.m_legendBoxLayoutCalculator.eudct; }
+                if (marginLeft < this.m_legendBoxLayoutCalculator.LegendMarginLeft) { marginLeft = (int)this.m_legendBoxLayoutCalculator.LegendMarginLeft; }
+                if (marginRight < this.m_legendBoxLayoutCalculator.LegendMarginRight) { marginRight = (int)this.m_legendBoxLayoutCalculator.LegendMarginRight; }
             }
             this.lmtlg.Clear();
             foreach (Axes.AxisY item in this.lmtlf) {
                 double anchor = 0d;
-                float width = item.faozi(layout, this.lmtgt, out anchor);
+                float width = item.GetGapForAdjusting(layout, this.lmtgt, out anchor);
                 this.lmtlg.Add(width);
                 if (enumYAxisAutoPlacement == YAxisAutoPlacement.Off & applyMinimumWidth && width < item.navdy) {
                     // When a minimum width is forced, the anchor is flipped to the side facing the
@@ -628,8 +628,8 @@ namespace ElvaRo.WinForms.Charting {
                     }
                 }
                 if (m_viewXY.m_bAutoSizeMargins) {
-                    marginLeft = marginLeft + (int)m_legendBoxLayoutCalculator.eudcv;
-                    marginRight = marginRight + (int)m_legendBoxLayoutCalculator.eudct;
+                    marginLeft = marginLeft + (int)m_legendBoxLayoutCalculator.LegendMarginLeft;
+                    marginRight = marginRight + (int)m_legendBoxLayoutCalculator.LegendMarginRight;
                 }
                 marginLeft = marginLeft + m_viewXY.m_iPaddingLeft;
                 marginRight = marginRight + m_viewXY.m_iPaddingRight;
@@ -637,11 +637,11 @@ namespace ElvaRo.WinForms.Charting {
                 marginLeft = m_viewXY.m_margins.Left + m_viewXY.m_iPaddingLeft;
                 marginRight = m_viewXY.m_margins.Right + m_viewXY.m_iPaddingRight;
                 if (m_viewXY.m_bAutoSizeMargins) {
-                    if (marginLeft < (int)this.m_legendBoxLayoutCalculator.eudcv) {
-                        marginLeft = (int)this.m_legendBoxLayoutCalculator.eudcv;
+                    if (marginLeft < (int)this.m_legendBoxLayoutCalculator.LegendMarginLeft) {
+                        marginLeft = (int)this.m_legendBoxLayoutCalculator.LegendMarginLeft;
                     }
-                    if (marginRight < (int)this.m_legendBoxLayoutCalculator.eudct) {
-                        marginRight = (int)this.m_legendBoxLayoutCalculator.eudct;
+                    if (marginRight < (int)this.m_legendBoxLayoutCalculator.LegendMarginRight) {
+                        marginRight = (int)this.m_legendBoxLayoutCalculator.LegendMarginRight;
                     }
                 }
             }
@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Charting {
             for (int i = 0; i < lmtlh; i++) {
                 Axes.AxisY axis = lmtlf[i];
                 axis.nauyw = -1f;
-                axis.faoyw(recalculate);
+                axis.CalculateAxisGap(recalculate);
             }
         }
 
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Charting {
                 float currentGraphSegmentTop, currentGraphSegmentHeight;
                 axis.GetGraphSegmentTopAndHeight(out currentGraphSegmentTop, out currentGraphSegmentHeight);
                 int segmentInfo;
-                double valueAtSegmentBottom = axis.faoyx(currentGraphSegmentHeight, out segmentInfo, lmtgt);
+                double valueAtSegmentBottom = axis.CalculateStep(currentGraphSegmentHeight, out segmentInfo, lmtgt);
                 axis.CalculateAutolabelsFormat(valueAtSegmentBottom, ref text, ref dMaxAsNum, double.NaN);
                 axis.navdw = axis.nauzc;
                 return;

@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					lineY += spacing;
 				}
-				DrawData line = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.natjm, scaleBreak.m_lineStyle.natjn, false, false, true);
+				DrawData line = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.natjm, scaleBreak.m_lineStyle.natjn, false, false, true);
 				// Lines span the whole gap, so the clip is narrowed to the part inside the plot
 				// area. Drawing is skipped when nothing is left, but the line is released below in
 				// either case.
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting
 			// counts as zero steps.
 			if (palette.m_listSortedScaledPaletteSteps.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
 			{
-				palette.sbqrn();
+				palette.UpdateStepsActual();
 			}
 			for (int count = palette.m_listSortedScaledPaletteSteps.Count, i = 0; i < count; i++)
 			{

@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
             // A handle that fails qodoa for the current size goes through ChartExtensions.ReleaseRendererObject. If lmtds is
             // still non-negative afterwards it is reused, and a negative value makes a new one at
             // the current size.
-            if (0 <= lmtds && !m_rd.qodoa(lmtds, textureWidth, textureHeight))
+            if (0 <= lmtds && !m_rd.TextureSizeMatch(lmtds, textureWidth, textureHeight))
             {
                 ChartExtensions.ReleaseRendererObject(this, ref lmtds);
             }
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
             // A null m_listSteps counts as zero, so natmd is rebuilt when it still holds steps.
             if (palette.m_listSortedScaledPaletteSteps.Count != (palette.m_listSteps?.Count ?? 0))
             {
-                palette.sbqrn();
+                palette.UpdateStepsActual();
             }
             int count = palette.m_listSortedScaledPaletteSteps.Count;
             for (int i = 0; i < count; i++)
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting
                 int stepCount = ((series.m_palette.m_listSteps != null) ? series.m_palette.m_listSteps.Count : 0);
                 if (series.m_palette.m_listSortedScaledPaletteSteps == null || stepCount != series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
-                    series.m_palette.sbqrn();
+                    series.m_palette.UpdateStepsActual();
                 }
                 if (maxStepCount < series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
@@ -281,11 +281,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     series.ChangeParentChartNode(m_viewXY);
                 }
-                if (!m_viewXY.nihrq(series))
+                if (!m_viewXY.ContainsXAxisIndex(series))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(86372));
                 }
-                if (!m_viewXY.nihrr(series))
+                if (!m_viewXY.ContainsYAxisIndex(series))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(86186));
                 }

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting
 					// A target that still exists but fails qodoa for the current lmtct×lmtcs size
 					// is handed to ChartExtensions.ReleaseRendererObject first. The next check then creates a new target of
 					// that size.
-					if (0 <= persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex && !this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex) && !this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, this.lmtct, this.lmtcs))
+					if (0 <= persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex && !this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex) && !this.m_rd.TextureSizeMatch(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, this.lmtct, this.lmtcs))
 					{
 						ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex);
 					}
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
 						// drawing or swapping the targets.
 						if (!this.m_rd.CurrentEffectLoaded())
 						{
-							if (!this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
+							if (!this.m_rd.UseAuxSurface() && !this.m_rd.UseSaveSurface() && 0 <= layer.natpx)
 							{
 								if (this.m_iRenderEngine == 9)
 								{
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
 					this.m_rd.EndScene();
 				}
 				this.m_rd.SetRenderTarget(0, ref layer.natpx, false);
-				if (this.m_iRenderEngine == 9 && !this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
+				if (this.m_iRenderEngine == 9 && !this.m_rd.UseAuxSurface() && !this.m_rd.UseSaveSurface() && 0 <= layer.natpx)
 				{
 					ChartExtensions.ReleaseRendererObject(this, ref layer.natpx);
 				}
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						layer.natpv.ujcms(memoryStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
 						memoryStream.Position = 0L;
-						this.m_rd.qodox(target, memoryStream);
+						this.m_rd.UpdateTextureFromStream(target, memoryStream);
 					}
 				}
 				// With anti-aliasing, the decode pass renders into natps instead of the current
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting
 					if (decodeWithAntiAliasing)
 					{
 						previousTarget = this.m_rd.GetRenderTarget();
-						if (!this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, this.lmtct, this.lmtcs))
+						if (!this.m_rd.TextureSizeMatch(persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex, this.lmtct, this.lmtcs))
 						{
 							ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.m_iIntensityPixelBufferIndex);
 						}
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 									xColor = errorBarSettings.natoz.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
-							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.None, xColor.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, true));
+							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xColor.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, true));
 						}
 						if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
 						{
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								series.natjj = false;
 							}
-							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, LinePattern.Solid, 1, LineAntialias.None, yColor.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, true));
+							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, yColor.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, true));
 						}
 					}
 				}

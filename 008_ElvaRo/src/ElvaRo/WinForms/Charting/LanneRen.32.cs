@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
 
 				// This is the Y position of value 0 in this segment, passed to the bar layout as
 				// the reference.
-				float ValueWhenReferenceIs0 = y.faoza(0, SingleSegmentStart, SingleSegmentHeight);
+				float ValueWhenReferenceIs0 = y.GetValueToCoordinatesConversionResult(0, SingleSegmentStart, SingleSegmentHeight);
 
 				int Count1 = m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0;
 
@@ -91,14 +91,14 @@ namespace ElvaRo.WinForms.Charting
 
 						// Axis index checks throw before anything for this series is drawn. The
 						// nihrr check applies only to series on this X axis.
-						if (!m_viewXY.nihrq(s))
+						if (!m_viewXY.ContainsXAxisIndex(s))
 						{
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87105), false);
 						}
 
 						if (s.natkp == dxsxw)
 						{
-							if (!m_viewXY.nihrr(s))
+							if (!m_viewXY.ContainsYAxisIndex(s))
 							{
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87964), false);
 							}

@@ -192,11 +192,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 series.ChangeParentChartNode(this.m_viewXY);
             }
-            if (!this.m_viewXY.nihrq(series))
+            if (!this.m_viewXY.ContainsXAxisIndex(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "", false);
             }
-            if (!this.m_viewXY.nihrr(series))
+            if (!this.m_viewXY.ContainsYAxisIndex(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "", false);
             }
@@ -396,11 +396,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         highLowSeriesBase.ChangeParentChartNode(this.m_viewXY);
                     }
-                    if (!this.m_viewXY.nihrq(highLowSeriesBase))
+                    if (!this.m_viewXY.ContainsXAxisIndex(highLowSeriesBase))
                     {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "", false);
                     }
-                    if (!this.m_viewXY.nihrr(highLowSeriesBase))
+                    if (!this.m_viewXY.ContainsYAxisIndex(highLowSeriesBase))
                     {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "", false);
                     }

@@ -957,7 +957,7 @@ namespace ElvaRo.WinForms.Charting
             points[1].Y = 200f;
             points[2].X = 202;
             points[2].Y = 202;
-            m_rd.DrawPolyLine(points, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded);
+            m_rd.DrawPolyLine(points, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
         }
 
         void AddPointValueTipToCollection(string strText)

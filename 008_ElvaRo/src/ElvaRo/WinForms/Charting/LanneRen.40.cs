@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting
                         // This Y-axis index check runs for every visible series, including series
                         // bound to other X axes, so one bad index throws even while a different X
                         // axis is being drawn.
-                        if (!m_viewXY.nihrq(barSeries))
+                        if (!m_viewXY.ContainsXAxisIndex(barSeries))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(89371), false);
                         }
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
                         // The nihrr check only applies to series on this X axis.
                         if (barSeries.natkp == axisX)
                         {
-                            if (!m_viewXY.nihrr(barSeries))
+                            if (!m_viewXY.ContainsYAxisIndex(barSeries))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(89429), false);
                             }

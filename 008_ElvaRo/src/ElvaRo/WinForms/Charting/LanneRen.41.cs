@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
                         deya_constantLine.ChangeParentChartNode(m_viewXY);
 
                     // An invalid axis assignment is a hard error, not a skipped line.
-                    if (m_viewXY.nihrq(deya_constantLine) == false)
+                    if (m_viewXY.ContainsXAxisIndex(deya_constantLine) == false)
                         throw new ChartException(
                             this,
                             MessageType.InvalidAxisIndexForSeries, 
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Charting
                     if (deya_constantLine.natkp == dect_axisx) {
                         // The second axis check runs only for lines of this axis, so a line on
                         // another axis never raises this error here.
-                        if (m_viewXY.nihrr(deya_constantLine) == false)
+                        if (m_viewXY.ContainsYAxisIndex(deya_constantLine) == false)
                             throw new ChartException(
                                 this, 
                                 MessageType.InvalidAxisIndexForSeries, 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
                                 // The value is converted to a screen Y inside the line's own Y
                                 // segment, so stacked or segmented Y axes place it in the right
                                 // band.
-                                dexy_value = (float)MathRoutines.RoundToInt(deya_constantLine.natkq.faoza(
+                                dexy_value = (float)MathRoutines.RoundToInt(deya_constantLine.natkq.GetValueToCoordinatesConversionResult(
                                     deya_constantLine.m_dValue,
                                     deub_graphSegmentTop,
                                     dewm_graphSegmentHeight));

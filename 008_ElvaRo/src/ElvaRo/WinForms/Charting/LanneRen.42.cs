@@ -533,7 +533,7 @@ namespace ElvaRo.WinForms.Charting
                 // Graph geometry is computed once at load time, before the active view is set.
                 if (m_viewXY != null)
                 {
-                    m_viewXY.natrb = m_viewXY.kdayu();
+                    m_viewXY.natrb = m_viewXY.GetDataArea();
                     m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
                 }
 
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (m_chartType == ActiveView.ViewXY)
                 {
-                    m_viewXY.nihqk();
+                    m_viewXY.ResetAnchorsXY();
                     m_viewXY.ysdbk();
                 }
 
@@ -734,11 +734,11 @@ namespace ElvaRo.WinForms.Charting
 
 
                 //if user has handler
-                if (!_isRealTouch && m_multiTouchStarted != null)
+                if (!_isRealTouch && lmtlx != null)
                 {
                     MultiTouchEventArgs multiTouchStartedEventArgs = new MultiTouchEventArgs();
                     multiTouchStartedEventArgs.Chart = this;
-                    m_multiTouchStarted(this, multiTouchStartedEventArgs);
+                    lmtlx(this, multiTouchStartedEventArgs);
                 }
 
                 return !_isRealTouch;
@@ -756,17 +756,17 @@ namespace ElvaRo.WinForms.Charting
 
                     if (m_chartType == ActiveView.ViewXY)
                     {
-                        m_viewXY.nihqk();
+                        m_viewXY.ResetAnchorsXY();
                         m_viewXY.ysdbk();
                     }
                 }
 
                 //if user has handler
-                if (!_isRealTouch && m_multiTouchEnded != null)
+                if (!_isRealTouch && lmtlz != null)
                 {
                     MultiTouchEventArgs multiTouchStartedEventArgs = new MultiTouchEventArgs();
                     multiTouchStartedEventArgs.Chart = this;
-                    m_multiTouchEnded(this, multiTouchStartedEventArgs);
+                    lmtlz(this, multiTouchStartedEventArgs);
                 }
                 return !_isRealTouch;
             }
@@ -824,14 +824,14 @@ namespace ElvaRo.WinForms.Charting
                     globalTouchCenterYPrev = (int)(globalTouchIntPoints[0].Y + globalTouchIntPoints[1].Y) / 2;
                     if (_zoomPanEnabledAndImplemented)
                     {
-                        m_viewXY.nihps(_axesX, _axesY, true, (int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev);
+                        m_viewXY.GetPanAxes(_axesX, _axesY, true, (int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev);
                     }
                 }
                 else
                 {
                     if (_zoomPanEnabledAndImplemented)
                     {
-                        m_viewXY.nihps(_axesX, _axesY);
+                        m_viewXY.GetPanAxes(_axesX, _axesY);
                     }
                 }
 
@@ -1012,11 +1012,11 @@ namespace ElvaRo.WinForms.Charting
 
 
                     //if user has handler
-                    if (m_multiTouchDataUpdated != null)
+                    if (lmtly != null)
                     {
                         MultiTouchEventArgs multiTouchStartedEventArgs = new MultiTouchEventArgs();
                         multiTouchStartedEventArgs.Chart = this;
-                        m_multiTouchDataUpdated(this, multiTouchStartedEventArgs);
+                        lmtly(this, multiTouchStartedEventArgs);
                     }
 
 

@@ -472,9 +472,9 @@ namespace ElvaRo.WinForms.Charting
 
             // At most as many points are stored as the location array holds; extra touch points
             // are dropped rather than overflowing the array.
-            if (lmthy.Length < nbre)
+            if (globalTouchIntPoints.Length < nbre)
             {
-                nbre = lmthy.Length;
+                nbre = globalTouchIntPoints.Length;
             }
 
             for (int i = 0; i < nbre; ++i)
@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Charting
                 // 100 before conversion to client coordinates; a touch at screen X 51234 becomes
                 // screen pixel 512.
                 Point pt = PointToClient(new Point(touchPoints[i].aocrc / 100, touchPoints[i].aocrd / 100));
-                lmthy[i] = new PointFloat(pt.X, pt.Y);
+                globalTouchIntPoints[i] = new PointFloat(pt.X, pt.Y);
             }
 
             // Returns false when no point was stored, which happens when either the input or the
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting
                             double zoom = ibjcf(gestureInfo.ietsl) / (double)m_dwLastArguments;
                             if (global::ElvaRo.WinForms.Charting.ActiveView.ViewXY == m_chartType)
                             {
-                                m_viewXY.nihqo(measuringPoint, zoom, true, true, false, false);
+                                m_viewXY.Zoom(measuringPoint, zoom, true, true, false, false);
                             }
                             else if (global::ElvaRo.WinForms.Charting.ActiveView.View3D == m_chartType)
                             {

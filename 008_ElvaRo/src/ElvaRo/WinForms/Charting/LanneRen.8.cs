@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting
                 if (!axisY.m_bReversed)
                 {
                     float bottom = stackEdge;
-                    top = (float)MathRoutines.RoundToInt(axisY.faoza(scaledSum, rangeStart, rangeEnd) + 0.5f);
+                    top = (float)MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(scaledSum, rangeStart, rangeEnd) + 0.5f);
                     height = (float)MathRoutines.RoundToInt(bottom - top + 1);
 
                     if (!(0 <= bottom && (0 <= top && bottom <= this.lmtcs)))
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     top = stackEdge;
-                    float bottom = (float)MathRoutines.RoundToInt(axisY.faoza(scaledSum, rangeStart, rangeEnd));
+                    float bottom = (float)MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(scaledSum, rangeStart, rangeEnd));
                     height = bottom - top;
                     if (!(0 <= top && bottom <= this.lmtcs))
                     {
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting
                     negativeSum += value;
 
                     float top, height;
-                    float sumY = axisY.faoza(negativeSum, rangeStart, rangeEnd);
+                    float sumY = axisY.GetValueToCoordinatesConversionResult(negativeSum, rangeStart, rangeEnd);
                     if (!axisY.m_bReversed)
                     {
                         top = negativeEdge;
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     positiveSum += value;
                     float top, height;
-                    float sumY = axisY.faoza(positiveSum, rangeStart, rangeEnd);
+                    float sumY = axisY.GetValueToCoordinatesConversionResult(positiveSum, rangeStart, rangeEnd);
                     if (!axisY.m_bReversed)
                     {
                         top = sumY - 0.5f;
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         top = positiveEdge;
-                        height = (float)MathRoutines.RoundToInt(axisY.faoza(positiveSum, rangeStart, rangeEnd) - top + 1);
+                        height = (float)MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(positiveSum, rangeStart, rangeEnd) - top + 1);
                         float bottom = top + height;
 
                         if (!(0 <= top && bottom <= this.lmtcs))
@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (this.m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
             {
-                minimumY = axisY.faoza(axisY.m_dMinimum, rangeStart, rangeEnd);
+                minimumY = axisY.GetValueToCoordinatesConversionResult(axisY.m_dMinimum, rangeStart, rangeEnd);
             }
             for (int i = 0; i < barCount; i++)
             {
@@ -611,7 +611,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    baseY = axisY.faoza(group.Series[i].m_dBaseLevel, rangeStart, rangeEnd);
+                    baseY = axisY.GetValueToCoordinatesConversionResult(group.Series[i].m_dBaseLevel, rangeStart, rangeEnd);
                 }
                 // Both Y positions go through npnzx with -50 and lmtcs + 50, which is 50 pixels
                 // past the vertical limit on each side.
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
                 // Here the bar end is Value plus the series base level, while the stacking methods
                 // subtract it. This sum is also the value that gets recorded.
                 double value = group.Values[i].Value + group.Series[i].m_dBaseLevel;
-                float valueY = axisY.faoza(value, rangeStart, rangeEnd);
+                float valueY = axisY.GetValueToCoordinatesConversionResult(value, rangeStart, rangeEnd);
                 valueY = MathRoutines.npnzx(valueY, -50, this.lmtcs + 50);
                 if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                 {

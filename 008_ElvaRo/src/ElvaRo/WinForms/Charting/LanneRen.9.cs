@@ -837,21 +837,21 @@ namespace ElvaRo.WinForms.Charting
 				if (lmtib)
 				{
 					lmtib = false;
-					lmthi = lmthk;
-					lmthj = lmthl;
-                    m_viewXY.nihps(xAxes, yAxes, true, (int)lmthi, (int)lmthj);
+					globalTouchCenterXPrev = globalTouchCenterXNew;
+					globalTouchCenterYPrev = globalTouchCenterYNew;
+                    m_viewXY.GetPanAxes(xAxes, yAxes, true, (int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev);
                     lmthn.X = 0f;
                     lmthn.Y = 0f;
 				}
 				else
 				{
-                    m_viewXY.nihps(xAxes, yAxes);
+                    m_viewXY.GetPanAxes(xAxes, yAxes);
                 }
 
 				if (deltaX != 0f || deltaY != 0f)
 				{
                     // Deltas are truncated to whole pixels, so a move of 0.6 pixel pans by zero.
-                    m_viewXY.nihpr((int)lmthi, (int)lmthj, (int)deltaX, (int)deltaY, false, xAxes, yAxes);
+                    m_viewXY.PanTouch((int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev, (int)deltaX, (int)deltaY, false, xAxes, yAxes);
                 }
 			}
 		}
@@ -909,7 +909,7 @@ namespace ElvaRo.WinForms.Charting
             // delta is applied.
             if (lmtid)
             {
-                view.ixkxu(lmthk, lmthl);
+                view.ixkxu(globalTouchCenterXNew, globalTouchCenterYNew);
                 lmtid = false;
             }
 
@@ -923,30 +923,30 @@ namespace ElvaRo.WinForms.Charting
                 // Before a pinch counts as active, the two fingers must move in opposite
                 // directions on both X and Y. Example: one finger moving right and down while the
                 // other moves left and up starts zooming.
-                int num = Math.Sign(lmthy[0].X - lmthz[0].X);
-                int num2 = Math.Sign(lmthy[1].X - lmthz[1].X);
-                int num3 = Math.Sign(lmthy[0].Y - lmthz[0].Y);
-                int num4 = Math.Sign(lmthy[1].Y - lmthz[1].Y);
+                int num = Math.Sign(globalTouchIntPoints[0].X - globalTouchIntPoints_NEW[0].X);
+                int num2 = Math.Sign(globalTouchIntPoints[1].X - globalTouchIntPoints_NEW[1].X);
+                int num3 = Math.Sign(globalTouchIntPoints[0].Y - globalTouchIntPoints_NEW[0].Y);
+                int num4 = Math.Sign(globalTouchIntPoints[1].Y - globalTouchIntPoints_NEW[1].Y);
                 if (num != num2 && num3 != num4)
                 {
-                    m_viewXY.nihqf(lmthy[0], lmthy[1], scale);
+                    m_viewXY.MultiTouchZoomXY(globalTouchIntPoints[0], globalTouchIntPoints[1], scale);
                     zoomed = m_viewXY.natqw;
                 }
             }
             else
             {
-                m_viewXY.nihqf(lmthy[0], lmthy[1], scale);
+                m_viewXY.MultiTouchZoomXY(globalTouchIntPoints[0], globalTouchIntPoints[1], scale);
                 zoomed = m_viewXY.natqw;
             }
 
             // The current touch points become the reference for the next direction test, even when
             // no zoom happened.
-            lmthz[0] = lmthy[0];
-            lmthz[1] = lmthy[1];
+            globalTouchIntPoints_NEW[0] = globalTouchIntPoints[0];
+            globalTouchIntPoints_NEW[1] = globalTouchIntPoints[1];
             // This can only clear pinchActive, never set it. It is cleared while natqg or natqf is
             // non-null.
             pinchActive = pinchActive & (m_viewXY.natqg == null && m_viewXY.natqf == null);
-            m_viewXY.nihoy();
+            m_viewXY.SetMinMaxForPan();
         }
 
 		/// <summary>

@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting
 			// as 0.
 			if (palette.m_listSortedScaledPaletteSteps.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
 			{
-				palette.sbqrn();
+				palette.UpdateStepsActual();
 			}
 			int count = palette.m_listSortedScaledPaletteSteps.Count;
             

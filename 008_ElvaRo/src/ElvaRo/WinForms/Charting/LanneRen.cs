@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting
 			// This flag is set only while _LanneRen runs and is cleared once it returns, so code
 			// reached during construction can tell it is running inside initialization.
 			lmtfu = true;
-			_LanneRen(renderingSettings);
+			ibifn(renderingSettings);
 			lmtfu = false;
 		}
 

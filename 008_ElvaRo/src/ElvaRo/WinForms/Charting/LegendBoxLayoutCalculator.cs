@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			bool hasScaleItems = false;
-			LegendBoxSurfaces surfaces = legendBox.xycih();
+			LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
 			bool surfacesVisible = surfaces != null && surfaces.m_bVisible;
 			List<ILegendBoxItem> scaleItems = new List<ILegendBoxItem>();
 			float itemWidth = 0f;
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting
 				SharedFont labelFont = legendBox.nvjiq;
 				// The border is counted twice, once for each side of the scale bar. Negative
 				// values are clamped to 0.
-				int borderSize = Math.Max(0, surfaces.ledml(dpiFactor) * 2);
+				int borderSize = Math.Max(0, surfaces.GetScaleBorderWidth(dpiFactor) * 2);
 				bool hasLabels = false;
 				foreach (ILegendBoxItem item in scaleItems)
 				{
@@ -611,7 +611,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		private void MeasureScaleItem(LegendBoxBase legendBox, int gap, SharedFont titleFont, SharedFont unitsFont, SharedFont labelFont, int borderSize, ILegendBoxItem item, LightningChart.dgjsu measureText, ref float titleWidth, ref float titleHeight, ref float unitsWidth, ref float unitsHeight, ref float firstLabelWidth, ref float labelHeight, ref float lastLabelWidth, ref float itemWidth, ref float itemHeight)
 		{
-			LegendBoxSurfaces surfaces = legendBox.xycih();
+			LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
 			BorderedFilledTitle title = item.Title;
 			string unitsText = item.UnitsText;
 			// The title is also passed through the chart's own lmtgt delegate before this
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting
 				// longer match m_listSteps, before labels are read from natme.
 				if (palette.m_listSortedScaledPaletteSteps == null || palette.m_listSortedScaledPaletteSteps.Count != stepCount || palette.m_listSortedPaletteStepsForLegendBox == null || palette.m_listSortedPaletteStepsForLegendBox.Count != stepCount)
 				{
-					palette.sbqrn();
+					palette.UpdateStepsActual();
 				}
 				if (HasPaletteLabels(palette))
 				{
@@ -714,7 +714,7 @@ namespace ElvaRo.WinForms.Charting
 			if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 			{
 				float textHeight = Math.Max(labelHeight, unitsHeight);
-				float scaleAreaHeight = surfaces.ledmn(dpiFactor) + borderSize + gap + textHeight;
+				float scaleAreaHeight = surfaces.Dim2Size_to_pixelSize(dpiFactor) + borderSize + gap + textHeight;
 				if (surfaces.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
 				{
 					height = titleHeight + gap + scaleAreaHeight;
@@ -731,13 +731,13 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// In a vertical layout, half of a label sticks out past each end of the bar.
 					// The margin is therefore the larger of half the label height and the border.
-					float margin = Math.Max(hasLabels ? labelHeight / 2f : 0f, (float)surfaces.ledml(dpiFactor));
-					height = titleHeight + gap + margin + surfaces.ledmm(dpiFactor) + margin;
+					float margin = Math.Max(hasLabels ? labelHeight / 2f : 0f, (float)surfaces.GetScaleBorderWidth(dpiFactor));
+					height = titleHeight + gap + margin + surfaces.Dim1Size_to_pixelSize(dpiFactor) + margin;
 				}
 				else
 				{
 					float margin = Math.Max((float)borderSize, hasLabels ? labelHeight : 0f);
-					height = Math.Max(surfaces.ledmm(dpiFactor) + margin / 2f, titleHeight) + margin / 2f;
+					height = Math.Max(surfaces.Dim1Size_to_pixelSize(dpiFactor) + margin / 2f, titleHeight) + margin / 2f;
 				}
 				height += unitsHeight;
 			}
@@ -762,13 +762,13 @@ namespace ElvaRo.WinForms.Charting
 		internal void CalculateScalePositions(LegendBoxBase legendBox, float titleWidth, float titleHeight, float unitsWidth, float unitsHeight, float firstLabelWidth, float labelHeight, float lastLabelWidth, float itemWidth, float itemHeight, bool hasLabels, int gap, int borderSize, ref PointInt titlePosition, ref PointInt scalePosition, ref PointInt labelsPosition)
 		{
 			LegendBoxLayout layout = legendBox.m_layout;
-			LegendBoxSurfaces surfaces = legendBox.xycih();
+			LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
 			float halfLabelHeight = labelHeight / 2f;
 			int scaleHeight = 0;
 			int scaleWidth = 0;
 			int checkboxSize = legendBox.nvjij;
 			int halfBorder = borderSize / 2;
-			bool indent = legendBox.xycig();
+			bool indent = legendBox.LegendBoxCategorizationIsShown();
 
 			// Everything starts at gap / 2 - 1, for example 1 with a gap of 4, and then moves
 			// right or down from there.
@@ -785,8 +785,8 @@ namespace ElvaRo.WinForms.Charting
 			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
 			if (layout == LegendBoxLayout.Horizontal || layout == LegendBoxLayout.HorizontalRowSpan)
 			{
-				scaleHeight = surfaces.ledmn(dpiFactor);
-				scaleWidth = surfaces.ledmm(dpiFactor);
+				scaleHeight = surfaces.Dim2Size_to_pixelSize(dpiFactor);
+				scaleWidth = surfaces.Dim1Size_to_pixelSize(dpiFactor);
 				if (surfaces.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
 				{
 					scalePosition.X = (int)(titlePosition.X + Math.Max(firstLabelWidth / 2f, (float)halfBorder));
@@ -810,8 +810,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				scaleHeight = surfaces.ledmm(dpiFactor);
-				scaleWidth = surfaces.ledmn(dpiFactor);
+				scaleHeight = surfaces.Dim1Size_to_pixelSize(dpiFactor);
+				scaleWidth = surfaces.Dim2Size_to_pixelSize(dpiFactor);
 				int labelMargin = (int)Math.Max((float)halfBorder, hasLabels ? halfLabelHeight : 0f);
 				if (surfaces.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
 				{
@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting
 				// Boxes on the top edge move down by the chart title's height when the title is
 				// aligned to the top (align values 0 to 4). Bottom boxes do the same for align
 				// values 7 to 11, but only while the margins are auto-sized.
-				if (legendBox.xycie() && 0 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 4)
+				if (legendBox.IsPositionUpperSideOfView() && 0 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 4)
 				{
 					if (0f < title.natzw.Height)
 					{
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Charting
 						titleOffset = (int)title.m_rectDraw.Height;
 					}
 				}
-				else if (legendBox.xycif() && 7 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 11)
+				else if (legendBox.IsPositionBottomSideOfView() && 7 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 11)
 				{
 					if (0f < title.natzw.Height)
 					{
@@ -1100,14 +1100,14 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		private void MeasureScaleItemWidth(LegendBoxBase legendBox, int gap, LightningChart.dgjsu measureText, ref float itemWidth, ILegendBoxItem item, ref RectangleRD titleBounds)
 		{
-			LegendBoxSurfaces surfaces = legendBox.xycih();
+			LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
 			ValueRangePalette palette = item.Palette;
 			SharedFont labelFont = legendBox.nvjiq;
 			SharedFont unitsFont = legendBox.nvjir;
 			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
 			bool horizontal = legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan;
-			int border = Math.Max(0, surfaces.ledml(dpiFactor));
-			int scaleLength = horizontal ? surfaces.ledmm(dpiFactor) : surfaces.ledmn(dpiFactor);
+			int border = Math.Max(0, surfaces.GetScaleBorderWidth(dpiFactor));
+			int scaleLength = horizontal ? surfaces.Dim1Size_to_pixelSize(dpiFactor) : surfaces.Dim2Size_to_pixelSize(dpiFactor);
 			int scaleWithBorder = scaleLength + border * 2;
 			float firstLabelWidth = 0f;
 			float lastLabelWidth = 0f;
@@ -1272,7 +1272,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		internal string GetPaletteLabelText(ILegendBoxItem item, ValueRangePalette palette, int stepIndex)
 		{
-			string text = palette.sbqrj(stepIndex < 0 ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue);
+			string text = palette.GetFormattedStepValueText(stepIndex < 0 ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue);
 			if (!string.IsNullOrEmpty(text))
 			{
 				return text;

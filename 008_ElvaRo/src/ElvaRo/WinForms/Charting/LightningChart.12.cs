@@ -552,7 +552,7 @@ namespace ElvaRo.WinForms.Charting
                             lstRectsLabelsProcessed_angles.Add(dAngle);
 
                             //draw outline
-                            map.nauqm.AddRange(lmtjz[t0].pchmz(task));
+                            map.nauqm.AddRange(lmtjz[t0].CreateShadowStackItems(task));
 
                             labelsCount2++;
                         }
@@ -579,7 +579,7 @@ namespace ElvaRo.WinForms.Charting
                 for (int t0 = 0; t0 < a; t0++)
                 {
                     ElvaRo.RenderingDefinitions.BatchTextDrawItem task = lmtjw[t0];
-                    labelTasks2.AddRange(lmtjz[t0].pchmz(task));
+                    labelTasks2.AddRange(lmtjz[t0].CreateShadowStackItems(task));
                 }
                 if (0 < labelTasks2.Count)
                 {

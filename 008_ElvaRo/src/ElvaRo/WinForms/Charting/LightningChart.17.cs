@@ -490,8 +490,8 @@ namespace ElvaRo.WinForms.Charting
                                         // bitmap.
                                         highlightStyleHigh.natkz = false;
                                         highlightStyleHigh.natlb = pstyleHigh.natlb;
-                                        highlightStyleHigh.natkx = pstyleHigh.natkx;
-                                        highlightStyleHigh.natky = pstyleHigh.natky;
+                                        highlightStyleHigh.m_iBitmapImageWidth = pstyleHigh.m_iBitmapImageWidth;
+                                        highlightStyleHigh.m_iBitmapImageHeight = pstyleHigh.m_iBitmapImageHeight;
                                         highlightStyleHigh.m_iTextureResourceImage = ((PointShapeStyle)pstyleHigh).m_iTextureResourceImage;
                                         highlightStyleHigh.m_colorBitmapImageTint = pstyleHigh.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
                                     }
@@ -519,8 +519,8 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         highlightStyleLow.natkz = false;
                                         highlightStyleLow.natlb = pstyleLow.natlb;
-                                        highlightStyleLow.natkx = pstyleLow.natkx;
-                                        highlightStyleLow.natky = pstyleLow.natky;
+                                        highlightStyleLow.m_iBitmapImageWidth = pstyleLow.m_iBitmapImageWidth;
+                                        highlightStyleLow.m_iBitmapImageHeight = pstyleLow.m_iBitmapImageHeight;
                                         highlightStyleLow.m_iTextureResourceImage = ((PointShapeStyle)pstyleLow).m_iTextureResourceImage;
                                         highlightStyleLow.m_colorBitmapImageTint = pstyleLow.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
                                     }
@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting
                 bool boQueuedClear = false;
                 if (layer.m_bClearPending)
                 {
-                    m_rd.Clear(layer.natpw, 0f, 0);
+                    m_rd.Clear(layer.m_sClearColor, 0f, 0);
                     layer.m_bClearPending = false;
                     boQueuedClear = true;
                 }
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (!boQueuedClear)
                     {
-                        m_rd.Clear(layer.natpw, 0f, 0);
+                        m_rd.Clear(layer.m_sClearColor, 0f, 0);
                     }
                     // Despite the names, these hold the layer's full width and height, so the copy
                     // covers the whole target. When lmtgo is 9 the far corner is one pixel less,
@@ -767,7 +767,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (!boQueuedClear)
                         {
-                            m_rd.Clear(layer.natpw, 0f, 0);
+                            m_rd.Clear(layer.m_sClearColor, 0f, 0);
                         }
                         m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                         int iBorderOffset = layer.m_iWidth;
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_rd.StartDrawingFrame(false);
             }
-            m_rd.Clear(layer.natpw, 0f, 0);
+            m_rd.Clear(layer.m_sClearColor, 0f, 0);
         }
     }
 }

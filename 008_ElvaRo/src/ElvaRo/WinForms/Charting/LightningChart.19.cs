@@ -173,13 +173,13 @@ namespace ElvaRo.WinForms.Charting
 					//eventmarkers
 					if (renderPass == 0)
 					{
-						item.nautr = (int)item.nauto.X;
-						item.nauts = (int)item.nauto.Y;
+						item.m_iDragOffsetX = (int)item.m_valueRect.X;
+						item.m_iDragOffsetY = (int)item.m_valueRect.Y;
 					}
 					else
 					{
-						item.nautr = (int)item.nautp.X;
-						item.nauts = (int)item.nautp.Y;
+						item.m_iDragOffsetX = (int)item.m_amplitudeRect.X;
+						item.m_iDragOffsetY = (int)item.m_amplitudeRect.Y;
 					}
 				}
 			}
@@ -343,13 +343,13 @@ namespace ElvaRo.WinForms.Charting
 						//eventmarkers
 						if (renderPass == 0)
 						{
-							markerRender.nautr = (int)markerRender.nauto.X;
-							markerRender.nauts = (int)markerRender.nauto.Y;
+							markerRender.m_iDragOffsetX = (int)markerRender.m_valueRect.X;
+							markerRender.m_iDragOffsetY = (int)markerRender.m_valueRect.Y;
 						}
 						else
 						{
-							markerRender.nautr = (int)markerRender.nautp.X;
-							markerRender.nauts = (int)markerRender.nautp.Y;
+							markerRender.m_iDragOffsetX = (int)markerRender.m_amplitudeRect.X;
+							markerRender.m_iDragOffsetY = (int)markerRender.m_amplitudeRect.Y;
 						}
 					}
 				}
@@ -440,12 +440,12 @@ namespace ElvaRo.WinForms.Charting
 					style.m_colorBorder = style.m_colorBorder.ivhfx(highlightColor, 50);
 					style.ifikz = style.ifikz.ivhfx(highlightColor, 50);
 					global::PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, (global::Shape)shape, marker.srxsa);
-					m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
-					marker.nautu = pixelX;
-					marker.nautv = pixelY;
+					m_rd.UpdatePointShapeDrawData(ref marker.m_drawPoints, pixelX, pixelY, shapeData);
+					marker.m_iSymbolX = pixelX;
+					marker.m_iSymbolY = pixelY;
 					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
 						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.m_axisY, pixelX);
-					if (marker.natpf != null)
+					if (marker.m_drawPoints != null)
 					{
 						if (shape == Shape.Bitmap)
 						{
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.DrawWithDrawData(marker.natpf);
+						m_rd.DrawWithDrawData(marker.m_drawPoints);
 					}
 					// Restore the five colors and rebuild natpf with them, so that the cached
 					// shape does not keep the highlight blend into later frames where the marker
@@ -468,44 +468,44 @@ namespace ElvaRo.WinForms.Charting
 					shapeData.wrnwz = savedColor3.ToArgb();
 					shapeData.wrnxd = savedColor4.ToArgb();
 					shapeData.wrnxf = savedColor5.ToArgb();
-					m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
+					m_rd.UpdatePointShapeDrawData(ref marker.m_drawPoints, pixelX, pixelY, shapeData);
 				}
 				else
 				{
 					// Vertices are rebuilt only when nothing is cached, when the cache is flagged
 					// by wscaf, or when the marker moved to another pixel.
-					if (marker.natpf == null || marker.natpf.VertexDataDirty || marker.nautu != pixelX || marker.nautv != pixelY)
+					if (marker.m_drawPoints == null || marker.m_drawPoints.VertexDataDirty || marker.m_iSymbolX != pixelX || marker.m_iSymbolY != pixelY)
 					{
 						// update the vertices for the shape
 						global::PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, (global::Shape)shape, marker.srxsa);
 						// Reuse the previous anchor only when the shape data matches the cached
 						// nautt and the old position lies within ±10,000,000 pixels. Otherwise the
 						// shape is anchored at the new pixel.
-						if (shapeData.ylmtl(marker.nautt) && marker.natpf != null && marker.nautv > -10000000 && marker.nautv < 10000000 && marker.nautu > -10000000 && marker.nautu < 10000000)
+						if (shapeData.Equals(marker.m_symbolDrawData) && marker.m_drawPoints != null && marker.m_iSymbolY > -10000000 && marker.m_iSymbolY < 10000000 && marker.m_iSymbolX > -10000000 && marker.m_iSymbolX < 10000000)
 						{
 							shapeData.wrnxp = true;
-							shapeData.wrnxh.X = marker.nautu;
-							shapeData.wrnxh.Y = marker.nautv;
+							shapeData.position2D.X = marker.m_iSymbolX;
+							shapeData.position2D.Y = marker.m_iSymbolY;
 						}
 						else
 						{
-							shapeData.wrnxh.X = pixelX;
-							shapeData.wrnxh.Y = pixelY;
+							shapeData.position2D.X = pixelX;
+							shapeData.position2D.Y = pixelY;
 						}
 
-						m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
-						marker.nautu = pixelX;
-						marker.nautv = pixelY;
-						marker.nautt = shapeData;
-						marker.nautt.wrnxh.X = pixelX;
-						marker.nautt.wrnxh.Y = pixelY;
+						m_rd.UpdatePointShapeDrawData(ref marker.m_drawPoints, pixelX, pixelY, shapeData);
+						marker.m_iSymbolX = pixelX;
+						marker.m_iSymbolY = pixelY;
+						marker.m_symbolDrawData = shapeData;
+						marker.m_symbolDrawData.position2D.X = pixelX;
+						marker.m_symbolDrawData.position2D.Y = pixelY;
 					}
 
 					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
 						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.m_axisY, pixelX);
 
 					// render the shape
-					if (marker.natpf != null)
+					if (marker.m_drawPoints != null)
 					{
 						if (shape == Shape.Bitmap)
 						{
@@ -513,7 +513,7 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.DrawWithDrawData(marker.natpf);
+						m_rd.DrawWithDrawData(marker.m_drawPoints);
 						if (shape == Shape.Bitmap)
 						{
 							m_rd.SetTexture(0, -1);
@@ -549,7 +549,7 @@ namespace ElvaRo.WinForms.Charting
 			// are the fields read back into nautr/nauts after the call.
 			if (renderPass == 1)
 			{
-				marker.nautp = bounds;
+				marker.m_amplitudeRect = bounds;
 			}
 			else
 			{
@@ -563,11 +563,11 @@ namespace ElvaRo.WinForms.Charting
 				if (segment != null & clipInsideXRange == true)
 				{
 					if (bounds.IntersectsWith(segment.oqoit))
-						marker.nauto = bounds;
+						marker.m_valueRect = bounds;
 				}
 				else
 				{
-					marker.nauto = bounds;
+					marker.m_valueRect = bounds;
 				}
 			}
 

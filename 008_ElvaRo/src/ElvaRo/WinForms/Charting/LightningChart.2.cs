@@ -580,8 +580,8 @@ namespace ElvaRo.WinForms.Charting
 
             if (disposing)
             {
-                MouseEnter -= LightningChart_MouseEnter;
-                MouseLeave -= LightningChart_MouseLeave;
+                MouseEnter -= ibijv;
+                MouseLeave -= ibijt;
                 // The old parent is laid out again when it differs from the stored keeper, so it
                 // closes the gap left by the chart.
                 if (this.Parent != m_parentKeeper)

@@ -186,22 +186,22 @@ namespace ElvaRo.WinForms.Charting
 			// The step values and their format strings are kept on the mini scale. They are worked
 			// out again only while either format string is empty, so both must be cleared to force
 			// a new calculation.
-			if (string.IsNullOrEmpty(axis.m_miniScale.natpn) || string.IsNullOrEmpty(axis.m_miniScale.natpo))
+			if (string.IsNullOrEmpty(axis.m_miniScale.m_strOldViewportX) || string.IsNullOrEmpty(axis.m_miniScale.m_strOldViewportY))
 			{
-				axis.m_miniScale.natpj = this.m_viewXY.ValueCoordTransformationByLength(xAxis, (int)axis.m_miniScale.m_preferredSize.m_dWidth / 2, 0, -1, -1.0);
-				axis.m_miniScale.natpk = this.m_viewXY.ValueCoordTransformationByLength(axis, 0, (int)axis.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1.0);
+				axis.m_miniScale.m_dOldMinX = this.m_viewXY.ValueCoordTransformationByLength(xAxis, (int)axis.m_miniScale.m_preferredSize.m_dWidth / 2, 0, -1, -1.0);
+				axis.m_miniScale.m_dOldMaxX = this.m_viewXY.ValueCoordTransformationByLength(axis, 0, (int)axis.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1.0);
 				// Only the size of the Y span is used, so a negative result is flipped.
-				if (axis.m_miniScale.natpk < 0.0)
+				if (axis.m_miniScale.m_dOldMaxX < 0.0)
 				{
-					axis.m_miniScale.natpk = -axis.m_miniScale.natpk;
+					axis.m_miniScale.m_dOldMaxX = -axis.m_miniScale.m_dOldMaxX;
 				}
-				axis.m_miniScale.natpl = AxisBase.CalculateUserFriendlyScaleRange(axis.m_miniScale.natpj, out axis.m_miniScale.natpn, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags)3);
-				axis.m_miniScale.natpm = AxisBase.CalculateUserFriendlyScaleRange(axis.m_miniScale.natpk, out axis.m_miniScale.natpo, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags)3);
+				axis.m_miniScale.m_dOldMinY = AxisBase.CalculateUserFriendlyScaleRange(axis.m_miniScale.m_dOldMinX, out axis.m_miniScale.m_strOldViewportX, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags)3);
+				axis.m_miniScale.m_dOldMaxY = AxisBase.CalculateUserFriendlyScaleRange(axis.m_miniScale.m_dOldMaxX, out axis.m_miniScale.m_strOldViewportY, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags)3);
 			}
 			// Pixel lengths are the distance between the positions of the step value and of 0.
 			// They are made positive so that reversed axes still give a positive size.
-			int scaleWidth = (int)(xAxis.xqrne(axis.m_miniScale.natpl, false, null) - xAxis.xqrne(0.0, false, null));
-			int scaleHeight = (int)(axis.faozf(axis.m_miniScale.natpm) - axis.faozf(0.0));
+			int scaleWidth = (int)(xAxis.xqrne(axis.m_miniScale.m_dOldMinY, false, null) - xAxis.xqrne(0.0, false, null));
+			int scaleHeight = (int)(axis.faozf(axis.m_miniScale.m_dOldMaxY) - axis.faozf(0.0));
 			if (scaleWidth < 0)
 			{
 				scaleWidth = -scaleWidth;
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			int x = 0;
 			float y = 0f;
-			if (ChartTools.IsNaN(axis.m_miniScale.natpp))
+			if (ChartTools.IsNaN(axis.m_miniScale.m_dOldCenterPixelCoordX))
 			{
 				if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
@@ -238,15 +238,15 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					x = (int)xAxis.xqrne(axis.m_miniScale.natpp, false, null);
+					x = (int)xAxis.xqrne(axis.m_miniScale.m_dOldCenterPixelCoordX, false, null);
 				}
 				x += offsetX;
 			}
 			else
 			{
-				x = (int)xAxis.xqrne(axis.m_miniScale.natpp, false, null);
+				x = (int)xAxis.xqrne(axis.m_miniScale.m_dOldCenterPixelCoordX, false, null);
 			}
-			if (ChartTools.IsNaN(axis.m_miniScale.natpq))
+			if (ChartTools.IsNaN(axis.m_miniScale.m_dOldCenterPixelCoordY))
 			{
 				if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
@@ -272,14 +272,14 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					y = axis.faozf(axis.m_miniScale.natpq);
+					y = axis.faozf(axis.m_miniScale.m_dOldCenterPixelCoordY);
 				}
 				x += offsetX;
 				y += (float)offsetY;
 			}
 			else
 			{
-				y = axis.faozf(axis.m_miniScale.natpq);
+				y = axis.faozf(axis.m_miniScale.m_dOldCenterPixelCoordY);
 			}
 			// With a thickness of 4, tickSpan is 8. Ticks are centred on the bar at x - 4 + 2.
 			int lineWidth = 1;
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
 					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x - tickSpan / 2 + axis.m_miniScale.m_iThickness / 2), y + (float)scaleHeight - (float)lineWidth, (float)endTickWidth, (float)lineWidth), axis.m_miniScale.m_c);
 					if (axis.m_miniScale.m_labelY.m_bVisible)
 					{
-						string text = axis.m_miniScale.natpm.ToString(axis.m_miniScale.natpo) + " " + axis.m_units.m_strTitleText;
+						string text = axis.m_miniScale.m_dOldMaxY.ToString(axis.m_miniScale.m_strOldViewportY) + " " + axis.m_units.m_strTitleText;
 						Alignment verticalAlignment = Alignment.Center;
 						Alignment horizontalAlignment = Alignment.Near;
 						int labelX = x - axis.m_miniScale.m_labelY.m_iDistance;
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
 					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + scaleWidth - lineWidth), barY - (float)(tickSpan / 2) + (float)(axis.m_miniScale.m_iThickness / 2), (float)lineWidth, (float)tickSpan), axis.m_miniScale.m_c);
 					if (axis.m_miniScale.m_labelX.m_bVisible)
 					{
-						string text = axis.m_miniScale.natpl.ToString(axis.m_miniScale.natpn) + " " + xAxis.m_units.m_strTitleText;
+						string text = axis.m_miniScale.m_dOldMinY.ToString(axis.m_miniScale.m_strOldViewportX) + " " + xAxis.m_units.m_strTitleText;
 						Alignment verticalAlignment = axis.m_miniScale.m_labelX.m_enumAlign;
 						Alignment horizontalAlignment = Alignment.Center;
 						int labelX = x + scaleWidth / 2;

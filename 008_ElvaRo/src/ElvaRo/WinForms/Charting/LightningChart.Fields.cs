@@ -124,7 +124,16 @@ namespace ElvaRo.WinForms.Charting
 		internal double lmtjs;
 		internal double lmtjt;
 		internal bool lmtjv;
+		// The map-label lists and the city-stamp list (016 LightningChart.Fields.cs:203-208, the same five lists filled together
+		// in LightningChart.10 and read in LightningChart.12) and the whole-area stencil (016 m_ddFillWholeArea, LightningChart.26:571).
+		internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> lmtjw = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+		internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> lmtjx = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>();
+		internal System.Collections.Generic.List<double> lmtjy = new System.Collections.Generic.List<double>();
+		internal System.Collections.Generic.List<TextShadow> lmtjz = new System.Collections.Generic.List<TextShadow>();
+		internal System.Collections.Generic.List<int> lmtka = new System.Collections.Generic.List<int>();
+		internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> lmtkb = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>();
 		internal ElvaRo.RenderingEngine.DrawData lmtke;
+		internal ElvaRo.RenderingEngine.DrawData lmtkf;
 		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> lmtkn;
 		internal int lmtkp;
 		internal float lmtkq;

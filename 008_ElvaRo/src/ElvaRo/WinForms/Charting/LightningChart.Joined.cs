@@ -116,9 +116,9 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetClipRect(clipRect);
                     }
 
-                    if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
+                    if (fill.m_bitmapFill.m_iImageSurfaceIx < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_iImageSurfaceIx))
                     {
-                        fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
                     }
 
 
@@ -154,13 +154,13 @@ namespace ElvaRo.WinForms.Charting
                         cs.X += (int)rotPt.X;
                         cs.Y -= (int)rotPt.Y;
 
-                        lmtfh = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), cs, dSize, fill.m_bitmapFill.m_texture, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,  fill.m_bitmapFill.m_imageTintColor, angle, fBitmapOverBorderInset);
+                        lmtfh = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), cs, dSize, fill.m_bitmapFill.m_iImageSurfaceIx, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,  fill.m_bitmapFill.m_imageTintColor, angle, fBitmapOverBorderInset);
 
                     }
                     else
                     {
                         ElvaRo.RenderingDefinitions.PointFloat cs = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
-                        lmtfh = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), cs, dSize, fill.m_bitmapFill.m_texture, 
+                        lmtfh = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), cs, dSize, fill.m_bitmapFill.m_iImageSurfaceIx, 
                             (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angle, fBitmapOverBorderInset);
                     }
 
@@ -295,11 +295,11 @@ namespace ElvaRo.WinForms.Charting
 			// the engine changes.
 			if (engineChanging)
 			{
-				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtkf);
 				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
 				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
 			}
-			ElvaRo.RenderingEngine.DrawData.Dispose(m_listCityShapeDrawData);
+			ElvaRo.RenderingEngine.DrawData.Dispose(lmtkb);
 
 			if (_academicNag != null && _academicNag._label != null && _academicNag._label.m_fill != null)
 			{
@@ -762,9 +762,9 @@ namespace ElvaRo.WinForms.Charting
                 return;
             // A cursor with no owner is adopted by this chart before its sub-nodes take the same
             // owner.
-            if (cursor.m_owner == null)
-                cursor.m_owner = this;
-            cursor.ChangeParentChartNode(cursor.m_owner);
+            if (cursor.m_Parent == null)
+                cursor.m_Parent = this;
+            cursor.ChangeParentChartNode(cursor.m_Parent);
             cursor.UpdateRenderingData(m_rd, refLocation);
             cursor.Render(m_rd);
         }
@@ -960,7 +960,7 @@ namespace ElvaRo.WinForms.Charting
       }
       else
       {
-        horizontalAlignmentPixelValue = (int)axisX.ValueToCoordNonDPI(title.m_dAlignToValue, false);
+        horizontalAlignmentPixelValue = (int)axisX.ValueToCoordF(title.m_dAlignToValue, false);
         horizontalAlignment = Alignment.Center;
       }
 
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
       BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition, title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
         (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectText);
-      if (title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item)
+      if (title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
       {
         if (title.m_mouseHighlight != MouseOverHighlightMode.None)
           item.m_color = ibivs(title);
@@ -1171,7 +1171,7 @@ namespace ElvaRo.WinForms.Charting
 			        // gap. With the numbers above, 95 - 100 + 10 = 5.
 			        double pos = axisX.m_dScrollPos - axisintervallength + intervalgap;
 
-			        axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(pos, false));
+			        axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordF(pos, false));
 			        axisX.navbl.Y = m_viewXY.natrc.Y;
 			        axisX.navbl.Height = m_viewXY.natrc.Height;
 			        // The width runs to the right edge of the client area, less the right margin
@@ -1185,7 +1185,7 @@ namespace ElvaRo.WinForms.Charting
 			        {
 				        float X = m_viewXY.natrc.X;
 				        axisX.navbl.X = X;
-				        float right = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(pos, false)) - 1;
+				        float right = MathRoutines.RoundToInt(axisX.ValueToCoordF(pos, false)) - 1;
 				        axisX.navbl.Width = right - X;
 			        }
 
@@ -1210,7 +1210,7 @@ namespace ElvaRo.WinForms.Charting
 			        {		
 				        // nP is the coordinate of the value one full interval behind the scroll
 				        // position. That is where page 1 (the older data) begins or ends.
-				        int nP = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - axisintervallength, false));
+				        int nP = MathRoutines.RoundToInt(axisX.ValueToCoordF(axisX.m_dScrollPos - axisintervallength, false));
 				        axisX.navbm.X = nP;
 				        // If page 1 would start within one gap of the left edge, its width is
 				        // capped at the graph width minus the gap. Otherwise it runs from nP to
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WinForms.Charting
 			        else
 			        {
 				        
-				        int nP = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - axisintervallength, false));
+				        int nP = MathRoutines.RoundToInt(axisX.ValueToCoordF(axisX.m_dScrollPos - axisintervallength, false));
 				        axisX.navbm.X = graphRectInside.X;
 				        // If the gap after nP would reach past the right margin, page 1's start is
 				        // pushed right by the overflow. This keeps the gap between the pages
@@ -1580,7 +1580,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // Full-area fill, stencil and enhanced anti-aliasing target depend on the client
                 // size, so they are released before the reset recreates them.
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtkf);
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
                 InternalExtensions.DisposeTexture(this, ref lmtds);
 
@@ -1750,9 +1750,8 @@ namespace ElvaRo.WinForms.Charting
 
             switch (fill.m_enumGradientFillType)
             {
-                case GradientFill.None:
+                case GradientFill.Solid:
                     break;
-                case GradientFill.RadialPerpendicularStretched:
                 case GradientFill.Linear:
                 case GradientFill.Cylindrical:
                 case GradientFill.RadialStretched:
@@ -1878,7 +1877,7 @@ namespace ElvaRo.WinForms.Charting
             }
             // A fill without a gradient is a solid rectangle in the main colour, using the same
             // overload choice as the stencil.
-            if (fill.m_enumGradientFillType == GradientFill.None)
+            if (fill.m_enumGradientFillType == GradientFill.Solid)
             {
                 if (objectAngle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
                 {
@@ -2033,9 +2032,8 @@ namespace ElvaRo.WinForms.Charting
 
             switch (fill.m_enumGradientFillType)
             {
-                case GradientFill.None:
+                case GradientFill.Solid:
                     break;
-                case GradientFill.RadialPerpendicularStretched:
                 case GradientFill.Linear:
                 case GradientFill.Cylindrical:
                 case GradientFill.RadialStretched:
@@ -2084,7 +2082,7 @@ namespace ElvaRo.WinForms.Charting
                         break;
                     }
             }
-            if (fill.m_enumGradientFillType == GradientFill.None)
+            if (fill.m_enumGradientFillType == GradientFill.Solid)
             {
                 if (objectAngle % 90 == 0)
                 {
@@ -2471,7 +2469,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     for (int k = 0; k < minorDivCount; k++)
                     {
-                        tickCoord = x_axis.ValueToCoordNonDPI(tickValue, false, null);
+                        tickCoord = x_axis.ValueToCoordF(tickValue, false, null);
 
                         if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
                         {
@@ -2525,7 +2523,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (isXAxis)
                 {
-                    tickCoord = x_axis.ValueToCoordNonDPI(tickValue, false, null);
+                    tickCoord = x_axis.ValueToCoordF(tickValue, false, null);
                     if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
                     {
                         points[index].X = tickCoord;
@@ -2566,7 +2564,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (isXAxis)
                 {
-                    tickCoord = x_axis.ValueToCoordNonDPI(tickValue, false, null);
+                    tickCoord = x_axis.ValueToCoordF(tickValue, false, null);
                     if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
                     {
                         points[index].X = tickCoord;
@@ -2612,20 +2610,20 @@ namespace ElvaRo.WinForms.Charting
         {
             // A logarithmic axis with a non-gradient palette uses the linear paletted shaders.
             // Only gradients have logarithmic variants.
-            LineSeriesShaderIndex lineSeriesShaderIndex = dgjth.LinearPalettedShaderYAxisNonReversed;
+            dgjth lineSeriesShaderIndex = dgjth.fbgfx;
             if (axisY.m_scaleType == AxisScaleType.Linear)
             {
                 if (palette.m_type == PaletteType.Gradient)
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LinearGradientShaderYAxisReversed : dgjth.LinearGradientShaderYAxisNonReversed;
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;
                 else
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LinearPalettedShaderYAxisReversed : dgjth.LinearPalettedShaderYAxisNonReversed;
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;
             }
             else //if logarithmic
             {
                 if (palette.m_type == PaletteType.Gradient)
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LogGradientShaderYAxisReversed : dgjth.LogGradientShaderYAxisNonReversed;
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgga : dgjth.fbgfz;
                 else
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LinearPalettedShaderYAxisReversed : dgjth.LinearPalettedShaderYAxisNonReversed;
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;
             }
 
             // With no sorted steps, the shader index and range are not set, so the effect keeps
@@ -3192,7 +3190,7 @@ namespace ElvaRo.WinForms.Charting
 									{
 										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
-									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
+									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
 										batchTextDrawItem.m_color = LightningChart.ibivs(borderedFilledTitle);
 									}
@@ -3522,7 +3520,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             //Draw twice: here 0 is the left page
                             double dScrollPosLeft = axisX.m_dScrollPos - dRange + dGap;
-                            axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dScrollPosLeft, false, null));
+                            axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordF(dScrollPosLeft, false, null));
                             axisX.navbl.Y = m_viewXY.natrc.Y;
                             axisX.navbl.Height = m_viewXY.natrc.Height;
                             axisX.navbl.Width = lmtct - m_viewXY.m_iMarginRight - axisX.navbl.X;
@@ -3553,7 +3551,7 @@ namespace ElvaRo.WinForms.Charting
                             // The right page ends at the pixel for scrollPos − range; if that plus
                             // the gap width runs past the right margin, the page's left edge is
                             // pushed right by the overflow so the gap stays clear.
-                            int tempScrollLeft = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - dRange, false, null));
+                            int tempScrollLeft = MathRoutines.RoundToInt(axisX.ValueToCoordF(axisX.m_dScrollPos - dRange, false, null));
                             int tempGapWidth = MathRoutines.RoundToInt(((lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents) / 100);
                             if (tempScrollLeft + tempGapWidth > (lmtct - m_viewXY.m_iMarginRight))
                             {
@@ -3933,7 +3931,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 foreach (var scatterSeries in m_view3D.m_listPointLineSeries3D)
                 {
-                    if (scatterSeries.m_Parent == null || scatterSeries.m_chart == null)
+                    if (scatterSeries.m_Parent == null || scatterSeries.m_Chart == null)
                     {
                         scatterSeries.ChangeParentChartNode(m_view3D);
                     }

@@ -757,12 +757,12 @@ namespace ElvaRo.WinForms.Charting
             // Each axis gets a 10-unit world segment centred on the origin, projected to screen.
             // The longest projected segment sets the pixels per world unit, so the arrows keep
             // their on-screen size whatever the camera does.
-            SharpDX.Vector2 xStart = lmtbs.ysdau(new SharpDX.Vector3(origin.X - halfUnit, origin.Y, origin.Z), false);
-            SharpDX.Vector2 xEnd = lmtbs.ysdau(new SharpDX.Vector3(origin.X + halfUnit, origin.Y, origin.Z), false);
-            SharpDX.Vector2 yStart = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y - halfUnit, origin.Z), false);
-            SharpDX.Vector2 yEnd = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y + halfUnit, origin.Z), false);
-            SharpDX.Vector2 zStart = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y, origin.Z - halfUnit), false);
-            SharpDX.Vector2 zEnd = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y, origin.Z + halfUnit), false);
+            SharpDX.Vector2 xStart = lmtbs.Convert3DWorldCoordToChartCoordVector(new SharpDX.Vector3(origin.X - halfUnit, origin.Y, origin.Z), false);
+            SharpDX.Vector2 xEnd = lmtbs.Convert3DWorldCoordToChartCoordVector(new SharpDX.Vector3(origin.X + halfUnit, origin.Y, origin.Z), false);
+            SharpDX.Vector2 yStart = lmtbs.Convert3DWorldCoordToChartCoordVector(new SharpDX.Vector3(origin.X, origin.Y - halfUnit, origin.Z), false);
+            SharpDX.Vector2 yEnd = lmtbs.Convert3DWorldCoordToChartCoordVector(new SharpDX.Vector3(origin.X, origin.Y + halfUnit, origin.Z), false);
+            SharpDX.Vector2 zStart = lmtbs.Convert3DWorldCoordToChartCoordVector(new SharpDX.Vector3(origin.X, origin.Y, origin.Z - halfUnit), false);
+            SharpDX.Vector2 zEnd = lmtbs.Convert3DWorldCoordToChartCoordVector(new SharpDX.Vector3(origin.X, origin.Y, origin.Z + halfUnit), false);
 
             double xLengthSq = (xEnd.X - xStart.X) * (xEnd.X - xStart.X) + (xEnd.Y - xStart.Y) * (xEnd.Y - xStart.Y);
             double yLengthSq = (yEnd.X - yStart.X) * (yEnd.X - yStart.X) + (yEnd.Y - yStart.Y) * (yEnd.Y - yStart.Y);
@@ -780,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwl, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
-            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwm, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
-            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwn, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowX, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowY, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowZ, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.
@@ -792,14 +792,14 @@ namespace ElvaRo.WinForms.Charting
             // The Y head uses no rotation, so the cone's default axis is +Y. Rotating by -π/2
             // about Z turns it to +X, and then it is moved to the shaft tip.
             SharpDX.Matrix headTransform = SharpDX.Matrix.RotationZ(-1.5707964f) * SharpDX.Matrix.Translation(xLine[1]);
-            global::ElvaRo.RenderingEngine.DrawData xHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
+            global::ElvaRo.RenderingEngine.DrawData xHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.m_colorArrowX);
 
             headTransform = SharpDX.Matrix.Translation(yLine[1]);
-            global::ElvaRo.RenderingEngine.DrawData yHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
+            global::ElvaRo.RenderingEngine.DrawData yHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.m_colorArrowY);
 
             // Rotating by +π/2 about X turns the cone's +Y axis to +Z.
             headTransform = SharpDX.Matrix.RotationX(1.5707964f) * SharpDX.Matrix.Translation(zLine[1]);
-            global::ElvaRo.RenderingEngine.DrawData zHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
+            global::ElvaRo.RenderingEngine.DrawData zHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.m_colorArrowZ);
 
             m_rd.DrawWith3DDrawData(xShaft);
             m_rd.DrawWith3DDrawData(yShaft);

@@ -527,15 +527,15 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (annotation.natkp == null)
 		{
-			annotation.hmqun(annotation.m_iAssignXAxisIndex);
+			annotation.ancwu(annotation.m_iAssignXAxisIndex);
 		}
 		if (annotation.natkq == null)
 		{
-			annotation.hmqum(annotation.m_iAssignYAxisIndex);
+			annotation.ancwt(annotation.m_iAssignYAxisIndex);
 		}
 		// An annotation not visible in this pass or segment frees its draw data so stale geometry
 		// is not reused.
-		if (!annotation.hmqus(pass, segmentIndex, segment))
+		if (!annotation.anfxm(pass, segmentIndex, segment))
 		{
 			annotation.FreeDrawData(gtawy.jhwrh);
 			return RectangleRD.Empty;
@@ -567,7 +567,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			}
 			if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
 			{
-				annotation.hmqut(segment, pass, false);
+				annotation.anbbk(segment, pass, false);
 			}
 			else
 			{

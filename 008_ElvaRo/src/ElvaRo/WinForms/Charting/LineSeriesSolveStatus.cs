@@ -20,5 +20,6 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Matching point not found. Empty series?")]
         NoPointsFound,
+        Success = OK
     }
 }

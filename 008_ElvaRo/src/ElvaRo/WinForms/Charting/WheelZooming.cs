@@ -19,6 +19,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Vertical zoom only.")]
         Vertical = 2,
         [Description("Zoom in horizontal and vertical direction.")]
-        HorizontalAndVertical = 3
+        HorizontalAndVertical = 3,
+        None = Off
     }
 }

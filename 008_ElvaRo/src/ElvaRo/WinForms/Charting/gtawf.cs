@@ -2230,7 +2230,7 @@ namespace ElvaRo.WinForms.Charting
 					PointFloatColored[] borderVertices = Tools.TriangulateCircleList(new PointFloatRD[]
 					{
 						new PointFloatRD(0f, 0f)
-					}, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, shape.m_color1.ToArgb(), shape.m_color2.ToArgb(), borderWidth, (GradientFillPoint)shape.m_enumGradientFill, outline.Values);
+					}, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, shape.m_color1.ToArgb(), shape.m_color2.ToArgb(), borderWidth, (ElvaRo.RenderingDefinitions.GradientFillPoint)shape.m_enumGradientFill, outline.Values);
 					// Each point gets a full copy of the border and fill template, border first,
 					// so the fill is drawn on top of the border.
 					PointFloatRD[] vertices = new PointFloatRD[(fillVertices.Length + borderVertices.Length) * points.Length];
@@ -2607,14 +2607,14 @@ namespace ElvaRo.WinForms.Charting
 				switch (shape.m_enumShape)
 				{
 				case Shape.Cross:
-					shapeVertices = Tools.TriangulateCrossList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
+					shapeVertices = Tools.TriangulateCrossList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (ElvaRo.RenderingDefinitions.GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.CrossAim:
-					shapeVertices = Tools.TriangulateCrossAimList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
+					shapeVertices = Tools.TriangulateCrossAimList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (ElvaRo.RenderingDefinitions.GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.Flag:
 				case Shape.FlagLightning:
-					shapeVertices = Tools.TriangulateFlagList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, color3, borderColor, (float)shape.m_dBorderWidth, (float)shape.m_dBodyThickness, (Shape)shape.m_enumShape, (GradientFillPoint)shape.m_enumGradientFill);
+					shapeVertices = Tools.TriangulateFlagList(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, color3, borderColor, (float)shape.m_dBorderWidth, (float)shape.m_dBodyThickness, (ElvaRo.RenderingDefinitions.Shape)shape.m_enumShape, (ElvaRo.RenderingDefinitions.GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.HollowBasicActive:
 					gtawf.SetHollowBasicActiveShape(points, shape, geometry);

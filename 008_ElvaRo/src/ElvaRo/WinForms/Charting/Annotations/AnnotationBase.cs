@@ -1305,12 +1305,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (m_fill != null)
             {
-                m_fill.ihjdc();
+                m_fill.DisposeBrushes();
             }
 
             if (m_fillBorder != null)
             {
-                m_fillBorder.ihjdc();
+                m_fillBorder.DisposeBrushes();
             }
         }
 
@@ -1369,7 +1369,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal void pablk(bool pathOutput = false)
         {
-            FontObject font = m_textStyle.natjb;
+            FontObject font = m_textStyle.m_font;
 
             if (m_Chart == null
             || (pathOutput && m_Chart.lmtlq == null)
@@ -5345,7 +5345,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 RD.RectangleRD rowRect = m_Chart.lmtgt.Invoke(
                     m_sRowStrings[i],
-                    m_textStyle.natjb);
+                    m_textStyle.m_font);
 
                 rowHeight = rowRect.Height;
                 if (m_textStyle.MultiLineTextHorizontalAlign != AlignmentHorizontal.Center)

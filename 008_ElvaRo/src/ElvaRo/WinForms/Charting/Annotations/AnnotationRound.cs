@@ -113,21 +113,21 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_textStyle.m_bVisible && m_textSize.IsEmpty && m_Chart.MeasureText != null)
+                if (m_textStyle.m_bVisible && natzp.IsEmpty && m_Chart.MeasureText != null)
                 {
-                    m_textSize = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    natzp = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(m_textSize, ref size);
+                    CalculateTriangleSize(natzp, ref size);
                 }
                 else
                 {
                     // Padding is added on both sides. Example: text 80x20 with padding 4 gives
                     // 88x28.
-                    size.Width = m_textSize.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_textSize.Height + 2 * m_iAutoSizePadding;
+                    size.Width = natzp.Width + 2 * m_iAutoSizePadding;
+                    size.Height = natzp.Height + 2 * m_iAutoSizePadding;
                 }
 
                 if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -164,19 +164,19 @@ namespace ElvaRo.WinForms.Charting.Annotations
             else if (m_sizing == AnnotationRoundSizing.Automatic)
             {
                 // This checks m_rd, not MeasureText, before calling MeasureText.
-                if (m_textSize.IsEmpty && m_Chart.m_rd != null)
+                if (natzp.IsEmpty && m_Chart.m_rd != null)
                 {
-                    m_textSize = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    natzp = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(m_textSize, ref size);
+                    CalculateTriangleSize(natzp, ref size);
                 }
                 else
                 {
-                    size.Width = m_textSize.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_textSize.Height + 2 * m_iAutoSizePadding;
+                    size.Width = natzp.Width + 2 * m_iAutoSizePadding;
+                    size.Height = natzp.Height + 2 * m_iAutoSizePadding;
                 }
 
                 if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)

@@ -258,6 +258,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal float anfxf = 0;
         [NonSerialized]
         internal float anfxg = 0;
+        // anakm: the view the annotation draws in, read and set by its drawing code and declared in no 008 piece
+        // (015 AnnotationXY rbltd, same place in the field list).
+        [NonSerialized]
+        internal ViewXY anakm;
         /// <summary>
         /// Determins if annotation is limited to stay within graph margins.
         /// </summary>
@@ -1419,37 +1423,37 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     natkp.anfjc((int)location.X, out x, false);
                     amzcq.anfjc((float)location.Y, out y);
-                    anftd.X = x;
-                    anftd.Y = y;
+                    navhc.X = x;
+                    navhc.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
                     natkp.anfjc((int)target.X, out x, false);
-                    anfte.X = x;
+                    navhd.X = x;
                     amzcq.anfjc(target.Y, out y);
-                    anfte.Y = y;
+                    navhd.Y = y;
                 }
             }
             else
             {
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
-                    location.X = natkp.anapc(anftd.X, false, null);
-                    location.Y = amzcq.anapc(anftd.Y);
+                    location.X = natkp.anapc(navhc.X, false, null);
+                    location.Y = amzcq.anapc(navhc.Y);
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     double x;
                     natkp.anfjc((int)target.X, out x, false);
-                    anfte.X = x;
+                    navhd.X = x;
                     double y;
                     amzcq.anfjc(target.Y, out y);
-                    anfte.Y = y;
+                    navhd.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    target.X = natkp.anapc(anfte.X, false, null);
-                    target.Y = amzcq.anapc(anfte.Y);
+                    target.X = natkp.anapc(navhd.X, false, null);
+                    target.Y = amzcq.anapc(navhd.Y);
                 }
             }
         }

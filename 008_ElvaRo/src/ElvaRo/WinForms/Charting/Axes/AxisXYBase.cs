@@ -407,6 +407,21 @@ namespace ElvaRo.WinForms.Charting.Axes
             set { SetValue(DragSnapToDivProperty, value); }
         }
 
+        // 014's trading chart sets these (as 015's AxisXYBase declares them); ViewXY's zoom and pan read the fields.
+        /// <summary>Gets or sets if ViewXY zooming acts on the axis.</summary>
+        public bool ZoomingEnabled
+        {
+            get { return m_bZoomingEnabled; }
+            set { m_bZoomingEnabled = value; }
+        }
+
+        /// <summary>Gets or sets if ViewXY panning acts on the axis.</summary>
+        public bool PanningEnabled
+        {
+            get { return m_bPanningEnabled; }
+            set { m_bPanningEnabled = value; }
+        }
+
         #endregion
 
         #region Property changed

@@ -80,6 +80,18 @@ namespace ElvaRo.WinForms.Charting.Axes
             #endregion
         }
 
+		// The form 014's trading chart constructs (no flavour declares it; written from those callers): the style stays
+		// at its default, as the three-argument form leaves it. 014 passes both the axis' tick colour and its own System.Drawing colours.
+		public CustomAxisTick(AxisBase owner, double axisValue, string labelText, int tickLength, bool visible, Color color)
+			: this(owner, axisValue, labelText, tickLength, visible, color, default(CustomTickStyle))
+		{
+		}
+
+		public CustomAxisTick(AxisBase owner, double axisValue, string labelText, int tickLength, bool visible, System.Drawing.Color color)
+			: this(owner, axisValue, labelText, tickLength, visible, Color.FromArgb(color.A, color.R, color.G, color.B), default(CustomTickStyle))
+		{
+		}
+
 		/// <summary>
 		/// Fields are first reset to their initializer defaults and then overwritten by the
 		/// arguments.

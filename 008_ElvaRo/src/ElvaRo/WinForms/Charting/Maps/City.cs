@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// Identifies the <see cref="Location"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty LocationProperty =
-			DependencyProperty.Register( T.L(43890),
+			DependencyProperty.Register( global::gtbbp.ljpln(43890),
 			typeof( PointDouble ), typeof( City ),
 			new PropertyMetadata( new PointDouble( 0, 0 ), new PropertyChangedCallback( OnPropChanged ) ) );
 
@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// Identifies the <see cref="Population"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty PopulationProperty =
-			DependencyProperty.Register( T.L(43899),
+			DependencyProperty.Register( global::gtbbp.ljpln(43899),
 			typeof( uint ), typeof( City ),
 			new PropertyMetadata( (uint)0, new PropertyChangedCallback( OnPropChanged ) ) );
 
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// Identifies the <see cref="Country"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty CountryProperty =
-			DependencyProperty.Register( T.L(43886),
+			DependencyProperty.Register( global::gtbbp.ljpln(43886),
 			typeof( string ), typeof( City ),
 			new PropertyMetadata( null, new PropertyChangedCallback( OnPropChanged ) ) );
 

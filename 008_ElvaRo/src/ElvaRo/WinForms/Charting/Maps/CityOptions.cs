@@ -114,12 +114,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			PopulationCategoryCollection cpc = new PopulationCategoryCollection();
 
 			FontProperty[] fp = new FontProperty[]{
-												new FontProperty(T.L(43158), 8, true, false),
-												new FontProperty(T.L(43158), 8, true, false),
-												new FontProperty(T.L(43158), 9, true, false),
-												new FontProperty(T.L(43158), 10, true, false),
-												new FontProperty(T.L(43158), 11, true, false),
-												new FontProperty(T.L(43158), 12, true, false)
+												new FontProperty(global::gtbbp.ljpln(43158), 8, true, false),
+												new FontProperty(global::gtbbp.ljpln(43158), 8, true, false),
+												new FontProperty(global::gtbbp.ljpln(43158), 9, true, false),
+												new FontProperty(global::gtbbp.ljpln(43158), 10, true, false),
+												new FontProperty(global::gtbbp.ljpln(43158), 11, true, false),
+												new FontProperty(global::gtbbp.ljpln(43158), 12, true, false)
 												};
 
 			Color white = Colors.White;
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// Identifies the <see cref="PopulationCategories"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty PopulationCategoriesProperty =
-			DependencyProperty.Register( T.L(43143),
+			DependencyProperty.Register( global::gtbbp.ljpln(43143),
 			typeof( PopulationCategoryCollection ), typeof( CityOptions ),
 			new PropertyMetadata( null, new PropertyChangedCallback( OnPopulationCategoryProp ) ) );
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// Identifies the <see cref="MajorCityPopulation"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty MajorCityPopulationProperty =
-			DependencyProperty.Register( T.L(43196),
+			DependencyProperty.Register( global::gtbbp.ljpln(43196),
 			typeof( uint ), typeof( CityOptions ),
 			new PropertyMetadata( (uint)1000000, new PropertyChangedCallback( OnPropMajorCity ) ) );
 
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// Identifies the <see cref="ShowCities"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty ShowCitiesProperty =
-			DependencyProperty.Register( T.L(43176),
+			DependencyProperty.Register( global::gtbbp.ljpln(43176),
 			typeof( CityType ), typeof( CityOptions ),
 			new PropertyMetadata( CityType.Off, new PropertyChangedCallback( OnPropShowCities ) ) );
 

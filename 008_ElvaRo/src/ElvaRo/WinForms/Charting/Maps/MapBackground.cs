@@ -337,34 +337,34 @@ namespace ElvaRo.WinForms.Charting.Maps
         #region DependencyProperties
 
         /// <summary>
-        /// Registered property names come from StringResources by numeric id.
+        /// Registered property names come from the hidden string table (gtbbp stand-in) by numeric id.
         /// </summary>
         public static readonly DependencyProperty LongitudeMinProperty = DependencyProperty.Register(
-            StringResources.Get(40061), typeof(double), typeof(MapBackground),
+            global::gtbbp.ljpln(40061), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMinChanged)));
 
         public static readonly DependencyProperty LongitudeMaxProperty = DependencyProperty.Register(
-            StringResources.Get(40047), typeof(double), typeof(MapBackground),
+            global::gtbbp.ljpln(40047), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMaxChanged)));
 
         public static readonly DependencyProperty LatitudeMinProperty = DependencyProperty.Register(
-            StringResources.Get(40348), typeof(double), typeof(MapBackground),
+            global::gtbbp.ljpln(40348), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMinChanged)));
 
         public static readonly DependencyProperty LatitudeMaxProperty = DependencyProperty.Register(
-            StringResources.Get(40320), typeof(double), typeof(MapBackground),
+            global::gtbbp.ljpln(40320), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMaxChanged)));
 
         public static readonly DependencyProperty ImageProperty = DependencyProperty.Register(
-            StringResources.Get(40372), typeof(BitmapFrame), typeof(MapBackground),
+            global::gtbbp.ljpln(40372), typeof(BitmapFrame), typeof(MapBackground),
             new PropertyMetadata(null, new PropertyChangedCallback(OnImageChanged)));
 
         public static readonly DependencyProperty ImageAlphaProperty = DependencyProperty.Register(
-            StringResources.Get(40370), typeof(int), typeof(MapBackground),
+            global::gtbbp.ljpln(40370), typeof(int), typeof(MapBackground),
             new PropertyMetadata(255, new PropertyChangedCallback(OnImageAlphaChanged)));
 
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(
-            StringResources.Get(40357), typeof(bool), typeof(MapBackground),
+            global::gtbbp.ljpln(40357), typeof(bool), typeof(MapBackground),
             new PropertyMetadata(true, new PropertyChangedCallback(OnVisibleChanged)));
 
         #endregion DependencyProperties

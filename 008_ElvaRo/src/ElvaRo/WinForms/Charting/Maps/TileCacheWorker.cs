@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             if (m_cacheWorker != null)
-                isChanged |= m_cacheWorker.SetTileLayer(this);
+                isChanged |= m_cacheWorker.SetOwner(this);
 
             return isChanged;
         }
@@ -310,14 +310,14 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (m_tileLayer != null && m_cacheWorker != null)
             {
-                DateTime cacheTime = m_cacheWorker.GetTimeCached(tile);
+                DateTime cacheTime = m_cacheWorker.GetTileLastWriteTimeUTC(tile);
                 // A non-positive cache time means the tile is not cached. Tiles marked Empty also
                 // report no cache.
                 if (0 < cacheTime.Ticks)
                 {
                     if (tile.m_tileLoadStatus != Tile.TileLoadStatus.Empty)
                     {
-                        return m_cacheWorker.CheckCacheExists(tile);
+                        return m_cacheWorker.GetTileBitmapFromCache(tile);
                     }
                 }
                 else
@@ -333,8 +333,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void ReBuildDiskCacheFolder()
         {
-            m_cacheWorker.m_strDiskFolder = m_tileLayer.m_map.m_strTileDiskCacheFolder;
-            m_cacheWorker.CreateCacheFolder();
+            m_cacheWorker.m_strPath = m_tileLayer.m_map.m_strTileDiskCacheFolder;
+            m_cacheWorker.UpdatePathWithBackslash();
         }
 
         #endregion
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 TilesToLoad--;
 
                 if (args.m_bSaveToCache)
-                    m_cacheWorker.SaveToCache(args.m_tile);
+                    m_cacheWorker.AddTileBitmapToCache(args.m_tile);
 
                 if (m_tileLayer != null)
                     m_tileLayer.AddLoadedTile(args.m_tile);
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     args.m_tile.DownLoadCompleted -= new Tile.LoadComplete(t_LoadComplete);
 
-                    if (!m_tileLayer.m_hashTiles.Contains(args.m_tile.GetKey()))
+                    if (!m_tileLayer.m_hashTiles.Contains(args.m_tile.GetId()))
                         m_tileLayer.ReleaseTileImage(args.m_tile.m_tileImage);
                 }
             }

@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         {
                             // Textures can only be freed while m_map is still set; m_map is
                             // cleared after this block.
-                            InternalChartTools.FreeTexture(m_map.OwnerView.Chart, ref i);
+                            ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_map.m_Chart, ref i);
                         }
                         m_texturesToFree.RemoveAt(0);
                     }
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     {
                         int tileX = x + firstTileX;
                         int tileY = y + firstTileY;
-                        long tileIndex = Tile.GetTileKey(tileX, tileY, m_iZoomLevel);
+                        long tileIndex = Tile.GetId(tileX, tileY, m_iZoomLevel);
                         if (m_tileCache.ContainsKey(tileIndex))
                         {
                             Tile tile = m_tileCache[tileIndex] as Tile;
@@ -858,7 +858,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 int i = m_texturesToFree[0];
                 if (0 <= i)
                 {
-                    InternalChartTools.FreeTexture(m_map.OwnerView.Chart, ref i);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_map.m_Chart, ref i);
                 }
                 m_texturesToFree.RemoveAt(0);
             }
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             PointDouble2D pm = Tile.TileToLatLon(x, y, this.m_iZoomLevel);
                             if (!(pm.m_X < -180.0) && !(180.0 <= pm.m_X) && !(pm.m_Y <= -this.m_maxLatitude) && !(this.m_maxLatitude < pm.m_Y))
                             {
-                                long tileIndex = Tile.GetTileKey(x, y, this.m_iZoomLevel);
+                                long tileIndex = Tile.GetId(x, y, this.m_iZoomLevel);
                                 if (!this.m_tileCache.ContainsKey(tileIndex))
                                 {
                                     tilePositionsToAdd.Add(new PointInt(x, y));
@@ -1284,8 +1284,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         private bool IsTileUpToDate(Tile tile, int tilePositionX, int tilePositionY, int zoomLevel, LayerType layerType)
         {
-            return (tile != null && tile.MapState == Tile.TileState.Loaded && tile.ZoomLevel == zoomLevel &&
-                tile.TileLayerType == layerType && tile.TileX == tilePositionX && tile.TileY == tilePositionY &&
+            return (tile != null && tile.MapState == Tile.TileState.Loaded && tile.m_zoom == zoomLevel &&
+                tile.MapType == layerType && tile.m_tileIndex_X == tilePositionX && tile.m_tileIndex_Y == tilePositionY &&
                 tile.ImageBuffer != null);
         }
 
@@ -1356,14 +1356,14 @@ namespace ElvaRo.WinForms.Charting.Maps
             lock (this.m_tileCache)
             {
                 this.StopDrawTimer();
-                long n = tile.GetKey();
+                long n = tile.GetId();
                 // Any earlier entry with the same key is removed first, so Add below cannot throw
                 // on a duplicate key.
                 this.m_tileCache.Remove(n);
                 // A tile that arrives for a zoom or layer type that is no longer current is
                 // dropped from the cache. The redraw timer is started anyway, because
                 // StopDrawTimer stopped it a few lines earlier.
-                if (tile.ZoomLevel != this.m_iZoomLevel || tile.TileLayerType != this.m_layerType)
+                if (tile.m_zoom != this.m_iZoomLevel || tile.MapType != this.m_layerType)
                 {
                     this.StartDrawTimer(-1);
                     return;
@@ -1447,9 +1447,9 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (this.m_map == null || this.m_map.m_Chart == null || this.m_drawTimer == null)
                 return;
-            if (!this.m_map.m_Chart.Dispatcher.CheckAccess())
+            if (this.m_map.m_Chart.InvokeRequired)
             {
-                this.m_map.m_Chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
+                this.m_map.m_Chart.BeginInvoke(new Action(OnStopDrawTimer));
             }
             else
             {
@@ -1476,11 +1476,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                     this.m_drawTimer.Interval = new System.TimeSpan(0, 0, 0, 0, requestTimerPeriod);
                 }
             }
-            if (this.m_map == null || this.m_map.OwnerView == null || this.m_map.OwnerView.Chart == null)
+            if (this.m_map == null || this.m_map.natpu == null || this.m_map.m_Chart == null)
                 return;
-            if (!this.m_map.m_Chart.Dispatcher.CheckAccess())
+            if (this.m_map.m_Chart.InvokeRequired)
             {
-                this.m_map.m_Chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
+                this.m_map.m_Chart.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
             }
             else
             {
@@ -1568,7 +1568,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                 // A Cancelled state is consumed here and turned back to Idle, so only one draw is
                 // skipped.
-                if (!m_bVisible || m_map == null || m_map.OwnerView == null || m_map.OwnerView.Chart == null || m_iTilesX <= 0 || m_iTilesY <= 0 || m_fetchState == FetchState.Cancelled)
+                if (!m_bVisible || m_map == null || m_map.natpu == null || m_map.m_Chart == null || m_iTilesX <= 0 || m_iTilesY <= 0 || m_fetchState == FetchState.Cancelled)
                 {
                     lock (m_stateLock)
                     {
@@ -1581,13 +1581,13 @@ namespace ElvaRo.WinForms.Charting.Maps
                 }
                 // The axis conversions and the render device calls need the chart's UI thread, so
                 // calls from any other thread draw nothing.
-                if (!m_map.m_Chart.Dispatcher.CheckAccess())
+                if (m_map.m_Chart.InvokeRequired)
                 {
                     return;
                 }
 
                 RectangleRD rd = new RectangleRD();
-                LightningChart chart = m_map.OwnerView.Chart;
+                LightningChart chart = m_map.m_Chart;
                 int tileZoomLevel = m_iZoomLevel;
                 LayerType layerType = m_layerType;
 
@@ -1659,7 +1659,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     for (int tileX = firstTileX; tileX < endTileX; tileX++)
                     {
-                        long tileIndex = Tile.GetTileKey(tileX, tileY, tileZoomLevel);
+                        long tileIndex = Tile.GetId(tileX, tileY, tileZoomLevel);
                         if (this.m_tileCache.ContainsKey(tileIndex))
                         {
                             Tile tile = (this.m_tileCache[tileIndex] as Tile);
@@ -1763,7 +1763,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     {
                         for (int tileY = m_drawnFirstY; tileY < m_drawnEndY; tileY++)
                         {
-                            long tileIndex = Tile.GetTileKey(tileX, tileY, m_drawnZoomLevel);
+                            long tileIndex = Tile.GetId(tileX, tileY, m_drawnZoomLevel);
                             if (m_drawnTiles.ContainsKey(tileIndex))
                             {
                                 Tile tile = (this.m_drawnTiles[tileIndex] as Tile);
@@ -1812,7 +1812,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     for (int tileX = firstTileX; tileX < endTileX; tileX++)
                     {
                         Tile tile = null;
-                        long tileIndex = Tile.GetTileKey(tileX, tileY, tileZoomLevel);
+                        long tileIndex = Tile.GetId(tileX, tileY, tileZoomLevel);
 
                         lock (this.m_tileCache)
                         {
@@ -2117,7 +2117,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void RemoveTile(Tile tile)
         {
-            this.m_tileCache.Remove(tile.GetKey());
+            this.m_tileCache.Remove(tile.GetId());
         }
 
         private bool SetFetcherOwners()
@@ -2188,11 +2188,11 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             this.m_iActiveFetcherCount = this.m_iFetcherCount;
 
-            if (m_map != null && m_map.OwnerNode != null && InternalChartTools.IsChartAlive(m_map.OwnerView.Chart, false))
+            if (m_map != null && m_map.OwnerNode != null && ChartExtensions.IsValid(m_map.m_Chart, false))
             {
-                lock (m_map.OwnerView.Chart.StateLock)
+                lock (m_map.m_Chart.StateLock)
                 {
-                    if (m_map.OwnerView.Chart.State == LightningChart.ChartState.Disposing)
+                    if (m_map.m_Chart.State == LightningChart.ChartState.Disposing)
                     {
                         lock (this.m_oIsInCPC)
                         {
@@ -2202,11 +2202,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                     }
                 }
 
-                if (!m_map.m_Chart.Dispatcher.CheckAccess())
+                if (m_map.m_Chart.InvokeRequired)
                 {
                     // The map is notified on the chart's UI thread. m_map is checked again inside
                     // the callback because Dispose may have cleared it before the callback runs.
-                    m_map.m_Chart.Dispatcher.BeginInvoke(new System.Action(() =>
+                    m_map.m_Chart.BeginInvoke(new System.Action(() =>
                     {
                         if (m_map != null)
                         {

@@ -923,7 +923,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     case BarViewGrouping3D.Manhattan:
                         {
                             global::tasrn barDrawData3D4 = new global::tasrn(this, BarDrawItemType3D.Title);
-                            SharpDX.Vector3 vector5 = view3D.anboq(m_XAxis.m_dMaximum, m_dBaseLevel, m_ZAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
+                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_XAxis.m_dMaximum, m_dBaseLevel, m_ZAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
                             barDrawData3D4.anbcx.Minimum = position;
                             barDrawData3D4.anbcx.Maximum = position;
@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             global::tasrn barDrawData3D3 = new global::tasrn(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
-                            SharpDX.Vector3 vector4 = view3D.anboq(m_XAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].amziw + m_aValues[0].Y / 2.0, m_ZAxis.m_dMinimum, this);
+                            SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].amziw + m_aValues[0].Y / 2.0, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
                             barDrawData3D3.anbcx.Minimum = position2;
                             barDrawData3D3.anbcx.Maximum = position2;
@@ -949,7 +949,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         {
                             global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Title);
                             double num13 = m_dBaseLevel + m_aValues[0].amziw * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc / 2.0;
-                            SharpDX.Vector3 vector3 = view3D.anboq(m_XAxis.m_dMinimum, num13, m_ZAxis.m_dMinimum, this);
+                            SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, num13, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
                             barDrawData3D.anbcx.Minimum = position3;
                             barDrawData3D.anbcx.Maximum = position3;
@@ -976,7 +976,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     if (grouping == BarViewGrouping3D.GroupedByXValue || grouping == BarViewGrouping3D.GroupedIndexed || grouping == BarViewGrouping3D.GroupedIndexedFitWidth)
                     {
                         global::tasrn barDrawData3D5 = new global::tasrn(this, BarDrawItemType3D.Title, i);
-                        SharpDX.Vector3 vector6 = view3D.anboq(x, m_YAxis.m_dMinimum, m_ZAxis.m_dMinimum, this);
+                        SharpDX.Vector3 vector6 = view3D.Point3DToCoordW(x, m_YAxis.m_dMinimum, m_ZAxis.m_dMinimum, this);
                         SharpDX.Vector3 position4 = new SharpDX.Vector3((float)(vector6.X + m_title.m_worldOffset.X), (float)(vector6.Y + m_title.m_worldOffset.Y), (float)(vector6.Z + m_title.m_worldOffset.Z));
                         barDrawData3D5.anbcx.Minimum = position4;
                         barDrawData3D5.anbcx.Maximum = position4;
@@ -1022,8 +1022,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             float x1 = m_XAxis.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
                             float z1 = m_ZAxis.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
-                            barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.anbcx.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.anbcx.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.naupl = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
                             m_Chart.m_rd.ChangeVerticeColors3D(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
@@ -1042,8 +1042,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 {
                     // The bounding box spans base to top and half the bar size each way in X and
                     // Z; hit testing uses this box, not the mesh.
-                    barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.anbcx.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.anbcx.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     double num18 = m_YAxis.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
                     float num19 = (float)(num18 + (m_YAxis.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
                     float x2 = m_XAxis.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
@@ -1058,7 +1058,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     continue;
                 }
                 global::tasrn barDrawData3D2 = new global::tasrn(this, BarDrawItemType3D.Value, i);
-                SharpDX.Vector3 vector9 = view3D.anboq(x, y + baseY, z, this);
+                SharpDX.Vector3 vector9 = view3D.Point3DToCoordW(x, y + baseY, z, this);
                 SharpDX.Vector3 position5 = new SharpDX.Vector3((float)(vector9.X + m_valueLabelStyle.m_worldOffset.X), (float)(vector9.Y + m_valueLabelStyle.m_worldOffset.Y), (float)(vector9.Z + m_valueLabelStyle.m_worldOffset.Z));
                 barDrawData3D2.anbcx.Minimum = position5;
                 barDrawData3D2.anbcx.Maximum = position5;
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         }
                         // Numbers are written with the decimal point chosen for the separator
                         // setting; the text field is written as it is, without quoting.
-                        string value2 = string.Format("{0}" + separator2 + "{1}" + separator2 + "{2}" + separator2 + "{3}", ChartTools.amyoi(barSeriesValue3D.X, separatorDecimalPoint), ChartTools.amyoi(barSeriesValue3D.Y, separatorDecimalPoint), ChartTools.amyoi(barSeriesValue3D.Z, separatorDecimalPoint), barSeriesValue3D.Text);
+                        string value2 = string.Format("{0}" + separator2 + "{1}" + separator2 + "{2}" + separator2 + "{3}", ChartTools.DoubleValueToLineCSV(barSeriesValue3D.X, separatorDecimalPoint), ChartTools.DoubleValueToLineCSV(barSeriesValue3D.Y, separatorDecimalPoint), ChartTools.DoubleValueToLineCSV(barSeriesValue3D.Z, separatorDecimalPoint), barSeriesValue3D.Text);
                         streamWriter.WriteLine(value2);
                     }
                 }

@@ -1240,7 +1240,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         // World positions are computed under the data lock because they are read straight from the
         // point arrays, which AddPoints may reallocate.
-        m_worldPositions = owner.ysdao(this);
+        m_worldPositions = owner.PointAxesValuesObjectToCoordW(this);
         if (m_worldPositions == null || m_worldPositions.Length < 1)
         {
           return;
@@ -1739,7 +1739,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         UserInteractiveObject.brtpk(ref x, ref y);
       }
 
-      SharpDX.Ray ray3D = m_Chart.lmtbs.ysdax(new SharpDX.Vector2(x, y)); // Ray unprojected from 3D space to mouse position
+      SharpDX.Ray ray3D = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(x, y)); // Ray unprojected from 3D space to mouse position
       float fMinDistToRay;
       bool overUIelem = m_bUserInteraction;
       // The public hit test works even when user interaction is off. The setting is forced on for
@@ -1821,7 +1821,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
         else
         {
-          pointsWithIndex = m_Chart.m_view3D.ysdao(this);
+          pointsWithIndex = m_Chart.m_view3D.PointAxesValuesObjectToCoordW(this);
         }
 
         if (pointsWithIndex != null)
@@ -1886,7 +1886,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           }
           else if (m_Chart != null && m_Chart.m_view3D != null)
           {
-            points = m_Chart.m_view3D.ysdao(this);
+            points = m_Chart.m_view3D.PointAxesValuesObjectToCoordW(this);
           }
 
           if (this.m_pointHitBoxes == null && points != null)
@@ -2516,7 +2516,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // track index is invalidated because it indexes the old cache.
       if (bUpdate)
       {
-        positionsInside = owner.ysdao(this);
+        positionsInside = owner.PointAxesValuesObjectToCoordW(this);
         this.m_cursorScreenPoints = owner.dgndy(positionsInside);
         this.m_iCursorTrackIndex = -1;
         this.m_bPositionsChanged = false;
@@ -2614,7 +2614,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             loc.End.Y = pointsNext.Y;
 
             // Distance between the target point and the segment of two successive points
-            loc.Distance = MathRoutines.npnyn(loc.Start, loc.End, state.TargetPoint, out loc.Closest, out float ratio);
+            loc.Distance = MathRoutines.RDPointDistanceFromLineSquared(loc.Start, loc.End, state.TargetPoint, out loc.Closest, out float ratio);
 
             // No segment if points are not neighbors.
             if (prevIdx + 1 != pointsNext.Index)
@@ -2696,7 +2696,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           SeriesPoint3D[] worldPoints = new SeriesPoint3D[2] { new SeriesPoint3D(worldResultValue.X, worldResultValue.Y, worldResultValue.Z), new SeriesPoint3D(valueTarget.X, valueTarget.Y, valueTarget.Z) };
           CoordXYZ[] hitTestLine = owner.ConvertSeriesPointsTo3DWorldCoords(this, worldPoints);
           RenderingDefinitions.PointFloat3D hit;
-          MathRoutines.npnyp(m_Chart.lmtbs.ysdax(ChartExtensions.PointRDToVector2(state.TargetPoint)),
+          MathRoutines.RDLinePointShortestDistanceFromRay(m_Chart.lmtbs.CreatePickRay(ChartExtensions.PointRDToVector2(state.TargetPoint)),
             ChartExtensions.CoordToPoint3DRD(hitTestLine[0]),
             ChartExtensions.CoordToPoint3DRD(hitTestLine[1]),
             out hit);
@@ -2733,7 +2733,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       }
       else if (m_Chart != null && owner != null)
       {
-        positionsInside = owner.ysdao(this);
+        positionsInside = owner.PointAxesValuesObjectToCoordW(this);
       }
 
       // Found point otherwise empty point
@@ -2742,7 +2742,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       if (positionsInside != null)
       {
         // Ray from the screen point.
-        Ray ray3D = owner.ysdax(new Vector2(screenPoint.X, screenPoint.Y));
+        Ray ray3D = owner.CreatePickRay(new Vector2(screenPoint.X, screenPoint.Y));
         float fBestDist = float.MaxValue;
         RenderingDefinitions.PointFloat3D tpEvent = RenderingDefinitions.PointFloat3D.NaN;
         PointDouble3D valueResult;
@@ -2779,7 +2779,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           RenderingDefinitions.PointFloat3D tp1 = ChartExtensions.IndexedToPoint3D(positionsInside[i]);
           RenderingDefinitions.PointFloat3D closestToSegment;
 
-          float fDistToSegment = MathRoutines.npnyp(ray3D, tp0, tp1, out closestToSegment);
+          float fDistToSegment = MathRoutines.RDLinePointShortestDistanceFromRay(ray3D, tp0, tp1, out closestToSegment);
 
           RenderingDefinitions.PointFloat3D closestToPoint1;
           float fDistToPoint1 = MathRoutines.RDPointDistanceFromRay(ray3D, tp0, out closestToPoint1);
@@ -2840,7 +2840,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     private void TrySnapToSegment(ref PointFloat locatedPoint, ref float distance, int index, ref CursorSearchState state, ref SegmentSearchState segment)
     {
       float ratio;
-      segment.Distance = MathRoutines.npnyn(segment.Start, segment.End, state.TargetPoint, out segment.Closest, out ratio);
+      segment.Distance = MathRoutines.RDPointDistanceFromLineSquared(segment.Start, segment.End, state.TargetPoint, out segment.Closest, out ratio);
       // Snapping sets distance to 0, which tells the caller the search is finished and the cursor
       // is on the segment.
       if (segment.Distance < segment.Tolerance)
@@ -2881,7 +2881,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       context.PointsCompact = null;
       context.PointsCompactColored = null;
 
-      ChartTools.whymv(separator, out context.Delimiter, out context.DecimalSeparator);
+      ChartTools.SeparatorCSV_GetValuesForSeries(separator, out context.Delimiter, out context.DecimalSeparator);
 
       try
       {
@@ -2963,7 +2963,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           // Resolve delimiter marks
           char delimiterMark;
           char decimalSeparator;
-          ChartTools.whymv(separator, out delimiterMark, out decimalSeparator);
+          ChartTools.SeparatorCSV_GetValuesForSeries(separator, out delimiterMark, out decimalSeparator);
 
           string lineOfData;
 
@@ -2986,7 +2986,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                   "{2}" + delimiterMark +
                   "{3}" + delimiterMark +
                   "{4}",
-                    ChartTools.whymw(pnt.X, decimalSeparator), ChartTools.whymw(pnt.Y, decimalSeparator), ChartTools.whymw(pnt.Z, decimalSeparator),
+                    ChartTools.DoubleValueToLineCSV(pnt.X, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Y, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Z, decimalSeparator),
                     ChartTools.whync(pnt.Color), pnt.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                 sw.WriteLine(lineOfData);
@@ -3014,7 +3014,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 lineOfData = string.Format("{0}" + delimiterMark +
                   "{1}" + delimiterMark +
                   "{2}",
-                    ChartTools.whymx(pnt.X, decimalSeparator), ChartTools.whymx(pnt.Y, decimalSeparator), ChartTools.whymx(pnt.Z, decimalSeparator));
+                    ChartTools.DoubleValueToLineCSV(pnt.X, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Y, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Z, decimalSeparator));
 
                 sw.WriteLine(lineOfData);
               }
@@ -3040,7 +3040,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                   "{1}" + delimiterMark +
                   "{2}" + delimiterMark +
                   "{3}",
-                    ChartTools.whymx(pnt.X, decimalSeparator), ChartTools.whymx(pnt.Y, decimalSeparator), ChartTools.whymx(pnt.Z, decimalSeparator),
+                    ChartTools.DoubleValueToLineCSV(pnt.X, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Y, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Z, decimalSeparator),
                      pnt.Color.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                 sw.WriteLine(lineOfData);
@@ -3326,9 +3326,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
 
         SeriesPoint3D point = new SeriesPoint3D(0.0, 0.0, 0.0);
-        point.X = Series.whdep(values[0], DecimalSeparator);
-        point.Y = Series.whdep(values[1], DecimalSeparator);
-        point.Z = Series.whdep(values[2], DecimalSeparator);
+        point.X = Series.ToDouble(values[0], DecimalSeparator);
+        point.Y = Series.ToDouble(values[1], DecimalSeparator);
+        point.Z = Series.ToDouble(values[2], DecimalSeparator);
 
         if (count > 3)
         {
@@ -3338,7 +3338,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         if (count > 4)
         {
-          point.SizeFactor = Series.whdeq(values[4], DecimalSeparator);
+          point.SizeFactor = Series.ToFloat(values[4], DecimalSeparator);
         }
 
         Points.Add(point);
@@ -3349,9 +3349,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         string[] values = line.Split(new char[] { Delimiter });
         SeriesPointCompact3D point = new SeriesPointCompact3D();
-        point.X = Series.whdeq(values[0], DecimalSeparator);
-        point.Y = Series.whdeq(values[1], DecimalSeparator);
-        point.Z = Series.whdeq(values[2], DecimalSeparator);
+        point.X = Series.ToFloat(values[0], DecimalSeparator);
+        point.Y = Series.ToFloat(values[1], DecimalSeparator);
+        point.Z = Series.ToFloat(values[2], DecimalSeparator);
         PointsCompact.Add(point);
         return true;
       }
@@ -3360,9 +3360,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         string[] values = line.Split(new char[] { Delimiter });
         SeriesPointCompactColored3D point = new SeriesPointCompactColored3D();
-        point.X = Series.whdeq(values[0], DecimalSeparator);
-        point.Y = Series.whdeq(values[1], DecimalSeparator);
-        point.Z = Series.whdeq(values[2], DecimalSeparator);
+        point.X = Series.ToFloat(values[0], DecimalSeparator);
+        point.Y = Series.ToFloat(values[1], DecimalSeparator);
+        point.Z = Series.ToFloat(values[2], DecimalSeparator);
 
         int color;
         // The colour column is required. A bad value marks the load as failed.

@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             // This returns NoData although the grid has already been shifted. Without a view, the
             // data change stays in place and nothing is rendered.
-            if (view == null || this.m_view == null)
+            if (view == null || this.m_Chart == null)
                 return SurfaceGridInsertResult.NoData;
 
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 // The engine may replace any of the data sets passed by ref, so the fields are
                 // read again after this call.
-                this.m_view.m_rd.CreateSurfaceRenderingDataInsert(ref newProcessing, ref this.m_renderingDataConvertedSmooth,
+                this.m_Chart.m_rd.CreateSurfaceRenderingDataInsert(ref newProcessing, ref this.m_renderingDataConvertedSmooth,
                                                                     ref this.m_renderingData, ref this.m_renderingDataSmooth,
                                                                     ref this.m_renderingDataSmoothGpu, ref this.m_columnPointsTransformed,
                                                                     ref this.m_gridLightingShift, ref this.m_gridPointsTransformed,
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             // Cleared so the cached values are rebuilt from the shifted grid on the next repaint.
             m_bValuesCached = false;
-            m_view.RequestRepaint();
+            m_Chart.RequestRepaint();
 
             return SurfaceGridInsertResult.OK;
         }
@@ -376,11 +376,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             // In this version a missing rendering engine also counts as NoData, because the engine
             // is called directly below.
-            if (view == null || this.m_view == null || this.m_view.m_rd == null)
+            if (view == null || this.m_Chart == null || this.m_Chart.m_rd == null)
                 return SurfaceGridInsertResult.NoData;
 
 
-            IRenderingEngine rend = this.m_view.m_rd;
+            IRenderingEngine rend = this.m_Chart.m_rd;
 
             Dx11ProcDataSet newProcessing = null;
 
@@ -422,12 +422,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         {
                             // The CPU smooth copy is always converted again. The GPU copy is
                             // rebuilt only when it could not be reused.
-                            this.m_renderingDataSmooth = this.m_view.m_rd.
+                            this.m_renderingDataSmooth = this.m_Chart.m_rd.
                                 CreateConvertSingleProcData(this.m_renderingDataSmooth, newProcessing, false);
 
                             if (!reuseGpuData)
                             {
-                                this.m_renderingDataSmoothGpu = this.m_view.m_rd.
+                                this.m_renderingDataSmoothGpu = this.m_Chart.m_rd.
                                     CreateConvertGpuProcData(this.m_renderingDataSmoothGpu, newProcessing, false);
                             }
 
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
 
             m_bValuesCached = false;
-            m_view.RequestRepaint();
+            m_Chart.RequestRepaint();
 
             return SurfaceGridInsertResult.OK;
         }

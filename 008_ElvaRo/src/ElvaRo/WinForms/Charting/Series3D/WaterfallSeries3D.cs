@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             View3D chart = m_viewTemplateParent as View3D;
 
             // original meshes: positions
-            Vector3[][] _positionsOrg = chart.GetPositions(m_data, this);
+            Vector3[][] _positionsOrg = chart.dgneb(m_data, this);
             // baseLevel meshes: positions (contours drawn under series)
             SurfacePoint[,] _positionsBase = new SurfacePoint[iNumberOfMeshesZ, iNumberOfMeshesX];
             // colored meshes: corners, colors
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 }
             }
 
-            Vector3[][] _positionsBL = chart.GetPositions(_positionsBase, this);
+            Vector3[][] _positionsBL = chart.dgneb(_positionsBase, this);
 
             Vector3 v3WireframeOffset = new Vector3((float)m_wireframeOffset.m_dX, (float)m_wireframeOffset.m_dY, (float)m_wireframeOffset.m_dZ);
             // generate all buffers + VB indexing
@@ -345,9 +345,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             bool isFrontSurfaceLit = (LightedSide)e.NewValue == LightedSide.Front;
 
-            if (view.m_LightedSurface == isFrontSurfaceLit) return;
+            if (view.m_bPrimarySurfaceSideLit == isFrontSurfaceLit) return;
 
-            view.m_LightedSurface = isFrontSurfaceLit;
+            view.m_bPrimarySurfaceSideLit = isFrontSurfaceLit;
 
             view.OnChanged(ChangeInfo.SurfaceUICulling, null);
         }

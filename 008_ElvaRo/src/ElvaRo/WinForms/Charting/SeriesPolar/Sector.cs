@@ -217,11 +217,11 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_legendBoxObject = new LegendBoxObject(this);
 
 
-            m_title.m_intPtrColor = DevicesDependentGraphics.CreateSolidBrushColor(m_title.m_colorUI);
-            m_title.m_shadow.m_intPtrColor = DevicesDependentGraphics.CreateSolidBrushColor(m_title.m_shadow.m_colorUI);
+            m_title.m_color = DevicesDependentGraphics.CreateSolidBrushColor(m_title.m_colorUI);
+            m_title.m_shadow.m_color = DevicesDependentGraphics.CreateSolidBrushColor(m_title.m_shadow.m_colorUI);
 
-            m_fill.m_intPtrColor = DevicesDependentGraphics.CreateSolidBrushColor(m_fill.m_colorUI);
-            m_fill.m_intPtrColorGradient = DevicesDependentGraphics.CreateSolidBrushColor(m_fill.m_colorGradientUI);
+            m_fill.m_color = DevicesDependentGraphics.CreateSolidBrushColor(m_fill.m_colorUI);
+            m_fill.m_colorGradient = DevicesDependentGraphics.CreateSolidBrushColor(m_fill.m_colorGradientUI);
         }
 
         /// <summary>
@@ -395,8 +395,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_title.m_dAngle = 0.0;
 
             //Fonts
-            ChartTools.SetValIfDif(ref m_title.m_intPtrColor, ColorRD.Black, ref m_title.m_colorUI);
-            ChartTools.SetValIfDif(ref m_title.m_shadow.m_intPtrColor, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 
             //Title shadow
             m_title.m_shadow.m_style = TextShadowStyle.Off;
@@ -411,8 +411,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (m_fill != null)
                 m_fill.Dispose();
             m_fill = new Fill(this);
-            ChartTools.SetUIValIfDif(ref m_fill.m_colorUI, DevicesDependentGraphics.GetGradientColorBrushColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_intPtrColor);
-            ChartTools.SetUIValIfDif(ref m_fill.m_colorGradientUI, DevicesDependentGraphics.GetGradientColorBrushColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_intPtrColorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DevicesDependentGraphics.GetGradientColorBrushColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DevicesDependentGraphics.GetGradientColorBrushColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Solid;
         }
 
@@ -424,8 +424,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // redraw are forced.
                 if (param is PointShapeStyle || param is LineStyle || param is Fill || param is RoundAxisTitle)
                 {
-                    actionCode |= Const.ACTION_REPOSITION_OBJECTS;
-                    actionCode |= Const.ACTION_REDRAW_DATA;
+                    actionCode |= 32u;
+                    actionCode |= 64u;
                 }
             }
             base.ExecPropertyChanged(this, param, actionCode, strPropertyName);
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             #region | ** Create geometry for the sector (without border) ** |
 
-            ColorRD colorFill = m_fill.m_intPtrColor;
+            ColorRD colorFill = m_fill.m_color;
             // Any non-idle interaction state replaces the fill color with the highlight color.
             // Blink also advances the view's blink counter on each draw.
             if (m_eInteraction != InteractionState.Idle)
@@ -1048,7 +1048,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public BorderStyle BorderLocation
         {
             get { return m_edgeStyle; }
-            set { m_edgeStyle = value; ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { m_edgeStyle = value; ExecPropertyChanged(this, this, 32u, ""); }
         }
 
 
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         throw (new Exception(LocalizationManager.m_polarView_IndexError));
                     }
                     if (m_axisPolar != axisPrev)
-                        ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS | Const.ACTION_REDRAW_DATA, "");
+                        ExecPropertyChanged(this, this, 32u | 64u, "");
                     // The stored index becomes -1 whenever no axis ends up assigned.
                     m_iAssignPolarAxisIndex = m_axisPolar != null ? value : -1;
                 }
@@ -1099,7 +1099,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public Fill Fill
         {
             get { return m_fill; }
-            set { Fill_DataChanged(value); ExecPropertyChanged(this, this, Const.ACTION_REDRAW_DATA | Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { Fill_DataChanged(value); ExecPropertyChanged(this, this, 64u | 32u, ""); }
         }
 
         /// <summary>
@@ -1109,7 +1109,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public LineStyle BorderlineStyle
         {
             get { return m_lineStyleBorder; }
-            set { LineStyle_DataChanged(value); ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { LineStyle_DataChanged(value); ExecPropertyChanged(this, this, 32u, ""); }
         }
 
         /// <summary>
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // Each angle is stored twice, in degrees for the UI and in radians for drawing,
                 // and the setter updates both.
                 m_dBeginAngle = MathRoutines.DegreesAsRadians(value);
-                ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); 
+                ExecPropertyChanged(this, this, 32u, ""); 
 
             }
         }
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             {
                 m_dEndAngleUI = value;
                 m_dEndAngle = MathRoutines.DegreesAsRadians(value);
-                ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); 
+                ExecPropertyChanged(this, this, 32u, ""); 
             }
 
         }
@@ -1153,7 +1153,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public double MinAmplitude
         {
             get { return m_dMinAmplitude; }
-            set { m_dMinAmplitude = value; ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { m_dMinAmplitude = value; ExecPropertyChanged(this, this, 32u, ""); }
         }
 
         /// <summary>
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public double MaxAmplitude
         {
             get { return m_dMaxAmplitude; }
-            set { m_dMaxAmplitude = value; ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { m_dMaxAmplitude = value; ExecPropertyChanged(this, this, 32u, ""); }
         }
 
         /// <summary>

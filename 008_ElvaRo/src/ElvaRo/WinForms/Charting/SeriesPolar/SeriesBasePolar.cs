@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     char separator1, separator2;
                     // separator1 separates the fields and separator2 is the decimal separator.
                     // They are kept distinct so that values such as 1,5 stay unambiguous.
-                    ChartTools.GetCsvSeparators(separator, out separator1, out separator2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separator1, out separator2);
 
                     writer.WriteLine("Angle" + separator1.ToString() + " ah");
 
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             var pointsList = new List<PolarSeriesPoint>();
             char separator1;
-            ChartTools.GetCsvSeparators(separator, out separator1, out char temp);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separator1, out char temp);
 
             try
             {
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 return m_iPointCount;
             }
 
-            lock(m_lockDataPoints)
+            lock(sync)
             {
                 m_bChartNeedsRedraw = true;
                 // Growth reallocates at 1.5 times the required size to amortise repeated appends.
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             SeriesBasePolar series = (SeriesBasePolar)d;
 
-            lock (series.m_lockDataPoints)
+            lock (series.sync)
             {
                 PolarSeriesPoint[] points = (PolarSeriesPoint[])e.NewValue;
                 // Reassigning the current array, as AddPoints does, is ignored. This keeps spare

@@ -21,6 +21,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal bool nauag; // m_bFirstRender
+        [NonSerialized] internal float nauah = -1f; // m_fLastRenderRectEndX
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzy; // m_rectBorderPage0
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzz; // m_rectBorderPage1
         #region Constructors
@@ -104,7 +105,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             m_title = new SeriesTitle(this, TitleLayer.Back);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
-            m_title.m_strTitleText = StringResources.Get(9410);
+            m_title.m_strTitleText = global::gtbbp.ljpln(9410);
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;
             ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);

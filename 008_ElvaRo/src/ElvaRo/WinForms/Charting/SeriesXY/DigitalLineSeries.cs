@@ -902,7 +902,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			int fTimeGrp = (int)natkp.xqrne((minX + maxX) / 2, false, null);
 			Lcal xAxisTimeGroup;
-			if (!natkp.xqrnc() || !natkp.xqrna(fTimeGrp, groupIndex, out xAxisTimeGroup))
+			if (!natkp.HasScales() || !natkp.ConvertScreenToAxisValue(fTimeGrp, groupIndex, out xAxisTimeGroup))
 			{
 				xAxisTimeGroup = natkp.navbu;
 			}

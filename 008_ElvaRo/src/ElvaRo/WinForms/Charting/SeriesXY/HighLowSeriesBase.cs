@@ -2439,8 +2439,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// The line style is changed temporarily, capped at 2 px width with the
 						// shape forced, to draw the icon. It is restored afterwards, so the series
 						// line keeps its settings.
-						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.m_renderShape;
-						m_lineStyleLow.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.natjn;
+						m_lineStyleLow.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
 						float widthBackup = (float)m_lineStyleLow.m_dWidth;
 						if (widthBackup > 2)
@@ -2458,12 +2458,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							m_lineStyleLow.m_iPatternScale,
 							(LineAntialias)m_lineStyleLow.m_enumAntiAliasing,
 							m_lineStyleLow.natja.ToArgb(),
-							m_lineStyleLow.m_renderShape,
+							m_lineStyleLow.natjn,
 							true,
 							false,
 							true);
 
-						m_lineStyleLow.m_renderShape = shapeBackup;
+						m_lineStyleLow.natjn = shapeBackup;
 						m_lineStyleLow.m_dWidth = widthBackup;
 					}
 					rd.DrawWithDrawData(D2DPath_lowLineSegm_AlignedForLegend);
@@ -2473,11 +2473,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					if (D2DPath_highLineSegm_AlignedForLegend == null || bAllowUpdateDrawData)
 					{
-						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyle.m_renderShape;
+						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyle.natjn;
 						float widthBackup = (float)m_lineStyle.m_dWidth;
 						if (2 < widthBackup)
 							m_lineStyle.m_dWidth = 2;
-						m_lineStyle.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+						m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
 						DrawData.Dispose(D2DPath_highLineSegm_AlignedForLegend);
 						D2DPath_highLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
@@ -2491,12 +2491,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_lineStyle.m_iPatternScale,
 						(LineAntialias)m_lineStyle.m_enumAntiAliasing,
 						m_lineStyle.natja.ToArgb(),
-						m_lineStyle.m_renderShape,
+						m_lineStyle.natjn,
 						true,
 						false,
 						true);
 
-						m_lineStyle.m_renderShape = shapeBackup;
+						m_lineStyle.natjn = shapeBackup;
 						m_lineStyle.m_dWidth = widthBackup;
 					}
 					rd.DrawWithDrawData(D2DPath_highLineSegm_AlignedForLegend);
@@ -2687,8 +2687,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (this.m_bLineVisibleLow && this is HighLowSeries)
 				{
-					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.m_renderShape;
-					m_lineStyleLow.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.natjn;
+					m_lineStyleLow.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
 					float widthBackup = (float)m_lineStyleLow.m_dWidth;
 					if (2 < widthBackup)
@@ -2701,7 +2701,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							false,
 							m_lineStyleLow,
 						    false);
-					m_lineStyleLow.m_renderShape = shapeBackup;
+					m_lineStyleLow.natjn = shapeBackup;
 					m_lineStyleLow.m_dWidth = widthBackup;
 
 					exporter.AddItem(item, true);
@@ -2709,12 +2709,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (this.m_bLineVisible)
 				{
-					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = this.m_lineStyle.m_renderShape;
+					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = this.m_lineStyle.natjn;
 					float widthBackup = (float)m_lineStyle.m_dWidth;
 					if (widthBackup > 2)
 						m_lineStyle.m_dWidth = 2;
 
-					m_lineStyle.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+					m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 					ExportPathItem item = exporter.CreatePolyline(new PointFloat[]{
 							new PointFloat(x1, yUpper),
 							new PointFloat(x2, yTop),
@@ -2722,7 +2722,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							false,
 							m_lineStyle,
 							false);
-					m_lineStyle.m_renderShape = shapeBackup;
+					m_lineStyle.natjn = shapeBackup;
 					m_lineStyle.m_dWidth = widthBackup;
 
 					exporter.AddItem(item, true);

@@ -1022,10 +1022,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     intensitySeries.UpdateDataPointCoordinates();
                 }
-                // Both view slots of ancdg are set so the primary and secondary views are both
+                // Both view slots of naucn are set so the primary and secondary views are both
                 // rebuilt.
-                intensitySeries.ancdg[0] = true;
-                intensitySeries.ancdg[1] = true;
+                intensitySeries.naucn[0] = true;
+                intensitySeries.naucn[1] = true;
                 intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
             }
             intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
@@ -1049,8 +1049,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     intensitySeries.UpdateDataPointCoordinates();
                 }
-                intensitySeries.ancdg[0] = true;
-                intensitySeries.ancdg[1] = true;
+                intensitySeries.naucn[0] = true;
+                intensitySeries.naucn[1] = true;
                 intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
             }
             intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);

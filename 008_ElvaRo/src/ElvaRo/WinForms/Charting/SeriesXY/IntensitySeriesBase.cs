@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     public abstract class IntensitySeriesBase : SeriesBaseXY
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-        [NonSerialized] internal bool[] naucn; // m_aHasPointsChangedSinceLastDrawdataUpdate
+        [NonSerialized] internal bool[] naucn = new bool[] { true, true }; // m_aHasPointsChangedSinceLastDrawdataUpdate
         [NonSerialized] internal System.Collections.Generic.List<gtayy> naugd = new System.Collections.Generic.List<gtayy>(); // m_ddWireframe0 (016's PagedDrawData = gtayy)
         [NonSerialized] internal System.Collections.Generic.List<gtayy> naugf = new System.Collections.Generic.List<gtayy>(); // m_aDDContourLines0
         [NonSerialized] internal System.Collections.Generic.List<gtayy> naugh = new System.Collections.Generic.List<gtayy>(); // m_ddNodes0
@@ -56,6 +56,160 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Intensity data, indexed [x column, y row].
         /// </summary>
         internal IntensityPoint[,] m_data;
+
+        internal bool m_bFullInterpolation;
+        internal bool m_bShowNodes;
+        internal ElvaRo.RenderingDefinitions.IntensitySeriesOptimization m_optimization;
+
+        // The public data surface that 008's ZoomBar (copies these from series to series, then calls InvalidateData) and
+        // 014's Heatmap and data cursor (SetSize, Data, ValueRangePalette, WireframeType, ContourLineType, Title, GetDataValue)
+        // use; declared in no WinForms part. Written from those callers over the fields above, as 015's copy of this class.
+
+        /// <summary>Value-range palette.</summary>
+        [Description("Value-range palette.")]
+        public ValueRangePalette ValueRangePalette
+        {
+            get { return m_palette; }
+            set
+            {
+                if (m_palette == value || value == null)
+                    return;
+                m_palette = value;
+                m_palette.ChangeParentChartNode(this);
+                ExecPropertyChanged(this, this, 0u, "");
+            }
+        }
+
+        /// <summary>Number of data columns (X).</summary>
+        [Description("Number of data columns (X).")]
+        public int SizeX
+        {
+            get { return m_iSizeX; }
+            set { m_iSizeX = value; }
+        }
+
+        /// <summary>Number of data rows (Y).</summary>
+        [Description("Number of data rows (Y).")]
+        public int SizeY
+        {
+            get { return m_iSizeY; }
+            set { m_iSizeY = value; }
+        }
+
+        /// <summary>
+        /// Sets the data size (columns, rows); Data is then assigned with an array of that size.
+        /// </summary>
+        public void SetSize(int sizeX, int sizeY)
+        {
+            m_iSizeX = sizeX;
+            m_iSizeY = sizeY;
+        }
+
+        /// <summary>Fill style.</summary>
+        [Description("Fill style.")]
+        public IntensityFillStyle Fill
+        {
+            get { return m_fillStyle; }
+            set
+            {
+                m_fillStyle = value;
+                ExecPropertyChanged(this, this, 32u, "");
+            }
+        }
+
+        /// <summary>Wireframe type.</summary>
+        [Description("Wireframe type.")]
+        public SurfaceWireframeType WireframeType
+        {
+            get { return m_wireframeType; }
+            set
+            {
+                m_wireframeType = value;
+                ExecPropertyChanged(this, this, 32u, "");
+            }
+        }
+
+        /// <summary>Contour line type.</summary>
+        [Description("Contour line type.")]
+        public ContourLineTypeXY ContourLineType
+        {
+            get { return m_contourLineType; }
+            set
+            {
+                m_contourLineType = value;
+                ExecPropertyChanged(this, this, 32u, "");
+            }
+        }
+
+        /// <summary>Full interpolation.</summary>
+        [Description("Full interpolation.")]
+        public bool FullInterpolation
+        {
+            get { return m_bFullInterpolation; }
+            set
+            {
+                m_bFullInterpolation = value;
+                ExecPropertyChanged(this, this, 32u, "");
+            }
+        }
+
+        /// <summary>Show nodes.</summary>
+        [Description("Show nodes.")]
+        public bool ShowNodes
+        {
+            get { return m_bShowNodes; }
+            set
+            {
+                m_bShowNodes = value;
+                ExecPropertyChanged(this, this, 32u, "");
+            }
+        }
+
+        /// <summary>Performance optimization (the engine's enum; only ZoomBar copies it).</summary>
+        internal ElvaRo.RenderingDefinitions.IntensitySeriesOptimization Optimization
+        {
+            get { return m_optimization; }
+            set
+            {
+                m_optimization = value;
+                ExecPropertyChanged(this, this, 32u, "");
+            }
+        }
+
+        /// <summary>
+        /// The data, indexed [column (X), row (Y)]. InvalidateData makes the chart take new values.
+        /// </summary>
+        [Description("The data, indexed [column (X), row (Y)].")]
+        public IntensityPoint[,] Data
+        {
+            get { return m_data; }
+            set
+            {
+                m_data = value;
+                if (value != null)
+                {
+                    m_iSizeX = value.GetLength(0);
+                    m_iSizeY = value.GetLength(1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Value of the data point at column (X) i, row (Y) j.
+        /// </summary>
+        public double GetDataValue(int i, int j)
+        {
+            return m_data[i, j].Value;
+        }
+
+        /// <summary>
+        /// Series title (created by CreateTitle).
+        /// </summary>
+        [Description("Series title.")]
+        public SeriesTitle Title
+        {
+            get { return m_title; }
+        }
 
         /// <summary>
         /// Constructor.

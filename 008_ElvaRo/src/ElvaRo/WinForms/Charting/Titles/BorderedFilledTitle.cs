@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         {
             if (this.m_fill != null)
             {
-                this.m_fill.ihjdc();
+                this.m_fill.DisposeBrushes();
             }
             base.FreeDrawData();
         }

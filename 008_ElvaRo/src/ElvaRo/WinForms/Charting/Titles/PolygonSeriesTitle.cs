@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				this.m_fontRef.Dispose();
 			// Order matters: the rendering font is derived from the DIP font, so the DIP font must
 			// be assigned first.
-			this.m_fontRefDIP = Font_DIP.UIFont(SerializationOptions.SERIALIZATIONMODEV6);
+			this.m_font = Font_DIP.UIFont(SerializationOptions.SERIALIZATIONMODEV6);
 			this.m_fontRef = ChartHelper.ToFontRD(m_fontRefDIP, this);
 		}
 			

@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 this.m_iScaleSizeDim1 = value;
                 // Layout-affecting properties pass flag 16u; border color passes 0u.
-                OnPropertyChanged(this, this, 16u, "");
+                ExecPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_iScaleSizeDim2 = value;
-                OnPropertyChanged(this, this, 16u, "");
+                ExecPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.SetScaleBorderColor(value);
-                OnPropertyChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_iScaleBorderWidth = value;
-                OnPropertyChanged(this, this, 16u, "");
+                ExecPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 SetScaleGrid(value);
-                OnPropertyChanged(this, this, 16u, "");
+                ExecPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_surfaceScaleTitlePosition = value;
-                OnPropertyChanged(this, this, 16u, "");
+                ExecPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_bVisible = value;
-                OnPropertyChanged(this, this, 16u, "");
+                ExecPropertyChanged(this, this, 16u, "");
             }
         }
         #endregion

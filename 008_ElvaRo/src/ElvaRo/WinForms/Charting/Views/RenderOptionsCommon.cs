@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_iRemoteDesktopVendorId = value;
-                OnPropertyChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -559,7 +559,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 SetViewXYOptions(value);
-                OnPropertyChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 this.m_bHeadlessMode = value;
                 this.m_Chart?.SetHeadlessMode(value);
                 EnableHeadlessMode();
-                OnPropertyChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (this.m_bUseShaderForLinePattern != value)
                 {
                     this.m_bUseShaderForLinePattern = value;
-                    OnPropertyChanged(this, this, 1024u, "");
+                    ExecPropertyChanged(this, this, 1024u, "");
                 }
             }
         }
@@ -717,7 +717,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (this.m_bUseStencilForLineRendering != value)
                 {
                     this.m_bUseStencilForLineRendering = value;
-                    OnPropertyChanged(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }

@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 this.m_rectMargins = new RectangleRD((float)this.m_iMarginLeft, (float)this.m_iMarginTop, (float)(this.m_iMarginRight - this.m_iMarginLeft), (float)(this.m_iMarginBottom - this.m_iMarginTop));
                 this.m_margins = new System.Windows.Forms.Padding(this.m_iMarginLeft, this.m_iMarginTop, this.m_iMarginRight, this.m_iMarginBottom);
 
-                if (Common.FnIsChartValid(this.m_Chart, false))
+                if (ChartExtensions.IsValid(this.m_Chart, false))
                 {
                     this.m_Chart.CalcViewRect();
                     // The control cannot shrink below the sum of opposite margins; with the
@@ -405,12 +405,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     // The polygon is kept in m_marginBorderPolygon and reused by ref on later
                     // draws; FreeDrawData releases it.
-                    renderingEngine.FillPolygon(ref this.m_marginBorderPolygon, xy, this.m_tbMarginBorder.m_listColors.GetFirst());
+                    renderingEngine.FillPolygon(ref this.m_marginBorderPolygon, xy, this.m_tbMarginBorder.anaba);
                     renderingEngine.DrawPolygon(this.m_marginBorderPolygon);
                 }
                 else
                 {
-                    if (this.m_Chart != null && this.m_Chart.m_directX9Device != null)
+                    if (this.m_Chart != null && this.m_Chart.m_rd != null)
                     {
                         PolygonRD marginPolygon = null;
 
@@ -435,8 +435,8 @@ namespace ElvaRo.WinForms.Charting.Views
                         new ElvaRo.RenderingDefinitions.PointFloat(x1,y1), new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a) 
                         };
 
-                        this.m_Chart.m_directX9Device.CreateTriangleList(ref marginPolygon, triangles, (ColorRD)m_tbMarginBorder.m_listColors.GetFirst(), true);
-                        this.m_Chart.m_directX9Device.RenderItem(marginPolygon as IDDKeyItem, false);
+                        this.m_Chart.m_rd.CreateTriangleList(ref marginPolygon, triangles, (ColorRD)m_tbMarginBorder.anaba, true);
+                        this.m_Chart.m_rd.RenderItem(marginPolygon as IDDKeyItem, false);
                         // This polygon is built, drawn and disposed within each call, so nothing
                         // is cached on this path.
                         marginPolygon.Dispose();
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             // Nothing is calculated until the chart is valid; MarginsRect and its center keep
             // their previous values until then.
-            if (!Common.FnIsChartValid(this.m_Chart, false)) return;
+            if (!ChartExtensions.IsValid(this.m_Chart, false)) return;
             
             if (this is ViewXY.ViewXY)
             {
@@ -752,7 +752,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual bool HandleDeviceMove(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Events are ignored while the chart is in any state other than Normal.
-            if (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.m_eChartState != LightningChart.ChartState.Normal)
+            if (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_eChartState != LightningChart.ChartState.Normal)
                 return false;
 
             bool bDevicehandled = false;
@@ -768,7 +768,7 @@ namespace ElvaRo.WinForms.Charting.Views
             bool bRefreshAfterCursor;
 
             // Increment chart's update counter to block unnecessary rendering requests.
-            lock (this.m_Chart.m_chartDataUpdateLock)
+            lock (this.m_Chart.m_renderingStateLock)
             {
                 // The counter is raised for the whole dispatch and lowered after it under the same
                 // lock, so render requests made during dispatch can be held back.
@@ -823,7 +823,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     }
                 }
 
-                if (this.m_Chart.m_chartType == ChartType.XY && this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion)
+                if (this.m_Chart.m_chartType == ActiveView.ViewXY && this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion)
                 {
                     bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
                 }
@@ -857,7 +857,7 @@ namespace ElvaRo.WinForms.Charting.Views
                             currentAnnotation.m_bSelected = false;
                         }
                         this.m_mouseOverUserInteractiveObject_Current = null;
-                        if (this.m_Chart.m_chartType == ChartType.XY)
+                        if (this.m_Chart.m_chartType == ActiveView.ViewXY)
                             bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.PanningView && this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
                     }
                 }
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_mouseOverUserInteractiveObject_Current = null;
                 }
 
-                if (this.m_Chart.m_chartType == ChartType.XY)
+                if (this.m_Chart.m_chartType == ActiveView.ViewXY)
                 {
                     ViewXY.ViewXY viewXY = this.m_Chart.m_viewXY;
                     if (viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomFinishing)
@@ -967,7 +967,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
             }
 
-            lock (this.m_Chart.m_chartDataUpdateLock)
+            lock (this.m_Chart.m_renderingStateLock)
             {
                 this.m_Chart.m_updateCounter--;
             }
@@ -1073,14 +1073,14 @@ namespace ElvaRo.WinForms.Charting.Views
                 UpdateCursor(bDevicehandled, userInteractedMibNow);
             }
 
-            if (bOnSeriesUpdate && Common.FnIsChartValid(this.m_Chart, false))
+            if (bOnSeriesUpdate && ChartExtensions.IsValid(this.m_Chart, false))
             {
                 // A redraw is requested only when no render is pending or no update is in
                 // progress.
                 bOnSeriesUpdate = this.m_Chart.m_iPendingRenderCount == 0 || !(this.m_Chart.m_updateCounter > 0);
             }
 
-            if (bOnSeriesUpdate || (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.m_bForceRefresh))
+            if (bOnSeriesUpdate || (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_bForceRefresh))
             {
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -1225,12 +1225,12 @@ namespace ElvaRo.WinForms.Charting.Views
                     return;
                 }
 
-                if (view3d.m_nButtonDownAction != UserInteractiveDeviceButtonAction3D.None)
+                if (view3d.m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
                 {
-                    if (view3d.m_nButtonDownAction == UserInteractiveDeviceButtonAction3D.Pan
-                        || view3d.m_nButtonDownAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY
-                        || view3d.m_nButtonDownAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ
-                        || view3d.m_nButtonDownAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
+                    if (view3d.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.Pan
+                        || view3d.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY
+                        || view3d.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ
+                        || view3d.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual void SetChartCursor(System.Windows.Forms.Cursor cursor)
         {   
             // The cursor is changed only when it differs and internal cursor changes are allowed.
-            if (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.Cursor != cursor && this.m_Chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
+            if (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.Cursor != cursor && this.m_Chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
             {
                 this.m_Chart.Cursor = cursor;
             }
@@ -1452,8 +1452,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 return false;
 
             bool bHandled = false;
-            if (mouseX >= legendBox.m_rectangle.X && mouseX <= legendBox.m_rectangle.Right &&
-                mouseY >= legendBox.m_rectangle.Y && mouseY <= legendBox.m_rectangle.Bottom)
+            if (mouseX >= legendBox.nvjhs.X && mouseX <= legendBox.nvjhs.Right &&
+                mouseY >= legendBox.nvjhs.Y && mouseY <= legendBox.nvjhs.Bottom)
             {
                 legendBox.MouseMvedOverMe(true);
                 while (!bHandled && interiorObjects.MoveNext())
@@ -1480,8 +1480,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 return false;
 
             bool bHandled = false;
-            if (mouseX >= legendBox.m_rectangle.X && mouseX <= legendBox.m_rectangle.Right &&
-                mouseY >= legendBox.m_rectangle.Y && mouseY <= legendBox.m_rectangle.Bottom)
+            if (mouseX >= legendBox.nvjhs.X && mouseX <= legendBox.nvjhs.Right &&
+                mouseY >= legendBox.nvjhs.Y && mouseY <= legendBox.nvjhs.Bottom)
             {
                 legendBox.MouseMvedOverMe(true);
                 while (!bHandled && interiorObjects.MoveNext())
@@ -1519,8 +1519,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 return false;
 
             bool bHandled = false;
-            if (mouseX >= legendBox.m_rectangle.X && mouseX <= legendBox.m_rectangle.Right &&
-                mouseY >= legendBox.m_rectangle.Y && mouseY <= legendBox.m_rectangle.Bottom)
+            if (mouseX >= legendBox.nvjhs.X && mouseX <= legendBox.nvjhs.Right &&
+                mouseY >= legendBox.nvjhs.Y && mouseY <= legendBox.nvjhs.Bottom)
             {
                 legendBox.MouseMvedOverMe(true);
                 while (!bHandled && interiorObjects.MoveNext())
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WinForms.Charting.Views
         protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             //  This is for mouse clicking feature
-            this.m_pnMouseDownCoord = Common.FnToPointInt(this.m_Chart.m_ptLastMousePosition, RoundingMode.Round);
+            this.m_pnMouseDownCoord = this.m_Chart.lmtfd.ToPointInt(gtaww.rcjfj);
             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
             return false;
         }
@@ -1657,7 +1657,7 @@ namespace ElvaRo.WinForms.Charting.Views
         protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             //  This is for mouse clicking feature
-            this.m_pnMouseClickedCoord = Common.FnToPointInt(chart.m_ptLastMousePosition, RoundingMode.Round);
+            this.m_pnMouseClickedCoord = chart.lmtfd.ToPointInt(gtaww.rcjfj);
 
             return false;
         }

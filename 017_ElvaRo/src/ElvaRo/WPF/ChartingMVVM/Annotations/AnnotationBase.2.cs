@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }, (float)m_lineStyleArrow.m_dWidth,
                         RenderHelpers.ToRenderPattern(m_lineStyleArrow.m_enumPattern), m_lineStyleArrow.m_iPatternScale,
                         (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.m_enumJointMitering,
-                        m_lineStyleArrow.m_color.ToRaw(),
+                        m_lineStyleArrow.m_color.ToArgb(),
                         (ArrowStyle)m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator,
                         (ArrowStyle)m_arrowStyleEnd, m_fArrowEndWidthMultiplicator,
                         (float)m_dArrowHeadLength,
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts[ip++].Y = tooltipLineRight.Y;
             }
 
-            m_chart.m_rd.CreateFillGeometry(
+            m_chart.m_rd.MakeTriangleListDrawData(
                 ref gLineItem,
                 pnts,
                 m_fillData);
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts2[jp].X = drawPts[0].X;
                 pnts2[jp++].Y = drawPts[0].Y;
 
-                m_chart.m_rd.CreateLineGeometry(
+                m_chart.m_rd.MakeLineDrawData(
                     RenderBrushType.Solid,
                     ref gBorderItem,
                     pnts2,
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_color.ToArgb(),
                     m_lineStyleBorder.m_enumJointMitering,
                     true, false, true
                     );
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 Array.Resize<PointFloat>(ref pnts2, ip);
             }
-            m_chart.m_rd.CreateFillGeometry(
+            m_chart.m_rd.MakeTriangleListDrawData(
                 ref gLineItem,
                 pnts2,
                 m_fillData);
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 pnts3[iq].X = allPts[0].X;
                 pnts3[iq++].Y = allPts[0].Y;
-                m_chart.m_rd.CreateLineGeometry(
+                m_chart.m_rd.MakeLineDrawData(
                     RenderBrushType.Solid,
                     ref gBorderItem,
                     pnts3,
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_color.ToArgb(),
                     m_lineStyleBorder.m_enumJointMitering,
                     true, false, true
                     );
@@ -933,14 +933,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts3[i++].Y = pnts1[0].Y;                
                 // This overload returns a new item instead of updating one by ref. BuildDrawData
                 // then releases the previous border item because the instance differs.
-                gBorderItem = m_chart.m_rd.CreateLineGeometry(
+                gBorderItem = m_chart.m_rd.MakeLineDrawData(
                     pnts3,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
                     RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.m_color.ToRaw(),
+                    m_lineStyleBorder.m_color.ToArgb(),
                     m_lineStyleBorder.m_enumJointMitering,
                     true, false, true
                     );

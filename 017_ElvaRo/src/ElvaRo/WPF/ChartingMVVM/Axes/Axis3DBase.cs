@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void CreateMajorTickStyle()
 		{
 			base.CreateMajorTickStyle();
-            ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_colorRD);
 			m_majorTickStyle.m_iLineLength = 2;
 			m_majorTickStyle.m_enumAlignment = Alignment.Far;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void CreateMinorTickStyle()
 		{
 			base.CreateMinorTickStyle();
-            ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_colorRD);
 			m_minorTickStyle.m_iLineLength = 1;
 			m_minorTickStyle.m_enumAlignment = Alignment.Far;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     global::ElvaRo.RenderingEngine.DrawData handle = null;
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
                     // a diameter here.
-                    m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.RDConv(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
+                    m_chart.m_rd.MakeArcSectorDrawData(this.m_pointCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.RDConv(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
                     this.mtxdh.Add(handle);
                     if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible) {
                         double minorDivRadiusDiff = radiusProtion / (double)this.m_iMinorDivCount;
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                                 PointFloat[] p_tempPnts2 = null;
                                 RectangleRD rect2 = default(RectangleRD);
                                 global::ElvaRo.RenderingEngine.DrawData handle2 = null;
-                                m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.RDConv(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
+                                m_chart.m_rd.MakeArcSectorDrawData(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.RDConv(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
                                 this.mtxdg.Add(handle2);
                             }
                         }
@@ -115,21 +115,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double innerRadius = axisLength / 2 - margin;
             double x = innerRadius / this.m_iGridDivCount;
             double yValue = total / this.m_iGridDivCount;
-            rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_drawCenter.X + margin), (float)m_drawCenter.Y);
-            rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_drawCenter.X + margin + innerRadius), (float)m_drawCenter.Y);
+            rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin), (float)m_pointCenter.Y);
+            rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin + innerRadius), (float)m_pointCenter.Y);
             m_rectAxisLine = new ElvaRo.RenderingDefinitions.RectangleRD(rawLinePnts[0].X + (float)innerRadius / 2, rawLinePnts[0].Y, (float)innerRadius, (float)this.m_iAxisThickness);
             double angle = this.m_dAmplitudeAxisRenderedAngleRad;
             ElvaRo.RenderingDefinitions.PointFloat scaleNibLoc = new ElvaRo.RenderingDefinitions.PointFloat(m_rectAxisLine.X, m_rectAxisLine.Y);
-            RotateAround(m_drawCenter, ref scaleNibLoc, angle);
+            PointToOriginalRotation(m_pointCenter, ref scaleNibLoc, angle);
             m_rectAxisLine.Location = scaleNibLoc;
             float scaleNibWidth = (float)this.m_scaleNib.m_size.m_dWidth;
             float scaleNibHeight = (float)this.m_scaleNib.m_size.m_dHeight;
             ElvaRo.RenderingDefinitions.PointFloat msLoc1, msLoc2;
             msLoc1 = new ElvaRo.RenderingDefinitions.PointFloat(rawLinePnts[0].X + scaleNibWidth / 2, rawLinePnts[0].Y + scaleNibHeight / 2 - 2);
-            RotateAround(m_drawCenter, ref msLoc1, angle);
+            PointToOriginalRotation(m_pointCenter, ref msLoc1, angle);
             ElvaRo.RenderingDefinitions.RectangleRD scaleNibRect = new ElvaRo.RenderingDefinitions.RectangleRD(msLoc1.X, msLoc1.Y, scaleNibWidth, scaleNibHeight);
             msLoc2 = new ElvaRo.RenderingDefinitions.PointFloat(rawLinePnts[1].X - scaleNibWidth / 2, rawLinePnts[1].Y + scaleNibHeight / 2 - 2);
-            RotateAround(m_drawCenter, ref msLoc2, angle);
+            PointToOriginalRotation(m_pointCenter, ref msLoc2, angle);
             ElvaRo.RenderingDefinitions.RectangleRD scaleNibRect2 = new ElvaRo.RenderingDefinitions.RectangleRD(msLoc2.X, msLoc2.Y, scaleNibWidth, scaleNibHeight);
             // With reversed amplitude the scale handles at the two ends swap roles, so mucyl and
             // mucyk follow the drawing direction.
@@ -145,11 +145,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             else {
                 this.mucyk = scaleNibRect;
             }
-            RotateAround(m_drawCenter, ref rawLinePnts[0], angle);
-            RotateAround(m_drawCenter, ref rawLinePnts[1], angle);
+            PointToOriginalRotation(m_pointCenter, ref rawLinePnts[0], angle);
+            PointToOriginalRotation(m_pointCenter, ref rawLinePnts[1], angle);
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(angle);
             int _axLabelDrawCounter = 0;
-            this.mucws.DisposeAllAndClear();
+            this.m_textList.DisposeAllAndClear();
             float _axLabelX = 0;
             float _axLabelY = 0;
             // Half a division past the maximum, so accumulated rounding in yV += yValue cannot
@@ -204,15 +204,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // last division at max is still drawn; the array bound caps the loop at
                 // m_iGridDivCount + 1 passes even when repeated addition overshoots.
                 for (double yV = m_dMinAmplitude; yV <= amplitudeRangeLimit && _axLabelDrawCounter * 2 < length; yV += yValue) {
-                    float x1 = (float)(m_drawCenter.X + margin + innerRadius - _axLabelDrawCounter * x);
-                    float x2 = (float)(m_drawCenter.X + margin + _axLabelDrawCounter * x);
+                    float x1 = (float)(m_pointCenter.X + margin + innerRadius - _axLabelDrawCounter * x);
+                    float x2 = (float)(m_pointCenter.X + margin + _axLabelDrawCounter * x);
                     _axLabelX = m_bAmplitudeReversed ? x1 : x2;
-                    _axLabelY = (float)(m_drawCenter.Y - offsetMajorT);
+                    _axLabelY = (float)(m_pointCenter.Y - offsetMajorT);
                     if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible) {
                         rawTickPnts[_axLabelDrawCounter * 2] = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, _axLabelY);
                         rawTickPnts[_axLabelDrawCounter * 2 + 1] = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, _axLabelY + (float)lenMajorT);
-                        RotateAround(m_drawCenter, ref rawTickPnts[_axLabelDrawCounter * 2], angle);
-                        RotateAround(m_drawCenter, ref rawTickPnts[_axLabelDrawCounter * 2 + 1], angle);
+                        PointToOriginalRotation(m_pointCenter, ref rawTickPnts[_axLabelDrawCounter * 2], angle);
+                        PointToOriginalRotation(m_pointCenter, ref rawTickPnts[_axLabelDrawCounter * 2 + 1], angle);
                     }
                     // Minor ticks are placed only after divisions that have a following major
                     // tick, so none are drawn past the last major tick.
@@ -222,12 +222,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             x_m = _axLabelX - _minor_dist;
                         else
                             x_m = _axLabelX + _minor_dist;
-                        float y_m = (float)(m_drawCenter.Y - offsetMinorT);
+                        float y_m = (float)(m_pointCenter.Y - offsetMinorT);
                         for (int minorIndex = 0; minorIndex < m_iMinorDivCount - 1; minorIndex++) {
                             rawMinorTickPnts[_minor_draw_serial * 2] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m);
                             rawMinorTickPnts[_minor_draw_serial * 2 + 1] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m + (float)m_minorTickStyle.m_iLineLength);
-                            RotateAround(m_drawCenter, ref rawMinorTickPnts[_minor_draw_serial * 2], angle);
-                            RotateAround(m_drawCenter, ref rawMinorTickPnts[_minor_draw_serial * 2 + 1], angle);
+                            PointToOriginalRotation(m_pointCenter, ref rawMinorTickPnts[_minor_draw_serial * 2], angle);
+                            PointToOriginalRotation(m_pointCenter, ref rawMinorTickPnts[_minor_draw_serial * 2 + 1], angle);
                             if (m_bAmplitudeReversed)
                                 x_m -= _minor_dist;
                             else
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         global::ElvaRo.RenderingDefinitions.SharedFont font = this.m_labelsFont;
                         RectangleRD labelRect = this.m_chart.amxcp(text, font);
                         ElvaRo.RenderingDefinitions.PointFloat labelLoc = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, (float)(_axLabelY + lenMajorT / 2 + (this.m_dLabelTickGap + labelRect.Height / 2d + lenMajorT / 2) * direction));
-                        RotateAround(m_drawCenter, ref labelLoc, angle);
+                        PointToOriginalRotation(m_pointCenter, ref labelLoc, angle);
                         labelRect = labelRect.Centered(labelLoc);
                         double angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg(angle) + this.m_dAmplitudeLabelsAngle;
                         labelRect = this.m_chart.m_rd.muefg(labelRect.Size, angleLocal, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelLoc);
@@ -260,10 +260,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         // position.
                         if (!viewPort.Contains(labelRect)) {
                             RectangleRD newVp = new ElvaRo.RenderingDefinitions.RectangleRD(viewPort.X + labelRect.Width / 2, viewPort.Y + labelRect.Height / 2, viewPort.Width - labelRect.Width, viewPort.Height - labelRect.Height);
-                            double distance0 = Math.Abs(_axLabelX - m_drawCenter.X);
-                            var adjustedLabelLochere = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(newVp, m_drawCenter, distance0);
+                            double distance0 = Math.Abs(_axLabelX - m_pointCenter.X);
+                            var adjustedLabelLochere = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(newVp, m_pointCenter, distance0);
                             labelLoc = adjustedLabelLochere.mttjy(labelLoc);
-                            angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg((labelLoc - m_drawCenter).Angle * -1d) + AmplitudeLabelsAngle;
+                            angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg((labelLoc - m_pointCenter).Angle * -1d) + AmplitudeLabelsAngle;
                         }
                         // Adding 1800 (five full turns) first keeps the remainder non-negative for
                         // angles down to -1800 degrees, since % in C# keeps the sign of the
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         }
                         var col = m_majorGrid.mtupg;
                         BatchTextDrawItem ovho = new BatchTextDrawItem(m_majorTickStyle, null, text, labelLoc, font.ToRDSharedFont(), col, jjkmq.mtsix, jjkmq.mtsix, angleLocal, ref labelRect);
-                        this.mucws.Add(ovho);
+                        this.m_textList.Add(ovho);
                     }
                     _axLabelDrawCounter++;
                 }

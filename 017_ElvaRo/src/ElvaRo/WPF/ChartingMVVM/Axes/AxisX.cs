@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				foreach (AxisX xAxis in owner.m_listXAxes)
 				{
-					xAxis.mucyp = false;
+					xAxis.m_bCreatedInternally = false;
 				}
 			}
 
@@ -2618,19 +2618,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				float num;
 				if (muddt())
 				{
-					num = mtyav(mudgl, true);
+					num = mtyav(m_dStoredMin, true);
 					// Decides which finger or end is closer to the current minimum's pixel. That
 					// endpoint stays anchored to the value under it while zooming.
 					mudgo = Math.Abs(num - end.X) < Math.Abs(num - start.X);
-					mudgp = muden((int)start.X);
-					mudgq = muden((int)end.X);
+					m_dTouchV1 = muden((int)start.X);
+					m_dTouchV2 = muden((int)end.X);
 				}
 				else
 				{
-					num = mtyav(mudgl);
+					num = mtyav(m_dStoredMin);
 					mudgo = Math.Abs(num - end.X) < Math.Abs(num - start.X);
-					muddw((int)start.X, out mudgp, false);
-					muddw((int)end.X, out mudgq, false);
+					muddw((int)start.X, out m_dTouchV1, false);
+					muddw((int)end.X, out m_dTouchV2, false);
 				}
 			}
 		}
@@ -2646,11 +2646,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double num;
 			if (m_scaleType == ScaleType.Linear)
 			{
-				num = mudgm - mudgl;
+				num = m_dStoredMax - m_dStoredMin;
 			}
 			else
 			{
-				num = Math.Log(mudgm, m_dLogBase) - Math.Log(mudgl, m_dLogBase);
+				num = Math.Log(m_dStoredMax, m_dLogBase) - Math.Log(m_dStoredMin, m_dLogBase);
 			}
 
 			double num2 = Math.Abs(startA.X - startB.X);
@@ -2675,12 +2675,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (m_bReversed)
 				{
 					double num9 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
-					m_dBeforeZoomMin = ((!mudgo) ? ((currentA.X - num9 + num8 * (double)mudgp) / num8) : ((currentB.X - num9 + num8 * (double)mudgq) / num8));
+					m_dBeforeZoomMin = ((!mudgo) ? ((currentA.X - num9 + num8 * (double)m_dTouchV1) / num8) : ((currentB.X - num9 + num8 * (double)m_dTouchV2) / num8));
 				}
 				else
 				{
 					double num10 = (double)viewXY.m_iMarginLeft + 1.0;
-					double num11 = (mudgo ? (num10 + num8 * (double)mudgq) : (num10 + num8 * (double)mudgp));
+					double num11 = (mudgo ? (num10 + num8 * (double)m_dTouchV2) : (num10 + num8 * (double)m_dTouchV1));
 					m_dBeforeZoomMin = (mudgo ? ((num11 - currentB.X) / num8) : ((num11 - currentA.X) / num8));
 				}
 
@@ -2692,12 +2692,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (m_bReversed)
 				{
 					double num12 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
-					num13 = (mudgo ? (num4 * ((currentB.X - num12 + num5 * Math.Log(mudgq, m_dLogBase) / num4) / num5)) : (num4 * ((currentA.X - num12 + num5 * Math.Log(mudgp, m_dLogBase) / num4) / num5)));
+					num13 = (mudgo ? (num4 * ((currentB.X - num12 + num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / num5)) : (num4 * ((currentA.X - num12 + num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / num5)));
 				}
 				else
 				{
 					double num14 = (double)viewXY.m_iMarginLeft + 1.0;
-					num13 = (mudgo ? (num4 * ((currentB.X - num14 - num5 * Math.Log(mudgq, m_dLogBase) / num4) / (0.0 - num5))) : (num4 * ((currentA.X - num14 - num5 * Math.Log(mudgp, m_dLogBase) / num4) / (0.0 - num5))));
+					num13 = (mudgo ? (num4 * ((currentB.X - num14 - num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / (0.0 - num5))) : (num4 * ((currentA.X - num14 - num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / (0.0 - num5))));
 				}
 
 				m_dBeforeZoomMin = Math.Pow(m_dLogBase, num13);
@@ -3602,7 +3602,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					if (!m_drawingSettings.mtwyc)
 					{
 						m_drawingSettings.mtwyc = true;
-						newMinimum = mudgc + num2;
+						newMinimum = m_dPanStartMin + num2;
 						if (m_bMouseDragSnapToDiv)
 						{
 							newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3628,7 +3628,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					double num4 = mudcz + (double)scaleBreak.m_dRange / (double)scaleBreak.m_dGap * (double)num3;
-					newMinimum = mudgc + num4;
+					newMinimum = m_dPanStartMin + num4;
 					newMinimum = mudel(newMinimum, scaleBreak, startGap);
 					if (m_bMouseDragSnapToDiv)
 					{
@@ -3638,13 +3638,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					flag = true;
 					if (scaleBreak2 == null)
 					{
-						newMaximum = mudgd + num2;
+						newMaximum = m_dPanStartMax + num2;
 						// Once the range leaves the break, the pan base is reset to the current
 						// values and pixel, so that plain linear panning continues from here.
 						if (scaleBreak.m_dEnd < newMinimum || newMaximum < scaleBreak.m_dBegin)
 						{
-							mudgc = newMinimum;
-							mudgd = newMaximum;
+							m_dPanStartMin = newMinimum;
+							m_dPanStartMax = newMaximum;
 							mudcz = num2;
 							view.m_pointPanStart.X = (panStart = coord);
 							m_drawingSettings.mtwyc = false;
@@ -3657,8 +3657,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					newMinimum = m_dMinimum;
 					newMaximum = m_dMaximum;
-					mudgc = newMinimum;
-					mudgd = newMaximum;
+					m_dPanStartMin = newMinimum;
+					m_dPanStartMax = newMaximum;
 					mudcz = num2;
 					view.m_pointPanStart.X = (panStart = coord);
 					m_drawingSettings.mtwyc = false;
@@ -3675,7 +3675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						m_drawingSettings.mtwyd = true;
 						if (!flag)
 						{
-							newMinimum = mudgc + num2;
+							newMinimum = m_dPanStartMin + num2;
 						}
 
 						newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
@@ -3696,7 +3696,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					double num6 = mudda + (double)scaleBreak2.m_dRange / (double)scaleBreak2.m_dGap * (double)num5;
-					newMaximum = mudgd + num6;
+					newMaximum = m_dPanStartMax + num6;
 					newMaximum = mudem(newMaximum, scaleBreak2, endGap);
 					if (m_bMouseDragSnapToDiv)
 					{
@@ -3707,7 +3707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						if (!flag)
 						{
-							newMinimum = mudgc + num2;
+							newMinimum = m_dPanStartMin + num2;
 						}
 
 						if (m_bMouseDragSnapToDiv)
@@ -3717,8 +3717,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (scaleBreak2.m_dEnd < newMaximum || newMaximum < scaleBreak2.m_dBegin)
 						{
-							mudgc = newMinimum;
-							mudgd = newMaximum;
+							m_dPanStartMin = newMinimum;
+							m_dPanStartMax = newMaximum;
 							mudda = num2;
 							view.m_pointPanStart.X = (panStart = coord);
 							m_drawingSettings.mtwyd = false;
@@ -3729,8 +3729,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 				else if (m_drawingSettings.mtwyd)
 				{
-					mudgc = m_dMinimum;
-					mudgd = m_dMaximum;
+					m_dPanStartMin = m_dMinimum;
+					m_dPanStartMax = m_dMaximum;
 					panStart = coord;
 					view.m_pointPanStart.X = coord;
 					m_drawingSettings.mtwyd = false;
@@ -3750,7 +3750,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				m_drawingSettings.mtwyc = false;
 				m_drawingSettings.mtwyd = false;
-				newMinimum = mudgc + num2;
+				newMinimum = m_dPanStartMin + num2;
 				if (m_bMouseDragSnapToDiv)
 				{
 					newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);

@@ -251,15 +251,15 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						{
 							// Y axes are tested before X axes, so a point over both a Y and an X
 							// axis binds the series to the Y axis.
-							if (_axisY.IsPositionOverMainGraph((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
-								_axisY.IsPositionOverTitle((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
+							if (_axisY.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
+								_axisY.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
 							{
 								// Dropping onto the owner chart itself never moves the series, and
 								// a failed move lets the search continue with the next axis.
 								if (_targetChart != ownerChart && ChartManager.MoveSeriesBetweenViews(series, _viewXYsource, _viewXYTarget, AxisBinding.YAxis) == true)
 								{
 									series.FreeDrawData(false);
-									series.AddToRenderList(_viewXYTarget);
+									series.SetSubNodeOwners(_viewXYTarget);
 
 									series.AssignYAxisIndex = _iYAxes;
 									int iSourceXCount = _viewXYsource.m_listXAxes != null ? _viewXYsource.m_listXAxes.Count : 0;
@@ -292,13 +292,13 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						AxisX _axisX = _viewXYTarget.m_listXAxes[_iXAxes];
 						if (_axisX.AllowSeriesDragDrop == true)
 						{
-							if (_axisX.IsPositionOverMainGraph((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
-								_axisX.IsPositionOverTitle((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
+							if (_axisX.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
+								_axisX.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
 							{
 								if (_targetChart != ownerChart && ChartManager.MoveSeriesBetweenViews(series, _viewXYsource, _viewXYTarget, AxisBinding.XAxis) == true)
 								{
 									series.FreeDrawData(false);
-									series.AddToRenderList(_viewXYTarget);
+									series.SetSubNodeOwners(_viewXYTarget);
 
 									series.AssignXAxisIndex = _iXAxes;
 									int iSourceYCount = _viewXYsource.m_listYAxes != null ? _viewXYsource.m_listYAxes.Count : 0;
@@ -556,8 +556,8 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						{
 							if (_axisY.AllowSeriesDragDrop == true)
 							{
-								if (_axisY.IsPositionOverMainGraph((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
-									_axisY.IsPositionOverTitle((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
+								if (_axisY.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
+									_axisY.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
 								{
 									// A band bound to the X axis cannot be dropped on a Y axis, so
 									// the cursor shows "No" there.
@@ -588,8 +588,8 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						{
 							if (_axisX.AllowSeriesDragDrop == true)
 							{
-								if (_axisX.IsPositionOverMainGraph((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
-									_axisX.IsPositionOverTitle((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
+								if (_axisX.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
+									_axisX.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
 								{
 									if (series is Band == true)
 									{

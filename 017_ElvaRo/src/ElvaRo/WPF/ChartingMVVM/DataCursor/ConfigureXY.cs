@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       source_y.m_XAxisLabelBackground = (ColorRD)((Color)p.NewValue);
       // Raised after the field is updated, so anything that reacts to the notification sees the
       // new colour.
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       if ((Color)p.NewValue == (Color)p.OldValue) return;
       ConfigureXY source_y = (ConfigureXY)owner;
       source_y.m_YAxisLabelBackground = (ColorRD)((Color)p.NewValue);
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       if ((Color)p.NewValue == (Color)p.OldValue) return;
       ConfigureXY source_y = (ConfigureXY)owner;
       source_y.m_XAxisLabelForeground = (ColorRD)((Color)p.NewValue);
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       if ((Color)p.NewValue == (Color)p.OldValue) return;
       ConfigureXY source_y = (ConfigureXY)owner;
       source_y.m_YAxisLabelForeground = (ColorRD)((Color)p.NewValue);
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       if ((Color)p.NewValue == (Color)p.OldValue) return;
       ConfigureXY source_y = (ConfigureXY)owner;
       source_y.m_YAxisLabelBorderColor = (ColorRD)((Color)p.NewValue);
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       if ((Color)p.NewValue == (Color)p.OldValue) return;
       ConfigureXY source_y = (ConfigureXY)owner;
       source_y.m_XAxisLabelBorderColor = (ColorRD)((Color)p.NewValue);
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>Corresponding dependency property. </summary>
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       // requested.
       if (newValue_y == (bool)p.OldValue) return;
       source_y.m_bXAxisLabelUseSeriesColor = newValue_y;
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>Corresponding dependency property. </summary>
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       // A change that leaves the flag as it was returns early, so no redraw is requested.
       if (newValue_y == (bool)p.OldValue) return;
       source_y.m_bYAxisLabelUseSeriesColor = newValue_y;
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>Corresponding dependency property. </summary>
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       // A change that leaves the flag as it was returns early, so no redraw is requested.
       if (newValue_y == (bool)p.OldValue) return;
       source_y.m_bXAxisLabelVisible = newValue_y;
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>Corresponding dependency property. </summary>
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       // A change that leaves the flag as it was returns early, so no redraw is requested.
       if (newValue_y == (bool)p.OldValue) return;
       source_y.m_bYAxisLabelVisible = newValue_y;
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>Corresponding dependency property. </summary>
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       // A change that leaves the flag as it was returns early, so no redraw is requested.
       if (newValue_y == (bool)p.OldValue) return;
       source_y.m_bYAxisLineVisible = newValue_y;
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>Corresponding dependency property. </summary>
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       // A change that leaves the flag as it was returns early, so no redraw is requested.
       if (newValue_y == (bool)p.OldValue) return;
       source_y.m_bXAxisLineVisible = newValue_y;
-      source_y.FireOnPropertyChanged(0, null);
+      source_y.InvalidateChart(0, null);
     }
 
     /// <summary>

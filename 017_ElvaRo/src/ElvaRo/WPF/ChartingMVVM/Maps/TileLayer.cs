@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (owner.m_iAlphaLevel == newValue)
                 return;
             owner.m_iAlphaLevel = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (owner.m_bAboveVectorMap == newValue)
                 return;
             owner.m_bAboveVectorMap = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (owner.m_fetchState != FetchState.Idle)
                 owner.SetView(owner.m_lonWest, owner.m_latNorth, owner.m_lonWidth, owner.m_latHeight, owner.m_xPixels, owner.m_yPixels);
             else
-                owner.RaiseChanged(0, null);
+                owner.InvalidateChart(0, null);
         }
         
         /// <summary>
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (owner.m_fetchState != FetchState.Idle)
                 owner.SetView(owner.m_lonWest, owner.m_latNorth, owner.m_lonWidth, owner.m_latHeight, owner.m_xPixels, owner.m_yPixels);
             else
-                owner.RaiseChanged(0, null);
+                owner.InvalidateChart(0, null);
         }
         
         /// <summary>
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (owner.m_fetchState != FetchState.Idle)
                 owner.SetView(owner.m_lonWest, owner.m_latNorth, owner.m_lonWidth, owner.m_latHeight, owner.m_xPixels, owner.m_yPixels);
             else
-                owner.RaiseChanged(0, null);
+                owner.InvalidateChart(0, null);
         }
         
         /// <summary>
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
                                     
             owner.m_iMaxZoomLevel = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
 
             owner.m_bVisible = newValue;
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 owner.Reload(false);
             }
 
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             owner.m_strHEREApiKey = newValue;
             
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             owner.m_bHEREUseProduction = newValue;
 
-            owner.RaiseChanged(0, null);
+            owner.InvalidateChart(0, null);
         }
 
          /// <summary>
@@ -2010,7 +2010,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private void DrawBitmap(RectangleRD rd, LightningChart chart, bool invertedX, bool invertedY, m_bitmapData imageBuffer)
         {
-            if (chart != null && chart.ExportTarget != null && imageBuffer != null)
+            if (chart != null && chart.m_rdGDI != null && imageBuffer != null)
             {
                 Bitmap bitmap = ImageBufferConverter.ToBitmap(imageBuffer);
                 if (invertedX && !invertedY)

@@ -1052,7 +1052,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (m_chart == null || m_chart.m_rd == null) return;
 
-            if (this.m_xAxis == null || this.m_yAxis == null || this.m_zAxis == null)
+            if (this.m_axisX == null || this.m_axisY == null || this.m_axisZ == null)
             {
                 UpdateAxesFromOwner();
             }
@@ -1519,7 +1519,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return false;
             }
 
-            if (this.m_xAxis == null || this.m_yAxis == null || this.m_zAxis == null)
+            if (this.m_axisX == null || this.m_axisY == null || this.m_axisZ == null)
             {
                 UpdateAxesFromOwner();
             }
@@ -1787,7 +1787,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 PointDouble3D p = GetPointInternal(ref i);
                 if (p.X != Double.MinValue || p.Y != Double.MinValue || p.Z != Double.MinValue)
                 {
-                    rPointsList.Add(new SharpDX.Vector3(m_xAxis.ValueTo3DWorldCoord(p.X), m_yAxis.ValueTo3DWorldCoord(p.Y), m_zAxis.ValueTo3DWorldCoord(p.Z)));
+                    rPointsList.Add(new SharpDX.Vector3(m_axisX.ValueTo3DWorldCoord(p.X), m_axisY.ValueTo3DWorldCoord(p.Y), m_axisZ.ValueTo3DWorldCoord(p.Z)));
                 }
             }
         }

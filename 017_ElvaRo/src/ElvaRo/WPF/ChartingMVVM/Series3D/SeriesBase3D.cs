@@ -52,6 +52,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_renderCache;
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SeriesBase3D.cs:176: the legend-box icon (the chart and BarSeries3D read it).
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon = null;
 
         internal Material3D m_material;
         internal Axis3DBinding m_xAxisBinding;

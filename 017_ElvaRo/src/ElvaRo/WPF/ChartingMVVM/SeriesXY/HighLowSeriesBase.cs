@@ -556,19 +556,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void mtzzo()
         {
-            if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.m_texture)
+            if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.m_iResourceId)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fill.m_bitmapFill.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fill.m_bitmapFill.m_iResourceId);
             }
 
-            if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.m_texture)
+            if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.m_iResourceId)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fillReverse.m_bitmapFill.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fillReverse.m_bitmapFill.m_iResourceId);
             }
 
-            if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.m_texture)
+            if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.m_iResourceId)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fillLegendIcon.m_bitmapFill.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fillLegendIcon.m_bitmapFill.m_iResourceId);
             }
         }
 
@@ -1239,7 +1239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         DrawColumnsOnAxisRange<DrawColumnForArea> section = srcDataSections[i];
 
-                        if (section.MinX <= x && x <= section.mtwty)
+                        if (section.MinX <= x && x <= section.MaxX)
                         {
                             pointsSectionIndex = i;
                             break;
@@ -1636,7 +1636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     for (int i = 0; i < sections.Count; i++)
                     {
                         DrawColumnsOnAxisRange<DrawColumnForArea> section = sections[i];
-                        if (section.MinX <= x && x <= section.mtwty)
+                        if (section.MinX <= x && x <= section.MaxX)
                         {
                             DrawColumnForArea[] sectionPoints = section.DrawColumns;
                             if (sectionPoints != null && sectionPoints.Length != 0)
@@ -2570,7 +2570,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (lowSection != highSection)
                 {
                     int mid = (int)Math.Ceiling(((double)lowSection + (double)highSection) / 2);
-                    if (x < sections[mid].DrawColumns[sections[mid].DrawColumns.Length - 1].mtsof)
+                    if (x < sections[mid].DrawColumns[sections[mid].DrawColumns.Length - 1].iX)
                     {
                         lowSection = mid;
                     }
@@ -2585,7 +2585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (lowSection != highSection)
                 {
                     int mid = (int)Math.Ceiling(((double)lowSection + (double)highSection) / 2);
-                    if (x < sections[mid].DrawColumns[0].mtsof)
+                    if (x < sections[mid].DrawColumns[0].iX)
                     {
                         highSection = mid - 1;
                     }

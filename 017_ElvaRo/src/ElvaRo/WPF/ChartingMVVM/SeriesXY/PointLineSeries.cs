@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
@@ -659,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (m_chart.IsValidRef(false))
                 {
                     m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
@@ -700,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (m_chart.IsValidRef(false))
                             {
                                 m_chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
@@ -727,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_chart, false)
+            if (m_chart.IsValidRef(false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -740,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_chart, false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (m_chart.IsValidRef(false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 // This applies only when statistics auto calculation is off. An append that does
                 // not invalidate the chart skips the next draw-data update, so many silent appends
@@ -764,7 +765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (m_pointsType != PointsType.ErrorPoints)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (m_chart.IsValidRef(false))
                 {
                     m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
@@ -798,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (m_chart.IsValidRef(false))
                             {
                                 m_chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
@@ -822,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_chart, false)
+            if (m_chart.IsValidRef(false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -832,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_chart, false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (m_chart.IsValidRef(false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 m_bDataRegisterSkipNextDrawdataUpdate = !invalidateChart;
             }
@@ -854,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (m_chart.IsValidRef(false))
                 {
                     m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
@@ -887,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 catch (OutOfMemoryException ex)
                 {
-                    if (ChartNode.CCheck(m_chart, false))
+                    if (m_chart.IsValidRef(false))
                     {
                         m_chart.RaiseMessage(
                             MessageSeverity.RecoverableError,
@@ -1049,7 +1050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (m_chart.IsValidRef(false))
                             {
                                 m_chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
@@ -1091,7 +1092,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (m_chart.IsValidRef(false))
                             {
                                 m_chart.RaiseMessage(
                                    MessageSeverity.RecoverableError,

@@ -902,9 +902,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal void FreeLightningChartResource()
         {
             //- free previously assigned texture resources
-            if (0 <= m_fill.m_bitmapFill.m_texture)
+            if (0 <= m_fill.m_bitmapFill.m_iResourceId)
             {
-                m_colorSimpleHighlight.FreeTextureMdx(m_chart, ref m_fill.m_bitmapFill.m_texture);
+                m_colorSimpleHighlight.FreeTextureMdx(m_chart, ref m_fill.m_bitmapFill.m_iResourceId);
             }
         }
 

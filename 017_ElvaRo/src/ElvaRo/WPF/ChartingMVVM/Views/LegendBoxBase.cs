@@ -777,6 +777,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         [NonSerialized] internal object mtxgb;
         [NonSerialized] internal object mtxgc;
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxBase.cs:125/127 (LegendBoxObject reads them; declared nowhere here):
+        // series under the pointer, and whether the box must be drawn again.
+        [NonSerialized] internal object m_obj;
+        [NonSerialized] internal bool m_bNeedRedraw;
         /// <summary>Rendered bounds of the legend box.</summary>
         [NonSerialized] internal RectangleXY mtxgd;
         /// <summary>

@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         // In ZXY_Extrinsic, the horizontal drag axis is derived from the up column
                         // of the current view.
-                        var vectorUp_interm = MathRoutines.GetUpVector(VectorExtensions.ToNormalizedVector3(relV.Column2));
+                        var vectorUp_interm = MathRoutines.GetUpVector(ChartExtensions.NormalizedXYZ(relV.Column2));
                         this.vectorUpView = vectorUp_interm;
                         return;
                     }
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3 camRightVec_target = (Vector3)m.Column1;
             // The scaling by distance has no effect on the result, because the rotated vector is
             // normalized again. Only the direction matters.
-            Vector3 dirCam = VectorExtensions.ToNormalizedVector3(m.Column3) * (float)m_dViewDistance;
+            Vector3 dirCam = ChartExtensions.NormalizedXYZ(m.Column3) * (float)m_dViewDistance;
 
             Vector3 dirTarget = (Vector3)m.Column2;
 
@@ -1611,7 +1611,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // up column of the view.
             if (up.IsZero)
             {
-                up = m_eOrientationMode == OrientationModes.XYZ_Mixed ? vectorUpView : VectorExtensions.ToNormalizedVector3(matView.Column2);
+                up = m_eOrientationMode == OrientationModes.XYZ_Mixed ? vectorUpView : ChartExtensions.NormalizedXYZ(matView.Column2);
             }
             double[] angles = MathRoutines.GetRotationAngles(m_eOrientationMode, direction, up);
             m_dRotationX = angles[0].RadToDeg();

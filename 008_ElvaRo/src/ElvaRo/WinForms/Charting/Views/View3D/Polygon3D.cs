@@ -810,7 +810,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (useDIP)
                 UserInteractiveObject.mtwmo(ref x, ref y);
 
-            Ray ray = m_Chart.lmtbs.mtzip(new Vector2(x, y));
+            Ray ray = m_Chart.lmtbs.CreatePickRay(new Vector2(x, y));
             float distance = 0f;
             Vector3 hitPoint;
             bool isOver = mtyxx(x, y, ray, out distance, out hitPoint);
@@ -854,7 +854,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             View3D owner = m_Parent as View3D;
-            Ray ray = m_Chart.lmtbs.mtzip(jjkrh.mtrcv(position));
+            Ray ray = m_Chart.lmtbs.CreatePickRay(jjkrh.mtrcv(position));
             float distance;
             Vector3 hitPoint;
             if (mtyxx((int)position.X, (int)position.Y, ray, out distance, out hitPoint))

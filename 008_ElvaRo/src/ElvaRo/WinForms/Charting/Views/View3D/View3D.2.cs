@@ -856,7 +856,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             foreach ( WallBase wall in axis.GetGridWalls() ) {
 
-                wall.InvalidateBuffer();
+                wall.Resources_Dispose();
             }
         }
 

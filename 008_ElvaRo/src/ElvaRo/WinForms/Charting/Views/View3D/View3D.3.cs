@@ -565,7 +565,7 @@ using SCG = System.Collections.Generic;
         float startZ = axisZ.AxisValueToCoord(startPoint.Z, this.m_dimensions.m_dDepth);
         Vector3 start = new Vector3(startX, startY, startZ);
         PointInt iniScreenPoint = this.dgndv(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
-        this.m_rayOnMovePoint = this.ysdax(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
+        this.m_rayOnMovePoint = this.CreatePickRay(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
         this.m_fDistanceMovePoint = Vector3.Distance(start, this.m_camera.relativeViewPos);
         // The plane passes through the start point with its normal along the camera-to-point line,
         // so it faces the camera. This is the plane used for single-axis and all-axis moves.
@@ -595,7 +595,7 @@ using SCG = System.Collections.Generic;
         finalY = DpiHelper.DipToPx(finalY, true);
       }
 
-      Ray ray = this.ysdax(new Vector2(finalX, finalY));
+      Ray ray = this.CreatePickRay(new Vector2(finalX, finalY));
       // The NaN values are never returned. Every path below overwrites them with the start point
       // or the moved point.
       PointDouble3D pointNew = new PointDouble3D(double.NaN, double.NaN, double.NaN);
@@ -1013,37 +1013,37 @@ using SCG = System.Collections.Generic;
       // Back wall.
       if (this.m_wallBack != null)
       {
-        this.m_wallBack.ymfrk();
+        this.m_wallBack.Resources_Dispose();
       }
 
       // Front wall.
       if (this.m_wallFront != null)
       {
-        this.m_wallFront.ymfrk();
+        this.m_wallFront.Resources_Dispose();
       }
 
       // Left wall.
       if (this.m_wallLeft != null)
       {
-        this.m_wallLeft.ymfrk();
+        this.m_wallLeft.Resources_Dispose();
       }
 
       // Right wall.
       if (this.m_wallRight != null)
       {
-        this.m_wallRight.ymfrk();
+        this.m_wallRight.Resources_Dispose();
       }
 
       // Top wall.
       if (this.m_wallTop != null)
       {
-        this.m_wallTop.ymfrk();
+        this.m_wallTop.Resources_Dispose();
       }
 
       // Bottom wall.
       if (this.m_wallBottom != null)
       {
-        this.m_wallBottom.ymfrk();
+        this.m_wallBottom.Resources_Dispose();
       }
 
       // Reset data cursor camera control values.
@@ -1129,7 +1129,7 @@ using SCG = System.Collections.Generic;
       }else
       {
         // Calculate 3D ray that originates from the camera position and the mouse cursor position.
-        Ray r = this.ysdax(new Vector2(x, y));
+        Ray r = this.CreatePickRay(new Vector2(x, y));
 
         // Check ray intersection with X=0 plane.
         Vector3 p;

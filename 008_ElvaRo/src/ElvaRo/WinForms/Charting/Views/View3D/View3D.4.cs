@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // mouseOverMainChart is the inverse of m_bUserInteractiveDeviceIsOverGraph and is
             // passed through to every handler below.
             var mouseOverMainChart = !(m_bUserInteractiveDeviceIsOverGraph);
-            var mousePoint = m_Chart.MousePosition;
+            var mousePoint = m_Chart.lmtfd;
             int x = (int)mousePoint.X, y = (int)mousePoint.Y;
 
             if (m_Chart.m_title.m_bVisible == true && m_Chart.m_title.m_bUserInteraction == true)
@@ -115,14 +115,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The click is forwarded to the hit 3D object through its button-up handler.
             // m_clickedObject is set only when the object leaves the Undefined state.
-            m_pickRay = ConvertTo2DScreen(new Vector2(x, y));
-            UserInteractiveObject skipObject = GetMouseDeviceInsideSeries(eventArguments, m_pickRay) as UserInteractiveObject;
+            m_pickRay = CreatePickRay(new Vector2(x, y));
+            UserInteractiveObject skipObject = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
 
             if (skipObject != null)
             {
                 if (skipObject is Axis3DBase)
                 {
-                    (skipObject as Axis3DBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is WallBase)
                 {
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (skipObject is SeriesBase3D)
                 {
-                    (skipObject as SeriesBase3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (skipObject is MeshModel)
                 {
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return prevState != natxl;
             }
 
-            var mousePoint = m_Chart.MousePosition;
+            var mousePoint = m_Chart.lmtfd;
             int x = (int)mousePoint.X, y = (int)mousePoint.Y;
             if (m_Chart.m_title.m_bVisible == true
                 && m_Chart.m_title.m_bUserInteraction == true)
@@ -321,8 +321,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 anyInteractionHandled |= tmpbool;
             }
 
-            m_pickRay = ConvertTo2DScreen(new Vector2(x, y));
-            UserInteractiveObject idleObject = GetMouseDeviceInsideSeries(eventArguments, m_pickRay) as UserInteractiveObject;
+            m_pickRay = CreatePickRay(new Vector2(x, y));
+            UserInteractiveObject idleObject = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
             // Z-button zoom properties on the camera are released on every ordinary button-up that
             // reaches this point.
             m_camera.FreeZButtonZoomProperties();
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 if (idleObject is Axis3DBase)
                 {
-                    mouseInside3DObject = (idleObject as Axis3DBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is WallBase)
                 {
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (idleObject is SeriesBase3D)
                 {
-                    mouseInside3DObject = (idleObject as SeriesBase3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, default(gtaws));
                 }
                 else if (idleObject is MeshModel)
                 {
@@ -410,12 +410,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             
             // natxo holds the press point in 2D screen space. The plane intersection tests take it
             // by ref.
-            this.m_rayMouseDown = ConvertTo2DScreen(new Vector2((float)(m_pnMouseDownCoord.X), (float)(m_pnMouseDownCoord.Y)));
+            this.m_rayMouseDown = CreatePickRay(new Vector2((float)(m_pnMouseDownCoord.X), (float)(m_pnMouseDownCoord.Y)));
 
             var mouseOverMainChart = !(m_bUserInteractiveDeviceIsOverGraph);
-            var mousePoint = m_Chart.MousePosition;
+            var mousePoint = m_Chart.lmtfd;
             int x = (int)mousePoint.X, y = (int)mousePoint.Y;
-            var mousePointParent = chart.MousePosition;
+            var mousePointParent = chart.lmtfd;
             
             // Receivers are tried in front-to-back order: title, scroll bars, legend, annotations,
             // axis titles, then 3D objects. The first one that takes the press stops the rest, so
@@ -456,8 +456,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Hit-testing of 3D objects here uses the chart's mouse position, while the legend and
             // other tests above use the view's own mouse position.
-            m_pickRay = ConvertTo2DScreen(new Vector2((float)mousePointParent.X, (float)mousePointParent.Y));
-            UserInteractiveObject skipObject = GetMouseDeviceInsideSeries(eventArguments, m_pickRay) as UserInteractiveObject;
+            m_pickRay = CreatePickRay(new Vector2((float)mousePointParent.X, (float)mousePointParent.Y));
+            UserInteractiveObject skipObject = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
 
             if (skipObject != null)
             {
@@ -490,7 +490,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (action == UserInteractiveDeviceButtonAction3D.Pan)
             {
-                HandleDeviceButtonDown3DPan(x, y, action);
+                StartPanZoom(x, y, action);
                 return true;
             }
 
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool bIsZoomOrPanAreaHit = Mouse3DOnPanOrZoomArea(action);
             if (action == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ || action == UserInteractiveDeviceButtonAction3D.PanPrimaryXY || action == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
             {
-                HandleDeviceButtonDown3DPan(x, y, action);
+                StartPanZoom(x, y, action);
                 return true;
             }
             else if (action == UserInteractiveDeviceButtonAction3D.ZoomXY ||
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // the stored zoom actions are cleared so that no zoom starts.
                 if (!m_zoomPanOptions.m_bLimitZoomInsideGraph || m_zoomPanOptions.m_bLimitZoomInsideGraph && bIsZoomOrPanAreaHit)
                 {
-                    HandleDeviceButtonDown3DPan(x, y, action);
+                    StartPanZoom(x, y, action);
                     return true;
                 }
                 else

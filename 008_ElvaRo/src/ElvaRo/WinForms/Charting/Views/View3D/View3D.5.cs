@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (item is Axes.Axis3DBase axis)
             {
-                axis.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                axis.HandleUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
                 // The first object to leave Idle claims the button-down. Once an owner exists,
                 // later objects in the same gesture do not replace it.
                 if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (item is Polygon3D polygon3D)
             {
-                polygon3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                polygon3D.HandleDeviceButtonUp(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
                 if (polygon3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = polygon3D;
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             // The view size is cut to whole pixels for the click tests.
-            Double2 viewSize = AR.ViewSize;
+            Double2 viewSize = m_Chart.lmtfd;
             int nWidth = (int)viewSize.X;
             int nHeight = (int)viewSize.Y;
             float dDistance = 0.0f;
@@ -302,10 +302,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             bool isOutside = !m_bUserInteractiveDeviceIsOverGraph;
 
-            Double2 viewSize = AR.ViewSize;
+            Double2 viewSize = m_Chart.lmtfd;
             int nWidth = (int)viewSize.X;
             int nHeight = (int)viewSize.Y;
-            m_pickRay = MouseOverToRay(new Vector2(nWidth, nHeight));
+            m_pickRay = CreatePickRay(new Vector2(nWidth, nHeight));
 
             // When the base view handles the move, this method still returns false and does no 3D
             // processing. The ray above is refreshed before that call, so it is current either
@@ -373,11 +373,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Handling order decides priority: title, scroll bars, legend box, annotations, the
             // nearest 3D hit, then series, meshes, volumes, axis titles, walls and rectangles.
             // Each step skips the dragged object so it is not handled twice.
-            if (AR.m_title.m_bVisible && AR.m_title.m_bUserInteraction)
+            if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                if (draggedObject != AR.m_title)
+                if (draggedObject != m_Chart.m_title)
                 {
-                    if (HandleDeviceMoveAction(eventArguments, isOutside, AR.m_title))
+                    if (HandleDeviceMoveAction(eventArguments, isOutside, m_Chart.m_title))
                     {
                         return true;
                     }
@@ -683,10 +683,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.NoAction)
             {
-                Double2 viewSize = AR.ViewSize;
+                Double2 viewSize = m_Chart.lmtfd;
                 int nWidth = (int)viewSize.X;
                 int nHeight = (int)viewSize.Y;
-                m_pickRay = MouseOverToRay(new Vector2(nWidth, nHeight));
+                m_pickRay = CreatePickRay(new Vector2(nWidth, nHeight));
 
                 UserInteractiveObject gotMouse = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
                 if (gotMouse != null)
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The range moves by 1% of its span and keeps its width. Example: 0..200 with a
             // forward wheel gives step 200 and dChange -2, so the new range is -2..198.
             double dChange = axis.m_dMinimum + nWheelDirection * nStep / 100.0;
-            object viewInfo = AR.ViewInfoAccessLock;
+            object viewInfo = m_Chart.m_renderingStateLock;
             bool _lockAcquired = false;
             // The access counter is raised under the view info lock only while the counter itself
             // changes. It stays raised across SetRange and the range-changed event, and it is
@@ -858,7 +858,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             try
             {
                 System.Threading.Monitor.Enter(viewInfo, ref _lockAcquired);
-                AR.ViewInfoAccessCounter++;
+                m_Chart.lmtgx++;
             }
             finally
             {
@@ -870,12 +870,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             axis.SetRange(dChange, dChange + nStep);
             axis.RaiseRangeChangedByScroll(m_dMinimum_OnWheelScrollStart, m_dMaximum_OnWheelScrollStart);
-            viewInfo = AR.ViewInfoAccessLock;
+            viewInfo = m_Chart.m_renderingStateLock;
             _lockAcquired = false;
             try
             {
                 System.Threading.Monitor.Enter(viewInfo, ref _lockAcquired);
-                AR.ViewInfoAccessCounter--;
+                m_Chart.lmtgx--;
             }
             finally
             {
@@ -944,12 +944,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     dMin = minimum - step * (1.0 - xAP);
                 }
 
-                object viewInfo = AR.ViewInfoAccessLock;
+                object viewInfo = m_Chart.m_renderingStateLock;
                 bool _lockAcquired = false;
                 try
                 {
                     System.Threading.Monitor.Enter(viewInfo, ref _lockAcquired);
-                    AR.ViewInfoAccessCounter += 1;
+                    m_Chart.lmtgx += 1;
                 }
                 finally
                 {
@@ -960,12 +960,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
 
                 axis3DBase.SetRange(dMin, dMax);
-                viewInfo = AR.ViewInfoAccessLock;
+                viewInfo = m_Chart.m_renderingStateLock;
                 _lockAcquired = false;
                 try
                 {
                     System.Threading.Monitor.Enter(viewInfo, ref _lockAcquired);
-                    AR.ViewInfoAccessCounter -= 1;
+                    m_Chart.lmtgx -= 1;
                 }
                 finally
                 {
@@ -988,12 +988,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 double maximum = minimum + step;
                 dMin = axis3DBase.CoordToAxisValue(minimum, dChange);
                 dMax = axis3DBase.CoordToAxisValue(maximum, dChange);
-                object viewInfo = AR.ViewInfoAccessLock;
+                object viewInfo = m_Chart.m_renderingStateLock;
                 bool _lockAcquired = false;
                 try
                 {
                     System.Threading.Monitor.Enter(viewInfo, ref _lockAcquired);
-                    AR.ViewInfoAccessCounter += 1;
+                    m_Chart.lmtgx += 1;
                 }
                 finally
                 {
@@ -1014,12 +1014,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     axis3DBase.SetRange(dMax, dMin);
                 }
 
-                viewInfo = AR.ViewInfoAccessLock;
+                viewInfo = m_Chart.m_renderingStateLock;
                 _lockAcquired = false;
                 try
                 {
                     System.Threading.Monitor.Enter(viewInfo, ref _lockAcquired);
-                    AR.ViewInfoAccessCounter -= 1;
+                    m_Chart.lmtgx -= 1;
                 }
                 finally
                 {
@@ -1165,10 +1165,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The same counters are also compared and reset in HasSeriesChangedShadow. Whichever
             // of the two methods runs first after a count changes reports it, and the other then
             // sees no change.
-            if (m_nMeshModelCount != nCount)
+            if (m_iInternalState6 != nCount)
             {
                 bAnyNewElements = true;
-                m_nMeshModelCount = nCount;
+                m_iInternalState6 = nCount;
             }
 
             if (m_listMeshModels != null)
@@ -1183,10 +1183,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             nCount = m_listVolumeModels != null ? m_listVolumeModels.Count : 0;
-            if (m_nVolumeModelCount != nCount)
+            if (m_iInternalState7 != nCount)
             {
                 bAnyNewElements = true;
-                m_nVolumeModelCount = nCount;
+                m_iInternalState7 = nCount;
             }
 
             if (m_listVolumeModels != null)
@@ -1201,10 +1201,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             nCount = m_listRectangles != null ? m_listRectangles.Count : 0;
-            if (m_nRectangle3DCount != nCount)
+            if (m_iInternalState8 != nCount)
             {
                 bAnyNewElements = true;
-                m_nRectangle3DCount = nCount;
+                m_iInternalState8 = nCount;
             }
 
             if (m_listRectangles != null)
@@ -1279,77 +1279,77 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Every counter is checked and updated with no early exit, so one call consumes all
             // pending count changes. The next call returns false unless a count changes again.
-            if (m_nBarChart3DCount != (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0))
+            if (m_iInternalState5 != (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0))
             {
                 seriesChanged = true;
-                m_nBarChart3DCount = m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0;
+                m_iInternalState5 = m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0;
             }
 
             int nCount;
 
             nCount = m_listPointLineSeries3D != null ? m_listPointLineSeries3D.Count : 0;
-            if (m_nPointLineChart3DCount != nCount)
+            if (m_iInternalState4 != nCount)
             {
                 seriesChanged = true;
-                m_nPointLineChart3DCount = nCount;
+                m_iInternalState4 = nCount;
             }
 
             nCount = m_listSurfaceGridSeries3D == null ? 0 : m_listSurfaceGridSeries3D.Count;
-            if (m_nSurfaceGridSeries3DCount != nCount)
+            if (m_iInternalState2 != nCount)
             {
                 seriesChanged = true;
-                m_nSurfaceGridSeries3DCount = nCount;
+                m_iInternalState2 = nCount;
             }
 
             nCount = m_listSurfaceMeshSeries3D == null ? 0 : m_listSurfaceMeshSeries3D.Count;
-            if (m_nSurfaceMeshSeries3DCount != nCount)
+            if (m_iInternalState1 != nCount)
             {
                 seriesChanged = true;
-                m_nSurfaceMeshSeries3DCount = nCount;
+                m_iInternalState1 = nCount;
             }
 
             nCount = m_listWaterfallSeries3D == null ? 0 : m_listWaterfallSeries3D.Count;
-            if (m_nWaterfallSeries3DCount != nCount)
+            if (m_iInternalState3 != nCount)
             {
                 seriesChanged = true;
-                m_nWaterfallSeries3DCount = nCount;
+                m_iInternalState3 = nCount;
             }
 
             nCount = m_listAnnotations == null ? 0 : m_listAnnotations.Count;
 
-            if (m_nAnnotationBoxCount != nCount)
+            if (m_iInternalState9 != nCount)
             {
                 seriesChanged = true;
-                m_nAnnotationBoxCount = nCount;
+                m_iInternalState9 = nCount;
             }
 
 
             nCount = m_listMeshModels != null ? m_listMeshModels.Count : 0;
-            if (m_nMeshModelCount != nCount)
+            if (m_iInternalState6 != nCount)
             {
                 seriesChanged = true;
-                m_nMeshModelCount = nCount;
+                m_iInternalState6 = nCount;
             }
 
             nCount = m_listVolumeModels != null ? m_listVolumeModels.Count : 0;
-            if (m_nVolumeModelCount != nCount)
+            if (m_iInternalState7 != nCount)
             {
                 seriesChanged = true;
-                m_nVolumeModelCount = nCount;
+                m_iInternalState7 = nCount;
             }
 
             nCount = m_listRectangles != null ? m_listRectangles.Count : 0;
-            if (m_nRectangle3DCount != nCount)
+            if (m_iInternalState8 != nCount)
             {
                 seriesChanged = true;
-                m_nRectangle3DCount = nCount;
+                m_iInternalState8 = nCount;
             }
 
             nCount = m_listLights != null ? m_listLights.Count : 0;
-            if (m_nNumOfLights != nCount)
+            if (m_iLightCount != nCount)
             {
                 seriesChanged = true;
-                m_nNumOfLights = nCount;
+                m_iLightCount = nCount;
             }
 
             return seriesChanged;

@@ -49,8 +49,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_XAxisPrimary3D.GetValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
-                        double current = m_XAxisPrimary3D.GetValue(pvMoveAffection.X, m_dimensions.m_dWidth);
+                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                        double current = m_XAxisPrimary3D.CoordToAxisValue(pvMoveAffection.X, m_dimensions.m_dWidth);
                         double diff = start - current;
                         // Shifting both stored drag-start ends by the same diff keeps the range
                         // width fixed. For example, a value of 10 under the press point and 12
@@ -66,8 +66,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         // and then mapped back to values. This keeps the visible span constant on
                         // screen instead of in value.
                         double width = m_dimensions.m_dWidth;
-                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
-                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
+                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
+                        double end = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
                         // A log axis cannot show zero or negatives, so the lower end is held at
                         // m_dZeroLogClamp. An infinite result from mapping far off the axis is
                         // held there too.
@@ -86,16 +86,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_ZAxisPrimary3D.GetValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
-                        double current = m_ZAxisPrimary3D.GetValue(pvMoveAffection.Z, m_dimensions.m_dDepth);
+                        double start = m_ZAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                        double current = m_ZAxisPrimary3D.CoordToAxisValue(pvMoveAffection.Z, m_dimensions.m_dDepth);
                         double diff = start - current;
                         m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
                     }
                     else
                     {
                         double depth = m_dimensions.m_dDepth;
-                        double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
-                        double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
+                        double start = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
+                        double end = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
                         if (double.IsInfinity(start) || start < m_ZAxisPrimary3D.m_dZeroLogClamp)
                         {
                             start = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -116,16 +116,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_XAxisPrimary3D.GetValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
-                        double current = m_XAxisPrimary3D.GetValue(pvMoveAffection.X, m_dimensions.m_dWidth);
+                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                        double current = m_XAxisPrimary3D.CoordToAxisValue(pvMoveAffection.X, m_dimensions.m_dWidth);
                         double diff = start - current;
                         m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + diff, m_rangePanOrZoomStartAMax + diff);
                     }
                     else
                     {
                         double width = m_dimensions.m_dWidth;
-                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
-                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
+                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
+                        double end = m_XAxisPrimary3D.CoordToAxisValue(m_XAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
                         if (double.IsInfinity(start) || start < m_XAxisPrimary3D.m_dZeroLogClamp)
                         {
                             start = m_XAxisPrimary3D.m_dZeroLogClamp;
@@ -139,16 +139,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_YAxisPrimary3D.GetValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
-                        double current = m_YAxisPrimary3D.GetValue(pvMoveAffection.Y, m_dimensions.m_dHeight);
+                        double start = m_YAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                        double current = m_YAxisPrimary3D.CoordToAxisValue(pvMoveAffection.Y, m_dimensions.m_dHeight);
                         double diff = start - current;
                         m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
                     }
                     else
                     {
                         double height = m_dimensions.m_dHeight;
-                        double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, height) + pvMouseDiff.Y, height);
-                        double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, height) + pvMouseDiff.Y, height);
+                        double start = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, height) + pvMouseDiff.Y, height);
+                        double end = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, height) + pvMouseDiff.Y, height);
                         if (double.IsInfinity(start) || start < m_YAxisPrimary3D.m_dZeroLogClamp)
                         {
                             start = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -169,8 +169,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double start = m_YAxisPrimary3D.GetValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
-                            double current = m_YAxisPrimary3D.GetValue(pvDiff.Y, m_dimensions.m_dHeight);
+                            double start = m_YAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                            double current = m_YAxisPrimary3D.CoordToAxisValue(pvDiff.Y, m_dimensions.m_dHeight);
                             double diff = start - current;
                             // In this plane, A holds the Y range and B holds the Z range. In the
                             // XZ and XY cases, A is always X and B is the second axis of the
@@ -180,8 +180,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         else
                         {
                             double height = m_dimensions.m_dHeight;
-                            double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, height) + pvMouseDiff.Y, height);
-                            double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, height) + pvMouseDiff.Y, height);
+                            double start = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMin, height) + pvMouseDiff.Y, height);
+                            double end = m_YAxisPrimary3D.CoordToAxisValue(m_YAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartAMax, height) + pvMouseDiff.Y, height);
                             if (double.IsInfinity(start) || start < m_YAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 start = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -195,16 +195,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double start = m_ZAxisPrimary3D.GetValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
-                            double current = m_ZAxisPrimary3D.GetValue(pvDiff.Z, m_dimensions.m_dDepth);
+                            double start = m_ZAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                            double current = m_ZAxisPrimary3D.CoordToAxisValue(pvDiff.Z, m_dimensions.m_dDepth);
                             double diff = start - current;
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
                         }
                         else
                         {
                             double depth = m_dimensions.m_dDepth;
-                            double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
-                            double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
+                            double start = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
+                            double end = m_ZAxisPrimary3D.CoordToAxisValue(m_ZAxisPrimary3D.AxisValueToCoord(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
                             if (double.IsInfinity(start) || start < m_ZAxisPrimary3D.m_dZeroLogClamp)
                             {
                                 start = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -617,9 +617,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         // A bitmap fill's texture source is refreshed before the fill is reset by
                         // SetWhite.
-                        axis.m_title.m_fill.m_bitmapFill.SetTextureSourceData();
+                        axis.m_title.m_fill.m_bitmapFill.ReleaseImage();
                     }
-                    axis.m_title.m_fill.SetWhite();
+                    axis.m_title.m_fill.DisposeBrushes();
                 }
             }
 
@@ -631,9 +631,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (annotation.m_fill.m_bitmapFill != null)
                         {
-                            annotation.m_fill.m_bitmapFill.SetTextureSourceData();
+                            annotation.m_fill.m_bitmapFill.ReleaseImage();
                         }
-                        annotation.m_fill.SetWhite();
+                        annotation.m_fill.DisposeBrushes();
                     }
                 }
             }
@@ -653,7 +653,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (SurfaceGridSeries3D series in m_listSurfaceGridSeries3D)
                 {
-                    if (series.m_bitmapFill != null) series.m_bitmapFill.SetPaletteColors();
+                    if (series.m_bitmapFill != null) series.m_bitmapFill.ReleaseImage();
                 }
             }
 
@@ -661,7 +661,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D)
                 {
-                    if (series.m_bitmapFill != null) series.m_bitmapFill.SetPaletteColors();
+                    if (series.m_bitmapFill != null) series.m_bitmapFill.ReleaseImage();
                 }
             }
 

@@ -458,13 +458,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallBack = new WallXY(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Back);
                 m_wallBack.m_bVisible = true;
-                ElvaRo.RenderingDefinitions.ColorRD temp = m_wallBack.m_colorWallGridLinesDim1;
+                ElvaRo.RenderingDefinitions.ColorRD temp = m_wallBack.m_colorWallGridDim1;
                 // The old Dim1 colour was saved in temp before this call overwrites it, so the
                 // next call can hand it to Dim2. Together the two calls swap the back wall's Dim1
                 // and Dim2 grid line colours. Reversing the order would give both dimensions the
                 // same colour.
-                ChartTools.ColorRDTrySwap(ref m_wallBack.m_colorWallGridLinesDim1, m_wallBack.m_colorWallGridLinesDim2, ref m_wallBack.m_colorWallGridDim1UI);
-                ChartTools.ColorRDTrySwap(ref m_wallBack.m_colorWallGridLinesDim2, temp, ref m_wallBack.m_colorWallGridDim2UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, temp, ref m_wallBack.m_colorWallGridDim2UI);
                 m_wallBack.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBack;
                 m_listWallsInWalls1D.Add(m_wallBack);
             }
@@ -478,16 +478,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                ElvaRo.RenderingDefinitions.ColorRD temp = m_wallBack.m_colorWallGridLinesDim1;
+                ElvaRo.RenderingDefinitions.ColorRD temp = m_wallBack.m_colorWallGridDim1;
                 m_wallFront = new WallXY(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Front);
                 m_wallFront.m_bVisible = true;
                 // temp is re-read from the new front wall before the swap, so Dim2 receives the
                 // front wall's own former Dim1 colour.
-                temp = m_wallFront.m_colorWallGridLinesDim1;
+                temp = m_wallFront.m_colorWallGridDim1;
                 // Same two-step swap as for the back wall: Dim1 takes Dim2's colour, then Dim2
                 // takes the saved Dim1.
-                ChartTools.ColorRDTrySwap(ref m_wallFront.m_colorWallGridLinesDim1, m_wallFront.m_colorWallGridLinesDim2, ref m_wallFront.m_colorWallGridDim1UI);
-                ChartTools.ColorRDTrySwap(ref m_wallFront.m_colorWallGridLinesDim2, temp, ref m_wallFront.m_colorWallGridDim2UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, temp, ref m_wallFront.m_colorWallGridDim2UI);
                 m_wallFront.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBack;
                 m_listWallsInWalls1D.Add(m_wallFront);
             }
@@ -553,27 +553,27 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Call Dispose(bool disposing) for all owned objects.
                 if (m_listMeshModels != null)
                 {
-                    GraphicsCore.DisposeLists<MeshModel>(m_listMeshModels);
+                    m_listMeshModels.DisposeAllAndClear();
                 }
                 if (m_listVolumeModels != null)
                 {
-                    GraphicsCore.DisposeLists<VolumeModel>(m_listVolumeModels);
+                    m_listVolumeModels.DisposeAllAndClear();
                 }
                 if (m_listAnnotations != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Annotations.Annotation3D>(m_listAnnotations);
+                    m_listAnnotations.DisposeAllAndClear();
                 }
                 if (m_listBarSeries3D != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Series3D.BarSeries3D>(m_listBarSeries3D);
+                    m_listBarSeries3D.DisposeAllAndClear();
                 }
                 if (m_listRectangles != null)
                 {
-                    GraphicsCore.DisposeLists<Rectangle3D>(m_listRectangles);
+                    m_listRectangles.DisposeAllAndClear();
                 }
                 if (m_listPolygons != null)
                 {
-                    GraphicsCore.DisposeLists<Polygon3D>(m_listPolygons);
+                    m_listPolygons.DisposeAllAndClear();
                 }
 
                 if (m_XAxisPrimary3D != null)
@@ -656,27 +656,27 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 if (m_listSurfaceGridSeries3D != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Series3D.SurfaceGridSeries3D>(m_listSurfaceGridSeries3D);
+                    m_listSurfaceGridSeries3D.DisposeAllAndClear();
                 }
 
                 if (m_listSurfaceMeshSeries3D != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Series3D.SurfaceMeshSeries3D>(m_listSurfaceMeshSeries3D);
+                    m_listSurfaceMeshSeries3D.DisposeAllAndClear();
                 }
 
                 if (m_listWaterfallSeries3D != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Series3D.WaterfallSeries3D>(m_listWaterfallSeries3D);
+                    m_listWaterfallSeries3D.DisposeAllAndClear();
                 }
 
                 if (m_listPointLineSeries3D != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D>(m_listPointLineSeries3D);
+                    m_listPointLineSeries3D.DisposeAllAndClear();
                 }
 
                 if (m_listBarSeries3D != null)
                 {
-                    GraphicsCore.DisposeLists<ElvaRo.WinForms.Charting.Series3D.BarSeries3D>(m_listBarSeries3D);
+                    m_listBarSeries3D.DisposeAllAndClear();
                 }
 
 

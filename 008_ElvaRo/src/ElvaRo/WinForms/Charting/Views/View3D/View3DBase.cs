@@ -404,11 +404,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Projection scaling needs positive heights for the chart, back area and zoom area.
             // Otherwise the camera keeps its previous scaling.
-            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.PixelHeight && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
+            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.lmtcs && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
             {
                 float fRenderControlAspectRatio = 1f;
-                if (OwnerChart != null && OwnerChart.PixelHeight > 0)
-                    fRenderControlAspectRatio = OwnerChart.PixelWidth / (float)OwnerChart.PixelHeight;
+                if (OwnerChart != null && OwnerChart.lmtcs > 0)
+                    fRenderControlAspectRatio = OwnerChart.lmtct / (float)OwnerChart.lmtcs;
 
                 float fAreaBackAspectRatio = 1;
                 if (m_areaBackRectangle.Height > 0f)
@@ -574,9 +574,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (series == null)
                 return null; //Series not added to chart --> can't calculate
 
-            Axis3DBase xAxis = series.m_xAxis;
-            Axis3DBase yAxis = series.m_yAxis;
-            Axis3DBase zAxis = series.m_zAxis;
+            Axis3DBase xAxis = series.m_XAxis;
+            Axis3DBase yAxis = series.m_YAxis;
+            Axis3DBase zAxis = series.m_ZAxis;
 
             bool bIsDataBreaking = series.IsDataBreakingEnabled();
             bool bIsDataBreakingModeNan = false;
@@ -897,8 +897,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal Vector2 Convert3DWorldCoordToScreenCoordVector(Vector3 vPosition, bool bToDip = false)
         {
             Vector2 vScreenPoint;
-            float fGraphAreaWidth = OwnerChart.PixelWidth - m_iMarginLeft - m_iMarginRight;
-            float fGraphAreaHeight = OwnerChart.PixelHeight - m_iMarginTop - m_iMarginBottom;
+            float fGraphAreaWidth = OwnerChart.lmtct - m_iMarginLeft - m_iMarginRight;
+            float fGraphAreaHeight = OwnerChart.lmtcs - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
             Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.matViewProjection);
@@ -926,8 +926,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector2 tVector2f;
             Vector3 vTransformed;
             Vector3.TransformCoordinate(ref vPosition, ref m_camera.matViewProjection, out vTransformed);
-            float fHalfWidth = OwnerChart.PixelWidth / 2f;
-            float fHalfHeight = OwnerChart.PixelHeight / 2f;
+            float fHalfWidth = OwnerChart.lmtct / 2f;
+            float fHalfHeight = OwnerChart.lmtcs / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
             // pixel size.
             tVector2f = new Vector2(fHalfWidth + fHalfWidth * vTransformed.X, fHalfHeight - (vTransformed.Y * fHalfHeight));
@@ -964,14 +964,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (!bEnableCreatedLights && OwnerChart != null)
             {
-                object oDrawLock = OwnerChart.DrawLock;
+                object oDrawLock = OwnerChart.m_renderingStateLock;
                 bool bLocked = false;
                 try
                 {
                     // The counter is changed only under the draw lock, so rendering never sees a
                     // half-updated count.
                     Monitor.Enter(oDrawLock, ref bLocked);
-                    OwnerChart.m_iSuspendUpdateCount++;
+                    OwnerChart.lmtgx++;
                 }
                 finally
                 {
@@ -1183,14 +1183,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (!bEnableCreatedLights && OwnerChart != null)
             {
-                object oDrawLock = OwnerChart.DrawLock;
+                object oDrawLock = OwnerChart.m_renderingStateLock;
                 bool bLocked = false;
                 try
                 {
                     Monitor.Enter(oDrawLock, ref bLocked);
                     // This undoes the increment made before the lights were created. The two must
                     // stay paired.
-                    OwnerChart.m_iSuspendUpdateCount--;
+                    OwnerChart.lmtgx--;
                 }
                 finally
                 {
@@ -1246,7 +1246,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>Mouse wheel scrolled handler.</summary>
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
-            if (ChartReference == null) //Invalid chart ref
+            if (m_Parent == null) //Invalid chart ref
                 return false;
 
             bool bAllowHandling = false;
@@ -1444,9 +1444,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
 
             Matrix tViewMatrix = m_camera.matView;
-            Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
-            Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
-            Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
+            Vector3 vRight = ChartExtensions.NormalizedXYZ(tViewMatrix.Column1);
+            Vector3 vUp = ChartExtensions.NormalizedXYZ(tViewMatrix.Column2);
+            Vector3 vForward = ChartExtensions.NormalizedXYZ(tViewMatrix.Column3);
 
             Vector3[] directions =
             {
@@ -1585,8 +1585,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             float fHorizontalParam, fVerticalParam;
-            Vector3 vHorizontalIntersection = MathRoutines.IntersectLines(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
-            Vector3 vVerticalIntersection = MathRoutines.IntersectLines(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
+            Vector3 vHorizontalIntersection = MathRoutines.VectorPlaneIntersection(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
+            Vector3 vVerticalIntersection = MathRoutines.VectorPlaneIntersection(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
 
             Vector3 vCorrection, vNewPosition;
             // The intersection farther from the origin is the position that fits the extent
@@ -1606,7 +1606,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             float fTargetParam;
             // The new target is where the forward line through the new position meets the forward
             // line through the old target. The view direction is kept unchanged.
-            Vector3 vNewTarget = MathRoutines.IntersectLines(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
+            Vector3 vNewTarget = MathRoutines.VectorPlaneIntersection(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
             m_camera.SetCameraView(vNewPosition, vNewTarget, new Vector3());
         }
 
@@ -1748,7 +1748,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private double GetRotationRate()
         {
             if (OwnerChart != null)
-                return 360d / OwnerChart.PixelHeight * GetRotationSensitivity() * Math.PI / 180d;
+                return 360d / OwnerChart.lmtcs * GetRotationSensitivity() * Math.PI / 180d;
             // This fallback is used only when there is no owner chart.
             return 0.007853981633974483;
         }
@@ -1769,10 +1769,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (ChartReference == null)
+            if (m_Parent == null)
                 return false;
             // Bounds are inclusive, so a position on the chart edge counts as over the graph.
-            return 0d <= coord.X && coord.X <= OwnerChart.PixelWidth && 0d <= coord.Y && coord.Y <= OwnerChart.PixelHeight;
+            return 0d <= coord.X && coord.X <= OwnerChart.lmtct && 0d <= coord.Y && coord.Y <= OwnerChart.lmtcs;
         }
 
         /// <summary>
@@ -1803,7 +1803,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
-            Double2 devicePosition = OwnerChart.DevicePosition;
+            Double2 devicePosition = OwnerChart.lmtfd;
             int x = (int)devicePosition.X;
             int y = (int)devicePosition.Y;
             // A move event at an unchanged coordinate is consumed without doing anything.
@@ -1814,7 +1814,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // following pan starts from the current point.
             if (m_bRotationInProgress)
             {
-                m_camera.RotateCameraFromDevice(chart.DevicePosition * GetRotationRate(), eventArguments.PointerId);
+                m_camera.RotateCameraFromDevice(chart.lmtfd * GetRotationRate(), eventArguments.PointerId);
                 m_userInteractiveDeviceLastPositionForTouch.X = x;
                 m_userInteractiveDeviceLastPositionForTouch.Y = y;
                 return true;
@@ -1834,8 +1834,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3 vCurrent = new Vector3();
             float fLeft = m_iMarginLeft;
             float fTop = m_iMarginTop;
-            float fWidth = OwnerChart.PixelWidth - fLeft - m_iMarginRight;
-            float fHeight = OwnerChart.PixelHeight - fTop - m_iMarginBottom;
+            float fWidth = OwnerChart.lmtct - fLeft - m_iMarginRight;
+            float fHeight = OwnerChart.lmtcs - fTop - m_iMarginBottom;
 
             if (m_camera.m_eProjection == ProjectionType.Orthographic || m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
@@ -1926,11 +1926,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             bool bHandled = false;
             if (interactiveObject is Axis3DBase)
-                (interactiveObject as Axis3DBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
                 (interactiveObject as WallBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
-                (interactiveObject as SeriesBase3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
                 (interactiveObject as MeshModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is VolumeModel)
@@ -1938,7 +1938,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (interactiveObject is Rectangle3D)
                 (interactiveObject as Rectangle3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Polygon3D)
-                (interactiveObject as Polygon3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, context);
             else
                 return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 
@@ -1967,8 +1967,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             // The first handled object becomes the active one; an existing active object is kept.
-            if (bHandled && m_userInteraction.ActiveObject == null)
-                m_userInteraction.ActiveObject = interactiveObject;
+            if (bHandled && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = interactiveObject;
 
             return bHandled;
         }

@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // Slices are stitched into one slice map. The number of input frames becomes the
                 // slice count.
-                LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(ret, true), ret.Length);
+                LoadFromBytesBitmap(ChartTools.CreateMap(ret, true), ret.Length);
             }
 
             return ret != null;
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (slices != null)
                 {
-                    LoadFromBytesBitmap(ChartTools.StichBytesBitmapSlices(slices, true), slices.Length);
+                    LoadFromBytesBitmap(ChartTools.CreateMap(slices, true), slices.Length);
                 }
                 else
                 {
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetXAxisBinding(Axis3DBinding value)
         {
             this.m_xAxisBinding = value;
-            View3D view = owner as View3D;
+            View3D view = m_Parent as View3D;
             if (view != null)
             {
                 if (this.m_xAxisBinding == Axis3DBinding.Primary)
@@ -586,7 +586,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetYAxisBinding(Axis3DBinding value)
         {
             this.m_yAxisBinding = value;
-            View3D view = owner as View3D;
+            View3D view = m_Parent as View3D;
             if (view != null)
             {
                 if (this.m_yAxisBinding == Axis3DBinding.Primary)
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetZAxisBinding(Axis3DBinding value)
         {
             this.m_zAxisBinding = value;
-            View3D view = owner as View3D;
+            View3D view = m_Parent as View3D;
             if (view != null)
             {
                 if (this.m_zAxisBinding == Axis3DBinding.Primary)
@@ -650,8 +650,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         private void ConstructAxisLink()
         {
-            if (owner == null) return;
-            View3D view = owner as View3D;
+            if (m_Parent == null) return;
+            View3D view = m_Parent as View3D;
             if (this.m_xAxisBinding == Axis3DBinding.Primary)
                 this.m_XAxisFinal = view.m_XAxisPrimary3D;
             else
@@ -694,7 +694,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 AddData(value);
                 this.m_modelMatrixOutOfDate = true;
-                this.OnNodeChanged(0u, null);
+                this.InvalidateChart(0u, null);
             }
         }
 
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.m_samplingRateOptions.ChangeParentChartNode(this);
 
             this.m_modelMatrixOutOfDate = true;
-            this.OnNodeChanged(0u, null);
+            this.InvalidateChart(0u, null);
         }
 
         private static void OnSamplingRatePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -807,7 +807,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             this.m_rayFunction = value;
             this.m_modelMatrixOutOfDate = true;
-            this.OnNodeChanged(0u, null);
+            this.InvalidateChart(0u, null);
         }
 
         private static void OnRayFunctionPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -855,7 +855,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 model.m_brightness.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -890,7 +890,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 model.m_darkness.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -925,7 +925,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 model.m_sliceRange.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -960,7 +960,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 model.ColorRangeToClip.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -992,7 +992,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_ClipColorRange == value) return;
             model.m_ClipColorRange = value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 model.m_threshold.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1064,7 +1064,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Opacity is stored as float for the shader, so precision beyond float is lost.
             model.m_opacity = (float)value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1096,7 +1096,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_smoothness == value) return;
             model.m_smoothness = (float)value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_emptySpaceSkipping == value) return;
             model.m_emptySpaceSkipping = value;
             model.m_modelMatrixOutOfDate = true;
-            model.OnNodeChanged(0u, null);
+            model.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1436,7 +1436,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // The matrix needs the View3D owner for axis offsets. Without an owner,
                 // m_modelMatrixOutOfDate stays set.
-                if (owner != null)
+                if (m_Parent != null)
                 {
                     PerformModelMatrix();
                     this.m_modelMatrixOutOfDate = false;
@@ -1458,7 +1458,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Ignore if important parts needed to generate matrix are not yet initialized
             // This should not happen, but added for security
-            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_Chart == null || m_Chart.m_rd == null)
+            if (m_rotation == null || m_position == null || m_Parent == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
@@ -1467,7 +1467,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             SharpDX.Matrix m_rotationMatrix = SharpDX.Matrix.RotationYawPitchRoll((float)((Math.PI * m_rotation.m_dY) / 180.0), (float)((Math.PI * m_rotation.m_dX) / 180.0), (float)((Math.PI * m_rotation.m_dZ) / 180.0));
 
             // Find offset on XYZ axles
-            View3D view = owner as View3D;
+            View3D view = m_Parent as View3D;
             // Position is given in axis data units and converted to scene offsets along each view
             // dimension. The default position of 55, 50, 50 is placed through this mapping.
             float fOffsetX = m_XAxisFinal.AxisValueToCoord(m_position.X, view.m_dimensions.m_dWidth);
@@ -1561,7 +1561,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Corners are appended to the list, which is not cleared first, and only when the
             // owner is a View3D.
-            if (owner is View3D)
+            if (m_Parent is View3D)
             {
                 // The slice range is in 0..1 model units. Subtracting 0.5 centres it on the model
                 // origin. For example, an X range of 0.5..1 gives a centre of 0.25, which at width
@@ -1583,7 +1583,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // here, in the same order as PerformModelMatrix.
                 SharpDX.Matrix rotationMatrix = SharpDX.Matrix.RotationYawPitchRoll((float)((Math.PI * m_rotation.m_dY) / 180.0), (float)((Math.PI * m_rotation.m_dX) / 180.0), (float)((Math.PI * m_rotation.m_dZ) / 180.0));
 
-                View3D view = owner as View3D;
+                View3D view = m_Parent as View3D;
                 SharpDX.Vector3 translation = new SharpDX.Vector3(
                     m_XAxisFinal.AxisValueToCoord(m_position.m_dX, view.m_dimensions.m_dWidth),
                     m_YAxisFinal.AxisValueToCoord(m_position.m_dY, view.m_dimensions.m_dHeight),

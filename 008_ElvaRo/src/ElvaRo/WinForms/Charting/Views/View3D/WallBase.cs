@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         {
                             // Major grid lines are moved towards the camera by a larger amount
                             // than minor ones so they draw over the strips and over minor lines.
-                            startPoints1 = viewInternal.Shift(startPoints1,
+                            startPoints1 = viewInternal.MoveTowardsCamera(startPoints1,
                                 m_cfMajorGridShiftTowardsCamera);
 
                             if (xAxis.m_bCustomTicksEnabled)
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                     (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
                                     xAxis.m_majorGrid.m_iPatternScale,
                                     VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    xAxis.m_majorGrid.m_xColor1,
+                                    xAxis.m_majorGrid.m_color,
                                     BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                             }
                         }
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             && xAxis.m_majorGrid != null && xAxis.m_majorGrid.m_bVisible
                             && startMinorPoints1 != null)
                         {
-                            startMinorPoints1 = viewInternal.Shift(startMinorPoints1,
+                            startMinorPoints1 = viewInternal.MoveTowardsCamera(startMinorPoints1,
                                 m_cfMinorGridShiftTowardsCamera);
 
                             m_drWallXMinorGrid = m_Chart.m_rd.CreateLinesClipped(startMinorPoints1, true, 1,
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                 (Driver_LinePattern)xAxis.m_minorGrid.m_enumPattern,
                                 xAxis.m_minorGrid.m_iPatternScale,
                                 VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                xAxis.m_minorGrid.m_xColor1,
+                                xAxis.m_minorGrid.m_color,
                                 BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                         }
                     }
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         if (yAxis.m_majorGrid != null && yAxis.m_majorGrid.m_bVisible
                             && startPoints2 != null)
                         {
-                            startPoints2 = viewInternal.Shift(startPoints2,
+                            startPoints2 = viewInternal.MoveTowardsCamera(startPoints2,
                                 m_cfMajorGridShiftTowardsCamera);
 
                             if (yAxis.m_bCustomTicksEnabled)
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                     (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
                                     yAxis.m_majorGrid.m_iPatternScale,
                                     VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    yAxis.m_majorGrid.m_xColor1,
+                                    yAxis.m_majorGrid.m_color,
                                     BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                             }
                         }
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             && yAxis.m_majorGrid != null && yAxis.m_majorGrid.m_bVisible
                             && startMinorPoints2 != null)
                         {
-                            startMinorPoints2 = viewInternal.Shift(startMinorPoints2,
+                            startMinorPoints2 = viewInternal.MoveTowardsCamera(startMinorPoints2,
                                 m_cfMinorGridShiftTowardsCamera);
 
                             m_drWallYMinorGrid = m_Chart.m_rd.CreateLinesClipped(startMinorPoints2, true, 1,
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                 (Driver_LinePattern)yAxis.m_minorGrid.m_enumPattern,
                                 yAxis.m_minorGrid.m_iPatternScale,
                                 VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                yAxis.m_minorGrid.m_xColor1,
+                                yAxis.m_minorGrid.m_color,
                                 BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                         }
                     }
@@ -2324,7 +2324,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             c.m_bFullTransparent = newValue;
             c.m_bRecalculateRequired = true;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2342,7 +2342,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Visibility changes do not set the rebuild flag.
             c.m_bVisible = newValue;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnAutoHideChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2359,7 +2359,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             c.m_bAutoHide = newValue;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnThicknessChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2377,7 +2377,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             c.m_dThickness = newValue;
             c.m_bRecalculateRequired = true;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnMaterialChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2393,7 +2393,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             c.SetMaterial(newValue);
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         /// <summary>    

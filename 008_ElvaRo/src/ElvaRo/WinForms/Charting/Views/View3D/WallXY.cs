@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The flag has to be set before UpdateRenderingCache so that the refresh rebuilds the
             // grid geometry.
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_YGridAxis(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_yGridAxis = ysrc;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_GridStrips(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_wallGridStrips = gridstrip;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_primaryGridStripColorRD = rd;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_secondaryGridStripColorRD = rd;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion

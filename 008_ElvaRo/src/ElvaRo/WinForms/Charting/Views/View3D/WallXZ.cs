@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The flag must be set before UpdateRenderingCache so that the refresh rebuilds the
             // geometry.
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_ZGridAxis(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_zGridAxis = zsrc;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         internal static void GeneralDP_GridStrips(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_wallGridStrips = gridstrip;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_primaryGridStripColorRD = rd;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wallGrid.m_secondaryGridStripColorRD = rd;
 
             wallGrid.m_bUpdateGrid = true;
-            wallGrid.UpdateRenderingCache(0, null);
+            wallGrid.InvalidateChart(0, null);
         }
 
         #endregion

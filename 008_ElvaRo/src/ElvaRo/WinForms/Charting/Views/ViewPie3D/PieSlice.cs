@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // visible.
             m_title = new SeriesTitle3D(this, TitleAlignmentY.Center);
             m_title.m_strTitleText = LightningChart.ChartUtil.ResStr("PieSliceTitle");
-            ChartTools.AssignColor(ref m_title.mt_colorText, RenderingDefinitions.ColorRD.White, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_color, RenderingDefinitions.ColorRD.White, ref m_title.m_colorUI);
             m_title.m_bVisible = true;
         }
 
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // Render colours are recomputed from the serialized UI colours.
             this.mt_colorPie = Conv.ColorConv.Color_to_ColorRD(m_colorPieUI);
 
-            this.m_title.mt_colorText = Conv.ColorConv.Color_to_ColorRD(this.m_title.m_colorUI);
+            this.m_title.m_color = Conv.ColorConv.Color_to_ColorRD(this.m_title.m_colorUI);
         }
 
         #endregion serialization

@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			if (m_CameraViewChangedHandler != null)
 			{
-				m_Chart.InvokeEventHandler(m_CameraViewChangedHandler, new object[] { m_camera, this, m_CurrentDevice });
+				m_Chart.RaiseChartEvent(m_CameraViewChangedHandler, new object[] { m_camera, this, m_CurrentDevice });
 			}
 		}
 
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			if (m_DimensionsChangedHandler != null)
 			{
-				m_Chart.InvokeEventHandler(m_DimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_CurrentDevice });
+				m_Chart.RaiseChartEvent(m_DimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_CurrentDevice });
 			}
 		}
 		#endregion
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				#endregion
 
 				#region Ray for picking and raycast hits
-				m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+				m_pickRay = CreatePickRay(new SharpDX.Vector2(mouseX, mouseY));
 				var rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay);
 				// When the ray hits a slice, only the nearest slice gets the move; otherwise every
 				// slice is offered the move so it can leave its hover state.
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Ray for picking and raycast hits
-			m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+			m_pickRay = CreatePickRay(new SharpDX.Vector2(mouseX, mouseY));
 			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (rayCastUserInteractionObject != null)
 			{
@@ -1176,7 +1176,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Ray for picking and raycast hits
-			m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+			m_pickRay = CreatePickRay(new SharpDX.Vector2(mouseX, mouseY));
 			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (rayCastUserInteractionObject != null)
 			{
@@ -1261,7 +1261,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Ray for picking and raycast hits
-			m_pickRay = GetRayFromMousePosition(new SharpDX.Vector2(mouseX, mouseY));
+			m_pickRay = CreatePickRay(new SharpDX.Vector2(mouseX, mouseY));
 			UserInteractiveObject rayCastUserInteractionObject = GetRayCastUserInteractableObjectOver(mouseX, mouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (rayCastUserInteractionObject != null)
 			{

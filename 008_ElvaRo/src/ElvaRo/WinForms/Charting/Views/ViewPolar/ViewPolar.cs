@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         {
                             // The current view center is passed before hit testing because axis
                             // hit areas are measured from it.
-                            m_listAxesPolar[i].Center = m_viewCenter;
+                            m_listAxesPolar[i].Center = CenterPoint;
                             UserInteractiveObject mib = m_listAxesPolar[i];
                             HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, mib);
                         }
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         for (int i = nAxisCount - 1; 0 <= i; i--)
                         {
                             Axis a = m_listAxesPolar[i];
-                            a.Center = m_viewCenter;
+                            a.Center = CenterPoint;
                             a.MouseEventListener(eventArguments, eventType, UserInteractiveDeviceAction.Click, false, bIsOutsideGraphArea, false);
                             // A click counts only when the pointer both belongs to the axis and is
                             // over one of its parts; the first such axis from the end takes it.
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     for (int i = m_listAxesPolar.Count - 1; 0 <= i; i--)
                     {
                         AxisPolarBase axisP = m_listAxesPolar[i];
-                        axisP.Center = m_viewCenter;
+                        axisP.Center = CenterPoint;
                         // The object already handling the move is skipped so it is not processed
                         // twice.
                         if (axisP != mibHandled)
@@ -649,7 +649,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         ax.m_rotationChanged = true;
                     }
                     UnscreenAxes();
-                    InvalidateScreenComponents();
+                    FreeDeviceData();
                     return true;
                 }
                 else if (!bRotateAxes && bHandled)
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                             WheelPanOnAxis(bAdd, ax);
                         }
                         UnscreenAxes();
-                        InvalidateScreenComponents();
+                        FreeDeviceData();
                         return true;
                     }
                     else if (m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.ZoomAll)
@@ -674,14 +674,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                             WheelZoomOnAxis(bAdd, ax, xValue, yValue);
                         }
                         UnscreenAxes();
-                        InvalidateScreenComponents();
+                        FreeDeviceData();
                         return true;
                     }
                 }
                 if (bHandled || bRotateAxes)
                 {
                     UnscreenAxes();
-                    InvalidateScreenComponents();
+                    FreeDeviceData();
                     return true;
                 }
             }
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         {
             if (m_listAxesPolar != null)
             {
-                PointFloat viewCenter = m_viewCenter;
+                PointFloat viewCenter = CenterPoint;
 
                 double dRadius;
                 #region --- Diameter between plot area borders ---
@@ -807,15 +807,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
             // The base call may move the view center; if it did, each axis is given the new center
             // so hit tests stay aligned.
-            PointFloat viewCenterBefore = m_viewCenter;
+            PointFloat viewCenterBefore = CenterPoint;
 
             base.HandleViewChanged();
 
-            if (viewCenterBefore != m_viewCenter && m_listAxesPolar != null)
+            if (viewCenterBefore != CenterPoint && m_listAxesPolar != null)
             {
                 foreach (Axis ax in m_listAxesPolar)
                 {
-                    ax.Center = m_viewCenter;
+                    ax.Center = CenterPoint;
                 }
             }
 
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     if (ap.m_fill != null && ap.m_fill.m_bitmapFill != null)
                     {
-                        ap.m_fill.m_bitmapFill.SetSourceDataValid(false);
+                        ap.m_fill.m_bitmapFill.ReleaseImage(false);
                     }
                 }
             }
@@ -970,7 +970,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     if (st.m_fill != null && st.m_fill.m_bitmapFill != null)
                     {
-                        st.m_fill.m_bitmapFill.SetSourceDataValid(false);
+                        st.m_fill.m_bitmapFill.ReleaseImage(false);
                     }
                 }
             }
@@ -982,7 +982,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     {
                         if (st.m_title.m_fill.m_bitmapFill != null)
                         {
-                            st.m_title.m_fill.m_bitmapFill.SetSourceDataValid(false);
+                            st.m_title.m_fill.m_bitmapFill.ReleaseImage(false);
                         }
                     }
                 }
@@ -995,7 +995,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     {
                         if (st.m_title.m_fill.m_bitmapFill != null)
                         {
-                            st.m_title.m_fill.m_bitmapFill.SetSourceDataValid(false);
+                            st.m_title.m_fill.m_bitmapFill.ReleaseImage(false);
                         }
                     }
                 }

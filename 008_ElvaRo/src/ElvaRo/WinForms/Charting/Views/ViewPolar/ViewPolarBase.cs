@@ -517,18 +517,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
 			foreach (RoundItemBase item in m_listPolarLineSeries)
 			{
-				if (item.m_axisAmplitude == axRound)
+				if (item.m_axisPolar == axRound)
 					series.Add(item);
 			}
 
 			foreach (RoundItemBase item in m_listAreaSeriesPolar)
 			{
-				if (item.m_axisAmplitude == axRound)
+				if (item.m_axisPolar == axRound)
 					series.Add(item);
 			}
 			foreach (RoundItemBase item in m_listIntensityGridSeries)
 			{
-				if (item.m_axisAmplitude == axRound)
+				if (item.m_axisPolar == axRound)
 					series.Add(item);
 			}
 			return series;
@@ -739,18 +739,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             double factor;
             // Raises a shared counter for the duration of SetRange, under the shared lock, so
             // other code can tell this range change is in progress.
-            lock (ChartSync.ms_lockObj)
+            lock (m_Chart.m_renderingStateLock)
             {
-                ++ChartSync.ms_performSetValueCount;
+                ++m_Chart.lmtgx;
             }
             // factor is 1 at the inner circle and 0 at the outer edge. For example, with outer
             // 100, inner 20 and distance 60, factor = 40/80 = 0.5. A pointer outside this band
             // gives a factor outside 0..1.
             factor = (outerRadius - distanceToCenter) / (outerRadius - innerRadius);
             axis.SetRange(ang - (extent * (1 - factor)), ang + extent * factor);
-            lock (ChartSync.ms_lockObj)
+            lock (m_Chart.m_renderingStateLock)
             {
-                --ChartSync.ms_performSetValueCount;
+                --m_Chart.lmtgx;
             }
         }
 

@@ -286,8 +286,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 m_fillGraph.Dispose();
             }
             m_fillGraph = new Fill(this);
-            ChartTools.SetColorProgressive(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color);
-            ChartTools.SetColorProgressive(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient);
             m_fillGraph.m_enumGradientFillType = GradientFill.Radial;
         }
 
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             if (m_fillGraph != null)
             {
-                m_fillGraph.FreeRenderData();
+                m_fillGraph.DisposeBrushes();
             }
             ChartExtensions.SafeDispose(m_circlePrimitive);
             m_circlePrimitive = null;
@@ -410,11 +410,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 if (zpo.ZoomOutRectFill != null)
                 {
-                    zpo.ZoomOutRectFill.FreeRenderData();
+                    zpo.ZoomOutRectFill.DisposeBrushes();
                 }
                 if (zpo.ZoomRectFill != null)
                 {
-                    zpo.ZoomRectFill.FreeRenderData();
+                    zpo.ZoomRectFill.DisposeBrushes();
                 }
             }
             base.FreeZoomDrawData();
@@ -631,12 +631,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         internal void ZoomSuspended(int startX, int startY, int stopX, int stopY)
         {
-            lock (m_Chart.m_syncLock)
+            lock (m_Chart.m_renderingStateLock)
             {
                 m_Chart.lmtgx++;
             }
             Zoom(startX, startY, stopX, stopY);
-            lock (m_Chart.m_syncLock)
+            lock (m_Chart.m_renderingStateLock)
             {
                 m_Chart.lmtgx--;
             }
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Example for a 400×400 area at (0,0) with factor 2 and the mouse at (100,100):
             // relative = 0.25, zoomedSize = 200, offset = 50. The center is 100 − 50 + 0 + 100 =
             // (150,150).
-            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(m_irdBackground) / graphSize * zoomedSize + ChartExtensions.GetSize(m_irdBackground) / graphSize * zoomedSize / 2f;
+            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(m_rectfMarginArea) / graphSize * zoomedSize + ChartExtensions.GetSize(m_rectfMarginArea) / graphSize * zoomedSize / 2f;
             // useDip is false because the coordinates are already in the view's own pixel space.
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             ApplyZoomFactor(zoomCenter, zoomFactor);
@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // ended up dirty.
             if (m_pucZoomCenter != zoomCenter || zoomFactor != m_dZoomScale)
             {
-                lock (m_Chart.m_syncLock)
+                lock (m_Chart.m_renderingStateLock)
                 {
                     m_Chart.lmtgx++;
                 }
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     HandleViewChanged();
                 }
-                lock (m_Chart.m_syncLock)
+                lock (m_Chart.m_renderingStateLock)
                 {
                     m_Chart.lmtgx--;
                 }
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat relative = point / graphSize;
             RDPointFloat zoomedSize = graphSize / (float)zoomScale;
             RDPointFloat offset = relative * zoomedSize;
-            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(m_irdBackground) / graphSize * zoomedSize + ChartExtensions.GetSize(m_irdBackground) / graphSize * zoomedSize / 2f;
+            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(m_rectfMarginArea) / graphSize * zoomedSize + ChartExtensions.GetSize(m_rectfMarginArea) / graphSize * zoomedSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             ApplyZoomScale(zoomCenter, zoomScale);
         }
@@ -729,7 +729,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             if (m_pucZoomCenter != zoomCenter || zoomScale != m_dZoomScale)
             {
-                lock (m_Chart.m_syncLock)
+                lock (m_Chart.m_renderingStateLock)
                 {
                     m_Chart.lmtgx++;
                 }
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     HandleViewChanged();
                 }
-                lock (m_Chart.m_syncLock)
+                lock (m_Chart.m_renderingStateLock)
                 {
                     m_Chart.lmtgx--;
                 }
@@ -759,7 +759,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat rectSize = ChartExtensions.GetSize(zoomRectangle);
             // The rectangle's top-left is moved to its center using the same background-relative
             // offset terms as the wheel path.
-            RDPointFloat centerCoord = ChartExtensions.GetTopLeft(zoomRectangle) + ChartExtensions.GetTopLeft(m_irdBackground) / graphSize * rectSize + ChartExtensions.GetSize(m_irdBackground) / graphSize * rectSize / 2f;
+            RDPointFloat centerCoord = ChartExtensions.GetTopLeft(zoomRectangle) + ChartExtensions.GetTopLeft(m_rectfMarginArea) / graphSize * rectSize + ChartExtensions.GetSize(m_rectfMarginArea) / graphSize * rectSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             // BeginUpdate/EndUpdate batch the two property changes into one update of the chart.
             m_Chart.BeginUpdate();
@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         }
                         if (popNext)
                         {
-                            lock (m_Chart.m_syncLock)
+                            lock (m_Chart.m_renderingStateLock)
                             {
                                 m_Chart.lmtgx++;
                             }
@@ -886,7 +886,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                             {
                                 HandleViewChanged();
                             }
-                            lock (m_Chart.m_syncLock)
+                            lock (m_Chart.m_renderingStateLock)
                             {
                                 m_Chart.lmtgx--;
                             }
@@ -988,11 +988,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // The scale fits the padded background into the minimum draw dimension. Example:
             // background 600×500, padding (100,100) and dimension 500 give min(500,400)/500 = 0.8.
             RDPointFloat pfMarginMax = ChartExtensions.ToPointFloat(GetZoomPadding());
-            double zoom2 = (double)Math.Min(m_irdBackground.Size.Width - pfMarginMax.X, m_irdBackground.Size.Height - pfMarginMax.Y) / (double)m_fMinDrawDimension;
+            double zoom2 = (double)Math.Min(m_rectfMarginArea.Size.Width - pfMarginMax.X, m_rectfMarginArea.Size.Height - pfMarginMax.Y) / (double)m_fMinDrawDimension;
             double radius = CalcRadius(zoom2);
             // The offset between background and plot centers is converted to unit-circle units at
             // the new radius, with Y flipped because screen Y grows downward.
-            RDPointFloat pointF = ChartExtensions.GetCenter(m_irdBackground) - ChartExtensions.GetCenter(m_irdPlotArea);
+            RDPointFloat pointF = ChartExtensions.GetCenter(m_rectfMarginArea) - ChartExtensions.GetCenter(m_irdPlotArea);
             pointF.Y *= -1f;
             RDPointFloat delta = pointF / (float)radius;
             // The zoom is set before the center, and both setters fire their own events. No
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// <returns>A float containing the minimum dimension.</returns>
 		private float GetMarginMinimum()
         {
-            RectangleRD area = m_irdBackground;
+            RectangleRD area = m_rectfMarginArea;
             return Math.Min(area.Width, area.Height);
         }
 
@@ -1165,8 +1165,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Device pixels are converted to DIPs first. Then the center is subtracted and the
             // result divided by the scale, with Y negated so that unit-circle Y grows upward.
             // Example: center (400,300), scale 100 and point (500,250) give (1.0, 0.5).
-            screenCoords.X = (float)((screenCoords.X * (useDip ? m_Chart.DeviceToDipX : 1.0) - t1.X) / t2);
-            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_Chart.DeviceToDipY : 1.0) - t1.Y) / (0.0 - t2));
+            screenCoords.X = (float)((screenCoords.X * (useDip ? m_Chart.m_fDPIXCoeff : 1.0) - t1.X) / t2);
+            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_Chart.m_fDPIYCoeff : 1.0) - t1.Y) / (0.0 - t2));
         }
 
         internal void CoordsToUCValueInternal(ref RDPointFloat screenCoords, bool useDip = true)
@@ -1177,8 +1177,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
-            screenCoords.X = (float)((screenCoords.X * (useDip ? m_Chart.DeviceToDipX : 1.0) - t1.X) / t2);
-            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_Chart.DeviceToDipY : 1.0) - t1.Y) / (0.0 - t2));
+            screenCoords.X = (float)((screenCoords.X * (useDip ? m_Chart.m_fDPIXCoeff : 1.0) - t1.X) / t2);
+            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_Chart.m_fDPIYCoeff : 1.0) - t1.Y) / (0.0 - t2));
         }
 
 		/// <summary>
@@ -1208,16 +1208,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
             // Inverse of CoordsToUCValue. The DIP factor divides here to return device pixels.
-            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.DeviceToDipX : 1.0) + t1.X);
-            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.DeviceToDipY : 1.0) + t1.Y);
+            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.m_fDPIXCoeff : 1.0) + t1.X);
+            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.m_fDPIYCoeff : 1.0) + t1.Y);
         }
 
         internal void UCValueToCoordInternal(ref RDPointFloat coords, bool useDip = true)
         {
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
-            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.DeviceToDipX : 1.0) + t1.X);
-            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.DeviceToDipY : 1.0) + t1.Y);
+            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.m_fDPIXCoeff : 1.0) + t1.X);
+            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.m_fDPIYCoeff : 1.0) + t1.Y);
         }
 
 		/// <summary>
@@ -2314,7 +2314,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             IRenderingEngine rd = m_Chart.m_rd;
             RectangleRD tmp = rd.GetClipRect();
-            RectangleRD va = m_irdBackground;
+            RectangleRD va = m_rectfMarginArea;
             rd.SetClipRect(va);
             return tmp;
         }

@@ -302,17 +302,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 int i = m_listEventMarkers.Count;
                 // Suspending chart updates while markers move avoids a redraw per marker; the
                 // count goes back down after the loop, so both steps must stay paired.
-                if (m_ownerChart != null)
+                if (m_Chart != null)
                 {
-                    m_ownerChart.m_updateSuspendCount++;
+                    m_Chart.m_updateSuspendCount++;
                 }
                 for (int ix = 0; ix < i; ix++)
                 {
                     m_listEventMarkers[ix].UpdateLocation(true);
                 }
-                if (m_ownerChart != null)
+                if (m_Chart != null)
                 {
-                    m_ownerChart.m_updateSuspendCount--;
+                    m_Chart.m_updateSuspendCount--;
                 }
             }
             base.UpdateEventMarkers();

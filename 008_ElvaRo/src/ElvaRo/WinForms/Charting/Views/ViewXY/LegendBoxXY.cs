@@ -52,6 +52,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		internal LegendBoxCategorization m_enumCategorization;
 		internal Color m_colorCategoryUI;
+		// Category font: the font the user sets and the engine's font made from it (016 LegendBoxXY's pair, in the WinForms form
+		// of 011 LegendBoxPolar's m_fontCategoryRef / m_fontCategory); CategoryFont and the deserialization read and write them.
+		internal Font m_fontCategoryRef;
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 		internal LegendBoxSurfaces m_legendBoxIntensityScale;
 
 		/// <summary>
@@ -140,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				this.m_fontCategoryRef = value;
 				// The rendering font is derived from the assigned font. It must be rebuilt
 				// whenever m_fontCategoryRef changes.
-				this.m_fontCategory = this.m_fontCategoryRef.COMMonitorConvertFontToDirectXInited();
+				this.m_fontCategory = this.m_fontCategoryRef.ToFontInfo();
 
 				if (this.m_fontCategory == null)
 				{
@@ -164,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				// Both the public color and its internal rendering copy are updated together.
-				ChartTools.SetColorValue(ref this.m_colorCategoryUI, value, ref this.m_color_CategoryUInternal);
+				ChartTools.AssignColorUI(ref this.m_colorCategoryUI, value, ref this.natnl);
 				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.IMMEDIATECHANGE, "");
 			}
 		}
@@ -266,14 +270,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// The public color is initialized from the internal rendering color, so both start out
 			// consistent.
-			m_colorCategoryUI = this.m_color_CategoryUInternal.COMMonitorConvertColorFromDirectXInited();
+			m_colorCategoryUI = this.natnl.ToColor();
 		}
 
 		private void CreateLegendBoxXYObject()
 		{
 			// The rendering font is reset to the default, and the reference font is rebuilt from
 			// it after the old one is disposed.
-			this.m_fontCategory = DirectXEngine.DefaultLegendBoxXYFontCategory;
+			this.m_fontCategory = DefaultFonts.Create(FontUsage.LegendBoxXYCategory);
 
 			if (this.m_fontCategoryRef != null)
 			{
@@ -281,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 			this.m_fontCategoryRef = m_fontCategory
-				.COMMonitorConvertFontFromDirectXInited(this);
+				.ToFont(this);
 		}
 
 		private void CreateIntensityScaleLegendBox()
@@ -658,8 +662,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		[OnDeserialized]
 		private void EvaluateFromPatchValue(StreamingContext context)
 		{
-			this.m_color_CategoryUInternal = m_colorCategoryUI.COMMonitorConvertColorToDirectXInited();
-			this.m_fontCategory = this.m_fontCategoryRef.COMMonitorConvertFontToDirectXInited();
+			this.natnl = m_colorCategoryUI.ColorToRD();
+			this.m_fontCategory = this.m_fontCategoryRef.ToFontInfo();
 		}
 		#endregion Deserialization
 		#endregion Serialization

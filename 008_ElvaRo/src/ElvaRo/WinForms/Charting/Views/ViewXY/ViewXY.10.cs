@@ -24,8 +24,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// <param name="bDoYAxes">zoom Y axes too</param>
         internal void Zoom(PointInt pLocation, double dZoomFactor, bool bDoXAxes, bool bDoYAxes, bool bDoAllYAxes, bool bRaiseEvents)
         {
-            // There is nothing to zoom until the graph rectangle and both axis lists exist.
-            if (m_graphRectangle == null || m_listXAxes == null || m_listYAxes == null)
+            // There is nothing to zoom until the chart and both axis lists exist.
+            if (m_Chart == null || m_listXAxes == null || m_listYAxes == null)
             {
                 return;
             }
@@ -38,8 +38,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Zooming happens only when the pointer lies strictly inside the plot area. Pixels on
             // the margin borders do not count.
-            if (pLocation.X > m_iMarginLeft && pLocation.X < (m_graphRectangle.m_iWidth - m_iMarginRight) &&
-                pLocation.Y > m_iMarginTop && pLocation.Y < (m_graphRectangle.m_iHeight - m_iMarginBottom))
+            if (pLocation.X > m_iMarginLeft && pLocation.X < (m_Chart.lmtct - m_iMarginRight) &&
+                pLocation.Y > m_iMarginTop && pLocation.Y < (m_Chart.lmtcs - m_iMarginBottom))
             {
                 // Ranges are divided by the factor, so factors above 1 zoom in and factors below 1
                 // zoom out. The floor of 0.001 keeps zero and negative factors out of the
@@ -51,9 +51,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // m_iLockZooming is a counter changed only under m_oLock. This increment is paired
                 // with the decrement at the end of this branch, so nothing in between may leave
                 // the method early.
-                lock (m_graphRectangle.m_oLock)
+                lock (m_Chart.m_renderingStateLock)
                 {
-                    ++m_graphRectangle.m_iLockZooming;
+                    ++m_Chart.lmtgx;
                 }
                 // Set unconditionally, so limiting and refresh below run for every wheel event
                 // inside the plot area, even if no axis changed.
@@ -67,16 +67,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             // Seeded with the current range, so an axis whose new range cannot be
                             // computed (no segment under the pointer, or NaN values) keeps its
                             // range.
-                            axisX.m_dMinimum_New = axisX.m_dMinimum;
-                            axisX.m_dMaximum_New = axisX.m_dMaximum;
+                            axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
+                            axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
 
                             // Only axes with a graph segment under the pointer are zoomed.
-                            GraphSegmentRD graphSegmentRD = axisX.FindGraphSegment(pLocation.X, pLocation.Y, 0, false);
+                            Lcal graphSegmentRD = axisX.GetWhichAxisAreaContainThisPoint(pLocation.X, pLocation.Y, 0, false);
 
                             if (graphSegmentRD != null)
                             {
                                 double value1, value2;
-                                if (axisX.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+                                if (axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                                 {
                                     double dAbsMouseLocationLogarithmized = 0.0;
                                     // This is the value under the pointer. NaN means the pointer
@@ -90,9 +90,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         // left and right fractions sum to (width - 1) / width.
                                         // Width 1000, margins 50/50, pointer 350: segment 900 px,
                                         // left 300 px, right 599 px, fractions 0.333 and 0.666.
-                                        int iSegmentWidth = m_graphRectangle.m_iWidth - m_graphRectangle.m_iMarginLeft - m_graphRectangle.m_iMarginRight;
-                                        int iMouseInSegmentLeftWidthPx = pLocation.X - m_graphRectangle.m_iMarginLeft;
-                                        int iMouseInSegmentRightWidthPx = (m_graphRectangle.m_iWidth - m_graphRectangle.m_iMarginRight) - pLocation.X - iYAxesLayoutByLayered;
+                                        int iSegmentWidth = m_Chart.lmtct - m_iMarginLeft - m_iMarginRight;
+                                        int iMouseInSegmentLeftWidthPx = pLocation.X - m_iMarginLeft;
+                                        int iMouseInSegmentRightWidthPx = (m_Chart.lmtct - m_iMarginRight) - pLocation.X - iYAxesLayoutByLayered;
                                         double fSegmentLeftWidthFactor = (double)iMouseInSegmentLeftWidthPx / iSegmentWidth;
                                         double fSegmentRightWidthFactor = (double)iMouseInSegmentRightWidthPx / iSegmentWidth;
 
@@ -118,13 +118,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                 // axis is reversed.
                                                 if (dTempValue1 < dTempValue2)
                                                 {
-                                                    axisX.m_dMinimum_New = dTempValue1;
-                                                    axisX.m_dMaximum_New = dTempValue2;
+                                                    axisX.m_dBeforeZoomMin = dTempValue1;
+                                                    axisX.m_dBeforeZoomMax = dTempValue2;
                                                 }
                                                 else
                                                 {
-                                                    axisX.m_dMinimum_New = dTempValue2;
-                                                    axisX.m_dMaximum_New = dTempValue1;
+                                                    axisX.m_dBeforeZoomMin = dTempValue2;
+                                                    axisX.m_dBeforeZoomMax = dTempValue1;
                                                 }
                                             }
                                         }
@@ -138,16 +138,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                             double fZoomWidth = (1 / dZoomFactor) * fCurrentXAxisWith;
                                             if (!axisX.m_bReversed)
                                             {
-                                                axisX.m_dMinimum_New = dAbsMouseLocationLogarithmized - fZoomWidth * fSegmentLeftWidthFactor;
-                                                axisX.m_dMaximum_New = dAbsMouseLocationLogarithmized + fZoomWidth * fSegmentRightWidthFactor;
+                                                axisX.m_dBeforeZoomMin = dAbsMouseLocationLogarithmized - fZoomWidth * fSegmentLeftWidthFactor;
+                                                axisX.m_dBeforeZoomMax = dAbsMouseLocationLogarithmized + fZoomWidth * fSegmentRightWidthFactor;
                                             }
                                             else
                                             {
                                                 // On a reversed axis values grow leftward, so the
                                                 // right-hand fraction sets the distance below the
                                                 // pointer value.
-                                                axisX.m_dMinimum_New = dAbsMouseLocationLogarithmized - fZoomWidth * fSegmentRightWidthFactor;
-                                                axisX.m_dMaximum_New = dAbsMouseLocationLogarithmized + fZoomWidth * fSegmentLeftWidthFactor;
+                                                axisX.m_dBeforeZoomMin = dAbsMouseLocationLogarithmized - fZoomWidth * fSegmentRightWidthFactor;
+                                                axisX.m_dBeforeZoomMax = dAbsMouseLocationLogarithmized + fZoomWidth * fSegmentLeftWidthFactor;
                                             }
                                         }
                                     }
@@ -159,8 +159,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     // new edge pixels are mapped back through the axis. Left 300
                                     // px with factor 2 puts the new left edge 150 px left of the
                                     // pointer.
-                                    int iMouseLocationInSegmentLeftPx = pLocation.X - m_graphRectangle.m_iMarginLeft;
-                                    int iMouseLocationInSegmentRightPx = (m_graphRectangle.m_iWidth - m_graphRectangle.m_iMarginRight) - pLocation.X;
+                                    int iMouseLocationInSegmentLeftPx = pLocation.X - m_iMarginLeft;
+                                    int iMouseLocationInSegmentRightPx = (m_Chart.lmtct - m_iMarginRight) - pLocation.X;
 
                                     double fAxisSectionLeftLength = (1 / dZoomFactor) * iMouseLocationInSegmentLeftPx;
                                     double fAxisSectionRightLength = (1 / dZoomFactor) * iMouseLocationInSegmentRightPx;
@@ -174,13 +174,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         // value, hence the swap.
                                         if (!axisX.m_bReversed)
                                         {
-                                            axisX.m_dMinimum_New = value1;
-                                            axisX.m_dMaximum_New = value2;
+                                            axisX.m_dBeforeZoomMin = value1;
+                                            axisX.m_dBeforeZoomMax = value2;
                                         }
                                         else
                                         {
-                                            axisX.m_dMinimum_New = value2;
-                                            axisX.m_dMaximum_New = value1;
+                                            axisX.m_dBeforeZoomMin = value2;
+                                            axisX.m_dBeforeZoomMax = value1;
                                         }
                                     }
                                 }
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // axis shrinks about its own centre, and the pointer's Y position is not used.
                     // With Alt held and its option enabled, or with bDoAllYAxes, a single Y axis
                     // or a Layered layout, the call goes to the per-segment branch below instead.
-                    if (!(m_zoomPanOptions.m_bAltEnabled && (m_graphRectangle.GetKeyboardModifiers() & KeyboardModifierKeys.Alt) != 0) && !bDoAllYAxes
+                    if (!(m_zoomPanOptions.m_bAltEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Alt) != 0) && !bDoAllYAxes
                         && m_listYAxes.Count > 1
                         && (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented
                         && m_axisLayout.m_listYAxisSegments != null && 1 < m_axisLayout.m_listYAxisSegments.Count))
@@ -205,14 +205,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             if (axisY.m_bZoomingEnabled)
                             {
-                                if (axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+                                if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                                 {
                                     // Shrinks the range about its current centre. 0..100 with
                                     // factor 2: centre 50, half length 25, new range 25..75.
                                     double fAxisCenter = (axisY.m_dMinimum + axisY.m_dMaximum) / 2;
                                     double fAxisLength = ((axisY.m_dMaximum - axisY.m_dMinimum) / dZoomFactor) / 2;
-                                    axisY.m_dMinimum_New = fAxisCenter - fAxisLength;
-                                    axisY.m_dMaximum_New = fAxisCenter + fAxisLength;
+                                    axisY.m_dBeforeZoomMin = fAxisCenter - fAxisLength;
+                                    axisY.m_dBeforeZoomMax = fAxisCenter + fAxisLength;
                                 }
                                 else
                                 {
@@ -238,8 +238,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     double dNewMin, dNewMax;
                                     axisY.CoordToValue(fOld0, out dNewMin, true);
                                     axisY.CoordToValue(fOld1, out dNewMax, true);
-                                    axisY.m_dMinimum_New = dNewMin;
-                                    axisY.m_dMaximum_New = dNewMax;
+                                    axisY.m_dBeforeZoomMin = dNewMin;
+                                    axisY.m_dBeforeZoomMax = dNewMax;
                                 }
                             }
                         }
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     {
                                         if (axisY.m_bZoomingEnabled)
                                         {
-                                            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+                                            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                                             {
                                                 double fMouseLocationValue = axisY.CoordToValueInSegment(pLocation.Y, fSegmentTop, fSegmentBottom);
                                                 double fCurrentYAxisWith = axisY.m_dMaximum - axisY.m_dMinimum;
@@ -284,13 +284,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                 // and max = v + 12.5.
                                                 if (!axisY.m_bReversed)
                                                 {
-                                                    axisY.m_dMinimum_New = fMouseLocationValue - fZoomWidth * (fSegmentBottomWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
-                                                    axisY.m_dMaximum_New = fMouseLocationValue + fZoomWidth * (fSegmentTopWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
+                                                    axisY.m_dBeforeZoomMin = fMouseLocationValue - fZoomWidth * (fSegmentBottomWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
+                                                    axisY.m_dBeforeZoomMax = fMouseLocationValue + fZoomWidth * (fSegmentTopWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
                                                 }
                                                 else
                                                 {
-                                                    axisY.m_dMinimum_New = fMouseLocationValue - fZoomWidth * (fSegmentTopWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
-                                                    axisY.m_dMaximum_New = fMouseLocationValue + fZoomWidth * (fSegmentBottomWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
+                                                    axisY.m_dBeforeZoomMin = fMouseLocationValue - fZoomWidth * (fSegmentTopWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
+                                                    axisY.m_dBeforeZoomMax = fMouseLocationValue + fZoomWidth * (fSegmentBottomWidthPx / ((double)fSegmentBottom - iYAxesLayoutByLayered));
                                                 }
                                             }
                                             else
@@ -306,13 +306,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                 // the larger value, so it becomes the maximum.
                                                 if (!axisY.m_bReversed)
                                                 {
-                                                    axisY.m_dMinimum_New = value2;
-                                                    axisY.m_dMaximum_New = value1;
+                                                    axisY.m_dBeforeZoomMin = value2;
+                                                    axisY.m_dBeforeZoomMax = value1;
                                                 }
                                                 else
                                                 {
-                                                    axisY.m_dMinimum_New = value1;
-                                                    axisY.m_dMaximum_New = value2;
+                                                    axisY.m_dBeforeZoomMin = value1;
+                                                    axisY.m_dBeforeZoomMax = value2;
                                                 }
                                             }
                                         }
@@ -342,9 +342,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     m_iNeedsRefreshingLevel = View2D.RefreshLevel.Axes;
                 }
                 // Matches the increment made before any axis was touched.
-                lock (m_graphRectangle.m_oLock)
+                lock (m_Chart.m_renderingStateLock)
                 {
-                    --m_graphRectangle.m_iLockZooming;
+                    --m_Chart.lmtgx;
                 }
             }
         }
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal ElvaRo.RenderingDefinitions.PointFloat LocationToValueCoord(double x, double y, 
             float xCoord, float height, AxisX axisX, AxisY axisY)
         {
-            if (m_graphRectangle == null)
+            if (m_Chart == null)
             {
                 return new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             }
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // X uses the axis's own mapping. Below, xCoord serves as the top pixel row of the Y
             // area and height as its pixel height.
             pValueCoord.X = axisX.LocationToValueCoord(x, false, null);
-            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 // A zero range leaves m at 0, mapping every Y to the bottom row, or the top row
                 // when reversed.
@@ -398,11 +398,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // the top row.
                 if (axisY.m_bReversed)
                 {
-                    pValueCoord.Y = xCoord + (float)((axisY.ToLogAxis(y) - axisY.m_dLogMinimum) * (height - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
+                    pValueCoord.Y = xCoord + (float)((axisY.LogClamp(y) - axisY.m_dLogMinimum) * (height - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                 }
                 else
                 {
-                    pValueCoord.Y = xCoord + height - 1f - (float)((axisY.ToLogAxis(y) - axisY.m_dLogMinimum) * (height - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
+                    pValueCoord.Y = xCoord + height - 1f - (float)((axisY.LogClamp(y) - axisY.m_dLogMinimum) * (height - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                 }
             }
             return pValueCoord;
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal ElvaRo.RenderingDefinitions.PointFloat[] LocationToValueCoord(PointFloat[] pLoc, float y, float h, double xMin, double xMax, AxisX axisX, AxisY axisY)
         {
             // Null input yields an empty array here, not null as in the PointDouble2D overloads.
-            if (pLoc == null || m_graphRectangle == null)
+            if (pLoc == null || m_Chart == null)
             {
                 return new ElvaRo.RenderingDefinitions.PointFloat[0];
             }
@@ -423,13 +423,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             double fYScale = 0.0;
 
             // Fast path for two linear axes: one multiply-add per coordinate.
-            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear && axisX.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear && axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 if (xMax - xMin != 0.0)
                 {
                     // The plot width minus one is used so xMax lands on the last pixel column.
                     // Width 1000, margins 50/50, range 0..899: 1 px per unit.
-                    fXScale = (m_graphRectangle.m_iWidth - 1 - this.m_iMarginLeft - this.m_iMarginRight) / (xMax - xMin);
+                    fXScale = (m_Chart.lmtct - 1 - this.m_iMarginLeft - this.m_iMarginRight) / (xMax - xMin);
                 }
 
                 if (axisY.m_dMaximum - axisY.m_dMinimum != 0.0)
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // scale.
                 if (axisX.m_bReversed)
                 {
-                    fXMin = m_graphRectangle.m_iWidth - this.m_iMarginRight;
+                    fXMin = m_Chart.lmtct - this.m_iMarginRight;
                     fXScale = -fXScale;
                 }
                 if (axisY.m_bReversed)
@@ -463,17 +463,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 return p;
             }
 
-            if (axisX.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+            if (axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 if (xMax - xMin != 0.0)
                 {
-                    fXScale = (m_graphRectangle.m_iWidth - 1 - this.m_iMarginLeft - this.m_iMarginRight) / (xMax - xMin);
+                    fXScale = (m_Chart.lmtct - 1 - this.m_iMarginLeft - this.m_iMarginRight) / (xMax - xMin);
                 }
                 if (axisX.m_bReversed)
                 {
                     for (int i = 0; i < length; ++i)
                     {
-                        p[i].X = (float)m_graphRectangle.m_iWidth - (float)this.m_iMarginRight - (float)((pLoc[i].X - xMin) * fXScale);
+                        p[i].X = (float)m_Chart.lmtct - (float)this.m_iMarginRight - (float)((pLoc[i].X - xMin) * fXScale);
                     }
                 }
                 else
@@ -486,17 +486,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else
             {
-                // Logarithmic X positions are linear in the log values between ToLogAxis(xMin) and
-                // ToLogAxis(xMax).
-                double min = axisX.ToLogAxis(xMin);
-                double range = axisX.ToLogAxis(xMax) - min;
+                // Logarithmic X positions are linear in the log values between LogClamp(xMin) and
+                // LogClamp(xMax).
+                double min = axisX.LogClamp(xMin);
+                double range = axisX.LogClamp(xMax) - min;
                 double x;
                 if (axisX.m_bReversed)
                 {
                     for (int j = 0; j < length; ++j)
                     {
                         x = pLoc[j].X;
-                        p[j].X = (float)m_graphRectangle.m_iWidth - (float)this.m_iMarginRight - (float)((axisX.ToLogAxis(x) - min) * (float)(m_graphRectangle.m_iWidth - 1 - this.m_iMarginLeft - this.m_iMarginRight) / range);
+                        p[j].X = (float)m_Chart.lmtct - (float)this.m_iMarginRight - (float)((axisX.LogClamp(x) - min) * (float)(m_Chart.lmtct - 1 - this.m_iMarginLeft - this.m_iMarginRight) / range);
                     }
                 }
                 else
@@ -504,11 +504,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int j = 0; j < length; ++j)
                     {
                         x = pLoc[j].X;
-                        p[j].X = this.m_iMarginLeft + (float)((axisX.ToLogAxis(x) - min) * (float)(m_graphRectangle.m_iWidth - 1 - this.m_iMarginLeft - this.m_iMarginRight) / range);
+                        p[j].X = this.m_iMarginLeft + (float)((axisX.LogClamp(x) - min) * (float)(m_Chart.lmtct - 1 - this.m_iMarginLeft - this.m_iMarginRight) / range);
                     }
                 }
             }
-            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+            if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 if (axisY.m_dMaximum - axisY.m_dMinimum != 0.0)
                 {
@@ -537,7 +537,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = 0; i < length; ++i)
                     {
                         y2 = pLoc[i].Y;
-                        p[i].Y = y + (float)((axisY.ToLogAxis(y2) - axisY.m_dLogMinimum) * (h - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
+                        p[i].Y = y + (float)((axisY.LogClamp(y2) - axisY.m_dLogMinimum) * (h - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                     }
                 }
                 else
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = 0; i < length; ++i)
                     {
                         y2 = pLoc[i].Y;
-                        p[i].Y = y + h - 1f - (float)((axisY.ToLogAxis(y2) - axisY.m_dLogMinimum) * (h - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
+                        p[i].Y = y + h - 1f - (float)((axisY.LogClamp(y2) - axisY.m_dLogMinimum) * (h - 1f) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                     }
                 }
             }
@@ -556,7 +556,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal void LocationToValueCoord(int iIndex, PointDouble2D[] pLoc, float y, float height, double fVisibleMin, double fVisibleMax, AxisX axisX, AxisY axisY, ref ElvaRo.RenderingDefinitions.PointFloat[] pCoords)
         {
             // Null input clears the caller's buffer.
-            if (pLoc == null || m_graphRectangle == null)
+            if (pLoc == null || m_Chart == null)
             {
                 pCoords = null;
                 return;
@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             else
             {
                 fXMin = this.m_iMarginLeft;
-                fXRMax = m_graphRectangle.m_iWidth - this.m_iMarginRight - 1;
+                fXRMax = m_Chart.lmtct - this.m_iMarginRight - 1;
             }
             // A horizontal scrollbar's pixels-per-unit overrides the scale computed from the
             // visible range.
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else if (fRange != 0.0)
             {
-                fXScale = (m_graphRectangle.m_iWidth - 1 - this.m_iMarginLeft - this.m_iMarginRight) / fRange;
+                fXScale = (m_Chart.lmtct - 1 - this.m_iMarginLeft - this.m_iMarginRight) / fRange;
             }
 
             if (axisX.m_bReversed)
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 fVisibleMin = axisX.m_graphSegmentRD.m_dbMinimum;
                 fVisibleMax = axisX.m_graphSegmentRD.m_dbMaximum;
             }
-            if (axisX.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear && axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+            if (axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear && axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 for (int i = length - 1; i >= 0; --i)
                 {
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal ElvaRo.RenderingDefinitions.PointFloat[] LocationToValueCoord(PointDouble2D[] pLoc, float y, float height, double xMin, double xMax, AxisX axisX, AxisY axisY)
         {
             // Null input returns null here.
-            if (pLoc == null || m_graphRectangle == null)
+            if (pLoc == null || m_Chart == null)
             {
                 return null;
             }
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             double range = xMax - xMin;
             if (range != 0.0)
             {
-                xScale = (m_graphRectangle.m_iWidth - 1 - m_iMarginLeft - m_iMarginRight) / range;
+                xScale = (m_Chart.lmtct - 1 - m_iMarginLeft - m_iMarginRight) / range;
             }
 
             range = axisY.m_dMaximum - axisY.m_dMinimum;
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             if (axisX.m_bReversed)
             {
-                fXMin = m_graphRectangle.m_iWidth - m_iMarginRight;
+                fXMin = m_Chart.lmtct - m_iMarginRight;
                 xScale = -xScale;
             }
             if (axisY.m_bReversed)
@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             double yMin = axisY.m_dMinimum;
 
-            if (axisX.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear && axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear)
+            if (axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear && axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 for (int i = 0; i < pointCount; ++i)
                 {
@@ -708,11 +708,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else
             {
-                fAxisWidth = m_graphRectangle.m_iWidth - 1 - m_iMarginLeft - m_iMarginRight;
+                fAxisWidth = m_Chart.lmtct - 1 - m_iMarginLeft - m_iMarginRight;
             }
 
-            double fConvertXMin = axisX.ToLogAxis(fXMinValue);
-            double fConvertXRange = axisX.ToLogAxis(fXMaxValue) - fConvertXMin;
+            double fConvertXMin = axisX.LogClamp(fXMinValue);
+            double fConvertXRange = axisX.LogClamp(fXMaxValue) - fConvertXMin;
             if (axisX.m_bReversed)
             {
                 // Negated so reversed points run leftward from fXStart, which the callers set to
@@ -729,8 +729,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 yConvertRange = -yConvertRange;
             }
 
-            bool bLinearX = axisX.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear;
-            bool bLinearY = axisY.m_scaleType == ElvaRo.WinForms.Charting.Axes.ScaleType.Linear;
+            bool bLinearX = axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear;
+            bool bLinearY = axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear;
 
             for (int i = pLocIn.Length, x = 0; x < i; x++)
             {
@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 else
                 {
-                    pCoords[x].X = fXStart + (float)((axisX.ToLogAxis(pLocIn[x].m_X) - fConvertXMin) * fAxisWidth / fConvertXRange);
+                    pCoords[x].X = fXStart + (float)((axisX.LogClamp(pLocIn[x].m_X) - fConvertXMin) * fAxisWidth / fConvertXRange);
                 }
                 if (bLinearY)
                 {
@@ -748,7 +748,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 else
                 {
-                    pCoords[x].Y = fYStart - (float)((axisY.ToLogAxis(pLocIn[x].m_Y) - yConvertMin) * fYRange / yConvertRange);
+                    pCoords[x].Y = fYStart - (float)((axisY.LogClamp(pLocIn[x].m_Y) - yConvertMin) * fYRange / yConvertRange);
                 }
                 if (bRound)
                 {
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else if (pAxis is AxisX)
             {
-                if (m_graphRectangle == null)
+                if (m_Chart == null)
                 {
                     return 0;
                 }
@@ -804,7 +804,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 else
                 {
-                    resultX = m_graphRectangle.m_iWidth - 1 - m_iMarginLeft - m_iMarginRight;
+                    resultX = m_Chart.lmtct - 1 - m_iMarginLeft - m_iMarginRight;
                 }
 
 
@@ -841,8 +841,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         public GraphSegmentInfo GetGraphSegmentInfo()
         {
             GraphSegmentInfo gsi = new GraphSegmentInfo();
-            // Without a graph rectangle or any Y axis the default info is returned.
-            if (m_graphRectangle == null || m_listYAxes == null || m_listYAxes.Count < 1)
+            // Without the chart or any Y axis the default info is returned.
+            if (m_Chart == null || m_listYAxes == null || m_listYAxes.Count < 1)
             {
                 return gsi;
             }
@@ -872,7 +872,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 dAxisLayoutSegments = 1;
             }
 
-            gsi.GraphHeight = m_graphRectangle.m_iHeight - m_iMarginBottom - m_iMarginTop;
+            gsi.GraphHeight = m_Chart.lmtcs - m_iMarginBottom - m_iMarginTop;
             gsi.FirstSegmentTop = m_iMarginTop;
             float useCount = m_listYAxes.Count;
 

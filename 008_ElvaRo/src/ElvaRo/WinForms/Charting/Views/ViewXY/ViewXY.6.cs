@@ -41,11 +41,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Overlay elements are hit-tested only when no zoom or pan is in progress. During
             // RectangleZoom or Pan the call goes straight to those blocks.
-            if (m_mouseAction == View2D.MouseAction.None)
+            if (anabi == View2D.trkou.amwmd)
             {
-                if (m_interaction.m_mouseOverSource is UserInteractiveObject)
+                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                 {
-                    UserInteractiveObject userObject = m_interaction.m_mouseOverSource as UserInteractiveObject;
+                    UserInteractiveObject userObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
 
                     // Any state other than IdleOver, Idle or Release means the object is
                     // mid-interaction. It gets first claim on the move, whatever lies on top of
@@ -58,9 +58,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                         if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, userObject))
                         {
-                            if (m_interaction.m_mouseOverSource is ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY)
+                            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY)
                             {
-                                ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = m_interaction.m_mouseOverSource as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
+                                ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
                                 // natqa refers to the series only while it is in the Drag state
                                 // and is cleared otherwise.
                                 if (series.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
@@ -88,9 +88,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     HandleMouseMoveAxisLabel (eventArguments, eventType, bCursorIsOverPreviousObject);
                                 }
                             }
-                            else if (m_interaction.m_mouseOverSource is ElvaRo.WinForms.Charting.Axes.AxisXYBase)
+                            else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ElvaRo.WinForms.Charting.Axes.AxisXYBase)
                             {
-                                ElvaRo.WinForms.Charting.Axes.AxisXYBase axisXY = m_interaction.m_mouseOverSource as ElvaRo.WinForms.Charting.Axes.AxisXYBase;
+                                ElvaRo.WinForms.Charting.Axes.AxisXYBase axisXY = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as ElvaRo.WinForms.Charting.Axes.AxisXYBase;
 
                                 if (axisXY.m_enumAxisAction == ElvaRo.WinForms.Charting.Axes.AxisXYBase.EnumAxisAction.ClickOnLabels)
                                 {
@@ -129,13 +129,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             // The source stops being tracked, but objectToDiscard still holds it,
                             // so the scans below skip it for this move.
-                            m_interaction.m_mouseOverSource = null;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                         }
                     }
                     else if (userObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         // Only Idle releases the mouse-over source. IdleOver and Release keep it.
-                        m_interaction.m_mouseOverSource = null;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
                 }
 
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // && binds tighter than ||. An annotation is taken when it is visible and has
                     // neither behind flag, or when it is the current mouse-over source whatever
                     // its flags or visibility.
-                    if (annotationXY.m_bVisible && !annotationXY.m_bBehind && !annotationXY.m_bRenderBehindAxes || (object)annotationXY == (object)m_interaction.m_mouseOverSource)
+                    if (annotationXY.m_bVisible && !annotationXY.m_bBehind && !annotationXY.m_bRenderBehindAxes || (object)annotationXY == (object)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
                     {
                         if (HandleDeviceMoveAction(eventArguments, false, annotationXY)) return true;
                     }
@@ -379,9 +379,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // While a cursor is the mouse-over source, only that cursor is tested, even if
                 // another one lies under the pointer. Only front cursors (not m_bBehind) are
                 // tested here; behind cursors are tested after the series.
-                if (m_interaction.m_mouseOverSource is LineSeriesCursor)
+                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is LineSeriesCursor)
                 {
-                    LineSeriesCursor cursor = m_interaction.m_mouseOverSource as LineSeriesCursor;
+                    LineSeriesCursor cursor = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as LineSeriesCursor;
 
                     if (cursor.m_bVisible && (object)cursor != (object)objectToDiscard && !cursor.m_bBehind)
                     {
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Rectangle clamping action start...
 
-            if (m_mouseAction == View2D.MouseAction.RectangleZoom)
+            if (anabi == View2D.trkou.anabk)
             {
                 // The clamping area is preset before HandleRectangleZoomingRectangleMove, and that
                 // call may change it. The value is read again for None and ZoomRightToLeft below.
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Rectangle clamping action end...
 
-            if (m_mouseAction == View2D.MouseAction.Pan)
+            if (anabi == View2D.trkou.anabo)
             {
                 // X and Y use opposite sign orders. Example: start (200,150) and pointer (190,160)
                 // give iPanX = 10 and iPanY = 10.
@@ -815,9 +815,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // The source is taken only when free. If another object holds it, hitSeries is
                 // forced to Idle below.
-                if (m_interaction.m_mouseOverSource == null)
+                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
-                    m_interaction.m_mouseOverSource = hitSeries;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = hitSeries;
                 }
 
                 foreach (ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series in listSeriesCloseBy)
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
 
-                if ((object)hitSeries != (object)m_interaction.m_mouseOverSource)
+                if ((object)hitSeries != (object)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
                 {
                     hitSeries.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 }
@@ -845,9 +845,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Behind cursors are tested after the series, so a series under the pointer wins over
             // them.
-            if (m_interaction.m_mouseOverSource is LineSeriesCursor)
+            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is LineSeriesCursor)
             {
-                LineSeriesCursor cursor = m_interaction.m_mouseOverSource as LineSeriesCursor;
+                LineSeriesCursor cursor = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as LineSeriesCursor;
 
                 if (cursor.m_bVisible && (object)cursor != (object)objectToDiscard && cursor.m_bBehind)
                 {

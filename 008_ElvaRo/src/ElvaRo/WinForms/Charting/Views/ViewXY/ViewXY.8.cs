@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         if (zoomFactor > 8)
                             zoomFactor = 8;
                         Zoom(mouse_point, zoomFactor, wheel_zooming_xaxis, wheel_zooming_yaxis, false, true);
-                        cnppr = View2D.ejycc.pikeo;
+                        anabi = View2D.trkou.amwmd;
                         return natqw;
                     }
                     else if (eventArguments.Delta < 0)
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         if (zoomFactor < 0.125)
                             zoomFactor = 0.125;
                         Zoom(mouse_point, zoomFactor, wheel_zooming_xaxis, wheel_zooming_yaxis, false, true);
-                        cnppr = View2D.ejycc.pikeo;
+                        anabi = View2D.trkou.amwmd;
                         return natqw;
                     }
                 }
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 double oldMax = axis.m_dMaximum;
 
                 AxisX myaxis = axis as AxisX;
-                if ((myaxis != null) && (myaxis.xqrnc()))
+                if ((myaxis != null) && (myaxis.HasScales()))
                 {
                     // Shifts by (natiy.lmtct minus both margins minus 2) / 100 pixels, with
                     // integer division truncating toward zero. With natiy.lmtct 1000 and margins
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     int pixels_from_left = x - m_iMarginLeft;
                     int pixels_from_right = m_Chart.lmtct - m_iMarginRight - x;
 
-                    if (axis.xqrnb(0))
+                    if (axis.IsBrokenScale(0))
                     {
                         // Working in pixels, scrolling up keeps 1 / m_dZoomFactor of the pixel
                         // distance on each side of x. With m_dZoomFactor 2, margins 50 and 50,
@@ -477,11 +477,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #region THREAD SAFE ACCESS
 
         /// <summary>
-        /// True whenever cnppr differs from its default value.
+        /// True whenever anabi differs from its default value.
         /// </summary>
         internal override bool UpdateObjectsOnDeviceMovedAllowed()
         {
-            return (cnppr != default(View2D.ejycc));
+            return (anabi != default(View2D.trkou));
         }
 
         #endregion
@@ -501,7 +501,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [Description("Pan the view.")]
         public void Pan(int deltaX, int deltaY)
         {
-            // A zero move returns before cnppr changes.
+            // A zero move returns before anabi changes.
             if ((deltaX == 0) && (deltaY == 0))
                 return;
 
@@ -509,10 +509,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             List<AxisY> ayes = new List<AxisY>(1);
             GetPanAxes(axes, ayes);    // Get axes to pan
 
-            // cnppr is set to each phase before its step runs and returns to pikeo at the end.
-            cnppr = View2D.ejycc.piket;
+            // anabi is set to each phase before its step runs and returns to amwmd at the end.
+            anabi = View2D.trkou.piket;
             SetMinMaxForPan();
-            cnppr = View2D.ejycc.pikeu;
+            anabi = View2D.trkou.anabo;
             PanViewInroll(deltaX, deltaY, axes, ayes, false);
                     
             RaisePanningCancellableEvent();
@@ -522,11 +522,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // ApplyPanX receives copies, so the axes and ayes lists are not shared with it.
                 ApplyPanX(new List<AxisX>(axes), new List<AxisY>(ayes));
 
-                cnppr = View2D.ejycc.pikev;
+                anabi = View2D.trkou.anabp;
                 RaisePanningEvent();
             }
 
-            cnppr = View2D.ejycc.pikeo;
+            anabi = View2D.trkou.amwmd;
         }
         
         /// <summary>
@@ -546,8 +546,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             
             // Unlike Pan, touch panning skips SetMinMaxForPan, so piket is set and replaced at once. The
             // caller supplies the axes.
-            cnppr = View2D.ejycc.piket;
-            cnppr = View2D.ejycc.pikeu;
+            anabi = View2D.trkou.piket;
+            anabi = View2D.trkou.anabo;
             PanViewInroll(deltaX, deltaY, axes, ayes, true);
 
             RaisePanningCancellableEvent();
@@ -556,11 +556,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 ApplyPanX(new List<AxisX>(axes), new List<AxisY>(ayes));
 
-                cnppr = View2D.ejycc.pikev;
+                anabi = View2D.trkou.anabp;
                 RaisePanningEvent();
             }
 
-            cnppr = View2D.ejycc.pikeo;
+            anabi = View2D.trkou.amwmd;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
@@ -1431,9 +1432,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
 
             Matrix tViewMatrix = m_camera.m_viewMtx;
-            Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
-            Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
-            Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
+            Vector3 vRight = tViewMatrix.Column1.ToNormalVector3();
+            Vector3 vUp = tViewMatrix.Column2.ToNormalVector3();
+            Vector3 vForward = tViewMatrix.Column3.ToNormalVector3();
 
             Vector3[] directions =
             {
@@ -1443,7 +1444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 -vUp
             };
 
-            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+            Vector3 vTarget = m_camera.m_target.ToVector3();
 
             float[] fResult;
             if (!TryCalcHitDistances(directions, out fResult))
@@ -1529,12 +1530,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Quaternion qBottom = Quaternion.RotationAxis(vRight, fVerticalFov / 2f);
 
             // Normals of the frustum side planes
-            Vector3 vNormalLeft = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qLeft)), vUp);
-            Vector3 vDirRight = Utils.Normalize(Vector3.Transform(vForward, qRight));
+            Vector3 vNormalLeft = Vector3.Cross(Vector3.Normalize(Vector3.Transform(vForward, qLeft)), vUp);
+            Vector3 vDirRight = Vector3.Normalize(Vector3.Transform(vForward, qRight));
             Vector3 vNormalRight = Vector3.Cross(vDirRight, -vUp);
-            Vector3 vDirTop = Utils.Normalize(Vector3.Transform(vForward, qTop));
+            Vector3 vDirTop = Vector3.Normalize(Vector3.Transform(vForward, qTop));
             Vector3 vNormalTop = Vector3.Cross(vDirTop, vRight);
-            Vector3 vNormalBottom = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qBottom)), -vRight);
+            Vector3 vNormalBottom = Vector3.Cross(Vector3.Normalize(Vector3.Transform(vForward, qBottom)), -vRight);
 
             float[] result;
             if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
@@ -1548,7 +1549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float fDistRight = result[2];
             float fDistBottom = result[3];
 
-            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+            Vector3 vTarget = m_camera.m_target.ToVector3();
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
             Thickness zoomPadding = GetZoomPadding();
@@ -1581,12 +1582,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // corrected, so both extents stay inside the frustum.
             if (vHorizontalIntersection.LengthSquared() > vVerticalIntersection.LengthSquared())
             {
-                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, Utils.Normalize(vUp)) * vUp;
+                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, Vector3.Normalize(vUp)) * vUp;
                 vNewPosition = vHorizontalIntersection + vCorrection;
             }
             else
             {
-                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, Utils.Normalize(vRight)) * vRight;
+                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, Vector3.Normalize(vRight)) * vRight;
                 vNewPosition = vVerticalIntersection + vCorrection;
             }
 

@@ -149,6 +149,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_mesh;
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D_PieSlice.cs:51: the legend-box icon (ViewPie3D and the chart read it).
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon;
         [NonSerialized]
         internal double m_dAngleFrom;
         [NonSerialized]

@@ -1,0 +1,20 @@
+// Chart fields that the X/Y axis layout pieces (LanneRen.19.cs, LanneRen.21.cs, LanneRen.22.cs, LanneRen.27.cs) use and no piece of
+// the chart class in 008 or 011 declares (beside LightningChart.Fields.cs, which holds the others). Written from their uses: each
+// list's element type is the member that the pieces add to it (AxisX/AxisXTitle/AxisTickStyle alignments, the visible Y axes,
+// their measured widths); each is cleared and refilled before it is read, so each is created with the chart.
+using System.Collections.Generic;
+
+namespace ElvaRo.WinForms.Charting
+{
+    public sealed partial class LightningChart
+    {
+        internal List<Alignment> lmtkv = new List<Alignment>();
+        internal List<XAxisTitleAlignmentVertical> lmtkw = new List<XAxisTitleAlignmentVertical>();
+        internal List<XAxisTitleAlignmentVertical> lmtkx = new List<XAxisTitleAlignmentVertical>();
+        internal List<AlignmentVertical> lmtky = new List<AlignmentVertical>();
+        internal List<Alignment> lmtkz = new List<Alignment>();
+        internal List<Alignment> lmtla = new List<Alignment>();
+        internal List<Axes.AxisY> lmtlf = new List<Axes.AxisY>();
+        internal List<float> lmtlg = new List<float>();
+    }
+}

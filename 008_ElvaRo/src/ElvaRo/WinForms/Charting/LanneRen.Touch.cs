@@ -1,0 +1,66 @@
+// The Win32 pieces and touch state that the chart's touch and gesture handlers (LanneRen.42.cs WndProc/ibjcc, LanneRen.43.cs,
+// LanneRen.9.cs) and its window set-up (LanneRen.2.cs) use and no part of 008 or 011 declares (011 LanneRen.36.cs runs the same
+// handler on its own scrambled names). Written from those callers: the user32 touch/gesture calls under the names the callers use
+// (EntryPoint gives the user32 function), the window-message and flag constants with their Win32 values, and the touch fields
+// with the types their uses give (the lmth… fields of LanneRen.9/.43 are these, 011 oapg… by the same letters; callers renamed).
+using System;
+using System.Runtime.InteropServices;
+
+namespace ElvaRo.WinForms.Charting
+{
+    public sealed partial class LightningChart
+    {
+        private const int WM_ENABLE = 0x000A;
+        private const int WM_GETTEXTLENGTH = 0x000E;
+        private const int WM_NCPAINT = 0x0085;
+        private const int SWP_HIDEWINDOW = 0x0080;
+        private const int WM_GESTURE = 0x0119;
+        private const int WM_GESTURENOTIFY = 0x011A;
+        private const int WM_TOUCHMOVE = 0x0240;
+        private const int WM_TOUCHDOWN = 0x0241;
+        private const int WM_TOUCHUP = 0x0242;
+        private const int WM_DPICHANGED = 0x02E0;
+        private const uint GC_ALLGESTURES = 0x00000001;
+
+        internal PointFloat[] globalTouchIntPointsPrev = new PointFloat[2];
+        internal PointFloat[] globalTouchIntPoints_NEW = new PointFloat[2];
+        internal int globalTouchCenterXPrev;
+        internal int globalTouchCenterYPrev;
+        internal int globalTouchCenterXNew;
+        internal int globalTouchCenterYNew;
+        internal float globalTouchMinDistance;
+        internal PointFloat lmthn;
+        internal System.Diagnostics.Stopwatch m_touchMoveRefreshTimer = new System.Diagnostics.Stopwatch();
+        internal object m_multiTouchLockObj = new object();
+        internal int MessageSize;
+
+        [DllImport("user32.dll", EntryPoint = "RegisterTouchWindow", SetLastError = true)]
+        private static extern bool ibiez(IntPtr hWnd, uint ulFlags);
+
+        [DllImport("user32.dll", EntryPoint = "UnregisterTouchWindow", SetLastError = true)]
+        private static extern bool ibifa(IntPtr hWnd);
+
+        [DllImport("user32.dll", EntryPoint = "GetTouchInputInfo", SetLastError = true)]
+        private static extern bool ibifb(IntPtr hTouchInput, int cInputs, [In, Out] global::gtayp[] pInputs, int cbSize);
+
+        [DllImport("user32.dll", EntryPoint = "CloseTouchInputHandle", SetLastError = true)]
+        private static extern bool ibifc(IntPtr hTouchInput);
+
+        [DllImport("user32.dll", EntryPoint = "SetParent", SetLastError = true)]
+        private static extern IntPtr ibigd(IntPtr hWndChild, IntPtr hWndNewParent);
+
+        [DllImport("user32.dll", EntryPoint = "GetGestureInfo", SetLastError = true)]
+        private static extern bool ibjca(IntPtr hGestureInfo, ref global::gtayn pGestureInfo);
+
+        [DllImport("user32.dll", EntryPoint = "SetGestureConfig", SetLastError = true)]
+        private static extern bool ibjcb(IntPtr hWnd, uint dwReserved, uint cIDs, [In] global::gtayo[] pGestureConfig, uint cbSize);
+
+        [DllImport("user32.dll", EntryPoint = "CloseGestureInfoHandle", SetLastError = true)]
+        private static extern bool CloseGestureInfoHandleNative(IntPtr hGestureInfo);
+
+        private bool CloseGestureInfoHandle(IntPtr hGestureInfo)
+        {
+            return CloseGestureInfoHandleNative(hGestureInfo);
+        }
+    }
+}
