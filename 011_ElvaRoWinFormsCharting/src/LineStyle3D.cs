@@ -4,7 +4,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
-using RD_Object = ElvaRo.Common.InternalEnums.LineJointMitering;
+using RD_Object = ElvaRo.RenderingDefinitions.LineJointMitering;
 
 namespace ElvaRo.WinForms.Charting
 {

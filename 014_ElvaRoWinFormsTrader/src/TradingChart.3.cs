@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Trader
                 case ColorTheme.CyberSpace:
                     SetAppearance(Appearance.CyberSpace);
                     break;
-                // UltraDark has no own appearance and, like any unlisted theme, uses Wall.
+                // Dark has no own appearance and, like any unlisted theme, uses Wall.
                 case ColorTheme.Dark:
                     SetAppearance(Appearance.Wall);
                     break;

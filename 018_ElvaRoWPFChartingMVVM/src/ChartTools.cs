@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public static System.Drawing.Image ConvertImageToFormat32bppArgb(System.Drawing.Image sourceImage)
         {
             // create bitmap of same size and format
-            System.Drawing.Image convertedImage = new Bitmap(sourceImage.Width, sourceImage.Height, PixelFormat.Format32bppArgb);
+            System.Drawing.Image convertedImage = new Bitmap(sourceImage.Width, sourceImage.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             // The source is drawn onto a fresh 32bpp ARGB canvas, so paletted, 24bpp and other
             // formats all come out as BGRA bytes in memory.
             Graphics graphics = Graphics.FromImage(convertedImage);
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             Bitmap bmp = bitmapIn;
             // The pointer arithmetic below assumes 4 bytes per pixel in BGRA order, so any other
             // format is converted first.
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
+            if (bitmapIn.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
             int actualPixelWeight = options.ActualPixelWeight;
             int resolutionDivider = options.ResolutionDivider;
@@ -324,9 +324,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             int iNewWidth = height / resolutionDivider;
             int iNewHeight = width / resolutionDivider;
 
-            BitmapData srcData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-            Bitmap resultImage = new System.Drawing.Bitmap(iNewHeight, iNewWidth, PixelFormat.Format32bppArgb);
-            BitmapData dstData = resultImage.LockBits(new System.Drawing.Rectangle(0, 0, iNewHeight, iNewWidth), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            BitmapData srcData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            Bitmap resultImage = new System.Drawing.Bitmap(iNewHeight, iNewWidth, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            BitmapData dstData = resultImage.LockBits(new System.Drawing.Rectangle(0, 0, iNewHeight, iNewWidth), ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             double dbBlurActualPixelWeighted = 0;
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return null;
 
             Bitmap bmp = bitmapIn;
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
+            if (bitmapIn.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
 
             int width = bmp.Width;
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Drawing.Color[,] ret = new System.Drawing.Color[width, height];
 
             BitmapData bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
-                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             unsafe
             {
                 byte* ptrFirstPixel = (byte*)bmpData.Scan0;
@@ -503,18 +503,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             // always 255. Transparency therefore becomes brightness: fully transparent gives
             // black, opaque gives white.
             Bitmap bmp = bitmapIn;
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
+            if (bitmapIn.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
 
             int width = bmp.Width;
             int height = bmp.Height;
 
             BitmapData bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
-                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-            Bitmap retBitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            Bitmap retBitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             BitmapData retBitmapData = retBitmap.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
-                ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             unsafe
             {
@@ -862,18 +862,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Keeps B, G and R and replaces every pixel's alpha with the given value. The int is
             // cast to byte unchecked, so only its low 8 bits are kept (256 becomes 0).
             Bitmap bmp = bitmapIn;
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
+            if (bitmapIn.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
 
             int width = bmp.Width;
             int height = bmp.Height;
 
             BitmapData bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
-                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-            Bitmap retBitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            Bitmap retBitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             BitmapData retBitmapData = retBitmap.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
-                ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             unsafe
             {
@@ -911,13 +911,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return null;
 
             Bitmap bmp = bitmapIn;
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
+            if (bitmapIn.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
 
             int width = bmp.Width;
             int height = bmp.Height;
 
-            BitmapData bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            BitmapData bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             // Jagged result indexed [x][y], one inner array per column.
             Color[][] wpfColors = new Color[width][];
@@ -950,7 +950,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return null;
 
             Bitmap bmp = bitmapIn;
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
+            if (bitmapIn.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
 
             int width = bmp.Width;
@@ -2200,7 +2200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             IBitmapData provider;
             // Non-32bpp images are converted first, and the temporary converted image is disposed
             // once the provider is built.
-            if (image.PixelFormat != PixelFormat.Format32bppArgb)
+            if (image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb)
             {
                 using (System.Drawing.Image convertedImage = ConvertImageToFormat32bppArgb(image))
                 {

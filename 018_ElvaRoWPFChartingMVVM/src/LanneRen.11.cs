@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       if (!this.amwyy)
       {
-        this.amxrh();
+        this.RenderContent();
       }
 
       // The data cursor is drawn only after angep, and only when anfzu returns true and amxet is
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       foreach (var rect in vectorRectangleTransparentWhite)
       {
-        rect.anbli(this.m_view3D);
+        rect.UpdateOrientation(this.m_view3D);
 
         rd.SetTransform(global::tashx.amvet, rect.amtbu);
 

@@ -16,6 +16,14 @@ using BoundingBox = SharpDX.BoundingBox;
 using Plane = SharpDX.Plane;
 using Vector2 = SharpDX.Vector2;
 using Vector3 = SharpDX.Vector3;
+using ElvaRo.RenderingEngine; // 016 Draw3DAxis's usings (joined body)
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalExtensions;
+using BlendOption = ElvaRo.RenderingDefinitions.BlendOption;
+using BlendOperation = ElvaRo.RenderingDefinitions.BlendOperation;
+using AxisXOrientationPlane = ElvaRo.WPF.ChartingMVVM.PlaneXAxis3D; // the axes' m_orientationPlane types
+using AxisYOrientationPlane = ElvaRo.WPF.ChartingMVVM.PlaneYAxis3D;
+using AxisZOrientationPlane = ElvaRo.WPF.ChartingMVVM.PlaneZAxis3D;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -28,1667 +36,1655 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         #region Methods: Internal: makeMinorAndMajorCells
 
+        // Body: 016's Draw3DAxis (ChartDrawing.Draw3DAxis.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.13.Uncalled.cs.
         private void MakeMinorAndMajorCells(Axes.Axis3DBase axis, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unitsShadows, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleShadows)
         {
-            // Every out value is assigned first so that each early return below leaves them
-            // defined.
             labels = null;
             unitsText = null;
             unitsShadows = null;
             titleText = null;
             titleShadows = null;
-
-            // Without a view, nothing is built or drawn and every output stays null.
             if (m_view3D == null)
             {
-                HandleChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, tastd.anfys(45116), null, false, null);
+                HandleChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, "3DAxis was not drawn as there was no 3D view");
                 return;
             }
 
             if (axis != null)
-            {
                 axis.SetSubNodeOwners(m_view3D);
-            }
 
-            // With no amwxz, nothing is rebuilt or drawn. The title and units texts cached on the
-            // axis by the last build are returned, and labels stays null.
-            if (m_activeView3D == null)
+            // With no active view, nothing is rebuilt. The text items cached from the last rebuild
+            // are returned, and labels stay null.
+            if (m_activeView3D == null) // just for setting the axes
             {
                 labels = null;
-
-                unitsText = axis.anevj;
-                unitsShadows = axis.anevl;
-                titleText = axis.anevi;
-                titleShadows = axis.anevk;
-
-                return;
+                unitsText = axis.m_drawItem2;
+                unitsShadows = axis.m_drawItemsB;
+                titleText = axis.m_drawItem1;
+                titleShadows = axis.m_drawItemsA;
+                return; 
             }
 
-            // The cells are rebuilt when anbiq is set, when no anevc cell exists yet, or when the
-            // title's amzbs flag is set. Otherwise they are rebuilt only for a user-interactive
-            // axis in Blink mode, because the highlight colors are baked into the cells that angbf
-            // creates, so a blinking axis must be rebuilt on every call.
-            bool labelsChecker = true;
-            if (!axis.m_bIsDrawDataDirty && axis.anevc != null && (axis.m_title == null || !axis.m_title.m_bRefreshDraw))
+            bool bAxisSharesView = false;
+            
+            // Rebuild when the draw data is dirty, has never been built, the title asked for a
+            // refresh, or the axis is blinking. Blink changes the color on every frame, so a
+            // blinking axis is rebuilt on every call.
+            if (axis.m_bNeedsRedraw || axis.m_drawObject1 == null || 
+                (axis.m_title != null && axis.m_title.m_bRefreshDraw) || 
+                (axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink) || 
+                bAxisSharesView)
             {
-                labelsChecker = axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink;
-            }
+                BoxCorners bBox = m_activeView3D.GetBoundingBox();
 
-            if (labelsChecker)
-            {
-                // Generate new cells
-                taspv box = m_activeView3D.anbtt();
-
-                // The cached texts are cleared before rebuilding, because they are reassigned
-                // below only when the title or units is visible. A title that has been hidden
-                // therefore leaves no stale text behind.
+                // Cached text is cleared before the rebuild. Title and units are only re-created
+                // when visible, so a hidden title or units is returned as null rather than as a
+                // stale item.
                 unitsText = null;
                 titleText = null;
                 unitsShadows = null;
                 titleShadows = null;
-                axis.anevi = null;
-                axis.anevk = null;
-                axis.anevj = null;
-                axis.anevl = null;
+                axis.m_drawItem1 = null;
+                axis.m_drawItemsA = null;
+                axis.m_drawItem2 = null;
+                axis.m_drawItemsB = null;
 
+                DrawData ddAxis = null;
+                DrawData ddDragNibBegin = null;
+                DrawData ddDragNibEnd = null;
+                // The label list is reused across rebuilds. Clearing it keeps only this pass's
+                // labels.
+                axis.m_drawItems.Clear();
 
-                global::ElvaRo.RenderingEngine.DrawData minorTickCell = null, majorTickCell = null, gridMinorCell = null;
+                int argbAxis = axis.m_axisColor.ToArgb();
+                // Both nibs start in the drag-nib color. Only the nib under the mouse, or the one
+                // being dragged, is recolored below.
+                int argbHighlightBeginNib = axis.m_axisDragNib.m_colorRD.ToArgb();
+                int argbHighlightEndNib = axis.m_axisDragNib.m_colorRD.ToArgb();
+                int iNibSize = 6;
+                double dSpanAxis = 0;
 
-                // The list is cleared in place. It is the same instance that is returned as
-                // labels, so a caller's earlier reference sees the new contents.
-                axis.anevf.Clear();
-
-                // The highlight and grid colors both start from the nib color and are changed only
-                // by the highlight block.
-                int axisColor = axis.m_axisColor.ToArgb();
-                int axisMouseHighlightColor = axis.m_axisDragNib.m_color.amvqd();
-
-                int linearGridColor = axis.m_axisDragNib.m_color.amvqd();
-
-                int lineThickness = 6;
-
-                #region Checks for mouse highlight
-
-                if(axis.m_mouseHighlight != Highlight.None)
+                if (axis.m_mouseHighlight != Highlight.None)
                 {
-                    // X and Y highlights are exclusive, and X wins. The Z highlight is checked on
-                    // its own. The anexc value of anewa blocks the X and Y overrides, and the
-                    // anexd and anexe values block the Z override.
-                    bool isXHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexa || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexd;
-                    bool isYHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anexb || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexe;
-                    bool isZHighlight = axis.anevz == Axes.Axis3DBase.xxwpm.anewz || axis.m_enumMouseActionState == Axes.Axis3DBase.xxwpn.anexc;
+                    bool bMouseOverBeginNib = axis.m_hitPart == ElvaRo.WPF.ChartingMVVM.Axes.Axis3DBase.HitPart.MinimumNib || axis.m_dragMode == ElvaRo.WPF.ChartingMVVM.Axes.Axis3DBase.DragMode.ScaleMinimum;
+                    bool bMouseOverEndNib = axis.m_hitPart == ElvaRo.WPF.ChartingMVVM.Axes.Axis3DBase.HitPart.MaximumNib || axis.m_dragMode == ElvaRo.WPF.ChartingMVVM.Axes.Axis3DBase.DragMode.ScaleMaximum;
+                    bool bMouseOverAxis = axis.m_hitPart == ElvaRo.WPF.ChartingMVVM.Axes.Axis3DBase.HitPart.Line || axis.m_dragMode == ElvaRo.WPF.ChartingMVVM.Axes.Axis3DBase.DragMode.Scroll;
 
-                    // Blink mode uses m_colorBlinkGradient and counts rebuilds in m_iActiveEffectCount. The other modes use the
-                    // fixed DefaultColors.amysl.
                     if (axis.m_mouseHighlight == Highlight.Blink)
                     {
+                        // Every blinking axis adds one to the active effect count during its
+                        // rebuild.
                         m_iActiveEffectCount++;
-                        // The X match overrides the second color passed to angbf, the Y match
-                        // overrides the third, and the Z match overrides the first.
-                        if(isXHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
-                        {
-                            axisMouseHighlightColor = m_colorBlinkGradient.ToArgb();
-                        }
-                        else if (isYHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
-                        {
-                            linearGridColor = m_colorBlinkGradient.ToArgb();
-                        }
 
-                        if(isZHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexe && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexd)
+                        // The begin and end nibs are never highlighted together, and neither is
+                        // highlighted while the whole axis is dragged. The axis line is not
+                        // highlighted while a nib is dragged.
+                        if (bMouseOverBeginNib && axis.m_dragMode != Axis3DBase.DragMode.Scroll)
                         {
-                            axisColor = m_colorBlinkGradient.ToArgb();
+                            argbHighlightBeginNib = m_colorBlinkGradient.ToArgb();
+                        }
+                        else if (bMouseOverEndNib && axis.m_dragMode != Axis3DBase.DragMode.Scroll)
+                        {
+                            argbHighlightEndNib = m_colorBlinkGradient.ToArgb();
+                        }
+                        if (bMouseOverAxis && axis.m_dragMode != Axis3DBase.DragMode.ScaleMaximum &&
+                            axis.m_dragMode != Axis3DBase.DragMode.ScaleMinimum)
+                        {
+                            argbAxis = m_colorBlinkGradient.ToArgb();
                         }
                     }
                     else
                     {
-                        if (isXHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
+                        if (bMouseOverBeginNib && axis.m_dragMode != Axis3DBase.DragMode.Scroll)
                         {
-                            axisMouseHighlightColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
+                            argbHighlightBeginNib = DefaultColors.SimpleHighlightGradient.ToArgb();
                         }
-                        else if (isYHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexc)
+                        else if (bMouseOverEndNib && axis.m_dragMode != Axis3DBase.DragMode.Scroll)
                         {
-                            linearGridColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
+                            argbHighlightEndNib = DefaultColors.SimpleHighlightGradient.ToArgb();
                         }
-
-                        if (isZHighlight && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexe && axis.m_enumMouseActionState != Axes.Axis3DBase.xxwpn.anexd)
+                        if (bMouseOverAxis && axis.m_dragMode != Axis3DBase.DragMode.ScaleMaximum &&
+                            axis.m_dragMode != Axis3DBase.DragMode.ScaleMinimum)
                         {
-                            axisColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
+                            argbAxis = DefaultColors.SimpleHighlightGradient.ToArgb();
                         }
                     }
-                    
                 }
 
-                #endregion
+                int iVertices = 0;
+                m_rd.Initialize3DAxisDrawData(argbAxis, argbHighlightBeginNib, argbHighlightEndNib, iNibSize, axis.m_bReversed, out ddAxis, out ddDragNibBegin, out ddDragNibEnd);
 
-                double totalsize = 0d;
+                Vector3 vAxisLeft = new Vector3();
+                Vector3 vAxisRight = new Vector3();
+                Vector3 vMinTickParallel;
+                Vector3 vMaxTickParallel;
+                Vector3 vMinTickNormal;
+                Vector3 vMaxTickNormal;
+                Vector3 vNibBegin1;
+                Vector3 vNibBegin2;
+                Vector3 vNibBegin3;
+                Vector3 vNibBegin4;
+                Vector3 vNibEnd1;
+                Vector3 vNibEnd2;
+                Vector3 vNibEnd3;
+                Vector3 vNibEnd4;
+                Vector3 vMinorTickStart;
+                Vector3 vMinorTickEnd;
+                Vector3 vWheelMin;
+                Vector3 vWheelMax;
+                Vector3 vTitleLeft = new Vector3();
+                Vector3 vTitleParallel;
+                Vector3 vUnitsLeft = new Vector3();
+                Vector3 vUnitsParallel;
+                bool bFacingLeft = true;
 
-                // The three colors are passed in the order axis, highlight and grid, which is the
-                // order the highlight block above overrides them. The three cells returned here
-                // are later owned by the axis as anevc, aneva and anevb.
-                m_rd.Initialize3DAxisDrawData(axisColor, axisMouseHighlightColor, linearGridColor, lineThickness, axis.m_bReversed, out minorTickCell, out majorTickCell, out gridMinorCell);
+                float fTickLabelOffsetLocal = 0;
+                float fTickOffsetX = 0;
+                float fTickOffsetZ = 0;
 
-                int noofVertices = 0;
+                float fTickOffsetXLong = 0;
+                float fTickOffsetZLong = 0;
 
-                Vector3 activePoint = new Vector3(), perpendicularPointAfter = new Vector3();
-                Vector3 titleShift = new Vector3(), unitsShift = new Vector3();
+                float fCoordAxisLeftX = 0;
+                float fCoordAxisTopLeftY = 0;
+                float fCoordAxisTopLeftZ = 0;
 
-                // This flag is never changed here, so the line and nib fills always receive true.
-                bool drawMinorTicks = true;
+                // The axis thickness sets the tick offset. Outside shifts ticks by the full
+                // thickness and AtCorner by half: thickness 4 gives -4 or -2. Inside leaves the
+                // offset at 0.
+                float fFontSize2 = (float)axis.m_dAxisThickness;
 
-                // offsetX, offsetY and offsetZ take the two fixed coordinates from the location
-                // corner. The coordinate along the axis is overwritten for each tick in the loops
-                // below.
-                float alignmentOffset = 0, ticksOffsetBelow = 0, ticksOffsetAbove = 0;
-                float offsetX = 0;
-                float offsetZ = 0;
-                float offsetY = 0;
+                bool bAlignTitleOutsideDisp = false;
+                bool bAlignUnitsOutsideDisp = false;
+                float fTitleAxisDist = 0;
+                float fUnitsAxisDist = 0;
 
-                float axisThickness = (float)axis.m_dAxisThickness;
-
-                float majorTickBelowLine = 0;
-
-                float minorTickBelowLine = 0;
-
-                bool titleOutside = false;
-                bool unitsOutside = false;
-                float titleOffset = 0f;
-                float unitsOffset = 0f;
-
-                // The units alignment and distance are read only when a title object exists.
-                // Otherwise unitsShift stays zero.
+                // Units alignment and distance are read only inside this block. When there is no
+                // title, units keep distance 0 and the inside alignment.
                 if (axis.m_title != null)
                 {
-                    if(axis.m_title != null)
+                    if (axis.m_title != null)
                     {
-                        titleOutside = axis.m_title.Alignment == AxisTitleAlignment3D.OutsideBeginning || axis.m_title.Alignment == AxisTitleAlignment3D.OutsideCenter || axis.m_title.Alignment == AxisTitleAlignment3D.OutsideEnd;
-                        titleOffset = (float)axis.m_title.m_dDistanceToAxis;
+                        bAlignTitleOutsideDisp = (axis.m_title.Alignment == AxisTitleAlignment3D.OutsideBeginning) || (axis.m_title.Alignment == AxisTitleAlignment3D.OutsideCenter) || (axis.m_title.Alignment == AxisTitleAlignment3D.OutsideEnd);
+                        fTitleAxisDist = (float)axis.m_title.m_dDistanceToAxis;
                     }
-                    
+
                     if (axis.m_units != null)
                     {
-                        unitsOutside = axis.m_units.Alignment == AxisTitleAlignment3D.OutsideBeginning || axis.m_units.Alignment == AxisTitleAlignment3D.OutsideCenter || axis.m_units.Alignment == AxisTitleAlignment3D.OutsideEnd;
-                        unitsOffset = (float)axis.m_units.m_dDistanceToAxis;
+                        bAlignUnitsOutsideDisp = (axis.m_units.Alignment == AxisTitleAlignment3D.OutsideBeginning) || (axis.m_units.Alignment == AxisTitleAlignment3D.OutsideCenter) || (axis.m_units.Alignment == AxisTitleAlignment3D.OutsideEnd);
+                        fUnitsAxisDist = (float)axis.m_units.m_dDistanceToAxis;
                     }
-                        
                 }
-                
-                // A missing tick style leaves that tick length at 0.
-                if(axis.m_majorTickStyle != null)
-                    majorTickBelowLine = axis.m_majorTickStyle.m_iLineLength;
 
-                if(axis.m_minorTickStyle != null)
-                    minorTickBelowLine = axis.m_minorTickStyle.m_iLineLength;
 
-                Plane3D clipPln0 = Plane3D.XY;
+                // Major tick length is also how far labels sit from the axis. Minor tick length
+                // feeds the long X offset.
+                if (axis.m_majorTickStyle != null)
+                {
+                    fTickLabelOffsetLocal = axis.m_majorTickStyle.m_iLineLength;
+                }
+                if (axis.m_minorTickStyle != null)
+                {
+                    fTickOffsetXLong = axis.m_minorTickStyle.m_iLineLength;
+                }
 
-                // Actual axis creation starts
+                Plane3D plane = Plane3D.XY;
+
+
+                // For each location, the axis runs along one box edge. The fCoordAxis fields hold
+                // that edge's fixed coordinates in the other two dimensions; the coordinate along
+                // the axis is replaced for each tick later. The title and units offset vectors
+                // flip sign so that Outside always points away from the box, on the plane the axis
+                // is oriented in.
                 if (axis.m_dimension == AxisDimension3D.X)
                 {
-                    Axes.AxisX3D xAxis = (Axes.AxisX3D)axis;
-                    // totalsize is the extent along the axis: width for X, height for Y and depth
-                    // for Z. anewg uses it to map a value to a position.
-                    totalsize = m_activeView3D.m_dimensions.m_dWidth;
+                    AxisX3D axis2 = (AxisX3D)axis;
+                    dSpanAxis = m_activeView3D.m_dimensions.m_dWidth;
 
-                    switch (xAxis.m_location)
+                    if (axis2.m_location == AxisXLocation3D.TopFront)
                     {
-                        case AxisXLocation3D.TopFront:
-                            {
-                                activePoint = box.amzjg;
-                                perpendicularPointAfter = box.amzjh;
+                        vAxisLeft = bBox.FTL;
+                        vAxisRight = bBox.FTR;
+                        fCoordAxisTopLeftY = bBox.FTL.Y;
+                        fCoordAxisTopLeftZ = bBox.FTL.Z;
 
-                                offsetY = box.amzjg.Y;
-                                offsetZ = box.amzjg.Z;
-
-                                if (xAxis.m_orientationPlane == PlaneXAxis3D.XY)
-                                {
-                                    clipPln0 = Plane3D.XY;
-
-                                    // AtCorner always moves the line by half its thickness. With a
-                                    // thickness of 4, the matching alignment gives -4, AtCorner
-                                    // gives -2, and the other alignment keeps 0.
-                                    if (axis.m_alignment == AxisAlignment3D.Inside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, titleOffset, 0);
-                                    else
-                                        titleShift = new Vector3(0, -titleOffset, 0);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, unitsOffset, 0);
-                                    else
-                                        unitsShift = new Vector3(0, -unitsOffset, 0);
-                                }
-                                else
-                                {
-                                    clipPln0 = Plane3D.XZ;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Outside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, 0, -titleOffset);
-                                    else
-                                        titleShift = new Vector3(0, 0, titleOffset);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, 0, -unitsOffset);
-                                    else
-                                        unitsShift = new Vector3(0, 0, unitsOffset);
-                                }
-
-                                break;
-                            }
-
-                        case AxisXLocation3D.TopBack:
-                            {
-                                activePoint = box.amzjk;
-                                perpendicularPointAfter = box.amzjl;
-
-                                offsetY = box.amzjk.Y;
-                                offsetZ = box.amzjk.Z;
-
-                                if (xAxis.m_orientationPlane == PlaneXAxis3D.XY)
-                                {
-                                    clipPln0 = Plane3D.XY;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Inside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, titleOffset, 0);
-                                    else
-                                        titleShift = new Vector3(0, -titleOffset, 0);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, unitsOffset, 0);
-                                    else
-                                        unitsShift = new Vector3(0, -unitsOffset, 0);
-                                }
-                                else
-                                {
-                                    clipPln0 = Plane3D.XZ;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Inside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, 0, titleOffset);
-                                    else
-                                        titleShift = new Vector3(0, 0, -titleOffset);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, 0, unitsOffset);
-                                    else
-                                        unitsShift = new Vector3(0, 0, -unitsOffset);
-                                }
-
-                                break;
-                            }
-
-                        case AxisXLocation3D.BottomFront:
-                            {
-                                activePoint = box.amzji;
-                                perpendicularPointAfter = box.amzjj;
-
-                                offsetY = box.amzji.Y;
-                                offsetZ = box.amzji.Z;
-
-                                if (xAxis.m_orientationPlane == PlaneXAxis3D.XY)
-                                {
-                                    clipPln0 = Plane3D.XY;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Outside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, -titleOffset, 0);
-                                    else
-                                        titleShift = new Vector3(0, titleOffset, 0);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, -unitsOffset, 0);
-                                    else
-                                        unitsShift = new Vector3(0, unitsOffset, 0);
-                                }
-                                else
-                                {
-                                    clipPln0 = Plane3D.XZ;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Outside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, 0, -titleOffset);
-                                    else
-                                        titleShift = new Vector3(0, 0, titleOffset);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, 0, -unitsOffset);
-                                    else
-                                        unitsShift = new Vector3(0, 0, unitsOffset);
-                                }
-
-                                break;
-                            }
-
-                        case AxisXLocation3D.BottomBack:
-                            {
-                                activePoint = box.amzjm;
-                                perpendicularPointAfter = box.amzjn;
-
-                                offsetY = box.amzjm.Y;
-                                offsetZ = box.amzjm.Z;
-
-                                if (xAxis.m_orientationPlane == PlaneXAxis3D.XY)
-                                {
-                                    clipPln0 = Plane3D.XY;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Outside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, -titleOffset, 0);
-                                    else
-                                        titleShift = new Vector3(0, titleOffset, 0);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, -unitsOffset, 0);
-                                    else
-                                        unitsShift = new Vector3(0, unitsOffset, 0);
-                                }
-                                else
-                                {
-                                    clipPln0 = Plane3D.XZ;
-
-                                    if (axis.m_alignment == AxisAlignment3D.Inside)
-                                        alignmentOffset = -axisThickness;
-                                    else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                        alignmentOffset = -axisThickness / 2;
-
-                                    CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                                    if (titleOutside)
-                                        titleShift = new Vector3(0, 0, titleOffset);
-                                    else
-                                        titleShift = new Vector3(0, 0, -titleOffset);
-
-                                    if (unitsOutside)
-                                        unitsShift = new Vector3(0, 0, unitsOffset);
-                                    else
-                                        unitsShift = new Vector3(0, 0, -unitsOffset);
-                                }
-
-                                break;
-                            }
-                    }
-
-                }
-                else if (axis.m_dimension == AxisDimension3D.Y)
-                {
-                    Axes.AxisY3D yAxis = (Axes.AxisY3D)axis;
-                    totalsize = m_activeView3D.m_dimensions.m_dHeight;
-
-                    if (yAxis.m_location == AxisYLocation3D.FrontLeft)
-                    {
-                        activePoint = box.amzji;
-                        perpendicularPointAfter = box.amzjg;
-
-                        offsetX = box.amzjg.X;
-                        offsetZ = box.amzjg.Z;
-
-                        if (yAxis.m_orientationPlane == PlaneYAxis3D.XY)
+                        if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
-                            clipPln0 = Plane3D.XY;
+                            plane = Plane3D.XY;
 
                             if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
+                                fTickOffsetX = -fFontSize2;
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
+                                fTickOffsetX = -fFontSize2 / 2;
 
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(-titleOffset, 0, 0);
+                            CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                            // At a top edge in the XY plane, Outside moves the title up (+Y).
+                            // Bottom edges use the opposite signs.
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
                             else
-                                titleShift = new Vector3(titleOffset, 0, 0);
+                                vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
 
-                            if (unitsOutside)
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
                             else
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
+                                vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
                         }
-                        else
+                        else //AxisXOrientationPlane.XZ
                         {
-                            clipPln0 = Plane3D.YZ;
+                            plane = Plane3D.XZ;
 
                             if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
+                                fTickOffsetX = -fFontSize2;
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
+                                fTickOffsetX = -fFontSize2 / 2;
 
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, 0, -titleOffset);
+                            CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
                             else
-                                titleShift = new Vector3(0, 0, titleOffset);
+                                vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
 
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, 0, -unitsOffset);
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
                             else
-                                unitsShift = new Vector3(0, 0, unitsOffset);
+                                vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
+                        }
+                    }
+                    else if (axis2.m_location == AxisXLocation3D.TopBack)
+                    {
+                        vAxisLeft = bBox.BTL;
+                        vAxisRight = bBox.BTR;
+                        fCoordAxisTopLeftY = bBox.BTL.Y;
+                        fCoordAxisTopLeftZ = bBox.BTL.Z;
+
+                        if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
+                        {
+                            plane = Plane3D.XY;
+
+                            if (axis.m_alignment == AxisAlignment3D.Outside)
+                                fTickOffsetX = -fFontSize2;
+                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                fTickOffsetX = -fFontSize2 / 2;
+
+                            CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
+                            else
+                                vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
+
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
+                            else
+                                vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
+                        }
+                        else //AxisXOrientationPlane.XZ
+                        {
+                            plane = Plane3D.XZ;
+
+                            if (axis.m_alignment == AxisAlignment3D.Outside)
+                                fTickOffsetX = -fFontSize2;
+                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                fTickOffsetX = -fFontSize2 / 2;
+
+                            CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
+                            else
+                                vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
+
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
+                            else
+                                vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
                         }
                     }
 
-                    else if (yAxis.m_location == AxisYLocation3D.FrontRight)
+                    else if (axis2.m_location == AxisXLocation3D.BottomFront)
                     {
-                        activePoint = box.amzjj;
-                        perpendicularPointAfter = box.amzjh;
+                        vAxisLeft = bBox.FBL;
+                        vAxisRight = bBox.FBR;
+                        fCoordAxisTopLeftY = bBox.FBL.Y;
+                        fCoordAxisTopLeftZ = bBox.FBL.Z;
 
-                        offsetX = box.amzjh.X;
-                        offsetZ = box.amzjh.Z;
-
-                        if (yAxis.m_orientationPlane == PlaneYAxis3D.XY)
+                        if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
-                            clipPln0 = Plane3D.XY;
-
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(titleOffset, 0, 0);
-                            else
-                                titleShift = new Vector3(-titleOffset, 0, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
-                            else
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
-                        }
-                        else
-                        {
-                            clipPln0 = Plane3D.YZ;
+                            plane = Plane3D.XY;
 
                             if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
+                                fTickOffsetX = -fFontSize2;
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
+                                fTickOffsetX = -fFontSize2 / 2;
 
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, 0, -titleOffset);
+                            CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
                             else
-                                titleShift = new Vector3(0, 0, titleOffset);
+                                vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
 
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, 0, -unitsOffset);
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
                             else
-                                unitsShift = new Vector3(0, 0, unitsOffset);
+                                vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
                         }
-                    }
-
-                    else if (yAxis.m_location == AxisYLocation3D.BackLeft)
-                    {
-                        activePoint = box.amzjm;
-                        perpendicularPointAfter = box.amzjk;
-
-                        offsetX = box.amzjk.X;
-                        offsetZ = box.amzjk.Z;
-
-                        if (yAxis.m_orientationPlane == PlaneYAxis3D.XY)
+                        else //AxisXOrientationPlane.XZ
                         {
-                            clipPln0 = Plane3D.XY;
+                            plane = Plane3D.XZ;
 
                             if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
+                                fTickOffsetX = -fFontSize2;
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
+                                fTickOffsetX = -fFontSize2 / 2;
 
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(-titleOffset, 0, 0);
+                            CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
                             else
-                                titleShift = new Vector3(titleOffset, 0, 0);
+                                vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
 
-                            if (unitsOutside)
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
                             else
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
-                        }
-                        else
-                        {
-                            clipPln0 = Plane3D.YZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, 0, titleOffset);
-                            else
-                                titleShift = new Vector3(0, 0, -titleOffset);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, 0, unitsOffset);
-                            else
-                                unitsShift = new Vector3(0, 0, -unitsOffset);
+                                vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
                         }
                     }
-
-                    else if (yAxis.m_location == AxisYLocation3D.BackRight)
+                    else if (axis2.m_location == AxisXLocation3D.BottomBack)
                     {
-                        activePoint = box.amzjn;
-                        perpendicularPointAfter = box.amzjl;
+                        vAxisLeft = bBox.BBL;
+                        vAxisRight = bBox.BBR;
+                        fCoordAxisTopLeftY = bBox.BBL.Y;
+                        fCoordAxisTopLeftZ = bBox.BBL.Z;
 
-                        offsetX = box.amzjl.X;
-                        offsetZ = box.amzjl.Z;
-
-                        if (yAxis.m_orientationPlane == PlaneYAxis3D.XY)
+                        if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
-                            clipPln0 = Plane3D.XY;
+                            plane = Plane3D.XY;
 
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
+                            if (axis.m_alignment == AxisAlignment3D.Outside)
+                                fTickOffsetX = -fFontSize2;
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
+                                fTickOffsetX = -fFontSize2 / 2;
 
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(titleOffset, 0, 0);
+                            CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
                             else
-                                titleShift = new Vector3(-titleOffset, 0, 0);
+                                vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
 
-                            if (unitsOutside)
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
                             else
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
+                                vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
                         }
-                        else
+                        else //AxisXOrientationPlane.XZ
                         {
-                            clipPln0 = Plane3D.YZ;
+                            plane = Plane3D.XZ;
 
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
+                            if (axis.m_alignment == AxisAlignment3D.Outside)
+                                fTickOffsetX = -fFontSize2;
                             else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
+                                fTickOffsetX = -fFontSize2 / 2;
 
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, 0, titleOffset);
+                            CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                            if (bAlignTitleOutsideDisp)
+                                vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
                             else
-                                titleShift = new Vector3(0, 0, -titleOffset);
+                                vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
 
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, 0, unitsOffset);
+                            if (bAlignUnitsOutsideDisp)
+                                vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
                             else
-                                unitsShift = new Vector3(0, 0, -unitsOffset);
+                                vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
                         }
                     }
                 }
-                else if (axis.m_dimension == AxisDimension3D.Z)
+                else
+                    if (axis.m_dimension == AxisDimension3D.Y)
+                    {
+                        AxisY3D axis2 = (AxisY3D)axis;
+                        dSpanAxis = m_activeView3D.m_dimensions.m_dHeight;
+
+                        if (axis2.m_location == AxisYLocation3D.FrontLeft)
+                        {
+                            vAxisLeft = bBox.FBL;
+                            vAxisRight = bBox.FTL;
+                            fCoordAxisLeftX = bBox.FTL.X;
+                            fCoordAxisTopLeftZ = bBox.FTL.Z;
+
+                            if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
+                            {
+                                plane = Plane3D.XY;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisYOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
+                                else
+                                    vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
+                                else
+                                    vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
+                            }
+                        }
+                        else if (axis2.m_location == AxisYLocation3D.FrontRight)
+                        {
+                            vAxisLeft = bBox.FBR;
+                            vAxisRight = bBox.FTR;
+                            fCoordAxisLeftX = bBox.FTR.X;
+                            fCoordAxisTopLeftZ = bBox.FTR.Z;
+
+                            if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
+                            {
+                                plane = Plane3D.XY;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisYOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
+                                else
+                                    vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
+                                else
+                                    vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
+                            }
+                        }
+                        else if (axis2.m_location == AxisYLocation3D.BackLeft)
+                        {
+                            vAxisLeft = bBox.BBL;
+                            vAxisRight = bBox.BTL;
+                            fCoordAxisLeftX = bBox.BTL.X;
+                            fCoordAxisTopLeftZ = bBox.BTL.Z;
+
+                            if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
+                            {
+                                plane = Plane3D.XY;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisYOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
+                                else
+                                    vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
+                                else
+                                    vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
+                            }
+                        }
+                        else if (axis2.m_location == AxisYLocation3D.BackRight)
+                        {
+                            vAxisLeft = bBox.BBR;
+                            vAxisRight = bBox.BTR;
+                            fCoordAxisLeftX = bBox.BTR.X;
+                            fCoordAxisTopLeftZ = bBox.BTR.Z;
+
+                            if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
+                            {
+                                plane = Plane3D.XY;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisYOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, 0, fTitleAxisDist);
+                                else
+                                    vTitleLeft = new Vector3(0, 0, -fTitleAxisDist);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, 0, fUnitsAxisDist);
+                                else
+                                    vUnitsLeft = new Vector3(0, 0, -fUnitsAxisDist);
+                            }
+                        }
+
+                    }
+                    else if (axis.m_dimension == AxisDimension3D.Z)
+                    {
+                        AxisZ3D axis2 = (AxisZ3D)axis;
+                        dSpanAxis = m_activeView3D.m_dimensions.m_dDepth;
+
+                        if (axis2.m_location == AxisZLocation3D.TopLeft)
+                        {
+                            vAxisLeft = bBox.FTL;
+                            vAxisRight = bBox.BTL;
+                            fCoordAxisLeftX = bBox.FTL.X;
+                            fCoordAxisTopLeftY = bBox.FTL.Y;
+
+                            if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
+                            {
+                                plane = Plane3D.XZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisZOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
+                                else
+                                    vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
+                                else
+                                    vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
+                            }
+                        }
+                        // This is a plain if rather than else-if. Each location matches only one
+                        // branch, so the result is the same.
+                        if (axis2.m_location == AxisZLocation3D.TopRight)
+                        {
+                            vAxisLeft = bBox.FTR;
+                            vAxisRight = bBox.BTR;
+                            fCoordAxisLeftX = bBox.FTR.X;
+                            fCoordAxisTopLeftY = bBox.FTR.Y;
+
+                            if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
+                            {
+                                plane = Plane3D.XZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisZOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
+                                else
+                                    vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
+                                else
+                                    vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
+                            }
+                        }
+
+
+                        if (axis2.m_location == AxisZLocation3D.BottomLeft)
+                        {
+                            vAxisLeft = bBox.FBL;
+                            vAxisRight = bBox.BBL;
+                            fCoordAxisLeftX = bBox.FBL.X;
+                            fCoordAxisTopLeftY = bBox.FBL.Y;
+
+                            if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
+                            {
+                                plane = Plane3D.XZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisZOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
+                                else
+                                    vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
+                                else
+                                    vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
+                            }
+                        }
+                        if (axis2.m_location == AxisZLocation3D.BottomRight)
+                        {
+                            vAxisLeft = bBox.FBR;
+                            vAxisRight = bBox.BBR;
+                            fCoordAxisLeftX = bBox.FBR.X;
+                            fCoordAxisTopLeftY = bBox.FBR.Y;
+
+                            if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
+                            {
+                                plane = Plane3D.XZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrementsWithAxisThickness(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Inside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(fTitleAxisDist, 0, 0);
+                                else
+                                    vTitleLeft = new Vector3(-fTitleAxisDist, 0, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(fUnitsAxisDist, 0, 0);
+                                else
+                                    vUnitsLeft = new Vector3(-fUnitsAxisDist, 0, 0);
+                            }
+                            else //AxisZOrientationPlane.YZ
+                            {
+                                plane = Plane3D.YZ;
+
+                                if (axis.m_alignment == AxisAlignment3D.Outside)
+                                    fTickOffsetX = -fFontSize2;
+                                else if (axis.m_alignment == AxisAlignment3D.AtCorner)
+                                    fTickOffsetX = -fFontSize2 / 2;
+
+                                CalculateTickIncrements(axis, out fTickOffsetZLong, out fTickOffsetZ, AxisAlignment3D.Outside);
+                                if (bAlignTitleOutsideDisp)
+                                    vTitleLeft = new Vector3(0, -fTitleAxisDist, 0);
+                                else
+                                    vTitleLeft = new Vector3(0, fTitleAxisDist, 0);
+
+                                if (bAlignUnitsOutsideDisp)
+                                    vUnitsLeft = new Vector3(0, -fUnitsAxisDist, 0);
+                                else
+                                    vUnitsLeft = new Vector3(0, fUnitsAxisDist, 0);
+                            }
+                        }
+
+                    }
+
+                // The endpoints are nudged 0.25 toward the camera so the axis line does not
+                // z-fight with the box edges. Ticks use 0.5 so they sit in front of the axis line.
+                vAxisLeft = m_activeView3D.MoveTowardsCamera(vAxisLeft, 0.25f);
+                vAxisRight = m_activeView3D.MoveTowardsCamera(vAxisRight, 0.25f);
+
+
+
+
+                // Setting of axis position drawing data / And calculating real positions while doing this
+                ProjectAxisToPlane(axis, vAxisLeft, vAxisRight, plane, fFontSize2, fTickOffsetX, fTickLabelOffsetLocal,
+                    fTickOffsetZLong, fTickOffsetXLong, fTickOffsetZ,
+                    out vMinTickParallel, out vMaxTickParallel, out vMinTickNormal, out vMaxTickNormal,
+                    out vNibBegin1, out vNibBegin2, out vNibBegin3, out vNibBegin4,
+                    out vNibEnd1, out vNibEnd2, out vNibEnd3, out vNibEnd4,
+                    out vTitleParallel, out vUnitsParallel,
+                    out vMinorTickStart, out vMinorTickEnd, out vWheelMin, out vWheelMax);
+
+                m_rd.Update3DAxisPosition(ref ddAxis, ref iVertices, 
+                    ref vMinTickParallel, ref vMaxTickParallel, ref vMinTickNormal, ref vMaxTickNormal,
+                    ref m_activeView3D.m_camera.m_vLocation, bFacingLeft);
+
+                // Hit boxes for the axis and its wheel area are refreshed from the projected
+                // points on every rebuild.
+                axis.m_axisBounds = new BoundingBox(vMinTickParallel, vMaxTickNormal);
+                axis.m_axisPickBounds = new BoundingBox(vWheelMin, vWheelMax);
+
+                if (axis.m_bAllowMouseScaling)
                 {
-                    Axes.AxisZ3D zAxis = (Axes.AxisZ3D)axis;
-                    totalsize = m_activeView3D.m_dimensions.m_dDepth;
+                    iVertices = 0;
+                    m_rd.Update3DAxisNibPosition(ref ddDragNibBegin, ref iVertices, ref vNibBegin1,
+                        ref vNibBegin2, ref vNibBegin3, ref vNibBegin4, 
+                        ref m_activeView3D.m_camera.m_vLocation, bFacingLeft);
 
-                    if (zAxis.m_location == AxisZLocation3D.TopLeft)
-                    {
-                        activePoint = box.amzjg;
-                        perpendicularPointAfter = box.amzjk;
-
-                        offsetX = box.amzjg.X;
-                        offsetY = box.amzjg.Y;
-
-                        if (zAxis.m_orientationPlane == PlaneZAxis3D.XZ)
-                        {
-                            clipPln0 = Plane3D.XZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(-titleOffset, 0, 0);
-                            else
-                                titleShift = new Vector3(titleOffset, 0, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
-                            else
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
-                        }
-                        else
-                        {
-                            clipPln0 = Plane3D.YZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, titleOffset, 0);
-                            else
-                                titleShift = new Vector3(0, -titleOffset, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, unitsOffset, 0);
-                            else
-                                unitsShift = new Vector3(0, -unitsOffset, 0);
-                        }
-
-                    }
-
-                    if (zAxis.m_location == AxisZLocation3D.TopRight)
-                    {
-                        activePoint = box.amzjh;
-                        perpendicularPointAfter = box.amzjl;
-
-                        offsetX = box.amzjh.X;
-                        offsetY = box.amzjh.Y;
-
-                        if (zAxis.m_orientationPlane == PlaneZAxis3D.XZ)
-                        {
-                            clipPln0 = Plane3D.XZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(titleOffset, 0, 0);
-                            else
-                                titleShift = new Vector3(-titleOffset, 0, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
-                            else
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
-                        }
-                        else
-                        {
-                            clipPln0 = Plane3D.YZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, titleOffset, 0);
-                            else
-                                titleShift = new Vector3(0, -titleOffset, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, unitsOffset, 0);
-                            else
-                                unitsShift = new Vector3(0, -unitsOffset, 0);
-                        }
-                    }
-
-
-                    if (zAxis.m_location == AxisZLocation3D.BottomLeft)
-                    {
-                        activePoint = box.amzji;
-                        perpendicularPointAfter = box.amzjm;
-
-                        offsetX = box.amzji.X;
-                        offsetY = box.amzji.Y;
-
-                        if (zAxis.m_orientationPlane == PlaneZAxis3D.XZ)
-                        {
-                            clipPln0 = Plane3D.XZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(-titleOffset, 0, 0);
-                            else
-                                titleShift = new Vector3(titleOffset, 0, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
-                            else
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
-                        }
-                        else
-                        {
-                            clipPln0 = Plane3D.YZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, -titleOffset, 0);
-                            else
-                                titleShift = new Vector3(0, titleOffset, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, -unitsOffset, 0);
-                            else
-                                unitsShift = new Vector3(0, unitsOffset, 0);
-                        }
-                    }
-
-                    if (zAxis.m_location == AxisZLocation3D.BottomRight)
-                    {
-                        activePoint = box.amzjj;
-                        perpendicularPointAfter = box.amzjn;
-
-                        offsetX = box.amzjj.X;
-                        offsetY = box.amzjj.Y;
-
-                        if (zAxis.m_orientationPlane == PlaneZAxis3D.XZ)
-                        {
-                            clipPln0 = Plane3D.XZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Inside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrementsWithAxisThickness(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Inside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(titleOffset, 0, 0);
-                            else
-                                titleShift = new Vector3(-titleOffset, 0, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(unitsOffset, 0, 0);
-                            else
-                                unitsShift = new Vector3(-unitsOffset, 0, 0);
-                        }
-                        else
-                        {
-                            clipPln0 = Plane3D.YZ;
-
-                            if (axis.m_alignment == AxisAlignment3D.Outside)
-                                alignmentOffset = -axisThickness;
-                            else if (axis.m_alignment == AxisAlignment3D.AtCorner)
-                                alignmentOffset = -axisThickness / 2;
-
-                            CalculateTickIncrements(axis, out ticksOffsetBelow, out ticksOffsetAbove, AxisAlignment3D.Outside);
-
-                            if (titleOutside)
-                                titleShift = new Vector3(0, -titleOffset, 0);
-                            else
-                                titleShift = new Vector3(0, titleOffset, 0);
-
-                            if (unitsOutside)
-                                unitsShift = new Vector3(0, -unitsOffset, 0);
-                            else
-                                unitsShift = new Vector3(0, unitsOffset, 0);
-                        }
-                    }
-                }
-
-                #region Line and Title position adjustments
-
-                // The line endpoints are passed through amwrw with 0.25. Tick endpoints further
-                // down use 0.5.
-                activePoint = m_activeView3D.MoveTowardsCamera(activePoint, 0.25f);
-                perpendicularPointAfter = m_activeView3D.MoveTowardsCamera(perpendicularPointAfter, 0.25f);
-
-                Vector3 axisVertex1, axisVertex2, axisVertex3, axisVertex4;
-                Vector3 nibAVertex1, nibAVertex2, nibAVertex3, nibAVertex4;
-                Vector3 nibBVertex1, nibBVertex2, nibBVertex3, nibBVertex4;
-                Vector3 majorTickEnd, majorTickStart, minorTickEnd, minorTickStart;
-                Vector3 gridBoundsMin, gridBoundsMax;
-
-                // Every quad, tick end and grid bound used below comes from this call, computed
-                // from the adjusted endpoints, plane, thickness, alignment and tick offsets.
-                CalculateAxisGeometry3D(axis, activePoint, perpendicularPointAfter, clipPln0, axisThickness, alignmentOffset, majorTickBelowLine, ticksOffsetBelow,
-                    minorTickBelowLine, ticksOffsetAbove, out axisVertex1, out axisVertex2, out axisVertex3, out axisVertex4,
-                    out nibAVertex1, out nibAVertex2, out nibAVertex3, out nibAVertex4,
-                    out nibBVertex1, out nibBVertex2, out nibBVertex3, out nibBVertex4,
-                    out majorTickEnd, out majorTickStart, out minorTickEnd, out minorTickStart, out gridBoundsMin, out gridBoundsMax);
-                #endregion
-
-                // The axis line quad is written into minorTickCell, which becomes anevc and is
-                // drawn on every call.
-                m_rd.Update3DAxisPosition(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref m_activeView3D.m_camera.m_vLocation, drawMinorTicks);
-
-                // anbcx spans line vertices 1 and 4, and anevq spans the grid bounds that amxsa
-                // returned.
-                axis.m_boundingBox = new BoundingBox(axisVertex1, axisVertex4);
-                axis.anevq = new BoundingBox(gridBoundsMin, gridBoundsMax);
-
-                // The two nib quads are filled only when mouse scaling is allowed. Drawing them
-                // further down uses the same condition.
-                if (axis.m_bAllowMouseScaling == true)
-                {
-                    // The vertex counter starts at 0 again for every cell that is filled.
-                    noofVertices = 0;
-                    m_rd.Update3DAxisNibPosition(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref m_activeView3D.m_camera.m_vLocation, drawMinorTicks);
-
-                    // With a reversed axis the nib bounds swap, so anevo spans nib B and anevp
-                    // spans nib A.
+                    // When reversed, the begin and end nib hit boxes swap, so the box named Begin
+                    // follows the axis direction rather than the geometry order.
                     if (axis.m_bReversed)
                     {
-                        axis.anevo = new BoundingBox(nibBVertex1, nibBVertex3);
-                        axis.anevp = new BoundingBox(nibAVertex1, nibAVertex3);
+                        axis.m_minimumNibBounds = new BoundingBox(vNibEnd1, vNibEnd3);
+                        axis.m_maximumNibBounds = new BoundingBox(vNibBegin1, vNibBegin3);
                     }
                     else
                     {
-                        axis.anevo = new BoundingBox(nibAVertex1, nibAVertex3);
-                        axis.anevp = new BoundingBox(nibBVertex1, nibBVertex3);
+                        axis.m_minimumNibBounds = new BoundingBox(vNibBegin1, vNibBegin3);
+                        axis.m_maximumNibBounds = new BoundingBox(vNibEnd1, vNibEnd3);
                     }
-                    noofVertices = 0;
-                    m_rd.Update3DAxisNibPosition(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref m_activeView3D.m_camera.m_vLocation, drawMinorTicks);
+
+                    iVertices = 0;
+                    m_rd.Update3DAxisNibPosition(ref ddDragNibEnd, ref iVertices, ref vNibEnd1, ref vNibEnd2,
+                        ref vNibEnd3, ref vNibEnd4, 
+                        ref m_activeView3D.m_camera.m_vLocation, bFacingLeft);
                 }
 
-                // planePos holds -1, 0 or +1 per component, and multiplying by half the view size
-                // moves it to the box edge. For example, a view of 200×100×80 gives (100,50,40),
-                // so a BottomBack X axis at (0,-1,1) yields the point (0,-50,40).
-                Vector3 halfDistance = new Vector3((float)(m_view3D.m_dimensions.m_dWidth / 2.0), (float)(m_view3D.m_dimensions.m_dHeight / 2.0), (float)(m_view3D.m_dimensions.m_dDepth / 2.0));
-                Vector3 planePos = new Vector3(), planeNorm = new Vector3();
+                // The half dimensions times the -1/0/1 origin factors, multiplied per component,
+                // give a point on the axis edge around the box center. For example, width 200,
+                // height 100, depth 100 with BottomFront (0,-1,-1) gives (0,-50,-50).
+                Vector3 vGraphCenter = new Vector3(
+                    (float)m_view3D.m_dimensions.m_dWidth / 2,
+                    (float)m_view3D.m_dimensions.m_dHeight / 2,
+                    (float)m_view3D.m_dimensions.m_dDepth / 2);
 
-                if (axis is Axes.AxisX3D)
+                Vector3 normal = new Vector3();
+                Vector3 origin = new Vector3();
+                if (axis is AxisX3D)
                 {
-                    Axes.AxisX3D axisX = axis as Axes.AxisX3D;
+                    AxisX3D axisx = axis as AxisX3D;
+                    normal = (axis as AxisX3D).m_orientationPlane == AxisXOrientationPlane.XY ?
+                        new Vector3(0, 0, 1) : new Vector3(0, 1, 0);
 
-                    // The plane normal follows the orientation plane. XY uses the Z direction, and
-                    // the other plane uses Y.
-                    planeNorm = (axis as Axes.AxisX3D).m_orientationPlane == PlaneXAxis3D.XY ? new Vector3(0, 0, 1) : new Vector3(0, 1, 0);
-
-                    switch (axisX.m_location)
+                    switch (axisx.m_location)
                     {
                         case AxisXLocation3D.BottomBack:
-                            planePos = new Vector3(0, -1, 1);
+                            origin = new Vector3(0, -1, 1);
                             break;
                         case AxisXLocation3D.BottomFront:
-                            planePos = new Vector3(0, -1, -1);
+                            origin = new Vector3(0, -1, -1);
                             break;
                         case AxisXLocation3D.TopBack:
-                            planePos = new Vector3(0, 1, 1);
+                            origin = new Vector3(0, 1, 1);
                             break;
                         case AxisXLocation3D.TopFront:
-                            planePos = new Vector3(0, 1, -1);
-                            break;
-                        // An unlisted location leaves planePos at zero, so the plane passes
-                        // through the origin.
-                        default:
+                            origin = new Vector3(0, 1, -1);
                             break;
                     }
                 }
-                else if (axis is Axes.AxisY3D)
+                if (axis is AxisY3D)
                 {
-                    Axes.AxisY3D axisY = axis as Axes.AxisY3D;
+                    AxisY3D axisx = axis as AxisY3D;
+                    normal = (axis as AxisY3D).m_orientationPlane == AxisYOrientationPlane.XY ?
+                        new Vector3(0, 0, 1) : new Vector3(1, 0, 0);
 
-                    planeNorm = (axis as Axes.AxisY3D).m_orientationPlane == PlaneYAxis3D.XY ? new Vector3(0, 0, 1) : new Vector3(1, 0, 0);
-
-                    switch (axisY.m_location)
+                    switch (axisx.m_location)
                     {
                         case AxisYLocation3D.FrontLeft:
-                            planePos = new Vector3(-1, 0, -1);
+                            origin = new Vector3(-1, 0, -1);
                             break;
                         case AxisYLocation3D.BackLeft:
-                            planePos = new Vector3(-1, 0, 1);
+                            origin = new Vector3(-1, 0, 1);
                             break;
                         case AxisYLocation3D.FrontRight:
-                            planePos = new Vector3(1, 0, -1);
+                            origin = new Vector3(1, 0, -1);
                             break;
                         case AxisYLocation3D.BackRight:
-                            planePos = new Vector3(1, 0, 1);
-                            break;
-                        default:
+                            origin = new Vector3(1, 0, 1);
                             break;
                     }
                 }
-                else if (axis is Axes.AxisZ3D)
+                if (axis is AxisZ3D)
                 {
-                    Axes.AxisZ3D axisZ = axis as Axes.AxisZ3D;
+                    AxisZ3D axisx = axis as AxisZ3D;
+                    normal = (axis as AxisZ3D).m_orientationPlane == AxisZOrientationPlane.XZ ?
+                        new Vector3(0, 1, 0) : new Vector3(1, 0, 0);
 
-                    planeNorm = (axis as Axes.AxisZ3D).m_orientationPlane == PlaneZAxis3D.XZ ? new Vector3(0, 1, 0) : new Vector3(1, 0, 0);
-
-                    switch (axisZ.m_location)
+                    switch (axisx.m_location)
                     {
                         case AxisZLocation3D.BottomRight:
-                            planePos = new Vector3(1, -1, 0);
+                            origin = new Vector3(1, -1, 0);
                             break;
                         case AxisZLocation3D.BottomLeft:
-                            planePos = new Vector3(-1, -1, 0);
+                            origin = new Vector3(-1, -1, 0);
                             break;
                         case AxisZLocation3D.TopLeft:
-                            planePos = new Vector3(-1, 1, 0);
+                            origin = new Vector3(-1, 1, 0);
                             break;
                         case AxisZLocation3D.TopRight:
-                            planePos = new Vector3(1, 1, 0);
+                            origin = new Vector3(1, 1, 0);
                             break;
-                        default:
-                            break;
-
                     }
                 }
 
+                // The plane through that edge point, with the orientation-plane normal, is stored
+                // on the axis.
+                axis.m_dragPlane = new SharpDX.Plane(origin * vGraphCenter, normal);
 
-                axis.anevx = new Plane(planePos * halfDistance, planeNorm);
+                //  Tick lables and other calculations using transformation values
 
-                #region Position calculation
-                String format = tastd.anfys(45178);
-                String numberFormat = axis.m_strLabelsNumberFormat;
-                Vector2 start = m_activeView3D.Convert3DWorldCoordToScreenCoord(axisVertex1, false);
-                Vector2 end = m_activeView3D.Convert3DWorldCoordToScreenCoord(axisVertex2, false);
-                String timeFormat = axis.m_strLabelsTimeFormat;
-                bool isLogarithmic = axis.m_scaleType == ScaleType.Logarithmic;
+                string strLabelString = "0";
 
-                global::ElvaRo.RenderingDefinitions.SharedFont font = axis.m_labelsFont;
+                string strDefaultLableFormat = axis.m_strLabelsNumberFormat;
 
-                double[] _tickValues = null;
-                int[] _tickColors = null;
-                double[] _customTickLengths = null;
-                bool customDone = false;
-                Vector3[] customVertices = null;
-                int _customTicksCount = 0;
-                int foundCustomTicksCount = 0;
 
-                // Tick values come from one of four sources: automatic spacing for a linear axis
-                // without custom ticks, custom ticks, logarithmic values, or aneza over the
-                // min/max range.
-                if (axis.m_bAutoDivSpacing && !isLogarithmic && !axis.m_bCustomTicksEnabled)
+                Vector2 screenCoordTickMin = m_activeView3D.Convert3DWorldCoordToScreenCoord(vMinTickParallel, false);
+                Vector2 screenCoordTickMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(vMaxTickParallel, false);
+
+                string strDefaultTimeFormat = axis.m_strLabelsTimeFormat;
+
+                bool bAxisLogScale = (axis.m_scaleType == ScaleType.Logarithmic);
+
+                SharedFont m_sLabelsFont = axis.m_labelsFont;
+                double[] aTickValues;
+                int[] colorList = null;
+                int aTickValueNumber = 0;
+                double[] weights = null;
+                bool bcolorCustomTicksOnly = false;
+                Vector3[] adLinePoints = null;
+
+                // Auto spacing is used only for linear axes without custom ticks. It works from
+                // the projected screen endpoints, so tick density follows the on-screen length.
+                if (axis.m_bAutoDivSpacing && !bAxisLogScale && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.m_aTickValuesMajor0 = axis.CalculateDivisions(start, end, out format);
-                    if (axis.m_bAutoFormatLabels == true)
+                    axis.m_aTickValuesMajor0 = axis.CalculateAutoMajorTicks(screenCoordTickMin, screenCoordTickMax, out strLabelString);
+
+                    // now calculate time/label formats
+                    if (axis.m_bAutoFormatLabels)
                     {
-                        // On the automatic path only the Time value type routes the format to
-                        // timeFormat.
                         if (axis.m_valueType == AxisValueType.Time)
-                            timeFormat = format;
+                            strDefaultTimeFormat = strLabelString;
                         else
-                            numberFormat = format;
+                            strDefaultLableFormat = strLabelString;
                     }
                 }
                 else
                 {
-                    string longest = axis.anewi();
-                    RectangleRD longestSize = amxcp(longest, font);
-                    Vector2 axisVector = (start - end);
-                    // Adding 0.5 before the int cast rounds non-negative results half up, so 12.5
-                    // becomes 13 and 12.4 becomes 12.
-                    axis.m_iLabelsDimensionsOnAxis = (int)(tasrb.amzsk(longestSize, axis.m_dLabelsAngle, axisVector) + 0.5);
+                    // get max label occupation in pixels
+                    string strMax = axis.GetAxisMaxValueString();
+                    // The widest label is projected onto the screen axis direction and rounded. A
+                    // projection of 37.6 gives 38.
+                    RectangleRD recString = m_measureString(strMax, m_sLabelsFont);
+                    Vector2 pDirection = screenCoordTickMin - screenCoordTickMax;
+
+                    axis.m_iLabelsDimensionsOnAxis = (int)(Tools3D.CalculateRectProjectionOnVector(
+                        recString, axis.m_dLabelsAngle, pDirection) + 0.5);
 
                     if (axis.m_bCustomTicksEnabled)
                     {
-                        // When anexu is set, anezj is called first so that m_listSortedCustomTicks
-                        // is current before it is read.
+                        // Custom ticks must be sorted before the sorted list is read.
                         if (axis.m_bCustomTicksSortPending)
-                        {
                             axis.UpdateSortedCustomAxisTickList();
-                        }
 
-                        IList<Axes.CustomAxisTick> ticks = axis.m_listSortedCustomTicks;
-                        int tickCount = ticks.Count;
+                        var listCustomTicks = axis.m_listSortedCustomTicks;
+                        int iListCount = listCustomTicks.Count;
 
-                        foundCustomTicksCount = tickCount;
-                        _tickValues = new double[tickCount];
+                        aTickValueNumber = iListCount;
+                        weights = new double[iListCount];
+                        double dCustomVal;
+                        int iMatchCustomAxes = 0;
+                        aTickValues = new double[iListCount];
+                        colorList = new int[iListCount];
 
-                        double tickValue;
-                        int supported = 0;
-
-
-                        _customTickLengths = new double[tickCount];
-                        _tickColors = new int[tickCount];
-                        customVertices = new Vector3[tickCount * 2];
-
-                        // Only visible custom ticks whose value lies in [m_dMinimum, m_dMaximum],
-                        // bounds included, are kept, packed at the front by supported. The length
-                        // slot is written before the range test, so an out-of-range visible tick's
-                        // length is overwritten by the next visible tick.
-                        for (int i = 0; i < tickCount; i++)
+                        adLinePoints = new Vector3[iListCount * 2];
+                        // Only visible custom ticks inside [minimum, maximum] are kept. The value,
+                        // color and weight arrays are trimmed to that count, while adLinePoints
+                        // keeps two slots per listed tick.
+                        for (int iIndex = 0; iIndex < iListCount; iIndex++)
                         {
-                            if (ticks[i].m_bVisible)
+                            if (listCustomTicks[iIndex].m_bVisible)
                             {
-                                _customTickLengths[supported] = ticks[i].m_iLength;
-                                tickValue = ticks[i].m_dValue;
-                                if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
+                                weights[iMatchCustomAxes] = listCustomTicks[iIndex].m_iLength;
+                                dCustomVal = listCustomTicks[iIndex].m_dValue;
+                                if (axis.m_dMinimum <= dCustomVal && dCustomVal <= axis.m_dMaximum)
                                 {
-                                    _tickColors[supported] = ticks[i].m_color.amvqd();
-                                    _tickValues[supported++] = tickValue;
+                                    colorList[iMatchCustomAxes] = listCustomTicks[iIndex].m_colorTextGL.ToArgb();
+                                    aTickValues[iMatchCustomAxes++] = dCustomVal;
                                 }
                             }
                         }
 
-                        // Trim the arrays to the kept ticks. For example, 5 ticks with one hidden
-                        // and one above the maximum leave 3 entries. customVertices is not trimmed
-                        // and keeps two slots per listed tick.
-                        if (supported != tickCount)
+                        if (iMatchCustomAxes != iListCount)
                         {
-                            Array.Resize(ref _tickValues, supported);
-                            Array.Resize(ref _customTickLengths, supported);
-                            Array.Resize(ref _tickColors, supported);
+                            Array.Resize(ref aTickValues, iMatchCustomAxes);
+                            Array.Resize(ref weights, iMatchCustomAxes);
+                            Array.Resize(ref colorList, iMatchCustomAxes);
                         }
 
-                        // Setting customDone here means the second custom-tick pass further down
-                        // is skipped.
-                        axis.m_aTickValuesMajor0 = (_tickValues);
-                        _tickValues = null;
-                        customDone = true;
+                        axis.m_aTickValuesMajor0 = aTickValues;
+                        aTickValues = null;
+
+                        bcolorCustomTicksOnly = true;
                     }
-                    else if (isLogarithmic)
-                    {
+                    else if (bAxisLogScale)
                         axis.m_aTickValuesMajor0 = axis.CalculateMajorTicksLog();
-                    }
                     else
                     {
-                        // The tick count is driven by the on-screen length of the axis in whole
-                        // pixels. For example, endpoints at (100,400) and (400,0) give 500.
-                        axis.m_aTickValuesMajor0 = axis.CalculateMajorTicks(axis.m_dMinimum, axis.m_dMaximum, (int)(axisVector.Length()));
-                        _customTicksCount = axis.m_aTickValuesMajor0.Length;
+                        axis.m_aTickValuesMajor0 = axis.CalculateMajorTicks(axis.m_dMinimum, axis.m_dMaximum, (int)(pDirection.Length()));
+                        aTickValueNumber = axis.m_aTickValuesMajor0.Length;
 
-                        // Auto formatting derives a spacing from the tick count, floored at 2 so
-                        // the divisor is never zero. For example, a range of 0 to 100 with 6 ticks
-                        // gives 100 / 5 = 20. On this path DateTime also takes timeFormat.
+                        // now calculate time/label formats
                         if (axis.m_bAutoFormatLabels)
                         {
-                            int calced = 2;
+                            // The divisor is at least 1. For example, range 0..100 with 6 ticks
+                            // gives a step of 20 for choosing the label format.
+                            int iLengthArray = 2;
                             if (axis.m_aTickValuesMajor0 != null)
-                            {
-                                calced = axis.m_aTickValuesMajor0.Length;
-                            }
+                                iLengthArray = axis.m_aTickValuesMajor0.Length;
 
-                            if (calced < 2)
-                            {
-                                calced = 2;
-                            }
+                            if (iLengthArray < 2)
+                                iLengthArray = 2;
 
-                            double finalSpacing = 0d;
-                            axis.CalculateAutolabelsFormat((axis.m_dMaximum - axis.m_dMinimum) / (calced - 1), ref format, ref finalSpacing, double.NaN);
+                            double newSpan = 0;
+                            axis.CalculateAutolabelsFormat((axis.m_dMaximum - axis.m_dMinimum) / (iLengthArray - 1), ref strLabelString, ref newSpan, double.NaN);
                             if (axis.m_valueType == AxisValueType.Time || axis.m_valueType == AxisValueType.DateTime)
-                                timeFormat = format;
+                                strDefaultTimeFormat = strLabelString;
                             else
-                                numberFormat = format;
+                                strDefaultLableFormat = strLabelString;
                         }
                     }
                 }
-                #endregion
-                // There are two vertices per tick value. If anexo is null, the count stays at what
-                // the chosen path set.
+
                 if (axis.m_aTickValuesMajor0 != null)
                 {
-                    _customTicksCount = axis.m_aTickValuesMajor0.Length;
-                }
-                int nmbVertices = _customTicksCount * 2;
-                m_rd.Initialize3DVertices(nmbVertices, tasir.amtaz, ref axis.anevd);
-
-                int v = 0;
-                RectangleRD labelBounds = RectangleRD.Empty;
-
-                #region Ticks and labels construct
-
-                // This color stays 0 when custom ticks are enabled or there is no major style.
-                // Only the non-custom path uses it.
-                int majorTickColor2 = 0;
-                if ((axis.m_bCustomTicksEnabled == false) && (axis.m_majorTickStyle != null))
-                {
-                    majorTickColor2 = axis.m_majorTickStyle.m_color.amvqd();
+                    aTickValueNumber = axis.m_aTickValuesMajor0.Length;
                 }
 
-                Vector3 labelPos = new Vector3();
-                Vector2 _screenPos = new Vector2();
-                float screenX = 0f;
-                Vector3 majorStart = new Vector3(), majorEnd = new Vector3();
-                bool isLabelUp = true;
-                bool set = false;
-                Vector3 renderDir = new Vector3();
-                int foundCount = 0;
+                // Ticks are drawn as a line list, so each tick needs two vertices.
+                int iDrawCount = aTickValueNumber * 2;
 
+                m_rd.Initialize3DVertices(iDrawCount, DrawDataType3D.LineListPrimitives, ref axis.m_drawObject4);
+                int iPoint3DCount = 0;
+                RectangleRD rectZero = RectangleRD.Empty;
 
-                if (customDone == false && axis.m_bCustomTicksEnabled == true)
-                {
-                    IList<Axes.CustomAxisTick> ticks = axis.anexs;
-                    _tickValues = new double[ticks.Count];
+                // Custom ticks take each tick's own color, so this style color applies only to
+                // normal ticks.
+                int argbMajorTicks = 0;
+                if (!axis.m_bCustomTicksEnabled && axis.m_majorTickStyle != null)
+                    argbMajorTicks = axis.m_majorTickStyle.m_colorRD.ToArgb();
 
-                    for (int i = 0; i < ticks.Count; i++)
-                    {
-                        if (ticks[i].m_bVisible)
-                        {
-                            if (ticks[i].m_style == CustomTickStyle.GridAndTick || ticks[i].m_style == CustomTickStyle.Tick)
-                            {
-                                double val = ticks[i].m_dValue;
-                                if (axis.m_dMinimum <= val && val <= axis.m_dMaximum)
-                                {
-                                    _tickValues[foundCount++] = val;
-                                }
-                            }
-                        }
-                    }
-                    if (foundCount != foundCustomTicksCount)
-                    {
-                        Array.Resize(ref _tickValues, foundCount);
-                    }
+                Vector3 vDrawTickMin;
+                PointFloat vDrawHorzAlign;
+                float fPosInMap = 0;
+                Vector3 vDrawTickMax;
+                Vector3 vLabelDisp;
 
-                    axis.m_aTickValuesMajor0 = (_tickValues);
-                    foundCount = 0;
-                }
-                _customTicksCount = axis.m_aTickValuesMajor0.Length;
-                // This converts degrees to radians, so 45 becomes about 0.785.
-                float labelsOffset = (float)((axis.m_dLabelsAngle / 180) * Math.PI);
-                // This runs only when at least one tick exists. The same sequence repeats after
-                // the loop under the same condition.
-                if (0 < _customTicksCount)
+                bool priorityMin = false;
+                bool calculatePriority = false;
+
+                Vector3 v3DLabelDispl = new Vector3();
+
+                double dValue;
+                aTickValueNumber = axis.m_aTickValuesMajor0.Length;
+
+                // Degrees are converted to radians: 45 gives about 0.785.
+                double dAngle = axis.m_dLabelsAngle / 180 * Math.PI;
+
+                #region 2D position of ticks
+
+                // Viewport and matrices are set before projecting points to the screen, and the
+                // same values are set again after the loop.
+                if (0 < aTickValueNumber)
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.CalcCameraProjectionScaling();
+                    m_view3D.UpdateAspectRatio();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
-                for (int i = 0; i < _customTicksCount; i++)
+
+                for (int i = 0; i < aTickValueNumber; i++)
                 {
-                    double val = axis.m_aTickValuesMajor0[i];
 
-                    // Values outside [m_dMinimum, m_dMaximum] get no tick or label, but they still
-                    // advance i.
-                    if (axis.m_dMinimum <= val && val <= axis.m_dMaximum)
+                    dValue = axis.m_aTickValuesMajor0[i];
+                    // Ticks outside the range are skipped. The vertex buffer was sized for all
+                    // ticks, so fewer vertices may be filled.
+                    if (axis.m_dMinimum <= dValue && dValue <= axis.m_dMaximum)
                     {
-                        // Only the coordinate along the axis dimension takes the mapped position.
-                        screenX = (float)axis.AxisValueToCoord(val, totalsize);
+                        fPosInMap = axis.AxisValueToCoord(dValue, dSpanAxis);
 
+                        // Only the coordinate along this axis changes per tick. The other two stay
+                        // at the edge values set above.
                         if (axis.m_dimension == AxisDimension3D.X)
-                            offsetX = screenX;
+                            fCoordAxisLeftX = fPosInMap;
                         else if (axis.m_dimension == AxisDimension3D.Y)
-                            offsetY = screenX;
+                            fCoordAxisTopLeftY = fPosInMap;
                         else if (axis.m_dimension == AxisDimension3D.Z)
-                            offsetZ = screenX;
-                        
+                            fCoordAxisTopLeftZ = fPosInMap;
 
+                        // Tick min/max position
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            IList<Axes.CustomAxisTick> ticks = axis.m_listSortedCustomTicks;
+                            var listCustomTicks = axis.m_listSortedCustomTicks;
+                            int iListCount = listCustomTicks.Count;
 
-                            int count = ticks.Count;
-                            if (ticks == null || count < 1)
+                            if (listCustomTicks == null || iListCount < 1)
                             {
                                 if (axis.m_bCustomTicksSortPending)
-                                {
                                     axis.UpdateSortedCustomAxisTickList();
-                                }
-                                ticks = axis.m_listSortedCustomTicks;
-                                count = ticks.Count;
+
+                                listCustomTicks = axis.m_listSortedCustomTicks;
+                                iListCount = listCustomTicks.Count;
                             }
 
-                            Axes.CustomAxisTick customTick = null;
-                            // The custom tick is looked up by the same index i as the value in
-                            // anexo. When i is past the end of the sorted list, customTick stays
-                            // null and the tick takes the default path.
-                            if (i < count)
-                            {
-                                customTick = ticks[i];
-                            }
-                            bool customTickAdded = false;
-                            if (customTick != null)
-                            {
-                                if (customTick.m_style == CustomTickStyle.GridAndTick || customTick.m_style == CustomTickStyle.Tick || customTick.m_style == CustomTickStyle.Grid)
-                                {
-                                    // A custom tick length is applied relative to the style
-                                    // length. For an X axis with majorTickBelowLine 5 and
-                                    // m_iLength 8, the start point moves by 5 - 8 = -3 in Y. A Y
-                                    // axis moves X at the start, and a Z axis moves X at the end
-                                    // with the opposite sign.
-                                    if (axis.m_dimension == AxisDimension3D.X)
-                                    {
-                                        majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
-                                    }
-                                    else if (axis.m_dimension == AxisDimension3D.Y)
-                                    {
-                                        majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
-                                    }
-                                    else
-                                    {
-                                        majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
-                                    }
-                                    // v is passed by ref to angbj and then reused to index
-                                    // customVertices. This keeps the two vertex stores written in
-                                    // step, one start point and one end point per drawn custom
-                                    // tick.
-                                    customVertices[v] = majorStart;
 
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_color.amvqd());
-                                    customVertices[v] = majorEnd;
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_color.amvqd());
-                                    customTickAdded = true;
-                                }
-                            }
-                            // A tick with no matching custom entry, or with a style that is not
-                            // drawn, still gets positions for its label but adds no vertices.
-                            if (!customTickAdded)
+                            CustomAxisTick tempTick = null;
+                            if (i < iListCount)
+                                tempTick = listCustomTicks[i];
+
+                            // Tick, Grid and Both styles change the tick length by the custom
+                            // length minus the major tick length. Other styles get the default end
+                            // points but write no vertices.
+                            if (tempTick != null && (tempTick.m_style == CustomTickStyle.Both || tempTick.m_style == CustomTickStyle.Tick || tempTick.m_style == CustomTickStyle.Grid))
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
-                                    majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vTitleParallel.X + fCoordAxisLeftX,
+                                        vTitleParallel.Y + fCoordAxisTopLeftY + fTickLabelOffsetLocal - tempTick.m_iLength,
+                                        vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                    vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vUnitsParallel.X + fCoordAxisLeftX,
+                                        vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                        vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                                 }
                                 else if (axis.m_dimension == AxisDimension3D.Y)
                                 {
-                                    majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+
+                                    vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vTitleParallel.X + fCoordAxisLeftX + fTickLabelOffsetLocal - tempTick.m_iLength,
+                                        vTitleParallel.Y + fCoordAxisTopLeftY,
+                                        vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                    vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vUnitsParallel.X + fCoordAxisLeftX,
+                                        vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                        vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                                 }
                                 else
                                 {
-                                    majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                       vTitleParallel.X + fCoordAxisLeftX,
+                                       vTitleParallel.Y + fCoordAxisTopLeftY,
+                                       vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                    vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vUnitsParallel.X + fCoordAxisLeftX - fTickLabelOffsetLocal + tempTick.m_iLength,
+                                        vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                        vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+                                }
+                                adLinePoints[iPoint3DCount] = vDrawTickMin;
+                                m_rd.Update3DDrawDataPoint(ref axis.m_drawObject4,
+                                    ref iPoint3DCount, ref vDrawTickMin, 
+                                        tempTick.m_colorTextGL.ToArgb());
+                                adLinePoints[iPoint3DCount] = vDrawTickMax;
+                                m_rd.Update3DDrawDataPoint(ref axis.m_drawObject4,
+                                    ref iPoint3DCount, ref vDrawTickMax, 
+                                        tempTick.m_colorTextGL.ToArgb());
+                            }
+                            else
+                            {
+                                if (axis.m_dimension == AxisDimension3D.X)
+                                {
+                                    vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vTitleParallel.X + fCoordAxisLeftX,
+                                        vTitleParallel.Y + fCoordAxisTopLeftY,
+                                        vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                    vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vUnitsParallel.X + fCoordAxisLeftX,
+                                        vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                        vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+                                }
+
+                                else if (axis.m_dimension == AxisDimension3D.Y)
+                                {
+
+                                    vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vTitleParallel.X + fCoordAxisLeftX,
+                                        vTitleParallel.Y + fCoordAxisTopLeftY,
+                                        vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                    vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vUnitsParallel.X + fCoordAxisLeftX,
+                                        vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                        vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+                                }
+                                else
+                                {
+                                    vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                       vTitleParallel.X + fCoordAxisLeftX,
+                                       vTitleParallel.Y + fCoordAxisTopLeftY,
+                                       vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                    vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                        vUnitsParallel.X + fCoordAxisLeftX,
+                                        vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                        vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                                 }
                             }
                         }
                         else
                         {
-                            majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
-
-                            m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, majorTickColor2);
-                            m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, majorTickColor2);
-                        }
-
-                        if (axis.m_bLabelsVisible)
-                        {
-                            if (set == false)
+                            if (axis.m_dimension == AxisDimension3D.X)
                             {
-                                // The label side is decided once, from the first tick that gets a
-                                // label, and reused for all later ticks. Labels go past whichever
-                                // tick end is farther from activePoint. For example, with a gap of
-                                // 4, a tick from (0,-10,0) to (0,0,0) and activePoint at (0,0,0),
-                                // renderDir is (0,-4,0) and the label sits at (0,-14,0).
-                                isLabelUp = (Vector3.DistanceSquared(activePoint, majorStart) > Vector3.DistanceSquared(activePoint, majorEnd));
-                                set = true;
-                                Vector3 glt;
-                                if (isLabelUp)
-                                    glt = (majorStart - majorEnd);
-                                else
-                                    glt = (majorEnd - majorStart);
-                                glt.Normalize();
-                                renderDir = (float)axis.m_dLabelTickGap * glt;
+                                vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                    vTitleParallel.X + fCoordAxisLeftX,
+                                    vTitleParallel.Y + fCoordAxisTopLeftY,
+                                    vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                    vUnitsParallel.X + fCoordAxisLeftX,
+                                    vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                    vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                             }
-
-                            PointFloat computedAlign =
-                                ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.Convert3DWorldCoordToScreenCoord(majorStart, false));
-
-                            // The label is placed beyond the far end of the tick, but its
-                            // alignment reference is the screen position of the opposite, near
-                            // end.
-                            if (isLabelUp == true)
+                            else if (axis.m_dimension == AxisDimension3D.Y)
                             {
-                                labelPos = majorStart + renderDir;
-                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.Convert3DWorldCoordToScreenCoord(majorEnd, false));
+
+                                vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                    vTitleParallel.X + fCoordAxisLeftX,
+                                    vTitleParallel.Y + fCoordAxisTopLeftY,
+                                    vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                    vUnitsParallel.X + fCoordAxisLeftX,
+                                    vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                    vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                             }
                             else
                             {
-                                labelPos = majorEnd + renderDir;
-                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.Convert3DWorldCoordToScreenCoord(majorStart, false));
+                                vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                   vTitleParallel.X + fCoordAxisLeftX,
+                                   vTitleParallel.Y + fCoordAxisTopLeftY,
+                                   vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                                vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                    vUnitsParallel.X + fCoordAxisLeftX,
+                                    vUnitsParallel.Y + fCoordAxisTopLeftY,
+                                    vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
+                            }
+                            m_rd.Update3DDrawDataPoint(ref axis.m_drawObject4,
+                                ref iPoint3DCount, ref vDrawTickMin, argbMajorTicks);
+                            m_rd.Update3DDrawDataPoint(ref axis.m_drawObject4,
+                                ref iPoint3DCount, ref vDrawTickMax, argbMajorTicks);
+                        }
+
+                        // labels
+                        if (axis.m_bLabelsVisible)
+                        {
+                            // Which tick end carries the label is decided once, from the first
+                            // drawn tick. The label goes at the end farther from the axis start,
+                            // pushed out by the label gap along the tick direction: a gap of 5
+                            // places it 5 units beyond that end.
+                            if (!calculatePriority)
+                            {
+                                priorityMin = Vector3.DistanceSquared(vAxisLeft, vDrawTickMin) > Vector3.DistanceSquared(vAxisLeft, vDrawTickMax);
+                                calculatePriority = true;
+
+                                Vector3 vBound;
+                                if (priorityMin)
+                                    vBound = vDrawTickMin - vDrawTickMax;
+                                else
+                                    vBound = vDrawTickMax - vDrawTickMin;
+                                vBound.Normalize();
+
+                                v3DLabelDispl = (float)axis.m_dLabelTickGap * vBound;
                             }
 
-                            _screenPos = m_activeView3D.Convert3DWorldCoordToScreenCoord(labelPos, false);
+                            if (priorityMin)
+                            {
+                                vLabelDisp = vDrawTickMin + v3DLabelDispl;
+                                // The screen point of the opposite tick end gives the direction
+                                // used to align the label.
+                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMax, false).ToPointFloat().ToChartType();
+                            }
+                            else
+                            {
+                                vLabelDisp = vDrawTickMax + v3DLabelDispl;
+                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMin, false).ToPointFloat().ToChartType();
+                            }
 
-                            string text = axis.DoFormatLabelValue(val);
-
-                            // An empty or null text from anezn falls back to the format strings
-                            // chosen above.
-                            if (text == null || text.Length == 0)
-                                text = axis.FormatAxisValue(val, timeFormat, numberFormat, true);
-
-                            PointFloat coords = new PointFloat(_screenPos.X, _screenPos.Y);
-
-                            RectangleRD labelSize = amxcp(text, font);
+                            Vector2 drawDispl = m_activeView3D.Convert3DWorldCoordToScreenCoord(vLabelDisp, false);
 
 
-                            PointFloat labelPosition = amxtl(coords, computedAlign, labelSize, labelsOffset);
+                            // A user formatter is tried first. A null or empty result falls back
+                            // to the time or number format chosen above.
+                            string strLabently = axis.DoFormatLabelValue(dValue);
+                            if (strLabently == null || strLabently.Length == 0)
+                                strLabently = axis.FormatAxisValue(
+                                    dValue,
+                                    strDefaultTimeFormat,
+                                    strDefaultLableFormat, true);
 
-                            axis.anevf.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, labelPosition, font, axis.m_labelsFontColor, 
-                                global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref labelBounds));
+                            PointFloat labelPoint = new PointFloat(drawDispl.X, drawDispl.Y);
+
+                            RectangleRD rectLabel = m_measureString(strLabently, m_sLabelsFont);
+                            PointFloat drawOffset = CalculateLabelEllipseAlignedCenter(labelPoint, vDrawHorzAlign, rectLabel, (float)dAngle);
+
+                            axis.m_drawItems.Add(new BatchTextDrawItem(axis,
+                                null,
+                                strLabently, drawOffset.ToRenderingType(),
+                                m_sLabelsFont, axis.m_labelsFontColor,
+                                Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
+                                axis.m_dLabelsAngle, ref rectZero));
                         }
                     }
                 }
-                if (0 < _customTicksCount)
+
+
+                if (0 < aTickValueNumber)
                 {
+                    // Updating view port back to original
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.CalcCameraProjectionScaling();
+                    m_view3D.UpdateAspectRatio();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
-                if (axis.m_bCustomTicksEnabled == true)
-                {
-                    // For this renderer feature only, anevd is replaced by a cell built from
-                    // customVertices, so each custom tick keeps its own color. The old anevd is
-                    // released with amwho before being replaced.
-                    if (m_rd.GetDirectX() == FeatureNumberViewPie3D)
-                    {
-                        var colors = new ColorRD[customVertices.Length];
-                        // Each tick color is written to both of its endpoints. Tick 0 fills slots
-                        // 0 and 1, and tick 2 fills slots 4 and 5. colors has one slot per entry
-                        // of customVertices, which is sized from the unfiltered tick count.
-                        for (var i = 0; i < _tickColors.Length; i++)
-                        {
-                            colors[i * 2] = (ColorRD)_tickColors[i];
-                            colors[i * 2 + 1] = (ColorRD)_tickColors[i];
-                        }
-                        global::ElvaRo.RenderingEngine.DrawData cell = m_rd.MakeLineDrawData3D(
-                            customVertices, true, 1f,
-                            tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid,
-                            1, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, colors, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-                        ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(axis.anevd);
-                        axis.anevd = cell;
-                    }
-                }
 
+                // On this renderer, custom ticks are rebuilt as line draw data with each tick's
+                // color given to both of its points. The previous tick draw data is disposed and
+                // replaced.
+                if (axis.m_bCustomTicksEnabled && m_rd.GetDirectX() == FeatureNumberViewPie3D)
+                {
+                    ColorRD[] tempCustomColors = new ColorRD[adLinePoints.Length];
+                    for (int x = 0; x < colorList.Length; x++)
+                    {
+                        tempCustomColors[x * 2] = (ColorRD) colorList[x];
+                        tempCustomColors[x * 2 + 1] = (ColorRD) colorList[x];
+                    }
+
+                    DrawData ddCustomTicks = m_rd.MakeLineDrawData3D(adLinePoints, true, 1f, LineOptimization.Hairline.ToRenderingType(), LinePattern.Solid.ToRenderingType(), 1, LineAntialias.Normal.ToRenderingType(), tempCustomColors, LineJointMitering.Mitered);
+                    InternalExtensions.NullSafeDispose(axis.m_drawObject4);
+                    axis.m_drawObject4 = ddCustomTicks;
+                }
                 #endregion
 
-                #region Minor Ticks
-
-                // Minor ticks are built only for a visible minor style without custom ticks, and
-                // the draw step uses the same condition. Out-of-range values leave their vertex
-                // slots unused.
-                if ((axis.m_minorTickStyle != null) && (axis.m_minorTickStyle.m_bVisible) && !axis.m_bCustomTicksEnabled)
+                #region minor ticks
+                if (axis.m_minorTickStyle != null && axis.m_minorTickStyle.m_bVisible
+                    && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.anevh = amxsj(axis.m_aTickValuesMajor0, axis);
-                    int minTickAmnt = axis.anevh.Length;
+                    // Minor tick values come from the major ticks just computed, so this must run
+                    // after the major tick step.
+                    axis.m_cachedValues = MakeMinorTicksFromMajorTicks(axis.m_aTickValuesMajor0, axis);
 
-                    m_rd.Initialize3DVertices(minTickAmnt * 2, tasir.amtaz, ref axis.aneve);
 
-                    double tickValue;
-                    int vertCount = 0;
+                    int aTickValueCount2 = axis.m_cachedValues.Length;
+                    m_rd.Initialize3DVertices(aTickValueCount2 * 2, DrawDataType3D.LineListPrimitives,
+                        ref axis.m_drawObject5);
+                    double dValue2;
+                    int iPoint3DCount2 = 0;
+                    int argbMinorTicks = axis.m_minorTickStyle.m_colorRD.ToArgb();
 
-                    int minorTickColor2 = axis.m_minorTickStyle.m_color.amvqd();
-
-                    for (int i = 0; i < minTickAmnt; i++)
+                    for (int i = 0; i < aTickValueCount2; i++)
                     {
-                        tickValue = axis.anevh[i];
-
-                        if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
+                        dValue2 = axis.m_cachedValues[i];
+                        if (axis.m_dMinimum <= dValue2 && dValue2 <= axis.m_dMaximum)
                         {
-                            screenX = (float)axis.AxisValueToCoord(tickValue, totalsize);
+                            fPosInMap = axis.AxisValueToCoord(dValue2, dSpanAxis);
 
                             if (axis.m_dimension == AxisDimension3D.X)
-                                offsetX = screenX;
+                                fCoordAxisLeftX = fPosInMap;
                             else if (axis.m_dimension == AxisDimension3D.Y)
-                                offsetY = screenX;
+                                fCoordAxisTopLeftY = fPosInMap;
                             else if (axis.m_dimension == AxisDimension3D.Z)
-                                offsetZ = screenX;
+                                fCoordAxisTopLeftZ = fPosInMap;
 
-                            majorStart = m_activeView3D.MoveTowardsCamera(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = m_activeView3D.MoveTowardsCamera(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
+                            // Tick min/max position
+                            vDrawTickMin = m_activeView3D.MoveTowardsCamera(new Vector3(
+                               vMinorTickStart.X + fCoordAxisLeftX,
+                               vMinorTickStart.Y + fCoordAxisTopLeftY,
+                                vMinorTickStart.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                            m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorStart, minorTickColor2);
-                            m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorEnd, minorTickColor2);
+                            vDrawTickMax = m_activeView3D.MoveTowardsCamera(new Vector3(
+                                vMinorTickEnd.X + fCoordAxisLeftX,
+                                vMinorTickEnd.Y + fCoordAxisTopLeftY,
+                                vMinorTickEnd.Z + fCoordAxisTopLeftZ), 0.5f);
+
+                            m_rd.Update3DDrawDataPoint(ref axis.m_drawObject5,
+                                ref iPoint3DCount2, ref vDrawTickMin, argbMinorTicks);
+                            m_rd.Update3DDrawDataPoint(ref axis.m_drawObject5,
+                                ref iPoint3DCount2, ref vDrawTickMax, argbMinorTicks);
                         }
                     }
                 }
                 #endregion
+
+
 
                 if (axis.m_title != null && axis.m_title.m_bVisible)
                 {
-                    Vector3 titleStart = activePoint + titleShift;
-                    Vector3 titleEnd = perpendicularPointAfter + titleShift;
+                    Vector3 v3DTitleLeft = vAxisLeft + vTitleLeft;
+                    Vector3 v3DTitleRight = vAxisRight + vTitleLeft;
 
-                    Vector2 p1 = m_activeView3D.Convert3DWorldCoordToScreenCoord(titleStart, false);
-                    Vector2 p2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(titleEnd, false);
+                    Vector2 pHorzTempMin = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DTitleLeft, false);
+                    Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DTitleRight, false);
 
-                    double angle = MathRoutines.amwse(new PointFloat(p1.X, p1.Y), new PointFloat(p2.X, p2.Y));
-                    // This converts the screen angle from radians to degrees with the sign
-                    // flipped, then adds the user angle. For example, -2.0 rad with an angle of 0
-                    // gives 114.6 degrees.
-                    double adjust = -180 * angle / Math.PI + axis.m_title.m_dAngle;
+                    double fAngle = (-180.0 * MathRoutines.CalcAngleOfLineVectorFloat(
+                        (new PointFloat(pHorzTempMin.X, pHorzTempMin.Y)).ToRenderingType(),
+                        (new PointFloat(pHorzTempMax.X, pHorzTempMax.Y)).ToRenderingType())) / Math.PI
+                        + axis.m_title.m_dAngle;
 
-
-                    // Unless upside-down text is allowed, the angle is brought into 0..360 by a
-                    // single +360, and anything strictly between 90 and 270 is turned by 180. So
-                    // 114.6 becomes -65.4.
-                    if (axis.m_title.m_bAllowUpsideDown == false)
+                    // Unless upside-down text is allowed, the angle is brought into [0, 360) and
+                    // turned by 180 when it lies strictly between 90 and 270. For example, 200
+                    // becomes 20, and -30 becomes 330 and stays there. Units text always gets this
+                    // correction.
+                    if (!axis.m_title.m_bAllowUpsideDown)
                     {
-                        if (adjust < 0)
-                            adjust += 360;
-
-                        if (adjust > 90 && adjust < 270)
-                            adjust -= 180;
+                        if (fAngle < 0)
+                            fAngle += 360;
+                        if (fAngle > 90 && fAngle < 270)
+                            fAngle -= 180;
                     }
 
-                    Vector3 titlePos;
-                    titlePos = new Vector3();
-                    if (axis.m_title.m_alignment == AxisTitleAlignment3D.InsideBeginning || axis.m_title.m_alignment == AxisTitleAlignment3D.OutsideBeginning)
-                        titlePos = titleStart;
-                    else if (axis.m_title.m_alignment == AxisTitleAlignment3D.InsideEnd || axis.m_title.m_alignment == AxisTitleAlignment3D.OutsideEnd)
-                        titlePos = titleEnd;
+                    Vector3 vAdjust = new Vector3();
+                    if (axis.m_title.m_alignment == AxisTitleAlignment3D.InsideBeginning || 
+                        axis.m_title.m_alignment == AxisTitleAlignment3D.OutsideBeginning)
+                        vAdjust = v3DTitleLeft;
+                    else if (axis.m_title.m_alignment == AxisTitleAlignment3D.InsideEnd ||
+                        axis.m_title.m_alignment == AxisTitleAlignment3D.OutsideEnd)
+                        vAdjust = v3DTitleRight;
                     else
-                        titlePos = (titleStart + titleEnd) / 2;
+                        vAdjust = (v3DTitleLeft + v3DTitleRight) / 2;
 
-                    // The text size is measured only while amvlr is Empty, and the result is
-                    // cached on the title. Anything that changes the text or font must reset amvlr
-                    // to Empty, or the old size is reused.
+
+                    // The text is measured only while the cached rectangle is Empty. That
+                    // measurement is reused on later rebuilds.
                     if (axis.m_title.m_rectTextMeasured == RectangleRD.Empty)
-                    {
-                        // recalc
-                        axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
-                    }
+                        axis.m_title.m_rectTextMeasured = m_measureString(axis.m_title.m_strTitleText, axis.m_title.m_font);
 
-                    Vector2 titleScreen = m_activeView3D.Convert3DWorldCoordToScreenCoord(titlePos, false);
-                    PointFloat anchor = new PointFloat(titleScreen.X, titleScreen.Y);
+                    Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
+                    PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
 
-                    axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.m_font,
-                        axis.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_title.m_rectTextMeasured);
+                    axis.m_drawItem1 = new BatchTextDrawItem(axis.m_title, axis.m_title, 
+                        axis.m_title.m_strTitleText, drawOffset.ToRenderingType(), 
+                        axis.m_title.m_font, axis.m_title.m_color, 
+                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), fAngle, 
+                        ref axis.m_title.m_rectTextMeasured);
 
-                    axis.m_title.anbyg = adjust; //in degree;
-                    // The stored rectangle is centred on the anchor, with int casts truncating.
-                    // For example, an anchor of (300,150) and a size of 80×20 give
-                    // (260,140,80,20).
-                    axis.m_title.m_rectDraw.X = (int)(anchor.X - (axis.m_title.m_rectTextMeasured.Width / 2));
-                    axis.m_title.m_rectDraw.Y = (int)(anchor.Y - (axis.m_title.m_rectTextMeasured.Height / 2));
+
+                    axis.m_title.m_dTitleDrawAngle = fAngle;
+                    // The draw rectangle is centered on the label point: x 300 with width 80 gives
+                    // X 260.
+                    axis.m_title.m_rectDraw.X = (int)(drawOffset.X - axis.m_title.m_rectTextMeasured.Width / 2);
+                    axis.m_title.m_rectDraw.Y = (int)(drawOffset.Y - axis.m_title.m_rectTextMeasured.Height / 2);
                     axis.m_title.m_rectDraw.Width = (int)(axis.m_title.m_rectTextMeasured.Width);
                     axis.m_title.m_rectDraw.Height = (int)(axis.m_title.m_rectTextMeasured.Height);
 
-                    axis.anevk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    // A new shadow list is made on every rebuild from the freshly built title
-                    // text.
-                    axis.anevk.AddRange(axis.m_title.m_shadow.CreateShadowTexts(axis.anevi));
-                }
 
+                    axis.m_drawItemsA = new List<BatchTextDrawItem>();
+                    axis.m_drawItemsA.AddRange(axis.m_title.m_shadow.CreateShadowTexts(axis.m_drawItem1));
+                }
                 if (axis.m_units != null && axis.m_units.m_bVisible)
                 {
-                    Vector3 unitsStart = activePoint + unitsShift;
-                    Vector3 unitsEnd = perpendicularPointAfter + unitsShift;
+                    Vector3 v3DUnitsLeft = vAxisLeft + vUnitsLeft;
+                    Vector3 v3DUnitsRight = vAxisRight + vUnitsLeft;
 
-                    Vector2 z2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(unitsStart, false);
-                    Vector2 a2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(unitsEnd, false);
-                    double angle = MathRoutines.amwse(new PointFloat(z2.X, z2.Y), new PointFloat(a2.X, a2.Y));
+                    Vector2 pHorzTempMin = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DUnitsLeft, false);
+                    Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DUnitsRight, false);
 
-                    // Unlike the title, units are always kept upright, and no upside-down setting
-                    // is read here.
-                    double adjust = -180 * angle / Math.PI + axis.m_units.m_dAngle;
+                    double fAngle = (-180.0 * MathRoutines.CalcAngleOfLineVectorFloat(
+                        (new PointFloat(pHorzTempMin.X, pHorzTempMin.Y)).ToRenderingType(),
+                        (new PointFloat(pHorzTempMax.X, pHorzTempMax.Y)).ToRenderingType())) / Math.PI
+                        + axis.m_units.m_dAngle;
 
-                    if (adjust < 0)
-                        adjust += 360;
+                    if (fAngle < 0)
+                        fAngle += 360;
 
+                    if (fAngle > 90 && fAngle < 270)
+                        fAngle -= 180;
 
-                    if (adjust > 90 && adjust < 270)
-                        adjust -= 180;
-
-                    Vector3 unitPos;
-                    unitPos = new Vector3();
-                    if (axis.m_units.m_alignment == AxisTitleAlignment3D.InsideBeginning || axis.m_units.m_alignment == AxisTitleAlignment3D.OutsideBeginning)
-                        unitPos = unitsStart;
-                    else if (axis.m_units.m_alignment == AxisTitleAlignment3D.InsideEnd || axis.m_units.m_alignment == AxisTitleAlignment3D.OutsideEnd)
-                        unitPos = unitsEnd;
+                    Vector3 vAdjust = new Vector3();
+                    if (axis.m_units.m_alignment == AxisTitleAlignment3D.InsideBeginning ||
+                        axis.m_units.m_alignment == AxisTitleAlignment3D.OutsideBeginning)
+                        vAdjust = v3DUnitsLeft;
+                    else if (axis.m_units.m_alignment == AxisTitleAlignment3D.InsideEnd ||
+                        axis.m_units.m_alignment == AxisTitleAlignment3D.OutsideEnd)
+                        vAdjust = v3DUnitsRight;
                     else
-                        unitPos = (unitsStart + unitsEnd) / 2;
+                        vAdjust = (v3DUnitsLeft + v3DUnitsRight) / 2;
 
-                    // The units size is cached the same way, so amvlr must be reset to Empty
-                    // whenever the units text or font changes.
+
                     if (axis.m_units.m_rectTextMeasured == RectangleRD.Empty)
-                    {
-                        axis.m_units.m_rectTextMeasured = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
-                        // recalc
-                    }
+                        axis.m_units.m_rectTextMeasured = m_measureString(axis.m_units.m_strTitleText, axis.m_units.m_font);
 
-                    Vector2 unitScreen = m_activeView3D.Convert3DWorldCoordToScreenCoord(unitPos, false);
-                    PointFloat anchor = new PointFloat(unitScreen.X, unitScreen.Y);
+                    Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
+                    PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
+                    axis.m_drawItem2 = new BatchTextDrawItem(axis.m_units, axis.m_units,
+                        axis.m_units.m_strTitleText, drawOffset.ToRenderingType(), 
+                        axis.m_units.m_font, axis.m_units.m_color, 
+                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), fAngle, ref axis.m_units.m_rectTextMeasured);
 
-                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.m_font, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.m_rectTextMeasured);
 
-                    axis.anevl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    axis.anevl.AddRange(axis.m_units.m_shadow.CreateShadowTexts(axis.anevj));
+                  
+
+
+                    axis.m_drawItemsB = new List<BatchTextDrawItem>();
+                    axis.m_drawItemsB.AddRange(axis.m_units.m_shadow.CreateShadowTexts(axis.m_drawItem2));
                 }
 
-                // Clearing anbiq and amzbs means the next call reuses these cells unless something
-                // sets a flag again.
-                axis.m_bIsDrawDataDirty = false;
-
-                // The old cells are released with amuzh before the axis takes ownership of the new
-                // ones.
-                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.anevc);
-                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.aneva);
-                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.anevb);
-
-                axis.anevc = minorTickCell;
-                axis.aneva = majorTickCell;
-                axis.anevb = gridMinorCell;
-
+                // The new draw data replaces the old, and the old is disposed first so it is not
+                // leaked.
+                axis.m_bNeedsRedraw = false;
+                //dispose old draw data
+                DrawData.Dispose(axis.m_drawObject1);
+                DrawData.Dispose(axis.m_drawObject2);
+                DrawData.Dispose(axis.m_drawObject3);
+                axis.m_drawObject1 = ddAxis;
+                axis.m_drawObject2 = ddDragNibBegin;
+                axis.m_drawObject3 = ddDragNibEnd;
                 if (axis.m_title != null)
+                {
                     axis.m_title.m_bRefreshDraw = false;
+                }
             }
 
-            // The title color is reapplied on every call, even without a rebuild. It takes the
-            // amxwu color while highlighting is on and the view's anaby.amuyx is this title.
-            if (axis != null && axis.m_title != null && axis.anevi != null)
+            if (axis != null && axis.m_title != null)
             {
-                if (axis.m_title.m_mouseHighlight != Highlight.None && this.m_view3D.m_mousedObject.Item == axis.m_title)
-                    axis.anevi.m_color = amxwu(axis.m_title);
-                else
-                    axis.anevi.m_color = axis.m_title.m_color;
+                if (axis.m_drawItem1 != null)
+                {
+                    // The title color is reset on every call, even without a rebuild, so the mouse
+                    // highlight follows the current hover state.
+                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.m_mousedObject.Item == axis.m_title)
+                        axis.m_drawItem1.m_color = MouseTitleHighlightColor(axis.m_title);
+                    else
+                        axis.m_drawItem1.m_color = axis.m_title.m_color;
+                }
+
+
             }
 
+            // The axis lines are drawn with standard source-alpha blending.
             m_rd.EnableAntiAlias(true);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, tasia.amvfe);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperation, tasia.amvfe);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tashy.amusr);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, tashy.amusr);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, tashy.amusq);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, tashy.amusq);
+            m_rd.SetRenderState<BlendOperation>(RenderState.BlendOperationAlpha, BlendOperation.Add);
+            m_rd.SetRenderState<BlendOperation>(RenderState.BlendOperation, BlendOperation.Add);
+            m_rd.SetRenderState<BlendOption>(RenderState.DestinationBlendAlpha, BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<BlendOption>(RenderState.DestinationBlend, BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<BlendOption>(RenderState.SourceBlendAlpha, BlendOption.SourceAlpha);
+            m_rd.SetRenderState<BlendOption>(RenderState.SourceBlend, BlendOption.SourceAlpha);
 
-            // amxtm(false) and amxtm(true) bracket all the drawing below.
-            amxtm(false);
 
-            // The cell holding the axis line is always drawn.
-            m_rd.DrawWith3DDrawData(axis.anevc);
+            SetExportRenderStates(false);
+            m_rd.DrawWith3DDrawData(axis.m_drawObject1);
+            if (axis.m_bAllowMouseScaling)
+            {
+                m_rd.DrawWith3DDrawData(axis.m_drawObject2);
+                m_rd.DrawWith3DDrawData(axis.m_drawObject3);
+            }
+            if (axis.m_minorTickStyle != null && axis.m_minorTickStyle.m_bVisible && !axis.m_bCustomTicksEnabled)
+                m_rd.DrawWith3DDrawData(axis.m_drawObject5);
+            if (axis.m_majorTickStyle != null && axis.m_majorTickStyle.m_bVisible)
+                m_rd.DrawWith3DDrawData(axis.m_drawObject4);
 
-            if (axis.m_bAllowMouseScaling == true)
+
+
+            // Blending switches to One/Zero for the backgrounds drawn next.
+            m_rd.SetRenderState<BlendOption>(RenderState.DestinationBlendAlpha, BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<BlendOption>(RenderState.DestinationBlend, BlendOption.Zero);
+            m_rd.SetRenderState<BlendOption>(RenderState.SourceBlendAlpha, BlendOption.One);
+            m_rd.SetRenderState<BlendOption>(RenderState.SourceBlend, BlendOption.One);
+
+            //Getting back to title and units
+            bool newDrawingAttachedThatShouldBeDonInOtherPipeline = false;
+
+            if (axis.m_drawItem1 != null && axis.m_title != null)
             {
-                m_rd.DrawWith3DDrawData(axis.aneva);
-                m_rd.DrawWith3DDrawData(axis.anevb);
-            }
-            if ((axis.m_minorTickStyle != null) && (axis.m_minorTickStyle.m_bVisible) && !axis.m_bCustomTicksEnabled)
-            {
-                m_rd.DrawWith3DDrawData(axis.aneve);
-            }
-            if ((axis.m_majorTickStyle != null) && (axis.m_majorTickStyle.m_bVisible))
-            {
-                m_rd.DrawWith3DDrawData(axis.anevd);
-            }
-            
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tashy.amusr);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, tashy.amusm);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, tashy.amusn);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, tashy.amusn);
-            bool axisTextStarted = false;
-            // angep is called at most once, before the first text box. axisTextStarted stops the
-            // units block from calling it again.
-            if (axis.anevi != null && axis.m_title != null)
-            {
+                // 2D drawing is set up once, even when both the title and the units are drawn.
                 m_rd.InitializeXYDraw();
-                axisTextStarted = true;
-                // The box is centred on the text anchor using the cached measured size. For
-                // example, an anchor of (300,150) and a size of 80×20 give a top-left of
-                // (260,140).
-                RectangleRD rect = new RectangleRD(axis.anevi.m_pnLocation.X - (axis.m_title.m_rectTextMeasured.Width / 2),
-                    axis.anevi.m_pnLocation.Y - (axis.m_title.m_rectTextMeasured.Height / 2), axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
-                m_PaintRectangle(rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.anevi.amvlz,
-                    axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                newDrawingAttachedThatShouldBeDonInOtherPipeline = true;
+                RectangleRD rInflatedRect = new RectangleRD(
+                    axis.m_drawItem1.m_pnLocation.X - axis.m_title.m_rectTextMeasured.Width / 2,
+                    axis.m_drawItem1.m_pnLocation.Y - axis.m_title.m_rectTextMeasured.Height / 2,
+                    axis.m_title.m_rectTextMeasured.Width,
+                    axis.m_title.m_rectTextMeasured.Height);
+
+                DrawRectFillRotatedBordered(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawItem1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
 
-            if (axis.anevj != null && axis.m_units != null)
+            if (axis.m_drawItem2 != null && axis.m_units != null)
             {
-                if (!axisTextStarted)
+                if (!newDrawingAttachedThatShouldBeDonInOtherPipeline)
                 {
                     m_rd.InitializeXYDraw();
                 }
-                axisTextStarted = true;
-                RectangleRD rect = new RectangleRD(axis.anevj.m_pnLocation.X - (axis.m_units.m_rectTextMeasured.Width / 2),
-                    axis.anevj.m_pnLocation.Y - (axis.m_units.m_rectTextMeasured.Height / 2), axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
-                m_PaintRectangle(rect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.anevj.amvlz,
-                    axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                newDrawingAttachedThatShouldBeDonInOtherPipeline = true;
+                RectangleRD rInflatedRect = new RectangleRD(
+                    axis.m_drawItem2.m_pnLocation.X - axis.m_units.m_rectTextMeasured.Width / 2,
+                    axis.m_drawItem2.m_pnLocation.Y - axis.m_units.m_rectTextMeasured.Height / 2,
+                    axis.m_units.m_rectTextMeasured.Width,
+                    axis.m_units.m_rectTextMeasured.Height);
+
+                DrawRectFillRotatedBordered(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawItem2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
-            // These states are set only when a title or units box was drawn.
-            if (axisTextStarted)
+
+            // After any 2D background, the 3D view and projection matrices and the z-buffer are
+            // restored for the drawing that follows.
+            if (newDrawingAttachedThatShouldBeDonInOtherPipeline)
             {
                 m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.anbdo);
-                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, tasic.amvfq);
-                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
+                m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetRenderState<ZBufferType>(RenderState.ZEnable, ZBufferType.UseZBuffer);
+                m_rd.SetRenderState(RenderState.ZWriteEnable, true);
             }
-            amxtm(true);
-
-            // The outputs are the axis's own cached objects. They are replaced, or in the case of
-            // the labels list cleared in place, on the next rebuild.
-            labels = axis.anevf;
-            titleText = axis.anevi;
-            unitsText = axis.anevj;
-            titleShadows = axis.anevk;
-            unitsShadows = axis.anevl;
+            SetExportRenderStates(true);
+            // These are the axis's own cached objects. The next rebuild clears or replaces them.
+            labels = axis.m_drawItems;
+            titleText = axis.m_drawItem1;
+            unitsText = axis.m_drawItem2;
+            titleShadows = axis.m_drawItemsA;
+            unitsShadows = axis.m_drawItemsB;
 
         }
 

@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 m_viewPolar.anaus.Clear();
 
-                amxmw();
+                DrawBackgroundFill();
 
                 PieLegendLayoutData pieLegendLayoutData = m_viewPolar.anazk(amxbu, amxcp);
 
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // changes made by the steps in between do not outlast this frame.
                 RectangleRD rectViewPolarInner = m_viewPolar.anavk();
 
-                amxue(m_viewPolar);
+                RenderRoundGraphArea(m_viewPolar);
                 // Called with true before the series and with false after them, so this pass draws
                 // the grids that end up behind the series.
                 DrawPolarAxesGrid(true);
@@ -223,25 +223,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // false.
                 m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 
-                amxty(true);
+                RenderChartPolar(true);
 
 
                 DrawPolarSeries();
 
 
-                amxud(m_viewPolar);
-                amxty(false);
+                RenderZoom(m_viewPolar);
+                RenderChartPolar(false);
                 // Second grid pass, after the series, for grids ordered in front of them. The axis
                 // titles, units and nibs follow, so they are drawn over both.
                 DrawPolarAxesGrid(false);
                 DrawPolarAxes();
-                amxtz();
+                RenderPolarEventMarkers();
 
 
                 m_viewPolar.anavk(rectViewPolarInner);
                 m_viewPolar.DrawMarginEdge();
 
-                amxub();
+                RenderPolarAnnotations();
                 amxuc(pieLegendLayoutData);
 
 
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointFloat pointFloat = new PointFloat((float) amxaz.X,
                                 (float) amxaz.Y);
                             m_viewPolar.m_dataCursor.SetSubNodeOwners(m_viewPolar);
-                            amxrd(m_viewPolar.m_dataCursor, pointFloat, false);
+                            UpdateDataCursor(m_viewPolar.m_dataCursor, pointFloat, false);
                         }
                     }
                 }
@@ -605,18 +605,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffg &&
                                   axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 Direction.None,
                                 axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
-                                axisPolar.m_scaleNib.m_color,
-                                axisPolar.m_scaleNib.m_color
+                                axisPolar.m_scaleNib.m_colorRD,
+                                axisPolar.m_scaleNib.m_colorRD
                             );
 
                             pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
@@ -626,11 +626,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffh &&
                                   axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             // The second nib's size comes from anfdu and is set after its colour
@@ -640,8 +640,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 Direction.None,
                                 axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
-                                axisPolar.m_scaleNib.m_color,
-                                axisPolar.m_scaleNib.m_color
+                                axisPolar.m_scaleNib.m_colorRD,
+                                axisPolar.m_scaleNib.m_colorRD
                             );
                         }
                     }

@@ -20,351 +20,385 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// filled polygons. When no rebuild is required it shifts the cached shapes instead.
 		/// Visible regions are appended to visibleRegions.
 		/// </summary>
+		// Body: 016's RefreshRegionDrawData (LightningChart.RefreshRegion.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.17.Uncalled.cs.
 		private void CreateRegionShapes(int layerIndex, Map map, AxisY axisY, float projectionX, float projectionY, double minX, double maxX, double minY, double maxY, List<Region> visibleRegions, ref bool reevaluateTooltips, Region region)
 		{
-			List<ShapeRD> borderShapes = new List<ShapeRD>(200);
-			float screenMinX = float.MaxValue;
-			float screenMinY = float.MaxValue;
-			float screenMaxX = float.MinValue;
-			float screenMaxY = float.MinValue;
-			MapLayer mapLayer = map.m_aLayers[layerIndex];
-			AxisX axisX = map.m_xAxis;
-			ViewAspectRatio viewAspectRatio = ViewAspectRatio.Off;
-			if (map.MapView != null && map.View.m_zoomPanOptions != null)
-			{
-				viewAspectRatio = map.View.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
-			}
-			// Cached border and fill shapes are in screen coordinates. Any of these conditions
-			// means they no longer line up with the view, so the region is reprojected instead of
-			// shifted.
-			bool needsToCalculatePointsFromScratch = m_viewXY.State == View2D.InteractionState.Scrolling || m_viewXY.State == View2D.InteractionState.AnimatingWithSnap || m_viewXY.m_bResizing || this.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender || region.DrawingRegionShapesPolygonHasToBeRecalculated || region.m_mapItemPolygons_Borders == null || viewAspectRatio == ViewAspectRatio.AutoLatitude || map.m_bIsPartialMap;
-			bool shapesCreated = false;
-			if (needsToCalculatePointsFromScratch)
-			{
-				// Native shapes are disposed before the references are dropped. Nulling the
-				// out-of-view array also forces the polygon rebuild further down.
-				ShapeRD.DisposeExternal(region.drawingRegionShapesPolygons);
-				ShapeRD.DisposeExternal(region.drawingRegionShapesBrush);
-				ShapeRD.DisposeExternal(region.m_mapItemPolygons_Borders);
-				region.drawingRegionShapesPolygons = null;
-				region.drawingRegionShapesBrush = null;
-				region.m_mapItemPolygons_Borders = null;
-				region.drawingRegionShapesPolygonsOutOfView = null;
-			}
-			FontRD titleFont = null;
-			ColorRD titleColor = ColorRD.Black;
-			double titleAngle = 0;
-			MapItemTitle titleOptions = null;
-			bool titleVisible = true;
-			if (mapLayer.m_layerType == MapLayer.LayerType.Lake)
-			{
-				titleOptions = map.m_lakeOptions.m_itemNameTextStyle;
-				titleVisible = titleOptions.m_bVisible;
-				titleFont = titleOptions.Font;
-				titleColor = titleOptions.Color;
-				titleAngle = titleOptions.m_dAngle;
-			}
-			else if (mapLayer.m_layerType == MapLayer.LayerType.Land)
-			{
-				titleOptions = map.m_landOptions.m_itemNameTextStyle;
-				titleVisible = titleOptions.m_bVisible;
-				titleFont = titleOptions.Font;
-				titleColor = titleOptions.Color;
-				titleAngle = titleOptions.m_dAngle;
-			}
-			else if (mapLayer.m_layerType == MapLayer.LayerType.Other && mapLayer is RegionLayer)
-			{
-				titleOptions = map.m_otherOptions.m_itemNameTextStyle;
-				titleVisible = titleOptions.m_bVisible;
-				titleFont = titleOptions.Font;
-				titleColor = titleOptions.Color;
-				titleAngle = titleOptions.m_dAngle;
-			}
-			else
-			{
-				titleVisible = false;
-			}
-			if (titleVisible)
-			{
-				PointFloat[] centrePoints = new PointFloat[]
-				{
-					RenderRoutines.GetRectangleCentre(region.rectFBoundingBox)
-				};
-				PointFloat titlePoint = m_viewXY.ProjChartCoordinatesToScreenCoordinates(centrePoints, projectionX, projectionY, minX, maxX, map.m_xAxis, axisY)[0];
-
-				MapItemTooltip tooltip = new MapItemTooltip(region, null, region.m_strName, titlePoint, titleFont, titleColor, EngineColor.Empty, EngineColor.Empty, titleAngle, ref region.toolTipMapDimensions);
-				// reevaluateTooltips is shared by reference. Once one region sets it, it stays set
-				// for the remaining regions of the caller.
-				reevaluateTooltips |= region.m_bNeedsReEvaluationAfterPrintViewChanged;
-				if (reevaluateTooltips)
-				{
-					region.m_bNeedsReEvaluationAfterPrintViewChanged = false;
-					// Text is measured only when re-evaluation is needed. Otherwise the cached
-					// size in toolTipMapDimensions is reused.
-					region.toolTipMapDimensions = amxcp.Invoke(tooltip.Text, tooltip.Font);
-					tooltip.Bounds = region.toolTipMapDimensions;
-				}
-				// The box is reset to the origin and then centred on titlePoint. For example, a 40
-				// by 10 box at (100, 50) gets its top-left corner at (80, 45).
-				region.toolTipMapDimensions.Location = new PointFloat(0f, 0f);
-				region.toolTipMapDimensions.Offset(titlePoint.X - (region.toolTipMapDimensions.Width / 2f), titlePoint.Y - (region.toolTipMapDimensions.Height / 2f));
-
-				// These five lists are appended together and must stay index-aligned.
-				m_listMapItemNames.Add(tooltip);
-				m_listMapItemNameRectangles.Add(region.toolTipMapDimensions);
-				m_listMapItemNameRectangleAngles.Add(titleAngle);
-				m_listMapItemNameShadows.Add(titleOptions.m_shadow);
-				amxfr.Add(layerIndex);
-				shapesCreated = true;
-			}
-			bool lineDrawingEnabled = false;
-			LineStyle lineStyle = null;
-			GetLineDrawingSettings(map, region, mapLayer, ref lineDrawingEnabled, ref lineStyle);
-			RegionLayer regionLayer = mapLayer as RegionLayer;
-			region.m_pointsFloatScreenCoords.Clear();
-			if (needsToCalculatePointsFromScratch)
-			{
-				if (lineDrawingEnabled && lineStyle != null)
-				{
-					int lineCount = region.m_adRegionPoints.Length;
-					PointFloat[] linePoints = null;
-					// Bounds are reset once per region, not per line, so they accumulate over all
-					// lines of the region.
-					screenMinX = float.MaxValue;
-					screenMinY = float.MaxValue;
-					screenMaxX = float.MinValue;
-					screenMaxY = float.MinValue;
-					for (int lineIndex = 0; lineIndex < lineCount; lineIndex++)
-					{
-						linePoints = region.m_adRegionPoints[lineIndex];
-						if (linePoints != null && linePoints.Length >= 2)
-						{
-							// These are chart-space bounds with Y increasing upward, so top is
-							// maxY and bottom is minY.
-							float left = (float)minX;
-							float top = (float)maxY;
-							float right = (float)maxX;
-							float bottom = (float)minY;
-							PointFloat firstPoint = linePoints[0];
-							// If the first point lies inside, the line is accepted at once.
-							// Otherwise the segments are tested against the rectangle edges.
-							if ((left <= firstPoint.X && firstPoint.X <= right && bottom <= firstPoint.Y && firstPoint.Y <= top) || PolylineIntersectsRect(linePoints, firstPoint, left, top, right, bottom))
-							{
-								PointFloat[] screenPoints = null;
-								if (region.m_mapItemPolygons_Borders == null)
-								{
-									screenPoints = this.m_viewXY.ProjChartCoordinatesToScreenCoordinates(linePoints, projectionX, projectionY, minX, maxX, map.m_xAxis, axisY);
-									screenPoints = this.m_rd.FillOutliersEntirelyOutOfTheScreen(screenPoints);
-									int pointCount = screenPoints.Length;
-									for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
-									{
-										if (screenPoints[pointIndex].X < screenMinX)
-										{
-											screenMinX = screenPoints[pointIndex].X;
-										}
-										if (screenPoints[pointIndex].X > screenMaxX)
-										{
-											screenMaxX = screenPoints[pointIndex].X;
-										}
-										if (screenPoints[pointIndex].Y < screenMinY)
-										{
-											screenMinY = screenPoints[pointIndex].Y;
-										}
-										if (screenPoints[pointIndex].Y > screenMaxY)
-										{
-											screenMaxY = screenPoints[pointIndex].Y;
-										}
-									}
-								}
-								if ((screenMaxX >= this.m_viewXY.m_drawRoundGraphRectInside.Left) && (screenMinX <= this.m_viewXY.m_drawRoundGraphRectInside.Right) && (screenMaxY >= this.m_viewXY.m_drawRoundGraphRectInside.Top) && (screenMinY <= this.m_viewXY.m_drawRoundGraphRectInside.Bottom))
-								{
-									if (screenPoints != null)
-									{
-										borderShapes.Add(this.m_rd.CreateShapeRDPolyline(screenPoints, false, (float)lineStyle.m_dWidth, (LinePatternRD)lineStyle.m_enumPattern,
-											lineStyle.m_iPatternScale,
-											(AntiAliasingRD)lineStyle.m_enumAntiAliasing, lineStyle.Color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
-										region.m_pointsFloatScreenCoords.Add(screenPoints);
-									}
-									shapesCreated = true;
-								}
-							}
-						}
-					}
-				}
-			}
-			// borderShapes is never null, so rebuilt borders replace the cache whenever none
-			// existed or a rebuild was forced. An empty array is cached too. In the other case the
-			// cached screen shapes are moved by the map source offset instead of being
-			// reprojected.
-			if ((region.m_mapItemPolygons_Borders == null && borderShapes != null) || (needsToCalculatePointsFromScratch && borderShapes != null))
-			{
-				ShapeRD.DisposeExternal(region.m_mapItemPolygons_Borders);
-				region.m_mapItemPolygons_Borders = borderShapes.ToArray();
-			}
-			else
-			{
-				// The shift is relative and is applied on every reuse call.
-				float offsetX = map.nRegionMapSourceLeft;
-				float offsetY = map.nRegionMapSourceTop;
-				int borderCount = region.m_mapItemPolygons_Borders.Length;
-				for (int borderIndex = 0; borderIndex < borderCount; borderIndex++)
-				{
-					OffsetShape(region.m_mapItemPolygons_Borders[borderIndex], offsetX, offsetY);
-				}
-			}
-			// The borders may have been reused, but a missing fill cache still forces the polygon
-			// rebuild.
-			needsToCalculatePointsFromScratch |= (region.drawingRegionShapesPolygons == null) || (region.drawingRegionShapesBrush == null) || (region.drawingRegionShapesPolygonsOutOfView == null);
-			// Line layers and Border-only draw style skip the fill polygons.
-			if (((regionLayer != null && regionLayer.m_drawStyleRegion != RegionDrawStyle.Border)) && needsToCalculatePointsFromScratch)
-			{
-				int polygonCount = region.m_aadRegionPoints.Length;
-				PointFloat[][] regionPoints = region.m_aadRegionPoints;
-				// The border coordinates collected above are discarded. From here the list holds
-				// outlines matching the fill polygons.
-				region.m_pointsFloatScreenCoords.Clear();
-
-				// Extreme start values let the first visible polygon set the bounds. If none is
-				// visible they keep these values.
-				region.DrawMinX = int.MaxValue;
-				region.DrawMinY = int.MaxValue;
-				region.DrawMaxX = int.MinValue;
-				region.DrawMaxY = int.MinValue;
-				List<ShapeRD> listShapePolygon = new List<ShapeRD>(polygonCount);
-				List<bool> listBool = new List<bool>(polygonCount);
-				List<RectangleRD> listDimensions = new List<RectangleRD>(polygonCount);
-				bool isFullyOutOfView = false;
-				for (int i = 0; i < polygonCount; i++)
-				{
-					PointFloat[] array = regionPoints[i];
-					// Fewer than three points cannot form a fill polygon.
-					if (array.Length < 3)
-						continue;
-					float left = (float)minX;
-					float top = (float)maxY;
-					float right = (float)maxX;
-					float bottom = (float)minY;
-					PointFloat firstPoint = array[0];
-					if (!((left <= firstPoint.X) && (firstPoint.X <= right) &&
-						(bottom <= firstPoint.Y) && (firstPoint.Y <= top)))
-					{
-						if (!PolylineIntersectsRect(array, firstPoint, left, top, right, bottom))
-						{
-							isFullyOutOfView = true;
-							continue;
-						}
-					}
-
-					screenMinX = float.MaxValue;
-					screenMinY = float.MaxValue;
-					screenMaxX = float.MinValue;
-					screenMaxY = float.MinValue;
-					PointFloat[] drawingRegionScreenPoints = m_viewXY.ProjChartCoordinatesToScreenCoordinates(array, projectionX, projectionY, minX, maxX, axisX, axisY);
-					int drawingRegionScreenPoints_Length = drawingRegionScreenPoints.Length;
-					for (int k = 0; k < drawingRegionScreenPoints_Length; k++)
-					{
-						float x = drawingRegionScreenPoints[k].X;
-						float y = drawingRegionScreenPoints[k].Y;
-						if (x < screenMinX)
-						{
-							screenMinX = x;
-						}
-						if (x > screenMaxX)
-						{
-							screenMaxX = x;
-						}
-						if (y < screenMinY)
-						{
-							screenMinY = y;
-						}
-						if (y > screenMaxY)
-						{
-							screenMaxY = y;
-						}
-					}
-
-					if (screenMaxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < screenMinX ||
-						screenMaxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < screenMinY)
-					{
-						isFullyOutOfView = true;
-
-						continue;
-					}
-					// Hole membership uses the source index i. listBool stays aligned with
-					// listShapePolygon, not with i.
-					bool isHole = region.m_aHoleIndexes != null && region.m_aHoleIndexes.Contains(i);
-					listDimensions.Add(new RectangleRD(screenMinX, screenMinY, screenMaxX - screenMinX, screenMaxY - screenMinY));
-					if (region.DrawMaxX < screenMaxX)
-					{
-						// The casts truncate toward zero.
-						region.DrawMaxX = (int)screenMaxX;
-					}
-					if (region.DrawMaxY < screenMaxY)
-					{
-						region.DrawMaxY = (int)screenMaxY;
-					}
-					if (screenMinX < region.DrawMinX)
-					{
-						region.DrawMinX = (int)screenMinX;
-					}
-					if (screenMinY < region.DrawMinY)
-					{
-						region.DrawMinY = (int)screenMinY;
-					}
-					ShapeRD drawingRegionShape = null;
-					// Mirroring one axis flips polygon winding and mirroring both restores it,
-					// hence the XOR.
-					m_rd.CreatePolygonShape(ref drawingRegionShape, drawingRegionScreenPoints, ColorRD.Beige, axisX.m_bReversed ^ axisY.m_bReversed);
-					listShapePolygon.Add(drawingRegionShape);
-					listBool.Add(isHole);
-					// Border outlines are read with the same index as the fill polygons.
-					// m_adRegionPoints must therefore have an entry for every index of
-					// m_aadRegionPoints.
-					PointFloat[] outlineScreenPoints = m_viewXY.ProjChartCoordinatesToScreenCoordinates(region.m_adRegionPoints[i], projectionX, projectionY, minX, maxX, axisX, axisY);
-					region.m_pointsFloatScreenCoords.Add(outlineScreenPoints);
-				}
-				// Any culled polygon is missing from the cached shapes. The flag makes the next
-				// call rebuild from scratch so culled parts can appear once they scroll into view.
-				region.DrawingRegionShapesPolygonHasToBeRecalculated = isFullyOutOfView;
-				if (0 < listShapePolygon.Count)
-				{
-					shapesCreated = true;
-					region.drawingRegionShapesPolygons = listShapePolygon.ToArray();
-					region.drawingRegionShapesPolygonsIsPolygonAHole = listBool.ToArray();
-					if (region.drawingRegionShapesBrush != null)
-						RenderRoutines.DisposeBrush(region.drawingRegionShapesBrush);
-					region.drawingRegionShapesBrush = this.m_rd.CreateRegionBrush(listShapePolygon, false, false);
-					region.drawingRegionShapesPolygonsOutOfView = listDimensions.ToArray();
-				}
-				// The region counts as visible if a title was queued, a border line survived or a
-				// polygon was built.
-				if (shapesCreated)
-				{
-					visibleRegions.Add(region);
-				}
-			}
-			else
-			{
-				// Reuse path: cached polygons are shifted by the map source offset and the brush
-				// is rebuilt from the shifted shapes. The outline rectangles and draw bounds are
-				// shifted by the same offset to stay aligned.
-				this.OffsetShapes(region.drawingRegionShapesPolygons, (float)map.nRegionMapSourceLeft, (float)map.nRegionMapSourceTop);
-				List<ShapeRD> shapes = new List<ShapeRD>(region.drawingRegionShapesPolygons);
-				region.drawingRegionShapesBrush = this.m_rd.CreateRegionBrush(shapes, false, false);
-				shapes.Clear();
-				if (region.drawingRegionShapesPolygonsOutOfView != null)
-				{
-					int rectangleCount = region.drawingRegionShapesPolygonsOutOfView.Length;
-					for (int i = 0; i < rectangleCount; i++)
-						region.drawingRegionShapesPolygonsOutOfView[i].Offset(map.nRegionMapSourceLeft, map.nRegionMapSourceTop);
-				}
-				region.DrawMaxX += map.nRegionMapSourceLeft;
-				region.DrawMaxY += map.nRegionMapSourceTop;
-				region.DrawMinX += map.nRegionMapSourceLeft;
-				region.DrawMinY += map.nRegionMapSourceTop;
-				visibleRegions.Add(region);
-			}
-		}
+            System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> lineRenderables = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(200);
+            global::System.Single minX = global::System.Single.MaxValue;
+            global::System.Single minY = global::System.Single.MaxValue;
+            global::System.Single maxX = global::System.Single.MinValue;
+            global::System.Single maxY = global::System.Single.MinValue;
+            Maps.MapLayer layer = map.m_aLayers[layerIndex];
+            Axes.AxisX axisX = map.m_xAxis;
+            ViewAspectRatio aspectRatio = ViewAspectRatio.Off;
+            if ((map.m_owner != null) && (map.m_ownerView.m_zoomPanOptions != null))
+            {
+                aspectRatio = map.m_ownerView.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+            }
+            // The cached line and fill renderables are rebuilt when the view state asks for it,
+            // while resizing, with GDI rendering, when the region was partly hidden last time or
+            // has no cached lines, with AutoLatitude aspect, or when the map sets its flag.
+            // Otherwise the cached renderables are only shifted by the map's offset.
+            var bUpdateRegion = ((m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Zooming) || (m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Panning) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.m_bBecameVisible) || (region.m_ddDrawDataBorders == null) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.m_bRefreshDrawData));
+            global::System.Boolean bChanges = false;
+            if (bUpdateRegion)
+            {
+                // Cached renderables are disposed before the references are cleared so their
+                // resources are released. The cached bounds are dropped too, which forces the fill
+                // to be rebuilt later.
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataArea);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataAreaCombined);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataBorders);
+                region.m_ddDrawDataArea = null;
+                region.m_ddDrawDataAreaCombined = null;
+                region.m_ddDrawDataBorders = null;
+                region.m_rectVisualBoundingBox = null;
+            }
+            global::ElvaRo.RenderingDefinitions.SharedFont titleFont = null;
+            global::ElvaRo.RenderingDefinitions.ColorRD titleColor = global::ElvaRo.RenderingDefinitions.ColorRD.Black;
+            global::System.Double titleAngle = 0.0f;
+            Maps.MapItemTitle titleStyle = null;
+            global::System.Boolean bShowTitle = true;
+            if (layer.m_layerType == Maps.MapLayer.LayerType.Lake)
+            {
+                titleStyle = map.m_lakeOptions.m_itemNameTextStyle;
+                bShowTitle = titleStyle.m_bVisible;
+                titleFont = titleStyle.m_font;
+                titleColor = titleStyle.m_color;
+                titleAngle = titleStyle.m_dAngle;
+            }
+            else if (layer.m_layerType == Maps.MapLayer.LayerType.Land)
+            {
+                titleStyle = map.m_landOptions.m_itemNameTextStyle;
+                bShowTitle = titleStyle.m_bVisible;
+                titleFont = titleStyle.m_font;
+                titleColor = titleStyle.m_color;
+                titleAngle = titleStyle.m_dAngle;
+            }
+            else if (layer.m_layerType == Maps.MapLayer.LayerType.Other)
+            {
+                if (layer is Maps.RegionLayer)
+                {
+                    titleStyle = map.m_otherOptions.m_itemNameTextStyle;
+                    bShowTitle = titleStyle.m_bVisible;
+                    titleFont = titleStyle.m_font;
+                    titleColor = titleStyle.m_color;
+                    titleAngle = titleStyle.m_dAngle;
+                }
+                else
+                {
+                    bShowTitle = false;
+                }
+            }
+            else
+            {
+                bShowTitle = false;
+            }
+            if (bShowTitle)
+            {
+                global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(region.m_center) };
+                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.ValuesToCoordsNonDPI(centerPoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_xAxis, axisY)[0];
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.m_rectText);
+                // A title flagged by its region forces a new measurement even when the caller
+                // passed false. The flag is passed back through the ref parameter, so later
+                // regions are measured again as well.
+                reevaluateTooltips |= region.m_bInvalidateNameTextRectangle;
+                if (reevaluateTooltips)
+                {
+                    region.m_bInvalidateNameTextRectangle = false;
+                    region.m_rectText = m_measureString(titleItem.m_strText, titleItem.m_font);
+                    titleItem.m_rectFTextMeasured = region.m_rectText;
+                }
+                // The location is reset first so that the shift below is measured from the origin.
+                // The title rectangle ends up centered on the title position: with a 40 by 10 size
+                // at (100, 50), the corner lands at (80, 45).
+                region.m_rectText.Location = new global::ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+                region.m_rectText.Translate(titlePosition.X - (region.m_rectText.Width / 2f), titlePosition.Y - (region.m_rectText.Height / 2f));
+                // These five lists are filled in step, one entry per drawn title. They must stay
+                // the same length.
+                m_listMapItemNames.Add(titleItem);
+                m_listMapItemNameRectangles.Add(region.m_rectText);
+                m_listMapItemNameRectangleAngles.Add(titleAngle);
+                m_listMapItemNameShadows.Add(titleStyle.m_shadow);
+                m_listMapItemNameRectangleLayers.Add(layerIndex);
+                bChanges |= true;
+            }
+            var bShowLine = false;
+            LineStyle lineStyle = null;
+            // lineStyle stays null when the layer's draw style is neither Options nor Individual.
+            // In that case no border lines are built even if bShowLine is true.
+            GetLayerLineStyle(map, region, layer, ref bShowLine, ref lineStyle);
+            Maps.RegionLayer regionLayer = layer as Maps.RegionLayer;
+            // The list of screen paths is rebuilt on every call. It is cleared again below when
+            // the fill is rebuilt.
+            region.m_listADrawBorderCoords.Clear();
+            if (bUpdateRegion)
+            {
+                if (bShowLine)
+                {
+                    if (lineStyle != null)
+                    {
+                        var lineCount = region.m_borderPoints.Length;
+                        global::ElvaRo.RenderingDefinitions.PointFloat[] linePoints = null;
+                        minX = global::System.Single.MaxValue;
+                        minY = global::System.Single.MaxValue;
+                        maxX = global::System.Single.MinValue;
+                        maxY = global::System.Single.MinValue;
+                        for (var lineIndex = 0; lineIndex < lineCount; lineIndex++)
+                        {
+                            linePoints = region.m_borderPoints[lineIndex].ToRenderingType();
+                            // A path needs two points to form a segment. Empty or single-point
+                            // paths are skipped.
+                            if ((linePoints == null) || (linePoints.Length < 2))
+                            {
+                                continue;
+                            }
+                            var xMin = (global::System.Single)minX;
+                            var yMax = (global::System.Single)maxY;
+                            var xMax = (global::System.Single)maxX;
+                            var yMin = (global::System.Single)minY;
+                            global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = linePoints[0];
+                            // A path is kept when its first point is inside the visible range or
+                            // any of its segments reaches the range.
+                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || IsMapPathInsideRange(linePoints, firstPoint, xMin, yMax, xMax, yMin))
+                            {
+                                global::ElvaRo.RenderingDefinitions.PointFloat[] screenPoints = null;
+                                // Screen points are computed only when no cached lines exist.
+                                // Otherwise screenPoints stays null, and the path only sets
+                                // bChanges without adding a renderable.
+                                if (region.m_ddDrawDataBorders == null)
+                                {
+                                    screenPoints = m_viewXY.ValuesToCoordsNonDPI(linePoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_xAxis, axisY);
+                                    // The bounds are taken after the renderer adjusts the points,
+                                    // so they match what is drawn.
+                                    screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
+                                    var pointCount = screenPoints.Length;
+                                    for (var pointIndex = 0; pointIndex < pointCount; pointIndex++)
+                                    {
+                                        if (screenPoints[pointIndex].X < minX)
+                                        {
+                                            minX = screenPoints[pointIndex].X;
+                                        }
+                                        if (screenPoints[pointIndex].X > maxX)
+                                        {
+                                            maxX = screenPoints[pointIndex].X;
+                                        }
+                                        if (screenPoints[pointIndex].Y < minY)
+                                        {
+                                            minY = screenPoints[pointIndex].Y;
+                                        }
+                                        if (screenPoints[pointIndex].Y > maxY)
+                                        {
+                                            maxY = screenPoints[pointIndex].Y;
+                                        }
+                                    }
+                                }
+                                // The min and max values gather over all paths of the region, not
+                                // just the current one. This test therefore checks the union of
+                                // the paths so far against the graph area.
+                                if (!(maxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < minX || maxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < minY))
+                                {
+                                    if (screenPoints != null)
+                                    {
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), (global::ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering, true, false));
+                                        region.m_listADrawBorderCoords.Add(screenPoints.ToChartType());
+                                    }
+                                    bChanges |= true;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // The condition reduces to "no cache, or rebuild requested", because lineRenderables
+            // is never null. The array may be empty, and an empty array still counts as cached.
+            if ((region.m_ddDrawDataBorders == null && lineRenderables != null) || (bUpdateRegion && lineRenderables != null))
+            {
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataBorders);
+                region.m_ddDrawDataBorders = lineRenderables.ToArray();
+            }
+            else
+            {
+                // When the cache is reused, the cached lines are moved by the map's pixel shift
+                // instead of being converted again.
+                global::System.Single shiftX = map.m_iPanningAmountX;
+                global::System.Single shiftY = map.m_iPanningAmountY;
+                var lineRenderableCount = region.m_ddDrawDataBorders.Length;
+                for (var index = 0; index < lineRenderableCount; index++)
+                {
+                    if (region.m_ddDrawDataBorders[index] != null) m_rd.PanDrawData(region.m_ddDrawDataBorders[index], shiftX, shiftY);
+                }
+            }
+            // A missing fill, combined fill or bounds array forces the fill to be rebuilt, even
+            // when nothing else changed.
+            bUpdateRegion |= (((region.m_ddDrawDataArea == null) || (region.m_ddDrawDataAreaCombined == null)) || (region.m_rectVisualBoundingBox == null));
+            var bShowFill = (regionLayer != null && (regionLayer.m_drawStyleRegion != Maps.Map.DrawStyle.Off) && (bUpdateRegion));
+            if (bShowFill)
+            {
+                var polygonCount = region.m_aTrianglePoints.Length;
+                global::ElvaRo.RenderingDefinitions.PointFloat[][] polygons = Array.ConvertAll(region.m_aTrianglePoints, p => p.ToRenderingType());
+                region.m_listADrawBorderCoords.Clear();
+                // int.MaxValue and int.MinValue act as sentinels. If no polygon is visible, they
+                // are left in place.
+                region.DrawMinX = int.MaxValue;
+                region.DrawMinY = int.MaxValue;
+                region.DrawMaxX = int.MinValue;
+                region.DrawMaxY = int.MinValue;
+                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillRenderables = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(polygonCount);
+                System.Collections.Generic.List<global::System.Boolean> holeFlags = new System.Collections.Generic.List<global::System.Boolean>(polygonCount);
+                System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> bounds = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>(polygonCount);
+                global::System.Boolean bPartlyHidden = false;
+                for (var polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
+                {
+                    global::ElvaRo.RenderingDefinitions.PointFloat[] polygon = polygons[polygonIndex];
+                    // Polygons with fewer than three points cannot be filled and are skipped
+                    // without marking the region partly hidden.
+                    if (polygon.Length >= 3)
+                    {
+                        var xMin = (global::System.Single)minX;
+                        var yMax = (global::System.Single)maxY;
+                        var xMax = (global::System.Single)maxX;
+                        var yMin = (global::System.Single)minY;
+                        global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = polygon[0];
+                        if (!(xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax))
+                        {
+                            if (!IsMapPathInsideRange(polygon, firstPoint, xMin, yMax, xMax, yMin))
+                            {
+                                // The polygon is outside the visible range. The region is marked
+                                // so the next call rebuilds it, because the polygon may come into
+                                // view.
+                                bPartlyHidden = true;
+                                continue;
+                            }
+                        }
+                        minX = global::System.Single.MaxValue;
+                        minY = global::System.Single.MaxValue;
+                        maxX = global::System.Single.MinValue;
+                        maxY = global::System.Single.MinValue;
+                        global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.ValuesToCoordsNonDPI(polygon.ToChartType(), projectionX, projectionY, minX, maxX, axisX, axisY);
+                        var screenPolygonLength = screenPolygon.Length;
+                        for (var pointIndex = 0; pointIndex < screenPolygonLength; pointIndex++)
+                        {
+                            var pointX = screenPolygon[pointIndex].X;
+                            var pointY = screenPolygon[pointIndex].Y;
+                            if (pointX < minX)
+                            {
+                                minX = pointX;
+                            }
+                            if (pointX > maxX)
+                            {
+                                maxX = pointX;
+                            }
+                            if (pointY < minY)
+                            {
+                                minY = pointY;
+                            }
+                            if (pointY > maxY)
+                            {
+                                maxY = pointY;
+                            }
+                        }
+                        if (maxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < minX || maxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < minY)
+                        {
+                            // The polygon lies off the graph area in screen pixels. It is treated
+                            // like a polygon outside the visible range.
+                            bPartlyHidden = true;
+                        }
+                        else
+                        {
+                            var bIsHole = false;
+                            if (region.m_aHoleIndexes != null)
+                            {
+                                // The scan does not stop at the first match. Duplicate entries in
+                                // the hole list give the same result.
+                                for (var holeIndex = 0; holeIndex < region.m_aHoleIndexes.Length; holeIndex++)
+                                {
+                                    if (region.m_aHoleIndexes[holeIndex] == polygonIndex)
+                                    {
+                                        bIsHole = true;
+                                    }
+                                }
+                            }
+                            // The bounds, fills and hole flags grow in step, one entry per visible
+                            // polygon, so equal indexes refer to the same polygon.
+                            bounds.Add(new global::ElvaRo.RenderingDefinitions.RectangleRD(minX, minY, maxX - minX, maxY - minY));
+                            if (region.DrawMaxX < maxX)
+                            {
+                                // The float bounds are truncated toward zero when stored as int.
+                                // For example, 12.7 becomes 12.
+                                region.DrawMaxX = (int)maxX;
+                            }
+                            if (region.DrawMaxY < maxY)
+                            {
+                                region.DrawMaxY = (int)maxY;
+                            }
+                            if (minX < region.DrawMinX)
+                            {
+                                region.DrawMinX = (int)minX;
+                            }
+                            if (minY < region.DrawMinY)
+                            {
+                                region.DrawMinY = (int)minY;
+                            }
+                            global::ElvaRo.RenderingEngine.DrawData fillRenderable = null;
+                            // When exactly one of the two axes is reversed, the winding order is
+                            // flipped. With two reversed axes the flips cancel out.
+                            m_rd.MakeTriangleDrawData(ref fillRenderable, screenPolygon, global::ElvaRo.RenderingDefinitions.ColorRD.Beige, axisX.m_bReversed ^ axisY.m_bReversed);
+                            fillRenderables.Add(fillRenderable);
+                            holeFlags.Add(bIsHole);
+                            // The border path is taken from the line array with the same index as
+                            // the polygon. The two arrays are expected to be parallel.
+                            global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.ValuesToCoordsNonDPI(region.m_borderPoints[polygonIndex], projectionX, projectionY, minX, maxX, axisX, axisY);
+                            region.m_listADrawBorderCoords.Add(screenBorder.ToChartType());
+                        }
+                    }
+                }
+                region.m_bBecameVisible = bPartlyHidden;
+                // When no polygon is visible, the previous fill arrays are left unchanged. They
+                // were nulled above only if bUpdateRegion was set at the start.
+                if (0 < fillRenderables.Count)
+                {
+                    bChanges |= true;
+                    region.m_ddDrawDataArea = fillRenderables.ToArray();
+                    region.m_drawDataAreaIsHole = holeFlags.ToArray();
+                    if (region.m_ddDrawDataAreaCombined != null)
+                    {
+                        // The old combined fill is released before it is replaced.
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(region.m_ddDrawDataAreaCombined);
+                    }
+                    region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillRenderables, false, false);
+                    region.m_rectVisualBoundingBox = bounds.ToArray();
+                }
+                if (bChanges)
+                {
+                    visibleRegions.Add(region);
+                }
+            }
+            else
+            {
+                // In the shift path, the fills, their bounds and the draw extents are all moved by
+                // the same offset. The combined fill is rebuilt from the moved fills, and the
+                // region is always reported as drawn.
+                PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
+                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
+                region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
+                fillList.Clear();
+                if (region.m_rectVisualBoundingBox != null)
+                {
+                    var boundsLength = region.m_rectVisualBoundingBox.Length;
+                    for (var index = 0; index < boundsLength; index++)
+                    {
+                        region.m_rectVisualBoundingBox[index].Translate(map.m_iPanningAmountX, map.m_iPanningAmountY);
+                    }
+                }
+                region.DrawMaxX = region.DrawMaxX + map.m_iPanningAmountX;
+                region.DrawMaxY = region.DrawMaxY + map.m_iPanningAmountY;
+                region.DrawMinX = region.DrawMinX + map.m_iPanningAmountX;
+                region.DrawMinY = region.DrawMinY + map.m_iPanningAmountY;
+                visibleRegions.Add(region);
+            }
+        }
 
 		/// <summary>
 		/// A null array is ignored. Null entries, or a missing m_rd, are skipped by OffsetShape.

@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_title == m_viewXY.m_mousedObject.Item &&
                                     axisState.amykj.m_title.m_mouseHighlight != Highlight.None)
                                 {
-                                    devicePoint.m_color = amxwu(axisState.amykj.m_title);
+                                    devicePoint.m_color = GetHighlightColor(axisState.amykj.m_title);
                                 }
                             }
 
@@ -1149,7 +1149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_units == m_viewXY.m_mousedObject.Item &&
                                     axisState.amykj.m_units.m_mouseHighlight != Highlight.None)
                                 {
-                                    devicePoint.m_color = amxwu(axisState.amykj.m_units);
+                                    devicePoint.m_color = GetHighlightColor(axisState.amykj.m_units);
                                 }
                             }
                         }

@@ -277,7 +277,7 @@ public partial class LightningChart : IWeakEventListener
                                     {
                                         // With no clip areas, the cached combined clip areas are
                                         // dropped.
-                                        isb.m_aCombinedClipAreas = null;
+                                        isb.muanm = null;
                                     }
 
                                     bool bFastFill = false;

@@ -265,8 +265,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         // the current one. For example, if the old max maps
                                                         // to 500 px and the new one to 480 px, the shift is
                                                         // 20 px.
-                                                        float fErrorBarShiftX = xAxis.ValueToCoordNonDPI(lineseries.m_dEBXAxisMaxPreviousRound) -
-                                                                                xAxis.ValueToCoordNonDPI(xMax);
+                                                        float fErrorBarShiftX = xAxis.mtyav(lineseries.m_dEBXAxisMaxPreviousRound) -
+                                                                                xAxis.mtyav(xMax);
                                                         DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(lineseries.m_ddErrorBarsX0), fErrorBarShiftX);
                                                         lineseries.m_ddErrorBarsX0.Clear();
                                                         lineseries.m_ddErrorBarsX0.Add(ddResult);
@@ -299,14 +299,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if (series.m_bLineVisible) {
                                                 iPrevUpdateLastSampleValueX = series.m_dLinePreviousUpdateLastPointX;
-                                                fErrorBarShiftX = xAxis.ValueToCoordNonDPI(series.m_dLineXAxisMaxPreviousRound) -
-                                                                  xAxis.ValueToCoordNonDPI(xMax);
+                                                fErrorBarShiftX = xAxis.mtyav(series.m_dLineXAxisMaxPreviousRound) -
+                                                                  xAxis.mtyav(xMax);
                                         }
                                         else {
                                                 iPrevUpdateLastSampleValueX = series.m_dPointsPreviousUpdateLastPointX;
-                                                fErrorBarShiftX = xAxis.ValueToCoordNonDPI(
+                                                fErrorBarShiftX = xAxis.mtyav(
                                                         series.m_dPointsXAxisMaxPreviousRound) -
-                                                                  xAxis.ValueToCoordNonDPI(xMax);
+                                                                  xAxis.mtyav(xMax);
                                         }
                                         if (xAxis.m_bScrollingNow &&
                                             iPrevUpdateLastSampleValueX != Double.MinValue) {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         else if (series.m_ddLineList1.Count == 0) {
                                                 badLinepageIndex = 2;
                                         }
-                                        List<PointFloat[]> pointLists = series.LinePointsToCoords(
+                                        List<PointFloat[]> pointLists = series.GetLineCoordinates(
                                                 xMin,
                                                 xMax,
                                                 m_iClientSizeW,
@@ -404,11 +404,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                                 if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue
                                                     && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                                                        shiftSeries = xAxis.ValueToCoordNonDPI(iPrevUpdateLastSampleValueX) - prevUpdateLastSampleX;
+                                                        shiftSeries = xAxis.mtyav(iPrevUpdateLastSampleValueX) - prevUpdateLastSampleX;
 
                                                         if (series.m_bScrollModeShiftPixelRounding)
                                                         {
-                                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                                shiftSeries = amxyr(series, shiftSeries);
                                                         }
                                                 }
                                         }
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         float fprevPtCoordsX = series.m_fPreviousLastPointCoordX;
                                         if (null != pointLists && 0 < pointLists.Count)
                                         {
-                                                bool hasOverlappingBreaksOnPage = xAxis.HasOverlappingEnabledScaleBreaks(dataIndex);
+                                                bool hasOverlappingBreaksOnPage = xAxis.mudds(dataIndex);
                                                 bool usedSomelinePointList = false;
                                                 for (int i = 0; i < pointLists.Count; ++i) 
                                                 {
@@ -471,8 +471,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
                                                                                     iPrevUpdateLastSampleValueX != Double.MinValue) {
 
-                                                                                        fDrawOpShift = xAxis.ValueToCoordNonDPI(series.m_dLineXAxisMaxPreviousRound) -
-                                                                                                       xAxis.ValueToCoordNonDPI(xMax);
+                                                                                        fDrawOpShift = xAxis.mtyav(series.m_dLineXAxisMaxPreviousRound) -
+                                                                                                       xAxis.mtyav(xMax);
                                                                                         // Rounds half away from zero after adding the stored
                                                                                         // error. For example, -2.6 + 0.3 = -2.3, which
                                                                                         // becomes (int)(-2.8) = -2, and 1.4 + 0.2 = 1.6,
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                     customDataIndexesFromUser.Count >= i + 1) {
                                                                         customDataIndexArray = customDataIndexesFromUser[i];
                                                                 }
-                                                                Int32[] customColorsArray = series.GetCustomLinePointColorsAndShaping(ref lp,
+                                                                Int32[] customColorsArray = series.NotifyCustomColoringAndShaping(ref lp,
                                                                         dataIndex,
                                                                         gradientColoringEnabled,
                                                                         miteringEnabled, ref customDataIndexArray);
@@ -624,10 +624,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // below.
                                         if (xAxis.m_bScrollingNow) {
                                                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                                                        shiftSeries = xAxis.ValueToCoordNonDPI(previousVisibleXMin) -
-                                                                      xAxis.ValueToCoordNonDPI(xMin);
+                                                        shiftSeries = xAxis.mtyav(previousVisibleXMin) -
+                                                                      xAxis.mtyav(xMin);
                                                         if (series.m_bScrollModeShiftPixelRounding) {
-                                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                                shiftSeries = amxyr(series, shiftSeries);
                                                         }
                                                 }
 
@@ -643,11 +643,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (createdErrBarDD && xAxis.m_bScrollingNow &&
                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
                                     iPrevUpdateLastSampleValueX != Double.MinValue) {
-                                        shiftSeries = xAxis.ValueToCoordNonDPI(series.m_dLineXAxisMaxPreviousRound) -
-                                                      xAxis.ValueToCoordNonDPI(xMax);
+                                        shiftSeries = xAxis.mtyav(series.m_dLineXAxisMaxPreviousRound) -
+                                                      xAxis.mtyav(xMax);
                                         series.m_fScrollModeShiftError = scrollModeShiftErrorPixles;
                                         if (series.m_bScrollModeShiftPixelRounding) {
-                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                shiftSeries = amxyr(series, shiftSeries);
                                         }
                                         series.m_fLinePreviousUpdateCoordX += shiftSeries;
                                         // With a single stored block, the last-point coordinate
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         test = 3;
                                         }
                                         Int32[] colors;
-                                        PointFloat[] points = series.PointsToCoords(
+                                        PointFloat[] points = series.GetPointCoordinates(
                                                 xMin,
                                                 xMax,
                                                 m_iClientSizeW,
@@ -815,10 +815,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                     !series.m_bLineVisible &&
                                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
 
-                                                        shiftSeries = xAxis.ValueToCoordNonDPI(iPrevUpdateLastSampleValueX) -
+                                                        shiftSeries = xAxis.mtyav(iPrevUpdateLastSampleValueX) -
                                                                       prevUpdateLastSampleX;
                                                         if (series.m_bScrollModeShiftPixelRounding) {
-                                                                shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                                shiftSeries = amxyr(series, shiftSeries);
                                                         }
                                                 }
                                                 PointColoringTarget p = PointColoringTarget.Off;
@@ -950,11 +950,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // there is no visible line. Otherwise the line's shift
                                         // value is reused.
                                         if (!series.m_bLineVisible && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                                                shiftSeries = xAxis.ValueToCoordNonDPI(series.m_stat.VisibleXMin) -
-                                                              xAxis.ValueToCoordNonDPI(xMin);
+                                                shiftSeries = xAxis.mtyav(series.m_stat.VisibleXMin) -
+                                                              xAxis.mtyav(xMin);
                                                 series.m_fPointsPreviousUpdateCoordX += shiftSeries;
                                                 if (series.m_bScrollModeShiftPixelRounding) {
-                                                        shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                                        shiftSeries = amxyr(series, shiftSeries);
                                                 }
                                                 useShift = true;
                                         }
@@ -968,12 +968,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (createdErrBarDD && xAxis.m_bScrollingNow &&
                                     !series.m_bLineVisible &&
                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                                        shiftSeries = xAxis.ValueToCoordNonDPI(series.m_dPointsXAxisMaxPreviousRound) -
-                                                      xAxis.ValueToCoordNonDPI(xMax);
+                                        shiftSeries = xAxis.mtyav(series.m_dPointsXAxisMaxPreviousRound) -
+                                                      xAxis.mtyav(xMax);
                                         if (useShift) {
                                                 series.m_fScrollModeShiftError = scrollModeShiftErrorPixles;
                                         }
-                                        shiftSeries = AdjustShiftToIntegerAndStoreShiftError(series, shiftSeries);
+                                        shiftSeries = amxyr(series, shiftSeries);
                                 }
                                 // Runs only when no point texture exists (a negative handle).
                                 // Texture-drawn points keep no draw data lists.

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool		bInverseX				= series.m_axisX.m_bReversed;
 
 			//extra precalculations
-			bool bOverlappingEnabledScaleBreaks  = axisx.HasOverlappingEnabledScaleBreaks(iDataSet);
+			bool bOverlappingEnabledScaleBreaks  = axisx.mudds(iDataSet);
 			// On page 0, overlapping enabled scale breaks with a valid visible range force a full
 			// rebuild by marking the points as changed.
 			if (bOverlappingEnabledScaleBreaks && 
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Update high amd low-lines data.
 			if (bNoRecalcPossible || bInverseY)
 			{
-				int iPageIndex = series.GetActivePageIndex();
+				int iPageIndex = series.mtzzx();
 				
 				// sets how many pages at the beginning are not drawn
 				int iPageIndexRecalcsStart = 1; // line begins on second page
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					iPageIndexRecalcsStart = 1;
 				}
-				else if (iDataSet == 1 && (series.m_ddAreaList1.Count == 0))
+				else if (iDataSet == 1 && (series.mtzyl.Count == 0))
 				{
 					iPageIndexRecalcsStart = 2;
 				}
@@ -204,14 +204,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Shift is the current pixel position of the previously last X minus its
 						// stored position. Example: stored at 500 px and now mapped to 480 px
 						// gives -20, so old data moves 20 px left.
-						fShiftX = axisx.ValueToCoordNonDPI(dLinePreviousUpdateLastPointXRestore, false, null)
+						fShiftX = axisx.mtyav(dLinePreviousUpdateLastPointXRestore, false, null)
 							- fLinePreviousUpdateCoordXRestore;
 
 					if (series.m_bScrollModeShiftPixelRounding)
 					{
 						// Rounds the shift to whole pixels and keeps the fraction on the series
 						// for the next frame.
-						fShiftX = AdjustShiftToIntegerAndStoreShiftError(series, fShiftX);
+						fShiftX = amxyr(series, fShiftX);
 					}
 
 					// Marks that the line pass already computed the shift, so the points pass does
@@ -250,30 +250,30 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// Area                  
 							if (drawcolumns != null)
 							{
-									m_rd.MakeHighLowAreaStencilDrawData(ref series.m_ddAreaTemp, 
-										drawcolumns, series.m_fDeceedCoordinate, series.m_fExceedCoordinate, 
-										bInverseX, series.m_bUseStencilFill || series.m_bLimitExceeded, series.m_fill.m_color, series.m_fillReverse.m_color, 
-										ref series.m_ddReversedTemp); 
+									m_rd.MakeHighLowAreaStencilDrawData(ref series.mtzyx, 
+										drawcolumns, series.mtzyz, series.mtzyy, 
+										bInverseX, series.mtzze || series.mtzzf, series.m_fill.m_color, series.m_fillReverse.m_color, 
+										ref series.mtzyw); 
 
 								// Add data to area series
 								if (iDataSet == 0)
 								{
 									// The temp fields are handed over to the lists and then
 									// cleared below, so the next column starts with new draw data.
-									series.m_ddAreaList0[iPageIndex].AddDrawData(series.m_ddAreaTemp);
-									series.m_ddAreaList0Reversed[iPageIndex].AddDrawData(series.m_ddReversedTemp);
+									series.m_ddAreaList0[iPageIndex].AddDrawData(series.mtzyx);
+									series.m_ddAreaList0Reversed[iPageIndex].AddDrawData(series.mtzyw);
 								}
 								else
 								{
-									if (series.m_ddAreaTemp != null)
-										series.m_ddAreaList1.Add(series.m_ddAreaTemp);
-									if (series.m_ddReversedTemp != null)
-										series.m_ddAreaList1Reversed.Add(series.m_ddReversedTemp); 
+									if (series.mtzyx != null)
+										series.mtzyl.Add(series.mtzyx);
+									if (series.mtzyw != null)
+										series.mtzyn.Add(series.mtzyw); 
 								}
 
 								// Clearing here keeps a column's area data from being added twice.
-								series.m_ddAreaTemp = null;
-								series.m_ddReversedTemp = null;
+								series.mtzyx = null;
+								series.mtzyw = null;
 
 								// Lines
 								if (series.m_bLineVisible || series.m_bLineVisibleLow)
@@ -366,16 +366,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 										if (iDataSet == 0)
 										{
 											if (ddListLowHigh[0] != null)
-												series.m_ddLineListLow0[iPageIndex].AddDrawData(ddListLowHigh[0]);
+												series.mtzyg[iPageIndex].AddDrawData(ddListLowHigh[0]);
 											if (ddListLowHigh[1] != null)
 												series.m_ddLineListHigh0[iPageIndex].AddDrawData(ddListLowHigh[1]);
 										}
 										else
 										{
 											if (ddListLowHigh[0] != null)
-												series.m_ddLineListLow1.Add(ddListLowHigh[0]);
+												series.mtzyh.Add(ddListLowHigh[0]);
 											if (ddListLowHigh[1] != null)
-												series.m_ddLineListHigh1.Add(ddListLowHigh[1]);
+												series.mtzyj.Add(ddListLowHigh[1]);
 										}
 									}
 									else
@@ -406,16 +406,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 										if (iDataSet == 0)
 										{
 											if (ddListLowHigh[0] != null)
-												series.m_ddLineListLow0[iPageIndex].AddDrawData(ddListLowHigh[0]);
+												series.mtzyg[iPageIndex].AddDrawData(ddListLowHigh[0]);
 											if (ddListLowHigh[1] != null)
 												series.m_ddLineListHigh0[iPageIndex].AddDrawData(ddListLowHigh[1]);
 										}
 										else
 										{
 											if (ddListLowHigh[0] != null)
-												series.m_ddLineListLow1.Add(ddListLowHigh[0]);
+												series.mtzyh.Add(ddListLowHigh[0]);
 											if (ddListLowHigh[1] != null)
-												series.m_ddLineListHigh1.Add(ddListLowHigh[1]);
+												series.mtzyj.Add(ddListLowHigh[1]);
 										}
 									} // Non-highlighted line data
 								} // Visible line data
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						PointFloat[] paLowHighPositions = null;
 
 						int[] aiHighShapeColors = null;
-						var arrayOfCoordinates = series.PointsToCoords(dXMin, dXMax, 
+						var arrayOfCoordinates = series.GetPointCoordinates(dXMin, dXMax, 
 							m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 
 							iDataSet, dScale, nPageIndexStartForRecalcs, out paLowHighPositions, fOldShiftX, out aiHighShapeColors);
 						// Points are rebuilt only if PointsToCoords moved the last point sample
@@ -476,11 +476,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (axisx.m_bScrollingNow && dLinePreviousUpdateLastPointXRestore != double.MinValue
 								&& !bOldX && axisx.m_enumScrollMode == XAxisScrollMode.Scrolling)
 							{
-								fShiftX = axisx.ValueToCoordNonDPI(dPointsPreviousUpdateLastPointXRestore, false, null)
+								fShiftX = axisx.mtyav(dPointsPreviousUpdateLastPointXRestore, false, null)
 									- fPointsPreviousUpdateCoordXRestore;
 								if (series.m_bScrollModeShiftPixelRounding)
 								{
-									fShiftX = AdjustShiftToIntegerAndStoreShiftError(series, fShiftX);
+									fShiftX = amxyr(series, fShiftX);
 								}
 							}
 
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												series.m_bUserInteraction == false, false,
 												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
-											series.m_ddPointsListHigh0[iPageIndex].AddDrawData(ddShapesHigh);
+											series.mtzyu[iPageIndex].AddDrawData(ddShapesHigh);
 										}
 									}
 									else
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
 
-											series.m_ddPointsListLow1.Add(ddShapesLow);
+											series.mtzyt.Add(ddShapesLow);
 										}
 										if (pssHighPointsHighlighted != null)
 										{
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												series.m_bUserInteraction == false, false,
 												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
-											series.m_ddPointsListHigh1.Add(ddShapesHigh);
+											series.mtzyv.Add(ddShapesHigh);
 										}
 									}
 
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
-											series.m_ddPointsListHigh0[iPageIndex].AddDrawData(ddShapesHigh);
+											series.mtzyu[iPageIndex].AddDrawData(ddShapesHigh);
 										}
 									}
 									else
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
-											series.m_ddPointsListLow1.Add(ddShapesLow);
+											series.mtzyt.Add(ddShapesLow);
 										}
 
 										if (pssHigh != null)
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
-											series.m_ddPointsListHigh1.Add(ddShapesHigh);
+											series.mtzyv.Add(ddShapesHigh);
 										}
 									}
 								}
@@ -790,14 +790,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// distance between the last frame's and this frame's visible minimum. The
 						// stored line coordinate takes the unrounded shift, so it follows the true
 						// scale.
-						fShiftX = axisx.ValueToCoordNonDPI(
+						fShiftX = axisx.mtyav(
 							series.m_stat.VisibleXMin, false, null) -
-							axisx.ValueToCoordNonDPI(
+							axisx.mtyav(
 							dXMin, false, null);
 						series.m_fLinePreviousUpdateCoordX += fShiftX;
 						if (series.m_bScrollModeShiftPixelRounding)
 						{
-							fShiftX = AdjustShiftToIntegerAndStoreShiftError(series, fShiftX);
+							fShiftX = amxyr(series, fShiftX);
 						}
 					}
 					// Tells the renderer to shift the old data instead of using new draw data.
@@ -807,9 +807,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			//memo
 			series.m_stat.VisibleXMin = dXMin;
-			series.m_bShiftOldData = bScrollingProceeded;
-			series.m_fScrollModeOldShiftX = fShiftX;
-			series.m_fScrollModeOldShiftXPoint = fShiftX;
+			series.mtzza = bScrollingProceeded;
+			series.mtzzb = fShiftX;
+			series.mtzzc = fShiftX;
 		}
 
 

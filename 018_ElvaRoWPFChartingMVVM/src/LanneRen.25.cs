@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The series is attached before the axis checks below. A failed check throws
 			// ChartException, and nothing is drawn.
-			if (!series.ancws(m_viewXY))
+			if (!series.muant(m_viewXY))
 			{
 				series.SetSubNodeOwners(m_viewXY);
 			}
@@ -306,11 +306,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.SampleDataBlockSeries ||
 					ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteLineSeries)
 				{
-					chartObjectHelper = new dcneh(ls.ancdo);
+					chartObjectHelper = new dcneh(ls.inhwc);
 				}
 				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteFreeformLineSeries)
 				{
-					chartObjectHelper = new dcneh(ls.ancdo);
+					chartObjectHelper = new dcneh(ls.inhwc);
 				}
 				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.m_bPointsAddedSinceCursorResolverFullUpdate;
 			}

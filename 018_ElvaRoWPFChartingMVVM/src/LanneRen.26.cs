@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // points.
                         if (highLowSeriesBase.m_bLineVisibleLow && series is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeries)
                         {
-                            if (highLowSeriesBase.anciz == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                            if (highLowSeriesBase.mtzyq == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyleLow.m_lineState;
                                 highLowSeriesBase.m_lineStyleLow.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
@@ -520,8 +520,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     highLowSeriesBase.m_lineStyleLow.m_dWidth = 2.0;
                                 }
-                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.anciz);
-                                highLowSeriesBase.anciz = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.mtzyq);
+                                highLowSeriesBase.mtzyq = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, lowerQuarter),
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_lineStyleLow.m_lineState = savedMode;
                                 highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
                             }
-                            m_rd.DrawWithDrawData(highLowSeriesBase.anciz);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.mtzyq);
                         }
                         if (highLowSeriesBase.m_bLineVisible)
                         {
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.m_renderingBitmap, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                             }
-                            if (highLowSeriesBase.ancja == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                            if (highLowSeriesBase.mtzyr == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 float savedWidth = (float)highLowSeriesBase.m_pointStyleLow.m_dWidth;
                                 float savedHeight = (float)highLowSeriesBase.m_pointStyleLow.m_dHeight;
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.m_renderingBitmap, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
-                                m_rd.MakeShapeListDrawData(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
+                                m_rd.MakeShapeListDrawData(ref highLowSeriesBase.mtzyr, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2)
                                 }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyle.m_dBorderWidth = savedBorderWidth;
                             }
-                            m_rd.DrawWithDrawData(highLowSeriesBase.ancja);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.mtzyr);
                         }
                         if (highLowSeriesBase.m_bPointsVisibleHigh)
                         {
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // by ref, so the label added below may carry a changed string.
                 if (titleRect.Width < titleSize.Width)
                 {
-                    amxzr(ref title, font, amxcp, ref titleRect, titleX);
+                    AppendCategIfTextLength(ref title, font, amxcp, ref titleRect, titleX);
                 }
                 labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref empty));
                 // The stored title area is truncated to whole pixels toward zero. Example: X 10.7

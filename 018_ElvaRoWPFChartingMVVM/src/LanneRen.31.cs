@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorGridStyle.m_enumPattern = axisContext.amykj.m_minorGrid.m_enumPattern;
 										minorGridStyle.m_iPatternScale = axisContext.amykj.m_minorGrid.m_iPatternScale;
 										minorGridStyle.m_dWidth = 1.0;
-										RenderPrimitive minorGridShape = m_rdGDI.CreateLine(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
+										RenderPrimitive minorGridShape = m_rdGDI.CreateLine(CreateFullSpanLinePoints(axisContext.amykj.anfns, false), true, minorGridStyle, false);
 										m_rdGDI.DrawPrimitive(minorGridShape, true);
 										minorGridStyle.Dispose();
 									}
@@ -619,11 +619,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// Custom ticks choose a grid style per tick through
 											// anfod.
 											gridStyles = axisContext.amykj.anfod(tickPoints, customTickStyles, customTickFlags, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisContext.amykj.m_majorGrid);
-											majorGridShape = m_rdGDI.CreateColoredLine(amycm(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
+											majorGridShape = m_rdGDI.CreateColoredLine(CreateFullSpanLinePoints(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
 										}
 										else
 										{
-											majorGridShape = m_rdGDI.CreateLine(amycm(clippedTickPoints, false), true, majorGridStyle, false);
+											majorGridShape = m_rdGDI.CreateLine(CreateFullSpanLinePoints(clippedTickPoints, false), true, majorGridStyle, false);
 										}
 										m_rdGDI.DrawPrimitive(majorGridShape, true);
 										majorGridStyle.Dispose();
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.m_font, axisContext.amykj.m_title.m_font.amswc * 0.9f);
 										axisContext.amykj.m_title.amvlr = amxcp(axisContext.amykj.m_title.m_strTitleText, titleFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new(titleCenter.X - (axisContext.amykj.m_title.amvlr.Width / 2f), titleCenter.Y - (axisContext.amykj.m_title.amvlr.Height / 2f), axisContext.amykj.m_title.amvlr.Width, axisContext.amykj.m_title.amvlr.Height);
-										amyco(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.m_color1, axisContext.amykj.m_title.m_border.m_color2);
+										DrawRectangle(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.m_color1, axisContext.amykj.m_title.m_border.m_color2);
 										axisContext.amykj.m_title.amvlr = savedTitleRect;
 									}
 									if (axisContext.amykj.m_units is not null)
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedUnitsRect = axisContext.amykj.m_units.amvlr;
 										axisContext.amykj.m_units.amvlr = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new(unitsCenter.X - (axisContext.amykj.m_units.amvlr.Width / 2f), unitsCenter.Y - (axisContext.amykj.m_units.amvlr.Height / 2f), axisContext.amykj.m_units.amvlr.Width, axisContext.amykj.m_units.amvlr.Height);
-										amyco(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_units.m_dAngle, axisContext.amykj.m_units.m_border.m_style, (float)axisContext.amykj.m_units.m_border.m_dWidth, axisContext.amykj.m_units.m_border.m_color1, axisContext.amykj.m_units.m_border.m_color2);
+										DrawRectangle(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_units.m_dAngle, axisContext.amykj.m_units.m_border.m_style, (float)axisContext.amykj.m_units.m_border.m_dWidth, axisContext.amykj.m_units.m_border.m_color1, axisContext.amykj.m_units.m_border.m_color2);
 										axisContext.amykj.m_units.amvlr = savedUnitsRect;
 									}
 								}

@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     separatorCount = separatorRects.Count;
                     for (int index = 0; index < separatorCount; index++)
-                        amycu(separatorRects[index], separatorFills[index], false);
+                        FillRectangle(separatorRects[index], separatorFills[index], false);
                     // The previous clip is restored before the border is drawn, because the border
                     // reaches half its width outside the scale.
                     m_rdGDI.SetClipRect(oldClip);
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 separatorCount = separatorRects.Count;
                 for (int index = 0; index < separatorCount; index++)
                 {
-                    amycu(separatorRects[index], separatorFills[index], false);
+                    FillRectangle(separatorRects[index], separatorFills[index], false);
                     separatorFills[index].Dispose();
                 }
                 m_rdGDI.SetClipRect(oldClip);

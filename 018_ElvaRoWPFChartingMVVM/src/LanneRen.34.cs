@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (this.amwzx)
                     {
                         this.amwzx = false;
-                        this.BeginUpdateInternal();
+                        this.BeginUpdateChange();
                     }
                     if (this.m_renderingState != dcndy.amygb)
                     {
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // m_viewXY must be non-null whenever the XY view is active.
             if (this.m_chartType == ActiveView.ViewXY)
             {
-                this.m_viewXY.anaox();
+                this.m_viewXY.ResetSelection();
             }
         }
 

@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (m_bEnableBeginUpdateCountOnResizeTimer)
 					{
 						m_bEnableBeginUpdateCountOnResizeTimer = false;
-						BeginUpdateInternal();
+						BeginUpdateChange();
 					}
 					if (m_renderingState != ResizeUpdateState.RefreshRequestWaitFlush)
 					{

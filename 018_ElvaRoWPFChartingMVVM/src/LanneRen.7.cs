@@ -153,7 +153,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // palette[i] needs the generated palette to hold at least Count entries. When
                 // amyfq is set, the colours come from amxif; otherwise amxie derives them from
                 // paletteBaseColor.
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listXAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listXAxes.Count, paletteBaseColor));
+                palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listXAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listXAxes.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listXAxes.Count; i++)
                 {
                     ColorRD axisLineColor = axisColor;
@@ -186,7 +186,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             if (viewXY.m_listYAxes != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listYAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listYAxes.Count, paletteBaseColor));
+                palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listYAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listYAxes.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listYAxes.Count; i++)
                 {
                     ColorRD axisLineColor = axisColor;
@@ -236,12 +236,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 rangePalette.m_dMinValue = theme.CustomPalette.m_dMinValue;
                 for (int step = 0; step < theme.CustomPalette.m_listSteps.Count; step++)
                 {
-                    rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                    rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                 }
                 allIntensitySeries[i].SetCurrentValue(IntensitySeriesBase.ValueRangePaletteProperty, rangePalette);
             }
             IList<PointLineSeriesBase> allLineSeries = viewXY.GetAllLineSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allLineSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < allLineSeries.Count; i++)
             {
                 // Built the same way as the intensity series palettes, one new palette per line
@@ -251,7 +251,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 rangePalette.m_dMinValue = theme.CustomPalette.MinValue;
                 for (int step = 0; step < theme.CustomPalette.Steps.Count; step++)
                 {
-                    rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                    rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                 }
                 // Points use the palette entry mixed toward gradientTargetColor by the theme's
                 // gradient strength, while the line itself uses the plain entry.
@@ -287,12 +287,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 rangePalette.m_dMinValue = theme.CustomPalette.m_dMinValue;
                 for (int step = 0; step < theme.CustomPalette.m_listSteps.Count; step++)
                 {
-                    rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                    rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                 }
                 (renderingLayers[i] as PersistentSeriesRenderingIntensityLayer).SetCurrentValue(PersistentSeriesRenderingIntensityLayer.ValueRangePaletteProperty, rangePalette);
             }
             IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listPolygonSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listPolygonSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listPolygonSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listPolygonSeries.Count, paletteBaseColor));
             for (int i = 0; i < listPolygonSeries.Count; i++)
             {
                 listPolygonSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, amxib(palette[i].CalculateGradient(gradientTargetColor, gradientStrength), alphaLevel));
@@ -300,7 +300,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             // Sample data block series take the plain palette entry, with no gradient mix or
             // alpha.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listSampleDataBlockSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listSampleDataBlockSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listSampleDataBlockSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listSampleDataBlockSeries.Count, paletteBaseColor));
             for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++)
             {
                 viewXY.m_listSampleDataBlockSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
@@ -308,38 +308,38 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // Line collections, digital lines and lite series below follow the same plain-entry
             // rule.
             IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allLineCollectionSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allLineCollectionSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allLineCollectionSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allLineCollectionSeries.Count, paletteBaseColor));
             for (int i = 0; i < allLineCollectionSeries.Count; i++)
             {
                 allLineCollectionSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listDigitalLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listDigitalLineSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listDigitalLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listDigitalLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < listDigitalLineSeries.Count; i++)
             {
                 listDigitalLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listLiteFreeformLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listLiteFreeformLineSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listLiteFreeformLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listLiteFreeformLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < listLiteFreeformLineSeries.Count; i++)
             {
                 listLiteFreeformLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listLiteLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listLiteLineSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listLiteLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listLiteLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < listLiteLineSeries.Count; i++)
             {
                 listLiteLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             // Bands take the palette entry mixed toward gradientTargetColor.
             BandCollection bands = viewXY.Bands;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, bands.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, bands.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, bands.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, bands.Count, paletteBaseColor));
             for (int i = 0; i < bands.Count; i++)
             {
                 bands[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(gradientTargetColor, gradientStrength)));
             }
             IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allHighLowSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allHighLowSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allHighLowSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allHighLowSeries.Count, paletteBaseColor));
             for (int i = 0; i < allHighLowSeries.Count; i++)
             {
                 // Built the same way as the intensity series palettes, one new palette per
@@ -349,7 +349,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 rangePalette.m_dMinValue = theme.CustomPalette.m_dMinValue;
                 for (int step = 0; step < theme.CustomPalette.m_listSteps.Count; step++)
                 {
-                    rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                    rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                 }
                 // Only AreaSeries receive a high-point colour, and only HighLowSeries a reverse
                 // fill and a low line. The line, fill and range palette further down apply to
@@ -372,7 +372,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             if (viewXY.m_listBarSeries != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listBarSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listBarSeries.Count, paletteBaseColor));
+                palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listBarSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listBarSeries.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listBarSeries.Count; i++)
                 {
                     // Bar fills run from the entry mixed toward black to the entry mixed toward
@@ -383,7 +383,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             if (viewXY.m_listConstantLineSeries != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listConstantLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listConstantLineSeries.Count, paletteBaseColor));
+                palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listConstantLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listConstantLineSeries.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++)
                 {
                     // Constant lines use the entry darkened toward black by the gradient strength.
@@ -450,7 +450,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             View3D view3D = m_view3D;
             // 3D axes follow the same multi-colour and alpha rules as the XY axes.
             List<Axis3DBase> axes = view3D.GetAxes();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, axes.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, axes.Count, paletteBaseColor));
             for (int i = 0; i < axes.Count; i++)
             {
                 ColorRD axisLineColor = axisColor;
@@ -478,7 +478,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // is passed along with them.
             ApplyWallMaterials(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.m_fSpecularPower, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
             List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, all3DSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, all3DSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
             // Bar and point-line series keep separate counters, so each kind takes palette entries
             // from index 0 in its own order. For series [bar, line, bar], the bars get palette[0]
             // and palette[1] and the line gets palette[0]. The palette is sized to all 3D series,
@@ -510,7 +510,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     rangePalette.m_dMinValue = theme.CustomPalette.m_dMinValue;
                     for (int step = 0; step < theme.CustomPalette.m_listSteps.Count; step++)
                     {
-                        rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                        rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                     }
                     (all3DSeries[i] as SurfaceGridSeries3D).SetCurrentValue(SurfaceSeries3DBase.ContourPaletteProperty, rangePalette);
                     continue;
@@ -522,7 +522,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     rangePalette.m_dMinValue = theme.CustomPalette.m_dMinValue;
                     for (int step = 0; step < theme.CustomPalette.m_listSteps.Count; step++)
                     {
-                        rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                        rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                     }
                     (all3DSeries[i] as SurfaceMeshSeries3D).SetCurrentValue(SurfaceSeries3DBase.ContourPaletteProperty, rangePalette);
                     continue;
@@ -534,7 +534,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     rangePalette.m_dMinValue = theme.CustomPalette.m_dMinValue;
                     for (int step = 0; step < theme.CustomPalette.m_listSteps.Count; step++)
                     {
-                        rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                        rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                     }
                     (all3DSeries[i] as WaterfallSeries3D).SetCurrentValue(SurfaceSeries3DBase.ContourPaletteProperty, rangePalette);
                 }
@@ -542,13 +542,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // 3D polygons and rectangles each get a palette sized to their own collection. The
             // theme's alphaLevel is applied before conversion by ToCurrentPlat.
             Polygon3DCollection polygons = view3D.Polygons;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polygons.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polygons.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polygons.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polygons.Count, paletteBaseColor));
             for (int i = 0; i < polygons.Count; i++)
             {
                 polygons[i].m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
             }
             Rectangle3DCollection rectangles = view3D.Rectangles;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, rectangles.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, rectangles.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, rectangles.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, rectangles.Count, paletteBaseColor));
             for (int i = 0; i < rectangles.Count; i++)
             {
                 rectangles[i].m_rectangleFill.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
@@ -594,7 +594,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             PointLineSeriesPolarCollection polarLineSeries = viewPolar.m_listPolarLineSeries;
             // Area and line series get separately generated palettes, so both collections start
             // from the first entry of a fresh palette.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, areaSeriesPolar.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, areaSeriesPolar.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, areaSeriesPolar.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, areaSeriesPolar.Count, paletteBaseColor));
             for (int i = 0; i < areaSeriesPolar.Count; i++)
             {
                 // The area fill uses the palette entry at alphaLevel; the outline is the entry
@@ -602,7 +602,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 areaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
                 areaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
             }
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarLineSeries.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < polarLineSeries.Count; i++)
             {
                 polarLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
@@ -614,14 +614,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 rangePalette.m_dMinValue = theme.CustomPalette.MinValue;
                 for (int step = 0; step < theme.CustomPalette.Steps.Count; step++)
                 {
-                    rangePalette.m_listSteps.Add(amxqb(theme.CustomPalette.m_listSteps[step]));
+                    rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                 }
                 polarLineSeries[i].SetCurrentValue(SeriesBaseRound.PaletteProperty, rangePalette);
             }
             PolarEventMarkerCollection polarEventMarkers = viewPolar.m_listEventMarkers;
             // The palette is built even when MultiColorSeries is off; each marker then uses
             // MarkerSingleColor instead.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarEventMarkers.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarEventMarkers.Count, paletteBaseColor));
             for (int i = 0; i < polarEventMarkers.Count; i++)
             {
                 if (theme.MultiColorSeries)
@@ -634,7 +634,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
             }
             SectorCollection sectors = viewPolar.m_listSectors;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, sectors.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, sectors.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, sectors.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, sectors.Count, paletteBaseColor));
             for (int i = 0; i < sectors.Count; i++)
             {
                 // With MultiColorSeries off, every sector uses SectorSingleColor. alphaLevel
@@ -656,7 +656,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
                 viewPolar.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPolar.Axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPolar.Axes.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPolar.Axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPolar.Axes.Count, paletteBaseColor));
             // This loop runs to palette.Length, not Axes.Count. It relies on the generated palette
             // holding exactly one entry per polar axis.
             for (int i = 0; i < palette.Length; i++)
@@ -728,7 +728,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             List<SeriesBaseRound> smithSeriesList = viewSmith.GetAllSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
             for (int i = 0; i < smithSeriesList.Count; i++)
             {
                 smithSeriesList[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
@@ -737,14 +737,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 smithSeriesList[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, 20.0)));
             }
             SmithEventMarkerCollection smithEventMarkers = viewSmith.m_listEventMarkers;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithEventMarkers.Count, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithEventMarkers.Count, paletteBaseColor));
             for (int i = 0; i < smithEventMarkers.Count; i++)
             {
                 smithEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             // The Smith view has a single axis, so a one-entry palette supplies its multi-colour
             // axis colour.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, 1)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, 1, paletteBaseColor));
+            palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, 1)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, 1, paletteBaseColor));
             ColorRD smithAxisColor = axisColor;
             ColorRD smithLabelColor = axisTitleColor;
             ColorRD smithTickColor = axisColor;
@@ -797,7 +797,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             if (viewPie3D.m_listPieItems != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPie3D.m_listPieItems.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPie3D.m_listPieItems.Count, paletteBaseColor));
+                palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPie3D.m_listPieItems.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPie3D.m_listPieItems.Count, paletteBaseColor));
                 for (int i = 0; i < viewPie3D.m_listPieItems.Count; i++)
                 {
                     // Pie slices take palette entries at alphaLevel, one per slice in list order.
@@ -852,4 +852,99 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbColor2));
         }
     }
+
+    #region Theme colour helpers (joined from 016 LanneRen.8.cs)
+    // The theme code (ApplyThemeColors above, ThemeBasics in LightningChart.34.cs) calls these under the names below,
+    // which no file of this flavour declares. Bodies are 016's (its names in brackets); Color is the WPF colour.
+
+    // [ColorRGBA] A is a fraction from 0 to 1, truncated when scaled.
+    internal static System.Windows.Media.Color amxhy(byte R, byte G, byte B, double A = 1.0)
+    {
+        return System.Windows.Media.Color.FromArgb((byte)(A * 255), R, G, B);
+    }
+
+    // [AddAlphaRD]
+    internal ColorRD amxhz(ColorRD color, int alpha)
+    {
+        return new ColorRD((byte)alpha, color.R, color.G, color.B);
+    }
+
+    // [AddAlphaAndInvertRD]
+    internal static ColorRD amxia(ColorRD color, int alpha)
+    {
+        return new ColorRD((byte)alpha, (byte)(255 - color.R), (byte)(255 - color.G), (byte)(255 - color.B));
+    }
+
+    // [AddAlpha]
+    internal System.Windows.Media.Color amxib(System.Windows.Media.Color color, int Alpha)
+    {
+        return System.Windows.Media.Color.FromArgb((byte)Alpha, color.R, color.G, color.B);
+    }
+
+    // [interpolateColor] Below 0 gives color1, above 1 color2; channels interpolated linearly and truncated.
+    internal static System.Windows.Media.Color amxid(System.Windows.Media.Color color1, System.Windows.Media.Color color2, double position)
+    {
+        if (position < 0) return color1;
+        if (position > 1) return color2;
+        return System.Windows.Media.Color.FromArgb((byte)(color1.A + position * (color2.A - color1.A)), (byte)(color1.R + position * (color2.R - color1.R)), (byte)(color1.G + position * (color2.G - color1.G)), (byte)(color1.B + position * (color2.B - color1.B)));
+    }
+
+    // [SeriesColors] 016's ChartTools.CalcGradient(a, b, 30) is ColorRD.CalculateGradient here (same per-channel blend).
+    internal System.Windows.Media.Color[] amxie(LightningChart.ThemeBasics TB, int count, ColorRD masterColor)
+    {
+        System.Windows.Media.Color[] c = new System.Windows.Media.Color[count];
+        for (int i = 0; i < count; i++)
+        {
+            ColorRD hue = ChartTools.ColorHSVA(TB.MasterHueDeg + TB.SliceHueStep * i, TB.ColorSaturation, TB.ColorStrength, 1.0);
+            c[i] = hue.CalculateGradient(masterColor, 30);
+        }
+        return c;
+    }
+
+    // [seriesColorsCustom]
+    internal System.Windows.Media.Color[] amxif(LightningChart.ThemeBasics TB, int count)
+    {
+        var c = new System.Windows.Media.Color[count];
+        for (int i = 0; i < count; i++)
+        {
+            c[i] = getCustomPaletteColor(i, 0.0, TB);
+        }
+        return c;
+    }
+
+    // [getCustomPaletteColor] The position is a hue-like angle: SliceHueStep per series index, shifted by offsetAngle;
+    // each palette step covers an equal slice of the circle and the last slice blends back into the first.
+    internal System.Windows.Media.Color getCustomPaletteColor(int i, double offsetAngle, LightningChart.ThemeBasics theme)
+    {
+        var seriesColorPosition = i * theme.SliceHueStep + offsetAngle;
+        var overFlow = 0.0;
+        if (seriesColorPosition < 0)
+        {
+            overFlow = 1 + Math.Abs(Math.Floor(seriesColorPosition / 360));
+            seriesColorPosition = seriesColorPosition + overFlow * 360;
+        }
+        seriesColorPosition = seriesColorPosition % 360;
+        var steps = theme.customPaletteSteps.Length;
+        var index = (int)Math.Floor((seriesColorPosition % 360) / (360 / steps));
+        var index2 = index + 1;
+        if (index2 >= steps)
+        {
+            index2 = 0;
+        }
+        var blend = ((seriesColorPosition % (360 / steps)) / (360 / steps));
+        var stepColor = amxid(theme.customPaletteSteps[index], theme.customPaletteSteps[index2], blend);
+        return amxid(amxid(theme.masterColor, theme.darkLightBlendColor, 0.2), stepColor, 0.6);
+    }
+
+    // [CursorColors]
+    internal System.Windows.Media.Color[] amxig(LightningChart.ThemeBasics TB, int count)
+    {
+        System.Windows.Media.Color[] c = new System.Windows.Media.Color[count];
+        for (int i = 0; i < count; i++)
+        {
+            c[i] = ChartTools.ColorHSVA(TB.MasterHueDeg + TB.SliceHueStep * i + 20, TB.ColorSaturation, TB.ColorStrength, 1.0);
+        }
+        return c;
+    }
+    #endregion
 }

@@ -12,6 +12,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using ElvaRo.RenderingEngine;
+using ElvaRo.Common.InternalExtensions; // 016 LightningChartWPF.cs's usings (joined bar bodies)
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -21,471 +22,472 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// </summary>
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode
 	{
+		// Body: 016's CalculateBarSeriesGroupDataHorizontal (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
 		private void setSeriesStackedHorizAxis(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarGroupData> stackItems, int nTotalItemThickness, tasqq tempListRects = null)
 		{
-			int j = 0;
-			int nItemWidth = 0;
-			float thickness = 0f, offsetX = 0, offsetY = 0, currentY = 0;
-			float minSliceY = 0;
-			float maxX = 0;
-			nBarPositions = stackItems.Count;
-			for (int i = 0; i < nBarPositions; i++)
-			{
-				BarGroupData barData = stackItems[i];
-				int nBarSlices = barData.barPointsWithOrder.Count;
-				if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-				{
-					if (j == 0)
-					{
-						// Fit-width slice width is computed only for the first bar position and
-						// reused for all later ones. Example: total 100, 3 slices, spacing 5 gives
-						// (100 - 10) / 3 = 30, so the group spans 90.
-						nItemWidth = (nTotalItemThickness - (nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / nBarSlices;
-						barData.totalBarThickness = nItemWidth * nBarSlices;
-					}
-				}
+            int groupI = 0;
+            int barW = 0;
 
-				double minimum = axisX.m_dMinimum;
-				if (tempListRects != null)
-				{
-					minimum = tempListRects.axisMin;
-				}
+            float barH = 0;
 
-				if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Unstack)
-				{
-					if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-					{
-						if (axisY.m_bReversed)
-						{
-							// With a reversed Y axis the slices are laid out downwards, so the
-							// first one starts one slice width above the far end. Example: centre
-							// 200, 3 slices of 30 with spacing 5 span 100, giving 200 + 50 - 30 =
-							// 220, then 185 and 150.
-							currentY = barData.sortByLocation + ((((nBarSlices * nItemWidth) + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2) - nItemWidth);
-						}
-						else
-						{
-							// The first slice starts half the group span before the centre and
-							// later slices step forward. Example: centre 200, span 100 gives 150,
-							// then 185 and 220.
-							currentY = barData.sortByLocation - ((((nBarSlices * nItemWidth) + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2));
-						}
-					}
-					else
-					{
-						if (axisY.m_bReversed)
-						{
-							// The average slice width, totalBarThickness divided by the slice
-							// count, stands in for one slice when stepping down from the far end.
-							currentY = barData.sortByLocation + (((barData.totalBarThickness + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2) - barData.totalBarThickness / barData.barPointsWithOrder.Count);
-						}
-						else
-						{
-							currentY = barData.sortByLocation - (((barData.totalBarThickness + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2));
-						}
-					}
+            float leftTop = 0;
+            float marginB = 0;
+            float marginT = 0;
+            float pointVal = 0;
 
-					if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
-					{
-						minX = axisX.mtyav(minimum);
-					}
+            // When an axis range is supplied, its minimum replaces the X axis minimum. This
+            // applies both to the base level and to the explicit coordinate mapping below.
+            double minimum = axisX.m_dMinimum;
+            if( tempListRects != null )
+                minimum = tempListRects.Minimum;
 
-					// The axis-minimum start is kept here because minX is overwritten for each
-					// slice below.
-					float MinimumOriginalMinX = minX;
+            nBarPositions = stackItems.Count;
+            for( int iGroup = 0; iGroup < nBarPositions; iGroup++ )
+            {
+                BarGroupData barGroupData = stackItems[ iGroup ];
+                int barSeriesCount = barGroupData.m_listBarSeries.Count;
 
-					for (int k = 0; k < nBarSlices; k++)
-					{
-						if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
-						{
-							minX = MinimumOriginalMinX;
-						}
-						else
-						{
-							minX = axisX.mtyav(barData.barPointsWithOrder[k].m_dBaseLevel);
-						}
+                // In fit-width grouping, the bar thickness is computed once from the first group
+                // and reused for every group. For example, with nTotalItemThickness 100, 3 series and spacing
+                // 5, barW is (100 - 10) / 3 = 30 and the thickness sum is 90.
+                if( ( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth ) && ( groupI == 0 ) )
+                {
+                    // Integer division makes the bars fit exactly or leave a remainder of a few
+                    // pixels. A group with zero series would divide by zero here.
+                    barW = ( nTotalItemThickness - ( ( barSeriesCount - 1 ) * m_viewXY.m_barViewOptions.m_iBarSpacing ) ) / barSeriesCount;
+                    barGroupData.m_iBarsThicknessSum = barW * barSeriesCount;
+                }
 
-						if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-						{
-							thickness = nItemWidth;
-						}
-						else
-						{
-							thickness = barData.barPointsWithOrder[k].m_iBarThickness;
-						}
+                if( ( int )m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.Normal )
+                {
+                    //Normal
+                    //-------
+                    if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth )
+                    {
+                        // barH is the Y coordinate of the first bar in the group. On a reversed Y
+                        // axis the layout starts at the far edge, one bar thickness short of it,
+                        // and steps backwards.
+                        if( axisY.m_bReversed )
+                        {
+                            // For example, center 200, 3 bars of 30 and spacing 5: the half span
+                            // is (90 + 10) / 2 = 50, so barH = 250 - 30 = 220.
+                            barH = ( barGroupData.m_iCenterCoord + ( ( barSeriesCount * barW ) + ( ( barSeriesCount - 1 ) * m_viewXY.m_barViewOptions.m_iBarSpacing ) ) / 2 ) - barW;
+                        }
+                        else
+                        {
+                            //normal - else fit width
+                            barH = barGroupData.m_iCenterCoord - ( ( barSeriesCount * barW ) + ( ( barSeriesCount - 1 ) * m_viewXY.m_barViewOptions.m_iBarSpacing ) ) / 2;
+                        }
+                    }
+                    else
+                    {//not fit width
+                        if( axisY.m_bReversed )
+                        {
+                            // This branch uses the average thickness, thickness sum divided by
+                            // count, as the first bar's offset. It does not use the first series'
+                            // own thickness.
+                            barH = ( barGroupData.m_iCenterCoord + ( barGroupData.m_iBarsThicknessSum + ( ( barSeriesCount - 1 ) * m_viewXY.m_barViewOptions.m_iBarSpacing ) ) / 2 ) - ( barGroupData.m_iBarsThicknessSum / barGroupData.m_listBarSeries.Count );
+                        }
+                        else
+                        {
+                            barH = barGroupData.m_iCenterCoord - ( barGroupData.m_iBarsThicknessSum + ( ( barSeriesCount - 1 ) * m_viewXY.m_barViewOptions.m_iBarSpacing ) ) / 2;
+                        }
+                    }
 
-						// In unstacked mode the bar end is the value plus its series base level,
-						// and valueX records this same value.
-						double valX = barData.mapping[k].Value + barData.barPointsWithOrder[k].m_dBaseLevel;
-						float currentValX = 0;
-						if (tempListRects != null)
-						{
-							// When a temporary rectangle list is given, mapping uses its axis
-							// minimum, offsets and screen rectangle instead of the axis' current
-							// screen area.
-							currentValX = (float)axisX.normalizedValueToScreenSpaceGen(minimum, tempListRects.offsetSMin, tempListRects.offsetSMax, valX, axisX.datumItems.limitAsPercent, tempListRects.rectangleRD.Width, tempListRects.rectangleRD.Left, tempListRects.rectangleRD.Right);
-						}
-						else
-						{
-							currentValX = axisX.mtyav(valX);
-						}
+                    // With KeepAxisAtMinimum, every bar starts at the axis minimum instead of at
+                    // its own series base level.
+                    if( m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == true )
+                    {
+                        minX = axisX.ValueToCoordNonDPI( minimum );
+                    }
+                    // The saved zero coordinate is restored for each bar, because the loop
+                    // reassigns minX.
+                    float coordOfZeroSave = minX;
+                    for( int barI = 0; barI < barSeriesCount; barI++ )
+                    {
+                        if( m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == false )
+                        {
+                            minX = axisX.ValueToCoordNonDPI( barGroupData.m_listBarSeries[ barI ].m_dBaseLevel );
+                        }
+                        else
+                        {
+                            minX = coordOfZeroSave;
+                        }
 
-						if (0 <= valX)
-						{
-							if (currentValX > minX)
-							{
-								offsetX = minX - 0.5f;
-								offsetY = currentValX - minX + 1f;
-							}
-							else
-							{
-								offsetX = currentValX - 0.5f;
-								offsetY = minX - currentValX + 1f + 0.5f;
-							}
+                        if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth )
+                        {
+                            barW = barW;
+                        }
+                        else
+                        {
+                            barW = barGroupData.m_listBarSeries[ barI ].m_iBarThickness;
+                        }
 
-							// A zero value drawn from its own base level gets zero length, unless
-							// bars are kept at the axis minimum.
-							if (barData.mapping[k].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
-							{
-								offsetY = 0;
-							}
-							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
+                        // In side-by-side mode the base level is added to the value. In the
+                        // stacked modes it is subtracted.
+                        double valP = ( barGroupData.m_listValues[ barI ].Value + barGroupData.m_listBarSeries[ barI ].m_dBaseLevel );
+                        float pointCoord = 0;
+                        if( tempListRects != null )
+                        {
+                            pointCoord = ( float )axisX.ValueToCoordNonDPId( minimum, tempListRects.LogMinimum, tempListRects.LogMaximum, valP, 
+                                axisX.m_activePageSettings.XFactor, tempListRects.DrawRectangle.Width, tempListRects.DrawRectangle.Left, tempListRects.DrawRectangle.Right );
+                        }
+                        else
+                        {
+                            pointCoord = axisX.ValueToCoordNonDPI( valP );
+                        }
 
+                        // The sign test is made on value plus base level. Either way, the
+                        // rectangle spans from the zero coordinate to the point coordinate,
+                        // whichever is smaller, with half-pixel and one-pixel padding.
+                        if( 0.0 <= valP )
+                        {//Positive values
+                            if( pointCoord > minX )
+                            {
+                                leftTop = minX - 0.5f;
+                                marginT = ( pointCoord - minX ) + 1;
+                            }
+                            else
+                            {
+                                leftTop = pointCoord - 0.5f;
+                                marginT = ( minX - pointCoord ) + 1 + 0.5f;
+                            }
+                            // A zero value draws a bar of zero length unless bars are anchored to
+                            // the axis minimum.
+                            if( barGroupData.m_listValues[ barI ].Value == 0.0 )
+                            {
+                                if( m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == false )
+                                {
+                                    marginT = 0;
+                                }
+                            }
+                            //Positive bar's rectangle                        
+                            barGroupData.m_listBarSeries[ barI ].m_barRenderingData.m_rectangles.Add( new RectangleRD( leftTop, barH, marginT, barW ) );
 
-							if (axisY.m_bReversed)
-							{
-								if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-								{
-									currentY -= nItemWidth + m_viewXY.m_barViewOptions.m_iBarSpacing;
-								}
-								else
-								{
-									currentY -= thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
-								}
-							}
-							else
-							{
-								currentY += thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
-							}
-						}
-						else
-						{
-							float thicc;
-							if (currentValX > minX)
-							{
-								thicc = minX - 0.5f;
-								minSliceY = currentValX - minX + 1f;
-							}
-							else
-							{
-								thicc = currentValX - 0.5f;
-								minSliceY = minX - currentValX + 1f + 0.5f;
-							}
+                            // Step to the next bar's position: move by one thickness plus spacing,
+                            // backwards on a reversed Y axis. Both grouping branches compute the
+                            // same step.
+                            if( axisY.m_bReversed == true )
+                            {
+                                if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth )
+                                {
+                                    barH = barH - ( ( barW ) + m_viewXY.m_barViewOptions.m_iBarSpacing );
+                                }
+                                else
+                                {
+                                    barH = barH - ( ( barW ) + m_viewXY.m_barViewOptions.m_iBarSpacing );
+                                }
+                            }
+                            else
+                            {
+                                barH = barH + ( ( barW ) + m_viewXY.m_barViewOptions.m_iBarSpacing );
+                            }
+                        }
+                        else
+                        {//Negative values
+                            if( pointCoord > minX )
+                            {
+                                marginB = minX - 0.5f;
+                                pointVal = ( pointCoord - minX ) + 1;
+                            }
+                            else
+                            {
+                                marginB = ( pointCoord ) - 0.5f;
+                                pointVal = ( minX - pointCoord ) + 1 + 0.5f;
+                            }
+                            if( barGroupData.m_listValues[ barI ].Value == 0.0 )
+                            {
+                                if( m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == false )
+                                {
+                                    pointVal = 0;
+                                }
+                            }
+                            //Negative bar's rectangle                        
+                            barGroupData.m_listBarSeries[ barI ].m_barRenderingData.m_rectangles.Add( new RectangleRD( marginB, barH, pointVal, barW ) );
 
-							if (barData.mapping[k].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
-							{
-								minSliceY = 0;
-							}
+                            if( axisY.m_bReversed == true )
+                            {
+                                if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth )
+                                {
+                                    barH = barH - ( barW + m_viewXY.m_barViewOptions.m_iBarSpacing );
+                                }
+                                else
+                                {
+                                    barH = barH - ( barW + m_viewXY.m_barViewOptions.m_iBarSpacing );
+                                }
+                            }
+                            else
+                            {
+                                barH = barH + ( barW + m_viewXY.m_barViewOptions.m_iBarSpacing );
+                            }
+                        }
+                        barGroupData.m_listBarSeries[ barI ].m_barRenderingData.m_values.Add( valP );
+                        barGroupData.m_listBarSeries[ barI ].m_barRenderingData.m_dataIndexs.Add( barGroupData.m_listValueIndexes[ barI ] );
+                    }
+                }
+                else if( m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack )
+                {
+                    // Positive and negative values accumulate separately. Positive bars grow from
+                    // zero toward larger values, and negative bars grow from zero the other way.
+                    double dPosAcc = 0;
+                    double dNegAcc = 0;
+                    pointVal = 0;
+                    float negX = 0;
+                    // Stacks always start at value 0, not at the base level. Each series' base
+                    // level is subtracted from its value instead.
+                    negX = leftTop = minX = axisX.ValueToCoordNonDPI( 0 );
+                    // If 0 maps to NaN, for example when it lies outside a logarithmic range,
+                    // start from whichever range end is closer in magnitude.
+                    if( tempListRects != null && float.IsNaN( minX ) )
+                    {
+                        if( Math.Abs( tempListRects.Minimum ) < Math.Abs( tempListRects.Maximum ) )
+                            negX = leftTop = minX = axisX.ValueToCoordNonDPI( tempListRects.Minimum );
+                        else
+                            negX = leftTop = minX = axisX.ValueToCoordNonDPI( tempListRects.Maximum );
+                    }
 
-							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(thicc, currentY, minSliceY, thickness));
+                    // In fit-width grouping each stack fills the whole group width. Otherwise each
+                    // series uses its own thickness, centered on the group.
+                    if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth )
+                    {
+                        barH = barGroupData.m_iCenterCoord - nTotalItemThickness / 2.0f;
+                        barW = nTotalItemThickness;
+                    }
 
-							if (axisY.m_bReversed)
-							{
-								if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-								{
-									currentY -= nItemWidth + m_viewXY.m_barViewOptions.m_iBarSpacing;
-								}
-								else
-								{
-									currentY -= thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
-								}
-							}
-							else
-							{
-								currentY += thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
-							}
-						}
-						barData.barPointsWithOrder[k].rectangleList.valueX.Add(valX);
-						barData.barPointsWithOrder[k].rectangleList.xref.Add(barData.indexMapping[k]);
-					}
-				}
-				else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
-				{
-					// Positive and negative parts are summed separately, so positives grow from
-					// the zero position on one side and negatives on the other.
-					double stackCountPosi = 0;
-					double stackCountNega = 0;
-					minSliceY = 0;
-					thickness = 0;
-					offsetY = 0;
+                    for( int iBarSeries = 0; iBarSeries < barSeriesCount; iBarSeries++ )
+                    {
+                        if( m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth )
+                        {
+                            barH = barGroupData.m_iCenterCoord - barGroupData.m_listBarSeries[ iBarSeries ].m_iBarThickness / 2.0f;
+                            barW = barGroupData.m_listBarSeries[ iBarSeries ].m_iBarThickness;
+                        }
 
-					// offsetX tracks the end of the positive stack and maxX the end of the
-					// negative stack; both start at the screen position of zero.
-					maxX = offsetX = axisX.mtyav(0);
+                        double dVal = ( barGroupData.m_listValues[ iBarSeries ].Value - barGroupData.m_listBarSeries[ iBarSeries ].m_dBaseLevel );
+                        if( 0.0 <= dVal )
+                        {//Positive values
+                            dPosAcc += dVal;
+                            if( axisX.m_bReversed == false )
+                            {
+                                // Width is the distance from the current stack top to the new
+                                // cumulative value. Truncating it to int keeps adjacent segments
+                                // butting without sub-pixel gaps.
+                                pointVal = axisX.ValueToCoordNonDPI( dPosAcc ) - minX;
+                                if( tempListRects != null )
+                                {
+                                    // A NaN coordinate means the cumulative value is unmappable,
+                                    // for example non-positive on a log axis. Clamp to the draw
+                                    // rectangle edge and give an empty segment when the value is
+                                    // below the range minimum.
+                                    if( float.IsNaN( pointVal ) )
+                                    {
+                                        if( dPosAcc <= tempListRects.Minimum )
+                                        {
+                                            pointVal = 0;
+                                            minX = ( int )tempListRects.DrawRectangle.Left;
+                                        }
+                                        else
+                                            pointVal = tempListRects.DrawRectangle.Right - minX;
+                                    }
+                                }
 
-					if (tempListRects != null)
-					{
-						// If zero cannot be mapped, the stack starts at whichever end of the
-						// temporary axis range has the smaller absolute value.
-						if (float.IsNaN(offsetX))
-						{
-							if (Math.Abs(tempListRects.axisMin) < Math.Abs(tempListRects.axisMax))
-							{
-								maxX = offsetX = axisX.mtyav(tempListRects.axisMin);
-							}
-							else
-							{
-								maxX = offsetX = axisX.mtyav(tempListRects.axisMax);
-							}
-						}
-					}
+                                pointVal = ( int )pointVal;
+                                //Positive bar's rectangle
+                                barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_rectangles.Add( new RectangleRD( minX, barH, ( int )pointVal, barW ) );
+                                // Advance the stack top by the truncated width, so the next
+                                // segment starts exactly where this one ended.
+                                minX += ( int )pointVal;
+                            }
+                            else
+                            {   //from right to left
+                                pointVal = minX - axisX.ValueToCoordNonDPI( dPosAcc );
+                                if( tempListRects != null )
+                                {
+                                    if( float.IsNaN( pointVal ) )
+                                    {
+                                        if( dPosAcc <= tempListRects.Minimum )
+                                        {
+                                            pointVal = 0;
+                                            minX = tempListRects.DrawRectangle.Right;
+                                        }
+                                        else
+                                            pointVal = minX - tempListRects.DrawRectangle.Left;
+                                    }
+                                }
 
-					if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-					{
-						currentY = barData.sortByLocation - nTotalItemThickness / 2f;
-						thickness = nTotalItemThickness;
-					}
-					for (int k = 0; k < nBarSlices; k++)
-					{
-						if (m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth)
-						{
-							currentY = barData.sortByLocation - barData.barPointsWithOrder[k].m_iBarThickness / 2f;
-							thickness = barData.barPointsWithOrder[k].m_iBarThickness;
-						}
-						// Stacked slices use the distance from the series base level; its sign
-						// selects the positive or negative stack.
-						double val = barData.mapping[k].Value - barData.barPointsWithOrder[k].m_dBaseLevel;
+                                pointVal = ( int )pointVal;
+                                // On a reversed axis the segment grows leftward, so the origin is
+                                // moved first and the rectangle starts at the new position.
+                                minX -= ( int )pointVal;
 
-						if (0 <= val)
-						{
-							stackCountPosi += val;
-							if (!axisX.m_bReversed)
-							{
-								offsetY = (axisX.mtyav(stackCountPosi)) - offsetX;
+                                //Positive bar's rectangle
+                                barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_rectangles.Add( new RectangleRD( minX, barH, ( int )pointVal, barW ) );
+                            }
+                        }
+                        else
+                        {//Negative values
+                            dNegAcc = dNegAcc + dVal;
+                            if( axisX.m_bReversed == false )
+                            {
+                                pointVal = negX - axisX.ValueToCoordNonDPI( dNegAcc );
+                                if( tempListRects != null )
+                                {
+                                    if( float.IsNaN( pointVal ) )
+                                    {
+                                        if( dNegAcc <= tempListRects.Minimum )
+                                        {
+                                            pointVal = 0;
+                                            negX = tempListRects.DrawRectangle.Right;
+                                        }
+                                        else
+                                            pointVal = negX - tempListRects.DrawRectangle.Right;
+                                    }
+                                    else if( tempListRects.Maximum <= dNegAcc )
+                                    {
+                                        pointVal = 0;
+                                    }
+                                }
 
+                                pointVal = ( int )pointVal;
+                                // Negative segments extend leftward on a normal axis. negX moves
+                                // before the rectangle is added, so it marks the segment's left
+                                // edge.
+                                negX -= ( int )pointVal;
+                                //Negative bar's rectangle
+                                if( barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData == null )
+                                    return;
+                                barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_rectangles.Add( new RectangleRD( negX, barH, pointVal, barW ) );
+                            }
+                            else
+                            {   //from right to left
+                                pointVal = axisX.ValueToCoordNonDPI( dNegAcc ) - negX;
+                                if( tempListRects != null )
+                                {
+                                    if( float.IsNaN( pointVal ) )
+                                    {
+                                        if( dNegAcc <= tempListRects.Minimum )
+                                        {
+                                            pointVal = 0;
+                                            negX = ( int )tempListRects.DrawRectangle.Left;
+                                        }
+                                        else
+                                            pointVal = tempListRects.DrawRectangle.Right - negX;
+                                    }
+                                    else if( tempListRects.Maximum <= dNegAcc )
+                                    {
+                                        pointVal = 0;
+                                    }
+                                }
 
-								if (tempListRects != null)
-								{
-									if (float.IsNaN(offsetY))
-									{
-										// An unmappable running sum is clamped: at or below the
-										// range minimum it becomes an empty slice at the left
-										// edge, otherwise the slice reaches the right edge.
-										if (stackCountPosi <= tempListRects.axisMin)
-										{
-											offsetY = 0;
-											offsetX = (int)tempListRects.rectangleRD.Left;
-										}
-										else
-										{
-											offsetY = tempListRects.rectangleRD.Right - offsetX;
-										}
-									}
-								}
+                                pointVal = ( int )pointVal;
+                                negX = ( int )negX;
+                                //Negative bar's rectangle
+                                barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_rectangles.Add( new RectangleRD( negX, barH, pointVal, barW ) );
+                                negX += ( int )pointVal;
+                            }
+                        }
+                        barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_dataIndexs.Add( barGroupData.m_listValueIndexes[ iBarSeries ] );
+                        // Stacked modes record the value relative to the base level, not the raw
+                        // value.
+                        barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_values.Add( dVal ); 
+                    }
+                }
+                else if( m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum )
+                {
+                    // Round the zero coordinate up to a whole pixel, one less on a reversed Y
+                    // axis, so the stretched stack starts on a pixel boundary.
+                    minX = ( int )( minX + 1.0f );
+                    if( axisY.m_bReversed )
+                        minX--;
 
-								// Lengths are truncated to whole pixels before being added to the
-								// running end, so adjacent slices touch without gaps or overlap.
-								offsetY = (int)offsetY;
-								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
-								offsetX += offsetY;
+                    double accPos = 0;
+                    double accMag = 0;
+                    if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth )
+                    {
+                        barH = barGroupData.m_iCenterCoord - nTotalItemThickness / 2.0f;
+                        barW = nTotalItemThickness;
+                    }
+                    for( int iBarSeries = 0; iBarSeries < barSeriesCount; iBarSeries++ )
+                    {
+                        if( m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth )
+                        {
+                            barH = barGroupData.m_iCenterCoord - barGroupData.m_listBarSeries[ iBarSeries ].m_iBarThickness / 2.0f;
+                            barW = barGroupData.m_listBarSeries[ iBarSeries ].m_iBarThickness;
+                        }
 
-							}
-							else
-							{
-								offsetY = offsetX - axisX.mtyav(stackCountPosi);
-
-								if (tempListRects != null)
-								{
-									if (float.IsNaN(offsetY))
-									{
-										if (stackCountPosi <= tempListRects.axisMin)
-										{
-											offsetY = 0;
-											offsetX = tempListRects.rectangleRD.Right;
-										}
-										else
-										{
-											offsetY = (offsetX - tempListRects.rectangleRD.Left);
-										}
-									}
-								}
-								offsetY = (int)offsetY;
-
-								offsetX -= offsetY;
-
-								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
-
-							}
-						}
-						else
-						{
-							stackCountNega += val;
-							if (!axisX.m_bReversed)
-							{
-								minSliceY = maxX - axisX.mtyav(stackCountNega);
-
-
-								if (tempListRects != null)
-								{
-									if (float.IsNaN(minSliceY))
-									{
-										if (stackCountNega <= tempListRects.axisMin)
-										{
-											minSliceY = 0;
-											maxX = tempListRects.rectangleRD.Right;
-
-										}
-										else
-										{
-											minSliceY = maxX - tempListRects.rectangleRD.Right;
-										}
-									}
-									else if (tempListRects.axisMax <= stackCountNega)
-									{
-										minSliceY = 0;
-									}
-								}
-
-								minSliceY = (int)minSliceY;
-								maxX -= minSliceY;
-								if (barData.barPointsWithOrder[k].rectangleList == null)
-								{
-									return;
-								}
-								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(maxX, currentY, minSliceY, thickness));
-							}
-							else
-							{
-								minSliceY = axisX.mtyav(stackCountNega) - maxX;
-
-								if (tempListRects != null)
-								{
-									if (float.IsNaN(minSliceY))
-									{
-										if (stackCountNega <= tempListRects.axisMin)
-										{
-											minSliceY = 0;
-											maxX = (int)tempListRects.rectangleRD.Left;
-										}
-										else
-										{
-											minSliceY = tempListRects.rectangleRD.Right - maxX;
-										}
-									}
-									else if (tempListRects.axisMax <= stackCountNega)
-									{
-										minSliceY = 0;
-									}
-
-								}
-
-								minSliceY = (int)minSliceY;
-								maxX = (int)maxX;
-								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(maxX, currentY, minSliceY, thickness));
-								maxX += minSliceY;
-
-							}
-						}
-						barData.barPointsWithOrder[k].rectangleList.xref.Add(barData.indexMapping[k]);
-						barData.barPointsWithOrder[k].rectangleList.valueX.Add(val);
-					}
-				}
-				else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
-				{
-					// Stretched stacks start one pixel past minX, truncated, and one pixel less
-					// when the Y axis is reversed.
-					offsetX = (int)(minX + 1f);
-					if (axisY.m_bReversed)
-					{
-						offsetX--;
-					}
-
-					double stackCount = 0;
-					double stackCountNormalized = 0;
-					if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
-					{
-						currentY = barData.sortByLocation - nTotalItemThickness / 2f;
-						thickness = nTotalItemThickness;
-					}
-					for (int k = 0; k < nBarSlices; k++)
-					{
-						if (m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth)
-						{
-							currentY = barData.sortByLocation - barData.barPointsWithOrder[k].m_iBarThickness / 2f;
-							thickness = barData.barPointsWithOrder[k].m_iBarThickness;
-						}
-						double val = barData.mapping[k].Value - barData.barPointsWithOrder[k].m_dBaseLevel;
-						if (val < 0)
-						{
-							val = -(val);
-						}
-						stackCount += val;
-						// A bar whose values all equal their base levels has a zero denominator,
-						// so every slice maps to zero.
-						if (barData.totalBarsThickness <= double.Epsilon)
-						{
-							stackCountNormalized = 0;
-						}
-						else
-						{
-							// Cumulative absolute values are scaled so the whole stack ends at the
-							// stack sum. Example: values 2, 3 and 5 with a sum of 100 end at 20,
-							// 50 and 100.
-							stackCountNormalized = stackCount * m_viewXY.m_barViewOptions.m_dStackSum / barData.totalBarsThickness;
-						}
-
-						if (!axisX.m_bReversed)
-						{
-							offsetY = (axisX.mtyav(stackCountNormalized)) - offsetX;
-							if (tempListRects != null && float.IsNaN(offsetY))
-							{
-								if (stackCountNormalized < tempListRects.axisMin)
-								{
-									offsetY = 0;
-									offsetX = tempListRects.rectangleRD.Left;
-								}
-								else
-								{
-									offsetY = (int)(tempListRects.rectangleRD.Right - offsetX);
-								}
-							}
-
-							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
-
-							offsetX += offsetY;
-						}
-						else
-						{
-
-							// With a reversed X axis each slice runs from the previous end back to
-							// the new end, so its length is begin minus end.
-							float offsetXBegin = offsetX;
-							offsetX = axisX.mtyav(stackCountNormalized);
-
-							offsetY = offsetXBegin - offsetX;
-
-							if (tempListRects != null && float.IsNaN(offsetX))
-							{
-								if (stackCountNormalized <= tempListRects.axisMin)
-								{
-									offsetX = tempListRects.rectangleRD.Right;
-									offsetY = 0;
-								}
-								else
-								{
-									offsetX = tempListRects.rectangleRD.Left;
-									offsetY = (int)(offsetXBegin - offsetX);
-								}
-							}
-							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
-						}
-						barData.barPointsWithOrder[k].rectangleList.valueX.Add(val);
-						barData.barPointsWithOrder[k].rectangleList.xref.Add(barData.indexMapping[k]);
-					}
-				}
-				j++;
-			}
-		}
+                        // Stretch-to-sum uses magnitudes only, so negative values also stack in
+                        // the positive direction.
+                        double val = ( barGroupData.m_listValues[ iBarSeries ].Value - barGroupData.m_listBarSeries[ iBarSeries ].m_dBaseLevel );
+                        if( val < 0.0 )
+                            val = -val;
+                        accMag = accMag + val;
+                        // When all values in the group are zero, every segment collapses to zero
+                        // length instead of dividing by zero.
+                        if( barGroupData.m_dAbsValuesSum <= double.Epsilon )
+                        { //Only zero values
+                            accPos = 0;
+                        }
+                        else
+                        {
+                            // Scale the running magnitude so the whole group ends exactly at
+                            // StackSum. For example, magnitudes 1, 3 and 4 with StackSum 100 give
+                            // cumulative positions 12.5, 50 and 100.
+                            accPos = accMag * m_viewXY.m_barViewOptions.m_dStackSum / barGroupData.m_dAbsValuesSum;
+                        }
+                        if( axisX.m_bReversed == false )
+                        {
+                            pointVal = ( axisX.ValueToCoordNonDPI( accPos ) - minX );
+                            if( tempListRects != null )
+                            {
+                                if( float.IsNaN( pointVal ) )
+                                {
+                                    if( accPos < tempListRects.Minimum )
+                                    {
+                                        pointVal = 0;
+                                        minX = tempListRects.DrawRectangle.Left;
+                                    }
+                                    else
+                                        pointVal = ( int )( tempListRects.DrawRectangle.Right - minX );
+                                }
+                            }
+                            //Positive bar's rectangle
+                            barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_rectangles.Add( new RectangleRD( minX, barH, pointVal, barW ) );
+                            minX = minX + pointVal;
+                        }
+                        else
+                        {   //from right to left
+                            // On a reversed axis the new cumulative coordinate becomes the
+                            // rectangle's left edge, and the width is the distance back to the
+                            // previous edge.
+                            float tmpCoordXOfZero = minX;
+                            minX = axisX.ValueToCoordNonDPI( accPos );
+                            pointVal = ( tmpCoordXOfZero - minX );
+                            if( tempListRects != null )
+                            {
+                                if( float.IsNaN( minX ) )
+                                {
+                                    if( accPos <= tempListRects.Minimum )
+                                    {
+                                        minX = tempListRects.DrawRectangle.Right;
+                                        pointVal = 0;
+                                    }
+                                    else
+                                    {
+                                        minX = tempListRects.DrawRectangle.Left;
+                                        pointVal = ( int )( tmpCoordXOfZero - minX );
+                                    }
+                                }
+                            }
+                            //Positive bar's rectangle
+                            barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_rectangles.Add( new RectangleRD( minX, barH, pointVal, barW ) );
+                        }
+                        barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_values.Add( val );
+                        barGroupData.m_listBarSeries[ iBarSeries ].m_barRenderingData.m_dataIndexs.Add( barGroupData.m_listValueIndexes[ iBarSeries ] );
+                    }
+                }
+                groupI++;
+            }
+        }
 
 		/// <summary>
 		/// Sets each group's centre in sortByLocation and returns the fit-width or index slot
@@ -555,134 +557,134 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Builds one BarSeriesData per group, appends it to barDataList and returns the list's
 		/// total count, including entries already present.
 		/// </summary>
+		// Body: 016's GetBarSeriesGroupsHorizontal (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
 		private int getBarData(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList)
 		{
-			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
-			{
-				List<double> barLocations = new List<double>();
-				foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
-				{
-					if (series.m_aValues != null)
-					{
-						int nValues = series.m_aValues.Length;
-						for (int i = 0; i < nValues; i++)
-						{
-							double currentLocation = series.m_aValues[i].Location;
-							// Locations are matched by exact double equality, so values that
-							// differ only by rounding form separate groups.
-							if (barLocations.IndexOf(currentLocation) < 0)
-							{
-								barLocations.Add(currentLocation);
-							}
-						}
-					}
-				}
-				barLocations.Sort();
-				int barLocationsCount = barLocations.Count;
-				for (int i = 0; i < barLocationsCount; i++)
-				{
-					BarGroupData barData = new BarGroupData();
-					barData.location2 = barLocations[i];
-					foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
-					{
-						if (series.m_aValues != null)
-						{
-							int nValues = series.m_aValues.Length;
-							for (int k = 0; k < nValues; k++)
-							{
-								// Only the first point of a series at a location is taken, so each
-								// series contributes at most one slice per group.
-								if (series.m_aValues[k].Location == barData.location2)
-								{
-									double dVal = series.m_aValues[k].Value - series.m_dBaseLevel;
-									{
-										barData.mapping.Add(series.m_aValues[k]);
-										barData.indexMapping.Add(k);
-										barData.barPointsWithOrder.Add(series);
-										// At a shared location bars overlap, so the group
-										// thickness is the widest series rather than a sum.
-										barData.totalBarThickness = System.Math.Max(barData.totalBarThickness, series.m_iBarThickness);
-										if (dVal < 0)
-										{
-											// totalBarsThickness sums absolute distances from base
-											// level; the stretch-to-sum layout divides by it.
-											barData.totalBarsThickness += -dVal;
-										}
-										else
-										{
-											barData.totalBarsThickness += dVal;
-										}
-										break;
-									}
-								}
-							}
-						}
-					}
-					barDataList.Add(barData);
-				}
-			}
-			else
-			{
-				int n = listAllBarSeries.Count;
-				for (int i = 0; i < nGroups; i++)
-				{
-					bool foundGroup = false;
-					for (int k = 0; k < n; k++)
-					{
-						ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries bpwo = listAllBarSeries[k];
-						// In index grouping, series shorter than the group index are skipped, and
-						// slices keep the series order.
-						if (i < bpwo.m_aValues.Length)
-						{
-							double location2 = i;
-							foundGroup = false;
-							int nDataList = barDataList.Count;
-							double dVal = bpwo.m_aValues[i].Value - bpwo.m_dBaseLevel;
-							for (int j = 0; j < nDataList; j++)
-							{
-								BarGroupData barData = barDataList[j];
-								if (barData.location2 == location2)
-								{
-									foundGroup = true;
-									barData.mapping.Add(bpwo.m_aValues[i]);
-									barData.indexMapping.Add(i);
-									barData.barPointsWithOrder.Add(bpwo);
-									barData.totalBarThickness += bpwo.m_iBarThickness;
-									if (dVal < 0)
-									{
-										barData.totalBarsThickness += -dVal;
-									}
-									else
-									{
-										barData.totalBarsThickness += dVal;
-									}
-									break;
-								}
-							}
-							if (!foundGroup)
-							{
-								BarGroupData barData = new BarGroupData();
-								barData.location2 = location2;
-								barData.mapping.Add(bpwo.m_aValues[i]);
-								barData.indexMapping.Add(i);
-								barData.barPointsWithOrder.Add(bpwo);
-								barData.totalBarThickness += bpwo.m_iBarThickness;
-								if (dVal < 0)
-								{
-									barData.totalBarsThickness += -dVal;
-								}
-								else
-								{
-									barData.totalBarsThickness += dVal;
-								}
-								barDataList.Add(barData);
-							}
-						}
-					}
-				}
-			}
-			return barDataList.Count;
-		}
+            if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation )
+            {
+                List<double> locations = new List<double>();
+                foreach( BarSeries bsi in listAllBarSeries )
+                {
+                    if( bsi.m_aValues != null )
+                    {
+                        for( int iPoint = bsi.m_aValues.Count, i = 0; i < iPoint; i++ )
+                        {
+                            double location = bsi.m_aValues[ i ].Location;
+                            // IndexOf makes distinct-location collection quadratic in the number
+                            // of points. Locations are compared exactly, so nearly equal doubles
+                            // form separate groups.
+                            if( locations.IndexOf( location ) < 0 )
+                            {
+                                locations.Add( location );
+                            }
+                        }
+                    }
+                }
+                locations.Sort();
+                int iGroupCount = locations.Count;
+                for( int i = 0; i < iGroupCount; i++ )
+                {
+                    BarGroupData barGroupData = new BarGroupData();
+                    barGroupData.m_dLocation = locations[ i ];
+                    foreach( BarSeries bsi in listAllBarSeries )
+                    {
+                        if( bsi.m_aValues != null )
+                        {
+                            for( int iPoint = bsi.m_aValues.Count, j = 0; j < iPoint; j++ )
+                            {
+                                // Only the first value at a given location in each series joins
+                                // the group. Later duplicates at the same location are ignored.
+                                if( bsi.m_aValues[ j ].Location == barGroupData.m_dLocation )
+                                {
+                                    double val = ( bsi.m_aValues[ j ].Value - bsi.m_dBaseLevel );
+                                    barGroupData.m_listValues.Add( bsi.m_aValues[ j ] );
+                                    barGroupData.m_listValueIndexes.Add( j );
+                                    barGroupData.m_listBarSeries.Add( bsi );
+                                    // In location grouping, horizontal bars store the largest
+                                    // single thickness instead of a sum, unlike the vertical and
+                                    // index paths.
+                                    barGroupData.m_iBarsThicknessSum = Math.Max( barGroupData.m_iBarsThicknessSum, bsi.m_iBarThickness );
+                                    if( val < 0 )
+                                    {
+                                        barGroupData.m_dAbsValuesSum += -val;
+                                    }
+                                    else
+                                    {
+                                        barGroupData.m_dAbsValuesSum += val;
+                                    }
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                    barDataList.Add( barGroupData );
+                }
+            }
+            else
+            {//per index  (either normal or fit in width)
+                // Index grouping makes the point index the group location. The inner search finds
+                // the existing group for that index.
+                int iSeriesLen = listAllBarSeries.Count;
+                for( int iBarIndex = 0; iBarIndex < nGroups; iBarIndex++ )
+                {
+                    bool foundGroup = false;
+                    for( int j = 0; j < iSeriesLen; j++ )
+                    {
+                        BarSeries bsi = listAllBarSeries[ j ];
+                        // In this branch every series must have a non-null value array. Only the
+                        // location branch checks for null.
+                        if( iBarIndex < bsi.m_aValues.Count )
+                        {
+                            double location = iBarIndex;
+                            foundGroup = false;
+                            int iGroupCount = barDataList.Count;
+                            double val = ( bsi.m_aValues[ iBarIndex ].Value - bsi.m_dBaseLevel );
+                            for( int iGroup = 0; iGroup < iGroupCount; iGroup++ )
+                            {
+                                BarGroupData barGroupData = barDataList[ iGroup ];
+                                if( barGroupData.m_dLocation == location )
+                                {
+                                    foundGroup = true;
+                                    barGroupData.m_listValues.Add( bsi.m_aValues[ iBarIndex ] );
+                                    barGroupData.m_listValueIndexes.Add( iBarIndex );
+                                    barGroupData.m_listBarSeries.Add( bsi );
+                                    barGroupData.m_iBarsThicknessSum += bsi.m_iBarThickness;
+                                    if( val < 0 )
+                                    {
+                                        barGroupData.m_dAbsValuesSum += -val;
+                                    }
+                                    else
+                                    {
+                                        barGroupData.m_dAbsValuesSum += val;
+                                    }
+                                    break;
+                                }
+                            }
+                            if( foundGroup == false )
+                            {
+                                BarGroupData barGroupData = new BarGroupData();
+                                barGroupData.m_dLocation = location;
+                                barGroupData.m_listValues.Add( bsi.m_aValues[ iBarIndex ] );
+                                barGroupData.m_listValueIndexes.Add( iBarIndex );
+                                barGroupData.m_listBarSeries.Add( bsi );
+                                barGroupData.m_iBarsThicknessSum += bsi.m_iBarThickness;
+                                if( val < 0 )
+                                {
+                                    barGroupData.m_dAbsValuesSum += -val;
+                                }
+                                else
+                                {
+                                    barGroupData.m_dAbsValuesSum += val;
+                                }
+                                barDataList.Add( barGroupData );
+                            }
+                        }
+                    }
+                }
+            }
+            return barDataList.Count;
+        }
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public object[] GetAndResetMappingSpeedResults()
@@ -695,133 +697,139 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return new object[0];
 		}
 
+		// Body: 016's GetBarSeriesGroupsVertical (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
 		private int getBarDataStretchToSum(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList, double min, double max)
 		{
-			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
-			{
-				List<double> barLocations = new List<double>();
-				foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
-				{
-					if (series.m_aValues != null)
-					{
-						int nValues = series.m_aValues.Length;
-						for (int i = 0; i < nValues; i++)
-						{
-							double currentLocation = series.m_aValues[i].Location;
-							// Only locations inside the inclusive range from min to max become
-							// groups.
-							if (min <= currentLocation && currentLocation <= max)
-							{
-								if (barLocations.IndexOf(currentLocation) < 0)
-								{
-									barLocations.Add(currentLocation);
-								}
-							}
-						}
-					}
-				}
-				barLocations.Sort();
-				int barLocationsCount = barLocations.Count;
-				for (int i = 0; i < barLocationsCount; i++)
-				{
-					BarGroupData barData = new BarGroupData();
-					barData.location2 = barLocations[i];
-					foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
-					{
-						if (series.m_aValues != null)
-						{
-							int nValues = series.m_aValues.Length;
-							for (int k = 0; k < nValues; k++)
-							{
-								if (series.m_aValues[k].Location == barData.location2)
-								{
-									barData.mapping.Add(series.m_aValues[k]);
-									barData.indexMapping.Add(k);
-									barData.barPointsWithOrder.Add(series);
-									// Here the group thickness is the sum of the series
-									// thicknesses, unlike the plain location grouping.
-									barData.totalBarThickness += series.m_iBarThickness;
-									double dVal = series.m_aValues[k].Value - series.m_dBaseLevel;
-									if (dVal < 0)
-									{
-										barData.totalBarsThickness += -dVal;
-									}
-									else
-									{
-										barData.totalBarsThickness += dVal;
-									}
-									break;
-								}
-							}
-						}
-					}
-					barDataList.Add(barData);
-				}
-			}
-			else
-			{
-				for (int i = 0; i < nGroups; i++)
-				{
-					bool foundGroup = false;
-					int n = listAllBarSeries.Count;
-					for (int k = 0; k < n; k++)
-					{
-						ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries bpwo = listAllBarSeries[k];
-						if (i < bpwo.m_aValues.Length)
-						{
-							double location2 = i;
-							if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
-							{
-								location2 = bpwo.m_aValues[i].Location;
-							}
-							foundGroup = false;
-							int nDataList = barDataList.Count;
-							double dVal = bpwo.m_aValues[i].Value - bpwo.m_dBaseLevel;
-							for (int j = 0; j < nDataList; j++)
-							{
-								BarGroupData barData = barDataList[j];
-								if (barData.location2 == location2)
-								{
-									foundGroup = true;
-									barData.mapping.Add(bpwo.m_aValues[i]);
-									barData.indexMapping.Add(i);
-									barData.barPointsWithOrder.Add(bpwo);
-									barData.totalBarThickness += bpwo.m_iBarThickness;
-									if (dVal < 0)
-									{
-										barData.totalBarsThickness += -dVal;
-									}
-									else
-									{
-										barData.totalBarsThickness += dVal;
-									}
-									break;
-								}
-							}
-							if (!foundGroup)
-							{
-								BarGroupData barData = new BarGroupData();
-								barData.location2 = location2;
-								barData.mapping.Add(bpwo.m_aValues[i]);
-								barData.indexMapping.Add(i);
-								barData.barPointsWithOrder.Add(bpwo);
-								barData.totalBarThickness += bpwo.m_iBarThickness;
-								if (dVal < 0)
-								{
-									barData.totalBarsThickness += -dVal;
-								}
-								else
-								{
-									barData.totalBarsThickness += dVal;
-								}
-								barDataList.Add(barData);
-							}
-						}
-					}
-				}
-			}
-			return barDataList.Count;
-		}
+            if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation )
+            {
+                List<double> locations = new List<double>();
+                foreach( BarSeries bsi in listAllBarSeries )
+                {
+                    if( bsi.m_aValues != null )
+                    {
+                        {
+                            int iPoint = bsi.m_aValues.Count;
+                            double location;
+                            for( int i = 0; i < iPoint; i++ )
+                            {
+                                location = bsi.m_aValues[ i ].Location;
+                                if( min <= location && location <= max )
+                                {
+                                    if( locations.IndexOf( location ) < 0 )
+                                    {
+                                        locations.Add( location );
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                locations.Sort();
+
+                int iGroupCount = locations.Count;
+                for( int iBarGroup = 0; iBarGroup < iGroupCount; iBarGroup++ )
+                {
+                    BarGroupData barGroupData = new BarGroupData();
+                    barGroupData.m_dLocation = locations[ iBarGroup ];
+                    foreach( BarSeries bsi in listAllBarSeries )
+                    {
+                        if( bsi.m_aValues != null )
+                        {
+                            {
+                                int iPoint = bsi.m_aValues.Count;
+                                int iBarI = 0;
+                                double barLocation;
+                                for( ; iBarI < iPoint; iBarI++ )
+                                {
+                                    barLocation = bsi.m_aValues[ iBarI ].Location;
+                                    // As in the horizontal version, only the first match per
+                                    // series is taken, but here the thicknesses are summed rather
+                                    // than maximised.
+                                    if( barLocation == barGroupData.m_dLocation )
+                                    {
+                                        barGroupData.m_listValues.Add( bsi.m_aValues[ iBarI ] );
+                                        barGroupData.m_listValueIndexes.Add( iBarI );
+                                        barGroupData.m_listBarSeries.Add( bsi );
+                                        barGroupData.m_iBarsThicknessSum += bsi.m_iBarThickness;
+                                        double val = ( bsi.m_aValues[ iBarI ].Value - bsi.m_dBaseLevel );
+                                        if( val < 0 )
+                                        {
+                                            barGroupData.m_dAbsValuesSum += -val;
+                                        }
+                                        else
+                                        {
+                                            barGroupData.m_dAbsValuesSum += val;
+                                        }
+                                        break;
+                                    }
+
+                                }
+                            }
+                        }
+                    }
+                    barDataList.Add( barGroupData );
+                }
+            }
+            else
+            {//per index  (either normal or fit in width)
+                for( int pointI = 0; pointI < nGroups; pointI++ )
+                {
+                    bool foundGroup = false;
+                    for( int j = 0, iSeriesLen = listAllBarSeries.Count; j < iSeriesLen; j++ )
+                    {
+                        BarSeries bsi = listAllBarSeries[ j ];
+                        if( pointI < bsi.m_aValues.Count )
+                        {
+                            double location = pointI;
+                            foundGroup = false;
+                            int iGroupCount = barDataList.Count;
+                            double val = ( bsi.m_aValues[ pointI ].Value - bsi.m_dBaseLevel );
+                            for( int barI = 0; barI < iGroupCount; barI++ )
+                            {
+                                BarGroupData barGroupData = barDataList[ barI ];
+                                if( barGroupData.m_dLocation == location )
+                                {
+                                    foundGroup = true;
+                                    barGroupData.m_listValues.Add( bsi.m_aValues[ pointI ] );
+                                    barGroupData.m_listValueIndexes.Add( pointI );
+                                    barGroupData.m_listBarSeries.Add( bsi );
+                                    barGroupData.m_iBarsThicknessSum += bsi.m_iBarThickness;
+                                    if( val < 0 )
+                                    {
+                                        barGroupData.m_dAbsValuesSum += -val;
+                                    }
+                                    else
+                                    {
+                                        barGroupData.m_dAbsValuesSum += val;
+                                    }
+                                    break;
+                                }
+                            }
+                            if( foundGroup == false )
+                            {
+                                BarGroupData barGroupData = new BarGroupData();
+                                barGroupData.m_dLocation = location;
+                                barGroupData.m_listValues.Add( bsi.m_aValues[ pointI ] );
+                                barGroupData.m_listValueIndexes.Add( pointI );
+                                barGroupData.m_listBarSeries.Add( bsi );
+                                barGroupData.m_iBarsThicknessSum += bsi.m_iBarThickness;
+                                if( val < 0 )
+                                {
+                                    barGroupData.m_dAbsValuesSum += -val;
+                                }
+                                else
+                                {
+                                    barGroupData.m_dAbsValuesSum += val;
+                                }
+                                barDataList.Add( barGroupData );
+                            }
+                        }
+                    }
+                }
+            }
+            return barDataList.Count;
+        }
 
 
 
@@ -885,7 +893,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (_multiTouchZoomOngoing == false)
 			{
-				BeginUpdateInternal();
+				BeginUpdateChange();
 				_multiTouchZoomOngoing = true;
 			}
 
@@ -974,7 +982,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if (_multiTouchDragOngoing == false)
 			{
-				BeginUpdateInternal();
+				BeginUpdateChange();
 				_multiTouchDragOngoing = true;
 			}
 
@@ -1004,14 +1012,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// touches move in opposite directions on both X and Y.
 				if (zero1 != one1 && zero2 != one2)
 				{
-					m_viewXY.setFadeControlOpacity(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
-					_multiTouchDragOngoing = m_viewXY.isGraphicalFadingControlProcessed;
+					m_viewXY.OnPointSelected(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
+					_multiTouchDragOngoing = m_viewXY.m_bAllowRenderingAfterZoomEvent;
 				}
 			}
 			else
 			{
-				m_viewXY.setFadeControlOpacity(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
-				_multiTouchDragOngoing = m_viewXY.isGraphicalFadingControlProcessed;
+				m_viewXY.OnPointSelected(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
+				_multiTouchDragOngoing = m_viewXY.m_bAllowRenderingAfterZoomEvent;
 			}
 			// Previous points are updated every call so the next direction test compares
 			// consecutive samples.

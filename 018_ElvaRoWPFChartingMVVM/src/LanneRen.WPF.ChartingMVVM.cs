@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void RenderVolumeModels()
         {
-            List<VolumeModel> models = this.m_view3D.anboe();
+            List<VolumeModel> models = this.m_view3D.GetAllVolumeModelSeries();
             int renderableCount = 0;
             bool modelsUpdated = false;
 
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         modelsUpdated = true;
                         model.SetSubNodeOwners(this.m_view3D);
-                        model.anbut();
+                        model.HandleImageData();
 
                         // After the rebuild, the temporary darkness value is disposed and the
                         // original one is put back.
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxrs(false);
             }
             // Bar series are rendered after the other series.
-            List<BarSeries3D> barSeries = this.m_view3D.anboc();
+            List<BarSeries3D> barSeries = this.m_view3D.GetAllBar3DSeries();
             if (barSeries.Count > 0)
             {
                 if (m_bClipDrawingOnAxesRange)

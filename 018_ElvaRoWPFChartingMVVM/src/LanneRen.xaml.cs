@@ -1,6 +1,10 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using SharpDX.Mathematics.Interop;
+using ElvaRo.RenderingDefinitions.InternalExtensions; // 016 LightningChart.16/.17 usings (joined bodies)
+using ElvaRo.Common.InternalExtensions;
+using SharpDX;
+using SDX = SharpDX;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -16,642 +20,797 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws points, then the line, then the title box. Title texts are only collected in
         /// titleTexts, not drawn here. The effect arguments are passed on to amxsx.
         /// </summary>
+        // Body: 016's DrawPointLineSeries (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         private void amxsw(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<BatchTextDrawItem> titleTexts, int effectArg1, int effectArg2, int effectArg3)
         {
-            // Assigned before the visibility check, so the caller always receives a list. It is
-            // empty when the series is hidden or its title is not drawn.
-            titleTexts = new List<BatchTextDrawItem>();
-            if (series.m_bVisible)
-            {
-                if (series.m_bIsDrawDataDirty)
-                {
-                    if (series != null)
-                    {
-                        series.SetSubNodeOwners(this.m_view3D);
-                    }
-                    series.PrepareForRender();
-                    series.m_title.m_rectTextMeasured = RectangleRD.Empty;
-                }
-                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
-                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.m_projectionMtx);
-                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-                this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
-                this.amxrs(false);
-                if (series.m_bPointsVisible && series.m_pointStyle != null)
-                {
-                    bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
-                    ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
-                    ColorRD savedColor = material.m_emissiveColor;
-                    // A feature number of 9 selects the shader path. Material is then passed as
-                    // shader variables by amxsx instead of through anbca.
-                    bool useEffect = this.m_rd.GetDirectX() == 9;
-                    if (series.IsHighlighted())
-                    {
-                        ColorRD rhs;
-                        // Each Blink draw increments m_iActiveEffectCount and uses m_colorBlinkGradient as the highlight colour.
-                        if (series.m_mouseHighlight == Highlight.Blink)
-                        {
-                            series.amyys = true;
-                            this.m_iActiveEffectCount++;
-                            rhs = this.m_colorBlinkGradient;
-                        }
-                        else if (series.m_mouseHighlight == Highlight.Simple)
-                        {
-                            series.amyys = true;
-                            rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
-                        }
-                        else
-                        {
-                            series.amyys = false;
-                            rhs = material.m_emissiveColor;
-                        }
-                        // In the fallback branch rhs equals amwvw, so the blend combines the
-                        // colour with itself.
-                        material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(rhs, 50.0);
-                        if (!useEffect)
-                        {
-                            this.m_rd.SetMaterial(material);
-                        }
-                    }
-                    else
-                    {
-                        series.amyys = false;
-                        // Non-highlighted points get an all-zero amwvw. On the shader path this
-                        // value reaches amvaf through amxsx.
-                        material.m_emissiveColor = ColorRD.FromArgb(0, 0, 0, 0);
-                        if (!useEffect)
-                        {
-                            // Individual point colours, except for CompactPoints, use the view's
-                            // anbto material with only amvol taken from the series.
-                            if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
-                            {
-                                this.m_view3D.anbto.amvol = material.m_specularColor;
-                                this.m_rd.SetMaterial(this.m_view3D.anbto);
-                            }
-                            else
-                            {
-                                this.m_rd.SetMaterial(material);
-                            }
-                        }
-                    }
-                    // 2D shapes draw with the identity world matrix, amvao off and amtzx culling.
-                    // Culling is set back to amvea at 148.
-                    if (isShape2D)
-                    {
-                        this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                        this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amvao, false);
-                        this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.ToArgb());
-                        // 2D shapes that are not highlighted switch to the view's default
-                        // material. This replaces whatever was set above. Highlighted ones keep
-                        // the blended material.
-                        if (!series.IsHighlighted())
-                        {
-                            this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-                        }
-                        if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
-                        {
-                            if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
-                            {
-                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                            }
-                            else
-                            {
-                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-                            }
-                        }
-                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.None);
-                    }
-                    else
-                    {
-                        // 3D shapes clip against the view's planes. amvam follows series.anddh and
-                        // is set back to true at 153.
-                        this.m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.m_vLocation);
-                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, series.anddh);
-                        this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
-                    }
-                    // Enables amvao for 3D shapes and disables it for 2D shapes, overriding the
-                    // value set at 90.
-                    this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, !isShape2D);
-                    // angal and angan(0) before the draw are matched by angao and angam after it.
-                    // amuym is then reset to transparent.
-                    if (useEffect)
-                    {
-                        this.amxsx(series, effectArg1, effectArg2, effectArg3, material);
-                        this.m_rd.CurrentEffectBegin();
-                        this.m_rd.CurrentEffectBeginPass(0);
-                    }
-                    bool approximateTransparency = false;
-                    // ShaderApproximation only defers an anggu call until after the draw.
-                    // OrderingTriangles calls anggo with the camera's anbdn, and only while andfj
-                    // is set.
-                    switch (series.m_transparencyRenderMode)
-                    {
-                        case TransparencyRenderMode.ShaderApproximation:
-                            approximateTransparency = true;
-                            break;
-                        case TransparencyRenderMode.OrderingTriangles:
-                            if (series.andfj)
-                            {
-                                this.m_rd.Order3DTriangles(series.anddr, this.m_view3D.m_camera.m_vLocation);
-                            }
-                            break;
-                    }
-                    this.amxsu(series);
-                    this.m_rd.DrawWith3DDrawData(series.anddr);
-                    if (useEffect)
-                    {
-                        this.m_rd.CurrentEffectEndPass();
-                        this.m_rd.CurrentEffectEnd();
-                        this.m_rd.CurrentEffectSetValue<RawColor4>(RenderingEngineBase.ShaderVariables.amuym, new RawColor4(0f, 0f, 0f, 0f));
-                    }
-                    if (isShape2D)
-                    {
-                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
-                    }
-                    else
-                    {
-                        // The saved colour is put back only in the 3D branch.
-                        material.m_emissiveColor = savedColor;
-                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, true);
-                    }
-                    // Clears the effect that amxsx may have installed with angai.
-                    this.m_rd.CurrentEffectSet(null);
-                    if (approximateTransparency)
-                    {
-                        this.m_rd.anggu();
-                    }
-                }
-                if (series.m_bLineVisible && series.m_lineStyle != null && series.ancek != null)
-                {
-                    bool highlighted = false;
-                    ColorRD lineColor = series.m_lineStyle.m_color;
-                    // Unlike points, a line also counts as highlighted when it is the view's
-                    // anaby.amuyx object. With Highlight.Off the colour is left unchanged.
-                    if (series == this.m_view3D.m_mousedObject.Item || series.IsHighlighted())
-                    {
-                        if (series.m_mouseHighlight == Highlight.Blink)
-                        {
-                            this.m_iActiveEffectCount++;
-                            lineColor = this.m_colorBlinkGradient;
-                            highlighted = true;
-                        }
-                        else if (series.m_mouseHighlight == Highlight.Simple)
-                        {
-                            lineColor = lineColor.CalculateGradient(Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                            highlighted = true;
-                        }
-                    }
-                    // Captured so the buffer colour can be restored after drawing. Multi-colour
-                    // lines instead call FreeDrawData.
-                    ColorRD originalLineColor = series.m_lineStyle.m_color;
-                    if (highlighted)
-                    {
-                        this.m_rd.ChangeVerticeColors3D(series.ancek, lineColor);
-                    }
-                    // Only Normal antialiasing turns amwcm on here. The None case sets it back to
-                    // true at 255.
-                    this.m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-                    // Built field by field so that only amvok carries the line colour. The other
-                    // fields come from the series material.
-                    ElvaRo.RenderingEngine.RenderingEngineBase.Material lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
-                    lineMaterial.m_ambientColor = series.m_material.m_material.amvoj;
-                    lineMaterial.m_diffuseColor = lineColor;
-                    lineMaterial.m_specularColor = series.m_material.m_material.amvol;
-                    lineMaterial.m_emissiveColor = series.m_material.m_material.amwvw;
-                    lineMaterial.m_fSpecularPower = series.m_material.m_material.amwvx;
-                    bool withShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
-                    this.amxtm(withShading);
-                    this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-                    bool approximateLineTransparency = false;
-                    switch (series.m_transparencyRenderMode)
-                    {
-                        case TransparencyRenderMode.ShaderApproximation:
-                            approximateLineTransparency = true;
-                            break;
-                        case TransparencyRenderMode.OrderingTriangles:
-                            if (series.andfj)
-                            {
-                                this.m_rd.Order3DTriangles(series.ancek, this.m_view3D.m_camera.m_vLocation);
-                            }
-                            break;
-                    }
-                    // andfj is cleared only here, after both the point buffer (134) and the line
-                    // buffer (203) have had their chance at anggo. If the line is not drawn, the
-                    // flag stays set.
-                    series.andfj = false;
-                    this.amxsu(series);
-                    this.m_rd.DrawWith3DDrawData(series.ancek);
-                    if (highlighted)
-                    {
-                        if (series.m_bMultiColorLine)
-                        {
-                            series.FreeDrawData();
-                        }
-                        else
-                        {
-                            this.m_rd.ChangeVerticeColors3D(series.ancek, originalLineColor);
-                        }
-                    }
-                    // Per-point shapes (anddo) are drawn once at each anddq transform. This
-                    // happens only for non-Normal optimisation with a Solid pattern. anddt must be
-                    // at least as long as anddq, and its Index values must lie within the point
-                    // array for the point type.
-                    if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid && series.anddq != null && series.anddq.Length > 0)
-                    {
-                        if (series.m_bMultiColorLine)
-                        {
-                            for (int index = 0; index < series.anddq.Length; ++index)
-                            {
-                                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
-                                int pointIndex = series.anddt[index].Index;
-                                // A highlighted line ignores per-point colours. Other point types
-                                // keep the previous amvok.
-                                if (highlighted)
-                                    lineMaterial.m_diffuseColor = lineColor;
-                                else if (series.m_pointsType == PointsType3D.XYZ)
-                                    lineMaterial.m_diffuseColor = Extensions.ToColorRD(series.m_points[pointIndex].Color);
-                                else if (series.m_pointsType == PointsType3D.CompactPointsColor)
-                                    lineMaterial.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
-                                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-                                this.m_rd.ChangeVerticeColors3D(series.anddo, lineMaterial.m_diffuseColor);
-                                this.m_rd.DrawMesh(series.anddo);
-                            }
-                        }
-                        else
-                        {
-                            // Recolours anddo once for all copies and restores it afterwards, so
-                            // the stored colour is unchanged after the loop.
-                            if (highlighted)
-                                this.m_rd.ChangeVerticeColors3D(series.anddo, lineColor);
-                            for (int index = 0; index < series.anddq.Length; ++index)
-                            {
-                                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
-                                this.m_rd.DrawMesh(series.anddo);
-                            }
-                            if (highlighted)
-                                this.m_rd.ChangeVerticeColors3D(series.anddo, originalLineColor);
-                        }
-                    }
-                    if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.None)
-                    {
-                        this.m_rd.EnableAntiAlias(true);
-                    }
-                    if (approximateLineTransparency)
-                    {
-                        this.m_rd.anggu();
-                    }
-                }
-                // Resets the world matrix, amvao, amsxb and material before the title box is drawn
-                // in screen space.
-                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amvao, false);
-                this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.ToArgb());
-                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-                if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText))
-                {
-                    // Projects the title's world offset to screen coordinates and truncates it to
-                    // whole pixels.
-                    SharpDX.Vector2 vector2 = this.m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
-                    PointInt pointInt = new PointInt((int)vector2.X, (int)vector2.Y);
-                    if (series.m_title.m_rectTextMeasured.IsEmpty)
-                    {
-                        series.m_title.m_rectTextMeasured = this.amxcp(series.m_title.m_strTitleText, series.m_title.m_font);
-                    }
-                    BatchTextDrawItem textCreationParams = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
-                    // Shadow copies are added before the main text so they precede it in the list.
-                    titleTexts.AddRange((IEnumerable<BatchTextDrawItem>)series.m_title.m_shadow.CreateShadowTexts(textCreationParams));
-                    titleTexts.Add(textCreationParams);
-                    this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                    // Centres the box on the projected point. For example, an 80 × 20 title at
-                    // (200, 100) gives the rectangle (160, 90, 80, 20).
-                    RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.m_rectTextMeasured.Width / 2f, (float)pointInt.Y - series.m_title.m_rectTextMeasured.Height / 2f, series.m_title.m_rectTextMeasured.Width, series.m_title.m_rectTextMeasured.Height);
-                    ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                    this.m_PaintRectangle(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
-                }
-                this.m_rd.DisableLights();
-            }
-        }
+			titleTexts = new List<BatchTextDrawItem>();
 
+			if (series.m_bVisible == true)
+			{
+				if (series.m_bIsDrawDataDirty == true)
+				{
+					if (series != null) series.SetSubNodeOwners(m_view3D);
+					series.PrepareForRender();
+					// force re-measure
+					series.m_title.m_rectTextMeasured = RectangleRD.Empty;
+				}
+
+
+				bool bHasTransformMatricesForPoints = (series.m_aWorldTransformMatrices != null && series.m_aWorldTransformMatrices.Length > 0);
+
+
+				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+				m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+
+
+				// DRAW POINTS
+				m_rd.SetMaterial(m_view3D.m_materialNone);
+				m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+				m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+
+				this.amxrs(false);
+
+				if (series.m_bPointsVisible == true && series.m_pointStyle != null)
+				{
+
+					bool bDirectX9Used = m_rd.GetDirectX() == 9;
+
+					// The Direct3D 9 path draws through an effect, so one is loaded here if none
+					// is current. After loading, lighting suppression is applied again.
+					if (bDirectX9Used == true && m_rd.CurrentEffectLoaded() == false)
+					{
+						m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect, effectArg1, effectArg2, effectArg3, 0));
+
+						this.amxrs(false);
+					}
+
+					bool bIsShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
+
+					// This may be a reference to the series' own material and not a copy. The
+					// emissive color is therefore backed up here and put back after the draw, so
+					// the highlight does not build up frame after frame.
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material materialLocal = series.m_material.m_material;
+					ColorRD colorBackup = materialLocal.m_emissiveColor;
+
+					// Set emissive color for highlight and restore if needed.
+					ColorRD cPointHighlight;
+					if (series.IsHighlighted() == true)
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							series.m_bIsDrawnHighlighted = true;
+
+							// Each blinking item raises the active effect count, which keeps
+							// further frames coming while a blink is on screen. The count is
+							// raised once per drawn series per frame.
+							m_iActiveEffectCount++;
+							cPointHighlight = this.m_colorBlinkGradient;
+						}
+						else if (series.m_mouseHighlight == Highlight.Simple)
+						{
+							series.m_bIsDrawnHighlighted = true;
+							cPointHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
+						}
+						else{
+							series.m_bIsDrawnHighlighted = false;
+							cPointHighlight = materialLocal.m_emissiveColor;
+						}
+
+						// Blends the emissive color halfway toward the highlight color. With Blink
+						// that color is the current blink gradient, so the result changes every
+						// frame. In the remaining highlight case the color is blended with itself
+						// and stays the same.
+						materialLocal.m_emissiveColor = materialLocal.m_emissiveColor.CalculateGradient(cPointHighlight, 50);
+						if (bDirectX9Used == false) m_rd.SetMaterial(materialLocal);
+					}
+					else
+					{
+						series.m_bIsDrawnHighlighted = false;
+						// A series that is not highlighted has its stored emissive color cleared
+						// to transparent black.
+						materialLocal.m_emissiveColor = ColorRD.FromArgb(0, 0, 0, 0);
+						if (bDirectX9Used == false)
+						{
+							// With per point colors the vertex colors carry the color, so a white
+							// diffuse material is used to leave them unchanged. Only the specular
+							// color comes from the series.
+							if (series.m_bIndividualPointColors == true && series.m_pointsType != PointsType3D.CompactPoints)
+							{
+								m_view3D.m_materialDiffuseWhite.m_specularColor = materialLocal.m_specularColor;
+								m_rd.SetMaterial(m_view3D.m_materialDiffuseWhite);
+							}
+							else
+							{
+								m_rd.SetMaterial(materialLocal);
+							}
+						}
+					}
+
+					if (bIsShape2D == false)
+					{
+						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.m_vLocation);
+						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasAlphaColorWithCompactColoredPoints);
+						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+					}
+					else
+					{
+						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+						m_rd.SetRenderState(RenderState.SpecularEnable, false);
+						m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+
+						if (series.IsHighlighted() == false) m_rd.SetMaterial(m_view3D.m_materialNone);
+
+						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+						{
+							if (series.m_pointStyle.m_shape2D.m_bAntialiasing == true)
+							{
+								m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+								m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+							}
+							else
+							{
+								m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+								m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
+							}
+						}
+
+						m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+					}
+
+					m_rd.SetRenderState(RenderState.SpecularEnable, !bIsShape2D);
+					
+					if (bDirectX9Used == true)
+					{
+						// Effect parameters must be set and committed before Begin and BeginPass.
+						// Each Begin is matched by End after the draw.
+						amxsx(series, effectArg1, effectArg2, effectArg3, materialLocal);
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass(0);
+					}
+
+					bool blendingEnabled = false;
+					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddPointsOptimized }, true);
+					m_rd.DrawWith3DDrawData(series.m_ddPointsOptimized);
+
+					if (bDirectX9Used == true)
+					{
+						m_rd.CurrentEffectEndPass();
+						m_rd.CurrentEffectEnd();
+
+						// Clears the effect's emissive color so that a highlight does not carry
+						// over to items drawn later with the same effect.
+						m_rd.CurrentEffectSetValue("EmissiveColor", ColorRD.FromArgb(0, 0, 0, 0).ToRawColor4());
+					} 
+
+					if (bIsShape2D == true)
+					{
+						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+					}
+					else
+					{
+						// Restores the emissive color only on the 3D shape path. On the 2D shape
+						// path the emissive color set above is left in the series material.
+						materialLocal.m_emissiveColor = colorBackup;
+
+						m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
+					}
+
+					// Drops the current effect. The line and title drawing below does not use the
+					// point effect.
+					m_rd.CurrentEffectSet(null);
+					
+					RestoreOITBlending(blendingEnabled);
+				}
+				// Points end
+
+				// DRAW LINES
+				if (series.m_bLineVisible == true && series.m_lineStyle != null && series.m_ddLine != null)
+				{
+					// Set color for highlight if needed.
+
+					bool blink = false;
+					ColorRD colorLineHighlight = series.m_lineStyle.m_color;
+					if (m_view3D.m_mousedObject.Item == series || series.IsHighlighted() == true)
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							m_iActiveEffectCount++;
+							colorLineHighlight = this.m_colorBlinkGradient;
+							blink = true;
+						}
+						else if (series.m_mouseHighlight == Highlight.Simple)
+						{
+							colorLineHighlight = colorLineHighlight.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+							blink = true;
+						}
+					}
+
+					ColorRD colorLineBackup = series.m_lineStyle.m_color;
+					if (blink == true)
+					{
+						// Recolors the line vertices in place for the highlight. The same draw
+						// data has to be recolored back or rebuilt after drawing.
+						m_rd.ChangeVerticeColors3D(series.m_ddLine, colorLineHighlight);
+					}
+
+					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material material = new ElvaRo.RenderingEngine.RenderingEngineBase.Material();
+					material.m_ambientColor = series.m_material.m_material.m_ambientColor;
+					material.m_diffuseColor = colorLineHighlight;
+					material.m_specularColor = series.m_material.m_material.m_specularColor;
+					material.m_emissiveColor = series.m_material.m_material.m_emissiveColor;
+					material.m_fSpecularPower = series.m_material.m_material.m_fSpecularPower;
+
+					bool enableShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
+
+					this.SetExportRenderStates(enableShading);
+					
+					m_rd.SetMaterial(m_view3D.m_materialNone);
+
+					bool blendingEnabled = false;
+					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddLine }, true);
+					this.m_rd.DrawWith3DDrawData(series.m_ddLine);
+
+					if (blink == true)
+					{
+						if (series.m_bMultiColorLine == true)
+						{
+							// point color highlights are not supported, regenerate default ones
+							series.FreeDrawData();
+						}
+						else
+						{
+							m_rd.ChangeVerticeColors3D(series.m_ddLine, colorLineBackup);
+						}
+					}
+
+					// Joint meshes are drawn only for non-optimized solid lines that have joint
+					// transforms. This if has no braces, so it controls the whole if/else that
+					// follows.
+					if(series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
+						series.m_aWorldTransformMatricesForLineIntersectionPoints != null && series.m_aWorldTransformMatricesForLineIntersectionPoints.Length > 0
+					  )
+					if(series.m_bMultiColorLine == true)
+					{
+						for (int i = 0; i < series.m_aWorldTransformMatricesForLineIntersectionPoints.Length; i++)
+						{
+							m_rd.SetTransform(TransformState.World, series.m_aWorldTransformMatricesForLineIntersectionPoints[i]);
+
+							// The joint at position i takes its color from the point whose index
+							// is stored in m_aCoordsW[i]. So m_aCoordsW must hold at least as many
+							// entries as there are joint matrices.
+							int iPointIndex = series.m_aCoordsW[i].Index;
+
+							if (blink == true)
+							{
+								material.m_diffuseColor = colorLineHighlight;
+							}
+							else if (series.m_pointsType == PointsType3D.Points)
+							{
+								material.m_diffuseColor = series.m_points[iPointIndex].Color.ToColorRD();
+							}
+							else if (series.m_pointsType == PointsType3D.CompactPointsColor)
+							{
+								material.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[iPointIndex].Color);
+							}
+							m_rd.SetMaterial(m_view3D.m_materialNone);
+
+							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, material.m_diffuseColor);
+							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
+						}
+					}
+					else
+					{
+						if (blink == true)
+						{
+							// The one shared joint mesh is recolored once for all joints, then set
+							// back to the line color after the loop.
+							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, colorLineHighlight);
+						}
+						for (int i = 0; i < series.m_aWorldTransformMatricesForLineIntersectionPoints.Length; i++)
+						{
+							m_rd.SetTransform(TransformState.World, series.m_aWorldTransformMatricesForLineIntersectionPoints[i]);
+							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
+						}
+						if (blink == true)
+						{
+							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, series.m_lineStyle.m_color);
+						}
+					}
+
+					if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal)
+					{
+						m_rd.EnableAntiAlias(true);
+					}
+
+					RestoreOITBlending(blendingEnabled);
+				}
+				// Line end
+
+				m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+				m_rd.SetRenderState(RenderState.SpecularEnable, false);
+				m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+				m_rd.SetMaterial(m_view3D.m_materialNone);
+
+				// Title
+				if (series.m_title.m_bVisible == true && string.IsNullOrEmpty(series.m_title.m_strTitleText) == false)
+				{
+					SDX.Vector2 vScreenBase = m_view3D.Convert3DWorldCoordToScreenCoord(
+						new SDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z));
+					// The screen position is truncated to whole pixels before the text is centered
+					// on it.
+					PointInt pointBase = new PointInt((int)vScreenBase.X, (int)vScreenBase.Y);
+
+					// An empty measured rectangle means measuring is needed. It is reset whenever
+					// the draw data is rebuilt.
+					if (series.m_title.m_rectTextMeasured.IsEmpty == true)
+					{
+						series.m_title.m_rectTextMeasured = this.m_measureString(
+							series.m_title.m_strTitleText, series.m_title.m_font);
+					}
+
+					BatchTextDrawItem titleItem = new BatchTextDrawItem(
+						series.m_title, series.m_title,
+						series.m_title.m_strTitleText,
+						new ElvaRo.RenderingDefinitions.PointFloat(pointBase.X, pointBase.Y),
+						series.m_title.m_font,
+						series.m_title.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
+						series.m_title.m_dAngle,
+						ref series.m_title.m_rectTextMeasured);
+
+					// Shadow items are added before the title so that the title is drawn on top of
+					// its shadow.
+					titleTexts.AddRange(series.m_title.m_shadow.CreateShadowTexts(titleItem));
+					titleTexts.Add(titleItem);
+
+					#region Draw titles background, for anti text border correctness
+					this.m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+					// The background rectangle is centered on the anchor point. Example: a 40x10
+					// text at (100,50) covers x 80..120 and y 45..55.
+					RectangleRD rectText = new RectangleRD(
+						pointBase.X - series.m_title.m_rectTextMeasured.Width / 2,
+						pointBase.Y - series.m_title.m_rectTextMeasured.Height / 2,
+						series.m_title.m_rectTextMeasured.Width,
+						series.m_title.m_rectTextMeasured.Height);
+
+					DrawRectFillRotatedBordered(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F), series.m_title.m_fill, false, RectangleRD.Empty,
+						series.m_title.m_dAngle,
+						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2,
+						false);
+					#endregion
+				}
+
+				m_rd.DisableLights();
+			}
+		}
+
+        // Body: 016's SetupD9ForPLS3DPointRendering (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         internal void amxsx(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, int effectArg1, int effectArg2, int effectArg3, ElvaRo.RenderingEngine.RenderingEngineBase.Material material)
         {
-            // Creates and installs an effect only when angge is false. The fourth flag argument is
-            // always 0. Angge is checked again after this, because if it is still false no shader
-            // variable is set.
-            if (!this.m_rd.CurrentEffectLoaded())
-            {
-                this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.BasicEffect, new int[4] { effectArg1, effectArg2, effectArg3, 0 }));
-            }
-            if (this.m_rd.CurrentEffectLoaded())
-            {
-                bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
-                this.m_rd.CurrentEffectSetTechnique(RenderingEngineBase.ShaderPassVariables.amuzh);
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuzl, this.m_view3D.m_camera.m_viewAndProjMtx);
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaa, this.m_view3D.m_camera.m_vLocation);
-                if (isShape2D)
-                {
-                    // The amvad/amvab pairs select the shading mode: 16/7 with the amtqi texture
-                    // for bitmaps, 0/6 for other 2D shapes, and 0/0 with the amuu colour for 3D
-                    // shapes. m_pointStyle, and m_shape2D for 2D shapes, must be non-null.
-                    if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
-                    {
-                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 16);
-                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 7);
-                        this.m_rd.CurrentEffectSetTexture(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
-                    }
-                    else
-                    {
-                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 0);
-                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 6);
-                    }
-                }
-                else
-                {
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 0);
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 0);
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuu, Extensions.amvry(material.m_specularColor));
-                }
-                // Negative half-extents of the view box. For example, a width of 200 sends -100.
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvq, (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.anb, (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amy, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amss, this.m_bClipDrawingOnAxesRange ? 1 : 0);
-                // Reciprocal of the control size in pixels. For example, 800 × 600 gives (0.00125,
-                // 0.001667). Because the ints are cast to float first, a zero size gives Infinity
-                // instead of throwing.
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amst, new SharpDX.Vector2(1f / (float)this.m_iClientSizeW, 1f / (float)this.m_iClientSizeH));
-                // A non-highlighted series sends a fully transparent amvaf. The caller has already
-                // set material.amwvw to all-zero in that case.
-                if (series.IsHighlighted())
-                {
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaf, Extensions.amvry(material.m_emissiveColor));
-                }
-                else
-                {
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaf, new RawColor4(0f, 0f, 0f, 0f));
-                }
-                this.m_rd.CurrentEffectCommitChanges();
-                this.amxrr(this.m_view3D);
-            }
-        }
+			if (m_rd.CurrentEffectLoaded() == false) m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect, effectArg1, effectArg2, effectArg3, 0));
+
+			if (m_rd.CurrentEffectLoaded() == true)
+			{
+				bool shape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
+
+				m_rd.CurrentEffectSetTechnique("BasicEffect");
+				m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
+				m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+
+				if (shape2D == true)
+				{
+					if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+					{
+						m_rd.CurrentEffectSetValue("ShaderIndex", 16);
+						m_rd.CurrentEffectSetValue("VSShaderIndex", 7);
+						m_rd.CurrentEffectSetTexture("BasicTexture", series.m_pointStyle.m_shape2D.m_texture);
+					}
+					else
+					{
+						m_rd.CurrentEffectSetValue("ShaderIndex", 0);
+						m_rd.CurrentEffectSetValue("VSShaderIndex", 6);
+					}
+				}
+				else
+				{
+					m_rd.CurrentEffectSetValue("ShaderIndex", 0);
+					m_rd.CurrentEffectSetValue("VSShaderIndex", 0);
+					m_rd.CurrentEffectSetValue("DiffuseColor", new SDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+					m_rd.CurrentEffectSetValue("SpecularColor", material.m_specularColor.ToRawColor4());
+				}
+
+				// Clipping bounds are the negative half-extents of the view box. Example: a width
+				// of 200 gives XMin = -100.
+				m_rd.CurrentEffectSetValue("XMin", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
+				m_rd.CurrentEffectSetValue("YMin", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
+				m_rd.CurrentEffectSetValue("ZMin", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
+				m_rd.CurrentEffectSetValue("ClipEnable", (m_bClipDrawingOnAxesRange == true ? 1 : 0));
+				// Gives the size of one pixel in normalized units. This divides by the client
+				// size, so a zero width or height yields infinity.
+				m_rd.CurrentEffectSetValue("Size", new SDX.Vector2(1f / this.m_iClientSizeW, 1f / this.m_iClientSizeH));
+
+				if (series.IsHighlighted() == true)
+				{
+					m_rd.CurrentEffectSetValue("EmissiveColor", material.m_emissiveColor.ToRawColor4());
+
+				}
+				else
+				{
+					m_rd.CurrentEffectSetValue("EmissiveColor", new SDX.Mathematics.Interop.RawColor4(0, 0, 0, 0));
+				}
+
+				m_rd.CurrentEffectCommitChanges();
+
+				this.amxrr(m_view3D);
+			}
+		}
 
         /// <summary>
         /// Collects the items of all visible bar series, gives each a depth key from the camera's
         /// anbdn, sorts them, and draws bars and labels in that order.
         /// </summary>
+        // Body: 016's DrawBarSeries3D (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         private void amxsy(List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> barSeriesList)
         {
-            // With no view, reports a recoverable NullReference message and draws nothing.
-            if (this.m_view3D == null)
-            {
-                this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, RenderingEngineBase.EffectPassNames.amvaj, null, false, null);
-            }
-            else
-            {
-                List<ElvaRo.WPF.ChartingMVVM.Helpers.em> any_new = new List<Helpers.em>();
-                foreach (ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D barSeries3d in barSeriesList)
-                {
-                    if (barSeries3d.m_bVisible)
-                    {
-                        if (barSeries3d.m_bIsDrawDataDirty)
-                        {
-                            if (barSeries3d != null)
-                            {
-                                barSeries3d.SetSubNodeOwners(this.m_view3D);
-                            }
-                            barSeries3d.RebuildDrawData();
-                        }
-                        any_new.AddRange((IEnumerable<ElvaRo.WPF.ChartingMVVM.Helpers.em>)barSeries3d.m_listBarItemDrawData);
-                    }
-                }
-                foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
-                {
-                    item.anbav(this.m_view3D.m_camera.m_vLocation);
-                }
-                Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em> comparison = new Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em>(this.amxsz);
-                any_new.Sort(comparison);
-                List<ElvaRo.WPF.ChartingMVVM.Helpers.eq> clipPlanes = this.amxrn(this.m_view3D);
-                this.m_rd.SetLighting(clipPlanes, this.m_view3D.m_camera.m_vLocation);
-                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
-                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.m_projectionMtx);
-                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
-                this.m_view3D.CalcCameraProjectionScaling();
-                RectangleRD viewport = this.m_view3D.m_rectfMarginArea;
-                this.m_rd.SetClipRect(viewport);
-                foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
-                {
-                    ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D barSeries = item.amzog;
-                    // The viewport is set again for every item because drawing a value label or
-                    // title (421, 440) switches it to the whole control area, 0,0 to amwza ×
-                    // amwyz.
-                    this.m_rd.SetViewPort(viewport);
-                    this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, item.anbcv);
-                    if (item.m_ddDrawData != null)
-                    {
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
-                        ElvaRo.RenderingEngine.RenderingEngineBase.Material material = barSeries.m_material.m_material;
-                        // Any highlight mode other than Blink uses the default highlight colour.
-                        if (item.amzog.IsHighlighted())
-                        {
-                            ColorRD rhs;
-                            if (item.amzog.m_mouseHighlight == Highlight.Blink)
-                            {
-                                barSeries.amyys = true;
-                                this.m_iActiveEffectCount++;
-                                rhs = this.m_colorBlinkGradient;
-                            }
-                            else
-                            {
-                                barSeries.amyys = true;
-                                rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
-                            }
-                            material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(rhs, 50.0);
-                        }
-                        else
-                        {
-                            barSeries.amyys = false;
-                        }
-                        this.m_rd.SetMaterial(material);
-                        // amvao is on only while the bar mesh itself is drawn.
-                        this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
-                        if (item.m_ddDrawData != null)
-                        {
-                            this.m_rd.DrawWith3DDrawData(item.m_ddDrawData);
-                        }
-                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
-                    }
-                    if (item.anbct != null)
-                    {
-                        this.m_view3D.CalcCameraProjectionScaling();
-                        // Labels are anchored at the projected Maximum corner of the item's anbcx
-                        // box.
-                        SharpDX.Vector2 vector2 = this.m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
-                        // The value label style belongs to the series and is shared by its items,
-                        // so its text is overwritten just before each item's label is drawn.
-                        barSeries.m_valueLabelStyle.m_strTitleText = item.anbct;
-                        // With flat shading, amvab is switched to Gouraud for the label and then
-                        // back to Flat. The camera's anbdv is applied again after each viewport
-                        // change.
-                        if (this.m_view3D.m_bUseFlatShading)
-                        {
-                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
-                        }
-                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
-                        this.m_view3D.CalcCameraProjectionScaling();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
-                        this.amxtc(new PointFloat(vector2.X, vector2.Y), barSeries.m_valueLabelStyle);
-                        if (this.m_view3D.m_bUseFlatShading)
-                        {
-                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
-                        }
-                        this.m_view3D.CalcCameraProjectionScaling();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
-                    }
-                    if (item.m_title != null && item.m_title.m_bVisible)
-                    {
-                        this.m_view3D.CalcCameraProjectionScaling();
-                        SharpDX.Vector2 vector2 = this.m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
-                        if (this.m_view3D.m_bUseFlatShading)
-                        {
-                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
-                        }
-                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
-                        this.m_view3D.CalcCameraProjectionScaling();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
-                        this.amxtc(new PointFloat(vector2.X, vector2.Y), item.m_title);
-                        if (this.m_view3D.m_bUseFlatShading)
-                        {
-                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
-                        }
-                        this.m_view3D.CalcCameraProjectionScaling();
-                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
-                    }
-                }
-                if (this.m_view3D.m_bUseFlatShading)
-                {
-                    this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
-                }
-                if (this.m_view3D.m_bUseFlatShading)
-                {
-                    this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
-                }
-                this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
-                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.ToArgb());
-                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-                this.m_rd.DisableLights();
-            }
-        }
+			if (m_view3D == null)
+			{
+				this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, "Drawing of BarSeries3D failed due to null reference.", null, false);
+				return;
+			}
+			List<BarDrawItemData3D> listBarItemDrawData = new List<BarDrawItemData3D>();
+
+			foreach (BarSeries3D item in barSeriesList)
+			{
+				if (item.m_bVisible == true)
+				{
+					if (item.m_bIsDrawDataDirty == true)
+					{
+						if (item != null) item.SetSubNodeOwners(m_view3D);
+						item.RebuildDrawData();
+					}
+
+					// A hidden series adds no items, so its bars, labels and titles are all
+					// skipped.
+					listBarItemDrawData.AddRange(item.m_listBarItemDrawData);
+				}
+			}
+
+			foreach (BarDrawItemData3D b in listBarItemDrawData)
+			{
+				b.CalculateDistanceToCamera(m_view3D.m_camera.m_vLocation);
+			}
+
+			// most distant bars need to be drawn first
+			Comparison<BarDrawItemData3D> comparison = new Comparison<BarDrawItemData3D>(amxsz);
+			// Sorting farthest first lets translucent bars blend over the bars behind them. The
+			// distances must be computed in the loop above before this sort runs.
+			listBarItemDrawData.Sort(comparison);
+
+			RDLight3DList rdLight3dlist = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.m_vLocation);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+			m_view3D.UpdateAspectRatio();
+			RectangleRD rectMarginArea = m_view3D.m_rectfMarginArea;
+			m_rd.SetClipRect(rectMarginArea);
+
+			foreach (BarDrawItemData3D item in listBarItemDrawData)
+			{
+				BarSeries3D bs = item.Series;
+
+				// The viewport is set again for every bar because the label and title drawing
+				// below switches it to the full client area.
+				m_rd.SetViewPort(rectMarginArea);
+				// bars
+				m_rd.SetTransform(TransformState.World, item.WorldTransform);
+
+				if (item.DrawData != null)
+				{
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+
+
+					// Highlight
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material currentMaterial = bs.m_material.m_material;
+					if (item.Series.IsHighlighted() == true)
+					{
+						ColorRD cSeriesHighLight;
+
+						if (item.Series.m_mouseHighlight == Highlight.Blink)
+						{
+							bs.m_bIsDrawnHighlighted = true;
+							++m_iActiveEffectCount;
+							cSeriesHighLight = this.m_colorBlinkGradient;
+						}
+						else
+						{
+							bs.m_bIsDrawnHighlighted = true;
+							cSeriesHighLight = DefaultColors.SimpleHighlightGradient.ToColorRD();
+						}
+						// The emissive color of the series material is changed here and never
+						// restored in this method. Highlighting therefore changes the stored
+						// material.
+						currentMaterial.m_emissiveColor = currentMaterial.m_emissiveColor.CalculateGradient(cSeriesHighLight, 50);
+					}
+					else
+					{
+						bs.m_bIsDrawnHighlighted = false;
+					}
+
+					m_rd.SetMaterial(currentMaterial);
+					m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+					m_rd.SetRenderState(RenderState.SpecularEnable, true);
+					bool blendingEnabled = false;
+					PrepareItemRenderingMode(bs, ref blendingEnabled, new DrawData[] { item.DrawData }, true);
+					if (item.DrawData != null) m_rd.DrawWith3DDrawData(item.DrawData);
+					RestoreOITBlending(blendingEnabled);
+
+					m_rd.SetRenderState(RenderState.SpecularEnable, false);
+				}
+
+				if (item.Text != null)
+				{
+					// value label
+					m_view3D.UpdateAspectRatio();
+					// Labels and titles are anchored at the screen projection of the bar's
+					// bounding box maximum corner.
+					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.Bounds.Maximum);
+					// One label style is shared by every bar in the series. Its text is replaced
+					// with each bar's value just before that bar's label is drawn.
+					bs.m_valueLabelStyle.m_strTitleText = item.Text;
+					// Text is drawn with Gouraud shading. When the view uses flat shading, flat is
+					// restored after the text is drawn.
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					this.amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
+
+					// After the label is drawn, the aspect ratio and the view-projection matrix
+					// are refreshed for the next bar.
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+				}
+
+				if (item.Title != null && item.Title.m_bVisible == true)
+				{
+					// title
+					m_view3D.UpdateAspectRatio();
+					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.Bounds.Maximum);
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), item.Title);
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
+
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+				}
+			}
+
+			if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+
+			if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
+			m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.DisableLights();
+		}
 
         /// <summary>
         /// Sorts in descending order of anbat: a larger anbat returns -1 and comes first. For
         /// example, values 3, 1, 2 sort to 3, 2, 1. Equal values return 0, and List.Sort is not
         /// stable, so equal items may swap places between frames.
         /// </summary>
-        private int amxsz(Helpers.em first, Helpers.em second)
+        private int amxsz(BarDrawItemData3D first, BarDrawItemData3D second)
         {
-            if (first.anbat < second.anbat)
+            if (first.DistanceToCamera < second.DistanceToCamera)
                 return 1;
-            return second.anbat >= first.anbat ? 0 : -1;
+            return second.DistanceToCamera >= first.DistanceToCamera ? 0 : -1;
         }
 
         /// <summary>
         /// Draws the mesh models for one rendering order. When none is visible, it returns before
         /// any render state is changed.
         /// </summary>
+        // Body: 016's DrawMeshModels (LightningChart.17.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         private void amxta(MeshModelRenderingOrder renderingOrder)
         {
-            List<ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel> meshmodels = this.m_view3D.anbod();
-            int visibleCount = 0;
-            foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel in meshmodels)
-            {
-                if (meshModel != null && meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder)
-                {
-                    // Rebuilds a model when anbiq is set or when its anbil or amuxh data is
-                    // missing.
-                    if (meshModel.m_bIsDrawDataDirty || meshModel.m_mesh == null || meshModel.m_mesh.amuxh == null)
-                    {
-                        meshModel.SetSubNodeOwners(this.m_view3D);
-                        meshModel.RebuildDrawData();
+            // Two passes over the list: this first pass rebuilds stale draw data and counts models
+            // of the requested order, so the shared effect, lighting and sampler setup below runs
+            // only when at least one model will be drawn.
+            System.Collections.Generic.List<MeshModel> modelList = m_view3D.GetAllMeshModelSeries();
+            int countInRenderingOrder = 0;
+            foreach (MeshModel model in modelList) {
+                if (model != null && model.m_bVisible && model.m_meshModelRenderingOrder == renderingOrder) {
+                    // Draw data is rebuilt when flagged dirty or when the mesh or its draw data is
+                    // missing; owners are set first so the rebuild can use the view this model
+                    // belongs to.
+                    if (model.m_bIsDrawDataDirty || model.m_mesh == null || model.m_mesh.DrawData == null) {
+                        model.SetSubNodeOwners(m_view3D);
+                        model.RebuildDrawData();
                     }
-                    ++visibleCount;
+                    countInRenderingOrder++;
                 }
             }
-            if (visibleCount <= 0)
-                return;
-            List<Helpers.eq> list = this.amxrn(this.m_view3D);
-            this.m_rd.SetLighting(list, this.m_view3D.m_camera.m_vLocation);
-            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.m_viewMtx);
-            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.m_projectionMtx);
-            this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-            // The sampler uses anisotropic min and mag filtering with no mip filter. These
-            // settings are shared by all models in this pass.
-            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-            foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel in meshmodels)
-            {
-                if (meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder && meshModel.m_mesh != null)
-                {
-                    ColorRD colorRd_CurrentFill = ColorRD.Empty;
-                    ColorRD wireframeColor = ColorRD.Empty;
-                    ColorRD highlightFillColor = ColorRD.Empty;
-                    ColorRD emmlDColor = ColorRD.Empty;
-                    // Addressing for U, V and W comes from the model's anbif value cast to the
-                    // engine's mode.
-                    this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
-                    this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
-                    this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
-                    this.m_rd.SetRenderState<Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, meshModel.m_cull);
-                    this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, meshModel.amtbu);
-                    if (meshModel.m_bRenderFill && meshModel.m_mesh != null)
-                        colorRd_CurrentFill = meshModel.m_mesh.amwpn.amwph.amwvw;
-                    if (meshModel.m_bRenderWireframe)
-                    {
-                        meshModel.anbjd();
-                        if (meshModel.anbim != null)
-                            wireframeColor = meshModel.anbim.amwpn.amwph.amwvw;
+
+            // With zero matching models the method leaves all render state untouched, including
+            // the current effect.
+            if (countInRenderingOrder > 0) {
+                RDLight3DList relightList = CreateRELightsList(m_view3D);
+
+                // Under DirectX 9 the basic effect is loaded with the enabled directional and
+                // point light counts; other versions clear the current effect and rely on the
+                // fixed lighting set below.
+                if (m_rd.GetDirectX() == 9) {
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, this.m_iEnabledDirectionalLightCount, this.m_iEnabledPointLightCount, 0 }));
+                    if (m_rd.CurrentEffectLoaded()) {
+                        m_rd.CurrentEffectSetTechnique("BasicEffect");
+                        m_rd.CurrentEffectSetValue("ShaderIndex", 23);
                     }
-                    if (meshModel.IsHighlighted())
-                    {
-                        if (meshModel.m_mouseHighlight == Highlight.Blink)
-                        {
-                            this.m_iActiveEffectCount++;
-                            emmlDColor = this.m_colorBlinkGradient;
+                }
+                else {
+                    m_rd.CurrentEffectSet(null);
+                }
+                m_rd.SetLighting(relightList, m_view3D.m_camera.m_vLocation);
+
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+
+                foreach (MeshModel model in modelList) {
+                    // This pass has no null check on the model, unlike the first pass, and
+                    // additionally skips models whose mesh is still null after the rebuild.
+                    if (model.m_bVisible && model.m_meshModelRenderingOrder == renderingOrder && model.m_mesh != null) {
+                        // Ambient and specular default to white and keep those values when fill is
+                        // off; they feed the DiffuseColor and SpecularColor effect values for
+                        // textured models.
+                        ElvaRo.RenderingDefinitions.ColorRD new_ambient = ElvaRo.RenderingDefinitions.ColorRD.White;
+                        ElvaRo.RenderingDefinitions.ColorRD new_specular = ElvaRo.RenderingDefinitions.ColorRD.White;
+
+                        // Empty marks "nothing saved", so the restore steps after drawing run only
+                        // for colors actually captured here.
+                        ElvaRo.RenderingDefinitions.ColorRD old_emissive = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+                        ElvaRo.RenderingDefinitions.ColorRD new_emissive_wireframe = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+                        ElvaRo.RenderingDefinitions.ColorRD new_emissive = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+                        ElvaRo.RenderingDefinitions.ColorRD new_highlight_emissive = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+
+                        // Texture addressing is set per model on all three axes from the model's
+                        // wrap mode, so one model's wrap setting does not carry over to the next.
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+
+                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, model.m_cull);
+
+                        // The fill emissive color is captured before drawing so it can be written
+                        // back afterwards.
+                        if (model.m_bRenderFill && model.m_mesh != null) {
+                            // Save changed colors for restore
+                            old_emissive = model.m_mesh.Material.material.m_emissiveColor;
+
+                            new_specular = model.m_mesh.Material.material.m_specularColor;
+                            new_ambient = model.m_mesh.Material.material.m_diffuseColor;
                         }
-                        else
-                            emmlDColor = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
-                        // Meshes blend the highlight at weight 25.0, while point, bar and line
-                        // highlights use 50.0. highlightFillColor stays Empty when the mesh is not
-                        // highlighted.
-                        if (meshModel.m_mesh != null)
-                            highlightFillColor = meshModel.m_mesh.amwpn.amwph.amwvw.CalculateGradient(emmlDColor, 25.0);
+
+                        // Wireframe data is created lazily, only when wireframe rendering is
+                        // enabled for this model.
+                        if (model.m_bRenderWireframe) {
+                            // Create wireframe for mesh model drawing if needed
+                            model.CreateWireframeData();
+                            // Save changed colors for restore
+                            if (model.m_meshWireframe != null) {
+                                new_emissive_wireframe = model.m_meshWireframe.Material.material.m_emissiveColor;
+                            }
+                        }
+                        // Add highlighting effect to rendering material if needed
+                        if (model.IsHighlighted()) {
+                            if (model.m_mouseHighlight == Highlight.Blink) {
+                                // Blink highlighting counts as an active effect on every draw,
+                                // which keeps the blink animation running.
+                                m_iActiveEffectCount++;
+                                new_highlight_emissive = this.m_colorBlinkGradient;
+                            }
+                            else {
+                                new_highlight_emissive = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                            }
+                            if (model.m_mesh != null) {
+                                new_emissive = model.m_mesh.Material.material.m_emissiveColor.CalculateGradient(new_highlight_emissive, 25d);
+                            }
+                        }
+
+                        // Under DirectX 9 only textured models use the effect; untextured ones
+                        // clear it and draw with the fixed state.
+                        if (m_rd.GetDirectX() == 9) {
+                            if (model.m_bitmapData != null) {
+                                // The effect may have been cleared by an earlier untextured model
+                                // in this loop, so it is reloaded before use.
+                                if (!m_rd.CurrentEffectLoaded())
+                                    m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, this.m_iEnabledDirectionalLightCount, this.m_iEnabledPointLightCount, 0 }));
+
+                                if (m_rd.CurrentEffectLoaded()) {
+                                    m_rd.CurrentEffectSetTechnique("BasicEffect");
+                                    m_rd.CurrentEffectSetValue("ShaderIndex", 24);
+                                    m_rd.CurrentEffectSetValue("VSShaderIndex", 9);
+                                    m_rd.CurrentEffectSetValue("Alpha", 1.0f);
+
+                                    m_rd.CurrentEffectSetValue("DiffuseColor", new_ambient.ToRawColor4());
+                                    m_rd.CurrentEffectSetValue("SpecularColor", new_specular.ToRawColor4());
+                                    m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
+                                    m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+
+                                    // The minimum corners are half the view dimensions, negated,
+                                    // because the 3D box is centered at the origin; a width of 200
+                                    // gives XMin -100.
+                                    m_rd.CurrentEffectSetValue("XMin", (float)(-m_view3D.m_dimensions.m_dWidth / 2));
+                                    m_rd.CurrentEffectSetValue("YMin", (float)(-m_view3D.m_dimensions.m_dHeight / 2));
+                                    m_rd.CurrentEffectSetValue("ZMin", (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+
+                                    // Clipping against the axis ranges is passed to the shader as
+                                    // 1 or 0.
+                                    m_rd.CurrentEffectSetValue("ClipEnable", (this.m_bClipDrawingOnAxesRange == true ? 1 : 0));
+                                    m_rd.CurrentEffectCommitChanges();
+
+                                    // Effect lighting is set after committing the other values so
+                                    // the shader gets this view's lights.
+                                    amxrr(m_view3D);
+                                }
+                            }
+                            else {
+                                m_rd.CurrentEffectSet(null);
+                            }
+                        }
+
+                        // Each model supplies its own world matrix; it is reset to identity after
+                        // the loop so later drawing is unaffected.
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, model.m_worldTransformMatrice);
+                        bool dirtyBit_oldBlendingEnabled = false;
+                        // The fill and wireframe draw data go to the blending setup together; a
+                        // missing mesh or wireframe passes null in its slot.
+                        PrepareItemRenderingMode(model, ref dirtyBit_oldBlendingEnabled, new ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.DrawData : null, model.m_meshWireframe != null ? model.m_meshWireframe.DrawData : null }, true);
+
+                        if (model.m_mesh != null) {
+                            m_rd.DrawEngineMesh(model.m_mesh, model.m_meshWireframe, model.m_bRenderFill, model.m_bRenderWireframe, (ElvaRo.RenderingDefinitions.Cull)model.m_cull, model.m_shadeMode.ToEngineShadeMode(), new_emissive);
+
+                            // Restore things that are changed
+                            if (!old_emissive.IsEmpty) {
+                                model.m_mesh.Material.material.m_emissiveColor = old_emissive;
+                            }
+                        }
+                        if (!new_emissive_wireframe.IsEmpty
+                            && model.m_meshWireframe != null) {
+                            model.m_meshWireframe.Material.material.m_emissiveColor = new_emissive_wireframe;
+                        }
+                        // Blending state changed by the preparation step is restored for every
+                        // model, whether or not its mesh was drawn.
+                        this.RestoreOITBlending(dirtyBit_oldBlendingEnabled);
                     }
-                    // The fill and wireframe colours captured above are written back after angck.
-                    // This keeps the stored amwph.amwvw values as they were before the call. Each
-                    // is restored only if it was captured, so a non-Empty value is required.
-                    if (meshModel.m_mesh != null)
-                    {
-                        this.m_rd.DrawEngineMesh(meshModel.m_mesh, meshModel.anbim, meshModel.m_bRenderFill, meshModel.m_bRenderWireframe, (RenderingEngineBase.Cull)meshModel.m_cull, Extensions.amwih(meshModel.m_shadeMode), highlightFillColor);
-                        if (!colorRd_CurrentFill.IsEmpty)
-                            meshModel.m_mesh.amwpn.amwph.amwvw = colorRd_CurrentFill;
-                    }
-                    if (!wireframeColor.IsEmpty && meshModel.anbim != null)
-                        meshModel.anbim.amwpn.amwph.amwvw = wireframeColor;
                 }
+
+                // Shared state is returned to defaults so later 3D drawing starts from identity
+                // world, Gouraud shading, no culling, an empty material and no effect.
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+                m_rd.SetMaterial(m_view3D.m_materialNone);
+
+                m_rd.CurrentEffectSet(null);
+
             }
-            // Restores the identity matrix, Gouraud shading, amtzx culling and the default
-            // material for later drawing.
-            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
-            this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.None);
-            this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
         }
 
         /// <summary>

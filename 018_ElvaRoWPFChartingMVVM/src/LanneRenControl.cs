@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        highLowSeries.m_aCombinedClipAreas = null;
+                        highLowSeries.muanm = null;
                     }
 
                     // The stencil path is taken when the limit is exceeded or when stencil fill is
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        highLowSeries.m_aCombinedClipAreas = null;
+                        highLowSeries.muanm = null;
                     }
 
                     //Fill area.

@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool limitToMargins = true;
                         if (currentSeries.m_bVisible)
                         {
-                            if (!currentSeries.ancws(m_viewXY))
+                            if (!currentSeries.muant(m_viewXY))
                             {
                                 currentSeries.SetSubNodeOwners(m_viewXY);
                             }
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // value, and only when its mouse highlight is not None.
                                         if (currentTitleToDraw == m_viewXY.m_mousedObject.Item && currentTitleToDraw.m_mouseHighlight != MouseHighlight.None)
                                         {
-                                            s.m_color = amxwu(currentTitleToDraw);
+                                            s.m_color = GetHighlightColor(currentTitleToDraw);
                                         }
                                         // Shadow labels from amzru are added ahead of s, so they
                                         // precede it in the list that gets drawn.

@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
 
                     m_annotationMapPowered.m_shadow.m_bVisible = false;
-                    m_annotationMapPowered.m_textStyle.m_color = ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_colorRD = ColorRD.Black;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
 

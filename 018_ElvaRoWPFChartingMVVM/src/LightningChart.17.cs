@@ -270,10 +270,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD oBBAABBpxRD = new RectangleRD((int)oBBAABBpx.Left, (int)oBBAABBpx.Top, (int)oBBAABBpx.Width, (int)oBBAABBpx.Height);
                             // A negative amtqi means the texture has not been created yet. Once
                             // created, its handle is stored back so later draws reuse it.
-                            if (fillArea.m_bitmapFill.m_texture < 0) {
-                                fillArea.m_bitmapFill.m_texture = m_rd.CreateTexture(fillArea.m_bitmapFill.m_bitmapData, fillArea.m_bitmapFill.m_iImageAlpha);
+                            if (fillArea.m_bitmapFill.m_iResourceId < 0) {
+                                fillArea.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fillArea.m_bitmapFill.m_bitmapData, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
-                            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
+                            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_iResourceId, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
                                 fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.

@@ -108,8 +108,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // An index below zero means the image is not registered yet. A dynamic image
                     // is added again on every paint. The new index is stored back into the fill so
                     // the next call can reuse it.
-                    if ((fill.m_bitmapFill.m_texture < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_texture)))
-                        fill.m_bitmapFill.m_texture = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+                    if ((fill.m_bitmapFill.m_iResourceId < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_iResourceId)))
+                        fill.m_bitmapFill.m_iResourceId = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
 
 
                     // The smoothing filter applies only while anti-aliasing is on. Otherwise stage
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     
                         m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), rotationcenter,
-                            rcBitmapfillBounds, fill.m_bitmapFill.m_texture,
+                            rcBitmapfillBounds, fill.m_bitmapFill.m_iResourceId,
                             (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
                             fill.m_bitmapFill.m_imageTintColor,
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // with the rectangle centre.
                         PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
                        m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
-                            rcBitmapfillBounds, fill.m_bitmapFill.m_texture,
+                            rcBitmapfillBounds, fill.m_bitmapFill.m_iResourceId,
                             (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
                             fill.m_bitmapFill.m_imageTintColor,
@@ -275,8 +275,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The image is registered on first use or re-added when it is dynamic, and the
                 // index is cached in the fill.
-                if ((fill.m_bitmapFill.m_texture < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_texture)))
-                    fill.m_bitmapFill.m_texture = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+                if ((fill.m_bitmapFill.m_iResourceId < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_iResourceId)))
+                    fill.m_bitmapFill.m_iResourceId = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
 
                 float fShadowOffset = 0.0f;
 
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(rotationCenterF,
                     (PointFloat)l_PointBitmapFill,
                     (SizeFloat)s_SizeBitmapFill,
-                    fill.m_bitmapFill.m_texture,
+                    fill.m_bitmapFill.m_iResourceId,
                     (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
                     fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
                     fill.m_bitmapFill.m_imageTintColor,

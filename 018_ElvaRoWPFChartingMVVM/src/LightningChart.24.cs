@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
             {
-                DrawBarSeriesOfAxis(axisX, graphRect, scaleBreakSegment);
+                RenderBarSeries(axisX, graphRect, scaleBreakSegment);
                 return;
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)

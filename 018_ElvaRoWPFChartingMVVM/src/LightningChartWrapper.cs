@@ -319,9 +319,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // If fill style uses a bitmap, register its image with the renderer:
                         if ((currentBarSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || currentBarSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) &&
                             currentBarSeries.m_fill.m_bitmapFill.m_image != null &&
-                            (currentBarSeries.m_fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.m_texture)))
+                            (currentBarSeries.m_fill.m_bitmapFill.m_iResourceId < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.m_iResourceId)))
                         {
-                            currentBarSeries.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.m_bitmapData, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+                            currentBarSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.m_bitmapData, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
                         while (currentBarSeries.m_barRenderingData.amzoj.Count < barsInSeriesCount)

@@ -246,14 +246,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Without an owner, a parent or the parent's render data nothing is tracked, and the
             // mouse positions and states keep their old values.
-            if (m_owner == null || base.Parent == null || base.Parent.m_rd == null)
+            if (m_owner == null || base.m_chart == null || base.m_chart.m_rd == null)
                 return false;
             m_userInteractiveDeviceEventArgs = userInteractiveDeviceEventArgs;
 
             m_userInteractiveDeviceEventType = userInteractiveDeviceEventType;
             // The pointer position comes from the parent, not from the event args, and the cast
             // drops any fraction.
-            Double2 p = this.Parent.m_position;
+            Double2 p = this.m_chart.m_position;
             int x = (int)p.X;
             int y = (int)p.Y;
 
@@ -490,11 +490,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The cursor is changed only when the parent has a chart control and the chart options
             // allow internal cursor changes.
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                if (Parent.m_chartOptions.m_bAllowInternalMouseCursorChange)
+                if (m_chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 {
-                    this.Parent._SetChartCursor(cursor);
+                    this.m_chart._SetChartCursor(cursor);
                 }
             }
         }
@@ -562,64 +562,64 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected virtual bool InvokeOverOnEvent()
         {
             // No event is raised when the parent has no chart control; false is returned instead.
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
                 // A highlighting item is told of the hover change before MouseOverOn is raised.
                 if (this is IHighlightingItemInt)
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return Parent.InvokeHandledEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.InvokeHandledEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeOverOffEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
                 // A highlighting item is told of the hover change before MouseOverOff is raised.
                 if (this is IHighlightingItemInt)
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return Parent.InvokeHandledEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.InvokeHandledEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonDownEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return Parent.InvokeHandledEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.InvokeHandledEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonClickEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return Parent.InvokeHandledEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.InvokeHandledEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonUpEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return Parent.InvokeHandledEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.InvokeHandledEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonDoubleClickEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return Parent.InvokeHandledEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.InvokeHandledEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }

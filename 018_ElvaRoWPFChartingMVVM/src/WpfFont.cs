@@ -318,19 +318,19 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         static private void UpdateParentFonts(WpfFont x)
         {
-            if (x.Parent is Titles.TitleBase)
+            if (((IChartNodeInt)x).Parent is Titles.TitleBase)
             {
-                Titles.TitleBase title = x.Parent as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-                title.m_font = RenderFontHelper.CreateRenderFont(title.m_fontRef);
+                Titles.TitleBase title = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+                title.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
                 // -1 marks the height as unknown so it is measured again.
                 title.m_fCachedSize = -1f;  // undefined
 
                 // An empty rectangle forces the title bounds to be laid out again.
                 title.m_rectTextMeasured = RenderingDefinitions.RectangleRD.Empty;
 
-                if (title.Parent is SeriesXY.BarSeries)
+                if (((IChartNodeInt)title).Parent is SeriesXY.BarSeries)
                 {
-                    SeriesXY.BarSeries barseries = title.Parent as SeriesXY.BarSeries;
+                    SeriesXY.BarSeries barseries = ((IChartNodeInt)title).Parent as SeriesXY.BarSeries;
                     if (barseries.m_aValues != null)
                     {
                         var iLength = barseries.m_aValues.Length;
@@ -345,30 +345,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (title is Titles.ChartTitle)
                 {
-                    if ((title as Titles.ChartTitle).Parent is LightningChart)
+                    if (((IChartNodeInt)(title as Titles.ChartTitle)).Parent is LightningChart)
                     {
-                        LightningChart chart = (title as Titles.ChartTitle).Parent as LightningChart;
+                        LightningChart chart = ((IChartNodeInt)(title as Titles.ChartTitle)).Parent as LightningChart;
                         // Dropping the cached bitmap makes the axes, titles and ticks render again
                         // with the new font.
                         chart.m_spBitmapAxesTitlesTicks = null;
                     }
                 }
             }
-            else if (x.Parent is Axes.AxisBase)
+            else if (((IChartNodeInt)x).Parent is Axes.AxisBase)
             {
-                Axes.AxisBase axis = x.Parent as ElvaRo.WPF.ChartingMVVM.Axes.AxisBase;
-                axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
+                Axes.AxisBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Axes.AxisBase;
+                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
                 // -1 marks the scale height as unknown so it is measured again.
                 axis.m_fHeightScale = -1f;
             }
-            else if (x.Parent is Axes.AxisPolarBase)
+            else if (((IChartNodeInt)x).Parent is Axes.AxisPolarBase)
             {
-                Axes.AxisPolarBase axis = x.Parent as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase;
-                axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
+                Axes.AxisPolarBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase;
+                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
 
-                if (axis.Parent is Views.ViewPolar.ViewPolar)
+                if (((IChartNodeInt)axis).Parent is Views.ViewPolar.ViewPolar)
                 {
-                    Views.ViewPolar.ViewPolar polargraph = axis.Parent as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
+                    Views.ViewPolar.ViewPolar polargraph = ((IChartNodeInt)axis).Parent as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
                     // Runs in this order: layout, resize, static redraw, then invalidation from
                     // the tooltip and cursor stage.
                     polargraph.InvalidateChart();
@@ -377,58 +377,58 @@ namespace ElvaRo.WPF.ChartingMVVM
                     polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
                 }
             }
-            else if (x.Parent is Annotations.AnnotationTextStyle)
+            else if (((IChartNodeInt)x).Parent is Annotations.AnnotationTextStyle)
             {
-                Annotations.AnnotationTextStyle textstyle = x.Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTextStyle;
-                textstyle.m_font = RenderFontHelper.CreateRenderFont(textstyle.m_font);
+                Annotations.AnnotationTextStyle textstyle = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTextStyle;
+                textstyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_font);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
-                if (textstyle.Parent is Annotations.AnnotationBase)
+                if (((IChartNodeInt)textstyle).Parent is Annotations.AnnotationBase)
                 {
-                    (textstyle.Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
+                    (((IChartNodeInt)textstyle).Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
                 }
             }
-            else if (x.Parent is Views.LegendBoxBase)
+            else if (((IChartNodeInt)x).Parent is Views.LegendBoxBase)
             {
-                Views.LegendBoxBase legend = x.Parent as ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase;
+                Views.LegendBoxBase legend = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase;
 
                 // The legend cannot tell which of its fonts changed, so every legend font is
                 // rebuilt.
-                legend.m_fontSeriesTitle = RenderFontHelper.CreateRenderFont(legend.m_fontSeriesTitleRef);
-                legend.m_fontUnitsText = RenderFontHelper.CreateRenderFont(legend.m_fontUnitsTextRef);
-                legend.m_fontValueText = RenderFontHelper.CreateRenderFont(legend.m_fontValueTextRef);
-                if (x.Parent is Views.ViewXY.LegendBoxXY)
+                legend.m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
+                legend.m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
+                legend.m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
+                if (((IChartNodeInt)x).Parent is Views.ViewXY.LegendBoxXY)
                 {
-                    Views.ViewXY.LegendBoxXY legend2D = x.Parent as Views.ViewXY.LegendBoxXY;
-                    legend2D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend2D.m_fontCategoryRef);
+                    Views.ViewXY.LegendBoxXY legend2D = ((IChartNodeInt)x).Parent as Views.ViewXY.LegendBoxXY;
+                    legend2D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend2D.m_fontCategoryRef);
                 }
-                else if (x.Parent is Views.View3D.LegendBox3D)
+                else if (((IChartNodeInt)x).Parent is Views.View3D.LegendBox3D)
                 {
-                    Views.View3D.LegendBox3D legend3D = x.Parent as Views.View3D.LegendBox3D;
-                    legend3D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend3D.m_fontCategoryRef);
+                    Views.View3D.LegendBox3D legend3D = ((IChartNodeInt)x).Parent as Views.View3D.LegendBox3D;
+                    legend3D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
                 }
-                else if (x.Parent is Views.ViewPolar.LegendBoxPolar)
+                else if (((IChartNodeInt)x).Parent is Views.ViewPolar.LegendBoxPolar)
                 {
-                    Views.ViewPolar.LegendBoxPolar legendPolar = x.Parent as Views.ViewPolar.LegendBoxPolar;
-                    legendPolar.m_fontCategory = RenderFontHelper.CreateRenderFont(legendPolar.m_fontCategoryRef);
+                    Views.ViewPolar.LegendBoxPolar legendPolar = ((IChartNodeInt)x).Parent as Views.ViewPolar.LegendBoxPolar;
+                    legendPolar.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
                 }
 
-                if (legend.Parent is Views.ViewBase)
+                if (((IChartNodeInt)legend).Parent is Views.ViewBase)
                 {
-                    (legend.Parent as Views.ViewBase).OnResize();
+                    (((IChartNodeInt)legend).Parent as Views.ViewBase).OnResize();
                 }
             }
-            else if (x.Parent is DataCursor.ResultTable)
+            else if (((IChartNodeInt)x).Parent is DataCursor.ResultTable)
             {
-                DataCursor.ResultTable table = x.Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.ResultTable;
+                DataCursor.ResultTable table = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.ResultTable;
                 // Both table fonts are rebuilt because the table cannot tell which one changed.
-                table.m_titleFontShared = RenderFontHelper.CreateRenderFont(table.m_titleFont);
-                table.m_dataRowFontShared = RenderFontHelper.CreateRenderFont(table.m_dataRowFont);
+                table.m_titleFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_titleFont);
+                table.m_dataRowFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_dataRowFont);
             }
-            else if (x.Parent is DataCursor.DataCursor)
+            else if (((IChartNodeInt)x).Parent is DataCursor.DataCursor)
             {
-                DataCursor.DataCursor cursor = x.Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor;
-                cursor.m_labelFontShared = RenderFontHelper.CreateRenderFont(cursor.m_labelFont);
+                DataCursor.DataCursor cursor = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor;
+                cursor.m_labelFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cursor.m_labelFont);
             }
         }
 

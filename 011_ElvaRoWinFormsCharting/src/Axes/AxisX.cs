@@ -2010,7 +2010,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else if (series is SampleDataSeries)
                     {
-                        hasFirstCoord = (series as SampleDataSeries).aiyuf(this, out firstCoord);
+                        hasFirstCoord = (series as SampleDataSeries).GetCursorSnapYPos(this, out firstCoord);
                     }
                     else if (series is BlockSeriesBase)
                     {
@@ -2040,7 +2040,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else if (series is SampleDataSeries)
                     {
-                        (series as SampleDataSeries).aiyug(this, minValue);
+                        (series as SampleDataSeries).ClipGeometriesAtX(this, minValue);
                     }
                     else if (series is HighLowSeriesBase)
                     {
@@ -2126,7 +2126,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         SampleDataSeries sampleDataSeries2 = series as SampleDataSeries;
                         double firstX = sampleDataSeries2.m_dFirstSampleTimeStamp;
                         sampleDataSeries2.DeleteSamplesBeforeX(minValue, false);
-                        sampleDataSeries2.aiyuh(firstX, minValue);
+                        sampleDataSeries2.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is SampleDataBlockSeries)
                     {

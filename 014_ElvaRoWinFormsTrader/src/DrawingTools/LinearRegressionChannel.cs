@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _extensionLineSeries.LineStyle.Width = (float)LineWidth;
             // The extension series are drawn dashed, which sets them apart from the solid fitted
             // segment.
-            _extensionLineSeries.LineStyle.Pattern = LinePattern.Solid;
+            _extensionLineSeries.LineStyle.Pattern = LinePattern.Dash;
             _extensionLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             _extensionLineSeries.Visible = ShowExtensions;
             _view.FreeformPointLineSeries.Add(_extensionLineSeries);
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _upperChannelExtensionLineSeries.IncludeInAutoFit = false;
             _upperChannelExtensionLineSeries.LineStyle.Color = LineColor;
             _upperChannelExtensionLineSeries.LineStyle.Width = (float)LineWidth;
-            _upperChannelExtensionLineSeries.LineStyle.Pattern = LinePattern.Solid;
+            _upperChannelExtensionLineSeries.LineStyle.Pattern = LinePattern.Dash;
             _upperChannelExtensionLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             _upperChannelExtensionLineSeries.Visible = ShowExtensions;
             _view.FreeformPointLineSeries.Add(_upperChannelExtensionLineSeries);
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _lowerChannelExtensionLineSeries.IncludeInAutoFit = false;
             _lowerChannelExtensionLineSeries.LineStyle.Color = LineColor;
             _lowerChannelExtensionLineSeries.LineStyle.Width = (float)LineWidth;
-            _lowerChannelExtensionLineSeries.LineStyle.Pattern = LinePattern.Solid;
+            _lowerChannelExtensionLineSeries.LineStyle.Pattern = LinePattern.Dash;
             _lowerChannelExtensionLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             _lowerChannelExtensionLineSeries.Visible = ShowExtensions;
             _view.FreeformPointLineSeries.Add(_lowerChannelExtensionLineSeries);

@@ -1051,7 +1051,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
             label.BorderLineStyle.Width = 1.5f;
             label.Fill.GradientFill = GradientFill.Solid;
 
-            //the target value is relative to the YAxis value and the XAxis pixels
+            //the target is given in axis values (TargetAxisValues), the label placed relative to it
             label.TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValues;
             label.LocationCoordinateSystem = CoordinateSystem.RelativeCoordinatesToTarget;
             label.LocationRelativeOffset.SetValues(0, 10);

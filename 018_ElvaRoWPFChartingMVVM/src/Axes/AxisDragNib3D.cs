@@ -8,6 +8,7 @@ using System.Windows.Media;
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {

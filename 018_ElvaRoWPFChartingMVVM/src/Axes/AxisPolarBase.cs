@@ -934,8 +934,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			DrawData.Dispose(m_ddMajorGrid);
 			DrawData.Dispose(m_ddMinorGrid);
 			// Marked dirty so the next draw rebuilds the data that was just freed.
-			m_bIsAxisDrawDataDirty = true;
-			m_bIsGridDrawDataDirty = true;
+			m_bIsAxisDirty = true;
+			m_bIsAngularGridDirty = true;
 
 			m_ddMajorGrid = null;
 			m_ddMinorGrid = null;
@@ -996,8 +996,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_iMarginInner = value;
 
 			// Needs recalculation of drawing data
-			m_bIsAxisDrawDataDirty = true;
-			m_bIsAngularAxisDrawDataDirty = true;
+			m_bIsAxisDirty = true;
+			m_bIsAngularDirty = true;
 
 			if (m_ViewBase != null)
 			{
@@ -1068,7 +1068,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The child member classes are in ownership of these PolarAxis instances so this catch is correct
 			if (relayer == m_majorGrid || relayer == m_minorGrid || relayer == m_majorTickStyle)
 			{
-				m_bIsGridDrawDataDirty = true;
+				m_bIsAngularGridDirty = true;
 			}
 
 			base.ChildPropertyChanged(this, source, flags, param);
@@ -1261,7 +1261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		public override void SetProperCursor()
 		{
 			// The drag cursor is shown only while scrolling is allowed.
-			if (m_enumMouseActionState == State.DragAxis)
+			if (m_dragMode == DragMode.AngularAxisClicked)
 			{
 				if (m_bAllowMouseScrolling)
 				{
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_ViewBase.MarkSizingDirty();
 			}
 
-			m_bIsGridDrawDataDirty = true;
+			m_bIsAngularGridDirty = true;
 			return true;
 		}
 
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			m_dAmplitudeLabelsAngle = value;
-			m_bIsAxisDrawDataDirty = true;
+			m_bIsAxisDirty = true;
 
 			return true;
 		}
@@ -1685,8 +1685,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (m_View != ownerNode)
 			{
 				returnValue = true;
-				m_bIsAxisDrawDataDirty = true;
-				m_bIsGridDrawDataDirty = true;
+				m_bIsAxisDirty = true;
+				m_bIsAngularGridDirty = true;
 				m_View = ownerNode as ViewPolarBase;
 			}
 
@@ -1725,7 +1725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				returnValue |= m_labelsFontRef.SetSubNodeOwners(this);
 			}
 
-			return returnValue || m_bIsAxisDrawDataDirty || m_bIsAxisDrawDataDirty;
+			return returnValue || m_bIsAxisDirty || m_bIsAxisDirty;
 		}
 
 		#region Mouse handling
@@ -1745,7 +1745,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
 
 			// Secondary attempt
-			m_prevMouseOverState = m_mouseOverState;
+			m_oldMouseOverState = m_mouseOverState;
 			m_mouseOverState = MouseOverState.Free;
 			if (!bIsOutsideGraphArea)
 			{
@@ -1785,7 +1785,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			// Determine what to draw
-			if (m_prevMouseOverState != m_mouseOverState)
+			if (m_oldMouseOverState != m_mouseOverState)
 			{
 				m_bRefreshDraw = true;
 			}
@@ -1822,7 +1822,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						case MouseOverState.OverAxis:
 							if (m_bAllowMouseScrolling)
 							{
-								m_enumMouseActionState = State.DragAxis;
+								m_dragMode = DragMode.AngularAxisClicked;
 								// The range is captured once at press time. Every move rebuilds
 								// the range from this snapshot, so coercion and snapping on one
 								// move do not add up over later moves.
@@ -1831,12 +1831,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 							break;
 						case MouseOverState.OverCircumference:
-							m_enumMouseActionState = State.DragCircumference;
+							m_dragMode = DragMode.CircleClicked;
 							break;
 						case MouseOverState.OverScaleNibMin:
 							if (m_bAllowMouseScaling)
 							{
-								m_enumMouseActionState = State.DragScaleMin;
+								m_dragMode = DragMode.AmplitudeScaleArrowMinClicked;
 								m_dMinAmplitudeOnStart = m_dMinAmplitude;
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
@@ -1844,14 +1844,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						case MouseOverState.OverScaleNibMax:
 							if (m_bAllowMouseScaling)
 							{
-								m_enumMouseActionState = State.DragScaleMax;
+								m_dragMode = DragMode.AmplitudeScaleArrowMaxClicked;
 								m_dMinAmplitudeOnStart = m_dMinAmplitude;
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
 							break;
 						// A press on no interactive part leaves the axis idle.
 						default:
-							m_enumMouseActionState = State.Idle;
+							m_dragMode = DragMode.NothingClicked;
 							m_interactionState = InteractionState.IdleOver;
 							break;
 					}
@@ -1899,9 +1899,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					dAmplDelta = ChartTools.RoundToNearestInterval(dAmplDelta, m_dMajorDivMagnitude);
 				}
 
-				switch (m_enumMouseActionState)
+				switch (m_dragMode)
 				{
-					case State.DragAxis:
+					case DragMode.AngularAxisClicked:
 						if (m_bAllowMouseScrolling)
 						{
 							// Each amplitude coercion checks against the other bound's current
@@ -1911,10 +1911,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							SetCurrentValue(MaxAmplitudeProperty, m_dMaxAmplitudeOnStart + dAmplDelta);
 						}
 						break;
-					case State.DragCircumference:
+					case DragMode.CircleClicked:
 						SetCurrentValue(AngleOriginProperty, MathRoutines.RadiansAsDegrees(m_dOrigAngleAtDragStart + dAngleDelta));
 						break;
-					case State.DragScaleMin:
+					case DragMode.AmplitudeScaleArrowMinClicked:
 						// A reversed scale nib flips the direction in which dragging moves the
 						// bound.
 						if (m_scaleNib.m_bReversed)
@@ -1926,7 +1926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							SetCurrentValue(MinAmplitudeProperty, (m_dMinAmplitudeOnStart + dAmplDelta));
 						}
 						break;
-					case State.DragScaleMax:
+					case DragMode.AmplitudeScaleArrowMaxClicked:
 						if (m_scaleNib.m_bReversed)
 						{
 							dAmplDelta = -dAmplDelta;
@@ -1936,7 +1936,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							SetCurrentValue(MaxAmplitudeProperty, (m_dMaxAmplitudeOnStart + dAmplDelta));
 						}
 						break;
-					case State.Idle:
+					case DragMode.NothingClicked:
 						break;
 				}
 				m_bRefreshDraw = true;
@@ -1953,7 +1953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				// Any other state ends an active drag.
-				m_enumMouseActionState = State.Idle;
+				m_dragMode = DragMode.NothingClicked;
 				if (m_mouseOverState == MouseOverState.Free)
 				{
 					m_interactionState = InteractionState.Idle;

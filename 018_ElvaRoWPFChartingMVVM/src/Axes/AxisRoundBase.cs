@@ -971,6 +971,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal double m_dAngularAxisRenderedAngleRad;
 		[NonSerialized]
 		internal bool m_bOwnedByPolarView;
+		/// <summary>Range-changed events are raised only while this is set (cleared while a range is set in steps); joined from 016 AxisRoundBase.</summary>
+		internal bool m_bAllowRangeChangedEvent = true;
 		internal WpfFont m_labelsFontRef;
 		internal SharedFont m_labelsFont;
 
@@ -1025,6 +1027,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			AmplitudeAxis,
 			ScaleNibMin,
 			ScaleNibMax,
+			// 016's names for the same states (AxisPolarBase/AxisSmithBase compare against them).
+			Free = Nothing, OverCircumference = AngularAxis, OverAxis = AmplitudeAxis, OverScaleNibMin = ScaleNibMin, OverScaleNibMax = ScaleNibMax,
 		}
 
 		/// <summary>

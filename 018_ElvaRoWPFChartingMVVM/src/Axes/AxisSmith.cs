@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// In Normal mode Real and Img share one tree update, so a change on either side
 				// rebuilds both.
-				if (m_bIsGridDrawDataDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
+				if (m_bIsAngularGridDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridReal.DisposeAllAndClear();
 					this.m_listRealLabels.DisposeAllAndClear();
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// In DivCount mode Real and Img are rebuilt separately, each only when its own
 				// settings or the whole grid are dirty.
-				if (m_bIsGridDrawDataDirty || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
+				if (m_bIsAngularGridDirty || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridReal.DisposeAllAndClear();
 					if (this.m_listRealLabels != null)
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					m_GridOptionsReal.m_bIsGridlineSettingsDirty = false;
 				}
-				if (m_bIsGridDrawDataDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
+				if (m_bIsAngularGridDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridImg.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// dirty.
 			RebuildAngularGrid();
 
-			m_bIsGridDrawDataDirty = false;
+			m_bIsAngularGridDirty = false;
 		}
 
 		internal DrawData MakeArcDrawData(Views.ViewSmith.GridLine line, LineStyle lineStyle)
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_ddAxis.NullSafeDispose();
 			m_ddAxis = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
 
-			m_bIsAxisDrawDataDirty = false;
+			m_bIsAxisDirty = false;
 		}
 
 		private string CreateAxisLabelFormat(double divSize)

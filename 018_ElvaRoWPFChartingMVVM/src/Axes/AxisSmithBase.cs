@@ -325,8 +325,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         
         internal override void FreeDrawData()
         {
-            m_bIsAxisDrawDataDirty = true;
-            m_bIsGridDrawDataDirty = true;
+            m_bIsAxisDirty = true;
+            m_bIsAngularGridDirty = true;
 
             // Both grid geometry caches and the label caches are released, and anfdj and anfdk are
             // set so that everything is regenerated on the next draw.
@@ -351,11 +351,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // rebuilt.
             if (changedObject == m_AngularTickStyle) 
             { 
-                m_bIsAxisDrawDataDirty = true; 
+                m_bIsAxisDirty = true; 
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anfdn); 
                 anfdn = null; 
             } 
-            if (sender == m_scaleNib) { m_bIsAxisDrawDataDirty = true; }
+            if (sender == m_scaleNib) { m_bIsAxisDirty = true; }
             base.ChildPropertyChanged(this, changedObject, changeFlags, propertyName);
             return;
         }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             get
             {
-                if (m_bIsGridDrawDataDirty == false)
+                if (m_bIsAngularGridDirty == false)
                 {
                     if ((m_GridOptionsReal == null) || (m_GridOptionsReal.m_bIsGridlineSettingsDirty == false))
                     {
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         void SetShowAbsoluteValues(bool value)
         {
             m_bShowAbsValues = value;
-            m_bIsGridDrawDataDirty = true;
+            m_bIsAngularGridDirty = true;
         }
 
        
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_GridType != gridType) 
             { 
                 m_GridType = gridType; 
-                m_bIsGridDrawDataDirty = true; 
+                m_bIsAngularGridDirty = true; 
                 return true; 
             }
             return false;
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 m_dGridSpacing = spacing;
                 // Spacing affects the grid only in Distance mode. In other modes the value is
                 // stored without forcing a grid rebuild.
-                if (m_GridType == GridTypeSmith.Distance) { m_bIsGridDrawDataDirty = true; }
+                if (m_GridType == GridTypeSmith.Distance) { m_bIsAngularGridDirty = true; }
                 return true;
             } return false;
         }
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (drawOutside != m_bDrawGridOutside)
             {
                 m_bDrawGridOutside = drawOutside;
-                m_bIsGridDrawDataDirty = true;
+                m_bIsAngularGridDirty = true;
                 return true;
             }
             return false;
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             flag |= flag2;
             // Reattaching either grid options object forces the grid to be rebuilt, in addition to
             // reporting the change.
-            if (flag2) { m_bIsGridDrawDataDirty = true; }
+            if (flag2) { m_bIsAngularGridDirty = true; }
 
 
             if (m_scaleNib != null) { flag |= m_scaleNib.SetSubNodeOwners(this); }
@@ -577,22 +577,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             base.InteractiveDeviceStateChanged(e, enumEventType, mp, true, bOutside, bAxis);
 
-            anfdh = m_mouseOverState;
+            m_oldMouseOverState = m_mouseOverState;
             m_mouseOverState = MouseOverState.Free;
 
             if (!bOutside)
             {
                 if ((m_bAllowMouseScaling) && (anfek(anfdu, e)))
                 {
-                    m_mouseOverState = MouseOverState.anffh;
+                    m_mouseOverState = MouseOverState.ScaleNibMax;
                 }
                 else if ((m_bDiamAxisLineVisible) && (anfel(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = MouseOverState.anewz;
+                    m_mouseOverState = MouseOverState.AmplitudeAxis;
                 }
                 else if ((m_bAngularAxisCircleVisible) && (anfem(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = MouseOverState.anfff;
+                    m_mouseOverState = MouseOverState.AngularAxis;
                 }
             }
             if (m_mouseOverState != MouseOverState.Free)
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 m_interactionState = InteractionState.IdleOver;
             }
-            if (anfdh != m_mouseOverState)
+            if (m_oldMouseOverState != m_mouseOverState)
             {
                 m_bRefreshDraw = true;
             }
@@ -625,17 +625,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     m_dRefValueAtDragStart = m_dRefValue;
 
                     switch (m_mouseOverState) {
-                        case MouseOverState.anewz:                            
-                            if (m_bAllowMouseScaling) { m_enumMouseActionState = mbjve.DragAxis; }
+                        case MouseOverState.AmplitudeAxis:                            
+                            if (m_bAllowMouseScaling) { m_dragMode = DragMode.AngularAxisClicked; }
                             break;
-                        case MouseOverState.anffh:
-                            if (m_bAllowMouseScaling) { m_enumMouseActionState = mbjve.anffe; }
+                        case MouseOverState.ScaleNibMax:
+                            if (m_bAllowMouseScaling) { m_dragMode = DragMode.AmplitudeScaleArrowMaxClicked; }
                             break;
                         default:
                             // Pressing outside a scalable part cancels the drag mode. It also
                             // drops back to IdleOver, so a later move cannot enter Drag from this
                             // press.
-                            m_enumMouseActionState = mbjve.amwmd;
+                            m_dragMode = DragMode.NothingClicked;
                             m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                             break;
                     }
@@ -654,14 +654,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // therefore recomputes the reference from m_dRefValueAtDragStart instead of
                 // compounding step by step.
                 double dMouseDiff = m_iMouseDownX - m_iMouseX;
-                switch (m_enumMouseActionState)  
+                switch (m_dragMode)  
                 {
-                    case mbjve.DragAxis:
-                    case mbjve.anffe:
+                    case DragMode.AngularAxisClicked:
+                    case DragMode.AmplitudeScaleArrowMaxClicked:
                         // Only the anffe drag mode takes m_scaleNib.Reversed into account. Unless
                         // the nib is reversed, its direction is flipped so that it moves the
                         // opposite way to anffb.
-                        if (m_enumMouseActionState != mbjve.DragAxis)
+                        if (m_dragMode != DragMode.AngularAxisClicked)
                         {
                             if (!m_scaleNib.Reversed) { dMouseDiff *= -1; }
                         }
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             if (m_interactionState != InteractionState.Release)
             {
-                m_enumMouseActionState = mbjve.amwmd;
+                m_dragMode = DragMode.NothingClicked;
                 if (m_mouseOverState == MouseOverState.Free)
                 {
                     m_interactionState = InteractionState.Idle;

@@ -7,6 +7,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 {

@@ -1,6 +1,7 @@
 namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 {
 	using System;
+	using ElvaRo.Common.InternalExtensions;
 	using System.ComponentModel;
 	using System.Windows.Media;
 	using System.Windows;
@@ -418,9 +419,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// minimum; with a reversed axis it is an amplitude above the maximum.
 			if ((this as SeriesBasePolar) != null && (this as SeriesBasePolar).CenterClipping == CenterClipping.InnerCircle)
 			{
-				if (!this.m_axisPolar.m_bAmplitudeReversed && this.m_axisPolar.CoordToValue(new PointFloat(x,y),true).Amplitude < this.m_axisPolar.m_dMinAmplitude)
+				if (!this.m_axisPolar.m_bAmplitudeReversed && this.m_axisPolar.CoordToValue(new PointFloat(x,y).RDConv(),true).Amplitude < this.m_axisPolar.m_dMinAmplitude)
 					return false;
-				if (this.m_axisPolar.m_bAmplitudeReversed && this.m_axisPolar.CoordToValue(new PointFloat(x, y), true).Amplitude > this.m_axisPolar.m_dMaxAmplitude)
+				if (this.m_axisPolar.m_bAmplitudeReversed && this.m_axisPolar.CoordToValue(new PointFloat(x, y).RDConv(), true).Amplitude > this.m_axisPolar.m_dMaxAmplitude)
 					return false;
 			}
 			// Points are tested first, then the line, then the area fill, and the first buffer

@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // is tested. The call also refreshes m_bMouseOverResizeEdge.
                 bool bPositionOverBeginEdge = false;
                 bool bPositionOverEndEdge = false;
-                if (m_userInteractiveDeviceEventArguments != null)
+                if (m_userInteractiveDeviceEventArgs != null)
                 {
                     CheckPositionOverEdge(m_iMouseX, m_iMouseY, ref bPositionOverBeginEdge, ref bPositionOverEndEdge);
                 }
@@ -1369,7 +1369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_chart.IsValidRef())
             {
                 return m_chart.RaiseEvent(DraggedByUser, this,
-                    m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
+                    m_userInteractiveDeviceEventArgs.OriginalMouseEventArgs);
             }
             return false;
         }

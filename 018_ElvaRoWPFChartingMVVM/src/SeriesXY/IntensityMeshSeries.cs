@@ -19,6 +19,7 @@ using System.Threading.Tasks;
 using AxisRange = global::tasqq; // this flavour's AxisRange
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Intensity mesh series.
     /// </summary>

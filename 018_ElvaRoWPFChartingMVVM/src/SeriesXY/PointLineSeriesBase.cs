@@ -1814,8 +1814,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					// Only the first break in the range is used for the interpolation.
 					ScaleBreak pb = tmpScaleBreaks[0];
-					float fCoordFrom = m_axisX.ValueToCoordExact(pb.m_dBegin, false, null);
-					float fCoordTo = m_axisX.ValueToCoordExact(pb.m_dEnd, false, null);
+					float fCoordFrom = m_axisX.mtyav(pb.m_dBegin, false, null);
+					float fCoordTo = m_axisX.mtyav(pb.m_dEnd, false, null);
 					if (m_axisX.m_bReversed)
 					{
 						float from2ToDist = fCoordFrom - fCoordTo;
@@ -2004,7 +2004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				PointDouble2D highlighterPoint = GetDataPoint(m_iHighlightedPointIndex);
 
-				float conv = m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null);
+				float conv = m_axisX.mtyav(highlighterPoint.m_X, false, null);
 				float tmpy = m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y);
 				if (MathRoutines.DistanceOfPoints(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
@@ -2018,7 +2018,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
 					highlighterPoint = GetDataPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
-					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y));
+					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.mtyav(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y));
 					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Where enabled scale breaks overlap, column positions do not give usable
                     // bounds, so the range's own MinX and MaxX are used and no nearest-range
                     // fallback is taken for a miss.
-                    bool doNotCheckContainment = m_axisX.HasOverlappingEnabledScaleBreaks(0);
+                    bool doNotCheckContainment = m_axisX.mudds(0);
                     // Holds the smallest gap so far to a range end; when no range contains x, the
                     // range with the nearest edge is chosen.
                     float distance = float.MaxValue;
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                 if (newRes.SolveStatus == LineSeriesSolveStatus.OK && Math.Abs(x - newRes.NearestX) < minDistance)
                                 {
                                     //If there are scalebreaks, make sure the nearest column doesn't actually lie inside a scale break
-                                    if (m_axisX.HasOverlappingEnabledScaleBreaks(sweepPageIndex))
+                                    if (m_axisX.mudds(sweepPageIndex))
                                     {
                                         // The X value of the column's first point is needed in
                                         // axis units so it can be compared with the scale-break

@@ -8,6 +8,7 @@ using System.Windows.Markup;
 using System.Windows.Media.Effects;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.ChartingMVVM.Titles
 {
     /// <summary>

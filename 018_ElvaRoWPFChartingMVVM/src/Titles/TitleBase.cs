@@ -72,6 +72,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Cached layout value; -1 when it must be recalculated.
         /// </summary>
         [NonSerialized] internal float m_fCachedSize = -1;
+        // Joined from 015 TitleBase (its rbnbf): the measured title size that 017's AxisX/AxisY cache under this name (negative = not measured).
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.SizeFloat mtznu = new ElvaRo.RenderingDefinitions.SizeFloat(-1f, -1f);
         /// <summary>
         /// Measured title size that the chart lays the title out with; -1 when it must be measured again.
         /// </summary>

@@ -535,7 +535,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
-            m_chart.FreeAllDrawData(false);
+            m_chart.ReleaseAssets(false);
             m_chart.ResetDevice(FreeDrawDataReason.AntiAliasing);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.
@@ -642,7 +642,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // Pending rendering is flushed before VSync is switched, so no frame in flight is
             // presented under a mix of the old and new settings.
-            m_chart.FreeAllSeriesDrawData();
+            m_chart.InitInteract();
             m_chart.m_rd.SetVSync(m_bVSync);
             m_chart.RequestRedraw();
         }

@@ -26,6 +26,7 @@ using System.Runtime.Serialization;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     #region ViewBase
     /// <summary>View base class.</summary>
@@ -199,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         internal void DrawMarginEdge()
         {
-            if (m_tbMarginBorder.ThinBorderVisible())
+            if (m_tbMarginBorder.anglw())
             {
                 // Anti-aliasing is off while the one-pixel border is drawn and is turned back on
                 // afterwards.
@@ -604,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (this.m_activeMousedObject != null)
                     {
-                        this.m_activeMousedObject.m_userInteractiveDeviceEventArguments = eventArguments;
+                        this.m_activeMousedObject.m_userInteractiveDeviceEventArgs = eventArguments;
                     }
 
                     bRetVal = true;
@@ -628,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (this.m_activeMousedObject != null)
                     {
-                        this.m_activeMousedObject.m_userInteractiveDeviceEventArguments = eventArguments;
+                        this.m_activeMousedObject.m_userInteractiveDeviceEventArgs = eventArguments;
                     }
 
                     bRetVal = true;
@@ -927,13 +928,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (viewXY.ZoomPanState == View2D.ZoomPanState2D.Zooming ||
                     (_isZoomButton && mousedObjectItem == null))
                 {
-                    bContinueSetCursor = viewXY.UpdateZoomKeyCursor(_modKeysWhenDragStarted);
+                    bContinueSetCursor = viewXY.UpdateZoomCursor(_modKeysWhenDragStarted);
                 }
                 // The pan cursor appears only after the pan threshold has been passed, so a small
                 // jitter keeps the default cursor.
                 if (!bContinueSetCursor && viewXY.ZoomPanState == View2D.ZoomPanState2D.Panning && viewXY.m_bPanThresholdExceeded)
                 {
-                    bContinueSetCursor = viewXY.SetPanningCursor(_modKeysWhenDragStarted);
+                    bContinueSetCursor = viewXY.UpdatePanCursor(_modKeysWhenDragStarted);
                 }
                 if (!bContinueSetCursor && mousedObjectItem == null)
                 {
@@ -951,12 +952,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     SetChartCursor(MouseCursors.Rotate);
                 }
-                else if (_view3D.m_mouseButtonAction != UserInteractiveDeviceButtonAction3D.None)
+                else if (_view3D.m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
                 {
-                    if (_view3D.m_mouseButtonAction == UserInteractiveDeviceButtonAction3D.Pan ||
-                        _view3D.m_mouseButtonAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY ||
-                        _view3D.m_mouseButtonAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ ||
-                        _view3D.m_mouseButtonAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ
+                    if (_view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.Pan ||
+                        _view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY ||
+                        _view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ ||
+                        _view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ
                     )
                     {
                         SetChartCursor(MouseCursors.Pan);
@@ -978,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     SetChartCursor(MouseCursors.Rotate);
                 }
-                else if (_viewPie3D.m_mouseButtonAction != UserInteractiveDeviceButtonAction3D.None)
+                else if (_viewPie3D.m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
                 {
                     SetChartCursor(MouseCursors.Pan);
                 }
@@ -1901,7 +1902,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         if (axis.m_triggering != null)
                         {
-                            axis.m_triggering.UpdateTriggeringSeriesIndexDPValue();
+                            axis.m_triggering.UpdateTriggerIndex();
                         }
                     }
                 }

@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_ppZoomPadding = value;
                 // Zoom padding changes the client area, so an XY-style owner recalculates its size
                 // before the redraw.
-                if (m_view3DOwner is ViewBase) ((ViewBase)m_view3DOwner).UpdateClientSize();
+                if (m_view3DOwner is ViewBase) ((ViewBase)m_view3DOwner).UpdateMarginEffects();
                 ExecPropertyChanged(this, this, 0, null);
             }
         }

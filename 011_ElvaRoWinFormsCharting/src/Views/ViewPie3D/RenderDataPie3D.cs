@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// </summary>
         internal void Dispose()
         {
-            MeshPieBuilder.Dispose(ref m_meshBuilder);
+            MeshPieBuilder.DisposeAndNull(ref m_meshBuilder);
         }
 
         /// <summary>

@@ -19,6 +19,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using SharpDX;
     using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
     using PointFloat3D = ElvaRo.WPF.ChartingMVVM.PointFloat3D;
+    using PointDouble3D = ElvaRo.WPF.ChartingMVVM.PointDouble3D; // the flavour's public point (as 016 MeshModel names it)
+    using Cull = ElvaRo.WPF.ChartingMVVM.Cull; // public Cull/ShadeMode properties: the flavour's public enums
+    using ShadeMode = ElvaRo.WPF.ChartingMVVM.ShadeMode;
+    using MouseHighlight = ElvaRo.WPF.ChartingMVVM.Highlight; // another name of the item highlight enum
 
     /// <summary>
     /// Mesh model.
@@ -636,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, MeshModel>(
             "CursorTrackEnabled",
             true,
-            new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged),
+            new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged),
             null,
             null);
 

@@ -11,6 +11,7 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Rectangle visual properties.
     /// </summary>

@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // Hidden walls add no points either.
                 if (wall.m_bVisible)
                 {
-                    wall.GetPoints(ref arrPoints);
+                    wall.UpdateWallBoundingBox(ref arrPoints);
                 }
             }
             
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             }
                             else
                             {
-                                series.GetPoints(ref arrPoints);
+                                series.ConvertToWorldPoints(ref arrPoints);
                             }
                         }
                     }
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (rect.m_bVisible == true && !this.m_bClipDrawingOnAxesRange)
                         {
-                            rect.GetPoints(ref arrPoints);
+                            rect.AddCornerPoints(ref arrPoints);
                         }
                     }
                 }
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (poly.m_bVisible == true && !this.m_bClipDrawingOnAxesRange)
                         {
-                            poly.GetPoints(ref arrPoints);
+                            poly.mtyxy(ref arrPoints);
                         }
                     }
                 }
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         if (volumeModel.m_bVisible == true && !this.m_bClipDrawingOnAxesRange)
                         {
-                            volumeModel.GetPoints(ref arrPoints);
+                            volumeModel.GetBoundingBoxCorners(ref arrPoints);
                         }
                     }
                 }

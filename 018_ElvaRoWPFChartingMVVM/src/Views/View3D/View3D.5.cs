@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (objectAt is Axis3DBase)
                 {
-                    (objectAt as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    (objectAt as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is WallBase)
                 {
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (objectAt is SeriesBase3D)
                 {
-                    (objectAt as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    (objectAt as SeriesBase3D).ProcessUserInteraction(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is MeshModel)
                 {
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (objectAt is Polygon3D)
                 {
-                    (objectAt as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    (objectAt as Polygon3D).mtyxw(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 // The handler's return value is ignored here. The action status decides whether
                 // the object claims the press.
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                         break;
                     case ZoomBoxStyle.ZoomOut:
-                        if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomXY)
+                        if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomXY)
                         {
                             ZoomOut(m_XAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_YAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             ZoomOut(m_XAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_YAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                         }
-                        else if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+                        else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                         {
                             ZoomOut(m_XAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_XAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             ZoomOut(m_ZAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_ZAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                         }
-                        else if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+                        else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomYZ)
                         {
                             ZoomOut(m_ZAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_YAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
@@ -871,24 +871,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             ZoomOut(m_YAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_ZAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                         }
-                        else if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomX)
+                        else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomX)
                         {
                             ZoomOut(m_XAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_XAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                         }
-                        else if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomY)
+                        else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomY)
                         {
                             ZoomOut(m_YAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_YAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                         }
-                        else if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomZ)
+                        else if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomZ)
                         {
                             ZoomOut(m_ZAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                             ZoomOut(m_ZAxisSecondary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
                         }
 
                         // The zoom-out mode is cleared so the next release does not repeat it.
-                        m_zoomOutMode = UserInteractiveDeviceButtonAction3D.None;
+                        m_userInteractiveDeviceActionStart = UserInteractiveDeviceButtonAction3D.None;
 
                         break;
                 }
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (foundObject is Axis3DBase)
                 {
-                    bIsInteractive = (foundObject as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    bIsInteractive = (foundObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is WallBase)
                 {
@@ -1011,7 +1011,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (foundObject is SeriesBase3D)
                 {
-                    bIsInteractive = (foundObject as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    bIsInteractive = (foundObject as SeriesBase3D).ProcessUserInteraction(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is MeshModel)
                 {
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (foundObject is Polygon3D)
                 {
-                    bIsInteractive = (foundObject as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    bIsInteractive = (foundObject as Polygon3D).mtyxw(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 if (bIsInteractive)
                 {

@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // the cursor for the chart. All other items fall back to the base handling.
             if ((UserInteractiveObject)item is Axis3DBase axis)
             {
-                axis.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+                axis.HandleUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
                 if (axis.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_mousedObject.Item == null)
                 {
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if ((UserInteractiveObject)item is Polygon3D polygon)
             {
-                polygon.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+                polygon.mtyxw(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
                 if (polygon.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_mousedObject.Item == null)
                 {

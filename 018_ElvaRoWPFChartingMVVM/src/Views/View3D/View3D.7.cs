@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             List<SeriesBase3D> listAll3DSeries = null;
 
             // First check object that has some highlight still on.
-            UserInteractiveObject uiObjectPrev = m_uiState.m_objectOrControlCurrent as UserInteractiveObject;
+            UserInteractiveObject uiObjectPrev = m_mousedObject.Item as UserInteractiveObject;
             // An object that was left in a state other than IdleOver, Idle or Release gets the
             // move first with a Forced result. This lets it continue its interaction even when the
             // pointer is no longer over it.
@@ -100,12 +100,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     else
                     {
                         // No need to go to idleState, since that is done already in above.
-                        m_uiState.m_objectOrControlCurrent = null;
+                        m_mousedObject.Item = null;
                     }
                 }
                 else if (uiObjectPrev.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_uiState.m_objectOrControlCurrent = null;
+                    m_mousedObject.Item = null;
                 }
             }
 
@@ -203,9 +203,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                             // The legend box becomes current only if no other object already holds
                             // that role.
-                            if (m_uiState.m_objectOrControlCurrent == null)
+                            if (m_mousedObject.Item == null)
                             {
-                                m_uiState.m_objectOrControlCurrent = m_legendBox3D;
+                                m_mousedObject.Item = m_legendBox3D;
                             }
 
                             m_legendBox3D.m_bRefreshDraw = true;
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Pan)
                             {
                                 ScrollBarWheelPanForAxis(bWheelDirAddition, axis);
-                                m_uiState.m_objectOrControlCurrent = axis;
+                                m_mousedObject.Item = axis;
                                 return true;
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.PanAll)
@@ -549,13 +549,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                     ScrollBarWheelPanForAxis(bWheelDirAddition, m_ZAxisPrimary3D);
                                     ScrollBarWheelPanForAxis(bWheelDirAddition, m_ZAxisSecondary3D);
                                 }
-                                m_uiState.m_objectOrControlCurrent = axis;
+                                m_mousedObject.Item = axis;
                                 return true;
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom)
                             {
                                 WheelZoomForAxis(bWheelDirAddition, axis, axis.GetValueAt(m_pickRay));
-                                m_uiState.m_objectOrControlCurrent = axis;
+                                m_mousedObject.Item = axis;
                                 return true;
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.ZoomAll)
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                     WheelZoomForAxis(bWheelDirAddition, m_ZAxisPrimary3D, valueAt);
                                     WheelZoomForAxis(bWheelDirAddition, m_ZAxisSecondary3D, valueAt);
                                 }
-                                m_uiState.m_objectOrControlCurrent = axis;
+                                m_mousedObject.Item = axis;
                                 return true;
                             }
                         }
@@ -611,9 +611,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // wheel.
                     if (uiObjectCurrent.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        if (m_uiState.m_objectOrControlCurrent == null)
+                        if (m_mousedObject.Item == null)
                         {
-                            m_uiState.m_objectOrControlCurrent = uiObjectCurrent;
+                            m_mousedObject.Item = uiObjectCurrent;
                         }
                         return true;
                     }

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Only the pan modes change anything here. None and Rotate fall through with no
             // effect, and zoom modes are not listed.
-            UserInteractiveDeviceButtonAction3D action = m_userInteractiveDeviceButtonAction;
+            UserInteractiveDeviceButtonAction3D action = m_userInteractiveDeviceAction;
             switch (action)
             {              
                 case UserInteractiveDeviceButtonAction3D.Pan:
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
             }
 
-            if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
+            if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
             {
                 if (!this.CalcUI3DHoverRayXY(ref m_pickRay, out SharpDX.Vector3 currentLocationVector))
                 {
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
                 }
             }
-            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
             {
                 zoomFrameDirection = Plane3D.XZ;
                 if (!this.CalcUI3DHoverRayXZ(ref m_pickRay, out SharpDX.Vector3 vector3DCurrent))
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
                 }
             }
-            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
             {
                 zoomFrameDirection = Plane3D.YZ;
                 if (!this.CalcUI3DHoverRayYZ(ref m_pickRay, out SharpDX.Vector3 currentLocationVector))
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     m_v3BackBottomRight.Z = currentLocationVector.Z;
                 }
             }
-            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomX)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomX)
             {
                 SharpDX.Vector3 currentLocationVector;
                 // Single-axis zoom uses the plane of the mode recorded in anbml for the hit test.
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_v3BackBottomRight.Y = -height2;
                 m_v3BackBottomRight.Z = depth2;
             }
-            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomY)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
                 SharpDX.Vector3 currentLocationVector;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_v3BackBottomRight.X = width2;
                 m_v3BackBottomRight.Z = depth2;
             }
-            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
+            else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
                 SharpDX.Vector3 vector3DCurrentTag;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
@@ -572,14 +572,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_eZoomBoxStyle == ZoomBoxStyle.In)
             {
-                m_chartOwner.m_rd.UpdateZoomRectangle(ref m_ddZoomBox, ref m_ddZoomBoxEdge,
+                m_chart.m_rd.UpdateZoomRectangle(ref m_ddZoomBox, ref m_ddZoomBoxEdge,
                     m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_colorZoomBox.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
                     (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_colorInt, zoomFrameDirection);
             }
             else
             {
-                m_chartOwner.m_rd.UpdateZoomRectangle(ref m_ddZoomBox, ref m_ddZoomBoxEdge,
+                m_chart.m_rd.UpdateZoomRectangle(ref m_ddZoomBox, ref m_ddZoomBoxEdge,
                     m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_colorZoomBox.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
                     (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_colorInt, zoomFrameDirection);
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 throw new Exception(StringTableRes.GetString(StringIds.Id_Exception_UpdateRenderableFailed));
             }
 
-            IRenderingEngine renderingEngine = m_chartOwner.m_rd;
+            IRenderingEngine renderingEngine = m_chart.m_rd;
 
             if (renderingEngine == null)
             {
@@ -799,9 +799,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Registration with anbms is wrapped in UploadData(true) and UploadData(false), so the
             // add happens inside that pair.
-            m_chartOwner.UploadData(true);
+            m_chart.UploadData(true);
             m_frameBoxObject.Add(renderingEngine);
-            m_chartOwner.UploadData(false);
+            m_chart.UploadData(false);
         }
         #endregion
 
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             vectors[2],vectors[6],
             vectors[3],vectors[7]};
 
-            return m_chartOwner.m_rd.AddLine3DRD(points2, true, 1f, ElvaRo.RenderingDefinitions.EffectRD.Flat, ElvaRo.RenderingDefinitions.PatternType.Solid, 1, ElvaRo.RenderingDefinitions.AntiAliasing.Multisampling, fogColor, ElvaRo.RenderingDefinitions.TextureRD.TextureOff);
+            return m_chart.m_rd.AddLine3DRD(points2, true, 1f, ElvaRo.RenderingDefinitions.EffectRD.Flat, ElvaRo.RenderingDefinitions.PatternType.Solid, 1, ElvaRo.RenderingDefinitions.AntiAliasing.Multisampling, fogColor, ElvaRo.RenderingDefinitions.TextureRD.TextureOff);
         }
         #endregion
     }

@@ -1586,8 +1586,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				if (series.m_aBinPoints != null)
 				{
-					int iFirstBin = series.GetBinIndex(series.m_axisX.m_dMinimum);
-					int iLastBin = series.GetBinIndex(series.m_axisX.m_dMaximum);
+					int iFirstBin = series.mjlpw(series.m_axisX.m_dMinimum);
+					int iLastBin = series.mjlpw(series.m_axisX.m_dMaximum);
 					PointFloat[] aPoints = new PointFloat[(iLastBin - iFirstBin + 1) * 2];
 					int iPoint = 0;
 					for (int iBin = iFirstBin; iBin <= iLastBin; iBin++)
@@ -1607,8 +1607,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				int iSeekIndex;
 				int iUnused1;
 				int iUnused2;
-				int iFirst = series.GetIndexBelowOrAtX(series.m_axisX.m_dMinimum, out iSeekIndex, out iUnused1);
-				int iLast = series.GetIndexBelowOrAtX(series.m_axisX.m_dMaximum, out iUnused1, out iUnused2);
+				int iFirst = series.FindBlockForX(series.m_axisX.m_dMinimum, out iSeekIndex, out iUnused1);
+				int iLast = series.FindBlockForX(series.m_axisX.m_dMaximum, out iUnused1, out iUnused2);
 				// LiteFreeformLineSeries runs to the last actual point instead of the index at the
 				// axis maximum.
 				if (series is LiteFreeformLineSeries)
@@ -1730,7 +1730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			else
 			{
 				List<int[]> listIndices = null;
-				List<PointFloat[]> listCoords = plsBase.LinePointsToCoords(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, (double)plsBase.m_fScrollModeShiftError, false, out listIndices, false);
+				List<PointFloat[]> listCoords = plsBase.GetLineCoordinates(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, (double)plsBase.m_fScrollModeShiftError, false, out listIndices, false);
 				List<PointFloat> listPoints = new List<PointFloat>();
 				if (listCoords != null)
 				{
@@ -2382,7 +2382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							// batch holds the same object, so it still applies.
 							if (m_chart.m_viewXY.m_mousedObject.Item == titleBase)
 							{
-								btdiTemp.m_color = m_chart.MouseTitleHighlightColor(titleBase);
+								btdiTemp.m_color = m_chart.GetHighlightColor(titleBase);
 							}
 							#endregion
 
@@ -2391,7 +2391,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							#region draw fill and border
 							if (titleBase.m_fill != null)
 								if (titleBase.m_fill.m_enumStyle != FillStyle.None)
-									m_chart.DrawRectFillRotatedBordered(
+									m_chart.m_PaintRectangle(
 										rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 										titleBase.m_fill, true, m_chart.m_viewXY.m_drawRoundGraphRectInside,
 										titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,

@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // Precondition: m_iLegendBoxIndex is a valid index. The count check only
                     // guards an empty list.
-                    m_listLegendBoxes[refSeriesForLegend.m_iLegendBoxIndex].RaiseSeriesTitleDeviceMoveOverOnOff(bMouseDown, refSeriesForLegend);
+                    m_listLegendBoxes[refSeriesForLegend.m_iLegendBoxIndex].HandleSeriesTitleMouseMoveOver(bMouseDown, refSeriesForLegend);
                 }
             }
         }

@@ -803,13 +803,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ananl();
             ZoomPanState = ZoomPanState2D.Panning;
             anaoh(deltaX, deltaY, lax, lay, false);
-            FireBeforePanningEvent();
+            FireBeforePanning();
             if (!m_bCancelPanning)
             {
                 // anaop gets copies of the lists. It runs only when analu is false.
                 anaop(new List<AxisX>(lax), new List<AxisY>(lay));
                 ZoomPanState = ZoomPanState2D.Panned;
-                FirePannedEvent();
+                FirePanned();
             }
             // This is reached on every path past the zero-delta check, so the view reports
             // unlocked again.
@@ -836,12 +836,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ZoomPanState = ZoomPanState2D.Panning;
             // Unlike Pan, the caller supplies the axis lists, and no intervals are collected here.
             anaoh(deltaX, deltaY, xAxes, yAxes, true);
-            FireBeforePanningEvent();
+            FireBeforePanning();
             if (!m_bCancelPanning)
             {
                 anaop(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
                 ZoomPanState = ZoomPanState2D.Panned;
-                FirePannedEvent();
+                FirePanned();
             }
             ZoomPanState = ZoomPanState2D.Idle;
         }

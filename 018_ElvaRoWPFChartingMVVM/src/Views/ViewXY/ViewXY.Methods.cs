@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal static void anaqj(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = (ViewXY)d;
-            view.SetZoomPanOptions((ZoomPanOptions)e.NewValue);
+            view.AttachZoomPanOptionsObject((ZoomPanOptions)e.NewValue);
         }
 
         /// <summary>

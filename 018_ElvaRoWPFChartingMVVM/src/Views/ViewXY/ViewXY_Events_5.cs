@@ -862,16 +862,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     bool bPanY = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Vertical;
                     if (m_map != null)
                     {
-                        m_map.Pan(iMouseX, bPanX, iMouseY, bPanY);
+                        m_map.CountPanning(iMouseX, bPanX, iMouseY, bPanY);
                     }
 
-                    FireBeforePanningEvent();
+                    FireBeforePanning();
                     // While fast panning is active, the containing rectangles and axis number
                     // formats are not recomputed on each move.
                     if (!m_pointsFastPanningIsActive)
                     {
                         ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph();
-                        FirePannedEvent();
+                        FirePanned();
                     }
                     if (m_map != null)
                     {

@@ -750,17 +750,6 @@ namespace ElvaRo.Common.InternalExtensions
             return a.m_X == b.m_X && a.m_Y == b.m_Y;
         }
 
-        static internal double SqSum(this SeriesPoint a, SeriesPoint b)
-        {
-            // This returns the squared distance, not the distance itself.
-            return Math.Pow(a.X - b.X, 2.0) + Math.Pow(a.Y - b.Y, 2.0);
-        }
-
-        static internal double SqSum(this PointDouble2D a, PointDouble2D b)
-        {
-            return Math.Pow(a.m_X - b.m_X, 2.0) + Math.Pow(a.m_Y - b.m_Y, 2.0);
-        }
-
 
         #endregion SeriesPoint
 
@@ -797,28 +786,6 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion DrawDataStructures
 
         #region SupportLevelExt
-        static internal bool IsIncluded(this RendererDeviceType src, RendererDeviceType devicetype)
-        {
-            switch (src)
-            {
-                // None, Auto and Any all act as wildcards that accept any real device type except
-                // None itself. The explicit device types only match themselves.
-                case RendererDeviceType.None:
-                case RendererDeviceType.Auto:
-                case RendererDeviceType.Any:
-                    return devicetype != RendererDeviceType.None;
-                case RendererDeviceType.OpenGL:
-                case RendererDeviceType.Direct3D9:
-                case RendererDeviceType.Direct3D11:
-                case RendererDeviceType.Direct3D12:
-                case RendererDeviceType.Direct3D11_Unsupported:
-                    return devicetype == src;
-                // Enum values added later must be listed here, otherwise the check throws instead
-                // of returning false.
-                default:
-                    throw new ArgumentException("Unrecognized RendererDeviceType.");
-            }
-        }
 
         static internal EngineWarning[] ToPlatArray(this List<EngineWarning> list)
         {
@@ -1169,44 +1136,7 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion
 
         #region MarkerSymbolData
-        static internal MarkerSymbolData ToMarkerSymbolData(this PointShapeStyle pss)
-        {
-            var res = new MarkerSymbolData();
-            pss.ToMarkerSymbolData(ref res);
-            return res;
-        }
 
-        static internal void ToMarkerSymbolData(this PointShapeStyle pss, ref MarkerSymbolData msd)
-        {
-            // A null target is replaced by a new instance through the ref parameter. The caller's
-            // variable then points at the filled object.
-            if(msd == null) msd = new MarkerSymbolData();
-
-            msd.m_bAntialiasing = pss.m_bAntialiasing;
-            msd.m_bitmapImage = pss.m_bitmapData;
-            msd.m_iBitmapAlphaLevel = pss.m_iBitmapAlphaLevel;
-            msd.m_bUseImageSize = pss.m_bUseImageSize;
-            msd.m_color1 = pss.m_color1;
-            msd.m_color1UI = pss.m_color1UI;
-            msd.m_color2 = pss.m_color2;
-            msd.m_color2UI = pss.m_color2UI;
-            msd.m_color3 = pss.m_color3;
-            msd.m_color3UI = pss.m_color3UI;
-            msd.m_colorBitmapImageTint = pss.m_colorBitmapImageTint;
-            msd.m_colorBitmapImageTintUI = pss.m_colorBitmapImageTintUI;
-            msd.m_colorBorder = pss.m_colorBorder;
-            msd.m_colorBorderUI = pss.m_colorBorderUI;
-            msd.m_enumGradientFill = pss.m_enumGradientFill;
-            msd.m_enumLinearGradientDirection = pss.m_enumLinearGradientDirection;
-            msd.m_enumShape = pss.m_enumShape;
-            msd.m_dAngle = pss.m_dAngle;
-            msd.m_dBodyThickness = pss.m_dBodyThickness;
-            msd.m_dBorderWidth = pss.m_dBorderWidth;
-            msd.m_dHeight = pss.m_dHeight;
-            msd.m_dWidth = pss.m_dWidth;
-            msd.m_iBitmapImageWidth = pss.m_iBitmapImageWidth;
-            msd.m_iBitmapImageHeight = pss.m_iBitmapImageHeight;            
-        }
         #endregion
 
         #region Gradient
@@ -1428,86 +1358,6 @@ namespace ElvaRo.Common.InternalExtensions
                 return new CoordXY(source.X, source.Y);
         }        
 
-        static internal UserInteractiveDeviceEventArgs ToUserDeviceEventArgs(this MouseEventArgs source, 
-            IInputElement relative, UserInteractiveDeviceEventType eventType)
-        {
-            ButtonState state = new ButtonState();
-            state.State = UserInteractiveDeviceButtonState.Pressed;
-
-            // For press-like and move events the mask lists every button currently down. For
-            // ButtonUp it lists every button currently up, not only the one that changed. Event
-            // types not listed keep the Pressed state with no buttons.
-            switch (eventType)
-            {
-                case UserInteractiveDeviceEventType.Moved:
-                case UserInteractiveDeviceEventType.ButtonClicked:
-                case UserInteractiveDeviceEventType.ButtonDoubleClicked:
-                case UserInteractiveDeviceEventType.WheelScrolled:
-                case UserInteractiveDeviceEventType.ButtonDown:
-                    state.State = UserInteractiveDeviceButtonState.Pressed;
-
-                    if (source.LeftButton == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Primary;
-
-                    if (source.RightButton == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Secondary;
-
-                    if (source.MiddleButton == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Tertiary;
-
-                    if (source.XButton1 == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Other1;
-
-                    if (source.XButton2 == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Other2;
-                    break;
-
-                case UserInteractiveDeviceEventType.ButtonUp:
-                    state.State = UserInteractiveDeviceButtonState.Released;
-
-                    if (source.LeftButton == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Primary;
-
-                    if (source.RightButton == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Secondary;
-
-                    if (source.MiddleButton == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Tertiary;
-
-                    if (source.XButton1 == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Other1;
-
-                    if (source.XButton2 == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Other2;
-                    break;
-            }
-
-            // Only wheel events carry a delta, and every other mouse event reports 0.
-            double delta = source is MouseWheelEventArgs ? 
-                (source as MouseWheelEventArgs).Delta : 0.0;
-
-            // The position is converted from WPF device-independent units to pixels, relative to
-            // the given element.
-            CoordXY cxy = source.GetPosition(relative).ToCoordXY(true);
-            var res = new UserInteractiveDeviceEventArgs(state, cxy, delta, eventType, 0, source.Handled);
-            res.OriginalMouseEventArgs = source;
-            return res;
-        }
-
-        static internal UserInteractiveDeviceEventArgs ToUserDeviceEventArgs(this MouseButtonEventArgs source,
-            IInputElement relative, UserInteractiveDeviceEventType eventType)
-        {
-            // Button events report only the button that changed, and that button counts as
-            // released only for ButtonUp.
-            ButtonState state = new ButtonState(source.ChangedButton.ToUserDeviceButton(),
-                 eventType == UserInteractiveDeviceEventType.ButtonUp ?
-                UserInteractiveDeviceButtonState.Released : UserInteractiveDeviceButtonState.Pressed);
-
-            CoordXY cxy = source.GetPosition(relative).ToCoordXY(true);
-            var res = new UserInteractiveDeviceEventArgs(state, cxy, 0, eventType, 0, source.Handled);
-            res.OriginalMouseEventArgs = source;
-            return res;
-        }
         #endregion
 
         #region api conversion ext methods
@@ -1617,24 +1467,6 @@ namespace ElvaRo.Common.InternalExtensions
                 case LinePattern.Dash: return RDLinePattern.Dash;
                 case LinePattern.DashDot: return RDLinePattern.DashDot;
                 case LinePattern.Dot: return RDLinePattern.Dot;
-                case LinePattern.SmallDot: return RDLinePattern.SmallDot;
-            }
-
-            return RDLinePattern.Solid;
-        }
-
-        /// <summary>
-        /// The dense variant swaps each pattern for a tighter engine pattern, and Dash becomes Dot.
-        /// Solid and SmallDot are unchanged.
-        /// </summary>
-        internal static RDLinePattern ToRDLinePatternDense(this LinePattern linePattern)
-        {
-            switch (linePattern)
-            {
-                case LinePattern.Solid: return RDLinePattern.Solid;
-                case LinePattern.Dash: return RDLinePattern.Dot;
-                case LinePattern.DashDot: return RDLinePattern.DashDotDense;
-                case LinePattern.Dot: return RDLinePattern.DotDense;
                 case LinePattern.SmallDot: return RDLinePattern.SmallDot;
             }
 

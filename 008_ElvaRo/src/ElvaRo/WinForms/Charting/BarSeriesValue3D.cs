@@ -68,6 +68,13 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[NonSerialized, Description("Series this value belongs to.")]
 		internal ElvaRo.WinForms.Charting.Series3D.BarSeries3D m_series;
+		// The chart's bar layout (LanneRen.13) writes these three as 016 BarSeriesValue3D declares them (016 LightningChart.17:373-463).
+		[NonSerialized]
+		internal double m_dDrawCumulativeGroupWidth;
+		[NonSerialized]
+		internal double m_dDrawGroupIndex;
+		[NonSerialized]
+		internal double m_dDrawStartY;
 
 		#endregion Fields
 

@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting
                     if (p != null)
                     {
                         // The radius is half of p.navaf.
-                        double radius = p.navaf / 2.0;
+                        double radius = p.m_dAxisDiameter / 2.0;
 
                         if (this is PolarSectorTitle)
                         {

@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting
     [Serializable]
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [Description("Grid options of Smith view.")]
-    public class GridOptionsSmith : GridOptionsRound
+    public partial class GridOptionsSmith : GridOptionsRound
     {
         internal bool m_bIsGridlineSettingsDirty = true;
 
@@ -430,36 +430,6 @@ namespace ElvaRo.WinForms.Charting
 		#endregion
 
 		#region Internals
-
-		internal List<GridLabel> internalGetGridlins(ElvaRo.WinForms.Charting.Axes.AxisSmith owner, GridlineLevel mode, RectangleRD innerRect)
-		{
-			// A temporary axis implementation is built only to collect labels for one gridline
-			// level.
-			AxisImpSmith impl = new AxisImpSmith(owner, 0.0);
-			
-            if (m_CustomGridVals != null)
-            {
-				impl.m_GridLabels = new GridLabel[m_CustomGridVals.Count];
-
-                foreach (GridOptionsSmithExtraLine item in m_CustomGridVals)
-                {
-					// Custom gridline values are normalised through the owner axis before labels
-					// are made from them.
-					GridLabel newGL = new GridLabel(impl,mode,null,owner.NormImg(item.Value));
-					
-					impl.m_listToUpdate[InternalTools.ToIndex(mode)].Add(newGL);
-					
-					newGL.InitAtOnce();
-					newGL.m_srcList = item;			
-                }
-            }
-			else
-			{
-				impl.m_GridLabels = new GridLabel[0];
-			}
-			// Returns only the labels added for the requested level.
-			return impl.m_listToUpdate[InternalTools.ToIndex(mode)];
-		}
 
 		#endregion
 		#region Functions

@@ -60,6 +60,12 @@ namespace ElvaRo.WinForms.Charting
         [NonSerialized]
         internal bool m_mouseHighlightBool = false;
         /// <summary>
+        /// True while the item is drawn highlighted in the current frame (016 HighlightingItemBase.m_bIsDrawnHighlighted); the chart's
+        /// draw passes set and clear it.
+        /// </summary>
+        [NonSerialized]
+        internal bool natjj;
+        /// <summary>
         /// If true, then highlight state set to "true" unless ResetHighlight is executed.
         /// </summary>
         [NonSerialized]

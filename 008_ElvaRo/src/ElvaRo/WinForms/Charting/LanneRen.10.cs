@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 				default(SharpDX.Vector3),
 				direction * length
 			};
-			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, color, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			this.m_rd.DrawWithDrawData(line);
 			// The line buffer is created and released on every call, so nothing is kept between
 			// frames.
@@ -94,10 +94,10 @@ namespace ElvaRo.WinForms.Charting
 						}
 						// Invalidated geometry is rebuilt here, during collection, so it is ready
 						// before any draw call.
-						if (rectangle3D.natsc)
+						if (rectangle3D.m_bDirty)
 						{
 							rectangle3D?.ChangeParentChartNode(this.m_view3D);
-							rectangle3D.srrpp();
+							rectangle3D.CreateGraphics();
 						}
 						count++;
 					}
@@ -148,10 +148,10 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.CurrentEffectCommitChanges();
 					}
 				}
-				rectangle.srrpq(m_view3D);
+				rectangle.Update(m_view3D);
 				bool stateChanged = false;
 				PrepareItemRenderingMode(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, rectangle.natwi);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, rectangle.m_matWorld);
 				RectangleFill rectangleFill = rectangle.m_rectangleFill;
 				int alpha = 255;
 				if (rectangleFill.m_bUseImage)
@@ -330,17 +330,17 @@ namespace ElvaRo.WinForms.Charting
 					while (enumerator.MoveNext())
 					{
 						Polygon3D polygon3D = enumerator.Current;
-						if (polygon3D.natsc)
+						if (polygon3D.mtyin)
 						{
-							polygon3D.uyhpc();
+							polygon3D.mtyqa();
 						}
 						// A polygon whose main geometry is still null after the rebuild is skipped
 						// entirely, including its second buffer.
-						if (polygon3D.natpf != null)
+						if (polygon3D.mtqyh != null)
 						{
 							bool stateChanged = false;
-							PrepareItemRenderingMode(polygon3D, ref stateChanged, new DrawData[] { polygon3D.natpf, polygon3D.natwp }, true);
-							polygon3D.uyhpf(this.m_view3D);
+							PrepareItemRenderingMode(polygon3D, ref stateChanged, new DrawData[] { polygon3D.mtqyh, polygon3D.mtyzm }, true);
+							polygon3D.mtyzx(this.m_view3D);
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, polygon3D.natwi);
 							if (polygon3D.IsHighlighted())
 							{
@@ -370,15 +370,15 @@ namespace ElvaRo.WinForms.Charting
 							// The second buffer is drawn before the main geometry, each with its
 							// own mode on the same state key. The mode is left at dlhno
 							// afterwards.
-							if (polygon3D.natwp != null)
+							if (polygon3D.mtyzm != null)
 							{
 								m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Clockwise);
-								m_rd.DrawWith3DDrawData(polygon3D.natwp);
+								m_rd.DrawWith3DDrawData(polygon3D.mtyzm);
 							}
-							if (polygon3D.natpf != null)
+							if (polygon3D.mtqyh != null)
 							{
 								m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
-								m_rd.DrawWith3DDrawData(polygon3D.natpf);
+								m_rd.DrawWith3DDrawData(polygon3D.mtqyh);
 							}
 							RestoreOITBlending(stateChanged);
 						}
@@ -396,12 +396,12 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Each centre coordinate is turned into view units with the matching view dimension,
 			// so the distance is measured in the same space as the camera position.
-			float x = first.mtywy.AxisValueToCoord(first.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y = first.mtywz.AxisValueToCoord(first.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z = first.mtyxa.AxisValueToCoord(first.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
-			float x2 = second.mtywy.AxisValueToCoord(second.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y2 = second.mtywz.AxisValueToCoord(second.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z2 = second.mtyxa.AxisValueToCoord(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x = first.mtywy.AxisValueToCoord(first.printDocument.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.mtywz.AxisValueToCoord(first.printDocument.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.mtyxa.AxisValueToCoord(first.printDocument.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.mtywy.AxisValueToCoord(second.printDocument.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.mtywz.AxisValueToCoord(second.printDocument.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.mtyxa.AxisValueToCoord(second.printDocument.Z, this.m_view3D.m_dimensions.m_dDepth);
 			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
 			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
 			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, firstPosition);
@@ -535,26 +535,6 @@ namespace ElvaRo.WinForms.Charting
 		{
 		}
 
-		/// <summary>
-		/// The marker is created, drawn and disposed in the same call, so it always follows the
-		/// current camera target. The cube size is 2 on each axis.
-		/// </summary>
-		private void RenderCameraTarget()
-		{
-			if (this.lmtbs.natyd == null)
-			{
-				this.lmtbs.natyd = this.m_rd.MakeBoxDrawData3D(2f, 2f, 2f, new SharpDX.Vector3((float)this.lmtbs.m_camera.m_target.m_dX, (float)this.lmtbs.m_camera.m_target.m_dY, (float)this.lmtbs.m_camera.m_target.m_dZ), ColorRD.Red);
-			}
-			RDLight3DList lightList = LightningChart.CreateLightList(this.lmtbs);
-			this.m_rd.SetLighting(lightList, this.lmtbs.m_camera.relativeViewPos);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.lmtbs.m_camera.matView);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.lmtbs.m_camera.matProjection);
-			this.m_rd.DrawWith3DDrawData(this.lmtbs.natyd);
-			this.m_rd.DisableAuxDepthStencilSurface();
-			this.lmtbs.natyd.Dispose();
-			this.lmtbs.natyd = null;
-		}
-
 		private void RefreshView3D()
 		{
 			if (m_view3D != null)
@@ -579,12 +559,12 @@ namespace ElvaRo.WinForms.Charting
 					// A wall is in front when its squared distance is less than the closest
 					// squared distance of the series bounding box. Fully transparent walls skip
 					// the first loop, but they still reach the second loop below.
-					if (wallBase.natza < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
+					if (wallBase.m_fDeletionConstant < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
 					{
 						RenderWall(wallBase);
 					}
 				}
-				else if (wallBase.natza >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
+				else if (wallBase.m_fDeletionConstant >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
 				{
 					RenderWall(wallBase);
 				}
@@ -601,12 +581,12 @@ namespace ElvaRo.WinForms.Charting
 					WallBase wall = enumerator.Current;
 					if (frontWalls)
 					{
-						if (wall.natza < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+						if (wall.m_fDeletionConstant < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
 						{
 							RenderWallGrid(wall);
 						}
 					}
-					else if (wall.natza >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+					else if (wall.m_fDeletionConstant >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
 					{
 						RenderWallGrid(wall);
 					}

@@ -248,8 +248,8 @@ namespace ElvaRo.WinForms.Charting
 
                             // In grouped modes, a bar's slot is its position within the group, and
                             // it always stands on zero.
-                            barValue.prewr = valueIndex;
-                            barValue.prewt = 0.0d;
+                            barValue.m_dDrawGroupIndex = valueIndex;
+                            barValue.m_dDrawStartY = 0.0d;
                         }
 
                         groups[i].vxcvk = xSum / iDataCount;
@@ -273,8 +273,8 @@ namespace ElvaRo.WinForms.Charting
 
                             // In stacked modes, each bar starts where the previous bars in the
                             // group ended. For example, Y values 3, 5 and 2 give bases 0, 3 and 8.
-                            barValue.prewt = dval;
-                            barValue.prewr = 0.0d;
+                            barValue.m_dDrawStartY = dval;
+                            barValue.m_dDrawGroupIndex = 0.0d;
 
                             // Signed Y is accumulated here, so a negative value lowers the base of
                             // the bars stacked after it.
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting
                             BarSeriesValue3D barValue = groups[i].vxcvl[valueIndex];
 
                             // Unlike the other stacked modes, prewr is left as ibiqg set it.
-                            barValue.prewt = dval;
+                            barValue.m_dDrawStartY = dval;
 
                             dval += barValue.Y;
                         }
@@ -385,14 +385,14 @@ namespace ElvaRo.WinForms.Charting
                             // Each bar's offset is the sum of the widths of the bars before it in
                             // the same group. For example, widths 0.4 and 0.6 give offsets 0 and
                             // 0.4.
-                            barSeries[seriesIndex].m_aValues[j].prews = barOffset;
+                            barSeries[seriesIndex].m_aValues[j].m_dDrawCumulativeGroupWidth = barOffset;
                             // vxcvm sums absolute Y values, so negative bars add to the group
                             // total instead of cancelling it out.
                             group.vxcvm +=
                                 Math.Abs(barSeries[seriesIndex].m_aValues[j].Y);
                             group.vxcvl.Add(barSeries[seriesIndex].m_aValues[j]);
                             group.vxcvn += barSeries[seriesIndex].m_dBarWidth;
-                            barSeries[seriesIndex].m_aValues[j].prewu = group;
+                            barSeries[seriesIndex].m_aValues[j].m_status = group;
                             offset += barSeries[seriesIndex].m_dBarWidth / 2.0d +
                                       m_view3D.m_barViewOptions.m_dBarSpacing;
 
@@ -442,13 +442,13 @@ namespace ElvaRo.WinForms.Charting
 
                                     // The slot is the value's position within its group, in the
                                     // order series and points are visited.
-                                    barSeries[i].m_aValues[j].prewr = group.vxcvl.Count;
+                                    barSeries[i].m_aValues[j].m_dDrawGroupIndex = group.vxcvl.Count;
                                     // The back reference to the series is needed below to read
                                     // each bar's width when computing offsets.
-                                    barSeries[i].m_aValues[j].prewv = barSeries[i];
+                                    barSeries[i].m_aValues[j].m_series = barSeries[i];
                                     group.vxcvl.Add(barSeries[i].m_aValues[j]);
                                     group.vxcvn += barSeries[i].m_dBarWidth;
-                                    barSeries[i].m_aValues[j].prewu = group;
+                                    barSeries[i].m_aValues[j].m_status = group;
                                     offset += barSeries[i].m_dBarWidth / 2.0d +
                                               m_view3D.m_barViewOptions.m_dBarSpacing;
                                     break;
@@ -460,15 +460,15 @@ namespace ElvaRo.WinForms.Charting
                                 }
 
                                 gtayi newGroup = new gtayi();
-                                barSeries[i].m_aValues[j].prewr = 0;
-                                barSeries[i].m_aValues[j].prewv = barSeries[i];
+                                barSeries[i].m_aValues[j].m_dDrawGroupIndex = 0;
+                                barSeries[i].m_aValues[j].m_series = barSeries[i];
                                 newGroup.vxcvk = barSeries[i].m_aValues[j].X;
                                 newGroup.vxcvm =
                                     Math.Abs(barSeries[i].m_aValues[j].Y);
                                 newGroup.vxcvl.Add(barSeries[i].m_aValues[j]);
                                 newGroup.vxcvn = barSeries[i].m_dBarWidth;
 
-                                barSeries[i].m_aValues[j].prewu = newGroup;
+                                barSeries[i].m_aValues[j].m_status = newGroup;
                                 groups.Add(newGroup);
                             }
                         }
@@ -485,8 +485,8 @@ namespace ElvaRo.WinForms.Charting
                         var count2 = current.vxcvl.Count;
                         for (int seriesIndex = 0; seriesIndex < count2; seriesIndex++)
                         {
-                            current.vxcvl[seriesIndex].prews = barOffset;
-                            barOffset += current.vxcvl[seriesIndex].prewv.m_dBarWidth;
+                            current.vxcvl[seriesIndex].m_dDrawCumulativeGroupWidth = barOffset;
+                            barOffset += current.vxcvl[seriesIndex].m_series.m_dBarWidth;
                         }
                     }
 
@@ -669,39 +669,6 @@ namespace ElvaRo.WinForms.Charting
             }
 
             return false;
-        }
-
-        /// <summary>
-        /// Returns the point where the line from center toward target meets the edge of rect,
-        /// taking the rectangle's rotation into account.
-        /// </summary>
-        private PointFloat ibiqm(PointFloat center,
-            PointFloat target, RectangleRD rect,
-            double angle)
-        {
-            // Angles that are a whole number of turns, within cdDIT, count as unrotated and skip
-            // both rotations.
-            bool isRotated = Math.Abs(angle % 6.283185307179586) > cdDIT;
-
-            PointFloat direction = target - center;
-            if (isRotated)
-            {
-                // The direction is rotated into the rectangle's own frame, and the result is
-                // rotated back at line 593.
-                direction.euocf((float) angle);
-            }
-
-            // This is a float division, so a zero direction.Y gives infinity or NaN rather than an
-            // exception.
-            PointFloat edgeOffset = MathRoutines.npnze(rect.Width / 2f,
-                rect.Height / 2f, (-direction.X) / direction.Y) *
-                                    (float) (direction.Y < 0f ? -1 : 1);
-            if (isRotated)
-            {
-                edgeOffset.euocf(-(float) angle);
-            }
-
-            return center - edgeOffset;
         }
 
         /// <summary>

@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = m_rd.GetClipRect();
                     // The horizontal edges extend half a border width past the vertical ones, so
                     // the corners are filled where the thick strokes meet.
-                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false, true);
+                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
                     m_rd.SetClipRect(rc);
                     m_rd.DrawWithDrawData(tri);
                     // The border mesh is released right after drawing, and the saved clip is
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Charting
         {
             LineStyle ls = new LineStyle((IChartNode)null);
 
-            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
+            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
             // In WireframePalettedByY mode the line takes the step's colour. The index is checked
             // against steps, and otherwise the given line colour is kept.
             if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY && stepIndex < steps.Count)
@@ -710,7 +710,7 @@ namespace ElvaRo.WinForms.Charting
         {
             LineStyle ls = new LineStyle((IChartNode)null);
             List<DrawData> list = null;
-            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
+            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
 
             switch (wireframeType)
             {

@@ -912,47 +912,6 @@ namespace ElvaRo.WinForms.Charting {
 		}
 
 		/// <summary>
-		/// Draws a cached sector-shaped object.
-		/// </summary>
-		/// <param name="center">Center point of the object.</param>
-		/// <param name="fSize">Size parameter of the object.</param>
-		/// <param name="fangleOfHighPartInDegs">Theta for incremental
-		/// rotation in degrees.</param>
-		/// <param name="fangleOfLowPartInDegs">Delta counterpart of theta in
-		/// degrees.</param>
-		private void DrawCachedSector(RenderingDefinitions.PointFloat center, float fSize,
-			double fangleOfHighPartInDegs, double fangleOfLowPartInDegs)
-		{
-			// Make shape data if something is changed.
-			if(null == this.lmtjp ||
-				center != this.lmtjq ||
-				fSize != this.lmtjr ||
-				this.lmtjs != fangleOfHighPartInDegs ||
-				this.lmtjt != fangleOfLowPartInDegs)
-			{
-				RenderingDefinitions.PointFloat[] rotatedPoints = null;
-				RectangleRD rdAABBOfRotatedPoints = default(RectangleRD);
-				m_rd.MakeCircleSectorDrawData(center, fangleOfHighPartInDegs,
-					fangleOfLowPartInDegs,
-					0, 0, fSize, ColorRD.White, ColorRD.White,
-					fSize, ref rotatedPoints, ref rdAABBOfRotatedPoints,
-					ref this.lmtjp);
-
-				this.lmtjq = center;
-				this.lmtjr = fSize;
-				this.lmtjs = fangleOfHighPartInDegs;
-				this.lmtjt = fangleOfLowPartInDegs;
-			}
-
-			// Draw shape data.
-			if(null != lmtjp)
-			{
-				m_rd.ClearStencil(this.lmtfs, 0);
-				m_rd.DrawDataAsStencil(this.lmtjp);
-			}
-		}
-
-		/// <summary>
 		/// Draws the grids of the polar axes.
 		/// </summary>
 		/// <param name="bBehindSeries">Specify <c>true</c> to draw the grids that are not in front of the series.</param>
@@ -993,16 +952,16 @@ namespace ElvaRo.WinForms.Charting {
 					//Concentric circles.
 					if(null != axisPolar.m_gridOptionsAngular
 						&& axisPolar.m_gridOptionsAngular.m_bVisible
-						&& null != axisPolar.navab)
+						&& null != axisPolar.m_ddGridAngular)
 					{
-						this.m_rd.DrawWithDrawData(axisPolar.navab);
+						this.m_rd.DrawWithDrawData(axisPolar.m_ddGridAngular);
 					}
 
 					//Unit circle.
 					if(axisPolar.m_bAngularAxisCircleVisible
-						&& null != axisPolar.navad)
+						&& null != axisPolar.m_circleBuffer)
 					{
-						this.m_rd.DrawWithDrawData(axisPolar.navad);
+						this.m_rd.DrawWithDrawData(axisPolar.m_circleBuffer);
 					}
 
 					//Radial Lines.
@@ -1023,13 +982,13 @@ namespace ElvaRo.WinForms.Charting {
 						}
 					}
 
-					if(null != axisPolar.navac)
+					if(null != axisPolar.m_ddAngularTicks)
 					{
-						this.m_rd.DrawWithDrawData(axisPolar.navac);
+						this.m_rd.DrawWithDrawData(axisPolar.m_ddAngularTicks);
 					}
-					if(null != axisPolar.navag)
+					if(null != axisPolar.m_angularLabels)
 					{
-						this.m_rd.DrawRotatedStringBatch(axisPolar.navag, false);
+						this.m_rd.DrawRotatedStringBatch(axisPolar.m_angularLabels, false);
 					}
 				}
 			}

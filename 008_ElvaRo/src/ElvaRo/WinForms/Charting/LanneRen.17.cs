@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						axPolar.ChangeParentChartNode(view);
 					}
-					List<ElvaRo.RenderingEngine.ICoreText> listTexts = new List<ElvaRo.RenderingEngine.ICoreText>();
+					List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 					double dAmplitudeAngleRad = axPolar.m_dAmplitudeAxisRenderedAngleRad;
 					double dAngularAngleRad = axPolar.m_dAngularAxisRenderedAngleRad;
 					if (axPolar.m_title != null && axPolar.m_title.m_bVisible)
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							axPolar.m_title.m_rectText = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.m_font);
 						}
-						ElvaRo.RenderingEngine.ICoreText titleText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_title, centerPoint, axPolar.navaf, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
+						ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_title, centerPoint, axPolar.m_dAxisDiameter, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(titleText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.m_rectText.Width / 2, titlePos.Y - axPolar.m_title.m_rectText.Height / 2, axPolar.m_title.m_rectText.Width, axPolar.m_title.m_rectText.Height);
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							axPolar.m_units.m_rectText = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.m_font);
 						}
-						ElvaRo.RenderingEngine.ICoreText unitsText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_units, centerPoint, axPolar.navaf, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
+						ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_units, centerPoint, axPolar.m_dAxisDiameter, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat unitsPos = this.ibimb(unitsText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.m_rectText.Width / 2, unitsPos.Y - axPolar.m_units.m_rectText.Height / 2, axPolar.m_units.m_rectText.Width, axPolar.m_units.m_rectText.Height);
@@ -109,14 +109,14 @@ namespace ElvaRo.WinForms.Charting
 						{
 							this.m_rd.DrawWithDrawData(axPolar.nauzo);
 						}
-						if (axPolar.navae != null)
+						if (axPolar.m_ddAxis != null)
 						{
-							this.m_rd.DrawWithDrawData(axPolar.navae);
+							this.m_rd.DrawWithDrawData(axPolar.m_ddAxis);
 						}
 						// Draw diameter needle
 						ElvaRo.RenderingDefinitions.PointFloat origin = new PointFloat(0.5f, 0.5f);
-						ElvaRo.RenderingDefinitions.PointFloat location = new PointFloat(axPolar.navah.X, axPolar.navah.Y);
-						ElvaRo.RenderingDefinitions.SizeFloat size = new SizeFloat(axPolar.navah.Width, axPolar.navah.Height);
+						ElvaRo.RenderingDefinitions.PointFloat location = new PointFloat(axPolar.m_rectAxisLine.X, axPolar.m_rectAxisLine.Y);
+						ElvaRo.RenderingDefinitions.SizeFloat size = new SizeFloat(axPolar.m_rectAxisLine.Width, axPolar.m_rectAxisLine.Height);
 						ElvaRo.RenderingDefinitions.ColorRD color;
 						// The needle is highlighted while it is hovered, or while the mouse is
 						// over it in the Idle state with scrolling allowed.
@@ -416,8 +416,8 @@ namespace ElvaRo.WinForms.Charting
 					// negated, so a NaN amplitude counts as in range.
 					bool bInAmplitudeRange = (item.m_centerClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(dAmplitudeMax < axPolar.m_dMinAmplitude))
 						&& (item.m_centerClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(dAmplitudeMin > axPolar.m_dMaxAmplitude))
-						&& (item.m_centerClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(dAmplitudeMax < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
-						&& (item.m_centerClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(dAmplitudeMin > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude));
+						&& (item.m_centerClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(dAmplitudeMax < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
+						&& (item.m_centerClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(dAmplitudeMin > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude));
 
                     // naulx is drawn while the palette effect is still active, so it gets the
                     // palette shading; nauly is drawn after the effect is cleared and does not.
@@ -650,12 +650,12 @@ namespace ElvaRo.WinForms.Charting
 						&& (!sector.ClipInsideGraph || !axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialEndX, pointRadialEndY), false).goyvj().euoci() > 1.0))
 						&& (sector.CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude))
 						&& (sector.CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude))
-						&& (sector.CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
-						&& (sector.CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+						&& (sector.CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
+						&& (sector.CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
 					{
 						// This list is the view's shared natsw, not a new one, and is drawn as a
 						// whole.
-						List<ElvaRo.RenderingEngine.ICoreText> listTexts = this.m_viewPolar.natsw;
+						List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts = this.m_viewPolar.natsw;
 
 						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.m_font;
 						
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							sector.naumr = axPolar.yqngu(title);
 						}
-						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText, false);
+						ElvaRo.RenderingDefinitions.BatchTextDrawItem textHandle1 = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText, false);
 
 						if (this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title && title.m_mouseHighlight != Highlight.None)
 						{
@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			List<ElvaRo.RenderingEngine.ICoreText> listAllTexts = new List<ElvaRo.RenderingEngine.ICoreText>();
+			List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listAllTexts = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			for (int iAxIndx = 0; iAxIndx < this.m_viewPolar.m_listAxesPolar.Count; iAxIndx++)
 			{
 				ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar = this.m_viewPolar.m_listAxesPolar[iAxIndx];
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Charting
 						continue;
 					}
 					{
-						List<ElvaRo.RenderingEngine.ICoreText> collTempText = new List<ElvaRo.RenderingEngine.ICoreText>();
+						List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> collTempText = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 						this.ibisj(polarEvent, collTempText);
 						listAllTexts.AddRange(collTempText);
                     }
@@ -727,7 +727,7 @@ namespace ElvaRo.WinForms.Charting
 				this.m_rd.DrawRotatedStringBatch(listAllTexts, false);
 			}
 			// The texts are disposed right after drawing and must not be kept past this method.
-			foreach (ElvaRo.RenderingEngine.ICoreText curText in listAllTexts)
+			foreach (ElvaRo.RenderingDefinitions.BatchTextDrawItem curText in listAllTexts)
 			{
 				curText.Dispose();
 			}
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting
 				// point, the amplitude tests the raw amplitude.
 				ElvaRo.RenderingDefinitions.PointFloat offExtra = ChartExtensions.IntPointToRenderPoint(marker.m_offset);
 				ElvaRo.RenderingDefinitions.PointFloat pointEvent = pointText + offExtra;
-				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
 				{
 					this.ibiyt<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
 					// The drawn position is stored in whole pixels.
@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			List<ElvaRo.RenderingEngine.ICoreText> textHandles = new List<ElvaRo.RenderingEngine.ICoreText>();
+			List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> textHandles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			foreach (ElvaRo.WinForms.Charting.Annotations.AnnotationBase annotation in this.m_viewPolar.m_listAnnotations)
 			{
 				if (annotation != null)

@@ -283,39 +283,6 @@ namespace ElvaRo.WinForms.Charting
             this.FinishViewDrawing(m_viewSmith);
         }
 
-        /// <summary>
-        /// To draw the Smith Chart's grid with the selected Smith Gridtype.
-        /// </summary>
-        private void DrawImage_ViewSmith_AxisGraph()
-        {
-            int iLeft = m_viewSmith.Margins.Left;
-            int iTop = m_viewSmith.Margins.Top;
-            // Width and height are the view size minus both margins on that axis.
-            int iWidth = m_viewSmith.m_pointSize.X - m_viewSmith.Margins.Right - m_viewSmith.Margins.Left;
-            int iHeight = m_viewSmith.m_pointSize.Y - m_viewSmith.Margins.Bottom - m_viewSmith.Margins.Top;
-            RectangleRD rectangleGraph = new RectangleRD(iLeft, iTop, iWidth, iHeight);
-
-            float centerX = rectangleGraph.Width / 2f + rectangleGraph.Left;
-            float centerY = rectangleGraph.Height / 2f + rectangleGraph.Top;
-
-            DrawAxisGraphLine(new PointFloat(centerX, rectangleGraph.Top), new PointFloat(centerX, rectangleGraph.Bottom), ColorRD.Red);
-            DrawAxisGraphLine(new PointFloat(rectangleGraph.Left, centerY), new PointFloat(rectangleGraph.Right, centerY), ColorRD.Red);
-
-            DrawAxisGraphLine(new PointFloat(rectangleGraph.Left, rectangleGraph.Top), new PointFloat(rectangleGraph.Left, rectangleGraph.Bottom), ColorRD.Red);
-            DrawAxisGraphLine(new PointFloat(rectangleGraph.Left, rectangleGraph.Top), new PointFloat(rectangleGraph.Right, rectangleGraph.Top), ColorRD.Red);
-            DrawAxisGraphLine(new PointFloat(rectangleGraph.Left, rectangleGraph.Bottom), new PointFloat(rectangleGraph.Right, rectangleGraph.Bottom), ColorRD.Red);
-            DrawAxisGraphLine(new PointFloat(rectangleGraph.Right, rectangleGraph.Top), new PointFloat(rectangleGraph.Right, rectangleGraph.Bottom), ColorRD.Red);
-
-            if (ViewSmith.SolidGraphics != null)
-            {
-                for (int i = 0; i < ViewSmith.SolidGraphics.Count; i++)
-                {
-
-                    m_rd.DrawGraphicsSolid(ViewSmith.SolidGraphics[i]);
-                }
-            }
-        }
-
         private void DrawViewSmith_CalculateDiameterAngle()
         {
             lmtju = m_viewSmith.DiameterAngle;

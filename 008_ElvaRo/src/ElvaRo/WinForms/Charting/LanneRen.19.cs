@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting
 			// area uses the final values.
 			m_rd.SetMargins(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 
-			m_viewXY.natrb = m_viewXY.GetDataArea();
+			m_viewXY.natrb = m_viewXY.anabg();
 			// A zero or negative graph area means the margins consume the whole control, and
 			// nothing can be drawn.
 			if (m_viewXY.natrb.Width <= 0f || (m_viewXY.natrb.Height <= 0f))
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
 					ibiqt(false);
 				}
 				// The graph area is read again because the call above may change the layout.
-				m_viewXY.natrb = m_viewXY.GetDataArea();
+				m_viewXY.natrb = m_viewXY.anabg();
 				// This error condition policy: 
 				// When resized, auto-margin mode has an auto resize feature. This takes precedence over
 				// error message, just render nothing. 

@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The wall and lighting colors come from the untouched default Wall3DColors.
                 // SpecularPower is narrowed to float for SetChart3DColors.
-                SetChart3DColors(model, chart3DColors.Ambient, chart3DColors.Diffuse, chart3DColors.Emissive, chart3DColors.Specular, (float)chart3DColors.SpecularPower, chart3DColors.GridStrip1, chart3DColors.GridStrip2);
+                ibima(model, chart3DColors.Ambient, chart3DColors.Diffuse, chart3DColors.Emissive, chart3DColors.Specular, (float)chart3DColors.SpecularPower, chart3DColors.GridStrip1, chart3DColors.GridStrip2);
 
                 // Every 3D axis, whichever dimension it is, takes zAxis for its line and the 3D
                 // tick shades for its ticks and grids.

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
 			// run before the sort.
 			foreach (WallBase wallBase in walls)
 			{
-				m_rd.CalculateWallDistance(wallBase.natyv, ref np, ref wallBase.natza);
+				m_rd.CalculateWallDistance(wallBase.m_drWallMesh, ref np, ref wallBase.m_fDeletionConstant);
 			}
 			List<WallBase> list = new List<WallBase>();
 			foreach (WallBase wallBase2 in walls)
@@ -159,11 +159,11 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		private static int CompareWallDistance( WallBase first,  WallBase second)
 		{
-			if (first.natza > second.natza)
+			if (first.m_fDeletionConstant > second.m_fDeletionConstant)
 			{
 				return -1;
 			}
-			if (first.natza == second.natza)
+			if (first.m_fDeletionConstant == second.m_fDeletionConstant)
 			{
 				return 0;
 			}
@@ -245,12 +245,12 @@ namespace ElvaRo.WinForms.Charting
 				{
 					wall.ChangeParentChartNode(m_view3D);
 				}
-				if (wall.natsc)
+				if (wall.m_bRecalculateRequired)
 				{
-					wall.ymfrl();
+					wall.Resources_Rebuild();
 				}
 				m_rd.SetMaterial(wall.m_material.m_3DMaterial);
-				m_rd.DrawWith3DDrawData(wall.natyv);
+				m_rd.DrawWith3DDrawData(wall.m_drWallMesh);
 			}
 		}
 
@@ -264,26 +264,26 @@ namespace ElvaRo.WinForms.Charting
 			{
 				wall.ChangeParentChartNode(m_view3D);
 			}
-			if (wall.natsc)
+			if (wall.m_bRecalculateRequired)
 			{
-				wall.ymfrl();
+				wall.Resources_Rebuild();
 			}
 			// Each of the four grid buffers is optional, and null ones are skipped.
-			if (wall.natyx != null)
+			if (wall.m_drWallXMinorGrid != null)
 			{
-				m_rd.DrawWith3DDrawData(wall.natyx);
+				m_rd.DrawWith3DDrawData(wall.m_drWallXMinorGrid);
 			}
-			if (wall.natyz != null)
+			if (wall.m_drWallYMinorGrid != null)
 			{
-				m_rd.DrawWith3DDrawData(wall.natyz);
+				m_rd.DrawWith3DDrawData(wall.m_drWallYMinorGrid);
 			}
-			if (wall.natyw != null)
+			if (wall.m_drWallXMajorGrid != null)
 			{
-				m_rd.DrawWith3DDrawData(wall.natyw);
+				m_rd.DrawWith3DDrawData(wall.m_drWallXMajorGrid);
 			}
-			if (wall.natyy != null)
+			if (wall.m_drWallYMajorGrid != null)
 			{
-				m_rd.DrawWith3DDrawData(wall.natyy);
+				m_rd.DrawWith3DDrawData(wall.m_drWallYMajorGrid);
 			}
 		}
 

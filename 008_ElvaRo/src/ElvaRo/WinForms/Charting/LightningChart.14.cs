@@ -659,8 +659,8 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
-									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
+									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None,
+									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
 								if (segment != null)
 								{
 									var clipShape = lmtlq.dyckt(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
@@ -686,8 +686,8 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
-									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
+									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None,
+									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
 								lmtlq.dyckj(gridShape, true);
 								gridShape.Dispose();
 							}
@@ -811,8 +811,8 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid),
-									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
-									state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
+									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None,
+									state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
 								if (segment != null)
 								{
 									DrawData clipShape = null;
@@ -945,8 +945,8 @@ namespace ElvaRo.WinForms.Charting
 					else
 					{
 						var points = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
-						var shape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-							state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
+						var shape = lmtlq.dycko(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+							state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
 						lmtlq.dyckj(shape, true);
 						if (shape != null)
 						{
@@ -1011,13 +1011,13 @@ namespace ElvaRo.WinForms.Charting
 						var points = RemoveTicksOutOfAxisRangeByX(majorTickPoints, lmtkp, lmtct - lmtkr);
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
-							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, tickColors,
+							lmtlq.dyckp(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, tickColors,
 								ref tickShape);
 						}
 						else
 						{
-							tickShape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-								state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
+							tickShape = lmtlq.dycko(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+								state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
 						}
 						lmtlq.dyckj(tickShape, true);
 						tickLineStyle.Dispose();

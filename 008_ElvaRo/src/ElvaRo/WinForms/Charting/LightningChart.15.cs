@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Assignment is checked only after the axis binding pass; an unresolvable X axis index
             // throws instead of silently drawing against the wrong axis.
-            if (!this.m_viewXY.nihrq(series))
+            if (!this.m_viewXY.ContainsXAxisIndex(series))
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(86048), false);
             AxisX xAxis = series.natkp;
             if (xAxis == null)
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Same rule for the Y axis: a bad index throws, while a null resolved axis or negative
             // index just skips the frame.
-            if (!this.m_viewXY.nihrr(series))
+            if (!this.m_viewXY.ContainsYAxisIndex(series))
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(86114), false);
             if (series.natkq == null || series.m_iAssignYAxisIndex < 0)
                 return;
@@ -903,9 +903,9 @@ namespace ElvaRo.WinForms.Charting
             if (0 == series.naukq)
                 return;
 
-            if (!this.m_viewXY.nihrq(series))
+            if (!this.m_viewXY.ContainsXAxisIndex(series))
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(86973), false);
-            if (!this.m_viewXY.nihrr(series))
+            if (!this.m_viewXY.ContainsYAxisIndex(series))
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87011), false);
 
             int yAxisIndex = this.m_viewXY.m_listYAxes != null ? this.m_viewXY.m_listYAxes.IndexOf(series.natkq) : -1;

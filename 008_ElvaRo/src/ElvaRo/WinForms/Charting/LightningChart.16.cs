@@ -80,11 +80,11 @@ namespace ElvaRo.WinForms.Charting
                         {
                             series.ChangeParentChartNode(m_viewXY);
                         }
-                        if (!m_viewXY.nihrq(series))
+                        if (!m_viewXY.ContainsXAxisIndex(series))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::gtbbp.ljpln(86800), false);
                         }
-                        if (!m_viewXY.nihrr(series))
+                        if (!m_viewXY.ContainsYAxisIndex(series))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::gtbbp.ljpln(86892), false);
                         }

@@ -28,11 +28,11 @@ namespace ElvaRo.WinForms.Charting
             }
             // The two checks use separate message keys, so the thrown error identifies which axis
             // check failed.
-            if (!m_viewXY.nihrq(series))
+            if (!m_viewXY.ContainsXAxisIndex(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, LoaderString.GetString("Messages", "InvalidAxisIndexForSeries1"), false);
             }
-            if (!m_viewXY.nihrr(series))
+            if (!m_viewXY.ContainsYAxisIndex(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, LoaderString.GetString("Messages", "InvalidAxisIndexForSeries2"), false);
             }
@@ -267,12 +267,12 @@ namespace ElvaRo.WinForms.Charting
                                         List<DrawData> lpolyHighlights = null;
                                         if (lsHighlightLow != null)
                                         {
-                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)lsHighlightLow.m_dWidth, ChartExtensions.ToLineDash(lsHighlightLow.m_enumPattern), lsHighlightLow.m_iPatternScale, (LineAntialias)lsHighlightLow.m_enumAntiAliasing, lsHighlightLow.natjn, lsHighlightLow.natja.ToArgb(), (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)lsHighlightLow.m_dWidth, ChartExtensions.ToLineDash(lsHighlightLow.m_enumPattern), lsHighlightLow.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)lsHighlightLow.m_enumAntiAliasing, lsHighlightLow.natjn, lsHighlightLow.natja.ToArgb(), (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         // The temporary styles have no parent node and are
                                         // disposed here once xwzge has built the polylines from
@@ -317,12 +317,12 @@ namespace ElvaRo.WinForms.Charting
                                         List<DrawData> lpolyLoadings = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)series.m_lineStyleLow.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.natjn, series.m_lineStyleLow.natja.ToArgb(), (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)series.m_lineStyleLow.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.natjn, series.m_lineStyleLow.natja.ToArgb(), (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         if (drawDataIndex == 0)
                                         {

@@ -408,7 +408,7 @@ public sealed partial class LightningChart : UserControl
 			{
 				line.ChangeParentChartNode(m_viewXY);
 			}
-			if (!m_viewXY.nihrq(line))
+			if (!m_viewXY.ContainsXAxisIndex(line))
 			{
 				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87318));
 			}
@@ -416,7 +416,7 @@ public sealed partial class LightningChart : UserControl
 			{
 				continue;
 			}
-			if (!m_viewXY.nihrr(line))
+			if (!m_viewXY.ContainsYAxisIndex(line))
 			{
 				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87376));
 			}
@@ -623,7 +623,7 @@ public sealed partial class LightningChart : UserControl
 				{
 					continue;
 				}
-				if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.nihrq(band))
+				if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.ContainsXAxisIndex(band))
 				{
 					lmtct = savedWidth;
 					lmtkp = savedMarginLeft;
@@ -645,15 +645,15 @@ public sealed partial class LightningChart : UserControl
 				{
 					continue;
 				}
-				if (!m_viewXY.nihrq(band))
+				if (!m_viewXY.ContainsXAxisIndex(band))
 				{
 					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87181));
 				}
-				if (!m_viewXY.nihrr(band))
+				if (!m_viewXY.ContainsYAxisIndex(band))
 				{
 					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87090));
 				}
-				if (band.m_enumBinding == AxisBinding.YAxis && !m_viewXY.nihrr(band))
+				if (band.m_enumBinding == AxisBinding.YAxis && !m_viewXY.ContainsYAxisIndex(band))
 				{
 					lmtct = savedWidth;
 					lmtkp = savedMarginLeft;

@@ -219,9 +219,9 @@ namespace ElvaRo.WinForms.Charting
 
 			// Invalid axis indices stop rendering with an exception rather than drawing against
 			// wrong axes.
-			if (!m_viewXY.nihrq(series))
+			if (!m_viewXY.ContainsXAxisIndex(series))
 				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87895), false);
-			if (!m_viewXY.nihrr(series))
+			if (!m_viewXY.ContainsYAxisIndex(series))
 				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87709), false);
 
 			if (series.natkq == null || series.natkp == null)
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting
 				// array.
 				if (indices != null && indices.Length == 1)
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, indices[0], ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, indices[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
 				}
 				else
 				{

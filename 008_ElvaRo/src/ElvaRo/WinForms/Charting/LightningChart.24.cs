@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting
 		/// border. The clip is set only around the fill and border, and the earlier clip is
 		/// restored afterwards.
 		/// </summary>
-		internal void RenderRectangle(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat origin, Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect, double angle, BorderType borderStyle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, ElvaRo.RenderingDefinitions.ColorRD borderColor2)
+		internal void RenderRectangle(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat origin, Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect, double angle, ElvaRo.RenderingDefinitions.BorderType borderStyle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, ElvaRo.RenderingDefinitions.ColorRD borderColor2)
 		{
 			if (this.lmtlq == null)
 			{
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (fill.m_enumStyle == RectFillStyle.Transparent)
 			{
-				if (borderStyle == default(BorderType) || borderWidth <= 0f)
+				if (borderStyle == default(ElvaRo.RenderingDefinitions.BorderType) || borderWidth <= 0f)
 				{
 					return;
 				}
@@ -468,12 +468,12 @@ namespace ElvaRo.WinForms.Charting
 				this.FillRectangleGradient(rect, origin, (int)angle, fill, true);
 			}
 			ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(rect.Width, rect.Height);
-			if (borderStyle != default(BorderType) && 0f < borderWidth)
+			if (borderStyle != default(ElvaRo.RenderingDefinitions.BorderType) && 0f < borderWidth)
 			{
 				this.lmtlq.dyclc(rect, origin, angle, borderStyle, borderWidth, borderColor, borderColor2);
 				// For this border style the bitmap target keeps at least 1 px in each direction.
 				// For example, 0.4 x 30 becomes 1 x 30, and 0.3 x 0.2 becomes 1 x 1.
-				if (borderStyle == BorderType.Inner)
+				if (borderStyle == ElvaRo.RenderingDefinitions.BorderType.Inner)
 				{
 					if (rect.Width < 1f && rect.Height < 1f)
 					{
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting
 					this.lmtlq.dycla(previousClip);
 				}
 				float penWidth = 0f;
-				if (borderStyle == BorderType.Inner)
+				if (borderStyle == ElvaRo.RenderingDefinitions.BorderType.Inner)
 				{
 					penWidth = borderWidth;
 				}

@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void gapvk(int index)
             {
-                this.wlumf.ibixk(this.wlumg[index], this.wlumh, this.wlumi, this.wlumj, this.wlumk, this.wluml);
+                this.wlumf.UpdateHighLowSeriesRenderData(this.wlumg[index], this.wlumh, this.wlumi, this.wlumj, this.wlumk, this.wluml);
             }
         }
 

@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting
                 labelRect = lmtgu(label, labelFont);
 
                 labelY = reversed ? top + baseY + borderWidth : top + baseY + barHeight;
-                labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+                labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 if (palette.m_bShowMinValueLegendLabel)
                 {
                     labels.Add(new gtayc(label, labelRect, false));
@@ -544,7 +544,7 @@ namespace ElvaRo.WinForms.Charting
                     labelY += -rowHeight + contourWidth / 2;
                 }
 
-                labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+                labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 // A label is skipped if it would overlap a label that is already placed.
                 if (index < count - 1 && !IntersectsAnyTextItem(labels, labelRect))
                 {
@@ -572,7 +572,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
 
-                    lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
+                    lastLabelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)lastLabelY);
                     if (steps[index - 1].m_bShowLegendLabel && !IntersectsAnyTextItem(labels, labelRect))
                     {
                         List<gtayc> candidates = new List<gtayc>();

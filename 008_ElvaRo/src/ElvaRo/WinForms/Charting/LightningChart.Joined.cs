@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting
 
         // from 016 LightningChart.41.cs (DrawRectFillRotatedBorderedGDI)
 		internal void DrawRectFillRotatedBorderedGDI(RenderingDefinitions.RectangleRD rect, RenderingDefinitions.PointFloat anchor, Fill fill, 
-			bool clip, RenderingDefinitions.RectangleRD rectClip, double angle, BorderType borderType, float borderWidth, 
+			bool clip, RenderingDefinitions.RectangleRD rectClip, double angle, ElvaRo.RenderingDefinitions.BorderType borderType, float borderWidth, 
 			RenderingDefinitions.ColorRD colorBorderStart, RenderingDefinitions.ColorRD colorBorderStop)
 		{
 			if(lmtlq == null)
@@ -416,7 +416,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Nothing is drawn when there is no fill and the border is either absent or has no
             // width.
-            if((fill.m_enumStyle == RectFillStyle.None) && ((borderType == BorderType.None) || (borderWidth <= 0.0f)))
+            if((fill.m_enumStyle == RectFillStyle.None) && ((borderType == ElvaRo.RenderingDefinitions.BorderType.None) || (borderWidth <= 0.0f)))
 				return;
 
 			// The existing clip rectangle is saved only when clipping is requested, and it is
@@ -438,10 +438,10 @@ namespace ElvaRo.WinForms.Charting
 				
 			//Border
 			RenderingDefinitions.SizeFloat sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(rect.Width , rect.Height);
-			if(borderType != BorderType.None && 0 < borderWidth)
+			if(borderType != ElvaRo.RenderingDefinitions.BorderType.None && 0 < borderWidth)
 			{
 				this.lmtlq.dyclc(rect, anchor, angle, borderType, borderWidth, colorBorderStart, colorBorderStop);
-				if(borderType == BorderType.Inner)
+				if(borderType == ElvaRo.RenderingDefinitions.BorderType.Inner)
 				{
 					// An Inner border needs a bitmap size of at least 1 in each dimension, so any
 					// size below 1 is raised to 1.
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
 				float offsetDist = 0;
 				// With an Inner border, the bitmap is inset by the border width so it does not
 				// cover the border.
-				if(borderType == BorderType.Inner)
+				if(borderType == ElvaRo.RenderingDefinitions.BorderType.Inner)
 					offsetDist = borderWidth; //Bitmap fill doesn't overlay border
 
                 if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Stretch)
@@ -2708,11 +2708,11 @@ namespace ElvaRo.WinForms.Charting
 							{
 								continue;
 							}
-							if (!this.m_viewXY.CheckAndUpdateSeriesXAxis(seriesBaseXY))
+							if (!this.m_viewXY.ContainsXAxisIndex(seriesBaseXY))
 							{
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for series when trying to draw titles.", false);
 							}
-							if (!this.m_viewXY.CheckAndUpdateSeriesYAxis(seriesBaseXY))
+							if (!this.m_viewXY.ContainsYAxisIndex(seriesBaseXY))
 							{
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for series when trying to draw titles.", false);
 							}
@@ -3160,7 +3160,7 @@ namespace ElvaRo.WinForms.Charting
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
 								}
-								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectText);
+								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new ElvaRo.RenderingDefinitions.PointFloat(pointFloat2.X, pointFloat2.Y)), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectText);
 								PointFloat pointFloat3 = LightningChart.ibimb(batchTextDrawItem, this.lmtgt);
 								// The title rectangle is centred on the point computed from the
 								// alignments and has the measured text size.
@@ -3184,11 +3184,11 @@ namespace ElvaRo.WinForms.Charting
 									RectangleRD clipRect = new RectangleRD(this.m_viewXY.natrc.X, num3, this.m_viewXY.natrc.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{

@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting {
                     // Two drawing backends use the same rect list; useRenderer chooses which one
                     // builds the clip.
                     if (useRenderer) {
-                        return this.m_rd.MakeRectListDrawData(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
+                        return this.m_rd.MakeRectListDrawData(clipRects.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
                     }
 
                     return this.lmtlq.dyclj(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.m_viewXY.m_listBandTitles.AddRange(texts);
                     this.m_rd.SetClipRect(previousClip);
                 } else {
-                    this.DrawRectFillRotatedBorderedGDI(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
+                    this.DrawRectFillRotatedBorderedGDI(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
                     RectangleRD previousClip2 = this.lmtlq.dyckz();
                     if (m_title.m_bLimitInsideGraphMargins) {
                         RectangleRD graphArea2 = this.m_viewXY.natrb;

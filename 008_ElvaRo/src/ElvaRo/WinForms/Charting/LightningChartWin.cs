@@ -214,7 +214,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				// band's clip areas are applied as a second region. Both region objects are
 				// released right after they are used.
 				m_rd.ClearStencil(lmtfs, 0);
-				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
+				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
 				m_rd.DrawDataAsStencil(regionContext);
 				DrawData.Dispose(regionContext);
 				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
@@ -394,7 +394,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					}
 				}
 				m_rd.ClearStencil(lmtfs, 0);
-				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
+				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
 				m_rd.DrawDataAsStencil(regionContext);
 				DrawData.Dispose(regionContext);
 				// In the clip-area path, the segment limits are recomputed unconditionally, even

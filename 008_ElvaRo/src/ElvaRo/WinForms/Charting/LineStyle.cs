@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting
         [NonSerialized]
         internal int natjm;
         [NonSerialized]
-        internal ElvaRo.Common.InternalEnums.LineJointMitering natjn;
+        internal ElvaRo.RenderingDefinitions.LineJointMitering natjn;
 
         [Description("Width of line.")]
         public double Width
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
         private void kwkes(StreamingContext context)
         {
             this.kwker(this.m_colorUI);
-            this.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Rounded;
+            this.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
         }
 
         /// <summary>

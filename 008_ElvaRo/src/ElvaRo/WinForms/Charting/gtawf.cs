@@ -1361,7 +1361,7 @@ namespace ElvaRo.WinForms.Charting
 			return geometry;
 		}
 
-		public DrawDataGdi dycko(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, ElvaRo.Common.InternalEnums.LineJointMitering corners, bool dxsye, bool roundCaps)
+		public DrawDataGdi dycko(PointFloatRD[] points, bool asLineList, float width, ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, ElvaRo.RenderingDefinitions.LineAntialias gap, int argbColor, ElvaRo.RenderingDefinitions.LineJointMitering corners, bool dxsye, bool roundCaps)
 		{
 			if (points == null || points.Length < 2)
 			{
@@ -1389,17 +1389,17 @@ namespace ElvaRo.WinForms.Charting
 			}
 			switch (pattern)
 			{
-			case LinePattern.Solid:
+			case ElvaRo.RenderingDefinitions.LinePattern.Solid:
 				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
-			case LinePattern.Dash:
+			case ElvaRo.RenderingDefinitions.LinePattern.Dash:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)(patternScale * 2)
 				};
 				break;
-			case LinePattern.DashDot:
+			case ElvaRo.RenderingDefinitions.LinePattern.DashDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
@@ -1408,14 +1408,14 @@ namespace ElvaRo.WinForms.Charting
 					(float)patternScale
 				};
 				break;
-			case LinePattern.Dot:
+			case ElvaRo.RenderingDefinitions.LinePattern.Dot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
 					width * (float)patternScale
 				};
 				break;
-			case LinePattern.SmallDot:
+			case ElvaRo.RenderingDefinitions.LinePattern.SmallDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)patternScale,
@@ -1427,7 +1427,7 @@ namespace ElvaRo.WinForms.Charting
 			return geometry;
 		}
 
-		internal void dyckp(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, ElvaRo.Common.InternalEnums.LineJointMitering corners, bool roundCaps, bool dxsyf, int[] argbColors, ref DrawDataGdi geometry)
+		internal void dyckp(PointFloatRD[] points, bool asLineList, float width, ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, ElvaRo.RenderingDefinitions.LineAntialias gap, int argbColor, ElvaRo.RenderingDefinitions.LineJointMitering corners, bool roundCaps, bool dxsyf, int[] argbColors, ref DrawDataGdi geometry)
 		{
 			if (points == null || points.Length < 2)
 			{
@@ -1455,17 +1455,17 @@ namespace ElvaRo.WinForms.Charting
 			}
 			switch (pattern)
 			{
-			case LinePattern.Solid:
+			case ElvaRo.RenderingDefinitions.LinePattern.Solid:
 				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
-			case LinePattern.Dash:
+			case ElvaRo.RenderingDefinitions.LinePattern.Dash:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)(patternScale * 2)
 				};
 				break;
-			case LinePattern.DashDot:
+			case ElvaRo.RenderingDefinitions.LinePattern.DashDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
@@ -1474,14 +1474,14 @@ namespace ElvaRo.WinForms.Charting
 					(float)patternScale
 				};
 				break;
-			case LinePattern.Dot:
+			case ElvaRo.RenderingDefinitions.LinePattern.Dot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
 					width * (float)patternScale
 				};
 				break;
-			case LinePattern.SmallDot:
+			case ElvaRo.RenderingDefinitions.LinePattern.SmallDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)patternScale,
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws the border band around a rectangle as triangles; without a border nothing is drawn
 		/// and an empty rectangle is returned in every case.
 		/// </summary>
-		internal RectangleRD dyclc(RectangleRD rect, PointFloatRD anchor, double angle, BorderType borderMode, float borderWidth, ColorRD borderColor, ColorRD fillColor)
+		internal RectangleRD dyclc(RectangleRD rect, PointFloatRD anchor, double angle, ElvaRo.RenderingDefinitions.BorderType borderMode, float borderWidth, ColorRD borderColor, ColorRD fillColor)
 		{
 			RectangleRD result = RectangleRD.Empty;
 			if (this.hjsyz == null && this.hjsza == null)
@@ -2051,7 +2051,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			PointF[] outerCorners = null;
 			PointF[] innerCorners = null;
-			if (borderMode == BorderType.Inner && borderWidth > 0f)
+			if (borderMode == ElvaRo.RenderingDefinitions.BorderType.Inner && borderWidth > 0f)
 			{
 				innerCorners = new PointF[cornerCount];
 				innerCorners[0].X = corners[0].X + borderWidth;
@@ -2063,7 +2063,7 @@ namespace ElvaRo.WinForms.Charting
 				innerCorners[3].X = corners[3].X + borderWidth;
 				innerCorners[3].Y = corners[3].Y - borderWidth;
 			}
-			else if (borderMode == BorderType.Outer && borderWidth > 0f)
+			else if (borderMode == ElvaRo.RenderingDefinitions.BorderType.Outer && borderWidth > 0f)
 			{
 				outerCorners = new PointF[cornerCount];
 				outerCorners[0].X = corners[0].X - borderWidth;
@@ -2088,12 +2088,12 @@ namespace ElvaRo.WinForms.Charting
 			int index = 0;
 			PointF[] inner = null;
 			PointF[] outer = null;
-			if (borderMode == BorderType.Inner && borderWidth > 0f)
+			if (borderMode == ElvaRo.RenderingDefinitions.BorderType.Inner && borderWidth > 0f)
 			{
 				inner = innerCorners;
 				outer = corners;
 			}
-			else if (borderMode == BorderType.Outer)
+			else if (borderMode == ElvaRo.RenderingDefinitions.BorderType.Outer)
 			{
 				inner = corners;
 				outer = outerCorners;

@@ -4290,7 +4290,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             bool constrained = (m_Chart.GetModifierKeys() & InteractionModifiers.Shift) != 0;
 
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
-            bool buttonsPressed = args.weggq();
+            bool buttonsPressed = args.IsEitherButtonPressed();
             // Any state that belongs to another button consumes the event without changing the
             // annotation.
             if (m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen

@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // The relative offset is applied to the target's render point, so moving the
                 // target carries the location with it. Example: target (200, 150) with offset (30,
                 // -20) gives (230, 130).
-                PointFloat targetCoord = GetTargetRenderCoord(-1, -1, 0);
+                PointFloat targetCoord = ywnjv(-1, -1, 0);
                 coord.X = targetCoord.X;
                 coord.Y = targetCoord.Y;
                 coord.X += (float)m_pnLocationRelativeOffset.X;

@@ -1144,18 +1144,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 		}
 
-		private void UpdatePrecalculatedPointsVariable()
-		{
-			if (m_View == null)
-			{
-				return;
-			}
-			foreach (RoundItemBase item in m_View.GetSeriesOfAxis(this as AxisPolar))
-			{
-				SeriesBasePolar seriesBase = (SeriesBasePolar) item;
-			}
-		}
-
 		internal void RaiseRangeChangedEvent(ref bool cancelRendering)
 		{
 			if (m_Chart.IsValidRef(false) && m_bAllowRangeChangedEvent && RangeChanged != null)

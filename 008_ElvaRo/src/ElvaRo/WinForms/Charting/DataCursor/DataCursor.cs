@@ -885,13 +885,6 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			}
 		}
 
-		internal void ClearTextResults(){
-			// The text result list is created lazily, so callers can always clear and fill it.
-			if (this.m_results.m_textResults == null) {
-				this.m_results.m_textResults = new List<Tuple<ChartNode, string>>();
-			}
-			this.m_results.m_textResults.Clear();
-		}
 		#endregion Optimized Cursor Rendering
 
 		#region Overrides

@@ -368,16 +368,16 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             bool intensity = series is IntensitySeriesBase;
             if (!(finOHLC) && !(intensity)) {
                 valueNames.Add(pdb.m_sXLabel);
-                DrawResultTableRows(series, title, BuiltInStrings.XAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.XAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(pdb.m_sYLabel);
-                DrawResultTableRows(series, title, BuiltInStrings.YAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.YAsString, valueNames);
                 valueNames.Clear();
                 // The tag row needs pdb.m_sZLabel, which is reset to empty on each label pass and
                 // set only when tags are shown and the point has one.
                 if (pdb.m_sZLabel != "") {
                     valueNames.Add(pdb.m_sZLabel);
-                    DrawResultTableRows(series, title, this.m_strTag, valueNames);
+                    UpdateResultTable(series, title, this.m_strTag, valueNames);
                     valueNames.Clear();
                 }
             }
@@ -386,17 +386,17 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 IntensitySeriesCursorData isd = intSeries.m_IntensitySeriesCursorData;
                 if (isd.HasFlag(IntensitySeriesCursorData.X)) {
                     valueNames.Add(pdb.m_sXLabel);
-                    DrawResultTableRows(series, title, BuiltInStrings.XAsString, valueNames);
+                    UpdateResultTable(series, title, BuiltInStrings.XAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Y)) {
                     valueNames.Clear();
                     valueNames.Add(pdb.m_sYLabel);
-                    DrawResultTableRows(series, title, BuiltInStrings.YAsString, valueNames);
+                    UpdateResultTable(series, title, BuiltInStrings.YAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Value)) {
                     valueNames.Clear();
                     valueNames.Add(intSeries.m_dValueLabel.ToString());
-                    DrawResultTableRows(series, title, BuiltInStrings.ValueAsString, valueNames);
+                    UpdateResultTable(series, title, BuiltInStrings.ValueAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Color)) {
                     // Colour rows appear only for fill styles where the series colour is
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         case IntensityFillStyle.Paletted:
                             valueNames.Clear();
                             valueNames.Add((intSeries.GetColor()).ToColorString());
-                            DrawResultTableRows(series, title, BuiltInStrings.ColorAsString, valueNames);
+                            UpdateResultTable(series, title, BuiltInStrings.ColorAsString, valueNames);
                             break;
                     }
                 }
@@ -419,25 +419,25 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
                 valueNames.Clear();
                 valueNames.Add((data.Date.ToString(oSeries.m_axisX.m_strLabelsTimeFormat)));
-                DrawResultTableRows(series, title, BuiltInStrings.DateTimeAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.DateTimeAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Open.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.OpenAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.OpenAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Low.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.LowAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.LowAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.High.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.HighAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.HighAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Close.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.CloseAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.CloseAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(data.Volume.ToString());
-                DrawResultTableRows(series, title, BuiltInStrings.VolumeAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.VolumeAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(data.Transaction.ToString());
-                DrawResultTableRows(series, title, BuiltInStrings.TransactionAsString, valueNames);
+                UpdateResultTable(series, title, BuiltInStrings.TransactionAsString, valueNames);
             }
         }
 
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             pdb.m_sXLabel = GetAxisLabelFormatted(axisXRef, pointValue.X, xvalUnit, ref m_sXlabelWithUnit, ref drawImpl);
             axisXRef.m_sLabelWithUnit = m_sXlabelWithUnit;
 
-            int half_viewWidth = (int)(m_viewXY.rectDataArea.X + m_viewXY.rectDataArea.Width / 2f);
+            int half_viewWidth = (int)(m_viewXY.natrb.X + m_viewXY.natrb.Width / 2f);
             float[] yy = new float[] {
             cursorPoint.Y,
             cursorPoint.Y + 1
@@ -496,7 +496,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
             // The X axis counts as below when its label frame starts under the vertical middle of
             // the data area. The rotated label then sits below the axis line, otherwise above it.
-            bool axisBelow = (int)(m_viewXY.rectDataArea.Y + m_viewXY.rectDataArea.Height / 2f) < axisRectX.Y;
+            bool axisBelow = (int)(m_viewXY.natrb.Y + m_viewXY.natrb.Height / 2f) < axisRectX.Y;
             if (axisBelow) pdb.m_xLabelRect.Y = axisRectX.Y + pdb.m_xLabelRect.Width / 2 + pdb.m_xLabelRect.Height;
             else pdb.m_xLabelRect.Y = axisRectX.Y + axisRectX.Height - pdb.m_xLabelRect.Width / 2 - pdb.m_xLabelRect.Height;
 

@@ -786,7 +786,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         if (bContainsKey && MapType == m_tileLayer.m_layerType)
                         {
                             var tt = httpResponse.StatusCode;
-                            m_tileLayer.ReportStatusCode(tt);
+                            m_tileLayer.OnTileFetchFailed(tt);
                         }
                     }
                 }

@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     m_cacheWorker.AddTileBitmapToCache(args.m_tile);
 
                 if (m_tileLayer != null)
-                    m_tileLayer.AddLoadedTile(args.m_tile);
+                    m_tileLayer.OnTileFetched(args.m_tile);
             }
             else
             {

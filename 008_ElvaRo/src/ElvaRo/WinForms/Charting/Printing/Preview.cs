@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting.Printing
         {
             // F1 is consumed only when the chart reports that it showed help; otherwise normal
             // dialog key handling applies.
-            if (keyData == Keys.F1 && chart.ShowHelp(this))
+            if (keyData == Keys.F1 && chart.OnPrintPreviewF1Pressed(this))
             {
                 return true;
             }

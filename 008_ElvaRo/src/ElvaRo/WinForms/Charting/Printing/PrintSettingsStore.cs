@@ -245,6 +245,23 @@ namespace ElvaRo.WinForms.Charting.Printing
             }
         }
 
+        // Page orientation chosen in the preview (Preview reads and writes it beside the other
+        // options; written from those callers, stored like them).
+        internal bool Landscape
+        {
+            get
+            {
+                var internalS = GetOurCurrentSettings();
+                return internalS.Landscape;
+            }
+            set
+            {
+                var internalS = GetOurCurrentSettings();
+                internalS.Landscape = value;
+                SaveOurCurrentSettings(internalS);
+            }
+        }
+
         public PrintSettingsStore()
         {
         }
@@ -280,6 +297,11 @@ namespace ElvaRo.WinForms.Charting.Printing
                 set;
             }
             public bool RasterExport
+            {
+                get;
+                set;
+            }
+            public bool Landscape
             {
                 get;
                 set;

@@ -897,7 +897,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return;
             }
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             float num = 1f;
             if (m_shape == BarShape3D.Ellipsoid)
             {
@@ -1081,7 +1081,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         private ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         private ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
@@ -1113,7 +1113,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         private ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
@@ -1122,7 +1122,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         private ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
         {
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
             double num2 = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num3 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1132,7 +1132,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         private ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_Parent as View3D;
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_bUserInteraction = userInteraction;
                 nearestLocation = location;
                 distanceSquared = distance * distance;
-                View3D view3D = amynb as View3D;
+                View3D view3D = m_Parent as View3D;
                 float num = (float)m_dBarWidth;
                 double m_iBarSeriesVisibleCount = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
                 double m_iBarSeriesMaxValueCount = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
@@ -1359,9 +1359,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     return false;
                 }
                 BarSeriesValue3D barSeriesValue3D = new BarSeriesValue3D();
-                barSeriesValue3D.X = ancxb(array[0]);
-                barSeriesValue3D.Y = ancxb(array[1]);
-                barSeriesValue3D.Z = ancxb(array[2]);
+                barSeriesValue3D.X = ToDouble(array[0]);
+                barSeriesValue3D.Y = ToDouble(array[1]);
+                barSeriesValue3D.Z = ToDouble(array[2]);
                 barSeriesValue3D.Text = array[3];
                 list.Add(barSeriesValue3D);
                 return true;

@@ -1174,7 +1174,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (m_dataBreaking.m_bNaNValue)
         {
           // Skip NaN values
-          while (index < whdff() && (double.IsNaN(pnt.X) || double.IsNaN(pnt.Y) || double.IsNaN(pnt.Z)))
+          while (index < GetDataPointCount() && (double.IsNaN(pnt.X) || double.IsNaN(pnt.Y) || double.IsNaN(pnt.Z)))
           {
             pnt = whdfg(++index);
           }
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         else
         {
           // Skip values equal to the breaking value
-          while (index < whdff() && (pnt.X == m_dataBreaking.m_dValue || pnt.Y == m_dataBreaking.m_dValue || pnt.Z == m_dataBreaking.m_dValue))
+          while (index < GetDataPointCount() && (pnt.X == m_dataBreaking.m_dValue || pnt.Y == m_dataBreaking.m_dValue || pnt.Z == m_dataBreaking.m_dValue))
           {
             pnt = whdfg(++index);
           }
@@ -2151,7 +2151,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // GetDataAsPointEx advances i through the ref argument, so breaking points are skipped
       // without being added. A point with all three coordinates at Double.MinValue is also
       // skipped.
-      for (int i = 0; i < whdff(); ++i)
+      for (int i = 0; i < GetDataPointCount(); ++i)
       {
         PointDouble3D pntRealValue = GetDataAsPointEx(ref i);
         if (pntRealValue.X == Double.MinValue && pntRealValue.Y == Double.MinValue && pntRealValue.Z == Double.MinValue)

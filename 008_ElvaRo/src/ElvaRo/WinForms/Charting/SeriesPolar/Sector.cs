@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             dInt.DisposeAndNull(ref m_intPtrFill);
             dInt.DisposeAndNull(ref m_intPtrBorder);
             if (m_fill != null)
-                m_fill.FreeDDResources();
+                m_fill.DisposeBrushes();
             m_bNeedDrawData = true;
         }
         /// <summary>

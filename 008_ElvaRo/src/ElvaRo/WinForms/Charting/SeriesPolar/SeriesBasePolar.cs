@@ -267,11 +267,11 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
                 // colorMappingInfo is non-null only in the paletted styles, which matches the
                 // allocation above.
-                if(colorStyle == ElvaRo.WinForms.Charting.SeriesPolar.PolarColorStyle.PalettedByAmplitude)
+                if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.PalettedByAmplitude)
                     colorMappingInfo[i] = (float)currentPoint.Amplitude;
-                else if(colorStyle == ElvaRo.WinForms.Charting.SeriesPolar.PolarColorStyle.PalettedByAngle)
+                else if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.PalettedByAngle)
                     colorMappingInfo[i] = (float)currentPoint.Angle;
-                else if(colorStyle == ElvaRo.WinForms.Charting.SeriesPolar.PolarColorStyle.PalettedByValue)
+                else if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.PalettedByValue)
                     colorMappingInfo[i] = (float)currentPoint.Value;
 
                 i++;
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             }
 
 
-            if(colorStyle == ElvaRo.WinForms.Charting.SeriesPolar.PolarColorStyle.LineStyle)
+            if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.LineStyle)
             {
                 bool overridePointColorFromTheLinePointsColors = true;
                 bool overridePointShapeFromTheLinePointsShapes = true;
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             // The target file is removed first, so a failure during writing leaves no stale old
             // content behind.
-            ChartTools.DeleteFile(file);
+            ChartTools.TryDelete(file);
 
             using(StreamWriter writer = File.CreateText(file))
             {
@@ -625,7 +625,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         public virtual bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            bool success = ChartTools.CanReadFile(file);
+            bool success = ChartTools.FileExists(file);
             if(success == false)
                 return false;
 

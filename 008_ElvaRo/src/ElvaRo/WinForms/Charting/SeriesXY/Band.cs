@@ -744,9 +744,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // Both edges move by the same pixel distance, and their values are
                             // then read back through the axis scale.
                             m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
-                            float dOffset = m_Chart.m_viewXY.ValuesToCoords(0, m_dValueBeginClickTemp, top, height, m_axisX, m_axisY).Y;
+                            float dOffset = m_Chart.m_viewXY.LocationToValueCoord(0, m_dValueBeginClickTemp, top, height, m_axisX, m_axisY).Y;
 
-                            float dOffset2 = m_Chart.m_viewXY.ValuesToCoords(0, m_dValueEndClickTemp, top, height, m_axisX, m_axisY).Y;
+                            float dOffset2 = m_Chart.m_viewXY.LocationToValueCoord(0, m_dValueEndClickTemp, top, height, m_axisX, m_axisY).Y;
 
                             int diff = m_iMouseY - m_iMouseYClick;
 
@@ -763,13 +763,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     if (valueB2 < m_dMinLimit)
                                     {
                                         valueB = m_dMinLimit;
-                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + valueR;
+                                        float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + valueR;
                                         valueE = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else if (valueE2 > m_dMaxLimit)
                                     {
                                         valueE = m_dMaxLimit;
-                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - valueR;
+                                        float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - valueR;
                                         valueB = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else
@@ -783,13 +783,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     if (valueB2 > m_dMaxLimit)
                                     {
                                         valueB = m_dMaxLimit;
-                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + valueR;
+                                        float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + valueR;
                                         valueE = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else if (valueE2 < m_dMinLimit)
                                     {
                                         valueE = m_dMinLimit;
-                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - valueR;
+                                        float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - valueR;
                                         valueB = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else

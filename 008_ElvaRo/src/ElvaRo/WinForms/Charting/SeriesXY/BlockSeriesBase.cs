@@ -2075,7 +2075,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 lineStyle.Pattern = LinePattern.Solid;
                 lineStyle.Color = natja.ToColor();
                 lineStyle.AntiAliasing = LineAntialias.Normal;
-                lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+                lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 DrawDataGdi line = graphics.dyclx(width, new PointFloat[2]
                 {
                     new PointFloat(x, y),

@@ -621,16 +621,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal void ReleaseRenderingRegisteredResourcesFromFillAndLineStructures()
         {
             if (m_fill != null && m_fill.m_bitmapFill != null
-                && 0 <= m_fill.m_bitmapFill.ResourceHandle)
-                ChartRenderHelper.ReleaseResourceHandle(this.m_ptrRefToOldOrOwnerGraphics, ref m_fill.m_bitmapFill.ResourceHandle);
+                && 0 <= m_fill.m_bitmapFill.m_iImageSurfaceIx)
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fill.m_bitmapFill.m_iImageSurfaceIx);
 
             if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null 
-                && 0 <= m_fillReverse.m_bitmapFill.ResourceHandle)
-                ChartRenderHelper.ReleaseResourceHandle(this.m_ptrRefToOldOrOwnerGraphics, ref m_fillReverse.m_bitmapFill.ResourceHandle);
+                && 0 <= m_fillReverse.m_bitmapFill.m_iImageSurfaceIx)
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillReverse.m_bitmapFill.m_iImageSurfaceIx);
 
             if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null 
-                && 0 <= m_fillLegendIcon.m_bitmapFill.ResourceHandle)
-                ChartRenderHelper.ReleaseResourceHandle(this.m_ptrRefToOldOrOwnerGraphics, ref m_fillLegendIcon.m_bitmapFill.ResourceHandle);
+                && 0 <= m_fillLegendIcon.m_bitmapFill.m_iImageSurfaceIx)
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillLegendIcon.m_bitmapFill.m_iImageSurfaceIx);
         }
 
         internal override void ReleaseD2dObjectMembersSpecificToThisClass()
@@ -728,8 +728,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool yLog = (axisYRef.m_scaleType == ScaleType.Logarithmic);
             bool xLog = (axisXRef.m_scaleType == ScaleType.Logarithmic);
 
-            double transformedMinX = axisXRef.TransformValue(minX);
-            double transformedMaxX = axisXRef.TransformValue(maxX);
+            double transformedMinX = axisXRef.LogClamp(minX);
+            double transformedMaxX = axisXRef.LogClamp(maxX);
 
             double scaleX = 1;
             double scaleY = 1;
@@ -742,11 +742,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // In scroll mode for the primary segment, the edges and the scale come from the
             // current scroll segment instead of the full series width.
-            if (segmentIndex == 0 && axisXRef.m_currentSegmentRect != null && axisXRef.m_scrollState != null)
+            if (segmentIndex == 0 && axisXRef.m_currentSegmentRect != null && axisXRef.navbq != null)
             {
                 leftEdge = axisXRef.m_currentSegmentRect.m_rectBounds.Left;
                 rightEdge = axisXRef.m_currentSegmentRect.m_rectBounds.Right;
-                scaleX = axisXRef.m_scrollState.m_mapping.m_dScale;
+                scaleX = axisXRef.navbq.vumtb.wpasf;
                 drawWidth = axisXRef.m_currentSegmentRect.m_rectBounds.Width;
                 minX = axisXRef.m_currentSegmentRect.oqoio;
                 maxX = axisXRef.m_currentSegmentRect.oqoip;
@@ -841,8 +841,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Data-breaking points, either NaN or equal to the break value, are skipped
                     // entirely, so they leave a gap. drawnPointCount still counts them.
                     if (dataBreakingActive
-                        && ((breakOnNaN && ChartTools.IsNaN_Dbl(yHigh))
-                            || (breakOnNaN && ChartTools.IsNaN_Dbl(x))
+                        && ((breakOnNaN && ChartTools.IsNaN(yHigh))
+                            || (breakOnNaN && ChartTools.IsNaN(x))
                             || yHigh == m_dataBreaking.m_dValue
                             || x == m_dataBreaking.m_dValue))
                         continue;
@@ -851,8 +851,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         yLow = m_points[i].YLow;
 
                     if (dataBreakingActive
-                        && ((breakOnNaN && isHighLowSeries && ChartTools.IsNaN_Dbl(yLow))
-                            || (breakOnNaN && ChartTools.IsNaN_Dbl(x))
+                        && ((breakOnNaN && isHighLowSeries && ChartTools.IsNaN(yLow))
+                            || (breakOnNaN && ChartTools.IsNaN(x))
                             || (yLow == m_dataBreaking.m_dValue && yLow != baseValue)
                             || x == m_dataBreaking.m_dValue))
                         continue;
@@ -861,9 +861,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (xLog)
                     {
                         if (reverseX)
-                            coordX = rightEdge - (axisXRef.TransformValue(m_points[i].X) - transformedMinX) * (drawWidth - 1d) / (transformedMaxX - transformedMinX);
+                            coordX = rightEdge - (axisXRef.LogClamp(m_points[i].X) - transformedMinX) * (drawWidth - 1d) / (transformedMaxX - transformedMinX);
                         else
-                            coordX = leftEdge + (axisXRef.TransformValue(m_points[i].X) - transformedMinX) * (drawWidth - 1d) / (transformedMaxX - transformedMinX);
+                            coordX = leftEdge + (axisXRef.LogClamp(m_points[i].X) - transformedMinX) * (drawWidth - 1d) / (transformedMaxX - transformedMinX);
                     }
                     else if (reverseX)
                     {
@@ -876,16 +876,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     if (yLog)
                     {
-                        double transformedSpan = axisYRef.m_dTransformedMax - axisYRef.m_dTransformedMin;
+                        double transformedSpan = axisYRef.m_dLogMaximum - axisYRef.m_dLogMinimum;
                         if (reverseY)
                         {
-                            coordYHigh = graphTop + (float)((axisYRef.TransformValue(yHigh) - axisYRef.m_dTransformedMin) * yPixelSpan / transformedSpan);
-                            coordYLow = graphTop + (float)((axisYRef.TransformValue(yLow) - axisYRef.m_dTransformedMin) * yPixelSpan / transformedSpan);
+                            coordYHigh = graphTop + (float)((axisYRef.LogClamp(yHigh) - axisYRef.m_dLogMinimum) * yPixelSpan / transformedSpan);
+                            coordYLow = graphTop + (float)((axisYRef.LogClamp(yLow) - axisYRef.m_dLogMinimum) * yPixelSpan / transformedSpan);
                         }
                         else
                         {
-                            coordYHigh = graphTop + graphHeight - 1f - (float)((axisYRef.TransformValue(yHigh) - axisYRef.m_dTransformedMin) * yPixelSpan / transformedSpan);
-                            coordYLow = graphTop + graphHeight - 1f - (float)((axisYRef.TransformValue(yLow) - axisYRef.m_dTransformedMin) * yPixelSpan / transformedSpan);
+                            coordYHigh = graphTop + graphHeight - 1f - (float)((axisYRef.LogClamp(yHigh) - axisYRef.m_dLogMinimum) * yPixelSpan / transformedSpan);
+                            coordYLow = graphTop + graphHeight - 1f - (float)((axisYRef.LogClamp(yLow) - axisYRef.m_dLogMinimum) * yPixelSpan / transformedSpan);
                         }
                     }
                     else if (reverseY)
@@ -904,9 +904,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Rounds half away from zero. Example: 3.5 gives 4 and -3.5 gives -4. Plain
                     // truncation would move negative coordinates toward zero.
                     if (roundedX < 0)
-                        roundedX = MathRoutines.Truncate(roundedX - 0.5);
+                        roundedX = Math.Truncate(roundedX - 0.5);
                     else
-                        roundedX = MathRoutines.Truncate(roundedX + 0.5);
+                        roundedX = Math.Truncate(roundedX + 0.5);
                     float pixelX = (float)roundedX;
 
                     // Drawing stops at the first point that follows a point at or beyond maxX. The
@@ -1548,7 +1548,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
 			// A NaN x would never compare equal to any point and could not narrow the bracket, so
 			// it is rejected before the search.
-			if (m_iPointCount < 1 || ChartTools.IsNaN_Dbl(x))
+			if (m_iPointCount < 1 || ChartTools.IsNaN(x))
 			{
 				result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 				return result;
@@ -2439,8 +2439,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// The line style is changed temporarily, capped at 2 px width with the
 						// shape forced, to draw the icon. It is restored afterwards, so the series
 						// line keeps its settings.
-						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.natjn;
-						m_lineStyleLow.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+						ElvaRo.RenderingDefinitions.LineJointMitering shapeBackup = m_lineStyleLow.natjn;
+						m_lineStyleLow.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
 						float widthBackup = (float)m_lineStyleLow.m_dWidth;
 						if (widthBackup > 2)
@@ -2473,11 +2473,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					if (D2DPath_highLineSegm_AlignedForLegend == null || bAllowUpdateDrawData)
 					{
-						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyle.natjn;
+						ElvaRo.RenderingDefinitions.LineJointMitering shapeBackup = m_lineStyle.natjn;
 						float widthBackup = (float)m_lineStyle.m_dWidth;
 						if (2 < widthBackup)
 							m_lineStyle.m_dWidth = 2;
-						m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+						m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
 						DrawData.Dispose(D2DPath_highLineSegm_AlignedForLegend);
 						D2DPath_highLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
@@ -2687,8 +2687,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (this.m_bLineVisibleLow && this is HighLowSeries)
 				{
-					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.natjn;
-					m_lineStyleLow.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+					ElvaRo.RenderingDefinitions.LineJointMitering shapeBackup = m_lineStyleLow.natjn;
+					m_lineStyleLow.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
 					float widthBackup = (float)m_lineStyleLow.m_dWidth;
 					if (2 < widthBackup)
@@ -2709,12 +2709,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (this.m_bLineVisible)
 				{
-					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = this.m_lineStyle.natjn;
+					ElvaRo.RenderingDefinitions.LineJointMitering shapeBackup = this.m_lineStyle.natjn;
 					float widthBackup = (float)m_lineStyle.m_dWidth;
 					if (widthBackup > 2)
 						m_lineStyle.m_dWidth = 2;
 
-					m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+					m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 					ExportPathItem item = exporter.CreatePolyline(new PointFloat[]{
 							new PointFloat(x1, yUpper),
 							new PointFloat(x2, yTop),

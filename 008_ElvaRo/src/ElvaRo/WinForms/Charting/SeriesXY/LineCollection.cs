@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
 
-            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.LocationToValueCoord(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Finds the buffer group for the current X axis segment, or creates one. Each X axis
@@ -963,7 +963,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // draw line
             if (IsHighlighted())
             {
-                RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
+                ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 
                 // Highlighted segments are drawn 2 units wider than the line style width.
                 float dx = 0;
@@ -973,7 +973,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
+                    ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                     dx = 2;
                 }
 
@@ -1117,8 +1117,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat aCoord = ev.LocationToValueCoord(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.LocationToValueCoord(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1151,8 +1151,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat aCoord = ev.LocationToValueCoord(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.LocationToValueCoord(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1275,13 +1275,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
-            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.LocationToValueCoord(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Create segment marker collection.
             if (IsHighlighted())
             {
-                ColorRD c = RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
+                ColorRD c = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                 float extraThickness = 0;
 
                 if (m_mouseHighlight == Highlight.Blink)
@@ -1291,7 +1291,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    c = RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
+                    c = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                     extraThickness = 2;
                 }
                 else

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 li.m_regressionFitting = eVal;
                 li.m_bRegressionDataMustBeCalculated = true;
-                li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+                li.InvalidateChart(64u);
             }
         }
         public static readonly DependencyProperty RegressionFittingProperty
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             li.m_iRegressionPolyOrder = iVal;
             li.m_bRegressionDataMustBeCalculated = true;
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart(64u);
         }
         internal static object RegressionPolyOrderCoerceValue(DependencyObject obj, object value)
         {
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointLineSeries li = obj as PointLineSeries;
             PointsType ePtType = (PointsType)e.NewValue;
             li.SetPointsType(ePtType);
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart(64u);
         }
         public static readonly DependencyProperty PointsTypeProperty
                = DependencyProperty.Register("PointsType",
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 li.OnPointsChanged();
             }
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart(64u);
         }
         public static readonly DependencyProperty PointsWithErrorsProperty
                = DependencyProperty.Register("PointsWithErrors",
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 li.OnPointsChanged();
             }
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart(64u);
         }
         internal override void SetPointsOverridedChanges()
         {
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
             li.m_bScrollModeShiftPixelRounding = bVal;
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart(64u);
         }
         public static readonly DependencyProperty ScrollingStabilizingProperty
                = DependencyProperty.Register("ScrollingStabilizing",
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // settings.
             if (li.m_errorBarSettings != null) li.m_errorBarSettings.Dispose();
             li.m_errorBarSettings = eErrBarSetts;
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart(64u);
         }
         public static readonly DependencyProperty ErrorBarsProperty
                = DependencyProperty.Register("ErrorBars",
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
             li.m_eColoringSource = eColoring;
-            li.SetRenderFlag(ChartNodeRenderFlag.Render);
+            li.InvalidateChart(0u);
         }
         public static readonly DependencyProperty IndividualPointColoringProperty
                = DependencyProperty.Register("IndividualPointColoring",
@@ -394,7 +394,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
             li.m_bContinuousOverScaleBreak = bContinuousOverScaleBreak;
-            li.SetRenderFlag(ChartNodeRenderFlag.Render);
+            li.InvalidateChart(0u);
         }
         public static readonly DependencyProperty ContinuousOverScaleBreakProperty
             = DependencyProperty.Register("ContinuousOverScaleBreak",
@@ -1187,33 +1187,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return iLen;
         }
-        internal void ClipGeometriesAtX(Axes.AxisX axisX, double xValue)
-        {
-            // Each cached geometry is trimmed at the pixel of xValue. On a reversed axis the trim
-            // runs the other way.
-            float fCoord = axisX.ValueToCoord(xValue, false, null);
-            if (m_aPenGeometries != null)
-            {
-                for (int i = 0; i < m_aPenGeometries.Count; i++)
-                {
-                    ClipGeometries(m_aPenGeometries[i].m_aGeometries, axisX.m_bReversed, fCoord);
-                }
-            }
-            ClipGeometries(m_aFillGeometries, axisX.m_bReversed, fCoord);
-            if (m_aPenGeometriesSecondIndex != null)
-            {
-                for (int i = 0; i < m_aPenGeometriesSecondIndex.Count; i++)
-                {
-                    ClipGeometries(m_aPenGeometriesSecondIndex[i].m_aGeometries, axisX.m_bReversed, fCoord);
-                }
-            }
-            ClipGeometries(m_aFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerPenGeometries, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerFillGeometries, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerPenGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipBaseGeometriesAtX(axisX, xValue);
-        }
         private void ClipGeometries(List<RenderPrimitive> geometries, bool bReversed, float fCoord)
         {
             if (geometries == null)
@@ -1593,49 +1566,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             yMin = yMin0;
             yMax= yMax0;
             return true;
-        }
-        internal bool GetCursorSnapYPos(Axes.AxisX axisX, out float snapY)
-        {
-            // On a normal axis, the smallest pixel Y (the highest on screen) wins. On a reversed
-            // axis, the largest pixel Y wins. Returns false when no geometry gave a Y.
-            bool bNotReversed = !axisX.m_bReversed;
-            float fMin = float.MaxValue;
-            float fMax = float.MinValue;
-            float fY;
-            List<RenderPrimitive> geometries = new List<RenderPrimitive>();
-            if (m_aPenGeometries != null && m_aPenGeometries.Count > 0 && m_aPenGeometries[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometries[0].m_aGeometries);
-            if (m_aFillGeometries != null) geometries.AddRange(m_aFillGeometries);
-            if (m_aPenGeometriesSecondIndex != null && m_aPenGeometriesSecondIndex.Count > 0 && m_aPenGeometriesSecondIndex[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometriesSecondIndex[0].m_aGeometries);
-            if (m_aFillGeometriesSecondIndex != null) geometries.AddRange(m_aFillGeometriesSecondIndex);
-            if (m_aXMarkerPenGeometries != null) geometries.AddRange(m_aXMarkerPenGeometries);
-            if (m_aXMarkerFillGeometries != null) geometries.AddRange(m_aXMarkerFillGeometries);
-            if (m_aXMarkerPenGeometriesSecondIndex != null) geometries.AddRange(m_aXMarkerPenGeometriesSecondIndex);
-            if (m_aXMarkerFillGeometriesSecondIndex != null) geometries.AddRange(m_aXMarkerFillGeometriesSecondIndex);
-            for (int i = 0; i < geometries.Count; i++)
-            {
-                RenderPrimitive geometry = geometries[i];
-                if (m_Chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
-                {
-                    if (bNotReversed && fY < fMin)
-                    {
-                        fMin = fY;
-                    }
-                    else if (!bNotReversed && fY > fMax)
-                    {
-                        fMax = fY;
-                    }
-                }
-            }
-            if (bNotReversed)
-            {
-                snapY = fMin;
-                return snapY < float.MaxValue;
-            }
-            else
-            {
-                snapY = fMax;
-                return snapY > float.MinValue;
-            }
         }
 
         public bool SolveNearestDataPointByCoord(int xCoordinate, int yCoordinate, out double nearestPointXValue,
@@ -2277,79 +2207,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return null;
             }
             return m_aFactors;
-        }
-        /// <summary>
-        /// for PointLineSeries
-        /// </summary>
-        /// <returns></returns>
-        internal double GetDataRight()
-        {
-            double fu_dRight = 0.0;
-            if (m_iPointsArrayUsedSize < 1)
-            {
-                return double.MinValue;
-            }
-            if (IsDataBreakingEnabled())
-            {
-                if (m_pointsType == PointsType.Points)
-                {
-                    if (m_dataBreaking.m_bBreakInValues)
-                    {
-                        int index = m_iPointsArrayUsedSize - 1;
-                        fu_dRight = m_points[index].X;
-                        // Trailing break points are skipped. If all points are breaks, the X at
-                        // index 0 is returned anyway.
-                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_points[index].Y)) && 0 < index)
-                        {
-                            fu_dRight = m_points[--index].X;
-                        }
-                    }
-                    else
-                    {
-                        double fu_dBkValue = m_dataBreaking.m_dValue;
-                        int index = m_iPointsArrayUsedSize - 1;
-                        fu_dRight = m_points[index].X;
-                        while ((fu_dRight == fu_dBkValue || m_points[index].Y == fu_dBkValue) && 0 < index)
-                        {
-                            fu_dRight = m_points[--index].X;
-                        }
-                    }
-                }
-                else
-                {
-                    if (m_dataBreaking.m_bBreakInValues)
-                    {
-                        int index = m_iPointsArrayUsedSize - 1;
-                        fu_dRight = m_pointsWithErrors[index].X;
-                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
-                        {
-                            fu_dRight = m_pointsWithErrors[--index].X;
-                        }
-                    }
-                    else
-                    {
-                        double fu_dBkValue = m_dataBreaking.m_dValue;
-                        int index = m_iPointsArrayUsedSize - 1;
-                        fu_dRight = m_pointsWithErrors[index].X;
-                        while ((fu_dRight == fu_dBkValue || m_pointsWithErrors[index].Y == fu_dBkValue) && 0 < index)
-                        {
-                            fu_dRight = m_pointsWithErrors[--index].X;
-                        }
-                    }
-                }
-            }
-            else
-            {
-                if (m_pointsType == PointsType.Points)
-                {
-                    fu_dRight = m_points[m_iPointsArrayUsedSize - 1].X;
-                }
-                else
-                {
-                    fu_dRight = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
-                }
-            }
-            return fu_dRight;
         }
         #endregion
 

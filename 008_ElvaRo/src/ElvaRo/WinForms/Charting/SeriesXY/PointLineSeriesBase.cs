@@ -304,13 +304,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_pointsTexture != null && RenderHelper.IsChartAlive(m_Chart, false) && m_Chart.m_rd != null)
+				if (m_pointsTexture != null && ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_rd != null)
 					m_Chart.m_rd.FreeResource(ref m_pointsTexture);
 
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
 
-				RenderHelper.FreeBitmap(m_Chart, ref m_iPointsResourceId);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iPointsResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -776,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			if (m_pointsTexture != null)
 			{
-				if (RenderHelper.IsChartAlive(m_Chart, false) && m_Chart.m_rd != null)
+				if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_rd != null)
 					m_Chart.m_rd.FreeResource(ref m_pointsTexture);
 				m_pointsTexture = null;
 			}
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_listSweepColumnGroups.Clear();
 
 			if (0 <= m_iPointsResourceId)
-				RenderHelper.FreeBitmap(m_Chart, ref m_iPointsResourceId);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iPointsResourceId);
 
 			m_fAccumulatedShift = 0;
 
@@ -1302,6 +1302,65 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			_renderData[renderdataPointCount++] = new PointFloat(curX, curY);
 		}
+
+		#region Scroll drop of draw data
+
+		// AxisX's scroll drop calls these two (for PointLineSeries, and for SampleDataSeries through this base). Bodies joined from
+		// 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataSeries.cs (GetDrawDataFirstXCoord, FreeDrawDataBeforeX) over this
+		// class's line and point draw data: nauiq/nauir = 016 m_ddLineList0/1, nauiu/nauiv = m_ddPointsList0/1 (gtayy.paodn = ListDrawData).
+
+		/// <summary>
+		/// Gets the first drawn X coordinate (the smallest, or the largest on a reversed axis) of the line and point draw data.
+		/// Returns false when no draw data gave a coordinate.
+		/// </summary>
+		internal bool GetCursorSnapYPos(AxisX axisX, out float snapY)
+		{
+			bool findMinimum = !axisX.m_bReversed;
+			float min = float.MaxValue;
+			float max = float.MinValue;
+			float value;
+			List<DrawData> list = new List<DrawData>();
+			// Only the first entry of the page-0 line and point lists is examined.
+			if (nauiq != null && 0 < nauiq.Count && nauiq[0].paodn != null) list.AddRange(nauiq[0].paodn);
+			if (nauir != null) list.AddRange(nauir);
+			if (nauiu != null && 0 < nauiu.Count && nauiu[0].paodn != null) list.AddRange(nauiu[0].paodn);
+			if (nauiv != null) list.AddRange(nauiv);
+			foreach (var item in list)
+			{
+				if (m_Chart.m_rd.GetFirstXCoord(item, out value))
+				{
+					if (findMinimum && value < min) min = value;
+					else if (!findMinimum && value > max) max = value;
+				}
+			}
+			if (findMinimum)
+			{
+				snapY = min;
+				return snapY < float.MaxValue;
+			}
+			snapY = max;
+			return snapY > float.MinValue;
+		}
+
+		/// <summary>
+		/// Deletes the line and point rendering data older than xValue (after it on a reversed axis).
+		/// </summary>
+		internal void ClipGeometriesAtX(AxisX axisX, double xValue)
+		{
+			float coord = axisX.ValueToCoordNonDPI(xValue);
+			List<DrawData> list = new List<DrawData>();
+			if (nauiq != null) foreach (var paged in nauiq) list.AddRange(paged.paodn);
+			if (nauir != null) list.AddRange(nauir);
+			if (nauiu != null) foreach (var paged in nauiu) list.AddRange(paged.paodn);
+			if (nauiv != null) list.AddRange(nauiv);
+			foreach (var item in list)
+			{
+				if (axisX.m_bReversed) m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
+				else m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
+			}
+		}
+
+		#endregion
 
 		#region Mark invalid block data sets
 

@@ -1728,8 +1728,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (nauhk == null || lbbParent.m_bDraggedByUser)
 					{
 						global::ElvaRo.RenderingEngine.DrawData.Dispose(nauhk);
-						ElvaRo.Common.InternalEnums.LineJointMitering zod3 = m_lineStyle.natjn;
-						m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+						ElvaRo.RenderingDefinitions.LineJointMitering zod3 = m_lineStyle.natjn;
+						m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 						float lineS = (float)m_lineStyle.m_dWidth;
 						// The legend border is capped at two pixels wide, and the style is
 						// restored after the cached item is built.
@@ -1776,8 +1776,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (m_bBorderVisible)
 				{
-					ElvaRo.Common.InternalEnums.LineJointMitering zod3 = m_lineStyle.natjn;
-					m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+					ElvaRo.RenderingDefinitions.LineJointMitering zod3 = m_lineStyle.natjn;
+					m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 					float lineS = (float)m_lineStyle.m_dWidth;
 					if (lineS > 2f)
 					{ m_lineStyle.m_dWidth = 2.0; }

@@ -19,6 +19,33 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [Description("Sample data series. Y samples at a fixed sampling frequency.")]
     public class SampleDataSeries : ProgressiveSingleLineSeriesBase, ILevelTriggable, ITrackable, IRealtimeShiftable
     {
+        // The old-data-dropped event that AxisX's scroll drop raises for this series (as for SampleDataBlockSeries); declared in no
+        // WinForms part. Joined in SampleDataBlockSeries' form (016/015 SampleDataSeries hold the same event and raise method).
+        /// <summary>
+        /// The delegate to use for handlers that receive the OldDataDropped event.
+        /// </summary>
+        [Description("The delegate to use for handlers that receive the OldDataDropped event.")]
+        public delegate void OldDataDroppedEventHandler(System.Object sender, OldDataDroppedSampleDataSeriesEventArgs e);
+
+        /// <summary>
+        /// Occurs when old data samples have been dropped.
+        /// </summary>
+        [Description("Occurs when old data samples have been dropped.")]
+        [field: NonSerialized]
+        public event OldDataDroppedEventHandler OldDataDropped;
+
+        internal void RaiseOldDataDroppedEvent(double existingDataPointMinX, double droppedBeforeX)
+        {
+            if (OldDataDropped != null)
+            {
+                OldDataDroppedSampleDataSeriesEventArgs args = new OldDataDroppedSampleDataSeriesEventArgs();
+                args.DroppedBeforeX = droppedBeforeX;
+                args.ExistingDataPointMinX = existingDataPointMinX;
+                args.Series = this;
+                OldDataDropped(this, args);
+            }
+        }
+
         #region Variables
 
         internal SampleFormat m_enumSampleFormat = SampleFormat.DoubleFloat;

@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				// Centre example: Left=10 and Right=30 give 20.
 				float fCenterX = (this.m_rectWorkingRect.Left + this.m_rectWorkingRect.Right)/2;
 				float fCenterY = (this.m_rectWorkingRect.Top + this.m_rectWorkingRect.Bottom)/2;
-				PointFloat newPoint = MathRoutines.RotatePoint(new PointFloat((float)x-fCenterX, (float)y-fCenterY), MathRoutines.DegreesAsRadians(m_dDrawAngle));
+				PointFloat newPoint = MathRoutines.Rotate(new PointFloat((float)x-fCenterX, (float)y-fCenterY), MathRoutines.DegreesAsRadians(m_dDrawAngle));
 				x = (int)(newPoint.X + fCenterX);
 				y = (int)(newPoint.Y + fCenterY);
 			}

@@ -155,8 +155,8 @@ namespace ElvaRo.WinForms.Charting.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.AssignColor( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.m_color );
-			ChartTools.AssignColor( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.m_colorGradient );
+			ChartTools.AssignColorUI( ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color );
+			ChartTools.AssignColorUI( ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal override void FreeDrawData()
 		{
 			if ( m_fillGraph != null )
-				m_fillGraph.amyxu();
+				m_fillGraph.DisposeBrushes();
 
 			// The base class data is released last, after this view's own fill and zoom resources.
 			wsnvx( false );
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal virtual void pjpjq()
 		{
 			if ( m_fillGraph != null && m_fillGraph.m_bitmapFill != null )
-				m_fillGraph.m_bitmapFill.cwnas();
+				m_fillGraph.m_bitmapFill.ReleaseImage();
 		}
 	}
 }

@@ -1137,7 +1137,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         AxisY axisY = currentMouseOverObject as AxisY;
                         // Set the cursor to Drag & Drop if the axis under mouse cursor is not the same as the axis that
                         // the series belong to and the series can be dropped on it.
-                        if (axisY != seriesXY.m_assignedAxisY && axisY.m_bAllowSeriesDragDrop && axisY.MouseGesture == AxisXYBase.EMouseGesture.SeriesDragDrop && !seriesXY.m_bDisableDragging)
+                        if (axisY != seriesXY.m_axisY && axisY.m_bAllowSeriesDragDrop && axisY.MouseGesture == AxisXYBase.EMouseGesture.SeriesDragDrop && !seriesXY.m_bDisableDragging)
                         {
                             SetChartCursor(MouseCursors.DragDrop);
                             return;
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (currentMouseOverObject is AxisX)
                     {
                         AxisX axisX = currentMouseOverObject as AxisX;
-                        if (axisX != seriesXY.m_assignedAxisX && axisX.m_bAllowSeriesDragDrop && axisX.MouseGesture == AxisXYBase.EMouseGesture.SeriesDragDrop && !seriesXY.m_bDisableDragging)
+                        if (axisX != seriesXY.m_axisX && axisX.m_bAllowSeriesDragDrop && axisX.MouseGesture == AxisXYBase.EMouseGesture.SeriesDragDrop && !seriesXY.m_bDisableDragging)
                         {
                             SetChartCursor(MouseCursors.DragDrop);
                             return;
@@ -1213,13 +1213,13 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else if (this is ViewRound.ViewRoundBase)
             {
-                (this as ViewRound.ViewRoundBase).SetCursorForObject(currentMouseOverObject);
+                (this as ViewRound.ViewRoundBase).UpdateCursor(currentMouseOverObject);
             }
             // Check whether it is a 3D view
             else if (this is View3D.View3D)
             {
                 View3D.View3D view3d = this as View3D.View3D;
-                if (view3d.m_rotating)
+                if (view3d.m_bRotationInProgress)
                 {
                     SetChartCursor(MouseCursors.Rotate);
                     return;
@@ -1248,13 +1248,13 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 ViewPie3D.ViewPie3D view3dPie = this as ViewPie3D.ViewPie3D;
 
-                if (view3dPie.m_rotating)
+                if (view3dPie.m_bRotationInProgress)
                 {
                     SetChartCursor(MouseCursors.Rotate);
                     return;
                 }
 
-                if (view3dPie.m_nButtonDownAction != UserInteractiveDeviceButtonAction3D.None)
+                if (view3dPie.m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
                 {
                     SetChartCursor(MouseCursors.Pan);
                     return;
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
                 {
-                    if (legendBox.m_horizontalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                    if (legendBox.m_horizontalScrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                         this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_horizontalScrollBar;
                     return true;
                 }
@@ -1359,7 +1359,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
                 {
-                    if (legendBox.m_verticalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                    if (legendBox.m_verticalScrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                         this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_verticalScrollBar;
                     return true;
                 }
@@ -1392,7 +1392,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, hscrollBar))
                     {
-                        if (hscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                        if (hscrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                             this.m_Chart.m_currentlyInteractingScrollBar = hscrollBar;
                         return true;
                     }
@@ -1424,7 +1424,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, vscrollBar))
                     {
-                        if (vscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                        if (vscrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                             this.m_Chart.m_currentlyInteractingScrollBar = vscrollBar;
                         return true;
                     }
@@ -1890,7 +1890,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
                 {
-                    if (legendBox.m_horizontalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                    if (legendBox.m_horizontalScrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                         this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_horizontalScrollBar;
                     return true;
                 }
@@ -1900,7 +1900,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
                 {
-                    if (legendBox.m_verticalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                    if (legendBox.m_verticalScrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                         this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_verticalScrollBar;
                     return true;
                 }
@@ -1927,7 +1927,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     HorizontalScrollBar hscrollBar = listHorizontalScrollBars[i];
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, hscrollBar))
                     {
-                        if (hscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                        if (hscrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                             this.m_Chart.m_currentlyInteractingScrollBar = hscrollBar;
                         return true;
                     }
@@ -1954,7 +1954,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     VerticalScrollBar vscrollBar = listVerticalScrollBars[i];
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, vscrollBar))
                     {
-                        if (vscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
+                        if (vscrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll)
                             this.m_Chart.m_currentlyInteractingScrollBar = vscrollBar;
                         return true;
                     }

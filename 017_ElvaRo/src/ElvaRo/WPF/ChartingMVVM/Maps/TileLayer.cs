@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     public class TileLayer : ChartNode, IDDContainer
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileLayer.cs: fields this class reads and never declared.
-        internal State m_eState = State.Idle;
+        internal State m_eState = DragMode.NothingClicked;
         internal int m_iFetchCount = 0;
         #region Dependency properties CLR accessors
 

@@ -1289,7 +1289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
             mtucz<bool, PointLineSeries3D>(jjkxj.mudtt(70878), true,
-            UserInteractiveObject.CursorTrackEnabledChanged);
+            UserInteractiveObject.EnableCursorTrackingChanged);
 
         /// <summary>
         /// Cursor tracking enabled. This is a dependency property.

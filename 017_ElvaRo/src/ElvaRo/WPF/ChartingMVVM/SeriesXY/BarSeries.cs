@@ -1300,7 +1300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public static readonly DependencyProperty CursorTrackEnabledProperty =
         ChartNode.RegisterDependencyProperty<bool, BarSeries>("CursorTrackEnabled",
-            true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
+            true, new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged), null, null);
 
         [System.ComponentModel.Description("Gets or sets if cursor tracking is enabled. This is a dependency property.")]
         public bool CursorTrackEnabled

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			ChartNode.RegisterDependencyProperty<bool, FreeformPointLineSeries>(
 				"CursorTrackEnabled", // Name
 				true, // Default value
-				new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), // Callback
+				new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged), // Callback
 				null, // Coerce callback
 				null // Validate callback
 			);

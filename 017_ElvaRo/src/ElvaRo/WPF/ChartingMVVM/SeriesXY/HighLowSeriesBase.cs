@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
@@ -2717,7 +2718,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 double valueX, valueY;
                 ClipArea clipArea;
-                if (IsClipAreaOverlapping(snappedPosition, out clipArea))
+                if (IsClipAreaOverlapping(snappedPosition.RDConv(), out clipArea))
                 {
                     return value;
                 }

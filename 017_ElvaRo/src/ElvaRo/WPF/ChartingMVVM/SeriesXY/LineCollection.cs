@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Dependency property for CursorTrackEnabled property.
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
+            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged), null, null);
 
         /// <summary>
         /// Cursor tracking enabled. This is a dependency property.

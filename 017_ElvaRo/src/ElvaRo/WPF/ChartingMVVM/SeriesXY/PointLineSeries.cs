@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                = DependencyProperty.Register("CursorTrackEnabled",
                                              typeof(bool),
                                              typeof(PointLineSeries),
-                                             new PropertyMetadata(true, UserInteractiveObject.CursorTrackEnabledPropertyChanged));
+                                             new PropertyMetadata(true, UserInteractiveObject.EnableCursorTrackingChanged));
         internal static void IndividualPointColoringPropertyChanged(DependencyObject obj,
             DependencyPropertyChangedEventArgs e)
         {
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_chart.IsValidRef(false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
                         "", false, null);
                 }
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             if (m_chart.IsValidRef(false))
                             {
-                                m_chart.RaiseMessage(
+                                m_chart.HandleChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_chart.IsValidRef(false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
                         "", false, null);
                 }
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             if (m_chart.IsValidRef(false))
                             {
-                                m_chart.RaiseMessage(
+                                m_chart.HandleChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_chart.IsValidRef(false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
                         "", false, null);
                 }
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (m_chart.IsValidRef(false))
                     {
-                        m_chart.RaiseMessage(
+                        m_chart.HandleChartMessage(
                             MessageSeverity.RecoverableError,
                             MessageType.MemoryAllocationError, this, "",
                             ex.StackTrace, false, ex);
@@ -1052,7 +1052,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             if (m_chart.IsValidRef(false))
                             {
-                                m_chart.RaiseMessage(
+                                m_chart.HandleChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             if (m_chart.IsValidRef(false))
                             {
-                                m_chart.RaiseMessage(
+                                m_chart.HandleChartMessage(
                                    MessageSeverity.RecoverableError,
                                    MessageType.MemoryAllocationError, this, "",
                                    ex.StackTrace, false, ex);

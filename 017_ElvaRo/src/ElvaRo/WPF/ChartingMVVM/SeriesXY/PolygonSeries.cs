@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
@@ -1764,7 +1765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     for (int i = 0; i < m_apolygonPointsXY.Length; i++)
                     {
                         PointFloat point = m_apolygonPointsXY[i];
-                        if (!m_bLimitYToStackSegment || bounds.Contains(point))
+                        if (!m_bLimitYToStackSegment || bounds.Contains(point.RDConv()))
                         {
                             float pointDistance = MathRoutines.RelativeDistanceOfPoints(position, point);
                             if (pointDistance < minDistance)

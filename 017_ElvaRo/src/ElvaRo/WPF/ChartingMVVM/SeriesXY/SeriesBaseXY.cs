@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -1770,8 +1771,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				rect.Height = height;
 			}
 
-			ps.StartInside = rect.Contains(start);
-			ps.EndInside = rect.Contains(end);
+			ps.StartInside = rect.Contains(start.RDConv());
+			ps.EndInside = rect.Contains(end.RDConv());
 			if (!(ps.StartInside && ps.EndInside))
 			{
 				#region if not both inside, test clip
@@ -2171,8 +2172,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			start = segment.Start;
 			end = segment.End;
-			segment.StartInside = rect.Contains(start);
-			segment.EndInside = rect.Contains(end);
+			segment.StartInside = rect.Contains(start.RDConv());
+			segment.EndInside = rect.Contains(end.RDConv());
 			if (!(segment.StartInside && segment.EndInside))
 			{
 				List<PointFloat> p = MathRoutines.mtwju(rect, start, end);

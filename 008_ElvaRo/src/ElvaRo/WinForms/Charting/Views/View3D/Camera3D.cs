@@ -1441,7 +1441,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 case OrientationModes.XYZ_Mixed:
                     {
-                        MathRoutines.GetLocationParameters(OrientationModes.XYZ_Mixed, new double[] {m_dRotationX.DegToRad(), m_dRotationY.DegToRad(),
+                        MathRoutines.AnglesToCameraVectors(OrientationModes.XYZ_Mixed, new double[] {m_dRotationX.DegToRad(), m_dRotationY.DegToRad(),
                             m_dRotationZ.DegToRad()}, out _, out Vector3 vectorUpView);
                         this.vectorUpView = vectorUpView;
                         return;
@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         // In ZXY_Extrinsic, the horizontal drag axis is derived from the up column
                         // of the current view.
-                        var vectorUp_interm = MathRoutines.GetUpVector(ChartExtensions.NormalizedXYZ(relV.Column2));
+                        var vectorUp_interm = MathRoutines.SolveNearestUnitAxis(ChartExtensions.NormalizedXYZ(relV.Column2));
                         this.vectorUpView = vectorUp_interm;
                         return;
                     }
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The stored orbit axis is reversed when it points more than 110 degrees away from the
             // current view up, for example after the camera has rolled over.
-            double upAngle = VectorExtensions.AngleBetweenDeg(CameraUpAsVector(), (Vector3)CamToTarget().Column2);
+            double upAngle = ChartExtensions.AngleDegrees(CameraUpAsVector(), (Vector3)CamToTarget().Column2);
             vectorUpView *= (float)(upAngle > 110 ? -1 : 1);
         }
 
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Quaternion qXtr = Quaternion.RotationAxis(vecUpNrm, mouseDeltaX) * qYtr;
 
             // New view direction.
-            Vector3 _m1 = VectorExtensions.ToNormalized(Vector3.Transform(dirCam, qXtr));
+            Vector3 _m1 = ChartExtensions.NormalizedCopy(Vector3.Transform(dirCam, qXtr));
             // New camera up vector.
             Vector3 _m2 = Vector3.Transform(dirTarget, qXtr);
 
@@ -1539,12 +1539,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         // In XYZ_Mixed the rotated up is discarded. The stored axis is kept
                         // instead, negated when it lies more than 90 degrees from the rotated up,
                         // so the horizon stays tied to that axis.
-                        double mmmmL = VectorExtensions.AngleBetweenDeg(_m2, vecUpNrm);
+                        double mmmmL = ChartExtensions.AngleDegrees(_m2, vecUpNrm);
                         _m2 = vecUpNrm * (float)(mmmmL > 90 ? -1 : 1);
 
                         // A view direction parallel to the up axis has no defined orientation. It
                         // is rejected with a warning, leaving the angles unchanged.
-                        if (VectorExtensions.AreParallel(_m2, _m1))
+                        if (MathRoutines.AreParallel(_m2, _m1))
                         {
                             RaiseBadRotationRecoveryMessage("XYZ. View direction is parallel to target up vector.");
                             return false;
@@ -1597,7 +1597,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     string.Format("Camera distance to target must be at least {0}, was {1}. Target will be moved accordingly.", m_dMinViewDist, distance),
                     null, false, null, null);
                 distance = (float)m_dMinViewDist;
-                target = location + VectorExtensions.ToNormalized(direction) * distance;
+                target = location + ChartExtensions.NormalizedCopy(direction) * distance;
                 m_target.SetValues(target.X, target.Y, target.Z);
             }
             m_dViewDistance = distance;
@@ -1613,7 +1613,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 up = m_eOrientationMode == OrientationModes.XYZ_Mixed ? vectorUpView : ChartExtensions.NormalizedXYZ(matView.Column2);
             }
-            double[] angles = MathRoutines.GetRotationAngles(m_eOrientationMode, direction, up);
+            double[] angles = MathRoutines.CameraVectorsToAngles(m_eOrientationMode, direction, up);
             m_dRotationX = angles[0].RadToDeg();
             m_dRotationY = angles[1].RadToDeg();
             m_dRotationZ = angles[2].RadToDeg();
@@ -1652,7 +1652,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             double rotX = m_dRotationX.DegToRad();
             double rotZ = m_dRotationZ.DegToRad();
             Vector3 target = VectorExtensions.ToVector3(m_target);
-            MathRoutines.GetLocationParameters(m_eOrientationMode, new double[] { rotX, rotY, rotZ }, out Vector3 dirVec, out Vector3 vecUp);
+            MathRoutines.AnglesToCameraVectors(m_eOrientationMode, new double[] { rotX, rotY, rotZ }, out Vector3 dirVec, out Vector3 vecUp);
             // The camera sits behind the target along the view direction. For example, direction
             // (0,0,1), distance 200 and target (0,0,0) give the position (0,0,-200).
             Vector3 offset = dirVec * (float)(-m_dViewDistance);
@@ -1667,7 +1667,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // The fallback up is perpendicular to both the Z axis and the view direction. Its
                 // sign flips when the Y rotation, reduced to one full turn, is beyond 180 degrees.
-                Vector3 camUp = VectorExtensions.ToNormalized(Vector3.Cross(
+                Vector3 camUp = ChartExtensions.NormalizedCopy(Vector3.Cross(
                     (float)(MathRoutines.AngleRadInFirstFullCircle(rotY) > Math.PI ? -1 : 1) * Vector3.UnitZ, dirVec));
                 matView = Matrix.LookAtLH(relativeViewPos, target, camUp);
                 RaiseBadRotationRecoveryMessage("Camera inside up vector's non-zero radius. Up vector changed.");

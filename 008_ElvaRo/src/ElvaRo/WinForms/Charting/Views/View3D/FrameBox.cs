@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// real change.
 				if (this.LineColorInt == value) return;
 				this.m_iLineColorInt = value;
-				this.OnSettingsChanged();
+				this.OnUiSettingsChanged();
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// Same guard as LineColorInt: an unchanged style raises no settings change.
 				if (this.m_eStyleInt == value) return;
 				this.m_eStyleInt = value;
-				this.OnSettingsChanged();
+				this.OnUiSettingsChanged();
 			}
 		}
 

@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 sourcePoints[i].Z = m_aPoints[i].m_Z;
             }
 
-            Vector3[] transformed = view.mtzdi(sourcePoints, mtywy, mtywz, mtyxa, pointCount);
+            Vector3[] transformed = view.PointArrayDoubleToCoordW(sourcePoints, mtywy, mtywz, mtyxa, pointCount);
             float minX = float.MaxValue;
             float minZ = float.MaxValue;
             float maxX = float.MinValue;

@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_Chart.m_title.m_bVisible == true && m_Chart.m_title.m_bUserInteraction == true)
             {
                 m_Chart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, true, mouseOverMainChart, false);
-                if (m_Chart.m_title.m_interactiveState != UserInteractiveObjectState.Undefined)
+                if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
                     return true;
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 var anno = m_listAnnotations[i];
                 anno.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
 
-                if (anno.m_interactiveState != UserInteractiveObjectState.Undefined)
+                if (anno.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = anno;
 
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             foreach (AxisTitle3D tmpTitle in Get3DAxesAxisTitles(null))
             {
                 tmpTitle.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
-                if (tmpTitle.m_interactiveState != UserInteractiveObjectState.Undefined)
+                if (tmpTitle.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tmpTitle;
 
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     (skipObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
 
                 }
-                if (skipObject.m_interactiveState != UserInteractiveObjectState.Undefined)
+                if (skipObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = skipObject;
 

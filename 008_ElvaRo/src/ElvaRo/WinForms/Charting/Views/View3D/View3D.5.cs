@@ -328,23 +328,23 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     bool bHandled = false;
                     if (interactiveObject is Axes.Axis3DBase)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (interactiveObject is WallBase)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (interactiveObject is Series3D.SeriesBase3D)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (interactiveObject is MeshModel)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else if (interactiveObject is VolumeModel)
                     {
-                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, gtaws.apoit);
+                        bHandled = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                     }
                     else
                     {
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             UserInteractiveObject mousedObject = HitTest( eventArguments, m_pickRay) as UserInteractiveObject;
             if (mousedObject != null)
             {
-                if (HandleDeviceMoveAction(eventArguments, eventType, mousedObject, default(gtaws)))
+                if (HandleDeviceMoveAction(eventArguments, eventType, mousedObject, ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver))
                 {
                     // When the nearest object takes the move, the previously moused object is set
                     // to idle so only one object shows hover.
@@ -442,10 +442,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // In the loops below, only the object that won the hit test is passed
                 // NotDirectlyOverGraphics. Every other object gets Empty.
-                gtaws st = gtaws.apois;
+                ElvaRo.Common.InternalEnums.PositionOverStatus st = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                 if (mousedObject == series3D)
                 {
-                    st = default(gtaws);
+                    st = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                 }
 
                 if (series3D.m_bVisible && series3D != draggedObject)
@@ -467,10 +467,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (meshModel != draggedObject)
                         {
-                            gtaws st = gtaws.apois;
+                            ElvaRo.Common.InternalEnums.PositionOverStatus st = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                             if (mousedObject == meshModel)
                             {
-                                st = default(gtaws);
+                                st = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                             }
 
                             if (HandleDeviceMoveAction(eventArguments, eventType, meshModel, st))
@@ -494,10 +494,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (vol != draggedObject)
                         {
-                            gtaws st = gtaws.apois;
+                            ElvaRo.Common.InternalEnums.PositionOverStatus st = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                             if (mousedObject == vol)
                             {
-                                st = default(gtaws);
+                                st = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                             }
 
                             if (HandleDeviceMoveAction(eventArguments, eventType, vol, st))
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (Titles.AxisTitle3D moused in axisTitlesInDescendingPriority)
             {
-                if (HandleDeviceMoveAction(eventArguments, eventType, moused, gtaws.apoit))
+                if (HandleDeviceMoveAction(eventArguments, eventType, moused, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
                 {
                     return true;
                 }
@@ -523,10 +523,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (WallBase wall in GetWalls())
             {
-                gtaws st = gtaws.apois;
+                ElvaRo.Common.InternalEnums.PositionOverStatus st = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                 if (mousedObject == wall)
                 {
-                    st = default(gtaws);
+                    st = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                 }
 
                 if (wall.m_bVisible && wall != draggedObject)
@@ -544,10 +544,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (Rectangle3D rectangle in m_listRectangles)
                 {
-                    gtaws st = gtaws.apois;
+                    ElvaRo.Common.InternalEnums.PositionOverStatus st = ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
                     if (mousedObject == rectangle)
                     {
-                        st = default(gtaws);
+                        st = ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
                     }
 
                     if (rectangle.m_bVisible && rectangle != draggedObject)
@@ -1041,17 +1041,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Runtime state is not restored from the stream. It is reset here to a neutral,
             // not-dragging state before the view is used again.
-            m_wallsPrimary = new List<WallBase>();
+            m_listWallsInWalls2D = new List<WallBase>();
             m_listWallsInWalls1D = new List<WallBase>();
 
-            _userInteractiveDeviceButtonsState = UserInteractiveDeviceButtonsState.None;
-            m_axisDevicePositionAtClickUp = new Vector3();
-            m_axisDevicePositionAtClickDown = new Vector3();
-            m_deviceMode = UserInteractiveDeviceButtonAction3D.None;
-            m_dMoveDistanceUntilNextRecalculation = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+            natxl = ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
+            m_v3FrontTopLeft = new Vector3();
+            m_v3BackBottomRight = new Vector3();
+            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
+            m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 
-            devicePositionPrevious = new PointDouble3D();
-            devicePositionCurrent = new PointDouble3D();
+            m_ptSeriesBoundingBoxMin = new PointDouble3D();
+            m_ptSeriesBoundingBoxMax = new PointDouble3D();
 
             // The click test routine is rebuilt with this view and the restored frame box.
             m_3dClickTestRoutine = new _3dClickTest((IChartNode)this, m_frameBoxInt);
@@ -1067,12 +1067,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Each wall is updated with this view as parent so its restored state is tied to the
             // view again.
-            m_wallBottom.Update(this);
-            m_wallTop.Update(this);
-            m_wallLeft.Update(this);
-            m_wallRight.Update(this);
-            m_wallFront.Update(this);
-            m_wallBack.Update(this);
+            m_wallBottom.ChangeParentChartNode(this);
+            m_wallTop.ChangeParentChartNode(this);
+            m_wallLeft.ChangeParentChartNode(this);
+            m_wallRight.ChangeParentChartNode(this);
+            m_wallFront.ChangeParentChartNode(this);
+            m_wallBack.ChangeParentChartNode(this);
         }
 
         /// <summary>
@@ -1083,82 +1083,82 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Each child's result is combined with |= rather than ||, so every child's Update
             // always runs even after one has already reported new elements.
-            bool bAnyNewElements = base.Update(parent);
+            bool bAnyNewElements = base.ChangeParentChartNode(parent);
 
             if (m_zoomPanOptions != null)
             {
-                bAnyNewElements |= m_zoomPanOptions.Update(this);
+                bAnyNewElements |= m_zoomPanOptions.ChangeParentChartNode(this);
             }
 
             if (m_XAxisPrimary3D != null)
             {
-                bAnyNewElements |= m_XAxisPrimary3D.Update(this);
+                bAnyNewElements |= m_XAxisPrimary3D.ChangeParentChartNode(this);
             }
 
             if (m_XAxisSecondary3D != null)
             {
-                bAnyNewElements |= m_XAxisSecondary3D.Update(this);
+                bAnyNewElements |= m_XAxisSecondary3D.ChangeParentChartNode(this);
             }
 
             if (m_YAxisPrimary3D != null)
             {
-                bAnyNewElements |= m_YAxisPrimary3D.Update(this);
+                bAnyNewElements |= m_YAxisPrimary3D.ChangeParentChartNode(this);
             }
 
             if (m_YAxisSecondary3D != null)
             {
-                bAnyNewElements |= m_YAxisSecondary3D.Update(this);
+                bAnyNewElements |= m_YAxisSecondary3D.ChangeParentChartNode(this);
             }
 
             if (m_ZAxisPrimary3D != null)
             {
-                bAnyNewElements |= m_ZAxisPrimary3D.Update(this);
+                bAnyNewElements |= m_ZAxisPrimary3D.ChangeParentChartNode(this);
             }
 
             if (m_ZAxisSecondary3D != null)
             {
-                bAnyNewElements |= m_ZAxisSecondary3D.Update(this);
+                bAnyNewElements |= m_ZAxisSecondary3D.ChangeParentChartNode(this);
             }
 
             if (m_wallBottom != null)
             {
-                bAnyNewElements |= m_wallBottom.Update(this);
+                bAnyNewElements |= m_wallBottom.ChangeParentChartNode(this);
             }
 
             if (m_wallTop != null)
             {
-                bAnyNewElements |= m_wallTop.Update(this);
+                bAnyNewElements |= m_wallTop.ChangeParentChartNode(this);
             }
 
             if (m_wallLeft != null)
             {
-                bAnyNewElements |= m_wallLeft.Update(this);
+                bAnyNewElements |= m_wallLeft.ChangeParentChartNode(this);
             }
 
             if (m_wallRight != null)
             {
-                bAnyNewElements |= m_wallRight.Update(this);
+                bAnyNewElements |= m_wallRight.ChangeParentChartNode(this);
             }
 
             if (m_wallFront != null)
             {
-                bAnyNewElements |= m_wallFront.Update(this);
+                bAnyNewElements |= m_wallFront.ChangeParentChartNode(this);
             }
 
             if (m_wallBack != null)
             {
-                bAnyNewElements |= m_wallBack.Update(this);
+                bAnyNewElements |= m_wallBack.ChangeParentChartNode(this);
             }
 
             if (m_3dClickTestRoutine != null)
             {
-                bAnyNewElements |= m_3dClickTestRoutine.Update(this);
+                bAnyNewElements |= m_3dClickTestRoutine.ChangeParentChartNode(this);
             }
 
             List<Series3D.SeriesBase3D> seriesBase3Ds = GetAll3DSeries();
             foreach (Series3D.SeriesBase3D series3D in seriesBase3Ds)
             {
-                bAnyNewElements |= series3D.Update(this);
+                bAnyNewElements |= series3D.ChangeParentChartNode(this);
             }
 
             int nCount = m_listMeshModels != null ? m_listMeshModels.Count : 0;
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     if (mesh != null)
                     {
-                        bAnyNewElements |= mesh.Update(this);
+                        bAnyNewElements |= mesh.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -1195,7 +1195,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     if (vol != null)
                     {
-                        bAnyNewElements |= vol.Update(this);
+                        bAnyNewElements |= vol.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     if (rectangle3D != null)
                     {
-                        bAnyNewElements |= rectangle3D.Update(this);
+                        bAnyNewElements |= rectangle3D.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     if (annotationBox != null)
                     {
-                        bAnyNewElements |= annotationBox.Update(this);
+                        bAnyNewElements |= annotationBox.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -1235,14 +1235,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     if (polygon3D != null)
                     {
-                        bAnyNewElements |= polygon3D.Update(this);
+                        bAnyNewElements |= polygon3D.ChangeParentChartNode(this);
                     }
                 }
             }
 
             if (m_legendBox3D != null)
             {
-                bAnyNewElements |= m_legendBox3D.Update(this);
+                bAnyNewElements |= m_legendBox3D.ChangeParentChartNode(this);
             }
 
             int nSeriesCount = seriesBase3Ds.Count;
@@ -1254,13 +1254,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // We must recalc them at this point, because the number of series increased or decreased.
                 if (m_legendBox3D != null && m_legendBox3D.m_bVisible)
                 {
-                    SetTitlesChartAndLegendBox3DPlacement();
-                    SetTitlesAndLegendBox3DStyle();
+                    FreeAllLegendBoxIconData();
+                    PendingFreeLegendBoxIconData();
                 }
 
                 // The used dimensions are recalculated even when the legend box is hidden. Only
                 // the title and legend placement depends on visibility.
-                CalculateUsedDimensions(false);
+                InvalidateDrawData(false);
 
                 m_listPreviousSeriesCount = nSeriesCount;
             }
@@ -1361,7 +1361,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The switch reads m_currentDragging, which the base call may have set, rather than
             // the action argument. Actions not listed leave the recorded start ranges unchanged.
-            switch (m_currentDragging)
+            switch (m_userInteractiveDeviceAction)
             {
                 // Plain Pan records the same pair as PanPrimaryXZ: primary X as range A and
                 // primary Z as range B.

@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Pan moves the camera target to the cached drag-start target plus the whole
                     // mouse delta, not the last frame's target. Repeated events for one drag
                     // therefore do not add up.
-                    pvTargetPositionOriginalMove = m_pvCameraPositionTargetCache + pvMouseDiff;
+                    pvTargetPositionOriginalMove = m_vPanZoomStartCamTarget + pvMouseDiff;
                     m_camera.m_target.SetValues(pvTargetPositionOriginalMove.X, pvTargetPositionOriginalMove.Y, pvTargetPositionOriginalMove.Z);
                     break;
                 case UserInteractiveDeviceButtonAction3D.PanPrimaryXZ:

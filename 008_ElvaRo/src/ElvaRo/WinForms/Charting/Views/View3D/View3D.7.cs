@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(series != null)
                         {
-                            series.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            series.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(series != null)
                         {
-                            series.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            series.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(series != null)
                         {
-                            series.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            series.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(series != null)
                         {
-                            series.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            series.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -491,7 +491,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(series != null)
                         {
-                            series.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            series.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -521,7 +521,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(model != null)
                         {
-                            model.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            model.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -551,7 +551,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(rect != null)
                         {
-                            rect.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            rect.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(annotationsValue != null)
                         {
-                            annotationsValue.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            annotationsValue.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if(polygonValue != null)
                         {
-                            polygonValue.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            polygonValue.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (model != null)
                         {
-                            model.SetParentViewSlotRefreshDataCursorPlottables(this);
+                            model.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -786,7 +786,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // returns null.
             if (m_dataCursor != null)
             {
-                m_dataCursor.SetParentViewSlotRefreshDataCursorPlottables(this);
+                m_dataCursor.ChangeParentChartNode(this);
             }
         }
 

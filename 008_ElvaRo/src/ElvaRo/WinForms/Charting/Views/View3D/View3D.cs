@@ -166,9 +166,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_XAxisPrimary3D.m_title.m_strTitleText = Localization.Strings.View3D_DefaultAxisXTitle;
                 }
-                m_XAxisPrimary3D.m_location = ElvaRo.WinForms.Charting.Axes.AxisXLocation3D.BottomFront;
-                m_XAxisPrimary3D.m_orientationPlane = ElvaRo.WinForms.Charting.Axes.PlaneXAxis3D.XY;
-                m_XAxisPrimary3D.m_alignment = ElvaRo.WinForms.Charting.Axes.AxisAlignment3D.Outside;
+                m_XAxisPrimary3D.m_location = ElvaRo.WinForms.Charting.AxisXLocation3D.BottomFront;
+                m_XAxisPrimary3D.m_orientationPlane = ElvaRo.WinForms.Charting.PlaneXAxis3D.XY;
+                m_XAxisPrimary3D.m_alignment = ElvaRo.WinForms.Charting.AxisAlignment3D.Outside;
                 m_XAxisPrimary3D.m_bVisible = true;
             }
         }
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_XAxisSecondary3D.m_title.m_strTitleText = Localization.Strings.View3D_DefaultAxisX2Title;
                 }
-                m_XAxisSecondary3D.m_location = ElvaRo.WinForms.Charting.Axes.AxisXLocation3D.BottomBack;
+                m_XAxisSecondary3D.m_location = ElvaRo.WinForms.Charting.AxisXLocation3D.BottomBack;
                 m_XAxisSecondary3D.m_bVisible = false;
             }
         }
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_YAxisPrimary3D.m_title.m_strTitleText = Localization.Strings.View3D_DefaultAxisYTitle;
                 }
-                m_YAxisPrimary3D.m_location = ElvaRo.WinForms.Charting.Axes.AxisYLocation3D.FrontLeft;
+                m_YAxisPrimary3D.m_location = ElvaRo.WinForms.Charting.AxisYLocation3D.FrontLeft;
                 m_YAxisPrimary3D.m_bVisible = true;
             }
         }
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_YAxisSecondary3D.m_title.m_strTitleText = Localization.Strings.View3D_DefaultAxisY2Title;
                 }
-                m_YAxisSecondary3D.m_location = ElvaRo.WinForms.Charting.Axes.AxisYLocation3D.BackRight;
+                m_YAxisSecondary3D.m_location = ElvaRo.WinForms.Charting.AxisYLocation3D.BackRight;
                 m_YAxisSecondary3D.m_bVisible = false;
             }
         }
@@ -326,9 +326,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_ZAxisPrimary3D.m_title.m_strTitleText = Localization.Strings.View3D_DefaultAxisZTitle;
                 }
-                m_ZAxisPrimary3D.m_location = ElvaRo.WinForms.Charting.Axes.AxisZLocation3D.BottomRight;
-                m_ZAxisPrimary3D.m_orientationPlane = ElvaRo.WinForms.Charting.Axes.PlaneZAxis3D.XZ;
-                m_ZAxisPrimary3D.m_alignment = ElvaRo.WinForms.Charting.Axes.AxisAlignment3D.Outside;
+                m_ZAxisPrimary3D.m_location = ElvaRo.WinForms.Charting.AxisZLocation3D.BottomRight;
+                m_ZAxisPrimary3D.m_orientationPlane = ElvaRo.WinForms.Charting.PlaneZAxis3D.XZ;
+                m_ZAxisPrimary3D.m_alignment = ElvaRo.WinForms.Charting.AxisAlignment3D.Outside;
                 m_ZAxisPrimary3D.m_bVisible = true;
             }
         }
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_ZAxisSecondary3D.m_title.m_strTitleText = Localization.Strings.View3D_DefaultAxisZ2Title;
                 }
-                m_ZAxisSecondary3D.m_location = ElvaRo.WinForms.Charting.Axes.AxisZLocation3D.BottomLeft;
+                m_ZAxisSecondary3D.m_location = ElvaRo.WinForms.Charting.AxisZLocation3D.BottomLeft;
                 m_ZAxisSecondary3D.m_bVisible = false;
             }
         }
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_wallBottom = new WallXZ(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Bottom);
+                m_wallBottom = new WallXZ(this, ElvaRo.WinForms.Charting.WallType.Bottom);
                 m_wallBottom.m_bVisible = true;
                 m_wallBottom.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBottom;
                 m_listWallsInWalls1D.Add(m_wallBottom);
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_wallTop = new WallXZ(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Top);
+                m_wallTop = new WallXZ(this, ElvaRo.WinForms.Charting.WallType.Top);
                 m_wallTop.m_bVisible = false;
                 m_wallTop.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBottom;
                 m_listWallsInWalls1D.Add(m_wallTop);
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_wallLeft = new WallYZ(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Left);
+                m_wallLeft = new WallYZ(this, ElvaRo.WinForms.Charting.WallType.Left);
                 m_wallLeft.m_bVisible = true;
                 m_wallLeft.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallLeft;
                 m_listWallsInWalls1D.Add(m_wallLeft);
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_wallRight = new WallYZ(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Right);
+                m_wallRight = new WallYZ(this, ElvaRo.WinForms.Charting.WallType.Right);
                 m_wallRight.m_bVisible = true;
                 m_wallRight.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallLeft;
                 m_listWallsInWalls1D.Add(m_wallRight);
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_wallBack = new WallXY(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Back);
+                m_wallBack = new WallXY(this, ElvaRo.WinForms.Charting.WallType.Back);
                 m_wallBack.m_bVisible = true;
                 ElvaRo.RenderingDefinitions.ColorRD temp = m_wallBack.m_colorWallGridDim1;
                 // The old Dim1 colour was saved in temp before this call overwrites it, so the
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else
             {
                 ElvaRo.RenderingDefinitions.ColorRD temp = m_wallBack.m_colorWallGridDim1;
-                m_wallFront = new WallXY(this, ElvaRo.WinForms.Charting.Views.View3D.WallType.Front);
+                m_wallFront = new WallXY(this, ElvaRo.WinForms.Charting.WallType.Front);
                 m_wallFront.m_bVisible = true;
                 // temp is re-read from the new front wall before the swap, so Dim2 receives the
                 // front wall's own former Dim1 colour.
@@ -972,9 +972,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_wallLeft != null)
             {
                 m_wallLeft.m_wallType = WallType.Left;
-                m_wallLeft.m_v3Normal.X = -1.0f;
-                m_wallLeft.m_v3Normal.Y = 0.0f;
-                m_wallLeft.m_v3Normal.Z = 0.0f;
+                m_wallLeft.m_vWallNormal.X = -1.0f;
+                m_wallLeft.m_vWallNormal.Y = 0.0f;
+                m_wallLeft.m_vWallNormal.Z = 0.0f;
                 m_wallLeft.ChangeParentChartNode(this);
             }
 
@@ -1001,9 +1001,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_wallRight != null)
             {
                 m_wallRight.m_wallType = WallType.Right;
-                m_wallRight.m_v3Normal.X = 1.0f;
-                m_wallRight.m_v3Normal.Y = 0.0f;
-                m_wallRight.m_v3Normal.Z = 0.0f;
+                m_wallRight.m_vWallNormal.X = 1.0f;
+                m_wallRight.m_vWallNormal.Y = 0.0f;
+                m_wallRight.m_vWallNormal.Z = 0.0f;
                 m_wallRight.ChangeParentChartNode(this);
             }
 
@@ -1027,9 +1027,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_wallBack != null)
             {
                 m_wallBack.m_wallType = WallType.Back;
-                m_wallBack.m_v3Normal.X = 0.0f;
-                m_wallBack.m_v3Normal.Y = 0.0f;
-                m_wallBack.m_v3Normal.Z = 1.0f;
+                m_wallBack.m_vWallNormal.X = 0.0f;
+                m_wallBack.m_vWallNormal.Y = 0.0f;
+                m_wallBack.m_vWallNormal.Z = 1.0f;
                 m_wallBack.ChangeParentChartNode(this);
             }
 
@@ -1054,9 +1054,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_wallFront != null)
             {
                 m_wallFront.m_wallType = WallType.Front;
-                m_wallFront.m_v3Normal.X = 0.0f;
-                m_wallFront.m_v3Normal.Y = 0.0f;
-                m_wallFront.m_v3Normal.Z = -1.0f;
+                m_wallFront.m_vWallNormal.X = 0.0f;
+                m_wallFront.m_vWallNormal.Y = 0.0f;
+                m_wallFront.m_vWallNormal.Z = -1.0f;
                 m_wallFront.ChangeParentChartNode(this);
             }
 
@@ -1080,9 +1080,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_wallTop != null)
             {
                 m_wallTop.m_wallType = WallType.Top;
-                m_wallTop.m_v3Normal.X = 0.0f;
-                m_wallTop.m_v3Normal.Y = 1.0f;
-                m_wallTop.m_v3Normal.Z = 0.0f;
+                m_wallTop.m_vWallNormal.X = 0.0f;
+                m_wallTop.m_vWallNormal.Y = 1.0f;
+                m_wallTop.m_vWallNormal.Z = 0.0f;
                 m_wallTop.ChangeParentChartNode(this);
             }
 
@@ -1107,9 +1107,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_wallBottom != null)
             {
                 m_wallBottom.m_wallType = WallType.Bottom;
-                m_wallBottom.m_v3Normal.X = 0.0f;
-                m_wallBottom.m_v3Normal.Y = -1.0f;
-                m_wallBottom.m_v3Normal.Z = 0.0f;
+                m_wallBottom.m_vWallNormal.X = 0.0f;
+                m_wallBottom.m_vWallNormal.Y = -1.0f;
+                m_wallBottom.m_vWallNormal.Z = 0.0f;
                 m_wallBottom.ChangeParentChartNode(this);
             }
 

@@ -1432,7 +1432,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            float[] result = MathRoutines.MaxProjectionDistances(directions, points);
+            float[] result = MathRoutines.GetMaxDistancesToVectors(directions, points);
 
             tHitDistances = result;
             return true;
@@ -1456,7 +1456,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 -vUp
             };
 
-            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+            Vector3 vTarget = ChartExtensions.DoubleXYZToVector3(m_camera.m_target);
 
             float[] fResult;
             if (!TryCalcHitDistances(directions, out fResult))
@@ -1482,7 +1482,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 PointFloat vOriginal = vViewArea;
                 // The area is enlarged by the back-area to zoom-area size ratio, so that after
                 // padding the data still fills the smaller zoom area.
-                vViewArea /= Utils.GetSize(m_zoomAreaRectangle) / Utils.GetSize(m_areaBackRectangle);
+                vViewArea /= ChartExtensions.SizeAsPoint(m_zoomAreaRectangle) / ChartExtensions.SizeAsPoint(m_areaBackRectangle);
 
                 PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
                 // The target is shifted by the share of the growth belonging to the right and top
@@ -1542,12 +1542,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Quaternion qBottom = Quaternion.RotationAxis(vRight, fVerticalFov / 2f);
 
             // Normals of the frustum side planes
-            Vector3 vNormalLeft = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qLeft)), vUp);
-            Vector3 vDirRight = Utils.Normalize(Vector3.Transform(vForward, qRight));
+            Vector3 vNormalLeft = Vector3.Cross(ChartExtensions.NormalizedCopy(Vector3.Transform(vForward, qLeft)), vUp);
+            Vector3 vDirRight = ChartExtensions.NormalizedCopy(Vector3.Transform(vForward, qRight));
             Vector3 vNormalRight = Vector3.Cross(vDirRight, -vUp);
-            Vector3 vDirTop = Utils.Normalize(Vector3.Transform(vForward, qTop));
+            Vector3 vDirTop = ChartExtensions.NormalizedCopy(Vector3.Transform(vForward, qTop));
             Vector3 vNormalTop = Vector3.Cross(vDirTop, vRight);
-            Vector3 vNormalBottom = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qBottom)), -vRight);
+            Vector3 vNormalBottom = Vector3.Cross(ChartExtensions.NormalizedCopy(Vector3.Transform(vForward, qBottom)), -vRight);
 
             float[] result;
             if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
@@ -1561,7 +1561,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             float fDistRight = result[2];
             float fDistBottom = result[3];
 
-            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+            Vector3 vTarget = ChartExtensions.DoubleXYZToVector3(m_camera.m_target);
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
             System.Windows.Forms.Padding zoomPadding = GetZoomPadding();
@@ -1594,12 +1594,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // corrected, so both extents stay inside the frustum.
             if (vHorizontalIntersection.LengthSquared() > vVerticalIntersection.LengthSquared())
             {
-                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, Utils.Normalize(vUp)) * vUp;
+                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, ChartExtensions.NormalizedCopy(vUp)) * vUp;
                 vNewPosition = vHorizontalIntersection + vCorrection;
             }
             else
             {
-                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, Utils.Normalize(vRight)) * vRight;
+                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, ChartExtensions.NormalizedCopy(vRight)) * vRight;
                 vNewPosition = vVerticalIntersection + vCorrection;
             }
 

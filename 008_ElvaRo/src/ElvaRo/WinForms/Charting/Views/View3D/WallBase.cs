@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // Setting normal vector
         private void SetWallNormal()
         {
-            if (this.ChartInternal != null)
+            if (this.m_Parent != null)
             {
                 // The normal is only set once the wall is attached to a chart; until then it keeps
                 // the default up vector.
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     return;
                 }
 
-                View3D viewInternal = ChartInternal as View3D;
+                View3D viewInternal = m_Parent as View3D;
 
                 float width = (float)viewInternal.m_dimensions.m_dWidth;
                 float height = (float)viewInternal.m_dimensions.m_dHeight;
@@ -597,7 +597,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal Axis3DBase GetAxisX()
         {
-            View3D view = ChartInternal as View3D;
+            View3D view = m_Parent as View3D;
 
             if (view == null)
             {
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal Axis3DBase GetAxisY()
         {
-            View3D view = ChartInternal as View3D;
+            View3D view = m_Parent as View3D;
 
             if (view == null)
             {
@@ -1965,7 +1965,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </remarks>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (!(ChartInternal is View3D) || m_Chart == null || m_Chart.m_rd == null)
+            if (!(m_Parent is View3D) || m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -2068,9 +2068,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3 v2CalibratedCameraNormal = new Vector3();
 
             bool hide = false;
-            if (ChartInternal != null)
+            if (m_Parent != null)
             {
-                View3D view = ChartInternal as View3D;
+                View3D view = m_Parent as View3D;
                 float width = (float)view.m_dimensions.m_dWidth;
                 float height = (float)view.m_dimensions.m_dHeight;
                 float depth = (float)view.m_dimensions.m_dDepth;

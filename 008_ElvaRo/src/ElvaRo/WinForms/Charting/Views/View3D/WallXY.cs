@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The flag has to be set before UpdateRenderingCache so that the refresh rebuilds the
             // grid geometry.
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_yGridAxis = ysrc;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_wallGridStrips = gridstrip;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_primaryGridStripColorRD = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_secondaryGridStripColorRD = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 

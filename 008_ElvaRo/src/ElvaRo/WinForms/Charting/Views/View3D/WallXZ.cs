@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The flag must be set before UpdateRenderingCache so that the refresh rebuilds the
             // geometry.
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_zGridAxis = zsrc;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_wallGridStrips = gridstrip;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_primaryGridStripColorRD = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wallGrid.m_secondaryGridStripColorRD = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
         }
 

@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wall.m_yGridAxis = newVal;
             // Marks the wall for recalculation before observers are notified, so a refresh
             // triggered by the notification sees the new grid axis.
-            wall.m_bDirty = true;
+            wall.m_bRecalculateRequired = true;
             wall.ExecPropertyChanged(0, null);
         }
 
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             wall.m_zGridAxis = newVal;
-            wall.m_bDirty = true;
+            wall.m_bRecalculateRequired = true;
             wall.ExecPropertyChanged(0, null);
         }
 
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             wall.m_wallGridStrips = newVal;
-            wall.m_bDirty = true;
+            wall.m_bRecalculateRequired = true;
             wall.ExecPropertyChanged(0, null);
         }
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Y strips use the first strip colour slot and Z strips use the second; this matches
             // m_gridsInfo1 for the Y axis and m_gridsInfo2 for the Z axis.
             wall.m_gridStripColor1 = argb;
-            wall.m_bDirty = true;
+            wall.m_bRecalculateRequired = true;
             wall.ExecPropertyChanged(0, null);
         }
 
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             wall.m_gridStripColor2 = argb;
-            wall.m_bDirty = true;
+            wall.m_bRecalculateRequired = true;
             wall.ExecPropertyChanged(0, null);
         }
 

@@ -468,7 +468,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                         // gives 6 segments, and zero height gives 2.
                         int segments = (int)(fShapeHeight2 * 4f) + 2;
 
-                        this.m_pieGraphicData._VertexBuffer = LgbUI.m_rd.MakePie3DGraphicsData(
+                        this.m_pieGraphicData._VertexBuffer = m_Chart.m_rd.MakePie3DGraphicsData(
                             fShapeRadius, fShapeHeight, fShapeHeight2, _iNrOfSections, segments,
                             dStartAngle, dStopAngle,
                             new Vector3(0.0f, 0.0f, 0f),
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                         int segments = (int)(fShapeHeight2 * 4f) + 2;
 
                         this.m_pieGraphicData._VertexBuffer =
-                                LgbUI.m_rd.MakePie3DDonutGraphicsData(
+                                m_Chart.m_rd.MakePie3DDonutGraphicsData(
                                 fShapeRadius,
                                 fDonutInner,
                                 fShapeHeight,
@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // Without a chart buffer there is no ray to test, so nothing is over the slice.
-            if (LgbUI == null || LgbUI.m_ChartBuffer == null)
+            if (m_Chart == null || m_Chart.m_ChartBuffer == null)
             {
                 return false;
             }
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                 ConvDIP.ConvertDIPInput(ref x, ref y);
             }
 
-            SharpDX.Ray ray = LgbUI.m_ChartBuffer.ConvertToRay(new SharpDX.Vector2(x, y));
+            SharpDX.Ray ray = m_Chart.m_ChartBuffer.ConvertToRay(new SharpDX.Vector2(x, y));
 
             return IsPositionOver(x, y, ray, out fakeCollisionDistance);
         }
@@ -644,9 +644,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             this.m_fMouseCollisionDistance = fDistance;
 
             // Slices with user interaction disabled never report a hit.
-            if (!m_bUserInteraction || LgbUI == null || LgbUI.m_rd == null) return false;
+            if (!m_bUserInteraction || m_Chart == null || m_Chart.m_rd == null) return false;
 
-            float rtn = LgbUI.m_rd.RD_TestRayToShape(
+            float rtn = m_Chart.m_rd.RD_TestRayToShape(
                 m_bExplode, this.m_vertexExplodeCenter, m_pieGraphicData._VertexBuffer, ref mouseRay,
                 m_ownerDevice.m_camera.cameraPosition,
                 out this.m_vertexHitPoint, out this.m_fMouseCollisionDistance);

@@ -815,8 +815,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// Base handling comes first; if it consumes the move, the method returns true
 				// without any of this routing.
 				bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
-				int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
-				int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
+				int mouseX = (int)m_Chart.lmtfd.X;
+				int mouseY = (int)m_Chart.lmtfd.Y;
 
 				#region Checking if mouse position hasn't changed
 				// A move to the same pixel is ignored, so hover and drag state is not
@@ -959,8 +959,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.DeviceButtonDown(eventArguments, eventType, chart);
 
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
-			int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
-			int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
+			int mouseX = (int)m_Chart.lmtfd.X;
+			int mouseY = (int)m_Chart.lmtfd.Y;
 
 			#region ViewPie3D - native user interactions
 			if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && m_Chart.m_title.m_bAllowDragging)
@@ -1048,14 +1048,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				FreezeUnfreezeUserInteractiveDevice(new Double2(mouseX, mouseY), eventArguments.PointerId);
 
-				m_ptInteraction3DZoomPanOrbit = new PointInt(mouseX, mouseY);
-				m_vecCameraTargetInit = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
-				m_vecCameraBackward = m_camera.BackwardVector;
+				m_userInteractiveDeviceLastPositionForTouch = new PointInt(mouseX, mouseY);
+				m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
+				m_vPanZoomStartCamLocation = m_camera.BackwardVector;
 				m_vecCameraUp = m_camera.UpVector;
 				m_vecCameraLeft = m_camera.LeftVector;
-				m_dBeforeZoomOrbitCameraRotationX = m_camera.RotationX;
-				m_dBeforeZoomOrbitCameraRotationY = m_camera.RotationY;
-				m_dBeforeZoomOrbitCameraRotationZ = m_camera.RotationZ;
+				m_dCamRotationXOnStart = m_camera.RotationX;
+				m_dCamRotationYOnStart = m_camera.RotationY;
+				m_dCamRotationZOnStart = m_camera.RotationZ;
 			}
 
 			// Pan records the same start point and camera axes but not the rotations. If two
@@ -1066,9 +1066,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				m_enum3DUserInteractiveDeviceButtonAction = UserInteractiveDeviceButtonAction3D.Pan;
 
-				m_ptInteraction3DZoomPanOrbit = new PointInt(mouseX, mouseY);
-				m_vecCameraTargetInit = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
-				m_vecCameraBackward = m_camera.BackwardVector;
+				m_userInteractiveDeviceLastPositionForTouch = new PointInt(mouseX, mouseY);
+				m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
+				m_vPanZoomStartCamLocation = m_camera.BackwardVector;
 				m_vecCameraUp = m_camera.UpVector;
 				m_vecCameraLeft = m_camera.LeftVector;
 			}
@@ -1088,13 +1088,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
-			int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
-			int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
+			int mouseX = (int)m_Chart.lmtfd.X;
+			int mouseY = (int)m_Chart.lmtfd.Y;
 
 			#region ViewPie3D - native user interactions
 			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				m_Chart.m_title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
+				m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, isOverMarginArea, false);
 				if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
 					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				for (int z = annotationCount - 1; z >= 0; z--)
 				{
 					Annotation3DPie annotation = m_listAnnotations[z];
-					annotation.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, false, false, false);
+					annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, false, false);
 					if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
@@ -1164,7 +1164,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				foreach (PieSlice UserInteractionableObject in m_listPieItems)
 				{
 					SeriesTitle3D title = UserInteractionableObject.m_title;
-					title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
+					title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, isOverMarginArea, false);
 					if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
@@ -1213,8 +1213,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
 			bool moveCoordIdle = true;
 			bool buttonUp = false;
-			int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
-			int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
+			int mouseX = (int)m_Chart.lmtfd.X;
+			int mouseY = (int)m_Chart.lmtfd.Y;
 
 			#region ViewPie3D - native user interactions
 			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
@@ -1690,7 +1690,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
 					{
-						annotation.m_fill.m_bitmapFill.ResetHitTest();
+						annotation.m_fill.m_bitmapFill.ReleaseImage();
 					}
 				}
 			}

@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             // the axis count.
             if (m_legendBox != null && m_legendBox.m_bVisible)
             {
-                UnscreenLegendBox();
+                FreeAllLegendBoxIconData();
             }
 
             // Compared before the stored count is updated; afterwards the two always match, so
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 foreach (RoundItemBase be in sectors)
                 {
-                    if (be.m_assignedAxis == ax)
+                    if (be.m_axisPolar == ax)
                     {
                         be.FreeDrawData(false);
                     }

@@ -159,10 +159,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			// in the same pass does not trigger a redraw or a legend update.
 			if (m_listSectors != null && m_listSectors.Count != m_iPreviousTimerSectorCount)
 			{
-				Invalidate(false);
+				InvalidateDrawData(false);
 				if (m_legendBox != null && m_legendBox.m_bVisible)
 					// update legend
-					UpdateLegendBox();
+					FreeAllLegendBoxIconData();
 				m_iPreviousTimerSectorCount = m_listSectors.Count;
 			}
 
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 						gaSector.HandleDeviceClickAction(eventArguments , eventType, ChartPoints.Empty, false, bIsOutsideGraphArea, false);
 						if (gaSector.m_deviceClickResults != DeviceClickResults.None)
 						{
-							m_interactionState.ClickedObject = gaSector;
+							m_eInteraction.ClickedObject = gaSector;
 							return true;
 						}
 					}
@@ -810,7 +810,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 else
                     m_listPolarLineSeries = new PointLineSeriesPolarList();
 
-                Invalidate(false);
+                InvalidateDrawData(false);
                 ExecPropertyChanged(this, this, 0, "");
 			}
 			
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 else
                     m_listAreaSeriesPolar = new AreaSeriesPolarList();
 
-                Invalidate(false);
+                InvalidateDrawData(false);
                 ExecPropertyChanged(this, this, 0, "");
 			}
 			
@@ -872,7 +872,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         else
           m_listIntensityGridSeries = new IntensityGridSeriesPolarList();
 
-        Invalidate(false);
+        InvalidateDrawData(false);
         ExecPropertyChanged(this, this, 0, "");
       }
 
@@ -904,7 +904,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 else
                     m_listEventMarkers = new PolarEventMarkerList();
 
-				Invalidate(false);
+				InvalidateDrawData(false);
 				ExecPropertyChanged(this, this, 0, "");
 			}
 			

@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 FreeAxisRecs(false);
                 if (m_legendBox != null && m_legendBox.m_bVisible)
                 {
-                    HandleMarginsModified();
+                    FreeAllLegendBoxIconData();
                 }
                 m_iItemCount = count;
             }
@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             // Normalizing first gives the rectangle positive width and height, so the scale below
             // stays positive whichever way it was dragged.
-            MathRoutines.NormalizeRectangle(ref zoomRectangle);
+            MathRoutines.MakeRectPositive(ref zoomRectangle);
             RDPointFloat graphSize = GraphAreaSize;
             RDPointFloat rectSize = ChartExtensions.GetSize(zoomRectangle);
             // The rectangle's top-left is moved to its center using the same background-relative
@@ -812,15 +812,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		[Description("Zoom the chart in or out.")]
         public void Zoom(int startX, int startY, int stopX, int stopY)
         {
-            if (m_zoomRectPrimitive != null)
+            if (anabd != null)
             {
-                m_zoomRectPrimitive.Dispose();
-                m_zoomRectPrimitive = null;
+                anabd.Dispose();
+                anabd = null;
             }
-            if (m_zoomOutCrossPrimitive != null)
+            if (anabe != null)
             {
-                m_zoomOutCrossPrimitive.Dispose();
-                m_zoomOutCrossPrimitive = null;
+                anabe.Dispose();
+                anabe = null;
             }
             // Escape held when the drag ends cancels the zoom, after the preview primitives have
             // already been removed.
@@ -1313,14 +1313,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // records.
             if ((flaggedChanges & 0x400u) == 1024)
             {
-                HandleMarginsModified();
+                FreeAllLegendBoxIconData();
                 FreeAxisRecs(false);
                 FreeAnnotationsDrawData(LayersToClear.All);
                 RecalculateLayout();
             }
             else if ((flaggedChanges & 1u) == 1u)
             {
-                HandleMarginsModified();
+                FreeAllLegendBoxIconData();
                 FreeAxisRecs(false);
             }
             if (memberChanged is RoundAxisTitle)
@@ -1338,7 +1338,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             if (NeedsMarginUpdate())
             {
-                HandleMarginsModified();
+                FreeAllLegendBoxIconData();
             }
             // Always forwards with this view as the changed object, whatever the original sender.
             base.ExecPropertyChanged(this, memberChanged, flaggedChanges, affectedProperty);
@@ -1516,8 +1516,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     anabi = trkou.anabl;
                 }
                 // Starts each new drag without a stale preview from the previous one.
-                m_zoomRect = RectangleRD.Empty;
-                m_zoomOutRect = RectangleRD.Empty;
+                m_rctZoomRectangle = RectangleRD.Empty;
+                m_rctCanvasSelectRect = RectangleRD.Empty;
                 return true;
             }
             if (((tmpZPO.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Pan) & primaryDown) || ((tmpZPO.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Pan) & tertiaryDown) || ((tmpZPO.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Pan) & secondaryDown))
@@ -1616,8 +1616,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     ViewBase.SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject);
                     bExit = true;
                 }
-                m_zoomRect = RectangleRD.Empty;
-                m_zoomOutRect = RectangleRD.Empty;
+                m_rctZoomRectangle = RectangleRD.Empty;
+                m_rctCanvasSelectRect = RectangleRD.Empty;
                 anabi = trkou.amwmd;
             }
             else if (anabi == trkou.anabj)
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // Releasing over the axis that was already active always ends the handling chain.
                 bExit |= m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == item;
                 AxisPolarBase axisPolarBase = item as AxisPolarBase;
-                if (axisPolarBase.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != UserInteractiveObject.InteractionState.Idle)
+                if (axisPolarBase.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != UserInteractiveObject.InteractionState.Idle)
                 {
                     if (!bMousedObjectFirst)
                     {
@@ -1745,8 +1745,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             int coordY = (int)mouseCoord.Y;
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_Chart.m_title.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, true, bIsOutsideGraphArea, false);
-                if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
                     return true;
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             foreach (AnnotationRound ann in GetAnnotations(excludeTitleAndAxes: true))
             {
-                ann.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
+                ann.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                 if (ann.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ann;
@@ -1800,7 +1800,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     if (m_vecTitleItems[i].m_owner is TitleBase)
                     {
                         TitleBase tb = m_vecTitleItems[i].m_owner as TitleBase;
-                        tb.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
+                        tb.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                         if (tb.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tb;
@@ -1817,7 +1817,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     if (m_vecElementItems[i].m_interactiveElement != null)
                     {
                         TitleBase tb2 = m_vecElementItems[i].m_interactiveElement as TitleBase;
-                        tb2.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
+                        tb2.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                         if (tb2.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tb2;
@@ -1829,7 +1829,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             IEnumerator<RoundEventMarkerBase> enumMarkers = GetEventMarkers(true);
             while (enumMarkers.MoveNext())
             {
-                enumMarkers.Current.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
+                enumMarkers.Current.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                 if (enumMarkers.Current.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = enumMarkers.Current;
@@ -1992,8 +1992,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // is consumed.
                 if (tmpTop == tmpBottom)
                 {
-                    m_zoomRect = RectangleRD.Empty;
-                    m_zoomOutRect = RectangleRD.Empty;
+                    m_rctZoomRectangle = RectangleRD.Empty;
+                    m_rctCanvasSelectRect = RectangleRD.Empty;
                     return true;
                 }
                 bool bRightToLeft = m_piStart.X > m_piStop.X;
@@ -2023,19 +2023,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // Clears the primitives just created above by the earlier FreeZoomDrawData
                     // before new ones replace them.
                     FreeZoomDrawData();
-                    m_zoomOutCrossPrimitive = m_Chart.m_rd.CreateLineStrip(gr1, true, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
-                    m_zoomRectPrimitive = m_Chart.m_rd.CreateLineStrip(gr2, false, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
-                    m_zoomRect = RectangleRD.Empty;
+                    anabe = m_Chart.m_rd.CreateLineStrip(gr1, true, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
+                    anabd = m_Chart.m_rd.CreateLineStrip(gr2, false, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
+                    m_rctZoomRectangle = RectangleRD.Empty;
                     // Kept in normalized form for hit tests and rendering, whatever the drag
                     // direction.
-                    m_zoomOutRect = new RectangleRD(gr2[0].X, Math.Min(gr1[0].Y, gr1[1].Y), gr1[1].X - gr1[0].X, Math.Abs(gr1[1].Y - gr1[0].Y));
+                    m_rctCanvasSelectRect = new RectangleRD(gr2[0].X, Math.Min(gr1[0].Y, gr1[1].Y), gr1[1].X - gr1[0].X, Math.Abs(gr1[1].Y - gr1[0].Y));
                 }
                 else
                 {
-                    RenderPrimitive.SafeDispose(m_zoomRectPrimitive);
-                    m_zoomRect = new RectangleRD(tmpLeft, tmpTop, tmpRight - tmpLeft, tmpBottom - tmpTop);
-                    m_zoomOutRect = RectangleRD.Empty;
-                    m_zoomRectPrimitive = m_Chart.m_rd.CreateRectangle(m_zoomRect, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.m_colorCache.ToColorRD(), zpo.m_zoomRectLine.m_lineCaps);
+                    RenderPrimitive.SafeDispose(anabd);
+                    m_rctZoomRectangle = new RectangleRD(tmpLeft, tmpTop, tmpRight - tmpLeft, tmpBottom - tmpTop);
+                    m_rctCanvasSelectRect = RectangleRD.Empty;
+                    anabd = m_Chart.m_rd.CreateRectangle(m_rctZoomRectangle, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.m_colorCache.ToColorRD(), zpo.m_zoomRectLine.m_lineCaps);
                 }
                 ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
                 return true;
@@ -2075,7 +2075,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 m_legendBox.ChangeParentChartNode(this);
             }
-            HandleMarginsModified();
+            FreeAllLegendBoxIconData();
         }
 
         /// <summary>

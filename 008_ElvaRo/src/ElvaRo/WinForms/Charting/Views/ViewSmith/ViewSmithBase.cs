@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                         item.PointerNow(eventArguments, eventType, PointerCheckMode.Click, false, bIsOutsideGraphArea, false);
                         if (item.m_eminentObjectType != ObjectType.None)
                         {
-                            m_interactionState.MousedObject = item;
+                            m_eInteraction.MousedObject = item;
                             return true;
                         }
                     }
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 // count goes back down after the loop, so both steps must stay paired.
                 if (m_Chart != null)
                 {
-                    m_Chart.m_updateSuspendCount++;
+                    m_Chart.lmtgx++;
                 }
                 for (int ix = 0; ix < i; ix++)
                 {
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 }
                 if (m_Chart != null)
                 {
-                    m_Chart.m_updateSuspendCount--;
+                    m_Chart.lmtgx--;
                 }
             }
             base.UpdateEventMarkers();
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             PointFloat coord = default(PointFloat);
             foreach (var point in srs.Points)
             {
-                srs.m_smithAxis.ValueToCoord(point.RealValue, point.ImgValue, out coord.X, out coord.Y, false);
+                srs.m_axisSmith.ValueToCoord(point.RealValue, point.ImgValue, out coord.X, out coord.Y, false);
                 dist = cursorPt.DeviceDistance(coord);
                 if (double.IsNaN(minDist) || dist < minDist)
                 {
@@ -378,10 +378,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             PointFloat coord = default(PointFloat);
             // Only the first m_pointCount entries are searched, not the full length of the backing
             // array.
-            for (int i = 0; i < srs.m_pointCount; i++)
+            for (int i = 0; i < srs.m_iPointCount; i++)
             {
                 point = srs.Points[i];
-                srs.m_smithAxis.ValueToCoord(point.RealValue, point.ImgValue, out coord.X, out coord.Y, false);
+                srs.m_axisSmith.ValueToCoord(point.RealValue, point.ImgValue, out coord.X, out coord.Y, false);
                 double dist = cursorPt.DeviceDistance(coord);
                 if (dist < minDist)
                 {

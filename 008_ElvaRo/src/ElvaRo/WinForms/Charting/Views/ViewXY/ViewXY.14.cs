@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // relate content areas, set margins, apply ranges, then update parameters.
             natqy = GetGraphSegmentInfo();
 
-            natrb = GetDataArea();
+            natrb = anabg();
 
             SetCallbackListening();
             ResetCachedAxisExtents();
@@ -654,9 +654,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // A segment reference takes priority. The stored index is corrected to match
                     // it. A reference to a segment that is gone is dropped, and the stored index
                     // is used instead.
-                    if (axisY.m_segment != null)
+                    if (axisY._currentViewXYSegment != null)
                     {
-                        iIndex = listSegments.IndexOf(axisY.m_segment);
+                        iIndex = listSegments.IndexOf(axisY._currentViewXYSegment);
 
                         if (0 <= iIndex)
                         {
@@ -670,12 +670,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         else
                         {
                             // Cannot find any matching segment => forget settings for axis.
-                            axisY.m_segment = null;
+                            axisY._currentViewXYSegment = null;
                         }
                     }
                     if (0 <= axisY.m_iSegmentIndex && axisY.m_iSegmentIndex < iSegmentsCount)
                     {
-                        axisY.m_segment = listSegments[axisY.m_iSegmentIndex];
+                        axisY._currentViewXYSegment = listSegments[axisY.m_iSegmentIndex];
                         iIndex = axisY.m_iSegmentIndex;
                     }
                     if (iIndex < 0) { iUnsegmentedAxesCount = i; }

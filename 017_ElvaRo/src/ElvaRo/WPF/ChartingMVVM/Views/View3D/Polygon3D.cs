@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty YMinProperty = DependencyProperty.Register(nameof (YMin), typeof (double), typeof (Polygon3D), new PropertyMetadata(0.0, OnYMinChanged));
         public static readonly DependencyProperty YMaxProperty = DependencyProperty.Register(nameof (YMax), typeof (double), typeof (Polygon3D), new PropertyMetadata(50.0, OnYMaxChanged));
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(nameof(Visible), typeof(bool), typeof(Polygon3D), new PropertyMetadata(true, OnVisibleChanged));
-        public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, Polygon3D>(nameof(CursorTrackEnabled), true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
+        public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, Polygon3D>(nameof(CursorTrackEnabled), true, new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged), null, null);
         internal PointDoubleXYZ m_rotation = null;
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;

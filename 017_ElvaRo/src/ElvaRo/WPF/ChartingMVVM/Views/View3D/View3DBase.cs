@@ -392,19 +392,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // Projection scaling needs positive heights for the chart, back area and zoom area.
             // Otherwise the camera keeps its previous scaling.
-            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.PixelHeight && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
+            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.m_iClientSizeH && 0 < m_rectfMarginArea.Height && 0 < m_rectZoomPadArea.Height)
             {
                 float fRenderControlAspectRatio = 1f;
-                if (OwnerChart != null && OwnerChart.PixelHeight > 0)
-                    fRenderControlAspectRatio = OwnerChart.PixelWidth / (float)OwnerChart.PixelHeight;
+                if (OwnerChart != null && OwnerChart.m_iClientSizeH > 0)
+                    fRenderControlAspectRatio = OwnerChart.m_iClientSizeW / (float)OwnerChart.m_iClientSizeH;
 
                 float fAreaBackAspectRatio = 1;
-                if (m_areaBackRectangle.Height > 0f)
-                    fAreaBackAspectRatio = m_areaBackRectangle.Width / m_areaBackRectangle.Height;
+                if (m_rectfMarginArea.Height > 0f)
+                    fAreaBackAspectRatio = m_rectfMarginArea.Width / m_rectfMarginArea.Height;
 
                 float fGridScreenAspectRatio = 1;
-                if (m_zoomAreaRectangle.Height > 0f)
-                    fGridScreenAspectRatio = m_zoomAreaRectangle.Width / m_zoomAreaRectangle.Height;
+                if (m_rectZoomPadArea.Height > 0f)
+                    fGridScreenAspectRatio = m_rectZoomPadArea.Width / m_rectZoomPadArea.Height;
 
                 m_camera.CalcCameraProjectionScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
             }
@@ -885,8 +885,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal Vector2 Convert3DWorldCoordToScreenCoordVector(Vector3 vPosition, bool bToDip = false)
         {
             Vector2 vScreenPoint;
-            float fGraphAreaWidth = OwnerChart.PixelWidth - m_iMarginLeft - m_iMarginRight;
-            float fGraphAreaHeight = OwnerChart.PixelHeight - m_iMarginTop - m_iMarginBottom;
+            float fGraphAreaWidth = OwnerChart.m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
+            float fGraphAreaHeight = OwnerChart.m_iClientSizeH - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
             Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_viewAndProjMtx);
@@ -914,8 +914,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector2 tVector2f;
             Vector3 vTransformed;
             Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_viewAndProjMtx, out vTransformed);
-            float fHalfWidth = OwnerChart.PixelWidth / 2f;
-            float fHalfHeight = OwnerChart.PixelHeight / 2f;
+            float fHalfWidth = OwnerChart.m_iClientSizeW / 2f;
+            float fHalfHeight = OwnerChart.m_iClientSizeH / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
             // pixel size.
             tVector2f = new Vector2(fHalfWidth + fHalfWidth * vTransformed.X, fHalfHeight - (vTransformed.Y * fHalfHeight));
@@ -1345,7 +1345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         internal Ray CreatePickRay(Vector2 screenPoint)
         {
-            RectangleRD tRectangle = m_areaBackRectangle;
+            RectangleRD tRectangle = m_rectfMarginArea;
             Vector3 vPointA = new Vector3(screenPoint.X, screenPoint.Y, 0);
             Vector3 vPointB = new Vector3(screenPoint.X, screenPoint.Y, 1.0f);
 
@@ -1470,7 +1470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 PointFloat vOriginal = vViewArea;
                 // The area is enlarged by the back-area to zoom-area size ratio, so that after
                 // padding the data still fills the smaller zoom area.
-                vViewArea /= Utils.GetSize(m_zoomAreaRectangle) / Utils.GetSize(m_areaBackRectangle);
+                vViewArea /= Utils.GetSize(m_rectZoomPadArea) / Utils.GetSize(m_rectfMarginArea);
 
                 PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
                 // The target is shifted by the share of the growth belonging to the right and top
@@ -1495,7 +1495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
                 // Also zoom it to pixel scale
-                float fMinimumMarginPixels = Utils.GetMinSide(m_areaBackRectangle);
+                float fMinimumMarginPixels = Utils.GetMinSide(m_rectfMarginArea);
                 // The target scale is 200 units multiplied by the smaller side of the back area in
                 // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
                 // top of the camera move.
@@ -1740,7 +1740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private double GetRotationRate()
         {
             if (OwnerChart != null)
-                return 360d / OwnerChart.PixelHeight * GetRotationSensitivity() * Math.PI / 180d;
+                return 360d / OwnerChart.m_iClientSizeH * GetRotationSensitivity() * Math.PI / 180d;
             // This fallback is used only when there is no owner chart.
             return 0.007853981633974483;
         }
@@ -1764,7 +1764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (ChartReference == null)
                 return false;
             // Bounds are inclusive, so a position on the chart edge counts as over the graph.
-            return 0d <= coord.X && coord.X <= OwnerChart.PixelWidth && 0d <= coord.Y && coord.Y <= OwnerChart.PixelHeight;
+            return 0d <= coord.X && coord.X <= OwnerChart.m_iClientSizeW && 0d <= coord.Y && coord.Y <= OwnerChart.m_iClientSizeH;
         }
 
         /// <summary>
@@ -1826,8 +1826,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3 vCurrent = new Vector3();
             float fLeft = m_iMarginLeft;
             float fTop = m_iMarginTop;
-            float fWidth = OwnerChart.PixelWidth - fLeft - m_iMarginRight;
-            float fHeight = OwnerChart.PixelHeight - fTop - m_iMarginBottom;
+            float fWidth = OwnerChart.m_iClientSizeW - fLeft - m_iMarginRight;
+            float fHeight = OwnerChart.m_iClientSizeH - fTop - m_iMarginBottom;
 
             if (m_camera.m_eProjection == ProjectionType.Orthographic || m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
@@ -1918,11 +1918,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             bool bHandled = false;
             if (interactiveObject is Axis3DBase)
-                (interactiveObject as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
                 (interactiveObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
-                (interactiveObject as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as SeriesBase3D).ProcessUserInteraction(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
                 (interactiveObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is VolumeModel)
@@ -1930,7 +1930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             else if (interactiveObject is Rectangle3D)
                 (interactiveObject as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Polygon3D)
-                (interactiveObject as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Polygon3D).mtyxw(eventArguments, eventType, m_pickRay, context);
             else
                 return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 
@@ -1996,13 +1996,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             base.CalcMarginEffects();
             // Without zoom options, the zoom area stays empty, which disables projection scaling.
-            m_zoomAreaRectangle = default(RectangleRD);
+            m_rectZoomPadArea = default(RectangleRD);
             ZoomPanOptions3DBase options = GetZoomPanOptions();
             if (options != null)
             {
                 // The zoom area is the render size minus the margins and minus the zoom padding on
                 // each side.
-                m_zoomAreaRectangle = new RectangleRD(
+                m_rectZoomPadArea = new RectangleRD(
                     (float)(m_margins.Left + options.m_ppZoomPadding.Left),
                     (float)(m_margins.Top + options.m_ppZoomPadding.Top),
                     (float)(m_renderSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),

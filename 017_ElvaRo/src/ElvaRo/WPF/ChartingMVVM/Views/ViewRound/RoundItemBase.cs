@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register("Visible", typeof(Boolean), typeof(RoundItemBase), new PropertyMetadata(true, new PropertyChangedCallback(FOnVisiblePropertyChanged)));
         public static readonly DependencyProperty ClipInsideGraphProperty = DependencyProperty.Register("ClipInsideGraph", typeof(Boolean), typeof(RoundItemBase), new PropertyMetadata(true, new PropertyChangedCallback(FOnClipInsideGraphPropertyChanged)));
-        public static readonly DependencyProperty CursorTrackEnabledProperty = DependencyProperty.Register("CursorTrackEnabled", typeof(Boolean), typeof(RoundItemBase), new PropertyMetadata(true, new PropertyChangedCallback(UserInteractiveObject.OnCursorTrackEnabledPropertyChanged)));
+        public static readonly DependencyProperty CursorTrackEnabledProperty = DependencyProperty.Register("CursorTrackEnabled", typeof(Boolean), typeof(RoundItemBase), new PropertyMetadata(true, new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged)));
         public static readonly DependencyProperty ValueRangePaletteProperty = DependencyProperty.Register("ValueRangePalette", typeof(ValueRangePalette), typeof(RoundItemBase), new PropertyMetadata(null, new PropertyChangedCallback(FOnValueRangePalettePropertyChanged)));
 		public static readonly DependencyProperty LegendBoxOrderIndexProperty = DependencyProperty.Register("LegendBoxOrderIndex", typeof(Int32), typeof(RoundItemBase), new PropertyMetadata(-1, new PropertyChangedCallback(FOnLegendBoxOrderIndexPropertyChanged)));
         
