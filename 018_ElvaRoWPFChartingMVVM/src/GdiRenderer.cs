@@ -2263,7 +2263,7 @@ internal class GdiRenderer : IDisposable
         p4 = new PointFloat(x1, rightMax);
         // When the diagonals do not intersect, the crossing falls back to the mean height at the
         // left edge.
-        if (!MathRoutines.amwsq(p1, p4, p2, p3, out crossing))
+        if (!MathRoutines.LineIntersection(p1, p4, p2, p3, out crossing))
         {
           float average = (leftMin + leftMax + rightMin + rightMax) / 4f;
           crossing = new PointFloat(x0, average);
@@ -2318,7 +2318,7 @@ internal class GdiRenderer : IDisposable
         p2 = new PointFloat(x0, leftMax);
         p3 = new PointFloat(x1, rightMin);
         p4 = new PointFloat(x1, rightMax);
-        if (MathRoutines.amwsq(p1, p4, p2, p3, out crossing))
+        if (MathRoutines.LineIntersection(p1, p4, p2, p3, out crossing))
         {
           triangle[0] = p1;
           triangle[1] = p2;
@@ -2614,7 +2614,7 @@ internal class GdiRenderer : IDisposable
       PointFloat shortened;
       // When the segment is too short to shorten, no head is drawn and the line keeps its
       // endpoint.
-      if (ChartTools.amwsr(tip, next, arrowLength, out shortened))
+      if (ChartTools.SolvePointBetweenPoints(tip, next, arrowLength, out shortened))
       {
         lineStart = shortened;
         float angle = MathRoutines.CalcAngleOfLineVectorFloat(tip, next);
@@ -2657,7 +2657,7 @@ internal class GdiRenderer : IDisposable
       PointFloat tip = new PointFloat(points[count - 1].X, points[count - 1].Y);
       PointFloat previous = new PointFloat(points[count - 2].X, points[count - 2].Y);
       PointFloat shortened;
-      if (ChartTools.amwsr(tip, previous, arrowLength, out shortened))
+      if (ChartTools.SolvePointBetweenPoints(tip, previous, arrowLength, out shortened))
       {
         lineEnd = new PointFloat(shortened.X, shortened.Y);
         float angle = MathRoutines.CalcAngleOfLineVectorFloat(tip, previous);

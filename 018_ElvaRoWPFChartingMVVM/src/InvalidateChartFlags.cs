@@ -31,5 +31,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// An event handler asked to skip rendering for this change.
 		/// </summary>
 		CancelRendering = 32768,
+		/// <summary>
+		/// A 3D object's axis binding changed (joined from 016 InvalidateChartFlags; 017 Rectangle3D's handlers pass it).
+		/// </summary>
+		InvalidateOwnership = 1u << 26,
+		/// <summary>
+		/// A 3D object's dimensions must be recalculated (016).
+		/// </summary>
+		RecalcDimensions = 1u << 27,
+		/// <summary>
+		/// A 3D object's logarithmic axis values must be recalculated (016).
+		/// </summary>
+		RecalcAxisLogarithmics = 1u << 28,
 	}
 }

@@ -656,200 +656,176 @@ namespace ElvaRo.WPF.ChartingMVVM
       global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
     }
 
+    // Body: 016's DrawRectangles3D (LightningChart.9.cs, same parameters and call shape), made to this flavour; the first-commit
+    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.11.Uncalled.cs.
     private void amxrm()
     {
-      int drawings = 0;
+			int rectCount = 0;
+			var rectangles3DTransparent = new List<Rectangle3D>(m_view3D.m_listRectangles != null ? m_view3D.m_listRectangles.Count : 0);
+			var rectangles3DOpaque = new List<Rectangle3D>(m_view3D.m_listRectangles != null ? m_view3D.m_listRectangles.Count : 0);
 
-      // Both lists are sized to the full rectangle count so that adding never reallocates.
-      var vectorRectangle = new System.Collections.Generic.List<Rectangle3D>(this.m_view3D.m_listRectangles != null
-        ? this.m_view3D.m_listRectangles.Count
-        : 0);
-      var vectorRectangleTransparentWhite = new System.Collections.Generic.List<Rectangle3D>(this.m_view3D.m_listRectangles !=
-                                                                                 null
-        ? this.m_view3D.m_listRectangles.Count
-        : 0);
-      if (this.m_view3D.m_listRectangles != null)
-      {
-        var listOfRectangle = this.m_view3D.m_listRectangles;
-        foreach (var rect in listOfRectangle ?? Enumerable.Empty<Rectangle3D>())
-        {
-          if (rect.m_bVisible)
-          {
-            // A diffuse alpha or image alpha below 255 sends a rectangle to vectorRectangle. Fully
-            // opaque ones go to vectorRectangleTransparentWhite.
-            if (rect.m_rectangleFill.m_material.DiffuseColor.A < 255 ||
-                rect.m_rectangleFill.m_iImageAlpha < 255)
-            {
-              vectorRectangle.Add(rect);
-            }
-            else
-            {
-              vectorRectangleTransparentWhite.Add(rect);
-            }
+			if (m_view3D.m_listRectangles != null)
+			{
+				foreach (var rectangle in m_view3D.m_listRectangles)
+				{
+					if (rectangle.m_bVisible)
+					{
+						// A rectangle counts as transparent when either its diffuse alpha or its
+						// image alpha is below 255, so a fully opaque colour with a faded image is
+						// still sorted and drawn after the opaque ones.
+						if (rectangle.m_rectangleFill.m_material.DiffuseColor.A < 255 || rectangle.m_rectangleFill.m_iImageAlpha < 255)
+							rectangles3DTransparent.Add(rectangle);
+						else
+							rectangles3DOpaque.Add(rectangle);
 
-            if (rect.m_bIsDrawDataDirty)
-            {
-              rect?.SetSubNodeOwners(this.m_view3D);
+						// Owners are set before the rebuild because the rebuilt draw data depends
+						// on the view that holds the rectangle.
+						if (rectangle.m_bIsDrawDataDirty)
+						{
+							rectangle.SetSubNodeOwners(m_view3D);
+							rectangle.RebuildDrawData();
+						}
 
-              rect.GenerateDrawData();
-            }
+						rectCount++;
+					}
+				}
+			}
 
-            drawings++;
-          }
-        }
-      }
+			// With no visible rectangles the method returns before any lighting or render state is
+			// changed, so there is nothing to restore.
+			if (rectCount == 0)
+				return;
 
-      // Returning here, before any state change, leaves the render state untouched when no
-      // rectangle is visible.
-      if (drawings == 0)
-      {
-        return;
-      }
+			var Lights = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
 
-      var rd = this.m_rd;
-      var listDynamic = amxrn(this.m_view3D);
-      rd.SetLighting(listDynamic, this.m_view3D.m_camera.m_vLocation);
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
 
-      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.m_viewMtx);
-      rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetRenderState(RenderState.SpecularEnable, true);
+			// Culling is switched off so rectangles show from both sides; it is set back to
+			// counter-clockwise at the end.
+			m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+			m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+			m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+			m_rd.EnableAntiAlias(true);
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.None);
+			// Sort the rectangles closest distance from camera to rectangle center.
+			var comparer = new Comparison<Rectangle3D>((rectangle1, rectangle2) => CompareRectangle3DClosestDistance(rectangle1, rectangle2));
+			// Farthest first: the comparer returns 1 when the first rectangle is nearer, so nearer
+			// transparent rectangles blend over farther ones.
+			rectangles3DTransparent.Sort(comparer);
+			// Opaque rectangles are drawn before all transparent ones so that blended surfaces
+			// have the opaque depth and colour already in the target behind them.
+			rectangles3DOpaque.AddRange(rectangles3DTransparent);
+			foreach (var rectangle in rectangles3DOpaque)
+			{
+				rectangle.CalculateWorldTransformMatrix(m_view3D);
+				bool bOITBlending = false;
+				PrepareItemRenderingMode(rectangle, ref bOITBlending, new [] { rectangle.m_dd }, true);
+				m_rd.SetTransform(TransformState.World, rectangle.m_worldTransformMatrice);
+			
+				var fill = rectangle.m_rectangleFill;
+				int iImageAlpha = 255;
+				if (fill.m_bUseImage)
+				{
+					m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
+					m_rd.SetRenderState(RenderState.SourceBlendAlpha, BlendOption.SourceAlpha);
+					m_rd.SetRenderState(RenderState.DestinationBlendAlpha, BlendOption.InverseSourceAlpha);
+					m_rd.SetRenderState(RenderState.BlendOperationAlpha, BlendOperation.Add);
+					m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+					m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
 
-      rd.SetSamplerState(0, SamplerState.AddressU, global::tashw.amvee);
-      rd.SetSamplerState(0, SamplerState.AddressV, global::tashw.amvee);
-      rd.SetSamplerState(0, SamplerState.AddressW, global::tashw.amvee);
-      rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
-      rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+					// The texture is created lazily and rebuilt whenever the renderer reports it
+					// disposed, for example after the device has been reset; a negative handle
+					// means none was created yet.
+					if (fill.m_image != null && (fill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_texture)))
+						fill.m_texture = m_rd.CreateTexture(fill.m_bitmapData, fill.m_iImageAlpha);
 
-      rd.EnableAntiAlias(true);
+					m_rd.SetTexture(0, fill.m_texture);
 
-      Comparison<Rectangle3D>
-        sortComparison = new Comparison<Rectangle3D>(amxrq);
+					iImageAlpha = fill.m_iImageAlpha;
+				}
+				else
+				{
+					m_rd.SetTexture(0, -1);
+				}
 
-      // Only the vectorRectangle set is sorted with amxrq. It is then appended after the other
-      // set, so that set is always drawn first.
-      vectorRectangle.Sort(sortComparison);
+				if (rectangle.IsHighlighted())
+				{
+					var originalMaterial = fill.m_material.m_material;
+					ColorRD highlightColor = originalMaterial.m_emissiveColor;
+					if (rectangle.m_mouseHighlight == Highlight.Blink)
+					{
+						// Each blinking item drawn in this frame raises the active effect count,
+						// so one blinking rectangle adds one per frame.
+						++m_iActiveEffectCount;
+						highlightColor = m_colorBlinkGradient;
+					}
+					else if (rectangle.m_mouseHighlight == Highlight.Simple)
+					{
+						highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+					}
 
-      vectorRectangleTransparentWhite.AddRange(vectorRectangle);
+					// Apply highlight colors to original material.
+					var newMaterial = default(RenderingEngineBase.Material);
+					newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
+					newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
+					// The gradient starts from the emissive colour of the new default material,
+					// not the original one, and the highlight colour is mixed into it at 50.
+					newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+					newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
+					newMaterial.m_specularColor = originalMaterial.m_specularColor;
 
-      foreach (var rect in vectorRectangleTransparentWhite)
-      {
-        rect.UpdateOrientation(this.m_view3D);
+					// With an image fill the diffuse alpha is replaced by the image alpha, so the
+					// highlighted material fades with the texture.
+					if (iImageAlpha < 255)
+						newMaterial.m_diffuseColor = ColorRD.FromArgb(iImageAlpha, newMaterial.m_diffuseColor);
+					
+					m_rd.SetMaterial(newMaterial);
+				}
+				else 
+				{
+					// Only the diffuse colour is saved here; it is put back once SetMaterial has
+					// been called, so the image alpha never stays written into the shared fill
+					// material between frames.
+					var originalMaterial = fill.m_material.m_material.m_diffuseColor;
+					if (iImageAlpha < 255)
+						fill.m_material.m_material.m_diffuseColor = ColorRD.FromArgb(iImageAlpha, fill.m_material.m_material.m_diffuseColor);
+					
+					m_rd.SetMaterial(fill.m_material.m_material);
 
-        rd.SetTransform(global::tashx.amvet, rect.amtbu);
+					fill.m_material.m_material.m_diffuseColor = originalMaterial;
+				}
 
-        var rectFill = rect.m_rectangleFill;
+				m_rd.DrawWith3DDrawData(rectangle.m_dd);
 
-        int visibility = 255;
+				if (fill.m_bUseImage)
+				{
+					// Filtering is turned off again after an image rectangle, because these
+					// sampler states persist and would otherwise carry over to items drawn after
+					// it.
+					m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+					m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
+				}
 
-        if (rectFill.m_bUseImage)
-        {
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+				RestoreOITBlending(bOITBlending);
+			}
 
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::tashy.amusq);
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::tashy.amusr);
-
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, global::tasia.amvfe);
-
-          rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
-          rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
-
-          if (rectFill.m_image != null)
-          {
-            // The texture is made again when there is none yet (negative id) or when amuoj reports
-            // it for the current id.
-            if (rectFill.m_texture < 0 || rd.IsTextureDisposed(rectFill.m_texture))
-            {
-              rectFill.m_texture =
-                rd.CreateTexture(rectFill.m_bitmapData, rectFill.m_iImageAlpha);
-            }
-          }
-
-          rd.SetTexture(0, rectFill.m_texture);
-
-          visibility = rectFill.m_iImageAlpha;
-        }
-        else
-        {
-          rd.SetTexture(0, -1);
-        }
-
-        if (rect.IsHighlighted())
-        {
-          var chyData = rectFill.m_material.m_material;
-
-          var color = chyData.m_emissiveColor;
-          if (rect.m_mouseHighlight == Highlight.Blink)
-          {
-            // m_iActiveEffectCount counts every blinking rectangle drawn.
-            this.m_iActiveEffectCount++;
-            color = this.m_colorBlinkGradient;
-          }
-          else if (rect.m_mouseHighlight == Highlight.Simple)
-          {
-            color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
-          }
-
-          var hiData = new RenderingEngineBase.Material();
-          hiData.m_ambientColor = chyData.m_ambientColor;
-          hiData.m_diffuseColor = chyData.m_diffuseColor;
-          hiData.m_emissiveColor = hiData.m_emissiveColor.CalculateGradient(color, 50);
-          hiData.m_fSpecularPower = chyData.m_fSpecularPower;
-          hiData.m_specularColor = chyData.m_specularColor;
-
-          // The image alpha replaces the alpha of amvok, so an image rectangle's material follows
-          // the image transparency.
-          if (visibility < 255)
-          {
-            hiData.m_diffuseColor = RenderingDefinitions.ColorRD.FromArgb(visibility,
-              hiData.m_diffuseColor);
-          }
-
-          this.m_rd.SetMaterial(hiData);
-        }
-        else
-        {
-          // The shared material is changed only for this draw and restored at 754, so the image
-          // alpha does not build up over frames.
-          var curValue = rectFill.m_material.m_material.m_diffuseColor;
-
-          if (visibility < 255)
-          {
-            rectFill.m_material.m_material.m_diffuseColor = RenderingDefinitions.ColorRD.FromArgb(visibility,
-              rectFill.m_material.m_material.m_diffuseColor);
-          }
-
-          this.m_rd.SetMaterial(rectFill.m_material.m_material);
-
-          rectFill.m_material.m_material.m_diffuseColor = curValue;
-        }
-
-        this.m_rd.DrawWith3DDrawData(rect.m_dd);
-
-        if (rectFill.m_bUseImage)
-        {
-          // Filtering is turned off again after each image rectangle. The next image rectangle
-          // sets Linear again at 691.
-          rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
-          rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
-        }
-      }
-
-      // The texture is unbound, the world transform reset and the default material set, so later
-      // drawing starts from neutral state.
-      rd.SetTexture(0, -1);
-
-      rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
-
-      this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
-
-      rd.DisableLights();
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
-    }
+			// Texture, world transform, specular, ambient, material, lights and cull mode are all
+			// put back to their defaults so that later drawing passes do not inherit the rectangle
+			// settings.
+			m_rd.SetTexture(0, -1);
+			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.DisableLights();
+			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+		}
 
     internal static System.Collections.Generic.List<global::taskd> amxrn(View3DBase view)
     {

@@ -34,127 +34,126 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region Render Section
 
+		// Body: 016's DrawPolygons3D (LightningChart.9.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.12.Uncalled.cs.
 		private void amxro()
 		{
-			List<Polygon3D> listPolygons = new List<Polygon3D>();
-			List<Polygon3D> listAlphaPolygons = new List<Polygon3D>();
+			var polygons3DTransparent = new List<Polygon3D>();
+			var polygons3DOpaque = new List<Polygon3D>();
 
 			if (m_view3D.m_listPolygons != null)
 			{
-				foreach (var p in m_view3D.m_listPolygons)
+				foreach (var polygon in m_view3D.m_listPolygons)
 				{
-					if (p.m_bVisible)
+					if (polygon.m_bVisible)
 					{
-						// A diffuse alpha below 255 marks a polygon as translucent. Only visible
-						// polygons are sorted into either list.
-						if (p.m_material.matMat.m_uiDiffuseColor.A < byte.MaxValue)
-							listAlphaPolygons.Add(p);
+						if (polygon.m_material.m_material.m_diffuseColor.A < 255)
+							polygons3DTransparent.Add(polygon);
 						else
-							listPolygons.Add(p);
+							polygons3DOpaque.Add(polygon);
 					}
 				}
 			}
 
-			// With nothing visible, return before any render state is touched, so the engine state
-			// stays as the previous step left it.
-			if (listPolygons.Count+listAlphaPolygons.Count < 1)
+			if (polygons3DTransparent.Count + polygons3DOpaque.Count < 1)
 				return;
 
-			//set light states
-			List<taskd> listLightPOLs = amxrn(m_view3D);
-			m_rd.SetLighting(listLightPOLs, m_view3D.m_camera.m_vecEye);
+			var Lights = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
 
 			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
 			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
 
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
-			m_rd.SetSamplerState(0, SamplerState.AddressU, tashw.m_texaddrMirror);
-			m_rd.SetSamplerState(0, SamplerState.AddressV, tashw.m_texaddrMirror);
-			m_rd.SetSamplerState(0, SamplerState.AddressW, tashw.m_texaddrMirror);
-
+			m_rd.SetRenderState(RenderState.SpecularEnable, true);
+			m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.Wrap);
 			m_rd.EnableAntiAlias(true);
 
 			m_rd.SetTexture(0, -1);
 
-			// Pass 0 draws the opaque list and pass 1 the translucent list, so translucent
-			// polygons always blend over opaque ones already drawn.
-			for (int bRenderTransparentPolygons = 0; bRenderTransparentPolygons < 2; bRenderTransparentPolygons++)
+			int loopCount = 2;
+			// Two passes, opaque then transparent; transparent polygons are not sorted by distance
+			// here, only by list order.
+			for (int loop = 0; loop < loopCount; loop++)
 			{
-				IList<Polygon3D> listPolygonsForThisPass;
-				if (bRenderTransparentPolygons == 0)
-					listPolygonsForThisPass = listPolygons;
-				else
-					listPolygonsForThisPass = listAlphaPolygons;
+				// loop == 0 draw opaque polygons
+				// loop == 1 draw transparent polygons
+				List<Polygon3D> polygons3D;
+				if (loop == 0)
+					polygons3D = polygons3DOpaque;
+				else // loop == 1
+					polygons3D = polygons3DTransparent;
 
-				foreach (var p in listPolygonsForThisPass)
+				foreach (var polygon in polygons3D)
 				{
-					if (p.m_bSetupMatrix)
-						p.mtyqa();
+					if (polygon.m_bIsDrawDataDirty)
+						polygon.RebuildDrawData();
 
-					if (p.m_mtxTransform != null)
+					// A polygon whose draw data is still null after a rebuild is skipped, so it
+					// has no material or transform set.
+					if (polygon.m_dd != null)
 					{
-						p.anbli(m_view3D);
+						bool bOITBlending = false;
+						PrepareItemRenderingMode(polygon, ref bOITBlending, new [] { polygon.m_dd, polygon.m_ddClockwise }, true);
 
+						polygon.CalculateWorldTransformMatrix(m_view3D);
+						m_rd.SetTransform(TransformState.World, polygon.m_worldTransformMatrice);
 
-						m_rd.SetTransform(TransformState.World, p.m_mtxWorldFinal);
-						if (p.IsHighlighted())
+						if (polygon.IsHighlighted())
 						{
-							var temp2 = p.m_material.matMat;
-							ColorRD eColor = temp2.m_uiEmissiveColor;
-							// Blink advances the m_iActiveEffectCount counter once per highlighted polygon drawn
-							// and uses m_colorBlinkGradient. Simple uses a fixed default colour. Any other
-							// highlight kind keeps the material's own emissive colour.
-							if (p.m_mouseHighlight == Highlight.Blink)
+							var originalMaterial = polygon.m_material.m_material;
+							var highlightColor = originalMaterial.m_emissiveColor;
+							if (polygon.m_mouseHighlight == Highlight.Blink)
 							{
-								m_iActiveEffectCount++;
-								eColor = m_colorBlinkGradient;
+								++m_iActiveEffectCount;
+								highlightColor = m_colorBlinkGradient;
 							}
-							else if (p.m_mouseHighlight == Highlight.Simple)
+							else if (polygon.m_mouseHighlight == Highlight.Simple)
 							{
-								eColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
+								highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
 							}
 
-							// A separate material is built from the stored one, so the highlight
-							// affects only this draw call and never writes back into the polygon's
-							// material.
-							RenderingEngineBase.SharpMateral finalMat = default(RenderingEngineBase.SharpMateral);
-							finalMat.m_fSpecularFactor = temp2.m_fSpecularFactor;
-							finalMat.m_uiDiffuseColor = temp2.m_uiDiffuseColor;
-							finalMat.m_uiEmissiveColor = finalMat.m_uiEmissiveColor.CalculateGradient(eColor, 50d);
-							finalMat.m_uiSpecularColor = temp2.m_uiSpecularColor;
-							finalMat.m_uiAmbientColor = temp2.m_uiAmbientColor;
-							m_rd.SetMaterial(finalMat);
+							// Apply highlight colors to original material.
+							var newMaterial = default(RenderingEngineBase.Material);
+							newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
+							newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
+							newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+							newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
+							newMaterial.m_specularColor = originalMaterial.m_specularColor;
+
+							m_rd.SetMaterial(newMaterial);
 						}
 						else
-							m_rd.SetMaterial(p.m_material.matMat);
-
-
-						// The axis part is drawn with depth writes off so it does not hide what
-						// follows. Depth writes are switched back on before the main draw, so
-						// every polygon leaves depth writing on.
-						if (p.m_polyAxis != null)
 						{
-							m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferOff);
-							m_rd.DrawWith3DDrawData(p.m_polyAxis);
+							m_rd.SetMaterial(polygon.m_material.m_material);
 						}
-						if (p.m_mtxTransform != null)
+
+						// The clockwise mesh is drawn with clockwise culling and the main mesh
+						// with counter-clockwise culling, so each draw shows one winding of the
+						// polygon; the cull mode stays counter-clockwise once the method ends.
+						if (polygon.m_ddClockwise != null)
 						{
-							m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
-							m_rd.DrawWith3DDrawData(p.m_mtxTransform);
+							m_rd.SetRenderState(RenderState.CullMode, Cull.Clockwise);
+							m_rd.DrawWith3DDrawData(polygon.m_ddClockwise);
 						}
+
+						if (polygon.m_dd != null)
+						{
+							m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+							m_rd.DrawWith3DDrawData(polygon.m_dd);
+						}
+
+						RestoreOITBlending(bOITBlending);
 					}
 				}
 			}
 
-			// Restore identity world, back-face culling, fog end and the background material, so
-			// later drawing starts from a known state.
 			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
-
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.m_materialBackgound);
-            
-            m_rd.DisableLights();
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.DisableLights();
 		}
 
 		/// <summary>

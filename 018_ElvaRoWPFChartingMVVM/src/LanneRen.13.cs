@@ -1019,7 +1019,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     string strMax = axis.GetAxisMaxValueString();
                     // The widest label is projected onto the screen axis direction and rounded. A
                     // projection of 37.6 gives 38.
-                    RectangleRD recString = m_measureString(strMax, m_sLabelsFont);
+                    RectangleRD recString = amxcp(strMax, m_sLabelsFont);
                     Vector2 pDirection = screenCoordTickMin - screenCoordTickMax;
 
                     axis.m_iLabelsDimensionsOnAxis = (int)(Tools3D.CalculateRectProjectionOnVector(
@@ -1372,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             PointFloat labelPoint = new PointFloat(drawDispl.X, drawDispl.Y);
 
-                            RectangleRD rectLabel = m_measureString(strLabently, m_sLabelsFont);
+                            RectangleRD rectLabel = amxcp(strLabently, m_sLabelsFont);
                             PointFloat drawOffset = CalculateLabelEllipseAlignedCenter(labelPoint, vDrawHorzAlign, rectLabel, (float)dAngle);
 
                             axis.m_drawItems.Add(new BatchTextDrawItem(axis,
@@ -1503,7 +1503,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The text is measured only while the cached rectangle is Empty. That
                     // measurement is reused on later rebuilds.
                     if (axis.m_title.m_rectTextMeasured == RectangleRD.Empty)
-                        axis.m_title.m_rectTextMeasured = m_measureString(axis.m_title.m_strTitleText, axis.m_title.m_font);
+                        axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
 
                     Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
                     PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                     if (axis.m_units.m_rectTextMeasured == RectangleRD.Empty)
-                        axis.m_units.m_rectTextMeasured = m_measureString(axis.m_units.m_strTitleText, axis.m_units.m_font);
+                        axis.m_units.m_rectTextMeasured = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
 
                     Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
                     PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
@@ -1598,7 +1598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The title color is reset on every call, even without a rebuild, so the mouse
                     // highlight follows the current hover state.
                     if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.m_mousedObject.Item == axis.m_title)
-                        axis.m_drawItem1.m_color = MouseTitleHighlightColor(axis.m_title);
+                        axis.m_drawItem1.m_color = GetHighlightColor(axis.m_title);
                     else
                         axis.m_drawItem1.m_color = axis.m_title.m_color;
                 }
@@ -1650,7 +1650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_title.m_rectTextMeasured.Width,
                     axis.m_title.m_rectTextMeasured.Height);
 
-                DrawRectFillRotatedBordered(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawItem1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                m_PaintRectangle(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawItem1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
 
             if (axis.m_drawItem2 != null && axis.m_units != null)
@@ -1666,7 +1666,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_units.m_rectTextMeasured.Width,
                     axis.m_units.m_rectTextMeasured.Height);
 
-                DrawRectFillRotatedBordered(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawItem2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                m_PaintRectangle(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawItem2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
 
             // After any 2D background, the 3D view and projection matrices and the z-buffer are

@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                     // The text is measured only when the cached rectangle is empty, which happens
                     // first and after every rebuild of the draw data.
-                    if (series.m_title.m_rectTextMeasured.IsEmpty) { series.m_title.m_rectTextMeasured = m_measureString(series.m_title.m_strTitleText,series.m_title.m_font); }
+                    if (series.m_title.m_rectTextMeasured.IsEmpty) { series.m_title.m_rectTextMeasured = amxcp(series.m_title.m_strTitleText,series.m_title.m_font); }
                     //  BATCH TEXT DRAW
                     #region BATCH TEXT DRAW
                     BatchTextDrawItem btdi = new BatchTextDrawItem(
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                     // The background is centred on the anchor and rotated about its centre (0.5,
                     // 0.5) by the title angle, matching the centred text.
-                    DrawRectFillRotatedBordered(rect,
+                    m_PaintRectangle(rect,
                         (new PointFloat(0.5F, 0.5F)).ToRenderingType(),
                         series.m_title.m_fill, false,
                         RectangleRD.Empty,

@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axy in m_listVisibleYAxes )
 			{
-				axy.ResetValues ();
+				axy.SavePlacement ();
 			}
 
 			Dictionary<int, List<int>>.KeyCollection keysList = null;
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// and the applied flag is turned off once any visible axis exists.
 				for ( int i = 0; i < m_listVisibleYAxes.Count; ++i )
 				{
-					m_listVisibleYAxes [ i ].ClearToBeenObjectLastPosition ();
+					m_listVisibleYAxes [ i ].RestorePlacement ();
 
 					m_bRestoreYAxisProperties = false;
 				}

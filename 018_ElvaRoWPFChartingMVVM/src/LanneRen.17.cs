@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (reevaluateTooltips)
                 {
                     region.m_bInvalidateNameTextRectangle = false;
-                    region.m_rectText = m_measureString(titleItem.m_strText, titleItem.m_font);
+                    region.m_rectText = amxcp(titleItem.m_strText, titleItem.m_font);
                     titleItem.m_rectFTextMeasured = region.m_rectText;
                 }
                 // The location is reset first so that the shift below is measured from the origin.
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_bMapDataDirty = true;
 				// Layers are created lazily and checked again, since creation may still leave them
 				// null.
-				CreateMapLayers();
+				UpdateMapRenderingData();
 			}
 			if (map.m_aLayers == null)
 			{
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (map.m_aLayers == null)
 			{
 				m_bMapDataDirty = true;
-				CreateMapLayers();
+				UpdateMapRenderingData();
 			}
 			if (map.m_aLayers == null)
 			{
@@ -732,8 +732,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						if (sweepPart == 1)
 						{
-							axis.rectFQuantityOld = m_viewXY.m_drawRoundGraphRectInside;
-							m_rd.SetClipRect(axis.rectFQuantityOld);
+							axis.m_rectClipSweepPage0 = m_viewXY.m_drawRoundGraphRectInside;
+							m_rd.SetClipRect(axis.m_rectClipSweepPage0);
 							RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
 							m_rd.SetClipRect(RectangleRD.Empty);
 						}
@@ -743,23 +743,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// gap 10% and scroll position 105, old data is drawn from value 15 to
 							// the right edge. New data ends at 5, which leaves a 10-unit gap.
 							double scrollingPos = axis.m_dScrollPos - range + gap;
-							axis.rectFQuantityOld.X = MathRoutines.RoundToInt(axis.mtyav(scrollingPos, false, null));
-							axis.rectFQuantityOld.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-							axis.rectFQuantityOld.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
-							axis.rectFQuantityOld.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.rectFQuantityOld.X;
-							if (axis.rectFQuantityOld.Width > 0f)
+							axis.m_rectClipSweepPage0.X = MathRoutines.RoundToInt(axis.mtyav(scrollingPos, false, null));
+							axis.m_rectClipSweepPage0.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+							axis.m_rectClipSweepPage0.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+							axis.m_rectClipSweepPage0.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.m_rectClipSweepPage0.X;
+							if (axis.m_rectClipSweepPage0.Width > 0f)
 							{
-								m_rd.SetClipRect(axis.rectFQuantityOld);
+								m_rd.SetClipRect(axis.m_rectClipSweepPage0);
 								RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, scrollingPos, sweepPart, redraw);
-								axis.rectFQuantityOld.Y = 0;
-								axis.rectFQuantityOld.Height = m_iClientSizeH;
-								axis.rectFQuantityOld.Width = m_iClientSizeW - axis.rectFQuantityOld.X;
+								axis.m_rectClipSweepPage0.Y = 0;
+								axis.m_rectClipSweepPage0.Height = m_iClientSizeH;
+								axis.m_rectClipSweepPage0.Width = m_iClientSizeW - axis.m_rectClipSweepPage0.X;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 							var quantityRectangle = m_viewXY.m_drawRoundGraphRectInside;
-							axis.rectFQuantityNew.X = quantityRectangle.X;
-							axis.rectFQuantityNew.Y = quantityRectangle.Y;
-							axis.rectFQuantityNew.Height = quantityRectangle.Height;
+							axis.m_rectClipSweepPage1.X = quantityRectangle.X;
+							axis.m_rectClipSweepPage1.Y = quantityRectangle.Y;
+							axis.m_rectClipSweepPage1.Height = quantityRectangle.Height;
 							// Pixel where the new data ends, found by wrapping the scroll position
 							// back by one range.
 							int newDataEnd = MathRoutines.RoundToInt(axis.mtyav(axis.m_dScrollPos - range, false, null));
@@ -769,15 +769,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// the gap stays visible.
 							if ((newDataEnd + gapWidth) > (m_iClientSizeW - m_viewXY.m_iMarginRight))
 							{
-								axis.rectFQuantityNew.X += newDataEnd + gapWidth - (m_iClientSizeW - m_viewXY.m_iMarginRight);
+								axis.m_rectClipSweepPage1.X += newDataEnd + gapWidth - (m_iClientSizeW - m_viewXY.m_iMarginRight);
 							}
 							// A non-positive width skips drawing the new part.
-							axis.rectFQuantityNew.Width = newDataEnd - axis.rectFQuantityNew.X;
-							if (axis.rectFQuantityNew.Width > 0f)
+							axis.m_rectClipSweepPage1.Width = newDataEnd - axis.m_rectClipSweepPage1.X;
+							if (axis.m_rectClipSweepPage1.Width > 0f)
 							{
-								m_rd.SetClipRect(axis.rectFQuantityNew);
+								m_rd.SetClipRect(axis.m_rectClipSweepPage1);
 								RenderIntensity(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
-								axis.rectFQuantityNew.Height = m_iClientSizeH;
+								axis.m_rectClipSweepPage1.Height = m_iClientSizeH;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 						}
@@ -785,8 +785,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					else
 					{
 						// Non-sweeping axes render once over the whole quantity rectangle.
-						axis.rectFQuantityOld = m_viewXY.m_drawRoundGraphRectInside;
-						m_rd.SetClipRect(axis.rectFQuantityOld);
+						axis.m_rectClipSweepPage0 = m_viewXY.m_drawRoundGraphRectInside;
+						m_rd.SetClipRect(axis.m_rectClipSweepPage0);
 						RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
 						m_rd.SetClipRect(RectangleRD.Empty);
 					}
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
 				}
-				RenderMapLayers(map, seriesLayerIndex, (map.m_aLayers.Length - 1));
+				amxwi(map, seriesLayerIndex, (map.m_aLayers.Length - 1));
 				RenderHighlightedArea(map);
 			}
 		}
@@ -815,7 +815,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			PrepareMapShapes(map);
-			RenderMapLayers(map, 0, (map.m_aLayers.Length - 1));
+			amxwi(map, 0, (map.m_aLayers.Length - 1));
 			RenderHighlightedArea(map);
 		}
 
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewXY.m_drawRoundGraphRect = quantityArea;
 			PrepareMapShapes(map);
 			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
-			RenderMapLayers(map, firstLayerIndex, lastLayerIndex);
+			amxwi(map, firstLayerIndex, lastLayerIndex);
 			// Intensity series are drawn into the buffer only in CombinedLayers mode with index
 			// -1.
 			if ((map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers && map.m_iRenderIntensitySeriesBeforeLayerIndex == -1))

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         // Restores the owner links first, because the axis checks below read them
                         // through the series.
-                        if (!series.OwnerAndChartValidAndAxesNotNull(m_viewXY)) {
+                        if (!series.muant(m_viewXY)) {
                                 series.SetSubNodeOwners(m_viewXY);
                         }
 

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
 			// could be that series is not yet appended to chart. Normally
 			// we should not come here without owner, though.
-			if (!series.OwnerAndChartValidAndAxesNotNull(m_viewXY))
+			if (!series.muant(m_viewXY))
 			{
 				// Attach the owner first, because the axis checks below need the series to belong
 				// to this view.
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (intensityLayer.m_bUseEncodeEffect)
                     {
                         // Render the effect onto the current texture.
-                        int iPersistentDataArrowEffectNumber = mGetPersistentIntensityEffectNumber();
+                        int iPersistentDataArrowEffectNumber = amxyn();
 
                         m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iPersistentDataArrowEffectNumber }));
                         // When the effect is not ready, the encode and the swap are skipped, so

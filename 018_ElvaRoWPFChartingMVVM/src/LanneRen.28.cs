@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_renderOptions != null)
                 m_renderOptions.UpdateType = updateType;
 
-            DoRenderingJobs_Begin();
+            InvalidateTitleLayout();
             // The finally block restores the back buffer with this target on every exit after this
             // point, including exceptions and early returns. The returns above it need no restore.
             Destination previousRenderTarget = m_destinationGDI;
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if ((m_viewXY.m_drawRoundGraphRectInside.Width <= 0f) || (m_viewXY.m_drawRoundGraphRectInside.Height <= 0f))
                 {
                     if (_featureNumbers[8] > 0)
-                        DoRenderingJobs_LabelLocator_Update();
+                        DrawLegendBoxes();
 
                     m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
                     // The message is logged only when margins are fixed and the chart is larger
@@ -186,17 +186,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 
                 byte[] featureNumbers = _featureNumbers;
-                DoRenderingJobs_Log_CalculateSeriesCount();
+                DrawChartBackground();
                 // When entries 8 and 9 of the feature table are both zero, only the back buffer
                 // and the resources are handled.
                 if (featureNumbers[8] <= 0 && featureNumbers[9] <= 0)
                 {
-                    DoRenderingJobs_RestoreBackBuffer(previousRenderTarget, true);
+                    AdjustPositionAndForceTransformToCurrent(previousRenderTarget, true);
                     DoRenderingJobs_Y_Horizontal_Flush_Resources();
                     return;
                 }
 
-                DoRenderingJobs_GraphArea_Reduced_log();
+                DrawGraphBackground();
 
                 // The graph area before the one pixel inset. It is put back only for Offscreen
                 // targets, after series clipping ends.
@@ -267,27 +267,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool renderIntensitySeriesBefore = true;
                 if (m_viewXY.m_map != null && _featureNumbers[9] > 0)
                 {
-                    DoRenderingJobs_Map_Clear_AxesDataMinMax();
+                    UpdateMapData();
 
                     m_bCheckAxesMinMaxBeforeRendering = true;
-                    DoRenderingJobs_Map_Calculate_MapMargin_By_AxesMinMax();
+                    UpdateMapRenderingData();
 
-                    AxisLayoutTransfer_ToHologram(false);
+                    WriteMapTiles(false);
 
                     // A non-negative layer index draws intensity series layered with the map. This
                     // defers axis values to the per-axis calls and skips them in the per-range
                     // drawing.
                     if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
                     {
-                        DoRenderingJobs_IntensityGridSeries_Render();
+                        WriteMap();
                     }
                     else
                     {
                         renderIntensitySeriesBefore = false;
-                        DoRenderingJobs_IntensityGridSeries_Render_Layered(true);
+                        amyaw(true);
                     }
-                    AxisLayoutTransfer_ToHologram(true);
-                    DoRenderingJobs_Map_Render();
+                    WriteMapTiles(true);
+                    WriteLicenseString();
 
                     m_bCheckAxesMinMaxBeforeRendering = true;
                 }
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (!renderIntensitySeriesBefore && (_featureNumbers[9] > 0))
                         {
-                            DoRenderingJobs_XAxis_AxisValuesToAxis(triggeringAxis);
+                            WriteMapCitiesForAxis(triggeringAxis);
                         }
                     }
                 }
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // pass; they come from the per-part drawing instead.
                     if (sweep_nontransient_is_absent)
                     {
-                        DoRenderingJobs_AxisXY_YAxisValuesToAxis_XAxisValuesToAxis_Sweeping(xAxes_count);
+                        AdjustTransform(xAxes_count);
                     }
                     DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(false, true);
                 }
@@ -397,11 +397,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    DoRenderingJobs_AxisXY_YAxisValuesToAxis_XAxisValuesToAxis_Sweeping(xAxes_count);
+                    AdjustTransform(xAxes_count);
                     DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(false, true);
                 }
 
-                DoRenderingJobs_Chart_AxisMarkerLines_Log_Render();
+                DrawGraphics();
 
                 DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(true, false);
 
@@ -431,8 +431,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (featureNumbers[8] > 0)
                 {
-                    DoRenderingJobs_Z_AxisXY_Series_Render();
-                    DoRenderingJobs_Z_Scrolling_Legend_DataTip_Render();
+                    DrawSeriesTitles();
+                    amyax();
                 }
 
                 // The annotation pass runs per axis, with the same one-part or two-part split as
@@ -456,8 +456,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The label locator is attached again after everything is drawn, with the same
                     // arguments as during layout, and then updated.
                     m_autoLabelLocatorY.AttachXY(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
-                    DoRenderingJobs_LabelLocator_Update();
-                    DoRenderingJobs_UserdefinedLogs_Render(m_viewXY);
+                    DrawLegendBoxes();
+                    amyay(m_viewXY);
                 }
 
                 if (m_watermark.Status == Watermark.StatusType.Visible)
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             finally
             {
-                DoRenderingJobs_RestoreBackBuffer(previousRenderTarget, false);
+                AdjustPositionAndForceTransformToCurrent(previousRenderTarget, false);
             }
         }
 
@@ -963,19 +963,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (_featureNumbers[8] > 0)
             {
                 m_rdGDI.SetClipRect(area);
-                DoRenderingJobs_Rulers_Series(xAxis, minimum, maximum, true, part);
+                DrawCursors(xAxis, minimum, maximum, true, part);
                 m_rdGDI.SetClipRect(area);
-                DoRenderingJobs_YRulers_Draw(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum, part, area);
-                DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum,
+                Draw2DPolygons(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum, part, area);
+                amxyy(false, xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum,
                                                part, area, rangeIndex);
                 DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, part, area);
-                DoRenderingJobs_AxisX_SeriesAndRulers_IndicatorArea_Render(xAxis, minimum, maximum, part, area, true, samearea);
+                Draw2DLineCollections(xAxis, minimum, maximum, part, area, true, samearea);
 
                 // Secondary margins are drawn only when partCount is not 2, so never for a
                 // two-part sweep.
                 if (part != 1 && partCount != 2)
                 {
-                    DoRenderingJobs_Axis_SecondaryMargin_Render(xAxis, area, data);
+                    DrawBarSeriesOfAxis(xAxis, area, data);
                 }
             }
 
@@ -985,12 +985,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (_featureNumbers[8] > 0)
                 {
-                    DoRenderingJobs_XAxis_AnnotationsXY_Render(xAxis, minimum, maximum, part, startValue, partCount, samearea);
+                    RenderIntensitySeriesOfAxisX(xAxis, minimum, maximum, part, startValue, partCount, samearea);
                 }
 
                 if (_featureNumbers[9] > 0)
                 {
-                    DoRenderingJobs_XAxis_AxisValuesToAxis(xAxis);
+                    WriteMapCitiesForAxis(xAxis);
                 }
 
                 if (part != 1 && partCount != 2)
@@ -1001,9 +1001,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (_featureNumbers[8] > 0)
             {
-                DoRenderingJobs_IndicatorLeft_Render(xAxis, minimum, maximum, part, startValue, partCount, false);
-                DoRenderingJobs_IndicatorRight_Render(xAxis, minimum, maximum, part, startValue, partCount, true);
-                DoRenderingJobs_IndicatorLine_Render(xAxis, minimum, maximum, part, startValue, partCount);
+                DrawHighLowSeriesOfAxis(xAxis, minimum, maximum, part, startValue, partCount, false);
+                DrawTickMarks(xAxis, minimum, maximum, part, startValue, partCount, true);
+                RenderPointLineSeries(xAxis, minimum, maximum, part, startValue, partCount);
                 // Series lists are drawn in this order, sample data blocks first and basic series
                 // last, so later lists are drawn over earlier ones.
                 DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listSampleDataBlockSeries), xAxis, minimum, maximum, part, partCount);
@@ -1011,24 +1011,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries), xAxis, minimum, maximum, part,
                                                        partCount);
                 DoRenderingJobs_Series_Basic_Render(xAxis, minimum, maximum, part, partCount, true);
-                DoRenderingJobs_IndicatorRight_Render(xAxis, minimum, maximum, part, startValue, partCount, false);
-                DoRenderingJobs_AxisX_SeriesAndRulers_IndicatorArea_Render(xAxis, minimum, maximum, part, area, false, samearea);
+                DrawTickMarks(xAxis, minimum, maximum, part, startValue, partCount, false);
+                Draw2DLineCollections(xAxis, minimum, maximum, part, area, false, samearea);
                 DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Top, part, area);
                 // Same columns as the area but the full chart height, so axis values and series
                 // rulers outside the plot's vertical span are not cut.
                 RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_iClientSizeH);
                 m_rdGDI.SetClipRect(area);
-                DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum,
+                amxyy(false, xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum,
                                                part, area, rangeIndex);
-                DoRenderingJobs_YRulers_Draw(xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum, part, area);
+                Draw2DPolygons(xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum, part, area);
                 foreach (ChartOverlay overlay in m_viewXY.m_listOverlays)
                 {
-                    DoRenderingJobs_Overlay_Render(area, overlay);
+                    Draw2DPolygonTitle(area, overlay);
                 }
                 m_rdGDI.SetClipRect(fullHeightArea);
                 DoRenderingJobs_XAxis_Values_Render(xAxis, minimum, maximum, part);
                 m_rdGDI.SetClipRect(fullHeightArea);
-                DoRenderingJobs_Rulers_Series(xAxis, minimum, maximum, false, part);
+                DrawCursors(xAxis, minimum, maximum, false, part);
                 DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, false, data);
             }
             m_rdGDI.SetClipRect(RectangleRD.Empty);

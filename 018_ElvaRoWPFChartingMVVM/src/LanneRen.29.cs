@@ -123,26 +123,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // In reversed mode, the first part runs from just left of the view to
                             // the gap position. The 1 px shift keeps the edge pixel inside the
                             // part.
-                            axisX.m_rectViewMeasures.X = rdViewRectangle.X - 1;
-                            axisX.m_rectViewMeasures.Width = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
+                            axisX.m_rectClipSweepPage0.X = rdViewRectangle.X - 1;
+                            axisX.m_rectClipSweepPage0.Width = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
                             // In normal mode, the first part starts at the gap position and runs
                             // to the right plot edge. The +1 includes the last pixel.
-                            axisX.m_rectViewMeasures.X = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null));
-                            axisX.m_rectViewMeasures.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.m_rectViewMeasures.X + 1;
+                            axisX.m_rectClipSweepPage0.X = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null));
+                            axisX.m_rectClipSweepPage0.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.m_rectClipSweepPage0.X + 1;
                         }
                         // A part of zero or negative width is off-screen and is not drawn.
-                        if (axisX.m_rectViewMeasures.Width > 0.0)
+                        if (axisX.m_rectClipSweepPage0.Width > 0.0)
                         {
                             // Update rectangle (height + y)
-                            axisX.m_rectViewMeasures.Y = 0;
-                            axisX.m_rectViewMeasures.Height = m_iClientSizeH;
+                            axisX.m_rectClipSweepPage0.Y = 0;
+                            axisX.m_rectClipSweepPage0.Height = m_iClientSizeH;
                             // Lower area background image
                             List<BatchTextDrawItem> secondGraphics = new List<BatchTextDrawItem>();
 
-                            m_rdGDI.SetClipRect(axisX.m_rectViewMeasures);
+                            m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage0);
                             // Draw lower area background
                             DrawAxisX(axisX, 0, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
@@ -155,22 +155,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // entities are added, so lines at the part's edge are not clipped.
                                 // The original X and width are put back afterwards, so
                                 // m_rectViewMeasures still describes only the data part.
-                                int iOriginalWidth = (int)axisX.m_rectViewMeasures.Width;
-                                int iOriginalX = (int)axisX.m_rectViewMeasures.X;
+                                int iOriginalWidth = (int)axisX.m_rectClipSweepPage0.Width;
+                                int iOriginalX = (int)axisX.m_rectClipSweepPage0.X;
                                 if (axisX.m_bReversed)
                                 {
-                                    axisX.m_rectViewMeasures.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
-                                    axisX.m_rectViewMeasures.X = 0;
+                                    axisX.m_rectClipSweepPage0.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
+                                    axisX.m_rectClipSweepPage0.X = 0;
                                 }
                                 else
                                 {
-                                    axisX.m_rectViewMeasures.Width = m_iClientSizeW - iOriginalX;
+                                    axisX.m_rectClipSweepPage0.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                m_rdGDI.SetClipRect(axisX.m_rectViewMeasures);
+                                m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage0);
                                 m_rdGDI.DrawRotatedStringBatch(secondGraphics);
-                                axisX.m_rectViewMeasures.X = iOriginalX;
-                                axisX.m_rectViewMeasures.Width = iOriginalWidth;
+                                axisX.m_rectClipSweepPage0.X = iOriginalX;
+                                axisX.m_rectClipSweepPage0.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
                             m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -184,18 +184,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axisX.m_bReversed)
                         {
                             int iLocation = MathRoutines.RoundToInt((float)axisX.mtyav(axisX.m_dScrollPos - dInterval, false, null));
-                            axisX.m_rectViewMeasures2.X = iLocation;
+                            axisX.m_rectClipSweepPage1.X = iLocation;
                             // If the second part would reach into the gap, its width is limited to
                             // the view width minus the gap. The flag records this so the margin
                             // widening further down is skipped for this part.
                             if (iLocation - iAlign < rdViewRectangle.Left)
                             {
-                                axisX.m_rectViewMeasures2.Width = rdViewRectangle.Right - rdViewRectangle.Left - iAlign;
+                                axisX.m_rectClipSweepPage1.Width = rdViewRectangle.Right - rdViewRectangle.Left - iAlign;
                                 bSecondGraphicsLeftIsValid = true;
                             }
                             else
                             {
-                                axisX.m_rectViewMeasures2.Width = rdViewRectangle.Right - iLocation;
+                                axisX.m_rectClipSweepPage1.Width = rdViewRectangle.Right - iLocation;
                             }
                         }
                         else
@@ -206,26 +206,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // previous value.
                             if (iLocation + iAlign > m_iClientSizeW - m_viewXY.m_iMarginRight)
                             {
-                                axisX.m_rectViewMeasures2.Width = m_iClientSizeW - iAlign - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                axisX.m_rectClipSweepPage1.Width = m_iClientSizeW - iAlign - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
                                 bSecondGraphicsLeftIsValid = true;
                             }
                             else
                             {
-                                axisX.m_rectViewMeasures2.X = rdViewRectangle.X - 1;
-                                axisX.m_rectViewMeasures2.Width = iLocation - axisX.m_rectViewMeasures2.X;
+                                axisX.m_rectClipSweepPage1.X = rdViewRectangle.X - 1;
+                                axisX.m_rectClipSweepPage1.Width = iLocation - axisX.m_rectClipSweepPage1.X;
                             }
                         }
-                        if (axisX.m_rectViewMeasures2.Width > 0.0)
+                        if (axisX.m_rectClipSweepPage1.Width > 0.0)
                         {
                             // Lower area background image
                             List<BatchTextDrawItem> graphics3DEntitySecond = new List<BatchTextDrawItem>();
                             // Update rectangle (height + y)
-                            axisX.m_rectViewMeasures2.Y = 0;
-                            axisX.m_rectViewMeasures2.Height = m_iClientSizeH;
+                            axisX.m_rectClipSweepPage1.Y = 0;
+                            axisX.m_rectClipSweepPage1.Height = m_iClientSizeH;
                             // This second part is drawn as view part 1 with the axis range moved
                             // by one interval. Its values therefore line up with the first part
                             // across the gap.
-                            m_rdGDI.SetClipRect(axisX.m_rectViewMeasures2);
+                            m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage1);
                             // Draw upper area background
                             DrawAxisX(axisX, 1, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                                 axisX.m_dMinimum + dInterval, axisX.m_dMaximum + dInterval,
@@ -235,28 +235,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Add points to image
                             if (graphics3DEntitySecond.Count > 0)
                             {
-                                int iOriginalWidth = (int)axisX.m_rectViewMeasures2.Width;
-                                int iOriginalX = (int)axisX.m_rectViewMeasures2.X;
+                                int iOriginalWidth = (int)axisX.m_rectClipSweepPage1.Width;
+                                int iOriginalX = (int)axisX.m_rectClipSweepPage1.X;
                                 if (axisX.m_bReversed)
                                 {
                                     // The second part is widened into the margin only when it was
                                     // not clamped against the gap. Otherwise the widened scissors
                                     // could cover the gap.
-                                    if (!bSecondGraphicsLeftIsValid) axisX.m_rectViewMeasures2.Width = m_iClientSizeW - iOriginalX;
+                                    if (!bSecondGraphicsLeftIsValid) axisX.m_rectClipSweepPage1.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 else
                                 {
                                     if (!bSecondGraphicsLeftIsValid)
                                     {
-                                        axisX.m_rectViewMeasures2.X = 0;
-                                        axisX.m_rectViewMeasures2.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
+                                        axisX.m_rectClipSweepPage1.X = 0;
+                                        axisX.m_rectClipSweepPage1.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
                                     }
                                 }
-                                m_rdGDI.SetClipRect(axisX.m_rectViewMeasures2);
+                                m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage1);
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
                                 m_rdGDI.DrawRotatedStringBatch(graphics3DEntitySecond);
-                                axisX.m_rectViewMeasures2.X = iOriginalX;
-                                axisX.m_rectViewMeasures2.Width = iOriginalWidth;
+                                axisX.m_rectClipSweepPage1.X = iOriginalX;
+                                axisX.m_rectClipSweepPage1.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
                             m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Standard mode measures the whole view including the margins and draws
                     // without clipping.
-                    axisX.m_rectViewMeasures = m_viewXY.m_drawRoundGraphRectInside;
+                    axisX.m_rectClipSweepPage0 = m_viewXY.m_drawRoundGraphRectInside;
 
                     List<BatchTextDrawItem> graphics = new List<BatchTextDrawItem>();
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
@@ -295,11 +295,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float shiftAmount = 0f, dummy = 0;
                         ScaleBreak selectedbreak = null;
                         ScaleBreak secondBreak = null;
-                        axisX.GetShiftSituation(ref selectedbreak, ref secondBreak, ref shiftAmount, ref dummy);
+                        axisX.mudei(ref selectedbreak, ref secondBreak, ref shiftAmount, ref dummy);
 
                         if (selectedbreak != null && selectedbreak.m_style != ScaleBreakStyleBase.None)
                         {
-                            DrawAxisXBreakLines(axisX, null, selectedbreak);
+                            Draw2DBreaks(axisX, null, selectedbreak);
                         }
                     }
                     else
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (ChartTools.IsNaN(fCoord) && (cursor.m_axisX.IsViewPartVisible(nViewPartIndex)))
                         {
                             // X2CPointX is in scalebreak
-                            ScaleBreak breakCoords = cursor.m_axisX.TransformValueIntoScaleBreakEnd(cursor.m_dXValue);
+                            ScaleBreak breakCoords = cursor.m_axisX.mudek(cursor.m_dXValue);
                             if (breakCoords != null)
                             {
                                 if (Math.Abs(breakCoords.m_dBegin - cursor.m_dXValue) < Math.Abs(breakCoords.m_dEnd - cursor.m_dXValue))
@@ -487,13 +487,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 }
                                             }
                                         }
-                                        if (!IsCoordInvalid(currSeriesTargetVaLueCoord))
+                                        if (!IsOutSideXMargins(currSeriesTargetVaLueCoord))
                                         {
                                             bValidPoints = true;
                                             DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                                             // This records marker positions and keeps the closest
                                             // match found so far across series.
-                                            SelectPointWithManyPointsAgainstCursor(xAxis, dMin, dMax, cursor, scatterPointPositions,
+                                            amyac(xAxis, dMin, dMax, cursor, scatterPointPositions,
                                                 ref bHasOverlappingPoint, ref dBestMatchSqureDistance, dCursorXValue, ref dBestMatchValue, currentSeries, currentSeries.m_lineStyle.m_color,
                                                 ref currSeriesTargetVaLueCoord, ref lineSeriesSolveResult, ref digitalSolveResult, true);
                                         }
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // We have to center crosshair if only one point is in the range
                                             bEnableCrosshairCentering = true;
                                         }
-                                        if (!IsCoordInvalid(currSeriesTargetVaLueCoord))
+                                        if (!IsOutSideXMargins(currSeriesTargetVaLueCoord))
                                         {
                                             bValidPoints = true;
                                             LineSeriesCoordinateSolveResult lineSeriesSolveResult = solveRes;
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             // When no series gave a valid point and the coordinate is invalid, the
                             // line is not drawn for this cursor.
-                            if (!bValidPoints && IsCoordInvalid(fCoord))
+                            if (!bValidPoints && IsOutSideXMargins(fCoord))
                             {
                                 continue;
                             }

@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 DrawData pointMarkerTitle = new DrawData(pMarker, null, pMarker.m_label.m_strTitleText,
                                                          new PointFloat((float)startX, (float)startY), pMarker.m_label.TextStyle,
-                                                         pMarker.m_label.m_color, (TextAlign)textHAlign, (TextAlign)textVAlign, pMarker.m_label.m_dAngle, ref pMarker.m_label.m_TextBounds);
+                                                         pMarker.m_label.m_color, (TextAlign)textHAlign, (TextAlign)textVAlign, pMarker.m_label.m_dAngle, ref pMarker.m_label.m_rectTextMeasured);
 
                 pointMarkerTitle.m_textBounds = amxcp(pMarker.m_label.m_strTitleText, pMarker.m_label.TextStyle);
 
@@ -347,18 +347,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // This overwrites the bounds from the constructor with bounds measured at 90% of
                 // the font size, so the background box is slightly smaller than the measured
                 // title.
-                pMarker.m_label.m_TextBounds = amxcp(pMarker.m_label.m_strTitleText, textStyle2);
+                pMarker.m_label.m_rectTextMeasured = amxcp(pMarker.m_label.m_strTitleText, textStyle2);
 
-                PointFloat translatedPivotPoint = m_translateTextDrawPtToPivotPoint(pointMarkerTitle, amxcp);
+                PointFloat translatedPivotPoint = GetLabelPosition(pointMarkerTitle, amxcp);
 
 
-                RectangleRD rBackground = new RectangleRD(translatedPivotPoint.X - pMarker.m_label.m_TextBounds.Width / 2,
-                    translatedPivotPoint.Y - pMarker.m_label.m_TextBounds.Height / 2,
-                    pMarker.m_label.m_TextBounds.Width,
-                    pMarker.m_label.m_TextBounds.Height);
+                RectangleRD rBackground = new RectangleRD(translatedPivotPoint.X - pMarker.m_label.m_rectTextMeasured.Width / 2,
+                    translatedPivotPoint.Y - pMarker.m_label.m_rectTextMeasured.Height / 2,
+                    pMarker.m_label.m_rectTextMeasured.Width,
+                    pMarker.m_label.m_rectTextMeasured.Height);
 
                 //Draw background, but don't take it into account for the rect
-                DrawTextBackground(rBackground, new PointFloat(0.5f, 0.5f), pMarker.m_label.m_fill, false, RectangleRD.Empty, pMarker.m_label.m_dAngle, pMarker.m_label.m_border.m_style, (float)pMarker.m_label.m_border.m_dWidth, pMarker.m_label.m_border.m_colorPen, pMarker.m_label.m_border.m_colorHighlightPen);
+                DrawRectangle(rBackground, new PointFloat(0.5f, 0.5f), pMarker.m_label.m_fill, false, RectangleRD.Empty, pMarker.m_label.m_dAngle, pMarker.m_label.m_border.m_style, (float)pMarker.m_label.m_border.m_dWidth, pMarker.m_label.m_border.m_colorPen, pMarker.m_label.m_border.m_colorHighlightPen);
             }
         }
 
@@ -574,12 +574,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (series.m_style == StockStyle.CandleStick)
                             {
-                                DrawTextBackground(coord.Range, ptCenter, fillText, false, m_viewXY.m_rectGraphRect, 0, series.m_border.m_style,
+                                DrawRectangle(coord.Range, ptCenter, fillText, false, m_viewXY.m_rectGraphRect, 0, series.m_border.m_style,
                                                     (float)series.m_border.m_dWidth, series.m_border.m_colorPen, series.m_border.m_colorHighlightPen);
                             }
                             else //Box with no borders
                             {
-                                DrawTextBackground(coord.Range, ptCenter, fillText, false, m_viewXY.m_rectGraphRect, 0,
+                                DrawRectangle(coord.Range, ptCenter, fillText, false, m_viewXY.m_rectGraphRect, 0,
                                                     BorderType.None, 0f, series.m_border.m_colorPen, series.m_border.m_colorHighlightPen);
                             }
                             fillText.ARGBColor = fillTextColor;

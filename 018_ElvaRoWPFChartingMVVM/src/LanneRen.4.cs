@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			m_meMouseLastUp = eventArgs;
 			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
-			if (IsMouseCaptured && !mouseEventArgs.IsPressed())
+			if (IsMouseCaptured && !mouseEventArgs.IsStateDown())
 			{
 				// Capture is released only when no button is still pressed, so a drag with two
 				// buttons held keeps receiving moves until the last one is let go.
@@ -452,12 +452,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				m_bLcMouseDownHappened = false;
 			}
-			ReleaseMouseEvents(eventArgs);
+			RaiseMouseUp(eventArgs);
 			eventArgs.Handled = true;
 			OnInputActivity(mouseEventArgs);
 			// The context menu opens only on the first release of the secondary button, after the
 			// view has handled the release.
-			if (mouseEventArgs.IsFirstRelease(UserInteractiveDeviceButton.Secondary))
+			if (mouseEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.Secondary))
 			{
 				InvokeContextMenu();
 			}
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
 				DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
 				DrawData.DisposeAndNull(ref m_ddBGRoundStencil);
-				m_measureString = null;
+				amxcp = null;
 				m_rd = (m_OrgEngine = null);
 				if (m_imageWPF != null)
 				{
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// A rebuilt-id of -1 marks the assets as never built, so the next rendering pass has
 			// to create them again.
 			m_iRenderEngine = -1;
-			m_measureString = null;
+			amxcp = null;
 			m_OrgEngine = null;
 			m_reGDI = null;
 			m_rd = null;
@@ -681,9 +681,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (fullCleanup)
 			{
-				if (m_mllMapLabels != null)
+				if (m_listMapItemNames != null)
 				{
-					foreach (MapLabel mapLabel in m_mllMapLabels)
+					foreach (MapLabel mapLabel in m_listMapItemNames)
 					{
 						if (mapLabel != null)
 						{
@@ -695,37 +695,37 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					m_mllMapLabels.Clear();
 				}
-				if (m_tsTextShadows != null)
+				if (m_listMapItemNameShadows != null)
 				{
-					IList<TextShadow> tsTextShadows = m_tsTextShadows;
+					IList<TextShadow> tsTextShadows = m_listMapItemNameShadows;
 					foreach (TextShadow textShadow in tsTextShadows)
 					{
 						textShadow.Dispose();
 					}
 				}
-				if (m_tsTextShadows != null)
+				if (m_listMapItemNameShadows != null)
 				{
 					m_tsTextShadows.Clear();
 				}
 				DrawData.Dispose(m_listCityShapeDrawData);
-				if (m_listMapItemTitle != null)
+				if (m_listMapItemTitles != null)
 				{
-					IList<MapItemTitle> listMapItemTitle = m_listMapItemTitle;
+					IList<MapItemTitle> listMapItemTitle = m_listMapItemTitles;
 					foreach (MapItemTitle mapItemTitle in listMapItemTitle)
 					{
 						mapItemTitle.Dispose();
 						mapItemTitle.SetCurrentValue(TitleBase.FontProperty, null);
 					}
 				}
-				if (m_listMapItemTitle != null)
+				if (m_listMapItemTitles != null)
 				{
 					m_listMapItemTitle.Clear();
 				}
 			}
-			m_mllMapLabels = null;
-			m_tsTextShadows = null;
+			m_listMapItemNames = null;
+			m_listMapItemNameShadows = null;
 			m_listCityShapeDrawData = null;
-			m_listMapItemTitle = null;
+			m_listMapItemTitles = null;
 		}
 
 		private void OnDispatcherShutdownStarted(object sender, EventArgs e)
@@ -996,7 +996,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_reGDI.Configure(wControl, hControl, m_bIsXP);
 				}
-				InitializeRenderingDrawData();
+				InvalidateTitleLayout();
 				if (m_viewXY != null)
 				{
 					m_bUpdateAutomaticMargins = true;
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.FreeAllLegendBoxIconData();
 				m_viewXY.PendingFreeLegendBoxIconData();
 				m_viewXY.FreeAxesDrawData();
-				m_viewXY.AcquireLegendsFootprintSlow();
+				m_viewXY.internal_OnRender();
 				if (m_viewXY.m_map != null)
 				{
 					m_viewXY.m_map.FreeAllDrawData(true);
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					IList<PersistentSeriesRenderingLayerBase> listPersistentRenderingLayers = m_viewXY.m_listPersistentRenderingLayers;
 					foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in listPersistentRenderingLayers)
 					{
-						persistentSeriesRenderingLayerBase.ResetLayer();
+						persistentSeriesRenderingLayerBase.HandleDeviceClosing();
 					}
 				}
 			}
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			InitInteract();
 			FreeScrollBarDrawData();
 			OnRenderingReleaseOldAccess();
-			InitializeRenderingDrawData();
+			InvalidateTitleLayout();
 			if (m_title != null)
 			{
 				m_title.FreeDrawData();
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.Refresh();
 			}
 			ReleaseAssets(true);
-			InitializeRenderingDrawData();
+			InvalidateTitleLayout();
 			InvalidateChart();
 		}
 	}

@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // wall3DColors is a freshly constructed Wall3DColors that no branch changes. Every
                 // non-preset theme therefore resets the 3D walls to those same values.
                 // SpecularPower is narrowed to float for SetWall3DColors.
-                SetWall3DColors(view3D, wall3DColors.Ambient, wall3DColors.Diffuse, wall3DColors.Emissive, wall3DColors.Specular, (float)wall3DColors.SpecularPower, wall3DColors.GridStrip1, wall3DColors.GridStrip2);
+                ApplyWallMaterials(view3D, wall3DColors.Ambient, wall3DColors.Diffuse, wall3DColors.Emissive, wall3DColors.Specular, (float)wall3DColors.SpecularPower, wall3DColors.GridStrip1, wall3DColors.GridStrip2);
                 //3D- Axis
                 foreach (Axis3DBase axis3D in view3D.GetAxes())
                 {

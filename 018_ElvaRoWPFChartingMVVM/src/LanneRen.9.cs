@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // its own series base level.
                     if( m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == true )
                     {
-                        minX = axisX.ValueToCoordNonDPI( minimum );
+                        minX = axisX.mtyav( minimum );
                     }
                     // The saved zero coordinate is restored for each bar, because the loop
                     // reassigns minX.
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if( m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == false )
                         {
-                            minX = axisX.ValueToCoordNonDPI( barGroupData.m_listBarSeries[ barI ].m_dBaseLevel );
+                            minX = axisX.mtyav( barGroupData.m_listBarSeries[ barI ].m_dBaseLevel );
                         }
                         else
                         {
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            pointCoord = axisX.ValueToCoordNonDPI( valP );
+                            pointCoord = axisX.mtyav( valP );
                         }
 
                         // The sign test is made on value plus base level. Either way, the
@@ -236,15 +236,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     float negX = 0;
                     // Stacks always start at value 0, not at the base level. Each series' base
                     // level is subtracted from its value instead.
-                    negX = leftTop = minX = axisX.ValueToCoordNonDPI( 0 );
+                    negX = leftTop = minX = axisX.mtyav( 0 );
                     // If 0 maps to NaN, for example when it lies outside a logarithmic range,
                     // start from whichever range end is closer in magnitude.
                     if( tempListRects != null && float.IsNaN( minX ) )
                     {
                         if( Math.Abs( tempListRects.Minimum ) < Math.Abs( tempListRects.Maximum ) )
-                            negX = leftTop = minX = axisX.ValueToCoordNonDPI( tempListRects.Minimum );
+                            negX = leftTop = minX = axisX.mtyav( tempListRects.Minimum );
                         else
-                            negX = leftTop = minX = axisX.ValueToCoordNonDPI( tempListRects.Maximum );
+                            negX = leftTop = minX = axisX.mtyav( tempListRects.Maximum );
                     }
 
                     // In fit-width grouping each stack fills the whole group width. Otherwise each
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Width is the distance from the current stack top to the new
                                 // cumulative value. Truncating it to int keeps adjacent segments
                                 // butting without sub-pixel gaps.
-                                pointVal = axisX.ValueToCoordNonDPI( dPosAcc ) - minX;
+                                pointVal = axisX.mtyav( dPosAcc ) - minX;
                                 if( tempListRects != null )
                                 {
                                     // A NaN coordinate means the cumulative value is unmappable,
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {   //from right to left
-                                pointVal = minX - axisX.ValueToCoordNonDPI( dPosAcc );
+                                pointVal = minX - axisX.mtyav( dPosAcc );
                                 if( tempListRects != null )
                                 {
                                     if( float.IsNaN( pointVal ) )
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             dNegAcc = dNegAcc + dVal;
                             if( axisX.m_bReversed == false )
                             {
-                                pointVal = negX - axisX.ValueToCoordNonDPI( dNegAcc );
+                                pointVal = negX - axisX.mtyav( dNegAcc );
                                 if( tempListRects != null )
                                 {
                                     if( float.IsNaN( pointVal ) )
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {   //from right to left
-                                pointVal = axisX.ValueToCoordNonDPI( dNegAcc ) - negX;
+                                pointVal = axisX.mtyav( dNegAcc ) - negX;
                                 if( tempListRects != null )
                                 {
                                     if( float.IsNaN( pointVal ) )
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if( axisX.m_bReversed == false )
                         {
-                            pointVal = ( axisX.ValueToCoordNonDPI( accPos ) - minX );
+                            pointVal = ( axisX.mtyav( accPos ) - minX );
                             if( tempListRects != null )
                             {
                                 if( float.IsNaN( pointVal ) )
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // rectangle's left edge, and the width is the distance back to the
                             // previous edge.
                             float tmpCoordXOfZero = minX;
-                            minX = axisX.ValueToCoordNonDPI( accPos );
+                            minX = axisX.mtyav( accPos );
                             pointVal = ( tmpCoordXOfZero - minX );
                             if( tempListRects != null )
                             {
@@ -1004,27 +1004,27 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Math.Sign gives -1, 0 or 1, so a touch that did not move differs from one that
 				// did.
-				int zero1 = Math.Sign(m_lastPointOnScrenToZoomWith[0].X - m_previousPointForZooming[0].X);
-				int one1 = Math.Sign(m_lastPointOnScrenToZoomWith[1].X - m_previousPointForZooming[1].X);
-				int zero2 = Math.Sign(m_lastPointOnScrenToZoomWith[0].Y - m_previousPointForZooming[0].Y);
-				int one2 = Math.Sign(m_lastPointOnScrenToZoomWith[1].Y - m_previousPointForZooming[1].Y);
+				int zero1 = Math.Sign(m_aCurrentPoints[0].X - m_aLastZoomPoints[0].X);
+				int one1 = Math.Sign(m_aCurrentPoints[1].X - m_aLastZoomPoints[1].X);
+				int zero2 = Math.Sign(m_aCurrentPoints[0].Y - m_aLastZoomPoints[0].Y);
+				int one2 = Math.Sign(m_aCurrentPoints[1].Y - m_aLastZoomPoints[1].Y);
 				// While touch points are not allowed, fade opacity changes only when the two
 				// touches move in opposite directions on both X and Y.
 				if (zero1 != one1 && zero2 != one2)
 				{
-					m_viewXY.OnPointSelected(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
+					m_viewXY.OnPointSelected(m_aCurrentPoints[0], m_aCurrentPoints[1], deltaL);
 					_multiTouchDragOngoing = m_viewXY.m_bAllowRenderingAfterZoomEvent;
 				}
 			}
 			else
 			{
-				m_viewXY.OnPointSelected(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
+				m_viewXY.OnPointSelected(m_aCurrentPoints[0], m_aCurrentPoints[1], deltaL);
 				_multiTouchDragOngoing = m_viewXY.m_bAllowRenderingAfterZoomEvent;
 			}
 			// Previous points are updated every call so the next direction test compares
 			// consecutive samples.
-			m_previousPointForZooming[0] = m_lastPointOnScrenToZoomWith[0];
-			m_previousPointForZooming[1] = m_lastPointOnScrenToZoomWith[1];
+			m_aLastZoomPoints[0] = m_aCurrentPoints[0];
+			m_aLastZoomPoints[1] = m_aCurrentPoints[1];
 			// Once a fade control is selected on either side this stays false for the rest of the
 			// gesture.
 			allowTouchPoints = allowTouchPoints & (m_viewXY.m_zoomedXAxis == null && m_viewXY.m_zoomedYAxis == null);

@@ -374,110 +374,122 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
+        // Body: 016's DrawSeries3D (LightningChart.13.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.WPF.ChartingMVVM.Uncalled.cs.
         private void Render3DSeries(out List<BatchTextDrawItem> renderers,
             int effectParam1, int effectParam2, int effectParam3)
         {
-            List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
-            renderers = new List<BatchTextDrawItem>();
-            var lights = this.amxrn(this.m_view3D);
-            m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
-            m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
-            foreach (SeriesBase3D series in seriesList)
-            {
-                series.SetSubNodeOwners(this.m_view3D);
-                m_rd.SetLighting(lights, this.m_view3D.m_camera.m_vLocation);
-                m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
+			System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D> series3D = m_view3D.GetAll3DSeries();
+			renderers = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			RDLight3DList rdLightList = CreateRELightsList(m_view3D);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, BlendOperation.Add);
+			foreach (ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D s3d in series3D)
+			{
+				s3d.SetSubNodeOwners(m_view3D);
+				m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
 
-                if (series is PointLineSeries3D)
-                {
-                    // Highlight mode is switched only when amxez is set, and restored after
-                    // drawing.
-                    if (m_bClipDrawingOnAxesRange)
-                    {
-                        m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
-                    }
-                    m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
-                    amxrs(false);
-                    List<BatchTextDrawItem> seriesRenderers = new List<BatchTextDrawItem>();
-                    amxsw(series as PointLineSeries3D, out seriesRenderers, effectParam1, effectParam2, effectParam3);
-                    renderers.AddRange(seriesRenderers);
-                    if (m_bClipDrawingOnAxesRange)
-                    {
-                        m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
-                    }
-                }
-                else if (series is SurfaceSeries3DBase)
-                {
-                    // If angge() is false, a basic effect is loaded first. Shader constants are
-                    // set only if that load succeeds.
-                    if (!m_rd.CurrentEffectLoaded())
-                    {
-                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect,
-                            new int[] { effectParam1, effectParam2, effectParam3, 0 }));
-                        if (m_rd.CurrentEffectLoaded())
-                        {
-                            m_rd.CurrentEffectSetTechnique("fEffectTypeCommand");
-                            m_rd.CurrentEffectSetValue("vLightDir", m_view3D.m_camera.m_viewAndProjMtx);
-                            m_rd.CurrentEffectSetValue("vCamPos", m_view3D.m_camera.m_vLocation);
-                            m_rd.CurrentEffectSetValue("bIsStack3DSurfaceSeries", 0);
-                            m_rd.CurrentEffectSetValue("fDepth", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
-                            m_rd.CurrentEffectSetValue("fHeight", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
-                            m_rd.CurrentEffectSetValue("fWidth", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
-                            m_rd.CurrentEffectSetValue("bOrtho", m_bClipDrawingOnAxesRange == true ? 1 : 0);
-                            m_rd.CurrentEffectCommitChanges();
-                            amxrr(m_view3D);
-                        }
-                    }
-                    List<BatchTextDrawItem> seriesRenderers = new List<BatchTextDrawItem>();
-                    // Surface series use classic highlighting while drawn; the mode is set back to
-                    // AmbientLightPointCloud afterwards.
-                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
-                    // Still no effect: an information message is posted, and the lights and
-                    // matrices are set directly instead.
-                    if (!m_rd.CurrentEffectLoaded())
-                    {
-                        HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Shader4 card does not support surface series window resize", "", false, null);
-                        m_rd.SetLighting(lights, this.m_view3D.m_camera.m_vLocation);
-                        m_rd.SetTransform(MatrixType.WVP, this.m_view3D.m_camera.m_viewMtx);
-                        m_rd.SetTransform(MatrixType.Projection, this.m_view3D.m_camera.m_projectionMtx);
-                    }
-                    SurfaceSeries3DBase chkSurfaceSeries = series as SurfaceSeries3DBase;
-                    if (chkSurfaceSeries.m_bDisableZTest)
-                    {
-                        m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.DoNotCheck);
-                    }
-                    else
-                    {
-                        m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
-                    }
-                    // amxrs receives the series' m_bSuppressLighting, so the false passed
-                    // elsewhere is the lighting-on state.
-                    amxrs(chkSurfaceSeries.m_bSuppressLighting);
-                    RenderSurfaceSeries(chkSurfaceSeries, out seriesRenderers);
-                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
-                    renderers.AddRange(seriesRenderers);
-                }
-                // Depth test and lighting go back to their defaults after every series, so the
-                // next series does not inherit this one's settings.
-                m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
-                amxrs(false);
-            }
-            // Bar series are rendered after the other series.
-            List<BarSeries3D> barSeries = this.m_view3D.GetAllBar3DSeries();
-            if (barSeries.Count > 0)
-            {
-                if (m_bClipDrawingOnAxesRange)
-                {
-                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
-                }
-                UpdateBarSeriesLayout3D(barSeries);
-                amxsy(barSeries);
-                if (m_bClipDrawingOnAxesRange)
-                {
-                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
-                }
-            }
-        }
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+				if (s3d is ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D)
+				{
+					// When drawing is clipped to the axis range, culling is turned off so faces
+					// cut open by the clip planes stay visible. Counterclockwise culling is
+					// restored afterward.
+					if (m_bClipDrawingOnAxesRange)
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+					}
+
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+
+					amxrs(false);
+
+					System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTitles = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+					amxsw((s3d as ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D), out listTitles, effectParam1, effectParam2, effectParam3);
+					renderers.AddRange(listTitles);
+
+					if (m_bClipDrawingOnAxesRange)
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+					}
+				}
+				else if (s3d is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase)
+				{
+					// The basic effect is loaded lazily on the first surface series and then
+					// reused by the series that follow.
+					if (m_rd.CurrentEffectLoaded() == false)
+					{
+						m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, effectParam1, effectParam2, effectParam3, 0));
+						if (m_rd.CurrentEffectLoaded())
+						{
+							m_rd.CurrentEffectSetTechnique("BasicEffect");
+							m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
+							m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+							m_rd.CurrentEffectSetValue("ShaderIndex", 0);
+							//Clip planes
+							m_rd.CurrentEffectSetValue("XMin", (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
+							m_rd.CurrentEffectSetValue("YMin", (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
+							m_rd.CurrentEffectSetValue("ZMin", (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
+							m_rd.CurrentEffectSetValue("ClipEnable", m_bClipDrawingOnAxesRange == true ? 1 : 0);
+							//Commit all changes
+							m_rd.CurrentEffectCommitChanges();
+							amxrr(m_view3D);
+						}
+					}
+
+					System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTitles = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+
+					// If the effect cannot load, the series falls back to fixed-function lighting
+					// and transforms, and an informational message is reported.
+					if (!m_rd.CurrentEffectLoaded())
+					{
+						HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Surface series can't be drawn with all visual effects.", "", false);
+						m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+					}
+
+					ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surfaceSeries = s3d as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;
+					if (surfaceSeries.m_bDisableZTest)
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
+					}
+					else
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+					}
+					amxrs(surfaceSeries.m_bSuppressLighting);
+					RenderSurfaceSeries(surfaceSeries, out listTitles);
+
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+					renderers.AddRange(listTitles);
+				}
+
+				// The Z test and lighting are reset after each series, so one surface's
+				// DisableZTest or SuppressLighting does not carry over to the next.
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+				amxrs(false);
+			}
+
+			// Bar series require particular intervening logic, draw all in one function call.
+			System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> seriesWithBars = m_view3D.GetAllBarSeries();
+			if (seriesWithBars.Count > 0)
+			{
+				if (m_bClipDrawingOnAxesRange)
+				{
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+				}
+
+				PrepareBarSeriesForDrawing(seriesWithBars);
+				amxsy(seriesWithBars);
+
+				if (m_bClipDrawingOnAxesRange)
+				{
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+				}
+			}
+		}
 
         private void ResetRenderStates()
         {

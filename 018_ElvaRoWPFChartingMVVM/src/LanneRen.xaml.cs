@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// the draw data is rebuilt.
 					if (series.m_title.m_rectTextMeasured.IsEmpty == true)
 					{
-						series.m_title.m_rectTextMeasured = this.m_measureString(
+						series.m_title.m_rectTextMeasured = this.amxcp(
 							series.m_title.m_strTitleText, series.m_title.m_font);
 					}
 
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						series.m_title.m_rectTextMeasured.Width,
 						series.m_title.m_rectTextMeasured.Height);
 
-					DrawRectFillRotatedBordered(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F), series.m_title.m_fill, false, RectangleRD.Empty,
+					m_PaintRectangle(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F), series.m_title.m_fill, false, RectangleRD.Empty,
 						series.m_title.m_dAngle,
 						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2,
 						false);
@@ -926,6 +926,56 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
                 this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amua, 1f);
                 this.m_rd.CurrentEffectCommitChanges();
+            }
+        }
+        // Joined from 016 LanneRenBack.cs (called by the joined 3D series bodies above; declared in no file of this flavour).
+        // EnableOITRendering is this flavour's SetSeriesRenderTarget (LanneRen.WPF.ChartingMVVM.cs, same body).
+        /// <summary>
+        /// Prepares one transparent item for drawing. ShaderApproximation only sets
+        /// usedOITBlending, so the caller must later call RestoreOITBlending. OrderingTriangles
+        /// sorts each item's triangles back to front from the camera once, then clears the flag, so
+        /// moving the camera does not sort again until the flag is set again. Null entries in the
+        /// draw data are skipped.
+        /// </summary>
+        private void PrepareItemRenderingMode(TransparencyRenderItem item, ref bool usedOITBlending, DrawData[] listDrawData, bool enableOIT = true)
+        {
+            switch (item.m_transparencyRenderMode)
+            {
+                case TransparencyRenderMode.ShaderApproximation: { usedOITBlending = true; break; }
+                case TransparencyRenderMode.Unordered: { break; }
+                case TransparencyRenderMode.OrderingTriangles:
+                    {
+                        if (item.m_bRequireOrderingOfTriangles)
+                        {
+                            foreach (var dd in listDrawData)
+                            {
+                                if (dd != null)
+                                {
+                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.m_vLocation);
+                                }
+                            }
+
+                            item.m_bRequireOrderingOfTriangles = false;
+                        }
+                        break;
+                    }
+            }
+
+            if (enableOIT)
+            {
+                this.SetSeriesRenderTarget(item);
+            }
+        }
+
+        /// <summary>
+        /// This undoes EnableOITRendering only when the shader approximation was used, and must be
+        /// paired with PrepareItemRenderingMode.
+        /// </summary>
+        private void RestoreOITBlending(bool usedOITBlending)
+        {
+            if (usedOITBlending)
+            {
+                this.m_rd.RestoreFromBlendOITRendering();
             }
         }
     }

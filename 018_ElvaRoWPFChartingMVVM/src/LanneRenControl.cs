@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     continue;
                 }
-                if (!highLowSeries.OwnerAndChartValidAndAxesNotNull(m_viewXY))
+                if (!highLowSeries.muant(m_viewXY))
                 {
                     highLowSeries.SetSubNodeOwners(this.m_viewXY);
                 }

@@ -12,6 +12,8 @@ using System.Windows.Controls;
 using pointf = ElvaRo.RenderingDefinitions.PointFloat;
 using pointdd = ElvaRo.RenderingDefinitions.PointDouble2D;
 using RenderTitleState = ElvaRo.Common.InternalEnums.RenderTitleState;
+using MouseHighlightStyle = ElvaRo.WPF.ChartingMVVM.Highlight; // 016 DrawSeriesTitles' alias (joined body)
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
@@ -22,743 +24,741 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// mouse interaction and auto placement. The drawn titles go out in three groups, each with
         /// its own clipping.
         /// </summary>
+        // Body: 016's DrawSeriesTitles (LightningChart.20.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenMVVM.Uncalled.cs.
         private void amxws()
         {
-            float top;
-            float height;
-            float titleX;
-            float titleY;
-            // Declared once for the whole pass, so position, alignment and horizAlignment keep the
-            // values left by the previous series unless the current branch assigns them.
-            Alignment alignment = Alignment.Center;
-            Alignment horizAlignment = Alignment.Center;
-            pointf position = new pointf();
-            pointf shadowPosition = new pointf();
-            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_polygonSeriesTitlesAtGraphMargins = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_titlesInsideGraphMargins = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_yLimitedStackSegmentTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-            // The target list is chosen again for each series, line-collection, block or
-            // constant-line title. Band and polygon titles never reassign it, but their label is
-            // discarded before any add, so the leftover choice is never used for them.
-            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> currentCreatedTitlesToDraw = list_polygonSeriesTitlesAtGraphMargins;
-            // Disposing last pass's labels keeps anacc limited to the labels created in this pass.
-            // Each label is added back right after it is registered with the locator.
-            m_viewXY.m_listSeriesTitles.DisposeAllAndClear();
-            #region "Looping all Y-axis for available series."
-            // Going setting titles for all y-axis.
-            if (m_viewXY.m_listYAxes != null)
-            {
-                foreach (AxisY axisY in m_viewXY.m_listYAxes ?? Enumerable.Empty<AxisY>())
-                {
-                    IList<SeriesBaseXY> list_series = m_viewXY.GetSeriesOfAxisY(axisY);
-                    // Top and height belong to the Y axis, so every series on this axis is placed
-                    // and clipped within the same vertical band.
-                    axisY.GetGraphSegmentTopAndHeight(out top, out height);
-                    foreach (SeriesBaseXY currentSeries in list_series)
-                    {
-                        BorderedFilledTitle currentTitleToDraw = null;
-                        // Only series, line-collection, block and constant-line titles overwrite
-                        // this. Band and polygon titles keep the default, which has no effect
-                        // because they are never drawn here.
-                        bool limitToMargins = true;
-                        if (currentSeries.m_bVisible)
-                        {
-                            if (!currentSeries.muant(m_viewXY))
-                            {
-                                currentSeries.SetSubNodeOwners(m_viewXY);
-                            }
-                            #region "Series is valid (have non-negative axis-indexes that are valid)"
-                            // A series with a negative X or Y axis index gets no title and raises
-                            // no error. A non-negative index rejected by anapy or anapz throws
-                            // instead.
-                            if (currentSeries.m_iAssignXAxisIndex >= 0 && currentSeries.m_iAssignYAxisIndex >= 0)
-                            {
-                                if (!m_viewXY.CheckAndUpdateSeriesXAxis(currentSeries))
-                                {
-                                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(78679));
-                                }
-                                if (!m_viewXY.CheckAndUpdateSeriesYAxis(currentSeries))
-                                {
-                                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77974));
-                                }
-                                bool isPolygonSeriesTitle = false;
-                                RenderTitleState enumPositioningMethod = RenderTitleState.DoNotRender;
-                                global::ElvaRo.RenderingDefinitions.SharedFont titleFont;
-
-                                #region "Series title"
-                                // series title is in form of line, column & stock
-                                if (currentSeries is PointLineSeriesBase || currentSeries is BarSeries || currentSeries is StockSeries
-                                    || currentSeries is IntensitySeriesBase || currentSeries is LineCollection || currentSeries is BlockSeriesBase)
-                                {
-                                    SeriesTitle seriesTitleBase = null;
-                                    if (currentSeries is PointLineSeriesBase)
-                                        seriesTitleBase = (currentSeries as PointLineSeriesBase).m_title;
-                                    else if (currentSeries is BarSeries)
-                                        seriesTitleBase = (currentSeries as BarSeries).m_title;
-                                    else if (currentSeries is StockSeries)
-                                        seriesTitleBase = (currentSeries as StockSeries).m_title;
-                                    else if (currentSeries is IntensitySeriesBase)
-                                        seriesTitleBase = (currentSeries as IntensitySeriesBase).m_title;
-                                    else if (currentSeries is LineCollection)
-                                        seriesTitleBase = (currentSeries as LineCollection).m_title;
-                                    else if (currentSeries is BlockSeriesBase)
-                                        seriesTitleBase = (currentSeries as BlockSeriesBase).m_title;
-
-                                    // A Y-stack-segment limit takes priority over the
-                                    // inside-margins flag. Any other title goes to the
-                                    // margin-level list.
-                                    if (currentSeries.m_bLimitYToStackSegment)
-                                        currentCreatedTitlesToDraw = list_yLimitedStackSegmentTitles;
-                                    else if (seriesTitleBase.m_bLimitInsideGraphMargins) currentCreatedTitlesToDraw = list_titlesInsideGraphMargins;
-                                    else currentCreatedTitlesToDraw = list_polygonSeriesTitlesAtGraphMargins;
-
-                                    // A hidden title is never drawn. With auto placement on,
-                                    // point-line, line-collection and block series are still
-                                    // passed to anaen, while bar, stock and intensity series are
-                                    // skipped. With auto placement off, the series is skipped
-                                    // entirely.
-                                    if (!seriesTitleBase.m_bVisible)
-                                    {
-                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == false) continue;
-
-                                        if (currentSeries is PointLineSeriesBase)
-                                        {
-                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as PointLineSeriesBase);
-                                        }
-                                        else if (currentSeries is LineCollection)
-                                        {
-                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as LineCollection);
-                                        }
-                                        else if (currentSeries is BlockSeriesBase)
-                                        {
-                                            m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as BlockSeriesBase);
-                                        }
-                                        continue;
-                                    }
-                                    currentTitleToDraw = seriesTitleBase;
-                                    limitToMargins = seriesTitleBase.m_bLimitInsideGraphMargins;
-
-                                    // Positioning precedence, repeated for every title kind. amzco
-                                    // forces amwkj. Otherwise, when the locator's auto placement
-                                    // is on and the title asks for it, the method is amwkl if the
-                                    // position is locked and amwkm if not. Every other case gets
-                                    // amwkk.
-                                    if (seriesTitleBase.m_bDraggedByUser)
-                                        enumPositioningMethod = RenderTitleState.MovedByUser;
-                                    else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
-                                    {
-                                        if (seriesTitleBase.m_bAutoPlacement)
-                                        {
-                                            if (seriesTitleBase.m_bLockAutoPosition)
-                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
-                                            else
-                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
-                                        }
-                                        else
-                                            enumPositioningMethod = RenderTitleState.Location;
-                                    }
-                                    else
-                                        enumPositioningMethod = RenderTitleState.Location;
-
-                                    // amwkk is the only method whose position is computed here
-                                    // from alignment, border and offset. amwkj and amwkl positions
-                                    // are set further down, and amwkm titles are not drawn but
-                                    // handed to the locator.
-                                    if (enumPositioningMethod == RenderTitleState.Location)
-                                    {
-                                        bool bBorderStyleOuter = seriesTitleBase.m_border.m_style == BorderType.Outer;
-                                        float borderWidth = (float)seriesTitleBase.m_border.m_dWidth;
-                                        limitToMargins = seriesTitleBase.m_bLimitInsideGraphMargins;
-
-                                        titleX = 0; titleY = 0;
-                                        if (seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Left)
-                                        {
-                                            // One pixel inside the left margin, plus the width of
-                                            // an outer border so the border stays off the margin.
-                                            // Example: margin 40 with an outer border of 2 gives
-                                            // 43.
-                                            titleX = m_viewXY.m_iMarginLeft + 1;
-                                            if (bBorderStyleOuter) titleX += borderWidth;
-                                            horizAlignment = Alignment.Far;
-                                        }
-                                        else if (seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Center)
-                                        {
-                                            // Midpoint between the left and right margins.
-                                            // Example: left margin 40, amwza 640 and right margin
-                                            // 20 give (40 + 620) / 2 = 330.
-                                            titleX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
-                                            horizAlignment = Alignment.Center;
-                                        }
-                                        else // Right.
-                                        {
-                                            // Mirror of the left case: one pixel inside the right
-                                            // margin, minus the width of an outer border.
-                                            titleX = m_iClientSizeW - m_viewXY.m_iMarginRight - 1;
-                                            if (bBorderStyleOuter) titleX -= borderWidth;
-                                            horizAlignment = Alignment.Near;
-                                        }
-
-                                        if (seriesTitleBase.m_enumVertAlign == AlignmentVertical.Top)
-                                        {
-                                            // Top and bottom anchor at the edges of this axis
-                                            // segment rather than the whole plot, so titles follow
-                                            // stacked Y axes. An outer border width moves Top down
-                                            // and Bottom up.
-                                            titleY = top;
-                                            if (bBorderStyleOuter) titleY += borderWidth;
-                                            alignment = Alignment.Far;
-                                        }
-                                        else if (seriesTitleBase.m_enumVertAlign == AlignmentVertical.Center)
-                                        {
-                                            if (!(currentSeries is PolygonSeries && seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Center))
-                                            {
-                                                // Vertical middle of the segment. Example: top 50
-                                                // and height 200 give 150.
-                                                titleY = (top + top + height) / 2;
-                                            }
-                                            alignment = Alignment.Center;
-                                        }
-                                        else // Bottom.
-                                        {
-                                            titleY = top + height;
-                                            if (bBorderStyleOuter) titleY -= borderWidth;
-                                            alignment = Alignment.Near;
-                                        }
-
-                                        // Offsets are applied after alignment and border
-                                        // adjustment, so they shift the title away from its
-                                        // aligned anchor.
-                                        titleX += seriesTitleBase.m_offset.m_iX;
-                                        titleY += seriesTitleBase.m_offset.m_iY;
-
-                                        // A drop shadow sits at the title position plus the shadow
-                                        // offset. A high-contrast shadow shares the title
-                                        // position.
-                                        if (seriesTitleBase.m_shadow.m_style == TextShadowStyle.DropShadow)
-                                        {
-                                            shadowPosition = new pointf(titleX + seriesTitleBase.m_shadow.m_offset.m_iX, titleY + seriesTitleBase.m_shadow.m_offset.m_iY);
-                                        }
-                                        else if (seriesTitleBase.m_shadow.m_style == TextShadowStyle.HighContrast)
-                                        {
-                                            shadowPosition = new pointf(titleX, titleY);
-                                        }
-                                        position = new pointf(titleX, titleY);
-                                    }
-                                }
-                                #endregion // Series title.
-
-                                #region "Polygon series title".
-                                else if (currentSeries is PolygonSeries)
-                                {
-                                    // Polygon titles only choose a positioning method here.
-                                    // isPolygonSeriesTitle later discards their label, so they are
-                                    // neither drawn nor added to anacc by this method.
-                                    isPolygonSeriesTitle = true;
-                                    enumPositioningMethod = RenderTitleState.DoNotRender;
-                                    PolygonSeriesTitle polySeriesTitle = (currentSeries as PolygonSeries).m_title;
-                                    if (!polySeriesTitle.m_bVisible) continue;
-                                    currentTitleToDraw = polySeriesTitle;
-
-                                    if (polySeriesTitle.m_bDraggedByUser)
-                                        enumPositioningMethod = RenderTitleState.MovedByUser;
-                                    else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
-                                    {
-                                        if (polySeriesTitle.m_bAutoPlacement)
-                                        {
-                                            if (polySeriesTitle.m_bLockAutoPosition)
-                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
-                                            else
-                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
-                                        }
-                                        else
-                                            enumPositioningMethod = RenderTitleState.Location;
-                                    }
-                                    else
-                                        enumPositioningMethod = RenderTitleState.Location;
-                                }
-                                #endregion // Polygon series title.
-
-                                #region "Constant line title"
-                                else if (currentSeries is ConstantLine)
-                                {
-                                    ConstantLine constantLine = currentSeries as ConstantLine;
-                                    SeriesTitle seriesTitleBase = constantLine.m_title;
-                                    if (!seriesTitleBase.m_bVisible) continue;
-                                    if (currentSeries.m_bLimitYToStackSegment)
-                                        currentCreatedTitlesToDraw = list_yLimitedStackSegmentTitles;
-                                    else if (seriesTitleBase.m_bLimitInsideGraphMargins) currentCreatedTitlesToDraw = list_titlesInsideGraphMargins;
-                                    else currentCreatedTitlesToDraw = list_polygonSeriesTitlesAtGraphMargins;
-
-                                    currentTitleToDraw = seriesTitleBase;
-                                    limitToMargins = seriesTitleBase.m_bLimitInsideGraphMargins;
-
-                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = RenderTitleState.MovedByUser;
-                                    else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
-                                    {
-                                        if (seriesTitleBase.m_bAutoPlacement)
-                                        {
-                                            if (seriesTitleBase.m_bLockAutoPosition)
-                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
-                                            else
-                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
-                                        }
-                                        else
-                                            enumPositioningMethod = RenderTitleState.Location;
-                                    }
-                                    else
-                                        enumPositioningMethod = RenderTitleState.Location;
-
-                                    if (enumPositioningMethod == RenderTitleState.Location)
-                                    {
-                                        if (seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Left)
-                                        {
-                                            titleX = m_viewXY.m_iMarginLeft + 1;
-                                            if (seriesTitleBase.m_border.m_style == BorderType.Outer)
-                                                titleX += (float)seriesTitleBase.m_border.m_dWidth;
-                                            horizAlignment = Alignment.Far;
-                                        }
-                                        else if (seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Center)
-                                        {
-                                            titleX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
-                                            horizAlignment = Alignment.Center;
-                                        }
-                                        else
-                                        {
-                                            titleX = m_iClientSizeW - m_viewXY.m_iMarginRight - 1;
-                                            if (seriesTitleBase.m_border.m_style == BorderType.Outer)
-                                                titleX -= (float)seriesTitleBase.m_border.m_dWidth;
-                                            horizAlignment = Alignment.Near;
-                                        }
-
-                                        // The line's value is mapped into this segment and rounded
-                                        // to a whole pixel. The horizontal alignment works the
-                                        // same way as for series titles.
-                                        titleY = MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, top, height));
-                                        // Here the anchor is the line's own Y rather than a
-                                        // segment edge, so Top maps to Near and Bottom to Far, the
-                                        // reverse of the series-title mapping. The outer border
-                                        // width is added for Top and subtracted for Bottom.
-                                        if (seriesTitleBase.m_enumVertAlign == AlignmentVertical.Top)
-                                        {
-                                            alignment = Alignment.Near;
-                                            if (seriesTitleBase.m_border.m_style == BorderType.Outer)
-                                                titleY += (float)seriesTitleBase.m_border.m_dWidth;
-                                        }
-                                        else if (seriesTitleBase.m_enumVertAlign == AlignmentVertical.Center)
-                                        {
-                                            alignment = Alignment.Center;
-                                        }
-                                        else
-                                        {
-                                            alignment = Alignment.Far;
-                                            if (seriesTitleBase.m_border.m_style == BorderType.Outer)
-                                                titleY -= (float)seriesTitleBase.m_border.m_dWidth;
-                                        }
-
-                                        // (Constant line title Y-limited to Y-stack-segment).
-                                        if (constantLine.m_bLimitYToStackSegment)
-                                        {
-                                            titleFont = currentTitleToDraw.m_font;
-                                            // amvlr is measured only while it is Empty and reused
-                                            // after that. It has to be reset to Empty before
-                                            // changed text or font is measured again.
-                                            if (currentTitleToDraw.m_rectTextMeasured == RectangleRD.Empty)
-                                            {
-                                                currentTitleToDraw.m_rectTextMeasured = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
-                                            }
-                                            float titleBoundsHalfHeight = currentTitleToDraw.m_rectTextMeasured.Height / 2;
-                                            if (titleY < top - titleBoundsHalfHeight || top + height + titleBoundsHalfHeight < titleY)
-                                                continue;
-                                        }
-
-                                        titleX += seriesTitleBase.m_offset.m_iX;
-                                        titleY += seriesTitleBase.m_offset.m_iY;
-
-                                        if (seriesTitleBase.m_shadow.m_style == TextShadowStyle.DropShadow)
-                                        {
-                                            shadowPosition = new pointf(titleX + seriesTitleBase.m_shadow.m_offset.m_iX, titleY + seriesTitleBase.m_shadow.m_offset.m_iY);
-                                        }
-                                        else if (seriesTitleBase.m_shadow.m_style == TextShadowStyle.HighContrast)
-                                        {
-                                            shadowPosition = new pointf(titleX, titleY);
-                                        }
-                                        position = new pointf(titleX, titleY);
-                                    }
-                                }
-                                #endregion // Constant line title.
-
-                                #region "Band title" 
-                                else if (currentSeries is Band)
-                                {
-                                    isPolygonSeriesTitle = true;
-
-                                    SeriesTitle seriesTitleBase = (currentSeries as Band).m_title;
-                                    if (!seriesTitleBase.m_bVisible) continue;
-                                    currentTitleToDraw = seriesTitleBase;
-
-                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = RenderTitleState.MovedByUser;
-                                    else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
-                                    {
-                                        if (seriesTitleBase.m_bAutoPlacement)
-                                        {
-                                            if (seriesTitleBase.m_bLockAutoPosition)
-                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
-                                            else
-                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
-                                        }
-                                        else
-                                            enumPositioningMethod = RenderTitleState.Location;
-                                    }
-                                    else
-                                        enumPositioningMethod = RenderTitleState.Location;
-                                }
-                                #endregion // Band title.
-
-                                #region "Create title, calculate graphics path."
-                                // Stays null for series kinds not handled above, so those series
-                                // get no title.
-                                if (currentTitleToDraw != null && currentTitleToDraw.m_bVisible)
-                                {
-                                    // The title is registered for amwkj, together with point-line,
-                                    // line-collection and block series. This happens only while
-                                    // auto placement is enabled.
-                                    if (enumPositioningMethod == RenderTitleState.MovedByUser)
-                                    {
-                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
-                                        {
-                                            m_viewXY.m_autoLabelLocator.RemoveTitle(currentTitleToDraw);
-                                            if (currentSeries is PointLineSeriesBase)
-                                            {
-                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as PointLineSeriesBase);
-                                            }
-                                            else if (currentSeries is LineCollection)
-                                            {
-                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as LineCollection);
-                                            }
-                                            else if (currentSeries is BlockSeriesBase)
-                                            {
-                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(currentSeries as BlockSeriesBase);
-                                            }
-                                        }
-                                    }
-                                    titleFont = currentTitleToDraw.m_font;
-                                    if (currentTitleToDraw.m_rectTextMeasured == RectangleRD.Empty)
-                                    {
-                                        currentTitleToDraw.m_rectTextMeasured = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
-                                    }
-                                    // Restores last pass's bounds into anbzg, so anbzg holds them
-                                    // until it is overwritten below.
-                                    if (currentTitleToDraw.m_rectDraw != RectangleRD.Empty)
-                                    {
-                                        currentTitleToDraw.m_rectDraw = currentTitleToDraw.m_rectDraw;
-                                    }
-                                    #region "Mouse-sensitive label."
-                                    if (enumPositioningMethod == RenderTitleState.MovedByUser)
-                                    {
-                                        // amxxp supplies the position and can change both
-                                        // alignments through ref. The shadow position is derived
-                                        // from that position plus the shadow offset.
-                                        position = amxxp(currentTitleToDraw, ref alignment, ref horizAlignment);
-                                        shadowPosition = new pointf(position.X + currentTitleToDraw.m_shadow.m_offset.m_iX,
-                                            position.Y + currentTitleToDraw.m_shadow.m_offset.m_iY);
-                                    }
-                                    #endregion // Mouse-sensitive label.
-                                    #region "Mouse-insensitive label."
-                                    else if (enumPositioningMethod == RenderTitleState.AutolabelLocked)
-                                    {
-                                        // Locked auto-placed titles return to the stored anbyp
-                                        // point, converted through the series' X and Y axes into
-                                        // this segment and truncated to whole pixels. They are
-                                        // centered on that point both ways.
-                                        position.X = (int)currentSeries.m_axisX.mtyav(currentTitleToDraw.m_pointLockedValuePosition.X);
-                                        position.Y = (int)currentSeries.m_axisY.ValueToCoord(currentTitleToDraw.m_pointLockedValuePosition.Y, top, height);
-
-                                        horizAlignment = Alignment.Center;
-                                        alignment = Alignment.Center;
-                                    }
-                                    #endregion // Mouse-insensitive label.
-
-                                    // amvlr is passed by ref, so the label works on the title's
-                                    // own cached rectangle.
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem s = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
-                                        currentSeries,
-                                        currentTitleToDraw,
-                                        currentTitleToDraw.m_strTitleText,
-                                        new pointf(position.X, position.Y),
-                                        titleFont,
-                                        currentTitleToDraw.m_color,
-                                        (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
-                                        (global::ElvaRo.RenderingDefinitions.Alignment)alignment,
-                                        currentTitleToDraw.m_dAngle,
-                                        ref currentTitleToDraw.m_rectTextMeasured
-                                    );
-
-                                    #region "Changed 2017-01-13"
-                                    pointf intPosition = GetLabelPosition(s,
-                                        amxcp);
-                                    // bounds is centered on the position from amxqe and takes the
-                                    // cached size. Example: position (200, 100) with size 60 x 20
-                                    // gives left 170 and top 90.
-                                    RectangleRD bounds = new RectangleRD(intPosition.X - currentTitleToDraw.m_rectTextMeasured.Width / 2,
-                                        intPosition.Y - currentTitleToDraw.m_rectTextMeasured.Height / 2,
-                                        currentTitleToDraw.m_rectTextMeasured.Width,
-                                        currentTitleToDraw.m_rectTextMeasured.Height);
-                                    // For non-polygon titles anbzg is replaced by these bounds
-                                    // truncated to integers and copied into anbzj, which is read
-                                    // back into anbzg on the next pass. Band and polygon titles
-                                    // keep whatever anbzg already holds.
-                                    if (!isPolygonSeriesTitle)
-                                    {
-                                        currentTitleToDraw.m_rectDraw = new RectangleRD(
-                                            (int)bounds.Left,
-                                            (int)bounds.Top,
-                                            (int)bounds.Width,
-                                            (int)bounds.Height
-                                        );
-
-                                        currentTitleToDraw.UpdateDrawRectWPF();
-                                        currentTitleToDraw.m_rectDraw = currentTitleToDraw.m_rectDraw;
-                                    }
-                                    #endregion
-
-                                    RectangleRD graphicsSegmentRect;
-                                    // Only non-polygon titles that are not amwkm get a label to
-                                    // draw. For the rest s becomes null, so nothing is drawn or
-                                    // added to anacc for them here.
-                                    if (!isPolygonSeriesTitle && enumPositioningMethod != RenderTitleState.AutolabelFree)
-                                    {
-                                        RectangleRD memento_ = m_rd.GetClipRect();
-                                        graphicsSegmentRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height);
-
-                                        // A stack-segment-limited series is always clipped to its
-                                        // own segment across the view's width. Otherwise clipping
-                                        // to analy depends on limitToMargins.
-                                        if (currentSeries.m_bLimitYToStackSegment)
-                                        {
-                                            m_PaintRectangle(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
-                                            true, graphicsSegmentRect, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
-                                            (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
-                                            false);
-                                        }
-                                        else
-                                        {
-                                            m_PaintRectangle(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
-                                                limitToMargins, m_viewXY.m_drawRoundGraphRectInside, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
-                                                (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
-                                                false);
-                                        }
-
-                                        // Only the title recorded in anaby.amuyx gets amxwu's
-                                        // value, and only when its mouse highlight is not None.
-                                        if (currentTitleToDraw == m_viewXY.m_mousedObject.Item && currentTitleToDraw.m_mouseHighlight != MouseHighlight.None)
-                                        {
-                                            s.m_color = GetHighlightColor(currentTitleToDraw);
-                                        }
-                                        // Shadow labels from amzru are added ahead of s, so they
-                                        // precede it in the list that gets drawn.
-                                        currentCreatedTitlesToDraw.AddRange(currentTitleToDraw.m_shadow.CreateShadowTexts(s));
-                                        currentCreatedTitlesToDraw.Add(s);
-                                    }
-                                    else // Do not draw!
-                                    {
-                                        s = null;
-                                    }
-
-                                    global::tasrq referenceBounds = null;
-
-                                    // Rebuilt from anbzg, which for non-polygon titles is the
-                                    // truncated rectangle set above. It seeds any new reference
-                                    // bounds.
-                                    bounds = new RectangleRD(currentTitleToDraw.m_rectDraw.X, currentTitleToDraw.m_rectDraw.Y, currentTitleToDraw.m_rectDraw.Width, currentTitleToDraw.m_rectDraw.Height);
-
-                                    #region "Set reference bounds to series title."
-                                    if (currentSeries is PointLineSeriesBase || currentSeries is BarSeries || currentSeries is StockSeries
-                                        || currentSeries is IntensitySeriesBase || currentSeries is LineCollection || currentSeries is BlockSeriesBase)
-                                    {
-                                        SeriesTitle sT = null;
-                                        if (currentSeries is PointLineSeriesBase)
-                                            sT = (currentSeries as PointLineSeriesBase).m_title;
-                                        else if (currentSeries is BarSeries)
-                                            sT = (currentSeries as BarSeries).m_title;
-                                        else if (currentSeries is StockSeries)
-                                            sT = (currentSeries as StockSeries).m_title;
-                                        else if (currentSeries is IntensitySeriesBase)
-                                            sT = (currentSeries as IntensitySeriesBase).m_title;
-                                        else if (currentSeries is LineCollection)
-                                            sT = (currentSeries as LineCollection).m_title;
-                                        else if (currentSeries is BlockSeriesBase)
-                                            sT = (currentSeries as BlockSeriesBase).m_title;
-                                        // Reference bounds exist only for amwkm and amwkl titles.
-                                        // The tasrq is created on the first pass and refreshed in
-                                        // place afterwards. Unless the position is locked, anbxv
-                                        // is reset to NaN and anbxx cleared, so no placement from
-                                        // an earlier pass is kept.
-                                        if (enumPositioningMethod == RenderTitleState.AutolabelFree || enumPositioningMethod == RenderTitleState.AutolabelLocked)
-                                        {
-                                            // Text reference bounds are generated.
-                                            if (sT.anbyv == null)
-                                            {
-                                                sT.anbyv = new global::tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentSeries, sT, sT.m_strTitleText, default(pointf), titleFont,
-                                                    sT.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, sT.m_dAngle, ref bounds));
-                                            }
-                                            else // Optimization - reset reference bounds instead of generating new objects.
-                                            {
-                                                sT.anbyv.anbxs.m_color = sT.m_color;
-                                                sT.anbyv.anbxs.amvlz = sT.m_dAngle;
-                                                sT.anbyv.anbxs.m_font = titleFont;
-                                                sT.anbyv.anbxs.amvmb = currentSeries;
-                                                sT.anbyv.anbxs.amvlq = sT.m_strTitleText;
-                                                sT.anbyv.anbxs.m_titleRelated = sT;
-                                                if (!sT.m_bLockAutoPosition)
-                                                {
-                                                    sT.anbyv.anbxv = new pointdd(double.NaN, double.NaN);
-                                                    sT.anbyv.anbxx = null;
-                                                }
-                                            }
-                                            referenceBounds = sT.anbyv;
-                                        }
-                                    }
-                                    else if (currentSeries is ConstantLine)
-                                    {
-                                        SeriesTitle cLTitle = (currentSeries as ConstantLine).m_title;
-                                        if (enumPositioningMethod == RenderTitleState.AutolabelFree || enumPositioningMethod == RenderTitleState.AutolabelLocked)
-                                        {
-                                            if (cLTitle.anbyv == null)
-                                            {
-                                                cLTitle.anbyv = new global::tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentSeries, cLTitle, cLTitle.m_strTitleText, default(pointf), titleFont,
-                                                    cLTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, cLTitle.m_dAngle, ref bounds));
-                                            }
-                                            else
-                                            {
-                                                cLTitle.anbyv.anbxs.m_color = cLTitle.m_color;
-                                                cLTitle.anbyv.anbxs.amvlz = cLTitle.m_dAngle;
-                                                cLTitle.anbyv.anbxs.m_font = titleFont;
-                                                cLTitle.anbyv.anbxs.amvmb = currentSeries;
-                                                cLTitle.anbyv.anbxs.amvlq = cLTitle.m_strTitleText;
-                                                cLTitle.anbyv.anbxs.m_titleRelated = cLTitle;
-                                                if (!cLTitle.m_bLockAutoPosition)
-                                                {
-                                                    cLTitle.anbyv.anbxv = new pointdd(double.NaN, double.NaN);
-                                                    cLTitle.anbyv.anbxx = null;
-                                                }
-                                            }
-                                            referenceBounds = cLTitle.anbyv;
-                                        }
-                                    }
-                                    #endregion // Set reference bounds to series title.
-                                    // amwkm titles reach the locator only through their reference
-                                    // bounds and never enter anacc. All other drawn labels are
-                                    // registered with the locator and kept in anacc.
-                                    if (enumPositioningMethod == RenderTitleState.AutolabelFree)
-                                    {
-                                        if (referenceBounds != null)
-                                        {
-                                            m_viewXY.m_autoLabelLocator.AddItem(referenceBounds);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        if (s != null)
-                                        {
-                                            m_viewXY.m_autoLabelLocator.AddNonMovableTitle(s); // 2015-06-02: Register mouse sensitive title!
-                                            m_viewXY.m_listSeriesTitles.Add(s); // 2015-06-02
-                                        }
-                                    }
-                                }
-                                #endregion // Create title, calculate graphics path.
-                            }
-                            #endregion // Series is valid (have non-negative axis-indexes that are valid)
-                        }
-                        #region "Series is not visible".
-                        else // Series is not visible.
-                        {
-                            // Allow mouse sensitive title positioning for invisible series.
-                            BorderedFilledTitle titleBase = null;
-                            // A hidden series still has its title registered through anafp, for
-                            // every title kind including band and polygon. This keeps
-                            // mouse-sensitive title positioning working while the series is not
-                            // drawn.
-                            if (currentSeries is PointLineSeriesBase)
-                                titleBase = (currentSeries as PointLineSeriesBase).m_title;
-                            else if (currentSeries is BarSeries)
-                                titleBase = (currentSeries as BarSeries).m_title;
-                            else if (currentSeries is StockSeries)
-                                titleBase = (currentSeries as StockSeries).m_title;
-                            else if (currentSeries is IntensitySeriesBase)
-                                titleBase = (currentSeries as IntensitySeriesBase).m_title;
-                            else if (currentSeries is ConstantLine)
-                                titleBase = (currentSeries as ConstantLine).m_title;
-                            else if (currentSeries is Band)
-                                titleBase = (currentSeries as Band).m_title;
-                            else if (currentSeries is PolygonSeries)
-                                titleBase = (currentSeries as PolygonSeries).m_title;
-                            else if (currentSeries is LineCollection)
-                                titleBase = (currentSeries as LineCollection).m_title;
-                            else if (currentSeries is BlockSeriesBase)
-                                titleBase = (currentSeries as BlockSeriesBase).m_title;
-
-                            if (titleBase != null)
-                            {
-                                m_viewXY.m_autoLabelLocator.RemoveTitle(titleBase);
-                            }
-                        }
-                        #endregion // Series is not visible.
-                    }
-                }
-            }
-            #endregion // Looping all Y-axis for available series.
-
-            #region "Between all Y-axes"
-            // Draw Series title label for stick that is limited to graph-margins separately, because 
-            // those can be drawn quite freely between the axes of the chart 
-            // and therefore must be drawn onto whole graph-view, not limited by Y-axis.
-            if (list_polygonSeriesTitlesAtGraphMargins.Count > 0)
-            {
-                // Margin-level titles are drawn in one batch without setting a clip, then
-                // disposed.
-                m_rd.DrawRotatedStringBatch(list_polygonSeriesTitlesAtGraphMargins, false);
-                list_polygonSeriesTitlesAtGraphMargins.DisposeAllAndClear();
-            }
-            if (list_yLimitedStackSegmentTitles.Count > 0)
-            {
-                RectangleRD memento_ = m_rd.GetClipRect();
-                // Each stack-limited label is clipped to its own series' Y segment across the
-                // view's width. The clip saved before the loop is restored after it.
-                foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem seriesLabel in list_yLimitedStackSegmentTitles)
-                {
-                    // A label whose title's amynb is not a SeriesBaseXY is not drawn, but it is
-                    // still disposed with the rest of the list.
-                    SeriesBaseXY referenceSeries = (seriesLabel.m_titleRelated as SeriesTitle).m_owner as SeriesBaseXY;
-                    if(referenceSeries != null)
-                    {
-                        // Fallback segment for a series without amzcq: the space between the top
-                        // and bottom margins. Example: amwyz 480, top margin 30 and bottom margin
-                        // 50 give height 400.
-                        top = m_viewXY.m_iMarginTop;
-                        height = m_iClientSizeH - top - m_viewXY.m_iMarginBottom;
-                        if (referenceSeries.m_axisY != null)
-                        {
-                            referenceSeries.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
-                        }
-                        m_rd.SetClipRect(new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height));
-                        m_rd.DrawRotatedString(seriesLabel);
-                    }
-                }
-                m_rd.SetClipRect(memento_);
-                list_yLimitedStackSegmentTitles.DisposeAllAndClear();
-            }
-            if (list_titlesInsideGraphMargins.Count > 0)
-            {
-                // Titles limited inside the graph margins share a single clip to analy, which is
-                // restored afterwards, and the labels are disposed once drawn.
-                RectangleRD memento_ = m_rd.GetClipRect();
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-                m_rd.DrawRotatedStringBatch(list_titlesInsideGraphMargins, false);
-                m_rd.SetClipRect(memento_);
-                list_titlesInsideGraphMargins.DisposeAllAndClear();
-            }
-            #endregion // Between all Y-axes.
-        }
+			float num;
+			float num2;
+			PointFloat pointFloat2 = new PointFloat(0f, 0f);
+			// Titles are sorted into three lists by clipping mode. Titles that are not clipped,
+			// titles clipped to the graph area and titles clipped to their own stacked Y segment
+			// are each drawn in a separate pass after the loop.
+			List<BatchTextDrawItem> lbtitemsNone = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> lbtitemsClipped = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> lbtitemsYed = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> list = lbtitemsNone;
+			Alignment stringAlignmentBasedVert = Alignment.Center;
+			Alignment stringAlignmentBasedHor = Alignment.Center;
+			// The list of titles drawn in the previous pass is emptied first, so titles of series
+			// that are now hidden or skipped do not stay in it.
+			this.m_viewXY.m_listSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
+			if (this.m_viewXY.m_listYAxes != null)
+			{
+				foreach (AxisY axisY in this.m_viewXY.m_listYAxes ?? EmptyList<AxisY>.Value)
+				{
+					IList<SeriesBaseXY> seriesOfAxisY = this.m_viewXY.GetSeriesOfAxisY(axisY);
+					float num3;
+					float num4;
+					// num3 and num4 are the top and height of this axis' graph segment. They are
+					// used for vertical alignment, for the value-to-coordinate conversion and for
+					// stack segment clipping.
+					axisY.GetGraphSegmentTopAndHeight(out num3, out num4);
+					foreach (SeriesBaseXY seriesBaseXY in seriesOfAxisY)
+					{
+						BorderedFilledTitle borderedFilledTitle = null;
+						bool limitTitleToinsideGraphMargins = true;
+						if (seriesBaseXY.m_bVisible)
+						{
+							// A series whose owner, chart or axes are not set gets them reassigned
+							// before its axes are used below.
+							if (!seriesBaseXY.muant(this.m_viewXY))
+							{
+								seriesBaseXY.SetSubNodeOwners(this.m_viewXY);
+							}
+							// A series without an assigned X or Y axis index is skipped without
+							// drawing its title.
+							if (seriesBaseXY.m_iAssignXAxisIndex < 0 || seriesBaseXY.m_iAssignYAxisIndex < 0)
+							{
+								continue;
+							}
+							if (!this.m_viewXY.CheckAndUpdateSeriesXAxis(seriesBaseXY))
+							{
+								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for series when trying to draw titles.", false);
+							}
+							if (!this.m_viewXY.CheckAndUpdateSeriesYAxis(seriesBaseXY))
+							{
+								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for series when trying to draw titles.", false);
+							}
+							bool flag = false;
+							RenderTitleState renderTitleState = RenderTitleState.DoNotRender;
+							// Series kinds that share the SeriesTitle layout: the position comes
+							// from alignment within the margins and the axis segment.
+							if (seriesBaseXY is PointLineSeriesBase || seriesBaseXY is BarSeries || seriesBaseXY is StockSeries || seriesBaseXY is IntensitySeriesBase || seriesBaseXY is LineCollection || seriesBaseXY is BlockSeriesBase)
+							{
+								SeriesTitle seriesTitle = null;
+								if (seriesBaseXY is PointLineSeriesBase)
+								{
+									seriesTitle = ((PointLineSeriesBase)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is BarSeries)
+								{
+									seriesTitle = ((BarSeries)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is StockSeries)
+								{
+									seriesTitle = ((StockSeries)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is IntensitySeriesBase)
+								{
+									seriesTitle = ((IntensitySeriesBase)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is LineCollection)
+								{
+									seriesTitle = ((LineCollection)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is BlockSeriesBase)
+								{
+									seriesTitle = ((BlockSeriesBase)seriesBaseXY).m_title;
+								}
+								// Stack segment clipping takes priority over the title's own
+								// graph-margin clipping when the list is chosen.
+								if (seriesBaseXY.m_bLimitYToStackSegment)
+								{
+									list = lbtitemsYed;
+								}
+								else if (seriesTitle.m_bLimitInsideGraphMargins)
+								{
+									list = lbtitemsClipped;
+								}
+								else
+								{
+									list = lbtitemsNone;
+								}
+								// A hidden title still feeds the series' points to the auto label
+								// locator when auto placement is on. Auto-placed titles of other
+								// series then avoid these points. Bar, stock and intensity series
+								// add nothing here.
+								if (!seriesTitle.m_bVisible)
+								{
+									if (!this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+									{
+										continue;
+									}
+									if (seriesBaseXY is PointLineSeriesBase)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as PointLineSeriesBase);
+										continue;
+									}
+									if (seriesBaseXY is LineCollection)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as LineCollection);
+										continue;
+									}
+									if (!(seriesBaseXY is BlockSeriesBase))
+									{
+										continue;
+									}
+									this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as BlockSeriesBase);
+									continue;
+								}
+								else
+								{
+									borderedFilledTitle = seriesTitle;
+									limitTitleToinsideGraphMargins = seriesTitle.m_bLimitInsideGraphMargins;
+									// Priority order: a user drag overrides auto placement, and
+									// auto placement applies only when it is enabled both on the
+									// chart and on the title.
+									if (seriesTitle.m_bDraggedByUser)
+									{
+										renderTitleState = RenderTitleState.MovedByUser;
+									}
+									else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+									{
+										if (seriesTitle.m_bAutoPlacement)
+										{
+											if (seriesTitle.m_bLockAutoPosition)
+											{
+												renderTitleState = RenderTitleState.AutolabelLocked;
+											}
+											else
+											{
+												renderTitleState = RenderTitleState.AutolabelFree;
+											}
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.Location;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								if (renderTitleState == RenderTitleState.Location)
+								{
+									// With an outer border, the anchor is moved inward by the
+									// border width, so the border stays inside the margin or
+									// segment edge.
+									bool flag2 = seriesTitle.m_border.m_style == BorderType.Outer;
+									float num5 = (float)seriesTitle.m_border.m_dWidth;
+									limitTitleToinsideGraphMargins = seriesTitle.m_bLimitInsideGraphMargins;
+									num2 = 0f;
+									num = 0f;
+									if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Left)
+									{
+										// The one-pixel inset keeps the title off the left margin
+										// line. Far alignment makes the text extend to the right
+										// of the anchor.
+										num2 = (float)(this.m_viewXY.m_iMarginLeft + 1);
+										if (flag2)
+										{
+											num2 += num5;
+										}
+										stringAlignmentBasedHor = Alignment.Far;
+									}
+									else if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Center)
+									{
+										// This is integer division, so the center is truncated.
+										// For example, margins of 50 and 30 on a client width of
+										// 801 give (50 + 801 - 30) / 2 = 410.
+										num2 = (float)((this.m_viewXY.m_iMarginLeft + this.m_iClientSizeW - this.m_viewXY.m_iMarginRight) / 2);
+										stringAlignmentBasedHor = Alignment.Center;
+									}
+									else
+									{
+										num2 = (float)(this.m_iClientSizeW - this.m_viewXY.m_iMarginRight - 1);
+										if (flag2)
+										{
+											num2 -= num5;
+										}
+										stringAlignmentBasedHor = Alignment.Near;
+									}
+									if (seriesTitle.m_enumVertAlign == AlignmentVertical.Top)
+									{
+										num = num3;
+										if (flag2)
+										{
+											num += num5;
+										}
+										stringAlignmentBasedVert = Alignment.Far;
+									}
+									else if (seriesTitle.m_enumVertAlign == AlignmentVertical.Center)
+									{
+										// For a polygon series centred horizontally, num is left
+										// unchanged, so it keeps whatever value it had before.
+										if (!(seriesBaseXY is PolygonSeries) || seriesTitle.m_enumHorizAlign != AlignmentHorizontal.Center)
+										{
+											// This is the vertical middle of the segment. For
+											// example, a top of 100 and a height of 200 give 200.
+											num = (num3 + num3 + num4) / 2f;
+										}
+										stringAlignmentBasedVert = Alignment.Center;
+									}
+									else
+									{
+										num = num3 + num4;
+										if (flag2)
+										{
+											num -= num5;
+										}
+										stringAlignmentBasedVert = Alignment.Near;
+									}
+									// The user offset is applied after alignment, so it shifts the
+									// aligned anchor point rather than replacing it.
+									num2 += (float)seriesTitle.m_offset.m_iX;
+									num += (float)seriesTitle.m_offset.m_iY;
+									if (seriesTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
+									{
+										new PointFloat(num2 + (float)seriesTitle.m_shadow.m_offset.m_iX, num + (float)seriesTitle.m_shadow.m_offset.m_iY);
+									}
+									else if (seriesTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
+									{
+										new PointFloat(num2, num);
+									}
+									pointFloat2 = new PointFloat(num2, num);
+								}
+							}
+							else if (seriesBaseXY is PolygonSeries)
+							{
+								// flag marks polygon and band titles. For these, the draw
+								// rectangle is not recomputed here and nothing is drawn or queued
+								// in this method. Only the locator bookkeeping below runs.
+								flag = true;
+								renderTitleState = RenderTitleState.DoNotRender;
+								PolygonSeriesTitle title = (seriesBaseXY as PolygonSeries).m_title;
+								if (!title.m_bVisible)
+								{
+									continue;
+								}
+								borderedFilledTitle = title;
+								if (title.m_bDraggedByUser)
+								{
+									renderTitleState = RenderTitleState.MovedByUser;
+								}
+								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									if (title.m_bAutoPlacement)
+									{
+										if (title.m_bLockAutoPosition)
+										{
+											renderTitleState = RenderTitleState.AutolabelLocked;
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.AutolabelFree;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								else
+								{
+									renderTitleState = RenderTitleState.Location;
+								}
+							}
+							else if (seriesBaseXY is ConstantLine)
+							{
+								ConstantLine constantLine = seriesBaseXY as ConstantLine;
+								SeriesTitle title2 = constantLine.m_title;
+								if (!title2.m_bVisible)
+								{
+									continue;
+								}
+								if (seriesBaseXY.m_bLimitYToStackSegment)
+								{
+									list = lbtitemsYed;
+								}
+								else if (title2.m_bLimitInsideGraphMargins)
+								{
+									list = lbtitemsClipped;
+								}
+								else
+								{
+									list = lbtitemsNone;
+								}
+								borderedFilledTitle = title2;
+								limitTitleToinsideGraphMargins = title2.m_bLimitInsideGraphMargins;
+								if (title2.m_bDraggedByUser)
+								{
+									renderTitleState = RenderTitleState.MovedByUser;
+								}
+								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									if (title2.m_bAutoPlacement)
+									{
+										if (title2.m_bLockAutoPosition)
+										{
+											renderTitleState = RenderTitleState.AutolabelLocked;
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.AutolabelFree;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								else
+								{
+									renderTitleState = RenderTitleState.Location;
+								}
+								if (renderTitleState == RenderTitleState.Location)
+								{
+									if (title2.m_enumHorizAlign == AlignmentHorizontal.Left)
+									{
+										num2 = (float)(this.m_viewXY.m_iMarginLeft + 1);
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num2 += (float)title2.m_border.m_dWidth;
+										}
+										stringAlignmentBasedHor = Alignment.Far;
+									}
+									else if (title2.m_enumHorizAlign == AlignmentHorizontal.Center)
+									{
+										num2 = (float)((this.m_viewXY.m_iMarginLeft + this.m_iClientSizeW - this.m_viewXY.m_iMarginRight) / 2);
+										stringAlignmentBasedHor = Alignment.Center;
+									}
+									else
+									{
+										num2 = (float)(this.m_iClientSizeW - this.m_viewXY.m_iMarginRight - 1);
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num2 -= (float)title2.m_border.m_dWidth;
+										}
+										stringAlignmentBasedHor = Alignment.Near;
+									}
+									// The vertical anchor is the line's Y value converted to a
+									// pixel row within the segment, rounded to a whole pixel.
+									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, num3, num4));
+									if (title2.m_enumVertAlign == AlignmentVertical.Top)
+									{
+										// Near and Far are used the opposite way from the series
+										// titles above. A Top title therefore sits on the line
+										// rather than above the segment top.
+										stringAlignmentBasedVert = Alignment.Near;
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num += (float)title2.m_border.m_dWidth;
+										}
+									}
+									else if (title2.m_enumVertAlign == AlignmentVertical.Center)
+									{
+										stringAlignmentBasedVert = Alignment.Center;
+									}
+									else
+									{
+										stringAlignmentBasedVert = Alignment.Far;
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num -= (float)title2.m_border.m_dWidth;
+										}
+									}
+									// A title whose line lies more than half the text height
+									// outside its stacked segment is skipped. Without this check
+									// it would be drawn in a segment it does not belong to.
+									if (constantLine.m_bLimitYToStackSegment)
+									{
+										SharedFont font = borderedFilledTitle.m_font;
+										// An empty measured rectangle means the text has not been
+										// measured yet. The measurement is cached on the title.
+										if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
+										{
+											borderedFilledTitle.m_rectTextMeasured = this.amxcp(borderedFilledTitle.m_strTitleText, font);
+										}
+										float x = borderedFilledTitle.m_rectTextMeasured.Height / 2f;
+										if (num < num3 - x || num3 + num4 + x < num)
+										{
+											continue;
+										}
+									}
+									num2 += (float)title2.m_offset.m_iX;
+									num += (float)title2.m_offset.m_iY;
+									if (title2.m_shadow.m_style == TextShadowStyle.DropShadow)
+									{
+										new PointFloat(num2 + (float)title2.m_shadow.m_offset.m_iX, num + (float)title2.m_shadow.m_offset.m_iY);
+									}
+									else if (title2.m_shadow.m_style == TextShadowStyle.HighContrast)
+									{
+										new PointFloat(num2, num);
+									}
+									pointFloat2 = new PointFloat(num2, num);
+								}
+							}
+							else if (seriesBaseXY is Band)
+							{
+								flag = true;
+								SeriesTitle title3 = (seriesBaseXY as Band).m_title;
+								if (!title3.m_bVisible)
+								{
+									continue;
+								}
+								borderedFilledTitle = title3;
+								if (title3.m_bDraggedByUser)
+								{
+									renderTitleState = RenderTitleState.MovedByUser;
+								}
+								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									if (title3.m_bAutoPlacement)
+									{
+										if (title3.m_bLockAutoPosition)
+										{
+											renderTitleState = RenderTitleState.AutolabelLocked;
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.AutolabelFree;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								else
+								{
+									renderTitleState = RenderTitleState.Location;
+								}
+							}
+							if (borderedFilledTitle != null && borderedFilledTitle.m_bVisible)
+							{
+								// A dragged title no longer takes part in auto placement. Its
+								// series points are registered instead, so other titles avoid
+								// them.
+								if (renderTitleState == RenderTitleState.MovedByUser && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle);
+									if (seriesBaseXY is PointLineSeriesBase)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as PointLineSeriesBase);
+									}
+									else if (seriesBaseXY is LineCollection)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as LineCollection);
+									}
+									else if (seriesBaseXY is BlockSeriesBase)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as BlockSeriesBase);
+									}
+								}
+								SharedFont font = borderedFilledTitle.m_font;
+								if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
+								{
+									borderedFilledTitle.m_rectTextMeasured = this.amxcp(borderedFilledTitle.m_strTitleText, font);
+								}
+								// The DirectX-space rectangle saved from the last pass is restored
+								// into m_rectDraw before position calculations that may read it.
+								if (borderedFilledTitle.m_rectDrawDX != RectangleRD.Empty)
+								{
+									borderedFilledTitle.m_rectDraw = borderedFilledTitle.m_rectDrawDX;
+								}
+								if (renderTitleState == RenderTitleState.MovedByUser)
+								{
+									pointFloat2 = this.CalculateDraggedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
+									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
+								}
+								else if (renderTitleState == RenderTitleState.AutolabelLocked)
+								{
+									// A locked auto label keeps its stored data-value position.
+									// The position is converted to pixels on every pass and
+									// truncated to whole pixels, so the title follows zoom and
+									// pan.
+									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.mtyav(borderedFilledTitle.m_pointLockedValuePosition.X, false, null));
+									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.m_pointLockedValuePosition.Y, num3, num4));
+									stringAlignmentBasedHor = Alignment.Center;
+									stringAlignmentBasedVert = Alignment.Center;
+								}
+								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
+								PointFloat pointFloat3 = GetLabelPosition(batchTextDrawItem, this.amxcp).ToChartType();
+								// The title rectangle is centred on the point computed from the
+								// alignments and has the measured text size.
+								RectangleRD rectangleRD = new RectangleRD(pointFloat3.X - borderedFilledTitle.m_rectTextMeasured.Width / 2f, pointFloat3.Y - borderedFilledTitle.m_rectTextMeasured.Height / 2f, borderedFilledTitle.m_rectTextMeasured.Width, borderedFilledTitle.m_rectTextMeasured.Height);
+								if (!flag)
+								{
+									// The draw rectangle is truncated to whole pixels. A copy is
+									// kept in m_rectDrawDX for the next pass.
+									borderedFilledTitle.m_rectDraw = new RectangleRD((float)((int)rectangleRD.Left), (float)((int)rectangleRD.Top), (float)((int)rectangleRD.Width), (float)((int)rectangleRD.Height));
+									borderedFilledTitle.UpdateDrawRectWPF();
+									borderedFilledTitle.m_rectDrawDX = borderedFilledTitle.m_rectDraw;
+								}
+								// Free auto labels are not drawn here, because the locator places
+								// them later. Only their queue item is set to null.
+								if (!flag && renderTitleState != RenderTitleState.AutolabelFree)
+								{
+									this.m_rd.GetClipRect();
+									// The clip rectangle spans the graph width and only this axis'
+									// segment. It is used only for titles limited to the stack
+									// segment.
+									RectangleRD clipRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num3, this.m_viewXY.m_drawRoundGraphRectInside.Width, num4);
+									if (seriesBaseXY.m_bLimitYToStackSegment)
+									{
+										m_PaintRectangle(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+									}
+									else
+									{
+										m_PaintRectangle(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+									}
+									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
+									{
+										batchTextDrawItem.m_color = GetHighlightColor(borderedFilledTitle);
+									}
+									// Shadow items are added before the text item, so they are
+									// drawn underneath it.
+									list.AddRange(borderedFilledTitle.m_shadow.CreateShadowTexts(batchTextDrawItem));
+									list.Add(batchTextDrawItem);
+								}
+								else
+								{
+									batchTextDrawItem = null;
+								}
+								AutoLabelItem autoLabelItem = null;
+								RectangleRD aRect = new RectangleRD(borderedFilledTitle.m_rectDraw.X, borderedFilledTitle.m_rectDraw.Y, borderedFilledTitle.m_rectDraw.Width, borderedFilledTitle.m_rectDraw.Height);
+								if (seriesBaseXY is PointLineSeriesBase || seriesBaseXY is BarSeries || seriesBaseXY is StockSeries || seriesBaseXY is IntensitySeriesBase || seriesBaseXY is LineCollection || seriesBaseXY is BlockSeriesBase)
+								{
+									SeriesTitle seriesTitle2 = null;
+									if (seriesBaseXY is PointLineSeriesBase)
+									{
+										seriesTitle2 = ((PointLineSeriesBase)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is BarSeries)
+									{
+										seriesTitle2 = ((BarSeries)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is StockSeries)
+									{
+										seriesTitle2 = ((StockSeries)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is IntensitySeriesBase)
+									{
+										seriesTitle2 = ((IntensitySeriesBase)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is LineCollection)
+									{
+										seriesTitle2 = ((LineCollection)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is BlockSeriesBase)
+									{
+										seriesTitle2 = ((BlockSeriesBase)seriesBaseXY).m_title;
+									}
+									if (renderTitleState == RenderTitleState.AutolabelFree || renderTitleState == RenderTitleState.AutolabelLocked)
+									{
+										// The auto label item is created once per title and
+										// reused. Afterwards only its style fields are refreshed.
+										if (seriesTitle2.m_autoLabelItem == null)
+										{
+											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
+										}
+										else
+										{
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_color = seriesTitle2.m_color;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle2.m_dAngle;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_font = font;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_strText = seriesTitle2.m_strTitleText;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle2;
+											// An unlocked item has its solved position and
+											// candidate list reset, so the locator places it again
+											// from scratch. A locked item keeps its values.
+											if (!seriesTitle2.m_bLockAutoPosition)
+											{
+												seriesTitle2.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN, null);
+												seriesTitle2.m_autoLabelItem.m_aAvailableLocations = null;
+											}
+										}
+										autoLabelItem = seriesTitle2.m_autoLabelItem;
+									}
+								}
+								else if (seriesBaseXY is ConstantLine)
+								{
+									ConstantLine constantLine2 = seriesBaseXY as ConstantLine;
+									SeriesTitle seriesTitle3 = constantLine2.m_title;
+									if (renderTitleState == RenderTitleState.AutolabelFree || renderTitleState == RenderTitleState.AutolabelLocked)
+									{
+										if (seriesTitle3.m_autoLabelItem == null)
+										{
+											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
+										}
+										else
+										{
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_color = seriesTitle3.m_color;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle3.m_dAngle;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_font = font;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_strText = seriesTitle3.m_strTitleText;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle3;
+											if (!seriesTitle3.m_bLockAutoPosition)
+											{
+												seriesTitle3.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN, null);
+												seriesTitle3.m_autoLabelItem.m_aAvailableLocations = null;
+											}
+										}
+										autoLabelItem = seriesTitle3.m_autoLabelItem;
+									}
+								}
+								if (renderTitleState == RenderTitleState.AutolabelFree)
+								{
+									if (autoLabelItem != null)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddItem(autoLabelItem);
+									}
+								}
+								else if (batchTextDrawItem != null)
+								{
+									// Titles placed in this pass become fixed obstacles for the
+									// locator. They are also recorded as the drawn titles of this
+									// pass.
+									this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchTextDrawItem);
+									this.m_viewXY.m_listSeriesTitles.Add(batchTextDrawItem);
+								}
+							}
+						}
+						else
+						{
+							// For a hidden series, its title is taken out of auto placement so it
+							// no longer blocks other labels.
+							BorderedFilledTitle borderedFilledTitle2 = null;
+							if (seriesBaseXY is PointLineSeriesBase)
+							{
+								borderedFilledTitle2 = ((PointLineSeriesBase)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is BarSeries)
+							{
+								borderedFilledTitle2 = ((BarSeries)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is StockSeries)
+							{
+								borderedFilledTitle2 = ((StockSeries)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is IntensitySeriesBase)
+							{
+								borderedFilledTitle2 = ((IntensitySeriesBase)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is ConstantLine)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as ConstantLine).m_title;
+							}
+							else if (seriesBaseXY is Band)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as Band).m_title;
+							}
+							else if (seriesBaseXY is PolygonSeries)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as PolygonSeries).m_title;
+							}
+							else if (seriesBaseXY is LineCollection)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as LineCollection).m_title;
+							}
+							else if (seriesBaseXY is BlockSeriesBase)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as BlockSeriesBase).m_title;
+							}
+							if (borderedFilledTitle2 != null)
+							{
+								this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle2);
+							}
+						}
+					}
+				}
+			}
+			if (lbtitemsNone.Count > 0)
+			{
+				this.m_rd.DrawRotatedStringBatch(lbtitemsNone, false);
+				lbtitemsNone.DisposeAllAndClear<BatchTextDrawItem>();
+			}
+			if (lbtitemsYed.Count > 0)
+			{
+				// Each stacked title gets the clip rectangle of its own Y segment. The previous
+				// clip rectangle is restored after the loop.
+				RectangleRD clipRect = this.m_rd.GetClipRect();
+				foreach (BatchTextDrawItem batchTextDrawItem2 in lbtitemsYed)
+				{
+					SeriesTitle seriesTitle4 = batchTextDrawItem2.m_titleRelated as SeriesTitle;
+					SeriesBaseXY seriesBaseXY2 = seriesTitle4.m_owner as SeriesBaseXY;
+					if (seriesBaseXY2 != null)
+					{
+						// If the series has no Y axis, the fallback clip height is the full area
+						// between the top and bottom margins.
+						float num7 = (float)this.m_viewXY.m_iMarginTop;
+						float num8 = (float)(this.m_iClientSizeH - this.m_viewXY.m_iMarginTop - this.m_viewXY.m_iMarginBottom);
+						if (seriesBaseXY2.m_axisY != null)
+						{
+							seriesBaseXY2.m_axisY.GetGraphSegmentTopAndHeight(out num7, out num8);
+						}
+						this.m_rd.SetClipRect(new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num7, this.m_viewXY.m_drawRoundGraphRectInside.Width, num8));
+						this.m_rd.DrawRotatedString(batchTextDrawItem2);
+					}
+				}
+				this.m_rd.SetClipRect(clipRect);
+				lbtitemsYed.DisposeAllAndClear<BatchTextDrawItem>();
+			}
+			if (lbtitemsClipped.Count > 0)
+			{
+				// The previous clip rectangle is saved and restored around this batch, so later
+				// drawing is not limited to the graph area.
+				RectangleRD clipRect2 = this.m_rd.GetClipRect();
+				this.m_rd.SetClipRect(this.m_viewXY.m_drawRoundGraphRectInside);
+				this.m_rd.DrawRotatedStringBatch(lbtitemsClipped, false);
+				this.m_rd.SetClipRect(clipRect2);
+				lbtitemsClipped.DisposeAllAndClear<BatchTextDrawItem>();
+			}
+		}
         #endregion // Updated draw mvdb
     }
 }

@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // A region with zero width or height gets no gradient fill.
                     if (0 < regionBounds.Width && 0 < regionBounds.Height)
                     {
-                        FillGradient(regionBounds, fillRegion, false);
+                        FillRectangle(regionBounds, fillRegion, false);
                         m_rdGDI.ClearStencil();
                     }
                 }
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             bool bHatching = false;
             ElvaRo.WPF.ChartingMVVM.LineStyle lineHatching = null;
-            GetRegionHatchingAttributes(map, region, layer, ref bHatching, ref lineHatching);            
+            GetLineDrawingSettings(map, region, layer, ref bHatching, ref lineHatching);            
 
             if (bHatching)
             {

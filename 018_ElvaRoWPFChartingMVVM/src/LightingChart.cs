@@ -291,6 +291,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 			IsInBatchAddMode = false;
 			NotifyChartNode(0);
 		}
+
+		/// <summary>
+		/// Disposes the items that are disposable and empties the collection (joined from 016 ChildObjectCollection).
+		/// </summary>
+		internal void DisposeAllAndClear()
+		{
+			foreach (T item in this)
+			{
+				IDisposable disposable = item as IDisposable;
+				if (disposable != null)
+					disposable.Dispose();
+			}
+			Clear();
+		}
 		#endregion
 
 		#region private methods

@@ -409,12 +409,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (this.m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
                         {
-                            amxwd();
+                            RenderMap();
                         }
                         else
                         {
                             groupRendered = false;
-                            amxwe(true);
+                            RenderMapWithSeries(true);
                         }
 
                         amxvo(true);

@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                         if (mapItem is Region)
                         {
-                            this.TestRegion(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum,
+                            this.CreateRegionShapes(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum,
                                 dMaximum,
                                 dYAxisMinimum, dYAxisMaximum, regionVec, ref bDontDrawDueToOutsideVisibleMap,
                                 mapItem as Region);

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						ColorRD oldGradientColor = fill.m_colorGradient;
 						fill.m_color = (point.CloseAboveOpen ? series.ancyq : series.ancys);
 						fill.m_colorGradient = (point.CloseAboveOpen ? series.ancyr : series.ancyt);
-						this.amxwq(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
+						this.m_PaintRectangle(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
 						fill.m_color = oldColor;
 						fill.m_colorGradient = oldGradientColor;
 					}
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						series.amyys = false;
 					}
-					this.amxwq(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
+					this.m_PaintRectangle(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
 					fill.m_color = oldColor;
 					fill.m_colorGradient = oldGradientColor;
 				}

@@ -2,6 +2,7 @@ using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -168,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     aFillGeneratedForShadow.m_color = annotation.m_shadow.m_color;
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
-                    this.amxwq(rectangle, annotation.m_pnRenderFillAnchor, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                    this.m_PaintRectangle(rectangle, annotation.m_pnRenderFillAnchor, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                     m_rd.DisableStencil();
                     m_rd.EnableAntiAlias(false);
                     aFillGeneratedForShadow.Dispose();
@@ -256,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rd.ClearDataFromStencil(rgnBase);
-                        this.amxwq(rectangle, annotation.m_pnRenderFillAnchor, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                        this.m_PaintRectangle(rectangle, annotation.m_pnRenderFillAnchor, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                         if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
                             RectangleRD oBBAABBpx;
 
@@ -279,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
 
                         // Rectangle area mouse hightlight effect overlay.
-                        if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bSelected || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
+                        if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bKeepCurrentState || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
                             ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
                                 aColor = m_colorBlinkGradient;
@@ -293,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;
                             aFillGenerated.m_enumGradientFillType = GradientFill.Solid;
 
-                            this.amxwq(rectangle, annotation.m_pnRenderFillAnchor, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
+                            this.m_PaintRectangle(rectangle, annotation.m_pnRenderFillAnchor, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
                             aFillGenerated.Dispose();
                         }
                     } else {
@@ -331,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Drag helper lines.
-                if (annotation.m_bSelected || annotation.m_eMouseOverState != 0) {
+                if (annotation.m_bKeepCurrentState || annotation.m_eMouseOverState != 0) {
                     m_rd.EnableAntiAlias(true);
                     bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
                     m_rd.SetClipRect(areaXGraphMargins);
@@ -566,11 +567,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted.RDConv(), oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                     } else {
-                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
+                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted.RDConv(), ptAlignmentCenter.RDConv(), oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
                                     }
                                 } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     int[] iaOffsetX = new int[]
@@ -604,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic.RDConv(), oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                         } else {
@@ -644,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted.RDConv(), oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                         } else {
@@ -673,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (!bOutsideMargins) {
                     Fill aFill = listFills[iIndex];
                     PointFloat origin = new PointFloat(0.5f, 0.5f);
-                    this.amxwq(rect, origin, aFill, !bSimpleMode, oGraphMarginRect, dAngle, BorderType.Inner, fBorderWidth, colorBorder, colorBorder, bSimpleMode);
+                    this.m_PaintRectangle(rect, origin, aFill, !bSimpleMode, oGraphMarginRect, dAngle, BorderType.Inner, fBorderWidth, colorBorder, colorBorder, bSimpleMode);
                 }
             }
         }

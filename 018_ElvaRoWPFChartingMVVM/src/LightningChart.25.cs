@@ -6,6 +6,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -114,11 +115,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 setSeriesStackedHorizAxis(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
                 // Reset for every Y axis, so after the loop these hold the first and last group of
                 // the last Y axis only, or null if it produced no groups.
-                xAxis.anfhv = null;
+                xAxis.m_barGroupDataFirst = null;
                 xAxis.m_barGroupDataLast = null;
                 if (barGroups.Count > 0)
                 {
-                    xAxis.anfhv = barGroups[0];
+                    xAxis.m_barGroupDataFirst = barGroups[0];
                     xAxis.m_barGroupDataLast = barGroups[barGroups.Count - 1];
                 }
 
@@ -558,7 +559,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // ref into the label; the saved value is put back once the label is
                             // queued or drawn.
                             series.m_labelStyle.m_rectTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectTextMeasured);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY).RDConv(), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectTextMeasured);
                             label.m_rectFTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             PointFloat labelCenter = GetLabelPosition(label, amxcp);
                             // Centred on the computed label centre. Example: centre (50, 20), size

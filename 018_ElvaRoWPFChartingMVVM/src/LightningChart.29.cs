@@ -3,6 +3,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.Common.InternalExtensions;
 using ScaleBreak = ElvaRo.WPF.ChartingMVVM.Axes.ScaleBreak;
 using global::System;
 using global::System.Collections.Generic;
@@ -294,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 titlePt = this.amycl(title, ref titleVAlign, ref titleHAlign);
             }
 
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt,
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt.RDConv(),
                 title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.m_rectTextMeasured);
 
             // Check for mouse highlight.
@@ -629,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             title.m_rectTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Create geometry.
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(ser, title, title.m_strTitleText, titlePt,
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(ser, title, title.m_strTitleText, titlePt.RDConv(),
                                 fScaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.m_rectTextMeasured);
                             titleGeom.m_rectFTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
@@ -898,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 RectangleRD measureRect = RectangleRD.Empty;
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowPt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
-                    series, title, title.m_strTitleText, ptOffset, autofitFont,
+                    series, title, title.m_strTitleText, ptOffset.RDConv(), autofitFont,
                     title.m_color,
                     vAlignment,
                     hAlignment,
@@ -937,7 +938,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // HighContrast copies use the shadow color amzrs, while the drop shadow uses
                     // the same amvlw as the title.
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowPt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title,
-                        title.m_strTitleText, ptOffset,
+                        title.m_strTitleText, ptOffset.RDConv(),
                         autofitFont, title.m_shadow.m_contrastColor,
                         vAlignment,
                         hAlignment,

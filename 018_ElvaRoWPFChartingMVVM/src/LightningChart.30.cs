@@ -20,6 +20,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -83,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				position = CalculateTitlePosition(title, ref alignVertical, ref alignHorizontal);
 			}
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText,
-			position,
+			position.RDConv(),
 			title.m_font, title.m_color,
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, 
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, 
@@ -406,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelY.m_font;
 						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, labelText,
-						                                               new PointFloat(labelX, labelY), labelFont,
+						                                               new PointFloat(labelX, labelY).RDConv(), labelFont,
 						                                               axisY.m_miniScale.m_labelY.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 						                                               axisY.m_miniScale.m_labelY.m_dAngle,
 						                                               ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
@@ -485,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            }
 			            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelX.m_font;
 			            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, labelText,
-			                                                           new PointFloat(labelX, labelY), labelFont,
+			                                                           new PointFloat(labelX, labelY).RDConv(), labelFont,
 			                                                           axisY.m_miniScale.m_labelX.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 			                                                           axisY.m_miniScale.m_labelX.m_dAngle,
 			                                                           ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
@@ -528,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (borderType != BorderType.None && 0 < borderWidth)
 			{
 				m_rdGDI.DrawBorder(rect, 
-				            rotationCenter,
+				            rotationCenter.RDConv(),
                             angle,
 				            borderType, 
 				            borderWidth, 
@@ -584,16 +585,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 					                                       MathRoutines.DegreesAsRadians(angle));
                     rectCenter.X += (int)rotatedOffset.X;
                     rectCenter.Y -= (int)rotatedOffset.Y;
-                    m_rdGDI.DrawBitmapFill(new PointFloat(0.5f, 0.5f), 
-					                         rectCenter,
+                    m_rdGDI.DrawBitmapFill(new PointFloat(0.5f, 0.5f).RDConv(), 
+					                         rectCenter.RDConv(),
 					                         size,
                                              fill.m_bitmapFill, angle, borderInset);
 				}
 				else
 				{
                  	PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
-					m_rdGDI.DrawBitmapFill(rotationCenter,
-					                     rectCenter,
+					m_rdGDI.DrawBitmapFill(rotationCenter.RDConv(),
+					                     rectCenter.RDConv(),
 					                     size,
                                          fill.m_bitmapFill,
                                          angle, borderInset); 
@@ -637,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				new PointFloat(m_viewXY.m_drawRoundGraphRect.Right - 1, m_viewXY.m_drawRoundGraphRect.Top),
 				new PointFloat(m_viewXY.m_drawRoundGraphRect.Right - 1, m_viewXY.m_drawRoundGraphRect.Bottom - 1),
 			};
-		    m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(points, true, lineStyle, false), true);
+		    m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(points.RDConv(), true, lineStyle, false), true);
             // The temporary line style is disposed once the lines are drawn.
             lineStyle.Dispose();
 		}

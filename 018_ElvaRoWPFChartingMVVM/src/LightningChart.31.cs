@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     using ElvaRo.RenderingDefinitions;
@@ -314,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( legendBoxXY, null,
                                         itemText,
-                                        new PointFloat( textX, textY ),
+                                        new PointFloat( textX, textY ).RDConv(),
                                         legendBoxXY.m_layoutResult.m_fontCategory,
                                         legendBoxXY.m_colorCategory,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,

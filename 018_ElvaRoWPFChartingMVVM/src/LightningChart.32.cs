@@ -22,6 +22,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -206,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                 // The assembled label takes a ref to the amvlr field of the entry just added, so
                 // that entry must go into labelRects first.
-                labels.Add(new BatchTextDrawItem(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both,
+                labels.Add(new BatchTextDrawItem(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY).RDConv(), font, textColor, AxisTickStyle.Both,
                     TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured));
             }
             // End Label 0
@@ -303,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                         BatchTextDrawItem labelInfo = new BatchTextDrawItem(legendBoxSurfaces, null,
-                            labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
+                            labelText, new PointFloat(labelX, stepY).RDConv(), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                         labelInfo.m_rectFTextMeasured = amxcp(labelText, font);
                         labels.Add(labelInfo);
                     }
@@ -334,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                             BatchTextDrawItem labelInfo2 = new BatchTextDrawItem(legendBoxSurfaces, null,
-                                labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
+                                labelText, new PointFloat(labelX, stepY).RDConv(), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                             labelInfo2.m_rectFTextMeasured = amxcp(labelText, font);
                             labels.Add(labelInfo2);
                         }
@@ -368,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRect = amxcp(labelText, font);
                 labelRects.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
                 BatchTextDrawItem labelInfo3 = new BatchTextDrawItem(legendBoxSurfaces, null,
-                    labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
+                    labelText, new PointFloat(labelX, labelY).RDConv(), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                 labelInfo3.m_rectFTextMeasured = amxcp(labelText, font);
                 labels.Add(labelInfo3);
             }

@@ -453,10 +453,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 AxisTitleColor = LightningChart.amxhy(254, 231, FeatureNumberTraderPro, 1d);
                 AxisLabelColor = LightningChart.amxhy(254, 231, FeatureNumberTraderPro, 1d);
                 ChartTitleColor = LightningChart.amxhy(255, 165, 0, 1d);
-                LegendTextColor = LightningChart.ColorHSVA(LightningChart.amxhy(255, 255, 255, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.3);
-                AnnotationBorderColor = LightningChart.ColorHSVA(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.5);
-                ScrollBarBackgroundFillColor = LightningChart.ColorHSVA(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(45d, 1d, 1d, 1d), 0.5);
-                ScrollBarFrontFillColor = LightningChart.ColorHSVA(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(330d, 1d, 1d, 1d), 0.5);
+                LegendTextColor = LightningChart.amxid(LightningChart.amxhy(255, 255, 255, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.3);
+                AnnotationBorderColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.5);
+                ScrollBarBackgroundFillColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(45d, 1d, 1d, 1d), 0.5);
+                ScrollBarFrontFillColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(330d, 1d, 1d, 1d), 0.5);
                 AnnotationTextColor = LightningChart.amxhy(255, 255, 255, 1d);
                 darkLightBlendColor = LightningChart.amxhy(255, 255, 255, 255d);
                 // The setter marks the steps as changed, so the flag is reset to false afterwards.

@@ -11,6 +11,7 @@ using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.Nags;
+using ElvaRo.Common.InternalExtensions;
 using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -443,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its height. Without a logo it sits at the canvas center.
                 location = new PointFloat((float)_evaluationNag._label.m_pnLocation.m_dX, (float)(_evaluationNag._label.m_pnLocation.m_dY + (_evaluationNag._label.Size.Height / 2.0)));
             }
-            m_rd.DrawString(m_strHint, location, m_fontHintText, m_colorHintText, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
+            m_rd.DrawString(m_strHint, location.RDConv(), m_fontHintText, m_colorHintText, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         private void RenderDebugData()
@@ -536,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
             ColorRD foreColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
-            m_rd.DrawString(s, location, m_fontRenderType, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far);
+            m_rd.DrawString(s, location.RDConv(), m_fontRenderType, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         /// <summary>
@@ -693,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(shadowA);
 
-                amxwq(bounds, an.m_pnRenderFillAnchor, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                m_PaintRectangle(bounds, an.m_pnRenderFillAnchor, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
 
@@ -771,11 +772,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lPosition.X - anSize.Width / 2f,
                     lPosition.Y - anSize.Height / 2f,
                     anSize.Width, anSize.Height);
-                amxwq(bounds, an.m_pnRenderFillAnchor, an.m_fill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                m_PaintRectangle(bounds, an.m_pnRenderFillAnchor, an.m_fill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
                 #region Draw highlight fill
 
-                if ((an.m_interactionState != 0 && an.m_bSelected) || an.amyyt)
+                if ((an.m_interactionState != 0 && an.m_bKeepCurrentState) || an.amyyt)
                 {
                     if (an.m_mouseHighlight == Highlight.Blink
                         || an.m_mouseHighlight == Highlight.Simple)
@@ -799,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                         highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                        amxwq(bounds, an.m_pnRenderFillAnchor, highlightFill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f,
+                        m_PaintRectangle(bounds, an.m_pnRenderFillAnchor, highlightFill, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f,
                              ColorRD.Transparent, ColorRD.Transparent, true);
 
                         highlightFill.Dispose();
@@ -841,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Annotation object drag'n'drop highlight.
-            if (an.m_bSelected || an.m_eMouseOverState != 0)
+            if (an.m_bKeepCurrentState || an.m_eMouseOverState != 0)
             {
                 // Anti-aliasing stays on for all drag highlights, drawn at transparency 50.0, and
                 // is reset afterwards.
@@ -898,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // m_fillBorder's color is overwritten with the border line color on every call.
                 an.m_fillBorder.m_color = an.m_lineStyleBorder.m_color;
-                amxwq(rectF, new PointFloat(0.5f, 0.5f), an.m_fillBorder, false, RectangleRD.Empty, 0.0, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                m_PaintRectangle(rectF, new PointFloat(0.5f, 0.5f), an.m_fillBorder, false, RectangleRD.Empty, 0.0, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                 m_rd.DisableStencil();
             }
         }

@@ -108,7 +108,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					{
 						axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
 						m_rdGDI.SetClipRect(axis.mudcp);
-						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
+						RenderIntensitySeriesOfAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
 						m_rdGDI.SetClipRect(GDIRectFEmpty);
 						continue;
 					}
@@ -122,7 +122,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					if (axis.mudcp.Width > 0f)
 					{
 						m_rdGDI.SetClipRect(axis.mudcp);
-						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
+						RenderIntensitySeriesOfAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
 						axis.mudcp.Y = 0f;
 						axis.mudcp.Height = m_iClientSizeH;
 						axis.mudcp.Width = m_iClientSizeW - axis.mudcp.X;
@@ -147,7 +147,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 						m_rdGDI.SetClipRect(axis.mudcq);
 						// Values are shifted up by one range to draw the previous sweep into the
 						// older region.
-						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
+						RenderIntensitySeriesOfAxisX(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
 						axis.mudcq.Height = m_iClientSizeH;
 						m_rdGDI.SetClipRect(GDIRectFEmpty);
 					}
@@ -156,7 +156,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 				{
 					axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
 					m_rdGDI.SetClipRect(axis.mudcp);
-					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
+					RenderIntensitySeriesOfAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
 					m_rdGDI.SetClipRect(GDIRectFEmpty);
 				}
 			}

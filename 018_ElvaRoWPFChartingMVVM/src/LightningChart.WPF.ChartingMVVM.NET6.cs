@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Windows;
 using System.Windows.Controls;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -129,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if ((i != 0 ? steps[i].m_bShowLegendLabel : palette.m_bShowMinValueLegendLabel))
 					{
 						labelAreas.Add(new TextWithDimensions(text, textRect, false));
-						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
+						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY).RDConv(), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
 						{
 							m_rectFTextMeasured = this.amxcp(text, font)
 						};
@@ -153,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}, lastTextRect))
 						{
 							labelAreas.Add(new TextWithDimensions(text, textRect, false));
-							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
+							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY).RDConv(), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
 							{
 								m_rectFTextMeasured = this.amxcp(text, font)
 							};
@@ -173,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				string maxText = tasrh.amzyy(series, palette, count - 1);
 				RectangleRD maxTextRect = this.amxcp(maxText, font);
 				labelAreas.Add(new TextWithDimensions(maxText, RectangleRD.Empty, false));
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset).RDConv(), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
 				{
 					m_rectFTextMeasured = this.amxcp(maxText, font)
 				};
@@ -364,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				rowLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 				rowLineStyle.m_dWidth = lineStyle.m_dWidth;
 				rowLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-				shapes.Add(this.m_rdGDI.CreateLine(points, true, rowLineStyle, false));
+				shapes.Add(this.m_rdGDI.CreateLine(points.RDConv(), true, rowLineStyle, false));
 				rowLineStyle.Dispose();
 			}
 			for (float lineX = x; lineX < x + width; lineX += stepX)
@@ -396,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 					segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 					segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-					shapes.Add(this.m_rdGDI.CreateLine(points, true, segmentLineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points.RDConv(), true, segmentLineStyle, false));
 					segmentLineStyle.Dispose();
 				}
 			}
@@ -450,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 						segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 						segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-						shapes.Add(this.m_rdGDI.CreateLine(points, true, segmentLineStyle, false));
+						shapes.Add(this.m_rdGDI.CreateLine(points.RDConv(), true, segmentLineStyle, false));
 						segmentLineStyle.Dispose();
 						segment++;
 					}
@@ -459,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					points[0] = new PointFloat(x, lineY);
 					points[1] = new PointFloat(x + width, lineY);
-					shapes.Add(this.m_rdGDI.CreateLine(points, true, lineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points.RDConv(), true, lineStyle, false));
 				}
 			}
 			segment = 0;
@@ -470,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				points[1] = new PointFloat(lineX, y + height);
 				if (!gradient)
 				{
-					shapes.Add(this.m_rdGDI.CreateLine(points, true, lineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points.RDConv(), true, lineStyle, false));
 				}
 				else
 				{
@@ -482,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					columnLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
 					double columnPercent = (double)(100 * segment / segmentCount);
 					columnLineStyle.m_color = startColor.CalculateGradient(endColor, columnPercent);
-					shapes.Add(this.m_rdGDI.CreateLine(points, true, columnLineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points.RDConv(), true, columnLineStyle, false));
 					columnLineStyle.Dispose();
 					segment++;
 				}
@@ -551,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 			}
-			shapes.Add(this.m_rdGDI.CreateColoredPoints(points, colors));
+			shapes.Add(this.m_rdGDI.CreateColoredPoints(points.RDConv(), colors));
 			return shapes;
 		}
 
@@ -639,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			return new List<RenderPrimitive>(1)
 			{
-				this.m_rdGDI.CreateColoredPoints(points, colors)
+				this.m_rdGDI.CreateColoredPoints(points.RDConv(), colors)
 			};
 		}
 

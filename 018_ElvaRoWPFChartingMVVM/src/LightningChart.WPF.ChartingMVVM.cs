@@ -12,6 +12,7 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.Common.InternalExtensions;
 using ViewBase = ElvaRo.WPF.ChartingMVVM.Views.ViewBase;
 
 namespace ElvaRo.WPF.ChartingMVVM;
@@ -57,7 +58,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		// rectangle.
 		m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
 		m_title.UpdateDrawRectWPF();
-		amxwq(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, bitmapForGradientAlphaChannel: false);
+		m_PaintRectangle(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, bLinePrimitive: false);
 		items.AddRange(m_title.m_shadow.CreateShadowTexts(titleItem));
 		if (view != null && m_title == view.m_mousedObject.Item && m_title.m_mouseHighlight != 0)
 		{
@@ -176,7 +177,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			fill.Dispose();
 		}
 		m_rectEvalNag = new RectangleRD((float)((double)label.m_pnLocation.m_dX - (double)width / 2.0), (float)((double)label.m_pnLocation.m_dY - (double)height / 2.0), width, height);
-		amxwq(m_rectEvalNag, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, bitmapForGradientAlphaChannel: false);
+		m_PaintRectangle(m_rectEvalNag, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, bLinePrimitive: false);
 		PointFloat anchorAdjusted = default(PointFloat);
 		PointFloat textStart = default(PointFloat);
 		global::tasra.amzsa(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out anchorAdjusted, out textStart);
@@ -188,7 +189,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			if (cutOnEdges)
 			{
-				RectangleRD labelClip = m_rd.CalcRotatedRectBoundsRect(new SizeFloat(width, height), label.m_dAngle, new PointFloat(anchor.X, anchor.Y), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
+				RectangleRD labelClip = m_rd.CalcRotatedRectBoundsRect(new SizeFloat(width, height), label.m_dAngle, new PointFloat(anchor.X, anchor.Y).RDConv(), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY).RDConv());
 				if (label.m_bLimitInsideGraphMargins)
 				{
 					// Intersects with the graph-area clip already set, so both limits apply.
@@ -205,7 +206,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 			{
 				PointFloat shadowPoint = new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX + (float)label.m_textStyle.m_shadow.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY + (float)label.m_textStyle.m_shadow.m_offset.m_iY);
-				m_rd.DrawRotatedString(label.m_strText, shadowPoint, labelAnchor, font, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+				m_rd.DrawRotatedString(label.m_strText, shadowPoint.RDConv(), labelAnchor.RDConv(), font, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 			}
 			else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
 			{
@@ -220,7 +221,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				}
 			}
 			// The text is rotated by the text style angle plus the label angle.
-			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY), labelAnchor, font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY).RDConv(), labelAnchor.RDConv(), font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 		}
 		// When only edge cutting is active, previousClip is still Empty, so the clip is reset to
 		// Empty.

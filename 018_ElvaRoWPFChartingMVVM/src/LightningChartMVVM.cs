@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -106,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+						m_rd.MakeRectangle(maskOrigin.RDConv(), maskCenter.RDConv(), width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
 					}
 				}
 				else
@@ -118,13 +119,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// the +1 absorbs rounding. For example, 100x60 becomes about 142.4x85.9.
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.m_ddStencil);
+						m_rd.MakeEllipseSectorDrawData(maskCenter.RDConv(), 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.m_ddStencil);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
+						m_rd.MakeCircleSectorDrawData(maskCenter.RDConv(), 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
 					}
 				}
 				// Masked drawing starts here and is closed by amwbl at the end. Both steps run
@@ -207,11 +208,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
 						// amyxs is passed on both sides of amvlw.
-						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y).RDConv(), center.RDConv(), fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y).RDConv(), center.RDConv(), fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else
 					{
@@ -226,13 +227,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.m_ddFill);
+							m_rd.MakeEllipseSectorDrawData(center.RDConv(), 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.m_ddFill);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
+							m_rd.MakeCircleSectorDrawData(center.RDConv(), 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
 						}
 					}
 				}
@@ -243,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			else
 			{
-				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y).RDConv(), center.RDConv(), width, height, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
 			}
 			// amyxr is drawn whenever it is non-null, including when this call built no geometry.
 			if (fill.m_ddFill != null)
@@ -280,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+						m_rd.MakeRectangle(maskOrigin.RDConv(), maskCenter.RDConv(), width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
 					}
 				}
 				else
@@ -290,13 +291,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.m_ddStencil);
+						m_rd.MakeEllipseSectorDrawData(maskCenter.RDConv(), 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.m_ddStencil);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
+						m_rd.MakeCircleSectorDrawData(maskCenter.RDConv(), 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
 					}
 				}
 				m_rd.ClearStencil(m_colorStencilClear, 0);
@@ -358,11 +359,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					PointFloat origin = new PointFloat(0.5F, 0.5F);
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
-						m_rd.MakeCylinder(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+						m_rd.MakeCylinder(origin.RDConv(), center.RDConv(), fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.MakeRectangle(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+						m_rd.MakeRectangle(origin.RDConv(), center.RDConv(), fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
 					}
 					else
 					{
@@ -375,13 +376,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.m_ddFill);
+							m_rd.MakeEllipseSectorDrawData(center.RDConv(), 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.m_ddFill);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
+							m_rd.MakeCircleSectorDrawData(center.RDConv(), 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
 						}
 					}
 				}
@@ -393,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			else
 			{
 				PointFloat solidOrigin = new PointFloat(0.5F, 0.5F);
-				m_rd.MakeRectangle(solidOrigin, center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+				m_rd.MakeRectangle(solidOrigin.RDConv(), center.RDConv(), width, height, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
 			}
 			if (fill.m_ddFill != null)
 			{

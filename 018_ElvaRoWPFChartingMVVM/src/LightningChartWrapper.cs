@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // Labels not deferred get their fill and border drawn here, before
                                 // their text, with the on-device flag passed as false.
-                                amxwq(r, new PointFloat(0.5f, 0.5f), currentBarSeries.m_labelStyle.m_fill, !currentBarSeries.m_labelStyle.m_bOutside,
+                                m_PaintRectangle(r, new PointFloat(0.5f, 0.5f), currentBarSeries.m_labelStyle.m_fill, !currentBarSeries.m_labelStyle.m_bOutside,
                                     m_viewXY.m_drawRoundGraphRectInside, currentBarSeries.m_labelStyle.m_dAngle, currentBarSeries.m_labelStyle.m_border.m_style,
                                     (float)currentBarSeries.m_labelStyle.m_border.m_dWidth, currentBarSeries.m_labelStyle.m_border.m_color1,
                                     currentBarSeries.m_labelStyle.m_border.m_color2, false);
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Unlike the immediate path, the deferred fill and border receive the
                         // series' on-device flag.
-                        amxwq(helpRenderRect, new PointFloat(0.5f, 0.5f), currentBarSeries.m_labelStyle.m_fill, !currentBarSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside,
+                        m_PaintRectangle(helpRenderRect, new PointFloat(0.5f, 0.5f), currentBarSeries.m_labelStyle.m_fill, !currentBarSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside,
                             currentBarSeries.m_labelStyle.m_dAngle, currentBarSeries.m_labelStyle.m_border.m_style, (float)currentBarSeries.m_labelStyle.m_border.m_dWidth,
                             currentBarSeries.m_labelStyle.m_border.m_color1, currentBarSeries.m_labelStyle.m_border.m_color2, usingOnDeviceRenderingPlatform);
 

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     using System;
@@ -146,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetClipRect(rectangle);
         }
 
-        private int GetXAxisLabelInterval(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double startValue, double endValue, string tickFormatXBase, string tickFormatXFractional, double[] aMajorTicks, int iMajTick, global::ElvaRo.RenderingDefinitions.SharedFont font, LightningChart.MeasureString measureString, ref int labelMaxLength, ref int labelMaxHeight)
+        private int GetXAxisLabelInterval(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double startValue, double endValue, string tickFormatXBase, string tickFormatXFractional, double[] aMajorTicks, int iMajTick, global::ElvaRo.RenderingDefinitions.SharedFont font, TextMeasureHandler measureString, ref int labelMaxLength, ref int labelMaxHeight)
         {
             int interval = 1;
             string text = axisX.FormatAxisValue(endValue, tickFormatXFractional, tickFormatXBase, true);
@@ -313,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.CoordToValue(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.RDConv(), title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
             // when highlighting is enabled.
             if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
@@ -395,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.CoordToValue(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location.RDConv(), title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
             list_yAxisTitles.Add(titleText);
             list_isoTitles.AddRange(title.m_shadow.CreateShadowTexts(titleText));

@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return m_chart.InvokeHandledEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return m_chart.InvokeHandledEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return m_chart.InvokeHandledEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return m_chart.InvokeHandledEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return m_chart.InvokeHandledEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (this.m_chart.CheckAndWarnHasChartControl(false))
             {
-                return m_chart.InvokeHandledEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
             }
             return false;
         }

@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// True when an enabled break overlaps the visible range; index 1 tests the range shifted
         /// by one full width, as used for the sweeping split area.
         /// </summary>
-        private bool IsBrokenScale(int indexMask)
+        internal bool IsBrokenScale(int indexMask)
         {
             if ((m_listScaleBreaks != null) && (0 < m_listScaleBreaks.Count))
             {

@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         protected override void SetLocationFromAxisValues(PointFloat Coords)
         {
-            double iWidth = m_axisPolar.RenderWidth / 2;
+            double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
             m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (m_axisPolar != null)
             {
-                double iWidth = m_axisPolar.RenderWidth / 2;
+                double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (m_axisPolar != null)
             {
-                double iWidth = m_axisPolar.RenderWidth / 2;
+                double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
                 m_axisPolar.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (m_axisPolar != null)
                 {
-                    double iWidth = m_axisPolar.RenderWidth / 2;
+                    double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
                     m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);

@@ -1006,7 +1006,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     int k = j + 1;
                     if (k == avs.Length) k = 0;
-                    if (MathRoutines.amwsq(abs[y], abs[x], avs[j], avs[k], out PointFloat pn))
+                    if (MathRoutines.LineIntersection(abs[y], abs[x], avs[j], avs[k], out PointFloat pn))
                         return true;
                 }
             }

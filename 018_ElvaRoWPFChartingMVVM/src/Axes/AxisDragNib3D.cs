@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     m_size.m_dWidth = 0.0;
 
                 // A non-null size assigned here ends up with its layout dependencies removed.
-                m_size.RemoveLayoutDependancies(this);
+                m_size.SetSubNodeOwners(this);
             }
             else
                 Construct_AxisDragNib3D_Properties();
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 // The same size assigned again causes no notification, only removal of its layout
                 // dependencies.
-                thisObject.m_size.RemoveLayoutDependancies(thisObject);
+                thisObject.m_size.SetSubNodeOwners(thisObject);
             }
         }
 

@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// </summary>
         internal virtual void PanLinear(ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
         {
-            double deltaValue = view.PixelRangeToValueRange(this, moveDelta, moveDelta, -1, range);
+            double deltaValue = view.anapi(this, moveDelta, moveDelta, -1, range);
             newMinimum = m_dPanStartMin + deltaValue;
             if (m_bMouseDragSnapToDiv)
             {

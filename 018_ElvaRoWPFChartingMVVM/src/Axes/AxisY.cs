@@ -1380,19 +1380,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								}
 
 								// calculate axis specific margin
-								if (axisX.anfhv != null)
+								if (axisX.m_barGroupDataFirst != null)
 								{
 									// Concentric stacking adds one bar spacing per extra bar in
 									// the edge group on top of the group's own extent.
 									int curMinConcentMargin = 0;
 									if (bvo.m_enumStacking == BarsStacking.Concentric)
 									{
-										curMinConcentMargin = axisX.anfhv.m_iBarsThicknessSum
-											+ (axisX.anfhv.m_listValues.Count - 1) * bvo.m_iBarSpacing;
+										curMinConcentMargin = axisX.m_barGroupDataFirst.m_iBarsThicknessSum
+											+ (axisX.m_barGroupDataFirst.m_listValues.Count - 1) * bvo.m_iBarSpacing;
 									}
 									else
 									{
-										curMinConcentMargin = axisX.anfhv.m_iBarsThicknessSum;
+										curMinConcentMargin = axisX.m_barGroupDataFirst.m_iBarsThicknessSum;
 									}
 									if (curMinConcentMargin > totalMinMargin)
 									{

@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// rebuilt from the notification reads the new location.
 			axis.m_location = axisZLocation;
 			axis.FreeDrawData();
-			axis.InvalidateChart(ChartNodeChangeType.None, null);
+			axis.InvalidateChart(0u, null);
 		}
 
 		[System.ComponentModel.Description("Gets or sets set location manually. This selection is ignored when AutoLocation is used. This is a dependency property.")]
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
             axis.m_orientationPlane = orientation;
             axis.FreeDrawData();
-            axis.InvalidateChart(ChartNodeChangeType.None, null);
+            axis.InvalidateChart(0u, null);
 		}
 
         [System.ComponentModel.Description("Gets or sets orientation plane of the axis bar and ticks. This is a dependency property.")]

@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.m_style = newStyle;          
-            customTick.InvalidateChart(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(0u, null);
         }
 		
 	/// <summary>
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             customtick.m_iLength = newLineLength;
 
-            customtick.InvalidateChart(ChartNodeChangeType.None, null);
+            customtick.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.m_bVisible = newVisible;
-            customTick.InvalidateChart(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(0u, null);
         }
 
         public static readonly DependencyProperty ColorProperty =
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.SetColor(newColor);
-            customTick.InvalidateChart(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(0u, null);
         }
 
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.m_dValue = newValue;
-            customTick.InvalidateChart(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(0u, null);
         }
 
 
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			customTick.m_strText = newLabelText;
-			customTick.InvalidateChart(ChartNodeChangeType.None, null);
+			customTick.InvalidateChart(0u, null);
 		}
 
 		[System.ComponentModel.Description("Gets or sets label text. This is a dependency property.")]

@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     m_chart.amyco(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
                         m_results.m_border.m_style, w, m_results.m_border.m_color1, m_results.m_border.m_color2);
                 } else {
-                    m_chart.amxwq(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
+                    m_chart.m_PaintRectangle(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
                         m_results.m_border.m_style, w, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
                 }
 

@@ -419,6 +419,12 @@ namespace ElvaRo.Common.InternalExtensions
 
         #region VectorRoutines
 
+        /// <summary> The flavour's public 3D point (MeshModel's Create arguments) as a SharpDX vector (joined from 016 InternalExtensions). </summary>
+        internal static Vector3 ToVector3(this ElvaRo.WPF.ChartingMVVM.PointFloat3D source)
+        {
+            return new Vector3(source.X, source.Y, source.Z);
+        }
+
         static internal Vector3 Normalized(this Vector3 src)
         {
             // A zero-length vector gives a zero or undefined result, and no error is raised.

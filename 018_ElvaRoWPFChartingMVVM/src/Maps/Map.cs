@@ -1726,17 +1726,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		bool IsItemInView(MapItem mapItem)
 		{
-			bool wasVisible = mapItem.rjvcm;
+			bool wasVisible = mapItem.m_bInView;
 
 			// The item counts as visible when its bounding box overlaps the view box. For example,
 			// an item spanning longitudes 170..185 is visible in a view of -180..180. Edges that
 			// only touch count as visible.
-			mapItem.rjvcm = !(mapItem.m_dLonMax < m_dViewMinLongitude || mapItem.m_dLatMax < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.m_dLonMin || m_dViewMaxLatitude < mapItem.m_dLatMin);
+			mapItem.m_bInView = !(mapItem.m_dLonMax < m_dViewMinLongitude || mapItem.m_dLatMax < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.m_dLonMin || m_dViewMaxLatitude < mapItem.m_dLatMin);
 			// rjvcn is sticky. It is set when an item becomes visible and is never cleared here,
 			// and m_bNeedsUpdate picks it up.
-			mapItem.rjvcn |= (mapItem.rjvcm && !wasVisible);
+			mapItem.rjvcn |= (mapItem.m_bInView && !wasVisible);
 			m_bNeedsUpdate |= mapItem.rjvcn;
-			return mapItem.rjvcm;
+			return mapItem.m_bInView;
 		}
 
 		/// <summary>
@@ -1853,7 +1853,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				// The registered window procedure is removed through rjleg, which resets the index
 				// to -1.
 				if(m_iWindowProcIndex >= 0 && m_chart != null)
-					m_chart.rjokw(ref m_iWindowProcIndex);
+					m_chart.DisposeTexture(ref m_iWindowProcIndex);
 			}
 			m_lakeOptions = null;
 			m_landOptions = null;
@@ -1894,7 +1894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			bool closeStreams=m_bCloseStreams;
             if (0 <= m_iWindowProcIndex)
-                m_chart.rjokw(ref m_iWindowProcIndex);
+                m_chart.DisposeTexture(ref m_iWindowProcIndex);
             global::xtoyp.rjolc<MapLayer>(m_aLayers);
 			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
 			if (m_landOptions != null) m_landOptions.rbivg();

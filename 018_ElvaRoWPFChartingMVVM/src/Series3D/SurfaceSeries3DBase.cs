@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             set
             {
                 m_bBackgroundMesh = value;
-                OnPropertyChanged(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 

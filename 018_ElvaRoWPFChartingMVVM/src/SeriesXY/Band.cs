@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private void SetColorBorder(Color color)
         {
             m_colorBorderUI = color;
-            m_colorBorder = m_colorBorderUI.ToColorRD();
+            m_colorBorder = ChartTools.CalcColor(m_colorBorderUI);
         }
 
         /// <summary>
@@ -337,9 +337,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The rendering colors are not stored in the stream and are rebuilt from the
             // serialized UI colors. This assumes m_title and m_fill were serialized non-null.
             SetColorBorder(m_colorBorderUI);
-            m_title.m_color = m_title.m_colorUI.ToColorRD();
-            m_fill.m_color = m_fill.m_colorUI.ToColorRD();
-            m_fill.m_colorGradient = m_fill.m_colorGradientUI.ToColorRD();
+            m_title.m_color = ChartTools.CalcColor(m_title.m_colorUI);
+            m_fill.m_color = ChartTools.CalcColor(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ChartTools.CalcColor(m_fill.m_colorGradientUI);
         }
 
         /// <summary>
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             // Screen Y grows downward, so the value offset is subtracted here
                             // while the X branch adds it.
                             int dDiffPixels = Convert.ToInt32(m_iMouseY - m_iMouseDownY);
-                            double dDiffValue = m_chart.m_viewXY.PixelRangeToValueRange(m_axisY, 0, dDiffPixels);
+                            double dDiffValue = m_chart.m_viewXY.anapi(m_axisY, 0, dDiffPixels);
                             // The current span is preserved while clamping, so a drag against a
                             // limit stops the band instead of shrinking it.
                             double dBandHeightValue = m_dValueEnd - m_dValueBegin;
@@ -861,8 +861,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                 float fBandHeighDrawPixels = fBandEndDrawOriginalY - fBandBeginDrawOriginalY;
 
                                 // Band begin and end pixels after mouse drag
-                                double dCalcBeginValue = m_axisY.CoordToValue(fBandBeginDrawOriginalY + dDiffPixels, fTop, fHeight);
-                                double dCalcEndValue = m_axisY.CoordToValue(fBandEndDrawOriginalY + dDiffPixels, fTop, fHeight);
+                                double dCalcBeginValue = m_axisY.CoordToValueInternal(fBandBeginDrawOriginalY + dDiffPixels, fTop, fHeight);
+                                double dCalcEndValue = m_axisY.CoordToValueInternal(fBandEndDrawOriginalY + dDiffPixels, fTop, fHeight);
 
                                 // When clamped, one edge is pinned at the limit and the other is
                                 // placed the original pixel height away from it, then converted
@@ -874,14 +874,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dBegin = m_dMinLimit;
                                         float fFlippedBeginValueCoordPixels = m_chart.m_viewXY.ValueToCoordNonDPI(0.0, m_dMinLimit,
                                             fTop, fHeight, m_axisX, m_axisY).Y + fBandHeighDrawPixels;
-                                        dEnd = m_axisY.CoordToValue(fFlippedBeginValueCoordPixels, fTop, fHeight);
+                                        dEnd = m_axisY.CoordToValueInternal(fFlippedBeginValueCoordPixels, fTop, fHeight);
                                     }
                                     else if (dCalcEndValue > m_dMaxLimit)
                                     {
                                         dEnd = m_dMaxLimit;
                                         float fFlippedEndValueCoordPixels = m_chart.m_viewXY.ValueToCoordNonDPI(0.0, m_dMaxLimit,
                                             fTop, fHeight, m_axisX, m_axisY).Y - fBandHeighDrawPixels;
-                                        dBegin = m_axisY.CoordToValue(fFlippedEndValueCoordPixels, fTop, fHeight);
+                                        dBegin = m_axisY.CoordToValueInternal(fFlippedEndValueCoordPixels, fTop, fHeight);
                                     }
                                     else
                                     {
@@ -896,14 +896,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dBegin = m_dMaxLimit;
                                         float dFlippedBeginValueCoordPixels = m_chart.m_viewXY.ValueToCoordNonDPI(0.0, m_dMaxLimit,
                                             fTop, fHeight, m_axisX, m_axisY).Y + fBandHeighDrawPixels;
-                                        dEnd = m_axisY.CoordToValue(dFlippedBeginValueCoordPixels, fTop, fHeight);
+                                        dEnd = m_axisY.CoordToValueInternal(dFlippedBeginValueCoordPixels, fTop, fHeight);
                                     }
                                     else if (dCalcEndValue < m_dMinLimit)
                                     {
                                         dEnd = m_dMinLimit;
                                         float fFlippedBeginValueCoordPixels = m_chart.m_viewXY.ValueToCoordNonDPI(0.0, m_dMinLimit,
                                             fTop, fHeight, m_axisX, m_axisY).Y - fBandHeighDrawPixels;
-                                        dBegin = m_axisY.CoordToValue(fFlippedBeginValueCoordPixels, fTop, fHeight);
+                                        dBegin = m_axisY.CoordToValueInternal(fFlippedBeginValueCoordPixels, fTop, fHeight);
                                     }
                                     else
                                     {
@@ -914,8 +914,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             }
                             else
                             {
-                                dBegin = m_axisY.CoordToValue(fBandBeginDrawOriginalY + dDiffPixels, fTop, fHeight);
-                                dEnd = m_axisY.CoordToValue(fBandEndDrawOriginalY + dDiffPixels, fTop, fHeight);
+                                dBegin = m_axisY.CoordToValueInternal(fBandBeginDrawOriginalY + dDiffPixels, fTop, fHeight);
+                                dEnd = m_axisY.CoordToValueInternal(fBandEndDrawOriginalY + dDiffPixels, fTop, fHeight);
                             }
                         }
                     }
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         else
                         {
-                            dDiffValue = m_chart.m_viewXY.PixelRangeToValueRange(m_axisX, m_iMouseX - m_iMouseDownX, 0);
+                            dDiffValue = m_chart.m_viewXY.anapi(m_axisX, m_iMouseX - m_iMouseDownX, 0);
                         }
                         // Same span-preserving clamp as the Y linear branch, with the offset added
                         // because screen X grows in the value direction.
@@ -999,9 +999,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // Each conversion reports whether its coordinate maps onto the axis. The
                         // new values are used only when both edges do.
                         bool bCoordInRange1 = m_axisX.CoordToValue
-                            ((int)fBandBeginDrawOriginalX + dDiffPixels, out dRangeBegin);
+                            ((int)fBandBeginDrawOriginalX + dDiffPixels, out dRangeBegin, false);
                         bool bCoordInRange2 = m_axisX.CoordToValue
-                            ((int)fBandEndDrawOriginalX + dDiffPixels, out dRangeEnd);
+                            ((int)fBandEndDrawOriginalX + dDiffPixels, out dRangeEnd, false);
                         if (bCoordInRange1 && bCoordInRange2)
                         {
                             if (m_bUseLimits)
@@ -1019,7 +1019,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dBegin = m_dMinLimit;
                                         float fFlippedBeginValueCoordPixels = m_axisX.ValueToCoord(m_dMinLimit) + fBandWidthDrawPixels;
                                         double dCoordInRange;
-                                        bool bCoordInRange = m_axisX.CoordToValue((int)fFlippedBeginValueCoordPixels, out dCoordInRange);
+                                        bool bCoordInRange = m_axisX.CoordToValue((int)fFlippedBeginValueCoordPixels, out dCoordInRange, false);
                                         if (bCoordInRange)
                                         {
                                             dEnd = dCoordInRange;
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dEnd = m_dMaxLimit;
                                         float fFlippedEndValueCoordPixels = m_axisX.ValueToCoord(m_dMaxLimit) - fBandWidthDrawPixels;
                                         double dCoordInRange;
-                                        bool bCoordInRange = m_axisX.CoordToValue((int)fFlippedEndValueCoordPixels, out dCoordInRange);
+                                        bool bCoordInRange = m_axisX.CoordToValue((int)fFlippedEndValueCoordPixels, out dCoordInRange, false);
                                         if (bCoordInRange)
                                         {
                                             dBegin = dCoordInRange;
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dBegin = m_dMaxLimit;
                                         float dFlippedBeginValueCoordPixels = m_axisX.ValueToCoord(m_dMaxLimit) + fBandWidthDrawPixels;
                                         double dCoordInRange;
-                                        bool bCoordInRange = m_axisX.CoordToValue((int)dFlippedBeginValueCoordPixels, out dCoordInRange);
+                                        bool bCoordInRange = m_axisX.CoordToValue((int)dFlippedBeginValueCoordPixels, out dCoordInRange, false);
                                         if (bCoordInRange)
                                         {
                                             dEnd = dCoordInRange;
@@ -1060,7 +1060,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dEnd = m_dMinLimit;
                                         float fFlippedBeginValueCoordPixels = m_axisX.ValueToCoord(m_dMinLimit) - fBandWidthDrawPixels;
                                         double dCoordInRange;
-                                        bool bCoordInRange = m_axisX.CoordToValue((int)fFlippedBeginValueCoordPixels, out dCoordInRange);
+                                        bool bCoordInRange = m_axisX.CoordToValue((int)fFlippedBeginValueCoordPixels, out dCoordInRange, false);
                                         if (bCoordInRange)
                                         {
                                             dBegin = dCoordInRange;
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         if (m_axisY.m_scaleType == ScaleType.Linear)
                         {
                             int dDiffPixels = Convert.ToInt32(m_iMouseY - m_iMouseDownY);
-                            double dDiffValue = m_chart.m_viewXY.PixelRangeToValueRange(m_axisY, 0, dDiffPixels);
+                            double dDiffValue = m_chart.m_viewXY.anapi(m_axisY, 0, dDiffPixels);
                             if (m_bNowResizingBeginEdge)
                             {
                                 // Resize goes through the property, so ValueBeginChanged applies
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             // effect is the current-minus-press offset added to the press-time
                             // value.
                             int dDiffPixels = Convert.ToInt32(m_iMouseDownX - m_iMouseX);
-                            double dDiffValue = m_chart.m_viewXY.PixelRangeToValueRange(m_axisX, dDiffPixels, 0);
+                            double dDiffValue = m_chart.m_viewXY.anapi(m_axisX, dDiffPixels, 0);
                             if (m_bNowResizingBeginEdge)
                             {
                                 ValueBegin = m_dValueBeginMousePressDown - dDiffValue;

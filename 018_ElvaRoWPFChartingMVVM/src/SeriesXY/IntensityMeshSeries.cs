@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     closestValue.m_X = point.X;
                     closestValue.m_Y = point.Y;
                     m_dCursoredValue = point.Value;
-                    m_colorCursored = point.Color.ToColorRD();
+                    m_colorCursored = ChartTools.CalcColor(point.Color);
                 }
 
             }
@@ -332,9 +332,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Value * w2;
 
                                     m_colorCursored =
-                                        m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Color.ToColorRD() * w0
-                                    + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Color.ToColorRD() * w1
-                                    + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Color.ToColorRD() * w2;
+                                        ChartTools.CalcColor(m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Color) * w0
+                                    + ChartTools.CalcColor(m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Color) * w1
+                                    + ChartTools.CalcColor(m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Color) * w2;
 
                                     closestValue.m_X =
                                         m_data[iArr[posA + iPos1], iArr[posA + iPos2]].X * w0

@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetLineStyle(value);
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Rebuild, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Rebuild, "");
 			}
 		}
 		///<Summary>
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_bPointsVisible = value;
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<summary>
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetPointStyle(value);
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_pointsOptimization = value;
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_bLineVisible = value;
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetTitle(value);
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					m_listSeriesEventMarkers = new SeriesEventMarkerList();
 				}
 
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<summary>
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetPalette(value);
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<summary>
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_bUsePalette = value;
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetDataBreaking(value);
-				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
+				ChildPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
 		{
-			OnPropertyChanged(this, sender, (uint)ModifyFlags.Misc, "");
+			ChildPropertyChanged(this, sender, (uint)ModifyFlags.Misc, "");
 		}
 
 		/// <summary>

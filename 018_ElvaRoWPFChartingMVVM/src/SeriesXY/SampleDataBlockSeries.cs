@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    ColorRD colorRD = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                    ColorRD colorRD = ChartTools.CalcColor(DefaultColors.SimpleHighlightGradient);
                 }
             }
             else

@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // A plain move over the legend redraws only when rendering was already asked
                     // for. Any other event always redraws.
                     if (bDoRender || eventType != UserInteractiveDeviceEventType.Moved)
-                        this.ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest,
+                        this.ChildPropertyChanged(this, this, InvalidateFlags.None,
                                                   "");
 
                     // return old value to support "event capture"
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             eventArguments.Handled = legendBox.m_bMouseEventHandled;
                         }
 
-                        ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
+                        ChildPropertyChanged(this, this, InvalidateFlags.None, "");
 
                         return true;
                     }
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // Render
             if (bDoRender || (m_chart.IsValidRef() && m_chart.m_bRenderingPending))
             {
-                ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
+                ChildPropertyChanged(this, this, InvalidateFlags.None, "");
             }
 
             return bRetVal;
@@ -816,14 +816,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (item is LegendBoxBase)
             {
                 LegendBoxBase lb = item as LegendBoxBase;
-                if (lb.m_seriesTitleMouseStateChanged != null)
+                if (lb.mtxgc != null)
                 {
-                    lb.InvokeSeriesTitleStateChangedEvent(eventType);
+                    lb.mtxha(eventType, lb.m_userInteractiveDeviceEventArgs);
                     return true;
                 }
-                if (lb.m_seriesVisibleStateChanged != null)
+                if (lb.mtxgb != null)
                 {
-                    lb.InvokeCheckBoxStateChangedEvent();
+                    lb.mtxgz();
                     return true;
                 }
             }
@@ -1908,7 +1908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
             }
 
-            ChildPropertyChanged(this, sender, (uint)PropertyChangedEventSource.RenderingRequest, "");
+            ChildPropertyChanged(this, sender, InvalidateFlags.None, "");
         }
 
         #region INTERNAL METHODS

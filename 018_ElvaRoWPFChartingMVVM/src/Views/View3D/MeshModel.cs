@@ -1727,7 +1727,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bFillColorsRequiresUpdate = true;
             // m_colorWireframe is not serialized, so it is rebuilt from the serialized UI color.
             // Without this the wireframe would come back with a default color.
-            m_colorWireframe = m_colorWireframeUI.ToColorRD();
+            m_colorWireframe = ChartTools.CalcColor(m_colorWireframeUI);
         }
 
         /// <summary>

@@ -50,154 +50,154 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty LightsProperty = DependencyProperty.Register(
 			"Lights", typeof(Light3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnLights3DPropertyChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnLightsChanged)));
 
 		/// <summary>
 		/// XAxisPrimary3D property definition
 		/// </summary>
 		public static readonly DependencyProperty XAxisPrimary3DProperty = DependencyProperty.Register(
 			"XAxisPrimary3D", typeof(AxisX3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnXAxisPrimary3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnXAxisPrimaryChanged)));
 
 		/// <summary>
 		/// XAxisSecondary3D property definition
 		/// </summary>
 		public static readonly DependencyProperty XAxisSecondary3DProperty = DependencyProperty.Register(
 			"XAxisSecondary3D", typeof(AxisX3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnXAxisSecondary3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnXAxisSecondaryInstance1Changed)));
 
 		/// <summary>
 		/// YAxisPrimary3D property definition
 		/// </summary>
 		public static readonly DependencyProperty YAxisPrimary3DProperty = DependencyProperty.Register(
 			"YAxisPrimary3D", typeof(AxisY3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisPrimary3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisPrimaryInstance1Changed)));
 
 		/// <summary>
 		/// YAxisSecondary3D property definition
 		/// </summary>
 		public static readonly DependencyProperty YAxisSecondary3DProperty = DependencyProperty.Register(
 			"YAxisSecondary3D", typeof(AxisY3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisSecondary3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisSecondaryInstance1Changed)));
 
 		/// <summary>
 		/// ZAxisPrimary3D property definition
 		/// </summary>
 		public static readonly DependencyProperty ZAxisPrimary3DProperty = DependencyProperty.Register(
 			"ZAxisPrimary3D", typeof(AxisZ3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisPrimary3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisPrimaryInstance1Changed)));
 
 		/// <summary>
 		/// ZAxisSecondary3D property definition
 		/// </summary>
 		public static readonly DependencyProperty ZAxisSecondary3DProperty = DependencyProperty.Register(
 			"ZAxisSecondary3D", typeof(AxisZ3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisSecondary3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisSecondaryInstance1Changed)));
 
 		/// <summary>
 		/// WallOnLeft property definition
 		/// </summary>
 		public static readonly DependencyProperty WallOnLeftProperty = DependencyProperty.Register(
 			"WallOnLeft", typeof(WallYZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnLeftChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallYZInstanceOneChanged)));
 
 		/// <summary>
 		/// WallOnRight property definition
 		/// </summary>
 		public static readonly DependencyProperty WallOnRightProperty = DependencyProperty.Register(
 			"WallOnRight", typeof(WallYZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnRightChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnWallYZRightChanged)));
 
 		/// <summary>
 		/// WallOnBack property definition
 		/// </summary>
 		public static readonly DependencyProperty WallOnBackProperty = DependencyProperty.Register(
 			"WallOnBack", typeof(WallXY), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnBackChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallXYBackChanged)));
 
 		/// <summary>
 		/// WallOnFront property definition
 		/// </summary>
 		public static readonly DependencyProperty WallOnFrontProperty = DependencyProperty.Register(
 			"WallOnFront", typeof(WallXY), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnFrontChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallXYFrontChanged)));
 
 		/// <summary>
 		/// WallOnTop property definition
 		/// </summary>
 		public static readonly DependencyProperty WallOnTopProperty = DependencyProperty.Register(
 			"WallOnTop", typeof(WallXZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnTopChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallXZTopChanged)));
 
 		/// <summary>
 		/// WallOnBottom property definition
 		/// </summary>
 		public static readonly DependencyProperty WallOnBottomProperty = DependencyProperty.Register(
 			"WallOnBottom", typeof(WallXZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnBottomChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnWallXZBottomChanged)));
 
 		/// <summary>
 		/// ClipContents property definition
 		/// </summary>
 		public static readonly DependencyProperty ClipContentsProperty = DependencyProperty.Register(
 			"ClipContents", typeof(bool), typeof(View3D),
-			new PropertyMetadata(false, new PropertyChangedCallback(OnClipContentsChanged)));
+			new PropertyMetadata(false, new PropertyChangedCallback(OnClipDrawingOnAxesRangeChanged)));
 
 		/// <summary>
 		/// SurfaceMeshSeries3D property definition
 		/// </summary>
 		public static readonly DependencyProperty SurfaceMeshSeries3DProperty = DependencyProperty.Register(
 			"SurfaceMeshSeries3D", typeof(SurfaceMeshSeries3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnSurfaceMeshSeries3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnSurfaceMesh3DSeriesChanged)));
 
 		/// <summary>
 		/// SurfaceGridSeries3D property definition
 		/// </summary>
 		public static readonly DependencyProperty SurfaceGridSeries3DProperty = DependencyProperty.Register(
 			"SurfaceGridSeries3D", typeof(SurfaceGridSeries3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnSurfaceGridSeries3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnSurfaceGrid3DSeriesChanged)));
 
 		/// <summary>
 		/// WaterfallSeries3D property definition
 		/// </summary>
 		public static readonly DependencyProperty WaterfallSeries3DProperty = DependencyProperty.Register(
 			"WaterfallSeries3D", typeof(WaterfallSeries3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWaterfallSeries3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnWaterfallSeriesChanged)));
 
 		/// <summary>
 		/// PointLineSeries3D property definition
 		/// </summary>
 		public static readonly DependencyProperty PointLineSeries3DProperty = DependencyProperty.Register(
 			"PointLineSeries3D", typeof(PointLineSeries3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnPointLineSeries3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnPointLineSeriesChanged)));
 
 		/// <summary>
 		/// BarSeries3D property definition
 		/// </summary>
 		public static readonly DependencyProperty BarSeries3DProperty = DependencyProperty.Register(
 			"BarSeries3D", typeof(BarSeries3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnBarSeries3DChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnBarSeriesChanged)));
 
 		/// <summary>
 		/// MeshModels property definition
 		/// </summary>
 		public static readonly DependencyProperty MeshModelsProperty = DependencyProperty.Register(
 			"MeshModels", typeof(MeshModelCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnMeshModelsChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnModelsChanged)));
 
 		/// <summary>
 		/// Rectangles property definition
 		/// </summary>
 		public static readonly DependencyProperty RectanglesProperty = DependencyProperty.Register(
 			"Rectangles", typeof(Rectangle3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnRectanglesChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnRectanglesChanged)));
 
 		/// <summary>
 		/// Annotations property definition
 		/// </summary>
 		public static readonly DependencyProperty AnnotationsProperty = DependencyProperty.Register(
 			"Annotations", typeof(Annotation3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnAnnotationsChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnCollectionChanged)));
 
 		/// <summary>
 		/// Polygons property definition
@@ -218,14 +218,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty BarViewOptionsProperty = DependencyProperty.Register(
 			"BarViewOptions", typeof(BarViewOptions3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnBarViewOptionsChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnDisplayOptionsTwoChanged)));
 
 		/// <summary>
 		/// OrientationArrows property definition.
 		/// </summary>
 		public static readonly DependencyProperty OrientationArrowsProperty = DependencyProperty.Register(
 			"OrientationArrows", typeof(OrientationArrowsOptions3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnOrientationArrowsChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnDisplayOptionsThreeChanged)));
 
 		/// <summary>
 		/// LegendBox3D property definition
@@ -239,14 +239,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty ZoomPanOptionsProperty = DependencyProperty.Register(
 			"ZoomPanOptions", typeof(ZoomPanOptions3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnZoomPanOptionsChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(s_OnZoomPanOptionsChanged)));
 
 		/// <summary>
 		/// FrameBox property definition
 		/// </summary>
 		public static readonly DependencyProperty FrameBoxProperty = DependencyProperty.Register(
 			"FrameBox", typeof(FrameBox), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnFrameBoxChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnSeriesChanged2)));
 
 		/// <summary>
 		/// Runs when VolumeModels is replaced as a whole; changes to items inside the same

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 typeof(Color),
                 typeof(WallXZ),
                 new PropertyMetadata(
-                    DefaultColors.GridStripColor,
+                    DefaultColors.WallGridStrip1,
                     new PropertyChangedCallback(VisualDP_GridStripColorX)
                     ));
 
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 typeof(Color),
                 typeof(WallXZ),
                 new PropertyMetadata(
-                    DefaultColors.GridStripAltColor,
+                    DefaultColors.WallGridStrip2,
                     new PropertyChangedCallback(VisualDP_GridStripColorZ)
                     ));
 

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty GridStripColorYProperty = DependencyProperty.Register(
             nameof(GridStripColorY),
             typeof(Color),
-            typeof(WallYZ), new PropertyMetadata(DefaultColors.GridStripColorY, OnGridStripColorYChanged));
+            typeof(WallYZ), new PropertyMetadata(DefaultColors.WallGridStrip1, OnGridStripColorYChanged));
 
         /// <summary>
         ///     Light weight property. 
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty GridStripColorZProperty = DependencyProperty.Register(
             nameof(GridStripColorZ),
             typeof(Color),
-            typeof(WallYZ), new PropertyMetadata(DefaultColors.GridStripColorZ, OnGridStripColorZChanged));
+            typeof(WallYZ), new PropertyMetadata(DefaultColors.WallGridStrip2, OnGridStripColorZChanged));
         #endregion
 
         #region Local properties

@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			// m_colorCategory is not serialized, so rebuild it from the serialized UI color after
 			// loading.
-			m_colorCategory = m_colorCategoryUI.ToColorRD();
+			m_colorCategory = ChartTools.CalcColor(m_colorCategoryUI);
 		}
 
 

@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			view.m_strLegendBoxValuesFormat = newValue;
 			// The change flags are 0 here, but the override of OnPropertyChanged below always adds
 			// GeometryRenderInfo and ViewXYLayout.
-			view.ChildPropertyChanged(0, null);
+			view.InvalidateChart(0, null);
 		}
 		#endregion
 
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_strUnitsText = newValue;
-			view.ChildPropertyChanged(0, null);
+			view.InvalidateChart(0, null);
 		}
 		#endregion
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_valueType = newValue;
-			view.ChildPropertyChanged(0, null);
+			view.InvalidateChart(0, null);
 		}
 		#endregion
 
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_bShowTextInLegendBox = newValue;
-			view.ChildPropertyChanged(0, null);
+			view.InvalidateChart(0, null);
 		}
 		#endregion
 

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 			view.m_bGDILineSeriesCompression = newValue;
 			// Passes no change flags, only a plain change notification.
-			view.OnPropertyChanged(0, null);
+			view.InvalidateChart(0, null);
 		}
 		#endregion
 
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return;
             }
             view.m_enhancedAA = newValue;
-            view.OnPropertyChanged(0, null);
+            view.InvalidateChart(0, null);
         }
         #endregion
 

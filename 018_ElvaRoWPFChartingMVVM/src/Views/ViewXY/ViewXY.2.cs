@@ -276,8 +276,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                         // Both are cleared before the series hit tests run, so nothing from an
                         // earlier click remains on the box.
-                        legendBox.amzvh = null;
-                        legendBox.amzvi = null;
+                        legendBox.mtxgb = null;
+                        legendBox.mtxgc = null;
 
                         // With checkboxes shown, every series gets the checkbox hit test.
                         // Otherwise series get amzzf only when m_bMoveFromSeriesTitle is false.

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             for (int i = 0; i < listSeriesOver.Count; i++)
             {
                 SeriesBaseXY seriesItem = listSeriesOver[i];
-                seriesItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
+                seriesItem.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bButtonUpOverGraph, false);
 
                 if (seriesItem.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             {
                                 bInteractiveSomething = true;
                             }
-                            if (axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false))
+                            if (axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bButtonUpOverGraph, false))
                             {
                                 // The first axis that responds becomes the holder; any later
                                 // responding axis is set back to idle.
@@ -523,8 +523,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         AxisXYBase axisItem = listAxes[i];
                         if (axisItem != null)
                         {
-                            axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
-                            if (axisItem.m_enumMouseActionState == AxisXYBase.AxisViewState.OverGraphNotAnopak && axisItem.m_bAllowSeriesDragDrop)
+                            axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bButtonUpOverGraph, false);
+                            if (axisItem.m_eOverlapState == AxisXYBase.OverlapState.RectLine && axisItem.m_bAllowSeriesDragDrop)
                             {
                                 // i indexes the combined list, with Y axes first. The series is
                                 // reassigned and the Y scales are widened only when the index
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         ref bInteractiveSomething, iNbAnnotations, true, true);
                                 return true;
                             }
-                            else if (axisItem.m_enumMouseActionState != AxisXYBase.AxisViewState.OverNothing)
+                            else if (axisItem.m_enumMouseActionState != AxisXYBase.AxisAction.Idle)
                             {
                                 ExecuteDeviceButtonUpAnnotations(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed,
                                         ref bInteractiveSomething, iNbAnnotations, true, true);

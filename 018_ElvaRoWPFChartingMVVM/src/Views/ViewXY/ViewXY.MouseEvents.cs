@@ -94,8 +94,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                             // Both values are cleared before the checkbox and item tests so a
                             // result from an earlier press cannot carry over into this one.
-                            legendBox.amzvh = null;
-                            legendBox.amzvi = null;
+                            legendBox.mtxgb = null;
+                            legendBox.mtxgc = null;
 
                             // handle checkbox of the legend box items
                             if (legendBox.m_bShowCheckboxes)

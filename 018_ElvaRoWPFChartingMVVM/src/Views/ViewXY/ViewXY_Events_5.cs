@@ -9,6 +9,9 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public partial class ViewXY : View2D
     {
         /// <summary>
@@ -772,7 +775,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // close it.
                     PointFloat[] pnPoint = new PointFloat[] { new PointFloat(x1, y1), new PointFloat(x2, y1),
                         new PointFloat(x2, y2), new PointFloat(x1, y2), new PointFloat(x1, y1)};
-                    m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref m_ptSeriesMouseZoomZoomOut, pnPointBackLeft, true,
+                    m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref anabe, pnPointBackLeft, true,
                         (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
                         (LinePattern)m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern,
                         m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
@@ -780,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomOutRectLine.m_enumJointMitering
                         , true, false);
-                    m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref m_ptSeriesMouseZoomZoomIn, pnPoint, false,
+                    m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref anabd, pnPoint, false,
                         (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
                         (LinePattern)m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern,
                         m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
@@ -788,31 +791,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomOutRectLine.m_enumJointMitering
                         , true, false);
-                    m_rectZoomBackground = RectangleRD.Empty;
+                    anabb = RectangleRD.Empty;
                     // The top edge is the smaller Y, and the height is the absolute Y difference.
                     // With y1 = 50 and y2 = 20, the top is 20 and the height is 30.
-                    m_rectZoomOut = new RectangleRD(pnPointBackLeft[0].X, Math.Min(pnPointBackLeft[0].Y, pnPointBackLeft[1].Y), pnPointBackLeft[1].X - pnPointBackLeft[0].X, Math.Abs(pnPointBackLeft[1].Y - pnPointBackLeft[0].Y));
+                    anabc = new RectangleRD(pnPointBackLeft[0].X, Math.Min(pnPointBackLeft[0].Y, pnPointBackLeft[1].Y), pnPointBackLeft[1].X - pnPointBackLeft[0].X, Math.Abs(pnPointBackLeft[1].Y - pnPointBackLeft[0].Y));
                 }
                 else
                 {
-                    m_rectZoomOut = RectangleRD.Empty;
+                    anabc = RectangleRD.Empty;
                     // A zero-height rectangle clears both rectangles and draws nothing, except
                     // with layered Y axes, where it is still drawn.
                     if (y1 == y2 && m_axisLayout.m_YAxesLayout != YAxesLayout.Layered)
                     {
-                        m_rectZoomOut = m_rectZoomBackground = RectangleRD.Empty;
+                        anabc = anabb = RectangleRD.Empty;
                         return true;
                     }
                     // The corners (10,20) and (110,70) give a rectangle 100 wide and 50 high.
-                    m_rectZoomBackground = new RectangleRD(x1, y1, x2 - x1, y2 - y1);
+                    anabb = new RectangleRD(x1, y1, x2 - x1, y2 - y1);
                     // The previous zoom-in rectangle is disposed before it is replaced, so only
                     // one is held at a time.
-                    if (m_ptSeriesMouseZoomZoomIn != null)
+                    if (anabd != null)
                     {
-                        m_ptSeriesMouseZoomZoomIn.Dispose();
+                        anabd.Dispose();
                     }
 
-                    m_ptSeriesMouseZoomZoomIn = m_chart.m_rd.MakeBorderRectDrawData(m_rectZoomBackground,
+                    anabd = m_chart.m_rd.MakeBorderRectDrawData(anabb,
                         false,
                         (float)m_zoomPanOptions.m_zoomRectLine.m_dWidth,
                         (LinePattern)m_zoomPanOptions.m_zoomRectLine.m_enumPattern,

@@ -23,6 +23,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Align right.
 		/// </summary>
 		[DescriptionAttribute("Align right.")]
-		Right = 3
+		Right = 3,
+		Center_TextCenter = Center
 	}
 }

@@ -33,6 +33,8 @@ namespace ElvaRo.WinForms.Charting
 		/// Bottom.
 		/// </summary>
 		[DescriptionAttribute("Bottom.")]
-		Bottom
+		Bottom,
+		BottomOfGraph = GraphBottom,
+		TopOfGraph = GraphTop
 	}
 }

@@ -24,5 +24,6 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
         [DescriptionAttribute("Clip in Y direction.")]
 		Y = 2,
+		AboveValueArea = X
 	}
 }

@@ -51,6 +51,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// Custom dynamic theme.
 		/// </summary>
-		CustomDynamicTheme
+		CustomDynamicTheme,
+		CyberSpace = WorldCyberSpace
 	}
 }

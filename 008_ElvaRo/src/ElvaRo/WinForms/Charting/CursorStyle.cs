@@ -24,6 +24,7 @@ namespace ElvaRo.WinForms.Charting
         /// Point tracking. Resolves values from series and draws a point with selected style at the section of cursor and series.
         /// </summary>
         [Description("Point tracking. Resolves values from series and draws a point with selected style at the section of cursor and series.")]
-        PointTracking
+        PointTracking,
+        SnapToPoints = PointTracking
     }
 }

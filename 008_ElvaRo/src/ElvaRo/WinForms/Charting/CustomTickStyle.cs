@@ -27,5 +27,6 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Grid line only.")]
         Grid,
+        Text = TickAndGrid
     }
 }

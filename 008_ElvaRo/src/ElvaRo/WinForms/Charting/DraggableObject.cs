@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeDraggedEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.DraggedByUser, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.DraggedByUser, new object[] { this, this.m_tievent.Arg }));
 		}
 		#endregion
 

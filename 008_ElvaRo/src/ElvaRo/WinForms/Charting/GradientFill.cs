@@ -37,6 +37,7 @@ namespace ElvaRo.WinForms.Charting
         /// Gradient is shaded from color1 to color2 and back to color1..
         /// </summary>
         [Description("Gradient is shaded from color1 to color2 and back to color1..")]
-        Cylindrical
+        Cylindrical,
+        None = Solid
     }
 }

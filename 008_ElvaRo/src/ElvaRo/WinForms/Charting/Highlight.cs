@@ -26,6 +26,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Highlight with blinking color, and possibly thicker object.")]
         Blink,
-        Off = None
+        Off = None,
+        On = Simple
     }
 }

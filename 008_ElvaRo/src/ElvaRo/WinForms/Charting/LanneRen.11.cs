@@ -302,7 +302,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }
-                            else if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            else if (series.m_palette.m_type == PaletteType.Gradient)
                             {
                                 if (!showContours)
                                 {
@@ -361,7 +361,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }
-                            else if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            else if (series.m_palette.m_type == PaletteType.Gradient)
                             {
                                 if (!showContours)
                                 {
@@ -596,7 +596,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             // Palette-coloured wire uses option 21 for a continuous palette and 22
                             // for any other type.
-                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            if (series.m_palette.m_type == PaletteType.Gradient)
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 21);
                             }
@@ -614,7 +614,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // without contours: 10 for continuous, 13 otherwise.
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
-                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            if (series.m_palette.m_type == PaletteType.Gradient)
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 10);
                             }
@@ -670,7 +670,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                         if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
                         {
-                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            if (series.m_palette.m_type == PaletteType.Gradient)
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 21);
                             }
@@ -695,7 +695,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 3);
                             }
-                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            if (series.m_palette.m_type == PaletteType.Gradient)
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 10);
                             }

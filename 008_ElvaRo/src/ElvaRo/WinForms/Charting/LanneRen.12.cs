@@ -152,10 +152,10 @@ namespace ElvaRo.WinForms.Charting
 					// ibiom stores the previous fill state here, and ibion must get it back after
 					// the draw so the pair stays balanced.
 					bool prevFillState = false;
-					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.naunv }, true);
+					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.m_pointGraphics }, true);
 
 					ibioh(series);
-					m_rd.DrawWith3DDrawData(series.naunv);
+					m_rd.DrawWith3DDrawData(series.m_pointGraphics);
 
 					if (bShaderMode)
 					{
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Charting
 					RestoreOITBlending(prevFillState);
 				}
 				//LINES
-				if (series.m_bLineVisible && series.m_lineStyle != null && series.naucv != null)
+				if (series.m_bLineVisible && series.m_lineStyle != null && series.m_lineGraphics != null)
 				{
 					bool isSelected = false;
 					selectionColor = series.m_lineStyle.m_colorRD;
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting
 					// The line buffer is recoloured only while drawing, and it is reverted after
 					// 201.
 					if (isSelected)
-						m_rd.ChangeVerticeColors3D(series.naucv, selectionColor);
+						m_rd.ChangeVerticeColors3D(series.m_lineGraphics, selectionColor);
 
 					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
@@ -220,10 +220,10 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 					bool prevFillState = false;
-					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.naucv }, true);
+					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.m_lineGraphics }, true);
 
 					ibioh(series);
-					m_rd.DrawWith3DDrawData(series.naucv);
+					m_rd.DrawWith3DDrawData(series.m_lineGraphics);
 
 					if (isSelected)
 					{
@@ -232,23 +232,23 @@ namespace ElvaRo.WinForms.Charting
 						if (series.m_bMultiColorLine)
 							series.FreeDrawData();
 						else
-							m_rd.ChangeVerticeColors3D(series.naucv, normalColor);
+							m_rd.ChangeVerticeColors3D(series.m_lineGraphics, normalColor);
 					}
 
 					#region Segmented Lines
 
 					// Segments are drawn only for non-Normal optimisation with a solid pattern and
 					// at least one segment transform.
-					if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid && series.naunu != null && series.naunu.Length > 0)
+					if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid && series.m_lineTransforms != null && series.m_lineTransforms.Length > 0)
 					{
 						if (series.m_bMultiColorLine)
 						{
 							// naunx needs at least as many entries as naunu, and each Index must
 							// lie inside the point array in use.
-							for (int segment = 0; segment < series.naunu.Length; segment++)
+							for (int segment = 0; segment < series.m_lineTransforms.Length; segment++)
 							{
-								m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, series.naunu[segment]);
-								int pointIndex = series.naunx[segment].Index;
+								m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, series.m_lineTransforms[segment]);
+								int pointIndex = series.m_worldPositions[segment].Index;
 
 								// A selected line wins over per-point colours. For other point
 								// types cwyhl keeps its last value, which starts as selectionColor
@@ -261,9 +261,9 @@ namespace ElvaRo.WinForms.Charting
 									pc_material.m_diffuseColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
 
 								m_rd.SetMaterial(m_view3D.m_materialDefault);
-								m_rd.ChangeVerticeColors3D(series.nauns, pc_material.m_diffuseColor);
+								m_rd.ChangeVerticeColors3D(series.m_lineSegmentModel, pc_material.m_diffuseColor);
 
-								m_rd.DrawMesh(series.nauns);
+								m_rd.DrawMesh(series.m_lineSegmentModel);
 							}
 						}
 						else
@@ -271,16 +271,16 @@ namespace ElvaRo.WinForms.Charting
 							// One colour serves all segments, so the buffer is recoloured once
 							// around the loop instead of per segment.
 							if (isSelected)
-								m_rd.ChangeVerticeColors3D(series.nauns, selectionColor);
+								m_rd.ChangeVerticeColors3D(series.m_lineSegmentModel, selectionColor);
 
-							for (int segment = 0; segment < series.naunu.Length; segment++)
+							for (int segment = 0; segment < series.m_lineTransforms.Length; segment++)
 							{
-								m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, series.naunu[segment]);
-								m_rd.DrawMesh(series.nauns);
+								m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, series.m_lineTransforms[segment]);
+								m_rd.DrawMesh(series.m_lineSegmentModel);
 							}
 
 							if (isSelected)
-								m_rd.ChangeVerticeColors3D(series.nauns, normalColor);
+								m_rd.ChangeVerticeColors3D(series.m_lineSegmentModel, normalColor);
 						}
 					}
 					#endregion

@@ -21,6 +21,7 @@ using ElvaRo.RenderingDefinitions;
 
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.RenderingEngines.Gdi;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -937,9 +937,9 @@ namespace ElvaRo.WinForms.Charting {
 					{ //refresh metrics in case of axis zoom reset
 						axisPolar.yqngt();
 					}
-					if(axisPolar.nauzz)
+					if(axisPolar.m_bIsGridDrawDataDirty)
 					{ //refresh metrics in case of axis zoom reset
-						axisPolar.hfkmn();
+						axisPolar.CreateGridLines();
 					}
 
 					//Update metrics of grid items if needed.

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// The handle geometry is refreshed only when some form of mouse interaction is
 					// enabled.
-					if (axPolar.nauzy || axPolar.m_bAllowMouseScaling || axPolar.navaq)
+					if (axPolar.m_bIsAxisDrawDataDirty || axPolar.m_bAllowMouseScaling || axPolar.navaq)
 					{
 						axPolar.hfkmr();
 					}
@@ -753,8 +753,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 					this.ibiyt<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
 					// The drawn position is stored in whole pixels.
-					marker.nautr = (int)marker.nauto.X;
-					marker.nauts = (int)marker.nauto.Y;
+					marker.m_iDragOffsetX = (int)marker.m_valueRect.X;
+					marker.m_iDragOffsetY = (int)marker.m_valueRect.Y;
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 // Uncalled members of LanneRen.18.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
-// it runs on names no part declares (the engine call DrawGraphicsSolid, ViewSmith.SolidGraphics and m_pointSize).
+// it runs on names no part declares (the engine call DrawGraphicsSolid, ViewSmith.SolidGraphics and m_pointSize;
+// DrawAxisGraphLine: CreateLine, GraphicsRD, LinePatternRD, LineCapRD, LineJoinRD, ColorRD.ToUInt).
 using System;
 using System.Drawing;
 using System.Drawing.Design;
@@ -56,5 +57,17 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-    }
+            /// <summary>
+        /// Draws a line of the axis graph.
+        /// </summary>
+        internal void DrawAxisGraphLine(PointFloat pointStart, PointFloat pointEnd, ColorRD color)
+        {
+            PointFloat[] points = new PointFloat[] { pointStart, pointEnd };
+            // A new line object is created for each call and disposed right after drawing.
+            GraphicsRD graphicsLine = m_rd.CreateLine(points, false, 5f, LinePatternRD.Solid, 1, LineCapRD.Flat, color.ToUInt(), LineJoinRD.Miter, false, false, true);
+            m_rd.DrawGraphicsSolid(graphicsLine);
+            graphicsLine.Dispose();
+        }
+
+}
 }

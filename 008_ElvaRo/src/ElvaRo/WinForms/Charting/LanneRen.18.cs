@@ -330,18 +330,6 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Draws a line of the axis graph.
-        /// </summary>
-        internal void DrawAxisGraphLine(PointFloat pointStart, PointFloat pointEnd, ColorRD color)
-        {
-            PointFloat[] points = new PointFloat[] { pointStart, pointEnd };
-            // A new line object is created for each call and disposed right after drawing.
-            GraphicsRD graphicsLine = m_rd.CreateLine(points, false, 5f, LinePatternRD.Solid, 1, LineCapRD.Flat, color.ToUInt(), LineJoinRD.Miter, false, false, true);
-            m_rd.DrawGraphicsSolid(graphicsLine);
-            graphicsLine.Dispose();
-        }
-
-        /// <summary>
         /// Draws the axis title, units, diameter line and scale nib. The title and units solids are
         /// drawn last, so they sit on top of the diameter line.
         /// </summary>

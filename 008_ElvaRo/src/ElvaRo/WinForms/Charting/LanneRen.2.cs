@@ -22,6 +22,7 @@ using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using EngineMessageType = ElvaRo.WPF.BindableCharting.EngineMessageType;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {

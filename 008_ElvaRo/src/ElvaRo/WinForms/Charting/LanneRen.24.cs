@@ -4,6 +4,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting {
 	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable	{
@@ -136,8 +137,8 @@ namespace ElvaRo.WinForms.Charting {
                         // A texture is created when there is none yet (negative index) or when the
                         // existing one was lost. The new index is stored back into the fill, so
                         // later calls reuse it.
-                        if (fill.m_bitmapFill.m_iTextureIndex < 0 || m_rd.IsTextureLost(fill.m_bitmapFill.m_iTextureIndex)) {
-                            fill.m_bitmapFill.m_iTextureIndex = m_rd.CreateTexture( fill.m_bitmapFill.m_bitmap, fill.m_bitmapFill.m_iImageAlpha);
+                        if (fill.m_bitmapFill.m_iImageSurfaceIx < 0 || m_rd.IsTextureLost(fill.m_bitmapFill.m_iImageSurfaceIx)) {
+                            fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture( fill.m_bitmapFill.m_bitmap, fill.m_bitmapFill.m_iImageAlpha);
 				        }
 
 				        // Smoothing is applied only when the fill asks for a filter and
@@ -163,12 +164,12 @@ namespace ElvaRo.WinForms.Charting {
 				            anchorPointAbsolute.X += (int) result.X;
 				            anchorPointAbsolute.Y -= (int) result.Y;
 				            lmtfh = m_rd.DrawBitmapInRect(new RenderingDefinitions.PointFloat(0.5f, 0.5f), anchorPointAbsolute, rectRelSizeF,
-				                fill.m_bitmapFill.m_iTextureIndex, (RenderBitmapLayout) fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_mirrorStyle, fill.m_bitmapFill.m_tileScale, fill.m_bitmapFill.m_imageTint, rotateDegrees, thicknessDipPx);
+				                fill.m_bitmapFill.m_iImageSurfaceIx, (RenderBitmapLayout) fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_mirrorStyle, fill.m_bitmapFill.m_tileScale, fill.m_bitmapFill.m_imageTint, rotateDegrees, thicknessDipPx);
 				        } else {
 
 				            RenderingDefinitions.PointFloat anchorPointAbsolute = new RenderingDefinitions.PointFloat(rectRelative.X + rectRelative.Width/2.0f, rectRelative.Y + rectRelative.Height/2.0f);
 				            lmtfh = m_rd.DrawBitmapInRect(new RenderingDefinitions.PointFloat(anchorPointRelative.X,anchorPointRelative.Y), anchorPointAbsolute, rectRelSizeF,
-				                fill.m_bitmapFill.m_iTextureIndex, (RenderBitmapLayout) fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_mirrorStyle, fill.m_bitmapFill.m_tileScale, fill.m_bitmapFill.m_imageTint, rotateDegrees, thicknessDipPx);
+				                fill.m_bitmapFill.m_iImageSurfaceIx, (RenderBitmapLayout) fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_mirrorStyle, fill.m_bitmapFill.m_tileScale, fill.m_bitmapFill.m_imageTint, rotateDegrees, thicknessDipPx);
 				        }
 
 				        // This resets the sampler only in the case that set a smoothing filter

@@ -16,6 +16,7 @@ using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

@@ -197,13 +197,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 Parallel.For(0, count, SM.DefaultParallelOptions, delegate (int index)
                 {
-                    ibixk(seriesList[index], layer, xMin, xMax, factor, areaIndex);
+                    UpdateHighLowSeriesRenderData(seriesList[index], layer, xMin, xMax, factor, areaIndex);
                 });
                 return;
             }
             for (int index = 0; index < count; index++)
             {
-                ibixk(seriesList[index], layer, xMin, xMax, factor, areaIndex);
+                UpdateHighLowSeriesRenderData(seriesList[index], layer, xMin, xMax, factor, areaIndex);
             }
         }
 

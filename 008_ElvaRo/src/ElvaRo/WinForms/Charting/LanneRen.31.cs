@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (otherSeries.Count > 0)
 				{
-					bool plotFromYZero = axisX.xqrnb(0);
+					bool plotFromYZero = axisX.IsBrokenScale(0);
 					this.ProcessLineSeries(otherSeries, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, plotFromYZero);
 					this.DrawLineSeriesList(otherSeries, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
 				}
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				graphRect = axisX.navbm;
 			}
-			bool useSubRect = axisX.xqrnb(pass);
+			bool useSubRect = axisX.IsBrokenScale(pass);
 			// With no axis layout set, the Layered layout applies.
 			YAxesLayout yAxesLayout = YAxesLayout.Layered;
 			if (this.m_viewXY.m_axisLayout != null)

@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting
 
 					/// A cursor inside a scale break is moved to the nearer edge of the break
 					if (ChartTools.IsNaN(cursorCoord) == true
-						&& cursor.m_axisX.xqrnb(segmentIndex) == true)
+						&& cursor.m_axisX.IsBrokenScale(segmentIndex) == true)
 					{ 
 						var scaleBreak = cursor.m_axisX.xqroa(cursor.m_dXValue);
 						if (scaleBreak != null)

@@ -23,6 +23,7 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using System.Collections.Concurrent;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 
 namespace ElvaRo.WinForms.Charting
@@ -85,92 +86,9 @@ namespace ElvaRo.WinForms.Charting
                 m_bDpiUpdatePending = true;
             }
         }
-        void UpdateSizes()
-        {
-            m_iChartWidth = (int)BaseControl.Width;
-            m_iChartHeight = (int)BaseControl.Height;
-            m_iChartWidthPx = m_iChartWidth;
-            m_iChartHeightPx = m_iChartHeight;
-            UpdateChartArea();
-        }
         void UpdateRectangle()
         {
             m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
-        }
-
-        /// <summary>
-        /// Captures one entry per XY legend box so dragged positions can be restored after the
-        /// control resizes; leaves the saved list null when there is no XY view or legend list,
-        /// which makes the restore a no-op.
-        /// </summary>
-        void SaveLegendBoxDraggingInfoBeforeOnSize()
-        {
-            m_legendBoxDraggingInfos = null;
-
-            if (m_viewXY == null || m_viewXY.m_listLegendBoxes == null) return;
-
-            m_legendBoxDraggingInfos = new global::System.Collections.Generic.List<global::gtays>(m_viewXY.m_listLegendBoxes.Count);
-
-            for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
-            {
-                global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
-                m_legendBoxDraggingInfos.Add(new global::gtays(legendBoxXY));
-            }
-        }
-
-        /// <summary>
-        /// Must run after a matching save; with no saved list it returns immediately.
-        /// </summary>
-        void UpdateLegendBoxDraggingInfoAfterOnSize()
-        {
-            if (m_legendBoxDraggingInfos == null) return;
-
-            if (m_viewXY != null && m_viewXY.m_listLegendBoxes != null)
-            {
-                // Legend boxes may have been added or removed between save and restore, so only
-                // the index range present in both lists is restored, matched by position rather
-                // than identity.
-                int numLegendboxes = Math.Min(m_legendBoxDraggingInfos.Count, m_viewXY.m_listLegendBoxes.Count);
-
-                for (int i = 0; i < numLegendboxes; i++)
-                {
-                    global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
-                    m_legendBoxDraggingInfos[i].dwixb(legendBoxXY);
-                }
-            }
-
-            // The saved infos are applied once per resize; clearing them stops a later call
-            // without a fresh save from reapplying stale positions.
-            m_legendBoxDraggingInfos = null; //it has served its purpose so nullifying it
-        }
-
-        void SetMarginLeftTopRightBottom()
-        {
-            // The flag is OR-ed so a size change recorded earlier in the same cycle is not lost;
-            // it only becomes true when the pixel size differs from the current chart size before
-            // they are synchronised below.
-            m_bChartSizeChanged |= m_iChartWidthPx != m_iChartWidth || m_iChartHeightPx != m_iChartHeight;
-            m_iChartWidthPx = m_iChartWidth;
-            m_iChartHeightPx = m_iChartHeight;
-
-            // Right and Bottom store the rectangle's edge coordinates, not distances from the
-            // control's edges, so these margins are not the same quantity as the ones
-            // UpdateRectangle reads.
-            m_viewXY.m_iMarginLeft = (int)m_rectGraph.Left;
-            m_viewXY.m_iMarginTop = (int)m_rectGraph.Top;
-            m_viewXY.m_iMarginRight = (int)m_rectGraph.Right;
-            m_viewXY.m_iMarginBottom = (int)m_rectGraph.Bottom;
-            // The overlay transform is reset and its region set to empty so nothing drawn for the
-            // old layout carries over into the new margins.
-            if (m_overlayRenderer != null)
-            {
-                if (m_overlayRenderer.hjsyz != null)
-                {
-                    m_overlayRenderer.hjsyz.ResetTransform();
-                }
-                m_overlayRenderer.dycla(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-            }
-            UpdateChartArea();
         }
 
         /// <summary>

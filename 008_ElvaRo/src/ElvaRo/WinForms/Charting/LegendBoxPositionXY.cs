@@ -108,6 +108,7 @@ namespace ElvaRo.WinForms.Charting
         /// Related segment right margin center.
         /// </summary>
         [Description("Related segment right margin center.")]
-        SegmentRightMarginCenter
+        SegmentRightMarginCenter,
+        RightTop = TopRight
     }
 }

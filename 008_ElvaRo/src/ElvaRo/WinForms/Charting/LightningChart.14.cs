@@ -100,8 +100,8 @@ namespace ElvaRo.WinForms.Charting
 				thicknessOffset = (int)(-state.pwndr.m_dAxisThickness / 2d);
 			}
 			state.pwndu = ibitf();
-			state.pwndr.navch.X = lmtkp;
-			state.pwndr.navch.Width = state.pwndu;
+			state.pwndr.m_rectAxisActiveArea.X = lmtkp;
+			state.pwndr.m_rectAxisActiveArea.Width = state.pwndu;
 			if (state.pwndr.m_bLabelsVisible)
 			{
 				// The label height is measured only when no height is cached yet, that is, when
@@ -113,14 +113,14 @@ namespace ElvaRo.WinForms.Charting
 				// The hit and layout band holds the axis thickness, a gap on both sides of the
 				// labels, and the label height. For example, 3 + 2*5 + 12 gives 25 px. It is then
 				// widened so that it is never shorter than either tick.
-				state.pwndr.navch.Height = (int)(state.pwndr.m_dAxisThickness + 2d * state.pwndr.m_dLabelTickGap + state.pwndr.nauyw);
+				state.pwndr.m_rectAxisActiveArea.Height = (int)(state.pwndr.m_dAxisThickness + 2d * state.pwndr.m_dLabelTickGap + state.pwndr.nauyw);
 			}
 			else
 			{
-				state.pwndr.navch.Height = (int)(state.pwndr.m_dAxisThickness + state.pwndr.m_dLabelTickGap);
+				state.pwndr.m_rectAxisActiveArea.Height = (int)(state.pwndr.m_dAxisThickness + state.pwndr.m_dLabelTickGap);
 			}
-			state.pwndr.navch.Height = Math.Max(state.pwndr.navch.Height, majorTickLength);
-			state.pwndr.navch.Height = Math.Max(state.pwndr.navch.Height, minorTickLength);
+			state.pwndr.m_rectAxisActiveArea.Height = Math.Max(state.pwndr.m_rectAxisActiveArea.Height, majorTickLength);
+			state.pwndr.m_rectAxisActiveArea.Height = Math.Max(state.pwndr.m_rectAxisActiveArea.Height, minorTickLength);
 			float majorTickStart = axisY + thicknessOffset;
 			if (state.pwndr.m_majorTickStyle != null)
 			{
@@ -129,25 +129,25 @@ namespace ElvaRo.WinForms.Charting
 					// Centered ticks straddle the middle of the axis bar. For a 10 px tick on a 4
 					// px axis at y = 100 with Bottom alignment, this gives 100 - 5 + 0 + 2 = 97.
 					majorTickStart = axisY - majorTickLength / 2 + thicknessOffset + (int)(state.pwndr.m_dAxisThickness / 2d);
-					state.pwndr.navch.Y = (int)majorTickStart;
+					state.pwndr.m_rectAxisActiveArea.Y = (int)majorTickStart;
 				}
 				else if (state.pwndr.m_majorTickStyle.m_enumAlignment == Alignment.Near)
 				{
 					majorTickStart = axisY - majorTickLength + thicknessOffset + (int)state.pwndr.m_dAxisThickness;
 					// Near-aligned ticks end at the far edge of the axis bar, so the band is
 					// placed entirely above axisY.
-					state.pwndr.navch.Y = (int)axisY - state.pwndr.navch.Height;
+					state.pwndr.m_rectAxisActiveArea.Y = (int)axisY - state.pwndr.m_rectAxisActiveArea.Height;
 				}
 				else
 				{
-					state.pwndr.navch.Y = (int)majorTickStart;
+					state.pwndr.m_rectAxisActiveArea.Y = (int)majorTickStart;
 				}
 			}
 			else
 			{
 				// The band Y is taken from majorTickStart before majorTickStart is changed on the
 				// next line. Swapping these two lines would move the band.
-				state.pwndr.navch.Y = (int)majorTickStart;
+				state.pwndr.m_rectAxisActiveArea.Y = (int)majorTickStart;
 				majorTickStart = axisY - majorTickLength + thicknessOffset;
 			}
 			var majorTickEnd = majorTickStart + majorTickLength;

@@ -562,9 +562,9 @@ namespace ElvaRo.WinForms.Charting
                                 // Pattern natjn lines wider than 1 px stay unjoined when data
                                 // breaking is on, so break gaps are not bridged by the merge.
                                 if (series.m_lineStyle.natjn == ElvaRo.Common.InternalEnums.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
-                                    merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, !series.m_dataBreaking.m_bEnabled, continuous);
+                                    merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, !series.m_dataBreaking.m_bEnabled);
                                 else
-                                    merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, true, continuous);
+                                    merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, true);
                                 series.mdmdf(bufferIndex, shiftPixels);
                             }
                             if (merged != null)
@@ -585,7 +585,7 @@ namespace ElvaRo.WinForms.Charting
                             // to a single first block.
                             if (series.nauiq[bufferIndex].paodn.Count > 1)
                             {
-                                merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, false, true, continuous);
+                                merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, false, true);
                                 series.nauiq[bufferIndex].paodn.Clear();
                                 if (merged != null)
                                 {
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting
                                 useSweepGap = false;
                                 if (series.naujd != null)
                                 {
-                                    this.m_rd.DisposeTexture(ref series.naujd);
+                                    this.m_rd.DisposeVertexBuffer(ref series.naujd);
                                     series.naujd = null;
                                 }
                             }
@@ -618,9 +618,9 @@ namespace ElvaRo.WinForms.Charting
                         DrawData mergedSecondary = null;
 
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
-                            mergedSecondary = this.m_rd.CombineDrawData(series.nauir, shiftPixels, true, continuous);
+                            mergedSecondary = this.m_rd.CombineDrawData(series.nauir, shiftPixels, true);
                         else
-                            mergedSecondary = this.m_rd.CombineDrawData(series.nauir, false, true, continuous);
+                            mergedSecondary = this.m_rd.CombineDrawData(series.nauir, false, true);
                         if (mergedSecondary != null)
                             series.nauir.Add(mergedSecondary);
 
@@ -850,11 +850,11 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 else
                                 {
-                                    merged = this.m_rd.CombineDrawData(series.nauiu[bufferIndex].paodn, shiftPixels, true, false);
+                                    merged = this.m_rd.CombineDrawData(series.nauiu[bufferIndex].paodn, shiftPixels, true);
                                 }
                             }
                             else
-                                merged = this.m_rd.CombineDrawData(series.nauiu[bufferIndex].paodn, false, true, false);
+                                merged = this.m_rd.CombineDrawData(series.nauiu[bufferIndex].paodn, false, true);
                             if (merged != null)
                                 series.nauiu[bufferIndex].jdtsm(merged);
                         }
@@ -866,10 +866,10 @@ namespace ElvaRo.WinForms.Charting
                             DrawData mergedSecondary = null;
                             if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                             {
-                                mergedSecondary = this.m_rd.CombineDrawData(series.nauiv, shiftPixels, true, false);
+                                mergedSecondary = this.m_rd.CombineDrawData(series.nauiv, shiftPixels, true);
                             }
                             else
-                                mergedSecondary = this.m_rd.CombineDrawData(series.nauiv, false, true, false);
+                                mergedSecondary = this.m_rd.CombineDrawData(series.nauiv, false, true);
                             if (mergedSecondary != null)
                                 series.nauiv.Add(mergedSecondary);
                         }

@@ -220,14 +220,14 @@ namespace ElvaRo.WinForms.Charting
                                     }
                                     else
                                     {
-                                        geometry = m_rd.CombineDrawData(series.naued[dataIndex].paodn, series.naueu, true, false);
+                                        geometry = m_rd.CombineDrawData(series.naued[dataIndex].paodn, series.naueu, true);
                                     }
                                 }
                                 else
                                 {
                                     if (series.naued[dataIndex].paodn.Count > 0)
                                     {
-                                        geometry = m_rd.CombineDrawData(series.naued[dataIndex].paodn, false, true, false);
+                                        geometry = m_rd.CombineDrawData(series.naued[dataIndex].paodn, false, true);
                                     }
                                 }
                                 DrawData clip = null;
@@ -299,13 +299,13 @@ namespace ElvaRo.WinForms.Charting
                                 // Fill
                                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 < series.nauef.Count)
                                 {
-                                    geometry = m_rd.CombineDrawData(series.nauef[dataIndex].paodn, series.naueu, true, false);
+                                    geometry = m_rd.CombineDrawData(series.nauef[dataIndex].paodn, series.naueu, true);
                                 }
                                 else
                                 {
                                     if (series.nauef.Count > 0)
                                     {
-                                        geometry = m_rd.CombineDrawData(series.nauef[dataIndex].paodn, false, true, false);
+                                        geometry = m_rd.CombineDrawData(series.nauef[dataIndex].paodn, false, true);
                                     }
                                 }
                                 if (geometry != null)
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting
                                             }
                                             else
                                             {
-                                                geometry = m_rd.CombineDrawData(series.naudz[dataIndex].paodn, series.naueu, true, series.naujo);
+                                                geometry = m_rd.CombineDrawData(series.naudz[dataIndex].paodn, series.naueu, true);
                                             }
                                             if (clip != null)
                                             {
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
                                             }
                                             else
                                             {
-                                                geometry = m_rd.CombineDrawData(series.naueb[dataIndex].paodn, series.naueu, true, series.naujo);
+                                                geometry = m_rd.CombineDrawData(series.naueb[dataIndex].paodn, series.naueu, true);
                                             }
                                             if (geometry != null)
                                             {
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting
                                         DrawData geometryLower = null;
                                         if (series.naudz != null && 0 < series.naudz.Count && 0 < series.naudz[dataIndex].paodn.Count)
                                         {
-                                            geometry = m_rd.CombineDrawData(series.naudz[dataIndex].paodn, false, true, series.naujo);
+                                            geometry = m_rd.CombineDrawData(series.naudz[dataIndex].paodn, false, true);
                                             if (geometry != null)
                                             {
                                                 series.naudz[dataIndex].jdtsm(geometry);
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
                                                 reuseLinegraphGeometry = false;
                                                 if (series.naueh != null)
                                                 {
-                                                    m_rd.DisposeTexture(ref series.naueh);
+                                                    m_rd.DisposeVertexBuffer(ref series.naueh);
                                                     series.naueh = null;
                                                 }
                                             }
@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Charting
                                         // UPPER
                                         if (dataIndex < series.naueb.Count && 0 < series.naueb[dataIndex].paodn.Count)
                                         {
-                                            geometry = m_rd.CombineDrawData(series.naueb[dataIndex].paodn, false, true, series.naujo);
+                                            geometry = m_rd.CombineDrawData(series.naueb[dataIndex].paodn, false, true);
                                             if (geometry != null)
                                             {
                                                 series.naueb[dataIndex].jdtsm(geometry);
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
                                             reuseLinegraphGeometry = false;
                                             if (series.nauei != null)
                                             {
-                                                m_rd.DisposeTexture(ref series.nauei);
+                                                m_rd.DisposeVertexBuffer(ref series.nauei);
                                                 series.nauei = null;
                                             }
                                         }
@@ -559,11 +559,11 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             if (series.m_bPointsVisibleLow && 0 < series.nauel.Count)
                                             {
-                                                pointsLower = m_rd.CombineDrawData(series.nauel[dataIndex].paodn, series.nauev, true, false);
+                                                pointsLower = m_rd.CombineDrawData(series.nauel[dataIndex].paodn, series.nauev, true);
                                             }
                                             if (series.m_bPointsVisibleHigh && 0 < series.nauen.Count)
                                             {
-                                                pointsUpper = m_rd.CombineDrawData(series.nauen[dataIndex].paodn, series.nauev, true, false);
+                                                pointsUpper = m_rd.CombineDrawData(series.nauen[dataIndex].paodn, series.nauev, true);
                                             }
                                         }
                                     }
@@ -571,11 +571,11 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         if (series.m_bPointsVisibleLow && 0 < series.nauel.Count)
                                         {
-                                            pointsLower = m_rd.CombineDrawData(series.nauel[dataIndex].paodn, false, true, false);
+                                            pointsLower = m_rd.CombineDrawData(series.nauel[dataIndex].paodn, false, true);
                                         }
                                         if (series.m_bPointsVisibleHigh && 0 < series.nauen.Count)
                                         {
-                                            pointsUpper = m_rd.CombineDrawData(series.nauen[dataIndex].paodn, false, true, false);
+                                            pointsUpper = m_rd.CombineDrawData(series.nauen[dataIndex].paodn, false, true);
                                         }
                                     }
 
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 DrawData geometry = null;
                                 // Fill.
-                                geometry = m_rd.CombineDrawData(series.nauee, false, true, false);
+                                geometry = m_rd.CombineDrawData(series.nauee, false, true);
                                 if (geometry != null)
                                 {
                                     series.nauee.Add(geometry);
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting
                                     }
                                     RenderHighLowSeriesFill(series, false);
                                 }
-                                geometry = m_rd.CombineDrawData(series.naueg, false, true, false);
+                                geometry = m_rd.CombineDrawData(series.naueg, false, true);
                                 if (geometry != null)
                                 {
                                     series.naueg.Add(geometry);
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (series.m_bLineVisible && 0 < series.nauec.Count || series.m_bLineVisibleLow && 0 < series.nauea.Count)
                                 {
-                                    geometry = m_rd.CombineDrawData(series.nauea, false, true, series.naujo);
+                                    geometry = m_rd.CombineDrawData(series.nauea, false, true);
                                     if (lineAnimationClipGeometry != null)
                                     {
                                         m_rd.ClearStencil(lmtfs, 0);
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting
                                         m_rd.EnableAntiAlias(lowLineAntialias);
                                         m_rd.DrawWithDrawData(geometry);
                                     }
-                                    geometry = m_rd.CombineDrawData(series.nauec, false, true, series.naujo);
+                                    geometry = m_rd.CombineDrawData(series.nauec, false, true);
                                     if (geometry != null)
                                     {
                                         series.nauec.Add(geometry);
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting
                                         m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
 
-                                    geometry = m_rd.CombineDrawData(series.nauem, false, true, false);
+                                    geometry = m_rd.CombineDrawData(series.nauem, false, true);
                                     if (geometry != null)
                                     {
                                         series.nauem.Add(geometry);
@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting
                                         m_rd.DrawWithDrawData(geometry);
                                     }
 
-                                    geometry = m_rd.CombineDrawData(series.naueo, false, true, false);
+                                    geometry = m_rd.CombineDrawData(series.naueo, false, true);
                                     if (geometry != null)
                                     {
                                         series.naueo.Add(geometry);

@@ -18,6 +18,7 @@ using System.Linq;
 using Microsoft.Win32;
 using ElvaRo.Licensing;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {

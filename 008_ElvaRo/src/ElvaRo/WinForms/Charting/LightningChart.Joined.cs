@@ -26,6 +26,7 @@ using StringBuilder = System.Text.StringBuilder;
 using GraphicsPath = System.Drawing.Drawing2D.GraphicsPath;
 using Map = ElvaRo.WinForms.Charting.Maps.Map;
 using TileLayer = ElvaRo.WinForms.Charting.Maps.TileLayer;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -124,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
 
                     // Unlike DrawRectFill, the filter falls back to Point sampling when smoothing
                     // is off. After the draw it is reset only when smoothing was applied.
-                    if (fill.m_bitmapSmoothingFilter != TextureFilter.None && m_renderOptions.m_uiAntiAliasLevel !=0)
+                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothing.None && m_renderOptions.m_uiAntiAliasLevel !=0)
                     {
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter) fill.m_bitmapSmoothingFilter);
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter) fill.m_bitmapSmoothingFilter);
@@ -166,7 +167,7 @@ namespace ElvaRo.WinForms.Charting
 
 
 
-                    if (fill.m_bitmapSmoothingFilter != TextureFilter.None && m_renderOptions.m_uiAntiAliasLevel !=0)
+                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothing.None && m_renderOptions.m_uiAntiAliasLevel !=0)
                     {
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
@@ -233,11 +234,11 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The reason tells the view whether the rendering engine itself is being replaced,
 				// in which case engine-bound resources must go too.
-				m_view3D.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
+				m_view3D.FreeDrawData();
 			}
 			if (m_viewXY != null)
 			{
-				m_viewXY.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
+				m_viewXY.FreeDrawData();
 				m_viewXY.FreeStaticXGridDrawData();
 				
 				m_viewXY.FreeAllLegendBoxIconData();
@@ -262,19 +263,19 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (m_viewPolar != null)
 			{
-				m_viewPolar.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
+				m_viewPolar.FreeDrawData();
 				m_viewPolar.FreeAllLegendBoxIconData();
 				m_viewPolar.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewSmith != null)
 			{
-				m_viewSmith.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
+				m_viewSmith.FreeDrawData();
 				m_viewSmith.FreeAllLegendBoxIconData();
 				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewPie3D != null)
 			{
-				m_viewPie3D.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
+				m_viewPie3D.FreeDrawData();
 				m_viewPie3D.FreeAllLegendBoxIconData();
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
@@ -2409,21 +2410,21 @@ namespace ElvaRo.WinForms.Charting
 				// centre. Every other case goes through the centre-point overload, which takes no
 				// gradient angle.
 				if(objectAngle % 90.0 == 0 && pointFAnchorCenterOffset.X == 0.5 && pointFAnchorCenterOffset.Y == 0.5)
-					dataGdi = lmtlq.dycks(rect, 
+					dataGdi = lmtlq.dyckt(rect, 
 						objectAngle, 
 						fill.m_color, 
 						fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
 						dAnglePlusFill);
 				else
-					dataGdi = lmtlq.dycks(a, pointRectCenter, width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
+					dataGdi = lmtlq.dycku(a, pointRectCenter, width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
 		    }
 			else
-				dataGdi = lmtlq.dycks(rect, 0, 
+				dataGdi = lmtlq.dyckt(rect, 0, 
 					fill.m_color, 
 					fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
 					dAnglePlusFill);
 
-			lmtlq.DrawWithDrawData(dataGdi, true);
+			lmtlq.dyckj(dataGdi, true);
 		}
 
         // from 016 LightningChart.Markers.X.cs (MakeMinorTicksFromMajorTickCoordsLog)
@@ -3184,11 +3185,11 @@ namespace ElvaRo.WinForms.Charting
 									RectangleRD clipRect = new RectangleRD(this.m_viewXY.natrc.X, num3, this.m_viewXY.natrc.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
@@ -3432,7 +3433,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            if (map.m_mapType == Map.MapType.None)
+            if (map.m_mapType == Map.MapType.Off)
             {
                 return;
             }
@@ -3465,7 +3466,7 @@ namespace ElvaRo.WinForms.Charting
             // intensity series, and the rest are drawn straight over it afterwards. With -1 the
             // cached part is empty and every layer goes on top.
             int intensitySeriesBeforeLayer = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-            bool drawMap = map.m_mapType != Map.MapType.None && map.m_aLayers != null;
+            bool drawMap = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
 
             if (drawMap)
             {
@@ -3643,7 +3644,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             // A map of type None is not a failure, so the dirty flag is left as it is.
-            if (map.m_mapType == Map.MapType.None)
+            if (map.m_mapType == Map.MapType.Off)
             {
                 return;
             }
@@ -4401,7 +4402,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 lmtlq = new RenderDeviceGDIPlus(context, this);
                 UpdateEngineDelegates(lmtlq);
-                lmtcg = context.m_destination;
+                lmtcg = context.botgm;
 
                 if (m_viewXY.m_autoLabelLocator != null)
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
@@ -4500,12 +4501,12 @@ namespace ElvaRo.WinForms.Charting
                 if (m_ddFillChartStencilGDI != null)
                     m_ddFillChartStencilGDI.Dispose();
 
-                m_ddFillChartStencilGDI = lmtlq.MakeRectangle(m_viewXY.natrb, 0.0, ColorRD.White, ColorRD.White, 0.0);
+                m_ddFillChartStencilGDI = lmtlq.dyckt(m_viewXY.natrb, 0.0, ColorRD.White, ColorRD.White, 0.0);
 
                 if (m_ddFillWholeAreaGDI != null)
                     m_ddFillWholeAreaGDI.Dispose();
 
-                m_ddFillWholeAreaGDI = lmtlq.MakeRectangle(new RectangleRD(0.0f, 0.0f, (float)lmtct, (float)lmtcs), 0.0, ColorRD.White, ColorRD.White, 0.0);
+                m_ddFillWholeAreaGDI = lmtlq.dyckt(new RectangleRD(0.0f, 0.0f, (float)lmtct, (float)lmtcs), 0.0, ColorRD.White, ColorRD.White, 0.0);
 
                 // A zero or negative graph area cannot be drawn. The legend can still be drawn,
                 // and the message is shown only when margins are not automatic and the control has
@@ -4568,7 +4569,7 @@ namespace ElvaRo.WinForms.Charting
                 // The transform is saved before the map drawing, which may change it, and is
                 // restored afterwards.
                 System.Drawing.Drawing2D.Matrix matrixGDIOrig = null;
-                if (m_dcGDI.m_destination == Destination.FileSVG)
+                if (m_dcGDI.botgm == Destination.FileSVG)
                     matrixGDIOrig = lmtlq.hjsza.Transform;
                 else
                     matrixGDIOrig = lmtlq.hjsyz.Transform;
@@ -4627,7 +4628,7 @@ namespace ElvaRo.WinForms.Charting
                     this.lmtjv = true;
                 }
 
-                if (m_dcGDI.m_destination == Destination.FileSVG)
+                if (m_dcGDI.botgm == Destination.FileSVG)
                     lmtlq.hjsza.Transform = matrixGDIOrig;
                 else
                     lmtlq.hjsyz.Transform = matrixGDIOrig;

@@ -37,6 +37,8 @@ namespace ElvaRo.WinForms.Charting
         /// Small dot line.
         /// </summary>
         [Description("Small dot line.")]
-        SmallDot = 1431655765,        
+        SmallDot = 1431655765,
+        FineDot = Dot,
+        DotDotDot = Dot        
     }
 }

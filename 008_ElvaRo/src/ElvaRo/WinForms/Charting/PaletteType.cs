@@ -31,6 +31,7 @@ namespace ElvaRo.WinForms.Charting
         /// Gradient palette, smooth steps.
         /// </summary>
         [Description("Gradient palette, smooth steps.")]
-        Gradient
+        Gradient,
+        Steps = Uniform
     }
 }

@@ -43,6 +43,7 @@ namespace ElvaRo.WinForms.Charting
         /// Align right.
         /// </summary>
         [Description("Align right.")]
-        Right = 3
+        Right = 3,
+        Gravitation = CenterOfGravity
     }
 }

@@ -43,6 +43,7 @@ namespace ElvaRo.WinForms.Charting
         /// Align bottom.
         /// </summary>
         [Description("Align bottom.")]
-        Bottom = 1
+        Bottom = 1,
+        Gravitation = CenterOfGravity
     }
 }

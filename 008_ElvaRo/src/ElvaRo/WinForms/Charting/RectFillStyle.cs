@@ -43,6 +43,8 @@ namespace ElvaRo.WinForms.Charting
         /// Gradient color is drawn on top of the Bitmap.
         /// </summary>
         [Description("Gradient color is drawn on top of the Bitmap.")]
-        ColorOverBitmap
+        ColorOverBitmap,
+        Color = ColorOnly,
+        Solid = ColorOnly
     }
 }

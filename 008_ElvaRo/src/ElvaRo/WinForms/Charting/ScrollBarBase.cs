@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
 			m_lineStyle.m_iPatternScale = 1;
 			ChartTools.AssignColor(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
-			m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+			m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			m_lineStyle.m_enumPattern = LinePattern.Dot;
 		}
 		void InitializeOffset()

@@ -31,6 +31,7 @@ namespace ElvaRo.WinForms.Charting
         /// Position at given X value (series value, not coordinate).
         /// </summary>
         [Description("Position at given X value (series value, not coordinate).")]
-        AtXValue
+        AtXValue,
+        Center = AtXValue
     }
 }

@@ -55,6 +55,7 @@ namespace ElvaRo.WinForms.Charting
         /// Position at Y-axis bottom.
         /// </summary>
         [Description("Position at Y-axis bottom.")]
-        YAxisBottom
+        YAxisBottom,
+        Above = AtYValue
     }
 }

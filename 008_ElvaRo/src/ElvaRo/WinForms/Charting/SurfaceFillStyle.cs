@@ -26,6 +26,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Paletted by Value field, various colors set by the palette.")]
         PalettedByValue = 4,
         [Description("Fill with bitmap.")]
-        Bitmap = 5
+        Bitmap = 5,
+        NoFill = None
     }
 }

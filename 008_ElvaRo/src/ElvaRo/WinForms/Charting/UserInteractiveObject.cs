@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -421,12 +422,12 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		protected virtual void HandleOver()
 		{
-			bool b_left = this.m_tievent.weggr(UserInteractiveDeviceButton.Primary);
-			bool b_right = this.m_tievent.weggr(UserInteractiveDeviceButton.Secondary);
-			bool b_other = this.m_tievent.weggr(UserInteractiveDeviceButton.Tertiary) ||
-				this.m_tievent.weggr(UserInteractiveDeviceButton.Other1) ||
-				this.m_tievent.weggr(UserInteractiveDeviceButton.Other2) ||
-				this.m_tievent.weggr(UserInteractiveDeviceButton.NotRecognized);
+			bool b_left = this.m_tievent.SpecificButtonPressed(UserInteractiveDeviceButton.Primary);
+			bool b_right = this.m_tievent.SpecificButtonPressed(UserInteractiveDeviceButton.Secondary);
+			bool b_other = this.m_tievent.SpecificButtonPressed(UserInteractiveDeviceButton.Tertiary) ||
+				this.m_tievent.SpecificButtonPressed(UserInteractiveDeviceButton.Other1) ||
+				this.m_tievent.SpecificButtonPressed(UserInteractiveDeviceButton.Other2) ||
+				this.m_tievent.SpecificButtonPressed(UserInteractiveDeviceButton.NotRecognized);
 
 			// The branches are exclusive in this order: primary beats secondary, and secondary
 			// beats all other buttons.
@@ -686,7 +687,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Handlers receive this object and m_tievent.rgtrl, invoked through natiy.ibiic,
 				// whose result is returned.
-				return this.m_Chart.RaiseChartEvent(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.RaiseChartEvent(this.MouseOverOn, new object[] { this, this.m_tievent.Arg });
 			}
 			return false;
 		}
@@ -703,7 +704,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
 				}
-				return this.m_Chart.RaiseChartEvent(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.RaiseChartEvent(this.MouseOverOff, new object[] { this, this.m_tievent.Arg });
 			}
 			return false;
 		}
@@ -714,7 +715,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDownEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseDown, new object[] { this, this.m_tievent.Arg }));
 		}
 
 		/// <summary>
@@ -723,7 +724,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonClickEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseClick, new object[] { this, this.m_tievent.Arg }));
 		}
 
 		/// <summary>
@@ -732,7 +733,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonUpEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseUp, new object[] { this, this.m_tievent.Arg }));
 		}
 
 		/// <summary>
@@ -741,7 +742,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDoubleClickEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseDoubleClick, new object[] { this, this.m_tievent.Arg }));
 		}
 
         /// <summary>

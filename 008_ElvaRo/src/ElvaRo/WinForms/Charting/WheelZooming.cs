@@ -20,6 +20,8 @@ namespace ElvaRo.WinForms.Charting
         Vertical = 2,
         [Description("Zoom in horizontal and vertical direction.")]
         HorizontalAndVertical = 3,
-        None = Off
+        None = Off,
+        XAxis = Horizontal,
+        DefaultHorizontal = Horizontal
     }
 }

@@ -21,6 +21,7 @@ namespace ElvaRo.WinForms.Charting
         AllTop,
         BottomThenTop,
         TopThenBottom,
-        Explicit
+        Explicit,
+        TopOnly = AllTop
     }
 }

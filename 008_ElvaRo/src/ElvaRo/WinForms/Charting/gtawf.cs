@@ -4192,7 +4192,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			for (int i = first; i <= last; i++)
 			{
-				RectangleRD rectangleRD = layout.npywj[i];
+				RectangleRD rectangleRD = layout.ClipRects[i];
 				// The flag decides whether the clip rectangle is set before or after the exclude
 				// areas are applied, because setting the rectangle replaces the whole clip.
 				if (clipBeforeExclude)
@@ -4201,7 +4201,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (layout.ClipAreas != null && layout.ClipAreas[i] != null)
 				{
-					this.dycmc(layout.npywp);
+					this.dycmc(layout.StencilClearColor);
 					this.dycka(layout.Fill as DrawDataGdi);
 					this.dyckf(layout.ClipAreas[i] as DrawDataGdi);
 					this.dycke();
@@ -4376,7 +4376,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				segments.upvrj(pointData, sampleData, pointChunks, layout);
+				segments.SetData(pointData, sampleData, pointChunks, layout);
 			}
 			int seriesCount = layout.Color.Length;
 			if (layout.RequireRefresh)
@@ -4472,7 +4472,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			float segmentTop = mapping.SegmentTop[seriesIndex];
 			float segmentHeight = mapping.SegmentHeight[seriesIndex];
-			PointFloatRD[] screenPoints = this.m_chart.m_viewXY.nihqq(samplePoints, segmentTop, segmentHeight, mapping.XAxisMin[seriesIndex], mapping.XAxisMax[seriesIndex], mapping.XAxis[seriesIndex], mapping.YAxis[seriesIndex]);
+			PointFloatRD[] screenPoints = this.m_chart.m_viewXY.LocationToValueCoord(samplePoints, segmentTop, segmentHeight, mapping.XAxisMin[seriesIndex], mapping.XAxisMax[seriesIndex], mapping.XAxis[seriesIndex], mapping.YAxis[seriesIndex]);
 			ColorRD[] colors = new ColorRD[screenPoints.Length];
 			for (int i = 0; i < seriesCount; i++)
 			{
@@ -4506,7 +4506,7 @@ namespace ElvaRo.WinForms.Charting
 			float segmentTop = mapping.SegmentTop[seriesIndex];
 			float segmentHeight = mapping.SegmentHeight[seriesIndex];
 			PointFloatRD[] screenPoints = new PointFloatRD[dataPoints.Length];
-			this.m_chart.m_viewXY.nihqs(0, dataPoints, segmentTop, segmentHeight, mapping.XAxisMin[seriesIndex], mapping.XAxisMax[seriesIndex], mapping.XAxis[seriesIndex], mapping.YAxis[seriesIndex], ref screenPoints);
+			this.m_chart.m_viewXY.LocationToValueCoord(0, dataPoints, segmentTop, segmentHeight, mapping.XAxisMin[seriesIndex], mapping.XAxisMax[seriesIndex], mapping.XAxis[seriesIndex], mapping.YAxis[seriesIndex], ref screenPoints);
 			ColorRD[] colors = new ColorRD[screenPoints.Length];
 			for (int i = 0; i < seriesCount; i++)
 			{
@@ -4560,7 +4560,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqeo((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateSidebandCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices);
 		}
@@ -4572,7 +4572,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqep((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateActiveSidebandCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices);
 		}
@@ -4584,7 +4584,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqen((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateHarmonicCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices.ToArray<PointFloatRD>());
 		}
@@ -4596,7 +4596,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqej((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateBasicCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices);
 		}
@@ -4608,7 +4608,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqel((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateTailedCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices);
 		}
@@ -4620,7 +4620,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqem((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateTailedActiveCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices);
 		}
@@ -4632,7 +4632,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqek((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
+			RenderingEngineBase.CreateBasicActiveCursorCommon((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
 			geometry.AddPoints(vertices);
 		}

@@ -6,7 +6,11 @@ using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 /// </summary>
 internal class gtazv
 {
+    // The fields are 016 PieDrawData's in declaration order (lfyyk m_ddDrawData … lfyyp m_pieSlice; 016 LanneRen.10 ComparePieDrawData
+    // = LanneRen.16 ComparePieItems).
+    internal ElvaRo.RenderingEngine.DrawData lfyyk;
     internal SharpDX.Vector3 lfyym;
     internal SharpDX.Vector3 lfyyn;
+    internal double lfyyo = double.MaxValue;
     internal PieSlice lfyyp;
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Media;
 
@@ -71,6 +72,78 @@ namespace ElvaRo.WPF.ChartingMVVM
 			System.Windows.Media.Color mIntermediate = System.Windows.Media.Color.FromArgb((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
 
 			return Result;
+		}
+			// Joined from 016_ElvaRo/src/WPF/BindableCharting/ConversionExtensions.cs: the flavour's points, sizes and enums handed to the
+		// engine as the rendering core's types of the same names (enum pairs share members and values), and engine points back.
+		internal static ElvaRo.RenderingDefinitions.PointFloat ToRenderingType(this PointFloat value)
+		{
+			return new ElvaRo.RenderingDefinitions.PointFloat(value.X, value.Y);
+		}
+		internal static PointFloat ToChartType(this ElvaRo.RenderingDefinitions.PointFloat value)
+		{
+			return new PointFloat(value.X, value.Y);
+		}
+		internal static ElvaRo.RenderingDefinitions.PointFloat[] ToRenderingType(this IList<PointFloat> value)
+		{
+			if (value == null)
+			{
+				return null;
+			}
+			var points = new ElvaRo.RenderingDefinitions.PointFloat[value.Count];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = new ElvaRo.RenderingDefinitions.PointFloat(value[i].X, value[i].Y);
+			}
+			return points;
+		}
+		internal static PointFloat[] ToChartType(this ElvaRo.RenderingDefinitions.PointFloat[] value)
+		{
+			if (value == null)
+			{
+				return null;
+			}
+			var points = new PointFloat[value.Length];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = new PointFloat(value[i].X, value[i].Y);
+			}
+			return points;
+		}
+		internal static ElvaRo.RenderingDefinitions.SizeFloat ToRenderingType(this SizeFloat value)
+		{
+			return new ElvaRo.RenderingDefinitions.SizeFloat(value.Width, value.Height);
+		}
+		internal static ElvaRo.RenderingDefinitions.Alignment ToRenderingType(this Alignment value)
+		{
+			return (ElvaRo.RenderingDefinitions.Alignment)(int)value;
+		}
+		internal static ElvaRo.RenderingDefinitions.LineAntialias ToRenderingType(this LineAntialias value)
+		{
+			return (ElvaRo.RenderingDefinitions.LineAntialias)(int)value;
+		}
+		internal static ElvaRo.RenderingDefinitions.LinePattern ToRenderingType(this LinePattern value)
+		{
+			return (ElvaRo.RenderingDefinitions.LinePattern)(int)value;
+		}
+		internal static ElvaRo.RenderingDefinitions.Direction ToRenderingType(this Direction value)
+		{
+			return (ElvaRo.RenderingDefinitions.Direction)(int)value;
+		}
+		internal static ElvaRo.RenderingDefinitions.BorderType ToRenderingType(this BorderType value)
+		{
+			return (ElvaRo.RenderingDefinitions.BorderType)(int)value;
+		}
+		internal static ElvaRo.RenderingDefinitions.LineOptimization ToRenderingType(this LineOptimization value)
+		{
+			return (ElvaRo.RenderingDefinitions.LineOptimization)(int)value;
+		}
+		internal static ElvaRo.RenderingDefinitions.PointInt ToRenderingType(this PointInt value)
+		{
+			return new ElvaRo.RenderingDefinitions.PointInt(value.X, value.Y);
+		}
+		internal static PointInt ToChartType(this ElvaRo.RenderingDefinitions.PointInt value)
+		{
+			return new PointInt(value.X, value.Y);
 		}
 	}
 }

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The width is stored after a cast to float.
             options.m_dLineWidth = (float)value;
-            options.InvalidateChart((uint)ChangeType.Change, null);
+            options.InvalidateChart(0u, null);
         }
         /// <summary>
         /// Values below double.Epsilon, including zero and negatives, are raised to double.Epsilon,
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             GridOptionsRound options = (GridOptionsRound)d;
             if (options.SetLabelColorUI((System.Windows.Media.Color)e.NewValue))
             {
-                options.InvalidateChart((uint)ChangeType.Change, null);
+                options.InvalidateChart(0u, null);
             }
         }
 

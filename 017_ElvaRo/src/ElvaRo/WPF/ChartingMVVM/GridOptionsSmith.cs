@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_GridSource != source)
             {
                 m_GridSource = source;
-                InvalidateChart(this, this, (uint)ChangeType.Change, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 gos.m_bIsGridlineSettingsDirty = true;
                 // Replacing the list is reported as Change_Translation, not as a plain Change.
-                gos.InvalidateChart((uint)ChangeType.Change_Translation, null);
+                gos.InvalidateChart(0u, null);
             }
 
 
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             options.m_bLabelsVisible = lVisible;
             // Label visibility is reported as Change_Translation, unlike the plain Change used for
             // line styling.
-            options.InvalidateChart((uint)ChangeType.Change_Translation, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (IsHighlighted() != bHighlighted)
             {
                 this.InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                this.InvalidateChart(this, this, (uint)ChangeType.Internal_Change, "");
+                this.ChildPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (IsHighlighted() != bHighlighted)
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                this.InvalidateChart(this, this, (uint)ChangeType.Internal_Change, "");
+                this.ChildPropertyChanged(this, this, 32u, "");
             }
         }
         /// <summary>
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (item.m_mouseHighlight == highlight)
                 return;
             item.m_mouseHighlight = highlight;
-            item.InvalidateChart((uint)ChangeType.Change, null);
+            item.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (IsHighlighted() != bHighlighted)
             {
                 this.InvokeHighlightedStateChangedEvent(HighlightStateSource.LegendBox);
-                this.InvalidateChart(this, this, (uint)ChangeType.Internal_Change, "");
+                this.ChildPropertyChanged(this, this, 32u, "");
             }
         }
         #endregion

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             scrollBar.m_alignment = enValue;
             // Alignment changes are reported as Change_Layout rather than a plain Change.
-            scrollBar.InvalidateChart((uint)ChangeType.Change_Layout, null);
+            scrollBar.InvalidateChart(512u, null);
         }
 
         /// <summary>

@@ -434,17 +434,17 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title.m_shadow.m_offset.m_iY = 1;
 			m_title.m_bVisible = true;
 			m_title.m_alignment = AxisTitleAlignment3D.OutsideCenter;
-            m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
-            m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, m_title.m_colorUI);
+            m_title.Text = m_title.m_strTitleText;
+            m_title.Angle = m_title.m_dAngle;
+            m_title.Color = m_title.m_colorUI;
 
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_colorUI);
-            m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
-            m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
-            m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
+            m_title.m_shadow.DropColor = m_title.m_shadow.m_colorUI;
+            m_title.m_shadow.Style = m_title.m_shadow.m_style;
+            m_title.m_shadow.m_offset.X = m_title.m_shadow.m_offset.m_iX;
+            m_title.m_shadow.m_offset.Y = m_title.m_shadow.m_offset.m_iY;
 
-            m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
-            m_title.SetCurrentValue(AxisTitle3D.AlignmentProperty, m_title.m_alignment);
+            m_title.Visible = m_title.m_bVisible;
+            m_title.Alignment = m_title.m_alignment;
             SetCurrentValue(TitleProperty, m_title);
 		}
 
@@ -458,13 +458,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
 			ChartTools.AssignColorUI(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
-            m_units.SetCurrentValue(TitleBase.VisibleProperty, m_units.m_bVisible);
-            m_units.SetCurrentValue(TitleBase.AngleProperty, m_units.m_dAngle);
-            m_units.SetCurrentValue(AxisTitle3D.DistanceToAxisProperty, m_units.m_dDistanceToAxis);
-            m_units.SetCurrentValue(TitleBase.TextProperty, m_units.m_strTitleText);
-            m_units.SetCurrentValue(AxisTitle3D.AlignmentProperty, m_units.m_alignment);
-            m_units.SetCurrentValue(TitleBase.ColorProperty, m_units.m_colorUI);
-            m_units.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_units.m_shadow.m_style);
+            m_units.Visible = m_units.m_bVisible;
+            m_units.Angle = m_units.m_dAngle;
+            m_units.DistanceToAxis = m_units.m_dDistanceToAxis;
+            m_units.Text = m_units.m_strTitleText;
+            m_units.Alignment = m_units.m_alignment;
+            m_units.Color = m_units.m_colorUI;
+            m_units.m_shadow.Style = m_units.m_shadow.m_style;
             SetCurrentValue(UnitsProperty, m_units);
 		}
 
@@ -497,9 +497,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_majorGrid.m_enumPattern = LinePattern.Solid;
 			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
             ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
-            m_majorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_majorGrid.m_bVisible);
-            m_majorGrid.SetCurrentValue(GridOptions.PatternProperty, m_majorGrid.m_enumPattern);
-            m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, m_majorGrid.m_colorUI);
+            m_majorGrid.Visible = m_majorGrid.m_bVisible;
+            m_majorGrid.Pattern = m_majorGrid.m_enumPattern;
+            m_majorGrid.Color = m_majorGrid.m_colorUI;
 		}
 
 		protected override void CreateMinorGrid()
@@ -509,9 +509,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorGrid.m_enumPattern = LinePattern.Solid;
 			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B);
             ChartTools.AssignColorUI(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.m_color);
-            m_minorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_minorGrid.m_bVisible);
-            m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, m_minorGrid.m_colorUI);
-            m_minorGrid.SetCurrentValue(GridOptions.PatternProperty, m_minorGrid.m_enumPattern);
+            m_minorGrid.Visible = m_minorGrid.m_bVisible;
+            m_minorGrid.Color = m_minorGrid.m_colorUI;
+            m_minorGrid.Pattern = m_minorGrid.m_enumPattern;
 		}
 
 		protected void CreateDragNib()

@@ -903,10 +903,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
 			m_majorGrid.m_bVisible = true;
-			m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, m_majorGrid.m_colorUI);
-			m_majorGrid.SetCurrentValue(GridOptions.PatternProperty, m_majorGrid.m_enumPattern);
-			m_majorGrid.SetCurrentValue(GridOptions.PatternScaleProperty, m_majorGrid.m_iPatternScale);
-			m_majorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_majorGrid.m_bVisible);
+			m_majorGrid.Color = m_majorGrid.m_colorUI;
+			m_majorGrid.Pattern = m_majorGrid.m_enumPattern;
+			m_majorGrid.PatternScale = m_majorGrid.m_iPatternScale;
+			m_majorGrid.Visible = m_majorGrid.m_bVisible;
 
 			SetCurrentValue(MajorGridProperty, m_majorGrid);
 		}
@@ -923,10 +923,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorGrid.m_enumPattern = LinePattern.Dot;
 			m_minorGrid.m_iPatternScale = 1;
 			m_minorGrid.m_bVisible = true;
-			m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, m_minorGrid.m_colorUI);
-			m_minorGrid.SetCurrentValue(GridOptions.PatternProperty, m_minorGrid.m_enumPattern);
-			m_minorGrid.SetCurrentValue(GridOptions.PatternScaleProperty, m_minorGrid.m_iPatternScale);
-			m_minorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_minorGrid.m_bVisible);
+			m_minorGrid.Color = m_minorGrid.m_colorUI;
+			m_minorGrid.Pattern = m_minorGrid.m_enumPattern;
+			m_minorGrid.PatternScale = m_minorGrid.m_iPatternScale;
+			m_minorGrid.Visible = m_minorGrid.m_bVisible;
 
 			SetCurrentValue(MinorGridProperty, m_minorGrid);
 		}

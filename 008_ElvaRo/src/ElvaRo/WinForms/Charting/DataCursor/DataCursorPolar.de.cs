@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                             DataCursorPolarPointValue = (float)point.Z;
                     }
 
-                    currentDistance = MathRoutines.npnyk(trackingPoint, coord);
+                    currentDistance = MathRoutines.DistanceOfPoints(trackingPoint, coord);
                     // Ties are accepted with <=, so several series can share one result when they
                     // hit the same spot at the same screen distance.
                     if (currentDistance <= minDistance)

@@ -440,9 +440,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void UpdateDependencyProperties()
         {
             SetCurrentValue(BackgroundProperty, m_backGround);
-            m_backGround.SetCurrentValue(Fill.ColorProperty, m_backGround.m_colorUI);
-            m_backGround.SetCurrentValue(Fill.StyleProperty, m_backGround.m_enumStyle);
-            m_backGround.SetCurrentValue(Fill.GradientFillProperty, m_backGround.m_enumGradientFillType);
+            m_backGround.Color = m_backGround.m_colorUI;
+            m_backGround.Style = m_backGround.m_enumStyle;
+            m_backGround.GradientFill = m_backGround.m_enumGradientFillType;
             SetCurrentValue(BorderProperty, m_border);
             m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
             m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 
 			// Update dependency properties
-			SetCurrentValue( MapItem.NameProperty, m_strName );
+			this.Name = m_strName ;
 			SetCurrentValue( CountryProperty, m_strCountry );
 			SetCurrentValue( PopulationProperty, m_uiPopulation );
 			SetCurrentValue( LocationProperty, m_pointLocation );

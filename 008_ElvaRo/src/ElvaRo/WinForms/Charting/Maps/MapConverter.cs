@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {           
                     // A failed conversion deletes its temp file and clears mStreamFileName, so
                     // GetConvertedMap then has no file to open.
-                    ChartTools.DeleteFile( mStreamFileName );                   
+                    ChartTools.TryDelete( mStreamFileName );                   
                     mStreamFileName = null;
                 }                
                 catch { }

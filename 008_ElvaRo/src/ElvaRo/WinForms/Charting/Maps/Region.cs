@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             if (m_fillArea != null)
             {
-                m_fillArea.FreeDrawData();
+                m_fillArea.DisposeBrushes();
             }
         }
 
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             float px = reader.ReadSingle();
             float py = reader.ReadSingle();
             m_center = new PointDouble(px, py);
-            SetCurrentValue(MapItem.NameProperty, this.m_strName);
+            this.Name = this.m_strName;
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal string CreateTileFilename(Tile tile)
         {
-            return m_strPathWithBackslash + tile.m_iZoomLevel.ToString() + "\\_tilecache_" + tile.m_iTileY.ToString() + "_" + tile.m_iTileX.ToString() + ".png";
+            return m_strPathWithBackslash + tile.m_zoom.ToString() + "\\_tilecache_" + tile.m_tileIndex_Y.ToString() + "_" + tile.m_tileIndex_X.ToString() + ".png";
         }
 
         public void AddTileBitmapToCache(Tile tile)
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 // Writes only tiles of this cache's layer type, and only when the layer has
                 // m_bCacheImages set.
-                if (tile.m_bitmapData != null && tile.m_fetchStatus == Tile.FetchStatus.Fetched && tile.m_layerType == m_layerType)
+                if (tile.m_bitmapData != null && tile.m_fetchStatus == Tile.FetchStatus.Fetched && tile.MapType == m_layerType)
                 {
                     if (m_tileLayer != null && m_tileLayer.m_bCacheImages)
                     {
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                         try
                         {
-                            lock (tile.m_bitmapLock)
+                            lock (tile.m_syncBitmap)
                             {
                                 if (tile.m_bitmapData != null && m_strLastFetchFailedPath != m_strPathWithBackslash)
                                 {
@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         public bool GetTileBitmapFromCache(Tile tile)
         {
-            if (m_layerType == tile.m_layerType && m_tileLayer != null)
+            if (m_layerType == tile.MapType && m_tileLayer != null)
             {
                 if (!m_tileLayer.m_bCacheImages)
                     return false;
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         fileStream = new FileStream(filenameFull, FileMode.Open, FileAccess.Read, System.IO.FileShare.Read);
                         if (fileStream != null)
                         {
-							lock (tile.m_bitmapLock)
+							lock (tile.m_syncBitmap)
 							{
 								// The old bitmap is released under the tile's lock. The new one is
 								// assigned outside it.
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal DateTime GetTileLastWriteTimeUTC(Tile tile)
         {
-            lock (tile.m_bitmapLock)
+            lock (tile.m_syncBitmap)
             {
                 // The lock keeps this from reading the timestamp while this process is writing the
                 // tile. A missing file returns the 1601-01-01 UTC default rather than throwing.

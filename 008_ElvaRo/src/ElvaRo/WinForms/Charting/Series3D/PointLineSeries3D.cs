@@ -1206,7 +1206,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
       {
-        whdei();
+        PullNodesViewInL();
       }
 
       // Previous line and point graphics are released before rebuilding, so early returns below
@@ -1384,7 +1384,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           bool bFlipLineWidth = false;
           // For this engine type, with this flag and line optimization off, the width is negated
           // while the line is built. It is restored after the line graphics are built, below.
-          if (m_Chart.m_rd.GetDirectX() == 9/*Directx11*/ && m_Chart.lmtji && m_lineStyle.m_enumLineOptimization == LineOptimization.Off)
+          if (m_Chart.m_rd.GetDirectX() == 9/*Directx11*/ && m_Chart.lmtji && m_lineStyle.m_enumLineOptimization == LineOptimization.Normal)
           {
             bFlipLineWidth = true;
             m_lineStyle.m_dWidth = -m_lineStyle.m_dWidth;
@@ -1393,7 +1393,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           // Get vertex positions for draw
           SharpDX.Vector3[] verticesArray;
 
-          if (this.m_lineStyle.m_enumLineOptimization != LineOptimization.Off && this.m_lineStyle.m_enumPattern == LinePattern.Solid)
+          if (this.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && this.m_lineStyle.m_enumPattern == LinePattern.Solid)
           {
             global::ElvaRo.RenderingEngine.DrawData.cfdul(ref m_lineSegmentModel);
 
@@ -1792,7 +1792,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // Prepare data conversion
       if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
       {
-        whdei();
+        PullNodesViewInL();
       }
 
       // Return value.
@@ -2090,7 +2090,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       // With optimization off the pick tolerance is 1 pixel wide. Otherwise it is ten times the
       // line width, so a width of 2 accepts points within 10 pixels of the line.
-      if (this.m_lineStyle.m_enumLineOptimization == LineOptimization.Off)
+      if (this.m_lineStyle.m_enumLineOptimization == LineOptimization.Normal)
       {
         width = 1.0f;
       }

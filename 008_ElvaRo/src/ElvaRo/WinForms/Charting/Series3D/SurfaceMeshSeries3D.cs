@@ -193,8 +193,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // updated here. A repaint is requested only in stacked arrangement.
             m_bValuesCached = true;
 
-            if (ViewUtils.IsChartArrangedInStackedMode(this.m_view, false))
-                this.m_view.RequestRepaint();
+            if (ViewUtils.IsChartArrangedInStackedMode(this.m_Chart, false))
+                this.m_Chart.RequestRepaint();
 
             return true;
         }
@@ -243,8 +243,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_bVisibleSurfaceOsb = false;
             m_bValuesCached = true;
 
-            if (ViewUtils.IsChartArrangedInStackedMode(this.m_view, false))
-                this.m_view.RequestRepaint();
+            if (ViewUtils.IsChartArrangedInStackedMode(this.m_Chart, false))
+                this.m_Chart.RequestRepaint();
 
             return true;
         }

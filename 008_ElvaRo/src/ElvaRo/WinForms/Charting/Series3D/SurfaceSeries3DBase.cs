@@ -24,6 +24,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauoi; // m_ddWireframe
         [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D nauou; // m_staticWireframeDrawDataType
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData[] nauoj; // m_ddContourLines
+        // Grid size in columns (X) and rows (Z), read by the subclasses (016 SurfaceSeries3DBase "Fields").
+        internal int m_iSizeX;
+        internal int m_iSizeZ;
         /// <summary>
         /// Constructor.
         /// </summary>

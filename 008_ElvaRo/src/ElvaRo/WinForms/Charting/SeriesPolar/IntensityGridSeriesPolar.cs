@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			ViewPolar viewPolar = node as ViewPolar;
 			// The axis is resolved from m_iAssignPolarAxisIndex only once, when no axis is
 			// assigned yet and the owner view has active graphics.
-			if (viewPolar != null && m_axisPolar == null && ViewTools.ValidateAngularViewActiveGraphics(m_refDxOwnerview, false) && m_iAssignPolarAxisIndex >= 0)
+			if (viewPolar != null && m_axisPolar == null && ViewTools.ValidateAngularViewActiveGraphics(m_Chart, false) && m_iAssignPolarAxisIndex >= 0)
 			{
 				m_axisPolar = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				result = true;
@@ -125,14 +125,14 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				}
 				// The GPU buffer gets the incoming block and its offsets, plus the full grid
 				// dimensions to place it.
-				m_refDxOwnerview.m_rd.UpdateIntensityBuffer(ref m_objDxIntensityGrid, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
+				m_Chart.m_rd.UpdateIntensityBuffer(ref m_objDxIntensityGrid, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
 				OnPropertyChanged(this);
 			}
 		}
 
 		internal override void ImplDispose(ChartNode chartNode)
 		{
-			ViewPolar viewPolar = (object)m_refOwner as ViewPolar;
+			ViewPolar viewPolar = (object)m_Parent as ViewPolar;
 			if (DisposeInProgress && viewPolar != null && viewPolar.m_listIntensityGridSeries != null)
 			{
 				viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)(object)chartNode);
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal override void OnRangeChanged(double fts)
 		{
 			// Skips work until the axis has been rendered at least one pixel wide.
-			if (m_axisPolar == null || m_refDxOwnerview == null || m_axisPolar.RenderedDiameter < 1.0)
+			if (m_axisPolar == null || m_Chart == null || m_axisPolar.RenderedDiameter < 1.0)
 			{
 				return;
 			}
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			// UpdateData patches it in place instead.
 			DisposeHelper.SafeDispose(m_objDxIntensityGrid);
 			m_objDxIntensityGrid = null;
-			m_refDxOwnerview.m_rd.CreateIntensityBuffer(ref m_objDxIntensityGrid, m_arrDataIntensities2Dim);
+			m_Chart.m_rd.CreateIntensityBuffer(ref m_objDxIntensityGrid, m_arrDataIntensities2Dim);
 		}
 
 		internal override void FreeDrawData(bool fts = false)
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
 			}
 			PointDouble3D result = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-			if (!((object)m_refOwner is ViewPolar) || m_arrDataIntensities2Dim == null)
+			if (!((object)m_Parent is ViewPolar) || m_arrDataIntensities2Dim == null)
 			{
 				return result;
 			}

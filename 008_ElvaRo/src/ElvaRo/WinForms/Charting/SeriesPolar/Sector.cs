@@ -217,11 +217,11 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_legendBoxObject = new LegendBoxObject(this);
 
 
-            m_title.m_color = DevicesDependentGraphics.CreateSolidBrushColor(m_title.m_colorUI);
-            m_title.m_shadow.m_color = DevicesDependentGraphics.CreateSolidBrushColor(m_title.m_shadow.m_colorUI);
+            m_title.m_color = ChartExtensions.ColorToRD(m_title.m_colorUI);
+            m_title.m_shadow.m_color = ChartExtensions.ColorToRD(m_title.m_shadow.m_colorUI);
 
-            m_fill.m_color = DevicesDependentGraphics.CreateSolidBrushColor(m_fill.m_colorUI);
-            m_fill.m_colorGradient = DevicesDependentGraphics.CreateSolidBrushColor(m_fill.m_colorGradientUI);
+            m_fill.m_color = ChartExtensions.ColorToRD(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ChartExtensions.ColorToRD(m_fill.m_colorGradientUI);
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         internal override void ImplDispose(ChartNode obj)
         {
-            ViewPolar viewPolar = m_chartInt as ViewPolar;
+            ViewPolar viewPolar = m_Parent as ViewPolar;
             // Removes from the view's sector list only while this sector is being disposed.
             if (m_bOnDispose && viewPolar != null && viewPolar.m_listSectors != null)
             {
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         internal override void ExecPropertyChanged(object sender, object param, uint actionCode, string strPropertyName)
         {
-            if (m_chartInt != null)
+            if (m_Parent != null)
             {
                 // Style changes to a nested part affect geometry, so a reposition and a data
                 // redraw are forced.
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         [Description("Owner view.")]
         public ViewPolarBase OwnerView
         {
-            get { return m_chartInt as ViewPolarBase; }
+            get { return m_Parent as ViewPolarBase; }
         }
         #endregion Properties
 
@@ -488,14 +488,14 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // On selection, save the mouse angle and both sector angles. The drag applies each
                 // mouse delta to these saved values, not to the current ones, so the error does
                 // not grow over many mouse moves.
-                m_axisPolar.AbsImageCoordsAsPolarXY(m_iMouseBeginX, m_iMouseBeginY, m_axisPolar.m_dRadiusPix / 2, out m_dDragOld_MouseAtAngle, out dAmplitude, false);
+                m_axisPolar.CoordToValue(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out m_dDragOld_MouseAtAngle, out dAmplitude, false);
                 m_dDragOld_BeginAngle = m_dBeginAngle;
                 m_dDragOld_EndAngle = m_dEndAngle;
             }
             else if (m_eInteraction == InteractionState.Drag)
             {
                 double dAngle = 0, dAmplitude;
-                m_axisPolar.AbsImageCoordsAsPolarXY(m_iMouseBeginX, m_iMouseBeginY, m_axisPolar.m_dRadiusPix / 2, out dAngle, out dAmplitude, false);
+                m_axisPolar.CoordToValue(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out dAngle, out dAmplitude, false);
 
                 // Rotation only: both bounds move by the same angle change, so the span stays the
                 // same. Example: saved bounds 0.2 and 0.5 rad with the mouse moved by +0.1 rad
@@ -540,7 +540,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             double angle = 0, amplitude = 0;
             // Angle and amplitude for the hit test come from the axis, using half the radius in
             // pixels as the radius argument; DrawSectorData and the drag code use the same value.
-            m_axisPolar.AbsImageCoordsAsPolarXY(x, y, m_axisPolar.m_dRadiusPix / 2, out angle, out amplitude, false);
+            m_axisPolar.CoordToValue(x, y, m_axisPolar.m_dGridDiameterMax / 2, out angle, out amplitude, false);
             
             // With InnerCircle clipping, points inside the axis's inner circle never hit the
             // sector. Which amplitude bound marks that circle depends on whether the amplitude
@@ -619,10 +619,10 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (m_axisPolar == null || m_Chart==null)
                 return;
             
-            if (m_axisPolar.m_dRadiusPix < 1)
+            if (m_axisPolar.m_dGridDiameterMax < 1)
                 return;
             m_pointFloatCenter = m_axisPolar.AxisCenter;
-            double dRadiusPixHalf = m_axisPolar.m_dRadiusPix / 2;
+            double dRadiusPixHalf = m_axisPolar.m_dGridDiameterMax / 2;
 
 
             //Init values
@@ -770,7 +770,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    colorFill = DevicesDependentGraphics.CreateSolidBrushColor(DefaultColors.SimpleHighlightGradient);
+                    colorFill = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                 }
 
             }
@@ -1061,7 +1061,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             get { return m_iAssignPolarAxisIndex; }
             set
             {
-                if (m_chartInt != null)
+                if (m_Parent != null)
                 {
                     AxisPolar axisPrev = m_axisPolar;
                     // -1 unassigns the axis; any other index outside the axis list throws. The

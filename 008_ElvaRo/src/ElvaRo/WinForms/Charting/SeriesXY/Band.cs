@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             // Border zones are tested first, then the X clip rectangles or the Y band rectangle.
@@ -756,21 +756,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 // other edge is placed that many pixels away from the limit's
                                 // pixel position, so the band keeps its on-screen size.
                                 float valueR = dOffset2 - dOffset;
-                                double valueB2 = m_axisY.SegmentCoordToValue(dOffset + diff, top, height);
-                                double valueE2 = m_axisY.SegmentCoordToValue(dOffset2 + diff, top, height);
+                                double valueB2 = m_axisY.GetCoordinatesToValueConversionResult(dOffset + diff, top, height);
+                                double valueE2 = m_axisY.GetCoordinatesToValueConversionResult(dOffset2 + diff, top, height);
                                 if (m_dValueBegin < m_dValueEnd)
                                 {
                                     if (valueB2 < m_dMinLimit)
                                     {
                                         valueB = m_dMinLimit;
                                         float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + valueR;
-                                        valueE = m_axisY.SegmentCoordToValue(fpos, top, height);
+                                        valueE = m_axisY.GetCoordinatesToValueConversionResult(fpos, top, height);
                                     }
                                     else if (valueE2 > m_dMaxLimit)
                                     {
                                         valueE = m_dMaxLimit;
                                         float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - valueR;
-                                        valueB = m_axisY.SegmentCoordToValue(fpos, top, height);
+                                        valueB = m_axisY.GetCoordinatesToValueConversionResult(fpos, top, height);
                                     }
                                     else
                                     {
@@ -784,13 +784,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     {
                                         valueB = m_dMaxLimit;
                                         float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + valueR;
-                                        valueE = m_axisY.SegmentCoordToValue(fpos, top, height);
+                                        valueE = m_axisY.GetCoordinatesToValueConversionResult(fpos, top, height);
                                     }
                                     else if (valueE2 < m_dMinLimit)
                                     {
                                         valueE = m_dMinLimit;
                                         float fpos = m_Chart.m_viewXY.LocationToValueCoord(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - valueR;
-                                        valueB = m_axisY.SegmentCoordToValue(fpos, top, height);
+                                        valueB = m_axisY.GetCoordinatesToValueConversionResult(fpos, top, height);
                                     }
                                     else
                                     {
@@ -801,8 +801,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             }
                             else
                             {
-                                valueB = m_axisY.SegmentCoordToValue(dOffset + diff, top, height);
-                                valueE = m_axisY.SegmentCoordToValue(dOffset2 + diff, top, height);
+                                valueB = m_axisY.GetCoordinatesToValueConversionResult(dOffset + diff, top, height);
+                                valueE = m_axisY.GetCoordinatesToValueConversionResult(dOffset2 + diff, top, height);
                             }
                         }
                     }

@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             // This overload tests only the clipped rectangles, so a bar that was cut away entirely
@@ -513,7 +513,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             int index = 0;
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             char charToSplit;
             char charDecimalPointToUse;
 
-            if (!ChartTools.CheckFileExists(file))
+            if (!System.IO.File.Exists(file))
             {
                 return false;
             }

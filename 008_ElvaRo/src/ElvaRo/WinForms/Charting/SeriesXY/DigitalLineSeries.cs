@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						double y1 = prevValue ? this.m_dDigitalHigh : this.m_dDigitalLow;
 						double y2 = curValue ? this.m_dDigitalHigh : this.m_dDigitalLow;
-						if (edge == TriggeringEdge.Rising)
+						if (edge == TriggeringEdge.Raising)
 						{
 							// Rising edge: previous level strictly below the trigger level and
 							// current level at or above it. With Low 0 and High 5, any level in

@@ -91,14 +91,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
             // These are changeble.
-            m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
+            m_title.m_shadow.Style = m_title.m_shadow.m_style;
 
             // Call DependencyObject.SetCurrentValue() to change property value without the expense of precedence calculations of binding/animations.
-            m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
-            m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
-            m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
-            m_title.SetCurrentValue(TitleBase.FontProperty, m_title.m_fontRef);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_color));
+            m_title.Text = m_title.m_strTitleText;
+            m_title.HorizontalAlign = m_title.m_enumHorizAlign;
+            m_title.VerticalAlign = m_title.m_enumVertAlign;
+            m_title.Font = m_title.m_fontRef;
+            m_title.Color = ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_color);
 
             // Published only after all title fields and their dependency values are set.
             SetCurrentValue(TitleProperty, m_title); // Calls dependency object's SetCurrentValue.
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             #endregion
 
             // Call DependencyObject.SetCurrentValue() to change property value without the expense of precedence calculations of binding/animations.
-            m_pointStyleHigh.SetCurrentValue(PointShapeStyle.ShapeProperty, m_pointStyleHigh.m_enumShape);
+            m_pointStyleHigh.Shape = m_pointStyleHigh.m_enumShape;
 
             // m_pointStyleHigh is assigned first, so the PointStyleHighChanged call this triggers
             // finds the same reference and returns without calling SetPointStyleHigh again.
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             #endregion
 
             // Call DependencyObject.SetCurrentValue() to change property value without the expense of precedence calculations of binding/animations.
-            m_pointStyleLow.SetCurrentValue(PointShapeStyle.ShapeProperty, m_pointStyleLow.m_enumShape);
+            m_pointStyleLow.Shape = m_pointStyleLow.m_enumShape;
 
             // The field is set before publishing, so PointStyleLowChanged returns at its reference
             // check.

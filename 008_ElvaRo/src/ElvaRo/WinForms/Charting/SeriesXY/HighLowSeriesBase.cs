@@ -497,15 +497,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (m_fill != null)
             {
-                m_fill.FreeDrawData();
+                m_fill.DisposeBrushes();
             }
             if (m_fillReverse != null)
             {
-                m_fillReverse.FreeDrawData();
+                m_fillReverse.DisposeBrushes();
             }
             if (m_fillLegendIcon != null)
             {
-                m_fillLegendIcon.FreeDrawData();
+                m_fillLegendIcon.DisposeBrushes();
             }
 
             DrawData.DisposeAndNull(ref D2DPath_highLineSegm_AlignedForLegend);
@@ -2510,8 +2510,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						// The bitmap resource is loaded again when it is missing or when the
 						// renderer reports the handle.
-						if ((m_pointStyleLow.ResourceHandle < 0) || rd.IsTextureDisposed(m_pointStyleLow.ResourceHandle))
-							m_pointStyleLow.ResourceHandle = rd.CreateTexture(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
+						if ((m_pointStyleLow.m_iTextureResourceImage < 0) || rd.IsTextureDisposed(m_pointStyleLow.m_iTextureResourceImage))
+							m_pointStyleLow.m_iTextureResourceImage = rd.CreateTexture(m_pointStyleLow.m_bitmapImageRd, m_pointStyleLow.m_iBitmapAlphaLevel);
 					}
 
 					if (D2DBitmap_lowend == null || bAllowUpdateDrawData)
@@ -2558,9 +2558,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						}
 
 						if (this.m_pointStyleLow.m_enumShape == Shape.Bitmap
-							&& m_pointStyleLow.ResourceHandle < 0)
+							&& m_pointStyleLow.m_iTextureResourceImage < 0)
 						{
-							m_pointStyleLow.ResourceHandle = rd.CreateTexture(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
+							m_pointStyleLow.m_iTextureResourceImage = rd.CreateTexture(m_pointStyleLow.m_bitmapImageRd, m_pointStyleLow.m_iBitmapAlphaLevel);
 						}
 						
 						rd.MakeShapeListDrawData(ref D2DBitmap_lowend, new PointFloat[] {
@@ -2585,8 +2585,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					if (m_pointStyleHigh.m_enumShape == Shape.Bitmap)
 					{
-						if ((m_pointStyleHigh.ResourceHandle < 0) || rd.IsTextureDisposed(m_pointStyleHigh.ResourceHandle))
-							m_pointStyleHigh.ResourceHandle = rd.CreateTexture(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
+						if ((m_pointStyleHigh.m_iTextureResourceImage < 0) || rd.IsTextureDisposed(m_pointStyleHigh.m_iTextureResourceImage))
+							m_pointStyleHigh.m_iTextureResourceImage = rd.CreateTexture(m_pointStyleHigh.m_bitmapImageRd, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
 					}
 
 					if (D2DBitmap_highend == null || bAllowUpdateDrawData)
@@ -2628,9 +2628,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						}
 					
 						if (this.m_pointStyleHigh.m_enumShape == Shape.Bitmap
-							&& m_pointStyleHigh.ResourceHandle < 0)
+							&& m_pointStyleHigh.m_iTextureResourceImage < 0)
 						{
-							m_pointStyleHigh.ResourceHandle = rd.CreateTexture(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
+							m_pointStyleHigh.m_iTextureResourceImage = rd.CreateTexture(m_pointStyleHigh.m_bitmapImageRd, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
 						}
 
 						rd.MakeShapeListDrawData(ref D2DBitmap_highend, new PointFloat[] {

@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // default values
             m_title.m_strTitleText = "Intensity Cells Series";
             // The text is set on both the field and the dependency property so they start in step.
-            m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
+            m_title.Text = m_title.m_strTitleText;
         }
 
         #endregion // --- constructors ---

@@ -1404,7 +1404,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         break;
                     }
-                    if (edge == TriggeringEdge.Rising)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         // A rising edge needs the previous point strictly below the level and the
                         // current point at or above it. A value that sits exactly on the level
@@ -1940,7 +1940,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>True if the loading was succesful</returns>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.CheckFileExists(file))
+            if (!System.IO.File.Exists(file))
             {
                 return false;
             }

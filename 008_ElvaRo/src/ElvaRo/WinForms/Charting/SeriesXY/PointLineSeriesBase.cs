@@ -427,9 +427,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					// A bitmap point needs a live bitmap id in this engine. It is recreated when
 					// it is missing or the engine reports it invalid.
-					if (this.m_pointStyle.m_iBitmapId < 0 || renderingEngine.IsBitmapInvalid(this.m_pointStyle.m_iBitmapId))
+					if (this.m_pointStyle.m_iTextureResourceImage < 0 || renderingEngine.IsTextureDisposed(this.m_pointStyle.m_iTextureResourceImage))
 					{
-						this.m_pointStyle.m_iBitmapId = renderingEngine.CreateBitmap(this.m_pointStyle.m_bitmap, this.m_pointStyle.m_iBitmapAlphaLevel);
+						this.m_pointStyle.m_iTextureResourceImage = renderingEngine.CreateTexture(this.m_pointStyle.m_bitmapImageRd, this.m_pointStyle.m_iBitmapAlphaLevel);
 					}
 				}
 
@@ -474,9 +474,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						nPointPointTop += (int)v1.Y;
 					}
 
-					if (m_pointStyle.m_enumShape == Shape.Bitmap && m_pointStyle.m_iBitmapId < 0)
+					if (m_pointStyle.m_enumShape == Shape.Bitmap && m_pointStyle.m_iTextureResourceImage < 0)
 					{
-						m_pointStyle.m_iBitmapId = renderingEngine.CreateBitmap(m_pointStyle.m_bitmap, m_pointStyle.m_iBitmapAlphaLevel);
+						m_pointStyle.m_iTextureResourceImage = renderingEngine.CreateTexture(m_pointStyle.m_bitmapImageRd, m_pointStyle.m_iBitmapAlphaLevel);
 					}
 
 					renderingEngine.CreatePointsGeometry(ref this.m_legendPointSample, new PointFloat[1] { new PointFloat(nPointPointLeft + nWidth / 2, nPointPointTop) }, RenderHelper.GetPointStyle(this.m_pointStyle), true, false, null, PointColoringTarget.Off);

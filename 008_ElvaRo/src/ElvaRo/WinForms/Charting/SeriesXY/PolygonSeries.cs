@@ -1533,7 +1533,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 					if (allow)
 					{
-						float len = MathRoutines.npnyk(dataPointPx, at);
+						float len = MathRoutines.DistanceOfPoints(dataPointPx, at);
 						if (len < nClosestDist)
 						{
 							nClosestDist = len;

@@ -298,8 +298,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointDouble2D top = GetPointOrderedXY(resultIn.MinIndex);
             PointDouble2D bottom = GetPointOrderedXY(resultIn.MinIndex + resultIn.PointCount - 1);
 
-            float xTop = m_axisX.TransformValueToPixelAxis(top.X, needConvertToDIP: false);
-            float xBottom = m_axisX.TransformValueToPixelAxis(bottom.X, needConvertToDIP: false);
+            float xTop = m_axisX.ValueToCoordNonDPI(top.X);
+            float xBottom = m_axisX.ValueToCoordNonDPI(bottom.X);
 
             resultIn.PointCount = 1;/// disable shadowing
 
@@ -311,13 +311,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (Math.Abs(xTop - xCoord) <= Math.Abs(xBottom - xCoord))
                 {
                     resultIn.NearestX = xTop;
-                    resultIn.CoordBottom = yCoord = m_axisY.TransformValueToPixelAxis(top.Y);
+                    resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(top.Y);
                     resultIn.CoordTop = yCoord;
                 }
                 else
                 {
                     resultIn.NearestX = xBottom;
-                    resultIn.CoordBottom = yCoord = m_axisY.TransformValueToPixelAxis(bottom.Y);
+                    resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(bottom.Y);
                     resultIn.CoordTop = yCoord;
                 }
             }
@@ -326,16 +326,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (m_axisX.m_bReversed)
                 {
                     if (xTop <= xCoord)
-                    { resultIn.CoordBottom = yCoord = m_axisY.TransformValueToPixelAxis(top.Y); resultIn.CoordTop = yCoord; }
+                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(top.Y); resultIn.CoordTop = yCoord; }
                     else
-                    { resultIn.CoordBottom = yCoord = m_axisY.TransformValueToPixelAxis(bottom.Y); resultIn.CoordTop = yCoord; }
+                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(bottom.Y); resultIn.CoordTop = yCoord; }
                 }
                 else
                 {
                     if (xCoord <= xTop)
-                    { resultIn.CoordBottom = yCoord = m_axisY.TransformValueToPixelAxis(top.Y); resultIn.CoordTop = yCoord; }
+                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(top.Y); resultIn.CoordTop = yCoord; }
                     else
-                    { resultIn.CoordBottom = yCoord = m_axisY.TransformValueToPixelAxis(bottom.Y); resultIn.CoordTop = yCoord; }
+                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(bottom.Y); resultIn.CoordTop = yCoord; }
                 }
             }
             return resultIn;

@@ -1305,7 +1305,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool bSaveSuccess = false;
             // The file is deleted first so CreateText starts a new file even when data is empty;
             // only the header-less empty file then results.
-            ChartTools.DeleteFile(file);
+            ChartTools.TryDelete(file);
 
             using (System.IO.StreamWriter sw = System.IO.File.CreateText(file))
             {

@@ -1988,8 +1988,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 scaleIndex = baseScaleIndex;
                             }
 
-                            float abs1 = MathRoutines.GetPointLength(pp1, p);
-                            float abs2 = MathRoutines.GetPointLength(pp2, p);
+                            float abs1 = MathRoutines.DistanceOfPoints(pp1, p);
+                            float abs2 = MathRoutines.DistanceOfPoints(pp2, p);
 
                             float sum = abs1 + abs2;
 
@@ -2721,8 +2721,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 returnPoint.Y = y1diffTemp;
                             }
 
-                            float length1 = MathRoutines.GetPointLength(temp1, returnPoint);
-                            float length2 = MathRoutines.GetPointLength(temp2, returnPoint);
+                            float length1 = MathRoutines.DistanceOfPoints(temp1, returnPoint);
+                            float length2 = MathRoutines.DistanceOfPoints(temp2, returnPoint);
 
                             float sum = length1 + length2;
                             // A zero sum gives NaN here, because this path has no guard.

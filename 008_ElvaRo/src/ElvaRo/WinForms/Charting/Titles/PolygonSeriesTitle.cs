@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			m_bLockAutoPosition = b;
 			if (m_bLockAutoPosition == true)
 			{
-				RectangleRD titleArea = m_rectWorkingRect;
+				RectangleRD titleArea = m_rectDraw;
 
 				this.m_in_iWorkingPointX = 0;
 				this.m_in_iWorkingPointY = 0;

@@ -66,18 +66,18 @@ namespace ElvaRo.WinForms.Charting.Titles
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
 			if (useDIP)
-				UserInteractiveObject.DIPToPixels(ref x, ref y);
+				UserInteractiveObject.DipToPixels(ref x, ref y);
 
 			if (m_dDrawAngle != 0.0)
 			{
 				// Centre example: Left=10 and Right=30 give 20.
-				float fCenterX = (this.m_rectWorkingRect.Left + this.m_rectWorkingRect.Right)/2;
-				float fCenterY = (this.m_rectWorkingRect.Top + this.m_rectWorkingRect.Bottom)/2;
+				float fCenterX = (this.m_rectDraw.Left + this.m_rectDraw.Right)/2;
+				float fCenterY = (this.m_rectDraw.Top + this.m_rectDraw.Bottom)/2;
 				PointFloat newPoint = MathRoutines.Rotate(new PointFloat((float)x-fCenterX, (float)y-fCenterY), MathRoutines.DegreesAsRadians(m_dDrawAngle));
 				x = (int)(newPoint.X + fCenterX);
 				y = (int)(newPoint.Y + fCenterY);
 			}
-			if (m_rectWorkingRect != RectangleRD.Empty && this.m_rectWorkingRect.Left <= x && x <= this.m_rectWorkingRect.Right && this.m_rectWorkingRect.Top <= y && y <= this.m_rectWorkingRect.Bottom)
+			if (m_rectDraw != RectangleRD.Empty && this.m_rectDraw.Left <= x && x <= this.m_rectDraw.Right && this.m_rectDraw.Top <= y && y <= this.m_rectDraw.Bottom)
 			{	
 				return true;
 			}

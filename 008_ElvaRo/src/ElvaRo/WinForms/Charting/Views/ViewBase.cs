@@ -823,7 +823,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     }
                 }
 
-                if (this.m_Chart.m_chartType == ActiveView.ViewXY && this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion)
+                if (this.m_Chart.m_chartType == ActiveView.ViewXY && this.m_Chart.m_viewXY.anabi == View2D.trkou.anabk)
                 {
                     bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
                 }
@@ -880,12 +880,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (this.m_Chart.m_chartType == ActiveView.ViewXY)
                 {
                     ViewXY.ViewXY viewXY = this.m_Chart.m_viewXY;
-                    if (viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomFinishing)
+                    if (viewXY.anabi == View2D.trkou.anabm)
                     {
                         bOnSeriesUpdate = viewXY.m_bMouseHandledByInteractiveChart;
                         bRefreshAfterCursor = bOnSeriesUpdate;
                     }
-                    viewXY.m_currentMouseInteraction = View2D.EMouseInteraction.None;
+                    viewXY.anabi = View2D.trkou.amwmd;
                 }
 
                 this.OnDeviceButtonReleased();
@@ -1196,12 +1196,12 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 bool bHandleCursor = false;
                 var renderingSize = this.m_Chart.GetRenderingSize();
-                if (viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion || (isZoomEnabled && currentMouseOverObject == null))
+                if (viewXY.anabi == View2D.trkou.anabk || (isZoomEnabled && currentMouseOverObject == null))
                 {
                     bHandleCursor = viewXY.zoomingOnProcess(renderingSize);
                 }
 
-                if (!bHandleCursor && viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomPanning && viewXY.m_bPanningView)
+                if (!bHandleCursor && viewXY.anabi == View2D.trkou.anabo && viewXY.m_bPanningView)
                 {
                     bHandleCursor = viewXY.panOnProcess(renderingSize);
                 }

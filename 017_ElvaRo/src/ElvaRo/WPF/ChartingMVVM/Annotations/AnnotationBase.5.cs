@@ -221,8 +221,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // only target move does not make a click select the annotation.
                     if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse)
                     {
-                        m_bSelected = true;
-                        SetCurrentValue(SelectedProperty, m_bSelected);
+                        m_bKeepCurrentState = true;
+                        SetCurrentValue(SelectedProperty, m_bKeepCurrentState);
                         handled = true;
                         m_bRefreshDraw = true;
                         FreeDrawData(FreeDrawDataReason.MouseEvent);
@@ -231,8 +231,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 if (m_interactionState == InteractionState.ContextMenuSelecting)
                 {
-                    m_bSelected = false;
-                    SetCurrentValue(SelectedProperty, m_bSelected);
+                    m_bKeepCurrentState = false;
+                    SetCurrentValue(SelectedProperty, m_bKeepCurrentState);
                     handled = true;
                     m_bRefreshDraw = true;
                     FreeDrawData(FreeDrawDataReason.MouseEvent);
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
 
-            if (m_bSelected)
+            if (m_bKeepCurrentState)
             {
                 handled = true;
 
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 // A selected annotation stops here, so a button-up never falls into the body-drag
                 // code below.
-                if (m_bSelected) return handled;
+                if (m_bKeepCurrentState) return handled;
             }
 
             if (m_interactionState == UserInteractiveObject.InteractionState.Drag && !showSuppressingVisual)
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
-            else if ((m_bSelected && (m_interactionState != UserInteractiveObject.InteractionState.Idle)))
+            else if ((m_bKeepCurrentState && (m_interactionState != UserInteractiveObject.InteractionState.Idle)))
             {
                 SetChartCursor(MouseCursors.Hand);
             }

@@ -241,10 +241,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			AnnotationBase ann = (AnnotationBase)sender;
 
 			bool val = (bool)e.NewValue;
-			if(ann.m_bSelected == val)
+			if(ann.m_bKeepCurrentState == val)
 				return;
 
-			ann.m_bSelected = val;
+			ann.m_bKeepCurrentState = val;
 			ann.InvalidateChart(0, null);
 		}
 		internal static void onLocationScreenCoordsChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)

@@ -60,6 +60,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal int mudcs = -1;
 
 		internal ColorRD m_colorGrid; // 016 AxisX: colour of the grid-strip rectangles fnDrawAxisX draws
+		// 016 AxisX: the first and last bar groups laid on this axis (018 AxisY reads them for its bar margins).
+		[NonSerialized]
+		internal BarGroupData m_barGroupDataFirst;
+		[NonSerialized]
+		internal BarGroupData m_barGroupDataLast;
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> mudcf = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -1717,7 +1722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (yAxis.m_barGroupDataFirst != null)
 							{
 								int num3 = 0;
-								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataFirst.mtwuf : (yAxis.m_barGroupDataFirst.mtwuf + (yAxis.m_barGroupDataFirst.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataFirst.m_iBarsThicknessSum : (yAxis.m_barGroupDataFirst.m_iBarsThicknessSum + (yAxis.m_barGroupDataFirst.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num3 > num)
 								{
 									num = num3;
@@ -1727,7 +1732,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (yAxis.m_barGroupDataLast != null)
 							{
 								int num4 = 0;
-								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataLast.mtwuf : (yAxis.m_barGroupDataLast.mtwuf + (yAxis.m_barGroupDataLast.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataLast.m_iBarsThicknessSum : (yAxis.m_barGroupDataLast.m_iBarsThicknessSum + (yAxis.m_barGroupDataLast.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num4 > num2)
 								{
 									num2 = num4;

@@ -1031,7 +1031,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             PointDouble3D p;
 
-            p = GetPointInternal(indexToBreaking);
+            p = GetPoint(indexToBreaking);
 
             if (DataBreakingEnabled())
             {
@@ -1041,7 +1041,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 // end, GetPointInternal returns NaN for every coordinate.
                 while (indexToBreaking < GetPointCount() && ((m_dataBreaking.m_bUseBreakingPoint && (Double.IsNaN(p.X) || Double.IsNaN(p.Y) || Double.IsNaN(p.Z))) || (!m_dataBreaking.m_bUseBreakingPoint && (p.X == m_dataBreaking.m_dValue || p.Y == m_dataBreaking.m_dValue || p.Z == m_dataBreaking.m_dValue))))
                 {
-                    p = GetPointInternal(++indexToBreaking);
+                    p = GetPoint(++indexToBreaking);
                 }
             }
 
@@ -1928,7 +1928,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 if (nearestIndex >= 0)
                 {
                     m_nLastMouseHoveringIndex = nearestIndex;
-                    result = GetPointInternal(m_nLastMouseHoveringIndex);
+                    result = GetPoint(m_nLastMouseHoveringIndex);
                 }
                 m_bCursorBetweenPoints = false;
                 return result;
@@ -1966,7 +1966,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             if (distance == 0f && !onLine)
                             {
                                 m_nLastMouseHoveringIndex++;
-                                return GetPointInternal(next.Index);
+                                return GetPoint(next.Index);
                             }
                         }
                     }
@@ -1986,7 +1986,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                                     m_nLastMouseHoveringIndex = previous;
                                     if (!onLine)
                                     {
-                                        return GetPointInternal(current.Index);
+                                        return GetPoint(current.Index);
                                     }
                                 }
                             }
@@ -2056,7 +2056,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                 if (distance < float.MaxValue && state.NearestIndex >= 0)
                 {
-                    PointDouble3D nearestPoint = GetPointInternal(state.NearestIndex);
+                    PointDouble3D nearestPoint = GetPoint(state.NearestIndex);
                     m_bCursorBetweenPoints = onLine;
                     if (!onLine)
                     {
@@ -2070,7 +2070,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // The cursor lies on the segment, so the value is interpolated in world space
                     // along the ray. The result may therefore fall between two stored points.
                     state.NearestIndex++;
-                    PointDouble3D nextPoint = GetPointInternal(state.NearestIndex);
+                    PointDouble3D nextPoint = GetPoint(state.NearestIndex);
                     SeriesPoint3D[] segment = new SeriesPoint3D[] { new SeriesPoint3D(nearestPoint.X, nearestPoint.Y, nearestPoint.Z), new SeriesPoint3D(nextPoint.X, nextPoint.Y, nextPoint.Z) };
                     CoordXYZ[] worldCoords = view3d.ConvertSeriesPointsTo3DWorldCoords(this, segment);
                     PointFloat3D worldPoint;

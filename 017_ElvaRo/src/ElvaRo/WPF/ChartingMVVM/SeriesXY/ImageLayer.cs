@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       imageData.Image = null;
-      imageData.m_texture = -1;
+      imageData.m_id = -1;
       double left = imageData.PositionX - imageData.SizeX / 2;
       double right = imageData.PositionX + imageData.SizeX / 2;
       double top = imageData.PositionY + imageData.SizeY / 2;
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           {
             imageData[i].m_bitmapData = ChartTools.ConvertToChartBitmap(imageData[i].Image);
             imageData[i].Image = null;
-            imageData[i].m_texture = -1;
+            imageData[i].m_id = -1;
           }
           double left = imageData[i].PositionX - imageData[i].SizeX / 2;
           double top = imageData[i].PositionY + imageData[i].SizeY / 2;
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             wrapper.AddImage(new LayerImageData(tileLeft, tileTop, tileRight - tileLeft, tileTop - tileBottom, (BitmapFrame)null)
             {
               m_bitmapData = bitmap,
-              m_texture = -1
+              m_id = -1
             });
             m_bRefreshDraw = true;
             // Interlocked is needed because tiles finish on several threads at once.
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           {
             if (images[i] != null)
             {
-              if (images[i].m_texture < 0)
+              if (images[i].m_id < 0)
               {
                 if (images[i].m_bitmapData != null)
                 {
@@ -1238,7 +1238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       for (int iDL = 0; iDL < iCount; iDL++)
       {
         // Image not registered yet
-        if (imageData[iDL].m_texture < 0)
+        if (imageData[iDL].m_id < 0)
         {
           // An unregistered image with a real bitmap triggers another frame, so that it gets drawn
           // once registered.
@@ -1307,7 +1307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           SizeFloat imageSize = imageData[iDL].m_bitmapData.GetSize();
           renderingEngine.SetCurrentPSParameter("SizeXY", new PointFloat(imageSize.Width, imageSize.Height));
         }
-        renderingEngine.DrawImage(imageData[iDL].m_texture, left, top, width, height);
+        renderingEngine.DrawImage(imageData[iDL].m_id, left, top, width, height);
       }// End of for loop going trough all images
 
       if (isDirectX)

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         public static readonly DependencyProperty LayoutProperty = ChartNode.RegisterDependencyProperty<LegendBoxLayout, LegendBoxBase>(global::jjkxj.mudtt(34822), LegendBoxLayout.Horizontal, new PropertyChangedCallback(mtxhj), new ChartNode.CoerceValueDelegate(LayoutCoerceValue), null);
         public static readonly DependencyProperty ShowCheckboxesProperty = DependencyProperty.Register(global::jjkxj.mudtt(34845), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxhk)));
-        public static readonly DependencyProperty CheckBoxColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34924), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtujy, new PropertyChangedCallback(mtxhn)));
+        public static readonly DependencyProperty CheckBoxColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34924), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxCheckBox, new PropertyChangedCallback(mtxhn)));
         /// <summary>
         /// The default of 3 matches mtxfy, which mtxho compares against.
         /// </summary>
@@ -237,13 +237,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// m_iLegendBoxCheckBoxSizeBase.
         /// </summary>
         public static readonly DependencyProperty CheckBoxSizeProperty = ChartNode.RegisterDependencyProperty<int, LegendBoxBase>(global::jjkxj.mudtt(34894), 15, new PropertyChangedCallback(mtxhl), new ChartNode.CoerceValueDelegate(mtxhm), null);
-        public static readonly DependencyProperty CheckMarkColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34907), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtujz, new PropertyChangedCallback(mtxhp)));
+        public static readonly DependencyProperty CheckMarkColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34907), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxCheckMark, new PropertyChangedCallback(mtxhp)));
         public static readonly DependencyProperty SeriesTitleFontProperty = DependencyProperty.Register(global::jjkxj.mudtt(34986), typeof(WpfFont), typeof(LegendBoxBase), new PropertyMetadata(null, new PropertyChangedCallback(mtxhq)));
-        public static readonly DependencyProperty SeriesTitleColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35002), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtukb, new PropertyChangedCallback(mtxhr)));
+        public static readonly DependencyProperty SeriesTitleColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35002), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxText, new PropertyChangedCallback(mtxhr)));
         public static readonly DependencyProperty ValueLabelFontProperty = DependencyProperty.Register(global::jjkxj.mudtt(34955), typeof(WpfFont), typeof(LegendBoxBase), new PropertyMetadata(null, new PropertyChangedCallback(mtxhs)));
-        public static readonly DependencyProperty ValueLabelColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34970), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtukb, new PropertyChangedCallback(mtxht)));
+        public static readonly DependencyProperty ValueLabelColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34970), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxText, new PropertyChangedCallback(mtxht)));
         public static readonly DependencyProperty UnitsFontProperty = DependencyProperty.Register(global::jjkxj.mudtt(35050), typeof(WpfFont), typeof(LegendBoxBase), new PropertyMetadata(null, new PropertyChangedCallback(mtxhu)));
-        public static readonly DependencyProperty UnitsColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35044), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtukb, new PropertyChangedCallback(mtxhv)));
+        public static readonly DependencyProperty UnitsColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35044), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxText, new PropertyChangedCallback(mtxhv)));
         public static readonly DependencyProperty UseSeriesTitlesColorsProperty = DependencyProperty.Register(global::jjkxj.mudtt(35071), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(false, new PropertyChangedCallback(mtxhw)));
         public static readonly DependencyProperty FillProperty = DependencyProperty.Register(global::jjkxj.mudtt(35013), typeof(Fill), typeof(LegendBoxBase), new PropertyMetadata(null, new PropertyChangedCallback(mtxhx)));
         public static readonly DependencyProperty ShadowProperty = DependencyProperty.Register(global::jjkxj.mudtt(35034), typeof(Shadow), typeof(LegendBoxBase), new PropertyMetadata(null, new PropertyChangedCallback(mtxhy)));
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// Coercion by mtwoy keeps the border width at 0 or above.
         /// </summary>
         public static readonly DependencyProperty BorderWidthProperty = ChartNode.RegisterDependencyProperty<int, LegendBoxBase>(global::jjkxj.mudtt(35025), 1, new PropertyChangedCallback(mtwoq), new ChartNode.CoerceValueDelegate(mtwoy), null);
-        public static readonly DependencyProperty BorderColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35629), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtuka, new PropertyChangedCallback(mtwos)));
+        public static readonly DependencyProperty BorderColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35629), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxBorder, new PropertyChangedCallback(mtwos)));
         public static readonly DependencyProperty MoveFromSeriesTitleProperty = DependencyProperty.Register(global::jjkxj.mudtt(35641), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxhz)));
         public static readonly DependencyProperty ShowIconsProperty = DependencyProperty.Register(global::jjkxj.mudtt(35703), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxia)));
         public static readonly DependencyProperty HighlightSeriesOnTitleProperty = DependencyProperty.Register(global::jjkxj.mudtt(35649), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxib)));
@@ -755,12 +755,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// step through ChartTools.mtufp, and OnDeserialized rebuilds them because they are not
         /// serialized.
         /// </summary>
-        [NonSerialized] internal ColorRD mtwny = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuka);
-        [NonSerialized] internal ColorRD mtxfs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujy);
-        [NonSerialized] internal ColorRD mtxft = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujz);
-        [NonSerialized] internal ColorRD mtxfu = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukb);
-        [NonSerialized] internal ColorRD mtxfv = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukb);
-        [NonSerialized] internal ColorRD mtxfw = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukb);
+        [NonSerialized] internal ColorRD mtwny = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxBorder);
+        [NonSerialized] internal ColorRD mtxfs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCheckBox);
+        [NonSerialized] internal ColorRD mtxft = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCheckMark);
+        [NonSerialized] internal ColorRD mtxfu = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxText);
+        [NonSerialized] internal ColorRD mtxfv = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxText);
+        [NonSerialized] internal ColorRD mtxfw = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxText);
 
         /// <summary>Checkbox border width.</summary>
         [NonSerialized] internal int mtxfy = 3;

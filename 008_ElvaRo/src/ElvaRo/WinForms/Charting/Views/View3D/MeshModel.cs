@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bVisible == b) return;
             m.m_bVisible = b;
-            m.InvalidateChart();
+            m.InvalidateChart(0u);
         }
 
         internal static void FillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bRenderFill == b) return;
             m.m_bRenderFill = b;
-            m.InvalidateChart();
+            m.InvalidateChart(0u);
         }
 
         internal static void WireframeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bRenderWireframe == b) return;
             m.m_bRenderWireframe = b;
-            m.InvalidateChart();
+            m.InvalidateChart(0u);
         }
 
         internal static void WireframeLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m.m_bWireframeRequiresUpdate = true;
             m.m_wireframeColoring = WireframeColoring.Single;
             m.UpdateWireframeWithSingleColor();
-            m.InvalidateChart();
+            m.InvalidateChart(0u);
         }
 
         internal static void CullChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Cull c = (Cull)e.NewValue;
             if (m.m_cull == c) return;
             m.m_cull = c;
-            m.InvalidateChart();
+            m.InvalidateChart(0u);
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             ShadeMode s = (ShadeMode)e.NewValue;
             if (m.m_shadeMode == s) return;
             m.m_shadeMode = s;
-            m.InvalidateChart();
+            m.InvalidateChart(0u);
         }
 
         /// <summary>
@@ -1523,7 +1523,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
-            var pickRay = m_Chart.lmtbs.ConvertScreenCoordToRayFromCameraLocation(refPos.ToVector2());
+            var pickRay = m_Chart.lmtbs.CreatePickRay(refPos.ToVector2());
 
             var r = this.IsPositionOver(
                 (int)refPos.X,

@@ -863,7 +863,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // square of the distance returned by mtyxx.
                 nearestPosition = position;
                 distanceSquared = distance * distance;
-                PointDouble3D value = owner.mtzdm(mtywy as AxisX3D, mtywz as AxisY3D, mtyxa as AxisZ3D, hitPoint);
+                PointDouble3D value = owner.dgndu(mtywy as AxisX3D, mtywz as AxisY3D, mtyxa as AxisZ3D, hitPoint);
                 return value;
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);
@@ -881,23 +881,23 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            mtwma = args;
-            m_userInteractiveDeviceEventType = eventType;
-            ElvaRo.RenderingDefinitions.Double2 mousePosition = m_Chart.mtutn;
+            m_tievent = args;
+            m_enumInputWhat = eventType;
+            ElvaRo.RenderingDefinitions.Double2 mousePosition = m_Chart.lmtfd;
             int mouseX = (int)mousePosition.X;
             int mouseY = (int)mousePosition.Y;
-            mtwly = false;
+            m_bFireUserInteractiveEvent = false;
             // For move events the current position also becomes the last position. For other
             // events the previous position is kept as the last one.
             if (eventType == UserInteractiveDeviceEventType.Move)
             {
-                m_iLastMouseX = mouseX;
-                m_iLastMouseY = mouseY;
+                m_iMouseXPrev = mouseX;
+                m_iMouseYPrev = mouseY;
             }
             else
             {
-                m_iLastMouseX = m_iMouseX;
-                m_iLastMouseY = m_iMouseY;
+                m_iMouseXPrev = m_iMouseX;
+                m_iMouseYPrev = m_iMouseY;
             }
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
@@ -905,19 +905,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Only gtaws.apoit runs a hit test; the other two states set the over flag directly.
             if (overState == default(gtaws))
             {
-                mtwmm = true;
+                m_bMouseOverItem = true;
             }
             if (overState == gtaws.apois)
             {
-                mtwmm = false;
+                m_bMouseOverItem = false;
             }
             if (overState == gtaws.apoit)
             {
                 float distance = 0f;
                 Vector3 hitPoint;
-                mtwmm = mtyxx(m_iMouseX, m_iMouseY, ray, out distance, out hitPoint);
+                m_bMouseOverItem = mtyxx(m_iMouseX, m_iMouseY, ray, out distance, out hitPoint);
             }
-            if (mtwmm)
+            if (m_bMouseOverItem)
             {
                 HandleOver();
             }
@@ -927,7 +927,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             // The return value and mtwly report whether HandleOver or HandleNotOver changed the
             // interaction state.
-            mtwly |= !(m_eInteractionPrev == m_eInteraction);
+            m_bFireUserInteractiveEvent |= !(m_eInteractionPrev == m_eInteraction);
             return !(m_eInteractionPrev == m_eInteraction);
         }
         /// <summary>

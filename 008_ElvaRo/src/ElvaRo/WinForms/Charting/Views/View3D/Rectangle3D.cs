@@ -586,51 +586,51 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_Parent == null || m_Chart == null || m_Chart.m_rd == null)
                 return false;
 
-            m_lastMouseEventArgs = mouseEvent;
-            m_lastMouseEvent = eventType;
+            m_tievent = mouseEvent;
+            m_enumInputWhat = eventType;
 
-            ElvaRo.RenderingDefinitions.Double2 mp = m_Chart.LastMousePosition;
+            ElvaRo.RenderingDefinitions.Double2 mp = m_Chart.lmtfd;
             int x = (int)mp.X;
             int y = (int)mp.Y;
 
-            m_bMouseOverMovement = false;
+            m_bFireUserInteractiveEvent = false;
             // On mouse down the "over" position is the current point. Otherwise it is the previous
             // position, so movement is measured from the last event.
             if (eventType == UserInteractiveDeviceEventType.MOUSE_Down)
             {
-                m_nLastXPosOver = x;
-                m_nLastYPosOver = y;
+                m_iMouseXPrev = x;
+                m_iMouseYPrev = y;
             }
             else
             {
-                m_nLastXPosOver = m_nLastXPos;
-                m_nLastYPosOver = m_nLastYPos;
+                m_iMouseXPrev = m_iMouseX;
+                m_iMouseYPrev = m_iMouseY;
             }
-            m_nLastXPos = x;
-            m_nLastYPos = y;
-            m_interactionStateOld = m_eInteraction;
+            m_iMouseX = x;
+            m_iMouseY = y;
+            m_eInteractionPrev = m_eInteraction;
 
             if (mouseOverStatus == global::MouseOverChange.NowOver)
-                m_bIsMouseOver = true;
+                m_bMouseOverItem = true;
             if (mouseOverStatus == global::MouseOverChange.JustLeft)
-                m_bIsMouseOver = false;
+                m_bMouseOverItem = false;
             // On hover the over state is recomputed by an actual ray test. NowOver and JustLeft
             // are taken from the caller as they are.
             if (mouseOverStatus == global::MouseOverChange.OnHover)
             {
                 float distance = 0.0f;
-                m_bIsMouseOver = IsPositionOver(m_nLastXPos, m_nLastYPos, pickRay, out distance);
+                m_bMouseOverItem = IsPositionOver(m_iMouseX, m_iMouseY, pickRay, out distance);
             }
 
-            if (m_bIsMouseOver)
+            if (m_bMouseOverItem)
                 HandleOver();
             else
                 HandleNotOver();
 
-            m_bMouseOverMovement |= m_interactionStateOld != m_eInteraction;
+            m_bFireUserInteractiveEvent |= m_eInteractionPrev != m_eInteraction;
             // True only when HandleOver or HandleNotOver changed the interaction state during this
             // event.
-            return m_interactionStateOld != m_eInteraction;
+            return m_eInteractionPrev != m_eInteraction;
         }
 
         #endregion HIT_TEST        

@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( w.m_bVisible ) {
 
-                    w.GetZoomToFitPoints( ref preMarginCornerPoints );
+                    w.UpdateWallBoundingBox( ref preMarginCornerPoints );
                 }
             }
 
@@ -92,12 +92,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                     // series type uses the base implementation.
                     if ( series3D is PointLineSeries3D) {
 
-                        ( series3D as PointLineSeries3D ).GetZoomToFitPoints( ref preMarginCornerPoints );
+                        ( series3D as PointLineSeries3D ).AddWorldPositions( ref preMarginCornerPoints );
                     }
 
                     else {
 
-                        series3D.GetZoomToFitPoints( ref preMarginCornerPoints );
+                        series3D.FillVectors( ref preMarginCornerPoints );
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( rectangle3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
 
-                        rectangle3D.GetZoomToFitPoints( ref preMarginCornerPoints );
+                        rectangle3D.GetCornerPoints( ref preMarginCornerPoints );
                     }
                 }
             }
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( polygon3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
 
-                        polygon3D.GetZoomToFitPoints( ref preMarginCornerPoints );
+                        polygon3D.mtyxy( ref preMarginCornerPoints );
                     }
                 }
             }
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( obj3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
 
-                        obj3D.GetZoomToFitPoints(ref preMarginCornerPoints);
+                        obj3D.GetPoints(ref preMarginCornerPoints);
                     }
                 }
             }
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                     if (obj3D.m_bVisible && !m_bClipDrawingOnAxesRange)
                     {
 
-                        obj3D.GetZoomToFitPoints(ref preMarginCornerPoints);
+                        obj3D.GetBoundingBoxCorners(ref preMarginCornerPoints);
                     }
                 }
             }
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 foreach (MeshModel obj in m_listMeshModels)
                 {
 
-                    obj.FreeBuffers();
+                    obj.FreeDrawData();
                 }
             }
 
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 foreach (VolumeModel obj in m_listVolumeModels)
                 {
 
-                    obj.FreeBuffers();
+                    obj.DisposeVolume();
                 }
             }
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 foreach (MeshModel obj in m_listMeshModels)
                 {
 
-                    obj.FreeData();
+                    obj.Reset();
                 }
             }
 
@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 foreach (VolumeModel obj in m_listVolumeModels)
                 {
 
-                    obj.FreeData();
+                    obj.ProcessChartResize();
                 }
             }
 
@@ -896,9 +896,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 series.PullNodesViewInL();
             }
 
-            double num = series.m_XAxis.mapValueToCoord(x, m_dimensions.m_dWidth);
-            double num2 = series.m_YAxis.mapValueToCoord(y, m_dimensions.m_dHeight);
-            double num3 = series.m_ZAxis.mapValueToCoord(z, m_dimensions.m_dDepth);
+            double num = series.m_XAxis.AxisValueToCoord(x, m_dimensions.m_dWidth);
+            double num2 = series.m_YAxis.AxisValueToCoord(y, m_dimensions.m_dHeight);
+            double num3 = series.m_ZAxis.AxisValueToCoord(z, m_dimensions.m_dDepth);
             return new PointDouble3D(num, num2, num3);
         }
 
@@ -912,9 +912,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 return PointDouble3D.NULL;
             }
 
-            double num = polygon.mtywy.mapValueToCoord( point3D.X, m_dimensions.m_dWidth );
-            double num2 = polygon.mtywz.mapValueToCoord( point3D.Y, m_dimensions.m_dHeight );
-            double num3 = polygon.mtyxa.mapValueToCoord( point3D.Z, m_dimensions.m_dDepth );
+            double num = polygon.mtywy.AxisValueToCoord( point3D.X, m_dimensions.m_dWidth );
+            double num2 = polygon.mtywz.AxisValueToCoord( point3D.Y, m_dimensions.m_dHeight );
+            double num3 = polygon.mtyxa.AxisValueToCoord( point3D.Z, m_dimensions.m_dDepth );
             return new PointDouble3D( num, num2, num3 );
         }
 

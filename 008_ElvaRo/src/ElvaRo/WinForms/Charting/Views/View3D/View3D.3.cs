@@ -49,7 +49,7 @@ using SCG = System.Collections.Generic;
       // read.
       if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
       {
-        series.whdei();
+        series.PullNodesViewInL();
       }
 
       return new PointDouble3D(series.m_XAxis.CoordToAxisValue(x, this.m_dimensions.m_dWidth), series.m_YAxis.CoordToAxisValue(y, this.m_dimensions.m_dHeight),
@@ -109,7 +109,7 @@ using SCG = System.Collections.Generic;
     {
       if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
       {
-        series.whdei();
+        series.PullNodesViewInL();
       }
 
       RectangleRD r = this.m_rectfMarginArea;
@@ -456,7 +456,7 @@ using SCG = System.Collections.Generic;
 
       if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
       {
-        series.whdei();
+        series.PullNodesViewInL();
       }
 
       aebqo b = new aebqo();

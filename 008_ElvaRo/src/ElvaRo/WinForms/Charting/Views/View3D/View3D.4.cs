@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_Chart.m_title.m_bVisible == true && m_Chart.m_title.m_bUserInteraction == true)
             {
-                m_Chart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, true, mouseOverMainChart, false);
+                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, mouseOverMainChart, false);
                 if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             for (int i=m_listAnnotations.Count - 1; i >= 0; i--)
             {
                 var anno = m_listAnnotations[i];
-                anno.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
+                anno.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
 
                 if (anno.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -83,14 +83,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Only one annotation may stay active for drawing. The others lose that flag
                     // and free their overlay draw data, and a property change is raised once if
                     // any were changed.
-                    if (anno.m_bActiveForDrawData)
+                    if (anno.m_bSelected)
                     {
                         bool otherAnnotationDeactivated = false;
                         foreach (var anno2 in m_listAnnotations)
                         {
-                            if (anno2 != anno && anno2.m_bActiveForDrawData == true)
+                            if (anno2 != anno && anno2.m_bSelected == true)
                             {
-                                anno2.m_bActiveForDrawData = false;
+                                anno2.m_bSelected = false;
                                 anno2.FreeDrawData(RenderLayer.Overlay);
                                 otherAnnotationDeactivated = true;
                             }
@@ -102,9 +102,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
             }
 
-            foreach (AxisTitle3D tmpTitle in Get3DAxesAxisTitles(null))
+            foreach (AxisTitle3D tmpTitle in GetAxisTitlesInDescendingPriority(null))
             {
-                tmpTitle.HandleDeviceButtonClicked(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
+                tmpTitle.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
                 if (tmpTitle.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tmpTitle;
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Without a parent control there is nothing to route to, so the release is reported as
             // unhandled.
-            if (m_parentControl == null)
+            if (m_Parent == null)
                 return false;
             var mouseOverMainChart = !(m_bUserInteractiveDeviceIsOverGraph);
             bool allInteractiveObjectsIdle = true;
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             // Titles
-            foreach (AxisTitle3D tmpTitle in Get3DAxesAxisTitles(null))
+            foreach (AxisTitle3D tmpTitle in GetAxisTitlesInDescendingPriority(null))
             {
                 // Axis titles report handling through their own flag, so the per-title result can
                 // be inspected before it is merged into anyInteractionHandled.
@@ -403,7 +403,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <returns></returns>
         protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (m_parentControl == null || chart == null)
+            if (m_Parent == null || chart == null)
                 return false;
 
             base.DeviceButtonDown(eventArguments, eventType, chart);
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
             }
 
-            foreach (AxisTitle3D tmpTitle in Get3DAxesAxisTitles(null))
+            foreach (AxisTitle3D tmpTitle in GetAxisTitlesInDescendingPriority(null))
             {
                 if (HandleDeviceButtonDownAction(eventArguments, mouseOverMainChart, tmpTitle))
                     return true;
@@ -783,8 +783,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The camera-changed handler is invoked only when subscribed. RuntimeInvoke receives
             // the camera, this view and the parent control as arguments.
             if (this.m_cameraViewChangedHandler != null)
-                this.m_chartControl.RuntimeInvoke(this.m_cameraViewChangedHandler,
-                    new object[] { this.m_camera, this, this.m_parentControl });
+                this.m_Chart.RaiseChartEvent(this.m_cameraViewChangedHandler,
+                    new object[] { this.m_camera, this, this.m_Parent });
         }
 
         protected override void RaiseDimensionsChangedEvent()
@@ -792,8 +792,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The dimensions-changed handler receives width, height and depth as separate values,
             // followed by this view and the parent control.
             if (this.m_dimensionsChangedHandler != null)
-                this.m_chartControl.RuntimeInvoke(this.m_dimensionsChangedHandler,
-                    new object[] { this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.m_parentControl });
+                this.m_Chart.RaiseChartEvent(this.m_dimensionsChangedHandler,
+                    new object[] { this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.m_Parent });
         }
 
         #endregion Methods

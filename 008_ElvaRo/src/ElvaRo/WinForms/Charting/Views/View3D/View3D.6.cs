@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             float halfHeight = (float)(m_dimensions.m_dHeight / 2);
             float pos = (float)(m_dimensions.m_dDepth / 2);
 
-            RectangleZoomDirection3D zoomDir= RectangleZoomDirection3D.Both;
+            ElvaRo.RenderingDefinitions.Plane3D zoomDir= ElvaRo.RenderingDefinitions.Plane3D.XY;
 
             if (m_zoomPanOptions != null && m_zoomPanOptions.m_rectangleZoomingThreshold != null)
             {
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
             {
-                zoomDir = RectangleZoomDirection3D.Y;
+                zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                 #region ZoomXZ
                 SharpDX.Vector3 pvTarget;
                 if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvTarget))
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
             {
-                zoomDir = RectangleZoomDirection3D.X;
+                zoomDir = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                 #region ZoomYZ
                 SharpDX.Vector3 pvTarget;
                 if (!RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvTarget))
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // value, nothing is hit-tested or drawn, and natxl stays None.
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                 {
-                    zoomDir = RectangleZoomDirection3D.Y;
+                    zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                     #region ZoomX XZ
                     if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvTarget))
                         return;
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY)
                 {
-                    zoomDir = RectangleZoomDirection3D.Both;
+                    zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XY;
                     #region ZoomX XY
                     if (!RayZoomPlaneIntersectionZ3D(ref m_pickRay, out pvTarget))
                         return;
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 SharpDX.Vector3 pvTarget;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY)
                 {
-                    zoomDir = RectangleZoomDirection3D.Both;
+                    zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XY;
                     #region ZoomY XY
                     if (!RayZoomPlaneIntersectionZ3D(ref m_pickRay, out pvTarget))
                         return;
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ)
                 {
-                    zoomDir = RectangleZoomDirection3D.X;
+                    zoomDir = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                     #region ZoomY YZ
                     if (!RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvTarget))
                         return;
@@ -468,7 +468,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 SharpDX.Vector3 pvTarget;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                 {
-                    zoomDir = RectangleZoomDirection3D.Y;
+                    zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                     #region ZoomZ XZ
                     if (!RayZoomPlaneIntersectionY3D(ref m_pickRay, out pvTarget))
                         return;
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ)
                 {
-                    zoomDir = RectangleZoomDirection3D.X;
+                    zoomDir = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                     #region ZoomZ YZ
                     if (!RayZoomPlaneIntersectionX3D(ref m_pickRay, out pvTarget))
                         return;

@@ -91,5 +91,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal ElvaRo.RenderingEngine.DrawData natxk;
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.ZoomBoxStyle natxl;
+        // Set by the wall setters after a wall is replaced and read nowhere (015 View3D rbmym, the same sets); declared in no 008 piece.
+        [NonSerialized]
+        internal bool m_bForcePreRenderComplete;
     }
 }

@@ -404,19 +404,19 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Projection scaling needs positive heights for the chart, back area and zoom area.
             // Otherwise the camera keeps its previous scaling.
-            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.lmtcs && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
+            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.lmtcs && 0 < MarginsRect.Height && 0 < m_rectViewArea.Height)
             {
                 float fRenderControlAspectRatio = 1f;
                 if (OwnerChart != null && OwnerChart.lmtcs > 0)
                     fRenderControlAspectRatio = OwnerChart.lmtct / (float)OwnerChart.lmtcs;
 
                 float fAreaBackAspectRatio = 1;
-                if (m_areaBackRectangle.Height > 0f)
-                    fAreaBackAspectRatio = m_areaBackRectangle.Width / m_areaBackRectangle.Height;
+                if (MarginsRect.Height > 0f)
+                    fAreaBackAspectRatio = MarginsRect.Width / MarginsRect.Height;
 
                 float fGridScreenAspectRatio = 1;
-                if (m_zoomAreaRectangle.Height > 0f)
-                    fGridScreenAspectRatio = m_zoomAreaRectangle.Width / m_zoomAreaRectangle.Height;
+                if (m_rectViewArea.Height > 0f)
+                    fGridScreenAspectRatio = m_rectViewArea.Width / m_rectViewArea.Height;
 
                 m_camera.SetViewportScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
             }
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal Ray CreatePickRay(Vector2 screenPoint)
         {
-            RectangleRD tRectangle = m_areaBackRectangle;
+            RectangleRD tRectangle = MarginsRect;
             Vector3 vPointA = new Vector3(screenPoint.X, screenPoint.Y, 0);
             Vector3 vPointB = new Vector3(screenPoint.X, screenPoint.Y, 1.0f);
 
@@ -1482,7 +1482,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 PointFloat vOriginal = vViewArea;
                 // The area is enlarged by the back-area to zoom-area size ratio, so that after
                 // padding the data still fills the smaller zoom area.
-                vViewArea /= ChartExtensions.SizeAsPoint(m_zoomAreaRectangle) / ChartExtensions.SizeAsPoint(m_areaBackRectangle);
+                vViewArea /= ChartExtensions.SizeAsPoint(m_rectViewArea) / ChartExtensions.SizeAsPoint(MarginsRect);
 
                 PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
                 // The target is shifted by the share of the growth belonging to the right and top
@@ -1507,7 +1507,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
                 // Also zoom it to pixel scale
-                float fMinimumMarginPixels = Utils.GetMinSide(m_areaBackRectangle);
+                float fMinimumMarginPixels = Utils.GetMinSide(MarginsRect);
                 // The target scale is 200 units multiplied by the smaller side of the back area in
                 // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
                 // top of the camera move.
@@ -2004,17 +2004,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             base.CalcMarginEffects();
             // Without zoom options, the zoom area stays empty, which disables projection scaling.
-            m_zoomAreaRectangle = default(RectangleRD);
+            m_rectViewArea = default(RectangleRD);
             ZoomPanOptions3DBase options = GetZoomPanOptions();
             if (options != null)
             {
                 // The zoom area is the render size minus the margins and minus the zoom padding on
                 // each side.
-                m_zoomAreaRectangle = new RectangleRD(
+                m_rectViewArea = new RectangleRD(
                     (float)(m_margins.Left + options.m_ppZoomPadding.Left),
                     (float)(m_margins.Top + options.m_ppZoomPadding.Top),
-                    (float)(m_renderSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
-                    (float)(m_renderSize.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
+                    (float)(ControlSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
+                    (float)(ControlSize.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
             }
         }
 

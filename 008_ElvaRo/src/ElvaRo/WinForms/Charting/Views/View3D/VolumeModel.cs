@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void ProcessChartResize()
         {
-            if (ChartTools.ChartCheck(m_Chart, false) && m_Chart.m_rd != null)
+            if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_rd != null)
             {
                 // Dispose volume, so that array is recreated on new size
                 DisposeVolume();

@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Example for a 400×400 area at (0,0) with factor 2 and the mouse at (100,100):
             // relative = 0.25, zoomedSize = 200, offset = 50. The center is 100 − 50 + 0 + 100 =
             // (150,150).
-            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(m_rectfMarginArea) / graphSize * zoomedSize + ChartExtensions.GetSize(m_rectfMarginArea) / graphSize * zoomedSize / 2f;
+            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(MarginsRect) / graphSize * zoomedSize + ChartExtensions.GetSize(MarginsRect) / graphSize * zoomedSize / 2f;
             // useDip is false because the coordinates are already in the view's own pixel space.
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             ApplyZoomFactor(zoomCenter, zoomFactor);
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat relative = point / graphSize;
             RDPointFloat zoomedSize = graphSize / (float)zoomScale;
             RDPointFloat offset = relative * zoomedSize;
-            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(m_rectfMarginArea) / graphSize * zoomedSize + ChartExtensions.GetSize(m_rectfMarginArea) / graphSize * zoomedSize / 2f;
+            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(MarginsRect) / graphSize * zoomedSize + ChartExtensions.GetSize(MarginsRect) / graphSize * zoomedSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             ApplyZoomScale(zoomCenter, zoomScale);
         }
@@ -759,7 +759,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat rectSize = ChartExtensions.GetSize(zoomRectangle);
             // The rectangle's top-left is moved to its center using the same background-relative
             // offset terms as the wheel path.
-            RDPointFloat centerCoord = ChartExtensions.GetTopLeft(zoomRectangle) + ChartExtensions.GetTopLeft(m_rectfMarginArea) / graphSize * rectSize + ChartExtensions.GetSize(m_rectfMarginArea) / graphSize * rectSize / 2f;
+            RDPointFloat centerCoord = ChartExtensions.GetTopLeft(zoomRectangle) + ChartExtensions.GetTopLeft(MarginsRect) / graphSize * rectSize + ChartExtensions.GetSize(MarginsRect) / graphSize * rectSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             // BeginUpdate/EndUpdate batch the two property changes into one update of the chart.
             m_Chart.BeginUpdate();
@@ -988,11 +988,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // The scale fits the padded background into the minimum draw dimension. Example:
             // background 600×500, padding (100,100) and dimension 500 give min(500,400)/500 = 0.8.
             RDPointFloat pfMarginMax = ChartExtensions.ToPointFloat(GetZoomPadding());
-            double zoom2 = (double)Math.Min(m_rectfMarginArea.Size.Width - pfMarginMax.X, m_rectfMarginArea.Size.Height - pfMarginMax.Y) / (double)m_fMinDrawDimension;
+            double zoom2 = (double)Math.Min(MarginsRect.Size.Width - pfMarginMax.X, MarginsRect.Size.Height - pfMarginMax.Y) / (double)m_fMinDrawDimension;
             double radius = CalcRadius(zoom2);
             // The offset between background and plot centers is converted to unit-circle units at
             // the new radius, with Y flipped because screen Y grows downward.
-            RDPointFloat pointF = ChartExtensions.GetCenter(m_rectfMarginArea) - ChartExtensions.GetCenter(m_irdPlotArea);
+            RDPointFloat pointF = ChartExtensions.GetCenter(MarginsRect) - ChartExtensions.GetCenter(m_irdPlotArea);
             pointF.Y *= -1f;
             RDPointFloat delta = pointF / (float)radius;
             // The zoom is set before the center, and both setters fire their own events. No
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// <returns>A float containing the minimum dimension.</returns>
 		private float GetMarginMinimum()
         {
-            RectangleRD area = m_rectfMarginArea;
+            RectangleRD area = MarginsRect;
             return Math.Min(area.Width, area.Height);
         }
 
@@ -2314,7 +2314,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             IRenderingEngine rd = m_Chart.m_rd;
             RectangleRD tmp = rd.GetClipRect();
-            RectangleRD va = m_rectfMarginArea;
+            RectangleRD va = MarginsRect;
             rd.SetClipRect(va);
             return tmp;
         }

@@ -389,8 +389,8 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 			{ // AutoSizeMargins.
 				y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize[ t ];
 			}
-			bAnyChanges |= (m_listYAxisSegments[ t ].t_iSegmentTop != y);
-			m_listYAxisSegments[ t ].t_iSegmentTop = y;
+			bAnyChanges |= (m_listYAxisSegments[ t ].natmz != y);
+			m_listYAxisSegments[ t ].natmz = y;
 			// Segment height.
 			// Fix rounding errors!
 			float fHeight = (float)((m_listYAxisSegments[ t ].m_dHeight / dSumSegmentHeights) * iPlotAreaHeightForSegments);
@@ -401,12 +401,12 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 				fRoundingError -= 1;
 				height ++;
 			}
-			bAnyChanges |= (m_listYAxisSegments[ t ].t_iSegmentHeight != height);
-			m_listYAxisSegments[ t ].t_iSegmentHeight = height;
+			bAnyChanges |= (m_listYAxisSegments[ t ].natsb != height);
+			m_listYAxisSegments[ t ].natsb = height;
 			// Add height and gap
-			if (0 < m_listYAxisSegments[ t ].t_iSegmentHeight)
+			if (0 < m_listYAxisSegments[ t ].natsb)
 			{
-				y += m_listYAxisSegments[ t ].t_iSegmentHeight;
+				y += m_listYAxisSegments[ t ].natsb;
 				y += iGapForRecalculate;
 			}
 			// Segment position bottom margin.
@@ -421,19 +421,19 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		{
 			y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize[ iMaxIdx ];
 		}
-		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].t_iSegmentTop != y);
-		m_listYAxisSegments[ iMaxIdx ].t_iSegmentTop = y;
+		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].natmz != y);
+		m_listYAxisSegments[ iMaxIdx ].natmz = y;
 		// Size.
 		int height2 = m_listYAxisSegments[ iMaxIdx ].Height > 0 ? m_Chart.a_iMaxY - v.m_iMarginBottom - y : 0;
 		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize2 != null))
 		{
 			height2 -= (int)m_Chart.a_autoSizeMargins.m_aAutoSize2[ iMaxIdx ];
 		}
-		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight != height2);
-		m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight = height2;
-		if (m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight < 0)
+		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].natsb != height2);
+		m_listYAxisSegments[ iMaxIdx ].natsb = height2;
+		if (m_listYAxisSegments[ iMaxIdx ].natsb < 0)
 		{
-			m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight = 0;
+			m_listYAxisSegments[ iMaxIdx ].natsb = 0;
 		}
 		// Done.
 		return bAnyChanges;
@@ -922,8 +922,8 @@ public class ErrorBarSettings: ChartNode
 		// The UI colors are derived from the render colors set by the field initializers.
 		// Deserialization goes the other way and rebuilds the non-serialized render colors from
 		// the stored UI colors.
-		m_colorXUI = ChartTools.ColorRDtoColor( a_clrXErrorBarColor );
-		m_colorYUI = ChartTools.ColorRDtoColor( a_clrYErrorBarColor );
+		m_colorXUI = ChartExtensions.ToColor( a_clrXErrorBarColor );
+		m_colorYUI = ChartExtensions.ToColor( a_clrYErrorBarColor );
 	}
 	protected override void Dispose( bool disposing )
 	{
@@ -932,8 +932,8 @@ public class ErrorBarSettings: ChartNode
 	[System.Runtime.Serialization.OnDeserialized()]
 	private void FamilyIndependentDeserializationInit( System.Runtime.Serialization.StreamingContext context )
 	{
-		a_clrXErrorBarColor = ChartTools.ColorToColorRD( m_colorXUI );
-		a_clrYErrorBarColor = ChartTools.ColorToColorRD( m_colorYUI );
+		a_clrXErrorBarColor = ChartExtensions.ColorToRD( m_colorXUI );
+		a_clrYErrorBarColor = ChartExtensions.ColorToRD( m_colorYUI );
 	}
 
 
@@ -943,9 +943,9 @@ public class ErrorBarSettings: ChartNode
 	internal	bool			m_bShowXError;
 	internal	bool			m_bShowYError;
 	[NonSerialized]
-	internal	RenderingDefinitions.ColorRD		a_clrXErrorBarColor = ChartTools.ColorToColorRD( DefaultColors.ErrorBars );
+	internal	RenderingDefinitions.ColorRD		a_clrXErrorBarColor = ChartExtensions.ColorToRD( DefaultColors.ErrorBars );
 	[NonSerialized]
-	internal	RenderingDefinitions.ColorRD		a_clrYErrorBarColor = ChartTools.ColorToColorRD( DefaultColors.ErrorBars );
+	internal	RenderingDefinitions.ColorRD		a_clrYErrorBarColor = ChartExtensions.ColorToRD( DefaultColors.ErrorBars );
 	internal	System.Drawing.Color	m_colorXUI; // UI
 	internal	System.Drawing.Color	m_colorYUI; // UI
 
@@ -1013,7 +1013,7 @@ public class ErrorBarSettings: ChartNode
 		get
 		{
 			// Read back from the render color rather than the stored UI color, unlike XColor.
-			return ChartTools.ColorRDtoColor( a_clrYErrorBarColor );
+			return ChartExtensions.ToColor( a_clrYErrorBarColor );
 		}
 		set
 		{

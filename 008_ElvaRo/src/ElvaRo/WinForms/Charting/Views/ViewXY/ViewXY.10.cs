@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             float fSegmentTop = graphSegmentInfo.SegmentTops[iSegmentIdx];
                             // Despite its name this holds the segment height (bottom minus top).
-                            // CoordToValueInSegment and the fractions below take it as a height,
+                            // GetCoordinatesToValueConversionResult and the fractions below take it as a height,
                             // while the hit test reads the real bottom from SegmentBottoms.
                             float fSegmentBottom = graphSegmentInfo.SegmentBottoms[iSegmentIdx] - fSegmentTop;
                             // Both edges are inclusive, so a pointer on a row shared by two
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         {
                                             if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                                             {
-                                                double fMouseLocationValue = axisY.CoordToValueInSegment(pLocation.Y, fSegmentTop, fSegmentBottom);
+                                                double fMouseLocationValue = axisY.GetCoordinatesToValueConversionResult(pLocation.Y, fSegmentTop, fSegmentBottom);
                                                 double fCurrentYAxisWith = axisY.m_dMaximum - axisY.m_dMinimum;
                                                 double fZoomWidth = (1 / dZoomFactor) * fCurrentYAxisWith;
                                                 double fSegmentTopWidthPx = pLocation.Y - fSegmentTop;
@@ -295,13 +295,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                             }
                                             else
                                             {
-                                                double fMouseLocationValueMin = axisY.CoordToValueInSegment(pLocation.Y, fSegmentTop, fSegmentBottom);
+                                                double fMouseLocationValueMin = axisY.GetCoordinatesToValueConversionResult(pLocation.Y, fSegmentTop, fSegmentBottom);
                                                 double fSegmentTopWidthPx = pLocation.Y - fSegmentTop;
                                                 double fSegmentBottomWidthPx = (fSegmentTop + (fSegmentBottom - 1)) - pLocation.Y;
                                                 double fAxisSectionTopLength = (1 / dZoomFactor) * fSegmentTopWidthPx;
                                                 double fAxisSectionBottomLength = (1 / dZoomFactor) * fSegmentBottomWidthPx;
-                                                double value1 = axisY.CoordToValueInSegment((float)(pLocation.Y - fAxisSectionTopLength), fSegmentTop, fSegmentBottom);
-                                                double value2 = axisY.CoordToValueInSegment((float)(pLocation.Y + fAxisSectionBottomLength), fSegmentTop, fSegmentBottom);
+                                                double value1 = axisY.GetCoordinatesToValueConversionResult((float)(pLocation.Y - fAxisSectionTopLength), fSegmentTop, fSegmentBottom);
+                                                double value2 = axisY.GetCoordinatesToValueConversionResult((float)(pLocation.Y + fAxisSectionBottomLength), fSegmentTop, fSegmentBottom);
                                                 // On a normal axis the upper pixel (value1) maps to
                                                 // the larger value, so it becomes the maximum.
                                                 if (!axisY.m_bReversed)
@@ -933,10 +933,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 gsi.SegmentBottoms = new float[dAxisLayoutSegments];
                 for (int i = 0; i < dAxisLayoutSegments; ++i)
                 {
-                    gsi.SegmentTops[i] = (m_axisLayout.m_listYAxisSegments[i]).m_fTop;
-                    gsi.SegmentBottoms[i] = (m_axisLayout.m_listYAxisSegments[i]).m_fHeight + gsi.SegmentTops[i];
+                    gsi.SegmentTops[i] = (m_axisLayout.m_listYAxisSegments[i]).natmz;
+                    gsi.SegmentBottoms[i] = (m_axisLayout.m_listYAxisSegments[i]).natsb + gsi.SegmentTops[i];
                 }
-                gsi.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].m_fTop;
+                gsi.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].natmz;
             }
             // FirstSegmentTop always ends as the first entry's top.
             if (gsi.SegmentTops.Length > 0)

@@ -351,8 +351,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			if (m_zoomPanOptions != null)
 			{
-				if (m_zoomPanOptions.ZoomOutRectFill != null) m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
-				if (m_zoomPanOptions.ZoomRectFill != null) m_zoomPanOptions.ZoomRectFill.FreeDrawData();
+				if (m_zoomPanOptions.ZoomOutRectFill != null) m_zoomPanOptions.ZoomOutRectFill.DisposeBrushes();
+				if (m_zoomPanOptions.ZoomRectFill != null) m_zoomPanOptions.ZoomRectFill.DisposeBrushes();
 			}
 
 			base.FreeZoomDrawData();

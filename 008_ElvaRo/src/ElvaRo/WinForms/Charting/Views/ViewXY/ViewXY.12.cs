@@ -77,9 +77,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// The paint recursion counter is raised under the draw lock for the whole Y
 					// fit loop and lowered again afterwards. An exception inside
 					// SetInternalMinMaxLimits would leave it raised.
-					lock(this.m_Chart.m_objectLockerDraw)
+					lock(this.m_Chart.m_renderingStateLock)
 					{
-						this.m_Chart.m_recursiveCounterOfControlPaintEvent++;
+						this.m_Chart.lmtgx++;
 					}
 					
 					if(this.m_listYAxes != null)
@@ -106,9 +106,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						}
 					}
 					
-					lock(this.m_Chart.m_objectLockerDraw)
+					lock(this.m_Chart.m_renderingStateLock)
 					{
-						this.m_Chart.m_recursiveCounterOfControlPaintEvent--;
+						this.m_Chart.lmtgx--;
 					}
 				}
 

@@ -44,9 +44,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             // Persistent rendering layers are not part of GetAll2DSeries, so they
                             // are added after all series. They keep their collection order and are
                             // not sorted by m_nZValueLegendBoxOrder.
-                            if (null != m_listPersistentSeriesRenderingLayerBase && 0 < m_listPersistentSeriesRenderingLayerBase.Count)
+                            if (null != natre && 0 < natre.Count)
                             {
-                                var persistentLayersNone = m_listPersistentSeriesRenderingLayerBase.Where(layer => layer.m_bShowInLegendBox == true);
+                                var persistentLayersNone = natre.Where(layer => layer.m_bShowInLegendBox == true);
 
                                 foreach (var layer in persistentLayersNone)
                                 {
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listPolygonSeries.Where(serie => serie.m_bShowInLegendBox).OrderBy(_ => _.m_nZValueLegendBoxOrder), "ElvaRo.WinForms.Charting.SeriesXY.PolygonSeries"),
                                 new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listStockStickSeries.Where(serie => serie.m_bShowInLegendBox).OrderBy(_ => _.m_nZValueLegendBoxOrder), "ElvaRo.WinForms.Charting.SeriesXY.StockSeries"),
                                 new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listLineCollections.Where(serie => serie.m_bShowInLegendBox).OrderBy(_ => _.m_nZValueLegendBoxOrder), "ElvaRo.WinForms.Charting.SeriesXY.LineCollection"),
-                                new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listPersistentSeriesRenderingLayerBase, "ElvaRo.WinForms.Charting.SeriesXY.PersistentSeriesRenderingLayers"),
+                                new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(natre, "ElvaRo.WinForms.Charting.SeriesXY.PersistentSeriesRenderingLayers"),
                                 new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listImageLayers.Where(serie => serie.m_bShowInLegendBox).OrderBy(_ => _.m_nZValueLegendBoxOrder), "ElvaRo.WinForms.Charting.SeriesXY.ImageLayers"),
                                 new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listLiteLineSeries.Where(_ => _.m_bShowInLegendBox).OrderBy(_ => _.m_nZValueLegendBoxOrder), "ElvaRo.WinForms.Charting.SeriesXY.LiteLineSeries"),
                                 new System.Tuple<System.Collections.Generic.IEnumerable<ILegendBoxItem>, string>(m_listLiteFreeformLineSeries.Where(_ => _.m_bShowInLegendBox).OrderBy(_ => _.m_nZValueLegendBoxOrder), "ElvaRo.WinForms.Charting.SeriesXY.LiteFreeformLineSeries"),
@@ -150,9 +150,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                             // Persistent layers are not attached to a y-axis, so they are
                             // collected into one extra section placed after all the axis sections.
-                            if (null != m_listPersistentSeriesRenderingLayerBase && 0 < m_listPersistentSeriesRenderingLayerBase.Count)
+                            if (null != natre && 0 < natre.Count)
                             {
-                                var persistentLayersYAxes = m_listPersistentSeriesRenderingLayerBase.Where(layer => layer.m_bShowInLegendBox == true);
+                                var persistentLayersYAxes = natre.Where(layer => layer.m_bShowInLegendBox == true);
 
                                 System.Collections.Generic.List<ILegendBoxItem> persistentLayerLegends = new System.Collections.Generic.List<ILegendBoxItem>();
 

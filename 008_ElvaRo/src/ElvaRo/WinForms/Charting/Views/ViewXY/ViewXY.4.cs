@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bool bHandled = false;
 
             // main title
-            if (m_interactionMode != InteractionMode.RubberBandZoom && m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
+            if (anabi != View2D.trkou.anabk && m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
                 HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_Chart.m_title);
             }
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Legend boxes are tried from last to first. The first one that handles the release
             // returns true at once, skipping annotations, titles, axes, cursors and series.
-            if (m_interactionMode != InteractionMode.RubberBandZoom)
+            if (anabi != View2D.trkou.anabk)
             {
                 // legend boxs
                 if (m_listLegendBoxes != null && 0 < m_listLegendBoxes.Count)
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // The count is read once and reused by all three annotation passes.
             int iNoChartsAnnotations = m_Chart.m_collectionAnnotationsXY.Count;
-            if (m_interactionMode == InteractionMode.UserInteraction)
+            if (anabi == View2D.trkou.amwmd)
             {
                 if (iNoChartsAnnotations > 0)
                 {
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             #region view titles
 
-            if (m_interactionMode != InteractionMode.RubberBandZoom)
+            if (anabi != View2D.trkou.anabk)
             {
                 if (0 < m_listMainTitles.Count)
                 {
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
             }
-            if (m_interactionMode != InteractionMode.RubberBandZoom)
+            if (anabi != View2D.trkou.anabk)
             {
                 if (0 < m_listPolygonSeriesTitles.Count)
                 {
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
             }
-            if (m_interactionMode != InteractionMode.RubberBandZoom)
+            if (anabi != View2D.trkou.anabk)
             {
                 if (0 < m_listBandTitles.Count)
                 {
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // A null axis list counts as zero axes for the title loops.
             int iYAxisCount = (m_listYAxes == null) ? 0 : m_listYAxes.Count;
-            if (m_interactionMode != InteractionMode.RubberBandZoom)
+            if (anabi != View2D.trkou.anabk)
             {
                 if (0 < iYAxisCount)
                 {
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region X Axis titles
 
             int iXAxisCount = (m_listXAxes == null) ? 0 : m_listXAxes.Count;
-            if (m_interactionMode != InteractionMode.RubberBandZoom)
+            if (anabi != View2D.trkou.anabk)
             {
                 if (0 < iXAxisCount)
                 {
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region charts
-            if (m_interactionMode == InteractionMode.UserInteraction)
+            if (anabi == View2D.trkou.amwmd)
             {
                 // Second pass: annotations rendered behind axes but not behind, handled before
                 // cursors and axes.
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         #region behind
 
-                        if (m_interactionMode != InteractionMode.RubberBandZoom && 0 < iCursorCount)
+                        if (anabi != View2D.trkou.anabk && 0 < iCursorCount)
                         {
                             for (int i = 0; i < iCursorCount; i++)
                             {
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 #region behind
                 // Cursors marked behind come after series items, so objects in front get the
                 // release first.
-                if (m_interactionMode != InteractionMode.RubberBandZoom && 0 < iCursorCount)
+                if (anabi != View2D.trkou.anabk && 0 < iCursorCount)
                 {
                     for (int i = 0; i < iCursorCount; i++)
                     {
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region zoom or pan
-            else if (m_interactionMode == InteractionMode.RubberBandZoom)
+            else if (anabi == View2D.trkou.anabk)
             {
                 // The rectangle zoom is applied only if some mouse button is set to zoom. The
                 // rubber band state below is cleared either way.
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Resetting the mode means the next release takes the normal interaction path.
                 m_2v2dRubberBandZoomBegin = RectangleRD.Empty;
                 m_2v2dRubberBandZoomEnd = RectangleRD.Empty;
-                m_interactionMode = InteractionMode.UserInteraction;
+                anabi = View2D.trkou.amwmd;
                 m_zoomingInfo.Clear();
             }
             else if (m_interactionMode == InteractionMode.SelectMapLocation)

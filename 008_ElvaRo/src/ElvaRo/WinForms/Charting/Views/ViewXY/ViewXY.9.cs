@@ -89,9 +89,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             var dir = this.m_zoomPanOptions.m_multiTouchZoomDirection;
             // This increment is paired with the decrement at the end of the method. No return lies
             // between the two, so keep it that way.
-            lock (m_Chart.m_lockGraph)
+            lock (m_Chart.m_renderingStateLock)
             {
-                m_Chart.isInRenderCounter++;
+                m_Chart.lmtgx++;
             }
 
             // Clear the cancel flag so that a cancel from an earlier step does not suppress this
@@ -356,9 +356,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 TriggerZoomedXY();
             }
 
-            lock (m_Chart.m_lockGraph)
+            lock (m_Chart.m_renderingStateLock)
             {
-                m_Chart.isInRenderCounter--;
+                m_Chart.lmtgx--;
             }
         }
 

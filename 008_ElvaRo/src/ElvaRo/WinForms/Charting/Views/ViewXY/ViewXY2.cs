@@ -17,12 +17,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// Returns before the depth counter is raised, so leaving here cannot unbalance it.
 			if (m_Chart == null) return;
 
-			lock (m_Chart.m_propertyModifierLockObject)
+			lock (m_Chart.m_renderingStateLock)
 			{
 				// Counts nested pan and zoom operations. It is raised here and lowered at the end
 				// under the same lock, and nothing in between returns early, so the count stays
 				// balanced unless something in between throws.
-				m_Chart.m_iPanningDepththisCount++;
+				m_Chart.lmtgx++;
 			}
 
 			bool bPanX = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
@@ -240,9 +240,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bIsUsingTitleLoc;
 			}
 
-			lock (m_Chart.m_propertyModifierLockObject)
+			lock (m_Chart.m_renderingStateLock)
 			{
-				m_Chart.m_iPanningDepththisCount--;
+				m_Chart.lmtgx--;
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							bYaxizZoomEnabled = true;
 						}
 
-						m_Chart.GetPacketScreenshotIfCollectionIsactive();
+						m_Chart.ibigs();
 						// Uses the reciprocal of the zoom factor, so a factor of 2 zooms out by
 						// 0.5 about the mouse-down point.
 						ZoomOutAtPoint(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, bXaxizZoomEnabled, bYaxizZoomEnabled, false, false);
@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								}
 							}
 						}
-						m_Chart.GetPacketScreenshotIfCollectionIsactive();
+						m_Chart.ibigs();
 						ZoomAccordingToSelection(revertXAxes, revertYAxes, true, false);
 						// When natqv is set after ZoomAccordingToSelection, ranges are not applied
 						// here and no range-change event is raised.
@@ -718,7 +718,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					if (bXAxesZoomed | bYAxesZoomed)
 					{
-						m_Chart.GetPacketScreenshotIfCollectionIsactive();
+						m_Chart.ibigs();
 						ZoomAccordingToSelection(m_listXAxes, m_listYAxes, true, false);
 
 						if (!natqv)
@@ -746,7 +746,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							RaiseRangesChangedIfExistsXY();
 						}
 
-						m_Chart.FinishPackageChanges(true);
+						m_Chart.ibigt(true);
 						return;
 					}
 				}
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							}
 						}
 					}
-					m_Chart.GetPacketScreenshotIfCollectionIsactive();
+					m_Chart.ibigs();
 					ZoomAccordingToSelection(m_listXAxes, m_listYAxes, true, false);
 					if (!natqv)
 					{
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						RaiseRangesChangedIfExistsXY();
 					}
 
-					m_Chart.FinishPackageChanges(true);
+					m_Chart.ibigt(true);
 				}
 			}
 		}
@@ -1048,13 +1048,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// here.
 			if (natqw)
 			{
-				m_Chart.FinishPackageChanges(true);
+				m_Chart.ibigt(true);
 				return;
 			}
 
 			// Otherwise the depth counter is lowered here, and a pending chart refresh is marked
 			// done.
-			m_Chart.m_iPanningDepththisCount--;
+			m_Chart.lmtgx--;
 
 			if (m_Chart.m_eRefreshState == LightningChart.RefreshState.Pending)
 			{

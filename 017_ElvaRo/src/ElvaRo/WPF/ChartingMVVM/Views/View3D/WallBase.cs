@@ -54,8 +54,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal bool m_bAutoHide = true;
         internal double m_dThickness = 2d;
         internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
-        [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = DefaultColors.WallGridStripColor1.ConvertFromWpf();
-        [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = DefaultColors.WallGridStripColor2.ConvertFromWpf();
+        [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = ChartTools.CalcColor(DefaultColors.WallGridStrip1);
+        [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = ChartTools.CalcColor(DefaultColors.WallGridStrip2);
 
         public WallBase(IChartNode owner, WallType type)
             : base(owner)
@@ -2326,7 +2326,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             c.m_bFullTransparent = newValue;
             c.m_bRecalculateRequired = true;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2344,7 +2344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Visibility changes do not set the rebuild flag.
             c.m_bVisible = newValue;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnAutoHideChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2361,7 +2361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             c.m_bAutoHide = newValue;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnThicknessChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2379,7 +2379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             c.m_dThickness = newValue;
             c.m_bRecalculateRequired = true;
 
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         internal static void OnMaterialChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -2395,7 +2395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             c.SetMaterial(newValue);
-            c.OnPropertyChanged(0, null);
+            c.InvalidateChart(0, null);
         }
 
         /// <summary>    

@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         public static readonly DependencyProperty ZoomBoxColorProperty = DependencyProperty.Register(
             "ZoomBoxColor", typeof(Color), typeof(ZoomPanOptions3D),
-            new PropertyMetadata(DefaultColors.mtuke, (sender, e) =>
+            new PropertyMetadata(DefaultColors.ZoomRectangleFill, (sender, e) =>
             {
                 ZoomPanOptions3D zoomPanOptionsObj = (ZoomPanOptions3D)sender;
 
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Not serialized. OnDeserialized rebuilds it from m_colorZoomBoxUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD mtzll = ChartTools.CalcColor(DefaultColors.mtuke);
+        internal ColorRD mtzll = ChartTools.CalcColor(DefaultColors.ZoomRectangleFill);
 
         #endregion //3D properties        
 

@@ -1201,8 +1201,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.SetChartCursor(MouseCursors.Cross);
 					this.ZoomPanState=View2D.ZoomPanState2D.Zooming;
 				}
-				this.mtxmk=RD_DX::RectangleRD.Empty;
-				this.mtxml=RD_DX::RectangleRD.Empty;
+				this.anabb=RD_DX::RectangleRD.Empty;
+				this.anabc=RD_DX::RectangleRD.Empty;
 				return true;
 			}
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
@@ -1333,8 +1333,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					ViewBase.SetInteractiveObjectToIdle(this.m_mousedObject.Item as UserInteractiveObject);
 					handled=true;
 				}
-				this.mtxmk=RD_DX::RectangleRD.Empty;
-				this.mtxml=RD_DX::RectangleRD.Empty;
+				this.anabb=RD_DX::RectangleRD.Empty;
+				this.anabc=RD_DX::RectangleRD.Empty;
 				this.ZoomPanState=View2D.ZoomPanState2D.Idle;
 			}
 			else if (this.ZoomPanState==View2D.ZoomPanState2D.Panning)
@@ -1852,8 +1852,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				// cleared, but the move still counts as handled.
 				if (top==bottom)
 				{
-					this.mtxmk=RD_DX::RectangleRD.Empty;
-					this.mtxml=RD_DX::RectangleRD.Empty;
+					this.anabb=RD_DX::RectangleRD.Empty;
+					this.anabc=RD_DX::RectangleRD.Empty;
 					return true;
 				}
 				bool rightToLeft=this.m_ptZoomStart.X > this.m_ptZoomEnd.X;
@@ -1866,17 +1866,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
-					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
-					this.mtxmk=RD_DX::RectangleRD.Empty;
-					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
+					this.anabe=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.anabd=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.anabb=RD_DX::RectangleRD.Empty;
+					this.anabc=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
 				else
 				{
-					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
-					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
-					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.m_chart.m_rd.MakeBorderRectDrawData(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_lineState);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.anabd);
+					this.anabb=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
+					this.anabc=RD_DX::RectangleRD.Empty;
+					this.anabd=this.m_chart.m_rd.MakeBorderRectDrawData(this.anabb, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_lineState);
 				}
 				((IChartNodeInt)this.m_chart).OnPropertyChanged(this, this, 0u, "");
 				return true;
@@ -2206,15 +2206,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		[Description("Zoom the chart in or out.")]
 		public void Zoom(int startX, int startY, int stopX, int stopY)
 		{
-			if (this.mtxmm!=null)
+			if (this.anabd!=null)
 			{
-				this.mtxmm.Dispose();
-				this.mtxmm=null;
+				this.anabd.Dispose();
+				this.anabd=null;
 			}
-			if (this.mtxmn!=null)
+			if (this.anabe!=null)
 			{
-				this.mtxmn.Dispose();
-				this.mtxmn=null;
+				this.anabe.Dispose();
+				this.anabe=null;
 			}
 			if (System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
 			{
