@@ -49,9 +49,9 @@ namespace ElvaRo.WinForms.Trader
                     // the buttons mapped to Zoom.
                     _viewXY.ZoomPanOptions.WheelZooming = Charting.WheelZooming.DefaultHorizontal;
                     if (ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom)
-                        _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = Charting.UserInteractiveDeviceButtonAction.ZoomRectangle;
+                        _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = Charting.UserInteractiveDeviceButtonAction.Zoom;
                     if (ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom)
-                        _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = Charting.UserInteractiveDeviceButtonAction.ZoomRectangle;
+                        _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = Charting.UserInteractiveDeviceButtonAction.Zoom;
                 }
             }
         }
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 this._dataPacking = value;
-                this._stockSeries.Packing = _dataPacking ? Charting.StockSeriesPacking.Disabled : Charting.StockSeriesPacking.PointsYToDrawingPixelsYSurjection;
+                this._stockSeries.Packing = _dataPacking ? Charting.StockSeriesPacking.Off : Charting.StockSeriesPacking.On;
             }
         }
 

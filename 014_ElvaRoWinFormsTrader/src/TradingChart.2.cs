@@ -303,8 +303,8 @@ namespace ElvaRo.WinForms.Trader
                 _stockSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
                 _stockSeries.ItemWidth = PackedItemWidth;
                 _stockSeries.Behind = true;
-                // Fixed packing is used when data packing is on, dynamic otherwise.
-                _stockSeries.Packing = _dataPacking ? StockSeriesPacking.Fixed : StockSeriesPacking.Dynamic;
+                // Packing is on when data packing is on, off otherwise.
+                _stockSeries.Packing = _dataPacking ? StockSeriesPacking.On : StockSeriesPacking.Off;
                 _viewXY.StockSeries.Add(_stockSeries);
 
 

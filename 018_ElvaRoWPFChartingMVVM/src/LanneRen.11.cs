@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (rectangle.m_bIsDrawDataDirty)
 						{
 							rectangle.SetSubNodeOwners(m_view3D);
-							rectangle.RebuildDrawData();
+							rectangle.GenerateDrawData();
 						}
 
 						rectCount++;
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.EnableAntiAlias(true);
 
 			// Sort the rectangles closest distance from camera to rectangle center.
-			var comparer = new Comparison<Rectangle3D>((rectangle1, rectangle2) => CompareRectangle3DClosestDistance(rectangle1, rectangle2));
+			var comparer = new Comparison<Rectangle3D>((rectangle1, rectangle2) => amxrq(rectangle1, rectangle2));
 			// Farthest first: the comparer returns 1 when the first rectangle is nearer, so nearer
 			// transparent rectangles blend over farther ones.
 			rectangles3DTransparent.Sort(comparer);
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			rectangles3DOpaque.AddRange(rectangles3DTransparent);
 			foreach (var rectangle in rectangles3DOpaque)
 			{
-				rectangle.CalculateWorldTransformMatrix(m_view3D);
+				rectangle.UpdateOrientation(m_view3D);
 				bool bOITBlending = false;
 				PrepareItemRenderingMode(rectangle, ref bOITBlending, new [] { rectangle.m_dd }, true);
 				m_rd.SetTransform(TransformState.World, rectangle.m_worldTransformMatrice);

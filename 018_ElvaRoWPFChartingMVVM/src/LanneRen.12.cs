@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				foreach (var polygon in polygons3D)
 				{
 					if (polygon.m_bIsDrawDataDirty)
-						polygon.RebuildDrawData();
+						polygon.mtyqa();
 
 					// A polygon whose draw data is still null after a rebuild is skipped, so it
 					// has no material or transform set.
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						bool bOITBlending = false;
 						PrepareItemRenderingMode(polygon, ref bOITBlending, new [] { polygon.m_dd, polygon.m_ddClockwise }, true);
 
-						polygon.CalculateWorldTransformMatrix(m_view3D);
+						polygon.mtyzx(m_view3D);
 						m_rd.SetTransform(TransformState.World, polygon.m_worldTransformMatrice);
 
 						if (polygon.IsHighlighted())

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 (axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink) || 
                 bAxisSharesView)
             {
-                BoxCorners bBox = m_activeView3D.GetBoundingBox();
+                BoxCorners bBox = m_activeView3D.GetViewBoundBox();
 
                 // Cached text is cleared before the rebuild. Title and units are only re-created
                 // when visible, so a hidden title or units is returned as null rather than as a
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                 // Setting of axis position drawing data / And calculating real positions while doing this
-                ProjectAxisToPlane(axis, vAxisLeft, vAxisRight, plane, fFontSize2, fTickOffsetX, fTickLabelOffsetLocal,
+                CalculateAxisGeometry3D(axis, vAxisLeft, vAxisRight, plane, fFontSize2, fTickOffsetX, fTickLabelOffsetLocal,
                     fTickOffsetZLong, fTickOffsetXLong, fTickOffsetZ,
                     out vMinTickParallel, out vMaxTickParallel, out vMinTickNormal, out vMaxTickNormal,
                     out vNibBegin1, out vNibBegin2, out vNibBegin3, out vNibBegin4,
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the projected screen endpoints, so tick density follows the on-screen length.
                 if (axis.m_bAutoDivSpacing && !bAxisLogScale && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.m_aTickValuesMajor0 = axis.CalculateAutoMajorTicks(screenCoordTickMin, screenCoordTickMax, out strLabelString);
+                    axis.m_aTickValuesMajor0 = axis.CalculateDivisions(screenCoordTickMin, screenCoordTickMax, out strLabelString);
 
                     // now calculate time/label formats
                     if (axis.m_bAutoFormatLabels)
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else
                 {
                     // get max label occupation in pixels
-                    string strMax = axis.GetAxisMaxValueString();
+                    string strMax = axis.FormatMaximumValue();
                     // The widest label is projected onto the screen axis direction and rounded. A
                     // projection of 37.6 gives 38.
                     RectangleRD recString = amxcp(strMax, m_sLabelsFont);
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Minor tick values come from the major ticks just computed, so this must run
                     // after the major tick step.
-                    axis.m_cachedValues = MakeMinorTicksFromMajorTicks(axis.m_aTickValuesMajor0, axis);
+                    axis.m_cachedValues = CreateMinorDivisions(axis.m_aTickValuesMajor0, axis);
 
 
                     int aTickValueCount2 = axis.m_cachedValues.Length;

@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineStyle lineStyle = null;
             // lineStyle stays null when the layer's draw style is neither Options nor Individual.
             // In that case no border lines are built even if bShowLine is true.
-            GetLayerLineStyle(map, region, layer, ref bShowLine, ref lineStyle);
+            GetLineDrawingSettings(map, region, layer, ref bShowLine, ref lineStyle);
             Maps.RegionLayer regionLayer = layer as Maps.RegionLayer;
             // The list of screen paths is rebuilt on every call. It is cleared again below when
             // the fill is rebuilt.

@@ -20,6 +20,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.Common.InternalExtensions; // 016's usings for the joined body (ToPointShapeData, ToRenderingType...)
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -541,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                                 series.m_bIsDrawnHighlighted = true;
                                                                         }
                                                                         else if (Highlight.Simple == series.m_mouseHighlight) {
-                                                                                lcol = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50).ToArgb();
+                                                                                lcol = series.m_lineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
                                                                                 lwidth = (float)(series.m_lineStyle.m_dWidth + 2);
                                                                                 series.m_bIsDrawnHighlighted = true;
                                                                         }
@@ -831,10 +832,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 // A bitmap shape needs a live texture. A negative
                                                                 // handle or a disposed one is recreated from the
                                                                 // bitmap data.
-                                                                if (series.m_pointStyle.m_texture < 0 ||
-                                                                    m_rd.IsTextureDisposed(series.m_pointStyle.m_texture)) {
-                                                                        series.m_pointStyle.m_texture = m_rd.CreateTexture
-                                                                                (series.m_pointStyle.m_bitmapData,
+                                                                if (series.m_pointStyle.m_iBitmapResourceIndex < 0 ||
+                                                                    m_rd.IsTextureDisposed(series.m_pointStyle.m_iBitmapResourceIndex)) {
+                                                                        series.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture
+                                                                                (series.m_pointStyle.m_renderingBitmap,
                                                                                 series.m_pointStyle.m_iBitmapAlphaLevel);
 
                                                                 }
@@ -849,9 +850,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                                         if (series.IsHighlighted()) {
                                                                 //apply gardient
-                                                                ColorRD point1Color = series.m_pointStyle.m_color1;
-                                                                ColorRD point2Color = series.m_pointStyle.m_color2;
-                                                                ColorRD point3Color = series.m_pointStyle.m_color3;
+                                                                ColorRD point1Color = series.m_pointStyle.m_color1RD;
+                                                                ColorRD point2Color = series.m_pointStyle.m_color2RD;
+                                                                ColorRD point3Color = series.m_pointStyle.m_color3RD;
                                                                 series.m_bIsDrawnHighlighted = true;
                                                                 ColorRD gradColor;
                                                                 if (series.m_mouseHighlight == Highlight.Blink) {
@@ -859,11 +860,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         gradColor = m_colorBlinkGradient;
                                                                 }
                                                                 else {
-                                                                        gradColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                                                                        gradColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                                                                 }
-                                                                point1Color = series.m_pointStyle.m_color1.CalculateGradient(gradColor, 50);
-                                                                point2Color = series.m_pointStyle.m_color2.CalculateGradient(gradColor, 50);
-                                                                point3Color = series.m_pointStyle.m_color3.CalculateGradient(gradColor, 50);
+                                                                point1Color = series.m_pointStyle.m_color1RD.CalculateGradient(gradColor, 50);
+                                                                point2Color = series.m_pointStyle.m_color2RD.CalculateGradient(gradColor, 50);
+                                                                point3Color = series.m_pointStyle.m_color3RD.CalculateGradient(gradColor, 50);
 
                                                                 if (p != PointColoringTarget.Off) {
                                                                         Int32 c1 = gradColor.ToArgb();
@@ -922,7 +923,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         InternalExtensions.DisposeTexture(this, ref series.m_texturePointsPixels);
                                                                         series.m_texturePointsPixels = m_rd.CreateTexture(
                                                                                 series.m_aTexturePointPixels,
-                                                                                series.m_pointStyle.m_color1,
+                                                                                series.m_pointStyle.m_color1RD,
                                                                                 rcClip);
                                                                         series.m_iPitchInTexturePointPixelSurface = (int)rcClip.Width;
                                                                 }

@@ -22,6 +22,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
 using System.Runtime.Versioning;
+using ElvaRo.Common.InternalExtensions; // 016's usings for the joined body (ToPointShapeData, ToRenderingType...)
 
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -323,10 +324,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 										else
 										{
-											lsHighLowHigh.m_color = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+											lsHighLowHigh.m_color = series.m_lineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
 											if (lsHighLowLow !=null)
 											{
-												lsHighLowLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+												lsHighLowLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
 											}
 										}
 
@@ -492,20 +493,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									// A negative texture handle means no texture exists yet.
 									// Create it, or recreate it after the device disposed it.
-									if (series.m_pointStyleHigh.m_texture < 0 
-										|| m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_texture))
+									if (series.m_pointStyleHigh.m_iBitmapResourceIndex < 0 
+										|| m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iBitmapResourceIndex))
 									{
-										series.m_pointStyleHigh.m_texture = m_rd.CreateTexture(series.m_pointStyleHigh.m_bitmapData, 
+										series.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(series.m_pointStyleHigh.m_renderingBitmap, 
 											series.m_pointStyleHigh.m_iBitmapAlphaLevel);
 									}
 								}
 								if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && 
 									series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
 								{
-									if (series.m_pointStyleLow.m_texture < 0 
-										|| m_rd.IsTextureDisposed(series.m_pointStyleLow.m_texture))
+									if (series.m_pointStyleLow.m_iBitmapResourceIndex < 0 
+										|| m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iBitmapResourceIndex))
 									{
-										series.m_pointStyleLow.m_texture = m_rd.CreateTexture(series.m_pointStyleLow.m_bitmapData,
+										series.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(series.m_pointStyleLow.m_renderingBitmap,
 											series.m_pointStyleLow.m_iBitmapAlphaLevel);
 									}
 								}
@@ -544,9 +545,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// Change point colors if necessary
 										pssHighPointsHighlighted = new PointShapeStyle(null,
 											pssHigh.m_enumShape,
-											pssHigh.m_color1.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
-											pssHigh.m_color2.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
-											pssHigh.m_color3.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssHigh.m_color1RD.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssHigh.m_color2RD.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssHigh.m_color3RD.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
 											pssHigh.BorderColor,
 											pssHigh.m_dWidth + 2,
 											pssHigh.m_dHeight + 2,
@@ -585,14 +586,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// The highlighted copy reuses the texture of the original
 										// style. It must not dispose that texture when it is
 										// disposed below.
-										pssHighPointsHighlighted.m_bAllowTextureDispose = false;
+										pssHighPointsHighlighted.m_bDeleteBitmaps = false;
 										// Render type Bitmap additions
 										pssHighPointsHighlighted.m_bitmapImage = pssHigh.m_bitmapImage;
-										pssHighPointsHighlighted.m_iBitmapImageWidth = pssHigh.m_iBitmapImageWidth;
-										pssHighPointsHighlighted.m_iBitmapImageHeight = pssHigh.m_iBitmapImageHeight;
-										pssHighPointsHighlighted.m_texture = pssHigh.m_texture;
-										pssHighPointsHighlighted.m_colorBitmapImageTint = 
-											pssHigh.m_colorBitmapImageTint.CalculateGradient((ColorRD)iHighlightColorRD, 50);
+										pssHighPointsHighlighted.m_iBitmapWidth = pssHigh.m_iBitmapWidth;
+										pssHighPointsHighlighted.m_iBitmapHeight = pssHigh.m_iBitmapHeight;
+										pssHighPointsHighlighted.m_iBitmapResourceIndex = pssHigh.m_iBitmapResourceIndex;
+										pssHighPointsHighlighted.m_colorBitmapImageTintRD = 
+											pssHigh.m_colorBitmapImageTintRD.CalculateGradient((ColorRD)iHighlightColorRD, 50);
 									}
 
 									// Change point colors if necessary
@@ -603,9 +604,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 									{
 										pssLowPointsHighlighted = new PointShapeStyle(null,
 											pssLow.m_enumShape,
-											pssLow.m_color1.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
-											pssLow.m_color2.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
-											pssLow.m_color3.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssLow.m_color1RD.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssLow.m_color2RD.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
+											pssLow.m_color3RD.CalculateGradient((ColorRD)iHighlightColorRD, 50).ToPlatColor(),
 											pssLow.BorderColor,
 											(float)(pssLow.m_dWidth + 2),
 											(float)(pssLow.m_dHeight + 2),
@@ -635,14 +636,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 											}
 										}			
 												
-										pssLowPointsHighlighted.m_bAllowTextureDispose = false;
+										pssLowPointsHighlighted.m_bDeleteBitmaps = false;
 										// Render type Bitmap additions
 										pssLowPointsHighlighted.m_bitmapImage = pssLow.m_bitmapImage;
-										pssLowPointsHighlighted.m_iBitmapImageWidth = pssLow.m_iBitmapImageWidth;
-										pssLowPointsHighlighted.m_iBitmapImageHeight = pssLow.m_iBitmapImageHeight;
-										pssLowPointsHighlighted.m_texture = pssLow.m_texture;
-										pssLowPointsHighlighted.m_colorBitmapImageTint = 
-											pssLow.m_colorBitmapImageTint.CalculateGradient((ColorRD)iHighlightColorRD, 50);		
+										pssLowPointsHighlighted.m_iBitmapWidth = pssLow.m_iBitmapWidth;
+										pssLowPointsHighlighted.m_iBitmapHeight = pssLow.m_iBitmapHeight;
+										pssLowPointsHighlighted.m_iBitmapResourceIndex = pssLow.m_iBitmapResourceIndex;
+										pssLowPointsHighlighted.m_colorBitmapImageTintRD = 
+											pssLow.m_colorBitmapImageTintRD.CalculateGradient((ColorRD)iHighlightColorRD, 50);		
 									}
 
 									if (iDataSet == 0)

@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Add points to image
                         if (firstGraphics.Count > 0)
                         {
-                            m_rdGDI.DrawRotatedStringBatch(firstGraphics);
+                            m_rdGDI.DrawTexts(firstGraphics);
                         }
                         // Add background shapes
                         if (0 < backgroundLineSeries.Count)
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
                                 m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage0);
-                                m_rdGDI.DrawRotatedStringBatch(secondGraphics);
+                                m_rdGDI.DrawTexts(secondGraphics);
                                 axisX.m_rectClipSweepPage0.X = iOriginalX;
                                 axisX.m_rectClipSweepPage0.Width = iOriginalWidth;
                             }
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage1);
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                m_rdGDI.DrawRotatedStringBatch(graphics3DEntitySecond);
+                                m_rdGDI.DrawTexts(graphics3DEntitySecond);
                                 axisX.m_rectClipSweepPage1.X = iOriginalX;
                                 axisX.m_rectClipSweepPage1.Width = iOriginalWidth;
                             }
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
                     if (graphics.Count > 0)
-                        m_rdGDI.DrawRotatedStringBatch(graphics);
+                        m_rdGDI.DrawTexts(graphics);
                     if (0 < backgroundFreehandImageSeries.Count)
                     {
                         m_viewXY.m_listMousedXAxisTitles.AddRange(backgroundFreehandImageSeries);
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // every axis has been drawn.
             if (graphics3DEntityList.Count > 0)
             {
-                m_rdGDI.DrawRotatedStringBatch(graphics3DEntityList);
+                m_rdGDI.DrawTexts(graphics3DEntityList);
             }
             graphics3DEntityList.DisposeAllAndClear();
             // The caller's clipping is restored so later drawing is unaffected.
@@ -720,31 +720,31 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The marker colours are lightened only for this draw. They
                                     // must be restored afterwards because the point style belongs
                                     // to the cursor and is reused on the next frame.
-                                    ColorRD oldPrimary = cursor.m_pointStyle.m_color1,
-                                    oldPrimaryOutline = cursor.m_pointStyle.m_color2,
-                                    oldSecondary = cursor.m_pointStyle.m_color3,
-                                    oldSecondaryOutline = cursor.m_pointStyle.m_colorBorder,
-                                    oldBackground = cursor.m_pointStyle.m_colorBitmapImageTint;
-                                    cursor.m_pointStyle.m_color1 = cursor.m_pointStyle.m_color1.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color1.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_color2 = cursor.m_pointStyle.m_color2.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color2.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_color3 = cursor.m_pointStyle.m_color3.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color3.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_colorBorder = cursor.m_pointStyle.m_colorBorder.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_colorBorder.A, ColorRD.White), 50);
+                                    ColorRD oldPrimary = cursor.m_pointStyle.m_color1RD,
+                                    oldPrimaryOutline = cursor.m_pointStyle.m_color2RD,
+                                    oldSecondary = cursor.m_pointStyle.m_color3RD,
+                                    oldSecondaryOutline = cursor.m_pointStyle.m_colorBorderRD,
+                                    oldBackground = cursor.m_pointStyle.m_colorBitmapImageTintRD;
+                                    cursor.m_pointStyle.m_color1RD = cursor.m_pointStyle.m_color1RD.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color1RD.A, ColorRD.White), 50);
+                                    cursor.m_pointStyle.m_color2RD = cursor.m_pointStyle.m_color2RD.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color2RD.A, ColorRD.White), 50);
+                                    cursor.m_pointStyle.m_color3RD = cursor.m_pointStyle.m_color3RD.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color3RD.A, ColorRD.White), 50);
+                                    cursor.m_pointStyle.m_colorBorderRD = cursor.m_pointStyle.m_colorBorderRD.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_colorBorderRD.A, ColorRD.White), 50);
                                     // While highlighted, the marker background is always drawn
                                     // gray.
-                                    cursor.m_pointStyle.m_colorBitmapImageTint = ColorRD.Gray;
+                                    cursor.m_pointStyle.m_colorBitmapImageTintRD = ColorRD.Gray;
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
                                         m_rdGDI.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
                                     }
-                                    cursor.m_pointStyle.m_color1 = oldPrimary;
-                                    cursor.m_pointStyle.m_color2 = oldPrimaryOutline;
-                                    cursor.m_pointStyle.m_color3 = oldSecondary;
-                                    cursor.m_pointStyle.m_colorBorder = oldSecondaryOutline;
-                                    cursor.m_pointStyle.m_colorBitmapImageTint = oldBackground;
+                                    cursor.m_pointStyle.m_color1RD = oldPrimary;
+                                    cursor.m_pointStyle.m_color2RD = oldPrimaryOutline;
+                                    cursor.m_pointStyle.m_color3RD = oldSecondary;
+                                    cursor.m_pointStyle.m_colorBorderRD = oldSecondaryOutline;
+                                    cursor.m_pointStyle.m_colorBitmapImageTintRD = oldBackground;
                                 }
                                 m_rdGDI.SetClipRect(_scissorsRectOld);
                             }

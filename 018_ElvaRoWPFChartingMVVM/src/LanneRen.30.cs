@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // title.
                 pMarker.m_label.m_rectTextMeasured = amxcp(pMarker.m_label.m_strTitleText, textStyle2);
 
-                PointFloat translatedPivotPoint = GetLabelPosition(pointMarkerTitle, amxcp);
+                PointFloat translatedPivotPoint = m_translateTextDrawPtToPivotPoint(pointMarkerTitle, amxcp);
 
 
                 RectangleRD rBackground = new RectangleRD(translatedPivotPoint.X - pMarker.m_label.m_rectTextMeasured.Width / 2,

@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float pointCoord = 0;
                         if( tempListRects != null )
                         {
-                            pointCoord = ( float )axisX.ValueToCoordNonDPId( minimum, tempListRects.LogMinimum, tempListRects.LogMaximum, valP, 
+                            pointCoord = ( float )axisX.muddv( minimum, tempListRects.LogMinimum, tempListRects.LogMaximum, valP, 
                                 axisX.m_activePageSettings.XFactor, tempListRects.DrawRectangle.Width, tempListRects.DrawRectangle.Left, tempListRects.DrawRectangle.Right );
                         }
                         else

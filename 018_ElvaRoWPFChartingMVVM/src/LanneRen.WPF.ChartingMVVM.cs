@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// Bar series require particular intervening logic, draw all in one function call.
-			System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> seriesWithBars = m_view3D.GetAllBarSeries();
+			System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> seriesWithBars = m_view3D.GetAllBar3DSeries();
 			if (seriesWithBars.Count > 0)
 			{
 				if (m_bClipDrawingOnAxesRange)

@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						m_rd.CurrentEffectSetValue("ShaderIndex", 16);
 						m_rd.CurrentEffectSetValue("VSShaderIndex", 7);
-						m_rd.CurrentEffectSetTexture("BasicTexture", series.m_pointStyle.m_shape2D.m_texture);
+						m_rd.CurrentEffectSetTexture("BasicTexture", series.m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
 					}
 					else
 					{

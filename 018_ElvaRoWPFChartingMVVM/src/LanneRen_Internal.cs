@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            m_rdGDI.DrawRotatedStringBatch(listGrouped);
+            m_rdGDI.DrawTexts(listGrouped);
         }
 
 
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     fillRegion = region.m_fillArea;
                 }
-                m_rdGDI.ClearStencil();
+                m_rdGDI.ResetClipPaths();
 
                 float fMarginX = -m_rectForVectorPrint.Left;
                 float fMarginY = -m_rectForVectorPrint.Top;
@@ -696,10 +696,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rectangleRight = new RectangleRD((float)(m_iClientSizeW - m_viewXY.m_iMarginRight - 1), fMarginY, width + fMarginX - (float)m_viewXY.m_iMarginRight + (float)1, height);
                 List<GraphicElement> listOut = new List<GraphicElement>();
 
-                listOut.Add(m_rdGDI.MakeRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(m_rdGDI.MakeRectangle(rectangleBottom, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(m_rdGDI.MakeRectangle(rectangleLeft, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(m_rdGDI.MakeRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.CreateRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.CreateRectangle(rectangleBottom, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.CreateRectangle(rectangleLeft, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.CreateRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
 
                 Fill fillHelper = new Fill(null);
                 fillHelper.m_color = ColorRD.White;
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 < regionBounds.Width && 0 < regionBounds.Height)
                     {
                         FillRectangle(regionBounds, fillRegion, false);
-                        m_rdGDI.ClearStencil();
+                        m_rdGDI.ResetClipPaths();
                     }
                 }
                 fillHelper.Dispose();
@@ -872,9 +872,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (map.m_listNonOverlappingShadow.Count > 0)
                     {
-                        m_rdGDI.DrawRotatedStringBatch(map.m_listNonOverlappingShadow);
+                        m_rdGDI.DrawTexts(map.m_listNonOverlappingShadow);
                     }
-                    m_rdGDI.DrawRotatedStringBatch(map.m_listNonOverlapping);
+                    m_rdGDI.DrawTexts(map.m_listNonOverlapping);
                 }
 
             }
@@ -891,9 +891,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (0 < listOverlap.Count)
                 {
-                    m_rdGDI.DrawRotatedStringBatch(listOverlap);
+                    m_rdGDI.DrawTexts(listOverlap);
                 }
-                m_rdGDI.DrawRotatedStringBatch(m_listMapItemNames);
+                m_rdGDI.DrawTexts(m_listMapItemNames);
             }
         }
 

@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// (100, 50) gives (80, 44, 40, 12).
 			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - acd.m_rectTextMeasured.Width / 2f, pt.Y - acd.m_rectTextMeasured.Height / 2f, acd.m_rectTextMeasured.Width, acd.m_rectTextMeasured.Height);
 			// --- Push adjusted coords to title object: ---
-			acd.m_resultRect = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
+			acd.m_rectDraw = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
 			acd.CalculateRect();
 
 			// Rendering
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointStored.Y - axis.m_title.m_rectTextMeasured.Height / 2f,
 					axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
 				// --- Push adjusted coords to axis object: ---
-				axis.m_title.m_resultRect = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
+				axis.m_title.m_rectDraw = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
 				axis.m_title.CalculateRect();
 
 				double dTextAngle = axis.m_title.m_dAngle;
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointStoredUnits.Y - axis.m_units.m_rectTextMeasured.Height / 2f,
 					axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
 				// --- Push adjusted coords to axis object: ---
-				axis.m_units.m_resultRect = new RectangleRD((float)(int)rFinalTextUnits.Left, (float)(int)rFinalTextUnits.Top, (float)(int)rFinalTextUnits.Width, (float)(int)rFinalTextUnits.Height);
+				axis.m_units.m_rectDraw = new RectangleRD((float)(int)rFinalTextUnits.Left, (float)(int)rFinalTextUnits.Top, (float)(int)rFinalTextUnits.Width, (float)(int)rFinalTextUnits.Height);
 				axis.m_units.CalculateRect();
 				double dTextAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angleNow);
 				DrawRectWithFillBorder(rFinalTextUnits, new PointFloat(.5f, .5f), axis.m_units.m_fill, false, RectangleRD.Empty, dTextAngle,

@@ -504,11 +504,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 Line line = lineVec[i];
                 // A line is also rebuilt when it has no cached point set or was partly outside
                 // last time.
-                bool bRecreateLine = bRecreate || null == line.m_rec || line.m_bPartlyOutside;
+                bool bRecreateLine = bRecreate || null == line.m_ddDrawData || line.m_bPartlyOutside;
                 if (bRecreateLine)
                 {
                     // Invalidate old pointset.
-                    line.m_rec = null;
+                    line.m_ddDrawData = null;
                 }
 
                 bool bDontDrawLine;
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 if (bRecreateLine && 0 < screenCoordVec.Count)
                 {
                     // There could be more than 1 coord.
-                    line.m_rec = new GPoint3DList[screenCoordVec.Count];
+                    line.m_ddDrawData = new GPoint3DList[screenCoordVec.Count];
 
                     LineStyle lineStyle = null;
 
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     int screenCoordCount = screenCoordVec.Count; // Reuse
                     for (int j = 0; j < screenCoordCount; j++)
                     {
-                        line.m_rec[j] = m_rd.MakeLineDrawData(
+                        line.m_ddDrawData[j] = m_rd.MakeLineDrawData(
                             screenCoordVec[j], false,
                             (float)lineStyle.m_dWidth,
                             (EPattern)lineStyle.m_enumPattern,
@@ -731,9 +731,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 {
                     // A line that is not rebuilt keeps its cached m_rec, which is passed to
                     // deleteMapRec with the world data offsets.
-                    if (null != line.m_rec)
+                    if (null != line.m_ddDrawData)
                     {
-                        this.deleteMapRec(line.m_rec, (float)map.m_lWorldDataXPosOffset, (float)map.m_lWorldDataYPosOffset);
+                        this.deleteMapRec(line.m_ddDrawData, (float)map.m_lWorldDataXPosOffset, (float)map.m_lWorldDataYPosOffset);
                     }
                 }
             }

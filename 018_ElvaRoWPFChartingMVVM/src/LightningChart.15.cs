@@ -49,11 +49,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int dataIndex = series.ancoi();
 			if (pass == 0)
 			{
-				if (0 < series.m_ddLineUp0.Count && 0 < series.m_ddLineUp0[dataIndex].amzoq.Count)
+				if (0 < series.m_ddLineUp0.Count && 0 < series.m_ddLineUp0[dataIndex].ListDrawData.Count)
 				{
 					m_rd.DrawWithDrawData(series.ancyi[dataIndex].amzoq[0]);
 				}
-				if (0 < series.m_ddLineDown0.Count && 0 < series.m_ddLineDown0[dataIndex].amzoq.Count)
+				if (0 < series.m_ddLineDown0.Count && 0 < series.m_ddLineDown0[dataIndex].ListDrawData.Count)
 				{
 					m_rd.DrawWithDrawData(series.ancyj[dataIndex].amzoq[0]);
 				}
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (pass == 0)
 					{
-						if (0 < series.m_ddOptimizedFill0.Count && 0 < series.m_ddOptimizedFill0[dataIndex].amzoq.Count)
+						if (0 < series.m_ddOptimizedFill0.Count && 0 < series.m_ddOptimizedFill0[dataIndex].ListDrawData.Count)
 						{
 							m_rd.DrawWithDrawData(series.ancyk[dataIndex].amzoq[0]);
 						}

@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The previous primitive set is released before it is replaced, so each
                         // layout pass holds one shadow set per series.
                         GraphicsPrimitiveSet.ReleasePrimitive(xyBar.m_graphicsPrimitiveSet);
-                        xyBar.m_graphicsPrimitiveSet = this.m_rd.GetRectangles(
+                        xyBar.m_graphicsPrimitiveSet = this.m_rd.MakeRectListDrawData(
                             arectShadow,
                             xyBar.m_shadow.m_color,
                             xyBar.m_shadow.m_color,
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
                             {
                                 RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                rectClipThisSegment.Restrict(rectDashBoard);
+                                rectClipThisSegment.Intersect(rectDashBoard);
                                 this.m_rd.SetClipRect(rectClipThisSegment);
                                 if(bWaterFall == true)
                                 {
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if(xyBar.m_bLimitYToStackSegment && (enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                            rectClipThisSegment.Restrict(rectDashBoard);
+                            rectClipThisSegment.Intersect(rectDashBoard);
                             this.m_rd.SetClipRect(rectClipThisSegment);
 
                             if(bWaterFall == true)
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // The segment clip is restricted to the label
                                             // rectangle, so the label background cannot spill out
                                             // of either.
-                                            rectClipThisSegment.Restrict(rectDrawn);
+                                            rectClipThisSegment.Intersect(rectDrawn);
                                             this.m_rd.SetClipRect(rectClipThisSegment);
                                         }
                                         else
@@ -815,7 +815,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // The text is clipped to the segment within the
                                             // dashboard; this is wider than the background clip
                                             // above.
-                                            rectClipThisSegment.Restrict(rectDashBoard);
+                                            rectClipThisSegment.Intersect(rectDashBoard);
                                             this.m_rd.SetClipRect(rectClipThisSegment);
                                         }
                                         else
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
                             {
                                 RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                rectClipThisSegment.Restrict(rectDrawn);
+                                rectClipThisSegment.Intersect(rectDrawn);
                                 this.m_rd.SetClipRect(rectClipThisSegment);
                             }
                             else
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
                             {
                                 RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                rectClipThisSegment.Restrict(rectDashBoard);
+                                rectClipThisSegment.Intersect(rectDashBoard);
                                 this.m_rd.SetClipRect(rectClipThisSegment);
                             }
                             else

@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// drawing is not clipped to the legend box.
 					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
 					{
-						RectangleRD rdVp = m_rd.GetViewport();
+						RectangleRD rdVp = m_rd.GetClipRect();
 						m_rd.SetViewPort(rdIntensityTitleRect);
 						m_rd.DrawTextItems(qlistTitelItem, false);
 						m_rd.SetViewPort(rdVp);
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					RectangleRD rdIntensityTitleRect = GetLegendBoxContentRect(lb, false);
 					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
 					{
-						RectangleRD rdVp = m_rd.GetViewport();
+						RectangleRD rdVp = m_rd.GetClipRect();
 						m_rd.SetViewPort(rdIntensityTitleRect);
 						m_rd.DrawTextItems(qlistTitelItem, false);
 						m_rd.SetViewPort(rdVp);

@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						float cursorLineStextXCoord = (float)(cur.m_rectVerticalLine.Left + cur.m_lineStyle.m_dWidth * HALF);
 						// The path is cached in cur.m_pathHighlight and rebuilt into that same
 						// slot on every draw.
-						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_pathHighlight, new PointFloat[ELEMENT_NUM] {
+						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_dd, new PointFloat[ELEMENT_NUM] {
 							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Top),
 							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Bottom),
 						},
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							cur.m_lineStyle.m_lineState
 						);
 
-						m_rd.DrawPath2DFromCache(cur.m_pathHighlight);
+						m_rd.DrawWithDrawData(cur.m_dd);
 
 						if (cur.m_enumStyle == CursorStyle.PointTracking)
 						{
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							foreach (PointInt pt in listPoints)
 							{
 								m_rd.AddPointShapeOutOfChartToCache(ref cachePoint, pt.X, pt.Y, colPointShp);
-								m_rd.DrawPath2DFromCache(cachePoint);
+								m_rd.DrawWithDrawData(cachePoint);
 								colPointShp.m_bIsListString = true;
 								colPointShp.m_PointCoord.X = pt.X;
 								colPointShp.m_PointCoord.Y = pt.Y;
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						const float HALF = 0.5f;
 						const int ELEMENT_NUM = 2;
 						float cursorLineStextXCoord = (float)(cur.m_rectVerticalLine.Left + cur.m_lineStyle.m_dWidth * HALF);
-						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_pathHighlight, new PointFloat[ELEMENT_NUM] {
+						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_dd, new PointFloat[ELEMENT_NUM] {
 							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Top),
 							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Bottom),
 						},
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							cur.m_lineStyle.m_lineState
 						);
 
-						m_rd.DrawPath2DFromCache(cur.m_pathHighlight);
+						m_rd.DrawWithDrawData(cur.m_dd);
 
 						if (cur.m_enumStyle == CursorStyle.PointTracking)
 						{
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							foreach (PointInt pt in listPoints)
 							{
 								m_rd.AddPointShapeOutOfChartToCache(ref rectCacheHighlight, pt.X, pt.Y, colPointShp);
-								m_rd.DrawPath2DFromCache(rectCacheHighlight);
+								m_rd.DrawWithDrawData(rectCacheHighlight);
 								colPointShp.m_bIsListString = true;
 								colPointShp.m_PointCoord.X = pt.X;
 								colPointShp.m_PointCoord.Y = pt.Y;

@@ -519,8 +519,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         minY = series.m_axisY.m_dMinimum;
                                         maxY = series.m_axisY.m_dMaximum;
                                     }
-                                    m_multiSeriesCommonProperties.amvms[seriesIndex, 0] = minY;
-                                    m_multiSeriesCommonProperties.amvms[seriesIndex, 1] = maxY;
+                                    m_multiSeriesCommonProperties.YAxisMinMax[seriesIndex, 0] = minY;
+                                    m_multiSeriesCommonProperties.YAxisMinMax[seriesIndex, 1] = maxY;
                                     float lineWidth = (float)series.m_dLineWidth;
                                     // A highlighted series is drawn 2 px wider; a width of 1.5
                                     // becomes 3.5.

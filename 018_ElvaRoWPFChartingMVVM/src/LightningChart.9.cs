@@ -202,8 +202,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                      axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp2, yp2), false).ToPointFloat_Internal().SqSum() > 1.0)
                                     || (sector.CenterClipping == CenterClipping.InnerCircle && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude)
                                     || (sector.CenterClipping == CenterClipping.InnerCircle && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude)
-                                    || (sector.CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < (axPolar.m_dCenterOffset / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
-                                    || (sector.CenterClipping == CenterClipping.Center && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > (axPolar.m_dCenterOffset / 2.0 / rgAngleRange + axPolar.m_dMinAmplitude));
+                                    || (sector.CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < (axPolar.m_dGridDiameterMax / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
+                                    || (sector.CenterClipping == CenterClipping.Center && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > (axPolar.m_dGridDiameterMax / 2.0 / rgAngleRange + axPolar.m_dMinAmplitude));
 
                                 if (!titleClipped)
                                 {
@@ -355,11 +355,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     return;
                 }
-                if (x.m_CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && x.m_dAmplitude < (axPolar.m_dCenterOffset / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
+                if (x.m_CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && x.m_dAmplitude < (axPolar.m_dGridDiameterMax / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
                 {
                     return;
                 }
-                if (x.m_CenterClipping == CenterClipping.Center && axPolar.m_bAmplitudeReversed && x.m_dAmplitude > (axPolar.m_dCenterOffset / 2.0 / rgAngleRange + axPolar.m_dMinAmplitude))
+                if (x.m_CenterClipping == CenterClipping.Center && axPolar.m_bAmplitudeReversed && x.m_dAmplitude > (axPolar.m_dGridDiameterMax / 2.0 / rgAngleRange + axPolar.m_dMinAmplitude))
                 {
                     return;
                 }

@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return retVal;
         }
 
-        internal override void DrawTrackingPointWithLabel(IRenderingEngine renderingEngine, PointFloat pointDevice)
+        internal override void DrawTrackingPointWithLabel(IRenderingEngine renderingEngine, RenderingDefinitions.PointFloat pointDevice)
         {
             if (!this.m_bShowTrackingPoint)
                 return;
@@ -404,8 +404,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             OnAfterCursorRendering(renderingEngine);
         }
 
-        internal override PointFloat GetNearestPointRD(IRenderingEngine renderingEngine
-            , PointFloat ptDevice, bool bFindDataPointByCursor)
+        internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine renderingEngine
+            , RenderingDefinitions.PointFloat ptDevice, bool bFindDataPointByCursor)
         {
             // FreeDrawResources leaves this null, so it is recreated here on demand.
             if (m_hitTestInfo == null)
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return ptCursorValueDevice;
         }
 
-        internal override void DrawHairCrossLinesWithAxisIndicators(IRenderingEngine renderingEngine, PointFloat ptDevice)
+        internal override void DrawHairCrossLinesWithAxisIndicators(IRenderingEngine renderingEngine, RenderingDefinitions.PointFloat ptDevice)
         {
             if (!m_bShowHaircross)
                 return;

@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         }
 
 
-        internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat ptMouse, bool bActualCursor)
+        internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine engine, RenderingDefinitions.PointFloat ptMouse, bool bActualCursor)
         {
             //Create needed "cleaning" tools at first call
             if (mData == null)

@@ -139,12 +139,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 },
                 AllowUserInteraction = false,
                 IncludeInAutoFit = false,
-                Packing = StockSeriesPacking.Overlapping,
+                Packing = StockSeriesPacking.On,
                 Highlight = Highlight.None,
                 CursorTrackEnabled = TrackIndicator,
                 LimitYToStackSegment = LimitYToStackSegment,
                 Visible = (SeriesType == PriceChartType.CandleStick || SeriesType == PriceChartType.Bars),
-                Style = (SeriesType == PriceChartType.Bars ? StockStyle.OHLC : StockStyle.CandleStick),
+                Style = (SeriesType == PriceChartType.Bars ? StockStyle.Bars : StockStyle.CandleStick),
                 FillUp = {GradientFill = GradientFill.Solid},
                 FillDown = {GradientFill = GradientFill.Solid}
             };
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         }
                         else if (value == PriceChartType.Bars)
                         {
-                            ohibx.Style = StockStyle.OHLC;
+                            ohibx.Style = StockStyle.Bars;
                             ohibx.Visible = true;
                             ohibv.Visible = false;
                             ohibw.Visible = false;

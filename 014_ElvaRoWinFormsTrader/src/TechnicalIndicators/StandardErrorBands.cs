@@ -149,8 +149,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         }
                         else
                         {
-                            _upperLowerBand.Fill.Style = RectFillStyle.FullRectangle;
-                            _upperLowerBand.ReverseFill.Style = RectFillStyle.FullRectangle;
+                            _upperLowerBand.Fill.Style = RectFillStyle.ColorOnly;
+                            _upperLowerBand.ReverseFill.Style = RectFillStyle.ColorOnly;
                         }
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -326,10 +326,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			};
 			_upperLowerBand.Fill.Color = FillColor;
 			_upperLowerBand.Fill.GradientFill = GradientFill.Solid;
-			_upperLowerBand.Fill.Style = FillEnabled ? RectFillStyle.FullRectangle : RectFillStyle.None;
+			_upperLowerBand.Fill.Style = FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None;
 			_upperLowerBand.ReverseFill.Color = FillColor;
 			_upperLowerBand.ReverseFill.GradientFill = GradientFill.Solid;
-			_upperLowerBand.ReverseFill.Style = FillEnabled ? RectFillStyle.FullRectangle : RectFillStyle.None;
+			_upperLowerBand.ReverseFill.Style = FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None;
 			_upperLowerBand.LineStyleHigh.Color = LineColor;
 			_upperLowerBand.LineStyleHigh.Width = LineWidth;
 			_upperLowerBand.LineStyleLow.Color = LineColor;

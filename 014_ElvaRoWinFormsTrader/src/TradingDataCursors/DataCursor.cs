@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
             //legend box
             _resultTable = view.LegendBoxes[0];
             _resultTable.ShowCheckboxes = false;
-            _resultTable.Layout = LegendBoxLayout.Horizontal;
+            _resultTable.Layout = ElvaRo.WinForms.Charting.LegendBoxLayout.Horizontal;
             _resultTable.Categorization = LegendBoxCategorization.None;
             _resultTable.AllowResize = false;
             _resultTable.Highlight = Highlight.None;

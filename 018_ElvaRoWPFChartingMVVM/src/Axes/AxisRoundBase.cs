@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The grid uses the default grid-line color at one third of its alpha. Example: alpha
 			// 255 becomes 85 with integer division.
-			Color newColor = ChartTools.ToColor(ColorRD.FromArgb(
+			Color newColor = ChartTools.ToArgb(ColorRD.FromArgb(
 				DefaultColors.m_color.A / 3,
 				DefaultColors.m_color.R,
 				DefaultColors.m_color.G,

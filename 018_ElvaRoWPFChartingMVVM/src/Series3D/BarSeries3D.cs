@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_listBarItemDrawData.Clear();
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
-                UpdateAxesFromOwner();
+                UpdateAxis();
             }
             if (!m_bVisible || m_aValues == null)
             {

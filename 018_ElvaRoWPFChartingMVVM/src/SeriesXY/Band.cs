@@ -930,9 +930,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             // With scale breaks, values are read at the press point and the
                             // current point and then subtracted, instead of converting a pixel
                             // span.
-                            double dBeginValueX = m_axisX.CoordToValueWithScaleBreaks(m_iMouseX);
+                            double dBeginValueX; m_axisX.muddw(m_iMouseX, out dBeginValueX);
                             double dOrigValueX = 0.0;
-                            dOrigValueX = m_axisX.CoordToValueWithScaleBreaks(m_iMouseDownX);
+                            m_axisX.muddw(m_iMouseDownX, out dOrigValueX);
                             dDiffValue = dBeginValueX - dOrigValueX;
                         }
                         else
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             // With scale breaks the edge follows the value under the cursor. A NaN
                             // result leaves the band unchanged.
-                            dBeginValueX = m_axisX.CoordToValueWithScaleBreaks(m_iMouseX);
+                            m_axisX.muddw(m_iMouseX, out dBeginValueX);
                             if (!double.IsNaN(dBeginValueX))
                             {
                                 if (m_bNowResizingBeginEdge)

@@ -1388,6 +1388,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return newIndex;
 		}
 
+		double IDataReader.getX(int i) { return GetDataPoint(i).X; }
+		double IDataReader.getY(int i) { return GetDataPoint(i).Y; }
 		int IDataReader.getPointCount() { return m_iPointCount; }
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					// Scaling is resolved first so the axis comparison below sees the series'
 					// actual axes.
 					if (sag3D.m_axisX == null || sag3D.m_axisY == null || sag3D.m_axisZ == null)
-						sag3D.UpdateScaling();
+						sag3D.UpdateAxis();
 
 					// A series is included if any of its three axes is the given one; it is added
 					// once even if it uses that axis in several dimensions.
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					if (sam3D != null)
 						sam3D.AddView3D(this);
 					if (sam3D.m_axisX == null || sam3D.m_axisY == null || sam3D.m_axisZ == null)
-						sam3D.UpdateScaling();
+						sam3D.UpdateAxis();
 
 					if (sam3D.m_axisX == axis || sam3D.m_axisY == axis || sam3D.m_axisZ == axis)
 						listResult.Add(sam3D);
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					if (waterfall3D != null)
 						waterfall3D.AddView3D(this);
 					if (waterfall3D.m_axisX == null || waterfall3D.m_axisY == null || waterfall3D.m_axisZ == null)
-						waterfall3D.UpdateScaling();
+						waterfall3D.UpdateAxis();
 
 					if (waterfall3D.m_axisX == axis || waterfall3D.m_axisY == axis || waterfall3D.m_axisZ == axis)
 						listResult.Add(waterfall3D);
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					if (series3D != null)
 						series3D.AddView3D(this);
 					if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
-						series3D.UpdateScaling();
+						series3D.UpdateAxis();
 
 					if (series3D.m_axisX == axis || series3D.m_axisY == axis || series3D.m_axisZ == axis)
 						listResult.Add(series3D);
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					if (series3D != null)
 						series3D.AddView3D(this);
 					if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
-						series3D.UpdateScaling();
+						series3D.UpdateAxis();
 
 					if (series3D.m_axisX == axis || series3D.m_axisY == axis || series3D.m_axisZ == axis)
 						listResult.Add(series3D);
@@ -168,8 +168,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Retrieve scaling
 			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
-				series3D.UpdateScaling();
-			// If UpdateScaling still leaves an axis unresolved, the origin is returned instead of
+				series3D.UpdateAxis();
+			// If UpdateAxis still leaves an axis unresolved, the origin is returned instead of
 			// throwing.
 			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
 				return new Vector3(0, 0, 0);
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		public PointDouble3D ConvertSeriesValueTo3DWorldCoord(Series3D.SeriesBase3D series, double x, double y, double z)
 		{
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
-				series.UpdateScaling();
+				series.UpdateAxis();
 
 			// Each axis maps onto its own world extent: X onto width, Y onto height, Z onto depth.
 			return new PointDouble3D(
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// Retrieve scaling
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
-				series.UpdateScaling();
+				series.UpdateAxis();
 			local.xAxis = series.m_axisX;
 			local.yAxis = series.m_axisY;
 			local.zAxis = series.m_axisZ;
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		public PointDouble3D Convert3DWorldCoordToSeriesValue(Series3D.SeriesBase3D series, double x, double y, double z)
 		{
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
-				series.UpdateScaling();
+				series.UpdateAxis();
 
 			return new PointDouble3D(
 				series.m_axisX.GetValueFromPixel(x, m_dimensions.m_dWidth),
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Retrieve scaling
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
-				series.UpdateScaling();
+				series.UpdateAxis();
 
 			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
 			float width = rect.Width;
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// Retrieve scaling
 			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
-				series3D.UpdateScaling();
+				series3D.UpdateAxis();
 			local.xAxis = series3D.m_axisX;
 			local.yAxis = series3D.m_axisY;
 			local.zAxis = series3D.m_axisZ;

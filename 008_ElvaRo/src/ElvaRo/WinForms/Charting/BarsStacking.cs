@@ -24,6 +24,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Bars are stacked and stretched to produce certain sum.
 		/// </summary>
 		[DescriptionAttribute("Bars are stacked and stretched to produce certain sum.")]
-		StackStretchToSum
+		StackStretchToSum,
+		Overlap = None
 	}
 }

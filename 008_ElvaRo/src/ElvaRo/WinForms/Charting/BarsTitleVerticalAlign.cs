@@ -33,6 +33,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Align to stack segment bottom (if multiple Y-axis segments are used, or graph bottom if not).
 		/// </summary>
 		[DescriptionAttribute("Align to stack segment bottom (if multiple Y-axis segments are used, or graph bottom if not).")]
-		StackSegmentBottom = 4
+		StackSegmentBottom = 4,
+		Automatic = BarTop
 	}
 }

@@ -207,11 +207,11 @@ namespace ElvaRo.WinForms.Charting
 
 					var pc_material = new ElvaRo.RenderingEngine.RenderingEngineBase.Material
 					{
-						cwyhk = series.m_material.m_3DMaterial.m_ambientColor,
-						cwyhl = selectionColor,
-						cwyho = series.m_material.m_3DMaterial.m_specularColor,
-						cwyhm = series.m_material.m_3DMaterial.m_emissiveColor,
-						cwyhn = series.m_material.m_3DMaterial.m_fSpecularPower,
+						m_ambientColor = series.m_material.m_3DMaterial.m_ambientColor,
+						m_diffuseColor = selectionColor,
+						m_specularColor = series.m_material.m_3DMaterial.m_specularColor,
+						m_emissiveColor = series.m_material.m_3DMaterial.m_emissiveColor,
+						m_fSpecularPower = series.m_material.m_3DMaterial.m_fSpecularPower,
 					};
 
 					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 							series.natjj = true;
 							highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						}
-						pmat.cwyhm = pmat.cwyhm.ivhfx(highlightColor, 50.0);
+						pmat.m_emissiveColor = pmat.m_emissiveColor.ivhfx(highlightColor, 50.0);
 					}
 					else
 					{

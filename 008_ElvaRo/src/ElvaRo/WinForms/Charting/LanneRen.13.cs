@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting
                     foreach (var vertexTextured in vertexStorage)
                     {
                         vertexTextured.m_pnLocation =
-                            new PointFloat(vertexTextured.m_pnLocation.X,
+                            new ElvaRo.RenderingDefinitions.PointFloat(vertexTextured.m_pnLocation.X,
                                 vertexTextured.m_pnLocation.Y + 4f);
                     }
                 }

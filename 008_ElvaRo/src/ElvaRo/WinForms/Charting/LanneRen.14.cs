@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Charting
 
                 fltX = x + fltLocX - rctTextLabel.Width / 2f;
                 fltY = y + labelOffsetY + ptiInnerSurfaceOffset.Y + fltToneDepth + iBoxHeightIncrease;
-                rctTextLabel.Location = new PointFloat((int)fltX, (int)fltY);
+                rctTextLabel.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)fltX, (int)fltY);
                 if (vrp.m_bShowMinValueLegendLabel)
                 {
                     textRects.Add(new gtayc(strLabel, rctTextLabel, false));
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting
 
                 fltX = x + fltLocX - rctTextLabel.Width / 2.0f;
                 fltY = y + labelOffsetY + ptiInnerSurfaceOffset.Y + fltToneDepth + iBoxHeightIncrease;
-                rctTextLabel.Location = new PointFloat((int)fltX, (int)fltY);
+                rctTextLabel.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)fltX, (int)fltY);
 
                 // Inner boundary labels that would overlap an already placed label are dropped,
                 // not moved.
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting
                     string strLabel1 = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, vrp, iSteps - 1);
                     RectangleRD rctTextLabel1 = lmtgu(strLabel1, flLegendTextLabelFont);
 
-                    rctTextLabel1.Location = new PointFloat((int)(fltX + fltToneHeight0 + fltFrameThickness), (int)fltY);
+                    rctTextLabel1.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)(fltX + fltToneHeight0 + fltFrameThickness), (int)fltY);
 
                     if (listSteps[a - 1].m_bShowLegendLabel && !IntersectsAnyTextItem(textRects, rctTextLabel))
                     {

@@ -114,9 +114,9 @@ namespace ElvaRo.WinForms.Charting
 							this.m_rd.DrawWithDrawData(axPolar.m_ddAxis);
 						}
 						// Draw diameter needle
-						ElvaRo.RenderingDefinitions.PointFloat origin = new PointFloat(0.5f, 0.5f);
-						ElvaRo.RenderingDefinitions.PointFloat location = new PointFloat(axPolar.m_rectAxisLine.X, axPolar.m_rectAxisLine.Y);
-						ElvaRo.RenderingDefinitions.SizeFloat size = new SizeFloat(axPolar.m_rectAxisLine.Width, axPolar.m_rectAxisLine.Height);
+						ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+						ElvaRo.RenderingDefinitions.PointFloat location = new ElvaRo.RenderingDefinitions.PointFloat(axPolar.m_rectAxisLine.X, axPolar.m_rectAxisLine.Y);
+						ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(axPolar.m_rectAxisLine.Width, axPolar.m_rectAxisLine.Height);
 						ElvaRo.RenderingDefinitions.ColorRD color;
 						// The needle is highlighted while it is hovered, or while the mouse is
 						// over it in the Idle state with scrolling allowed.
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting
 						if (axPolar.m_bAllowMouseScaling)
 						{
 							// Scale nib for angle range
-							origin = new PointFloat(0.5f, 0.5f);
+							origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 							location = new PointFloat(axPolar.navai.Left, axPolar.navai.Top);
 							size = new SizeFloat(axPolar.navai.Size.Width, axPolar.navai.Size.Height);
 

@@ -1018,7 +1018,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_title != null)
             {
                 m_title.m_rectText = RectangleRD.Empty;  //invalidate title measure
-                m_title.natzw = new SizeFloat(-1, -1);
+                m_title.natzw = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
             }
         }
     }

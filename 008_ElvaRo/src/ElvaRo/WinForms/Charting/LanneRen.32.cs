@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						// Draw shadow
-						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.MakeRectListDrawData(offsetRect, serie.m_shadow.color, serie.m_shadow.color, Direction.None, 0, serie.m_shadow.color);
+						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.MakeRectListDrawData(offsetRect, serie.m_shadow.color, serie.m_shadow.color, ElvaRo.RenderingDefinitions.Direction.None, 0, serie.m_shadow.color);
 
 
 
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting
 									// The temporary white primitive is used only to set up the
 									// clip area and is released right after.
 									DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { tmpRect }, ColorRD.White,
-										ColorRD.White, Direction.None, 0, ColorRD.White);
+										ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
 									m_rd.DrawDataAsStencil(InverseClip);
 									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
 								if (AreaClipHolder)
 								{
 									DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { dxsxx }, ColorRD.White,
-										ColorRD.White, Direction.None, 0, ColorRD.White);
+										ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
 									m_rd.DrawDataAsStencil(InverseClip);
 									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Charting
 							if (AreaClipHolder)
 							{
 								DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { dxsxx }, ColorRD.White,
-										ColorRD.White, Direction.None, 0, ColorRD.White);
+										ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
 								m_rd.DrawDataAsStencil(InverseClip);
 								m_rd.ClearDataFromStencil(serieClipArea);
 								DrawData.Dispose(InverseClip);
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Charting
 								if (AreaClipHolder)
 								{
 									m_rd.ClearStencil(lmtfs, 0);
-									DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
+									DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
 									m_rd.DrawDataAsStencil(InverseClip);
 									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
 								if (AreaClipHolder)
 								{
 									m_rd.ClearStencil(lmtfs, 0);
-									DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
+									DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
 									m_rd.DrawDataAsStencil(InverseClip);
 									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 							if (AreaClipHolder)
 							{
 								m_rd.ClearStencil(lmtfs, 0);
-								DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
+								DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
 								m_rd.DrawDataAsStencil(InverseClip);
 								m_rd.ClearDataFromStencil(serieClipArea);
 								DrawData.Dispose(InverseClip);

@@ -741,9 +741,9 @@ namespace ElvaRo.WinForms.Charting
 			
 			// ibjaf always passes layer 0, so nauto is the rectangle it updates.
 			if (layer == 1)
-				marker.nautp = hoverRect;
+				marker.m_amplitudeRect = hoverRect;
 			else
-				marker.nauto = hoverRect;
+				marker.m_valueRect = hoverRect;
 
 			if (marker.m_label != null && marker.m_label.m_bVisible == true)
 			{

@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting
                                     lmtlq.dycla(labelBounds);
                                 }
 
-                                DrawRectFillRotatedBorderedGDI(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
+                                DrawRectFillRotatedBorderedGDI(labelBounds, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                             }
 
                             // Shadow text items are queued before the main text so the main text
@@ -692,7 +692,7 @@ namespace ElvaRo.WinForms.Charting
                         lmtlq.dycla(labelBounds);
                     }
 
-                    DrawRectFillRotatedBorderedGDI(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
+                    DrawRectFillRotatedBorderedGDI(labelBounds, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                     if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                     {
                         RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);

@@ -88,8 +88,8 @@ namespace ElvaRo.WinForms.Charting
                      label.m_border.m_style.PixAlign(), (float)label.m_border.m_dWidth, label.m_border.m_pnColor, label.m_border.m_pnColorHighlight);
 
             //Rotation 
-            Tools2D.ComputeAlignedPosition(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
-                               new PointFloat((float)(label.m_pnLocation.m_dX), (float)(label.m_pnLocation.m_dY)),
+            Tools2D.ComputeAlignedPosition(new ElvaRo.RenderingDefinitions.SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
+                               new ElvaRo.RenderingDefinitions.PointFloat((float)(label.m_pnLocation.m_dX), (float)(label.m_pnLocation.m_dY)),
                                AnchorPoint, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign,
                                label.m_dAngle, label.m_textStyle.m_iDistance, out PointFloat pnStartposRot, out PointFloat pnAnchorRot);
 

@@ -1158,7 +1158,7 @@ namespace ElvaRo.WinForms.Charting
             var oo = ChartExtensions.ToRenderSettings(m_renderOptions);
             oo.DpiAware = lmtfw;
             oo.wpfControl = lmtgn;
-            oo.sizeDPIFactor = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
+            oo.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
             oo.designMode = IsDesignMode();
             return oo;
         }

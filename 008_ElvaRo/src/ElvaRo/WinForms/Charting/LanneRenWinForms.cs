@@ -24,10 +24,10 @@ namespace ElvaRo.WinForms.Charting
         private void FillWatermarkRectangle()
         {
             ElvaRo.RenderingDefinitions.PointFloat[] pt = new PointFloat[4];
-            pt[0] = new PointFloat(100, 100);
-            pt[1] = new PointFloat(100, 105);
-            pt[2] = new PointFloat(105, 105);
-            pt[3] = new PointFloat(105, 100);
+            pt[0] = new ElvaRo.RenderingDefinitions.PointFloat(100, 100);
+            pt[1] = new ElvaRo.RenderingDefinitions.PointFloat(100, 105);
+            pt[2] = new ElvaRo.RenderingDefinitions.PointFloat(105, 105);
+            pt[3] = new ElvaRo.RenderingDefinitions.PointFloat(105, 100);
 
             // The polyline is built once and cached in lmtce. Later calls only redraw the cached
             // data.

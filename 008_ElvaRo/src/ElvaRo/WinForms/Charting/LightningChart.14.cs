@@ -646,7 +646,7 @@ namespace ElvaRo.WinForms.Charting
 									m_rd.MakeLineDrawData(ref state.pwndr.navbf, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
-										ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
+										ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 								}
 								if (segment != null)
 								{
@@ -679,7 +679,7 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.navbh == null)
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbh, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
+										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
@@ -730,14 +730,14 @@ namespace ElvaRo.WinForms.Charting
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
-											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, lineColors, true);
+											gridColor, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, lineColors, true);
 									}
 									else
 									{
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
-											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
+											gridColor, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 									}
 								}
 								if (segment != null)
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbi, GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
-										state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
+										state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 								}
 								if (segment != null)
 								{
@@ -938,7 +938,7 @@ namespace ElvaRo.WinForms.Charting
 								DrawData.Dispose(minorTickCache[axisIndex]);
 							}
 							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-								state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
+								state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 						}
 						m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
 					}
@@ -979,13 +979,13 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Custom-coloured major ticks are built into a temporary shape
 								// that is released after drawing, not stored in the cache.
-								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false,
+								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false,
 									tickColors, true);
 							}
 							else
 							{
 								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-									state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
+									state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 							}
 						}
 						if (state.pwndr.m_bCustomTicksEnabled)

@@ -561,7 +561,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // Pattern natjn lines wider than 1 px stay unjoined when data
                                 // breaking is on, so break gaps are not bridged by the merge.
-                                if (series.m_lineStyle.natjn == ElvaRo.Common.InternalEnums.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
+                                if (series.m_lineStyle.natjn == ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
                                     merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, !series.m_dataBreaking.m_bEnabled);
                                 else
                                     merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, true);

@@ -552,7 +552,7 @@ namespace ElvaRo.WinForms.Charting
 			lineStyle.m_dWidth = this.m_viewXY.m_tbMarginBorder.m_iWidth;
 			lineStyle.m_enumPattern = LinePattern.Solid;
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;
-			lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+			lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			float halfWidth = (float)this.m_viewXY.m_tbMarginBorder.m_iWidth * 0.5f;
 			float left = this.m_viewXY.natrb.Left;
 			float right = this.m_viewXY.natrb.Right;

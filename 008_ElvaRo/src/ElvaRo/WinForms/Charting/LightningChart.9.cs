@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting
             // Index -1 asks for the minimum-value label. It is placed at the bar's bottom edge, or
             // at its top edge when the bar is reversed, and only if the palette shows the minimum
             // label.
-            label = m_legendBoxLayoutCalculator.twwij(item, palette, -1);
+            label = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, palette, -1);
 
             float labelX = barX + barWidth + borderWidth + labelOffset;
             float labelY = 0;
@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The label between rows belongs to the upper bound of the previous step, so index
                 // - 1 is used. The label is centred on the separator line.
-                label = m_legendBoxLayoutCalculator.twwij(item, palette, index - 1);
+                label = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, palette, index - 1);
 
                 labelRect = lmtgu(label, labelFont);
 
@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // For the last step boundary, the label is dropped when it would collide with
                     // the position of the final maximum label, which sits near the end of the bar.
-                    string lastLabel = m_legendBoxLayoutCalculator.twwij(item, palette, count - 1);
+                    string lastLabel = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, palette, count - 1);
                     RectangleRD lastLabelRect = lmtgu(lastLabel, labelFont);
                     float lastLabelY = (top + baseY + labelOffset);
                     if (reversed)
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (steps[count - 1].m_bShowLegendLabel)
             {
-                label = m_legendBoxLayoutCalculator.twwij(item, palette, count - 1);
+                label = m_legendBoxLayoutCalculator.GetPaletteLabelText(item, palette, count - 1);
 
                 labelRect = lmtgu(label, labelFont);
 
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
                     frameLine.m_dWidth = borderWidth;
                     frameLine.m_enumPattern = LinePattern.Solid;
                     frameLine.m_enumAntiAliasing = LineAntialias.None;
-                    frameLine.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
+                    frameLine.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                     RectangleRD previousClip = lmtlq.dyckz();
                     lmtlq.dycla(rect);

@@ -2612,7 +2612,7 @@ namespace ElvaRo.WinForms.Charting
             // A logarithmic axis with a non-gradient palette uses the linear paletted shaders.
             // Only gradients have logarithmic variants.
             dgjth lineSeriesShaderIndex = dgjth.fbgfx;
-            if (axisY.m_scaleType == AxisScaleType.Linear)
+            if (axisY.m_scaleType == ScaleType.Linear)
             {
                 if (palette.m_type == PaletteType.Gradient)
                     lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;

@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_view3D != null && lmtjb)
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
-                m_view3D.m_dataCursor.hmhmx(0, directionalLightCount, pointLightCount);
+                m_view3D.m_dataCursor.SetColorValues(0, directionalLightCount, pointLightCount);
                 RenderDataCursor(m_view3D.m_dataCursor, cursorPoint, false);
             }
 
@@ -780,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowX, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
-            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowY, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
-            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowZ, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, ElvaRo.RenderingDefinitions.LineOptimization.Normal, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowX, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, ElvaRo.RenderingDefinitions.LineOptimization.Normal, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowY, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, ElvaRo.RenderingDefinitions.LineOptimization.Normal, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowZ, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.

@@ -297,8 +297,8 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 HighResolutionActive = HighResolution && RasterExport;
-                tempViewWidth = m_chart.lRenderWidth;
-                tempViewHeight = m_chart.lRenderHeight;
+                tempViewWidth = m_chart.lmtct;
+                tempViewHeight = m_chart.lmtcs;
 
                 if(HighResolutionActive)
                 {
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // With no render data, a blank bitmap of the render size is cached so the
                         // drawing step below still has an image.
-                        bmp = new Bitmap(m_chart.lRenderWidth, m_chart.lRenderHeight);
+                        bmp = new Bitmap(m_chart.lmtct, m_chart.lmtcs);
                     }
                     mbForceUpdate = false;
                 }
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting
                 m_chart.ibigt(true);
                 if(HighResolutionActive)
                 {
-                    m_chart.restoreAfterPrinting((int)tempViewWidth, (int)tempViewHeight, m_chart.currentView.Margins, chartUpdateType, mbReturnToStaticModeEnabled);
+                    m_chart.restoreAfterPrinting((int)tempViewWidth, (int)tempViewHeight, m_chart.lmtbt.Margins, chartUpdateType, mbReturnToStaticModeEnabled);
                 }
             }
             else if(!RasterExport)
@@ -490,9 +490,9 @@ namespace ElvaRo.WinForms.Charting
             if(KeepAspectRatio)
             {
                 // Round vector views keep the full printable area even when KeepAspectRatio is on.
-                if(RasterExport || !(m_chart.currentView is Views.ViewRound.ViewRoundBase))
+                if(RasterExport || !(m_chart.lmtbt is Views.ViewRound.ViewRoundBase))
                 {
-                    double renderRatio = (double)m_chart.lRenderWidth / (double)m_chart.lRenderHeight;
+                    double renderRatio = (double)m_chart.lmtct / (double)m_chart.lmtcs;
                     srcPrintHeight = srcPrintWidth / renderRatio;
 
                     if(printWidth < srcPrintWidth)

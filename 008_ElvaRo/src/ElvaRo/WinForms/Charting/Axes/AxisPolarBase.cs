@@ -1964,7 +1964,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		public PointFloat ValueToCoordDouble(double angle, double amplitude, bool UseDip = true)
 		{
-			PointFloat pt = new PointFloat();
+			RenderingDefinitions.PointFloat pt = new RenderingDefinitions.PointFloat();
 			// Example: a grid diameter of 400 gives a radius of 200. An inner circle of 25% is 50
 			// px, and a range of 0..10 gives coeff = 150 / 10 = 15 px per unit. Amplitude 4 then
 			// lies 50 + 4 * 15 = 110 px from the centre, or 50 + 6 * 15 = 140 px when amplitude is
@@ -1984,7 +1984,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		public PointFloat ValueToCoord(IPointPolar point, bool useDip = true)
 		{
-			PointFloat pt = new PointFloat();
+			RenderingDefinitions.PointFloat pt = new RenderingDefinitions.PointFloat();
 			double dRadiusInPixels = m_dGridDiameterMax / 2.0;
 			float x, y;
 			double dInnerCircleRadiusInPixels = dRadiusInPixels * m_innerCircleRadiusPercentage / 100;
@@ -2039,7 +2039,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 
 			// according to the selected measurement units alter the result
-			PointFloat unitsfactor = (useDip) ? new PointFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor) : new PointFloat(1.0f, 1.0f);
+			RenderingDefinitions.PointFloat unitsfactor = (useDip) ? new RenderingDefinitions.PointFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor) : new RenderingDefinitions.PointFloat(1.0f, 1.0f);
 
 
 			// assign the real values
@@ -2093,7 +2093,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			// according to the selected measurement units set the factor
 
-			PointFloat unitsfactor = (UseDip) ? new PointFloat(m_Chart.m_fDPIXCoeff, m_Chart.m_fDPIYCoeff) : new PointFloat(1.0f, 1.0f);
+			RenderingDefinitions.PointFloat unitsfactor = (UseDip) ? new RenderingDefinitions.PointFloat(m_Chart.m_fDPIXCoeff, m_Chart.m_fDPIYCoeff) : new RenderingDefinitions.PointFloat(1.0f, 1.0f);
 
 			// table all needed variables
 			double fLengthX = x * unitsfactor.X - m_drawCenter.X;
@@ -2162,7 +2162,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				angle += sector.m_dBeginAngle;
 			}
 
-			PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
+			RenderingDefinitions.PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
 			value.X += title.m_iDraggedOffsetStartX;
 			value.Y += title.m_iDraggedOffsetStartY;
 

@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             if (m_bAngularAxisCircleVisible)
             {
-                PointFloat[] circlePoints = null;
+                RenderingDefinitions.PointFloat[] circlePoints = null;
                 RectangleRD circleBounds = new RectangleRD();
                 double thickness = m_iAxisThickness;
                 // The outer circle is drawn one axis thickness beyond the plot radius, so its
@@ -232,8 +232,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             double[] realValues = null;
             double[] imagValues = null;
-            PointFloat[] realPoints = null;
-            PointFloat[] imagPoints = null;
+            RenderingDefinitions.PointFloat[] realPoints = null;
+            RenderingDefinitions.PointFloat[] imagPoints = null;
 
             switch (GridType)
             {
@@ -441,9 +441,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal PolylineCacheItem CreateGridLineItem(GridInfo gridInfo, LineStyle lineStyle)
         {
-            PointFloat center = Logic.Convert(m_View.UCValueToCoord(Logic.Convert(gridInfo.mCircle.mCenter), false));
+            RenderingDefinitions.PointFloat center = Logic.Convert(m_View.UCValueToCoord(Logic.Convert(gridInfo.mCircle.mCenter), false));
             double radius = gridInfo.mCircle.mRadius * gridInfo.mScale.mRadius;
-            PointFloat[] points = null;
+            RenderingDefinitions.PointFloat[] points = null;
             RectangleRD pointsBounds = new RectangleRD();
 
             PolylineCacheItem item = null;
@@ -460,14 +460,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Both coordinate arrays and the result buffer are allocated here, so any passed-in arrays
         /// are replaced.
         /// </summary>
-        private void SubdividePolyline(PointFloat[] drawPos, ref float[] xValues, ref float[] yValues, float maxDistance, int pointCount, out PointFloat[] result)
+        private void SubdividePolyline(RenderingDefinitions.PointFloat[] drawPos, ref float[] xValues, ref float[] yValues, float maxDistance, int pointCount, out RenderingDefinitions.PointFloat[] result)
         {
             // Capacity grows with the cube of pointCount, and the result buffer with the square of
             // that. pointCount 4 gives capacity 64 and room for 4096 points.
             int capacity = pointCount * pointCount * pointCount;
             int sourceIndex = 0;
 
-            result = new PointFloat[capacity * capacity];
+            result = new RenderingDefinitions.PointFloat[capacity * capacity];
 
             xValues = new float[capacity];
             yValues = new float[capacity];
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         // returns the squared distance.
                         if (Norm2(drawPos[sourceIndex], drawPos[0]) >= maxDistance)
                         {
-                            result[resultCount++] = new PointFloat((float)((drawPos[sourceIndex].X + drawPos[0].X) / 2f), (float)((drawPos[sourceIndex].Y + drawPos[0].Y) / 2f));
+                            result[resultCount++] = new RenderingDefinitions.PointFloat((float)((drawPos[sourceIndex].X + drawPos[0].X) / 2f), (float)((drawPos[sourceIndex].Y + drawPos[0].Y) / 2f));
                         }
                         sourceIndex += 1;
                     }
@@ -521,7 +521,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary>
         /// Returns the squared distance, so callers must pass maxDistance as a squared length.
         /// </summary>
-        private float Norm2(PointFloat start, PointFloat end)
+        private float Norm2(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end)
         { return (float)((end.X - start.X) * (end.X - start.X) + (end.Y - start.Y) * (end.Y - start.Y)); }
 
         /// <summary>
@@ -529,11 +529,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// (squared). Each midpoint is written before its two halves, so the output is in
         /// pre-order, not along the line. There is no bounds check against the result buffer.
         /// </summary>
-        private void SubdivideSegment(PointFloat start, PointFloat end, float maxDistance, ref int resultCount, ref PointFloat[] result)
+        private void SubdivideSegment(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end, float maxDistance, ref int resultCount, ref RenderingDefinitions.PointFloat[] result)
         {
             if (Norm2(start, end) > maxDistance)
             {
-                PointFloat mid = new PointFloat((end.X + start.X) / 2f, (end.Y + start.Y) / 2f);
+                RenderingDefinitions.PointFloat mid = new RenderingDefinitions.PointFloat((end.X + start.X) / 2f, (end.Y + start.Y) / 2f);
                 result[resultCount++] = mid;
                 SubdivideSegment(start, mid, maxDistance, ref resultCount, ref result);
                 SubdivideSegment(mid, end, maxDistance, ref resultCount, ref result);
@@ -546,12 +546,12 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Draws a single grid circle. The label is always returned as null even when one was
         /// built, and the method always returns true.
         /// </summary>
-        internal bool DrawGridLine(double value, GridIndex gridIndex, LineStyle gridLineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out PolylineCacheItem line, out RendererText label, ref double outValue, out PointFloat point)
+        internal bool DrawGridLine(double value, GridIndex gridIndex, LineStyle gridLineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out PolylineCacheItem line, out RendererText label, ref double outValue, out RenderingDefinitions.PointFloat point)
         {
             double circleRadius = 0;
             PolylineCacheItem drawnLine;
             RendererText drawnLabel;
-            PointFloat drawnPoint;
+            RenderingDefinitions.PointFloat drawnPoint;
             DrawGridsAndLabels(value, gridIndex, gridLineStyle, font, labelTextColor, bounds, radius, out drawnLine, out drawnLabel, ref circleRadius, out drawnPoint);
             line = drawnLine;
             label = null;
@@ -564,19 +564,19 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Builds one grid circle and, if labels are shown, its rotated label. Returns false only
         /// for a NaN value, and then leaves the line, label, radius and point at their defaults.
         /// </summary>
-        private bool DrawGridsAndLabels(double value, GridIndex gridIndex, LineStyle lineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out PolylineCacheItem myLine, out RendererText labelOut, ref double outSingleValue, out PointFloat point)
+        private bool DrawGridsAndLabels(double value, GridIndex gridIndex, LineStyle lineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out PolylineCacheItem myLine, out RendererText labelOut, ref double outSingleValue, out RenderingDefinitions.PointFloat point)
         {
             labelOut = null;
             myLine = null;
             outSingleValue = 0;
-            point = new PointFloat();
-            var plotRadius = new PointFloat(1f, 0f) * (float)radius;
+            point = new RenderingDefinitions.PointFloat();
+            var plotRadius = new RenderingDefinitions.PointFloat(1f, 0f) * (float)radius;
             if (double.IsNaN(value))
             {
                 return false;
             }
 
-            PointFloat circleCenter;
+            RenderingDefinitions.PointFloat circleCenter;
             double circleRadius;
             ChartingMVVM.PointFloat gammaPoint;
             double endAngle = 360;
@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // Real circles touch the right edge of the chart, so the center lies one circle
                 // radius inside the right end of the horizontal axis.
                 circleRadius = AxisSmithBase.RealCircleRadius(value, radius);
-                circleCenter = new PointFloat((float)(mCenter.X + radius - circleRadius), mCenter.Y);
+                circleCenter = new RenderingDefinitions.PointFloat((float)(mCenter.X + radius - circleRadius), mCenter.Y);
                 gammaPoint = SmithToGamma(new PointSmith(value, 0d, false, null)) * (float)radius;
                 outSingleValue = circleRadius;
                 point = circleCenter;
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // sign of the radius chooses the half above or below; the offset radius is
                 // returned as a positive value.
                 circleRadius = AxisSmithBase.ImagCircleRadius(value, 1) * radius;
-                circleCenter = new PointFloat((float)(mCenter.X + radius), (float)(mCenter.Y - circleRadius));
+                circleCenter = new RenderingDefinitions.PointFloat((float)(mCenter.X + radius), (float)(mCenter.Y - circleRadius));
 
                 if (circleRadius < 0)
                 {
@@ -638,13 +638,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             var visible = gridOptions.m_bLabelsVisible;
             var labelText = "";
-            PointFloat labelPosition = new PointFloat();
+            RenderingDefinitions.PointFloat labelPosition = new RenderingDefinitions.PointFloat();
             double textAngle = 0;
             RectangleRD labelRect = new RectangleRD();
 
             if (visible)
             {
-                PointFloat gammaPosition = Logic.ToRD(gammaPoint) + mCenter;
+                RenderingDefinitions.PointFloat gammaPosition = Logic.ToRD(gammaPoint) + mCenter;
                 double polarAngle = 0;
                 labelPosition = gammaPosition;
 
@@ -689,7 +689,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     // Imaginary labels run tangent to their circle, a quarter turn from the polar
                     // angle. Positive angles turn back and others turn forward.
                     textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
 
                     double offset = (Logic.GetExtent(labelRect) / 2f).ToDouble();
                     // The label is pushed outward by half its extent, so it sits beside the
@@ -713,14 +713,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                     polarAngle = ChartExtensions.RadToDeg(Math.Atan2((double)(-1f * (labelPosition.Y - circleCenter.Y)), (double)(labelPosition.X - circleCenter.X)));
                     textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
 
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
                     labelPosition = Logic.GetCenter(labelRect);
 
                     visible = labelPosition.DistanceSquared(mCenter) < Math.Pow(radius, 2);
                 }
             }
 
-            PointFloat[] drawPos = null;
+            RenderingDefinitions.PointFloat[] drawPos = null;
             RectangleRD drawBounds = new RectangleRD();
             mRenderer.m_rd.UpdatePolylineArrayByCenterAndRadius(circleCenter, ChartExtensions.DegToRad(startAngle), ChartExtensions.DegToRad(endAngle), 0.0, 0.0, Math.Abs(circleRadius), lineStyle.mPenLineColor, lineStyle.mPenLineColor, lineStyle.m_dWidth, false, Logic.Convert(lineStyle.Pattern), lineStyle.m_iPatternScale, ref drawPos, ref drawBounds, ref myLine);
 
@@ -750,7 +750,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Builds every circle and label for one axis: first the standard values, then any custom
         /// extra lines. outVals and points get one slot per line, in that same order.
         /// </summary>
-        private bool DrawGridsAndLabels(GridIndex iAxis, LineStyle gridLineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out List<PolylineCacheItem> retListLines, out List<RendererText> retListTexts, ref double[] outVals, out PointFloat[] points)
+        private bool DrawGridsAndLabels(GridIndex iAxis, LineStyle gridLineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out List<PolylineCacheItem> retListLines, out List<RendererText> retListTexts, ref double[] outVals, out RenderingDefinitions.PointFloat[] points)
         {
 
             // An infinite or NaN radius would give no usable geometry, so it throws instead of
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 retListLines = new List<PolylineCacheItem>();
                 retListTexts = new List<RendererText>();
-                points = new PointFloat[] { };
+                points = new RenderingDefinitions.PointFloat[] { };
                 return false;
             }
 
@@ -780,7 +780,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             retListLines = new List<PolylineCacheItem>();
             retListTexts = new List<RendererText>();
             outVals = new double[totalCount];
-            points = new PointFloat[totalCount];
+            points = new RenderingDefinitions.PointFloat[totalCount];
             PolylineCacheItem line;
             RendererText label;
             double gridValue;
@@ -861,8 +861,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             double radius = gridInfo.mScale.mRadius;
             double circleRadius = gridInfo.mCircle.mRadius * radius;
-            PointFloat labelPosition = m_View.GetValueAsCoordinate(gridInfo.mLabelPoint, false);
-            PointFloat circleCenter = m_View.GetValueAsCoordinate(gridInfo.mCircle.mCenter, false);
+            RenderingDefinitions.PointFloat labelPosition = m_View.GetValueAsCoordinate(gridInfo.mLabelPoint, false);
+            RenderingDefinitions.PointFloat circleCenter = m_View.GetValueAsCoordinate(gridInfo.mCircle.mCenter, false);
             bool visible = true;
 
             RendererText label = null;
@@ -881,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 polarAngle = ChartExtensions.RadToDeg(Math.Atan2(-1 * circleRadius - (labelPosition.Y - mCenter.Y), labelPosition.X - mCenter.X - radius));
                 textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
 
                 double offset = (Logic.GetExtent(labelRect) / 2f).ToDouble();
                 // The push-out direction follows the sign of the info's Y direction, not the
@@ -904,7 +904,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 visible = labelPosition.DistanceSquared(mCenter) < Math.Pow(radius, 2);
                 if (visible)
                 {
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
                     labelPosition = Logic.GetCenter(labelRect);
                 }
             }
@@ -933,16 +933,16 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Draws a temporary straight line at once and disposes of it, so nothing is kept in a
         /// cache.
         /// </summary>
-        void DrawLine(PointFloat start, PointFloat end, ColorRD color)
+        void DrawLine(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end, ColorRD color)
         {
             var line = CreateLine(start, end, color);
             m_View.mRenderer.m_rd.DrawPolyLine(line);
             line.Dispose();
         }
 
-        PolylineCacheItem CreateLine(PointFloat start, PointFloat end, ColorRD color)
+        PolylineCacheItem CreateLine(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end, ColorRD color)
         {
-            var points = new PointFloat[] { start, end };
+            var points = new RenderingDefinitions.PointFloat[] { start, end };
 
             return m_View.mRenderer.m_rd.CreatePolyLine(points, false, 5f, LineType2D.Solid, 1, LineEndStyle.None, color.ToUInt(), PlotAreaColorMarkingStyle.NA, false, false, true);
         }
@@ -969,22 +969,22 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return;
             }
 
-            PointFloat[] axisPoints = new PointFloat[2];
+            RenderingDefinitions.PointFloat[] axisPoints = new RenderingDefinitions.PointFloat[2];
 
             double axisLength = plotWidth;
             // Rotation is fixed at zero, so the Rotate calls leave the points as they are.
             double rotation = 0.0;
 
-            axisPoints[0] = new PointFloat((float)(mCenter.X - axisLength / 2), (float)mCenter.Y);
-            axisPoints[1] = new PointFloat((float)(mCenter.X + axisLength / 2), (float)mCenter.Y);
+            axisPoints[0] = new RenderingDefinitions.PointFloat((float)(mCenter.X - axisLength / 2), (float)mCenter.Y);
+            axisPoints[1] = new RenderingDefinitions.PointFloat((float)(mCenter.X + axisLength / 2), (float)mCenter.Y);
 
             mAxisLine = new RectangleRD(axisPoints[0].X + (float)axisLength / 2f, axisPoints[0].Y, (float)axisLength, (float)m_iAxisThickness);
-            PointFloat axisLocation = new PointFloat(mAxisLine.X, mAxisLine.Y);
+            RenderingDefinitions.PointFloat axisLocation = new RenderingDefinitions.PointFloat(mAxisLine.X, mAxisLine.Y);
             AxisRoundBase.RotatePoint(mCenter, ref axisLocation, rotation);
-            mAxisLine.Location = new PointFloat(axisLocation.X, axisLocation.Y);
+            mAxisLine.Location = new RenderingDefinitions.PointFloat(axisLocation.X, axisLocation.Y);
             float nibWidth = (float)m_scaleNib.m_size.m_dWidth;
             float nibHeight = (float)m_scaleNib.m_size.m_dHeight;
-            PointFloat nibLocation = new PointFloat(axisPoints[1].X - nibWidth / 2f, axisPoints[1].Y + nibHeight / 2f - 2f);
+            RenderingDefinitions.PointFloat nibLocation = new RenderingDefinitions.PointFloat(axisPoints[1].X - nibWidth / 2f, axisPoints[1].Y + nibHeight / 2f - 2f);
             AxisRoundBase.RotatePoint(mCenter, ref nibLocation, rotation);
             mAxisArrowHead = new RectangleRD(nibLocation.X, nibLocation.Y, nibWidth, nibHeight);
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(rotation);

@@ -29,13 +29,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		internal virtual void FreeResources(bool bDisposing) { }
 		internal virtual void FreeFrameMemory(bool everything) { }
 		internal virtual void WriteSavedPrimitivesOntoView(IRenderingEngine engine) { }
-		internal virtual void DrawDCHairCross(IRenderingEngine engine, PointFloat cursorPoint) { }
+		internal virtual void DrawDCHairCross(IRenderingEngine engine, RenderingDefinitions.PointFloat cursorPoint) { }
 		internal virtual void DrawCachedPrimitivesToEngine(IRenderingEngine engine) { }
 		internal virtual void DrawAll(IRenderingEngine renderingEngine) { }
 		internal virtual void Draw(IRenderingEngine engine) { }
 		internal virtual void FreeDrawResources(bool bMainChart) { }
-		internal virtual void DrawHairCrossLinesWithAxisIndicators(IRenderingEngine renderingEngine, PointFloat ptDevice) { }
-		internal virtual void DrawTrackingPointWithLabel(IRenderingEngine renderingEngine, PointFloat pointDevice) { }
+		internal virtual void DrawHairCrossLinesWithAxisIndicators(IRenderingEngine renderingEngine, RenderingDefinitions.PointFloat ptDevice) { }
+		internal virtual void DrawTrackingPointWithLabel(IRenderingEngine renderingEngine, RenderingDefinitions.PointFloat pointDevice) { }
 		internal virtual void yweed(IRenderingEngine engine) { }
 
 		#region fields
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		internal bool m_isShowed;
 		
 		// Rotate.
-		private PointFloat[][] m_aRotatingCornerCandidates;
+		private RenderingDefinitions.PointFloat[][] m_aRotatingCornerCandidates;
 
 		#endregion Optimizations.
 		#endregion Run time fields.
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
 		#region DataCursorDrawing Rendering
 
-		internal virtual void HaircrossDraw(IRenderingEngine iRenderer, PointFloat locationRD_LT)
+		internal virtual void HaircrossDraw(IRenderingEngine iRenderer, RenderingDefinitions.PointFloat locationRD_LT)
 		{
 			// When the tracking point is hidden, or the Bitmap shape has no image, the cached
 			// point image is released so a stale image is not drawn.
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 				IRenderingCompatibleStyle pointBrushStyle = RenderingUtils.ToRenderingStyle(m_trackingPointStyle);
 				// The image is passed by ref so the renderer can create or reuse the cached
 				// tracking point image. HaircrossDraw(iRenderer) later blits that cache.
-				iRenderer.DrawPoint_RD(ref m_trackingPointImage, new PointFloat[] { locationRD_LT }, pointBrushStyle, false, false, null, PointColoringTarget.Off);
+				iRenderer.DrawPoint_RD(ref m_trackingPointImage, new RenderingDefinitions.PointFloat[] { locationRD_LT }, pointBrushStyle, false, false, null, PointColoringTarget.Off);
 			}
 		}
 
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// </summary>
 		/// <param name="iRenderer">RenderingEngine interface.</param>
 		/// <param name="locationRD_LT">Location of the result table.</param>
-		internal virtual void DrawResultTable(IRenderingEngine iRenderer, PointFloat locationRD_LT)
+		internal virtual void DrawResultTable(IRenderingEngine iRenderer, RenderingDefinitions.PointFloat locationRD_LT)
 		{
 			// When the table is hidden, m_rectResult keeps its previous value.
 			if (m_bShowResultTable == false)
@@ -379,15 +379,15 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// <summary>
 		/// Returns the nearest data point to given location.
 		/// </summary>
-		internal virtual PointFloat GetNearestPointRD(IRenderingEngine iRenderer, PointFloat locationRD_LT, bool snapToNearestDataPoint)
+		internal virtual RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine iRenderer, RenderingDefinitions.PointFloat locationRD_LT, bool snapToNearestDataPoint)
 		{
-			return default(PointFloat);
+			return default(RenderingDefinitions.PointFloat);
 		}
 
 		/// <summary>
 		/// Updates whether the cursor is shown for given location.
 		/// </summary>
-		internal virtual void UpdateShowState(IRenderingEngine iRenderer, PointFloat locationRD_LT)
+		internal virtual void UpdateShowState(IRenderingEngine iRenderer, RenderingDefinitions.PointFloat locationRD_LT)
 		{
 			// Without a draw context nothing is evaluated, and m_isShowed keeps its last value.
 			if (m_drawContext == null)
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 				m_isShowed = false;
 				return;
 			}
-			PointFloat point = this.GetNearestPointRD(iRenderer, locationRD_LT, m_bSnapToNearestDataPoint);
+			RenderingDefinitions.PointFloat point = this.GetNearestPointRD(iRenderer, locationRD_LT, m_bSnapToNearestDataPoint);
 			// GetNearestPointRD signals "no point" with a NaN X coordinate.
 			m_isShowed = !float.IsNaN(point.X);
 			// A snapped point can lie outside the area even when the mouse is inside. In that case
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// <summary>
 		/// Finds the rotated placement of the result table that stays inside the drawing area.
 		/// </summary>
-		private PointFloat ResultRectangle_FixRotate(double angleRad, ref RectangleRD rect, out PointFloat originAnchor, out PointFloat origin)
+		private RenderingDefinitions.PointFloat ResultRectangle_FixRotate(double angleRad, ref RectangleRD rect, out RenderingDefinitions.PointFloat originAnchor, out RenderingDefinitions.PointFloat origin)
 		{
 			// Width and height are counted inclusively. For example, start 0 and limit 499 give
 			// 500.
@@ -429,38 +429,38 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// this method is not reentrant.
 			if (m_aRotatingCornerCandidates == null)
 			{
-				m_aRotatingCornerCandidates = new PointFloat[4][];
-				m_aRotatingCornerCandidates[0] = new PointFloat[4];
-				m_aRotatingCornerCandidates[1] = new PointFloat[4];
-				m_aRotatingCornerCandidates[2] = new PointFloat[4];
-				m_aRotatingCornerCandidates[3] = new PointFloat[4];
+				m_aRotatingCornerCandidates = new RenderingDefinitions.PointFloat[4][];
+				m_aRotatingCornerCandidates[0] = new RenderingDefinitions.PointFloat[4];
+				m_aRotatingCornerCandidates[1] = new RenderingDefinitions.PointFloat[4];
+				m_aRotatingCornerCandidates[2] = new RenderingDefinitions.PointFloat[4];
+				m_aRotatingCornerCandidates[3] = new RenderingDefinitions.PointFloat[4];
 			}
-			PointFloat displacementPixel;
+			RenderingDefinitions.PointFloat displacementPixel;
 
 			// Rotating at origin 0_LB
-			PointFloat b0_LB = rect.Location + new PointFloat(0, rect.Height);
+			RenderingDefinitions.PointFloat b0_LB = rect.Location + new RenderingDefinitions.PointFloat(0, rect.Height);
 			m_aRotatingCornerCandidates[0][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location, angleRad);
 			m_aRotatingCornerCandidates[0][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect), angleRad);
 			m_aRotatingCornerCandidates[0][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect), angleRad);
 			m_aRotatingCornerCandidates[0][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect), angleRad);
-			m_aRotatingCornerCandidates[1][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[1][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[1][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[1][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[3][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new PointFloat(-rect.Width, 0), angleRad);
-			m_aRotatingCornerCandidates[3][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new PointFloat(-rect.Width, 0), angleRad);
-			m_aRotatingCornerCandidates[3][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new PointFloat(-rect.Width, 0), angleRad);
-			m_aRotatingCornerCandidates[3][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new PointFloat(-rect.Width, 0), angleRad);
+			m_aRotatingCornerCandidates[1][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[1][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[1][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[1][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[3][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
+			m_aRotatingCornerCandidates[3][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
+			m_aRotatingCornerCandidates[3][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
+			m_aRotatingCornerCandidates[3][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
 			// First pass: the first candidate, in index order, with all four rotated corners
 			// inside the area wins outright. The inner loop stops at the first corner that falls
 			// outside.
 			for (int candidateIndex = 0; candidateIndex < m_aRotatingCornerCandidates.Length; candidateIndex++)
 			{
-				PointFloat[] cornerCandidates = m_aRotatingCornerCandidates[candidateIndex];
+				RenderingDefinitions.PointFloat[] cornerCandidates = m_aRotatingCornerCandidates[candidateIndex];
 				int rotatedCandidateInside = 0;
 				for (int cornerIndex = 0; cornerIndex < cornerCandidates.Length; cornerIndex++)
 				{
@@ -480,24 +480,24 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					switch (candidateIndex)
 					{
 						case 0:
-							originAnchor = new PointFloat(0, 1);
-							displacementPixel = new PointFloat(cornerScaler, -cornerScaler);
+							originAnchor = new RenderingDefinitions.PointFloat(0, 1);
+							displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
 							break;
 						case 1:
-							originAnchor = new PointFloat(0, 0);
-							displacementPixel = new PointFloat(cornerScaler, cornerScaler);
+							originAnchor = new RenderingDefinitions.PointFloat(0, 0);
+							displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, cornerScaler);
 							break;
 						case 2:
-							originAnchor = new PointFloat(1, 0);
-							displacementPixel = new PointFloat(-cornerScaler, cornerScaler);
+							originAnchor = new RenderingDefinitions.PointFloat(1, 0);
+							displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, cornerScaler);
 							break;
 						case 3:
-							originAnchor = new PointFloat(1, 1);
-							displacementPixel = new PointFloat(-cornerScaler, -cornerScaler);
+							originAnchor = new RenderingDefinitions.PointFloat(1, 1);
+							displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, -cornerScaler);
 							break;
 						default:
-							originAnchor = new PointFloat(0, 1);
-							displacementPixel = new PointFloat(cornerScaler, -cornerScaler);
+							originAnchor = new RenderingDefinitions.PointFloat(0, 1);
+							displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
 							break;
 					}
 					origin = RenderingUtils.GetFourthCorner(rect);
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			int bestCount = 0;
 			for (int candidateIndex = 0; candidateIndex < m_aRotatingCornerCandidates.Length; candidateIndex++)
 			{
-				PointFloat[] cornerCandidates = m_aRotatingCornerCandidates[candidateIndex];
+				RenderingDefinitions.PointFloat[] cornerCandidates = m_aRotatingCornerCandidates[candidateIndex];
 				// Rotating by -angleRad undoes the earlier rotation, which recovers the un-rotated
 				// corner coordinates.
 				int wBegin = (int)AxisRoundBase.RotatePoint(b0_LB, cornerCandidates[0], -angleRad).X;
@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					for (int hIndex = hBegin; hIndex <= hCount; hIndex++)
 					{
 
-						PointFloat cornerCandidate = AxisRoundBase.RotatePoint(b0_LB, new PointFloat(wIndex, hIndex), angleRad);
+						RenderingDefinitions.PointFloat cornerCandidate = AxisRoundBase.RotatePoint(b0_LB, new RenderingDefinitions.PointFloat(wIndex, hIndex), angleRad);
 						if (!(cornerCandidate.X < m_drawContext.m_iWidthPixelStart) && !(cornerCandidate.X > imageWidth) && !(cornerCandidate.Y < m_drawContext.m_iHeightPixelStart) && !(cornerCandidate.Y > imageHeight))
 						{
 							rotatedCandidateInside += 1;
@@ -542,33 +542,33 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// is used.
 			if (bestCandidateIndex == -1)
 			{
-				originAnchor = new PointFloat(0, 1);
+				originAnchor = new RenderingDefinitions.PointFloat(0, 1);
 				origin = RenderingUtils.GetFourthCorner(rect);
-				return new PointFloat(cornerScaler, -cornerScaler);
+				return new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
 			}
 			else
 			{
 				switch (bestCandidateIndex)
 				{
 					case 0:
-						originAnchor = new PointFloat(0, 1);
-						displacementPixel = new PointFloat(cornerScaler, -cornerScaler);
+						originAnchor = new RenderingDefinitions.PointFloat(0, 1);
+						displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
 						break;
 					case 1:
-						originAnchor = new PointFloat(0, 0);
-						displacementPixel = new PointFloat(cornerScaler, cornerScaler);
+						originAnchor = new RenderingDefinitions.PointFloat(0, 0);
+						displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, cornerScaler);
 						break;
 					case 2:
-						originAnchor = new PointFloat(1, 0);
-						displacementPixel = new PointFloat(-cornerScaler, cornerScaler);
+						originAnchor = new RenderingDefinitions.PointFloat(1, 0);
+						displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, cornerScaler);
 						break;
 					case 3:
-						originAnchor = new PointFloat(1, 1);
-						displacementPixel = new PointFloat(-cornerScaler, -cornerScaler);
+						originAnchor = new RenderingDefinitions.PointFloat(1, 1);
+						displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, -cornerScaler);
 						break;
 					default:
-						originAnchor = new PointFloat(0, 1);
-						displacementPixel = new PointFloat(cornerScaler, -cornerScaler);
+						originAnchor = new RenderingDefinitions.PointFloat(0, 1);
+						displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
 						break;
 				}
 				// Every branch reports the same origin, the fourth corner of rect. Callers rotate
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// </summary>
 		/// <param name="iRenderer">RenderingEngine to use for drawing.</param>
 		/// <param name="inPointRD">Cursor location.</param>
-		internal virtual void PrepareHaircrossAndLabels(IRenderingEngine iRenderer, PointFloat inPointRD)
+		internal virtual void PrepareHaircrossAndLabels(IRenderingEngine iRenderer, RenderingDefinitions.PointFloat inPointRD)
 		{
 		}
 		
@@ -665,11 +665,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					}
 					double angle = this.m_results.m_dRotateAngle;
 					double angleRad = MathRoutines.DegreesAsRadians(angle);
-					PointFloat origin, originAnchor;
+					RenderingDefinitions.PointFloat origin, originAnchor;
 					// drawRect may be adjusted by reference. All later positions are rotated about
 					// origin and then shifted by displacementPixel, so text, indicators and lines
 					// move with the frame.
-					PointFloat displacementPixel = this.ResultRectangle_FixRotate(angleRad, ref drawRect, out originAnchor, out origin);
+					RenderingDefinitions.PointFloat displacementPixel = this.ResultRectangle_FixRotate(angleRad, ref drawRect, out originAnchor, out origin);
 
 					RectangleRD drawingRect = drawRect;
 					// Moved by half its size because the rectangle is drawn relative to
@@ -689,7 +689,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 						m_drawContext.DrawRectangle(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, this.m_results.m_border.m_style, borderWidth, this.m_results.m_border.m_color1, this.m_results.m_border.m_penColor2, false, false);
 					}
 
-					PointFloat regionRasterLocation_LT = drawRect.Location;
+					RenderingDefinitions.PointFloat regionRasterLocation_LT = drawRect.Location;
 					// Converts the anchored location back to the unrotated top-left corner, then
 					// applies the padding. For anchor (1,0) on a 120x60 table the X moves left by
 					// 120 and the Y is not shifted.
@@ -698,8 +698,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					regionRasterLocation_LT.X += this.m_results.m_padding.Left;
 					regionRasterLocation_LT.Y += this.m_results.m_padding.Top;
 
-					PointFloat inner_LT = regionRasterLocation_LT;
-					PointFloat originAnchorZero = new PointFloat(0.5f,0.5f);
+					RenderingDefinitions.PointFloat inner_LT = regionRasterLocation_LT;
+					RenderingDefinitions.PointFloat originAnchorZero = new RenderingDefinitions.PointFloat(0.5f,0.5f);
 
 					// One row's height is the height of an empty string in the value font.
 					RectangleRD emptyRect = iRenderer.GetStringRectangle("", this.m_results.m_mappedValueFont);
@@ -718,7 +718,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 								ChartNode node = valPair.Item1;
 								if (this.m_bShowColorIndicator) {
 									inner_LT.Y = regionRasterLocation_LT.Y;
-									PointFloat indicatorLocationRD_LT = new PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
+									RenderingDefinitions.PointFloat indicatorLocationRD_LT = new RenderingDefinitions.PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
 									AxisRoundBase.RotatePoint(origin, ref indicatorLocationRD_LT, angleRad);
 									indicatorLocationRD_LT += displacementPixel;
 									ColorRD indicatorColor = this.IndicatorDefinition(node);
@@ -738,7 +738,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 									if (!string.IsNullOrEmpty(line)) {
 										RectangleRD bounds = iRenderer.GetStringRectangle(line, this.m_results.m_mappedValueFont);
 										RectangleRD outRect = new RectangleRD(0f, 0f, 0f, 0f);
-										inner_LT = regionRasterLocation_LT + new PointFloat(bounds.Width/2, yPixelStep/2) ;
+										inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(bounds.Width/2, yPixelStep/2) ;
 										AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 										inner_LT += displacementPixel;
 
@@ -776,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 						} else {
 							column = this.m_results.m_textColor;
 						}
-						inner_LT = groupRect.Location + new PointFloat(groupRect.Width/2, groupRect.Height/2) ;
+						inner_LT = groupRect.Location + new RenderingDefinitions.PointFloat(groupRect.Width/2, groupRect.Height/2) ;
 						AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 						inner_LT += displacementPixel;
 						SizeFloat sizeRD = new SizeFloat();
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							// For example, a group height of 40 with a two-line title gives 40/4/2
 							// = 5.
 							sizeRD = new SizeFloat(drawRect.Width, (float)(groupRect.Height/(4)/lineno));
-							PointFloat indicatorLocationRD_LT = new PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
+							RenderingDefinitions.PointFloat indicatorLocationRD_LT = new RenderingDefinitions.PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
 							AxisRoundBase.RotatePoint(origin, ref indicatorLocationRD_LT, angleRad);
 							indicatorLocationRD_LT += displacementPixel;
 							ColorRD indicatorColor = this.IndicatorDefinition(group.Node);
@@ -797,7 +797,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							regionRasterLocation_LT.Y += 2;
 						}
 						regionRasterLocation_LT.X = y0;
-						inner_LT = regionRasterLocation_LT + new PointFloat(groupRect.Width/2, groupRect.Height/2) ;
+						inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(groupRect.Width/2, groupRect.Height/2) ;
 						AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 						inner_LT += displacementPixel;
 						float num2 = groupRect.Height;
@@ -827,7 +827,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 								regionRasterLocation_LT.X = num4 + 4f;
 
 								RectangleRD ItemRect = iRenderer.GetStringRectangle(items.Name, this.m_results.m_mappedValueFont);
-								inner_LT = regionRasterLocation_LT + new PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
+								inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
 								AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 								inner_LT += displacementPixel;
 
@@ -840,7 +840,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 									// pixels past the previous position.
 									regionRasterLocation_LT.X += ResultTable.ValueOffset + 4f;
 
-									inner_LT = regionRasterLocation_LT + new PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
+									inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
 									AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
 									inner_LT += displacementPixel;
 
@@ -853,28 +853,28 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							// The vertical divider sits just after the name column. It runs from
 							// the bottom of the group title to the last item row.
 							num4 += tokenWidth + ResultTable.ValueOffset;
-							PointFloat startPoint = new PointFloat ( num4, num3);
-							PointFloat endPoint = new PointFloat( num4, regionRasterLocation_LT.Y);
+							RenderingDefinitions.PointFloat startPoint = new RenderingDefinitions.PointFloat ( num4, num3);
+							RenderingDefinitions.PointFloat endPoint = new RenderingDefinitions.PointFloat( num4, regionRasterLocation_LT.Y);
 
 							AxisRoundBase.RotatePoint(origin, ref startPoint, angleRad);
 							AxisRoundBase.RotatePoint(origin, ref endPoint, angleRad);
 
 							startPoint += displacementPixel;
 							endPoint += displacementPixel;
-							iRenderer.DrawLine_RD(new PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
+							iRenderer.DrawLine_RD(new RenderingDefinitions.PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
 								this.m_results.m_border.m_color1.Color, DashCap.Flat);
 							// Horizontal separators go only between groups, never after the last
 							// one.
 							if (1 < this.m_results.m_resultGroups.Count && a < this.m_results.m_resultGroups.Count - 1) {
-								startPoint = new PointFloat ( groupRect.X, regionRasterLocation_LT.Y);
-								endPoint = new PointFloat( groupRect.Right, regionRasterLocation_LT.Y);
+								startPoint = new RenderingDefinitions.PointFloat ( groupRect.X, regionRasterLocation_LT.Y);
+								endPoint = new RenderingDefinitions.PointFloat( groupRect.Right, regionRasterLocation_LT.Y);
 
 								AxisRoundBase.RotatePoint(origin, ref startPoint, angleRad);
 								AxisRoundBase.RotatePoint(origin, ref endPoint, angleRad);
 
 								startPoint += displacementPixel;
 								endPoint += displacementPixel;
-								iRenderer.DrawLine_RD(new PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
+								iRenderer.DrawLine_RD(new RenderingDefinitions.PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
 									this.m_results.m_border.m_color1.Color, DashCap.Flat);
 							}
 						} else if (this.m_bShowColorIndicator) {

@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             ChartExtensions.ToLineDash(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, true);
         }
 
-        internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat coord, bool bExternalTrigger)
+        internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine engine, RenderingDefinitions.PointFloat coord, bool bExternalTrigger)
         {
             if (this.m_target == null)
                 this.m_target = new gtaze();
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                             DataCursorPolarPointValue = (float)point.Z;
                     }
 
-                    currentDistance = MathRoutines.DistanceOfPoints(trackingPoint, coord);
+                    currentDistance = MathRoutines.npnyk(trackingPoint, coord);
                     // Ties are accepted with <=, so several series can share one result when they
                     // hit the same spot at the same screen distance.
                     if (currentDistance <= minDistance)

@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Draws four segments, from each plot margin to the edge of the tracking point. The lines
         /// stop half the point size short of the centre so they do not cover the marker.
         /// </summary>
-        internal override void DrawDCHairCross(IRenderingEngine engine, PointFloat cursorPoint)
+        internal override void DrawDCHairCross(IRenderingEngine engine, RenderingDefinitions.PointFloat cursorPoint)
         {
             ViewBase view = m_parentView as ViewBase;
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
     /// Finds the closest tracking point over all series that allow cursor tracking, fills the
     /// result tables and draws the cursor. Returns NaN coordinates when nothing matched.
     /// </summary>
-    internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
+    internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine engine, RenderingDefinitions.PointFloat cursorPoint, bool mouseMove)
     {
         // pdb may have been released by FreeFrameMemory, so it is recreated on demand.
         if (pdb == null) {

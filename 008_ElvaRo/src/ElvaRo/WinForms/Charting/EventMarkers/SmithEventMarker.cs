@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         /// <summary>A cached version of screenspace position in pixel coordinates. Reset by OnDeserialized.</summary>
         [NonSerialized]
-        internal PointFloat m_DrawingPosition;
+        internal RenderingDefinitions.PointFloat m_DrawingPosition;
         /// <summary>
         /// Subscribers to PositionChanged. This is not serialized, so a deserialized marker starts
         /// with no handlers attached.
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_DrawingPosition = default(PointFloat);
+            m_DrawingPosition = default(RenderingDefinitions.PointFloat);
             RecalculatePosition(true);
         }
 
@@ -185,14 +185,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 // The unsnapped target keeps the grab offset recorded at the start of the drag.
                 // The snapping queries below use the raw cursor point (x, y) instead.
-                PointFloat snappedPosition = new PointFloat(x + m_dragStartX, y + m_dragStartY);
+                RenderingDefinitions.PointFloat snappedPosition = new RenderingDefinitions.PointFloat(x + m_dragStartX, y + m_dragStartY);
                 if (SnapToClosestPoint != MarkerSnapToType.Off)
                 {
                     if (SnapToClosestPoint == MarkerSnapToType.All)
                     {
                         // In All mode the snap search covers every series. The result is written
                         // back through ref, and the offset target is kept when nothing is found.
-                        m_axis.m_ViewBase.GetPointCoordsSnapped(new PointFloat(x, y), ref snappedPosition);
+                        m_axis.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), ref snappedPosition);
                     }
                     else
                     {
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             double intensity;
                             // A NaN result means no point of that series was close enough to snap
                             // to. In that case the unsnapped position is kept.
-                            PointFloat pt = m_axis.m_ViewBase.GetPointCoordsSnapped(new PointFloat(x, y), s, out intensity);
+                            RenderingDefinitions.PointFloat pt = m_axis.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), s, out intensity);
                             if (!pt.IsNaN)
                             {
                                 snappedPosition = pt;
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         float x, y;
                         m_axis.ValueToCoord(real, img, out x, out y, false);
                     
-                        m_DrawingPosition = new PointFloat(x, y);
+                        m_DrawingPosition = new RenderingDefinitions.PointFloat(x, y);
                     }
 
                     InvokeModified(valueChanged);

@@ -1788,7 +1788,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                             chart.m_rd.DrawTexture(tile.TextureIndex, xPos, yPos, xExt, yExt);
                                         else
                                         {
-                                            rd.Location = new PointFloat(xPos, yPos);
+                                            rd.Location = new RenderingDefinitions.PointFloat(xPos, yPos);
                                             rd.Size = new SizeFloat(xExt, yExt);
                                             DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);
                                         }
@@ -1919,7 +1919,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                 }
                                 else
                                 {
-                                    rd.Location = new PointFloat(xPos, yPos);
+                                    rd.Location = new RenderingDefinitions.PointFloat(xPos, yPos);
                                     rd.Size = new SizeFloat(xExt, yExt);
                                     try
                                     {

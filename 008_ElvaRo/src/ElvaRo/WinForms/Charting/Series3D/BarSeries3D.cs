@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     }
                 }
                 natsc = true;
-                m_bMinMaxCalculated = false;
+                m_bDataMinMaxValid = false;
                 if (m_aValues == null)
                 {
                     m_aValues = new BarSeriesValue3D[values.Length];
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_aValues = null;
                 m_iActualPointCount = 0;
                 andcj = 0.0;
-                m_bMinMaxCalculated = false;
+                m_bDataMinMaxValid = false;
                 SetCurrentValue(ValuesProperty, m_aValues);
                 SetCurrentValue(ValueCountProperty, m_iActualPointCount);
             }
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             natsc = true;
             andcj = 0.0;
-            m_bMinMaxCalculated = false;
+            m_bDataMinMaxValid = false;
             foreach (global::tasrn item in andcf)
             {
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.naupl);

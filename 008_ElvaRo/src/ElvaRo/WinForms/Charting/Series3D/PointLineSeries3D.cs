@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       lock (m_dataLock)
       {
         natsc = true;
-        nauod = false;
+        m_bDataMinMaxValid = false;
 
         if (m_iPointsCount + points.Length > m_points.Length)
         {
@@ -970,7 +970,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       lock (m_dataLock)
       {
         natsc = true;
-        nauod = false;
+        m_bDataMinMaxValid = false;
 
         if (m_iPointsCompactCount + points.Length > m_pointsCompact.Length)
         {
@@ -1044,7 +1044,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       lock (m_dataLock)
       {
         natsc = true;
-        nauod = false;
+        m_bDataMinMaxValid = false;
 
         if (m_iPointsCompactColoredCount + points.Length > m_pointsCompactColored.Length)
         {
@@ -1628,7 +1628,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       }
 
       natsc = true;
-      nauod = false;
+      m_bDataMinMaxValid = false;
       m_renderColors = null;
 
       // Legend graphics are released too, since they depend on the same styles.

@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set 
 			{
 				SetMaterial( value );
-				ExecPropertyChanged( InvalidateReason.SettingsChanged, ""  );
+				InvalidateChart(0u, "");
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 				SetXAxisBinding( value );
 				// Only the X and Z setters send ResourceAssigned alone. The Y setter also sends
 				// SubcomponentInvalidated.
-				ExecPropertyChanged( InvalidateReason.ResourceAssigned, "" );
+				InvalidateChart(96u, "");
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set 
 			{
 				SetYAxisBinding( value );
-				ExecPropertyChanged( InvalidateReason.ResourceAssigned | InvalidateReason.SubcomponentInvalidated, "" );
+				InvalidateChart(96u, "");
 				
 			}
 		}
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set 
 			{
 				SetZAxisBinding( value );
-				ExecPropertyChanged( InvalidateReason.ResourceAssigned, "" );
+				InvalidateChart(96u, "");
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_bIncludeInAutoFit = value;
-				ExecPropertyChanged( InvalidateReason.SettingsChanged, "" );
+				InvalidateChart(0u, "");
 			}
 			get
 			{
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_bVisible = value;
-				ExecPropertyChanged( InvalidateReason.SettingsChanged, "" );
+				InvalidateChart(0u, "");
 			}
 			get
 			{
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_bShowInLegendBox = value;
-				ExecPropertyChanged( InvalidateReason.UnInvalidatedChanges, "" );
+				InvalidateChart(16u, "");
 			}
 			get
 			{
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			{
 				// The notification is sent only when the value actually changes.
 				if ( SetVariableValue<bool>( ref this.m_bEnableCursorTracking, value ) )
-					ExecPropertyChanged( InvalidateReason.SettingsChanged, "" );
+					InvalidateChart(0u, "");
 			}
 			get
 			{
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_iLegendBoxOrderIndex = value;
-				ExecPropertyChanged( InvalidateReason.UnInvalidatedChanges, "" );
+				InvalidateChart(16u, "");
 			}
 			get
 			{
@@ -543,53 +543,53 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			if ( m_Parent == null || m_Chart == null || m_Chart.m_rd == null )
 				return false;
   
-			m_currEventArgs	= args;
+			m_tievent	= args;
 			m_currEventType = eventType;
 			Double2 d = m_Chart.mouse;
 			int mouseX = (int)d.X;
 			int mouseY = (int)d.Y;
 
 			// This resets the dirty flag for each event, so it only reflects the current call.
-			m_somethingDirty = false;
+			m_bFireUserInteractiveEvent = false;
 			// On a move, the previous and last positions are set to the same point. For any other
 			// event, the previous position is the last one that was recorded.
 			if ( eventType == UserInteractiveDeviceEventType.MouseMove )
 			{
-				m_prevX = mouseX;
-				m_prevY = mouseY;
+				m_iMouseXPrev = mouseX;
+				m_iMouseYPrev = mouseY;
 			}
 			else
 			{
-				m_prevX = m_iMouseX;
-				m_prevY = m_iMouseY;
+				m_iMouseXPrev = m_iMouseX;
+				m_iMouseYPrev = m_iMouseY;
 			}
 			m_iMouseX	= mouseX;
 			m_iMouseY	= mouseY;
-			m_oldState = m_eInteraction;
+			m_eInteractionPrev = m_eInteraction;
 
 			// The default value and apois set the hover state without testing the ray. Only apoit
 			// calls IsPositionOver.
 			if ( overMode == default(gtaws) )
-				m_bIsAffected = true;
+				m_bMouseOverItem = true;
 			if ( overMode == gtaws.apois )
-				m_bIsAffected = false;
+				m_bMouseOverItem = false;
 			if ( overMode == gtaws.apoit )
 			{
 				float t = 0;
-				m_bIsAffected = IsPositionOver( m_iMouseX, m_iMouseY, pickRay, out t );
+				m_bMouseOverItem = IsPositionOver( m_iMouseX, m_iMouseY, pickRay, out t );
 			}
 				
 
-			if ( m_bIsAffected )
+			if ( m_bMouseOverItem )
 				HandleOver();
 			else
 				HandleNotOver();
 
 			// Besides the returned value, this records whether the interaction state changed
 			// during this event.
-			m_somethingDirty |= ( m_oldState == m_eInteraction )? false : true;
+			m_bFireUserInteractiveEvent |= ( m_eInteractionPrev == m_eInteraction )? false : true;
 
-			return m_oldState != m_eInteraction;
+			return m_eInteractionPrev != m_eInteraction;
 		}
 
 		/// <summary>
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			// Clearing this flag forces GetMinMaxValues to scan the points again on its next call.
 			this.m_bDataMinMaxValid = false;
-			this.ExecPropertyChanged( InvalidateReason.DataChanged, "" );
+			this.ExecPropertyChanged(this, this, 32u, "");
 		}
 	
 		#endregion	// invalidation

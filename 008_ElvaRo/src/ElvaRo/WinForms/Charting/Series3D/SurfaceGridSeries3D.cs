@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 // Normals flip when the bottom side is lit, and flip again on a reversed Z axis.
                 // Both together cancel out.
-                bool normalsReversed = !this.m_bTopSurfaceLighted;
+                bool normalsReversed = !this.m_bPrimarySurfaceSideLit;
 
                 if (this.m_ZAxis.m_bReversed)
                     normalsReversed = !normalsReversed;
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             if (newProcessing != null)
             {
-                bool normalsReversed = !this.m_bTopSurfaceLighted;
+                bool normalsReversed = !this.m_bPrimarySurfaceSideLit;
 
                 if (this.m_ZAxis.m_bReversed)
                     normalsReversed = !normalsReversed;
@@ -850,14 +850,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             get
             {
-                if (!m_bTopSurfaceLighted)
+                if (!m_bPrimarySurfaceSideLit)
                     return LightedSurfaceSide.Bottom;
 
                 return LightedSurfaceSide.Top;
             }
             set
             {
-                m_bTopSurfaceLighted = value == LightedSurfaceSide.Top;
+                m_bPrimarySurfaceSideLit = value == LightedSurfaceSide.Top;
 
                 _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }

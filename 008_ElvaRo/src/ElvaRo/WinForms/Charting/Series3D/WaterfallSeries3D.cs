@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             iNumberOfMeshesZ = m_data.GetLength(0);
             iNumberOfMeshesX = m_data.GetLength(1);
-            m_bMinMaxCalculated = false;
+            m_bDataMinMaxValid = false;
 
             int iNumberOfStrips = iNumberOfMeshesZ - 1;
 

@@ -241,16 +241,16 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // Center clipping when amplitude is not reversed. Amplitudes below the max
                 // amplitude offset by half the plot margin (converted to data units through the
                 // screen multiplier) are drawn at that boundary amplitude instead.
-                if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && !m_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (m_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude)))
+                if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && !m_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (m_axisPolar.m_dGridDiameterMax / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude)))
                 {
                     // The clipped position goes only into the drawing buffer. m_PreCalculatedPF[i]
                     // keeps its earlier value for clipped points, so the cursor does not track
                     // them at the clipped spot.
-                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dGridDiameterMax / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
-                else if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && m_axisPolar.AmplitudeReversed && currentPoint.Amplitude > (m_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude))
+                else if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && m_axisPolar.AmplitudeReversed && currentPoint.Amplitude > (m_axisPolar.m_dGridDiameterMax / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude))
                 {
-                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dGridDiameterMax / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
                 else
                 {

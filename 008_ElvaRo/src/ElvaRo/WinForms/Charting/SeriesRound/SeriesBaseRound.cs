@@ -724,12 +724,12 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 
 			// Hit-testing goes in the order points, then line, then area, and each is checked only
 			// if that layer is drawn.
-			if (m_bPointsVisible && this.m_Chart.m_rd.HitTest(m_pointsData, x, y))
+			if (m_bPointsVisible && this.m_Chart.m_rd.IsMouseOverDrawData(m_pointsData, x, y))
 				return true;
 
-			if (m_bLineVisible && this.m_Chart.m_rd.HitTest(m_lineData, x, y))
+			if (m_bLineVisible && this.m_Chart.m_rd.IsMouseOverDrawData(m_lineData, x, y))
 				return true;
-			if (this is AreaSeriesPolar && this.m_Chart.m_rd.HitTest(m_areaData, x, y))
+			if (this is AreaSeriesPolar && this.m_Chart.m_rd.IsMouseOverDrawData(m_areaData, x, y))
 				return true;
 
 			return false;

@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return false;
             }
-            ChartTools.GetSeparatorChars(separator, out charToSplit, out charDecimalPointToUse);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charToSplit, out charDecimalPointToUse);
 
             List<BarSeriesValue> listPoint = new List<BarSeriesValue>();
 
@@ -981,7 +981,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Set format
                     char cDecimalPoint;
                     char cDecimalPointToUse;
-                    ChartTools.GetSeparatorChars(separator, out cDecimalPoint, out cDecimalPointToUse);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cDecimalPoint, out cDecimalPointToUse);
 
                     // The column separator comes first in the pair returned by GetSeparatorChars,
                     // although the variable is named as a decimal point. The header uses the same
@@ -995,8 +995,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // not load back, because the line splits into more than three fields.
                         string strValueRow = String.Format("{1}{0}{2}{0}{3}",
                                                                 cDecimalPoint,
-                                                                ChartTools.FormatDouble(m_aValues[i].Location, cDecimalPointToUse),
-                                                                ChartTools.FormatDouble(m_aValues[i].Value, cDecimalPointToUse),
+                                                                ChartTools.DoubleValueToLineCSV(m_aValues[i].Location, cDecimalPointToUse),
+                                                                ChartTools.DoubleValueToLineCSV(m_aValues[i].Value, cDecimalPointToUse),
                                                                 m_aValues[i].Text);
                         writer.WriteLine(strValueRow);
                     }
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             out ElvaRo.WinForms.Charting.PointFloat graphXYCoord, out float distanceSquared)
         {
             // Setup default output as empty/max result
-            graphXYCoord = new PointFloat(float.NaN, float.NaN);
+            graphXYCoord = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             distanceSquared = float.MaxValue;
             // m_aValues is read before the null check below, so a null array throws here rather
             // than returning the empty result.
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             // Check is mouse over the x range and determine the segment to which point belongs inside bar
             float currentMinDist = float.MaxValue;
-            PointFloat tempResult = new PointFloat(float.NaN, float.NaN);
+            RenderingDefinitions.PointFloat tempResult = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             // Current values at the point
             double x, y;
             m_axisX.ConvertCoordToValueRT((int)pt.X, out x, false);

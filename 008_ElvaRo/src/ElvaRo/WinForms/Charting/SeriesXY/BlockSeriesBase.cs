@@ -2151,7 +2151,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         i += 1;
                         continue;
                     }
-                    float dist = MathRoutines.DistanceOfPoints(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
                     if (dist < minDistance)
                     {
                         minDistance = dist;
@@ -2181,7 +2181,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         iBack -= 1;
                         continue;
                     }
-                    float dist = MathRoutines.DistanceOfPoints(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
                     if (dist < minDistance)
                     {
                         minDistance = dist;

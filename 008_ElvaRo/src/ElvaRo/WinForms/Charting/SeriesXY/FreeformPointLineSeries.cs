@@ -2937,7 +2937,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Get separators to char
 
                 char oSeparator, oDecimalSeparator;
-                ChartTools.converSeparatorCSV(separator, out oSeparator, out oDecimalSeparator);
+                ChartTools.SeparatorCSV_GetValuesForSeries(separator, out oSeparator, out oDecimalSeparator);
 
 
                 if (this.m_pointsType == PointsType.Points)
@@ -3024,7 +3024,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     SeriesPoint points;
 
                     char oSeparator, oDecimalSeparator;
-                    ChartTools.converSeparatorCSV(separator, out oSeparator, out oDecimalSeparator);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out oSeparator, out oDecimalSeparator);
 
                     write.WriteLine("X " + oSeparator.ToString() + " Y");
 
@@ -3047,7 +3047,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     int errorArrayLen = m_aPointsWithErrors.Length;
 
                     char oSeparator, oDecimalSeparator;
-                    ChartTools.converSeparatorCSV(separator, out oSeparator, out oDecimalSeparator);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out oSeparator, out oDecimalSeparator);
 
                     write.WriteLine("X" + oSeparator + "Y" + oSeparator + "ErrorXMinus" + oSeparator + "ErrorXPlus" + oSeparator + "ErrorYMinus" + oSeparator + "ErrorYPlus");
 

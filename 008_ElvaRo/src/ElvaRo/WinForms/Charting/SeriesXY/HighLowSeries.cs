@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             List<HighLowSeriesPoint> csvPoints = new List<HighLowSeriesPoint>();
 
             char separatorChar, separatorCharCSV;
-            ChartTools.SetCSVSeparator(separator, out separatorChar, out separatorCharCSV);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorChar, out separatorCharCSV);
 
             #region Local Function
             ChartTools.CSVLineParser readPoint = s =>
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Get indexes for separator characters and data value modificator.
                     char separatorChar, separatorCharCSV;
 
-                    ChartTools.SetCSVSeparator(separator, out separatorChar, out separatorCharCSV);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorChar, out separatorCharCSV);
 
                     #region Write header
                     // Header and rows both use three fields in x, high, low order, the layout the
@@ -516,9 +516,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         string szRow = string.Format("{0}" + separatorChar +
                                                      "{1}" + separatorChar +
                                                      "{2}",
-                                                     ChartTools.FloatToCSV(point.X, separatorCharCSV),
-                                                     ChartTools.FloatToCSV(point.YHigh, separatorCharCSV),
-                                                     ChartTools.FloatToCSV(point.YLow, separatorCharCSV));
+                                                     ChartTools.DoubleValueToLineCSV(point.X, separatorCharCSV),
+                                                     ChartTools.DoubleValueToLineCSV(point.YHigh, separatorCharCSV),
+                                                     ChartTools.DoubleValueToLineCSV(point.YLow, separatorCharCSV));
 
                         // Write row.
                         writer.WriteLine(szRow);

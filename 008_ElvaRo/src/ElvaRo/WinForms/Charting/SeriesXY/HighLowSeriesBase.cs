@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>
         /// Builds the screen coordinates of the high values, and of the low values for a HighLow series, within the visible X range.
         /// </summary>
-        internal PointFloat[] GetDrawGraphArray(double minX, double maxX, int seriesScreenWidth, int padLeft, int padRight, int segmentIndex, double autorangeMinX, int curveSubdivisionCount, out PointFloat[] lowPoints, double pixelOffsetCorrection, out int[] colorsOut)
+        internal RenderingDefinitions.PointFloat[] GetDrawGraphArray(double minX, double maxX, int seriesScreenWidth, int padLeft, int padRight, int segmentIndex, double autorangeMinX, int curveSubdivisionCount, out RenderingDefinitions.PointFloat[] lowPoints, double pixelOffsetCorrection, out int[] colorsOut)
         {
             colorsOut = new int[0];
             lowPoints = null;
@@ -753,7 +753,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             int startIndex;
-            PointFloat[] highPoints = null;
+            RenderingDefinitions.PointFloat[] highPoints = null;
             bool useIndividualColors = m_enumIndividualPointColoring != PointColoringTarget.Off;
 
             lock (m_lockPointsChanged)
@@ -810,10 +810,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // The arrays are sized for the worst case, plus one slot. They are trimmed to the
                 // number of points actually written at the end.
                 int arraySize = m_iPointCount - startIndex + 1;
-                highPoints = new PointFloat[arraySize];
+                highPoints = new RenderingDefinitions.PointFloat[arraySize];
                 colorsOut = new int[arraySize];
                 if (isHighLowSeries)
-                    lowPoints = new PointFloat[arraySize];
+                    lowPoints = new RenderingDefinitions.PointFloat[arraySize];
 
                 int count = 0;
                 double yMinFound = double.MaxValue;
@@ -2244,7 +2244,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             out ElvaRo.WinForms.Charting.PointFloat graphicsPosition, out float displayY)
         {
             displayY = float.MaxValue;
-            graphicsPosition = new PointFloat(float.NaN, float.NaN);
+            graphicsPosition = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
             LineSeriesCoordinateSolveResult yCoordAtScreenX = this.SolveYCoordAtXCoord(position.X, false);
 
@@ -2328,7 +2328,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>
         /// Generates the triangle vertices of the legend box fill icon.
         /// </summary>
-        private PointFloat[] GenerateMarkerTriangle(int left, int top, int width, int height)
+        private RenderingDefinitions.PointFloat[] GenerateMarkerTriangle(int left, int top, int width, int height)
         {
             // The triangle corners divide the legend cell into quarters of its height, centred on
             // top. Example: top 20 and height 16 give n 12, o 16, q 20, t 24, r 28.
@@ -2341,42 +2341,42 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int r = n + height;
             int t = r - height / 4;
 
-            PointFloat[] ret = new PointFloat[0];
+            RenderingDefinitions.PointFloat[] ret = new RenderingDefinitions.PointFloat[0];
 
             if (this is HighLowSeries)
             {
-                ret = new PointFloat[]
+                ret = new RenderingDefinitions.PointFloat[]
                 {
-                    new PointFloat(k,o),
-                    new PointFloat(k,r),
-                    new PointFloat(l,t),
-                    new PointFloat(k,o),
-                    new PointFloat(l,t),
-                    new PointFloat(l,n),
-                    new PointFloat(l,t),
-                    new PointFloat(m,q),
-                    new PointFloat(l,n),
-                    new PointFloat(l,t),
-                    new PointFloat(m,t),
-                    new PointFloat(m,q) 
+                    new RenderingDefinitions.PointFloat(k,o),
+                    new RenderingDefinitions.PointFloat(k,r),
+                    new RenderingDefinitions.PointFloat(l,t),
+                    new RenderingDefinitions.PointFloat(k,o),
+                    new RenderingDefinitions.PointFloat(l,t),
+                    new RenderingDefinitions.PointFloat(l,n),
+                    new RenderingDefinitions.PointFloat(l,t),
+                    new RenderingDefinitions.PointFloat(m,q),
+                    new RenderingDefinitions.PointFloat(l,n),
+                    new RenderingDefinitions.PointFloat(l,t),
+                    new RenderingDefinitions.PointFloat(m,t),
+                    new RenderingDefinitions.PointFloat(m,q) 
                 };
             }
             else
             {
-                ret = new PointFloat[]
+                ret = new RenderingDefinitions.PointFloat[]
                 {
-                    new PointFloat(k,o),
-                    new PointFloat(k,r),
-                    new PointFloat(l,r),
-                    new PointFloat(k,o),
-                    new PointFloat(l,r),
-                    new PointFloat(l,n) ,
-                    new PointFloat(l,r),
-                    new PointFloat(m,r),
-                    new PointFloat(l,n),
-                    new PointFloat(l,n),
-                    new PointFloat(m,r),
-                    new PointFloat(m,q) 
+                    new RenderingDefinitions.PointFloat(k,o),
+                    new RenderingDefinitions.PointFloat(k,r),
+                    new RenderingDefinitions.PointFloat(l,r),
+                    new RenderingDefinitions.PointFloat(k,o),
+                    new RenderingDefinitions.PointFloat(l,r),
+                    new RenderingDefinitions.PointFloat(l,n) ,
+                    new RenderingDefinitions.PointFloat(l,r),
+                    new RenderingDefinitions.PointFloat(m,r),
+                    new RenderingDefinitions.PointFloat(l,n),
+                    new RenderingDefinitions.PointFloat(l,n),
+                    new RenderingDefinitions.PointFloat(m,r),
+                    new RenderingDefinitions.PointFloat(m,q) 
                 };
             }
             return ret;
@@ -2407,7 +2407,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				RectangleRD clipRectOriginal = rd.GetClipRect();
 				rd.SetClipRect(legendRect);
 
-				PointFloat[] drawPoints = GenerateMarkerTriangle(left, top, width, height);
+				RenderingDefinitions.PointFloat[] drawPoints = GenerateMarkerTriangle(left, top, width, height);
 
                 int pointCount = drawPoints.Length;
                 ColorRD[] colors = new ColorRD[pointCount];
@@ -2447,11 +2447,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							m_lineStyleLow.m_dWidth = 2;
 
 						DrawData.Dispose(D2DPath_lowLineSegm_AlignedForLegend);
-						D2DPath_lowLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
+						D2DPath_lowLineSegm_AlignedForLegend = rd.MakeLineDrawData(new RenderingDefinitions.PointFloat[]
 						{
-							new PointFloat(x1, yBottom),
-							new PointFloat(x2, yLower),
-							new PointFloat(x3, yLower) },
+							new RenderingDefinitions.PointFloat(x1, yBottom),
+							new RenderingDefinitions.PointFloat(x2, yLower),
+							new RenderingDefinitions.PointFloat(x3, yLower) },
 							false, 
 							(float)m_lineStyleLow.m_dWidth,
 							ChartRenderHelper.ToRenderPattern(m_lineStyleLow.m_enumPattern),
@@ -2480,11 +2480,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
 						DrawData.Dispose(D2DPath_highLineSegm_AlignedForLegend);
-						D2DPath_highLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
+						D2DPath_highLineSegm_AlignedForLegend = rd.MakeLineDrawData(new RenderingDefinitions.PointFloat[]
 						{
-							new PointFloat(x1, yUpper),
-							new PointFloat(x2, yTop),
-							new PointFloat(x3, yMid)
+							new RenderingDefinitions.PointFloat(x1, yUpper),
+							new RenderingDefinitions.PointFloat(x2, yTop),
+							new RenderingDefinitions.PointFloat(x3, yMid)
 						}, false,
 						(float)m_lineStyle.m_dWidth,
 						ChartRenderHelper.ToRenderPattern(m_lineStyle.m_enumPattern),
@@ -2563,8 +2563,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							m_pointStyleLow.m_iTextureResourceImage = rd.CreateTexture(m_pointStyleLow.m_bitmapImageRd, m_pointStyleLow.m_iBitmapAlphaLevel);
 						}
 						
-						rd.MakeShapeListDrawData(ref D2DBitmap_lowend, new PointFloat[] {
-							new PointFloat(pointX + width / 2, pointY + height / 2) },
+						rd.MakeShapeListDrawData(ref D2DBitmap_lowend, new RenderingDefinitions.PointFloat[] {
+							new RenderingDefinitions.PointFloat(pointX + width / 2, pointY + height / 2) },
 							ChartRenderHelper.ToPointDrawStyle(m_pointStyleLow),
 							true,
 							false,
@@ -2633,8 +2633,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							m_pointStyleHigh.m_iTextureResourceImage = rd.CreateTexture(m_pointStyleHigh.m_bitmapImageRd, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
 						}
 
-						rd.MakeShapeListDrawData(ref D2DBitmap_highend, new PointFloat[] {
-							new PointFloat(pointX + width / 2, pointY - height / 2) },
+						rd.MakeShapeListDrawData(ref D2DBitmap_highend, new RenderingDefinitions.PointFloat[] {
+							new RenderingDefinitions.PointFloat(pointX + width / 2, pointY - height / 2) },
 							ChartRenderHelper.ToPointDrawStyle(m_pointStyleHigh),
 							true, 
 							false,
@@ -2681,7 +2681,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 RectangleRD oldLp = new RectangleRD(chartView.m_rectLegendClipRect.Location.X, chartView.m_rectLegendClipRect.Location.Y, chartView.m_rectLegendClipRect.Width, chartView.m_rectLegendClipRect.Height);
                 chartView.m_rectLegendClipRect = new RectangleRD((int)legendRect.X, (int)legendRect.Y, (int)legendRect.Width, (int)legendRect.Height);
 
-				PointFloat[] points = GenerateMarkerTriangle(left, top, width, height);
+				RenderingDefinitions.PointFloat[] points = GenerateMarkerTriangle(left, top, width, height);
 
 				exporter.AddItem(exporter.CreatePolygon(points, m_fill.m_color, false), true);
 
@@ -2694,10 +2694,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (2 < widthBackup)
 						m_lineStyleLow.m_dWidth = 2;
 
-					ExportPathItem item = exporter.CreatePolyline(new PointFloat[]{
-							new PointFloat(x1, yBottom),
-							new PointFloat(x2, yLower),
-							new PointFloat(x3, yLower) },
+					ExportPathItem item = exporter.CreatePolyline(new RenderingDefinitions.PointFloat[]{
+							new RenderingDefinitions.PointFloat(x1, yBottom),
+							new RenderingDefinitions.PointFloat(x2, yLower),
+							new RenderingDefinitions.PointFloat(x3, yLower) },
 							false,
 							m_lineStyleLow,
 						    false);
@@ -2715,10 +2715,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_lineStyle.m_dWidth = 2;
 
 					m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-					ExportPathItem item = exporter.CreatePolyline(new PointFloat[]{
-							new PointFloat(x1, yUpper),
-							new PointFloat(x2, yTop),
-							new PointFloat(x3, yMid) },
+					ExportPathItem item = exporter.CreatePolyline(new RenderingDefinitions.PointFloat[]{
+							new RenderingDefinitions.PointFloat(x1, yUpper),
+							new RenderingDefinitions.PointFloat(x2, yTop),
+							new RenderingDefinitions.PointFloat(x3, yMid) },
 							false,
 							m_lineStyle,
 							false);
@@ -2768,7 +2768,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						pointY += (int)offset.Y - 4;
 					}
 
-					ExportPathItem item = exporter.CreatePoints(new PointFloat[] { new PointFloat(pointX + width / 2, pointY + height / 2) },
+					ExportPathItem item = exporter.CreatePoints(new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(pointX + width / 2, pointY + height / 2) },
 							ChartRenderHelper.ToExportPointStyle(this.m_pointStyleLow),
 							PointColoringTarget.Off,
                             null);
@@ -2818,7 +2818,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						pointX -= (int)offset.X;
 						pointY += (int)offset.Y;
 					}
-					ExportPathItem item = exporter.CreatePoints(new PointFloat[] { new PointFloat(pointX + width / 2, pointY - height / 2) },
+					ExportPathItem item = exporter.CreatePoints(new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(pointX + width / 2, pointY - height / 2) },
 					 ChartRenderHelper.ToExportPointStyle(this.m_pointStyleHigh),
 					 PointColoringTarget.Off,
 					 null);

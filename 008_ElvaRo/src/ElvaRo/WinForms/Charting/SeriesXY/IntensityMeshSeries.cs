@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ElvaRo.WinForms.Charting.PointFloat refPos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
-            PointFloat pointfScreenCoordinates = new PointFloat(float.NaN, float.NaN);
+            RenderingDefinitions.PointFloat pointfScreenCoordinates = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             PointDouble2D closestValue = new PointDouble2D(double.NaN, double.NaN);
 
             screenCoordinates = pointfScreenCoordinates;
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     for (int iRow = 0; iRow < iRows; iRow++)
                     {
-                        PointFloat screenPosition ;
+                        RenderingDefinitions.PointFloat screenPosition ;
                         screenPosition.X = m_renderingPoints[iCol][iRow].X;
                         screenPosition.Y = m_renderingPoints[iCol][iRow].Y;
                         float fDist = MathRoutines.RelativeDistanceOfPoints(screenPosition, refPos);
@@ -260,10 +260,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                PointFloat scCoord = new PointFloat(float.NaN, float.NaN);
+                RenderingDefinitions.PointFloat scCoord = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
 
-                Parallel.For(0, iCols, () => new Tuple<int/*m_iCursoredCol*/, int/*m_iCursoredRow*/, PointFloat/*scCoord*/>(-1, -1, new PointFloat(float.NaN, float.NaN)),
-                (int iCol, System.Threading.Tasks.ParallelLoopState state, Tuple<int, int, PointFloat> tupleClosest) =>
+                Parallel.For(0, iCols, () => new Tuple<int/*m_iCursoredCol*/, int/*m_iCursoredRow*/, RenderingDefinitions.PointFloat/*scCoord*/>(-1, -1, new RenderingDefinitions.PointFloat(float.NaN, float.NaN)),
+                (int iCol, System.Threading.Tasks.ParallelLoopState state, Tuple<int, int, RenderingDefinitions.PointFloat> tupleClosest) =>
                 {
                     // Row 0, the last row, column 0 and the last column are skipped by these
                     // bounds and the test below. Cells touching the outer edge are therefore only
@@ -337,9 +337,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Y * w1
                                     + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Y * w2;
 
-                                    tupleClosest = new Tuple<int, int, PointFloat>(
+                                    tupleClosest = new Tuple<int, int, RenderingDefinitions.PointFloat>(
                                         iArr[posA + iPos1], iArr[posA + iPos2],
-                                        new PointFloat((float)(p1X * w0 + p2X * w1 + p3X * w2), (float)(p1Y * w0 + p2Y * w1 + p3Y * w2)));
+                                        new RenderingDefinitions.PointFloat((float)(p1X * w0 + p2X * w1 + p3X * w2), (float)(p1Y * w0 + p2Y * w1 + p3Y * w2)));
                                     // Break only stops columns above this one from starting. This
                                     // inner break ends the triangle scan for this row, but later
                                     // rows of the column are still tested.
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     return tupleClosest;
                 },
-                (Tuple<int, int, PointFloat> tupleClosest) =>
+                (Tuple<int, int, RenderingDefinitions.PointFloat> tupleClosest) =>
                 {
                     lock (objLock)
                     {
@@ -378,14 +378,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     int iClosestCol2 = 0;
                     int iClosestRow2 = 0;
 
-                    PointFloat closestScreenCoord = new PointFloat();
+                    RenderingDefinitions.PointFloat closestScreenCoord = new RenderingDefinitions.PointFloat();
                     bool bClosestIsPoint = false;
 
                     // Keeps the closest cursor-to-boundary-segment distance seen so far. A NaN
                     // from the line-distance routine is handled as a fallback to the two endpoint
                     // distances.
-                    void SubFunc(PointFloat p1_,
-                        PointFloat p2_,
+                    void SubFunc(RenderingDefinitions.PointFloat p1_,
+                        RenderingDefinitions.PointFloat p2_,
                         int col,
                         int row,
                         int col2,

@@ -1946,7 +1946,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             char cSep1;
             char cSep2;
-            ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
             List<SeriesPoint> aPtList = new List<SeriesPoint>();
             List<SeriesErrorPoint> aPtList2 = new List<SeriesErrorPoint>();
             ChartTools.CsvLineHandler updateValuesWithRow = null;
@@ -2018,7 +2018,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     char cSep1;
                     char cSep2;
-                    ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
                     if (m_points != null)
                     {
                         fu_cWriter.WriteLine("X" + cSep1.ToString() + "Y");
@@ -2037,7 +2037,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     SeriesErrorPoint fu_pterr;
                     char cSep1;
                     char cSep2;
-                    ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
                     fu_cWriter.WriteLine("X" + cSep1.ToString()
                         + "Y" + cSep1.ToString()
                         + "X error minus" + cSep1.ToString()

@@ -98,15 +98,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal bool naujz = true;
 
 		[NonSerialized]
-		internal PointFloat nauka;
+		internal RenderingDefinitions.PointFloat nauka;
 		[NonSerialized]
 		private bool m_bTriangulationPending = true;
 
 		[NonSerialized]
-		internal PointFloat[] naukb;
+		internal RenderingDefinitions.PointFloat[] naukb;
 
 		[NonSerialized]
-		internal PointFloat[] naukc;
+		internal RenderingDefinitions.PointFloat[] naukc;
 
 		[NonSerialized]
 		private static float s_fClockwiseTolerance = 1e-09f;
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// testing; Min and Abs cover axes that are reversed.
 				PointDouble2D[] polyPointsDbl = new PointDouble2D[]{ new PointDouble2D(XMin, YMin),
 					new PointDouble2D(XMax, YMax)};
-				PointFloat[] polyPointsF = null;
+				RenderingDefinitions.PointFloat[] polyPointsF = null;
 				m_Chart.m_viewXY.LocationToValueCoord(nPanelIndex, polyPointsDbl,
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX, natkp, natkq, ref polyPointsF);
 
@@ -688,11 +688,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
 					{
 						// calculate centroid only if needed.
-						PointFloat[] pointsF = new PointFloat[naukb.Length + 1];
+						RenderingDefinitions.PointFloat[] pointsF = new RenderingDefinitions.PointFloat[naukb.Length + 1];
 						Array.Copy(naukb, pointsF, naukb.Length);
 						pointsF[naukb.Length] = pointsF[0];
-						PointFloat center = ChartTools.whymq(pointsF);
-						nauka = new PointFloat(center.X, center.Y);
+						RenderingDefinitions.PointFloat center = ChartTools.whymq(pointsF);
+						nauka = new RenderingDefinitions.PointFloat(center.X, center.Y);
 					}
 					if (nPanelIndex == 0)
 					{
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (naukb == null)
 			{ return; }
 
-			List<PointFloat> tris1 = new List<PointFloat>();
+			List<RenderingDefinitions.PointFloat> tris1 = new List<RenderingDefinitions.PointFloat>();
 			bool reversed1 = false;
 
 			oswry(naukb, tris1, out reversed1, m_intersectionsAllowed);
@@ -1093,7 +1093,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// Deletes consecutive points that are exactly the same.
 		/// </summary>
-		private void RemoveDuplicatePoints(ref PointFloat[] polygon)
+		private void RemoveDuplicatePoints(ref RenderingDefinitions.PointFloat[] polygon)
 		{
 			if (polygon == null) { return; }
 
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			// Fewer than three points cannot form a polygon, so they are left as they are.
 			if (tPts < 3) { return; }
 
-			PointFloat[] tm = new PointFloat[tPts]; tm[0] = polygon[0];
+			RenderingDefinitions.PointFloat[] tm = new RenderingDefinitions.PointFloat[tPts]; tm[0] = polygon[0];
 			int pm = 0;
 			for (int i = 1; i < tPts; i++)
 			{
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <param name="ToIndex">Reference to'to' vertex coordinates in 'PointsP'.</param>
 		/// <param name="PointIndex">New vertex.</param>
 		/// <param name="PolygonPointCount">Number of remaining polygon vertices.</param>
-		static private bool IsEar(PointFloat[] PointsP, int FromIndex, int ToIndex, int PointIndex, int PolygonPointCount, int[] triangleIndicesP)
+		static private bool IsEar(RenderingDefinitions.PointFloat[] PointsP, int FromIndex, int ToIndex, int PointIndex, int PolygonPointCount, int[] triangleIndicesP)
 		{
 			// A is the first vertex
 			// B is the second vertex
@@ -1207,27 +1207,27 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </param>
 		/// <param name="intersectionsAllowed">Used to create TriangleD structs from PointF list without calculating intersections and creating new Points if allowed.</param>
 		/// <returns>Triangulation success.</returns>
-		static internal bool oswry(PointFloat[] polygon, List<PointFloat> trianglesP, out bool reversed, bool intersectionsAllowed)
+		static internal bool oswry(RenderingDefinitions.PointFloat[] polygon, List<RenderingDefinitions.PointFloat> trianglesP, out bool reversed, bool intersectionsAllowed)
 		{
 			if (intersectionsAllowed)
 			{
 				// create intersections in all polygon segments
-				LinkedList<LinkedList<PointFloat>> polygons = new LinkedList<LinkedList<PointFloat>>();
-				LinkedList<PointFloat> poly1 = new LinkedList<PointFloat>(polygon);
+				LinkedList<LinkedList<RenderingDefinitions.PointFloat>> polygons = new LinkedList<LinkedList<RenderingDefinitions.PointFloat>>();
+				LinkedList<RenderingDefinitions.PointFloat> poly1 = new LinkedList<RenderingDefinitions.PointFloat>(polygon);
 				polygons.AddLast(poly1);
 				{
 					// The ring is closed by appending the first point again, so the last edge back
 					// to the start is also tested for crossings.
 					poly1.AddLast(poly1.First.Value);
-					LinkedListNode<PointFloat> omp = poly1.First;
-					LinkedListNode<PointFloat> omc = omp.Next;
+					LinkedListNode<RenderingDefinitions.PointFloat> omp = poly1.First;
+					LinkedListNode<RenderingDefinitions.PointFloat> omc = omp.Next;
 					while (omc != null)
 					{
-						LinkedListNode<PointFloat> onc = omc.Next;
-						LinkedListNode<PointFloat> onn = (onc != null) ? onc.Next : null;
+						LinkedListNode<RenderingDefinitions.PointFloat> onc = omc.Next;
+						LinkedListNode<RenderingDefinitions.PointFloat> onn = (onc != null) ? onc.Next : null;
 						while (onn != null)
 						{
-							PointFloat inc;
+							RenderingDefinitions.PointFloat inc;
 							if (MathRoutines.LineIntersection(omp.Value, omc.Value, onc.Value, onn.Value, out inc))
 							{
 								// if intersection n is somewhere within(not an end) the two lines, arrange it to lists
@@ -1243,17 +1243,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 
 				// make subpolygons from single intersected polygon
-				LinkedList<LinkedList<PointFloat>> subpolygons = new LinkedList<LinkedList<PointFloat>>();
+				LinkedList<LinkedList<RenderingDefinitions.PointFloat>> subpolygons = new LinkedList<LinkedList<RenderingDefinitions.PointFloat>>();
 				do
 				{
-					LinkedList<PointFloat> subpolygon = new LinkedList<PointFloat>();
+					LinkedList<RenderingDefinitions.PointFloat> subpolygon = new LinkedList<RenderingDefinitions.PointFloat>();
 					subpolygons.AddLast(subpolygon);
 					{
 						// extract single polygon, that is partly separated
-						LinkedListNode<PointFloat> sin = polygons.First.Value.First; polygons.RemoveFirst();
+						LinkedListNode<RenderingDefinitions.PointFloat> sin = polygons.First.Value.First; polygons.RemoveFirst();
 						for (; sin != null; sin = sin.Next)
 						{
-							for (LinkedListNode<PointFloat> sout = sin.Next; sout != null; sout = sout.Next)
+							for (LinkedListNode<RenderingDefinitions.PointFloat> sout = sin.Next; sout != null; sout = sout.Next)
 							{
 								// A repeated point marks a self-crossing; the loop between the two
 								// copies is moved out as its own polygon and is split further on a
@@ -1262,7 +1262,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 								{
 									// found a place where the polygon segments crosses itself
 									// make two polygons now, and find others if has it
-									LinkedList<PointFloat> newPoly = new LinkedList<PointFloat>();
+									LinkedList<RenderingDefinitions.PointFloat> newPoly = new LinkedList<RenderingDefinitions.PointFloat>();
 									polygons.AddLast(newPoly);
 									do
 									{
@@ -1280,11 +1280,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// triangulate the subpolygons
 				bool success = true;
 				reversed = true;
-				foreach (LinkedList<PointFloat> polyg in subpolygons)
+				foreach (LinkedList<RenderingDefinitions.PointFloat> polyg in subpolygons)
 				{
-					PointFloat[] polyArr = new PointFloat[polyg.Count];
+					RenderingDefinitions.PointFloat[] polyArr = new RenderingDefinitions.PointFloat[polyg.Count];
 					polyg.CopyTo(polyArr, 0);
-					List<PointFloat> trisT = new List<PointFloat>();
+					List<RenderingDefinitions.PointFloat> trisT = new List<RenderingDefinitions.PointFloat>();
 					bool reverse2 = false;
 					success = success & oswrz(polyArr, trisT, out reverse2);
 					// reversed stays true only when every subpolygon was reversed, and success
@@ -1307,7 +1307,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Output. array of triangles of input polygon.
 		/// Length of array must be divisible by 3. Unit triangle vertex points declared to indexes 0, 1, and 2.
 		/// </param>
-		static internal bool oswrz(PointFloat[] polygon, List<PointFloat> trianglesP, out bool reversed)
+		static internal bool oswrz(RenderingDefinitions.PointFloat[] polygon, List<RenderingDefinitions.PointFloat> trianglesP, out bool reversed)
 		{
 			int npts = polygon.Length;
 			reversed = false;
@@ -1495,7 +1495,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		PointDouble2D DataCursor.IDataCursor<PointDouble2D>.ycqvk(PointFloat dataPointPx, DataCursor.DataCursor owner, out PointFloat closestGraphValueInPx, out float closestGraphValueDistanceZero2Inf)
 		{
 			closestGraphValueDistanceZero2Inf = Single.MaxValue;
-			PointFloat sirg = new PointFloat(float.NaN, float.NaN);
+			RenderingDefinitions.PointFloat sirg = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
 
 			PointDouble2D rt = new PointDouble2D(double.NaN, double.NaN);
 			closestGraphValueInPx = sirg;
@@ -1524,7 +1524,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (naukc != null)
 				for (int i = 0; i < naukc.Length; i++)
 				{
-					PointFloat at = naukc[i];
+					RenderingDefinitions.PointFloat at = naukc[i];
 					bool allow = true;
 					if (m_bLimitYToStackSegment)
 					{
@@ -1571,16 +1571,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else if (naukc != null)
 			{
-				PointFloat[] edges = new PointFloat[2];
-				PointFloat previousP = naukc[0];
+				RenderingDefinitions.PointFloat[] edges = new RenderingDefinitions.PointFloat[2];
+				RenderingDefinitions.PointFloat previousP = naukc[0];
 				int nn = 0;
 				for (int j = 1; j < naukc.Length; j++)
 				{
-					PointFloat nextq = naukc[j];
-					List<PointFloat> intersections = DetermineUsableLineSegments(previousP, nextq, 
+					RenderingDefinitions.PointFloat nextq = naukc[j];
+					List<RenderingDefinitions.PointFloat> intersections = DetermineUsableLineSegments(previousP, nextq, 
 						focusRect, xa, focusedGridKey);
 
-					List<PointFloat> clipped = new List<PointFloat>(naukc.Length);
+					List<RenderingDefinitions.PointFloat> clipped = new List<RenderingDefinitions.PointFloat>(naukc.Length);
 					if (intersections != null && intersections.Count > 0)
 					{
 						clipped.AddRange(intersections);
@@ -1632,7 +1632,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// Get coordinates for graphics path
 		/// </summary>
-		private PointFloat[] GetLegendFillTriangles(int x, int y, int w, int h)
+		private RenderingDefinitions.PointFloat[] GetLegendFillTriangles(int x, int y, int w, int h)
 		{
 			// midH is y minus half of h, so the icon spans midH up to midH plus h; with y = 20 and
 			// h = 10 that is 15 to 25.
@@ -1645,27 +1645,27 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					baseH2 = midH + h,
 					zeroLine = baseH2 - h / 4;
 
-			PointFloat[] p = new PointFloat[]
+			RenderingDefinitions.PointFloat[] p = new RenderingDefinitions.PointFloat[]
 			{
-				new PointFloat(startX,baseH1),
-				new PointFloat(startX,baseH2),
-				new PointFloat(startX + midW,baseH2),
+				new RenderingDefinitions.PointFloat(startX,baseH1),
+				new RenderingDefinitions.PointFloat(startX,baseH2),
+				new RenderingDefinitions.PointFloat(startX + midW,baseH2),
 
-				new PointFloat(startX,baseH1),
-				new PointFloat(startX + midW,baseH2),
-				new PointFloat(startX + midW,midH),
+				new RenderingDefinitions.PointFloat(startX,baseH1),
+				new RenderingDefinitions.PointFloat(startX + midW,baseH2),
+				new RenderingDefinitions.PointFloat(startX + midW,midH),
 
-				new PointFloat(startX + midW,baseH2),
-				new PointFloat(endX,topH),
-				new PointFloat(startX + midW,midH),
+				new RenderingDefinitions.PointFloat(startX + midW,baseH2),
+				new RenderingDefinitions.PointFloat(endX,topH),
+				new RenderingDefinitions.PointFloat(startX + midW,midH),
 
-				new PointFloat(startX + midW,baseH2),
-				new PointFloat(endX,zeroLine),
-				new PointFloat(endX,topH),
+				new RenderingDefinitions.PointFloat(startX + midW,baseH2),
+				new RenderingDefinitions.PointFloat(endX,zeroLine),
+				new RenderingDefinitions.PointFloat(endX,topH),
 			};
 			return p;
 		}
-		private PointFloat[] GetLegendBorderPoints(int x, int y, int w, int h)
+		private RenderingDefinitions.PointFloat[] GetLegendBorderPoints(int x, int y, int w, int h)
 		{
 			int startX = x,
 					midW = w / 2,
@@ -1676,15 +1676,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					baseH2 = midH + h,
 					zeroLine = baseH2 - h / 4;
 
-			PointFloat[] p = new PointFloat[]
+			RenderingDefinitions.PointFloat[] p = new RenderingDefinitions.PointFloat[]
 			{
-				new PointFloat(startX,baseH2),
-				new PointFloat(startX,baseH1),
-				new PointFloat(startX + midW,midH),
-				new PointFloat(endX,topH),
-				new PointFloat(endX,zeroLine),
-				new PointFloat(startX + midW,baseH2),
-				new PointFloat(startX,baseH2),
+				new RenderingDefinitions.PointFloat(startX,baseH2),
+				new RenderingDefinitions.PointFloat(startX,baseH1),
+				new RenderingDefinitions.PointFloat(startX + midW,midH),
+				new RenderingDefinitions.PointFloat(endX,topH),
+				new RenderingDefinitions.PointFloat(endX,zeroLine),
+				new RenderingDefinitions.PointFloat(startX + midW,baseH2),
+				new RenderingDefinitions.PointFloat(startX,baseH2),
 			};
 			return p;
 		}
@@ -1701,7 +1701,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				rd.SetClipRect(rcArea);
 
 				// render filling
-				PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
+				RenderingDefinitions.PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
 				int nPts = pts.Length;
 				ColorRD[] c = new ColorRD[nPts];
 
@@ -1769,7 +1769,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			RectangleRD area = new RectangleRD(x, topH, w + 2, h + 2);
 			if (LightningChart.ibiqq(parent, ref area, true))
 			{
-				PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
+				RenderingDefinitions.PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
 
 				// fill
 				ece.dyckj(ece.dyclm(pts, m_fill.m_color, false), true);

@@ -559,7 +559,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             snapXDistance = float.MaxValue;
             m_iCursorPointIndex = -1;
-            coordPoint = new PointFloat(float.NaN, float.NaN);
+            coordPoint = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
 
             // A NaN point means the series gives no cursor value. snapXDistance stays at
             // float.MaxValue and the cursor index stays -1.
@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // through to NaN.
                             if (Math.Abs(xCoord - MouseLocation.X) <= 2 && useXAlwaysForIndex < Int32.MaxValue && useXAlwaysForIndex > Int32.MinValue)
                             {
-                                coordPoint = new PointFloat(xCoord, useXAlwaysForIndex);
+                                coordPoint = new RenderingDefinitions.PointFloat(xCoord, useXAlwaysForIndex);
                                 m_axisX.TransformPixelAxisToValue((int)xCoord, out double usingVal, convertDIPtoPx: false);
                                 m_axisY.TransformPixelAxisToValue(useXAlwaysForIndex, out double usingValY);
                                 ret = new PointDouble2D(usingVal, usingValY);
@@ -618,7 +618,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // is reported, so the value follows the visible end of a vertical run.
                             float useYVal = (Math.Abs(MouseLocation.Y - solveRes.CoordTop) < Math.Abs(MouseLocation.Y - solveRes.CoordBottom)) ?
                                 solveRes.CoordTop : solveRes.CoordBottom;
-                            coordPoint = new PointFloat(solveRes.NearestX, useYVal);
+                            coordPoint = new RenderingDefinitions.PointFloat(solveRes.NearestX, useYVal);
                             m_axisX.TransformPixelAxisToValue((int)solveRes.NearestX, out double newXVal, convertDIPtoPx: false);
                             m_axisY.TransformPixelAxisToValue(useYVal, out double newYVal);
                             ret = new PointDouble2D(newXVal, newYVal);

@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             if (this.m_axisX == null || this.m_axisY == null || this.m_axisZ == null)
             {
-                UpdateAxesFromOwner();
+                UpdateAxis();
             }
 
             m_chart.m_rd.DisposeIndexBuffer(ref m_lineDrawData);
@@ -1521,7 +1521,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             if (this.m_axisX == null || this.m_axisY == null || this.m_axisZ == null)
             {
-                UpdateAxesFromOwner();
+                UpdateAxis();
             }
 
             hitDistance = float.MaxValue;

@@ -1070,7 +1070,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double xReal;
             m_axisX.muddw((int)position.X, out xReal, false);
             double yReal;
-            m_axisY.muddw(position.Y, out yReal);
+            m_axisY.CoordToValueInternal(position.Y, out yReal);
 
             bool barsAreHorizontal = (m_owner as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     retval.m_X = selectedValue;
                     yPointUIXY.Y = position.Y;
                     double yV;
-                    m_axisY.muddw(yPointUIXY.Y, out yV);
+                    m_axisY.CoordToValueInternal(yPointUIXY.Y, out yV);
                     retval.m_Y = yV;
                 }
                 else

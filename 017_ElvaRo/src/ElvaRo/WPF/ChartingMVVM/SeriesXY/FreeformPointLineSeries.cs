@@ -1389,7 +1389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							{
 								if (bCursorTracking == false)
 								{
-									pointBuffer.Add(new PointInt(m_axisX.mtyav(xValue, false, null), m_axisY.mtyav(y)));
+									pointBuffer.Add(new PointInt(m_axisX.mtyav(xValue, false, null), m_axisY.ValueToCoordNonDPI(y)));
 								}
 								else
 								{
@@ -1409,7 +1409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 												pointBuffer.Clear();
 												minDistCursorTracking = nearestX1;
 											}
-											pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
+											pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.ValueToCoordNonDPI(y1)));
 										}
 									}
 									else if (nearestX2 < nearestX1)
@@ -1421,7 +1421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 												minDistCursorTracking = nearestX2;
 												pointBuffer.Clear();
 											}
-											pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
+											pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.ValueToCoordNonDPI(y2)));
 										}
 									}
 									else
@@ -1437,12 +1437,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 											// rather than twice.
 											if (x1 == x2 && y1 == y2)
 											{
-												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.ValueToCoordNonDPI(y1)));
 											}
 											else
 											{
-												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
-												pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.ValueToCoordNonDPI(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.ValueToCoordNonDPI(y2)));
 											}
 										}
 									}

@@ -2535,7 +2535,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Both readers give NaN for an index outside the array.
         /// </summary>
-        double IDataReader.GetXAtIndex(int index)
+        double IDataReader.getX(int index)
         {
             if (m_points != null && 0 <= index && index < m_points.Length)
             {
@@ -2545,7 +2545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return double.NaN;
         }
 
-        double IDataReader.muejt(int index)
+        double IDataReader.getY(int index)
         {
             if (m_points != null && 0 <= index && index < m_points.Length)
             {
@@ -2724,7 +2724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
 
                 m_axisX.muddw((int)snappedPosition.X, out valueX, false);
-                m_axisY.muddw(snappedPosition.Y, out valueY);
+                m_axisY.CoordToValueInternal(snappedPosition.Y, out valueY);
                 value.m_X = valueX;
                 value.m_Y = valueY;
             }

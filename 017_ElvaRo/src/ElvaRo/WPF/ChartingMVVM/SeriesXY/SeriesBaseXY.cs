@@ -258,6 +258,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return "";
 		}
 
+		// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/SeriesBaseXY.cs:512 (017/018 hold none; 017 PointLineSeries
+		// and 018 BlockSeriesBase override it, PointLineSeriesBase reads it).
+		/// <summary>
+		/// Gets the data point coordinate in screen coordinate scale.
+		/// </summary>
+		internal virtual PointDouble2D GetDataPoint(int index)
+		{
+			return new PointDouble2D(double.NaN, double.NaN);
+		}
+
 		/// <summary>
 		/// Index -1 unassigns the axis. An out-of-range index keeps the previous axis but still
 		/// stores the index. It returns true only when the axis object changed.
@@ -1375,7 +1385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			while (true)
 			{
 				iMid = (iMin + iMax) / 2;
-				dVal = reader.GetXAtIndex(iMid);
+				dVal = reader.getX(iMid);
 
 				// A NaN at the midpoint does not order against the target. The probes below look
 				// for the nearest real values on each side. A range already collapsed to one index
@@ -1390,7 +1400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// bound.
 					while (mbFoundSolution && iMin < iMid)
 					{
-						dVal = reader.GetXAtIndex(++iMin);
+						dVal = reader.getX(++iMin);
 						mbFoundSolution = ChartTools.IsNaN(dVal);
 						if (!mbFoundSolution)
 						{
@@ -1421,7 +1431,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// upper bound is restored and probing stops.
 					while (mbFoundSolution && iMin < iMax)
 					{
-						dVal = reader.GetXAtIndex(--iMax);
+						dVal = reader.getX(--iMax);
 						mbFoundSolution = ChartTools.IsNaN(dVal);
 						if (!mbFoundSolution)
 						{
@@ -1441,7 +1451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// returned, and only when it holds a real value.
 					if (mbFoundSolution)
 					{
-						if (iMin == iMinIdxTemp && !ChartTools.IsNaN(reader.GetXAtIndex(iBeginMax)))
+						if (iMin == iMinIdxTemp && !ChartTools.IsNaN(reader.getX(iBeginMax)))
 						{
 							return iBeginMax;
 						}
@@ -1460,7 +1470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						iMin = iBeginMin;
 						iMax = iBeginMax;
 						iMid = iMin;
-						dVal = reader.GetXAtIndex(iMid);
+						dVal = reader.getX(iMid);
 					}
 					else
 					{
@@ -1492,19 +1502,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					bool bHasNaN = ChartTools.IsNaN(delta);
 					if (bHasNaN)
 					{
-						while (iMin >= 0 && ChartTools.IsNaN(reader.GetXAtIndex(iMin)))
+						while (iMin >= 0 && ChartTools.IsNaN(reader.getX(iMin)))
 						{
 							iMin--;
 						}
 
-						while (ChartTools.IsNaN(reader.GetXAtIndex(iMax)) && iMax < count)
+						while (ChartTools.IsNaN(reader.getX(iMax)) && iMax < count)
 						{
 							iMax++;
 						}
 					}
 
-					dMinValue = reader.GetXAtIndex(iMin);
-					dMaxValue = reader.GetXAtIndex(iMax);
+					dMinValue = reader.getX(iMin);
+					dMaxValue = reader.getX(iMax);
 
 					if (bHasNaN)
 					{
@@ -2341,7 +2351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						double val;
 						m_axisX.muddw((int)nearest.X, out val, false);
 						double dOutVal;
-						m_axisY.muddw(nearest.Y, out dOutVal);
+						m_axisY.CoordToValueInternal(nearest.Y, out dOutVal);
 						nearestValue.m_X = val;
 						nearestValue.m_Y = dOutVal;
 					}
@@ -2473,7 +2483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_axisX.muddw((int)nearest.X, out val, false);
 				nearestValue.m_X = val;
 				double dOutVal;
-				m_axisY.muddw(nearest.Y, out dOutVal);
+				m_axisY.CoordToValueInternal(nearest.Y, out dOutVal);
 				nearestValue.m_Y = dOutVal;
 			}
 
@@ -2485,7 +2495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			double val;
 			m_axisX.muddw((int)point.X, out val, false);
 			double dOutVal;
-			m_axisY.muddw(point.Y, out dOutVal);
+			m_axisY.CoordToValueInternal(point.Y, out dOutVal);
 
 			if (m_aClipAreas != null)
 			{

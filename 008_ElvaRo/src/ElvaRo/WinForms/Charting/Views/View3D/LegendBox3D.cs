@@ -52,6 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		private SeriesTitleMouseMoveOverOffEventHandler m_onSeriesTitleMouseMoveOverOff;
 
 		internal Font m_fontCategoryRef;
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory; // 016 LegendBox3D m_fontCategory (the rendering font derived from m_fontCategoryRef)
 
 		#endregion
 		#region Constructors and Init
@@ -97,8 +98,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
 		internal override bool FinalTest_GetCategorization()
 		{
-			// Any value other than Off turns categorization on.
-			return (this.m_enumCategorization != LegendBox3DCategorization.Off);
+			// Any value other than None turns categorization on.
+			return (this.m_enumCategorization != LegendBox3DCategorization.None);
 		}
 
 		internal override LegendBoxSurfaces FinalTest_GetSurfaceScale()
@@ -128,7 +129,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // drops them too.
             this.m_legendBoxSurfaceScale = null;
 			this.m_fontCategoryRef = null;
-			this.m_fontCategoryDUI = null;
+			this.m_fontCategory = null;
 			base.Dispose( disposing );
 		}
 		#region Public
@@ -255,10 +256,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			}
 			set
 			{
-				// When AssignFont leaves no device-independent font, for example for a null value,
-				// the default 8-point category font is built again.
-				this.AssignFont(value, ref this.m_fontCategoryRef, ref this.m_fontCategoryDUI);
-				if (this.m_fontCategoryDUI == null)
+				// When the assigned font gives no rendering font, for example for a null value,
+				// the default category font is built again.
+				if (this.m_fontCategoryRef != null && this.m_fontCategoryRef != value) this.m_fontCategoryRef.Dispose(); this.m_fontCategoryRef = value; this.m_fontCategory = this.m_fontCategoryRef.ToFontInfo();
+				if (this.m_fontCategory == null)
 					this_initscale();
 				this.ExecPropertyChanged(this, this, 16, "");
 			}
@@ -307,8 +308,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// The old font is disposed before it is replaced, so a font the caller still holds
 			// becomes unusable.
 			if (this.m_fontCategoryRef != null) this.m_fontCategoryRef.Dispose();
-			this.m_fontCategoryDUI = FontRenderingTools.GetFontDeviceIndependent(FontSize.Size8_8points);
-			this.m_fontCategoryRef = ChartUtils.CreateFontObject(this.m_fontCategoryDUI, this);
+			this.m_fontCategory = DefaultFonts.Create(FontUsage.LegendBox3DCategory);
+			this.m_fontCategoryRef = this.m_fontCategory.ToFont(this);
 		}
 
 		#endregion
@@ -386,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			this.s_LegendBoxTextPieDefault = "Chart Pie";
 			this.s_LegendBoxText = "Chart X?X";
 			// The device-independent font is rebuilt from the deserialized font reference.
-			this.m_fontCategoryDUI = ChartUtils.CloneFontDeviceIndependent(m_fontCategoryRef);
+			this.m_fontCategory = this.m_fontCategoryRef.ToFontInfo();
 		}
 
         /// <summary>

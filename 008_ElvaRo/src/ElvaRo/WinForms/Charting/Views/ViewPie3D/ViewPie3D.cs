@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			if (m_CameraViewChangedHandler != null)
 			{
-				m_Chart.RaiseChartEvent(m_CameraViewChangedHandler, new object[] { m_camera, this, m_CurrentDevice });
+				m_Chart.RaiseChartEvent(m_CameraViewChangedHandler, new object[] { m_camera, this, m_Parent });
 			}
 		}
 
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			if (m_DimensionsChangedHandler != null)
 			{
-				m_Chart.RaiseChartEvent(m_DimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_CurrentDevice });
+				m_Chart.RaiseChartEvent(m_DimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
 			}
 		}
 		#endregion
@@ -795,7 +795,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		/// </summary>
 		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (m_CurrentDevice == null)
+			if (m_Parent == null)
 			{
 				return false;
 			}
@@ -951,7 +951,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		/// <param name="chart">LightningChart</param>
 		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (m_CurrentDevice == null)
+			if (m_Parent == null)
 			{
 				return false;
 			}
@@ -1205,7 +1205,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		/// <param name="chart">LightningChart</param>
 		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (m_CurrentDevice == null)
+			if (m_Parent == null)
 			{
 				return false;
 			}
