@@ -983,8 +983,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 string strDefaultLableFormat = axis.m_strLabelsNumberFormat;
 
 
-                Vector2 screenCoordTickMin = m_activeView3D.Convert3DWorldCoordToScreenCoord(vMinTickParallel, false);
-                Vector2 screenCoordTickMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(vMaxTickParallel, false);
+                Vector2 screenCoordTickMin = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vMinTickParallel, false);
+                Vector2 screenCoordTickMax = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vMaxTickParallel, false);
 
                 string strDefaultTimeFormat = axis.m_strLabelsTimeFormat;
 
@@ -1350,15 +1350,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 vLabelDisp = vDrawTickMin + v3DLabelDispl;
                                 // The screen point of the opposite tick end gives the direction
                                 // used to align the label.
-                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMax, false).ToPointFloat().ToChartType();
+                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vDrawTickMax, false).ToPointFloat().ToChartType();
                             }
                             else
                             {
                                 vLabelDisp = vDrawTickMax + v3DLabelDispl;
-                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMin, false).ToPointFloat().ToChartType();
+                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vDrawTickMin, false).ToPointFloat().ToChartType();
                             }
 
-                            Vector2 drawDispl = m_activeView3D.Convert3DWorldCoordToScreenCoord(vLabelDisp, false);
+                            Vector2 drawDispl = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vLabelDisp, false);
 
 
                             // A user formatter is tried first. A null or empty result falls back
@@ -1469,8 +1469,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector3 v3DTitleLeft = vAxisLeft + vTitleLeft;
                     Vector3 v3DTitleRight = vAxisRight + vTitleLeft;
 
-                    Vector2 pHorzTempMin = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DTitleLeft, false);
-                    Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DTitleRight, false);
+                    Vector2 pHorzTempMin = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(v3DTitleLeft, false);
+                    Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(v3DTitleRight, false);
 
                     double fAngle = (-180.0 * MathRoutines.CalcAngleOfLineVectorFloat(
                         (new PointFloat(pHorzTempMin.X, pHorzTempMin.Y)).ToRenderingType(),
@@ -1505,7 +1505,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axis.m_title.m_rectTextMeasured == RectangleRD.Empty)
                         axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
 
-                    Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
+                    Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vAdjust, false);
                     PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
 
                     axis.m_drawItem1 = new BatchTextDrawItem(axis.m_title, axis.m_title, 
@@ -1532,8 +1532,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector3 v3DUnitsLeft = vAxisLeft + vUnitsLeft;
                     Vector3 v3DUnitsRight = vAxisRight + vUnitsLeft;
 
-                    Vector2 pHorzTempMin = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DUnitsLeft, false);
-                    Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DUnitsRight, false);
+                    Vector2 pHorzTempMin = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(v3DUnitsLeft, false);
+                    Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(v3DUnitsRight, false);
 
                     double fAngle = (-180.0 * MathRoutines.CalcAngleOfLineVectorFloat(
                         (new PointFloat(pHorzTempMin.X, pHorzTempMin.Y)).ToRenderingType(),
@@ -1560,7 +1560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axis.m_units.m_rectTextMeasured == RectangleRD.Empty)
                         axis.m_units.m_rectTextMeasured = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
 
-                    Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
+                    Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoordVector(vAdjust, false);
                     PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
                     axis.m_drawItem2 = new BatchTextDrawItem(axis.m_units, axis.m_units,
                         axis.m_units.m_strTitleText, drawOffset.ToRenderingType(), 

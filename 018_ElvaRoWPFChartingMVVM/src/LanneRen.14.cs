@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             {
                 // If any axis is unassigned the draw data is marked dirty, so it is rebuilt on
                 // every frame until all three axes are set.
-                if (((series.m_xAxis == null) || (series.m_yAxis == null)) || (series.m_zAxis == null))
+                if (((series.m_axisX == null) || (series.m_axisY == null)) || (series.m_axisZ == null))
                     series.m_bIsDrawDataDirty = true;
 
                 // Draw data is rebuilt when it is flagged dirty, or when a fill is wanted but no
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // world height of 100, a range of 2 and a Y axis from 0 to 10, this is 100 * 2 /
                 // 10 = 20 world units, and the shaders receive half of it (10) as
                 // FastContourZoneHeightPer2.
-                double dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange) / (series.m_yAxis.m_dMaximum - series.m_yAxis.m_dMinimum);
+                double dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange) / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
 
                 amxtd(series);
 

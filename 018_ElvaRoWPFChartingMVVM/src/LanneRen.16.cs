@@ -1386,5 +1386,59 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			return false;
 		}
+
+        // Joined from 016 LanneRen.14.cs CalculateAutomaticMarginsForViewXY under its callers' name (LightningChart.12 amxuz, the
+        // GDI path in LanneRen.28); declared in no file of this flavour. It calls UpdateAxesLayoutAndMargins (= 016 StoreAndUpdateViewXYMarginsFromAxes).
+        /// <summary>
+        /// Recomputes axis draw data and graph segment information when the number of visible axes
+        /// or any view margin changed since the previous values. A further pass runs when
+        /// m_bUpdateAutomaticMargins is set, either by earlier code or by the steps below.
+        /// </summary>
+        private void amxuz(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, YAxesLayout yAxesLayout)
+        {
+	        // Margins are derived from the axes before the comparison, so the check is made
+	        // against the freshly computed values.
+	        this.UpdateAxesLayoutAndMargins(yAxesLayout);
+
+            if ((m_iVisibleXAxisCount != iVisibleXAxisPrevCount) || (m_iVisibleYAxisCount != iVisibleYAxisPrevCount) ||
+		        (iMarginL != m_viewXY.m_iMarginLeft) ||
+		        (iMarginT != m_viewXY.m_iMarginTop)  ||
+		        (iMarginR != m_viewXY.m_iMarginRight) ||
+		        (iMarginB != m_viewXY.m_iMarginBottom) )
+            {
+		        m_viewXY.FreeAxesDrawData();
+		        bool freeDrawDataForSeries = m_viewXY.UpdateYAxisTopAndHeight();
+                if (freeDrawDataForSeries)
+                {
+                    // Layout of series inside chart has changed. Free drawdata from series.
+                    m_viewXY.FreeAllSeriesDrawData(false);
+                    // Make another layout loop. This is needed to get correct heights for series.
+                    m_bUpdateAutomaticMargins = true;
+                }
+
+                if(m_viewXY.m_bAutoSpaceLegendBoxes)
+                {
+                    m_legendBoxLayoutCalculator.CalculateMarginsAndGaps();
+
+                    // Legend box spacing changes the margins, so another margin pass is forced.
+                    m_bUpdateAutomaticMargins = true;
+                }
+            }
+
+            if(m_bUpdateAutomaticMargins)
+            {
+                m_viewXY.FreeAxesDrawData();
+                // Segment information is taken before and after the margins are recalculated. The
+                // margin calculation depends on it, and the result changes it.
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+
+                //Then recalculate margins because of this run.
+                UpdateAxesLayoutAndMargins(yAxesLayout);
+
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+
+                m_bUpdateAutomaticMargins = false;
+            }
+        }
 	}
 }

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 
-                DoRenderingJobs_Y_Horizontal_Calculate_Width(m_iVisibleXAxisCount, m_iVisibleYAxisCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
+                amxuz(m_iVisibleXAxisCount, m_iVisibleYAxisCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
 
                 m_timer_Rearmed = true;
                 // Offscreen targets are translated by the render offset and keep their content.

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Defaults from DefaultColors come first. The SkyBlue and LightGray branches overwrite
             // them, and any other theme value reaching this point keeps them unchanged.
-            ElvaRo.RenderingDefinitions.ColorRD[] colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.SeriesColors);
+            ElvaRo.RenderingDefinitions.ColorRD[] colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.SeriesColors);
             ElvaRo.RenderingDefinitions.ColorRD backgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Background);
             ElvaRo.RenderingDefinitions.ColorRD background2Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BackgroundGradient);
             ElvaRo.RenderingDefinitions.ColorRD graphFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphFill);
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Both light palettes switch to the light series colour set, so series colours
                 // differ from the default path even before blending.
-                colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
+                colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
                 #region Colors
                 backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
                 background2Color = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else if (colorTheme == ColorTheme.LightGray)
             {
-                colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
+                colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
                 #region Colors
                 backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
                 background2Color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
@@ -429,8 +429,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // palette. It is blended with black at 20 for the main colour and with white
                     // at 40 for the gradient. Because of this, it has to follow the line colour
                     // assignment above.
-                    srsA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                    srsA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                    srsA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(srsA.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                    srsA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(srsA.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                     iColor += 1;
                 }
 
@@ -449,8 +449,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // as the high-low fill, applied after the optional series blend. The
                             // blends are chained, so the 50 blend with seriesBlendColor is applied
                             // first.
-                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                         }
                         else
                         {
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Constant lines are always blended with black at 20, whichever branch runs.
                     // This keeps them darker than the matching line series colour.
                     if (makeSeriesTransparent)
-                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
                     else
                         sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
                     iColor += 1;
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axisPolar.SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
                     axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor));
                     // roundGridColor is passed with alpha argument majorGridAlpha (80).
-                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorGridAlpha)));
                     // The polar axis title uses the axis colour. The units text uses
                     // axisTitleColor.
                     axisPolar.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
@@ -619,15 +619,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // slightly from the axis line.
                     axisPolar.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
                     axisPolar.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
-                    axisPolar.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
-                    axisPolar.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, minorTickAlpha)));
+                    axisPolar.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorTickAlpha)));
+                    axisPolar.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, minorTickAlpha)));
                     // The grid label colours on the polar major and minor grids use
                     // roundAxisColor, not axisLabelsColor. Only the angular grid labels use
                     // axisLabelsColor.
                     axisPolar.m_majorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
                     axisPolar.m_minorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
-                    axisPolar.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
-                    axisPolar.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, minorGridAlpha)));
+                    axisPolar.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorGridAlpha)));
+                    axisPolar.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, minorGridAlpha)));
                 }
                 #endregion
                 //Polar- Point Series
@@ -650,9 +650,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ElvaRo.RenderingDefinitions.ColorRD areaColor = colorSet[i % colorSet.Length];
                     // The explicit cast turns the ColorRD into a System.Windows.Media.Color before
-                    // MediaColorWithAlpha and ToCurrentPlat convert it for FillColorProperty. The
+                    // amxib (016 AddAlpha) and ToCurrentPlat convert it for FillColorProperty. The
                     // other assignments go through ColorConversions.ToMediaColor instead.
-                    listAreaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(MediaColorWithAlpha((System.Windows.Media.Color)areaColor, areaSeriesAlpha)));
+                    listAreaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(amxib((System.Windows.Media.Color)areaColor, areaSeriesAlpha)));
                     listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(areaColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
                 }
                 //Polar- LegendBoxPolar
@@ -694,13 +694,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The Smith axis is dereferenced without a check and must exist whenever
                 // m_viewSmith does. The real, imaginary and angular grids all use alpha argument
                 // majorGridAlpha (80), and their labels use smithLabelsColor.
-                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
-                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorGridAlpha)));
                 viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelsColor));
-                viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
+                viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorTickAlpha)));
                 viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelsColor));
                 viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelsColor));
-                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(roundGridColor, majorGridAlpha)));
                 // Both the units text and the axis line use smithAxisColor, which is the same
                 // value as roundAxisColor.
                 viewSmith.m_Axis.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithAxisColor));

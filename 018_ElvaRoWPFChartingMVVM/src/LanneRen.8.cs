@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // overwritten per bar from that bar's own base level.
                         if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
                         {
-                            minimumLevelY = yAxis.ValueToCoord(yAxis.m_dMinimum, screenMin, screenMax);
+                            minimumLevelY = yAxis.ValueToCoordInternal(yAxis.m_dMinimum, screenMin, screenMax);
                         }
                         for (int barIndex = 0; barIndex < barCount; barIndex++)
                         {
@@ -229,12 +229,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                baseLevelY = yAxis.ValueToCoord(group.m_listBarSeries[barIndex].m_dBaseLevel, screenMin, screenMax);
+                                baseLevelY = yAxis.ValueToCoordInternal(group.m_listBarSeries[barIndex].m_dBaseLevel, screenMin, screenMax);
                             }
                             // In adjacent mode the plotted level is the value plus its base level,
                             // and this shifted value is what gets stored in amzoi.
                             double value = group.m_listValues[barIndex].Value + group.m_listBarSeries[barIndex].m_dBaseLevel;
-                            float valueY = yAxis.ValueToCoord(value, screenMin, screenMax);
+                            float valueY = yAxis.ValueToCoordInternal(value, screenMin, screenMax);
                             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                             {
                                 barWidth = fitBarWidth;
@@ -360,12 +360,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (!yAxis.m_bReversed)
                                 {
                                     negativeY = negativeBottom;
-                                    negativeHeight = (int)(yAxis.ValueToCoord(negativeSum, screenMin, screenMax) - negativeY + 1);
+                                    negativeHeight = (int)(yAxis.ValueToCoordInternal(negativeSum, screenMin, screenMax) - negativeY + 1);
                                     negativeBottom += negativeHeight;
                                 }
                                 else
                                 {
-                                    negativeY = (int)yAxis.ValueToCoord(negativeSum, screenMin, screenMax);
+                                    negativeY = (int)yAxis.ValueToCoordInternal(negativeSum, screenMin, screenMax);
                                     negativeHeight = (int)(negativeBottom - negativeY + 1);
                                     negativeBottom -= negativeHeight;
                                 }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 positiveSum += stackedValue;
-                                float sumY = yAxis.ValueToCoord(positiveSum, screenMin, screenMax);
+                                float sumY = yAxis.ValueToCoordInternal(positiveSum, screenMin, screenMax);
                                 if (!yAxis.m_bReversed)
                                 {
                                     // Each bar spans from the previous top to the newly mapped
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else
                                 {
                                     positiveY = positiveTop;
-                                    positiveHeight = (int)(yAxis.ValueToCoord(positiveSum, screenMin, screenMax) - positiveY + 1);
+                                    positiveHeight = (int)(yAxis.ValueToCoordInternal(positiveSum, screenMin, screenMax) - positiveY + 1);
                                     positiveTop += positiveHeight;
                                 }
                                 rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
@@ -455,14 +455,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (!yAxis.m_bReversed)
                             {
-                                positiveY = (int)(yAxis.ValueToCoord(stretchedSum, screenMin, screenMax) + 0.5f);
+                                positiveY = (int)(yAxis.ValueToCoordInternal(stretchedSum, screenMin, screenMax) + 0.5f);
                                 positiveHeight = (int)(stretchY - positiveY + 1);
                                 stretchY -= positiveHeight;
                             }
                             else
                             {
                                 positiveY = stretchY;
-                                positiveHeight = (int)(yAxis.ValueToCoord(stretchedSum, screenMin, screenMax) - positiveY + 1.5f);
+                                positiveHeight = (int)(yAxis.ValueToCoordInternal(stretchedSum, screenMin, screenMax) - positiveY + 1.5f);
                                 stretchY += positiveHeight;
                             }
                             rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);

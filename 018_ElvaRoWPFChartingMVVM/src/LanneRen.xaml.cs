@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Title
 				if (series.m_title.m_bVisible == true && string.IsNullOrEmpty(series.m_title.m_strTitleText) == false)
 				{
-					SDX.Vector2 vScreenBase = m_view3D.Convert3DWorldCoordToScreenCoord(
+					SDX.Vector2 vScreenBase = m_view3D.Convert3DWorldCoordToScreenCoordVector(
 						new SDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z));
 					// The screen position is truncated to whole pixels before the text is centered
 					// on it.
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_view3D.UpdateAspectRatio();
 					// Labels and titles are anchored at the screen projection of the bar's
 					// bounding box maximum corner.
-					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.Bounds.Maximum);
+					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoordVector(item.Bounds.Maximum);
 					// One label style is shared by every bar in the series. Its text is replaced
 					// with each bar's value just before that bar's label is drawn.
 					bs.m_valueLabelStyle.m_strTitleText = item.Text;
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// title
 					m_view3D.UpdateAspectRatio();
-					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.Bounds.Maximum);
+					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoordVector(item.Bounds.Maximum);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
 					m_view3D.UpdateAspectRatio();

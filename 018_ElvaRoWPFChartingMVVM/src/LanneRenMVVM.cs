@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									}
 									// The vertical anchor is the line's Y value converted to a
 									// pixel row within the segment, rounded to a whole pixel.
-									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, num3, num4));
+									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoordInternal(constantLine.m_dValue, num3, num4));
 									if (title2.m_enumVertAlign == AlignmentVertical.Top)
 									{
 										// Near and Far are used the opposite way from the series
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// truncated to whole pixels, so the title follows zoom and
 									// pan.
 									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.mtyav(borderedFilledTitle.m_pointLockedValuePosition.X, false, null));
-									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.m_pointLockedValuePosition.Y, num3, num4));
+									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.ValueToCoordInternal(borderedFilledTitle.m_pointLockedValuePosition.Y, num3, num4));
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
 								}

@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // into the segment, rounded to whole pixels. Because the
                                     // anchor is the line and not a segment edge, Top gives Near
                                     // here, while the series branch maps Top to Far.
-                                    posY = MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, segmentTop, segmentHeight));
+                                    posY = MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoordInternal(constantLine.m_dValue, segmentTop, segmentHeight));
                                     if (lineTitle.m_enumVertAlign == AlignmentVertical.Top)
                                     {
                                         vertAlign = Alignment.Near;
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // axes, truncated to whole pixels, and the text is centred on
                                     // that point.
                                     position.X = (int)series.m_axisX.mtyav(title.m_pointLockedValuePosition.X, false, (tasqq)null);
-                                    position.Y = (int)series.m_axisY.ValueToCoord(title.m_pointLockedValuePosition.Y, segmentTop, segmentHeight);
+                                    position.Y = (int)series.m_axisY.ValueToCoordInternal(title.m_pointLockedValuePosition.Y, segmentTop, segmentHeight);
                                     horizAlign = Alignment.Center;
                                     vertAlign = Alignment.Center;
                                 }

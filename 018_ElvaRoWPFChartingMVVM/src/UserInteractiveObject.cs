@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -335,10 +336,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         protected virtual void HandleOver()
         {
-            bool leftButtonDown = m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Primary);
-            bool rightButtonDown = m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Secondary);
+            bool leftButtonDown = m_userInteractiveDeviceEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.Primary);
+            bool rightButtonDown = m_userInteractiveDeviceEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.Secondary);
 
-            bool otherUserInteractiveDeviceButtonDown = m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Tertiary) || m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Other1) || m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Other2) || m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.NotRecognized);
+            bool otherUserInteractiveDeviceButtonDown = m_userInteractiveDeviceEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.Tertiary) || m_userInteractiveDeviceEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.Other1) || m_userInteractiveDeviceEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.Other2) || m_userInteractiveDeviceEventArgs.IsAnyButtonDown(UserInteractiveDeviceButton.NotRecognized);
 
             // Button checks are ordered: primary wins over secondary and secondary over the rest,
             // so only one button group sets the state per event.
@@ -490,11 +491,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The cursor is changed only when the parent has a chart control and the chart options
             // allow internal cursor changes.
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
                 if (m_chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 {
-                    this.m_chart._SetChartCursor(cursor);
+                    this.m_chart.SetCursor(cursor);
                 }
             }
         }
@@ -562,64 +563,64 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected virtual bool InvokeOverOnEvent()
         {
             // No event is raised when the parent has no chart control; false is returned instead.
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
                 // A highlighting item is told of the hover change before MouseOverOn is raised.
                 if (this is IHighlightingItemInt)
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return m_chart.RaiseEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs.mouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeOverOffEvent()
         {
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
                 // A highlighting item is told of the hover change before MouseOverOff is raised.
                 if (this is IHighlightingItemInt)
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return m_chart.RaiseEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs.mouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonDownEvent()
         {
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
-                return m_chart.RaiseEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs.mouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonClickEvent()
         {
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
-                return m_chart.RaiseEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs.mouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonUpEvent()
         {
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
-                return m_chart.RaiseEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs.mouseEventArgs });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonDoubleClickEvent()
         {
-            if (this.m_chart.CheckAndWarnHasChartControl(false))
+            if (this.m_chart.IsValidRef(false))
             {
-                return m_chart.RaiseEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_chart.RaiseEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs.mouseEventArgs });
             }
             return false;
         }

@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 PointDouble3D ptClosestData;
                 PointFloat pointFloat;
                 float distance;
-                ptClosestData = node.ycqvk(ptDevice, this, out pointFloat, out distance);
+                ptClosestData = node.ycqvk(ptDevice.PointRDToPoint(), this, out pointFloat, out distance);
                 // A NaN Y marks a node that gave no point, and such a node takes no part in the
                 // search.
                 if (!double.IsNaN(ptClosestData.Y))
@@ -549,17 +549,17 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (m_bShowHaircross)
                 { 
-                    DrawHairCrossLinesWithAxisIndicators(renderingEngine, ptCursorValueDevice); 
+                    DrawHairCrossLinesWithAxisIndicators(renderingEngine, ptCursorValueDevice.PointToPointRD()); 
                 }
 
                 if (m_bShowTrackingPoint)
                 {
-                    DrawTrackingPointWithLabel(renderingEngine, ptCursorValueDevice); 
+                    DrawTrackingPointWithLabel(renderingEngine, ptCursorValueDevice.PointToPointRD()); 
                 }
 
-                DrawResultTable(renderingEngine, ptCursorValueDevice);
+                DrawResultTable(renderingEngine, ptCursorValueDevice.PointToPointRD());
             }
-            return ptCursorValueDevice;
+            return ptCursorValueDevice.PointToPointRD();
         }
 
         internal override void DrawHairCrossLinesWithAxisIndicators(IRenderingEngine renderingEngine, RenderingDefinitions.PointFloat ptDevice)
@@ -1084,7 +1084,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             set
             {
                 // Listeners are notified only when SetField reports a changed value.
-                if (ChartNode.SetField<double>(ref m_dAxisIndicatorLength, value))
+                if (ChartNode.SetWhenVDiffers<double>(ref m_dAxisIndicatorLength, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             set
             {
-                if (ChartNode.SetField<double>(ref m_dAxisIndicatorWidth, value))
+                if (ChartNode.SetWhenVDiffers<double>(ref m_dAxisIndicatorWidth, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }
@@ -1122,7 +1122,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             set
             {
-                if (ChartNode.SetField<bool>(ref m_bLabelIndicatorInside, value))
+                if (ChartNode.SetWhenVDiffers<bool>(ref m_bLabelIndicatorInside, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             set
             {
-                if (ChartNode.SetField<bool>(ref m_bTrackSeries, value))
+                if (ChartNode.SetWhenVDiffers<bool>(ref m_bTrackSeries, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }
@@ -1160,7 +1160,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             set
             {
-                if (ChartNode.SetField<double>(ref m_dPixelToleranceForTracking, value))
+                if (ChartNode.SetWhenVDiffers<double>(ref m_dPixelToleranceForTracking, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }

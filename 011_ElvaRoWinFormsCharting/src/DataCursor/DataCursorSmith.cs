@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             //Find closest point and series
             foreach (var dataCursor in pointSeriesList)
             {
-                PointDouble3D foundPointValues = dataCursor.ycqvk(ptMouse, this, out PointFloat foundPointCoordinates, out float foundPointDistance);
+                PointDouble3D foundPointValues = dataCursor.ycqvk(ptMouse.PointRDToPoint(), this, out PointFloat foundPointCoordinates, out float foundPointDistance);
                 if (foundPointCoordinates.ToPointFloatRD().IsNaN)
                     continue;
 
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 // The distance is computed here from the returned coordinates, replacing the
                 // distance the series reported, so all series are compared in the same pixel
                 // measure.
-                foundPointDistance = MathRoutines.RelativeDistanceOfPoints(foundPointCoordinates, ptMouse);
+                foundPointDistance = MathRoutines.RelativeDistanceOfPoints(foundPointCoordinates.PointToPointRD(), ptMouse);
 
                 // Equal distances fall through to the else branch below; only a strictly closer
                 // point resets the interlaced list.
@@ -532,13 +532,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (!float.IsNaN(ptTracking.X))
             {
                 if (m_bShowTrackingPoint)
-                    HaircrossDraw(engine, ptTracking);
-                DrawResultTable(engine, ptTracking);
+                    HaircrossDraw(engine, ptTracking.PointToPointRD());
+                DrawResultTable(engine, ptTracking.PointToPointRD());
             }
 
             //Always draw axis indicator, even if nothing found to hide it quickly
             DrawAxisIndicator(engine, ptTracking);
-            return ptTracking;
+            return ptTracking.PointToPointRD();
         }
         private void UpdateResultTable(PointLineSeriesSmith series)
         {
@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             get { return m_bShowSmithAxisIndicator; }
 
-            set { if (ChartNode.SetField(ref m_bShowSmithAxisIndicator, value)) ExecPropertyChanged(this, this, 0u, ""); }
+            set { if (ChartNode.SetWhenVDiffers(ref m_bShowSmithAxisIndicator, value)) ExecPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Gets or sets the component's member variable.

@@ -110,6 +110,14 @@ namespace ElvaRo.WinForms.Charting.Views
         private int m_iResizeLastY;
         [NonSerialized]
         internal int nvjij = 15;
+        // natmf, natmp, natms, natmt, natmm: the legend's DPI-scaled row gap, check-box border, icon width and height, and its category font,
+        // set by the chart's legend measuring (008 LanneRen.13) and read by its drawing and layout (LanneRen.14, LightningChart.9,
+        // LegendBoxLayoutCalculator, Droplets); declared in no part (016 draws with the unscaled sizes).
+        [NonSerialized] internal int natmf;
+        [NonSerialized] internal int natmp;
+        [NonSerialized] internal int natms;
+        [NonSerialized] internal int natmt;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont natmm;
         [NonSerialized]
         internal bool nvjii = false;
         [NonSerialized]
@@ -1381,6 +1389,8 @@ namespace ElvaRo.WinForms.Charting.Views
             Horizontal,
             Vertical,
             Both,
+            /// <summary> Another name the trader (014 DataCursor.cs) uses for None (no scroll bar; same value). </summary>
+            Off = None,
         }
 
         /// <summary>

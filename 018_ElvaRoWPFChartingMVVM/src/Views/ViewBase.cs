@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         SetInteractiveObjectToIdle(this.m_activeMousedObject);
 
                         if (this.m_activeMousedObject is AnnotationBase)
-                            (this.m_activeMousedObject as AnnotationBase).m_bSelected = false;
+                            (this.m_activeMousedObject as AnnotationBase).m_bKeepCurrentState = false;
 
                         this.m_activeMousedObject = null;
 
@@ -1481,7 +1481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (item is AnnotationBase) // fix annotations vanishes on second mouse down attempt
                     {
-                        if (!(item as AnnotationBase).m_bSelected)
+                        if (!(item as AnnotationBase).m_bKeepCurrentState)
                         {
                             m_mousedObject.Item = null;
                         }

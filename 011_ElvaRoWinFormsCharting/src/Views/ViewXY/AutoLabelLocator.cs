@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			float maxX = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - titleWidth;
 			float minY = m_Chart.m_viewXY.m_iMarginTop;
 			float maxY = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
-			PointFloat corner = new PointFloat();
+			RenderingDefinitions.PointFloat corner = new RenderingDefinitions.PointFloat();
 			RectangleRD graphRect = polygonSeries.m_xAxis.navbu.oqoit;
 
 			foreach (RectangleRD rect in polygonSeries.naujx)
@@ -1637,10 +1637,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			seriesBase.nauii = -1;
 			seriesBase.nauif = seriesBase.m_xAxis.m_dMinimum;
 
-			PointFloat[] points = null;
+			RenderingDefinitions.PointFloat[] points = null;
 			if (seriesBase is HighLowSeriesBase)
 			{
-				PointFloat[] secondaryPoints = null;
+				RenderingDefinitions.PointFloat[] secondaryPoints = null;
 				int[] indices = null;
 				points = (seriesBase as HighLowSeriesBase).GetDrawGraphArray(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
 					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1, out secondaryPoints, 0d, out indices);
@@ -1649,7 +1649,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					// High-low series return two point sets. They are joined into one array for
 					// the overlap and crossing tests.
-					PointFloat[] combined = new PointFloat[points.Length + secondaryPoints.Length];
+					RenderingDefinitions.PointFloat[] combined = new RenderingDefinitions.PointFloat[points.Length + secondaryPoints.Length];
 					Array.Copy(points, combined, points.Length);
 					Array.Copy(secondaryPoints, 0, combined, points.Length, secondaryPoints.Length);
 					points = combined;
@@ -2317,7 +2317,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     RenderProperty rt = new RenderProperty(renderProperty.m_objectRelated,
                                                             renderProperty.m_titleRelated,
                                                             renderProperty.m_strText,
-                                                            p,
+                                                            p.PointToPointRD(),
                                                             renderProperty.m_color,
                                                             renderProperty.AlignmentPoint,
                                                             RenderFlags.efNone,
@@ -2462,7 +2462,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     RenderProperty rt = new RenderProperty(renderProperty.m_objectRelated,
                                                             renderProperty.m_titleRelated,
                                                             renderProperty.m_strText,
-                                                            p,
+                                                            p.PointToPointRD(),
                                                             renderProperty.m_color,
                                                             renderProperty.AlignmentPoint,
                                                             RenderFlags.efNone,

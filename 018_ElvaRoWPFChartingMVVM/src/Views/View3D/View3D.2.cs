@@ -607,19 +607,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     // This disposes every annotation and empties the collection in one call. The
                     // same is done for the bar series, rectangles and polygons below.
-                    TypeConversion.DisposeAllAndClear(this.m_listAnnotations);
+                    this.m_listAnnotations.DisposeAllAndClear();
                 }
                 if (this.m_listBarSeries3D != null)
                 {
-                    TypeConversion.DisposeAllAndClear(this.m_listBarSeries3D);
+                    this.m_listBarSeries3D.DisposeAllAndClear();
                 }
                 if (this.m_listRectangles != null)
                 {
-                    TypeConversion.DisposeAllAndClear(this.m_listRectangles);
+                    this.m_listRectangles.DisposeAllAndClear();
                 }
                 if (this.m_listPolygons != null)
                 {
-                    TypeConversion.DisposeAllAndClear(this.m_listPolygons);
+                    this.m_listPolygons.DisposeAllAndClear();
                 }
                 if (m_XAxisPrimary3D != null)
                 {

@@ -775,14 +775,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     m_mousedObject.Item = annotation;
                     // Selecting an annotation deselects every other one. A property change is
                     // raised only if some selection actually moved.
-                    if (annotation.m_bSelected)
+                    if (annotation.m_bKeepCurrentState)
                     {
                         bool flag = false;
                         foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation2 in m_listAnnotations)
                         {
-                            if (annotation2 != annotation && annotation2.m_bSelected)
+                            if (annotation2 != annotation && annotation2.m_bKeepCurrentState)
                             {
-                                annotation2.m_bSelected = false;
+                                annotation2.m_bKeepCurrentState = false;
                                 annotation2.FreeDrawData(FreeDrawDataReason.None);
                                 flag = true;
                             }
@@ -1010,7 +1010,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 // releases it.
                 if (obj is ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase)
                 {
-                    if (!(obj as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).m_bSelected)
+                    if (!(obj as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).m_bKeepCurrentState)
                     {
                         m_mousedObject.Item = null;
                     }

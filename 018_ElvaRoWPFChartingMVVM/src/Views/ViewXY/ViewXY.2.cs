@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
 
                 annotationDragTarget.m_bUserInteraction = false;
-                annotationDragTarget.m_bSelected = false;
+                annotationDragTarget.m_bKeepCurrentState = false;
                 annotationDragTarget.m_eSelectedState = AnnotationBase.SelectedState.Idle;
 
             }
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // If the Annotation we clicked on indicates that it can hold
                         // editing focus after mouse click, remove that focus from other
                         // annotations.
-                        if (annotation.m_bSelected)
+                        if (annotation.m_bKeepCurrentState)
                         {
                             // Other annotations that held editing focus lose it and have their
                             // draw data freed. angla is called once, only if at least one of them
@@ -528,9 +528,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             bool broughtToTop = false;
                             foreach (AnnotationXY annot in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
                             {
-                                if (annot != annotation && annot.m_bSelected)
+                                if (annot != annotation && annot.m_bKeepCurrentState)
                                 {
-                                    annot.m_bSelected = false;
+                                    annot.m_bKeepCurrentState = false;
                                     annot.FreeAllDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
@@ -789,14 +789,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // If the Annotation we clicked on indicates that it can hold
                         // editing focus after mouse click, remove that focus from other
                         // annotations.
-                        if (annotation.m_bSelected)
+                        if (annotation.m_bKeepCurrentState)
                         {
                             bool broughtToTop = false;
                             foreach (AnnotationXY annot in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
                             {
-                                if (annot != annotation && annot.m_bSelected)
+                                if (annot != annotation && annot.m_bKeepCurrentState)
                                 {
-                                    annot.m_bSelected = false;
+                                    annot.m_bKeepCurrentState = false;
                                     annot.FreeAllDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }

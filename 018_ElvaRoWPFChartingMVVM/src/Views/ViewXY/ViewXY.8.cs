@@ -741,83 +741,83 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_zoomPanGDIDrawData = null;
                 if (this.m_listBands != null)
                 {
-                    m_listBands.DisposeAllAndClear<Band>();
+                    m_listBands.DisposeAllAndClear();
                 }
                 if (this.m_listAreaSeries != null)
                 {
-                    m_listAreaSeries.DisposeAllAndClear<AreaSeries>();
+                    m_listAreaSeries.DisposeAllAndClear();
                 }
                 if (this.m_listBarSeries != null)
                 {
-                    m_listBarSeries.DisposeAllAndClear<BarSeries>();
+                    m_listBarSeries.DisposeAllAndClear();
                 }
                 if (this.m_listConstantLineSeries != null)
                 {
-                    m_listConstantLineSeries.DisposeAllAndClear<ConstantLine>();
+                    m_listConstantLineSeries.DisposeAllAndClear();
                 }
                 if (this.m_listFreeformPointLineSeries != null)
                 {
-                    m_listFreeformPointLineSeries.DisposeAllAndClear<FreeformPointLineSeries>();
+                    m_listFreeformPointLineSeries.DisposeAllAndClear();
                 }
                 if (this.m_listHighLowSeries != null)
                 {
-                    m_listHighLowSeries.DisposeAllAndClear<HighLowSeries>();
+                    m_listHighLowSeries.DisposeAllAndClear();
                 }
                 if (this.m_listIntensityGridSeries != null)
                 {
-                    m_listIntensityGridSeries.DisposeAllAndClear<IntensityGridSeries>();
+                    m_listIntensityGridSeries.DisposeAllAndClear();
                 }
                 if (this.m_listIntensityMeshSeries != null)
                 {
-                    m_listIntensityMeshSeries.DisposeAllAndClear<IntensityMeshSeries>();
+                    m_listIntensityMeshSeries.DisposeAllAndClear();
                 }
                 if (this.m_listLineCollections != null)
                 {
-                    m_listLineCollections.DisposeAllAndClear<LineCollection>();
+                    m_listLineCollections.DisposeAllAndClear();
                 }
                 if (this.m_listPointLineSeries != null)
                 {
-                    m_listPointLineSeries.DisposeAllAndClear<PointLineSeries>();
+                    m_listPointLineSeries.DisposeAllAndClear();
                 }
                 if (this.m_listPolygonSeries != null)
                 {
-                    m_listPolygonSeries.DisposeAllAndClear<PolygonSeries>();
+                    m_listPolygonSeries.DisposeAllAndClear();
                 }
                 if (this.m_listSampleDataBlockSeries != null)
                 {
-                    m_listSampleDataBlockSeries.DisposeAllAndClear<SampleDataBlockSeries>();
+                    m_listSampleDataBlockSeries.DisposeAllAndClear();
                 }
                 if (this.m_listLiteLineSeries != null)
                 {
-                    m_listLiteLineSeries.DisposeAllAndClear<LiteLineSeries>();
+                    m_listLiteLineSeries.DisposeAllAndClear();
                 }
                 if (this.m_listLiteFreeformLineSeries != null)
                 {
-                    m_listLiteFreeformLineSeries.DisposeAllAndClear<LiteFreeformLineSeries>();
+                    m_listLiteFreeformLineSeries.DisposeAllAndClear();
                 }
                 if (this.m_listDigitalLineSeries != null)
                 {
-                    m_listDigitalLineSeries.DisposeAllAndClear<DigitalLineSeries>();
+                    m_listDigitalLineSeries.DisposeAllAndClear();
                 }
                 if (this.m_listSampleDataSeries != null)
                 {
-                    m_listSampleDataSeries.DisposeAllAndClear<SampleDataSeries>();
+                    m_listSampleDataSeries.DisposeAllAndClear();
                 }
                 if (this.m_listStockStickSeries != null)
                 {
-                    m_listStockStickSeries.DisposeAllAndClear<StockSeries>();
+                    m_listStockStickSeries.DisposeAllAndClear();
                 }
                 if (this.m_listXAxes != null)
                 {
-                    m_listXAxes.DisposeAllAndClear<AxisX>();
+                    m_listXAxes.DisposeAllAndClear();
                 }
                 if (this.m_listYAxes != null)
                 {
-                    m_listYAxes.DisposeAllAndClear<AxisY>();
+                    m_listYAxes.DisposeAllAndClear();
                 }
                 if (this.m_listAnnotations != null)
                 {
-                    m_listAnnotations.DisposeAllAndClear<AnnotationXY>();
+                    m_listAnnotations.DisposeAllAndClear();
                 }
                 if (this.m_zoomPanOptions != null)
                 {
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 if (m_listLegendBoxes != null)
                 {
-                    m_listLegendBoxes.DisposeAllAndClear<LegendBoxXY>();
+                    m_listLegendBoxes.DisposeAllAndClear();
                 }
                 if (m_autoLabelLocator != null)
                 {
@@ -868,11 +868,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 if (m_listChartEventMarkers != null)
                 {
-                    m_listChartEventMarkers.DisposeAllAndClear<ChartEventMarker>();
+                    m_listChartEventMarkers.DisposeAllAndClear();
                 }
                 if (m_listCursors != null)
                 {
-                    m_listCursors.DisposeAllAndClear<LineSeriesCursor>();
+                    m_listCursors.DisposeAllAndClear();
                 }
                 if (m_listMousedXAxisTitles != null)
                 {

@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         annotation.m_bUserInteraction = false;
                         // The annotation's interaction fields are reset after the call, so no drag
                         // or hover state is left behind.
-                        annotation.m_bSelected = false;
+                        annotation.m_bKeepCurrentState = false;
                         annotation.m_eSelectedState = AnnotationBase.SelectedState.Idle;
                     }
                     // Only when the annotation did not take the press does the cross cursor appear

@@ -19,6 +19,7 @@ namespace ElvaRo.WinForms.Charting
         /// Point of light, like sun.
         /// </summary>
         [Description("Point of light, like sun.")]
-        PointOfLight
+        PointOfLight,
+        DirectionalLight = Directional
     }
 }

@@ -485,11 +485,11 @@ namespace ElvaRo.WinForms.Charting
                                                 }
                                             }
                                         }
-                                        // The copy takes natlb, natkx, natky and the bitmap handle
+                                        // The copy takes the bitmap image, its width and height and the bitmap handle
                                         // natip from the base style, so it draws with the same
                                         // bitmap.
                                         highlightStyleHigh.natkz = false;
-                                        highlightStyleHigh.natlb = pstyleHigh.natlb;
+                                        highlightStyleHigh.m_bitmapImage = pstyleHigh.m_bitmapImage;
                                         highlightStyleHigh.m_iBitmapImageWidth = pstyleHigh.m_iBitmapImageWidth;
                                         highlightStyleHigh.m_iBitmapImageHeight = pstyleHigh.m_iBitmapImageHeight;
                                         highlightStyleHigh.m_iTextureResourceImage = ((PointShapeStyle)pstyleHigh).m_iTextureResourceImage;
@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Charting
                                             }
                                         }
                                         highlightStyleLow.natkz = false;
-                                        highlightStyleLow.natlb = pstyleLow.natlb;
+                                        highlightStyleLow.m_bitmapImage = pstyleLow.m_bitmapImage;
                                         highlightStyleLow.m_iBitmapImageWidth = pstyleLow.m_iBitmapImageWidth;
                                         highlightStyleLow.m_iBitmapImageHeight = pstyleLow.m_iBitmapImageHeight;
                                         highlightStyleLow.m_iTextureResourceImage = ((PointShapeStyle)pstyleLow).m_iTextureResourceImage;

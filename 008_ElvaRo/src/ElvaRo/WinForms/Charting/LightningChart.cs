@@ -1147,17 +1147,17 @@ namespace ElvaRo.WinForms.Charting
 			// Only ViewXY, View3D and ViewPie3D receive keys, while every scroll bar receives them
 			// whatever the view.
 			if (m_chartType == ActiveView.ViewXY)
-				m_viewXY.nihos(key, modifiers, global::gtawq.huwud);
+				m_viewXY.nihos(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			else if (m_chartType == ActiveView.View3D)
-				m_view3D.ysdbd(key, modifiers, global::gtawq.huwud);
+				m_view3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			else if (m_chartType == ActiveView.ViewPie3D)
-				m_viewPie3D.ysdbd(key, modifiers, global::gtawq.huwud);
+				m_viewPie3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-				horizontalScrollBar.bwkkc(key, modifiers, global::gtawq.huwud);
+				horizontalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-				verticalScrollBar.bwkkc(key, modifiers, global::gtawq.huwud);
+				verticalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 		}
 
 		/// <summary>
@@ -1177,10 +1177,10 @@ namespace ElvaRo.WinForms.Charting
 				// scroll bars here. Modifiers come from the event arguments rather than from
 				// ibilk.
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-					horizontalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), global::gtawq.huwud);
+					horizontalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-					verticalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), global::gtawq.huwud);
+					verticalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			}
 		}
 
@@ -1218,20 +1218,20 @@ namespace ElvaRo.WinForms.Charting
 			if (m_bDisposed) return;
 			var modifiers = GetModifierKeys();
 
-			// Mirrors OnKeyDown, with gtawq.huwue in place of gtawq.huwud.
+			// Mirrors OnKeyDown, with KeyEventType.Up in place of KeyEventType.Down.
 			if (m_chartType == ActiveView.ViewXY)
-				m_viewXY.nihos(key, modifiers, global::gtawq.huwue);
+				m_viewXY.nihos(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			else if (m_chartType == ActiveView.View3D)
-				m_view3D.ysdbd(key, modifiers, global::gtawq.huwue);
+				m_view3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			else if (m_chartType == ActiveView.ViewPie3D)
-				m_viewPie3D.ysdbd(key, modifiers, global::gtawq.huwue);
+				m_viewPie3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 
 			if (m_listHorizontalScrollBars != null)
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-					horizontalScrollBar.bwkkc(key, modifiers, global::gtawq.huwue);
+					horizontalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			if (m_listVerticalScrollBars != null)
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-					verticalScrollBar.bwkkc(key, modifiers, global::gtawq.huwue);
+					verticalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 		}
 		#endregion
 		#endregion

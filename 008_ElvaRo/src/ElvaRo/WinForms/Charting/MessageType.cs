@@ -314,5 +314,6 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
+        DisposedObjectUsage = DisposedObjectAction
     }
 }

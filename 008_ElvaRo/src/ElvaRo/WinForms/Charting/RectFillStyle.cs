@@ -45,6 +45,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Gradient color is drawn on top of the Bitmap.")]
         ColorOverBitmap,
         Color = ColorOnly,
-        Solid = ColorOnly
+        Solid = ColorOnly,
+        NoFill = None
     }
 }

@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // and labels are drawn only when a point exists.
             if (!float.IsNaN(bestViewCoords.X)) {
                 if (m_bShowHaircross) {
-                    DrawDCHairCross(engine, bestViewCoords);
+                    DrawDCHairCross(engine, bestViewCoords.PointToPointRD());
                 }
                 if (m_bShowTrackingPoint) {
                     DrawTrackingPoint(engine, bestViewCoords);
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 DrawLabelsAndTag(engine, bestViewCoords);
             }
 
-            return bestViewCoords;
+            return bestViewCoords.PointToPointRD();
         }
 
         /// <summary>

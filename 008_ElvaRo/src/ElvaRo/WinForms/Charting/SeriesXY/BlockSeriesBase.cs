@@ -1875,18 +1875,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// candidate nearest the cursor; its values come from converting the pixel position back
         /// through the axes. NaN is returned when there is no candidate.
         /// </summary>
-        internal PointFloat inhwn(PointFloat point1, PointFloat point2, Lcal segment,
-            RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
+        internal RenderingDefinitions.PointFloat inhwn(RenderingDefinitions.PointFloat point1, RenderingDefinitions.PointFloat point2, Lcal segment,
+            RectangleRD area, int segmentIndex, long index1, long index2, RenderingDefinitions.PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
-            List<PointFloat> list0 = new List<PointFloat>(2);
+            List<RenderingDefinitions.PointFloat> list0 = new List<RenderingDefinitions.PointFloat>(2);
             var list = DetermineUsableLineSegments(point1, point2, area, segment, segmentIndex);
             if (list != null && 0 < list.Count)
             {
                 list0.AddRange(list);
             }
-            PointFloat[] array = new PointFloat[] { point1, point2 };
+            RenderingDefinitions.PointFloat[] array = new RenderingDefinitions.PointFloat[] { point1, point2 };
             List<bool> list2 = MatchPointsToSegments(list0, array);
-            PointFloat pointFloat = new PointFloat();
+            RenderingDefinitions.PointFloat pointFloat = new RenderingDefinitions.PointFloat();
             int bestIntersectionIndex = 0;
             long bestCA = -1;
             this.NearestObject(list0, list2, point1.X, index1, 1,
@@ -2136,7 +2136,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             float minDistance = float.MaxValue;
             PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
-            PointFloat ptClosestSnappedDataPoint = new PointFloat(float.NaN, float.NaN);
+            RenderingDefinitions.PointFloat ptClosestSnappedDataPoint = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             if (cursor.m_bSnapToNearestDataPoint)
             {
                 int i = this.uwnvu(xValue, out int minIndex, out int minNextIndex);

@@ -859,7 +859,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int iAllPointCount = iSegs * 2;
 
             PointDouble2D[] aPoints = null;
-            PointFloat[] aPointsCoords = null;
+            RenderingDefinitions.PointFloat[] aPointsCoords = null;
             // Point arrays are reused only while the point count is unchanged, or new cached
             // arrays are made when the count is below MaxCachedPointCount. Larger arrays are
             // allocated on every call so that big buffers are not kept alive. m_iCachePointCount
@@ -1117,8 +1117,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.LocationToValueCoord(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.LocationToValueCoord(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat aCoord = ev.LocationToValueCoord(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat bCoord = ev.LocationToValueCoord(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1151,8 +1151,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.LocationToValueCoord(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.LocationToValueCoord(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat aCoord = ev.LocationToValueCoord(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat bCoord = ev.LocationToValueCoord(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1274,7 +1274,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float topDIP = 0;
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
-            PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
+            RenderingDefinitions.PointFloat[] aPointsCoords = new RenderingDefinitions.PointFloat[aPoints.Length];
             ev.LocationToValueCoord(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 

@@ -30,10 +30,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public System.Drawing.Color AmbientColor
         {
             // The colour is stored as ColorRD and converted on every read.
-            get { return Conv.ColorConv.ColorRD_to_Color(m_ambientColor); }
+            get { return ChartExtensions.ToColor(m_ambientColor); }
             // The Set helper updates both the field and the render-side copy before listeners are
             // notified with change flag 0.
-            set { SetAmbientColor(Conv.ColorConv.Color_to_ColorRD(value)); ExecPropertyChanged(this, this, 0, null); }
+            set { SetAmbientColor(ChartExtensions.ColorToRD(value)); ExecPropertyChanged(this, this, 0, null); }
         }
 
         // Emissive color
@@ -44,8 +44,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         [System.ComponentModel.Description("Emissive color.")]
         public System.Drawing.Color EmissiveColor
         {
-            get { return Conv.ColorConv.ColorRD_to_Color(m_emissiveColor); }
-            set { SetEmissiveColor(Conv.ColorConv.Color_to_ColorRD(value)); ExecPropertyChanged(this, this, 0, null); }
+            get { return ChartExtensions.ToColor(m_emissiveColor); }
+            set { SetEmissiveColor(ChartExtensions.ColorToRD(value)); ExecPropertyChanged(this, this, 0, null); }
         }
 
         // Specular color
@@ -56,8 +56,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         [System.ComponentModel.Description("Specular color.")]
         public System.Drawing.Color SpecularColor
         {
-            get { return Conv.ColorConv.ColorRD_to_Color(m_specularColor); }
-            set { SetSpecularColor(Conv.ColorConv.Color_to_ColorRD(value)); ExecPropertyChanged(this, this, 0, null); }
+            get { return ChartExtensions.ToColor(m_specularColor); }
+            set { SetSpecularColor(ChartExtensions.ColorToRD(value)); ExecPropertyChanged(this, this, 0, null); }
         }
 
         // Specular power

@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // Init_Internal runs first. The UI colour is then derived from the default render
             // colour, green.
             Init_Internal();
-            m_colorPieUI = Conv.ColorConv.ColorRD_to_Color(mt_colorPie);
+            m_colorPieUI = ChartExtensions.ToColor(mt_colorPie);
         }
 
         /// <summary>
@@ -526,9 +526,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             this.m_vertexGroundCenter = new Vector3(0, 0, 0);
 
             // Render colours are recomputed from the serialized UI colours.
-            this.mt_colorPie = Conv.ColorConv.Color_to_ColorRD(m_colorPieUI);
+            this.mt_colorPie = ChartExtensions.ColorToRD(m_colorPieUI);
 
-            this.m_title.m_color = Conv.ColorConv.Color_to_ColorRD(this.m_title.m_colorUI);
+            this.m_title.m_color = ChartExtensions.ColorToRD(this.m_title.m_colorUI);
         }
 
         #endregion serialization
