@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // even when the same key is set again.
                 if (DeploymentKey != deploymentKey)
                 {
-                    System.Threading.Interlocked.Increment(ref LightningChart.amxcz);
+                    System.Threading.Interlocked.Increment(ref LightningChart.m_iSetDeploymentKeyCount);
                 }
                 DeploymentKey = deploymentKey;
                 LightningChart.HasDeploymentKeyChanged = true;
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         internal static bool HasDeploymentKeyNeverChanged()
         {
-            return LightningChart.amxcz > 0;
+            return LightningChart.m_iSetDeploymentKeyCount > 0;
         }
 
         internal int GetLicenseStatus()

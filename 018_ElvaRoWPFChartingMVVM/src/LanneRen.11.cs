@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.InitializeXYDraw();
 
-      if (!this.amwyy)
+      if (!this.m_bUsedOITBlending)
       {
         this.RenderContent();
       }

@@ -291,10 +291,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The clip path is cached in amxfg. It is rebuilt only when there is no path yet or
             // when the centre or any radius differs from the previous call. The comparisons are
             // exact, so any change in these float or double values triggers a rebuild.
-            if (m_ddBGRoundStencil == null || amxfh != midVPPoint
-                              || amxfi != outerRadP
-                              || amxfj != innerRadPCurrent ||
-                              amxfk != innerRadPOuter)
+            if (m_ddBGRoundStencil == null || m_BGLastCenter != midVPPoint
+                              || m_BGLastRadius != outerRadP
+                              || m_BGLastStartAngle != innerRadPCurrent ||
+                              m_BGLastEndAngle != innerRadPOuter)
             {
                 PointFloat[] points = null;
                 RectangleRD realBounds;
@@ -307,10 +307,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     outerRadP, ref points, ref realBounds, ref amxfg);
 
 
-                amxfh = midVPPoint;
-                amxfi = outerRadP;
-                amxfj = innerRadPCurrent;
-                amxfk = innerRadPOuter;
+                m_BGLastCenter = midVPPoint;
+                m_BGLastRadius = outerRadP;
+                m_BGLastStartAngle = innerRadPCurrent;
+                m_BGLastEndAngle = innerRadPOuter;
             }
 
 

@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentLayerRendering(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayerBase layer)
         {
-            if (m_rd != null && m_deviceState == RenderingState.Ready)
+            if (m_rd != null && m_deviceState == DeviceState.DeviceAvailable)
             {
                 // Temporarily disable the custom view if 3D pie is used
                 if (m_rd.GetFeatureNumber() == FeatureNumberViewPie3D)
@@ -1017,7 +1017,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mEndPersistentLayerRendering(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayerBase layer)
         {
-            if (m_rd != null && m_rd.IsValidDevice() && m_deviceState == RenderingState.Ready)
+            if (m_rd != null && m_rd.IsValidDevice() && m_deviceState == DeviceState.DeviceAvailable)
             {
                 if (layer is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer)
                 {

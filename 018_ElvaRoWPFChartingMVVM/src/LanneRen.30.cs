@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             continue;
 
                         //Calculate roughly X coordinate
-                        XCoord = pAxisX.ValueToCoordInternal(marker.m_dXValue, viewPortXMin, viewPortXMax);
+                        XCoord = pAxisX.ValueToCoord(marker.m_dXValue, viewPortXMin, viewPortXMax);
                     }
                     else
                     {

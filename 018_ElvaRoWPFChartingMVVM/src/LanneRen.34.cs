@@ -121,16 +121,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool afl = this.amxor(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height, true);
                 // amxor's result matters only in amygf and amygg: when it returns true, the extra
                 // InvalidateVisual is skipped.
-                if (this.m_deviceState == dcndz.amygi)
+                if (this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                 {
-                    if (!this.amwzy.IsEnabled)
+                    if (!this.m_timerRenderDeviceRecreater.IsEnabled)
                     {
-                        this.amwzy.Start();
+                        this.m_timerRenderDeviceRecreater.Start();
                     }
                 }
                 else
                 {
-                    if (this.m_deviceState == dcndz.amygf || this.m_deviceState == dcndz.amygg)
+                    if (this.m_deviceState == LightningChart.DeviceState.DeviceAvailable || this.m_deviceState == LightningChart.DeviceState.DeviceAvailableOccluded)
                     {
                         if (!afl)
                         {
@@ -150,9 +150,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.amwzx = false;
                         this.BeginUpdateChange();
                     }
-                    if (this.m_renderingState != dcndy.amygb)
+                    if (this.m_renderingState != LightningChart.RenderingState.DrawingDisabled)
                     {
-                        this.m_renderingState = dcndy.amygc;
+                        this.m_renderingState = LightningChart.RenderingState.DrawingDisabledByResize;
                     }
                 }
                 this.amxan = new RectangleRD(new PointFloat(), new SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));
@@ -194,13 +194,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Whenever the state leaves amygi, amwzy is stopped first so it does not keep
                 // running into the new state.
-                if (this.m_deviceState == dcndz.amygi)
+                if (this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                 {
-                    this.amwzy.Stop();
+                    this.m_timerRenderDeviceRecreater.Stop();
                 }
                 // Without a usable m_rd, the method returns here and skips the later amxeu reset,
                 // so amxeu is cleared on this path too.
-                this.m_deviceState = dcndz.amyge;
+                this.m_deviceState = LightningChart.DeviceState.DeviceNotCreated;
                 this.amxeu = false;
                 this.m_bDeviceCreatePending = true;
                 this.amxkn();
@@ -210,11 +210,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (this.m_rd.IsReadyForDrawing())
                 {
-                    if (this.m_deviceState == dcndz.amygi)
+                    if (this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                     {
-                        this.amwzy.Stop();
+                        this.m_timerRenderDeviceRecreater.Stop();
                     }
-                    this.m_deviceState = dcndz.amygf;
+                    this.m_deviceState = LightningChart.DeviceState.DeviceAvailable;
                     this.amxkn();
                 }
                 else
@@ -260,13 +260,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             this.amyfe();
             if (this.m_rd == null
-                || this.m_deviceState == dcndz.amygi)
+                || this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
             {
                 try
                 {
-                    if (this.m_deviceState == dcndz.amygi)
+                    if (this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                     {
-                        this.amwzy.Stop();
+                        this.m_timerRenderDeviceRecreater.Stop();
                     }
                     if (this.ActualWidth <= 0 || this.ActualHeight <= 0)
                     {
@@ -306,11 +306,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_rd != null)
             {
                 this.m_rd.EnableAntiAlias(false);
-                this.m_deviceState = dcndz.amygf;
+                this.m_deviceState = LightningChart.DeviceState.DeviceAvailable;
             }
             else
             {
-                this.m_deviceState = dcndz.amyge;
+                this.m_deviceState = LightningChart.DeviceState.DeviceNotCreated;
                 this.amxqt();
             }
             if (this.m_viewXY != null)
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             EventArgs e)
         {
             // The tick only moves the state to amygf. It does not stop the timer itself.
-            this.m_deviceState = dcndz.amygf;
+            this.m_deviceState = LightningChart.DeviceState.DeviceAvailable;
         }
 
         PointFloat[] GetTouchPoints(ManipulationStartedEventArgs e)

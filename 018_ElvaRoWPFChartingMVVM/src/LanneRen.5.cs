@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Without render options, nothing is stopped, disposed or created.
             if (m_renderOptions == null) return;
 
-            if (amwzy != null)
+            if (m_timerRenderDeviceRecreater != null)
                 amwzy.Stop();
             amxdn = 0;
 

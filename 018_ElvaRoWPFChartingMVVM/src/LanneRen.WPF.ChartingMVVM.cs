@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.PrepareRenderWithBlendOIT(bounds, transparencyApproximation);
             // Once any series uses shader approximation, amwyy stays true; this method never
             // clears it. Nodes that are not 3D series always request no approximation.
-            amwyy = amwyy || transparencyApproximation;
+            m_bUsedOITBlending = m_bUsedOITBlending || transparencyApproximation;
         }
 
         #endregion

@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_bCaptureImage = false;
             m_bTriggerGDIRender = false;
-            chartOnLoaded -= this.onLoadSaveToFile;
+            TransformChanged -= this.onLoadSaveToFile;
             if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
             m_bAskedSVGBitmapSaveByRenderFinish = true;
             // Here success only means the target file exists.
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void onLoadSaveToStream()
         {
             m_bCaptureImage = false;
-            chartOnLoaded -= this.onLoadSaveToStream;
+            TransformChanged -= this.onLoadSaveToStream;
             if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
             // isLoadedForVerification suppresses the SVG dialog during this inner save.
             m_bAskedSVGBitmapSaveByRenderFinish = true;
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void onLoadSaveToClipboard()
         {
             m_bCaptureImage = false;
-            chartOnLoaded -= this.onLoadSaveToClipboard;
+            TransformChanged -= this.onLoadSaveToClipboard;
             if (m_spinLockAllowRendering.IsHeld) m_spinLockAllowRendering.Exit();
             saveSucceeded = CopyToClipboard(m_clipboardImageformat, antialiasOptions);
             m_eventWaitForRenderToFinish.Set();
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Subscribe before resizing, so the load notification raised by the resize cannot be
             // missed. The handler removes itself after one call.
-            chartOnLoaded += this.onLoadSaveToFile;
+            TransformChanged += this.onLoadSaveToFile;
             this.setVirtualSize(width, height);
 
             // Waits only 1 ms. If the load callback has not fired yet, the restore state goes into
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ElvaRo.WPF.ChartingMVVM.Maps.Map.RenderingOptimization bufferOpt = this.m_viewXY.m_map.m_drawOptimization;
             this.m_viewXY.m_map.m_drawOptimization = Map.RenderingOptimization.None;
-            chartOnLoaded += this.onLoadSaveToStream;
+            TransformChanged += this.onLoadSaveToStream;
             this.setVirtualSize(width, height);
 
             // Blocks for up to 10 seconds. On timeout saveSucceeded is still false, and the view
@@ -1091,7 +1091,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.WPF.ChartingMVVM.Maps.Map.RenderingOptimization bufferOpt = this.m_viewXY.m_map.m_drawOptimization;
             this.m_viewXY.m_map.m_drawOptimization = Map.RenderingOptimization.None;
 
-            chartOnLoaded += this.onLoadSaveToClipboard;
+            TransformChanged += this.onLoadSaveToClipboard;
             this.setVirtualSize(width, height);
 
             // For EMF the metafile named by saveToAltDimensions is moved to the clipboard right

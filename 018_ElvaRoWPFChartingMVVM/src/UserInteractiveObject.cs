@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 {
-                    this.m_chart.SetCursor(cursor);
+                    this.m_chart._SetChartCursor(cursor);
                 }
             }
         }

@@ -13,6 +13,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
+	using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	/// <summary>Axis class for polar chart.</summary>
 	[Serializable, TypeConverterAttribute(typeof(GeneralTypeConverter)), Description("Polar axis class.")]
 	public class AxisPolar : AxisPolarBase
@@ -35,8 +36,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
 				return;
 
-			m_majorGridCircles.DisposeAllAndClear(); m_majorGridCircles = null;
-			m_minorGridCircles.DisposeAllAndClear(); m_minorGridCircles = null;
+			m_ddMajorGrid.DisposeAllAndClear(); m_ddMajorGrid = null;
+			m_ddMinorGrid.DisposeAllAndClear(); m_ddMinorGrid = null;
 			double dRadius = m_dGridDiameterMax;
 
 			if (!m_bVisible)
@@ -47,8 +48,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (this.m_majorGrid != null && this.m_majorGrid.m_bVisible)
 			{
-				m_ddMajorGrid = new List<IDisposable>();
-				m_ddMinorGrid = new List<IDisposable>();
+				m_ddMajorGrid = new List<ElvaRo.RenderingEngine.DrawData>();
+				m_ddMinorGrid = new List<ElvaRo.RenderingEngine.DrawData>();
 				// Spacing between major circles, in full-diameter units. Example: radius 200,
 				// inner percentage 10 and 4 divisions give (200 - 20) / 4 = 45.
 				double dxInner = ((double)this.m_dGridDiameterMax - this.m_innerCircleRadiusPercentage * this.m_dGridDiameterMax / 100) / this.m_iGridDivCount;
@@ -57,12 +58,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					PointFloat[] dummy_ = null;
 					RectangleRD Wrap = new RectangleRD();
-					IDisposable ellipseGdiP = null;
+					ElvaRo.RenderingEngine.DrawData ellipseGdiP = null;
 					// Circle i is drawn at half of (m_dGridDiameterMax - i * dxInner), since m_dGridDiameterMax is
 					// handled as a diameter. With the numbers above, the radii are 100, 77.5, 55
 					// and 32.5.
 					m_Chart.m_rd.MakeArcSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, (this.m_dGridDiameterMax - i * dxInner) / 2, this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth,
-																				 false, DasPattern2pattern(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale, out dummy_, out Wrap, out ellipseGdiP);
+																				 false, m_majorGrid.Pattern.ToLineDash(), m_majorGrid.m_iPatternScale, ref dummy_, ref Wrap, ref ellipseGdiP);
 					m_ddMajorGrid.Add(ellipseGdiP);
 
 					if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible)
@@ -82,10 +83,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 							{
 								PointFloat[] Get = null;
 								RectangleRD Wrap2 = new RectangleRD();
-								IDisposable ellipseGdiP2 = null;
+								ElvaRo.RenderingEngine.DrawData ellipseGdiP2 = null;
 
 								m_Chart.m_rd.MakeArcSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth,
-																						  false, DasPattern2pattern(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale, out Get, out Wrap2, out ellipseGdiP2);
+																						  false, m_minorGrid.Pattern.ToLineDash(), m_minorGrid.m_iPatternScale, ref Get, ref Wrap2, ref ellipseGdiP2);
 
 								m_ddMinorGrid.Add(ellipseGdiP2);
 							}

@@ -62,95 +62,149 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             return bEvents;
         }
 
+        // Body: 016's RebuildDrawData (SeriesBaseSmith.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in SeriesBaseSmith.Uncalled.cs.
         internal override void updateValue(double value2DUNDAngle = 0)
         {
-            #region Requirement verification
-            // Without an axis or styles nothing can be projected or drawn, so the earlier render
-            // data is kept as it is.
-            if (m_axisSmith == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
-                return;
-            #endregion
-            float highlightSubtractor = 0;
-            // A highlighted series draws its line two units wider.
-            if (IsHighlighted())
-                highlightSubtractor = 2;
-            // Previous render objects are freed first, so each pass replaces them instead of
-            // adding to them.
-            Util.Free(ref m_PrivvaPolarFill);
-            Util.Free(ref m_PrivaLine);
-            Util.Free(ref m_PrivaPolar);
-            int count = m_iPointCount;
-            PointFloat[] points = null;
+            // m_View is read before the null checks, so a series without a view throws here.
+            double diameter = m_View.m_dContentDiameter;
 
-            points = new PointFloat[count];
-            int i;
-            float xAverage = 0;
-            float yAverage = 0;
-            // The cache is reallocated only when the point count changes; cursor tracking reads it
-            // by index up to m_iPointCount.
-            if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
-                m_PreCalculatedPF = new PointFloat[m_iPointCount];
-            for (i = 0; i < count; i++)
+            if (m_axisSmith == null || m_lineStyle == null || m_pointStyle == null ||
+                this.m_title == null)
             {
-                SmithSeriesPoint point = m_aPoints[i];
-                // Each complex value is projected to screen coordinates once, and the result is
-                // cached in m_PreCalculatedPF for hit testing.
-                m_axisSmith.ValueToCoord(point.RealValue, point.ImgValue, out points[i].X, out points[i].Y, false);
-                m_PreCalculatedPF[i].X = points[i].X;
-                m_PreCalculatedPF[i].Y = points[i].Y;
+                return;
+            }
 
+            int highlightSizeIncrease = 0;
+
+            // A highlighted series draws lines and markers 2 pixels larger; GetNearestDataPoint
+            // uses the same 2 pixels in its hit test.
+            if (this.IsHighlighted())
+                highlightSizeIncrease = 2;
+
+            // Old draw data is released first, so a failed rebuild leaves nothing stale to render.
+            DrawData.DisposeAndNull(ref m_pxBufferAreaSeriesArea);
+            DrawData.DisposeAndNull(ref m_pxBufferLines);
+            DrawData.DisposeAndNull(ref m_pxBufferPoints);
+
+
+           
+            int iPointsCount = this.m_iPointCount;
+            ElvaRo.RenderingDefinitions.RenderingDefinitions.PointFloat[] aPointFCoords = null;
+   
+            aPointFCoords = new ElvaRo.RenderingDefinitions.RenderingDefinitions.PointFloat[iPointsCount];
+
+            int i = 0;
+            float centerx = 0, centery = 0;
+
+            // Screen coordinates are cached for cursor hit testing; the cache is reallocated only
+            // when the point count changes.
+            if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
+            {
+                m_PreCalculatedPF = new ElvaRo.RenderingDefinitions.RenderingDefinitions.PointFloat[m_iPointCount];
+                
+            }
+
+            // get x and y coordinates
+            while (i < iPointsCount)
+            {
+                SmithSeriesPoint p = this.m_aPoints[i];
+
+                m_axisSmith.ValueToCoord(p.RealValue, p.ImgValue, out aPointFCoords[i].X, out aPointFCoords[i].Y);
+
+                m_PreCalculatedPF[i].X = aPointFCoords[i].X;
+                m_PreCalculatedPF[i].Y = aPointFCoords[i].Y;
+                
+                i++;
             }
 
             if (m_title.m_bVisible)
-                m_PrivPolarTitlePoint = new PointFloat(xAverage / m_iPointCount, yAverage / m_iPointCount);
+            {
+                // The centre totals are never accumulated, so the title goes to 0,0; with zero
+                // points the division gives NaN.
+                this.m_titleLocation = new RenderingDefinitions.PointFloat(centerx / this.m_iPointCount,
+                centery / this.m_iPointCount);
+            }
+
+            // make line drawdata
             if (m_bLineVisible)
-                m_PrivaLine = m_chart.m_rd.DrawLineData(points, false, (float)m_lineStyle.m_dWidth + highlightSubtractor, m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, m_lineStyle.m_enumAntiAliasing, m_lineStyle.PrivnColor.PrivToArgb(), m_lineStyle.PrivnBackColor, true, false);
+            {
+                this.m_pxBufferLines = this.m_chart.m_rd.MakeLineDrawData(
+                    aPointFCoords,
+                    false,
+                    (float)m_lineStyle.m_dWidth + highlightSizeIncrease,
+                    (ElvaRo.RenderingDefinitions.RenderingDefinitions.LinePattern)(int)m_lineStyle.m_enumPattern,
+                    m_lineStyle.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.RenderingDefinitions.LineAntialias)(int)m_lineStyle.m_enumAntiAliasing,
+                    m_lineStyle.m_color.ToArgb(),
+                    m_lineStyle.m_enumJointMitering,
+                    true,false);
+            }
+
+            // make point drawdata
             if (m_bPointsVisible)
             {
                 if (m_pointStyle.m_enumShape == Shape.Bitmap)
                 {
-                    // A bitmap is added to the cache when no handle is set yet (negative) and also
-                    // when the existing key is reported valid.
-                    if (m_pointStyle.PrivnBitmapServerHandle < 0 || m_chart.m_rd.IsBitmapKeyValid(m_pointStyle.PrivnBitmapServerHandle))
+                    // A bitmap marker needs a valid texture; it is created again when it was never
+                    // created (negative id) or the renderer has disposed it.
+                    if(m_pointStyle.m_texture < 0  || m_chart.m_rd.IsTextureDisposed(m_pointStyle.m_texture))
                     {
-                        m_pointStyle.PrivnBitmapServerHandle = m_chart.m_rd.AddBitmapToCache(m_pointStyle.PrivBitmap, m_pointStyle.m_iBitmapAlphaLevel);
-                    }
+                        m_pointStyle.m_texture = this.m_chart.m_rd.CreateTexture(m_pointStyle.m_bitmapData,
+                        m_pointStyle.m_iBitmapAlphaLevel);
+                    }          
                 }
-                if (IsHighlighted())
+
+
+                ColorRD colorToApply;
+                if (this.IsHighlighted())
                 {
-                    ColorRD colorTemp;
-                    if (m_mouseHighlight == Highlight.Blink)
+                    if (this.m_mouseHighlight == ElvaRo.WPF.ChartingMVVM.Highlight.Blink)
                     {
-                        // Each redraw of a blinking series advances the chart's blink counter and
-                        // takes the current blink colour.
-                        m_chart.PrivnBlinkCounter++;
-                        colorTemp = m_chart.PrivnBlinkColor;
+                        // Each blinking series counts as an active effect, so the chart keeps
+                        // animating while any blink is running.
+                        this.m_chart.m_iActiveEffectCount++;
+                        colorToApply = m_chart.m_colorBlinkGradient;
                     }
                     else
-                        colorTemp = DefaultColors.Yellow.PrivToARGBColor();
+                    {
+                        colorToApply = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                    }
 
-                    // The highlight marker is two units larger in each direction and blends its
-                    // fill colours 50% toward the highlight colour; the border colour is left
-                    // unmixed.
-                    PenStyleRD pointHighlight = new PenStyleRD(m_pointStyle.m_enumShape, (float)(m_pointStyle.m_dWidth + 2), (float)(m_pointStyle.m_dHeight + 2),
-                        m_pointStyle.m_color.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(),
-                        m_pointStyle.m_colorFillSecondary.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(),
-                        m_pointStyle.m_colorLineSeparator.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(), m_pointStyle.m_colorBorder.PrivToArgb(),
-                        (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness);
-                    pointHighlight.m_enumGradientFill = (PenStyleGradientModeRD)m_pointStyle.m_enumGradientFill;
-                    pointHighlight.m_enumLinearGradientDirection = (EdgeRD)m_pointStyle.m_enumLinearGradientDirection;
-                    pointHighlight.m_keyBitmapHandle = m_pointStyle.PrivnBitmapServerHandle;
-                    pointHighlight.m_colorFillGradientTarget = m_pointStyle.m_colorGradientTarget.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb();
-                    m_chart.m_rd.DrawPointData(ref m_PrivaPolar, points, pointHighlight, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+
+                    PointShapeData std = new PointShapeData(
+                   (ElvaRo.RenderingDefinitions.Shape)(int)m_pointStyle.m_enumShape,
+                    (float)(m_pointStyle.m_dWidth + highlightSizeIncrease),
+                    (float)(m_pointStyle.m_dHeight + highlightSizeIncrease),
+                    m_pointStyle.m_color1.CalculateGradient(colorToApply, 50).ToArgb(),
+                    m_pointStyle.m_color2.CalculateGradient(colorToApply, 50).ToArgb(),
+                    m_pointStyle.m_color3.CalculateGradient(colorToApply, 50).ToArgb(),
+                    m_pointStyle.m_colorBorder.ToArgb(),
+                    (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle,
+                    (float)m_pointStyle.m_dBodyThickness);
+
+                    std.gradientFillPoint = (ElvaRo.RenderingDefinitions.GradientFillPoint)m_pointStyle.m_enumGradientFill;
+                    std.gradientDirection = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
+                    std.textureID = this.m_pointStyle.m_texture;
+                    std.colorBitmapTint = m_pointStyle.m_colorBitmapImageTint.CalculateGradient(colorToApply, 50).ToArgb();
+
+                    // Passing !m_bUserInteraction as the fourth argument ties it to whether the
+                    // user can interact with the series.
+                    m_chart.m_rd.MakeShapeListDrawData(ref m_pxBufferPoints, aPointFCoords, std,
+                      !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
                 {
-                    m_chart.m_rd.DrawPointData(ref m_PrivaPolar, points, m_pointStyle.PrivToRD(), !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_chart.m_rd.MakeShapeListDrawData(ref m_pxBufferPoints, aPointFCoords,
+                      this.m_pointStyle.ToPointShapeData(),
+                      !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
-
             }
-            // Clearing this flag marks the bounds as up to date with the points just projected.
-            m_PrivetUpdatePolarBounds = false;
+
+
+            // Cleared only after a full rebuild; the early return above leaves the draw data
+            // marked dirty.
+            this.m_bIsDrawDataDirty = false;
         }
 
         /// <summary>

@@ -458,30 +458,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return false;
 		}
 
-		internal override void CalculateTransform(double xMin, double xMax, bool reversed, out float offset, out float scale, bool unused)
-		{
-			// Points are sent to rendering as raw double blocks, not screen coordinates.
-			// FillRenderBuffers reads this flag.
-			m_bRenderFromCoordinates = false;
-			float widthRatio = m_chart.GraphWidth / m_chart.ViewportWidth;
-			scale = 2f / m_chart.ViewportWidth;
-			float left = m_chart.MarginLeft;
-			if (reversed)
-			{
-				left = m_chart.ViewportWidth - m_chart.MarginRight;
-				// For a reversed axis, the scale and width ratio are negated, and the origin moves
-				// to the right edge minus the right margin.
-				scale = 0f - scale;
-				widthRatio = 0f - widthRatio;
-			}
-			// The offset is anchored on the X of the first point in the first block, so that block
-			// must hold at least one point.
-			offset = CalculateDeviceX(m_chart.ViewportWidth, widthRatio, left, m_blocks[m_iStartBlockIndexForAllData][0, 0], xMin, xMax - xMin, 0f);
-			m_iRenderFirstIndex = 0;
-			// All points are always rendered, starting from index 0. No visible-range culling is
-			// done here.
-			m_iRenderCount = m_iActualPointCount;
-		}
 
 		internal override void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
 		{

@@ -1201,12 +1201,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listSectors = newValue;
                 if (oldValue != null)
                 {
-                    oldValue.m_weakOwner.Target = null;
+                    oldValue.Owner.Target = null;
                     oldValue.CleanUpCollection();
                 }
                 if (newValue != null)
                 {
-                    newValue.m_weakOwner.Target = view;
+                    newValue.Owner.Target = view;
                     newValue.TakeOverCollection();
                     foreach (var change in newValue)
                     {
@@ -1232,14 +1232,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (view.m_listPolarLineSeries != null)
             {
                 view.m_listPolarLineSeries.CleanUpCollection();
-                view.m_listPolarLineSeries.m_weakOwner.Target = null;
+                view.m_listPolarLineSeries.Owner.Target = null;
             }
 
             view.m_listPolarLineSeries = type;
 
             if (view.m_listPolarLineSeries != null)
             {
-                type.m_weakOwner.Target = view;
+                type.Owner.Target = view;
                 type.TakeOverCollection();
                 foreach (var area in view.m_listPolarLineSeries)
                 {
@@ -1268,7 +1268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             if (view.m_listAreaSeriesPolar != null)
             {
-                view.m_listAreaSeriesPolar.m_weakOwner.Target = null;
+                view.m_listAreaSeriesPolar.Owner.Target = null;
                 view.m_listAreaSeriesPolar.CleanUpCollection();
             }
 
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             if (view.m_listAreaSeriesPolar != null)
             {
-                view.m_listAreaSeriesPolar.m_weakOwner.Target = view;
+                view.m_listAreaSeriesPolar.Owner.Target = view;
                 view.m_listAreaSeriesPolar.TakeOverCollection();
                 foreach (var area in view.m_listAreaSeriesPolar)
                 {
@@ -1308,12 +1308,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listEventMarkers = newValue;
                 if (oldValue != null)
                 {
-                    oldValue.m_weakOwner.Target = null;
+                    oldValue.Owner.Target = null;
                     oldValue.CleanUpCollection();
                 }
                 if (newValue != null)
                 {
-                    newValue.m_weakOwner.Target = view;
+                    newValue.Owner.Target = view;
                     newValue.TakeOverCollection();
                     foreach (PolarEventMarker eventMarker in newValue)
                     {
@@ -1341,7 +1341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
             if (view.m_listAnnotations != null)
             {
-                view.m_listAnnotations.m_weakOwner.Target = null;
+                view.m_listAnnotations.Owner.Target = null;
                 view.m_listAnnotations.CleanUpCollection();
             }
 
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             if (view.m_listAnnotations != null)
             {
-                view.m_listAnnotations.m_weakOwner.Target = view;
+                view.m_listAnnotations.Owner.Target = view;
                 view.m_listAnnotations.TakeOverCollection();
                 foreach (var annotation in view.m_listAnnotations)
                 {

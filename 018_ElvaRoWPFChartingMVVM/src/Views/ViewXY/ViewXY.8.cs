@@ -442,35 +442,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_chart.m_bMapDataDirty = true;
             }
         }
-        internal void ModifyGDIZoomRectDataSize(ModifiedGDIZoomRectangleStatus status)
-        {
-            this.m_modifiedGDIZoomRectStatus = status;
-            this.FreeDrawData();
-            if (m_chart != null)
-            {
-                // Rendering sources are released only when the renderer is a RenderingEngineBase.
-                // Released indices are set to -1 so they are not released twice.
-                if (m_chart.m_rd is RenderingEngineBase renderingEngineBase && this.m_listPersistentSeriesRenderingLayers != null)
-                {
-                    foreach (PersistentSeriesRenderingLayerBase l in this.m_listPersistentSeriesRenderingLayers)
-                    {
-                        if (l.m_iGdiZoomPatternLineRenderingSourceIndex >= 0)
-                        {
-                            renderingEngineBase.ReleaseSourceIndex(l.m_iGdiZoomPatternLineRenderingSourceIndex);
-                            l.m_iGdiZoomPatternLineRenderingSourceIndex = -1;
-                        }
-                        // A layer's main source is released only while the zoom rectangle is
-                        // resized during a mouse drag. The GDI zoom pattern source is always
-                        // released.
-                        if (status == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag && l.m_iSourceIndex >= 0)
-                        {
-                            renderingEngineBase.ReleaseSourceIndex(l.m_iSourceIndex);
-                            l.m_iSourceIndex = -1;
-                        }
-                    }
-                }
-            }
-        }
         internal override void FreeDrawData()
         {
             FreeBarSeriesDrawData();

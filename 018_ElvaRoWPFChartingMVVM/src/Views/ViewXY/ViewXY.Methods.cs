@@ -165,13 +165,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listYAxes = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (Axes.AxisY item in newCollection)
                     {
@@ -206,13 +206,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listXAxes = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (Axes.AxisX item in newCollection)
                     {
@@ -243,13 +243,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listAnnotations = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (Annotations.AnnotationXY item in newCollection)
                     {
@@ -278,13 +278,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listPointLineSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.PointLineSeries item in newCollection)
                     {
@@ -305,13 +305,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listFreeformPointLineSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.FreeformPointLineSeries item in newCollection)
                     {
@@ -334,13 +334,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listSampleDataSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.SampleDataSeries item in newCollection)
                     {
@@ -361,13 +361,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listSampleDataBlockSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.SampleDataBlockSeries item in newCollection)
                     {
@@ -388,13 +388,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listLiteLineSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.LiteLineSeries item in newCollection)
                     {
@@ -415,13 +415,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listLiteFreeformLineSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.LiteFreeformLineSeries item in newCollection)
                     {
@@ -442,13 +442,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listDigitalLineSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.DigitalLineSeries item in newCollection)
                     {
@@ -469,13 +469,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listStockStickSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.StockSeries item in newCollection)
                     {
@@ -496,13 +496,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listLineCollections = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.LineCollection item in newCollection)
                     {
@@ -524,13 +524,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listIntensityGridSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.IntensityGridSeries item in newCollection)
                     {
@@ -552,13 +552,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listIntensityMeshSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.IntensityMeshSeries item in newCollection)
                     {
@@ -581,13 +581,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.HighLowSeries item in newCollection)
                     {
@@ -609,13 +609,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listAreaSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.AreaSeries item in newCollection)
                     {
@@ -637,13 +637,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listConstantLineSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.ConstantLine item in newCollection)
                     {
@@ -664,13 +664,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listBands = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.Band item in newCollection)
                     {
@@ -691,13 +691,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listBarSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.BarSeries item in newCollection)
                     {
@@ -718,13 +718,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listPolygonSeries = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (SeriesXY.PolygonSeries item in newCollection)
                     {
@@ -745,13 +745,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listCursors = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (LineSeriesCursor item in newCollection)
                     {
@@ -772,13 +772,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listChartEventMarkers = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (EventMarkers.ChartEventMarker item in newCollection)
                     {
@@ -857,13 +857,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 view.m_listLegendBoxes = newCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.amyqj.Target = null;
-                    oldCollection.anglk();
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
                 }
                 if (newCollection != null)
                 {
-                    newCollection.amyqj.Target = view;
-                    newCollection.anglj();
+                    newCollection.Owner.Target = view;
+                    newCollection.HookCollectionChangedHandler();
 
                     foreach (LegendBoxXY item in newCollection)
                     {

@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The frame is centred on where the text actually lands, not on the requested
             // position.
-            PointFloat center = ibimb(text, lmtgt);
+            ElvaRo.RenderingDefinitions.PointFloat center = ibimb(text, lmtgt);
 
             RectangleRD bounds = new RectangleRD(
                 center.X - title.m_rectText.Width / 2f,

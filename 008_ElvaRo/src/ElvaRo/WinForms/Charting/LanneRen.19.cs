@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting
 			// set.
 			if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
 			{
-				PointFloat mousePosition = new PointFloat((float)lmtfd.X, (float)lmtfd.Y);
+				ElvaRo.RenderingDefinitions.PointFloat mousePosition = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
 				m_viewXY.m_dataCursor.ChangeParentChartNode(m_viewXY);
 				RenderDataCursor(m_viewXY.m_dataCursor, mousePosition, true);
 			}

@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
                     m_title.m_rectText = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
                 BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
-                PointFloat pointFloat = ibimb( titleText, lmtgt );
+                ElvaRo.RenderingDefinitions.PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
                 RectangleRD rectangleRD2 = new RectangleRD( pointFloat.X - m_title.m_rectText.Width / 2f, pointFloat.Y - m_title.m_rectText.Height / 2f + 0f, m_title.m_rectText.Width, m_title.m_rectText.Height );

@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting
 				// top 10, bottom 110, m_dGap 20 and spacing 10 give lineY -10, so (120 / 10 + 1) =
 				// 13 lines and 26 points. Starting above the top lets the first slanted line still
 				// reach the top edge.
-				PointFloat[] points = new PointFloat[(int)((bottom - lineY) / spacing + 1f) * 2];
+				ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[(int)((bottom - lineY) / spacing + 1f) * 2];
 				if (scaleBreak.m_style == AxisRangeGapStyle.DiagonalLineUp)
 				{
 					// For DiagonalLineUp the start moves down by gap, so each line rises by gap

@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							// Each error point gives six points in three pairs: 0–1 is the bar,
 							// 2–3 is the minus end cap, and 4–5 is the plus end cap.
-							PointFloat[] xPoints = new PointFloat[pointCount * 6];
+							ElvaRo.RenderingDefinitions.PointFloat[] xPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
 							float halfXThickness = (float)errorBarSettings.m_iXThickness / 2f;
 							for (int i = 0; i < pointCount; i++)
 							{
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
 						{
-							PointFloat[] yPoints = new PointFloat[pointCount * 6];
+							ElvaRo.RenderingDefinitions.PointFloat[] yPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
 							float halfYThickness = (float)errorBarSettings.m_iYThickness / 2f;
 							if (series.natkq.m_bReversed)
 							{

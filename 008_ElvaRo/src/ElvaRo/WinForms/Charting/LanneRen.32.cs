@@ -797,7 +797,7 @@ namespace ElvaRo.WinForms.Charting
 								// The label is centred on the flipped point. It is drawn only if
 								// it overlaps the plot horizontally and the range 0 to lmtcs
 								// vertically.
-								PointFloat FlippedPoint = ibimb(TextPrimitive, lmtgt);
+								ElvaRo.RenderingDefinitions.PointFloat FlippedPoint = ibimb(TextPrimitive, lmtgt);
 
 								RectangleRD DrawRect = new RectangleRD(FlippedPoint.X - ModifiedMeasuredRectangle.Width / 2, FlippedPoint.Y - ModifiedMeasuredRectangle.Height / 2,
 									ModifiedMeasuredRectangle.Width, ModifiedMeasuredRectangle.Height);

@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting
                         series.m_labelStyle.m_rectText = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectText, false);
                         textItem.m_rectFTextMeasured = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        PointFloat labelCenter = ibimb(textItem, lmtgt);
+                        ElvaRo.RenderingDefinitions.PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.
                         RectangleRD labelBounds = new RectangleRD(labelCenter.X - series.m_labelStyle.m_rectText.Width / 2f, labelCenter.Y - series.m_labelStyle.m_rectText.Height / 2f, series.m_labelStyle.m_rectText.Width, series.m_labelStyle.m_rectText.Height);
                         float rightLimit = lmtct;

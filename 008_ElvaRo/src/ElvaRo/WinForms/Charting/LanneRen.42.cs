@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting
                 lmtlq.dycla(m_viewXY.natrb);
             }
 
-            PointFloat AnchorPoint = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
+            ElvaRo.RenderingDefinitions.PointFloat AnchorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
 
             if (label.m_shadow.m_bVisible)
             {
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting
             Tools2D.ComputeAlignedPosition(new ElvaRo.RenderingDefinitions.SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
                                new ElvaRo.RenderingDefinitions.PointFloat((float)(label.m_pnLocation.m_dX), (float)(label.m_pnLocation.m_dY)),
                                AnchorPoint, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign,
-                               label.m_dAngle, label.m_textStyle.m_iDistance, out PointFloat pnStartposRot, out PointFloat pnAnchorRot);
+                               label.m_dAngle, label.m_textStyle.m_iDistance, out ElvaRo.RenderingDefinitions.PointFloat pnStartposRot, out ElvaRo.RenderingDefinitions.PointFloat pnAnchorRot);
 
             PointFloat pointAnchorRot = new PointFloat(pnAnchorRot.X, pnAnchorRot.Y);
 

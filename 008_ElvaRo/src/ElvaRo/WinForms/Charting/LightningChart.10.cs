@@ -167,10 +167,10 @@ namespace ElvaRo.WinForms.Charting
                         // those at or above it.
                         citiesList.Sort( map.CompareCities );
 
-                        var mapPoints = new PointFloat[totCities];
+                        var mapPoints = new RenderingDefinitions.PointFloat[totCities];
                         for (int ip = 0; ip < totCities; ip++)
                         {
-                            mapPoints[ ip ] = citiesList[ ip ].Location.ToPointFloat();
+                            mapPoints[ ip ] = citiesList[ ip ].Location.PointDoubleToRenderPoint();
                         }
 
                         var lf = m_viewXY.MapVisualMeat98t3(mapPoints, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, axisX, axisY);

@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								DrawData.Dispose(minorTickCache[axisIndex]);
 							}
-							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
+							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
 								state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 						}
 						m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
@@ -979,12 +979,12 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Custom-coloured major ticks are built into a temporary shape
 								// that is released after drawing, not stored in the cache.
-								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false,
+								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false,
 									tickColors, true);
 							}
 							else
 							{
-								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
+								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
 									state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 							}
 						}

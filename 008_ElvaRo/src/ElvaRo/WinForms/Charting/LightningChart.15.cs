@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
                     // uqrxm advances nauci, nauiy and naucq to the last converted point; they are
                     // restored below when nothing is drawn, so the next frame starts again from
                     // the same place.
-                    List<PointFloat[]> segments = series.uqrxm(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, initMode, pixelOffset, splitSegments, out segmentStarts, out segmentEnds, true);
+                    List<RenderingDefinitions.PointFloat[]> segments = series.uqrxm(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, initMode, pixelOffset, splitSegments, out segmentStarts, out segmentEnds, true);
 
                     // Freeform series are always treated as changed, because their points do not
                     // only grow along X.
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting
                         bool anyDrawn = false;
                         for (int segment = 0; segment < segments.Count; segment++)
                         {
-                            PointFloat[] points = segments[segment];
+                            RenderingDefinitions.PointFloat[] points = segments[segment];
                             // On an edge axis a two-point piece is drawn even when the index did
                             // not move, so the connecting stroke to the edge is not lost.
                             if (indexChanged || (edgeAxis && points.Length == 2))
@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting
                                         series.natjj = false;
 
 
-                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : Tools2D.SegmentsToLines(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.IndicesToLines(gapIndices), series is FreeformPointLineSeries);
+                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : Tools2D.SegmentsToLines(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.IndicesToLines(gapIndices), series is FreeformPointLineSeries);
 
                                     // The palette flag is true only when palette use is on and at
                                     // least one palette entry exists.
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
 
-                    PointFloat[] pointsToDraw = series.uqrxn(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, pointInitMode, pixelOffset, out pointColors);
+                    RenderingDefinitions.PointFloat[] pointsToDraw = series.uqrxn(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, pointInitMode, pixelOffset, out pointColors);
 
                     // The buffer index is read again because uqrxn may have switched buffers.
                     bufferIndex = series.mdmek();

@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
 
-                        PointFloat[] lowPointDrawArray = null;
+                        RenderingDefinitions.PointFloat[] lowPointDrawArray = null;
                         int[] pointsMeta = null;
                         var pointDrawArray = series.atntc(visibleXMin, visibleXMax, lmtct, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, drawDataIndex, scaleParameter, iVarPointIndex, out lowPointDrawArray, fPreviousScrollShiftStreak, out pointsMeta);
 

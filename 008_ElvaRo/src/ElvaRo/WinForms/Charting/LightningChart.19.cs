@@ -695,7 +695,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, indices, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, indices, true);
 				}
 
 

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting
         /// grid's dash pattern. Returns null for a null input or when the control size is not
         /// positive. The output holds tmLinesToGenerate * tmTotalSegments * tmPattern * 2 vertices.
         /// </summary>
-        private PointFloat[] GenerateDashedGridLinesData(PointFloat[] lineCoordPair, bool xAxisLines, GridOptions gridOptions)
+        private RenderingDefinitions.PointFloat[] GenerateDashedGridLinesData(RenderingDefinitions.PointFloat[] lineCoordPair, bool xAxisLines, GridOptions gridOptions)
         {
             if (lineCoordPair == null || m_iCtrlHeightTmpIsInvalid())
             {
@@ -128,12 +128,12 @@ namespace ElvaRo.WinForms.Charting
             int tmPatternInner = tmTotalSegments * tmPattern;
 
             int tmLinesToGenerate = len / 2;
-            PointFloat[] tmVertData = null;
+            RenderingDefinitions.PointFloat[] tmVertData = null;
             // The product check also skips allocation when the segment count is zero or negative.
             // That happens when fEnd <= fStart, and the method then returns null.
             if (tmLinesToGenerate > 0 && (tmLinesToGenerate * tmPatternInner * 2) > 0)
             {
-                tmVertData = new PointFloat[tmLinesToGenerate * tmPatternInner * 2];
+                tmVertData = new RenderingDefinitions.PointFloat[tmLinesToGenerate * tmPatternInner * 2];
 
                 int index = 0;
                 // Only the first point of each pair is read, because it supplies the fixed
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting
         /// first point of each input pair is used. The output has the same length as the input, so
         /// the input length must be even, or main + 1 runs past the end.
         /// </summary>
-        private PointFloat[] GenerateSolidGridLinesData(PointFloat[] lineCoordPair, bool xAxisLines, GridOptions gridOptions)
+        private RenderingDefinitions.PointFloat[] GenerateSolidGridLinesData(RenderingDefinitions.PointFloat[] lineCoordPair, bool xAxisLines, GridOptions gridOptions)
         {
             if (lineCoordPair == null || lmtcs <= 0 || lmtct <= 0 || lineCoordPair.Length < 1)
             {
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting
                 fEnd = lmtct - m_viewXY.m_iMarginRight;
             }
 
-            PointFloat[] tmVertData = new PointFloat[lineCoordPair.Length];
+            RenderingDefinitions.PointFloat[] tmVertData = new RenderingDefinitions.PointFloat[lineCoordPair.Length];
 
             for (int main = 0; main < lineCoordPair.Length; main = main + 2)
             {

@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting
             public int fgvqz;
             public AxisY fgvra;
             public string fgvrb;
-            public PointFloat fgvrc;
+            public RenderingDefinitions.PointFloat fgvrc;
             public int fgvrd;
             public SharedFont fgvre;
             public RectangleRD fgvrf;
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
             public int txyvv;
             public int txyvw;
             public int txyvx;
-            public PointFloat txyvy;
+            public RenderingDefinitions.PointFloat txyvy;
             public SharedFont txyvz;
             public ColorRD txywa;
             public RectangleRD txywb;

@@ -681,15 +681,15 @@ namespace ElvaRo.WinForms.Charting
 
                     RectangleRD previousClip = lmtlq.dyckz();
                     lmtlq.dycla(rect);
-                    lmtlq.dyckj(lmtlq.dyckn(new PointFloat[] {
-                        new PointFloat(frameLeft - borderWidth / 2, frameTop),
-                        new PointFloat(frameRight + borderWidth / 2, frameTop),
-                        new PointFloat(frameRight, frameTop),
-                        new PointFloat(frameRight, frameBottom),
-                        new PointFloat(frameLeft - borderWidth / 2, frameBottom),
-                        new PointFloat(frameRight + borderWidth / 2, frameBottom),
-                        new PointFloat(frameLeft, frameBottom),
-                        new PointFloat(frameLeft, frameTop)
+                    lmtlq.dyckj(lmtlq.dyckn(new RenderingDefinitions.PointFloat[] {
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameLeft - borderWidth / 2, frameTop),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameRight + borderWidth / 2, frameTop),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameRight, frameTop),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameRight, frameBottom),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameLeft - borderWidth / 2, frameBottom),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameRight + borderWidth / 2, frameBottom),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameLeft, frameBottom),
+                        new ElvaRo.RenderingDefinitions.PointFloat(frameLeft, frameTop)
                     }, true, frameLine, false), true);
                     lmtlq.dycla(previousClip);
                     frameLine.Dispose();

@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Same as the Y filter but tests X, with bounds in either order and inclusive ends.
         /// </summary>
-        private PointFloat[] RemoveTicksOutOfAxisRangeByX(PointFloat[] ticks, float xMinCoord, float xMaxCoord)
+        private RenderingDefinitions.PointFloat[] RemoveTicksOutOfAxisRangeByX(RenderingDefinitions.PointFloat[] ticks, float xMinCoord, float xMaxCoord)
         {
             if (xMinCoord > xMaxCoord)
             {
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
                 xMinCoord = tmp;
             }
 
-            PointFloat[] newTicks = new PointFloat[ticks.Length];
+            RenderingDefinitions.PointFloat[] newTicks = new RenderingDefinitions.PointFloat[ticks.Length];
             int ticksCount = ticks.Length;
             int newTicksCount = 0;
 
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            Array.Resize<PointFloat>(ref newTicks, newTicksCount);
+            Array.Resize<RenderingDefinitions.PointFloat>(ref newTicks, newTicksCount);
             return newTicks;
         }
 
@@ -965,7 +965,7 @@ namespace ElvaRo.WinForms.Charting
         horizontalAlignment = Alignment.Center;
       }
 
-      PointFloat textPosition = new PointFloat(horizontalAlignmentPixelValue, MathRoutines.RoundToInt(verticalAlignmentPixelValue));
+      RenderingDefinitions.PointFloat textPosition = new RenderingDefinitions.PointFloat(horizontalAlignmentPixelValue, MathRoutines.RoundToInt(verticalAlignmentPixelValue));
 
       if (title.m_bDraggedByUser)
       {
@@ -2377,7 +2377,7 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.42.cs (DrawColoredFillGDI)
 		private void DrawColoredFillGDI(RectangleRD rect, PointFloat anchor, double objectAngle, Fill fill, bool bRectangle)
 		{
-			PointFloat pointRectCenter = new PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
+			RenderingDefinitions.PointFloat pointRectCenter = new RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
 			float width = rect.Width;
 			float height = rect.Height;
 
@@ -2394,7 +2394,7 @@ namespace ElvaRo.WinForms.Charting
 			pointRectCenter.X += (int)pointFTrueFillOffset.X;
 			pointRectCenter.Y -= (int)pointFTrueFillOffset.Y;
 
-			PointFloat a = new PointFloat(0.5f, 0.5f);
+			RenderingDefinitions.PointFloat a = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
 			DrawDataGdi dataGdi = null;
 			// The gradient angle is reduced modulo 360 and added to the object's own rotation. C#
 			// % keeps the sign, so negative angles stay negative, for example -30.
@@ -2428,7 +2428,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 
         // from 016 LightningChart.Markers.X.cs (MakeMinorTicksFromMajorTickCoordsLog)
-        private PointFloat[] MakeMinorTicksFromMajorTickCoordsLog(PointFloat[] majorTickCoords, double[] majorTickValues, bool isXAxis, int minorDivCount,
+        private RenderingDefinitions.PointFloat[] MakeMinorTicksFromMajorTickCoordsLog(RenderingDefinitions.PointFloat[] majorTickCoords, double[] majorTickValues, bool isXAxis, int minorDivCount,
             float edge1, float edge2, float segmentLimit1, float segmentLimit2, bool axisReversed, double logBase, Axes.AxisBase axis,
             out double[] minorTickValues)
         {
@@ -2445,7 +2445,7 @@ namespace ElvaRo.WinForms.Charting
             // minorDivCount. Here k runs from 0, so every loop can write minorDivCount ticks, and
             // the major tick positions themselves are emitted again as minor ticks.
             int minorTicksMax = (majorTickCount - 1) * minorDivCount + 2 * minorDivCount;
-            PointFloat[] points = new PointFloat[2 * minorTicksMax]; //2 points per line
+            RenderingDefinitions.PointFloat[] points = new RenderingDefinitions.PointFloat[2 * minorTicksMax]; //2 points per line
             minorTickValues = new double[minorTicksMax];
             int index = 0;
 

@@ -128,10 +128,10 @@ namespace ElvaRo.WinForms.Charting {
 
             return null;
         }
-        private void ibiyj(AnnotationBase annotation, PointFloat location, PointFloat anchor) {
+        private void ibiyj(AnnotationBase annotation, RenderingDefinitions.PointFloat location, RenderingDefinitions.PointFloat anchor) {
             SharedFont textFormat = annotation.m_textStyle.natjb;
 
-            PointFloat origin = new PointFloat((int)location.X, (int)location.Y);
+            RenderingDefinitions.PointFloat origin = new RenderingDefinitions.PointFloat((int)location.X, (int)location.Y);
             // This null check sits after annotation has already been dereferenced above, so a null
             // annotation fails before it is reached.
             if (annotation == null) {
@@ -142,13 +142,13 @@ namespace ElvaRo.WinForms.Charting {
             RectangleRD bounds = annotation.m_rectText;
             // Anchor (0,0) shifts the text centre by +half the size and (1,1) by -half; (0.5,0.5)
             // leaves the location as the centre. Example: width 80, anchor.X 0 gives offset.X +40.
-            PointFloat offset = new PointFloat((float)bounds.Width * (0.5f - anchor.X), (float)bounds.Height * (0.5f - anchor.Y));
+            RenderingDefinitions.PointFloat offset = new RenderingDefinitions.PointFloat((float)bounds.Width * (0.5f - anchor.X), (float)bounds.Height * (0.5f - anchor.Y));
             float centerX = origin.X + MathRoutines.RoundToInt(offset.X);
             float centerY = origin.Y + MathRoutines.RoundToInt(offset.Y);
             float halfWidth = bounds.Width / 2f;
             float left = centerX - halfWidth;
             float right = centerX + halfWidth;
-            PointFloat textOrigin = new PointFloat(0.5f, 0.5f);
+            RenderingDefinitions.PointFloat textOrigin = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
             float angleRad = (float)SharpDX.MathUtil.DegreesToRadians((float)annotation.m_dAngle);
             RectangleRD rect;
             rect = default;
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting {
                         x = centerX;
                     }
 
-                    PointFloat rowPoint = new PointFloat(x, rowY);
+                    RenderingDefinitions.PointFloat rowPoint = new RenderingDefinitions.PointFloat(x, rowY);
                     // Advances after the point is taken, so each row sits one full row height
                     // below the previous one, including rows skipped as blank.
                     rowY += rect.Height;
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting {
                         if (annotation.m_textStyle.m_shadow.m_style != 0) {
                             TextShadow shadow = annotation.m_textStyle.m_shadow;
                             if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow) {
-                                PointFloat shadowPoint = new PointFloat(rowPoint.X + shadow.m_offset.m_iX, rowPoint.Y + shadow.m_offset.m_iY);
+                                RenderingDefinitions.PointFloat shadowPoint = new RenderingDefinitions.PointFloat(rowPoint.X + shadow.m_offset.m_iX, rowPoint.Y + shadow.m_offset.m_iY);
                                 RectangleRD shadowRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
                                 // With layer grouping the text is queued on the annotation instead
                                 // of drawn now, so it can be drawn later with the rest of that
@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting {
                                     -1 };
                                 for (int j = 0; j < 8; j++) {
                                     RectangleRD contrastRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
-                                    PointFloat contrastPoint = new PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
+                                    RenderingDefinitions.PointFloat contrastPoint = new RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
                                     if (annotation.m_bLayerGrouping) {
                                         BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect, false);
                                         contrastText.m_pnAnchor = textOrigin;
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting {
                     x2 = centerX;
                 }
 
-                PointFloat point = new PointFloat(x2, rowY);
+                RenderingDefinitions.PointFloat point = new RenderingDefinitions.PointFloat(x2, rowY);
                 rowY += rect.Height;
                 if (!string.IsNullOrWhiteSpace(text2)) {
                     if (annotation.m_dAngle % 360.0 != 0.0) {
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting {
                 // because the axis-aligned test does not hold for rotated shapes.
                 if (!outside || angle != 0.0) {
                     Fill fill = fills[i];
-                    PointFloat origin = new PointFloat(0.5f, 0.5f);
+                    RenderingDefinitions.PointFloat origin = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     this.DrawRectFillRotatedBordered(rect, origin, fill, !bFillRect, clip, angle, borderType, borderWidth, borderColor, borderColor, bFillRect, false);
                 }
             }
@@ -484,7 +484,7 @@ namespace ElvaRo.WinForms.Charting {
                 titleText.m_color = this.ibivs(m_title);
             }
 
-            PointFloat center = this.ibimb(titleText, this.lmtgt);
+            RenderingDefinitions.PointFloat center = this.ibimb(titleText, this.lmtgt);
             RectangleRD titleRect = new RectangleRD(center.X - m_title.m_rectText.Width / 2f, center.Y - m_title.m_rectText.Height / 2f, m_title.m_rectText.Width, m_title.m_rectText.Height);
             // Coordinates are truncated to whole pixels for the stored title rect, which serves as
             // hit and layout area.

@@ -550,7 +550,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					return RectangleRD.Empty;
 				}
-				PointFloat pointFloat = annotation.ywnjw(segment.oqoio, segment.oqoip, 0);
+				RenderingDefinitions.PointFloat pointFloat = annotation.ywnjw(segment.oqoio, segment.oqoip, 0);
 				SizeFloat sizeFloat = annotation.svdgl(segment.oqoio, segment.oqoip, 0);
 				RectangleRD annotationRect = new RectangleRD(pointFloat.X - sizeFloat.Width / 2f, pointFloat.Y - sizeFloat.Height / 2f, sizeFloat.Width, sizeFloat.Height);
 				if (annotation.natkp != null)
@@ -612,10 +612,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		DrawData resizeHandle = null;
 		DrawData[] resizeHandles = null;
 		DrawData rotateHandle = null;
-		PointFloat center;
+		RenderingDefinitions.PointFloat center;
 		SizeFloat size;
-		PointFloat textStart;
-		PointFloat textEnd;
+		RenderingDefinitions.PointFloat textStart;
+		RenderingDefinitions.PointFloat textEnd;
 		if (pass == 0)
 		{
 			center = annotation.navgj;

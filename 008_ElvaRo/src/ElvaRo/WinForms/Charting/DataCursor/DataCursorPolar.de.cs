@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             engine.MakeLineDrawData(ref this.m_angleLine,
             new RD.PointFloat[] { new RD.PointFloat(coord.X, coord.Y), zeroCoord }, true, (float)this.m_Configure.m_AngleLineStyle.m_dWidth,
-            ChartExtensions.ToLineDash(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, true);
+            ChartExtensions.ToLineDash(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
         }
 
         internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine engine, RenderingDefinitions.PointFloat coord, bool bExternalTrigger)

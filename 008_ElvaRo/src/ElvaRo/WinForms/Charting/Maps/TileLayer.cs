@@ -1673,7 +1673,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                                 if (anyTile == null)
                                     anyTile = tile;
-                                int x = (int)axisX.ValueToCoord(tile.m_lon, false, null);
+                                int x = (int)axisX.ValueToCoordF(tile.m_lon, false, null);
 
                                 if (xPos == int.MinValue)
                                     xPos = x;
@@ -1685,12 +1685,12 @@ namespace ElvaRo.WinForms.Charting.Maps
                                 if (invertedX)
                                 {
                                     xOffset = xPos - x;
-                                    xExt = (int)(axisX.ValueToCoord(tile.m_lon - tile.m_sizeDegreesHorizontal, false, null) - xPos);
+                                    xExt = (int)(axisX.ValueToCoordF(tile.m_lon - tile.m_sizeDegreesHorizontal, false, null) - xPos);
                                 }
                                 else
                                 {
                                     xOffset = x - xPos;
-                                    xExt = (int)(axisX.ValueToCoord(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
+                                    xExt = (int)(axisX.ValueToCoordF(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
                                 }
                                 xExt += xOffset;
 
@@ -1780,16 +1780,16 @@ namespace ElvaRo.WinForms.Charting.Maps
                                         }
 
                                         yPos = (int)(axisY.ValueToCoord(tile.m_lat) - 0.5F);
-                                        xPos = (int)axisX.ValueToCoord(tile.m_lon, false, null);
+                                        xPos = (int)axisX.ValueToCoordF(tile.m_lon, false, null);
                                         yExt = (int)(axisY.ValueToCoord(tile.m_lat - tile.m_sizeDegreesVertical) - yPos - 0.5F);
-                                        xExt = (int)(axisX.ValueToCoord(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
+                                        xExt = (int)(axisX.ValueToCoordF(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
 
                                         if (useRenderDevice)
                                             chart.m_rd.DrawTexture(tile.TextureIndex, xPos, yPos, xExt, yExt);
                                         else
                                         {
                                             rd.Location = new RenderingDefinitions.PointFloat(xPos, yPos);
-                                            rd.Size = new SizeFloat(xExt, yExt);
+                                            rd.Size = new ElvaRo.RenderingDefinitions.SizeFloat(xExt, yExt);
                                             DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);
                                         }
                                     }
@@ -1861,11 +1861,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                             }
                             else
                             {
-                                xPos = (int)axisX.ValueToCoord(tile.m_lon, false, null);
+                                xPos = (int)axisX.ValueToCoordF(tile.m_lon, false, null);
                                 if (invertedX)
-                                    xExt = (int)(axisX.ValueToCoord(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
+                                    xExt = (int)(axisX.ValueToCoordF(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
                                 else
-                                    xExt = (int)(xPos - axisX.ValueToCoord(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null));
+                                    xExt = (int)(xPos - axisX.ValueToCoordF(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null));
                             }
 
                             int j = tileY - firstTileY;
@@ -1920,7 +1920,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                 else
                                 {
                                     rd.Location = new RenderingDefinitions.PointFloat(xPos, yPos);
-                                    rd.Size = new SizeFloat(xExt, yExt);
+                                    rd.Size = new ElvaRo.RenderingDefinitions.SizeFloat(xExt, yExt);
                                     try
                                     {
                                         DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);

@@ -1899,7 +1899,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return pointFloat;
             }
             value = new PointDouble2D(double.NaN, double.NaN);
-            return new PointFloat(float.NaN, float.NaN);
+            return new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
         }
         #endregion
 
@@ -2052,7 +2052,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, LinePattern.Solid, LineAntialias.Normal, natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
+                    }, false, (float)m_dLineWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, ElvaRo.RenderingDefinitions.LineAntialias.Normal, natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                 }
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
@@ -2262,7 +2262,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     result.m_X = x1Value;
                     result.m_Y = y1Value;
-                    ptClosestSnappedDataPoint = new PointFloat(x1, y1);
+                    ptClosestSnappedDataPoint = new ElvaRo.RenderingDefinitions.PointFloat(x1, y1);
                     minDistance = (y1 - cursorPoint.Y) * (y1 - cursorPoint.Y);
                 }
                 else

@@ -3231,7 +3231,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                 }
             }
-            outputPoint = nearestCoord;
+            outputPoint = nearestCoord.PointRDToPoint();
             return nearestPoint;
         }
 
@@ -3243,7 +3243,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // nearest.
             if (!this.m_bEnableCursorTracking || !m_bVisible || m_iPointCount < 1)
             {
-                output_pt = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+                output_pt = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
             // Snapping, or a hidden line, tracks only data points. Otherwise the nearest position
@@ -3255,7 +3255,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             XAxisSegment segment = m_axisX.GetSegmentAtCoord((int)startPoint.X, (int)startPoint.Y, segmentIndex, false);
             if (segment == null)
             {
-                output_pt = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+                output_pt = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
             PointDouble2D firstPoint = GetPoint(0);
@@ -3296,7 +3296,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (!double.IsNaN(currX) && !double.IsNaN(currY))
                             {
-                                p_updateOutputPointValue(currX, currY, startPoint, segment, ref minDist, ref nearestCoord, ref nearestPoint);
+                                p_updateOutputPointValue(currX, currY, startPoint.PointToPointRD(), segment, ref minDist, ref nearestCoord, ref nearestPoint);
                             }
                             prevX = currX;
                             prevY = currY;
@@ -3307,7 +3307,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (!double.IsNaN(prevX) && !double.IsNaN(prevY))
                             {
-                                p_updateOutputPointValue(prevX, prevY, startPoint, segment, ref minDist, ref nearestCoord, ref nearestPoint);
+                                p_updateOutputPointValue(prevX, prevY, startPoint.PointToPointRD(), segment, ref minDist, ref nearestCoord, ref nearestPoint);
                             }
                             prevX = currX;
                             prevY = currY;
@@ -3320,7 +3320,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (currX != breakValue && currY != breakValue)
                             {
-                                p_updateOutputPointValue(currX, currY, startPoint, segment, ref minDist, ref nearestCoord, ref nearestPoint);
+                                p_updateOutputPointValue(currX, currY, startPoint.PointToPointRD(), segment, ref minDist, ref nearestCoord, ref nearestPoint);
                             }
                             prevX = currX;
                             prevY = currY;
@@ -3330,7 +3330,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (!double.IsNaN(prevX) && !double.IsNaN(prevY))
                             {
-                                p_updateOutputPointValue(prevX, prevY, startPoint, segment, ref minDist, ref nearestCoord, ref nearestPoint);
+                                p_updateOutputPointValue(prevX, prevY, startPoint.PointToPointRD(), segment, ref minDist, ref nearestCoord, ref nearestPoint);
                             }
                             prevX = currX;
                             prevY = currY;
@@ -3359,7 +3359,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 prevX = currX;
                 prevY = currY;
             }
-            output_pt = nearestCoord;
+            output_pt = nearestCoord.PointRDToPoint();
 
             return nearestPoint;
         }

@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							(float)m_lineStyle.m_dWidth,
 							ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
-							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB,
 							m_lineStyle.natjn,
 							true,
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							1f,
 							LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
-							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB, 
 							m_lineStyle.natjn,
 							true,
@@ -635,13 +635,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							(float)m_lineStyle.m_dWidth,
 							ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
-							(LineAntialias)m_lineStyle.m_enumAntiAliasing, borderARGB, m_lineStyle.natjn, true, false, false);
+							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, borderARGB, m_lineStyle.natjn, true, false, false);
 
 						naujw = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							1f,
 							LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
-							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB, m_lineStyle.natjn,
 							true, false, false);
 					}
@@ -1739,7 +1739,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							(float)m_lineStyle.m_dWidth,
 							ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
-							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							m_lineStyle.natja.ToArgb(),
 							m_lineStyle.natjn,
 							true,

@@ -543,22 +543,22 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									{
 										if (!dragLeft)
 										{
-											axisX.CoordToValueLogarithmicSafe(Math.Max(mouseX, mouseX2), out newXMin, false);
+											axisX.CoordToValuePx(Math.Max(mouseX, mouseX2), out newXMin, false);
 										}
 										if (!dragRight)
 										{
-											axisX.CoordToValueLogarithmicSafe(Math.Min(mouseX, mouseX2), out newXMax, false);
+											axisX.CoordToValuePx(Math.Min(mouseX, mouseX2), out newXMax, false);
 										}
 									}
 									else
 									{
 										if (!dragLeft)
 										{
-											axisX.CoordToValueLogarithmicSafe(Math.Min(mouseX, mouseX2), out newXMin, false);
+											axisX.CoordToValuePx(Math.Min(mouseX, mouseX2), out newXMin, false);
 										}
 										if (!dragRight)
 										{
-											axisX.CoordToValueLogarithmicSafe(Math.Max(mouseX, mouseX2), out newXMax, false);
+											axisX.CoordToValuePx(Math.Max(mouseX, mouseX2), out newXMax, false);
 										}
 									}
 									// Skipping here leaves this axis's zoom values from before,
@@ -596,22 +596,22 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 										{
 											if (!dragLeft)
 											{
-												axisY.ConvertPixelToValueLogSafe(Math.Min(mouseY, mouseY2), out newYMin);
+												axisY.CoordToValue(Math.Min(mouseY, mouseY2), out newYMin);
 											}
 											if (!dragRight)
 											{
-												axisY.ConvertPixelToValueLogSafe(Math.Max(mouseY, mouseY2), out newYMax);
+												axisY.CoordToValue(Math.Max(mouseY, mouseY2), out newYMax);
 											}
 										}
 										else
 										{
 											if (!dragLeft)
 											{
-												axisY.ConvertPixelToValueLogSafe(Math.Max(mouseY, mouseY2), out newYMin);
+												axisY.CoordToValue(Math.Max(mouseY, mouseY2), out newYMin);
 											}
 											if (!dragRight)
 											{
-												axisY.ConvertPixelToValueLogSafe(Math.Min(mouseY, mouseY2), out newYMax);
+												axisY.CoordToValue(Math.Min(mouseY, mouseY2), out newYMax);
 											}
 										}
 									}

@@ -1,0 +1,60 @@
+// Out of the build: first-commit members of ViewXY.8.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
+using System;
+using ElvaRo.Common.InternalExtensions;
+using System.Collections;
+using System.Runtime.Serialization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Windows.Threading;
+using System.ComponentModel;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using System.Windows;
+using System.Windows.Markup;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using System.ComponentModel;
+using System.Windows;
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
+{
+	public partial class ViewXY
+	{
+        internal void ModifyGDIZoomRectDataSize(ModifiedGDIZoomRectangleStatus status)
+        {
+            this.m_modifiedGDIZoomRectStatus = status;
+            this.FreeDrawData();
+            if (m_chart != null)
+            {
+                // Rendering sources are released only when the renderer is a RenderingEngineBase.
+                // Released indices are set to -1 so they are not released twice.
+                if (m_chart.m_rd is RenderingEngineBase renderingEngineBase && this.m_listPersistentSeriesRenderingLayers != null)
+                {
+                    foreach (PersistentSeriesRenderingLayerBase l in this.m_listPersistentSeriesRenderingLayers)
+                    {
+                        if (l.m_iGdiZoomPatternLineRenderingSourceIndex >= 0)
+                        {
+                            renderingEngineBase.ReleaseSourceIndex(l.m_iGdiZoomPatternLineRenderingSourceIndex);
+                            l.m_iGdiZoomPatternLineRenderingSourceIndex = -1;
+                        }
+                        // A layer's main source is released only while the zoom rectangle is
+                        // resized during a mouse drag. The GDI zoom pattern source is always
+                        // released.
+                        if (status == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag && l.m_iSourceIndex >= 0)
+                        {
+                            renderingEngineBase.ReleaseSourceIndex(l.m_iSourceIndex);
+                            l.m_iSourceIndex = -1;
+                        }
+                    }
+                }
+            }
+        }
+	}
+}
